@@ -1,0 +1,27 @@
+namespace Selvivik.Data.BIP_PublicReportService
+{
+    using System.Diagnostics;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
+    [DebuggerStepThrough()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public class getScheduledReportHistoryInfoInSessionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal getScheduledReportHistoryInfoInSessionCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+                base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public JobHistoryInfos Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((JobHistoryInfos)(this.results[0]));
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace Selvivik.Data.BIP_PublicReportService
+{
+    using System.Diagnostics;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
+    [DebuggerStepThrough()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public class getScheduledReportStatusInSessionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        private object[] results;
+
+        internal getScheduledReportStatusInSessionCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) :
+                base(exception, cancelled, userState)
+        {
+            this.results = results;
+        }
+
+        public JobStatus Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return ((JobStatus)(this.results[0]));
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Selvivik.Data
+{
+    public enum BIP_UIType
+    {
+        /// <summary>
+        /// Date is zero, so an uninitialised BIP_UIType field reads as Date.
+        /// </summary>
+        Date,
+        Menu,
+        Text
+    };
+
+}

@@ -1,0 +1,657 @@
+using Selvivik.Entities;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using System.Data.Odbc;
+using System.Linq;
+using System.Diagnostics;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Security;
+using System.Threading.Tasks;
+using Telerik.Windows.Controls;
+using BusinessObjects.DSWS.BIPlatform;
+using BusinessObjects.DSWS.BIPlatform.Enums;
+using BusinessObjects.DSWS.ReportEngine;
+using BusinessObjects.DSWS.BICatalog;
+using System.IO;
+using System.IO.Compression;
+using System.Windows;
+namespace Selvivik.Data
+{
+    public partial class BIServiceContext
+    {
+        /// <summary>
+        /// Loads Accounts in Audience - CR - #153640
+        /// </summary>
+        public OBIEEAccountsCollection LoadAccountsData(BIModel model, int timeout, OBIEEAccountType acc_search_type, string searchstring)
+        {
+            OBIEEAccountsCollection collection = new OBIEEAccountsCollection();
+
+            try
+            {
+                string webServiceURL = model.Url.Split('?').FirstOrDefault();
+
+                if (!IsSessionAlive(model))
+                {
+                    model.SessionId = string.Empty;
+                    model.Cookie = null;
+                    model.Additional_cookie = null;
+                    model.wSession = null;
+                    model.SessionId = CreateSessionId(model);
+                }
+                    
+
+                ServicePointManager.Expect100Continue = false;
+                ServicePointManager.DefaultConnectionLimit = 48;
+
+                ServicePointManager.ServerCertificateValidationCallback = delegate
+                    (Object sender1, X509Certificate certificate, X509Chain chain,
+                        SslPolicyErrors sslPolicyErrors)
+                {
+                    return sslPolicyErrors == SslPolicyErrors.None;
+                };
+
+                // BI-136 added TLS12
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                //BI-138
+                int maxServicePointIdelTime = 100;
+                int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdelTime);
+                ServicePointManager.MaxServicePointIdleTime = maxServicePointIdelTime * 1000;  // BI-138 pick from Config file
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+                {
+                    Service_10G.SecurityService securityService_OBIEE = new Service_10G.SecurityService(webServiceURL);
+                    securityService_OBIEE.AllowAutoRedirect = true;
+                    securityService_OBIEE.Timeout = timeout * 1000;
+
+                    if (model.BI_Conn_Type == BIConnectionType.HEADER_SSO)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    {
+                        double time = 0;
+                        Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false,false);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+                    }
+
+                    Service_10G.AccountsFilter accounts_filter = new Service_10G.AccountsFilter();
+                    accounts_filter.includeGroups = false;
+                    accounts_filter.includeUsers = false;
+                    if (acc_search_type == OBIEEAccountType.USER)
+                    {
+                        accounts_filter.includeUsers = true;
+                    }
+                    if (acc_search_type == OBIEEAccountType.APPROLE || acc_search_type == OBIEEAccountType.CATALOGROLE)
+                    {
+                        accounts_filter.includeGroups = true;
+                    }
+                    switch (acc_search_type)
+                    {
+                        case OBIEEAccountType.USER:
+                        case OBIEEAccountType.APPROLE:
+                        case OBIEEAccountType.CATALOGROLE:
+                            Service_10G.Account[] obiee_accounts = securityService_OBIEE.getCatalogAccountsDatabase(accounts_filter, model.SessionId);
+                            foreach (Service_10G.Account account in obiee_accounts)
+                            {
+                                string acc_type = OBIEEAccountType.USER.ToString();
+
+                                if (account.accountType == 0)
+                                {
+                                    acc_type = OBIEEAccountType.USER.ToString();
+                                }
+                                else if (account.accountType == 1)
+                                {
+                                    acc_type = OBIEEAccountType.APPROLE.ToString();
+                                }
+
+                                collection.Add(new OBIEEAccounts(account.name, account.name, acc_type));
+                            }
+                            break;
+                    }
+                    if (acc_search_type == OBIEEAccountType.PRIVILEGE)
+                    {
+                        Service_10G.Privilege[] privileges = securityService_OBIEE.getGlobalPrivileges(model.SessionId);
+                        foreach (Service_10G.Privilege pr in privileges)
+                        {
+                            string t = OBIEEAccountType.PRIVILEGE.ToString();
+                            collection.Add(new OBIEEAccounts(pr.name, pr.description, t));
+                        }
+                    }
+                }
+                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_12C_WEBSERVICE)
+                {
+                    Service_12C.SecurityService securityService_OBIEE = new Service_12C.SecurityService(webServiceURL);
+                    securityService_OBIEE.AllowAutoRedirect = true;
+                    securityService_OBIEE.Timeout = timeout * 1000;
+
+                    if (model.BI_Conn_Type == BIConnectionType.HEADER_SSO)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    {
+                        double time = 0;
+                        Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+                    }
+
+                    Service_12C.Account f = new Service_12C.Account();
+                    f.accountType = 0;
+                    f.name = "*";
+                    Service_12C.Account fr = new Service_12C.Account();
+                    fr.accountType = 1;
+                    fr.name = "*";
+                    Service_12C.Account go = new Service_12C.Account();
+                    go.accountType = 2;
+                    go.name = "*";
+
+                    if (acc_search_type == OBIEEAccountType.USER)
+                    {
+                        f.name = searchstring + f.name;
+                        Service_12C.Account[] result = securityService_OBIEE.getAccounts(new Service_12C.Account[] { f }, model.SessionId);
+                        
+                        foreach (Service_12C.Account account in result)
+                        {
+                            string acc_type = OBIEEAccountType.USER.ToString();
+
+                            if (account.accountType == 0)
+                            {
+                                acc_type = OBIEEAccountType.USER.ToString();
+                            }
+                            else if (account.accountType == 1)
+                            {
+                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                            }
+                            else if (account.accountType == 2)
+                            {
+                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                            }
+                            else
+                            {
+                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                            }
+
+                            collection.Add(new OBIEEAccounts(account.name, account.guid, acc_type));
+                        }
+                    }
+                    if (acc_search_type == OBIEEAccountType.CATALOGROLE)
+                    {
+                        go.name = searchstring + go.name;
+                        Service_12C.Account[] result = securityService_OBIEE.getAccounts(new Service_12C.Account[] { go }, model.SessionId);
+
+                        foreach (Service_12C.Account account in result)
+                        {
+                            string acc_type = OBIEEAccountType.USER.ToString();
+
+                            if (account.accountType == 0)
+                            {
+                                acc_type = OBIEEAccountType.USER.ToString();
+                            }
+                            else if (account.accountType == 1)
+                            {
+                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                            }
+                            else if (account.accountType == 2)
+                            {
+                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                            }
+                            else
+                            {
+                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                            }
+
+                            collection.Add(new OBIEEAccounts(account.name, account.guid, acc_type));
+                        }
+                    }
+                    if (acc_search_type == OBIEEAccountType.APPROLE)
+                    {
+                        fr.name = searchstring + fr.name;
+                        Service_12C.Account[] result = securityService_OBIEE.getAccounts(new Service_12C.Account[] { fr }, model.SessionId);
+                        foreach (Service_12C.Account account in result)
+                        {
+                            string acc_type = OBIEEAccountType.USER.ToString();
+
+                            if (account.accountType == 0)
+                            {
+                                acc_type = OBIEEAccountType.USER.ToString();
+                            }
+                            else if (account.accountType == 1)
+                            {
+                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                            }
+                            else if (account.accountType == 2)
+                            {
+                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                            }
+                            else
+                            {
+                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                            }
+
+                            collection.Add(new OBIEEAccounts(account.name, account.guid, acc_type));
+                        }
+                    }
+                    if (acc_search_type == OBIEEAccountType.PRIVILEGE)
+                    {
+                        Service_12C.Privilege[] privileges = securityService_OBIEE.getGlobalPrivileges(model.SessionId);
+                        foreach (Service_12C.Privilege pr in privileges)
+                        {
+                            string t = OBIEEAccountType.PRIVILEGE.ToString();
+                            collection.Add(new OBIEEAccounts(pr.name, pr.description, t));
+                        }
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                Selvivik.Common.Logging.Logger4Net.WriteException(exception);
+            }
+            return collection;
+        }
+
+        public async Task<OBIEEAccountsCollection> LoadAccountDetails(BIModel model, OBIEEAccounts account_model, int timeout)
+        {
+            OBIEEAccountsCollection collection = new OBIEEAccountsCollection();
+
+            try
+            {
+                string webServiceURL = model.Url.Split('?').FirstOrDefault();
+
+                if (!IsSessionAlive(model))
+                {
+                    model.SessionId = string.Empty;
+                    model.Cookie = null;
+                    model.Additional_cookie = null;
+                    model.wSession = null;
+                    model.SessionId = CreateSessionId(model);
+                }
+
+
+                ServicePointManager.Expect100Continue = false;
+                ServicePointManager.DefaultConnectionLimit = 48;
+
+                ServicePointManager.ServerCertificateValidationCallback = delegate
+                    (Object sender1, X509Certificate certificate, X509Chain chain,
+                        SslPolicyErrors sslPolicyErrors)
+                {
+                    return sslPolicyErrors == SslPolicyErrors.None;
+                };
+
+                // BI-136 added TLS12
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                //BI-138
+                int maxServicePointIdelTime = 100;
+                int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings[Selvivik.Common.Helper.ConstantUtils.MAXSERVICEPOINTIDELTIME].ToString(), out maxServicePointIdelTime);
+                ServicePointManager.MaxServicePointIdleTime = maxServicePointIdelTime * 1000;  // BI-138 pick from Config file
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+                {
+                    Service_10G.SecurityService securityService_OBIEE = new Service_10G.SecurityService(webServiceURL);
+                    securityService_OBIEE.AllowAutoRedirect = true;
+                    securityService_OBIEE.Timeout = timeout * 1000;
+
+                    if (model.BI_Conn_Type == BIConnectionType.HEADER_SSO)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    {
+                        double time = 0;
+                        Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+                    }
+
+
+                    Service_10G.Guid guid_account = new Service_10G.Guid();
+                    guid_account.value = account_model.GUID;
+
+                    var member = securityService_OBIEE.getAccountMembers(guid_account, model.SessionId);
+                    
+                    if (Selvivik.Entities.Constants.Project.TST_CURRENT_SERVER.UseMappedObiee)
+                    {
+                        List<string> lkup_names = member.Select(i => i.name).ToList();
+                        var mapped_obiee_users = ServicesUtils.Instance.GetMappedObieeUsers(lkup_names);
+                        foreach (Service_10G.Account account in member.Where(i => mapped_obiee_users.Keys.Contains(i.name)))
+                        {
+                            string acc_type = OBIEEAccountType.USER.ToString();
+
+                            if (account.accountType == 0)
+                            {
+                                acc_type = OBIEEAccountType.USER.ToString();
+                            }
+                            else if (account.accountType == 1)
+                            {
+                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                            }
+
+                            string mapped_obiee_user = mapped_obiee_users[account.name];
+                            collection.Add(new OBIEEAccounts(account.name, mapped_obiee_user, acc_type));
+                        }
+                    }
+                    else
+                    {
+                        foreach (Service_10G.Account account in member)
+                        {
+                            string acc_type = OBIEEAccountType.USER.ToString();
+
+                            if (account.accountType == 0)
+                            {
+                                acc_type = OBIEEAccountType.USER.ToString();
+                            }
+                            else if (account.accountType == 1)
+                            {
+                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                            }
+
+                            collection.Add(new OBIEEAccounts(account.name, account.name, acc_type));
+                        }
+                    }
+                }
+                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_12C_WEBSERVICE)
+                {
+                    Service_12C.SecurityService securityService_OBIEE = new Service_12C.SecurityService(webServiceURL);
+                    securityService_OBIEE.AllowAutoRedirect = true;
+
+                    if (model.BI_Conn_Type == BIConnectionType.HEADER_SSO)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    {
+                        Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+
+                    }
+                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    {
+                        double time = 0;
+                        Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
+                        System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
+
+                        securityService_OBIEE.CookieContainer = cookie;
+                    }
+                    securityService_OBIEE.Timeout = timeout * 1000;
+                    
+
+                    Service_12C.Account account = new Service_12C.Account();
+                    account = securityService_OBIEE.getAccounts(new Service_12C.Account[] { new Service_12C.Account() { guid = account_model.GUID } }, model.SessionId)?.FirstOrDefault();
+
+                    if (account.GetType().Name == "Group")
+                    {
+
+                        Service_12C.Account[] members = securityService_OBIEE.getGroupMembers((Service_12C.Group)account, model.SessionId);
+
+                        if (Selvivik.Entities.Constants.Project.TST_CURRENT_SERVER.UseMappedObiee)
+                        {
+                            List<string> lkup_names = members.Select(i => i.name).ToList();
+                            var mapped_obiee_users = ServicesUtils.Instance.GetMappedObieeUsers(lkup_names);
+                            foreach (Service_12C.Account account_member in members.Where(i => mapped_obiee_users.Keys.Contains(i.name)))
+                            {
+                                string acc_type = OBIEEAccountType.USER.ToString();
+
+                                if (account_member.accountType == 0)
+                                {
+                                    acc_type = OBIEEAccountType.USER.ToString();
+                                }
+                                else if (account_member.accountType == 1)
+                                {
+                                    acc_type = OBIEEAccountType.APPROLE.ToString();
+                                }
+                                else if (account_member.accountType == 2)
+                                {
+                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                }
+                                else
+                                {
+                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                }
+
+                                string mapped_obiee_user = mapped_obiee_users[account_member.name];
+                                collection.Add(new OBIEEAccounts(account_member.name, mapped_obiee_user, acc_type));
+                            }
+                        }
+                        else
+                        {
+                            foreach (Service_12C.Account account_member in members)
+                            {
+                                string acc_type = OBIEEAccountType.USER.ToString();
+
+                                if (account_member.accountType == 0)
+                                {
+                                    acc_type = OBIEEAccountType.USER.ToString();
+                                }
+                                else if (account_member.accountType == 1)
+                                {
+                                    acc_type = OBIEEAccountType.APPROLE.ToString();
+                                }
+                                else if (account_member.accountType == 2)
+                                {
+                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                }
+                                else
+                                {
+                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                }
+
+                                collection.Add(new OBIEEAccounts(account_member.name, account_member.guid, acc_type));
+                            }
+                        }
+                    }
+                    
+                    
+                }
+            }
+            catch (Exception exception)
+            {
+                Selvivik.Common.Logging.Logger4Net.WriteException(exception);
+            }
+            if (collection.Count == 0)
+                MessageBox.Show("** No Data in this Account or information not available!!");
+
+            return collection;
+        }
+        private BIModel ConvertItemInfoToBIModel(BIModel model, string path, object item)
+        {
+            BIModel bi;
+            BILookup lu = null;
+            bool isNativeXDO = false;
+            bool isNativeXDM = false;
+
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+            {
+                if (item!=null && ((Service_10G.ItemInfo)item).itemProperties!=null)
+                foreach (Service_10G.NameValuePair item_nvp in ((Service_10G.ItemInfo)item).itemProperties)
+                {
+                    if (item_nvp.name == "compositeSignature" && item_nvp.value == ".xdo")
+                    {
+                        isNativeXDO = true;
+                        break;
+                    }
+                    else if (item_nvp.name == "compositeSignature" && item_nvp.value == ".xdm")
+                    {
+                        isNativeXDM = true;
+                        break;
+                    }
+                }
+
+                try
+                {
+                    if (isNativeXDO)
+                    {
+                        lu = BiLookup.Where(l => l.Signature.Equals(".xdo")).FirstOrDefault();
+                    }
+                    else if (isNativeXDM)
+                    {
+                        lu = BiLookup.Where(l => l.Signature.Equals(".xdm")).FirstOrDefault();
+                    }
+                    else
+                    {
+                        lu = BiLookup.Where(l => l.Signature.Equals(((Service_10G.ItemInfo)item).signature)).FirstOrDefault();
+                    }
+                }
+                catch
+                {
+                    lu = BiLookup.Where(l => l.Signature.Equals(((Service_10G.ItemInfo)item).signature)).FirstOrDefault();
+                }
+            }
+            else
+            {
+                if (item!= null && ((Service_12C.ItemInfo)item).itemProperties!= null)
+                foreach (Service_12C.NameValuePair item_nvp in ((Service_12C.ItemInfo)item).itemProperties)
+                {
+                    if (item_nvp.name == "compositeSignature" && item_nvp.value == ".xdo")
+                    {
+                        isNativeXDO = true;
+                        break;
+                    }
+                    else if (item_nvp.name == "compositeSignature" && item_nvp.value == ".xdm")
+                    {
+                        isNativeXDM = true;
+                        break;
+                    }
+                }
+
+                try
+                {
+                    if (isNativeXDO)
+                    {
+                        lu = BiLookup.Where(l => l.Signature.Equals(".xdo")).FirstOrDefault();
+                    }
+                    else if (isNativeXDM)
+                    {
+                        lu = BiLookup.Where(l => l.Signature.Equals(".xdm")).FirstOrDefault();
+                    }
+                    else
+                    {
+                        lu = BiLookup.Where(l => l.Signature.Equals(((Service_12C.ItemInfo)item).signature)).FirstOrDefault();
+                    }
+                }
+                catch
+                {
+                    lu = BiLookup.Where(l => l.Signature.Equals(((Service_12C.ItemInfo)item).signature)).FirstOrDefault();
+                }
+            }
+
+            if (lu != null && !string.IsNullOrEmpty(lu.Type))
+            {
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+                {
+                    Service_10G.ItemInfo it = (Service_10G.ItemInfo)item;
+                    if (string.IsNullOrEmpty(it.caption))
+                    {
+                        try
+                        {
+                            it.caption = it.path.Split(new string[] { path }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                            it.caption = it.caption.Replace("/_portal/", "/Dashboards/").Replace("/_portal", "/Dashboards").TrimStart('\\').TrimStart('/');
+                        }
+                        catch { }
+                    }
+
+                    bi = new BIModel
+                    {
+                        Name = it.caption,
+                        Image = lu.Image,
+                        Type = lu.Type,
+                        HasChildren = lu.HasChild,
+                        ModelType = lu.ModelType
+                    };
+
+                    if (it.acl != null && it.acl.owner != null)
+                        bi.Owner = it.acl.owner.name;
+
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Main Path: " + path + "/" + it.caption);
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Used Path: " + it.path);
+                    bi.Paths = it.path;
+                    bi.CreatedDate = it.created;
+                    bi.ModifiedDate = it.lastModified;
+                    bi.AccessedDate = it.accessed;
+                    bi.ToolTip = "Owner: " + bi.Owner + "\r\nCreated Date: " + bi.CreatedDate.ToString() + "\r\nModified Date: " + bi.ModifiedDate.ToString() + "\r\nLast Accessed Date: " + bi.AccessedDate.ToString();
+
+                }
+                else
+                {
+                    Service_12C.ItemInfo it = (Service_12C.ItemInfo)item;
+                    if (string.IsNullOrEmpty(it.caption))
+                    {
+                        try
+                        {
+                            it.caption = it.path.Split(new string[] { path }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                            it.caption = it.caption.Replace("/_portal/", "/Dashboards/").Replace("/_portal", "/Dashboards").TrimStart('\\').TrimStart('/');
+                        }
+                        catch { }
+                    }
+                    bi = new BIModel
+                    {
+                        Name = it.caption,
+                        Image = lu.Image,
+                        Type = lu.Type,
+                        HasChildren = lu.HasChild,
+                        ModelType = lu.ModelType,
+                    };
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Main Path: " + path + "/" + it.caption);
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Used Path: " + it.path);
+                    bi.Paths = it.path;
+
+                    if (it != null && it.owner != null)
+                        bi.Owner = it.owner.name;
+
+                    bi.CreatedDate = it.created;
+                    bi.ModifiedDate = it.lastModified;
+                    bi.AccessedDate = it.accessed;
+                    bi.ToolTip = "Owner: " + bi.Owner + "\r\nCreated Date: " + bi.CreatedDate.ToString() + "\r\nModified Date: " + bi.ModifiedDate.ToString() + "\r\nLast Accessed Date: " + bi.AccessedDate.ToString();
+                }
+                return bi;
+            }
+            return null;
+        }
+    }
+}

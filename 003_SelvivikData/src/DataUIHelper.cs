@@ -1,0 +1,3 @@
+namespace Selvivik.Data
+{
+}

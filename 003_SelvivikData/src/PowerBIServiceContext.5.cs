@@ -1,0 +1,543 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Configuration;
+using System.Data;
+using System.Windows;
+using System.IO;
+using System.Net;
+using Newtonsoft.Json.Linq;
+using Microsoft.PowerBI.Api;
+using Microsoft.PowerBI.Api.Models;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
+using System.Net.Http;
+using Microsoft.Rest;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Selvivik.Common.Logging;
+using Selvivik.Entities;
+using Selvivik.Common;
+
+namespace Selvivik.Data
+{
+	public partial class PowerBIServiceContext : IViewModel
+	{
+		#region Fields
+
+		private static string ApiUrl = ConfigSharedData.Instance.ConfigSettings["PowerBI_APIUrl"].ToString();
+		private static string AuthorityURL = ConfigSharedData.Instance.ConfigSettings["PowerBI_AuthorizationURL"].ToString();
+		private static string ResourceURL = ConfigSharedData.Instance.ConfigSettings["PowerBI_ResourceURL"].ToString();
+		private static string RedirectURL = ConfigSharedData.Instance.ConfigSettings["PowerBI_RedirectURL"].ToString();
+		private static string aadRootAuthorizationEndpoint = ConfigSharedData.Instance.ConfigSettings["PowerBI_RootAuthorizationEndpoint"].ToString();
+
+		#endregion
+		/// <summary>
+		/// Paginated exports carry only the format and optional identities; bookmark and page
+		/// settings do not apply here, and ApplyIdentities is not consulted.
+		/// </summary>
+		private async Task<string> PostExportRequest_PaginatedReport(Guid reportId, Guid groupId, FileFormat format, BIModel model, List<EffectiveIdentity> UsersRoleList, bool ApplyIdentities)
+		{
+			// The token is refreshed when it is missing or within the buffer window of expiry, so
+			// the client below is built with the refreshed value on model.
+			if (model.AccessToken == null || IsTokenAlive_Export(model) == false)
+			{
+				var result_ = await Login_Authenticate(model);
+			}
+			using (var client = new PowerBIClient(new Uri(ApiUrl), new TokenCredentials(model.AccessToken, "Bearer")))
+			{
+				ExportReportRequest exportSettings = new ExportReportRequest()
+				{
+					Format = format,
+
+
+
+				};
+
+				// Identities are set only for a non-empty list, so a null or empty list sends the
+				// request without row-level identities whatever ApplyIdentities says.
+				if (UsersRoleList != null && UsersRoleList.Count > 0)
+				{
+					exportSettings.Identities = new List<EffectiveIdentity>();
+					exportSettings.Identities = UsersRoleList;
+				}
+
+
+				Export export = await client.Reports.ExportToInGroupAsync(groupId, reportId, exportSettings);
+				return export.Id.ToString();
+			}
+		}
+		private async Task<string> PostExportRequest(Guid reportId, Guid groupId, FileFormat format, BIModel model, string BookmarkState, string Bookmark_Name,
+			bool applyBookmark, List<EffectiveIdentity> UsersRoleList, bool ApplyIdentities, IList<ExportReportPage> pageNames = null)
+		{
+			if (model.AccessToken == null || IsTokenAlive_Export(model) == false)
+			{
+				var result_ = await Login_Authenticate(model);
+			}
+			using (var client = new PowerBIClient(new Uri(ApiUrl), new TokenCredentials(model.AccessToken, "Bearer")))
+			{
+				ExportReportRequest exportSettings = new ExportReportRequest()
+				{
+					Format = format,
+
+					PowerBIReportConfiguration = new PowerBIReportExportConfiguration()
+					{
+					}
+				};
+				if (UsersRoleList != null && UsersRoleList.Count > 0)
+				{
+					exportSettings.Identities = new List<EffectiveIdentity>();
+					exportSettings.Identities = UsersRoleList;
+				}
+				// Identities take precedence over a requested bookmark. With identities set, the
+				// same bookmark state and name are still applied but pageNames are ignored; with
+				// neither flag, the report configuration is removed entirely.
+				if (applyBookmark && !ApplyIdentities)
+				{
+					exportSettings.PowerBIReportConfiguration.Configuration = new SlicerConfiguration()
+					{
+						State = BookmarkState
+					};
+					exportSettings.PowerBIReportConfiguration.Settings = new PowerBIReportSettings()
+					{
+						BookmarksSettings = new BookmarksConfiguration()
+						{
+							DisplayOption = BookmarksDisplayOption.ApplySelected
+						}
+					};
+					exportSettings.PowerBIReportConfiguration.BookmarkName = Bookmark_Name;
+					if (pageNames != null)
+					{
+						exportSettings.PowerBIReportConfiguration.Pages = pageNames;
+					}
+				}
+				else
+				{
+					if (ApplyIdentities)
+					{
+
+						exportSettings.PowerBIReportConfiguration.Configuration = new SlicerConfiguration()
+						{
+							State = BookmarkState
+						};
+						exportSettings.PowerBIReportConfiguration.Settings = new PowerBIReportSettings()
+						{
+							BookmarksSettings = new BookmarksConfiguration()
+							{
+								DisplayOption = BookmarksDisplayOption.ApplySelected
+							}
+						};
+						exportSettings.PowerBIReportConfiguration.BookmarkName = Bookmark_Name;
+					}
+					else
+						exportSettings.PowerBIReportConfiguration = null;
+				}
+
+
+				Export export = await client.Reports.ExportToInGroupAsync(groupId, reportId, exportSettings);
+				// The export is started in both branches, but its id is returned only when a
+				// bookmark was requested. Otherwise the caller gets an empty string and cannot
+				// poll that export.
+				if (applyBookmark)
+				{
+					return export.Id.ToString();
+				}
+				else
+					return "";
+			}
+		}
+		private async Task<Export> PollExportRequest(Guid reportId, Guid groupId, string exportId, int timeOutInMinutes, CancellationToken token, BIModel model)
+		{
+			if (model.AccessToken == null || IsTokenAlive_Export(model) == false)
+			{
+				var result_ = await Login_Authenticate(model);
+			}
+			PowerBIClient client = new PowerBIClient(new Uri(ApiUrl), new TokenCredentials(model.AccessToken, "Bearer"));
+			try
+			{
+
+				Export exportStatus = null;
+
+				// A timeout of zero is replaced by 6 before the loop, because the value scales the
+				// wait between polls.
+				if (timeOutInMinutes == 0)
+				{
+					timeOutInMinutes = 6;
+				}
+				do
+				{
+					// The first status request is sent without waiting; each later one first
+					// sleeps on the calling thread.
+					if (exportStatus != null)
+					{
+						// ProgressPercentage is not a mandatory property and a service might omit it, so default it to 0.
+						int percentComplete = exportStatus.PercentComplete ?? 0;
+						// Each wait between status polls lasts 2000 ms times timeOutInMinutes, so
+						// the default of 6 gives a 12-second gap between polls. No overall
+						// deadline is enforced; the loop ends only on a finished state or on
+						// cancellation.
+						Thread.Sleep(2000 * timeOutInMinutes);
+					}
+					exportStatus = client.Reports.GetExportToStatusInGroup(groupId, reportId, exportId);
+				}
+				while ((exportStatus.Status == ExportState.Running || exportStatus.Status == ExportState.NotStarted) && !token.IsCancellationRequested);
+
+				// When cancellation stops the loop, the service export is also cancelled by id.
+				// The last status read is still returned, so the caller may see Running or
+				// NotStarted.
+				if (token.IsCancellationRequested == true)
+				{
+					client.Reports.CancelExportToInGroup(groupId, reportId, exportStatus.Id);
+					return exportStatus;
+				}
+				else
+				{
+					return exportStatus;
+				}
+			}
+			catch (Exception ex)
+			{
+				return null;
+			}
+		}
+
+		public bool IsTokenAlive_Export(BIModel BIModel)
+		{
+			// If the token will expire in buffer min then refresh the token
+			if (BIModel.ExpiresOn > DateTime.Now.AddMinutes(BUffer_Minutes_Access_Token))
+			{
+				return true;
+			}
+			else
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Returns true for a null or empty list. Otherwise each user is re-authenticated if needed
+		/// and checked again, and the first user still without a live token stops the scan with
+		/// false.
+		/// </summary>
+		public bool CheckBISessionNormal(List<BIModel> biModels)
+		{
+			bool output = true;
+			if (biModels == null || biModels.Count == 0)
+			{
+				return output;
+			}
+			foreach (var user in biModels)
+			{
+				//First Check if the session is "active" - if not then log in again
+				if (IsTokenAlive(user) == false)
+				{
+					// The asynchronous login is run on the thread pool and waited on
+					// synchronously, so this method blocks until each login finishes.
+					Task.Run(async () => await Login_Authenticate(user)).Wait();
+				}
+				if (IsTokenAlive(user) == true)
+				{
+					output = true;
+				}
+				else
+				{
+					output = false;
+					break;
+				}
+			}
+			return output;
+		}
+		/// <summary>
+		/// Same flow as CheckBISessionNormal, but liveness is judged by IsTokenAliveStress.
+		/// </summary>
+		public bool CheckBISessionNormalStress(List<BIModel> biModels)
+		{
+			bool output = true;
+			if (biModels == null || biModels.Count == 0)
+			{
+				return output;
+			}
+			foreach (var user in biModels)
+			{
+				//First Check if the session is "active" - if not then log in again
+				if (IsTokenAliveStress(user) == false)
+				{
+					Task.Run(async () => await Login_Authenticate(user)).Wait();
+				}
+				if (IsTokenAliveStress(user) == true)
+				{
+					output = true;
+				}
+				else
+				{
+					output = false;
+					break;
+				}
+			}
+			return output;
+		}
+		public async Task<bool> CheckConnection(BIModel model)
+		{
+			if (IsTokenAlive(model) == false)
+			{
+				var result_ = await Login_Authenticate(model);
+			}
+			using (var client = new PowerBIClient(new Uri(ApiUrl), new TokenCredentials(model.AccessToken, "Bearer")))
+			{
+				try
+				{
+					// A report listing is used only as a probe of the service connection; its
+					// result is discarded and any exception maps to false.
+					var user = client.Reports.GetReports();  // because every time we will check connection in powerbi service only.
+					return true;
+				}
+				catch (Exception ex)
+				{
+					return false;
+				}
+
+			}
+		}
+
+		public List<BIModel> GetPageList(BIModel model, string ProjectId, string ReportId)
+		{
+			List<BIModel> list = new List<BIModel>();
+			try
+			{
+				// With a token that is not alive nothing is fetched and an empty list comes back;
+				// no login is attempted here.
+				if (IsTokenAlive(model))
+				{
+					string image = "/Selvivik.ResourceManager;component/Images/bookmark.png";
+					var data = new List<BIModel>();
+					// The Bookmarks folder node is always the first entry, ahead of the pages of
+					// the report.
+					BIModel mod = new BIModel() { Name = "Bookmarks", Image = image, ModelType = BIModelType.PBI_BookmarkFolder, Project_Id = model.Project_Id, Group_Id = model.Group_Id, Report_Id = model.Report_Id, Paths = model.Name + "/", Capcity_Id = model.Capcity_Id };
+					mod.Inherit(model);
+					list.Add(mod);
+					TokenCredentials credentials = new TokenCredentials(model.AccessToken, "Bearer");
+					using (var client = new PowerBIClient(new Uri(ApiUrl), credentials))
+					{
+						BILookup lookup_report = BiLookup.Where(l => l.Signature.Equals("Report")).FirstOrDefault();
+						// Pages are requested with the ProjectId and ReportId arguments, while the
+						// folder node copies its ids from model, so both pairs are expected to
+						// refer to the same report.
+						data = new List<BIModel>(client.Reports.GetPagesInGroup(new Guid(ProjectId), new Guid(ReportId)).Value.Select(g => new BIModel(g.Name, g.DisplayName,
+						BIModelType.PBI_Page, model, string.Empty, string.Empty, string.Empty, lookup_report, null)));
+						data.ForEach(f => { list.Add(f); });
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger4Net.WriteException(ex);
+			}
+			return list;
+		}
+
+
+		public List<BIModel> GetReportList(BIModel model, string ProjectId)
+		{
+			List<BIModel> list = new List<BIModel>();
+			try
+			{
+				if (IsTokenAlive(model))
+				{
+					// The token is taken from the matching connection in the shared tree, not from
+					// model. If no connection has this Id, the resulting exception is logged and
+					// an empty list is returned.
+					BIModel Connection = TreeModelData.Instance.BIConnections.Children.Where(c => c.Id == model.Id).FirstOrDefault();
+					TokenCredentials credentials = new TokenCredentials(Connection.AccessToken, "Bearer");
+					using (var client = new PowerBIClient(new Uri(ApiUrl), credentials))
+					{
+						BILookup lookup_group = BiLookup.Where(l => l.Signature.Equals("Group")).FirstOrDefault();
+						// ProjectId is not used; the group comes from model.Project_Id. The
+						// reports are ordered by Project_Name.
+						list = new List<BIModel>(client.Reports.GetReportsInGroup(new Guid(model.Project_Id)).Value.Select(g => new BIModel(g.Id.ToString(), g.Name, g.ReportType == "PaginatedReport" ? BIModelType.Project_Paginated_Report : BIModelType.Project_Report,
+						model, g.WebUrl, g.EmbedUrl, g.DatasetId, lookup_group, null)).OrderBy(p => p.Project_Name));
+
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger4Net.WriteException( ex);
+			}
+			return list;
+		}
+		public List<PageValidation> GetPageList_OriginalCollection(BIModel model, string ProjectId, string Report_Id)
+		{
+			List<PageValidation> list = new List<PageValidation>();
+			try
+			{
+				if (IsTokenAlive(model))
+				{
+					BIModel Connection = TreeModelData.Instance.BIConnections.Children.Where(c => c.Id == model.Id).FirstOrDefault();
+					TokenCredentials credentials = new TokenCredentials(Connection.AccessToken, "Bearer");
+					using (var client = new PowerBIClient(new Uri(ApiUrl), credentials))
+					{
+						// Each page keeps its display name, internal name and order for later
+						// validation.
+						list = new List<PageValidation>(client.Reports.GetPagesInGroup(new Guid(ProjectId), new Guid(Report_Id)).Value.Select(g => new PageValidation(g.DisplayName, g.Name,
+						g.Order)));
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger4Net.WriteException( ex);
+			}
+			return list;
+		}
+
+		public async Task<string> GetDataSetName(BIModel model, string DatasetId, string GroupId)
+		{
+			string DataSetName = "";
+			try
+			{
+				// The token is refreshed when missing or near expiry, and a failed lookup yields
+				// an empty name rather than an exception.
+				if (model.AccessToken == null || IsTokenAlive(model) == false)
+				{
+					var result_ = await Login_Authenticate(model);
+				}
+				TokenCredentials credentials = new TokenCredentials(model.AccessToken, "Bearer");
+				using (var client = new PowerBIClient(new Uri(ApiUrl), credentials))
+				{
+					try
+					{
+						var result = client.Datasets.GetDatasetInGroup(new Guid(GroupId), DatasetId);
+						DataSetName = result.Name.ToString();
+					}
+					catch (Exception ex)
+					{
+						Logger4Net.WriteException(ex);
+						DataSetName = "";
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger4Net.WriteException(ex);
+			}
+			return DataSetName;
+		}
+
+		public List<Page> GetVisual_OriginalCollection(BIModel model, string ProjectId, string Report_Id, string page_Id)
+		{
+			List<Page> list = new List<Page>();
+			try
+			{
+				if (IsTokenAlive(model))
+				{
+					TokenCredentials credentials = new TokenCredentials(model.AccessToken, "Bearer");
+					using (var client = new PowerBIClient(new Uri(ApiUrl), credentials))
+					{
+						var visuals_list = client.Reports.GetPagesInGroup(new Guid(ProjectId), new Guid(Report_Id)).Value;
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger4Net.WriteException(ex);
+			}
+			return list;
+		}
+
+		public void GetGroups()
+		{
+			//https://api.powerbi.com/v1.0/myorg/groups/fc826c3c-db0a-4b2a-b7a3-15b38cfa3515/reports/8021fdf0-5f4c-4894-883f-1682ee3d6a98/ExportTo
+			string accessToken = "<ACCESS_TOKEN>";
+
+			var webRequest = WebRequest.Create("https://api.powerbi.com/v1.0/myorg/groups/fc826c3c-db0a-4b2a-b7a3-15b38cfa3515/reports/8021fdf0-5f4c-4894-883f-1682ee3d6a98/ExportTo") as HttpWebRequest;
+
+			webRequest.Headers.Add("Authorization", string.Format("Bearer {0}", accessToken));
+			webRequest.Headers.Add("Sec-Fetch-Dest", "empty");
+			webRequest.Headers.Add("Sec-Fetch-Mode", "cors");
+			webRequest.Headers.Add("Sec-Fetch-Site", "cross-site");
+			string requestBody = "{\nformat:\"PDF\"\n}";
+			requestBody = requestBody + "?filter=Store/Territory eq 'NC'";
+			var data = Encoding.ASCII.GetBytes(requestBody);
+			webRequest.Method = "POST";
+			webRequest.Headers.Add("cache-control", "no-cache");
+			webRequest.Headers.Add("pragma", "no-cache");
+			webRequest.Accept = "*/*";
+			webRequest.Headers.Add("Accept-Encoding", "gzip, deflate,br");
+			webRequest.Headers.Add("Accept-Language", "en-US,en;q=0.9");
+			webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
+			webRequest.ContentType = "application/json";
+			webRequest.ContentLength = data.Length;
+			using (var stream = webRequest.GetRequestStream())
+				stream.Write(data, 0, data.Length);
+			var response = (HttpWebResponse)webRequest.GetResponse();
+			var responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
+		}
+		/// <summary>
+		/// This function checks the capacity status based on the connection Json.Also refresh the token if required.
+		/// </summary>
+		/// <param name="model"></param>
+		/// <returns>string</returns>
+
+		public async Task<string> Capacity_Check(BIModel model)
+		{
+			if (IsTokenAlive(model) == false)
+			{
+				var result_ = await Login_Authenticate(model);
+			}
+			JObject resultp = new JObject();
+			try
+			{
+				using (var client = new PowerBIClient(new Uri("https://api.powerbi.com/"), new TokenCredentials(model.AccessToken, "Bearer")))
+				{
+
+					// Capacity states are read only when the account's service plan matches this
+					// id; every other plan reports Capacity_Unavailable.
+					if (await GetServicePlanId(client) == "58fa3c24-4efc-4ea7-904a-b1e5195c16a2")
+					{
+						var capacities = await client.Capacities.GetCapacitiesAsync();
+						List<PowerbiCapacities> a = new List<PowerbiCapacities>();
+						foreach (var i in capacities.Value)
+						{
+							a.Add(new PowerbiCapacities() { State = ((State)i.State).ToString(), Capacity_Id = i.Id.ToString(), Capacity_Name = i.DisplayName });
+						}
+						// A capacity id not found in the list gives a null state. That is not
+						// "Paused", so Capacity_State is added with a null value.
+						if (a.Where(c => c.Capacity_Id == model.Capcity_Id).Select(c => c.State).FirstOrDefault() != "Paused")
+						{
+							resultp.Add("Capacity_State", a.Where(c => c.Capacity_Id == model.Capcity_Id).Select(c => c.State).FirstOrDefault());
+						}
+						else
+						{
+							resultp.Add("Message", "Capacity_Unavailable");
+						}
+						return resultp.ToString();
+					}
+					else
+					{
+						resultp.Add("Message", "Capacity_Unavailable");
+						return resultp.ToString();
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger4Net.WriteException(ex);
+				resultp["Message"] = "Capacity_Unavailable";
+				resultp["Error"] = ex.Message;
+				return resultp.ToString();
+			}
+
+		}
+
+		#region IViewModel Members
+
+		public void DisposeViewModel() { }
+
+		public void OnViewModelLoaded() { }
+
+		public void RefreshModelLoaded() { }
+		#endregion
+	}
+}

@@ -1,0 +1,44 @@
+namespace Selvivik.Data.Service_10G {
+    using System.Diagnostics;
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.1432")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="com.siebel.analytics.web/soap/v5")]
+    public class ImportError {
+        /// <remarks/>
+        public string item {
+            get;
+            set;
+        }
+        
+        /// <remarks/>
+        public string operation {
+            get;
+            set;
+        }
+        
+        /// <remarks/>
+        public string file {
+            get;
+            set;
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(DataType="integer")]
+        public string line {
+            get;
+            set;
+        }
+        
+        /// <remarks/>
+        public string catalogError {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Selvivik.Data.Service_12C {
+    /// <summary>
+    /// Event arguments produced when fetchNextBulkData completes.
+    /// Unpacks BulkDataExportResult returned for continuing bulk export flows.
+    /// Provides typed Result accessor and surfaces SOAP exceptions lazily.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCode("wsdl", "4.0.30319.33440")]
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.ComponentModel.DesignerCategory("code")]
+    public class fetchNextBulkDataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        /// <summary>
+        /// Stores unpacked results to provide typed Result accessor for downstream callers.
+        /// </summary>
+        internal fetchNextBulkDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        /// <summary>
+        /// Typed accessor for the BulkDataExportResult returned by SOAP fetchNextBulkData.
+        /// Marshals any SOAP exception back to the async caller during Result access.
+        /// </summary>
+        public BulkDataExportResult Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((BulkDataExportResult)(this.results[0]));
+            }
+        }
+    }
+}

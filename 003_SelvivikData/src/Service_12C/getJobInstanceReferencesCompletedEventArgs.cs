@@ -1,0 +1,33 @@
+namespace Selvivik.Data.Service_12C {
+    /// <summary>
+    /// Event arguments produced when getJobInstanceReferences completes.
+    /// Returns an array of JobReferenceAndInstanceReferences objects to callers.
+    /// Exposes Result and raises captured exceptions during consumer access.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCode("wsdl", "4.0.30319.33440")]
+    [System.ComponentModel.DesignerCategory("code")]
+    [System.Diagnostics.DebuggerStepThrough]
+    public class getJobInstanceReferencesCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        /// <summary>
+        /// Stores unpacked results to provide typed Result accessor for downstream callers.
+        /// </summary>
+        internal getJobInstanceReferencesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        /// <summary>
+        /// Typed accessor for the JobReferenceAndInstanceReferences[] returned by the web service.
+        /// Marshals any SOAP exception back to the async caller during Result access.
+        /// </summary>
+        public JobReferenceAndInstanceReferences[] Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((JobReferenceAndInstanceReferences[])(this.results[0]));
+            }
+        }
+    }
+}

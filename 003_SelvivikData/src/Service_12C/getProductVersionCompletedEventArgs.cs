@@ -1,0 +1,33 @@
+namespace Selvivik.Data.Service_12C {
+    /// <summary>
+    /// Event arguments produced when getProductVersion completes.
+    /// Unpacks VersionResult returned by the SOAP operation for callers.
+    /// Provides typed Result accessor and surfaces SOAP exceptions lazily.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCode("wsdl", "4.0.30319.33440")]
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.ComponentModel.DesignerCategory("code")]
+    public class getProductVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        /// <summary>
+        /// Stores unpacked results to provide typed Result accessor for downstream callers.
+        /// </summary>
+        internal getProductVersionCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        /// <summary>
+        /// Typed accessor for the VersionResult returned by the web service.
+        /// Marshals any SOAP exception back to the async caller during Result access.
+        /// </summary>
+        public VersionResult Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((VersionResult)(this.results[0]));
+            }
+        }
+    }
+}

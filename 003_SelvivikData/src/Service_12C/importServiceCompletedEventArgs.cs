@@ -1,0 +1,44 @@
+namespace Selvivik.Data.Service_12C {
+    /// <summary>
+    /// Event arguments produced when importService completes.
+    /// Unpacks two uint results returned by the service operation.
+    /// Exposes Result and agentsDeleted and surfaces SOAP exceptions lazily when accessed.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCode("wsdl", "4.0.30319.33440")]
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.ComponentModel.DesignerCategory("code")]
+    public class importServiceCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        /// <summary>
+        /// Stores unpacked results to provide typed Result and agentsDeleted accessors for downstream callers.
+        /// </summary>
+        internal importServiceCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        /// <summary>
+        /// Typed accessor for the uint Result returned by the service operation.
+        /// Marshals any SOAP exception back to the async caller during Result access.
+        /// </summary>
+        public uint Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((uint)(this.results[0]));
+            }
+        }
+        
+        /// <summary>
+        /// Typed accessor for the uint agentsDeleted returned by the service operation.
+        /// Marshals any SOAP exception back to the async caller during agentsDeleted access.
+        /// </summary>
+        public uint agentsDeleted {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((uint)(this.results[1]));
+            }
+        }
+    }
+}

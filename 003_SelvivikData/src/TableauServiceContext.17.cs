@@ -1,0 +1,6 @@
+namespace Selvivik.Data
+{
+    public partial class TableauServiceContext
+    {
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Media;
+
+using Selvivik.CommonControls.Model.PhysicalQuery;
+using Selvivik.Entities;
+
+namespace Selvivik.TestPlans.Converter
+{
+    public class EnumToValueConveter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string param = string.Empty;
+            if (parameter != null)
+            {
+                param = parameter.ToString();
+            }
+            if (value is Enum)
+            {
+                // Any enum reaches this cast, so an enum other than EStatus throws
+                // InvalidCastException.
+                EStatus status = (EStatus)value;                
+                {
+                    if (status == EStatus.Success)
+                    {
+                        return new SolidColorBrush(Colors.Black);
+                    }
+                    else if (status == EStatus.Failed)
+                    {
+                        return new SolidColorBrush(Colors.Red);
+                    }
+                    else if (status == EStatus.Progress || status == EStatus.Comparing)
+                    {
+                        // While running, a "Visibility" parameter hides the bound element; any
+                        // other parameter gives a blue brush.
+                        if (param.Equals("Visibility", StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            return Visibility.Collapsed;
+                        }
+                        return new SolidColorBrush(Colors.Blue);
+                    }
+                    else if(status == EStatus.Cenceled || status == EStatus.Ready)
+                    {
+                        // For Cenceled and Ready, only "TEXT" returns a value; other parameters
+                        // fall through to the defaults below.
+                        if (param.Equals("TEXT", StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            return "View";
+                        }
+                    }
+                }
+            }
+            // Defaults depend on the parameter: Visible for "Visibility", empty text for "TEXT",
+            // otherwise null.
+            if (param.Equals("Visibility", StringComparison.InvariantCultureIgnoreCase))
+            {
+                return Visibility.Visible;
+            }
+            if (param.Equals("TEXT", StringComparison.InvariantCultureIgnoreCase))
+            {
+                return string.Empty;
+            }
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+    public class EnumToStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string param = string.Empty;
+            if (parameter != null)
+            {
+                param = parameter.ToString();
+            }
+            if (value is BIModelVersion[])
+            {
+                BIModelVersion[] source = (BIModelVersion[])value;
+                // Slots are fixed by version, not by input order: 10G always goes to index 0 and
+                // 11G to index 1. An array holding only 11G therefore has length 1 and throws
+                // IndexOutOfRangeException.
+                string[] target = new string[source.Length];
+                foreach (BIModelVersion item in source)
+                {
+                    if (item == BIModelVersion._10G)
+                    {
+                        target[0] = "10G";
+                    }
+                    else if (item == BIModelVersion._11G)
+                    {
+                        target[1] = "11G";
+                    }
+                }
+                return target;
+            }
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string param = string.Empty;
+            if (parameter != null)
+            {
+                param = parameter.ToString();
+            }
+            // Throws NullReferenceException on a null value; unknown strings give null.
+            if (value.Equals("10G"))
+            {
+                return BIModelVersion._10G;
+            }
+            else if (value.Equals("11G"))
+            {
+                return BIModelVersion._11G;
+            }
+            return null;
+        }
+    }
+
+    public class VisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Throws on null or on a non-bool value; false collapses the element and frees its
+            // layout space.
+            bool val = (bool)value;
+            return val ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            Visibility vis = (Visibility)value;
+            return vis == Visibility.Visible;
+        }
+    }
+}

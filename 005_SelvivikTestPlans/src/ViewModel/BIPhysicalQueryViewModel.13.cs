@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+using Selvivik.Common;
+using Selvivik.Lib;
+using Selvivik.Entities;
+using Selvivik.Common.Configuration;
+using Selvivik.Common.Logging;
+using Telerik.Windows.Controls;
+using Selvivik.CommonControls.Model.PhysicalQuery;
+using Selvivik.Data;
+using Selvivik.Common.Asynchronous;
+using Selvivik.Common.Behaviors;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
+    {
+
+        #region Physical Queries
+
+        /// <summary>
+        /// Async void because it handles a drag-drop event; exceptions are caught and logged here
+        /// since no caller can observe them.
+        /// </summary>
+        public async void DragDropAsync(object sender, BIModel model)
+        {
+            BIModel localModel = model;
+            PhysicalQueryModelCollection _collection;
+            Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+            Func<PhysicalQueryModelCollection> action = () =>
+            {
+                return AddReportsToCollection(localModel);
+            };
+            try
+            {
+                ConfigurationHelper.SetCultureSettings();
+                popup = true;
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, string.Format("Dragged - {0}", localModel.Name));
+                // The extraction runs off the UI thread; the add and property notification below
+                // run after the await, back on the calling context.
+                _collection = await AsyncDataManager.ExecuteAction(action);
+                PhyQuery_ModelCollection.Add(_collection);
+                OnPropertyChanged(() => PhyQuery_ModelCollection);
+                if (TreeModelData.Instance.AutoBenchmarkOrVerify == true)
+                {
+                    // Benchmarking finishes before the save starts, so the save sees the queries
+                    // after any benchmark or verify step.
+                    await BenchmarkSelectedModels(_collection.ToList(), true);
+                }
+                // Marked unsaved before the background save, so the plan still counts as unsaved
+                // if that save throws.
+                this.TestPlan.Has_UnsavedData = true;
+                await Task.Run(() => SaveReportsCollection(_collection.ToList()));
+            }
+            catch (OperationCanceledException ex)
+            {
+                Logger4Net.Write(LogLevel.WARN, String.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
+                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+            }
+            catch (Exception ex)
+            {
+                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+
+                // Runs on every path, including cancellation and failure, so the busy state set
+                // above is always cleared through ResetState on the dispatcher.
+                ApplicationDispatcher.Instance.Dispatch(() =>
+                {
+                    ResetState();
+                });
+            }
+        }
+        #endregion
+
+
+        #region Task
+        /// <summary>
+        /// Task Execute method.
+        /// This is where task execution is started.
+        /// </summary>
+        async void Execute(object obj)
+        {
+            // Refuses to start while a drag-drop load or another run holds the busy indicator,
+            // alerting the user instead.
+            if (Is_BusyModel.IsBusy)
+            {
+                ApplicationDispatcher.Instance.Dispatch(() =>
+                {
+                    RadWindow.Alert(new DialogParameters
+                    {
+                        Content = new TextBlock
+                        {
+                            MaxWidth = 350,
+                            TextWrapping = TextWrapping.Wrap,
+                            Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString()
+                        },
+                        Header = "Alert",
+                        Owner = Application.Current.MainWindow
+                    });
+                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
+                });
+                return;
+            }
+
+            Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+
+            // The returned task is not awaited inside the lambda, so this await finishes once
+            // execution has been started, not completed.
+            await Task.Run(() => { TestPlan.Instance.ExecuteAsync(); });
+        }
+        #endregion
+    }
+}

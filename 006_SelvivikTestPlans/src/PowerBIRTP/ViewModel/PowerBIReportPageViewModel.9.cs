@@ -1,0 +1,332 @@
+using Selvivik.ArchitectedInterfaces;
+using Selvivik.Common;
+using Selvivik.Common.Configuration;
+using Selvivik.Common.Errors;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model.PowerBI;
+using Selvivik.Entities;
+using Selvivik.GemFireWrapper;
+using Selvivik.GridFrame;
+using Selvivik.GridFrame.ViewModel;
+using Selvivik.Lib;
+using Selvivik.PipeLines.Transformations.SparkEvents;
+using Selvivik.TestPlans.Data;
+using Selvivik.TestPlans.Model;
+using Selvivik.TestPlans.Writers;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using Selvivik.Common.Behaviors;
+using Selvivik.GridFrame.Behaviors;
+using Selvivik.CommonControls.Selection;
+using Telerik.Windows.Controls;
+using Selvivik.GridFrame.Messages;
+using Selvivik.Common.Policy;
+using Selvivik.TestPlans.Data.UpgradeInfo;
+using Selvivik.Common.Events;
+using Selvivik.GridFrame.Converters;
+using System.Windows.Threading;
+using Selvivik.CommonControls.Model.DIAG;
+using Selvivik.CommonControls.Model;
+using Selvivik.GridFrame.View;
+using Selvivik.GridFrame.Controller;
+using Selvivik.GridFrame.Model;
+using System.Resources;
+using Selvivik.StandardLibrary;
+using Telerik.Windows.Data;
+using Selvivik.TestPlans.Data.Util;
+using Selvivik.Common.DelegateFactory;
+using Selvivik.Common.WindsorIoC;
+using Selvivik.GridFrame.DataExporter;
+using System.Windows.Controls;
+using Selvivik.CommonControls.Util;
+using Selvivik.Controls.Browser;
+using Selvivik.Controls.Browser.Common;
+using Selvivik.CommonControls.ViewModel;
+using Selvivik.CommonControls;
+using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.CommonControls.Util.PowerBI;
+using Telerik.Windows.Documents.Spreadsheet.Model;
+using ToastNotifications.Messages;
+using Selvivik.TestPlans.PowerBIRTP.helpers;
+using Selvivik.TestPlans.PowerBIRTP.Model;
+using System.CodeDom;
+using Selvivik.PipeLines.Transformations.Repository;
+using System.Security.Policy;
+using Selvivik.PipeLines.Transformations.SparkLivy.Model;
+using PBI = Selvivik.CommonControls.Model.PowerBI;
+using System.Text.Json;
+using static Selvivik.TestPlans.PowerBIRTP.View.PowerBIReportPage;
+
+namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
+{
+    public partial class PowerBIReportPageViewModel : SchedulerViewModelBase, Entities.IViewModel
+    {
+		private async void WorkspaceSelectedCommand(CommonEventArgs eventArgs)
+		{
+			try
+			{
+				BusyModel.SetBusyIndicator(true, "Saving...");
+				// The current plan is saved before the workspace view is cleared and rebuilt.
+				await this.SaveTestPlanData();
+				EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan, new CommonEventArgs()
+				{
+					Data = this.TestPlan,
+					IsBusy = true,
+				});
+				ApplicationDispatcher.Instance.Dispatch(() =>
+				{
+					this.WorkspaceCollection.CategoryNetModels = new ObservableCollection<PBITestCaseBase>();
+					WorkspaceCollection.IsBusyViewer = Visibility.Visible;
+				});
+				// Server processes are set up only when the app is not running as the server.
+				if(!GlobalSharedData.Instance.IsServer)
+				await Task.Run(() =>PageHelper.setServerProcesses(this));
+				this.CurrentStep.Parameters[ConstantNames.PBITestCaseBaseModel_Collection] = WorkspaceCollection;
+               OnPropertyChanged(() => WorkspaceCollection);
+            }
+			catch (Exception e)
+			{
+				Logger4Net.WriteException(e);
+			}
+			finally
+			{
+				// The viewer's busy state and the busy cursor are reset even when loading fails.
+				ApplicationDispatcher.Instance.Dispatch(() =>
+				{
+					WorkspaceCollection.IsBusyViewer = Visibility.Collapsed;
+				});
+				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs()
+				{
+					Data = this.TestPlan,
+					IsBusy = false,
+				});
+			}
+		}
+		
+        private bool SaveTestCase(PBITestCaseBase model)
+		{
+			bool save_status = false, update_status = false;
+			// A model that has no version yet is treated as new. It gets version 1 and case id 0,
+			// so it is inserted below rather than updated.
+			if (string.IsNullOrEmpty(model.Test_VersionId))
+			{
+				model.Test_VersionId = "1";
+				model.Test_CaseId = "0";
+				model.Test_Cycle = "Default";
+			}
+			try
+			{
+				// A case id of 0 inserts a new case and a positive id updates the existing one. A
+				// negative id does neither and returns false. A case id that is not a number
+				// throws, is logged, and also returns false.
+				if (int.Parse(model.Test_CaseId) == 0)
+				{
+					DBHelper.SaveTestCase(TestPlan, (PBITestCaseBase)BIModel, model);
+					model.IsSaved = true;
+					save_status = true;
+				}
+				else if(int.Parse(model.Test_CaseId) > 0)
+				{
+					DBHelper.UpdateTestCase(TestPlan, (PBITestCaseBase)BIModel, model);
+					update_status = true;
+				}
+				// The step's stored collection is refreshed after every save, so the test plan's
+				// step data reflects the latest state.
+				this.CurrentStep.Parameters[ConstantNames.PBITestCaseBaseModel_Collection] = WorkspaceCollection;
+				OnPropertyChanged(() => WorkspaceCollection);
+			}
+			catch (Exception e)
+			{
+				Logger4Net.WriteException(e);
+			}
+			
+			return save_status || update_status;
+
+
+		}
+
+		private bool SaveTestReport(PBITestCaseBase model)
+		{
+			bool save_status = false, update_status = false;
+			try
+			{
+				// A TestCaseId of 0 inserts the report and a positive id updates it. Any failure
+				// is logged and the method returns false.
+				if (model.TestCaseId == 0)
+				{
+					DBHelper.SaveTestCase(TestPlan, (PBITestCaseBase)BIModel, model);
+					model.IsSaved = true;
+					save_status = true;
+
+				}
+				else if (model.TestCaseId > 0)
+				{
+					DBHelper.UpdateReports(TestPlan, (PBITestCaseBase)BIModel, model);
+					update_status = true;
+				}
+				this.CurrentStep.Parameters[ConstantNames.PBITestCaseBaseModel_Collection] = WorkspaceCollection;
+				OnPropertyChanged(() => WorkspaceCollection);
+			}
+			catch (Exception e)
+			{
+				Logger4Net.WriteException(e);
+			}
+			return save_status || update_status;
+
+		}
+
+		public async Task Benchmarkinitialize(List<PBITestCaseBase> reportModels, bool issearch)
+		{
+			try
+			{
+				List<PBITestCaseBase> finalList = reportModels;
+				int Count = 0;
+				int rp_count = 0;
+				int count = finalList.Count;
+
+				await Task.Run(() =>
+				{
+					ParallelOptions options = new ParallelOptions
+					{
+						MaxDegreeOfParallelism = Settings.ParallelReports == 0 ? 1 : Settings.ParallelReports,
+						CancellationToken = Task_Canceller.Token,
+					};
+					// Every page is marked Benchmarking before any run begins. The polling loop
+					// below treats Benchmarking as done, so a page skipped after cancellation is
+					// not waited on.
+					finalList.ToList().ForEach(p => {
+
+						p.final_status = RunStatus.Benchmarking;
+					});
+					
+					// Pages run at most Settings.ParallelReports at a time, and a setting of 0
+					// runs them one by one. When cancellation is seen, Break stops new pages from
+					// starting but lets pages already started finish.
+					Parallel.ForEach(finalList, options, (report, loopstate) =>
+					{
+						if (VerifyCancellationToken())
+						{
+							loopstate.Break();
+						}
+						report.final_status = RunStatus.Running;
+						// Any page not Running or NotStarted counts as completed. For example,
+						// with 10 pages, 3 finished and 1 running, the message reads "Completed 3
+						// of 10".
+						rp_count = finalList.Where(r => r.final_status != RunStatus.Running && r.final_status != RunStatus.NotStarted).Count();
+						Report_Benchmark_Message = $"Completed {rp_count} of {finalList.Count()}";
+							ConfigurationHelper.SetCultureSettings();
+							ApplicationDispatcher.Instance.Dispatch(() =>
+							{
+								report.BenchmarkResult = "Creating....";
+								report.BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217");
+								OnPropertyChanged(() => Report_Benchmark_Message);
+							});
+							ConfigurationHelper.SetCultureSettings();
+							BusyModel.SetBusyIndicator(true, "Loading ...");
+							EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs()
+							{
+								Data = this.TestPlan,
+								IsBusy = true,
+							});
+
+							report.BrowserPoolDelegate = BrowserPoolCallbackMessage;
+
+							CreateBenchmark(report, issearch, true);
+							ApplicationDispatcher.Instance.Dispatch(() =>
+							{
+								OnPropertyChanged(() => report);
+							});
+
+						// Count is raised from several loop threads without synchronization, so
+						// the logged figure is only a progress hint.
+						Count++;
+						Logger4Net.Write(LogLevel.Info,string.Format("Benchmarked : {0}/{1} pages",Count,finalList.Count));
+					});
+				});
+
+				await Task.Run(() =>
+				{
+					// The loop starts from the full page count and ends only once no page is still
+					// Running or NotStarted, so a page that never leaves those states keeps this
+					// wait going.
+					while(count > 0)
+					{
+						Thread.Sleep(5000);
+						count = finalList.ToList().Where(r => r.final_status == RunStatus.Running || r.final_status == RunStatus.NotStarted).Count();
+						// With 10 pages and 4 still Running or NotStarted, this reads "Completed 6
+						// of 10".
+						Report_Benchmark_Message = $"Completed {finalList.Count()-count} of {finalList.Count()}";
+						OnPropertyChanged(() => this.Report_Benchmark_Message);
+					}
+				});
+				// Results are saved and the busy state is cleared only when at least one page
+				// reached Warning, Finished or Error.
+				if (finalList.Any(r => r.final_status == RunStatus.Warning || r.final_status == RunStatus.Finished || r.final_status == RunStatus.Error))
+				{
+					// The shared browser is stopped only in one-at-a-time mode, where
+					// ParallelReports is 0.
+					if (this.BrowserModel.Browser != null && Settings.ParallelReports == 0)
+					{
+						this.BrowserModel.Browser.Stop();
+					}
+					
+					if (WorkspaceCollection.AddtoDB)
+					{
+						// Pages are saved as reports and everything else as test cases. This
+						// happens only when AddtoDB is set.
+						foreach (var report in finalList)
+						{
+							if (report.IsPage)
+							{
+								// When any page in the run ended in Warning or Error, each page
+								// whose detail lists missing visuals is saved with an error status
+								// and a visual count of 0.
+								if (finalList.Any(r => r.final_status == RunStatus.Warning || r.final_status == RunStatus.Error))
+								{
+									if (report.ReportDetail != null && !string.IsNullOrWhiteSpace(report.ReportDetail.MissingVisuals))
+									{
+										report.PageStatus = "Error";
+										report.VisualCount = "0";
+										report.ErrorMessage = "Missing Visuals";
+									}
+								}
+								SaveTestReport(report);
+							}
+							else
+							{
+								SaveTestCase(report);
+							}
+						}
+					}
+						ApplicationDispatcher.Instance.Dispatch(() =>
+						{
+							this.WorkspaceCollection.ReportPagesCollection.Dispose();
+							ShouldBreak = true;
+							BusyModel.ShowBusyIndicator = false;
+							EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs()
+							{
+								Data = this.TestPlan,
+								IsBusy = false,
+							});
+						});
+				}
+				this.CurrentStep.Parameters[ConstantNames.PBITestCaseBaseModel_Collection] = WorkspaceCollection;
+				OnPropertyChanged(() => WorkspaceCollection);
+			}
+			catch (Exception var_e)
+			{
+				Logger4Net.WriteException(var_e);
+			}
+		}
+	}
+}

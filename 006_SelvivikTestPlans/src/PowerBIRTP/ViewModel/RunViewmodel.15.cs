@@ -1,0 +1,248 @@
+using Selvivik.ArchitectedInterfaces;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.Common.Utils;
+using Selvivik.CommonControls.Model;
+using Selvivik.CommonControls.Model.PowerBI;
+using Selvivik.CommonControls.ViewModels.PowerBI;
+using Selvivik.Common.Logging;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Linq.Expressions;
+using System.Collections.Concurrent;
+using Selvivik.Common.Authentication;
+using Selvivik.Common.Behaviors;
+using Selvivik.Common.Helper;
+using Selvivik.CommonControls.Global;
+using Selvivik.CommonControls.Model.Reports.PowerBI;
+using Selvivik.CommonControls.Model.Reports.QlikSense;
+using Selvivik.CommonControls.Model.TestCases;
+using Selvivik.CommonControls.Model.TestCases.ETL;
+using Selvivik.CommonControls.Model.TestCases.System;
+using Selvivik.CommonControls.Services;
+using Selvivik.CommonControls.ViewModels;
+using Selvivik.CommonControls.ViewModels.TestCases;
+using Selvivik.CommonControls.ViewModels.TestCases.PowerBI;
+using Selvivik.CommonControls.Views;
+using Selvivik.CommonControls.Views.TestCases;
+using Selvivik.Data.Helpers;
+using Microsoft.Practices.Prism.Events;
+using Selvivik.CommonControls.ViewModels.Reports;
+using Selvivik.CommonControls.ViewModels.Reports.QlikSense;
+using Selvivik.CommonControls.Services.TestCases.ETL;
+using Selvivik.Entities.Model;
+using Selvivik.Lib.Services;
+using Selvivik.Lib.ViewModels;
+using Selvivik.Plugins.PowerBIRTPControl;
+using Selvivik.TestPlans.Common.Dashboard;
+using Selvivik.TestPlans.Data;
+using Selvivik.TestPlans.Data.EventHandlers;
+using Selvivik.Documentation;
+using Selvivik.TestPlans.Plugin;
+using Microsoft.Win32;
+using System.Windows;
+using System.Windows.Controls;
+using System.Security.Cryptography;
+using Selvivik.CommonControls.ViewModels.TestCases.AutomationUI;
+using Selvivik.CommonControls.Model.TestCases.AutomationUI;
+using Selvivik.CommonControls.Views.Reports;
+using Selvivik.CommonControls.Commands.PowerBI;
+using Selvivik.Common.Logging;
+using Selvivik.Lib.PubSub.DataEvents;
+using Selvivik.Common.Utils;
+using Selvivik.Data.QueryData;
+using Selvivik.Data.QueryData.Common;
+using Telerik.Windows.Controls.GridView;
+using Selvivik.CommonControls.UIModel;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.Input;
+using Selvivik.CommonControls.Enum;
+using Selvivik.CommonControls.Events;
+using Selvivik.CommonControls.Model.TestCases.Automation;
+using Selvivik.CommonControls.Model.TestCases.Reports.Tableau;
+using Selvivik.Controls;
+using Selvivik.CommonControls.Views.TestCases.Automation;
+using Selvivik.Common.Logging.Utility;
+using Selvivik.CommonControls.ViewModels.TestCases.Automation;
+using Selvivik.TestPlans.Data.ViewModel;
+using Selvivik.TestPlans.Data.MR;
+using Selvivik.Common.Logging.Utility;
+using Selvivik.CommonControls.Views.TestCases.PowerBI;
+using Selvivik.CommonControls.Views.AIConversational;
+using Selvivik.CommonControls.Model.PowerBI.PBIModel;
+using Selvivik.Common.Security;
+
+namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
+{
+    public partial class RunViewmodel : SchedulerViewModelBase, IViewModel
+    {
+#region Run
+        private async void BackgroundRun()
+        {
+            var p = new ParallelOptions();
+            p.MaxDegreeOfParallelism = _maxExecutionCount;
+            // The lambda is async, so ForEach counts an iteration as finished at its first await.
+            // MaxDegreeOfParallelism therefore limits only the part before that await, and this
+            // method returns before the reports finish.
+            Parallel.ForEach(RunModelCollection, p, async (runModel, loopstate) =>
+            {
+                // Break stops later iterations from starting, but the rest of this body still runs
+                // for the current report.
+                if (VerifyCancellationToken())
+                {
+                        loopstate.Break();
+                }
+
+                // The report is marked Running and the grid refreshed before any remote call, so
+                // the user sees it start even if the existence check throws.
+                runModel.StartTime = DateTime.Now;
+                runModel.final_runStatus = Selvivik.ArchitectedInterfaces.RunStatus.Running;
+                ApplicationDispatcher.Instance.Dispatch(() => this.RunModel.RefreshSelected_command());
+                PBIReport pINReport = (PBIReport)runModel.Model;
+
+               
+                try
+                {
+                    runModel.TestplanRunId = TP_Run_Id;
+                    BusyModel = pINReport.BusyModel;
+                    pINReport.TestPlan = TestPlan;
+                    // When the report exists, it is flagged unsaved and written back through
+                    // DBHelper before it is re-run, so the stored entry matches the refreshed
+                    // report.
+                    var status = await pINReport.Check_Report_Exists(true);
+                    if (status)
+                    {
+                        pINReport.IsSaved = false;
+                        DBHelper.UpdateReports(TestPlan, BIModel, pINReport);
+                    }
+                    // The report is re-run and the run data saved before any comparison, so
+                    // visuals and pages compare against freshly produced results.
+                    await pINReport.Run_New(pINReport.Name);
+                    await SaveRunData(TP_Run_Id);
+                    Is_BusyModel.SetBusyIndicator(true, "Running ...");
+                    ApplicationDispatcher.Instance.Dispatch(() => BusyModel.Message = "Performing Testcases ..");
+                    // Order matters: each page's visuals are compared first, then the page, and
+                    // the report is compared only after all its pages. A parent's Compare relies
+                    // on its children being done.
+                    foreach (PBITestCaseBaseRunModel page_run in runModel.Children)
+                    {
+                        if (VerifyCancellationToken())
+                        {
+                                loopstate.Break();
+                        }
+
+                        page_run.final_runStatus = Selvivik.ArchitectedInterfaces.RunStatus.Running;
+                        page_run.Settings = Settings;
+                        
+                        Logger4Net.Write(LogLevel.Info,"In page parallel Running  testcases");
+                        Is_BusyModel.SetBusyIndicator(true, "Running ...");
+                        foreach (PBITestCaseBaseRunModel visual_run in page_run.Children)
+                        {
+                            Logger4Net.Write(LogLevel.Info, "In visual parallel Running  testcases");
+                            if (VerifyCancellationToken())
+                            {
+                                    loopstate.Break();
+                            }
+
+                            Is_BusyModel.SetBusyIndicator(true, "Running ...");
+                            visual_run.final_runStatus = Selvivik.ArchitectedInterfaces.RunStatus.Running;
+                            BusyModel = visual_run.Is_BusyModel;
+                            // The row copies the visual's data count before Compare, so the
+                            // comparison uses the count from this run.
+                            visual_run.Run_Data_Count = (visual_run.Model as PBIVisual).Run_Data_Count;;
+                            visual_run.Compare();
+                            // Grid refreshes and saves go through the dispatcher because this body
+                            // runs on worker threads.
+                            ApplicationDispatcher.Instance.Dispatch(() => this.RunModel.RefreshSelected_command());
+                        }
+                        Is_BusyModel.SetBusyIndicator(true, "Running ...");
+                        page_run.Compare();
+                        page_run.run_completed = true;
+                       
+                        // Each page is saved by its UniqueKey as soon as it completes, so finished
+                        // pages are kept if a later page fails or the run stops.
+                        ApplicationDispatcher.Instance.Dispatch(() => SaveCurrentUniqueKeyWise(page_run.UniqueKey));
+                    }
+
+                    Logger4Net.Write(LogLevel.Info,"In report compare parallel Running  testcases");
+                    Is_BusyModel.SetBusyIndicator(true, "Running ...");
+                    runModel.Message = string.Empty;
+                    runModel.Settings = Settings;
+                    runModel.Compare();
+                    runModel.run_completed = true;
+                    
+                    // The report level is saved the same way once the whole report has been
+                    // compared.
+                    ApplicationDispatcher.Instance.Dispatch(() => SaveCurrentUniqueKeyWise(runModel.UniqueKey, true));
+                }
+                catch (OperationCanceledException ex)
+                {
+                    
+                    // Cancellation is rethrown rather than recorded, so a cancelled report is not
+                    // marked Failed.
+                    throw ex;
+                }
+                catch (Exception ex)
+                {
+                    // Any other error marks only this report Failed with its message, and the
+                    // remaining reports keep running.
+                    Logger4Net.WriteException(ex);
+                    runModel.Status = Selvivik.ArchitectedInterfaces.RunStatus.Failed;
+                    runModel.Message = ex.Message;
+                }
+                finally
+                {
+                    // The report's key is always returned to the available pool and dropped from
+                    // the in-use set, whatever the outcome, so the key can be handed out again.
+                    _availableKeys.Enqueue(pINReport.UniqueKey);
+                    _inUseKeys.Remove(pINReport.UniqueKey);
+                    // After a stop, the run data is saved again so partial results are stored.
+                    if (stopped)
+                    {
+                        SaveRunData(TP_Run_Id);
+                    }
+                }
+            });
+        }
+
+        private async void BackgroundRunByWorkspace()
+        {
+            // Starting at 1 makes the polling loop run at least once before it reads the real
+            // count.
+            int count = 1;
+            var task = Task.Factory.StartNew(() =>
+            {
+                // The busy indicator is re-asserted every 500 ms until no grandchild in the
+                // workspace is Running.
+                while (count > 0)
+                {
+                    BusyModel.SetBusyIndicator(true, "Running ...");
+                    System.Threading.Thread.Sleep(500);
+                    count = Workspace.Children.FindItem(p => p.Children).Where(r => r.final_runStatus == Selvivik.ArchitectedInterfaces.RunStatus.Running).Count();
+                    
+                }
+            });
+
+            var options = new ParallelOptions();
+            options.MaxDegreeOfParallelism = _maxExecutionCount;
+            Parallel.ForEach(RunModelCollection, options, async (runModel, loopstate) =>
+            {
+                if (VerifyCancellationToken())
+                {
+                    loopstate.Break();
+                }
+                // Every grandchild row of each report is set to Killed in both status fields.
+                IEnumerable<PBITestCaseBaseRunModel> parev = runModel.Children.FindItem(p => p.Children);
+                parev.ToList().ForEach(p => p.final_runStatus = Selvivik.ArchitectedInterfaces.RunStatus.Killed);
+                parev.ToList().ForEach(p => p.RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Killed);
+                // The notification tells the view to redraw the collection with the new statuses.
+                this.OnPropertyChanged(()=>RunModelCollection);
+            });
+        }
+#endregion
+    }
+}

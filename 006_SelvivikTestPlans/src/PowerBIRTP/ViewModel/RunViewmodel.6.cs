@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Xml.Serialization;
+using Selvivik.CommonControls.Model.PowerBI;
+using Selvivik.Common.Logging;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Newtonsoft.Json;
+
+
+namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
+{
+    public partial class RunViewmodel : SchedulerViewModelBase, IViewModel
+    {
+        #region ReportLevelOperations
+        private void MoveupClickAction(object Value)
+        {
+            try
+            {
+
+                if ((Value as PBIReport).ModelType.Equals(BIModelType.PBIReport))
+                {
+                    // Only the kind of the clicked report counts, so a report that is first of its
+                    // kind does nothing even if a report of the other kind sits above it. A
+                    // Test_CaseId that is not numeric makes int.Parse throw, and the outer catch
+                    // logs it.
+                    if (ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.PBIReport)).Count() == 0)
+                    {
+                        return;
+                    }
+                    PBIReport tempfrom_value = new PBIReport();
+                    PBIReport FromValue_Prev = new PBIReport();
+
+                    // When any report of this kind has no mapping, only the clicked report and its
+                    // predecessor swap, and the rotation below is skipped.
+                    if (ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.PBIReport) && string.IsNullOrEmpty((p as PBIReport).Mapping_Name)).Count() > 0)
+                    {
+                        try
+                        {
+                            // LastOrDefault follows collection order, not Test_CaseId order, so
+                            // this is the predecessor only if ReportsCollection is already sorted
+                            // by id.
+                            FromValue_Prev = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.PBIReport)).LastOrDefault() as PBIReport;
+                            // tempfrom_value keeps the predecessor's mapping so the three-way swap
+                            // does not lose it once the predecessor is overwritten.
+                            tempfrom_value.CopyMapping(FromValue_Prev);
+                            FromValue_Prev.CopyMapping(Value as PBIReport);
+                            (Value as PBIReport).CopyMapping(tempfrom_value);
+                            (Value as PBIReport).IconVisibility_Edit = Visibility.Collapsed;
+                            // The edit icon moves with the swap: the predecessor now holds the
+                            // clicked report's mapping, so the icon shows there and is hidden on
+                            // the clicked report.
+                            FromValue_Prev.IconVisibility_Edit = Visibility.Visible;
+                            return;
+                        }
+                        catch
+                        {
+                            // A failed swap is dropped silently and is not logged by the outer
+                            // catch.
+                            return;
+                        }
+                    }
+
+
+                    // The rotation ignores Value and shifts every mapping of this kind up one
+                    // place, with the first wrapping to the last. For ids 1, 2, 3 holding A, B, C
+                    // the result is B, C, A.
+                    PBIReport lm_firstValue = new PBIReport();
+                    lm_firstValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.PBIReport)).FirstOrDefault() as PBIReport;
+                   
+                    // get last report
+                    PBIReport lm_lastValue = new PBIReport();
+                    // The highest id is found by numeric order, while the first report comes from
+                    // collection order.
+                    lm_lastValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.PBIReport)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
+
+
+
+                    (tempfrom_value as PBIReport).CopyMapping(lm_lastValue);
+                    // The last report's mapping is saved in tempfrom_value before it is
+                    // overwritten. That saved value is carried down one report on each pass.
+                    lm_lastValue.CopyMapping(lm_firstValue);
+
+                    PBIReport tempto_value = new PBIReport();
+                    // re order
+                    for (int i = 0; i < ReportsCollection.Count() - 1; i++)
+                    {
+                        
+                            // Each pass finds the report just written and then its predecessor,
+                            // walking down the ids.
+                            lm_firstValue = ReportsCollection.Where(
+                p => p.ModelType.Equals(BIModelType.PBIReport) && int.Parse(p.Test_CaseId).Equals(int.Parse((lm_lastValue as PBIReport).Test_CaseId))).FirstOrDefault() as PBIReport;
+                        
+                            lm_lastValue = ReportsCollection.Where(
+                            p => p.ModelType.Equals(BIModelType.PBIReport) && (int.Parse(p.Test_CaseId) < int.Parse((lm_firstValue as PBIReport).Test_CaseId))).LastOrDefault() as PBIReport;
+                        
+                        // The predecessor's old mapping goes to tempto_value, and it then becomes
+                        // the carried value for the next pass.
+                        tempto_value.CopyMapping(lm_lastValue);
+                        lm_lastValue.CopyMapping(tempfrom_value);
+                        (tempfrom_value as PBIReport).CopyMapping(tempto_value);
+                    }
+                }
+                else if ((Value as PBIReport).ModelType.Equals(BIModelType.LQSReport))
+                {
+                    // This check works like the one for PBIReport, but the LQSReport branch never
+                    // changes the edit icons.
+                    if (ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.LQSReport)).Count() == 0)
+                    {
+                        return;
+                    }
+                    PBIReport tempfrom_value = new PBIReport();
+                    PBIReport FromValue_Prev = new PBIReport();
+
+                    // This swap works like the PBIReport swap above.
+                    if (ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.LQSReport) && string.IsNullOrEmpty((p as PBIReport).Mapping_Name)).Count() > 0)
+                    {
+                        try
+                        {
+                            FromValue_Prev = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.LQSReport)).LastOrDefault() as PBIReport;
+                            tempfrom_value.CopyMapping(FromValue_Prev);
+                            FromValue_Prev.CopyMapping(Value as PBIReport);
+                            (Value as PBIReport).CopyMapping(tempfrom_value);
+
+                            return;
+                        }
+                        catch
+                        {
+                            return;
+                        }
+                    }
+
+
+                    PBIReport lm_firstValue = new PBIReport();
+                    lm_firstValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.LQSReport)).FirstOrDefault() as PBIReport;
+
+                    // get last report
+                    PBIReport lm_lastValue = new PBIReport();
+                    lm_lastValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.LQSReport)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
+
+
+
+                    (tempfrom_value as PBIReport).CopyMapping(lm_lastValue);
+                    lm_lastValue.CopyMapping(lm_firstValue);
+
+                    PBIReport tempto_value = new PBIReport();
+                    // re order
+                    for (int i = 0; i < ReportsCollection.Count() - 1; i++)
+                    {
+
+                        lm_firstValue = ReportsCollection.Where(
+            p => p.ModelType.Equals(BIModelType.LQSReport) && int.Parse(p.Test_CaseId).Equals(int.Parse((lm_lastValue as PBIReport).Test_CaseId))).FirstOrDefault() as PBIReport;
+
+                        lm_lastValue = ReportsCollection.Where(
+                        p => p.ModelType.Equals(BIModelType.LQSReport) && (int.Parse(p.Test_CaseId) < int.Parse((lm_firstValue as PBIReport).Test_CaseId))).LastOrDefault() as PBIReport;
+
+                        tempto_value.CopyMapping(lm_lastValue);
+                        lm_lastValue.CopyMapping(tempfrom_value);
+                        (tempfrom_value as PBIReport).CopyMapping(tempto_value);
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+                // Every exception other than one from the swap blocks ends here, and any mappings
+                // already copied stay changed.
+                Logger4Net.WriteException(ex);
+            }
+        }
+     
+        #endregion
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using Selvivik.Entities;
+using static Selvivik.Entities.BIModelVersion;
+
+namespace Selvivik.TestPlans.BIPerformance.Converter
+{
+    public class EnumToStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string str = String.Empty;
+            if (parameter != null)
+                str = parameter.ToString();
+
+            if (value is BIModelVersion[] ||  value is BIModelVersion[])
+            {
+                BIModelVersion[] enumValue = (BIModelVersion[])value;
+                // The result has one slot per input value, and any slot left unfilled stays null.
+                string[] enumValuestring = new string[enumValue.Length];
+                foreach (BIModelVersion currentValue in enumValue)
+                {
+                    if (currentValue == BIModelVersion.V10G)
+                    {
+                        // The label goes to a fixed slot picked by version, not by the value's
+                        // position in the input, so "10G" always lands at index 0 and "11G" at
+                        // index 1.
+                        enumValuestring[0] = "10G";
+                    }
+                   else if (currentValue == BIModelVersion.V11G)
+                    {
+                        enumValuestring[1] = "11G";
+                    }
+                }
+                return enumValuestring;
+            }
+            // Input that is not a version array yields null.
+            return null;
+        }
+
+        public Object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            String str = String.Empty;
+            if (parameter != null)
+                str = parameter.ToString();
+
+            // value must not be null here. Any label other than "10G" or "11G" yields null.
+            if (value.Equals("10G"))
+            {
+                return BIModelVersion.V10G;
+            }
+             else if (value.Equals("11G"))
+            {
+                return BIModelVersion.V11G;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using Microsoft.Win32;
+
+namespace Selvivik.Common.Data
+{
+  /// <summary>
+  /// Dialect for OLE DB connections; its SQL text matches the Firebird and Oracle classes rather
+  /// than any single engine.
+  /// </summary>
+  public class OledbDatabase : Database
+  {
+    public OledbDatabase(string name, string connectionString, int connectionTimeout, int commandTimeout, int fetchRowCount)
+      : base(name, connectionString, DatabaseType.OLEDB, connectionTimeout, commandTimeout, fetchRowCount)
+    {
+    }
+
+    public OledbDatabase(string name, string connectionString, int connectionTimeout, int commandTimeout, bool isSysDba, int fetchRowCount)
+      : base(name, connectionString, DatabaseType.OLEDB, connectionTimeout, commandTimeout, isSysDba, fetchRowCount)
+    {
+    }
+
+    public override string CurrentDateFunction
+    {    
+        get
+      {
+        return "current_date";
+      }
+    }
+
+    /// <summary>
+    /// Returns the identifier unchanged, so names needing quotes must already be quoted by the
+    /// caller.
+    /// </summary>
+    public override string EscapeIdentifier(string identifier)
+    {
+      return identifier;
+    }
+
+    public override bool IsColumn(string schemaName, string tableName, string columnName)
+    {
+      // Existence checks are not available for this dialect and throw if called.
+      throw new NotImplementedException();
+    }
+
+    public override bool IsTable(string schemaName, string tableName)
+    {
+      throw new NotImplementedException();
+    }
+
+    public override string SubstringFunction
+    {
+      get { return "substr"; }
+    }
+
+    public override DateTime GetCurrentDate()  
+    {
+      DateTime datetime = new DateTime();
+      // If no row comes back, the result stays DateTime.MinValue.
+      using (DbDataReader reader = DB.CreateReader(this, "select current_timestamp as CurrentDate from rdb$database;"))  
+      {
+        if (reader.Read())
+          datetime = reader.GetDateTime("CurrentDate");
+      }  
+      return datetime;
+    }
+
+    public override string SqlDate(DateTime date)
+    {
+      return "to_date('" + date.ToString("yyyy-MM-dd HH:mm:ss") + "', 'yyyy-mm-dd hh24:mi:ss')";
+    }
+
+    public override string SqlTimeStamp(System.DateTime date)
+    {
+      // The literal takes the server's current offset, not the offset the DateTime had, so the
+      // value is read as server-local time.
+      return "to_timestamp_tz('" + date.ToString("yyyy-MM-dd HH:mm:ss") + " ' || to_char(systimestamp,'TZH:TZM'), 'yyyy-mm-dd hh24:mi:ss TZH:TZM')";
+    }
+  }
+}

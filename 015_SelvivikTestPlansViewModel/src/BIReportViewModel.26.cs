@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Selvivik.CommonControls.Model;
+using Selvivik.CommonControls.Model.Report;
+using Selvivik.CommonControls.Views;
+using Selvivik.Common.Logging;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.Test.Tasks;
+using Selvivik.TestPlans.Valuebase;
+using Selvivik.TestPlans.ViewModel.BIWizards;
+using Selvivik.TestPlans.ViewModel.DataBase;
+using System.Threading.Tasks;
+using Selvivik.TestPlans.Views;
+using Telerik.Windows.Controls;
+using System.Windows;
+using Selvivik.Connections.BOConnection;
+using Selvivik.Connections.TableauConnection;
+using Selvivik.BIClient.Common.Tableau;
+using Selvivik.Controls;
+using Newtonsoft.Json;
+using Selvivik.TestPlans.Model;
+using System.Security;
+using System.Diagnostics.Eventing.Reader;
+using Selvivik.TestPlans.Util;
+using Selvivik.Util;
+using Selvivik.CommonControls;
+using Selvivik.CommonControls.Model.Report.Sourcemodel;
+using BusinessObjects.DSWS.Session;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIReportViewModel : SchedulerViewModelBase
+    {
+        #region Loader Icon
+        /// <summary>
+        /// Opens the parameter dialog for a ReportModel or a ReportRunModel's Model; other non-null
+        /// types edit a fresh empty ReportModel. The busy indicator is always cleared in finally,
+        /// and exceptions are only logged.
+        /// </summary>
+        private async void LoadAllReports( object param)
+        {
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                if (param != null)
+                {
+                    var reportModel = new ReportModel();
+                    if (param is ReportModel)
+                    {
+                        reportModel = param as ReportModel;
+                    }
+                    else if (param is ReportRunModel)
+                    {
+                        ReportRunModel model = param as ReportRunModel;
+                        reportModel = model.Model;
+                    }
+                    // The dialog is built from this list, so a null collection is replaced with an
+                    // empty one first.
+                    if (reportModel.ParametersCollection == null)
+                    {
+                        reportModel.ParametersCollection = new List<TableauParameter>();
+                    }
+                    var reportpath = reportModel.ReportPath;
+                    // Workbook paths get a trailing slash before going to the dialog; the model's
+                    // ReportPath itself is left unchanged.
+                    if (reportModel.ModelType == BIModelType.TableauWorkbook)
+                    {
+                        reportpath = reportModel.ReportPath + "/";
+                    }
+                    var biModel = GetBiModelForCapture(reportModel);
+                    var reportParametersWindow = new TableauParametersWindow(new ObservableCollection<TableauParameter>(reportModel.ParametersCollection), biModel, reportpath);
+
+                    reportParametersWindow.ShowDialog();
+                    // Parameters apply only when the dialog returns true; cancel or close leaves
+                    // the model as it was.
+                    if (reportParametersWindow.DialogResult.HasValue && reportParametersWindow.DialogResult.HasValue && reportParametersWindow.DialogResult.Value)
+                    {
+                        var parameters = reportParametersWindow.GetParametersCollection();
+                        if (parameters != null)
+                        {
+                            reportModel.ParametersCollection = parameters.ToList();
+                            // Only a directly passed ReportModel pushes values to its sheets; for
+                            // a ReportRunModel only its Model's collection is replaced.
+                            if (param is ReportModel)
+                            {
+                                // Set Perameters collection to individual models
+                                foreach (var model in reportModel.SheetModelCollection)
+                                {
+                                    // The report keeps every parameter, but each sheet receives
+                                    // only the selected ones, as a separate list per sheet.
+                                    model.ParametersCollection = parameters.Where(p => p.Selected).ToList();
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger4Net.WriteException(e);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+        #endregion
+
+        #region AddReportsToCollection
+        /// <summary>
+        /// Builds a one-item collection for capture. On any exception it is logged and the
+        /// collection returns empty.
+        /// </summary>
+        private async Task<ReportModelCollection> AddReportsToCollection(ReportModel reportModel)
+        {
+            ReportModelCollection reportModelCollection = new ReportModelCollection();
+            try
+            {
+                // A "DATA" default format, in any case, captures through a cloned BIModel so the
+                // report's own BIModel is not changed.
+                if (Settings.DefaultFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
+                {
+                    var tModel = (BIModel)reportModel.BIModel.Clone();
+                    var reportName = reportModel.Page;
+					tModel.Name = reportName;
+                    tModel.ModelType = BIModelType.TableauWorkbook;
+                    tModel.tableau_content_url = reportModel.ReportPath;
+					tModel.Paths = reportModel.ReportPath;
+					var urlInfo = tModel.tableau_content_url.Split(new string[] { "//", "/" }, StringSplitOptions.RemoveEmptyEntries);
+					if (urlInfo.Length > 0)
+						tModel.View_id = urlInfo[urlInfo.Length - 1];
+					// Runs the other AddReportsToCollection overload, not this one, on a worker
+					// thread.
+					var result = await Task.Run(() => AddReportsToCollection(tModel, false));
+                    reportModelCollection.Add(result);
+                }
+                else
+                {
+                    ReportModel reportModelNew = new ReportModel
+                    {
+                        TestPlan = TestPlan,
+                        ReportPath = reportModel.ReportPath,
+                        Name = reportModel.Name,
+                        Dashboard = reportModel.Dashboard,
+                        Page = reportModel.Page,
+                        UserCollection = TreeModelData.Instance.GetUserCollection(reportModel.BIModel.Mapping),
+                        Parameters = reportModel.Parameters,
+                        ModelType = BIModelType.TableauWorkbook,
+                        tableau_content_url = reportModel.ReportPath,
+				};
+					var urlInfo = reportModelNew.tableau_content_url.Split(new string[] { "//", "/" }, StringSplitOptions.RemoveEmptyEntries);
+					if (urlInfo.Length > 0)
+						reportModelNew.View_id = urlInfo[urlInfo.Length - 1];
+					// Picks the user whose ActualUserName matches the source BIModel; with no
+					// match BIModel stays null.
+					reportModelNew.BIModel = reportModelNew.UserCollection.Where(u => u.ActualUserName == reportModel.BIModel.ActualUserName).FirstOrDefault();
+                    reportModelNew.SelectedFormat = Settings.DefaultFormat;
+                    reportModelCollection.Add(reportModelNew);
+                }
+            }
+            catch (Exception e)
+            {
+                Logger4Net.WriteException(e);
+            }
+            return reportModelCollection;
+        }
+        #endregion AddReportsToCollection
+    }
+}

@@ -1,0 +1,965 @@
+using System;
+using System.Diagnostics;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Threading;
+using Selvivik.CommonControls.Model.DataRule;
+using Selvivik.CommonControls.DataRules;
+using Telerik.Windows.Controls;
+using Selvivik.Common.Configuration;
+using Selvivik.Common.Logging;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.Data;
+using Selvivik.CommonControls.Model.Tc;
+
+using Selvivik.Common.Events;
+using Selvivik.CommonControls.Views;
+using Selvivik.Data.Helper;
+using Selvivik.CommonControls.Converters;
+using Selvivik.CommonControls.Model.Report;
+using Selvivik.Data.Data;
+using System.Windows.Controls;
+using System.Text;
+using Selvivik.Common.BIReportTool;
+using System.Web.Services.Protocols;
+using System.Data.SqlTypes;
+using System.IO.Compression;
+using System.Data.SQLite;
+using Selvivik.Common.Tc.Core;
+using Telerik.Windows.Controls.ChartView;
+using Selvivik.CommonControls.ExtendedDataGrid;
+using Selvivik.Common;
+using System.Xml;
+using System.Xml.Schema;
+using System.Security.Policy;
+using TestPlans.BIReport;
+using Selvivik.Common.CrystalReportTool;
+using DiffPlex.Wpf.Controls;
+using System.Diagnostics.Eventing;
+using System.Data.SqlClient;
+using System.Diagnostics.Eventing.Reader;
+using Selvivik.Data.BIReport;
+using System.Collections.Concurrent;
+using Selvivik.Data.IBM;
+using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
+using System.Web;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIReportViewModel : SchedulerViewModelBase
+    {
+        #region Testing Tools
+        #region Events
+
+        public DelegateCommand BenchmarkReportsCommand
+        {
+            get
+            {
+                if (_benchmarkReportsCommand == null)
+                {
+                    _benchmarkReportsCommand = new DelegateCommand(BenchmarkAction);
+                }
+                return _benchmarkReportsCommand;
+            }
+        }
+
+
+        public DelegateCommand SendEmailCommand
+        {
+            get
+            {
+                if (_SendEmailCommand == null)
+                {
+                    _SendEmailCommand = new DelegateCommand(SendEmailAction);
+                }
+                return _SendEmailCommand;
+            }
+        }
+
+        /// <summary>
+        /// Opens a modal recipient dialog for the selected run. Id and Plan are handed to
+        /// EmailViewer so the later send can be matched to this plan.
+        /// </summary>
+        private void SendEmailAction(object obj)
+        {
+
+            try
+            {
+               
+                ScrollViewer sv = new ScrollViewer();
+                RadWindow rw = new RadWindow();
+                rw.Header = "Add Email Id";
+              
+                // The main window is set as owner so the dialog centres on it and stays modal to
+                // it.
+                rw.Owner = Application.Current.MainWindow;
+                rw.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                rw.ResizeMode = ResizeMode.CanResizeWithGrip;
+             
+                EmailViewer empv = new EmailViewer();
+                empv.Is_Email = true;
+                empv.Id = SelectedRunHistory.Id;
+                empv.Plan = TestPlan;
+              sv.Content = empv;
+                rw.Content = empv;
+                rw.ShowDialog();
+
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+
+        /// <summary>
+        /// Handles email requests for every plan. It sends only when the event is for this plan,
+        /// the selected tab shows this plan, and the tag holds the recipient with IsEmail set.
+        /// </summary>
+        private void EventsHandler_OnSendEmail(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                TestPlan tpr = (TestPlan)(e.Plan);
+                var run_report = TreeModelData.Instance.TabsData.Where(r => r.IsSelected == true).FirstOrDefault();
+                if (tpr.Id == TestPlan.Id)
+                {
+               
+                    if (run_report != null && run_report.TestPlan.Name == TestPlan.Name)
+                    {
+                        int Id = e.Id;
+                        if (e.Tag != null && e.IsEmail == true)
+                        {
+                            // The tag text, trimmed, is passed on as the recipient string
+                            // unchanged.
+                            string email_id = e.Tag.ToString().Trim();
+                            try
+                            {
+                                Is_BusyModel.SetBusyIndicator(true, "Sending Email Notifications");
+                                DataTable mtd = Format_Run_Data(History_collection);
+
+                                TreeModelData.Instance.SendNotificationEmail(mtd, TestPlan, email_id,Id);
+                                Logger4Net.Write(LogLevel.Trace, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
+                            }
+                            catch (Exception generalException)
+                            {
+                                Logger4Net.WriteException(generalException);
+                                Logger4Net.Write(LogLevel.Error, generalException.Message.ToString());
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception generalException)
+            {
+                Logger4Net.WriteException(generalException);
+            }
+            finally
+            {
+                // The busy indicator is cleared on every path, including the early returns where
+                // it was never set.
+                this.Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+
+        public DelegateCommand DownloadFilesCommand
+        {
+            get
+            {
+                if (_DownloadFilesCommand == null)
+                {
+                    _DownloadFilesCommand = new DelegateCommand(DownloadFilesAction);
+                }
+                return _DownloadFilesCommand;
+            }
+        }
+
+        /// <summary>
+        /// The tag tells the handler which compare mode to use. It is the appearance string when
+        /// PdfCompare is Y_PDF, otherwise the text string. GetReportDifferences later passes it to
+        /// the tool as -c.
+        /// </summary>
+        private void DownloadFilesAction(object obj)
+        {
+            try
+            {
+                string allowed = ConfigSharedData.Instance.ConfigSettings["DiffPDFApperanceString"].ToString();
+                string text = ConfigSharedData.Instance.ConfigSettings["DiffPDFTextString"].ToString();
+                string report_file_type = "";
+                if (Settings.PdfCompare == EPDFCompare.Y_PDF)
+                    report_file_type = allowed;
+                else
+                    report_file_type = text;
+
+                CommonEventArgs event_args = new CommonEventArgs { Id = SelectedRunHistory.Id, Plan = TestPlan, Tag = report_file_type };
+                // This raises the event that EventsHandler_OnDownloadDifferences listens for. The
+                // Id identifies the selected run history entry.
+                EventsHandler.RaiseOnDownloadDifferences(this, event_args);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+
+        /// <summary>
+        /// Each call writes a new GUID-named PDF under AppDirectory\Report, so the existence check
+        /// practically never fails. An empty string is returned on failure.
+        /// </summary>
+        public string CreatePdfFile(byte[] data)
+        {
+            string directory = Path.Combine(ConfigurationHelper.AppDirectory, "Report");
+            string fname = Path.Combine(directory, Guid.NewGuid().ToString() + ".pdf");
+            if (!File.Exists(fname))
+            {
+                if (!Directory.Exists(directory)) { Directory.CreateDirectory(directory); }
+
+                try
+                {
+                    using (FileStream fileStream = new FileStream(fname, FileMode.Create, FileAccess.Write))
+                    {
+                        // data must not be null, because Length is read directly.
+                        fileStream.Write(data, 0, data.Length);
+                        fileStream.Close();
+                    }
+
+                    return fname;
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+            }
+            return string.Empty;
+        }
+
+
+        /// <summary>
+        /// This handler receives every raised download event. It acts only when the plan id matches
+        /// and the selected tab shows this plan. It contains no await.
+        /// </summary>
+        private async void EventsHandler_OnDownloadDifferences(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                TestPlan tpr = (TestPlan)(e.Plan);
+                // Plan id and selected tab name must both match, so that only the view model on
+                // screen handles the broadcast.
+                if (tpr.Id == TestPlan.Id)
+                {
+                    var run_report = TreeModelData.Instance.TabsData.Where(r => r.IsSelected == true).FirstOrDefault();
+                    if (run_report != null && run_report.TestPlan.Name == TestPlan.Name)
+                    {
+                        int Id = e.Id;
+                        if (e.Tag != null && e.IsDownload == true)
+                        {
+
+                            // The run is looked up by TcRunId in the shared instance's history.
+                            // runModel is used without a null check.
+                            ReportRunModel runModel = BIReportViewModel.Instance.History_collection.Where(r => r.TcRunId == Id).FirstOrDefault();
+                            string report_file_type = e.Tag.ToString();
+                            if (!string.IsNullOrEmpty(report_file_type))
+                            {
+                                // The format must be set on the run model before
+                                // GetReportDifferences, which branches on Model.SelectedFormat.
+                                runModel.Model.SelectedFormat = SelectedFormat;
+                                PDFFile pdfFile= GetReportDifferences(report_file_type, runModel);
+                                string pdfFilePath = string.Empty, pdfFilePath1 = string.Empty;
+
+                                if (SelectedFormat.ToUpper().Equals("PDF"))
+                                {
+                                    // Run and benchmark PDFs are written only in PDF mode. In DATA
+                                    // mode pdfFilePath stays empty, so the two message boxes below
+                                    // are skipped.
+                                    pdfFilePath = CreatePdfFile(pdfFile.run_data);
+                                    pdfFilePath1 = CreatePdfFile(pdfFile.bm_data);
+                                }
+                                // Each download is tried on its own, so one failing file does not
+                                // stop the rest.
+                                foreach (var pH in pdfFile.TestCaseRunDiffpath)
+                                {
+                                    try
+                                    {
+                                        ConfigSharedData.Instance.CallDownloadFile(pH);
+                                    }
+                                    catch
+                                    {
+
+                                    }
+
+                                }
+
+                                if (!string.IsNullOrEmpty(pdfFilePath))
+                                {
+                                    try
+                                    {
+                                        ConfigSharedData.Instance.CallDownloadFile(pdfFilePath);
+                                        ConfigSharedData.Instance.CallDownloadFile(pdfFilePath1);
+                                        MessageBox.Show("Benchmark Report is saved in the location " + pdfFilePath1, "Download Source Report", MessageBoxButton.OK, MessageBoxImage.Information);
+                                        MessageBox.Show("Test Run Report is saved in the location " + pdfFilePath, "Download Test Case Run Report", MessageBoxButton.OK, MessageBoxImage.Information);
+                                    }
+                                    catch (Exception generalException)
+                                    {
+
+                                    }
+                                 
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception generalException)
+            {
+                Logger4Net.WriteException(generalException);
+            }
+        }
+
+            /// <summary>
+            /// Builds the downloadable files for one run. In PDF mode it runs the external compare
+            /// tool on the two reports. In DATA mode it exports the comparison tables to CSV. All
+            /// resulting paths are collected in TestCaseRunDiffpath.
+            /// </summary>
+            private PDFFile GetReportDifferences(string comparetype, ReportRunModel runModel)
+            {
+                PDFFile pdfFile = new PDFFile();
+                runModel.Test_Plan = TestPlan;
+                pdfFile.TestCaseId = runModel.Model.TestCaseId.ToString();
+                pdfFile.TestCaseRunId = runModel.TcRunId.ToString();
+                try
+                {
+                    string currentDirectory = System.IO.Path.Combine(Selvivik.Common.Configuration.ConfigurationHelper.AppDirectory, "Temp");
+                    string ComparePdfCmdDir = System.IO.Path.Combine(Selvivik.Common.Configuration.ConfigurationHelper.ExecutingDirectory, "comparepdfcmd");
+                    string SampleExeOutputPath = System.IO.Path.Combine(ComparePdfCmdDir, "comparepdfcmd.exe");
+
+                    string allowed = ConfigSharedData.Instance.ConfigSettings["DiffPDFApperanceString"].ToString();
+                    string text = ConfigSharedData.Instance.ConfigSettings["DiffPDFTextString"].ToString();
+                    bool usepdfdiff = false;
+                    bool.TryParse(ConfigSharedData.Instance.ConfigSettings["UseDiffPDF"].ToString(), out usepdfdiff);
+                    string opacity = ConfigSharedData.Instance.ConfigSettings["DiffPdfOpacity"].ToString();
+                    // These conversions use the current culture and throw on a bad value. The
+                    // outer catch then logs the error and returns a PDFFile with no paths.
+                    double gacity = Convert.ToDouble(opacity);
+                    string dpi = ConfigSharedData.Instance.ConfigSettings["DiffPdfDPI"].ToString();
+                    double _dpi = Convert.ToDouble(dpi);
+
+                    string color = ConfigSharedData.Instance.ConfigSettings["DiffPdfColor"].ToString();
+                    if (runModel.Model.SelectedFormat.ToUpper().Equals("PDF"))
+                    {
+                        // In this PDFFile, bm_data holds the benchmark bytes and run_data holds
+                        // this run's output bytes.
+                        PDFFile pdfFile1 = new PDFFile($"{runModel.Model.Name}_{runModel.Model.TestCaseId}", runModel.Model.BenchmarkData,runModel.TargetData );
+
+                        string CompareType = ConfigSharedData.Instance.ConfigSettings["DiffPDFApperanceString"].ToString();
+                        string Pdftext = ConfigSharedData.Instance.ConfigSettings["DiffPDFTextString"].ToString();
+
+
+                        try
+                        {
+                            var sourcepdfPath = CreatePdfFile(pdfFile1.bm_data);
+                            var targetpdfPath = CreatePdfFile(pdfFile1.run_data);
+                            // Each test case has its own output folder under Temp, named "<cleaned
+                            // name>_<TestCaseId>".
+                            string outputPath = Path.Combine(currentDirectory, $"{DataCompareLib.Instance.RemoveSpecialCharactersInColumnName(runModel.Model.Name)}_{runModel.Model.TestCaseId}");
+                            if (!Directory.Exists(outputPath))
+                            {
+                                Directory.CreateDirectory(outputPath);
+                            }
+                            var viewport = ConfigSharedData.Instance.ConfigSettings["ComparePdfCMDviewport"].ToString();
+                            // The argument order passed to the tool is: -c compare type, -opacity,
+                            // -dpi, -viewport, -color, -w output folder, then source PDF and
+                            // target PDF. The three paths are quoted so they may contain spaces.
+                            var comm = $@"{"-c "}{comparetype}{"  -opacity  "}{gacity}{" -dpi "}{_dpi}{" -viewport "}{viewport}{" -color "}{color}{" -w "}{'"'}{outputPath}{'"'} {' '}{'"'}{sourcepdfPath}{'"'} {'"'}{targetpdfPath}{'"'}";
+                            string debugoutput = string.Empty;
+                            try
+                            {
+                                ProcessStartInfo start = new ProcessStartInfo(SampleExeOutputPath, comm);
+                                debugoutput = RunCommands.GetCommandOutputSimple(start, true);
+
+                            }
+                            catch (Exception ex)
+                            {
+                                debugoutput = string.Empty;
+                                Logger4Net.WriteException(ex);
+                            }
+
+                            Logger4Net.Write(LogLevel.Info, debugoutput);
+
+                            // Any PDF found in the per-test-case output folder counts as the diff.
+                            // The folder is reused between runs, so only the first file listed is
+                            // taken.
+                            var directory = new DirectoryInfo(outputPath).GetFiles("*.pdf");
+                            if (directory.Count() > 0)
+                            {
+                                var temp_diff_path = directory.FirstOrDefault();
+                                var fName = DataCompareLib.Instance.RemoveSpecialCharactersInColumnName(runModel.Model.Name) + "_" + runModel.Model.TestCaseId;
+                                var Diff_Name = $"{fName}_Differences.pdf";
+                                int count = 1;
+                                // Existing names in Temp are skipped by adding a counter. For
+                                // example, if X_Differences.pdf exists the name becomes
+                                // X_Differences1.pdf, then X_Differences2.pdf, and so on.
+                                while (File.Exists(Path.Combine(currentDirectory, Diff_Name)))
+                                {
+                                    Diff_Name = $"{fName}_Differences{count}.pdf";
+                                    count++;
+                                }
+                                temp_diff_path.MoveTo(Path.Combine(currentDirectory, Diff_Name));
+
+                                FileInfo sourcefilePdf = new FileInfo(sourcepdfPath);
+                                FileInfo targetfilePdf = new FileInfo(targetpdfPath);
+
+                                string SourcefinalFilename = fName + "_source.pdf";
+                                string TargetfinalFilename = fName + "_target.pdf";
+
+                                int Sourcecount = 1;
+                                while (File.Exists(Path.Combine(currentDirectory, SourcefinalFilename)))
+                                {
+                                    SourcefinalFilename = fName + "_source" + Sourcecount + ".pdf";
+                                    Sourcecount++;
+                                }
+                                int Targetcount = 1;
+                                while (File.Exists(Path.Combine(currentDirectory, TargetfinalFilename)))
+                                {
+                                    TargetfinalFilename = fName + "_target" + Targetcount + ".pdf";
+                                    Targetcount++;
+                                }
+
+
+                                // The source and target PDFs are moved out of Report into Temp
+                                // under readable names. The GUID-named files therefore do not
+                                // remain in Report.
+                                sourcefilePdf.MoveTo(Path.Combine(currentDirectory, SourcefinalFilename));
+                                targetfilePdf.MoveTo(Path.Combine(currentDirectory, TargetfinalFilename));
+
+                                // The paths are listed in the order source, target, diff. Nothing
+                                // is listed when the tool produced no PDF.
+                                pdfFile.TestCaseRunDiffpath.Add(Path.Combine(currentDirectory, SourcefinalFilename));
+                                pdfFile.TestCaseRunDiffpath.Add(Path.Combine(currentDirectory, TargetfinalFilename));
+                                pdfFile.TestCaseRunDiffpath.Add(Path.Combine(currentDirectory, Diff_Name));
+                            }
+                        }
+                        catch (Exception exx)
+                        {
+                            Logger4Net.WriteException(exx);
+                        }
+
+                    }
+                    else if (runModel.Model.SelectedFormat.ToUpper().Equals("DATA"))
+                    {
+                        // Comparison runs again only for non-IBM models, and only when every
+                        // result counter is zero. A run that already has counts reuses its stored
+                        // XML sections rather than comparing again.
+                        if (runModel.Model.ModelType != BIModelType.IBM && ((runModel.KEY_DATA_DIFF_Count + runModel.MATCHED_VAL_Count + runModel.ONLY_IN_SRC_Count + runModel.ONLY_IN_TGT_Count + runModel.DUPLICATE_SOURCE_CNT + runModel.DUPLICATE_TARGET_CNT) == 0))
+                        {
+                            runModel.CompareReportData();
+                        }
+                        DataSet ds = new DataSet();
+                        int MaxRowsCount = 0;
+                        int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out MaxRowsCount);
+                        var _Source = ByteDataHelper.ReadToDataTable(runModel.Model.BenchmarkData, MaxRowsCount, true, false, ".csv");
+                        var _Target = ByteDataHelper.ReadToDataTable(runModel.TargetData, MaxRowsCount, true, false, ".csv");
+
+                        _Source.TableName = "Source_Data";
+                        _Target.TableName = "Target_Data";
+
+
+                        // Each stored section is XML that becomes its own DataSet. Its first table
+                        // is renamed to a fixed name and copied into ds. The copy is needed
+                        // because a DataTable can belong to only one DataSet. An empty or missing
+                        // section adds no table.
+                        if (!String.IsNullOrEmpty(runModel.ONLY_IN_SRC_Data))
+                        {
+                            DataSet ddss = new DataSet();
+                            if (!string.IsNullOrEmpty(runModel.ONLY_IN_SRC_Data))
+                            {
+                                var str_new = new StringReader(runModel.ONLY_IN_SRC_Data);
+                                ddss.ReadXml(str_new);
+                                if (ddss.Tables != null && ddss.Tables.Count > 0)
+                                {
+                                    ddss.Tables[0].TableName = "OnlyA";
+                                    var release_graph_dt = new DataTable("OnlyA");
+                                    release_graph_dt = ddss.Tables[0].Copy();
+                                    ds.Tables.Add(release_graph_dt);
+                                }
+
+                            }
+                        }
+                        if (!String.IsNullOrEmpty(runModel.ONLY_IN_TGT_Data))
+                        {
+                            DataSet ddss1 = new DataSet();
+                            if (!string.IsNullOrEmpty(runModel.ONLY_IN_TGT_Data))
+                            {
+                                var str_new1 = new StringReader(runModel.ONLY_IN_TGT_Data);
+                                ddss1.ReadXml(str_new1);
+                                if (ddss1.Tables != null && ddss1.Tables.Count > 0)
+                                {
+                                    ddss1.Tables[0].TableName = "OnlyB";
+                                    var graph_info_dt = new DataTable("OnlyB");
+                                    graph_info_dt = ddss1.Tables[0].Copy();
+                                    ds.Tables.Add(graph_info_dt);
+                                }
+                            }
+                        }
+                        if (!String.IsNullOrEmpty(runModel.KEY_DATA_DIFF_Data))
+                        {
+                            DataSet ddss2 = new DataSet();
+                            if (!string.IsNullOrEmpty(runModel.KEY_DATA_DIFF_Data))
+                            {
+                                var str_new2 = new StringReader(runModel.KEY_DATA_DIFF_Data);
+                                ddss2.ReadXml(str_new2);
+                                if (ddss2.Tables != null && ddss2.Tables.Count > 0)
+                                {
+                                    ddss2.Tables[0].TableName = "Differences";
+                                    var graph_info_dt = new DataTable("Differences");
+                                    graph_info_dt = ddss2.Tables[0].Copy();
+                                    ds.Tables.Add(graph_info_dt);
+                                }
+                            }
+                        }
+
+                        if (!String.IsNullOrEmpty(runModel.MATCHED_VAL_Data))
+                        {
+                            DataSet ddss3 = new DataSet();
+                            if (!string.IsNullOrEmpty(runModel.MATCHED_VAL_Data))
+                            {
+                                var str_new3 = new StringReader(runModel.MATCHED_VAL_Data);
+                                ddss3.ReadXml(str_new3);
+                                if (ddss3.Tables != null && ddss3.Tables.Count > 0)
+                                {
+                                    ddss3.Tables[0].TableName = "Matching_Rows";
+                                    var release_graph_dt = new DataTable("Matching_Rows");
+                                    release_graph_dt = ddss3.Tables[0].Copy();
+                                    ds.Tables.Add(release_graph_dt);
+                                }
+                            }
+                        }
+
+
+                        #region new diffrence
+
+                        try
+                        {
+                            DataTable matd = new DataTable();
+                            var custom = ds.Tables["Columnset"];
+
+                            DataTable more_In_target_dt = new DataTable();
+                            more_In_target_dt.TableName = "Differences";
+
+                            if (ds != null && ds.Tables != null && ds.Tables.Count > 0)
+                            {
+                                var only_in_source = ds.Tables["OnlyA"];
+                                var more_In_target = ds.Tables["OnlyB"];
+                                var more_difference = ds.Tables["Differences"];
+                                var matched_dt = ds.Tables["Matching_Rows"];
+                                if (more_difference != null)
+                                {
+                                    more_In_target_dt = more_difference.Clone();
+                                }
+                                if (more_difference != null)
+                                {
+                                    matd = more_difference.Clone();
+                                }
+                                // The output schema is taken from Differences if it exists,
+                                // otherwise from Matching_Rows, otherwise from an empty table.
+                                // Clone copies columns only, no rows.
+                                if (more_difference != null)
+                                    more_In_target_dt = more_difference.Clone();
+                                else if (matched_dt != null)
+                                    more_In_target_dt = matched_dt.Clone();
+                                else 
+                                    more_In_target_dt = new DataTable();
+
+                                if (more_difference != null)
+                                    matd = more_difference.Clone();
+                                else if (matched_dt != null)
+                                    matd = matched_dt.Clone();
+                                else matd = new DataTable();
+
+                                // If neither Differences nor Matching_Rows has columns, the schema
+                                // falls back to OnlyA and then OnlyB. DataSet lookup by name
+                                // ignores case when only one table matches, so "onlyA" finds
+                                // "OnlyA".
+                                if (more_difference == null || more_difference.Columns.Count==0)
+                                {
+                                    if (matched_dt == null || matched_dt.Columns.Count == 0)
+                                    {
+                                        if (only_in_source != null)
+                                        {
+
+                                            more_In_target_dt = ds.Tables["onlyA"].Clone();
+                                            matd = ds.Tables["onlyA"].Clone();
+                                        }
+                                        else if (more_In_target != null)
+                                        {
+                                            more_In_target_dt = ds.Tables["onlyB"].Clone();
+                                            matd = ds.Tables["onlyB"].Clone();
+                                        }
+
+                                    }
+                                }
+                                // RESULT TYPE is added after the schema is chosen, so it is always
+                                // the last column. It exists only on the differences table, not on
+                                // matd.
+                                more_In_target_dt.Columns.Add(new DataColumn("RESULT TYPE", typeof(string)));
+                                more_In_target_dt.TableName = "Differences";
+
+                                // Only-in-source, only-in-target and differing rows all go into
+                                // one Differences table, tagged "A", "B" and "differences" in that
+                                // order. Matching rows go into the separate matd table.
+                                if (only_in_source != null)
+                                {
+                                    if (only_in_source.Rows.Count > 0)
+                                    {
+                                        ProcessData1(more_In_target_dt, only_in_source, "A");
+                                    }
+                                }
+                                if (more_In_target != null)
+                                {
+                                    if (more_In_target.Rows.Count > 0)
+                                    {
+                                        ProcessData1(more_In_target_dt, more_In_target, "B");
+                                    }
+                                }
+                                if (more_difference != null)
+                                {
+                                    if (more_difference.Rows.Count > 0)
+                                    {
+                                        ProcessData1(more_In_target_dt, more_difference, "differences");
+                                    }
+                                }
+                                if (matched_dt != null)
+                                {
+                                    if (matched_dt.Rows.Count > 0)
+                                    {
+                                        ProcessData1(matd, matched_dt, "Matching Rows");
+                                        
+                                    }
+                                }
+                                DataSet dataSet = new DataSet();
+                                // Headers are renamed against the custom column set before export.
+                                // Renaming must happen before the tables go into dataSet, because
+                                // the export writes ColumnName as the header.
+                                more_In_target_dt=  change_Column_Text(more_In_target_dt, custom);
+                                matd.TableName = "Matching_Rows";
+                                matd = change_Column_Text(matd, custom);
+                                dataSet.Tables.Add(more_In_target_dt);
+                                try
+                                {
+                                    // Each Contains check stops a second table with the same name
+                                    // from being added, which would throw. Source and target are
+                                    // added as copies because _Source and _Target are not placed
+                                    // in any DataSet here.
+                                    if (!dataSet.Tables.Contains("Matching_Rows")) 
+                                    dataSet.Tables.Add(matd);
+                                }
+                                catch { }
+                                try
+                                {
+                                    if (!dataSet.Tables.Contains("Source_Data"))
+                                        dataSet.Tables.Add(_Source.Copy());
+                                }
+                                catch { }
+                                try
+                                {
+                                    if (!dataSet.Tables.Contains("Target_Data"))
+                                        dataSet.Tables.Add(_Target.Copy());
+                                }
+                                catch { }
+                                try
+                                {
+                                    // Only tables with rows become files. Each file is named
+                                    // "<cleaned name>_<TestCaseId>_<TableName>.csv" in Temp. For
+                                    // example, test case 42 gives "..._42_Differences.csv" and
+                                    // "..._42_Source_Data.csv". A file of the same name is
+                                    // overwritten.
+                                    foreach (DataTable _dt in dataSet.Tables)
+                                    {
+                                        if ((_dt as DataTable).Rows.Count > 0)
+                                        {
+                                            string destinationPath = String.Empty;
+                                            var finalFilename = DataCompareLib.Instance.RemoveSpecialCharactersInColumnName(runModel.Model.Name) + "_" + runModel.Model.TestCaseId.ToString();
+                                            var name = $"{finalFilename}_{(_dt as DataTable).TableName.ToString()}";
+                                            destinationPath = Path.Combine(currentDirectory, name) + ".csv";
+                                            try
+                                            {
+                                                var sb = new StringBuilder();
+
+                                                // Header names are written as they are, without
+                                                // quotes, so a comma inside a column name shifts the
+                                                // columns.
+                                                var headers = _dt.Columns.Cast<DataColumn>().Select(column => column.ColumnName).ToArray();
+                                                sb.AppendLine(string.Join(",", headers));
+
+                                                foreach (DataRow row in (_dt as DataTable).Rows)
+                                                {
+                                                    // Every field is wrapped in double quotes, with
+                                                    // embedded quotes doubled. For example, the value 5"
+                                                    // becomes "5""". DBNull is written as "".
+                                                    var fields = row.ItemArray.Select(field => '"' + field.ToString().Replace("\"", "\"\"") + '"');
+
+                                                    sb.AppendLine(string.Join(",", fields));
+                                                }
+
+                                                File.WriteAllText(destinationPath, sb.ToString());
+                                            }
+                                            catch 
+                                            {
+                                            }
+                                            // The path is listed even when the write above failed,
+                                            // because that failure is swallowed.
+                                            pdfFile.TestCaseRunDiffpath.Add(destinationPath);
+
+                                        }
+
+                                    }
+                                }
+                                catch(Exception ex)
+                                {
+
+                                    // The rethrow is caught by the outer handler and only logged,
+                                    // so callers get whatever paths were collected so far.
+                                    throw ex;
+                                }
+                              
+                            }
+                        }
+                        catch (Exception exeption)
+                        {
+                            Logger4Net.WriteException(exeption);
+                        }
+                        #endregion
+                    }
+
+                }
+                catch (Exception exx)
+                {
+                    Logger4Net.WriteException(exx);
+                }
+
+                // The result is always returned, never null. After any error it holds only the
+                // paths added before the failure, possibly none.
+                return pdfFile;
+            }
+
+        /// <summary>
+        /// Only values that contain a comma are quoted, and embedded quotes are not doubled. DBNull
+        /// leaves an empty field. Column headers are written without quotes.
+        /// </summary>
+        public void ToCSV(System.Data.DataTable dtDataTable, string strFilePath)
+        {
+            StreamWriter sw = new StreamWriter(strFilePath, false);
+            //headers    
+            for (int i = 0; i < dtDataTable.Columns.Count; i++)
+            {
+                sw.Write(dtDataTable.Columns[i]);
+                if (i < dtDataTable.Columns.Count - 1)
+                {
+                    sw.Write(",");
+                }
+            }
+            sw.Write(sw.NewLine);
+            foreach (DataRow dr in dtDataTable.Rows)
+            {
+                for (int i = 0; i < dtDataTable.Columns.Count; i++)
+                {
+                    if (!Convert.IsDBNull(dr[i]))
+                    {
+                        string value = dr[i].ToString();
+                        if (value.Contains(','))
+                        {
+                            value = String.Format("\"{0}\"", value);
+                            sw.Write(value);
+                        }
+                        else
+                        {
+                            sw.Write(dr[i].ToString());
+                        }
+                    }
+                    if (i < dtDataTable.Columns.Count - 1)
+                    {
+                        sw.Write(",");
+                    }
+                }
+                sw.Write(sw.NewLine);
+            }
+            sw.Close();
+        }
+
+
+
+
+
+       
+        /// <summary>
+        /// Fills the plan's email template. Pass rows and fail rows are each rendered from their
+        /// own sub-template. Every [ColumnName] placeholder in a sub-template is replaced with that
+        /// row's value.
+        /// </summary>
+        public string Parse_Email_DataR(TestPlan testplan, DataTable mailData, DataTable mailDataFail, int tprunid)
+        {
+
+            string maindataContent = String.Empty;
+            string ReportUrl = TreeModelData.Instance.LoginCredentials.Server_Url;
+
+            // For example, a server URL of <server> and plan id 7 give <server>/app/#/tpsummary/7.
+            ReportUrl = ReportUrl + "/app/#/tpsummary/" + testplan.Id;
+            TestPlan tpr = TreeModelData.Instance.TestPlans.Where(r => r.TaskName == testplan.TaskName).FirstOrDefault();
+            // The template is chosen by the name of the plan found through TaskName. It is used
+            // without a null check, so every plan needs a template.
+            emailTemp emlTemplaate = TreeModelData.Instance.emailTemplates.Where(r => r.TestPlanName == tpr.Name).FirstOrDefault();
+            string str = emlTemplaate.MainTemplate;
+            str = str.Replace("[TestPlanName]", testplan.Name);
+            str = str.Replace("[ReportUrlPath]", ReportUrl);
+            // Doubled single quotes are kept as written in every inserted fragment.
+            str = str.Replace("[ReportDiffPath]", "<td style=''width:20%''> Result </td>");
+            // Time is shown day-first with 24-hour clock, for example 05/03/2024 14:07:09.
+            str = str.Replace("[StartTime]", SelectedRunHistory.Time.ToString("dd/MM/yyyy HH:mm:ss"));
+           
+            str = str.Replace("[DISPLAY]", "");
+
+            // The server link column appears only for Server-type models. Otherwise the
+            // placeholder is removed, so the header and row cells stay aligned.
+            if (testplan.BIModel.BI_Type.softwareType == BISoftware.Server)
+            {
+                str = str.Replace("[Server Link]", "<td style=''width:25%'' nowrap=''nowrap''>Server Link</td>");
+
+            }
+            else
+            {
+                str = str.Replace("[Server Link]", "");
+            }
+            string pharseData = string.Empty;
+            string passSubContentstr = emlTemplaate.SubPassTemplate;
+
+            if (testplan.BIModel.BI_Type.softwareType == BISoftware.Server)
+            {
+                // This step inserts [Report_Url], which the column loop below then replaces when
+                // the row data has a Report_Url column. It must therefore run before that loop.
+                passSubContentstr = passSubContentstr.Replace("[Server Link Url]", @"<td nowrap=''nowrap''><a href='[Report_Url]' target='_blank'>Server Link</a></td>");
+
+            }
+            else
+            {
+                passSubContentstr = passSubContentstr.Replace("[Server Link Url]", "");
+            }
+
+            foreach (DataRow rw in mailData.Rows)
+            {
+                string tempdataContent = passSubContentstr;
+
+                foreach (DataColumn subitem in mailData.Columns)
+                {
+                    if (subitem.ColumnName == "DiffFilePath")
+                    {
+                        string items = rw[subitem.ColumnName].ToString();
+                        // Diff paths are separated by commas. A path containing "match" becomes a
+                        // View Matched link and is tested first. A path containing "difference"
+                        // becomes View Differences. Other paths are dropped.
+                        string[] urltexts = items.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+
+
+
+                        string Url1 = "<table width='200'>";
+                        foreach (var item in urltexts)
+                        {
+                            if (item.ToLower().Contains("match"))
+                            {
+                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Matched</a></td></tr>";
+                            }
+                            else if (item.ToLower().Contains("difference"))
+                            {
+                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Differences</a></td></tr>";
+                            }
+                        }
+                        Url1 += "</table>";
+                        tempdataContent = tempdataContent.Replace("[" + subitem.ColumnName + "]", "<td nowrap=''nowrap''>" + Url1 + "</td>");
+                    }
+                    else
+                    {
+                        // Values are inserted without HTML encoding.
+                        tempdataContent = tempdataContent.Replace("[" + subitem.ColumnName + "]", rw[subitem.ColumnName].ToString());
+                    }
+                }
+                pharseData += tempdataContent;
+            }
+
+            string failSubContentstr = String.Empty;
+            string failSubContentstrt = emlTemplaate.SubFailTemplate;
+
+            if (testplan.BIModel.BI_Type.softwareType == BISoftware.Server)
+            {
+                failSubContentstrt = failSubContentstrt.Replace("[Server Link Url]", @"<td nowrap=''nowrap''><a href='[Report_Url]' target='_blank'>Server Link</a></td>");
+
+            }
+            else
+            {
+                failSubContentstrt = failSubContentstrt.Replace("[Server Link Url]", "");
+            }
+
+            foreach (DataRow rw in mailDataFail.Rows)
+            {
+                string failtempdataContent = failSubContentstrt;
+
+
+                foreach (DataColumn subitem in mailDataFail.Columns)
+                {
+                    if (subitem.ColumnName == "DiffFilePath")
+                    {
+                        string items = rw[subitem.ColumnName].ToString();
+                        string[] urltexts = items.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+
+
+
+                        string Url1 = "<table width='200'>";
+                        foreach (var item in urltexts)
+                        {
+                            if (item.ToLower().Contains("match"))
+                            {
+                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Matched</a></td></tr>";
+                            }
+                            else if (item.ToLower().Contains("difference"))
+                            {
+                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Differences</a></td></tr>";
+                            }
+                        }
+                        Url1 += "</table>";
+                        failtempdataContent = failtempdataContent.Replace("[" + subitem.ColumnName + "]", "<td nowrap=''nowrap''>" + Url1 + "</td>");
+
+                    }
+
+                    else
+                    {
+                        failtempdataContent = failtempdataContent.Replace("[" + subitem.ColumnName + "]", rw[subitem.ColumnName].ToString());
+                    }
+                }
+                failSubContentstr += failtempdataContent;
+            }
+
+            // Pass and fail content go in last, after the main placeholders, so their text is not
+            // searched for main-template placeholders.
+            str = str.Replace("[TestCasePassContent]", pharseData);
+            str = str.Replace("[TestCaseFailContent]", failSubContentstr);
+
+
+
+
+            StringWriter sw = new StringWriter();
+            XmlTextWriter w = new XmlTextWriter(sw);
+            w.Formatting = Formatting.Indented;
+            w.WriteString(str);
+            w.Flush();
+            // The string returned is the filled template itself.
+            string x = str.ToString();
+            return x;
+
+        }
+        #endregion
+        #endregion
+
+    }
+}

@@ -1,0 +1,14 @@
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// Implicit values start at zero, so Default is the default value.
+    /// </summary>
+    public enum BICustomSSOCredentials
+    {
+        Default,
+        Custom,
+        Login,
+        Email
+
+    }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// Values are explicit, 0 and 1, and the descriptions give the display text.
+    /// </summary>
+    public enum BIModelVersion
+    {
+        [Description("10 G")]
+        Ten_G = 0,
+        [Description("11 G")]
+        Eleven_G = 1,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// Implicit values, so Metrics is 0 and the default run type.
+    /// </summary>
+    public enum BITableauRunType
+    {
+        Metrics,
+        InitialRequest,
+        TabChange
+
+    }
+}

@@ -1,0 +1,19 @@
+using Selvivik.Common;
+using System.ComponentModel;
+
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// DATARULE has no Description, unlike the two members before it.
+    /// </summary>
+    public enum DataValidationTypes
+    {
+        [Description("VALUES")]
+        VALUES,
+        [Description("CHECKSUM")]
+        CHECKSUM,
+        DATARULE
+
+
+    }
+}

@@ -1,0 +1,5 @@
+namespace Selvivik.Entities;
+
+class FlatFileModels
+{
+}

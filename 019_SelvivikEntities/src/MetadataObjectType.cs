@@ -1,0 +1,14 @@
+using Selvivik.Common.CommonTypes;
+using Selvivik.Common.Data;
+
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// Values are explicit, with Sample at 0 as the default.
+    /// </summary>
+    public enum MetadataObjectType
+    {
+        Sample = 0,
+        Result = 1,
+    }
+}

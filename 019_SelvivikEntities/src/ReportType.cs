@@ -1,0 +1,12 @@
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// NewReport is 0 and the default report type.
+    /// </summary>
+    public enum ReportType
+    {
+        NewReport,
+        NewReportWithQuery,
+        SavedReport
+    }
+}

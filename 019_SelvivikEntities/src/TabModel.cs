@@ -1,0 +1,150 @@
+using System;
+using System.Windows;
+using Telerik.Windows.Controls;
+using System.Timers;
+namespace Selvivik.Entities
+{
+    public class TabModel : SelvivikViewModelBase, IDisposable
+    {
+        private string _header;
+
+        public string Header
+        {
+            get
+            {
+                // The getter trims the stored field itself, so after the first read of a long
+                // title the full text is lost. For example, a 40-character title becomes its first
+                // 30 characters plus "...", 33 in total.
+                if (_header != null && _header.Length > 30)
+                {
+                    _header = _header.Substring(0, 30) + ("...");
+                }
+                // A null title is stored back as an empty string, so bindings never see null.
+                if (string.IsNullOrEmpty(_header))
+                {
+                    _header = string.Empty;
+                }
+
+                return _header;
+            }
+            set
+            {
+                _header = value;
+                OnPropertyChanged(() => Header);
+            }
+        }
+
+        private bool _isSelected;
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set
+            {
+                _isSelected = value;
+                OnPropertyChanged(() => IsSelected);
+            }
+        }
+
+        public Action<TabModel> RemoveAction;
+        private DelegateCommand _removeItemCommand;
+        public DelegateCommand RemoveItemCommand
+        {
+            get
+            {
+                if (_removeItemCommand == null)
+                {
+                    _removeItemCommand = new DelegateCommand(RemoveItemAction);
+                }
+                return _removeItemCommand;
+            }
+        }
+
+        private void RemoveItemAction(object obj)
+        {
+            if (RemoveAction != null)
+            {
+                RemoveAction(this);
+            }
+        }
+
+        private TestPlan _testPlan = new TestPlan();
+        public TestPlan TestPlan
+        {
+            get
+            {
+                return _testPlan;
+            }
+            set
+            {
+                _testPlan = value;
+                OnPropertyChanged(() => TestPlan);
+            }
+        }
+
+        public object ViewModel;
+
+        public TabModel(object viewModel)
+        {
+        }
+
+        public TabModel()
+        {
+        }
+
+        private Visibility _TabVisibility;
+
+        public Visibility TabVisibility
+        {
+            get { return _TabVisibility; }
+            set
+            {
+                _TabVisibility = value;
+                OnPropertyChanged(() => TabVisibility);
+            }
+        }
+
+        private string _CurrentStep;
+        public string CurrentStep
+        {
+            get
+            {
+                return _CurrentStep;
+            }
+            set
+            {
+                _CurrentStep = value;
+                OnPropertyChanged(() => CurrentStep);
+            }
+        }
+
+        ~TabModel()
+        {
+            // The finalizer runs the same cleanup, so TestPlan is disposed whether or not Dispose
+            // was called.
+            Dispose(true);
+        }
+
+        private bool IsDisposed = false;
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected void Dispose(bool Diposing)
+        {
+            // The flag keeps a second call from touching TestPlan after it has been set to null.
+            if (!IsDisposed)
+            {
+                TestPlan.Dispose();
+                TestPlan.Content = null;
+                TestPlan = null;
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+            IsDisposed = true;
+            // Once cleanup has run, the finalizer is no longer needed and is switched off.
+            GC.SuppressFinalize(this);
+            base.Dispose(Diposing);
+        }
+    }
+}

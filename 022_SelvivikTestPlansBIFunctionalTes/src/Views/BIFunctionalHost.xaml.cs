@@ -1,0 +1,64 @@
+using Selvivik.Common.Events;
+using Selvivik.Entities;
+using Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Selvivik.TestPlans.BIFunctionalTestPlan.Views
+{
+    /// <summary>
+    /// Interaction logic for BIFunctionalHost.xaml
+    /// </summary>
+    public partial class BIFunctionalHost : UserControl, IView
+    {
+        #region Constructors
+        public BIFunctionalHost()
+        {
+            InitializeComponent();
+        }
+        #endregion
+
+
+
+        #region IView
+
+
+        /// <summary>
+        /// Returns null when DataContext is not an IViewModel, so callers must check for null
+        /// before using it.
+        /// </summary>
+        public IViewModel DataSource
+        {
+            get
+            {
+                if (DataContext != null && DataContext is IViewModel)
+                { return (IViewModel)DataContext; }
+                else { return null; }
+            }
+            set
+            {
+                DataContext = value;
+            }
+        }
+
+
+        public void InitializeViewSource()
+        {
+            var viewModel = new BIFunctionalHostViewModel();
+            // Replaces any DataContext set earlier, including one inherited from a parent element.
+            DataSource = viewModel;
+        }
+
+        public void SetCurrentStep(ProgressBarItem currentStep)
+        {
+            // Runs only when DataSource is not null; the cast below yields null if the view model
+            // is not a BIFunctionalHostViewModel.
+            if (DataSource != null && DataSource != null)
+            {
+                var viewModel = DataSource as BIFunctionalHostViewModel;
+                viewModel.CurrentStep = currentStep;
+            }
+        }
+        #endregion
+        }
+}

@@ -1,0 +1,48 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using Selvivik.CommonControls.ExtensionMethods;
+using Selvivik.CommonControls.Helper;
+using Telerik.Windows.Controls;
+using Selvivik.Entities;
+using Selvivik.CommonControls.Model.ManageEnvironments.UniverseOptions.ParameterModel;
+
+namespace Selvivik.CommonControls.Model.Catalog
+{
+    /// <summary>
+    /// Treats tree items as matching when they have the same Uid and header text.
+    /// </summary>
+    public class TreeComparer : IEqualityComparer<RadTreeViewItem>
+    {
+        public int GetHashCode(RadTreeViewItem co)
+        {
+            if (co == null)
+            {
+                return 0;
+            }
+            else 
+            {
+               // Assumes every item's Tag is a ViewerNode with a non-null XPath. The hash uses
+               // XPath while Equals uses Uid and header, so equal items must also share an XPath.
+               string compareStr = ((Selvivik.Common.Helper.ViewerNode)(((RadTreeViewItem)co).Tag)).XPath;
+               return compareStr.GetHashCode();
+            }
+        }
+
+        public bool Equals(RadTreeViewItem x1, RadTreeViewItem x2)
+        {
+            if (Object.ReferenceEquals(x1, x2))
+            {
+                return true;
+            }
+            if (Object.ReferenceEquals(x1, null) || Object.ReferenceEquals(x2, null))
+            {
+                return false;
+            }
+            // Header is compared by its ToString text, so a null header throws.
+            return x1.Uid == x2.Uid && ((RadTreeViewItem)x1).Header.ToString() == ((RadTreeViewItem)x2).Header.ToString();
+        }
+    }
+
+}

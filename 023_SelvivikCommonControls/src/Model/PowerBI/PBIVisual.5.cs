@@ -1,0 +1,332 @@
+#region Namespace Imports
+
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+
+using Selvivik.ArchitectedInterfaces;
+using Selvivik.Common;
+using Selvivik.Common.Configuration;
+using Selvivik.Common.Data;
+using Selvivik.Common.DataProvider;
+using Selvivik.Common.Logging;
+using Selvivik.Controls.EdgeBrowser.Handlers;
+using Selvivik.Controls.EdgeBrowser.Views;
+using static Selvivik.Controls.EdgeBrowser.Models.EdgeModels;
+using Selvivik.Data;
+using Selvivik.Data.Common;
+using Selvivik.Entities;
+using Korzh.EasyQuery.ModelEditor;
+using System.Data.SQLite;
+
+using Selvivik.Common.Data;
+using Selvivik.Common.DataProvider;
+using Selvivik.Common.Logging;
+using Selvivik.Data;
+
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.Lib.Helpers;
+
+using System.Windows.Controls;
+using Korzh.EasyQuery.ModelEditor;
+using System.Windows;
+using Selvivik.Controls.EdgeBrowser.Views;
+
+#endregion //Namespace Imports
+
+namespace Selvivik.CommonControls.Model.PowerBI
+{
+    public partial class PBIVisual : PBITestCaseBase
+    {
+
+        #region Methods
+        async Task<ModelEditorForm> GetDataModelFromModelEditor(DataTable Source_Data, string table_name)
+        {
+            try
+            {
+                ModelEditorForm f = new ModelEditorForm();
+                StandardDataAdapter standardDataAdapter = new StandardDataAdapter();
+
+                var dummyTable = ModelHelpers.GetDummyTable(standardDataAdapter, Source_Data, table_name);
+                try
+                {
+                    f.SetSchemaTimeout(10);
+                    // The schema is built from a table derived from the page data; the ten-second
+                    // timeout above applies to this step.
+                    await f.SetSchemaAllString(dummyTable);
+                    var nsch = ModelHelpers.GetSchemaNameFromDataAdapter(standardDataAdapter);
+                    f.Default_Schema_Name = nsch;
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+
+                    if (WorkspaceMessageBox.Instance.LoadUI())
+                    {
+                        WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Error Opening Query Builder." + "Please open it from Source steps", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
+                    // If the schema step fails, the user may be told, and the caller gets null
+                    // rather than a half-built form.
+                    f = null;
+                }
+                return f;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return null;
+            }
+        }
+
+        bool CreateTable(string srctable_ddl, WorkschemaModel repository)
+        {
+            bool table_created = false;
+            {
+                try
+                {
+
+                    // Only server database types are handled here; for any other type nothing runs
+                    // and false is returned.
+                    if (repository.DBType == SupportedDBType.SqlServer || repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.Sybase)
+                    {
+                        // The repository is registered first so that it can be looked up by its
+                        // display name on the next line.
+                        DBManager.AddDatabase(repository);
+                        Database target_database = DBManager.Databases[repository.Display_name];
+                        int result = DB.ExecuteNonQuery(target_database, srctable_ddl);
+
+                        // Creation counts as successful only when the command reports exactly one
+                        // affected row; any other count leaves the result false.
+                        if (result == 1)
+                        {
+                            table_created = true;
+                        }
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                    Logger4Net.Write(LogLevel.ERROR, "Unable to create table" + srctable_ddl);
+                    table_created = false;
+                }
+            }
+            return table_created;
+        }
+        async Task Create_Data_Model(WorkschemaModel workschema, DataTable dr_data, string table_name)
+        {
+            foreach (var item in workschema.Tables)
+            {
+                if (item.TableName != table_name)
+                {
+                    workschema.Tables.Remove(item);
+                    // The loop must stop right after Remove, because changing a collection while a
+                    // foreach walks it throws on the next step. So one call removes at most one
+                    // table whose name differs from table_name.
+                    break;
+                }
+            }
+            WorkschemaModel convertClass = workschema;
+            DataTable Source_Data = null;
+            Source_Data = dr_data;
+            if (Source_Data != null)
+            {
+                var modeleditorform = await GetDataModelFromModelEditor(Source_Data, table_name);
+                string modelContent = modeleditorform.Get_Model_Data_String();
+                // The database type decides which identifier is passed on: Oracle gets a service
+                // name and an empty database name, SQL Server gets a database name and an empty
+                // SID, and any other type gets both empty with the SQL Server type label.
+                string servicetype = "SeleniumEasyDB", servicehostaddress = "203.0.113.10", servicehostport = "9108", servicedbtype = workschema.DBType == SupportedDBType.Oracle ? "Oracle" : "SQLServer", servicedbhostaddress = workschema.Host_Name, servicedbport = workschema.Port_Number, servicesid = workschema.DBType == SupportedDBType.Oracle ? workschema.ServiceName : "", servicedatabasename = workschema.DBType == SupportedDBType.SqlServer ? workschema.Database_Name : "", servicedbusername = workschema.User_Name, servicedbpassword = workschema.Password;
+                // The settings below are written into the same object that was passed in, so the
+                // caller's workschema carries the model content and connection details afterwards.
+                convertClass.SelectModelEditorData = true;
+                convertClass.DataModelContent = modelContent;
+                convertClass.DataModelOptions = "";
+                convertClass.DataModelType = servicetype;
+                convertClass.DataModelHost = servicehostaddress;
+                convertClass.DataModelPort = servicehostport;
+                convertClass.DataModelDBType = servicedbtype;
+                convertClass.DataModelDBHost = servicedbhostaddress;
+                convertClass.DataModelDBPort = servicedbport;
+                convertClass.DataModeDBSid = servicesid;
+                convertClass.DataModelDatabase = servicedatabasename;
+                convertClass.DataModelDBUsername = servicedbusername;
+                convertClass.DataModelDBPassword = servicedbpassword;
+                convertClass.DataModelDatabase = servicedatabasename;
+            }
+        }
+        static void DropTable(string srctable_ddl, Repository repository, string tc_id, int tp_id)
+        {
+
+            try
+            {
+                if (repository.DBType == SupportedDBType.SqlServer || repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.Sybase)
+                {
+                    DBManager.AddDatabase(repository);
+                    Database target_database = DBManager.Databases[repository.Display_name];
+                    int result = DB.ExecuteNonQuery(target_database, srctable_ddl);
+
+                    if (result == 1)
+                    {
+                    }
+                }
+                else
+                {
+                    // For types other than the server databases, the statement runs against a
+                    // local SQLite file named from the test plan id and test case id, for example
+                    // tp_id 7 and tc_id "12" give SelvivikSQLLite7_12.db in the Database folder.
+                    var test_result_dir = System.IO.Path.Combine(ConfigurationHelper.AppDirectory, "Database");
+                    var fileName = System.IO.Path.Combine(test_result_dir, "SelvivikSQLLite" + tp_id + "_" + tc_id + ".db").ToString();
+                    // New=False opens an existing file rather than asking for a new one.
+                    var conString = "Data Source=" + fileName.ToString() + ";Version=3;New=False;Compress=True;";
+
+                    using (var con = new SQLiteConnection(conString))
+                    {
+                        using (SQLiteCommand cmd = con.CreateCommand())
+                        {
+                            con.Open();
+                            cmd.CommandText = srctable_ddl;
+                            cmd.ExecuteNonQuery();
+                            try
+                            {
+                                con.Close();
+                            }
+                            catch (Exception e)
+                            {
+
+
+                            }
+
+                        }
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any failure while dropping is logged at INFO level and not passed on, so callers
+                // always continue.
+                Logger4Net.Write(LogLevel.INFO, "Error while dropping table");
+            }
+
+        }
+        #endregion //Methods
+
+        #region Async Methods
+        public override async Task GetTablesandColumns()
+        {
+            try
+            {
+                string type = "PowerBI";
+                // The provider lookups run on a worker thread so the UI thread stays free.
+                var executioninstance = await Task.Run(() => DataProviderFactory.Instance.GetDataprovider(type));
+                string testsetname = "";
+                // The test set name stays empty when there is no test case or no test set.
+                if (TestCase != null)
+                {
+                    if (TestCase.Test_Set != null)
+                    {
+                        testsetname = TestCase.Test_Set.Name;
+                    }
+                }
+                var testplancreator = await Task.Run(() => DataProviderFactory.Instance.GetTestplanCreator(type));
+                WorkschemaModel bimodel = BIModel;
+                string workschemaName = "";
+                if (bimodel != null)
+                {
+                    workschemaName = bimodel.Display_name;
+                    // Spaces and hyphens become underscores so the name can be part of a table
+                    // name, for example "Sales Report-EU" gives "Sales_Report_EU".
+                    workschemaName = workschemaName.Replace(" ", "_");
+                    workschemaName = workschemaName.Replace("-", "_");
+                    
+                }
+
+                // The page data is read through the BI model; when the result is not a DataTable
+                // the value is null and the "Table not loaded" path runs.
+                DataTable dr_data = GetPagesData(bimodel) as DataTable;
+
+
+                if (dr_data != null)
+                {
+                    // When the page data carries row errors, only the error rows are kept and no
+                    // data model is built.
+                    if (dr_data.HasErrors)
+                    {
+                        dr_data = dr_data.GetErrors().CopyToDataTable();
+                    }
+                    else
+                    {
+                        // The table name joins the cleaned workschema name and the test case id,
+                        // for example "Sales_Report_EU_42".
+                        string table_name = workschemaName+"_" + TestCaseId;
+                        try
+                        {
+                            bool IserrorOccured = false;
+                            // Rows whose Datatype column holds this code are treated as
+                            // unsupported; Any() stops at the first match, so the rewrite loop
+                            // below runs only when at least one such row exists.
+                            var result = dr_data.AsEnumerable().Where(col => col.Field<string>("Datatype").ToString().Equals("16777232")).Any();
+                            if (result.Equals(true))
+                            {
+                                // The Select filter compares the column against the same code as
+                                // the check above; each matching row is marked with a different
+                                // value and the error flag is set.
+                                foreach (DataRow row in dr_data.Select("Datatype = 16777232"))
+                                {
+                                    row["Datatype"] = "1234";
+                                    IserrorOccured = true;
+                                }
+                            }
+                            // When any row was unsupported, no data model is built, and the user
+                            // sees a message instead.
+                            if (IserrorOccured == true)
+                            {
+                                Message = "Invalid Query";
+                                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
+                                MessageBoxResult result1 = WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Data Not Supported, \nPlease Check Data Details...", "Missing / Wrong Arguments", MessageBoxButton.OK, MessageBoxImage.Error);
+                            }
+                            else
+                            {
+                                Create_Data_Model(BIModel, dr_data, table_name);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, ex.ToString());
+                            Message = "Failed";
+                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
+                            // Every exception in this block is reported to the user as an existing
+                            // table.
+                            MessageBoxResult result1 = WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Table Already Exists!! \nPlease Choose Another Table To Proceed..", "Table already Exists", MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
+                    }
+                }
+                else
+                {
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.WARN, "SetBenchmarkData():Failed to load Visual data for the Schema:" + Repository?.Display_name + ", Database:" + Repository?.Database_Name + ",TestPlan Id:" + TestPlan?.Id + ",Report Name:" + Parent?.Name + ",TestCaseId:" + TestCaseId + ",Visual Name:" + this.VisualId);
+                    Message = "Table not loaded";
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, ex.ToString());
+                // After an unexpected failure, a full collection is forced and the result is set
+                // to "Failed".
+                GC.Collect();
+                Message = "Failed";
+
+            }
+        }
+        #endregion //Async Methods
+
+        #region  Async Events
+        #endregion  //Async Events
+    }
+}

@@ -1,0 +1,3 @@
+namespace Selvivik.CommonControls.Resources.CustomStyles.AppointmentStyle
+{
+}

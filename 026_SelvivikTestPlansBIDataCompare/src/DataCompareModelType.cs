@@ -1,0 +1,13 @@
+namespace Selvivik.TestPlans.BIDataCompare
+{
+    /// <summary>
+    /// Values are set explicitly, so renumbering changes the integer stored or compared for each
+    /// kind.
+    /// </summary>
+    public enum DataCompareModelType
+    {
+        SourceReport = 0,
+        TargetReport = 1,
+        TargetQuery = 2
+    }
+}

@@ -1,0 +1,1267 @@
+using Selvivik.Common;
+using Selvivik.Common.Behaviors;
+using Selvivik.Common.Command;
+using Selvivik.Common.Data;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model.DataCompare;
+using Selvivik.Controls.EdgeBrowser.Views;
+using Selvivik.Data;
+using Selvivik.Entities;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web;
+using System.Windows.Controls;
+using Telerik.Windows.Documents.Fixed;
+using Telerik.Windows.Documents.Fixed.FormatProviders;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
+    {
+        /// <summary>
+        /// Runs the refresh on a worker thread, and only when both the model and a browser control
+        /// exist.
+        /// </summary>
+        private async void LoadETLConnectionData()
+        {
+            await Task.Factory.StartNew(() =>
+            {
+                if (DataCompare_Model != null && BrowserControl != null)
+                {
+                    RefreshConnections();
+                    CloseBrowserDrivers();
+                }
+            });
+        }
+
+        public void DisposeViewModel()
+        {
+            Dispose();
+        }
+
+        /// <summary>
+        /// Loads the source side. ETL sources go through BenchmarkQuery on the dispatcher, and
+        /// every other source is fetched on a worker thread. Both remaining branches call the same
+        /// method, so the SAP Java SDK check does not change what runs. For a non-ETL type, model
+        /// must be non-null or reading BI_Type throws.
+        /// </summary>
+        private async void ExecuteSourceReportAction(object obj)
+        {
+            BIModel model = null;
+            if (DataCompare_Model.Source_ModelType != BIModelType.ETL)
+            {
+                model = DataCompare_Model.BICONN_ID_ONE;
+            }
+
+            ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Running Query ...");
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
+            }));
+            if (DataCompare_Model.Source_ModelType == BIModelType.ETL)
+            {
+                await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
+            }
+            else if (model.BI_Type.softwareType == BISoftware.SAP && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            {
+                await Task.Factory.StartNew(() => AddDataToControlReportOne(DataCompare_Model.BICONN_ID_ONE));
+            }
+            else
+            {
+                await Task.Factory.StartNew(() => AddDataToControlReportOne(DataCompare_Model.BICONN_ID_ONE));
+            }
+        }
+
+        /// <summary>
+        /// Target counterpart of ExecuteSourceReportAction, with the same branch structure and the
+        /// same requirement that BICONN_ID_TWO is set for non-ETL targets.
+        /// </summary>
+        private async void ExecuteTargetReportAction(object obj)
+        {
+            BIModel model = null;
+            if (DataCompare_Model.Target_ModelType != BIModelType.ETL)
+            {
+                model = DataCompare_Model.BICONN_ID_TWO;
+            }
+
+            ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Running Query ...");
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
+            }));
+            if (DataCompare_Model.Target_ModelType == BIModelType.ETL)
+            {
+                await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
+            }
+            else if (model.BI_Type.softwareType == BISoftware.SAP && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            {
+                await Task.Factory.StartNew(() => AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO));
+            }
+            else
+            {
+                await Task.Factory.StartNew(() => AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO));
+            }
+        }
+
+        /// <summary>
+        /// Runs the target database query only for BI-to-ETL compares with a target connection set.
+        /// Otherwise it just logs, and the busy indicator is never turned on.
+        /// </summary>
+        private async void ExecuteTargetQueryAction(object obj)
+        {
+            if (DataCompare_Model.Compare_Type == DataCompareTypes.BIToETL && DataCompare_Model.DBCONN_ID_TWO != null)
+            {
+                ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+                {
+                    Is_BusyModel.SetBusyIndicator(true, "Running Query ...");
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
+                }));
+
+                await Task.Factory.StartNew(() => AddDataToControlDBQueryOne(DataCompare_Model.DBCONN_ID_TWO));
+            }
+            else
+            {
+                Logger4Net.Write(LogLevel.DEBUG, "Target query is Not configured.");
+            }
+
+        }
+
+        /// <summary>
+        /// Opens and closes one connection per distinct database user of this compare to prove it
+        /// is reachable. It stops at the first failure, so later connections are not tried. With no
+        /// connections it returns true. The busy indicator is switched on here and is not switched
+        /// off by this method.
+        /// </summary>
+        private bool CheckDBConnection()
+        {
+            ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Checking Target Connection ...");
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
+            }));
+            List<DataCompareModel> all_dbcompare_models = new List<DataCompareModel>() { DataCompare_Model };
+
+            List<DBModel> distinctdbconns = DataCompareLib.Instance.GetDistinctDBUsers(all_dbcompare_models);
+            bool is_connected = true;
+            foreach (DBModel model in distinctdbconns)
+            {
+                // Registers the connection first so the lookup by Display_name on the next line
+                // finds it.
+                DBManager.AddDatabase(model, true);
+                Database db = DBManager.Databases[model.Display_name];
+                var dbFactory = DB.GetFactory(db.ConnectionStringBuilder);
+                var conn = dbFactory.CreateConnection();
+                conn.ConnectionString = db.ConnectionStringBuilder.ConnectionString;
+                try
+                {
+                    conn.Open();
+                    is_connected = true;
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                    is_connected = false;
+                    Logger4Net.Write(LogLevel.ERROR, string.Format("Target Connection ' {0} ' Failed to connect.{1}{2}", model.Name, Environment.NewLine, ex.Message));
+                }
+                finally
+                {
+                    // Closes the connection in the finally block, so a failed or successful test
+                    // never leaves it open.
+                    DB.Close(conn);
+                }
+                if (!is_connected)
+                {
+                    break;
+                }
+            }
+
+
+            return is_connected;
+        }
+
+        /// <summary>
+        /// Fills the target fields from the selected ETL test case and component, but only for
+        /// ReportToEtl plans. Other compare types return true untouched. Returns false when the
+        /// selection is missing or an exception occurs.
+        /// </summary>
+        private bool SetTargetDetailsForReportToEtl()
+        {
+            bool is_success = true;
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToEtl)
+            {
+                try
+                {
+                    if (SelectedTestCase != null && SelectedComponent != null)
+                    {
+                        Logger4Net.Write(LogLevel.DEBUG, "Setting ReportToEtl Ids...");
+
+                        DataCompare_Model.Target_Workbook_id = (SelectedTestCase).Id.ToString();
+
+                        DataCompare_Model.Target_View_id = (SelectedComponent).Id.ToString();
+
+                        DataCompare_Model.Target_Name = SelectedComponent.Name;
+                        // Overwrites the name set just above with the component's table name,
+                        // which the generated query uses. A non-ETL component gives null here and
+                        // a null reference on the next use.
+                        DataCompare_Model.Target_Name = (SelectedComponent as ETLTestCaseComponentModel).ComponentTableName;
+                        // For example, table STG_SALES gives "Select * from STG_SALES;". The name
+                        // is inserted unquoted.
+                        DataCompare_Model.Target_Query = String.Format("Select * from {0};", DataCompare_Model.Target_Name);
+
+                        DataCompare_Model.Target_Path = string.Format("/{0}/{1}/{2}/{3}/", SelectedTestSuite.Name, SelectedTestFolder.Name, SelectedTestCase.Name, SelectedComponent.Name);
+                        // Stays null when no workschema connection matches, and the log line below
+                        // then prints 0 for its id.
+                        DataCompare_Model.DBCONN_ID_TWO = EtlWorkschemaCollection.Where(c => c.Id == (SelectedTestCase as ETLTestCaseModel).WorkschemaConnectionId).FirstOrDefault();
+
+                        Logger4Net.Write(LogLevel.DEBUG, string.Format("{0},{1},{2},{3}", DataCompare_Model.Target_Workbook_id, DataCompare_Model.Target_View_id, DataCompare_Model.Target_Path, DataCompare_Model.DBCONN_ID_TWO != null ? DataCompare_Model.DBCONN_ID_TWO.Id : 0));
+                    }
+                    else
+                    {
+                        Logger4Net.Write(LogLevel.DEBUG, "Target TestCase/Component is null or not selected.");
+                        is_success = false;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.Write(LogLevel.ERROR, "Error Occurred while assigning target ETL Details.");
+                    Logger4Net.WriteException(ex);
+                    is_success = false;
+                }
+
+            }
+            return is_success;
+        }
+
+        /// <summary>
+        /// Runs on a worker thread. It loads report one for non-ETL sources and otherwise report
+        /// two, so an ETL source still shows the target report.
+        /// </summary>
+        private async Task BenchmarkQuery()
+        {
+            await Task.Factory.StartNew(() =>
+            {
+                if (DataCompare_Model != null)
+                {
+                    if (DataCompare_Model.Source_ModelType != BIModelType.ETL)
+                    {
+                        AddDataToControlReportOne(DataCompare_Model.BICONN_ID_ONE);
+                    }
+                    else
+                    {
+                        AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Fetches the source report and fills the source side of the model. When functionType is
+        /// set, it picks the output format only and stores an empty data array. Otherwise
+        /// reportData is either raw report text, converted to PDF, or Base64 text containing
+        /// "&lt;?xml". The busy indicator is cleared on the UI dispatcher at the end of each path.
+        /// </summary>
+        public async void AddDataToControlReportOne(BIModel model)
+        {
+            if (model != null)
+            {
+                StringBuilder sb = new StringBuilder();
+                // The last argument is 0 for ETL models and 1 otherwise.
+                DataSourceDetails getDataRes = DataSourceDetails.GetData(string.Empty, (model as BIModel).Id, (model as BIModel).IsETL ? 0 : 1);
+                if (getDataRes != null)
+                {
+                    DataCompare_Model.IsDirty = true;
+                    string reportData = getDataRes.reportData;
+                    string actionType = getDataRes.functionType;
+                    if (!String.IsNullOrEmpty(actionType))
+                    {
+                        if (actionType == "DONOTHING")
+                        {
+                            DataCompare_Model.Source_FileExtension = "txt";
+                            DataCompare_Model.Source_Data = new byte[0];
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                        }
+                        else if ((actionType == "TOEXCEL") || (actionType == "TOCSV"))
+                        {
+                            DataCompare_Model.Source_FileExtension = actionType == "TOEXCEL" ? "xlsx" : "csv";
+                            DataCompare_Model.Source_Data = new byte[0];
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                        }
+                        else if (actionType == "GETDATABASE")
+                        {
+                            if (DataCompare_Model != null)
+                            {
+                                this.OnPropertyChanged(() => this.DataCompare_Model);
+                                sb.AppendLine("Successfully set Parameters ");
+                            }
+                            else
+                            {
+                                sb.AppendLine("Source Model Is Not Set");
+                            }
+                        }
+                        else if (actionType == "ShowPDF".ToUpper())
+                        {
+                            BrowserControl = new EdgeBrowserControl();
+                            DataCompare_Model.IsDirty = true;
+                            DataCompare_Model.Source_FileExtension = "csv";
+                            DataCompare_Model.Source_Data = new byte[0];
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                        }
+                        else if (actionType == "SHOWREPORT")
+                        {
+                            if (DataCompare_Model != null && BrowserControl != null)
+                            {
+                                RefreshConnections();
+                                CloseBrowserDrivers();
+                            }
+                        }
+                        else
+                        {
+                            DataCompare_Model.IsDirty = true;
+                            DataCompare_Model.Source_Data = new byte[0];
+                            string defaultExtention = DataCompare_Model.DefaultFormat;
+                            // DefaultFormat "2" or "XLS" in any case maps to xlsx, and anything
+                            // else maps to pdf.
+                            DataCompare_Model.Source_FileExtension = defaultExtention == "2" || DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xlsx" : "pdf";
+
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                        }
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (Test_Plan != null)
+                            {
+                                Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+                            }
+                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                        }));
+                    }
+                    else if (reportData != null)
+                    {
+                        // Text without an XML declaration is treated as printable report content
+                        // and rendered through the PDF writer.
+                        if (!reportData.Contains("<?xml"))
+                        {
+                            DataCompare_Model.IsDirty = true;
+                            DataCompare_Model.DefaultFormat = "PDF";
+                            DataCompare_Model.Source_FileExtension = "pdf";
+                            DataCompare_Model.Source_Data = new byte[0];
+                            FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                            using (MemoryStream pdfdocumentstreamdata = new MemoryStream())
+                            {
+                                ServiceBase.Instance.WritePdfStream(new MemoryStream(StringHelper.ToByteArray(reportData)), pdfdocumentstreamdata);
+                                DataCompare_Model.Source_Data = NUtility.ReadToEnd(pdfdocumentstreamdata);
+                                // The PDF is read all at once so the viewer gets the complete
+                                // document from the byte array.
+                                DataCompare_Model.Source_Temp_PDFDocument = new PdfDocumentSource(Utility.ByteArrayToStream(DataCompare_Model.Source_Data), settings);
+                            }
+                            DataCompare_Model.Source_PDFDocument = DataCompare_Model.Source_Temp_PDFDocument;
+                            DataCompare_Model.Is_Source_MultiPage = DataCompare_Model.Source_PDFDocument.SupportsPageCount;
+                            this.OnPropertyChanged(() => DataCompare_Model.Source_PDFDocument);
+                            this.OnPropertyChanged(() => DataCompare_Model.Source_Data);
+                            this.OnPropertyChanged(() => DataCompare_Model.Source_FileExtension);
+
+                            sb.AppendLine("Successfully get data from: " + model.Name);
+                        }
+                        else if (reportData.Contains("<?xml"))
+                        {
+                            DataCompare_Model.IsDirty = true;
+
+                            // Changes the extension only when DefaultFormat is PDF, so the inner
+                            // XLS test is always false and the result is "xml". For other formats
+                            // the extension keeps its previous value.
+                            if (DataCompare_Model.DefaultFormat.ToUpper().Equals("PDF"))
+                                DataCompare_Model.Source_FileExtension = DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xls" : "xml";
+
+                            // Base64 is decoded as UTF-8 text and turned back into bytes before
+                            // choosing the viewer.
+                            DataCompare_Model.Source_Data = StringHelper.ToByteArray(StringHelper.UTF8ByteArrayToString(Convert.FromBase64String(reportData)));
+
+                            if (DataCompare_Model.Source_FileExtension == "xls")
+                            {
+                                DataCompare_Model.Source_Excel_Data = DataCompare_Model.Source_Data;
+                                DataCompare_Model.Source_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Source_Excel_Data);
+                                DataCompare_Model.Source_XLS_Document = DataCompare_Model.Source_Temp_XLS_Document;
+                                this.OnPropertyChanged(() => DataCompare_Model.Source_XLS_Document);
+                            }
+                            else
+                            {
+                                DataCompare_Model.Is_Source_MultiPage = true;
+                                FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                                using (MemoryStream pdfdocumentstreamdata = new MemoryStream())
+                                {
+                                    ServiceBase.Instance.WritePdfStream(Utility.ByteArrayToStream(DataCompare_Model.Source_Data), pdfdocumentstreamdata);
+                                    DataCompare_Model.Source_Temp_PDFDocument = new PdfDocumentSource(Utility.ByteArrayToStream(NUtility.ReadToEnd(pdfdocumentstreamdata)), settings);
+                                }
+                                DataCompare_Model.Source_PDFDocument = DataCompare_Model.Source_Temp_PDFDocument;
+                                this.OnPropertyChanged(() => DataCompare_Model.Source_PDFDocument);
+                                this.OnPropertyChanged(() => DataCompare_Model.Source_Data);
+                            }
+                            DataCompare_Model.OutputResultType = DataCompare_Model.QueryFileType;
+
+                            this.OnPropertyChanged(() => DataCompare_Model.Source_FileExtension);
+                            sb.AppendLine("Successfully get data from: " + model.Name);
+                        }
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                        }));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Target counterpart of AddDataToControlReportOne. Unlike that method, model is not
+        /// null-checked, so a null model throws on the first line. Each functionType branch clears
+        /// the busy indicator itself, except SHOWREPORT.
+        /// </summary>
+        public async void AddDataToControlReportTwo(BIModel model)
+        {
+            StringBuilder sb = new StringBuilder();
+            DataSourceDetails getDataRes = DataSourceDetails.GetData(String.Empty, (model as BIModel).Id, (model as BIModel).IsETL ? 0 : 1);
+            if (getDataRes != null)
+            {
+                DataCompare_Model.IsDirty = true;
+                string reportData = getDataRes.reportData;
+                string actionType = getDataRes.functionType;
+                if (!String.IsNullOrEmpty(actionType))
+                {
+                    if (actionType == "DONOTHING")
+                    {
+                        DataCompare_Model.Target_FileExtension = "txt";
+                        DataCompare_Model.Target_Data = new byte[0];
+                        this.OnPropertyChanged(() => this.DataCompare_Model);
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                        }));
+                    }
+                    else if ((actionType == "TOEXCEL") || (actionType == "TOCSV"))
+                    {
+                        DataCompare_Model.Target_FileExtension = actionType == "TOEXCEL" ? "xlsx" : "csv";
+                        DataCompare_Model.Target_Data = new byte[0];
+                        this.OnPropertyChanged(() => this.DataCompare_Model);
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                        }));
+                    }
+                    else if (actionType == "GETDATABASE")
+                    {
+                        if (DataCompare_Model != null)
+                        {
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                            sb.AppendLine("Successfully set Parameters ");
+                        }
+                        else
+                        {
+                            sb.AppendLine("Source Model Is Not Set");
+                        }
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                        }));
+                    }
+                    else if (actionType == "ShowPDF".ToUpper())
+                    {
+                        BrowserControl = new EdgeBrowserControl();
+                        DataCompare_Model.IsDirty = true;
+                        DataCompare_Model.Target_FileExtension = "csv";
+                        DataCompare_Model.Target_Data = new byte[0];
+                        this.OnPropertyChanged(() => this.DataCompare_Model);
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                        }));
+                    }
+                    else if (actionType == "SHOWREPORT")
+                    {
+                        if (DataCompare_Model != null && BrowserControl != null)
+                        {
+                            RefreshConnections();
+                            CloseBrowserDrivers();
+                        }
+                    }
+                    else
+                    {
+                        DataCompare_Model.IsDirty = true;
+                        DataCompare_Model.Target_Data = new byte[0];
+                        string defaultExtention = DataCompare_Model.DefaultFormat;
+                        DataCompare_Model.Target_FileExtension = defaultExtention == "2" || DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xlsx" : "pdf";
+                        this.OnPropertyChanged(() => this.DataCompare_Model);
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                        }));
+                    }
+                }
+                else if (reportData != null)
+                {
+                    if (!reportData.Contains("<?xml"))
+                    {
+                        DataCompare_Model.IsDirty = true;
+                        DataCompare_Model.DefaultFormat = "PDF";
+
+                        DataCompare_Model.Target_FileExtension = "pdf";
+                        DataCompare_Model.Target_Data = new byte[0];
+                        FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                        using (MemoryStream pdfdocumentstreamdata = new MemoryStream())
+                        {
+                            ServiceBase.Instance.WritePdfStream(new MemoryStream(StringHelper.ToByteArray(reportData)), pdfdocumentstreamdata);
+                            DataCompare_Model.Target_Data = NUtility.ReadToEnd(pdfdocumentstreamdata);
+                            DataCompare_Model.Target_Temp_PDFDocument = new PdfDocumentSource(Utility.ByteArrayToStream(DataCompare_Model.Target_Data), settings);
+                        }
+                        DataCompare_Model.Target_PDFDocument = DataCompare_Model.Target_Temp_PDFDocument;
+                        DataCompare_Model.Is_Target_MultiPage = DataCompare_Model.Target_PDFDocument.SupportsPageCount;
+                        this.OnPropertyChanged(() => DataCompare_Model.Target_PDFDocument);
+                        this.OnPropertyChanged(() => DataCompare_Model.Target_Data);
+                        this.OnPropertyChanged(() => DataCompare_Model.Target_FileExtension);
+                        sb.AppendLine("Successfully get data from: " + model.Name);
+
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                        }));
+                    }
+                    else if (reportData.Contains("<?xml"))
+                    {
+                        DataCompare_Model.IsDirty = true;
+
+                        // Same rule as on the source side: only a PDF default changes the
+                        // extension, and then always to "xml".
+                        if (DataCompare_Model.DefaultFormat.ToUpper().Equals("PDF"))
+                            DataCompare_Model.Target_FileExtension = DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xls" : "xml";
+
+                        DataCompare_Model.Target_Data = StringHelper.ToByteArray(StringHelper.UTF8ByteArrayToString(Convert.FromBase64String(reportData)));
+
+                        if (DataCompare_Model.Target_FileExtension == "xls")
+                        {
+                            DataCompare_Model.Target_Excel_Data = DataCompare_Model.Target_Data;
+                            DataCompare_Model.Target_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Target_Excel_Data);
+                            DataCompare_Model.Target_XLS_Document = DataCompare_Model.Target_Temp_XLS_Document;
+                            this.OnPropertyChanged(() => DataCompare_Model.Target_XLS_Document);
+                        }
+                        else
+                        {
+                            DataCompare_Model.Is_Target_MultiPage = true;
+                            FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                            using (MemoryStream pdfdocumentstreamdata = new MemoryStream())
+                            {
+                                ServiceBase.Instance.WritePdfStream(Utility.ByteArrayToStream(DataCompare_Model.Target_Data), pdfdocumentstreamdata);
+                                DataCompare_Model.Target_Temp_PDFDocument = new PdfDocumentSource(Utility.ByteArrayToStream(NUtility.ReadToEnd(pdfdocumentstreamdata)), settings);
+                            }
+                            DataCompare_Model.Target_PDFDocument = DataCompare_Model.Target_Temp_PDFDocument;
+                            this.OnPropertyChanged(() => DataCompare_Model.Target_PDFDocument);
+                            this.OnPropertyChanged(() => DataCompare_Model.Target_Data);
+                        }
+
+                        this.OnPropertyChanged(() => DataCompare_Model.Target_FileExtension);
+
+                        DataCompare_Model.OutputResultType = DataCompare_Model.QueryFileType;
+                        this.OnPropertyChanged(() => DataCompare_Model.Target_FileExtension);
+                        sb.AppendLine("Successfully get data from: " + model.Name);
+                        ApplicationDispatcher.Instance.DispatchAsync(new Action(() =>
+                        {
+                            if (this.Test_Plan != null)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(false);
+                                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
+                            }
+                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                        }));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the configured query against the target connection after checking that it is
+        /// reachable, then shows the result. xmlData wins first, then a returned workbook id, which
+        /// reroutes to the BI target report, then the functionType actions, and last any data
+        /// already in Target_InputData. DBCONN_ID_TWO must be non-null.
+        /// </summary>
+        public async void AddDataToControlDBQueryOne(DBModel model)
+        {
+            DataCompare_Model.IsDirty = true;
+
+            bool is_conn_success = CheckDBConnection();
+            if (is_conn_success)
+            {
+                string is_TargetRequired = string.Empty;
+                // Only EtlToBi sends "N"; every other type sends an empty flag.
+                if (Test_Plan.Compare_Type == DataCompareTypes.EtlToBi)
+                {
+                    is_TargetRequired = "N";
+                }
+
+                DataSourceDetails executeQueryRes = DataSourceDetails.ExecuteQuery(is_TargetRequired, DataCompare_Model.Query, DataCompare_Model.DBCONN_ID_TWO.Id);
+                if (executeQueryRes != null)
+                {
+                    string reportData = executeQueryRes.reportData;
+                    string xmlData = executeQueryRes.xmlData;
+                    string actionType = executeQueryRes.functionType;
+                    string Target_Workbook_id = executeQueryRes.Target_Workbook_id;
+                    string Target_View_id = executeQueryRes.Target_View_id;
+
+                    if (Test_Plan.Compare_Type == DataCompareTypes.BIToReport || Test_Plan.Compare_Type == DataCompareTypes.ReportToBi)
+                    {
+                        // Report compares show xlsx or pdf, and other compares show csv or txt.
+                        // Neither mapping yields "xls", so the xls viewer branches below are not
+                        // taken by these values.
+                        DataCompare_Model.Target_FileExtension = DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xlsx" : "pdf";
+                    }
+                    else
+                    {
+                        DataCompare_Model.Target_FileExtension = DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "csv" : "txt";
+                    }
+
+                    DataCompare_Model.OutputResultType = DataCompare_Model.QueryFileType;
+
+                    DataCompare_Model.Target_Data = new byte[0];
+                    if (xmlData != null)
+                    {
+                        DataCompare_Model.Target_Data = Utility.Base64StringtoByteArray(xmlData);
+                        if (DataCompare_Model.Target_FileExtension == "xls")
+                        {
+                            DataCompare_Model.Target_Excel_Data = DataCompare_Model.Target_Data;
+                            DataCompare_Model.Target_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Target_Excel_Data);
+                            DataCompare_Model.Target_XLS_Document = DataCompare_Model.Target_Temp_XLS_Document;
+                            this.OnPropertyChanged(() => DataCompare_Model.Target_XLS_Document);
+                        }
+                        else
+                        {
+                            FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                            using (MemoryStream pdfdocumentstreamdata = new MemoryStream())
+                            {
+                                ServiceBase.Instance.WritePdfStream(Utility.ByteArrayToStream(DataCompare_Model.Target_Data), pdfdocumentstreamdata);
+                                DataCompare_Model.Target_Temp_PDFDocument = new PdfDocumentSource(Utility.ByteArrayToStream(NUtility.ReadToEnd(pdfdocumentstreamdata)), settings);
+                            }
+                            DataCompare_Model.Target_PDFDocument = DataCompare_Model.Target_Temp_PDFDocument;
+                            this.OnPropertyChanged(() => DataCompare_Model.Target_PDFDocument);
+                            this.OnPropertyChanged(() => DataCompare_Model.Target_Data);
+                        }
+                    }
+                    else if (Target_Workbook_id != null)
+                    {
+                        if (DataCompare_Model.SourceData != null && DataCompare_Model.SourceData.Count() > 0)
+                        {
+                            this.OnPropertyChanged(() => DataCompare_Model.Source_Data);
+                        }
+                        DataCompare_Model.QueryFileType = QueryFileType.BI;
+                        DataCompare_Model.OutputResultType = DataCompare_Model.QueryFileType;
+                        DataCompare_Model.Target_Workbook_id = Target_Workbook_id;
+                        DataCompare_Model.Target_View_id = Target_View_id;
+                        AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO);
+                    }
+                    else if (actionType == "GETDATABASE")
+                    {
+                        if (DataCompare_Model != null)
+                        {
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                        }
+                    }
+                    else if (!String.IsNullOrEmpty(actionType))
+                    {
+                        if (actionType == "DONOTHING")
+                        {
+                            this.OnPropertyChanged(() => this.DataCompare_Model);
+                        }
+                        else if ((actionType == "TOEXCEL") || (actionType == "TOCSV"))
+                        {
+                            DataCompare_Model.Target_Excel_Data = new byte[0];
+                            // Uses Target_Temp_XLS_Document as both the template and the sheet
+                            // source, so it must already exist when input rows are present.
+                            if (DataCompare_Model.Target_InputData != null && DataCompare_Model.Target_InputData.Count() > 0)
+                            {
+                                QueryManager.BuildExcelExportFile(Utility.ByteArrayToStream(DataCompare_Model.Target_Data), DataCompare_Model.Target_Temp_XLS_Document, DataCompare_Model.Target_Temp_XLS_Document.ActiveWorksheet);
+                                DataCompare_Model.Target_Excel_Data = DataCompare_Model.Target_Temp_XLS_Document.bytes;
+                                DataCompare_Model.Target_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Target_Excel_Data);
+                                DataCompare_Model.Target_XLS_Document = DataCompare_Model.Target_Temp_XLS_Document;
+                                this.OnPropertyChanged(() => this.DataCompare_Model);
+                            }
+                            else
+                            {
+                                if (DataCompare_Model.Target_Excel_Data != null)
+                                {
+                                    if (DataCompare_Model.Target_FileExtension == "csv")
+                                    {
+                                        using (MemoryStream ms = new MemoryStream(QueryManager.BuildCSV(Utility.ByteArrayToStream(DataCompare_Model.Target_Excel_Data), DataCompare_Model.Target_Temp_XLS_Document, "TargetGridData")))
+                                        {
+                                            // Pre-sizes the array, which is immediately replaced
+                                            // by ToArray.
+                                            DataCompare_Model.Target_Excel_Data = new byte[ms.Length];
+                                            DataCompare_Model.Target_Excel_Data = ms.ToArray();
+                                        }
+                                    }
+                                    DataCompare_Model.Target_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Target_Excel_Data);
+                                    DataCompare_Model.Target_XLS_Document = DataCompare_Model.Target_Temp_XLS_Document;
+                                    this.OnPropertyChanged(() => DataCompare_Model.Target_XLS_Document);
+                                }
+                            }
+                        }
+                    }
+                    else if (DataCompare_Model.Target_InputData != null)
+                    {
+                        if (DataCompare_Model.Target_InputData.Count() > 0)
+                        {
+                            DataCompare_Model.QueryFileType = QueryFileType.DB;
+                            DataCompare_Model.OutputResultType = DataCompare_Model.QueryFileType;
+                            DataCompare_Model.Target_Data = new byte[0];
+                            if (DataCompare_Model.Target_FileExtension != "xls")
+                            {
+                                DataCompare_Model.Target_Data = QueryManager.DataTableToPDF(DataCompare_Model.Target_InputData);
+                                FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                                using (MemoryStream pdfdocumentstreamdata = new MemoryStream())
+                                {
+                                    ServiceBase.Instance.WritePdfStream(Utility.ByteArrayToStream(DataCompare_Model.Target_Data), pdfdocumentstreamdata);
+                                    DataCompare_Model.Target_Temp_PDFDocument = new PdfDocumentSource(Utility.ByteArrayToStream(NUtility.ReadToEnd(pdfdocumentstreamdata)), settings);
+                                }
+                                DataCompare_Model.Target_PDFDocument = DataCompare_Model.Target_Temp_PDFDocument;
+                                this.OnPropertyChanged(() => DataCompare_Model.Target_PDFDocument);
+                                this.OnPropertyChanged(() => DataCompare_Model.Target_Data);
+                            }
+                            else
+                            {
+                                DataCompare_Model.Target_Temp_XLS_Document = QueryManager.BuildExcelDataTable(DataCompare_Model.Target_FileExtension, DataCompare_Model.Target_InputData, null);
+                                DataCompare_Model.Target_Excel_Data = DataCompare_Model.Target_Temp_XLS_Document.bytes;
+                                DataCompare_Model.Target_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Target_Excel_Data);
+                                DataCompare_Model.Target_XLS_Document = DataCompare_Model.Target_Temp_XLS_Document;
+                                DataCompare_Model.Target_Temp_XLS_Document = new SpreadSheetModel(DataCompare_Model.Target_Excel_Data);
+                                DataCompare_Model.Target_XLS_Document = DataCompare_Model.Target_Temp_XLS_Document;
+                                this.OnPropertyChanged(() => DataCompare_Model.Target_XLS_Document);
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                Logger4Net.Write(LogLevel.ERROR, "Failed to connect Target DB. Failed to execute query.");
+            }
+        }
+
+        #region DataBinding
+        #region Property - Param_Collection
+
+        public DelegateCommand<object> EditParameters
+        {
+            get
+            {
+                if (_EditParameters == null)
+                {
+                    _EditParameters = new DelegateCommand<object>(EditParametersAction);
+                }
+                return _EditParameters;
+            }
+        }
+
+        public ObservableCollection<Parameter_Collection_Values> Param_Collection
+        {
+            get
+            {
+                if (_Param_Collection == null)
+                {
+                    _Param_Collection = new ObservableCollection<Parameter_Collection_Values>();
+                }
+                return _Param_Collection;
+            }
+            set
+            {
+                _Param_Collection = value;
+                this.OnPropertyChanged(() => Param_Collection);
+            }
+        }
+
+        /// <summary>
+        /// Built once from Param_Collection on first read as PageParameters copies. Later changes
+        /// to Param_Collection are not reflected until this view is replaced through the setter.
+        /// Edits therefore land on the copies, and that is what the save handler reads back.
+        /// </summary>
+        public ICollectionView Parameters_Collection
+        {
+            get
+            {
+                if (_Parameters_Collection == null)
+                {
+                    var coll = Param_Collection;
+                    var tempcoll = new ObservableCollection<PageParameters>();
+                    foreach (var row in coll)
+                    {
+                        // This instance is never added; the one built in the next statement is.
+                        PageParameters Param_row = new PageParameters();
+                        tempcoll.Add(new PageParameters(row.Parameter_Name,
+                                                        row.Parameter_Value,
+                                                        row.Parameter_Type,
+                                                        row.Prompt_Data_List,
+                                                        row.Cognos_Parameter_Value,
+                                                        row.Selected_Cognos_PromptValueType,
+                                                        row.Parameter_Crystal_Type,
+                                                        row.Parameter_Attribute_Type,
+                                                        row.BIP_Parameter_Type,
+                                                        row.Prompt_Data_List_MS,
+                                                        row.MS_Parameter_Value,
+                                                        row.Selected_MS_PromptValueType,
+                                                        row.Prompt_Data_List_MS_Key,
+                                                        row.Is_Required));
+                    }
+                    _Parameters_Collection = new Telerik.Windows.Data.QueryableCollectionView(tempcoll);
+                }
+                return _Parameters_Collection;
+            }
+            set
+            {
+                _Parameters_Collection = value;
+                this.OnPropertyChanged(() => Parameters_Collection);
+            }
+        }
+
+        /// <summary>
+        /// Takes the model type from the last checked Source or Target tab whose selected
+        /// connection is a BI one. If no tab matches, ModelType stays empty and Enum.Parse throws,
+        /// so the parameters window is never raised. Item must be a boxed bool, which selects the
+        /// target side.
+        /// </summary>
+        private async void EditParametersAction(object item)
+        {
+            string ModelType = String.Empty;
+            BIModel model = null;
+            foreach (TabItem StageItem in DataCompare_Model.DBItems)
+            {
+                // Each tab's content is assumed to be a StackPanel holding a CheckBox first and a
+                // ComboBox second. Any other layout gives a null reference here.
+                if ((StageItem.Header.ToString().Equals("Source"))
+                    && ((StageItem.Content as StackPanel).Children[0] as CheckBox).IsChecked.Value
+                    && (((StageItem.Content as StackPanel).Children[1] as ComboBox).SelectedItem as DBModel).dbtype == DBType.BI)
+                {
+                    try
+                    {
+                        ModelType = DataCompare_Model.Source_ModelType.ToString();
+                        model = DataCompare_Model.BICONN_ID_ONE;
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger4Net.Write(LogLevel.ERROR, "Source" + ex.Message);
+                    }
+                }
+                else if ((StageItem.Header.ToString().Equals("Target"))
+                        && ((StageItem.Content as StackPanel).Children[0] as CheckBox).IsChecked.Value
+                        && (((StageItem.Content as StackPanel).Children[1] as ComboBox).SelectedItem as DBModel).dbtype == DBType.BI)
+                {
+                    try
+                    {
+                        model = DataCompare_Model.BICONN_ID_TWO;
+                        ModelType = DataCompare_Model.Target_ModelType.ToString();
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger4Net.Write(LogLevel.ERROR, "Target" + ex.Message);
+                    }
+                }
+            }
+            CommonEventArgs parameters = new CommonEventArgs()
+            {
+                Data = Test_Plan,
+                Tag = Parameters_Collection,
+                Id = WindowTypes.PARAMETERS_SAVE,
+                Is_target = (bool)item,
+                ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), ModelType),
+            };
+            EventsHandler.RaiseCommandEvent(WindowTypes.PARAMETERS_SAVE, parameters);
+        }
+
+        /// <summary>
+        /// Encodes each edited parameter row into one string whose format depends on the BI vendor,
+        /// SDK and report model type. Rows are joined with "&amp;" and one trailing "&amp;" is
+        /// trimmed, so two Crystal rows A=1 and B=2 give "A=1&amp;B=2". Only events for this plan
+        /// with a non-null Tag are handled, and any exception is logged and swallowed, leaving the
+        /// stored parameters unchanged.
+        /// </summary>
+        private void EventsHandler_OnParametersSave(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                string reportid = string.Empty;
+                BIModel model = null;
+                if (e.Plan.Id == Test_Plan.Id)
+                {
+                    if (e.Tag != null)
+                    {
+                        if (!e.Is_target)
+                        {
+                            model = DataCompare_Model.BICONN_ID_ONE;
+                            BIModelType ModelType_for_sourcemodel = DataCompare_Model.Source_ModelType;
+                            reportid = DataCompare_Model.Source_SAP_REPORT_CUID;
+                        }
+                        else
+                        {
+                            model = DataCompare_Model.BICONN_ID_TWO;
+                            BIModelType ModelType_for_targetmodel = DataCompare_Model.Target_ModelType;
+                            reportid = DataCompare_Model.Target_SAP_REPORT_CUID;
+                        }
+                        string param_collectionvalue = string.Empty;
+                        // The branch is chosen by the plan's BIModel vendor, not by the source or
+                        // target model picked above, so both sides are encoded with the plan's
+                        // vendor rules.
+                        if (e.Plan.BIModel.BI_Type.softwareType != BISoftware.MicroStrategy)
+                        {
+                            var coll = (ICollectionView)e.Tag;
+                            var collparam_collectionvalue = (ObservableCollection<PageParameters>)coll.SourceCollection;
+                            foreach (PageParameters row in collparam_collectionvalue)
+                            {
+                                // BOBJ_XI4 and CrystalReports are both caught here, so the
+                                // separate CrystalReports branch further down is never reached.
+                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BOBJ_XI4 || e.Plan.BIModel.BI_Type.softwareType == BISoftware.CrystalReports)
+                                {
+                                    param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) +
+                                                             "=" +
+                                                             HttpUtility.UrlEncode(row.Parameter_Value) + "&";
+                                }
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.SAP)
+                                {
+                                    var param_name = HttpUtility.UrlEncode(row.Parameter_Name.Trim());
+                                    // With the Java SDK, Webi and Crystal rows carry the parameter
+                                    // type text as a prefix, while SapDashboard rows wrap the name
+                                    // and value in " #_# " and " #-# " markers. The continue keeps
+                                    // the C# SDK branches below from appending the same row a
+                                    // second time.
+                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal || e.ModelType == BIModelType.SapDashboard)
+                                    {
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+                                        {
+                                            if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
+                                            {
+                                                param_collectionvalue += row.Parameter_Type.Item.ToString() + param_name + "=" +
+                                                                  HttpUtility.UrlEncode(row.Parameter_Value) + "&";
+                                            }
+                                            else if (e.ModelType == BIModelType.SapDashboard)
+                                            {
+                                                param_collectionvalue += row.Parameter_Crystal_Type.Item.ToString() + " #_# " + param_name + "=" + row.Parameter_Attribute_Type.Item.ToString() + " #-# " + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
+                                            }
+                                            continue;
+                                        }
+                                    }
+                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
+                                    {
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.CsharpSdk)
+                                        {
+                                            // The selection from the prompt list wins over a typed
+                                            // value whenever they differ or the typed value is
+                                            // empty. The row is then rewritten in place as
+                                            // "(#id#)" plus the encoded value, so running this
+                                            // twice on the same rows prefixes and encodes the
+                                            // value again.
+                                            if (string.IsNullOrEmpty(row.Parameter_Value) || row.Parameter_Value != row.Cognos_Parameter_Value.Selection)
+                                            {
+                                                row.Parameter_Value = row.Cognos_Parameter_Value.Selection;
+                                            }
+                                            row.Parameter_Value = "(#" + row.Selected_Cognos_PromptValueType.Id + "#)" + HttpUtility.UrlEncode(row.Parameter_Value);
+                                            param_collectionvalue += param_name + "=" + row.Parameter_Value + "&";
+                                            continue;
+                                        }
+                                    }
+                                    if (e.ModelType == BIModelType.SapDashboard)
+                                    {
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.CsharpSdk)
+                                        {
+                                            param_collectionvalue += row.Parameter_Crystal_Type.Item.ToString() + " #_# " + param_name + "=" + row.Parameter_Attribute_Type.Item.ToString() + " #-# " + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
+                                        }
+                                    }
+                                }
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
+                                {
+                                    // Same rule as the SAP C# SDK path: the prompt selection
+                                    // replaces the value, and the row itself keeps the "(#id#)"
+                                    // prefixed, encoded form.
+                                    if (string.IsNullOrEmpty(row.Parameter_Value) || row.Parameter_Value != row.Cognos_Parameter_Value.Selection)
+                                    {
+                                        row.Parameter_Value = row.Cognos_Parameter_Value.Selection;
+                                    }
+                                    row.Parameter_Value = "(#" + row.Selected_Cognos_PromptValueType.Id + "#)" + HttpUtility.UrlEncode(row.Parameter_Value);
+                                    param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) + "=" + row.Parameter_Value + "&";
+                                }
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.CrystalReports)
+                                {
+                                    param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) +
+                                                             "=" +
+                                                             HttpUtility.UrlEncode(row.Parameter_Value) + "&";
+                                }
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BIPLUS)
+                                {
+                                    var param_name = HttpUtility.UrlEncode(row.Parameter_Name.Trim());
+                                    // BIPLUS puts the parameter type between the name and value
+                                    // with a "#_#" marker, for example "Region=String#_#East".
+                                    param_collectionvalue += param_name + "=" + row.BIP_Parameter_Type.Item.ToString() + "#_#" + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
+                                }
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                {
+                                    // Every row overwrites the whole string with the text of the
+                                    // Tag, so the result does not depend on the number of rows.
+                                    param_collectionvalue = e.Tag.ToString();
+                                }
+                            }
+                        }
+                        else
+                        {
+                            // MicroStrategy parameters are built into an XML request by the
+                            // service context instead of being joined as name=value pairs. The
+                            // prompt request carries the plan's server, port, project, credentials
+                            // and the selected side's report id.
+                            var coll = (ICollectionView)e.Tag;
+                            var collparam_collectionvalue = (ObservableCollection<PageParameters>)coll.SourceCollection;
+                            MicroPrompts MicroPrompts = new MicroPrompts();
+                            MicroPrompts.servername = e.Plan.BIModel.Bi_namespace;
+                            MicroPrompts.serverport = e.Plan.BIModel.Port.ToString();
+                            MicroPrompts.projectname = e.Plan.BIModel.Project_Id;
+                            MicroPrompts.username = e.Plan.BIModel.UserName;
+                            MicroPrompts.password = e.Plan.BIModel.Password;
+                            MicroPrompts.authtype = ((int)e.Plan.BIModel.Selected_MSAuthType.authType).ToString();
+                            MicroPrompts.isdocument = false;
+                            MicroPrompts.reportid = reportid;
+                            MicroPrompts.isreport = true;
+                            Dictionary<string, Dictionary<string, string>> promptelementslist_selected = new Dictionary<string, Dictionary<string, string>>();
+                            foreach (PageParameters row in collparam_collectionvalue)
+                            {
+                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                {
+                                    var name1 = row.Prompt_Data_List_MS_Key;
+                                    Dictionary<string, string> dynamic = new Dictionary<string, string>();
+                                    MicroPrompts.prompttypelist.Add(name1, ((EnumWebPromptType)row.Selected_MS_PromptValueType.Id).ToString());
+                                    // The selection is split on commas and empty entries are
+                                    // dropped, so "a,,b" gives two values.
+                                    string[] rowvalue = row.MS_Parameter_Value.Selection.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                                    foreach (string row_value in rowvalue)
+                                    {
+                                        // Constant prompts keep the raw trimmed value under the
+                                        // prompt key. Because Dictionary.Add throws on a repeated
+                                        // key, a second constant value for the same prompt throws
+                                        // and is caught by the outer handler.
+                                        if (((EnumWebPromptType)row.Selected_MS_PromptValueType.Id).ToString() == EnumWebPromptType.WebPromptTypeConstant.ToString())
+                                        {
+                                            dynamic.Add(name1, row_value.Trim());
+                                        }
+                                        else
+                                        {
+                                            // Other prompt types map each chosen display value
+                                            // back to its element key. Values not in the list are
+                                            // skipped, and repeated keys are kept once.
+                                            var valueView = row.Prompt_Data_List_MS.Where(r => r.Value.Trim() == row_value.Trim()).FirstOrDefault();
+                                            if (valueView != null)
+                                            {
+                                                if (!dynamic.ContainsKey(valueView.Key))
+                                                {
+                                                    dynamic.Add(valueView.Key, valueView.Value);
+                                                }
+                                            }
+                                        }
+                                    }
+                                    // Add throws if two rows share the same
+                                    // Prompt_Data_List_MS_Key.
+                                    promptelementslist_selected.Add(name1, dynamic);
+                                }
+                            }
+                            MicroPrompts.promptelementslist_selected = promptelementslist_selected;
+                            string Output = string.Empty;
+                            param_collectionvalue = MicroStrategyServiceContext.Instance.SetMicroStrategyParametersXML(model, MicroPrompts, ref Output);
+                            Logger4Net.Write(LogLevel.DEBUG, Output);
+                        }
+                        // Removes only one trailing "&". The MicroStrategy path returns XML, which
+                        // normally does not end in "&".
+                        param_collectionvalue = param_collectionvalue.Trim();
+                        if (param_collectionvalue.EndsWith("&"))
+                        {
+                            param_collectionvalue = param_collectionvalue.Substring(0, param_collectionvalue.Length - 1);
+                        }
+
+                        // The encoded string is stored only when a BI model exists for the chosen
+                        // side. The model is still flagged dirty and refreshed either way.
+                        if (model != null)
+                        {
+                            if (!e.Is_target)
+                            {
+                                DataCompare_Model.Source_Parameters = param_collectionvalue;
+                            }
+                            else
+                            {
+                                DataCompare_Model.Target_Parameters = param_collectionvalue;
+                            }
+                        }
+                        DataCompare_Model.IsDirty = true;
+                        this.OnPropertyChanged(() => DataCompare_Model);
+                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+        #endregion
+
+
+        #region Property - showBrowserCommand
+
+        public DelegateCommand<object> ShowBrowserCommand
+        {
+            get
+            {
+                if (_showBrowserCommand == null)
+                {
+                    _showBrowserCommand = new DelegateCommand<object>(ShowBrowserAction);
+                }
+                return _showBrowserCommand;
+            }
+        }
+
+        /// <summary>
+        /// Only LOADEDCONTROL messages named "browser" (case-insensitive) with data replace
+        /// BrowserControl. REFRESH and every other type are ignored.
+        /// </summary>
+        public void PostMessage(CustomDelegateArgs args)
+        {
+            if (args != null)
+            {
+                if (args.Type == CustomEventArgType.REFRESH)
+                {
+                    return;
+                }
+
+                if (args.Type == CustomEventArgType.LOADEDCONTROL)
+                {
+                    if (args.Data != null)
+                    {
+                        if (args.Name.Equals("browser", StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            BrowserControl = args.Data as EdgeBrowserControl;
+                        }
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        public event EventHandler<CommonEventArgs> OnBrowserChanged;
+
+        public EdgeBrowserControl BrowserControl
+        {
+            get
+            {
+                return _browserControl;
+            }
+            set
+            {
+                _browserControl = value;
+                this.OnPropertyChanged(() => BrowserControl);
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the source PDF from the stored bytes when the default format is PDF, then
+        /// reassigns the displayed document. Errors are logged and swallowed.
+        /// </summary>
+        internal void ClearDataAction()
+        {
+            try
+            {
+                if (DataCompare_Model.Source_Data != null && DataCompare_Model.DefaultFormat.ToUpper() == "PDF")
+                {
+                    FormatProviderSettings settings = new FormatProviderSettings(ReadingMode.AllAtOnce);
+                    using (MemoryStream pdfdocumentstreamdata = new MemoryStream(DataCompare_Model.Source_Data))
+                    {
+                        DataCompare_Model.Source_Temp_PDFDocument = new PdfDocumentSource(pdfdocumentstreamdata, settings);
+                    }
+                }
+
+                if (DataCompare_Model.Source_Temp_PDFDocument != null)
+                {
+                    DataCompare_Model.Source_PDFDocument = DataCompare_Model.Source_Temp_PDFDocument;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+        #endregion
+        /// <summary>
+        /// Reloads BI connections and the tree for the selected repository, then disposes every
+        /// Selenium driver pool so later runs start fresh browsers. The busy indicator is cleared
+        /// on both success and failure.
+        /// </summary>
+        private void RefreshConnections()
+        {
+            try
+            {
+                ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+                {
+                    Is_BusyModel.SetBusyIndicator(true, "Refreshing Connections"); // Refreshing bi connections
+                }));
+
+                TreeModelData.Instance.LoadBiConnections(TreeModelData.Instance.SelectedRepository, new List<string>(), true);
+                TreeModelData.Instance.LoadTreeData(TreeModelData.Instance.SelectedRepository);
+
+                // Kill all browsers in browser pool
+                SeleniumDriverPoolManager.Instance.DisposeAllPools();
+
+                ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                }));
+            }
+            catch (Exception ex)
+            {
+                ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    Logger4Net.WriteException(ex);
+                }));
+            }
+
+        }
+
+        private void CloseBrowserDrivers()
+        {
+            KillChromeDrivers();
+        }
+    }
+}

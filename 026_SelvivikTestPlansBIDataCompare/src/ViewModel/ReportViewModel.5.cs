@@ -1,0 +1,128 @@
+using System;
+using Selvivik.Common;
+using Selvivik.Common.Data;
+using Selvivik.Common.Data.Reports;
+using Selvivik.Common.Data.TestPlan;
+
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.Lib.BO;
+using Selvivik.Lib.Reports;
+using Selvivik.Lib.TestPlan;
+using Selvivik.Lib.Tasks;
+using Telerik.Windows.Controls;
+
+using Selvivik.Lib.Utils;
+using Selvivik.Lib.Reports.BO;
+using Selvivik.Lib.DataSource.BO;
+using Selvivik.Lib.BO.Entities;
+using Telerik.Windows.Controls.GridView;
+using Telerik.Windows.Documents.Core.PdfPs;
+using Telerik.Windows.Documents.Core.Utilities;
+using Telerik.Windows.Documents.Spreadsheet.Model;
+using System.Windows;
+using Selvivik.Lib.QueryManager.SQLServer;
+using Selvivik.Lib.DFT.BO;
+using Selvivik.Lib.CommonControls;
+using Selvivik.CommonControls;
+using Selvivik.Entities.Commands;
+using Telerik.Documents.Primitives;
+using Telerik.Windows.Data;
+using System.Resources;
+using Selvivik.Lib.BA;
+using Microsoft.PowerBI.Api.Models;
+using Selvivik.BI;
+using Selvivik.TestPlans.BIDataCompare.Properties;
+using System.IO.MemoryMappedFiles;
+using static Selvivik.Lib.BO.Entities.DBSourceConnection;
+using Telerik.Windows.Documents.Spreadsheet.Charts;
+using System.Dynamic;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
+    {
+        /// <summary>
+        /// Predicate and selector pairs for picking report settings out of KeyVal lists; each
+        /// Is...Key matches a key ignoring case by upper-casing it, and the paired Get...Value
+        /// returns the raw value unconverted.
+        /// </summary>
+        private static Boolean IsReportTypeKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            // ToUpper uses the current culture, so under a culture with different casing rules an
+            // "i" in the key may not map to "I" and the match can fail; a null key throws here
+            // rather than returning false.
+            return k.Key.ToUpper() == ("REPORTTYPE");
+        }
+        /// <summary>
+        /// Returns the value as object with no conversion, so callers cast it themselves.
+        /// </summary>
+        private static object GetReportTypeValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsReportPathKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Key.ToUpper() == ("REPORTPATH");
+        }
+        private static object GetReportPathValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsUiObjectKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            // The ToString call makes no difference to the result here; the match is on the
+            // literal "UI.OBJECT", dot included.
+            return k.Key.ToString()
+                .ToUpper() == ("UI.OBJECT");
+        }
+        private static object GetUiObjectValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsPagePathKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Key.ToUpper() == ("PAGEPATH");
+        }
+        private static object GetPagePathValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsTableauContentUrlKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            // Matches only the underscored form "TABLEAU_CONTENT_URL"; a key such as
+            // "TableauContentUrl" without underscores does not match.
+            return k.Key.ToUpper() == ("TABLEAU_CONTENT_URL");
+        }
+        private static object GetTableauContentUrlValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsProjectIdKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Key.ToUpper() == ("PROJECT_ID");
+        }
+        private static object GetProjectIdValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsWorkbookIdKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Key.ToUpper() == ("WORKBOOK_ID");
+        }
+        private static object GetWorkbookIdValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+        private static Boolean IsTableauUserIdKey(Selvivik.Common.Helper.KeyVal k)
+        {
+            // The expected key is "TAB_USER_ID", not "TABLEAU_USER_ID", so renaming the key breaks
+            // the lookup.
+            return k.Key.ToUpper() == ("TAB_USER_ID");
+        }
+        private static object GetTableauUserIdValue(Selvivik.Common.Helper.KeyVal k)
+        {
+            return k.Value;
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using BusinessObjects.DSWS.Session;
+using Selvivik.Common;
+using Selvivik.Common.Helper;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.Lib.BIDataCompare;
+using Selvivik.Lib.BiReports;
+using Selvivik.Lib.Error.Model;
+using Selvivik.TestPlans.BIDataCompare.Dialog;
+using Selvivik.TestPlans.BIDataCompare.Helper;
+using Telerik.Windows.Controls;
+using System;
+using System.Data.SqlTypes;
+using System.Windows;
+using Selvivik.TestPlans.BIDataCompare.Warnings;
+using Selvivik.TestPlans.Properties;
+using static Selvivik.Lib.BiReports.BOXIScheduleDeliveryInfo;
+using ObservableObject = Selvivik.Common.ObservableObject;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+	public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
+	{
+		/// <summary>
+		/// Predicate and selector pairs like this one find a setting in a report's key/value list.
+		/// Keys are upper-cased before comparison, so "project_id" and "Project_Id" both match. A
+		/// null key throws on ToUpper.
+		/// </summary>
+		private static bool IsProjectIdKey(KeyVal k)
+		{
+			return k.Key.ToUpper() == "PROJECT_ID";
+		}
+
+		/// <summary>
+		/// Returns the value as it is stored, boxed as object; callers cast or convert it
+		/// themselves.
+		/// </summary>
+		private static object SelectProjectIdValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+		private static bool IsWorkbookIdKey(KeyVal k)
+		{
+			return k.Key.ToUpper() == "WORKBOOK_ID";
+		}
+
+		private static object SelectWorkbookIdValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+		private static bool IsTabUserIdKey(KeyVal k)
+		{
+			return k.Key.ToUpper() == "TAB_USER_ID";
+		}
+
+		private static object SelectTabUserIdValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+		private static bool IsViewIdKey(KeyVal k)
+		{
+			return k.Key.ToUpper() == "VIEW_ID";
+		}
+
+		private static object SelectViewIdValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+		/// <summary>
+		/// The expected key has no underscore, so "SITE_ID" does not match.
+		/// </summary>
+		private static bool IsSiteIdKey(KeyVal k)
+		{
+			return k.Key.ToUpper() == "SITEID";
+		}
+
+		private static object SelectSiteIdValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+		/// <summary>
+		/// Unlike the other key tests, this match is case-sensitive: only the exact upper-case
+		/// "SAP_ITEM_CUID" matches, so "sap_item_cuid" is not found.
+		/// </summary>
+		private static bool IsSapItemCuidKey(KeyVal k)
+		{
+			return k.Key == "SAP_ITEM_CUID";
+		}
+
+		private static object SelectSapItemCuidValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+		private static bool IsModelTypeKey(KeyVal k)
+		{
+			return k.Key.ToUpper() == "MODEL_TYPE";
+		}
+
+		private static object SelectModelTypeValue(KeyVal k)
+		{
+			return k.Value;
+		}
+
+        /// <summary>
+        /// Matches "PAGENAME" written without an underscore, in any letter case.
+        /// </summary>
+        private static bool IsPageNameKey(KeyVal k)
+        {
+            return k.Key.ToUpper() == "PAGENAME";
+        }
+
+        private static object SelectPageNameValue(KeyVal k)
+        {
+            return k.Value;
+        }
+
+        private static bool IsRunFormatKey(KeyVal k)
+        {
+            return k.Key.ToUpper() == "RUNFORMAT";
+        }
+
+        private static object SelectRunFormatValue(KeyVal k)
+        {
+            return k.Value;
+        }
+    }
+}

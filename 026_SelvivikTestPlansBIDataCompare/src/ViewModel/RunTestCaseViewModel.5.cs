@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model.DataCompare;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Telerik.Windows.Controls;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class RunTestCaseViewModel : SchedulerViewModelBase, IViewModel
+    {
+        /// <summary>
+        /// Handles the save action for this step. Runs only on the client side, and any exception
+        /// is logged rather than rethrown. The finally block always clears the busy indicator and
+        /// busy cursor, even when the early server return is taken.
+        /// </summary>
+        private async void SaveActionExecuted(object sender, EventArgs e)
+        {
+            try
+            {
+                if (GlobalSharedData.Instance.IsServer)
+                    return;
+
+                Logger4Net.Write(LogLevel.DEBUG, "Save test plan details on save action.");
+                Is_BusyModel.SetBusyIndicator(true, "Saving test plan details on save action.. Please wait...");
+                var tpl = Test_Plan;
+                CommonEventArgs commonEventArgs = new CommonEventArgs()
+                {
+                    Data = Test_Plan,
+                    IsBusy = true
+                };
+                EventsHandler.RaiseOnBusyCursorChanged(tpl, commonEventArgs);
+                await SaveTestPlanData();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+            }
+        }
+
+        /// <summary>
+        /// Persists the test plan. It is inserted when its parent has no child with the same ID,
+        /// and updated otherwise. IsSaved stays false unless every step completes, so a throw
+        /// leaves the step marked unsaved.
+        /// </summary>
+        private async Task SaveTestPlanData()
+        {
+            CurrentStep_Mapping.IsSaved = false;
+            if (Test_Plan != null && !GlobalSharedData.Instance.IsServer)
+            {
+                Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
+                // Settings is written into the step parameters and serialized onto the plan before
+                // persisting, so the stored plan carries the current settings.
+                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.Settings, Settings);
+                Test_Plan.Settings = Settings.ToString();
+                Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+                Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
+
+                //Select the test plan action
+                TestPlanActionDetails details = new TestPlanActionDetails()
+                {
+                    TPAction = TestPlanAction.None,
+                    TestPlan = Test_Plan
+                };
+
+                //Get parent test plan
+                var parentTP = TreeModelData.Instance.TestPlanCollection.Where(p => p.ID == Test_Plan.ParentID).FirstOrDefault();
+                // parentTP comes from FirstOrDefault and is dereferenced directly. The test plan's
+                // parent must therefore already be in TestPlanCollection.
+                var exsitingTP = parentTP.Children.Where(p => p.ID == Test_Plan.ID).FirstOrDefault();
+                if (exsitingTP == null)
+                {
+                    details.TPAction = TestPlanAction.TestPlanCreated;
+                    //Save the test plan
+                    EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = details });
+                    TestPlanManager.SaveToDataBase(Test_Plan);
+                }
+                else
+                {
+                    details.TPAction = TestPlanAction.TestPlanUpdated;
+                    //Save the test plan
+                    EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = details });
+                    TestPlanManager.UpdateToDatabase(Test_Plan);
+                }
+
+                CurrentStep_Mapping.IsSaved = true;
+                Is_BusyModel.ChangeMessage("Saved test plan data..");
+                // Settings is reloaded from the string just stored, keeping the in-memory settings
+                // consistent with what was persisted.
+                Settings.LoadSettings(Test_Plan.Settings.ToString());
+                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
+            }
+        }
+
+        /// <summary>
+        /// Handles Back and Next. Navigation is refused while another operation holds the busy
+        /// indicator on the client, so two runs or saves cannot overlap.
+        /// </summary>
+        private async void NextActionExecuted(object item)
+        {
+            if (Is_BusyModel.IsBusy && !GlobalSharedData.Instance.IsServer)
+            {
+                TextBlock textBlock = new TextBlock
+                {
+                    MaxWidth = 350,
+                    TextWrapping = System.Windows.TextWrapping.Wrap,
+                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV273").ToString()
+                };
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = textBlock,
+                    Header = "Alert",
+                    Owner = Application.Current.MainWindow
+                });
+                return;
+            }
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
+                var tpl = Test_Plan;
+                CommonEventArgs commonEventArgs = new CommonEventArgs()
+                {
+                    Data = Test_Plan,
+                    IsBusy = true
+                };
+                EventsHandler.RaiseOnBusyCursorChanged(tpl, commonEventArgs);
+                // A null item skips the settings and IsBack updates but still runs the tests and
+                // publishes the step.
+                if (item != null)
+                {
+                    Test_Plan.Settings = Settings.ToString();
+                    CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
+
+                    var itemval = item.ToString();
+                    if (itemval.Equals("Back"))
+                    {
+                        CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.IsBack, true);
+                        // The Back target depends on the compare setup. DATA format returns to
+                        // MAPPING, then query pairs go to QUERY, report-and-dataset pairs go to
+                        // DATASET, and everything else goes to REPORT B. DefaultFormat must not be
+                        // null here.
+                        if(this.DataCompare_Model.DefaultFormat.ToUpper() == "DATA")
+                        {
+                            CurrentStep_Mapping.NavigateToName = "MAPPING";
+                        }
+                        else if(this.TestPlan_Details.Compare_Type == DataCompareTypes.QUERY_PAIRS)
+                        {
+                            CurrentStep_Mapping.NavigateToName = "QUERY";
+                        }
+                        else
+                        {
+                            if (this.DataCompare_Model.TC_Type == DataCompareTypes.REPORT_AND_DATASET_PAIRS)
+                                CurrentStep_Mapping.NavigateToName = "DATASET";
+                            else
+                                CurrentStep_Mapping.NavigateToName = "REPORT B";
+                        }
+                    }
+                    else if (itemval.Equals("Next"))
+                    {
+                        CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.IsBack, false);
+                    }
+                }
+                // The run logger and run happen on a thread-pool thread, so the UI thread stays
+                // responsive while the tests execute.
+                await Task.Run(async delegate
+                {
+                    LoadRunLogger();
+                    await Run().ConfigureAwait(false);
+                });
+
+                // The step is published only after Run completes. If Run throws, the catch skips
+                // publishing and uninitialization.
+                EventAggManager.Publish(CurrentStep_Mapping, ApplicationEventAggregator.Instance.EventAggregator);
+                Uninitialize();
+                UnInitializeData();
+            }
+            catch (Exception ExceptionStatement)
+            {
+                Logger4Net.WriteException(ExceptionStatement);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                CommonEventArgs commonEventArgs = new CommonEventArgs()
+                {
+                    Data = Test_Plan,
+                    IsBusy = false
+                };
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, commonEventArgs);
+            }
+        }
+
+        /// <summary>
+        /// Returns the session check result for the given BI server type. Types not listed here
+        /// return true without any check.
+        /// </summary>
+        private async Task<bool> CreateSession(BISoftware biConnectionType, List<BIModel> connectionUsers)
+        {
+            bool relogin = true;
+            switch (biConnectionType)
+            {
+                case BISoftware.BOPROD:
+                    relogin = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
+                    break;
+                case BISoftware.Cognos10:
+                    relogin = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
+                    break;
+                case BISoftware.Tableau:
+                    relogin = await TableauServiceContext.Instance.CheckBISession(connectionUsers, false);
+                    break;
+                case BISoftware.BIPUB:
+                    relogin = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
+                    break;
+                case BISoftware.MSTR:
+                    relogin = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
+                    break;
+                case BISoftware.POWERBI:
+                    // Power BI uses only the first connection user, so the list must not be empty.
+                    // A live token skips the connection check.
+                    relogin = PowerBIServiceContext.Instance.IsTokenAlive(connectionUsers[0]);
+                    if(!relogin)
+                        relogin = await PowerBIServiceContext.Instance.CheckConnection(connectionUsers[0]);
+                    break;
+                case BISoftware.OBIEE:
+                    relogin = await BIServiceContext.Instance.CheckBISession(connectionUsers);
+                    // For OBIEE, user cookies are created only when the session check succeeds,
+                    // using the configured timeout.
+                    if (relogin)
+                        await Cookie_Container.CreateUsersCookie(connectionUsers, Settings.TimeOut, false);
+                    break;
+            }
+
+            return relogin;
+        }
+
+        /// <summary>
+        /// This is async void, so callers cannot await it and its exceptions are not observed by
+        /// them.
+        /// </summary>
+        private async void Run(DataCompareRunModel run_item, ParallelLoopState loopstate = null)
+        {
+            // loopstate defaults to null. Cancellation with no loop state throws here instead of
+            // breaking, and execution continues after Break because there is no return.
+            if (VerifyCancellationToken())
+                loopstate.Break();
+
+            Is_BusyModel.SetBusyIndicator(true, "Running ...");
+            var tpl = Test_Plan;
+            CommonEventArgs commonEventArgs = new CommonEventArgs()
+            {
+                Data = Test_Plan,
+                IsBusy = true
+            };
+            EventsHandler.RaiseOnBusyCursorChanged(tpl, commonEventArgs);
+
+            await Run(run_item);
+        }
+    }
+}

@@ -1,0 +1,1865 @@
+using Selvivik.BIDataCompare;
+using System;
+using System.Runtime.CompilerServices;
+using System.IO;
+using System.Net;
+using System.Xml;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Telerik.Windows.Controls;
+using System.Windows.Controls;
+using System.ComponentModel;
+using System.Windows;
+using Selvivik.CommonControls.Model;
+using Selvivik.Entities;
+using Viewmodel;
+using Model;
+using Selvivik.Common;
+using Selvivik.CommonControls.Model.DataCompare;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Helpers;
+using Selvivik.Common.Helper;
+using Selvivik.CommonControls.Views;
+using Telerik.Windows.Data;
+using System.Diagnostics;
+using Selvivik.DataValidation.Datacompare;
+using Microsoft.Win32;
+using Selvivik.Common.Behaviors;
+using Selvivik.BIDataCompare.Datacompare;
+using Selvivik.Entities.CommonControls;
+using Microsoft.PowerBI.Api.Models;
+using Selvivik.Common.Directory;
+using System.Data;
+using System.Web;
+using System.Windows.Controls.Primitives;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class SelectPagesViewModel : SelvivikViewModelBase, IViewModel
+    {
+        #region Private Methods
+
+        /// <summary>
+        /// The duplicate request is handled only by the view model whose plan id matches. Work is
+        /// dispatched because the event may arrive off the UI thread.
+        /// </summary>
+        private void EventsHandler_DuplicateTestCaseEvent(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                ApplicationDispatcher.Instance.Dispatch(() =>
+                {
+                    if (((DataCompareModel)e.Data).TestplanId == TestPlan_Details.Id)
+                    {
+                        // After cloning, connections and source and target data are assigned again
+                        // from the original, so the duplicate points to the same connection and
+                        // data objects.
+                        var Newmodel = ((DataCompareModel)e.Data).Clone();
+                        Newmodel.BICONN_ID_ONE = ((DataCompareModel)e.Data).BICONN_ID_ONE;
+                        Newmodel.BICONN_ID_TWO = ((DataCompareModel)e.Data).BICONN_ID_TWO;
+                        Newmodel.DBCONN_ID_ONE = ((DataCompareModel)e.Data).DBCONN_ID_ONE;
+                        Newmodel.DBCONN_ID_TWO = ((DataCompareModel)e.Data).DBCONN_ID_TWO;
+                        Newmodel.Source_Data = ((DataCompareModel)e.Data).Source_Data;
+                        Newmodel.Target_Data = ((DataCompareModel)e.Data).Target_Data;
+                        Duplicate_TestCaseAction(Newmodel);
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        private void EventsHandler_OnReplaceGridTextChanged(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                // Replace requests carry the plan name in Tag. Other open plans ignore the event,
+                // comparing names without regard to case.
+                if (!TestPlan_Details.Name.Equals(e.Tag.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                {
+                    return;
+                }
+                string action = e.Name.Trim().ToString();
+
+                // Only these eight column headers open the replace dialog. Other headers do
+                // nothing.
+                if (action.ToUpper() == "SOURCE PATH" || action.ToUpper() == "SOURCE" || action.ToUpper() == "SOURCE REPORT" || action.ToUpper() == "SOURCE PARAMETERS" || action.ToUpper() == "TARGET PATH" || action.ToUpper() == "TARGET" || action.ToUpper() == "TARGET REPORT" || action.ToUpper() == "TARGET PARAMETERS")
+                {
+                    RadWindow Window = new RadWindow();
+
+                    Window.Content = new TextReplace() { DataContext = this };
+                    Window.Height = 300;
+                    Window.Width = 440;
+                    Window.ResizeMode = ResizeMode.NoResize;
+                    Window.Header = "Replace Text";
+                    Window.Owner = System.Windows.Application.Current.MainWindow;
+                    Window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+
+                    // ShowDialog blocks until the dialog closes, so DialogResult is read
+                    // afterwards.
+                    Window.ShowDialog();
+                    Window.Closed += (object s, WindowClosedEventArgs f) =>
+                    {
+                    };
+
+                    // DialogResult.Value throws if the dialog closed without a result being set.
+                    if (Window.DialogResult.Value)
+                    {
+                        string replacetext = FindWhat.ToString();
+                        string with = ReplaceWith.ToString();
+                        bool casesensitive = MatchCase;
+
+                        // Replacement applies only to selected rows. With none selected, nothing
+                        // changes.
+                        var select = DataCompareModel_Collection.Where(d => d.IsSelected == true).ToList();
+
+                        // "SOURCE PATH" and "SOURCE" do the same work: both change the path and
+                        // the Tableau content URL together.
+                        if (action.ToUpper() == "SOURCE PATH")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Source_Path = item.Source_Path.Replacesensitive(FindWhat, ReplaceWith);
+                                    item.Source_tableau_content_url = item.Source_tableau_content_url.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Source_Path = item.Source_Path.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                    item.Source_tableau_content_url = item.Source_tableau_content_url.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                // Marking rows dirty makes SaveTestCases store them on the next
+                                // save.
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "SOURCE")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Source_Path = item.Source_Path.Replacesensitive(FindWhat, ReplaceWith);
+                                    item.Source_tableau_content_url = item.Source_tableau_content_url.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Source_Path = item.Source_Path.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                    item.Source_tableau_content_url = item.Source_tableau_content_url.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "SOURCE REPORT")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Source_Name = item.Source_Name.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Source_Name = item.Source_Name.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "SOURCE PARAMETERS")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Source_Parameters = item.Source_Parameters.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Source_Parameters = item.Source_Parameters.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "TARGET PATH")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Target_Path = item.Target_Path.Replacesensitive(FindWhat, ReplaceWith);
+                                    item.Target_tableau_content_url = item.Target_tableau_content_url.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Target_Path = item.Target_Path.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                    item.Target_tableau_content_url = item.Target_tableau_content_url.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "TARGET")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Target_Path = item.Target_Path.Replacesensitive(FindWhat, ReplaceWith);
+                                    item.Target_tableau_content_url = item.Target_tableau_content_url.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Target_Path = item.Target_Path.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                    item.Target_tableau_content_url = item.Target_tableau_content_url.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "TARGET REPORT")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Target_Name = item.Target_Name.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Target_Name = item.Target_Name.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                        else if (action.ToUpper() == "TARGET PARAMETERS")
+                        {
+                            foreach (var item in select)
+                            {
+                                if (casesensitive)
+                                {
+                                    item.Target_Parameters = item.Target_Parameters.Replacesensitive(FindWhat, ReplaceWith);
+                                }
+                                else
+                                {
+                                    item.Target_Parameters = item.Target_Parameters.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                }
+
+                                item.IsDirty = true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        private async void SaveAction()
+        {
+        }
+
+        /// <summary>
+        /// Builds the link for the source side only, from BICONN_ID_ONE. For an unknown software
+        /// type the result is empty.
+        /// </summary>
+        public string GetReportOrDashboardUrl(DataCompareModel model)
+        {
+            string url = string.Empty;
+
+            if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BusinessObjects)
+            {
+                if (model.BICONN_ID_ONE.IsSeleniumConnection && model.BICONN_ID_ONE.UseCustomCredentials)
+                {
+                    url = model.BICONN_ID_ONE.Additional_url.Split('?').FirstOrDefault();
+                }
+                else
+                {
+                    url = model.BICONN_ID_ONE.Url.Split('?').FirstOrDefault();
+                }
+
+                url = url + "?Go&Path=" + HttpUtility.UrlEncode(model.Source_Path) + "&" + model.Source_Parameters + "& Page = " + HttpUtility.UrlEncode(model.Source_Name) + "&Action=Navigate&format=csv&ReportType=Report";
+            }
+            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BusinessObjects4)
+            {
+                if (model.BICONN_ID_ONE.IsSeleniumConnection && model.BICONN_ID_ONE.UseCustomCredentials)
+                {
+                    // The base is the text before "BOE" or "InfoViewApp". Both markers are
+                    // case-sensitive here, while the checks below upper-case the URL.
+                    url = model.BICONN_ID_ONE.Additional_url.Split(new[] { "BOE", "InfoViewApp" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                }
+                else
+                {
+                    url = model.BICONN_ID_ONE.Url.Split(new[] { "BOE", "InfoViewApp" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                }
+
+                // When neither marker is present, only the base is kept, and parameters may still
+                // be appended.
+                if (model.BICONN_ID_ONE.Url.ToUpper().Contains("INFOVIEWAPP"))
+                {
+                    url = url + "OpenDocument/opendoc/openDocument.jsp?sIDType=CUID&iDocID=" + (Uri.EscapeDataString(model.Source_SAP_REPORT_CUID.Trim())) + "&ReportPath=" + (Uri.EscapeDataString(model.Source_Path.Trim())) + "&sRefresh=Y";
+                }
+                else if (model.BICONN_ID_ONE.Url.ToUpper().Contains("BOE"))
+                {
+                    url = url + "BOE/OpenDocument/opendoc/openDocument.jsp?sIDType=CUID&iDocID=" + (Uri.EscapeDataString(model.Source_SAP_REPORT_CUID.Trim())) + "&ReportPath=" + (Uri.EscapeDataString(model.Source_Path.Trim())) + "&sRefresh=Y";
+                }
+
+                if (!string.IsNullOrEmpty(model.Source_Parameters))
+                {
+                    url = url + "&" + model.Source_Parameters;
+                }
+            }
+            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+            {
+                url = model.BICONN_ID_ONE.Url;
+
+                // A Cognos path may carry "--" with a suffix, and only the first part goes into
+                // the URL. Name and path are not URL-encoded here.
+                var reportpath = model.Source_Path.Split(new[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
+
+                url = url + "?b_action=cognosViewer&ui.action=run&ui.object=" + reportpath + "&ui.name=" + model.Source_Name +
+                                "&run.outputFormat=&ui.toolbar=false&ui.header=false";
+
+                if (!string.IsNullOrEmpty(model.Source_Parameters))
+                {
+                    url = url + "&" + model.Source_Parameters;
+                }
+            }
+            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Tableau)
+            {
+                if (model.BICONN_ID_ONE.IsSeleniumConnection && model.BICONN_ID_ONE.UseCustomCredentials)
+                {
+                    // Tableau uses BIModel_One, the plan's connection, not the model's own
+                    // BICONN_ID_ONE.
+                    url = BIModel_One.Additional_url;
+                }
+                else
+                {
+                    url = BIModel_One.Url;
+                }
+
+                // The tableau_content_url query value is filled from Source_Tab_User_id.
+                url = url + "?&PagePath=" + HttpUtility.UrlEncode(model.Source_Path) + "&model_type=" + HttpUtility.UrlEncode(model.Model_type.ToString()) + "&SAP_ITEM_CUID=" + HttpUtility.UrlEncode(model.Source_SAP_REPORT_CUID) + "&PageName=" + HttpUtility.UrlEncode(model.Source_Name) + "&tableau_content_url=" + HttpUtility.UrlEncode(model.Source_Tab_User_id) + "&Project_Id=" + model.Source_Project_Id + "&Workbook_id=" + model.Source_Workbook_id + "&Tab_User_id=" + model.Source_Tab_User_id + "&View_id=" + model.Source_View_id + "&SiteId=" + model.Source_SiteId + "&" + model.Source_Parameters;
+            }
+
+            return url;
+        }
+
+        /// <summary>
+        /// Writes one URL per selected row to a text file in selection order. With nothing
+        /// selected, an alert is shown and no file is written.
+        /// </summary>
+        private void ExportPageUrls()
+        {
+            try
+            {
+                var selected = DataCompareModel_Collection.Where(d => d.IsSelected == true).ToList();
+
+                if (selected.Count == 0)
+                {
+                    RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString() }, Header = "Alert", Owner = System.Windows.Application.Current.MainWindow });
+
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
+                    return;
+                }
+
+                Is_BusyModel.SetBusyIndicator(true, $"Exporting selected dashboards/reports..");
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = true });
+                Logger4Net.Write(LogLevel.Debug, $"Exporting selected dashboards/reports..");
+
+                var SaveFile = new SaveFileDialog
+                {
+                    DefaultExt = "*.txt|*.TXT",
+                    Filter = ($"Documents ({".txt"})|*{".txt"}")
+                };
+
+                if (SaveFile.ShowDialog().Value)
+                {
+                    using (var fileStream = new FileStream(SaveFile.FileName, FileMode.Create, FileAccess.Write))
+                    {
+                        // The writer is flushed before the stream closes, otherwise buffered lines
+                        // would be lost.
+                        StreamWriter sw = new StreamWriter(fileStream);
+                        foreach (var item in selected)
+                        {
+                            string line = string.Empty;
+                            line = GetReportOrDashboardUrl(item);
+
+                            sw.WriteLine(line);
+                        }
+
+                        sw.Flush();
+                        fileStream.Close();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+            }
+        }
+
+        /// <summary>
+        /// Returns false when no cancellation source exists.
+        /// </summary>
+        private bool VerifyCancellationToken()
+        {
+            bool result = false;
+
+            if (Task_Canceller != null)
+            {
+                return Task_Canceller.IsCancellationRequested;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Handles close only for this plan. Unsaved data asks the user; on application close,
+        /// closing is refused and flagged so the caller can ask.
+        /// </summary>
+        private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+        {
+            if (e.Data != null && e.Data is TestPlan)
+            {
+                var TP = (TestPlan)e.Data;
+                if (TP.Id == TestPlan_Details.Id)
+                {
+                    // Close defaults to true, and the branches below can turn it off.
+                    e.Close = true;
+                    if (TestPlan_Details.Has_UnsavedData)
+                    {
+                        if (!e.isApplicationClose)
+                        {
+                            var Parameters = new DialogParameters();
+                            Parameters.Owner = System.Windows.Application.Current.MainWindow;
+                            Parameters.DialogStartupLocation = WindowStartupLocation.CenterOwner;
+                            Parameters.Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV383").ToString();
+
+                            Parameters.Closed = (object s, WindowClosedEventArgs args) =>
+                            {
+                                // Only an explicit OK allows closing. Cancel or dismissing the
+                                // dialog keeps the plan open with unsaved data.
+                                if (args.DialogResult.GetValueOrDefault() && args.DialogResult.HasValue)
+                                {
+                                    e.Close = true;
+                                    TestPlan_Details.Has_UnsavedData = false;
+                                }
+                                else
+                                {
+                                    e.Close = false;
+                                    TestPlan_Details.Has_UnsavedData = true;
+                                }
+                            };
+
+                            // Confirm does not block, so the check of e.Close below runs before
+                            // the user answers and sees the value set before the dialog.
+                            RadWindow.Confirm(Parameters);
+                        }
+                        else
+                        {
+                            TestPlan_Details.Has_UnsavedData = true;
+                            e.Close = false;
+                            e.HasUnsavedData = true;
+                        }
+                    }
+
+                    // Closing cancels running work first, then tears down data and disposes this
+                    // view model.
+                    if (e.Close)
+                    {
+                        Task_Canceller.Cancel();
+                        UnInitializeData();
+                        this.Dispose();
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Disposing twice skips the managed cleanup, but the base dispose is called each time.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposed)
+            {
+                if (disposing)
+                {
+                    DataCompareModel_Collection.Clear();
+                    CurrentStep.Dispose();
+                }
+            }
+
+            disposed = true;
+            base.Dispose(disposing);
+        }
+
+        private void EventsHandler_OnChanged(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                if (e.TypeId == EventArgType.BusyIndicator_OFF)
+                {
+                    // The BusyIndicator_OFF event returns early unless it names this plan, and it
+                    // does nothing more even when it does. Every other event type clears this
+                    // plan's busy state.
+                    if (string.IsNullOrEmpty(e.Name) || !TestPlan_Details.Name.Equals(e.Name, StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+                }
+            }
+
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// After adding pages, each row is given flags from the plan's subscription setting and the
+        /// connection type, then the plan is saved.
+        /// </summary>
+        private async void OnBIModelDragged(Selvivik.Entities.BIModel model)
+        {
+            try
+            {
+                var result = await AddDashboardsOrReports(model);
+                foreach (var item in DataCompareModel_Collection)
+                {
+                    // A "Tableau Online" row is marked external only while the plan has no
+                    // subscription.
+                    if (item.BI_One.BI_Type.name == "Tableau Online" && !TestPlan_Details.Is_SubscriptionEnabled)
+                    {
+                        item.Is_External = true;
+                    }
+
+                    item.Is_SubscriptionEnabled = TestPlan_Details.Is_SubscriptionEnabled;
+
+                    item.Iswebservice_url_one = BIModel_One.softwareType == BISoftware.Tableau;
+                    item.Istestcasename_readonly = BIModel_One.softwareType == BISoftware.Tableau;
+                    // For BusinessObjects and BusinessObjects4 rows, the change URL is the
+                    // additional URL when Selenium uses custom credentials, and the plain URL
+                    // otherwise. Cognos always uses the URL.
+                    if (item.BI_One.softwareType == BISoftware.BusinessObjects ||
+                            item.BI_One.softwareType == BISoftware.BusinessObjects4 ||
+                            item.BI_One.softwareType == BISoftware.Cognos)
+                    {
+                        switch (item.BI_One.softwareType)
+                        {
+                            case BISoftware.BusinessObjects:
+                            {
+                                if (item.BI_One.IsSeleniumConnection && item.BI_One.UseCustomCredentials)
+                                {
+                                    item.SourceChangeURL = item.BI_One.Additional_url;
+                                }
+                                else
+                                {
+                                    item.SourceChangeURL = item.BI_One.Url;
+                                }
+
+                                break;
+                            }
+
+                            case BISoftware.BusinessObjects4:
+                            {
+                                if (item.BI_One.IsSeleniumConnection && item.BI_One.UseCustomCredentials)
+                                {
+                                    item.SourceChangeURL = item.BI_One.Additional_url;
+                                }
+                                else
+                                {
+                                    item.SourceChangeURL = item.BI_One.Url;
+                                }
+
+                                break;
+                            }
+
+                            case BISoftware.Cognos:
+                            {
+                                item.SourceChangeURL = item.BI_One.Url;
+                                break;
+                            }
+                        }
+                    }
+
+                    item.IsShowSortable = BIModel_One.softwareType == BISoftware.Tableau;
+                }
+
+                //------------------------
+                //Save to Database
+                //------------------------
+                await SaveTestPlanData();
+                SaveAction();
+
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                // The busy cursor is cleared again in finally, so it is also cleared after an
+                // error.
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Test Cases added for selected dashboards/reports");
+            }
+        }
+
+        /// <summary>
+        /// Builds test case models from the plan's connections. Each loop returns null as soon as
+        /// cancellation is requested.
+        /// </summary>
+        private async Task<DataCompareModelCollection> AddDashboardsOrReports(Selvivik.Entities.BIModel model)
+        {
+            try
+            {
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Adding Test Cases..");
+
+                var selectedDBConnId_One = TestPlan_Details.DBCONN_ID_ONE;
+                var selectedDBConnId_Two = TestPlan_Details.DBCONN_ID_TWO;
+                var selectedBIConnId_One = TestPlan_Details.BICONN_ID_ONE;
+                var selectedBIConnId_Two = TestPlan_Details.BICONN_ID_TWO;
+                var Executable_path = GlobalSharedData.Instance.AppSettings.Executable_Folder;
+                List<string> Results = new List<string>();
+                Results = null;
+
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.BusinessObjects)
+                {
+                    foreach (var res in Results)
+                    {
+                        // Result lines are "path|name|CUID|parameters|type". Empty fields are
+                        // dropped by the split, which shifts the later indexes.
+                        string[] details = res.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+
+                        if (VerifyCancellationToken())
+                        {
+                            return null;
+                        }
+
+                        var DataCompare_Model = new DataCompareModel();
+                        // The ordinal counter is shared across adds and imports and is never reset
+                        // in this file.
+                        DataCompare_Model.Ordinal = ++currentPageRowNumber;
+
+                        DataCompare_Model.Source_Path = details[0];
+                        DataCompare_Model.Source_Name = details[1];
+                        DataCompare_Model.Source_Parameters = details[3];
+                        DataCompare_Model.Source_CUID = details[2];
+                        DataCompare_Model.BIConnectionName1 = BIModel_One.Name;
+                        DataCompare_Model.BIConnectionName2 = BIModel_One.Name;
+                        DataCompare_Model.Source_Report_Type = details[4];
+                        DataCompare_Model.BICONN_ID_ONE = BIModel_One;
+                        DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, details[0], details[1], details[3], details[4], details[2]);
+                        DataCompare_Model.Type = BISoftware.BusinessObjects;
+                        DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                        DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                        DataCompare_Model.IsSelected = true;
+
+                        //---------------------------
+                        // No Case
+                        //---------------------------
+                        DataCompare_Model.DBCONN_ID_ONE = null;
+                        DataCompare_Model.Source_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                        DataCompare_Model.Source_Model_Type = "Percentage";
+                        DataCompare_Model.Source_Case_SelectedItem = "Nocase";
+                        DataCompare_Model.Source_DB_Model_UI = "Percentage";
+                        DataCompare_Model.Source_Model_Type_SelectedItem = "Table rows";
+                        DataCompare_Model.DBCONN_ID_TWO = null;
+                        DataCompare_Model.Target_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Target_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                        DataCompare_Model.Target_Model_Type = "Percentage";
+                        DataCompare_Model.Target_Case_SelectedItem = "Nocase";
+                        DataCompare_Model.Target_DB_Model_UI = "Percentage";
+                        DataCompare_Model.Target_Model_Type_SelectedItem = "Table rows";
+                        DataCompare_Model.RowComparisonMethod = UIRowComparisonMethodEnum.RowByRowDiffAlgorithm;
+
+                        DataCompare_Model.Source_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Source_Value_Case_SelectedItem = "Nocase";
+
+                        DataCompare_Model.Target_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Target_Value_Case_SelectedItem = "Nocase";
+
+                        DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target;
+                    }
+                }
+
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.BusinessObjects4)
+                {
+                    foreach (var res in Results)
+                    {
+                        string[] details = res.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+
+                        if (VerifyCancellationToken())
+                        {
+                            return null;
+                        }
+
+                        var DataCompare_Model = new DataCompareModel();
+                        DataCompare_Model.Ordinal = ++currentPageRowNumber;
+
+                        DataCompare_Model.Source_Path = details[0];
+                        DataCompare_Model.Source_Name = details[1];
+                        DataCompare_Model.Source_Parameters = details[3];
+                        DataCompare_Model.Source_CUID = details[2];
+                        DataCompare_Model.BIConnectionName1 = BIModel_One.Name;
+                        DataCompare_Model.BIConnectionName2 = BIModel_One.Name;
+                        DataCompare_Model.Source_Report_Type = details[4];
+                        DataCompare_Model.BICONN_ID_ONE = BIModel_One;
+                        DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, details[0], details[1], details[3], details[4], details[2]);
+                        DataCompare_Model.Type = BISoftware.BusinessObjects4;
+                        DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                        DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                        DataCompare_Model.IsSelected = true;
+
+                        //---------------------------
+                        // No Case
+                        //---------------------------
+                        DataCompare_Model.DBCONN_ID_ONE = null;
+                        DataCompare_Model.Source_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                        DataCompare_Model.Source_Model_Type = "Percentage";
+                        DataCompare_Model.Source_Case_SelectedItem = "Nocase";
+                        DataCompare_Model.Source_DB_Model_UI = "Percentage";
+                        DataCompare_Model.Source_Model_Type_SelectedItem = "Table rows";
+                        DataCompare_Model.DBCONN_ID_TWO = null;
+                        DataCompare_Model.Target_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Target_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                        DataCompare_Model.Target_Model_Type = "Percentage";
+                        DataCompare_Model.Target_Case_SelectedItem = "Nocase";
+                        DataCompare_Model.Target_DB_Model_UI = "Percentage";
+                        DataCompare_Model.Target_Model_Type_SelectedItem = "Table rows";
+                        DataCompare_Model.RowComparisonMethod = UIRowComparisonMethodEnum.RowByRowDiffAlgorithm;
+
+                        DataCompare_Model.Source_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Source_Value_Case_SelectedItem = "Nocase";
+
+                        DataCompare_Model.Target_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Target_Value_Case_SelectedItem = "Nocase";
+
+                        DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
+                    }
+                }
+
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.Cognos)
+                {
+                    foreach (var res in Results)
+                    {
+                        string[] details = res.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+
+                        if (VerifyCancellationToken())
+                        {
+                            return null;
+                        }
+
+                        var DataCompare_Model = new DataCompareModel();
+                        DataCompare_Model.Ordinal = ++currentPageRowNumber;
+
+                        DataCompare_Model.Source_Path = details[0];
+                        DataCompare_Model.Source_Name = details[1];
+                        DataCompare_Model.Source_Parameters = details[3];
+                        DataCompare_Model.Source_CUID = details[2];
+                        DataCompare_Model.BIConnectionName1 = BIModel_One.Name;
+                        DataCompare_Model.BIConnectionName2 = BIModel_One.Name;
+                        DataCompare_Model.Source_Report_Type = details[4];
+                        DataCompare_Model.BICONN_ID_ONE = BIModel_One;
+                        DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, details[0], details[1], details[3], details[4], details[2]);
+                        DataCompare_Model.Type = BISoftware.Cognos;
+                        DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                        DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                        DataCompare_Model.IsSelected = true;
+
+                        //---------------------------
+                        // No Case
+                        //---------------------------
+                        DataCompare_Model.DBCONN_ID_ONE = null;
+                        DataCompare_Model.Source_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                        DataCompare_Model.Source_Model_Type = "Percentage";
+                        DataCompare_Model.Source_Case_SelectedItem = "Nocase";
+                        DataCompare_Model.Source_DB_Model_UI = "Percentage";
+                        DataCompare_Model.Source_Model_Type_SelectedItem = "Table rows";
+                        DataCompare_Model.DBCONN_ID_TWO = null;
+                        DataCompare_Model.Target_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Target_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                        DataCompare_Model.Target_Model_Type = "Percentage";
+                        DataCompare_Model.Target_Case_SelectedItem = "Nocase";
+                        DataCompare_Model.Target_DB_Model_UI = "Percentage";
+                        DataCompare_Model.Target_Model_Type_SelectedItem = "Table rows";
+                        DataCompare_Model.RowComparisonMethod = UIRowComparisonMethodEnum.RowByRowDiffAlgorithm;
+
+                        DataCompare_Model.Source_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Source_Value_Case_SelectedItem = "Nocase";
+
+                        DataCompare_Model.Target_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                        DataCompare_Model.Target_Value_Case_SelectedItem = "Nocase";
+
+                        DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
+                    }
+                }
+
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.Tableau)
+                {
+                    // Without a second connection, the target side reuses connection one.
+                    BIModel BIModel_Two = null;
+                    if (TestPlan_Details.BICONN_ID_TWO != null)
+                    {
+                        BIModel_Two = TestPlan_Details.BICONN_ID_TWO;
+                    }
+                    else
+                    {
+                        BIModel_Two = TestPlan_Details.BICONN_ID_ONE;
+                    }
+
+                    var Views = GetTableauviews(BIModel_One);
+                    if (Views != null)
+                    {
+                        foreach (var view in Views)
+                        {
+                            if (VerifyCancellationToken())
+                            {
+                                return null;
+                            }
+
+                            DataCompareModel DataCompare_Model = null;
+                            if (Executable_path != null)
+                            {
+                                DataCompare_Model = new DataCompareModel(Executable_path);
+                            }
+                            else
+                            {
+                                DataCompare_Model = new DataCompareModel();
+                            }
+
+                            DataCompare_Model.Ordinal = ++currentPageRowNumber;
+                            DataCompare_Model.Iswebservice_url_one = true;
+                            DataCompare_Model.Istestcasename_readonly = true;
+                            DataCompare_Model.Is_External = false;
+
+                            DataCompare_Model.Is_hide_disable = TestPlan_Details.Is_SubscriptionEnabled;
+                            DataCompare_Model.Is_SubscriptionEnabled = TestPlan_Details.Is_SubscriptionEnabled;
+                            DataCompare_Model.IsShowSortable = true;
+
+                            // When all SSL is trusted or no proxy is used, the plain user
+                            // credentials go to the proxy field; otherwise the proxy credentials
+                            // do.
+                            if (BIModel_One.Trust_AllSSL || !BIModel_One.IsProxyConnection)
+                            {
+                                DataCompare_Model.ProxyConnection = new NetworkCredential(BIModel_One.UserName, BIModel_One.Password);
+                            }
+                            else
+                            {
+                                DataCompare_Model.ProxyConnection = new NetworkCredential(BIModel_One.ProxyUserName, BIModel_One.ProxyPassword, BIModel_One.ProxyServer);
+                            }
+
+                            DataCompare_Model.BICONN_ID_ONE = BIModel_One;
+                            DataCompare_Model.DBCONN_ID_ONE = selectedDBConnId_One;
+                            DataCompare_Model.Source_Path = view.viewUrl;
+
+                            DataCompare_Model.Source_Name = view.viewName;
+                            DataCompare_Model.Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                            DataCompare_Model.Source_CUID = view.viewId;
+                            DataCompare_Model.Source_Type = view.worksheetName;
+                            DataCompare_Model.Source_SAP_REPORT_CUID = view.viewUrl;
+                            DataCompare_Model.Source_Tab_Ws_Name = view.worksheetName;
+                            DataCompare_Model.Source_Project_Id = model.Tableau_Project_Id;
+                            DataCompare_Model.Source_Workbook_id = view.workbookId;
+                            // Tab_User_id takes the view's name field, on both source and target.
+                            DataCompare_Model.Source_Tab_User_id = view.name;
+                            DataCompare_Model.Source_View_id = view.viewId;
+                            DataCompare_Model.Source_SiteId = model.SiteID;
+
+                            if (view.teamsDesc != null)
+                            {
+                                DataCompare_Model.Source_Teams_Description = view.teamsDesc;
+                            }
+
+                            DataCompare_Model.MetaData_source = view;
+                            DataCompare_Model.SourceChangeURL = model.Url + "?" + "workbookname=" + view.workbookname + "&viewname=" + view.viewName;
+                            DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, DataCompare_Model, model, view.viewName);
+
+                            //-----------------------------------------------
+                            // DataCompare Model 2
+                            //-----------------------------------------------
+                            DataCompare_Model.BIConnectionName1 = BIModel_One.Name;
+                            DataCompare_Model.BIConnectionName2 = BIModel_Two.Name;
+                            DataCompare_Model.TestplanName = TestPlan_Details.Name;
+
+                            if (BIModel_Two.Trust_AllSSL || !BIModel_Two.IsProxyConnection)
+                            {
+                                DataCompare_Model.TargetChangeCredentials = Convert.ToBase64String(
+                                                                                                        System.Text.ASCIIEncoding.ASCII.GetBytes(
+                                                                                                                string.Format("{0}:{1}", BIModel_Two.UserName, BIModel_Two.Password)));
+                            }
+                            else
+                            {
+                                DataCompare_Model.TargetChangeCredentials = Convert.ToBase64String(
+                                                                                                        System.Text.ASCIIEncoding.ASCII.GetBytes(
+                                                                                                                string.Format("{0}:{1}", BIModel_Two.ProxyUserName, BIModel_Two.ProxyPassword)));
+                            }
+
+                            DataCompare_Model.BICONN_ID_TWO = BIModel_Two;
+                            DataCompare_Model.DBCONN_ID_TWO = selectedDBConnId_Two;
+                            DataCompare_Model.Target_Path = view.viewUrl;
+
+                            DataCompare_Model.Target_Name = view.viewName;
+                            DataCompare_Model.Target_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page;
+                            DataCompare_Model.Target_CUID = view.viewId;
+                            DataCompare_Model.Target_Type = view.worksheetName;
+
+                            DataCompare_Model.Target_SAP_REPORT_CUID = view.viewUrl;
+                            DataCompare_Model.Target_Tab_Ws_Name = view.worksheetName;
+                            DataCompare_Model.Target_Project_Id = model.Tableau_Project_Id;
+                            DataCompare_Model.Target_Workbook_id = view.workbookId;
+                            DataCompare_Model.Target_Tab_User_id = view.name;
+                            DataCompare_Model.Target_View_id = view.viewId;
+                            DataCompare_Model.Target_SiteId = model.SiteID;
+
+                            DataCompare_Model.MetaData_Target = view;
+
+                            DataCompare_Model.Source_Report_Type = "Comparison";
+                            DataCompare_Model.Type = BISoftware.Tableau;
+                            DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+
+                            DataCompare_Model.Source_Model_Type = "Percentage";
+                            DataCompare_Model.Source_Model_Type_SelectedItem = "Table rows";
+                            DataCompare_Model.Target_Model_Type = "Percentage";
+                            DataCompare_Model.Target_Model_Type_SelectedItem = "Table rows";
+
+                            DataCompare_Model.Source_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                            DataCompare_Model.Source_Value_Case_SelectedItem = "Nocase";
+
+                            DataCompare_Model.Target_Value_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                            DataCompare_Model.Target_Value_Case_SelectedItem = "Nocase";
+
+                            DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
+                            DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                            DataCompare_Model.IsSelected = true;
+                        }
+                    }
+                    else
+                    {
+                        Is_BusyModel.SetBusyIndicator(false);
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                    }
+                }
+
+                // Page control is turned on even when no views were found.
+                this.Is_PageControl = true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                // no need to raise PropertyChanged event since DataCompareModel_Collection gets modified instead of its object changed
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Running ordinal for rows added in this view model; each new row gets the next value.
+        /// </summary>
+        int currentPageRowNumber = 0;
+
+        private async void ImportPageUrls()
+        {
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true, $"Importing dashboards/reports..");
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = true });
+                Logger4Net.Write(LogLevel.Debug, $"Importing dashboards/reports..");
+
+                var OpenFile = new OpenFileDialog
+                {
+                    DefaultExt = "*.txt|*.TXT",
+                    Filter = "Files (*.txt)|*.txt"
+                };
+
+                if (OpenFile.ShowDialog().Value)
+                {
+                    using (FileStream fileStream = new FileStream(OpenFile.FileName, FileMode.Open, System.IO.FileAccess.Read))
+                    using (StreamReader streamReader = new StreamReader(fileStream))
+                    {
+                        string line = string.Empty;
+                        // A token is taken but not checked inside the loop, so cancelling does not
+                        // stop an import already in progress.
+                        var cancelToken = Task_Canceller.Token;
+                        while ((line = streamReader.ReadLine()) != null)
+                        {
+                            // The software type of BIModel_One decides which of the four builders
+                            // below runs. For any other type DataCompare_Model stays null and the
+                            // first field assignment throws.
+                            var model = BIModel_One;
+                            DataCompareModel DataCompare_Model = null;
+                            if (BIModel_One.softwareType == BISoftware.BusinessObjects)
+                            {
+                                DataCompare_Model = new DataCompareModel();
+                                DataCompare_Model.BORuntime = false;
+                                DataCompare_Model.BORuntimeConfigPath = model.BIQEConfigPath;
+                                DataCompare_Model.BORuntimeConfig = model.BIQEConfig;
+                                DataCompare_Model.BIConnectionName1 = model.Name;
+                                DataCompare_Model.BIConnectionName2 = model.Name;
+                                DataCompare_Model.Type = BISoftware.BusinessObjects;
+                                DataCompare_Model.Source_Report_Type = "Comparison"; //Report sub-type is always comparison for business objects
+                                DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                                DataCompare_Model.BICONN_ID_ONE = model;
+                                DataCompare_Model.BICONN_ID_TWO = null;
+                                DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                                DataCompare_Model.IsSelected = true;
+                                DataCompare_Model.DBCONN_ID_ONE = null;
+                                DataCompare_Model.Source_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                                DataCompare_Model.Target_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                                DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
+                            }
+
+                            if (BIModel_One.softwareType == BISoftware.BusinessObjects4)
+                            {
+                                DataCompare_Model = new DataCompareModel
+                                {
+                                    BIConnectionName1 = model.Name,
+                                    BIConnectionName2 = model.Name,
+                                    Type = BISoftware.BusinessObjects4,
+                                    Source_Report_Type = "Comparison", //Report sub-type is always comparison for business objects
+                                    SubType = ReportSubTypeEnum.Comparison,
+                                    BICONN_ID_ONE = model,
+                                    BICONN_ID_TWO = null,
+                                    TestcaseGroup_Id = TestPlan_Details.TestcaseGroup,
+                                    IsSelected = true,
+                                    DBCONN_ID_ONE = null,
+                                    Source_Case_Sensitive = BICase_SensitiveEnum.Nocase,
+                                    Target_Case_Sensitive = BICase_SensitiveEnum.Nocase,
+                                    DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target
+                                };
+                            }
+
+                            if (BIModel_One.softwareType == BISoftware.Cognos)
+                            {
+                                DataCompare_Model = new DataCompareModel();
+                                DataCompare_Model.BIConnectionName1 = model.Name;
+                                DataCompare_Model.BIConnectionName2 = model.Name;
+                                DataCompare_Model.Type = BISoftware.Cognos;
+                                DataCompare_Model.Source_Report_Type = "Comparison";
+                                DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                                DataCompare_Model.BICONN_ID_ONE = model;
+                                DataCompare_Model.BICONN_ID_TWO = null;
+                                DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                                DataCompare_Model.IsSelected = true;
+                                DataCompare_Model.DBCONN_ID_ONE = null;
+                                DataCompare_Model.Source_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                                DataCompare_Model.Target_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+                                DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
+                            }
+
+                            if (BIModel_One.softwareType == BISoftware.Tableau)
+                            {
+                                DataCompare_Model = new DataCompareModel(BIModel_One.Executable_Folder);
+                                // Both credentials are assigned and the second replaces the first,
+                                // so a proxy connection ends up with the proxy user, password and
+                                // server.
+                                if (BIModel_One.IsProxyConnection)
+                                {
+                                    DataCompare_Model.ProxyConnection = new NetworkCredential(model.UserName, model.Password);
+                                    DataCompare_Model.ProxyConnection = new NetworkCredential(model.ProxyUserName, model.ProxyPassword, model.ProxyServer);
+                                }
+
+                                //--------------------
+                                // DataCompare Model 1
+                                //--------------------
+                                DataCompare_Model.BIConnectionName1 = model.Name;
+                                DataCompare_Model.Istestcasename_readonly = true;
+                                DataCompare_Model.Iswebservice_url_one = true;
+                                DataCompare_Model.Type = BISoftware.Tableau;
+                                DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                                DataCompare_Model.BICONN_ID_ONE = model;
+                                //--------------------
+                                // DataCompare Model 2
+                                //--------------------
+                                DataCompare_Model.BIConnectionName2 = model.Name;
+                                // The credential is Base64 of "user:password" in ASCII, the form
+                                // of an HTTP Basic header. For example "a:b" becomes "YTpi".
+                                // Characters outside ASCII turn into '?' before encoding.
+                                if (model.Trust_AllSSL || !model.IsProxyConnection)
+                                {
+                                    DataCompare_Model.TargetChangeCredentials =
+                                                                                                            Convert.ToBase64String(
+                                                                                                                    System.Text.ASCIIEncoding.ASCII.GetBytes(
+                                                                                                                            string.Format("{0}:{1}", model.UserName, model.Password)));
+                                }
+                                else
+                                {
+                                    DataCompare_Model.TargetChangeCredentials =
+                                                                                                            Convert.ToBase64String(
+                                                                                                                    System.Text.ASCIIEncoding.ASCII.GetBytes(
+                                                                                                                            string.Format("{0}:{1}", model.ProxyUserName, model.ProxyPassword)));
+                                }
+
+                                DataCompare_Model.BICONN_ID_TWO = model;
+                                DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
+                                DataCompare_Model.IsSelected = true;
+
+                                DataCompare_Model.Source_Report_Type = "Comparison";
+                                DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                                DataCompare_Model.Iswebservice_url_one = true;
+                                DataCompare_Model.Istestcasename_readonly = true;
+
+                                DataCompare_Model.DBCONN_ID_ONE = null;
+                                DataCompare_Model.Source_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+
+                                DataCompare_Model.Is_hide_disable = TestPlan_Details.Is_SubscriptionEnabled;
+
+                                DataCompare_Model.Source_Model_Type = "Percentage";
+                                DataCompare_Model.Source_Model_Type_SelectedItem = "Table rows";
+
+                                DataCompare_Model.Target_Model_Type = "Percentage";
+                                DataCompare_Model.Target_Model_Type_SelectedItem = "Table rows";
+
+                                DataCompare_Model.Source_Value_Case_Sensitive = Selvivik.BIDataCompare.Datacompare.BICase_SensitiveEnum.Nocase;
+                                DataCompare_Model.Source_Value_Case_SelectedItem = "Nocase";
+
+                                DataCompare_Model.Target_Value_Case_Sensitive = Selvivik.BIDataCompare.Datacompare.BICase_SensitiveEnum.Nocase;
+                                DataCompare_Model.Target_Value_Case_SelectedItem = "Nocase";
+
+                                DataCompare_Model.DBCONN_ID_TWO = null;
+                                DataCompare_Model.Target_Case_Sensitive = BICase_SensitiveEnum.Nocase;
+
+                                DataCompare_Model.Is_External = false;
+                                DataCompare_Model.IsShowSortable = true;
+
+                                DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target;
+                            }
+
+                            // Each imported line is split on '*'. Index 1 holds the name, 2 the
+                            // source path and 3 the target path. For Tableau, fields up to index
+                            // 21 are read, so a shorter line throws and ends the whole import in
+                            // the catch below.
+                            string[] details = line.Split(new char[] { '*' });
+
+                            //-----------------------
+                            // Source
+                            //-----------------------
+                            DataCompare_Model.Source_Path = details[2];
+                            DataCompare_Model.SourceChangeURL = details[2];
+
+                            if (BIModel_One.softwareType == BISoftware.Tableau)
+                            {
+                                DataCompare_Model.Source_Name = details[1];
+                                // The change URL appends workbook and view names taken from fields
+                                // 20 and 21 of the line.
+                                DataCompare_Model.SourceChangeURL = details[2] + "?" + "workbookname=" + details[20] + "&viewname=" + details[21];
+                                DataCompare_Model.Source_SAP_REPORT_CUID = details[5];
+                                DataCompare_Model.Source_CUID = details[12];
+                                DataCompare_Model.Source_Type = details[18];
+                                DataCompare_Model.Source_Tab_Ws_Name = details[7];
+                                DataCompare_Model.Source_Project_Id = details[15];
+                                DataCompare_Model.Source_Workbook_id = details[14];
+                                DataCompare_Model.Source_View_id = details[13];
+                                DataCompare_Model.Source_Tab_User_id = details[6];
+                                DataCompare_Model.Source_SiteId = details[16];
+                                // Only viewName is filled on the View metadata; the other view
+                                // members keep their defaults.
+                                DataCompare_Model.MetaData_source = new View();
+                                ((View)DataCompare_Model.MetaData_source).viewName = details[1];
+                                DataCompare_Model.Navigation_Url_One = details[17];
+                            }
+                            else
+                            {
+                                // For non-Tableau connections, field 1 must hold "name--CUID".
+                                // Empty pieces are dropped by the split, so "Sales--" yields only
+                                // one part and the CUID read on the next line throws.
+                                DataCompare_Model.Source_Name = details[1].Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                DataCompare_Model.Source_CUID = details[1].Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[1];
+
+                                // This value is always overwritten further down by the parameters
+                                // taken from the source path field, so only that later assignment
+                                // survives.
+                                DataCompare_Model.Source_Parameters = line.Split(new string[] { "?" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+
+                                if (BIModel_One.softwareType == BISoftware.BusinessObjects)
+                                {
+                                    DataCompare_Model.Source_Report_Type = "Comparison"; //Report sub-type is always comparison for business objects
+                                    DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                                }
+                                else if (BIModel_One.softwareType == BISoftware.BusinessObjects4 ||
+                                            BIModel_One.softwareType == BISoftware.Cognos
+                                            )
+                                {
+                                    // For BusinessObjects4 and Cognos, field 5 carries the report
+                                    // type. Only "Comparison", "Document" and "Structural" change
+                                    // SubType; any other text keeps the Comparison default set
+                                    // above.
+                                    DataCompare_Model.Source_Report_Type = details[5];
+
+                                    if (DataCompare_Model.Source_Report_Type == "Comparison")
+                                    {
+                                        DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
+                                    }
+                                    else if (DataCompare_Model.Source_Report_Type == "Document")
+                                    {
+                                        DataCompare_Model.SubType = ReportSubTypeEnum.Document;
+                                    }
+                                    else if (DataCompare_Model.Source_Report_Type == "Structural")
+                                    {
+                                        DataCompare_Model.SubType = ReportSubTypeEnum.Structural;
+                                    }
+
+                                    DataCompare_Model.Navigation_Url_One = details[4];
+                                }
+
+                                // The text after the last '?' in the source path becomes the
+                                // parameter string. With no '?' the whole path is returned,
+                                // because Split then yields one element.
+                                DataCompare_Model.Source_Parameters = details[2].Split(new string[] { "?" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+                            }
+
+                            //-----------------------
+                            // Target
+                            //-----------------------
+                            DataCompare_Model.Target_Path = details[3];
+                            DataCompare_Model.TargetChangeURL = details[3];
+                            if (BIModel_One.softwareType == BISoftware.Tableau)
+                            {
+                                DataCompare_Model.Target_Name = details[1];
+                                DataCompare_Model.TargetChangeURL = details[3] + "?" + "workbookname=" + details[20] + "&viewname=" + details[21];
+                                DataCompare_Model.Target_SAP_REPORT_CUID = details[5];
+                                DataCompare_Model.Target_CUID = details[12];
+                                DataCompare_Model.Target_Type = details[18];
+                                DataCompare_Model.Target_Tab_Ws_Name = details[7];
+                                DataCompare_Model.Target_Project_Id = details[15];
+                                DataCompare_Model.Target_Workbook_id = details[14];
+                                DataCompare_Model.Target_Tab_User_id = details[6];
+                                DataCompare_Model.Target_View_id = details[13];
+                                DataCompare_Model.Target_SiteId = details[16];
+                                DataCompare_Model.MetaData_Target = new View();
+                                ((View)DataCompare_Model.MetaData_Target).viewName = details[2];
+                            }
+                            else
+                            {
+                                // Target name and CUID come from field 2 with the same
+                                // "name--CUID" rule as the source, not from field 3, which holds
+                                // the target path.
+                                DataCompare_Model.Target_Name = details[2].Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                DataCompare_Model.Target_CUID = details[2].Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[1];
+
+                                DataCompare_Model.Target_Parameters = line.Split(new string[] { "?" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+                                // As on the source side, the second assignment wins. Target
+                                // parameters are the text after the last '?' of field 3.
+                                DataCompare_Model.Target_Parameters = details[3].Split(new string[] { "?" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+                            }
+
+                            //-----------------------
+                            // DataCompare
+                            //-----------------------
+
+                            if (DataCompare_Model.Source_Parameters == DataCompare_Model.Target_Parameters)
+                            {
+                                DataCompare_Model.Is_Common_Parameters = true;
+                            }
+
+                            if (String.IsNullOrEmpty(DataCompare_Model.Source_Parameters) == false)
+                            {
+                                // Parameters are "a=1&b=2" pairs. A pair without '=' gets the same
+                                // text as name and value, and for "a=b=c" the value is the last
+                                // piece, "c".
+                                string[] arr = DataCompare_Model.Source_Parameters.Split('&');
+                                foreach (string ar in arr)
+                                {
+                                    DataCompare_Model.Source_Parameters_Items.Add(new Parameter()
+                                    {
+                                        Parameter_Name = ar.Split('=').FirstOrDefault(),
+                                        Parameter_Value = ar.Split('=').LastOrDefault(),
+                                        Type = DataCompare_Model.DatasourceModel.SOURCE.ToString()
+                                    });
+                                }
+                            }
+
+                            if (String.IsNullOrEmpty(DataCompare_Model.Target_Parameters) == false)
+                            {
+                                string[] arr = DataCompare_Model.Target_Parameters.Split('&');
+                                foreach (string ar in arr)
+                                {
+                                    DataCompare_Model.Target_Parameters_Items.Add(new Parameter()
+                                    {
+                                        Parameter_Name = ar.Split('=').FirstOrDefault(),
+                                        Parameter_Value = ar.Split('=').LastOrDefault(),
+                                        Type = DataCompare_Model.DatasourceModel.TARGET.ToString()
+                                    });
+                                }
+                            }
+
+
+                            // One runtime parameter is built per query generator parameter of
+                            // connection one. The matching slot of connection two is read with the
+                            // same index i, so connection two needs at least as many entries. That
+                            // holds for BusinessObjects, BusinessObjects4 and Cognos imports only
+                            // if BICONN_ID_TWO is non-null, and it is set to null there.
+                            for (int i = 0; i < DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter.Cast<Parameter>().Count(); i++)
+                            {
+                                string Parameter_Value_Source = DataCompare_Model.Source_Parameters_Items.Where(c => c.Parameter_Name == DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Parameter_Name).Select(d => d.Parameter_Value).FirstOrDefault();
+                                string Parameter_Value_Target = DataCompare_Model.Target_Parameters_Items.Where(c => c.Parameter_Name == DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Parameter_Name).Select(d => d.Parameter_Value).FirstOrDefault();
+                                // A value found on only one side is copied to the other. This
+                                // keeps source and target runtime parameters paired, for example
+                                // source "region=EU" with no target entry gives "EU" on both.
+                                if (Parameter_Value_Source != null && Parameter_Value_Target == null)
+                                {
+                                    Parameter_Value_Target = Parameter_Value_Source;
+                                }
+
+                                if (Parameter_Value_Target != null && Parameter_Value_Source == null)
+                                {
+                                    Parameter_Value_Source = Parameter_Value_Target;
+                                }
+
+                                DataCompare_Model.Source_Params_Items.Add(new RuntimeParameter()
+                                {
+                                    Id = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Id,
+                                    Parameter_Name = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Parameter_Name,
+                                    Parameter_Type = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Parameter_Type,
+                                    UIParameter = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].UIParameter,
+                                    Control_Value = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Control_Value,
+                                    Parameter_Value = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Parameter_Value,
+                                    Modified_Parameter_Value = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Modified_Parameter_Value,
+                                    Ordinal = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Ordinal,
+                                    Dependent_On = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Dependent_On,
+                                    No_Of_Values = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].No_Of_Values,
+                                    Multi_Value = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Multi_Value,
+                                    Include_All = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Include_All,
+                                    Exclude_Discrete_Value = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Exclude_Discrete_Value,
+                                    Parameter_Order = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Parameter_Order,
+                                    ParameterIndex = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].ParameterIndex,
+                                    DataType = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].DataType,
+                                    AllowNullValue = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].AllowNullValue,
+                                    EndValue = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].EndValue,
+                                    StartValue = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].StartValue,
+                                    DefaultValue = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].DefaultValue,
+                                    AllowMultipleValues = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].AllowMultipleValues,
+                                    Step = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].Step,
+                                    ResourceItems = DataCompare_Model.BICONN_ID_ONE.QueryGeneratorParameter[i].ResourceItems
+
+                                });
+
+                                // Indexing by i assumes Source_Params_Items was empty before this
+                                // loop, so the item just added sits at position i.
+                                DataCompare_Model.Source_Params_Items[i].Control_Value = Parameter_Value_Source;
+                                DataCompare_Model.Source_Params_Items[i].Parameter_Value = Parameter_Value_Source;
+                                DataCompare_Model.Source_Params_Items[i].Modified_Parameter_Value = Parameter_Value_Source;
+
+                                DataCompare_Model.Target_Params_Items.Add(new RuntimeParameter()
+                                {
+                                    Id = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Id,
+                                    Parameter_Name = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Parameter_Name,
+                                    Parameter_Type = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Parameter_Type,
+                                    UIParameter = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].UIParameter,
+                                    Control_Value = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Control_Value,
+                                    Parameter_Value = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Parameter_Value,
+                                    Modified_Parameter_Value = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Modified_Parameter_Value,
+                                    Ordinal = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Ordinal,
+                                    Dependent_On = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Dependent_On,
+                                    No_Of_Values = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].No_Of_Values,
+                                    Multi_Value = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Multi_Value,
+                                    Include_All = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Include_All,
+                                    Exclude_Discrete_Value = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Exclude_Discrete_Value,
+                                    Parameter_Order = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Parameter_Order,
+                                    ParameterIndex = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].ParameterIndex,
+                                    DataType = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].DataType,
+                                    AllowNullValue = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].AllowNullValue,
+                                    EndValue = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].EndValue,
+                                    StartValue = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].StartValue,
+                                    DefaultValue = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].DefaultValue,
+                                    AllowMultipleValues = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].AllowMultipleValues,
+                                    Step = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].Step,
+                                    ResourceItems = DataCompare_Model.BICONN_ID_TWO.QueryGeneratorParameter[i].ResourceItems
+
+                                });
+                                DataCompare_Model.Target_Params_Items[i].Control_Value = Parameter_Value_Target;
+                                DataCompare_Model.Target_Params_Items[i].Parameter_Value = Parameter_Value_Target;
+                                DataCompare_Model.Target_Params_Items[i].Modified_Parameter_Value = Parameter_Value_Target;
+                            }
+
+                            // The ordinal is shared with pages added by browsing, so imported rows
+                            // continue the numbering after existing rows.
+                            DataCompare_Model.Ordinal = ++currentPageRowNumber;
+
+                            // Lines are saved one at a time and awaited in file order, so a test
+                            // case id, and its place in Run_Order, follows the line order of the
+                            // file.
+                            await SaveTestCases_Import(DataCompare_Model);
+                        }
+                    }
+
+                    // This notice appears once after all lines, in addition to any per-line
+                    // notices raised by SaveTestCases_Import.
+                    RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV50022").ToString() }, Header = "Information", Owner = System.Windows.Application.Current.MainWindow });
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+            }
+        }
+
+        private async Task SaveTestCases_Import(DataCompareModel DataCompare_Model)
+        {
+            // The work runs on a pool thread, so the dialogs and events raised inside are not on
+            // the UI thread unless the called helpers dispatch them.
+            await Task.Run(async () =>
+            {
+                try
+                {
+                    // Only new rows (Id 0) or rows changed since the last save are written. Others
+                    // pass through unchanged.
+                    if (DataCompare_Model.Id == 0 || DataCompare_Model.IsDirty == true)
+                    {
+                        // The JSON string is rebuilt only when one already exists, so a model
+                        // whose string is null keeps it null even if Source_Data holds data.
+                        if (DataCompare_Model.Source_Data_String != null)
+                        {
+                            var sourceData = DataCompare_Model.Source_Data;
+                            DataCompare_Model.Source_Data_String = JsonConvert.SerializeObject(DataCompare_Model.Source_Data);
+                        }
+
+                        if (DataCompare_Model.Target_Data_String != null)
+                        {
+                            var targetData = DataCompare_Model.Target_Data;
+                            DataCompare_Model.Target_Data_String = JsonConvert.SerializeObject(DataCompare_Model.Target_Data);
+                        }
+
+                        // Each test case is stored as a fresh TestCase wrapping only this one
+                        // model, serialized with type names so the concrete classes can be
+                        // restored on load.
+                        Selvivik.Entities.TestCase TestCase_Details = new Selvivik.Entities.TestCase();
+                        if (TestCase_Details.DataCompareModel_Collection == null)
+                        {
+                            TestCase_Details.DataCompareModel_Collection = new DataCompareModelCollection();
+                        }
+
+                        TestCase_Details.DataCompareModel_Collection.Add(DataCompare_Model);
+
+                        string JSonData = string.Empty;
+
+                        // TypeNameHandling.Objects writes a "$type" entry with the short assembly
+                        // name for every object. Readers of this JSON need the same setting to
+                        // rebuild derived types.
+                        JSonData = JsonConvert.SerializeObject(TestCase_Details, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
+                        {
+                            TypeNameHandling = TypeNameHandling.Objects,
+                            TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
+                        });
+
+                        var RequestData = new Selvivik.DataValidation.Datacompare.ModelRequest() { Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page.ToString(), Name = DataCompare_Model.Source_Name, Status = "active", TestCaseXML = JSonData };
+
+                        if (DataCompare_Model.Id == 0)
+                        {
+                            // Id 0 means the row is not yet in the store, so it is added under the
+                            // plan's path and gets its id from the result.
+                            var TestCaseResult = H2DBServices.AddTestCase(RequestData, TestPlan_Details.TestPlanPath);
+
+                            if (TestCaseResult != null)
+                            {
+                                DataCompare_Model.Id = TestCaseResult.Id;
+                                // Run_Order is a comma-separated id list. Starting from "" or null
+                                // it becomes "7"; after that "7" plus id 9 gives "7,9".
+                                TestPlan_Details.Run_Order = TestPlan_Details.Run_Order != string.Empty && TestPlan_Details.Run_Order != null ? TestPlan_Details.Run_Order + "," + TestCaseResult.Id : TestCaseResult.Id.ToString();
+
+                                if (TestCase_Details.TestCase_ChildTestCases != null)
+                                {
+                                    // With child test cases, Report_Count grows by their count.
+                                    // With none, it grows by one. For example 3 children on a
+                                    // count of 0 give 3.
+                                    var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+
+                                    for (int i = 1; i <= child_report_count; i++)
+                                    {
+                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                    }
+                                }
+                                else
+                                {
+                                    DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                }
+
+                                // Reading the count and writing it back leaves the value as it is.
+                                decimal count = DataCompare_Model.Report_Count;
+                                DataCompare_Model.Report_Count = count;
+                                // Total_Count goes up by one per saved test case, whether it was
+                                // added or edited.
+                                TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
+
+                                // The visible name is the stored name with the id in brackets, for
+                                // example "Sales(12)".
+                                DataCompare_Model.TestcaseName = TestCaseResult.Name + "(" + TestCaseResult.Id + ")";
+                                DataCompare_Model.TestplanId = TestPlan_Details.Id;
+                                DataCompare_Model.TestplanName = TestPlan_Details.Name;
+                                // Null source and target values become an empty JSON array "[]".
+                                if (DataCompare_Model.Source_Value == null)
+                                {
+                                    DataCompare_Model.Source_Value = "[]";
+                                }
+
+                                if (DataCompare_Model.Target_Value == null)
+                                {
+                                    DataCompare_Model.Target_Value = "[]";
+                                }
+
+                                // Clearing IsDirty only after a successful store keeps a failed
+                                // row eligible for the next save.
+                                DataCompare_Model.IsDirty = false;
+
+                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+
+                                Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString() }, Header = "Information", Owner = System.Windows.Application.Current.MainWindow });
+
+                                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString());
+                            }
+                            else
+                            {
+                                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007"));
+                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                                EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
+                            }
+                        }
+                        else
+                        {
+                            // Rows with an id are updated in place. The plan's Run_Order is not
+                            // touched for them.
+                            if (H2DBServices.EditTestCase(RequestData))
+                            {
+                                if (TestCase_Details.TestCase_ChildTestCases != null)
+                                {
+                                    var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+
+                                    for (int i = 1; i <= child_report_count; i++)
+                                    {
+                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                    }
+                                }
+                                else
+                                {
+                                    DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                }
+
+                                decimal count = DataCompare_Model.Report_Count;
+                                DataCompare_Model.Report_Count = count;
+                                TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
+
+                                DataCompare_Model.IsDirty = false;
+                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+
+                                Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString() }, Header = "Information", Owner = System.Windows.Application.Current.MainWindow });
+
+                                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString());
+                            }
+                            else
+                            {
+                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() });
+                                EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
+                                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004"));
+                                RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() }, Header = "Error", Owner = System.Windows.Application.Current.MainWindow });
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") + DataCompare_Model.TestcaseName);
+                    RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007").ToString() }, Header = "Error", Owner = System.Windows.Application.Current.MainWindow });
+                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                }
+            });
+        }
+
+        private async Task SaveTestCases()
+        {
+            await Task.Run(async () =>
+            {
+                try
+                {
+                    // Only new or dirty rows are saved. When none match, nothing is stored and no
+                    // event is raised.
+                    var tcs = DataCompareModel_Collection.Where(e => (e.Id == 0) || (e.IsDirty)).ToList();
+                    if (tcs.Count > 0)
+                    {
+                        // Each row is stored separately. A failure on one row raises an error
+                        // event and the loop goes on with the next.
+                        foreach (var DataCompare_Model in tcs)
+                        {
+                            if (DataCompare_Model.Source_Data_String != null)
+                            {
+                                var sourceData = DataCompare_Model.Source_Data;
+                                DataCompare_Model.Source_Data_String = JsonConvert.SerializeObject(DataCompare_Model.Source_Data);
+                            }
+
+                            if (DataCompare_Model.Target_Data_String != null)
+                            {
+                                var targetData = DataCompare_Model.Target_Data;
+                                DataCompare_Model.Target_Data_String = JsonConvert.SerializeObject(DataCompare_Model.Target_Data);
+                            }
+
+                            Selvivik.Entities.TestCase TestCase_Details = new Selvivik.Entities.TestCase();
+                            if (TestCase_Details.DataCompareModel_Collection == null)
+                            {
+                                TestCase_Details.DataCompareModel_Collection = new DataCompareModelCollection();
+                            }
+
+                            TestCase_Details.DataCompareModel_Collection.Add(DataCompare_Model);
+
+                            string JSonData = string.Empty;
+
+                            JSonData = JsonConvert.SerializeObject(TestCase_Details, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
+                            {
+                                TypeNameHandling = TypeNameHandling.Objects,
+                                TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
+                            });
+
+                            var RequestData = new Selvivik.DataValidation.Datacompare.ModelRequest() { Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page.ToString(), Name = DataCompare_Model.Source_Name, Status = "active", TestCaseXML = JSonData };
+
+                            if (DataCompare_Model.Id == 0)
+                            {
+                                var TestCaseResult = H2DBServices.AddTestCase(RequestData, TestPlan_Details.TestPlanPath);
+
+                                if (TestCaseResult != null)
+                                {
+                                    DataCompare_Model.Id = TestCaseResult.Id;
+                                    TestPlan_Details.Run_Order = TestPlan_Details.Run_Order != string.Empty && TestPlan_Details.Run_Order != null ? TestPlan_Details.Run_Order + "," + TestCaseResult.Id : TestCaseResult.Id.ToString();
+
+                                    if (TestCase_Details.TestCase_ChildTestCases != null)
+                                    {
+                                        var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+
+                                        for (int i = 1; i <= child_report_count; i++)
+                                        {
+                                            DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                    }
+
+                                    decimal count = DataCompare_Model.Report_Count;
+                                    DataCompare_Model.Report_Count = count;
+                                    TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
+
+                                    DataCompare_Model.TestcaseName = TestCaseResult.Name + "(" + TestCaseResult.Id + ")";
+                                    DataCompare_Model.TestplanId = TestPlan_Details.Id;
+                                    DataCompare_Model.TestplanName = TestPlan_Details.Name;
+                                    if (DataCompare_Model.Source_Value == null)
+                                    {
+                                        DataCompare_Model.Source_Value = "[]";
+                                    }
+
+                                    if (DataCompare_Model.Target_Value == null)
+                                    {
+                                        DataCompare_Model.Target_Value = "[]";
+                                    }
+
+                                    DataCompare_Model.IsDirty = false;
+
+                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+                                }
+                                else
+                                {
+                                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007"));
+                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                                    EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
+                                }
+                            }
+                            else
+                            {
+                                if (H2DBServices.EditTestCase(RequestData))
+                                {
+                                    if (TestCase_Details.TestCase_ChildTestCases != null)
+                                    {
+                                        var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+
+                                        for (int i = 1; i <= child_report_count; i++)
+                                        {
+                                            DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
+                                    }
+
+                                    decimal count = DataCompare_Model.Report_Count;
+                                    DataCompare_Model.Report_Count = count;
+                                    TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
+
+                                    DataCompare_Model.IsDirty = false;
+                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+                                }
+                                else
+                                {
+                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() });
+                                    EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
+                                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004"));
+                                }
+                            }
+
+                            // This info line is logged for every row, including rows whose add or
+                            // edit failed.
+                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString());
+                        }
+
+                        // A null sender clears the busy indicator once after all rows.
+                        EventsHandler.RaiseBusyIndicatorOnOff(null, new CommonEventArgs { Data = null, IsBusy = false });
+
+                        // After saving, the pager is moved to the row with the lowest ordinal.
+                        var Current_TC = DataCompareModel_Collection.OrderBy(c => c.Ordinal).FirstOrDefault();
+                        if (Current_TC != null)
+                        {
+                            EventsHandler.RaiseShowRelevantPageinPager(Current_TC, new CommonEventArgs { Data = Current_TC });
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007"));
+                    EventsHandler.RaiseOnChanged(null, new CommonEventArgs { Data = null, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                }
+            });
+        }
+
+        private async Task SaveTestPlanData()
+        {
+            // Task.Run is started at once and awaited at the end, so the caller resumes only after
+            // the plan is stored or the attempt fails.
+            var result = Task.Run(() =>
+            {
+                try
+                {
+                    // Nothing is stored unless the plan is flagged as having unsaved data. The
+                    // flag itself is not cleared here.
+                    if (TestPlan_Details.Has_UnsavedData)
+                    {
+                        string JSonData = string.Empty;
+                        // The plan is serialized before Description is normalised below, so the
+                        // stored JSON still carries a null Description when it was null.
+                        JSonData = JsonConvert.SerializeObject(this.TestPlan_Details, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
+                        {
+                            TypeNameHandling = TypeNameHandling.Objects,
+                            TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
+                        });
+
+                        if (!string.IsNullOrEmpty(JSonData))
+                        {
+                            // Ensure Description is never NULL
+                            if (string.IsNullOrEmpty(TestPlan_Details.Description))
+                            {
+                                TestPlan_Details.Description = string.Empty;
+                            }
+
+                            // The run order and test case count are sent beside the JSON so the
+                            // store can keep them in their own fields.
+                            var RequestData = new Selvivik.DataValidation.Datacompare.ModelRequest() { Name = this.TestPlan_Details.Name, Status = "active", TestPlanXML = JSonData, TestCaseCount = this.TestPlan_Details.Total_Count, TestCaseRunOrder = this.TestPlan_Details.Run_Order };
+                            if (H2DBServices.SaveDataCompareTestPlanChanges(RequestData))
+                            {
+                                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020"));
+                                // The "TestPlanSaved" event uses the plan name as its tag, the
+                                // same key other handlers here compare to filter by plan.
+                                EventsHandler.RaiseOnChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, Name = "TestPlanSaved", Tag = RequestData.Name });
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+            });
+
+            await result;
+        }
+
+        public async void NavigationAction(object item)
+        {
+            try
+            {
+                await Task.Run(() =>
+                {
+                    if (item is SecurityPair)
+                    {
+                        var secpair = (SecurityPair)item;
+
+                        // Nothing produced here is used, and the method has no effect beyond
+                        // evaluating the collection.
+                        var selecteditems = DataCompareModel_Collection.Where(c => c.IsSelected == true).Select(d => d.BI_One).Select(d => d.BIModelCategory.FirstOrDefault()).ToList();
+                        var test = DataCompareModel_Collection.FirstOrDefault();
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        private void BrowseAndAddPagesRed(object obj)
+        {
+            try
+            {
+
+                // Page control is shown only in mapping mode. The busy state is always cleared in
+                // finally.
+                if (Is_Mapping)
+                {
+                    this.Is_PageControl = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                this.OnPropertyChanged<DataCompareModelCollection>(() => DataCompareModel_Collection);
+
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+            }
+        }
+        #endregion Private Methods
+    }
+}

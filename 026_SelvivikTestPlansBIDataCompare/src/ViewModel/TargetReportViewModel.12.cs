@@ -1,0 +1,97 @@
+#region
+
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Selvivik.Common;
+using Selvivik.Common.Logging;
+using Selvivik.Entities;
+using DataCompareModel = Selvivik.CommonControls.Model.DataCompare.DataCompareModel;
+using DataCompareSettings = Selvivik.CommonControls.Model.DataCompare.DataCompareSettings;
+#endregion
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel;
+public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel
+{
+    #region Public Properties
+    public RLS_PowerBI_Model Target_Selected_SecurityModel { get; set; }
+    public BIModel BIModel_One { get; set; }
+    public BIModel BIModel_Two { get; set; }
+    public IsBusyModel Is_BusyModel { get; set; }
+    public DataCompareSettings Settings { get; set; }
+    public DataCompareModel DataCompare_Model { get; set; }
+    #endregion
+    #region Commands
+    #region Business Objects Command
+    /// <summary>
+    /// Each read of these command properties builds a new RelayCommand, so a binding gets a fresh
+    /// instance on every evaluation rather than a shared one.
+    /// </summary>
+    public RelayCommand BusinessObjects_SaveTargetModel_Action => new(arg => SaveAction(""));
+    public RelayCommand BusinessObjects_SaveBIValidation_Action => new(arg => SaveAction(""));
+    /// <summary>
+    /// Only this command passes "Validation"; the two save commands above pass an empty argument.
+    /// </summary>
+    public RelayCommand BusinessObjects_ValidationTestCase_Action => new(arg => SaveAction("Validation"));
+    #endregion
+    #endregion
+    #region Methods
+    #region Change_Connections_Tree
+    /// <summary>
+    /// The thread parameter is reassigned before use, so the caller's Thread reference is never
+    /// updated; the caller cannot join or track this thread.
+    /// </summary>
+    private async void Change_ConnectionTree(Thread thread)
+    {
+        Logger4Net.Write(LogLevel.Trace, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
+        await Task.Run(() => DataBase_List_Get());
+        // IsBackground lets the process exit without waiting for this thread to finish.
+        thread = new Thread(() => Change_Connections_ConnectionTree())
+        {
+            IsBackground = true
+        };
+        thread.Start();
+        // Runs on the calling context while the background thread is still going, so both may
+        // touch the tree at once.
+        Change_Connections_Tree();
+        Logger4Net.Write(LogLevel.Trace, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
+    }
+    private async void Change_ReportTree(Thread thread)
+    {
+        Logger4Net.Write(LogLevel.Trace, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
+        await Task.Run(() => DataBase_List_Get());
+        thread = new Thread(() => Change_Filters_ReportTree())
+        {
+            IsBackground = true
+        };
+        thread.Start();
+        Change_Connections_Tree();
+        Logger4Net.Write(LogLevel.Trace, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
+    }
+    public async Task ClearDispose()
+    {
+        SeleniumDriverPoolManager.Instance.DisposeAllPools();
+        // Stops the pool manager's finalizer from running again after its pools were disposed.
+        GC.SuppressFinalize(SeleniumDriverPoolManager.Instance);
+        try
+        {
+            foreach (Process PROCESS in Process.GetProcessesByName("chromedriver"))
+            {
+                try
+                {
+                    ProcessUtilities.KillProcessTree(PROCESS);
+                }
+                catch
+                {
+                    // Fallback by process name can end every chromedriver tree, not just the one
+                    // that failed.
+                    ProcessUtilities.EndProcessTree(PROCESS.ProcessName);
+                }
+            }
+        }
+        catch { }
+    }
+    #endregion
+    #endregion
+}

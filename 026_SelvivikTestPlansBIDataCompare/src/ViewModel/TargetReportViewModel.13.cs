@@ -1,0 +1,317 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Telerik.Windows.Controls;
+using Selvivik.CommonControls.Model.PowerBI;
+using Selvivik.Entities;
+using Selvivik.Common.Logging;
+using Selvivik.Common.Helper;
+using Selvivik.Common;
+using Selvivik.Task;
+using Selvivik.CommonControls.Views;
+using Newtonsoft.Json;
+using Selvivik.Common.Events;
+using Selvivik.TestPlans.BIDataCompare.Views;
+using System.Data;
+using Selvivik.Data;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel
+    {
+        /// <summary>
+        /// Entry point for the target "select report" action. As an async void method it cannot be
+        /// awaited, so every failure is caught and logged here. The finally block always clears the
+        /// busy indicator and cursor, including after the early returns below.
+        /// </summary>
+        public async void SelectReport()
+        {
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+
+                var test_Plan = Test_Plan;
+                var eventArgs = new CommonEventArgs { Data = Test_Plan, IsBusy = true };
+                EventsHandler.RaiseOnBusyCursorChanged(test_Plan, eventArgs);
+
+                var BI_model = DataCompare_Model.BICONN_ID_TWO;
+                // Only SAP connections are handled. For any other software type, the busy
+                // indicator is only switched on and then off.
+                if(BI_model.BI_Type.softwareType == BISoftware.SAP)
+                {
+                    PBIReport report = new PBIReport()
+                    {
+                        Name = DataCompare_Model.Target_SAP_REPORT_CUID,
+                        GroupId = DataCompare_Model.Target_Project_Id,
+                        ReportId = DataCompare_Model.Target_Workbook_id,
+                        BIModel = DataCompare_Model.BICONN_ID_TWO,
+                        TestPlan = Test_Plan,
+                        TestCaseId = DataCompare_Model.TestCaseId,
+                        EmbedUrl = DataCompare_Model.Target_SiteId,
+                        ModelType = BIModelType.SAP,
+                        BookmarkData = DataCompare_Model.TargetBookmarkData,
+                        Get_Page_PDF = false,
+                        UsersRoleList = DataCompare_Model.Target_UserandRoles,
+                        DatasetId = DataCompare_Model.Target_DatasetId
+                    };
+
+                    var biModel = BIModel_Two;
+
+                    // Searches the grandchildren of the second connection's tree for an entry
+                    // whose Name matches the report CUID. If an entry is found, its children are
+                    // treated as the already-loaded pages for this report.
+                    BIModel mails = biModel.Children.FindItem(p => p.Children).Where(e => e.Name.Equals(report.Name)).FirstOrDefault();
+
+                    if (mails != null)
+                    {
+                        // Cached pages are reused here without any connection check or remote
+                        // call. The connection is checked only when pages have to be fetched.
+                        if (mails.Children.Count > 0)
+                        {
+                            try
+                            {
+                                foreach (var item in mails.Children)
+                                {
+                                    var page = new PBIPage(item);
+                                    page.TestPlan = Test_Plan;
+                                    page.GroupId = report.GroupId;
+                                    page.ReportId = report.ReportId;
+                                    page.BIModel = BIModel_Two;
+                                    page.Parent = report;
+                                    page.IsMissing = false;
+                                    page.Get_Page_Filters = false;
+                                    // Every page starts unselected and not missing. The page names
+                                    // already stored for the target are handed to the dialog
+                                    // separately.
+                                    page.IsSelected = false;
+                                    report.Children.Add(page);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger4Net.WriteException(ex);
+                            }
+                        }
+                        else
+                        {
+                            try
+                            {
+                                bool connectionResult = await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel> { BIModel_Two }.ToList());
+                                // A failed session check returns before the pages dialog opens, so
+                                // nothing is shown or saved. The finally block still resets the
+                                // busy state.
+                                if (!connectionResult)
+                                {
+                                    return;
+                                }
+                                List<BIModel> pagesList = new List<BIModel>();
+                                // The page lookup runs on a pool thread and is then awaited with
+                                // Wait(). A failure surfaces from Result as an AggregateException.
+                                // That exception is caught and logged below, and the pages dialog
+                                // still opens with whatever pages were added, possibly none.
+                                var pages_task = System.Threading.Tasks.Task.Run(() => Get_SAP_Report_Pages(report));
+                                pages_task.Wait();
+                                pagesList = pages_task.Result;
+                                foreach (var item in pagesList)
+                                {
+                                    var page = new PBIPage(item);
+                                    page.TestPlan = Test_Plan;
+                                    page.GroupId = report.GroupId;
+                                    page.ReportId = report.ReportId;
+                                    page.BIModel = BIModel_Two;
+                                    page.Parent = report;
+                                    page.IsMissing = false;
+                                    page.Get_Page_Filters = false;
+                                    page.IsSelected = false;
+                                    report.Children.Add(page);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        try
+                        {
+                            bool connectionResult = await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel> { BIModel_Two }.ToList());
+                            if (!connectionResult)
+                            {
+                                return;
+                            }
+                            List<BIModel> pagesList = new List<BIModel>();
+                            var pages_task = System.Threading.Tasks.Task.Run(() => Get_SAP_Report_Pages(report));
+                            pages_task.Wait();
+                            pagesList = pages_task.Result;
+                            foreach (var item in pagesList)
+                            {
+                                var page = new PBIPage(item);
+                                page.TestPlan = Test_Plan;
+                                page.GroupId = report.GroupId;
+                                page.ReportId = report.ReportId;
+                                page.BIModel = BIModel_One;
+                                page.Parent = report;
+                                page.IsMissing = false;
+                                page.Get_Page_Filters = false;
+                                page.IsSelected = false;
+                                report.Children.Add(page);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                        }
+                    }
+
+                    Powerbi_Report_Pages_View view = new Powerbi_Report_Pages_View(DataCompare_Model.Target_PageNames, report, DataCompare_Model.BICONN_ID_TWO, null, string.Empty, DataCompare_Model.TargetBookmark_Name);
+                    view.DataContext = this;
+
+                    view.ShowDialog();
+
+                    // Saving requires both a non-null DialogResult and ReportsSave. If the dialog
+                    // is closed any other way, the stored Target_PageNames stay unchanged.
+                    if (view.DialogResult != null && view.ReportsSave)
+                    {
+                        DataCompare_Model.Target_PageNames = view.Selected_Page_Names;
+                        // Persists the whole test case, not just the page names.
+                        await SaveTestCases("");
+                    }
+                }
+            }
+
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                var eventArgs = new CommonEventArgs { Data = Test_Plan, IsBusy = false };
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, eventArgs);
+            }
+        }
+
+        /// <summary>
+        /// Lets the user choose the RLS user and roles for the target connection; only SAP
+        /// connections are handled. Like SelectReport, this is async void, so all exceptions are
+        /// caught and logged here.
+        /// </summary>
+        public async void Set_RLS()
+        {
+            try
+            {
+                var Model = DataCompare_Model.BICONN_ID_TWO;
+                if (Model.BI_Type.softwareType.Equals(BISoftware.SAP))
+                {
+                    SecurityPowerbiCollection = TreeModelData.Instance.SecurityPowerbiCollection;
+                    // An empty security collection only shows the 0xBIV1111 alert. The RLS dialog
+                    // never opens.
+                    if (SecurityPowerbiCollection.Count() == 0)
+                    {
+                        RadWindow.Alert(new DialogParameters
+                        {
+                            Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1111").ToString() },
+                            Header = "Alert",
+                            Owner = Application.Current.MainWindow
+                        });
+                    }
+                    else
+                    {
+                        var rls_view_Control = new Powerbi_RLS_View();
+                        // A test case counts as existing when both Target_Name and Target_Path are
+                        // non-empty. In that case the dialog starts from the values stored on
+                        // DataCompare_Model. RLS counts as applied whenever the stored security
+                        // model id is not 0.
+                        if (!string.IsNullOrEmpty(DataCompare_Model.Target_Name) && !string.IsNullOrEmpty(DataCompare_Model.Target_Path))
+                        {
+                            rls_view_Control = new Powerbi_RLS_View(SecurityPowerbiCollection, DataCompare_Model.Target_Selected_SecurityModel_Id, DataCompare_Model.Target_UserandRoles, DataCompare_Model.Target_Selected_SecurityModel_Id == 0 ? false : true);
+                        }
+                        else
+                        {
+                            // For a test case not yet saved, the dialog starts from the view
+                            // model's own fields instead of the stored model.
+                            rls_view_Control = new Powerbi_RLS_View(SecurityPowerbiCollection, Target_Selected_SecurityModel.Id, Target_UserandRoles, Target_Apply_RLS);
+                        }
+                        rls_view_Control.DataContext = this;
+                        rls_view_Control.ShowDialog();
+
+                        if (rls_view_Control.DialogResult != null && rls_view_Control.ReportsSave)
+                        {
+                            // This check repeats the one above, so the same branch choice applies
+                            // when writing back the dialog result.
+                            if (!string.IsNullOrEmpty(DataCompare_Model.Target_Name) && !string.IsNullOrEmpty(DataCompare_Model.Target_Path))
+                            {
+                                if (rls_view_Control.Apply_RLS)
+                                {
+                                    DataCompare_Model.Target_UserandRoles.UserName = rls_view_Control.Selected_UserandRoles.UserName;
+                                    DataCompare_Model.Target_UserandRoles.Roles = rls_view_Control.Selected_UserandRoles.Roles;
+                                    // Stores only the id. The matching RLS_PowerBI_Model object is
+                                    // looked up again below for the view-model side.
+                                    DataCompare_Model.Target_Selected_SecurityModel_Id = rls_view_Control.Selected_SecurityModel.Id;
+                                    Target_Apply_RLS = rls_view_Control.Apply_RLS;
+                                    Target_UserandRoles.UserName = rls_view_Control.Selected_UserandRoles.UserName;
+                                    Target_UserandRoles.Roles = rls_view_Control.Selected_UserandRoles.Roles;
+                                    Target_Selected_SecurityModel = new RLS_PowerBI_Model();
+                                    // FirstOrDefault yields null when no entry in
+                                    // SecurityPowerbiCollection has the selected Id.
+                                    Target_Selected_SecurityModel = SecurityPowerbiCollection.Where(p => p.Id.Equals(rls_view_Control.Selected_SecurityModel.Id)).FirstOrDefault();
+                                }
+                                else
+                                {
+                                    DataCompare_Model.Target_UserandRoles.UserName = string.Empty;
+                                    DataCompare_Model.Target_UserandRoles.Roles = string.Empty;
+                                    // An id of 0 is the stored form of "no RLS". The check when
+                                    // opening the dialog reads it back as Apply_RLS = false.
+                                    DataCompare_Model.Target_Selected_SecurityModel_Id = 0;
+
+                                    Target_UserandRoles.UserName = string.Empty;
+                                    Target_UserandRoles.Roles = string.Empty;
+                                    Target_Selected_SecurityModel = new RLS_PowerBI_Model();
+                                    Target_Apply_RLS = false;
+                                }
+                                // Only an existing test case is saved right away. In the unsaved
+                                // branch, the values are kept on the view model.
+                                await SaveTestCases("");
+                            }
+                            else
+                            {
+                                // A fresh UserandRoles instance is created so the edits below do
+                                // not change any object the previous Target_UserandRoles reference
+                                // pointed to.
+                                Target_UserandRoles = new UserandRoles();
+                                if (rls_view_Control.Apply_RLS)
+                                {
+                                    Target_Apply_RLS = rls_view_Control.Apply_RLS;
+                                    Target_UserandRoles.UserName = rls_view_Control.Selected_UserandRoles.UserName;
+                                    Target_UserandRoles.Roles = rls_view_Control.Selected_UserandRoles.Roles;
+                                    Target_Selected_SecurityModel = new RLS_PowerBI_Model();
+                                    Target_Selected_SecurityModel = SecurityPowerbiCollection.Where(p => p.Id.Equals(rls_view_Control.Selected_SecurityModel.Id)).FirstOrDefault();
+                                }
+                                else
+                                {
+                                    Target_UserandRoles.UserName = string.Empty;
+                                    Target_UserandRoles.Roles = string.Empty;
+                                    // Clearing RLS resets the selected model to an empty instance
+                                    // rather than null, in both branches.
+                                    Target_Selected_SecurityModel = new RLS_PowerBI_Model();
+                                    Target_Apply_RLS = false;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+    }
+}

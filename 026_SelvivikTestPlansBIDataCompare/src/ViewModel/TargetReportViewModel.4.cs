@@ -1,0 +1,497 @@
+#nullable disable
+
+using Selvivik.TestPlans.BIDataCompare.Entities;
+using Microsoft.Practices.Prism.Commands;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using Telerik.Windows.Data;
+using Selvivik.Entities;
+using Selvivik.CommonControls.Model.DataCompare;
+using System.Data;
+using System.Data.SqlClient;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model;
+using Selvivik.DataCompare.Comparison;
+using Selvivik.Common;
+using Selvivik.CommonControls.View.PathControl;
+using Selvivik.Data;
+using ICSharpCode.AvalonEdit.Search;
+using Dgap = Selvivik.Entities.Parameter;
+using Selvivik.CommonControls.PathControls;
+using Selvivik.CommonControls.Model.DataCompare.Datasource;
+using System.Data.OleDb;
+using Selvivik.CommonControls.Model.DataCompare.ExportData;
+using Selvivik.CommonControls.Model.DataCompare.Results;
+using Selvivik.CommonControls.View.DataCompare;
+using System.Windows.Threading;
+using Selvivik.ArchitectedInterfaces;
+using Telerik.Windows.Data;
+using System.Timers;
+using Selvivik.CommonControls.Utilities;
+using Selvivik.CommonControls.View;
+using Newtonsoft.Json;
+using System.Web;
+using Selvivik.CommonControls.View.BIModule;
+using Telerik.Windows.Controls.Charting;
+using BusinessObjects.DSWS.Session;
+using ICSharpCode.AvalonEdit;
+using System.Net;
+using BOExcelExtractor;
+using System.Windows.Controls;
+using Newtonsoft.Json.Linq;
+using System.Xml.Linq;
+using Selvivik.License;
+using Selvivik.QlikSenseApi;
+using Selvivik.CommonControls.Model.DataCompare.Comparison;
+using Selvivik.TestPlans.BIDataCompare.View;
+using Selvivik.CommonControls.Export;
+using Microsoft.CSharp.RuntimeBinder;
+
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel
+    {
+        /// <summary>
+        /// Builds the ordered automation steps for one report side. Any reportType other than
+        /// "SOURCE_REPORT" selects the target side's path, parameters, filters, marks and CUID.
+        /// </summary>
+        private DataTable GetSeleniumStepsForRun(BIModel model, string reportType, string action, string sheetParams)
+        {
+            DataTable dt = model.Selenium_Scripts.Clone();
+            string workSheetName = reportType == "SOURCE_REPORT" ? DataCompare_Model.Source_Path.Split('/').Last() : DataCompare_Model.Target_Path.Split('/').Last();
+            List<TableauParameter> reportParameters = reportType == "SOURCE_REPORT" ? this.DataCompare_Model.SourceParametersCollection : this.DataCompare_Model.TargetParametersCollection;
+            byte[] filterStates = reportType == "SOURCE_REPORT" ? this.DataCompare_Model.SourceFiltersData : this.DataCompare_Model.TargetFiltersData;
+            byte[] marksStates = reportType == "SOURCE_REPORT" ? this.DataCompare_Model.SourceMarksData : this.DataCompare_Model.TargetMarksData;
+            string workbookCUID = reportType == "SOURCE_REPORT" ? DataCompare_Model.Source_SAP_REPORT_CUID : DataCompare_Model.Target_SAP_REPORT_CUID;
+            string reportParametersValue = reportType == "SOURCE_REPORT" ? DataCompare_Model.Source_Parameters : DataCompare_Model.Target_Parameters;
+            bool refreshData = reportType == "SOURCE_REPORT" ? DataCompare_Model.RefreshSourceReportData : DataCompare_Model.RefreshTargetReportData;
+
+            int sapWorkbookCUID;
+            int maxRows = Settings.DisplayRowsCount;
+            // A zero or negative display row limit falls back to the MaxRowsCount setting; if that
+            // does not parse, maxRows becomes 0.
+            if (maxRows <= 0)
+                int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out maxRows);
+
+            bool replacecharacters = false;
+            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["ReplaceCharactersInWorksheetName"].ToString(), out replacecharacters);
+
+            if (replacecharacters)
+            {
+                // Decodes escaped slashes in the worksheet name, so "a%2Fb" becomes "a/b" before
+                // the name is normalised.
+                workSheetName = workSheetName.Replace("%2F", "/").Replace("%5C", "\\");
+            }
+            workSheetName = SeleniumDriverPool.Modify_names(workSheetName);
+            TableauDataService dataService = new TableauDataService();
+            TableauJSApiManager js_Manager = new TableauJSApiManager();
+            // The leading '&' is trimmed from the sheet parameters before they are appended to the
+            // dashboard URL.
+            string WorkbookURL = $"{dataService.ConstructDashboardUrl(model)}{sheetParams.TrimStart('&')}";
+            TableauInitializationParameters initializationParameters = new TableauInitializationParameters(WorkbookURL);
+            initializationParameters.WorksheetName = SeleniumDriverPool.Modify_names(workSheetName);
+            initializationParameters.MaxRows = maxRows;
+            initializationParameters.DataSetType = DataCompare_Model.Data_ResultSet.ToString();
+            initializationParameters.RefreshData = refreshData;
+
+            var data = TableauTemplateService.GetVizLaunch_Steps(initializationParameters);
+            js_Manager.AddApiParameters(new ApiParameters(url: WorkbookURL), data.ToArray(), true);
+            // The viz launch steps come first in the returned table, so the viz is loaded before
+            // any parameter, filter or mark step runs.
+            foreach (var row in js_Manager.dataTable.Select())
+                dt.Rows.Add(row.ItemArray);
+
+            // Non-numeric CUIDs are sent to the scripts as "0"; only a numeric CUID is passed
+            // through.
+            bool isNumericCUID = int.TryParse(workbookCUID, out sapWorkbookCUID);
+            workbookCUID = isNumericCUID ? workbookCUID : "0";
+
+            // Default parameters and filters are captured only when no action is given, and only
+            // if the matching settings are enabled.
+            if (string.IsNullOrEmpty(action))
+            {
+                bool includeParameters = false;
+                bool.TryParse(ConfigSharedData.Instance.ConfigSettings["DCTPGetDefaultParameters"].ToString(), out includeParameters);
+
+                bool includeFilters = false;
+                bool.TryParse(ConfigSharedData.Instance.ConfigSettings["DCTPGetDefaultFilters"].ToString(), out includeFilters);
+
+                if (includeParameters)
+                {
+                    dt.Rows.Add("runScript", " window.Get_WorkbookParameters()", string.Empty);
+                    dt.Rows.Add("runScriptAndWait", $"return window.parametersCaptured;", "true");
+                }
+
+                if (includeFilters)
+                {
+                    dt.Rows.Add("runScript", $" window.Viz_GetFilters('{workSheetName}','{workbookCUID}');", "Downloading Filters for Worksheet.");
+                    dt.Rows.Add("runScriptAndWait", $"return window.FiltersCaptured;", "true");
+                }
+            }
+
+            // Automatic layout updates stay paused while parameters and filters are applied. They
+            // resume only after the last filter, so the viz redraws once instead of after every
+            // change.
+            dt.Rows.Add("runScript", $"window.PauseVizLayoutAutomaticUpdates();", string.Empty);
+
+
+            if (reportParameters != null && reportParameters.Count > 0)
+            {
+                List<TableauParameter> tableauParameters = reportParameters.Where(p => p.Selected && !p.IsSystemParam).ToList();
+                if (tableauParameters.Count > 0)
+                {
+                    foreach (TableauParameter p in tableauParameters.OrderBy(p => p.Order_Number))
+                    {
+                        // The flag is reset before each change so the wait step that follows sees
+                        // only this parameter's completion, not an earlier one.
+                        dt.Rows.Add("runScript", $"window.ParametersChanged=false;", string.Empty);
+                        dt.Rows.Add("runScript", $"window.ChangeParameterValues('{JsonConvert.SerializeObject(p)}');", "Applying Parameter : " + p.Name);
+                        dt.Rows.Add("runScriptAndWait", $"return window.ParametersChanged;", string.Empty);
+                    }
+                }
+            }
+
+            
+
+            if (filterStates != null && filterStates.Length > 0)
+            {
+                string filtersJSONString = System.Text.Encoding.UTF8.GetString(filterStates);
+
+                var processData = JsonConvert.DeserializeObject<ObservableCollection<TableauFilter>>(filtersJSONString, new Selvivik.CommonControls.Converter.FilterValueConverter());
+
+                List<TableauFilter> filters = processData.Where(f => f.Selected).ToList();
+
+                // Each selected filter keeps only its selected values before it is serialized, so
+                // the script receives just the values to apply.
+                foreach (TableauFilter f in filters)
+                    f.FilterValues = new ObservableCollection<IFilterValue>(f.FilterValues.Where(f => f.Selected).ToList());
+
+                if (filters.Count > 0)
+                {
+                    // Every filter is sent with REPLACE, so each one sets its own values rather
+                    // than adding to earlier ones.
+                    string _operation = "REPLACE";
+                    foreach (TableauFilter f in filters.OrderBy(p => p.Order_Number))
+                    {
+                        f.StatusMessage = string.Empty;
+                        // The flag is reset per filter so the wait step that follows blocks until
+                        // this filter, not a previous one, has been applied.
+                        dt.Rows.Add("runScript", $"window.FiltersApplied = false;", string.Empty);
+                        dt.Rows.Add("runScript", $"window.Viz_ApplyFilters('{workSheetName}','{workbookCUID}','{JsonConvert.SerializeObject(f)}','{_operation}');", "Applying Filter : " + f.Name);
+                        dt.Rows.Add("runScriptAndWait", $"return window.FiltersApplied;", "true");
+                    }
+                }
+            }
+            dt.Rows.Add("runScript", $"window.ResumeVizLayoutAutomaticUpdates();", string.Empty);
+
+            if (marksStates != null && marksStates.Length > 0)
+            {
+
+                string marksJSONString = System.Text.Encoding.UTF8.GetString(marksStates);
+
+                List<TableauMark> marks = JsonConvert.DeserializeObject<List<TableauMark>>(marksJSONString, new Selvivik.CommonControls.Converter.MarkValueConverter());
+
+                marks = marks.Where(m => m.Selected).ToList();
+                if (marks.Count > 0)
+                {
+                    // Layout updates are paused while marks are applied one by one and resumed
+                    // afterwards, the same as for parameters and filters.
+                    dt.Rows.Add("runScript", $"window.PauseVizLayoutAutomaticUpdates();", string.Empty);
+                    string operation = "REPLACE";
+                    foreach (var p in marks.OrderBy(p => p.Order_Number))
+                    {
+                        dt.Rows.Add("runScript", $"window.MarksApplied = false;", string.Empty);
+                        dt.Rows.Add("runScript", $"window.Viz_ApplyMarks('{workSheetName}','{workbookCUID}','{JsonConvert.SerializeObject(p)}','{operation}');", "Selecting mark : " + p.Name);
+                        dt.Rows.Add("runScriptAndWait", $"return window.MarksApplied;", "true");
+                        // Only the first mark replaces the current selection; every later mark is
+                        // added to it, so all selected marks end up selected together. Reordering
+                        // or resetting this would keep only the last mark.
+                        operation = "ADD";
+                    }
+                    dt.Rows.Add("runScript", $"window.ResumeVizLayoutAutomaticUpdates();", string.Empty);
+                }
+            }
+
+            string resultDataType = this.DataCompare_Model.Data_ResultSet.ToString().ToLower();
+            // A "fulldata" or "summarydata" marker in the report's parameter string overrides the
+            // result set type chosen in the model. "fulldata" is checked first, so it wins when
+            // both appear.
+            if (reportParametersValue.Contains("fulldata"))
+            {
+                resultDataType = ResultDataType.ProcessedData.ToString().ToLower();
+            }
+            else if (reportParametersValue.Contains("summarydata"))
+            {
+                resultDataType = ResultDataType.SummaryData.ToString().ToLower();
+            }
+
+            TableauDataOptions tableauDataOptions = new TableauDataOptions() { maxRows = maxRows };
+            tableauDataOptions.includeAllColumns = false;
+            // Worksheet data is requested after all filters and marks are applied, so the download
+            // reflects that state. includeAllColumns is off, and maxRows caps the rows returned.
+            dt.Rows.Add("runScript", $"window.Viz_GetWorkSheetData('{workSheetName}','{workbookCUID}','{resultDataType}','{JsonConvert.SerializeObject(tableauDataOptions)}');", "Downloading data for Worksheet.");
+
+            dt.Rows.Add("runScriptAndWait", $"return window.dataLoaded;", "true");
+            // These rows return the script log and the downloaded data as the last steps; the
+            // final step's value is labelled "responseData".
+            dt.Rows.Add("runScript", $"return window.GetCompleteLog();", string.Empty);
+            dt.Rows.Add("runScript", $"return window.responseData;", "responseData");
+
+            return dt;
+        }
+
+        /// <summary>
+        /// Saves two "only in" bar charts, source first and then target, for the comparison report
+        /// and records their report path on the model. When the selected-tab setting is on, it also
+        /// starts a view export without awaiting it.
+        /// </summary>
+        public async Task CreateMainTable(DataCompareModel report, MappingColumnCollection ColumnCollection, string table_name, DataCompareModelType report_type)
+        {
+            bool replicateTabSetting = false;
+            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeSelectedTabInReport"].ToString(), out replicateTabSetting);
+
+            bool filterValuesSetting = false;
+            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeSelectedFilterValuesInReport"].ToString(), out filterValuesSetting);
+
+            string result_path = report_type == DataCompareModelType.COMBINED_COMPARE ? report.Result_Path + "_combined" : report.Result_Path + "_row";
+            string path_to_copy = "", pathToCopy = "";
+
+            string tableau_base_url = report.Properties.ContainsKey(Constants.PARAMETER_URL) ? report.Properties[Constants.PARAMETER_URL].ToString() : string.Empty;
+            if (!tableau_base_url.EndsWith(@"/#"))
+            {
+                tableau_base_url = tableau_base_url.EndsWith(@"/") ? $"{tableau_base_url}#" : $"{tableau_base_url}/#";
+            }
+            string siteSuffix = report.Properties.ContainsKey(Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_SITE_SUFFIX) ? report.Properties[Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_SITE_SUFFIX].ToString() : string.Empty;
+            if (!string.IsNullOrEmpty(siteSuffix))
+            {
+                tableau_base_url = $"{tableau_base_url}/t/{siteSuffix}";
+            }
+
+            string workbook_path = this.DataCompare_Model.Target_Path;
+            string workbook_name = report.Target_Path != null ? report.Target_Path.Split('/').Last() : string.Empty;
+            bool replacecharacters = false;
+            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["ReplaceCharactersInWorksheetName"].ToString(), out replacecharacters);
+
+            if (replacecharacters)
+            {
+                // With character replacement on, an encoded slash gets an escaped backslash before
+                // it, so "a%2Fb" becomes "a%5C%2Fb".
+                tableau_base_url = tableau_base_url.Replace("%2F", "%5C%2F");
+                workbook_name = workbook_name.Replace("%2F", "%5C%2F");
+            }
+
+            Tuple<string, string> keyValue = !report.Properties.ContainsKey(Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_ACTIVITY_URL) ? null :
+                this.DataCompare_Model.FetchWorkbookAndViewUrl(report.Properties[Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_ACTIVITY_URL].ToString());
+
+            string sheetName = keyValue != null ? keyValue.Item1 : string.Empty;
+
+            List<string> filter_Cols = new List<string>();
+            List<Mark> mark_Cols = new List<Mark>();
+            List<GroupMark> mark_Groups = new List<GroupMark>();
+            if (replicateTabSetting)
+            {
+                if (filterValuesSetting && report.SourceFiltersData != null && report.SourceFiltersData.Length > 0)
+                {
+                    string filterJson = Encoding.UTF8.GetString(report.SourceFiltersData);
+                    ObservableCollection<TableauFilter> filters = JsonConvert.DeserializeObject<ObservableCollection<TableauFilter>>(filterJson);
+                    filter_Cols = this.DataCompare_Model.GetTableauFilterValues(filters, report_type);
+                }
+
+                if (report.SourceMarksData != null && report.SourceMarksData.Length > 0)
+                {
+                    string markData = Encoding.UTF8.GetString(report.SourceMarksData);
+                    List<GroupMark> selectedGroupMarks = new List<GroupMark>();
+                    List<TableauMark> selectedMarks = new List<TableauMark>();
+                    GridViewDisplayHelper.CreateGroupMarks(ref selectedGroupMarks, ref selectedMarks, markData);
+                    DataCompareModel.OrderGroupsAndMarks(selectedGroupMarks, selectedMarks);
+
+                    // Marks resolved from the source filter are used when they exist. Otherwise
+                    // the selected groups and marks from the saved mark data are used directly.
+                    var result = this.DataCompare_Model.FetchFromSourceFilter(report_type != DataCompareModelType.TARGET_REPORT);
+                    if (result != null && result.Count() > 0)
+                    {
+                        TableauModelManager tableauModelManager = new TableauModelManager(true);
+                        mark_Cols = tableauModelManager.GetTableauMarkValues(result.Item1, result.Item2, result.Item3);
+                    }
+                    else
+                    {
+                        mark_Groups.AddRange(selectedGroupMarks);
+                        mark_Cols.AddRange(selectedMarks);
+                    }
+                }
+            }
+            // Columns for the charts come from the filtered set when it is non-empty, and
+            // otherwise from all columns; in both cases only columns marked Compare are used.
+            List<MappingColumn> mappedCols = ColumnCollection.FilteredColumns == null || ColumnCollection.FilteredColumns.Count() == 0 ? ColumnCollection.Columns.Where(c => c.Compare).ToList() : ColumnCollection.FilteredColumns.Where(c => c.Compare).ToList();
+
+            string table3 = table_name + "_columns";
+
+            await Task.Run(() =>
+            {
+                string count_query = string.Format("select count(*) from (select dimension from {0} group by dimension) a", QueryUtil.GetTableName(table3));
+                object count = new DuckDbExecutor().ExecuteScalar(count_query);
+                // The run stops when the count of distinct dimension values reaches 4294967196,
+                // before any charts are built.
+                if (count != null && Convert.ToInt64(count) >= 4294967196)
+                {
+                    throw new Exception(
+                        $"Distinct number of rows exceeds 4294967196, try using table or worksheet parameter to limit the data"
+                    );
+                }
+            });
+
+            await Task.Run(() => {
+                List<string> paths = new List<string>();
+                Selvivik.CommonControls.Model.ChartOptions chartOptions = new Selvivik.CommonControls.Model.ChartOptions();
+                chartOptions.SetChartData(mappedCols);
+                chartOptions.DefaultPath = this.DataCompare_Model.Target_Path;
+                chartOptions.Name = this.DataCompare_Model.Target_Path;
+                chartOptions.RegionToShow = this.DataCompare_Model.BarChartRegion;
+
+                pathToCopy = workbook_path != null ? workbook_path.Split('/').Last() : string.Empty;
+                // record only present in source
+                chartOptions.ChartType = this.DataCompare_Model.BarChartType;
+                chartOptions.Title = "Record count by category (record only in source data set)";
+                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
+                chartOptions.RecordOnlyInDataSet = DataSetType.Source_DataSet;
+
+                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
+                
+                chartOptions.RecordOnlyInDataSet = DataSetType.Source_DataSet;
+
+                // The sheet name is removed from the filter values so it does not become a chart
+                // filter.
+                if (replicateTabSetting && !string.IsNullOrEmpty(sheetName) && filter_Cols.Contains(sheetName))
+                {
+                    filter_Cols.Remove(sheetName);
+                }
+
+                chartOptions.Query = DataCompareUtilityMethods.GetQueryForMiniChart(chartOptions, table3, false, false, filter_Cols, mark_Cols, mark_Groups);
+                paths.Add(DataCompareUtilityMethods.PathForChartData(chartOptions.Save(result_path)));
+
+                // record only present in target
+                chartOptions = new Selvivik.CommonControls.Model.ChartOptions(mappedCols);
+                chartOptions.DefaultPath = this.DataCompare_Model.Target_Path;
+                chartOptions.Name = this.DataCompare_Model.Target_Path;
+                chartOptions.RegionToShow = this.DataCompare_Model.BarChartRegion;
+
+                pathToCopy = workbook_path != null ? workbook_path.Split('/').Last() : string.Empty;
+                chartOptions.ChartType = this.DataCompare_Model.BarChartType;
+                chartOptions.Title = "Record count by category (record only in target data set)";
+                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
+                chartOptions.RecordOnlyInDataSet = DataSetType.Target_DataSet;
+
+                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
+                chartOptions.RecordOnlyInDataSet = DataSetType.Target_DataSet;
+
+                chartOptions.Query = DataCompareUtilityMethods.GetQueryForMiniChart(chartOptions, table3, false, false, filter_Cols, mark_Cols, mark_Groups);
+                paths.Add(DataCompareUtilityMethods.PathForChartData(chartOptions.Save(result_path)));
+
+                this.DataCompare_Model.BarChart_Path = ReportHelper.FilePathToCompareReports(paths, result_path, pathToCopy, tableau_base_url, report_type);
+                this.DataCompare_Model.IncludedParametersInReport = replicateTabSetting;
+                this.DataCompare_Model.ReplicateTableauFilters = replicateTabSetting;
+                this.DataCompare_Model.IncludedFilterValuesInReport = replicateTabSetting && filterValuesSetting;
+                if (replicateTabSetting)
+                {
+                    int exportCount = 0;
+                    // The export counter is read from settings on every call. It is incremented
+                    // only within this file name and never written back.
+                    int.TryParse(ConfigSharedData.Instance.ConfigSettings["TabluearExportImageCount"].ToString(), out exportCount);
+                    string ProcessId = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
+                    string _sheetName = $"data_{report_type}_{this.DataCompare_Model.Task.Project.Name}_{this.DataCompare_Model.Task.Name}_{report.Properties["EndTime"]}_{ProcessId}_{exportCount++}.csv";
+                    bool exportImage = false;
+                    bool.TryParse(ConfigSharedData.Instance.ConfigSettings["ExportUpdatedTableauImage"].ToString(), out exportImage);
+                    pathToCopy = workbook_path != null ? workbook_path.Split('/').Last() : string.Empty;
+                    // This export is started without being awaited, so it can still be running
+                    // after this method returns, and its exceptions are not observed here.
+                    Task.Run(() => DataCompareDesignerViewModel.ExportTableAuViewExcelAsync(this.DataCompare_Model.Source_DataCompareResults.QueryInfos, null, _sheetName, false, result_path, pathToCopy, tableau_base_url, exportImage));
+                }
+            }).ConfigureAwait(false);
+        }
+        #region MailSettings
+        /// <summary>
+        /// Builds a cookie container for the session. When the web-service duplicate check is
+        /// enabled, listed cookie names are kept only once. Otherwise the incoming container is
+        /// returned unchanged. A null input gives back a new, empty container.
+        /// </summary>
+        private System.Net.CookieContainer DuplicateCookieChecker(System.Net.CookieContainer Addcookie, BIModel userdata)
+        {
+            bool includeWebServiceCookieDuplicateCheck = false;
+            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeDuplicateCookieCheckWebService"].ToString(), out includeWebServiceCookieDuplicateCheck);
+            // The setting is upper-cased and trimmed once here, so the comparisons below match
+            // names without regard to case.
+            string cookieList = System.Convert.ToString((ConfigSharedData.Instance.ConfigSettings["SkipDuplicateCookie"]).ToString().ToUpper().Trim());
+            System.Net.CookieContainer Dcookie = new System.Net.CookieContainer();
+            if (Addcookie != null)
+            {
+                if (includeWebServiceCookieDuplicateCheck)
+                {
+
+                    Logger4Net.Write(LogLevel.Warning, "Duplicate Cookies may exist while using webserver");
+                    Logger4Net.Write(LogLevel.Warning, "Attempting to relogin by removing duplicate Cookies in webserver");
+                    bool isCookiesFound = false;
+                    // This reads the container's non-public domain table by reflection, because
+                    // CookieContainer has no public way to list every cookie across domains. If
+                    // the field name differs on the running framework, InvokeMember throws.
+                    Hashtable domains = (Hashtable)Addcookie.GetType().InvokeMember("m_domainTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetField, null, Addcookie, new object[] { });
+                    List<Uri> Urllist = new List<Uri>();
+                    List<string> cookiesList = new List<string>();
+                    foreach (object pathList in domains.Keys)
+                    {
+                        object pathValues = domains[pathList];
+                        // Each domain entry holds a path-keyed collection whose Values are
+                        // CookieCollection objects, read here through reflection on its Values
+                        // property.
+                        ICollection cValues = (ICollection)pathValues.GetType().GetProperty("Values").GetGetMethod().Invoke(pathValues, null);
+                        foreach (CookieCollection list in cValues)
+                        {
+                            foreach (Cookie cookie in list)
+                            {
+                                // A name in the SkipDuplicateCookie list is matched by substring
+                                // against the whole upper-cased setting, so a short name can match
+                                // inside a longer one. Names not in the list are always copied,
+                                // even when repeated; names in the list are kept only at their
+                                // first occurrence, compared upper-case.
+                                if (!cookieList.ToUpper().Contains(cookie.Name.ToUpper().ToString().Trim()))
+                                {
+                                    Dcookie.Add(cookie);
+                                    cookiesList.Add(cookie.Name.ToUpper());
+                                    isCookiesFound = true;
+                                }
+                                else
+                                {
+                                    if (!cookiesList.Contains(cookie.Name.ToUpper().ToString().Trim()))
+                                    {
+                                        Dcookie.Add(cookie);
+                                        cookiesList.Add(cookie.Name.ToUpper());
+                                        isCookiesFound = true;
+                                    }
+                                }
+
+                            }
+                        }
+                    }
+                    // If no cookie was copied, the incoming container is returned as is rather
+                    // than an empty one, so the session keeps its cookies.
+                    if (!isCookiesFound)
+                    {
+                        Dcookie = Addcookie;
+                    }
+                }
+                else
+                {
+                    Dcookie = Addcookie;
+                }
+            }
+            return Dcookie;
+    }
+        #endregion MailSettings
+    }
+}

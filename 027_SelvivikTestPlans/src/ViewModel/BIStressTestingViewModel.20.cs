@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using Selvivik.BIConfigurationControls;
+using Selvivik.CommonControls.Controls;
+using Selvivik.CommonControls.Infra.Exceptions;
+using Selvivik.CommonControls.Model.Stress;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.Lib.Infra;
+using Selvivik.Lib.TestPlanModel;
+using Selvivik.TestPlans.Views;
+using Selvivik.CommonControls;
+using Selvivik.Common.Configuration;
+using Selvivik.HelpVideo.Views;
+using Selvivik.CommonControls.Infra.Maintenance;
+using Selvivik.Common.Data;
+using Selvivik.CommonControls.SplitDashboard.DashboardDesigne;
+using System.Runtime.CompilerServices;
+using Selvivik.TestPlans.Views.ExecutionConfiguration;
+
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIStressTestingViewModel : SchedulerViewModelBase
+    {
+        public async Task CheckTestExecution(List<StressModel> selectedModels, bool frombrowser = false)
+        {
+            Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
+
+            // One BIModel per distinct user name, so each login is checked once even when many
+            // reports share a user.
+            var users = GetDistinctBIUsers(selectedModels);
+
+            var isConnected = true;
+            // Each platform's service context checks every distinct user. A platform type with no
+            // case here leaves isConnected true, so verification goes ahead without a session
+            // check.
+            switch (BIModel.BI_Type.softwareType)
+            {
+                case BISoftware.BI_PLATFORM:
+                    isConnected = await BIServiceContext.Instance.CheckBISession(users);
+                    break;
+                case BISoftware.BO_PLATFORM:
+                    isConnected = await SAPBOServiceContext.Instance.CheckBISession(users);
+                    break;
+                case BISoftware.COGNOS:
+                    isConnected = await CognosServiceContext.Instance.CheckBISession(users);
+                    break;
+                case BISoftware.TABLEAU:
+                    isConnected = await TableauServiceContext.Instance.CheckBISession(users);
+                    break;
+                case BISoftware.POWER_BI:
+                    isConnected = await BIPublisherServiceContext.Instance.CheckBISession(users);
+                    break;
+                case BISoftware.MSTRO:
+                    isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(users);
+                    break ;
+            }
+            
+
+            if (isConnected)
+            {
+                // Only BI_PLATFORM builds per-user cookies here. It must happen before
+                // verification because it runs before any model is verified.
+                switch (BIModel.BI_Type.softwareType)
+                {
+                    case BISoftware.BI_PLATFORM:
+                        await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut);
+                        break;
+                    case BISoftware.BO_PLATFORM:
+                        break;
+                }
+
+                Is_BusyModel.SetBusyIndicator(true, "Verifying ...");
+
+                // The browser path runs the same steps inline on the calling thread, with no
+                // per-call culture reset, then raises one change notification for the whole
+                // collection.
+                if (frombrowser)
+                {
+                    selectedModels.ForEach(model =>
+                    {
+                        model.IsDirty = true;
+
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
+                        {
+                            // The id and name are looked up only when the id is null or empty, so
+                            // a model that already has an id keeps its stored PageName.
+                            if (string.IsNullOrEmpty(model.SAP_REPORT_CUID))
+                            {
+                                model.SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(model.BIModel,
+                                    model.PagePath);
+                                model.PageName =
+                                    CognosServiceContext.Instance.GetReportName(model.BIModel, model.PagePath);
+                            }
+                        }
+                        else if (model.BIModel.BI_Type.softwareType == Entities.BISoftware.BO_PLATFORM)
+                        {
+                            if (string.IsNullOrEmpty(model.SAP_REPORT_CUID))
+                            {
+                                // For BO_PLATFORM the name is looked up by the id just fetched, so
+                                // the id must be assigned first. Cognos looks up both by PagePath,
+                                // so its two calls do not depend on each other.
+                                model.SAP_REPORT_CUID = SAPBOServiceContext.Instance.GetInfoObjectCUID(model.BIModel,
+                                    model.PagePath);
+                                model.PageName =
+                                    SAPBOServiceContext.Instance.GetReportName(model.BIModel, model.SAP_REPORT_CUID);
+                            }
+                        }
+
+                        // CreateParameterCollection runs after the id lookup and before
+                        // VerifyModel, for every platform.
+                        model.CreateParameterCollection(Settings.TimeOut);
+
+                        VerifyModel(model);
+                    });
+
+                    OnPropertyChanged(() => StressDataCollection);
+                }
+                else
+                {
+                    await Task.Run(() =>
+                    {
+                        ConfigurationHelper.SetCultureSettings();
+                        var parallelOptions = new ParallelOptions();
+                        parallelOptions.MaxDegreeOfParallelism = 1;
+                        // MaxDegreeOfParallelism is 1, so models are processed one at a time, in
+                        // list order, on a single worker thread at a time. Raising it would run
+                        // the lookups, CreateParameterCollection and VerifyModel concurrently
+                        // across models.
+                        Parallel.ForEach(selectedModels, parallelOptions, (model) =>
+                        {
+                            // The culture is set again inside the loop body because
+                            // Parallel.ForEach may run the body on a thread other than the one
+                            // that ran the call above.
+                            ConfigurationHelper.SetCultureSettings();
+                            model.IsDirty = true;
+
+                            if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
+                            {
+                                if (string.IsNullOrEmpty(model.SAP_REPORT_CUID))
+                                {
+                                    model.SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(
+                                        model.BIModel,
+                                        model.PagePath);
+                                    model.PageName = CognosServiceContext.Instance.GetReportName(model.BIModel,
+                                        model.PagePath);
+                                }
+                            }
+                            else if (model.BIModel.BI_Type.softwareType == BISoftware.BO_PLATFORM)
+                            {
+                                if (string.IsNullOrEmpty(model.SAP_REPORT_CUID))
+                                {
+                                    model.SAP_REPORT_CUID = SAPBOServiceContext.Instance.GetInfoObjectCUID(
+                                        model.BIModel,
+                                        model.PagePath);
+                                    model.PageName =
+                                        SAPBOServiceContext.Instance.GetReportName(model.BIModel,
+                                            model.SAP_REPORT_CUID);
+                                }
+                            }
+
+                            model.CreateParameterCollection(Settings.TimeOut);
+
+                            VerifyModel(model);
+                        });
+                    });
+                }
+            }
+            else
+            {
+                // When the session check fails, the busy indicator is cleared and no model is
+                // touched. On success the indicator is left showing "Verifying ..." by this
+                // method.
+                Is_BusyModel.Cancel();
+            }
+        }
+
+        /// <summary>
+        /// Selects distinct Bi Models from the model list based on userId
+        /// </summary>
+        /// <param name="models"></param>
+        public static List<BIModel> GetDistinctBIUsers(List<StressModel> models)
+        {
+            List<BIModel> biModels = new List<BIModel>();
+            foreach (StressModel biModel in models)
+            {
+                var model = biModel.BIModel;
+                if (biModels.Any(u => u.ActualUserName == model.ActualUserName) == false)
+                    biModels.Add(model);
+            }
+            return biModels;
+        }
+        /// <summary>
+        /// Checks only this view model's own BIModel. For BI_PLATFORM it creates the cookie even
+        /// when the check returned false, and the result is returned after that.
+        /// </summary>
+        private async Task<bool> CheckBIUserSession()
+        {
+            List<BIModel> biModels = new List<BIModel>();
+            biModels.Add(BIModel);
+
+            bool isConnected = true;
+            switch (BIModel.BI_Type.softwareType)
+            {
+                case BISoftware.BI_PLATFORM:
+                    isConnected = await BIServiceContext.Instance.CheckBISession(biModels);
+                    break;
+                case BISoftware.BO_PLATFORM:
+                    isConnected = await SAPBOServiceContext.Instance.CheckBISession(biModels);
+                    break;
+                case BISoftware.COGNOS:
+                    isConnected = await CognosServiceContext.Instance.CheckBISession(biModels);
+                    break;
+                case BISoftware.TABLEAU:
+                    isConnected = await TableauServiceContext.Instance.CheckBISession(biModels);
+                    break;
+                case BISoftware.POWER_BI:
+                    isConnected = await BIPublisherServiceContext.Instance.CheckBISession(biModels);
+                    break;
+                case BISoftware.MSTRO:
+                    isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(biModels);
+                    break;
+            }
+            switch (BIModel.BI_Type.softwareType)
+            {
+                case BISoftware.BI_PLATFORM:
+                    await Cookie_Container.CreateUsersCookie(biModels, Settings.TimeOut);
+                    break;
+                case BISoftware.BO_PLATFORM:
+                    break;
+            }
+            return isConnected;
+        }
+        #region ExportReport
+
+        private async void ExportDashboard(object param)
+        {
+            // blnChecked is a string, so selection is matched against "True" ignoring case; any
+            // other value counts as not selected.
+            var selectedModels = StressDataCollection.Where(model => string.Equals(model.blnChecked, bool.TrueString, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (selectedModels.Count == 0)
+                return;
+
+            DialogHandler.ShowDeleteConfirmation(Application.Current.MainWindow, "Export Confirmation!", $"You are about to export {selectedModels.Count} item(s)?", async (result) =>
+            {
+                if (result)
+                {
+                    // Each item is cloned for export, but BIModel is set back to the original
+                    // instance, so the clones share it with the live models.
+                    var temp_collection = new StressModelCollection();
+                    foreach (var item in selectedModels)
+                    {
+                        var temp_item = ModelSerializer.Clone(item);
+                        temp_item.BIModel = item.BIModel;
+                        temp_collection.ModelCollection.Add(temp_item);
+                    }
+                    Is_BusyModel.SetBusyIndicator(true,"Exporting");
+                    // The save is queued to the dispatcher from a worker thread and awaited, so
+                    // the busy indicator is cleared only after SaveDashboardCollection returns.
+                    await Task.Run(() =>
+                    {
+                        DispatcherService.Invoke(new Action(() => SaveDashboardCollection(temp_collection.ModelCollection.ToList())));
+                    });
+                    Is_BusyModel.Cancel();
+                }
+            });
+        }
+        #endregion ExportReport
+    }
+}

@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using Selvivik.CommonControls;
+using Selvivik.CommonControls.Converter;
+using Selvivik.CommonControls.Model.Stress;
+using Selvivik.CommonControls.Utility;
+using Selvivik.Common;
+using Selvivik.Common.Behaviors;
+using Selvivik.Common.Controls;
+using Selvivik.Common.Data;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.Controls;
+using Selvivik.Controls.EdgeBrowser;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.TestPlans.Data;
+using Selvivik.TestPlans.Model.Diff;
+using Selvivik.TestPlans.Provider;
+using Selvivik.TestPlans.Provider.Database.Common;
+using Telerik.Windows.Controls;
+using Selvivik.CommonControls.Trend;
+using Telerik.Windows.Data;
+using System.Runtime.CompilerServices;
+using Selvivik.Common.Extensions;
+using Selvivik.Controls.Logs;
+using Selvivik.Common.Security;
+using Selvivik.TestPlans.Views;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIStressTestingViewModel : SchedulerViewModelBase
+    {
+        private async void UpdateDashboardBrowserInfo(object param)
+        {
+            try
+            {
+                this.Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
+                if (!await this.CheckConnections())
+                {
+                    return;
+                }
+                this.Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                this.Task_Canceller = new CancellationTokenSource();
+                Selvivik.CommonControls.Model.Stress.StressModel selectedModel = default;
+                if (param == null || (param is Selvivik.CommonControls.Model.Stress.StressModel))
+                {
+                    selectedModel = (Selvivik.CommonControls.Model.Stress.StressModel)param;
+                    DashboardBrowser browser = new DashboardBrowser();
+                    // A null param opens the browser for a new selection using the plan's BIModel;
+                    // a StressModel param opens it with that model's own BIModel.
+                    browser.BindViewModel((param == null) ? this.BIModel : selectedModel.BIModel, param, this.TestPlan.Id);
+                    bool? dialogResult = browser.ShowDialog();
+                    // Reading Value assumes ShowDialog returned true or false, not null; a
+                    // cancelled dialog skips adding anything.
+                    if (dialogResult.Value)
+                    {
+                        Selvivik.CommonControls.Model.Stress.StressModelCollection dashboards = browser.ViewModel.DashboardCollection;
+                        Selvivik.CommonControls.Model.Stress.StressModelCollection temp_collection = new Selvivik.CommonControls.Model.Stress.StressModelCollection();
+                        // Qlik selections are added as one nested collection, while other BI types
+                        // are rebuilt one StressModel per dashboard with Html format and a cloned
+                        // BIModel.
+                        if (BIModel.BI_Type.softwareType == BISoftware.Qlik_Software)
+                        {
+                            temp_collection.Add(dashboards);
+                            StressDataCollection.Add(temp_collection);
+                        }
+                        else
+                        {
+                            foreach (Selvivik.CommonControls.Model.Stress.StressModel dashboard in dashboards)
+                            {
+                                BIModel model = (BIModel)dashboard.BIModel.Clone();
+                                Selvivik.CommonControls.Model.Stress.StressModel newModel = new Selvivik.CommonControls.Model.Stress.StressModel
+                                {
+                                    PagePath = dashboard.PagePath,
+                                    Name = dashboard.Name,
+                                    PageName = dashboard.PageName,
+                                    Parameters = dashboard.Parameters,
+                                    Model_type = BIModelType.Dashboard,
+                                    tableau_content_url = dashboard.PagePath,
+                                    BIModel = model
+                                };
+                                // Splitting on "//" and "/" with empty entries removed leaves only
+                                // path segments, so the last one becomes View_id; for
+                                // "views/Sales/Overview" View_id is "Overview". An empty path
+                                // yields no segments and View_id keeps its prior value.
+                                string[] page_path = newModel.tableau_content_url.Split(new string[] { "//", "/" }, StringSplitOptions.RemoveEmptyEntries);
+                                if (page_path.Length != 0)
+                                {
+                                    newModel.View_id = page_path[page_path.Length - 1];
+                                }
+                                // This replaces the cloned BIModel set in the initializer with the
+                                // entry in UserCollection whose biuser matches Selected_User; if
+                                // none matches, BIModel becomes null.
+                                newModel.BIModel = newModel.UserCollection.Where((BIModel user) => user.biuser == newModel.Selected_User).FirstOrDefault();
+                                newModel.SelectedFormat = "Html";
+                                temp_collection.Add(newModel);
+                            }
+                            StressDataCollection.Add(temp_collection);
+                        }
+
+                        if (TreeModelData.Instance.AutoBenchmarkOrVerify)
+                        {
+                            await Verify(temp_collection.ToList(), true);
+                        }
+                        base.OnPropertyChanged(() => StressDataCollection);
+                        // The busy indicator is cleared before saving so the grid shows the new
+                        // rows while the save loop runs on a worker thread.
+                        this.Is_BusyModel.SetBusyIndicator(false);
+                        await Task.Run(async delegate
+                        {
+                            Selvivik.CommonControls.Model.Stress.StressModel clone = default;
+                            foreach (Selvivik.CommonControls.Model.Stress.StressModel tmp in temp_collection)
+                            {
+                                // Each row is cloned before saving, so the save works on copies,
+                                // not the items bound to StressDataCollection.
+                                clone = tmp.CloneModel() as Selvivik.CommonControls.Model.Stress.StressModel;
+                                await SaveOrUpdateModel(clone);
+                            }
+                        });
+                        // Raised again after saving so the view picks up any changes made during
+                        // the save.
+                        base.OnPropertyChanged(() => StressDataCollection);
+                    }
+                }
+                // This also runs when param is neither null nor a StressModel, so the indicator is
+                // cleared on every path; the finally block repeats it after an exception.
+                this.Is_BusyModel.SetBusyIndicator(false);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                this.Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// Check whether the connections are valid
+        /// </summary>
+        /// <returns></returns>
+        private async Task<bool> CheckConnections()
+        {
+            bool is_valid = false;
+            try
+            {
+                // On a server instance this always returns false, so callers never continue with
+                // dialog or save work there.
+                if (GlobalSharedData.Instance.IsServer) return is_valid;
+                is_valid = this.Validate();
+                if (!is_valid)
+                {
+                    if (!GlobalSharedData.Instance.IsServer)
+                    {
+                        ApplicationDispatcher.Instance.Dispatch(() =>
+                        {
+                            // Validation failed, so the indicator set by the caller is cleared on
+                            // the UI thread before returning.
+                            if (Is_BusyModel.IsBusy) Is_BusyModel.SetBusyIndicator(false);
+                        });
+                    }
+                    return is_valid;
+                }
+
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    // GroupNode is the tree node whose Id equals the plan's ParentId; if no such
+                    // node exists, the next line throws and the catch returns false.
+                    var GroupNode = TreeModelData.Instance.TestPlanCollection.Where(k => k.Id == this.TestPlan.ParentId).FirstOrDefault();
+
+                    var tstplannode = GroupNode.Children.Where(o => o.Name == this.TestPlan.Name).FirstOrDefault();
+
+                    if (tstplannode == null)
+                    {
+                        // A sibling named after the plan with a "Diff" suffix blocks the run with
+                        // message 0xBIV029; both branches apply the same check whether or not the
+                        // plan node itself is found.
+                        var exists = GroupNode.Children.Where(o => o.Name == this.TestPlan.Name + "Diff").FirstOrDefault();
+
+                        if (exists != null)
+                        {
+                            is_valid = false;
+                            ApplicationDispatcher.Instance.Dispatch(() =>
+                            {
+                                Selvivik.Common.Controls.RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                                Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                            });
+                            return is_valid;
+                        }
+                    }
+                    else
+                    {
+                        var exists = GroupNode.Children.Where(o => o.Name == this.TestPlan.Name + "Diff").FirstOrDefault();
+                        if (exists != null)
+                        {
+                            is_valid = false;
+                            ApplicationDispatcher.Instance.Dispatch(() =>
+                            {
+                                Selvivik.Common.Controls.RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                                Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                            });
+                            return is_valid;
+                        }
+                    }
+                }
+                // Run settings are saved only once validation and the Diff check pass, so a failed
+                // check leaves stored settings unchanged.
+                this.SaveRunSettings();
+                is_valid = true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            return is_valid;
+        }
+
+        /// <summary>
+        /// Save Run Settings and send the test plan to the agents
+        /// </summary>
+        private async Task SaveRunSettingsAndNotifyAgents()
+        {
+            try
+            {
+                this.Is_BusyModel.SetBusyIndicator(true, "Saving ...");
+                await SaveRunSettings();
+                // UpdateTestPlanForAgents runs on a worker thread after the settings save has
+                // finished.
+                await Task.Run(async () =>
+                {
+                    UpdateTestPlanForAgents();
+                });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                this.Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// Saves new dashboards and updates existing ones in parallel.
+        /// </summary>
+        /// <param name="collection"></param>
+        private async Task SaveAndUpdateDashboard(List<Selvivik.CommonControls.Model.Stress.StressModel> collection)
+        {
+            if (GlobalSharedData.Instance.IsServer)
+            {
+                return;
+            }
+
+            bool save_status = false;
+            bool update_status = false;
+            int parallelThreadCount = 0;
+            // A missing or non-numeric "SaveRecordsInParallel" setting parses to 0, which gives
+            // one worker below; a negative value passes through unchanged.
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["SaveRecordsInParallel"], out parallelThreadCount);
+            ParallelOptions parallelOptions = new ParallelOptions();
+            parallelOptions.MaxDegreeOfParallelism = parallelThreadCount == 0 ? 1 : parallelThreadCount;
+            System.Threading.Tasks.Parallel.ForEach(collection, parallelOptions, (model) =>
+            {
+                try
+                {
+                    // Id 0 marks a dashboard not yet stored, so it is inserted; a positive Id is
+                    // updated; a negative Id is skipped.
+                    if (model.Id == 0)
+                    {
+                        DBHelper.SaveDashboard(this.TestPlan, this.BIModel, model);
+                        model.IsSaved = true;
+                        model.IsDirty = false;
+                        // These flags are written from several workers without locking; they only
+                        // ever go from false to true, so any single success sets them.
+                        save_status = true;
+                        Logger4Net.Write(LogLevel.DEBUG, $"{model.PageName} saved.");
+
+                    }
+                    else if (model.Id > 0)
+                    {
+                        // update_status is set before the update runs, so it stays true even when
+                        // UpdateDashboard throws.
+                        update_status = true;
+                        DBHelper.UpdateDashboard(this.TestPlan, this.BIModel, model);
+                        model.IsDirty = false;
+                        Logger4Net.Write(LogLevel.DEBUG, $"{model.PageName} updated.");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Each failing dashboard shows its own alert on the UI thread, and the loop
+                    // carries on with the remaining items.
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        Logger4Net.WriteException(ex);
+                        RadWindow.Alert(new DialogParameters
+                        {
+                            Content = new TextBlock
+                            {
+                                MaxWidth = 350,
+                                TextWrapping = TextWrapping.Wrap,
+                                Text = ex.Message.ToString()
+                            },
+                            Header = "Alert",
+                            Owner = Application.Current.MainWindow
+                        });
+                    });
+                }
+            });
+
+            // Summary messages are logged only when IsNext is false; a saved item takes
+            // precedence, so 0xBIV268 is logged only when nothing was inserted.
+            if (!IsNext)
+            {
+                if (save_status)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString());
+                    });
+                }
+                else if (update_status)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString());
+                    });
+                }
+            }
+            // The unsaved flag is cleared even when some items failed to save.
+            this.TestPlan.Has_UnsavedData = false;
+        }
+
+        /// <summary>
+        /// Save Run Settings
+        /// </summary>
+        private async Task SaveRunSettings()
+        {
+            if (GlobalSharedData.Instance.IsServer) return;
+            this.TestPlan.BIModel = this.BIModel;
+            this.TestPlan.Settings = Settings.ToString();
+            if (this.Settings.BIUserAccountCollection != null)
+            {
+                // The user accounts are joined with ":" into Adv_Settings; when the collection is
+                // null, the previous Adv_Settings value is stored as it stands.
+                Adv_Settings = string.Join(":", this.Settings.BIUserAccountCollection);
+            }
+            this.TestPlan.Adv_Settings = Adv_Settings;
+            // Storage is handled by the RaiseOnSave subscribers; IsSettingsChecked is then reset
+            // so the settings are checked again before the next run.
+            EventsHandler.RaiseOnSave(this.TestPlan, new CommonEventArgs());
+            IsSettingsChecked = false;
+            Logger4Net.Write(LogLevel.DEBUG, "Run settings saved.");
+        }
+    }
+}

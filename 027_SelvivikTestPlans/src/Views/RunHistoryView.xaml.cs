@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.CommonControls.Model.Stress;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.GridView;
+using Telerik.Windows.Controls.Charting;
+using Selvivik.TestPlans.Utils;
+using Selvivik.CommonControls;
+using Selvivik.Controls;
+using Selvivik.TestPlans.Models;
+
+namespace Selvivik.TestPlans.Views
+{
+    public partial class RunHistoryView : UserControl
+    {
+        public RunHistoryView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Rebuilds all columns from the data because the value columns differ from one result set
+        /// to the next.
+        /// </summary>
+        private void BIStressTestingViewModel_OnDataChange(object sender, CommonEventArgs e)
+        {
+            if (e.Data is StressRunResultCollection && e.Name == "RunHistoryView")
+            {
+                StressRunResultCollection stressRunResults = (StressRunResultCollection)e.Data;
+
+                // Assuming that RunCollection has same number of run information for all stressRunResults
+                int maxCount = stressRunResults.Max(x => x.RunCollection.Count);
+                // The longest RunCollection sets the columns; rows with fewer entries leave the
+                // extra cells unbound.
+                RunInformationCollection runInformationCollection = stressRunResults.Where(c => c.RunCollection.Count == maxCount)
+                .Select(s => s.RunCollection).FirstOrDefault();
+
+                // Clear existing columns
+                gridViewRunHistory.ColumnGroups.Clear();
+                // Groups and columns are cleared before rebuilding so a new result set never keeps
+                // columns from the previous one.
+                gridViewRunHistory.Columns.Clear();
+
+                // Create Header Groups
+                List<string> groupList = runInformationCollection.Select(g => g.GroupName).Distinct().ToList();
+                foreach (String Group in groupList)
+                {
+                    // Spaces are stripped from the group name so it matches the ColumnGroupName
+                    // set on each value column below; both sides must strip them the same way.
+                    gridViewRunHistory.ColumnGroups.Add(new GridViewColumnGroup { Name = Group.Replace(" ", ""), Header = Group });
+                }
+
+                // Fixed page columns come first, then the grouped value columns, then Parameters
+                // last.
+                gridViewRunHistory.Columns.Add(new GridViewDataColumn { Header = "Id", DataMemberBinding = new Binding("DashboardModel.Id") });
+                gridViewRunHistory.Columns.Add(new GridViewDataColumn { Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV238").ToString(), DataMemberBinding = new Binding("DashboardModel.PagePath") });
+                gridViewRunHistory.Columns.Add(new GridViewDataColumn { Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV239").ToString(), DataMemberBinding = new Binding("DashboardModel.PageName") });
+
+
+                for (int i = 0; i < runInformationCollection.Count; i++)
+                {
+                    string groupName = runInformationCollection[i].GroupName.Replace(" ", "");
+                    // Each column binds by position i, so every row's RunCollection must list its
+                    // values in the same order as the longest one, or values land under the wrong
+                    // header.
+                    gridViewRunHistory.Columns.Add(new GridViewDataColumn { Header = runInformationCollection[i].Key, ColumnGroupName = groupName, DataMemberBinding = new Binding(string.Format("RunCollection[{0}].Value", i)) });
+                }
+                gridViewRunHistory.Columns.Add(new GridViewDataColumn { Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV240").ToString(), DataMemberBinding = new Binding("DashboardModel.Parameters"), MinWidth = 150, TextWrapping = TextWrapping.Wrap, MaxWidth = 400 });
+
+                gridViewRunHistory.ItemsSource = stressRunResults;
+            }
+
+            // A null payload clears the grid only when Tag is "false"; a null Tag here would
+            // throw.
+            if (e.Data == null && e.Tag.ToString() == "false")
+            {
+                gridViewRunHistory.ItemsSource = null;
+            }
+
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Selvivik.Common;
+using Selvivik.Controls.ViewModel;
+using Selvivik.Data.AutomationService;
+using System.Windows;
+using System.Windows.Controls;
+namespace Selvivik.Controls.Views
+{
+    /// <summary>
+    /// Interaction logic for BIPublisherCredentials.xaml
+    /// </summary>
+    public partial class BIPublisherCredentials : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the DataContext is inherited from the parent.
+        /// </summary>
+        public BIPublisherCredentials()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using Selvivik.Entities;
+using System;
+using System.Windows.Data;
+
+namespace Selvivik.TestPlans.Converter
+{
+    /// <summary>
+    /// Turns an array of model versions into an array of labels of the same length, and turns a
+    /// label back into its version.
+    /// </summary>
+    public class EnumToStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string param = string.Empty;
+            if (parameter != null)
+                param = parameter.ToString();
+            if (value is BIModelVersion[])
+            {
+                BIModelVersion[] status = (BIModelVersion[])value;
+                String[] result = new string[status.Length];
+                // Each label goes to a fixed slot by version, 10G at index 0 and 11G at index 1.
+                // An array shorter than two that holds 11G throws, and unmatched slots stay null.
+                foreach (BIModelVersion action in status)
+                {
+                    if (action == BIModelVersion.BIP10G)
+                    {
+                        result[0] = "10G";
+                    }
+                    else if (action == BIModelVersion.BIP11G)
+                    {
+                        result[1] = "11G";
+                    }
+
+                }
+
+                return result;
+            }
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string param = string.Empty;
+            if (parameter != null)
+                param = parameter.ToString();
+            // Only the exact strings "10G" and "11G" match. A null value throws, and any other
+            // value returns null.
+            if (value.Equals("10G"))
+            {
+                return BIModelVersion.BIP10G;
+            }
+            else if (value.Equals("11G"))
+            {
+                return BIModelVersion.BIP11G;
+            }
+            return null;
+        }
+    }
+}

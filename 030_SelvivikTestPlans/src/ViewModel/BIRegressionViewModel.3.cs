@@ -1,0 +1,925 @@
+using Selvivik.CommonControls.Helper;
+using Selvivik.CommonControls.Model.Dashboard;
+using Selvivik.CommonControls.Model.ProfilePlan.Connection;
+using Selvivik.CommonControls.Shared.DB.ConnectionCollect;
+using Selvivik.CommonControls.View.Application;
+using Selvivik.CommonControls.View.BIRegression;
+using Selvivik.CommonControls.View.BIRegression.BIConnect;
+using Selvivik.CommonControls.View.Dashboard.DashboardWindowApp;
+using Selvivik.CommonControls.View.ProfilePlan.Add;
+using Selvivik.Common;
+using Selvivik.Common.Behaviors;
+using Selvivik.Common.Configuration;
+using Selvivik.Common.Events;
+using Selvivik.Common.Helper;
+using Selvivik.Common.Logging;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.TestPlans.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using Telerik.Windows.Controls;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIRegressionViewModel : SchedulerViewModelBase, IDisposable
+    {
+        #region Methods
+        
+        public bool SaveAction()
+        {
+            bool isValid = false;
+
+            try
+            {
+                isValid = Validate();
+
+                if (!isValid)
+                {
+                    if (!GlobalSharedData.Instance.IsServer)
+                    {
+                        ApplicationDispatcher.Instance.Dispatch(() =>
+                        {
+                            RadWindow.Alert(new DialogParameters()
+                            {
+                                Content = _message,
+                                Header = "Alert",
+                                Owner = Application.Current.MainWindow
+                            });
+
+                            Logger4Net.Write(LogLevel.Info, _message);
+                        });
+                    }
+
+                    return isValid;
+                }
+
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    // Name clashes are checked only among plans under the same parent in the tree.
+                    // This check is skipped on the server.
+                    var testPlanForInitalSave = TreeModelData.Instance.TestPlanCollection.Where(p => p.TestPlanId == TestPlan.TestPlanId).FirstOrDefault();
+
+                    // If the plan is not found among the children, it is a new plan, so any plan
+                    // with the same name clashes. For a plan that already exists, it must not be
+                    // compared with itself.
+                    var testPlanFound = testPlanForInitalSave.Children.Where(s => s.Id == TestPlan.Id).FirstOrDefault();
+
+                    //Search inside BiRegression plans only.
+                    if (testPlanFound == null)
+                    {
+                        // Names are compared after trimming and converting to upper case, so "Plan
+                        // A " clashes with "plan a".
+                        var alreadyCountPlan = testPlanForInitalSave.Children.Where(s => s.Name.ToUpper().Trim() == TestPlan.Name.ToUpper().Trim()).FirstOrDefault();
+                        if (alreadyCountPlan != null)
+                        {
+                            isValid = false;
+                            ApplicationDispatcher.Instance.Dispatch(() =>
+                            {
+                                RadWindow.Alert(new DialogParameters()
+                                {
+                                    Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV375").ToString(),
+                                    Header = "Alert",
+                                    Owner = Application.Current.MainWindow
+                                });
+
+                            });
+
+                            return isValid;
+                        }
+                    }
+                    else
+                    {
+                        var alreadyCountPlan = testPlanForInitalSave.Children.Where(s => s.Id != TestPlan.Id && s.Name.ToUpper().Trim() == TestPlan.Name.ToUpper().Trim()).FirstOrDefault();
+                        if (alreadyCountPlan != null)
+                        {
+                            isValid = false;
+                            ApplicationDispatcher.Instance.Dispatch(() =>
+                            {
+                                RadWindow.Alert(new DialogParameters()
+                                {
+                                    Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV375").ToString(),
+                                    Header = "Alert",
+                                    Owner = Application.Current.MainWindow
+                                });
+
+                            });
+
+                            return isValid;
+                        }
+                    }
+                }
+
+                isValid = true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+
+            return isValid;
+        }
+
+        private async Task LoadData(bool isDirty)
+        {
+            try
+            {
+                // BICollection is raised first so that the lookup below sees the current list.
+                this.OnPropertyChanged(() => BICollection);
+
+                if (TestPlan.BIModel != null)
+                {
+                    // A stored model matches on both mapping and name. With no match, the first
+                    // entry is used, and BIModel stays null if the list is empty.
+                    var temp = BICollection.Where(c => c.Mapping == TestPlan.BIModel.Mapping && c.Name == TestPlan.BIModel.Name).FirstOrDefault();
+                    if (temp != null)
+                    {
+                        BIModel = temp;
+                    }
+                    else
+                    {
+                        BIModel = BICollection.FirstOrDefault();
+                    }
+                    Settings.LoadSettings(TestPlan.Settings);
+                }                
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                if (isDirty)
+                {
+                    SetIsDirty();
+                }
+            }
+        }
+
+        private void LoadDashboardDetails(string report, string user)
+        {
+            // Only runs whose model and BI model are both set count, so the later PageName and
+            // ActualUserName reads don't throw. Runs are sorted by end time so that same-time runs
+            // fold into the first point made.
+            var runHistoryList = this.StatistcsRunModelCollection.Where(r => r.Model != null && r.Model.BIModel != null)
+                                                .Where(r => r.Model.PageName.Equals(report) && r.Model.BIModel.ActualUserName.Equals(user))
+                                                .OrderBy(o => o.EndTime);
+
+            var collection = new ChartModelCollection();
+
+            foreach (var runModel in runHistoryList)
+            {
+                // Runs that share an exact end time merge into one chart point. Only the first
+                // run's benchmark time is kept. Later runs add their seconds to Value, e.g. runs
+                // of 4 s and 6 s ending together plot as 10 s.
+                var tempModel = collection.Where(c => c.Time == runModel.EndTime.Value).FirstOrDefault();
+
+                if (tempModel == null)
+                {
+                    // A run with a missing start, end or benchmark time throws when read through
+                    // .Value. It is logged and left out of the chart, and the loop goes on.
+                    try
+                    {
+                        tempModel = new ChartModel
+                        {
+                            Name = runModel.Model.PageName,
+                            Time = runModel.EndTime.Value,
+                            Value = (runModel.EndTime.Value - runModel.StartTime.Value).TotalSeconds,
+                            BenchmarkValue = (runModel.BenchmarkEndTime.Value - runModel.BenchmarkStartTime.Value).TotalSeconds
+                        };
+                        collection.Add(tempModel);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger4Net.WriteException(ex);
+                    }
+                }
+                else
+                {
+                    // This sum is not guarded. A missing time here throws out of the method, and
+                    // the history collection is then left unchanged.
+                    tempModel.Value += (runModel.EndTime.Value - runModel.StartTime.Value).TotalSeconds;
+                }
+            }            
+            
+
+            // The points are built in ascending order for merging, then shown newest first.
+            var newCollection = new ChartModelCollection(collection.OrderByDescending(o => o.Time));
+
+            // The old collection is emptied before it is replaced, so anything still bound to it
+            // drops its points as well.
+            if (DashboardHistoryCollection != null)
+            {
+                DashboardHistoryCollection.Clear();
+            }
+
+            DashboardHistoryCollection = newCollection;
+        }
+        
+        private void LoadUserStats(string value)
+        {
+            try
+            {
+                var runHistoryList = this.StatistcsRunModelCollection.Where(r => r.Model != null && r.Model.BIModel != null)
+                                                .Where(r => r.Model.BIModel.ActualUserName.Equals(value));
+
+                var result = new ChartModelCollection();
+                
+                foreach (var runModel in runHistoryList)
+                {
+                    // Runs are grouped by page name. Each group keeps a running total of seconds
+                    // and a run count, which the next loop turns into an average.
+                    var temp = result.Where(c => c.Name == runModel.Model.PageName).FirstOrDefault();
+
+                    if (temp == null)
+                    {
+                        try
+                        {
+                            double seconds = 0;
+                            // A run with a missing time counts as 0 seconds but still adds to
+                            // Count. This pulls the average down instead of skipping the run.
+                            try
+                            {
+                                seconds = (runModel.EndTime.Value - runModel.StartTime.Value).TotalSeconds; 
+                            }
+                            catch 
+                            {
+                                seconds = 0;
+                            }
+
+                            temp = new ChartModel
+                            {
+                                Name = runModel.Model.PageName,
+                                Category = runModel.Model.PageName,
+                                Value = seconds,
+                                Count = 1
+                            };
+                            result.Add(temp);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger4Net.WriteException(ex);
+                        }
+                    }
+                    else
+                    {
+                        try
+                        {
+                            temp.Value += (runModel.EndTime.Value - runModel.StartTime.Value).TotalSeconds;
+                        }
+                        catch 
+                        {
+                            temp.Value += 0;
+                        }
+                        temp.Count += 1;
+                    }
+                }
+                
+                foreach(var item in result)                
+                {
+                    // Count is at least 1 for every item, so this never divides by zero. Example:
+                    // runs of 3 s, 4 s and a missing one give 7 / 3 = 2.33.
+                    item.Value = Math.Round((item.Value / item.Count), 2);
+                }
+
+                DashboardAvarageDataCollection = result;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        private void EventsHandler_OnChanged(object sender, CommonEventArgs e)
+        {
+            if (e.TypeId == EventArgType.DragDrop)
+            {
+                if (string.IsNullOrEmpty(e.Name))
+                {
+                    return;
+                }
+
+                // Drop events go to every open plan, so only the plan whose name matches (ignoring
+                // case) takes one.
+                if (!TestPlan.Name.Equals(e.Name, StringComparison.InvariantCultureIgnoreCase))
+                {
+                    return;
+                }
+
+                if (e.Data != null)
+                {
+                    if (e.Data is BIModel)
+                    {
+                        // Items dropped while the basic settings step is shown are ignored. Only
+                        // the dashboard settings step takes a dragged model.
+                        if (SelectedProgressItem.Id == (int)BIRunTypes.BasicSettings)
+                        {
+                            return;
+                        }
+                        else if (SelectedProgressItem.Id == (int)BIRunTypes.DashboardSetting)
+                        {
+
+                            var model = e.Data as BIModel;
+
+                            // For now, we are validating the connections before drag & drop
+                            if (BIModel.Mapping != model.Mapping)
+                            {
+                                ApplicationDispatcher.Instance.Dispatch(() =>
+                                {
+                                    RadWindow.Alert(new DialogParameters()
+                                    {
+                                        Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026") + " " + this.BIModel.Mapping,
+                                        Header = "Alert",
+                                        Owner = Application.Current.MainWindow
+                                    });
+
+                                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString() + " " + this.BIModel.Mapping);
+                                });
+
+                                return;
+                            }
+                            
+                            // Create new cancel token
+                            Task_Canceller = new CancellationTokenSource();
+
+                            OnBIModelDragged(model);
+
+                            return;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                // Any event other than drag and drop just clears the busy indicator.
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+            
+        }
+
+        private async void OnBIModelDragged(BIModel model)
+        {
+           await LoadData(true);
+        }
+
+        private void EventsHandler_OnInitalize(object sender, CommonEventArgs e)
+        {
+            if (e.IsInitialize)
+            {
+                this.OnPropertyChanged(() => BICollection);
+
+                if (TestPlan.BIModel != null)
+                {
+                    var temp = BICollection.Where(c => c.Mapping == TestPlan.BIModel.Mapping && c.Name == TestPlan.BIModel.Name).FirstOrDefault();
+                    if (temp != null)
+                    {
+                        BIModel = temp;
+                    }
+                    else
+                    {
+                        BIModel = BICollection.FirstOrDefault();
+                    }
+                    Settings.LoadSettings(TestPlan.Settings);
+                }                                             
+            }
+        }
+
+        private void EventsHandler_OnDashboardNext(object sender, CommonEventArgs e)
+        {
+            // The Next action is repeated three times to jump over three steps in one go.
+            int count = 3;
+            string type = "Next";
+
+            for (int i = 0; i < count; i++)
+            {
+                NavigationAction(type);
+            }
+        }
+
+        private DashboardModelCollection AddDashboards(BIModel model)
+        {
+            // The culture settings are applied first, because this can run on a worker thread
+            // started by CheckConnections.
+            ConfigurationHelper.SetCultureSettings();
+
+            Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+
+            DashboardModelCollection collection = new DashboardModelCollection();
+
+            try
+            {
+                // Container types add no pages of their own and return an empty collection, even
+                // when they have children. Only the HasChildren branch below walks into children.
+                if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.Folder || model.ModelType== BIModelType.Project)
+                {
+                    return collection;
+                }
+                
+                if (model.ModelType == BIModelType.Page || model.ModelType == BIModelType.AuthorView || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Page_tableau )
+                {
+                    Logger4Net.Write(LogLevel.Debug, $" Added dashboard page - {model.Name}");
+
+                    var bimodel = new DashboardModel()
+                    {
+                        PageName = model.Name,
+                        sap_Report_CUID = model.sap_item_CUID,
+                        BIModel = model
+                       
+                    };
+
+                    if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
+                    {
+                        var bipath = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
+                        bimodel.PagePath = Path.GetDirectoryName(model.Paths.Replace("\\/", "%5C%2F").Replace("\\\\", "%2F%2F"));
+                        bimodel.PagePath = bimodel.PagePath.Replace("/" + bipath + "/", "/_portal/").Replace("\\", "/");
+                        bimodel.PagePath = bimodel.PagePath + "/";
+                        bimodel.PagePath = bimodel.PagePath.Replace("%5C%2F", "\\/").Replace("%2F%2F", "\\\\");
+
+                        if (model.ModelType == BIModelType.Page)
+                        {
+                            bool value;
+
+                            // If the setting is missing or can't be parsed, value stays false and
+                            // no default parameters are downloaded.
+                            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["CaptureDefaultParameters"].ToString(), out value);
+                            
+                            KeyValCollection parametersUrl= new KeyValCollection();
+
+                            if (value)
+                            {
+                                this.Is_BusyModel.SetBusyIndicator(true, "Downloading parameters...");
+
+                                var dateService = new OBIEEDataService();
+
+                                var data = (Dictionary<string, object>)dateService.DownloadDashboardParameters(model);
+
+                                if (data != null && data.ContainsKey("Parameters"))
+                                {
+                                    var parameters = data["Parameters"] as string;
+
+                                    if (!string.IsNullOrEmpty(parameters))
+                                    {
+                                        parametersUrl = HttpWebUtility.ParseUrl(parameters.ToString(), true);
+                                    }
+
+                                    // Parameters taken from the dashboard text are preferred. The
+                                    // URL parameters are used only when those give nothing.
+                                    if (parametersUrl == null || string.IsNullOrEmpty(parametersUrl.DashboardParameters))
+                                    {
+                                        if (data.ContainsKey("UrlParameters") && !string.IsNullOrEmpty(data["UrlParameters"].ToString()))
+                                        {
+                                            parametersUrl = HttpWebUtility.ParseUrl(data["UrlParameters"].ToString(), true);
+                                        }
+                                    }
+                                }
+                            }
+
+                            if (parametersUrl != null)
+                            {
+                                bimodel.Parameters = parametersUrl.DashboardParameters;
+                            }
+
+                            // The busy text is reset after the parameter download. The indicator
+                            // stays on for the rest of the load.
+                            this.Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                        }
+
+                    }
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    {
+                        bimodel.PagePath = model.tableau_content_url;
+                        bimodel.Workbook_id = model.Workbook_id;
+                        bimodel.Project_Id = model.Project_Id;
+                        bimodel.View_id = model.View_id;
+                        bimodel.SiteId = model.SiteId;
+                        bimodel.Tab_User_id = model.Tab_UserId;
+                        bimodel.tableau_content_url = model.tableau_content_url;
+                    }
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    {
+                        bimodel.PagePath = bimodel.PageName;
+                        bimodel.tableau_content_url = model.tableau_content_url;
+                    }
+
+                    collection.Add(bimodel);
+                    // Each page is added both to the returned collection and straight to the bound
+                    // DashboardCollection, so pages show up while the walk goes on.
+                    this.DashboardCollection.Add(bimodel);
+                    this.OnPropertyChanged(() => DashboardCollection);
+
+                }
+                else if (model.HasChildren)
+                {
+                    // Children are fetched only when none are loaded yet, using the service that
+                    // matches the plan's BI software.
+                    if (model.Children.Count == 0)
+                    {
+                        if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
+                        {
+                            BIServiceContext.Instance.GetChildren(model);
+                        }
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        {
+                            TableauServiceContext.Instance.GetChildren(model);
+                        }
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        {
+                            MicroStrategyServiceContext.Instance.GetChildren(model);
+                        }
+                    }
+
+                    foreach (var child in model.Children)
+                    {
+                        // The call recurses into each child. A failure inside a child is logged
+                        // there, so the rest of the children are still walked.
+                        collection.Add(AddDashboards(child));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+
+            return collection;
+        }
+
+        private bool Validate()
+        {
+            bool isValid = true;
+
+            try
+            {
+                // Only the basic settings step is checked. On any other step this returns true.
+                if (SelectedProgressItem.Id == (int)BIRunTypes.BasicSettings)
+                {
+                    var errors = new StringBuilder("");
+
+                    if (string.IsNullOrEmpty(BIModel.Name.Trim()))
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV133").ToString());
+                        isValid = false;
+                    }
+
+                    if (string.IsNullOrEmpty(BIModel.Url.Trim()))
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV134").ToString());
+                        isValid = false;
+                    }
+
+                    if (string.IsNullOrEmpty(BIModel.UserName.Trim()))
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV135").ToString());
+                        isValid = false;
+                    }
+
+                    if (string.IsNullOrEmpty(TestPlan.Name.Trim()))
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV197").ToString());
+                        isValid = false;
+                    }
+
+                    // At least one group must be selected.
+                    var count = GroupsCollection.Where(g => g.IsSelected).ToList().Count();
+
+                    if (count == 0)
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV137").ToString());
+                        isValid = false;
+                    }
+
+                    // The impersonation and act-as user names are required only when those options
+                    // are switched on.
+                    if (BIModel.IsImpersonate && string.IsNullOrEmpty(BIModel.ImpersonateUserName.Trim()))
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV198").ToString()); ;
+                        isValid = false;
+                    }
+                    if (BIModel.IsActAs && string.IsNullOrEmpty(BIModel.ActAsUserName.Trim()))
+                    {
+                        errors.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV320").ToString()); ;
+                        isValid = false;
+                    }
+
+                    // _message is set only on failure. SaveAction shows it, and the value from an
+                    // earlier run stays until the next failure.
+                    if (!isValid)
+                    {
+                        _message = errors.ToString();
+                    }
+                }
+            }
+            catch
+            {
+            }
+
+            return isValid;
+        }
+
+        private async Task<bool> CheckConnections()
+        {
+            bool connectionStatus = false;
+            // Any token source set by a drag is disposed here. The connection task then checks its
+            // own tokenSource for cancellation.
+            Task_Canceller.Dispose();
+
+            var tokenSource = new CancellationTokenSource();
+
+            var connectionTask =Task.Run(() =>
+            {
+                bool resultCancel = false;
+                try
+                {
+                    Is_BusyModel.SetBusyIndicator(true);
+                    ConfigurationHelper.SetCultureSettings();
+                    if (BIModel != null)
+                    {
+                        // The chosen model is saved to the plan first. It is then swapped for the
+                        // collection entry with the same mapping, so the plan and the picker point
+                        // at the same instance.
+                        TestPlan.BIModel = BIModel;
+
+                        var temp = BICollection.Where(c => c.Mapping == TestPlan.BIModel.Mapping).FirstOrDefault();
+
+                        if (temp != null)
+                        {
+                            BIModel = temp;
+                        }
+                        else
+                        {
+                            BIModel = BICollection.FirstOrDefault();
+                        }
+                        Settings.LoadSettings(TestPlan.Settings);
+                    }
+
+                    // The connection check works on a copy, with the name set to the mapping, so
+                    // the shown model's name is not changed.
+                    var model = this.BIModel.Clone() as BIModel;
+                    model.Name = model.Mapping;
+
+                    var dataService = new OBIEEDataService();
+
+                    connectionStatus = dataService.CheckConnection(model);
+
+                    // Cancellation is checked only after the connection check and after the page
+                    // walk. Those long calls are not stopped partway.
+                    if (tokenSource.IsCancellationRequested)
+                    {
+                        resultCancel = tokenSource.Token.IsCancellationRequested;
+                        return;
+                    }
+
+                    if (model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.Workspace)
+                    {
+                        model.IsParallelEnabled = SelectedProgressItem.BasicSettingParallelEnabled;
+                        model.MaxJobs = SelectedProgressItem.BasicSettingMaxJobs;
+                        model.LoadChildren = true;
+                    }
+
+                    model.GetChildren(0);
+                    dataService.GetChildren(model);
+                    var dashboardModels = AddDashboards(model).ToList();
+
+                    if (tokenSource.IsCancellationRequested)
+                    {
+                        resultCancel = tokenSource.Token.IsCancellationRequested;
+                        return;
+                    }
+
+                    // The first page found is checked by default. If none are found, a single
+                    // placeholder entry named after the mapping takes the place of the whole
+                    // collection.
+                    if (dashboardModels.Count > 0)
+                    {
+                        dashboardModels[0].IsChecked = true;
+
+                    }
+                    else
+                    {
+                        var collection = new DashboardModelCollection();
+
+                        var dashboard = new DashboardModel()
+                        {
+                            PageName = model.Name,
+                            IsChecked = true
+                        };
+
+                        collection.Add(dashboard);
+                        this.DashboardCollection = collection;
+                        this.OnPropertyChanged(() => DashboardCollection);
+                    }
+
+                    Is_BusyModel.SetBusyIndicator(true, "Loading schedule...");
+
+                    // The confirmation model and the settings change are run through the
+                    // dispatcher because this code is on a worker thread.
+                    Dispatcher.Invoke(() =>
+                    {
+                        TestPlan.QaasConfirmationViewModel.UpdateQaasConfirmationModel();
+                        if (SelectedProgressItem.Id == (int)BIRunTypes.Schedules)
+                            OnPropertyChanged(()=>Settings);
+                                                    
+                    });
+
+                    // A recurring schedule gets its recurrence time reset to now, in the
+                    // schedule's own time zone.
+                    if (Settings.Schedule.Frequency == ScheduleFrequencies.Recurring)
+                    {
+                        Settings.Schedule.RecurrenceTime = DateTime.Now.ConvertDateTime(HelperMethods.GetTimeZoneInfo(Settings.Schedule.RecurrenceTimezoneId));
+
+                    }
+                }
+                catch (Exception ex)
+                {
+                    connectionStatus = false;
+                    Logger4Net.WriteException(ex);
+                }
+                finally
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                }
+                if (resultCancel)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                }
+                Task_Canceller?.Dispose();
+            }, tokenSource.Token);
+            var messageTask = Task.Run(() =>
+            {
+                DisplayErrorMessage(connectionTask, Task_Canceller.Token, tokenSource, this.Is_BusyModel);
+            }
+            );
+
+            // Both branches return the same flag. If the message task ends first, connectionStatus
+            // may still hold false while the connection task is running.
+            if (await Task.WhenAny(connectionTask, messageTask) == connectionTask)
+            {
+                return connectionStatus;
+            }
+            else
+            {
+                return connectionStatus;
+            }
+        }
+        private async Task LoadStatistics()
+        {
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true);
+                //This is used to hide the fiter and progress if want to show
+                SetProgressType(ProgressType.Hide);
+                Settings = new DashboardSettings(this);
+                StatistcsRunModelCollection = TestPlanHelper.LoadAllStatistics(TestPlan, ServerData.Instance.ServerUrl);
+                DashboardAvarageDataCollection = new ChartModelCollection();
+                DashboardAvarageDataCollection.AddRange(StatistcsRunModelCollection.GetAvarageData());
+
+                DashboardHistoryCollection = new ChartModelCollection();
+                // History charts are built page by page. Each group goes through GetChartModels on
+                // its own.
+                foreach (var ResolutionModel in StatistcsRunModelCollection.GroupBy(s => s.Model.PageName))
+                {
+                    var Name = ResolutionModel.Key;
+                    var models = ResolutionModel.Where(s => s.Model.PageName == Name);
+                    DashboardHistoryCollection.AddRange(models.GetChartModels());
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+
+            }
+            Is_BusyModel.SetBusyIndicator(false);
+
+        }
+
+        private async Task LoadRunHistoryDashboard(DashboardRunHistory Sel_runHistory)
+        {
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true);
+                Settings = new DashboardSettings(this);
+                StatistcsRunModelCollection = TestPlanHelper.LoadAllStatistics(TestPlan, ServerData.Instance.ServerUrl);
+                try
+                {
+                    if (Sel_runHistory != null)
+                    {
+                        // A value of 0 loads the charts for all runs. A value of 1 loads only the
+                        // runs of the chosen page that started at the chosen time.
+                        if (Sel_runHistory.HistoryDashboards == 0)
+                        {
+                            DashboardHistoryCollection.Clear();
+                            DashboardHistoryCollection.AddRange(StatistcsRunModelCollection.GetChartModels());
+
+                        }
+                        else if (Sel_runHistory.HistoryDashboards == 1)
+                        {
+
+                            DashboardHistoryCollection.Clear();
+                            var Name = Sel_runHistory.AverageData.Name;
+                            var Time = Sel_runHistory.AverageData.Time;
+                            var models = StatistcsRunModelCollection.Where(s => s.Model.PageName == Name && s.StartTime.Value == Time);
+                            DashboardHistoryCollection.AddRange(models.GetChartModels());
+                        }
+
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex, "Error while loading Run history dashboard into textboxarea");
+                }
+
+                DashboardAvarageDataCollection = new ChartModelCollection();
+                DashboardAvarageDataCollection.AddRange(StatistcsRunModelCollection.GetAvarageData());
+
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+
+            }
+            Is_BusyModel.SetBusyIndicator(false);
+        }
+
+
+        private async Task LoadRunHistoryDashboard()
+        {
+            await LoadStatistics();
+
+            try
+            {
+                if (StatistcsRunModelCollection?.Any() == true)
+                {
+                    DashboardHistoryCollection.Clear();
+
+                    // By default, only the first statistics record's page and start time are
+                    // shown.
+                    var ResolutionModel = StatistcsRunModelCollection.First();
+
+                    var Name = ResolutionModel.Model.PageName;
+                    var Time = ResolutionModel.StartTime.Value;
+
+                    var models = StatistcsRunModelCollection.Where(s => s.Model.PageName == Name && s.StartTime.Value == Time);
+                    DashboardHistoryCollection.AddRange(models.GetChartModels());
+                }
+                else
+                {
+                    DashboardHistoryCollection = new ChartModelCollection();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex, "Error while loading Run history dashboard into textboxarea");
+            }
+
+        }
+
+        private async void OnRunHistorySelectionChanged_normal(object obj)
+        {
+            await OnRunHistorySelectionChanged(obj);
+        }
+
+        private async Task OnRunHistorySelectionChanged(object param)
+        {
+            SelectedStatisticsItem selectedstatisticsitem = new SelectedStatisticsItem();
+            // If the parameter fails to deserialize, the default item is used, and its display
+            // option decides which view loads.
+            JsonHelper.TryDeserializeObject(param as string, ref selectedstatisticsitem);
+            Is_BusyModel.SetBusyIndicator(false);
+
+            // The old statistics are cleared before loading. History and Statistics don't reload
+            // them, so they see a null collection.
+            StatistcsRunModelCollection = null;
+            // This is set to 1 by default. Only the multi-dashboard option sets it to 0, to load
+            // every run.
+            selectedstatisticsitem.HistoryDashboards = 1;
+            switch (selectedstatisticsitem.DisplayOption)
+            {
+                case ListPickerDisplayOptions.RunHistoryDashboard:
+                    await LoadRunHistoryDashboard();
+                    break;
+                case ListPickerDisplayOptions.RunHistoryDashboards:
+                    selectedstatisticsitem.HistoryDashboards = 0;
+                    await LoadRunHistoryDashboard(selectedstatisticsitem);
+                    break;
+                case ListPickerDisplayOptions.History:
+                    LoadDashboardDetails(selectedstatisticsitem.Report, selectedstatisticsitem.User);
+                    break;
+                case ListPickerDisplayOptions.Statistics:
+                    LoadUserStats(selectedstatisticsitem.User);
+                    break;
+            }
+        }
+        #endregion
+    }
+}
