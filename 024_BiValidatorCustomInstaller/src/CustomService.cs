@@ -51,7 +51,7 @@ namespace BiValidatorCustomInstaller
             {
                 // The Repository folder is a sibling of the install folder, e.g. C:\App\Bin gives
                 // C:\App\Repository.
-                return Path.GetFullPath(Path.Combine(TargetLocation, "..\\", "Repository"));
+                return Path.GetFullPath(Path.Combine(TargetLocation, "..", "Repository"));
             }
         }
         private static string ErrorMessageTemplate
@@ -740,8 +740,9 @@ namespace BiValidatorCustomInstaller
                 DateTime CurrentDateTime = DateTime.Now;
                 String LogLine = BuildLogLine(CurrentDateTime, LogMessage);
                 // Info and Error go to separate files, one per level per day. The name follows the
-                // current culture's short date format, so the culture decides the exact file name.
-                String targetFile = Path.Combine(TargetLocation, LogFileName(loglevel) + ".txt");
+                // current culture's short date format, so the culture decides the exact file name;
+                // a '/' in that format would name folders that do not exist, so it becomes '-'.
+                String targetFile = Path.Combine(TargetLocation, LogFileName(loglevel).Replace('/', '-') + ".txt");
                 try
                 {
 
@@ -794,8 +795,9 @@ namespace BiValidatorCustomInstaller
         {
             CustomService myService = new CustomService();
             // In an interactive session OnStart runs directly on this thread. Otherwise the
-            // Service Control Manager drives it.
-            if (Environment.UserInteractive)
+            // Service Control Manager drives it. Mono never reports an interactive session, and
+            // there is no Service Control Manager on Unix, so there OnStart runs directly too.
+            if (Environment.UserInteractive || Environment.OSVersion.Platform == PlatformID.Unix)
             {
                 myService.Start();
 

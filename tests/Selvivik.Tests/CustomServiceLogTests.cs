@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Selvivik.Tests
+{
+    public class CustomServiceLogTests
+    {
+        [Fact]
+        public void WriteToLog_AppendsATimestampedLineToTheDaysInfoLogBesideTheExe()
+        {
+            // CustomService is internal to the service program, so its log writer is reached by name.
+            var program = Assembly.Load("BiValidatorCustomInstaller");
+            var log = program.GetType("BiValidatorCustomInstaller.CustomService+ErrorLogReporting");
+            var info = Enum.Parse(program.GetType("BiValidatorCustomInstaller.CustomService+CustomLogLevel"), "Info");
+            var message = "log rule " + Guid.NewGuid();
+
+            var written = (bool)log.GetMethod("WriteToLog").Invoke(null, new[] { info, message });
+
+            Assert.True(written);
+            var line = Directory.GetFiles(Path.GetDirectoryName(program.Location), "InfoLog_*.txt")
+                .SelectMany(File.ReadAllLines).Single(l => l.Contains(message));
+            Assert.Matches(new Regex(@"^\d\d-\d\d-\d{4} \d\d:\d\d:\d\d \t" + message + "$"), line);
+        }
+    }
+}
