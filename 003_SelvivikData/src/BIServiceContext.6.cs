@@ -12,7 +12,6 @@ using System.Net.Security;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
 using BusinessObjects.DSWS.BIPlatform;
-using BusinessObjects.DSWS.BIPlatform.Enums;
 using BusinessObjects.DSWS.ReportEngine;
 using BusinessObjects.DSWS.BICatalog;
 using System.IO;

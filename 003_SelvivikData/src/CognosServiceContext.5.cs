@@ -5,8 +5,6 @@ using BusinessObjects.DSWS.BIPlatform;
 using BusinessObjects.DSWS.ReportEngine;
 using BusinessObjects.DSWS.Session;
 using CrystalDecisions.Enterprise;
-using CrystalDecisions.Enterprise.Framework;
-using CrystalDecisions.Enterprise.InfoStore;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;

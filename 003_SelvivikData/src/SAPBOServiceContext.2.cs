@@ -5,8 +5,6 @@ using System.Net;
 using System.Text;
 using System.Xml;
 using BusinessObjects.DSWS;
-using BusinessObjects.DSWS.Infostore;
-using BusinessObjects.DSWS.BusinessEntity;
 using BusinessObjects.DSWS.Session;
 using BusinessObjects.DSWS.ReportEngine;
 using Selvivik.Common;

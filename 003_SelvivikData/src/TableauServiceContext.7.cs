@@ -27,7 +27,6 @@ using Selvivik.Common.Events;
 using static Selvivik.Entities.DQMetricsCalculationFactor;
 using Selvivik.Entities.RTE;
 using System.Threading.Tasks;
-using BusinessObjects.DSWS.ReportEngine.ServerToolkit;
 using Newtonsoft.Json;
 using Selvivik.Common.Configuration.Model;
 

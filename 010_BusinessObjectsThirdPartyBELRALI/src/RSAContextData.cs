@@ -9,6 +9,8 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 		unsafe private void * ctx_;
 		private int m_id;
 		private TrustDecider m_decider;
+		public RSAContextData(int id, Certificate[] chain, byte[] private_key, byte[] passphrase, TrustDecider decider, int[] ciphers, Logger logger) { m_id = id; m_decider = decider; m_logger = logger; }
+		public RSAContextData(int id, int[] ciphers, Logger logger) { m_id = id; m_logger = logger; }
 		virtual public int id()
 		{
 			return m_id;

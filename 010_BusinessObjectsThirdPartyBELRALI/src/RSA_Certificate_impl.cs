@@ -6,6 +6,8 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	{
 		unsafe private void * m_x509;
 		private byte[] m_data;
+		unsafe internal RSA_Certificate_impl(void * x509) { m_x509 = x509; }
+		public RSA_Certificate_impl(byte[] data) { m_data = data; }
 		public override byte[] cert_data()
 		{
 			return m_data;

@@ -14,7 +14,6 @@ using Selvivik.TestPlans.DataCompare;
 using Selvivik.TestPlans.DataHaven;
 using Selvivik.TestPlans.Model;
 using Selvivik.TestPlans.Views;
-using Microsoft.PowerBI.Api.V2.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -47,7 +47,6 @@ using ICSharpCode.AvalonEdit.Search;
 using ICSharpCode.AvalonEdit.Utils;
 using ICSharpCode.AvalonEdit;
 using Microsoft.PowerBI.Api;
-using Microsoft.PowerBI.Security;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Rest;
 using Microsoft.Web.WebView2.Wpf;

@@ -14,7 +14,6 @@ using Selvivik.Lib;
 using Selvivik.Lib.Utilities;
 using Selvivik.TestPlans.BIDataCompare.Utils;
 using Selvivik.TestPlans.BIDataCompare.Views;
-using Microsoft.PowerBI.Api.V2.Models;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;

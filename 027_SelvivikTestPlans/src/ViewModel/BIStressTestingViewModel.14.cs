@@ -26,7 +26,6 @@ using Selvivik.Data.Execution;
 using Selvivik.TestPlans.Common;
 using Selvivik.TestPlans.Common.Interfaces;
 using Selvivik.TestPlans.ViewModel.Entities;
-using BusinessObjects.DSWS.Session.Query;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Engine.Utilities;
 

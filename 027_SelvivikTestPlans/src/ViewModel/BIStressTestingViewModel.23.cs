@@ -30,7 +30,6 @@ using BusinessObjects.DSWS.Session;
 using System.Threading.Tasks;
 using Selvivik.TestPlans.Data;
 using Selvivik.Common;
-using BusinessObjects.DSWS.Domain;
 using Selvivik.Common.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Lib;

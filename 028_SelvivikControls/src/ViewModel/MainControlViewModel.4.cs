@@ -31,7 +31,6 @@ using Selvivik.TaskFactory;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using Application = System.Windows.Application;
-using BusinessObjects.Schedule;
 using Selvivik.DBUtility;
 using Selvivik.Lib.TestCase.BI;
 using Selvivik.Lib.TestCase.Stress;

@@ -36,7 +36,6 @@ using Selvivik.Common.Native.NLP;
 using Microsoft.PowerBI.Api.Models;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Data.Connector.Snowflake;
-using Microsoft.PowerBI.Api.Models.Credentials;
 using Telerik.Windows.Documents.Fixed.Model.Data;
 using Telerik.Windows.Controls.Data.PropertyGrid;
 

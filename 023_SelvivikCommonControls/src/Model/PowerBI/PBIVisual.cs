@@ -27,10 +27,8 @@ using Selvivik.RESTAPIOperations.Factories;
 using SelviVik.Resources.Validations.PowerBI;
 using DataValidator.Controls.Visualization.BI;
 using Korzh.EasyQuery.ModelEditor;
-using Microsoft.PowerBI.Api.V2.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PowerBI.Api.V1.Models;
 using Telerik.Windows.Controls;
 using TestExecution.TestStepValidations;
 

@@ -22,7 +22,6 @@ using Selvivik.Entities;
 using Selvivik.Entities.Interfaces;
 using Selvivik.Lib.Utilities;
 using Selvivik.SharePoint;
-using Microsoft.Rest.Azure;
 using Newtonsoft.Json;
 using RestAPIEntities;
 
