@@ -18,7 +18,6 @@ using Selvivik.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Collections;
 using Selvivik.CommonControls.ViewModel;
-using Microsoft.Expression.Interactions.Media;
 using Telerik.Windows.Data;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Model.Charting;

@@ -40,7 +40,6 @@ using Selvivik.Common.Data.Report;
 using Selvivik.QlikView;
 using Selvivik.Tableau.Prep;
 using System.Windows.Documents;
-using Microsoft.Expression.Interactions.Core;
 using DiffPlex.Wpf.Controls;
 using DiffPlex.Wpf;
 using Telerik.Windows.Controls.Docking;

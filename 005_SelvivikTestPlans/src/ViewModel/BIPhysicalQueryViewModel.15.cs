@@ -18,7 +18,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Entities.Analysis;
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Controls.ViewModel;
-using Microsoft.Expression.Interactions.Core;
 using Selvivik.Entities;
 using Selvivik.Entities.Core;
 using Selvivik.Data;

@@ -6,7 +6,6 @@ using Selvivik.Entities;
 using Selvivik.TestSuites.ViewModel;
 using Selvivik.Lib;
 using Selvivik.Common;
-using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace Selvivik.TestSuites.Views
 {

@@ -8,7 +8,6 @@ using Selvivik.Common.Interface;
 using Selvivik.TestPlans.BIPerformance.Data;
 using Selvivik.Entities;
 using Selvivik.Task;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

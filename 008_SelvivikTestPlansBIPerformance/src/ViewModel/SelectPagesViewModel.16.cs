@@ -40,7 +40,6 @@ using Selvivik.CommonControls.Model;
 using Selvivik.Entities.Exceptions;
 using System.Threading;
 using System.Windows.Interactivity;
-using Microsoft.Expression.Interactions;
 using Selvivik.ArchitectedInterfaces;
 using System.Windows.Controls.Primitives;
 using Selvivik.TestPlans.BIPerformance.Shared.Utility;

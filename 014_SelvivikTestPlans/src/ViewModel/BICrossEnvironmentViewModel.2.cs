@@ -27,7 +27,6 @@ using DiffPlex.DiffBuilder;
 using DiffPlex.DiffBuilder.Model;
 using ICSharpCode.AvalonEdit;
 using Telerik.Windows.Controls;
-using Microsoft.Expression.Interactions;
 using System;
 using System.Data;
 using System.Linq;

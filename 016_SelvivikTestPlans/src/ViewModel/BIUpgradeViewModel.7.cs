@@ -18,7 +18,6 @@ using Selvivik.TestPlans.View;
 using Selvivik.TestPlans.View.TestPlans;
 using Selvivik.TestPlans.Ignite;
 using Selvivik.Task;
-using Microsoft.Expression.Interactions.Core;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -31,7 +31,6 @@ using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.CommonControls.View.Util;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Microsoft.Expression.Interactions.Media;
 using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.ViewModel

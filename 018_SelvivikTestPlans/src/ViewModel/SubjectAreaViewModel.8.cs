@@ -29,7 +29,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Data;
-using Microsoft.Practices.Prism.ViewModel;
 
 #endregion
 

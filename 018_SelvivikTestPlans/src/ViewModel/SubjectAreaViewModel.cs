@@ -12,7 +12,6 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.Navigation;

@@ -22,7 +22,6 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Services;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Microsoft.Practices.Prism.Mvvm;
 using Selvivik.Common.Events;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Utilities;

@@ -10,7 +10,6 @@ using System.ComponentModel;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Model.Scheduler;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.ViewModel;
 using Selvivik.Views;
 using Telerik.Windows.Controls;
 using System.Windows;

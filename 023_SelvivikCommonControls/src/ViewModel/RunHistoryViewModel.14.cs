@@ -14,7 +14,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Microsoft.Practices.Prism.ViewModel;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls.Model;

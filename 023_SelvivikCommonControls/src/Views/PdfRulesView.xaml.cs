@@ -31,7 +31,6 @@ using Telerik.Windows.Documents.Fixed.Text;
 using Telerik.Windows.Documents.Fixed.XpsToPdfConversion;
 using Selvivik.Lib;
 using Selvivik.Common.Data;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Selvivik.Common.Events;
 using Selvivik.Common.Performance;
 using Telerik.Windows.Documents.Fixed.Model.Search;

@@ -15,7 +15,6 @@ using Telerik.Windows.Controls.Data.DataServices.Descriptors;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Selvivik.Common.Events;
 using UniversalVerificationClasses;
 using Rules;

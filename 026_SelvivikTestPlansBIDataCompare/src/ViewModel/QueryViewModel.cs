@@ -35,7 +35,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using Selvivik.DataCompare;
 using System.Windows.Controls;
-using Microsoft.Practices.Prism.PubSubEvents;
 using System.Linq;
 using Rules;
 using System.Data.SQLite;

@@ -26,7 +26,6 @@ using Selvivik.Lib;
 using Selvivik.CommonControls.Views.DataCompare;
 using Selvivik.CommonControls.Model.DataCompare;
 using System.Windows.Controls;
-using Microsoft.Practices.Prism.Logging;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Data.BO;
 using System.Linq.Expressions;  

@@ -15,7 +15,6 @@ using Selvivik.ExecutionEngine;
 using Selvivik.Lib;
 using Selvivik.Lib.TestPlan;
 using Selvivik.Tasks.DataCompare;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.PowerBI.Api.Models;
 using Newtonsoft.Json;
 using System;

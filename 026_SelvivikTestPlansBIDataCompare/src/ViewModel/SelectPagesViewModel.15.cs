@@ -2,7 +2,6 @@ using Selvivik.CommonControls.Messages;
 using Selvivik.TestPlans.BIDataCompare.Data;
 using ICSharpCode.AvalonEdit.Document;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.ViewModel;
 using System;
 using System.ComponentModel;
 using System.Data;

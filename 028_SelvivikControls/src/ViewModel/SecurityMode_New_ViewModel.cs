@@ -3,7 +3,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Microsoft.Practices.Prism.MefExtensions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -13,7 +13,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Microsoft.Expression.Interactions.Core;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.Data;
 

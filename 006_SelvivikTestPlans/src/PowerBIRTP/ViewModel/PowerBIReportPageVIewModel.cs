@@ -26,7 +26,6 @@ using System.Collections.Concurrent;
 using Telerik.Windows.Documents.Fixed.Model;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Fixed;
-using Microsoft.Practices.Unity;
 using Telerik.Windows.Documents.Fixed.Model.Editing.Flow;
 using System.Windows.Resources;
 using Telerik.Windows.Controls.ChartView.Settings;

@@ -3,7 +3,6 @@ using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;

@@ -31,7 +31,6 @@ using Telerik.Windows.Controls;
 using BusinessObjects.DSWS.Session;
 using BI_Search;
 using System.Xml.XPath;
-using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Regions;
 using Selvivik.Rules.Grid;
 using FuzzySharp;
