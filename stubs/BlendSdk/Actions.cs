@@ -1,6 +1,7 @@
 // Stand-in for the Blend SDK's Microsoft.Expression.Interactivity.Core actions that the program's
 // XAML uses: ChangePropertyAction and GoToStateAction.
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Interactivity;
@@ -25,16 +26,31 @@ namespace Microsoft.Expression.Interactivity.Core
         {
             if (string.IsNullOrEmpty(PropertyName))
                 return;
-            object target = AssociatedObject;
-            if (!string.IsNullOrEmpty(TargetName))
-                target = (AssociatedObject as FrameworkElement)?.FindName(TargetName)
-                    ?? throw new System.InvalidOperationException($"No element named {TargetName} was found.");
+            object target = string.IsNullOrEmpty(TargetName) ? AssociatedObject : FindTarget();
+            if (target == null)
+            {
+                Trace.TraceWarning($"ChangePropertyAction: no element named {TargetName}.");
+                return;
+            }
             PropertyInfo property = target.GetType().GetProperty(PropertyName)
                 ?? throw new System.ArgumentException($"{target.GetType().Name} has no property {PropertyName}.");
             object value = Value;
             if (value is string text && property.PropertyType != typeof(string) && property.PropertyType != typeof(object))
                 value = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(text);
             property.SetValue(target, value, null);
+        }
+
+        // The name is looked up in the name scope of the associated element, then of each element
+        // above it (an element inside a template or popup has a scope of its own).
+        private object FindTarget()
+        {
+            for (DependencyObject element = AssociatedObject; element != null; element = Tree.Parent(element))
+            {
+                object found = (element as FrameworkElement)?.FindName(TargetName);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
     }
 
@@ -46,23 +62,24 @@ namespace Microsoft.Expression.Interactivity.Core
     {
         public string StateName { get; set; }
 
-        public bool UseTransitions { get; set; } = true;
-
         protected override void Invoke(object parameter)
         {
             if (string.IsNullOrEmpty(StateName))
                 return;
-            for (DependencyObject element = AssociatedObject; element != null; element = Parent(element))
+            for (DependencyObject element = AssociatedObject; element != null; element = Tree.Parent(element))
             {
                 if (element is FrameworkElement root && VisualStateManager.GetVisualStateGroups(root).Count > 0)
                 {
-                    VisualStateManager.GoToElementState(root, StateName, UseTransitions);
+                    VisualStateManager.GoToElementState(root, StateName, true);
                     return;
                 }
             }
         }
+    }
 
-        private static DependencyObject Parent(DependencyObject element)
+    internal static class Tree
+    {
+        public static DependencyObject Parent(DependencyObject element)
         {
             return (element is Visual ? VisualTreeHelper.GetParent(element) : null) ?? LogicalTreeHelper.GetParent(element);
         }

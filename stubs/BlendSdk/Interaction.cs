@@ -160,17 +160,45 @@ namespace System.Windows.Interactivity
     /// <summary>Runs its actions each time the associated element raises the event named EventName.</summary>
     public class EventTrigger : TriggerBase
     {
+        public static readonly DependencyProperty EventNameProperty =
+            DependencyProperty.Register("EventName", typeof(string), typeof(EventTrigger), new PropertyMetadata("Loaded", OnEventNameChanged));
+
         private static readonly MethodInfo OnEventMethod =
             typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.Instance | BindingFlags.NonPublic);
 
         private EventInfo eventInfo;
         private Delegate handler;
 
-        public string EventName { get; set; } = "Loaded";
+        public string EventName
+        {
+            get { return (string)GetValue(EventNameProperty); }
+            set { SetValue(EventNameProperty, value); }
+        }
+
+        // XAML may set the name before or after the trigger is attached.
+        private static void OnEventNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var trigger = (EventTrigger)d;
+            if (trigger.AssociatedObject == null)
+                return;
+            trigger.Unhook();
+            trigger.Hook();
+        }
 
         protected override void OnAttached()
         {
             base.OnAttached();
+            Hook();
+        }
+
+        protected override void OnDetaching()
+        {
+            Unhook();
+            base.OnDetaching();
+        }
+
+        private void Hook()
+        {
             eventInfo = AssociatedObject.GetType().GetEvent(EventName);
             if (eventInfo == null)
                 throw new ArgumentException($"{AssociatedObject.GetType().Name} has no event {EventName}.");
@@ -178,10 +206,10 @@ namespace System.Windows.Interactivity
             eventInfo.AddEventHandler(AssociatedObject, handler);
         }
 
-        protected override void OnDetaching()
+        private void Unhook()
         {
             eventInfo?.RemoveEventHandler(AssociatedObject, handler);
-            base.OnDetaching();
+            eventInfo = null;
         }
 
         private void OnEvent(object sender, EventArgs e) => InvokeActions(e);

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -91,11 +92,15 @@ namespace Microsoft.Practices.Prism.Events
                 subscription.Method = action.Method;
             }
             if (threadOption == ThreadOption.UIThread)
-                subscription.Dispatcher = Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
+                subscription.Dispatcher = UIDispatcher();
             lock (subscriptions)
                 subscriptions.Add(subscription);
             return subscription.Token;
         }
+
+        // Kept apart so that code subscribing on other threads never loads the WPF application type.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static Dispatcher UIDispatcher() => Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
 
         public void Unsubscribe(SubscriptionToken token)
         {
