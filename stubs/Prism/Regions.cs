@@ -1,10 +1,9 @@
 // Stand-in for Prism 4's regions (Microsoft.Practices.Prism.Regions), which no registry serves:
 // named regions that hold views and show the active one in their host control; navigating to a
-// view's full type name activates that view, creating it the first time.
+// view's full type name activates that view, creating it the first time (through the factory the
+// region was given, such as the composition container that exports the views).
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Controls;
@@ -16,7 +15,7 @@ namespace Microsoft.Practices.Prism.Regions
         IRegionCollection Regions { get; }
     }
 
-    public interface IRegionCollection : IEnumerable<IRegion>
+    public interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
         bool ContainsRegionWithName(string regionName);
@@ -26,10 +25,6 @@ namespace Microsoft.Practices.Prism.Regions
     public interface IRegion
     {
         string Name { get; }
-        IEnumerable<object> Views { get; }
-        object ActiveView { get; }
-        void Add(object view);
-        void Activate(object view);
         void RequestNavigate(string source);
     }
 
@@ -54,65 +49,54 @@ namespace Microsoft.Practices.Prism.Regions
             public bool ContainsRegionWithName(string regionName) => regions.ContainsKey(regionName);
 
             public void Add(IRegion region) => regions.Add(region.Name, region);
-
-            public IEnumerator<IRegion> GetEnumerator() => regions.Values.GetEnumerator();
-
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
     }
 
     public class Region : IRegion
     {
-        private readonly ObservableCollection<object> views = new ObservableCollection<object>();
+        private readonly List<object> views = new List<object>();
         private readonly ContentControl host;
+        private readonly Func<string, object> createView;
 
         /// <param name="host">The control that shows the active view; may be null.</param>
-        public Region(string name, ContentControl host)
+        /// <param name="createView">Makes the view that a navigation names (a composition container
+        /// that exports views under their type names); when null, the named type is created with
+        /// its parameterless constructor.</param>
+        public Region(string name, ContentControl host, Func<string, object> createView = null)
         {
             Name = name;
             this.host = host;
+            this.createView = createView;
         }
 
         public string Name { get; }
 
-        public IEnumerable<object> Views => views;
-
-        public object ActiveView { get; private set; }
-
-        public void Add(object view)
-        {
-            if (!views.Contains(view))
-                views.Add(view);
-        }
-
-        public void Activate(object view)
-        {
-            Add(view);
-            ActiveView = view;
-            if (host != null)
-                host.Content = view;
-        }
-
         /// <summary>
-        /// Activates the view whose type has the full name <paramref name="source"/>; a name that
-        /// no loaded type has leaves the region as it was.
+        /// Activates the view whose type has the full name <paramref name="source"/>, made the first
+        /// time; a name that no view answers leaves the region as it was.
         /// </summary>
         public void RequestNavigate(string source)
         {
             object view = views.FirstOrDefault(v => v.GetType().FullName == source);
             if (view == null)
+                view = createView != null ? createView(source) : CreateByTypeName(source);
+            if (view == null)
             {
-                Type type = AppDomain.CurrentDomain.GetAssemblies()
-                    .Select(a => a.GetType(source, false))
-                    .FirstOrDefault(t => t != null);
-                if (type == null)
-                {
-                    Trace.TraceWarning($"Navigation in region {Name} failed: no view {source}.");
-                    return;
-                }
-                view = Activator.CreateInstance(type);
+                Trace.TraceWarning($"Navigation in region {Name} failed: no view {source}.");
+                return;
             }
-            Activate(view);
+            if (!views.Contains(view))
+                views.Add(view);
+            if (host != null)
+                host.Content = view;
+        }
+
+        private static object CreateByTypeName(string typeName)
+        {
+            Type type = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType(typeName, false))
+                .FirstOrDefault(t => t != null);
+            return type == null ? null : Activator.CreateInstance(type);
         }
     }
 }
