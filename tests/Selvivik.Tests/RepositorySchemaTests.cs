@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Npgsql;
+using Xunit;
+
+namespace Selvivik.Tests
+{
+    /// <summary>
+    /// Runs only when SELVIVIK_TEST_PG holds a connection string to a PostgreSQL server whose user
+    /// may create databases (.ci/run starts one).
+    /// </summary>
+    public sealed class PostgresFactAttribute : FactAttribute
+    {
+        public PostgresFactAttribute()
+        {
+            if (string.IsNullOrEmpty(RepositorySchemaTests.ServerSetting))
+                Skip = "SELVIVIK_TEST_PG is not set: no PostgreSQL server for the repository tests.";
+        }
+    }
+
+    /// <summary>
+    /// The repository scripts (Scripts/PostgreSQL beside the program) on an empty database.
+    /// </summary>
+    public class RepositorySchemaTests
+    {
+        public static string ServerSetting => Environment.GetEnvironmentVariable("SELVIVIK_TEST_PG");
+
+        [PostgresFact]
+        public void Scripts_CreateEveryProcedureTheCodeCalls()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                var failed = ApplyScripts(db.ConnectionString);
+                Assert.True(failed.Count == 0, "Script statements that failed:\n" + string.Join("\n", failed));
+
+                var routines = new List<string>();
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT p.proname FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace WHERE n.nspname = 'public'", conn))
+                {
+                    conn.Open();
+                    using (var reader = cmd.ExecuteReader())
+                        while (reader.Read()) routines.Add(reader.GetString(0).ToUpperInvariant());
+                }
+                var missing = CalledProcedures().Where(p => !routines.Contains(p)).ToList();
+                Assert.True(missing.Count == 0, "Procedures the code calls that the scripts do not create: " + string.Join(", ", missing));
+                // The procedure calls derive their parameters by name, which needs one routine per name.
+                var overloaded = routines.GroupBy(r => r).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
+                Assert.True(overloaded.Count == 0, "Routines with more than one signature: " + string.Join(", ", overloaded));
+            }
+        }
+
+        [PostgresFact]
+        public void Procedures_AnswerNpgsqlCallsAsTheCodeMakesThem()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_GROUPS"))
+                {
+                    cmd.Parameters["V_GROUP_NAME"].Value = "Testers";
+                    cmd.Parameters["V_GROUP_ID"].Value = 0;
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_GROUP_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_ALL_GROUPS"))
+                {
+                    var rows = Fill(cmd);
+                    Assert.Equal("Testers", rows.Rows.Cast<DataRow>().Single()["GROUP_NAME"]);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_LOGIN_USER"))
+                {
+                    cmd.Parameters["V_USER_NAME"].Value = "admin";
+                    cmd.Parameters["V_PASSWORD"].Value = "wrong";
+                    var rows = Fill(cmd);
+                    Assert.Empty(rows.Rows);
+                    Assert.True(rows.Columns.Contains("V_USER_ID"));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a stored-procedure command with its parameters derived from the catalog, as
+        /// DB.CreateProcedure does.
+        /// </summary>
+        private static NpgsqlCommand Procedure(string connectionString, string name)
+        {
+            var conn = new NpgsqlConnection(connectionString);
+            conn.Open();
+            var cmd = new NpgsqlCommand(name, conn) { CommandType = CommandType.StoredProcedure };
+            NpgsqlCommandBuilder.DeriveParameters(cmd);
+            return cmd;
+        }
+
+        /// <summary>
+        /// Reads a GET procedure as DB.CreateDataSet does: the call returns an unnamed portal,
+        /// fetched inside the same transaction.
+        /// </summary>
+        private static DataTable Fill(NpgsqlCommand cmd)
+        {
+            using (cmd.Connection)
+            using (cmd.Connection.BeginTransaction())
+            {
+                var portal = new DataTable();
+                new NpgsqlDataAdapter(cmd).Fill(portal);
+                Assert.StartsWith("<unnamed portal", portal.Rows[0][0].ToString());
+                var table = new DataTable();
+                new NpgsqlDataAdapter(new NpgsqlCommand("FETCH ALL IN \"" + portal.Rows[0][0] + "\"", cmd.Connection)).Fill(table);
+                return table;
+            }
+        }
+
+        /// <summary>
+        /// Runs every script file in name order, statement by statement, split at the section
+        /// headers ("-- DDL …", "-- DATA FOR TABLE …") as the repository upgrade code reads them.
+        /// Returns the statements that failed, with the error.
+        /// </summary>
+        private static List<string> ApplyScripts(string connectionString)
+        {
+            var failed = new List<string>();
+            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts", "PostgreSQL");
+            using (var conn = new NpgsqlConnection(connectionString))
+            {
+                conn.Open();
+                foreach (var file in Directory.GetFiles(folder, "*.sql").OrderBy(f => f, StringComparer.Ordinal))
+                    foreach (var statement in Statements(File.ReadAllLines(file)))
+                    {
+                        try
+                        {
+                            using (var cmd = new NpgsqlCommand(statement, conn)) cmd.ExecuteNonQuery();
+                        }
+                        catch (PostgresException ex)
+                        {
+                            failed.Add(Path.GetFileName(file) + ": " + ex.MessageText + " in: " + statement.Split('\n')[0]);
+                        }
+                    }
+            }
+            return failed;
+        }
+
+        private static IEnumerable<string> Statements(IEnumerable<string> lines)
+        {
+            var headers = new[] { "DDL", "Constraints", "DATA FOR TABLE", "END DATA FOR TABLE" };
+            var text = new StringBuilder();
+            foreach (var line in lines)
+            {
+                var header = line.Trim().Trim('-').Trim();
+                if (headers.Any(h => header.StartsWith(h)))
+                {
+                    var statement = text.ToString().Trim().TrimEnd(';');
+                    text.Clear();
+                    if (statement.StartsWith("REM INSERTING", StringComparison.OrdinalIgnoreCase))
+                    {
+                        var start = statement.IndexOf("insert ", StringComparison.OrdinalIgnoreCase);
+                        foreach (var insert in statement.Substring(start).Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries))
+                            yield return insert;
+                    }
+                    else if (statement != "")
+                        yield return statement;
+                }
+                else if (line.Trim() != "" && !line.Trim().StartsWith("--"))
+                    text.Append("\n ").Append(line);
+            }
+        }
+
+        /// <summary>
+        /// Every procedure name the program's code calls on the repository, read from the source:
+        /// DB.CreateProcedure(db, "NAME") and EnvLoad_SP.NAME. EtlDBManager calls another
+        /// product's database and is left out.
+        /// </summary>
+        private static SortedSet<string> CalledProcedures()
+        {
+            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Selvivik.sln"))) root = root.Parent;
+            var names = new SortedSet<string>();
+            foreach (var dir in root.GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_")))
+                foreach (var file in dir.GetFiles("*.cs", SearchOption.AllDirectories).Where(f => f.Name != "EtlDBManager.cs"))
+                {
+                    var code = File.ReadAllText(file.FullName);
+                    foreach (Match m in Regex.Matches(code, @"CreateProcedure\([^;]*?""(\w+)""\s*\)")) names.Add(m.Groups[1].Value.ToUpperInvariant());
+                    foreach (Match m in Regex.Matches(code, @"EnvLoad_SP\.(\w+)")) names.Add(m.Groups[1].Value.ToUpperInvariant());
+                }
+            Assert.True(names.Count > 200, "Found only " + names.Count + " procedure calls in the source.");
+            return names;
+        }
+
+        /// <summary>An empty database of its own, dropped at the end.</summary>
+        private sealed class ScratchDatabase : IDisposable
+        {
+            private readonly string name = "selvivik_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            public string ConnectionString { get; }
+
+            public ScratchDatabase()
+            {
+                Admin("CREATE DATABASE " + name);
+                ConnectionString = new NpgsqlConnectionStringBuilder(ServerSetting) { Database = name, Pooling = false }.ConnectionString;
+            }
+
+            public void Dispose() => Admin("DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
+
+            private static void Admin(string sql)
+            {
+                using (var conn = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(ServerSetting) { Pooling = false }.ConnectionString))
+                using (var cmd = new NpgsqlCommand(sql, conn))
+                {
+                    conn.Open();
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+    }
+}
