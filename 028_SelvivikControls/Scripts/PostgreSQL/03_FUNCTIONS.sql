@@ -527,18 +527,6 @@ BEGIN
   RETURN cur;
 END;
 $$;
--- DDL for Function GET_BI_CONNECTION_IDS
-CREATE OR REPLACE FUNCTION get_bi_connection_ids(v_group_ids text)
-RETURNS refcursor
-LANGUAGE plpgsql AS $$
-#variable_conflict use_column
-DECLARE
-  cur refcursor;
-BEGIN
-  OPEN cur FOR SELECT t.id AS id FROM t_bi_connections t WHERE (v_group_ids IS NULL OR t.group_ids = v_group_ids);
-  RETURN cur;
-END;
-$$;
 -- DDL for Function GET_BI_FAVOURITES
 CREATE OR REPLACE FUNCTION get_bi_favourites(v_user_id integer)
 RETURNS refcursor
@@ -648,7 +636,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function GET_CATALOG_VIEW_REPORT_RESULTS
-CREATE OR REPLACE FUNCTION get_catalog_view_report_results(v_tp_run_id integer, v_testcase_id integer, v_testcase_run_id integer)
+CREATE OR REPLACE FUNCTION get_catalog_view_report_results(v_tp_run_id integer, v_testcase_id integer, v_testcase_run_id text)
 RETURNS refcursor
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -740,18 +728,6 @@ DECLARE
   cur refcursor;
 BEGIN
   OPEN cur FOR SELECT t.email_template AS email_template, t.id AS id, t.sub_fail_template AS sub_fail_template, t.sub_template AS sub_template, t.summary_template AS summary_template, t.tp_type AS tp_type FROM t_email_template t WHERE true;
-  RETURN cur;
-END;
-$$;
--- DDL for Function GET_FILTERED_TESTPLANS_ADDINFO
-CREATE OR REPLACE FUNCTION get_filtered_testplans_addinfo(v_testplan_ids text)
-RETURNS refcursor
-LANGUAGE plpgsql AS $$
-#variable_conflict use_column
-DECLARE
-  cur refcursor;
-BEGIN
-  OPEN cur FOR SELECT t.alm_run_info AS alm_run_info, t.selected_folders AS selected_folders FROM t_filtered_testplans_addinfo t WHERE (v_testplan_ids IS NULL OR t.testplan_ids = v_testplan_ids);
   RETURN cur;
 END;
 $$;
@@ -1678,7 +1654,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_DB_CONNECTIONS
-CREATE OR REPLACE FUNCTION insert_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid integer, v_service_name text, v_database text, v_db_type integer, v_driver_type integer, v_sqlserver_auth_type integer, INOUT v_id integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
+CREATE OR REPLACE FUNCTION insert_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid integer, v_service_name integer, v_database text, v_db_type integer, v_driver_type integer, v_sqlserver_auth_type integer, INOUT v_id integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -1694,7 +1670,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_DC_TESTCASES
-CREATE OR REPLACE FUNCTION insert_dc_testcases(INOUT v_tc_id integer, v_testplan_id integer, v_biconn_id_one text, v_biconn_id_one_user text, v_biconn_id_two text, v_biconn_id_two_user text, v_dbconn_id_one text, v_dbconn_id_two text, v_tc_type text, v_tc_compare_type text, v_source_name text, v_source_path text, v_source_data text, v_source_parameters bytea, v_source_ddl bytea, v_source_sap_report_cuid text, v_source_project_id text, v_source_workbook_id text, v_source_tab_user_id integer, v_source_view_id text, v_source_tb_content_url text, v_source_site_id text, v_source_start_time timestamp, v_source_end_time timestamp, v_source_columns bytea, v_source_columns_main bytea, v_target_name text, v_target_path text, v_target_data text, v_target_table_name text, v_source_table_name text, v_target_parameters bytea, v_target_query bytea, v_target_datatypes bytea, v_target_ddl bytea, v_target_sap_report_cuid text, v_target_project_id text, v_target_workbook_id text, v_target_tab_user_id integer, v_target_view_id text, v_target_tb_content_url text, v_target_site_id text, v_format text, v_target_start_time timestamp, v_target_end_time timestamp, v_status integer, v_mapping bytea)
+CREATE OR REPLACE FUNCTION insert_dc_testcases(INOUT v_tc_id integer, v_testplan_id integer, v_biconn_id_one integer, v_biconn_id_one_user text, v_biconn_id_two integer, v_biconn_id_two_user text, v_dbconn_id_one integer, v_dbconn_id_two integer, v_tc_type text, v_tc_compare_type text, v_source_name text, v_source_path text, v_source_data text, v_source_parameters bytea, v_source_ddl bytea, v_source_sap_report_cuid text, v_source_project_id text, v_source_workbook_id text, v_source_tab_user_id integer, v_source_view_id text, v_source_tb_content_url text, v_source_site_id text, v_source_start_time timestamp, v_source_end_time timestamp, v_source_columns bytea, v_source_columns_main bytea, v_target_name text, v_target_path text, v_target_data text, v_target_table_name text, v_source_table_name text, v_target_parameters bytea, v_target_query bytea, v_target_datatypes bytea, v_target_ddl bytea, v_target_sap_report_cuid text, v_target_project_id text, v_target_workbook_id text, v_target_tab_user_id integer, v_target_view_id text, v_target_tb_content_url text, v_target_site_id text, v_format text, v_target_start_time timestamp, v_target_end_time timestamp, v_status integer, v_mapping bytea)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -1799,27 +1775,27 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_PBI_BOOKMARKS
-CREATE OR REPLACE FUNCTION insert_pbi_bookmarks(v_testcase_id integer, v_testcase_run_id integer, v_parent_bookmark_id integer, v_name text, v_display_name text, v_options_json text, v_bookmark_filters_json text, v_active_section text, v_sections_filters_json text, v_visualcontainers_json text, OUT v_bookmark_id text)
+CREATE OR REPLACE FUNCTION insert_pbi_bookmarks(v_testcase_id integer, v_testcase_run_id text, v_parent_bookmark_id integer, v_name text, v_display_name text, v_options_json text, v_bookmark_filters_json text, v_active_section text, v_sections_filters_json text, v_visualcontainers_json text, OUT v_bookmark_id text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_pbi_bookmark (testcase_id, testcase_run_id, parent_bookmark_id, name, display_name, options_json, bookmark_filters_json, active_section, sections_filters_json, visualcontainers_json) VALUES (v_testcase_id, v_testcase_run_id, v_parent_bookmark_id, v_name, v_display_name, v_options_json, v_bookmark_filters_json, v_active_section, v_sections_filters_json, v_visualcontainers_json);
+  INSERT INTO t_pbi_bookmark (testcase_id, testcase_run_id, parent_bookmark_id, name, display_name, options_json, bookmark_filters_json, active_section, sections_filters_json, visualcontainers_json) VALUES (v_testcase_id, v_testcase_run_id::integer, v_parent_bookmark_id, v_name, v_display_name, v_options_json, v_bookmark_filters_json, v_active_section, v_sections_filters_json, v_visualcontainers_json);
 END;
 $$;
 -- DDL for Function INSERT_PBI_PAGES
-CREATE OR REPLACE FUNCTION insert_pbi_pages(v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, INOUT v_page_id integer, v_config_json text)
+CREATE OR REPLACE FUNCTION insert_pbi_pages(v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, INOUT v_page_id integer, v_config_json text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_pbi_page (page_id, testcase_id, testcase_run_id, page_obj_id, page_name, page_displayname, page_json, filters_json, config_json) VALUES (COALESCE(NULLIF(v_page_id,0),nextval(pg_get_serial_sequence('t_pbi_page','page_id'))), v_testcase_id, v_testcase_run_id, v_page_obj_id, v_page_name, v_page_displayname, v_page_json, v_filters_json, v_config_json) RETURNING page_id INTO v_page_id;
+  INSERT INTO t_pbi_page (page_id, testcase_id, testcase_run_id, page_obj_id, page_name, page_displayname, page_json, filters_json, config_json) VALUES (COALESCE(NULLIF(v_page_id,0),nextval(pg_get_serial_sequence('t_pbi_page','page_id'))), v_testcase_id, v_testcase_run_id::integer, v_page_obj_id, v_page_name, v_page_displayname, v_page_json, v_filters_json, v_config_json) RETURNING page_id INTO v_page_id;
 END;
 $$;
 -- DDL for Function INSERT_PBI_VISUALS
-CREATE OR REPLACE FUNCTION insert_pbi_visuals(v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_page_id integer, v_datatransform_json text, OUT v_visual_id text)
+CREATE OR REPLACE FUNCTION insert_pbi_visuals(v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_page_id integer, v_datatransform_json text, OUT v_visual_id text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_pbi_visual (testcase_id, testcase_run_id, page_obj_id, filters_json, config_json, query_json, page_id, datatransform_json) VALUES (v_testcase_id, v_testcase_run_id, v_page_obj_id, v_filters_json, v_config_json, v_query_json, v_page_id, v_datatransform_json);
+  INSERT INTO t_pbi_visual (testcase_id, testcase_run_id, page_obj_id, filters_json, config_json, query_json, page_id, datatransform_json) VALUES (v_testcase_id, v_testcase_run_id::integer, v_page_obj_id, v_filters_json, v_config_json, v_query_json, v_page_id, v_datatransform_json);
 END;
 $$;
 -- DDL for Function INSERT_PHYQUERY_TC_RUN
@@ -2018,7 +1994,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_TESTPLAN
-CREATE OR REPLACE FUNCTION insert_testplan(v_tp_name text, v_bi_conn_id integer, v_bi_conn_name text, v_bi_user_name text, v_tp_type_id integer, v_repository_name text, v_settings text, INOUT v_tp_id integer, v_owner_id integer, v_bi_conn_two_id integer, v_bi_conn_two_name text, v_selected_folders bytea, v_alm_conn_id integer, v_alm_testplan_path text, v_alm_run_info bytea, v_db_conn_id integer, v_compare_type integer, v_adv_settings bytea, v_bi_site text, v_bi_site_two text)
+CREATE OR REPLACE FUNCTION insert_testplan(v_tp_name text, v_bi_conn_id integer, v_bi_conn_name text, v_bi_user_name text, v_tp_type_id integer, v_repository_name text, v_settings text, INOUT v_tp_id integer, v_owner_id text, v_bi_conn_two_id integer, v_bi_conn_two_name text, v_selected_folders bytea, v_alm_conn_id integer, v_alm_testplan_path text, v_alm_run_info bytea, v_db_conn_id integer, v_compare_type integer, v_adv_settings bytea, v_bi_site text, v_bi_site_two text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2083,7 +2059,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_T_CATALOG_VIEW_REPORT_RESULTS
-CREATE OR REPLACE FUNCTION insert_t_catalog_view_report_results(v_testcase_id integer, v_testcase_run_id integer, v_tp_run_id integer, v_view_id integer, v_benchmark_query bytea, v_result_query bytea, v_only_in_src_query bytea, v_only_in_tgt_query bytea, v_diff_query bytea, v_only_src_data text, v_only_tgt_data text, v_diff_data text, v_benchmark_data text, v_result_data text, v_only_in_src_cnt integer, v_only_in_tgt_cnt integer, v_data_diff_cnt integer, v_benchmark_count integer, v_result_count integer)
+CREATE OR REPLACE FUNCTION insert_t_catalog_view_report_results(v_testcase_id integer, v_testcase_run_id text, v_tp_run_id integer, v_view_id integer, v_benchmark_query bytea, v_result_query bytea, v_only_in_src_query bytea, v_only_in_tgt_query bytea, v_diff_query bytea, v_only_src_data text, v_only_tgt_data text, v_diff_data text, v_benchmark_data text, v_result_data text, v_only_in_src_cnt integer, v_only_in_tgt_cnt integer, v_data_diff_cnt integer, v_benchmark_count integer, v_result_count integer)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2243,7 +2219,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_CATALOG_TC_RUN
-CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
+CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id text, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2270,7 +2246,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_DB_CONNECTIONS
-CREATE OR REPLACE FUNCTION update_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid integer, v_service_name text, v_database text, v_db_type integer, v_driver_type integer, INOUT v_id integer, v_sqlserver_auth_type integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
+CREATE OR REPLACE FUNCTION update_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid integer, v_service_name integer, v_database text, v_db_type integer, v_driver_type integer, INOUT v_id integer, v_sqlserver_auth_type integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2278,12 +2254,12 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_DC_TC_RUN
-CREATE OR REPLACE FUNCTION update_dc_tc_run(v_tp_id integer, v_tc_id integer, v_tp_name text, v_tp_run_id integer, v_biconn_id_one text, v_biconn_id_one_user text, v_biconn_id_two text, v_biconn_id_two_user text, v_dbconn_id_one text, v_dbconn_id_two text, v_run_status integer, v_format text, v_message bytea, v_run_settings bytea, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_src_ext_start_time timestamp, v_src_ext_end_time timestamp, v_tgt_ext_start_time timestamp)
+CREATE OR REPLACE FUNCTION update_dc_tc_run(v_tp_id integer, v_tc_id integer, v_tp_name text, v_tp_run_id integer, v_biconn_id_one integer, v_biconn_id_one_user text, v_biconn_id_two integer, v_biconn_id_two_user text, v_dbconn_id_one integer, v_dbconn_id_two integer, v_run_status integer, v_format text, v_message bytea, v_run_settings bytea, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_src_ext_start_time timestamp, v_src_ext_end_time timestamp, v_tgt_ext_start_time timestamp)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_dc_tc_run SET tc_id = v_tc_id, tp_name = v_tp_name, tp_run_id = v_tp_run_id, biconn_id_one = v_biconn_id_one::integer, biconn_id_one_user = v_biconn_id_one_user, biconn_id_two = v_biconn_id_two::integer, biconn_id_two_user = v_biconn_id_two_user, dbconn_id_one = v_dbconn_id_one::integer, dbconn_id_two = v_dbconn_id_two::integer, run_status = v_run_status, format = v_format, message = v_message, run_settings = v_run_settings, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, src_ext_start_time = v_src_ext_start_time, src_ext_end_time = v_src_ext_end_time, tgt_ext_start_time = v_tgt_ext_start_time WHERE tp_id = v_tp_id;
+  UPDATE t_dc_tc_run SET tc_id = v_tc_id, tp_name = v_tp_name, tp_run_id = v_tp_run_id, biconn_id_one = v_biconn_id_one, biconn_id_one_user = v_biconn_id_one_user, biconn_id_two = v_biconn_id_two, biconn_id_two_user = v_biconn_id_two_user, dbconn_id_one = v_dbconn_id_one, dbconn_id_two = v_dbconn_id_two, run_status = v_run_status, format = v_format, message = v_message, run_settings = v_run_settings, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, src_ext_start_time = v_src_ext_start_time, src_ext_end_time = v_src_ext_end_time, tgt_ext_start_time = v_tgt_ext_start_time WHERE tp_id = v_tp_id;
 END;
 $$;
 -- DDL for Function UPDATE_DC_TESTCASES
@@ -2292,7 +2268,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_dc_testcase SET testplan_id = v_testplan_id, biconn_id_one = v_biconn_id_one::text, biconn_id_one_user = v_biconn_id_one_user, biconn_id_two = v_biconn_id_two::text, biconn_id_two_user = v_biconn_id_two_user, dbconn_id_one = v_dbconn_id_one::text, dbconn_id_two = v_dbconn_id_two::text, tc_type = v_tc_type, tc_compare_type = v_tc_compare_type, source_name = v_source_name, source_path = v_source_path, source_data = v_source_data, source_parameters = v_source_parameters, source_ddl = v_source_ddl, source_sap_report_cuid = v_source_sap_report_cuid, source_project_id = v_source_project_id, source_workbook_id = v_source_workbook_id, source_tab_user_id = v_source_tab_user_id, source_view_id = v_source_view_id, source_tb_content_url = v_source_tb_content_url, source_site_id = v_source_site_id, source_start_time = v_source_start_time, source_end_time = v_source_end_time, source_columns = v_source_columns, source_columns_main = v_source_columns_main, source_query_builder = v_source_query_builder, target_name = v_target_name, target_path = v_target_path, target_data = v_target_data, target_table_name = v_target_table_name, source_table_name = v_source_table_name, target_parameters = v_target_parameters, target_query = v_target_query, target_datatypes = v_target_datatypes, target_ddl = v_target_ddl, target_sap_report_cuid = v_target_sap_report_cuid, target_project_id = v_target_project_id, target_workbook_id = v_target_workbook_id, target_tab_user_id = v_target_tab_user_id, target_view_id = v_target_view_id, target_tb_content_url = v_target_tb_content_url, target_site_id = v_target_site_id, format = v_format WHERE tc_id = v_tc_id;
+  UPDATE t_dc_testcase SET testplan_id = v_testplan_id, biconn_id_one = v_biconn_id_one, biconn_id_one_user = v_biconn_id_one_user, biconn_id_two = v_biconn_id_two, biconn_id_two_user = v_biconn_id_two_user, dbconn_id_one = v_dbconn_id_one, dbconn_id_two = v_dbconn_id_two, tc_type = v_tc_type, tc_compare_type = v_tc_compare_type, source_name = v_source_name, source_path = v_source_path, source_data = v_source_data, source_parameters = v_source_parameters, source_ddl = v_source_ddl, source_sap_report_cuid = v_source_sap_report_cuid, source_project_id = v_source_project_id, source_workbook_id = v_source_workbook_id, source_tab_user_id = v_source_tab_user_id, source_view_id = v_source_view_id, source_tb_content_url = v_source_tb_content_url, source_site_id = v_source_site_id, source_start_time = v_source_start_time, source_end_time = v_source_end_time, source_columns = v_source_columns, source_columns_main = v_source_columns_main, source_query_builder = v_source_query_builder, target_name = v_target_name, target_path = v_target_path, target_data = v_target_data, target_table_name = v_target_table_name, source_table_name = v_source_table_name, target_parameters = v_target_parameters, target_query = v_target_query, target_datatypes = v_target_datatypes, target_ddl = v_target_ddl, target_sap_report_cuid = v_target_sap_report_cuid, target_project_id = v_target_project_id, target_workbook_id = v_target_workbook_id, target_tab_user_id = v_target_tab_user_id, target_view_id = v_target_view_id, target_tb_content_url = v_target_tb_content_url, target_site_id = v_target_site_id, format = v_format WHERE tc_id = v_tc_id;
 END;
 $$;
 -- DDL for Function UPDATE_EMAIL_TEMPLATES
@@ -2368,21 +2344,21 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_PBI_PAGES
-CREATE OR REPLACE FUNCTION update_pbi_pages(v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, v_page_id integer, v_config_json text)
+CREATE OR REPLACE FUNCTION update_pbi_pages(v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, v_page_id integer, v_config_json text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_pbi_page SET testcase_id = v_testcase_id, testcase_run_id = v_testcase_run_id, page_obj_id = v_page_obj_id, page_name = v_page_name, page_displayname = v_page_displayname, page_json = v_page_json, filters_json = v_filters_json, config_json = v_config_json WHERE page_id = v_page_id;
+  UPDATE t_pbi_page SET testcase_id = v_testcase_id, testcase_run_id = v_testcase_run_id::integer, page_obj_id = v_page_obj_id, page_name = v_page_name, page_displayname = v_page_displayname, page_json = v_page_json, filters_json = v_filters_json, config_json = v_config_json WHERE page_id = v_page_id;
 END;
 $$;
 -- DDL for Function UPDATE_PBI_VISUALS
-CREATE OR REPLACE FUNCTION update_pbi_visuals(v_visual_id text, v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_datatransform_json text)
+CREATE OR REPLACE FUNCTION update_pbi_visuals(v_visual_id text, v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_datatransform_json text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_pbi_visual SET testcase_id = v_testcase_id, testcase_run_id = v_testcase_run_id, page_obj_id = v_page_obj_id, filters_json = v_filters_json, config_json = v_config_json, query_json = v_query_json, datatransform_json = v_datatransform_json WHERE visual_id = v_visual_id;
+  UPDATE t_pbi_visual SET testcase_id = v_testcase_id, testcase_run_id = v_testcase_run_id::integer, page_obj_id = v_page_obj_id, filters_json = v_filters_json, config_json = v_config_json, query_json = v_query_json, datatransform_json = v_datatransform_json WHERE visual_id = v_visual_id;
 END;
 $$;
 -- DDL for Function UPDATE_PHYQUERY_TC_RUN
@@ -2467,12 +2443,12 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_REPORT_TC_RUN
-CREATE OR REPLACE FUNCTION update_report_tc_run(v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tc_id integer, v_tp_run_id integer, v_bi_conn_id integer, v_bi_user text, v_run_status text, v_result_data text, v_start_time timestamp, v_end_time timestamp, v_message text, v_differences text, v_format text, v_run_settings bytea, v_reportxml_run_status text, v_reportxml_rs_data bytea, v_reportxml_differences text, v_logquery_run_status text, v_logquery_rs_data bytea, v_logquery_differences text, v_benchmark_data bytea, v_catalog_benchmark_data bytea, v_logical_benchmark_data bytea, v_ignore_data_diff text, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_only_in_src_query bytea, v_only_in_target_query bytea, v_data_diff_query bytea)
+CREATE OR REPLACE FUNCTION update_report_tc_run(v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tc_id integer, v_tp_run_id integer, v_bi_conn_id integer, v_bi_user text, v_run_status integer, v_result_data text, v_start_time timestamp, v_end_time timestamp, v_message text, v_differences integer, v_format text, v_run_settings bytea, v_reportxml_run_status integer, v_reportxml_rs_data bytea, v_reportxml_differences integer, v_logquery_run_status integer, v_logquery_rs_data bytea, v_logquery_differences integer, v_benchmark_data bytea, v_catalog_benchmark_data bytea, v_logical_benchmark_data bytea, v_ignore_data_diff text, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_only_in_src_query bytea, v_only_in_target_query bytea, v_data_diff_query bytea)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_report_tc_run SET tp_id = v_tp_id, tp_name = v_tp_name, tc_id = v_tc_id, tp_run_id = v_tp_run_id, bi_conn_id = v_bi_conn_id, bi_user = v_bi_user, run_status = v_run_status::integer, result_data = v_result_data, start_time = v_start_time, end_time = v_end_time, message = v_message, differences = v_differences::integer, format = v_format, run_settings = v_run_settings, reportxml_run_status = v_reportxml_run_status::integer, reportxml_rs_data = v_reportxml_rs_data, reportxml_differences = v_reportxml_differences::integer, logquery_run_status = v_logquery_run_status::integer, logquery_rs_data = v_logquery_rs_data, logquery_differences = v_logquery_differences::integer, benchmark_data = v_benchmark_data, catalog_benchmark_data = v_catalog_benchmark_data, logical_benchmark_data = v_logical_benchmark_data, ignore_data_diff = v_ignore_data_diff, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, only_in_src_query = v_only_in_src_query, only_in_target_query = v_only_in_target_query, data_diff_query = v_data_diff_query WHERE tc_run_id = v_tc_run_id;
+  UPDATE t_report_tc_run SET tp_id = v_tp_id, tp_name = v_tp_name, tc_id = v_tc_id, tp_run_id = v_tp_run_id, bi_conn_id = v_bi_conn_id, bi_user = v_bi_user, run_status = v_run_status, result_data = v_result_data, start_time = v_start_time, end_time = v_end_time, message = v_message, differences = v_differences, format = v_format, run_settings = v_run_settings, reportxml_run_status = v_reportxml_run_status, reportxml_rs_data = v_reportxml_rs_data, reportxml_differences = v_reportxml_differences, logquery_run_status = v_logquery_run_status, logquery_rs_data = v_logquery_rs_data, logquery_differences = v_logquery_differences, benchmark_data = v_benchmark_data, catalog_benchmark_data = v_catalog_benchmark_data, logical_benchmark_data = v_logical_benchmark_data, ignore_data_diff = v_ignore_data_diff, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, only_in_src_query = v_only_in_src_query, only_in_target_query = v_only_in_target_query, data_diff_query = v_data_diff_query WHERE tc_run_id = v_tc_run_id;
 END;
 $$;
 -- DDL for Function UPDATE_RULE_FAILURES
@@ -2575,7 +2551,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_TESTPLAN
-CREATE OR REPLACE FUNCTION update_testplan(v_tp_name text, v_bi_conn_id integer, v_bi_conn_name text, v_bi_user_name text, v_tp_type_id integer, v_repository_name text, v_settings text, v_tp_id integer, v_owner_id integer, v_bi_conn_two_id integer, v_bi_conn_two_name text, v_selected_folders bytea, v_alm_conn_id integer, v_alm_testplan_path text, v_alm_run_info bytea, v_db_conn_id integer, v_compare_type integer, v_adv_settings bytea, v_bi_site text, v_bi_site_two text)
+CREATE OR REPLACE FUNCTION update_testplan(v_tp_name text, v_bi_conn_id integer, v_bi_conn_name text, v_bi_user_name text, v_tp_type_id integer, v_repository_name text, v_settings text, v_tp_id integer, v_owner_id text, v_bi_conn_two_id integer, v_bi_conn_two_name text, v_selected_folders bytea, v_alm_conn_id integer, v_alm_testplan_path text, v_alm_run_info bytea, v_db_conn_id integer, v_compare_type integer, v_adv_settings bytea, v_bi_site text, v_bi_site_two text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2801,6 +2777,31 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 BEGIN
   UPDATE t_regfile_data SET data = v_data;
+END;
+$$;
+-- DDL for Function GET_FILTERED_TESTPLANS_ADDINFO
+CREATE OR REPLACE FUNCTION get_filtered_testplans_addinfo(v_testplan_ids text)
+RETURNS refcursor
+LANGUAGE plpgsql AS $$
+DECLARE
+  cur refcursor;
+BEGIN
+  OPEN cur FOR SELECT t.tp_id, t.selected_folders, t.alm_run_info FROM t_testplan t
+  WHERE t.tp_id::text = ANY (string_to_array(replace(v_testplan_ids, ' ', ''), ','));
+  RETURN cur;
+END;
+$$;
+-- DDL for Function GET_BI_CONNECTION_IDS
+CREATE OR REPLACE FUNCTION get_bi_connection_ids(v_group_ids text)
+RETURNS refcursor
+LANGUAGE plpgsql AS $$
+DECLARE
+  cur refcursor;
+BEGIN
+  OPEN cur FOR SELECT DISTINCT c.id FROM t_bi_connections c
+  JOIN t_mapping_connection_groups m ON upper(m.connection_name) = upper(c.name)
+  WHERE m.group_id::text = ANY (string_to_array(replace(v_group_ids, ' ', ''), ','));
+  RETURN cur;
 END;
 $$;
 -- DDL end
