@@ -1,3 +1,6 @@
+-- One function per procedure the code calls, with exactly the parameters it sets (lower case; Npgsql
+-- derives them from the catalog). Values the code reads back are INOUT or OUT parameters. Functions
+-- that return rows hand back an unnamed cursor, which the data layer fetches inside its transaction.
 -- DDL for Function DELETE_ALM_CONNECTIONS
 CREATE OR REPLACE FUNCTION delete_alm_connections(v_id integer)
 RETURNS void
@@ -703,7 +706,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.additional_parameters AS additional_parameters, t.biconn_id AS biconn_id, t.database AS database, t.db_type AS db_type, t.driver AS driver, t.driver_path AS driver_path, t.driver_type AS driver_type, t.dsn AS dsn, t.etl_containerid AS etl_containerid, t.etl_jdbcurl AS etl_jdbcurl, t.etl_password AS etl_password, t.etl_serverurl AS etl_serverurl, t.etl_userid AS etl_userid, t.etl_username AS etl_username, t.host AS host, t.id AS id, t.is_etl AS is_etl, t.is_usagetracking AS is_usagetracking, t.is_workschema AS is_workschema, t.name AS name, t.owner_name AS owner_name, t.password AS password, t.password_vaultid AS password_vaultid, t.path AS path, t.port AS port, t.service_name AS service_name, t.sid AS sid, t.sqlserver_auth_type AS sqlserver_auth_type, t.ssl_mode AS ssl_mode, t.usepassword_vault AS usepassword_vault, t.username AS username, t.vault_password AS vault_password FROM t_db_connection t WHERE (v_group_ids IS NULL OR t.group_ids = v_group_ids);
+  OPEN cur FOR SELECT t.additional_parameters AS additional_parameters, t.biconn_id AS biconn_id, t.database AS database, t.db_type AS db_type, t.driver AS driver, t.driver_path AS driver_path, t.driver_type AS driver_type, t.dsn AS dsn, t.etl_containerid AS etl_containerid, t.etl_jdbcurl AS etl_jdbcurl, t.etl_password AS etl_password, t.etl_serverurl AS etl_serverurl, t.etl_userid AS etl_userid, t.etl_username AS etl_username, t.host AS host, t.id AS id, t.is_etl AS is_etl, t.is_usagetracking AS is_usagetracking, t.is_workschema AS is_workschema, t.name AS name, t.owner_name AS owner_name, t.password AS password, t.password_vaultid AS password_vaultid, t.path AS path, t.port AS port, t.service_name AS service_name, t.sid AS sid, t.sqlserver_auth_type AS sqlserver_auth_type, t.ssl_mode AS ssl_mode, t.usepassword_vault AS usepassword_vault, t.username AS username, t.vault_password AS vault_password FROM t_db_connection t WHERE true;
   RETURN cur;
 END;
 $$;
