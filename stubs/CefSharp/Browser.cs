@@ -111,13 +111,13 @@ namespace CefSharp
 
     public interface ICookieManager
     {
-        bool SetCookie(string url, Cookie cookie, ISetCookieCallback callback);
+        bool SetCookie(string url, Cookie cookie, ISetCookieCallback callback = null);
         Task<List<Cookie>> VisitUrlCookiesAsync(string url, bool includeHttpOnly);
     }
 
     internal sealed class NoEngineCookieManager : ICookieManager
     {
-        public bool SetCookie(string url, Cookie cookie, ISetCookieCallback callback) { return false; }
+        public bool SetCookie(string url, Cookie cookie, ISetCookieCallback callback = null) { return false; }
         public Task<List<Cookie>> VisitUrlCookiesAsync(string url, bool includeHttpOnly) { return Task.FromResult(new List<Cookie>()); }
     }
 

@@ -109,6 +109,8 @@ namespace Korzh.EasyQuery
             public bool UseInConditions { get; set; } = true;
             public bool UseInResult { get; set; } = true;
             public bool UseInSorting { get; set; } = true;
+            /// <summary>Whatever the model builder keeps with the entity (e.g. its owner).</summary>
+            public object UserData { get; set; }
             public bool IsEmpty { get { return Attributes.Count == 0 && SubEntities.All(e => e.IsEmpty); } }
 
             /// <summary>Searches this entity and its sub-entities; null when nothing matches.</summary>

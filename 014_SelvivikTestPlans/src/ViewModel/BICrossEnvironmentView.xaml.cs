@@ -21,7 +21,6 @@ using Selvivik.Common.Behaviors;
 using DiffPlex.DiffBuilder;
 using System.Data.SqlClient;
 using Microsoft.Win32;
-using ICSharpCode.AvalonEdit.Folding;
 using System.Data.Odbc;
 using TimePeriod = Selvivik.CommonControls.Model.TimePeriod;
 using Selvivik.Common;

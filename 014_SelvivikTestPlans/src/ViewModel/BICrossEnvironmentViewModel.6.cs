@@ -20,7 +20,6 @@ using Selvivik.QV.Entities;
 using Selvivik.TestPlans.Data;
 using Selvivik.TestPlans.Views;
 using DiffPlex.Wpf.Controls;
-using ICSharpCode.AvalonEdit.Document;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.JavascriptBinding;
 using CefSharp.Wpf;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,6 @@ using Selvivik.CommonControls.ViewModel;
 using Newtonsoft.Json;
 using System.Collections;
 using Selvivik.Common;
-using ICSharpCode.AvalonEdit.Utils;
 using Selvivik.Framework.Common;
 using Selvivik.Entities;
 using System.Web;

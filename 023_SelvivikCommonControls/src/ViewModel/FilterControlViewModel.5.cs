@@ -25,7 +25,6 @@ using Selvivik.CommonControls.Controls;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Mapper;
 using CefSharp;
-using CefSharp.DevTools.Overlay;
 using System.Windows.Documents;
 using Selvivik.PowerBIApis;
 

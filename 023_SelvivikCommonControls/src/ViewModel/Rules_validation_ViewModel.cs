@@ -17,7 +17,7 @@ using Selvivik.Controls;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
-using Korzh.EasyQuery.DataModel;
+using static Korzh.EasyQuery.DataModel;
 using Korzh.EasyQuery.ModelEditor;
 using Newtonsoft.Json;
 using Rules;

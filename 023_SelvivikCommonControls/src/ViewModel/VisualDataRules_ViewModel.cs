@@ -25,7 +25,6 @@ using Selvivik.Common.Logging;
 using System.Windows.Media;
 using Selvivik.Common.Configuration;
 using Selvivik.Data.DAO;
-using Korzh.EasyQuery.WPF.RadDesktop;
 using Selvivik.Common.QueryBuilder;
 using DG.CommendView;
 using System.Collections.ObjectModel;

@@ -8,8 +8,6 @@ using Selvivik.Common.TestPlans.BIDataCompare.Model;
 using Selvivik.Connect;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BIDataCompare.Utilities;
-using ICSharpCode.AvalonEdit.Document;
-using ICSharpCode.AvalonEdit.Search;
 using System;
 using System.Windows;
 using System.Windows.Input;

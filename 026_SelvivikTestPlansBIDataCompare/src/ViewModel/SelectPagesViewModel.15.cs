@@ -1,6 +1,5 @@
 using Selvivik.CommonControls.Messages;
 using Selvivik.TestPlans.BIDataCompare.Data;
-using ICSharpCode.AvalonEdit.Document;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System;

@@ -23,7 +23,6 @@ using System.Windows.Controls;
 using Selvivik.Controls.Selenium;
 using Selvivik.DataCompare;
 using Newtonsoft.Json;
-using ICSharpCode.AvalonEdit.Document;
 using System.Security.Claims;
 using Selvivik.DataCompareBI.Services;
 using Selvivik.BIDataCompare.Entities;

@@ -34,7 +34,6 @@ using Selvivik.CommonControls.Model.PowerBI;
 using System.Windows.Markup;
 using Selvivik.Capture.BI;
 using Selvivik.Entities.Shared.Reports;
-using ICSharpCode.AvalonEdit.Document;
 using Selvivik.CommonControls.Model.BO;
 using Selvivik.ArchitectedInterfaces;
 

@@ -21,7 +21,6 @@ using Selvivik.DataCompare.Comparison;
 using Selvivik.Common;
 using Selvivik.CommonControls.View.PathControl;
 using Selvivik.Data;
-using ICSharpCode.AvalonEdit.Search;
 using Dgap = Selvivik.Entities.Parameter;
 using Selvivik.CommonControls.PathControls;
 using Selvivik.CommonControls.Model.DataCompare.Datasource;

@@ -20,7 +20,6 @@ using Selvivik.Controls.Browser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Selvivik.Common.Helper;
-using Korzh.EasyQuery.Services;
 
 namespace Selvivik.CommonControls.Model.Performance
 {

@@ -26,7 +26,6 @@ using Selvivik.ArchitectedInterfaces.Config;
 using Selvivik.Base;
 using Selvivik.Data;
 using Selvivik.Entities;
-using ICSharpCode.AvalonEdit.Document;
 using Telerik.Windows.Controls;
 using Selvivik.Data.Factory;
 using System.Windows;

@@ -1,7 +1,6 @@
 using CefSharp;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.ArchitectedInterfaces.Execution;
-using Selvivik.CefSharp;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Data;

@@ -21,7 +21,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Globalization;
 using CefSharp;
-using CefSharp.DevTools.Network;
 using CefSharp.DevTools;
 using Selvivik.Common.Events;
 using Microsoft.PowerBI.Api;

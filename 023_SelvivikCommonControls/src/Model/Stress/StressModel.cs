@@ -5,7 +5,6 @@ using Selvivik.Common.Behaviors.Dependency;
 using Selvivik.Data;
 using Selvivik.Entities;
 using FuzzySharp;
-using Korzh.EasyQuery.Converters;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

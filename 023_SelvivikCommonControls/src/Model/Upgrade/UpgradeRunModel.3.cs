@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.DevTools.Runtime;
 using CefSharp.Wpf;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
@@ -14,7 +13,6 @@ using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Korzh.EasyQuery.Data;
 using Microsoft.PowerBI.Api;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.Practices.Prism.Commands;

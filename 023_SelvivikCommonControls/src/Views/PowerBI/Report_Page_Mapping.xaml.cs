@@ -45,7 +45,6 @@ using Telerik.Windows.Data;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
 using Telerik.Windows.Controls.TreeView;
-using FontAwesome.WPF.Converters;
 using CefSharp;
 using Microsoft.PowerBI.Api.Models;
 
