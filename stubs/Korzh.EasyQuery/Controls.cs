@@ -220,24 +220,15 @@ namespace Korzh.WpfControls
     /// <summary>A list of rows (PART_ListBox) in a grid (PART_Grid), with a line for adding rows (PART_NewRowTextBlock) below it.</summary>
     public class XPanel : Control
     {
+        private const string PanelTemplate =
+            "<ControlTemplate xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'>" +
+            "<Grid x:Name='PART_Grid'><Grid.RowDefinitions><RowDefinition Height='Auto'/><RowDefinition Height='Auto'/><RowDefinition Height='*'/></Grid.RowDefinitions>" +
+            "<ListBox x:Name='PART_ListBox' Grid.Row='0' ItemsSource='{Binding Rows, RelativeSource={RelativeSource TemplatedParent}}'/>" +
+            "<TextBlock x:Name='PART_NewRowTextBlock' Grid.Row='1' Margin='4'/></Grid></ControlTemplate>";
+
         public XPanel()
         {
-            var grid = new FrameworkElementFactory(typeof(Grid), "PART_Grid");
-            foreach (var h in new[] { GridLength.Auto, GridLength.Auto, new GridLength(1, GridUnitType.Star) })
-            {
-                var row = new FrameworkElementFactory(typeof(RowDefinition));
-                row.SetValue(RowDefinition.HeightProperty, h);
-                grid.AppendChild(row);
-            }
-            var list = new FrameworkElementFactory(typeof(ListBox), "PART_ListBox");
-            list.SetValue(ItemsControl.ItemsSourceProperty, Rows);
-            list.SetValue(Grid.RowProperty, 0);
-            grid.AppendChild(list);
-            var newRow = new FrameworkElementFactory(typeof(TextBlock), "PART_NewRowTextBlock");
-            newRow.SetValue(Grid.RowProperty, 1);
-            newRow.SetValue(FrameworkElement.MarginProperty, new Thickness(4));
-            grid.AppendChild(newRow);
-            Template = new ControlTemplate(GetType()) { VisualTree = grid };
+            Template = (ControlTemplate)System.Windows.Markup.XamlReader.Parse(PanelTemplate);
         }
 
         public XRowList Rows { get; } = new XRowList();
