@@ -3,7 +3,6 @@
 // back, nothing is bound and no DevTools command can run.
 using System;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 
 namespace CefSharp
 {
@@ -29,20 +28,6 @@ namespace CefSharp
     {
         /// <summary>Whether a JavaScript context was created in a frame: never, with no engine.</summary>
         public bool ContextCreated { get; private set; }
-    }
-
-    public class CefBrowserProcessHandler : IBrowserProcessHandler
-    {
-        public CefBrowserProcessHandler(Dispatcher dispatcher, string startUrl, object state)
-        {
-            Dispatcher = dispatcher;
-            StartUrl = startUrl;
-        }
-
-        public Dispatcher Dispatcher { get; }
-        public string StartUrl { get; }
-
-        public void Dispose() { }
     }
 
     public class JavascriptBindingEventArgs : EventArgs
