@@ -108,7 +108,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Data = runModel.BrowserControl,
                         Message = runModel.UniqueId,
                         Action = "Remove",
-                        Type = CustomEventArgType.BROWSER,
+                        Type = CustomEventArgType.Browser,
                         Id = runModel.Model.TestCaseId,
                         PlanId = runModel.Model.TestPlan.Id
                     });

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using Selvivik.Common;
-using Selvivik.Common.Web;
 
 namespace Selvivik.Common.Helper
 {

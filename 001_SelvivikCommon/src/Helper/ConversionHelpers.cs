@@ -6,7 +6,6 @@ using System.Web;
 using System.Windows;
 using System.Windows.Data;
 using Telerik.Windows.Controls;
-using Selvivik.Common.Web;
 using Telerik.Windows.Controls.GridView;
 using System.Security.Cryptography.X509Certificates;
 

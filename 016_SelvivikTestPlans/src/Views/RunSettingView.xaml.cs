@@ -92,7 +92,7 @@ namespace Selvivik.TestPlans.Views
                     // all key columns.
                     lstDataTableAggregateFunction.Add(new DataTableAggregateFunction()
                     {
-                        enmFunction = AggregateFunction.COUNT,
+                        enmFunction = AggregateFunction.Count,
                         ColumnName = filterColumns[0],
                         OutPutColumnName = "Count"
                     });
@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.Views
                         IList<DataTableAggregateFunction> lstDataTableAggregateFunction = new List<DataTableAggregateFunction>();
                         lstDataTableAggregateFunction.Add(new DataTableAggregateFunction()
                         {
-                            enmFunction = AggregateFunction.COUNT,
+                            enmFunction = AggregateFunction.Count,
                             ColumnName = filterColumns[0],
                             OutPutColumnName = "Count"
                         });

@@ -115,7 +115,7 @@ namespace Selvivik.TestPlans.Views
                         // grouping needs; its value is not read here.
                         lstAggregate.Add (new DataTableAggregateFunction()
                         {
-                            enmFunction = AggregateFunction.COUNT,
+                            enmFunction = AggregateFunction.Count,
                             ColumnName = primaryColumns[0],
                             OutPutColumnName = "Count"
                         });
@@ -236,7 +236,7 @@ namespace Selvivik.TestPlans.Views
                     IList<DataTableAggregateFunction > lstAggregate = new List<DataTableAggregateFunction>();
                     lstAggregate.Add (new DataTableAggregateFunction()
                     {
-                        enmFunction = AggregateFunction.COUNT,
+                        enmFunction = AggregateFunction.Count,
                         ColumnName = primaryColumns[0],
                         OutPutColumnName = "Count"
                     });

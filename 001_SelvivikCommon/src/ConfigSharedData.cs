@@ -1,0 +1,43 @@
+using Selvivik.Common.Configuration;
+
+namespace Selvivik.Common
+{
+    /// <summary>
+    /// The settings the start loaded (App.LoadConfiguration), shared by the whole program.
+    /// </summary>
+    public class ConfigSharedData
+    {
+        private static readonly ConfigSharedData instance = new ConfigSharedData();
+
+        public static ConfigSharedData Instance { get { return instance; } }
+
+        private ConfigSharedData()
+        {
+            ConfigSettings = new SettingsReader(this);
+        }
+
+        public CustomProperty Properties_Collection { get; set; }
+
+        /// <summary>ConfigSettings[key]: the setting's value as text, or null when it is not set.</summary>
+        public SettingsReader ConfigSettings { get; private set; }
+
+        /// <summary>True while a single sign-on login is being made.</summary>
+        public bool In_SSO_Call { get; set; }
+
+        public class SettingsReader
+        {
+            private readonly ConfigSharedData owner;
+
+            internal SettingsReader(ConfigSharedData owner) { this.owner = owner; }
+
+            public string this[string key]
+            {
+                get
+                {
+                    var item = owner.Properties_Collection == null ? null : owner.Properties_Collection[key];
+                    return item == null || item.Value == null ? null : item.Value.ToString();
+                }
+            }
+        }
+    }
+}
