@@ -170,7 +170,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             // second handler.
             WebBrowser.NavigationCompleted += webBrowser_NavigationCompleted;
 
-            Logger4Net.Write(LogLevel.Information, "Setting WebView Source : " + vizUrl);
+            Logger4Net.Write(LogLevel.Info, "Setting WebView Source : " + vizUrl);
             WebBrowser.Source = new Uri(vizUrl);
         }
 
@@ -368,7 +368,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             // This uses the same setting and parsing rules as the store path in
             // CoreWebView2_WebResourceRequested.
             double addHours = Convert.ToDouble(expiryAddHours);
-            Logger4Net.Write(LogLevel.Information, "applying cokies in apply cookies");
+            Logger4Net.Write(LogLevel.Info, "applying cokies in apply cookies");
             foreach (Cookie cookie in browserCookies)
             {
                 // The copy keeps the new expiry off the cookie objects in browserCookies. Domain,
@@ -558,7 +558,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             // InitializeAsync.
             await WebBrowser.EnsureCoreWebView2Async(null);
 
-            Logger4Net.Write(LogLevel.Information, "Setting WebView Source : " + url);
+            Logger4Net.Write(LogLevel.Info, "Setting WebView Source : " + url);
             // new Uri throws on a relative or malformed url. Because this method is async void,
             // that exception is not returned to the caller.
             WebBrowser.Source = new Uri(url);

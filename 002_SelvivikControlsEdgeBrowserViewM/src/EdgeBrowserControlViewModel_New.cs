@@ -142,7 +142,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             await WebBrowser.EnsureCoreWebView2Async(environment);
             WebBrowser.NavigationCompleted += webBrowser_NavigationCompleted;
 
-            Logger4Net.Write(LogLevel.INFO, "Setting WebView Source : " + vizUrl);
+            Logger4Net.Write(LogLevel.Info, "Setting WebView Source : " + vizUrl);
             this.WebBrowser.Source = new Uri(vizUrl);
 
         }
@@ -188,7 +188,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
 
         private void CoreWebView2_WebResourceRequested(object sender, CoreWebView2WebResourceRequestedEventArgs e)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "I am applying cokies in web resource");
+            Logger4Net.Write(LogLevel.Debug, "I am applying cokies in web resource");
             bool ss = false;
 
             // If the setting does not parse as a boolean, ss stays false and cookies go into the
@@ -288,7 +288,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
         /// </summary>
         private async Task ApplyCookies()
         {
-            Logger4Net.Write(LogLevel.DEBUG, "I am applying cokies in apply cookies");
+            Logger4Net.Write(LogLevel.Debug, "I am applying cokies in apply cookies");
             var sb = ConfigSharedData.Instance.ConfigSettings["CookieExpiryAddHours"].ToString();
             double td = Convert.ToDouble(sb);
             foreach (var cookie in this.browserCookies)
@@ -430,7 +430,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             // The core is awaited first, because setting Source before it is ready would not
             // navigate through the initialized core.
             await WebBrowser.EnsureCoreWebView2Async();
-            Logger4Net.Write(LogLevel.INFO, "Setting WebView Source : " + url);
+            Logger4Net.Write(LogLevel.Info, "Setting WebView Source : " + url);
             this.WebBrowser.Source = new Uri(url);
         }
     }

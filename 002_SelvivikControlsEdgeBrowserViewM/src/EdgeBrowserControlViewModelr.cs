@@ -195,7 +195,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             {
                 if (_webBrowser.CoreWebView2 != null)
                 {
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.All, "I am applying cokies in navigate");
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "I am applying cokies in navigate");
                     // Cookies are written before Navigate so the first request already carries
                     // them. Each one is given a new expiry five hours from now, and its HttpOnly
                     // and Secure flags are copied.
@@ -243,7 +243,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
         /// </summary>
         private void CoreWebView2_WebResourceRequested(object sender, CoreWebView2WebResourceRequestedEventArgs e)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.All, "I am applying cokies in web resource");
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "I am applying cokies in web resource");
             // The field is read directly here, so it must be non-null. Only the BrowserCookies
             // property creates the list.
             foreach (System.Net.Cookie cookie in browserCookies)
@@ -262,7 +262,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
         /// </summary>
         private async Task ApplyCookies()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.All, "I am applying cokies in apply cookies");
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "I am applying cokies in apply cookies");
             foreach (System.Net.Cookie cookie in browserCookies)
             {
                 System.Net.Cookie newcookie = new System.Net.Cookie()

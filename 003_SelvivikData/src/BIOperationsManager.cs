@@ -216,7 +216,7 @@ namespace Selvivik.Data
 
             else if (BiConnection.BI_Type.softwareType == BISoftware.BusinessObjects)
             {
-                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "In Benchmark");
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "In Benchmark");
                 if (!string.IsNullOrEmpty(requestUrl))
                 {
                     var reportId = SAPBOServiceContext.Instance.GetReportID(BiConnection, SAP_REPORT_CUID);
@@ -229,12 +229,12 @@ namespace Selvivik.Data
                     }
                     if (reportType == BIModelType.Report || reportType == BIModelType.HYPEREXPLORERREPORT)
                     {
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "In Report Benchmark");
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "In Report Benchmark");
                         reportData = SAPBOServiceContext.Instance.GetReportDocumentData(BiConnection, reportId, format.ToUpper(), parameters, maxRowsCount, reportType,isNewReport, timeOut);
                     }
                     else if (reportType == BIModelType.CRYSTALREPORT)
                     {
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "In Crystal Report Benchmark");
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "In Crystal Report Benchmark");
                         reportData = SAPBOServiceContext.Instance.GetCrystalReportData(BiConnection, reportId, format.ToUpper(), parameters, maxRowsCount, isNewReport, timeOut);
                     }
                 }
@@ -310,14 +310,14 @@ namespace Selvivik.Data
                         // Generate baseurl using input value.
                         string serverUrl = myUri.Scheme + Uri.SchemeDelimiter + myUri.Host + ":" + myUri.Port;
                         var loginCommand = @"tabcmd login -s " + serverUrl + " -u " + QuoteCommandArgument(BiConnection.UserName) + " -p " + QuoteCommandArgument(BiConnection.Password);
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, @"tabcmd login -s " + serverUrl + " -u " + BiConnection.UserName + " -p <password> ");
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, @"tabcmd login -s " + serverUrl + " -u " + BiConnection.UserName + " -p <password> ");
                         var downloadCommand = string.Empty;
                         downloadCommand = @"tabcmd export -t " + QuoteCommandArgument(workbookname) + " " + QuoteCommandArgument(tableauWorkBook) + " --csv " + " -f " + "\"" + tempPath + "\"" + " --password " + QuoteCommandArgument(BiConnection.Password) + " --timeout " + timeOut;
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, @"tabcmd export -t " + "\"" + workbookname + "\"" + " " + "\"" + tableauWorkBook + "\"" + " --csv " + " -f " + "\"" + tempPath + "\"" + " --password " + "\"<password>\"" + " --timeout " + timeOut);
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, @"tabcmd export -t " + "\"" + workbookname + "\"" + " " + "\"" + tableauWorkBook + "\"" + " --csv " + " -f " + "\"" + tempPath + "\"" + " --password " + "\"<password>\"" + " --timeout " + timeOut);
                         var log = System.IO.Path.Combine(ConfigurationHelper.ExecutingDirectory, "Log.log");
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, @"TabCMD Log :");
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, @"TabCMD Log :");
                         TableauServiceContext.Instance.ExecuteCommand("cmd", "/C " + loginCommand + " >> " + "\"" + log + "\"" + " & " + downloadCommand + " >> " + "\"" + log + "\"" + " &  exit ", TreeModelData.Instance.SelectedRepository.TabCmdPath, true);
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, @"TabCMD Log :");
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, @"TabCMD Log :");
                         reportData = File.ReadAllBytes(tempPath);
                         parameters = parameterString;
                     }

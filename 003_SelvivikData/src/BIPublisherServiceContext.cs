@@ -139,8 +139,8 @@ namespace Selvivik.Data
                 if (includeDuplicateCookieCheckerWebSevice)
                 {
                     
-                    Logger4Net.Write(LogLevel.DEBUG, "Duplicate Cookies may exist while using webserver");
-                    Logger4Net.Write(LogLevel.DEBUG, "Attempting to relogin by removing duplicate Cookies in webserver");
+                    Logger4Net.Write(LogLevel.Debug, "Duplicate Cookies may exist while using webserver");
+                    Logger4Net.Write(LogLevel.Debug, "Attempting to relogin by removing duplicate Cookies in webserver");
                     bool cookieFound = false;
 
                     foreach (Cookie cookie in model.Additional_cookie.GetCookies(new Uri(model.Url)))
@@ -177,7 +177,7 @@ namespace Selvivik.Data
 
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + model.ActualUserName);
 
                 bool checkSession = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["CheckOBIEESession"].ToString(), out checkSession);
@@ -226,13 +226,13 @@ namespace Selvivik.Data
                     {
                         sessionID = srv_security.impersonate(model.UserName, model.Password, model.ImpersonateUserName);
                     }
-                    Logger4Net.Write(LogLevel.INFO, "Created Session ID for : " + model.ActualUserName);
+                    Logger4Net.Write(LogLevel.Info, "Created Session ID for : " + model.ActualUserName);
                 }
 
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 exception_message = ex.Message;
                 Logger4Net.WriteException(ex);
                 sessionID = string.Empty;
@@ -242,13 +242,13 @@ namespace Selvivik.Data
 
         public string Create_WebApiSessionId(BIModel model, ref string exception_message)
         {
-            Logger4Net.Write(LogLevel.DEBUG, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Entry:");
 
             string sessionID = string.Empty;
 
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + model.ActualUserName);
 
                 bool checkSession = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["CheckOBIEESession"].ToString(), out checkSession);
@@ -294,18 +294,18 @@ namespace Selvivik.Data
                     {
                         sessionID = srv_security.impersonate(model.UserName, model.Password, model.ImpersonateUserName);
                     }
-                    Logger4Net.Write(LogLevel.INFO, "Created Session ID for : " + model.ActualUserName);
+                    Logger4Net.Write(LogLevel.Info, "Created Session ID for : " + model.ActualUserName);
                 }
 
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 exception_message = ex.Message;
                 Logger4Net.WriteException(ex);
                 sessionID = string.Empty;
             }
-            Logger4Net.Write(LogLevel.DEBUG, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Exit:");
             return sessionID;
         }
 
@@ -320,10 +320,10 @@ namespace Selvivik.Data
             string sessionID = string.Empty;
 
 
-            Logger4Net.Write(LogLevel.DEBUG, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Entry:");
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Creating Selenium Session for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Selenium Session for : " + model.ActualUserName);
 
 
                 if ((model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_IE) || (model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_FIREFOX))
@@ -341,12 +341,12 @@ namespace Selvivik.Data
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 exception_message = ex.Message;
                 Logger4Net.WriteException(ex);
                 sessionID = string.Empty;
             }
-            Logger4Net.Write(LogLevel.DEBUG, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{System.Reflection.MethodBase.GetCurrentMethod().Name} Method Exit:");
             return sessionID;
         }
 
@@ -367,7 +367,7 @@ namespace Selvivik.Data
                 user.SessionId = CreateSessionId(user, timeout);
                 if (string.IsNullOrEmpty(user.SessionId))
                 {
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
                     isSuccess = false;
                     break;
                 }
@@ -402,7 +402,7 @@ namespace Selvivik.Data
                             Owner = Application.Current.MainWindow
                         });
                     }
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
 
                     isSuccess = false;
                     break;
@@ -496,7 +496,7 @@ namespace Selvivik.Data
 
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + model.ActualUserName);
 
                 bool checkSession = false;
                 // When CheckOBIEESession is false or cannot be parsed, no login is attempted and
@@ -538,7 +538,7 @@ namespace Selvivik.Data
                                 model.Cookie = null;
                                 model.Additional_cookie = null;
                                 model.wSession = null;
-                                Logger4Net.Write(LogLevel.DEBUG, $"BIP Session exists but expired(refresh interval).Generating BIP Session for - Connection: {model.Name} - User: {model.ActualUserName}");
+                                Logger4Net.Write(LogLevel.Debug, $"BIP Session exists but expired(refresh interval).Generating BIP Session for - Connection: {model.Name} - User: {model.ActualUserName}");
 
                             }
                             // The timestamp is reset even when the session was still alive. The
@@ -581,7 +581,7 @@ namespace Selvivik.Data
                         }
 
                         model.CookieSession_CreatedTime = DateTime.Now;
-                        Logger4Net.Write(LogLevel.INFO, "Created Session ID for : " + model.ActualUserName);
+                        Logger4Net.Write(LogLevel.Info, "Created Session ID for : " + model.ActualUserName);
                     }
 
                     // This checks model.SessionId, not the new sessionID. A freshly created ID is
@@ -629,7 +629,7 @@ namespace Selvivik.Data
             {
                 // All failures, including login or impersonate errors, give an empty ID. This
                 // overload does not report the exception message to the caller.
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 Logger4Net.WriteException(ex);
                 sessionID = string.Empty;
             }
@@ -647,7 +647,7 @@ namespace Selvivik.Data
 
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + model.ActualUserName);
 
                 bool checkSession = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["CheckOBIEESession"].ToString(), out checkSession);
@@ -684,7 +684,7 @@ namespace Selvivik.Data
                                 model.Cookie = null;
                                 model.Additional_cookie = null;
                                 model.wSession = null;
-                                Logger4Net.Write(LogLevel.DEBUG, $"BIP Session exists but expired(refresh interval).Generating BIP Session for - Connection: {model.Name} - User: {model.ActualUserName}");
+                                Logger4Net.Write(LogLevel.Debug, $"BIP Session exists but expired(refresh interval).Generating BIP Session for - Connection: {model.Name} - User: {model.ActualUserName}");
 
                             }
                             model.CookieSession_CreatedTime = System.DateTime.Now;
@@ -719,7 +719,7 @@ namespace Selvivik.Data
                         }
 
                         model.CookieSession_CreatedTime = DateTime.Now;
-                        Logger4Net.Write(LogLevel.INFO, "Created Session ID for : " + model.ActualUserName);
+                        Logger4Net.Write(LogLevel.Info, "Created Session ID for : " + model.ActualUserName);
                     }
 
                     if (!string.IsNullOrEmpty(model.SessionId))
@@ -755,7 +755,7 @@ namespace Selvivik.Data
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 Logger4Net.WriteException(ex);
                 sessionID = string.Empty;
             }

@@ -47,7 +47,7 @@ namespace Selvivik.Data
                             Owner = Application.Current.MainWindow
                         });
 
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
                     status = false;
                     break;
                 }

@@ -257,10 +257,10 @@ namespace Selvivik.Data
             double cookiegenerationtime = 0.0;
             for (int i = 0; i < AutoTrialCount; ++i)
             {
-                Logger4Net.Write(LogLevel.Notice, String.Format("Auto trail count: {0}", i));
+                Logger4Net.Write(LogLevel.Info, String.Format("Auto trail count: {0}", i));
                 if (model.Cookie == null)
                 {
-                    Logger4Net.Write(LogLevel.Notice, String.Format("Verifying Login Status while creating session: Obiee Cookie not found.Generating cookie for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                    Logger4Net.Write(LogLevel.Info, String.Format("Verifying Login Status while creating session: Obiee Cookie not found.Generating cookie for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                     model.Cookie = Cookie_Container.GetUserCookie(model, commonTimeOut, ref cookiegenerationtime);
                 }
                 if (model.Cookie != null)
@@ -280,7 +280,7 @@ namespace Selvivik.Data
 
                     if (Credentials && model.IsActAs)
                     {
-                        Logger4Net.Write(LogLevel.Notice, string.Format("Navigating to act as user - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                        Logger4Net.Write(LogLevel.Info, string.Format("Navigating to act as user - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                         model.Cookie = Cookie_Container.NavigateActAs(model, commonTimeOut);
                     }
                     if (!Credentials)
@@ -296,8 +296,8 @@ namespace Selvivik.Data
 
                 if (!loginstatus)
                 {
-                    Logger4Net.Write(LogLevel.Notice, String.Format("Failed to Sign In for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
-                    Logger4Net.Write(LogLevel.Notice, String.Format("Re-generating obiee cookie for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                    Logger4Net.Write(LogLevel.Info, String.Format("Failed to Sign In for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                    Logger4Net.Write(LogLevel.Info, String.Format("Re-generating obiee cookie for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                     model.Cookie = Cookie_Container.GetUserCookie(model, commonTimeOut, ref cookiegenerationtime);
 
                     cookiegenerationtime = 0.0;

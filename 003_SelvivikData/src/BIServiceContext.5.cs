@@ -87,11 +87,11 @@ namespace Selvivik.Data
                             Selvivik.Data.Service_10G.ItemInfo[] subItems = WebCatalogService.getSubItems(modifiedpath, "**", true, parameters_10G, model.SessionId);
                             if (subItems != null)
                             {
-                                Logger4Net.Write(LogLevel.Detailed, "Number of child items for : " + modifiedpath + "   = " + subItems.Count());
+                                Logger4Net.Write(LogLevel.Debug, "Number of child items for : " + modifiedpath + "   = " + subItems.Count());
                             }
                             else
                             {
-                                Logger4Net.Write(LogLevel.Detailed, "Number of child items for : " + modifiedpath + "   = 0 ");
+                                Logger4Net.Write(LogLevel.Debug, "Number of child items for : " + modifiedpath + "   = 0 ");
                             }
 
                             if (subItems != null)
@@ -153,11 +153,11 @@ namespace Selvivik.Data
                                 {
                                     Logger4Net.WriteException(ex);
                                 }
-                                Logger4Net.Write(LogLevel.Detailed, "Number of child items for : " + modifiedpath + "   = " + subItems.Count());
+                                Logger4Net.Write(LogLevel.Debug, "Number of child items for : " + modifiedpath + "   = " + subItems.Count());
                             }
                             else
                             {
-                                Logger4Net.Write(LogLevel.Detailed, "Number of child items for : " + modifiedpath + "   = 0 ");
+                                Logger4Net.Write(LogLevel.Debug, "Number of child items for : " + modifiedpath + "   = 0 ");
                             }
                             if (subItems != null)
                             {

@@ -399,14 +399,14 @@ namespace Selvivik.Data
                 // this method.
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.FATAL, SoapExceptionHelper.ConvertToString(SoapEx));
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Fatal, SoapExceptionHelper.ConvertToString(SoapEx));
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.FATAL, mysoapexception.ToString());
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Fatal, mysoapexception.ToString());
                 }
                 catch
                 {
@@ -457,14 +457,14 @@ namespace Selvivik.Data
                 var mysoapexception = new SoapExceptionHelper(SoapEx);
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.FATAL, SoapExceptionHelper.ConvertToString(SoapEx));
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Fatal, SoapExceptionHelper.ConvertToString(SoapEx));
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.FATAL, mysoapexception.ToString());
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Fatal, mysoapexception.ToString());
                 }
                 catch
                 {
@@ -612,14 +612,14 @@ namespace Selvivik.Data
                     var mysoapexception = new SoapExceptionHelper(SoapEx);
                     try
                     {
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.FATAL, SoapExceptionHelper.ConvertToString(SoapEx));
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Fatal, SoapExceptionHelper.ConvertToString(SoapEx));
                     }
                     catch
                     {
                     }
                     try
                     {
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.FATAL, mysoapexception.ToString());
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Fatal, mysoapexception.ToString());
                     }
                     catch
                     {

@@ -172,16 +172,16 @@ namespace Selvivik.Data
                 }
                 catch (SoapException ex)
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Unable to get PDF file,trying as HTML");
+                    Logger4Net.Write(LogLevel.Info, "Unable to get PDF file,trying as HTML");
                     SoapExceptionHelper soapHelper = new SoapExceptionHelper(ex);
                     try
                     {
-                        Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(ex));
+                        Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(ex));
                     }
                     catch { }
                     try
                     {
-                        Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                        Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                     }
                     catch { }
                     reportFormat = "HTML";
@@ -194,7 +194,7 @@ namespace Selvivik.Data
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Unable to get PDF file,trying as HTML");
+                    Logger4Net.Write(LogLevel.Info, "Unable to get PDF file,trying as HTML");
                     Logger4Net.WriteException(ex);
                     reportFormat = "HTML";
                     format = "HTML";
@@ -301,12 +301,12 @@ namespace Selvivik.Data
                 SoapExceptionHelper soapHelper = new SoapExceptionHelper(ex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
             }
@@ -366,7 +366,7 @@ namespace Selvivik.Data
 
                 int credentialsIndex = queryString.IndexOf("&CAM_ID=");
                 string loggedUrl = credentialsIndex >= 0 ? queryString.Substring(0, credentialsIndex) : queryString;
-                Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + loggedUrl);
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + loggedUrl);
                 System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(queryString);
 
 
@@ -520,12 +520,12 @@ namespace Selvivik.Data
                 SoapExceptionHelper soapHelper = new SoapExceptionHelper(ex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch{ }
             }
@@ -572,12 +572,12 @@ namespace Selvivik.Data
                 SoapExceptionHelper soapHelper = new SoapExceptionHelper(ex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
                 return result;

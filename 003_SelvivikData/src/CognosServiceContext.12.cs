@@ -30,7 +30,7 @@ namespace Selvivik.Data
             MyXmlReaderSettings.MaxCharactersFromEntities = 1024;
 
             data = data.Replace("&", "&#38;");
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Information, "xml While Parsing Cognos Data: " + Environment.NewLine);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "xml While Parsing Cognos Data: " + Environment.NewLine);
             Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, data);
             XmlReader myReader = XmlReader.Create(new StringReader(data), MyXmlReaderSettings);
 
@@ -77,7 +77,7 @@ namespace Selvivik.Data
                             xDataSetreader.Read();
                         }
 
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Information, "xml While Parsing Cognos Data from Reader: " + Environment.NewLine);
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "xml While Parsing Cognos Data from Reader: " + Environment.NewLine);
                         Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, dataset);
                         var reader = XmlReader.Create(new StringReader(ReAlignxml(dataset)), MyXmlReaderSettings);
                         DataRow row = null;

@@ -172,12 +172,12 @@ namespace Selvivik.Data
                 // other message nor escapes the method.
                 try
                 {
-                    Logger4Net.Write(LogLevel.FATAL, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Fatal, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.FATAL, soapExceptionHelper.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, soapExceptionHelper.ToString());
                 }
                 catch { }
 
@@ -275,12 +275,12 @@ namespace Selvivik.Data
                 // top.
                 try
                 {
-                    Logger4Net.Write(LogLevel.FATAL, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Fatal, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.FATAL, soapExceptionHelper.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, soapExceptionHelper.ToString());
                 }
                 catch { }
 
@@ -382,12 +382,12 @@ namespace Selvivik.Data
                 // namespace.
                 try
                 {
-                    Logger4Net.Write(LogLevel.FATAL, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Fatal, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.FATAL, soapExceptionHelper.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, soapExceptionHelper.ToString());
                 }
                 catch { }
 

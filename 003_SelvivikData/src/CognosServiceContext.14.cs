@@ -339,14 +339,14 @@ namespace Selvivik.Data
 
                 try
                 {
-                    Logger4Net.Write(LogLevel.WARN, SoapExceptionHelper.ConvertToString(ex));
+                    Logger4Net.Write(LogLevel.Warn, SoapExceptionHelper.ConvertToString(ex));
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.WARN, mm.ToString());
+                    Logger4Net.Write(LogLevel.Warn, mm.ToString());
                 }
                 catch
                 {

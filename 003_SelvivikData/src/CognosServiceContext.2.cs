@@ -47,7 +47,7 @@ namespace Selvivik.Data
                 // becomes 100000.
                 ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
-                Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + model.ActualUserName);
                 // Both Selenium connection types fill the model's Additional_cookie first, so the
                 // loop below can forward those cookies to the SOAP logon.
                 if (model.BI_Conn_Type == BIConnectionType.Selenium_auth ||
@@ -156,26 +156,26 @@ namespace Selvivik.Data
 
                     sessionId = SessionID;
 
-                    Logger4Net.Write(LogLevel.INFO, "Created Session ID for : " + model.ActualUserName);
+                    Logger4Net.Write(LogLevel.Info, "Created Session ID for : " + model.ActualUserName);
                 }
             }
             catch (SoapException ce)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 sessionId = string.Empty;
                 // Each DEBUG write has its own empty catch, so a failure while formatting the
                 // fault cannot stop exception_message from being set.
                 var soapException = new SoapExceptionHelper(ce);
                 try
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, SoapExceptionHelper.ConvertToString(ce));
+                    Logger4Net.Write(LogLevel.Debug, SoapExceptionHelper.ConvertToString(ce));
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, soapException.ToString());
+                    Logger4Net.Write(LogLevel.Debug, soapException.ToString());
                 }
                 catch
                 {
@@ -184,7 +184,7 @@ namespace Selvivik.Data
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 exception_message = ex.Message;
                 Logger4Net.WriteException(ex);
                 sessionId = string.Empty;
@@ -199,7 +199,7 @@ namespace Selvivik.Data
         public string Create_WebApiSessionId(BIModel bIModel, ref string exception_message)
         {
             string sessionId = string.Empty;
-            Logger4Net.Write(LogLevel.METHODENTRY,
+            Logger4Net.Write(LogLevel.Debug,
                         string.Format("{0} Method Entry:", System.Reflection.MethodInfo.GetCurrentMethod().Name));
             try
             {
@@ -214,7 +214,7 @@ namespace Selvivik.Data
                     out maxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
-                Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + bIModel.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + bIModel.ActualUserName);
 
                 var commonTimeOut = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out commonTimeOut);
@@ -315,18 +315,18 @@ namespace Selvivik.Data
                     }
 
                     sessionId = ntamid;
-                    Logger4Net.Write(LogLevel.INFO, "Created Session ID for : " + bIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Info, "Created Session ID for : " + bIModel.ActualUserName);
                 }
 
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + bIModel.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + bIModel.ActualUserName);
                 exception_message = ex.Message;
                 Logger4Net.WriteException(ex);
                 sessionId = string.Empty;
             }
-            Logger4Net.Write(LogLevel.METHODEXIT,
+            Logger4Net.Write(LogLevel.Debug,
                 string.Format("{0} Method Exit:", System.Reflection.MethodInfo.GetCurrentMethod().Name));
             return sessionId;
         }
@@ -338,11 +338,11 @@ namespace Selvivik.Data
         public string Create_SeleniumSession(BIModel bIModel, ref string exception_message)
         {
             string sessionId = string.Empty;
-            Logger4Net.Write(LogLevel.METHODENTRY,
+            Logger4Net.Write(LogLevel.Debug,
                         string.Format("{0} Method Entry:", System.Reflection.MethodBase.GetCurrentMethod().Name));
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Creating Selenium Session for : " + bIModel.ActualUserName);
+                Logger4Net.Write(LogLevel.Info, "Creating Selenium Session for : " + bIModel.ActualUserName);
 
                 if (bIModel.BI_Conn_Type == BIConnectionType.Selenium_auth ||
                         bIModel.BI_Conn_Type == BIConnectionType.None_Selenium_auth)
@@ -354,12 +354,12 @@ namespace Selvivik.Data
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error while creating Session ID for : " + bIModel.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + bIModel.ActualUserName);
                 exception_message = ex.Message;
                 Logger4Net.WriteException(ex);
                 sessionId = string.Empty;
             }
-            Logger4Net.Write(LogLevel.METHODEXIT,
+            Logger4Net.Write(LogLevel.Debug,
                 string.Format("{0} Method Exit:", System.Reflection.MethodBase.GetCurrentMethod().Name));
             return sessionId;
         }
@@ -433,7 +433,7 @@ namespace Selvivik.Data
                 {
                     biModel.SessionId = CreateSessionId(biModel, timeout);
                     if (!string.IsNullOrEmpty(biModel.SessionId)) continue;
-                    Logger4Net.Write(LogLevel.FAIL,
+                    Logger4Net.Write(LogLevel.Error,
                         GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
                     connected = false;
                     break;
@@ -530,14 +530,14 @@ namespace Selvivik.Data
                         var soapException = new SoapExceptionHelper(ce);
                         try
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, SoapExceptionHelper.ConvertToString(ce));
+                            Logger4Net.Write(LogLevel.Debug, SoapExceptionHelper.ConvertToString(ce));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, soapException.ToString());
+                            Logger4Net.Write(LogLevel.Debug, soapException.ToString());
                         }
                         catch
                         {
@@ -667,14 +667,14 @@ namespace Selvivik.Data
                 var soapException = new SoapExceptionHelper(ce);
                 try
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, SoapExceptionHelper.ConvertToString(ce));
+                    Logger4Net.Write(LogLevel.Debug, SoapExceptionHelper.ConvertToString(ce));
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, soapException.ToString());
+                    Logger4Net.Write(LogLevel.Debug, soapException.ToString());
                 }
                 catch
                 {

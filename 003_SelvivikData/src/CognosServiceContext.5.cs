@@ -181,16 +181,16 @@ namespace Selvivik.Data
                     }
                     catch (SoapException ex)
                     {
-                        Logger4Net.Write(LogLevel.INFO, "Unable to get PDF file,trying as HTML");
+                        Logger4Net.Write(LogLevel.Info, "Unable to get PDF file,trying as HTML");
                         Common.Helper.SoapExceptionHelper sh = new Common.Helper.SoapExceptionHelper(ex);
                         try
                         {
-                            Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(ex));
+                            Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(ex));
                         }
                         catch { }
                         try
                         {
-                            Logger4Net.Write(LogLevel.ERROR, sh.ToString());
+                            Logger4Net.Write(LogLevel.Error, sh.ToString());
                         }
                         catch { }
                         // type changes to HTML, and that later triggers the MIME line-ending
@@ -204,7 +204,7 @@ namespace Selvivik.Data
                     }
                     catch (Exception ex)
                     {
-                        Logger4Net.Write(LogLevel.INFO, "Unable to get PDF file,trying as HTML");
+                        Logger4Net.Write(LogLevel.Info, "Unable to get PDF file,trying as HTML");
                         Logger4Net.WriteException(ex);
                         type = "HTML";
                         r1 = new runOptionStringArray();
@@ -345,7 +345,7 @@ namespace Selvivik.Data
                     }
                     time_difference = (n2 - n1).TotalSeconds;
                     string respnse = getOutputPage(reportAsyncReply);
-                    Logger4Net.Write(LogLevel.DEBUG, respnse);
+                    Logger4Net.Write(LogLevel.Debug, respnse);
                     if (type.Trim().ToUpper() == "HTML")
                     {
                         var ff = respnse;

@@ -155,7 +155,7 @@ namespace Selvivik.Data
                 }
                 catch (SoapException se)
                 {
-                    Logger4Net.Write(LogLevel.Warning, "Unable to get PDF file,trying as HTML");
+                    Logger4Net.Write(LogLevel.Warn, "Unable to get PDF file,trying as HTML");
                     var wexchelper = new SoapExceptionHelper(se);
                     try
                     {
@@ -178,7 +178,7 @@ namespace Selvivik.Data
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.Warning, "Unable to get PDF file,trying as HTML");
+                    Logger4Net.Write(LogLevel.Warn, "Unable to get PDF file,trying as HTML");
                     Logger4Net.WriteException(ex);
                     dataFormat = "HTML";
                     format = "HTML";

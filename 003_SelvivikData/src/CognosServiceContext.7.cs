@@ -138,7 +138,7 @@ namespace Selvivik.Data
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.FATAL, "Unable to get data");
+                    Logger4Net.Write(LogLevel.Fatal, "Unable to get data");
                     Logger4Net.WriteException(ex);
                 }
                 if (format.ToUpper().Trim() == "DATA")
@@ -197,12 +197,12 @@ namespace Selvivik.Data
                 var soapHelper = new SoapExceptionHelper(sex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, SoapExceptionHelper.ConvertToString(sex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(sex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
             }
@@ -306,7 +306,7 @@ namespace Selvivik.Data
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.FATAL, "Unable to get data");
+                    Logger4Net.Write(LogLevel.Fatal, "Unable to get data");
                     Logger4Net.WriteException(ex);
                 }
               
@@ -318,12 +318,12 @@ namespace Selvivik.Data
                 var soapHelper = new SoapExceptionHelper(sex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, SoapExceptionHelper.ConvertToString(sex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(sex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
             }
@@ -414,12 +414,12 @@ namespace Selvivik.Data
                 var soapHelper = new SoapExceptionHelper(sex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, SoapExceptionHelper.ConvertToString(sex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(sex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
             }
@@ -477,12 +477,12 @@ namespace Selvivik.Data
                 var soapHelper = new SoapExceptionHelper(sex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, SoapExceptionHelper.ConvertToString(sex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(sex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
             }
@@ -518,8 +518,8 @@ namespace Selvivik.Data
                 {
                     result = Instance.ReAlignxml(result);
                     result = result.Replace("&", "&#38;");
-                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, "Catalog xml for Drill Reports: " + r_path + Environment.NewLine);
-                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.VERBOSE, result);
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, "Catalog xml for Drill Reports: " + r_path + Environment.NewLine);
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Verbose, result);
                     XmlReader reader = XmlReader.Create(new StringReader(result), readerSettings);
                     while (!reader.EOF)
                     {
@@ -560,12 +560,12 @@ namespace Selvivik.Data
                 var soapHelper = new SoapExceptionHelper(sex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, SoapExceptionHelper.ConvertToString(sex));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(sex));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.SEV, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
             }

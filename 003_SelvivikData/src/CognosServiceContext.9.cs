@@ -198,16 +198,16 @@ namespace Selvivik.Data
                 }
                 catch (System.Web.Services.Protocols.SoapException sEx)
                 {
-                    Logger4Net.Write(LogLevel.WARN, "Unable to get PDF file,trying as HTML");
+                    Logger4Net.Write(LogLevel.Warn, "Unable to get PDF file,trying as HTML");
                     SoapExceptionHelper sExHelper = new SoapExceptionHelper(sEx);
                     try
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, SoapExceptionHelper.ConvertToString(sEx));
+                        Logger4Net.Write(LogLevel.Debug, SoapExceptionHelper.ConvertToString(sEx));
                     }
                     catch { }
                     try
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, sExHelper.ToString());
+                        Logger4Net.Write(LogLevel.Debug, sExHelper.ToString());
                     }
                     catch { }
                     // format is reassigned here but is not read after this point.
@@ -221,7 +221,7 @@ namespace Selvivik.Data
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.WARN, "Unable to get PDF file,trying as HTML");
+                    Logger4Net.Write(LogLevel.Warn, "Unable to get PDF file,trying as HTML");
                     Logger4Net.WriteException(ex);
                     get_format = "HTML";
                     format = "HTML";
@@ -349,12 +349,12 @@ namespace Selvivik.Data
                 SoapExceptionHelper sExHelper = new SoapExceptionHelper(sEx);
                 try
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, SoapExceptionHelper.ConvertToString(sEx));
+                    Logger4Net.Write(LogLevel.Debug, SoapExceptionHelper.ConvertToString(sEx));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, sExHelper.ToString());
+                    Logger4Net.Write(LogLevel.Debug, sExHelper.ToString());
                 }
                 catch { }
             }

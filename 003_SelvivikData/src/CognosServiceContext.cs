@@ -199,12 +199,12 @@ namespace Selvivik.Data
                     SoapExceptionHelper soapHelper = new SoapExceptionHelper(soapException);
                     try
                     {
-                        Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(soapException));
+                        Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(soapException));
                     }
                     catch { }
                     try
                     {
-                        Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                        Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                     }
                     catch { }
                 }
@@ -261,7 +261,7 @@ namespace Selvivik.Data
                             model.Cookie = null;
                             model.Additional_cookie = null;
                             model.wSession = null;
-                            Logger4Net.Write(LogLevel.DEBUG, string.Format("Cognos Session exists but expired(refresh interval).Generating Cognos Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                            Logger4Net.Write(LogLevel.Debug, string.Format("Cognos Session exists but expired(refresh interval).Generating Cognos Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                         }
                         model.CookieSession_CreatedTime = DateTime.Now;
                     }
@@ -341,7 +341,7 @@ namespace Selvivik.Data
                     for (int i = 0; i < service.biBusHeaderValue.hdrSession.setCookieVars.Length; i++)
                     {
                         Cookie cookie = new Cookie(service.biBusHeaderValue.hdrSession.setCookieVars[i].name, service.biBusHeaderValue.hdrSession.setCookieVars[i].value, service.biBusHeaderValue.hdrSession.setCookieVars[i].path, new Uri(model.Url).Host);
-                        Logger4Net.Write(LogLevel.DEBUG, string.Format("Cognos Cookie exists for - Cookie_Name: {0}", service.biBusHeaderValue.hdrSession.setCookieVars[i].name));
+                        Logger4Net.Write(LogLevel.Debug, string.Format("Cognos Cookie exists for - Cookie_Name: {0}", service.biBusHeaderValue.hdrSession.setCookieVars[i].name));
                         if (model.Cookie == null)
                         {
                             model.Cookie = new CookieContainer();
@@ -354,7 +354,7 @@ namespace Selvivik.Data
 
 
                     htmlValue = sessionId;
-                    Logger4Net.Write(LogLevel.DEBUG, "Created Session ID for : " + model.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, "Created Session ID for : " + model.ActualUserName);
                 }
                 if (!string.IsNullOrEmpty(model.SessionId))
                 {
@@ -388,21 +388,21 @@ namespace Selvivik.Data
                 SoapExceptionHelper soapHelper = new SoapExceptionHelper(soapException);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(soapException));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(soapException));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
 
-                Logger4Net.Write(LogLevel.WARN, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Warn, "Error while creating Session ID for : " + model.ActualUserName);
             }
             catch (Exception exception)
             {
                 Logger4Net.WriteException(exception);
-                Logger4Net.Write(LogLevel.WARN, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Warn, "Error while creating Session ID for : " + model.ActualUserName);
             }
 
             return htmlValue;
@@ -463,7 +463,7 @@ namespace Selvivik.Data
                             model.Cookie = null;
                             model.Additional_cookie = null;
                             model.wSession = null;
-                            Logger4Net.Write(LogLevel.DEBUG, string.Format("Cognos Session exists but expired(refresh interval).Generating Cognos Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                            Logger4Net.Write(LogLevel.Debug, string.Format("Cognos Session exists but expired(refresh interval).Generating Cognos Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                         }
 
                         model.CookieSession_CreatedTime = DateTime.Now;
@@ -549,7 +549,7 @@ namespace Selvivik.Data
                         model.Cookie.Add(cookie);
                     }
                     htmlValue = sessionId;
-                    Logger4Net.Write(LogLevel.DEBUG, "Created Session ID for : " + model.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, "Created Session ID for : " + model.ActualUserName);
                 }
 
             }
@@ -558,21 +558,21 @@ namespace Selvivik.Data
                 SoapExceptionHelper soapHelper = new SoapExceptionHelper(soapException);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, SoapExceptionHelper.ConvertToString(soapException));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(soapException));
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, soapHelper.ToString());
+                    Logger4Net.Write(LogLevel.Error, soapHelper.ToString());
                 }
                 catch { }
 
-                Logger4Net.Write(LogLevel.WARN, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Warn, "Error while creating Session ID for : " + model.ActualUserName);
             }
             catch (Exception exception)
             {
                 Logger4Net.WriteException(exception);
-                Logger4Net.Write(LogLevel.WARN, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Warn, "Error while creating Session ID for : " + model.ActualUserName);
             }
 
             return htmlValue;

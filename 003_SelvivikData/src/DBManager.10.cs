@@ -493,7 +493,7 @@ namespace Selvivik.Data
             // otherwise the method logs a warning and returns without touching the database.
             if (testPlan == null || testPlan.BIModel == null || testPlan.BIModel.Repository == null)
             {
-                Logger4Net.Write(LogLevel.WARN, "Input parameters for test plan can not be null.");
+                Logger4Net.Write(LogLevel.Warn, "Input parameters for test plan can not be null.");
                 return;
             }
             AddDatabase(testPlan.BIModel.Repository);
@@ -527,7 +527,7 @@ namespace Selvivik.Data
             // key, which callers have to handle separately from a false result.
             if (repository == null || _testPlan == null)
             {
-                Logger4Net.Write(LogLevel.WARN, "Input parameters for test plan can not be null.");
+                Logger4Net.Write(LogLevel.Warn, "Input parameters for test plan can not be null.");
                 return result;
             }
             string script = string.Empty;
@@ -579,7 +579,7 @@ namespace Selvivik.Data
                     result.Add("Result", isDuplicated);
                     result.Add("Message", message);
                     // The script returned by the procedure is written only at DEBUG level.
-                    Logger4Net.Write(LogLevel.DEBUG, script);
+                    Logger4Net.Write(LogLevel.Debug, script);
                 }
             }
             catch (Exception ex)

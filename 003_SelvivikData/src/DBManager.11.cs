@@ -55,7 +55,7 @@ namespace Selvivik.Data
                     results.Add("Result", db_value);
                     // The script text returned in V_SCRIPT is logged for tracing only and is never
                     // returned to the caller.
-                    Logger4Net.Write(LogLevel.Off, _sql);
+                    Logger4Net.Write(LogLevel.Trace, _sql);
                 } 
             }
             catch (Exception ex)

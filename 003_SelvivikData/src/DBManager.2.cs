@@ -239,7 +239,7 @@ namespace Selvivik.Data
                 writer.Complete();
             }
             sw.Stop();
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.TRACE, sw.ElapsedMilliseconds + " ms taken to upload " + datatable.Rows.Count + " into " + tableName);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Trace, sw.ElapsedMilliseconds + " ms taken to upload " + datatable.Rows.Count + " into " + tableName);
         }
         #endregion
 
@@ -263,7 +263,7 @@ namespace Selvivik.Data
 
                 using (DbCommand command = connection.CreateCommand())
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, MethodBase.GetCurrentMethod() + Environment.NewLine + command.CommandText);
+                    Logger4Net.Write(LogLevel.Debug, MethodBase.GetCurrentMethod() + Environment.NewLine + command.CommandText);
                     // The number of extra attempts made after the first COPY throws.
                     int retryCount = 2;
                 try 
@@ -341,7 +341,7 @@ namespace Selvivik.Data
 
                 using (DbCommand command = connection.CreateCommand())
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, MethodBase.GetCurrentMethod() + Environment.NewLine + command.CommandText);
+                    Logger4Net.Write(LogLevel.Debug, MethodBase.GetCurrentMethod() + Environment.NewLine + command.CommandText);
                     serializeDataTable(connection, data, tableName, columnNamesInFixedOrder, columnsDatatypesList);
 
                 }
@@ -616,7 +616,7 @@ namespace Selvivik.Data
             // A null or empty query returns an empty string and leaves rowsRead unchanged.
             if (string.IsNullOrEmpty(query))
             {
-                Logger4Net.Write(Common.Logging.LogLevel.TRACE, "can not execute empty query.");
+                Logger4Net.Write(Common.Logging.LogLevel.Trace, "can not execute empty query.");
                 return xml;
             }
 
@@ -685,7 +685,7 @@ namespace Selvivik.Data
             DBManager.AddDatabase(repository);
             Database db = Databases[repository.Display_name];
             string query = getOracleInsertQuery(dt, tableName);
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, MethodBase.GetCurrentMethod() + Environment.NewLine + query);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, MethodBase.GetCurrentMethod() + Environment.NewLine + query);
             using (DbConnection dbConnection = DB.CreateConnection(db))
             {
                 // Uses Oracle array binding: each parameter holds one value per row in the batch,
@@ -728,11 +728,11 @@ namespace Selvivik.Data
                                 importTable.ImportRow(row);
                             }
 
-                            Logger4Net.Write(LogLevel.DEBUG, MethodBase.GetCurrentMethod() + "Preparing Insert Columns : " + Environment.NewLine);
+                            Logger4Net.Write(LogLevel.Debug, MethodBase.GetCurrentMethod() + "Preparing Insert Columns : " + Environment.NewLine);
 
                             foreach (DataColumn col in importTable.Columns)
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, MethodBase.GetCurrentMethod() + Environment.NewLine + ":" + col.ColumnName);
+                                Logger4Net.Write(LogLevel.Debug, MethodBase.GetCurrentMethod() + Environment.NewLine + ":" + col.ColumnName);
 
                                 // Every value is passed as its ToString text, so the insert
                                 // depends on Oracle converting that text to each column's type.
@@ -749,9 +749,9 @@ namespace Selvivik.Data
                     {
                         // The log line records the batch index and the row count, so a failed
                         // batch can be located in the source table.
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, "Error while inserting iteration count: " + i_count.ToString() + "----RowsCount" + row_count.ToString());
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, "Error while inserting iteration count: " + i_count.ToString() + "----RowsCount" + row_count.ToString());
                         Logger4Net.WriteException(ex);
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, row_count.ToString());
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, row_count.ToString());
                         throw ex;
                     }
                 }

@@ -403,7 +403,7 @@ namespace Selvivik.Data
         {
             if (testPlan == null || testPlan.BIModel == null)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Input parameters for test plan can not be null.");
+                Logger4Net.Write(LogLevel.Error, "Input parameters for test plan can not be null.");
                 return;
             }
 

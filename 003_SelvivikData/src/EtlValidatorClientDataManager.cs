@@ -328,7 +328,7 @@ namespace Selvivik.Data
 
         public async Task<ObservableCollection<IETLTestCaseModel>> LoadETLTestCaseTreeCollection(ETLDBModel etlRespository)
         {
-            Logger4Net.Write(LogLevel.TRACE, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Trace, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
 
             ObservableCollection<IETLTestCaseModel> collection = new ObservableCollection<IETLTestCaseModel>();
             try
@@ -390,7 +390,7 @@ namespace Selvivik.Data
             }
             finally
             {
-                Logger4Net.Write(LogLevel.TRACE, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+                Logger4Net.Write(LogLevel.Trace, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             }
 
             return collection;

@@ -70,7 +70,7 @@ namespace Selvivik.Data
                     }
                     else
                     {
-                        Logger4Net.Write(LogLevel.TRACE, "Version :" + info);
+                        Logger4Net.Write(LogLevel.Trace, "Version :" + info);
                         result.SetParameterValue("IsValid", true);
                         result.SetParameterValue("Accessable", true);
                     }
@@ -78,7 +78,7 @@ namespace Selvivik.Data
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.TRACE, "Version :" + info);
+                    Logger4Net.Write(LogLevel.Trace, "Version :" + info);
                     Logger4Net.WriteException(ex);
                     result.SetParameterValue("IsValid", true);
                     result.SetParameterValue("Accessable", true);
@@ -123,7 +123,7 @@ namespace Selvivik.Data
                             etlDetails.ServerWsdl.Substring(0, etlDetails.ServerWsdl.LastIndexOf("/")),
                             testCaseId, encodedUser, encodedPassword);
 
-                Logger4Net.Write(Common.Logging.LogLevel.TRACE, "Requesting Url : " + runUrl.Replace("passWord=" + encodedPassword, "passWord=****"));
+                Logger4Net.Write(Common.Logging.LogLevel.Trace, "Requesting Url : " + runUrl.Replace("passWord=" + encodedPassword, "passWord=****"));
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(runUrl);
                 request.Method = "GET";
@@ -140,7 +140,7 @@ namespace Selvivik.Data
 
                 if (!string.IsNullOrEmpty(strResult))
                 {
-                    Logger4Net.Write(Common.Logging.LogLevel.INFO, "ETl TC Run Response : " + strResult);
+                    Logger4Net.Write(Common.Logging.LogLevel.Info, "ETl TC Run Response : " + strResult);
                     if (strResult.StartsWith("[{") || strResult.StartsWith("{"))
                     {
                         JObject joResponse = JObject.Parse(strResult);

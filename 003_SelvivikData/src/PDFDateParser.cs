@@ -373,7 +373,7 @@ namespace Selvivik.Data
                     if (!File.Exists(PDFtoText))
                     {
                         var message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                        Logger4Net.Write(LogLevel.INFO, message);
+                        Logger4Net.Write(LogLevel.Info, message);
                         return string.Empty;
                     }
 

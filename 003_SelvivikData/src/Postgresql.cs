@@ -760,7 +760,7 @@ namespace Selvivik.Data
                 {
                     command.CommandText = String.Format("COPY {0}({1}) FROM STDIN (FORMAT BINARY)",
                     tableName, String.Join(",", new string[] { $"\"{String.Join("\", \"", columns)}\"" }));
-                    Logger4Net.Write(LogLevel.LEVEL_DEBUG, System.Reflection.MethodBase.GetCurrentMethod() + Environment.NewLine + command.CommandText);
+                    Logger4Net.Write(LogLevel.Debug, System.Reflection.MethodBase.GetCurrentMethod() + Environment.NewLine + command.CommandText);
 
                     try
                     {

@@ -187,7 +187,7 @@ namespace Selvivik.Data
                     poolKey = poolKey.Replace(" ", "_");
                     if (PowerBIServiceContext.Instance.pools.TryGetValue(poolKey, out process))
                     {
-                        Logger4Net.Write(LogLevel.WARN, "Clearing pool " + poolKey);
+                        Logger4Net.Write(LogLevel.Warn, "Clearing pool " + poolKey);
                         process.Dispose();
                         PowerBIServiceContext.Instance.pools.Remove(poolKey);
                     }
@@ -1062,7 +1062,7 @@ namespace Selvivik.Data
                             // thread does not leave the loop.
                             while (!(_edgeBrowser.CanUseBrowser))
                             {
-                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.WARN, "waiting for edge to initialize.");
+                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Warn, "waiting for edge to initialize.");
                             }
 
                             // The stopwatch stops before the script runs, so LoginDuration covers
@@ -1169,14 +1169,14 @@ namespace Selvivik.Data
                                 // JavaScript context is there.
                                 while (!(_wpfBrowser.CanUseBrowser))
                                 {
-                                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, "waiting for cef to initialize.");
+                                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, "waiting for cef to initialize.");
                                 }
 
 
 
                                 while (!(_wpfBrowser.IsV8ContextAvailable()))
                                 {
-                                    Logger4Net.Write(LogLevel.DEBUG, " waiting for V8Context.");
+                                    Logger4Net.Write(LogLevel.Debug, " waiting for V8Context.");
                                 }
                             }
 
@@ -1278,7 +1278,7 @@ namespace Selvivik.Data
                 {
                     if (!_browserControl.IsResourceInitialized)
                     {
-                        Logger4Net.Write(LogLevel.WARN, "Browser not initialized");
+                        Logger4Net.Write(LogLevel.Warn, "Browser not initialized");
                         // This waits at most 2 seconds for initialization and then carries on
                         // whatever the outcome, so the caller may get a view that is still not
                         // initialized.
@@ -1336,7 +1336,7 @@ namespace Selvivik.Data
                             {
                                 ApplicationDispatcher.Instance.Dispatch(() =>
                                 {
-                                    Logger4Net.Write(LogLevel.DEBUG, ":::cef::::: CallBack Invoke " + vizualisationUrl);
+                                    Logger4Net.Write(LogLevel.Debug, ":::cef::::: CallBack Invoke " + vizualisationUrl);
                                     Selvivik.Controls.Browser.Views.CefBrowserView BrowserControl = _wpfBrowser.GetPoolingResource();
                                   
                                     CallBackDelegate(new CustomDelegateArgs()
@@ -1349,7 +1349,7 @@ namespace Selvivik.Data
 
                                 while (!(_wpfBrowser.CanUseBrowser))
                                 {
-                                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, "waiting for cef to initialize.");
+                                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, "waiting for cef to initialize.");
                                 }
                             }
 
@@ -1431,7 +1431,7 @@ namespace Selvivik.Data
         {
             object Result = null;
             Dictionary<string, object> apiResponse = new Dictionary<string, object>();
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry:{0} .", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry:{0} .", MethodBase.GetCurrentMethod().Name));
             try
             {
                 AutomationManager automationManager = null;
@@ -1565,7 +1565,7 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(ex);
                 //do nothing
             }
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Exit:{0}", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Exit:{0}", MethodBase.GetCurrentMethod().Name));
             // Result stays null when the outer catch runs, so callers must handle a null result as
             // well as an Error entry.
             return Result;
@@ -1574,7 +1574,7 @@ namespace Selvivik.Data
         {
             object Result = null;
             Dictionary<string, object> apiResponse = new Dictionary<string, object>();
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry:{0} .", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry:{0} .", MethodBase.GetCurrentMethod().Name));
             try
             {
                 AutomationManager automationManager = null;
@@ -1691,7 +1691,7 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(ex);
                 //do nothing
             }
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Exit:{0}", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Exit:{0}", MethodBase.GetCurrentMethod().Name));
             return Result;
         }
 

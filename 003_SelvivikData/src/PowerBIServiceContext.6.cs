@@ -63,17 +63,17 @@ namespace Selvivik.Data
             }
             catch (AdalSilentTokenAcquisitionException aex)
             {
-                Logger4Net.Write(LogLevel.ERROR, string.Format(aex.Message + ". \n " + aex.InnerException.Message + "{0} Method Exit", MethodBase.GetCurrentMethod().Name));
+                Logger4Net.Write(LogLevel.Error, string.Format(aex.Message + ". \n " + aex.InnerException.Message + "{0} Method Exit", MethodBase.GetCurrentMethod().Name));
                 throw new Exception(aex.Message + ". \n " + aex.InnerException.Message);
             }
             catch (AdalServiceException asex)
             {
-                Logger4Net.Write(LogLevel.ERROR, string.Format(asex.Message + ". \n " + asex.InnerException.Message + "{0} Method Exit", MethodBase.GetCurrentMethod().Name));
+                Logger4Net.Write(LogLevel.Error, string.Format(asex.Message + ". \n " + asex.InnerException.Message + "{0} Method Exit", MethodBase.GetCurrentMethod().Name));
                 throw new Exception(asex.Message + ". \n " + asex.InnerException.Message); ;
             }
             catch (AdalException ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, string.Format(ex.Message + "{0} Method Exit", MethodBase.GetCurrentMethod().Name));
+                Logger4Net.Write(LogLevel.Error, string.Format(ex.Message + "{0} Method Exit", MethodBase.GetCurrentMethod().Name));
                 throw ex;
             }
             catch (WebException webe)
@@ -82,7 +82,7 @@ namespace Selvivik.Data
             }                
             catch (Exception e)
             {
-                Logger4Net.Write(LogLevel.ERROR, e.Message);
+                Logger4Net.Write(LogLevel.Error, e.Message);
             }
         }
 
@@ -135,7 +135,7 @@ namespace Selvivik.Data
             }
             catch (Exception e)
             {
-                Logger4Net.Write(LogLevel.ERROR, e.InnerException.Message);                
+                Logger4Net.Write(LogLevel.Error, e.InnerException.Message);                
                 ErrMsg = e.InnerException.Message;
             }
 
@@ -293,7 +293,7 @@ namespace Selvivik.Data
             }
             catch (Exception e)
             {
-                Logger4Net.Write(LogLevel.ERROR, e.InnerException.Message);
+                Logger4Net.Write(LogLevel.Error, e.InnerException.Message);
                 ErrMsg = e.InnerException.Message;
             }
             return ErrMsg;

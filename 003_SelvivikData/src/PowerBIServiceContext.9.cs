@@ -108,7 +108,7 @@ namespace Selvivik.Data
                             Owner = System.Windows.Application.Current.MainWindow
                         });
                     }
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
                     result = false;
                 }
             }

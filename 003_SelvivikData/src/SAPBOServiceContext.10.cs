@@ -425,9 +425,9 @@ namespace Selvivik.Data
                     if (!string.IsNullOrEmpty(xml))
                     {
                         xml = "<parameters>" + xml + "</parameters>";
-                        Logger4Net.Write(LogLevel.Debug1, "Requested Url Post Data : " + xml);
+                        Logger4Net.Write(LogLevel.Debug, "Requested Url Post Data : " + xml);
                         byte[] postBytes = Encoding.Default.GetBytes(xml);
-                        Logger4Net.Write(LogLevel.Debug1, "Requesting Url : " + sap_prompt_url);
+                        Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + sap_prompt_url);
 
                         HttpWebRequest request = (HttpWebRequest)System.Net.WebRequest.Create(sap_prompt_url);
                         try
@@ -571,9 +571,9 @@ namespace Selvivik.Data
                     if (!string.IsNullOrEmpty(xml))
                     {
                         xml = "<parameters>" + xml + "</parameters>";
-                        Logger4Net.Write(LogLevel.Debug1, "Requested Url Post Data : " + xml);
+                        Logger4Net.Write(LogLevel.Debug, "Requested Url Post Data : " + xml);
                         byte[] postBytes = Encoding.Default.GetBytes(xml);
-                        Logger4Net.Write(LogLevel.Debug1, "Requesting Url : " + sap_prompt_url);
+                        Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + sap_prompt_url);
 
                         HttpWebRequest request = (HttpWebRequest)System.Net.WebRequest.Create(sap_prompt_url);
                         try
@@ -661,7 +661,7 @@ namespace Selvivik.Data
                     }
                 }
 
-                Logger4Net.Write(LogLevel.Debug1, "Requesting Url : " + url_getflow);
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url_getflow);
 
                 HttpWebRequest objrequest = (HttpWebRequest)System.Net.WebRequest.Create(url_getflow);
                 try

@@ -442,11 +442,11 @@ namespace Selvivik.Data
                         {
                             postdata = "<parameters>" + postdata + "</parameters>";
 
-                            Logger4Net.Write(LogLevel.INFO, "Requested Url Post Data : " + postdata);
+                            Logger4Net.Write(LogLevel.Info, "Requested Url Post Data : " + postdata);
 
                             byte[] documentContent = System.Text.Encoding.Default.GetBytes(postdata);
 
-                            Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + requested_url);
+                            Logger4Net.Write(LogLevel.Info, "Requesting Url : " + requested_url);
                             HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(requested_url);
 
                             try
@@ -594,11 +594,11 @@ namespace Selvivik.Data
                         {
                             postdata = "<parameters>" + postdata + "</parameters>";
 
-                            Logger4Net.Write(LogLevel.INFO, "Requested Url Post Data : " + postdata);
+                            Logger4Net.Write(LogLevel.Info, "Requested Url Post Data : " + postdata);
 
                             byte[] documentContent = System.Text.Encoding.Default.GetBytes(postdata);
 
-                            Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + requested_url);
+                            Logger4Net.Write(LogLevel.Info, "Requesting Url : " + requested_url);
                             HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(requested_url);
 
                             try
@@ -693,7 +693,7 @@ namespace Selvivik.Data
                         requested_url = requested_url + "?columnDelimiter=,&textQualifier=\"";
                     }
 
-                    Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + requested_url);
+                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + requested_url);
 
                     HttpWebRequest httpRequest2 = (HttpWebRequest)WebRequest.Create(requested_url);
 
@@ -841,7 +841,7 @@ namespace Selvivik.Data
 
                                     try
                                     {
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.CauseMessage);
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.CauseMessage);
                                     }
                                     catch
                                     {
@@ -849,7 +849,7 @@ namespace Selvivik.Data
 
                                     try
                                     {
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.StackTrace);
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.StackTrace);
                                     }
                                     catch
                                     {
@@ -857,7 +857,7 @@ namespace Selvivik.Data
 
                                     try
                                     {
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.Message);
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.Message);
                                     }
                                     catch
                                     {
@@ -865,7 +865,7 @@ namespace Selvivik.Data
 
                                     try
                                     {
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.InnerException.ToString());
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.InnerException.ToString());
                                     }
                                     catch
                                     {
@@ -887,7 +887,7 @@ namespace Selvivik.Data
 
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.CauseMessage);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.CauseMessage);
                 }
                 catch
                 {
@@ -895,7 +895,7 @@ namespace Selvivik.Data
 
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.StackTrace);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.StackTrace);
                 }
                 catch
                 {
@@ -903,7 +903,7 @@ namespace Selvivik.Data
 
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.Message);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.Message);
                 }
                 catch
                 {
@@ -911,7 +911,7 @@ namespace Selvivik.Data
 
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, dwsex.InnerException.ToString());
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, dwsex.InnerException.ToString());
                 }
                 catch
                 {
@@ -926,7 +926,7 @@ namespace Selvivik.Data
                 try
                 {
                     var str = System.Text.Encoding.UTF8.GetString(stream);
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, str);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, str);
                 }
                 catch
                 {

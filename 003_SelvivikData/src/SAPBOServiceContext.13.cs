@@ -40,10 +40,10 @@ namespace Selvivik.Data
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeSeconds);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTimeSeconds * 1000;
 
-                Logger4Net.Write(LogLevel.DEBUG, "Object Check");
+                Logger4Net.Write(LogLevel.Debug, "Object Check");
                 SessionMgr cSessionMgr = new SessionMgr();
 
-                Logger4Net.Write(LogLevel.DEBUG, "Connection Check");
+                Logger4Net.Write(LogLevel.Debug, "Connection Check");
                 try
                 {
                     CrystalDecisions.ReportAppServer.ClientDoc.ISCDReportClientDocument cCRrdClientDoc;
@@ -60,9 +60,9 @@ namespace Selvivik.Data
                         model.wSession = null;
                         model.SessionId = CreateSessionId(model);
                     }
-                    Logger4Net.Write(LogLevel.DEBUG, "Session Check");
+                    Logger4Net.Write(LogLevel.Debug, "Session Check");
                     EnterpriseSession cEs = cSessionMgr.LogonWithToken(model.SessionId);
-                    Logger4Net.Write(LogLevel.DEBUG, "Got Session");
+                    Logger4Net.Write(LogLevel.Debug, "Got Session");
                     EnterpriseService cEsInfoStore = cEs.GetService("InfoStore");
                     InfoStore cIStore = new InfoStore(cEsInfoStore);
 
@@ -113,7 +113,7 @@ namespace Selvivik.Data
             }
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Object Check");
+                Logger4Net.Write(LogLevel.Debug, "Object Check");
                 if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.Restful)
                 {
                     CreateSAPSession(model);
@@ -144,7 +144,7 @@ namespace Selvivik.Data
                     var par = string.Empty;
                     if (!String.IsNullOrEmpty(Parameters))
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, "Applying Parameters");
+                        Logger4Net.Write(LogLevel.Debug, "Applying Parameters");
                         string[] arrayofParameters = { "&" };
                         string[] stringSeparators = { "=" };
                         string[] prs = Parameters.Split(arrayofParameters, StringSplitOptions.RemoveEmptyEntries);
@@ -286,7 +286,7 @@ namespace Selvivik.Data
                     {
                         url = url + par;
                     }
-                    Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
 
                     HttpWebRequest webRequest = (HttpWebRequest)HttpWebRequest.Create(url);
                     try
@@ -352,22 +352,22 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(ex);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, ex.CauseMessage);
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, ex.StackTrace);
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.Message);
+                    Logger4Net.Write(LogLevel.Error, ex.Message);
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, ex.InnerException.ToString());
                 }
                 catch { }
                 throw ex;
@@ -381,11 +381,11 @@ namespace Selvivik.Data
                 try
                 {
                     var resout = System.Text.Encoding.UTF8.GetString(arr);
-                    Logger4Net.Write(LogLevel.OUTPUT, resout);
+                    Logger4Net.Write(LogLevel.Info, resout);
                 }
                 catch { }
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Got Ouput Ended");
+            Logger4Net.Write(LogLevel.Debug, "Got Ouput Ended");
             return arr;
         }
     }

@@ -79,7 +79,7 @@ namespace Selvivik.Data
                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out row_count);
                 }
 
-                Logger4Net.Write(LogLevel.DEBUG, "Object Check");
+                Logger4Net.Write(LogLevel.Debug, "Object Check");
 
                 // Only Crystal Report documents are exported. Any other SDK type falls through
                 // with OutPutData still null.
@@ -119,7 +119,7 @@ namespace Selvivik.Data
                     string url_Paramters = string.Empty;
                     if (!string.IsNullOrEmpty(Parameters))
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, "Applying Parameters");
+                        Logger4Net.Write(LogLevel.Debug, "Applying Parameters");
                         string[] criteriaSeparators = { "&" };
                         char[] charSeparators = new char[] { '=' };
                         // Parameters is a set of "name=value" pairs joined by "&". The name holds
@@ -304,7 +304,7 @@ namespace Selvivik.Data
                     {
                         fullUrl = fullUrl + url_Paramters;
                     }
-                    Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + fullUrl);
+                    Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + fullUrl);
 
                     System.Net.HttpWebRequest httpWebRequest_sap = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(fullUrl);
 
@@ -424,35 +424,35 @@ namespace Selvivik.Data
                 }
 
             } catch (BusinessObjects.DSWS.DSWSException exp) {
-                Logger4Net.Write(LogLevel.ERROR, "Got Exception");
+                Logger4Net.Write(LogLevel.Error, "Got Exception");
                 Logger4Net.WriteException(exp);
                 // Each write is guarded on its own because CauseMessage or InnerException may be
                 // null. A null inner exception throws here and is skipped, so the remaining lines
                 // are still logged.
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exp.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, exp.CauseMessage);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exp.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, exp.StackTrace);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exp.Message);
+                    Logger4Net.Write(LogLevel.Error, exp.Message);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exp.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, exp.InnerException.ToString());
                 }
                 catch
                 {
@@ -462,12 +462,12 @@ namespace Selvivik.Data
             {
                 // Every other failure, including HTTP errors from GetResponse, is only logged, and
                 // null is returned.
-                Logger4Net.Write(LogLevel.ERROR, "Got Exception");
+                Logger4Net.Write(LogLevel.Error, "Got Exception");
                 Logger4Net.WriteException(exp1);
 
             }
 
-            Logger4Net.Write(LogLevel.DEBUG, "Got Ouput Ended");
+            Logger4Net.Write(LogLevel.Debug, "Got Ouput Ended");
             return OutPutData;
             
         }

@@ -129,8 +129,8 @@ namespace Selvivik.Data
                                 xmlString = xmlString.Replace("&", "&#38;");
 
 
-                                Logger4Net.Write(LogLevel.FATAL, "XML while loading accounts data: " + Environment.NewLine);
-                                Logger4Net.Write(LogLevel.FATAL, xmlString);
+                                Logger4Net.Write(LogLevel.Fatal, "XML while loading accounts data: " + Environment.NewLine);
+                                Logger4Net.Write(LogLevel.Fatal, xmlString);
 
                                 using (XmlReader reader = XmlReader.Create(new StringReader(xmlString), settings))
                                 {
@@ -229,7 +229,7 @@ namespace Selvivik.Data
                     {
                         // Get All Users
                         string UserUrl = mainResturl + "biprws/users";
-                        Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + UserUrl);
+                        Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + UserUrl);
                         var UserRequest = (HttpWebRequest)WebRequest.Create(UserUrl);
                         try
                         {
@@ -301,7 +301,7 @@ namespace Selvivik.Data
                     {
                         // Get All Groups
                         string GroupUrl = mainResturl + "biprws/userGroups";
-                        Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + GroupUrl);
+                        Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + GroupUrl);
                         var GroupRequest = (HttpWebRequest)WebRequest.Create(GroupUrl);
                         try
                         {
@@ -363,25 +363,25 @@ namespace Selvivik.Data
                 // does not stop the remaining lines from being written.
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, ex.CauseMessage);
                 }
                 catch
                 { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, ex.StackTrace);
                 }
                 catch
                 { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.Message);
+                    Logger4Net.Write(LogLevel.Error, ex.Message);
                 }
                 catch
                 { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, ex.InnerException.ToString());
                 }
                 catch
                 { }

@@ -367,7 +367,7 @@ namespace Selvivik.Data
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
                     retValue = false;
                     break;
                 }

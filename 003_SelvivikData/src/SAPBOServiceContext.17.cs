@@ -135,8 +135,8 @@ namespace Selvivik.Data
                                 // below.
                                 fullXml = fullXml.Replace("&", "&#38;");
 
-                                Logger4Net.Write(LogLevel.DEBUG, "XML while loading accounts data: " + Environment.NewLine);
-                                Logger4Net.Write(LogLevel.DEBUG, fullXml);
+                                Logger4Net.Write(LogLevel.Debug, "XML while loading accounts data: " + Environment.NewLine);
+                                Logger4Net.Write(LogLevel.Debug, fullXml);
 
                                 XmlReader reader = XmlReader.Create(new System.IO.StringReader(fullXml), settings);
                                 while (!reader.EOF)
@@ -188,7 +188,7 @@ namespace Selvivik.Data
                     {
                         string requestUrl = ServerName + "biprws/users/" + account_model.Account_id.Trim();
 
-                        Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + requestUrl);
+                        Logger4Net.Write(LogLevel.Info, "Requesting Url : " + requestUrl);
 
                         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
                         // A missing or unparsable credentials setting is only logged, and the
@@ -253,8 +253,8 @@ namespace Selvivik.Data
                         string xmlstring = sr.ReadToEnd();
 
                         xmlstring = xmlstring.Replace("&", "&#38;");
-                        Logger4Net.Write(LogLevel.DEBUG, "XML while loading accounts data: " + Environment.NewLine);
-                        Logger4Net.Write(LogLevel.DEBUG, ReAlignxml(xmlstring));
+                        Logger4Net.Write(LogLevel.Debug, "XML while loading accounts data: " + Environment.NewLine);
+                        Logger4Net.Write(LogLevel.Debug, ReAlignxml(xmlstring));
 
                         XmlReader reader = XmlReader.Create(new System.IO.StringReader(ReAlignxml(xmlstring)), settings);
                         while (!reader.EOF)
@@ -314,7 +314,7 @@ namespace Selvivik.Data
                         // and the reply is handed directly to ParseSAPUserOrGroup.
                         string requestUrl = ServerName + "biprws/userGroups/" + account_model.Account_id.Trim() + "/users/";
 
-                        Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + requestUrl);
+                        Logger4Net.Write(LogLevel.Info, "Requesting Url : " + requestUrl);
 
                         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
                         try
@@ -373,22 +373,22 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(exc1);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exc1.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, exc1.CauseMessage);
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exc1.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, exc1.StackTrace);
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exc1.Message);
+                    Logger4Net.Write(LogLevel.Error, exc1.Message);
                 }
                 catch { }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, exc1.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, exc1.InnerException.ToString());
                 }
                 catch { }
             }

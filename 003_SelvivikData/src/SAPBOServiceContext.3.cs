@@ -206,7 +206,7 @@ namespace Selvivik.Data
         public string Create_WebApiSessionId(BIModel model,ref string exception_message)
         {
             string sessionId = string.Empty;
-            Logger4Net.Write(LogLevel.Medium, String.Format("{0} Method Entry:", System.Reflection.MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Warn, String.Format("{0} Method Entry:", System.Reflection.MethodBase.GetCurrentMethod().Name));
             try
             {
                 Logger4Net.Write(LogLevel.Debug, "Creating Session ID for : " + model.ActualUserName);
@@ -276,14 +276,14 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(e);
                 sessionId = string.Empty;
             }
-            Logger4Net.Write(LogLevel.Medium, String.Format("{0} Method Exit:", System.Reflection.MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Warn, String.Format("{0} Method Exit:", System.Reflection.MethodBase.GetCurrentMethod().Name));
             return sessionId;
         }
 
         public string Create_SeleniumSession(BIModel model, ref string exception_message)
         {
             string sessionId = string.Empty;
-            Logger4Net.Write(LogLevel.Medium, String.Format("{0} Method Entry:", System.Reflection.MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Warn, String.Format("{0} Method Entry:", System.Reflection.MethodBase.GetCurrentMethod().Name));
             try
             {
                 Logger4Net.Write(LogLevel.Debug, "Creating Selenium Session for : " + model.ActualUserName);
@@ -304,7 +304,7 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(e);
                 sessionId = string.Empty;
             }
-            Logger4Net.Write(LogLevel.Medium, String.Format("{0} Method Exit:", System.Reflection.MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Warn, String.Format("{0} Method Exit:", System.Reflection.MethodBase.GetCurrentMethod().Name));
             return sessionId;
         }
 

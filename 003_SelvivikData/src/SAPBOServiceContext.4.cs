@@ -151,7 +151,7 @@ namespace Selvivik.Data
                             if (model.ModelType == BIModelType.TableauServerDashboards)
                             {
                                 string url = $"{domainUrl}biprws/raylight/v1/documents/{path}/reports/";
-                                Logger4Net.Write(LogLevel.INFO, $"Requesting Url : {url}");
+                                Logger4Net.Write(LogLevel.Info, $"Requesting Url : {url}");
                                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                                 // A credentials type that Enum.Parse does not recognise throws
                                 // here. The error is logged and the request goes on without
@@ -255,7 +255,7 @@ namespace Selvivik.Data
                                         break;
                                     }
                                     url = $"{domainUrl}biprws/infostore/{path}/children?page={i + 1}&pageSize={webRequestPageSize}";
-                                    Logger4Net.Write(LogLevel.INFO, $"Requesting Url : {url}");
+                                    Logger4Net.Write(LogLevel.Info, $"Requesting Url : {url}");
                                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                                     try
                                     {
@@ -338,28 +338,28 @@ namespace Selvivik.Data
                 // from being logged.
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, sapException.CauseMessage);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, sapException.StackTrace);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.Message);
+                    Logger4Net.Write(LogLevel.Error, sapException.Message);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, sapException.InnerException.ToString());
                 }
                 catch
                 {
@@ -404,7 +404,7 @@ namespace Selvivik.Data
                     domainUrl = model.SAP_Rest_Url.Split(new string[] { "biprws" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                     // model.Paths is used as a single document id here and is not split on '|'.
                     string url = $"{domainUrl}biprws/raylight/v1/documents/{model.Paths}/reports/";
-                    Logger4Net.Write(LogLevel.INFO, $"Requesting Url : {url}");
+                    Logger4Net.Write(LogLevel.Info, $"Requesting Url : {url}");
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -489,28 +489,28 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(sapException);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, sapException.CauseMessage);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, sapException.StackTrace);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.Message);
+                    Logger4Net.Write(LogLevel.Error, sapException.Message);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, sapException.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, sapException.InnerException.ToString());
                 }
                 catch
                 {

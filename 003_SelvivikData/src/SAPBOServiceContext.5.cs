@@ -120,8 +120,8 @@ namespace Selvivik.Data
 							xmlString = xmlString.Replace("&", "&#38;");
 
 
-							Logger4Net.Write(LogLevel.DEBUG, "xml While Parsing SAP Report ID : "+System.Environment.NewLine);
-							Logger4Net.Write(LogLevel.DEBUG, xmlString);
+							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report ID : "+System.Environment.NewLine);
+							Logger4Net.Write(LogLevel.Debug, xmlString);
 
 							// The settings allow DTD parsing with no resolver, and entity
 							// expansion is capped at 1024 characters.
@@ -157,7 +157,7 @@ namespace Selvivik.Data
 					string baseUrl = string.Empty;
 					baseUrl = model.SAP_Rest_Url.Split(new string[] { "biprws" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
 					string url = baseUrl + "biprws/infostore/cuid_" + CUID;
-					Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+					Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
 					HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 					try
 					{
@@ -231,28 +231,28 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(err);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, err.CauseMessage);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, err.StackTrace);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.Message);
+                    Logger4Net.Write(LogLevel.Error, err.Message);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, err.InnerException.ToString());
                 }
                 catch
                 {
@@ -331,8 +331,8 @@ namespace Selvivik.Data
 							xmlString = xmlString.Replace("&", "&#38;");
 
 
-							Logger4Net.Write(LogLevel.DEBUG, "xml While Parsing SAP Report Name : " + System.Environment.NewLine);
-							Logger4Net.Write(LogLevel.DEBUG, xmlString);
+							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report Name : " + System.Environment.NewLine);
+							Logger4Net.Write(LogLevel.Debug, xmlString);
 
 							XmlReader xmlReader = XmlReader.Create(new StringReader(xmlString), settings);
 							while (!xmlReader.EOF)
@@ -371,7 +371,7 @@ namespace Selvivik.Data
 						foreach (string path in paths)
 						{
 							string url = baseUrl + "biprws/infostore/cuid_" + CUID;
-							Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+							Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
 							HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 							try
 							{
@@ -431,7 +431,7 @@ namespace Selvivik.Data
 						// With no Paths the store is asked once, in the same way as in
 						// GetReportID.
 						string url = baseUrl + "biprws/infostore/cuid_" + CUID;
-						Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+						Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
 						HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 						try
 						{
@@ -492,28 +492,28 @@ namespace Selvivik.Data
                 Logger4Net.WriteException(err);
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.CauseMessage);
+                    Logger4Net.Write(LogLevel.Error, err.CauseMessage);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.StackTrace);
+                    Logger4Net.Write(LogLevel.Error, err.StackTrace);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.Message);
+                    Logger4Net.Write(LogLevel.Error, err.Message);
                 }
                 catch
                 {
                 }
                 try
                 {
-                    Logger4Net.Write(LogLevel.ERROR, err.InnerException.ToString());
+                    Logger4Net.Write(LogLevel.Error, err.InnerException.ToString());
                 }
                 catch
                 {

@@ -141,7 +141,7 @@ namespace Selvivik.Data
                                     model.Cookie = null;
                                     model.Additional_cookie = null;
                                     model.wSession = null;
-                                    Logger4Net.Write(LogLevel.Event, string.Format("SAP Session exists but expired(refresh interval).Generating SAP Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                                    Logger4Net.Write(LogLevel.Debug, string.Format("SAP Session exists but expired(refresh interval).Generating SAP Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                                 }
                                 // The timestamp is reset even when the session is still alive.
                                 // This way the next liveness check waits another full interval
@@ -166,7 +166,7 @@ namespace Selvivik.Data
                             {
                                 BusinessObjects.DSWS.Session.SessionInfo sessioninfo = model.wSession.GetSessionInfo();
                                 model.SessionId = sessioninfo.DefaultToken;
-                                Logger4Net.Write(LogLevel.Event, "Created Session ID for : " + model.ActualUserName);
+                                Logger4Net.Write(LogLevel.Debug, "Created Session ID for : " + model.ActualUserName);
 
                             }
                             model.CookieSession_CreatedTime = DateTime.Now;
@@ -216,7 +216,7 @@ namespace Selvivik.Data
                                     model.Cookie = null;
                                     model.Additional_cookie = null;
                                     model.wSession = null;
-                                    Logger4Net.Write(LogLevel.Event, string.Format("SAP Session exists but expired(refresh interval).Generating SAP Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
+                                    Logger4Net.Write(LogLevel.Debug, string.Format("SAP Session exists but expired(refresh interval).Generating SAP Session for - Connection: {0} - User: {1}", model.Name, model.ActualUserName));
                                 }
                                 model.CookieSession_CreatedTime = DateTime.Now;
                             }
@@ -228,7 +228,7 @@ namespace Selvivik.Data
                                 double time = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, true, ref time, false, false, false);
                             }
-                            Logger4Net.Write(LogLevel.Event, "Requesting Url : " + restURI);
+                            Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + restURI);
                             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(restURI);
 
                             try
@@ -312,10 +312,10 @@ namespace Selvivik.Data
             catch (BusinessObjects.DSWS.DSWSException wex)
             {
                 Logger4Net.WriteException(wex);
-                try { Logger4Net.Write(LogLevel.Exception, wex.CauseMessage); } catch { }
-                try { Logger4Net.Write(LogLevel.Exception, wex.StackTrace); } catch { }
-                try { Logger4Net.Write(LogLevel.Exception, wex.Message); } catch { }
-                try { Logger4Net.Write(LogLevel.Exception, wex.InnerException.ToString()); } catch { }
+                try { Logger4Net.Write(LogLevel.Error, wex.CauseMessage); } catch { }
+                try { Logger4Net.Write(LogLevel.Error, wex.StackTrace); } catch { }
+                try { Logger4Net.Write(LogLevel.Error, wex.Message); } catch { }
+                try { Logger4Net.Write(LogLevel.Error, wex.InnerException.ToString()); } catch { }
             }
             catch (Exception ex)
             {

@@ -53,7 +53,7 @@ namespace Selvivik.Data
                     // The config value is in seconds, for example 30 becomes 30000 ms.
                     ServicePointManager.MaxServicePointIdleTime = maxIdleTime * 1000;
 
-                    Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -145,7 +145,7 @@ namespace Selvivik.Data
 
                     using (WebResponse webResponse = req.GetResponse())
                     {
-                        Logger4Net.Write(LogLevel.INFO, "Request timeout : " + req.Timeout.ToString());
+                        Logger4Net.Write(LogLevel.Info, "Request timeout : " + req.Timeout.ToString());
 
                         using (var resStream = webResponse.GetResponseStream())
                         {
@@ -156,11 +156,11 @@ namespace Selvivik.Data
                                 // the session null, which is what lets the bootstrap step below
                                 // run.
                                 tab_boostrapsession = webResponse.Headers["X-Session-Id"];
-                                Logger4Net.Write(LogLevel.INFO, "Got Tableau Boot Strap Session Id: " + tab_boostrapsession);
+                                Logger4Net.Write(LogLevel.Info, "Got Tableau Boot Strap Session Id: " + tab_boostrapsession);
                             }
                             catch
                             {
-                                Logger4Net.Write(LogLevel.WARN, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
+                                Logger4Net.Write(LogLevel.Warn, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
 
                             }
                             results = Cookie_Container.ReadFully(resStream);
@@ -325,18 +325,18 @@ namespace Selvivik.Data
 
                             using (WebResponse webResponse = reqvizql.GetResponse())
                             {
-                                Logger4Net.Write(LogLevel.INFO, "Request timeout : " + req.Timeout.ToString());
+                                Logger4Net.Write(LogLevel.Info, "Request timeout : " + req.Timeout.ToString());
 
                                 using (var resStream = webResponse.GetResponseStream())
                                 {
                                     try
                                     {
                                         tab_boostrapsession = webResponse.Headers["X-Session-Id"];
-                                        Logger4Net.Write(LogLevel.INFO, "Got Tableau Boot Strap Session Id: " + tab_boostrapsession);
+                                        Logger4Net.Write(LogLevel.Info, "Got Tableau Boot Strap Session Id: " + tab_boostrapsession);
                                     }
                                     catch
                                     {
-                                        Logger4Net.Write(LogLevel.WARN, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
+                                        Logger4Net.Write(LogLevel.Warn, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
 
                                     }
                                     // Overwrites results, so when this step succeeds the caller
@@ -347,7 +347,7 @@ namespace Selvivik.Data
                         }
                         catch
                         {
-                            Logger4Net.Write(LogLevel.WARN, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
+                            Logger4Net.Write(LogLevel.Warn, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
                         }
                     }
                     #endregion
@@ -365,12 +365,12 @@ namespace Selvivik.Data
                             try
                             {
                                 tab_boostrapsession = webex.Response.Headers["X-Session-Id"];
-                                Logger4Net.Write(LogLevel.INFO, "Got Tableau Boot Strap Session Id: " + tab_boostrapsession);
+                                Logger4Net.Write(LogLevel.Info, "Got Tableau Boot Strap Session Id: " + tab_boostrapsession);
 
                             }
                             catch
                             {
-                                Logger4Net.Write(LogLevel.WARN, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
+                                Logger4Net.Write(LogLevel.Warn, "Unable to get Tableau Boot Strap Session Id " + System.Environment.NewLine);
 
                             }
                             results = Cookie_Container.ReadFully(resStream);

@@ -99,7 +99,7 @@ namespace Selvivik.Data
 							"&pageNumber=",
 							pageNumber + 1
 						});
-						Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + requestUrl);
+						Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + requestUrl);
 						HttpWebRequest httpWebRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
 						try
 						{
@@ -197,7 +197,7 @@ namespace Selvivik.Data
 							"&pageNumber=",
 							pageNumber + 1
 						});
-						Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + requestUrl);
+						Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + requestUrl);
 
 						HttpWebRequest httpWebRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
 						try
@@ -281,7 +281,7 @@ namespace Selvivik.Data
 							"&pageNumber=",
 							pageNumber + 1
 						});
-						Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + requestUrl);
+						Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + requestUrl);
 
 						HttpWebRequest httpWebRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
 						try
@@ -361,7 +361,7 @@ namespace Selvivik.Data
 							"&pageNumber=",
 							pageNumber + 1
 						});
-						Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + requestUrl);
+						Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + requestUrl);
 
 						HttpWebRequest httpWebRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
 						try
@@ -437,7 +437,7 @@ namespace Selvivik.Data
 							"&pageNumber=",
 							pageNumber + 1
 						});
-						Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + requestUrl);
+						Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + requestUrl);
 
 						HttpWebRequest httpWebRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
 						try
@@ -521,7 +521,7 @@ namespace Selvivik.Data
 							"&pageNumber=",
 							pageNumber + 1
 						});
-						Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + requestUrl);
+						Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + requestUrl);
 						HttpWebRequest httpWebRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
 						try
 						{

@@ -385,7 +385,7 @@ namespace Selvivik.Data
         public string CreateSeleniumSession(BIModel model, ref string exception_message)
         {
             var session_Id = string.Empty;
-            Logger4Net.Write(LogLevel.Entry, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
             try
             {
                 Logger4Net.Write(LogLevel.Info, "Creating Session ID for : " + model.ActualUserName);
@@ -512,7 +512,7 @@ namespace Selvivik.Data
                 exception_message = exception.Message;
                 Logger4Net.WriteException(exception);
             }
-            Logger4Net.Write(LogLevel.Entry, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
             return session_Id;
         }
     }

@@ -32,7 +32,7 @@ namespace Selvivik.Data
             try
             {
                 string SiteId = string.Empty;
-                Logger4Net.Write(LogLevel.debug, "Creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Debug, "Creating Session ID for : " + model.ActualUserName);
                 bool checkobiee = false;
                 Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["CheckOBIEESession"].ToString(), out checkobiee);
                 // These ServicePointManager settings are process-wide, so they also apply to every
@@ -76,7 +76,7 @@ namespace Selvivik.Data
                                 model.Additional_cookie = null;
                                 model.wSession = null;
 
-                                Logger4Net.Write(LogLevel.debug,
+                                Logger4Net.Write(LogLevel.Debug,
                                     string.Format(
                                         "Tableau Session exists but expired(refresh interval).Generating Tableau Session for - Connection: {0} - User: {1}",
                                         model.Name, model.ActualUserName));
@@ -154,7 +154,7 @@ namespace Selvivik.Data
                             Cookie_Container.CheckSeleniumConnection(model, true, ref timespent, false, false, true);
                         }
 
-                        Logger4Net.Write(LogLevel.debug, "Requesting Url : " + service);
+                        Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + service);
                         HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(service);
                         try
                         {
@@ -299,7 +299,7 @@ namespace Selvivik.Data
                         // The same code page and length rule as the first request applies to this
                         // body.
                         byte[] postedBytes = Encoding.Default.GetBytes(xmlPostdata2.OuterXml);
-                        Logger4Net.Write(LogLevel.debug, "Requesting Url : " + service);
+                        Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + service);
                         HttpWebRequest request2 = (HttpWebRequest)HttpWebRequest.Create(service);
                         try
                         {
@@ -443,12 +443,12 @@ namespace Selvivik.Data
                         }
                     }
 
-                    Logger4Net.Write(LogLevel.debug, "Created Session ID for : " + model.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, "Created Session ID for : " + model.ActualUserName);
                 }
             }
             catch (SoapException exp)
             {
-                Logger4Net.Write(LogLevel.error, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 // Every failure path returns an empty string, so callers cannot tell a failed
                 // sign-in from a skipped one.
                 result = string.Empty;
@@ -457,7 +457,7 @@ namespace Selvivik.Data
                 // details cannot escape this handler or stop the second write.
                 try
                 {
-                    Logger4Net.Write(LogLevel.ExceptionLog, SoapExceptionHelper.ConvertToString(exp));
+                    Logger4Net.Write(LogLevel.Error, SoapExceptionHelper.ConvertToString(exp));
                 }
                 catch
                 {
@@ -465,7 +465,7 @@ namespace Selvivik.Data
 
                 try
                 {
-                    Logger4Net.Write(LogLevel.ExceptionLog, sopexp.ToString());
+                    Logger4Net.Write(LogLevel.Error, sopexp.ToString());
                 }
                 catch
                 {
@@ -473,7 +473,7 @@ namespace Selvivik.Data
             }
             catch (Exception exp)
             {
-                Logger4Net.Write(LogLevel.error, "Error while creating Session ID for : " + model.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName);
                 Logger4Net.WriteException(exp);
                 result = string.Empty;
             }

@@ -86,7 +86,7 @@ namespace Selvivik.Data
                         {
                             url = hostUrl + "sites/" + model.SiteId + "/workbooks?filter=name:in:[" + filterexpression + "]" + "&pageSize=" + PageSize + "&pageNumber=" + (iPageNo + 1);
                         }
-                        Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+                        Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);   //.NET Framework 4.5 or higher standard
 
                         try
@@ -138,7 +138,7 @@ namespace Selvivik.Data
                         HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                         StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);   //.NET Framework 4.5 or higher standard
 						string result = reader.ReadToEnd();
-                        Logger4Net.Write(LogLevel.DEBUG, result);
+                        Logger4Net.Write(LogLevel.Debug, result);
 
                         // The total comes from each page, so the stop check above always uses the
                         // server's latest count.

@@ -173,7 +173,7 @@ namespace Selvivik.Data
                                         actualPath2 = actualPath2 + "sites/" + model.SiteId + "/users?sort=name:desc&pageSize=" + pageSize + "&pageNumber=" + (j + 1);
                                     }
 
-                                    Logger4Net.Write(LogLevel._info, "Requesting Url : " + actualPath2);
+                                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + actualPath2);
 
                                     HttpWebRequest loginRequest = (HttpWebRequest)WebRequest.Create(actualPath2);
                                     try
@@ -240,7 +240,7 @@ namespace Selvivik.Data
                                     HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse();
                                     StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8);
                                     String loginResult = loginReader.ReadToEnd();
-                                    Logger4Net.Write(LogLevel._verbose, loginResult);
+                                    Logger4Net.Write(LogLevel.Verbose, loginResult);
                                     itemCount = ParseTableauPagination(loginResult);
                                     List<BIModel> result2 = ParseTableauObjectsSites(loginResult, "");
                                     // An empty page ends paging even if the reported total says
@@ -601,7 +601,7 @@ namespace Selvivik.Data
                                             actualPath2 = actualPath2 + "sites/" + model.SiteId + "/workbooks/" + model.Workbook_id + "/views?includeUsageStatistics=true&filter=name:in:(" + filterexpression + ")&sort=name:asc&pageSize=" + pageSize + "&pageNumber=" + (j + 1);
                                         }
 
-                                        Logger4Net.Write(LogLevel._info, "Requesting Url : " + actualPath2);
+                                        Logger4Net.Write(LogLevel.Info, "Requesting Url : " + actualPath2);
                                         HttpWebRequest loginRequest = (HttpWebRequest)WebRequest.Create(actualPath2);
                                         try
                                         {
@@ -653,7 +653,7 @@ namespace Selvivik.Data
                                         HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse();
                                         StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8);
                                         String loginResult = loginReader.ReadToEnd();
-                                        Logger4Net.Write(LogLevel._verbose, loginResult);
+                                        Logger4Net.Write(LogLevel.Verbose, loginResult);
                                         itemCount = ParseTableauPagination(loginResult);
                                         List<BIModel> Site_OBJECTS_view = ParseTableauObjectsSites(loginResult, model.Workbook_id);
                                         // The per-workbook endpoint's page count is replaced by

@@ -119,7 +119,7 @@ namespace Selvivik.Data
                                     // 1-based.
                                     actual_path = actual_path + "sites?sort=name:asc&pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                 }
-                                Logger4Net.Write(LogLevel.INFORM, "Requesting Url : " + actual_path);
+                                Logger4Net.Write(LogLevel.Info, "Requesting Url : " + actual_path);
                                 System.Net.HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(actual_path);
                                 try
                                 {
@@ -174,7 +174,7 @@ namespace Selvivik.Data
                                 HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
                                 StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
                                 string faxForm = reader.ReadToEnd();
-                                Logger4Net.Write(LogLevel.DEBUG, faxForm);
+                                Logger4Net.Write(LogLevel.Debug, faxForm);
                                 total_page = ParseTableauPagination(faxForm);
                                 List<BIModel> arrcur_SITE_OBJECTS = ParseTableauObjectsSites(faxForm);
                                 // An empty page ends the paging early, even if the reported total
@@ -247,7 +247,7 @@ namespace Selvivik.Data
                                     {
                                         actual_path = actual_path + "sites/" + model.SiteId + "/users?sort=name:desc&pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                     }
-                                    Logger4Net.Write(LogLevel.INFORM, "Requesting Url : " + actual_path);
+                                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + actual_path);
                                     System.Net.HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(actual_path);
                                     try
                                     {
@@ -295,7 +295,7 @@ namespace Selvivik.Data
                                     HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
                                     StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
                                     string faxForm = reader.ReadToEnd();
-                                    Logger4Net.Write(LogLevel.DEBUG, faxForm);
+                                    Logger4Net.Write(LogLevel.Debug, faxForm);
                                     total_page = ParseTableauPagination(faxForm);
                                     List<BIModel> arrcur_USER_OBJECTS = ParseTableauObjectsSites(faxForm);
                                     if (arrcur_USER_OBJECTS.Count > 0)
@@ -355,7 +355,7 @@ namespace Selvivik.Data
                                             actual_path = actual_path + "sites/" + model.SiteId + "/workbooks?filter=name:in:[" + filterexpression + "]&pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                         }
 
-                                        Logger4Net.Write(LogLevel.INFORM, "Requesting Url : " + actual_path);
+                                        Logger4Net.Write(LogLevel.Info, "Requesting Url : " + actual_path);
                                         System.Net.HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(actual_path);
                                         try
                                         {
@@ -403,7 +403,7 @@ namespace Selvivik.Data
                                         HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
                                         StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
                                         string faxForm = reader.ReadToEnd();
-                                        Logger4Net.Write(LogLevel.DEBUG, faxForm);
+                                        Logger4Net.Write(LogLevel.Debug, faxForm);
                                         total_page = ParseTableauPagination(faxForm);
                                         // The parsed count is handed back to the caller through
                                         // the ref parameter, so a later call pages against it.

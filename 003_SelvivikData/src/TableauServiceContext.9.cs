@@ -64,7 +64,7 @@ namespace Selvivik.Data
                             }
                             uriString = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault<string>();
                             uriString = uriString + "sites/" + model.SiteId + "/projects?sort=name:desc&pageSize=" + num3 + "&pageNumber=" + (i + 1);
-                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INF, "Requesting Url : " + uriString);
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, "Requesting Url : " + uriString);
                             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uriString);
                             try
                             {
@@ -118,7 +118,7 @@ namespace Selvivik.Data
                             System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
                             System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8);
                             string str7 = reader.ReadToEnd();
-                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DBG, str7);
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, str7);
                             num8 = ParseTableauPagination(str7);
                             List<BIModel> list2 = ParseTableauObjectsSites(str7, "");
                             // An empty page ends paging early, even when more pages were allowed

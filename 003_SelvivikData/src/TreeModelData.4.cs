@@ -159,10 +159,10 @@ namespace Selvivik.Data
             bool blnRes = false;
             try
             {
-                Logger4Net.Write(LogLevel.VERBOSE, "Loading Executable directory licence data");
+                Logger4Net.Write(LogLevel.Verbose, "Loading Executable directory licence data");
                 Configuration.ConfigurationHelper.SetCultureSettings();
 
-                Logger4Net.Write(LogLevel.VERBOSE, "Loading Repository licence data");
+                Logger4Net.Write(LogLevel.Verbose, "Loading Repository licence data");
                 byte[] data = null;
                 try
                 {
@@ -197,10 +197,10 @@ namespace Selvivik.Data
 
                 if (data != null)
                 {
-                    Logger4Net.Write(LogLevel.VERBOSE, "Compared licence data available both in executable directory and repository");
+                    Logger4Net.Write(LogLevel.Verbose, "Compared licence data available both in executable directory and repository");
                     try
                     {
-                        Logger4Net.Write(LogLevel.VERBOSE, "Checking trial and  licence data available");
+                        Logger4Net.Write(LogLevel.Verbose, "Checking trial and  licence data available");
                         // This is run before parsing so that trial details and VersionInfo are
                         // refreshed even if parsing then fails. Its message return value is unused
                         // here.
@@ -216,7 +216,7 @@ namespace Selvivik.Data
                             licKeyValues.Add(SecurityCryptography.Crypt(item, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false));
                         }
 
-                        Logger4Net.Write(LogLevel.VERBOSE, "Validating trial and  licence data available");
+                        Logger4Net.Write(LogLevel.Verbose, "Validating trial and  licence data available");
 
                         TimeSpan adjustDate = new TimeSpan(23, 59, 59);
 
@@ -243,7 +243,7 @@ namespace Selvivik.Data
                             blnRes = true;
                         }
 
-                        Logger4Net.Write(LogLevel.VERBOSE, "Loading licence data available into application");
+                        Logger4Net.Write(LogLevel.Verbose, "Loading licence data available into application");
                         LicenceDetails licDetails = new LicenceDetails();
                         licDetails.CompanyName = Convert.ToString(licKeyValues[0]);
                         licDetails.ContactEmail = Convert.ToString(licKeyValues[1]);
@@ -300,7 +300,7 @@ namespace Selvivik.Data
                         }
                         LicenseModelData.Instance.LICENSEDATA = licDetails;
 
-                        Logger4Net.Write(LogLevel.VERBOSE, "Loaded licence data available into application");
+                        Logger4Net.Write(LogLevel.Verbose, "Loaded licence data available into application");
                     }
                     catch (Exception)
                     {
@@ -310,7 +310,7 @@ namespace Selvivik.Data
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Exception while Loading licence data available into application");
+                Logger4Net.Write(LogLevel.Error, "Exception while Loading licence data available into application");
                 Logger4Net.WriteException(ex);
                 blnRes = false;
             }
@@ -425,7 +425,7 @@ namespace Selvivik.Data
         {
             if (repository != null)
             {
-                Logger4Net.Write(LogLevel.VERBOSE, "Selected repository - " + repository.Name);
+                Logger4Net.Write(LogLevel.Verbose, "Selected repository - " + repository.Name);
             }
 
             // Tree loading and the TreeDataInitialized notification run through the application
@@ -445,7 +445,7 @@ namespace Selvivik.Data
             // A null repository is only skipped for logging. The tree loaders still receive it.
             if (repository != null)
             {
-                Logger4Net.Write(LogLevel.VERBOSE, "Selected repository - " + repository.Name);
+                Logger4Net.Write(LogLevel.Verbose, "Selected repository - " + repository.Name);
             }
 
             ApplicationDispatcher.Instance.Dispatch(() =>
@@ -484,7 +484,7 @@ namespace Selvivik.Data
 
             // The count logged is the total number of child plans, not the number of top-level
             // plans.
-            Logger4Net.Write(LogLevel.VERBOSE, string.Format("Available TestPlans({0}) for repository - {1}", TestPlanCollection.Select(t => t.Children.Count).Sum(), repository.Name));
+            Logger4Net.Write(LogLevel.Verbose, string.Format("Available TestPlans({0}) for repository - {1}", TestPlanCollection.Select(t => t.Children.Count).Sum(), repository.Name));
         }
 
         /// <summary>

@@ -1014,7 +1014,7 @@ namespace Selvivik.Data
             {
                 // The count logged is of BIConnections, not of the DB connections handled below.
                 // BIConnections must not be null here or this call throws.
-                Logger4Net.Write(LogLevel.DEBUG, string.Format("Available BI connections({0}) for repository - {1}", BIConnections.Children.Count, repository.Name));
+                Logger4Net.Write(LogLevel.Debug, string.Format("Available BI connections({0}) for repository - {1}", BIConnections.Children.Count, repository.Name));
                 // Each connection is re-parented to the new folder and given the repository, so
                 // nodes taken over from an earlier folder do not point at the old one. With a null
                 // repository these links are left unchanged.

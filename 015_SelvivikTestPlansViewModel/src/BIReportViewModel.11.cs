@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.ViewModel
 							Header = "Alert",
 							Owner = Application.Current.MainWindow
 						});
-						Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "User can not be empty.. PLease select user..");
+						Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "User can not be empty.. PLease select user..");
 					}
 				}
 			}

@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.ViewModel
                     bm_timer.Start();
                     await BenchmarkSelectedModels(_collection.ToList(), true);
                     Is_BusyModel.SetBusyIndicator(true, "Saving ...");
-                    Logger4Net.Write(LogLevel.INFO, "Completed benchmark for all Reports");
+                    Logger4Net.Write(LogLevel.Info, "Completed benchmark for all Reports");
                     // Waits until no report is left in Normal or Failed status, polling every five
                     // seconds. If any report stays in one of those states, this loop never ends
                     // and the busy indicator is never cleared.

@@ -325,7 +325,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // It receives the stored string so that it can report the current
                         // selections.
                         microPromptList = MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model.BIModel, false, model.sap_Report_CUID, ref errorMsg, true, parameters);
-                        Logger4Net.Write(LogLevel.ERROR, errorMsg);
+                        Logger4Net.Write(LogLevel.Error, errorMsg);
                         if (microPromptList != null && microPromptList.Count > 0)
                         {
                             foreach (MicroPromptModel item in microPromptList)

@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.FATAL, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
+                        Logger4Net.Write(LogLevel.Fatal, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
                     }
 
                     return;
@@ -70,7 +70,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // while the benchmark runs do not change what is benchmarked or saved.
                 await this.BenchmarkSelectedModels(selectedModels.ToList(), false);
                 Is_BusyModel.SetBusyIndicator(true, "Saving ...");
-                Logger4Net.Write(LogLevel.INFO, "Completed benchmark for all Reports");
+                Logger4Net.Write(LogLevel.Info, "Completed benchmark for all Reports");
       
                 // The configured pause is applied twice, once per pass, and only when at least one
                 // selected model has Is_Runtest_Requested set. A setting of 5 therefore blocks for
@@ -93,21 +93,21 @@ namespace Selvivik.TestPlans.ViewModel
                 // benchmark throws or is cancelled.
                 this.bm_timer.Stop();
                 Is_BusyModel.SetBusyIndicator(true, "Saving ...");
-                Logger4Net.Write(LogLevel.INFO, "Saving benchmarked Reports");
+                Logger4Net.Write(LogLevel.Info, "Saving benchmarked Reports");
                 // Server mode saves inline on the current thread; otherwise the save runs on the
                 // thread pool so the UI stays responsive while the busy indicator is shown.
                 if (GlobalSharedData.Instance.IsServer)
                     this.SaveReportsCollection(selectedModels.ToList());
                 else
                     await Task.Run(() => SaveReportsCollection(selectedModels.ToList()));
-                Logger4Net.Write(LogLevel.INFO, "Saved benchmarked Reports");
+                Logger4Net.Write(LogLevel.Info, "Saved benchmarked Reports");
             }
             catch (OperationCanceledException ex)
             {
                 // Only models still INPROGRESS are marked ABORTED on cancellation; models that
                 // already finished keep their state.
                 selectedModels.Where(m => m.State == ExecutableState.INPROGRESS).ToList().ForEach(m => m.UpdateState(ExecutableState.ABORTED));
-                Logger4Net.Write(LogLevel.INFO, string.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
                 Logger4Net.WriteException(ex);
             }
             catch (Exception ex) { Logger4Net.WriteException(ex); }

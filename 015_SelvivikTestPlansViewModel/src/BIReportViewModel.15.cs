@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.ViewModel
                             if (value > 0)
                             {
                                 var result = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
-                                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
+                                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
                                 if (result == false)
                                 {
                                     exit = true;
@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (!GlobalSharedData.Instance.IsServer)
                         {
                             ApplicationDispatcher.Instance.Dispatch(() => { RadWindowConfirmation.Show(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString()); });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                             Is_BusyModel.SetBusyIndicator(false);
                             IsNext = false;
                             Can_navigate = false;
@@ -216,7 +216,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
-                                isConfirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString()); Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString());
+                                isConfirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString()); Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString());
                             });
 
                             if (!isConfirmed)
@@ -378,14 +378,14 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         TestPlan.ETLInfo.Reset();
                     }
-                    Logger4Net.Write(LogLevel.DEBUG02, "RunNow/TestPlanSave. TestPlan : [" + TestPlan.Path + "]");
+                    Logger4Net.Write(LogLevel.Debug, "RunNow/TestPlanSave. TestPlan : [" + TestPlan.Path + "]");
 
                     var reportList = ReportModelCollection.ToList();
                     // A report counts as moved when its current report path differs from the
                     // ReportLocation stored on its BIModel. Both the server and the report must be
                     // set.
                     var reportLocationChangedList = reportList.Where(i => i.CurrentServer != null && i.CurrentReport != null && (i.CurrentReport.Path != i.BIModel.ReportLocation)).ToList();
-                    Logger4Net.Write(LogLevel.DEBUG02, "Location changed report list : [" + reportLocationChangedList.Count + "]");
+                    Logger4Net.Write(LogLevel.Debug, "Location changed report list : [" + reportLocationChangedList.Count + "]");
 
                     // The new path is copied onto the BIModel before the save. The moved reports
                     // are then marked NotModified, and SaveReportsCollection receives them with
@@ -432,7 +432,7 @@ namespace Selvivik.TestPlans.ViewModel
                         this.ReportModelCollection.ToList().ForEach(a => a.ClearOverridesParameters());
                     });
 
-                    Logger4Net.WriteDebugInfo(LogLevel.DEBUG02, "Run Now for TestPlan. SaveReports TestPlan Name : [" + TestPlan.Name + "], Type : [" + TestPlan.Type + "] Status : [" + TestPlan.TestStatus + "]");
+                    Logger4Net.WriteDebugInfo(LogLevel.Debug, "Run Now for TestPlan. SaveReports TestPlan Name : [" + TestPlan.Name + "], Type : [" + TestPlan.Type + "] Status : [" + TestPlan.TestStatus + "]");
                 }
                 // The success message is shown for every step except the generation step. It also
                 // appears when a save that failed inside a callee did not raise an exception.

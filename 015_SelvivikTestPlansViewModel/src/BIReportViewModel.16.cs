@@ -45,7 +45,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (!(param is ReportRunHistory))
                     return;
 
-                Logger4Net.Write(LogLevel.DEBUG, "Loading run history chart details for selected run.");
+                Logger4Net.Write(LogLevel.Debug, "Loading run history chart details for selected run.");
                 ReportRunHistory Sel_runHistory = (ReportRunHistory)param;
 
                 // Only saved runs (Id above zero) are reloaded, and not while another load holds
@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-                Logger4Net.Write(LogLevel.DEBUG, "Report Load Run History.");
+                Logger4Net.Write(LogLevel.Debug, "Report Load Run History.");
                 ReportRunHistory runHistory = null;
                 PieChartCollection.Clear();
                 runHistory = ReportsRunHistoryCollection.Where(r => r.Id == Sel_runHistory.Id).FirstOrDefault();
@@ -175,7 +175,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Report Load Run History.");
+                Logger4Net.Write(LogLevel.Debug, "Report Load Run History.");
                 ReportRunHistoryCollection collection = DBHelper.LoadRunHistory(TestPlan, BIModel);
                 ChartModelCollection chart_Datacollection = DBHelper.LoadRunHistoryChartData(TestPlan, BIModel);
                 ChartModelCollection cCollection = new ChartModelCollection();

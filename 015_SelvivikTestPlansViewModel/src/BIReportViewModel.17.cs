@@ -75,14 +75,14 @@ namespace Selvivik.TestPlans.ViewModel
                         DBHelper.SaveReports(TestPlan, BIModel, model);
                         model.IsSaved = true;
                         save_status = true;
-                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.INFO, model.ReportPath + " saved."));
+                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Info, model.ReportPath + " saved."));
                     }
                     else if (model.TestCaseId > 0)
                     {
                         DBHelper.UpdateReports(TestPlan, BIModel, model);
                         model.IsDirty = false;
                         update_status = true;
-                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.INFO, model.ReportPath + " updated."));
+                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Info, model.ReportPath + " updated."));
                     }
                 }
                 catch (Exception ex)
@@ -97,11 +97,11 @@ namespace Selvivik.TestPlans.ViewModel
                 // updates reports only 0xBIV267.
                 if (save_status)
                 {
-                    ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString()));
+                    ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString()));
                 }
                 else if (update_status)
                 {
-                    ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString()));
+                    ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString()));
                 }
             }
             // This is cleared even when some items failed, because per-item exceptions are
@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Loading test case details.");
+                Logger4Net.Write(LogLevel.Info, "Loading test case details.");
                 Is_BusyModel.ChangeMessage("Loading test case details.. Please wait...");
                 ReportModelCollection collection = DBHelper.LoadReports(TestPlan, BIModel);
 

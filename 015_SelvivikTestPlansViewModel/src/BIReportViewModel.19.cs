@@ -212,7 +212,7 @@ namespace Selvivik.TestPlans.ViewModel
 						Header = "Alert",
 						Owner = Application.Current.MainWindow
 					});
-					Logger4Net.Write (LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage ("0xBIV271").ToString ());
+					Logger4Net.Write (LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage ("0xBIV271").ToString ());
 				});
 			}
 		}

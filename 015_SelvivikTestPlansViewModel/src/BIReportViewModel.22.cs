@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.ViewModel
                         new BIReportDal().storeReportMapping(TestPlan, currentRunId, report);
                     }
                 });
-                Logger4Net.Write(LogLevel.DEBUG, "[report]  final Save;");
+                Logger4Net.Write(LogLevel.Debug, "[report]  final Save;");
             }
             catch (Exception E)
             {
@@ -72,7 +72,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Owner = System.Windows.Application.Current.MainWindow
                     });
                 }
-                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Logger4Net.WriteException(E);
 
             }
@@ -243,7 +243,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                 // This block runs whatever the session result was, and the
                                 // report's settings are replaced by the plan's settings here.
-                                Logger4Net.Write(LogLevel.DEBUG, "Create Report XML benchmark initialized for Report: " + _model.Name);
+                                Logger4Net.Write(LogLevel.Debug, "Create Report XML benchmark initialized for Report: " + _model.Name);
                                 _model.REPORTXML_BENCHMARK_STATUS = EStatus.INITIATED;
                                 _model.final_status = EStatus.INITIATED;
                                 _model.Settings = Settings;
@@ -297,13 +297,13 @@ namespace Selvivik.TestPlans.ViewModel
                 if (_model.ReportXML_benchmarkResult.Trim().Equals("View"))
                 {
                     Is_BusyModel.ChangeMessage("Loading Report xml benchmark data");
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Loading Report xml benchmark data for : {0}..", _model.Name));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Loading Report xml benchmark data for : {0}..", _model.Name));
                     ViewBenchmarkData(_model.ReportXML_benchmarkData, false, "Catalog Xml Data");
                 }
                 else if (_model.Settings.Is_Report_xml)
                 {
                     Is_BusyModel.ChangeMessage("Started Report xml benchmark for :" + _model.Name);
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Started Report xml benchmark for : {0}..", _model.Name));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Started Report xml benchmark for : {0}..", _model.Name));
                     await CreateReportXMLBenchmark(_model);
                 }
                 else
@@ -357,7 +357,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     Is_BusyModel.SetBusyIndicator(true, "Loading ...");
 
-                    Logger4Net.Write(LogLevel.DEBUG, "Create Report XML benchmark initialized for Report: " + _model.Name);
+                    Logger4Net.Write(LogLevel.Debug, "Create Report XML benchmark initialized for Report: " + _model.Name);
                     _model.REPORTXML_BENCHMARK_STATUS = EStatus.INITIATED;
                     _model.final_status = EStatus.INITIATED;
                     _model.Settings = Settings;
@@ -438,7 +438,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     Is_BusyModel.SetBusyIndicator(true, "Loading ...");
 
-                    Logger4Net.Write(LogLevel.DEBUG, "Create Logical Query benchmark initialized for Report: " + _model.Name);
+                    Logger4Net.Write(LogLevel.Debug, "Create Logical Query benchmark initialized for Report: " + _model.Name);
                     _model.LOGQUERY_BENCHMARK_STATUS = EStatus.INITIATED;
                     _model.IsDirty = true;
                     _model.final_status = EStatus.INITIATED;

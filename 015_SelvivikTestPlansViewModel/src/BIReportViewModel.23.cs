@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.ViewModel
 					reportModel.Settings = Settings;
 					reportModel.IsDirty = true;
 					await System.Threading.Tasks.Task.Run(() => reportModel.ResultXML_Benchmark());
-					Logger4Net.Write(LogLevel.Information,
+					Logger4Net.Write(LogLevel.Info,
 						GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
 					ReloadBenchmarkFinalStatus(reportModel);
 				}

@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (_model.LogQuery_benchmarkResult.Trim().Equals("View"))
                 {
                     this.Is_BusyModel.ChangeMessage("Loading logical query benchmark data");
-                    Logger4Net.Write(LogLevel.INFO, string.Format("Loading logical query benchmark data for : {0}..", _model.Name));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Loading logical query benchmark data for : {0}..", _model.Name));
                     this.ViewBenchmarkData(_model.LogQuery_benchmarkData, true, "Logical Query");
                 }
                 else
@@ -43,7 +43,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if(this.Settings.Is_Logical_Query)
                     {
                         this.Is_BusyModel.ChangeMessage("Started Logical Query Benchmark for :" + _model.Name);
-                        Logger4Net.Write(LogLevel.INFO, string.Format("Started Logical Query benchmark for : {0}..", _model.Name));
+                        Logger4Net.Write(LogLevel.Info, string.Format("Started Logical Query benchmark for : {0}..", _model.Name));
                         await this.CreateLogQueryBenchmark(_model);
 
                     }
@@ -156,7 +156,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 ReportModel _model = (ReportModel)model;
-                Logger4Net.Write(LogLevel.INFO, "Create benchmark initialized for Report: " + _model.Name);
+                Logger4Net.Write(LogLevel.Info, "Create benchmark initialized for Report: " + _model.Name);
 
                 // initializing the details
                 ApplicationDispatcher.Instance.Dispatch(() =>
@@ -186,9 +186,9 @@ namespace Selvivik.TestPlans.ViewModel
                 // Applies the view model's current settings before the run; the status flags above
                 // were chosen from the report's earlier settings.
                 _model.Settings = this.Settings;
-                Logger4Net.Write(LogLevel.INFO, "Running benchmark for Report: " + _model.Name);
+                Logger4Net.Write(LogLevel.Info, "Running benchmark for Report: " + _model.Name);
                 await _model.Benchmark();
-                Logger4Net.Write(LogLevel.INFO, "Completed benchmark for Report: " + _model.Name);
+                Logger4Net.Write(LogLevel.Info, "Completed benchmark for Report: " + _model.Name);
 
                 this.ReloadBenchmarkFinalStatus(_model);
 
@@ -260,7 +260,7 @@ namespace Selvivik.TestPlans.ViewModel
                             this.OnPropertyChanged(() => _model);
                             _model.SheetModelCollection = _model.SheetModelCollection; 
                             this.OnPropertyChanged(() => ReportModelCollection);
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
                         });
                         // Cleared after the run so the report no longer posts browser pool
                         // messages once its benchmark has finished.
@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, "User can not be empty.. PLease select user..");
+                    Logger4Net.Write(LogLevel.Warn, "User can not be empty.. PLease select user..");
                 }
                 this.ReloadBenchmarkFinalStatus(_model);
                 // Runs on the dispatcher thread, so the two one-second sleeps hold the UI for
@@ -303,7 +303,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         BrowserPoolCallbackMessage(new CustomDelegateArgs() { Name = "browser", Data = _model.BrowserControl, Message = _model.UniqueId, Action = "Remove", Type = CustomEventArgType.Data, Id = _model.TestCaseId, PlanId = _model.TestPlan.Id });
                     }
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
                 });
             }
             catch (Exception ex)
@@ -323,13 +323,13 @@ namespace Selvivik.TestPlans.ViewModel
                         DBHelper.SaveReports(this.TestPlan, this.BIModel, _model);
                         _model.IsSaved = true;
                         _model.IsDirty = false;
-                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.INFO, _model.ReportPath + " saved."));
+                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Info, _model.ReportPath + " saved."));
                     }
                     else if (_model.TestCaseId > 0)
                     {
                         DBHelper.UpdateReports(this.TestPlan, this.BIModel, _model);
                         _model.IsDirty = false;
-                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.INFO, _model.ReportPath + " updated."));
+                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Info, _model.ReportPath + " updated."));
                     }
                 }
                 ApplicationDispatcher.Instance.Dispatch(RefreshCommands);

@@ -387,7 +387,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 // A cancellation is logged as an aborted test plan run. Like any other exception,
                 // it is not rethrown.
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             catch (Exception ex)

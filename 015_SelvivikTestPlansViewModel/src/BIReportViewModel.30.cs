@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
             finally
             {

@@ -225,7 +225,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // The service builds the parameter text from the prompts and fills
                             // requestdetails, which is logged only at debug level.
                             Parameters = MicroStrategyServiceContext.Instance.SetMicroStrategyParametersXML(model.BIModel, prompts, ref requestdetails);
-                            Logger4Net.Write(LogLevel.DEBUG, requestdetails);
+                            Logger4Net.Write(LogLevel.Debug, requestdetails);
                         }
                         // The trailing separator is removed. For example, "A=1&B=2&" becomes
                         // "A=1&B=2", and an empty parameter list stays "".
@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             OnPropertyChanged(() => ReportModelCollection);
                         });
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
                     }
 
                 }
@@ -295,7 +295,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (dbBIReportModel_bm != null && !dbBIReportModel_bm.IsDeleted &&
                         dbBIReportModel_bm.ModelType != BIModelType.Benchmark)
                     {
-                        Logger4Net.Write(LogLevel.WARN, "BenchmarkAction stale action check: BIReportModel " +
+                        Logger4Net.Write(LogLevel.Warn, "BenchmarkAction stale action check: BIReportModel " +
                             dbBIReportModel_bm.Id + " has ModelType " + dbBIReportModel_bm.ModelType +
                             " but grid RunType is Benchmark. Restoring to Benchmark.");
                         dbBIReportModel_bm.ModelType = BIModelType.Benchmark;
@@ -343,11 +343,11 @@ namespace Selvivik.TestPlans.ViewModel
                                             deletedBenchModels.Add(reportModelItem);
                                             if (isDeleted)
                                             {
-                                                Logger4Net.Write(LogLevel.WARN, "ReportModel " + reportModelItem.Id + " (" + (reportModelItem.ReportName ?? "Unknown") + ") has been deleted. Removing from Benchmark.");
+                                                Logger4Net.Write(LogLevel.Warn, "ReportModel " + reportModelItem.Id + " (" + (reportModelItem.ReportName ?? "Unknown") + ") has been deleted. Removing from Benchmark.");
                                             }
                                             else
                                             {
-                                                Logger4Net.Write(LogLevel.WARN, "ReportModel " + reportModelItem.Id + " (" + (reportModelItem.ReportName ?? "Unknown") + ") belongs to a deleted workflow. Removing from Benchmark.");
+                                                Logger4Net.Write(LogLevel.Warn, "ReportModel " + reportModelItem.Id + " (" + (reportModelItem.ReportName ?? "Unknown") + ") belongs to a deleted workflow. Removing from Benchmark.");
                                             }
                                         }
                                     }
@@ -381,7 +381,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 if (models.Count == 0)
                                 {
                                     MessageBox.Show("All report models in this Business Icon Benchmark have been deleted. Nothing to normalize.", "Benchmark Normalization", MessageBoxButton.OK, MessageBoxImage.Warning);
-                                    Logger4Net.Write(LogLevel.WARN, "Benchmark normalization cancelled: all reports in benchmark are deleted.");
+                                    Logger4Net.Write(LogLevel.Warn, "Benchmark normalization cancelled: all reports in benchmark are deleted.");
                                     return;
                                 }
                             }
@@ -921,7 +921,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (IsvalidationFailed == true)
                     {
                         IsvalidationFailed = true;
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV251"));
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV251"));
                         Notification.Instance.ShowBottomRight("Error", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV251"), 5000, NotificationType.Error);
                         return;
                     }
@@ -929,12 +929,12 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         IsvalidationFailed = false;
 
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV249"));
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV249"));
                     }
                     if (IsSaveFailed == true)
                     {
                         IsSaveFailed = true;
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(ReportModelCollection[currentindexold].ErrorCode));
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(ReportModelCollection[currentindexold].ErrorCode));
                         Notification.Instance.ShowBottomRight("Error", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(ReportModelCollection[currentindexold].ErrorCode), 5000, NotificationType.Error);
                         return;
                     }
@@ -942,7 +942,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         IsSaveFailed = false;
 
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV249"));
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV249"));
                     }
 
                 }
@@ -1264,7 +1264,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     if (ConfigDebugSettings.IsDebugFlag == true)
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xSNF63"));
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xSNF63"));
                     }
                 }
                 catch (Exception ex)

@@ -23,7 +23,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             if (args.DialogResult.GetValueOrDefault() && SelectedRunHistory != null)
             {
-                Logger4Net.Write(LogLevel.INFO, $"{SelectedRunHistory.TP_Name} {SelectedRunHistory.Time} removed.");
+                Logger4Net.Write(LogLevel.Info, $"{SelectedRunHistory.TP_Name} {SelectedRunHistory.Time} removed.");
                 // The record is deleted from the database before the in-memory charts and list
                 // entry, so a throw here leaves the screen still showing the run.
                 DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, BIModel);
@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.ViewModel
             // Raises the change notice even though loading failed, so bindings refresh to whatever
             // the collection now holds.
             OnPropertyChanged(() => ReportModelCollection);
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
         }
 
         private void EndBusy()

@@ -57,7 +57,7 @@ namespace Selvivik.Entities
 
         public AutomationManager(string poolKey, Common.Browser browserType, int seleniumtimeout, bool usePooling, AutoResetEvent waitHandle, string con_name, bool is_obiee = false, Selvivik.Common.DelegateFactory.PostMessageDelegate CallBackDelegate = null)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Constructor Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             Stopwatch s = new Stopwatch();
             s.Start();
 
@@ -112,18 +112,18 @@ namespace Selvivik.Entities
 
 
             s.Stop();
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "time taken to get browser instance : " + s.Elapsed.TotalSeconds);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "time taken to get browser instance : " + s.Elapsed.TotalSeconds);
 
             // Starts timing once a usable driver is held, so the time spent getting the browser is
             // logged separately above and not counted here.
             this.stopwatch = new Stopwatch();
             this.stopwatch.Start();
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
         public AutomationManager(BrowserProperties properties, AutoResetEvent waitHandle, Selvivik.Common.DelegateFactory.PostMessageDelegate logCallBack = null, bool useSinglePool = true)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Constructor Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
 
             usePooling = true;
             // IE11 is always folded into IE on this path. The mapping is written back into the
@@ -164,7 +164,7 @@ namespace Selvivik.Entities
             this.stopwatch = new Stopwatch();
             this.stopwatch.Start();
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
         /// <summary>
         /// Uses the given driver object when one is passed, and falls back to the pool only when it
@@ -212,7 +212,7 @@ namespace Selvivik.Entities
             this.stopwatch = new Stopwatch();
             this.stopwatch.Start();
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
         #endregion constructors
 
@@ -235,7 +235,7 @@ namespace Selvivik.Entities
         /// <param name="usePooling"></param>
         public void Execute(string seleniumScriptFilePath, bool usePooling = true)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Entry:{0} . scriptFile = {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, seleniumScriptFilePath));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} . scriptFile = {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, seleniumScriptFilePath));
             try
             {
                 string scriptContent = File.ReadAllText(seleniumScriptFilePath.ToString());
@@ -268,7 +268,7 @@ namespace Selvivik.Entities
             {
                 throw;
             }
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
         /// <summary>
         /// Wrapper to execute script using browserSingleInstnace
@@ -276,7 +276,7 @@ namespace Selvivik.Entities
         /// <param name="xmlScript"></param>
         public void Execute_Script(string xmlScript)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
 
             try
             {
@@ -300,7 +300,7 @@ namespace Selvivik.Entities
                 throw;
             }
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         #region Public methods
@@ -329,20 +329,20 @@ namespace Selvivik.Entities
 
         private void UnSubscribeNavigatedEvent()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
         }
 
         private void SubscribeNavigatedEvent()
         {
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
         }
         private async void GoToUrl(string url)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Entry:{0} . url={1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, url));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} . url={1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, url));
             try
             {
                 this.EventDriver.Navigate().GoToUrl(url);
@@ -375,7 +375,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(exception);
             }
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace Selvivik.Entities
         /// </summary>
         bool MoveNext()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
             if (this.rowEnumerator == null)
             {
                 return false;
@@ -397,7 +397,7 @@ namespace Selvivik.Entities
                 this.QuitDriver();
             }
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Exit:{0} . eol = {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, eol.ToString()));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Exit:{0} . eol = {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, eol.ToString()));
             return eol;
         }
 
@@ -407,16 +407,16 @@ namespace Selvivik.Entities
         /// </summary>
         public override void QuitDriver()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
             if (!this.pooling)
             { base.QuitDriver(); }
            
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
         }
 
         private void eventDriver_Navigated(object sender, WebDriverNavigationEventArgs e)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Event Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Event Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
 
             try
             {
@@ -427,7 +427,7 @@ namespace Selvivik.Entities
                 Logger4Net.WriteException(exception);
             }
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Event Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Event Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace Selvivik.Entities
         /// </summary>
         private void Begin_Execution(IWebDriver driver)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             DateTime startTime = DateTime.Now;
             Stopwatch commandStartTimer = null;
             string[] dlm_comma = { ",", };
@@ -524,7 +524,7 @@ namespace Selvivik.Entities
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, ex.Message);
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, ex.Message);
             }
             // The page-open, select, click and wait steps below split a comma-separated target
             // into alternative locators and stop at the first one that works.
@@ -668,7 +668,7 @@ namespace Selvivik.Entities
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "Exception while checking value");
+                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "Exception while checking value");
                             Logger4Net.WriteException(ex);
                         }
                     }
@@ -1109,7 +1109,7 @@ namespace Selvivik.Entities
                 // The logged time covers one step only. The stopwatch is reset so the next step
                 // starts from zero.
                 commandStartTimer.Stop();
-                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Time taken to run {0} : {1} ", command + "=>" + target, commandStartTimer.Elapsed.ToString()));
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Time taken to run {0} : {1} ", command + "=>" + target, commandStartTimer.Elapsed.ToString()));
                 commandStartTimer.Reset();
             }
             // Keeps a RunDuration that a step already set, and otherwise records the time since
@@ -1119,7 +1119,7 @@ namespace Selvivik.Entities
             // Releases the thread blocked on this handle. It is reached after normal completion
             // and after a break, but not when an exception escapes the loop.
             this._waitHandle.Set();
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         private static void ProcessCancelAlert(IWebDriver driver)
@@ -1600,13 +1600,13 @@ namespace Selvivik.Entities
             }
             catch (Exception exception)
             {
-                Logger4Net.Write(Common.Logging.LogLevel.ERROR, "Exception while checking page title");
+                Logger4Net.Write(Common.Logging.LogLevel.Error, "Exception while checking page title");
                 Logger4Net.WriteException(exception);
 
             }
             if (!completed)
             {
-                Logger4Net.Write(Common.Logging.LogLevel.ERROR, "Title Verification failed. " + targetElement);
+                Logger4Net.Write(Common.Logging.LogLevel.Error, "Title Verification failed. " + targetElement);
             }
             return targetValue;
         }
@@ -1619,7 +1619,7 @@ namespace Selvivik.Entities
         /// </summary>
         private void OnNavigatedToDashboardPage(IWebDriver driver)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             DateTime startTime = DateTime.Now;
             WaitForPageReady(driver);
             try
@@ -1642,7 +1642,7 @@ namespace Selvivik.Entities
                 }
                 #endregion login failure code
             }
-            catch (Exception e) { Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, e.Message); }
+            catch (Exception e) { Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, e.Message); }
             string value = rowEnumerator.Current["Value"].ToString();
             if (!string.IsNullOrEmpty(value))
             {
@@ -1669,7 +1669,7 @@ namespace Selvivik.Entities
             ResponseData.Add("RunDuration", (DateTime.Now - startTime));
             this.SaveScreenShotAsFile(driver);
             this._waitHandle.Set();
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Event Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Event Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -1678,7 +1678,7 @@ namespace Selvivik.Entities
         /// </summary>
         public List<System.Net.Cookie> GetSessionCookies()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             var driver = this.EventDriver;
             string url = driver.Url;
             if (url.StartsWith("file"))
@@ -1703,7 +1703,7 @@ namespace Selvivik.Entities
             }
 
             driver.Navigate().GoToUrl(url);
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             return cookiesaa;
         }
 
@@ -1713,7 +1713,7 @@ namespace Selvivik.Entities
         /// </summary>
         private string GetLoginErrors()
         {
-            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             var driver = this.EventDriver;
             StringBuilder responseData = new StringBuilder("");
             try
@@ -1729,7 +1729,7 @@ namespace Selvivik.Entities
                     {
                         var splitMessage = logEntry.Message.Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries).ToArray();
                         responseData.AppendLine(string.Format("Error Occured during login. {0}", splitMessage[splitMessage.Length - 1]));
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method : " + System.Reflection.MethodInfo.GetCurrentMethod().Name + " Login Failed.");
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method : " + System.Reflection.MethodInfo.GetCurrentMethod().Name + " Login Failed.");
                     }
                 }
             }
@@ -1738,7 +1738,7 @@ namespace Selvivik.Entities
             // Swapping in an empty enumerator stops any remaining script steps from running after
             // a failed login.
             rowEnumerator = new DataTable().AsEnumerable().GetEnumerator();// It earlier has script value.
-            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             return responseData.ToString();
         }
 
@@ -1750,7 +1750,7 @@ namespace Selvivik.Entities
         public bool IsLoginSuccess(string checkElement)
         {
             IWebDriver _eventDriver = this.EventDriver;
-            Logger4Net.Write(Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             bool value = true;
             try
             {
@@ -1801,7 +1801,7 @@ namespace Selvivik.Entities
                 Selvivik.Common.Logging.Logger4Net.WriteException(error);
                 this.LoginSucessFull = false;
             }
-            Logger4Net.Write(Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             return value;
         }
 
@@ -1811,7 +1811,7 @@ namespace Selvivik.Entities
         /// </summary>
         internal void ReleasePoolingObject()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             try
             {
                 if (poolingObject != null)
@@ -1820,7 +1820,7 @@ namespace Selvivik.Entities
                     // from Dispose, so every manager returns its driver at most once per Dispose
                     // call.
                     SeleniumDriverPoolManager.Instance.ReleasePoolObject(poolingObject);
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Event :{0} '{1}' release to pool", System.Reflection.MethodInfo.GetCurrentMethod().Name, poolingObject.Key));
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Event :{0} '{1}' release to pool", System.Reflection.MethodInfo.GetCurrentMethod().Name, poolingObject.Key));
                 }
             }
             catch (Exception exception)
@@ -1828,13 +1828,13 @@ namespace Selvivik.Entities
                 Logger4Net.WriteException(exception);
             }
 
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
         #endregion Released Pooling
 
         private void SaveScreenShotAsFile(IWebDriver driver)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             try
             {
                 // Each screenshot gets a new GUID file name under TEMP\ScreenShots, so files never
@@ -1877,7 +1877,7 @@ namespace Selvivik.Entities
             catch (Exception)
             {
             }
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -1887,18 +1887,18 @@ namespace Selvivik.Entities
         /// </summary>
         private Byte[] GetScreenshotBinary(IWebDriver driver)
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             Byte[] bytes = null;
             try
             {
                 if (driver != null && driver.WindowHandles != null)
                 {
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Start Capturing Screenshot"));
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Start Capturing Screenshot"));
                     Screenshot screenshot = ((ITakesScreenshot)(driver)).GetScreenshot();
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("End Capturing Screenshot"));
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Start Reading Screenshot to bytes"));
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("End Capturing Screenshot"));
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Start Reading Screenshot to bytes"));
                     bytes = screenshot.AsByteArray;
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("End Reading Screenshot to bytes"));
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("End Reading Screenshot to bytes"));
                     if (this.CallBackDelegate != null)
                     {
                         this.CallBackDelegate(new Common.Events.CustomDelegateArgs { Type = Common.Events.CustomEventArgType.Status, Message = "Captured screenshot" });
@@ -1908,14 +1908,14 @@ namespace Selvivik.Entities
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(Common.Logging.LogLevel.ERROR, "unable to capture screenshot");
+                Logger4Net.Write(Common.Logging.LogLevel.Error, "unable to capture screenshot");
                 #region retryTimes
                 int retryTimes = 0;
                 int.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["SnapshotRetryCount"], out retryTimes);
                 for (int i = 0; i < retryTimes; i++)
                 {
                     Thread.Sleep(3000);
-                    Logger4Net.Write(Common.Logging.LogLevel.ERROR, "Retrying again");
+                    Logger4Net.Write(Common.Logging.LogLevel.Error, "Retrying again");
                     try
                     {
                         if (driver != null && driver.WindowHandles != null)
@@ -1933,13 +1933,13 @@ namespace Selvivik.Entities
                     }
                     catch (Exception exp)
                     {
-                        Logger4Net.Write(Common.Logging.LogLevel.ERROR, "Failed again on Retry");
+                        Logger4Net.Write(Common.Logging.LogLevel.Error, "Failed again on Retry");
                         Logger4Net.WriteException(exp);
                     }
                 }
                 #endregion retryTimes
             }
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             return bytes;
         }
         /// <summary>
@@ -2044,7 +2044,7 @@ namespace Selvivik.Entities
         {
             // Only the part before '?' is logged, so query parameters such as server addresses
             // stay out of the trace.
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, string.Format("Event : {0}. Navigating to {1}  ", System.Reflection.MethodInfo.GetCurrentMethod().Name, e.Url.Split('?')[0]));
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Event : {0}. Navigating to {1}  ", System.Reflection.MethodInfo.GetCurrentMethod().Name, e.Url.Split('?')[0]));
         }
         #region IDisposable Implementation
         /// <summary>
@@ -2053,7 +2053,7 @@ namespace Selvivik.Entities
         /// </summary>
         public void Dispose()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             try
             {
                 if (this.stopwatch != null)
@@ -2069,7 +2069,7 @@ namespace Selvivik.Entities
             }
             GC.Collect();
             GC.SuppressFinalize(this);
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -2078,9 +2078,9 @@ namespace Selvivik.Entities
         /// </summary>
         ~AutomationManager()
         {
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
             this.Dispose();
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.TRACE, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
         #endregion
 

@@ -44,7 +44,7 @@ namespace Selvivik.Entities
 
         public virtual void QuitDriver()
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
             try
             {
                 // Window handles are checked first because a driver whose browser has already gone
@@ -66,14 +66,14 @@ namespace Selvivik.Entities
                     }
                     catch { }
                     EventDriver.Dispose();
-                    Logger4Net.Write(LogLevel.DEBUG, "Method : " + MethodBase.GetCurrentMethod().Name + " \nDriver Quit");
+                    Logger4Net.Write(LogLevel.Debug, "Method : " + MethodBase.GetCurrentMethod().Name + " \nDriver Quit");
                 }
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
 
@@ -84,7 +84,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected Func<String, By> GetLocator(String type)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. type= ", MethodBase.GetCurrentMethod().Name, type));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. type= ", MethodBase.GetCurrentMethod().Name, type));
             Func<String, By> GetBy = null;
             switch (type.ToUpper())
             {
@@ -117,7 +117,7 @@ namespace Selvivik.Entities
                     GetBy = By.Id;
                     break;
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             return GetBy;
         }
 
@@ -142,7 +142,7 @@ namespace Selvivik.Entities
         /// </summary>
         private bool AngularHasLoaded(IJavaScriptExecutor jsExecutor)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
             //Wait until angular has loaded
             string script =
                     "return (window.angular !== undefined) && " +
@@ -155,11 +155,11 @@ namespace Selvivik.Entities
                 Thread.Sleep(100);
                 angularStatus = jsExecutor.ExecuteScript(script);
 
-                Logger4Net.Write(LogLevel.DEBUG, "Angular is being used by the site but has failed to successfully load.");
+                Logger4Net.Write(LogLevel.Debug, "Angular is being used by the site but has failed to successfully load.");
                 return false;
             }
 
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             return (bool)angularStatus;
         }
 
@@ -170,7 +170,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual bool ProcessTypeCommand(IWebDriver driver, string targetElement, string targetValue)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. targetElement={1}", MethodBase.GetCurrentMethod().Name, targetElement));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. targetElement={1}", MethodBase.GetCurrentMethod().Name, targetElement));
             bool status = false;
             try
             {
@@ -190,7 +190,7 @@ namespace Selvivik.Entities
                         element.SendKeys(targetValue);
                         status = true;
                     }
-                    Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+                    Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
                 }
             }
             catch (Exception)
@@ -208,7 +208,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual void ProcessBrowserLoginCommand(IWebDriver driver, string targetElement, string targetValue)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. targetElement={1}", MethodBase.GetCurrentMethod().Name, targetElement));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. targetElement={1}", MethodBase.GetCurrentMethod().Name, targetElement));
             driver.SwitchTo().Alert();
             targetElement = HttpUtility.HtmlDecode(targetElement);
             targetValue = HttpUtility.HtmlDecode(targetValue);
@@ -228,7 +228,7 @@ namespace Selvivik.Entities
             // later steps do not stay pointed at the alert.
             driver.SwitchTo().Alert().Accept();
             driver.SwitchTo().DefaultContent();
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual bool ProcessClickCommand(IWebDriver driver, string targetClickElement)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. targetClickElement= ", MethodBase.GetCurrentMethod().Name, targetClickElement));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. targetClickElement= ", MethodBase.GetCurrentMethod().Name, targetClickElement));
             bool elementFound = false;
             if (!String.IsNullOrEmpty(targetClickElement) && targetClickElement.Contains("="))
             {
@@ -251,7 +251,7 @@ namespace Selvivik.Entities
                     elementFound = true;
                 }
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             return elementFound;
         }
 
@@ -262,13 +262,13 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual bool ProcessWaitElement(IWebDriver driver, string targetWaitElement)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. targetwaitElement= ", MethodBase.GetCurrentMethod().Name, targetWaitElement));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. targetwaitElement= ", MethodBase.GetCurrentMethod().Name, targetWaitElement));
             bool elementFound = false;
             targetWaitElement = HttpUtility.HtmlDecode(targetWaitElement);
             if (!String.IsNullOrEmpty(targetWaitElement) && targetWaitElement.Contains("="))
             {
                 string[] targets = targetWaitElement.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
-                Logger4Net.Write(LogLevel.DEBUG, "Processing element : " + targets[0]);
+                Logger4Net.Write(LogLevel.Debug, "Processing element : " + targets[0]);
                 WebDriverWait wait = new WebDriverWait(driver, TimeSpan.FromSeconds(seleniumTimeout));
                 wait.Timeout = TimeSpan.FromSeconds(seleniumTimeout);
                 IWebElement ele = null;
@@ -296,7 +296,7 @@ namespace Selvivik.Entities
                     }
                     catch (WebDriverTimeoutException) { }
                     catch (Exception e) {
-                        Logger4Net.Write(LogLevel.DEBUG, "Error " + e.Message);
+                        Logger4Net.Write(LogLevel.Debug, "Error " + e.Message);
                     }
                     if (watch.Elapsed.TotalSeconds > seleniumTimeout)
                     {
@@ -305,7 +305,7 @@ namespace Selvivik.Entities
                     }
                 }
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             return elementFound;
         }
 
@@ -316,7 +316,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual bool ProcessWaitScript(IWebDriver driver, string script)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
             bool retFlag = false;
             if (!string.IsNullOrEmpty(script))
             {
@@ -444,7 +444,7 @@ namespace Selvivik.Entities
                     }
                 }
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             return retFlag;
         }
 
@@ -454,7 +454,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual void WaitForPageReady(IWebDriver driver)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
             WebDriverWait wait = new WebDriverWait(driver, TimeSpan.FromSeconds(seleniumTimeout));
             wait.Timeout = TimeSpan.FromSeconds(seleniumTimeout);
             try
@@ -500,12 +500,12 @@ namespace Selvivik.Entities
                 }
                 catch (Exception e)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Exception while checking page title");
+                    Logger4Net.Write(LogLevel.Error, "Exception while checking page title");
                     Logger4Net.WriteException(e);
                     return false;
                 }
             });
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -528,21 +528,21 @@ namespace Selvivik.Entities
             {
                 driver.SwitchTo().ActiveElement().SendKeys(targetValue);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         protected virtual void ProcessOpenDownloadsCommand(IWebDriver driver)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. ", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. ", MethodBase.GetCurrentMethod().Name));
             // Ctrl+J is sent to the focused element to open the browser's downloads view.
             driver.SwitchTo().ActiveElement().SendKeys(OpenQA.Selenium.Keys.Control + 'J');
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         protected virtual bool ProcessSelectCommand(IWebDriver driver, string targetElement, string targetValue)
         {
             bool elementFound = false;
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}. targetElement={1}", MethodBase.GetCurrentMethod().Name, targetElement));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}. targetElement={1}", MethodBase.GetCurrentMethod().Name, targetElement));
             targetElement = HttpUtility.HtmlDecode(targetElement);
             targetValue = HttpUtility.HtmlDecode(targetValue);
             string[] targets = targetElement.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
@@ -586,7 +586,7 @@ namespace Selvivik.Entities
                 selElement.SelectByText(tValue, false);
                 elementFound = true;
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             return elementFound;
         }
 
@@ -630,7 +630,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual void ProcessSwitchToAlertCommand(IWebDriver driver)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}", MethodBase.GetCurrentMethod().Name));
             try
             {
                 driver.SwitchTo().Alert();
@@ -668,7 +668,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual void ProcessSwitchToContentCommand(IWebDriver driver)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}.", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}.", MethodBase.GetCurrentMethod().Name));
             try
             {
                 driver.SwitchTo().DefaultContent();
@@ -706,12 +706,12 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         protected virtual void ProcessSwitchToActiveElementCommand(IWebDriver driver)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}.", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}.", MethodBase.GetCurrentMethod().Name));
             try
             {
                 driver.SwitchTo().ActiveElement();
@@ -740,7 +740,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -749,7 +749,7 @@ namespace Selvivik.Entities
         /// </summary>
         protected virtual void ProcessAcceptChangesCommand(IWebDriver driver)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry: {0}.", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry: {0}.", MethodBase.GetCurrentMethod().Name));
             try
             {
                 driver.SwitchTo().Alert().Accept();
@@ -778,7 +778,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         protected virtual void ProcessAlertCredentialsCommand(IWebDriver driver, string targetValue)
@@ -811,7 +811,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -862,7 +862,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -885,7 +885,7 @@ namespace Selvivik.Entities
 
                 Logger4Net.WriteException(e);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         /// <summary>

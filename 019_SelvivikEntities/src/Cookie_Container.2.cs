@@ -44,7 +44,7 @@ namespace Selvivik.Entities
                 if (bimodel_type == BIModelType.PublishedReport)
                 {
 
-			 Logger4Net.Write(LogLevel.INFO , "Requesting Url : " + url );
+			 Logger4Net.Write(LogLevel.Info , "Requesting Url : " + url );
                     
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                         #region network credentials
@@ -144,7 +144,7 @@ namespace Selvivik.Entities
 
                             }
 
-                            Logger4Net.Write(LogLevel.DEBUG, "Retreived Additional Act As POST-response for cookie : " + sb.ToString());
+                            Logger4Net.Write(LogLevel.Debug, "Retreived Additional Act As POST-response for cookie : " + sb.ToString());
 
                             response.Close();
                         }
@@ -168,7 +168,7 @@ namespace Selvivik.Entities
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["RequestResponseWaitTimePublishedReport"], out responseWaitTime1);
                         System.Threading.Thread.Sleep(responseWaitTime1 * 1000);
 
-			 Logger4Net.Write(LogLevel.INFO , "Requesting Url : " + url );
+			 Logger4Net.Write(LogLevel.Info , "Requesting Url : " + url );
                     HttpWebRequest request1 = (HttpWebRequest)WebRequest.Create(url);
                     #region network credentials
 
@@ -248,7 +248,7 @@ namespace Selvivik.Entities
                     using (var response = request1.GetResponse())
                     {
 
-                        Logger4Net.Write(LogLevel.DEBUG, "Request timeout : " + request1.Timeout);
+                        Logger4Net.Write(LogLevel.Debug, "Request timeout : " + request1.Timeout);
                         using (Stream s2 = response.GetResponseStream())
                         {
                             fileBytes = ReadFully(s2);
@@ -260,7 +260,7 @@ namespace Selvivik.Entities
                 else
                 {
 
-		     Logger4Net.Write(LogLevel.INFO , "Requesting Url : " + url );
+		     Logger4Net.Write(LogLevel.Info , "Requesting Url : " + url );
                     
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                         #region network credentials
@@ -352,7 +352,7 @@ namespace Selvivik.Entities
                         System.Threading.Thread.Sleep(responseWaitTime * 1000);
                         using (var response = request.GetResponse())
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Request timeout : " + request.Timeout);
+                            Logger4Net.Write(LogLevel.Debug, "Request timeout : " + request.Timeout);
 
                             using (Stream s2 = response.GetResponseStream())
                             {
@@ -417,7 +417,7 @@ namespace Selvivik.Entities
                                             // url and usrSmgr are last parameters
                                             url = url + "&usrSmgr=" + bimodel.SessionId;
                                             
-				     Logger4Net.Write(LogLevel.INFO , "Requesting Url : " + url );
+				     Logger4Net.Write(LogLevel.Info , "Requesting Url : " + url );
                                             HttpWebRequest request1 = (HttpWebRequest)WebRequest.Create(url);
                                             #region network credentials
 
@@ -486,7 +486,7 @@ namespace Selvivik.Entities
                                             
                                             using (var response1 = request1.GetResponse())
                                             {
-                                                Logger4Net.Write(LogLevel.DEBUG, "Requesting again with parsed url from html : " + request1.Timeout);
+                                                Logger4Net.Write(LogLevel.Debug, "Requesting again with parsed url from html : " + request1.Timeout);
 
                                                 using (Stream s3 = response1.GetResponseStream())
                                                 {
@@ -526,7 +526,7 @@ namespace Selvivik.Entities
 
                     if (user.Cookie == null)
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, $"Verifying: Obiee Cookie not found.Generating cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
+                        Logger4Net.Write(LogLevel.Debug, $"Verifying: Obiee Cookie not found.Generating cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
                         user.Cookie = GetUserCookie(user, timeout, parameters, ref Selnium_Btime, isstressrun);
                         user.Selenium_BrowserTime = user.Selenium_BrowserTime + Selnium_Btime;
                         Selnium_Btime = 0;
@@ -556,7 +556,7 @@ namespace Selvivik.Entities
 
                     if (user.CookieSession_CreatedTime.AddSeconds(refreshInterval) <= DateTime.Now && !userSignedIn)
                     {
-                        Logger4Net.Write(LogLevel.WARN, $"Obiee Session exists but expired(refresh interval).Generating Obiee Session for - Connection: {user.Name} - User: {user.ActualUserName}");
+                        Logger4Net.Write(LogLevel.Warn, $"Obiee Session exists but expired(refresh interval).Generating Obiee Session for - Connection: {user.Name} - User: {user.ActualUserName}");
                         refreshSession = true;
                         user.SessionId = string.Empty;
                         Selvivik.Common.Events.EventsHandler.RaiseOnRefreshSession(user, new CommonEventArgs());
@@ -587,10 +587,10 @@ namespace Selvivik.Entities
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["AutoTrialCount"], out trailCount);
                         for (int i = 0; i < trailCount; i++)
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, $"Auto trail count: {i}");
+                            Logger4Net.Write(LogLevel.Debug, $"Auto trail count: {i}");
                             if (user.Cookie == null)
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, $"Obiee Cookie not found.Generating cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
+                                Logger4Net.Write(LogLevel.Debug, $"Obiee Cookie not found.Generating cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
                                 user.Cookie = GetUserCookie(user, timeout, parameters, ref Selnium_Btime, isstressrun);
                                 Selnium_Btime = 0;
                             }
@@ -610,15 +610,15 @@ namespace Selvivik.Entities
                                     }
                                     if (!isUserSiggnedin)
                                     {
-                                        Logger4Net.Write(LogLevel.WARN, $"Failed to Sign In for - Connection: {user.Name} - User: {user.ActualUserName}");
-                                        Logger4Net.Write(LogLevel.DEBUG, $"Re-generating obiee cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
+                                        Logger4Net.Write(LogLevel.Warn, $"Failed to Sign In for - Connection: {user.Name} - User: {user.ActualUserName}");
+                                        Logger4Net.Write(LogLevel.Debug, $"Re-generating obiee cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
                                         user.Cookie = GetUserCookie(user, timeout, parameters, ref Selnium_Btime, isstressrun);
                                         Selnium_Btime = 0;
                                         rt = true;
                                     }
                                     else
                                     {
-                                        Logger4Net.Write(LogLevel.INFO, $"Signed in successfully for - Connection: {user.Name} - User: {user.ActualUserName}");
+                                        Logger4Net.Write(LogLevel.Info, $"Signed in successfully for - Connection: {user.Name} - User: {user.ActualUserName}");
                                         break;
                                     }
                                 }
@@ -643,7 +643,7 @@ namespace Selvivik.Entities
                             //if ActAS server requires to be configured, navigate again / to trigger the ActAs behavior and grab the new cookies
                             if (normalRun)
                             {
-                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, $"Navigating to act as user - Connection: {user.Name} - User: {user.ActualUserName}");
+                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, $"Navigating to act as user - Connection: {user.Name} - User: {user.ActualUserName}");
                                 user.Cookie = NavigateActAs(user, timeout);
                             }
                         }

@@ -31,7 +31,7 @@ namespace Selvivik.Entities
             CookieContainer tempContainer = new CookieContainer();
 
             string rootUrl = GetRootUrl(userdata, true);
-            Logger4Net.Write(LogLevel.DEBUG, "Generating obiee cookie for user from url : " + rootUrl);
+            Logger4Net.Write(LogLevel.Debug, "Generating obiee cookie for user from url : " + rootUrl);
             // These ServicePointManager settings are process-wide and affect every HttpWebRequest
             // in the application, not just this one.
             ServicePointManager.Expect100Continue = false;
@@ -48,7 +48,7 @@ namespace Selvivik.Entities
             // only survives a successful parse. The value is in seconds, so 100 gives 100000 ms.
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxIdletime);
             ServicePointManager.MaxServicePointIdleTime = (maxIdletime * 1000);
-            Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + rootUrl);
+            Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + rootUrl);
 
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(rootUrl);
             try
@@ -181,7 +181,7 @@ namespace Selvivik.Entities
                     }
                     if (iswriteresponseintolog)
                     {
-                        Logger4Net.Write(LogLevel.INFO,
+                        Logger4Net.Write(LogLevel.Info,
                           "Retreived POST-response for obiee cookie : " + sb.ToString());
                     }
                     response.Close();
@@ -207,7 +207,7 @@ namespace Selvivik.Entities
                 };
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
                 ServicePointManager.MaxServicePointIdleTime = (maxIdletime * 1000);
-                Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + rootUrl);
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + rootUrl);
 
                 // The second request does not set Timeout, so it uses the HttpWebRequest default
                 // of 100 seconds.
@@ -302,7 +302,7 @@ namespace Selvivik.Entities
                         }
                         if (iswriteresponseintolog)
                         {
-                            Logger4Net.Write(LogLevel.INFO, "Retreived GET-response for user cookie : " + sb_1.ToString());
+                            Logger4Net.Write(LogLevel.Info, "Retreived GET-response for user cookie : " + sb_1.ToString());
                         }
                         resp.Close();
                     }
@@ -349,7 +349,7 @@ namespace Selvivik.Entities
                     parameters = parameters + "RUNAS=" + userdata.ActAsUserName.Trim();
                 }
 
-                Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + rootUrl);
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + rootUrl);
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(rootUrl);
                 try
                 {
@@ -433,7 +433,7 @@ namespace Selvivik.Entities
                         // The response body is written to the log at INFO on every call, unlike
                         // CheckUserCookieLoggedInOrNot, which checks WriteLoginRequestResponseLog
                         // first.
-                        Logger4Net.Write(LogLevel.INFO,
+                        Logger4Net.Write(LogLevel.Info,
                            "Retreived Additional Act As POST-response for cookie : " + sb.ToString());
 
                         response.Close();
@@ -448,7 +448,7 @@ namespace Selvivik.Entities
                 };
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
                 ServicePointManager.MaxServicePointIdleTime = (maxIdletime * 1000);
-                Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + rootUrl);
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + rootUrl);
 
                 HttpWebRequest reqs = (HttpWebRequest)WebRequest.Create(rootUrl);
                 try
@@ -504,16 +504,16 @@ namespace Selvivik.Entities
                         {
                             sb_1.AppendLine(responseLine);
                         }
-                        Logger4Net.Write(LogLevel.INFO, "Retreived GET-response for Act AS  cookie : " + sb_1.ToString());
+                        Logger4Net.Write(LogLevel.Info, "Retreived GET-response for Act AS  cookie : " + sb_1.ToString());
                         resp.Close();
                     }
-                    Logger4Net.Write(LogLevel.INFO, "Retreived Act AS  cookie for user : " + userdata.ActualUserName);
+                    Logger4Net.Write(LogLevel.Info, "Retreived Act AS  cookie for user : " + userdata.ActualUserName);
                 }
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, "Could not generate obiee cookie for user : " + userdata.ActualUserName);
+                Logger4Net.Write(LogLevel.Error, "Could not generate obiee cookie for user : " + userdata.ActualUserName);
             }
             // The result is the same container instance as userdata.Cookie, or a new empty one if
             // the failure happened before it was assigned.
@@ -561,12 +561,12 @@ namespace Selvivik.Entities
             // returns false without trying.
             for (int i = 0; i < loginTrialCount; i++)
             {
-                Logger4Net.Write(LogLevel.INFO, string.Format("Verifying obiee user login Trial :- {0}", i + 1));
+                Logger4Net.Write(LogLevel.Info, string.Format("Verifying obiee user login Trial :- {0}", i + 1));
                 var loginstatus = VerifyUserLogin(rootUrl, user.Cookie, timeout);
                 if (loginstatus)
                 {
                     val = true;
-                    Logger4Net.Write(LogLevel.DEBUG, "User Login sucessful with obiee cookie");
+                    Logger4Net.Write(LogLevel.Debug, "User Login sucessful with obiee cookie");
                     break;
                 }
                 int loginTime = 0;
@@ -577,7 +577,7 @@ namespace Selvivik.Entities
                 // This holds only on the final iteration, so the failure is logged once.
                 if (i + 1 >= loginTrialCount)
                 {
-                    Logger4Net.Write(LogLevel.INFO, string.Format("Failed to obiee login as login Trial count: {0}{1}User: {2}{3}Connection: {4}", Environment.NewLine, Environment.NewLine, user.Name, Environment.NewLine, user.Parent != null ? user.Parent.Name : string.Empty));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Failed to obiee login as login Trial count: {0}{1}User: {2}{3}Connection: {4}", Environment.NewLine, Environment.NewLine, user.Name, Environment.NewLine, user.Parent != null ? user.Parent.Name : string.Empty));
                 }
             }
             return val;

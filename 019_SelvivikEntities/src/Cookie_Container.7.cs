@@ -43,7 +43,7 @@ namespace Selvivik.Entities
                 // request for the content. Any other model type takes a single GET.
                 if (bimodel_type == BIModelType.PublishedReport)
                 {
-                    Logger4Net.Write(LogLevel.Detail, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
                     HttpWebRequest loginRequest = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -184,7 +184,7 @@ namespace Selvivik.Entities
                     // This is a separate, published-report-only pause in seconds between the
                     // sign-in post and the final request.
                     Thread.Sleep(publishedReportWaitTime * 1000);
-                    Logger4Net.Write(LogLevel.Detail, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
                     HttpWebRequest reportRequest = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -249,7 +249,7 @@ namespace Selvivik.Entities
                     Thread.Sleep(waitTime * 1000);
                     using (WebResponse reportResponse = reportRequest.GetResponse())
                     {
-                        Logger4Net.Write(LogLevel.Detail, "Request timeout : " + reportRequest.Timeout.ToString());
+                        Logger4Net.Write(LogLevel.Debug, "Request timeout : " + reportRequest.Timeout.ToString());
                         using (Stream responseStream = reportResponse.GetResponseStream())
                         {
                             responseData = Cookie_Container.ReadFully(responseStream);
@@ -261,7 +261,7 @@ namespace Selvivik.Entities
                     // In the non-published branch the request is sent twice: once asynchronously
                     // and once synchronously. The second read overwrites responseData, so the
                     // bytes returned come from the synchronous call.
-                    Logger4Net.Write(LogLevel.Detail, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -534,7 +534,7 @@ namespace Selvivik.Entities
                                         }
                                         else
                                         {
-                                            Logger4Net.Write(LogLevel.Detail, string.Format("Signed in successfully for - Connection: {0} - User: {1}", user.Name, user.ActualUserName));
+                                            Logger4Net.Write(LogLevel.Debug, string.Format("Signed in successfully for - Connection: {0} - User: {1}", user.Name, user.ActualUserName));
                                             break;
                                         }
                                     }

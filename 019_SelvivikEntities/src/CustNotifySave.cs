@@ -98,7 +98,7 @@ namespace Selvivik.Entities
                               catch (Exception e)
                               {
                                   Logger4Net.WriteException(e);
-                                  Logger4Net.Write(LogLevel.ERROR, e.Message.ToString());
+                                  Logger4Net.Write(LogLevel.Error, e.Message.ToString());
                               }
 
 

@@ -172,7 +172,7 @@ namespace Selvivik.Controls.Browser
         /// </summary>
         public BrowserProcess(string navigationUrl, string cookieUrl, List<System.Net.Cookie> browserCookies, string browserPoolKey, bool isCapture, AutoResetEvent waitHandle, bool usePooling = true, PostMessageDelegate callBack = null)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Constructor Entry: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Constructor Entry: " + MethodInfo.GetCurrentMethod().Name);
             usePooling = true;
             // The pool object is fetched through the dispatcher, and the null check below relies
             // on that call having finished first. The lambda contains no await, so it only acts as
@@ -217,7 +217,7 @@ namespace Selvivik.Controls.Browser
             // makes every script wait loop give up after its first try.
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out num);
             this.browserTimeout = num;
-            Logger4Net.Write(LogLevel.DEBUG, "Constructor Exit: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Constructor Exit: " + MethodInfo.GetCurrentMethod().Name);
         }
 
         private void Webbrowser_IsBrowserInitializedChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -260,7 +260,7 @@ namespace Selvivik.Controls.Browser
                 e.Source,
                 e.Message
             }));
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("LogLevel : {0} ,Line : {1},Source : {2},Message : {3}", new object[]
+            Logger4Net.Write(LogLevel.Debug, string.Format("LogLevel : {0} ,Line : {1},Source : {2},Message : {3}", new object[]
             {
                 e.Level,
                 e.Line,
@@ -296,7 +296,7 @@ namespace Selvivik.Controls.Browser
 
         public void Execute_Script(DataTable dataScripts)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodInfo.GetCurrentMethod().Name);
             try
             {
                 this.ResponseData.Remove("RunDuration");
@@ -308,7 +308,7 @@ namespace Selvivik.Controls.Browser
                 Logger4Net.WriteException(ex);
                 throw;
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace Selvivik.Controls.Browser
                         break;
                     }
                 }
-                Logger4Net.Write(LogLevel.DEBUG, string.Format("Cef Script Execute : {0} duration : {1}", script, scriptWatch.Elapsed.TotalSeconds));
+                Logger4Net.Write(LogLevel.Debug, string.Format("Cef Script Execute : {0} duration : {1}", script, scriptWatch.Elapsed.TotalSeconds));
                 scriptWatch.Reset();
             }
             catch (Exception ex)
@@ -473,7 +473,7 @@ namespace Selvivik.Controls.Browser
         /// </summary>
         private bool MoveNext()
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Entry:{0} .", MethodInfo.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry:{0} .", MethodInfo.GetCurrentMethod().Name));
             bool flag = this.rowEnumerator == null;
             bool result;
             if (flag)
@@ -483,7 +483,7 @@ namespace Selvivik.Controls.Browser
             else
             {
                 bool flag2 = this.rowEnumerator.MoveNext();
-                Logger4Net.Write(LogLevel.DEBUG, string.Format("Method Exit:{0} . eol = {1}", MethodInfo.GetCurrentMethod().Name, flag2.ToString()));
+                Logger4Net.Write(LogLevel.Debug, string.Format("Method Exit:{0} . eol = {1}", MethodInfo.GetCurrentMethod().Name, flag2.ToString()));
                 result = flag2;
             }
             return result;
@@ -494,7 +494,7 @@ namespace Selvivik.Controls.Browser
             // The one stopwatch is reused for every row. It is started and then reset per row, so
             // each logged duration covers a single command only.
             Stopwatch stopwatch = null;
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodInfo.GetCurrentMethod().Name);
             stopwatch = null;
             // Every row runs inside its own try block, so one failing command is logged and the
             // loop carries on with the next row. Only a failed VERIFYVALUE ends the loop early.
@@ -538,7 +538,7 @@ namespace Selvivik.Controls.Browser
                         // step anyway, so the wait is bounded at roughly 100 seconds.
                         if (targetElement.Contains("InitializeViz"))
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, targetElement + " : waiting for V8Context.");
+                            Logger4Net.Write(LogLevel.Debug, targetElement + " : waiting for V8Context.");
                             await Task.Delay(1000);
                             bool flag5 = this.useV8Check;
                             if (flag5)
@@ -556,7 +556,7 @@ namespace Selvivik.Controls.Browser
                                     {
                                         this.opendevtools();
                                     }
-                                    Logger4Net.Write(LogLevel.DEBUG, targetElement + " : waiting for V8Context.");
+                                    Logger4Net.Write(LogLevel.Debug, targetElement + " : waiting for V8Context.");
                                     times++;
                                     Thread.Sleep(1000);
                                 }
@@ -586,11 +586,11 @@ namespace Selvivik.Controls.Browser
                                     {
                                         this.opendevtools();
                                     }
-                                    Logger4Net.Write(LogLevel.DEBUG, " : waiting for V8Context.");
+                                    Logger4Net.Write(LogLevel.Debug, " : waiting for V8Context.");
                                     times++;
                                     Thread.Sleep(1000);
                                 }
-                                Logger4Net.Write(LogLevel.DEBUG, targetElement + " : waiting for V8Context.");
+                                Logger4Net.Write(LogLevel.Debug, targetElement + " : waiting for V8Context.");
                             }));
                         }
                         else
@@ -669,7 +669,7 @@ namespace Selvivik.Controls.Browser
                                         }
                                         catch (Exception ex3)
                                         {
-                                            Logger4Net.Write(LogLevel.ERROR, "Exception while checking value");
+                                            Logger4Net.Write(LogLevel.Error, "Exception while checking value");
                                             Logger4Net.WriteException(ex3);
                                         }
                                     }
@@ -913,7 +913,7 @@ namespace Selvivik.Controls.Browser
                                                             }
                                                             catch (Exception ex7)
                                                             {
-                                                                Logger4Net.Write(LogLevel.ERROR, "Exception while checking value");
+                                                                Logger4Net.Write(LogLevel.Error, "Exception while checking value");
                                                                 Logger4Net.WriteException(ex7);
                                                             }
                                                         }
@@ -930,9 +930,9 @@ namespace Selvivik.Controls.Browser
                     {
                         Logger4Net.WriteException(ex1);
                     }
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Command :{0}, Value:{1}", targetElement, targetValue));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Command :{0}, Value:{1}", targetElement, targetValue));
                     stopwatch.Stop();
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Time taken to run {0} : {1} ", COMMAND + "=>" + targetElement, stopwatch.Elapsed.ToString()));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Time taken to run {0} : {1} ", COMMAND + "=>" + targetElement, stopwatch.Elapsed.ToString()));
                     stopwatch.Reset();
                 }
                 catch (Exception ex)
@@ -945,7 +945,7 @@ namespace Selvivik.Controls.Browser
             // Execute_Script does not await it, so this handle is the only way a caller knows the
             // run has finished.
             this._waitHandle.Set();
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>
@@ -1063,9 +1063,9 @@ namespace Selvivik.Controls.Browser
 
         private void _webbrowser_BrowserInitialized(object sender, EventArgs e)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "chromiumbrowser_BrowserInitialized");
+            Logger4Net.Write(LogLevel.Debug, "chromiumbrowser_BrowserInitialized");
             this.CanUseBrowser = this._webbrowser.IsBrowserInitialized;
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("IsBrowserInitialized : {0}", this._webbrowser.IsBrowserInitialized.ToString()));
+            Logger4Net.Write(LogLevel.Debug, string.Format("IsBrowserInitialized : {0}", this._webbrowser.IsBrowserInitialized.ToString()));
         }
 
         private async Task SetBrowserCookies(RequestContext currentBrowserContext, string url, List<System.Net.Cookie> cookies)
@@ -1093,11 +1093,11 @@ namespace Selvivik.Controls.Browser
                         bool flag3 = result;
                         if (flag3)
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Able to apply cookie for Cefsharp");
+                            Logger4Net.Write(LogLevel.Debug, "Able to apply cookie for Cefsharp");
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Unable to apply cookie for Cefsharp");
+                            Logger4Net.Write(LogLevel.Debug, "Unable to apply cookie for Cefsharp");
                         }
                     }
                 }
@@ -1108,7 +1108,7 @@ namespace Selvivik.Controls.Browser
                         List<global::CefSharp.Cookie> result3 = previous.Result;
                         foreach (global::CefSharp.Cookie cookie3 in result3)
                         {
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Cookie exists for CefSharp: Name {0} - created: {1} ", cookie3.Name, cookie3.Creation));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Cookie exists for CefSharp: Name {0} - created: {1} ", cookie3.Name, cookie3.Creation));
                         }
                     }
                     catch
@@ -1155,11 +1155,11 @@ namespace Selvivik.Controls.Browser
                 {
                     Directory.CreateDirectory(directoryPath);
                 }
-                Logger4Net.Write(LogLevel.DEBUG, string.Format("Screenshot ready. Saving to {0}", text));
+                Logger4Net.Write(LogLevel.Debug, string.Format("Screenshot ready. Saving to {0}", text));
                 System.Drawing.Bitmap result = task.Result;
                 result.Save(text);
                 result.Dispose();
-                Logger4Net.Write(LogLevel.DEBUG, "Screenshot saved...");
+                Logger4Net.Write(LogLevel.Debug, "Screenshot saved...");
             }
             catch (Exception ex)
             {
@@ -1173,7 +1173,7 @@ namespace Selvivik.Controls.Browser
         /// </summary>
         public void ReleasePoolingObject()
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodInfo.GetCurrentMethod().Name);
             try
             {
                 if (this.poolingObject != null)
@@ -1181,14 +1181,14 @@ namespace Selvivik.Controls.Browser
                     BrowserObjectPoolManager.Instance.ReleasePoolObject(this.poolingObject);
                     Thread.Sleep(TimeSpan.FromMilliseconds(1000.0));
                     BrowserObjectPoolManager.Instance.ClearPool(this.poolingObject.Key);
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Event :{0} '{1}' release to pool", MethodInfo.GetCurrentMethod().Name, this.poolingObject.Key));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Event :{0} '{1}' release to pool", MethodInfo.GetCurrentMethod().Name, this.poolingObject.Key));
                 }
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
             }
-            Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodInfo.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodInfo.GetCurrentMethod().Name);
         }
 
         /// <summary>

@@ -99,10 +99,10 @@ namespace Selvivik.BusinessIntelligence
         {
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Main" + args.Name);
+                Logger4Net.Write(LogLevel.Debug, "Main" + args.Name);
                 if (args.Name.StartsWith("CefSharp"))
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, args.Name);
+                    Logger4Net.Write(LogLevel.Debug, args.Name);
                     // Only the simple name is kept, e.g. "CefSharp.Core, Version=...,
                     // Culture=neutral" becomes "CefSharp.Core.dll".
                     var assemblyName = args.Name.Split(new[] { ',' }, 2)[0] + ".dll";
@@ -111,15 +111,15 @@ namespace Selvivik.BusinessIntelligence
                     var archSpecificPath = Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase,Environment.Is64BitProcess
                         ? "x64"
                         : "x86", assemblyName);
-                    Logger4Net.Write(LogLevel.DEBUG, archSpecificPath);
+                    Logger4Net.Write(LogLevel.Debug, archSpecificPath);
                     if(File.Exists(archSpecificPath))
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, archSpecificPath);
+                        Logger4Net.Write(LogLevel.Debug, archSpecificPath);
 
                         return Assembly.LoadFile(archSpecificPath);
                     }
 
-                    Logger4Net.Write(LogLevel.DEBUG, "File doesn't exist");
+                    Logger4Net.Write(LogLevel.Debug, "File doesn't exist");
 
 
                     // Returning null lets the runtime report its normal load failure. Names not
@@ -209,7 +209,7 @@ namespace Selvivik.BusinessIntelligence
             catch(Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, "Unable to load configuration data");
+                Logger4Net.Write(LogLevel.Error, "Unable to load configuration data");
             }
         }
 
@@ -226,7 +226,7 @@ namespace Selvivik.BusinessIntelligence
                 ExtraceDBFiles();
 
                 ProductDetails productDetails = new ProductDetails();
-                Logger4Net.Write(LogLevel.INFO, string.Format("Product : {0} ,ProductVersion : {1} ", productDetails.Product, productDetails.Version));
+                Logger4Net.Write(LogLevel.Info, string.Format("Product : {0} ,ProductVersion : {1} ", productDetails.Product, productDetails.Version));
 
                 Bootstrapper bootstrapper = new Bootstrapper();
                 bootstrapper.Run();
@@ -268,7 +268,7 @@ namespace Selvivik.BusinessIntelligence
             }
             catch(Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, ex.Message);
+                Logger4Net.Write(LogLevel.Error, ex.Message);
                 Logger4Net.WriteException(ex);
             }
         }
@@ -287,7 +287,7 @@ namespace Selvivik.BusinessIntelligence
         private void clearIECache()
         {
             var folder = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache));
-            Logger4Net.Write(LogLevel.DEBUG, "Clearing IE Cache.");
+            Logger4Net.Write(LogLevel.Debug, "Clearing IE Cache.");
             ClearFolder(folder);
         }
 
@@ -637,7 +637,7 @@ namespace Selvivik.BusinessIntelligence
         {
             try
             {
-                Logger4Net.Write(LogLevel.FATAL, "CurrentDomain_UnhandledException: " + e.ExceptionObject.ToString());
+                Logger4Net.Write(LogLevel.Fatal, "CurrentDomain_UnhandledException: " + e.ExceptionObject.ToString());
             }
             catch(Exception exc)
             {
@@ -656,7 +656,7 @@ namespace Selvivik.BusinessIntelligence
             {
                 if(e != null && e.Exception != null)
                 {
-                    Logger4Net.Write(LogLevel.FATAL, "Dispatcher_UnhandledException: " + e.Exception.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, "Dispatcher_UnhandledException: " + e.Exception.ToString());
                     Logger4Net.WriteException(e.Exception);
                 }
             }
@@ -759,7 +759,7 @@ namespace Selvivik.BusinessIntelligence
             {
                 if(e != null && e.Exception != null)
                 {
-                    Logger4Net.Write(LogLevel.FATAL, "App_DispatcherUnhandledException: " + e.Exception.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, "App_DispatcherUnhandledException: " + e.Exception.ToString());
                     Logger4Net.WriteException(e.Exception);
                 }
             }

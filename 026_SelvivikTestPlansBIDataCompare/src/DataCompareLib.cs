@@ -111,7 +111,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             catch (Exception exception)
             {
                 Logger4Net.WriteException(exception);
-                Logger4Net.Write(LogLevel.Warning, "Unable to create table" + createTable_ddl + "");
+                Logger4Net.Write(LogLevel.Warn, "Unable to create table" + createTable_ddl + "");
                 IsSuccess = false;
             }
             return IsSuccess;
@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             catch (Exception exception)
             {
                 Logger4Net.WriteException(exception);
-                Logger4Net.Write(LogLevel.Warning, "Unable to create table" + createTable_ddl + "");
+                Logger4Net.Write(LogLevel.Warn, "Unable to create table" + createTable_ddl + "");
                 IsSuccess = false;
             }
             return IsSuccess;

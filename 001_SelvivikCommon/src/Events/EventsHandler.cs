@@ -589,7 +589,7 @@ namespace Selvivik.Common.Events
             if (OnBIBrowserInitialize != null)
                 OnBIBrowserInitialize(sender, eventArgs);
             else
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "BI Browser Initializer is null.");
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "BI Browser Initializer is null.");
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace Selvivik.Common.GenericClasses
           T _instance;
           _available.TryDequeue(out _instance);
           
-          Logger4Net.Write(LogLevel.DEBUG, "Object from pool");
+          Logger4Net.Write(LogLevel.Debug, "Object from pool");
           _inUse.Add(_instance);
           return _instance;
         }
@@ -112,7 +112,7 @@ namespace Selvivik.Common.GenericClasses
           T _instance;
           _available.TryDequeue(out _instance);
           
-          Logger4Net.Write(LogLevel.DEBUG, "Object from pool");
+          Logger4Net.Write(LogLevel.Debug, "Object from pool");
           _inUse.Add(_instance);
           return _instance;
         }
@@ -135,7 +135,7 @@ namespace Selvivik.Common.GenericClasses
           throw new InvalidOperationException("Pool exhausted");
         }
         T newInstance = _factoryMethod.Invoke();
-        Logger4Net.Write(LogLevel.DEBUG, "New Object Created");
+        Logger4Net.Write(LogLevel.Debug, "New Object Created");
         _inUse.Add(newInstance);
         return newInstance;
       }

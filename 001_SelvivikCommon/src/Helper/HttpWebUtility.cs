@@ -113,7 +113,7 @@ namespace Selvivik.Common.Helper
             {
                 byte[] data = new byte[1024 * 8];
 
-                Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + ReplaceQueryStringParam(url));
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + ReplaceQueryStringParam(url));
                 var webrequest = (HttpWebRequest)HttpWebRequest.Create(url);
 
                 try
@@ -207,7 +207,7 @@ namespace Selvivik.Common.Helper
 
                 Set_ServicePointManagerParams();
                 
-                Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + ReplaceQueryStringParam(requestUrl));
+                Logger4Net.Write(LogLevel.Info, "Requesting Url : " + ReplaceQueryStringParam(requestUrl));
                 var webrequest = (HttpWebRequest)HttpWebRequest.Create(requestUrl);
                 try
                 {

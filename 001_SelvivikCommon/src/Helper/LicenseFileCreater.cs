@@ -89,7 +89,7 @@ namespace Selvivik.Common.Helper
                 //This just tells me the length of the string.
                 byte[] stringData = Encoding.ASCII.GetBytes(item);
                 //Needs to be converted to Big Endian.
-                buffer.AddRange(BitConverter.GetBytes((short)(stringData.Length + 2)).Reverse().ToArray());
+                buffer.AddRange(BitConverter.GetBytes((short)(stringData.Length + 2)).AsEnumerable().Reverse().ToArray());
                 //string
                 buffer.AddRange(stringData);
 

@@ -6,7 +6,6 @@ namespace Selvivik.Common.Logging
     /// </summary>
     public enum LogLevel
     {
-        All,
         Trace,
         Verbose,
         Debug,

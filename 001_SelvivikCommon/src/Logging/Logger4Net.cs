@@ -9,7 +9,7 @@ namespace Selvivik.Common.Logging
     public static class Logger4Net
     {
         /// <summary>Lines below this level are not written.</summary>
-        public static LogLevel Threshold { get; set; } = LogLevel.All;
+        public static LogLevel Threshold { get; set; } = LogLevel.Trace;
 
         public static bool IsEnabled(LogLevel level)
         {

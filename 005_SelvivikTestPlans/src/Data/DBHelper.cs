@@ -36,7 +36,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     // A model with connection Id 0 is logged, so saves that fall back to the
                     // passed-in connection can be traced.
-                    Logger4Net.Write(LogLevel.FATAL, model.ReportPath + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Fatal, model.ReportPath + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
                 }
                 // The model's own connection wins. The bIModel argument is used only when the
                 // model's connection has Id 0.
@@ -131,7 +131,7 @@ namespace Selvivik.TestPlans.Data
 
                 if (model.BIModel.Id == 0)
                 {
-                    Logger4Net.Write(LogLevel.FATAL, model.ReportPath + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Fatal, model.ReportPath + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
                 }
                 BIModel Con = model.BIModel.Id == 0 ? bIModel : model.BIModel;
 
@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.Data
                 // logged.
                 if (testPlan == null || model == null || model.Repository == null)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Input parameters for LoadReports can not be null.");
+                    Logger4Net.Write(LogLevel.Error, "Input parameters for LoadReports can not be null.");
                     return collection;
                 }
 
@@ -691,7 +691,7 @@ namespace Selvivik.TestPlans.Data
             {
                 Logger4Net.WriteException(ex);
                 // The stack trace is logged separately in addition to the exception.
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
         }
 

@@ -110,7 +110,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             ApplicationDispatcher.Instance.Dispatch(() => RadWindowConfirmation.Show(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString(), MessageBoxButton.OK, MessageBoxImage.Information));
                         }
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                         Is_BusyModel.SetBusyIndicator(false);
                         IsNext = false;
                         Can_navigate = false;
@@ -180,7 +180,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (count > 0)
                 {
                     var Result = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
-                    Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
+                    Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
                     if (!Result)
                     {
                         exit = true;

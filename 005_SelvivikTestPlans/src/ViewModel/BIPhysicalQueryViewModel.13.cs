@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 ConfigurationHelper.SetCultureSettings();
                 popup = true;
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, string.Format("Dragged - {0}", localModel.Name));
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, string.Format("Dragged - {0}", localModel.Name));
                 // The extraction runs off the UI thread; the add and property notification below
                 // run after the await, back on the calling context.
                 _collection = await AsyncDataManager.ExecuteAction(action);
@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (OperationCanceledException ex)
             {
-                Logger4Net.Write(LogLevel.WARN, String.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
+                Logger4Net.Write(LogLevel.Warn, String.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             catch (Exception ex)
@@ -103,7 +103,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
                 });
                 return;
             }

@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // the run silently.
                 if (!GlobalSharedData.Instance.IsServer)
                 {
-                    ApplicationDispatcher.Instance.Dispatch(new Action(() => { RadWindow.Alert(new DialogParameters { Content = (new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString() }), Header = "Alert", Owner = Application.Current.MainWindow }); Logger4Net.Write(LogLevel.FATAL, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString()); }));
+                    ApplicationDispatcher.Instance.Dispatch(new Action(() => { RadWindow.Alert(new DialogParameters { Content = (new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString() }), Header = "Alert", Owner = Application.Current.MainWindow }); Logger4Net.Write(LogLevel.Fatal, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString()); }));
                 }
                 // The run returns before the busy indicator and timer are touched, so nothing
                 // needs undoing here.
@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.ViewModel
                     f.PHYQUERY_BENCHMARK_STATUS = EStatus.BENCHMARKERROR;
                     f.PhyQuery_benchmarkResult = string.Empty;
                 });
-                Logger4Net.Write(LogLevel.INFO, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
                 Logger4Net.WriteException(ex);
             }
             catch (Exception ex)
@@ -215,7 +215,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 await _model.Benchmark();
                 // The collection change is raised so the grid picks up the new benchmark results.
-                ApplicationDispatcher.Instance.Dispatch(new Action(() => { OnPropertyChanged(() => PhyQuery_ModelCollection); Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString()); }));
+                ApplicationDispatcher.Instance.Dispatch(new Action(() => { OnPropertyChanged(() => PhyQuery_ModelCollection); Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString()); }));
             }
             catch (Exception ex)
             {

@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.ViewModel
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
                                 OnPropertyChanged(() => PhyQuery_ModelCollection);
-                                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+                                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
                             });
                         }
                         catch (Exception ex)
@@ -235,7 +235,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // Raising the change for the whole collection makes bound views refresh
                         // once the benchmark is done.
                         OnPropertyChanged(() => PhyQuery_ModelCollection);
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
                     });
                 }
                 catch (Exception ex)

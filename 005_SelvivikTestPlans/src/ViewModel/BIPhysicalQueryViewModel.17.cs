@@ -270,7 +270,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // Raised on the UI thread so the bound collection redraws with the new
                             // statuses before the outcome is logged.
                             OnPropertyChanged(() => PhyQuery_ModelCollection);
-                            Selvivik.Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.INFORMATION, Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+                            Selvivik.Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Info, Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
                         });
                     }
                     catch (Exception ex)

@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.ViewModel
             this.Is_BusyModel.IsStillLoadingData = true;
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Physical Query Load Run History. selected history run");
+                Logger4Net.Write(LogLevel.Info, "Physical Query Load Run History. selected history run");
                 PhysicalQueryHistoryModel selected_item = null;
                 selected_item = this.PhyQuery_HistoryModelCollection.Where(o => o.Id == Sel_runHistory.Id).FirstOrDefault();
 
@@ -141,7 +141,7 @@ namespace Selvivik.TestPlans.ViewModel
         }
         private async Task LoadRecentRunHistoryNewAsync()
         {
-            Logger4Net.Write(LogLevel.INFO, "Physical Query Load Run History.");
+            Logger4Net.Write(LogLevel.Info, "Physical Query Load Run History.");
             PhysicalQueryHistoryModelCollection collection = DBHelper.LoadRunHistory(this.TestPlan, this.BIModel);
 
             ApplicationDispatcher.Instance.Dispatch(() =>
@@ -183,7 +183,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Physical Query Load.");
+                Logger4Net.Write(LogLevel.Info, "Physical Query Load.");
 
                 var collection = DBHelper.LoadPhysicalQueryModel(this.TestPlan, this.BIModel);
                 ApplicationDispatcher.Instance.Dispatch(() =>
@@ -219,7 +219,7 @@ namespace Selvivik.TestPlans.ViewModel
                 var Sel_runHistory = param as PhysicalQueryHistoryModel;
                 if (Sel_runHistory == null)
                     return;
-                Logger4Net.Write(LogLevel.INFO, "Loading run history chart details for selected run.");
+                Logger4Net.Write(LogLevel.Info, "Loading run history chart details for selected run.");
                 // Only positive ids are loaded, and never while another load is running. The
                 // filter reset below still runs in both cases.
                 if (Sel_runHistory.Id > 0 && !this.Is_BusyModel.IsStillLoadingData)

@@ -425,7 +425,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // thread.
                         ApplicationDispatcher.Instance.Dispatch(delegate
                         {
-                            Logger4Net.Write(LogLevel.Information, model.ReportPath + " saved.");
+                            Logger4Net.Write(LogLevel.Info, model.ReportPath + " saved.");
                         });
                     }
                     else if (model.TestCaseId > 0)
@@ -434,7 +434,7 @@ namespace Selvivik.TestPlans.ViewModel
                         model.IsDirty = false;
                         ApplicationDispatcher.Instance.Dispatch(delegate
                         {
-                            Logger4Net.Write(LogLevel.Information, model.ReportPath + " updated.");
+                            Logger4Net.Write(LogLevel.Info, model.ReportPath + " updated.");
                         });
                     }
 
@@ -564,7 +564,7 @@ namespace Selvivik.TestPlans.ViewModel
                             DataTable _dataTable = Format_Run_Data(this.History_collection);
 
                             Selvivik.Data.TreeModelData.Instance.SendNotificationEmail(_dataTable, TestPlan, to, Id);
-                            Logger4Net.Write(LogLevel.Information, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
+                            Logger4Net.Write(LogLevel.Info, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
                         }
                         catch (Exception ex)
                         {

@@ -323,7 +323,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = System.Windows.Application.Current.MainWindow,
                     });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
                     });
                     return;
                 }
@@ -339,7 +339,7 @@ namespace Selvivik.TestPlans.ViewModel
                     model.IsDirty = false;
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        Logger4Net.Write(LogLevel.ERROR, model.ReportPath + " saved.");
+                        Logger4Net.Write(LogLevel.Error, model.ReportPath + " saved.");
                     });
                 }
                 else if (model.TestCaseId > 0)
@@ -348,7 +348,7 @@ namespace Selvivik.TestPlans.ViewModel
                     model.IsDirty = false;
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        Logger4Net.Write(LogLevel.ERROR, model.ReportPath + " updated.");
+                        Logger4Net.Write(LogLevel.Error, model.ReportPath + " updated.");
                     });
                 }
 
@@ -531,7 +531,7 @@ namespace Selvivik.TestPlans.ViewModel
                             descr.Parameters = queryParams;
                         }
                         OnPropertyChanged(() => PhyQuery_ModelCollection);
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
                     }
                 }
             }

@@ -623,7 +623,7 @@ namespace Selvivik.TestPlans.ViewModel
 					}
 					else
 					{
-						Logger4Net.Write(LogLevel.INFO, "Captured results are empty.");
+						Logger4Net.Write(LogLevel.Info, "Captured results are empty.");
 					}
 				}
 			}
@@ -635,7 +635,7 @@ namespace Selvivik.TestPlans.ViewModel
 					ApplicationDispatcher.Instance.Dispatch(() =>
 					{
 						RadWindow.Alert(new DialogParameters { Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-						Logger4Net.Write(LogLevel.WARN, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString()));
+						Logger4Net.Write(LogLevel.Warn, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString()));
 					});
 				}
 			}

@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.Data {
                 }
             } catch (Exception ex) {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.FATAL, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Fatal, ex.StackTrace);
             }
         }
 

@@ -45,7 +45,7 @@ namespace Selvivik.TestPlans.Data
                         cmd.SetParameter("V_MAPPING_EMBEDURL", item.Mapping_EmbedUrl);
                         cmd.SetParameter("V_MAPPING_CONNECTIONID", item.Mapping_ConnectionId);
                         cmd.ExecuteNonQuery();
-                        Logger4Net.Write(LogLevel.INFO, "\nRun Data Updated Successfully.........");
+                        Logger4Net.Write(LogLevel.Info, "\nRun Data Updated Successfully.........");
                     }
                     catch (Exception ex1)
                     {
@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.WARN, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Warn, ex.StackTrace);
             }
         }
 
@@ -92,14 +92,14 @@ namespace Selvivik.TestPlans.Data
                 cmd.SetParameter("V_COMP_VISUAL_LIST", Settings.Comp_Visual_List.ToString());
                 cmd.SetParameter("V_COMP_PAGE_LIST", Settings.Comp_Page_List.ToString());
                 cmd.ExecuteNonQuery();
-                Logger4Net.Write(LogLevel.INFO, "\nRun Data Updated Successfully.........");
+                Logger4Net.Write(LogLevel.Info, "\nRun Data Updated Successfully.........");
                 // Skipped if any step above throws, because the catch only logs.
                 DB.Close(cmd);
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.WARN, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Warn, ex.StackTrace);
             }
         }
     }

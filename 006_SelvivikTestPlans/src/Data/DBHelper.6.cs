@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.Data
       }
       catch (Exception ex)
       {
-        Logger4Net.Write(LogLevel.ERROR, model.Name + " Insert Failed: " + ex.Message);
+        Logger4Net.Write(LogLevel.Error, model.Name + " Insert Failed: " + ex.Message);
       }
 
 }
@@ -224,7 +224,7 @@ namespace Selvivik.TestPlans.Data
 
         if (model.BIModel.Id == 0)
         {
-          Logger4Net.Write(LogLevel.INFO, model.BIModel.Name + " " + model.BIModel.ActualUserName);
+          Logger4Net.Write(LogLevel.Info, model.BIModel.Name + " " + model.BIModel.ActualUserName);
         }
 
         // A model without a saved connection id falls back to the connection passed by the caller.
@@ -404,7 +404,7 @@ namespace Selvivik.TestPlans.Data
 
         if (model.BIModel.Id == 0)
         {
-          Logger4Net.Write(LogLevel.INFO, model.BIModel.Name + " " + model.BIModel.ActualUserName);
+          Logger4Net.Write(LogLevel.Info, model.BIModel.Name + " " + model.BIModel.ActualUserName);
         }
 
         BIModel ExecutedBIModel = (model.BIModel.Id == 0) ? bIModel : model.BIModel;

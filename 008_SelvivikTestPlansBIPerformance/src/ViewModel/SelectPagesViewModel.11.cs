@@ -101,7 +101,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                         this.Is_BusyModel.SetBusyIndicator(true, String.Format("Importing Dashboards/Reports"));
                         EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan_Details, new CommonEventArgs() { Data = this.TestPlan_Details, IsBusy = true });
-                        Logger4Net.Write(LogLevel.INFO, "Importing dashboard/reports urls from the file.");
+                        Logger4Net.Write(LogLevel.Info, "Importing dashboard/reports urls from the file.");
 
                         // The whole file is read once just to get the total line count for the
                         // log. The loop below reads the file again.
@@ -310,7 +310,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                         }
                                         // The denominator is the total number of lines in the
                                         // file, including comment and blank lines.
-                                        Logger4Net.Write(LogLevel.INFO, String.Format("Processed {0}/{1} dashboard pages.", performanceCollection.Count, lines.Length));
+                                        Logger4Net.Write(LogLevel.Info, String.Format("Processed {0}/{1} dashboard pages.", performanceCollection.Count, lines.Length));
                                         #endregion
 
                                     }
@@ -671,7 +671,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                         this.Is_BusyModel.SetBusyIndicator(true, String.Format("Verifying Imported dashboard/report pages..."));
                         EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan_Details, new CommonEventArgs() { Data = this.TestPlan_Details, IsBusy = true });
-                        Logger4Net.Write(LogLevel.INFO, "Verifying Imported dashboard/report pages...");
+                        Logger4Net.Write(LogLevel.Info, "Verifying Imported dashboard/report pages...");
 
                         // Culture settings are applied before the plan is updated and verification
                         // starts.
@@ -701,7 +701,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 await this.Verify(performanceCollection.ToList(), false);
                                 #endregion
                             }
-                            Logger4Net.Write(LogLevel.INFO, string.Format("verified {0} dashboard/report pages.", performanceCollection.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("verified {0} dashboard/report pages.", performanceCollection.Count));
 
                         }
                         // The progress section visibility is updated off the UI thread after

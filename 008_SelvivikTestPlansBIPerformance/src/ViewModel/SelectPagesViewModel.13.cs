@@ -75,10 +75,10 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // A null or empty result adds nothing and shows the 0xBIV027 alert instead.
                 if (task_data != null && task_data.Count > 0)
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Found : {0} pages.", task_data.Count));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Found : {0} pages.", task_data.Count));
                     PerformanceModel_Collection.Add(task_data);
                     OnPropertyChanged(() => PerformanceModel_Collection);
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Added : {0} pages.", task_data.Count));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Added : {0} pages.", task_data.Count));
                     // With AutoBenchmarkOrVerify on, only the newly added pages are verified here.
                     // Benchmark_Values below then verifies the whole collection again.
                     if (TreeModelData.Instance.AutoBenchmarkOrVerify)
@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     
                     TestPlan_Details.Has_UnsavedData = true;
                     CurrentStep.Parameters.SetParameterValue(Selvivik.Entities.ConstantNames.TestPlan, TestPlan_Details);
-                    Logger4Net.Write(LogLevel.DEBUG, string.Format("Benchmarked : {0} pages.", task_data.Count));
+                    Logger4Net.Write(LogLevel.Debug, string.Format("Benchmarked : {0} pages.", task_data.Count));
                     // Benchmarking runs after the plan is marked as unsaved, so the plan is
                     // flagged even if benchmarking fails or is cancelled.
                     await Task.Run(async () => await Benchmark_Values());
@@ -101,12 +101,12 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
                 }
             }
             catch (OperationCanceledException oe)
             {
-                Logger4Net.Write(LogLevel.INFORMATION, string.Format("{0} Test Plan Execution Aborted", TestPlan_Details.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan_Details.Name));
                 Logger4Net.WriteException(oe);
             }
             catch (Exception e)
@@ -149,7 +149,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             catch (OperationCanceledException oe)
             {
-                Logger4Net.Write(LogLevel.INFORMATION, string.Format("{0} Test Plan Execution Aborted", TestPlan_Details.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan_Details.Name));
                 Logger4Net.WriteException(oe);
             }
             catch (Exception e)
@@ -273,7 +273,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                  }
                  catch (OperationCanceledException oe)
                  {
-                     Logger4Net.Write(LogLevel.INFORMATION, string.Format("{0} Test Plan Execution Aborted", TestPlan_Details.Name));
+                     Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan_Details.Name));
                      Logger4Net.WriteException(oe);
                  }
                  catch (Exception e)

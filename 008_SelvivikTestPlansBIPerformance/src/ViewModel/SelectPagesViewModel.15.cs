@@ -47,7 +47,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // expanded further by this branch.
                 if (model.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.OBIEE)
                 {
-                    Logger4Net.Write(LogLevel.INFO, " Added dashboard page - " + model.Name);
+                    Logger4Net.Write(LogLevel.Info, " Added dashboard page - " + model.Name);
                     string cognosdash_url = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
                     // The "\/" and "\\" sequences are swapped for placeholder tokens before
                     // Path.GetDirectoryName, so escaped slashes inside a name are not read as
@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             // does not fetch them again.
                             if (model.Children.Count <= 0)
                             {
-                                Logger4Net.Write(LogLevel.INFO, $"Retreiving dashboard: {model.Name} reports..");
+                                Logger4Net.Write(LogLevel.Info, $"Retreiving dashboard: {model.Name} reports..");
                                 SAPBOServiceContext.Instance.ExtractDashboardReportList(model);
                             }
                             if (model.HasChildren)
@@ -228,7 +228,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 }
                 else if (model.ModelType == BIModelType.TableauWorkbook)
                 {
-                    Logger4Net.Write(LogLevel.INFO, $"Retreiving workbook: {model.Name} views..");
+                    Logger4Net.Write(LogLevel.Info, $"Retreiving workbook: {model.Name} views..");
                     TableauServiceContext.Instance.GetChildren(model);
                     if (model.HasChildren)
                     {

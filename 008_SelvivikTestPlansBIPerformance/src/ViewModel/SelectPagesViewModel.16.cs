@@ -141,7 +141,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
             finally
             {

@@ -72,7 +72,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     bool isDirty = false;
                     // Builds the page list off the UI thread before the per-page loop.
                     var vm = await System.Threading.Tasks.Task.Run(async () => { return await System.Threading.Tasks.Task.Run(() => GetPerformaceModelCollection()); });
-                    Logger4Net.Write(LogLevel.INFO, string.Format("Found : {0} pages.", vm.Count));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Found : {0} pages.", vm.Count));
                     foreach (var item in vm)
                     {
                         try
@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             {
                                 var message = string.Format("Capture is supported for JavaScript format.");
                                 ApplicationDispatcher.Instance.Dispatch(() => Describable.ShowMessage(message));
-                                Logger4Net.Write(LogLevel.INFO, message);
+                                Logger4Net.Write(LogLevel.Info, message);
                                 return;
                             }
                             await System.Threading.Tasks.Task.Run(() => Selvivik.Common.Behaviors.Capture.CaptureModel.Instance.InitializeBrowser());
@@ -110,7 +110,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 PerformanceModel_Collection.Add(vm);
                                 ReadCaptureResponse(item, false, true, test_result.Item2, true);
                                 OnPropertyChanged(() => PerformanceModel_Collection);
-                                Logger4Net.Write(LogLevel.INFO, string.Format("Added : {0} pages.", vm.Count));
+                                Logger4Net.Write(LogLevel.Info, string.Format("Added : {0} pages.", vm.Count));
                                 if (TreeModelData.Instance.AutoBenchmarkOrVerify == true)
                                 {
                                     // Auto benchmark/verify runs over every page in vm after each
@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     await Verify(vm.ToList(), true);
                                 }
                                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan_Details);
-                                Logger4Net.Write(LogLevel.INFO, string.Format("Benchmarked : {0} pages.", vm.Count));
+                                Logger4Net.Write(LogLevel.Info, string.Format("Benchmarked : {0} pages.", vm.Count));
                             }
                             // Subscribes once per page, so the handler can be attached several
                             // times to the same window.

@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Header = "Alert",
                 Owner = System.Windows.Application.Current.MainWindow,
             });
-            Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368").ToString());
+            Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368").ToString());
             // The busy indicator is turned off after the alert, so a caller that set it before
             // finding no pages does not leave it spinning.
             Is_BusyModel.SetBusyIndicator(false);
@@ -142,7 +142,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             Header = "Alert",
                             Owner = System.Windows.Application.Current.MainWindow,
                         });
-                        Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+                        Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
                     }));
                     return;
                 }
@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                 {
                     is_confirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
-                    Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                    Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                 }));
                 if (!is_confirmed)
                     return;
@@ -164,7 +164,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Is_BusyModel.SetBusyIndicator(true, string.Format("Removing selected pages.."));
                 Selvivik.Common.Events.EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = true });
 
-                Logger4Net.Write(Common.Logging.LogLevel.INFO, string.Format("Removing selected pages.."));
+                Logger4Net.Write(Common.Logging.LogLevel.Info, string.Format("Removing selected pages.."));
 
                 int num_of_records;
                 // If the setting is not a number, TryParse leaves 0, which is mapped to 1 below.
@@ -190,7 +190,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         PerformanceModel_Collection.Remove(page);
                     }));
                     Selvivik.TestPlans.BIPerformance.Data.DBHelper.DropPages(page.TestCaseId, BIModel);
-                    Logger4Net.Write(Common.Logging.LogLevel.INFO, page.PageName + " removed ");
+                    Logger4Net.Write(Common.Logging.LogLevel.Info, page.PageName + " removed ");
                 });
 
                 // This is raised once after all removals rather than once per page.
@@ -211,7 +211,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         Header = "Alert",
                         Owner = System.Windows.Application.Current.MainWindow,
                     });
-                    Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                    Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
                 }));
             }
             finally
@@ -237,7 +237,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Header = "Alert",
                 Owner = System.Windows.Application.Current.MainWindow,
             });
-            Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
+            Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
         }
 
         private static bool IsPageSelected(PerformanceModel r)
@@ -258,7 +258,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Header = "Alert",
                 Owner = System.Windows.Application.Current.MainWindow,
             });
-            Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+            Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 PerformanceModel_Collection.Remove(page);
             }));
             Selvivik.TestPlans.BIPerformance.Data.DBHelper.DropPages(page.TestCaseId, BIModel);
-            Logger4Net.Write(Common.Logging.LogLevel.INFO, page.PageName + " removed ");
+            Logger4Net.Write(Common.Logging.LogLevel.Info, page.PageName + " removed ");
         }
 
         private static void ShowOperationFailedAlert()
@@ -288,7 +288,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Header = "Alert",
                 Owner = System.Windows.Application.Current.MainWindow,
             });
-            Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+            Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
         }
 
         private void HideBusyIndicator()
@@ -318,7 +318,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Header = "Alert",
                 Owner = System.Windows.Application.Current.MainWindow,
             });
-            Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+            Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
             Is_BusyModel.SetBusyIndicator(false);
         }
 
@@ -335,7 +335,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 Header = "Alert",
                 Owner = System.Windows.Application.Current.MainWindow,
             });
-            Logger4Net.Write(Common.Logging.LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+            Logger4Net.Write(Common.Logging.LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
         }
 
         private void ResetBusyIndicator()

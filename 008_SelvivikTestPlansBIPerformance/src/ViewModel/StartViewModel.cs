@@ -374,7 +374,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     Owner = Application.Current.MainWindow
                 });
 
-                Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
             }
         }
 
@@ -929,7 +929,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                 if (value != null)
                 {
-                    Logger4Net.Write(LogLevel.INFO, value.Name + " selected.");
+                    Logger4Net.Write(LogLevel.Info, value.Name + " selected.");
                     CurrentStep.Parameters.SetParameterValue(ConstantNames.SelectedBIUser, _selected_bIConnection);
                     CurrentStep.IsSaved = false;
                 }
@@ -969,7 +969,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             bool flag = false;
             try
             {
-                Logger4Net.Write(LogLevel.INFO, "Validating test plan Data.");
+                Logger4Net.Write(LogLevel.Info, "Validating test plan Data.");
                 Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
                 flag = Validate();
                 if (!flag)
@@ -987,7 +987,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.ERROR, _message);
+                        Logger4Net.Write(LogLevel.Error, _message);
                     }
                     // Already false here.
                     flag = false;
@@ -1082,7 +1082,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 TestPlan.Settings = settings.ToString();
             }
 
-            Logger4Net.Write(LogLevel.INFO, "Saving test plan Data.");
+            Logger4Net.Write(LogLevel.Info, "Saving test plan Data.");
             Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 
             // The actual save is done by the OnSave subscribers. The group mapping is written
@@ -1500,7 +1500,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // busy indicator.
                 if (GlobalSharedData.Instance.IsServer) return flag;
 
-                Logger4Net.Write(LogLevel.INFO, "Save test plan details on save action.");
+                Logger4Net.Write(LogLevel.Info, "Save test plan details on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving test plan details on save action.. Please wait...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
                 flag = Validate();
@@ -1521,7 +1521,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.ERROR, _message);
+                            Logger4Net.Write(LogLevel.Error, _message);
                         });
                     }
                     return flag;

@@ -129,7 +129,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                             Header = "Alert",
                             Owner = Application.Current.MainWindow                            
                         });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
                         return;
                     }                   
                 }
@@ -440,7 +440,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, "Connection does not have access to WebApi, Edit the connection and update SSO details.");
+                                        Logger4Net.Write(LogLevel.Error, "Connection does not have access to WebApi, Edit the connection and update SSO details.");
                                         element.IsLoadingOnDemand = false;
                                         return;
                                     }
@@ -507,7 +507,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                     Owner = Application.Current.MainWindow
                                 });
 
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                                 element.IsLoadingOnDemand = false;
                                 return;
                             }
@@ -521,7 +521,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                     Owner = Application.Current.MainWindow
                                 });
 
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                                 element.IsLoadingOnDemand = false;
                                 return;
                             }                    
@@ -912,7 +912,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                         bool allOk = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV049").ToString());
                         // The confirmation text is logged at error level whatever the user
                         // chooses.
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV049").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV049").ToString());
                         if (allOk)
                         {
                             TreeModelData.Instance.DropUser(menu);
@@ -922,7 +922,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                     else if (menu_clicked_name == "RemoveConnection")
                     {
                         bool allOk = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
                         if (allOk)
                         {
                             SelectPagesViewModel vm = (SelectPagesViewModel)this.DataContext;

@@ -496,7 +496,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 if (GlobalSharedData.Instance.IsServer) {
                     return;
                 }
-                Logger4Net.Write(LogLevel.DEBUG, "Save rule details on save action.");
+                Logger4Net.Write(LogLevel.Debug, "Save rule details on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving rule details on save action.. Please wait...");
                 ConfigurationHelper.SetCultureSettings();
                 // An id of 0 inserts a new rule and a positive id updates an existing one. A

@@ -313,7 +313,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 {
                     return;
                 }
-                Logger4Net.Write(LogLevel.INF, "Save rule details on save action.");
+                Logger4Net.Write(LogLevel.Info, "Save rule details on save action.");
                 Is_BusyModel.SetBusyIndicator(true, $"Saving rule details on save action.. Please wait...");
                 // Culture settings are applied before persisting, so values are written under the
                 // configured culture.

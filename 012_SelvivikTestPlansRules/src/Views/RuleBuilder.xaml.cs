@@ -124,7 +124,7 @@ namespace Selvivik.TestPlans.Rules.Views
                             Header = "Alert",
                             Owner = System.Windows.Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
                         return;
                     }
                 }
@@ -269,7 +269,7 @@ namespace Selvivik.TestPlans.Rules.Views
                             Header = "Alert",
                             Owner = System.Windows.Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
                         return;
                     }
                 }
@@ -417,7 +417,7 @@ namespace Selvivik.TestPlans.Rules.Views
                                     Header = "Alert",
                                     Owner = System.Windows.Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
                             }
                         }
                     }

@@ -27,7 +27,7 @@ namespace Selvivik.TestPlans.Data
 
                 if (model.EnvObject.BiModel.Id == 0)
                 {
-                    Logger4Net.Write(LogLevel.INFO, model.PageName + " " + model.EnvObject.BiModel.Name + " " + model.EnvObject.BiModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Info, model.PageName + " " + model.EnvObject.BiModel.Name + " " + model.EnvObject.BiModel.ActualUserName);
                 }
                 DBManager.AddDatabase(bIModel.Repository);
                 // The repository is registered first so the lookup by display name finds it.

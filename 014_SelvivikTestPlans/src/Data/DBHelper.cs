@@ -266,7 +266,7 @@ namespace Selvivik.TestPlans.Data
 			catch (Exception ex)
 			{
 				Logger4Net.WriteException(ex);
-				Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, ex.StackTrace);
+				Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, ex.StackTrace);
 			}
 
 		}

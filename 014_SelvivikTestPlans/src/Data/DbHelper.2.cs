@@ -24,7 +24,7 @@ namespace Selvivik.TestPlans.Data
                 // Id 0 marks an environment model without a stored connection, so its path, name
                 // and user are logged before falling back to the argument.
                 if (model.EnvObject.BiModel.Id == 0)
-                    Logger4Net.Write(LogLevel.DEBUG, model.Path + " " + model.EnvObject.BiModel.Name + " " + model.EnvObject.BiModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, model.Path + " " + model.EnvObject.BiModel.Name + " " + model.EnvObject.BiModel.ActualUserName);
                 // When the environment's own BI model has Id 0, the bIModel argument is used for
                 // the repository connection; otherwise the environment's model is.
                 BIModel biconnModel = (model.EnvObject.BiModel.Id == 0) ? bIModel : model.EnvObject.BiModel;

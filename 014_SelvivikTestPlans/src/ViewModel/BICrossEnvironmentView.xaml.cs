@@ -251,7 +251,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
                         }
                     }
                     if (i == 2)
@@ -267,7 +267,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
                         }
                     }
                     if (i == 3)
@@ -283,7 +283,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
                         }
                     }
                     
@@ -296,7 +296,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
 
                         }
 
@@ -311,7 +311,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
                         }
 
                     }
@@ -360,7 +360,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 runModel.Message = string.Empty;
-                Logger4Net.Write(LogLevel.INFO, "Report Id:" + runModel.Id + "=>" + runModel.Path);
+                Logger4Net.Write(LogLevel.Info, "Report Id:" + runModel.Id + "=>" + runModel.Path);
                 var options = new ParallelOptions()
                 {
                     MaxDegreeOfParallelism = 5,
@@ -555,7 +555,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
                             }
                             try
                             {
@@ -568,7 +568,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
                             }
 
                             try
@@ -582,7 +582,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
                             }
                             if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                             {
@@ -602,7 +602,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
 
                             }
 
@@ -613,7 +613,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
                             }
                             #endregion
                             if (ve.Regression_Status == RunStatus.FAILED)
@@ -653,7 +653,7 @@ namespace Selvivik.TestPlans.ViewModel
                 #endregion
 
                 DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                Logger4Net.Write(LogLevel.INFO, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
+                Logger4Net.Write(LogLevel.Info, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
 
             }
             catch (OperationCanceledException Op)

@@ -172,11 +172,11 @@ namespace Selvivik.TestPlans.ViewModel
                 await Task.Run(act = () =>
                 {
                     DBHelper.UpdateTestPlanRun(this.BIConnectionOne, this.TestPlan, RunCollection.ToList(), RunId, this.alm_status, this.alm_Message, this.alm_run_id);
-                    Logger4Net.Write(LogLevel.INFO, string.Format("{0} updated. runId:{1}", this.TestPlan.Name, RunId));
+                    Logger4Net.Write(LogLevel.Info, string.Format("{0} updated. runId:{1}", this.TestPlan.Name, RunId));
                     this.timer.Stop();
                     this.SaveOrUpdateTcRuns();
                 });
-                Logger4Net.Write(LogLevel.INFO, string.Format("[catalog] Final Save {0} runId : {1}", this.TestPlan.Name, RunId));
+                Logger4Net.Write(LogLevel.Info, string.Format("[catalog] Final Save {0} runId : {1}", this.TestPlan.Name, RunId));
             }
             catch (Exception ex)
             {
@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Owner = Application.Current.MainWindow,
                     });
                 }
-                Logger4Net.Write(LogLevel.ERROR, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString()));
+                Logger4Net.Write(LogLevel.Error, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString()));
                 Logger4Net.WriteException(ex);
                 return;
             }
@@ -233,13 +233,13 @@ namespace Selvivik.TestPlans.ViewModel
                 // timer running and does not touch the busy indicator.
                 this.TestPlan.Settings = this.Settings.ToString();
                 DBHelper.UpdateTestPlanRun(this.BIConnectionOne, this.TestPlan, RunCollection.ToList(), RunId, this.alm_status, this.alm_Message, this.alm_run_id);
-                Logger4Net.Write(LogLevel.INFO, string.Format("{0} updated. runId:{1}", this.TestPlan.Name, RunId));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} updated. runId:{1}", this.TestPlan.Name, RunId));
 
                 await Task.Run(() =>
                 {
                     this.SaveOrUpdateTcRuns();
                 });
-                Logger4Net.Write(LogLevel.INFO, string.Format("[catalog] Final Save {0} runId : {1}", this.TestPlan.Name, RunId));
+                Logger4Net.Write(LogLevel.Info, string.Format("[catalog] Final Save {0} runId : {1}", this.TestPlan.Name, RunId));
             }
             catch (Exception ex)
             {
@@ -257,7 +257,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Owner = Application.Current.MainWindow,
                     });
                 }
-                Logger4Net.Write(LogLevel.ERROR, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString()));
+                Logger4Net.Write(LogLevel.Error, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString()));
                 Logger4Net.WriteException(ex);
 
                 return;
@@ -297,7 +297,7 @@ namespace Selvivik.TestPlans.ViewModel
                     return;
                 }
 
-                Logger4Net.Write(LogLevel.INFO, $"Loading run history chart details for selected run.");
+                Logger4Net.Write(LogLevel.Info, $"Loading run history chart details for selected run.");
                 EnvRunHistory runModel = (EnvRunHistory)param;
                 // Loading is skipped when the run Id is not positive or data is still loading. In
                 // those cases the busy indicator set above is not cleared in this method.

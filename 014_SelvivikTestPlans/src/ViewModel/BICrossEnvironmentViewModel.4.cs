@@ -399,7 +399,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     f.Status = RunStatus.NotRun;
                 });
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV038").ToString());
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV038").ToString());
                
 
                 Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() =>
@@ -533,7 +533,7 @@ namespace Selvivik.TestPlans.ViewModel
             runModel.Message = string.Empty;
 
 
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, "Report Id:" + runModel.Id + "=>" + runModel.Path);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Report Id:" + runModel.Id + "=>" + runModel.Path);
 
             try
             {
@@ -576,7 +576,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (Exception ex)
             {
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             finally
@@ -610,7 +610,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                 });
             }
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
             runModel.run_completed = true;
             return is_cancel;
         }
@@ -629,7 +629,7 @@ namespace Selvivik.TestPlans.ViewModel
             runModel.is_Multiuser = Settings.MultiUser;
 
 
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, "Report Id:" + runModel.Id + "=>" + runModel.Path);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Report Id:" + runModel.Id + "=>" + runModel.Path);
 
             try
             {
@@ -672,7 +672,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (Exception ex)
             {
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             finally
@@ -711,7 +711,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                 });
             }
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
             runModel.run_completed = true;
             return is_cancel;
         }

@@ -174,7 +174,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Owner = Application.Current.MainWindow
             });
 
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString() + " " +
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString() + " " +
                  this.BIConnectionOne.Mapping);
         }
 
@@ -287,7 +287,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV363").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV363").ToString());
 
         }
 
@@ -304,7 +304,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
         }
 
         private void OnExecuteClearTriageLogs()
@@ -448,7 +448,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV363").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV363").ToString());
         }
 
         private static bool OnexecuteNextAction(EnvRunModel d)
@@ -464,7 +464,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
         }
 
         private Task OnSendEmailActionAsync()
@@ -530,7 +530,7 @@ namespace Selvivik.TestPlans.ViewModel
         private static void OnExecuteCompareRepositoriesOne()
         {
 
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString());
         }
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         private static void OnExecuteCompareRepositoriesTwo()
         {
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString());
 
         }
 
@@ -550,7 +550,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());   
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());   
         }
 
         private static bool OnExecuteRefreshTestPlan(EnvRunModel r)
@@ -570,7 +570,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
             Is_BusyModel.SetBusyIndicator(false);
         }
 

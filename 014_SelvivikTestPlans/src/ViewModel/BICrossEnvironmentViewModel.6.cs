@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
                         Is_BusyModel.SetBusyIndicator(false);
                     });
                     return;
@@ -66,7 +66,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     isConfirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                 });
                 if (!isConfirmed)
                 {
@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // The first child connection is the one used for every drop; FirstOrDefault
                     // passes null when there are no children.
                     DBHelper.DropDashboard(page.Id, BIConnectionOne.Children.FirstOrDefault());
-                    Logger4Net.Write(LogLevel.DEBUG, page.PageName + " removed ");
+                    Logger4Net.Write(LogLevel.Debug, page.PageName + " removed ");
                 });
                 // The property notification is raised once after all removals have finished, and
                 // only then is the plan saved.
@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
                 });
             }
             finally
@@ -153,7 +153,7 @@ namespace Selvivik.TestPlans.ViewModel
         private void ShowNoModelSelectedAlert()
         {
             RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
             Is_BusyModel.SetBusyIndicator(false);
         }
 
@@ -201,14 +201,14 @@ namespace Selvivik.TestPlans.ViewModel
                 PreRunCollection.Remove(page);
             });
             DBHelper.DropDashboard(page.Id, BIConnectionOne.Children.FirstOrDefault());
-            Logger4Net.Write(LogLevel.DEBUG, page.PageName + " removed ");
+            Logger4Net.Write(LogLevel.Debug, page.PageName + " removed ");
         }
 
 
         private static void ShowRemoveErrorAlert()
         {
             RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-            Logger4Net.Write(LogLevel.ERROR,GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+            Logger4Net.Write(LogLevel.Error,GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
         }
 
 
@@ -360,7 +360,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 DBHelper.RemoveAllTestPlanRuns(TestPlan, TestPlan.BIModel);
                 RunHistoryCollection.Clear();
-                Logger4Net.Write(LogLevel.DEBUG, "Cleared all runs.");
+                Logger4Net.Write(LogLevel.Debug, "Cleared all runs.");
                 Report_grid_Visibility = Visibility.Visible;
             }
         }
@@ -374,7 +374,7 @@ namespace Selvivik.TestPlans.ViewModel
             if (args.DialogResult == true)
             {
                 DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, TestPlan.BIModel);
-                Logger4Net.Write(LogLevel.DEBUG, SelectedRunHistory.TP_Name + " " + SelectedRunHistory.Time + " removed.");
+                Logger4Net.Write(LogLevel.Debug, SelectedRunHistory.TP_Name + " " + SelectedRunHistory.Time + " removed.");
                 RunHistoryCollection.Remove(SelectedRunHistory);
             }
         }

@@ -86,7 +86,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
                         // already has children is reused as is.
                         if (model.Children.Count <= 0)
                         {
-                            Logger4Net.Write(LogLevel.Information, string.Format("Retreiving dashboard: {0} reports..", model.Name));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Retreiving dashboard: {0} reports..", model.Name));
                             BIServiceContext.Instance.ExtractDashboardReportList(model);
                         }
                         if (model.HasChildren)
@@ -192,7 +192,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
                 }
                 else if (model.ModelType == BIModelType.Workbook)
                 {
-                    Logger4Net.Write(LogLevel.Information, string.Format("Retreiving workbook: {0} views..", model.Name));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Retreiving workbook: {0} views..", model.Name));
                     // Workbook views are requested again on every visit, unlike the containers
                     // above, which load only when empty.
                     TableauServiceContext.Instance.GetChildren(model);

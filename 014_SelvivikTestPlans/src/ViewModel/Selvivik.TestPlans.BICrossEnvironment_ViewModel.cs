@@ -100,13 +100,13 @@ namespace Selvivik.TestPlans.ViewModel
                         // branch further down.
                         if (collection != null && collection.Count > 0)
                         {
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Found : {0} pages.", collection.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Found : {0} pages.", collection.Count));
                             // The collected pages go into PreRunCollection before any
                             // benchmarking. A change notification is raised because the collection
                             // instance itself stays the same.
                             PreRunCollection.Add(collection);
                             OnPropertyChanged(() => PreRunCollection);
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Added : {0} pages.", collection.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Added : {0} pages.", collection.Count));
                             // Benchmarking or verifying straight after collecting happens only
                             // when the shared tree setting asks for it. BenchmarkInProcessor still
                             // runs either way.
@@ -117,12 +117,12 @@ namespace Selvivik.TestPlans.ViewModel
                             // The plan is marked as having unsaved data as soon as pages are
                             // added, whether or not the automatic benchmark ran.
                             TestPlan.Has_UnsavedData = true;
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Benchmarked : {0} pages.", collection.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Benchmarked : {0} pages.", collection.Count));
                             await Task.Run(() =>
                             {
                                 BenchmarkInProcessor(collection);
                             });
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Benchmarked : {0} pages.", collection.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Benchmarked : {0} pages.", collection.Count));
                         }
                         else
                         {
@@ -132,7 +132,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+                            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
                         }
                     }
                     else
@@ -160,9 +160,9 @@ namespace Selvivik.TestPlans.ViewModel
                 // Always turn off busy even in case of exceptions
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
-                    Logger4Net.Write(LogLevel.INFO, "ApplicationDispatcher.Instance.Dispatch() Is_Busy");
+                    Logger4Net.Write(LogLevel.Info, "ApplicationDispatcher.Instance.Dispatch() Is_Busy");
                     Is_BusyModel.SetBusyIndicator();
-                    Logger4Net.Write(LogLevel.INFO, "ApplicationDispatcher.Instance.Dispatch() *** DONE *** Is_Busy");
+                    Logger4Net.Write(LogLevel.Info, "ApplicationDispatcher.Instance.Dispatch() *** DONE *** Is_Busy");
                 });
             }
         }

@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.ViewModel
                     else
                     {
                         RadWindow.Alert(new DialogParameters() { Content = "Please select BIUser..", Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.WARNING, "User can not be empty.. PLease select user..");
+                        Logger4Net.Write(LogLevel.Warn, "User can not be empty.. PLease select user..");
                     }
 
                 }

@@ -158,7 +158,7 @@ namespace Selvivik.TestPlans.ViewModel
                             IsNext = false;
                         });
 
-                        Logger4Net.Write(LogLevel.FATAL, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
+                        Logger4Net.Write(LogLevel.Fatal, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
 
                         Can_navigate = false;
                         IsNext = false;
@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 IsNext = false;
                             });
-                            Logger4Net.Write(LogLevel.FATAL, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                            Logger4Net.Write(LogLevel.Fatal, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                             Can_navigate = false;
                             IsNext = false;
                             return;
@@ -377,7 +377,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             if (model.Children.Count == 0)
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, "Model has no Children reports");
+                                Logger4Net.Write(LogLevel.Debug, "Model has no Children reports");
                             }
                             else
                             {
@@ -397,12 +397,12 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         else if (model.SelectorModel != null)
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Selectors found in the model");
+                            Logger4Net.Write(LogLevel.Debug, "Selectors found in the model");
                             model.Children = new BIModelCollection();
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Model has no Children reports or Selector reports");
+                            Logger4Net.Write(LogLevel.Debug, "Model has no Children reports or Selector reports");
                         }
                     }
 
@@ -496,7 +496,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     // With no datasource children there is nothing to attach to.
                                     // The sheet is only logged and still gets a compare entry
                                     // below.
-                                    Logger4Net.Write(LogLevel.WARN, "No datasource children found to attach drilldown model: " + sLicerSheeet.Name);
+                                    Logger4Net.Write(LogLevel.Warn, "No datasource children found to attach drilldown model: " + sLicerSheeet.Name);
                                 }
                                 else
                                 {
@@ -660,17 +660,17 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 if (sLicerSheeet.Children.Count == 0)
                                 {
-                                    Logger4Net.Write(LogLevel.DEBUG, "Model has no Children reports");
+                                    Logger4Net.Write(LogLevel.Debug, "Model has no Children reports");
                                 }
                             }
                             else if (sLicerSheeet.SelectorModel != null)
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, "Selectors found in the model");
+                                Logger4Net.Write(LogLevel.Debug, "Selectors found in the model");
                                 sLicerSheeet.Children = new BIModelCollection();
                             }
                             else
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, "Model has no Children reports or Selector reports");
+                                Logger4Net.Write(LogLevel.Debug, "Model has no Children reports or Selector reports");
                             }
                         }
 
@@ -887,17 +887,17 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             if (sLicerSheeet.Children.Count == 0)
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, "Model has no Children reports");
+                                Logger4Net.Write(LogLevel.Debug, "Model has no Children reports");
                             }
                         }
                         else if (sLicerSheeet.SelectorModel != null)
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Selectors found in the model");
+                            Logger4Net.Write(LogLevel.Debug, "Selectors found in the model");
                             sLicerSheeet.Children = new BIModelCollection();
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Model has no Children reports or Selector reports");
+                            Logger4Net.Write(LogLevel.Debug, "Model has no Children reports or Selector reports");
                         }
                     }
 

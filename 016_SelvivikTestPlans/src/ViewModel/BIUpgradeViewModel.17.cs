@@ -103,7 +103,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                         Count++;
-                        Logger4Net.Write(LogLevel.Ui, $"Benchmarked : {Count}/{modelCollection.Count} pages");
+                        Logger4Net.Write(LogLevel.Debug, $"Benchmarked : {Count}/{modelCollection.Count} pages");
                     });
                 });
             }
@@ -352,7 +352,7 @@ namespace Selvivik.TestPlans.ViewModel
                             instance.MakeModelsOnline(model, false);
                         }
                         count++;
-                        Logger4Net.Write(LogLevel.Ui, $"Loaded : {count}/{modelCollection.Count} pages");
+                        Logger4Net.Write(LogLevel.Debug, $"Loaded : {count}/{modelCollection.Count} pages");
                         tracker.Completed = count;
                     });
                     // EndTracking sits inside the same try block, so it does not run when the loop

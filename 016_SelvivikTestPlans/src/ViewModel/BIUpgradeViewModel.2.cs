@@ -36,7 +36,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
             // After the alert, the busy indicator is cleared and both navigation flags are reset,
             // so the wizard stays on the current step.
             Is_BusyModel.SetBusyIndicator(false);
@@ -353,7 +353,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
         }
 
         private static void ClearSelectionContainer(ViewSelector r)
@@ -441,7 +441,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
                         Is_BusyModel.SetBusyIndicator(false);
                     });
                 }
@@ -456,7 +456,7 @@ namespace Selvivik.TestPlans.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         isConfirmed = RadWindowConfirmation.Confirm(((string)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029")).ToString());
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                     });
                     // If the user declines, only the busy indicator is cleared. The finally block
                     // clears it again, which does no harm.
@@ -512,7 +512,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
                 });
             }
             finally
@@ -541,7 +541,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
             Is_BusyModel.SetBusyIndicator(false);
         }
 
@@ -570,7 +570,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
         }
 
         private void ShowBusyIndicatorCustomMessage()

@@ -23,7 +23,7 @@ namespace Selvivik.TestPlans.ViewModel
 			{
 				ConfigurationHelper.SetCultureSettings();
 				this.Is_BusyModel.SetBusyIndicator(true, "Loading ...");
-				Logger4Net.Write(LogLevel.DEBUG, "Upgrade Load Run History.");
+				Logger4Net.Write(LogLevel.Debug, "Upgrade Load Run History.");
 				ConfigurationHelper.SetCultureSettings();
 				UpgradeRunHistoryCollection runHistoryCol = DBHelper.LoadRunHistory(this.TestPlan, this.BIConnectionOne);
 				ChartModelCollection chart_Datacollection = DBHelper.LoadRunHistoryChartData(this.TestPlan, this.BIConnectionOne);
@@ -141,7 +141,7 @@ namespace Selvivik.TestPlans.ViewModel
 				{
 					return;
 				}
-				Logger4Net.Write(LogLevel.DEBUG, "Loading run history chart details for selected run.");
+				Logger4Net.Write(LogLevel.Debug, "Loading run history chart details for selected run.");
 				UpgradeRunHistoryModel runHistory = (UpgradeRunHistoryModel)param;
 				// Details are skipped for unsaved runs (Id 0 or less) and while data is still
 				// loading, but the results filter is still reset to "All".

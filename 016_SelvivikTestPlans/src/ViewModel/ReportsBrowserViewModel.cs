@@ -906,7 +906,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 string sur = Url + "?" + parameters;
                 sur = HttpWebUtility.ReplaceQueryStringParam(sur);
-                Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + sur);
+                Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + sur);
                 ContentControl.Navigate(Url, "", bytes, headers);
             }
             catch (Exception ex)
@@ -949,7 +949,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Captured results are empty.");
+                            Logger4Net.Write(LogLevel.Debug, "Captured results are empty.");
                         }
                     }
                 }
@@ -1001,7 +1001,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1065").ToString());
+                            Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1065").ToString());
                         });
                     }
                 }
@@ -1015,7 +1015,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV370").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV370").ToString());
                     });
                 }
             }
@@ -1032,7 +1032,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString());
                     });
                 }
             }

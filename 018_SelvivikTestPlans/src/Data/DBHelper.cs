@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
         }
 

@@ -195,7 +195,7 @@ namespace Selvivik.TestPlans.ViewModel
 			catch (Exception ex)
 			{
 				Logger4Net.WriteException(ex);
-				Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+				Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
 			}
 		}
 
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.ViewModel
 				TestPlan.BIModel = value;
 				if (value != null)
 				{
-					Logger4Net.Write(LogLevel.DEBUG, value.Name + " selected.");
+					Logger4Net.Write(LogLevel.Debug, value.Name + " selected.");
 				}
 				OnPropertyChanged(() => UserCollection);
 			}
@@ -308,7 +308,7 @@ namespace Selvivik.TestPlans.ViewModel
 				TestPlan.BIModelTwo = value;
 				if (value != null)
 				{
-					Logger4Net.Write(LogLevel.DEBUG, value.Name + " selected.");
+					Logger4Net.Write(LogLevel.Debug, value.Name + " selected.");
 					// Only a non-null user is written into the step parameters, and the step is
 					// marked unsaved. SaveOrUpdateTestCases and SaveSubjectAreaTestCases later
 					// read the user from these parameters, not from this field.
@@ -625,7 +625,7 @@ namespace Selvivik.TestPlans.ViewModel
 							Logger4Net.WriteException(exception);
 						}
 						TestPlan.Settings = Settings.ToString();
-						Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+						Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
 						base.Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 						TestPlanActionDetails testPlanActionDetails = new TestPlanActionDetails
 						{
@@ -679,7 +679,7 @@ namespace Selvivik.TestPlans.ViewModel
 				{
 					return;
 				}
-				Logger4Net.Write(LogLevel.DEBUG, "Saving subject areas.");
+				Logger4Net.Write(LogLevel.Debug, "Saving subject areas.");
 				base.Is_BusyModel.ChangeMessage("Saving subject areas.. Please wait...");
 				BIModel BI_Connection_Model = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);
 				// The collection is replaced with the one from the step parameters.
@@ -759,7 +759,7 @@ namespace Selvivik.TestPlans.ViewModel
 								Header = "Alert",
 								Owner = Application.Current.MainWindow
 							});
-							Logger4Net.Write(LogLevel.WARN, _message);
+							Logger4Net.Write(LogLevel.Warn, _message);
 						});
 					}
 					return isSaved;
@@ -818,7 +818,7 @@ namespace Selvivik.TestPlans.ViewModel
 						}
 					}
 				}
-				Logger4Net.Write(LogLevel.DEBUG, "Save selected subject areas on save action.");
+				Logger4Net.Write(LogLevel.Debug, "Save selected subject areas on save action.");
 				base.Is_BusyModel.SetBusyIndicator(true, "Saving subject areas on save action.. Please wait...");
 				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
 				{
@@ -1480,7 +1480,7 @@ namespace Selvivik.TestPlans.ViewModel
 									Header = "Alert",
 									Owner = Application.Current.MainWindow
 								});
-								Logger4Net.Write(LogLevel.WARN, _message);
+								Logger4Net.Write(LogLevel.Warn, _message);
 							});
 						}
 						return;
@@ -1519,7 +1519,7 @@ namespace Selvivik.TestPlans.ViewModel
 										Header = "Alert",
 										Owner = Application.Current.MainWindow
 									});
-									Logger4Net.Write(LogLevel.WARN, _message);
+									Logger4Net.Write(LogLevel.Warn, _message);
 								});
 							}
 							return;

@@ -1100,7 +1100,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Owner = Application.Current.MainWindow
                         });
 
-                        Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                     }
                 }
             }

@@ -592,7 +592,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
 
-                            Logger4Net.Write(LogLevel.INFORMATION,"SubjectArea Run_Collection: Complete Executing Test Cases !");
+                            Logger4Net.Write(LogLevel.Info,"SubjectArea Run_Collection: Complete Executing Test Cases !");
                         }
                         catch (Exception ex)
                         {
@@ -683,7 +683,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 try
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Started Saving Result at RUN Level");
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Started Saving Result at RUN Level");
 
                     if (Test_Plan != null)
                     {
@@ -703,7 +703,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // being written again.
                     Log_Rows.Clear();
 
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Started adding Log Rows for CurrentStep");
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Started adding Log Rows for CurrentStep");
 
                     if (CurrentStep != null)
                     {
@@ -735,7 +735,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
 
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Ended adding Log Rows for CurrentStep");
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Ended adding Log Rows for CurrentStep");
 
                     if (Log_Rows != null && Log_Rows.Count > 0)
                     {
@@ -776,7 +776,7 @@ namespace Selvivik.TestPlans.ViewModel
                     Selvivik.Common.Logging.Logger4Net.WriteError(ex);
                 }
 
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Saved Result at TestPlan Closing Event");
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Saved Result at TestPlan Closing Event");
             });
         }
         private async Task SaveTestPlanData()
@@ -784,7 +784,7 @@ namespace Selvivik.TestPlans.ViewModel
             await Task.Run(() =>
             {
                 ProgressBarItem step = CurrentStep;
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Updating RUN_BI_Configurations Status");
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Updating RUN_BI_Configurations Status");
 
                 // Run configuration status is written only while started is at least completed.
                 // The log line below is written either way.
@@ -796,7 +796,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                 }
 
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Updated RUN_BI_Configurations Status = " + CurrentStep.Status.ToString() + " time : " + DateTime.Now.ToString());
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Updated RUN_BI_Configurations Status = " + CurrentStep.Status.ToString() + " time : " + DateTime.Now.ToString());
 
             });
         }
@@ -1008,7 +1008,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = System.Windows.Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                     }
                 }
             }
@@ -1020,7 +1020,7 @@ namespace Selvivik.TestPlans.ViewModel
                     Header = "Alert",
                     Owner = System.Windows.Application.Current.MainWindow
                 });
-                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV296").ToString());
+                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV296").ToString());
                 Logger4Net.WriteException(ex);
             }
         }

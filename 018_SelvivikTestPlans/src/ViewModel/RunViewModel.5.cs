@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (!GlobalSharedData.Instance.IsServer)
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, "Save test plan details on save action.");
+                    Logger4Net.Write(LogLevel.Debug, "Save test plan details on save action.");
                     Is_BusyModel.SetBusyIndicator(true, "Saving test plan details on save action.. Please wait...");
 
                     TestPlan data = Test_Plan;
@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception exp)
             {
                 Logger4Net.WriteException(exp);
-                Logger4Net.Write(LogLevel.ERROR, exp.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, exp.Message.ToString());
             }
         }
 

@@ -221,7 +221,7 @@ namespace Selvivik.TestPlans.ViewModel
                     x.IsRunning = false;
                     x.Status = CommonTaskEntities.RunStatus.Cancelled;
                 });
-                Logger4Net.Write(LogLevel.Warning, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                Logger4Net.Write(LogLevel.Warn, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                 Logger4Net.WriteException(abortException);
                 // Set only on cancellation so partial results are still saved below; on any other
                 // exception nothing more is saved.

@@ -208,7 +208,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                             // Logs every table the server returned, including ones that are later
                             // excluded.
-                            Logger4Net.Write(LogLevel.DEBUG, String.Format("Loaded Table - Table: {0} - Display Name: {1}", table.name, table.displayName));
+                            Logger4Net.Write(LogLevel.Debug, String.Format("Loaded Table - Table: {0} - Display Name: {1}", table.name, table.displayName));
 
                             string[] str_table = temp_tableName.Split(res_fname_split, StringSplitOptions.RemoveEmptyEntries);
                             if (str_table.Count() > 0)
@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             temp_columnName = column.displayName;
                                         }
-                                        Logger4Net.Write(LogLevel.DEBUG, String.Format("Loaded Column - Column: {0} - Display Name: {1}", column.name, column.displayName));
+                                        Logger4Net.Write(LogLevel.Debug, String.Format("Loaded Column - Column: {0} - Display Name: {1}", column.name, column.displayName));
                                         string[] str_column = temp_columnName.Split(res_fname_split, StringSplitOptions.RemoveEmptyEntries);
                                         if (str_column.Count() > 0)
                                         {

@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.ViewModel
             // load.
             try
             {
-                Logger4Net.Write(LogLevel.FUNCTION, "Loading test case details.");
+                Logger4Net.Write(LogLevel.Debug, "Loading test case details.");
                 Is_BusyModel.ChangeMessage("Loading test case details.. Please wait...");
 
                 BIModel bi_model = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);

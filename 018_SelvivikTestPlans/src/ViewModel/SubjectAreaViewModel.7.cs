@@ -29,7 +29,7 @@ namespace Selvivik.TestPlans.ViewModel
             this.is_loading_savedTcs = true;
             try
             {
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, "Loading test case details.");
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, "Loading test case details.");
                 this.Is_BusyModel.ChangeMessage("Loading test case details.. Please wait...");
                 var model = (Selvivik.Entities.BIModel)CurrentStep.Parameters.GetParameterValue(Selvivik.Entities.ConstantNames.SelectedBIUser);
                 SubjectAreaItemCollection selected_items = Selvivik.TestPlans.Data.DBHelper.LoadTestCases(model,Test_Plan);

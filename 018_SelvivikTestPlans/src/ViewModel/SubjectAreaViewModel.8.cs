@@ -197,7 +197,7 @@ namespace Selvivik.TestPlans.ViewModel
 					{
 						foreach (Selvivik.Data.Service_12C.SATable table in subjectAreas.tables)
 						{
-							Logger4Net.Write(LogLevel.DEBUG, string.Format("Loaded Table - Table: {0} - Display Name: {1}", table.name, table.displayName));
+							Logger4Net.Write(LogLevel.Debug, string.Format("Loaded Table - Table: {0} - Display Name: {1}", table.name, table.displayName));
 							string exluding_value = string.Empty;
 							if (intExcludeSubjectAreaTableColumnCharactersType == 0)
 							{
@@ -225,7 +225,7 @@ namespace Selvivik.TestPlans.ViewModel
 									}
 									foreach (Selvivik.Data.Service_12C.SAColumn column in table.columns)
 									{
-										Logger4Net.Write(LogLevel.DEBUG, string.Format("Loaded Column - Column: {0} - Display Name: {1}", column.name, column.displayName));
+										Logger4Net.Write(LogLevel.Debug, string.Format("Loaded Column - Column: {0} - Display Name: {1}", column.name, column.displayName));
 										string exluding_value1 = string.Empty;
 										if (intExcludeSubjectAreaTableColumnCharactersType == 0)
 										{

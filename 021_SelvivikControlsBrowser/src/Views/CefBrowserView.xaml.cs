@@ -279,7 +279,7 @@ namespace Selvivik.Controls.Browser.Views
                         Thread.Sleep(TimeSpan.FromMilliseconds(5000));
                     } while (!iscondition(result, script));
 
-                  Logger4Net.Write(LogLevel.TRACE,String.Format("Cef Script Ex3cute : {0} duration : {1}", script, wsTimer.Elapsed.TotalSeconds));
+                  Logger4Net.Write(LogLevel.Trace,String.Format("Cef Script Ex3cute : {0} duration : {1}", script, wsTimer.Elapsed.TotalSeconds));
                     wsTimer.Reset();
                     return result;
                 }
@@ -362,7 +362,7 @@ namespace Selvivik.Controls.Browser.Views
             browser.JavascriptObjectRepository.ObjectBoundInJavascript += (sender, e) =>
             {
                 var name = e.ObjectName;
-                    Logger4Net.Write(LogLevel.TRACE, $"Object {name} was bound successfully.");
+                    Logger4Net.Write(LogLevel.Trace, $"Object {name} was bound successfully.");
             };
 
 
@@ -616,7 +616,7 @@ namespace Selvivik.Controls.Browser.Views
             tabbedBrowserIndex = index;
             SetToFocus_Delegate = SetToFocus;
 
-            Logger4Net.Write(LogLevel.TRACE, "Tab Index set to " + tabbedBrowserIndex);
+            Logger4Net.Write(LogLevel.Trace, "Tab Index set to " + tabbedBrowserIndex);
         }
 
         public void EnableCapture()
@@ -688,7 +688,7 @@ namespace Selvivik.Controls.Browser.Views
 
         private async void captureButton_Click(object sender, RoutedEventArgs e) 
         {
-            Logger4Net.Write(LogLevel.TRACE, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Trace, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
 
             RadWindow radWin = this.ParentOfType<RadWindow>();
             if (radWin != null)
@@ -736,7 +736,7 @@ namespace Selvivik.Controls.Browser.Views
                 Logger4Net.WriteException(ex);
             }
 
-            Logger4Net.Write(LogLevel.TRACE, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Trace, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
         }
 
         private async void ClickCaptureMarks()
@@ -811,7 +811,7 @@ namespace Selvivik.Controls.Browser.Views
                     Thread.Sleep(TimeSpan.FromMilliseconds(500));
                 } while (!iscondition(result, script));
 
-                Logger4Net.Write(LogLevel.TRACE, String.Format("Cef Script Execute : {0} duration : {1}", script, wsTimer.Elapsed.TotalSeconds));
+                Logger4Net.Write(LogLevel.Trace, String.Format("Cef Script Execute : {0} duration : {1}", script, wsTimer.Elapsed.TotalSeconds));
                 wsTimer.Reset();
                 return result;
             }

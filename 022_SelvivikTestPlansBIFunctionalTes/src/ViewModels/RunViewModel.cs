@@ -236,7 +236,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
         private void EventsHandler_OnAddMapping(object sender, CommonEventArgs e)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "modelId = " + modelId);
+            Logger4Net.Write(LogLevel.Debug, "modelId = " + modelId);
             if (sender != null && sender is string && sender.ToString() == "RUNMAPPING")
             {
                 if (e != null && e.Plan != null)
@@ -377,7 +377,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             }
             catch (Exception ex)
             {
-                Logger4Net.WriteException(LogLevel.FATAL, ex);
+                Logger4Net.WriteException(LogLevel.Fatal, ex);
             }
         }
 
@@ -1076,7 +1076,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
                     if (_browserControl != null && !_browserControl.IsResourceInitialized)
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, "Browser not initialized");
+                        Logger4Net.Write(LogLevel.Debug, "Browser not initialized");
                         SpinWait.SpinUntil(() => _browserControl.IsResourceInitialized, TimeSpan.FromSeconds(2));
                     }
 
@@ -1236,7 +1236,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
                         });
                     }
 
@@ -1362,7 +1362,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                     Thread.Sleep(id * 1000);
 
                                     id = id + FTPDelay;
-                                    Logger4Net.Write(LogLevel.DEBUG, "Main Waited for : " + id * 1000 + "");
+                                    Logger4Net.Write(LogLevel.Debug, "Main Waited for : " + id * 1000 + "");
 
                                     await TestCaseTask.Execute(ExecutionMode.RUN);
 
@@ -1496,7 +1496,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             catch (OperationCanceledException oce)
             {
                 isRunConnectionError = true;
-                Logger4Net.Write(LogLevel.ERROR, $"{TestPlan.Name} Test Plan Execution Aborted");
+                Logger4Net.Write(LogLevel.Error, $"{TestPlan.Name} Test Plan Execution Aborted");
                 Logger4Net.WriteException(oce);
             }
             catch (Exception ex)
@@ -1507,7 +1507,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 timer.Stop();
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
-                Logger4Net.Write(LogLevel.DEBUG, "[report] Timer stopped");
+                Logger4Net.Write(LogLevel.Debug, "[report] Timer stopped");
                 OnPropertyChanged<FunctionalTestCaseRunModelCollection>(() => RunModelCollection);
                 IsRunEnable = true;
                 ExplorerEventArgs args;
@@ -1528,11 +1528,11 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
                 TestPlan.Settings = Settings.ToString();
                 DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection, currentrun_id);
-                Logger4Net.Write(LogLevel.DEBUG, $"{TestPlan.Name} updated. runId:{currentrun_id}");
+                Logger4Net.Write(LogLevel.Debug, $"{TestPlan.Name} updated. runId:{currentrun_id}");
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Logger4Net.WriteException(ex);
             }
             finally
@@ -1718,7 +1718,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
         {
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "modelId = " + modelId);
+                Logger4Net.Write(LogLevel.Debug, "modelId = " + modelId);
                 CurrentStep.Parameters.SetParameterValue("Mappings", Settings.RunViewsMapping);
                 RunViewsMapping control = new RunViewsMapping();
                 control.InitializeViewSource();

@@ -415,7 +415,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             // empty list is returned and the task opens with no worksheets.
             if (!model.APIAccess.Contains(API_ACCESSLEVEL.WEBAPI))
             {
-                Logger4Net.Write(LogLevel.INFO, "Current Connection does not have WebAPI access.");
+                Logger4Net.Write(LogLevel.Info, "Current Connection does not have WebAPI access.");
                 return worksheetNames;
             }
 

@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 }));
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                                 // The finally block clears the busy state again, so it is cleared
                                 // twice on this path.
                                 this.BusyModel.SetBusyIndicator(false);
@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV364").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV364").ToString());
                     return;
                 }
 
@@ -263,7 +263,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     this.CurrentStep.Parameters.SetParameterValue(ConstantNames.FT_TestCases, TestCaseCollection);
                     if (this.TestCaseCollection != null && this.TestCaseCollection.Count > 0)
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, string.Format("Added : {0} pages.", TestCaseCollection.Count));
+                        Logger4Net.Write(LogLevel.Debug, string.Format("Added : {0} pages.", TestCaseCollection.Count));
                         // The list is copied with ToList, so benchmarking works on the entries
                         // present at this point.
                         await BenchmarkSelectedModels(TestCaseCollection.ToList());
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         // The plan is marked unsaved only after benchmarking completes without an
                         // exception.
                         this.TestPlan.Has_UnsavedData = true;
-                        Logger4Net.Write(LogLevel.DEBUG, string.Format("Benchmarked : {0} pages.", TestCaseCollection.Count));
+                        Logger4Net.Write(LogLevel.Debug, string.Format("Benchmarked : {0} pages.", TestCaseCollection.Count));
                     }
                     else
                     {
@@ -294,7 +294,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
 
                     }
                 }
@@ -302,7 +302,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 {
                     // Cancellation is logged as an aborted run rather than as a plain error; both
                     // cases still fall through to navigation below.
-                    Logger4Net.Write(LogLevel.WARN, string.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
+                    Logger4Net.Write(LogLevel.Warn, string.Format("{0} Test Plan Execution Aborted", this.TestPlan.Name));
                     Logger4Net.WriteException(oe);
                 }
                 catch (Exception exe)

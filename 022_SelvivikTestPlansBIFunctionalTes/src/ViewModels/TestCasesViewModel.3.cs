@@ -233,7 +233,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 // A cancellation is logged as an aborted run; the finally block still clears the
                 // busy state.
-                Logger4Net.Write(LogLevel.Warning, $"{TestPlan.Name} Test Plan Execution Aborted");
+                Logger4Net.Write(LogLevel.Warn, $"{TestPlan.Name} Test Plan Execution Aborted");
                 Logger4Net.WriteException(e);
             }
             catch (Exception e)

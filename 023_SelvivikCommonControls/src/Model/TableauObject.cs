@@ -136,7 +136,7 @@ namespace Selvivik.CommonControls.Model
                 if (string.IsNullOrEmpty(Path))
                 {
                     // A missing Path is logged and Name is returned instead of failing.
-                    Logger4Net.Write(LogLevel.ERROR, "Path attribute is null.");
+                    Logger4Net.Write(LogLevel.Error, "Path attribute is null.");
                     return actualName;
                 }
                 // Only index 1 is used, so with several "/sheets/" markers any text after the

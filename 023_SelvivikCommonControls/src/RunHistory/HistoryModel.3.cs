@@ -35,7 +35,7 @@ namespace Selvivik.CommonControls.RunHistory
                 // registered database below.
                 if (model is null || runHistory is null || model.Repository is null || string.IsNullOrEmpty(model.Repository.Display_name))
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Input parameters can not be null or empty - LoadRunTestCases");
+                    Logger4Net.Write(LogLevel.Error, "Input parameters can not be null or empty - LoadRunTestCases");
                     return;
                 }
                 PerformanceRunModelCollection runMods = new PerformanceRunModelCollection();
@@ -381,7 +381,7 @@ namespace Selvivik.CommonControls.RunHistory
             {
                 if (model is null || runHistory is null || model.Repository is null || string.IsNullOrEmpty(model.Repository.Display_name))
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Input parameters can not be null or empty - LoadRunTestCases");
+                    Logger4Net.Write(LogLevel.Error, "Input parameters can not be null or empty - LoadRunTestCases");
                     return runMods;
                 }
                 DBManager.AddDatabase(model.Repository);

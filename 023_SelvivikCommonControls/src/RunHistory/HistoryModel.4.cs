@@ -220,7 +220,7 @@ namespace Selvivik.CommonControls.RunHistory
                 ConfigurationHelper.SetCultureSettings();
                 if (model == null || runHistory == null || model.Repository == null || (string.IsNullOrEmpty(model.Repository.UserName)))
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Input parameters can not be null or empty - LoadRunTestCases");
+                    Logger4Net.Write(LogLevel.Error, "Input parameters can not be null or empty - LoadRunTestCases");
                     return;
                 }
 

@@ -53,7 +53,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 var sesssionStatus = checkSession;
                                 if (!sesssionStatus)
                                 {
-                                    Logger4Net.Write(LogLevel.ERROR, "Unable to establish connection");
+                                    Logger4Net.Write(LogLevel.Error, "Unable to establish connection");
                                     return;
                                 }
 
@@ -148,7 +148,7 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     Message = "Please select a Worksheet. Click on Refresh button to fetch the list of worksheets.";
                     BusyModel.SetBusyIndicator(false);
-                    Logger4Net.Write(LogLevel.ERROR, Message);
+                    Logger4Net.Write(LogLevel.Error, Message);
                     return;
                 }
 

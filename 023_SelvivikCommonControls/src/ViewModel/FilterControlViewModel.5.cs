@@ -164,7 +164,7 @@ namespace Selvivik.CommonControls.ViewModel
                 if (!isConnected)
                 {
                     // No connection is logged and the method returns without fetching.
-                    Logger4Net.Write(LogLevel.ERROR, "Unable to establish connection");
+                    Logger4Net.Write(LogLevel.Error, "Unable to establish connection");
                     return;
                 }
 

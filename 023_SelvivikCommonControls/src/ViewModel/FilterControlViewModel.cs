@@ -33,7 +33,7 @@ namespace Selvivik.CommonControls.ViewModel
                 if (WorksheetsCollection.Where(w => w.Selected).Count() == 0)
                 {
                     Message = "Please select a Worksheet. Click on Get button to fetch the list of worksheets.";
-                    Logger4Net.Write(LogLevel.WARN, Message);
+                    Logger4Net.Write(LogLevel.Warn, Message);
                     return;
                 }
 
@@ -43,7 +43,7 @@ namespace Selvivik.CommonControls.ViewModel
                     var connected = await BIOperationsManager.Instance.CheckConnectionSession(functionalTC.BIConnection.BI_Type.softwareType, 
                         new List<BIModel> { functionalTC.BIConnection }, 0);
                     if (!connected) {
-                        Logger4Net.Write(LogLevel.WARN, "Unable to establish connection");
+                        Logger4Net.Write(LogLevel.Warn, "Unable to establish connection");
                         return;
                     }
                     if(GetBrowserInstance != null)
@@ -234,7 +234,7 @@ namespace Selvivik.CommonControls.ViewModel
                             {
                                 Message = "Failed to Login to tableau environment.";
                                 CurrentJob.Status = RunStatus.Fail;
-                                Logger4Net.Write(LogLevel.DEBUG,
+                                Logger4Net.Write(LogLevel.Debug,
                                     $"{System.Reflection.MethodBase.GetCurrentMethod().Name}:{"Selenium Login Failed."}.");
 
                             }

@@ -615,7 +615,7 @@ namespace Selvivik.CommonControls.ViewModel
                 }
                 string source = Url + "?" + htmlCleanedpostData;
                 source = HttpWebUtility.ReplaceQueryStringParam(source);
-                Logger4Net.Write(LogLevel.INFORMATION, "Requesting Url : " + source);
+                Logger4Net.Write(LogLevel.Info, "Requesting Url : " + source);
 
                 ContentControl.Navigate(Url, "", postDataBytes, additionalHeaders);
             }
@@ -908,7 +908,7 @@ namespace Selvivik.CommonControls.ViewModel
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.INFORMATION, "Captured results are empty.");
+                            Logger4Net.Write(LogLevel.Info, "Captured results are empty.");
                         }
                     }
                 }
@@ -937,7 +937,7 @@ namespace Selvivik.CommonControls.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV370").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV370").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV370").ToString());
                     });
 
                 }
@@ -950,7 +950,7 @@ namespace Selvivik.CommonControls.ViewModel
                     {
                         Logger4Net.WriteException(ecc);
                         RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV040").ToString());
                     });
                 }
             }

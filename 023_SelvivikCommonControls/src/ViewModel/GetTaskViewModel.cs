@@ -1515,7 +1515,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 //To focus the browser tab in case of multiple browser instances
                 Action<int> switchTab = (index) =>
                 {
-                    Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Information, "Focusing browser tab at index : " + index);
+                    Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, "Focusing browser tab at index : " + index);
                     TabSelectedIndex = index;
                 };
                 browserView.SetTabbedBrowserIndex(switchTab, 4);

@@ -690,7 +690,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                 var rule = obj as PdfRuleModel;
                 var IsConfirmed = RadWindowConfirmation.Confirm("Do you want to remove the rule completely ?");
-                Logger4Net.Write(LogLevel.DEBUG, string.Format("Do you want to remove the rule completely ? {0}", IsConfirmed.ToString()));
+                Logger4Net.Write(LogLevel.Debug, string.Format("Do you want to remove the rule completely ? {0}", IsConfirmed.ToString()));
 
                 if (IsConfirmed == true)
                 {
@@ -1345,14 +1345,14 @@ namespace Selvivik.CommonControls.ViewModel
                         if (string.IsNullOrEmpty(benchmarkfile))
                         {
                             errorMsg = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223")).ToString();
-                            Logger4Net.Write(LogLevel.WARN, errorMsg);
+                            Logger4Net.Write(LogLevel.Warn, errorMsg);
                             return;
                         }
 
                         if (string.IsNullOrEmpty(targetfile))
                         {
                             errorMsg = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224")).ToString();
-                            Logger4Net.Write(LogLevel.WARN, errorMsg);
+                            Logger4Net.Write(LogLevel.Warn, errorMsg);
                             return;
                         }
 
@@ -1456,7 +1456,7 @@ namespace Selvivik.CommonControls.ViewModel
                     }
                     else
                     {
-                        Logger4Net.Write(LogLevel.WARN, "Diffpdf file is missing");
+                        Logger4Net.Write(LogLevel.Warn, "Diffpdf file is missing");
                     }
 
                     #endregion

@@ -803,7 +803,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, "Unable to create table" + srctable_ddl);
+                Logger4Net.Write(LogLevel.Error, "Unable to create table" + srctable_ddl);
                 status = false;
             }
             return status;
@@ -950,7 +950,7 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     // Failures after the connection opens are logged at INFO only and show no
                     // alert.
-                    Logger4Net.Write(LogLevel.INFO, ex.Message);
+                    Logger4Net.Write(LogLevel.Info, ex.Message);
                 }
 
             }
@@ -1620,7 +1620,7 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     return;
                 }
-                Logger4Net.Write(LogLevel.DEBUG, "Save selected pages on save action.");
+                Logger4Net.Write(LogLevel.Debug, "Save selected pages on save action.");
                 this.Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
                 // An untyped save requires both the source and the target query; a typed save
                 // requires only the source.

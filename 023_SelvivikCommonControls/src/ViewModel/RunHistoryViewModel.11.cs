@@ -363,7 +363,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = (System.Windows.Controls.ContentControl)Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -433,7 +433,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = (System.Windows.Controls.ContentControl)Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -447,7 +447,7 @@ namespace Selvivik.CommonControls.ViewModel
                                         Header = "Alert",
                                         Owner = (System.Windows.Controls.ContentControl)Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                 });
                             }
                         }
@@ -489,7 +489,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = (System.Windows.Controls.ContentControl)Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -528,7 +528,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = (System.Windows.Controls.ContentControl)Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -567,7 +567,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = (System.Windows.Controls.ContentControl)Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }

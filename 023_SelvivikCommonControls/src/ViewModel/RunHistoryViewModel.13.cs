@@ -97,7 +97,7 @@ namespace Selvivik.CommonControls.ViewModel
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                 });
                             }
                         }
@@ -143,7 +143,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -216,7 +216,7 @@ namespace Selvivik.CommonControls.ViewModel
                                                 Header = "Alert",
                                                 Owner = Application.Current.MainWindow
                                             });
-                                            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                         });
                                     }
                                 }
@@ -235,7 +235,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -277,7 +277,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -315,7 +315,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -357,7 +357,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -383,7 +383,7 @@ namespace Selvivik.CommonControls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.FATAL, ex.Message.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, ex.Message.ToString());
                     Logger4Net.WriteException(ex);
                 });
             }
@@ -598,7 +598,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.FATAL, ex.Message);
+                Logger4Net.Write(LogLevel.Fatal, ex.Message);
             }
         }
 

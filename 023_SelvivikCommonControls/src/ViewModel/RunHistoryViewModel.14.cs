@@ -388,7 +388,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch(Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERR, ex.Message);
+                Logger4Net.Write(LogLevel.Error, ex.Message);
             }
 
         }
@@ -486,7 +486,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch(Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERR, ex.Message);
+                Logger4Net.Write(LogLevel.Error, ex.Message);
             }
         }
         #endregion

@@ -202,7 +202,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.ERROR, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322")).ToString());
+                            Logger4Net.Write(LogLevel.Error, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322")).ToString());
                             Logger4Net.WriteException(ex);
                         }));
                     }
@@ -353,7 +353,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.ERROR, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322")).ToString());
+                            Logger4Net.Write(LogLevel.Error, (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322")).ToString());
                             Logger4Net.WriteException(ex);
                         }));
                     }

@@ -946,7 +946,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     ApplicationDispatcher.Instance.Dispatch(() =>
                                     {
                                         RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -955,7 +955,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 ApplicationDispatcher.Instance.Dispatch(() =>
                                 {
                                     RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                                    Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                 });
                             }
                         }

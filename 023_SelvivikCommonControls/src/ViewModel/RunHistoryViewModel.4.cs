@@ -87,14 +87,14 @@ namespace Selvivik.CommonControls.ViewModel
                             if (string.IsNullOrEmpty(benchmarkfile))
                             {
                                 errorMessage = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
-                                Logger4Net.Write(LogLevel.DEBUG, errorMessage);
+                                Logger4Net.Write(LogLevel.Debug, errorMessage);
                                 return;
                             }
 
                             if (string.IsNullOrEmpty(targetfile))
                             {
                                 errorMessage = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
-                                Logger4Net.Write(LogLevel.DEBUG, errorMessage);
+                                Logger4Net.Write(LogLevel.Debug, errorMessage);
                                 return;
                             }
 
@@ -190,7 +190,7 @@ namespace Selvivik.CommonControls.ViewModel
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Diffpdf file is missing");
+                            Logger4Net.Write(LogLevel.Debug, "Diffpdf file is missing");
                         }
                     }
                     else if ((item as DataCompareRunModel).Model.DefaultFormat.ToUpper().Equals("EXCEL2003") || (item as DataCompareRunModel).Model.DefaultFormat.ToUpper().Equals("EXCEL2007"))
@@ -266,7 +266,7 @@ namespace Selvivik.CommonControls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                     Logger4Net.WriteException(ex);
                 }));
             }
@@ -385,7 +385,7 @@ namespace Selvivik.CommonControls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV319").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV319").ToString());
                     return;
                 }
                 this.Selected_TpHistType = custom.TP_Plan.TaskName;

@@ -76,7 +76,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV037").ToString());
+                                Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV037").ToString());
                             });
                     }
                 }
@@ -172,7 +172,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.DEBUG,
+                                Logger4Net.Write(LogLevel.Debug,
                                      GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV038").ToString());
                             });
                     }

@@ -156,7 +156,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow as ContentControl
                                         });
-                                        Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }
@@ -469,7 +469,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow as ContentControl
                                         });
-                                        Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                                     });
                                 }
                             }

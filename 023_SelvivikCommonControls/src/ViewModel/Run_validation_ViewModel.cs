@@ -675,7 +675,7 @@ namespace Selvivik.CommonControls.ViewModel
             try
             {
                 if (GlobalSharedData.Instance.IsServer) return;
-                Logger4Net.Write(LogLevel.INFO, "Save selected pages on save action.");
+                Logger4Net.Write(LogLevel.Info, "Save selected pages on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
 
                 // An empty type means a full save, which needs both source and target queries; any
@@ -734,7 +734,7 @@ namespace Selvivik.CommonControls.ViewModel
             // string afterwards so the in-memory settings match what was stored.
             this.Test_Plan.Settings = this.Settings.ToString();
 
-            Logger4Net.Write(LogLevel.INFO, "Saving test plan Data.");
+            Logger4Net.Write(LogLevel.Info, "Saving test plan Data.");
             this.Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 
             TestPlanActionDetails details = new TestPlanActionDetails() { TPAction = TestPlanAction.Save, TestPlan = this.Test_Plan };

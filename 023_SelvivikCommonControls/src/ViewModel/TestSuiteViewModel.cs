@@ -118,7 +118,7 @@ namespace Selvivik.CommonControls.ViewModel
                 // Only non-null selections are logged, because the message uses the model's name.
                 if (value != null)
                 {
-                    Logger4Net.Write(LogLevel.INFO, value.Name + " selected.");
+                    Logger4Net.Write(LogLevel.Info, value.Name + " selected.");
                 }
             }
         }

@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.ViewModel
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV359").ToString());
+                                    Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV359").ToString());
                                 });
                                 return;
                             }
@@ -150,7 +150,7 @@ namespace Selvivik.CommonControls.ViewModel
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV360").ToString());
+                                    Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV360").ToString());
                                 });
                                 return;
 
@@ -168,7 +168,7 @@ namespace Selvivik.CommonControls.ViewModel
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV359").ToString());
+                                    Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV359").ToString());
                                 });
 
                                 return;
@@ -254,7 +254,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 }); ;
-                                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV359").ToString());
+                                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV359").ToString());
                             });
 
                             return;
@@ -278,7 +278,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                             });
                         }
                     }
@@ -303,7 +303,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV360").ToString());
+                                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV360").ToString());
 
                             });
                             return;
@@ -328,7 +328,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 }); 
-                                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                             });
                         }
                     }

@@ -714,7 +714,7 @@ namespace Selvivik.CommonControls.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, ex.Message);
+                    Logger4Net.Write(LogLevel.Error, ex.Message);
                 }
             }
             catch(Exception ex)
@@ -882,7 +882,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.FATAL, "Unable to create table" + srctable_ddl);
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Fatal, "Unable to create table" + srctable_ddl);
                 retval = false;
             }
             return retval;

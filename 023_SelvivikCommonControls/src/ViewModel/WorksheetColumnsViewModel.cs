@@ -552,7 +552,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch(Exception ex)
             {
-                Write(LogLevel.ERROR, "Error Occured while Asserting.");
+                Write(LogLevel.Error, "Error Occured while Asserting.");
                 Logger4Net.WriteException(ex);
             }
             finally

@@ -420,7 +420,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
 
-                Logger4Net.Write(LogLevel.ERROR, "Error Occured while Updating Worksheets List.");
+                Logger4Net.Write(LogLevel.Error, "Error Occured while Updating Worksheets List.");
                 Logger4Net.WriteException(ex);
             }
             return retvalue;
@@ -456,7 +456,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error Occured while Updating Views List.");
+                Logger4Net.Write(LogLevel.Error, "Error Occured while Updating Views List.");
                 Logger4Net.WriteException(ex);
             }
             return retvalue;
@@ -558,7 +558,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error Occured while Asserting.");
+                Logger4Net.Write(LogLevel.Error, "Error Occured while Asserting.");
                 Logger4Net.WriteException(ex);
             }
             finally
@@ -654,7 +654,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error Occured while Asserting.");
+                Logger4Net.Write(LogLevel.Error, "Error Occured while Asserting.");
                 Logger4Net.WriteException(ex);
             }
         }
@@ -728,7 +728,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Error Occured while Asserting.");
+                Logger4Net.Write(LogLevel.Error, "Error Occured while Asserting.");
                 Logger4Net.WriteException(ex);
             }
         }

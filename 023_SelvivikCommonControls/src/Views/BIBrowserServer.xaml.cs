@@ -25,7 +25,7 @@ namespace Selvivik.CommonControls.Views
             // The main window becomes the owner, so CenterOwner places this dialog over it.
             this.Owner = Application.Current.MainWindow;
             this.Closing += new System.ComponentModel.CancelEventHandler(BIBrowserServer_Closing);
-            Logger4Net.Write(LogLevel.DEBUG, "Constructing BI Browser");
+            Logger4Net.Write(LogLevel.Debug, "Constructing BI Browser");
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Selvivik.CommonControls.Views
 
         public void BindViewModel(BIModel model)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Binding BI Browser");
+            Logger4Net.Write(LogLevel.Debug, "Binding BI Browser");
             ViewModel = new BIBrowserViewModel();
             ViewModel.BIModel = model;
             ViewModel.Navigate();

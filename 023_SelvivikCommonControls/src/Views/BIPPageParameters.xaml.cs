@@ -66,7 +66,7 @@ namespace Selvivik.CommonControls.Views
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, ex.Message.ToString());
             }
             if (win != null)
             {

@@ -100,7 +100,7 @@ namespace Selvivik.CommonControls.Views
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                                 // The loading flag must be cleared before returning, or the tree
                                 // item keeps showing its loading state.
                                 item.IsLoadingOnDemand = false;

@@ -67,7 +67,7 @@ namespace Selvivik.CommonControls.Views
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }            
             // Closing happens whether or not the save handler threw, so a failed save still
             // dismisses the dialog.
@@ -88,7 +88,7 @@ namespace Selvivik.CommonControls.Views
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }            
         }
 

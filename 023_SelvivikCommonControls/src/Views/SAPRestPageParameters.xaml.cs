@@ -82,7 +82,7 @@ namespace Selvivik.CommonControls.Views
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }
             if (win != null)
             {
@@ -100,7 +100,7 @@ namespace Selvivik.CommonControls.Views
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }
         }
 

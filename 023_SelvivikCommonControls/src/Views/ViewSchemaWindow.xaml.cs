@@ -148,7 +148,7 @@ namespace Selvivik.CommonControls.Views
 			}
 			else
 			{
-				Logger4Net.Write(LogLevel.WARN, "defaultss.xsl not found.");
+				Logger4Net.Write(LogLevel.Warn, "defaultss.xsl not found.");
 			}
 		}
 

@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace  Selvivik.TestPlans.BIDataCompare.Data
                 // is not touched.
                 if (model == null || runHistory == null || model.Repository == null || string.IsNullOrEmpty(model.Repository.UserName))
                 {
-                    Logger4Net.Write(LogLevel.WARN, "Input parameters can not be null or empty - LoadRunTestCases");
+                    Logger4Net.Write(LogLevel.Warn, "Input parameters can not be null or empty - LoadRunTestCases");
                 }
                 else
                 {

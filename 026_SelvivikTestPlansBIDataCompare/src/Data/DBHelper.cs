@@ -34,7 +34,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // the path, name and user before the test plan's default is used in its place.
                 if (model.BICONN_ID_ONE.Id == 0)
                 {
-                    Logger4Net.Write(LogLevel.WARN, model.Source_Path + " " + model.BICONN_ID_ONE.Name + " " + model.BICONN_ID_ONE.ActualUserName);
+                    Logger4Net.Write(LogLevel.Warn, model.Source_Path + " " + model.BICONN_ID_ONE.Name + " " + model.BICONN_ID_ONE.ActualUserName);
                 }
                 // This resolved connection only decides which repository database receives the
                 // insert. V_BICONN_ID_ONE below still stores the model's own Id, which can be 0.
@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 {
                     if (model.BICONN_ID_TWO.Id == 0)
                     {
-                        Logger4Net.Write(LogLevel.WARN, model.Target_Path + " " + model.BICONN_ID_TWO.Name + " " + model.BICONN_ID_TWO.ActualUserName);
+                        Logger4Net.Write(LogLevel.Warn, model.Target_Path + " " + model.BICONN_ID_TWO.Name + " " + model.BICONN_ID_TWO.ActualUserName);
                     }
 
                     biConnectionTwo = model.BICONN_ID_TWO.Id == 0 ? testPlan.BIModelTwo : model.BICONN_ID_TWO;
@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // it must hold a Repository.
                     if (((Repository)model.DBCONN_ID_TWO).Id == 0)
                     {
-                        Logger4Net.Write(LogLevel.WARN, model.Target_Path + " " + ((Repository)model.DBCONN_ID_TWO).Name);
+                        Logger4Net.Write(LogLevel.Warn, model.Target_Path + " " + ((Repository)model.DBCONN_ID_TWO).Name);
                     }
 
                     // This falls back to the test plan's DBModel the same way the BI connections

@@ -1019,7 +1019,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 RadWindow.Alert(new DialogParameters
                                 { Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = _message.ToString() },
                                     Header = "Alert", Owner = Application.Current.MainWindow });
-                                Logger4Net.Write(LogLevel.Warning, _message);
+                                Logger4Net.Write(LogLevel.Warn, _message);
                             });
                         }
                         return;
@@ -1050,7 +1050,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     RadWindow.Alert(new DialogParameters
                                     { Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = _message.ToString() },
                                     Header = "Alert", Owner = Application.Current.MainWindow });
-                                    Logger4Net.Write(LogLevel.Warning, _message);
+                                    Logger4Net.Write(LogLevel.Warn, _message);
                                 });
                             }
                             return;
@@ -1166,7 +1166,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             RadWindow.Alert(new DialogParameters
                             { Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = _message.ToString() },
                                 Header = "Alert", Owner = Application.Current.MainWindow });
-                            Logger4Net.Write(LogLevel.Warning, _message);
+                            Logger4Net.Write(LogLevel.Warn, _message);
                         });
                     }
                     return isSaved;

@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     else
                     {
-                        Logger4Net.Write(LogLevel.INFO, "Save selected pages on save action.");
+                        Logger4Net.Write(LogLevel.Info, "Save selected pages on save action.");
                         Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
                         var testPlan = this.Test_Plan;
                         CommonEventArgs busyArgs = new CommonEventArgs()

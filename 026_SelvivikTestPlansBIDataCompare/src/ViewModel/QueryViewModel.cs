@@ -382,7 +382,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         Logger4Net.WriteException(ex);
 
-                                        Logger4Net.Write(LogLevel.WARN, "Unable to apply Limit");
+                                        Logger4Net.Write(LogLevel.Warn, "Unable to apply Limit");
                                         try
                                         {
                                             var main_query1 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Source_Query_Builder.ToString(), row_count, "top");
@@ -392,7 +392,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             Logger4Net.WriteException(ex1);
 
-                                            Logger4Net.Write(LogLevel.WARN, "Unable to apply TOP");
+                                            Logger4Net.Write(LogLevel.Warn, "Unable to apply TOP");
                                             var main_query2 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Source_Query_Builder.ToString(), row_count, "none");
                                             try
                                             {
@@ -441,7 +441,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         Logger4Net.WriteException(ex);
 
-                                        Logger4Net.Write(LogLevel.WARN, "Unable to apply Limit");
+                                        Logger4Net.Write(LogLevel.Warn, "Unable to apply Limit");
                                         try
                                         {
                                             var main_query1 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Target_Query_Builder.ToString(), row_count, "top");
@@ -451,7 +451,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             Logger4Net.WriteException(ex1);
 
-                                            Logger4Net.Write(LogLevel.WARN, "Unable to apply TOP");
+                                            Logger4Net.Write(LogLevel.Warn, "Unable to apply TOP");
 
                                             var main_query2 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Target_Query_Builder.ToString(), row_count, "none");
                                             try
@@ -591,7 +591,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
                 catch (OperationCanceledException ex)
                 {
-                    Logger4Net.Write(LogLevel.WARN, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                    Logger4Net.Write(LogLevel.Warn, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                     Logger4Net.WriteException(ex);
                 }
                 catch (Exception e)
@@ -670,7 +670,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     Logger4Net.WriteException(ex);
 
-                                    Logger4Net.Write(LogLevel.WARN, "Unable to apply Limit");
+                                    Logger4Net.Write(LogLevel.Warn, "Unable to apply Limit");
                                     try
                                     {
                                         var main_query1 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Source_Query_Builder.ToString(), row_count, "top");
@@ -680,7 +680,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         Logger4Net.WriteException(ex1);
 
-                                        Logger4Net.Write(LogLevel.WARN, "Unable to apply TOP");
+                                        Logger4Net.Write(LogLevel.Warn, "Unable to apply TOP");
                                         var main_query2 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Source_Query_Builder.ToString(), row_count, "none");
                                         try
                                         {
@@ -725,7 +725,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     Logger4Net.WriteException(ex);
 
-                                    Logger4Net.Write(LogLevel.WARN, "Unable to apply Limit");
+                                    Logger4Net.Write(LogLevel.Warn, "Unable to apply Limit");
                                     try
                                     {
                                         var main_query1 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Target_Query_Builder.ToString(), row_count, "top");
@@ -735,7 +735,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         Logger4Net.WriteException(ex1);
 
-                                        Logger4Net.Write(LogLevel.WARN, "Unable to apply TOP");
+                                        Logger4Net.Write(LogLevel.Warn, "Unable to apply TOP");
 
                                         var main_query2 = Dbhelper_new.Parse_Query(db_model_source.DBType_Connection, DataCompare_Model.Target_Query_Builder.ToString(), row_count, "none");
                                         try
@@ -865,7 +865,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             catch (OperationCanceledException ex)
             {
-                Logger4Net.Write(LogLevel.WARN, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                Logger4Net.Write(LogLevel.Warn, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                 Logger4Net.WriteException(ex);
             }
             catch (Exception e)
@@ -1080,7 +1080,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 tableName = tableName.Substring(0, tableName.LastIndexOf("_M"));
             }
 
-            Logger4Net.Write(LogLevel.VERBOSE, string.Format("Change in {0} query detected, re-creating source table '{1}'", reportType.ToString(), tableName));
+            Logger4Net.Write(LogLevel.Verbose, string.Format("Change in {0} query detected, re-creating source table '{1}'", reportType.ToString(), tableName));
             try
             {
                 // A failed drop is ignored, so a table that does not exist yet does not stop the
@@ -1106,12 +1106,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // type leaves the script empty.
                 createSCriptBuilder.Append("CREATE TABLE " + tableName + " AS (" + Query + ")");
             }
-            Logger4Net.Write(LogLevel.VERBOSE, "Create Table script: " + createSCriptBuilder.ToString());
+            Logger4Net.Write(LogLevel.Verbose, "Create Table script: " + createSCriptBuilder.ToString());
             status = await Task.Run(() => DataCompareLib.Instance.CreateTable(createSCriptBuilder.ToString(), TreeModelData.Instance.CurrentWorkschema, DataCompare_Model.TestCaseId, Test_Plan.Id));
             if (!status)
             {
                 RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = string.Format("Unable to create {0} table. Please check log for details.", reportType.ToString()) }, Header = "Alert", Owner = System.Windows.Application.Current.MainWindow });
-                Logger4Net.Write(LogLevel.VERBOSE, string.Format("Table creation failed for '{0}'.", tableName));
+                Logger4Net.Write(LogLevel.Verbose, string.Format("Table creation failed for '{0}'.", tableName));
                 return status;
             }
 
@@ -2027,7 +2027,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             try
             {
                 if (GlobalSharedData.Instance.IsServer) return;
-                Logger4Net.Write(LogLevel.VERBOSE, "Save selected pages on save action.");
+                Logger4Net.Write(LogLevel.Verbose, "Save selected pages on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
                 {
@@ -2078,7 +2078,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 this.Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
                 Test_Plan.Settings = Settings.ToString();
-                Logger4Net.Write(LogLevel.VERBOSE, "Saving test plan Data.");
+                Logger4Net.Write(LogLevel.Verbose, "Saving test plan Data.");
                 this.Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 
                 var action_detail = new TestPlanActionDetails();
@@ -2211,11 +2211,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             if (e.PropertyName == "Source_Query_Builder")
             {
-                Logger4Net.Write(LogLevel.VERBOSE, "Source_Query : " + DataCompare_Model.Source_Query_Builder);
+                Logger4Net.Write(LogLevel.Verbose, "Source_Query : " + DataCompare_Model.Source_Query_Builder);
             }
             else if (e.PropertyName == "Target_Query_Builder")
             {
-                Logger4Net.Write(LogLevel.VERBOSE, "Target_Query_Builder : " + DataCompare_Model.Target_Query_Builder);
+                Logger4Net.Write(LogLevel.Verbose, "Target_Query_Builder : " + DataCompare_Model.Target_Query_Builder);
             }
         }
 

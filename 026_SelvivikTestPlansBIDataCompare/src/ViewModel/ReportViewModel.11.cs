@@ -119,14 +119,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Owner = Application.Current.MainWindow
             });
             // The alert and the log carry the same message, so the log records what the user saw.
-            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
             // The busy indicator is cleared last so the user is released after an error. Without
             // this, the view stays busy.
             Is_BusyModel.SetBusyIndicator(false);
         }
         private async void ConnNameNotEmpty_CheckBtn()
         {
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
             // Set_Identifier1 finishes on a pool thread before the lookup thread starts, so the
             // lookup load for control two sees whatever it sets. Only the Task.Run call is
             // awaited; after it, execution continues on the captured UI context.
@@ -139,7 +139,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // This runs on the UI context again after the await, before the lookup thread has
             // finished.
             Change_Connections_Tree();
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
         }
         private bool Connection1_validation1()
         {
@@ -147,29 +147,29 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
         private void Connection1_validation2()
         {
-            Logger4Net.Write(LogLevel.ERROR, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString()} {BIModel_One.Mapping}");
+            Logger4Net.Write(LogLevel.Error, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString()} {BIModel_One.Mapping}");
         }
         private async void ConnNameNotEmpty_CheckBtn1()
         {
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
             // This mirrors the method above with the sides swapped: Set_Identifier2 is awaited
             // first, then control one's lookup is loaded on an unjoined background thread.
             await System.Threading.Tasks.Task.Run(() => Set_Identifier2());
             Thread CommonWorkThread = new System.Threading.Thread(new System.Threading.ThreadStart(Set_DataTable_List_In_Entities_LookUp_Control_One)) { IsBackground = true };
             CommonWorkThread.Start();
             Change_Connections_Tree();
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
 
         }
         private void Connection2_validation2()
         {
-            Logger4Net.Write(LogLevel.ERROR, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString()} {BIModel_Two.Mapping}");
+            Logger4Net.Write(LogLevel.Error, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString()} {BIModel_Two.Mapping}");
         }
         private void Connection2_validation3()
         {
             // This logs BIModel_One's mapping even though the name refers to connection two;
             // Connection1_validation2 writes the same text.
-            Logger4Net.Write(LogLevel.ERROR, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString()} {BIModel_One.Mapping}");
+            Logger4Net.Write(LogLevel.Error, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString()} {BIModel_One.Mapping}");
         }
 
         private void BindDataCompare()
@@ -209,7 +209,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
             // The busy state is cleared after the missing-connection alert so the view does not
             // stay locked.
             Is_BusyModel.SetBusyIndicator(false);
@@ -241,7 +241,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
             // The busy state is cleared after the missing-connection alert so the view does not
             // stay locked.
             Is_BusyModel.SetBusyIndicator(false);

@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // Allows the window to close; the handler is added on every capture
                             // and only logs.
                             e.Cancel = false;
-                            Logger4Net.Write(LogLevel.DEBUG, "preview closing browser.");
+                            Logger4Net.Write(LogLevel.Debug, "preview closing browser.");
                         };
                     }
 

@@ -208,7 +208,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
    {
     // Cancellation is logged at info level with the test plan name, and is kept apart from other
     // failures.
-    Logger4Net.Write(LogLevel.INFO, String.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+    Logger4Net.Write(LogLevel.Info, String.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
     Logger4Net.WriteException(oexp);
    }
    catch (Exception exp)

@@ -303,7 +303,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameters =
                             MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(connModel, false,
                                 obj_cuid, ref msg);
-                        Logger4Net.Write(LogLevel.INFO, msg);
+                        Logger4Net.Write(LogLevel.Info, msg);
                     }
                 }
 
@@ -533,7 +533,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     parameters = await MicroStrategyServiceContext.Instance
                         .GetMicroStrategyParametersXMLAsync(connModel, false, obj_cuid, msg);
-                    Logger4Net.Write(LogLevel.INFO, msg);
+                    Logger4Net.Write(LogLevel.Info, msg);
                 }
             });
 
@@ -1059,7 +1059,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                               // later are visible through it.
                               if (DataCompare_Model.Children != null && DataCompare_Model.Children.Count > 0)
                                 {
-                                    Logger4Net.Write(LogLevel.INFO,"Datacompare: "+dmodel.Name+" has iterations");
+                                    Logger4Net.Write(LogLevel.Info,"Datacompare: "+dmodel.Name+" has iterations");
 
                                     bool firstadded=false;
                                     foreach (var element in DataCompare_Model.Children) 
@@ -1095,7 +1095,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                             }
                                             else{
-                                                Logger4Net.Write(LogLevel.INFO,"Datacontext is null");
+                                                Logger4Net.Write(LogLevel.Info,"Datacontext is null");
 
                                             }
                                             if (reportList.Count>0)

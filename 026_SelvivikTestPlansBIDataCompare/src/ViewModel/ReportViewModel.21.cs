@@ -468,7 +468,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         catch (OperationCanceledException ex)
                         {
-                            Logger4Net.Write(LogLevel.WARN, $"{this.Test_Plan.Name} Query Execution Aborted");
+                            Logger4Net.Write(LogLevel.Warn, $"{this.Test_Plan.Name} Query Execution Aborted");
                             Logger4Net.WriteException(ex);
                         }
                         catch (Exception ex)

@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 					reportModels = PromptReportsSelection(reportModels);
 				}
 				if (reportModels != null && reportModels.Count > 0) {
-					Logger4Net.Write(LogLevel.DEBUG, string.Format("Found : {0} pages.", reportModels.Count));
+					Logger4Net.Write(LogLevel.Debug, string.Format("Found : {0} pages.", reportModels.Count));
 					// Only the first selected model is used; any others are ignored.
 					if (reportModels.FirstOrDefault() != null) {
 						model1 = reportModels.FirstOrDefault();
@@ -287,7 +287,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 					} else {
 						ExecuteTargetReportAction(DataCompare_Model);
 					}
-					Logger4Net.Write(LogLevel.DEBUG, string.Format("Added : {0} pages.", reportModels.Count));
+					Logger4Net.Write(LogLevel.Debug, string.Format("Added : {0} pages.", reportModels.Count));
 				} else {
 					// Reached only when the second picker call returned null.
 					Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters {
@@ -299,10 +299,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 						Header = "Alert",
 						Owner = Application.Current.MainWindow
 					});
-					Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+					Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
 				}
 			} catch (OperationCanceledException exp) {
-				Logger4Net.Write(LogLevel.INFO, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+				Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
 				Logger4Net.WriteException(exp);
 			} catch (Exception exp1) {
 				Logger4Net.WriteException(exp1);

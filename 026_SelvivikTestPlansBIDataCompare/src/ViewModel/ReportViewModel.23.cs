@@ -141,7 +141,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
                     // The returned value keeps each log line distinct. For example, with 10
                     // reports the third to finish logs "3/10".
                     int done = Interlocked.Increment(ref Count);
-                    Logger4Net.Write(LogLevel.INFO, $"Benchmarked : {done}/{reportModels.Count} pages");
+                    Logger4Net.Write(LogLevel.Info, $"Benchmarked : {done}/{reportModels.Count} pages");
                 });
             });
             // This is raised once, after all iterations have completed.

@@ -350,14 +350,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         string error = string.Empty;
                         msParameterData = MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(bIModel, false, datasourcecuid, ref error);
-                        Logger4Net.Write(LogLevel.DEBUG, msParameterData);
+                        Logger4Net.Write(LogLevel.Debug, msParameterData);
                     }
                     else
                     {
                         msParameterData = outParams;
                         string error = string.Empty;
                         microPrompt = MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(bIModel, false, datasourcecuid, ref error, true, outParams);
-                        Logger4Net.Write(LogLevel.DEBUG, error);
+                        Logger4Net.Write(LogLevel.Debug, error);
                         if (microPrompt != null && microPrompt.Count > 0)
                         {
                             foreach (var item in microPrompt)

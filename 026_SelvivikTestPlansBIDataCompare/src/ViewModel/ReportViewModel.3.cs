@@ -128,7 +128,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             else
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Target query is Not configured.");
+                Logger4Net.Write(LogLevel.Debug, "Target query is Not configured.");
             }
 
         }
@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     Logger4Net.WriteException(ex);
                     is_connected = false;
-                    Logger4Net.Write(LogLevel.ERROR, string.Format("Target Connection ' {0} ' Failed to connect.{1}{2}", model.Name, Environment.NewLine, ex.Message));
+                    Logger4Net.Write(LogLevel.Error, string.Format("Target Connection ' {0} ' Failed to connect.{1}{2}", model.Name, Environment.NewLine, ex.Message));
                 }
                 finally
                 {
@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     if (SelectedTestCase != null && SelectedComponent != null)
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, "Setting ReportToEtl Ids...");
+                        Logger4Net.Write(LogLevel.Debug, "Setting ReportToEtl Ids...");
 
                         DataCompare_Model.Target_Workbook_id = (SelectedTestCase).Id.ToString();
 
@@ -220,17 +220,17 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // then prints 0 for its id.
                         DataCompare_Model.DBCONN_ID_TWO = EtlWorkschemaCollection.Where(c => c.Id == (SelectedTestCase as ETLTestCaseModel).WorkschemaConnectionId).FirstOrDefault();
 
-                        Logger4Net.Write(LogLevel.DEBUG, string.Format("{0},{1},{2},{3}", DataCompare_Model.Target_Workbook_id, DataCompare_Model.Target_View_id, DataCompare_Model.Target_Path, DataCompare_Model.DBCONN_ID_TWO != null ? DataCompare_Model.DBCONN_ID_TWO.Id : 0));
+                        Logger4Net.Write(LogLevel.Debug, string.Format("{0},{1},{2},{3}", DataCompare_Model.Target_Workbook_id, DataCompare_Model.Target_View_id, DataCompare_Model.Target_Path, DataCompare_Model.DBCONN_ID_TWO != null ? DataCompare_Model.DBCONN_ID_TWO.Id : 0));
                     }
                     else
                     {
-                        Logger4Net.Write(LogLevel.DEBUG, "Target TestCase/Component is null or not selected.");
+                        Logger4Net.Write(LogLevel.Debug, "Target TestCase/Component is null or not selected.");
                         is_success = false;
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Error Occurred while assigning target ETL Details.");
+                    Logger4Net.Write(LogLevel.Error, "Error Occurred while assigning target ETL Details.");
                     Logger4Net.WriteException(ex);
                     is_success = false;
                 }
@@ -339,7 +339,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 Is_BusyModel.SetBusyIndicator(false);
                                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                             }
-                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                            Logger4Net.Write(LogLevel.Info, sb.ToString());
                         }));
                     }
                     else if (reportData != null)
@@ -415,7 +415,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 this.Is_BusyModel.SetBusyIndicator(false);
                                 EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                             }
-                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                            Logger4Net.Write(LogLevel.Info, sb.ToString());
                         }));
                     }
                 }
@@ -484,7 +484,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 this.Is_BusyModel.SetBusyIndicator(false);
                                 EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                             }
-                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                            Logger4Net.Write(LogLevel.Info, sb.ToString());
                         }));
                     }
                     else if (actionType == "ShowPDF".ToUpper())
@@ -525,7 +525,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 this.Is_BusyModel.SetBusyIndicator(false);
                                 EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                             }
-                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                            Logger4Net.Write(LogLevel.Info, sb.ToString());
                         }));
                     }
                 }
@@ -559,7 +559,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 this.Is_BusyModel.SetBusyIndicator(false);
                                 EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                             }
-                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                            Logger4Net.Write(LogLevel.Info, sb.ToString());
                         }));
                     }
                     else if (reportData.Contains("<?xml"))
@@ -606,7 +606,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 this.Is_BusyModel.SetBusyIndicator(false);
                                 EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                             }
-                            Logger4Net.Write(LogLevel.INFO, sb.ToString());
+                            Logger4Net.Write(LogLevel.Info, sb.ToString());
                         }));
                     }
                 }
@@ -775,7 +775,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             else
             {
-                Logger4Net.Write(LogLevel.ERROR, "Failed to connect Target DB. Failed to execute query.");
+                Logger4Net.Write(LogLevel.Error, "Failed to connect Target DB. Failed to execute query.");
             }
         }
 
@@ -879,7 +879,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     catch (Exception ex)
                     {
-                        Logger4Net.Write(LogLevel.ERROR, "Source" + ex.Message);
+                        Logger4Net.Write(LogLevel.Error, "Source" + ex.Message);
                     }
                 }
                 else if ((StageItem.Header.ToString().Equals("Target"))
@@ -893,7 +893,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     catch (Exception ex)
                     {
-                        Logger4Net.Write(LogLevel.ERROR, "Target" + ex.Message);
+                        Logger4Net.Write(LogLevel.Error, "Target" + ex.Message);
                     }
                 }
             }
@@ -1101,7 +1101,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             MicroPrompts.promptelementslist_selected = promptelementslist_selected;
                             string Output = string.Empty;
                             param_collectionvalue = MicroStrategyServiceContext.Instance.SetMicroStrategyParametersXML(model, MicroPrompts, ref Output);
-                            Logger4Net.Write(LogLevel.DEBUG, Output);
+                            Logger4Net.Write(LogLevel.Debug, Output);
                         }
                         // Removes only one trailing "&". The MicroStrategy path returns XML, which
                         // normally does not end in "&".
@@ -1126,7 +1126,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         DataCompare_Model.IsDirty = true;
                         this.OnPropertyChanged(() => DataCompare_Model);
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
                     }
                 }
             }

@@ -65,15 +65,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             KillChromeDrivers();
         }
 
-        private static void ReportBrowser_Closed(object s, WindowClosedEventArgs f) { Logger4Net.Write(LogLevel.ERROR, "preview closing browser."); }
+        private static void ReportBrowser_Closed(object s, WindowClosedEventArgs f) { Logger4Net.Write(LogLevel.Error, "preview closing browser."); }
 
         /// <summary>
         /// Setting Cancel to false lets the preview close go ahead; the handler never blocks a
         /// report browser window from closing.
         /// </summary>
-        private static void ReportBrowser_PreviewClosed(object s, WindowPreviewClosedEventArgs f) { f.Cancel = false; Logger4Net.Write(LogLevel.ERROR, "preview closing browser."); }
+        private static void ReportBrowser_PreviewClosed(object s, WindowPreviewClosedEventArgs f) { f.Cancel = false; Logger4Net.Write(LogLevel.Error, "preview closing browser."); }
 
-        private static void ReportBrowserV2_PreviewClosed(object s, WindowPreviewClosedEventArgs f) { f.Cancel = false; Logger4Net.Write(LogLevel.ERROR, "preview closing browser."); }
+        private static void ReportBrowserV2_PreviewClosed(object s, WindowPreviewClosedEventArgs f) { f.Cancel = false; Logger4Net.Write(LogLevel.Error, "preview closing browser."); }
 
         
         /// <summary>
@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
         }
         
         /// <summary>
@@ -147,7 +147,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
         }
 
         /// <summary>

@@ -1431,7 +1431,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             Header = (object) "Alert",
             Owner = (ContentControl) Application.Current.MainWindow
           });
-          Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+          Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
           Logger4Net.WriteException(ex);
         }));
       }

@@ -81,7 +81,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         catch (Exception ex)
                         {
                             Logger4Net.WriteException(ex);
-                            Logger4Net.Write(LogLevel.INFO, "Unable to apply Limit");
+                            Logger4Net.Write(LogLevel.Info, "Unable to apply Limit");
                             try
                             {
                                 string str_q1 = dbhleper_new.Parse_Query(dataCompareModel.DBCONN_ID_TWO.DBType_Connection, dataCompareModel.Target_Query, request_rows_count, "top");
@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             catch (Exception ie)
                             {
                                 Logger4Net.WriteException(ie);
-                                Logger4Net.Write(LogLevel.INFO, "Unable to apply TOP");
+                                Logger4Net.Write(LogLevel.Info, "Unable to apply TOP");
                                 {
                                     // This is the last attempt and the query is built with "none",
                                     // so the database applies no row limit. The import loop
@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             catch (OperationCanceledException ex)
             {
-                Logger4Net.Write(LogLevel.INFO, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                 Logger4Net.WriteException(ex);
             }
             catch (Exception ex)
@@ -600,7 +600,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // KEY_COLUMN is present, column_name stays an empty string.
                     if (!columns.Contains("KEY_COLUMN"))
                     {
-                        Logger4Net.WriteLine(LogLevel.INFO, "KEY_COLUMN not found in data selected");
+                        Logger4Net.WriteLine(LogLevel.Info, "KEY_COLUMN not found in data selected");
                         column_name = columns[0].ColumnName;
                     }
                     data_list.Add(rows);

@@ -30,7 +30,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 if (GlobalSharedData.Instance.IsServer)
                     return;
 
-                Logger4Net.Write(LogLevel.DEBUG, "Save test plan details on save action.");
+                Logger4Net.Write(LogLevel.Debug, "Save test plan details on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving test plan details on save action.. Please wait...");
                 var tpl = Test_Plan;
                 CommonEventArgs commonEventArgs = new CommonEventArgs()
@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // persisting, so the stored plan carries the current settings.
                 CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.Settings, Settings);
                 Test_Plan.Settings = Settings.ToString();
-                Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+                Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                 Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 
                 //Select the test plan action

@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 							Owner = System.Windows.Application.Current.MainWindow
 						});
 					}
-					Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV035").ToString());
+					Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV035").ToString());
 					Is_BusyModel.SetBusyIndicator(false);
 					EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = false });
 					return;
@@ -181,7 +181,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"], out CommandTimeOut);
 
 				DataCompareRunModelCollection _current_comparemodel_run_data = new DataCompareRunModelCollection();
-				Logger4Net.Write(LogLevel.DEBUG, "Run started.");
+				Logger4Net.Write(LogLevel.Debug, "Run started.");
 				Is_BusyModel.SetBusyIndicator(true, "Running ...");
 				EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = true });
 
@@ -236,7 +236,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				DataCompareModelRun_Collection.Where(c => !c.run_completed).ToList()
 					.ForEach(new Action<DataCompareRunModel>(t => t.RunStatus = EStatus.INTERRUPTED));
 
-				Logger4Net.Write(LogLevel.INFO, $"{Test_Plan.Name} Test Plan Execution Aborted");
+				Logger4Net.Write(LogLevel.Info, $"{Test_Plan.Name} Test Plan Execution Aborted");
 				Logger4Net.WriteException(ex);
 
 			}

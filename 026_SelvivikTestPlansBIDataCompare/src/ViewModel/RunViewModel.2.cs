@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         internal async Task LoadETLConnectionData(List<DataCompareModel> modelsList)
         {
-            Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
 
             Is_BusyModel.SetBusyIndicator(true, "Loading ETL TestCases...");
 
@@ -82,7 +82,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Ids are tested trimmed but passed on untrimmed. A null Target_Workbook_id would
                 // throw here and end in the catch.
                 string[] filter = modelsList.Where(d => !string.IsNullOrEmpty(d.Target_Workbook_id.Trim()) && TypeHelper.IsNumber(d.Target_Workbook_id.Trim())).Select(d => d.Target_Workbook_id).ToArray();
-                Logger4Net.Write(LogLevel.DEBUG, "Loading ETL Test Cases with ids : " + string.Join(",", filter));
+                Logger4Net.Write(LogLevel.Debug, "Loading ETL Test Cases with ids : " + string.Join(",", filter));
 
                 EtlTestCaseCollection = await dm.GetFilteredComponentTestCases(DBModel as ETLDBModel, filter, true);
 
@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // The busy indicator is always cleared, even when loading fails.
                 Is_BusyModel.SetBusyIndicator(false);
 
-                Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+                Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
             }
         }
 

@@ -83,13 +83,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         if (string.IsNullOrEmpty(benchmarkfile))
                         {
                             errormessage = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
-                            Logger4Net.Write(LogLevel.DEBUG, errormessage);
+                            Logger4Net.Write(LogLevel.Debug, errormessage);
                             return;
                         }
                         if (string.IsNullOrEmpty(targetfile))
                         {
                                 errormessage = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
-                                Logger4Net.Write(LogLevel.DEBUG, errormessage);
+                                Logger4Net.Write(LogLevel.Debug, errormessage);
                             return;
                         }
                             var appearancestring = ConfigSharedData.Instance.ConfigSettings["DiffPDFApperanceString"].ToString();
@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                     try
                     {
-                                    Logger4Net.Write(LogLevel.INFO, argument1);
+                                    Logger4Net.Write(LogLevel.Info, argument1);
                                     ProcessStartInfo info = new ProcessStartInfo(pathr, argument1);
 
                                     RunCommands.GetCommandOutputSimple(info, true);
@@ -216,7 +216,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, "Diffpdf file is missing");
+                            Logger4Net.Write(LogLevel.Debug, "Diffpdf file is missing");
                         }
                     }
                     else if (item as DataCompareRunModel != null &&
@@ -320,7 +320,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         Owner = Application.Current.MainWindow
                     });
 
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                     Logger4Net.WriteException(ex);
                 });
             }
@@ -408,7 +408,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                 });
                             }), System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.LongRunning, SelvivikTaskScheduler.GetScheduler());
-                            Logger4Net.Write(LogLevel.INFO, "Test Plan PDF Report file:" + file.FullName);
+                            Logger4Net.Write(LogLevel.Info, "Test Plan PDF Report file:" + file.FullName);
                         }
                     }
                 }
@@ -431,7 +431,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     });
                 }
                 // This logs whatever busy text is current. The method itself does not set it.
-                Logger4Net.Write(LogLevel.INFO, Is_BusyModel.BusyContent);
+                Logger4Net.Write(LogLevel.Info, Is_BusyModel.BusyContent);
             }
             catch (Exception ex)
             {
@@ -450,7 +450,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Owner = Application.Current.MainWindow
                         });
 
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                     Logger4Net.WriteException(ex);
                 });
 

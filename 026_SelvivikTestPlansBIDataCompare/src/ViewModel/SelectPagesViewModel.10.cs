@@ -335,7 +335,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         micropromptModelCollection = Selvivik.Data.MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model.BICONN_ID_TWO, false, model.Target_SAP_REPORT_CUID, ref errmsg, true, str_Microstrategy);
 
                         // errmsg is logged at INFO level on every call, even when it is empty.
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, errmsg);
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, errmsg);
 
                         if ((micropromptModelCollection != null) && micropromptModelCollection.Count > 0)
                         {

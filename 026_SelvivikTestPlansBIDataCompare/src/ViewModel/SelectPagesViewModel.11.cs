@@ -86,7 +86,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     return;
                 }
-                Logger4Net.Write(LogLevel.DEBUG, "Save selected pages on save action.");
+                Logger4Net.Write(LogLevel.Debug, "Save selected pages on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
                 var plan = TestPlan_Details;
                 CommonEventArgs? args = new CommonEventArgs();
@@ -364,7 +364,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         return;
                     }
-                    Logger4Net.Write(LogLevel.DEBUG, "Save selected pages on save action.");
+                    Logger4Net.Write(LogLevel.Debug, "Save selected pages on save action.");
                     Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
                     var plan = TestPlan_Details;
                     CommonEventArgs? args = new CommonEventArgs();

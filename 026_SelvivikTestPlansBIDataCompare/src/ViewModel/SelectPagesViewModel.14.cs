@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								{
 									RadWindow.Alert(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
 								});
-								Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+								Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
 								Is_BusyModel.SetBusyIndicator(false);
 							}
 							TestPlan testPlan_Details2 = TestPlan_Details;
@@ -311,7 +311,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			{
 				Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
 				TestPlan_Details.Settings = Settings.ToString();
-				Logger4Net.Write(LogLevel.INFO, "Saving test plan Data.");
+				Logger4Net.Write(LogLevel.Info, "Saving test plan Data.");
 				Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 				TestPlanActionDetails action = new TestPlanActionDetails
 				{

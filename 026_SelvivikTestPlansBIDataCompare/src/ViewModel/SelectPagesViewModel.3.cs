@@ -268,7 +268,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 Owner = System.Windows.Application.Current.MainWindow
                             });
 
-                            Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
+                            Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
                         });
 
                         return;
@@ -288,7 +288,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 Owner = System.Windows.Application.Current.MainWindow
                             });
 
-                            Logger4Net.Write(LogLevel.INFO, "Please select atleast one Testcase.");
+                            Logger4Net.Write(LogLevel.Info, "Please select atleast one Testcase.");
                         });
 
                         return;
@@ -395,7 +395,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Owner = System.Windows.Application.Current.MainWindow
             });
 
-            Logger4Net.Write(LogLevel.INFO, "File is corrupt or the data is invalid. Import a valid text file.");
+            Logger4Net.Write(LogLevel.Info, "File is corrupt or the data is invalid. Import a valid text file.");
 
             Is_BusyModel.SetBusyIndicator(false);
         }
@@ -782,7 +782,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Loading test case details.");
+                Logger4Net.Write(LogLevel.Debug, "Loading test case details.");
 
                 Is_BusyModel.ChangeMessage("Loading test case details.. Please wait...");
 

@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
                         return;
                     });
                     return;
@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         isConfirmed = Selvivik.Common.Controls.RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                     });
                     // Declining the confirmation leaves the collection and stored data unchanged.
                     if (!isConfirmed)
@@ -65,7 +65,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 Is_BusyModel.SetBusyIndicator(true, string.Format("Removing selected pages.."));
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = true });
-                Logger4Net.Write(LogLevel.DEBUG, "Removing selected pages..");
+                Logger4Net.Write(LogLevel.Debug, "Removing selected pages..");
                 int SaveRecordsInParallel = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SaveRecordsInParallel"], out SaveRecordsInParallel);
                 var options = new ParallelOptions { MaxDegreeOfParallelism = SaveRecordsInParallel == 0 ? 1 : SaveRecordsInParallel };
@@ -80,7 +80,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompareModel_Collection.Remove(page);
                     });
                     DBHelper.DropPages(page.TestCaseId, BIModel_One);
-                    Logger4Net.Write(LogLevel.DEBUG, page.Source_Name + " removed ");
+                    Logger4Net.Write(LogLevel.Debug, page.Source_Name + " removed ");
                 });
                 // Raised once after all pages are processed rather than per page.
                 OnPropertyChanged(() => DataCompareModel_Collection);
@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
                 });
             }
             finally

@@ -291,7 +291,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             var strTemp = string.Empty;
                             // strTemp is filled by the service as a side output and only logged.
                             Parameters = MicroStrategyServiceContext.Instance.SetMicroStrategyParametersXML(biModel, newObj, ref strTemp);
-                            Logger4Net.Write(LogLevel.DEBUG, strTemp);
+                            Logger4Net.Write(LogLevel.Debug, strTemp);
 
                         }
 
@@ -318,7 +318,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // This raises a notification for the collection whether or not a row was
                         // found.
                         OnPropertyChanged(() => DataCompareModel_Collection);
-                        Logger4Net.Write(LogLevel.DEBUG, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
+                        Logger4Net.Write(LogLevel.Debug, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV344").ToString());
 
                     }
                 }

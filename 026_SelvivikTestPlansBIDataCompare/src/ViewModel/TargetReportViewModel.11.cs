@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow,
             });
-            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368")}");
+            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368")}");
             this.Is_BusyModel.SetBusyIndicator(false);
         }
 

@@ -268,7 +268,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         this._window.PreviewClosed += (dynamic s, WindowPreviewClosedEventArgs f) =>
                         {
                             f.Cancel = false;
-                            Logger4Net.Write(LogLevel.DEBUG, "preview closing browser.");
+                            Logger4Net.Write(LogLevel.Debug, "preview closing browser.");
                         };
                     }
 

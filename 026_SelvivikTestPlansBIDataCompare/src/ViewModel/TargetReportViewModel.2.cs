@@ -487,7 +487,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             try
             {
-                Logger4Net.WriteDebug($"Get Bookmarks A Thread {Thread.CurrentThread.ManagedThreadId}", Logger4Net.LogLevelEnum.DEBUG);
+                Logger4Net.WriteDebug($"Get Bookmarks A Thread {Thread.CurrentThread.ManagedThreadId}", LogLevel.Debug);
 
                 BIModel BICONN = bimodel;
                 string PBIModel_FileName = "PBI_File" + "_" + new Random().NextDouble().ToString("#.##");
@@ -512,7 +512,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     }
 
-                    Logger4Net.WriteDebug($"Get Bookmarks B Thread {Thread.CurrentThread.ManagedThreadId}", Logger4Net.LogLevelEnum.DEBUG);
+                    Logger4Net.WriteDebug($"Get Bookmarks B Thread {Thread.CurrentThread.ManagedThreadId}", LogLevel.Debug);
                     // The key has the form workspace$report. For example, workspace "W1" and
                     // report "R9" give "W1$R9".
                     string report_configuration = ConfigurationHelper.GetConfig().WorkSpace_Id + @"$" + ConfigurationHelper.GetConfig().Report_Id; //If it is a report format - workspace$Report
@@ -529,7 +529,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         RadWindow window = new RadWindow() { Content = target_popup_view };
                         window.WindowState = WindowState.Normal;
                         target_popup_view.setOwner(ref window);
-                        Selvivik.Common.Logging.Logger4Net.WriteDebug($"Get Bookmarks C Prev Thread {Thread.CurrentThread.ManagedThreadId}", Logger4Net.LogLevelEnum.DEBUG);
+                        Selvivik.Common.Logging.Logger4Net.WriteDebug($"Get Bookmarks C Prev Thread {Thread.CurrentThread.ManagedThreadId}", LogLevel.Debug);
                         isopen = window.ShowDialog();
                     }));
                     
@@ -543,7 +543,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     else
                     {
-                        Logger4Net.WriteDebug("Ok, Cancel", Logger4Net.LogLevelEnum.DEBUG);
+                        Logger4Net.WriteDebug("Ok, Cancel", LogLevel.Debug);
                         BrowserClosing(pbi.m_browser);
                     }
                     // Drops the viewer from the view mapping so a later call builds a new one.
@@ -566,7 +566,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     });
                 }
 
-                Logger4Net.WriteDebug($"Get Bookmarks E Thread {Thread.CurrentThread.ManagedThreadId}", Logger4Net.LogLevelEnum.DEBUG);
+                Logger4Net.WriteDebug($"Get Bookmarks E Thread {Thread.CurrentThread.ManagedThreadId}", LogLevel.Debug);
             }
             catch (Exception ex)
             {

@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // A cancelled operation is logged as an aborted test plan run rather than as an
                 // error.
-                Logger4Net.Write(LogLevel.WARN, $"{Test_Plan.Name} Test Plan Execution Aborted");
+                Logger4Net.Write(LogLevel.Warn, $"{Test_Plan.Name} Test Plan Execution Aborted");
                 Logger4Net.WriteException(oce);
             }
             catch (Exception e)

@@ -563,7 +563,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         // A cancelled load is logged under the test plan name. What loaded before
                         // the cancel is kept.
-                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, string.Format("{0} Query Execution Aborted", this.Test_Plan.Name));
+                        Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, string.Format("{0} Query Execution Aborted", this.Test_Plan.Name));
                         Logger4Net.WriteException(ex);
                     }
                     catch (Exception ex)

@@ -396,7 +396,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         catch (OperationCanceledException ex)
                         {
-                            Logger4Net.Write(LogLevel.Information, string.Format("{0} Query Execution Aborted", this.Test_Plan.Name));
+                            Logger4Net.Write(LogLevel.Info, string.Format("{0} Query Execution Aborted", this.Test_Plan.Name));
                             Logger4Net.WriteException(ex);
                         }
                         catch (Exception ex)

@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         return;
                     }
 
-                    Logger4Net.Write(LogLevel.DEBUG, "Save selected pages on save action.");
+                    Logger4Net.Write(LogLevel.Debug, "Save selected pages on save action.");
 
                     this.Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
 
@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 this.Test_Plan.Settings = this.Settings.ToString();
 
-                Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+                Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
 
                 this.Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 

@@ -298,7 +298,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						Header = "Alert",
 						Owner = Application.Current.MainWindow
 					});
-					Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+					Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
 				}
 			}
 			catch (OperationCanceledException ex)

@@ -151,7 +151,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
                 if (models != null && models.Count > 0)
                 {
-                    Logger4Net.Write(LogLevel.INFO, string.Format("Found : {0} pages.", models.Count));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Found : {0} pages.", models.Count));
 
                     // Only the first model is used to fill the comparison, even when several were
                     // chosen. The log lines still report the full count.
@@ -392,7 +392,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         ExecuteTargetReportAction(DataCompare_Model);
                     }
-                    Logger4Net.Write(LogLevel.INFO, string.Format("Added : {0} pages.", models.Count));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Added : {0} pages.", models.Count));
                 }
                 else
                 {
@@ -408,14 +408,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
                 }
             }
             catch (OperationCanceledException e)
             {
                 // A cancellation is logged as a warning with the test plan name. Any other
                 // exception is only logged, and none is rethrown to the caller.
-                Logger4Net.Write(LogLevel.WARN, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                Logger4Net.Write(LogLevel.Warn, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                 Logger4Net.WriteException(e);
             }
             catch (Exception e)

@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // Workers run at once, so the shared count is raised atomically. Each finished
                     // report gets a unique number, for example 3 of 10.
                     int benchmarked = Interlocked.Increment(ref Count);
-                    Logger4Net.Write(LogLevel.INFO, $"Benchmarked : {benchmarked}/{reportModels.Count} pages");
+                    Logger4Net.Write(LogLevel.Info, $"Benchmarked : {benchmarked}/{reportModels.Count} pages");
                 });
             });
             // Raised only after every parallel iteration has ended.

@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         string str = string.Empty;
                         defaultParameters = MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(bIModel, false, path_SAP, ref str);
-                        Logger4Net.Write(LogLevel.INFO, str);
+                        Logger4Net.Write(LogLevel.Info, str);
 
                         if (defaultParameters != null && !string.IsNullOrEmpty(defaultParameters.ToString()))
                         {
@@ -185,7 +185,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
                 else if (bIModel.BI_Type.softwareType == BISoftware.SapBo)
                 {
-                    Logger4Net.Write(LogLevel.INFO, "In Benchmark");
+                    Logger4Net.Write(LogLevel.Info, "In Benchmark");
                     if (!string.IsNullOrEmpty(defaultPath))
                     {
                         string reportid = string.Empty;
@@ -220,13 +220,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // types leave file null.
                         if (report.Model_type == BIModelType.Webi || report.Model_type == BIModelType.BIRST)
                         {
-                            Logger4Net.Write(LogLevel.INFO, "In Report Benchmark");
+                            Logger4Net.Write(LogLevel.Info, "In Report Benchmark");
                             file = SAPBOServiceContext.Instance.GetReportDocumentData(bIModel, reportid, report.DefaultFormat, defaultParameters, maxRows, report.Model_type, report.Is_New, Settings.TimeOut);
 
                         }
                         else if (report.Model_type == BIModelType.CRYSTALREPORTS)
                         {
-                            Logger4Net.Write(LogLevel.INFO, "In Crystal Report Benchmark");
+                            Logger4Net.Write(LogLevel.Info, "In Crystal Report Benchmark");
                             file = SAPBOServiceContext.Instance.GetCrystalReportData(bIModel, reportid, report.DefaultFormat, defaultParameters, maxRows, report.Is_New, Settings.TimeOut);
                         }
                     }
@@ -570,17 +570,17 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             string tabLoginCmd = "tabcmd login -s " + EscapeCmdArgument(serverUrl) + " -u " + EscapeCmdArgument(bIModel.UserName) + " -p " + EscapeCmdArgument(bIModel.Password);
                             // The logged line uses the raw, unescaped values with the password
                             // replaced. Do not log tabLoginCmd itself.
-                            Logger4Net.Write(LogLevel.INFO, "tabcmd login -s " + serverUrl + " -u " + bIModel.UserName + " -p <password> ");
+                            Logger4Net.Write(LogLevel.Info, "tabcmd login -s " + serverUrl + " -u " + bIModel.UserName + " -p <password> ");
                             string tabCmd = string.Empty;
                             tabCmd = "tabcmd export -t " + EscapeCmdArgument(site)
                                 + " " + EscapeCmdArgument(url_report) + " --csv  -f " + EscapeCmdArgument(savePath) + " --password " + EscapeCmdArgument(bIModel.Password) + " --timeout " + Settings.TimeOut;
 
                             // This mirrors tabCmd for the log, with the password masked.
-                            Logger4Net.Write(LogLevel.INFO, "tabcmd export -t \"" + site
+                            Logger4Net.Write(LogLevel.Info, "tabcmd export -t \"" + site
                                 + "\" \"" + url_report + "\" --csv  -f \"" + savePath + "\" --password \"<password>\" --timeout " + Settings.TimeOut);
 
                             string logFile = System.IO.Path.Combine(Common.Configuration.ConfigurationHelper.ExecutingDirectory, "Log.log");
-                            Logger4Net.Write(LogLevel.INFO, "TabCMD Log :");
+                            Logger4Net.Write(LogLevel.Info, "TabCMD Log :");
 
                             // Both tabcmd commands run in one cmd /C call, joined by &, so the
                             // export runs even if the login fails. Their output is appended to
@@ -588,7 +588,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // savePath is read below. The password travels on the command line
                             // only; the log lines above mask it.
                             TableauServiceContext.Instance.ExecuteCommand("cmd", "/C " + tabLoginCmd + " >> \"" + logFile + "\" & " + tabCmd + " >> \"" + logFile + "\" &  exit ", TreeModelData.Instance.SelectedRepository.TabCmdPath, true);
-                            Logger4Net.Write(LogLevel.INFO, "TabCMD Log :");
+                            Logger4Net.Write(LogLevel.Info, "TabCMD Log :");
 
                             // Throws if tabcmd wrote no file. That is caught by the outer handler,
                             // which only logs it, so EvaluateData is not reached.
@@ -952,7 +952,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                                 else
                                 {
-                                    Logger4Net.Write(LogLevel.WARN, "Report Data returned null from browser");
+                                    Logger4Net.Write(LogLevel.Warn, "Report Data returned null from browser");
                                 }
                             }
                             else

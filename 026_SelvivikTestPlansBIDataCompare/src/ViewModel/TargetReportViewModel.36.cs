@@ -351,7 +351,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					{
 						message = string.Empty;
 						paramstring = MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(model, false, Copy_Report_CUID, ref message);
-						Logger4Net.Write(LogLevel.DEBUG, paramstring);
+						Logger4Net.Write(LogLevel.Debug, paramstring);
 					}
 					else
 					{
@@ -359,7 +359,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						string prompt_display = string.Empty;
 						string validation_message = string.Empty;
 						micro_prompt_collection = MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model, false, Copy_Report_CUID, ref validation_message, true, parameters);                        
-						Logger4Net.Write(LogLevel.DEBUG, validation_message);
+						Logger4Net.Write(LogLevel.Debug, validation_message);
 						if (micro_prompt_collection != null && micro_prompt_collection.Count > 0)
 						{
 							foreach (var item in micro_prompt_collection)

@@ -328,7 +328,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Action action4 = delegate
                     {
                         Logger4Net.WriteException(ex);
-                        Logger4Net.Write(LogLevel.ERROR, ex.Message);
+                        Logger4Net.Write(LogLevel.Error, ex.Message);
                         RadWindow.Alert(new DialogParameters
                         {
                             Content = new TextBlock

@@ -23,7 +23,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 	{
 		public async void LoadTargetReportData()
 		{
-			Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+			Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
 			ConfigurationHelper.SetCultureSettings();
 			ShowBiCons = true;
 			Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				});
 				Change_Connections_Tree();
 				GetETLDataFromParameters();
-				Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+				Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
 			}
 		}
 
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
 		public async void LoadAllTreeCollection()
 		{
-			Logger4Net.Write(LogLevel.DEBUG, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
+			Logger4Net.Write(LogLevel.Debug, "Method Entry: " + MethodBase.GetCurrentMethod().Name);
 			Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ETL TestCases...");
 			try
 			{
@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			{
 				// Cleared in finally so a failed ETL load never leaves the busy indicator on.
 				Is_BusyModel.SetBusyIndicator(isBusy: false);
-				Logger4Net.Write(LogLevel.DEBUG, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
+				Logger4Net.Write(LogLevel.Debug, "Method Exit: " + MethodBase.GetCurrentMethod().Name);
 			}
 		}
 
@@ -283,7 +283,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			}
 			catch (OperationCanceledException ex)
 			{
-				Logger4Net.Write(LogLevel.INFORM, $"{Test_Plan.Name} Test Plan Execution Aborted");
+				Logger4Net.Write(LogLevel.Info, $"{Test_Plan.Name} Test Plan Execution Aborted");
 				Logger4Net.WriteException(ex);
 			}
 			catch (Exception exception)

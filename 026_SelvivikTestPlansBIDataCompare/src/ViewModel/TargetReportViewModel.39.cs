@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         catch (Exception ex)
                                         {
                                             Logger4Net.WriteException(ex);
-                                            Logger4Net.Write(LogLevel.ERROR, "Unable to apply Limit");
+                                            Logger4Net.Write(LogLevel.Error, "Unable to apply Limit");
                                             try
                                             {
                                                 var query2 = dbhelper_new.Parse_Query(DataCompare_Model.DBCONN_ID_TWO.DBType_Connection, DataCompare_Model.Target_Query, row_count, "top");
@@ -104,7 +104,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             catch (Exception ex2)
                                             {
                                                 Logger4Net.WriteException(ex2);
-                                                Logger4Net.Write(LogLevel.ERROR, "Unable to apply TOP");
+                                                Logger4Net.Write(LogLevel.Error, "Unable to apply TOP");
                                                 var query3 = dbhelper_new.Parse_Query(DataCompare_Model.DBCONN_ID_TWO.DBType_Connection, DataCompare_Model.Target_Query, row_count, "none");
                                                 try
                                                 {
@@ -315,7 +315,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             catch (OperationCanceledException exc)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                                Logger4Net.Write(LogLevel.Error, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                                 Logger4Net.WriteException(exc);
                             }
                             catch (Exception exc)
@@ -393,7 +393,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             catch (OperationCanceledException exc)
             {
-                Logger4Net.Write(LogLevel.ERROR, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
+                Logger4Net.Write(LogLevel.Error, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
                 Logger4Net.WriteException(exc);
             }
             catch (Exception exc)

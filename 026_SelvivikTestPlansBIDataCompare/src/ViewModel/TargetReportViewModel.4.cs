@@ -434,8 +434,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 if (includeWebServiceCookieDuplicateCheck)
                 {
 
-                    Logger4Net.Write(LogLevel.Warning, "Duplicate Cookies may exist while using webserver");
-                    Logger4Net.Write(LogLevel.Warning, "Attempting to relogin by removing duplicate Cookies in webserver");
+                    Logger4Net.Write(LogLevel.Warn, "Duplicate Cookies may exist while using webserver");
+                    Logger4Net.Write(LogLevel.Warn, "Attempting to relogin by removing duplicate Cookies in webserver");
                     bool isCookiesFound = false;
                     // This reads the container's non-public domain table by reflection, because
                     // CookieContainer has no public way to list every cookie across domains. If

@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 });
                 this.Is_BusyModel.SetBusyIndicator(false);
                 Selvivik.Common.Events.EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Selvivik.Common.Events.CommonEventArgs() { Data = Test_Plan, IsBusy = false });
-                Logger4Net.Write(LogLevel.E, "Target Connection Failed to connect.");
+                Logger4Net.Write(LogLevel.Error, "Target Connection Failed to connect.");
                 return;
             }
             // A zero or negative display count falls back to the MaxRowsCount setting. If that

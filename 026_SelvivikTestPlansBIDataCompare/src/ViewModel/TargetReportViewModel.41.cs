@@ -101,7 +101,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
               Header = "Alert",
               Owner = Application.Current.MainWindow
             });
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
           });
         }
         else

@@ -315,7 +315,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     // The dataset id filled in through the ref argument is written to the log at
                     // the ERROR level.
-                    Logger4Net.Write(LogLevel.ERROR, dataset_id);
+                    Logger4Net.Write(LogLevel.Error, dataset_id);
                 }
 
                 // The report properties are set on the dispatcher because this method runs on a
@@ -1046,7 +1046,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
 
                                     }
-                                    SelvivikViewModelBase.ThrowHelpOutput(string.Concat("Loaded Connections:-ConnectionType:-", dc_model.Target_DataBase_Type, "        ConnectionName:-", dc_model.Target_Name, "       Connecitons List:-", dc_model.Target_DB_Mapping.ConvertListToString()), LogLevel.INFO);
+                                    SelvivikViewModelBase.ThrowHelpOutput(string.Concat("Loaded Connections:-ConnectionType:-", dc_model.Target_DataBase_Type, "        ConnectionName:-", dc_model.Target_Name, "       Connecitons List:-", dc_model.Target_DB_Mapping.ConvertListToString()), LogLevel.Info);
                                 }
                                 bool isstreaming = false;
 

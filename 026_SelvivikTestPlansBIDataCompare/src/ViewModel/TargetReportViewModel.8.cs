@@ -119,7 +119,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // Shows message 0xBIV368 in a modal alert owned by the main window, wrapped at 350
             // pixels so a long message stays readable.
             RadWindow.Alert(new DialogParameters { Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-            Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368").ToString());
+            Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV368").ToString());
             // Clears the busy indicator after the alert so the screen is usable again.
             Is_BusyModel.SetBusyIndicator(false);
         }

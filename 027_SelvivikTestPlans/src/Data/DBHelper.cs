@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.Data
             ConfigurationHelper.SetCultureSettings();
             if (testPlan == null || model == null || (model.BIModel == null))
             {
-                Logger4Net.Write(LogLevel.ERROR, "Input parameters for SaveDashboard Model can not be null.");
+                Logger4Net.Write(LogLevel.Error, "Input parameters for SaveDashboard Model can not be null.");
                 return;
             }
 
@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.Data
             ConfigurationHelper.SetCultureSettings();
             if (testPlan == null || model == null || (model.BIModel == null))
             {
-                Logger4Net.Write(LogLevel.ERROR, "Input parameters for UpdateDashboard Model can not be null.");
+                Logger4Net.Write(LogLevel.Error, "Input parameters for UpdateDashboard Model can not be null.");
                 return;
             }
 
@@ -269,7 +269,7 @@ namespace Selvivik.TestPlans.Data
             ConfigurationHelper.SetCultureSettings();
             if (testPlan == null || model == null || model.Repository == null)
             {
-                Logger4Net.Write(LogLevel.ERROR, "Input parameters for LoadDashboards can not be null.");
+                Logger4Net.Write(LogLevel.Error, "Input parameters for LoadDashboards can not be null.");
                 return lStressModelCollection;
             }
 
@@ -727,7 +727,7 @@ namespace Selvivik.TestPlans.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
 
             }
 
@@ -752,7 +752,7 @@ namespace Selvivik.TestPlans.Data
 
                 // The number of eRun values decides how many numbered parameter groups are filled.
                 IEnumerable<eRun> values = Enum.GetValues(typeof(eRun)).OfType<eRun>();
-                Logger4Net.Write(LogLevel.DEBUG, "Started Inserting Run Related Data........................");
+                Logger4Net.Write(LogLevel.Debug, "Started Inserting Run Related Data........................");
                 using (DbCommand command = db.CreateProcedure("INSERT_STRESS_TC_RUN"))
                 {
                     string lPlanName = testPlan.Name == null ? "" : testPlan.Name.Trim();
@@ -772,45 +772,45 @@ namespace Selvivik.TestPlans.Data
                     int noOfRuns = runResult.RunCollection.Select(r => r.RunIndex).Distinct().Count();
 
                     command.SetParameter("V_TP_ID", testPlan.Id);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestPlan Id :" + testPlan.Id);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestPlan Id :" + testPlan.Id);
 
                     command.SetParameter("V_TC_ID", testId);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestCase Id :" + testId);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestCase Id :" + testId);
 
                     command.SetParameter("V_TP_NAME", lPlanName);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestPlan Name :" + lPlanName);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestPlan Name :" + lPlanName);
 
                     command.SetParameter("V_TP_RUN_ID", testPlanRunId);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nRun Id :" + testPlanRunId);
+                    Logger4Net.Write(LogLevel.Debug, "\nRun Id :" + testPlanRunId);
 
                     command.SetParameter("V_BI_CONN_ID", model.Id);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nConnection Id :" + model.Id);
+                    Logger4Net.Write(LogLevel.Debug, "\nConnection Id :" + model.Id);
 
                     command.SetParameter("V_BI_USER", lModelUserName);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nUser Name :" + lModelUserName);
+                    Logger4Net.Write(LogLevel.Debug, "\nUser Name :" + lModelUserName);
 
                     command.SetParameter("V_PAGE_PATH", lDashboardPagePath);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nDashBoard Page Path :" + lDashboardPagePath);
+                    Logger4Net.Write(LogLevel.Debug, "\nDashBoard Page Path :" + lDashboardPagePath);
 
                     command.SetParameter("V_PAGE", lDashboardModelPageName);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nPage Name :" + lDashboardModelPageName);
+                    Logger4Net.Write(LogLevel.Debug, "\nPage Name :" + lDashboardModelPageName);
 
                     command.SetParameter("V_MODEL_TYPE", (int)runResult.DashboardModel.Model_type);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nDashBoard Page Type :" + runResult.DashboardModel.Model_type);
+                    Logger4Net.Write(LogLevel.Debug, "\nDashBoard Page Type :" + runResult.DashboardModel.Model_type);
 
                     if (!string.IsNullOrEmpty(runResult.DashboardModel.Parameters))
                     {
                         command.SetParameter("V_PARAMETERS", parameterData);
-                        Logger4Net.Write(LogLevel.DEBUG, "\nParameters :" + Encoding.UTF8.GetString(parameterData));
+                        Logger4Net.Write(LogLevel.Debug, "\nParameters :" + Encoding.UTF8.GetString(parameterData));
                     }
                     else
                     {
                         command.SetParameter("V_PARAMETERS", DBNull.Value);
-                        Logger4Net.Write(LogLevel.DEBUG, "\nParameters :" + DBNull.Value.ToString());
+                        Logger4Net.Write(LogLevel.Debug, "\nParameters :" + DBNull.Value.ToString());
                     }
 
                     command.SetParameter("V_NOOFRUNS", noOfRuns);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + noOfRuns);
+                    Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + noOfRuns);
 
                     // Group n (runIndex + 1) holds the data for eRun value n - 1. Example:
                     // runIndex 0 fills V_AVG_TIME_RUN1, V_MESSAGE1 and the rest of group 1.
@@ -825,7 +825,7 @@ namespace Selvivik.TestPlans.Data
                             var totalRunCount = runResult.DashboardModelCollection.Count;
                             var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.FINISHED).Count();
                             command.SetParameter("V_RUNSTATUS" + (runIndex + 1).ToString(), totalRunCount == totalRunCountSuccess ? 3 : 4);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.ERROR).ToString());
+                            Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.ERROR).ToString());
                             double averageRunTime = 0;
                             double totalTimeOut = 0;
                             double minTime = 0;
@@ -873,19 +873,19 @@ namespace Selvivik.TestPlans.Data
                                 loginFailures = 0;
                             }
                             command.SetParameter("V_LOGIN_FAILURES_RUN" + (runIndex + 1).ToString(), loginFailures);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nLogin Failures -Run" + (runIndex + 1).ToString() + " :" + loginFailures);
+                            Logger4Net.Write(LogLevel.Debug, "\nLogin Failures -Run" + (runIndex + 1).ToString() + " :" + loginFailures);
                             // Timings and counts are sent as strings, while bytes per second is
                             // sent as a double.
                             command.SetParameter("V_AVG_TIME_RUN" + (runIndex + 1).ToString(), averageRunTime.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nAverage RunTime -Run" + (runIndex + 1).ToString() + " :" + averageRunTime);
+                            Logger4Net.Write(LogLevel.Debug, "\nAverage RunTime -Run" + (runIndex + 1).ToString() + " :" + averageRunTime);
                             command.SetParameter("V_TOTAL_TIMEOUT" + (runIndex + 1).ToString(), totalTimeOut.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nTotal Time -Run" + (runIndex + 1).ToString() + " :" + totalTimeOut);
+                            Logger4Net.Write(LogLevel.Debug, "\nTotal Time -Run" + (runIndex + 1).ToString() + " :" + totalTimeOut);
                             command.SetParameter("V_MIN_TIME_RUN" + (runIndex + 1).ToString(), minTime.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nMinimum RunTime -Run" + (runIndex + 1).ToString() + " :" + minTime);
+                            Logger4Net.Write(LogLevel.Debug, "\nMinimum RunTime -Run" + (runIndex + 1).ToString() + " :" + minTime);
                             command.SetParameter("V_MAX_TIME_RUN" + (runIndex + 1).ToString(), maxTime.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nMaximum RunTime -Run" + (runIndex + 1).ToString() + " :" + maxTime);
+                            Logger4Net.Write(LogLevel.Debug, "\nMaximum RunTime -Run" + (runIndex + 1).ToString() + " :" + maxTime);
                             command.SetParameter("V_TOTAL_RUN" + (runIndex + 1).ToString(), totalCounter.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nTotal Runs -Run" + (runIndex + 1).ToString() + " :" + totalCounter);
+                            Logger4Net.Write(LogLevel.Debug, "\nTotal Runs -Run" + (runIndex + 1).ToString() + " :" + totalCounter);
                             string mesParameterNamePattern = "V_MESSAGE" + (runIndex + 1).ToString();
                             string webResponsesPattern = "V_WEBRESPONSECODES" + (runIndex + 1).ToString();
                             int mesParameterSize = 0;
@@ -920,7 +920,7 @@ namespace Selvivik.TestPlans.Data
 
                             string message = messages == null ? "" : messages.Trim();
                             command.SetParameter(mesParameterNamePattern, message);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nMessages :" + System.Convert.ToString(message));
+                            Logger4Net.Write(LogLevel.Debug, "\nMessages :" + System.Convert.ToString(message));
                             double ByteSec = 0;
                             ByteSec = runResult.RunCollection.
                            Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
@@ -928,7 +928,7 @@ namespace Selvivik.TestPlans.Data
                            Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
                            Select(a => a.Value).FirstOrDefault());
                             command.SetParameter("V_BYTE_SEC" + (runIndex + 1).ToString(), ByteSec);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nBytes Per Second -Run" + ((runIndex + 1).ToString()) + " :" + ByteSec);
+                            Logger4Net.Write(LogLevel.Debug, "\nBytes Per Second -Run" + ((runIndex + 1).ToString()) + " :" + ByteSec);
                             string webreponesCodes = (runResult.RunCollection.
                                 Where(a => a.GroupType == eGroup.WEBRESPONSECODES && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
@@ -941,7 +941,7 @@ namespace Selvivik.TestPlans.Data
 
                             string websResponses = webreponesCodes == null ? "" : webreponesCodes.Trim();
                             command.SetParameter(webResponsesPattern, websResponses);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nResponseCodes :" + System.Convert.ToString(websResponses));
+                            Logger4Net.Write(LogLevel.Debug, "\nResponseCodes :" + System.Convert.ToString(websResponses));
                         }
 
                     }
@@ -951,7 +951,7 @@ namespace Selvivik.TestPlans.Data
                     SetDeprecatedParameters(command);
                     // Sent in and read back as the generated test case run id.
                     command.SetParameter("V_TC_RUN_ID", runResult.RunId);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestCase RunId : " + runResult.RunId);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestCase RunId : " + runResult.RunId);
                     command.SetParameter("V_ID", 0);
 
                     if (!string.IsNullOrEmpty(runResult.Disposition))
@@ -973,15 +973,15 @@ namespace Selvivik.TestPlans.Data
 
                     command.ExecuteNonQuery();
                     runResult.RunId = int.Parse(command.GetParameterValue("V_TC_RUN_ID").ToString());
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestCase RunId Returned : " + runResult.RunId);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nRun Data Inserted Successfully.........");
+                    Logger4Net.Write(LogLevel.Debug, "\nTestCase RunId Returned : " + runResult.RunId);
+                    Logger4Net.Write(LogLevel.Debug, "\nRun Data Inserted Successfully.........");
                     DB.Close(command);
                 }
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
         }
 
@@ -1081,7 +1081,7 @@ namespace Selvivik.TestPlans.Data
                 int testId = runResult.DashboardModel.Id;
 
                 IEnumerable<eRun> values = Enum.GetValues(typeof(eRun)).OfType<eRun>();
-                Logger4Net.Write(LogLevel.INFO, "Started Updating Run Related Data........................");
+                Logger4Net.Write(LogLevel.Info, "Started Updating Run Related Data........................");
                 using (DbCommand command = db.CreateProcedure("UPDATE_STRESS_TC_RUN"))
                 {
                     string lPlanName = testPlan.Name == null ? "" : testPlan.Name.Trim();
@@ -1098,48 +1098,48 @@ namespace Selvivik.TestPlans.Data
                     int noOfRuns = runResult.RunCollection.Select(r => r.RunIndex).Distinct().Count();
 
                     command.SetParameter("V_TC_RUN_ID", run_id);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestCase  Run Id :" + run_id);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestCase  Run Id :" + run_id);
 
                     command.SetParameter("V_TP_ID", testPlan.Id);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestPlan Id :" + testPlan.Id);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestPlan Id :" + testPlan.Id);
 
                     command.SetParameter("V_TC_ID", testId);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestCase Id :" + testId);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestCase Id :" + testId);
 
                     command.SetParameter("V_TP_NAME", lPlanName);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nTestPlan Name :" + lPlanName);
+                    Logger4Net.Write(LogLevel.Debug, "\nTestPlan Name :" + lPlanName);
 
                     command.SetParameter("V_TP_RUN_ID", testPlanRunId);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nRun Id :" + testPlanRunId);
+                    Logger4Net.Write(LogLevel.Debug, "\nRun Id :" + testPlanRunId);
 
                     command.SetParameter("V_BI_CONN_ID", model.Id);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nConnection Id :" + model.Id);
+                    Logger4Net.Write(LogLevel.Debug, "\nConnection Id :" + model.Id);
 
                     command.SetParameter("V_BI_USER", lModelUserName);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nUser Name :" + lModelUserName);
+                    Logger4Net.Write(LogLevel.Debug, "\nUser Name :" + lModelUserName);
 
                     command.SetParameter("V_PAGE_PATH", lDashboardPagePath);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nDashBoard Page Path :" + lDashboardPagePath);
+                    Logger4Net.Write(LogLevel.Debug, "\nDashBoard Page Path :" + lDashboardPagePath);
 
                     command.SetParameter("V_PAGE", lDashboardModelPageName);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nPage Name :" + lDashboardModelPageName);
+                    Logger4Net.Write(LogLevel.Debug, "\nPage Name :" + lDashboardModelPageName);
 
                     command.SetParameter("V_MODEL_TYPE", (int)runResult.DashboardModel.Model_type);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nDashBoard Page Type :" + runResult.DashboardModel.Model_type);
+                    Logger4Net.Write(LogLevel.Debug, "\nDashBoard Page Type :" + runResult.DashboardModel.Model_type);
 
                     if (!string.IsNullOrEmpty(runResult.DashboardModel.Parameters))
                     {
                         command.SetParameter("V_PARAMETERS", parameterData);
-                        Logger4Net.Write(LogLevel.DEBUG, "\nParameters :" + Encoding.UTF8.GetString(parameterData));
+                        Logger4Net.Write(LogLevel.Debug, "\nParameters :" + Encoding.UTF8.GetString(parameterData));
                     }
                     else
                     {
                         command.SetParameter("V_PARAMETERS", DBNull.Value);
-                        Logger4Net.Write(LogLevel.DEBUG, "\nParameters :" + DBNull.Value.ToString());
+                        Logger4Net.Write(LogLevel.Debug, "\nParameters :" + DBNull.Value.ToString());
                     }
 
                     command.SetParameter("V_NOOFRUNS", noOfRuns);
-                    Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + noOfRuns);
+                    Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + noOfRuns);
 
                     for (int runIndex = 0; runIndex < values.Count(); runIndex++)
                     {
@@ -1149,7 +1149,7 @@ namespace Selvivik.TestPlans.Data
                             var totalRunCount = runResult.DashboardModelCollection.Count;
                             var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.FINISHED).Count();
                             command.SetParameter("V_RUNSTATUS" + (runIndex + 1).ToString(), totalRunCount == totalRunCountSuccess ? 3 : 4);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.ERROR).ToString());
+                            Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.ERROR).ToString());
                             double averageRunTime = 0;
                             double totalTimeOut = 0;
                             double minTime = 0;
@@ -1194,17 +1194,17 @@ namespace Selvivik.TestPlans.Data
                                 loginFailures = 0;
                             }
                             command.SetParameter("V_LOGIN_FAILURES_RUN" + (runIndex + 1).ToString(), loginFailures);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nLogin Failures -Run" + (runIndex + 1).ToString() + " :" + loginFailures);
+                            Logger4Net.Write(LogLevel.Debug, "\nLogin Failures -Run" + (runIndex + 1).ToString() + " :" + loginFailures);
                             command.SetParameter("V_AVG_TIME_RUN" + (runIndex + 1).ToString(), averageRunTime.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nAverage RunTime -Run" + (runIndex + 1).ToString() + " :" + averageRunTime);
+                            Logger4Net.Write(LogLevel.Debug, "\nAverage RunTime -Run" + (runIndex + 1).ToString() + " :" + averageRunTime);
                             command.SetParameter("V_TOTAL_TIMEOUT" + (runIndex + 1).ToString(), totalTimeOut.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nTotal Time -Run" + (runIndex + 1).ToString() + " :" + totalTimeOut);
+                            Logger4Net.Write(LogLevel.Debug, "\nTotal Time -Run" + (runIndex + 1).ToString() + " :" + totalTimeOut);
                             command.SetParameter("V_MIN_TIME_RUN" + (runIndex + 1).ToString(), minTime.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nMinimum RunTime -Run" + (runIndex + 1).ToString() + " :" + minTime);
+                            Logger4Net.Write(LogLevel.Debug, "\nMinimum RunTime -Run" + (runIndex + 1).ToString() + " :" + minTime);
                             command.SetParameter("V_MAX_TIME_RUN" + (runIndex + 1).ToString(), maxTime.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nMaximum RunTime -Run" + (runIndex + 1).ToString() + " :" + maxTime);
+                            Logger4Net.Write(LogLevel.Debug, "\nMaximum RunTime -Run" + (runIndex + 1).ToString() + " :" + maxTime);
                             command.SetParameter("V_TOTAL_RUN" + (runIndex + 1).ToString(), totalCounter.ToString());
-                            Logger4Net.Write(LogLevel.DEBUG, "\nTotal Runs -Run" + (runIndex + 1).ToString() + " :" + totalCounter);
+                            Logger4Net.Write(LogLevel.Debug, "\nTotal Runs -Run" + (runIndex + 1).ToString() + " :" + totalCounter);
                             string mesParameterNamePattern = "V_MESSAGE" + (runIndex + 1).ToString();
                             string webResponsesPattern = "V_WEBRESPONSECODES" + (runIndex + 1).ToString();
                             int mesParameterSize = 0;
@@ -1233,7 +1233,7 @@ namespace Selvivik.TestPlans.Data
 
                             string message = messages == null ? "" : messages.Trim();
                             command.SetParameter(mesParameterNamePattern, message);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nMessages :" + System.Convert.ToString(message));
+                            Logger4Net.Write(LogLevel.Debug, "\nMessages :" + System.Convert.ToString(message));
                             double ByteSec = 0;
                             ByteSec = runResult.RunCollection.
                            Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
@@ -1241,7 +1241,7 @@ namespace Selvivik.TestPlans.Data
                            Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
                            Select(a => a.Value).FirstOrDefault());
                             command.SetParameter("V_BYTE_SEC" + (runIndex + 1).ToString(), ByteSec);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nBytes Per Second -Run" + ((runIndex + 1).ToString()) + " :" + ByteSec);
+                            Logger4Net.Write(LogLevel.Debug, "\nBytes Per Second -Run" + ((runIndex + 1).ToString()) + " :" + ByteSec);
                             string webreponesCodes = (runResult.RunCollection.
                                 Where(a => a.GroupType == eGroup.WEBRESPONSECODES && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
@@ -1253,7 +1253,7 @@ namespace Selvivik.TestPlans.Data
 
                             string websResponses = webreponesCodes == null ? "" : webreponesCodes.Trim();
                             command.SetParameter(webResponsesPattern, websResponses);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nResponseCodes :" + System.Convert.ToString(websResponses));
+                            Logger4Net.Write(LogLevel.Debug, "\nResponseCodes :" + System.Convert.ToString(websResponses));
                         }
 
                     }
@@ -1278,14 +1278,14 @@ namespace Selvivik.TestPlans.Data
                     }
 
                     command.ExecuteNonQuery();
-                    Logger4Net.Write(LogLevel.DEBUG, "\nRun Data Updated Successfully.........");
+                    Logger4Net.Write(LogLevel.Debug, "\nRun Data Updated Successfully.........");
                     DB.Close(command);
                 }
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
         }
 

@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                        Logger4Net.Write(LogLevel.FATAL,
+                        Logger4Net.Write(LogLevel.Fatal,
                             GlobalSharedData.Instance.ErrorMessageCodeCollection
                                 .GetMessage("0xBIV028").ToString());
                     });
@@ -70,7 +70,7 @@ namespace Selvivik.TestPlans.ViewModel
                     isConfirmed = RadWindowConfirmation.Confirm(
                         GlobalSharedData.Instance.ErrorMessageCodeCollection
                             .GetMessage("0xBIV029").ToString());
-                    Logger4Net.Write(LogLevel.FATAL,
+                    Logger4Net.Write(LogLevel.Fatal,
                         GlobalSharedData.Instance.ErrorMessageCodeCollection
                             .GetMessage("0xBIV029").ToString());
                 });
@@ -103,7 +103,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (page.Id > 0)
                     {
                         DBHelper.DropDashboard(page.Id, BIModel);
-                        Logger4Net.Write(LogLevel.DEBUG, page.PageName + " removed.");
+                        Logger4Net.Write(LogLevel.Debug, page.PageName + " removed.");
                     }
                 });
                 // Raised once, after every worker has finished, so the view refreshes a single
@@ -130,7 +130,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                    Logger4Net.Write(LogLevel.FATAL,
+                    Logger4Net.Write(LogLevel.Fatal,
                         GlobalSharedData.Instance.ErrorMessageCodeCollection
                             .GetMessage("0xBIV045").ToString());
                 });
@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.ViewModel
                 PieChartCollection.Clear();
                 ChartStatCollection.Clear();
                 RunHistoryCollection.Clear();
-                Logger4Net.Write(LogLevel.DEBUG, "Cleared all runs.");
+                Logger4Net.Write(LogLevel.Debug, "Cleared all runs.");
             }
         }
 
@@ -189,7 +189,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // Storage is updated first and the in-memory lists afterwards, so a failure here
                 // leaves the view unchanged.
                 DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, BIModel);
-                Logger4Net.Write(LogLevel.DEBUG, SelectedRunHistory.TP_Name + " " + SelectedRunHistory.Time + " removed.");
+                Logger4Net.Write(LogLevel.Debug, SelectedRunHistory.TP_Name + " " + SelectedRunHistory.Time + " removed.");
                 List<ChartModel> removeCharts =
                     ChartCollection.Where(r => r.Id == SelectedRunHistory.Id).ToList();
                 foreach (ChartModel chartModel in removeCharts)

@@ -140,7 +140,7 @@ namespace Selvivik.TestPlans.ViewModel
                             collection.Add(list);
                         }
                     }
-                    Logger4Net.Write(LogLevel.INFO, $"Found : {collection.Count} pages");
+                    Logger4Net.Write(LogLevel.Info, $"Found : {collection.Count} pages");
 
                     ApplicationDispatcher.Instance.Dispatch(() =>
                         {
@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     Header = "Alert",
                                     Owner = System.Windows.Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
                             }
                             // Runs even when nothing was found, so adding the empty collection
                             // after the alert is harmless; the add and the change notification

@@ -29,7 +29,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
 
-                Logger4Net.Write(LogLevel.DEBUG, "Loading test case details.");
+                Logger4Net.Write(LogLevel.Debug, "Loading test case details.");
                     Is_BusyModel.ChangeMessage("Loading test case details.. Please wait...");
                         //Load test cases
                         StressModelCollection collection = DBHelper.LoadDashboards(TestPlan, BIModel);
@@ -74,7 +74,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if(SelectedRunHistory != null)
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, SelectedRunHistory.TP_Name + " "+ 
+                    Logger4Net.Write(LogLevel.Debug, SelectedRunHistory.TP_Name + " "+ 
                         SelectedRunHistory.Time + " selected.");
                 }               
 

@@ -193,7 +193,7 @@ namespace Selvivik.TestPlans.ViewModel
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
                                 Selvivik.Common.Controls.RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
-                                Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                             });
                             return is_valid;
                         }
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.ViewModel
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
                                 Selvivik.Common.Controls.RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
-                                Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                             });
                             return is_valid;
                         }
@@ -284,7 +284,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // These flags are written from several workers without locking; they only
                         // ever go from false to true, so any single success sets them.
                         save_status = true;
-                        Logger4Net.Write(LogLevel.DEBUG, $"{model.PageName} saved.");
+                        Logger4Net.Write(LogLevel.Debug, $"{model.PageName} saved.");
 
                     }
                     else if (model.Id > 0)
@@ -294,7 +294,7 @@ namespace Selvivik.TestPlans.ViewModel
                         update_status = true;
                         DBHelper.UpdateDashboard(this.TestPlan, this.BIModel, model);
                         model.IsDirty = false;
-                        Logger4Net.Write(LogLevel.DEBUG, $"{model.PageName} updated.");
+                        Logger4Net.Write(LogLevel.Debug, $"{model.PageName} updated.");
                     }
                 }
                 catch (Exception ex)
@@ -327,14 +327,14 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV267").ToString());
                     });
                 }
                 else if (update_status)
                 {
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString());
                     });
                 }
             }
@@ -361,7 +361,7 @@ namespace Selvivik.TestPlans.ViewModel
             // so the settings are checked again before the next run.
             EventsHandler.RaiseOnSave(this.TestPlan, new CommonEventArgs());
             IsSettingsChecked = false;
-            Logger4Net.Write(LogLevel.DEBUG, "Run settings saved.");
+            Logger4Net.Write(LogLevel.Debug, "Run settings saved.");
         }
     }
 }

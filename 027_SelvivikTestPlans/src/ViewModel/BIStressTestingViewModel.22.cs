@@ -47,7 +47,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     usersRunning = 0;
                     var runId = i + 1;
-                    Logger4Net.Write(LogLevel.INFORMATION, string.Format("Stress run started for test plan : {0} and Run-Id :{1}", TestPlan.Name, runId));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Stress run started for test plan : {0} and Run-Id :{1}", TestPlan.Name, runId));
                     // Starts this run's response counters at zero before any dashboard executes.
                     StressModel.StressRun_Details.Response_Counts.Add(new RunResponseCount() { Run_Id = runId, ResponseCount = 0, ResponseCount_Pre = 0 });
                     try
@@ -174,9 +174,9 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (OperationCanceledException ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
+                Logger4Net.Write(LogLevel.Error, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
                 // users holds the set from the latest run, so only those users are logged off.
                 // Here log-off uses the cookie container, while the normal path uses
                 // CurrentUser.bimodel.
@@ -207,14 +207,14 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                 }               
-                Logger4Net.Write(LogLevel.INFORMATION, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
                 Logger4Net.WriteException(ae);
-                Logger4Net.Write(LogLevel.ERROR, ae.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ae.StackTrace);
             }
             catch (Exception ex)
             {                
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
             finally
             {                

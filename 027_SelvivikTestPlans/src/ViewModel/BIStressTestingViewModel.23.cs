@@ -94,7 +94,7 @@ namespace Selvivik.TestPlans.ViewModel
                             dp.Owner = Application.Current.MainWindow;
                             RadWindow.Alert(dp);
                         }
-                        Logger4Net.Write(LogLevel.WARN4,GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
+                        Logger4Net.Write(LogLevel.Warn,GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
                         timer.Stop();
                         refreshtimer.Stop();
                         _stopWatch.Stop();
@@ -166,7 +166,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     Is_BusyModel.SetBusyIndicator(true, "Preparing test cases ...");
                     RunInit(selectedModels);
-                    Logger4Net.Write(LogLevel.INFO,String.Format("Stress run started for test plan : {0}", TestPlan.Name));
+                    Logger4Net.Write(LogLevel.Info,String.Format("Stress run started for test plan : {0}", TestPlan.Name));
                     {
                         // stopped is a captured local passed by ref, so RunTestCases writes to the
                         // same variable as this method. Exceptions on the worker thread are caught
@@ -263,7 +263,7 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception e)
             {
                 Logger4Net.WriteException(e);
-                Logger4Net.Write(LogLevel.ERROR6, e.StackTrace);
+                Logger4Net.Write(LogLevel.Error, e.StackTrace);
             }
         }
 
@@ -283,7 +283,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 dataSaving = false;
                 Logger4Net.WriteException(e);
-                Logger4Net.Write(LogLevel.ERROR6, e.StackTrace);
+                Logger4Net.Write(LogLevel.Error, e.StackTrace);
             }
 
         }
@@ -359,7 +359,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (param != null && param is StressTestRunHistory)
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Loading run history chart details for selected run.");
+                    Logger4Net.Write(LogLevel.Info, "Loading run history chart details for selected run.");
 
                     StressTestRunHistory model = (StressTestRunHistory)param;
 

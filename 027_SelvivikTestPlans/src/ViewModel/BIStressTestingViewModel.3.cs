@@ -436,7 +436,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV274").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                    Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV274").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV274").ToString());
                 });
                 return false;
             }
@@ -450,7 +450,7 @@ namespace Selvivik.TestPlans.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV034").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV034").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV034").ToString());
                     });
                     return false;
                 }

@@ -56,7 +56,7 @@ namespace Selvivik.Controls.ViewModel
         /// <param name="obj"></param>
         private void DetectApiVersionAction(object obj)
         {
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
 
             // Failures are logged and swallowed, so the command never throws into the UI. Only
             // Tableau sends a request, and it uses SAP_Rest_Url.
@@ -84,7 +84,7 @@ namespace Selvivik.Controls.ViewModel
                 Logger4Net.WriteException(ex);
             }
 
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         /// <summary>
@@ -93,14 +93,14 @@ namespace Selvivik.Controls.ViewModel
         /// <param name="obj"></param>
         private void NextStepAction(object obj)
         {
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
             // Steps are found by Id, so ids must run 1, 2, 3 with no gaps. On the last step
             // nothing matches and CurrentStep stays as it is.
             ProgressBarItem nextStep = WizardSteps.Where(s => s.Id == CurrentStep.Id + 1).FirstOrDefault();
 
             if (nextStep != null)
                 CurrentStep = nextStep;
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         /// <summary>
@@ -109,13 +109,13 @@ namespace Selvivik.Controls.ViewModel
         /// <param name="obj"></param>
         private void BackStepAction(object obj)
         {
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
             // On step 1 there is no Id 0, so Back leaves CurrentStep unchanged.
             ProgressBarItem prevStep = WizardSteps.Where(s => s.Id == CurrentStep.Id - 1).FirstOrDefault();
 
             if (prevStep != null)
                 CurrentStep = prevStep;
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Selvivik.Controls.ViewModel
         /// </summary>
         private void LoadWizardSteps()
         {
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
             // This appends to WizardSteps without clearing it, so it must run once, on an empty
             // list. A second call would add duplicate ids, and Next/Back would then take the first
             // match.
@@ -190,7 +190,7 @@ namespace Selvivik.Controls.ViewModel
             // BackStepAction read CurrentStep.Id, so they rely on it being set.
             ProgressBarItem firstStep = WizardSteps.FirstOrDefault();
             CurrentStep = firstStep;
-            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Info, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         /// <summary>

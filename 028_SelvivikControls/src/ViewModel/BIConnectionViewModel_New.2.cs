@@ -31,7 +31,7 @@ namespace Selvivik.Controls.ViewModel {
 	public partial class BIConnectionViewModel_New : ViewModelBase, IViewModel {
 		#region Private Methods
 		private bool HasSeleniumAccess( BISoftware biType ) {
-			Logger4Net.Write( LogLevel.Method,
+			Logger4Net.Write( LogLevel.Debug,
 			                  string.Format( "{0} Method Entry:",
 			                                 MethodBase.GetCurrentMethod().Name ) );
 
@@ -41,7 +41,7 @@ namespace Selvivik.Controls.ViewModel {
 			// is called on it directly.
 			var supportedTools = ConfigSharedData.Instance.ConfigSettings[ "SeleniumSupportedTools" ].ToString();
 
-			Logger4Net.Write( LogLevel.Method,
+			Logger4Net.Write( LogLevel.Debug,
 			                  string.Format( "Selenium Supported for Following Tools : {0}",
 			                                 supportedTools ) );
 
@@ -108,7 +108,7 @@ namespace Selvivik.Controls.ViewModel {
 				}
 			}
 
-			Logger4Net.Write( LogLevel.Method,
+			Logger4Net.Write( LogLevel.Debug,
 			                  string.Format( "{0} Method Exit:",
 			                                 MethodBase.GetCurrentMethod().Name ) );
 
@@ -179,7 +179,7 @@ namespace Selvivik.Controls.ViewModel {
 		}
 
 		private void LoadSeleniumTemplates() {
-			Logger4Net.Write( LogLevel.Method,
+			Logger4Net.Write( LogLevel.Debug,
 			                  string.Format( "{0} Method Entry:",
 			                                 MethodBase.GetCurrentMethod().Name ) );
 
@@ -199,11 +199,11 @@ namespace Selvivik.Controls.ViewModel {
 			// Directory.GetFiles returns an empty array rather than null, so this early exit is
 			// never reached. When no template files exist, the list ends up holding only "None".
 			if ( files == null ) {
-				Logger4Net.Write( LogLevel.Method,
+				Logger4Net.Write( LogLevel.Debug,
 				                  string.Format( "No Templates found for {0} ",
 				                                 BIConnection.BI_Type.softwareType.ToString() ) );
 
-				Logger4Net.Write( LogLevel.Method,
+				Logger4Net.Write( LogLevel.Debug,
 				                  string.Format( "{0} Method Exit:",
 				                                 MethodBase.GetCurrentMethod().Name ) );
 
@@ -240,7 +240,7 @@ namespace Selvivik.Controls.ViewModel {
 				SelectedTemplate = SeleniumTemplatesList.FirstOrDefault();
 			}
 
-			Logger4Net.Write( LogLevel.Method,
+			Logger4Net.Write( LogLevel.Debug,
 			                  string.Format( "{0} Method Exit:",
 			                                 MethodBase.GetCurrentMethod().Name ) );
 		}

@@ -208,7 +208,7 @@ namespace Selvivik.Controls.ViewModel
                                Header = "Alert",
                                Owner = (ContentControl)System.Windows.Application.Current.MainWindow
                            }));
-                            Logger4Net.Write(LogLevel.Information, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV043").ToString());
+                            Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV043").ToString());
                             return;
                         }
                         
@@ -320,7 +320,7 @@ namespace Selvivik.Controls.ViewModel
                         IsConnectionValid = true;
 
                         ApiErrorMessage = new MessageModel() { Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV333").ToString(), Type = MESSAGETYPE.SUCCESS };
-                        Logger4Net.Write(LogLevel.Information, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV333").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV333").ToString());
                         DispatchText(string.Empty);
                     }
                     else
@@ -333,7 +333,7 @@ namespace Selvivik.Controls.ViewModel
                            Owner = (ContentControl)System.Windows.Application.Current.MainWindow
                        }));
 
-                        Logger4Net.Write(LogLevel.Information, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV044").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV044").ToString());
                     }
                 });
             }
@@ -347,7 +347,7 @@ namespace Selvivik.Controls.ViewModel
                         Owner = (ContentControl)System.Windows.Application.Current.MainWindow
                     }));
                 DispatchText("Provide Valid Details");
-                Logger4Net.Write(LogLevel.Information, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV044").ToString());
+                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV044").ToString());
             }
             finally
             {

@@ -60,7 +60,7 @@ namespace Selvivik.Controls.ViewModel
                 {
                     Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                     RadWindow.Alert(new DialogParameters { Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065"), Header = "Alert", Owner = Application.Current.MainWindow });
-                    Logger4Net.Write(LogLevel.ALERT, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                 });
             }
             finally

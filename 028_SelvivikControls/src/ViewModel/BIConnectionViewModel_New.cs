@@ -485,7 +485,7 @@ namespace Selvivik.Controls.ViewModel
         /// </summary>
         private void NextStepAction(object obj)
         {
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Event Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Event Entry:");
             try
             {
                 if (Is_BusyModel.IsBusy)
@@ -571,12 +571,12 @@ namespace Selvivik.Controls.ViewModel
                 Logger4Net.WriteException(ex);
             }
             Is_BusyModel.SetBusyIndicator(false);
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Event Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Event Exit:");
         }
 
         private void BackStepAction(object obj)
         {
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Event Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Event Entry:");
             if (Is_BusyModel.IsBusy)
             {
                 RadWindow.Alert(new DialogParameters()
@@ -594,12 +594,12 @@ namespace Selvivik.Controls.ViewModel
             {
                 CurrentStep = item;
             }
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Event Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Event Exit:");
         }
 
         public void BackStepAction_TwoSteps(object obj)
         {
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Event Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Event Entry:");
             if (Is_BusyModel.IsBusy)
             {
                 RadWindow.Alert(new DialogParameters()
@@ -617,7 +617,7 @@ namespace Selvivik.Controls.ViewModel
             {
                 CurrentStep = item;
             }
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Event Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Event Exit:");
         }
 
         private DelegateCommand _testApiCommand;
@@ -801,7 +801,7 @@ namespace Selvivik.Controls.ViewModel
             WizardSteps.Clear();
             Sso_template_Visibility = Visibility.Visible;
             UsageTrackingVisibility = Visibility.Collapsed;
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
 
             bool SEL_ACCESS = HasSeleniumAccess(BIConnection.BI_Type.softwareType);
             // Only a connection that already has a positive Id counts as existing. That matters
@@ -873,7 +873,7 @@ namespace Selvivik.Controls.ViewModel
             var first = WizardSteps.FirstOrDefault();
             CurrentStep = first;
 
-            Logger4Net.Write(LogLevel.DEBUG, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
         }
 
         private BIModel _bIConnection;

@@ -813,7 +813,7 @@ namespace Selvivik.Controls.ViewModel
 
         internal async void RefreshBIConnections()
         {
-            Logger4Net.Write(LogLevel.Entry, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Entry:");
             // Loading runs on a thread-pool thread. Only busy-indicator changes are marshalled
             // back through the dispatcher.
             var getAllBiDetails = Task.Run(() =>
@@ -851,7 +851,7 @@ namespace Selvivik.Controls.ViewModel
             Thread chromeDriver = new Thread(() => KillChromeDrivers());
             chromeDriver.IsBackground = true;
             chromeDriver.Start();
-            Logger4Net.Write(LogLevel.Entry, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
+            Logger4Net.Write(LogLevel.Debug, $"{MethodBase.GetCurrentMethod().Name} Method Exit:");
 
         }
 

@@ -316,7 +316,7 @@ namespace Selvivik.Controls.ViewModel
                 if (obj is DBModel)
                 {
                    bool IsDBConnectionDeleted = Selvivik.Common.Controls.RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
                     if (IsDBConnectionDeleted)
                     {
                         await RemoveDBConnectionFromDatabase(obj as DBModel);

@@ -526,7 +526,7 @@ namespace Selvivik.Controls.ViewModel {
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                 });
             }
         }
@@ -645,7 +645,7 @@ namespace Selvivik.Controls.ViewModel {
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                 });
             }
         }
@@ -752,7 +752,7 @@ namespace Selvivik.Controls.ViewModel {
                     if(isValid) {
                         HelpDBForeground = new SolidColorBrush(Colors.Blue);
                         DispatchDBText(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1094").ToString());
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV413").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV413").ToString());
                         // After a successful save the connection list and tree are reloaded for
                         // the selected repository so the new or renamed entry appears there.
                         ApplicationDispatcher.Instance.Dispatch(() => {
@@ -768,7 +768,7 @@ namespace Selvivik.Controls.ViewModel {
                             Owner = Application.Current.MainWindow
                         });
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV324").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV324").ToString());
                 }
             } catch(Exception) {
                 ApplicationDispatcher.Instance.Dispatch(() => {
@@ -779,7 +779,7 @@ namespace Selvivik.Controls.ViewModel {
                     });
                 });
                 DispatchDBText("Provide valid details.");
-                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV324").ToString());
+                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV324").ToString());
             } finally {
                 ApplicationDispatcher.Instance.Dispatch(() => {
                     Is_BusyModel.SetBusyIndicator(false);
@@ -972,7 +972,7 @@ namespace Selvivik.Controls.ViewModel {
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                 });
             }
         }

@@ -308,7 +308,7 @@ namespace Selvivik.Controls.ViewModel
             {
                 try
                 {
-                    Logger4Net.Write(LogLevel.INFO, "set_LicenseData : " + value);
+                    Logger4Net.Write(LogLevel.Info, "set_LicenseData : " + value);
                     // This copies the reference only, so ParseLicenseDetails changes the object
                     // the caller passed in.
                     LicenceDetails clone = value;
@@ -564,7 +564,7 @@ namespace Selvivik.Controls.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
+                        Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
                     }
                 }
                 catch (Exception ex)
@@ -749,7 +749,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV020").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV020").ToString());
                     return;
                 }
                 Repository repository = TreeData.SelectedRepository;
@@ -780,7 +780,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV021").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV021").ToString());
                     Is_BusyModel.SetBusyIndicator(false);
                     // Assumes the licence dialog opened by LicenseTrialExpired is the one showing.
                     // _ExpiredWindow is null if neither dialog has been opened.
@@ -794,7 +794,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV022").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV022").ToString());
                     Is_BusyModel.SetBusyIndicator(false);
                 }
                 // The path is cleared after every attempt, so a second save needs a new browse.
@@ -807,7 +807,7 @@ namespace Selvivik.Controls.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV019").ToString());
+            Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV019").ToString());
             Is_BusyModel.SetBusyIndicator(false);
         }
 
@@ -902,7 +902,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV002").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV002").ToString());
                     Is_BusyModel.SetBusyIndicator(false);
                     return;
                 }
@@ -921,7 +921,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV001").ToString());
+                            Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV001").ToString());
                             LicenseTrialExpired();
                         }
                         else
@@ -932,7 +932,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, text.ToString());
+                            Logger4Net.Write(LogLevel.Warn, text.ToString());
                         }
                         Is_BusyModel.SetBusyIndicator(false);
                         return;
@@ -952,7 +952,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
+                            Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
                             LicenseTrialExpired();
                             Is_BusyModel.SetBusyIndicator(false);
                             return;
@@ -1007,7 +1007,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV060").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV060").ToString());
 
                     Is_BusyModel.SetBusyIndicator(false);
 
@@ -1031,7 +1031,7 @@ namespace Selvivik.Controls.ViewModel
                     Header = "Alert",
                     Owner = Application.Current.MainWindow
                 });
-                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV002").ToString());
+                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV002").ToString());
                 Is_BusyModel.SetBusyIndicator(false);
                 return;
             }
@@ -1121,7 +1121,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV060").ToString());
+                            Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV060").ToString());
 
                             Is_BusyModel.SetBusyIndicator(false);
                         });
@@ -1137,7 +1137,7 @@ namespace Selvivik.Controls.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV059").ToString());
+                        Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV059").ToString());
                         Is_BusyModel.SetBusyIndicator(false);
                     });
 
@@ -1178,7 +1178,7 @@ namespace Selvivik.Controls.ViewModel
                     Header = "Alert",
                     Owner = Application.Current.MainWindow
                 });
-                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV002").ToString());
+                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV002").ToString());
                 Is_BusyModel.SetBusyIndicator(false);
                 return;
             }
@@ -1195,7 +1195,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV001").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV001").ToString());
                     LicenseTrialExpired();
                 }
                 else
@@ -1206,7 +1206,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, text.ToString());
+                    Logger4Net.Write(LogLevel.Warn, text.ToString());
                 }
                 Is_BusyModel.SetBusyIndicator(false);
                 return;
@@ -1276,7 +1276,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV060").ToString());
+                            Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV060").ToString());
 
                             Is_BusyModel.SetBusyIndicator(false);
                         });
@@ -1292,7 +1292,7 @@ namespace Selvivik.Controls.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV059").ToString());
+                        Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV059").ToString());
                         Is_BusyModel.SetBusyIndicator(false);
                     });
                 }
@@ -1444,7 +1444,7 @@ namespace Selvivik.Controls.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
+                        Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
                         LicenseTrialExpired();
                         Is_BusyModel.SetBusyIndicator(false);
                         return;
@@ -1466,7 +1466,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV005").ToString());
                     LicenseTrialExpired();
                     Is_BusyModel.SetBusyIndicator(false);
                 }
@@ -1698,7 +1698,7 @@ namespace Selvivik.Controls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007").ToString());
+                                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007").ToString());
                                 Is_BusyModel.SetBusyIndicator(false);
                             }
 
@@ -1725,7 +1725,7 @@ namespace Selvivik.Controls.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV008").ToString());
+                                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV008").ToString());
 
                                 Is_BusyModel.SetBusyIndicator(false);
                             }
@@ -1869,7 +1869,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV390").ToString());
+                    Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV390").ToString());
                     return;
                 }
                 SelectedRepository.SoftwareTypes = sof_types;
@@ -1999,7 +1999,7 @@ namespace Selvivik.Controls.ViewModel
                     Header = "Alert",
                     Owner = Application.Current.MainWindow
                 });
-                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV061").ToString());
+                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV061").ToString());
             }
         }
 
@@ -2023,7 +2023,7 @@ namespace Selvivik.Controls.ViewModel
                     Header = "Alert",
                     Owner = Application.Current.MainWindow
                 });
-                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV014").ToString());
+                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV014").ToString());
                 return;
             }
             // The edit view loads from TreeData, so the tree selection is set first.

@@ -70,7 +70,7 @@ namespace Selvivik.Controls.ViewModel
                         }
                         catch (Exception e)
                         {
-                            Logger4Net.Write(LogLevel.INFO, e.Message);
+                            Logger4Net.Write(LogLevel.Info, e.Message);
                         }
                         #endregion
                         break;
@@ -102,7 +102,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV347").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV347").ToString());
 
                             return;
                         }
@@ -116,7 +116,7 @@ namespace Selvivik.Controls.ViewModel
                         tp1_ruleitem.Content = testPlanUi_ruleitem;
                         TreeData.TabsData.Add(new TabModel(this) { Header = tp1_ruleitem.Name, TestPlan = tp1_ruleitem, IsSelected = true });
                         CurrentWizard = tp1_ruleitem;
-                        Logger4Net.Write(LogLevel.INFO, tp1_ruleitem.Name + " opened.");
+                        Logger4Net.Write(LogLevel.Info, tp1_ruleitem.Name + " opened.");
                         #endregion
                         break;
 
@@ -150,7 +150,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV347").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV347").ToString());
 
                             return;
                         }
@@ -160,7 +160,7 @@ namespace Selvivik.Controls.ViewModel
                         tp1_suite.Content = testPlanUi_suite;
                         TreeData.TabsData.Add(new TabModel(this) { Header = tp1_suite.Name, TestPlan = tp1_suite, IsSelected = true });
                         CurrentWizard = tp1_suite;
-                        Logger4Net.Write(LogLevel.INFO, plan_suite.Name + " opened.");
+                        Logger4Net.Write(LogLevel.Info, plan_suite.Name + " opened.");
                         #endregion
                         break;
 
@@ -341,7 +341,7 @@ namespace Selvivik.Controls.ViewModel
         /// </summary>
         private void OpenTestPlan(TestPlan planr, bool is_tree)
         {
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("{0} Method Enter:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Enter:", MethodBase.GetCurrentMethod().Name));
             if (TreeModelData.Instance.BIConnections.Children.Count != 0 && TreeModelData.Instance.Repositories.Count != 0)
             {
                 TestPlan plan = planr.Clone();
@@ -369,7 +369,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV024").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV024").ToString());
 
                             return;
                         }
@@ -386,7 +386,7 @@ namespace Selvivik.Controls.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV024").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV024").ToString());
 
                             return;
                         }
@@ -416,7 +416,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV347").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV347").ToString());
 
                     return;
                 }
@@ -460,7 +460,7 @@ namespace Selvivik.Controls.ViewModel
                 TreeData.TabsData.Add(new TabModel(this) { Header = tp1.Name, TestPlan = tp1, IsSelected = true });
                 // The newly opened plan becomes the current wizard that drag checks use.
                 CurrentWizard = tp1;
-                Logger4Net.Write(LogLevel.INFO, tp1.Name + " opened.");
+                Logger4Net.Write(LogLevel.Info, tp1.Name + " opened.");
 
             }
             else
@@ -474,7 +474,7 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV063").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV063").ToString());
                     return;
                 }
                 if (TreeModelData.Instance.Repositories.Count == 0)
@@ -486,12 +486,12 @@ namespace Selvivik.Controls.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV064").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV064").ToString());
                     return;
                 }
             }
             // Only reached on the normal path. Early returns after alerts skip this exit log.
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         /// <summary>

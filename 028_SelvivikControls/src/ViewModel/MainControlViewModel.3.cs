@@ -21,7 +21,7 @@ namespace Selvivik.Controls.ViewModel
         private async void DoActionForBusyIndicator(object obj)
         {
             #region Logging
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
             #endregion
             try
             {
@@ -58,7 +58,7 @@ namespace Selvivik.Controls.ViewModel
                 Logger4Net.WriteException(ex);
             }
             #region logging
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
             #endregion
         }
         #endregion
@@ -67,7 +67,7 @@ namespace Selvivik.Controls.ViewModel
         private async void DoActionForLaunch()
         {
             #region Logging
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
             #endregion
             // PrepareLaunch finishes before the worker thread starts. The worker is a background
             // thread, so it does not keep the process alive at exit.
@@ -78,7 +78,7 @@ namespace Selvivik.Controls.ViewModel
             };
             launchThread.Start();
             #region logging
-            Logger4Net.Write(LogLevel.DEBUG, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, string.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
             #endregion
         }
         #endregion
@@ -278,7 +278,7 @@ namespace Selvivik.Controls.ViewModel
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.WARN, "Connection does not have access to WebApi, Edit the connection and update SSO details.");
+                                    Logger4Net.Write(LogLevel.Warn, "Connection does not have access to WebApi, Edit the connection and update SSO details.");
                                     // The flag is reset here because this return skips the reset
                                     // at the end.
                                     radItem.IsLoadingOnDemand = false;

@@ -690,7 +690,7 @@ namespace Selvivik.Controls.ViewModel
 
         private void NextStepAction(object obj)
         {
-            Logger4Net.Write(LogLevel.DEBUG, String.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, String.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
             try
             {
                 // A navigation already in progress blocks a second one instead of queuing it.
@@ -787,7 +787,7 @@ namespace Selvivik.Controls.ViewModel
                 Logger4Net.WriteException(ex);
             }
             Is_BusyModel.SetBusyIndicator(false);
-            Logger4Net.Write(LogLevel.DEBUG, String.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, String.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         private bool Validate_Save(RLS_PowerBI_Model rLS_PowerBI_Model)
@@ -858,7 +858,7 @@ namespace Selvivik.Controls.ViewModel
 
         private void BackStepAction(object obj)
         {
-            Logger4Net.Write(LogLevel.DEBUG, String.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, String.Format("{0} Event Entry:", MethodBase.GetCurrentMethod().Name));
             if (Is_BusyModel.IsBusy)
             {
                 RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters
@@ -889,7 +889,7 @@ namespace Selvivik.Controls.ViewModel
                     CurrentStep = step;
                 }
             }
-            Logger4Net.Write(LogLevel.DEBUG, String.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, String.Format("{0} Event Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         public void RefreshModelLoaded()
@@ -942,7 +942,7 @@ namespace Selvivik.Controls.ViewModel
         {
             // The list is cleared before being refilled, so repeated loads do not duplicate steps.
             WizardSteps.Clear();
-            Logger4Net.Write(LogLevel.DEBUG, String.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, String.Format("{0} Method Entry:", MethodBase.GetCurrentMethod().Name));
             // A stored model (Id above zero) forces IsNew false, whatever the navigation
             // parameters said.
             if (SecurityModel.Id > 0)
@@ -959,7 +959,7 @@ namespace Selvivik.Controls.ViewModel
             WizardSteps.Add(new ProgressBarItem { Id = 3, Text = "User Details ", Back = Visibility.Collapsed, Next = Visibility.Collapsed, Progress = 100 });
             ProgressBarItem step = WizardSteps.FirstOrDefault();
             CurrentStep = step;
-            Logger4Net.Write(LogLevel.DEBUG, String.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
+            Logger4Net.Write(LogLevel.Debug, String.Format("{0} Method Exit:", MethodBase.GetCurrentMethod().Name));
         }
 
         public void DisposeViewModel()

@@ -166,7 +166,7 @@ namespace Selvivik.Controls.Views
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
                         return;
                     }
                 }
@@ -430,7 +430,7 @@ namespace Selvivik.Controls.Views
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.ERROR, "Connection does not have access to WebApi, Edit the connection and update SSO details.");
+                                        Logger4Net.Write(LogLevel.Error, "Connection does not have access to WebApi, Edit the connection and update SSO details.");
                                         item.IsLoadingOnDemand = false;
                                         return;
                                     }
@@ -489,7 +489,7 @@ namespace Selvivik.Controls.Views
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                                 item.IsLoadingOnDemand = false;
                                 return;
                             }
@@ -502,7 +502,7 @@ namespace Selvivik.Controls.Views
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                                 item.IsLoadingOnDemand = false;
                                 return;
                             }
@@ -841,7 +841,7 @@ namespace Selvivik.Controls.Views
                             // Removal needs confirmation. Declining returns before the view model
                             // is asked to delete the connection.
                             bool confirmation = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
-                            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
+                            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
 
                             if (confirmation == false)
                             {

@@ -204,7 +204,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 // Failures are logged with the stack trace and not rethrown, so the caller cannot
                 // tell whether the run row was updated.
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.StackTrace);
+                Logger4Net.Write(LogLevel.Error, ex.StackTrace);
             }
         }
 
@@ -291,7 +291,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 if (model.BIModel.Id == 0)
                 {
                     //BI User missing 
-                    Logger4Net.Write(LogLevel.DEBUG, model.Account_Name + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
                 }
                 // The account's own connection is used when it has one; otherwise the caller's
                 // connection is used. The repository and connection id both come from whichever
@@ -373,7 +373,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 if (model.BIModel.Id == 0)
                 {
                     //BI User missing 
-                    Logger4Net.Write(LogLevel.DEBUG, model.Account_Name + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
                 }
                 BIModel bIModel_Tmp = model.BIModel.Id == 0 ? bIModel : model.BIModel;
                 if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
@@ -472,7 +472,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 // Missing inputs are logged and give an empty collection instead of an exception.
                 if (testPlan == null || model == null || model.Repository == null)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, "Input parameters for LoadReports can not be null.");
+                    Logger4Net.Write(LogLevel.Error, "Input parameters for LoadReports can not be null.");
                     return items;
                 }
                 DBManager.AddDatabase(model.Repository);

@@ -202,7 +202,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }
         }
 
@@ -269,7 +269,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 TestPlan.BIModel = value;
 
                 if (value != null)
-                    Logger4Net.Write(LogLevel.DEBUG, string.Concat(value.Name, " selected."));
+                    Logger4Net.Write(LogLevel.Debug, string.Concat(value.Name, " selected."));
 
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.SelectedBIUser, _selected_bIConnection);
                 OnPropertyChanged(() => UserCollection);
@@ -299,7 +299,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
                 if (value != null)
                 {
-                    Logger4Net.Write(LogLevel.DEBUG, string.Concat(value.Name, " selected."));
+                    Logger4Net.Write(LogLevel.Debug, string.Concat(value.Name, " selected."));
                     CurrentStep.IsSaved = false;
                 }
             }
@@ -649,7 +649,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                     Header = "Alert",
                                     Owner = (ContentControl)Application.Current.MainWindow,
                                 });
-                                Logger4Net.Write(LogLevel.WARN, _message);
+                                Logger4Net.Write(LogLevel.Warn, _message);
                             });
                         }
                         return;
@@ -687,7 +687,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                         Header = "Alert",
                                         Owner = (ContentControl)Application.Current.MainWindow,
                                     });
-                                    Logger4Net.Write(LogLevel.WARN, _message);
+                                    Logger4Net.Write(LogLevel.Warn, _message);
                                 });
                             }
                             return;
@@ -1196,7 +1196,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // Assigning TestPlan also runs the setter, which rebuilds the group selection.
                     TestPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
                     Settings.LoadSettings(TestPlan.Settings.ToString());
-                    Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+                    Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                     Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
                     TestPlanActionDetails modeldetails = new TestPlanActionDetails() 
                     {
@@ -1331,7 +1331,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                 Header = "Alert",
                                 Owner = (ContentControl)Application.Current.MainWindow,
                             });
-                            Logger4Net.Write(LogLevel.WARN, _message);
+                            Logger4Net.Write(LogLevel.Warn, _message);
                         });
                     }
                     return ReturnFlag;
@@ -1388,7 +1388,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         }
                     }
                 }
-                Logger4Net.Write(LogLevel.DEBUG, "Save selected pages on save action.");
+                Logger4Net.Write(LogLevel.Debug, "Save selected pages on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving pages on save action.. Please wait...");
                 // Busy is raised for this plan so that its menu is disabled while saving. The
                 // finally block always raises it again with IsBusy false.

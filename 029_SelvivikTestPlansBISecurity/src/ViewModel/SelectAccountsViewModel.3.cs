@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 catch (OperationCanceledException ex)
                 {
                     (Accounts_Model_Collection.ToList()).ForEach(f => { f.IsDirty = true;  });
-                    Logger4Net.Write(LogLevel.WARN, $"{Test_Plan.Name} Test Plan Execution Aborted");
+                    Logger4Net.Write(LogLevel.Warn, $"{Test_Plan.Name} Test Plan Execution Aborted");
                     Logger4Net.WriteException(ex);
                 }
                 catch (Exception ex)

@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                                Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                                 Is_BusyModel.SetBusyIndicator(false);
                             });
                             commonEventArgs = new CommonEventArgs();
@@ -125,7 +125,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                     Owner = Application.Current.MainWindow
                                 });
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                             Is_BusyModel.SetBusyIndicator(false);
                             commonEventArgs = new CommonEventArgs();
                             commonEventArgs.Data = Test_Plan;
@@ -179,7 +179,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.Settings, Settings);
                 Test_Plan.Settings = Settings.ToString();
-                Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+                Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                 Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
                 var args = new TestPlanActionDetails { TPAction = TestPlanAction.Save, TestPlan = Test_Plan };
                 var tptest = TreeModelData.Instance.TestPlanCollection.Where(p => p.Test_Plan_ID == Test_Plan.Test_Plan_ID).FirstOrDefault();
@@ -211,7 +211,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         {
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Loading test case details.");
+                Logger4Net.Write(LogLevel.Debug, "Loading test case details.");
                 Is_BusyModel.ChangeMessage("Loading test case details.. Please wait...");
                 SecurityModelCollection collection = DBHelper.LoadAccounts(Test_Plan, BIModel);
                 Accounts_Model_Collection = collection;
@@ -242,7 +242,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 if (!GlobalSharedData.Instance.IsServer)
                 {
 
-                    Logger4Net.Write(LogLevel.DEBUG, "Save selected subject areas on save action.");
+                    Logger4Net.Write(LogLevel.Debug, "Save selected subject areas on save action.");
                     Is_BusyModel.SetBusyIndicator(true, "Saving subject areas on save action.. Please wait...");
                     TestPlan testPlan = Test_Plan;
                     CommonEventArgs commonEventArgs = new CommonEventArgs();

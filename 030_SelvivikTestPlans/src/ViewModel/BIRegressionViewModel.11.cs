@@ -79,7 +79,7 @@ namespace Selvivik.TestPlans.ViewModel
                             TestPlan.DataQualityModelList = new DataQualityModelCollection();
                         Is_BusyModel.SetBusyIndicator(true, "Importing dashboards ...");
                     });
-                    Logger4Net.Write(LogLevel.DEBUG, "Importing dashboard urls from the file.");
+                    Logger4Net.Write(LogLevel.Debug, "Importing dashboard urls from the file.");
                     DashboardModelCollection collection = new DashboardModelCollection();
 
 
@@ -218,7 +218,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                             collection.Add(model);
                                         }
-                                        Logger4Net.Write(LogLevel.DEBUG, $"Processed {collection.Count}/{readAllDashboardUrlLines.Length} dashboard pages.");
+                                        Logger4Net.Write(LogLevel.Debug, $"Processed {collection.Count}/{readAllDashboardUrlLines.Length} dashboard pages.");
                                     }
                                 }
                             }
@@ -257,7 +257,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 // TestPlan is dereferenced here without a null check, unlike the
                                 // dispatch above.
-                                Logger4Net.Write(LogLevel.DEBUG, $"{TestPlan.Name} Test Plan Execution Aborted");
+                                Logger4Net.Write(LogLevel.Debug, $"{TestPlan.Name} Test Plan Execution Aborted");
                                 Logger4Net.WriteException(ex);
                             }
                             catch (Exception ex)
@@ -269,7 +269,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 Is_BusyModel.SetBusyIndicator(false);
                             }
 
-                            Logger4Net.Write(LogLevel.DEBUG, $"Imported and benchmarked {collection.Count} dashboard pages.");
+                            Logger4Net.Write(LogLevel.Debug, $"Imported and benchmarked {collection.Count} dashboard pages.");
                         }
                         catch (Exception)
                         {

@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.ViewModel
 				}
 				model.Benchmark(ViewModel.Settings.TimeOut);
 				Count++;
-				Logger4Net.Write(LogLevel.INFO, string.Format("Benchmarked : {0}/{1} pages", Count, Models.Count));
+				Logger4Net.Write(LogLevel.Info, string.Format("Benchmarked : {0}/{1} pages", Count, Models.Count));
 				ApplicationDispatcher.Instance.Dispatch(delegate
 				{
 					ViewModel.OnPropertyChanged(() => ViewModel.DashboardCollection);
@@ -119,7 +119,7 @@ namespace Selvivik.TestPlans.ViewModel
 							Header = "Alert",
 							Owner = Application.Current.MainWindow
 						});
-						Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
+						Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
 					});
 				}
 				return;
@@ -149,7 +149,7 @@ namespace Selvivik.TestPlans.ViewModel
 					m.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
 					m.Prompt_BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
 				});
-				Logger4Net.Write(LogLevel.INFO, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
+				Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
 				Logger4Net.WriteException(exception);
 			}
 			catch (Exception exception2)
@@ -260,7 +260,7 @@ namespace Selvivik.TestPlans.ViewModel
 					// count is incremented from several worker threads without synchronization, so
 					// the logged progress figure can skip or repeat values.
 					count++;
-					Logger4Net.Write(LogLevel.INFO, string.Format("Benchmarked : {0}/{1} pages", count, Models.Count));
+					Logger4Net.Write(LogLevel.Info, string.Format("Benchmarked : {0}/{1} pages", count, Models.Count));
 				});
 			});
 		}

@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // A dashboard without a BI user cannot be checked against a server, so the
                         // user is asked to pick one.
                         RadWindow.Alert(new DialogParameters() { Content = "Please select BIUser..", Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.ERROR, "User can not be empty.. PLease select user..");
+                        Logger4Net.Write(LogLevel.Error, "User can not be empty.. PLease select user..");
                     }
                 }
             }
@@ -155,12 +155,12 @@ namespace Selvivik.TestPlans.ViewModel
                     model.IsSaved = true;
                     // Dispatched through the application dispatcher, so the log entry is written
                     // even when this runs off the UI thread.
-                    Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.INFO, model.PageName + " saved."); });
+                    Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.Info, model.PageName + " saved."); });
                 }
                 else if (model.IsDirty && model.Id > 0)
                 {
                     DBHelper.UpdateDashboard(TestPlan, BIModel, model);
-                    Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.INFO, model.PageName + " updated."); });
+                    Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.Info, model.PageName + " updated."); });
                 }
 
             }
@@ -235,7 +235,7 @@ namespace Selvivik.TestPlans.ViewModel
                     else
                     {
                         RadWindow.Alert(new DialogParameters() { Content = "Please select BIUser..", Header = "Alert", Owner = Application.Current.MainWindow });
-                        Logger4Net.Write(LogLevel.ERROR, "User can not be empty.. PLease select user..");
+                        Logger4Net.Write(LogLevel.Error, "User can not be empty.. PLease select user..");
                     }
                 }
             }

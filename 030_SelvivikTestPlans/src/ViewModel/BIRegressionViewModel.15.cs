@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         // Logging goes through the dispatcher, so each worker thread hands the
                         // write to the application dispatcher.
-                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.DEBUG, $"{data.PageName} saved."));
+                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Debug, $"{data.PageName} saved."));
                     }
                     else
                     {
@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (TestPlan.Cache.ContainsKey(data.Id))
                             TestPlan.Cache.Remove(data.Id);
 
-                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.DEBUG, $"{data.PageName} updated."));
+                        ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Debug, $"{data.PageName} updated."));
                     }
                 });
 

@@ -44,12 +44,12 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     DBHelper.UpdateTestPlanRun(BIModel, TestPlan, DashboardsRunResultCollection.ToList(), currentRunId, alm_status, alm_Message, alm_run_Id);
                 });
-                Logger4Net.Write(LogLevel.INFO, string.Format("{0} updated. runId:{1}", TestPlan.Name, currentRunId));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0} updated. runId:{1}", TestPlan.Name, currentRunId));
                 // The timer is stopped only after the run row is written; if the update throws,
                 // the catch runs and the timer keeps going.
                 timer.Stop();
                 await Task.Run(() => UpdateStatus());
-                Logger4Net.Write(LogLevel.INFO, string.Format("[dashboard] Final Save {0} runId : {1}", TestPlan.Name, currentRunId));
+                Logger4Net.Write(LogLevel.Info, string.Format("[dashboard] Final Save {0} runId : {1}", TestPlan.Name, currentRunId));
             }
             catch (System.Exception ex)
             {
@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Owner = Application.Current.MainWindow
                     });
                 }
-                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Logger4Net.WriteException(ex);
             }
             finally
@@ -86,7 +86,7 @@ namespace Selvivik.TestPlans.ViewModel
             BICollectionOpt = Settings.BICollection;
             SelectedModelOpt = Settings.BIModel;
             EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
-            Logger4Net.Write(LogLevel.INFO, "Run settings saved.");
+            Logger4Net.Write(LogLevel.Info, "Run settings saved.");
         }
 
         public override async Task SaveGroups()
@@ -178,7 +178,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (System.OperationCanceledException ex)
             {
-                Logger4Net.Write(LogLevel.INFO, $"{TestPlan.Name} Test Plan Execution Aborted");
+                Logger4Net.Write(LogLevel.Info, $"{TestPlan.Name} Test Plan Execution Aborted");
                 Logger4Net.WriteException(ex);
             }
             catch (Exception ex)

@@ -366,7 +366,7 @@ namespace Selvivik.TestPlans.ViewModel
                         DashboardCollection.Remove(page);
                     });
                     DBHelper.DropDashboard(page.Id, BIModel);
-                    Logger4Net.Write(LogLevel.Information, page.PageName + " removed ");
+                    Logger4Net.Write(LogLevel.Info, page.PageName + " removed ");
                 });
                 // Raised once after all removals, so bindings refresh a single time rather than
                 // once per page.
@@ -412,7 +412,7 @@ namespace Selvivik.TestPlans.ViewModel
                 DashboardCollection.Remove(page);
             });
             DBHelper.DropDashboard(page.Id, BIModel);
-            Logger4Net.Write(LogLevel.Information, page.PageName + " removed ");
+            Logger4Net.Write(LogLevel.Info, page.PageName + " removed ");
         }
 
         private static void OnDropDashboardErrorCommandExecuted()

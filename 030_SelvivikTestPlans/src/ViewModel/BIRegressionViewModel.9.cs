@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // saving, so they appear even if a later step fails.
                             DashboardCollection.Add(collection);
 
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Added : {0} pages.", collection.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Added : {0} pages.", collection.Count));
 
                             ConfigurationHelper.SetCultureSettings();
 
@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (OperationCanceledException ex)
                         {
-                            Logger4Net.Write(LogLevel.INFO, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
+                            Logger4Net.Write(LogLevel.Info, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
                             Logger4Net.WriteException(ex);
                         }
                         catch (Exception ex)

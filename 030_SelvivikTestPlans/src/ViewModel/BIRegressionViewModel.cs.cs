@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 bool isConfirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
 
-                                Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
+                                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
 
                                 if (!isConfirmed)
                                 {
@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                             });
 
-                            Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                            Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
 
                             Is_BusyModel.SetBusyIndicator(false);
                             IsNext = false;
@@ -192,7 +192,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 {
                                     isConfirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString());
 
-                                    Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString());
+                                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV332").ToString());
                                 });
 
                                 if (!isConfirmed)

@@ -66,11 +66,11 @@ namespace Selvivik.TestPlans.ViewModel
                         if (temp.Value)
                         {
                             Is_BusyModel.SetBusyIndicator(true, string.Format("{0}", "Extracting Selected Dashboards"));
-                            Logger4Net.Write(LogLevel.INFO, string.Format("{0}", "Extracting Selected Dashboards"));
+                            Logger4Net.Write(LogLevel.Info, string.Format("{0}", "Extracting Selected Dashboards"));
 
                             DashboardModelCollection model = browser.ViewModel.DashboardCollection;
                             DashboardCollection.Add(model);
-                            Logger4Net.Write(LogLevel.INFO, string.Format("Added : {0} pages.", model.Count));
+                            Logger4Net.Write(LogLevel.Info, string.Format("Added : {0} pages.", model.Count));
                             // Culture settings are applied before each benchmark run, here and in
                             // the import and benchmark paths.
                             ConfigurationHelper.SetCultureSettings();
@@ -111,7 +111,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
                         return;
                     }
 
@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Nothing is removed unless the user confirms; declining returns before the
                     // busy indicator is set.
                     bool OK = RadWindowConfirmation.Confirm(temp);
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
 
                     if (!OK)
                     {
@@ -128,7 +128,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
 
                     Is_BusyModel.SetBusyIndicator(true, string.Format("{0}", "Removing selected dashboards.."));
-                    Logger4Net.Write(LogLevel.INFO, "Removing selected dashboards..");
+                    Logger4Net.Write(LogLevel.Info, "Removing selected dashboards..");
 
                     // The loop runs on a worker thread, so removal from DashboardCollection and
                     // the property change notification happen off the UI thread; each page is
@@ -139,7 +139,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             DashboardCollection.Remove(dashboard);
                             DBHelper.DropDashboard(dashboard.Id, this.BIModel);
-                            Logger4Net.Write(LogLevel.INFO, dashboard.PageName + " removed ");
+                            Logger4Net.Write(LogLevel.Info, dashboard.PageName + " removed ");
                         }
 
                         OnPropertyChanged(() => DashboardCollection);
@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
                 }
                 finally
                 {
@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.ViewModel
                     Header = "Alert",
                     Owner = Application.Current.MainWindow
                 });
-                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
+                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
             }
         }
 
@@ -195,7 +195,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (result.Value)
                 {
                     Is_BusyModel.SetBusyIndicator(true, string.Format("{0}", "Importing Dashboards"));
-                    Logger4Net.Write(LogLevel.INFO, "Importing dashboard urls from the file.");
+                    Logger4Net.Write(LogLevel.Info, "Importing dashboard urls from the file.");
 
                     // The whole file is read at once; a read failure goes to the outer catch and
                     // is only logged.
@@ -240,7 +240,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                 // The count is of pages built so far against all lines, blanks
                                 // included, so it may end below the total.
-                                Logger4Net.Write(LogLevel.INFO, string.Format("Processed {0}/{1} dashboard pages.", pages.Count, allUrls.Length));
+                                Logger4Net.Write(LogLevel.Info, string.Format("Processed {0}/{1} dashboard pages.", pages.Count, allUrls.Length));
                             }
                         }
                     }
@@ -256,13 +256,13 @@ namespace Selvivik.TestPlans.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(ErrorMessageConstants.BIV_046).ToString());
+                            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(ErrorMessageConstants.BIV_046).ToString());
                         }));
                         return;
                     }
 
                     Is_BusyModel.SetBusyIndicator(true, string.Format("{0}", "Starting Benchmark for Imported dashboard pages..."));
-                    Logger4Net.Write(LogLevel.INFO, "Starting Benchmark for Imported dashboard pages...");
+                    Logger4Net.Write(LogLevel.Info, "Starting Benchmark for Imported dashboard pages...");
 
                     ConfigurationHelper.SetCultureSettings();
 
@@ -273,7 +273,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     await BenchmarkSelectedModels(pages.ToList(), true);
 
-                    Logger4Net.Write(LogLevel.INFO, string.Format("Imported and benchmarked {0} dashboard pages.", pages.Count));
+                    Logger4Net.Write(LogLevel.Info, string.Format("Imported and benchmarked {0} dashboard pages.", pages.Count));
                 }
             }
             catch (Exception ex)
@@ -306,7 +306,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV032").ToString());
                     return;
                 }
             }

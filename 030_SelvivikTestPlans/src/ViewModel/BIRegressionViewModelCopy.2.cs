@@ -243,7 +243,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
 
                         return;
                     });
@@ -262,14 +262,14 @@ namespace Selvivik.TestPlans.ViewModel
                         DBHelper.SaveDashboard(TestPlan, BIModel, model as DashboardModel);
                         model.IsSaved = true;
                         model.IsDirty = false;
-                        ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.DEBUG, model.PageName + " saved."); });
+                        ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.Debug, model.PageName + " saved."); });
                     }
                      else if (model.IsDirty && model.Id > 0)
                      {
                         DBHelper.UpdateDashboard(TestPlan, BIModel, model as DashboardModel);
                         model.IsSaved = true;
                         model.IsDirty = false;
-                        ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.DEBUG, model.PageName + " updated."); });
+                        ApplicationDispatcher.Instance.Dispatch(() => { Logger4Net.Write(LogLevel.Debug, model.PageName + " updated."); });
                      }
 
                 }
@@ -575,7 +575,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
-                                    Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+                                    Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
                                     return;
                                 });
 
@@ -589,7 +589,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 ApplicationDispatcher.Instance.Dispatch(() =>
                                 {
                                    
-                                    Logger4Net.Write(LogLevel.DEBUG, "Validating test plan Data."); 
+                                    Logger4Net.Write(LogLevel.Debug, "Validating test plan Data."); 
                                    
                                     Is_BusyModel.SetBusyIndicator(true, "Validating test plan data.. Please wait...");
                                    
@@ -610,7 +610,7 @@ namespace Selvivik.TestPlans.ViewModel
                                                     Header = "Alert",
                                                     Owner = Application.Current.MainWindow
                                                 });
-                                                Logger4Net.Write(LogLevel.WARN, _message);
+                                                Logger4Net.Write(LogLevel.Warn, _message);
                                             }
                                         }
                                         IsNext = false;
@@ -621,7 +621,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                 });
 
-                                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "Saving test plan Data.");
+                                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Saving test plan Data.");
 
                                 Is_BusyModel.SetBusyIndicator(true, "Saving test plan data.. Please wait...");
 
@@ -630,7 +630,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 await this.SaveTestPlanData();
                                 {
                                     TestPlan.Update();
-                                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "Moved to Dashboard Selection.");
+                                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Moved to Dashboard Selection.");
                                     EventsHandler.Plan = TestPlan;
                                     EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.Select, Tag = TestPlan });
                                     EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.Stop });
@@ -709,7 +709,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         }
                                     });
 
-                                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "Moved to Validate and Benchmark Data.");
+                                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Moved to Validate and Benchmark Data.");
 
                                     TestPlan.Update();
                                     EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.InitializeWitoutModelCollection, Tag = TestPlan });
@@ -752,7 +752,7 @@ namespace Selvivik.TestPlans.ViewModel
                                                         {
                                                             EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.SaveData, Tag = DashboardCollection });
                                                             TestPlan.Update();
-                                                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "Moved to Running");
+                                                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Moved to Running");
                                                             EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.Run, Tag = TestPlan });
                                                             EventsHandler.OnChanged(this, new CommonEventArgs(this) { Parameter1 = ValueChangeEvents.Next });
                                                             SelectedProgressItem = _testPlanSteps.Where(r => r.Id == (SelectedProgressItem.Id + 1)).FirstOrDefault();
@@ -786,7 +786,7 @@ namespace Selvivik.TestPlans.ViewModel
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
                                         });
-                                        Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV061").ToString());
+                                        Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV061").ToString());
                                         Is_BusyModel.SetBusyIndicator(false);
                                     });
                                     return;
@@ -808,7 +808,7 @@ namespace Selvivik.TestPlans.ViewModel
                                                           // before the rerun.
                                                           EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.SaveData, Tag = DashboardCollection.Where(r => r.IsSelected || r.IsFragment).ToList() });
                                                           TestPlan.Update();
-                                                          Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "Moved to ReRunning.");
+                                                          Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Moved to ReRunning.");
                                                           EventsHandler.OnChanged(this, new CommonEventArgs(this) { Action = EventActions.ReRun, Tag = TestPlan });
                                                           EventsHandler.OnChanged(this, new CommonEventArgs(this) { Parameter1 = ValueChangeEvents.Next });
                                                           SelectedProgressItem = _testPlanSteps.Where(r => r.Id == (SelectedProgressItem.Id + 1)).FirstOrDefault();
@@ -838,7 +838,7 @@ namespace Selvivik.TestPlans.ViewModel
             bool result = false;
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Validating test plan Data.");
+                Logger4Net.Write(LogLevel.Debug, "Validating test plan Data.");
                 Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
 
                 result = Validate();
@@ -855,7 +855,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.WARN, _message);
+                                Logger4Net.Write(LogLevel.Warn, _message);
                             }
                         }
                         IsNext = false;
@@ -910,7 +910,7 @@ namespace Selvivik.TestPlans.ViewModel
             bool validationResult = false;
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Validating benchmark screen details.");
+                Logger4Net.Write(LogLevel.Debug, "Validating benchmark screen details.");
 
                 Is_BusyModel.ChangeMessage("Validating benchmark screen details.. Please wait...");
 
@@ -925,7 +925,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (benchmarkedDashboardsCount > 0)
                         {
                             bool res = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
                             if (!res)
                             {
                                 validationResult = true;
@@ -943,7 +943,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
                             validationResult = true;
                         }
                     }
@@ -958,7 +958,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                             validationResult = true;
                         }
                     }
@@ -979,10 +979,10 @@ namespace Selvivik.TestPlans.ViewModel
         {
             try
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Benchmarking the data.");
+                Logger4Net.Write(LogLevel.Debug, "Benchmarking the data.");
                 Is_BusyModel.ChangeMessage("Benchmarking the data.. Please wait...");
                 var status = DBHelper.MarkAsBenchmark(DashboardCollection.ToList());
-                Logger4Net.Write(LogLevel.DEBUG, "Benchmarking complete.");
+                Logger4Net.Write(LogLevel.Debug, "Benchmarking complete.");
                 IsNext = false;
 
             }

@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.ViewModel
             // Every status that appears in the run must have an entry in this colour map, or the
             // lookup below throws.
             Dictionary<EStatus, string> colorset = ColourCodes.Instance.GetColourCodes();
-            Logger4Net.Write(LogLevel.DEBUG, $"Loading run history pie chart details for selected run.");
+            Logger4Net.Write(LogLevel.Debug, $"Loading run history pie chart details for selected run.");
             Is_BusyModel.ChangeMessage("Loading run history pie chart details for selected run.. Please wait...");
             // Only the history entry whose Id equals the selected run's Id adds slices, so each
             // status is counted once even though the whole history is walked.
@@ -458,7 +458,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             else
             {
-                Logger4Net.Write(LogLevel.INFO, () => $"BI data source '{model.Name}' is already dragged and configured for this workflow");
+                Logger4Net.Write(LogLevel.Info, () => $"BI data source '{model.Name}' is already dragged and configured for this workflow");
             }
         }
 
@@ -614,7 +614,7 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception e)
             {
                 success = false;
-                Logger4Net.Write(LogLevel.DEBUG, $"Unable to login to  the B.O server. Please check your credentials - {e.Message}.");
+                Logger4Net.Write(LogLevel.Debug, $"Unable to login to  the B.O server. Please check your credentials - {e.Message}.");
             }
             return success;
         }
@@ -646,11 +646,11 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
                     return;
                 }
                 Is_BusyModel.SetBusyIndicator(true, $"Exporting selected dashboards..");
-                Logger4Net.Write(LogLevel.DEBUG, $"Exporting selected dashboards..");
+                Logger4Net.Write(LogLevel.Debug, $"Exporting selected dashboards..");
                 SaveFileDialog dialog = new SaveFileDialog();
                 dialog.DefaultExt = "*.txt|*.TXT";
                 dialog.Filter = String.Format("Documents ({0})|*{0}", ".txt");
@@ -689,7 +689,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 Is_BusyModel.SetBusyIndicator(true, "Browse B.O URL txt file");
-                Logger4Net.Write(LogLevel.DEBUG, $"Browsing txt file.");
+                Logger4Net.Write(LogLevel.Debug, $"Browsing txt file.");
 
                 OpenFileDialog dialog = new OpenFileDialog
                 {
@@ -710,7 +710,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // Splitting on '\n' leaves '\r' on Windows line endings; the Trim
                             // below removes it along with spaces, '*' and '.' at either end.
                             string[] arrStream = strStream.Split('\n');
-                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, string.Format("After splitting the Url to string array '\n' {0}", arrStream.Length));
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, string.Format("After splitting the Url to string array '\n' {0}", arrStream.Length));
                             foreach (string str in arrStream)
                             {
                                 if (string.IsNullOrEmpty(str) == false)
@@ -745,7 +745,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         else
                         {
-                            Logger4Net.Write(LogLevel.INFO, $"The dashboard { model.DashboardName } contain filter prompts. Please update the page manually and run again");
+                            Logger4Net.Write(LogLevel.Info, $"The dashboard { model.DashboardName } contain filter prompts. Please update the page manually and run again");
                         }
                     }
 
@@ -875,7 +875,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, "Alert**"+ GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
+                        Logger4Net.Write(LogLevel.Warn, "Alert**"+ GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
                     }
                 }
                 catch (Exception Ex)
@@ -909,7 +909,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Confirm",
                             Icon = new BitmapImage(new Uri("/Selvivik.TestPlans.Dashboard;component/Images/warningicon.png", UriKind.Relative))
                         });
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV030").ToString());
                     }
                 }
                 catch (Exception Ex)
@@ -1074,7 +1074,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV037").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV037").ToString());
                     }
                 }
             }
@@ -1107,7 +1107,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV038").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV038").ToString());
                     }
                 }
             }

@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.INFO, _message);
+            Logger4Net.Write(LogLevel.Info, _message);
         }
         #endregion
         #region Name Validations
@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.INFO, message);
+            Logger4Net.Write(LogLevel.Info, message);
             // The busy indicator is cleared here because the run stops when no dashboard is
             // selected.
             Is_BusyModel.SetBusyIndicator(false);
@@ -187,7 +187,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
+            Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
         }
         private int SaveToRunHistory()
         {
@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.ViewModel
         }
         private void ViewRunHistoryDetails()
         {
-            Logger4Net.Write(LogLevel.TRACE, "Loading run history details.");
+            Logger4Net.Write(LogLevel.Trace, "Loading run history details.");
             Is_BusyModel.ChangeMessage("Loading run history details.. Please wait...");
             var allHistories = DBHelper.LoadRunHistory(TestPlan, BIModel);
             // Only histories whose Id is not already in RunHistoryCollection are added, so calling
@@ -284,7 +284,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // collections are cleared so the view matches.
                 DBHelper.RemoveAllTestPlanRuns(TestPlan, BIModel);
                 RunHistoryCollection.Clear();
-                Logger4Net.Write(LogLevel.TRACE, "Cleared all runs.");
+                Logger4Net.Write(LogLevel.Trace, "Cleared all runs.");
                 ChartCollection.Clear();
             }
         }
@@ -298,7 +298,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // matching charts by Id. It must stay set until the run is removed from the
                 // collection at the end.
                 DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, BIModel);
-                Logger4Net.Write(LogLevel.TRACE, string.Format("{0} {1} removed.", SelectedRunHistory.TP_Name, SelectedRunHistory.Time.ToString()));
+                Logger4Net.Write(LogLevel.Trace, string.Format("{0} {1} removed.", SelectedRunHistory.TP_Name, SelectedRunHistory.Time.ToString()));
                 var tempCharts = ChartCollection.Where(r => r.Id == SelectedRunHistory.Id).ToList();
                 foreach (var c in tempCharts)
                 {

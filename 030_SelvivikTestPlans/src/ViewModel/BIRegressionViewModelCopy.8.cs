@@ -42,7 +42,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             if (p != null && p is DashboardRunHistory)
             {
-                Logger4Net.Write(LogLevel.High, "Loading run history chart details for selected run.");
+                Logger4Net.Write(LogLevel.Error, "Loading run history chart details for selected run.");
                 Is_BusyModel.ChangeMessage("Loading run history chart details for selected run.. Please wait...");
                 DashboardRunHistory history = (DashboardRunHistory)p;
                 // Run test cases are loaded only the first time. A history that already has items
@@ -59,7 +59,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         public async override Task LoadScheduler()
         {
-            Logger4Net.Write(LogLevel.High, "Loading statistics details.");
+            Logger4Net.Write(LogLevel.Error, "Loading statistics details.");
             Is_BusyModel.ChangeMessage("Loading statistics details... Please wait...");
             await Task.Run(() =>
             {
@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    Logger4Net.Write(LogLevel.High, "Loading selected user statistics.");
+                    Logger4Net.Write(LogLevel.Error, "Loading selected user statistics.");
                     Is_BusyModel.SetBusyIndicator(true, "Loading selected user statistics.. Please wait...");
                     // The second filter only runs on rows that passed the null checks on Model and
                     // BIModel. ActualUserName itself is not checked, so a null name throws and the
@@ -175,7 +175,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    Logger4Net.Write(LogLevel.High, "Loading selected dashboard statistics details.");
+                    Logger4Net.Write(LogLevel.Error, "Loading selected dashboard statistics details.");
                     Is_BusyModel.SetBusyIndicator(true, "Loading selected dashboard statistics details.. Please wait...");
 
                     var filtered = StatistcsRunModelCollection.Where(r => r.Model != null && r.Model.BIModel != null).Where(r => r.Model.PageName.Equals(report) && r.Model.BIModel.ActualUserName.Equals(user)).OrderBy(o => o.EndTime);
@@ -270,7 +270,7 @@ namespace Selvivik.TestPlans.ViewModel
                             if (BIModel.Mapping != model.Mapping)
                             {
                                 RadWindow.Alert(new DialogParameters { Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026") + " " + BIModel.Mapping, Header = "Alert", Owner = System.Windows.Application.Current.MainWindow });
-                                Logger4Net.Write(LogLevel.Medium, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026") + " " + BIModel.Mapping);
+                                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026") + " " + BIModel.Mapping);
                                 return;
                             }
                             // The dragged model is processed off the UI thread, and the finally
@@ -305,7 +305,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // A server instance never saves from here and never shows dialogs.
                 if (GlobalSharedData.Instance.IsServer)
                     return;
-                Logger4Net.Write(LogLevel.High, "Save test plan details on save action.");
+                Logger4Net.Write(LogLevel.Error, "Save test plan details on save action.");
                 Is_BusyModel.SetBusyIndicator(true, "Saving test plan details on save action.. Please wait...");
                 // When validation fails, the save stops after showing an alert; the busy indicator
                 // is cleared in finally.

@@ -21,7 +21,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 this.Is_BusyModel.SetBusyIndicator(isBusy: true, "Extracting Dragged Dashboards..");
-                Logger4Net.Write(LogLevel.INFO, "Extracting Dragged Dashboards.");
+                Logger4Net.Write(LogLevel.Info, "Extracting Dragged Dashboards.");
                 // Gathering runs off the UI thread so the busy indicator stays responsive while
                 // folders are walked.
                 var task = Task.Run(() => AddDashboards(model));
@@ -30,17 +30,17 @@ namespace Selvivik.TestPlans.ViewModel
                 // Both null and empty results lead to the 0xBIV027 alert and warning.
                 if (result!=null && result.Count > 0)
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Found : " + result.Count + " pages.");
+                    Logger4Net.Write(LogLevel.Info, "Found : " + result.Count + " pages.");
                     this.DashboardCollection.Add(result);
                     base.OnPropertyChanged(() => DashboardCollection);
 
-                    Logger4Net.Write(LogLevel.INFO, "Added : " + result.Count + " pages.");
+                    Logger4Net.Write(LogLevel.Info, "Added : " + result.Count + " pages.");
 
                     this.Is_BusyModel.SetBusyIndicator(isBusy: true, "Adding Dragged Dashboards..");
-                    Logger4Net.Write(LogLevel.INFO, "Adding Dragged Dashboards.");
+                    Logger4Net.Write(LogLevel.Info, "Adding Dragged Dashboards.");
                     // Only the pages added by this drag are benchmarked, not the whole collection.
                     await BenchmarkSelectedModels(result.ToList(), DistributeTask: true);
-                    Logger4Net.Write(LogLevel.INFO, "Benchmarked : " + result.Count + " pages.");
+                    Logger4Net.Write(LogLevel.Info, "Benchmarked : " + result.Count + " pages.");
                 }
                 else
                 {
@@ -50,7 +50,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.WARNING, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
                 }
             }
             catch (Exception ex)
@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else if (model.ModelType == BIModelType.OBIEEDashboardPage)
                 {
-                    Logger4Net.Write(LogLevel.INFO, " Added dashboard page - " + model.Name);
+                    Logger4Net.Write(LogLevel.Info, " Added dashboard page - " + model.Name);
                     var sSite = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
 
                     // The path is cut to its directory with a trailing slash, the configured site

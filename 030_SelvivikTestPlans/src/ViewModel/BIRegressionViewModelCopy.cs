@@ -145,7 +145,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (value != null)
                 {
                     // Only a non-null selection is logged; clearing the model is silent.
-                    Logger4Net.Write(LogLevel.INFO, value.Name + " selected.");
+                    Logger4Net.Write(LogLevel.Info, value.Name + " selected.");
                 }
             }
         }

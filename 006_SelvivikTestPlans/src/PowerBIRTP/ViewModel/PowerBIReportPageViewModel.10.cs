@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 args.Data = TestPlan;
                 args.IsBusy = true;
                 EventsHandler.RaiseOnBusyCursorChanged(busyModel, args);
-                PublishLog(LogLevel.INFO, "checking connection...");
+                PublishLog(LogLevel.Info, "checking connection...");
                 GetDistinctBIUsers(reportModels);
                 var IsConnected = true;
                 bm_timer.Start();
@@ -96,7 +96,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
                 if (!IsConnected)
                 {
-                    PublishLog(LogLevel.INFO, string.Format("Connection to selected Bi Connection failed."));
+                    PublishLog(LogLevel.Info, string.Format("Connection to selected Bi Connection failed."));
                 }
                 else
                 {
@@ -163,7 +163,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             {
                 (model as PBITestCaseBase).IsSaved = false;
                 bool modelChanged = false;
-                Logger4Net.Write(LogLevel.INFO, "Create benchmark initialized for Report: " + (model as PBITestCaseBase).Name);
+                Logger4Net.Write(LogLevel.Info, "Create benchmark initialized for Report: " + (model as PBITestCaseBase).Name);
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     (model as PBITestCaseBase).final_status = RunStatus.RUNNING;
@@ -172,8 +172,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 BusyModel.SetBusyIndicator(true, "Benchmarking...");
                 (model as PBITestCaseBase).Settings = Settings;
-                Logger4Net.Write(LogLevel.INFO, "Running benchmark for Report: " + (model as PBITestCaseBase).Name);
-                PublishLog(LogLevel.INFO, string.Format("Running benchmark for Report: {0} - Id: {1}", (model as PBITestCaseBase).Name, (model as PBITestCaseBase).TestCaseId));
+                Logger4Net.Write(LogLevel.Info, "Running benchmark for Report: " + (model as PBITestCaseBase).Name);
+                PublishLog(LogLevel.Info, string.Format("Running benchmark for Report: {0} - Id: {1}", (model as PBITestCaseBase).Name, (model as PBITestCaseBase).TestCaseId));
                 BusyModel.SetBusyIndicator(true, "Benchmarking...");
                 BusyModel = (model as PBITestCaseBase).BusyModel;
 
@@ -213,8 +213,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
                 BusyModel.SetBusyIndicator(true, "Benchmarking...");
                 (model as PBITestCaseBase).IsSaved = false;
-                PublishLog(LogLevel.DEBUG, string.Format("Completed benchmark for Report: {0} - Id: {1}", (model as PBITestCaseBase).Name, (model as PBITestCaseBase).TestCaseId));
-                Logger4Net.Write(LogLevel.INFO, "Completed benchmark for Report: " + (model as PBITestCaseBase).Name);
+                PublishLog(LogLevel.Debug, string.Format("Completed benchmark for Report: {0} - Id: {1}", (model as PBITestCaseBase).Name, (model as PBITestCaseBase).TestCaseId));
+                Logger4Net.Write(LogLevel.Info, "Completed benchmark for Report: " + (model as PBITestCaseBase).Name);
                 try
                 {
                     Pdf_Tab_Visibility = Visibility.Collapsed;

@@ -96,7 +96,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.Warning, "User can not be empty.. PLease select user..");
+                    Logger4Net.Write(LogLevel.Warn, "User can not be empty.. PLease select user..");
                 }
 
                 // Runs whether or not a BI user was selected.
@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                 });
 
-                Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
             }
             catch (Exception ex)
             {

@@ -156,7 +156,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 if (!GlobalSharedData.Instance.IsServer)
                                 {
                                     ApplicationDispatcher.Instance.Dispatch(() => MessageBoxWindow.NoVisualCaseSelected());
-                                    Logger4Net.Write(LogLevel.Information, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
+                                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
                                     BusyModel.SetBusyIndicator(false);
                                 }
                                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });

@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
                         BusyModel.SetBusyIndicator(false);
                     });
                     EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new Selvivik.Common.Events.CommonEventArgs() { Data = TestPlan, IsBusy = false });
@@ -119,7 +119,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     isConfirmed = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
-                    Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
+                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString());
                 });
                 // A declined confirmation clears the busy state and returns without validating
                 // anything.
@@ -212,7 +212,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.INFO, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
 
                 });
             }
@@ -247,7 +247,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.INFO, dbx.ToString());
+            Logger4Net.Write(LogLevel.Info, dbx.ToString());
         }
     }
 }

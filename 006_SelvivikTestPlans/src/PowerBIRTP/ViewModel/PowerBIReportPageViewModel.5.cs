@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
 
                     await AddReportsToPage(biModel,true);
-                    Logger4Net.Write(LogLevel.DEBUG, "Saved benchmarked Reports");
+                    Logger4Net.Write(LogLevel.Debug, "Saved benchmarked Reports");
                 }
                 else if (!string.IsNullOrEmpty(Report.bookmarkMessage))
                 {

@@ -223,7 +223,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
           cea_1.IsBusy = true;
 
           EventsHandler.RaiseOnBusyCursorChanged(tp_1, cea_1);
-          Logger4Net.Write(LogLevel.DEBUG, "Completed benchmark for all Reports");
+          Logger4Net.Write(LogLevel.Debug, "Completed benchmark for all Reports");
           bm_timer.Stop();
 
           foreach (var item in reportCollection)
@@ -271,7 +271,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
       }
       catch (OperationCanceledException ocex)
       {
-        Logger4Net.Write(LogLevel.INFO, string.Format(("{0} Test Plan Execution Aborted"), this.TestPlan.Name));
+        Logger4Net.Write(LogLevel.Info, string.Format(("{0} Test Plan Execution Aborted"), this.TestPlan.Name));
         Logger4Net.WriteException(ocex);
       }
       catch (Exception ex)

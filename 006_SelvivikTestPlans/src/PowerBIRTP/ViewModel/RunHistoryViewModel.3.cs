@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 EventsHandler.RaiseOnBusyCursorChanged(session, args);
 
-                Logger4Net.Write(LogLevel.Config, "Report Load Run History.");
+                Logger4Net.Write(LogLevel.Debug, "Report Load Run History.");
 
                 // The conversion runs off the UI thread so the busy indicator can keep updating
                 // while history is converted.
@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             {
                 if (param != null && param is PBITestCaseRunHistory)
                 {
-                    Logger4Net.Write(LogLevel.Config, "Loading run history chart details for selected run.");
+                    Logger4Net.Write(LogLevel.Debug, "Loading run history chart details for selected run.");
                     var testRepHistory = param as PBITestCaseRunHistory;
                     // Skips reloading while another load is still in progress or when the run has
                     // no positive Id, but the result filter and first-row selection below still

@@ -172,13 +172,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 break;
 
                             var currentUser = users[j];
-                            Logger4Net.Write(LogLevel.DEBUG, String.Format("UserId: {0} - User RamupTime: {1} - ThreadId: {2} - CurrentTime: {3} - RunId: {4} ", currentUser.UserId, currentUser.UserRampupTime, Thread.CurrentThread.ManagedThreadId, DateTime.Now, runId));
+                            Logger4Net.Write(LogLevel.Debug, String.Format("UserId: {0} - User RamupTime: {1} - ThreadId: {2} - CurrentTime: {3} - RunId: {4} ", currentUser.UserId, currentUser.UserRampupTime, Thread.CurrentThread.ManagedThreadId, DateTime.Now, runId));
                             // Each user waits its own share of the ramp-up before starting, so
                             // starts are spread over about RampUpTime seconds in total. The value
                             // is rounded up to whole seconds and converted to milliseconds: a
                             // share of 12 waits 12000 ms.
                             System.Threading.Thread.Sleep((int)(Math.Ceiling(currentUser.UserRampupTime)) * 1000);
-                            Logger4Net.Write(LogLevel.DEBUG, String.Format("UserId: {0} - User RamupTime: {1} - ThreadId: {2} - CurrentTime: {3} - RunId: {4} ", currentUser.UserId, currentUser.UserRampupTime, Thread.CurrentThread.ManagedThreadId, DateTime.Now, runId));
+                            Logger4Net.Write(LogLevel.Debug, String.Format("UserId: {0} - User RamupTime: {1} - ThreadId: {2} - CurrentTime: {3} - RunId: {4} ", currentUser.UserId, currentUser.UserRampupTime, Thread.CurrentThread.ManagedThreadId, DateTime.Now, runId));
 
                             var curr_model = selectedModels.Where(m => m.Test_CaseId == currentUser.TcId).FirstOrDefault();
                             // Each user runs on a clone, so per-user state such as the attached
@@ -238,7 +238,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // passed, so late responses are included.
                         this.SaveRunDatas(selectedModels, TP_Run_Id);
 
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "[report] Timer stopped");
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "[report] Timer stopped");
                         this.OnPropertyChanged(() => this.RunModelCollection);
                         IsRunEnable = true;
                         var evtArgs = new ExplorerEventArgs { PlanId = this.TestPlan.Id, Name = this.CurrentStep.Text, Items = null, Operation = ExplorerOperation.Report, CanExecute = true };
@@ -253,7 +253,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     {
                         Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                         this.timer.Stop();
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "[report] Timer stopped");
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "[report] Timer stopped");
                         this.OnPropertyChanged(() => this.RunModelCollection);
                         IsRunEnable = true;
                         var evtArgs = new ExplorerEventArgs { PlanId = this.TestPlan.Id, Name = this.CurrentStep.Text, Items = null, Operation = ExplorerOperation.Report, CanExecute = true };

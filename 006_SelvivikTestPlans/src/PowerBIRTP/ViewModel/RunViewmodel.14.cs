@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 Workspace.RunStatus = RunStatus.Running;
             }
 
-            Logger4Net.Write(LogLevel.DEBUG, "In parallel Running  testcases");
+            Logger4Net.Write(LogLevel.Debug, "In parallel Running  testcases");
             // Only data sources whose model is a desktop model type take part; other children are
             // skipped.
             var datasources =

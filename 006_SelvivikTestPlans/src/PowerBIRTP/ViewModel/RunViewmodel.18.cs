@@ -123,7 +123,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     if (!GlobalSharedData.Instance.IsServer)
                         RadWindow.Alert(new DialogParameters { Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
-                    Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
+                    Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
                     BusyModel.SetBusyIndicator(false);
                     return;
                 }

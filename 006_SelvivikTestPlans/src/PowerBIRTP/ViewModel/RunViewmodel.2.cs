@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // cancel this one.
             Task_Canceller = new CancellationTokenSource();
 
-            Logger4Net.Write(LogLevel.INFO, "Run started.");
+            Logger4Net.Write(LogLevel.Info, "Run started.");
             // Random load hands Apply only the test case ids; distributed load hands
             // ApplyDistributed the full models.
             if (Settings.UseRandomload)
@@ -99,21 +99,21 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         {
                             if (Util_Functions.Instance.IsconnectionAvailable() == (int)ErrorCode.Success)
                             {
-                                Logger4Net.Write(LogLevel.VERBOSE, "Internet available. Starting user again");
+                                Logger4Net.Write(LogLevel.Verbose, "Internet available. Starting user again");
                             }
                             else
                             {
-                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, "Network not Found");
+                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, "Network not Found");
                                 // Polls every 5 seconds with no limit; the worker stays here for
                                 // as long as IsconnectionAvailable keeps reporting NotAvailable,
                                 // and cancellation is not checked inside this loop.
                                 while (Util_Functions.Instance.IsconnectionAvailable() == (int)ErrorCode.NotAvailable)
                                 {
-                                    Logger4Net.Write(LogLevel.VERBOSE, "Internet not available. Waiting for 5 seconds...");
+                                    Logger4Net.Write(LogLevel.Verbose, "Internet not available. Waiting for 5 seconds...");
                                     await Task.Delay(5000);
                                 }
                                 isReneat = false;
-                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, "Network Found starting user again");
+                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, "Network Found starting user again");
                                 // After the wait, the loop restarts so the Start_user_Count check
                                 // runs again before any user is claimed.
                                 continue;
@@ -128,7 +128,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         int index = Settings.Start_user_Count;
 
                         Settings.Apply();
-                        Logger4Net.Write(LogLevel.VERBOSE, "[LoadTest] Starting virtual user=" + index);
+                        Logger4Net.Write(LogLevel.Verbose, "[LoadTest] Starting virtual user=" + index);
 
                         foreach (PBITestCaseBaseRunModel wb in PBITestCaseBaseRunModel.WSModelCollection)
                         {
@@ -203,7 +203,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     //end of user
                     else
                     {
-                        Logger4Net.Write(LogLevel.VERBOSE, "[LoadTest] Stopping user=" + Settings.Start_user_Count);
+                        Logger4Net.Write(LogLevel.Verbose, "[LoadTest] Stopping user=" + Settings.Start_user_Count);
                         break;
                     }
                 }
@@ -279,7 +279,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 {
                                     while (Util_Functions.Instance.IsconnectionAvailable() == (int)ErrorCode.NotAvailable)
                                     {
-                                        Logger4Net.Write(LogLevel.VERBOSE, "Internet not available. Waiting for 5 seconds...");
+                                        Logger4Net.Write(LogLevel.Verbose, "Internet not available. Waiting for 5 seconds...");
                                         await Task.Delay(5000);
                                     }
                                 }
@@ -322,7 +322,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 {
                                     while (Util_Functions.Instance.IsconnectionAvailable() == (int)ErrorCode.NotAvailable)
                                     {
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.VERBOSE, "Internet not available. Waiting for 5 seconds...");
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Verbose, "Internet not available. Waiting for 5 seconds...");
                                         await Task.Delay(5000);
                                     }
                                 }
@@ -384,7 +384,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // every worker action returns.
             await Task.Factory.StartNew(() =>
             {
-                Logger4Net.Write(LogLevel.VERBOSE, "[LoadTest] Run started ");
+                Logger4Net.Write(LogLevel.Verbose, "[LoadTest] Run started ");
                 if (Settings.UseRandomload)
                 {
                  // Each iteration starts one worker; each worker keeps claiming users from the
@@ -429,7 +429,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             }
             else
             {
-                Logger4Net.Write(LogLevel.ERROR, "No Data to send email");
+                Logger4Net.Write(LogLevel.Error, "No Data to send email");
             }
         }
 
@@ -492,7 +492,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 SaveStressData();
 
-                Logger4Net.Write(LogLevel.INFO, "Stress Final save");
+                Logger4Net.Write(LogLevel.Info, "Stress Final save");
             }
             catch (Exception ex)
             {
@@ -505,7 +505,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Owner = Application.Current.MainWindow
                     });
                 }
-                Logger4Net.Write(LogLevel.WARN, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             finally
@@ -921,7 +921,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             }
             else
             {
-                Logger4Net.Write(LogLevel.ERROR, "No Data to send email");
+                Logger4Net.Write(LogLevel.Error, "No Data to send email");
             }
         }
 
@@ -946,7 +946,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                await DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, new List<PBITestCaseBaseRunModel>(), currentRunId, "", "", "0");
 
-                Logger4Net.Write(LogLevel.INFO, "Stress Final save");
+                Logger4Net.Write(LogLevel.Info, "Stress Final save");
             }
             catch (Exception ex)
             {
@@ -959,7 +959,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Owner = Application.Current.MainWindow
                     });
                 }
-                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
+                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV036").ToString());
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             finally
@@ -981,13 +981,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 notify = null; //to reget the Notify users
 
                 TreeModelData.Instance.SendNotificationEmail(result, TestPlan, Notify,tprunid);
-                Logger4Net.Write(LogLevel.INFO, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
 
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }
 
 
@@ -1045,13 +1045,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 notify = null; //to reget the Notify users
 
                 TreeModelData.Instance.SendNotificationEmail(result, TestPlan, Notify, tprunid);
-                Logger4Net.Write(LogLevel.INFO, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("[report] {0} Email Notifications sent.", TestPlan.Name));
 
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+                Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
             }
 
 
@@ -1259,12 +1259,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     TestRepositoryHandler.Instance.UpdateNotificationSchedule(TestPlan, Notify.Cast<Notification>().Select(c => (Notification)c.WrappedObjectFromBinding).ToList());
                 }
 
-                Logger4Net.Write(LogLevel.INFO, string.Format("[report] {0} - Saved Email Notification Settings.", TestPlan.Name));
+                Logger4Net.Write(LogLevel.Info, string.Format("[report] {0} - Saved Email Notification Settings.", TestPlan.Name));
 
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.ERROR, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
+                Logger4Net.Write(LogLevel.Error, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
                 Logger4Net.WriteException(ex);
                 if (ex.InnerException != null)
                     Logger4Net.WriteException(ex.InnerException);
@@ -1290,7 +1290,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             CurrentStep.Parameters.SetParameterValue(ConstantNames.Settings, Settings);
             TestPlan.Settings = Settings.ToString();
 
-            Logger4Net.Write(LogLevel.INFO, "Saving test plan Data.");
+            Logger4Net.Write(LogLevel.Info, "Saving test plan Data.");
             BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
             TestPlanActionDetails testactiondetail = new TestPlanActionDetails() { TPAction = TestPlanAction.None, TestPlan = TestPlan };
             TestPlan planfromcollection = TreeModelData.Instance.TestPlanCollection.Where(p => p.TestPlanId == TestPlan.TestPlanId).FirstOrDefault();

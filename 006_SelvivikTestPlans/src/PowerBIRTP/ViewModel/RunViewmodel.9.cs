@@ -142,14 +142,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             if (string.IsNullOrEmpty(benchmarkfile))
                             {
                                 message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
-                                Logger4Net.Write(LogLevel.ERROR, message);
+                                Logger4Net.Write(LogLevel.Error, message);
                                 return;
                             }
 
                             if (string.IsNullOrEmpty(targetfile))
                             {
                                 message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
-                                Logger4Net.Write(LogLevel.ERROR, message);
+                                Logger4Net.Write(LogLevel.Error, message);
                                 return;
                             }
 
@@ -261,7 +261,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         }
                         else
                         {
-                            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, "Diffpdf file is missing");
+                            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, "Diffpdf file is missing");
                         }
                     }
                 }
@@ -279,7 +279,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                     Selvivik.Common.Logging.Logger4Net.WriteException(vex);
                 });
             }
@@ -461,7 +461,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             Header = "Alert",
                             Owner = Application.Current.MainWindow
                         });
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                         Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                     });
                 }

@@ -161,7 +161,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 Header = "Alert",
                                 Owner = Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                            Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
                             return;
                         }
                     }
@@ -449,7 +449,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
                                 });
-                                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                                 item.IsLoadingOnDemand = false;
                                 return;
                             }
@@ -697,7 +697,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // confirms.
                             case "RemoveUser":
                                 bool confirmRemove = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV049").ToString());
-                                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV049").ToString());
+                                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV049").ToString());
                                 if (confirmRemove)
                                 {
 
@@ -706,7 +706,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 break;
                             case "RemoveConnection":
                                 bool confirm = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
-                                Logger4Net.Write(LogLevel.WARN, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
+                                Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV050").ToString());
                                 if (confirm)
                                 {
 

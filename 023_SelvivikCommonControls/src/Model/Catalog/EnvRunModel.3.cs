@@ -63,7 +63,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         {
                             runModel.CatalogXML_status = Entities.EStatus.Error;
                             Messages = sError;
-                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, sError);
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, sError);
                             return;
                         }
                     }

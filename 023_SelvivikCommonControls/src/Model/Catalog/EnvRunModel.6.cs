@@ -157,7 +157,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                             Access = EStatus.Error;
                             CatalogXML_BenchmarkResult = string.Empty;
                             Messages = error;
-                            Logger4Net.Write(LogLevel.ERROR, error);
+                            Logger4Net.Write(LogLevel.Error, error);
                             CatalogXML_data = null;
                             return;
                         }
@@ -303,7 +303,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
             System.Net.ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
 
-            Logger4Net.Write(LogLevel.DEBUG, "Requesting Url : " + url);
+            Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 

@@ -362,7 +362,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         BenchmarkRunDuration = Math.Round((BenchmarkEndTime.Value - BenchmarkStartTime.Value).TotalSeconds, 2);
                 // Marks the model as changed, so that the new results are treated as unsaved.
                 IsDirty = true;
-                Logger4Net.Write(LogLevel.INFO, Path + " benchmarked.");
+                Logger4Net.Write(LogLevel.Info, Path + " benchmarked.");
             }
             catch (Exception ex)
             {

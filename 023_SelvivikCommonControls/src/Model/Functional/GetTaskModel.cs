@@ -477,14 +477,14 @@ namespace Selvivik.CommonControls.Model.Functional
                 // The login time is recorded on the test case before the success check, so it is
                 // kept even when the login fails.
                 functionalTC.BrowserLoginDuration = timer_SSO_Login.Elapsed.TotalSeconds;
-                Logger4Net.Write(LogLevel.INFO, string.Format("{0}: Time Taken to Login / to check login '{1}' (s) .", System.Reflection.MethodBase.GetCurrentMethod().Name, timer_SSO_Login.Elapsed.TotalSeconds));
+                Logger4Net.Write(LogLevel.Info, string.Format("{0}: Time Taken to Login / to check login '{1}' (s) .", System.Reflection.MethodBase.GetCurrentMethod().Name, timer_SSO_Login.Elapsed.TotalSeconds));
                 timer_SSO_Login.Reset();
                 if (!browsercheck)
                 {
                     IsVerified = false;
                     Return_Message = "Failed to Login to tableau environment.";
                     this.RunLog = "Failed to Login to tableau environment.";
-                    Logger4Net.Write(LogLevel.INFO, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
+                    Logger4Net.Write(LogLevel.Info, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
                     // In server mode the alert is suppressed because there is no UI to show it.
                     if (!GlobalSharedData.Instance.IsServer)
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -518,7 +518,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     IsVerified = false;
                     Return_Message = "Loading Visualization Failed";
                     this.RunLog = "Failed to Load Visualization.";
-                    Logger4Net.Write(LogLevel.INFO, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Visualization Load Failed."));
+                    Logger4Net.Write(LogLevel.Info, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Visualization Load Failed."));
                     if (!GlobalSharedData.Instance.IsServer)
                         ApplicationDispatcher.Instance.Dispatch(() =>
                         {
@@ -690,7 +690,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 }
                 else
                 {
-                    Logger4Net.Write(LogLevel.INFO, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
+                    Logger4Net.Write(LogLevel.Info, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
                 }
             }
             catch (Exception excepn)
@@ -741,7 +741,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     IsVerified = false;
                     Return_Message = "Failed to Login to tableau environment.";
                     this.RunLog = "Failed to Login to tableau environment.";
-                    Logger4Net.Write(LogLevel.INFO, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
+                    Logger4Net.Write(LogLevel.Info, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
                     RadWindow.Alert(new DialogParameters()
                     {
                         Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = Return_Message.ToString() },
@@ -767,7 +767,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     IsVerified = false;
                     Return_Message = "Loading Visualization Failed";
                     this.RunLog = "Failed to Load Visualization.";
-                    Logger4Net.Write(LogLevel.INFO, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Visualization Load Failed."));
+                    Logger4Net.Write(LogLevel.Info, string.Format("{0}:{1}.", System.Reflection.MethodBase.GetCurrentMethod().Name, "Selenium Visualization Load Failed."));
                     RadWindow.Alert(new DialogParameters()
                     {
                         Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = Return_Message.ToString() },
@@ -903,7 +903,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     }
                     catch (Exception excep)
                     {
-                        Logger4Net.Write(LogLevel.ERROR, string.Format("Error Occured while downloading {0} for {1}", job.Type, functionalTC.Name));
+                        Logger4Net.Write(LogLevel.Error, string.Format("Error Occured while downloading {0} for {1}", job.Type, functionalTC.Name));
                         job.Status = RunStatus.Fail;
                         job.RunLog = job.RunLog + Environment.NewLine + excep.Message;
                         Logger4Net.WriteException(excep);
@@ -994,7 +994,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 }
                 catch (Exception excep)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, string.Format("Error Occured while downloading {0} for {1}", job.Type, functionalTC.Name));
+                    Logger4Net.Write(LogLevel.Error, string.Format("Error Occured while downloading {0} for {1}", job.Type, functionalTC.Name));
                     job.Status = RunStatus.Fail;
                     job.RunLog = job.RunLog + Environment.NewLine + excep.Message;
                     Logger4Net.WriteException(excep);

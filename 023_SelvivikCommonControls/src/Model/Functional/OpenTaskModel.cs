@@ -569,7 +569,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     this.IsVerified = false;
                     message = "Failed to Login to tableau environment.";
                     this.RunLog = "Failed to Login to tableau environment.";
-                    Logger4Net.Write(LogLevel.ERROR, string.Format("{0}:{1}.", (MethodBase.GetCurrentMethod()).Name, "Selenium Login Failed."));
+                    Logger4Net.Write(LogLevel.Error, string.Format("{0}:{1}.", (MethodBase.GetCurrentMethod()).Name, "Selenium Login Failed."));
                 }
                 else
                 {
@@ -596,7 +596,7 @@ namespace Selvivik.CommonControls.Model.Functional
                         this.IsVerified = false;
                         message = "Loading Visualization Failed";
                         this.RunLog = "Failed to Load Visualization.";
-                        Logger4Net.Write(LogLevel.ERROR, string.Format("{0}:{1}.", (MethodBase.GetCurrentMethod()).Name, "Selenium Visualization Load Failed."));
+                        Logger4Net.Write(LogLevel.Error, string.Format("{0}:{1}.", (MethodBase.GetCurrentMethod()).Name, "Selenium Visualization Load Failed."));
                     }
                     else
                     {
@@ -650,7 +650,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 }
                 else
                 {
-                    Logger4Net.Write(LogLevel.ERROR, string.Format("{0}:{1}.", (MethodBase.GetCurrentMethod()).Name, "Selenium Login Failed."));
+                    Logger4Net.Write(LogLevel.Error, string.Format("{0}:{1}.", (MethodBase.GetCurrentMethod()).Name, "Selenium Login Failed."));
                 }
             }
             catch (Exception e)
@@ -756,7 +756,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     }
                     catch (Exception e)
                     {
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFO, "Error Occured while downloading " + job.Type.ToString());
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Error Occured while downloading " + job.Type.ToString());
                         Selvivik.Common.Logging.Logger4Net.WriteException(e);
                         job.Status = RunStatus.Error;
                         job.RunLog = job.RunLog + Environment.NewLine + e.Message;

@@ -570,7 +570,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 {
                     // The jobs are skipped when the viz could not be loaded. Status is then
                     // decided by TaskStatus_Finalize from the jobs' previous states.
-                    Logger4Net.Write(LogLevel.Warning, string.Format("{0}:{1}.", MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
+                    Logger4Net.Write(LogLevel.Warn, string.Format("{0}:{1}.", MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
                 }
             }
             catch (Exception exp)

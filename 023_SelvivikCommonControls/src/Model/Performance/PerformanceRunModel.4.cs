@@ -99,7 +99,7 @@ namespace Selvivik.CommonControls.Model.Performance
                             // reads MetricsData must decode with the same encoding.
                             MetricsData = Encoding.Unicode.GetBytes(completeLog);
 
-                            Selvivik.Common.Logging.Logger4Net.Write(typeof(Selvivik.Common.Logging.Logger4Net), Selvivik.Common.Logging.LogLevel.TRACE, completeLog);
+                            Selvivik.Common.Logging.Logger4Net.Write(typeof(Selvivik.Common.Logging.Logger4Net), Selvivik.Common.Logging.LogLevel.Trace, completeLog);
                         }
                     }
                 }
@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     }
                     else
                     {
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.WARN, "Vizualisation Load failed");
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warn, "Vizualisation Load failed");
                     }
                 }
 
@@ -297,12 +297,12 @@ namespace Selvivik.CommonControls.Model.Performance
                 // round trip. Anything that fails is only logged and does not fail the run.
                 var metadataStr = JsonConvert.SerializeObject(MetaData);
 
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.VERBOSE, metadataStr);
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Verbose, metadataStr);
 
                 var metadata = JsonConvert.DeserializeObject<ObservableCollection<TestCaseMetaData>>(metadataStr);
                 foreach (var item in metadata)
                 {
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.VERBOSE, item.Key);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Verbose, item.Key);
                 }
 
             }

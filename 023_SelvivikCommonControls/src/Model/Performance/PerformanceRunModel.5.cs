@@ -33,7 +33,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 System.Net.ServicePointManager.MaxServicePointIdleTime = serial * 1000;
                 if (bimodel_type == BIModelType.AmazonQuickSightReport)
                 {
-                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Concise_InfoLevel, "Requesting Url : " + url);
+                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Info, "Requesting Url : " + url);
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -102,7 +102,7 @@ namespace Selvivik.CommonControls.Model.Performance
                         using (StreamReader reader = new StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.Default))
                         {
                             stringBuilder1.Append(reader.ReadToEnd());
-                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Detailed_InfoLevel, "Retreived Additional Act As POST-response for cookie : " + stringBuilder1.ToString());
+                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Debug, "Retreived Additional Act As POST-response for cookie : " + stringBuilder1.ToString());
                         }
                     }
                     string html = stringBuilder1.ToString();
@@ -126,7 +126,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     int.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["RequestResponseWaitTimePublishedReport"], out requestResponseWaitTimePublishedReport);
                     System.Threading.Thread.Sleep(requestResponseWaitTimePublishedReport * 1000);
 
-                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Concise_InfoLevel, "Requesting Url : " + url);
+                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Info, "Requesting Url : " + url);
                     request = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -168,7 +168,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     request.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                     request.Timeout = Model.Settings.TimeOut * 1000;
                     string postData2 = "&" + "fromLoadingPage=true" + "&" + "finalRequest=true";
-                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Detailed_InfoLevel, "Requested Url Post Data : " + postData2);
+                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Debug, "Requested Url Post Data : " + postData2);
                     byte[] send2 = System.Text.Encoding.UTF8.GetBytes(postData2);
                     request.ContentLength = send2.Length;
                     try
@@ -226,12 +226,12 @@ namespace Selvivik.CommonControls.Model.Performance
                         bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["CSVLog"].ToString(), out writeCsvData);
                         if (writeCsvData)
                         {
-                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Detailed_InfoLevel, stringBuilder.ToString());
+                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Debug, stringBuilder.ToString());
                         }
                     }
                     catch (Exception ex)
                     {
-                        Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Error_ErrorLevel, "Unable to write csv data to log file");
+                        Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Error, "Unable to write csv data to log file");
                         Common.Logging.Logger4Net.WriteException(ex);
                     }
                     RunStatus = EStatus.Found;
@@ -241,7 +241,7 @@ namespace Selvivik.CommonControls.Model.Performance
                         bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out enableHtmlWrite);
                         if (enableHtmlWrite)
                         {
-                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Error_WarningLevel, stringBuilder.ToString());
+                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Warn, stringBuilder.ToString());
                         }
 
                         RunStatus = EStatus.Error;
@@ -252,7 +252,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 }
                 else
                 {
-                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Concise_InfoLevel, "Requesting Url : " + url);
+                    Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Info, "Requesting Url : " + url);
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -407,7 +407,7 @@ namespace Selvivik.CommonControls.Model.Performance
                                         }
                                         if (isIntialSessionEstablished)
                                         {
-                                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Concise_InfoLevel, "Requesting Url : " + url + "&usrSmgr=***");
+                                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Info, "Requesting Url : " + url + "&usrSmgr=***");
                                             url = url + "&usrSmgr=" + bimodel.SessionId;
                                             var request1 = (HttpWebRequest)WebRequest.Create(url);
                                             try
@@ -505,12 +505,12 @@ namespace Selvivik.CommonControls.Model.Performance
                             bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["CSVLog"].ToString(), out writeCsvData);
                             if (writeCsvData)
                             {
-                                Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Detailed_InfoLevel, stringBuilder.ToString());
+                                Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Debug, stringBuilder.ToString());
                             }
                         }
                         catch (Exception ex)
                         {
-                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Error_ErrorLevel, "Unable to write csv data to log file");
+                            Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Error, "Unable to write csv data to log file");
                             Common.Logging.Logger4Net.WriteException(ex);
                         }
                         RunStatus = EStatus.Found;
@@ -520,7 +520,7 @@ namespace Selvivik.CommonControls.Model.Performance
                             bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out enableHtmlWrite);
                             if (enableHtmlWrite)
                             {
-                                Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Error_WarningLevel, stringBuilder.ToString());
+                                Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Warn, stringBuilder.ToString());
                             }
                             RunStatus = EStatus.Error;
                             Message += Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV229").ToString();

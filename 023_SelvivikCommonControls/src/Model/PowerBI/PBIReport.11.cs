@@ -225,9 +225,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         span = DateTime.Now - starttime.Value;
                                     }
 
-                                    Logger4Net.Write(LogLevel.DEBUG, "Time Span =" + span.Value.TotalSeconds.ToString());
-                                    Logger4Net.Write(LogLevel.DEBUG, "Start Time =" + starttime.Value.Ticks.ToString());
-                                    Logger4Net.Write(LogLevel.DEBUG, "End Time =" + endtime.Value.Ticks.ToString());
+                                    Logger4Net.Write(LogLevel.Debug, "Time Span =" + span.Value.TotalSeconds.ToString());
+                                    Logger4Net.Write(LogLevel.Debug, "Start Time =" + starttime.Value.Ticks.ToString());
+                                    Logger4Net.Write(LogLevel.Debug, "End Time =" + endtime.Value.Ticks.ToString());
                                 }
                                 catch (Exception le)
                                 {

@@ -456,7 +456,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // It counts as a failure only when Get_Report_PDF is on.
                         if (EmptyDataAsWarning && !ispdf)
                         {
-                            Logger4Net.Write(LogLevel.WARN, string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name));
+                            Logger4Net.Write(LogLevel.Warn, string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name));
                             BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                             BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
                             Access = RunStatus.SUCCEEDED_WITH_WARNING;
@@ -489,7 +489,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                         if (EmptyDataAsWarning && !ispdf)
                         {
-                            Logger4Net.Write(LogLevel.WARN, string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name));
+                            Logger4Net.Write(LogLevel.Warn, string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name));
                             Access = RunStatus.SUCCEEDED_WITH_WARNING;
                             Run_Message += System.Environment.NewLine + string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name);
                         }
@@ -796,7 +796,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 BusyModel.SetBusyIndicator(false, "");
 
                 string message = $"Bookmark ID: {Bookmark_Id} Data updated for Testcase: {Name}";
-                Logger4Net.Write(LogLevel.INFO, message);
+                Logger4Net.Write(LogLevel.Info, message);
             }
             else
             {
@@ -805,7 +805,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 BusyModel.SetBusyIndicator(false, "");
 
                 string message = $"Bookmark creation Failed. Bookmark ID and Data couldn't be updated for Testcase: {Name}";
-                Logger4Net.Write(LogLevel.ERROR, message);
+                Logger4Net.Write(LogLevel.Error, message);
             }
             
         }

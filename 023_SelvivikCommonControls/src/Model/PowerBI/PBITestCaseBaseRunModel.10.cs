@@ -596,7 +596,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (string.IsNullOrEmpty(source_Col_datatypes.Trim()))
                     {
                         Message += "Unable to get source columns";
-                        Logger4Net.Write(LogLevel.ERROR, Message);
+                        Logger4Net.Write(LogLevel.Error, Message);
                         RunStatus = RunStatus.ERROR;
                         Differences = RunStatus.SKIPPED;
                         return;
@@ -604,7 +604,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (string.IsNullOrEmpty(target_Col_datatypes.Trim()))
                     {
                         Message += "Unable to get target columns";
-                        Logger4Net.Write(LogLevel.ERROR, Message);
+                        Logger4Net.Write(LogLevel.Error, Message);
                         RunStatus = RunStatus.ERROR;
                         Differences = RunStatus.SKIPPED;
                         return;
@@ -936,7 +936,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         comparison_Result = ComparePdfDataold(Model.BenchmarkData, TargetData);
                     }
 
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.INFORMATION, "Compare PDF result:" + comparison_Result);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Compare PDF result:" + comparison_Result);
                     bool hasFailedPDFComparison = false;
                     // The result counts as a failure if it contains any configured fail string,
                     // matched case-insensitively. Empty entries in the comma list are skipped.
@@ -986,7 +986,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // with Differences set to NONE.
                 ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                 {
-                    Logger4Net.Write(LogLevel.FATAL, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                    Logger4Net.Write(LogLevel.Fatal, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                     Logger4Net.WriteException(e);
                     this.Message += e.Message.ToString();
                     this.RunStatus = RunStatus.ERROR;

@@ -488,7 +488,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 			if (string.IsNullOrEmpty(srcColumns.Trim()))
 			{
 				Message += "Unable to get source columns";
-				Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.FATAL, Message);
+				Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Fatal, Message);
 				RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Error;
 				Differences = Selvivik.ArchitectedInterfaces.RunStatus.NotExecuted;
 				return;
@@ -497,7 +497,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 			if (string.IsNullOrEmpty(trgColumns.Trim()))
 			{
 				Message += "Unable to get target columns";
-				Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.FATAL, Message);
+				Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Fatal, Message);
 				RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Error;
 				Differences = Selvivik.ArchitectedInterfaces.RunStatus.NotExecuted;
 				return;

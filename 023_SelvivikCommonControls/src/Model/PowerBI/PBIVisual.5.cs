@@ -112,7 +112,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 catch (Exception ex)
                 {
                     Logger4Net.WriteException(ex);
-                    Logger4Net.Write(LogLevel.ERROR, "Unable to create table" + srctable_ddl);
+                    Logger4Net.Write(LogLevel.Error, "Unable to create table" + srctable_ddl);
                     table_created = false;
                 }
             }
@@ -211,7 +211,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // Any failure while dropping is logged at INFO level and not passed on, so callers
                 // always continue.
-                Logger4Net.Write(LogLevel.INFO, "Error while dropping table");
+                Logger4Net.Write(LogLevel.Info, "Error while dropping table");
             }
 
         }
@@ -288,7 +288,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             if (IserrorOccured == true)
                             {
                                 Message = "Invalid Query";
-                                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
+                                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
                                 MessageBoxResult result1 = WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Data Not Supported, \nPlease Check Data Details...", "Missing / Wrong Arguments", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
                             else
@@ -298,9 +298,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, ex.ToString());
+                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, ex.ToString());
                             Message = "Failed";
-                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
+                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
                             // Every exception in this block is reported to the user as an existing
                             // table.
                             MessageBoxResult result1 = WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Table Already Exists!! \nPlease Choose Another Table To Proceed..", "Table already Exists", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -309,14 +309,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 }
                 else
                 {
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.WARN, "SetBenchmarkData():Failed to load Visual data for the Schema:" + Repository?.Display_name + ", Database:" + Repository?.Database_Name + ",TestPlan Id:" + TestPlan?.Id + ",Report Name:" + Parent?.Name + ",TestCaseId:" + TestCaseId + ",Visual Name:" + this.VisualId);
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warn, "SetBenchmarkData():Failed to load Visual data for the Schema:" + Repository?.Display_name + ", Database:" + Repository?.Database_Name + ",TestPlan Id:" + TestPlan?.Id + ",Report Name:" + Parent?.Name + ",TestCaseId:" + TestCaseId + ",Visual Name:" + this.VisualId);
                     Message = "Table not loaded";
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
+                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
                 }
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, ex.ToString());
+                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, ex.ToString());
                 // After an unexpected failure, a full collection is forced and the result is set
                 // to "Failed".
                 GC.Collect();

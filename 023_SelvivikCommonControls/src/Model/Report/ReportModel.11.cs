@@ -269,7 +269,7 @@ namespace Selvivik.CommonControls.Model.Report
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out enablehtmlwrite);
                         if (enablehtmlwrite)
                         {
-                            Logger4Net.Write(LogLevel.HTML, responsedatawrite.ToString());
+                            Logger4Net.Write(LogLevel.Debug, responsedatawrite.ToString());
                         }
                         BenchmarkResult = (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")).ToString();
                         Access = EStatus.Error;
@@ -562,7 +562,7 @@ namespace Selvivik.CommonControls.Model.Report
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out enablehtmlwrite);
                             if (enablehtmlwrite)
                             {
-                                Logger4Net.Write(LogLevel.HTML, responsedatawrite.ToString());
+                                Logger4Net.Write(LogLevel.Debug, responsedatawrite.ToString());
                             }
                             BenchmarkResult = (GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")).ToString();
                             Access = EStatus.Error;

@@ -76,7 +76,7 @@ namespace Selvivik.CommonControls.Model.Report
                         this.sap_Report_CUID,
                          out err_message);
 
-                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, err_message);
+                    Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, err_message);
 
                     if (this.Parameters != null && !string.IsNullOrEmpty(this.Parameters.ToString()))
                     {
@@ -111,7 +111,7 @@ namespace Selvivik.CommonControls.Model.Report
             #region Sap Businessobjects Full Client
             else if (this.BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP_FULL_CLIENT)
             {
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "In Benchmark");
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "In Benchmark");
 
                 if (!String.IsNullOrEmpty(this.ReportPath))
                 {
@@ -126,12 +126,12 @@ namespace Selvivik.CommonControls.Model.Report
 
                     if (this.ModelType == Selvivik.Entities.BIModelType.REPORT || this.ModelType == Selvivik.Entities.BIModelType.WEB_INTELLIGENCE)
                     {
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "In Report Benchmark");
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "In Report Benchmark");
                         this.BenchmarkData = Data.SAPBOServiceContext.Instance.GetReportDocumentData(this.BIModel, report_id, this.SelectedFormat.ToString(), this.Parameters, this.Settings.CompareRowsCount, this.ModelType, this.Is_New, this.Settings.TimeOut);
                     }
                     else if (this.ModelType == Selvivik.Entities.BIModelType.CRYSTALREPORT)
                     {
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "In Crystal Report Benchmark");
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "In Crystal Report Benchmark");
                         this.BenchmarkData = Data.SAPBOServiceContext.Instance.GetCrystalReportData(this.BIModel, report_id, this.SelectedFormat.ToString(), this.Parameters, this.Settings.CompareRowsCount, this.Is_New, this.Settings.TimeOut);
                     }
                 }
@@ -264,35 +264,35 @@ namespace Selvivik.CommonControls.Model.Report
                         string tableau_command = string.Empty;
                         // The logged form replaces the password with a placeholder. Only the
                         // executed command carries the real value.
-                        Logger4Net.Write(LogLevel.DEBUG, "tabcmd login -s " + tableau_command_pre_arguments + " -u " + this.BIModel.UserName + " -p <password> ");
+                        Logger4Net.Write(LogLevel.Debug, "tabcmd login -s " + tableau_command_pre_arguments + " -u " + this.BIModel.UserName + " -p <password> ");
 
                         if (this.SelectedFormat.ToUpper().Trim().ToUpper() == "PDF")
                         {
                             tableau_command = "tabcmd export -t " + QuoteCmdArgument(workBook) + " " + QuoteCmdArgument(sheet) + " --pdf  -f " + QuoteCmdArgument(file_path) + " --password " + QuoteCmdArgument(this.BIModel.Password) + " --timeout " + this.Settings.TimeOut;
                             // This log line mirrors the command above with the password masked.
                             // Keep the two in step when either changes.
-                            Logger4Net.Write(LogLevel.DEBUG, "tabcmd export -t \"" + workBook + "\" \"" + sheet + "\" --pdf  -f \"" + file_path + "\" --password \"" + "<password>" + "\" --timeout " + this.Settings.TimeOut);
+                            Logger4Net.Write(LogLevel.Debug, "tabcmd export -t \"" + workBook + "\" \"" + sheet + "\" --pdf  -f \"" + file_path + "\" --password \"" + "<password>" + "\" --timeout " + this.Settings.TimeOut);
 
                         }
                         else if (this.SelectedFormat.ToUpper().Trim().ToUpper() == "DATA")
                         {
                             tableau_command = "tabcmd export -t " + QuoteCmdArgument(workBook) + " " + QuoteCmdArgument(sheet) + " --csv  -f " + QuoteCmdArgument(file_path) + " --password " + QuoteCmdArgument(this.BIModel.Password) + " --timeout " + this.Settings.TimeOut;
-                            Logger4Net.Write(LogLevel.DEBUG, "tabcmd export -t \"" + workBook + "\" \"" + sheet + "\" --csv  -f \"" + file_path + "\" --password \"" + "<password>" + "\" --timeout " + this.Settings.TimeOut);
+                            Logger4Net.Write(LogLevel.Debug, "tabcmd export -t \"" + workBook + "\" \"" + sheet + "\" --csv  -f \"" + file_path + "\" --password \"" + "<password>" + "\" --timeout " + this.Settings.TimeOut);
                         }
                         else
                         {
                             this.SelectedFormat = "PDF";
                             tableau_command = "tabcmd export -t " + QuoteCmdArgument(workBook) + " " + QuoteCmdArgument(sheet) + " --pdf  -f " + QuoteCmdArgument(file_path) + " --password " + QuoteCmdArgument(this.BIModel.Password) + " --timeout " + this.Settings.TimeOut;
-                            Logger4Net.Write(LogLevel.DEBUG, "tabcmd export -t \"" + workBook + "\" \"" + sheet + "\" --pdf  -f \"" + file_path + "\" --password \"" + "<password>" + "\" --timeout " + this.Settings.TimeOut);
+                            Logger4Net.Write(LogLevel.Debug, "tabcmd export -t \"" + workBook + "\" \"" + sheet + "\" --pdf  -f \"" + file_path + "\" --password \"" + "<password>" + "\" --timeout " + this.Settings.TimeOut);
                         }
 
                         string sLogfilePath = Path.Combine(Selvivik.Common.Configuration.ConfigurationHelper.ExecutingDirectory, "Log.log");
-                        Logger4Net.Write(LogLevel.DEBUG, "TabCMD Log :");
+                        Logger4Net.Write(LogLevel.Debug, "TabCMD Log :");
                         // Login and export run in one cmd session joined by "&", so the export
                         // runs whatever the login returns. Both outputs are appended to the
                         // application log file.
                         Selvivik.Data.TableauServiceContext.Instance.ExecuteCommand("cmd", "/C " + tableau_login_command + " >> \"" + sLogfilePath + "\" & " + tableau_command + " >> \"" + sLogfilePath + "\" &  exit ", Data.TreeModelData.Instance.SelectedRepository.TabCmdPath, true);
-                        Logger4Net.Write(LogLevel.DEBUG, "TabCMD Log :");
+                        Logger4Net.Write(LogLevel.Debug, "TabCMD Log :");
 
                         // The export writes to a fresh GUID-named file. If tabcmd produced no
                         // file, ReadAllBytes throws here.
@@ -420,7 +420,7 @@ namespace Selvivik.CommonControls.Model.Report
 
 
                         stopWatch.Stop();
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "Benchmark Duration : " + stopWatch.Elapsed.TotalSeconds);
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "Benchmark Duration : " + stopWatch.Elapsed.TotalSeconds);
 
                         if (response != null)
                         {
@@ -474,7 +474,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                                     if (completeLog != null)
                                     {
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, completeLog);
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, completeLog);
                                     }
                                 }
                             }
@@ -749,7 +749,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                                 if (completeLog != null)
                                 {
-                                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.ERROR, completeLog);
+                                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, completeLog);
                                 }
                             }
 
@@ -957,7 +957,7 @@ namespace Selvivik.CommonControls.Model.Report
             // warning by configuration.
             if (this.BenchmarkData == null)
             {
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.WARN, string.Format("Unable to benchmark {0} ", this.Name));
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warn, string.Format("Unable to benchmark {0} ", this.Name));
 
                 this.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                 this.BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
@@ -975,7 +975,7 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         if (EmptyDataAsWarning)
                         {
-                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, string.Format("Empty Data returned for : {0} ", this.Name));
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, string.Format("Empty Data returned for : {0} ", this.Name));
 
                             this.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                             this.BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
@@ -993,7 +993,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             else
             {
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, string.Format("Benchmark data bytes downloaded {0} ", this.BenchmarkData.Length));
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, string.Format("Benchmark data bytes downloaded {0} ", this.BenchmarkData.Length));
                 this.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                 this.BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
                 // Pass is set before evaluation, so the evaluation methods can lower it.

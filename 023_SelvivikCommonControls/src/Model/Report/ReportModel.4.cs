@@ -40,8 +40,8 @@ namespace Selvivik.CommonControls.Model.Report
             str = ClientStateXML;
 
 
-            Logger4Net.Write(LogLevel.DEBUG, "Xml while processing client state xml: " + Environment.NewLine);
-            Logger4Net.Write(LogLevel.DEBUG, ReAlignxml(str));
+            Logger4Net.Write(LogLevel.Debug, "Xml while processing client state xml: " + Environment.NewLine);
+            Logger4Net.Write(LogLevel.Debug, ReAlignxml(str));
 
 
             try
@@ -213,8 +213,8 @@ namespace Selvivik.CommonControls.Model.Report
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
 
-            Logger4Net.Write(LogLevel.DEBUG, "Xml after processing client state xml: " + Environment.NewLine);
-            Logger4Net.Write(LogLevel.DEBUG, ReAlignxml(str));
+            Logger4Net.Write(LogLevel.Debug, "Xml after processing client state xml: " + Environment.NewLine);
+            Logger4Net.Write(LogLevel.Debug, ReAlignxml(str));
 
             return str;
 
@@ -325,7 +325,7 @@ namespace Selvivik.CommonControls.Model.Report
                         {
                             string tempClientStateXML = ReportClientXML(true);
 
-                            Logger4Net.Write(LogLevel.DEBUG, "Temp Client State XML :" + tempClientStateXML);
+                            Logger4Net.Write(LogLevel.Debug, "Temp Client State XML :" + tempClientStateXML);
 
                             Parsed_ClientStateXML = ProcessClientStateXML(tempClientStateXML);
                         }
@@ -340,8 +340,8 @@ namespace Selvivik.CommonControls.Model.Report
                         this.Parsed_ClientStateXML = string.Empty;
                     }
 
-                    Logger4Net.Write(LogLevel.DEBUG, "Client State XML :" + ClientStateXML);
-                    Logger4Net.Write(LogLevel.DEBUG, "Parsed Client State XML :" + Parsed_ClientStateXML);
+                    Logger4Net.Write(LogLevel.Debug, "Client State XML :" + ClientStateXML);
+                    Logger4Net.Write(LogLevel.Debug, "Parsed Client State XML :" + Parsed_ClientStateXML);
 
                 }
                 else if (BIModel.BI_Type.softwareType == BISoftware.PowerBI)
@@ -431,7 +431,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                             string log = str;
                             log = HttpWebUtility.ReplaceQueryStringParam(log);
-                            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, "Temp Url while getting report client xml : " + log);
+                            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, "Temp Url while getting report client xml : " + log);
 
                             //If We Use Hyperlink Approach
                             if (this.BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
@@ -448,7 +448,7 @@ namespace Selvivik.CommonControls.Model.Report
                                     {
                                         string strData = srdr.ReadToEnd();
                                         strData = strData.Replace("\\u003c", "<").ToString();
-                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, "Temp Url Recieved Data String : " + strData);
+                                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, "Temp Url Recieved Data String : " + strData);
                                         string _envState = "sawst:envState";
                                         string _envState_START = "<" + _envState;
                                         int _envState_I_START = strData.IndexOf(_envState_START) + _envState_START.Length;
@@ -547,7 +547,7 @@ namespace Selvivik.CommonControls.Model.Report
                 tmp_url = tmp_url + reloadurl;
             }
 
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.DEBUG, "Reloading client xml new selection Url: " + tmp_url);
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, "Reloading client xml new selection Url: " + tmp_url);
 
             if (userData.ModelVersion == BIModelVersion.OBIEE_11G)
             {

@@ -120,16 +120,16 @@ namespace Selvivik.CommonControls.Model.Report
                                 // The whole response body is logged only when the EnableHtmlWrite
                                 // setting parses as true. A missing or unparsable setting leaves
                                 // it off.
-                                Logging.Logger4Net.Write(Logging.LogLevel.FATAL, content.ToString());
+                                Logging.Logger4Net.Write(Logging.LogLevel.Fatal, content.ToString());
                             }
-                            Logging.Logger4Net.Write(Logging.LogLevel.INFO, string.Format("Html Data Retrieved for {0} ", Name));
+                            Logging.Logger4Net.Write(Logging.LogLevel.Info, string.Format("Html Data Retrieved for {0} ", Name));
                             BenchmarkResult = Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                             this.Access = EStatus.Error;
                             Message = Message + System.Environment.NewLine + string.Format("Html Data Retrieved for : {0} ", Name);
                         }
                         else if (content.StartsWith("%PDF"))
                         {
-                            Logging.Logger4Net.Write(Logging.LogLevel.STATUS, string.Format("PDF Data Retrieved for {0}", Name));
+                            Logging.Logger4Net.Write(Logging.LogLevel.Info, string.Format("PDF Data Retrieved for {0}", Name));
                             string textInPdf = PDFText.GetTextFromPDF(BenchmarkData);
 
                             // When no text can be extracted from the PDF, the raw decoded bytes
@@ -155,10 +155,10 @@ namespace Selvivik.CommonControls.Model.Report
                             bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out enableHtmlWrite);
                             if (enableHtmlWrite)
                             {
-                                Logging.Logger4Net.Write(Logging.LogLevel.FATAL, content.ToString());
+                                Logging.Logger4Net.Write(Logging.LogLevel.Fatal, content.ToString());
                             }
 
-                            Logging.Logger4Net.Write(Logging.LogLevel.INFO, string.Format("Html Data Retrieved for {0} ", Name));
+                            Logging.Logger4Net.Write(Logging.LogLevel.Info, string.Format("Html Data Retrieved for {0} ", Name));
                             BenchmarkResult = Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                             this.Access = EStatus.Error;
                             Message = Message + System.Environment.NewLine + string.Format("Html Data Retrieved for : {0} ", Name);
@@ -166,7 +166,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     else
                     {
-                        Logging.Logger4Net.Write(Logging.LogLevel.DEBUG, string.Format("Excel Data Retrieved for {0}", Name));
+                        Logging.Logger4Net.Write(Logging.LogLevel.Debug, string.Format("Excel Data Retrieved for {0}", Name));
                         Access = EStatus.Pass;
                     }
                 }
@@ -175,7 +175,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 Logging.Logger4Net.WriteException(ex);
 
-                Logging.Logger4Net.Write(Logging.LogLevel.INFO, string.Format("Unable to benchmark {0} ", Name));
+                Logging.Logger4Net.Write(Logging.LogLevel.Info, string.Format("Unable to benchmark {0} ", Name));
                 BenchmarkResult = Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                 this.Access = EStatus.Error;
                 Message = Message + System.Environment.NewLine + string.Format("Unable to benchmark for : {0} ", Name);
@@ -242,7 +242,7 @@ namespace Selvivik.CommonControls.Model.Report
                // EvaluatePdfAndExcelData to report.
                if (BenchmarkData == null)
                {
-                   Logging.Logger4Net.Write(Logging.LogLevel.DEBUG, string.Format("Retrying again to get data"));
+                   Logging.Logger4Net.Write(Logging.LogLevel.Debug, string.Format("Retrying again to get data"));
 
                    exceptionMessage = string.Empty;
                    BenchmarkData = Selvivik.Data.TableauServiceContext.Instance.GetHTMLReportDocumentData(this.BIModel, url, Settings.TimeOut, this.BIModel.Additional_cookie, ref exceptionMessage,false);

@@ -243,7 +243,7 @@ namespace Selvivik.CommonControls.Model.Report
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
             }
             string loggedUrl = Selvivik.Common.Helper.HttpWebUtility.ReplaceQueryStringParam(Url);
-            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.INFO, "Requesting Url : " + loggedUrl);
+            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, "Requesting Url : " + loggedUrl);
             return Url;
         }
 
@@ -399,7 +399,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                 }
                 ReportXML_BenchmarkUpdate = "/ " + Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, ReportPath + "Report XML benchmarked.");
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, ReportPath + "Report XML benchmarked.");
             }
             catch (Exception ex)
             {
@@ -465,7 +465,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                 }
                 LogQuery_BenchmarkUpdate = "/ " + Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
-                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, ReportPath + "Logical Query benchmarked.");
+                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, ReportPath + "Logical Query benchmarked.");
                 IsDirty = true;
             }
             catch (Exception ex)

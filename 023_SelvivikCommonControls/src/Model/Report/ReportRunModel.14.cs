@@ -32,7 +32,7 @@ namespace Selvivik.CommonControls.Model.Report
         // treat a non-null result as a successful load.
         if (model == null || runHistory == null || model.Repository == null|| string.IsNullOrEmpty(model.Repository.UserName))
         {
-          Logger4Net.Write(LogLevel.ERROR, "Input parameters can not be null or empty - LoadRunTestCases");
+          Logger4Net.Write(LogLevel.Error, "Input parameters can not be null or empty - LoadRunTestCases");
           return runModel;
         }
         // The repository is registered before it is looked up by Display_name on the next line.

@@ -63,7 +63,7 @@ namespace Selvivik.CommonControls.Model.Report
                         if (validhtml)
                         {
                             results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                            Logger4Net.Write(LogLevel.Message, results);
+                            Logger4Net.Write(LogLevel.Info, results);
 
                             return results;
                         }
@@ -72,7 +72,7 @@ namespace Selvivik.CommonControls.Model.Report
                         if (validhtml)
                         {
                             results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                            Logger4Net.Write(LogLevel.Message, results);
+                            Logger4Net.Write(LogLevel.Info, results);
                             return results;
                         }
                     }
@@ -98,14 +98,14 @@ namespace Selvivik.CommonControls.Model.Report
                     if (String.IsNullOrEmpty(excelFileOne))
                     {
                         results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
-                        Logger4Net.Write(LogLevel.Message, results);
+                        Logger4Net.Write(LogLevel.Info, results);
                         return results;
                     }
 
                     if (String.IsNullOrEmpty(excelFileTwo))
                     {
                         results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
-                        Logger4Net.Write(LogLevel.Message, results);
+                        Logger4Net.Write(LogLevel.Info, results);
                         return results;
                     }
 
@@ -194,7 +194,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (File.Exists(comparePDFTxtPath) == false)
                     {
                         results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                        Logger4Net.Write(LogLevel.Message, results);
+                        Logger4Net.Write(LogLevel.Info, results);
                         return results;
                     }
 
@@ -203,7 +203,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (File.Exists(toTxt) == false)
                     {
                         results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, results);
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, results);
                         return results;
                     }
 
@@ -262,7 +262,7 @@ namespace Selvivik.CommonControls.Model.Report
                                 //USE new compare PDF (Convert into text and compare)
                                 results = ComparePdfCommand(comparePDFTxtPath, pdfSourceDataOne);
 
-                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, "Compare excel result:" + results);
+                                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Compare excel result:" + results);
                             }
                             catch (Exception ioe)
                             {
@@ -300,8 +300,8 @@ namespace Selvivik.CommonControls.Model.Report
                             {
                                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                             }
-                            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, "Compare PDF result:" + results);
-                            Logger4Net.Write(LogLevel.Message, string.Format("Completed Compare PDF files for Page({0})", this.Model.Page));
+                            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Compare PDF result:" + results);
+                            Logger4Net.Write(LogLevel.Info, string.Format("Completed Compare PDF files for Page({0})", this.Model.Page));
                         }
                         catch (Exception ioe)
                         {
@@ -376,7 +376,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (validhtml)
                 {
                     results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                    Logger4Net.Write(LogLevel.Message, results);
+                    Logger4Net.Write(LogLevel.Info, results);
 
                     return results;
                 }
@@ -385,7 +385,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (validhtml)
                 {
                     results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                    Logger4Net.Write(LogLevel.Message, results);
+                    Logger4Net.Write(LogLevel.Info, results);
                     return results;
                 }
 
@@ -400,14 +400,14 @@ namespace Selvivik.CommonControls.Model.Report
                 if (String.IsNullOrEmpty(pdfSource))
                 {
                     results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV231").ToString();
-                    Logger4Net.Write(LogLevel.Message, results);
+                    Logger4Net.Write(LogLevel.Info, results);
                     return results;
                 }
 
                 if (String.IsNullOrEmpty(pdfTarget))
                 {
                     results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV232").ToString();
-                    Logger4Net.Write(LogLevel.Message, results);
+                    Logger4Net.Write(LogLevel.Info, results);
                     return results;
                 }
 
@@ -419,7 +419,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (File.Exists(comparePDFTxtPath) == false)
                 {
                     results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                    Logger4Net.Write(LogLevel.Message, results);
+                    Logger4Net.Write(LogLevel.Info, results);
                     return results;
                 }
 
@@ -428,7 +428,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (File.Exists(toTxt) == false)
                 {
                     results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, results);
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, results);
                     return results;
                 }
 
@@ -484,8 +484,8 @@ namespace Selvivik.CommonControls.Model.Report
                     string pdfSourceData = string.Format("{0} -", pdfSource);
                     string pdfTargetData = string.Format("{0} -", pdfTarget);
 
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfSourceData));
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfTargetData));
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfSourceData));
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfTargetData));
 
                     Selvivik.Data.TreeModelData.Instance.RemoveStringfrompdf(pdfSource);
                     Selvivik.Data.TreeModelData.Instance.RemoveStringfrompdf(pdfTarget);
@@ -519,8 +519,8 @@ namespace Selvivik.CommonControls.Model.Report
                         {
                             results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                         }
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, "Compare PDF result:" + results);
-                        Logger4Net.Write(LogLevel.Message, string.Format("Completed Compare PDF files for Page({0})", Model.Page));
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Compare PDF result:" + results);
+                        Logger4Net.Write(LogLevel.Info, string.Format("Completed Compare PDF files for Page({0})", Model.Page));
                     }
                     catch (Exception ioe)
                     {
@@ -548,7 +548,7 @@ namespace Selvivik.CommonControls.Model.Report
             if (validhtml)
             {
                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                Logger4Net.Write(LogLevel.Message, results);
+                Logger4Net.Write(LogLevel.Info, results);
 
                 return results;
             }
@@ -557,7 +557,7 @@ namespace Selvivik.CommonControls.Model.Report
             if (validhtml)
             {
                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                Logger4Net.Write(LogLevel.Message, results);
+                Logger4Net.Write(LogLevel.Info, results);
                 return results;
             }
 
@@ -570,14 +570,14 @@ namespace Selvivik.CommonControls.Model.Report
             if (String.IsNullOrEmpty(pdfSource))
             {
                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
-                Logger4Net.Write(LogLevel.Message, results);
+                Logger4Net.Write(LogLevel.Info, results);
                 return results;
             }
 
             if (String.IsNullOrEmpty(pdfTarget))
             {
                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
-                Logger4Net.Write(LogLevel.Message, results);
+                Logger4Net.Write(LogLevel.Info, results);
                 return results;
             }
 
@@ -589,7 +589,7 @@ namespace Selvivik.CommonControls.Model.Report
             if (File.Exists(comparePDFTxtPath) == false)
             {
                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                Logger4Net.Write(LogLevel.Message, results);
+                Logger4Net.Write(LogLevel.Info, results);
                 return results;
             }
 
@@ -598,7 +598,7 @@ namespace Selvivik.CommonControls.Model.Report
             if (File.Exists(toTxt) == false)
             {
                 results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, results);
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, results);
                 return results;
             }
 
@@ -632,8 +632,8 @@ namespace Selvivik.CommonControls.Model.Report
             string pdfSourceData = string.Format("{0} -", pdfSource);
             string pdfTargetData = string.Format("{0} -", pdfTarget);
 
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfSourceData));
-            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfTargetData));
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfSourceData));
+            Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})", Model.Page, pdfTargetData));
 
 
             bool useComparePDFCMD = false;
@@ -684,7 +684,7 @@ namespace Selvivik.CommonControls.Model.Report
                         //USE new compare PDF (Convert into text and compare)
                         results = ComparePdfCommand(comparePDFTxtPath, pdfSourceDataOne);
 
-                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, "Compare PDF result:" + results);
+                        Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Compare PDF result:" + results);
                
                 }
                 catch (Exception ioe)
@@ -735,8 +735,8 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         results = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                     }
-                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Message, "Compare PDF result:" + results);
-                    Logger4Net.Write(LogLevel.Message, string.Format("Completed Compare PDF files for Page({0})", Model.Page));
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Compare PDF result:" + results);
+                    Logger4Net.Write(LogLevel.Info, string.Format("Completed Compare PDF files for Page({0})", Model.Page));
 
                 }
                 catch (Exception ioe)

@@ -69,14 +69,14 @@ namespace Selvivik.CommonControls.Model.Report
                 if (fromHtml)
                 {
                     msg = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                    Logger4Net.Write(LogLevel.ERROR, msg);
+                    Logger4Net.Write(LogLevel.Error, msg);
                     return msg;
                 }
                 fromHtml = CheckForHtmlData(target);
                 if (fromHtml)
                 {
                     msg = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                    Logger4Net.Write(LogLevel.ERROR, msg);
+                    Logger4Net.Write(LogLevel.Error, msg);
                     return msg;
                 }
             }
@@ -91,14 +91,14 @@ namespace Selvivik.CommonControls.Model.Report
             if(String.IsNullOrEmpty(file1))
             {
                 msg = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
-                Logger4Net.Write(LogLevel.ERROR, msg);
+                Logger4Net.Write(LogLevel.Error, msg);
                 return msg;
             }
 
             if(String.IsNullOrEmpty(file2))
             {
                 msg = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
-                Logger4Net.Write(LogLevel.ERROR, msg);
+                Logger4Net.Write(LogLevel.Error, msg);
                 return msg;
             }
 
@@ -332,7 +332,7 @@ namespace Selvivik.CommonControls.Model.Report
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV058").ToString());
+                Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV058").ToString());
             }
 
             // Returns false only when the write itself throws; failures in the outer block are

@@ -84,7 +84,7 @@ namespace Selvivik.CommonControls.Model.Report
             parameters.DataSetType = Model.Data_ResultSet.ToString();
             parameters.RefreshData = this.Model.RefreshReportData;
             parameters.DownloadDefaultFilters = Settings.CompareFilters;
-            Logger4Net.Write(LogLevel.DEBUG, $"{this.Model.Name} : {url} {Environment.NewLine} {JsonConvert.SerializeObject(parameters)}");
+            Logger4Net.Write(LogLevel.Debug, $"{this.Model.Name} : {url} {Environment.NewLine} {JsonConvert.SerializeObject(parameters)}");
             List<DataRow> vizLaunch_Steps = service.GetVizLaunch_Steps(parameters);
             var selenium_datatable = service.SeleniumCommandsSchemaStructure;
 

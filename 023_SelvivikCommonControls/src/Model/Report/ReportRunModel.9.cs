@@ -396,7 +396,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             catch (Exception)
             {
-                Logger4Net.Write(LogLevel.INFO, "Error while dropping table");
+                Logger4Net.Write(LogLevel.Info, "Error while dropping table");
             }
 
         }
@@ -415,7 +415,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             catch (Exception)
             {
-                Logger4Net.Write(LogLevel.INFO, "Error while dropping table " + srctable_ddl);
+                Logger4Net.Write(LogLevel.Info, "Error while dropping table " + srctable_ddl);
             }
 
         }

@@ -67,7 +67,7 @@ namespace Selvivik.CommonControls.Model.Report
             EndTime = DateTime.Now;
             try
             {               
-                Logger4Net.Write(LogLevel.DEBUG, "Run started for Report: " + Model.Name);
+                Logger4Net.Write(LogLevel.Debug, "Run started for Report: " + Model.Name);
                 try
                 {
                     if (Model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
@@ -123,8 +123,8 @@ namespace Selvivik.CommonControls.Model.Report
                             }
                             else
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV356").ToString());
-                                Logger4Net.Write(LogLevel.DEBUG, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV357").ToString());
+                                Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV356").ToString());
+                                Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV357").ToString());
                             }
                         }
 

@@ -623,7 +623,7 @@ namespace Selvivik.CommonControls.Model.Security
             {
                 try
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Benchmark started for Account: " + Account_Name);
+                    Logger4Net.Write(LogLevel.Info, "Benchmark started for Account: " + Account_Name);
                     try
                     {
                         await AccountBenchmark(acc_id);
@@ -649,7 +649,7 @@ namespace Selvivik.CommonControls.Model.Security
                 }
                 catch (Exception ex)
                 {
-                    Logger4Net.Write(LogLevel.ERROR, string.Format("Unable to benchmark {0} ", Account_Name));
+                    Logger4Net.Write(LogLevel.Error, string.Format("Unable to benchmark {0} ", Account_Name));
                     Access = EStatus.Error;
                     // Appends to any existing message instead of replacing it, so an earlier error
                     // text is kept.

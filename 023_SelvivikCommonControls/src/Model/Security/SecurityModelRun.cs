@@ -665,7 +665,7 @@ namespace Selvivik.CommonControls.Model.Security
                     // bound properties change on the dispatcher's thread.
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                         Logger4Net.WriteException(ex);
                         Message += ex.Message.ToString();
                         RunStatus = EStatus.Error;

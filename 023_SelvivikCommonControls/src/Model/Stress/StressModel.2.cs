@@ -55,7 +55,7 @@ namespace Selvivik.CommonControls.Model.Stress {
 			try {
 				string userName = paramters.UserName;
 				if (settings.SelectedPurgeModel != null) {
-					Logger4Net.Write(LogLevel.DEBUG, "Selected purge option: " + settings.SelectedPurgeModel.Name);
+					Logger4Net.Write(LogLevel.Debug, "Selected purge option: " + settings.SelectedPurgeModel.Name);
 					// Only ids 2 and 3 act; any other id, or no selection, leaves caches
 					// untouched. Id 2 purges the BI server cache before the Presentation Services
 					// cache.

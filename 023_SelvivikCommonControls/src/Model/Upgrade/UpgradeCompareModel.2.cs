@@ -252,7 +252,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         var error = string.Empty;
                         this.Parameters = MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(ConnectionOneModel,
                             false,this.sap_Report_CUID, ref error);
-                        Logger4Net.Write(LogLevel.WARN_INT, error);
+                        Logger4Net.Write(LogLevel.Warn, error);
                     }
                 }
 

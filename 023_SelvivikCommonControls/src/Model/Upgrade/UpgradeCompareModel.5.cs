@@ -80,8 +80,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
 
 
-                Logger4Net.Write(LogLevel.DE, "Client State XML :" + ClientStateXML);
-                Logger4Net.Write(LogLevel.DE, "Parsed Client State XML :" + Parsed_ClientStateXML);
+                Logger4Net.Write(LogLevel.Debug, "Client State XML :" + ClientStateXML);
+                Logger4Net.Write(LogLevel.Debug, "Parsed Client State XML :" + Parsed_ClientStateXML);
             }
             else
             {
@@ -340,7 +340,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 requestUrl += reloadurl;
             }
 
-            Logger4Net.Write(LogLevel.DE, "Reloading client xml new selection Url: " + requestUrl);
+            Logger4Net.Write(LogLevel.Debug, "Reloading client xml new selection Url: " + requestUrl);
 
             if (userData.ModelVersion == 0)
             {
@@ -451,8 +451,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 xml = ReAlignxml(xml);
 
 
-                Logger4Net.Write(LogLevel.DE, "Xml while extracting selectors: " + Environment.NewLine);
-                Logger4Net.Write(LogLevel.DE, ReAlignxml(xml));
+                Logger4Net.Write(LogLevel.Debug, "Xml while extracting selectors: " + Environment.NewLine);
+                Logger4Net.Write(LogLevel.Debug, ReAlignxml(xml));
 
                 
 
@@ -937,8 +937,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
             // realigned form.
             this.ClientStateXML = this.ReAlignxml(this.ClientStateXML);
 
-            Logger4Net.Write(LogLevel.DE, "Xml while extracting client state xml from column selector url: " + Environment.NewLine);
-            Logger4Net.Write(LogLevel.DE, ReAlignxml(this.ClientStateXML));
+            Logger4Net.Write(LogLevel.Debug, "Xml while extracting client state xml from column selector url: " + Environment.NewLine);
+            Logger4Net.Write(LogLevel.Debug, ReAlignxml(this.ClientStateXML));
 
             string topLevelcid = string.Empty;
             string pagetopLevelcid = string.Empty;
@@ -988,7 +988,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             catch(Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.FA, "Recieved XML is :" + this.ClientStateXML);
+                Logger4Net.Write(LogLevel.Error, "Recieved XML is :" + this.ClientStateXML);
 
             }
 

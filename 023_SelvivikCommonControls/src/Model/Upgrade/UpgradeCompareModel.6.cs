@@ -21,8 +21,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
             // The realigned XML is stored back, so the property changes as a side effect of this
             // lookup.
             this.ClientStateXML = this.ReAlignxml(this.ClientStateXML);
-            Logger4Net.Write(LogLevel.DEBUG, "Xml while extracting report cuid from column selectors: " + Environment.NewLine);
-            Logger4Net.Write(LogLevel.DEBUG, ReAlignxml(ClientStateXML));
+            Logger4Net.Write(LogLevel.Debug, "Xml while extracting report cuid from column selectors: " + Environment.NewLine);
+            Logger4Net.Write(LogLevel.Debug, ReAlignxml(ClientStateXML));
             try
             {
                 XmlReaderSettings settings = new XmlReaderSettings();

@@ -47,7 +47,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 if (bimodel_type == BIModelType.BI_REPORT)
                 {
 
-                    Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                     HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 
                     try
@@ -120,7 +120,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.Default))
                         {
                             sb.Append(reader.ReadToEnd());
-                            Logger4Net.Write(LogLevel.DEBUG, "Retreived Additional Act As POST-response for cookie : " + sb.ToString());
+                            Logger4Net.Write(LogLevel.Debug, "Retreived Additional Act As POST-response for cookie : " + sb.ToString());
                         }
                     }
 
@@ -147,7 +147,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     Thread.Sleep(publishedReportWaitTime * 1000);
 
 
-                    Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                     HttpWebRequest httpWebRequest1 = (HttpWebRequest)WebRequest.Create(url);
                     try
                     {
@@ -191,7 +191,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     httpWebRequest1.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                     httpWebRequest1.Timeout = Settings.TimeOut * 1000;
                     string postData1 = "&fromLoadingPage=true&finalRequest=true";
-                    Logger4Net.Write(LogLevel.DEBUG, "Requested Url Post Data : " + postData1);
+                    Logger4Net.Write(LogLevel.Debug, "Requested Url Post Data : " + postData1);
                     byte[] requestBytes1 = Encoding.UTF8.GetBytes(postData1);
                     httpWebRequest1.ContentLength = requestBytes1.Length;
                     try
@@ -248,12 +248,12 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["CSVLog"].ToString(), out CSVLogEnable);
                         if (CSVLogEnable)
                         {
-                            Logger4Net.Write(LogLevel.DEBUG, responseData.ToString());
+                            Logger4Net.Write(LogLevel.Debug, responseData.ToString());
                         }
                     }
                     catch (Exception e1)
                     {
-                        Logger4Net.Write(LogLevel.WARN, "Unable to write csv data to log file");
+                        Logger4Net.Write(LogLevel.Warn, "Unable to write csv data to log file");
                         Logger4Net.WriteException(e1);
                     }
 
@@ -265,7 +265,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out failResponseData);
                         if (failResponseData)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, responseData.ToString());
+                            Logger4Net.Write(LogLevel.Error, responseData.ToString());
                         }
                         runModel.Status = EStatus.Error;
                         runModel.Error = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV229").ToString();
@@ -278,7 +278,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
                 else
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + url);
+                    Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                     HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 
                     try
@@ -431,7 +431,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                     {
                                         string urlForLog = url + "&usrSmgr=***";
                                         url = url + "&usrSmgr=" + bimodel.SessionId;
-                                        Logger4Net.Write(LogLevel.INFO, "Requesting Url : " + urlForLog);
+                                        Logger4Net.Write(LogLevel.Info, "Requesting Url : " + urlForLog);
                                         HttpWebRequest httpWebRequestForSSO = (HttpWebRequest)WebRequest.Create(url);
                                         try
                                         {
@@ -522,12 +522,12 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["CSVLog"].ToString(), out CSVLogEnable);
                             if (CSVLogEnable)
                             {
-                                Logger4Net.Write(LogLevel.DEBUG, responseData.ToString());
+                                Logger4Net.Write(LogLevel.Debug, responseData.ToString());
                             }
                         }
                         catch (Exception e1)
                         {
-                            Logger4Net.Write(LogLevel.WARN, "Unable to write csv data to log file");
+                            Logger4Net.Write(LogLevel.Warn, "Unable to write csv data to log file");
                             Logger4Net.WriteException(e1);
                         }
 
@@ -539,7 +539,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out failResponseData);
                             if (failResponseData)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, responseData.ToString());
+                                Logger4Net.Write(LogLevel.Error, responseData.ToString());
                             }
                             runModel.Status = EStatus.Error;
                             runModel.Error = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV229").ToString();

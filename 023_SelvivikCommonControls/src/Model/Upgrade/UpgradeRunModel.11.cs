@@ -32,14 +32,14 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 if (hashtml)
                 {
                     result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                    Logger4Net.Write(LogLevel.ERROR, result);
+                    Logger4Net.Write(LogLevel.Error, result);
                     return result;
                 }
                 hashtml = PostRunModel.CheckForHtmlData(PreRunModel.ConnectionTwoModel);
                 if (hashtml)
                 {
                     result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                    Logger4Net.Write(LogLevel.ERROR, result);
+                    Logger4Net.Write(LogLevel.Error, result);
                     return result;
                 }
                 // The PDF files are written here, and FileName is only set afterwards. The
@@ -50,13 +50,13 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 if (string.IsNullOrEmpty(PreRunModel.FileName))
                 {
                     result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV231").ToString();
-                    Logger4Net.Write(LogLevel.ERROR, result);
+                    Logger4Net.Write(LogLevel.Error, result);
                     return result;
                 }
                 if (string.IsNullOrEmpty(PostRunModel.FileName))
                 {
                     result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV232").ToString();
-                    Logger4Net.Write(LogLevel.ERROR, result);
+                    Logger4Net.Write(LogLevel.Error, result);
                     return result;
                 }
 
@@ -69,7 +69,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     if (!File.Exists(comparePDFApplicationExePath))
                     {
                         result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                        Logger4Net.Write(LogLevel.ERROR, result);
+                        Logger4Net.Write(LogLevel.Error, result);
                         return result;
                     }
 
@@ -77,7 +77,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     if (!File.Exists(pdfToTextExePath))
                     {
                         result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                        Logger4Net.Write(LogLevel.ERROR, result);
+                        Logger4Net.Write(LogLevel.Error, result);
                         return result;
                     }
 
@@ -132,13 +132,13 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             string log = string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})",
                                 this.Model.Page, arg_one);
 
-                            Logger4Net.Write(LogLevel.ERROR, log);
+                            Logger4Net.Write(LogLevel.Error, log);
 
 
                             log = string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})",
                               this.Model.Page, arg_two);
 
-                            Logger4Net.Write(LogLevel.ERROR, log);
+                            Logger4Net.Write(LogLevel.Error, log);
 
                             // Both files go through RemoveStringfrompdf before the external
                             // compare runs on them.
@@ -170,8 +170,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 {
                                     result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                                 }
-                                Logger4Net.Write(LogLevel.ERROR, "Compare PDF result:" + result);
-                                Logger4Net.Write(LogLevel.ERROR, string.Format("Completed Compare PDF files for Page({0})", this.Model.Page));
+                                Logger4Net.Write(LogLevel.Error, "Compare PDF result:" + result);
+                                Logger4Net.Write(LogLevel.Error, string.Format("Completed Compare PDF files for Page({0})", this.Model.Page));
                             }
                             catch (Exception ex)
                             {
@@ -202,14 +202,14 @@ namespace Selvivik.CommonControls.Model.Upgrade
             if (hashtml)
             {
                 result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                Logger4Net.Write(LogLevel.ERROR, result);
+                Logger4Net.Write(LogLevel.Error, result);
                 return result;
             }
             hashtml = PostRunModel.CheckForHtmlData(postRunDataModel.ConnectionTwoModel);
             if (hashtml)
             {
                 result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                Logger4Net.Write(LogLevel.ERROR, result);
+                Logger4Net.Write(LogLevel.Error, result);
                 return result;
             }
             PreRunModel.CreatePdfFile(Model.ConnectionOneModel);
@@ -218,13 +218,13 @@ namespace Selvivik.CommonControls.Model.Upgrade
             if (string.IsNullOrEmpty(PreRunModel.FileName))
             {
                 result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV231").ToString();
-                Logger4Net.Write(LogLevel.ERROR, result);
+                Logger4Net.Write(LogLevel.Error, result);
                 return result;
             }
             if (string.IsNullOrEmpty(PostRunModel.FileName))
             {
                 result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV232").ToString();
-                Logger4Net.Write(LogLevel.ERROR, result);
+                Logger4Net.Write(LogLevel.Error, result);
                 return result;
             }
 
@@ -234,7 +234,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             if (!File.Exists(comparePDFApplicationExePath))
             {
                 result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                Logger4Net.Write(LogLevel.ERROR, result);
+                Logger4Net.Write(LogLevel.Error, result);
                 return result;
             }
          
@@ -242,7 +242,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             if (!File.Exists(pdfToTextExePath))
             {
                 result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV233").ToString();
-                Logger4Net.Write(LogLevel.ERROR, result);
+                Logger4Net.Write(LogLevel.Error, result);
                 return result;
             }
             string pdfTextOne = string.Empty;
@@ -265,10 +265,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 string commandSuffix1 = string.Format("{0} -", PostRunModel.FileName);
                 string log = string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})",
                 this.Model.Page, commandPrefix);
-                Logger4Net.Write(LogLevel.ERROR, log);
+                Logger4Net.Write(LogLevel.Error, log);
                 log = string.Format("Comparing PDF files as Text for Page({0}) - Argument({1})",
                   this.Model.Page, commandSuffix1);
-                Logger4Net.Write(LogLevel.ERROR, log);
+                Logger4Net.Write(LogLevel.Error, log);
                 bool UseComparePDFCMDForPDFComparison = false;
                 Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["UseComparePDFCMDForPDFComparison"].ToString(), out UseComparePDFCMDForPDFComparison);
                 if (UseComparePDFCMDForPDFComparison)
@@ -336,8 +336,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         {
                             result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                         }
-                        Logger4Net.Write(LogLevel.ERROR, "Compare PDF result:" + result);
-                        Logger4Net.Write(LogLevel.ERROR, string.Format("Completed Compare PDF files for Page({0})", this.Model.Page));
+                        Logger4Net.Write(LogLevel.Error, "Compare PDF result:" + result);
+                        Logger4Net.Write(LogLevel.Error, string.Format("Completed Compare PDF files for Page({0})", this.Model.Page));
                     }
                     catch (Exception ex)
                     {
@@ -551,7 +551,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             }
             catch (Exception)
             {
-                Logger4Net.Write(LogLevel.DEBUG, "Error while dropping table");
+                Logger4Net.Write(LogLevel.Debug, "Error while dropping table");
             }
         }
 

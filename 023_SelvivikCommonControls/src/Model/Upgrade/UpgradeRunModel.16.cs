@@ -36,7 +36,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 // caller gets an empty model, not null.
                 if (model == null || runHistory == null || model.Repository == null || string.IsNullOrEmpty(model.Repository.UserName))
                 {
-                    Logger4Net.Write(LogLevel.INFO, "Input parameters can not be null or empty - LoadRunTestCases");
+                    Logger4Net.Write(LogLevel.Info, "Input parameters can not be null or empty - LoadRunTestCases");
                     return reRunData;
                 }
 
@@ -638,7 +638,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
         /// </summary>
         public void Dispose()
         {
-            Logger4Net.Write(LogLevel.INFO, "Method Entry: " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Info, "Method Entry: " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             // If PreRunModel is null or throws while disposing, the remaining calls in this block
             // are skipped and the exception is logged. The GC calls below run either way.
             try
@@ -654,7 +654,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             }
             GC.Collect();
             GC.SuppressFinalize(this);
-            Logger4Net.Write(LogLevel.INFO, "Method Exit: " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+            Logger4Net.Write(LogLevel.Info, "Method Exit: " + System.Reflection.MethodBase.GetCurrentMethod().Name);
         }
         #endregion
     }

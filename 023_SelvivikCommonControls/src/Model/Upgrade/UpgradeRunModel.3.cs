@@ -907,7 +907,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 // set. A config value that does not parse leaves it off.
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out writeHTMLLog);
                                 if (writeHTMLLog)
-                                    Logger4Net.Write(LogLevel.Warning, val.ToString());
+                                    Logger4Net.Write(LogLevel.Warn, val.ToString());
                                 Status = EStatus.NotFound;
                                 PostRunModel.Status = EStatus.NotFound;
 
@@ -945,7 +945,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 bool writeHTMLLog = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out writeHTMLLog);
                                 if (writeHTMLLog)
-                                    Logger4Net.Write(LogLevel.Warning, val.ToString());
+                                    Logger4Net.Write(LogLevel.Warn, val.ToString());
                                 Status = EStatus.NotFound;
                                 PostRunModel.Status = EStatus.NotFound;
 

@@ -630,7 +630,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     if (string.IsNullOrEmpty(postgres_column_datatype.Trim()))
                     {
                         Message += "Unable to get source columns";
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warning, Message);
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warn, Message);
                         Status = EStatus.Error;
                         return;
                     }
@@ -638,7 +638,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     if (string.IsNullOrEmpty(sqlserver_column_datatype.Trim()))
                     {
                         Message += "Unable to get target columns";
-                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warning, Message);
+                        Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warn, Message);
                         Status = EStatus.Error;
                         return;
                     }

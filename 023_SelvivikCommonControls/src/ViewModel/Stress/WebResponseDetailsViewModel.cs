@@ -216,7 +216,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                                 Header = "Alert",
                                 Owner = System.Windows.Application.Current.MainWindow
                             });
-                            Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV297"));
+                            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV297"));
 
                         });
                     }
@@ -232,7 +232,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                         Header = "Alert",
                         Owner = System.Windows.Application.Current.MainWindow
                     });
-                    Logger4Net.Write(LogLevel.FATAL, ex.Message.ToString());
+                    Logger4Net.Write(LogLevel.Fatal, ex.Message.ToString());
                     Logger4Net.WriteException(ex);
                 });
             }

@@ -259,7 +259,7 @@ namespace Selvivik.CommonControls.Views.PowerBI
                         Header = "Alert",
                         Owner = Windows.Application.Current.MainWindow
                     }); ;
-                    Logger4Net.Write(LogLevel.ERROR, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
+                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString());
                     treeViewItem.IsLoadingOnDemand = false;
                     return;
                 }
