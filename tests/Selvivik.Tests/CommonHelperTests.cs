@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Selvivik.Common;
+using Selvivik.Common.Data;
+using Selvivik.Common.Helper;
+using Xunit;
+
+namespace Selvivik.Tests
+{
+    public class CommonHelperTests
+    {
+        private static DataTable Table(params object[][] rows)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Region", typeof(string));
+            table.Columns.Add("Id", typeof(int));
+            foreach (object[] row in rows)
+                table.Rows.Add(row);
+            return table;
+        }
+
+        private static bool HasDuplicates(DataTable table, params string[] keys)
+        {
+            var count = new List<DataTableAggregateFunction> { new DataTableAggregateFunction { enmFunction = AggregateFunction.Count, ColumnName = keys[0], OutPutColumnName = "Count" } };
+            return new DataTableGroupByHelper().GetGroupedBy(table, keys, count);
+        }
+
+        [Fact]
+        public void GroupBy_FindsDuplicateKeys_AlsoWithQuotesInValues()
+        {
+            Assert.False(HasDuplicates(Table(new object[] { "North", 1 }, new object[] { "South", 2 }), "Region", "Id"));
+            Assert.True(HasDuplicates(Table(new object[] { "O'Brien", 1 }, new object[] { "O'Brien", 1 }, new object[] { "South", 2 }), "Region", "Id"));
+            Assert.True(HasDuplicates(Table(new object[] { "North", 1 }, new object[] { "North", 2 }), "Region"));
+        }
+
+        private class Item
+        {
+            public string Name { get; set; }
+            public int Size { get; set; }
+        }
+
+        [Fact]
+        public void Comparers_MatchByPropertyAndByColumnNameAndType()
+        {
+            var items = new[] { new Item { Name = "a", Size = 1 }, new Item { Name = "a", Size = 2 }, new Item { Name = null }, new Item { Name = null } };
+            Assert.Equal(2, items.Distinct(new PropertyComparer<Item>("Name")).Count());
+            Assert.Throws<ArgumentException>(() => new PropertyComparer<Item>("Missing"));
+
+            var comparer = DataColumnEqualityComparer.Instance;
+            Assert.True(comparer.Equals(new DataColumn("A", typeof(int)), new DataColumn("A", typeof(int))));
+            Assert.False(comparer.Equals(new DataColumn("A", typeof(int)), new DataColumn("a", typeof(int))));
+            Assert.False(comparer.Equals(new DataColumn("A", typeof(int)), new DataColumn("A", typeof(string))));
+        }
+
+        private class Row
+        {
+            public string ID { get; set; }
+            public string Region { get; set; }
+            public int Id2 { get; set; }
+        }
+
+        [Fact]
+        public void Conversions_TableToObjectsAndTextChecks()
+        {
+            var table = Table(new object[] { "North", 7 });
+            table.Columns.Add("ID", typeof(int));
+            table.Rows[0]["ID"] = 42;
+            Row row = table.ToCollection<Row>().Single();
+            Assert.Equal("42", row.ID);
+            Assert.Equal("North", row.Region);
+            Assert.Equal(0, row.Id2);
+
+            Assert.True(" 12 ".IsNumber());
+            Assert.False("12a".IsNumber());
+            Assert.False(((string)null).IsNumber());
+            Assert.True("Report Name".CaseInsensitiveContains("report"));
+            Assert.Equal("x-x", "A-a".ReplaceInsensitive("a", "x"));
+        }
+
+        [Fact]
+        public void Messages_ComeFromTheDataFile_AndUnknownCodesStayVisible()
+        {
+            var messages = GlobalSharedData.Instance.ErrorMessageCodeCollection;
+            Assert.True(messages.Count > 200);
+            Assert.Equal("0xNOPE", messages.GetMessage("0xNOPE"));
+            Assert.Contains("365", messages.GetMessage("0xBIV", new Dictionary<string, string> { { "number", "365" } }));
+            Assert.StartsWith("0xBIV001: ", messages.GetMessageWithCode("0xBIV001", "en-US"));
+            Assert.Equal(string.Empty, GlobalSharedData.Instance.HelpLinkCodeCollection.GetHelpLink("none", "none"));
+        }
+    }
+}
