@@ -1,5 +1,6 @@
 using Selvivik.Common;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;

@@ -10,6 +10,7 @@ using Selvivik.Common.Resources;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using System.Windows;
 

@@ -11,7 +11,7 @@ namespace Selvivik.Data
     using Selvivik.Common.Events;
     using Selvivik.Common.Helper;
     using Selvivik.Common.Data;
-    using Selvivik.Common.DelegateFactory;
+    using static Selvivik.Common.DelegateFactory;
     using Telerik.Windows.Controls;
     using Selvivik.Common.Data.ModelHelper;
     using Selvivik.Common.Plugin;

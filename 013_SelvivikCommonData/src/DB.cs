@@ -1,4 +1,5 @@
 using Selvivik.Common.Helper;
+using TypeHelper = Selvivik.Entities.TypeHelper;
 using Selvivik.Common.Logging;
 using Devart.Data.Oracle;
 using FirebirdSql.Data.FirebirdClient;

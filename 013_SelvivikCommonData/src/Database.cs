@@ -7,6 +7,7 @@ using System.Data.Odbc;
 
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Helper;
+using TypeHelper = Selvivik.Entities.TypeHelper;
 
 using Devart.Data.Oracle;
 using FirebirdSql.Data.FirebirdClient;

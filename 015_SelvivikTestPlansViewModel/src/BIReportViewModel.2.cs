@@ -17,6 +17,7 @@ using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Threading;
 using Selvivik.Common.Command;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.ViewModel;

@@ -11,7 +11,7 @@ using Selvivik.Interfaces;
 using Selvivik.Entities;
 using Selvivik.CommonControls;
 using Telerik.Windows.Controls;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Model.NavigationModel;
 using Selvivik.Constants;

@@ -7,6 +7,7 @@ using Selvivik.Entities;
 using Selvivik.Data;
 using Selvivik.Common.View;
 using Selvivik.Common.Command;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using System.Threading.Tasks;
 using System.Windows;
 using Selvivik.Common.Logging;

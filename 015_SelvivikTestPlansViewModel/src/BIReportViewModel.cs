@@ -17,7 +17,7 @@ using Selvivik.CommonControls.Views.Shell;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Common.Controls;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Grid;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Task;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Selvivik.Common;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 
 namespace Selvivik.Entities;

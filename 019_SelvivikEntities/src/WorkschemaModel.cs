@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using Selvivik.Common;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Helper;
 using Newtonsoft.Json;

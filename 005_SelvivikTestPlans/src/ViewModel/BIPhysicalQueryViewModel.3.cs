@@ -1,6 +1,7 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;

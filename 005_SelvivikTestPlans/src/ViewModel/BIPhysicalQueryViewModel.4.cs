@@ -3,6 +3,7 @@ using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;

@@ -3,7 +3,7 @@
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Utilities;

@@ -14,7 +14,7 @@ using System.Diagnostics;
 using System.Web;
 
 using Selvivik.Common;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.IO;
 using Selvivik.Controller;

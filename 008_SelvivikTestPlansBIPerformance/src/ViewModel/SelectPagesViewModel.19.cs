@@ -11,7 +11,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Data.Common;
 using Selvivik.Data.StorageLayer;
 using Selvivik.Entities;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Data;
 

@@ -21,6 +21,7 @@ using Selvivik.Common.Events;
 using System.Linq.Expressions;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common;
 using Selvivik.CommonControls.Model.Captures;
 using Selvivik.CommonControls.ViewModel.Captures;

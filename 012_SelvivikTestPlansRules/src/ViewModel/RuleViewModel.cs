@@ -3,6 +3,7 @@ using Selvivik.Entities;
 using System;
 using Selvivik.Common;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using System.Data;
 using Selvivik.Data;
 using System.ComponentModel.Composition;

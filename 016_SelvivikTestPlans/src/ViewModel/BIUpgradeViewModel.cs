@@ -5,7 +5,7 @@ using System.Windows;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Command;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Extensions;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls.AboutWindow;

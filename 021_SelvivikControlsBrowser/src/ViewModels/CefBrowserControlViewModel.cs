@@ -1,6 +1,7 @@
 using CefSharp;
 using CefSharp.Wpf;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 

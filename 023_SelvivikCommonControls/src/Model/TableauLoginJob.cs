@@ -4,7 +4,7 @@ using System.Data;
 using Selvivik.Arch.Lib.ODFG;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;

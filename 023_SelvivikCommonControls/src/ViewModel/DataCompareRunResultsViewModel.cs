@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;

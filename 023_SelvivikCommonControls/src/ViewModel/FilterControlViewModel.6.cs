@@ -17,7 +17,7 @@ using System.Web;
 using Telerik.Windows.Controls;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 
 namespace Selvivik.CommonControls.ViewModel

@@ -15,7 +15,7 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Converter;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 
 namespace Selvivik.CommonControls.ViewModel
 {

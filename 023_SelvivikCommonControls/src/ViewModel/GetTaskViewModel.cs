@@ -5,6 +5,7 @@ using Selvivik.CommonControls.Views;
 using Selvivik.CommonControls.Views.Functional;
 using Selvivik.Common;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;

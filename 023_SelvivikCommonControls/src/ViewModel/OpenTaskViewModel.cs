@@ -11,6 +11,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.CommonControls.Model.Functional;
 using System.Runtime.Remoting.Messaging;
 using Selvivik.Data;

@@ -5,7 +5,7 @@ using Selvivik.CommonControls.Model.Functional.PowerBILocal;
 using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Data;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;

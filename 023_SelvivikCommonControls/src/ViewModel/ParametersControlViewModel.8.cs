@@ -26,7 +26,7 @@ using Selvivik.CommonControls.Model.BI.Sqvi;
 using Selvivik.CommonControls.Model.Functional.Data;
 using Selvivik.CommonControls.Controls;
 using Selvivik.Entities.BI;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.QvdTestPlanGenerator.GenerationEngine;
 using Selvivik.Entities.Qlik;
 using System.Windows.Media.Animation;

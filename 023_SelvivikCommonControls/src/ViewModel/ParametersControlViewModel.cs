@@ -2,7 +2,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
 using Selvivik.Common.Controls;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.CommonUtilities;
 using Selvivik.CommonUtilities.CommonTypes;

@@ -15,6 +15,7 @@ using FontAwesome.WPF;
 using SelvivikEx = Selvivik.Entities;
 using SelvivikLog = Selvivik.Common.Logging;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Converters;
 using Selvivik.Common.Extensions;
 using Selvivik.Common.General;

@@ -16,6 +16,7 @@ using Selvivik.Common.Logging;
 
 using Selvivik.Common.AgentModel;
 using Selvivik.Common.Command;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Selvivik.Common.Controls;
 using System.Linq;
 using System.Xml.Schema;

@@ -20,6 +20,7 @@ namespace Selvivik.CommonControls.ViewModel
     using Selvivik.Common;
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Command;
+    using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
     using Selvivik.Common.Configuration;
     using Selvivik.Common.Controls;
     using Selvivik.Common.Helper;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Entities;
 using Selvivik.Common.Events;
 using Selvivik.Data;

@@ -3,6 +3,7 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Events;

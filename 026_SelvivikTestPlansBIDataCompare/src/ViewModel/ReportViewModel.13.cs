@@ -3,7 +3,7 @@ using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Constants;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Data;

@@ -10,7 +10,7 @@ using System.Threading;
 using System.Windows;
 using Selvivik.Common.Command;
 using Selvivik.Common.DataAccess;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Model;

@@ -16,7 +16,7 @@ using Selvivik.Entities;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Lib;

@@ -2,6 +2,7 @@ using Selvivik.CommonControls.Model.Stress;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Flyout;

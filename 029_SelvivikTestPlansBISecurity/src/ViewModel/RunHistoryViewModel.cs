@@ -6,6 +6,7 @@ using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Encryption;
 using Selvivik.Common.Events;

@@ -14,6 +14,7 @@ namespace Selvivik.TestPlans.ViewModel
 {
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Command;
+    using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
     using Selvivik.Common.Events;
     using Selvivik.Common.Logging;
     using Selvivik.CommonControls.Model.Dashboard;

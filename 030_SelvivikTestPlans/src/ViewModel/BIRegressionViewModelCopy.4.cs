@@ -16,6 +16,7 @@ using Selvivik.Task.Services.Connection;
 using System.Threading.Tasks;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Model.Dashboard;

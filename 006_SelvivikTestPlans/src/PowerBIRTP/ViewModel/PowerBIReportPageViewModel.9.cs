@@ -44,7 +44,7 @@ using System.Resources;
 using Selvivik.StandardLibrary;
 using Telerik.Windows.Data;
 using Selvivik.TestPlans.Data.Util;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.WindsorIoC;
 using Selvivik.GridFrame.DataExporter;
 using System.Windows.Controls;

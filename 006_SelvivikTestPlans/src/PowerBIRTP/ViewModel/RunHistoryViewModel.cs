@@ -12,6 +12,7 @@ using System.Threading;
 using System.Windows;
 using Selvivik.CommonControls.Model;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.ArchitectedInterfaces;

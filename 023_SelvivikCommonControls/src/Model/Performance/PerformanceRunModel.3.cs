@@ -13,7 +13,7 @@ using System.Data.SQLite;
 using Microsoft.Rest;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.PowerBI.Api;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using System.Text;
 using System.Web;
 using Selvivik.Controls.Browser;

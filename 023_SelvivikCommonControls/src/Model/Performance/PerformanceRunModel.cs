@@ -27,7 +27,7 @@ using Window = System.Windows.Window;
 using System.Web;
 using Path = System.IO.Path;
 using Selvivik.CommonControls.Converter;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 
 namespace Selvivik.CommonControls.Model.Performance
 {

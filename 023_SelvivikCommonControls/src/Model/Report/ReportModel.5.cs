@@ -1,5 +1,5 @@
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.GlobalSharedDataObjects;
 using Selvivik.Common.Helper;

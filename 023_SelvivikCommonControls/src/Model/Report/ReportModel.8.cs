@@ -23,7 +23,7 @@ using Selvivik.Common.Configuration;
 using Telerik.Windows.Controls;
 using ModelEntities = Selvivik.Entities;
 using System.Windows;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using System.Diagnostics;
 using System.Windows.Resources;
 

@@ -2,7 +2,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Properties;
 using Selvivik.Common;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -11,7 +11,7 @@ using Selvivik.Common.Logging;
 using Newtonsoft.Json;
 using Selvivik.Common.Events;
 using System.Xml.Serialization;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 
 namespace Selvivik.CommonControls.Model.Upgrade
 {

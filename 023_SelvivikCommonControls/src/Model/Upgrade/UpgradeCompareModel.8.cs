@@ -2,7 +2,7 @@ using System;
 using System.Linq.Expressions;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using static Selvivik.Common.GlobalSharedData;
 using Selvivik.Common.Events;
 using Selvivik.Data;

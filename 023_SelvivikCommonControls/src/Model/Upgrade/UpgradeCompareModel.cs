@@ -8,7 +8,7 @@ using Selvivik.Common;
 using Selvivik.Controls.Dialogs;
 using Selvivik.Common.Events;
 using Selvivik.Data;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using System.Windows;
 using Selvivik.CommonControls.Utilities;
 using System.Collections.Concurrent;

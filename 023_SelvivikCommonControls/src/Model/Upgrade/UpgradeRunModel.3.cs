@@ -4,7 +4,7 @@ using CefSharp.Wpf;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Common.Security;
