@@ -1446,7 +1446,7 @@ namespace Selvivik.Data
                         // The config key must exist, or ToString throws. Text that is not a number
                         // leaves waitTime at 0, which is passed on as the timeout.
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out waitTime);
-                        using (automationManager = new AutomationManager(PoolId, Selvivik.Common.Browser.CHROME, waitTime, usePooling, waitHandle, biModel.Mapping))
+                        using (automationManager = new AutomationManager(PoolId, Selvivik.Common.Browser.Chrome, waitTime, usePooling, waitHandle, biModel.Mapping))
                         {
 
                             DataSet ds = new DataSet();
@@ -2531,7 +2531,7 @@ namespace Selvivik.Data
             #region Get Page PDF
             // PDF steps are added only for the CEF browser, even when Get_Page_PDF is set. The
             // file key is "<Page_Id>_PDF".
-            if (biModel.SelectedBrowser == Selvivik.Common.Browser.CEFSHARPBROWSER)
+            if (biModel.SelectedBrowser == Selvivik.Common.Browser.CefSharp)
             {
                 if (Get_Page_PDF)
                 {
@@ -2584,7 +2584,7 @@ namespace Selvivik.Data
                 Commands.Rows.Add("runScriptAndWait", "return window.Return_Variable;", "true");
 
 
-                if (biModel.SelectedBrowser == Selvivik.Common.Browser.CEFSHARPBROWSER)
+                if (biModel.SelectedBrowser == Selvivik.Common.Browser.CefSharp)
                 {
                     if (Get_Page_PDF)
                     {

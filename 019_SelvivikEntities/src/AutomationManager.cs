@@ -64,7 +64,7 @@ namespace Selvivik.Entities
 
             // IE11 is run as plain IE unless is_obiee is set. Only that case keeps the IE11 pool
             // entry.
-            if (browserType == Common.Browser.IE11 && !is_obiee) { browserType = Common.Browser.IE; }
+            if (browserType == Common.Browser.IE && !is_obiee) { browserType = Common.Browser.IE; }
 
             // With pooling the driver is keyed by poolKey; without it the pool manager hands out a
             // driver by browser type only.
@@ -128,7 +128,7 @@ namespace Selvivik.Entities
             usePooling = true;
             // IE11 is always folded into IE on this path. The mapping is written back into the
             // caller's BrowserProperties, so the caller sees the change.
-            if (properties.BrowserType == Common.Browser.IE11) { properties.BrowserType = Common.Browser.IE; }
+            if (properties.BrowserType == Common.Browser.IE) { properties.BrowserType = Common.Browser.IE; }
             // useSinglePool picks the single-instance driver for these properties. Otherwise a
             // pooled driver keyed by BrowserHandleId is used.
             if (useSinglePool)
@@ -176,7 +176,7 @@ namespace Selvivik.Entities
             poolingObject = driverObject;
 
             // Writes IE back into the shared properties object, as the other constructor does.
-            if (properties.BrowserType == Common.Browser.IE11)
+            if (properties.BrowserType == Common.Browser.IE)
             {
                 properties.BrowserType = Common.Browser.IE;
             }

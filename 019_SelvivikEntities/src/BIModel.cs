@@ -1006,7 +1006,7 @@ namespace Selvivik.Entities
                 }
                 if (_selectedBrowser == Browser.OpenQABrowser && BI_Type.softwareType == BISoftware.POWER_BI)
                 {
-                    _selectedBrowser = Browser.InternetExplorer;
+                    _selectedBrowser = Browser.IE;
                 }
 
 

@@ -39,7 +39,7 @@ namespace Selvivik.Entities
         /// Selenium_BTime receives the startup time in seconds. A settings key that is read with
         /// ToString must be present; parse failures fall back to 0 or false.
         /// </summary>
-        private static void CreateSeleniumDriver(ref OpenQA.Selenium.IWebDriver driver, ref double Selenium_BTime, string con_name, Browser browser_type = Browser.CHROMIUM, bool isstressrun = false)
+        private static void CreateSeleniumDriver(ref OpenQA.Selenium.IWebDriver driver, ref double Selenium_BTime, string con_name, Browser browser_type = Browser.Chromium, bool isstressrun = false)
         {
             DateTime? starttime = DateTime.Now;
             DateTime? endtime = DateTime.Now;
@@ -50,7 +50,7 @@ namespace Selvivik.Entities
             FirefoxProfile firefoxProfile = null;
             // IPHONE requests are mapped to CHROMIUM here, before any branch is chosen, so they
             // start with the Chromium binary and profile settings.
-            browser_type =browser_type == Browser.IPHONE ? Browser.CHROMIUM:browser_type; 
+            browser_type =browser_type == Browser.IPHONE ? Browser.Chromium:browser_type; 
             if (browser_type == Browser.IE)
             {
                 string iedriverpath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "IEDriverServer");
@@ -66,7 +66,7 @@ namespace Selvivik.Entities
             }
             else
             {
-                if (browser_type == Browser.CHROME)
+                if (browser_type == Browser.Chrome)
                 {
                     Logger.Write(Selvivik.Common.Logging.LogLevel.Debug, "Loading Chrome Driver Profile");
                     string driverspath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "ChromeDriverServer");
@@ -148,7 +148,7 @@ namespace Selvivik.Entities
                     Logger.Write(Selvivik.Common.Logging.LogLevel.Debug, "Loaded Chrome Driver Profile");
 
                 }
-                else if( browser_type== Browser.CHROMIUM)
+                else if( browser_type== Browser.Chromium)
                 {
                     Logger.Write(Selvivik.Common.Logging.LogLevel.Debug, "Loading Chrome Driver Profile");
                     string driverspath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "ChromeDriverServer");
@@ -209,7 +209,7 @@ namespace Selvivik.Entities
 
                 }
 
-                else if (browser_type == Browser.HEADLESSCHROMIUM)
+                else if (browser_type == Browser.ChromiumHeadless)
                 {
                     Logger.Write(Selvivik.Common.Logging.LogLevel.Debug, "Loading Chrome Driver Profile");
                     string driverspath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "ChromeDriverServer");
@@ -375,7 +375,7 @@ namespace Selvivik.Entities
                 FirefoxOptions fopt = new FirefoxOptions();
                 // Headless arguments apply only when the configured browser type is HEADLESS, not
                 // based on the browser_type passed to the caller.
-                if (browser == Browser.HEADLESS)
+                if (browser == Browser.Headless)
                 {
                     fopt.AddArguments(arguments.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries));
                 }
@@ -431,7 +431,7 @@ namespace Selvivik.Entities
                             FirefoxOptions fopt = new FirefoxOptions();
                             string browser_type = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
                             Browser browser = (Browser)Enum.Parse(typeof(Browser), browser_type);
-                            if (browser == Browser.HEADLESS)
+                            if (browser == Browser.Headless)
                             {
                                 fopt.AddArguments(arguments.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries));
                             }

@@ -32,7 +32,7 @@ namespace Selvivik.Entities
         public static bool IsTypeOf(this IWebDriver driver, Browser type)
         {
             bool result = false;
-            if( type == Browser.chrome && driver.GetType() == typeof(OpenQA.Selenium.Chrome.ChromeDriver))
+            if( type == Browser.Chrome && driver.GetType() == typeof(OpenQA.Selenium.Chrome.ChromeDriver))
             {
                 result = true;
             }
@@ -40,7 +40,7 @@ namespace Selvivik.Entities
             {
                 result = true;
             }
-            else if(type == Browser.ie && driver.GetType() == typeof(OpenQA.Selenium.IE.InternetExplorerDriver))
+            else if(type == Browser.IE && driver.GetType() == typeof(OpenQA.Selenium.IE.InternetExplorerDriver))
             {
                 result = true;
             }
@@ -48,7 +48,7 @@ namespace Selvivik.Entities
             {
                 result = true;
             }
-            else if(type == Browser.iChrome && driver.GetType() == typeof(OpenQA.Selenium.Chrome.ChromeDriver))
+            else if(type == Browser.Chrome && driver.GetType() == typeof(OpenQA.Selenium.Chrome.ChromeDriver))
             {
                 result = true;
             }

@@ -418,14 +418,14 @@ namespace Selvivik.Entities
                 case Browser.IE:
                     createInstance = () => GetIEDriver(con_name, browserWidth, browserHeight);
                     break;
-                case Browser.FireFox:
+                case Browser.Firefox:
                 case Browser.HeadlessFireFox:
                     createInstance = () => GetFireFoxDriver(con_name, browserWidth, browserHeight);
                     break;
                 case Browser.Chrome:
                     createInstance = () => GetChromeDriver(con_name, browserWidth, browserHeight);
                     break;
-                case Browser.CHROMIUM:
+                case Browser.Chromium:
                     {
                         // When the setting is missing or unparsable, TryParse sets the out value
                         // to false, so the default of true never survives; only an explicit "true"

@@ -110,9 +110,9 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // The connection check and the browser-changed subscription apply only when the
                 // configured browser or the test case's own browser is one of the embedded kinds.
                 // Either side alone is enough.
-                if (browser_type.Equals(Browser.EDGEWEBVIEW) || testCase.BIModel.SelectedBrowser.Equals(Browser.EDGEWEBVIEW)
-                                || browser_type.Equals(Browser.WPFEDGEBROWSER) || testCase.BIModel.SelectedBrowser.Equals(Browser.WPFEDGEBROWSER)
-                                || browser_type.Equals(Browser.WPFCEFSHARP) || testCase.BIModel.SelectedBrowser.Equals(Browser.WPFCEFSHARP)
+                if (browser_type.Equals(Browser.EdgeBrowser) || testCase.BIModel.SelectedBrowser.Equals(Browser.EdgeBrowser)
+                                || browser_type.Equals(Browser.EdgeBrowser) || testCase.BIModel.SelectedBrowser.Equals(Browser.EdgeBrowser)
+                                || browser_type.Equals(Browser.CefSharp) || testCase.BIModel.SelectedBrowser.Equals(Browser.CefSharp)
                                 )
                 {
                     // The handler is removed in the finally block, so it stays attached only for
@@ -229,15 +229,15 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         // The check order matters: EDGEWEBVIEW is tested first, so it wins even
                         // when the other side names a WPF browser. The embedded paths hide the
                         // page's capture button, while the Selenium path shows one.
-                        if (browser_type == Browser.EDGEWEBVIEW || testCase.BIModel.SelectedBrowser == Browser.EDGEWEBVIEW)
+                        if (browser_type == Browser.EdgeBrowser || testCase.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                         {
                             parameters.ShowCaptureButton = false;
                             testCase.PostCallBack = testCase.PostMessage;
                             var steps = tableauService.PrepareStepsForCapture(sheetname, testCase.PageName, parameters, new List<TableauMark>(), new List<TableauFilter>(), true, true, true);
                             results = tableauService.ExecuteUsing_EdgeBrowser(biModel, steps, data, Guid.NewGuid().ToString(), true, testCase.BrowserControl, testCase.PostCallBack);
                         }
-                        else if (browser_type == Browser.WPFEDGEBROWSER || testCase.BIModel.SelectedBrowser == Browser.WPFEDGEBROWSER
-                            || browser_type == Browser.WPFCEFSHARP || testCase.BIModel.SelectedBrowser == Browser.WPFCEFSHARP)
+                        else if (browser_type == Browser.EdgeBrowser || testCase.BIModel.SelectedBrowser == Browser.EdgeBrowser
+                            || browser_type == Browser.CefSharp || testCase.BIModel.SelectedBrowser == Browser.CefSharp)
                         {
                             parameters.ShowCaptureButton = false;
                             testCase.PostCallBack = testCase.PostMessage;

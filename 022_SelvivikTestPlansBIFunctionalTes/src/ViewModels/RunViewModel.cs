@@ -1017,7 +1017,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
         /// <param name="_model"> BI model</param>
         private void GetBrowserInstanceFromPool(FunctionalTestCaseModel functionalTC, BIModel _model)
         {
-            if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Selvivik.Common.Browser.CEFBrowser)
+            if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Selvivik.Common.Browser.CefSharp)
             {
                 var hasPool = BrowserObjectPoolManager.Instance.HasActivePool(functionalTC.UniqueKey);
                 if (!hasPool)

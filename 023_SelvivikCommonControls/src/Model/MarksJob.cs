@@ -301,7 +301,7 @@ namespace Selvivik.CommonControls.Model
                         // The WPF CefSharp browser is used only outside server mode. CEFAutomation
                         // runs headless, and every other browser, including CEF on a server, goes
                         // through Selenium.
-                        if(!GlobalSharedData.Instance.IsServer && testcasemodel.BIConnection.SelectedBrowser == Browser.CEF)
+                        if(!GlobalSharedData.Instance.IsServer && testcasemodel.BIConnection.SelectedBrowser == Browser.CefSharp)
                             tdbService.ExecuteUsing_Cefsharp_WPFBrowser(testcasemodel.BIConnection, browserProperties, dt);
                         else if(testcasemodel.BIConnection.SelectedBrowser == Browser.CEFAutomation)
                             tdbService.ExecuteUsing_Cefsharp_HeadlessBrowser(testcasemodel.BIConnection, dt,testcasemodel.UniqueKey);

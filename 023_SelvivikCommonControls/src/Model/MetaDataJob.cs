@@ -430,12 +430,12 @@ namespace Selvivik.CommonControls.Model
             // The WPF CefSharp browser is used only outside server mode. The headless CefSharp
             // path applies in both modes, and every other browser choice goes through the Selenium
             // steps.
-            if (!Common.GlobalSharedData.Instance.IsServer && fmodel.BIConnection.SelectedBrowser == Selvivik.Common.Browser.CefSharp_WPF)
+            if (!Common.GlobalSharedData.Instance.IsServer && fmodel.BIConnection.SelectedBrowser == Selvivik.Common.Browser.CefSharp)
             {
                 val = servores.ExecuteUsing_Cefsharp_WPFBrowser(m, prop, seleniumsteps);
 
             }
-            else if (fmodel.BIConnection.SelectedBrowser == Selvivik.Common.Browser.CefSharp_Headless)
+            else if (fmodel.BIConnection.SelectedBrowser == Selvivik.Common.Browser.Headless)
             {
                 val = servores.ExecuteUsing_Cefsharp_HeadlessBrowser(m, seleniumsteps, fmodel.UniqueKey);
             }

@@ -128,7 +128,7 @@ namespace Selvivik.CommonControls.Model
                 // FirefoxSelenium. The branch below still tests the connection's original browser.
                 // So on a server a Cefsharp connection falls through to the Selenium path with
                 // Firefox properties.
-                Browser selectedBrowser = objFunctTestCase.BIConnection.SelectedBrowser == Browser.Cefsharp ? Browser.FirefoxSelenium : objFunctTestCase.BIConnection.SelectedBrowser;
+                Browser selectedBrowser = objFunctTestCase.BIConnection.SelectedBrowser == Browser.CefSharp ? Browser.Firefox : objFunctTestCase.BIConnection.SelectedBrowser;
                 BrowserProperties browserprops = new BrowserProperties(objFunctTestCase.UniqueKey, selectedBrowser, browserTimeOut, objFunctTestCase.BIConnection.Mapping);
 
                 TableauDataService tableauDataService = new TableauDataService();
@@ -143,7 +143,7 @@ namespace Selvivik.CommonControls.Model
                 TableauObject biObject = ((TableauObject)objFunctTestCase.BiObject);
                 biModel.tableau_content_url = biObject.Path;
                 object vizData = null;
-                if(!GlobalSharedData.Instance.IsServer && objFunctTestCase.BIConnection.SelectedBrowser == Browser.Cefsharp)
+                if(!GlobalSharedData.Instance.IsServer && objFunctTestCase.BIConnection.SelectedBrowser == Browser.CefSharp)
                     vizData = tableauDataService.ExecuteUsing_Cefsharp_WPFBrowser(biModel, browserprops, commandsTable);
                 else if (objFunctTestCase.BIConnection.SelectedBrowser == Browser.HeadlessSelenium)
                     vizData = tableauDataService.ExecuteUsing_Cefsharp_HeadlessBrowser(biModel, commandsTable, objFunctTestCase.UniqueKey, null);

@@ -322,7 +322,7 @@ namespace Selvivik.CommonControls.Model
 			{
 				result = dataService.ExecuteUsing_Cefsharp_WPFBrowser(objBIMOdel, seleniumBrowserProperties, SeleniumCommandsSchemaStructure);
 			}
-			else if (BiConnection.SelectedBrowser == Browser.HeadlessCefSharp)
+			else if (BiConnection.SelectedBrowser == Browser.Headless)
 			{
 				result = dataService.ExecuteUsing_Cefsharp_HeadlessBrowser(objBIMOdel, SeleniumCommandsSchemaStructure, UniqueKey, null);
 			}
@@ -430,7 +430,7 @@ namespace Selvivik.CommonControls.Model
 			{
 				result = dataService.ExecuteUsing_Cefsharp_WPFBrowser(objBIMOdel, seleniumBrowserProperties, SeleniumCommandsSchemaStructure);
 			}
-			else if (BiConnection.SelectedBrowser == Browser.HeadlessCefSharp)
+			else if (BiConnection.SelectedBrowser == Browser.Headless)
 			{
 				result = dataService.ExecuteUsing_Cefsharp_HeadlessBrowser(objBIMOdel, SeleniumCommandsSchemaStructure, UniqueKey, null);
 			}

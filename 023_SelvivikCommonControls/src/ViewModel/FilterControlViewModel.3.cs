@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.ViewModel
                 object ResponseData = null;
                 // The embedded Cefsharp browser is used only on a client; a server always goes
                 // through GetSheetDataFromViz.
-                if (!Selvivik.Common.GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Selvivik.Common.Browser.Cefsharp)
+                if (!Selvivik.Common.GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Selvivik.Common.Browser.CefSharp)
                 {
                    
                     ResponseData = tableauService.ExecuteUsing_Cefsharp_WPFBrowser(newModel, browserProperties, dt);

@@ -26,7 +26,7 @@ namespace Selvivik.CommonControls.ViewModel
     {
         private async Task LoadTableauFilters()
         {
-            Browser browser = Browser.HeadlessChromeInstance;
+            Browser browser = Browser.HeadlessChrome;
             string browserTypeStr = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
             browser = (Browser)Enum.Parse(typeof(Browser), browserTypeStr);
 
@@ -58,7 +58,7 @@ namespace Selvivik.CommonControls.ViewModel
             // A row limit of 0 matches "maxrows=0" in the URL, so only filter definitions are
             // requested and no data rows.
             tableauParams.MaxRows = 0;
-            if (browser == Browser.EdgeChromiumBrowser)
+            if (browser == Browser.EdgeBrowser)
             {
                 tableauParams.ShowCaptureButton = false;
             }
@@ -87,11 +87,11 @@ namespace Selvivik.CommonControls.ViewModel
 
             // Each browser type has its own runner, and anything not listed here falls back to
             // Selenium steps.
-            if (browser == Browser.ChromeInstance)
+            if (browser == Browser.Chrome)
             {
                 returnValue = tabService.ExecuteUsing_Cefsharp_HeadlessBrowser(newBIConnection, tab, Guid.NewGuid().ToString()) as Dictionary<string, dynamic>;
             }
-            else if (browser == Browser.EdgeChromiumBrowser)
+            else if (browser == Browser.EdgeBrowser)
             {
                 // The embedded browsers report progress back through this callback.
                 PostCallBack = PostMessage;
@@ -120,7 +120,7 @@ namespace Selvivik.CommonControls.ViewModel
             // The Edge path may return the response data as JSON text or as key/value pairs, so
             // both forms are tried. If both fail, the empty dictionary stays in place and no
             // filters are found.
-            if (newBIConnection.SelectedBrowser == Browser.EdgeChromiumBrowser)
+            if (newBIConnection.SelectedBrowser == Browser.EdgeBrowser)
             {
                 try
                 {
@@ -168,7 +168,7 @@ namespace Selvivik.CommonControls.ViewModel
                     if (response.Key.Contains("_Filters"))
                     {
                         var responseValue = response.Value;
-                        if (BIConnection.SelectedBrowser == Browser.EdgeChromiumBrowser)
+                        if (BIConnection.SelectedBrowser == Browser.EdgeBrowser)
                         {
                             // The Edge payload goes through JToken to get plain JSON text that the
                             // converter-based deserialization can take.
@@ -205,7 +205,7 @@ namespace Selvivik.CommonControls.ViewModel
                             // remaining selected worksheets are still processed.
                             try
                             {
-                                if (BIConnection.SelectedBrowser == Browser.EdgeChromiumBrowser)
+                                if (BIConnection.SelectedBrowser == Browser.EdgeBrowser)
                                 {
                                     responseValue = JToken.Parse(responseValue);
                                     responseValue = responseValue.ToString();

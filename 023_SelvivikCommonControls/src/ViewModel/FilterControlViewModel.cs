@@ -38,7 +38,7 @@ namespace Selvivik.CommonControls.ViewModel
                 }
 
                 var functionalTC = (Testcase as FunctionalTestCaseModel);
-                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                 {
                     var connected = await BIOperationsManager.Instance.CheckConnectionSession(functionalTC.BIConnection.BI_Type.softwareType, 
                         new List<BIModel> { functionalTC.BIConnection }, 0);
@@ -99,7 +99,7 @@ namespace Selvivik.CommonControls.ViewModel
                             bool launchBrowser = false;
                             // The embedded browser session was already checked before the task
                             // started, so only automated browsers need a login here.
-                            if (functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                            if (functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                             {
                                 launchBrowser = true;
                             }
@@ -138,7 +138,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 foreach (DataRow rows in tableauJSApiManager.dataTable.Select())
                                     operationsResultTable.Rows.Add(rows.ItemArray);
 
-                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                                 {
                                     // Inserted at index 0 so the embedded browser waits for the
                                     // page's DOM-ready flag before any launch step runs.
@@ -192,14 +192,14 @@ namespace Selvivik.CommonControls.ViewModel
                                 // key in the result dictionary read below.
                                 table.Rows.Add("runScript", "return window.ErrorMessage;", "Error");
                                 object c = null;
-                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                                 {
                                     // The CefSharp check here repeats the IsServer test from the
                                     // launch step, so a server run with CefSharp selected uses
                                     // Selenium for both steps.
                                     c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Cefsharp_WPFBrowser(functionalTC.BIConnection, browserProp, table, 60000, false, false, GetTaskModel.WaitOption.JSReadyState));
                                 }
-                                else if(functionalTC.BIConnection.SelectedBrowser == Browser.WebViewer2)
+                                else if(functionalTC.BIConnection.SelectedBrowser == Browser.EdgeBrowser)
                                 {
                                     c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Edgium_WebView2Browser(functionalTC.BIConnection, browserProp, table));
                                 }

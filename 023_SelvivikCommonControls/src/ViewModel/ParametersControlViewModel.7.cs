@@ -71,7 +71,7 @@ namespace Selvivik.CommonControls.ViewModel
                 table.Rows.Add(item.ItemArray);
             }
 
-            Browser selectedBrowser = Browser.Cefsharp;
+            Browser selectedBrowser = Browser.CefSharp;
             // The configured name must match a Browser member exactly, or Enum.Parse throws. A
             // timeout that fails to parse stays 0.
             var browserType = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
@@ -86,12 +86,12 @@ namespace Selvivik.CommonControls.ViewModel
                 case Browser.IE:            
                 case Browser.Chrome:
                 case Browser.Firefox:
-                case Browser.ChromeHeadless:
+                case Browser.HeadlessChrome:
                     {
                         vizData = tableauService.ExecuteSeleniumSteps(updatedBIModel, table);
                         break;
                     }
-                case Browser.Cefsharp_HeadlessBrowser:
+                case Browser.Headless:
                     {
                         vizData = tableauService.ExecuteUsing_Cefsharp_HeadlessBrowser(updatedBIModel, table, Guid.NewGuid().ToString());
                         break;
@@ -104,7 +104,7 @@ namespace Selvivik.CommonControls.ViewModel
                         vizData = tableauService.ExecuteUsing_EdgeBrowser(updatedBIModel, table, string.Empty, Guid.NewGuid().ToString(), false, BrowserControl, PostCallBack);
                         break;
                     }
-                case Browser.Cefsharp:
+                case Browser.CefSharp:
                     {
                         var browserProp = new BrowserProperties(Guid.NewGuid().ToString(), selectedBrowser, browserTimeOut, updatedBIModel.Mapping);
                         PostCallBack = new PostMessageDelegate(PostMessage);

@@ -1266,7 +1266,7 @@ namespace Selvivik.CommonControls.ViewModel
             try
             {
                 var seleniumbrowsertype = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
-                Browser bs = Browser.Chome;
+                Browser bs = Browser.Chrome;
                 // An unknown browser name makes Enum.Parse throw, which ends in the alert below.
                 // The Chome default is always overwritten.
                 bs = (Browser)Enum.Parse(typeof(Browser), seleniumbrowsertype);

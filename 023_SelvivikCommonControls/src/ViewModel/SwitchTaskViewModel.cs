@@ -793,7 +793,7 @@ namespace Selvivik.CommonControls.ViewModel
                 try
                 {
 
-                    Selvivik.Common.Browser browser = Browser.InternetExplorer;
+                    Selvivik.Common.Browser browser = Browser.IE;
                    
                     var browserType = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
                     browser = (Selvivik.Common.Browser)Enum.Parse(typeof(Selvivik.Common.Browser), browserType);

@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // For Internet Explorer the payload may arrive as a JSON string, so parsing it is
                 // tried first. If that fails, it is read as a key/value collection. If both fail,
                 // reportJson stays empty and every later lookup misses.
-                if (browserType == Common.Browser.INTERNETEXPLORER)
+                if (browserType == Common.Browser.IE)
                 {
                     try
                     {
@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 var val = ele.Value;
                                 // Internet Explorer values are JSON text, so they are parsed and
                                 // re-serialized before being deserialized into filters.
-                                if (captureModel.BICONN_ID_ONE.SelectedBrowser == Common.Browser.INTERNETEXPLORER)
+                                if (captureModel.BICONN_ID_ONE.SelectedBrowser == Common.Browser.IE)
                                 {
                                     JToken ret = JToken.Parse(val);
                                     val = ret.ToString();
@@ -309,7 +309,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     try
                                     {
-                                        if (this.DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.INTERNETEXPLORER)
+                                        if (this.DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.IE)
                                         {
                                             JToken ret = JToken.Parse(val);
                                             val = ret.ToString();
@@ -397,7 +397,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // Parameter and marks values from Internet Explorer are normalized through
                         // JToken, as filter values are. Failures here are not caught locally, so
                         // they are handled by the outer catch and nothing is stored.
-                        if (browserType == Common.Browser.INTERNETEXPLORER)
+                        if (browserType == Common.Browser.IE)
                         {
                             JToken ret = JToken.Parse(val);
                             val = ret.ToString();
@@ -411,7 +411,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     var resData = reportJson["Marks"];
                     if (resData != null && !string.IsNullOrEmpty(resData.ToString()))
                     {
-                        if (browserType == Common.Browser.INTERNETEXPLORER)
+                        if (browserType == Common.Browser.IE)
                         {
                             JToken ret = JToken.Parse(resData);
                             resData = ret.ToString();

@@ -585,7 +585,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 TableauDataService tableauDataService = new TableauDataService();
                                 DataTable seleniumSteps = this.GetSeleniumStepsForRun(connection, report_type, sheetQuery);
                                 object response = null;
-                                if (connection.SelectedBrowser == Browser.CefSharp_Headless)
+                                if (connection.SelectedBrowser == Browser.Headless)
                                 {
                                     response = tableauDataService.ExecuteUsing_Cefsharp_HeadlessBrowser(connection, seleniumSteps, string.Format("{0}_{1}", Test_Plan.Id, this.DataCompare_Model.TestCaseId), null);
                                 }

@@ -732,12 +732,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             object criticalDataContainer = null;
                            
                             
-                            if (myDBConnection.SelectedBrowser == Browser.CEFSHARP)
+                            if (myDBConnection.SelectedBrowser == Browser.CefSharp)
                             {
                                 var reportName = report_type.ToUpper() == "TARGET_REPORT" ? report.Target_Name : report.Source_Name;
                                 criticalDataContainer = dataSource.ExecuteUsing_Cefsharp_HeadlessBrowser(myDBConnection, csvOuptutParams, $"{Test_Plan.Id}_{report.TestCaseId }_{reportName}", null);
                             }
-                            else if (myDBConnection.SelectedBrowser == Browser.EDGE)
+                            else if (myDBConnection.SelectedBrowser == Browser.Edge)
                             {
                                 report.BrowserPoolDelegate = BrowserPoolCallbackMessage;
                                 var reportName = report_type.ToUpper() == "TARGET_REPORT" ? report.Target_Name : report.Source_Name;
@@ -753,7 +753,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 }
                             }
-                            else if (myDBConnection.SelectedBrowser == Browser.WPF)
+                            else if (myDBConnection.SelectedBrowser == Browser.WPFBrowser)
                             {
                                 report.BrowserPoolDelegate = BrowserPoolCallbackMessage;
                                 var reportName = report_type.ToUpper() == "TARGET_REPORT" ? report.Target_Name : report.Source_Name;
@@ -790,7 +790,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             if (tempresponse.ContainsKey("responseData"))
                             {
 
-                                if (myDBConnection.SelectedBrowser == Browser.EDGE)
+                                if (myDBConnection.SelectedBrowser == Browser.Edge)
                                 {
                                     try
                                     {

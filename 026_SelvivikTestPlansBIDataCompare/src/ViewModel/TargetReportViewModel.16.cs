@@ -185,7 +185,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Capturing Bookmark...");
 
-                    if (bimodel.SelectedBrowser == Browser.EDGE_BROWSER)
+                    if (bimodel.SelectedBrowser == Browser.EdgeBrowser)
                     {
                         // The browser-change handler is attached only for Edge and detached only
                         // when the capture returns no message.
@@ -211,7 +211,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     else
                     {
-                        if (bimodel.SelectedBrowser == Browser.EDGE_BROWSER)
+                        if (bimodel.SelectedBrowser == Browser.EdgeBrowser)
                         {
                             _window.Close();
                             report.OnBrowserChanged -= report_Capture_OnBrowserChanged;

@@ -269,7 +269,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         );
 
                 }
-                else if ((browser_type == Browser.CefSharp_WPF) || (captureModel.BICONN_ID_TWO.SelectedBrowser == Browser.CefSharp_WPF) || (browser_type == Browser.CefSharp_OffScreen) || (captureModel.BICONN_ID_TWO.SelectedBrowser == Browser.CefSharp_OffScreen))
+                else if ((browser_type == Browser.CefSharp) || (captureModel.BICONN_ID_TWO.SelectedBrowser == Browser.CefSharp) || (browser_type == Browser.Headless) || (captureModel.BICONN_ID_TWO.SelectedBrowser == Browser.Headless))
                 {
                     captureModel.OnTargetBrowserChanged += parentTPVM.captureModel_OnTargetBrowserChanged;
                     initParams.ShowCaptureButton = false;

@@ -653,7 +653,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // Each browser engine has its own execution path. Any other
                                 // browser falls back to fetching the viz without a browser
                                 // control.
-                                if (bIModelClone.SelectedBrowser == Common.Browser.cefsharp)
+                                if (bIModelClone.SelectedBrowser == Common.Browser.CefSharp)
                                 {
                                     string name = report_type.ToUpper() == ReportType.TARGET_REPORT.ToString() ? report.Target_Name : report.Source_Name;
                                     data = _tableauService.ExecuteUsing_Cefsharp_HeadlessBrowser(bIModelClone, steps, string.Format("{0}_{1}_{2}", Test_Plan.Id, report.TestCaseId, name), null);

@@ -101,7 +101,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     Get_Page_PDF_Enabled = true;
                 }
-                else if (BIModel.SelectedBrowser == Browser.MicrosoftEdge)
+                else if (BIModel.SelectedBrowser == Browser.Edge)
                 {
                     Get_Page_PDF_Enabled = true;
                 }

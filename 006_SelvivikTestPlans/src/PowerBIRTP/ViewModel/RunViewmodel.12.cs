@@ -279,7 +279,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     {
                         try
                         {
-                            if (this.BIModel.SelectedBrowser == Selvivik.Common.Browser.EDGE_HEADLESS)
+                            if (this.BIModel.SelectedBrowser == Selvivik.Common.Browser.EdgeHeadless)
                             {
                                 BrowserObjectPoolManager.Instance.ClearPool(key);
                             }

@@ -293,7 +293,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     try
                     {
                         // The pool manager is chosen from this view model's selected browser type.
-                        if (this.BIModel.SelectedBrowser == Selvivik.Common.Browser.HeadlessBrowser)
+                        if (this.BIModel.SelectedBrowser == Selvivik.Common.Browser.Headless)
                         {
                             Selvivik.Controls.HeadlessBrowser.Pooling.BrowserObjectPoolManager.Instance.ClearPool(key);
                         }

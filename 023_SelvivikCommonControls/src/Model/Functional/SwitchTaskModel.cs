@@ -448,7 +448,7 @@ namespace Selvivik.CommonControls.Model.Functional
             {
                 var functionalTC = Testcase as FunctionalTestCaseModel;
                 var _tableauService = new TableauDataService();
-                Browser browser = Browser.microsoftEdgeHeadless;
+                Browser browser = Browser.EdgeHeadless;
                 var browserType = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
                 // Enum.Parse throws when the configured name matches no Browser member, so the
                 // default assigned above is always replaced or an exception is raised.
@@ -476,7 +476,7 @@ namespace Selvivik.CommonControls.Model.Functional
 
                 // The embedded CefSharp browser is used only on a client. A server always goes
                 // through the Selenium path, even when cefSharp is configured.
-                if (!GlobalSharedData.Instance.IsServer && browser == Browser.cefSharp)
+                if (!GlobalSharedData.Instance.IsServer && browser == Browser.CefSharp)
                 {
                     await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Cefsharp_WPFBrowser(functionalTC.BIConnection, browserProp, table));
                 }
@@ -603,7 +603,7 @@ namespace Selvivik.CommonControls.Model.Functional
             {
                 // Jobs always get headless Edge properties here, whatever browser is configured
                 // for the tab switch.
-                Browser browser = Browser.microsoftEdgeHeadless;
+                Browser browser = Browser.EdgeHeadless;
                 int waitTime = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out waitTime);
                 BrowserProperties browserProp = new BrowserProperties(functionalTC.UniqueKey, browser, waitTime, functionalTC.BIConnection.Mapping);

@@ -68,12 +68,12 @@ namespace Selvivik.CommonControls.Model.Performance
                 // building and result parsing.
                 Stopwatch sw1 = new Stopwatch();
                 sw1.Start();
-                if (bimodel_clone.SelectedBrowser == Browser.Cefsharp_HeadlessBrowser)
+                if (bimodel_clone.SelectedBrowser == Browser.Headless)
                 {
                     result = tab_service.ExecuteUsing_Cefsharp_HeadlessBrowser(bimodel_clone,
                         safeList, string.Format("{0}_{1}_{2}" + Guid.NewGuid().ToString(), TestplanRunId, TestCaseId, this.Model.PageName), null);
                 }
-                else if (bimodel_clone.SelectedBrowser == Browser.Cefsharp_Wpf)
+                else if (bimodel_clone.SelectedBrowser == Browser.CefSharp)
                 {
                     var timeout = 0;
                     // If the setting does not parse, the timeout stays 0.
@@ -83,7 +83,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     result = tab_service.ExecuteUsing_Cefsharp_WPFBrowser(bimodel_clone, browserProperties, safeList, report_para1, false, PostCallBack);
 
                 }
-                else if (bimodel_clone.SelectedBrowser == Browser.WebView2)
+                else if (bimodel_clone.SelectedBrowser == Browser.EdgeBrowser)
                 {
                     result = tab_service.ExecuteUsing_EdgeBrowser(bimodel_clone, safeList, report_para1, Guid.NewGuid().ToString(), false, (dynamic)BrowserControl, PostCallBack);
                 }
@@ -164,17 +164,17 @@ namespace Selvivik.CommonControls.Model.Performance
                     dynamic result = null;
                     Stopwatch sw1 = new Stopwatch();
                     sw1.Start();
-                    if (bimodel_clone.SelectedBrowser == Browser.Cefsharp_HeadlessBrowser)
+                    if (bimodel_clone.SelectedBrowser == Browser.Headless)
                     {
                         result = tab_service.ExecuteUsing_Cefsharp_HeadlessBrowser(bimodel_clone,
                             safeList, string.Format("{0}_{1}_{2}" + Guid.NewGuid().ToString(), TestplanRunId, TestCaseId, this.Model.PageName), null);
                     }
                     else
-                    if (bimodel_clone.SelectedBrowser == Browser.WebView2)
+                    if (bimodel_clone.SelectedBrowser == Browser.EdgeBrowser)
                     {
                         result = tab_service.ExecuteUsing_EdgeBrowser(bimodel_clone, safeList, report_para1, Guid.NewGuid().ToString(), false, (dynamic)BrowserControl, PostCallBack);
                     }
-                    else if (bimodel_clone.SelectedBrowser == Browser.Cefsharp_Wpf)
+                    else if (bimodel_clone.SelectedBrowser == Browser.CefSharp)
                     {
                         var timeout = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out timeout);

@@ -147,7 +147,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                     dict = conSource.ExecuteSeleniumSteps(targetBi, dataTable, true, browser_name, takesnapshot);
                 }
-                else if (BIModel.SelectedBrowser == global::Selvivik.Common.Browser.Cefsharp_Headless_Browser)
+                else if (BIModel.SelectedBrowser == global::Selvivik.Common.Browser.Headless)
                 {
                     dict = conSource.ExecuteUsing_Cefsharp_HeadlessBrowser(Mapping_Connection, dataTable, browser_name, "powerbi", takesnapshot);
                 }

@@ -189,7 +189,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         sessionId = $@"{TestPlan.Id}_{TestCaseId}_{Name}";
                     }
-                    if (this.BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                    if (this.BIModel.SelectedBrowser == Browser.Headless)
                     {
                         result = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "PowerBI", isDebug:false, driverpath: "");
                     }
@@ -197,7 +197,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         result = PBIService.ExecuteUsing_EdgeBrowser(BIModel, SeleniumCommands, string.Empty, sessionId, false, BrowserControl, PostCallBack);
                     }
-                    else if (this.BIModel.SelectedBrowser == Browser.Cefsharp     )
+                    else if (this.BIModel.SelectedBrowser == Browser.CefSharp     )
                     {
                         result = PBIService.ExecuteUsing_Cefsharp_WPFBrowser_Embedded(BIModel, SeleniumCommands, sessionId, true, PostCallBack);
                     }
@@ -280,7 +280,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 BusyModel.SetBusyIndicator(true, $@"Executing Scripts for ""{Name}"" Report to get Visual(s) Data...");
 
                                 dynamic dyResult = null;
-                                if (this.BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                                if (this.BIModel.SelectedBrowser == Browser.Headless)
                                 {
                                     dyResult = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "powerbi", isDebug:false, driverpath:string.Empty);
                                 }
@@ -289,7 +289,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 {
                                     dyResult = PBIService.ExecuteUsing_EdgeBrowser(BIModel, SeleniumCommands, string.Empty, sessionId, false, BrowserControl, PostCallBack);
                                 }
-                                else if (this.BIModel.SelectedBrowser == Browser.Cefsharp)
+                                else if (this.BIModel.SelectedBrowser == Browser.CefSharp)
                                 {
                                     dyResult = PBIService.ExecuteUsing_Cefsharp_WPFBrowser_Embedded(BIModel, SeleniumCommands, sessionId, true, PostCallBack);
                                 }
@@ -321,7 +321,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                             // visuals marked, so one page cannot stop the others.
                                             dynamic jj = dictResultData[$@"{page.Name}_Data"];
                                             dynamic jjj = null;
-                                            if (BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                                            if (BIModel.SelectedBrowser == Browser.Headless)
                                             {
                                                 jjj = dictResultData[$@"{page.Name}_{"Visual_Data"}"];
                                             }
@@ -384,7 +384,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                                     BusyModel.SetBusyIndicator(true, $@"Executing Scripts for ""{Name}"" Report to get Visual(s) Data...");
                                     result = null;
-                                    if (this.BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                                    if (this.BIModel.SelectedBrowser == Browser.Headless)
                                     {
                                         result = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "powerbi", isDebug: false, driverpath: string.Empty);
                                     }
@@ -412,7 +412,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                             page.Message = String.Empty;
                                             dynamic jj = dictResultVisual[$@"{page.Name}_Data"];
                                             dynamic jjj = null;
-                                            if (BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                                            if (BIModel.SelectedBrowser == Browser.Headless)
                                             {
                                                 jjj = dictResultVisual[$@"{page.Name}_{"Visual_Data"}"];
                                             }
@@ -453,7 +453,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 try
                 {
 
-                    if (this.BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                    if (this.BIModel.SelectedBrowser == Browser.Headless)
                     {
                         BrowserObjectPoolManager.Instance.ClearPool(sessionId);
                     }

@@ -150,7 +150,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 }
                 // CefSharp runs headless; any other selected browser goes through the Selenium
                 // steps.
-                if (this.BIModel.SelectedBrowser == Common.Browser.CEFSharp)
+                if (this.BIModel.SelectedBrowser == Common.Browser.CefSharp)
                 {
                     result = PowerBiDativeService.ExecuteUsing_Cefsharp_HeadlessBrowser(this.BIModel, inputs_scripts, browser_name, "powerbi", takesnapshot, this.Name);
                 }

@@ -195,7 +195,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // uri query value.
                         String url = urlBuilder.ToString() + "?uri=" + EmbedUrl;
                         res = pbiDataService.ExecuteUsing_Cefsharp_WPFBrowser(model, browser_name, scenario_dt, url);
-                    }else if(BIModel.SelectedBrowser == Browser.EdgeBrowser || BIModel.SelectedBrowser == Browser.Cefsharp_Wpf)
+                    }else if(BIModel.SelectedBrowser == Browser.EdgeBrowser || BIModel.SelectedBrowser == Browser.CefSharp)
                     {
                         PostCallBack = new DelegateFactory.PostMessageDelegate(PostMessage);
                         if (BIModel.SelectedBrowser == Browser.EdgeBrowser)
@@ -212,7 +212,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
                     
                 }
-                else if (BIModel.SelectedBrowser == Browser.HeadlessBrowser)
+                else if (BIModel.SelectedBrowser == Browser.Headless)
                 {
 
                     res = pbiDataService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, scenario_dt, browser_name, "powerbi", takesnapshot);
@@ -223,7 +223,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     res = pbiDataService.ExecuteUsing_EdgeBrowser(BIModel, scenario_dt, string.Empty, browser_name, false, BrowserControl, PostCallBack);
                 }
 
-                else if (BIModel.SelectedBrowser == Browser.Cefsharp_Wpf)
+                else if (BIModel.SelectedBrowser == Browser.CefSharp)
                 {
                     PostCallBack = new DelegateFactory.PostMessageDelegate(PostMessage);
                     res = pbiDataService.ExecuteUsing_Cefsharp_WPFBrowser_Embedded(BIModel, scenario_dt, browser_name, true, PostCallBack);

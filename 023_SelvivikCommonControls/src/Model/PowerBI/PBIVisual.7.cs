@@ -92,7 +92,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // Browser_Executing_code, so clearing it here releases exactly the browser
                     // objects this download created, including after an early return or an
                     // exception.
-                    if (BIModel.SelectedBrowser == Selvivik.Common.Browser.CefSharp_Headless)
+                    if (BIModel.SelectedBrowser == Selvivik.Common.Browser.Headless)
                     {
                         BrowserObjectPoolManager.Instance.ClearPool(reportIdGuidStr);
                     }
@@ -140,7 +140,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 BusyModel.SetBusyIndicator(true, $"Executing Scripts for \"{PageId}\" Page...");
                 object result = null;
 
-                if (BIModel.SelectedBrowser == Selvivik.Common.Browser.CefSharp_Headless)
+                if (BIModel.SelectedBrowser == Selvivik.Common.Browser.Headless)
                 {
                     // Every browser path uses the same "<TestPlanId>_<TestCaseId>_<ReportName>"
                     // identifier for this run.

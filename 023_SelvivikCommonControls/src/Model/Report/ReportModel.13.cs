@@ -381,7 +381,7 @@ namespace Selvivik.CommonControls.Model.Report
                         // not feed the benchmark duration.
                         Stopwatch stopWatch = new Stopwatch();
                         stopWatch.Start();
-                        if (model.SelectedBrowser == Browser.HEADLESS)
+                        if (model.SelectedBrowser == Browser.Headless)
                         {
                             response = dataService.ExecuteUsing_Cefsharp_HeadlessBrowser(
                                 model,
@@ -397,13 +397,13 @@ namespace Selvivik.CommonControls.Model.Report
 
                         }
 
-                        else if (model.SelectedBrowser == Browser.CEFSHARP)
+                        else if (model.SelectedBrowser == Browser.CefSharp)
                         {
 
                             response = dataService.ExecuteUsing_Cefsharp_WPFBrowser(model, browserproperties, selenium_steps, postfix_math, false, PostCallBack);
                         }
 
-                        else if (model.SelectedBrowser == Browser.WEBVIEW2)
+                        else if (model.SelectedBrowser == Browser.EdgeBrowser)
                         {
                             Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl browserControl = getBrowserCtrl();
                             response = dataService.ExecuteUsing_EdgeBrowser(model, selenium_steps, postfix_math, string.Format("{0}_{1}_{2}",
@@ -437,7 +437,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                             if (res.ContainsKey("responseData"))
                             {
-                                if (model.SelectedBrowser == Browser.WEBVIEW2)
+                                if (model.SelectedBrowser == Browser.EdgeBrowser)
                                 {
                                     try
                                     {
@@ -495,7 +495,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                                     if (filters != null && !string.IsNullOrEmpty(filters.ToString()))
                                     {
-                                        if (this.BIModel.SelectedBrowser == Browser.WEBVIEW2)
+                                        if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                                         {
                                             // For WebView2 the value arrives as JSON text and is
                                             // normalised through JToken before deserialising.
@@ -517,7 +517,7 @@ namespace Selvivik.CommonControls.Model.Report
                                 dynamic marks = resDic["Marks"];
                                 if (marks != null)
                                 {
-                                    if (this.BIModel.SelectedBrowser == Browser.WEBVIEW2)
+                                    if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                                     {
                                         dynamic jtoken = Newtonsoft.Json.Linq.JToken.Parse(marks);
                                         marks = jtoken.ToString();
@@ -542,7 +542,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                                         if (filters != null)
                                         {
-                                            if (this.BIModel.SelectedBrowser == Browser.WEBVIEW2)
+                                            if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                                             {
                                                 dynamic filterValue = Newtonsoft.Json.Linq.JToken.Parse(filters);
                                                 filters = filterValue.ToString();
@@ -673,7 +673,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                         System.Data.DataTable selenium_steps = this.GetSeleniumStepsForRun(model);
 
-                        if (model.SelectedBrowser == Browser.HEADLESS)
+                        if (model.SelectedBrowser == Browser.Headless)
                         {
                             response = dataService.ExecuteUsing_Cefsharp_HeadlessBrowser(
                                 model,
@@ -687,12 +687,12 @@ namespace Selvivik.CommonControls.Model.Report
                             , PostCallBack);
                         }
 
-                        else if (model.SelectedBrowser == Browser.CEFSHARP)
+                        else if (model.SelectedBrowser == Browser.CefSharp)
                         {
                             response = dataService.ExecuteUsing_Cefsharp_WPFBrowser(model, browserproperties, selenium_steps, string.Empty, false, PostCallBack);
                         }
 
-                        else if (model.SelectedBrowser == Browser.WEBVIEW2)
+                        else if (model.SelectedBrowser == Browser.EdgeBrowser)
                         {
                             Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl browserControl = getBrowserCtrl();
                             response = dataService.ExecuteUsing_EdgeBrowser(model, selenium_steps, string.Empty, string.Format("{0}_{1}_{2}",
@@ -711,7 +711,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                         Dictionary<string, object> resDic = new Dictionary<string, object>();
 
-                        if (model.SelectedBrowser == Browser.WEBVIEW2)
+                        if (model.SelectedBrowser == Browser.EdgeBrowser)
                         {
                             try
                             {
@@ -771,7 +771,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                                 if (filters != null && !string.IsNullOrEmpty(filters.ToString()))
                                 {
-                                    if (this.BIModel.SelectedBrowser == Browser.WEBVIEW2)
+                                    if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                                     {
                                         dynamic filterValue = Newtonsoft.Json.Linq.JToken.Parse(filters);
                                         filters = filterValue.ToString();
@@ -835,7 +835,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                                     if (filters != null)
                                     {
-                                        if (this.BIModel.SelectedBrowser == Browser.WEBVIEW2)
+                                        if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                                         {
                                             dynamic filterValue = Newtonsoft.Json.Linq.JToken.Parse(filters);
                                             filters = filterValue.ToString();

@@ -49,7 +49,7 @@ namespace Selvivik.CommonControls.Model.Report
                        {
                            // Under the Edge browser the value is parsed into a JToken and written
                            // back out as JSON text before it is deserialized.
-                           if (this.BIModel.SelectedBrowser == Common.Browser.EDGEBROWSER)
+                           if (this.BIModel.SelectedBrowser == Common.Browser.EdgeBrowser)
                            {
                                Newtonsoft.Json.Linq.JToken tableau = Newtonsoft.Json.Linq.JToken.Parse(valueText);
                                valueText = tableau.ToString();

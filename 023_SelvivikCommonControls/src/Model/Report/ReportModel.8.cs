@@ -223,7 +223,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                 Dictionary<string, Object> keyValuePairs = new Dictionary<string, Object>();
                 Object JsonString = null;
-                if (model.SelectedBrowser == Common.Browser.Cefsharp)
+                if (model.SelectedBrowser == Common.Browser.CefSharp)
                 {
                     BIModel.GetCookiesList();
                     // The first row of the step table holds the launch step. Column 1 is read as

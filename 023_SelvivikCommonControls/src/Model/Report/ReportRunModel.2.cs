@@ -334,7 +334,7 @@ namespace Selvivik.CommonControls.Model.Report
                             {
                                 response = tableauService.ExecuteUsing_Cefsharp_HeadlessBrowser(model, worksheet_selenium_commands, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), PostCallBack);
                             }
-                            else if (model.SelectedBrowser == Browser.Cefsharp)
+                            else if (model.SelectedBrowser == Browser.CefSharp)
                             {
                                 response = tableauService.ExecuteUsing_Cefsharp_WPFBrowser(model, browserProperties, worksheet_selenium_commands, viewerUrl, false, PostCallBack);
                             }
@@ -479,7 +479,7 @@ namespace Selvivik.CommonControls.Model.Report
                         {
                             response = tableauService.ExecuteUsing_Cefsharp_HeadlessBrowser(model, seleniumRunCommands, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), PostCallBack);
                         }
-                        else if (model.SelectedBrowser == Browser.Cefsharp)
+                        else if (model.SelectedBrowser == Browser.CefSharp)
                         {
                             response = tableauService.ExecuteUsing_Cefsharp_WPFBrowser(model, browserProperties, seleniumRunCommands, string.Empty, false, PostCallBack);
                         }

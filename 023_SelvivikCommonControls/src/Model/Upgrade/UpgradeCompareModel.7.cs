@@ -39,11 +39,11 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     biModelClone.tableau_content_url = tableau_content_url;
 
                     DataTable dtSelenium = GetSeleniumStepsForRun(biModelClone);
-                    if (biModelClone.SelectedBrowser == Browser.CEFSHARP_HEADLESS_BROWSER)
+                    if (biModelClone.SelectedBrowser == Browser.Headless)
                     {
                         responseData = dataService.ExecuteUsing_Cefsharp_HeadlessBrowser(biModelClone, dtSelenium, string.Format("{0}_{1}_{2}" + Guid.NewGuid(), TestPlan.Id, TestCaseId, Name));
                     }
-                    else if (biModelClone.SelectedBrowser == Browser.CEFSHARP_WPF_BROWSER)
+                    else if (biModelClone.SelectedBrowser == Browser.CefSharp)
                     {
                         int SeleniumPageTimeOut = 0;
                         // If the timeout does not parse, it stays 0.
@@ -87,11 +87,11 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     string mParams = Parameters + "&sheet=" + System.Web.HttpUtility.UrlEncode(ReportPath.Split('/').Last()) + "&maxrows=" + maxRowsCount;
 
                     DataTable dtSelenium = GetSeleniumStepsForRun(biModelClone);
-                    if (biModelClone.SelectedBrowser == Browser.CEFSHARP_HEADLESS_BROWSER)
+                    if (biModelClone.SelectedBrowser == Browser.Headless)
                     {
                         responseData = dataService.ExecuteUsing_Cefsharp_HeadlessBrowser(biModelClone, dtSelenium, string.Format("{0}_{1}_{2}" + Guid.NewGuid(), TestPlan.Id, TestCaseId, Name));
                     }
-                    else if (biModelClone.SelectedBrowser == Browser.CEFSHARP_WPF_BROWSER)
+                    else if (biModelClone.SelectedBrowser == Browser.CefSharp)
                     {
                         PostCallBack = new Common.DelegateFactory.PostMessageDelegate(PostMessage);
 

@@ -360,9 +360,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             sClone.tableau_content_url = this.Model.tableau_content_url;
                             var sData = GetSeleniumStepsForRun(sClone);
                             var response = null as object;
-                            if (sClone.SelectedBrowser == Browser.Cefsharp_HeadlessBrowser)
+                            if (sClone.SelectedBrowser == Browser.Headless)
                                 response = tableauDataService.ExecuteUsing_Cefsharp_HeadlessBrowser(sClone, sData, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), null);
-                            else if (sClone.SelectedBrowser == Browser.WPF_CEFSharpBrowser)
+                            else if (sClone.SelectedBrowser == Browser.CefSharp)
                             {
                                 int timeout = 0;
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out timeout);
@@ -579,9 +579,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             var sData = GetSeleniumStepsForRun(param);
                             var response = null as object;
 
-                            if (sClone.SelectedBrowser == Browser.Cefsharp_HeadlessBrowser)
+                            if (sClone.SelectedBrowser == Browser.Headless)
                                 response = tabledataService.ExecuteUsing_Cefsharp_HeadlessBrowser(sClone, sData, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), null);
-                            else if (sClone.SelectedBrowser == Browser.WPF_CEFSharpBrowser)
+                            else if (sClone.SelectedBrowser == Browser.CefSharp)
                             {
                                 int timeout = 0;
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out timeout);

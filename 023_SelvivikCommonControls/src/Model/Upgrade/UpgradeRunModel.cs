@@ -383,9 +383,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             DataTable table = GetSeleniumStepsForRun(steps);
 
                             object returnedData = null;
-                            if (mod.SelectedBrowser == Browser.Cefsharp_Headless)
+                            if (mod.SelectedBrowser == Browser.Headless)
                                 returnedData = tableauService.ExecuteUsing_Cefsharp_HeadlessBrowser(mod, table, string.Format("{0}_{1}_{2}{3}", Test_Plan.Id, Model.TestCaseId, Model.Name, Guid.NewGuid().ToString()));
-                            else if (mod.SelectedBrowser == Browser.WPF_Cefsharp_GUI)
+                            else if (mod.SelectedBrowser == Browser.CefSharp)
                             {
                                 var tm = 0;
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out tm);
@@ -559,9 +559,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             TableauDataService tableauService = new TableauDataService();
                             var steps = GetSeleniumStepsForRun(mod);
                             object returnedData = null;
-                            if (mod.SelectedBrowser == Browser.Cefsharp_Headless)
+                            if (mod.SelectedBrowser == Browser.Headless)
                                 returnedData = tableauService.ExecuteUsing_Cefsharp_HeadlessBrowser(mod, steps, string.Format("{0}_{1}_{2}{3}", Test_Plan.Id, Model.TestCaseId, Model.Name, Guid.NewGuid().ToString()));
-                            else if (mod.SelectedBrowser == Browser.WPF_Cefsharp_GUI)
+                            else if (mod.SelectedBrowser == Browser.CefSharp)
                             {
                                 var tm = 0;
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out tm);

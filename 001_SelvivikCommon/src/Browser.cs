@@ -1,0 +1,27 @@
+namespace Selvivik.Common
+{
+    /// <summary>
+    /// The browser a connection opens reports in: a browser driven through Selenium, shown or
+    /// headless (Chrome, or the Chromium that ships beside the program), or a browser control inside the program (Chromium through CefSharp, shown or
+    /// off-screen; Edge through WebView2; the WPF WebBrowser).
+    /// </summary>
+    public enum Browser
+    {
+        Chrome,
+        HeadlessChrome,
+        Chromium,
+        ChromiumHeadless,
+        ChromiumExtended,
+        Firefox,
+        HeadlessFireFox,
+        IE,
+        Edge,
+        EdgeHeadless,
+        Safari,
+        CefSharp,
+        Headless,
+        EdgeBrowser,
+        WPFBrowser,
+        Other
+    }
+}
