@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using Selvivik.Common;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
@@ -88,6 +90,27 @@ namespace Selvivik.Tests
             Assert.Contains("365", messages.GetMessage("0xBIV", new Dictionary<string, string> { { "number", "365" } }));
             Assert.StartsWith("0xBIV001: ", messages.GetMessageWithCode("0xBIV001", "en-US"));
             Assert.Equal(string.Empty, GlobalSharedData.Instance.HelpLinkCodeCollection.GetHelpLink("none", "none"));
+        }
+    
+        [Fact]
+        public void DataResult_RoundTripsThroughXml()
+        {
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text))
+            {
+                writer.WriteStartElement("Result");
+                new DataResult(new InvalidOperationException("disk full")).WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            var reader = XmlReader.Create(new StringReader(text.ToString()));
+            reader.MoveToContent();
+            var back = new DataResult();
+            back.ReadXml(reader);
+
+            Assert.False(back.Success);
+            Assert.Equal(0, back.Number);
+            Assert.Equal("disk full", back.Message);
+            Assert.Contains("InvalidOperationException: disk full", back.Exception.Message);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -44,6 +46,25 @@ namespace Selvivik.Common.Configuration
                 appCulture = Thread.CurrentThread.CurrentCulture;
             CultureInfo.DefaultThreadCurrentCulture = appCulture;
             Thread.CurrentThread.CurrentCulture = appCulture;
+        }
+
+        /// <summary>Names of the connection strings of the program's configuration file.</summary>
+        public static IList<string> ConnectionStringNames
+        {
+            get
+            {
+                var names = new List<string>();
+                foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
+                    names.Add(settings.Name);
+                return names;
+            }
+        }
+
+        /// <summary>The connection string of this name in the configuration file, or null.</summary>
+        public static string ConnectionString(string name)
+        {
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[name];
+            return settings == null ? null : settings.ConnectionString;
         }
 
         /// <summary>Copies every file and subfolder of source into target, overwriting.</summary>
