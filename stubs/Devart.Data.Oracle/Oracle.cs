@@ -41,6 +41,7 @@ namespace Devart.Data.Oracle
         public override void ChangeDatabase(string databaseName) => throw new InvalidOperationException("Connection is not opened.");
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new InvalidOperationException("Connection is not opened.");
         protected override DbCommand CreateDbCommand() => new OracleCommand { Connection = this };
+        public new OracleCommand CreateCommand() => (OracleCommand)CreateDbCommand();
     }
 
     public class OracleParameter : DbParameter

@@ -250,7 +250,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
                         }
                     }
                     if (i == 2)
@@ -266,7 +266,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
                         }
                     }
                     if (i == 3)
@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
                         }
                     }
                     
@@ -295,7 +295,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
 
                         }
 
@@ -310,7 +310,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            Logger4Net.Write(LogLevel.ERROR, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
+                            Logger4Net.Write(LogLevel.Error, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
                         }
 
                     }
@@ -359,7 +359,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 runModel.Message = string.Empty;
-                Logger4Net.Write(LogLevel.INFO, "Report Id:" + runModel.Id + "=>" + runModel.Path);
+                Logger4Net.Write(LogLevel.Info, "Report Id:" + runModel.Id + "=>" + runModel.Path);
                 var options = new ParallelOptions()
                 {
                     MaxDegreeOfParallelism = 5,
@@ -554,7 +554,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
                             }
                             try
                             {
@@ -567,7 +567,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
                             }
 
                             try
@@ -581,7 +581,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
                             }
                             if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                             {
@@ -601,7 +601,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "Benchmark Query execution Failed. " + ve.Benchmark_Query + "=>" + ex.Message);
 
                             }
 
@@ -612,7 +612,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                Logger4Net.Write(LogLevel.ERROR, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
+                                Logger4Net.Write(LogLevel.Error, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
                             }
                             #endregion
                             if (ve.Regression_Status == RunStatus.FAILED)
@@ -652,7 +652,7 @@ namespace Selvivik.TestPlans.ViewModel
                 #endregion
 
                 DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                Logger4Net.Write(LogLevel.INFO, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
+                Logger4Net.Write(LogLevel.Info, "Exit Report Id:" + runModel.Id + "=>" + runModel.Path);
 
             }
             catch (OperationCanceledException Op)

@@ -2,6 +2,7 @@ using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
@@ -195,7 +196,7 @@ namespace Selvivik.TestPlans.ViewModel
 			catch (Exception ex)
 			{
 				Logger4Net.WriteException(ex);
-				Logger4Net.Write(LogLevel.ERROR, ex.Message.ToString());
+				Logger4Net.Write(LogLevel.Error, ex.Message.ToString());
 			}
 		}
 
@@ -277,7 +278,7 @@ namespace Selvivik.TestPlans.ViewModel
 				TestPlan.BIModel = value;
 				if (value != null)
 				{
-					Logger4Net.Write(LogLevel.DEBUG, value.Name + " selected.");
+					Logger4Net.Write(LogLevel.Debug, value.Name + " selected.");
 				}
 				OnPropertyChanged(() => UserCollection);
 			}
@@ -308,7 +309,7 @@ namespace Selvivik.TestPlans.ViewModel
 				TestPlan.BIModelTwo = value;
 				if (value != null)
 				{
-					Logger4Net.Write(LogLevel.DEBUG, value.Name + " selected.");
+					Logger4Net.Write(LogLevel.Debug, value.Name + " selected.");
 					// Only a non-null user is written into the step parameters, and the step is
 					// marked unsaved. SaveOrUpdateTestCases and SaveSubjectAreaTestCases later
 					// read the user from these parameters, not from this field.
@@ -625,7 +626,7 @@ namespace Selvivik.TestPlans.ViewModel
 							Logger4Net.WriteException(exception);
 						}
 						TestPlan.Settings = Settings.ToString();
-						Logger4Net.Write(LogLevel.DEBUG, "Saving test plan Data.");
+						Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
 						base.Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 						TestPlanActionDetails testPlanActionDetails = new TestPlanActionDetails
 						{
@@ -679,7 +680,7 @@ namespace Selvivik.TestPlans.ViewModel
 				{
 					return;
 				}
-				Logger4Net.Write(LogLevel.DEBUG, "Saving subject areas.");
+				Logger4Net.Write(LogLevel.Debug, "Saving subject areas.");
 				base.Is_BusyModel.ChangeMessage("Saving subject areas.. Please wait...");
 				BIModel BI_Connection_Model = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);
 				// The collection is replaced with the one from the step parameters.
@@ -759,7 +760,7 @@ namespace Selvivik.TestPlans.ViewModel
 								Header = "Alert",
 								Owner = Application.Current.MainWindow
 							});
-							Logger4Net.Write(LogLevel.WARN, _message);
+							Logger4Net.Write(LogLevel.Warn, _message);
 						});
 					}
 					return isSaved;
@@ -818,7 +819,7 @@ namespace Selvivik.TestPlans.ViewModel
 						}
 					}
 				}
-				Logger4Net.Write(LogLevel.DEBUG, "Save selected subject areas on save action.");
+				Logger4Net.Write(LogLevel.Debug, "Save selected subject areas on save action.");
 				base.Is_BusyModel.SetBusyIndicator(true, "Saving subject areas on save action.. Please wait...");
 				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
 				{
@@ -1480,7 +1481,7 @@ namespace Selvivik.TestPlans.ViewModel
 									Header = "Alert",
 									Owner = Application.Current.MainWindow
 								});
-								Logger4Net.Write(LogLevel.WARN, _message);
+								Logger4Net.Write(LogLevel.Warn, _message);
 							});
 						}
 						return;
@@ -1519,7 +1520,7 @@ namespace Selvivik.TestPlans.ViewModel
 										Header = "Alert",
 										Owner = Application.Current.MainWindow
 									});
-									Logger4Net.Write(LogLevel.WARN, _message);
+									Logger4Net.Write(LogLevel.Warn, _message);
 								});
 							}
 							return;

@@ -9,6 +9,7 @@ using System.Xml;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
@@ -1100,7 +1101,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Owner = Application.Current.MainWindow
                         });
 
-                        Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                        Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
                     }
                 }
             }

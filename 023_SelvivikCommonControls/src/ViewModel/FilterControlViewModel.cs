@@ -33,17 +33,17 @@ namespace Selvivik.CommonControls.ViewModel
                 if (WorksheetsCollection.Where(w => w.Selected).Count() == 0)
                 {
                     Message = "Please select a Worksheet. Click on Get button to fetch the list of worksheets.";
-                    Logger4Net.Write(LogLevel.WARN, Message);
+                    Logger4Net.Write(LogLevel.Warn, Message);
                     return;
                 }
 
                 var functionalTC = (Testcase as FunctionalTestCaseModel);
-                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                 {
                     var connected = await BIOperationsManager.Instance.CheckConnectionSession(functionalTC.BIConnection.BI_Type.softwareType, 
                         new List<BIModel> { functionalTC.BIConnection }, 0);
                     if (!connected) {
-                        Logger4Net.Write(LogLevel.WARN, "Unable to establish connection");
+                        Logger4Net.Write(LogLevel.Warn, "Unable to establish connection");
                         return;
                     }
                     if(GetBrowserInstance != null)
@@ -99,7 +99,7 @@ namespace Selvivik.CommonControls.ViewModel
                             bool launchBrowser = false;
                             // The embedded browser session was already checked before the task
                             // started, so only automated browsers need a login here.
-                            if (functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                            if (functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                             {
                                 launchBrowser = true;
                             }
@@ -138,7 +138,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 foreach (DataRow rows in tableauJSApiManager.dataTable.Select())
                                     operationsResultTable.Rows.Add(rows.ItemArray);
 
-                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                                 {
                                     // Inserted at index 0 so the embedded browser waits for the
                                     // page's DOM-ready flag before any launch step runs.
@@ -192,14 +192,14 @@ namespace Selvivik.CommonControls.ViewModel
                                 // key in the result dictionary read below.
                                 table.Rows.Add("runScript", "return window.ErrorMessage;", "Error");
                                 object c = null;
-                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CEFinSharp)
+                                if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                                 {
                                     // The CefSharp check here repeats the IsServer test from the
                                     // launch step, so a server run with CefSharp selected uses
                                     // Selenium for both steps.
                                     c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Cefsharp_WPFBrowser(functionalTC.BIConnection, browserProp, table, 60000, false, false, GetTaskModel.WaitOption.JSReadyState));
                                 }
-                                else if(functionalTC.BIConnection.SelectedBrowser == Browser.WebViewer2)
+                                else if(functionalTC.BIConnection.SelectedBrowser == Browser.EdgeBrowser)
                                 {
                                     c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Edgium_WebView2Browser(functionalTC.BIConnection, browserProp, table));
                                 }
@@ -234,7 +234,7 @@ namespace Selvivik.CommonControls.ViewModel
                             {
                                 Message = "Failed to Login to tableau environment.";
                                 CurrentJob.Status = RunStatus.Fail;
-                                Logger4Net.Write(LogLevel.DEBUG,
+                                Logger4Net.Write(LogLevel.Debug,
                                     $"{System.Reflection.MethodBase.GetCurrentMethod().Name}:{"Selenium Login Failed."}.");
 
                             }

@@ -5,6 +5,7 @@ using Selvivik.CommonControls.Views;
 using Selvivik.CommonControls.Views.Functional;
 using Selvivik.Common;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
@@ -1515,7 +1516,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 //To focus the browser tab in case of multiple browser instances
                 Action<int> switchTab = (index) =>
                 {
-                    Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Information, "Focusing browser tab at index : " + index);
+                    Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, "Focusing browser tab at index : " + index);
                     TabSelectedIndex = index;
                 };
                 browserView.SetTabbedBrowserIndex(switchTab, 4);

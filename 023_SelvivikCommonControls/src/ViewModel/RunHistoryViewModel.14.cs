@@ -387,7 +387,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch(Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERR, ex.Message);
+                Logger4Net.Write(LogLevel.Error, ex.Message);
             }
 
         }
@@ -485,7 +485,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch(Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                Logger4Net.Write(LogLevel.ERR, ex.Message);
+                Logger4Net.Write(LogLevel.Error, ex.Message);
             }
         }
         #endregion

@@ -2,10 +2,11 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Data.StatusData;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.GlobalEnums;
 using Selvivik.Common.Logging;
@@ -792,7 +793,7 @@ namespace Selvivik.CommonControls.ViewModel
                 try
                 {
 
-                    Selvivik.Common.Browser browser = Browser.InternetExplorer;
+                    Selvivik.Common.Browser browser = Browser.IE;
                    
                     var browserType = ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserType"].ToString();
                     browser = (Selvivik.Common.Browser)Enum.Parse(typeof(Selvivik.Common.Browser), browserType);

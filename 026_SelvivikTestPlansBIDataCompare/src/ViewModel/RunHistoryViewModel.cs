@@ -1,6 +1,7 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
@@ -1431,7 +1432,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             Header = (object) "Alert",
             Owner = (ContentControl) Application.Current.MainWindow
           });
-          Logger4Net.Write(LogLevel.Warning, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
+          Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
           Logger4Net.WriteException(ex);
         }));
       }

@@ -147,7 +147,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                     dict = conSource.ExecuteSeleniumSteps(targetBi, dataTable, true, browser_name, takesnapshot);
                 }
-                else if (BIModel.SelectedBrowser == global::Selvivik.Common.Browser.Cefsharp_Headless_Browser)
+                else if (BIModel.SelectedBrowser == global::Selvivik.Common.Browser.Headless)
                 {
                     dict = conSource.ExecuteUsing_Cefsharp_HeadlessBrowser(Mapping_Connection, dataTable, browser_name, "powerbi", takesnapshot);
                 }
@@ -225,9 +225,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         span = DateTime.Now - starttime.Value;
                                     }
 
-                                    Logger4Net.Write(LogLevel.DEBUG, "Time Span =" + span.Value.TotalSeconds.ToString());
-                                    Logger4Net.Write(LogLevel.DEBUG, "Start Time =" + starttime.Value.Ticks.ToString());
-                                    Logger4Net.Write(LogLevel.DEBUG, "End Time =" + endtime.Value.Ticks.ToString());
+                                    Logger4Net.Write(LogLevel.Debug, "Time Span =" + span.Value.TotalSeconds.ToString());
+                                    Logger4Net.Write(LogLevel.Debug, "Start Time =" + starttime.Value.Ticks.ToString());
+                                    Logger4Net.Write(LogLevel.Debug, "End Time =" + endtime.Value.Ticks.ToString());
                                 }
                                 catch (Exception le)
                                 {

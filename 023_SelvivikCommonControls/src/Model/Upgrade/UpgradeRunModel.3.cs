@@ -3,7 +3,7 @@ using CefSharp.Wpf;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.DelegateFactory;
+using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Common.Security;
@@ -358,9 +358,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             sClone.tableau_content_url = this.Model.tableau_content_url;
                             var sData = GetSeleniumStepsForRun(sClone);
                             var response = null as object;
-                            if (sClone.SelectedBrowser == Browser.Cefsharp_HeadlessBrowser)
+                            if (sClone.SelectedBrowser == Browser.Headless)
                                 response = tableauDataService.ExecuteUsing_Cefsharp_HeadlessBrowser(sClone, sData, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), null);
-                            else if (sClone.SelectedBrowser == Browser.WPF_CEFSharpBrowser)
+                            else if (sClone.SelectedBrowser == Browser.CefSharp)
                             {
                                 int timeout = 0;
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out timeout);
@@ -577,9 +577,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             var sData = GetSeleniumStepsForRun(param);
                             var response = null as object;
 
-                            if (sClone.SelectedBrowser == Browser.Cefsharp_HeadlessBrowser)
+                            if (sClone.SelectedBrowser == Browser.Headless)
                                 response = tabledataService.ExecuteUsing_Cefsharp_HeadlessBrowser(sClone, sData, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), null);
-                            else if (sClone.SelectedBrowser == Browser.WPF_CEFSharpBrowser)
+                            else if (sClone.SelectedBrowser == Browser.CefSharp)
                             {
                                 int timeout = 0;
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out timeout);
@@ -905,7 +905,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 // set. A config value that does not parse leaves it off.
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out writeHTMLLog);
                                 if (writeHTMLLog)
-                                    Logger4Net.Write(LogLevel.Warning, val.ToString());
+                                    Logger4Net.Write(LogLevel.Warn, val.ToString());
                                 Status = EStatus.NotFound;
                                 PostRunModel.Status = EStatus.NotFound;
 
@@ -943,7 +943,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 bool writeHTMLLog = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out writeHTMLLog);
                                 if (writeHTMLLog)
-                                    Logger4Net.Write(LogLevel.Warning, val.ToString());
+                                    Logger4Net.Write(LogLevel.Warn, val.ToString());
                                 Status = EStatus.NotFound;
                                 PostRunModel.Status = EStatus.NotFound;
 
