@@ -164,7 +164,7 @@ namespace Selvivik.Data
                             if (matchedStringList.Any(s => p.stringdata.Contains(s)))
                                 matchedDatesRectList.Add(p);
                         }
-                        cb.SetColorFill(BaseColor.WHITE);
+                        cb.SetColorFill(BaseColor.White);
                         foreach (RectAndText point in matchedDatesRectList)
                         {
                             var rect = point.rect;
@@ -176,7 +176,7 @@ namespace Selvivik.Data
                             cb.Rectangle(rect.Left, rect.Bottom, rect.Width + 2, rect.Height + 2);
                             cb.Fill();
 
-                            cb1.SetColorFill(BaseColor.WHITE);
+                            cb1.SetColorFill(BaseColor.White);
 
                             // HELVETICA_BOLD is one of the standard 14 fonts, so with embedded set
                             // to false nothing is embedded in the output.
@@ -254,7 +254,7 @@ namespace Selvivik.Data
                                 matchingRects.Add(p);
                         }
 
-                        cb.SetColorFill(BaseColor.WHITE);
+                        cb.SetColorFill(BaseColor.White);
                         foreach (RectAndText point in matchingRects)
                         {
                             var rect = point.rect;
@@ -264,7 +264,7 @@ namespace Selvivik.Data
                             cb.Rectangle(rect.Left, rect.Bottom, rect.Width, rect.Height);
                             cb.Fill();
 
-                            cb1.SetColorFill(BaseColor.BLACK);
+                            cb1.SetColorFill(BaseColor.Black);
 
                             bf = BaseFont.CreateFont(BaseFont.HELVETICA_BOLD, BaseFont.CP1252, false);
                             cb1.SetFontAndSize(bf, 9);
