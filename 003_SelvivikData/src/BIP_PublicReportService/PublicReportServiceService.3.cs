@@ -6,10 +6,6 @@ namespace Selvivik.Data.BIP_PublicReportService {
     
     
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="PublicReportServiceSoapBinding", Namespace="http://xmlns.oracle.com/oxp/service/PublicReportService")]
     public partial class PublicReportServiceService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>

@@ -1,8 +1,4 @@
 namespace Selvivik.Data.BIP_PublicReportService {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name = "PublicReportServiceSoapBinding", Namespace = "http://xmlns.oracle.com/oxp/service/PublicReportService")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     public partial class PublicReportServiceService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         public System.IAsyncResult BegingetScheduledReportHistoryInfo(string scheduledJobID, string userID, string password, string viewByFilter, bool bDownloadReport, System.AsyncCallback callback, object asyncState) {
             return base.BeginInvoke("getScheduledReportHistoryInfo", new object[] {

@@ -1,9 +1,5 @@
 namespace Selvivik.Data.BIP_PublicReportService {
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="PublicReportServiceSoapBinding", Namespace="http://xmlns.oracle.com/oxp/service/PublicReportService")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     public partial class PublicReportServiceService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         /// <remarks/>
         public void deleteFolderAsync(string folderAbsolutePath, string userID, string password, object userState) {
