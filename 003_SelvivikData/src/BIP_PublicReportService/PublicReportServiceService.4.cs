@@ -14,17 +14,17 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         /// <summary>
-        /// Runs on the context captured when the call started. If no handler is attached to aoq,
+        /// Runs on the context captured when the call started. If no handler is attached to getBIPHTTPSessionIntervalCompleted,
         /// the outcome is dropped without notice, including any error or cancellation.
         /// </summary>
         private void OngetBIPHTTPSessionIntervalOperationCompleted(object arg) {
-            if ((this.aoq != null)) {
+            if ((this.getBIPHTTPSessionIntervalCompleted != null)) {
                 // Calls started through InvokeAsync pass an InvokeCompletedEventArgs to this
                 // delegate, so the cast holds for them.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Results, Error, Cancelled and the caller's state are forwarded unchanged, so a
                 // handler must check Error and Cancelled before it uses the result.
-                this.aoq(this, new getBIPHTTPSessionIntervalCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getBIPHTTPSessionIntervalCompleted(this, new getBIPHTTPSessionIntervalCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -92,10 +92,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnrunReportOperationCompleted(object arg) {
-            // If no handler is attached to aor, the report result and any error are discarded.
-            if ((this.aor != null)) {
+            // If no handler is attached to runReportCompleted, the report result and any error are discarded.
+            if ((this.runReportCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aor(this, new runReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.runReportCompleted(this, new runReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -147,10 +147,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnrunReportInSessionOperationCompleted(object arg) {
-            // If no handler is attached to aos, the outcome is dropped silently.
-            if ((this.aos != null)) {
+            // If no handler is attached to runReportInSessionCompleted, the outcome is dropped silently.
+            if ((this.runReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aos(this, new runReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.runReportInSessionCompleted(this, new runReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -203,10 +203,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetReportDefinitionOperationCompleted(object arg) {
-            // If no handler is attached to aot, the definition and any error are discarded.
-            if ((this.aot != null)) {
+            // If no handler is attached to getReportDefinitionCompleted, the definition and any error are discarded.
+            if ((this.getReportDefinitionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aot(this, new getReportDefinitionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getReportDefinitionCompleted(this, new getReportDefinitionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -254,10 +254,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetReportDefinitionInSessionOperationCompleted(object arg) {
-            // If no handler is attached to aou, the outcome is dropped silently.
-            if ((this.aou != null)) {
+            // If no handler is attached to getReportDefinitionInSessionCompleted, the outcome is dropped silently.
+            if ((this.getReportDefinitionInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aou(this, new getReportDefinitionInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getReportDefinitionInSessionCompleted(this, new getReportDefinitionInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -305,10 +305,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetReportParametersInSessionOperationCompleted(object arg) {
-            // If no handler is attached to aov, the parameters and any error are discarded.
-            if ((this.aov != null)) {
+            // If no handler is attached to getReportParametersInSessionCompleted, the parameters and any error are discarded.
+            if ((this.getReportParametersInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aov(this, new getReportParametersInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getReportParametersInSessionCompleted(this, new getReportParametersInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -369,10 +369,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetTemplateParametersOperationCompleted(object arg) {
-            // If no handler is attached to aow, the outcome is dropped silently.
-            if ((this.aow != null)) {
+            // If no handler is attached to getTemplateParametersCompleted, the outcome is dropped silently.
+            if ((this.getTemplateParametersCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aow(this, new getTemplateParametersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getTemplateParametersCompleted(this, new getTemplateParametersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -423,10 +423,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetTemplateParametersInSessionOperationCompleted(object arg) {
-            // If no handler is attached to aox, the outcome is dropped silently.
-            if ((this.aox != null)) {
+            // If no handler is attached to getTemplateParametersInSessionCompleted, the outcome is dropped silently.
+            if ((this.getTemplateParametersInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aox(this, new getTemplateParametersInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getTemplateParametersInSessionCompleted(this, new getTemplateParametersInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -477,10 +477,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetFolderContentsOperationCompleted(object arg) {
-            // If no handler is attached to aoy, the folder contents and any error are discarded.
-            if ((this.aoy != null)) {
+            // If no handler is attached to getFolderContentsCompleted, the folder contents and any error are discarded.
+            if ((this.getFolderContentsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aoy(this, new getFolderContentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getFolderContentsCompleted(this, new getFolderContentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -527,10 +527,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetFolderContentsInSessionOperationCompleted(object arg) {
-            // If no handler is attached to aoz, the outcome is dropped silently.
-            if ((this.aoz != null)) {
+            // If no handler is attached to getFolderContentsInSessionCompleted, the outcome is dropped silently.
+            if ((this.getFolderContentsInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aoz(this, new getFolderContentsInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getFolderContentsInSessionCompleted(this, new getFolderContentsInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -577,10 +577,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetDeliveryServiceDefinitionOperationCompleted(object arg) {
-            // If no handler is attached to apa, the definition and any error are discarded.
-            if ((this.apa != null)) {
+            // If no handler is attached to getDeliveryServiceDefinitionCompleted, the definition and any error are discarded.
+            if ((this.getDeliveryServiceDefinitionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.apa(this, new getDeliveryServiceDefinitionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getDeliveryServiceDefinitionCompleted(this, new getDeliveryServiceDefinitionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -624,10 +624,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetDeliveryServiceDefinitionInSessionOperationCompleted(object arg) {
-            // If no handler is attached to apb, the outcome is dropped silently.
-            if ((this.apb != null)) {
+            // If no handler is attached to getDeliveryServiceDefinitionInSessionCompleted, the outcome is dropped silently.
+            if ((this.getDeliveryServiceDefinitionInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.apb(this, new getDeliveryServiceDefinitionInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getDeliveryServiceDefinitionInSessionCompleted(this, new getDeliveryServiceDefinitionInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -679,10 +679,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OndeliveryServiceOperationCompleted(object arg) {
-            // If no handler is attached to apc, the returned text and any error are discarded.
-            if ((this.apc != null)) {
+            // If no handler is attached to deliveryServiceCompleted, the returned text and any error are discarded.
+            if ((this.deliveryServiceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.apc(this, new deliveryServiceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deliveryServiceCompleted(this, new deliveryServiceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -729,10 +729,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OndeliveryServiceInSessionOperationCompleted(object arg) {
-            // If no handler is attached to apd, the outcome is dropped silently.
-            if ((this.apd != null)) {
+            // If no handler is attached to deliveryServiceInSessionCompleted, the outcome is dropped silently.
+            if ((this.deliveryServiceInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.apd(this, new deliveryServiceInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deliveryServiceInSessionCompleted(this, new deliveryServiceInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

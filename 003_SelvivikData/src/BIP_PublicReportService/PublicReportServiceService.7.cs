@@ -42,15 +42,15 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnupdateReportDefinitionInSessionOperationCompleted(object arg) {
-            if ((this.aqf != null)) {
+            if ((this.updateReportDefinitionInSessionCompleted != null)) {
                 // This cast holds because InvokeAsync always hands its SendOrPostCallback an
                 // InvokeCompletedEventArgs.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                // If aqf is null, the completed call is dropped without notice, including any
+                // If updateReportDefinitionInSessionCompleted is null, the completed call is dropped without notice, including any
                 // Error it carries. Error and Cancelled are passed on in the new args rather than
                 // thrown here, so whatever receives them has to check them before reading the
                 // result.
-                this.aqf(this, new updateReportDefinitionInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.updateReportDefinitionInSessionCompleted(this, new updateReportDefinitionInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -106,10 +106,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnremoveObjectFromCacheInSessionOperationCompleted(object arg) {
-            // If aqg is null, the completion, including any Error, is discarded.
-            if ((this.aqg != null)) {
+            // If removeObjectFromCacheInSessionCompleted is null, the completion, including any Error, is discarded.
+            if ((this.removeObjectFromCacheInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqg(this, new removeObjectFromCacheInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.removeObjectFromCacheInSessionCompleted(this, new removeObjectFromCacheInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -156,10 +156,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OncreateReportFolderOperationCompleted(object arg) {
-            // If aqh is null, nothing is raised, and a failed folder creation goes unnoticed.
-            if ((this.aqh != null)) {
+            // If createReportFolderCompleted is null, nothing is raised, and a failed folder creation goes unnoticed.
+            if ((this.createReportFolderCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqh(this, new createReportFolderCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.createReportFolderCompleted(this, new createReportFolderCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -202,10 +202,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OncreateReportFolderInSessionOperationCompleted(object arg) {
-            // If aqi is null, the result and any Error are dropped.
-            if ((this.aqi != null)) {
+            // If createReportFolderInSessionCompleted is null, the result and any Error are dropped.
+            if ((this.createReportFolderInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqi(this, new createReportFolderInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.createReportFolderInSessionCompleted(this, new createReportFolderInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -270,10 +270,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadTemplateForReportOperationCompleted(object arg) {
-            // If aqj is null, an upload failure reported through Error is dropped.
-            if ((this.aqj != null)) {
+            // If uploadTemplateForReportCompleted is null, an upload failure reported through Error is dropped.
+            if ((this.uploadTemplateForReportCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqj(this, new uploadTemplateForReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadTemplateForReportCompleted(this, new uploadTemplateForReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -333,10 +333,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadTemplateForReportInSessionOperationCompleted(object arg) {
-            // If aqk is null, the completed call and its Error are discarded.
-            if ((this.aqk != null)) {
+            // If uploadTemplateForReportInSessionCompleted is null, the completed call and its Error are discarded.
+            if ((this.uploadTemplateForReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqk(this, new uploadTemplateForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadTemplateForReportInSessionCompleted(this, new uploadTemplateForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -384,10 +384,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnremoveTemplateForReportOperationCompleted(object arg) {
-            // If aql is null, the completed removal is dropped without notice.
-            if ((this.aql != null)) {
+            // If removeTemplateForReportCompleted is null, the completed removal is dropped without notice.
+            if ((this.removeTemplateForReportCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aql(this, new removeTemplateForReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.removeTemplateForReportCompleted(this, new removeTemplateForReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -432,10 +432,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnremoveTemplateForReportInSessionOperationCompleted(object arg) {
-            // If aqm is null, the result and any Error are discarded.
-            if ((this.aqm != null)) {
+            // If removeTemplateForReportInSessionCompleted is null, the result and any Error are discarded.
+            if ((this.removeTemplateForReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqm(this, new removeTemplateForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.removeTemplateForReportInSessionCompleted(this, new removeTemplateForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -481,11 +481,11 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadReportDataChunkOperationCompleted(object arg) {
-            // If aqn is null, the chunk upload result is lost. A caller sending chunks in order
+            // If uploadReportDataChunkCompleted is null, the chunk upload result is lost. A caller sending chunks in order
             // then has no signal to send the next one.
-            if ((this.aqn != null)) {
+            if ((this.uploadReportDataChunkCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqn(this, new uploadReportDataChunkCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadReportDataChunkCompleted(this, new uploadReportDataChunkCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -536,10 +536,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OndownloadReportDataChunkOperationCompleted(object arg) {
-            // If aqo is null, the downloaded chunk is discarded with the rest of the completion.
-            if ((this.aqo != null)) {
+            // If downloadReportDataChunkCompleted is null, the downloaded chunk is discarded with the rest of the completion.
+            if ((this.downloadReportDataChunkCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqo(this, new downloadReportDataChunkCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.downloadReportDataChunkCompleted(this, new downloadReportDataChunkCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -590,10 +590,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadReportOperationCompleted(object arg) {
-            // If aqp is null, the upload result and any Error are dropped.
-            if ((this.aqp != null)) {
+            // If uploadReportCompleted is null, the upload result and any Error are dropped.
+            if ((this.uploadReportCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqp(this, new uploadReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadReportCompleted(this, new uploadReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -641,10 +641,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadReportInSessionOperationCompleted(object arg) {
-            // If aqq is null, the completed upload is discarded.
-            if ((this.aqq != null)) {
+            // If uploadReportInSessionCompleted is null, the completed upload is discarded.
+            if ((this.uploadReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqq(this, new uploadReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadReportInSessionCompleted(this, new uploadReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -684,10 +684,10 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OndeleteReportInSessionOperationCompleted(object arg) {
-            // If aqr is null, the deletion result and any Error are dropped.
-            if ((this.aqr != null)) {
+            // If deleteReportInSessionCompleted is null, the deletion result and any Error are dropped.
+            if ((this.deleteReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aqr(this, new deleteReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteReportInSessionCompleted(this, new deleteReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -80,11 +80,11 @@ namespace Selvivik.Data.BIP_PublicReportService {
         private void OnupdateXLIFFForReportInSessionOperationCompleted(object arg) {
             // When this field is null the completion is dropped. The call still ran, but its
             // result and any error go unobserved.
-            if ((this.arf != null)) {
+            if ((this.updateXLIFFForReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Error and Cancelled are passed through unchanged, so a handler must check them
                 // before reading the result.
-                this.arf(this, new updateXLIFFForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.updateXLIFFForReportInSessionCompleted(this, new updateXLIFFForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -142,9 +142,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnupdateXLIFFForReportOperationCompleted(object arg) {
-            if ((this.arh != null)) {
+            if ((this.updateXLIFFForReportCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.arh(this, new updateXLIFFForReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.updateXLIFFForReportCompleted(this, new updateXLIFFForReportCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -195,9 +195,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadXLIFFForReportInSessionOperationCompleted(object arg) {
-            if ((this.ari != null)) {
+            if ((this.uploadXLIFFForReportInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ari(this, new uploadXLIFFForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadXLIFFForReportInSessionCompleted(this, new uploadXLIFFForReportInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -253,9 +253,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadReportObjectOperationCompleted(object arg) {
-            if ((this.arj != null)) {
+            if ((this.uploadReportObjectCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.arj(this, new uploadReportObjectCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadReportObjectCompleted(this, new uploadReportObjectCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -303,9 +303,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OnuploadReportObjectInSessionOperationCompleted(object arg) {
-            if ((this.ark != null)) {
+            if ((this.uploadReportObjectInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ark(this, new uploadReportObjectInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadReportObjectInSessionCompleted(this, new uploadReportObjectInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -352,9 +352,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OndownloadReportObjectOperationCompleted(object arg) {
-            if ((this.arl != null)) {
+            if ((this.downloadReportObjectCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.arl(this, new downloadReportObjectCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.downloadReportObjectCompleted(this, new downloadReportObjectCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -395,9 +395,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OndownloadReportObjectInSessionOperationCompleted(object arg) {
-            if ((this.arm != null)) {
+            if ((this.downloadReportObjectInSessionCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.arm(this, new downloadReportObjectInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.downloadReportObjectInSessionCompleted(this, new downloadReportObjectInSessionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -449,9 +449,9 @@ namespace Selvivik.Data.BIP_PublicReportService {
         }
         
         private void OngetObjectSecurityXMLOperationCompleted(object arg) {
-            if ((this.arn != null)) {
+            if ((this.getObjectSecurityXMLCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.arn(this, new getObjectSecurityXMLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getObjectSecurityXMLCompleted(this, new getObjectSecurityXMLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
