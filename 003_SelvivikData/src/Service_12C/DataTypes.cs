@@ -50,6 +50,7 @@ namespace Selvivik.Data.Service_12C {
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
     [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(Group))]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn://oracle.bi.webservices/v12")]
@@ -227,6 +228,13 @@ namespace Selvivik.Data.Service_12C {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn://oracle.bi.webservices/v12")]
     public enum ExportStatusType {
+        
+        /// <summary>
+        /// No value of the service stands here: its real values are not known from any caller, and the
+        /// serializer needs one member to map the type. It maps the empty value only.
+        /// </summary>
+        [System.Xml.Serialization.XmlEnumAttribute("")]
+        Unspecified,
     }
     
     /// <remarks/>
@@ -299,6 +307,15 @@ namespace Selvivik.Data.Service_12C {
             get;
             set;
         }
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn://oracle.bi.webservices/v12")]
+    public partial class Group : Account {
     }
     
     /// <remarks/>
@@ -481,6 +498,13 @@ namespace Selvivik.Data.Service_12C {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn://oracle.bi.webservices/v12")]
     public enum JobState {
+        
+        /// <summary>
+        /// No value of the service stands here: its real values are not known from any caller, and the
+        /// serializer needs one member to map the type. It maps the empty value only.
+        /// </summary>
+        [System.Xml.Serialization.XmlEnumAttribute("")]
+        Unspecified,
     }
     
     /// <remarks/>
@@ -587,6 +611,13 @@ namespace Selvivik.Data.Service_12C {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn://oracle.bi.webservices/v12")]
     public enum LogReloadLevel {
+        
+        /// <summary>
+        /// No value of the service stands here: its real values are not known from any caller, and the
+        /// serializer needs one member to map the type. It maps the empty value only.
+        /// </summary>
+        [System.Xml.Serialization.XmlEnumAttribute("")]
+        Unspecified,
     }
     
     /// <remarks/>
