@@ -497,10 +497,10 @@ namespace Selvivik.Data.Service_10G {
     public enum XMLQueryOutputFormat {
         
         /// <remarks/>
-        SAWRowsetSchema,
+        SAWRowsetData,
         
         /// <remarks/>
-        SAWRowsetData,
+        SAWRowsetSchema,
         
         /// <remarks/>
         SAWRowsetSchemaAndData,

@@ -579,10 +579,10 @@ namespace Selvivik.Data.Service_11G {
     public enum XMLQueryOutputFormat {
         
         /// <remarks/>
-        SAWRowsetSchema,
+        SAWRowsetData,
         
         /// <remarks/>
-        SAWRowsetData,
+        SAWRowsetSchema,
         
         /// <remarks/>
         SAWRowsetSchemaAndData,
