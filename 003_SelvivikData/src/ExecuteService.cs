@@ -465,11 +465,11 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     /// unnoticed.
     /// </summary>
     private void OnSetParamValueOperationCompleted(object arg) {
-        if ((this.bho != null)) {
+        if ((this.SetParamValueCompleted != null)) {
             // The base class always passes an InvokeCompletedEventArgs here. Results is only
             // meaningful when Error is null and Cancelled is false.
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.bho(this, new SetParamValueCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.SetParamValueCompleted(this, new SetParamValueCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
     
@@ -521,9 +521,9 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     /// If nothing is subscribed, completion is silent, including errors.
     /// </summary>
     private void OnGetParamValueOperationCompleted(object arg) {
-        if ((this.bhp != null)) {
+        if ((this.GetParamValueCompleted != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.bhp(this, new GetParamValueCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.GetParamValueCompleted(this, new GetParamValueCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
     
@@ -569,9 +569,9 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     /// is attached.
     /// </summary>
     private void OnGetAlljObsOperationCompleted(object arg) {
-        if ((this.bhq != null)) {
+        if ((this.GetAlljObsCompleted != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.bhq(this, new GetAlljObsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.GetAlljObsCompleted(this, new GetAlljObsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
     
@@ -615,9 +615,9 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     }
     
     private void OnGetAllTriggersOperationCompleted(object arg) {
-        if ((this.bhr != null)) {
+        if ((this.GetAllTriggersCompleted != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.bhr(this, new GetAllTriggersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.GetAllTriggersCompleted(this, new GetAllTriggersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
     
@@ -672,9 +672,9 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     /// the result and any error are dropped.
     /// </summary>
     private void OngetResponseOperationCompleted(object arg) {
-        if ((this.bhs != null)) {
+        if ((this.getResponseCompleted != null)) {
             System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-            this.bhs(this, new getResponseCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+            this.getResponseCompleted(this, new getResponseCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
         }
     }
 }

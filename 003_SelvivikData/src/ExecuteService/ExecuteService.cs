@@ -1,4 +1,3 @@
-namespace ExecuteService {
     using System.Diagnostics;
     using System.Web.Services;
     using System.ComponentModel;
@@ -298,4 +297,3 @@ namespace ExecuteService {
         /// <remarks/>
         public event RunTestCaseByIdAlmCompletedEventHandler RunTestCaseByIdAlmCompleted;
     }
-}

@@ -1,7 +1,6 @@
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml.Serialization;
-namespace Selvivik.Data.org.cli {
     public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClientProtocol {
 
         /// <summary>
@@ -69,4 +68,3 @@ namespace Selvivik.Data.org.cli {
         /// </summary>
         public event TestDirectoryAccessPermissionsCompletedEventHandler TestDirectoryAccessPermissionsCompleted;
     }
-}

@@ -1,5 +1,3 @@
-namespace Selvivik.Controls.QA
-{
     using System.Web.Services;
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
@@ -84,4 +82,3 @@ namespace Selvivik.Controls.QA
         /// </summary>
         public event DeleteTriggerCompletedEventHandler DeleteTriggerCompleted;
     }
-}

@@ -1,4 +1,3 @@
-namespace Selvivik.Core.ScheduleService.ServiceReference1 {
     public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         /// <summary>
         /// Each event fires once per matching asynchronous call, after the reply arrives or the
@@ -75,4 +74,3 @@ namespace Selvivik.Core.ScheduleService.ServiceReference1 {
         
         public event GetHDFSDataCompletedEventHandler GetHDFSDataCompleted;
     }
-}
