@@ -82,30 +82,36 @@ namespace Selvivik.Data.BIP_PublicReportService {
     public partial class ParamNameValue {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string name {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("item", IsNullable=false)]
         public string[] values {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string UIType {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string dateFrom {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string dateTo {
             get;
             set;
@@ -121,6 +127,8 @@ namespace Selvivik.Data.BIP_PublicReportService {
     public partial class ParamNameValues {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("item", IsNullable=false)]
         public ParamNameValue[] listOfParamNameValues {
             get;
             set;
@@ -145,6 +153,7 @@ namespace Selvivik.Data.BIP_PublicReportService {
     public partial class ReportResponse {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(DataType="base64Binary", IsNullable=true)]
         public byte[] reportBytes {
             get;
             set;

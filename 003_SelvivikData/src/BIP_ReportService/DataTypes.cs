@@ -19,30 +19,36 @@ namespace Selvivik.Data.BIP_ReportService {
     public partial class ParamNameValue {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string name {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("item", IsNullable=false)]
         public string[] values {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string UIType {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string dateFrom {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string dateTo {
             get;
             set;
@@ -58,6 +64,8 @@ namespace Selvivik.Data.BIP_ReportService {
     public partial class ParamNameValues {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("item", IsNullable=false)]
         public ParamNameValue[] listOfParamNameValues {
             get;
             set;
@@ -91,12 +99,14 @@ namespace Selvivik.Data.BIP_ReportService {
     public partial class ReportRequest {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string attributeFormat {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string attributeLocale {
             get;
             set;
@@ -115,12 +125,14 @@ namespace Selvivik.Data.BIP_ReportService {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public ParamNameValues parameterNameValues {
             get;
             set;
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
         public string reportAbsolutePath {
             get;
             set;
@@ -142,6 +154,7 @@ namespace Selvivik.Data.BIP_ReportService {
     public partial class ReportResponse {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(DataType="base64Binary", IsNullable=true)]
         public byte[] reportBytes {
             get;
             set;

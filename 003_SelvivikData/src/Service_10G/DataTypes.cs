@@ -10,6 +10,7 @@ namespace Selvivik.Data.Service_10G {
     public partial class ACL {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("accessControlTokens")]
         public AccessControlToken[] accessControlTokens {
             get;
             set;
@@ -272,6 +273,7 @@ namespace Selvivik.Data.Service_10G {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("itemProperties")]
         public NameValuePair[] itemProperties {
             get;
             set;

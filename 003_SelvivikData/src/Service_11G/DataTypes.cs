@@ -10,6 +10,7 @@ namespace Selvivik.Data.Service_11G {
     public partial class ACL {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("accessControlTokens")]
         public AccessControlToken[] accessControlTokens {
             get;
             set;
@@ -245,6 +246,7 @@ namespace Selvivik.Data.Service_11G {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("itemProperties")]
         public NameValuePair[] itemProperties {
             get;
             set;
@@ -448,6 +450,7 @@ namespace Selvivik.Data.Service_11G {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("tables", IsNullable=true)]
         public SATable[] tables {
             get;
             set;
@@ -491,6 +494,7 @@ namespace Selvivik.Data.Service_11G {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("columns", IsNullable=true)]
         public SAColumn[] columns {
             get;
             set;

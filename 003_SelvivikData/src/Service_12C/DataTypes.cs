@@ -10,6 +10,7 @@ namespace Selvivik.Data.Service_12C {
     public partial class ACL {
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("accessControlTokens")]
         public AccessControlToken[] accessControlTokens {
             get;
             set;
@@ -447,6 +448,7 @@ namespace Selvivik.Data.Service_12C {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("itemProperties")]
         public NameValuePair[] itemProperties {
             get;
             set;
@@ -904,6 +906,7 @@ namespace Selvivik.Data.Service_12C {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("tables", IsNullable=true)]
         public SATable[] tables {
             get;
             set;
@@ -947,6 +950,7 @@ namespace Selvivik.Data.Service_12C {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("columns", IsNullable=true)]
         public SAColumn[] columns {
             get;
             set;
