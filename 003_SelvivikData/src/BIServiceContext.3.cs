@@ -19,7 +19,6 @@ using Selvivik.View.BI;
 
 using Selvivik.Common.Enums;
 using System.Windows.Documents.DocumentStructures;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
 using System.Runtime.InteropServices.ComTypes;
 using BusinessObjects.DSWS.BICatalog;
 using Selvivik.Common.TestData;

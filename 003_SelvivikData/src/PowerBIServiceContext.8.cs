@@ -8,7 +8,6 @@ using System;
 using Selvivik.Common.Data;
 using System.Web.Services.Protocols;
 using System.Web.Services;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 using Selvivik.Common.Logging;
 using Microsoft.PowerBI.Api;
 using Microsoft.PowerBI.Api.Models;

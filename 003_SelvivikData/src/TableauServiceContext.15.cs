@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading.Tasks;
-using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 
 namespace Selvivik.Data

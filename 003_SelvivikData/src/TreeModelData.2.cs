@@ -36,7 +36,6 @@ using Newtonsoft.Json;
 using Selvivik.Common.ExecuteHandlers;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using Telerik.Windows.Documents.Model;
 
 #endregion
 

@@ -20,7 +20,6 @@ using Selvivik.Common.Events;
 using System.IO.Compression;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
-using Telerik.Windows.Documents.Model;
 using System.Collections.ObjectModel;
 using Selvivik.CRUX.View.TestCaseReports.View.Reports;
 using Selvivik.CommonControls.Views;

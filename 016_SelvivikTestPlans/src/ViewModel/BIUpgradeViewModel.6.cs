@@ -19,7 +19,6 @@ using BusinessObjects.DSWS.Session;
 using Newtonsoft.Json;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 
 namespace Selvivik.TestPlans.ViewModel
 {

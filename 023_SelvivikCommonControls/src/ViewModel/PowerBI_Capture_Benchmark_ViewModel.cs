@@ -48,7 +48,6 @@ using Selvivik.Common.Data;
 using Selvivik.CommonControls.Reports;
 using Selvivik.CommonControls.Report.Project.Common;
 using Selvivik.Data;
-using Telerik.Documents.Core.Fonts;
 using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Controls.Browser.Handlers.MSAD;

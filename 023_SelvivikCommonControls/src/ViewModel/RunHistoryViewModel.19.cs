@@ -16,6 +16,7 @@ using Selvivik.Entities.Common;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Upgrade;
 using Telerik.Windows.Documents.Spreadsheet.Model;
+using static Telerik.Windows.Documents.Spreadsheet.Model.SpreadsheetDocument;
 using Selvivik.CommonControls.Views;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders;

@@ -1,7 +1,6 @@
 using System;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Documents.Spreadsheet.Theming;
 
 namespace Selvivik.CommonControls.ViewModel
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Controls;
 using Selvivik.Common.Logging;
-using Telerik.Windows.Controls.FixedDocumentViewers;
 using Telerik.Windows.Documents.Fixed;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Import;
 

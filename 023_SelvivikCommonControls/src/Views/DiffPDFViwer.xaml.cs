@@ -9,7 +9,6 @@ using Selvivik.Common.Configuration;
 using System.Diagnostics;
 using Telerik.Windows.Controls;
 using Selvivik.Data;
-using Telerik.Windows.Controls.FixedDocumentViewers;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Import;
 
 namespace Selvivik.CommonControls.Views

@@ -9,7 +9,6 @@ using System.Windows.Shapes;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Import;
 using Telerik.Windows.Documents.Fixed.Model;
 using Telerik.Windows;
-using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Export;
 using Telerik.Windows.Controls;
 using Selvivik.Data;
 using System.Diagnostics;

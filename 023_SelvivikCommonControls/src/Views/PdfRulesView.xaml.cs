@@ -17,27 +17,19 @@ using Selvivik.CommonControls.Model.Functional;
 using Telerik.Windows.Controls.Data.Filtering;
 using Telerik.Windows.Controls.Data.DataServices.Descriptors;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.FixedDocumentViewers;
 using Telerik.Windows.Documents.Fixed;
-using Telerik.Windows.Documents.Fixed.Common;
 using Telerik.Windows.Documents.Fixed.FormatProviders;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Fixed.Model;
 using Telerik.Windows.Documents.Fixed.Model.Editing;
-using Telerik.Windows.Documents.Fixed.FormatProviders.Xps;
-using Telerik.Windows.Documents.Fixed.Model.Text;
-using Telerik.Windows.Documents.Fixed.Model.Printing;
 using Telerik.Windows.Documents.Fixed.Text;
-using Telerik.Windows.Documents.Fixed.XpsToPdfConversion;
 using Selvivik.Lib;
 using Selvivik.Common.Data;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Selvivik.Common.Events;
 using Selvivik.Common.Performance;
-using Telerik.Windows.Documents.Fixed.Model.Search;
 using Selvivik.ArchitectedInterfaces.Interfaces;
 using Selvivik.CommonControls.Model.Summary;
-using Telerik.Windows.Documents.Fixed.Model.Fonts;
 using Selvivik.Common;
 
 namespace Selvivik.CommonControls.Views

@@ -28,7 +28,6 @@ using Selvivik.Data.Import;
 using Selvivik.DDM;
 using Selvivik.TestPlans.BIDataCompare.Resources;
 using Selvivik.UserManagement;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
 using DateTime = System.DateTime;
 using Selvivik.TestPlans.BIDataCompare.Logical;
 using Selvivik.CommonControls.Model.DataCompare;

@@ -27,7 +27,6 @@ using Selvivik.TestPlans.BIDataCompare.Properties;
 using Selvivik.TestPlans.BIDataCompare.Utils;
 
 using Excel = Telerik.Windows.Documents.Spreadsheet.Model;
-using TPose = Telerik.Windows.Documents.Spreadsheet.Model.Positioning;
 
 #endregion //Using Directives
 

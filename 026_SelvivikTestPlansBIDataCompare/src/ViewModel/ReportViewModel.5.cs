@@ -17,8 +17,6 @@ using Selvivik.Lib.Reports.BO;
 using Selvivik.Lib.DataSource.BO;
 using Selvivik.Lib.BO.Entities;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Documents.Core.PdfPs;
-using Telerik.Windows.Documents.Core.Utilities;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Windows;
 using Selvivik.Lib.QueryManager.SQLServer;
@@ -26,7 +24,6 @@ using Selvivik.Lib.DFT.BO;
 using Selvivik.Lib.CommonControls;
 using Selvivik.CommonControls;
 using Selvivik.Entities.Commands;
-using Telerik.Documents.Primitives;
 using Telerik.Windows.Data;
 using System.Resources;
 using Selvivik.Lib.BA;
@@ -35,7 +32,6 @@ using Selvivik.BI;
 using Selvivik.TestPlans.BIDataCompare.Properties;
 using System.IO.MemoryMappedFiles;
 using static Selvivik.Lib.BO.Entities.DBSourceConnection;
-using Telerik.Windows.Documents.Spreadsheet.Charts;
 using System.Dynamic;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

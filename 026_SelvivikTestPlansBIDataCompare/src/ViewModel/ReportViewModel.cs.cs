@@ -72,7 +72,6 @@ using System.Windows.Input;
 using BusinessObjects.DSWS.Session;
 using ICSharpCode.AvalonEdit.Editing;
 using ICSharpCode.AvalonEdit.Rendering;
-using Telerik.Documents.Fixed.Model.Collections;
 using Selvivik.CommonControls.Utils;
 using Selvivik.ExceptionMessageManager.Views;
 using ZXing.OneD;

@@ -1,5 +1,4 @@
 #if!DEBUG
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 #endif
 

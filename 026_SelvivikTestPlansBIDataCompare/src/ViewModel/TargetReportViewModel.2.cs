@@ -34,17 +34,12 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Fixed.FormatProviders;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Fixed.Model.Editing;
-using Telerik.Windows.Documents.Fixed.Model.Editing.Tables;
-using Telerik.Windows.Documents.Fixed.Model.Printing;
-using Telerik.Windows.Documents.Fixed.Model.Text;
 using Selvivik.Controls.Extenders;
 using Selvivik.Common.Data.Helper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using Telerik.Windows.Documents.Fixed.Model;
 using Path = System.IO.Path;
-using Telerik.Windows.Documents.Fixed.Model.Resources;
-using Telerik.Windows.Documents.Spreadsheet.Model.Sorting;
 using Selvivik.Data.PowerBi;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

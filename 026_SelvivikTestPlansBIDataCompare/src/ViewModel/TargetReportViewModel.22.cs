@@ -14,13 +14,10 @@ using Microsoft.Practices.Prism.Commands;
 using Selvivik.BIDataCompare.Entities;
 using Selvivik.Common.Utility;
 using Selvivik.Common.Data;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
-using Expression = Telerik.Windows.Documents.Spreadsheet.Expressions.Expression;
 using Selvivik.BIDataCompare.ViewModel;
 using Selvivik.Controls.Browser;
 using Selvivik.Controls.Browser.CefControl;
 using System.Diagnostics.Tracing;
-using Telerik.Windows.Documents.Model;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -22,7 +22,6 @@ using Selvivik.CommonControls.Behaviors;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
 using System.Windows.Automation.Peers;
 using Selvivik.Data;
 using Telerik.Windows.Controls.ItemSelectors;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Automation.Peers;
 using Telerik.Windows.Controls.ColumnDataPresentation;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 using Selvivik.Task;
 using System.Xml.Serialization;
 using Selvivik.QueryBuilder.Common.ViewModel;

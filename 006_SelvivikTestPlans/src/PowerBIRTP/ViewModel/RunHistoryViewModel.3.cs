@@ -42,7 +42,6 @@ using Selvivik.Lib;
 using Selvivik.Common.DWSCommandManager;
 using Selvivik.CommonControls.AutomationAPI;
 using Selvivik.Data.MetaDataProvider.ReportModels.Diagnostics.IDQAssessment;
-using Telerik.Windows.Controls.FixedDocumentViewers;
 using Selvivik.Entities;
 using Selvivik.Data;
 using Selvivik.TestPlans.PowerBIRTP.View;

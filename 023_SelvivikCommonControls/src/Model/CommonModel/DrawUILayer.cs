@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Telerik.Windows.Documents.Fixed.UI.Layers;
 using Telerik.Windows.Documents.Fixed.Model.Editing;
 using Telerik.Windows.Documents.Fixed.Model;
-using Telerik.Windows.Documents.Fixed.Model.Graphics;
 using Telerik.Windows.Documents.Fixed.Model.ColorSpaces;
 namespace Selvivik.CommonControls.Model.CommonModel
 {

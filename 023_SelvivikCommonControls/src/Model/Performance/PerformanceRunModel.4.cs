@@ -37,7 +37,6 @@ using Microsoft.PowerBI.Api.Models;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Data.Connector.Snowflake;
 using Microsoft.PowerBI.Api.Models.Credentials;
-using Telerik.Windows.Documents.Fixed.Model.Data;
 using Telerik.Windows.Controls.Data.PropertyGrid;
 
 namespace Selvivik.CommonControls.Model.Performance

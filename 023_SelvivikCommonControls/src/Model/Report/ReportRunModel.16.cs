@@ -6,7 +6,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
-using Telerik.Windows.Documents.Common.FormatProviders;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Fixed.Model;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
