@@ -82,7 +82,11 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>The 1-based number of the page at the top of the view.</summary>
-        public int CurrentPageNumber => _document == null || _document.Pages.Count == 0 ? 0 : _current + 1;
+        public int CurrentPageNumber
+        {
+            get { return _document == null || _document.Pages.Count == 0 ? 0 : _current + 1; }
+            set { GoToPage(value); }
+        }
 
         public void GoToPage(int pageNumber)
         {
@@ -125,6 +129,7 @@ namespace Telerik.Windows.Controls
                     foreach (var layer in container.UILayers.Layers)
                     {
                         layer.Initialize(new UILayerInitializeContext(page, this));
+                        (layer.UIElement.Parent as Panel)?.Children.Remove(layer.UIElement);
                         sheet.Children.Add(layer.UIElement);
                         layer.Update(new UILayerUpdateContext(page));
                     }

@@ -39,7 +39,7 @@ namespace Telerik.Windows.Documents.Fixed.Model
         internal PageCollection(RadFixedDocument document) { _document = document; }
         public int Count => _pages.Count;
         public RadFixedPage this[int index] => _pages[index];
-        public RadFixedPage AddPage() { var page = new RadFixedPage(); Add(page); return page; }
+        internal RadFixedPage AddPage() { var page = new RadFixedPage(); Add(page); return page; }
         internal void Add(RadFixedPage page) { page.Document = _document; _pages.Add(page); }
         internal void Clear() => _pages.Clear();
         public IEnumerator<RadFixedPage> GetEnumerator() => _pages.GetEnumerator();
@@ -53,8 +53,8 @@ namespace Telerik.Windows.Documents.Fixed.Model
 
         public RadFixedPage() { Size = new Size(816, 1056); }
 
-        public RadFixedDocument Document { get; internal set; }
-        public Size Size { get; set; }
+        internal RadFixedDocument Document { get; set; }
+        internal Size Size { get; set; }
 
         /// <summary>The page's text in reading order, the base of text positions.</summary>
         internal string Text = string.Empty;
@@ -95,9 +95,9 @@ namespace Telerik.Windows.Documents.Fixed.Model.ColorSpaces
     public class RgbColor : ColorBase
     {
         public RgbColor(byte r, byte g, byte b) { R = r; G = g; B = b; }
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
+        internal byte R { get; }
+        internal byte G { get; }
+        internal byte B { get; }
     }
 }
 
@@ -108,7 +108,7 @@ namespace Telerik.Windows.Documents.Fixed.Model.Editing
     public class GraphicProperties
     {
         public bool IsFilled { get; set; } = true;
-        public ColorBase FillColor { get; set; }
+        internal ColorBase FillColor { get; set; }
         public ColorBase StrokeColor { get; set; }
     }
 
@@ -140,7 +140,7 @@ namespace Telerik.Windows.Documents.Fixed.Text
     public class TextPosition
     {
         public TextPosition(RadFixedPage page, int index) { Page = page; Index = index; }
-        public RadFixedPage Page { get; }
+        internal RadFixedPage Page { get; }
         public int Index { get; }
     }
 
@@ -161,8 +161,6 @@ namespace Telerik.Windows.Documents.Fixed.Text
             _start = start; _end = end;
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
-
-        public void Clear() => SetSelection(null, null);
 
         /// <summary>The text from the start position up to the end position, across pages.</summary>
         public string GetSelectedText()

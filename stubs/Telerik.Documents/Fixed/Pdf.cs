@@ -22,7 +22,7 @@ namespace Telerik.Windows.Documents.Fixed.FormatProviders
         public static readonly FormatProviderSettings ReadOnDemand = new FormatProviderSettings(ReadingMode.OnDemand);
 
         public FormatProviderSettings(ReadingMode readingMode) { ReadingMode = readingMode; }
-        public ReadingMode ReadingMode { get; }
+        internal ReadingMode ReadingMode { get; }
     }
 }
 
@@ -32,7 +32,7 @@ namespace Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Import
     {
         public static readonly PdfImportSettings ReadAllAtOnce = new PdfImportSettings { ReadingMode = ReadingMode.AllAtOnce };
         public static readonly PdfImportSettings ReadOnDemand = new PdfImportSettings { ReadingMode = ReadingMode.OnDemand };
-        public ReadingMode ReadingMode { get; set; }
+        internal ReadingMode ReadingMode { get; set; }
     }
 }
 
@@ -185,6 +185,6 @@ namespace Telerik.Windows.Documents.Fixed
     public class CurrentPageChangedEventArgs : EventArgs
     {
         public CurrentPageChangedEventArgs(int newPageNumber) { NewPageNumber = newPageNumber; }
-        public int NewPageNumber { get; }
+        internal int NewPageNumber { get; }
     }
 }

@@ -49,7 +49,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public class SpreadsheetDocumentSource
         {
             private SpreadsheetDocumentSource(string path) { Path = path; }
-            public string Path { get; }
+            internal string Path { get; }
             public static SpreadsheetDocumentSource FromLocalFile(string path) => new SpreadsheetDocumentSource(path);
         }
 

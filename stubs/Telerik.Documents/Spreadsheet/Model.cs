@@ -72,7 +72,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             ViewState = new WorksheetViewState();
         }
 
-        public Workbook Workbook { get; }
+        internal Workbook Workbook { get; }
         public string Name { get; set; }
         public Cells Cells { get; }
         public RowCollection Rows { get; }
@@ -150,7 +150,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
         public void SetValue(string value) => _sheet.Cell(_row, _column, true).Value = new TextCellValue(value);
 
-        public void SetValue(double value) => _sheet.Cell(_row, _column, true).Value = new NumberCellValue(value);
+        internal void SetValue(double value) => _sheet.Cell(_row, _column, true).Value = new NumberCellValue(value);
 
         public RangePropertyValue<CellValueFormat> GetFormat()
         {
@@ -220,7 +220,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
     public class ThemableColor
     {
         public ThemableColor(Color color) { LocalValue = color; }
-        public Color LocalValue { get; }
+        internal Color LocalValue { get; }
     }
 
     public interface IFill { }
@@ -233,9 +233,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         {
             PatternType = patternType; PatternColor = patternColor; BackgroundColor = backgroundColor;
         }
-        public PatternType PatternType { get; }
-        public ThemableColor PatternColor { get; }
-        public ThemableColor BackgroundColor { get; }
+        internal PatternType PatternType { get; }
+        internal ThemableColor PatternColor { get; }
+        internal ThemableColor BackgroundColor { get; }
     }
 
     /// <summary>A row height in device-independent pixels.</summary>
@@ -244,7 +244,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         internal static readonly RowHeight Default = new RowHeight(20, false);
         public RowHeight(double value, bool isCustom) { Value = value; IsCustom = isCustom; }
         public double Value { get; }
-        public bool IsCustom { get; }
+        internal bool IsCustom { get; }
     }
 
     /// <summary>A column width in device-independent pixels.</summary>
@@ -262,7 +262,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         internal RowCollection(Worksheet sheet) { _sheet = sheet; }
         public RowSelection this[int index] => new RowSelection(_sheet, index);
         /// <summary>The rows up to the last one in use.</summary>
-        public int Count => _sheet.Data.Count == 0 ? 0 : _sheet.UsedCellRange.ToIndex.RowIndex + 1;
+        internal int Count => _sheet.Data.Count == 0 ? 0 : _sheet.UsedCellRange.ToIndex.RowIndex + 1;
     }
 
     public class RowSelection
@@ -309,12 +309,12 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model.Shapes
         {
             Worksheet = worksheet; CellIndex = cellIndex; OffsetX = offsetX; OffsetY = offsetY;
         }
-        public Worksheet Worksheet { get; }
+        internal Worksheet Worksheet { get; }
         public CellIndex CellIndex { get; set; }
         public double OffsetX { get; set; }
         public double OffsetY { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
+        internal double Width { get; set; }
+        internal double Height { get; set; }
     }
 
     public class FloatingImage : FloatingShapeBase
@@ -329,7 +329,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model.Shapes
     {
         private readonly List<FloatingShapeBase> _shapes = new List<FloatingShapeBase>();
         internal ShapeCollection(Worksheet worksheet) { }
-        public int Count => _shapes.Count;
         public void Add(FloatingShapeBase shape) { lock (_shapes) _shapes.Add(shape); }
         public IEnumerator<FloatingShapeBase> GetEnumerator() => _shapes.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -341,9 +340,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.Formatting
     /// <summary>A number format, as its format code.</summary>
     public class CellValueFormat
     {
-        public static readonly CellValueFormat GeneralFormat = new CellValueFormat("General");
-        public CellValueFormat(string formatString) { FormatString = formatString; }
-        public string FormatString { get; }
+        internal static readonly CellValueFormat GeneralFormat = new CellValueFormat("General");
+        internal CellValueFormat(string formatString) { FormatString = formatString; }
+        internal string FormatString { get; }
     }
 }
 

@@ -75,11 +75,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.Pdf
                         int r = image.CellIndex.RowIndex, c = image.CellIndex.ColumnIndex;
                         if (r < rowBreaks[rb] || r >= rowBreaks[rb + 1] || c < columnBreaks[cb] || c >= columnBreaks[cb + 1]) continue;
                         double w = image.Width, h = image.Height;
-                        if (w <= 0 || h <= 0)
-                        {
-                            var frame = System.Windows.Media.Imaging.BitmapFrame.Create(new MemoryStream(image.ImageSource.Data), System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
-                            w = frame.PixelWidth; h = frame.PixelHeight;
-                        }
+                        if (w <= 0 || h <= 0) OpenXml.Xlsx.XlsxFormatProvider.PixelSize(image.ImageSource.Data, out w, out h);
                         page.Content.Add(new ImageContent
                         {
                             Data = image.ImageSource.Data,

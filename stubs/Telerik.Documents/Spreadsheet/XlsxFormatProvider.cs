@@ -182,11 +182,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
                 var imagePart = drawings.AddImagePart(type);
                 using (var s = new MemoryStream(image.ImageSource.Data)) imagePart.FeedData(s);
                 double width = image.Width, height = image.Height;
-                if (width <= 0 || height <= 0)
-                {
-                    var frame = BitmapFrame.Create(new MemoryStream(image.ImageSource.Data), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
-                    width = frame.PixelWidth; height = frame.PixelHeight;
-                }
+                if (width <= 0 || height <= 0) PixelSize(image.ImageSource.Data, out width, out height);
                 long cx = (long)(width * EmuPerPixel), cy = (long)(height * EmuPerPixel);
                 drawings.WorksheetDrawing.Append(new Xdr.OneCellAnchor(
                     new Xdr.FromMarker(
@@ -207,6 +203,13 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
                 id++;
             }
             sheetPart.Worksheet.Append(new X.Drawing { Id = sheetPart.GetIdOfPart(drawings) });
+        }
+
+        /// <summary>The size of an encoded picture, in pixels.</summary>
+        internal static void PixelSize(byte[] data, out double width, out double height)
+        {
+            var frame = BitmapFrame.Create(new MemoryStream(data), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+            width = frame.PixelWidth; height = frame.PixelHeight;
         }
 
         private static string Reference(CellIndex index)
