@@ -149,8 +149,6 @@ namespace Telerik.Windows.Documents.Fixed
     /// <summary>A PDF to show: read from a stream or a file.</summary>
     public class PdfDocumentSource : IDisposable
     {
-        public PdfDocumentSource(Stream stream) : this(stream, FormatProviderSettings.ReadAllAtOnce) { }
-
         public PdfDocumentSource(Stream stream, FormatProviderSettings settings)
         {
             FormatProvider = new FormatProviders.Pdf.PdfFormatProvider(stream, settings);

@@ -253,7 +253,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         internal static readonly ColumnWidth Default = new ColumnWidth(64, false);
         public ColumnWidth(double value, bool isCustom) { Value = value; IsCustom = isCustom; }
         public double Value { get; }
-        public bool IsCustom { get; }
+        internal bool IsCustom { get; }
     }
 
     public class RowCollection

@@ -22,11 +22,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
     {
         private const long EmuPerPixel = 9525;
 
-        public Workbook Import(byte[] input)
-        {
-            using (var stream = new MemoryStream(input)) return Import(stream);
-        }
-
         public Workbook Import(Stream input)
         {
             var copy = new MemoryStream();
