@@ -55,15 +55,41 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
                         else if (raw != null) selection.SetValue(raw);
                         if (cell.StyleIndex != null && cell.StyleIndex.Value < formats.Count)
                         {
-                            var id = formats[(int)cell.StyleIndex.Value].NumberFormatId?.Value ?? 0;
+                            var format = formats[(int)cell.StyleIndex.Value];
+                            var id = format.NumberFormatId?.Value ?? 0;
                             if (numberFormats.TryGetValue(id, out var code)) selection.SetFormat(new CellValueFormat(code));
+                            ImportColors(selection, format, styles);
                         }
                     }
+                    foreach (var column in sheetPart.Worksheet.Descendants<X.Column>().Where(c => c.Width != null && c.CustomWidth?.Value == true))
+                        for (uint c = column.Min.Value; c <= column.Max.Value && c <= 16384; c++)
+                            sheet.Columns[(int)c - 1].SetWidth(new ColumnWidth(column.Width.Value * 7, true));
+                    foreach (var row in sheetPart.Worksheet.Descendants<X.Row>().Where(r => r.Height != null && r.CustomHeight?.Value == true && r.RowIndex != null))
+                        sheet.Rows[(int)row.RowIndex.Value - 1].SetHeight(new RowHeight(row.Height.Value / 0.75, true));
                     if (sheetPart.DrawingsPart != null) ImportImages(sheet, sheetPart.DrawingsPart);
                 }
             }
             if (workbook.Worksheets.Count == 0) workbook.Worksheets.Add();
             return workbook;
+        }
+
+        /// <summary>The text colour and the pattern fill a cell's format gives, where they are plain RGB.</summary>
+        private static void ImportColors(CellSelection selection, X.CellFormat format, X.Stylesheet styles)
+        {
+            var fontColor = format.FontId != null ? styles.Fonts?.Elements<X.Font>().ElementAtOrDefault((int)format.FontId.Value)?.Color?.Rgb?.Value : null;
+            var pattern = format.FillId != null ? styles.Fills?.Elements<X.Fill>().ElementAtOrDefault((int)format.FillId.Value)?.PatternFill : null;
+            var kind = pattern?.PatternType?.Value;
+            bool filled = kind != null && kind != X.PatternValues.None && kind != X.PatternValues.Gray125;
+            string fore = filled ? pattern.ForegroundColor?.Rgb?.Value : null, back = filled ? pattern.BackgroundColor?.Rgb?.Value : null;
+            if (fontColor == null && fore == null && back == null) return;
+            var type = kind == X.PatternValues.LightUp ? PatternType.LightUp : kind == X.PatternValues.LightGray ? PatternType.Gray25Percent : PatternType.Solid;
+            SetColors(selection, fontColor, type, fore, back ?? fore);
+        }
+
+        private static void SetColors(CellSelection selection, string fontColor, PatternType type, string fore, string back)
+        {
+            if (fontColor != null) selection.SetForeColor(ToColor(fontColor));
+            if (back != null) selection.SetFill(new PatternFill(type, fore != null ? ToColor(fore) : null, ToColor(back)));
         }
 
         private static void ImportImages(Worksheet sheet, DrawingsPart drawings)
