@@ -31,6 +31,7 @@ namespace Telerik.Windows.Controls
 {
     public class RadPdfViewer : ScrollViewer, IFixedDocumentPresenter
     {
+        private const double PageMargin = 10;
         private readonly StackPanel _pages = new StackPanel();
         private readonly Dictionary<RadFixedPage, Canvas> _content = new Dictionary<RadFixedPage, Canvas>();
         private RadFixedDocument _document;
@@ -92,12 +93,13 @@ namespace Telerik.Windows.Controls
         {
             if (_document == null || _document.Pages.Count == 0) return;
             int index = Math.Max(0, Math.Min(pageNumber - 1, _document.Pages.Count - 1));
-            UpdateLayout();
-            var element = (FrameworkElement)_pages.Children[index];
-            var at = element.TransformToAncestor(_pages).Transform(new Point(0, 0));
-            ScrollToVerticalOffset(at.Y * _scale);
+            ScrollToVerticalOffset(PageTop(index));
             SetCurrent(index);
         }
+
+        /// <summary>The distance of a page's top from the top of the list, at the current scale.</summary>
+        private double PageTop(int index) =>
+            _document.Pages.Take(index).Sum(p => p.Size.Height + 2 * PageMargin) * _scale;
 
         public void PageUp() => GoToPage(CurrentPageNumber - 1);
 
@@ -117,7 +119,7 @@ namespace Telerik.Windows.Controls
             if (_document == null) return;
             foreach (var page in _document.Pages)
             {
-                var sheet = new Grid { Width = page.Size.Width, Height = page.Size.Height, Background = Brushes.White, Margin = new Thickness(10), ClipToBounds = true };
+                var sheet = new Grid { Width = page.Size.Width, Height = page.Size.Height, Background = Brushes.White, Margin = new Thickness(PageMargin), ClipToBounds = true };
                 var canvas = new Canvas();
                 Draw(page, canvas);
                 sheet.Children.Add(canvas);
@@ -162,13 +164,10 @@ namespace Telerik.Windows.Controls
 
         private void UpdateCurrentPage()
         {
-            if (_pages.Children.Count == 0) return;
-            for (int i = _pages.Children.Count - 1; i >= 0; i--)
-            {
-                var at = ((FrameworkElement)_pages.Children[i]).TransformToAncestor(this).Transform(new Point(0, 0));
-                if (at.Y <= ActualHeight / 2) { SetCurrent(i); return; }
-            }
-            SetCurrent(0);
+            if (_document == null || _document.Pages.Count == 0) return;
+            int index = 0;
+            while (index + 1 < _document.Pages.Count && PageTop(index + 1) <= VerticalOffset + ViewportHeight / 2) index++;
+            SetCurrent(index);
         }
 
         private void SetCurrent(int index)
