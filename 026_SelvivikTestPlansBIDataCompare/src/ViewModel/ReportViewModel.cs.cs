@@ -64,7 +64,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using BusinessObjects.DSWS.Session;
-using Telerik.Documents.Fixed.Model.Collections;
 using Selvivik.CommonControls.Utils;
 using Selvivik.ExceptionMessageManager.Views;
 using ZXing.OneD;
