@@ -97,7 +97,7 @@ namespace Selvivik.Lib
                 NameValueCollection properties = ConfigureSchedulerProperties();
                 ISchedulerFactory sf = new StdSchedulerFactory(properties);
 
-                sched = sf.GetScheduler();
+                sched = sf.GetScheduler().GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -164,6 +164,8 @@ namespace Selvivik.Lib
             }
 
             p["quartz.jobStore.tablePrefix"] = "QRTZ_";
+            // Quartz 3 stores a JobDataMap through a serializer that must be named.
+            p["quartz.serializer.type"] = "binary";
 
             // Fixed name and id, so every scheduler built by this class is the same Quartz
             // instance.
@@ -311,7 +313,7 @@ namespace Selvivik.Lib
                         .WithSchedule(SimpleScheduleBuilder.Create()
                         .WithRepeatCount(0))
                         .Build();
-                    sched.ScheduleJob(job, trigger);
+                    sched.ScheduleJob(job, trigger).GetAwaiter().GetResult();
                 }
                 else
                 {
@@ -323,7 +325,7 @@ namespace Selvivik.Lib
                             .StartAt(start_time)
                             .EndAt(end_time)
                             .Build();
-                    sched.ScheduleJob(job, icronTrigger);
+                    sched.ScheduleJob(job, icronTrigger).GetAwaiter().GetResult();
                 }            
 
                 Logger4Net.Write(LogLevel.Info, string.Format(" Job {0} scheduled ", Sch_model.JobName));
@@ -445,7 +447,7 @@ namespace Selvivik.Lib
                 return;
             }	    
                 JobKey jobKey = new JobKey(Edit_App.JobName, Edit_App.JobGroup);
-                sched.DeleteJob(jobKey);
+                sched.DeleteJob(jobKey).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -464,7 +466,7 @@ namespace Selvivik.Lib
             }
 
             JobKey jobKey = new JobKey(Edit_App.JobName, Edit_App.JobGroup);
-            var triggers = sched.GetTriggersOfJob(jobKey);
+            var triggers = sched.GetTriggersOfJob(jobKey).GetAwaiter().GetResult();
 
             ITrigger trigger = null;
 
@@ -516,7 +518,7 @@ namespace Selvivik.Lib
                     trigger = Gettrigger;
                 }
                 // The changed expression takes effect in the store only through this call.
-                sched.RescheduleJob(Gettrigger.Key, trigger);
+                sched.RescheduleJob(Gettrigger.Key, trigger).GetAwaiter().GetResult();
             }
 
         }
@@ -680,7 +682,7 @@ namespace Selvivik.Lib
                 else
                     {
                         JobKey jobKey = new JobKey(jobName, jobGroup);
-                        JobDataMap jdata = sched.GetJobDetail(jobKey).JobDataMap;
+                        JobDataMap jdata = sched.GetJobDetail(jobKey).GetAwaiter().GetResult().JobDataMap;
                         val = jdata.GetString("TestPlanName").ToString();
                     }
 
@@ -844,7 +846,7 @@ namespace Selvivik.Lib
                 return false;
             }
             var jobKey = new JobKey(jobName, groupname);
-            return sched.CheckExists(jobKey);
+            return sched.CheckExists(jobKey).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -863,7 +865,7 @@ namespace Selvivik.Lib
                     return;
                 }
                 TreeModelData.Instance.AppointmentSource = new ObservableCollection<CustomAppointment>();
-                sched.Shutdown();
+                sched.Shutdown().GetAwaiter().GetResult();
 
                 
             }

@@ -9,7 +9,7 @@ namespace Selvivik.Lib
     /// </summary>
     public class MyJob : IJob
     {
-        public void Execute(IJobExecutionContext context)
+        public async System.Threading.Tasks.Task Execute(IJobExecutionContext context)
         {
            
                 

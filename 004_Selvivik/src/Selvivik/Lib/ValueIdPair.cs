@@ -470,7 +470,7 @@ namespace Selvivik.Lib
     {
         readonly global::Common.Logging.ILog log = global::Common.Logging.LogManager.GetLogger(typeof(TestPlanJob));
 
-        public void Execute(
+        public async System.Threading.Tasks.Task Execute(
             IJobExecutionContext context)
         {
             try

@@ -8,7 +8,7 @@ namespace com.selvivik.rest
     public class SimpleWSJob : IJob
     {
 
-        public void Execute(IJobExecutionContext context)
+        public async System.Threading.Tasks.Task Execute(IJobExecutionContext context)
         {
         }
     }
