@@ -22,6 +22,7 @@ using Selvivik.Entities;
 using Selvivik.TestPlans.Manager;
 using Selvivik.TestPlans.ViewModel;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using Control = System.Windows.Controls.Control;
 namespace Selvivik.TestPlans.Views
 {

@@ -3,6 +3,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using System;
 using System.Linq;
 using System.Windows;

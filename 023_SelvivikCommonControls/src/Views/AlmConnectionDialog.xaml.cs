@@ -3,6 +3,7 @@ using System.Windows;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using System.Text;
 using System.ComponentModel;
 using System.Collections.ObjectModel;

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using Telerik.Windows.Controls.TreeView;
 using System.Threading.Tasks;
 using Selvivik.Common.Events;

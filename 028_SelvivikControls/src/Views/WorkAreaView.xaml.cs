@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using Telerik.Windows.DragDrop;
 using Selvivik.Entities;
 using Selvivik.Controls.ViewModel;

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Selvivik.Entities;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.DragDrop;
