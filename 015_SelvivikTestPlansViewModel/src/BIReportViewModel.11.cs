@@ -19,7 +19,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Task;
-using Telerik.Windows.Controls.TreeViewDragDrop;
 using System.Threading.Tasks;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

@@ -146,6 +146,13 @@ namespace Telerik.Windows.Controls
             remove => RemoveHandler(ClickEvent, value);
         }
 
+        /// <summary>Settable here, as the markup sets it on menu items.</summary>
+        public new InheritanceBehavior InheritanceBehavior
+        {
+            get => base.InheritanceBehavior;
+            set => base.InheritanceBehavior = value;
+        }
+
         protected override DependencyObject GetContainerForItemOverride() => new RadMenuItem();
 
         protected override void OnClick()

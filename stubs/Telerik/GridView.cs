@@ -46,6 +46,16 @@ namespace Telerik.Windows.Controls
         public TextAlignment HeaderTextAlignment { get; set; }
         public StyleSelector CellStyleSelector { get; set; }
         public TextAlignment TextAlignment { get; set; }
+
+        /// <summary>A template selector here is asked with the cell as its container.</summary>
+        protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
+        {
+            if (CellTemplate != null || CellTemplateSelector == null)
+                return base.GenerateElement(cell, dataItem);
+            var presenter = new ContentPresenter { ContentTemplate = CellTemplateSelector.SelectTemplate(dataItem, cell) };
+            presenter.SetBinding(ContentPresenter.ContentProperty, new Binding());
+            return presenter;
+        }
     }
 
     /// <summary>A column showing DataMemberBinding as text (editable unless read-only), or its CellTemplate when one is given.</summary>
@@ -247,13 +257,20 @@ namespace Telerik.Windows.Controls.GridView
     public class GridViewCellBase : DataGridCell
     {
         public GridViewRow ParentRow => this.ParentOfType<GridViewRow>();
+
+        public new GridViewColumn Column => base.Column as GridViewColumn;
     }
 
     public class GridViewCell : GridViewCellBase
     {
         public GridViewCell()
         {
-            Loaded += (s, e) => this.ParentOfType<GridViewDataControl>()?.RaiseCellLoaded(this);
+            Loaded += (s, e) =>
+            {
+                if (Column?.CellStyleSelector != null && ReadLocalValue(StyleProperty) == DependencyProperty.UnsetValue)
+                    Style = Column.CellStyleSelector.SelectStyle(ParentRow?.Item ?? DataContext, this);
+                this.ParentOfType<GridViewDataControl>()?.RaiseCellLoaded(this);
+            };
         }
 
         /// <summary>The value the column's DataMemberBinding reads from the row's item.</summary>

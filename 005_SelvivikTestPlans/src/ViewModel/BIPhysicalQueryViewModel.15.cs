@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using System.Security.Cryptography;
 using Selvivik.IO;
 using System.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Selvivik.Common.Logging;
 using Selvivik.Entities.Analysis;
 using Selvivik.CommonControls.Model.PhysicalQuery;

@@ -39,7 +39,6 @@ using Selvivik.CommonControls.Common;
 using Telerik.Windows.Controls.Charting;
 using Selvivik.CommonControls.Model.Data;
 using System.Windows.Interop;
-using Telerik.Windows.Automation;
 using System.Windows.Input.StylusPlugIns;
 #endregion
 

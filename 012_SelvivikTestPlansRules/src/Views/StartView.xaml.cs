@@ -6,7 +6,6 @@ using Selvivik.TestPlans.Rules.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ListBoxUI;
 
 namespace Selvivik.TestPlans.Rules.Views
 {

@@ -36,7 +36,6 @@ using Newtonsoft.Json;
 using BI_Upgrade_API;
 using Selvivik.CommonControls.Controls.Upgrade;
 using Selvivik.Controllers;
-using Telerik.Windows.Controls.Data.Filtering;
 using Selvivik.ArchitectedInterfaces.BIClone;
 using System.Windows.Controls;
 using Selvivik.TestPlans.Entities.BIUpgrade;

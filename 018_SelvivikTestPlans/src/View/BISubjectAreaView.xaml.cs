@@ -16,7 +16,6 @@ using Selvivik.Data;
 
 using System.Windows;
 using Telerik.Windows.Controls.Data.DataForm;
-using Telerik.Windows.Controls.Data.ExcelImport;
 using Selvivik.CommonControls.Model;
 
 namespace Selvivik.TestPlans.View

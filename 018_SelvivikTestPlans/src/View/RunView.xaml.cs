@@ -18,7 +18,6 @@ using Selvivik.Data;
 
 using System.Windows;
 using Telerik.Windows.Controls.Data.DataForm;
-using Telerik.Windows.Controls.Data.ExcelImport;
 
 using Selvivik.TestPlans.Events;
 

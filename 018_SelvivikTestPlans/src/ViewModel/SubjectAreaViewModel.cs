@@ -15,7 +15,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Selvivik.Common.Configuration;

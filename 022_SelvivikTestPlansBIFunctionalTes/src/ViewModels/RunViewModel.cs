@@ -32,7 +32,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using DBHelper = Selvivik.TestPlans.BIFunctionalTestPlan.Data.DBHelper;
 
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels

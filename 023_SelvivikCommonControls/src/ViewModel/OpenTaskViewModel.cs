@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Telerik.Windows.Controls.Chart;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using System.Collections.Generic;

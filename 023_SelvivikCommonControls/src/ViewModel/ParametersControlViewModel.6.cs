@@ -11,7 +11,6 @@ using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Common;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Data;
-using Telerik.Windows.Controls.MaskedInput;
 using Newtonsoft.Json;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Behaviors;

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.DragDrop;
 using FontAwesome.WPF;
 using SelvivikEx = Selvivik.Entities;
 using SelvivikLog = Selvivik.Common.Logging;

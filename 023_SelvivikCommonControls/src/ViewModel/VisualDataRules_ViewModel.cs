@@ -11,7 +11,6 @@ using Selvivik.CommonControls.Model;
 using Selvivik.Controls.Model;
 using Selvivik.Entities;
 using Selvivik.Data;
-using Telerik.Windows.Controls.Navigation;
 using Rules;
 using System.Windows.Input;
 using Selvivik.CommonControls.Views;

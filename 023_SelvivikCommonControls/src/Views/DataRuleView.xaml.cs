@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Telerik.Windows;
 
-using Telerik.Windows.Controls.TreeViewDragDrop;
 
 using Telerik.Windows.Data;
 using System.Windows.Controls.Primitives;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media.Animation;
-using Telerik.Windows.Controls.Legend;
 using Selvivik.Common;
 using Selvivik.Entities;
 

@@ -6,17 +6,13 @@ using Selvivik.CommonControls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;
 using RadProgressBar = Telerik.Windows.Controls.RadProgressBar;
-using Telerik.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
 using System.Windows;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model;
-using Telerik.Windows.Controls.Data.Filtering;
-using Telerik.Windows.Controls.Data.DataServices.Descriptors;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.QueryEditor;
 using Selvivik.CommonControls.UserControls.DataAccess;
-using Telerik.Windows.Controls.ScheduleView.ViewDefinitions;
 using System.Windows.Documents;
 
 namespace Selvivik.CommonControls.Views

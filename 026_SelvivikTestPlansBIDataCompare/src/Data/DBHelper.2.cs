@@ -12,7 +12,6 @@ using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.Text;
-using TelerikReports;
 using static Selvivik.CommonControls.Model.DataCompare.DataCompareModel;
 using static Selvivik.CommonControls.Models.DataCompare.ColumnMapping;
 using SpreadsheetDocument = Telerik.Windows.Documents.Spreadsheet.Model.SpreadsheetDocument;

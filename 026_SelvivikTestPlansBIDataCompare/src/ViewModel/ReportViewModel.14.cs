@@ -15,7 +15,6 @@ using Selvivik.Entities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Selvivik.CommonControls.Converter;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using Selvivik.Entities;
 using Selvivik.Common.Helper;
 using System.Web;
-using Telerik.Windows.Controls.TitleBar;
 using System.Windows;
 using Selvivik.Data;
 using Selvivik.Common;

@@ -80,7 +80,6 @@ using System.Runtime.InteropServices;
 using Selvivik.TestPlans.BIDataCompare.Views.DataQuality.Tableau;
 using Selvivik.WebDriverManager;
 using Microsoft.Win32;
-using Telerik.Windows.Controls.Chart;
 using System.Windows.Media.Media3D;
 using System.Windows.Controls.Primitives;
 using Snowflake.Data.Client;

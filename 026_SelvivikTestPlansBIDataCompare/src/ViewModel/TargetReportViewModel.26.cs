@@ -38,7 +38,6 @@ using Selvivik.Common.Wpf;
 using Selvivik.CommonControls.EventsArg;
 using Selvivik.Lib.Common;
 using Selvivik.Common.Helper.Wpf;
-using Telerik.Windows.Controls.Data.Filtering;
 using Selvivik.Common.HelperCore;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

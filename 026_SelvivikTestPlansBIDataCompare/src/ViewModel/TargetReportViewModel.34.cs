@@ -22,7 +22,6 @@ using System.IO;
 using System.Data;
 using System.Threading;
 using Selvivik.Controls;
-using Telerik.Windows.Controls.Chart;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;

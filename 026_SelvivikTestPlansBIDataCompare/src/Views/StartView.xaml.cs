@@ -9,7 +9,6 @@ using Telerik.Windows.Controls.DragDrop;
 using Telerik.Windows.Controls;
 using Telerik.Windows;
 using Selvivik.Common.Logging;
-using Telerik.Windows.Controls.FormEditing.Editors;
 using Selvivik.CommonControls;
 using System.Threading.Tasks;
 

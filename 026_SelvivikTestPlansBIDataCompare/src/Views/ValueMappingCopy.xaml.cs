@@ -12,7 +12,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.DragDrop;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
-using Telerik.Windows.Controls.Resizing;
 using Selvivik.Common;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using Telerik.Windows.Controls.GridView;

@@ -3,7 +3,6 @@ using System.Xml.XPath;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Automation.Peers;
-using Telerik.Windows.Controls.ColumnDataPresentation;
 using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 using Selvivik.Task;
 using System.Xml.Serialization;

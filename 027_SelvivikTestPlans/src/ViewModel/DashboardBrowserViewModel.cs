@@ -29,7 +29,6 @@ using Selvivik.Controls.EdgeBrowser.Views;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Web;
-using Telerik.Windows.Controls.TabControl;
 using Selvivik.Common.Behaviors;
 using System.Runtime.InteropServices;
 using System.Reflection;

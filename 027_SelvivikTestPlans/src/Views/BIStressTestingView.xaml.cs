@@ -7,7 +7,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.Data.DataForm;
 using Selvivik.TestPlans.ViewModel;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using Selvivik.TestPlans.Models;
 using Selvivik.CommonControls.Util;
 using Selvivik.CommonControls.HelperUI;

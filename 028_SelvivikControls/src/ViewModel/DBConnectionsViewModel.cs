@@ -15,7 +15,6 @@ using Selvivik.Entities;
 using Telerik.Windows.Controls;
 
 using Telerik.Windows.Controls.ChartView;
-using Telerik.Windows.Controls.TreeListView;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
 using Selvivik.TaskFactory;

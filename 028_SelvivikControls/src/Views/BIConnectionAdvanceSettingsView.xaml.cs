@@ -2,7 +2,6 @@ using Selvivik.Controls.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Selvivik.Entities;
 
 namespace Selvivik.Controls.Views

@@ -6,8 +6,6 @@ using System.Windows.Threading;
 
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
-using Telerik.Windows.Controls.Chart;
 
 using Selvivik.Entities;
 using Selvivik.Controls.ViewModel;

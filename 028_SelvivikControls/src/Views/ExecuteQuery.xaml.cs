@@ -24,7 +24,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 
 namespace Selvivik.Controls.Views

@@ -9,7 +9,6 @@ using Selvivik.Data;
 using Selvivik.Data.Test;
 using Selvivik.Entities;
 using Entities = Selvivik.Entities;
-using Telerik.Windows.Controls.Input;
 using System.Xaml;
 
 namespace Selvivik.Controls.Views

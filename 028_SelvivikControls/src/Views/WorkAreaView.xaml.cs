@@ -25,9 +25,6 @@ using Selvivik.Common.Interfaces;
 using Selvivik.Data.TableDataProvider;
 using Selvivik.Common;
 using BusinessObjects.DSWS.Session;
-using Telerik.Windows.Controls.TabControl;
-using Telerik.Windows.Controls.ColumnChooser;
-using Telerik.Windows.Controls.GridViewHierarchy;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 

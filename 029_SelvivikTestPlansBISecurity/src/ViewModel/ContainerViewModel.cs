@@ -22,11 +22,9 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using TelerikInteractivity = System.Windows.Interactivity;
-using Telerik.Windows.Controls.GridView.FilteringUI;
 using Selvivik.Common.Events;
 using Selvivik.Common.DataAccess.XPathCommandEngine;
 using System.Xml.XPath;
-using Telerik.Windows.Controls.Data;
 
 namespace Selvivik.TestPlans.BISecurity.ViewModel
 {

@@ -28,7 +28,6 @@ using Selvivik.Lib;
 using Selvivik.TestPlans.BISecurity.Data;
 using Microsoft.Practices.Prism;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Data;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BISecurity.ViewModel;
 using Telerik.Windows.Controls.Data.DataForm;
-using Telerik.Windows.Controls.Data.DataForm.Metadata;
 namespace Selvivik.TestPlans.BISecurity.Views
 {
     public partial class BISecurityView : UserControl

@@ -35,7 +35,6 @@ using Selvivik.CommonControls.Dialogs.ViewModels.PowerBI;
 using Selvivik.Common.Reporting;
 using System.Data;
 using Selvivik.Common.Data;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

@@ -19,7 +19,6 @@ using Selvivik.TestPlans.PowerBIRTP.Model;
 using Selvivik.Task.Task;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Selvivik.Controls.Browser;
 using Selvivik.Common;
 using Selvivik.Controls.Browser.Headless;

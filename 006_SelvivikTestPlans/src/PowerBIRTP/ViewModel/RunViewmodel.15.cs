@@ -59,7 +59,6 @@ using Selvivik.Data.QueryData.Common;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.CommonControls.UIModel;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Selvivik.CommonControls.Enum;
 using Selvivik.CommonControls.Events;
 using Selvivik.CommonControls.Model.TestCases.Automation;

@@ -27,7 +27,6 @@ using Selvivik.UI.EdgeBrowser;
 using Selvivik.View;
 using Selvivik.View.RTP;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data;
 using Selvivik.CommonControls;
 using System.Threading.Tasks;
 using Selvivik.TestPlans.ViewModel;

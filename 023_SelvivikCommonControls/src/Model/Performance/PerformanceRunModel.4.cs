@@ -30,7 +30,6 @@ using ICSharpCode.AvalonEdit.Document;
 using Telerik.Windows.Controls;
 using Selvivik.Data.Factory;
 using System.Windows;
-using Telerik.Windows.Controls.PresentationFramework.Native;
 using Selvivik.Common.NLP;
 using Selvivik.Common.Native.NLP;
 using Microsoft.PowerBI.Api.Models;
@@ -38,7 +37,6 @@ using Telerik.Windows.Controls.GridView;
 using Selvivik.Data.Connector.Snowflake;
 using Microsoft.PowerBI.Api.Models.Credentials;
 using Telerik.Windows.Documents.Fixed.Model.Data;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 
 namespace Selvivik.CommonControls.Model.Performance
 {

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using Microsoft.Practices.Prism;
 using System.Windows.Markup;
 using Selvivik.Common.Scheduler;
-using Telerik.Windows.Controls.Schedule;
 using System.Threading;
 using Selvivik.Common.Logging;
 using Selvivik.Common;

@@ -37,7 +37,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shell;
-using Telerik.Windows.Controls.Primitives;
 using Windows = System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

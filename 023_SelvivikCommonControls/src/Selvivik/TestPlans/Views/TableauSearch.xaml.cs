@@ -21,7 +21,6 @@ using Selvivik.Data;
 using Selvivik.Lib;
 using Selvivik.Common;
 using System.Threading.Tasks;
-using Telerik;
 using System.Security.Cryptography.X509Certificates;
 using static Selvivik.ISystemConstants;
 using Selvivik.Common.Helper;

@@ -15,9 +15,7 @@ using Telerik.Windows.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.TestPlans.Metadata;
 using Selvivik.TestPlans.Controls.ViewModel;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using Selvivik.TestPlans.Globalization;
-using Telerik.Windows.Controls.Data.DataFilter;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Common;
 

@@ -37,7 +37,6 @@ using Selvivik.CustomControls.ValidationResultsViewer;
 using Selvivik.Data;
 using Selvivik.MetaStudio;
 using Microsoft.Win32;
-using Telerik.Windows.Controls.Calendar;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Common.Properties;
 using Selvivik.Common.ReusableBusyControl;

@@ -14,7 +14,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TreeListView;
 using Telerik.Windows.Data;
 using Selvivik.Common.Logging;
 using System.Windows.Interop;
