@@ -28,8 +28,6 @@ using Selvivik.Common.IO;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.CommonControls;
 using System.Windows.Controls;
-using DataGrid = Telerik.Windows.Controls.DataGrid;
-using DockPosition = Telerik.Windows.Controls.Docking.DockPosition;
 using RadComboBox = Telerik.Windows.Controls.RadComboBox;
 using Selvivik.Data.Base.WebLogin;
 using Selvivik.CommonControls.Utilities;

@@ -4,7 +4,6 @@ using project = Selvivik.Lib.Project;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;
-using RadProgressBar = Telerik.Windows.Controls.RadProgressBar;
 using Telerik.Windows.Controls;
 using System.Windows;
 using Selvivik.ArchitectedInterfaces;

@@ -52,8 +52,6 @@ using Path = System.IO.Path;
 using ProgressBarItem = Selvivik.Entities.ProgressBarItem;
 using UserControl = System.Windows.Controls.UserControl;
 using WeakReferenceMessenger = Selvivik.Common.Messaging.WeakReferenceMessenger;
-using WizardControlSelectionChangedEventArgs = Telerik.Windows.Controls.WizardControlSelectionChangedEventArgs;
-using WizardPane = Telerik.Windows.Controls.WizardPane;
 
 namespace Selvivik.Controls.ViewModel
 {
