@@ -16,7 +16,6 @@ namespace Telerik.Charting
     public class DataPoint
     {
         public object DataItem { get; internal set; }
-        public object Category { get; internal set; }
         public double Value { get; internal set; }
     }
 }
@@ -70,7 +69,7 @@ namespace Telerik.Windows.Controls.ChartView
     {
     }
 
-    /// <summary>A line through the values that ValueBinding names, in the order of the items, one point per category.</summary>
+    /// <summary>A line through the values that ValueBinding names, one point per item in order (CategoryBinding names the category).</summary>
     public class LineSeries : FrameworkElement
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
@@ -84,7 +83,6 @@ namespace Telerik.Windows.Controls.ChartView
 
         public string CategoryBinding { get; set; }
         public string ValueBinding { get; set; }
-        public Brush Stroke { get; set; } = Brushes.SteelBlue;
 
         internal List<DataPoint> Points()
         {
@@ -103,7 +101,7 @@ namespace Telerik.Windows.Controls.ChartView
                 {
                     continue;
                 }
-                points.Add(new DataPoint { DataItem = item, Category = Read(CategoryBinding), Value = value });
+                points.Add(new DataPoint { DataItem = item, Value = value });
             }
             return points;
         }
@@ -138,7 +136,7 @@ namespace Telerik.Windows.Controls.ChartView
             foreach (var series in Series)
             {
                 var points = Layout(series.Points());
-                var pen = new Pen(series.Stroke, 2);
+                var pen = new Pen(Brushes.SteelBlue, 2);
                 for (int i = 1; i < points.Count; i++)
                     drawing.DrawLine(pen, points[i - 1].Item2, points[i].Item2);
             }

@@ -350,8 +350,6 @@ namespace Telerik.Windows.Controls
 
     public enum NavigationViewDisplayMode
     {
-        Minimal,
-        Compact,
         Expanded,
     }
 
@@ -409,9 +407,9 @@ namespace Telerik.Windows.Controls
             Dark,
         }
 
-        public static ColorVariation CurrentVariation { get; private set; }
-
-        public static void LoadPreset(ColorVariation variation) => CurrentVariation = variation;
+        public static void LoadPreset(ColorVariation variation)
+        {
+        }
     }
 
     public static class StyleManager

@@ -20,7 +20,7 @@ namespace Telerik.Windows.Data
         }
     }
 
-    /// <summary>An observable collection whose change notices can be held back and sent as one reset.</summary>
+    /// <summary>An observable collection whose change notices can be switched off.</summary>
     public class RadObservableCollection<T> : ObservableCollection<T>
     {
         private bool suspended;
@@ -33,27 +33,7 @@ namespace Telerik.Windows.Data
         {
         }
 
-        public bool NotificationsSuspended => suspended;
-
         public void SuspendNotifications() => suspended = true;
-
-        public void ResumeNotifications()
-        {
-            suspended = false;
-            OnPropertyChanged(new PropertyChangedEventArgs("Count"));
-            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-        }
-
-        public void AddRange(IEnumerable<T> items)
-        {
-            bool wasSuspended = suspended;
-            suspended = true;
-            foreach (var item in items)
-                Add(item);
-            if (!wasSuspended)
-                ResumeNotifications();
-        }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
@@ -136,7 +116,6 @@ namespace Telerik.Windows.Data
 
         public string Member { get; set; }
         public Type MemberType { get; set; }
-        public bool IsCaseSensitive { get; set; }
 
         protected override Expression CreateFilterExpression(ParameterExpression parameterExpression)
         {
@@ -146,7 +125,7 @@ namespace Telerik.Windows.Data
             if (Operator == FilterOperator.Contains)
             {
                 var text = Expression.Call(typeof(Convert).GetMethod("ToString", new[] { typeof(object) }), member);
-                var comparison = IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+                var comparison = StringComparison.OrdinalIgnoreCase;
                 return Expression.GreaterThanOrEqual(
                     Expression.Call(text, typeof(string).GetMethod("IndexOf", new[] { typeof(string), typeof(StringComparison) }),
                         Expression.Constant(Convert.ToString(Value) ?? string.Empty), Expression.Constant(comparison)),

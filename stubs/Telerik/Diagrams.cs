@@ -17,7 +17,6 @@ namespace Telerik.Windows.Diagrams.Core
     public enum CapType
     {
         None,
-        Arrow1Filled,
     }
 }
 
@@ -149,7 +148,7 @@ namespace Telerik.Windows.Controls
         }
 
         public IEnumerable<RadDiagramShape> Shapes => Items.OfType<RadDiagramShape>();
-        public IEnumerable<RadDiagramConnection> Connections => Items.OfType<RadDiagramConnection>();
+        private IEnumerable<RadDiagramConnection> Connections => Items.OfType<RadDiagramConnection>();
 
         protected override bool IsItemItsOwnContainerOverride(object item) => item is UIElement;
 

@@ -47,8 +47,6 @@ namespace Telerik.Windows.Controls
                 switch ((DockState)e.NewValue)
                 {
                     case DockState.DockedRight: DockPanel.SetDock((UIElement)d, Dock.Right); break;
-                    case DockState.DockedTop: DockPanel.SetDock((UIElement)d, Dock.Top); break;
-                    case DockState.DockedBottom: DockPanel.SetDock((UIElement)d, Dock.Bottom); break;
                     default: DockPanel.SetDock((UIElement)d, Dock.Left); break;
                 }
             }));
@@ -103,7 +101,5 @@ namespace Telerik.Windows.Controls.Docking
     {
         DockedLeft,
         DockedRight,
-        DockedTop,
-        DockedBottom,
     }
 }

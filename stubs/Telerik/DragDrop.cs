@@ -41,8 +41,6 @@ namespace Telerik.Windows.DragDrop
             var data = draggedData as IDataObject;
             return data != null && data.GetDataPresent(format) ? data.GetData(format) : null;
         }
-
-        public static void SetData(object draggedData, string format, object value) => (draggedData as IDataObject)?.SetData(format, value);
     }
 
     public class DragEventArgs : RadRoutedEventArgs
@@ -58,9 +56,6 @@ namespace Telerik.Windows.DragDrop
         internal WpfDragEventArgs Inner { get; }
         public object Data => Inner.Data;
         public DragDropEffects Effects { get; set; }
-        public DragDropEffects AllowedEffects => Inner.AllowedEffects;
-        public DragDropKeyStates KeyStates => Inner.KeyStates;
-        public Point GetPosition(IInputElement relativeTo) => Inner.GetPosition(relativeTo);
     }
 
     public class GiveFeedbackEventArgs : RadRoutedEventArgs
@@ -111,7 +106,7 @@ namespace Telerik.Windows.DragDrop
     public delegate void DragDropCompletedEventHandler(object sender, DragDropCompletedEventArgs e);
 
     /// <summary>
-    /// Starts a drag from an element with a drag-initialize handler (or AllowDrag) when the left button is
+    /// Starts a drag from an element with a drag-initialize handler (or AllowCapturedDrag) when the left button is
     /// pressed and moved, hands the payload to WPF's DragDrop, and relays WPF's drag events to the handlers.
     /// </summary>
     public static class DragDropManager
@@ -121,9 +116,6 @@ namespace Telerik.Windows.DragDrop
 
         public static readonly RoutedEvent DragDropCompletedEvent = EventManager.RegisterRoutedEvent(
             "DragDropCompleted", RoutingStrategy.Bubble, typeof(DragDropCompletedEventHandler), typeof(DragDropManager));
-
-        public static readonly DependencyProperty AllowDragProperty = DependencyProperty.RegisterAttached(
-            "AllowDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
 
         public static readonly DependencyProperty AllowCapturedDragProperty = DependencyProperty.RegisterAttached(
             "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
@@ -135,8 +127,6 @@ namespace Telerik.Windows.DragDrop
         private static readonly DependencyProperty SourceHookProperty = DependencyProperty.RegisterAttached(
             "SourceHook", typeof(SourceHook), typeof(DragDropManager), new PropertyMetadata(null));
 
-        public static bool GetAllowDrag(DependencyObject d) => (bool)d.GetValue(AllowDragProperty);
-        public static void SetAllowDrag(DependencyObject d, bool value) => d.SetValue(AllowDragProperty, value);
         public static bool GetAllowCapturedDrag(DependencyObject d) => (bool)d.GetValue(AllowCapturedDragProperty);
         public static void SetAllowCapturedDrag(DependencyObject d, bool value) => d.SetValue(AllowCapturedDragProperty, value);
         public static bool GetAllowDrop(DependencyObject d) => (bool)d.GetValue(AllowDropProperty);
@@ -148,9 +138,6 @@ namespace Telerik.Windows.DragDrop
             Hook(ui);
             ui.AddHandler(DragInitializeEvent, handler, handledEventsToo);
         }
-
-        public static void RemoveDragInitializeHandler(DependencyObject element, DragInitializeEventHandler handler) =>
-            ((UIElement)element).RemoveHandler(DragInitializeEvent, handler);
 
         public static void AddDragDropCompletedHandler(DependencyObject element, DragDropCompletedEventHandler handler, bool handledEventsToo = false) =>
             ((UIElement)element).AddHandler(DragDropCompletedEvent, handler, handledEventsToo);
@@ -168,12 +155,6 @@ namespace Telerik.Windows.DragDrop
 
         public static void AddDropHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo = false) =>
             AddDrag(element, UIElement.DropEvent, handler, handledEventsToo);
-
-        public static void AddDragEnterHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo = false) =>
-            AddDrag(element, UIElement.DragEnterEvent, handler, handledEventsToo);
-
-        public static void AddDragLeaveHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo = false) =>
-            AddDrag(element, UIElement.DragLeaveEvent, handler, handledEventsToo);
 
         private static void AddDrag(DependencyObject element, RoutedEvent wpfEvent, DragEventHandler handler, bool handledEventsToo)
         {

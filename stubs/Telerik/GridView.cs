@@ -135,11 +135,9 @@ namespace Telerik.Windows.Controls
     public enum GroupingEventAction
     {
         Place,
-        Move,
         Remove,
         Grouped,
         Add,
-        Sort,
     }
 
     public class GridViewGroupingEventArgs : CancelEventArgs
@@ -181,13 +179,10 @@ namespace Telerik.Windows.Controls
 
     public class GridViewRowValidatingEventArgs : CancelEventArgs
     {
-        public GridViewRow Row { get; internal set; }
-        public bool IsValid { get; set; } = true;
     }
 
     public class GridViewRowValidatedEventArgs : EventArgs
     {
-        public GridViewRow Row { get; internal set; }
     }
 
     public class SelectionChangeEventArgs : SelectionChangedEventArgs
@@ -434,8 +429,6 @@ namespace Telerik.Windows.Controls.GridView
         public event EventHandler<GridViewDataLoadingEventArgs> DataLoading;
         public event EventHandler<GridViewGroupingEventArgs> Grouping;
         public event EventHandler<GridViewRowEditEndedEventArgs> RowEditEnded;
-        public event EventHandler<GridViewRowValidatingEventArgs> RowValidating;
-        public event EventHandler<GridViewRowValidatedEventArgs> RowValidated;
         public event EventHandler<GridViewAddingNewEventArgs> AddingNewDataItem;
         public new event EventHandler<GridViewAutoGeneratingColumnEventArgs> AutoGeneratingColumn;
         public new event EventHandler<SelectionChangeEventArgs> SelectionChanged;
@@ -509,17 +502,6 @@ namespace Telerik.Windows.Controls.GridView
         {
             base.OnRowEditEnding(e);
             var row = e.Row as GridViewRow;
-            if (e.EditAction == DataGridEditAction.Commit && RowValidating != null)
-            {
-                var validating = new GridViewRowValidatingEventArgs { Row = row };
-                RowValidating(this, validating);
-                if (validating.Cancel || !validating.IsValid)
-                {
-                    e.Cancel = true;
-                    return;
-                }
-                RowValidated?.Invoke(this, new GridViewRowValidatedEventArgs { Row = row });
-            }
             var item = e.Row.Item;
             oldValues.TryGetValue(item ?? this, out var old);
             oldValues.Remove(item ?? this);
@@ -629,7 +611,6 @@ namespace Telerik.Windows.Controls.GridView
     {
         None,
         Cells,
-        Header,
     }
 
     public enum GridViewClipboardPasteMode

@@ -13,31 +13,25 @@ namespace Telerik.Windows.Controls.ScheduleView
 {
     public class TimeMarker
     {
-        public TimeMarker(string timeMarkerName, Brush timeMarkerBrush)
+        private readonly string name;
+
+        private TimeMarker(string name)
         {
-            TimeMarkerName = timeMarkerName;
-            TimeMarkerBrush = timeMarkerBrush;
+            this.name = name;
         }
 
-        public static TimeMarker Free { get; } = new TimeMarker("Free", Brushes.White);
-        public static TimeMarker Busy { get; } = new TimeMarker("Busy", Brushes.DodgerBlue);
-        public static TimeMarker OutOfOffice { get; } = new TimeMarker("Out Of Office", Brushes.Purple);
-        public static TimeMarker Tentative { get; } = new TimeMarker("Tentative", Brushes.LightBlue);
+        public static TimeMarker Free { get; } = new TimeMarker("Free");
+        public static TimeMarker Busy { get; } = new TimeMarker("Busy");
+        public static TimeMarker OutOfOffice { get; } = new TimeMarker("Out Of Office");
+        public static TimeMarker Tentative { get; } = new TimeMarker("Tentative");
 
-        public string TimeMarkerName { get; }
-        public Brush TimeMarkerBrush { get; }
+        public override string ToString() => name;
     }
 
     public class Resource
     {
         public Resource()
         {
-        }
-
-        public Resource(string resourceName, string resourceType)
-        {
-            ResourceName = resourceName;
-            ResourceType = resourceType;
         }
 
         public string ResourceName { get; set; }
@@ -90,14 +84,12 @@ namespace Telerik.Windows.Controls.ScheduleView
 
     public struct DateTimeInterval
     {
-        public DateTimeInterval(int days, int months)
+        public DateTimeInterval(int days)
         {
             Days = days;
-            Months = months;
         }
 
         public int Days { get; }
-        public int Months { get; }
     }
 
     public abstract class ViewDefinitionBase : ViewModelBase

@@ -12,8 +12,6 @@ namespace Telerik.Windows.Controls.TransitionEffects
     {
         Left,
         Right,
-        Up,
-        Down,
     }
 
     public class PerspectiveRotationTransition : Telerik.Windows.Controls.TransitionControl.TransitionProvider

@@ -146,7 +146,6 @@ namespace Telerik.Windows.Controls
                 var options = new TreeViewDragDropOptions
                 {
                     DraggedItems = dragged,
-                    DragSourceItem = container,
                     DropAction = DropAction.Move,
                     DragVisual = new TreeViewDragVisual { Content = item, IsDropPossible = true },
                 };
@@ -156,15 +155,6 @@ namespace Telerik.Windows.Controls
                 e.DragVisual = options.DragVisual;
                 e.AllowedEffects = DragDropEffects.All;
             });
-            DragDropManager.AddDragOverHandler(this, (s, e) =>
-            {
-                if (DragDropPayloadManager.GetDataFromObject(e.Data, TreeViewDragDropOptions.Key) is TreeViewDragDropOptions options)
-                {
-                    options.DropTargetItem = (e.OriginalSource as DependencyObject)?.ParentOfType<RadTreeViewItem>();
-                    if (options.DropAction == DropAction.None)
-                        e.Effects = DragDropEffects.None;
-                }
-            }, true);
         }
     }
 
@@ -238,14 +228,6 @@ namespace Telerik.Windows.Controls.TreeView
     {
         None,
         Move,
-        Copy,
-    }
-
-    public enum DropPosition
-    {
-        Before,
-        Inside,
-        After,
     }
 
     public class TreeViewDragVisual : ContentControl
@@ -258,8 +240,6 @@ namespace Telerik.Windows.Controls.TreeView
             get => (bool)GetValue(IsDropPossibleProperty);
             set => SetValue(IsDropPossibleProperty, value);
         }
-
-        public DropPosition DropPosition { get; set; }
     }
 
     public class TreeViewDragDropOptions
@@ -267,20 +247,14 @@ namespace Telerik.Windows.Controls.TreeView
         public const string Key = "TreeViewDragDropOptions";
 
         public IEnumerable<object> DraggedItems { get; set; }
-        public RadTreeViewItem DragSourceItem { get; set; }
-        public RadTreeViewItem DropTargetItem { get; set; }
         public DropAction DropAction { get; set; }
-        public DropPosition DropPosition { get; set; } = DropPosition.Inside;
         public object DragVisual { get; set; }
 
         /// <summary>Shows on the drag visual whether the drop would be taken.</summary>
         public void UpdateDragVisual()
         {
             if (DragVisual is TreeViewDragVisual visual)
-            {
                 visual.IsDropPossible = DropAction != DropAction.None;
-                visual.DropPosition = DropPosition;
-            }
         }
     }
 }
