@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using Telerik.Windows.DragDrop;
 using Selvivik.Entities;
 using Selvivik.Controls.ViewModel;
@@ -24,9 +25,6 @@ using Selvivik.Common.Interfaces;
 using Selvivik.Data.TableDataProvider;
 using Selvivik.Common;
 using BusinessObjects.DSWS.Session;
-using Telerik.Windows.Controls.TabControl;
-using Telerik.Windows.Controls.ColumnChooser;
-using Telerik.Windows.Controls.GridViewHierarchy;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 

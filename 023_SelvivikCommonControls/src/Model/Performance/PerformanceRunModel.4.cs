@@ -29,13 +29,11 @@ using Selvivik.Entities;
 using Telerik.Windows.Controls;
 using Selvivik.Data.Factory;
 using System.Windows;
-using Telerik.Windows.Controls.PresentationFramework.Native;
 using Selvivik.Common.NLP;
 using Selvivik.Common.Native.NLP;
 using Microsoft.PowerBI.Api.Models;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Data.Connector.Snowflake;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 
 namespace Selvivik.CommonControls.Model.Performance
 {
