@@ -212,7 +212,7 @@ namespace Telerik.Windows.DragDrop
                 if (Math.Abs(now.X - start.X) < SystemParameters.MinimumHorizontalDragDistance
                     && Math.Abs(now.Y - start.Y) < SystemParameters.MinimumVerticalDragDistance)
                     return;
-                if (pressed is TextBoxBase || pressed.ParentOfTypeOrSelf<ScrollBar>() != null)
+                if (pressed.ParentOfTypeOrSelf<TextBoxBase>() != null || pressed.ParentOfTypeOrSelf<ScrollBar>() != null)
                 {
                     pressed = null;
                     return;
