@@ -397,70 +397,6 @@ namespace Selvivik.Data
             return response;
         }
 
-        /// <summary>
-        /// SampleApp tokens use the "AppToken" scheme, while PaginatedReport and
-        /// User_Login_ActiveDirectory tokens use "Bearer". Service takes ready-made credentials
-        /// from the helper. Any other app type throws.
-        /// </summary>
-        public async Task<PowerBIClient> GetPowerBiClient(BIModel model)
-        {
-            TokenCredentials tokenCredentials;
-
-            Microsoft.IdentityModel.Clients.ActiveDirectory.AuthenticationResult tokenResponse = null;
-
-            switch (model.App_Type)
-            {
-                case PowerBiAppType.SampleApp:
-                    tokenResponse = PowerBIHelper.GetAccessTokenSet(model);
-
-                    if (tokenResponse == null)
-                    {
-                        throw new Exception(string.Format("Go to Project > BI connection Options > Validate > PowerBI Account > select Login Option"));
-                    }
-
-                    // Create a token credentials with "AppToken" type
-                    tokenCredentials = new TokenCredentials(tokenResponse.AccessToken, "AppToken");
-
-                    break;
-
-                case PowerBiAppType.PaginatedReport:
-                    tokenResponse = PowerBIHelper.GetAccessTokenSet(model);
-
-                    if (tokenResponse == null)
-                    {
-                        throw new Exception(string.Format("Go to Project > BI connection Options > Validate > PowerBI Account > select Login Option"));
-                    }
-
-
-                    tokenCredentials = new TokenCredentials(tokenResponse.AccessToken, "Bearer");
-
-                    break;
-
-                case PowerBiAppType.User_Login_ActiveDirectory:
-                    tokenResponse = PowerBIHelper.GetAccessTokenSet(model);
-
-                    if (tokenResponse == null)
-                    {
-                        throw new Exception(string.Format("Go to Project > BI connection Options > Validate > PowerBI Account > select Login Option"));
-                    }
-
-                    tokenCredentials = new TokenCredentials(tokenResponse.AccessToken, "Bearer");
-                    break;
-
-                case PowerBiAppType.Service:
-
-                    // Get token credentials for user
-                    tokenCredentials = PowerBIHelper.GetTokenCredentials();
-
-                    break;
-
-                default:
-                    throw new Exception(String.Format("Not supported connection type - {0}", model.App_Type));
-            }
-
-            // Create a Power BI Client object. It will be used to call Power BI APIs.
-            return new PowerBIClient(new Uri(ApiUrl), tokenCredentials);
-        }
 
         /// <summary>
         /// No bookmark or page filter is sent; only identities apply. The whole exported file is
@@ -510,57 +446,5 @@ namespace Selvivik.Data
             }
         }
 
-        public async Task<ExportedFile> GetExportedFile(Guid reportId, Guid groupId, Export export, BIModel model)
-        {
-            // Save the report file to disk
-            using (WebClient client = new WebClient())
-            {
-                // A copy is saved as AppDirectory\<FilenameFormat applied to reportId>.<format>,
-                // and the same location is fetched again below for the returned stream.
-                client.DownloadFile(export.ResourceLocation, string.Format(@"{0}\{1}.{2}", ConfigurationHelper.AppDirectory, String.Format(FilenameFormat, reportId), export.ReportExportFormat));
-            }
-            PowerBIClient pbiClient = await this.GetPowerBiClient(model);
-
-            switch (export.ReportExportFormat)
-            {
-                case ReportExportFormat.PDF:
-                case ReportExportFormat.PPTX:
-                case ReportExportFormat.XLSX:
-                    // This is a normal binary file stream, return it as received from API
-                    return new ExportedFile
-                    {
-                        FileStream = await pbiClient.HttpClient.GetStreamAsync(export.ResourceLocation),
-                        Extension = export.ReportExportFormat.ToString()
-                    };
-                case ReportExportFormat.MHTML:
-                    // This is a Multi-part file stream and is received as string with headers
-                    // It first need to be converted into a MIME message, and then get a stream from it
-                    HttpClient httpClient = pbiClient.HttpClient;
-                    // An MHTML export arrives as multipart text with headers and has to be parsed
-                    // as a MIME message before its HTML part can be read.
-                    var fileResponse = await httpClient.GetStringAsync(export.ResourceLocation);
-
-                    using (MemoryStream stream = new MemoryStream())
-                    using (StreamWriter writer = new StreamWriter(stream))
-                    {
-                        writer.Write(fileResponse);
-                        writer.Flush();
-                        // The position is rewound so MimeMessage.Load reads from the start of the
-                        // text just written.
-                        stream.Position = 0;
-                        var response = MimeMessage.Load(stream);
-
-                        return new ExportedFile
-                        {
-                            FileStream = response.Html.ContentObject.Open(),
-                            Extension = export.ReportExportFormat.ToString()
-                        };
-                    }
-                default:
-                    // For other formats, the file has already been downloaded to disk before this
-                    // throws.
-                    throw new Exception("Unknown format");
-            }
-        }
     }
 }

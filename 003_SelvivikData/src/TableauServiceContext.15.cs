@@ -18,7 +18,6 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 
 namespace Selvivik.Data
 {
-    [Serializable]
     public partial class TableauServiceContext
     {
         /// <summary>

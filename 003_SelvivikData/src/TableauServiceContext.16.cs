@@ -25,7 +25,6 @@ using Telerik.Windows.Controls;
 
 namespace Selvivik.Data
 {
-	[Serializable]
 	public partial class TableauServiceContext
 	{
 		/// <summary>

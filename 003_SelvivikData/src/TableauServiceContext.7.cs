@@ -32,7 +32,6 @@ using Selvivik.Common.Configuration.Model;
 
 namespace Selvivik.Data
 {
-    [Serializable]
     public partial class TableauServiceContext
     {
         /// <summary>

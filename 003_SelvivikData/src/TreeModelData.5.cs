@@ -9,9 +9,8 @@ using System.Data.Common;
 
 namespace Selvivik.Data
 {
-    public class TreeModelData : SelvivikViewModelBase
+    public partial class TreeModelData : SelvivikViewModelBase
     {
-        public Repository SelectedRepository { get; set; }
 
         /// <summary>
         /// Builds one level of the browsing tree. A Schema node yields table nodes, narrowed to
