@@ -13,7 +13,6 @@ using System.DirectoryServices;
 using System.Web.Services.Protocols;
 using System.Net.Http;
 using System.DirectoryServices.Protocols;
-using Selvivik.Common.Report;
 using Selvivik.Common.Data;
 
 

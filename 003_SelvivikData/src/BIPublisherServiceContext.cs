@@ -13,14 +13,12 @@ using System.Web;
 using System.Threading.Tasks;
 
 using Selvivik.Entities;
-using Selvivik.Common.ServiceProcess;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Helper;
 using Selvivik.Data.Helper;
 using Selvivik.Common.Behaviors;
-using Selvivik.Entities.Controls.ObjectBrowser;
 
 using Telerik.Windows.Controls;
 using Selvivik.Data.BIP_Service;

@@ -8,21 +8,17 @@ using Selvivik.Entities;
 using Selvivik.Data.Service_12C;
 using Selvivik.Data.Service_10G;
 using Selvivik.Common;
-using Selvivik.Entities.DataProvider.DataQualityTest;
 using System.Web;
-using Selvivik.Data.BI_Services;
 using BusinessObjects.DSWS.ReportEngine;
 
 using Telerik.Windows.Controls;
 using System.Windows;
-using Selvivik.View.BI;
 
 using Selvivik.Common.Enums;
 using System.Windows.Documents.DocumentStructures;
 using Telerik.Windows.Documents.Spreadsheet.Utilities;
 using System.Runtime.InteropServices.ComTypes;
 using BusinessObjects.DSWS.BICatalog;
-using Selvivik.Common.TestData;
 using System.Data.SqlClient;
 
 namespace Selvivik.Data

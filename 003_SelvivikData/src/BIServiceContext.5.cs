@@ -13,10 +13,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using Selvivik.Common.Definition;
 using Selvivik.Entities;
 using OpenQA.Selenium;
-using Selvivik.Definition.Analysis;
 using Selvivik.Entities;
 
 namespace Selvivik.Data

@@ -17,7 +17,6 @@ using static Selvivik.Data.CognosServiceContext;
 
 
 using System.Web.Services.Protocols;
-using Selvivik.Common.Management;
 using System.IO;
 
 using Selvivik.Common;

@@ -13,7 +13,6 @@ using Selvivik.Common;
 using Selvivik.Common.Helper;
 using System.Security.Cryptography.X509Certificates;
 using Selvivik.Common.Logging;
-using Selvivik.Conversion;
 using Selvivik.Entities;
 using Selvivik.Common.Security;
 

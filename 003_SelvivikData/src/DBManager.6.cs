@@ -2,7 +2,6 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Data;
-using Selvivik.Common.Helpers;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Security;
 using Selvivik.Entities;

@@ -14,7 +14,6 @@ using System.Linq;
 using System.Text;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Text.RegularExpressions;
-using Selvivik.Common.IO;
 using System.Linq.Expressions;
 using System.Web.Services;
 #endregion // Namespace

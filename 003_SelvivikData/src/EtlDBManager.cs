@@ -1,6 +1,5 @@
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Encryption;
 using Selvivik.Common.Logging;
 using System;
 using System.Collections.Generic;

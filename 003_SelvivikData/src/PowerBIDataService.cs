@@ -13,7 +13,6 @@ using Selvivik.Entities;
 using System.IO;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Extensions;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Controls.Browser.Views;
 using Selvivik.Controls.EdgeBrowser;

@@ -1,7 +1,6 @@
 #region namespace
 
 using Selvivik.Entities;
-using Selvivik.Entities.Automation;
 
 using Microsoft.PowerBI.Api;
 using Newtonsoft.Json;
@@ -14,7 +13,6 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using System.Windows;
 using System.Data;
-using Selvivik.Controls.HeadlessBrowser.Model;
 using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;

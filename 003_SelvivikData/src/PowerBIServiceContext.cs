@@ -6,7 +6,6 @@ namespace Selvivik.Data
 
     using Selvivik.Common;
     using Selvivik.Common.Logging;
-    using Selvivik.Common.Reporting;
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Events;
     using Selvivik.Common.Helper;
@@ -14,7 +13,6 @@ namespace Selvivik.Data
     using static Selvivik.Common.DelegateFactory;
     using Telerik.Windows.Controls;
     using Selvivik.Common.Data.ModelHelper;
-    using Selvivik.Common.Plugin;
     using Selvivik.Entities;
     using System;
     using System.Linq;

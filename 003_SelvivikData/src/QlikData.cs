@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Selvivik.Common;
-using Selvivik.Entities.QMS;
 using System.Windows;
 using System.Data.Odbc;
 using System.Management.Automation;

@@ -1,8 +1,6 @@
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.DataHelper.Helper;
-using Selvivik.DataHelper.HTTP;
 using Selvivik.Entities;
 using System;
 using System.Net.Security;

@@ -9,12 +9,10 @@ using System.Web.Services.Protocols;
 using Telerik.Windows.Controls;
 using System.Net;
 using System.Xml.Linq;
-using Selvivik.Common.Visitor;
 using Selvivik.Common.Logging;
 using System.IO.Compression;
 using System.IO;
 using Devart.Data.Oracle;
-using Selvivik.BusinessObjects;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
 using static Selvivik.PowerBI.PowerBIModel;
@@ -26,7 +24,6 @@ using Selvivik.Common.Data;
 using System.Data.Common;
 using System.Data.Odbc;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Config;
 
 namespace Selvivik.Data
 {

@@ -25,10 +25,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Collections.ObjectModel;
 using Selvivik.Common.Events;
 using static Selvivik.Entities.DQMetricsCalculationFactor;
-using Selvivik.Entities.RTE;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Selvivik.Common.Configuration.Model;
 
 namespace Selvivik.Data
 {

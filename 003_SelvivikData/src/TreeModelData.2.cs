@@ -20,7 +20,6 @@ using Telerik.Windows.Data;
 using Selvivik.Common.Security;
 using System.IO;
 using iTextSharp.text;
-using Selvivik.Common.Windows;
 using System.Collections.Concurrent;
 
 using System.Text.RegularExpressions;
@@ -33,7 +32,6 @@ using Selvivik.Data;
 using System.Web.Services.Description;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
-using Selvivik.Common.ExecuteHandlers;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using Telerik.Windows.Documents.Model;

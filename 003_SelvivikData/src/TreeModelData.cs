@@ -1,13 +1,9 @@
 namespace Selvivik.Data {
     using Selvivik.Common;
     using Selvivik.Common.Data;
-    using Selvivik.Common.Excel2003;
     using Selvivik.Common.Logging;
     using Selvivik.Controls.EdgeBrowser.Views;
     using Selvivik.Entities;
-    using Selvivik.Entities.StatusReasonCodes;
-    using Selvivik.Tooling.Controls;
-    using Selvivik.UIControls;
     using Microsoft.PowerBI.Api.Models;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Selvivik.Common.Management;
 using Telerik.Windows.Controls;
 using Selvivik.Entities;
 using Selvivik.Utilities;

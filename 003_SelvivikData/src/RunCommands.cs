@@ -1,0 +1,43 @@
+using System.Diagnostics;
+using System.Text;
+
+namespace Selvivik.Data
+{
+    /// <summary>
+    /// Runs an outside command-line program (PDF compare, pdftotext …) and waits for it to end.
+    /// </summary>
+    public static class RunCommands
+    {
+        /// <summary>
+        /// Starts the program without a window and waits for it to exit. With redirect, what it writes
+        /// to standard output is returned, followed by its standard error; without, the program writes
+        /// where it likes and an empty string is returned. A program that cannot start throws.
+        /// </summary>
+        public static string GetCommandOutputSimple(ProcessStartInfo startInfo, bool redirect = true)
+        {
+            startInfo.UseShellExecute = false;
+            startInfo.CreateNoWindow = true;
+            startInfo.RedirectStandardOutput = redirect;
+            startInfo.RedirectStandardError = redirect;
+            var output = new CommandOutput();
+            using (var process = new Process { StartInfo = startInfo })
+            {
+                var error = new StringBuilder();
+                if (redirect)
+                {
+                    // Standard error is read on its own thread so that neither pipe fills up and blocks the program.
+                    process.ErrorDataReceived += (sender, e) => { if (e.Data != null) error.AppendLine(e.Data); };
+                }
+                process.Start();
+                if (redirect)
+                {
+                    process.BeginErrorReadLine();
+                    output.Output = process.StandardOutput.ReadToEnd();
+                }
+                process.WaitForExit();
+                output.Error = error.ToString();
+            }
+            return output.Output + output.Error;
+        }
+    }
+}
