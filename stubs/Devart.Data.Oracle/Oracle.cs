@@ -106,6 +106,7 @@ namespace Devart.Data.Oracle
         public override void Prepare() => Fail();
         protected override DbParameter CreateDbParameter() => new OracleParameter();
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) { Fail(); return null; }
+        public new OracleDataReader ExecuteReader() { Fail(); return null; }
         public override int ExecuteNonQuery() { Fail(); return 0; }
         public override object ExecuteScalar() { Fail(); return null; }
         /// <summary>Array binding: runs the command once for iters rows of parameter values.</summary>
