@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Text;
+using Selvivik.Common.Logging;
 
 namespace Selvivik.Data
 {
@@ -10,8 +11,9 @@ namespace Selvivik.Data
     {
         /// <summary>
         /// Starts the program without a window and waits for it to exit. With redirect, what it writes
-        /// to standard output is returned, followed by its standard error; without, the program writes
-        /// where it likes and an empty string is returned. A program that cannot start throws.
+        /// to standard output is returned and its standard error goes to the debug log; without, the
+        /// program writes where it likes and an empty string is returned. A program that cannot start
+        /// throws.
         /// </summary>
         public static string GetCommandOutputSimple(ProcessStartInfo startInfo, bool redirect = true)
         {
@@ -37,7 +39,9 @@ namespace Selvivik.Data
                 process.WaitForExit();
                 output.Error = error.ToString();
             }
-            return output.Output + output.Error;
+            if (output.Error.Length > 0)
+                Logger4Net.Write(LogLevel.Debug, output.Error);
+            return output.Output;
         }
     }
 }
