@@ -4,10 +4,7 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.Tableau;
 using Selvivik.Controls.Tableau.Models;
-using Selvivik.Controls.Tableau.RequestModels;
 using Selvivik.Entities;
-using Selvivik.Entities.Data;
-using Selvivik.Entities.Security;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
@@ -17,7 +14,6 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 
 namespace Selvivik.Data
 {
-    [Serializable]
     public partial class TableauServiceContext
     {
         /// <summary>

@@ -1,8 +1,6 @@
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.DataHelper.Helper;
-using Selvivik.DataHelper.HTTP;
 using Selvivik.Entities;
 using System;
 using System.Net.Security;
@@ -25,7 +23,6 @@ using Telerik.Windows.Controls;
 
 namespace Selvivik.Data
 {
-	[Serializable]
 	public partial class TableauServiceContext
 	{
 		/// <summary>
