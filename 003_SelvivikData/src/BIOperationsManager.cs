@@ -42,26 +42,26 @@ namespace Selvivik.Data
             bool result = false;
             switch (biConnectionType)
             {
-                case BISoftware.ObieeServer:
+                case BISoftware.OBIEE:
                     result = await BIServiceContext.Instance.CheckBISession(connectionUsers);
                     if (result)
                     {
                         await Cookie_Container.CreateUsersCookie(connectionUsers, timeOut);
                     }
                     break;
-                case BISoftware.BusinessObjects:
+                case BISoftware.BUSINESS_OBJECTS:
                     result = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.IBMCognos:
+                case BISoftware.COGNOS:
                     result = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     result = await TableauServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.BusinessIntelligencePublisher:
+                case BISoftware.BI_PUBLISHER:
                     result = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.MicroStrategy:
+                case BISoftware.MICROSTRATEGY:
                     result = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
             }
@@ -81,7 +81,7 @@ namespace Selvivik.Data
             }
             string RequestUrl = string.Empty;
             string Path = string.Empty;
-            if (bIModel.BI_Type.softwareType == BISoftware.BusinessIntelligencePublisher)
+            if (bIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 Path = ReportPath.Trim().TrimStart('/');
             }
@@ -197,24 +197,24 @@ namespace Selvivik.Data
         {
             byte[] reportData = null;
             string TableauReportCUID = SAP_REPORT_CUID;
-            if (BiConnection.BI_Type.softwareType != BISoftware.MicroStrategy && !string.IsNullOrEmpty(parameters))
+            if (BiConnection.BI_Type.softwareType != BISoftware.MICROSTRATEGY && !string.IsNullOrEmpty(parameters))
             {
                 requestUrl = requestUrl + "&" + parameters;
             }
-            if (BiConnection.BI_Type.softwareType == BISoftware.ObieeServer)
+            if (BiConnection.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 reportData = Cookie_Container.Download11GFileBytes(requestUrl, BiConnection.Cookie, timeOut, BiConnection,BiConnection.ModelType);
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 reportData = Cookie_Container.Download11GFileBytes(requestUrl, BiConnection.Additional_cookie, timeOut, BiConnection,BiConnection.ModelType);
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.BusinessIntelligencePublisher)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 reportData = BIPublisherServiceContext.Instance.GetReportDocumentData(BiConnection, requestUrl, format.ToUpper(), parameters, maxRowsCount, timeOut);
             }
 
-            else if (BiConnection.BI_Type.softwareType == BISoftware.BusinessObjects)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "In Benchmark");
                 if (!string.IsNullOrEmpty(requestUrl))
@@ -239,7 +239,7 @@ namespace Selvivik.Data
                     }
                 }
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.IBMCognos)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 if (!string.IsNullOrEmpty(requestUrl))
                 {
@@ -252,7 +252,7 @@ namespace Selvivik.Data
                     parameters = parameterString;
                 }
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (!string.IsNullOrEmpty(requestUrl))
                 {

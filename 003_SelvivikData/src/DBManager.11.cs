@@ -477,57 +477,57 @@ namespace Selvivik.Data
                             // listed here leaves DisplayName unset.
                             if (report.TestPlanName == "BI_Dashboard")
                             {
-                                report.DisplayName = TPType.BI_Dashboard.ToString();
+                                report.DisplayName = TPType.Dashboard.ToString();
                             }
                             else if (report.TestPlanName == "BI_Report")
                             {
-                                report.DisplayName = TPType.BI_Report.ToString();
+                                report.DisplayName = TPType.Report.ToString();
                             }
                             else if (report.TestPlanName == "BI_Upgrade")
                             {
-                                report.DisplayName = TPType.BI_Upgrade.ToString();
+                                report.DisplayName = TPType.Upgrade.ToString();
                             }
                             else if (report.TestPlanName == "BI_Stress")
                             {
-                                report.DisplayName = TPType.BI_Stress.ToString();
+                                report.DisplayName = TPType.Stress.ToString();
                             }
                             else if (report.TestPlanName == "BI_Catalog")
                             {
-                                report.DisplayName = TPType.BI_Catalog.ToString();
+                                report.DisplayName = TPType.Catalog.ToString();
                             }
                             else if (report.TestPlanName == "BI_PhysicalQuery")
                             {
-                                report.DisplayName = TPType.BI_PhysicalQuery.ToString();
+                                report.DisplayName = TPType.PhysicalQuery.ToString();
                             }
                             else if (report.TestPlanName == "BI_SubjectArea")
                             {
-                                report.DisplayName = TPType.BI_SubjectArea.ToString();
+                                report.DisplayName = TPType.SubjectArea.ToString();
                             }
                             else if (report.TestPlanName == "BI_Performance")
                             {
-                                report.DisplayName = TPType.BI_Performance.ToString();
+                                report.DisplayName = TPType.Performance.ToString();
                             }
                             else if (report.TestPlanName == "BI_Security")
                             {
-                                report.DisplayName = TPType.BI_Security.ToString();
+                                report.DisplayName = TPType.Security.ToString();
                             }
                             else if (report.TestPlanName == "BI_DataCompare")
                             {
-                                report.DisplayName = TPType.BI_DataCompare.ToString();
+                                report.DisplayName = TPType.DataCompare.ToString();
                             }
                             else if (report.TestPlanName == "BI_Functional")
                             {
                                 // BI_Functional maps to the CloudFunctional enum name, unlike the
                                 // other entries, which map to the same name.
-                                report.DisplayName = TPType.BI_CloudFunctional.ToString();
+                                report.DisplayName = TPType.Functional.ToString();
                             }
                             else if (report.TestPlanName == "PowerBI_Report")
                             {
-                                report.DisplayName = TPType.PowerBI_Report.ToString();
+                                report.DisplayName = TPType.PowerBIReport.ToString();
                             }
                             else if (report.TestPlanName == "PowerBI_Stress")
                             {
-                                report.DisplayName = TPType.PowerBI_Stress.ToString();
+                                report.DisplayName = TPType.PowerBIStress.ToString();
                             }
 
                             // BI_Functional templates are built but never added, so they never

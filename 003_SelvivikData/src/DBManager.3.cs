@@ -327,7 +327,7 @@ namespace Selvivik.Data
                 command.SetParameter("V_DSN", string.Empty);
                 command.SetParameter("V_DRIVER", string.Empty);
                 command.SetParameter("V_DRIVER_PATH", string.Empty);
-                if (bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.SQLSERVER || bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.POSTGRESQL)
+                if (bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.SqlServer || bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.PostgreSql)
                 {
                     command.SetParameter("V_OWNER_NAME", bIModel.AdvancedDetails_DBConnection.SchemaName);
                 }

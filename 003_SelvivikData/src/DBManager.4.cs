@@ -49,7 +49,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_DRIVER_PATH", string.Empty);
                 // For MySQL and PostgreSQL the owner is the schema name. For every other type the
                 // login user name is stored as the owner.
-                if (bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.mysql || bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.postgres)
+                if (bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.mysql || bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.PostgreSql)
                 {
                     c.SetParameter("V_OWNER_NAME", bIModel.AdvancedDetails_DBConnection.SchemaName);
                 }
@@ -123,7 +123,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_SID", db_model.SID);
                 // For Snowflake the V_SERVICE_NAME column carries the role type instead of a
                 // service name, so readers of this row must interpret the column by DB type.
-                if (db_model.DBType_Connection != SupportedDBType_Connection.Snowflake)
+                if (db_model.DBType_Connection != SupportedDBType_Connection.SnowFlake)
                 {
                     c.SetParameter("V_SERVICE_NAME", db_model.Service_Name);
                 }
@@ -200,7 +200,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_HOST", db_model.Host);
                 c.SetParameter("V_PORT", db_model.Port);
                 c.SetParameter("V_SID", db_model.SID);
-                if (db_model.DBType_Connection != SupportedDBType_Connection.Snowflake)
+                if (db_model.DBType_Connection != SupportedDBType_Connection.SnowFlake)
                 {
                     c.SetParameter("V_SERVICE_NAME", db_model.Service_Name);
                 }

@@ -485,11 +485,11 @@ namespace Selvivik.Data
         public static string GetFbConnectionString(Repository repository)
         {
             var builder = new FbConnectionStringBuilder("");
-            if (repository.DBType == SupportedDBType.INTERNAL)
+            if (repository.DBType == SupportedDBType.FirebirdLocal)
             {
                 builder.Database = Path.Combine(ConfigurationHelper.AppDirectory, "Database", "Selvivik.fdb");
             }
-            else if (repository.DBType == SupportedDBType.EXTERNAL)
+            else if (repository.DBType == SupportedDBType.Firebird)
             {
                 if (string.IsNullOrEmpty(repository.Path))
                     throw new Exception(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV109").ToString());
@@ -533,7 +533,7 @@ namespace Selvivik.Data
         /// </summary>
         public static string GetFbConnectionString1(Repository repository)
         {
-            if (repository.DBType == SupportedDBType.INTERNAL)
+            if (repository.DBType == SupportedDBType.FirebirdLocal)
             {
                 var builder = new FbConnectionStringBuilder("");
                 if (repository.Path == "")

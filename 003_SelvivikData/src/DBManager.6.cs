@@ -63,7 +63,7 @@ namespace Selvivik.Data
 
           // Firebird does not use the Oracle-style templates, so its own connection string
           // replaces the one built above.
-          if (repository.DBType == SupportedDBType.Firebird || repository.DBType == SupportedDBType.FirebirdOdbc)
+          if (repository.DBType == SupportedDBType.Firebird || repository.DBType == SupportedDBType.FirebirdLocal)
           {
             conn = GetFbConnectionString(repository);
           }
@@ -475,7 +475,7 @@ namespace Selvivik.Data
           string Sql = string.Empty;
           // For Oracle the table names are prefixed with SchemaName. Other databases use the names
           // as configured.
-          if (biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.ORACLE || biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.OracleOdbc)
+          if (biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.Oracle || biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.OracleOdbc)
           {
             Sql = "SELECT A.SUBJECT_AREA_NAME AS SUBJECT_AREA,B.QUERY_TEXT,B.QUERY_BLOB FROM " + biModel.AdvancedDetails_DBConnection.SchemaName + "." + LogicalQueryTable + " A," + biModel.AdvancedDetails_DBConnection.SchemaName + "." + PhysicalQueryTable + " B WHERE A.QUERY_SRC_CD='" + EscapeSqlLiteral(guid) + "' AND A.ID=B.LOGICAL_QUERY_ID ";
           }
@@ -539,7 +539,7 @@ namespace Selvivik.Data
         // This ALL_TABLES query is the default for any DBType that the branches below do not
         // replace.
         string Query = "SELECT * FROM ALL_TABLES WHERE (TABLE_NAME='" + EscapeSqlLiteral(MainTableName) + "' OR TABLE_NAME='" + EscapeSqlLiteral(ChildTableName) + "') AND OWNER ='" + EscapeSqlLiteral(repository.Display_name.ToUpper()) + "'";
-        if (repository.DBType == SupportedDBType.ORACLE)
+        if (repository.DBType == SupportedDBType.Oracle)
           Query = "SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE (TABLE_NAME='" + EscapeSqlLiteral(MainTableName) + "' OR TABLE_NAME='" + EscapeSqlLiteral(ChildTableName) + "') AND UPPER(TABLE_CATALOG) ='" + EscapeSqlLiteral(repository.Display_name.ToUpper()) + "'";
         else if (repository.DBType == SupportedDBType.OracleOdbc)
         {
@@ -550,14 +550,14 @@ namespace Selvivik.Data
         }
         else if (repository.DBType == SupportedDBType.Firebird)
           Query = "SELECT * FROM RDB$RELATIONS WHERE (RDB$RELATION_NAME='" + EscapeSqlLiteral(MainTableName) + "' or RDB$RELATION_NAME='" + EscapeSqlLiteral(ChildTableName) + "') and RDB$OWNER_NAME='" + EscapeSqlLiteral(repository.Display_name.ToUpper()) + "'";
-        else if (repository.DBType == SupportedDBType.Postgres)
+        else if (repository.DBType == SupportedDBType.PostgreSql)
         {
           var schemaname = !string.IsNullOrEmpty(repository.SchemaName) ? repository.SchemaName.ToUpper() : repository.Display_name.ToUpper();
           Query = "SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE (TABLE_NAME='" + EscapeSqlLiteral(MainTableName) + "' OR TABLE_NAME='" + EscapeSqlLiteral(ChildTableName) + "') AND UPPER(TABLE_SCHEMA) ='" + EscapeSqlLiteral(schemaname) + "'";
         }
         // For Firebird, FireBirdUserStatus must find relations owned by the display name before
         // the table query runs.
-        if (repository.DBType == SupportedDBType.Firebird || repository.DBType == SupportedDBType.FirebirdOdbc)
+        if (repository.DBType == SupportedDBType.Firebird || repository.DBType == SupportedDBType.FirebirdLocal)
         {
           FbConnection _fbConn = Selvivik.Common.Data.DB.GetFirebirdConnection(_conn);
           try
@@ -662,7 +662,7 @@ namespace Selvivik.Data
           string LogicalQueryTable = ConfigSharedData.Instance.ConfigSettings["UsageTrackingTableMain"].ToString().Trim();
           string PhysicalQueryTable = ConfigSharedData.Instance.ConfigSettings["UsageTrackingTableChild"].ToString().Trim();
           string Sql = string.Empty;
-          if (biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.ORACLE || biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.OracleOdbc)
+          if (biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.Oracle || biModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.OracleOdbc)
           {
             Sql = "SELECT A.SUBJECT_AREA_NAME AS SUBJECT_AREA,B.QUERY_TEXT,B.QUERY_BLOB FROM " + biModel.AdvancedDetails_DBConnection.SchemaName + "." + LogicalQueryTable + " A," + biModel.AdvancedDetails_DBConnection.SchemaName + "." + PhysicalQueryTable + " B WHERE A.QUERY_SRC_CD='" + EscapeSqlLiteral(guid) + "' AND A.ID=B.LOGICAL_QUERY_ID ";
           }

@@ -131,12 +131,12 @@ namespace Selvivik.Data
                                 // Snowflake rows are skipped here because their driver_type value
                                 // is not an OracleDriverType name, and an empty value leaves the
                                 // model's default.
-                                if (d.DBType_Connection != SupportedDBType_Connection.SNOWFLAKE && !string.IsNullOrEmpty(row["driver_type"].ToString()))
+                                if (d.DBType_Connection != SupportedDBType_Connection.SnowFlake && !string.IsNullOrEmpty(row["driver_type"].ToString()))
                                 {
                                     d.OracleDriverType = (OracleDriverType)Enum.Parse(typeof(OracleDriverType), Convert.ToString(row["driver_type"]));
                                 }
 
-                                if (d.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                                if (d.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                 {
                                     // For Snowflake, the SERVICE_NAME column carries the role, so
                                     // Service_Name and SnowFlakeRoleType hold the same text.
@@ -144,7 +144,7 @@ namespace Selvivik.Data
                                 }
                                 //Here,If SID is not given and Service name is given .Service Option Selected or SID option has selected
 
-                                if (d.DBType_Connection == SupportedDBType_Connection.ORACLE && string.IsNullOrEmpty(d.SID.Trim()) && !string.IsNullOrEmpty(d.Service_Name.Trim()))
+                                if (d.DBType_Connection == SupportedDBType_Connection.Oracle && string.IsNullOrEmpty(d.SID.Trim()) && !string.IsNullOrEmpty(d.Service_Name.Trim()))
                                 {
                                     // Service mode is chosen only for Oracle rows with a blank SID
                                     // and a non-blank service name. Every other row, including all
@@ -194,7 +194,7 @@ namespace Selvivik.Data
                                 try
                                 {
                                     d.Owner_Name = Convert.ToString(row["OWNER_NAME"]);
-                                    if (d.DBType_Connection == SupportedDBType_Connection.ORACLE)
+                                    if (d.DBType_Connection == SupportedDBType_Connection.Oracle)
                                     {
                                         // For Oracle, the owner doubles as the schema name.
                                         d.SchemaName = d.Owner_Name;

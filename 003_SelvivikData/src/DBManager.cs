@@ -62,7 +62,7 @@ namespace Selvivik.Data
                     // only for the other types.
                     if (repository.SID_IsSelected)
                     {
-                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.OCI )
+                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.Oracle_Call_Interface )
                         {
                             connectionString = string.Format(DBManager.connectionTemplate_OCI_SID, repository.UserName, repository.Password, repository.Host, repository.SID, repository.Port);
                         }                        
@@ -81,7 +81,7 @@ namespace Selvivik.Data
                     }
                     else if (repository.Service_IsSelected)
                     {
-                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.OCI)
+                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.Oracle_Call_Interface)
                         {
                             connectionString = string.Format(DBManager.connectionTemplate_OCI_Service, repository.UserName, repository.Password, repository.Host, repository.Service_Name, repository.Port);
                         }                        
@@ -102,7 +102,7 @@ namespace Selvivik.Data
                         connectionString = string.Format(DBManager.connectionTemplate_SID, repository.UserName, repository.Password, repository.Host, repository.SID, repository.Port);
                     }
 
-                    if (repository.DBType == Selvivik.Entities.SupportedDBType.Postgresql)
+                    if (repository.DBType == Selvivik.Entities.SupportedDBType.PostgreSql)
                     {
                         string connectionTemplate_Pgsql = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["Postgres_ConnectionString_Template"].ToString();
 
@@ -110,7 +110,7 @@ namespace Selvivik.Data
 
                         // AdditionalParameters are appended only when an SSL mode other than
                         // Default is chosen; with Default, the bare template is used.
-                        if (repository.SSLMode != Selvivik.Entities.DBSSLMode.Default)
+                        if (repository.SSLMode != Selvivik.Entities.DBSSLMode.Disable)
                         {
                             string SSLModeName = Selvivik.Common.Helper.EnumHelper.GetEnumDescription(repository.SSLMode);
 
@@ -121,7 +121,7 @@ namespace Selvivik.Data
                             connectionString += string.Format("SSL Mode={0};{1}", SSLModeName, repository.AdditionalParameters);
                         }                        
                     }
-                    else if(repository.DBType == Selvivik.Entities.SupportedDBType.Snowflake)
+                    else if(repository.DBType == Selvivik.Entities.SupportedDBType.SnowFlake)
                     {
                         string snowflake_connectionTemplate = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["snowflake_connectionTemplate"].ToString();
                         // The last argument is the first dot-separated label of the host. For
@@ -129,10 +129,10 @@ namespace Selvivik.Data
                         // passed whole.
                         connectionString = string.Format(snowflake_connectionTemplate, repository.UserName, repository.Password, repository.Host, repository.Port, repository.SnowFlakeRoleType, repository.Driver, repository.Database, repository.Owner_Name, repository.Host.Split('.')[0]);
                     }
-                    else if (repository.DBType == Selvivik.Entities.SupportedDBType.Firebird || repository.DBType == Selvivik.Entities.SupportedDBType.Firebird_Embedded)
+                    else if (repository.DBType == Selvivik.Entities.SupportedDBType.Firebird || repository.DBType == Selvivik.Entities.SupportedDBType.FirebirdLocal)
                     {
                         connectionString = GetFbConnectionString(repository);                       
-                    } else if( repository.DBType == Selvivik.Entities.SupportedDBType.SQLServer)
+                    } else if( repository.DBType == Selvivik.Entities.SupportedDBType.SqlServer)
                     {
                         connectionString = GetSqlConnectionString(repository);
                     }   
@@ -171,7 +171,7 @@ namespace Selvivik.Data
 
                     if (DbConnectionModel.SID_IsSelected)
                     {
-                        if (DbConnectionModel.OracleDriverType == Selvivik.Entities.OracleDriverType.OCI)
+                        if (DbConnectionModel.OracleDriverType == Selvivik.Entities.OracleDriverType.Oracle_Call_Interface)
                         {
                             connectionString = string.Format(DBManager.connectionTemplate_OCI_SID, DbConnectionModel.UserName, DbConnectionModel.Password, DbConnectionModel.Host, DbConnectionModel.SID, DbConnectionModel.Port);
                         }
@@ -187,7 +187,7 @@ namespace Selvivik.Data
                     }                    
                     else if (DbConnectionModel.Service_IsSelected)
                     {
-                        if (DbConnectionModel.OracleDriverType == Selvivik.Entities.OracleDriverType.OCI)
+                        if (DbConnectionModel.OracleDriverType == Selvivik.Entities.OracleDriverType.Oracle_Call_Interface)
                         {
                             connectionString = string.Format(DBManager.connectionTemplate_OCI_Service, DbConnectionModel.UserName, DbConnectionModel.Password, DbConnectionModel.Host, DbConnectionModel.Service_Name, DbConnectionModel.Port);
                         }
@@ -208,13 +208,13 @@ namespace Selvivik.Data
 
                     // In this overload, only the Postgres branch re-reads DBConnectionTimeout.
                     // Every other type is registered with the value last stored by any overload.
-                    if (DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.Postgresql)
+                    if (DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.PostgreSql)
                     {
                         string connectionTemplate_Pgsql = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["Postgres_ConnectionString_Template"].ToString();
 
                         connectionString = string.Format(connectionTemplate_Pgsql, DbConnectionModel.Host, DbConnectionModel.Port, DbConnectionModel.Database, DbConnectionModel.UserName, DbConnectionModel.Password);
 
-                        if (DbConnectionModel.SSLMode != Selvivik.Entities.DBSSLMode.Default)
+                        if (DbConnectionModel.SSLMode != Selvivik.Entities.DBSSLMode.Disable)
                         {
                             string SSLModeName = Selvivik.Common.Helper.EnumHelper.GetEnumDescription(DbConnectionModel.SSLMode);
 
@@ -227,16 +227,16 @@ namespace Selvivik.Data
 
                         DBManager.connectionTimeout = connectionTimeout;
                     }
-                    else if (DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.Snowflake)
+                    else if (DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.SnowFlake)
                     {
                         string snowflake_connectionTemplate = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["snowflake_connectionTemplate"].ToString();
                         connectionString = string.Format(snowflake_connectionTemplate, DbConnectionModel.UserName, DbConnectionModel.Password, DbConnectionModel.Host, DbConnectionModel.Port, DbConnectionModel.SnowFlakeRoleType, DbConnectionModel.Driver, DbConnectionModel.Database, DbConnectionModel.Owner_Name, DbConnectionModel.Host.Split('.')[0]);
                     }
-                    else if(DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.SQLServer)
+                    else if(DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.SqlServer)
                     {
                         connectionString = GetSqlConnectionString(DbConnectionModel);
                     }
-                    else if(DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.Azure_Synapse)
+                    else if(DbConnectionModel.DBType_Connection == Selvivik.Entities.SupportedDBType_Connection.AzureSynapse)
                     {
                         connectionString = GetAzureSynapseConnectionString(DbConnectionModel);
                     }
@@ -282,7 +282,7 @@ namespace Selvivik.Data
 
                     if (repository.SID_IsSelected)
                     {
-                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.OCI)
+                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.Oracle_Call_Interface)
                         {
                             connectionString = string.Format(DBManager.connectionTemplate_OCI_SID, repository.UserName, repository.Password, repository.Host, repository.SID, repository.Port);
                         }
@@ -298,7 +298,7 @@ namespace Selvivik.Data
                     }
                     else if (repository.Service_IsSelected)
                     {
-                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.OCI)
+                        if (repository.OracleDriverType == Selvivik.Entities.OracleDriverType.Oracle_Call_Interface)
                         {
                             connectionString = string.Format(DBManager.connectionTemplate_OCI_Service, repository.UserName, repository.Password, repository.Host, repository.Service_Name, repository.Port);
                         }
@@ -317,13 +317,13 @@ namespace Selvivik.Data
                         connectionString = string.Format(DBManager.connectionTemplate_SID, repository.UserName, repository.Password, repository.Host, repository.SID, repository.Port);
                     }
 
-                    if (repository.DBType == Selvivik.Entities.SupportedDBType.Postgresql)
+                    if (repository.DBType == Selvivik.Entities.SupportedDBType.PostgreSql)
                     {
                         string connectionTemplate_Pgsql = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["Postgres_ConnectionString_Template"].ToString();
 
                         connectionString = string.Format(connectionTemplate_Pgsql, repository.Host, repository.Port, repository.Database, repository.UserName, repository.Password);
 
-                        if (repository.SSLMode != Selvivik.Entities.DBSSLMode.Default)
+                        if (repository.SSLMode != Selvivik.Entities.DBSSLMode.Disable)
                         {
                             string SSLModeName = Selvivik.Common.Helper.EnumHelper.GetEnumDescription(repository.SSLMode);
 
@@ -338,13 +338,13 @@ namespace Selvivik.Data
 
                         DBManager.connectionTimeout = connectionTimeoutParsedValue;
                     }
-                    else if (repository.DBType == Selvivik.Entities.SupportedDBType.Firebird || repository.DBType == Selvivik.Entities.SupportedDBType.Firebird_Embedded)
+                    else if (repository.DBType == Selvivik.Entities.SupportedDBType.Firebird || repository.DBType == Selvivik.Entities.SupportedDBType.FirebirdLocal)
                     {
                         connectionString = GetFbConnectionStringExecutableDirectory(repository);
                     }
                     // This is a separate if rather than else-if, but it cannot overlap the
                     // branches above because they test other DBType values.
-                    if (repository.DBType == Selvivik.Entities.SupportedDBType.SQLServer)
+                    if (repository.DBType == Selvivik.Entities.SupportedDBType.SqlServer)
                     {
                         connectionString = GetSqlConnectionString(repository);
                     }
@@ -367,7 +367,7 @@ namespace Selvivik.Data
             // Synapse, are accepted and nothing is loaded.
             switch (repository.DBType)
             {
-                case Entities.SupportedDBType.SQLServer:
+                case Entities.SupportedDBType.SqlServer:
                     SQLServerBulkUpload(repository, tableData, tableName);
                     break;
                 case Entities.SupportedDBType.Oracle:
@@ -376,14 +376,14 @@ namespace Selvivik.Data
                 // Both Firebird variants go to the SQLite-named loader. This is the only path that
                 // takes the test case and test plan ids.
                 case Entities.SupportedDBType.Firebird:
-                case Entities.SupportedDBType.Firebird_Embedded:
+                case Entities.SupportedDBType.FirebirdLocal:
                     SQLiteBulkUpload(repository, tableData, tableName, testCase_Id, testPlan_Id);
                     break;
-                case Entities.SupportedDBType.Postgresql:
+                case Entities.SupportedDBType.PostgreSql:
                     PgsqlBulkCopy(repository, tableName, tableData, columnsWithDatatypes);
                     break;
-                case Entities.SupportedDBType.Snowflake: 
-                case Entities.SupportedDBType.Azure_Synapse: 
+                case Entities.SupportedDBType.SnowFlake: 
+                case Entities.SupportedDBType.AzureSynapse: 
                     break;
             }
         }
@@ -392,17 +392,17 @@ namespace Selvivik.Data
             // The workschema dispatch has no Firebird case, so Firebird workschemas load nothing.
             switch( workschema.DBType_Connection)
             {
-                case Entities.SupportedDBType_Connection.SQLServer:
+                case Entities.SupportedDBType_Connection.SqlServer:
                     SQLServerBulkUpload(workschema, tableData, tableName);
                     break;
                 case Entities.SupportedDBType_Connection.Oracle:
                     OracleBulkUpload(workschema, tableData, tableName);
                     break;
-                case Entities.SupportedDBType_Connection.Postgresql:
+                case Entities.SupportedDBType_Connection.PostgreSql:
                     PgsqlBulkCopy(workschema, tableName, tableData, columnsWithDatatypes);
                     break;
-                case Entities.SupportedDBType_Connection.Snowflake:
-                case Entities.SupportedDBType_Connection.Azure_Synapse:                    
+                case Entities.SupportedDBType_Connection.SnowFlake:
+                case Entities.SupportedDBType_Connection.AzureSynapse:                    
                     break;
             }
         }

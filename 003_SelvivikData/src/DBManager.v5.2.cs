@@ -61,7 +61,7 @@ namespace Selvivik.Data
 
                     break;
 
-                case SupportedDBType_Connection.Postgres:
+                case SupportedDBType_Connection.PostgreSql:
                     string schemaName1 = !string.IsNullOrEmpty(workschema.SchemaName) ? workschema.SchemaName.ToUpper() : workschema.Display_name.ToUpper();
                     string sql_cmd1 = "SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE (TABLE_NAME='T_POWERBI_RUN_DATA_STORE') AND UPPER(TABLE_SCHEMA) ='" + schemaName1 + "'";
                     // The table name is unquoted here, so PostgreSQL stores it in lower case,
@@ -170,7 +170,7 @@ insert into t_powerbi_run_data_store(tc_id,tc_run_id, id,run_id,only_a_Query,onl
  END IF;
 END UPDATE_POWERBI_DATA_RUN;";
                     break;
-                case SupportedDBType.Postgres:
+                case SupportedDBType.PostgreSql:
                     // This is the PostgreSQL form of the same upsert. The query texts arrive as
                     // bytea, and the runner function later reads them back with ENCODE(...,
                     // 'escape').
@@ -347,7 +347,7 @@ END UPDATE_POWERBI_DATA_RUN;";
                                             END;
                                             END PROC_EXECUTE_POWERBI_QUERIES_POWERBI;";
                     break;
-                case SupportedDBType.Postgres:
+                case SupportedDBType.PostgreSql:
                     // Every row is counted by wrapping the stored query as "select count(*) from
                     // (query) as recordCount". Each stored query must therefore be a single SELECT
                     // that is legal as a derived table, with no trailing semicolon. The XML
@@ -486,7 +486,7 @@ BEGIN
                                            OPEN CR FOR  select * from t_powerbi_run_data_store where run_id=v_run_id and id=v_id;
                                            END GET_POWERBI_DATA_ITEMS_RUN_VISUAL;";
                     break;
-                case SupportedDBType.Postgres:
+                case SupportedDBType.PostgreSql:
                     // A PostgreSQL refcursor returned by a function can only be fetched inside the
                     // same transaction that called it. The caller has to read the cursor before
                     // that transaction commits.

@@ -165,7 +165,7 @@ namespace Selvivik.Data
            try
             {
                 String cmdStr = String.Empty;
-                if ((int)etlConnection.DBType_Connection == (int)SupportedDBType_Connection.Oracle_OCI)
+                if ((int)etlConnection.DBType_Connection == (int)SupportedDBType_Connection.Oracle)
                 {
                     if (tcId == 0)
                         cmdStr = "Select NAME,SA_ID,TC.Description,tc.TC_ID,tc.VERIFY_STATUS,tc.TC_TYPE,tc.ws_id,db.conn_name as Workschema,tc.CREATED_BY,TO_CHAR(tc.CREATION_DT,'YYYY/MM/DD HH24:MI:SS') as CREATION_DT,U.USER_NAME,NOTES,TC.EXPORT_GUID,TC.COMPARISION_TYPE,U1.USER_NAME as Updatedby,TO_CHAR(tc.Update_DT,'YYYY/MM/DD HH24:MI:SS') as Update_DT,TC.CREATED_BY,TC.ALM_CONN_ID,TC.ALM_Test_case_Path,TC.ALM_Run_Info,priority,is_readonly,designxmldata,tc.purge_date,tc.use_copy_cmd,TP.VALUE as Priority,TP.PRIORITY_ID from T_TEST_CASE TC,T_USERS U,T_USERS U1,t_db_conn db,T_PRIORITY TP where CONTAINER_ID=" + etlConnection.ContainerId + " AND TC.CREATED_BY=U.USER_ID AND TC.Updated_by=U1.USER_ID  and ( TC.IS_DELETED <> '1' or TC.IS_DELETED is Null) and db.conn_id=TC.WS_ID and xml_file_map_id is null and TP.PRIORITY_ID=TC.PRIORITY and TC.TC_TYPE=1 order by Update_DT desc";
@@ -198,7 +198,7 @@ namespace Selvivik.Data
             try
             {
                 String cmdStr = String.Empty;
-                if ((int)etlConnection.DBType_Connection == (int)SupportedDBType_Connection.Oracle_OCI)
+                if ((int)etlConnection.DBType_Connection == (int)SupportedDBType_Connection.Oracle)
                 {
                     if (tcIds == null || (tcIds != null && tcIds.Length == 0))
                         cmdStr = "Select NAME,SA_ID,TC.Description,tc.TC_ID,tc.VERIFY_STATUS,tc.TC_TYPE,tc.ws_id,db.conn_name as Workschema,tc.CREATED_BY,TO_CHAR(tc.CREATION_DT,'YYYY/MM/DD HH24:MI:SS') as CREATION_DT,U.USER_NAME,NOTES,TC.EXPORT_GUID,TC.COMPARISION_TYPE,U1.USER_NAME as Updatedby,TO_CHAR(tc.Update_DT,'YYYY/MM/DD HH24:MI:SS') as Update_DT,TC.CREATED_BY,TC.ALM_CONN_ID,TC.ALM_Test_case_Path,TC.ALM_Run_Info,priority,is_readonly,designxmldata,tc.purge_date,tc.use_copy_cmd,TP.VALUE as Priority,TP.PRIORITY_ID from T_TEST_CASE TC,T_USERS U,T_USERS U1,t_db_conn db,T_PRIORITY TP where CONTAINER_ID=" + etlConnection.ContainerId + " AND TC.CREATED_BY=U.USER_ID AND TC.Updated_by=U1.USER_ID  and ( TC.IS_DELETED <> '1' or TC.IS_DELETED is Null) and db.conn_id=TC.WS_ID and xml_file_map_id is null and TP.PRIORITY_ID=TC.PRIORITY and TC.TC_TYPE=1 order by Update_DT desc";                    

@@ -281,15 +281,15 @@ namespace Selvivik.Data
                             else
                             {
                                 //for supporting old keys 
-                                var bi = licDetails.BISoftwareTypes.Where(r => (r.softwareType_description.ToString().ToUpper().Trim() == BISoftware.Cognos.ToString().ToUpper().Trim()) || (r.softwareType.ToString().ToUpper().Trim() == BISoftware.Cognos.ToString().ToUpper().Trim())).FirstOrDefault();
+                                var bi = licDetails.BISoftwareTypes.Where(r => (r.softwareType_description.ToString().ToUpper().Trim() == BISoftware.COGNOS.ToString().ToUpper().Trim()) || (r.softwareType.ToString().ToUpper().Trim() == BISoftware.COGNOS.ToString().ToUpper().Trim())).FirstOrDefault();
                                 if (bi != null)
                                     bi.IsSelected = true;
                             }
                         }
                         else
                         {
-                            licDetails.Soft_type = BISoftware.Cognos.ToString();
-                            var bi = licDetails.BISoftwareTypes.Where(r => (r.softwareType_description.ToString().ToUpper().Trim() == BISoftware.Cognos.ToString().ToUpper().Trim()) || (r.softwareType.ToString().ToUpper().Trim() == BISoftware.Cognos.ToString().ToUpper().Trim())).FirstOrDefault();
+                            licDetails.Soft_type = BISoftware.COGNOS.ToString();
+                            var bi = licDetails.BISoftwareTypes.Where(r => (r.softwareType_description.ToString().ToUpper().Trim() == BISoftware.COGNOS.ToString().ToUpper().Trim()) || (r.softwareType.ToString().ToUpper().Trim() == BISoftware.COGNOS.ToString().ToUpper().Trim())).FirstOrDefault();
                             if (bi != null)
                                 bi.IsSelected = true;
                         }

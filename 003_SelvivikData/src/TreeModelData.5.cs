@@ -46,12 +46,12 @@ namespace Selvivik.Data
                     DataTable dt = new DataTable();
                     try
                     {
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE ||  model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle ||  model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             string[] restrictions = { model.Database, ownerName, tableName, null};
                             dt = connection.GetSchema("Tables", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = { ownerName };
                             dt = connection.GetSchema("Tables", restrictions);
@@ -61,7 +61,7 @@ namespace Selvivik.Data
                             string[] restrictions = { ownerName, null, tableName };
                             dt = connection.GetSchema("Tables", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             string[] restrictions = { model.Database, ownerName, tableName, null };
                             dt = connection.GetSchema("Tables", restrictions);
@@ -71,7 +71,7 @@ namespace Selvivik.Data
                             string[] restrictions = { model.Database, ownerName, tableName, null };
                             dt = connection.GetSchema("Tables", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             SnowFlake snowFlake = new SnowFlake();
                             // SNOWFLAKE tables come from a helper instead of GetSchema. If it
@@ -101,12 +101,12 @@ namespace Selvivik.Data
                             // stored in lower case. Oracle and Embedded_DataBase pass null here,
                             // which drops the owner filter altogether.
                             ownerName = ownerName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 string[] restrictions = { model.Database, null, tableName, null };
                                 dt = connection.GetSchema("Tables", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = { ownerName };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -116,7 +116,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { ownerName, null, tableName };
                                 dt = connection.GetSchema("Tables", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = { model.Database, ownerName, tableName, null };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -126,7 +126,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { model.Database, ownerName, tableName, null };
                                 dt = connection.GetSchema("Tables", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { ownerName };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -151,11 +151,11 @@ namespace Selvivik.Data
                             // The owner is already lower case after line 86, so lowering it again
                             // leaves it unchanged.
                             ownerName = ownerName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 dt = connection.GetSchema("Tables");
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 dt = connection.GetSchema("Tables");
                             }
@@ -163,7 +163,7 @@ namespace Selvivik.Data
                             {
                                 dt = connection.GetSchema("Tables");
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 dt = connection.GetSchema("Tables");
                             }
@@ -171,7 +171,7 @@ namespace Selvivik.Data
                             {
                                 dt = connection.GetSchema("Tables");
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { ownerName };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -188,7 +188,7 @@ namespace Selvivik.Data
                     {
                         DataRow[] dataRows = new DataRow[1];
 
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.POSTGRES || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.PostgreSql || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             // Single quotes are doubled so the name stays one literal inside the
                             // DataTable.Select filter. For example, O'Brien becomes 'O''Brien'.
@@ -198,14 +198,14 @@ namespace Selvivik.Data
                         {
                             dataRows = dt.Select("TABLE_NAME = '" + src_tble_name.Replace("'", "''") + "'");
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             // The SQL Server result is filtered on a column called NAME, while the
                             // other engines use TABLE_NAME. This key must match the one read at
                             // line 200.
                             dataRows = dt.Select("NAME = '" + src_tble_name.Replace("'", "''") + "'");
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             dataRows = dt.Select("TABLE_NAME = '" + src_tble_name.Replace("'", "''") + "'");
                         }
@@ -219,7 +219,7 @@ namespace Selvivik.Data
                             // The parent is marked as having children only once at least one row
                             // has matched.
                             model.HasChildren = true;
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.POSTGRES || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.PostgreSql || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -227,11 +227,11 @@ namespace Selvivik.Data
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 newModel.Name = row["NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -255,7 +255,7 @@ namespace Selvivik.Data
                         {
                             DBModel newModel = model.Clone();
                             model.HasChildren = true;
-                            if (model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase || model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase || model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -263,11 +263,11 @@ namespace Selvivik.Data
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 newModel.Name = row["NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -294,12 +294,12 @@ namespace Selvivik.Data
                     DataTable dt = new DataTable();
                     try
                     {
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection ==SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection ==SupportedDBType_Connection.Embedded_DataBase)
                         {
                             string[] restrictions = { ownerName, null, tableName,null };
                             dt = connection.GetSchema("Columns", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = { ownerName, tableName };
                             dt = connection.GetSchema("Columns", restrictions);
@@ -309,7 +309,7 @@ namespace Selvivik.Data
                             string[] restrictions = { ownerName, null, tableName };
                             dt = connection.GetSchema("Columns", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             // POSTGRES and REDSHIFT search only by the lower-cased table name,
                             // with no owner. Columns of same-named tables in other schemas can
@@ -322,7 +322,7 @@ namespace Selvivik.Data
                             string[] restrictions = { null, null, tableName.ToLower() };
                             dt = connection.GetSchema("Columns", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             // SNOWFLAKE columns come from a separate helper, which is given the
                             // connection string and the upper-cased table name. Only the first
@@ -349,12 +349,12 @@ namespace Selvivik.Data
                         if (dt == null || dt.Rows.Count == 0)
                         {
                             tableName = tableName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 string[] restrictions = { ownerName, null, tableName, null };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = { ownerName, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -364,7 +364,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { ownerName, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -374,7 +374,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { null,null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { ownerName, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -398,12 +398,12 @@ namespace Selvivik.Data
                             // The name is already lower case after line 302, so this call leaves
                             // it unchanged.
                             tableName = tableName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 string[] restrictions = { null, null, tableName, null };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = { null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -413,7 +413,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -423,7 +423,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -442,7 +442,7 @@ namespace Selvivik.Data
                     foreach (DataRow row in dt.Rows)
                     {
                         DBModel newModel = new DBModel();
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE ||model.DBType_Connection == SupportedDBType_Connection.POSTGRES || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle ||model.DBType_Connection == SupportedDBType_Connection.PostgreSql || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             newModel.Name = row["COLUMN_NAME"].ToString();
                             newModel.Data_type = row["DATA_TYPE"].ToString();
@@ -453,7 +453,7 @@ namespace Selvivik.Data
                             // Data_lenghth keep their defaults.
                             newModel.Name = row["COLUMN_NAME"].ToString();
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             // SQL Server column names are wrapped in double quotes. For example,
                             // Order Date becomes "Order Date".
@@ -463,14 +463,14 @@ namespace Selvivik.Data
                             // it at its default.
                             newModel.Data_lenghth = row["LENGTH"].ToString();
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             newModel.Name = row["COLUMN_NAME"].ToString();
                             newModel.Data_type = row["DATA_TYPE"].ToString();
                         }
                         // For ORACLE and Embedded_DataBase this sets the same COLUMN_NAME value as
                         // line 392, so the result is unchanged.
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             newModel.Name = row["COLUMN_NAME"].ToString();
                         }

@@ -76,7 +76,7 @@ namespace Selvivik.Data
                             SSG_Schema = con.GetSchema("Views", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             // For SQL Server only the first restriction slot is filled, with the
                             // owner. Unfilled trailing slots are not restricted.
@@ -98,7 +98,7 @@ namespace Selvivik.Data
                             SSG_Schema = con.GetSchema("Views", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             string[] restrictions = new string[4]
                             {
@@ -141,7 +141,7 @@ namespace Selvivik.Data
                                 };
                                 SSG_Schema = con.GetSchema("Views", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = new string[1]
                                 {
@@ -159,7 +159,7 @@ namespace Selvivik.Data
                                 };
                                 SSG_Schema = con.GetSchema("Views", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = new string[4]
                                 {
@@ -189,7 +189,7 @@ namespace Selvivik.Data
                             {
                                 SSG_Schema = con.GetSchema("Views");
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 SSG_Schema = con.GetSchema("Views");
                             }
@@ -197,7 +197,7 @@ namespace Selvivik.Data
                             {
                                 SSG_Schema = con.GetSchema("Views");
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 SSG_Schema = con.GetSchema("Views");
                                 // Same public-schema filter as the first pass. With no
@@ -227,7 +227,7 @@ namespace Selvivik.Data
                         // The name column differs per provider: TABLE_NAME for Oracle, PostgreSQL,
                         // MySQL and Advanced_Server, NAME for SQL Server. For any other engine
                         // type the cloned node keeps the connection's own name.
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Oracle || ((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Oracle || ((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             ((Repository)cModel).Name = row["TABLE_NAME"].ToString();
                         }
@@ -237,7 +237,7 @@ namespace Selvivik.Data
                         {
                             ((Repository)cModel).Name = row["TABLE_NAME"].ToString();
                         }
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             ((Repository)cModel).Name = row["NAME"].ToString();
                         }
@@ -284,7 +284,7 @@ namespace Selvivik.Data
                             ssg_getcolumns = con.GetSchema("Columns", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = new string[2]
                             {
@@ -305,7 +305,7 @@ namespace Selvivik.Data
                             ssg_getcolumns = con.GetSchema("Columns", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             // PostgreSQL and Advanced_Server always search by the lowercased table
                             // name with no owner, so all three passes repeat the same query for
@@ -354,7 +354,7 @@ namespace Selvivik.Data
                                 };
                                 ssg_getcolumns = con.GetSchema("Columns", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = new string[2]
                                 {
@@ -375,7 +375,7 @@ namespace Selvivik.Data
                                 ssg_getcolumns = con.GetSchema("Columns", restrictions);
 
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = new string[3]
                                 {
@@ -425,7 +425,7 @@ namespace Selvivik.Data
                                 };
                                 ssg_getcolumns = con.GetSchema("Columns", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = new string[2]
                                 {
@@ -446,7 +446,7 @@ namespace Selvivik.Data
                                 ssg_getcolumns = con.GetSchema("Columns", restrictions);
 
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = new string[3]
                                 {
@@ -482,7 +482,7 @@ namespace Selvivik.Data
                         // Parent link.
                         DBModel cModel = new DBModel();
 
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Oracle || ((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Oracle || ((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
 
                             ((Repository)cModel).Name = (string)row["COLUMN_NAME"].ToString();
@@ -509,7 +509,7 @@ namespace Selvivik.Data
                         // SQL Server column metadata is read from NAME, DATATYPE and LENGTH. Only
                         // this branch fills Data_lenghth, so other engines pass its default value
                         // on as DATA_LENGTH.
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             ((Repository)cModel).Name = (string)row["NAME"].ToString();
                             ((Repository)cModel).Data_type = (string)row["DATATYPE"].ToString();
@@ -604,7 +604,7 @@ namespace Selvivik.Data
                             SSG_Schema = conn.GetSchema("Tables", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = new string[1]
                             {
@@ -624,7 +624,7 @@ namespace Selvivik.Data
                             SSG_Schema = conn.GetSchema("Tables", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             // PostgreSQL has no restrictions and no public-schema filter here,
                             // unlike the views method.
@@ -653,7 +653,7 @@ namespace Selvivik.Data
                                 };
                                 SSG_Schema = conn.GetSchema("Tables", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = new string[1]
                                 {
@@ -671,7 +671,7 @@ namespace Selvivik.Data
                                 };
                                 SSG_Schema = conn.GetSchema("Tables", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 SSG_Schema = conn.GetSchema("Tables");
                             }
@@ -691,7 +691,7 @@ namespace Selvivik.Data
                             {
                                 SSG_Schema = conn.GetSchema("Tables");
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 SSG_Schema = conn.GetSchema("Tables");
                             }
@@ -699,7 +699,7 @@ namespace Selvivik.Data
                             {
                                 SSG_Schema = conn.GetSchema("Tables");
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 SSG_Schema = conn.GetSchema("Tables");
                             }
@@ -729,7 +729,7 @@ namespace Selvivik.Data
                         {
                             ((Repository)cModel).Name = row["TABLE_NAME"].ToString();
                         }
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             ((Repository)cModel).Name = row["NAME"].ToString();
                         }
@@ -769,7 +769,7 @@ namespace Selvivik.Data
                             ssg_getcolumns = conn.GetSchema("Columns", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = new string[2]
                             {
@@ -790,7 +790,7 @@ namespace Selvivik.Data
                             ssg_getcolumns = conn.GetSchema("Columns", restrictions);
 
                         }
-                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             // Unlike the views method, the first PostgreSQL pass keeps the table
                             // name uppercase. Only the later passes lowercase it.
@@ -824,7 +824,7 @@ namespace Selvivik.Data
                                 };
                                 ssg_getcolumns = conn.GetSchema("Columns", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = new string[2]
                                 {
@@ -845,7 +845,7 @@ namespace Selvivik.Data
                                 ssg_getcolumns = conn.GetSchema("Columns", restrictions);
 
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = new string[3]
                                 {
@@ -878,7 +878,7 @@ namespace Selvivik.Data
                                 };
                                 ssg_getcolumns = conn.GetSchema("Columns", restrictions);
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = new string[2]
                                 {
@@ -899,7 +899,7 @@ namespace Selvivik.Data
                                 ssg_getcolumns = conn.GetSchema("Columns", restrictions);
 
                             }
-                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = new string[3]
                                 {
@@ -925,7 +925,7 @@ namespace Selvivik.Data
                     {
                         DBModel cModel = new DBModel();
 
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Oracle || ((Repository)model).DBType_Connection == SupportedDBType_Connection.POSTGRESQL)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Oracle || ((Repository)model).DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
 
                             ((Repository)cModel).Name = (string)row["COLUMN_NAME"].ToString();
@@ -944,7 +944,7 @@ namespace Selvivik.Data
                         {
                             ((Repository)cModel).Name = (string)row["COLUMN_NAME"].ToString();
                         }
-                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (((Repository)model).DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             ((Repository)cModel).Name = (string)row["NAME"].ToString();
                             ((Repository)cModel).Data_type = (string)row["DATATYPE"].ToString();

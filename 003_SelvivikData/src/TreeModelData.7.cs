@@ -59,7 +59,7 @@ namespace Selvivik.Data
                     biModel.Children.Add(sharedModel);
                     return;
                 }
-                else if (biModel.BI_Type.softwareType == BISoftware.MSPOWERBI_SERVER)
+                else if (biModel.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     // On Power BI Report Server the personal folder is addressed by an XPath-style
                     // expression, while the public folder below uses a plain path.
@@ -83,7 +83,7 @@ namespace Selvivik.Data
                     biModel.Children.Add(sharedModel);
                     return;
                 }
-                else if (biModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (biModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // The REST SDK is chosen only when sap_bi_sdk_type is set and reports REST. A
                     // null SDK type falls through to the single Root Folder branch.

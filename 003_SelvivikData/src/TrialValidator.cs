@@ -482,7 +482,7 @@ namespace Selvivik.Data
 
                 string connidForamt = ConfigSharedData.Instance.ConfigSettings["Postgres_ConnectionString_Template"].ToString();
                 connectionString = string.Format(connidForamt, repository.Host, repository.Port, repository.Database, repository.UserName, repository.Password);
-                if (repository.SSLMode != DBSSLMode.Default)
+                if (repository.SSLMode != DBSSLMode.Disable)
                 {
                     var sslModeValue = EnumHelper.GetEnumDescription(repository.SSLMode);
                     var sslModeText = string.Format("SSL Mode={0};{1}", sslModeValue, repository.AdditionalParameters);
@@ -628,10 +628,10 @@ namespace Selvivik.Data
                 case SupportedDBType.Oracle:
                     isValid = this.ValidateOrcl();
                     break;
-                case SupportedDBType.SQLServer:
+                case SupportedDBType.SqlServer:
                     isValid = this.ValidateSQLServer();
                     break;
-                case SupportedDBType.Postgres:
+                case SupportedDBType.PostgreSql:
                     isValid = this.ValidatePostgressTrail();
                     break;
             }
@@ -741,7 +741,7 @@ namespace Selvivik.Data
 
             if (repository.SID_IsSelected)
             {
-                if (repository.OracleDriverType == OracleDriverType.OCI)
+                if (repository.OracleDriverType == OracleDriverType.Oracle_Call_Interface)
                 {
 
                     connectionString = String.Format(connectionTemplate_OCI_SID, repository.UserName, repository.Password, repository.Host, repository.SID, repository.Port);
@@ -762,7 +762,7 @@ namespace Selvivik.Data
             {
                 if (repository.Service_IsSelected)
                 {
-                    if (repository.OracleDriverType == OracleDriverType.OCI)
+                    if (repository.OracleDriverType == OracleDriverType.Oracle_Call_Interface)
                     {
                         connectionString = String.Format(connectionTemplate_OCI_Service, repository.UserName, repository.Password, repository.Host, repository.Service_Name, repository.Port);
 

@@ -514,13 +514,13 @@ namespace Selvivik.Data
 
             switch (repository.DBType)
             {
-                case SupportedDBType.FIREBIRD:
+                case SupportedDBType.Firebird:
                     valid = Validatefb();
                     break;
-                case SupportedDBType.ORACLE:
+                case SupportedDBType.Oracle:
                     valid = ValidateOrcl();
                     break;
-                case SupportedDBType.SNOWFLAKE:
+                case SupportedDBType.SnowFlake:
                     valid = true;
                     break;
             }

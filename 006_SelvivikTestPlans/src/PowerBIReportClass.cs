@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans
             vm.CurrentStep = vm.TestPlanSteps.FirstOrDefault();
             if (t.BIModel != null)
             {
-                BIModel selectedConn = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.PBI).Where(c => (c.Mapping == t.BIModel.Mapping && c.Name == t.BIModel.Name)).FirstOrDefault();
+                BIModel selectedConn = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.POWER_BI).Where(c => (c.Mapping == t.BIModel.Mapping && c.Name == t.BIModel.Name)).FirstOrDefault();
                 if (selectedConn != null)
                 {
                     vm.Selected_BIConnection = selectedConn;
@@ -61,7 +61,7 @@ namespace Selvivik.TestPlans
                 else
                 {
                     vm.Selected_BIConnection =
-                   TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.PBI)
+                   TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.POWER_BI)
                        .FirstOrDefault();
                 }
             }

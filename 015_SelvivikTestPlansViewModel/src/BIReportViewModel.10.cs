@@ -146,7 +146,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 // The logical query result is reset only for OBIEE and OAC; for any other software
                 // it keeps its previous text.
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OAC)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     report.LogQuery_benchmarkResult = report.ModelType != BIModelType.Dashboard ? "Waiting ..." : string.Empty;
                 }

@@ -47,18 +47,18 @@ namespace Selvivik.TestPlans.ViewModel
 						// Starts true, so a software type not matched below skips the session
 						// check and is treated as connected.
 						bool connectValidation = true;
-						if (model.BIModel.BI_Type.softwareType == BISoftware.WEBI)
+						if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 						{
 
 
                             connectValidation = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { model.BIModel });
 						}
-						else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+						else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
                             connectValidation = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { model.BIModel });
 						}
                         
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.CORGNOS)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 						{
 
 
@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                             connectValidation = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { model.BIModel });
 						}
-						else if (model.BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+						else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 						{
                             connectValidation = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { model.BIModel });
 						}
@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.ViewModel
 						{
                             // Only WEBI sessions get login cookies after validation; the other
                             // platforms go straight to the update.
-                            if (model.BIModel !=  null && model.BIModel.BI_Type.softwareType == BISoftware.WEBI)
+                            if (model.BIModel !=  null && model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 var users = new List<BIModel> { model.BIModel };
                                 await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut);

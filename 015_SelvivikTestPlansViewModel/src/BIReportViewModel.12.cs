@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.ViewModel
                 rad.ResizeMode = ResizeMode.NoResize;
                 rad.VerticalAlignment = VerticalAlignment.Top;
 
-                TableauSearch tableausearch = new TableauSearch(TPType.BI, BIModel, "DATA");
+                TableauSearch tableausearch = new TableauSearch(TPType.Report, BIModel, "DATA");
                 rad.Content = tableausearch;
                 // ShowDialog blocks until the search window closes, so Selected_List holds the
                 // user's final choice when it is read.

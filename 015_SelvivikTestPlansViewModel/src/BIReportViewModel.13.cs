@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     // Exactly one server branch runs. Each branch fills sapPrompts or
                     // microPromptList, which the row builder below reads again.
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         string docId = null;
                         reportParametersArray = model.Parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
@@ -190,7 +190,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         reportParametersArray = model.Parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
                         String docId = model.ReportPath.Split(new[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -256,7 +256,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         reportParametersArray = model.Parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
 
@@ -317,7 +317,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         parameters = model.Parameters;
                         String errorMsg = string.Empty;
@@ -406,7 +406,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // MicroStrategy builds the rows from the local string rebuilt from the prompt
                     // list, and model.Parameters is left unchanged. The other servers read
                     // model.Parameters, which by now includes any appended defaults.
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         reportParametersArray = parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -432,7 +432,7 @@ namespace Selvivik.TestPlans.ViewModel
                             newNameValuePair.Parameter_Value = HttpUtility.UrlDecode(reportParametersNameValueArray[1]).Trim();
                         }
 
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.ModelType == BIModelType.FullClient || model.ModelType == BIModelType.WebIntelligence_Connection)
                             && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
                         {
@@ -453,7 +453,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // or not it matched one of the three types.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.ModelType == BIModelType.FullClient || model.ModelType == BIModelType.WebIntelligence_Connection)
                             && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                         {
@@ -609,7 +609,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject && model.ModelType == BIModelType.Crystal_reports_Project)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.ModelType == BIModelType.Crystal_reports_Project)
                         {
                             string[] promptTypeArray1 = new[] { "#_#" };
                             string[] promptTypeArray2 = new[] { "#-#" };
@@ -651,7 +651,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 newNameValuePair.Parameter_Value = promptValueArray2[1].ToString();
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             CognosPromptModelCollection outFileList = XmlHelper.Deserialize<CognosPromptModelCollection>(sapPrompts);
                             // The row is matched to its Cognos prompt by the same "contains" rule
@@ -779,7 +779,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             string[] promptValueToSplitArray2 = new[] { "#_#" };
                             // The first "#_#" piece holds the prompt type name. The TEXT, DATE and
@@ -808,7 +808,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // MicroStrategy rows match their prompt by exact label, ignoring case,
                             // while the other servers use the "contains" match.

@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.ViewModel
                         defaultFormat = this.Settings.DefaultFormat;
                         this.Settings = new ReportSettings();
                     }
-                    if ((this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.BOXIR4) || (this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.BOXI3X))
+                    if ((this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) || (this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS))
                     {
                         if (this.TestPlan.IsNew)
                         {

@@ -77,7 +77,7 @@ namespace Selvivik.TestPlans.ViewModel
                     reportModel.UserCollection = TreeModelData.Instance.GetUserCollection(model.Mapping);
 
                     // For Cognos the report name is left unset here.
-                    if (!model.BI_Type.softwareType.Equals(BISoftware.Cognos))
+                    if (!model.BI_Type.softwareType.Equals(BISoftware.COGNOS))
                     {
                         reportModel.Name = model.Name;
                     }
@@ -131,7 +131,7 @@ namespace Selvivik.TestPlans.ViewModel
                         reportModel.Parameters = model.tableau_content_url;
                         model.tableau_content_url = string.Empty;
                     }
-                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         if (!string.IsNullOrEmpty(model.Parent_Paths))
                         {
@@ -179,7 +179,7 @@ namespace Selvivik.TestPlans.ViewModel
                             return collection;
                         }
                     }
-                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         // For Cognos, a path without a CUID gets its CUID resolved from the
                         // server.
@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.ViewModel
                             reportModel.sap_Report_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(reportModel.BIModel, reportModel.ReportPath);
                         }
                     }
-                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         // A Tableau sheet is always forced to DATA format, so the early return for
                         // a sheet in a non-DATA format is never taken after this assignment.
@@ -326,7 +326,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         reportModel.Worksheet_Id = model.Worksheet_Id;
                     }
-                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // For MicroStrategy the report path is the node name rather than its path.
                         reportModel.ReportPath = model.Name;
@@ -697,23 +697,23 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 BIServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BusinessObjects)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 SAPBOServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                            else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 CognosServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 TableauServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 BIPublisherServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 MicroStrategyServiceContext.Instance.GetChildren(model);
                             }

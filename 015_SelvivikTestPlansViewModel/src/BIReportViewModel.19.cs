@@ -86,13 +86,13 @@ namespace Selvivik.TestPlans.ViewModel
 							childReports.Add (report);
 						}
 					}
-					else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+					else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					{
 						// For SAPBO and Tableau the result is not kept, so childReports stays
 						// empty and no reports are returned for those types.
 						SAPBOServiceContext.Instance.GetChildren (model);
 					}
-					else if (model.BI_Type.softwareType == BISoftware.Cognos)
+					else if (model.BI_Type.softwareType == BISoftware.COGNOS)
 					{
 						children = CognosServiceContext.Instance.GetDrillDownReports (model, reportModel.ReportPath, reportModel.SelectedFormat, Settings.TimeOut);
 						foreach (Selvivik.Entities.BIModel item in children)
@@ -119,7 +119,7 @@ namespace Selvivik.TestPlans.ViewModel
 							childReports.Add (report);
 						}
 					}
-					else if (model.BI_Type.softwareType == BISoftware.Tableau)
+					else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
 					{
 						TableauServiceContext.Instance.GetBIModelChildren (model, "");
 					}

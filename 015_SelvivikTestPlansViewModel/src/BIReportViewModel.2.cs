@@ -111,16 +111,16 @@ namespace Selvivik.TestPlans.ViewModel
         {
             switch (BIModel.BI_Type.softwareType)
             {
-                case BISoftware.Crystal_Reports:
+                case BISoftware.BUSINESS_OBJECTS:
                     _columnsToHide = "FiltersData,MarksData,ParametersCollection,TargetFiltersData";
                     break;
-                case BISoftware.Web_Intelligence:
+                case BISoftware.OBIEE:
                     _columnsToHide = "LOGQUERY_BENCHMARK_STATUS,Dashboard,Selectors_benchmarkResult,FiltersData,MarksData,ParametersCollection,TargetFiltersData";
                     break;
                 case BISoftware.SAC:
                     _columnsToHide = "Dashboard,Selectors_benchmarkResult,FiltersData,MarksData,ParametersCollection,TargetFiltersData";
                     break;
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     _columnsToHide = "LOGQUERY_BENCHMARK_STATUS,REPORTXML_BENCHMARK_STATUS,Dashboard,Selectors_benchmarkResult";
                     break;
                 case BISoftware.OAC:
@@ -471,7 +471,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // user.
                         if (UserCollection.Count > 1|| value.Bi_namespace.Split(new string[] { ",", }, StringSplitOptions.None).Count()>1)
                         {
-                            if (value.BI_Type.softwareType == BISoftware.Tableau)
+                            if (value.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 SITEVisibilty = Visibility.Visible;
                             }

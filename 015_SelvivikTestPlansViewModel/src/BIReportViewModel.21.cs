@@ -67,22 +67,22 @@ namespace Selvivik.TestPlans.ViewModel
                 bool response = true;
                 switch (BIModel.BI_Type.softwareType)
                 {
-                    case BISoftware.BusinessObjects:
+                    case BISoftware.OBIEE:
                         response = await BIServiceContext.Instance.CheckBISession(users);
                         break;
-                    case BISoftware.SAPBusinessObjects:
+                    case BISoftware.BUSINESS_OBJECTS:
                         response = await SAPBOServiceContext.Instance.CheckBISession(users);
                         break;
-                    case BISoftware.Cognos:
+                    case BISoftware.COGNOS:
                         response = await CognosServiceContext.Instance.CheckBISession(users);
                         break;
-                    case BISoftware.BOBI:
+                    case BISoftware.BI_PUBLISHER:
                         response = await BIPublisherServiceContext.Instance.CheckBISession(users);
                         break;
-                    case BISoftware.Tableau:
+                    case BISoftware.TABLEAU:
                         response = await TableauServiceContext.Instance.CheckBISession(users);
                         break;
-                    case BISoftware.MicroStrategy:
+                    case BISoftware.MICROSTRATEGY:
                         response = await MicroStrategyServiceContext.Instance.CheckBISession(users);
                         break;
                 }
@@ -95,18 +95,18 @@ namespace Selvivik.TestPlans.ViewModel
                     // other platforms need no extra step.
                     switch (BIModel.BI_Type.softwareType)
                     {
-                        case BISoftware.BusinessObjects:
+                        case BISoftware.OBIEE:
                             await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut);
                             break;
-                        case BISoftware.SAPBusinessObjects:
+                        case BISoftware.BUSINESS_OBJECTS:
                             break;
-                        case BISoftware.Cognos:
+                        case BISoftware.COGNOS:
                             break;
-                        case BISoftware.BOBI:
+                        case BISoftware.BI_PUBLISHER:
                             break;
-                        case BISoftware.Tableau:
+                        case BISoftware.TABLEAU:
                             break;
-                        case BISoftware.MicroStrategy:
+                        case BISoftware.MICROSTRATEGY:
                             break;
                     }
 

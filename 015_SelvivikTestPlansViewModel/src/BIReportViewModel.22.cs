@@ -167,7 +167,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     result = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });
 
                                 }
-                                else if (_model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     // Checking Session
                                     result = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     // Checking Session
                                     result = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });
                                 }
-                                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     // Checking Session
                                     result = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });
@@ -398,7 +398,7 @@ namespace Selvivik.TestPlans.ViewModel
                         result = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });
 
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // Checking Session
                         result = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });
@@ -413,7 +413,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // Checking Session
                         result = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }, false);
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         // Checking Session
                         result = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel });

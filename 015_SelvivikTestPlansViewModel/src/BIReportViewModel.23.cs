@@ -29,27 +29,27 @@ namespace Selvivik.TestPlans.ViewModel
 					bool isConnected = false;
 					if (benchmark._model.BIModel != null)
 					{
-						if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_BIAR)
+						if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 						{
 							isConnected = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { benchmark._model.BIModel });
 						}
-						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_Enterprise)
+						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							isConnected = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { benchmark._model.BIModel });
 						}
-						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_Core)
+						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 						{
 							isConnected = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { benchmark._model.BIModel });
 						}
-						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_Tableau)
+						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 						{
 							isConnected = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { benchmark._model.BIModel }, false);
 						}
-						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_BIP)
+						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 						{
 							isConnected = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { benchmark._model.BIModel });
 						}
-						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_MicroStrategy)
+						else if (benchmark._model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 						{
 							isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { benchmark._model.BIModel });
 						}
@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.ViewModel
 					}
 					// Only BO_BIAR needs user cookies created before the run; the other server
 					// types rely on the session check alone.
-					if (benchmark._model.BIModel != null && benchmark._model.BIModel.BI_Type.softwareType == BISoftware.BO_BIAR)
+					if (benchmark._model.BIModel != null && benchmark._model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 					{
 						await Cookie_Container.CreateUsersCookie(new List<BIModel> { benchmark._model.BIModel }, Settings.TimeOut, false);
 					}
@@ -109,27 +109,27 @@ namespace Selvivik.TestPlans.ViewModel
 					bool isConnected = false;
 					if (reportModel.BIModel != null)
 					{
-						if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_BIAR)
+						if (reportModel.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 						{
 							isConnected = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { reportModel.BIModel });
 						}
-						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_Enterprise)
+						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							isConnected = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { reportModel.BIModel });
 						}
-						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_Core)
+						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 						{
 							isConnected = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { reportModel.BIModel });
 						}
-						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_Tableau)
+						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 						{
 							isConnected = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { reportModel.BIModel }, false);
 						}
-						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_BIP)
+						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 						{
 							isConnected = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { reportModel.BIModel });
 						}
-						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_MicroStrategy)
+						else if (reportModel.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 						{
 							isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { reportModel.BIModel });
 						}
@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.ViewModel
 					{
 						return;
 					}
-					if (reportModel.BIModel != null && reportModel.BIModel.BI_Type.softwareType == BISoftware.BO_BIAR)
+					if (reportModel.BIModel != null && reportModel.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 					{
 						await Cookie_Container.CreateUsersCookie(new List<BIModel> { reportModel.BIModel }, Settings.TimeOut, false);
 					}

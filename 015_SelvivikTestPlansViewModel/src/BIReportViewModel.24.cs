@@ -85,7 +85,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Power BI paginated reports in DATA format keep their benchmark as an image,
                     // so it is written to a .png file and opened with the shell's default viewer
                     // instead of the in-app view.
-                    if (_model.BIModel.BI_Type.softwareType == BISoftware.Powerbi && _model.ModelType == BIModelType.PAGINATED && _model.SelectedFormat.ToUpper() == "DATA")
+                    if (_model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI && _model.ModelType == BIModelType.PAGINATED && _model.SelectedFormat.ToUpper() == "DATA")
                     {
                         string fileName = CreateBenchmarkFile(_model.BenchmarkData, ".png");
                         // An empty file name means no file was written, so nothing is opened.
@@ -117,9 +117,9 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             // Power BI needs user cookies for the session before the benchmark;
                             // Tableau needs no step here.
-                            if (_model.BIModel.BI_Type.softwareType == BISoftware.Powerbi)
+                            if (_model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                                 await Cookie_Container.CreateUsersCookie(new List<BIModel>() { _model.BIModel }, this.Settings.TimeOut);
-                            else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tabelau)
+                            else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             { }
                         }
                         
@@ -175,7 +175,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         // The logical query status is set only for Microstrategy and Cognos, and
                         // the check uses the view model's BIModel, not the report's.
-                        if (this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy || this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY || this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             _model.LOGQUERY_BENCHMARK_STATUS = _model.ModelType == BIModelType.BICONN ? EStatus.None : EStatus.Running;
                         }
@@ -227,9 +227,9 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         if (_model.BIModel != null)
                         {
-                            if(_model.BIModel.BI_Type.softwareType == BISoftware.Powerbi)
+                            if(_model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                                 await Cookie_Container.CreateUsersCookie(new List<BIModel>() { _model.BIModel }, this.Settings.TimeOut);
-                            else if(_model.BIModel.BI_Type.softwareType == BISoftware.Tabelau)
+                            else if(_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             { }
                         }
                         

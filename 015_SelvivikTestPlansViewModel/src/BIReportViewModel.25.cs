@@ -60,15 +60,15 @@ namespace Selvivik.TestPlans.ViewModel
             bool isConnected = true;
             if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 isConnected = await BIServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel });
-            else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 isConnected = await SAPBOServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel });
-            else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 isConnected = await CognosServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel });
-            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 isConnected = await TableauServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel }, false);
-            else if (BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 isConnected = await BIPublisherServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel });
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel });
 
             if (!isConnected)
@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         KeyValCollection kvCollection = new KeyValCollection();
 
-                        if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                        if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             kvCollection = HttpWebUtility.ParseUrl(line, true);
                             // The display verb is the text after the first '?' in the first parsed
@@ -442,7 +442,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             kvCollection = SAPHttpWebUtility.ParseUrl(line, true);
                             string docId = kvCollection.Where(kv => kv.Key == "iDocID").Select(kv => kv.Value).FirstOrDefault();
@@ -464,7 +464,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                             await System.Threading.Tasks.Task.Run(new Action(() => DownloadSAPBOReport(docId, sid_type, report_type, r_path, Selected_format)));
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
                             string docId = kvCollection.Where(kv => kv.Key == "ui.object").Select(kv => kv.Value).FirstOrDefault();
@@ -497,7 +497,7 @@ namespace Selvivik.TestPlans.ViewModel
                             this.ReportModelCollection.Add(collection2);
                             collection.Add(collection2);
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             kvCollection = new KeyValCollection();
                             // The view path is the part after "views" and before any '?'. For
@@ -532,7 +532,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 // PortalPath with any trailing '/' or '\' removed.
                                 string dashboard = kvCollection.Where(kv => kv.Key == "PortalPath").Select(kv => kv.Value).FirstOrDefault() + "/";
                                 string page = kvCollection.Where(kv => kv.Key == "Page").Select(kv => kv.Value).FirstOrDefault();
-                                if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                                if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                                     dashboard = dashboard.TrimEnd(new char[] { '/' }).TrimEnd(new char[] { '\\' });
 
                                 Selvivik.CommonControls.Model.Report.ReportModel reportModel = new Selvivik.CommonControls.Model.Report.ReportModel()
@@ -672,7 +672,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             kvCollection = MicroHttpWebUtility.ParseUrl(line, true);
                             Is_BusyModel.SetBusyIndicator(true, "Loading ...");

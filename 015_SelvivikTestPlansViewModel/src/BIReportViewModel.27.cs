@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.ViewModel
                     ReportModelCollection modelCollection = new ReportModelCollection();
                     // The branch is chosen from the view model's BIModel, not from each item's
                     // BIModel.
-                    if (BIModel.BI_Type.softwareType == BISoftware.POWERBI) // Extracting all the dashboard pages and its tiles
+                    if (BIModel.BI_Type.softwareType == BISoftware.POWER_BI) // Extracting all the dashboard pages and its tiles
                     {
                         ReportModelCollection rP_Collection = new ReportModelCollection();
                         ReportModelCollection powerBIModelCollection = new ReportModelCollection();

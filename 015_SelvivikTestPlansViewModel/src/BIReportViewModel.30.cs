@@ -130,7 +130,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // first in that list.
                     report.SelectedFormat = report.FormatCollection.Where((string u) => (u.Equals(report.BIModel.BI_Type.ReportOutputFormat[2]) ? true : u.Equals(report.BIModel.BI_Type.XMLOutputFormat)) ? true : u.Equals("EXCEL")).FirstOrDefault<string>();
 
-                    if (report.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    if (report.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         String  ReportPath_tmp = await Task.Run(() => CognosServiceContext.Instance.GetTestReportPathname(report.BIModel, report.ReportPath, datamodel.Parent.SelectedSheetCUID, datamodel.Parent.Name, out ReportOverrideOption overrideOption));
                         // The Cognos test path is appended with a "--" separator, so "/a" plus "b"
@@ -140,11 +140,11 @@ namespace Selvivik.TestPlans.ViewModel
 
                     // A SAP BO CUID is looked up only when a path exists and none was carried over
                     // from the report.
-                    if ((report.BIModel.BI_Type.softwareType == BISoftware.SAPBO) && !String.IsNullOrEmpty(report.ReportPath) && string.IsNullOrEmpty(report.sap_Report_CUID))
+                    if ((report.BIModel.BI_Type.softwareType == BISoftware.COGNOS) && !String.IsNullOrEmpty(report.ReportPath) && string.IsNullOrEmpty(report.sap_Report_CUID))
                     {
                         report.sap_Report_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(report.BIModel, report.ReportPath);
                     }
-                    if (report.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (report.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         if (!String.IsNullOrEmpty(datamodel.tableau_content_url))
                         {

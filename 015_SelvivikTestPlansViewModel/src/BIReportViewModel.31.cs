@@ -211,7 +211,7 @@ namespace Selvivik.TestPlans.ViewModel
 							}
 						}
 
-						if (item.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+						if (item.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 						{
 							TimeSpan durationToExclude = item.tableauDurationToExclude;
 							// Both benchmark times are set on every path: the start before

@@ -77,14 +77,14 @@ namespace Selvivik.TestPlans.ViewModel
                             ObservableCollection<Selvivik.Entities.PageParameters> Page_Parameters = source.SourceCollection as ObservableCollection<Selvivik.Entities.PageParameters>;
                             foreach (var parameters in Page_Parameters)
                             {
-                                if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BO_BI_4_0 || ((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.MSPRS_Reports)
+                                if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS || ((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.MSPRS_Reports)
                                 {
                                     // Each parameter becomes URL-encoded "name=value&". For
                                     // example, Region with the value "North East" gives
                                     // "Region=North+East&".
                                     Parameters += HttpUtility.UrlEncode(parameters.Parameter_Name) + "=" + HttpUtility.UrlEncode(parameters.Parameter_Value) + "&";
                                 }
-                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.Crystal_Reports)
+                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                                 {
                                     String Name = HttpUtility.UrlEncode(parameters.Parameter_Name.Trim());
                                     // For Crystal Reports, the text depends on both the run type
@@ -125,7 +125,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     }
 
                                 }
-                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.Cognos_BI)
+                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                                 {
                                     if (string.IsNullOrEmpty(parameters.Parameter_Value) || parameters.Parameter_Value != parameters.Cognos_Parameter_Value.Selection)
                                         parameters.Parameter_Value = parameters.Cognos_Parameter_Value.Selection;
@@ -748,19 +748,19 @@ namespace Selvivik.TestPlans.ViewModel
                     }
 
 
-                    if (((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.Crystal_Reports)
+                    if (((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                     {
                         model.Report_Type = (int)ReportModelCollection[currentindexold].Selected_crystal_attribut.Id;
                         model.stringExport = stringExport;
                     }
-                    else if (((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BO_BI_4_0 || ((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BO_BI_3_1)
+                    else if (((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS || ((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                     {
 
                         // For both BO BI versions, Report_Type is always saved as 1.
                         model.Report_Type = 1;
 
                     }
-                    else if (((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.Cognos_BI)
+                    else if (((TestPlan)model.TestPlan).BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                     {
                         model.Report_Type = ReportModelCollection[currentindexold].reportformat;
 
@@ -842,7 +842,7 @@ namespace Selvivik.TestPlans.ViewModel
                         model.ExcludedAttributes = ReportModelCollection[currentindexold].ExcludedAttributes;
                     }
 
-                    if ((model.BIModel.BI_Type.softwareType == BISoftware.Crystal_Reports) )
+                    if ((model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) )
                          
                     {
                         string newAttribute  = ReportModelCollection[currentindexold].SecondaryAttributes;
@@ -1051,14 +1051,14 @@ namespace Selvivik.TestPlans.ViewModel
                         // MSMS branches do not compare the version with the plan's version.
                         foreach (var item in BIModel.BITypesCollection)
                         {
-                            if (item.softwareType == BIModel.BI_Type.softwareType && item.Version == BIModel.BI_Type.Version && ((item.softwareType == BISoftware.BO_BI_4_0) || (item.softwareType == BISoftware.BO_BI_3_1)))
+                            if (item.softwareType == BIModel.BI_Type.softwareType && item.Version == BIModel.BI_Type.Version && ((item.softwareType == BISoftware.BUSINESS_OBJECTS) || (item.softwareType == BISoftware.BUSINESS_OBJECTS)))
                             {
                                 ReportModelCollection[currentindexold].SelectedDocument = new SAPBIDocument(item.document, false);
                                 ReportModelCollection[currentindexold].SelectedrunHistory = new SAPBIDocument(item.document.runHistory, false);
 
                                 break;
                             }
-                            else if ((item.softwareType == BISoftware.Crystal_Reports) || ((item.softwareType == BISoftware.Cognos_BI)))
+                            else if ((item.softwareType == BISoftware.BUSINESS_OBJECTS) || ((item.softwareType == BISoftware.COGNOS)))
                             {
                                 ReportModelCollection[currentindexold].SelectedPage_Report = item.page_report;
                                 break;

@@ -83,11 +83,11 @@ namespace Rules
             DbComponentId = ComponentId;
             SchemaName = schema;
 
-            if (DbTypeLocal == (int)SupportedDBType.Oracle10G)
+            if (DbTypeLocal == (int)SupportedDBType.Oracle)
             {
                 DbConnectionOracle = DbConString;
             }
-            else if (DbTypeLocal == (int)SupportedDBType.PostgreSQL9i)
+            else if (DbTypeLocal == (int)SupportedDBType.PostgreSql)
             {
                 // A connection object is only created for PostgreSQL. For Oracle10G the raw
                 // connection string is kept instead, and other types get neither.
@@ -240,7 +240,7 @@ namespace Rules
                 // every other type gets "LIMIT 100". A query that already ends in its own limit
                 // clause will fail here.
                 string query = TuneQuery(textBoxSql.Text);
-                if (TreeModelData.Instance.SelectedRepository.DBType.Equals(SupportedDBType.Oracle9i))
+                if (TreeModelData.Instance.SelectedRepository.DBType.Equals(SupportedDBType.Oracle))
                 {
                     query = query + " FETCH FIRST 100 ROWS ONLY";
                 }
@@ -465,7 +465,7 @@ namespace Rules
             CustomRulesControl window;
             string strtableName = string.Empty;
 
-            if (TreeModelData.Instance.SelectedRepository.DBType != SupportedDBType.Oracle9i)
+            if (TreeModelData.Instance.SelectedRepository.DBType != SupportedDBType.Oracle)
             {
                 if (ColumnsList.Count != 0)
                     strtableName = ColumnsList.Where(a => a.TableColumnName == ColumnName.Replace("\"", "")).FirstOrDefault().TableName;

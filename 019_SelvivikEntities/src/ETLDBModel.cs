@@ -234,7 +234,7 @@ namespace Selvivik.Entities
                 }
 
                 // If the driver type is neither thin nor OCI, the URL is left unchanged.
-                if (this.OracleDriverType == OracleDriverType.Oracle_Thin)
+                if (this.OracleDriverType == OracleDriverType.Direct)
                 {
                     _jdbcUrl = string.Format(oracleDriectJdbcUrl, primarySeperator + Host, Port + oraclePath);
                 }

@@ -789,32 +789,32 @@ namespace Selvivik.BusinessIntelligence
                 {
                     // A software type not listed below is not logged off, but its children are
                     // still visited. Logoff is skipped whenever SessionId is empty.
-                    if(model.BI_Type.softwareType == BISoftware.BI)
+                    if(model.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         if(!String.IsNullOrEmpty(model.SessionId))
                             BIServiceContext.Instance.Logoff(model);
                     }
-                    else if(model.BI_Type.softwareType == BISoftware.SAP)
+                    else if(model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         if(!String.IsNullOrEmpty(model.SessionId))
                             SAPBOServiceContext.Instance.Logoff(model);
                     }
-                    else if(model.BI_Type.softwareType == BISoftware.IBM_Cognos)
+                    else if(model.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         if(!String.IsNullOrEmpty(model.SessionId))
                             CognosServiceContext.Instance.Logoff(model);
                     }
-                    else if(model.BI_Type.softwareType == BISoftware.Tableau)
+                    else if(model.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         if(!String.IsNullOrEmpty(model.SessionId))
                             TableauServiceContext.Instance.Logoff(model);
                     }
-                    else if(model.BI_Type.softwareType == BISoftware.BIPublisher)
+                    else if(model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         if(!String.IsNullOrEmpty(model.SessionId))
                             BIPublisherServiceContext.Instance.Logoff(model);
                     }
-                    else if(model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if(model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         if(!String.IsNullOrEmpty(model.SessionId))
                             MicroStrategyServiceContext.Instance.Logoff(model);

@@ -198,11 +198,11 @@ namespace Selvivik.TestPlans.BIDataCompare
             string ddl = string.Empty;
             switch (supportedDBType)
             {
-                case SupportedDBType.SQLSERVER:
+                case SupportedDBType.SqlServer:
                     ddl = string.Format("DROP TABLE IF EXISTS {0}", tableToDropped);
                     break;
 
-                case SupportedDBType.ORACLE:
+                case SupportedDBType.Oracle:
                     ddl = string.Format(@"BEGIN 
                             EXECUTE IMMEDIATE 'DROP TABLE {0}';
                           EXCEPTION   
@@ -221,7 +221,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                     ddl = string.Format("DROP TABLE IF EXISTS {0}", tableToDropped);
                     break;
 
-                case SupportedDBType.Postgre:
+                case SupportedDBType.PostgreSql:
                     ddl = string.Format("Drop Table {0}", tableToDropped);
                     break;
 
@@ -257,15 +257,15 @@ namespace Selvivik.TestPlans.BIDataCompare
             string create_table_ddl = "Create Table " + table_name + " ( {0} )";
             string dataType = string.Empty;
             string y2 = string.Empty;
-            if (dataRepo.DBType_Connection == SupportedDBType_Connection.Postgre)
+            if (dataRepo.DBType_Connection == SupportedDBType_Connection.PostgreSql)
             {
                 dataType = "TEXT";
             }
-            else if (dataRepo.DBType_Connection == SupportedDBType_Connection.ORACLE)
+            else if (dataRepo.DBType_Connection == SupportedDBType_Connection.Oracle)
             {
                 dataType = "VARCHAR2(4000)";
             }
-            else if (dataRepo.DBType_Connection == SupportedDBType_Connection.SQLSERVER)
+            else if (dataRepo.DBType_Connection == SupportedDBType_Connection.SqlServer)
             {
                 dataType = "NVARCHAR(MAX)";
             }
@@ -304,13 +304,13 @@ namespace Selvivik.TestPlans.BIDataCompare
                 {
                     switch (dataRepo.DBType_Connection)
                     {
-                        case SupportedDBType_Connection.SQLSERVER:
+                        case SupportedDBType_Connection.SqlServer:
                             dataType = tcType.SQLSERVER_MAPP_TYPE;
                             break;
-                        case SupportedDBType_Connection.ORACLE:
+                        case SupportedDBType_Connection.Oracle:
                             dataType = tcType.ORACLE_MAPP_TYPE;
                             break;
-                        case SupportedDBType_Connection.Postgre:
+                        case SupportedDBType_Connection.PostgreSql:
                             dataType = tcType.PostgreSql_Mapped_Type;
                             break;
                     }
@@ -436,15 +436,15 @@ namespace Selvivik.TestPlans.BIDataCompare
                             });
                         }
                     }
-                    if (dataRepo.DBType_Connection == SupportedDBType_Connection.ORACLE)
+                    if (dataRepo.DBType_Connection == SupportedDBType_Connection.Oracle)
                     {
                         y2 = y2 + "\"" + col_name + "\" " + dataType + ", ";
                     }
-                    else if (dataRepo.DBType_Connection == SupportedDBType_Connection.SQLSERVER)
+                    else if (dataRepo.DBType_Connection == SupportedDBType_Connection.SqlServer)
                     {
                         y2 = y2 + "[" + col_name + "] " + dataType + ", ";
                     }
-                    else if (dataRepo.DBType_Connection == SupportedDBType_Connection.Postgre)
+                    else if (dataRepo.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         y2 = y2 + "\"" + col_name + "\" " + dataType + ", ";
                     }
@@ -1383,7 +1383,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             string url = string.Empty;
 
             string path = string.Empty;
-            if (bIModel.BI_Type.softwareType == BISoftware.OBIEE11g)
+            if (bIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 path = reportpath.Trim().TrimStart(new char[] { '/' });
             }

@@ -17,7 +17,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             // jobs.
             switch (databaseType)
             {
-                case SupportedDBType.SQLServer:
+                case SupportedDBType.SqlServer:
                     return new SqlServerCompareQueryGenerator();
 
                 case SupportedDBType.Oracle:
@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                     // For CSV, we use SQLite
                     return new SqliteCompareQueryGenerator();
 
-                case SupportedDBType.PostgreSQL:
+                case SupportedDBType.PostgreSql:
                     return new PostgresCompareQueryGenerator();
 
                 // Any enum value not listed, including values cast from unknown integers, fails
@@ -48,13 +48,13 @@ namespace Selvivik.TestPlans.BIDataCompare
             // CSV are not handled here.
             switch (databaseType)
             {
-                case SupportedDBType_Connection.SQLServer:
+                case SupportedDBType_Connection.SqlServer:
                     return new SqlServerCompareQueryGenerator();
 
                 case SupportedDBType_Connection.Oracle:
                     return new OracleCompareQueryGenerator();
 
-                case SupportedDBType_Connection.PostgreSQL:
+                case SupportedDBType_Connection.PostgreSql:
                     return new PostgresCompareQueryGenerator();
 
                 // Adding a new connection type needs a case here, or it throws at runtime.

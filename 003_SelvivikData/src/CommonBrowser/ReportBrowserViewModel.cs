@@ -268,7 +268,7 @@ namespace Selvivik.Data.CommonBrowser
                 byte[] postDataBytes = System.Text.Encoding.UTF8.GetBytes(CAM_ID);
                 string headers = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString();
 
-                if (BIModel.BI_Type.softwareType == BISoftware.BOBJ || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.QLIK)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.QLIK)
                 {
                     if (BIModel.BI_Conn_Type == BIConnectionType.Sitemider)
                     {

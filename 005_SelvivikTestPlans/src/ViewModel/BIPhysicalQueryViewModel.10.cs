@@ -225,8 +225,8 @@ namespace Selvivik.TestPlans.ViewModel
                         this.Settings = new PhysicalQuerySettings();
                     }
 
-                    if (this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.Power_BI
-                        || this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI
+                        || this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         // For new Power BI and Tableau plans, reports default to running one at a
                         // time; existing plans keep their saved value.

@@ -51,11 +51,11 @@ namespace Selvivik.TestPlans.ViewModel
                 // in.
                 bool checkLoginStatus = true;
 
-                if (this.BIModel.BI_Type.softwareType == BISoftware.BO)
+                if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     checkLoginStatus = await Selvivik.Data.BIServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel });
                 }
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     checkLoginStatus = await Selvivik.Data.SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel });
                 }
@@ -67,18 +67,18 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     checkLoginStatus = await Selvivik.Data.TableauServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel }, false);
                 }
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     checkLoginStatus = await Selvivik.Data.BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel });
                 }
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     checkLoginStatus = await Selvivik.Data.MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel });
                 }
 
                 if (checkLoginStatus)
                 {
-                    if (this.BIModel != null && this.BIModel.BI_Type.softwareType == BISoftware.BO)
+                    if (this.BIModel != null && this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         // Only BO needs user cookies created before the links are processed.
                         await Cookie_Container.CreateUsersCookie(new List<BIModel> { this.BIModel }, Settings.TimeOut, false);

@@ -131,28 +131,28 @@ namespace Selvivik.TestPlans.ViewModel
             List<BIModel> biModels = GetDistinctBIUsers(phyQuery_Models);
             Boolean sessionflag = true;                
             // Software types not listed here skip the session check, and sessionflag stays true.
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 
                 sessionflag = await BIServiceContext.Instance.CheckBISession(biModels);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.BOWS)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 sessionflag = await SAPBOServiceContext.Instance.CheckBISession(biModels);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 sessionflag = await CognosServiceContext.Instance.CheckBISession(biModels);
             }
-            else if(BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if(BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 sessionflag = await TableauServiceContext.Instance.CheckBISession(biModels,false);
             }
-            else if(BIModel.BI_Type.softwareType == BISoftware.PBI)
+            else if(BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 sessionflag = await BIPublisherServiceContext.Instance.CheckBISession(biModels);
             }
-            else if(BIModel.BI_Type.softwareType == BISoftware.MSTR)
+            else if(BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 sessionflag = await MicroStrategyServiceContext.Instance.CheckBISession(biModels);
             }
@@ -163,7 +163,7 @@ namespace Selvivik.TestPlans.ViewModel
             if (sessionflag)
             {
                 // Only the BO server type needs per-user cookies before benchmarking.
-                if (BIModel.BI_Type.softwareType == BISoftware.BO)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 { await Cookie_Container.CreateUsersCookie(biModels, Settings.TimeOut, false); }
 
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");

@@ -41,27 +41,27 @@ namespace Selvivik.TestPlans.ViewModel
                 // busy indicator.
                 bool result = false;
                 var _model = (Selvivik.CommonControls.Model.PhysicalQuery.PhysicalQueryModel)model;
-                if (_model.BIModel.BI_Type.softwareType == BISoftware.BIP)
+                if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     result = await Selvivik.Data.BIServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                 }
-                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BO)
+                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     result = await Selvivik.Data.SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                 }
-                else if (_model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (_model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     result = await Selvivik.Data.CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                 }
-                else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     result = await Selvivik.Data.TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel }, false);
                 }
-                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     result = await Selvivik.Data.BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                 }
-                else if (_model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (_model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     result = await Selvivik.Data.MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                 }
@@ -143,27 +143,27 @@ namespace Selvivik.TestPlans.ViewModel
                     bool result = true;
                     // Result starts true, so a software type not listed below skips the session
                     // check and goes straight to building the benchmark.
-                    if (_model.BIModel.BI_Type.softwareType == BISoftware.BIP)
+                    if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         result = await Selvivik.Data.BIServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BO)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         result = await Selvivik.Data.SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         result = await Selvivik.Data.CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         result = await Selvivik.Data.TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel }, false);
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         result = await Selvivik.Data.BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }                        
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         result = await Selvivik.Data.MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }

@@ -37,29 +37,29 @@ namespace Selvivik.TestPlans.ViewModel
             // Defaults to true, so a software type outside the branches below skips the session
             // check and still goes on to load the benchmark.
             bool value = true;
-            if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BIServices)
+            if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 value = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 value = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 value = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 // Tableau is the only context called with an extra false argument; the other five
                 // take just the list.
                 value = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel }, false);
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 value = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 value = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
@@ -155,27 +155,27 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
                     bool value = true;
-                    if (_model.BIModel.BI_Type.softwareType == BISoftware.BIServices)
+                    if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         value = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         value = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         value = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         value = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel }, false);
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         value = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         value = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
                     }
@@ -219,27 +219,27 @@ namespace Selvivik.TestPlans.ViewModel
             // branches below never starts a run.
             bool value = false;
             PhysicalQuery.PhysicalQueryModel _model = (PhysicalQuery.PhysicalQueryModel)model;
-            if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BIServices)
+            if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 value = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 value = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 value = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 value = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel }, false);
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 value = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }
-            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if ((model as PhysicalQuery.PhysicalQueryModel).BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 value = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { (model as PhysicalQuery.PhysicalQueryModel).BIModel });
             }

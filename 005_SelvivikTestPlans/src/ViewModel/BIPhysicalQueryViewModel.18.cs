@@ -30,17 +30,17 @@ namespace Selvivik.TestPlans.ViewModel
 
             // Only these six software types get a session check. Any other type leaves ret false,
             // so nothing further happens.
-            if (_model.BIModel.BI_Type.softwareType == BISoftware.BI)
+            if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             { ret = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.SapBO)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             { ret = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             { ret = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             { ret = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             { ret = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             { ret = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
 
             if (ret)
@@ -103,17 +103,17 @@ namespace Selvivik.TestPlans.ViewModel
 
                     bool ret = false;
 
-                    if (_model.BIModel.BI_Type.softwareType == BISoftware.BI)
+                    if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     { ret = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.SapBO)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     { ret = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     { ret = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     { ret = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     { ret = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); ; }
-                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (_model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     { ret = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
 
                     // A failed check, or an unlisted software type, ends here with no benchmark

@@ -54,27 +54,27 @@ namespace Selvivik.TestPlans.ViewModel
 
             // Starts as true, so platforms with no session check below go straight to running.
             bool checkConnectionStatus = true;
-            if (_model.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+            if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 checkConnectionStatus = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
             }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 checkConnectionStatus = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
             }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 checkConnectionStatus = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
             }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 checkConnectionStatus = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel }, false);
             }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 checkConnectionStatus = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
             }
-            else if (_model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (_model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 checkConnectionStatus = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
             }

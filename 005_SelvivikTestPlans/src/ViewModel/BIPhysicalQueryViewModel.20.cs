@@ -128,17 +128,17 @@ namespace Selvivik.TestPlans.ViewModel
                 // Software types not listed below skip the session check and are treated as
                 // connected.
                 bool BISessionStatus = true;
-                if (BIModel.BI_Type.softwareType == BISoftware.BusinessObjectEnterprise)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     BISessionStatus = await BIServiceContext.Instance.CheckBISession(biUsers);
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAP_Bo)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     BISessionStatus = await SAPBOServiceContext.Instance.CheckBISession(biUsers);
-                else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     BISessionStatus = await CognosServiceContext.Instance.CheckBISession(biUsers);
-                else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     BISessionStatus = await TableauServiceContext.Instance.CheckBISession(biUsers, false);
-                else if (BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     BISessionStatus = await BIPublisherServiceContext.Instance.CheckBISession(biUsers);
-                else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     BISessionStatus = await MicroStrategyServiceContext.Instance.CheckBISession(biUsers);
 
                 // If the session check fails, nothing is recorded or saved, and only the finally

@@ -78,33 +78,33 @@ namespace Selvivik.TestPlans.ViewModel
             // Starts true, so a platform type not listed below skips the check and counts as a
             // valid session.
             bool flag = true;
-            if (BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 flag = await BIServiceContext.Instance.CheckBISession(list);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Webfocus)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 flag = await SAPBOServiceContext.Instance.CheckBISession(list);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 flag = await CognosServiceContext.Instance.CheckBISession(list);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 flag = await TableauServiceContext.Instance.CheckBISession(list, false);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 flag = await BIPublisherServiceContext.Instance.CheckBISession(list);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 flag = await MicroStrategyServiceContext.Instance.CheckBISession(list);
             }
             // Cookies are made only for BusinessObjects, after the session check, whatever the
             // check returned.
-            if (BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 await Cookie_Container.CreateUsersCookie(list, Settings.TimeOut, false);
             }

@@ -293,7 +293,7 @@ namespace Selvivik.TestPlans.ViewModel
 				// the tree is empty, the result is an empty collection.
 				if (Selvivik.Data.TreeModelData.Instance.Collection.Count > 0)
 				{
-					var conModel = Selvivik.Data.TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(Selvivik.Entities.BISoftware.Oracle_BI)).ToList();
+					var conModel = Selvivik.Data.TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(Selvivik.Entities.BISoftware.OBIEE)).ToList();
 
 					if (conModel != null)
 					{

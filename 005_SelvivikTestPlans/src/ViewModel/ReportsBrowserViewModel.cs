@@ -412,7 +412,7 @@ namespace Selvivik.TestPlans.ViewModel
 										.Select(k => k.Value).FirstOrDefault() + "/";
 				string page = kvCollection.Where(k => k.Key.Trim().ToLower() == "page")
 												.Select(k => k.Value).FirstOrDefault();
-				if (BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+				if (BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
 				{
 					dashboard = dashboard.TrimEnd('/');
 					dashboard = dashboard.TrimEnd('\\');

@@ -307,7 +307,7 @@ namespace Selvivik.TestPlans.Views
                         // children block further down is skipped for them as well.
                         if (model.ModelType != BIModelType.BIWorkspace)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                            if (model.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 if (!BIServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -322,7 +322,7 @@ namespace Selvivik.TestPlans.Views
                                     model.SessionId = await Task.Run(() => BIServiceContext.Instance.CreateSessionId(model));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.SAPBODS)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 if (!SAPBOServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -374,7 +374,7 @@ namespace Selvivik.TestPlans.Views
                                     model.SessionId = await Task.Run(() => TableauServiceContext.Instance.CreateSessionIdwithSite(model, false));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -386,7 +386,7 @@ namespace Selvivik.TestPlans.Views
                                 }
                             }
 
-                            else if (model.BI_Type.softwareType == BISoftware.POWERBI)
+                            else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 // PowerBI uses an access token rather than a session id. That is
                                 // why the empty-session check below excludes POWERBI, and the
@@ -410,7 +410,7 @@ namespace Selvivik.TestPlans.Views
                             // An empty SessionId after the refresh means session creation failed.
                             // The load is abandoned here, so no children are requested with no
                             // session.
-                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWERBI)
+                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -423,7 +423,7 @@ namespace Selvivik.TestPlans.Views
                                 treeitem.IsLoadingOnDemand = false;
                                 return;
                             }
-                            else if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWERBI)
+                            else if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -440,7 +440,7 @@ namespace Selvivik.TestPlans.Views
                             // updated so that sibling branches under the same repository can reuse
                             // the fresh session. It is null when no ancestor is a repository.
                             var newBIModel = GetBIModelUser(model);
-                            if (newBIModel != null && model.BI_Type.softwareType != BISoftware.POWERBI)
+                            if (newBIModel != null && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 newBIModel.Additional_cookie = model.Additional_cookie;
                                 newBIModel.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
@@ -451,7 +451,7 @@ namespace Selvivik.TestPlans.Views
                             // For SAPBOBJ, user cookies are also built from the repository model.
                             // If the CommonTimeOut setting is missing or not numeric, TryParse
                             // leaves timeOut at 0.
-                            if (newBIModel != null && newBIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                            if (newBIModel != null && newBIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 var timeOut = 0;
                                 Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"], out timeOut);
@@ -466,7 +466,7 @@ namespace Selvivik.TestPlans.Views
                         {
                             // A PowerBI folder lists its contents through the service. Folders of
                             // other products fall through to no fetch at all, as do reports.
-                            if (model.ModelType == BIModelType.BIFolder && model.BI_Type.softwareType == BISoftware.POWERBI)
+                            if (model.ModelType == BIModelType.BIFolder && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 var powerdatasources = await Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                 children = powerdatasources;
@@ -495,26 +495,26 @@ namespace Selvivik.TestPlans.Views
                                 // node's Children are left as they are.
                                 if (model.ModelType == BIModelType.BIDashboard || model.ModelType == BIModelType.BIDocument)
                                 {
-                                    if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                                    if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                         await Task.Run(() => BIServiceContext.Instance.ExtractDashboardReportList(model));
-                                    else if (model.BI_Type.softwareType == BISoftware.SAPBODS)
+                                    else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                         await Task.Run(() => SAPBOServiceContext.Instance.ExtractDashboardReportList(model));
                                 }
                                 else
                                 {
-                                    if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                                    if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                         children = await Task.Run(() => BIServiceContext.Instance.GetBIModelChildren(model));
-                                    else if (model.BI_Type.softwareType == BISoftware.SAPBODS)
+                                    else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                         children = await Task.Run(() => SAPBOServiceContext.Instance.GetBIModelChildren(model));
                                     else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                         children = await Task.Run(() => CognosServiceContext.Instance.GetBIModelChildren(model));
                                     else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                         children = await Task.Run(() => TableauServiceContext.Instance.GetBIModelChildren(model,""));
-                                    else if (model.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                                    else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                         children = await Task.Run(() => BIPublisherServiceContext.Instance.GetBIModelChildren(model));
                                     else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                         children = await Task.Run(() => MicroStrategyServiceContext.Instance.GetBIModelChildren(model));
-                                    else if (model.BI_Type.softwareType == BISoftware.POWERBI)
+                                    else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                         children = await Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                     // New children are appended, not merged. Loading the same node
                                     // twice adds the same items again.

@@ -86,18 +86,18 @@ namespace Selvivik.TestSuites.ViewModel
 
                     // Progress grows by 20 per step, up to 100 on Results. Text must match the
                     // NavigateToName values sent in navigation requests.
-                    _TSSteps.Add(new ProgressBarItem() { Id = 1, Text = "Start", Progress = 20, TPType = TPType.TS }
+                    _TSSteps.Add(new ProgressBarItem() { Id = 1, Text = "Start", Progress = 20, TPType = TPType.TestSuite }
                 );
 
-                    _TSSteps.Add(new ProgressBarItem() { Id = 2, Text = "MetaDataContent", Progress = 40, TPType = TPType.TS }
+                    _TSSteps.Add(new ProgressBarItem() { Id = 2, Text = "MetaDataContent", Progress = 40, TPType = TPType.TestSuite }
                 );
                     
-                    _TSSteps.Add(new ProgressBarItem() { Id = 3, Text = "MetaDataRules", Progress = 60, TPType = TPType.TS }
+                    _TSSteps.Add(new ProgressBarItem() { Id = 3, Text = "MetaDataRules", Progress = 60, TPType = TPType.TestSuite }
                 );
 
-                    _TSSteps.Add(new ProgressBarItem() { Id = 4, Text = "MetaDataTests", Progress = 80, TPType = TPType.TS }
+                    _TSSteps.Add(new ProgressBarItem() { Id = 4, Text = "MetaDataTests", Progress = 80, TPType = TPType.TestSuite }
                     );
-                    _TSSteps.Add(new ProgressBarItem() { Id = 5, Text = "Results", Progress = 100, TPType = TPType.TS }
+                    _TSSteps.Add(new ProgressBarItem() { Id = 5, Text = "Results", Progress = 100, TPType = TPType.TestSuite }
                     );
                 }
 
@@ -161,7 +161,7 @@ namespace Selvivik.TestSuites.ViewModel
         public void CurrentStepChangeRequest(ProgressBarItem item)
         {
 
-            if (item.TPType == TPType.TS && item.Parameters!=null)
+            if (item.TPType == TPType.TestSuite && item.Parameters!=null)
             {
                 var currentRunKey = TSPrameters.GetParameterStringValue(ConstantNames.UniqeKey);
 

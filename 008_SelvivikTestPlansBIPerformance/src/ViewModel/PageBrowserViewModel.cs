@@ -724,11 +724,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                 string obieeParameters = string.Empty;
 
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12 || BIModel.BI_Type.softwareType == BISoftware.OAS)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     obieeParameters = GetOBIEEParameters(model);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // portalpath and parameters
                     obieeParameters = GetSAPParameters(model);
@@ -741,7 +741,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 {
                     obieeParameters = GetTableauParameters(model);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.MSTR)
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     obieeParameters = GetMicroStrategyParameters(model);
                 }
@@ -752,7 +752,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 if (model != null)
                 {
 
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE12 || model.BIModel.BI_Type.softwareType == BISoftware.OAS)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE || model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         // get correct report path
 
@@ -779,7 +779,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             string split2 = string.Empty;
 
 
-                            if (model.BIModel.BI_Type.softwareType == BISoftware.OAS)
+                            if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 split2 = split1.Trim().TrimStart('/');
                             }
@@ -831,7 +831,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         }
 
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         url1 += "&" + model.Parameters;
                         url += url1;
@@ -900,7 +900,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         }
 
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MSTR)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         url = obieeParameters;
                         if (url.Trim().EndsWith("&"))
@@ -917,7 +917,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         }
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12)
+                else if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
@@ -967,7 +967,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
  
                     Url = tableauHostName + TableauSitepath;
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO || BIModel.BI_Type.softwareType ==BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.MSTR)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || BIModel.BI_Type.softwareType ==BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
@@ -981,7 +981,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
             if (!url.Trim().StartsWith("&"))
             {
-                if (BIModel.BI_Type.softwareType == BISoftware.MSTR)
+                if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     Url = Url + url;
                 }
@@ -1010,7 +1010,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 String additionalHeaders = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString();
 
                 ///Writing cookies for forest connection
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12 || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MSTR)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
@@ -1148,7 +1148,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             try
             {
                 Object IScpritResult;
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
 
                     if (BIModel.ModelVersion==BIModelVersion.OBIEE11g)

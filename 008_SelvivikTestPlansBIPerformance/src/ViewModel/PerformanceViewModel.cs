@@ -407,7 +407,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // first read.
                     if (TestPlan.IsNew)
                     {
-                        if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.Tableau || TestPlan.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                        if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             _settings.ParallelReports = 1;
                         }

@@ -318,20 +318,20 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
     List<BIModel> usersList = this.UserCollection.ToList<BIModel>();
     // Connections are checked through the service context for the model's BI type. Any other type
     // counts as connected.
-    if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+    if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
       flag = await BIServiceContext.Instance.CheckBISession(usersList);
-    else if (this.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+    else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
       flag = await SAPBOServiceContext.Instance.CheckBISession(usersList);
-    else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+    else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
       flag = await CognosServiceContext.Instance.CheckBISession(usersList);
-    else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableu)
+    else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
       flag = await TableauServiceContext.Instance.CheckBISession(usersList, false);
-    else if (this.BIModel.BI_Type.softwareType == BISoftware.Info)
+    else if (this.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
       flag = await BIPublisherServiceContext.Instance.CheckBISession(usersList);
-    else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+    else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
       flag = await MicroStrategyServiceContext.Instance.CheckBISession(usersList);
     // For SAP BO, user cookies are created after the check, whatever its result.
-    if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+    if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
       await Cookie_Container.CreateUsersCookie((IEnumerable<BIModel>) usersList, this.Settings.TimeOut, false);
     return flag;
   }
@@ -1747,7 +1747,7 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
           catch
           {
           }
-          if (performanceRunModel.Model.BIModel.BI_Type.softwareType == BISoftware.Cognos && flag)
+          if (performanceRunModel.Model.BIModel.BI_Type.softwareType == BISoftware.COGNOS && flag)
           {
             string filename = this.CreateBenchmarkFile(performanceRunModel.ResultData, ".mht");
             if (!string.IsNullOrEmpty(filename))
@@ -1845,7 +1845,7 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
           // The file type is sniffed from the content. Data that starts with a DOCTYPE, or SAP BO
           // content that contains HTML, is saved as .html whatever format was chosen. Excel
           // extensions are never changed by this check.
-          if (content.Trim().StartsWith("<!DOCTYPE") || this.BIModel.BI_Type.softwareType == BISoftware.SAPBO && CheckHtml.ContainsHTML(content.ToString().Trim()))
+          if (content.Trim().StartsWith("<!DOCTYPE") || this.BIModel.BI_Type.softwareType == BISoftware.OBIEE && CheckHtml.ContainsHTML(content.ToString().Trim()))
             ext = ".html";
         }
       }

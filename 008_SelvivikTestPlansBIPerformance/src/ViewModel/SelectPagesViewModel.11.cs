@@ -63,29 +63,29 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // Starts as true, so a platform type not listed below skips the session check
                     // and continues with the import.
                     bool isSessionSuccess = true;
-                    if (this.BIModel.BI_Type.softwareType == BISoftware.BO4)
+                    if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         // The session is checked for the current model only, wrapped in a one-item
                         // list.
                         isSessionSuccess = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         isSessionSuccess = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         isSessionSuccess = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         isSessionSuccess = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel }, false);
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.BO4BIPublisher)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         isSessionSuccess = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         isSessionSuccess = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
                     }
@@ -94,7 +94,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     {
                         // Only BO4 needs per-user cookies before its pages are parsed and their
                         // prompts are fetched.
-                        if (this.BIModel != null && this.BIModel.BI_Type.softwareType == BISoftware.BO4)
+                        if (this.BIModel != null && this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             await Cookie_Container.CreateUsersCookie(new List<BIModel>() { BIModel }, this.Settings.TimeOut, false);
                         }
@@ -128,7 +128,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                                     kvCollection = HttpWebUtility.ParseUrl(line, true);
 
-                                    if (BIModel.BI_Type.softwareType == BISoftware.BO4 || BIModel.BI_Type.softwareType == BISoftware.BO4BIPublisher)
+                                    if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                     {
                                         #region BO Dashboard/Report Url parse
                                         // The page kind is the text between the first and second
@@ -167,14 +167,14 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                                 return;
                                             }
 
-                                            if (BIModel.BI_Type.softwareType == BISoftware.BO4)
+                                            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                                             {
                                                 if (string.IsNullOrEmpty(name))
                                                 {
                                                     name = BIServiceContext.Instance.GetBIModelObjectName(BIModel, type);
                                                 }
                                             }
-                                            else if (BIModel.BI_Type.softwareType == BISoftware.BO4BIPublisher)
+                                            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                             {
                                                 if (string.IsNullOrEmpty(name))
                                                 {
@@ -314,7 +314,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                         #endregion
 
                                     }
-                                    else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                                    else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                     {
                                         // SAP BO links use their own parser, and the generic parse
                                         // done above is discarded.
@@ -355,7 +355,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             SAPBOServiceContext.Instance.GetReportDownloadFile(BIModel, httpUtil);
                                         });
                                     }
-                                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                                    else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                                     {
                                         kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
 
@@ -396,7 +396,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                         }
                                         performanceCollection.Add(newperformanceCollection);
                                     }
-                                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                                    else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                                     {
                                         kvCollection = new KeyValCollection();
                                         var viewParts = line.ToString().Split(new[] { "views" }, StringSplitOptions.RemoveEmptyEntries);
@@ -449,7 +449,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             string portalPath = kvCollection.Where(m => m.Key == "PortalPath").Select(m => m.Value.ToString()).FirstOrDefault() + "/";
 
                                             string displayName = kvCollection.Where(m => m.Key == "Page").Select(m => m.Value.ToString()).FirstOrDefault();
-                                            if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                                            if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                                             {
                                                 // The slash added just above is removed again for
                                                 // this platform, so PagePath and tableau_content_url
@@ -467,7 +467,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                                 #endregion
                                             };
 
-                                            if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                                            if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                                             {
                                                 reportModel.SelectedLoad = "TableauView";
                                                 reportModel.Model_type = BIModelType.TableauView;
@@ -583,7 +583,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             });
                                         }
                                     }
-                                    else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                    else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                     {
                                         // MicroStrategy links use their own parser. The same
                                         // parameter names are read as in the Tableau fallback.
@@ -683,7 +683,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         base.OnPropertyChanged(() => this.PerformanceModel_Collection);
                         if (TreeModelData.Instance.AutoBenchmarkOrVerify == true)
                         {
-                            if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                            if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 // With a degree of one, views are refreshed strictly one at a
                                 // time, and this call returns only after all of them finish.

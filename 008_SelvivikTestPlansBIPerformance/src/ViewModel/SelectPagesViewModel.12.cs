@@ -48,7 +48,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     string model_parameters = string.Empty;
                     string new_parameters = string.Empty;
                     MicroPromptModelCollection promptModelCollection = new MicroPromptModelCollection();
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         string doc_id = string.Empty;
                         // Split before any defaults are appended, so the presence check below
@@ -184,7 +184,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         string[] param_Collection = model.Parameters.Split(param_Splitter, StringSplitOptions.RemoveEmptyEntries);
                         string doc_name = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -316,7 +316,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // The stored string is passed to the server call, and selected values are
                         // then read back from it by key.
@@ -409,7 +409,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // MicroStrategy entries come from the rebuilt string; every other platform
                     // parses the merged model.Parameters.
                     string[] param_Collection2 = null;
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         param_Collection2 = result_Parameters.Split(param_Splitter, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -434,7 +434,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         {
                             newNameValuePair.Parameter_Value = System.Web.HttpUtility.UrlDecode(_nameValueCollection[1]).Trim();
                         }
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net)
                             {
@@ -462,7 +462,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 }
                             }
                         }
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net)
                             {
@@ -624,7 +624,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         // default format built above. Example: "ParameterFieldRangeValue#_#Year"
                         // gives type RANGEVALUE and name "Year". The three type checks are
                         // independent, as none of the upper-cased markers contains another.
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO && model.Model_type == BIModelType.SAPBO_Crystal)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.SAPBO_Crystal)
                         {
                             string[] _splitterKey = { "#_#" };
                             string[] _splitterVal = { "#-#" };
@@ -663,7 +663,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             // Deserialized afresh per entry, as in the RESTful case. The first
                             // prompt whose raw, upper-cased label is contained in the decoded name
@@ -828,7 +828,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             }
                             else
                             {
-                                if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     // Uses the first prompt whose label is contained in the
                                     // decoded name, matched as in the Cognos branch.

@@ -203,7 +203,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         }
                         run_item.CreateParameterCollection();
                         run_item.TestPlan_Details = TestPlan_Details;
-                        if (run_item.BIModel.BI_Type.softwareType == BISoftware.Tableau && run_item.SelectedFormat.Equals("javascript", System.StringComparison.InvariantCultureIgnoreCase))
+                        if (run_item.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && run_item.SelectedFormat.Equals("javascript", System.StringComparison.InvariantCultureIgnoreCase))
                         {
                             if (run_item.BIModel.SelectedBrowser == Common.Browser.TableauJS || run_item.BIModel.SelectedBrowser == Common.Browser.TableauJSMobile)
                             {

@@ -37,11 +37,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             var _bimodels = GetDistinctBIUsers(selectedModels);
             // Starts true, so a software type not listed below goes on without a session check.
             var b = true;
-            if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBI)
+            if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 b = await BIServiceContext.Instance.CheckBISession(_bimodels);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.BOXIR4E)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 b = await SAPBOServiceContext.Instance.CheckBISession(_bimodels);
             }
@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 b = await TableauServiceContext.Instance.CheckBISession(_bimodels, false);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 b = await BIPublisherServiceContext.Instance.CheckBISession(_bimodels);
             }
@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             // Pages are marked and drill-downs gathered only when the session check succeeds.
             if(b)
             { 
-            if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBI)
+            if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 // Only SAP BI needs user cookies created here, after the sessions have been
                 // confirmed.
@@ -146,7 +146,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 if (c > 0)
                 {
                     BIModelCollection drilldowns = new BIModelCollection();
-                    if (model.BI_Type.softwareType == BISoftware.SAPBI)
+                    if (model.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         // The children's PagePath, format and parameters come from the parent
                         // report.
@@ -186,7 +186,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             reports.Add(prf);
                         }
                     }
-                    else if (model.BI_Type.softwareType == BISoftware.BOXIR4E)
+                    else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         SAPBOServiceContext.Instance.GetChildren(model);
                     }

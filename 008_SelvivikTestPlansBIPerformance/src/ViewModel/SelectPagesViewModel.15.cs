@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     }
                     catch
                     { }
-                    if (info.BIModel.BI_Type.softwareType == BISoftware.SAP_BOBJ)
+                    if (info.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // The parent path is appended after "--". When the item has none, the
                         // grandparent path plus "//" and the item name are used instead. If
@@ -140,13 +140,13 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                     // A Cognos page with a path but no CUID has its CUID looked up from the path.
                     // An existing CUID is kept.
-                    if (info.BIModel.BI_Type.softwareType == BISoftware.Cognos_BI && !string.IsNullOrEmpty(info.PagePath) && string.IsNullOrEmpty(info.SAP_REPORT_CUID))
+                    if (info.BIModel.BI_Type.softwareType == BISoftware.COGNOS && !string.IsNullOrEmpty(info.PagePath) && string.IsNullOrEmpty(info.SAP_REPORT_CUID))
                     {
                         info.SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(info.BIModel, info.PagePath);
                     }
 
                     //GEt report/view reference for Tableau NEW
-                    if (info.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (info.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         info.PagePath = model.tableau_content_url;
                         info.tableau_content_url = model.tableau_content_url;
@@ -174,7 +174,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     info.PageName = splittedvalue.FirstOrDefault();
                                 }
                             }
-                            if (model.BI_Type.softwareType == BISoftware.Tableau && Settings.DefaultFormat.Equals("javascript", StringComparison.InvariantCultureIgnoreCase))
+                            if (model.BI_Type.softwareType == BISoftware.TABLEAU && Settings.DefaultFormat.Equals("javascript", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 info.LoadWorksheetsList(model);
                             }
@@ -186,12 +186,12 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     }
 
                     //GEt report/view reference for MicroStratey NEW
-                    if (info.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (info.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         info.PagePath = model.Name;
                     }
 
-                    if (info.BIModel.BI_Type.softwareType == BISoftware.Tableau && info.Model_type == BIModelType.TableauReport)
+                    if (info.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && info.Model_type == BIModelType.TableauReport)
                     {
 
 #region Populate_Export_Format_Handling_Canvas_Reports
@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         // replaces the default format chosen earlier.
                         info.FormatCollection = new ObservableCollection<string>((
                                                                                      from eflst in TreeModelData.Instance.Export_Format_collection
-                                                                                     where (eflst.software == BISoftware.Tableau)
+                                                                                     where (eflst.software == BISoftware.TABLEAU)
                                                                                      orderby eflst.id
                                                                                      select eflst.DisplayName).Distinct().ToArray());
 
@@ -269,23 +269,23 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             {
                                 BIServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.SAP_BOBJ)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 SAPBOServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Cognos_BI)
+                            else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 CognosServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 TableauServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.BI_Publisher)
+                            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 BIPublisherServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 MicroStrategyServiceContext.Instance.GetChildren(model);
                             }

@@ -26,22 +26,22 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             // Starts true so an unlisted software type counts as a valid session and capture goes
             // ahead without a server check.
             bool isSessionValid = true;
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 isSessionValid = await BIServiceContext.Instance.CheckBISession(biModels);
-            else if (BIModel.BI_Type.softwareType == BISoftware.CrystalReport)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 isSessionValid = await SAPBOServiceContext.Instance.CheckBISession(biModels);
-            else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 isSessionValid = await CognosServiceContext.Instance.CheckBISession(biModels);
-            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 isSessionValid = await TableauServiceContext.Instance.CheckBISession(biModels, false);
-            else if (BIModel.BI_Type.softwareType == BISoftware.BIP)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 isSessionValid = await BIPublisherServiceContext.Instance.CheckBISession(biModels);
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 isSessionValid = await MicroStrategyServiceContext.Instance.CheckBISession(biModels);
 
             // For BO, user cookies are rebuilt after the session check whether or not the session
             // was valid, using the configured timeout.
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 await Cookie_Container.CreateUsersCookie(biModels, Settings.TimeOut, false);
             return isSessionValid;
         }

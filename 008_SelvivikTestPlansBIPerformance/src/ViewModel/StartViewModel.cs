@@ -338,7 +338,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         con.BI_Type.softwareType = BISoftware.TABLEAU;
                         break;
                     case "BUSINESSOBJECTS":
-                        con.BI_Type.softwareType = BISoftware.BUSINESSOBJECTS;
+                        con.BI_Type.softwareType = BISoftware.BUSINESS_OBJECTS;
                         break;
                     case "COGNOS":
                         con.BI_Type.softwareType = BISoftware.COGNOS;

@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                 }
             }
 
-            if (vm != null && vm.TestPlan_Details.BIModel.BI_Type.softwareType != BISoftware.Tableau)
+            if (vm != null && vm.TestPlan_Details.BIModel.BI_Type.softwareType != BISoftware.TABLEAU)
             {
                 RadGridView gridView = (RadGridView)sender;
                 if (gridView != null)
@@ -382,7 +382,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                         // below. Their children come only from what is already in the model.
                         if (model.ModelType != BIModelType.ReportHistory)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.BusinessObjects)
+                            if (model.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 if (!BIServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -398,7 +398,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                 }
 
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.WebIntelligence)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 if (!SAPBOServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -412,7 +412,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
 
                             }
 
-                            else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                            else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 if (!CognosServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -424,7 +424,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                     temp.SessionId = await System.Threading.Tasks.Task.Run(() => CognosServiceContext.Instance.CreateSessionId(model));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 // For Tableau, browsing folders or dashboards needs web API
                                 // access. Without it the node stops loading and the user is told
@@ -457,7 +457,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                     temp.SessionId = await System.Threading.Tasks.Task.Run(() => TableauServiceContext.Instance.CreateSessionIdwithSite(model, false));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -469,7 +469,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                     temp.SessionId = await System.Threading.Tasks.Task.Run(() => BIPublisherServiceContext.Instance.CreateSessionId(model));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 if (!MicroStrategyServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -483,7 +483,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
 
                             }
 
-                            else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                            else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {   
                                 // Power BI works on an access token, not a session id. The session
                                 // fields are left as they are, and the empty-value checks below
@@ -498,7 +498,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                             // An empty session after the refresh means the login failed. The
                             // spinner is stopped so the node does not stay in the loading state
                             // forever.
-                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.PowerBI)
+                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 Telerik.Windows.Controls.RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters()
                                 {
@@ -512,7 +512,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                 return;
                             }
 
-                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.PowerBI)
+                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 Telerik.Windows.Controls.RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters()
                                 {
@@ -531,7 +531,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                             // throws; the outer catch turns that into an alert.
                             var connectionModel = GetBIModelUser(model);
 
-                            if(model.BI_Type.softwareType != BISoftware.PowerBI)
+                            if(model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 // The refreshed session is copied onto the connection node so that
                                 // cookie creation for BusinessObjects uses the current
@@ -542,7 +542,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                 connectionModel.SessionId = model.SessionId;
                             }
 
-                            if (connectionModel != null && connectionModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                            if (connectionModel != null && connectionModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
 
                                 int timeOut = 0;
@@ -557,7 +557,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                         List<BIModel> newList = new List<BIModel>();
                         // A Power BI Reports node is the one Reports node that loads children on
                         // demand. Other Reports, ReportViews and ReportHistory nodes are leaves.
-                        if (model.ModelType == BIModelType.Reports && model.BI_Type.softwareType == BISoftware.PowerBI)
+                        if (model.ModelType == BIModelType.Reports && model.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             var temp = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model, null));
                             newList = temp;
@@ -592,42 +592,42 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                             // is left unchanged.
                             if (model.ModelType == BIModelType.ReportsComparison || model.ModelType == BIModelType.ExploreReports)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BusinessObjects)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     await System.Threading.Tasks.Task.Run(() => BIServiceContext.Instance.ExtractDashboardReportList(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.WebIntelligence)
+                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     await System.Threading.Tasks.Task.Run(() => SAPBOServiceContext.Instance.ExtractDashboardReportList(model));
                                 }
                             }
                             else
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BusinessObjects)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => BIServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.WebIntelligence)
+                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => SAPBOServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => CognosServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => TableauServiceContext.Instance.GetBIModelChildren(model, ""));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => BIPublisherServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => MicroStrategyServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     newList = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model, null));
                                 }

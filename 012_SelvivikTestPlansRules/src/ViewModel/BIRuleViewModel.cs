@@ -82,8 +82,8 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                     this._testPlanSteps = new ObservableCollection<ProgressBarItem>();
                     // Step texts must match the names CurrentStepBehavior switches on and the
                     // NavigateToName values sent in navigation requests.
-                    this._testPlanSteps.Add(new ProgressBarItem() { Id=1,Text = "Start", Progress = 25, TPType= TPType.BIRules });
-                    this._testPlanSteps.Add(new ProgressBarItem() { Id=2,Text = "Rule", Progress = 100, TPType = TPType.BIRules });
+                    this._testPlanSteps.Add(new ProgressBarItem() { Id=1,Text = "Start", Progress = 25, TPType= TPType.Rules });
+                    this._testPlanSteps.Add(new ProgressBarItem() { Id=2,Text = "Rule", Progress = 100, TPType = TPType.Rules });
                 }
                 return _testPlanSteps;
             }
@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
         /// <param name="item"></param>
         public void CurrentStepChangeRequest(ProgressBarItem item)
         {
-            if (item.TPType == TPType.BIRules && item.Parameters != null)
+            if (item.TPType == TPType.Rules && item.Parameters != null)
             {
                 string uniqeKey = this.RulesTestingPrameters.GetParameterStringValue(ConstantNames.UniqeKey);
                 // Throws if the incoming parameters lack a unique key, since a null value cannot

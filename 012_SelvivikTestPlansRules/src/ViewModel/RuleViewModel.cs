@@ -101,7 +101,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 // Every other type is treated as a local SQLite file named after the model id, for
                 // example model 7 uses "Database/SelvivikSQLLite7.db" under the app directory.
                 // New=False requires that file to exist already.
-                if (Repository.DBType == SupportedDBType.MSSQL || Repository.DBType == SupportedDBType.ORACLE || Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.SqlServer || Repository.DBType == SupportedDBType.Oracle || Repository.DBType == SupportedDBType.PostgreSql) {
                     DBManager.AddDatabase(Repository);
                     var database = DBManager.Databases[Repository.Display_name];
                     db_model_source.ConnectionString = database.ConnectionString;
@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 // PostgreSQL discards the owners collected so far and uses only the repository
                 // schema name. The other types add the repository user name, so SQLite ends up
                 // with both "main" and the user name.
-                if (Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.PostgreSql) {
                     owners = new List<string>();
                     owners.Add(Repository.SchemaName);
                 } else if (!owners.Contains(db_model_source.Repository.UserName)) {
@@ -429,7 +429,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 db_model_source.DBType_Connection = Repository.DBType;
                 var ModelId = _ModelEditorForm.ModelId;
                 db_model_source.DataModelId = ModelId;
-                if (Repository.DBType == SupportedDBType.MSSQL || Repository.DBType == SupportedDBType.ORACLE || Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.SqlServer || Repository.DBType == SupportedDBType.Oracle || Repository.DBType == SupportedDBType.PostgreSql) {
                     DBManager.AddDatabase(Repository);
                     var database = DBManager.Databases[Repository.Display_name];
                     db_model_source.ConnectionString = database.ConnectionString;
@@ -446,7 +446,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                     }
                 }
 
-                if (Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.PostgreSql) {
                     owners = new List<string>();
                     owners.Add(Repository.SchemaName);
                 } else if (!owners.Contains(db_model_source.Repository.UserName)) {
@@ -607,7 +607,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                     // older message can stay visible after a later successful fetch.
                     Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV216").ToString();
                 }
-            } else if (bIModel.BI_Type.softwareType == BISoftware.Tableau) {
+            } else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU) {
                 CatalogXmlvalue = GetTableauCatalogXml(bIModel);
             }
             // XmlHelper.ReAlignxml runs on every path, so an empty string reaches it when the

@@ -171,7 +171,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 db_model_source.DataModelId = modelid;
 
                 // Computing the database connection string
-                if ((repository.DBType == SupportedDBType.ORACLE) || (repository.DBType == SupportedDBType.SQLServer) || (repository.DBType == SupportedDBType.MONGODB))
+                if ((repository.DBType == SupportedDBType.Oracle) || (repository.DBType == SupportedDBType.SqlServer) || (repository.DBType == SupportedDBType.MONGODB))
                 {
                     // Oracle, SQL Server and MongoDB take their connection string from the
                     // registered database, looked up by display name, so AddDatabase must run

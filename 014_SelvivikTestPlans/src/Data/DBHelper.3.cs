@@ -140,7 +140,7 @@ namespace Selvivik.TestPlans.Data
 
                 // Only Tableau models store the catalog XML here; a failure is logged on its own
                 // so it does not hide the test case update made above.
-                if (bIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     try
                     {

@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     // Per-view query, difference and count data is loaded only for the two Tableau
                     // platforms. Other platforms get runs without View_List entries.
-                    if (model.BI_Type.softwareType == BISoftware.TableauOnline || model.BI_Type.softwareType == BISoftware.TableauOnPremise)
+                    if (model.BI_Type.softwareType == BISoftware.TABLEAU || model.BI_Type.softwareType == BISoftware.TABLEAU)
                     { //Tableau Tests
                         foreach (EnvRunModel run in runs)
                         {
@@ -258,7 +258,7 @@ namespace Selvivik.TestPlans.Data
                                 // Oracle returns view_id as decimal and other databases as int.
                                 // Field<T> needs the exact type or it throws an
                                 // InvalidCastException.
-                                if (model.Repository.DBType == SupportedDBType.ORACLE)
+                                if (model.Repository.DBType == SupportedDBType.Oracle)
                                 {
                                     // For example, view ids 3, 7 and 12 give "3,7,12". With no
                                     // rows this is an empty string.

@@ -459,7 +459,7 @@ namespace Selvivik.TestPlans.Data
             try
             {
                 // Power BI views key test cases by tc_id; other BI types use testcase_id.
-                if (testPlan.BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+                if (testPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (!string.IsNullOrEmpty(tc_ids))
                     {

@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.Data
                 // Only Power BI models get a catalog XML row here, and the check reads the bIModel
                 // argument's type. A failure in this step is logged and the page and bookmark
                 // saves still run.
-                if (bIModel.BI_Type.softwareType == BISoftware.POWERBI)
+                if (bIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     try
                     {

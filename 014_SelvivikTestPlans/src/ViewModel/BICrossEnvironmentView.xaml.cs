@@ -210,7 +210,7 @@ namespace Selvivik.TestPlans.ViewModel
                     ve.Only_In_Target_Query = query_CS.OnlyBQuery;
                     ve.Data_Diff_Query = query_CS.DifferenceQuery;
                 }
-                else if(srcProject.DBType_Connection == SupportedDBType_Connection.Postgres)
+                else if(srcProject.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                 {
                     if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
@@ -530,7 +530,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
 
                             }
-                            else if (srcProject.DBType_Connection == SupportedDBType_Connection.Postgres)
+                            else if (srcProject.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string A = "from " + ve.ViewName + " A where " + " testcase_id =" + runModel.Id + " and testcase_run_id =0)";
                                 string B = "from " + ve.ViewName + " B where " + " testcase_run_id =" + runModel.tc_run_id + ")";

@@ -128,7 +128,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.final_Run_Status = EStatus.B;
                 }
-                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBI_Server || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBI_Desktop)
+                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (runModel.View_List.Where((Catalog_View p) => p.Status.Equals(RunStatus.Aborted)).Count() > 0)
                     {
@@ -153,7 +153,7 @@ namespace Selvivik.TestPlans.ViewModel
                 instance.Dispatch(delegate
                 {
                     Selvivik.TestPlans.Data.DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBI_Server || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBI_Desktop)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         Selvivik.TestPlans.Data.DBHelper.UpdateTestCaseRun_powerbi(runModel, BIConnectionOne, TestPlan, Settings);
                     }

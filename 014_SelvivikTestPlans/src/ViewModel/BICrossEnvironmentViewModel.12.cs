@@ -32,8 +32,8 @@ namespace Selvivik.TestPlans.ViewModel
             ve.Regression_Status = RunStatus.Running;
             ve.Status = RunStatus.Running;
             Is_BusyModel.SetBusyIndicator(true, " Running ...");
-            if (this.BIConnectionOne.BI_Type.softwareType != BISoftware.TableauOnline
-               && this.BIConnectionOne.BI_Type.softwareType != BISoftware.Tableau)
+            if (this.BIConnectionOne.BI_Type.softwareType != BISoftware.TABLEAU
+               && this.BIConnectionOne.BI_Type.softwareType != BISoftware.TABLEAU)
                 return;
 
             try
@@ -61,7 +61,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // columns are left out of the comparison entirely.
                         if (run_settings.Is_Mapped)
                         {
-                            if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                            if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 // Only the listed Tableau view and column pairs are compared as
                                 // XML. Contains matches substrings, so any column name holding the
@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                 }
                 Queries DiffQueryModel = new Queries();
-                if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     // The two Tableau branches differ only in the key column. Tableau catalog
                     // views filter benchmark rows by tc_id, and other types filter by testcase_id.
@@ -115,9 +115,9 @@ namespace Selvivik.TestPlans.ViewModel
                 // must supply the matching select and opening bracket. A and B are the table
                 // aliases for benchmark and current rows. The same column collection is passed for
                 // both sides because both read the same view.
-                if (CurrentWorkschema.DBType_Connection == SupportedDBType_Connection.ORACLE_CONNECTION)
+                if (CurrentWorkschema.DBType_Connection == SupportedDBType_Connection.Oracle)
                 {
-                    if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                    if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                         DiffQueryModel = GenerateOracleQueries("from " + ve.ViewName + " A where  tc_id =" + runModel.Id + " and testcase_run_id =0)",
                             "from " + ve.ViewName + " B where  testcase_run_id =" + runModel.tc_run_id + ")",
                             mappingCols, mappingCols, false);
@@ -130,9 +130,9 @@ namespace Selvivik.TestPlans.ViewModel
                     ve.Only_In_Target_Query = DiffQueryModel.OnlyBQuery;
                     ve.Data_Diff_Query = DiffQueryModel.DifferenceQuery;
                 }
-                else if (CurrentWorkschema.DBType_Connection == SupportedDBType_Connection.POSTGRES_CONNECTION)
+                else if (CurrentWorkschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                 {
-                    if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                    if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                         DiffQueryModel = GeneratePostgresQueries("from " + ve.ViewName + " A where  tc_id =" + runModel.Id + " and testcase_run_id =0)"
                         , "from " + ve.ViewName + " B where  testcase_run_id =" + runModel.tc_run_id + ")", mappingCols, mappingCols);
                     else

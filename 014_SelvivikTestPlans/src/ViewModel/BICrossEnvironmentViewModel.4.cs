@@ -441,7 +441,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (!string.IsNullOrEmpty(Settings.Var_SelLectedProject))
                 {
                     // The project name is recorded only for Power BI workspace connections.
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         runModel.Project_Name = Settings.Var_SelLectedProject;
                     }
@@ -585,7 +585,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.final_Run_Status = EStatus.Stopped;
                 }
-                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Stopped)).Count() > 0)
                     {
@@ -604,7 +604,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         DBHelper.UpdateTestCaseRun_powerbi(runModel, BIConnectionOne, TestPlan, Settings);
                     }
@@ -681,7 +681,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.final_Run_Status = EStatus.Stopped;
                 }
-                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Stopped)).Count() > 0)
                     {
@@ -705,7 +705,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         DBHelper.UpdateTestCaseRun_powerbi(runModel, BIConnectionOne, TestPlan, Settings);
                     }

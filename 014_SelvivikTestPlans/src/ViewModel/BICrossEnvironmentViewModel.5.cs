@@ -35,7 +35,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 New_Rule = new Catalog_Rule();
 
-                if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.BOBJ)
+                if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     // The view name is concatenated into the SQL, while the test case and run ids
                     // stay as @ parameters.

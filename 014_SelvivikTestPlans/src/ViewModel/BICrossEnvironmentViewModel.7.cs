@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // For PowerBI datasets the busy indicator is cleared before dispatching,
                     // because the return leaves through the finally block but the dispatched view
                     // may take over first.
-                    if (connection.BI_Type.softwareType == BISoftware.PowerBI)
+                    if (connection.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         Is_BusyModel.SetBusyIndicator(false);
                         ApplicationDispatcher.Instance.Dispatch(nv);
@@ -140,7 +140,7 @@ namespace Selvivik.TestPlans.ViewModel
                     model_temp.sap_item_CUID = model.sap_item_CUID;
                     // PowerBI items carry their group and report ids in different fields, so these
                     // overwrite the site and workbook ids copied just above.
-                    if (model_temp.BI_Type.softwareType == BISoftware.PowerBI)
+                    if (model_temp.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         model_temp.SiteId = model.Group_Id;
                         model_temp.Workbook_id = model.Report_Id;

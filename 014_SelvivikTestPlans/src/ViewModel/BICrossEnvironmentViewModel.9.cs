@@ -49,8 +49,8 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
             // and User nodes and for Power BI, Apps and MyWorkspace nodes count as containers too,
             // but the same node types on other platforms fall through.
             if (model.ModelType == BIModelType.ReportFolder || model.ModelType == BIModelType.Folder ||
-                model.ModelType == BIModelType.UserFolder || ((model.ModelType == BIModelType.Server || model.ModelType == BIModelType.User) && model.BI_Type.softwareType == BISoftware.Tableau)
-                || ((model.ModelType == BIModelType.Apps || model.ModelType == BIModelType.MyWorkspace) && model.BI_Type.softwareType == BISoftware.PowerBI))
+                model.ModelType == BIModelType.UserFolder || ((model.ModelType == BIModelType.Server || model.ModelType == BIModelType.User) && model.BI_Type.softwareType == BISoftware.TABLEAU)
+                || ((model.ModelType == BIModelType.Apps || model.ModelType == BIModelType.MyWorkspace) && model.BI_Type.softwareType == BISoftware.OBIEE))
             {
                 return collection;
             }
@@ -76,11 +76,11 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
             // path match it becomes null and the later field assignments on bIModel throw, which
             // the catch turns into a logged, partial result.
             runModel.bIModel = runModel.UserCollection.Where(mapModel => mapModel.Path == model.Paths).FirstOrDefault();
-            if (model.BI_Type.softwareType == BISoftware.BODS)
+            if (model.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Report)
                 {
-                    if (model.BI_Type.softwareType == BISoftware.BODS && Settings.UseDashboard)
+                    if (model.BI_Type.softwareType == BISoftware.OBIEE && Settings.UseDashboard)
                     {
                         // Dashboard reports are fetched from the server once; a dashboard that
                         // already has children is reused as is.
@@ -156,7 +156,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
 
                 }
             }
-            else if (webModel.BiModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (webModel.BiModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 // Site, project and shared-with-me nodes are expanded only on first visit; once
                 // children exist they go through the final branch, which recurses without setting
@@ -225,7 +225,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
                 runModel.bIModel.View_id = model.View_id;
                 runModel.bIModel.Worksheet_Id = model.Worksheet_Id;
             }
-            else if (webModel.BiModel.BI_Type.softwareType == BISoftware.PowerBI)
+            else if (webModel.BiModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 runModel.Path = webModel.Path;
                 if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.SharedWithMe || model.ModelType == BIModelType.More)

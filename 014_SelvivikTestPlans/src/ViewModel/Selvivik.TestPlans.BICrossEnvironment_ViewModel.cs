@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
                     window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     window.ResizeMode = ResizeMode.NoResize;
                     window.VerticalAlignment = VerticalAlignment.Top;
-                    TableauSearch search = new TableauSearch(TPType.CrossEnv, BIConnectionOne, "PDF");
+                    TableauSearch search = new TableauSearch(TPType.Catalog, BIConnectionOne, "PDF");
                     window.Content = search;
 
                     // ShowDialog blocks until the search window closes, so Selected_List is read

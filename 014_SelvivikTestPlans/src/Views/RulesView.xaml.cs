@@ -268,7 +268,7 @@ namespace Selvivik.TestPlans.Views
                     // Tableau views name the test case column tc_id; other platforms use
                     // testcase_id. Both queries keep the @testcase_id and @testcase_run_id
                     // parameters.
-                    if (viewModel.TestPlan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (viewModel.TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         viewModel.New_Rule.RuleQuery = "Select * from " + viewModel.Catalog_Selected_View.ViewName + " where tc_id=@testcase_id and testcase_run_id=@testcase_run_id";
                     }

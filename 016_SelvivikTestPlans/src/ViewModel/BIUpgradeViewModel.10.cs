@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // Benchmarking runs only for Tableau connections and must finish before Verify
                     // so verification sees the benchmark results.
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         await BenchmarkModels(collection.ToList());
                     }
@@ -179,12 +179,12 @@ namespace Selvivik.TestPlans.ViewModel
                     // because each page takes this view model as its DataContext.
                     await CreateParameterCollection(model);
                     BISoftware software = model.ConnectionOneModel.BI_Type.softwareType;
-                    if (software == BISoftware.OBIEE || software == BISoftware.Tableau)
+                    if (software == BISoftware.OBIEE || software == BISoftware.TABLEAU)
                     {
                         PageParameters parameters = new PageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                         window.Content = parameters;
                     }
-                    else if (software == BISoftware.SAPBO)
+                    else if (software == BISoftware.BUSINESS_OBJECTS)
                     {
                         // Both Webi model types share one editor per SDK; the SDK setting picks
                         // between the SDK and REST pages.
@@ -205,13 +205,13 @@ namespace Selvivik.TestPlans.ViewModel
                             window.Content = parameters;
                         }
                     }
-                    else if (software == BISoftware.Cognos)
+                    else if (software == BISoftware.COGNOS)
                     {
                         CognosPageParameters parameters = new CognosPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                         window.Height = 600;
                         window.Content = parameters;
                     }
-                    else if (software == BISoftware.BIPublisher)
+                    else if (software == BISoftware.BI_PUBLISHER)
                     {
                         BIPPageParameters parameters = new BIPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                         window.Content = parameters;
@@ -225,7 +225,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // The Cognos editor is built and sized but not shown here, so that path relies
                     // on the Cognos page to display itself; every other platform gets a modal
                     // dialog.
-                    if (model.ConnectionOneModel.BI_Type.softwareType != BISoftware.Cognos)
+                    if (model.ConnectionOneModel.BI_Type.softwareType != BISoftware.COGNOS)
                     {
                         window.ShowDialog();
                     }

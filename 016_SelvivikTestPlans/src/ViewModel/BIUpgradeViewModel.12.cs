@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.ViewModel
 					// Only the MicroStrategy branch fills this. The per-parameter pass reads it
 					// again to find each prompt's data.
 					MicroPromptModelCollection micro_prompts_1 = new MicroPromptModelCollection();
-					if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP)
+					if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					{
 						// Every server query goes through Task.Run except the MicroStrategy one,
 						// which runs on the calling thread.
@@ -169,7 +169,7 @@ namespace Selvivik.TestPlans.ViewModel
 							model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
 						}
 					}
-					else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Cognos)
+					else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
 					{
 						// The result of this split is discarded.
 						model.Parameters.Split(new string[] { "&" }, StringSplitOptions.RemoveEmptyEntries);
@@ -232,7 +232,7 @@ namespace Selvivik.TestPlans.ViewModel
 							model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
 						}
 					}
-					else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+					else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					{
 						Func<string> func = () => Get_BIP_Prompts(model);
 						ret_string = (await Task.Run(func));
@@ -291,7 +291,7 @@ namespace Selvivik.TestPlans.ViewModel
 							model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
 						}
 					}
-					else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+					else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 					{
 						inputParameter = model.Parameters;
 						string ret_string1 = string.Empty;
@@ -375,7 +375,7 @@ namespace Selvivik.TestPlans.ViewModel
 					}
 
 					string[] params2 = new string[2];
-					if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+					if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 					{
 						params2 = inputParameter.Split(new string[] { "&" }, StringSplitOptions.RemoveEmptyEntries);
 					}
@@ -402,7 +402,7 @@ namespace Selvivik.TestPlans.ViewModel
 							newNameValuePair.Parameter_Value = HttpUtility.UrlDecode(nv[1]);
 						}
 
-						if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP)
+						if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							if ((model.ModelType == BIModelType.SAPBI_PDF)
 								|| (model.ModelType == BIModelType.SAPBI_XLSX))
@@ -595,7 +595,7 @@ namespace Selvivik.TestPlans.ViewModel
 								}
 							}
 						}
-						if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP)
+						if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							if (model.ModelType == BIModelType.AnalyticsSDK_WEBI)
 							{
@@ -648,7 +648,7 @@ namespace Selvivik.TestPlans.ViewModel
 								}
 							}
 						}
-						else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Cognos)
+						else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
 						{
 							// The prompt XML is parsed again for every parameter, so each entry
 							// works on its own copy. With an empty server reply this may throw,
@@ -791,7 +791,7 @@ namespace Selvivik.TestPlans.ViewModel
 							}
 
 						}
-						else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+						else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							// The BusinessObjects value is "type#_#value". The checks below run in
 							// order (TEXT, DATE, MENU), so a type word containing several of these
@@ -819,7 +819,7 @@ namespace Selvivik.TestPlans.ViewModel
 								}
 							}
 						}
-						else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+						else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 						{
 							// Parameter_Display_MS is compared with the prompt id. It is set
 							// inside Parameter_Collection_Values and is not assigned in this

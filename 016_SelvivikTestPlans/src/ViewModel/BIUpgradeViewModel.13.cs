@@ -51,22 +51,22 @@ namespace Selvivik.TestPlans.ViewModel
                         // check and proceed to the compare.
                         bool isSessionPresent = true;
 
-                        if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                        if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                             isSessionPresent = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { model.ConnectionOneModel });
 
-                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             isSessionPresent = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { model.ConnectionOneModel });
 
-                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
                             isSessionPresent = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { model.ConnectionOneModel });
 
-                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             isSessionPresent = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { model.ConnectionOneModel });
 
-                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.PowerBI)
+                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             isSessionPresent = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { model.ConnectionOneModel });
 
-                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             isSessionPresent = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { model.ConnectionOneModel });
 
                         // When the session check fails, nothing is run and no alert is shown; the
@@ -75,7 +75,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             // Only BusinessObjects connections get a user cookie created after the
                             // session check; other platforms go straight to the update.
-                            if (model.ConnectionOneModel != null && model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                            if (model.ConnectionOneModel != null && model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.ConnectionOneModel }, Settings.TimeOut, false);
                             }
@@ -148,7 +148,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 // Tableau and Cognos plans start with a single parallel user, applied only to new
                 // plans so saved plans keep their value.
-                if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.Tableau || TestPlan.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     if (TestPlan.IsNew == true)
                     {
@@ -205,7 +205,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 if (_objectiveModel.ObjectTypeSelected == BIObjectType.ReportVersion)
                                 {
-                                    if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                                    if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                     {
                                         this.PropertySelectedItem = new UpgradeSettings() { TestCaseName = this.TestPlan.TestName, ClientServerIdentifier = Settings.ClientServerIdentifier };
                                     }

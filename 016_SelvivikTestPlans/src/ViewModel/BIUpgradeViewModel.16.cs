@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.ViewModel
                         upgradeCompareModel.Parameters = model.tableau_content_url;
                         model.tableau_content_url = string.Empty;
                     }
-                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BO)
+                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         if (string.IsNullOrEmpty(model.Parent_Paths))
                         {
@@ -141,7 +141,7 @@ namespace Selvivik.TestPlans.ViewModel
                             return collection;
                         }
                     }
-                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.IBM_Cognos)
+                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         if (!string.IsNullOrEmpty(upgradeCompareModel.ReportPath) && string.IsNullOrEmpty(upgradeCompareModel.sap_Report_CUID))
                         {
@@ -150,7 +150,7 @@ namespace Selvivik.TestPlans.ViewModel
                             upgradeCompareModel.sap_Report_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(upgradeCompareModel.ConnectionOneModel, upgradeCompareModel.ReportPath);
                         }
                     }
-                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         upgradeCompareModel.Data_ResultSet = Settings.Data_ResultSet;
                         if (upgradeCompareModel.ModelType == BIModelType.AdhocReport)
@@ -260,7 +260,7 @@ namespace Selvivik.TestPlans.ViewModel
                             upgradeCompareModel.Dashboard = model.Tag.ToString();
                         }
                     }
-                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.Micro_Strategy)
+                    else if (upgradeCompareModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // MicroStrategy reports are addressed by name, not by path.
                         upgradeCompareModel.ReportPath = model.Name;
@@ -559,23 +559,23 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 BIServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.SAP_BO)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 SAPBOServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.IBM_Cognos)
+                            else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 CognosServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 TableauServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BI_Publisher)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 BIPublisherServiceContext.Instance.GetChildren(model);
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Micro_Strategy)
+                            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 MicroStrategyServiceContext.Instance.GetChildren(model);
                             }

@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (drilldownCount > 0)
                 {
                     BIModelCollection models = new BIModelCollection();
-                    if (model_one.BI_Type.softwareType == BISoftware.BusinessObjectEnterprise)
+                    if (model_one.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         models = BIServiceContext.Instance.GetDrillDownReports(model_one, reportModel.ReportPath, reportModel.SelectedFormat);
                         foreach (BIModel model7 in models)
@@ -206,11 +206,11 @@ namespace Selvivik.TestPlans.ViewModel
                             collection2.Add(item);
                         }
                     }
-                    else if (model_one.BI_Type.softwareType == BISoftware.SAPBusinessObjects)
+                    else if (model_one.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         SAPBOServiceContext.Instance.GetChildren(model_one);
                     }
-                    else if (model_one.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model_one.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         models = CognosServiceContext.Instance.GetDrillDownReports(model_one, reportModel.ReportPath, reportModel.SelectedFormat, this.Settings.TimeOut);
                         foreach (BIModel model8 in models)

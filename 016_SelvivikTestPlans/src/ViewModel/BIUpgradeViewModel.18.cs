@@ -75,7 +75,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // A Tableau model passed in is handled here without opening the browser.
                         // Marks and filters are captured unless the format is PDF, and the method
                         // returns either way.
-                        if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau)
+                        if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             if (model.SelectedFormat == "PDF")
                             {
@@ -124,7 +124,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         // For Power BI, each chosen report is wrapped in its own collection and
                         // offered in a grid, where the user picks which ones become cases.
-                        if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBI)
+                        if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             UpgradeCompareModelCollection rP_Collection = new UpgradeCompareModelCollection();
                             UpgradeCompareModelCollection reportModels = new UpgradeCompareModelCollection();
@@ -307,7 +307,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
 
                         }
-                        else if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau && this.Settings.DefaultFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
+                        else if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU && this.Settings.DefaultFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
                         {
                             foreach (var reportModel_r in reportModels_r)
                             {
@@ -373,7 +373,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 // Benchmarking runs only for Tableau and always before Verify.
                                 // Verify runs for every software type when automatic benchmark or
                                 // verify is turned on.
-                                if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                                if (this.BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     await BenchmarkModels(modelCollection.ToList());
                                 }

@@ -46,15 +46,15 @@ namespace Selvivik.TestPlans.ViewModel
             // Only these six platforms are checked. Any other platform leaves isConnected at true.
             if (BIConnectionOne.BI_Type.softwareType == BISoftware.OBIEE)
                 isConnected = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
-            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.SAPBO)
+            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 isConnected = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
-            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.Cognos)
+            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.COGNOS)
                 isConnected = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
-            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                 isConnected = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
-            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 isConnected = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
-            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
 
             if (!isConnected)
@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 continue;
 
                             KeyValCollection kvCollection = new KeyValCollection();
-                            if (BIConnectionOne.BI_Type.softwareType == BISoftware.OBIEE || BIConnectionOne.BI_Type.softwareType == BISoftware.BIPublisher)
+                            if (BIConnectionOne.BI_Type.softwareType == BISoftware.OBIEE || BIConnectionOne.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 kvCollection = HttpWebUtility.ParseUrl(line, true);
                                 // The urlType is the text after the first '?' in the first parsed
@@ -212,7 +212,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     }
                                 }
                             }
-                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.SAPBO)
+                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = SAPHttpWebUtility.ParseUrl(line, true);
@@ -229,7 +229,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 // and added to the shared collection passed in.
                                 await Task.Run(() => ImportSapBoReport(docId, sidType, reportType, reportPath, kvCollection, collection));
                             }
-                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.Cognos)
+                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
@@ -246,7 +246,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 UpgradeCompareModelCollection drillDownReports = await Task.Run(() => GetCognosDrillDownReports(reportModel, drilldown));
                                 AddNewReports(drillDownReports, collection);
                             }
-                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = TableauHttpWebUtility.ParseUrl(line, true);
@@ -330,7 +330,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     collection.Add(reportModel);
                                 }
                             }
-                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.MicroStrategy)
+                            else if (BIConnectionOne.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = MicroHttpWebUtility.ParseUrl(line, true);
@@ -424,7 +424,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // other platform is only verified.
                             if (TreeModelData.Instance.AutoBenchmarkOrVerify)
                             {
-                                if (BIConnectionOne.BI_Type.softwareType == BISoftware.Tableau)
+                                if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                                     await BenchmarkModels(collection.ToList());
                                 await Verify(collection.ToList(), false);
                             }

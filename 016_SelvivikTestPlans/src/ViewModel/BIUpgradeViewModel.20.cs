@@ -84,16 +84,16 @@ namespace Selvivik.TestPlans.ViewModel {
           // Stays true for any software type not listed below, so such a connection is treated as
           // already checked.
           bool _connCheck = true;
-          if (BIConnectionOne.BI_Type.softwareType == BISoftware.BOBJ) {
+          if (BIConnectionOne.BI_Type.softwareType == BISoftware.OBIEE) {
             _connCheck = await BIServiceContext.Instance.CheckBISession(connectedUsers);
           }
-          else if (BIConnectionOne.BI_Type.softwareType == BISoftware.SAPBO) {
+          else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) {
             _connCheck = await SAPBOServiceContext.Instance.CheckBISession(connectedUsers);
           }
-          else if (BIConnectionOne.BI_Type.softwareType == BISoftware.Cognos) {
+          else if (BIConnectionOne.BI_Type.softwareType == BISoftware.COGNOS) {
             _connCheck = await CognosServiceContext.Instance.CheckBISession(connectedUsers);
           }
-          else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BIP) {
+          else if (BIConnectionOne.BI_Type.softwareType == BISoftware.BI_PUBLISHER) {
             _connCheck = await BIPublisherServiceContext.Instance.CheckBISession(connectedUsers);
           }
           else if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU) {
@@ -104,23 +104,23 @@ namespace Selvivik.TestPlans.ViewModel {
           }
           if (_connCheck) {
             // Only BOBJ needs per-user cookies, created after its session check succeeds.
-            if (BIConnectionOne.BI_Type.softwareType == BISoftware.BOBJ) {
+            if (BIConnectionOne.BI_Type.softwareType == BISoftware.OBIEE) {
               await Cookie_Container.CreateUsersCookie(connectedUsers, Settings.TimeOut);
             }
 
             var connectedUsersTwo =
                GetDistinctBIUsers_Two(checkedReports.ToList());
             bool _connCheckTwo = true;
-            if (BIConnectionTwo.BI_Type.softwareType == BISoftware.BOBJ) {
+            if (BIConnectionTwo.BI_Type.softwareType == BISoftware.OBIEE) {
               _connCheckTwo = await BIServiceContext.Instance.CheckBISession(connectedUsersTwo);
             }
-            else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.SAPBO) {
+            else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) {
               _connCheckTwo = await SAPBOServiceContext.Instance.CheckBISession(connectedUsersTwo);
             }
-            else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.Cognos) {
+            else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.COGNOS) {
               _connCheckTwo = await CognosServiceContext.Instance.CheckBISession(connectedUsersTwo);
             }
-            else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.BIP) {
+            else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.BI_PUBLISHER) {
               _connCheckTwo = await BIPublisherServiceContext.Instance.CheckBISession(connectedUsersTwo);
             }
             else if (BIConnectionTwo.BI_Type.softwareType == BISoftware.TABLEAU) {
@@ -130,7 +130,7 @@ namespace Selvivik.TestPlans.ViewModel {
               _connCheckTwo = await MicroStrategyServiceContext.Instance.CheckBISession(connectedUsersTwo);
             }
             if (_connCheckTwo) {
-              if (BIConnectionTwo.BI_Type.softwareType == BISoftware.BOBJ) {
+              if (BIConnectionTwo.BI_Type.softwareType == BISoftware.OBIEE) {
                 await Cookie_Container.CreateUsersCookie(connectedUsersTwo, Settings.TimeOut);
               }
               Is_BusyModel.SetBusyIndicator(true, "Loading ...");

@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
                     radWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     radWindow.ResizeMode = ResizeMode.NoResize;
                     radWindow.VerticalAlignment = VerticalAlignment.Top;
-                    TableauSearch f = new TableauSearch(Selvivik.Entities.TPType.BITest, BIConnectionOne, "DATA");
+                    TableauSearch f = new TableauSearch(Selvivik.Entities.TPType.Upgrade, BIConnectionOne, "DATA");
                     radWindow.Content = f;
                     // Blocks until the search dialog closes; Selected_List is read only after
                     // that.
@@ -98,7 +98,7 @@ namespace Selvivik.TestPlans.ViewModel
                         var count = 0;
                         // Benchmarking runs only for PBI connections; every other BI type goes
                         // straight to Verify.
-                        if (BIConnectionOne.BI_Type.softwareType == BISoftware.PBI)
+                        if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             await BenchmarkModels(_collection.ToList());
                         }

@@ -593,7 +593,7 @@ namespace Selvivik.TestPlans.ViewModel
                 UpgradeCompareModel model = UpgradeCompareModelCollection.FirstOrDefault();
                 string parameters = string.Empty;
                 string parameterstosend = string.Empty;
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE_CLOUD)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     parameters = GetOBIEEParameters(model);
                 }
@@ -617,7 +617,7 @@ namespace Selvivik.TestPlans.ViewModel
                 string temp = string.Empty;
                 if (model != null)
                 {
-                    if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE || model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE_CLOUD)
+                    if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE || model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         string path = model.ReportPath.EndsWith("/") ? model.ReportPath.Substring(0, model.ReportPath.Length - 1) : model.ReportPath;
                         if (model.ModelType != BIModelType.OBIEE_Dashboard)
@@ -635,7 +635,7 @@ namespace Selvivik.TestPlans.ViewModel
                         else
                         {
                             string filePath = string.Empty;
-                            if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE_CLOUD)
+                            if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 filePath = path.Trim().TrimStart('/');
                             }

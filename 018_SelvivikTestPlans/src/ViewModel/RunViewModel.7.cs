@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.ViewModel
                             var can_conn = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { bi_model });
                             cancelOperation = can_conn;
                         }
-                        else if (bi_model.BI_Type.softwareType == BISoftware.SAPBO)
+                        else if (bi_model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             var can_conn = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { bi_model });
                             cancelOperation = can_conn;
@@ -81,13 +81,13 @@ namespace Selvivik.TestPlans.ViewModel
                             var can_conn = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { bi_model });
                             cancelOperation = can_conn;
                         }
-                        else if(bi_model.BI_Type.softwareType == BISoftware.TABLIEAU)
+                        else if(bi_model.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             // Tableau is the only check called with the extra false argument.
                             var can_conn = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { bi_model }, false);
                             cancelOperation = can_conn;
                         }
-                        else if(bi_model.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                        else if(bi_model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             var can_conn = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { bi_model });
                             cancelOperation = can_conn;

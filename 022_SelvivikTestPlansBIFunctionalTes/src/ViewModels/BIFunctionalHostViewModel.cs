@@ -235,7 +235,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
         public void CurrentStepChangeRequest(ProgressBarItem item)
         {
-            if (item.TPType == TPType.FInterface && item.Parameters != null)
+            if (item.TPType == TPType.Functional && item.Parameters != null)
             {
                 string uniqueKey = this.ParametersCollection.GetParameterStringValue(ConstantNames.UniqeKey);
                 if (!uniqueKey.Equals(item.Parameters.GetParameterStringValue(ConstantNames.UniqeKey), StringComparison.InvariantCultureIgnoreCase))
@@ -320,10 +320,10 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 if (_testPlanSteps_test == null)
                 {
                     _testPlanSteps_test = new ObservableCollection<ProgressBarItem>();
-                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 1, Tab_id = 0, IsEnabled = true, IsSelected=true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 2, Tab_id = 1, IsEnabled = true, Tag = "Home", Text = "Add Views", Progress = 50, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 3, Tab_id =2, IsEnabled = true, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 4, Tab_id = 3, IsEnabled = true, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.FInterface, Is_MainControl = true });
+                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 1, Tab_id = 0, IsEnabled = true, IsSelected=true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 2, Tab_id = 1, IsEnabled = true, Tag = "Home", Text = "Add Views", Progress = 50, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 3, Tab_id =2, IsEnabled = true, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps_test.Add(new ProgressBarItem() { Id = 4, Tab_id = 3, IsEnabled = true, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.Functional, Is_MainControl = true });
 
                     this.ColumnCount = _testPlanSteps_test.Count;
                 }
@@ -339,17 +339,17 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 if (_testPlanSteps == null)
                 {
                     _testPlanSteps = new ObservableCollection<ProgressBarItem>();
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = 1, Tab_id=0 , IsEnabled = true,IsSelected=true, Tag="Properties", Text = "Start", Progress = 25, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = 2, Tab_id=1 , IsEnabled = true,Tag="Home", Text = "Add Views"  , Progress = 50, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = 3, Tab_id=2 , IsEnabled = true, Tag="Run", Text = "Run", Progress = 75, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = 4, Tab_id=3 , IsEnabled = true, Tag="Run History", Text = "Run History", Progress =100, TPType = TPType.FInterface, Is_MainControl = true });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = 5, Text = "Create Tests", Progress =100, TPType = TPType.FInterface, Is_MainControl = true });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = 1, Tab_id=0 , IsEnabled = true,IsSelected=true, Tag="Properties", Text = "Start", Progress = 25, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = 2, Tab_id=1 , IsEnabled = true,Tag="Home", Text = "Add Views"  , Progress = 50, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = 3, Tab_id=2 , IsEnabled = true, Tag="Run", Text = "Run", Progress = 75, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = 4, Tab_id=3 , IsEnabled = true, Tag="Run History", Text = "Run History", Progress =100, TPType = TPType.Functional, Is_MainControl = true });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = 5, Text = "Create Tests", Progress =100, TPType = TPType.Functional, Is_MainControl = true });
 
                     this.ColumnCount = 4;
 
-                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = 1, Tab_id = 0, IsEnabled = true,IsSelected=true, Tag="Properties", Text = "Start       >  ", Progress = 25, TPType = TPType.FInterface, Is_MainControl = true });
-                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = 2, Tab_id = 1, IsEnabled = true, Tag="Home", Text = "Add Views       >  ", Progress = 50, TPType = TPType.FInterface, Is_MainControl = true });
-                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = 3, Tab_id = 2, IsEnabled = true, Tag="Run", Text = "Run", Progress = 75, TPType = TPType.FInterface, Is_MainControl = true });
+                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = 1, Tab_id = 0, IsEnabled = true,IsSelected=true, Tag="Properties", Text = "Start       >  ", Progress = 25, TPType = TPType.Functional, Is_MainControl = true });
+                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = 2, Tab_id = 1, IsEnabled = true, Tag="Home", Text = "Add Views       >  ", Progress = 50, TPType = TPType.Functional, Is_MainControl = true });
+                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = 3, Tab_id = 2, IsEnabled = true, Tag="Run", Text = "Run", Progress = 75, TPType = TPType.Functional, Is_MainControl = true });
 
                     this.ColumnCount = 3;
                 }
@@ -605,7 +605,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 BIModelCollection collection = new BIModelCollection();
                 if (TreeModelData.Instance.Collection.Count > 0)
                 {
-                    List<BIModel> i = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.CognosBI)).ToList();
+                    List<BIModel> i = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.COGNOS)).ToList();
 
                     if (i != null)
                     {

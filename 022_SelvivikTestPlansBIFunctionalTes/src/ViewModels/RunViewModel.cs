@@ -725,7 +725,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 if (TreeModelData.Instance.Collection.Count > 0)
                 {
-                    return new BIModelCollection(TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.Tableau).ToList());
+                    return new BIModelCollection(TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.TABLEAU).ToList());
                 }
                 return new BIModelCollection();
             }
@@ -1136,27 +1136,27 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         bool is_Connected = true;
                         await Task.Run(async () =>
                         {
-                            if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.BO0)
+                            if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 is_Connected = await BIServiceContext.Instance.CheckBISession(ids);
                             }
-                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.BO)
+                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 is_Connected = await SAPBOServiceContext.Instance.CheckBISession(ids);
                             }
-                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.CG)
+                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 is_Connected = await CognosServiceContext.Instance.CheckBISession(ids);
                             }
-                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 is_Connected = await TableauServiceContext.Instance.CheckBISession(ids, false);
                             }
-                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.BIPub)
+                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 is_Connected = await BIPublisherServiceContext.Instance.CheckBISession(ids);
                             }
-                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.Microstrategy)
+                            else if (TestPlan.BIModelTwo.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 is_Connected = await MicroStrategyServiceContext.Instance.CheckBISession(ids);
                             }
@@ -1175,27 +1175,27 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     bool is_Connected = true;
                     await Task.Run(async () =>
                     {
-                        if (SelectedBIConnection.BI_Type.softwareType == BISoftware.BO0)
+                        if (SelectedBIConnection.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             is_Connected = await BIServiceContext.Instance.CheckBISession(ids);
                         }
-                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.BO)
+                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             is_Connected = await SAPBOServiceContext.Instance.CheckBISession(ids);
                         }
-                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.CG)
+                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             is_Connected = await CognosServiceContext.Instance.CheckBISession(ids);
                         }
-                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             is_Connected = await TableauServiceContext.Instance.CheckBISession(ids, false);
                         }
-                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.BIPub)
+                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             is_Connected = await BIPublisherServiceContext.Instance.CheckBISession(ids);
                         }
-                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.Microstrategy)
+                        else if (SelectedBIConnection.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             is_Connected = await MicroStrategyServiceContext.Instance.CheckBISession(ids);
                         }

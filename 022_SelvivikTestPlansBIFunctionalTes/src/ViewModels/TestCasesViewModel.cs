@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 if (TreeModelData.Instance.Collection.Count > 0)
                 {
-                    return new BIModelCollection(TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.tableau).ToList());
+                    return new BIModelCollection(TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.TABLEAU).ToList());
                 }
                 return new BIModelCollection();
             }

@@ -16,26 +16,26 @@ namespace Selvivik.CommonControls.Converter
             string watermarkText = string.Empty;
             var selectedSoftware = (BISoftwareType)value;
 
-            if (selectedSoftware.softwareType == BISoftware.BOBI)
+            if (selectedSoftware.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 // This product shows two sample addresses, one per line.
                 watermarkText = "http://localhost:8080/BOE/BI " + Environment.NewLine + "http://localhost:8080/InfoViewApp";
             }
-            else if (selectedSoftware.softwareType == BISoftware.BOWEBI)
+            else if (selectedSoftware.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 // Trailing spaces pad the hint text; keep them if a fixed-width look depends on
                 // them.
                 watermarkText = "http://localhost:19300/p2pd/servlet/dispatch                       ";
             }
-            else if (selectedSoftware.softwareType == BISoftware.POWERBI)
+            else if (selectedSoftware.softwareType == BISoftware.POWER_BI)
             {
                 watermarkText = "https://localhost:8000/#/signin                                     ";
             }
-            else if (selectedSoftware.softwareType == BISoftware.BIp)
+            else if (selectedSoftware.softwareType == BISoftware.BI_PUBLISHER)
             {
                 watermarkText = "http://localhost:7780/xmlpserver                                   ";
             }
-            else if (selectedSoftware.softwareType == BISoftware.MicroStrategy) //-- MicroStrategy
+            else if (selectedSoftware.softwareType == BISoftware.MICROSTRATEGY) //-- MicroStrategy
             {
                 watermarkText = "http://localhost:8080/MicroStrategy/servlet/mstrWeb                ";
             }

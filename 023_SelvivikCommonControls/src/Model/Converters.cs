@@ -68,7 +68,7 @@ namespace Selvivik.CommonControls.Model
                 BIModel model = value as BIModel;
                 switch (model.BI_Type.softwareType)
                 {
-                    case BISoftware.BO:
+                    case BISoftware.BUSINESS_OBJECTS:
                         string[] listBO = { "FiltersData", "MarksData", "ParametersCollection", "TargetFiltersData", "DefaultFiltersData" };
                         // Keys match by exact, case-sensitive equality, so a parameter must be
                         // spelled exactly as in the list. For example "filtersdata" would not hide
@@ -114,7 +114,7 @@ namespace Selvivik.CommonControls.Model
                             return Visibility.Collapsed;
                         }
                         break;
-                    case BISoftware.POWERBI:
+                    case BISoftware.POWER_BI:
                         string[] listPOWERBI = { "ReportXML_Differences", "LogQuery_Differences", "LOGQUERY_BENCHMARK_STATUS", "REPORTXML_BENCHMARK_STATUS", "Dashboard", "Selectors_benchmarkResult", "FiltersData", "MarksData", "ParametersCollection", "TargetFiltersData", "DefaultFiltersData" };
                         string[] filteredListPOWERBI = Array.FindAll(listPOWERBI, s => s.Equals(parameter.ToString()));
                         if (filteredListPOWERBI != null && filteredListPOWERBI.Count() > 0)
@@ -173,7 +173,7 @@ namespace Selvivik.CommonControls.Model
                 BIModel model = value as BIModel;
                 switch (model.BI_Type.softwareType)
                 {
-                    case BISoftware.BO:
+                    case BISoftware.BUSINESS_OBJECTS:
                         string[] listBO = { "FiltersData", "MarksData", "ParametersCollection", "FiltersDifferences", "PreRunModel.FiltersData", "PostRunModel.FiltersData" };
                         string[] filteredListBO = Array.FindAll(listBO, s => s.Equals(parameter.ToString()));
                         if (filteredListBO != null && filteredListBO.Count() > 0)
@@ -215,7 +215,7 @@ namespace Selvivik.CommonControls.Model
                             return Visibility.Collapsed;
                         }
                         break;
-                    case BISoftware.POWERBI:
+                    case BISoftware.POWER_BI:
                         string[] listPOWERBI = { "Page", "Dashboard", "Selectors_benchmarkResult", "FiltersData", "MarksData", "ParametersCollection", "FiltersDifferences", "PreRunModel.FiltersData", "PostRunModel.FiltersData" };
                         string[] filteredListPOWERBI = Array.FindAll(listPOWERBI, s => s.Equals(parameter.ToString()));
                         if (filteredListPOWERBI != null && filteredListPOWERBI.Count() > 0)
@@ -276,7 +276,7 @@ namespace Selvivik.CommonControls.Model
                             return Visibility.Collapsed;
                         }
                         break;
-                    case BISoftware.POWERBI:
+                    case BISoftware.POWER_BI:
                         // POWERBI also hides "Prompt_BenchmarkResult", which the other two lists
                         // keep visible.
                         string[] listPOWERBI = { "Prompt_benchmark_status", "Prompt_RunStatus", "Model.Prompt_benchmark_status", "Prompt_Differences", "Prompt_BenchmarkResult", "Selectors_benchmarkResult" };

@@ -26,7 +26,7 @@ namespace Selvivik.CommonControls.Resources
             {
                 // Postgres is the starting value, so an item that is neither a Repository nor a
                 // DBModel gets the Postgres template.
-                SupportedDBType type = SupportedDBType.Postgres;
+                SupportedDBType type = SupportedDBType.PostgreSql;
                 if(item is Repository)
                 {
                     Repository repository = item as Repository;
@@ -42,7 +42,7 @@ namespace Selvivik.CommonControls.Resources
                 {
                     return OracleDBTemplate;
                 }
-                if (type == SupportedDBType.Postgres)
+                if (type == SupportedDBType.PostgreSql)
                 {
                     return PostgresDBTemplate;
                 }

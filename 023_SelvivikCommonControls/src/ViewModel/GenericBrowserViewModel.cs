@@ -295,11 +295,11 @@ namespace Selvivik.CommonControls.ViewModel
                 ReportModel selectedReport = Collection.FirstOrDefault();
                 string postData = string.Empty;
                 string keyValUrl = string.Empty;
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12c || BIModel.BI_Type.softwareType == BISoftware.OBIEE11g)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     postData = GetOBIEEParameters(selectedReport);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     postData = GetSAPParameters(selectedReport);
                 }
@@ -319,7 +319,7 @@ namespace Selvivik.CommonControls.ViewModel
                 string additionalUrlParameters = string.Empty;
                 if (selectedReport != null)
                 {
-                    if (selectedReport.BIModel.BI_Type.softwareType == BISoftware.OBIEE12c || selectedReport.BIModel.BI_Type.softwareType == BISoftware.OBIEE11g)
+                    if (selectedReport.BIModel.BI_Type.softwareType == BISoftware.OBIEE || selectedReport.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         string reportPath = selectedReport.ReportPath.EndsWith("/") ? selectedReport.ReportPath.Substring(0, selectedReport.ReportPath.Length - 1) : selectedReport.ReportPath;
                         if (selectedReport.ModelType != BIModelType.OBIEEXML)
@@ -337,7 +337,7 @@ namespace Selvivik.CommonControls.ViewModel
                         else
                         {
                             string reportPath1 = string.Empty;
-                            if (selectedReport.BIModel.BI_Type.softwareType == BISoftware.OBIEE11g)
+                            if (selectedReport.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 reportPath1 = reportPath.Trim().TrimStart('/');
                             }
@@ -371,7 +371,7 @@ namespace Selvivik.CommonControls.ViewModel
                         }
 
                     }
-                    else if (selectedReport.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (selectedReport.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         additionalUrlParameters = additionalUrlParameters + "&" + selectedReport.Parameters;
                         keyValUrl = keyValUrl + additionalUrlParameters;
@@ -450,7 +450,7 @@ namespace Selvivik.CommonControls.ViewModel
                 }
                 else
                 {
-                    if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12c)
+                    if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                         {
@@ -495,7 +495,7 @@ namespace Selvivik.CommonControls.ViewModel
 
 
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                         {
@@ -535,7 +535,7 @@ namespace Selvivik.CommonControls.ViewModel
                 var postDataBytes = System.Text.Encoding.UTF8.GetBytes(htmlCleanedpostData);
                 string additionalHeaders = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString();
                 string skipCookies = ConfigSharedData.Instance.ConfigSettings["SkipDuplicateCookie"].ToString().ToUpper().Trim();
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12c || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     if (BIModel.BI_Conn_Type == BIConnectionType.HTTPSiteMinder)
                     {
@@ -891,7 +891,7 @@ namespace Selvivik.CommonControls.ViewModel
             try
             {
                 object pURL = null;
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE12c)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     if (BIModel.ModelVersion == BIModelVersion.OBIEE12c_v2)
                     {

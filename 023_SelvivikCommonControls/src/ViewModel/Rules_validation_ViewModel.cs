@@ -788,7 +788,7 @@ namespace Selvivik.CommonControls.ViewModel
             try
             {
 
-                if (repository.DBType == SupportedDBType.ORACLE || repository.DBType == SupportedDBType.MSSQLServer || repository.DBType == SupportedDBType.POSTGRES)
+                if (repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.SqlServer || repository.DBType == SupportedDBType.PostgreSql)
                 {
                     DBManager.AddDatabase(repository);
                     var db = DBManager.Databases[repository.Display_name];
@@ -848,13 +848,13 @@ namespace Selvivik.CommonControls.ViewModel
                 // strSql stays empty.
                 switch (repository.DBType_Connection)
                 {
-                    case SupportedDBType_Connection.ORACLE:
+                    case SupportedDBType_Connection.Oracle:
                         // The owner falls back to the display name when no schema is set, and is
                         // upper-cased for the comparison.
                         string owner = string.IsNullOrEmpty(repository.SchemaName) ? repository.Display_name.ToUpper() : repository.SchemaName.ToUpper();
                         strSql = $@"SELECT * FROM ALL_TABLES WHERE (TABLE_NAME='{tableName}') AND OWNER ='{owner}'";
                         break;
-                    case SupportedDBType_Connection.POSTGRES:
+                    case SupportedDBType_Connection.PostgreSql:
                         string schemaName = !string.IsNullOrEmpty(repository.SchemaName) ? repository.SchemaName.ToUpper() : repository.Display_name.ToUpper();
                         // The PostgreSQL schema is compared with UPPER on both sides, so the
                         // schema match ignores case. The table name is still compared exactly as
@@ -1764,7 +1764,7 @@ namespace Selvivik.CommonControls.ViewModel
                 var objModel = new DBModel();
                 objModel.CreateDBModel(repository);
 
-                if (repository.DBType_Connection == SupportedDBType_Connection.ORACLE || repository.DBType_Connection == SupportedDBType_Connection.MSSQLServer || repository.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                if (repository.DBType_Connection == SupportedDBType_Connection.Oracle || repository.DBType_Connection == SupportedDBType_Connection.SqlServer || repository.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                 {
                     DBManager.AddDatabase(repository);
                     var sourceDatabase = DBManager.Databases[repository.Display_name];
@@ -2142,7 +2142,7 @@ namespace Selvivik.CommonControls.ViewModel
             ModelEditorForm dataModelEditor = new ModelEditorForm();
             List<string> tableNames = new List<string>();
             int modelId = dataModelEditor.ModelId;
-            if (repository.DBType_Connection == SupportedDBType_Connection.ORACLE || repository.DBType_Connection == SupportedDBType_Connection.MSSQLServer || repository.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+            if (repository.DBType_Connection == SupportedDBType_Connection.Oracle || repository.DBType_Connection == SupportedDBType_Connection.SqlServer || repository.DBType_Connection == SupportedDBType_Connection.PostgreSql)
             {
                 DBManager.AddDatabase(repository);
             }
@@ -2159,7 +2159,7 @@ namespace Selvivik.CommonControls.ViewModel
             List<string> schemaNames = new List<string>();
             // PostgreSQL loads the configured schema. Other databases use the repository user name
             // as the schema.
-            if (repository.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+            if (repository.DBType_Connection == SupportedDBType_Connection.PostgreSql)
             {
                 schemaNames = new List<string>();
                 schemaNames.Add(repository.SchemaName);

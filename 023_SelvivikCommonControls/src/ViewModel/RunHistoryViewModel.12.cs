@@ -429,7 +429,7 @@ namespace Selvivik.CommonControls.ViewModel
                     // Tableau data tests in DATA format store their pre-upgrade result as an image
                     // rather than a CSV. This check must come before the format switch below, or
                     // those runs would be parsed as CSV.
-                    if (model.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau && model.Model.ModelType == BIModelType.TABLEAU_DATA_TEST
+                    if (model.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU && model.Model.ModelType == BIModelType.TABLEAU_DATA_TEST
                         && model.Model.SelectedFormat.ToUpper() == "DATA")
                     {
                         RunModel runModel = model.PreRunModel;

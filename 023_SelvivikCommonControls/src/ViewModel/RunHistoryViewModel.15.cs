@@ -52,7 +52,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // text contains HTML, the file is saved as .html. This check is skipped
                         // when an Excel extension was requested, so a spreadsheet keeps its
                         // extension whatever its bytes look like.
-                        if (filestring.Trim().StartsWith("<!DOCTYPE") || filestring.Trim().StartsWith("<taskResponse") || (model.Model.BIModel.BI_Type.softwareType == BISoftware.Tableau_Server && CheckHtml.ContainsHTML(filestring.ToString().Trim()) == true))
+                        if (filestring.Trim().StartsWith("<!DOCTYPE") || filestring.Trim().StartsWith("<taskResponse") || (model.Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && CheckHtml.ContainsHTML(filestring.ToString().Trim()) == true))
                         {
                             ext = ".html";
                         }
@@ -208,7 +208,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                             // Only Power BI results are ever saved as .mht. Any other source that
                             // starts with "mime" is still written as .pdf.
-                            if (model.Model.BIModel.BI_Type.softwareType == BISoftware.Power_BI && IsMhtype != false)
+                            if (model.Model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI && IsMhtype != false)
                             {
                                 benchmarkFile = CreateBenchmarkFile(model.ResultData, ".mht");
                                 if (!string.IsNullOrEmpty(benchmarkFile))

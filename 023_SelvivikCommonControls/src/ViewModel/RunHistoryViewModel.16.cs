@@ -45,7 +45,7 @@ namespace Selvivik.CommonControls.ViewModel
             // appointments.
             ip++;
 
-            if ((tp_child.TaskName == TPHistType.data_compare.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.Dashboard.ToString()) && (tp_child.BIModel != null))
             {
                 // This outer catch covers the load itself. If the history query fails, nothing is
                 // added for this plan, and the exception does not stop the other plans in the
@@ -67,8 +67,8 @@ namespace Selvivik.CommonControls.ViewModel
                             // view, and it is the same string as PlanGroup in most branches.
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.test_plan.ToString(),
-                                ResourceName = TPType.test_plan.ToString(),
+                                DisplayName = TPType.TestPlan.ToString(),
+                                ResourceName = TPType.TestPlan.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -87,11 +87,11 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.test_plan.ToString();
+                            custom_app.PlanGroup = TPType.TestPlan.ToString();
                             // LecturePart is the plan name and the group name joined by a comma,
                             // so a comma inside the plan name makes the value ambiguous if it is
                             // split later.
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.test_plan.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.TestPlan.ToString();
                             // The brush is created on the calling thread, possibly a worker
                             // thread, and is only used once the appointment reaches the UI thread.
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
@@ -130,7 +130,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             // Loads the same PBI history as the pbi branch further down, but shows it under the
             // pbi_validation resource with the data_validation PlanGroup.
-            if ((tp_child.TaskName == TPHistType.powerbi.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.PowerBIReport.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -143,8 +143,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.pbi_validation.ToString(),
-                                ResourceName = TPType.pbi_validation.ToString(),
+                                DisplayName = TPType.PowerBIReport.ToString(),
+                                ResourceName = TPType.PowerBIReport.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -157,8 +157,8 @@ namespace Selvivik.CommonControls.ViewModel
                             // PlanGroup and the resource name differ in this branch: the entry is
                             // grouped as data_validation but shown under the pbi_validation
                             // resource.
-                            custom_app.PlanGroup = TPType.data_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.pbi_validation.ToString();
+                            custom_app.PlanGroup = TPType.Report.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.PowerBIReport.ToString();
                             // The PBI branches parse a hex colour string on each run, so they
                             // differ in colour from the other kinds, which use the ARGB brush.
                             custom_app.BackgroundBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#ff9900");
@@ -186,7 +186,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             // Report diff runs use the data_validation name for the resource, the PlanGroup and
             // LecturePart alike.
-            if ((tp_child.TaskName == TPHistType.reportdiff.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.BIReport.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -198,8 +198,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.data_validation.ToString(),
-                                ResourceName = TPType.data_validation.ToString(),
+                                DisplayName = TPType.Report.ToString(),
+                                ResourceName = TPType.Report.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -209,8 +209,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.data_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.data_validation.ToString();
+                            custom_app.PlanGroup = TPType.Report.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Report.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
@@ -234,7 +234,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
             // Upgrade runs come from LoadUpgradeRunHistory and are grouped as upgrade_validation.
-            if ((tp_child.TaskName == TPHistType.upgrade.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.BIUpgrade.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -246,8 +246,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.upgrade_validation.ToString(),
-                                ResourceName = TPType.upgrade_validation.ToString(),
+                                DisplayName = TPType.Upgrade.ToString(),
+                                ResourceName = TPType.Upgrade.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -257,8 +257,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.upgrade_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.upgrade_validation.ToString();
+                            custom_app.PlanGroup = TPType.Upgrade.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Upgrade.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = ""; 
                             custom_app.TP_Plan = tp_child;
@@ -281,7 +281,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
             // Stress runs are grouped as stress_validation.
-            if ((tp_child.TaskName == TPHistType.stress.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.BIStressTesting.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -293,8 +293,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.stress_validation.ToString(),
-                                ResourceName = TPType.stress_validation.ToString(),
+                                DisplayName = TPType.Stress.ToString(),
+                                ResourceName = TPType.Stress.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -306,8 +306,8 @@ namespace Selvivik.CommonControls.ViewModel
                             // gives the same text as the other branches.
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time;
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.stress_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.stress_validation.ToString();
+                            custom_app.PlanGroup = TPType.Stress.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Stress.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
@@ -332,7 +332,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             // The catalog task loads environment history rows and files them as
             // environment_validation.
-            if ((tp_child.TaskName == TPHistType.catalog.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.BICrossEnvironment.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -345,8 +345,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.environment_validation.ToString(),
-                                ResourceName = TPType.environment_validation.ToString(),
+                                DisplayName = TPType.Catalog.ToString(),
+                                ResourceName = TPType.Catalog.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -356,8 +356,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.environment_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.environment_validation.ToString();
+                            custom_app.PlanGroup = TPType.Catalog.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Catalog.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = ""; 
                             custom_app.TP_Plan = tp_child;
@@ -382,7 +382,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
             // Physical query runs are grouped as physical_validation.
-            if ((tp_child.TaskName == TPHistType.PhysicalQueryValidation.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.BIPhysicalQuery.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -394,8 +394,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.physical_validation.ToString(),
-                                ResourceName = TPType.physical_validation.ToString(),
+                                DisplayName = TPType.PhysicalQuery.ToString(),
+                                ResourceName = TPType.PhysicalQuery.ToString(),
                                 ResourceType = "TestPlan",
                             };
 
@@ -404,8 +404,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.physical_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.physical_validation.ToString();
+                            custom_app.PlanGroup = TPType.PhysicalQuery.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.PhysicalQuery.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
@@ -430,7 +430,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
             // Subject area runs are grouped as semantic_validation.
-            if ((tp_child.TaskName == TPHistType.SubjectAreaValidation.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.SubjectArea.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -442,8 +442,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.semantic_validation.ToString(),
-                                ResourceName = TPType.semantic_validation.ToString(),
+                                DisplayName = TPType.SubjectArea.ToString(),
+                                ResourceName = TPType.SubjectArea.ToString(),
                                 ResourceType = "TestPlan",
                             };
 
@@ -452,8 +452,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.semantic_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.semantic_validation.ToString();
+                            custom_app.PlanGroup = TPType.SubjectArea.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.SubjectArea.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
@@ -477,7 +477,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
             // The perf_test task maps to performance_validation.
-            if ((tp_child.TaskName == TPHistType.perf_test.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.Performance.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -489,8 +489,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.performance_validation.ToString(),
-                                ResourceName = TPType.performance_validation.ToString(),
+                                DisplayName = TPType.Performance.ToString(),
+                                ResourceName = TPType.Performance.ToString(),
                                 ResourceType = "TestPlan",
                             };
 
@@ -499,8 +499,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.performance_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.performance_validation.ToString();
+                            custom_app.PlanGroup = TPType.Performance.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Performance.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = ""; 
                             custom_app.TP_Plan = tp_child;
@@ -524,7 +524,7 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
             // Security runs use security_validation for both the task name and the group.
-            if ((tp_child.TaskName == TPHistType.security_validation.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.Security.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -536,8 +536,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.security_validation.ToString(),
-                                ResourceName = TPType.security_validation.ToString(),
+                                DisplayName = TPType.Security.ToString(),
+                                ResourceName = TPType.Security.ToString(),
                                 ResourceType = "TestPlan",
                             };
 
@@ -546,8 +546,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.security_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.security_validation.ToString();
+                            custom_app.PlanGroup = TPType.Security.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Security.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
@@ -573,7 +573,7 @@ namespace Selvivik.CommonControls.ViewModel
             // datacompare is a separate TPHistType from data_compare above. It loads
             // DataCompareHistoryModel rows and groups them as compare_validation, while
             // data_compare loads dashboard history under test_plan.
-            if ((tp_child.TaskName == TPHistType.datacompare.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.DataCompare.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -585,8 +585,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.compare_validation.ToString(),
-                                ResourceName = TPType.compare_validation.ToString(),
+                                DisplayName = TPType.DataCompare.ToString(),
+                                ResourceName = TPType.DataCompare.ToString(),
                                 ResourceType = "TestPlan",
                             };
 
@@ -595,8 +595,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.compare_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.compare_validation.ToString();
+                            custom_app.PlanGroup = TPType.DataCompare.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.DataCompare.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
@@ -621,7 +621,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             // Same loader as the powerbi branch, but the resource, PlanGroup and LecturePart all
             // use the pbi name.
-            if ((tp_child.TaskName == TPHistType.pbi.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.PowerBIStress.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -634,8 +634,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.pbi.ToString(),
-                                ResourceName = TPType.pbi.ToString(),
+                                DisplayName = TPType.PowerBIStress.ToString(),
+                                ResourceName = TPType.PowerBIStress.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -645,8 +645,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.pbi.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.pbi.ToString();
+                            custom_app.PlanGroup = TPType.PowerBIStress.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.PowerBIStress.ToString();
                             // Same parsed brush as the powerbi branch, so both PBI kinds share one
                             // colour.
                             custom_app.BackgroundBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#ff9900");
@@ -674,7 +674,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             // Functional runs are grouped as functional_validation. This is the last branch, and
             // nothing runs after it.
-            if ((tp_child.TaskName == TPHistType.functional.ToString()) && (tp_child.BIModel != null))
+            if ((tp_child.TaskName == TPHistType.Functional.ToString()) && (tp_child.BIModel != null))
             {
                 try
                 {
@@ -686,8 +686,8 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             Resource resource = new Resource
                             {
-                                DisplayName = TPType.functional_validation.ToString(),
-                                ResourceName = TPType.functional_validation.ToString(),
+                                DisplayName = TPType.Functional.ToString(),
+                                ResourceName = TPType.Functional.ToString(),
                                 ResourceType = "TestPlan",
 
                             };
@@ -697,8 +697,8 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.End = rh.Time.AddMinutes(30);
                             custom_app.Subject = tp_child.Name + "(" + rh.Id + ")--" + rh.Time.ToString();
                             custom_app.PlanName = tp_child.Name;
-                            custom_app.PlanGroup = TPType.functional_validation.ToString();
-                            custom_app.LecturePart = tp_child.Name + "," + TPType.functional_validation.ToString();
+                            custom_app.PlanGroup = TPType.Functional.ToString();
+                            custom_app.LecturePart = tp_child.Name + "," + TPType.Functional.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;

@@ -423,7 +423,7 @@ namespace Selvivik.CommonControls.ViewModel
                         if (item is ReportRunModel)
                         {
                             ReportRunModel single = (ReportRunModel)item;
-                            if(single.Model.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                            if(single.Model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 if(single.Model.ModelType == BIModelType.REPORTCOMPARISON_VISUALCOMPARISION)
                                 {
@@ -855,7 +855,7 @@ namespace Selvivik.CommonControls.ViewModel
                             }
                             // POWERBIAPI catalogs are JSON, so they are indented and shown as
                             // plain text. Other types are shown through the XML viewer.
-                            if (single.BIConnection.BI_Type.softwareType == BISoftware.POWERBIAPI)
+                            if (single.BIConnection.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 data = JsonFormatting.Ident(data);
                                 ViewXml(true, data);

@@ -401,7 +401,7 @@ namespace Selvivik.CommonControls.ViewModel
                     this.DashBoard_Run_History = DashboardRunHistory;
 
                 }
-                else if (this.Selected_TpHistType == TPHistType.Report.ToString())
+                else if (this.Selected_TpHistType == TPHistType.BIReport.ToString())
                 {
                     // report Run History
                     ReportRunHistory reportRunHistory = new ReportRunHistory();
@@ -411,7 +411,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     this.Report_Run_History = reportRunHistory;
                 }                
-                else if (this.Selected_TpHistType == TPHistType.PowerBIScript.ToString())
+                else if (this.Selected_TpHistType == TPHistType.PowerBIReport.ToString())
                 {
                     // Power BI Run History
                     PBITestCaseRunHistory PowerBI_Run_History = new PBITestCaseRunHistory();
@@ -424,7 +424,7 @@ namespace Selvivik.CommonControls.ViewModel
                         PowerBI_Run_History.Collection[0].Children.FindItem(p => p.Children)
                         .Where(p => p.ModelType.Equals(BIModelType.PBIReport) || p.ModelType.Equals(BIModelType.PBIDashboard)));
                 }
-                else if (this.Selected_TpHistType == TPHistType.Upgrade.ToString())
+                else if (this.Selected_TpHistType == TPHistType.BIUpgrade.ToString())
                 {
                     // upgrade Run History
                     UpgradeRunHistoryModel upgradeRunHistory = new UpgradeRunHistoryModel();
@@ -440,7 +440,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // format when the plan's settings enable CompareFilters; a failed
                         // comparison overrides the stored status with Fail and flags the filter
                         // errors.
-                        if (runModel.PreRunModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.PowerBI && runModel.Model.SelectedFormat == "Data" && settings.CompareFilters)
+                        if (runModel.PreRunModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.POWER_BI && runModel.Model.SelectedFormat == "Data" && settings.CompareFilters)
                         {
                             RunStatus runStatus = runModel.Compare_Filters();
 
@@ -454,7 +454,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     this.Upgrade_Run_History = upgradeRunHistory;
                 }
-                else if (this.Selected_TpHistType == TPHistType.Stress.ToString())
+                else if (this.Selected_TpHistType == TPHistType.BIStressTesting.ToString())
                 {
                     // stress Run History
                     StressTestRunHistory StressRunHistory = new StressTestRunHistory();
@@ -468,7 +468,7 @@ namespace Selvivik.CommonControls.ViewModel
                     ObservableCollection<ColumnDefinition> ColumnCollection = UpdateColumnCollection(Stress_Run_History.StressRunsCollection, true);
                     Stress_Run_HistoryColumnCollection = ColumnCollection;
                 }
-                else if (this.Selected_TpHistType == TPHistType.Catalog.ToString())
+                else if (this.Selected_TpHistType == TPHistType.BICrossEnvironment.ToString())
                 {
                     // Catalog Run History
                     EnvRunHistory envRunHistory = new EnvRunHistory();
@@ -478,7 +478,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     this.Catalog_Run_History = envRunHistory;
                 }
-                else if (this.Selected_TpHistType == TPHistType.PhysicalQuery.ToString())
+                else if (this.Selected_TpHistType == TPHistType.BIPhysicalQuery.ToString())
                 {
                     // Physical query Run History
                     PhysicalQueryHistoryModel physicalHistoryObject = new PhysicalQueryHistoryModel();
@@ -538,7 +538,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     this.Functional_Run_History = FnRunHistoryObject;
                 }
-                else if (this.Selected_TpHistType == TPHistType.StressPBIScript.ToString())
+                else if (this.Selected_TpHistType == TPHistType.PowerBIStress.ToString())
                 {
                     // Power BI stress Run History
                     PBITestCaseRunHistory StressRunHistory = new PBITestCaseRunHistory();

@@ -601,7 +601,7 @@ namespace Selvivik.CommonControls.ViewModel
                     // tighter than ||, so the DOCTYPE and taskResponse prefixes apply to every
                     // software type. Null data throws in the MemoryStream constructor, and the
                     // outer catch turns that into an empty return.
-                    if (ext != ".xlsx" && ext != ".xls" && (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || model.BI_Type.softwareType == BISoftware.Cognos && CheckHtml.ContainsHTML(line.ToString().Trim())))
+                    if (ext != ".xlsx" && ext != ".xls" && (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || model.BI_Type.softwareType == BISoftware.COGNOS && CheckHtml.ContainsHTML(line.ToString().Trim())))
                         ext = ".html";
                 }
                 string filepath = string.Empty;

@@ -254,7 +254,7 @@ namespace Selvivik.CommonControls.ViewModel
                         }
                         this.SITEVisibilty = Visibility.Collapsed;
                         if (this.UserCollection.Count > 1 || value.Bi_namespace.Split(new string[] { "," }, StringSplitOptions.None).Count() > 1)
-                            if (value.BI_Type.softwareType == BISoftware.Tableau)
+                            if (value.BI_Type.softwareType == BISoftware.TABLEAU)
                                 this.SITEVisibilty = Visibility.Visible;
                     }
                     catch { }
@@ -302,7 +302,7 @@ namespace Selvivik.CommonControls.ViewModel
             get
             {
                 if (TreeModelData.Instance.Collection.Count > 0)
-                    return new BIModelCollection(TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.Tableau).ToList());
+                    return new BIModelCollection(TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType == BISoftware.TABLEAU).ToList());
                 return new BIModelCollection();
             }
         }
@@ -561,19 +561,19 @@ namespace Selvivik.CommonControls.ViewModel
         private async Task<bool> CheckConnections(List<BIModel> biModels)
         {
             bool status = true;
-            if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.Business_Objects)
+            if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.OBIEE)
                 status = await BIServiceContext.Instance.CheckBISession(biModels);
-            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.SAP_BW)
+            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 status = await SAPBOServiceContext.Instance.CheckBISession(biModels);
-            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.Cognos)
+            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.COGNOS)
                 status = await CognosServiceContext.Instance.CheckBISession(biModels);
-            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.Tableau)
+            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.TABLEAU)
                 status = await TableauServiceContext.Instance.CheckBISession(biModels, false);
-            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.BI_Publisher)
+            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 status = await BIPublisherServiceContext.Instance.CheckBISession(biModels);
-            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 status = await MicroStrategyServiceContext.Instance.CheckBISession(biModels);
-            if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.Business_Objects)
+            if (this.BenchmarkConnection.BI_Type.softwareType == BISoftware.OBIEE)
                 await Cookie_Container.CreateUsersCookie(biModels, 10, false);
             return status;
         }

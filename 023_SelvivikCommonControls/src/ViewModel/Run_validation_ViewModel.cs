@@ -1049,7 +1049,7 @@ namespace Selvivik.CommonControls.ViewModel
                 model.CreateDBModel(dbrepo);
                 // Queries run only for Oracle, SQL Server and JDBC repositories; other types leave
                 // Source_Data unchanged.
-                if (dbrepo.DBType == SupportedDBType.ORACLE || dbrepo.DBType == SupportedDBType.MSSQL || dbrepo.DBType == SupportedDBType.JDBC)
+                if (dbrepo.DBType == SupportedDBType.Oracle || dbrepo.DBType == SupportedDBType.SqlServer || dbrepo.DBType == SupportedDBType.JDBC)
                 {
                     DBManager.AddDatabase(dbrepo);
                     var dbmodel = DBManager.Databases[dbrepo.Display_name];

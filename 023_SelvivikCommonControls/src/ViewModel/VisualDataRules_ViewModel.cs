@@ -554,7 +554,7 @@ namespace Selvivik.CommonControls.ViewModel
                 string Query = string.Empty;
                 switch (workschema.DBType_Connection)                
                 {
-                    case SupportedDBType_Connection.ORACLE:
+                    case SupportedDBType_Connection.Oracle:
 
                         string src_user_name;
                         if (String.IsNullOrEmpty(workschema.SchemaName))
@@ -569,7 +569,7 @@ namespace Selvivik.CommonControls.ViewModel
                                                     TestCase.Table_Name.Replace("'", "''") + "') AND OWNER ='" +
                                                     src_user_name.Replace("'", "''") + "'";
                         break;
-                    case SupportedDBType_Connection.SNOWFLAKE:
+                    case SupportedDBType_Connection.SnowFlake:
                         
                         string table_schema;
                         table_schema = !String.IsNullOrEmpty(workschema.SchemaName) ? workschema.SchemaName.ToUpper() : workschema.Display_name.ToUpper();
@@ -630,11 +630,11 @@ namespace Selvivik.CommonControls.ViewModel
                         string Column_Name = string.Empty;
                         Dictionary<string, string> MappedColumns = new Dictionary<string, string>();
                         string Datatype = string.Empty;
-                        if(Repository.DBType == SupportedDBType.SNOWFLAKE)
+                        if(Repository.DBType == SupportedDBType.SnowFlake)
                         {
                             Datatype = "TEXT";
                         }
-                        else if (Repository.DBType == SupportedDBType.ORACLE)
+                        else if (Repository.DBType == SupportedDBType.Oracle)
                         {
                             Datatype = "VARCHAR2(4000)";
                         }
@@ -661,11 +661,11 @@ namespace Selvivik.CommonControls.ViewModel
                                 Column_Name = mapdc.Value;
                             }
                             catch { }
-                            if (Repository.DBType == SupportedDBType.ORACLE)
+                            if (Repository.DBType == SupportedDBType.Oracle)
                             {
                                 Create_Query_Columns = Create_Query_Columns + "\"" + Column_Name + "\" " + Datatype + ", ";
                             }
-                            else if (Repository.DBType == SupportedDBType.SNOWFLAKE)
+                            else if (Repository.DBType == SupportedDBType.SnowFlake)
                             {
                                 Create_Query_Columns = Create_Query_Columns + "\"" + Column_Name + "\" " + Datatype + ", ";
                             }
@@ -778,7 +778,7 @@ namespace Selvivik.CommonControls.ViewModel
                 foreach (DataColumn dc in Source_Data.Columns)
                 {
                     col = new MappingColumn();
-                    if ((repository.DBType_Connection == SupportedDBType_Connection.ORACLE))
+                    if ((repository.DBType_Connection == SupportedDBType_Connection.Oracle))
                     {
                         col.Column_Name = "\"" + dc.ColumnName + "\"";
                     }
@@ -810,8 +810,8 @@ namespace Selvivik.CommonControls.ViewModel
             string schemaname = db_model_source.SchemaName;
             switch (repository.DBType_Connection)
             {
-                case SupportedDBType_Connection.ORACLE:
-                case SupportedDBType_Connection.SNOWFLAKE:
+                case SupportedDBType_Connection.Oracle:
+                case SupportedDBType_Connection.SnowFlake:
                 case SupportedDBType_Connection.TERADATA:
                     DBManager.AddDatabase(repository);
                     Database objDataBase = DBManager.Databases[repository.Display_name];
@@ -820,7 +820,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             List<string> Schema_List = new List<string>();
 
-            if (repository.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+            if (repository.DBType_Connection == SupportedDBType_Connection.SnowFlake)
             {
                 Schema_List = new List<string>();
                 Schema_List.Add(repository.SchemaName);
@@ -868,7 +868,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             try
             {
-                if(repository.DBType == SupportedDBType.TERADATA || repository.DBType == SupportedDBType.ORACLE || repository.DBType == SupportedDBType.SNOWFLAKE)
+                if(repository.DBType == SupportedDBType.TERADATA || repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.SnowFlake)
                 {
                     DBManager.AddDatabase(repository as Repository);
                     Database objDataBase = DBManager.Databases[repository.Display_name];

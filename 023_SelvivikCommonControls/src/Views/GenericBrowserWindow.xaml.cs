@@ -32,7 +32,7 @@ namespace Selvivik.CommonControls.Views
             this.ViewModel = new GenericBrowserViewModel();
             if (param == null)
             {
-                if (model.BI_Type.softwareType == BISoftware.Tableau)
+                if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     this.ViewModel.urlToken = Cookie_Container.GetRootToken(model);
                 }

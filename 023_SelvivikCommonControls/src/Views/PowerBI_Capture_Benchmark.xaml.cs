@@ -79,7 +79,7 @@ namespace Selvivik.CommonControls.Views
                             // The token is refreshed only for Power BI nodes whose token is no
                             // longer alive. The call runs off the UI thread so the dialog stays
                             // responsive.
-                            if (model.BI_Type.softwareType == BISoftware.POWERBI && !PowerBIServiceContext.Instance.IsTokenAlive(model))
+                            if (model.BI_Type.softwareType == BISoftware.POWER_BI && !PowerBIServiceContext.Instance.IsTokenAlive(model))
                             {
                                 BIModel BIModel = model;
                                 BIModel.AccessToken = await Task.Run(() => PowerBIServiceContext.Instance.Get_Token(model));
@@ -87,7 +87,7 @@ namespace Selvivik.CommonControls.Views
                             // If the Power BI token is still empty after the refresh attempt, the
                             // user is alerted and loading stops. No children are requested with an
                             // empty token.
-                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWERBI)
+                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters
                                 {
@@ -113,7 +113,7 @@ namespace Selvivik.CommonControls.Views
                         var childModel = new List<BIModel>();
                         if (model.ModelType != BIModelType.User)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.POWERBI)
+                            if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 // The node type that counts as a leaf depends on the task and the
                                 // format. For DataCompare with a non-PDF format, PowerBIUserReport
@@ -191,7 +191,7 @@ namespace Selvivik.CommonControls.Views
                             && model.ModelType != BIModelType.PublicRoot
                             && model.ModelType != BIModelType.Dashboard)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.POWERBI)
+                                if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     if (testPlan.TaskName.Equals("DataCompare"))
                                     {

@@ -90,7 +90,7 @@ namespace Selvivik.CommonControls.Views
         private async Task<Boolean> CheckConnections(BIModel biModels)
         {
             bool check = true;
-            if (biModels.BI_Type.softwareType == BISoftware.PowerBIService)
+            if (biModels.BI_Type.softwareType == BISoftware.POWER_BI)
             {
                 check = PowerBIServiceContext.Instance.IsTokenAlive(biModels);
                 if (!check)

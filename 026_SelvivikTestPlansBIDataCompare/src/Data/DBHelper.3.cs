@@ -253,26 +253,26 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
               // resets both model types to Report.
               try
               {
-                if (dataCompareModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Tableau)
+                if (dataCompareModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                   object obj3 = DetermineTableauModelType(dataCompareModel.Source_Path.Replace("''", "'"));
                   if (obj3 != null)
                     dataCompareModel.Source_ModelType = (BIModelType) obj3;
                 }
-                if (dataCompareModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.Tableau)
+                if (dataCompareModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                   object obj4 = DetermineTableauModelType(dataCompareModel.Target_Path.Replace("''", "'"));
                   if (obj4 != null)
                     dataCompareModel.Target_ModelType = (BIModelType) obj4;
                 }
-                if (dataCompareModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BOE || dataCompareModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BiServer)
+                if (dataCompareModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || dataCompareModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BiServer)
                 {
                   // On BOE or BiServer connections, a path ending in ".xdo" marks the model as
                   // Bursting.
                   if (dataCompareModel.Source_Path.Replace("''", "'").Trim().EndsWith(".xdo"))
                     dataCompareModel.Source_ModelType = BIModelType.Bursting;
                 }
-                if (dataCompareModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BOE || dataCompareModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BiServer)
+                if (dataCompareModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || dataCompareModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BiServer)
                 {
                   if (dataCompareModel.Target_Path.Replace("''", "'").Trim().EndsWith(".xdo"))
                     dataCompareModel.Target_ModelType = BIModelType.Bursting;
@@ -437,7 +437,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
             DataValidationProcessor validationProcessor = new DataValidationProcessor();
             // For the connection pairings that pass this test, the source pages query is run.
             // Every other pairing skips the query and is marked Success with all pages.
-            if (dataModel.BIConn_Source.BI_Type.softwareType == BISoftware.PowerBI && dataModel.BIConn_Target.BI_Type.softwareType == BISoftware.PowerBI || dataModel.BIConn_Source.BI_Type.softwareType == BISoftware.Tableau && dataModel.BIConn_Target.BI_Type.softwareType == BISoftware.Tableau || (!dataModel.Source_Is_Dataset || !dataModel.Target_Is_Dataset) && (!dataModel.Source_Is_Dataset || !dataModel.Target_Is_Dataset))
+            if (dataModel.BIConn_Source.BI_Type.softwareType == BISoftware.POWER_BI && dataModel.BIConn_Target.BI_Type.softwareType == BISoftware.POWER_BI || dataModel.BIConn_Source.BI_Type.softwareType == BISoftware.TABLEAU && dataModel.BIConn_Target.BI_Type.softwareType == BISoftware.TABLEAU || (!dataModel.Source_Is_Dataset || !dataModel.Target_Is_Dataset) && (!dataModel.Source_Is_Dataset || !dataModel.Target_Is_Dataset))
             {
               string sql1 = validationProcessor.GetDCSrcPagesDataSQL(testPlan, dataModel);
               if (string.IsNullOrEmpty(sql1))
@@ -619,7 +619,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
       // Snowflake is filled through its own adapter, using the connection string of the registered
       // database. Other providers go through a factory command that uses the database's command
       // timeout.
-      if (db_model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+      if (db_model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
       {
         SnowflakeDbConnection snowflakeDbConnection = new SnowflakeDbConnection();
         snowflakeDbConnection.ConnectionString = connection.ConnectionString;

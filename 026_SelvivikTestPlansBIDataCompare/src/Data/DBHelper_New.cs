@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
             var conn = dbFac.CreateConnection();
             conn.ConnectionString = database.ConnectionStringBuilder.ConnectionString;
 
-            if (db_model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+            if (db_model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
             {
                 Snowflake.Data.Client.SnowflakeDbConnection snowflakeConnection = new Snowflake.Data.Client.SnowflakeDbConnection();
 
@@ -130,16 +130,16 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
             {
                 switch (supportedDBType_Connection)
                 {
-                    case SupportedDBType_Connection.SQLSERVER:
+                    case SupportedDBType_Connection.SqlServer:
                         Query = "select top " + RowCount + " * from  (" + Query.Replace(";", "") + ") as Test";
                         break;
-                    case SupportedDBType_Connection.ORACLE:
+                    case SupportedDBType_Connection.Oracle:
                         Query = "select  * from (" + Query.Replace(";", "") + ")  Test WHERE ROWNUM <=" + RowCount;
                         break;
                     case SupportedDBType_Connection.MYSQL:
                         Query = "select  top " + RowCount + " * from (" + Query.Replace(";", "") + ") as Test";
                         break;
-                    case SupportedDBType_Connection.POSTGRESQL:
+                    case SupportedDBType_Connection.PostgreSql:
                         Query = "select  * from (" + Query.Replace(";", "") + ") as Test limit " + RowCount;
                         break;
                     case SupportedDBType_Connection.ODBC:
@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                         else
                             Query = "select  * from (" + Query.Replace(";", "") + ") as Test " + RowCount;
                         break;
-                    case SupportedDBType_Connection.SNOWFLAKE:
+                    case SupportedDBType_Connection.SnowFlake:
                         Query = "select  * from (" + Query.Replace(";", "") + ") as Test limit " + RowCount;
                         break;
                 }

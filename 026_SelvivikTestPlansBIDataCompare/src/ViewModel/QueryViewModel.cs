@@ -353,8 +353,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // Oracle, SQL Server and Snowflake workschemas are registered with DBManager
                     // and queried against the live connection. Every other type is queried from
                     // the per-test-case SQLite file built in the else branch.
-                    if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE ||
-                        workschema.DBType_Connection == SupportedDBType_Connection.MSSQL || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle ||
+                        workschema.DBType_Connection == SupportedDBType_Connection.SqlServer || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                     {
                         DBManager.AddDatabase(workschema);
                         var dbEntry = DBManager.Databases[workschema.Display_name];
@@ -649,8 +649,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 WorkschemaModel workschema = TreeModelData.Instance.CurrentWorkschema;
                 DBModel db_model_source = new DBModel();
                 db_model_source.CreateDBModel(workschema);
-                if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE ||
-                    workschema.DBType_Connection == SupportedDBType_Connection.MSSQL || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle ||
+                    workschema.DBType_Connection == SupportedDBType_Connection.SqlServer || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                 {
                     DBManager.AddDatabase(workschema);
                     var dbEntry = DBManager.Databases[workschema.Display_name];
@@ -923,8 +923,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // The form's ModelId decides the fourth argument of the constructor method: a
                 // ModelId of zero passes true, anything else passes false.
                 int modelid = meform.ModelId;
-                if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE ||
-                    workschema.DBType_Connection == SupportedDBType_Connection.MSSQL || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle ||
+                    workschema.DBType_Connection == SupportedDBType_Connection.SqlServer || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                 {
                     DBManager.AddDatabase(workschema);
                     var dbEntry = DBManager.Databases[workschema.Display_name];
@@ -1093,14 +1093,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             WorkschemaModel workschema = TreeModelData.Instance.CurrentWorkschema;
             StringBuilder createSCriptBuilder = new StringBuilder();
-            if (workschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+            if (workschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
             {
                 // For SQL Server the query is turned into SELECT ... INTO. Replace is
                 // case-sensitive and inserts the INTO before every uppercase "FROM" in the query
                 // text.
                 createSCriptBuilder.Append(Query.Replace("FROM", " INTO " + tableName + " FROM "));
             }
-            else if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+            else if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
             {
                 // Oracle and Snowflake wrap the query in CREATE TABLE ... AS. Any other connection
                 // type leaves the script empty.
@@ -1199,12 +1199,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             WorkschemaModel workschema = TreeModelData.Instance.CurrentWorkschema;
             string src_create_table = string.Empty;
             string trg_create_table = string.Empty;
-            if (workschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+            if (workschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
             {
                 src_create_table = DataCompare_Model.Source_Query_Builder.Replace("FROM", " INTO " + src_tab_name + " FROM ");
                 trg_create_table = DataCompare_Model.Target_Query_Builder.Replace("FROM", " INTO " + trg_tab_name + " FROM ");
             }
-            else if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+            else if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
             {
                 src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + DataCompare_Model.Source_Query_Builder + ")";
                 trg_create_table = "CREATE TABLE " + trg_tab_name + " AS (" + DataCompare_Model.Target_Query_Builder + ")";
@@ -1720,11 +1720,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                     WorkschemaModel workschema = TreeModelData.Instance.CurrentWorkschema;
                                     string src_create_table = string.Empty;
-                                    if (workschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                                    if (workschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                                     {
                                         src_create_table = DataCompare_Model.Source_Query_Builder.Replace("FROM", " INTO " + src_tab_name + " FROM ");
                                     }
-                                    if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                     {
                                         src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + DataCompare_Model.Source_Query_Builder + ")";
                                     }
@@ -1739,7 +1739,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         foreach (DataColumn dc in dr_data.Tables[0].Columns)
                                         {
                                             mc = new MappingColumn();
-                                            if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE)
+                                            if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle)
                                             {
                                                 // On Oracle, column names are wrapped in double
                                                 // quotes so that each name is kept exactly as the
@@ -1773,8 +1773,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     List<string> master_src = new List<string>();
                                     int modelid = meform.ModelId;
 
-                                    if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE ||
-                                        workschema.DBType_Connection == SupportedDBType_Connection.MSSQL || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle ||
+                                        workschema.DBType_Connection == SupportedDBType_Connection.SqlServer || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                     {
                                         DBManager.AddDatabase(workschema);
                                         var dbEntry = DBManager.Databases[workschema.Display_name];
@@ -1860,11 +1860,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             WorkschemaModel workschema = TreeModelData.Instance.CurrentWorkschema;
                             string src_create_table = string.Empty;
-                            if (workschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                            if (workschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 src_create_table = DataCompare_Model.Source_Query_Builder.Replace("FROM", " INTO " + src_tab_name + " FROM ");
                             }
-                            if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                            if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + DataCompare_Model.Source_Query_Builder + ")";
                             }
@@ -1879,7 +1879,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 foreach (DataColumn dc in dr_data.Tables[0].Columns)
                                 {
                                     mc = new MappingColumn();
-                                    if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE)
+                                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle)
                                     {
                                         mc.Column_Name = "\"" + dc.ColumnName + "\"";
                                     }
@@ -1910,8 +1910,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             List<string> master_src = new List<string>();
                             int modelid = meform.ModelId;
 
-                            if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE ||
-                                workschema.DBType_Connection == SupportedDBType_Connection.MSSQL || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                            if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle ||
+                                workschema.DBType_Connection == SupportedDBType_Connection.SqlServer || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 DBManager.AddDatabase(workschema);
                                 var dbEntry = DBManager.Databases[workschema.Display_name];

@@ -46,7 +46,7 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
           BIModel bimodel = (BIModel) (param as List<object>)[1];
           // Software types other than Power BI and Tableau are ignored, and the finally still
           // clears the busy state.
-          if (bimodel.BI_Type.softwareType == BISoftware.PWRBI)
+          if (bimodel.BI_Type.softwareType == BISoftware.POWER_BI)
           {
             await this.Capture_PowerBi(bimodel);
           }
@@ -92,7 +92,7 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
         if (param is List<object> && (param as List<object>).Count > 1 && (param as List<object>)[0] != null && (param as List<object>)[1] != null)
         {
           BIModel bimodel = (BIModel) (param as List<object>)[1];
-          if (bimodel.BI_Type.softwareType == BISoftware.PWRBI)
+          if (bimodel.BI_Type.softwareType == BISoftware.POWER_BI)
             await this.Bookmarks_Powerbi(bimodel);
         }
       }

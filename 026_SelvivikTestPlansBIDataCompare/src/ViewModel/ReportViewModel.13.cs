@@ -73,9 +73,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     searcyBoxWindow.VerticalAlignment = System.Windows.VerticalAlignment.Top;
                     if (obj.ToString().ToUpper() == "SOURCE")
                     {
-                        if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.Tableau))
+                        if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.TABLEAU))
                         {
-                            TableauSearch tableauSearch = new TableauSearch(Entities.TPType.BIDataCompare, BIModel_One, this.DataCompare_Model.DefaultFormat);
+                            TableauSearch tableauSearch = new TableauSearch(Entities.TPType.DataCompare, BIModel_One, this.DataCompare_Model.DefaultFormat);
                             searcyBoxWindow.Content = tableauSearch;
                             searcyBoxWindow.ShowDialog();
                             // ShowDialog blocks until the search window closes, so the busy
@@ -113,14 +113,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 });
                             }
                         }
-                        else if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.PowerBi))
+                        else if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.POWER_BI))
                         {
                             // Bookmark data is cleared on every nested child before the search
                             // opens, so it starts without bookmarks left from an earlier pick.
                             var bimodels = BIModel_One.Children.FindItem(p => p.Children).ToList();
                             bimodels.ForEach(p => p.Bookmark_Data = string.Empty);
                             searcyBoxWindow.Header = "PowerBI Search";
-                            PowerBi_Search powerbiSearch = new PowerBi_Search(Entities.TPType.BIDataCompare, BIModel_One, DataCompare_Model.DefaultFormat,Source_UserandRoles);
+                            PowerBi_Search powerbiSearch = new PowerBi_Search(Entities.TPType.DataCompare, BIModel_One, DataCompare_Model.DefaultFormat,Source_UserandRoles);
                             searcyBoxWindow.Content = powerbiSearch;
                             searcyBoxWindow.ShowDialog();
                             Is_BusyModel.SetBusyIndicator(true, "Loading...");
@@ -156,9 +156,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     else if (obj.ToString().ToUpper() == "TARGET")
                     {
-                        if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.Tableau))
+                        if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.TABLEAU))
                         {
-                            TableauSearch tableauSearch = new TableauSearch(TPType.BIDataCompare, BIModel_Two, this.DataCompare_Model.DefaultFormat);
+                            TableauSearch tableauSearch = new TableauSearch(TPType.DataCompare, BIModel_Two, this.DataCompare_Model.DefaultFormat);
                             searcyBoxWindow.Content = tableauSearch;
                             searcyBoxWindow.ShowDialog();
                             Is_BusyModel.SetBusyIndicator(true, "Loading...");
@@ -191,12 +191,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 });
                             }
                         }
-                        else if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.PowerBi))
+                        else if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.POWER_BI))
                         {
                             var bimodels = BIModel_Two.Children.FindItem(p => p.Children).ToList();
                             bimodels.ForEach(p => p.Bookmark_Data = string.Empty);
                             searcyBoxWindow.Header = "PowerBI Search";
-                            PowerBi_Search powerbiSearch = new PowerBi_Search(Entities.TPType.BIDataCompare, BIModel_Two, DataCompare_Model.DefaultFormat);
+                            PowerBi_Search powerbiSearch = new PowerBi_Search(Entities.TPType.DataCompare, BIModel_Two, DataCompare_Model.DefaultFormat);
                             searcyBoxWindow.Content = powerbiSearch;
                             searcyBoxWindow.ShowDialog();
                             Is_BusyModel.SetBusyIndicator(true, "Loading...");

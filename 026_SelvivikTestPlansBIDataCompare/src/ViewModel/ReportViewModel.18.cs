@@ -126,7 +126,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             bool loggedIn = true;
             switch (biConnectionType)
             {
-                case BISoftware.Web_Intelligence:
+                case BISoftware.OBIEE:
                     {
                         loggedIn = await BIServiceContext.Instance.CheckBISession(connectionUsers);
                         if (loggedIn)
@@ -137,32 +137,32 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         break;
                     }
-                case BISoftware.SAP_BusinessObjects:
+                case BISoftware.BUSINESS_OBJECTS:
                     {
                         loggedIn = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
                         break;
                     }
-                case BISoftware.Cognos_Analytics:
+                case BISoftware.COGNOS:
                     {
                         loggedIn = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
                         break;
                     }
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     {
                         loggedIn = await TableauServiceContext.Instance.CheckBISession(connectionUsers, false);
                         break;
                     }
-                case BISoftware.BI_Publisher:
+                case BISoftware.BI_PUBLISHER:
                     {
                         loggedIn = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
                         break;
                     }
-                case BISoftware.MicroStrategy:
+                case BISoftware.MICROSTRATEGY:
                     {
                         loggedIn = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
                         break;
                     }
-                case BISoftware.Power_BI:
+                case BISoftware.POWER_BI:
                     {
                         // Power BI checks only the first user, so connectionUsers must not be
                         // empty; the connection check runs only when the token is no longer alive.

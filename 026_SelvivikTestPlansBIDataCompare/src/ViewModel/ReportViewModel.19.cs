@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
        return;
      
       var modelCollection = new DataCompareModelCollection();
-      if (BIModel_One.BI_Type.softwareType == BISoftware.PowerBI)
+      if (BIModel_One.BI_Type.softwareType == BISoftware.POWER_BI)
       {
        var powerbiReportModelCollection = new DataCompareModelCollection();
        foreach (var reportModel in viewModel.ViewModel.Collection)

@@ -73,7 +73,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Any report_type other than SOURCE_REPORT or TARGET_REPORT leaves connModel null,
                 // so this dereference throws into the catch below, which logs it and leaves the
                 // report's parameters unchanged.
-                if (connModel.BI_Type.softwareType == BISoftware.SAP_BI) // SAP BI
+                if (connModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) // SAP BI
                 {
                     var parameterArray = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -184,7 +184,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameters = parameters.Substring(0, parameters.Length - 1);
                     }
                 }
-                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS_BI)
+                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var parameterArray = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -371,7 +371,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Unlike the synchronous variant, SAP prompts here are looked up by the full path,
                 // and the REST default values are always used, whatever SDK type the connection
                 // has.
-                if (connModel.BI_Type.softwareType == BISoftware.SAP_BI)
+                if (connModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var param_array = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -418,7 +418,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameters = parameters.Substring(0, parameters.Length - 1);
                     }
                 }
-                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS_BI)
+                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var param_array = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 

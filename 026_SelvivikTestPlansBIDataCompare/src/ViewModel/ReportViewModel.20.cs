@@ -63,27 +63,27 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // Software types not listed here keep true and go straight to parsing without a
             // session check.
             bool _canConnect = true;
-            if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI)
+            if (this.BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 _canConnect = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { this.BIModel_One });
             }
-            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.SAPBOXI)
+            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 _canConnect = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { this.BIModel_One });
             }
-            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_IBM_Cognos)
+            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 _canConnect = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { this.BIModel_One });
             }
-            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_Tableau)
+            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 _canConnect = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { this.BIModel_One }, false);
             }
-            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_Microsoft_PowerBILocal)
+            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 _canConnect = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { this.BIModel_One });
             }
-            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_Microsoft_MicroStrategy)
+            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 _canConnect = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { this.BIModel_One });
             }
@@ -91,7 +91,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 if (this.BIModel_One != null)
                 {
-                    if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI)
+                    if (this.BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         // Only the BI type needs a user cookie before its reports can be fetched.
                         // The configured TimeOut is passed on.
@@ -127,7 +127,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                             // BI and BI_Microsoft_PowerBILocal links share one parser and the same
                             // keys.
-                            if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI || this.BIModel_One.BI_Type.softwareType == BISoftware.BI_Microsoft_PowerBILocal)
+                            if (this.BIModel_One.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel_One.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 kvCollection = HttpWebUtility.ParseUrl(line, true);
                                 // Takes the value of the first parsed pair and keeps the text
@@ -186,7 +186,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // Only the first usable line becomes an entry. Reading stops here.
                                 break;
                             }
-                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.SAPBOXI)
+                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 kvCollection = SAPHttpWebUtility.ParseUrl(line, true);
                                 string docId = kvCollection.Where(x => x.Key.ToLower().Trim() == "docId".ToLower().Trim()).Select(x => x.Value).FirstOrDefault();
@@ -423,7 +423,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 });
                                 break;
                             }
-                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_IBM_Cognos)
+                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.COGNOS)
                             {
 
                                 kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
@@ -456,7 +456,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 collection.Add(DataCompare_Model);
                                 break;
                             }
-                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_Tableau)
+                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 kvCollection = TableauHttpWebUtility.ParseUrl(line, true);
                                 string sourcePath = kvCollection.Where(x => x.Key.ToLower().Trim() == "RS.path".ToLower().Trim()).Select(x => x.Value).FirstOrDefault();
@@ -540,7 +540,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 collection.Add(DataCompare_Model);
                                 break;
                             }
-                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_Microsoft_MicroStrategy)
+                            else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 kvCollection = MicroHttpWebUtility.ParseUrl(line, true);
                                 string sourcePath = kvCollection.Where(x => x.Key.ToLower().Trim() == "RS.path".ToLower().Trim()).Select(x => x.Value).FirstOrDefault();

@@ -63,33 +63,33 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // The session check is chosen by the target platform, yet for BusinessIntelligence
                 // it checks BIModel_One while every other platform checks BIModel_Two. A platform
                 // with no branch here keeps checkstatus = true and goes on without a check.
-                if (BIModel_Two.BI_Type.softwareType == BISoftware.BusinessIntelligence)
+                if (BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     var response = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_One });
                     checkstatus = response;
                 }
-                else if (BIModel_Two.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var response = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two });
                     checkstatus = response;
                 }
-                else if (BIModel_Two.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel_Two.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var response = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two });
                     checkstatus = response;
                 }
-                else if (BIModel_Two.BI_Type.softwareType == BISoftware.Tableau)
+                else if (BIModel_Two.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     // The Tableau check alone passes a second argument, false, to CheckBISession.
                     var response = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two }, false);
                     checkstatus = response;
                 }
-                else if (BIModel_Two.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (BIModel_Two.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     var response = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two});
                     checkstatus = response;
                 }
-                else if (BIModel_Two.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (BIModel_Two.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     var response = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two});
                     checkstatus = response;
@@ -104,7 +104,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // cookie, created with Settings.TimeOut before the file is read.
                     if (BIModel_Two != null)
                     {
-                        if (BIModel_Two.BI_Type.softwareType == BISoftware.BusinessIntelligence)
+                        if (BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             await Entities.Cookie_Container.CreateUsersCookie(new List<BIModel>() { BIModel_Two }, Settings.TimeOut);
                         }
@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 // BusinessIntelligence and BIPublisher links share one parser and
                                 // one set of rules.
-                                if (BIModel_Two.BI_Type.softwareType == BISoftware.BusinessIntelligence || BIModel_Two.BI_Type.softwareType == BISoftware.BIPublisher)
+                                if (BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE || BIModel_Two.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     kv_collection = HttpWebUtility.ParseUrl(line);
 
@@ -198,7 +198,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     collection.Add(DataCompare_Model);
                                     break;
                                 }
-                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.SAPBO)
+                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     // The SAP branch fills no model fields itself and adds nothing
                                     // to collection. So unless sAPHttpWebUtility adds to it, the
@@ -224,7 +224,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     await Task.Run(() => sAPHttpWebUtility());
                                     break;
                                 }
-                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     kv_collection = CognosHttpWebUtility.ParseUrl(line);
 
@@ -241,7 +241,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     collection.Add(DataCompare_Model);
                                     break;
                                 }
-                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     kv_collection = TableauHttpWebUtility.ParseUrl(line);
 
@@ -354,7 +354,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     break;
                                 }
 
-                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (BIModel_Two.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     kv_collection = MicroHttpWebUtility.ParseUrl(line);
 

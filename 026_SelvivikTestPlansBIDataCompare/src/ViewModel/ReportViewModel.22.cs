@@ -157,7 +157,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 						}
 						// Marks data are not used for Power BI, so the stale target marks are
 						// dropped.
-						if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.PowerBI) {
+						if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI) {
 							DataCompare_Model.TargetMarksData = null;
 							if(DataCompare_Model.DefaultFormat.Equals("PDF")) {
 							// In PDF format only a matching report kind may be compared. On a
@@ -273,7 +273,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 						DataCompare_Model.TargetMarksData = model1.SourceMarksData;
 						DataCompare_Model.TargetFiltersData = model1.SourceFiltersData;
 						DataCompare_Model.TargetParametersCollection = model1.SourceParametersCollection;
-						if (DataCompare_Model.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.PowerBI) {
+						if (DataCompare_Model.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.POWER_BI) {
 							DataCompare_Model.TargetMarksData = null;
 						}
 					}

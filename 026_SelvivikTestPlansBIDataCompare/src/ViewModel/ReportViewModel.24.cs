@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
 
                 string url = string.Empty;
-                if (modal.BI_Type.softwareType == BISoftware.BusinessObjects)
+                if (modal.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // This branch tests report.Model_type, not the per-side model_type, so both
                     // sides use the URL kind of the report as a whole.
@@ -96,21 +96,21 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     else
                         url = GetPublishedReportUrl(modal, path, report.DefaultFormat);
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.SAP)
+                else if (modal.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     url = GetSAPUrl(modal, catalog, report.DefaultFormat);
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.Tableau)
+                else if (modal.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     url = DataCompareLib.Instance.GetTableauUrl(modal, report, report_type, report.DefaultFormat);
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (modal.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     url = GetMicroStrategyUrl(modal, catalog, Parameter_string, report.DefaultFormat);
                 }
 
                 // Micro Strategy and Tableau handle their parameters themselves
-                if (modal.BI_Type.softwareType != BISoftware.MicroStrategy && modal.BI_Type.softwareType != BISoftware.Tableau && !string.IsNullOrEmpty(Parameter_string))
+                if (modal.BI_Type.softwareType != BISoftware.MICROSTRATEGY && modal.BI_Type.softwareType != BISoftware.TABLEAU && !string.IsNullOrEmpty(Parameter_string))
                 {
                     // Parameters are appended with "&", which assumes the base URL already has a
                     // query string. MicroStrategy and Tableau are left out because their URL
@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     url = url + "&" + Parameter_string; //Add the user-defined parameters to the url
                 }
 
-                if (modal.BI_Type.softwareType == BISoftware.BusinessObjects)
+                if (modal.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     #region Getting data from Web
                     if (report.DefaultFormat.ToUpper().Equals("DATA"))
@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     #endregion
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (modal.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     #region Getting data from Web
                     // Trim is called on Parameter_string, so a null value throws here. Stored
@@ -163,13 +163,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     #endregion
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (modal.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     #region Getting data from Bi Publisher
                     reportData = BIPublisherServiceContext.Instance.GetReportDocumentData(modal, path, report.DefaultFormat, Parameter_string, maxRowsCount, Settings.TimeOut);
                     #endregion
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.SAP)
+                else if (modal.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     #region Getting data from BusinessObjects
                     Logger4Net.Write(LogLevel.Info, "In Benchmark");
@@ -217,7 +217,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     #endregion
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.Cognos)
+                else if (modal.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     #region Getting data from Cognos
                     if (!string.IsNullOrEmpty(path))
@@ -232,7 +232,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     #endregion
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.PowerBI)
+                else if (modal.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     #region Getting data from PowerBI
                     // This is an exact, case-sensitive match on "PDF". Any other format, such as
@@ -503,7 +503,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     #endregion
                 }
-                else if (modal.BI_Type.softwareType == BISoftware.Tableau && !string.IsNullOrEmpty(path))
+                else if (modal.BI_Type.softwareType == BISoftware.TABLEAU && !string.IsNullOrEmpty(path))
                 {
                     #region Getting data from Tableau
                     // The UseTabCMD config setting decides between exporting with the tabcmd

@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 // For SAP BI, the id passed to the prompt call depends on the model type. Webi and
                 // Crystal use the document id, and PDF uses the full id.
-                if (bIModel.BI_Type.softwareType == BISoftware.SAPBI)
+                if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     string[] parameters = outParams.Split(delimeterUrl, StringSplitOptions.RemoveEmptyEntries);
 
@@ -189,7 +189,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     outParams = outParams + "&" + parameterData;
                     if (outParams.EndsWith("&")) outParams = outParams.Substring(0, outParams.Length - 1);
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (bIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     string[] parameters = outParams.Split(delimeterUrl, StringSplitOptions.RemoveEmptyEntries);
                     string[] delimiterDR = reportpath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries);
@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => { viewModel.IsThreadInProgress = false; });
                 }
 
-                else if (bIModel.BI_Type.softwareType == BISoftware.BOBI)
+                else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     string[] parameters = outParams.Split(delimeterUrl, StringSplitOptions.RemoveEmptyEntries);
                     // Only the BOBI prompt call runs on a worker thread. The other servers are
@@ -340,7 +340,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     if (outParams.EndsWith("&")) outParams = outParams.Substring(0, outParams.Length - 1);
 
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
 
                     // With nothing stored, the parameter XML is fetched from the server and used
@@ -424,7 +424,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         msParameterData = "&" + parameterData;
                         if (msParameterData.EndsWith("&")) msParameterData = msParameterData.Substring(0, (msParameterData.Length - 1));
                     }
-                    if (bIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         outParams = msParameterData;
                     }
@@ -438,7 +438,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 else
                 {
                     string[] queryparams = null;
-                    if (bIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // MicroStrategy reads the rebuilt msParameterData, because outParams may
                         // hold raw XML when nothing was stored.
@@ -463,7 +463,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             newNameValuePair.Parameter_Name = HttpUtility.UrlDecode(individualParam[0]).Trim();
                         if (individualParam.Length >= 2)
                             newNameValuePair.Parameter_Value = HttpUtility.UrlDecode(individualParam[1]).Trim();
-                        if (bIModel.BI_Type.softwareType == BISoftware.SAPBI && (model1== BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                        if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model1== BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
                         {
                             if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISS"))
                             {
@@ -484,7 +484,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // whole fill, and the parameters added before it stay in the list.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
-                        else if (bIModel.BI_Type.softwareType == BISoftware.SAPBI)
+                        else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (model1 == BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal)
                             {
@@ -681,7 +681,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (bIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (bIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             // The prompt XML is deserialized again for every parameter, so changes
                             // made to the prompt models do not carry over from one parameter to
@@ -806,7 +806,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (bIModel.BI_Type.softwareType == BISoftware.BOBI)
+                        else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             string[] dd = { "#_#" };
                             // The value has the form "type#_#value". The type is chosen by
@@ -834,7 +834,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                         }
 
-                        else if (bIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // The prompt is found by containment of its label in the decoded,
                             // upper-cased parameter name.

@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
             }
-            else if (model.BI_Type.softwareType == BISoftware.SAP && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
             {
                 await Task.Factory.StartNew(() => AddDataToControlReportOne(DataCompare_Model.BICONN_ID_ONE));
             }
@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
             }
-            else if (model.BI_Type.softwareType == BISoftware.SAP && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
             {
                 await Task.Factory.StartNew(() => AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO));
             }
@@ -941,7 +941,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // The branch is chosen by the plan's BIModel vendor, not by the source or
                         // target model picked above, so both sides are encoded with the plan's
                         // vendor rules.
-                        if (e.Plan.BIModel.BI_Type.softwareType != BISoftware.MicroStrategy)
+                        if (e.Plan.BIModel.BI_Type.softwareType != BISoftware.MICROSTRATEGY)
                         {
                             var coll = (ICollectionView)e.Tag;
                             var collparam_collectionvalue = (ObservableCollection<PageParameters>)coll.SourceCollection;
@@ -949,13 +949,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 // BOBJ_XI4 and CrystalReports are both caught here, so the
                                 // separate CrystalReports branch further down is never reached.
-                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BOBJ_XI4 || e.Plan.BIModel.BI_Type.softwareType == BISoftware.CrystalReports)
+                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) +
                                                              "=" +
                                                              HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.SAP)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     var param_name = HttpUtility.UrlEncode(row.Parameter_Name.Trim());
                                     // With the Java SDK, Webi and Crystal rows carry the parameter
@@ -1018,20 +1018,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     row.Parameter_Value = "(#" + row.Selected_Cognos_PromptValueType.Id + "#)" + HttpUtility.UrlEncode(row.Parameter_Value);
                                     param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) + "=" + row.Parameter_Value + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.CrystalReports)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) +
                                                              "=" +
                                                              HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BIPLUS)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     var param_name = HttpUtility.UrlEncode(row.Parameter_Name.Trim());
                                     // BIPLUS puts the parameter type between the name and value
                                     // with a "#_#" marker, for example "Region=String#_#East".
                                     param_collectionvalue += param_name + "=" + row.BIP_Parameter_Type.Item.ToString() + "#_#" + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     // Every row overwrites the whole string with the text of the
                                     // Tag, so the result does not depend on the number of rows.
@@ -1060,7 +1060,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Dictionary<string, Dictionary<string, string>> promptelementslist_selected = new Dictionary<string, Dictionary<string, string>>();
                             foreach (PageParameters row in collparam_collectionvalue)
                             {
-                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     var name1 = row.Prompt_Data_List_MS_Key;
                                     Dictionary<string, string> dynamic = new Dictionary<string, string>();

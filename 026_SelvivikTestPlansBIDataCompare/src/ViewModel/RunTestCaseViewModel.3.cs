@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // is returned. Target_Query must not be null, because Trim is called on it.
                 if (!string.IsNullOrEmpty(dataCompareModel.Target_Query.Trim()))
                 {
-                    if (dataCompareModel.DBCONN_ID_TWO.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                    if (dataCompareModel.DBCONN_ID_TWO.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                     {
                         try
                         {

@@ -213,22 +213,22 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             bool relogin = true;
             switch (biConnectionType)
             {
-                case BISoftware.BOPROD:
+                case BISoftware.BUSINESS_OBJECTS:
                     relogin = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.Cognos10:
+                case BISoftware.COGNOS:
                     relogin = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     relogin = await TableauServiceContext.Instance.CheckBISession(connectionUsers, false);
                     break;
-                case BISoftware.BIPUB:
+                case BISoftware.BI_PUBLISHER:
                     relogin = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.MSTR:
+                case BISoftware.MICROSTRATEGY:
                     relogin = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.POWERBI:
+                case BISoftware.POWER_BI:
                     // Power BI uses only the first connection user, so the list must not be empty.
                     // A live token skips the connection check.
                     relogin = PowerBIServiceContext.Instance.IsTokenAlive(connectionUsers[0]);

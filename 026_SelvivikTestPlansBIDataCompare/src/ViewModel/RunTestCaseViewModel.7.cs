@@ -331,7 +331,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 src_table_sql = run_model.Model.Source_Query_Builder.Replace("FROM", " INTO " + src_Table_Name + " FROM ");
                                 trg_table_sql = run_model.Model.Target_Query_Builder.Replace("FROM", " INTO " + trg_Table_Name + " FROM ");
                             }
-                            else if (repo.DBType_Connection == SupportedDBType_Connection.Postgres)
+                            else if (repo.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 // Postgres and Redshift materialise the builder query with CREATE
                                 // TABLE ... AS.

@@ -80,20 +80,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     reportURL = DataCompareLib.Instance.GetPublishedReportUrl(Report_Connection, reportPath, report.DefaultFormat);
                 }
             }
-            else if (Report_Connection.BI_Type.softwareType == BISoftware.SAP_BO)
+            else if (Report_Connection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 reportURL = DataCompareLib.Instance.GetSAPUrl(Report_Connection, reportCuid, report.DefaultFormat);
             }
-            else if (Report_Connection.BI_Type.softwareType == BISoftware.Tableau)
+            else if (Report_Connection.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 reportURL = DataCompareLib.Instance.GetTableauUrl(Report_Connection, report, report_type, report.DefaultFormat);
             }
-            else if (Report_Connection.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (Report_Connection.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 reportURL = DataCompareLib.Instance.GetMicroStrategyUrl(Report_Connection, reportCuid, parameters, report.DefaultFormat, Settings.MicroExportPDF_Type.ID);
             }
 
-            if (Report_Connection.BI_Type.softwareType != BISoftware.MicroStrategy && Report_Connection.BI_Type.softwareType != BISoftware.Tableau && !string.IsNullOrEmpty(parameters))
+            if (Report_Connection.BI_Type.softwareType != BISoftware.MICROSTRATEGY && Report_Connection.BI_Type.softwareType != BISoftware.TABLEAU && !string.IsNullOrEmpty(parameters))
             {
                 reportURL = reportURL + "&" + parameters;
             }
@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         reportData = Cookie_Container.Download11GFileBytes(reportURL, Report_Connection.Cookie, Settings.TimeOut, Report_Connection, modelType);
                     }
                 }
-                else if (Report_Connection.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (Report_Connection.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     if (report.DefaultFormat.ToUpper().Equals("DATA"))
                     {
@@ -125,11 +125,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         reportData = Cookie_Container.Download11GFileBytes(reportURL, Report_Connection.Additional_cookie, Settings.TimeOut, Report_Connection, modelType);
                     }
                 }
-                else if (Report_Connection.BI_Type.softwareType == BISoftware.BI_Publisher)
+                else if (Report_Connection.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     reportData = BIPublisherServiceContext.Instance.GetReportDocumentData(Report_Connection, reportPath, report.DefaultFormat, parameters, report_Rows_Count, report.Settings.TimeOut);
                 }
-                else if (Report_Connection.BI_Type.softwareType == BISoftware.SAP_BO)
+                else if (Report_Connection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     Logger4Net.Write(LogLevel.Info, "In Benchmark");
                     if (!string.IsNullOrEmpty(reportPath))
@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                     }
                 }
-                else if (Report_Connection.BI_Type.softwareType == BISoftware.Cognos)
+                else if (Report_Connection.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     if (!string.IsNullOrEmpty(reportPath))
                     {
@@ -181,7 +181,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameters = cognosParameters;
                     }
                 }
-                else if (Report_Connection.BI_Type.softwareType == BISoftware.Power_BI)
+                else if (Report_Connection.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (report.DefaultFormat.Equals("PDF"))
                     {
@@ -418,7 +418,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                     }
                 }
-                else if (Report_Connection.BI_Type.softwareType == BISoftware.Tableau)
+                else if (Report_Connection.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     if (!string.IsNullOrEmpty(reportPath))
                     {

@@ -35,10 +35,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         break;
                     await Cookie_Container.CreateUsersCookie(connectionUsers, Settings.TimeOut, false);
                     break;
-                case BISoftware.SAP_BO:
+                case BISoftware.BUSINESS_OBJECTS:
                     result = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.IBM_Cognos:
+                case BISoftware.COGNOS:
                     result = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
                 case BISoftware.TABLEAU:
@@ -47,7 +47,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 case BISoftware.BI_PUBLISHER:
                     result = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.MICRO_STRATEGY:
+                case BISoftware.MICROSTRATEGY:
                     result = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
                 // Only the first user is checked, so connectionUsers must hold at least one entry

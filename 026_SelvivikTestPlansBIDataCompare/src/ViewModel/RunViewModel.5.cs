@@ -214,7 +214,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                 }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.Snowflake)
+                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                 {
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                 }
@@ -552,7 +552,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                     sqll = "CREATE TABLE " + trgTableName + " AS (" + run_model.Model.Target_Query_Builder + ")";
                                 }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.Snowflake)
+                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                 {
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                     sqll = "CREATE TABLE " + trgTableName + " AS (" + run_model.Model.Target_Query_Builder + ")";

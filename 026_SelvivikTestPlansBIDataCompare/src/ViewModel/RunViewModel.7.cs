@@ -81,7 +81,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
             // build the URL to download the report
             string url = string.Empty;
-            if (bIModel.BI_Type.softwareType == BISoftware.CognosBI)
+            if (bIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 if (bIModel_type != BIModelType.CognosBIPublishedReport)
                 {
@@ -92,26 +92,26 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     url = DataCompareLib.Instance.GetPublishedReportUrl(bIModel, path, report.DefaultFormat);
                 }
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+            else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 url = DataCompareLib.Instance.GetSAPUrl(bIModel, cuid, report.DefaultFormat);
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 url = DataCompareLib.Instance.GetTableauUrl(bIModel, report, report_type, report.DefaultFormat);
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+            else if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 url = DataCompareLib.Instance.GetMicroStrategyUrl(bIModel, cuid, parameters, report.DefaultFormat, Settings.MicroExportPDF_Type.ID);
             }
             // MicroStrategy and Tableau receive the parameters while their URLs are built. Every
             // other type gets them appended as a query string.
-            if ((bIModel.BI_Type.softwareType != BISoftware.Microstrategy) && (bIModel.BI_Type.softwareType != BISoftware.Tableau) && !string.IsNullOrEmpty(parameters))
+            if ((bIModel.BI_Type.softwareType != BISoftware.MICROSTRATEGY) && (bIModel.BI_Type.softwareType != BISoftware.TABLEAU) && !string.IsNullOrEmpty(parameters))
             {
                 url = url + "&" + parameters;
             }
 
-            if (bIModel.BI_Type.softwareType == BISoftware.CognosBI)
+            if (bIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 if (report.DefaultFormat.ToUpper().Equals("DATA"))
                 {
@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     reportData = Cookie_Container.Download11GFileBytes(url, bIModel.Cookie, Settings.TimeOut, bIModel, bIModel_type);
                 }
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+            else if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 if (report.DefaultFormat.ToUpper().Equals("DATA"))
                 {
@@ -133,11 +133,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     reportData = Cookie_Container.Download11GFileBytes(url, bIModel.Additional_cookie, Settings.TimeOut, bIModel, bIModel_type);
                 }
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (bIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 reportData = BIPublisherServiceContext.Instance.GetReportDocumentData(bIModel, path, report.DefaultFormat, parameters, MaxRowsCount, report.Settings.TimeOut);
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+            else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 Logger4Net.Write(LogLevel.Debug, "In Benchmark");
                 if (!string.IsNullOrEmpty(path))
@@ -185,7 +185,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.CognosTM1)
+            else if (bIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 if (!string.IsNullOrEmpty(path))
                 {
@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     parameters = additionalOutput;
                 }
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.PowerBI)
+            else if (bIModel.BI_Type.softwareType == BISoftware.POWER_BI)
             {
                 if (report.DefaultFormat.Equals("PDF"))
                 {
@@ -527,7 +527,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
 
 
-            else if (bIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (!string.IsNullOrEmpty(path))
                 {

@@ -42,7 +42,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     Selvivik.Data.MicroPromptModelCollection micropromptModelCollection = new MicroPromptModelCollection();
 
-                    if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+                    if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                     {
                         // Split before any defaults are appended, so the "already present" check
                         // below looks only at entries the test case already had.
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model.Target_Parameters = model.Target_Parameters.Substring(0, model.Target_Parameters.Length - 1);
                         }
                     }
-                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.IBM)
+                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                     {
                         string[] strArr = model.Target_Parameters.Split(strKey, StringSplitOptions.RemoveEmptyEntries);
 
@@ -255,7 +255,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model.Target_Parameters = model.Target_Parameters.Substring(0, model.Target_Parameters.Length - 1);
                         }
                     }
-                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BIP)
+                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BI_PUBLISHER)
                     {
                         string[] strArr = model.Target_Parameters.Split(strKey, StringSplitOptions.RemoveEmptyEntries);
 
@@ -455,7 +455,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // These checks use BICONN_ID_ONE, while the defaults above were chosen
                         // from BICONN_ID_TWO.
-                        if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+                        if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                             && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
                             && (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.JS_SDK))
                         {
@@ -481,7 +481,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // added.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
-                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                             && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
                             && (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.REST))
                         {
@@ -686,7 +686,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP) && (model.Model_type == BIModelType.CRYSTAL))
+                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS) && (model.Model_type == BIModelType.CRYSTAL))
                         {
                             string[] strKeysn = new string[1];
                             strKeysn[0] = "#_#";
@@ -745,7 +745,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.IBM)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                         {
                             Selvivik.Data.CognosPromptModelCollection cognosPromptModelCollection = Selvivik.Common.Helper.XmlHelper.Deserialize<Selvivik.Data.CognosPromptModelCollection>(strPrompts);
 
@@ -920,7 +920,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BIP)
+                        else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BI_PUBLISHER)
                         {
                             string[] strKeyn = new string[1];
                             strKeyn[0] = "#_#";

@@ -211,7 +211,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     await CreateTargetParameterCollection(TargetModel);
                     // Both BO and PBI_JAVA are matched here, so the later PBI_JAVA branch is never
                     // reached.
-                    if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BO || TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.PBI_JAVA)
+                    if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         PageParameters BOControl = new PageParameters
                         {
@@ -224,7 +224,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         window.Content = BOControl;
                         
                     }
-                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.SAP)
+                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // SAP picks its dialog by model type and SDK type. DASHBOARD or WORKSPACE
                         // uses the JAVA or REST control, and CRYSTAL uses the Crystal control. Any
@@ -294,7 +294,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         window.Height = 700;
                         window.Content = coginos;
                     }
-                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.PBI_JAVA)
+                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
 
                         PageParameters jasper = new PageParameters

@@ -415,7 +415,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
 
                     //Added for cognos
-                    if (reportModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos && !String.IsNullOrEmpty(reportModel.Source_Path) && String.IsNullOrEmpty(reportModel.Source_Project_Id))
+                    if (reportModel.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS && !String.IsNullOrEmpty(reportModel.Source_Path) && String.IsNullOrEmpty(reportModel.Source_Project_Id))
                     {
                         reportModel.Source_SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(reportModel.BICONN_ID_ONE, reportModel.Source_Path);
                     }

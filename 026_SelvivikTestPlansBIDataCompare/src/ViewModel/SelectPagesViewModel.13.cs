@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     continue;
                                 }
                                 KeyValCollection kvCollection = HttpWebUtility.ParseUrl(line, true);
-                                if (BIModel_One.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     // Takes the text after the first '?' in the first parsed
                                     // value. A value with no '?' makes Split return one element,
@@ -156,7 +156,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     Logger4Net.Write(LogLevel.Debug, String.Format("Processed {0}/{1} dashboard pages.", collection.Count, dashboardUrls.Length));
                                     continue;
                                 }
-                                else if (BIModel_One.BI_Type.softwareType == BISoftware.SAP)
+                                else if (BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     // Each platform re-parses the line with its own parser. The
                                     // generic parse from above is used only by the BOBJ branch.
@@ -202,7 +202,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     });
                                     continue;
                                 }
-                                else if (BIModel_One.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (BIModel_One.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
                                     dashboradId = kvCollection.Where(u => u.Key == GenaralLiterals.ID).Select(u => u.Value).FirstOrDefault();
@@ -231,7 +231,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     });
                                     continue;
                                 }
-                                else if (BIModel_One.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     kvCollection = TableauHttpWebUtility.ParseUrl(line, true);
                                     // pageName is read from URLType here and then overwritten by

@@ -350,11 +350,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				if (TestPlan_Details.IsNew)
 				{
 					Settings = new DataCompareSettings();
-					if (TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.PowerBi_OnPermise)
+					if (TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
 					{
 						Settings.ParallelReports = 1;
 					}
-					if (TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.webi)
+					if (TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					{
 						Settings.ParallelReports = 1;
 					}

@@ -280,7 +280,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             string url = string.Empty;
 
-            if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BusinessObjects)
+            if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (model.BICONN_ID_ONE.IsSeleniumConnection && model.BICONN_ID_ONE.UseCustomCredentials)
                 {
@@ -293,7 +293,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 url = url + "?Go&Path=" + HttpUtility.UrlEncode(model.Source_Path) + "&" + model.Source_Parameters + "& Page = " + HttpUtility.UrlEncode(model.Source_Name) + "&Action=Navigate&format=csv&ReportType=Report";
             }
-            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BusinessObjects4)
+            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (model.BICONN_ID_ONE.IsSeleniumConnection && model.BICONN_ID_ONE.UseCustomCredentials)
                 {
@@ -322,7 +322,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     url = url + "&" + model.Source_Parameters;
                 }
             }
-            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 url = model.BICONN_ID_ONE.Url;
 
@@ -338,7 +338,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     url = url + "&" + model.Source_Parameters;
                 }
             }
-            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Tableau)
+            else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (model.BICONN_ID_ONE.IsSeleniumConnection && model.BICONN_ID_ONE.UseCustomCredentials)
                 {
@@ -565,18 +565,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     item.Is_SubscriptionEnabled = TestPlan_Details.Is_SubscriptionEnabled;
 
-                    item.Iswebservice_url_one = BIModel_One.softwareType == BISoftware.Tableau;
-                    item.Istestcasename_readonly = BIModel_One.softwareType == BISoftware.Tableau;
+                    item.Iswebservice_url_one = BIModel_One.softwareType == BISoftware.TABLEAU;
+                    item.Istestcasename_readonly = BIModel_One.softwareType == BISoftware.TABLEAU;
                     // For BusinessObjects and BusinessObjects4 rows, the change URL is the
                     // additional URL when Selenium uses custom credentials, and the plain URL
                     // otherwise. Cognos always uses the URL.
-                    if (item.BI_One.softwareType == BISoftware.BusinessObjects ||
-                            item.BI_One.softwareType == BISoftware.BusinessObjects4 ||
-                            item.BI_One.softwareType == BISoftware.Cognos)
+                    if (item.BI_One.softwareType == BISoftware.OBIEE ||
+                            item.BI_One.softwareType == BISoftware.BUSINESS_OBJECTS ||
+                            item.BI_One.softwareType == BISoftware.COGNOS)
                     {
                         switch (item.BI_One.softwareType)
                         {
-                            case BISoftware.BusinessObjects:
+                            case BISoftware.OBIEE:
                             {
                                 if (item.BI_One.IsSeleniumConnection && item.BI_One.UseCustomCredentials)
                                 {
@@ -590,7 +590,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 break;
                             }
 
-                            case BISoftware.BusinessObjects4:
+                            case BISoftware.BUSINESS_OBJECTS:
                             {
                                 if (item.BI_One.IsSeleniumConnection && item.BI_One.UseCustomCredentials)
                                 {
@@ -604,7 +604,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 break;
                             }
 
-                            case BISoftware.Cognos:
+                            case BISoftware.COGNOS:
                             {
                                 item.SourceChangeURL = item.BI_One.Url;
                                 break;
@@ -612,7 +612,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                     }
 
-                    item.IsShowSortable = BIModel_One.softwareType == BISoftware.Tableau;
+                    item.IsShowSortable = BIModel_One.softwareType == BISoftware.TABLEAU;
                 }
 
                 //------------------------
@@ -655,7 +655,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 List<string> Results = new List<string>();
                 Results = null;
 
-                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.BusinessObjects)
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.OBIEE)
                 {
                     foreach (var res in Results)
                     {
@@ -682,7 +682,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.Source_Report_Type = details[4];
                         DataCompare_Model.BICONN_ID_ONE = BIModel_One;
                         DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, details[0], details[1], details[3], details[4], details[2]);
-                        DataCompare_Model.Type = BISoftware.BusinessObjects;
+                        DataCompare_Model.Type = BISoftware.OBIEE;
                         DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                         DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
                         DataCompare_Model.IsSelected = true;
@@ -716,7 +716,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
 
-                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.BusinessObjects4)
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     foreach (var res in Results)
                     {
@@ -739,7 +739,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.Source_Report_Type = details[4];
                         DataCompare_Model.BICONN_ID_ONE = BIModel_One;
                         DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, details[0], details[1], details[3], details[4], details[2]);
-                        DataCompare_Model.Type = BISoftware.BusinessObjects4;
+                        DataCompare_Model.Type = BISoftware.BUSINESS_OBJECTS;
                         DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                         DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
                         DataCompare_Model.IsSelected = true;
@@ -773,7 +773,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
 
-                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.Cognos)
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.COGNOS)
                 {
                     foreach (var res in Results)
                     {
@@ -796,7 +796,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.Source_Report_Type = details[4];
                         DataCompare_Model.BICONN_ID_ONE = BIModel_One;
                         DataCompare_Model.Navigation_Url_One = GetReportNavigateURL(BIModel_One, details[0], details[1], details[3], details[4], details[2]);
-                        DataCompare_Model.Type = BISoftware.Cognos;
+                        DataCompare_Model.Type = BISoftware.COGNOS;
                         DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                         DataCompare_Model.TestcaseGroup_Id = TestPlan_Details.TestcaseGroup;
                         DataCompare_Model.IsSelected = true;
@@ -830,7 +830,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
 
-                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.Tableau)
+                if (BIModel_One != null && BIModel_One.softwareType == BISoftware.TABLEAU)
                 {
                     // Without a second connection, the target side reuses connection one.
                     BIModel BIModel_Two = null;
@@ -950,7 +950,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.MetaData_Target = view;
 
                             DataCompare_Model.Source_Report_Type = "Comparison";
-                            DataCompare_Model.Type = BISoftware.Tableau;
+                            DataCompare_Model.Type = BISoftware.TABLEAU;
                             DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
 
                             DataCompare_Model.Source_Model_Type = "Percentage";
@@ -1026,7 +1026,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // first field assignment throws.
                             var model = BIModel_One;
                             DataCompareModel DataCompare_Model = null;
-                            if (BIModel_One.softwareType == BISoftware.BusinessObjects)
+                            if (BIModel_One.softwareType == BISoftware.OBIEE)
                             {
                                 DataCompare_Model = new DataCompareModel();
                                 DataCompare_Model.BORuntime = false;
@@ -1034,7 +1034,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.BORuntimeConfig = model.BIQEConfig;
                                 DataCompare_Model.BIConnectionName1 = model.Name;
                                 DataCompare_Model.BIConnectionName2 = model.Name;
-                                DataCompare_Model.Type = BISoftware.BusinessObjects;
+                                DataCompare_Model.Type = BISoftware.OBIEE;
                                 DataCompare_Model.Source_Report_Type = "Comparison"; //Report sub-type is always comparison for business objects
                                 DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                                 DataCompare_Model.BICONN_ID_ONE = model;
@@ -1047,13 +1047,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
                             }
 
-                            if (BIModel_One.softwareType == BISoftware.BusinessObjects4)
+                            if (BIModel_One.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 DataCompare_Model = new DataCompareModel
                                 {
                                     BIConnectionName1 = model.Name,
                                     BIConnectionName2 = model.Name,
-                                    Type = BISoftware.BusinessObjects4,
+                                    Type = BISoftware.BUSINESS_OBJECTS,
                                     Source_Report_Type = "Comparison", //Report sub-type is always comparison for business objects
                                     SubType = ReportSubTypeEnum.Comparison,
                                     BICONN_ID_ONE = model,
@@ -1067,12 +1067,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 };
                             }
 
-                            if (BIModel_One.softwareType == BISoftware.Cognos)
+                            if (BIModel_One.softwareType == BISoftware.COGNOS)
                             {
                                 DataCompare_Model = new DataCompareModel();
                                 DataCompare_Model.BIConnectionName1 = model.Name;
                                 DataCompare_Model.BIConnectionName2 = model.Name;
-                                DataCompare_Model.Type = BISoftware.Cognos;
+                                DataCompare_Model.Type = BISoftware.COGNOS;
                                 DataCompare_Model.Source_Report_Type = "Comparison";
                                 DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                                 DataCompare_Model.BICONN_ID_ONE = model;
@@ -1085,7 +1085,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
                             }
 
-                            if (BIModel_One.softwareType == BISoftware.Tableau)
+                            if (BIModel_One.softwareType == BISoftware.TABLEAU)
                             {
                                 DataCompare_Model = new DataCompareModel(BIModel_One.Executable_Folder);
                                 // Both credentials are assigned and the second replaces the first,
@@ -1103,7 +1103,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.BIConnectionName1 = model.Name;
                                 DataCompare_Model.Istestcasename_readonly = true;
                                 DataCompare_Model.Iswebservice_url_one = true;
-                                DataCompare_Model.Type = BISoftware.Tableau;
+                                DataCompare_Model.Type = BISoftware.TABLEAU;
                                 DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                                 DataCompare_Model.BICONN_ID_ONE = model;
                                 //--------------------
@@ -1175,7 +1175,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.Source_Path = details[2];
                             DataCompare_Model.SourceChangeURL = details[2];
 
-                            if (BIModel_One.softwareType == BISoftware.Tableau)
+                            if (BIModel_One.softwareType == BISoftware.TABLEAU)
                             {
                                 DataCompare_Model.Source_Name = details[1];
                                 // The change URL appends workbook and view names taken from fields
@@ -1209,13 +1209,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // survives.
                                 DataCompare_Model.Source_Parameters = line.Split(new string[] { "?" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
 
-                                if (BIModel_One.softwareType == BISoftware.BusinessObjects)
+                                if (BIModel_One.softwareType == BISoftware.OBIEE)
                                 {
                                     DataCompare_Model.Source_Report_Type = "Comparison"; //Report sub-type is always comparison for business objects
                                     DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                                 }
-                                else if (BIModel_One.softwareType == BISoftware.BusinessObjects4 ||
-                                            BIModel_One.softwareType == BISoftware.Cognos
+                                else if (BIModel_One.softwareType == BISoftware.BUSINESS_OBJECTS ||
+                                            BIModel_One.softwareType == BISoftware.COGNOS
                                             )
                                 {
                                     // For BusinessObjects4 and Cognos, field 5 carries the report
@@ -1251,7 +1251,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             //-----------------------
                             DataCompare_Model.Target_Path = details[3];
                             DataCompare_Model.TargetChangeURL = details[3];
-                            if (BIModel_One.softwareType == BISoftware.Tableau)
+                            if (BIModel_One.softwareType == BISoftware.TABLEAU)
                             {
                                 DataCompare_Model.Target_Name = details[1];
                                 DataCompare_Model.TargetChangeURL = details[3] + "?" + "workbookname=" + details[20] + "&viewname=" + details[21];

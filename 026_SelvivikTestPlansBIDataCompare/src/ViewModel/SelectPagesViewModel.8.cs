@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     string sourceParameters_MS = string.Empty;
                     MicroPromptModelCollection MicroStrategyPrompts = new MicroPromptModelCollection();
 
-                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO)
+                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // Split before the server call, so the prompts appended below are never
                         // matched against themselves. A prompt that arrives twice in the server
@@ -153,7 +153,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model.Source_Parameters = model.Source_Parameters.Substring(0, model.Source_Parameters.Length-1);   
                         }
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         var srcParamsArr = model.Source_Parameters.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
                         // The Cognos report id is the part of Source_Path before the first "--".
@@ -218,7 +218,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                     }
 
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BIP)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         var srcParamsArr = model.Source_Parameters.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
                         // The BIP service is given the path with forward slashes. For example,
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
 
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // MicroStrategy does not append to model.Source_Parameters. The rebuilt
                         // string is kept in sourceParameters_MS, and only that string feeds the
@@ -361,7 +361,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     }
                     string[] srcParamsArrBIP = null;
-                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         srcParamsArrBIP = sourceParameters_MS.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -388,7 +388,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             tmpParam_Values.Parameter_Value = System.Web.HttpUtility.UrlDecode(splitArray1[1]).Trim();
                         }
 
-                        if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.Windows)
+                        if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.Windows)
                         {
                             // The prefixes written when defaults are added map to the picker type:
                             // "ISS" is Text, "ISM" is Value_Picker and "ISR" is Refresh. The
@@ -408,7 +408,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             tmpParam_Values.Parameter_Name = tmpParam_Values.Parameter_Name.Trim().Substring(3, tmpParam_Values.Parameter_Name.Trim().Length - 3);
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                         {
                             if (!string.IsNullOrEmpty(result_SAP))
                             {
@@ -551,7 +551,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
 
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO && model.Model_type == BIModelType.Crystal)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.Crystal)
                         {
                             string[] sep_crystal_1 = { "#_#" };
                             string[] sep_crystal_2 = { "#-#" };
@@ -592,7 +592,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 tmpParam_Values.Parameter_Value = temArr[1].ToString();
                             }
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             // result_Cog may be empty when the server returned nothing. How
                             // Deserialize handles that input cannot be seen here.
@@ -724,7 +724,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                         }
 
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BIP)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             string[] separatingS = { "#_#" };
                             // Uses StringSplitOptions.None, so the type token is always at index
@@ -753,7 +753,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // Matched on the prompt Id containing the decoded parameter name,
                             // case-insensitively. The first match is used.

@@ -89,12 +89,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     // The view is chosen by the BI tool of the first connection; if no branch
                     // matches, the window opens with no content.
-                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Tableau || model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Power_BI)
+                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.TABLEAU || model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         PageParameters pageparameters = new PageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                         EditParameters.Content = pageparameters;
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAP_Business_Objects)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // For SAP Business Objects, the SDK type of the connection picks between
                         // the two views for Web_ID and Info_Object models; any other SDK type
@@ -125,19 +125,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     }
 
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         CognosPageParameters pageparameters = new CognosPageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                         // Overrides the default 650 height for the Cognos view.
                         EditParameters.Height = 700;
                         EditParameters.Content = pageparameters;
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Power_BI)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         PageParameters pageparameters = new PageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                         EditParameters.Content = pageparameters;
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Oracle_BI_Publisher)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         BIPPageParameters pageparameters = new BIPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                         EditParameters.Content = pageparameters;

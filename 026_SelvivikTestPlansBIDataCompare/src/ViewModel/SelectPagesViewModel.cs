@@ -107,11 +107,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // "Region=North&Year=2020&". The trailing "&" is removed after the
                                 // loop.
                                 if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.TABLEAU ||
-                                    ((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+                                    ((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     Parameters += HttpUtility.UrlEncode(page.Parameter_Name) + "=" + HttpUtility.UrlEncode(page.Parameter_Value) + "&";
                                 }
-                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.SAPBI)
+                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     var value_ParameterName = HttpUtility.UrlEncode(page.Parameter_Name.Trim());
                                     if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAP_CR || e.ModelType == BIModelType.SAPBW)
@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
 
                                 }
-                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     // This has the same selection rule and the same write-back as
                                     // the SAP SDK branch. The prompt value type id is carried in
@@ -181,7 +181,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     page.Parameter_Value = "(#" + page.Selected_Cognos_PromptValueType.Id + "#)" + HttpUtility.UrlEncode(page.Parameter_Value);
                                     Parameters += HttpUtility.UrlEncode(page.Parameter_Name) + "=" + page.Parameter_Value + "&";
                                 }
-                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BOXI)
+                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     var name = HttpUtility.UrlEncode(page.Parameter_Name.Trim());
                                     // The BOXI format is "name=Type#_#value", with no spaces
@@ -355,7 +355,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public void CurrentStepChangeRequest(ProgressBarItem item)
         {
-            if (item.TPType == TPType.DATACOMPARETESTCASE)
+            if (item.TPType == TPType.DataCompare)
             {
                 if (item.Parameters != null)
                 {
@@ -366,7 +366,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         return;
                     }
-                    if (CurrentStep_Mapping != null && item.TPType.Equals(TPType.DATACOMPARETESTCASE))
+                    if (CurrentStep_Mapping != null && item.TPType.Equals(TPType.DataCompare))
                     {
                         CurrentStep_Mapping.Parameters = item.Parameters;
                         // Data-format comparisons search the main steps and then the validation

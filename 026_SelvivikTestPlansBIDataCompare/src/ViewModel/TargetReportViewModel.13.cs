@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 var BI_model = DataCompare_Model.BICONN_ID_TWO;
                 // Only SAP connections are handled. For any other software type, the busy
                 // indicator is only switched on and then off.
-                if(BI_model.BI_Type.softwareType == BISoftware.SAP)
+                if(BI_model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     PBIReport report = new PBIReport()
                     {
@@ -208,7 +208,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             try
             {
                 var Model = DataCompare_Model.BICONN_ID_TWO;
-                if (Model.BI_Type.softwareType.Equals(BISoftware.SAP))
+                if (Model.BI_Type.softwareType.Equals(BISoftware.BUSINESS_OBJECTS))
                 {
                     SecurityPowerbiCollection = TreeModelData.Instance.SecurityPowerbiCollection;
                     // An empty security collection only shows the 0xBIV1111 alert. The RLS dialog

@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     var bimodel = (BIModel)(param as List<Object>)[1];
                     // Only Power BI models have bookmarks loaded; other software types do nothing
                     // here.
-                    if (bimodel.BI_Type.softwareType == BISoftware.POWERBI)
+                    if (bimodel.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         await Bookmarks_Powerbi(bimodel);
                     }
@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     if ((param as List<object>).Count > 1 && (param as List<object>)[0] != null && (param as List<object>)[1] != null)
                     {
                         var bimodel = (BIModel)(param as List<Object>)[1];
-                        if (bimodel.BI_Type.softwareType == BISoftware.POWERBI)
+                        if (bimodel.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             await Capture_PowerBi(bimodel);
                         }

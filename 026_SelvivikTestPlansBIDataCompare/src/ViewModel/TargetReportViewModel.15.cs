@@ -264,7 +264,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.Target_worksheet_id = grp.Source_worksheet_id;
                             // Marks data is cleared for Cognos connections after being copied
                             // above.
-                            if (DataCompare_Model.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.Cognos)
+                            if (DataCompare_Model.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 DataCompare_Model.TargetMarksData = null;
                             }

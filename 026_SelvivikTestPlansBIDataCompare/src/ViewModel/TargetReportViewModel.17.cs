@@ -70,7 +70,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     radWindow.VerticalAlignment = VerticalAlignment.Top;
                     if (obj.ToString().ToUpper() == "SOURCE")
                     {
-                        if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.Tableau))
+                        if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.TABLEAU))
                         {
                             TableauSearch tbl = new TableauSearch(TPType.DataCompare, BIModel_One, DataCompare_Model.DefaultFormat);
                             radWindow.Content = tbl;
@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 });
                             }
                         }
-                        else if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.PowerBI))
+                        else if (BIModel_One.BI_Type.softwareType.Equals(BISoftware.POWER_BI))
                         {
                             // Clears bookmark data on every report under this connection before
                             // searching, so no previous bookmark carries into the new selection.
@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     else if (obj.ToString().ToUpper() == "TARGET")
                     {
-                        if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.Tableau))
+                        if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.TABLEAU))
                         {
                             TableauSearch tbl = new TableauSearch(TPType.DataCompare, BIModel_Two, DataCompare_Model.DefaultFormat);
                             radWindow.Content = tbl;
@@ -160,7 +160,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                             }
                         }
-                        else if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.PowerBI))
+                        else if (BIModel_Two.BI_Type.softwareType.Equals(BISoftware.POWER_BI))
                         {
                             var PBIReports = BIModel_Two.Children;
                             var Reports = PBIReports.FindItem(p => p.Children).ToList();

@@ -126,7 +126,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 // A Power BI model uses the table list and filter JSON. Every other software type
                 // goes through the Tableau-style filter window below.
-                if (model!.BI_Type.softwareType.Equals(BISoftware.PowerBI))
+                if (model!.BI_Type.softwareType.Equals(BISoftware.POWER_BI))
                 {
                     ObservableCollection<PowerBIFilter> vizObject = new ObservableCollection<PowerBIFilter>();
                     ObservableCollection<DataSetTables> tableList = new ObservableCollection<DataSetTables>();

@@ -147,22 +147,22 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     if (connected)
                         await Cookie_Container.CreateUsersCookie(connectionUsers, Settings.TimeOut);
                     break;
-                case BISoftware.OLIK:
+                case BISoftware.TABLEAU:
                     connected = await TableauServiceContext.Instance.CheckBISession(connectionUsers, false);
                     break;
-                case BISoftware.Cognos:
+                case BISoftware.COGNOS:
                     connected = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.BIPublisher:
+                case BISoftware.BI_PUBLISHER:
                     connected = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.MSTR:
+                case BISoftware.MICROSTRATEGY:
                     connected = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.SAPBOBJ:
+                case BISoftware.BUSINESS_OBJECTS:
                     connected = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.PBI:
+                case BISoftware.POWER_BI:
                     // Only the first user is checked, so the list must not be empty. A new
                     // connection is attempted only when its token is no longer alive.
                     connected = PowerBIServiceContext.Instance.IsTokenAlive(connectionUsers[0]);

@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // Local dashboards must first be split into pages and narrowed to
                                 // one through the selector. Other sources copy every browsed
                                 // report directly.
-                                if (BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU_LOCAL_DIR)
+                                if (BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     DataCompareModelCollection extractedModelCollection = new DataCompareModelCollection();
                                     foreach (var reportModel in reportBrowser.ViewModel.Collection)

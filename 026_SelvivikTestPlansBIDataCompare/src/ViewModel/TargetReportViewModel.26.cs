@@ -89,7 +89,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // selection grid. In that branch nothing is added to
                                 // modelCollection, so the copy into DataCompare_Model further down
                                 // does not run for SAP BO.
-                                if (this.BIModel_Two.BI_Type.softwareType == BISoftware.SAP_BO_4x)
+                                if (this.BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     DataCompareModelCollection collection = new DataCompareModelCollection();
                                     foreach (var reportModel in window.ViewModel.Collection)
@@ -442,7 +442,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // The selection grid is used only for an SAP BO 4.x target
                                         // with a .script file. Every other combination uses the
                                         // direct source-to-target mapping below.
-                                        if (this.BIModel_Two.BI_Type.softwareType == BISoftware.SAP_BO_4x && openFileDialog.FilterIndex == 1)
+                                        if (this.BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && openFileDialog.FilterIndex == 1)
                                         {
                                             if (collection != null && collection.Count > 0)
                                             {

@@ -48,17 +48,17 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Common.Events.EventsHandler.RaiseOnBusyCursorChanged(sender, e);
                 // The session is checked with the service for the connection's platform. A
                 // platform not listed here keeps result true and goes on unchecked.
-                if (this.BIModel_One.BI_Type.softwareType == BISoftware.BOBJ)
+                if (this.BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
                     result = await Data.BIServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
-                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BODS)
+                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     result = await Data.SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
-                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.Cognos)
+                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.COGNOS)
                     result = await Data.CognosServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
-                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.Tableau)
+                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                     result = await Data.TableauServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One }, false);
-                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     result = await Data.BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
-                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     result = await Data.MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
                 // When the session check fails, the import stops before the file is read.
                 if (!result)
@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     // Only BOBJ needs a user cookie built before report links are used. It uses
                     // the configured timeout.
-                    if (this.BIModel_One.BI_Type.softwareType == BISoftware.BOBJ)
+                    if (this.BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
                       await Cookie_Container.CreateUsersCookie(new List<BIModel> { this.BIModel_One }, this.Settings.TimeOut, false);
                 }
                 this.Is_BusyModel.SetBusyIndicator(true, "Processing ...");
@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // BOBJ and BIPublisher share one parser and the "GO" marker rule.
                                 // The other platforms each use their own parser and have no
                                 // marker.
-                                if (this.BIModel_One.BI_Type.softwareType == BISoftware.BOBJ || this.BIModel_One.BI_Type.softwareType == BISoftware.BIPublisher)
+                                if (this.BIModel_One.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel_One.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     kvCollection = Common.Helper.HttpWebUtility.ParseUrl(readerLine, true);
 
@@ -181,7 +181,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
                                 }
-                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BODS)
+                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     kvCollection = Common.Helper.SAPHttpWebUtility.ParseUrl(readerLine, true);
 
@@ -231,7 +231,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         break;
                                     }
                                 }
-                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     kvCollection = Common.Helper.CognosHttpWebUtility.ParseUrl(readerLine, true);
 
@@ -265,7 +265,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         break;
                                     }
                                 }
-                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     kvCollection = Common.Helper.TableauHttpWebUtility.ParseUrl(readerLine, true);
 
@@ -375,7 +375,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         break;
                                     }
                                 }
-                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     kvCollection = Common.Helper.MicroHttpWebUtility.ParseUrl(readerLine, true);
 

@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     isConnectionavailable_actual = await BIServiceContext.Instance.CheckBISession(searchUserCollection);
                 }
-                else if (this.BIModel_Two.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (this.BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     List<BIModel> searchUserCollection = new List<BIModel>();
                     searchUserCollection.Add(this.BIModel_Two);
@@ -74,7 +74,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     isConnectionavailable_actual = await TableauServiceContext.Instance.CheckBISession(searchUserCollection, false);
                 }
-                else if (this.BIModel_Two.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                else if (this.BIModel_Two.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     List<BIModel> searchUserCollection = new List<BIModel>();
                     searchUserCollection.Add(this.BIModel_Two);
@@ -124,7 +124,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     KVPair Kv_Collection = new KVPair();
                                     Kv_Collection.kvCollection = new KeyValCollection();
 
-                                    if (this.BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel_Two.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                                    if (this.BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel_Two.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                     {
                                         Kv_Collection.kvCollection = HttpWebUtility.ParseUrl(line, true);
 
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // server type.
                                         break;
                                     }
-                                    if (this.BIModel_Two.BI_Type.softwareType == BISoftware.SAPBO)
+                                    if (this.BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                     {
                                         Kv_Collection.kvCollection = SAPHttpWebUtility.ParseUrl(line, true);
                                         Kv_Collection.docId = Kv_Collection.kvCollection.Where(x => x.Parameter_Name == "DocumentId").Select(y => y.Value).FirstOrDefault();

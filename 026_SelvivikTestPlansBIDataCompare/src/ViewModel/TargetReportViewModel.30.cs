@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			{
 				// Containers yield nothing; for Power BI, DATA format keeps only visuals and PDF
 				// format keeps only reports, paginated reports and report pages.
-				if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.SharedFolder || (model.BI_Type.softwareType == BISoftware.PowerBI && base.DataCompare_Model.DefaultFormat.Equals("DATA") && model.ModelType != BIModelType.Visual) || (model.BI_Type.softwareType == BISoftware.PowerBI && base.DataCompare_Model.DefaultFormat.Equals("PDF") && model.ModelType != BIModelType.PowerBIReport && model.ModelType != BIModelType.PaginatedReport && model.ModelType != BIModelType.ReportPage))
+				if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.SharedFolder || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("DATA") && model.ModelType != BIModelType.Visual) || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("PDF") && model.ModelType != BIModelType.PowerBIReport && model.ModelType != BIModelType.PaginatedReport && model.ModelType != BIModelType.ReportPage))
 				{
 					return collection;
 				}
@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					catch
 					{
 					}
-					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO)
+					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					{
 						// SAP BO paths get the parent path appended after "--"; without a direct
 						// parent path, the grandparent path plus the item name is used, e.g.
@@ -81,11 +81,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					// The Cognos CUID is only looked up when a path exists and no project id is
 					// set yet.
-					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos && !string.IsNullOrEmpty(dt.Source_Path) && string.IsNullOrEmpty(dt.Source_Project_Id))
+					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS && !string.IsNullOrEmpty(dt.Source_Path) && string.IsNullOrEmpty(dt.Source_Project_Id))
 					{
 						dt.Source_SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(dt.BICONN_ID_ONE, dt.Source_Path);
 					}
-					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Tableau)
+					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.TABLEAU)
 					{
 						dt.Source_Path = model.tableau_content_url;
 						dt.Source_tableau_content_url = model.tableau_content_url;
@@ -98,7 +98,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						// Throws if Tag is null, which drops the whole entry via the outer catch.
 						dt.Source_SAP_REPORT_CUID = model.Tag.ToString();
 					}
-					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.PowerBI)
+					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI)
 					{
 						dt.Source_Project_Id = model.Group_Id;
 						dt.Source_Workbook_id = model.Report_Id;
@@ -142,12 +142,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						}
 						dt.SourceBookmarkData = model.Bookmark_Data;
 					}
-					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+					if (dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 					{
 						dt.Source_Path = model.Name;
 					}
 					// In PDF mode only the first checked page name is added to the path.
-					if (base.DataCompare_Model.DefaultFormat.Equals("PDF") && dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.PowerBI && model.Children.Count > 0 && model.Children.Where((BIModel p) => p.IsChecked).Count() > 0)
+					if (base.DataCompare_Model.DefaultFormat.Equals("PDF") && dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI && model.Children.Count > 0 && model.Children.Where((BIModel p) => p.IsChecked).Count() > 0)
 					{
 						BIModel page = model.Children.Where((BIModel p) => p.IsChecked).FirstOrDefault();
 						dt.Source_Path = dt.Source_Path + "//" + page.Name;

@@ -193,7 +193,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // When the source is Power BI, the target marks are cleared, because marks
                         // data is not carried for Power BI.
-                        if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Power_BI)
+                        if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             DataCompare_Model.TargetMarksData = null;
                         }
@@ -245,7 +245,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         {
                             DataCompare_Model.Target_PageNames = reportModel.Source_PageNames;
                         }
-                        if (DataCompare_Model.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.Power_BI)
+                        if (DataCompare_Model.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             DataCompare_Model.TargetMarksData = null;
 

@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         });
                         // A session cookie is created only for a present SAP BusinessObjects
                         // connection.
-                        if (report.BICONN_ID_ONE != null && report.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAP_BUSINESSOBJECTS)
+                        if (report.BICONN_ID_ONE != null && report.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             Cookie_Container.CreateUsersCookie(new List<BIModel>
                             {
@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Data = Test_Plan,
                             IsBusy = true
                         });
-                        if (report.BICONN_ID_TWO != null && report.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.SAP_BUSINESSOBJECTS)
+                        if (report.BICONN_ID_TWO != null && report.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             Cookie_Container.CreateUsersCookie(new List<BIModel>
                             {

@@ -114,23 +114,23 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         url = GetPublishedReportUrl(bIModel, defaultPath, report.DefaultFormat);
 
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.SapBo)
+                else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
 
                     url = GetSAPUrl(bIModel, path_SAP, report.DefaultFormat);
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     url = DataCompareLib.Instance.GetTableauUrl(bIModel, report, report_type, report.DefaultFormat);
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
 
                     url = GetMicroStrategyUrl(bIModel, path_SAP, defaultParameters, report.DefaultFormat);
                 }
                 // MicroStrategy and Tableau build their parameters into the URL themselves. Every
                 // other platform gets the stored parameter string appended after "&".
-                if (bIModel.BI_Type.softwareType != BISoftware.MicroStrategy && bIModel.BI_Type.softwareType != BISoftware.Tableau && !string.IsNullOrEmpty(defaultParameters))
+                if (bIModel.BI_Type.softwareType != BISoftware.MICROSTRATEGY && bIModel.BI_Type.softwareType != BISoftware.TABLEAU && !string.IsNullOrEmpty(defaultParameters))
                 {
                     url += "&" + defaultParameters;
                 }
@@ -146,7 +146,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         file = Cookie_Container.Download11GFileBytes(url, bIModel.Cookie, Settings.TimeOut, bIModel, modelType);
                     }
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (bIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     // With no stored prompts, MicroStrategy prompt answers are fetched from the
                     // server, appended to the URL and saved back on the report. Later loads then
@@ -178,12 +178,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         file = Cookie_Container.Download11GFileBytes(url, bIModel.Additional_cookie, Settings.TimeOut, bIModel, modelType);
                     }
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.PublicJavaReports)
+                else if (bIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
 
                     file = BIPublisherServiceContext.Instance.GetReportDocumentData(bIModel, defaultPath, report.DefaultFormat, defaultParameters, maxRows, Settings.TimeOut);
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.SapBo)
+                else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     Logger4Net.Write(LogLevel.INFO, "In Benchmark");
                     if (!string.IsNullOrEmpty(defaultPath))
@@ -231,7 +231,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                     }
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.IBM_Cognos)
+                else if (bIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     if (!string.IsNullOrEmpty(defaultPath))
                     {
@@ -249,7 +249,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         defaultParameters = id;
                     }
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                else if (bIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     // The PDF format check is case-sensitive, unlike the other platforms. For
                     // example, "pdf" takes the data/browser path instead.
@@ -465,7 +465,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
 
                 }
-                else if (bIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     // Tableau needs a path. With no path, file stays null and EvaluateData
                     // receives null.

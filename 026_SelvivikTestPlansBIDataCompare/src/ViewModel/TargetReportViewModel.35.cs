@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     var workschema2 = TreeModelData.Instance.CurrentWorkschema;
                     string src_create_table = string.Empty;
-                    if (workschema2.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                    if (workschema2.DBType_Connection == SupportedDBType_Connection.SqlServer)
                     {
                         // The plain text " from " must appear exactly once in the builder query;
                         // MSSQL then creates the table by SELECT ... INTO, e.g. " Select "A","B"
@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         src_create_table = this.DataCompare_Model.Source_Query_Builder.Replace(" from "," INTO " + src_tab_name + " FROM ");
                     }
                     // For any other database type the create statement stays empty.
-                    if (workschema2.DBType_Connection == SupportedDBType_Connection.ORACLE || workschema2.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                    if (workschema2.DBType_Connection == SupportedDBType_Connection.Oracle || workschema2.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                     {
                         src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + this.DataCompare_Model.Source_Query_Builder + ")";
                     }
@@ -175,11 +175,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 
                    var workschema = TreeModelData.Instance.CurrentWorkschema;
                    string trg_create_table = string.Empty;
-                    if (workschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                    if (workschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                     {
                         trg_create_table = this.DataCompare_Model.Target_Query_Builder.Replace(" from "," INTO " + trg_tab_name + " FROM ");
                     }
-                    if (workschema.DBType_Connection == SupportedDBType_Connection.ORACLE || workschema.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                     {
                         trg_create_table = "CREATE TABLE " + trg_tab_name + " AS (" + this.DataCompare_Model.Target_Query_Builder + ")";
                     }

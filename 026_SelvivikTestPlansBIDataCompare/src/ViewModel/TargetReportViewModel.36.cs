@@ -76,7 +76,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Copy_Report_CUID = report.Target_SAP_REPORT_CUID;
                     SAP_ModelType = report.Target_ModelType;
                 }
-                if (model.BI_Type.softwareType == BISoftware.SAP)
+                if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // The existing entries are split on '&' so each prompt label can be checked
                     // against them below; empty segments such as a trailing "&" are dropped.
@@ -284,7 +284,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					ApplicationDispatcher.Instance.Dispatch(new Action(() => { }));
 				}
-                else if (model.BI_Type.softwareType == BISoftware.BIP)
+                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
 					report_names = parameters.Split(arrAMPValue, StringSplitOptions.RemoveEmptyEntries);
 					// Only the BIP lookup runs off the UI thread; the SAP, Cognos and
@@ -466,7 +466,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						if (name_value_pair_array.Length >= 2)
 							new_name_value_pair.Parameter_Value = HttpUtility.UrlDecode(name_value_pair_array[1]).Trim();
 
-						if (model.BI_Type.softwareType == BISoftware.SAP)
+						if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
 							{
@@ -636,7 +636,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									}
 								}
 							}
-							if (model.BI_Type.softwareType == BISoftware.SAP && SAP_ModelType == BIModelType.CRYSTAL)
+							if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && SAP_ModelType == BIModelType.CRYSTAL)
 							{
 								string[] separator_value = { "#_#" };
 								string[] separator = { "#-#" };
@@ -799,7 +799,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								}
 							}
 						}
-						else if (model.BI_Type.softwareType == BISoftware.BIP)
+						else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 						{
 							string[] seq_separator = { "#_#" };
 							// The BIP type is recovered from the text before "#_#". A later

@@ -92,7 +92,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         {
                             // For Tableau Server and Power BI Server, a new test plan is limited
                             // to one parallel report; existing plans keep their stored value.
-                            if ((base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU_SERVER || base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWERBI_SERVER) && base.Test_Plan.IsNew)
+                            if ((base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI) && base.Test_Plan.IsNew)
                             {
                                 Settings.ParallelReports = 1;
                             }
@@ -255,7 +255,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // parallelism limit is applied.
                                 Settings = new DataCompareSettings();
                             }
-                            if (base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU_SERVER || base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWERBI_SERVER)
+                            if (base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 if (base.Test_Plan.IsNew)
                                 {

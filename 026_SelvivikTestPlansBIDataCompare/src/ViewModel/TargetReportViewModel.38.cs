@@ -249,7 +249,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						DataCompare_Model.Source_DataTable = new DataTable();
 						DataCompare_Model.TC_Type = Test_Plan.Compare_Type;
 						// Non-Tableau sources reuse the path as the content URL field.
-						if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType != BISoftware.Tableau)
+						if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType != BISoftware.TABLEAU)
 						{
 							DataCompare_Model.Source_tableau_content_url = DataCompare_Model.Source_Path;
 						}

@@ -85,7 +85,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // "limit", then "top", then "none". Each failure is logged
                                     // before the next form is tried. If the last one also fails,
                                     // dr_data keeps its earlier value.
-                                    if (DataCompare_Model.DBCONN_ID_TWO.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                                    if (DataCompare_Model.DBCONN_ID_TWO.DBType_Connection == SupportedDBType_Connection.SqlServer)
                                     {
                                         try
                                         {
@@ -374,7 +374,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.Target_DataTable = new DataTable();
                         // For BI software other than Power BI, the path is also used as the
                         // Tableau content URL.
-                        if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType != BISoftware.powerbi)
+                        if (DataCompare_Model.BICONN_ID_ONE.BI_Type.softwareType != BISoftware.POWER_BI)
                         {
                             DataCompare_Model.Target_tableau_content_url = DataCompare_Model.Target_Path;
                         }

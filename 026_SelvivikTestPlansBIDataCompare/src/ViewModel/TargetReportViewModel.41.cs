@@ -160,7 +160,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
               CreateParameterCollection(DataCompare_Model, item.ToString(), is_target: true);
             });
-            if (bIModel.BI_Type.softwareType == BISoftware.BO)
+            if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
               PageParameters s = new PageParameters
               {
@@ -172,7 +172,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
               };
               rad_PropertiesView.Content = s;
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.SAP)
+            else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
               // SAP picks its dialog by SDK type for WEBI and UNIVERSE, and by REPORT otherwise.
               // Any other SAP combination leaves the window without content.
@@ -227,7 +227,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
               rad_PropertiesView.Height = 700.0;
               rad_PropertiesView.Content = cognosPageParameters;
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.POWERBI)
+            else if (bIModel.BI_Type.softwareType == BISoftware.POWER_BI)
             {
               PageParameters s5 = new PageParameters
               {
@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
               };
               rad_PropertiesView.Content = s5;
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.BIP)
+            else if (bIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
               BIPPageParameters s6 = new BIPPageParameters
               {
@@ -251,7 +251,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
               };
               rad_PropertiesView.Content = s6;
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.MSTABLEAU)
+            else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
               MSPageParameters mSPageParameters = new MSPageParameters
               {

@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     modelType = report.Target_ModelType;
                 }
 
-                if (BIModel.BI_Type.softwareType == BISoftware.SAPBO4X)
+                if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // Parameters are held as a query-style string, so "a=1&b=2" splits into "a=1"
                     // and "b=2"; empty pieces from a leading, trailing or doubled "&" are dropped.
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         fetchingParameters = fetchingParameters.Substring(0, fetchingParameters.Length - 1);
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var originalParams = fetchingParameters.Split(list_of_params, StringSplitOptions.RemoveEmptyEntries);
                     // Cognos takes its report address from the part of the path before the first
@@ -251,7 +251,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         fetchingParameters = fetchingParameters.Substring(0, fetchingParameters.Length - 1);
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.BIP)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     var originalParams = fetchingParameters.Split(list_of_params, StringSplitOptions.RemoveEmptyEntries);
                     prompt_string = BIPublisherServiceContext.Instance.GetReportPrompts(BIModel, source_path, Settings.TimeOut);
@@ -308,7 +308,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
 
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy && string.IsNullOrEmpty(fetchingParameters.Trim()))
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY && string.IsNullOrEmpty(fetchingParameters.Trim()))
                 {
                     string dataset_id = string.Empty;
                     fetchingParameters = MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(BIModel, false, sap_report_id, ref dataset_id);

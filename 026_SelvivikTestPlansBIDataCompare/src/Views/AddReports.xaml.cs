@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     // ToString never equals it.
                     if (column.Header.ToString().Trim() == "Bookmark Name")
                     {
-                        if (vm.TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+                        if (vm.TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             column.IsVisible = true;
                         }

@@ -337,7 +337,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         // For Tableau visual or hybrid comparisons whose default format is not
                         // PDF, only Report items may be dropped.
                         if (((((ReportViewModel)DataSource).DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && dragitem.ModelType != BIModelType.Report)) &&
-                           ((ReportViewModel)DataSource).Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                           ((ReportViewModel)DataSource).Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 
                         {
                             canDrag = false;
@@ -349,7 +349,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     // so together with the rule above, PDF mode accepts only non-report items.
                     if (((ReportViewModel)DataSource).Test_Plan.Compare_Type == DataCompareTypes.Visual_Comparison &&
                             ((ReportViewModel)DataSource).DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && dragitem.ModelType == BIModelType.Report &&
-                            ((ReportViewModel)DataSource).Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                            ((ReportViewModel)DataSource).Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                           canDrag = false;
                     }
@@ -755,7 +755,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             // the alert unless it is PowerBI.
                             if (model.ModelType != BIModelType.ConnectionGroup)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     if (!BIServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -781,7 +781,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                         model.SessionId = await Task.Run(() => { return SAPBOServiceContext.Instance.CreateSessionId(model); });
                                     }
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     if (!CognosServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -792,7 +792,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                         model.SessionId = await Task.Run(() => { return CognosServiceContext.Instance.CreateSessionId(model); });
                                     }
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     // Tableau workbooks and dashboards need WebDataConnector
                                     // access. Without it the node stops loading and no session is
@@ -829,7 +829,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                         }
                                     }
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -840,7 +840,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                         model.SessionId = await Task.Run(() => { return BIPublisherServiceContext.Instance.CreateSessionId(model); });
                                     }
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Microstrategy)
+                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     if (!MicroStrategyServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -851,7 +851,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                         model.SessionId = await Task.Run(() => { return MicroStrategyServiceContext.Instance.CreateSessionId(model); });
                                     }
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     // PowerBI uses an access token instead of a session id, so its
                                     // cookie and session fields are left as they are. That is why
@@ -867,7 +867,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             // Stops the load with an alert when no session could be obtained.
                             // IsLoadingOnDemand must be reset here, or the tree item keeps showing
                             // its loading state.
-                            if (String.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.PowerBI)
+                            if (String.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters
                                 {
@@ -886,7 +886,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 return;
                             }
 
-                            if(String.IsNullOrEmpty(model.AccessToken)&& model.BI_Type.softwareType == BISoftware.PowerBI)
+                            if(String.IsNullOrEmpty(model.AccessToken)&& model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters
                                 {
@@ -910,7 +910,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             // no Source ancestor ends in the outer catch.
                             BIModel user = GetBIModelUser(model);
 
-                            if (model.BI_Type.softwareType != BISoftware.PowerBI)
+                            if (model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 user.Additional_cookie = model.Additional_cookie;
                                 user.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
@@ -918,7 +918,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 user.SessionId = model.SessionId;
                             }
 
-                            if (user != null && user.BI_Type.softwareType == BISoftware.BOBJ)
+                            if (user != null && user.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 // CommonTimeOut falls back to 0 when the setting is missing or not
                                 // an integer, because TryParse leaves the value at zero on
@@ -941,7 +941,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             {
                                 // No Child Nodes
                             }
-                            else if (model.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.PowerBI)
+                            else if (model.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 string datasetId = string.Empty;
                                 // ModelType is already known to be Dashboard in this branch, so
@@ -976,7 +976,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             }
                             else if (model.ModelType == BIModelType.Connection || model.ModelType == BIModelType.Application || model.ModelType == BIModelType.ServiceEndPoint || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.DataFolder || model.ModelType == BIModelType.VisualizationFolder || model.ModelType == BIModelType.ModelCube)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     await Task.Run(() => { BIServiceContext.Instance.ExtractDashboardReportList(model); });
                                 }
@@ -985,7 +985,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     await Task.Run(() => { SAPBOServiceContext.Instance.ExtractDashboardReportList(model); });
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                            else if (model.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 List<BIModel> sresults = await Task.Run(() => BIServiceContext.Instance.GetBIModelChildren(model));
                                 results = sresults;
@@ -995,27 +995,27 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 List<BIModel> sresults = await Task.Run(() => SAPBOServiceContext.Instance.GetBIModelChildren(model));
                                 results = sresults;
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                            else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 List<BIModel> sresults = await Task.Run(() => CognosServiceContext.Instance.GetBIModelChildren(model));
                                 results = sresults;
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 List<BIModel> sresults = await Task.Run(() => TableauServiceContext.Instance.GetBIModelChildren(model, ""));
                                 results = sresults;
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 List<BIModel> sresults = await Task.Run(() => BIPublisherServiceContext.Instance.GetBIModelChildren(model));
                                 results = sresults;
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Microstrategy)
+                            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 List<BIModel> sresults = await Task.Run(() => MicroStrategyServiceContext.Instance.GetBIModelChildren(model));
                                 results = sresults;
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                            else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 string datasetId = string.Empty;
                                 // Extract and table-label nodes take the dataset id from their

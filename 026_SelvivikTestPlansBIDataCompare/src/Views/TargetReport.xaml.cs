@@ -402,11 +402,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     // Rejects the case where the default format is not PDF and the dragged item is
                     // not a DashBoard. ToUpper makes "pdf" and "PDF" match. DefaultFormat must be
                     // non-null or this throws.
-                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
-                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
@@ -741,7 +741,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         {
                             try
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     // Stale fields are cleared before the new session is
                                     // requested. If creation fails and returns empty, the node
@@ -763,7 +763,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     if (!SAPBOServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -778,7 +778,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     if (!CognosServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -793,7 +793,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     // Tableau CrossTab and Value nodes need WebApi access. Without
                                     // it the user is alerted, the loading indicator is cleared,
@@ -834,7 +834,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -849,7 +849,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     if (!MicroStrategyServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -864,7 +864,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     // PowerBI uses an access token rather than a session id, so it
                                     // is excluded from the SessionId check below and has its own
@@ -882,7 +882,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 // Stops with an alert when no session could be made.
                                 // IsLoadingOnDemand is cleared so the node does not keep showing a
                                 // loading indicator.
-                                if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.PowerBI)
+                                if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                                 {
                                     Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                     {
@@ -894,7 +894,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     radTreeViewItem.IsLoadingOnDemand = false;
                                     return;
                                 }
-                                if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.PowerBI)
+                                if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                     {
@@ -910,7 +910,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 // itself if it is one. The returned user gets the node's session
                                 // so later siblings can take it from there.
                                 BIModel user = GetBIModelUser(model);
-                                if (model.BI_Type.softwareType != BISoftware.PowerBI)
+                                if (model.BI_Type.softwareType != BISoftware.POWER_BI)
                                 {
                                     // user can be null when no User ancestor exists. This block
                                     // dereferences it before the null check on the next condition.
@@ -919,7 +919,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     user.wSession = model.wSession;
                                     user.SessionId = model.SessionId;
                                 }
-                                if (user != null && user.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (user != null && user.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     // CommonTimeOut comes from configuration. When it is missing
                                     // or not a number, TryParse leaves timeout at 0.
@@ -940,7 +940,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     // PowerBI DashBoard nodes load their children with the target
                                     // users and roles in this branch. All other types go through
                                     // the per-service branch below.
-                                    if (model.ModelType == BIModelType.DashBoard && model.BI_Type.softwareType == BISoftware.PowerBI)
+                                    if (model.ModelType == BIModelType.DashBoard && model.BI_Type.softwareType == BISoftware.POWER_BI)
                                     {
                                         string datasetId = string.Empty;
 
@@ -995,7 +995,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                             // itself. Nothing is assigned to biModels for them.
                                             if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Document)
                                             {
-                                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                                 {
                                                     await Task.Run(() =>
                                                     {
@@ -1003,7 +1003,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                                 {
                                                     await Task.Run(() =>
                                                     {
@@ -1014,7 +1014,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                             }
                                             else
                                             {
-                                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1022,7 +1022,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1030,7 +1030,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1038,7 +1038,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1046,7 +1046,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1054,7 +1054,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1062,7 +1062,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                                 {
                                                     string datasetId = string.Empty;
 

@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                     win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     win.ResizeMode = ResizeMode.NoResize;
                     win.VerticalAlignment = VerticalAlignment.Top;
-                    var tableauSearch = new TableauSearch(TPType.StressTest, BIModel,"PDF");
+                    var tableauSearch = new TableauSearch(TPType.Stress, BIModel,"PDF");
                     win.Content = tableauSearch;
                     // Blocks until the search dialog closes; Selected_List is read only after this
                     // point, so a cancelled dialog simply yields no items.

@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.ViewModel
                     string msParameters = string.Empty;
                     MicroPromptModelCollection msPrompts = new MicroPromptModelCollection();
 
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // This is taken before defaults are appended, so the existence test below
                         // only sees saved entries.
@@ -175,7 +175,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         string[] existingParameters = model.Parameters.Split(parameterSeparator, StringSplitOptions.RemoveEmptyEntries);
                         string docId = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -236,7 +236,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.BIP)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         string[] existingParameters = model.Parameters.Split(parameterSeparator, StringSplitOptions.RemoveEmptyEntries);
                         promptXml = await System.Threading.Tasks.Task.Run(() => GetBIPPromptXml(model));
@@ -287,7 +287,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // MicroStrategy prompts are built for every prompt returned, with no
                         // Is_New check. The service receives the saved string to work from.
@@ -383,7 +383,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // For a platform other than the four handled, the saved string is parsed as it
                     // stands, with no prompt lookup or type.
                     string[] parameters = null;
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         parameters = msParameters.Split(parameterSeparator, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -410,7 +410,7 @@ namespace Selvivik.TestPlans.ViewModel
                             newNameValuePair.Parameter_Value = HttpUtility.UrlDecode(nameValue[1]).Trim();
                         }
 
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.Model_type == BIModelType.Report || model.Model_type == BIModelType.Document)
                             && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SOAP)
                         {
@@ -433,7 +433,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // The first three characters are removed whatever they were.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.Model_type == BIModelType.Report || model.Model_type == BIModelType.Document)
                             && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                         {
@@ -587,7 +587,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO && model.Model_type == BIModelType.CrystalReport)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.CrystalReport)
                         {
                             // The name layout is "<type>#_#<label>". A name without "#_#" keeps
                             // its full text and gets no Crystal type.
@@ -633,7 +633,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             // Cognos entries are matched to prompts by exact label equality,
                             // unlike the substring test used when defaults were added. A renamed
@@ -755,7 +755,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BIP)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             // The BIP value layout is "<type>#_#<value>". The type is found by
                             // substring on the upper-cased first part, and later checks override
@@ -783,7 +783,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // The prompts come from the earlier MicroStrategy fetch, so this does
                             // not call the server again. Matching is by exact label.

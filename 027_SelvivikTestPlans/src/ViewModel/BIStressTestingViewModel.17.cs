@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
 
                 if (model.ModelType == BIModelType.TableauData
-                  && model.BI_Type.softwareType == BISoftware.Tableau)
+                  && model.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     return collection;
 
@@ -91,7 +91,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // For SAP BusinessObjects the parent path is appended after "--": the item's
                     // own Parent_Paths when set, otherwise the parent's Parent_Paths followed by
                     // "//" and the item name; with neither, the path stays as is.
-                    if (reportModel.BIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                    if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         if (string.IsNullOrEmpty(model.Parent_Paths))
                         {
@@ -112,7 +112,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     // A Cognos item with a path but no CUID gets one looked up from the server, so
                     // later steps can address it by CUID.
-                    if (reportModel.BIModel.BI_Type.softwareType == BISoftware.Cognos
+                    if (reportModel.BIModel.BI_Type.softwareType == BISoftware.COGNOS
                         && !string.IsNullOrEmpty(reportModel.PagePath) && string.IsNullOrEmpty(reportModel.SAP_REPORT_CUID)
                       )
                     {
@@ -123,7 +123,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Tableau and MicroStrategy are also decided from this.BIModel, not from the
                     // item, and they overwrite the PagePath set above: Tableau uses the content
                     // URL, MicroStrategy uses the item name.
-                    if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         reportModel.PagePath = model.tableau_content_url;
                         reportModel.tableau_content_url = model.tableau_content_url;
@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
 
-                    if (this.BIModel.BI_Type.softwareType == BISoftware.microstrategy)
+                    if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         reportModel.PagePath = model.Name;
                     }
@@ -169,7 +169,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Tableau data above; SAP BusinessObjects then switches to PDF.
                     reportModel.SelectedFormat = "Html";
 
-                    if (reportModel.BIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                    if (reportModel.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         reportModel.SelectedFormat = "PDF";
                     }
@@ -223,23 +223,23 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             BIServiceContext.Instance.GetChildren(model);
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                        else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             SAPBOServiceContext.Instance.GetChildren(model);
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             CognosServiceContext.Instance.GetChildren(model);
                         }
-                        else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             TableauServiceContext.Instance.GetChildren(model);
                         }
-                        else if (this.BIModel.BI_Type.softwareType == BISoftware.BIPBI)
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             BIPublisherServiceContext.Instance.GetChildren(model);
                         }
-                        else if (this.BIModel.BI_Type.softwareType == BISoftware.microstrategy)
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             MicroStrategyServiceContext.Instance.GetChildren(model);
                         }

@@ -55,27 +55,27 @@ namespace Selvivik.TestPlans.ViewModel
       // proceeds straight to reading the file.
       bool isConnected = true;
 
-      if (BIModel.BI_Type.softwareType == BISoftware.Business_Objects)
+      if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
       {
         isConnected = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
       }
-      else if (BIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+      else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
       {
         isConnected = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
       }
-      else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+      else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
       {
         isConnected = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
       }
-      else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+      else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
       {
         isConnected = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel }, false);
       }
-      else if (BIModel.BI_Type.softwareType == BISoftware.SAP_BO_Publisher)
+      else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
       {
         isConnected = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
       }
-      else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+      else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
       {
         isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
       }
@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.ViewModel
 
       // Only Business Objects gets per-user cookies here, after the session check has passed; the
       // later Business Objects lookups rely on that session.
-      if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.Business_Objects)
+      if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.OBIEE)
       {
         List<BIModel> list = new List<BIModel>();
         list.Add(BIModel);
@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.ViewModel
               continue;
 
             KeyValCollection kvCollection = HttpWebUtility.ParseUrl(line, true);
-            if (BIModel.BI_Type.softwareType == BISoftware.Business_Objects || BIModel.BI_Type.softwareType == BISoftware.SAP_BO_Publisher)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
               // Takes the text after the first '?' in the first parsed value as the action word.
               // For "…/saw.dll?Go&Path=…" that is "Go", and for "…?Dashboard&PortalPath=…" it is
@@ -164,12 +164,12 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 // When the link gives no NAME, the display name is fetched from the server by
                 // folder path. For Publisher it stays null when no catalog object is found.
-                if (BIModel.BI_Type.softwareType == BISoftware.Business_Objects)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                   if (String.IsNullOrEmpty(Name))
                     Name = BIServiceContext.Instance.GetBIModelObjectName(BIModel, Folder_Path);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAP_BO_Publisher)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                   if (String.IsNullOrEmpty(Name))
                   {
@@ -262,7 +262,7 @@ namespace Selvivik.TestPlans.ViewModel
               Logger4Net.Write(LogLevel.Info, String.Format("Processed {0}/{1} dashboard pages.", collection.Count, importText.Length));
               continue;
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
               // SAP BI links are parsed again with the SAP-specific parser; the generic parse
               // above is discarded.
@@ -297,7 +297,7 @@ namespace Selvivik.TestPlans.ViewModel
 
               continue;
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
               kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
               string docId = kvCollection.Where(C => C.Key.ToString().ToUpper() == "PAGEPATH")
@@ -319,7 +319,7 @@ namespace Selvivik.TestPlans.ViewModel
 
               continue;
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
 
               kvCollection = new KeyValCollection();
@@ -351,7 +351,7 @@ namespace Selvivik.TestPlans.ViewModel
                 string sheet_name = kvCollection.Where(C => C.Key.ToString() == "Page")
                                                           .Select(C => C.Value)
                                                           .FirstOrDefault();
-                if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                   pagePath= pagePath.TrimEnd('/').TrimEnd('\\');
                 }
@@ -461,7 +461,7 @@ namespace Selvivik.TestPlans.ViewModel
                 continue;
               }
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
               kvCollection = MicroHttpWebUtility.ParseUrl(line, true);
               string pagePath = kvCollection.Where(C => C.Key.ToString().ToUpper() == "PAGEPATH")
@@ -526,7 +526,7 @@ namespace Selvivik.TestPlans.ViewModel
           if (Selvivik.Data.TreeModelData.Instance.AutoBenchmarkOrVerify)
           {
             Is_BusyModel.SetBusyIndicator(true, "Verifying...");
-            if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
               ParallelOptions options = new ParallelOptions();
               options.MaxDegreeOfParallelism = 1;

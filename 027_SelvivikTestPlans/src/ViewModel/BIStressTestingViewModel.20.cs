@@ -42,10 +42,10 @@ namespace Selvivik.TestPlans.ViewModel
             // check.
             switch (BIModel.BI_Type.softwareType)
             {
-                case BISoftware.BI_PLATFORM:
+                case BISoftware.OBIEE:
                     isConnected = await BIServiceContext.Instance.CheckBISession(users);
                     break;
-                case BISoftware.BO_PLATFORM:
+                case BISoftware.BUSINESS_OBJECTS:
                     isConnected = await SAPBOServiceContext.Instance.CheckBISession(users);
                     break;
                 case BISoftware.COGNOS:
@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
                 case BISoftware.POWER_BI:
                     isConnected = await BIPublisherServiceContext.Instance.CheckBISession(users);
                     break;
-                case BISoftware.MSTRO:
+                case BISoftware.MICROSTRATEGY:
                     isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(users);
                     break ;
             }
@@ -69,10 +69,10 @@ namespace Selvivik.TestPlans.ViewModel
                 // verification because it runs before any model is verified.
                 switch (BIModel.BI_Type.softwareType)
                 {
-                    case BISoftware.BI_PLATFORM:
+                    case BISoftware.OBIEE:
                         await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut);
                         break;
-                    case BISoftware.BO_PLATFORM:
+                    case BISoftware.BUSINESS_OBJECTS:
                         break;
                 }
 
@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     CognosServiceContext.Instance.GetReportName(model.BIModel, model.PagePath);
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == Entities.BISoftware.BO_PLATFORM)
+                        else if (model.BIModel.BI_Type.softwareType == Entities.BISoftware.BUSINESS_OBJECTS)
                         {
                             if (string.IsNullOrEmpty(model.SAP_REPORT_CUID))
                             {
@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         model.PagePath);
                                 }
                             }
-                            else if (model.BIModel.BI_Type.softwareType == BISoftware.BO_PLATFORM)
+                            else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 if (string.IsNullOrEmpty(model.SAP_REPORT_CUID))
                                 {
@@ -208,10 +208,10 @@ namespace Selvivik.TestPlans.ViewModel
             bool isConnected = true;
             switch (BIModel.BI_Type.softwareType)
             {
-                case BISoftware.BI_PLATFORM:
+                case BISoftware.OBIEE:
                     isConnected = await BIServiceContext.Instance.CheckBISession(biModels);
                     break;
-                case BISoftware.BO_PLATFORM:
+                case BISoftware.BUSINESS_OBJECTS:
                     isConnected = await SAPBOServiceContext.Instance.CheckBISession(biModels);
                     break;
                 case BISoftware.COGNOS:
@@ -223,16 +223,16 @@ namespace Selvivik.TestPlans.ViewModel
                 case BISoftware.POWER_BI:
                     isConnected = await BIPublisherServiceContext.Instance.CheckBISession(biModels);
                     break;
-                case BISoftware.MSTRO:
+                case BISoftware.MICROSTRATEGY:
                     isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(biModels);
                     break;
             }
             switch (BIModel.BI_Type.softwareType)
             {
-                case BISoftware.BI_PLATFORM:
+                case BISoftware.OBIEE:
                     await Cookie_Container.CreateUsersCookie(biModels, Settings.TimeOut);
                     break;
-                case BISoftware.BO_PLATFORM:
+                case BISoftware.BUSINESS_OBJECTS:
                     break;
             }
             return isConnected;

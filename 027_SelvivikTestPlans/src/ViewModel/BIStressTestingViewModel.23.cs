@@ -114,27 +114,27 @@ namespace Selvivik.TestPlans.ViewModel
                     connections.Add(BIModel);
                     // Software types not listed here leave valid as true, so the run proceeds
                     // without a session check.
-                    if (BIModel.BI_Type.softwareType == BISoftware.Bex)
+                    if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         valid = await BIServiceContext.Instance.CheckBISession(connections);
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.BOServer)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         valid = await SAPBOServiceContext.Instance.CheckBISession(connections);
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         valid = await CognosServiceContext.Instance.CheckBISession(connections);
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         valid = await TableauServiceContext.Instance.CheckBISession(connections, true);
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         valid = await BIPublisherServiceContext.Instance.CheckBISession(connections);
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         valid = await MicroStrategyServiceContext.Instance.CheckBISession(connections);
                     }
@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
 
                     // Only Bex gets user cookies, and only after its session check has passed.
-                    if (BIModel.BI_Type.softwareType == BISoftware.Bex)
+                    if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         await Cookie_Container.CreateUsersCookie(connections, Settings.TimeOut, false);
                     }

@@ -286,7 +286,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // resCode is set only for SAPBO, so for other software the empty string is the
                 // counted key. For SAPBO versions other than BO11G and BIP4X, a failed login still
                 // counts as "Pass".
-                if (temp_model.BI_Type.softwareType == BISoftware.SAPBO)
+                if (temp_model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     if (temp_model.ModelVersion == BIModelVersion.BO11G && !loginResult)
                         resCode = "Fail";
@@ -354,7 +354,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
 
                 string resCode = string.Empty;
-                if (temp_model.BI_Type.softwareType == BISoftware.SAPBO)
+                if (temp_model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // Only BO11G can fail here. Every other SAPBO version counts as "Pass".
                     if (temp_model.ModelVersion == BIModelVersion.BO11G)

@@ -628,13 +628,13 @@ namespace Selvivik.TestPlans.ViewModel
                 string fragment_params = string.Empty;
                 if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.Custom)
                     querystring_parameters = GetOBIEEParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     querystring_parameters = GetSAPParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     querystring_parameters = GetCognosParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     querystring_parameters = GetTableauParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     querystring_parameters = GetMicroStrategyParameters(model);
 
                 string tempUrl = string.Empty;
@@ -689,7 +689,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (fragment_params.Trim().EndsWith("&"))
                             fragment_params = fragment_params.Substring(0, fragment_params.Length - 1);
                     }
-                    else if(model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if(model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         fragment_params += "&" + model.Parameters;
                         if (fragment_params.Trim().EndsWith("&"))
@@ -705,7 +705,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Url = Url + "BOE/OpenDocument/opendoc/openDocument.jsp";
 
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
 
                         string cognos_instance_id = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -719,7 +719,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     }
 
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         fragment_params = fragment_params + "&" + model.Parameters;
 
@@ -730,7 +730,7 @@ namespace Selvivik.TestPlans.ViewModel
                         else
                             Url = BIModel.Additional_url.Split(new string[] { "signin" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         fragment_params = querystring_parameters;
                         if (fragment_params.Trim().EndsWith("&"))
@@ -750,7 +750,7 @@ namespace Selvivik.TestPlans.ViewModel
                         else
                             Url = BIModel.Additional_url.Split('?').FirstOrDefault() + urlToken;
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         Uri myUri = new Uri(BIModel.Url);
                         if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
@@ -770,7 +770,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Url = local_url + tableau_site;
 
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO || BIModel.BI_Type.softwareType == BISoftware.Cognos || BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                             Url = BIModel.Url;
@@ -781,7 +781,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (!fragment_params.Trim().StartsWith("&"))
                 {
-                    if (this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         Url = Url + fragment_params;
                     else
                         Url = Url + "&" + fragment_params;
@@ -803,7 +803,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 string addtional_headers = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString(); 
 
-                if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.Tableau || this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     if (this.BIModel.BI_Conn_Type == BIConnectionType.WithSITEMINDER)
                     {
@@ -933,7 +933,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Logger4Net.Write(LogLevel.Error, "Captured results are empty.");
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     KeyValCollection kvCollection = new KeyValCollection();
                      result = this.ContentControl.GetSource().ToString();
@@ -1019,7 +1019,7 @@ namespace Selvivik.TestPlans.ViewModel
                 var report_Path = kvCollection.Where(k => k.Key.ToLower().Trim() == "portalpath").Select(k => k.Value).FirstOrDefault() + "/";
                 var report_Name = kvCollection.Where(k => k.Key.ToLower().Trim() == "page").Select(k => k.Value).FirstOrDefault();
 
-                if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     report_Path = report_Path.TrimEnd('/').TrimEnd('\\');
                 }

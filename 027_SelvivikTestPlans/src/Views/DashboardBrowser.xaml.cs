@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.Views
             {
                 // A null param means a plain BI Stress instance; only BOBI software needs the root
                 // token fetched here.
-                if (model.BI_Type.softwareType == BISoftware.BOBI)
+                if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     this.ViewModel.urlToken = Selvivik.Entities.Cookie_Container.GetRootToken(model);
                 }

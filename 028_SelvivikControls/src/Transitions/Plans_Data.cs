@@ -86,7 +86,7 @@ namespace Selvivik.Controls.Transitions
                 // through to the dialog.
                 if (licenseSofts.Length == 1)
                 {
-                    BISoftware software = BISoftware.Cognos;
+                    BISoftware software = BISoftware.COGNOS;
                     // The licensed name is parsed ignoring case, so "cognos" and "Cognos" map to
                     // the same value.
                     Enum.TryParse(licenseSofts[0], true, out software);

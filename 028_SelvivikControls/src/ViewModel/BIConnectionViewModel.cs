@@ -66,16 +66,16 @@ namespace Selvivik.Controls.ViewModel
                 {
                     case BISoftware.OBIEE:
                     break;
-                    case BISoftware.BO:
+                    case BISoftware.BUSINESS_OBJECTS:
                     break;
-                    case BISoftware.Cognos:
+                    case BISoftware.COGNOS:
                     break;
-                    case BISoftware.Tableau:
+                    case BISoftware.TABLEAU:
                     TableauServiceContext.GetSupportedRestApiVersion(this.BiConnectionModel.SAP_Rest_Url);
                     break;
-                    case BISoftware.BIPublisher:
+                    case BISoftware.BI_PUBLISHER:
                     break;
-                    case BISoftware.MicroStrategy:
+                    case BISoftware.MICROSTRATEGY:
                     break;
                 }
             }
@@ -207,19 +207,19 @@ namespace Selvivik.Controls.ViewModel
                 case BISoftware.OBIEE:
                     tempControl = new OBIEECredentials() { DataContext = this };
                     break;
-                case BISoftware.BO:
+                case BISoftware.BUSINESS_OBJECTS:
                     tempControl = new BOCredentials() { DataContext = this };
                     break;
-                case BISoftware.Cognos:
+                case BISoftware.COGNOS:
                     tempControl = new CognosCredentials() { DataContext = this };
                     break;
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     tempControl = new TableauCredentials() { DataContext = this };
                     break;
-                case BISoftware.BIPublisher:
+                case BISoftware.BI_PUBLISHER:
                     tempControl = new BIPublisherCredentials() { DataContext = this };
                     break;
-                case BISoftware.MicroStrategy:
+                case BISoftware.MICROSTRATEGY:
                     tempControl = new MicroStrategyCredentials() { DataContext = this };
                     break;
                 default:

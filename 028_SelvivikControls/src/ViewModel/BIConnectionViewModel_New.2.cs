@@ -58,7 +58,7 @@ namespace Selvivik.Controls.ViewModel {
 						}
 
 						break;
-					case BISoftware.BO:
+					case BISoftware.BUSINESS_OBJECTS:
 						if ( supported_Tool.ToUpper() == "BUSINESS_OBJECTS" ||
 						     supported_Tool.ToUpper() == "BUSINESSOBJECTS" ||
 						     supported_Tool.ToUpper() == "BUSINESS OBJECTS" ||
@@ -79,7 +79,7 @@ namespace Selvivik.Controls.ViewModel {
 						}
 
 						break;
-					case BISoftware.BIPUBLISHER:
+					case BISoftware.BI_PUBLISHER:
 						if ( supported_Tool.ToUpper() == "BI_PUBLISHER" ||
 						     supported_Tool.ToUpper() == "BI PUBLISHER" ||
 						     supported_Tool.ToUpper() == "BIPUBLISHER" ) {
@@ -87,7 +87,7 @@ namespace Selvivik.Controls.ViewModel {
 						}
 
 						break;
-					case BISoftware.MicroStrategy:
+					case BISoftware.MICROSTRATEGY:
 						if ( supported_Tool.ToUpper() == "MICROSTRATEGY" ) {
 							supported = true;
 						}
@@ -95,7 +95,7 @@ namespace Selvivik.Controls.ViewModel {
 						break;
 					// Only the exact underscore form "POWER_BI" is accepted, unlike the several
 					// spellings accepted for BO and BI Publisher.
-					case BISoftware.PowerBI:
+					case BISoftware.POWER_BI:
 						if ( supported_Tool.ToUpper() == "POWER_BI" ) {
 							supported = true;
 						}
@@ -125,7 +125,7 @@ namespace Selvivik.Controls.ViewModel {
 					control = new OBIEECredentials { DataContext = this };
 
 					break;
-				case BISoftware.BO:
+				case BISoftware.BUSINESS_OBJECTS:
 					control = new BOCredentials { DataContext = this };
 
 					break;
@@ -137,15 +137,15 @@ namespace Selvivik.Controls.ViewModel {
 					control = new TableauCredentials { DataContext = this };
 
 					break;
-				case BISoftware.BIPUBLISHER:
+				case BISoftware.BI_PUBLISHER:
 					control = new BIPublisherCredentials { DataContext = this };
 
 					break;
-				case BISoftware.MicroStrategy:
+				case BISoftware.MICROSTRATEGY:
 					control = new MicroStrategyCredentials { DataContext = this };
 
 					break;
-				case BISoftware.PowerBI:
+				case BISoftware.POWER_BI:
 					control = new PowerBICredentials { DataContext = this };
 
 					break;
@@ -296,7 +296,7 @@ namespace Selvivik.Controls.ViewModel {
 
 								break;
 
-							case BISoftware.MicroStrategy:
+							case BISoftware.MICROSTRATEGY:
 								url = "MicroStrategyConnection";
 
 								if ( full_page[ 2 ].ToString().Equals( "Step2" ) ) {
@@ -318,7 +318,7 @@ namespace Selvivik.Controls.ViewModel {
 
 								break;
 
-							case BISoftware.BO:
+							case BISoftware.BUSINESS_OBJECTS:
 								url = "BOConnection";
 
 								if ( full_page[ 2 ].ToString().Equals( "Step2" ) ) {
@@ -329,7 +329,7 @@ namespace Selvivik.Controls.ViewModel {
 
 								break;
 
-							case BISoftware.BIPUBLISHER:
+							case BISoftware.BI_PUBLISHER:
 								url = "BIPublisherConnection";
 
 								if ( full_page[ 2 ].ToString().Equals( "Step2" ) ) {
@@ -340,7 +340,7 @@ namespace Selvivik.Controls.ViewModel {
 
 								break;
 
-							case BISoftware.PowerBI:
+							case BISoftware.POWER_BI:
 								url = "PowerBiConnection";
 
 								// Power BI matches the full page title rather than a "StepN"
@@ -931,7 +931,7 @@ namespace Selvivik.Controls.ViewModel {
 
 					// Loads SQL Server databases when this step opens. Failures are swallowed so
 					// the step still displays.
-					if ( BIConnection.AdvancedDetails_DBConnection.DBType == SupportedDBType.MSSQLServer ) {
+					if ( BIConnection.AdvancedDetails_DBConnection.DBType == SupportedDBType.SqlServer ) {
 						try {
 							RetrieveMSSqlDatabasesAction( null );
 						} catch {

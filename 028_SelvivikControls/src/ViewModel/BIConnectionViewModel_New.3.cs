@@ -33,7 +33,7 @@ namespace Selvivik.Controls.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    if (BIConnection.BI_Type.softwareType == BISoftware.Tableau)
+                    if (BIConnection.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         if (string.IsNullOrEmpty(BIConnection.Url.Trim()))
                         {
@@ -106,19 +106,19 @@ namespace Selvivik.Controls.ViewModel
                             case BISoftware.OBIEE:
                                 helpfile = "OBIEEConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.BOBJ:
+                            case BISoftware.BUSINESS_OBJECTS:
                                 helpfile = "BOConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.Cognos:
+                            case BISoftware.COGNOS:
                                 helpfile = "CognosConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.Tableau:
+                            case BISoftware.TABLEAU:
                                 helpfile = "TableauConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.BIPublisher:
+                            case BISoftware.BI_PUBLISHER:
                                 helpfile = "BIPublisherConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.MicroStrategy:
+                            case BISoftware.MICROSTRATEGY:
                                 helpfile = "MicroStrategyConnectionDetails_Help.html";
                                 break;
                         }

@@ -814,7 +814,7 @@ namespace Selvivik.Controls.ViewModel
             PowerBI_Save_Visibility = Visibility.Collapsed;
             switch (BIConnection.BI_Type.softwareType)
             {
-                case BISoftware.Cognos:
+                case BISoftware.COGNOS:
                     {
                         if (SEL_ACCESS)
                         {
@@ -835,7 +835,7 @@ namespace Selvivik.Controls.ViewModel
                         }
                         break;
                     }
-                case BISoftware.PowerBI:
+                case BISoftware.POWER_BI:
                     {
                         if (SEL_ACCESS)
                         {

@@ -305,10 +305,10 @@ namespace Selvivik.Controls.ViewModel
                         Conn.BI_Type.softwareType = BISoftware.OBIEE;
                         break;
                     case "TABLEAU":
-                        Conn.BI_Type.softwareType = BISoftware.TABLEAU_DESKTOP;
+                        Conn.BI_Type.softwareType = BISoftware.TABLEAU;
                         break;
                     case "BUSINESS OBJECTS":
-                        Conn.BI_Type.softwareType = BISoftware.BUSINESSOBJECTS;
+                        Conn.BI_Type.softwareType = BISoftware.BUSINESS_OBJECTS;
                         break;
                     case "COGNOS":
                         Conn.BI_Type.softwareType = BISoftware.COGNOS;
@@ -727,7 +727,7 @@ namespace Selvivik.Controls.ViewModel
                         }
                         if (SoftwareType.ToString().ToUpper().Trim() == "BUSINESS_OBJECTS")
                         {
-                            BISoftwareTypes.Add(new BISoftwareType(1, BISoftware.BUSINESSOBJECTS, "BUSINESS_OBJECTS", true));
+                            BISoftwareTypes.Add(new BISoftwareType(1, BISoftware.BUSINESS_OBJECTS, "BUSINESS_OBJECTS", true));
                         }
                         if (SoftwareType.ToString().ToUpper().Trim() == "COGNOS")
                         {
@@ -735,7 +735,7 @@ namespace Selvivik.Controls.ViewModel
                         }
                         if (SoftwareType.ToString().ToUpper().Trim() == "TABLEAU")
                         {
-                            BISoftwareTypes.Add(new BISoftwareType(3, BISoftware.TABLEAU_DESKTOP, "TABLEAU", true));
+                            BISoftwareTypes.Add(new BISoftwareType(3, BISoftware.TABLEAU, "TABLEAU", true));
                         }
                         if (SoftwareType.ToString().ToUpper().Trim() == "BI_PUBLISHER")
                         {

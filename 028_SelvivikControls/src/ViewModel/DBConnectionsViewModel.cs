@@ -192,7 +192,7 @@ namespace Selvivik.Controls.ViewModel
 
                     if (obj != null)
                     {
-                        SupportedDBType_Connection dBType_Connection = SupportedDBType_Connection.ORACLE;
+                        SupportedDBType_Connection dBType_Connection = SupportedDBType_Connection.Oracle;
                         if (!(obj is MainControlViewModel))
                         {
                             // When TryParse fails it sets dBType_Connection to the enum's default
@@ -209,7 +209,7 @@ namespace Selvivik.Controls.ViewModel
                     model = new DBModel();
                     if (obj != null)
                     {
-                        SupportedDBType_Connection dBType_Connection = SupportedDBType_Connection.ORACLE;
+                        SupportedDBType_Connection dBType_Connection = SupportedDBType_Connection.Oracle;
                         if (!(obj is MainControlViewModel))
                         {
                             Enum.TryParse(obj.ToString(), true, out dBType_Connection);
@@ -232,13 +232,13 @@ namespace Selvivik.Controls.ViewModel
                             model = JsonConvert.DeserializeObject<ETLDBModel>(serializedModel);
                             // An ETL connection always starts as ORACLE whatever the template
                             // held.
-                            model.DBType_Connection = SupportedDBType_Connection.ORACLE;
+                            model.DBType_Connection = SupportedDBType_Connection.Oracle;
                             ((DBModel)model).IsETLModel = true;
                         }
                         else if(strDBType == "WORKSCHEMA")
                         {
                             model = JsonConvert.DeserializeObject<WorkschemaModel>(serializedModel);
-                            SupportedDBType_Connection dBType_Connection = SupportedDBType_Connection.ORACLE;
+                            SupportedDBType_Connection dBType_Connection = SupportedDBType_Connection.Oracle;
                             // A work schema connection takes its type from the selected
                             // repository; if that name does not parse, TryParse leaves the enum's
                             // default value rather than ORACLE. SelectedRepository must be set or
@@ -249,7 +249,7 @@ namespace Selvivik.Controls.ViewModel
                         }
                         else
                         {
-                            ((DBModel)model).DBType_Connection = SupportedDBType_Connection.ORACLE;
+                            ((DBModel)model).DBType_Connection = SupportedDBType_Connection.Oracle;
                         }
                     }
                 }

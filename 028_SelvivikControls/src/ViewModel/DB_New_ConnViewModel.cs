@@ -68,17 +68,17 @@ namespace Selvivik.Controls.ViewModel {
                         // For types not listed here, key and description stay empty and
                         // GetHelpLink receives empty strings.
                         switch( DBConnection.DBType_Connection ) {
-                            case SupportedDBType_Connection.ORACLE:
+                            case SupportedDBType_Connection.Oracle:
                                 key = "DBOracleConnection";
                                 description = "Oracle Connection Details";
                                 break;
 
-                            case SupportedDBType_Connection.POSTGRESQL:
+                            case SupportedDBType_Connection.PostgreSql:
                                 key = "DBPostgresqlConnection";
                                 description = "PostgreSQL Connection Details";
                                 break;
 
-                            case SupportedDBType_Connection.SQLSERVER:
+                            case SupportedDBType_Connection.SqlServer:
                                 key = "DBSQLServerConnection";
                                 description = "SQL Server Connection Details";
                                 break;
@@ -545,7 +545,7 @@ namespace Selvivik.Controls.ViewModel {
                 });
                 // For Oracle only one of SID and service name may be set. The one that is not
                 // selected is cleared before validation, so testing changes the stored model.
-                if(DBConnection.DBType_Connection == SupportedDBType_Connection.ORACLE) {
+                if(DBConnection.DBType_Connection == SupportedDBType_Connection.Oracle) {
                     if(DBConnection.SID_IsSelected) {
                         DBConnection.Service_Name = string.Empty;
                     }
@@ -1011,7 +1011,7 @@ namespace Selvivik.Controls.ViewModel {
         /// selection, or null when the list is empty.
         /// </summary>
         public void LoadDBS(SupportedDBType_Connection temp) {
-            if(SupportedDBType_Connection.SQLSERVER == temp) {
+            if(SupportedDBType_Connection.SqlServer == temp) {
                 ReloadSQLServerDatabases();
                 DBConnection.Database = sqldatabases.FirstOrDefault();
             }
@@ -1058,7 +1058,7 @@ namespace Selvivik.Controls.ViewModel {
             // Chooses the Oracle radio option: service name when SID is blank and a service name
             // is set, otherwise SID. This runs on the model held before DBConnection is replaced
             // below, and SID or Service_Name being null throws here.
-            if(DBConnection.DBType_Connection == SupportedDBType_Connection.ORACLE && String.IsNullOrEmpty(DBConnection.SID.Trim()) && !String.IsNullOrEmpty(DBConnection.Service_Name.Trim())) {
+            if(DBConnection.DBType_Connection == SupportedDBType_Connection.Oracle && String.IsNullOrEmpty(DBConnection.SID.Trim()) && !String.IsNullOrEmpty(DBConnection.Service_Name.Trim())) {
                 DBConnection.Service_IsSelected = true;
                 DBConnection.SID_IsSelected = false;
             } else {

@@ -196,7 +196,7 @@ namespace Selvivik.Controls.ViewModel
                         // The Schedule tab opens only when the selected repository is neither
                         // Oracle nor Postgresql. For those two types, an alert is shown and no tab
                         // is added.
-                        if (SelectedRepository.DBType != SupportedDBType.Oracle && SelectedRepository.DBType != SupportedDBType.Postgresql)
+                        if (SelectedRepository.DBType != SupportedDBType.Oracle && SelectedRepository.DBType != SupportedDBType.PostgreSql)
                         {
                             #region schedule
 

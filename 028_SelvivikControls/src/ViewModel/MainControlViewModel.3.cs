@@ -242,7 +242,7 @@ namespace Selvivik.Controls.ViewModel
                                 model.SessionId = await Task.Run(() => BIServiceContext.Instance.CreateSessionId(model));
                             }
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                        else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (!SAPBOServiceContext.Instance.IsSessionAlive(model))
                             {
@@ -253,7 +253,7 @@ namespace Selvivik.Controls.ViewModel
                                 model.SessionId = await Task.Run(() => SAPBOServiceContext.Instance.CreateSessionId(model));
                             }
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             if (!CognosServiceContext.Instance.IsSessionAlive(model))
                             {
@@ -264,7 +264,7 @@ namespace Selvivik.Controls.ViewModel
                                 model.SessionId = await Task.Run(() => CognosServiceContext.Instance.CreateSessionId(model));
                             }
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             // Tableau worksheets and dashboards need Web API access. Without it
                             // the user is alerted and the command stops here.
@@ -294,7 +294,7 @@ namespace Selvivik.Controls.ViewModel
                                 model.SessionId = await Task.Run(() => TableauServiceContext.Instance.CreateSessionIdwithSite(model));
                             }
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                        else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                             {
@@ -305,7 +305,7 @@ namespace Selvivik.Controls.ViewModel
                                 model.SessionId = await Task.Run(() => BIPublisherServiceContext.Instance.CreateSessionId(model));
                             }
                         }
-                        else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             if (!MicroStrategyServiceContext.Instance.IsSessionAlive(model))
                             {

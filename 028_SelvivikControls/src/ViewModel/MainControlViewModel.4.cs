@@ -131,7 +131,7 @@ namespace Selvivik.Controls.ViewModel
                 TreeData.LoginCredentials.Message = string.Empty;
 
                 // The scheduler is only stopped for repository types other than H2 and PostgreSQL.
-                if (TreeData.SelectedRepository.DBType != SupportedDBType.H2 && TreeData.SelectedRepository.DBType != SupportedDBType.PostgreSQL)
+                if (TreeData.SelectedRepository.DBType != SupportedDBType.H2 && TreeData.SelectedRepository.DBType != SupportedDBType.PostgreSql)
                     JobScheduler.Instance.StopScheduler();
                 Navigate(item.ToString());
 

@@ -33,7 +33,7 @@ namespace Selvivik.Controls.ViewModel
                      collectionItem.ModelType == BIModelType.WebiReadable || collectionItem.ModelType == BIModelType.AggregateView ||
                      collectionItem.ModelType == BIModelType.UniverseView || collectionItem.ModelType == BIModelType.UniverseReadable)
                 {
-                    if (collectionItem.BI_Type.softwareType == BISoftware.BusinessObjects)
+                    if (collectionItem.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         // An empty SessionId means no session was opened, so no logoff call is
                         // made to the server.
@@ -42,7 +42,7 @@ namespace Selvivik.Controls.ViewModel
                             BIServiceContext.Instance.Logoff(collectionItem);
                         }
                     }
-                    else if (collectionItem.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (collectionItem.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         if (!string.IsNullOrEmpty(collectionItem.SessionId))
                         {
@@ -57,21 +57,21 @@ namespace Selvivik.Controls.ViewModel
                         }
 
                     }
-                    else if (collectionItem.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (collectionItem.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         if (!string.IsNullOrEmpty(collectionItem.SessionId))
                         {
                             TableauServiceContext.Instance.Logoff(collectionItem);
                         }
                     }
-                    else if (collectionItem.BI_Type.softwareType == BISoftware.BIPublisher)
+                    else if (collectionItem.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         if (!string.IsNullOrEmpty(collectionItem.SessionId))
                         {
                             BIPublisherServiceContext.Instance.Logoff(collectionItem);
                         }
                     }
-                    else if (collectionItem.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (collectionItem.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         if (!string.IsNullOrEmpty(collectionItem.SessionId))
                         {
@@ -107,7 +107,7 @@ namespace Selvivik.Controls.ViewModel
         private void EventsHandler_OnSessionRefreshed(object sender, CommonEventArgs e)
         {
             BIModel model = (BIModel)sender;
-            if (model.BI_Type.softwareType == BISoftware.BusinessObjects)
+            if (model.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if ((BIServiceContext.Instance.IsSessionAlive(model) == false))
                 {
@@ -121,7 +121,7 @@ namespace Selvivik.Controls.ViewModel
                     model.SessionId = BIServiceContext.Instance.CreateSessionId(model);
                 }
             }
-            else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if ((SAPBOServiceContext.Instance.IsSessionAlive(model) == false))
                 {
@@ -143,7 +143,7 @@ namespace Selvivik.Controls.ViewModel
                     model.SessionId = CognosServiceContext.Instance.CreateSessionId(model);
                 }
             }
-            else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 if (BIPublisherServiceContext.Instance.IsSessionAlive(model) == false)
                 {
@@ -154,7 +154,7 @@ namespace Selvivik.Controls.ViewModel
                     model.SessionId = BIPublisherServiceContext.Instance.CreateSessionId(model);
                 }
             }
-            else if (model.BI_Type.softwareType == BISoftware.Tableau)
+            else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (TableauServiceContext.Instance.IsSessionAlive(model) == false)
                 {
@@ -167,7 +167,7 @@ namespace Selvivik.Controls.ViewModel
                 }
 
             }
-            else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 if (MicroStrategyServiceContext.Instance.IsSessionAlive(model) == false)
                 {

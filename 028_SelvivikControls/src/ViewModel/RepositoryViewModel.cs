@@ -37,7 +37,7 @@ namespace Selvivik.Controls.ViewModel
         /// <summary>
         /// A new store starts as PostgreSQL.
         /// </summary>
-        private Selvivik.Entities.Repository _repository = new Selvivik.Entities.Repository() { DBType = Selvivik.Entities.SupportedDBType.PostgreSQL };
+        private Selvivik.Entities.Repository _repository = new Selvivik.Entities.Repository() { DBType = Selvivik.Entities.SupportedDBType.PostgreSql };
 
         private bool _isNew = true;
 
@@ -227,7 +227,7 @@ namespace Selvivik.Controls.ViewModel
             this.OnPropertyChanged(() => this.Repository);
             // Only SQL Server preloads the database list on open. Errors are ignored so the screen
             // still opens.
-            if (this.Repository.DBType == Selvivik.Entities.SupportedDBType.SQLServer)
+            if (this.Repository.DBType == Selvivik.Entities.SupportedDBType.SqlServer)
             {
                 try
                 {
@@ -490,7 +490,7 @@ namespace Selvivik.Controls.ViewModel
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                 // PostgreSQL databases are listed through a connection registered with DBManager
                 // under the store's Display_name. Every other type uses the SQL Server path.
-                if (Repository.DBType == SupportedDBType.PostgreSQL)
+                if (Repository.DBType == SupportedDBType.PostgreSql)
                 {
                     DBManager.AddDatabase(this.Repository);
                     Database db = DBManager.Databases[Repository.Display_name];

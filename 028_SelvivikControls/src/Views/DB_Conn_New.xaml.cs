@@ -75,7 +75,7 @@ namespace Selvivik.Controls.Views
             RadComboBox comboBox = (RadComboBox)sender;
             // Only Snowflake connections take the selected database as Owner_Name. Other database
             // types ignore the selection.
-            if(comboBox!=null && comboBox.SelectedValue != null && ViewModel.DBConnection.DBType_Connection == SupportedDBType_Connection.Snowflake)
+            if(comboBox!=null && comboBox.SelectedValue != null && ViewModel.DBConnection.DBType_Connection == SupportedDBType_Connection.SnowFlake)
             {
                 ViewModel.DBConnection.Owner_Name= comboBox.SelectedValue.ToString();
             }

@@ -96,7 +96,7 @@ namespace Selvivik.Controls.Views
                     // passes false.
                     int DATAMODEL_ID = modeleditor.ModelId;
                     db_model_source.DataModelId = DATAMODEL_ID;
-                    if (selectedRepository.DBType == SupportedDBType.SQLServer || selectedRepository.DBType == SupportedDBType.Oracle || selectedRepository.DBType == SupportedDBType.Redshift)
+                    if (selectedRepository.DBType == SupportedDBType.SqlServer || selectedRepository.DBType == SupportedDBType.Oracle || selectedRepository.DBType == SupportedDBType.Redshift)
                     {
                         // The connection is registered first, because the string is then read back
                         // from DBManager.Databases by display name, and that lookup needs the

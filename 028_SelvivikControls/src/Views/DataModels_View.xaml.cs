@@ -135,7 +135,7 @@ namespace Selvivik.Controls.Views
                     // repository; every other type is pointed at a local SQLite file keyed by the
                     // editor model id, for example id 0 gives SelvivikSQLLite0.db under the
                     // Database folder.
-                    if (repository.DBType == SupportedDBType.ORACLE || repository.DBType == SupportedDBType.MSSQL || repository.DBType == SupportedDBType.SNOWFLAKE)
+                    if (repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.SqlServer || repository.DBType == SupportedDBType.SnowFlake)
                     {
                         // The repository has to be added first, because the connection string is
                         // looked up by its display name right after.
@@ -159,7 +159,7 @@ namespace Selvivik.Controls.Views
                         users.Add(db_model_source.Owner_Name);
                     }
 
-                    if (repository.DBType == SupportedDBType.SNOWFLAKE)
+                    if (repository.DBType == SupportedDBType.SnowFlake)
                     {
                         users = new List<string>();
                         users.Add(repository.SchemaName);

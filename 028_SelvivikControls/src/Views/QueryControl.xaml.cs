@@ -149,7 +149,7 @@ namespace Selvivik.Controls.Views
                         workdb = TreeModelData.Instance.SelectedRepository;
                         // Statements run only for MSSQLServer, SQLite and Firebird. For other
                         // types nothing runs and no message appears.
-                        if (workdb.DBType == SupportedDBType.MSSQLServer ||
+                        if (workdb.DBType == SupportedDBType.SqlServer ||
                             workdb.DBType == SupportedDBType.SQLite ||
                             workdb.DBType == SupportedDBType.Firebird
                             )

@@ -39,7 +39,7 @@ namespace Selvivik.Controls.Views
         /// </summary>
         private Repository _repository = new Repository()
         {
-            DBType = SupportedDBType.mssql
+            DBType = SupportedDBType.SqlServer
         };
         private bool _isNew = true;
         private string _oldRepositoryName = string.Empty;
@@ -104,7 +104,7 @@ namespace Selvivik.Controls.Views
             this.OnPropertyChanged("Repository");
 
            
-            if (this.Repository.DBType == SupportedDBType.mssql)
+            if (this.Repository.DBType == SupportedDBType.SqlServer)
             {
                 try
                 {

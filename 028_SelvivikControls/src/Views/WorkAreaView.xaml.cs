@@ -368,7 +368,7 @@ namespace Selvivik.Controls.Views
                         // block and the child-loading block test for this type.
                         if (model.ModelType != BIModelType.BI_Config)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                            if (model.BI_Type.softwareType == BISoftware.OBIEE)
                             {
 
                                 // The cookie, extra cookie and web session are cleared before a
@@ -386,7 +386,7 @@ namespace Selvivik.Controls.Views
                                 }
 
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BOOJ)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
 
                                 if (!Data.SAPBOServiceContext.Instance.IsSessionAlive(model))
@@ -400,7 +400,7 @@ namespace Selvivik.Controls.Views
                                 }
 
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                            else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                             {
 
                                 if (!Data.CognosServiceContext.Instance.IsSessionAlive(model))
@@ -413,7 +413,7 @@ namespace Selvivik.Controls.Views
                                     m2.SessionId = await Task.Run(() => Data.CognosServiceContext.Instance.CreateSessionId(model));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                            else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 // For Tableau folder list nodes, the load stops early with an
                                 // alert when the connection lacks web API access. The spinner is
@@ -446,7 +446,7 @@ namespace Selvivik.Controls.Views
                                 }
 
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 if (!Data.BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -459,7 +459,7 @@ namespace Selvivik.Controls.Views
 
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 if (!Data.MicroStrategyServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -472,7 +472,7 @@ namespace Selvivik.Controls.Views
 
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.PowerBI && Data.PowerBIServiceContext.Instance.IsTokenAlive(model) == false)
+                            else if (model.BI_Type.softwareType == BISoftware.POWER_BI && Data.PowerBIServiceContext.Instance.IsTokenAlive(model) == false)
                             {
                                 BIModel m6 = model;
                                 m6.AccessToken = await Task.Run(() => Data.PowerBIServiceContext.Instance.Get_Token(model));
@@ -481,7 +481,7 @@ namespace Selvivik.Controls.Views
                             // An empty session id after renewal means the server could not be
                             // reached or rejected the login. The load is abandoned and the spinner
                             // cleared so the node does not stay busy.
-                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.PowerBI)
+                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -494,7 +494,7 @@ namespace Selvivik.Controls.Views
                                 return;
                             }
 
-                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.PowerBI)
+                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -512,7 +512,7 @@ namespace Selvivik.Controls.Views
                             // GetBIModelUser returns null when no ancestor is a user node, and
                             // then nothing is copied.
                             var userModel = GetBIModelUser(model);
-                            if (model.BI_Type.softwareType != BISoftware.PowerBI && userModel != null)
+                            if (model.BI_Type.softwareType != BISoftware.POWER_BI && userModel != null)
                             {
                                 userModel.Additional_cookie = model.Additional_cookie;
                                 userModel.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
@@ -524,7 +524,7 @@ namespace Selvivik.Controls.Views
                             // Only for this server type are the user cookies rebuilt.
                             // CommonTimeOut is parsed with TryParse, so a missing or non-numeric
                             // setting passes an expiry of 0.
-                            if (userModel != null && userModel.BI_Type.softwareType == BISoftware.BOBJ)
+                            if (userModel != null && userModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
 
 
@@ -547,7 +547,7 @@ namespace Selvivik.Controls.Views
                             // Power BI folder list nodes are expanded here, even though the next
                             // branch names the same folder type with an empty body for every other
                             // server type.
-                            if (model.ModelType == BIModelType.ReportServerConfig_ListView_Folders && model.BI_Type.softwareType == BISoftware.PowerBI)
+                            if (model.ModelType == BIModelType.ReportServerConfig_ListView_Folders && model.BI_Type.softwareType == BISoftware.POWER_BI)
 
                             {
                                 Children = await Task.Run(() => Data.PowerBIServiceContext.Instance.GetBIModelChildren(model));
@@ -587,12 +587,12 @@ namespace Selvivik.Controls.Views
                             else if (model.ModelType == BIModelType.BISCHEDULEDREPORT || model.ModelType == BIModelType.BIFAVOURITES)
                             {
 
-                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
 
                                     await Task.Run(() => Data.BIServiceContext.Instance.ExtractDashboardReportList(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BOOJ)
+                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
 
                                     await Task.Run(() => Data.SAPBOServiceContext.Instance.ExtractDashboardReportList(model));
@@ -601,31 +601,31 @@ namespace Selvivik.Controls.Views
                             }
                             else
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     Children = await Task.Run(() => Data.BIServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BOOJ)
+                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     Children = await Task.Run(() => Data.SAPBOServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     Children = await Task.Run(() => Data.CognosServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     Children = await Task.Run(() => Data.TableauServiceContext.Instance.GetBIModelChildren(model, ""));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     Children = await Task.Run(() => Data.BIPublisherServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     Children = await Task.Run(() => Data.MicroStrategyServiceContext.Instance.GetBIModelChildren(model));
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     Children = await Task.Run(() => Data.PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                 }

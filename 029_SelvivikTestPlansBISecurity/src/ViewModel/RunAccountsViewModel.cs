@@ -516,7 +516,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     }
                     // New Tableau and Cognos plans are fixed at one account at a time. Existing
                     // plans keep whatever value they already store.
-                    if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         if (Test_Plan.IsNew)
                         {
                             Settings.ParallelAccounts = 1;
@@ -719,23 +719,23 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 {
                     is_connected = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { Settings.BIModel });
                 }
-                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     is_connected = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { Settings.BIModel });
                 }
-                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     is_connected = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { Settings.BIModel });
                 }
-                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     is_connected = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { Settings.BIModel },false);
                 }
-                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     is_connected = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { Settings.BIModel });
                 }
-                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (Settings.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     is_connected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { Settings.BIModel });
                 }
@@ -838,15 +838,15 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         {
                             ITEMcollection = BIServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             ITEMcollection = SAPBOServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             ITEMcollection = CognosServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             ITEMcollection = TableauServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
                         }

@@ -96,7 +96,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
                 if (TreeModelData.Instance.Collection.Count > 0)
                 {
-                    List<BIModel> bilist = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => (c.BI_Type.softwareType == BISoftware.BusinessObject || c.BI_Type.softwareType == BISoftware.SAPBW || c.BI_Type.softwareType == BISoftware.Infomatica || c.BI_Type.softwareType == BISoftware.AlyxClassic)).ToList();
+                    List<BIModel> bilist = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => (c.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || c.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || c.BI_Type.softwareType == BISoftware.Infomatica || c.BI_Type.softwareType == BISoftware.AlyxClassic)).ToList();
                     if (bilist != null)
                         BICol = new BIModelCollection(bilist);
                     
@@ -317,11 +317,11 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 if (_temp_testPlanSteps == null)
                 {
                     _temp_testPlanSteps = new ObservableCollection<ProgressBarItem>();
-                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.SECURITY_TESTING });
-                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)2, Tab_id = 1, IsEnabled = true, IsSelected = false, Tag = "Home", Text = "Accounts", Progress = 50, TPType = TPType.SECURITY_TESTING });
-                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)3, Text = "Container", Progress = 50, TPType = TPType.SECURITY_TESTING });
-                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)4, Tab_id = 2, IsEnabled = true, IsSelected = false, Tag = "Run",  Text = "Run", Progress = 74, TPType = TPType.SECURITY_TESTING });
-                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)5, Tab_id = 3, IsEnabled = true, IsSelected = false, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.SECURITY_TESTING });  
+                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.Security });
+                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)2, Tab_id = 1, IsEnabled = true, IsSelected = false, Tag = "Home", Text = "Accounts", Progress = 50, TPType = TPType.Security });
+                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)3, Text = "Container", Progress = 50, TPType = TPType.Security });
+                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)4, Tab_id = 2, IsEnabled = true, IsSelected = false, Tag = "Run",  Text = "Run", Progress = 74, TPType = TPType.Security });
+                    _temp_testPlanSteps.Add(new ProgressBarItem() { Id = (int)5, Tab_id = 3, IsEnabled = true, IsSelected = false, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.Security });  
                 }
                 return _temp_testPlanSteps;
             }
@@ -360,16 +360,16 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 if (_testPlanSteps == null)
                 {
                     _testPlanSteps = new ObservableCollection<ProgressBarItem>();
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.SECURITY_TESTING });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)2, Tab_id = 1, IsEnabled = true, IsSelected = false, Tag = "Home", Text = "Accounts", Progress = 50, TPType = TPType.SECURITY_TESTING });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)3, Tab_id = 2, IsEnabled = true, IsSelected = false, Tag = "Run",  Text = "Run", Progress = 75, TPType = TPType.SECURITY_TESTING });
-                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)4, Tab_id = 3, IsEnabled = true, IsSelected = false, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.SECURITY_TESTING });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.Security });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)2, Tab_id = 1, IsEnabled = true, IsSelected = false, Tag = "Home", Text = "Accounts", Progress = 50, TPType = TPType.Security });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)3, Tab_id = 2, IsEnabled = true, IsSelected = false, Tag = "Run",  Text = "Run", Progress = 75, TPType = TPType.Security });
+                    _testPlanSteps.Add(new ProgressBarItem() { Id = (int)4, Tab_id = 3, IsEnabled = true, IsSelected = false, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.Security });
 
                     ColumnCount = _testPlanSteps.Count;
 
-                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = (int)1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start       >  ", Progress = 25, TPType = TPType.SECURITY_TESTING });
-                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = (int)2, Tab_id = 1, IsEnabled = true, IsSelected = false, Tag = "Home", Text = "Accounts       >  ", Progress = 50, TPType = TPType.SECURITY_TESTING });
-                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = (int)3, Tab_id = 2, IsEnabled = true, IsSelected = false, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.SECURITY_TESTING });
+                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = (int)1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start       >  ", Progress = 25, TPType = TPType.Security });
+                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = (int)2, Tab_id = 1, IsEnabled = true, IsSelected = false, Tag = "Home", Text = "Accounts       >  ", Progress = 50, TPType = TPType.Security });
+                    TestPlanSteps_Tab.Add(new ProgressBarItem() { Id = (int)3, Tab_id = 2, IsEnabled = true, IsSelected = false, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.Security });
                     ColumnCount = 3;
 
                 }
@@ -768,7 +768,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         /// </summary>
         public void CurrentStepChangeRequest(ProgressBarItem item)
         {
-            if (item.TPType == TPType.SECURITY_TESTING)
+            if (item.TPType == TPType.Security)
             {
                 if (item.Parameters != null)
                 {

@@ -43,15 +43,15 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     {
                         ITEMcollection = BIServiceContext.Instance.LoadAccountsData(this.BIModel, this.Settings.TimeOut, a_type, "");
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         ITEMcollection = SAPBOServiceContext.Instance.LoadAccountsData(this.BIModel, this.Settings.TimeOut, a_type, "");
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         ITEMcollection = CognosServiceContext.Instance.LoadAccountsData(this.BIModel, this.Settings.TimeOut, a_type, "");
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         ITEMcollection = TableauServiceContext.Instance.LoadAccountsData(this.BIModel, this.Settings.TimeOut, a_type, "");
                     }

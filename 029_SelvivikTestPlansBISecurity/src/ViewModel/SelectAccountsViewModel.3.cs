@@ -35,19 +35,19 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // loading goes ahead unchecked.
                     bSessionExists = await BIServiceContext.Instance.CheckBISession(biModelList);
                     break;
-                case BISoftware.SAPBO:
+                case BISoftware.BUSINESS_OBJECTS:
                     bSessionExists = await SAPBOServiceContext.Instance.CheckBISession(biModelList);
                     break;
-                case BISoftware.Cognos:
+                case BISoftware.COGNOS:
                     bSessionExists = await CognosServiceContext.Instance.CheckBISession(biModelList);
                     break;
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     bSessionExists = await TableauServiceContext.Instance.CheckBISession(biModelList, false);
                     break;
-                case BISoftware.BIPublisher:
+                case BISoftware.BI_PUBLISHER:
                     bSessionExists = await Selvivik.Data.BIPublisherServiceContext.Instance.CheckBISession(biModelList);
                     break;
-                case BISoftware.MicroStrategy:
+                case BISoftware.MICROSTRATEGY:
                     bSessionExists = await Selvivik.Data.MicroStrategyServiceContext.Instance.CheckBISession(biModelList);
                     break;
             }

@@ -35,22 +35,22 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             // isChecked true, so loading still goes ahead.
             if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                 isChecked = await BIServiceContext.Instance.CheckBISession(bi_users);
-            else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBO)
+            else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                     isChecked = await SAPBOServiceContext.Instance.CheckBISession(bi_users); 
             else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)  // for cognos
                 isChecked = await CognosServiceContext.Instance.CheckBISession(bi_users);
             else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.TABLEAU)
                 isChecked = await TableauServiceContext.Instance.CheckBISession(bi_users, false);
-            else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BIPUBLISHER)
+            else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BI_PUBLISHER)
                 isChecked = await BIPublisherServiceContext.Instance.CheckBISession(bi_users);
-            else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.MICROSTRATEGY)
                 isChecked = await MicroStrategyServiceContext.Instance.CheckBISession(bi_users);
             if (isChecked)
             {
                 // Only OBIEE needs user cookies created before its entries are searched.
                 if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                     await Selvivik.Entities.Cookie_Container.CreateUsersCookie(bi_users, Settings.TimeOut, false);
-                else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBO)
+                else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                 { 
                 }
 

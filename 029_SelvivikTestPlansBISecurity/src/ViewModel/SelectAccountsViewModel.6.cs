@@ -37,13 +37,13 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     value = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel });
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     value = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel });
                 else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     value = await CognosServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel });
                 else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     value = await TableauServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel }, false);
-                else if (BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     value = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel });
                 else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     value = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel });

@@ -48,17 +48,17 @@ namespace Selvivik.TestPlans.ViewModel
                 Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
                 // Only the listed BI types refresh the session. For any other type, session stays
                 // true and the import goes ahead without a check.
-                if (BIModel.BI_Type.softwareType == BISoftware.ObiEE)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     session = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
-                else if (BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     session = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
-                else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     session = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
-                else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     session = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
-                else if (BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     session = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
-                else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     session = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { BIModel });
                 // When the session check fails, the busy indicator set above is left on, because
                 // no branch here clears it.
@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // The cookie container is only prepared for ObiEE, whose requests need
                     // per-user cookies. Here BIModel is null-checked, although the session
                     // dispatch above already read BIModel.BI_Type.
-                    if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.ObiEE)
+                    if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         await Selvivik.Entities.Cookie_Container.CreateUsersCookie(new List<BIModel> { BIModel }, Settings.TimeOut);
                     }
@@ -104,7 +104,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     // lines.
                                     if (!string.IsNullOrEmpty(line.ToString().Trim()) && !line.ToString().Trim().StartsWith("--"))
                                     {
-                                        if (BIModel.BI_Type.softwareType == BISoftware.ObiEE)
+                                        if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                                         {
                                             KeyValCollection keyValCollection;
                                             keyValCollection = HttpWebUtility.ParseUrl(line, true);
@@ -131,7 +131,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                             collection.Add(model);
                                         }
-                                        else if (BIModel.BI_Type.softwareType == BISoftware.Tableau || BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                        else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                         {
                                             KeyValCollection keyValCollection;
                                             keyValCollection = TableauHttpWebUtility.ParseUrl(line, true);
@@ -188,14 +188,14 @@ namespace Selvivik.TestPlans.ViewModel
                                             };
 
                                             //added for MSTR
-                                            if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.MicroStrategy && !string.IsNullOrEmpty(model.Parameters))
+                                            if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.MICROSTRATEGY && !string.IsNullOrEmpty(model.Parameters))
                                             {
                                                 // MicroStrategy parameters are URL-decoded once more
                                                 // so they are stored in plain form.
                                                 model.Parameters = System.Web.HttpUtility.UrlDecode(model.Parameters);
                                             }
 
-                                            if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                            if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                             {
                                                 BIModelType type = BIModelType.Unknown;
 

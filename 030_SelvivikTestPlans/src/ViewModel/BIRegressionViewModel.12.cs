@@ -176,23 +176,23 @@ namespace Selvivik.TestPlans.ViewModel
 			{
 				isConnected = await BIServiceContext.Instance.CheckBISession(users);
 			}
-			else if (BIModel.BI_Type.softwareType == BISoftware.BO)
+			else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 			{
 				isConnected = await SAPBOServiceContext.Instance.CheckBISession(users);
 			}
-			else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+			else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 			{
 				isConnected = await CognosServiceContext.Instance.CheckBISession(users);
 			}
-			else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+			else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 			{
 				isConnected = await TableauServiceContext.Instance.CheckBISession(users);
 			}
-			else if (BIModel.BI_Type.softwareType == BISoftware.BIP)
+			else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 			{
 				isConnected = await BIPublisherServiceContext.Instance.CheckBISession(users);
 			}
-			else if (BIModel.BI_Type.softwareType == BISoftware.MSTR)
+			else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 			{
 				isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(users);
 			}

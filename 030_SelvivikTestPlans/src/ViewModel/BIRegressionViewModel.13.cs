@@ -60,15 +60,15 @@ namespace Selvivik.TestPlans.ViewModel
 					this.Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
 
 					bool session = true;
-					if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+					if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 						session = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
-					else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_ONPREMISE)
+					else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						session = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 					else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 						session = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>(){model.BIModel});
 					else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 						session = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
-					else if (model.BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+					else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 						session = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 					else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 						session = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.ViewModel
 						// Only the cloud server type needs the user cookie, and it must be built
 						// after the session check and before any benchmark call goes to the
 						// server.
-						if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+						if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 							await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.BIModel }, this.Settings.TimeOut);
 						this.Is_BusyModel.SetBusyIndicator(true, "Creating ...");
 						model.IsDirty = true;
@@ -126,22 +126,22 @@ namespace Selvivik.TestPlans.ViewModel
 				ConfigurationHelper.SetCultureSettings();
 				this.Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
 				bool session = true;
-				if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+				if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 					session = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
-				else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_ONPREMISE)
+				else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					session = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 				else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 					session = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 				else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 					session = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
-				else if (model.BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+				else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 					session = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 				else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 					session = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 
 				if (session)
 				{
-					if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+					if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 						await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.BIModel }, this.Settings.TimeOut);
 					this.Is_BusyModel.SetBusyIndicator(true, "Creating ...");
 					model.Settings = this.Settings;
@@ -199,7 +199,7 @@ namespace Selvivik.TestPlans.ViewModel
 			model.Selectors_benchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217") + "";
 			try
 			{
-				if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+				if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 				{
 					// The client XML is fetched only once per model. If the fetch fails, the error
 					// is logged and extraction still goes ahead with whatever state is left.
@@ -260,22 +260,22 @@ namespace Selvivik.TestPlans.ViewModel
 				ConfigurationHelper.SetCultureSettings();
 				this.Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
 				bool session = true;
-				if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+				if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 					session = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
-				else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_ONPREMISE)
+				else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 					session = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 				else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
 					session = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 				else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
 					session = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
-				else if (model.BIModel.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+				else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 					session = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 				else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
 					session = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
 
 				if (session)
 				{
-					if (model != null && model.BIModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECT_CLOUD)
+					if (model != null && model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 						await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.BIModel }, this.Settings.TimeOut);
 					this.Is_BusyModel.SetBusyIndicator(true, "Creating ...");
 					model.Settings = this.Settings;

@@ -48,27 +48,27 @@ namespace Selvivik.TestPlans.ViewModel
                         // Starts true, so a software type that matches none of the branches below
                         // skips the session check and goes straight on to the benchmark.
                         bool connect = true;
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             connect = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             connect = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             connect = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             connect = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             connect = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             connect = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             // Only BusinessObjects needs a per-user cookie before the benchmark
                             // requests, and it is built with the configured timeout.
-                            if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                            if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.BIModel }, Settings.TimeOut);
                             }
@@ -186,33 +186,33 @@ namespace Selvivik.TestPlans.ViewModel
                         Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
                         // As above, an unmatched software type counts as connected.
                         bool connect = true;
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             connect = await BIServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             connect = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             connect = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             connect = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             connect = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             connect = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { model.BIModel });
                         }
                         if (connect)
                         {
-                            if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+                            if (model.BIModel != null && model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.BIModel }, Settings.TimeOut);
                             }

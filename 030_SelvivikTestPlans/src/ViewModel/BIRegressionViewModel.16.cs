@@ -118,48 +118,48 @@ namespace Selvivik.TestPlans.ViewModel
                 if (Settings.DifferentEnvironment)
                 {
                     if (Settings.BIModel != null)
-                        if (Settings.BIModel.BI_Type.softwareType == BISoftware.BO)
+                        if (Settings.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             flag = await BIServiceContext.Instance.CheckBISession(new List<BIModel>
                         {
                             Settings.BIModel
                         });
-                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BOBI)
+                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             flag = await SAPBOServiceContext.Instance.CheckBISession(new List<BIModel>
                         {
                             Settings.BIModel
                         });
-                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                             flag = await CognosServiceContext.Instance.CheckBISession(new List<BIModel>
                         {
                             Settings.BIModel
                         });
-                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                             flag = await TableauServiceContext.Instance.CheckBISession(new List<BIModel>
                         {
                             Settings.BIModel
                         });
-                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BOBIJava)
+                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             flag = await BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel>
                         {
                             Settings.BIModel
                         });
-                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (Settings.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             flag = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>
                         {
                             Settings.BIModel
                         });
                 }
-                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.BO)
+                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.OBIEE)
                     flag = await BIServiceContext.Instance.CheckBISession(distinctBIUsers);
-                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.BOBI)
+                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     flag = await SAPBOServiceContext.Instance.CheckBISession(distinctBIUsers);
-                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.Cognos)
+                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.COGNOS)
                     flag = await CognosServiceContext.Instance.CheckBISession(distinctBIUsers);
-                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.Tableau)
+                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.TABLEAU)
                     flag = await TableauServiceContext.Instance.CheckBISession(distinctBIUsers);
-                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.BOBIJava)
+                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     flag = await BIPublisherServiceContext.Instance.CheckBISession(distinctBIUsers);
-                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (distinctBIUsers.FirstOrDefault().BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     flag = await MicroStrategyServiceContext.Instance.CheckBISession(distinctBIUsers);
                 // A failed session check ends the run quietly. No run id has been created yet, and
                 // the finally block resets the buttons.
@@ -171,13 +171,13 @@ namespace Selvivik.TestPlans.ViewModel
                 // from whichever model was prepared here.
                 if (Settings.DifferentEnvironment)
                 {
-                    if (Settings.BIModel != null && Settings.BIModel.BI_Type.softwareType == BISoftware.BO)
+                    if (Settings.BIModel != null && Settings.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         await Cookie_Container.CreateUsersCookie(new List<BIModel>
                             {
                                 Settings.BIModel
                             }, Settings.TimeOut, false);
                 }
-                else if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.BO)
+                else if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     await Cookie_Container.CreateUsersCookie(distinctBIUsers, Settings.TimeOut, false);
                 Logger4Net.Write(LogLevel.Debug, "Run started.");
                 timer.Start();

@@ -237,7 +237,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // for any other type only the change notification below is raised.
                         DashboardModel dashboardModel = DashboardCollection.Where(r => r.Id == model_id).FirstOrDefault();
                         string selectedtabs = string.Empty;
-                        if (dashboardModel.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        if (dashboardModel.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // e.Tag must be an ICollectionView whose source is an
                             // ObservableCollection of PageParameters. Any other type throws, and

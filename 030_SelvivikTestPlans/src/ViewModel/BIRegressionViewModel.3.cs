@@ -495,7 +495,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
 
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         bimodel.PagePath = model.tableau_content_url;
                         bimodel.Workbook_id = model.Workbook_id;
@@ -505,7 +505,7 @@ namespace Selvivik.TestPlans.ViewModel
                         bimodel.Tab_User_id = model.Tab_UserId;
                         bimodel.tableau_content_url = model.tableau_content_url;
                     }
-                    else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         bimodel.PagePath = bimodel.PageName;
                         bimodel.tableau_content_url = model.tableau_content_url;
@@ -528,11 +528,11 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             BIServiceContext.Instance.GetChildren(model);
                         }
-                        else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             TableauServiceContext.Instance.GetChildren(model);
                         }
-                        else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             MicroStrategyServiceContext.Instance.GetChildren(model);
                         }

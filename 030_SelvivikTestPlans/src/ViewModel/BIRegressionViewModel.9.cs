@@ -150,11 +150,11 @@ namespace Selvivik.TestPlans.ViewModel
             bool isSucceeded = true;
             var collection = this.UserCollection.ToList();
 
-            if (BIModel.BI_Type.softwareType == BISoftware.BOBJ)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 isSucceeded = await BIServiceContext.Instance.CheckBISession(collection);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.BOBJ_Webi)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 isSucceeded = await SAPBOServiceContext.Instance.CheckBISession(collection);
             }
@@ -166,7 +166,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 isSucceeded = await TableauServiceContext.Instance.CheckBISession(collection);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MSPOWERBI)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 isSucceeded = await BIPublisherServiceContext.Instance.CheckBISession(collection);
             }
@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.ViewModel
 
             // Only BOBJ needs user cookies, and they are created after the session check whatever
             // its result.
-            if (BIModel.BI_Type.softwareType == BISoftware.BOBJ)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 await Cookie_Container.CreateUsersCookie(collection, Settings.TimeOut);
             }

@@ -148,7 +148,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // dashboards. In both cases this happens only for WebI models.
                 if (this.Settings.DifferentEnvironment)
                 {
-                    if (this.Settings.BIModel != null && this.Settings.BIModel.BI_Type.softwareType == BISoftware.WebI)
+                    if (this.Settings.BIModel != null && this.Settings.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         List<BIModel> bIModels = new List<BIModel>();
 
@@ -162,7 +162,7 @@ namespace Selvivik.TestPlans.ViewModel
                     List<BIModel> bIModels = GetDistinctBIUsers(runningDashboardSet);
                     // The WebI check uses this.BIModel, not the models in bIModels, so the type of
                     // the plan's model decides whether any user cookies are created.
-                    if(this.BIModel != null && this.BIModel.BI_Type.softwareType == BISoftware.WebI)
+                    if(this.BIModel != null && this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         await Selvivik.Entities.Cookie_Container.CreateUsersCookie(bIModels, this.Settings.TimeOut);
                 }
 

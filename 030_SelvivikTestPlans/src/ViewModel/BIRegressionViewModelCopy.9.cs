@@ -149,23 +149,23 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 result = await BIServiceContext.Instance.CheckBISession(dashboards);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 result = await SAPBOServiceContext.Instance.CheckBISession(dashboards);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 result = await CognosServiceContext.Instance.CheckBISession(dashboards);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 result = await TableauServiceContext.Instance.CheckBISession(dashboards);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 result = await BIPublisherServiceContext.Instance.CheckBISession(dashboards);
             }
-            else if (this.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 result = await MicroStrategyServiceContext.Instance.CheckBISession(dashboards);
             }

@@ -413,7 +413,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Url = BIModel.Url.Split('?').FirstOrDefault() + urlToken;
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     // The document and event values differ between the two MicroStrategy web front
                     // ends, which are told apart by "mstrweb" in the URL.
@@ -450,7 +450,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // ".../saw.dll?Dashboard&PortalPath=...".
                 if (!navigateSecondString.Trim().StartsWith("&"))
                 {
-                    if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         Url = Url + navigateSecondString;
                     else
                         Url = Url + "&" + navigateSecondString;
@@ -801,7 +801,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // instead of an entry being added.
                 string folder = kvCollection.Where(k => k.Key.Trim().ToLower() == "portalpath").Select(k => k.Value).FirstOrDefault().Replace("/" + portal + "/", "/_portal/") + "/";
                 string page = kvCollection.Where(k => k.Key.Trim().ToLower() == "page").Select(k => k.Value).FirstOrDefault();
-                if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     // Tableau paths are stored without trailing forward slashes or backslashes.
                     var lastfolder = folder.TrimEnd('/');

@@ -126,7 +126,7 @@ namespace Selvivik.TestPlans.Views
                     }
                 }
             }
-            if (viewModel != null && viewModel.TestPlan.BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+            if (viewModel != null && viewModel.TestPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
             {
                 Telerik.Windows.Controls.RadGridView rgv = (Telerik.Windows.Controls.RadGridView)sender;
                 if (rgv != null)

@@ -127,31 +127,31 @@ namespace Selvivik.Lib
                 // unset.
                 switch (TreeModelData.Instance.SelectedRepository.DBType)
                 {
-                    case SupportedDBType.fbck:
+                    case SupportedDBType.Firebird:
                         // With useProperties true, Quartz accepts only string values in a
                         // JobDataMap, which is why AddJob stores ids and flags as strings.
                         p["quartz.jobStore.useProperties"] = "true";
                         p["quartz.jobStore.dataSource"] = "default";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
                         break;
-                    case SupportedDBType.fbsl:
+                    case SupportedDBType.FirebirdLocal:
                         p["quartz.jobStore.useProperties"] = "true";
                         p["quartz.jobStore.dataSource"] = "default";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
                         break;
-                    case SupportedDBType.mssql:
+                    case SupportedDBType.SqlServer:
                         p["quartz.jobStore.useProperties"] = "true";
                         p["quartz.jobStore.dataSource"] = "default";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
                         break;
-                    case SupportedDBType.postgres:
+                    case SupportedDBType.PostgreSql:
                         p["quartz.jobStore.dataSource"] = "myDS";
                         // PostgreSQL alone uses its own delegate and stores JobDataMap contents
                         // serialized rather than as string properties.
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.PostgreSQLDelegate";
                         p["quartz.jobStore.useProperties"] = "false";
                         break;
-                    case SupportedDBType.ora:
+                    case SupportedDBType.Oracle:
                         p["quartz.jobStore.useProperties"] = "true";
                         p["quartz.jobStore.dataSource"] = "myDS";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
@@ -537,25 +537,25 @@ namespace Selvivik.Lib
             {
                 return TPType.Dashboard.ToString();
             }
-            if (testPlan.TaskName == TPType.BIUpgrade.ToString())
+            if (testPlan.TaskName == TPType.Upgrade.ToString())
             {
-                return TPType.BIUpgrade.ToString();
+                return TPType.Upgrade.ToString();
             }
-            if (testPlan.TaskName == TPType.BIStressTesting.ToString())
+            if (testPlan.TaskName == TPType.Stress.ToString())
             {
-                return TPType.BIStressTesting.ToString();
+                return TPType.Stress.ToString();
             }
-            if (testPlan.TaskName == TPType.BIReport.ToString())
+            if (testPlan.TaskName == TPType.Report.ToString())
             {
-                return TPType.BIReport.ToString();
+                return TPType.Report.ToString();
             }
-            if (testPlan.TaskName == TPType.BICrossEnvironment.ToString())
+            if (testPlan.TaskName == TPType.Catalog.ToString())
             {
-                return TPType.BICrossEnvironment.ToString();
+                return TPType.Catalog.ToString();
             }
-            if (testPlan.TaskName == TPType.BIPhysicalQuery.ToString())
+            if (testPlan.TaskName == TPType.PhysicalQuery.ToString())
             {
-                return TPType.BIPhysicalQuery.ToString();
+                return TPType.PhysicalQuery.ToString();
             }
             if (testPlan.TaskName == TPType.SubjectArea.ToString())
             {
@@ -603,23 +603,23 @@ namespace Selvivik.Lib
             {
                 return "Dashboard";
             }
-            if (taskname == TPType.BIUpgrade.ToString())
+            if (taskname == TPType.Upgrade.ToString())
             {
                 return "BIUpgrade";
             }
-            if (taskname == TPType.BIStressTesting.ToString())
+            if (taskname == TPType.Stress.ToString())
             {
                 return "BIStressTesting";
             }
-            if (taskname == TPType.BIReport.ToString())
+            if (taskname == TPType.Report.ToString())
             {
                 return  "BIReport";
             }
-            if (taskname == TPType.BICrossEnvironment.ToString())
+            if (taskname == TPType.Catalog.ToString())
             {
                 return "BICrossEnvironment";
             }
-            if (taskname == TPType.BIPhysicalQuery.ToString())
+            if (taskname == TPType.PhysicalQuery.ToString())
             {
                 return "BIPhysicalQuery";
             }
@@ -715,7 +715,7 @@ namespace Selvivik.Lib
             if (ds.SID_IsSelected)
             {
                 //Oracle SID based connection
-                if (ds.OracleDriverType == OracleDriverType.OCI)
+                if (ds.OracleDriverType == OracleDriverType.Oracle_Call_Interface)
                 {
                     // SID and service templates take {0} user, {1} password, {2} host, {3} SID or
                     // service name, {4} port.
@@ -736,7 +736,7 @@ namespace Selvivik.Lib
             else if (ds.Service_IsSelected)
             {
                 //Oracle service based connection
-                if (ds.OracleDriverType == OracleDriverType.OCI)
+                if (ds.OracleDriverType == OracleDriverType.Oracle_Call_Interface)
                 {
                     OracleConnectionString = String.Format(OracleConnectionServiceString_OCI, ds.UserName, ds.Password, ds.Host, ds.Service_Name, ds.Port);
                 }
@@ -760,21 +760,21 @@ namespace Selvivik.Lib
             {
                 switch (TreeModelData.Instance.SelectedRepository.DBType)
                 {
-                    case SupportedDBType.fbck:
+                    case SupportedDBType.Firebird:
                         OracleConnectionString = DBManager.GetFbConnectionString(ds);                        
                         break;
-                    case SupportedDBType.fbsl:
+                    case SupportedDBType.FirebirdLocal:
                         OracleConnectionString = DBManager.GetFbConnectionString(ds);                        
                         break;
-                    case SupportedDBType.mssql:
+                    case SupportedDBType.SqlServer:
                         OracleConnectionString = DBManager.GetSqlConnectionString(ds);                                              
                         break;
-                    case SupportedDBType.postgres:
+                    case SupportedDBType.PostgreSql:
                         string Postgres = ConfigSharedData.Instance.ConfigSettings["Postgres_ConnectionString_Template"].ToString();
                         // Template placeholders are {0} host, {1} port, {2} database, {3} user,
                         // {4} password.
                         OracleConnectionString= string.Format(Postgres, ds.Host, ds.Port, ds.Database, ds.UserName, ds.Password);
-                        if (ds.SSLMode != DBSSLMode.none)
+                        if (ds.SSLMode != DBSSLMode.Disable)
                         {
                             string sslmode = ds.SSLMode.GetEnumDescription();
                             // Appended directly, so the template must end with ";" for SSL Mode to
@@ -807,19 +807,19 @@ namespace Selvivik.Lib
 
              switch (TreeModelData.Instance.SelectedRepository.DBType)
              {
-                 case SupportedDBType.ora:
+                 case SupportedDBType.Oracle:
                     type = "Oracle-Devart";
                      break;
-                 case SupportedDBType.mssql:
+                 case SupportedDBType.SqlServer:
                     type = "SqlServer-20";
                      break;
-                 case SupportedDBType.fbck:
+                 case SupportedDBType.Firebird:
                     type = "Firebird-201";
                      break;
-                 case SupportedDBType.fbsl:
+                 case SupportedDBType.FirebirdLocal:
                     type = "Firebird-201";
                      break;
-                 case SupportedDBType.postgres:
+                 case SupportedDBType.PostgreSql:
                      type = "Npgsql";
                      break;                
              }

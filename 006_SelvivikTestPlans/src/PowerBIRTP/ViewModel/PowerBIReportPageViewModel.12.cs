@@ -215,7 +215,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             bool isConnected = true;
             // Only Power BI models are checked; any other software type counts as connected.
-            if (this.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+            if (this.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
             {
                 // The cheaper token check goes first, and the service connection check runs only
                 // when the token is not alive.

@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             break;
                     }
                 }
-                PowerBi_Search searchWindow = new PowerBi_Search(TPType.POWER_BI_RTP, BIModel,"",null);
+                PowerBi_Search searchWindow = new PowerBi_Search(TPType.PowerBIReport, BIModel,"",null);
                 _window.Content = searchWindow;
                 _window.ShowDialog();
                 BusyModel.SetBusyIndicator(true, "Loading...");

@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 _window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 _window.ResizeMode = ResizeMode.NoResize;
                 _window.VerticalAlignment = VerticalAlignment.Top;           
-                PowerBi_Search powerBI = new PowerBi_Search(TPType.Microsoft_PowerBI, BIModel, string.Empty, this.Settings.UserandRoles);
+                PowerBi_Search powerBI = new PowerBi_Search(TPType.PowerBIReport, BIModel, string.Empty, this.Settings.UserandRoles);
                 _window.Content = powerBI;
                 _window.ShowDialog();
                 BusyModel.SetBusyIndicator(true, "Loading...");

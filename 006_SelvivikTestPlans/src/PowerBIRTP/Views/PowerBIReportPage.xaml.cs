@@ -436,12 +436,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         // alive. An empty token stops the load.
                         if (model.ModelType != BIModelType.Repository)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.PowerBI && (!PowerBIServiceContext.Instance.IsTokenAlive(model)))
+                            if (model.BI_Type.softwareType == BISoftware.POWER_BI && (!PowerBIServiceContext.Instance.IsTokenAlive(model)))
                             {
                                 model.AccessToken = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.Get_Token(model));
                             }
 
-                            if (string.IsNullOrEmpty(model.AccessToken) && (model.BI_Type.softwareType == BISoftware.PowerBI))
+                            if (string.IsNullOrEmpty(model.AccessToken) && (model.BI_Type.softwareType == BISoftware.POWER_BI))
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -461,7 +461,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // Fetched children are appended to any already present, not swapped
                             // in. Children are fetched for Power BI Model nodes and for the
                             // generic types, except Page, which is never expanded here.
-                            if (model.ModelType == BIModelType.Model && model.BI_Type.softwareType == BISoftware.PowerBI)
+                            if (model.ModelType == BIModelType.Model && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 refCloned = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
 
@@ -486,7 +486,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             }
                             else if (model.ModelType != BIModelType.Repository && model.ModelType != BIModelType.Model && model.ModelType != BIModelType.Dashboards && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.Paginated_Report)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.PowerBI && model.ModelType != BIModelType.Page)
+                                if (model.BI_Type.softwareType == BISoftware.POWER_BI && model.ModelType != BIModelType.Page)
                                 {
                                     refCloned = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                 }

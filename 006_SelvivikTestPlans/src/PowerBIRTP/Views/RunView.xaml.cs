@@ -932,14 +932,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         {
                             // Only Power BI Pro uses an access token. The token is requested only
                             // when the current one is no longer alive.
-                            if (model.BI_Type.softwareType == BISoftware.PowerBIPro && !PowerBIServiceContext.Instance.IsTokenAlive(model))
+                            if (model.BI_Type.softwareType == BISoftware.POWER_BI && !PowerBIServiceContext.Instance.IsTokenAlive(model))
                             {
                                 model.AccessToken = await System.Threading.Tasks.Task.Run(func1);
 
                             }
                             // Without a token the load is abandoned. IsLoadingOnDemand is reset so
                             // the expander stops spinning.
-                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.PowerBIPro)
+                            if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters
                                 {
@@ -957,7 +957,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // session is copied up to it. This assumes a User ancestor exists,
                             // because GetBIModelUser returns null when there is none.
                             var user = GetBIModelUser(model);
-                            if (model.BI_Type.softwareType != BISoftware.PowerBIPro)
+                            if (model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 user.Additional_cookie = model.Additional_cookie;
                                 user.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
@@ -976,7 +976,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 
                             // The Pro report and the general branch make the same
                             // GetBIModelChildren call.
-                            if (model.ModelType == BIModelType.Report && model.BI_Type.softwareType == BISoftware.PowerBIPro)
+                            if (model.ModelType == BIModelType.Report && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
 
 

@@ -199,7 +199,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                             runModel.AuditData_Status = EStatus.Pass;
                         }
                     }
-                    else if (bIModel.BI_Type.softwareType == BISoftware.POWERBI)
+                    else if (bIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         if (Settings.IsCatalogXML)
                         {

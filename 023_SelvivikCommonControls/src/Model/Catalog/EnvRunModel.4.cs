@@ -181,10 +181,10 @@ namespace Selvivik.CommonControls.Model.Catalog
             {
                 switch (bIModel.BI_Type.softwareType)
                 {
-                    case BISoftware.Obiee:
+                    case BISoftware.OBIEE:
                         BenchMark_OBIEEObject(bIModel, Settings);
                         break;
-                    case BISoftware.Tableau:
+                    case BISoftware.TABLEAU:
                         // Tableau and Power BI work on a clone of the environment's model, which
                         // is given this model's session, cookie and model type, so the capture
                         // reuses the session that is already open.
@@ -194,7 +194,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         tableauModel.ModelType = ModelType;
                         BenchMark_TableauObject(tableauModel, Settings);
                         break;
-                    case BISoftware.PowerBI:
+                    case BISoftware.POWER_BI:
                         BIModel powerBIModel = (BIModel)this.EnvObject.BiModel.Clone();
                         powerBIModel.SessionId = bIModel.SessionId;
                         powerBIModel.Additional_cookie = bIModel.Additional_cookie;

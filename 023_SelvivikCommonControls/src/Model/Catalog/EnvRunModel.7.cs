@@ -235,7 +235,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             // Replies starting with "ERROR:" are returned as they are, and PBIRS content is not
             // realigned.
             if (!reportXml.StartsWith("ERROR:") && !string.IsNullOrEmpty(reportXml)
-                                                      && model.BI_Type.softwareType != BISoftware.PBIRS)
+                                                      && model.BI_Type.softwareType != BISoftware.POWER_BI)
             {
                 reportXml = Common.Helper.XmlHelper.ReAlignxml(reportXml);
             }

@@ -535,7 +535,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                     }
                 }
             }
-            else if (bIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
               // The Tableau branch has no try block, so an exception from the fetch reaches the
               // caller. The update text is only set when the run passes.

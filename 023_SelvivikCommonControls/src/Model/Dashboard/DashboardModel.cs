@@ -1279,7 +1279,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
             {
                 BenchmarkData = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.BIDashboard);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 string webModel = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MicroStrategyApiForExport"].ToString();
                 MicroApi name = (MicroApi)Enum.Parse(typeof(MicroApi), webModel);
@@ -1748,7 +1748,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                     Parsed_ClientStateXML = string.Empty;
                 }
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 if (this.MicroSelector_ModelCollection.Count <= 0)
                 {
@@ -3179,7 +3179,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                     }
                 }
             }
-            else if (userData.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (userData.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 var portalUrl = string.Empty;
                 if (userData.IsSeleniumConnection == false || userData.UseCustomCredentials == false)

@@ -174,7 +174,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
 				BIModelCollection coll = new BIModelCollection();
 				if (TreeModelData.Instance.Collection.Count > 0)
 				{
-					var bi = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.PowerBI) || c.BI_Type.softwareType.Equals(BISoftware.Tableau)).ToList();
+					var bi = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.POWER_BI) || c.BI_Type.softwareType.Equals(BISoftware.TABLEAU)).ToList();
 					if (bi != null)
 					{
 						coll = new BIModelCollection(bi);

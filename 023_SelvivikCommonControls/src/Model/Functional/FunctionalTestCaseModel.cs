@@ -527,7 +527,7 @@ namespace Selvivik.CommonControls.Model.Functional
         /// </summary>
         public void CreateBiObject(BIModel biModel)
         {
-            if (biModel.BI_Type.softwareType == BISoftware.Tableau)
+            if (biModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 TableauObject temp = new TableauObject();
                 temp.Name = biModel.Name;

@@ -204,7 +204,7 @@ namespace Selvivik.CommonControls.Model.Performance
                             {
                                 if (irow == 0)
                                 {
-                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.Tableau && Entities.CheckHtml.ContainsHTML(line.ToString().Trim())))
+                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && Entities.CheckHtml.ContainsHTML(line.ToString().Trim())))
                                     {
                                         error = true;
                                         continue;
@@ -324,9 +324,9 @@ namespace Selvivik.CommonControls.Model.Performance
                             {
                                 if (irow == 0)
                                 {
-                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.Tableau && Entities.CheckHtml.ContainsHTML(line.ToString().Trim())))
+                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && Entities.CheckHtml.ContainsHTML(line.ToString().Trim())))
                                     {
-                                        if (BIModel.BI_Type.softwareType != BISoftware.SapBOWeb)
+                                        if (BIModel.BI_Type.softwareType != BISoftware.BUSINESS_OBJECTS)
                                         {
                                             error = true;
                                             continue;
@@ -348,7 +348,7 @@ namespace Selvivik.CommonControls.Model.Performance
                             }
                         }
 
-                        if (BIModel.BI_Type.softwareType == BISoftware.SapBOWeb)
+                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (stringBuilder.ToString().Trim().StartsWith("<!DOCTYPE") || stringBuilder.ToString().Trim().StartsWith("<taskResponse"))
                             {
@@ -364,7 +364,7 @@ namespace Selvivik.CommonControls.Model.Performance
                             if (error)
                             {
                                 var isIntialSessionEstablished = false;
-                                if (BIModel.BI_Type.softwareType == BISoftware.SapBOWeb)
+                                if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     {
                                         System.Text.RegularExpressions.MatchCollection links = System.Text.RegularExpressions.Regex.Matches(stringBuilder.ToString(), @"(?:href|src)(:|=)[""|']?(.*?)[""|'|>]+");

@@ -298,7 +298,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // Throws when BIModel or its type is null. Only PowerBI and TableauServer keep
                     // their own log query status; for every other software it is forced to Pass,
                     // which also raises a change notification from inside this getter.
-                    if (BIModel.BI_Type.softwareType != BISoftware.PowerBI && BIModel.BI_Type.softwareType != BISoftware.TableauServer)
+                    if (BIModel.BI_Type.softwareType != BISoftware.POWER_BI && BIModel.BI_Type.softwareType != BISoftware.TABLEAU)
                     {
                         LogQuery_RunStatus = PBIEStatus.Pass;
                     }

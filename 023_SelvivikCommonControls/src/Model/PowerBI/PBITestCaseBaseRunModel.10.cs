@@ -484,15 +484,15 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // Oracle uses VARCHAR2(4000), and SQL Server uses NVARCHAR(MAX). For any other
                     // DBType this stays empty, and the CREATE statement then has names with no
                     // type.
-                    if (workschema.DBType == SupportedDBType.SQLite || workschema.DBType == SupportedDBType.Postgres)
+                    if (workschema.DBType == SupportedDBType.SQLite || workschema.DBType == SupportedDBType.PostgreSql)
                     {
                         source_Col_values = "TEXT";
                     }
-                    else if (workschema.DBType == SupportedDBType.ORACLE)
+                    else if (workschema.DBType == SupportedDBType.Oracle)
                     {
                         source_Col_values = "VARCHAR2(4000)";
                     }
-                    else if (workschema.DBType == SupportedDBType.SQLSERVER)
+                    else if (workschema.DBType == SupportedDBType.SqlServer)
                     {
                         source_Col_values = "NVARCHAR(MAX)";
                     }
@@ -519,16 +519,16 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             source_Col_datatypes += "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\" " + source_Col_values + ", ";
 
                         }
-                        else if (workschema.DBType == SupportedDBType.ORACLE)
+                        else if (workschema.DBType == SupportedDBType.Oracle)
                         {
                             source_Col_datatypes += "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\" " + source_Col_values + ", ";
 
                         }
-                        else if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        else if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             source_Col_datatypes += "[" + (s ?? string.Empty).Replace("]", "]]") + "] " + source_Col_values + ", ";
                         }
-                        else if (workschema.DBType == SupportedDBType.Postgres)
+                        else if (workschema.DBType == SupportedDBType.PostgreSql)
                         {
                             source_Col_datatypes += "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\" " + source_Col_values + ", ";
                         }
@@ -555,16 +555,16 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             target_Col_datatypes += "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\" " + source_Col_values + ", ";
 
                         }
-                        else if (workschema.DBType == SupportedDBType.ORACLE)
+                        else if (workschema.DBType == SupportedDBType.Oracle)
                         {
                             target_Col_datatypes += "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\" " + source_Col_values + ", ";
 
                         }
-                        else if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        else if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             target_Col_datatypes += "[" + (s ?? string.Empty).Replace("]", "]]") + "] " + source_Col_values + ", ";
                         }
-                        else if (workschema.DBType == SupportedDBType.Postgres)
+                        else if (workschema.DBType == SupportedDBType.PostgreSql)
                         {
                             target_Col_datatypes += "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\" " + source_Col_values + ", ";
                         }
@@ -683,7 +683,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // Duplicate queries are built and counted first because the main queries
                     // depend on whether duplicates exist. The duplicate queries are kept in the
                     // result only when duplicates were found.
-                    if (workschema.DBType == SupportedDBType.SQLSERVER)
+                    if (workschema.DBType == SupportedDBType.SqlServer)
                     {
                         Queries duplicate_Queries = GenerateSqlServerDuplicateQueries(this, colSource, colTarget);
                         bool duplicatesPresent = GetDuplicateCount(this, duplicate_Queries);
@@ -694,7 +694,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             result.DuplicateQueryTarget = duplicate_Queries.DuplicateQueryTarget;
                         }
                     }
-                    else if (workschema.DBType == SupportedDBType.ORACLE)
+                    else if (workschema.DBType == SupportedDBType.Oracle)
                     {
                         Queries duplicate_Queries = GenerateOracleDuplicateQueries(this, colSource, colTarget);
                         bool duplicatesPresent = GetDuplicateCount(this, duplicate_Queries);
@@ -716,7 +716,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             result.DuplicateQueryTarget = duplicate_Queries.DuplicateQueryTarget;
                         }
                     }
-                    else if (workschema.DBType == SupportedDBType.Postgres)
+                    else if (workschema.DBType == SupportedDBType.PostgreSql)
                     {
                         Queries duplicate_Queries = GeneratePostgresDuplicateQueries(this, colSource, colTarget);
                         bool duplicatesPresent = GetDuplicateCount(this, duplicate_Queries);
@@ -736,7 +736,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // For SQLite and Snowflake the queries run right here, capped at maxRowCount.
                     // Every other DB type saves the run and reloads it to get the data and the
                     // counts.
-                    if (workschema.DBType == SupportedDBType.SQLite || workschema.DBType == SupportedDBType.Snowflake)
+                    if (workschema.DBType == SupportedDBType.SQLite || workschema.DBType == SupportedDBType.SnowFlake)
                     {
                         var ONLY_IN_SRC_Count = 0;
                         var ONLY_IN_TGT_Count = 0;
@@ -781,7 +781,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         }
 
                         PBITestCaseBaseRunModel reloadedRun = LoadRunTestCases_RELOAD(Test_Plan.BIModel, this);
-                        if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             // For SQL Server each result is wrapped in a DataSet root element. The
                             // other databases use the reloaded value as it is.
@@ -791,7 +791,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             ONLY_IN_SRC_Data = reloadedRun.ONLY_IN_SRC_Data;
                         }
-                        if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             ONLY_IN_TGT_Data = "<DataSet>" + reloadedRun.ONLY_IN_TGT_Data + "</DataSet>";
                         }
@@ -799,7 +799,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             ONLY_IN_TGT_Data = reloadedRun.ONLY_IN_TGT_Data;
                         }
-                        if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             KEY_DATA_DIFF_Data = "<DataSet>" + reloadedRun.KEY_DATA_DIFF_Data + "</DataSet>";
                         }
@@ -808,7 +808,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             KEY_DATA_DIFF_Data = reloadedRun.KEY_DATA_DIFF_Data;
                         }
 
-                        if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             MATCHED_VAL_Data = "<DataSet>" + reloadedRun.MATCHED_VAL_Data + "</DataSet>";
                         }
@@ -816,7 +816,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             MATCHED_VAL_Data = reloadedRun.MATCHED_VAL_Data;
                         }
-                        if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             DUPLICATE_SOURCE_DATA = "<DataSet>" + reloadedRun.DUPLICATE_SOURCE_DATA + "</DataSet>";
                         }
@@ -824,7 +824,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             DUPLICATE_SOURCE_DATA = reloadedRun.DUPLICATE_SOURCE_DATA;
                         }
-                        if (workschema.DBType == SupportedDBType.SQLSERVER)
+                        if (workschema.DBType == SupportedDBType.SqlServer)
                         {
                             DUPLICATE_TARGET_DATA = "<DataSet>" + reloadedRun.DUPLICATE_TARGET_DATA + "</DataSet>";
                         }

@@ -563,7 +563,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // line is still caught. The two prefix checks apply to every BI type.
                 if (benchmarkDataReadAsString.Trim().StartsWith("<!DOCTYPE") 
                     || benchmarkDataReadAsString.Trim().StartsWith("<taskResponse") 
-                    || (this.Model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy && CheckHtml.ContainsHTML(benchmarkDataReadAsString.ToString().Trim())))
+                    || (this.Model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY && CheckHtml.ContainsHTML(benchmarkDataReadAsString.ToString().Trim())))
                 {
                     ishtml = true;
                 }

@@ -235,7 +235,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             bool isCreated = false;
             try
             {
-                if (repository.DBType == SupportedDBType.SQLServer || repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.PostgreSQL)
+                if (repository.DBType == SupportedDBType.SqlServer || repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.PostgreSql)
                 {
                     DBManager.AddDatabase(repository);
                     Database database = DBManager.Databases[repository.Display_name];

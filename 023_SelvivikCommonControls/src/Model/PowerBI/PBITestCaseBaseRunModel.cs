@@ -384,7 +384,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 			{
 				varchar = "VARCHAR2(4000)";
 			}
-			else if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.MSSQL)
+			else if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.SqlServer)
 			{
 				varchar = "NVARCHAR(MAX)";
 			}
@@ -414,7 +414,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					trgColumns = trgColumns + "\"" + trg_col.Replace("\"", "\"\"") + "\" " + varchar + ", ";
 				}
 
-				else if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.MSSQL)
+				else if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.SqlServer)
 				{
 					trgColumns = trgColumns + "[" + trg_col.Replace("]", "]]") + "] " + varchar + ", ";
 				}
@@ -447,7 +447,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				{
 					srcColumns = srcColumns + "\"" + src_col1.Replace("\"", "\"\"") + "\" " + varchar + ", ";
 				}
-				else if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.MSSQL)
+				else if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.SqlServer)
 				{
 					srcColumns = srcColumns + "[" + src_col1.Replace("]", "]]") + "] " + varchar + ", ";
 				}
@@ -594,7 +594,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
 			Queries diffResult = new Queries();
 
-			if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.MSSQL)
+			if (((Selvivik.Entities.Repository)ws).DBType_Connection == SupportedDBType_Connection.SqlServer)
 			{
 				var duplicateQuery = GenerateSqlServerDuplicateQueries(this, diffColumnMapping1, diffColumnMapping2);
 				// The duplicate check runs first. The difference queries are built with its
@@ -686,7 +686,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
             ExceuteDifferenceQueries_PowerBI(Test_Plan, this, row_count);
             LoadRunTestCases_Json(Test_Plan.BIModel, this);
-            if(selected_repo.DBType == SupportedDBType.MSSQL)
+            if(selected_repo.DBType == SupportedDBType.SqlServer)
             {
 				// For MSSQL repositories the result fragments are wrapped in a DataSet root
 				// element, so each forms one XML document.
@@ -696,7 +696,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 			{
 				ONLY_IN_SRC_Data =ONLY_IN_SRC_Data ;
 			}
-            if (selected_repo.DBType == SupportedDBType.MSSQL)
+            if (selected_repo.DBType == SupportedDBType.SqlServer)
             {
 				ONLY_IN_TGT_Data = "<DataSet>" + ONLY_IN_TGT_Data + "</DataSet>";
 			}
@@ -705,7 +705,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				ONLY_IN_TGT_Data = ONLY_IN_TGT_Data;
 			}
 
-            if (selected_repo.DBType == SupportedDBType.MSSQL)
+            if (selected_repo.DBType == SupportedDBType.SqlServer)
             {
 				KEY_DATA_DIFF_Data = "<DataSet>" + KEY_DATA_DIFF_Data + "</DataSet>";
 			}
@@ -714,7 +714,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				KEY_DATA_DIFF_Data = KEY_DATA_DIFF_Data;
 			}
 
-			if (selected_repo.DBType == SupportedDBType.MSSQL)
+			if (selected_repo.DBType == SupportedDBType.SqlServer)
 			{
 				MATCHED_VAL_Data = "<DataSet>" + MATCHED_VAL_Data + "</DataSet>";
 			}
@@ -723,7 +723,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				MATCHED_VAL_Data = MATCHED_VAL_Data;
 			}
 
-			if (selected_repo.DBType == SupportedDBType.MSSQL)
+			if (selected_repo.DBType == SupportedDBType.SqlServer)
 			{
 				DUPLICATE_SOURCE_DATA = "<DataSet>" + DUPLICATE_SOURCE_DATA + "</DataSet>";
 			}
@@ -732,7 +732,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				DUPLICATE_SOURCE_DATA = DUPLICATE_SOURCE_DATA;
 			}
 
-			if (selected_repo.DBType == SupportedDBType.MSSQL)
+			if (selected_repo.DBType == SupportedDBType.SqlServer)
 			{
 				DUPLICATE_TARGET_DATA = "<DataSet>" + DUPLICATE_TARGET_DATA + "</DataSet>";
 			}

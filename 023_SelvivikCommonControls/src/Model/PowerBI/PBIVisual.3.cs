@@ -403,7 +403,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // for Oracle. Other connection types leave it empty.
                     if (workSchemaModel.DBType_Connection == SupportedDBType_Connection.CSV)
                         dataTypes = "TEXT";
-                    else if (workSchemaModel.DBType_Connection == SupportedDBType_Connection.ORACLE)
+                    else if (workSchemaModel.DBType_Connection == SupportedDBType_Connection.Oracle)
                         dataTypes = "VARCHAR2(4000)";
                     Dictionary<string, string> UpdatedCoulumnNames = new Dictionary<string, string>();
                     for (int j = 0; j < visualData.Columns.Count; j++)

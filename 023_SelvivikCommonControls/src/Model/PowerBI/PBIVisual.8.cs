@@ -37,7 +37,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 foreach (DataColumn dc in Source_Data.Columns)
                 {
                     col = new MappingColumn();
-                    if (workschemaModel.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                    if (workschemaModel.DBType_Connection == SupportedDBType_Connection.SqlServer)
                     {
                         col.Column_Name = "\"" + dc.ColumnName + "\"";
                     }
@@ -74,7 +74,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             editor = new ModelEditorForm();
             List<string> tables = new List<string>();
             int Source_Model_Literal = editor.ModelId;
-            if (workschemaModel.DBType_Connection == SupportedDBType_Connection.MSSQL || workschemaModel.DBType_Connection == SupportedDBType_Connection.ORACLE || workschemaModel.DBType_Connection == SupportedDBType_Connection.TERADATA)
+            if (workschemaModel.DBType_Connection == SupportedDBType_Connection.SqlServer || workschemaModel.DBType_Connection == SupportedDBType_Connection.Oracle || workschemaModel.DBType_Connection == SupportedDBType_Connection.TERADATA)
             {
                 DBManager.AddDatabase(workschemaModel);
                 var Target_KCS = DBManager.Databases[workschemaModel.Display_name];

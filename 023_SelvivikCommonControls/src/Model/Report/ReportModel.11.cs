@@ -229,7 +229,7 @@ namespace Selvivik.CommonControls.Model.Report
                             {
                                 if (rowcountdt == 0)
                                 {
-                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.Tableau && CheckHtml.ContainsHTML(line.ToString().Trim())))
+                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && CheckHtml.ContainsHTML(line.ToString().Trim())))
                                     {
                                         isReportAccess = true;
                                         continue;
@@ -366,9 +366,9 @@ namespace Selvivik.CommonControls.Model.Report
                             {
                                 if (rowcountdt == 0)
                                 {
-                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.Tableau && CheckHtml.ContainsHTML(line.ToString().Trim())))
+                                    if (line.Trim().StartsWith("<!DOCTYPE") || line.Trim().StartsWith("<taskResponse") || (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && CheckHtml.ContainsHTML(line.ToString().Trim())))
                                     {
-                                        if (BIModel.BI_Type.softwareType != BISoftware.Microstrategy)
+                                        if (BIModel.BI_Type.softwareType != BISoftware.MICROSTRATEGY)
                                         {
                                             isReportAccess = true;
                                             continue;
@@ -390,7 +390,7 @@ namespace Selvivik.CommonControls.Model.Report
                                 }
                             }
                         }
-                        if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                        if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         { 
                             if (responsedatawrite.ToString().Trim().StartsWith("<!DOCTYPE") || responsedatawrite.ToString().Trim().StartsWith("<taskResponse"))
                             {
@@ -407,7 +407,7 @@ namespace Selvivik.CommonControls.Model.Report
                             {
                                 bool toInclude = false;
 
-                                if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                                if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     System.Text.RegularExpressions.MatchCollection matches = System.Text.RegularExpressions.Regex.Matches(responsedatawrite.ToString(), @"(?:href|src)(:|=)[""|']?(.*?)[""|'|>]+");
                                     foreach (System.Text.RegularExpressions.Match match in matches)

@@ -123,7 +123,7 @@ namespace Selvivik.CommonControls.Model.Report
                 // before the status settles to Pass, or to Skip for Infoview scorecards.
                 this.REPORTXML_BENCHMARK_STATUS = ((this.ModelType != BIModelType.Infoview_Scorecard) ? EStatus.Pass : EStatus.Skip);
             }
-            if (this.Settings.Is_Logical_Query && (this.BIModel.BI_Type.softwareType == BISoftware.BOBJ || this.BIModel.BI_Type.softwareType == BISoftware.PowerBI))
+            if (this.Settings.Is_Logical_Query && (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel.BI_Type.softwareType == BISoftware.POWER_BI))
             {
                 this.LOGQUERY_BENCHMARK_STATUS = EStatus.Running;
                 this.LOGQUERY_BENCHMARK_STATUS = ((this.ModelType != BIModelType.Infoview_Scorecard) ? EStatus.Pass : EStatus.Skip);
@@ -135,7 +135,7 @@ namespace Selvivik.CommonControls.Model.Report
                     Logger4Net.Write(LogLevel.Info, "Benchmark started for Report: " + this.Name);
                     try
                     {
-                        if (this.BIModel.BI_Type.softwareType == BISoftware.BOBJ || this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             this.ExtractAndProcessSelectors();
                         }
@@ -161,7 +161,7 @@ namespace Selvivik.CommonControls.Model.Report
                         // before now. A missing or non-numeric setting makes the parse throw out
                         // of this finally block, and the outer catch then records the error.
                         this.BenchmarkEndTime = new DateTime?(DateTime.Now.Subtract(TimeSpan.FromMilliseconds((double)num)));
-                        if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             TimeSpan timeSpan = this.tableauDurationToExclude;
                             TimeSpan timeSpan2 = this.BenchmarkEndTime.Value - this.BenchmarkStartTime.Value;
@@ -195,7 +195,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                         if (this.Settings.Is_Logical_Query)
                         {
-                            if (this.BIModel.BI_Type.softwareType == BISoftware.BOBJ || this.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                            if (this.BIModel.BI_Type.softwareType == BISoftware.OBIEE || this.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 this.LogQuery_Benchmark();
                             }

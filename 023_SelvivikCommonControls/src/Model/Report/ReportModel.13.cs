@@ -45,7 +45,7 @@ namespace Selvivik.CommonControls.Model.Report
 
             #region BOBJ
 
-            if (this.BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BOBJ)
+            if (this.BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
             {
 
                 if (this.SelectedFormat.ToUpper().Equals("DATA"))
@@ -109,7 +109,7 @@ namespace Selvivik.CommonControls.Model.Report
             #endregion
 
             #region Sap Businessobjects Full Client
-            else if (this.BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP_FULL_CLIENT)
+            else if (this.BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
             {
                 Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "In Benchmark");
 

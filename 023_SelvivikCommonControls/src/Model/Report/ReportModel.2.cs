@@ -755,7 +755,7 @@ namespace Selvivik.CommonControls.Model.Report
                     // For Cognos the name is the last path segment, and a segment in the form
                     // report[@name='...'] is reduced to the text between the quotes by dropping
                     // the first 14 characters and the last 2.
-                    if (BIModel.BI_Type.softwareType.Equals(BISoftware.Cognos))
+                    if (BIModel.BI_Type.softwareType.Equals(BISoftware.COGNOS))
                     {
                         if (string.IsNullOrEmpty(_name))
                         {
@@ -974,7 +974,7 @@ namespace Selvivik.CommonControls.Model.Report
                 // The resolution setting is read for every model type, so the TableauResolution
                 // key has to be present in the config settings.
                 resolution = ConfigSharedData.Instance.ConfigSettings["TableauResolution"].ToString();
-                if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (BIModel != null && BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
 
                     // Parameters is compared URL-decoded and in lower case, so an encoded or
@@ -1006,7 +1006,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                     // BIModel is used without a null check on this branch, so choosing DATA with
                     // no BIModel throws.
-                    if (BIModel.BI_Type.softwareType == BISoftware.Tableau && ModelType == BIModelType.VIEW)
+                    if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.VIEW)
                     {
                         ChildGridBinding = true;
                     }
@@ -1031,7 +1031,7 @@ namespace Selvivik.CommonControls.Model.Report
             // Data parameters are added only for Tableau TEXT_VIEW models exported as DATA. Each
             // parameter is appended only when its name is not already present in the decoded,
             // lower-cased Parameters string.
-            if (BIModel != null && _selectedFormat.ToUpper().Equals("DATA") && BIModel.BI_Type.softwareType == BISoftware.Tableau && ModelType == BIModelType.TEXT_VIEW)
+            if (BIModel != null && _selectedFormat.ToUpper().Equals("DATA") && BIModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.TEXT_VIEW)
             {
                 if (!HttpUtility.UrlDecode(Parameters).ToLower().Contains(("valueformat".ToLower())))
                 {

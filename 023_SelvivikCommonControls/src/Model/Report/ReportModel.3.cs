@@ -199,7 +199,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                 string parameterStr = string.Empty;
                 //In case of BO environment
-                if (BIModel.BI_Type.softwareType == BISoftware.BO)
+                if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var reportID = Selvivik.Data.SAPBOServiceContext.Instance.GetReportID(BIModel, sap_Report_CUID);
                     // The path is cut at the first "--", and the piece after the first "_" is
@@ -295,7 +295,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (Parameters.EndsWith("&"))
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     string[] paramArrayCognos = Parameters.Split(new[] { "&" }, StringSplitOptions.RemoveEmptyEntries);
                     var reportFolder = ReportPath.Split(new[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -333,7 +333,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (Parameters.EndsWith("&"))
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.BIP)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     string[] paramArrayBIPublisher = Parameters.Split(new[] { "&" }, StringSplitOptions.RemoveEmptyEntries);
                     promptTemplateXML = BIPublisherServiceContext.Instance.GetReportPrompts(BIModel, ReportPath, Settings.TimeOut);
@@ -394,7 +394,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (Parameters.EndsWith("&"))
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     // MicroStrategy parameters are fetched only when none are set, and then they
                     // replace the whole string.

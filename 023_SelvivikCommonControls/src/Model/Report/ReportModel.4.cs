@@ -344,7 +344,7 @@ namespace Selvivik.CommonControls.Model.Report
                     Logger4Net.Write(LogLevel.DEBUG, "Parsed Client State XML :" + Parsed_ClientStateXML);
 
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                else if (BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
 
                 }

@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.Model.Report
             string UrlString = string.Empty;
             // Chooses the view URL builder by BI software; any other software type returns an
             // empty string.
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (!ModelType.Equals(BIModelType.HPCCReports))
                 {
@@ -142,15 +142,15 @@ namespace Selvivik.CommonControls.Model.Report
                     UrlString = GetPublishedReportUrl(BIModel);
                 }
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.SAP)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 UrlString = GetSAPUrl(BIModel);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 UrlString = GetTableauUrl(BIModel);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MSTR)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 UrlString = GetMicroStrategyUrl(BIModel);
             }
@@ -161,7 +161,7 @@ namespace Selvivik.CommonControls.Model.Report
             // Only BO connections produce a download URL; every other software type returns an
             // empty string.
             string UrlString = string.Empty;
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (!ModelType.Equals(BIModelType.HPCCReports))
                 {

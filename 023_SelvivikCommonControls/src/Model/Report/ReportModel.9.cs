@@ -253,7 +253,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 this.IsDirty = true;
                 Message = Message + string.Empty;
-                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBO)
+                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                 {
                     string XmlResult = string.Empty;
                     if (BIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
@@ -297,7 +297,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBIP)
+                else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                 {
                     string XmlResult = string.Empty;
                     string reportID = Selvivik.Data.SAPBOServiceContext.Instance.GetReportID(BIModel, sap_Report_CUID);
@@ -382,7 +382,7 @@ namespace Selvivik.CommonControls.Model.Report
                         REPORTXML_BENCHMARK_STATUS = EStatus.Pass;
                         ReportXML_benchmarkResult = string.Empty;
                     }
-                    else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.POWERBI)
+                    else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.POWER_BI)
                     {
                         REPORTXML_BENCHMARK_STATUS = EStatus.Pass;
                         ReportXML_benchmarkResult = string.Empty;
@@ -417,7 +417,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 Message = Message + string.Empty;
                 string QueryResult = string.Empty;
-                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBO)
+                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                 {
                     QueryResult = Selvivik.Data.BIServiceContext.Instance.GetLogicalQuery(BIModel, this.ReportPath);
                     if (QueryResult != string.Empty)

@@ -191,7 +191,7 @@ namespace Selvivik.CommonControls.Model.Report
 
 			try
 			{
-				if (repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.OracleWallet || repository.DBType == SupportedDBType.PostgreSQL)
+				if (repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.PostgreSql)
 				{
 					DBManager.AddDatabase(repository);
 					Database destdb = DBManager.Databases[repository.Display_name];
@@ -251,7 +251,7 @@ namespace Selvivik.CommonControls.Model.Report
 
 			try
 			{
-				if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.OracleWallet || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+				if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
 				{
 					DBManager.AddDatabase(workschema);
 					Database destdb = DBManager.Databases[workschema.Display_name];

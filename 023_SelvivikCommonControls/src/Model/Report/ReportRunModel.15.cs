@@ -514,7 +514,7 @@ namespace Selvivik.CommonControls.Model.Report
                     // workschema. For any other database the type string stays empty and no column
                     // definitions are produced, so the run stops at the "Unable to get source
                     // columns" check.
-                    if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                    if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         typeStr = "TEXT";
                     }
@@ -522,7 +522,7 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         typeStr = "VARCHAR2(4000)";
                     }
-                    else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                    else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                     {
                         typeStr = "NVARCHAR(MAX)";
                     }
@@ -545,12 +545,12 @@ namespace Selvivik.CommonControls.Model.Report
                             src_columns += "\"" + newsColName.Replace("\"", "\"\"") + "\" " + typeStr + ", ";
 
                         }
-                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             src_columns += "[" + newsColName.Replace("]", "]]") + "] " + typeStr + ", ";
 
                         }
-                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             src_columns += "\"" + newsColName.Replace("\"", "\"\"") + "\" " + typeStr + ", ";
 
@@ -573,12 +573,12 @@ namespace Selvivik.CommonControls.Model.Report
                             trg_columns += "\"" + newsColName.Replace("\"", "\"\"") + "\" " + typeStr + ", ";
 
                         }
-                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             trg_columns += "[" + newsColName.Replace("]", "]]") + "] " + typeStr + ", ";
 
                         }
-                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                        else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             trg_columns += "\"" + newsColName.Replace("\"", "\"\"") + "\" " + typeStr + ", ";
 
@@ -678,7 +678,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
 
                     var queryData = new Queries();
-                    if (currentworkschema.DBType_Connection == SupportedDBType_Connection.MSSQL)
+                    if (currentworkschema.DBType_Connection == SupportedDBType_Connection.SqlServer)
                     {
 
                         // Duplicate-key queries run first. Their result decides how the difference
@@ -705,7 +705,7 @@ namespace Selvivik.CommonControls.Model.Report
                             queryData.DuplicateQueryTarget = resultqueries.DuplicateQueryTarget;
                         }
                     }
-                    else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                    else if (currentworkschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         var resultQueries = GeneratePostgresDuplicateQueries(this, selectedCols_one, selectedCols_two);
                         var is_duplicate = GetDuplicateCount(this, resultQueries);

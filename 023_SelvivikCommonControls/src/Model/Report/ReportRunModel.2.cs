@@ -30,22 +30,22 @@ namespace Selvivik.CommonControls.Model.Report
         public void ReportRun()
         {
             string url = string.Empty;
-            if (Model.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+            if (Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if(Model.ModelType!= BIModelType.Publisher)
                     url = GetUrl(Model.BIModel);
                 else
                     url = GetPublishedReportUrl(Model.BIModel);
             }
-            else if (Model.BIModel.BI_Type.softwareType == BISoftware.SAPBW)
+            else if (Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 url = Model.GetSAPUrl(Model.BIModel); 
             }
-            else if (Model.BIModel.BI_Type.softwareType == Entities.BISoftware.Tableau)
+            else if (Model.BIModel.BI_Type.softwareType == Entities.BISoftware.TABLEAU)
             {
                 url = Model.GetTableauUrl(Model.BIModel);
             }
-            else if (Model.BIModel.BI_Type.softwareType == Entities.BISoftware.MicroStrategy)
+            else if (Model.BIModel.BI_Type.softwareType == Entities.BISoftware.MICROSTRATEGY)
             {
                 url = Model.GetMicroStrategyUrl(Model.BIModel);
             }
@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Report
                 Int32.TryParse(ConfigSharedData.Instance
                     .ConfigSettings["MaxRowsCount"].ToString(), out maxRows);
             }
-            if(Model.BIModel.BI_Type.softwareType == BISoftware.BusinessObjects)
+            if(Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
@@ -69,7 +69,7 @@ namespace Selvivik.CommonControls.Model.Report
                            (url, Container, Settings.TimeOut, Model.BIModel, Model.ModelType);
                 }
             }
-           else if (Model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+           else if (Model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
@@ -81,13 +81,13 @@ namespace Selvivik.CommonControls.Model.Report
                            (url, Model.BIModel.Additional_cookie, Settings.TimeOut, Model.BIModel, Model.ModelType);
                 }
             }
-            else if (Model.BIModel.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (Model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
              
                 TargetData = BIPublisherServiceContext.Instance.GetReportDocumentData(
                     Model.BIModel, Model.ReportPath, Model.SelectedFormat.ToString(), Model.Parameters, Model.Settings.CompareRowsCount,Model.Settings.TimeOut);
             }
-            else if (Model.BIModel.BI_Type.softwareType == BISoftware.SAPBW)
+            else if (Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (!string.IsNullOrEmpty(Model.ReportPath))
                 {
@@ -114,7 +114,7 @@ namespace Selvivik.CommonControls.Model.Report
                 }
             }
 
-            else if (Model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+            else if (Model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 if (!string.IsNullOrEmpty(Model.ReportPath))
                 {
@@ -127,7 +127,7 @@ namespace Selvivik.CommonControls.Model.Report
                     Model.Parameters = filters;
                 }
             }
-            else if (Model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (!string.IsNullOrEmpty(Model.ReportPath))
                 {

@@ -358,7 +358,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (repository.DBType == Selvivik.Entities.SupportedDBType.Oracle ||
                     repository.DBType == Selvivik.Entities.SupportedDBType.SqlServer ||
-                    repository.DBType == Selvivik.Entities.SupportedDBType.Postgres)
+                    repository.DBType == Selvivik.Entities.SupportedDBType.PostgreSql)
                 {
                     // The database has to be registered before the lookup below, because the
                     // Databases indexer is keyed by Display_name.

@@ -276,7 +276,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                     }
                 }
-                else if (Model.BIModel.BI_Type.softwareType == BISoftware.SAP_BO)
+                else if (Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     string xml = String.Empty;
                     string reportid = SAPBOServiceContext.Instance.GetReportID(Model.BIModel, Model.sap_Report_CUID);
@@ -325,8 +325,8 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                 }
                 
-                if (Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Model.BIModel.BI_Type.softwareType == BISoftware.POWERBI 
-                    || Model.BIModel.BI_Type.softwareType == BISoftware.BIP)
+                if (Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI 
+                    || Model.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     //* when the parent software type is "Tableau" which doesn't have result xml for report*/
                     ReportXML_RunStatus = EStatus.Pass;
@@ -446,7 +446,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             string url = string.Empty;
             string path = string.Empty;
-            if(bIModel.BI_Type.softwareType == BISoftware.BIP)
+            if(bIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 path = Model.ReportPath.Trim().TrimStart('/');
             }

@@ -553,19 +553,19 @@ namespace Selvivik.CommonControls.Model.Security
                     var inputDocument = await BIServiceContext.Instance.LoadAccountDetails(BIModel, oldAccount, Settings.TimeOut);
                     outxml = CatalogAccounts(inputDocument);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var reportlView = new OBIEEAccounts(Account_Name, Account_Name, Account_type.Account_Type.ToString(), Account_CUID, Account_ID);
                     var inputDocument = await SAPBOServiceContext.Instance.LoadAccountDetails(BIModel, reportlView, Settings.TimeOut);
                     outxml = CatalogAccounts(inputDocument);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var reportlView = new OBIEEAccounts(Account_Name, Account_Name, Account_type.Account_Type.ToString(), Account_CUID, Account_ID);
                     var inputDocument = await CognosServiceContext.Instance.LoadAccountDetails(BIModel, reportlView, Settings.TimeOut);
                     outxml = CatalogAccounts(inputDocument);
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     var reportlView = new OBIEEAccounts(Account_Name, Account_Name, Account_type.Account_Type.ToString(), Account_CUID, acc_id);
                     

@@ -495,7 +495,7 @@ namespace Selvivik.CommonControls.Model.Security
                         OBIEEAccountsCollection res1 = await BIServiceContext.Instance.LoadAccountDetails(BIModel, accounts, Settings.TimeOut).ConfigureAwait(true);
                         str = SecurityModel_Item.CatalogAccounts(res1);
                     }
-                    else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BOE)
+                    else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         OBIEEAccounts accounts = new OBIEEAccounts(SecurityModel_Item.Account_Name, SecurityModel_Item.Account_Name, SecurityModel_Item.Account_type.Account_Type.ToString(), SecurityModel_Item.Account_CUID, SecurityModel_Item.Account_ID);
                         OBIEEAccountsCollection res2 = await SAPBOServiceContext.Instance.LoadAccountDetails(BIModel, accounts, Settings.TimeOut).ConfigureAwait(true);

@@ -102,7 +102,7 @@ namespace Selvivik.CommonControls.Model.Security
                 if (TreeModelData.Instance.Collection.Count > 0)
                 {
                     var tempList = TreeModelData.Instance.Collection
-                        .FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.BusinessObjects) || c.BI_Type.softwareType.Equals(BISoftware.PowerBI) || c.BI_Type.softwareType.Equals(BISoftware.Tableau) || c.BI_Type.softwareType.Equals(BISoftware.QlikView))
+                        .FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.BUSINESS_OBJECTS) || c.BI_Type.softwareType.Equals(BISoftware.POWER_BI) || c.BI_Type.softwareType.Equals(BISoftware.TABLEAU) || c.BI_Type.softwareType.Equals(BISoftware.QlikView))
                         .ToList();
 
                     if (tempList != null) tempCollection = new BIModelCollection(tempList);

@@ -41,7 +41,7 @@ namespace Selvivik.CommonControls.Model.Stress
                 ResponseCode = new Dictionary<string, int>();
                 // Purge settings are applied only for BObj and only before timing starts, so any
                 // time they take is not counted in the response time.
-                if (BIModel.BI_Type.softwareType == BISoftware.BObj)
+                if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     ApplyPurgeSettings(settings, parameters);
                 // This start time is provisional. It is overwritten with the request model's start
                 // time once the request has been made.
@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Stress
                     {
                         string url = string.Empty;
                         string userToLogin = string.Empty;
-                        if (BIModel.BI_Type.softwareType == BISoftware.BObj || BIModel.BI_Type.softwareType == BISoftware.HybridBO)
+                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             // Users-only mode logs in with the admin account and tags the login as
                             // "admin:user". Only the first comma-separated entry of the user name
@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                 }
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.SAPBW)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (settings.UsersOnly == true)
                             {
@@ -174,7 +174,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                 }
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             if (settings.UsersOnly == true)
                             {
@@ -212,7 +212,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                 }
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             if (settings.UsersOnly == true)
                             {
@@ -258,7 +258,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                 }
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             if (settings.UsersOnly == true)
                             {
@@ -301,17 +301,17 @@ namespace Selvivik.CommonControls.Model.Stress
                             Format = this.SelectedFormat,
                         };
                         webResponseModel.Bi_soft_type = BIModel.BI_Type.softwareType;
-                        if (BIModel.BI_Type.softwareType == BISoftware.BObj)
+                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             // BObj sends the caller's shared cookie container, while MicroStrategy
                             // uses the cookies stored on the BI model.
                             webResponseModel = DownloadFileBytes(url, cookieContainer, BIModel, true, runId, Model_type);
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             webResponseModel = DownloadFileBytes(url, BIModel.Additional_cookie, BIModel, true, runId, Model_type);
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.SAPBW)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             // The shared per-run request counter is matched by runId. When no
                             // entry exists for this run, the increment is skipped silently.
@@ -376,7 +376,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             // 4.2.
                             webResponseModel.TotalTime = ((webResponseModel.EndTime - webResponseModel.StartTime).TotalSeconds) - webResponseModel.Ignore_time;
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             var runResponseCount = StressRun_Details.Response_Counts.Where(r => r.Run_Id == runId).FirstOrDefault();
                             if (runResponseCount != null)
@@ -427,7 +427,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             // 4.5 s.
                             webResponseModel.TotalTime = total - webResponseModel.Ignore_time;
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             var runResponseCount = StressRun_Details.Response_Counts.Where(r => r.Run_Id == runId).FirstOrDefault();
                             if (runResponseCount != null)
@@ -472,7 +472,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             webResponseModel.EndTime = DateTime.Now;
                             webResponseModel.TotalTime = ((webResponseModel.EndTime - webResponseModel.StartTime).TotalSeconds) - webResponseModel.Ignore_time;
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.HybridBO)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             var runResponseCount = StressRun_Details.Response_Counts.Where(r => r.Run_Id == runId).FirstOrDefault();
                             if (runResponseCount != null)
@@ -523,7 +523,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         webResponseModel.Bi_soft_type = BIModel.BI_Type.softwareType;
                         if (activeGroup.Contains(eGroup.WebResponseCodes))
                         {
-                            if (BIModel.BI_Type.softwareType == BISoftware.BObj)
+                            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 // BObj responses are counted by numeric HTTP status. All other
                                 // products are counted by the text status set in their branches
@@ -570,7 +570,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         }
                         // Only BObj CMC responses with a non-empty body are parsed further, to
                         // time the document's parts.
-                        if (BIModel.BI_Type.softwareType == BISoftware.BObj)
+                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (parameters.BIModel.ModelVersion == BIModelVersion.CMC && webResponseModel.Data != null && webResponseModel.Data.Length > 0)
                             {
@@ -578,7 +578,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             activeGroup, parameters, webResponseModel, userNumber, settings);
                             }
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             if (Model_type == BIModelType.TableauViews || Model_type == BIModelType.TableauWorkbook)
                             {

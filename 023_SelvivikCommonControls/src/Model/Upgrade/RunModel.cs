@@ -377,7 +377,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             {
                 var textData = reader.ReadToEnd();
                 if (textData.Trim().StartsWith("<!DOCTYPE") || textData.Trim().StartsWith("<taskResponse") ||
-                    (Bi_model.BI_Type.softwareType == BISoftware.Tableau && CheckHtml.ContainsHTML(textData.ToString().Trim())))
+                    (Bi_model.BI_Type.softwareType == BISoftware.TABLEAU && CheckHtml.ContainsHTML(textData.ToString().Trim())))
                 {
                     flag = true;
                 }

@@ -34,7 +34,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 var delim = new string[] { "&" };
                 var equalDelim = new string[] { "=" };
                 string param = string.Empty;
-                if (ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BO)
+                if (ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var arrActiveParams = Parameters.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                     var reportId = SAPBOServiceContext.Instance.GetReportID(this.ConnectionOneModel, this.sap_Report_CUID);
@@ -142,7 +142,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                     }
                 }
-                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BOE)
+                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var arrActiveParams = Parameters.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                     var reportName = this.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -183,7 +183,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                     }
                 }
-                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BOE_3X)
+                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     var arrActiveParams = Parameters.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                     report_param = BIPublisherServiceContext.Instance.GetReportPrompts(ConnectionOneModel, ReportPath, timeout);
@@ -242,7 +242,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                     }
                 }
-                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     // MicroStrategy parameters are loaded only when none are set yet. The whole
                     // string is replaced with the XML returned, not appended to. The error text is

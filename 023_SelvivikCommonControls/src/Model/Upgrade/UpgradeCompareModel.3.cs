@@ -113,7 +113,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 string ResulutionWidth = ConfigSharedData.Instance.ConfigSettings["TableauResolution"].ToString();                
                 if (ConnectionOneModel != null)
                 {
-                    if (ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         // Parameters is URL-decoded before the check so an encoded ":size" key
                         // also counts. Each option is appended at most once, however often the
@@ -139,7 +139,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                     // For a Tableau dashboard the data export is driven by the child grid rather
                     // than run settings.
-                    if (ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau && ModelType == BIModelType.Dashboard)
+                    if (ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.Dashboard)
                     {
                         ChildGridBinding = true;
                     }
@@ -161,7 +161,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
         {
             if (ConnectionOneModel != null &&
                     _selectedFormat.ToUpper().Equals("DATA") &&
-                    ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau && ModelType == BIModelType.Workbook)
+                    ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.Workbook)
             {
                 //Default row-level formatting
                 if (!System.Web.HttpUtility.UrlDecode(Parameters).ToLower().Contains("valueformat".ToLower()))

@@ -350,7 +350,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 {
                                     if (resultdata.Trim().StartsWith("<!DOCTYPE") || resultdata.Trim().StartsWith("<taskResponse") || ((this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.msreports) && CheckHtml.ContainsHTML(resultdata.ToString().Trim())))
                                     {
-                                        if (this.Model.ConnectionOneModel.BI_Type.softwareType != BISoftware.microstrategy)
+                                        if (this.Model.ConnectionOneModel.BI_Type.softwareType != BISoftware.MICROSTRATEGY)
                                         {
                                             htmlDoc = true;
                                             continue;
@@ -370,7 +370,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 }
                             }
                         }
-                        if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.microstrategy)
+                        if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             if (responseData.ToString().Trim().StartsWith("<!DOCTYPE") || responseData.ToString().Trim().StartsWith("<taskResponse"))
                             {
@@ -387,7 +387,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             if (htmlDoc)
                             {
                                 bool isLoginPage = false;
-                                if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.microstrategy)
+                                if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     MatchCollection matches = Regex.Matches(responseData.ToString(), "(?:href|src)(:|=)[\"|']?(.*?)[\"|'|>]+");
 

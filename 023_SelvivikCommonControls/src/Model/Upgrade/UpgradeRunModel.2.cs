@@ -25,15 +25,15 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     url = this.GetPublishedReportUrl(model);
                 }
             }
-            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
             {
                 url = this.Model.GetSAPUrl(model);
             }
-            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.Tableau)
+            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.TABLEAU)
             {
                 url = GetTableauUrl(model);
             }
-            else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 url = GetMicroStrategyUrl(model);
             }
@@ -81,7 +81,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     var reportpath = string.Empty;
                     // This Cognos check sits inside the OBIEE branch, so the else-path that strips
                     // the first segment is the one taken here.
-                    if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.Cognos)
+                    if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                     {
                         reportpath = this.Model.ReportPath.Trim().TrimStart('/');
                     }

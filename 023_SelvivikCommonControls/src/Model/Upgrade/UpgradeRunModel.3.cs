@@ -76,7 +76,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             PostRunModel.EndTime = DateTime.Now;
 
             PostRunModel.Status = EStatus.Running;
-            if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECTS_BIP)
+            if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 if (this.Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
@@ -99,7 +99,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                 }
             }
-            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.POWERBISERVER)
+            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.POWER_BI)
             {
                 if (this.Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
@@ -121,12 +121,12 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
             }
 
-            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.BUSINESS_VIEW)
+            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 PostRunModel.Data = BIPublisherServiceContext.Instance.GetReportDocumentData(this.Model.ConnectionTwoModel, this.Model.ReportPath, this.Model.SelectedFormat.ToString(), this.Model.Parameters, Settings.CompareRowsCount,Settings.TimeOut);
                 PostRunModel.EndTime = DateTime.Now;
             }
-            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.SAPBO_REST)
+            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (!string.IsNullOrEmpty(this.Model.ReportPath))
                 {
@@ -173,7 +173,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 // seconds earlier.
                 PostRunModel.EndTime = DateTime.Now.Subtract(TimeSpan.FromMilliseconds(timeToSleep));
             }
-            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.TABLEAU_REST)
+            else if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (!string.IsNullOrEmpty(this.Model.ReportPath))
                 {
@@ -900,7 +900,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         {
                             // A DOCTYPE page or a task response means the server returned an error
                             // or login page instead of the report, so the run is marked NotFound.
-                            if ((val.Trim().StartsWith("<!DOCTYPE") || val.Trim().StartsWith("<taskResponse")) || (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESSOBJECTS_BIP && Entities.CheckHtml.ContainsHTML(val.ToString().Trim())))
+                            if ((val.Trim().StartsWith("<!DOCTYPE") || val.Trim().StartsWith("<taskResponse")) || (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER && Entities.CheckHtml.ContainsHTML(val.ToString().Trim())))
                             {
                                 bool writeHTMLLog = false;
                                 // The HTML body is written to the log only when EnableHtmlWrite is

@@ -522,7 +522,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // All compared columns are created as wide text columns for the workspace
                     // database type. Values are therefore compared as strings, not as numbers or
                     // dates.
-                    if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                    if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         oracle_column_datatype = "TEXT";
                     }
@@ -562,7 +562,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             // bracket is doubled. For example, a]b is written as [a]]b].
                             postgres_column_datatype = postgres_column_datatype + "[" + name?.Replace("]", "]]") + "] " + oracle_column_datatype + ", ";
                         }
-                        else if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                        else if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             postgres_column_datatype = postgres_column_datatype + "\"" + name?.Replace("\"", "\"\"") + "\" " + oracle_column_datatype + ", ";
                         }
@@ -591,7 +591,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         {
                             sqlserver_column_datatype = sqlserver_column_datatype + "[" + name?.Replace("]", "]]") + "] " + oracle_column_datatype + ", ";
                         }
-                        else if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                        else if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             sqlserver_column_datatype = sqlserver_column_datatype + "\"" + name?.Replace("\"", "\"\"") + "\" " + oracle_column_datatype + ", ";
                         }
@@ -736,7 +736,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             queries.DuplicateQueryTarget = duplicateQueries.DuplicateQueryTarget;
                         }
                     }
-                    else if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSQL)
+                    else if (ws.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         var duplicateQueries = GeneratePostgresDuplicateQueries
                             (this, revisedMappingColumnCollection_Src, revisedMappingColumnCollection_Trg);

@@ -48,7 +48,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             PreRunModel.EndTime = DateTime.Now;
             PreRunModel.Status = EStatus.Running;
 
-            if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 // A case-insensitive "DATA" check chooses tabular download. Every other format is
                 // fetched as raw document bytes.
@@ -72,7 +72,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                 }
             }
-            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategyCloud)
+            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 if (this.Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
@@ -91,7 +91,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                 }
             }
-            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAPBusinessObjectsEnterprise)
+            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 PreRunModel.Data = Selvivik.Data.BIPublisherServiceContext.Instance.GetReportDocumentData(
                     this.Model.ConnectionOneModel,
@@ -103,9 +103,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                 PreRunModel.EndTime = DateTime.Now;
             }
-            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAPBusinessObjectsBusinessIntelligencePlatform || this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.IBMCognosControllerStudio)
+            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
             {
-                if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.SAPBusinessObjectsBusinessIntelligencePlatform)
+                if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     if (!string.IsNullOrEmpty(this.Model.ReportPath))
                     {
@@ -147,7 +147,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                     PreRunModel.EndTime = DateTime.Now;
                 }
-                else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.IBMCognosControllerStudio)
+                else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     // Stays 0 unless the report is an interactive report. In that case the
                     // configured delay is subtracted from EndTime so the measured duration leaves
@@ -176,7 +176,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     PreRunModel.EndTime = DateTime.Now.Subtract(TimeSpan.FromMilliseconds(ReportSavingDelayTime));
                 }
             }
-            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (!string.IsNullOrEmpty(this.Model.ReportPath))
                 {
@@ -919,7 +919,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             // MicroStrategy, any HTML markup counts the same way. By operator
                             // precedence the MicroStrategy test is combined only with the
                             // ContainsHTML check.
-                            if (inputD100.Trim().StartsWith("<!DOCTYPE") || inputD100.Trim().StartsWith("<taskResponse") || (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy) && Entities.CheckHtml.ContainsHTML(inputD100.ToString().Trim()))
+                            if (inputD100.Trim().StartsWith("<!DOCTYPE") || inputD100.Trim().StartsWith("<taskResponse") || (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY) && Entities.CheckHtml.ContainsHTML(inputD100.ToString().Trim()))
                             {
                                 bool enablereportonhtml = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EnableHtmlWrite"].ToString(), out enablereportonhtml);

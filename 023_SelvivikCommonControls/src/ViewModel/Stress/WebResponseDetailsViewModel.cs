@@ -89,7 +89,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                     {
                         if (model.Format.Trim().ToUpper() == "HTML")
                         {
-                            if (model.Bi_soft_type == BISoftware.TABLEAU || model.Bi_soft_type == BISoftware.POWERBI)
+                            if (model.Bi_soft_type == BISoftware.TABLEAU || model.Bi_soft_type == BISoftware.POWER_BI)
                             {
                                 data = model.Data;
                             }
@@ -97,13 +97,13 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                             {
 
                                 xml = System.Text.Encoding.UTF8.GetString(model.Data);
-                                if (model.Bi_soft_type == BISoftware.SAP)
+                                if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     string sapServerUrl = model.Url.Substring(0, model.Url.IndexOf("analytics") + 9);
                                     string path = string.Format("=\"{0}/res/", sapServerUrl);
                                     xml = xml.Replace("=\"res/", path);
                                 }
-                                else if (model.Bi_soft_type == BISoftware.WEBI)
+                                else if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     string webiServerUrl = model.Url.Substring(0, model.Url.IndexOf("dispatch") + 8);
                                     string path = string.Format("=\"{0}?SM", webiServerUrl);
@@ -117,7 +117,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                             data = model.Data;
                         }
 
-                        if (model.Bi_soft_type == BISoftware.WEBI)
+                        if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (model.Format.Trim().ToUpper() == "PDF" || model.Format.Trim().ToUpper() == "EXCEL2003" || model.Format.Trim().ToUpper() == "EXCEL2007")
                             {
@@ -162,11 +162,11 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                     {
                         responseFilepath = Path.Combine(outputDir, Guid.NewGuid().ToString().Replace("-", string.Empty) + ext);
                     }
-                    else if (model.Bi_soft_type == BISoftware.POWERBI)
+                    else if (model.Bi_soft_type == BISoftware.POWER_BI)
                     {
                         responseFilepath = Path.Combine(outputDir, Guid.NewGuid().ToString().Replace("-", string.Empty) + ext);
                     }
-                    else if (model.Bi_soft_type == BISoftware.WEBI)
+                    else if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
                     {
                         bool isMHTHTML = false;
                         try
@@ -252,7 +252,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                     if (ext != ".xlsx" && ext != ".xls")
                     {
                         if (strvalue.Trim().StartsWith("<!DOCTYPE") || strvalue.Trim().StartsWith("<taskResponse") ||
-                            (softwareType == BISoftware.SAP && Entities.CheckHtml.ContainsHTML(strvalue.ToString().Trim())))
+                            (softwareType == BISoftware.BUSINESS_OBJECTS && Entities.CheckHtml.ContainsHTML(strvalue.ToString().Trim())))
                         {
                             ext = ".html";
                         }

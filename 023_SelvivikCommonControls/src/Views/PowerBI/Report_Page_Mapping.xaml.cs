@@ -246,7 +246,7 @@ namespace Selvivik.CommonControls.Views.PowerBI
                 }
                 // With no Power BI token the user is alerted, and IsLoadingOnDemand is cleared so
                 // the node stops showing its loading indicator.
-                if (String.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWERBI)
+                if (String.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     RadWindow.Alert(new DialogParameters
                     {
@@ -264,7 +264,7 @@ namespace Selvivik.CommonControls.Views.PowerBI
                     return;
                 }
 
-                else if (model.ModelType == BIModelType.Workspace && model.BI_Type.softwareType == BISoftware.POWERBI)
+                else if (model.ModelType == BIModelType.Workspace && model.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     bIModels = await System.Threading.Tasks.Task.Run<List<BIModel>>(() => Selvivik.Data.PowerBIServiceContext.Instance.GetBIModelChildren(model, null, null));
                     if (bIModels != null && bIModels.Count > 0)

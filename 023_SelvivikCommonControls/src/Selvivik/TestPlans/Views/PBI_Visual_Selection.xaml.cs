@@ -73,7 +73,7 @@ namespace Selvivik.TestPlans.Views
 		private async Task<bool> CheckConnections(BIModel biModels)
 		{
 			bool check_Token = true;
-			if (BIConnection.BI_Type.softwareType == BISoftware.PowerBIService)
+			if (BIConnection.BI_Type.softwareType == BISoftware.POWER_BI)
 			{
 				check_Token = PowerBIServiceContext.Instance.IsTokenAlive(biModels);
 				if (!check_Token)

@@ -35,7 +35,7 @@ namespace Selvivik.TestPlans.Views
             {
                 status = await BIServiceContext.Instance.CheckBISession(biModels);
             }
-            else if (BIConnection.BI_Type.softwareType == BISoftware.SAPBO)
+            else if (BIConnection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
 
                 status = await SAPBOServiceContext.Instance.CheckBISession(biModels);
@@ -45,11 +45,11 @@ namespace Selvivik.TestPlans.Views
                
                 status = await CognosServiceContext.Instance.CheckBISession(biModels);
             }
-            else if (BIConnection.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIConnection.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 status = await TableauServiceContext.Instance.CheckBISession(biModels, false);
             }
-            else if (BIConnection.BI_Type.softwareType == BISoftware.BIPublisher)
+            else if (BIConnection.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 status = await BIPublisherServiceContext.Instance.CheckBISession(biModels);
             }
