@@ -92,7 +92,7 @@ namespace Selvivik.Data
                 var str = workingStr.Substring(ReportPath.Trim().TrimStart('/').IndexOf('/'));
                 Path = str.TrimEnd('/');
             }
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.obieeServerWeblogic_12CR1)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
             {
                 RequestUrl = myUri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + Path.TrimStart('/') + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(Path);
             }
@@ -112,7 +112,7 @@ namespace Selvivik.Data
             }
             else if (SelectedFormat.ToUpper() == "EXCEL2003")
             {
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.obieeServerWeblogic_12CR1)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     RequestUrl = RequestUrl + "&_xf=xls";
                 }

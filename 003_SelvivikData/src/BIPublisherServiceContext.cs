@@ -1617,7 +1617,7 @@ namespace Selvivik.Data
 
 
 
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.BIEE_10G)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(desktopUrl);
                         service.AllowAutoRedirect = true;

@@ -98,7 +98,7 @@ namespace Selvivik.Data
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out recycle_time);
                 ServicePointManager.MaxServicePointIdleTime = recycle_time * 1000;
 
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Ver10g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 { 
                     Service_10G.SecurityService ss = new Service_10G.SecurityService(url);
                     ss.AllowAutoRedirect = true;
@@ -123,7 +123,7 @@ namespace Selvivik.Data
                         ss.CookieContainer = ss_cookie_container;
                     }
 
-                    if (account_model.Account_Type == OBIEEAccountType.Group)
+                    if (account_model.Account_Type == OBIEEAccountType.CatalogGroups)
                     {
                         Service_10G.Account acc = new Service_10G.Account();
                         acc.accountType = 0;
@@ -138,14 +138,14 @@ namespace Selvivik.Data
                         Service_10G.Account[] members = ss.getGroups(account_model.Account_Name, model.SessionId);
                         foreach (Service_10G.Account member in members)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (member.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (member.accountType == 1) { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (member.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (member.accountType == 1) { type = OBIEEAccountType.Users.ToString(); }
 
                             result.Add(new OBIEEAccounts(member.name, member.name, type, string.Empty, string.Empty));
                         }
                     }
-                    else if (account_model.Account_Type == OBIEEAccountType.User)
+                    else if (account_model.Account_Type == OBIEEAccountType.Users)
                     {
                         Service_10G.Account acc = new Service_10G.Account();
                         acc.accountType = 1;
@@ -160,9 +160,9 @@ namespace Selvivik.Data
                         Service_10G.Account[] members = ss.getMembers(account_model.Account_Name, model.SessionId);
                         foreach (Service_10G.Account member in members)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (member.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (member.accountType == 1) { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (member.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (member.accountType == 1) { type = OBIEEAccountType.Users.ToString(); }
 
                             result.Add(new OBIEEAccounts(member.name, member.name, type, string.Empty, string.Empty));
                         }
@@ -178,9 +178,9 @@ namespace Selvivik.Data
                                 foreach (Service_10G.AccessControlToken token in tokens)
                                 {
                                     Service_10G.Account account = token.account;
-                                    string type = OBIEEAccountType.Group.ToString();
-                                    if (account.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                                    else if (account.accountType == 1) { type = OBIEEAccountType.User.ToString(); }
+                                    string type = OBIEEAccountType.CatalogGroups.ToString();
+                                    if (account.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                                    else if (account.accountType == 1) { type = OBIEEAccountType.Users.ToString(); }
 
                                     result.Add(new OBIEEAccounts(account.name, account.name, type, string.Empty, string.Empty));
                                 }
@@ -211,7 +211,7 @@ namespace Selvivik.Data
                         ss.CookieContainer = ss_cookie_container;
                     }
 
-                    if (account_model.Account_Type == OBIEEAccountType.Group)
+                    if (account_model.Account_Type == OBIEEAccountType.CatalogGroups)
                     {
                         Service_12C.Account acc = new Service_12C.Account();
                         acc.accountType = 0;
@@ -226,15 +226,15 @@ namespace Selvivik.Data
                         Service_12C.Account[] members = ss.getGroups(new Service_12C.Account[] { acc }, true, true, model.SessionId);
                         foreach (Service_12C.Account member in members)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (member.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (member.accountType == 1) { type = OBIEEAccountType.Role.ToString(); }
-                            else { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (member.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (member.accountType == 1) { type = OBIEEAccountType.Roles.ToString(); }
+                            else { type = OBIEEAccountType.Users.ToString(); }
 
                             result.Add(new OBIEEAccounts(member.name, member.name, type, string.Empty, string.Empty));
                         }
                     }
-                    else if (account_model.Account_Type == OBIEEAccountType.Role)
+                    else if (account_model.Account_Type == OBIEEAccountType.Roles)
                     {
                         Service_12C.Account role = new Service_12C.Account();
                         role.accountType = 1;
@@ -243,24 +243,24 @@ namespace Selvivik.Data
                         Service_12C.Account[] groups = ss.getGroups(new Service_12C.Account[] { role }, true, true, model.SessionId);
                         foreach (Service_12C.Account group in groups)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (group.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (group.accountType == 1) { type = OBIEEAccountType.Role.ToString(); }
-                            else { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (group.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (group.accountType == 1) { type = OBIEEAccountType.Roles.ToString(); }
+                            else { type = OBIEEAccountType.Users.ToString(); }
                             result.Add(new OBIEEAccounts(group.name, group.name, type, string.Empty, string.Empty));
                         }
 
                         Service_12C.Account[] users = ss.getMembers(new Service_12C.Account[] { role }, true, true, model.SessionId);
                         foreach (Service_12C.Account user in users)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (user.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (user.accountType == 1) { type = OBIEEAccountType.Role.ToString(); }
-                            else { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (user.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (user.accountType == 1) { type = OBIEEAccountType.Roles.ToString(); }
+                            else { type = OBIEEAccountType.Users.ToString(); }
                             result.Add(new OBIEEAccounts(user.name, user.name, type, string.Empty, string.Empty));
                         }
                     }
-                    else if (account_model.Account_Type == OBIEEAccountType.User)
+                    else if (account_model.Account_Type == OBIEEAccountType.Users)
                     {
                         Service_12C.Account user = new Service_12C.Account();
                         user.accountType = 2;
@@ -273,10 +273,10 @@ namespace Selvivik.Data
                         Service_12C.Account[] accounts = ss.getGroups(new Service_12C.Account[] { acc }, true, true, model.SessionId);
                         foreach (Service_12C.Account account in accounts)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (account.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (account.accountType == 1) { type = OBIEEAccountType.Role.ToString(); }
-                            else { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (account.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (account.accountType == 1) { type = OBIEEAccountType.Roles.ToString(); }
+                            else { type = OBIEEAccountType.Users.ToString(); }
 
                             result.Add(new OBIEEAccounts(account.name, account.name, type, string.Empty, string.Empty));
                         }
@@ -284,10 +284,10 @@ namespace Selvivik.Data
                         Service_12C.Account[] members = ss.getMembers(new Service_12C.Account[] { user }, true, true, model.SessionId);
                         foreach (Service_12C.Account member in members)
                         {
-                            string type = OBIEEAccountType.Group.ToString();
-                            if (member.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                            else if (member.accountType == 1) { type = OBIEEAccountType.Role.ToString(); }
-                            else { type = OBIEEAccountType.User.ToString(); }
+                            string type = OBIEEAccountType.CatalogGroups.ToString();
+                            if (member.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                            else if (member.accountType == 1) { type = OBIEEAccountType.Roles.ToString(); }
+                            else { type = OBIEEAccountType.Users.ToString(); }
 
                             result.Add(new OBIEEAccounts(member.name, member.name, type, string.Empty, string.Empty));
                         }
@@ -303,10 +303,10 @@ namespace Selvivik.Data
                                 foreach (Service_12C.AccessControlToken token in tokens)
                                 {
                                     Service_12C.Account account = token.account;
-                                    string type = OBIEEAccountType.Group.ToString();
-                                    if (account.accountType == 0) { type = OBIEEAccountType.Group.ToString(); }
-                                    else if (account.accountType == 1) { type = OBIEEAccountType.Role.ToString(); }
-                                    else { type = OBIEEAccountType.User.ToString(); }
+                                    string type = OBIEEAccountType.CatalogGroups.ToString();
+                                    if (account.accountType == 0) { type = OBIEEAccountType.CatalogGroups.ToString(); }
+                                    else if (account.accountType == 1) { type = OBIEEAccountType.Roles.ToString(); }
+                                    else { type = OBIEEAccountType.Users.ToString(); }
 
                                     result.Add(new OBIEEAccounts(account.name, account.name, type, string.Empty, string.Empty));
                                 }

@@ -80,7 +80,7 @@ namespace Selvivik.Data
                     bool SigninCheck = CheckLoginStatus(model);
                     switch (model.Obiee_webservice_version)
                     {
-                        case SupportedOBIEEWebServiceVersion.V10G:
+                        case SupportedOBIEEWebServiceVersion.Version5:
                             {
                                 var Instance = new Selvivik.Data.Service_10G.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                                 Instance.AllowAutoRedirect = true;

@@ -159,7 +159,7 @@ namespace Selvivik.Data
                     int maxServicePointIdleTime = 100;
                     int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                     System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OAS_10G)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(url);
                         service.AllowAutoRedirect = true;
@@ -576,7 +576,7 @@ namespace Selvivik.Data
                 {
                     if (!string.IsNullOrEmpty(model.SessionId))
                     {
-                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OAS_10G)
+                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             GetSessionEnvironment_10G(model);
                             result = true;

@@ -42,7 +42,7 @@ namespace Selvivik.Data
                 int MaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var service = new Service_10G.WebCatalogService(biurl);
                     service.AllowAutoRedirect = true;
@@ -153,7 +153,7 @@ namespace Selvivik.Data
                         {
                             path = path.Replace("/" + portalText + "/", "/_portal/");
                         }
-                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             var service = new Service_10G.WebCatalogService(biurl);
                             service.AllowAutoRedirect = true;
@@ -308,7 +308,7 @@ namespace Selvivik.Data
                     {
                         path = path.Replace("/" + portalText + "/", "/_portal/");
                     }
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         var service = new Service_10G.WebCatalogService(biurl);
                         service.AllowAutoRedirect = true;
@@ -383,7 +383,7 @@ namespace Selvivik.Data
             try
             {
                 string catalogObject = string.Empty;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var catalogOld = (Service_10G.CatalogObject)catalog;
                     if (catalogOld != null)
@@ -465,7 +465,7 @@ namespace Selvivik.Data
                             {
                                 path = path.Replace("/" + portalText + "/", "/_portal/");
                             }
-                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                             {
                                 var service = new Service_10G.WebCatalogService(biurl);
                                 service.AllowAutoRedirect = true;

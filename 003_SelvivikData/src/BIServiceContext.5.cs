@@ -49,7 +49,7 @@ namespace Selvivik.Data
                 ServicePointManager.MaxServicePointIdleTime = iServicePointIdleTimeout * 1000;
 
 
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_11g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     Selvivik.Data.Service_10G.WebCatalogService WebCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(applicationUrl);
                     WebCatalogService.AllowAutoRedirect = true;
@@ -350,7 +350,7 @@ namespace Selvivik.Data
 
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out iServicePointIdleTimeout);
                 ServicePointManager.MaxServicePointIdleTime = iServicePointIdleTimeout * 1000;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_11g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     Selvivik.Data.Service_10G.SecurityService securityService = new Selvivik.Data.Service_10G.SecurityService(applicationUrl);
                     securityService.AllowAutoRedirect = true;
@@ -382,11 +382,11 @@ namespace Selvivik.Data
                     Selvivik.Data.Service_10G.Account[] accountsFor10g = securityService.getCatalogAccountsDatabase(accountFilter_10g, model.SessionId);
                     foreach (Selvivik.Data.Service_10G.Account account in accountsFor10g)
                     {
-                        string arbacAccountType = ((int)OBIEEAccountType.User).ToString();
+                        string arbacAccountType = ((int)OBIEEAccountType.Users).ToString();
                         if (account.accountType == 0)
                         {
                             //for user type
-                            arbacAccountType = ((int)OBIEEAccountType.User).ToString();
+                            arbacAccountType = ((int)OBIEEAccountType.Users).ToString();
                         }
                         else if (account.accountType == 1)
                         {
@@ -399,7 +399,7 @@ namespace Selvivik.Data
                     Selvivik.Data.Service_10G.Privilege[] privileges = securityService.getGlobalPrivileges(model.SessionId);
                     foreach (Selvivik.Data.Service_10G.Privilege privilege in privileges)
                     {
-                        string strOBIEEAccountType = ((int)OBIEEAccountType.ApplicationRole).ToString();//privilege type
+                        string strOBIEEAccountType = ((int)OBIEEAccountType.Roles).ToString();//privilege type
                         accounts.Add(new OBIEEAccounts(privilege.name, privilege.description, strOBIEEAccountType, string.Empty, string.Empty));
                     }
                 }
@@ -434,11 +434,11 @@ namespace Selvivik.Data
                     foreach (Selvivik.Data.Service_12C.Account account in accounts12)
                     {
                         //for user type
-                        string strOBIEEAccountType = ((int)OBIEEAccountType.User).ToString();
+                        string strOBIEEAccountType = ((int)OBIEEAccountType.Users).ToString();
                         if (account.accountType == 0)
                         {
                             //for user type
-                            strOBIEEAccountType = ((int)OBIEEAccountType.User).ToString();
+                            strOBIEEAccountType = ((int)OBIEEAccountType.Users).ToString();
                         }
                         else if (account.accountType == 1)
                         {
@@ -448,7 +448,7 @@ namespace Selvivik.Data
                         else if (account.accountType == 2)
                         {
                             // application group type
-                            strOBIEEAccountType = ((int)OBIEEAccountType.ApplicationRole).ToString();
+                            strOBIEEAccountType = ((int)OBIEEAccountType.Roles).ToString();
                         }
                         accounts.Add(new OBIEEAccounts(account.name, account.guid, strOBIEEAccountType, string.Empty, string.Empty));
                     }
@@ -456,11 +456,11 @@ namespace Selvivik.Data
                     foreach (Selvivik.Data.Service_12C.Account account in accounts12)
                     {
                         //for user type
-                        string strOBIEEAccountType = ((int)OBIEEAccountType.User).ToString();
+                        string strOBIEEAccountType = ((int)OBIEEAccountType.Users).ToString();
                         if (account.accountType == 0)
                         {
                             //for user type
-                            strOBIEEAccountType = ((int)OBIEEAccountType.User).ToString();
+                            strOBIEEAccountType = ((int)OBIEEAccountType.Users).ToString();
                         }
                         else if (account.accountType == 1)
                         {
@@ -470,7 +470,7 @@ namespace Selvivik.Data
                         else if (account.accountType == 2)
                         {
                             // application group type
-                            strOBIEEAccountType = ((int)OBIEEAccountType.ApplicationRole).ToString();
+                            strOBIEEAccountType = ((int)OBIEEAccountType.Roles).ToString();
                         }
                         accounts.Add(new OBIEEAccounts(account.name, account.guid, strOBIEEAccountType, string.Empty, string.Empty));
 
@@ -479,11 +479,11 @@ namespace Selvivik.Data
                     foreach (Selvivik.Data.Service_12C.Account account in accounts12)
                     {
                         //for user type
-                        string strOBIEEAccountType = ((int)OBIEEAccountType.User).ToString();
+                        string strOBIEEAccountType = ((int)OBIEEAccountType.Users).ToString();
                         if (account.accountType == 0)
                         {
                             //for user type
-                            strOBIEEAccountType = ((int)OBIEEAccountType.User).ToString();
+                            strOBIEEAccountType = ((int)OBIEEAccountType.Users).ToString();
                         }
                         else if (account.accountType == 1)
                         {
@@ -493,14 +493,14 @@ namespace Selvivik.Data
                         else if (account.accountType == 2)
                         {
                             // application group type
-                            strOBIEEAccountType = ((int)OBIEEAccountType.ApplicationRole).ToString();
+                            strOBIEEAccountType = ((int)OBIEEAccountType.Roles).ToString();
                         }
                         accounts.Add(new OBIEEAccounts(account.name, account.guid, strOBIEEAccountType, string.Empty, string.Empty));
                     }
                     Selvivik.Data.Service_12C.Privilege[] privileges = securityService.getGlobalPrivileges(model.SessionId);
                     foreach (Selvivik.Data.Service_12C.Privilege privilege in privileges)
                     {
-                        string strOBIEEAccountType = ((int)OBIEEAccountType.Privilege).ToString();
+                        string strOBIEEAccountType = ((int)OBIEEAccountType.Privileges).ToString();
                         accounts.Add(new OBIEEAccounts(privilege.name, privilege.description, strOBIEEAccountType, string.Empty, string.Empty));
                     }
 

@@ -58,7 +58,7 @@ namespace Selvivik.Data
                 int maxServicePointIdelTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdelTime);
                 ServicePointManager.MaxServicePointIdleTime = maxServicePointIdelTime * 1000;  // BI-138 pick from Config file
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.SecurityService securityService_OBIEE = new Service_10G.SecurityService(webServiceURL);
                     securityService_OBIEE.AllowAutoRedirect = true;
@@ -92,48 +92,48 @@ namespace Selvivik.Data
                     Service_10G.AccountsFilter accounts_filter = new Service_10G.AccountsFilter();
                     accounts_filter.includeGroups = false;
                     accounts_filter.includeUsers = false;
-                    if (acc_search_type == OBIEEAccountType.USER)
+                    if (acc_search_type == OBIEEAccountType.Users)
                     {
                         accounts_filter.includeUsers = true;
                     }
-                    if (acc_search_type == OBIEEAccountType.APPROLE || acc_search_type == OBIEEAccountType.CATALOGROLE)
+                    if (acc_search_type == OBIEEAccountType.Roles || acc_search_type == OBIEEAccountType.CatalogGroups)
                     {
                         accounts_filter.includeGroups = true;
                     }
                     switch (acc_search_type)
                     {
-                        case OBIEEAccountType.USER:
-                        case OBIEEAccountType.APPROLE:
-                        case OBIEEAccountType.CATALOGROLE:
+                        case OBIEEAccountType.Users:
+                        case OBIEEAccountType.Roles:
+                        case OBIEEAccountType.CatalogGroups:
                             Service_10G.Account[] obiee_accounts = securityService_OBIEE.getCatalogAccountsDatabase(accounts_filter, model.SessionId);
                             foreach (Service_10G.Account account in obiee_accounts)
                             {
-                                string acc_type = OBIEEAccountType.USER.ToString();
+                                string acc_type = OBIEEAccountType.Users.ToString();
 
                                 if (account.accountType == 0)
                                 {
-                                    acc_type = OBIEEAccountType.USER.ToString();
+                                    acc_type = OBIEEAccountType.Users.ToString();
                                 }
                                 else if (account.accountType == 1)
                                 {
-                                    acc_type = OBIEEAccountType.APPROLE.ToString();
+                                    acc_type = OBIEEAccountType.Roles.ToString();
                                 }
 
                                 collection.Add(new OBIEEAccounts(account.name, account.name, acc_type));
                             }
                             break;
                     }
-                    if (acc_search_type == OBIEEAccountType.PRIVILEGE)
+                    if (acc_search_type == OBIEEAccountType.Privileges)
                     {
                         Service_10G.Privilege[] privileges = securityService_OBIEE.getGlobalPrivileges(model.SessionId);
                         foreach (Service_10G.Privilege pr in privileges)
                         {
-                            string t = OBIEEAccountType.PRIVILEGE.ToString();
+                            string t = OBIEEAccountType.Privileges.ToString();
                             collection.Add(new OBIEEAccounts(pr.name, pr.description, t));
                         }
                     }
                 }
-                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_12C_WEBSERVICE)
+                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     Service_12C.SecurityService securityService_OBIEE = new Service_12C.SecurityService(webServiceURL);
                     securityService_OBIEE.AllowAutoRedirect = true;
@@ -174,98 +174,98 @@ namespace Selvivik.Data
                     go.accountType = 2;
                     go.name = "*";
 
-                    if (acc_search_type == OBIEEAccountType.USER)
+                    if (acc_search_type == OBIEEAccountType.Users)
                     {
                         f.name = searchstring + f.name;
                         Service_12C.Account[] result = securityService_OBIEE.getAccounts(new Service_12C.Account[] { f }, model.SessionId);
                         
                         foreach (Service_12C.Account account in result)
                         {
-                            string acc_type = OBIEEAccountType.USER.ToString();
+                            string acc_type = OBIEEAccountType.Users.ToString();
 
                             if (account.accountType == 0)
                             {
-                                acc_type = OBIEEAccountType.USER.ToString();
+                                acc_type = OBIEEAccountType.Users.ToString();
                             }
                             else if (account.accountType == 1)
                             {
-                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                                acc_type = OBIEEAccountType.Roles.ToString();
                             }
                             else if (account.accountType == 2)
                             {
-                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                acc_type = OBIEEAccountType.CatalogGroups.ToString();
                             }
                             else
                             {
-                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                acc_type = OBIEEAccountType.CatalogGroups.ToString();
                             }
 
                             collection.Add(new OBIEEAccounts(account.name, account.guid, acc_type));
                         }
                     }
-                    if (acc_search_type == OBIEEAccountType.CATALOGROLE)
+                    if (acc_search_type == OBIEEAccountType.CatalogGroups)
                     {
                         go.name = searchstring + go.name;
                         Service_12C.Account[] result = securityService_OBIEE.getAccounts(new Service_12C.Account[] { go }, model.SessionId);
 
                         foreach (Service_12C.Account account in result)
                         {
-                            string acc_type = OBIEEAccountType.USER.ToString();
+                            string acc_type = OBIEEAccountType.Users.ToString();
 
                             if (account.accountType == 0)
                             {
-                                acc_type = OBIEEAccountType.USER.ToString();
+                                acc_type = OBIEEAccountType.Users.ToString();
                             }
                             else if (account.accountType == 1)
                             {
-                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                                acc_type = OBIEEAccountType.Roles.ToString();
                             }
                             else if (account.accountType == 2)
                             {
-                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                acc_type = OBIEEAccountType.CatalogGroups.ToString();
                             }
                             else
                             {
-                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                acc_type = OBIEEAccountType.CatalogGroups.ToString();
                             }
 
                             collection.Add(new OBIEEAccounts(account.name, account.guid, acc_type));
                         }
                     }
-                    if (acc_search_type == OBIEEAccountType.APPROLE)
+                    if (acc_search_type == OBIEEAccountType.Roles)
                     {
                         fr.name = searchstring + fr.name;
                         Service_12C.Account[] result = securityService_OBIEE.getAccounts(new Service_12C.Account[] { fr }, model.SessionId);
                         foreach (Service_12C.Account account in result)
                         {
-                            string acc_type = OBIEEAccountType.USER.ToString();
+                            string acc_type = OBIEEAccountType.Users.ToString();
 
                             if (account.accountType == 0)
                             {
-                                acc_type = OBIEEAccountType.USER.ToString();
+                                acc_type = OBIEEAccountType.Users.ToString();
                             }
                             else if (account.accountType == 1)
                             {
-                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                                acc_type = OBIEEAccountType.Roles.ToString();
                             }
                             else if (account.accountType == 2)
                             {
-                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                acc_type = OBIEEAccountType.CatalogGroups.ToString();
                             }
                             else
                             {
-                                acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                acc_type = OBIEEAccountType.CatalogGroups.ToString();
                             }
 
                             collection.Add(new OBIEEAccounts(account.name, account.guid, acc_type));
                         }
                     }
-                    if (acc_search_type == OBIEEAccountType.PRIVILEGE)
+                    if (acc_search_type == OBIEEAccountType.Privileges)
                     {
                         Service_12C.Privilege[] privileges = securityService_OBIEE.getGlobalPrivileges(model.SessionId);
                         foreach (Service_12C.Privilege pr in privileges)
                         {
-                            string t = OBIEEAccountType.PRIVILEGE.ToString();
+                            string t = OBIEEAccountType.Privileges.ToString();
                             collection.Add(new OBIEEAccounts(pr.name, pr.description, t));
                         }
                     }
@@ -312,7 +312,7 @@ namespace Selvivik.Data
                 int maxServicePointIdelTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings[Selvivik.Common.Helper.ConstantUtils.MAXSERVICEPOINTIDELTIME].ToString(), out maxServicePointIdelTime);
                 ServicePointManager.MaxServicePointIdleTime = maxServicePointIdelTime * 1000;  // BI-138 pick from Config file
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.SecurityService securityService_OBIEE = new Service_10G.SecurityService(webServiceURL);
                     securityService_OBIEE.AllowAutoRedirect = true;
@@ -355,15 +355,15 @@ namespace Selvivik.Data
                         var mapped_obiee_users = ServicesUtils.Instance.GetMappedObieeUsers(lkup_names);
                         foreach (Service_10G.Account account in member.Where(i => mapped_obiee_users.Keys.Contains(i.name)))
                         {
-                            string acc_type = OBIEEAccountType.USER.ToString();
+                            string acc_type = OBIEEAccountType.Users.ToString();
 
                             if (account.accountType == 0)
                             {
-                                acc_type = OBIEEAccountType.USER.ToString();
+                                acc_type = OBIEEAccountType.Users.ToString();
                             }
                             else if (account.accountType == 1)
                             {
-                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                                acc_type = OBIEEAccountType.Roles.ToString();
                             }
 
                             string mapped_obiee_user = mapped_obiee_users[account.name];
@@ -374,22 +374,22 @@ namespace Selvivik.Data
                     {
                         foreach (Service_10G.Account account in member)
                         {
-                            string acc_type = OBIEEAccountType.USER.ToString();
+                            string acc_type = OBIEEAccountType.Users.ToString();
 
                             if (account.accountType == 0)
                             {
-                                acc_type = OBIEEAccountType.USER.ToString();
+                                acc_type = OBIEEAccountType.Users.ToString();
                             }
                             else if (account.accountType == 1)
                             {
-                                acc_type = OBIEEAccountType.APPROLE.ToString();
+                                acc_type = OBIEEAccountType.Roles.ToString();
                             }
 
                             collection.Add(new OBIEEAccounts(account.name, account.name, acc_type));
                         }
                     }
                 }
-                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_12C_WEBSERVICE)
+                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     Service_12C.SecurityService securityService_OBIEE = new Service_12C.SecurityService(webServiceURL);
                     securityService_OBIEE.AllowAutoRedirect = true;
@@ -435,23 +435,23 @@ namespace Selvivik.Data
                             var mapped_obiee_users = ServicesUtils.Instance.GetMappedObieeUsers(lkup_names);
                             foreach (Service_12C.Account account_member in members.Where(i => mapped_obiee_users.Keys.Contains(i.name)))
                             {
-                                string acc_type = OBIEEAccountType.USER.ToString();
+                                string acc_type = OBIEEAccountType.Users.ToString();
 
                                 if (account_member.accountType == 0)
                                 {
-                                    acc_type = OBIEEAccountType.USER.ToString();
+                                    acc_type = OBIEEAccountType.Users.ToString();
                                 }
                                 else if (account_member.accountType == 1)
                                 {
-                                    acc_type = OBIEEAccountType.APPROLE.ToString();
+                                    acc_type = OBIEEAccountType.Roles.ToString();
                                 }
                                 else if (account_member.accountType == 2)
                                 {
-                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                    acc_type = OBIEEAccountType.CatalogGroups.ToString();
                                 }
                                 else
                                 {
-                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                    acc_type = OBIEEAccountType.CatalogGroups.ToString();
                                 }
 
                                 string mapped_obiee_user = mapped_obiee_users[account_member.name];
@@ -462,23 +462,23 @@ namespace Selvivik.Data
                         {
                             foreach (Service_12C.Account account_member in members)
                             {
-                                string acc_type = OBIEEAccountType.USER.ToString();
+                                string acc_type = OBIEEAccountType.Users.ToString();
 
                                 if (account_member.accountType == 0)
                                 {
-                                    acc_type = OBIEEAccountType.USER.ToString();
+                                    acc_type = OBIEEAccountType.Users.ToString();
                                 }
                                 else if (account_member.accountType == 1)
                                 {
-                                    acc_type = OBIEEAccountType.APPROLE.ToString();
+                                    acc_type = OBIEEAccountType.Roles.ToString();
                                 }
                                 else if (account_member.accountType == 2)
                                 {
-                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                    acc_type = OBIEEAccountType.CatalogGroups.ToString();
                                 }
                                 else
                                 {
-                                    acc_type = OBIEEAccountType.CATALOGROLE.ToString();
+                                    acc_type = OBIEEAccountType.CatalogGroups.ToString();
                                 }
 
                                 collection.Add(new OBIEEAccounts(account_member.name, account_member.guid, acc_type));
@@ -505,7 +505,7 @@ namespace Selvivik.Data
             bool isNativeXDO = false;
             bool isNativeXDM = false;
 
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 if (item!=null && ((Service_10G.ItemInfo)item).itemProperties!=null)
                 foreach (Service_10G.NameValuePair item_nvp in ((Service_10G.ItemInfo)item).itemProperties)
@@ -582,7 +582,7 @@ namespace Selvivik.Data
 
             if (lu != null && !string.IsNullOrEmpty(lu.Type))
             {
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G_WEBSERVICE)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.ItemInfo it = (Service_10G.ItemInfo)item;
                     if (string.IsNullOrEmpty(it.caption))

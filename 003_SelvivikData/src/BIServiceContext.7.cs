@@ -28,7 +28,7 @@ namespace Selvivik.Data
             BILookup lookup = null;
             bool isValidComposite = false;
             bool isValidComposite_Model = false;
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var temp_item = item as Service_10G.ItemInfo;
                 if (temp_item != null && temp_item.itemProperties != null)
@@ -125,7 +125,7 @@ namespace Selvivik.Data
             {
                 if (!string.IsNullOrEmpty(lookup.Type))
                 {
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Service_10G.ItemInfo temp_item1 = item as Service_10G.ItemInfo;
                         // With no caption, one is derived from the path. The parent path is split
@@ -230,7 +230,7 @@ namespace Selvivik.Data
         {
             BILookup lookup;
             BIModel modelData = new BIModel();
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 Service_10G.ItemInfo temp_item = item as Service_10G.ItemInfo;
                 lookup = BiLookup.Where(l => l.Signature.Equals(temp_item.signature)).FirstOrDefault();
@@ -352,7 +352,7 @@ namespace Selvivik.Data
 
             var lookup = BiLookup.Where(l => l.ModelType == BIModelType.Report).FirstOrDefault();
 
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var reportList = GetCatalogObject_10GTest(model, model.Paths);
                 if (reportList != null)
@@ -396,7 +396,7 @@ namespace Selvivik.Data
 
             var lookup = BiLookup.Where(l => l.ModelType == BIModelType.Report).FirstOrDefault();
 
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
 
                 var reportList_10G = GetCatalogObject_10G(model, model.Paths);
@@ -533,7 +533,7 @@ namespace Selvivik.Data
 
                 // A fresh session is created for each call and stored on model.
                 model.SessionId = CreateSessionId(model);
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.ReportEditingService reportEditService = new Service_10G.ReportEditingService(url);
                     Service_10G.WebCatalogService catalog = new Service_10G.WebCatalogService(url);

@@ -72,7 +72,7 @@ namespace Selvivik.Data
                 string temp_path = temp_var[0];
 
                 string catalog_xml = string.Empty;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject sa_ws = null;
                     sa_ws = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(model, r_path);
@@ -134,7 +134,7 @@ namespace Selvivik.Data
                                             string action_path = action_reader.ReadInnerXml().ToString().Replace("&#38", "&").Replace("&amp;", "&");
 
                                             string catalog_xml_1 = string.Empty;
-                                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                                             {
                                                 Selvivik.Data.Service_10G.CatalogObject sa_ws_1 = null;
                                                 sa_ws_1 = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(model, action_path);
@@ -426,7 +426,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxidletime * 1000;
 
                 model.SessionId = BIServiceContext.Instance.CreateSessionId(model);
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var editingService = new Selvivik.Data.Service_10G.ReportEditingService(urlpath);
                     editingService.AllowAutoRedirect = true;
@@ -557,7 +557,7 @@ namespace Selvivik.Data
 
                 string urlpath = model.Url.Split(new Char[] { '?' }).FirstOrDefault();
                 model.SessionId = BIServiceContext.Instance.CreateSessionId(model);
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var xmlViewService = new Selvivik.Data.Service_10G.XmlViewService(urlpath);
                     xmlViewService.AllowAutoRedirect = true;

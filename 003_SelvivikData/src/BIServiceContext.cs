@@ -102,7 +102,7 @@ namespace Selvivik.Data
             try
             {
                 BIModelCollection collection = new BIModelCollection();
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     BICollection = await Task.Run(() =>
                     {
@@ -127,7 +127,7 @@ namespace Selvivik.Data
                         return collection;
                     });
                 }
-                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_11_1_1_6_2)
+                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     BICollection = await Task.Run(() =>
                     {
@@ -202,7 +202,7 @@ namespace Selvivik.Data
                             try
                             {
                                 BIModelCollection collection = new BIModelCollection();
-                                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                                 {
                                     await Task.Run(() =>
                                     {
@@ -219,7 +219,7 @@ namespace Selvivik.Data
                                         }
                                     });
                                 }
-                                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_11_1_1_6_2)
+                                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                                 {
                                     await Task.Run(() =>
                                     {
@@ -324,7 +324,7 @@ namespace Selvivik.Data
                         ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
                         bool isCheckLoginStatus = CheckLoginStatus(model);
-                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(url);
                             service.AllowAutoRedirect = true;
@@ -582,7 +582,7 @@ namespace Selvivik.Data
                     ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
                     bool isCheckLoginStatus = CheckLoginStatus(model);
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                         service.AllowAutoRedirect = true;

@@ -396,13 +396,13 @@ namespace Selvivik.Data
                                 var item_type = string.Empty;
                                 if (base_cls[j].objectClass.value.ToString().ToUpper() == "GROUP")
                                 {
-                                    item_type = Selvivik.Entities.OBIEEAccountType.Group.ToString();
+                                    item_type = Selvivik.Entities.OBIEEAccountType.CatalogGroups.ToString();
                                     cognosdotnet_10_2.group group = (group)base_cls[j];
                                     accountCollection.Add(new OBIEEAccounts(group.defaultName.value.ToString(), group.defaultName.value.ToString(), item_type, group.searchPath.value.ToString(), string.Empty));
                                 }
                                 else if (base_cls[j].objectClass.value.ToString().ToUpper() == "ROLE")
                                 {
-                                    item_type = Selvivik.Entities.OBIEEAccountType.Role.ToString();
+                                    item_type = Selvivik.Entities.OBIEEAccountType.Roles.ToString();
                                     cognosdotnet_10_2.role group = (role)base_cls[j];
                                     accountCollection.Add(new OBIEEAccounts(group.defaultName.value.ToString(), group.defaultName.value.ToString(), item_type, group.searchPath.value.ToString(), string.Empty));
                                 }

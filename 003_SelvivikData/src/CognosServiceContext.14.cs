@@ -122,7 +122,7 @@ namespace Selvivik.Data
 
                 // Role and GROUP take the same path. Query the object at Account_Cuid, then
                 // resolve each member's search path one by one to learn its class.
-                if (acc_model.Account_Type == OBIEEAccountType.Role)
+                if (acc_model.Account_Type == OBIEEAccountType.Roles)
                 {
                     searchPaths.Value = acc_model.Account_Cuid;
                     baseClass[] group_members = objQueryService.query(searchPaths, properties, sorts, queryoptions);
@@ -148,7 +148,7 @@ namespace Selvivik.Data
                                     string typ = string.Empty;
                                     if (group_members_1[0].objectClass.value.ToString().ToUpper() == "GROUP")
                                     {
-                                        typ = OBIEEAccountType.GROUP.ToString();
+                                        typ = OBIEEAccountType.CatalogGroups.ToString();
                                         cognosdotnet_10_2.group group = (cognosdotnet_10_2.group)group_members_1[0];
 
                                         // Both name and display name come from defaultName.
@@ -160,7 +160,7 @@ namespace Selvivik.Data
                                     }
                                     else if (group_members_1[0].objectClass.value.ToString().ToUpper() == "ROLE")
                                     {
-                                        typ = OBIEEAccountType.Role.ToString();
+                                        typ = OBIEEAccountType.Roles.ToString();
                                         cognosdotnet_10_2.role role1 = (cognosdotnet_10_2.role)group_members_1[0];
 
                                         list.Add(new OBIEEAccounts(role1.defaultName.value.ToString(),
@@ -185,7 +185,7 @@ namespace Selvivik.Data
 
                     }
                 }
-                else if (acc_model.Account_Type == OBIEEAccountType.GROUP)
+                else if (acc_model.Account_Type == OBIEEAccountType.CatalogGroups)
                 {
 
 
@@ -210,7 +210,7 @@ namespace Selvivik.Data
                                     string typ = string.Empty;
                                     if (group_members_1[0].objectClass.value.ToString().ToUpper() == "GROUP")
                                     {
-                                        typ = OBIEEAccountType.GROUP.ToString();
+                                        typ = OBIEEAccountType.CatalogGroups.ToString();
                                         cognosdotnet_10_2.group group1 = (cognosdotnet_10_2.group)group_members_1[0];
 
                                         list.Add(new OBIEEAccounts(group1.defaultName.value.ToString(),
@@ -221,7 +221,7 @@ namespace Selvivik.Data
                                     }
                                     else if (group_members_1[0].objectClass.value.ToString().ToUpper() == "ROLE")
                                     {
-                                        typ = OBIEEAccountType.Role.ToString();
+                                        typ = OBIEEAccountType.Roles.ToString();
                                         cognosdotnet_10_2.role role = (cognosdotnet_10_2.role)group_members_1[0];
 
                                         list.Add(new OBIEEAccounts(role.defaultName.value.ToString(),
@@ -259,7 +259,7 @@ namespace Selvivik.Data
                                 string typ = string.Empty;
                                 if (group_members[i].objectClass.value.ToString().ToUpper() == "GROUP")
                                 {
-                                    typ = OBIEEAccountType.GROUP.ToString();
+                                    typ = OBIEEAccountType.CatalogGroups.ToString();
                                     cognosdotnet_10_2.group group = (cognosdotnet_10_2.group)group_members[i];
                                     searchPathMultipleObject[] member_arr = group.members.value;
                                     if (member_arr != null && member_arr.Length > 0)
@@ -295,7 +295,7 @@ namespace Selvivik.Data
                                 }
                                 else if (group_members[i].objectClass.value.ToString().ToUpper() == "ROLE")
                                 {
-                                    typ = OBIEEAccountType.Role.ToString();
+                                    typ = OBIEEAccountType.Roles.ToString();
                                     cognosdotnet_10_2.role role = (cognosdotnet_10_2.role)group_members[i];
                                     searchPathMultipleObject[] member_arr = role.members.value;
                                     if (member_arr != null && member_arr.Length > 0)

@@ -338,7 +338,7 @@ namespace Selvivik.Data
                 {
                     // The audit entry uses the logged-in user from TreeModelData, not
                     // testPlan.Owner, as the acting user.
-                    Insert_Audit_Information(testPlan.BIModel.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Created_TestPlan, testPlan.Id, null);
+                    Insert_Audit_Information(testPlan.BIModel.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Create, testPlan.Id, null);
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace Selvivik.Data
             this.BIModel = BIModel;
             Workspace = WorkspaceName;
             appId = this.BIModel.ApplicationId;
-            if (this.BIModel.App_Type.Equals(PowerBiAppType.ServicePrinciple))
+            if (this.BIModel.App_Type.Equals(PowerBiAppType.Service_Principal))
             {
                 appSecret = this.BIModel.ApplicationSecret;
                 tenantId = this.BIModel.Tenant_Id;
@@ -87,7 +87,7 @@ namespace Selvivik.Data
                 string connectionString = string.Empty;
                 // Uses the same app type check as the constructor, so the connection string
                 // matches the credentials that were loaded.
-                if (BIModel.App_Type.Equals(PowerBiAppType.ServicePrinciple))
+                if (BIModel.App_Type.Equals(PowerBiAppType.Service_Principal))
                 {
                     connectionString = GetConnectStringForServicePrincipal();
                 }
@@ -135,7 +135,7 @@ namespace Selvivik.Data
             try
             {
                 string connectionString = string.Empty;
-                if (BIModel.App_Type.Equals(PowerBiAppType.ServicePrinciple))
+                if (BIModel.App_Type.Equals(PowerBiAppType.Service_Principal))
                 {
                     connectionString = GetConnectStringForServicePrincipal();
                 }

@@ -222,7 +222,7 @@ namespace Selvivik.Data
                         {
                             Id = int.Parse(row["TC_ID"].ToString()),
                             Name = row["NAME"].ToString(),
-                            ModelType = EtlModelType.COMPONENT_TESTCASE,
+                            ModelType = EtlModelType.TestCaseComponent,
                             ParentId = int.Parse(row["SA_ID"].ToString()),
                             WorkschemaConnectionId = TypeHelper.ToInt(row["WS_ID"].ToString())
                         };
@@ -361,7 +361,7 @@ namespace Selvivik.Data
                                 {
                                     Id = int.Parse(iTestFRow["SA_ID"].ToString()),
                                     Name = iTestFRow["NAME"].ToString(),
-                                    ModelType = EtlModelType.TEST_FOLDER,
+                                    ModelType = EtlModelType.TestFolder,
                                     ParentId = tsData.Id,
                                     Parent = tsData
                                 };

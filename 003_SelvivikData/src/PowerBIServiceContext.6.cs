@@ -206,7 +206,7 @@ namespace Selvivik.Data
                         result = await authenticationContext.AcquireTokenAsync(ResourceURL, model.ApplicationId, new Uri(RedirectURL), pp).ConfigureAwait(false);
                     }
                 }
-                else if (model.App_Type.Equals(PowerBiAppType.BI_POWERBI_POWERSHELL))
+                else if (model.App_Type.Equals(PowerBiAppType.Power_Shell))
                 {
                     PowerShellHandler.Command("cd c:\\WINDOWS/SYSTEM32");
                     string ExecuteCmd_log = PowerShellHandler.Command("Login-PowerBI");

@@ -73,7 +73,7 @@ namespace Selvivik.Data
             bool Is_Tech_name = false;
             Boolean.TryParse((ConfigSharedData.Instance.ConfigSettings["SAPUseTechName"]).ToString(), out Is_Tech_name);
 
-            if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.Dot_Net)
+            if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
             {
                 CreateSAPSession(model);
 

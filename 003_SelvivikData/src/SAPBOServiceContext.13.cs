@@ -114,7 +114,7 @@ namespace Selvivik.Data
             try
             {
                 Logger4Net.Write(LogLevel.DEBUG, "Object Check");
-                if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.Restful)
+                if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                 {
                     CreateSAPSession(model);
                     sessionId = model.SessionId;

@@ -88,12 +88,12 @@ namespace Selvivik.Data
 
                         // For any account type other than USER or GROUP, the query stays empty.
                         string querystring = string.Empty;
-                        if (acc_search_type == OBIEEAccountType.USER)
+                        if (acc_search_type == OBIEEAccountType.Users)
                         {
                             querystring = "query://{select * from CI_SYSTEMOBJECTS  where SI_Kind='User' }";
                         }
 
-                        if (acc_search_type == OBIEEAccountType.GROUP)
+                        if (acc_search_type == OBIEEAccountType.CatalogGroups)
                         {
                             querystring = "query://{select * from CI_SYSTEMOBJECTS  where  SI_PROGID='CrystalEnterprise.UserGroup'}";
                         }
@@ -172,11 +172,11 @@ namespace Selvivik.Data
                                     // User and UserGroup pass through unchanged.
                                     if (kind.ToString().ToUpper() == "USER")
                                     {
-                                        kind = OBIEEAccountType.USER.ToString();
+                                        kind = OBIEEAccountType.Users.ToString();
                                     }
                                     else if (kind.ToString().ToUpper() == "USERGROUP")
                                     {
-                                        kind = OBIEEAccountType.GROUP.ToString();
+                                        kind = OBIEEAccountType.CatalogGroups.ToString();
                                     }
                                     var data = new OBIEEAccounts(name, description, kind, cuid, id);
                                     result.Add(data);
@@ -204,11 +204,11 @@ namespace Selvivik.Data
                                 // produce the same Account type strings.
                                 if (kind.ToString().ToUpper() == "USER")
                                 {
-                                    kind = OBIEEAccountType.USER.ToString();
+                                    kind = OBIEEAccountType.Users.ToString();
                                 }
                                 else if (kind.ToString().ToUpper() == "USERGROUP")
                                 {
-                                    kind = OBIEEAccountType.GROUP.ToString();
+                                    kind = OBIEEAccountType.CatalogGroups.ToString();
                                 }
                                 var data = new OBIEEAccounts(name, description, kind, cuid, id);
                                 result.Add(data);
@@ -225,7 +225,7 @@ namespace Selvivik.Data
                     mainResturl = model.SAP_Rest_Url.Split(new string[] { "biprws" }, StringSplitOptions.RemoveEmptyEntries)
                         .FirstOrDefault();
 
-                    if (acc_search_type == OBIEEAccountType.USER)
+                    if (acc_search_type == OBIEEAccountType.Users)
                     {
                         // Get All Users
                         string UserUrl = mainResturl + "biprws/users";
@@ -292,12 +292,12 @@ namespace Selvivik.Data
                         var UserData = new StreamReader(UserResponse.GetResponseStream(), System.Text.Encoding.UTF8);
                         var UserResourceString = UserData.ReadToEnd();
 
-                        var userResult = ParseSAPUserOrGroup(UserResourceString, OBIEEAccountType.USER);
+                        var userResult = ParseSAPUserOrGroup(UserResourceString, OBIEEAccountType.Users);
                         result.Add(new OBIEEAccountsCollection(userResult));
                     }
                     // This branch mirrors the user branch exactly except for the endpoint and the
                     // parsed type.
-                    if (acc_search_type == OBIEEAccountType.GROUP)
+                    if (acc_search_type == OBIEEAccountType.CatalogGroups)
                     {
                         // Get All Groups
                         string GroupUrl = mainResturl + "biprws/userGroups";
@@ -350,7 +350,7 @@ namespace Selvivik.Data
                         var GroupResponse = (HttpWebResponse)GroupRequest.GetResponse();
                         var GroupData = new StreamReader(GroupResponse.GetResponseStream(), System.Text.Encoding.UTF8);
                         var GroupResourceString = GroupData.ReadToEnd();
-                        var groupResult = ParseSAPUserOrGroup(GroupResourceString, OBIEEAccountType.GROUP);
+                        var groupResult = ParseSAPUserOrGroup(GroupResourceString, OBIEEAccountType.CatalogGroups);
                         result.Add(new OBIEEAccountsCollection(groupResult));
                     }
                 }

@@ -129,11 +129,11 @@ namespace Selvivik.Data
                                 }
                                 if (account_model_kind.ToString().ToUpper() == "USER")
                                 {
-                                    account_model_kind = OBIEEAccountType.User.ToString();
+                                    account_model_kind = OBIEEAccountType.Users.ToString();
                                 }
                                 else if (account_model_kind.ToString().ToUpper() == "USERGROUP")
                                 {
-                                    account_model_kind = OBIEEAccountType.UserGroup.ToString();
+                                    account_model_kind = OBIEEAccountType.CatalogGroups.ToString();
                                 }
                                 account_models.Add(new OBIEEAccounts(account_model_name, account_model_description, account_model_kind, account_model_cuid1, account_model_id1));
                             }
@@ -155,11 +155,11 @@ namespace Selvivik.Data
                                 account_model_id1 = infoObject.ID.ToString();
                                 if (account_model_kind.ToString().ToUpper() == "USER")
                                 {
-                                    account_model_kind = OBIEEAccountType.User.ToString();
+                                    account_model_kind = OBIEEAccountType.Users.ToString();
                                 }
                                 else if (account_model_kind.ToString().ToUpper() == "USERGROUP")
                                 {
-                                    account_model_kind = OBIEEAccountType.UserGroup.ToString();
+                                    account_model_kind = OBIEEAccountType.CatalogGroups.ToString();
                                 }
                                 OBIEEAccounts account_model = new OBIEEAccounts(account_model_name, account_model_description, account_model_kind, account_model_cuid1, account_model_id1);
                                 account_models.Add(account_model);
@@ -172,7 +172,7 @@ namespace Selvivik.Data
                     CreateSAPSession(model as BIModel);
                     string Uri = string.Empty;
                     Uri = model.SAP_Rest_Url.Split(new[] { "biprws" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                    if (acc_model_type == OBIEEAccountType.User.ToString())
+                    if (acc_model_type == OBIEEAccountType.Users.ToString())
                     {
                         string Url = Uri + "biprws/users/" + account_model_id.Trim();
                         Logger4Net.Write(LogLevel.Info, "Requesting Url : " + Url);
@@ -233,7 +233,7 @@ namespace Selvivik.Data
 
                         //Parsing result to get the user
                         var obieeuserLookupModels = new List<OBIEEAccounts>();
-                        obieeuserLookupModels = ParseSAPUserOrGroup(FiledResult, OBIEEAccountType.User);
+                        obieeuserLookupModels = ParseSAPUserOrGroup(FiledResult, OBIEEAccountType.Users);
                         account_models.Add(new OBIEEAccountsCollection(obieeuserLookupModels));
                     }
                     else
@@ -297,7 +297,7 @@ namespace Selvivik.Data
 
                         //Parsing result to get the group
                         var obieeuserLookupModels = new List<OBIEEAccounts>();
-                        obieeuserLookupModels = ParseSAPUserOrGroup(FiledResult, OBIEEAccountType.UserGroup);
+                        obieeuserLookupModels = ParseSAPUserOrGroup(FiledResult, OBIEEAccountType.CatalogGroups);
                         account_models.Add(new OBIEEAccountsCollection(obieeuserLookupModels));
                     }
                 }

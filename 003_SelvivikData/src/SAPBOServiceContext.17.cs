@@ -107,7 +107,7 @@ namespace Selvivik.Data
                         string nodeName = string.Empty;
                         // The property that lists related IDs depends on the account type: a group
                         // lists its member user IDs, and a user lists its group IDs.
-                        if (account_model.Account_Type == OBIEEAccountType.Group)
+                        if (account_model.Account_Type == OBIEEAccountType.CatalogGroups)
                         {
                             nodeName = "UG:USERIDS";
                         }
@@ -184,7 +184,7 @@ namespace Selvivik.Data
                     string ServerName = string.Empty;
                     ServerName = model.SAP_Rest_Url.Split(new string[] { "biprws" },
                                                                 StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                    if (account_model.Account_Type == OBIEEAccountType.User)
+                    if (account_model.Account_Type == OBIEEAccountType.Users)
                     {
                         string requestUrl = ServerName + "biprws/users/" + account_model.Account_id.Trim();
 
@@ -294,7 +294,7 @@ namespace Selvivik.Data
                                                                                             StringSplitOptions.RemoveEmptyEntries);
                                                         foreach (string groupname in split)
                                                         {
-                                                            Selvivik.Entities.OBIEEAccountsCollection childAccounts = LoadEACHAccountDetails(model, string.Empty, groupname, OBIEEAccountType.Group.ToString(), timeout);
+                                                            Selvivik.Entities.OBIEEAccountsCollection childAccounts = LoadEACHAccountDetails(model, string.Empty, groupname, OBIEEAccountType.CatalogGroups.ToString(), timeout);
                                                             rAccounts.Add(childAccounts);
                                                         }
                                                     }
@@ -363,7 +363,7 @@ namespace Selvivik.Data
                         HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
                         StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
                         string xmlstring = sr.ReadToEnd();
-                        List<OBIEEAccounts> sapAccounts = ParseSAPUserOrGroup(xmlstring, OBIEEAccountType.User);
+                        List<OBIEEAccounts> sapAccounts = ParseSAPUserOrGroup(xmlstring, OBIEEAccountType.Users);
                         rAccounts.Add(new OBIEEAccountsCollection(sapAccounts));
                     }
                 }

@@ -67,7 +67,7 @@ namespace Selvivik.Data
                 // The branch marked SAP_BO_REST goes through the web-services BIPlatform query.
                 // Every other SDK type, and a null sap_bi_sdk_type, goes to the biprws infostore
                 // URL instead.
-                if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.SAP_BO_REST)
+                if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                 {
                     CreateSAPSession(model);
                     if(model.wSession != null)
@@ -296,7 +296,7 @@ namespace Selvivik.Data
                 //Set the time limit (in milliseconds) for URL WebRequest
                 ServicePointManager.MaxServicePointIdleTime = maxSPIdleTime * 1000;
 				
-				if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.SAP_BO_REST)
+				if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                 {
                     CreateSAPSession(model);
                     if(model.wSession != null)

@@ -106,7 +106,7 @@ namespace Selvivik.Data
                             temp.Account_id = Convert.ToString((object)groupxmlReader.GetAttribute("id")).Replace("&#38", "&").Replace("&amp;", "&");
 
                             temp.Account_Name = Convert.ToString((object)groupxmlReader.GetAttribute("name")).Replace("&#38", "&").Replace("&amp;", "&");
-                            temp.Account_Type = OBIEEAccountType.Groups;
+                            temp.Account_Type = OBIEEAccountType.CatalogGroups;
                             Acccollection.Add(temp);
                         }
                         groupxmlReader.Read();
@@ -167,7 +167,7 @@ namespace Selvivik.Data
                             temp.Acc_created_At = Convert.ToString((object)dsxmlReader.GetAttribute("createdAt")).Replace("&#38", "&").Replace("&amp;", "&");
                             temp.Acc_updated_at = Convert.ToString((object)dsxmlReader.GetAttribute("updatedAt")).Replace("&#38", "&").Replace("&amp;", "&");
 
-                            temp.Account_Type = OBIEEAccountType.Datasource;
+                            temp.Account_Type = OBIEEAccountType.DataSources;
 
                             Acccollection.Add(temp);
                         }
@@ -240,7 +240,7 @@ namespace Selvivik.Data
                                     // and matching on Account_id. If no group matches,
                                     // FirstOrDefault gives null and Account_Name stays unset, but
                                     // the type is still set to Groups.
-                                    OBIEEAccountsCollection Group_Coll = LoadAccountsData(model, timeout, OBIEEAccountType.Groups, "*");
+                                    OBIEEAccountsCollection Group_Coll = LoadAccountsData(model, timeout, OBIEEAccountType.CatalogGroups, "*");
                                     // objGrp is replaced by the match or by null. The id read
                                     // above is used only inside this lookup.
                                     objGrp = Group_Coll.Where(acc => acc.Account_id == objGrp.Account_id).FirstOrDefault();
@@ -248,7 +248,7 @@ namespace Selvivik.Data
                                     {
                                         temp.Account_Name = objGrp.Account_Name;
                                     }
-                                    temp.Account_Type = OBIEEAccountType.Groups;
+                                    temp.Account_Type = OBIEEAccountType.CatalogGroups;
                                 }
 
                                 if (permInnerXmlReader.NodeType == XmlNodeType.Element && permInnerXmlReader.Name.ToUpper() == "USER")

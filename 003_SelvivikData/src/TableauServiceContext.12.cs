@@ -164,7 +164,7 @@ namespace Selvivik.Data
       using (var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
       {
         string xmlResponse = result.ReadToEnd();
-        SiteGroupsCollection = ParseTableauUserOrGroup(model, timeOut, xmlResponse, OBIEEAccountType.Group, "");
+        SiteGroupsCollection = ParseTableauUserOrGroup(model, timeOut, xmlResponse, OBIEEAccountType.CatalogGroups, "");
       }
     }
 
@@ -182,7 +182,7 @@ namespace Selvivik.Data
       using (var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
       {
         string xmlResponse = result.ReadToEnd();
-        SiteUsersCollection = ParseTableauUserOrGroup(model, timeOut, xmlResponse, OBIEEAccountType.Group, "");
+        SiteUsersCollection = ParseTableauUserOrGroup(model, timeOut, xmlResponse, OBIEEAccountType.CatalogGroups, "");
       }
     }
 

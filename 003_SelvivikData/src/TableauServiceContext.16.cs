@@ -172,7 +172,7 @@ namespace Selvivik.Data
 						userOrGroupOrProjectAccounts.Add(new OBIEEAccountsCollection(aclAccounts));
 					}
 				}
-				else if (account_model.Account_Type == OBIEEAccountType.User_Groups)
+				else if (account_model.Account_Type == OBIEEAccountType.CatalogGroups)
 				{
 					int pageSize = 1000;
 					int.TryParse(ConfigSharedData.Instance.ConfigSettings["TableauPageSize"].ToString(), out pageSize);
@@ -256,7 +256,7 @@ namespace Selvivik.Data
 						userOrGroupOrProjectAccounts.Add(new OBIEEAccountsCollection(aclAccounts));
 					}
 				}
-				else if (account_model.Account_Type == OBIEEAccountType.Project)
+				else if (account_model.Account_Type == OBIEEAccountType.Projects)
 				{
 					int pageSize = 1000;
 					int.TryParse(ConfigSharedData.Instance.ConfigSettings["TableauPageSize"].ToString(), out pageSize);
@@ -494,7 +494,7 @@ namespace Selvivik.Data
 						userOrGroupOrProjectAccounts.Add(new OBIEEAccountsCollection(aclAccounts));
 					}
 				}
-				else if (account_model.Account_Type == OBIEEAccountType.DataSource)
+				else if (account_model.Account_Type == OBIEEAccountType.DataSources)
 				{
 					int pageSize = 1000;
 					int.TryParse(ConfigSharedData.Instance.ConfigSettings["TableauPageSize"].ToString(), out pageSize);

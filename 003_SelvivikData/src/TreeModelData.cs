@@ -71,14 +71,14 @@ namespace Selvivik.Data {
         }
 
         /// <summary>
-        /// Only eModel.TestPlan_Collection raises anything; every other value does nothing.
+        /// Only eModel.TestPlan raises anything; every other value does nothing.
         /// </summary>
         public void NotifyCollectionChange(eModel Type)
         {
             
             switch (Type)
             {
-                case eModel.TestPlan_Collection:
+                case eModel.TestPlan:
                     OnPropertyChanged(() => TestPlan_Collection_List);
                     // Listeners receive a null sender and null args, so handlers must not read
                     // either.

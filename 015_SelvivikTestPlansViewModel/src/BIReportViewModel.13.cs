@@ -339,7 +339,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     // being added twice.
                                     if (parameters.Contains("\"" + item_S.Key + "\"") && !item.Prompt_Data_selected.ContainsKey(item_S.Key))
                                     {
-                                        if (item.Prompt_Type == EnumWebPromptType.PT_CONST)
+                                        if (item.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
                                         {
                                             // For constant prompts, the value parsed from the
                                             // stored string is used first. The server's data value

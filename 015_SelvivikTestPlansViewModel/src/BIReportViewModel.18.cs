@@ -149,7 +149,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // reports. The report model built above is never added; only the
                         // children's results are returned.
                         if (reportModel.SelectedFormat.ToUpper().Equals("DATA") &&
-                            reportModel.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Rest &&
+                            reportModel.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST &&
                             reportModel.ModelType == BIModelType.DTSAPReport)
                         {
                             // Children are fetched from the server only when none are loaded yet,

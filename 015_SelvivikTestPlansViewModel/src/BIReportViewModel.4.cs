@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             Parameters += parameters.Parameter_Crystal_Type.Item.ToString() + " #_# " + Name + "=" + parameters.Parameter_Attribute_Type.Item.ToString() + " #-# " + HttpUtility.UrlEncode(parameters.Parameter_Value).ToString() + "&";
                                         } 
-                                    }else if(((BIModelType)e.ModelType == BIModelType.Run || (BIModelType)e.ModelType == BIModelType.CRFromLegacy_Run || (BIModelType)e.ModelType == BIModelType.Benchmark) && (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DotNet3) ) 
+                                    }else if(((BIModelType)e.ModelType == BIModelType.Run || (BIModelType)e.ModelType == BIModelType.CRFromLegacy_Run || (BIModelType)e.ModelType == BIModelType.Benchmark) && (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET) ) 
                                     {
                                         if ((BIModelType)e.ModelType == BIModelType.Run || (BIModelType)e.ModelType == BIModelType.CRFromLegacy_Run)
                                         {

@@ -1401,7 +1401,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                 }
             }
 
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version10g)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 url = uri.GetLeftPart(System.UriPartial.Authority) +
                     "/xmlpserver/" + path.TrimStart(new char[] { '/' }) + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(path);
@@ -1422,7 +1422,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             }
             else if (format.ToUpper() == "EXCEL2003")
             {
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version10g)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     url += "&_xf=xls";
                 }

@@ -351,7 +351,7 @@ namespace Selvivik.TestPlans.Views
                                 // to update the SSO details.
                                 if (model.ModelType == BIModelType.BIWorkbooks || model.ModelType == BIModelType.BIViews)
                                 {
-                                    if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebApi))
+                                    if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                     {
                                         RadWindow.Alert(new DialogParameters()
                                         {

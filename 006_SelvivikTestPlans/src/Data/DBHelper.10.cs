@@ -94,7 +94,7 @@ namespace Selvivik.TestPlans.Data {
                     // after the procedure has run and the command is closed, so the audit follows
                     // the stored result.
                     if (TP_run_Status != PBIEStatus.NONE) {
-                        Selvivik.Data.DBManager.Insert_Audit_Information(model.Repository, Selvivik.Data.TreeModelData.Instance.LoginCredentials.UserId, Selvivik.Entities.EVENT_TYPE.RUN_TESTPLAN, testPlan.Id, TP_run_Status.ToString());
+                        Selvivik.Data.DBManager.Insert_Audit_Information(model.Repository, Selvivik.Data.TreeModelData.Instance.LoginCredentials.UserId, Selvivik.Entities.EVENT_TYPE.Run, testPlan.Id, TP_run_Status.ToString());
                     }
                 }
             } catch (Exception ex) {

@@ -391,7 +391,7 @@ namespace Selvivik.TestPlans.Data
                     if (status != RunStatus.NotStarted)
                     {
                         DBManager.Insert_Audit_Information(model.Repository,
-                        TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.RUN, testPlan.Id, status.ToString());
+                        TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, status.ToString());
                     }
                 }
             }

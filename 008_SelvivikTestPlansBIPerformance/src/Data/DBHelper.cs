@@ -696,7 +696,7 @@ namespace Selvivik.TestPlans.BIPerformance.Data
 
                     // The audit entry is written only after the run update succeeds. It uses the
                     // logged-in user id even on a server run, where the run user is ScheduleUser.
-                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.TESTPLAN_RUN,
+                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run,
                         testPlan.Id, overAllStatus.ToString());
                 }
             }

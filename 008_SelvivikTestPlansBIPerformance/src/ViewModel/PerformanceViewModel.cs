@@ -1422,7 +1422,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 // The save event is raised before the database write, so listeners receive the
                 // Create or Update action before the row exists or has changed.
-                tpActionDetails.TPAction = TestPlanAction.Create;
+                tpActionDetails.TPAction = TestPlanAction.Add;
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs { Data = tpActionDetails });
                 TestPlanManager.SaveToDataBase(TestPlan);
             }

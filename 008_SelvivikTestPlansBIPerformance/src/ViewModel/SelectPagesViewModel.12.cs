@@ -148,7 +148,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                         }
                                         if ((model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net))
                                         {
-                                            if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTful)
+                                            if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                             {
                                                 string defultValue = promptModel.Prompt_DefaultValues_REST;
                                                 // The RESTful form has no type prefix and no
@@ -345,7 +345,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             // Prompt_Data.
                                             if (!promptModel.Prompt_Data_selected.ContainsKey(item.Key))
                                             {
-                                                if (promptModel.Prompt_Type == EnumWebPromptType.Constant)
+                                                if (promptModel.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
                                                 {
                                                     // Constant prompts take their selected value from
                                                     // the stored string. The item's own value is used
@@ -466,7 +466,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         {
                             if (model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net)
                             {
-                                if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTful)
+                                if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                 {
                                     if (!string.IsNullOrEmpty(new_parameters))
                                     {

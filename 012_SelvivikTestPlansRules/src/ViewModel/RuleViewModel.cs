@@ -583,7 +583,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 // Only the first child is used for the catalog request, so the model must have at
                 // least one child. FirstOrDefault on an empty Children collection returns null,
                 // and reading its version then throws.
-                if(bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G) {
+                if(bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5) {
                     catalogobject = BIServiceContext.Instance.GetCatalogObject_10G(bIModel.Children.FirstOrDefault(),path);
                 } else {
                     catalogobject = BIServiceContext.Instance.GetCatalogObject_11G(bIModel.Children.FirstOrDefault(), path);
@@ -594,7 +594,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
             // The cast type is picked from the model's own web-service version, but the fetch
             // above is picked from the version of its first child. The 10G type is used only when
             // the model itself reports 10G, and every other version is cast to the 12C type.
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G) {
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5) {
                 catalogobject_2 = (Selvivik.Data.Service_10G.CatalogObject)catalogobject;
             } else {
                 catalogobject_2 = (Selvivik.Data.Service_12C.CatalogObject)catalogobject;

@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.ViewModel
                             SAPPageParameters parameters = new SAPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;
                         }
-                        else if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.Rest)
+                        else if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                         {
                             SAPRestPageParameters parameters = new SAPRestPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;

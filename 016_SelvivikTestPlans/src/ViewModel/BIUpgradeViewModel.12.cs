@@ -129,7 +129,7 @@ namespace Selvivik.TestPlans.ViewModel
 																+ "&";
 									}
 									else if ((model.ModelType == BIModelType.SAPBI_XLSX || model.ModelType == BIModelType.SAPBI_PDF)
-											&& (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTfulWebService))
+											&& (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST))
 									{
 										string prompt_value = prompt4.Prompt_DefaultValues_REST;
 
@@ -429,7 +429,7 @@ namespace Selvivik.TestPlans.ViewModel
 									// characters throws, and the whole load ends in the catch.
 									newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
 								}
-								else if (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTfulWebService)
+								else if (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
 								{
 									// Here every parameter is matched again against a fresh copy
 									// of the server's prompt list. The first loop, with no break,

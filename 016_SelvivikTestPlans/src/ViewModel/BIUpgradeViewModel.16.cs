@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // into its reports. Each report is loaded recursively, and the method
                         // returns early. The dashboard itself gets no case and no drill-down pass
                         // here.
-                        if (upgradeCompareModel.SelectedFormat.ToUpper().Equals("DATA") && upgradeCompareModel.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.RestfulSDK && upgradeCompareModel.ModelType == BIModelType.DashboardReport)
+                        if (upgradeCompareModel.SelectedFormat.ToUpper().Equals("DATA") && upgradeCompareModel.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST && upgradeCompareModel.ModelType == BIModelType.DashboardReport)
                         {
                             // Reports are fetched only when none are cached on the item, so
                             // repeated loads reuse the earlier list.

@@ -371,7 +371,7 @@ namespace Selvivik.TestPlans.ViewModel
                     { 
                         parameters += "sIDType=CUID&iDocID=" + System.Uri.EscapeDataString(model.sap_Report_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
-                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOT_NET)
+                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                     {
                         parameters += "sIDType=CUID&iDocID=" + System.Uri.EscapeDataString(model.sap_Report_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + HttpUtility.UrlEncode(BIModel.SessionId.Trim().Trim('"'));
                     }
@@ -390,7 +390,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         parameters += "iDocID=" + reportID + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
-                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOT_NET)
+                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                     {
                         string finalReportID = reportID;
                         if (model.ModelType == BIModelType.WebiDocument)

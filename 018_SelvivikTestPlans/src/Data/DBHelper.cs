@@ -163,7 +163,7 @@ namespace Selvivik.TestPlans.Data
                     // always comes from the login credentials, even on a server run.
                     if (!status.Equals(EStatus.NONE))
                     {
-                        DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.TEST_PLAN_RUN, testPlan.Id, status.ToString());
+                        DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, status.ToString());
                     }
                 }
             }

@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.ViewModel
 					foreach (NotifyModel item in notificaitons)
 					{
 						new Notification();
-						// EMAIL_SUBSCRIPTION "Y" maps to NotificationType.All. Any other value,
+						// EMAIL_SUBSCRIPTION "Y" maps to NotificationType.AllNotifications. Any other value,
 						// including null, maps to None.
 						source.Add((!(item.EMAIL_SUBSCRIPTION == "Y")) ? new Notification(item.NAME, item.EMAIL_ADDRESS, Notification.NotificationType.None, item.ID, TestPlan) : new Notification(item.NAME, item.EMAIL_ADDRESS, Notification.NotificationType.All, item.ID, TestPlan));
 					}
@@ -629,7 +629,7 @@ namespace Selvivik.TestPlans.ViewModel
 						base.Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 						TestPlanActionDetails testPlanActionDetails = new TestPlanActionDetails
 						{
-							TPAction = TestPlanAction._NEW,
+							TPAction = TestPlanAction.Add,
 							TestPlan = TestPlan
 						};
 						// This assumes the parent plan exists in TestPlanCollection. If it is

@@ -104,7 +104,7 @@ namespace Selvivik.TestPlans.ViewModel
             // Both branches assume a BI user is set on the step. The cast gives null for any other
             // type.
             var _BIModel = CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser) as BIModel;
-            if (_BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE11G)
+            if (_BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
             {
                 var SubjectAreas = BIServiceContext.Instance.GetSubjectAreas_10G(_BIModel);
                 int sub_area_Id = 0;

@@ -115,7 +115,7 @@ namespace Selvivik.TestPlans.ViewModel
 			}
 			else
 			{
-				testPlanActionDetails.TPAction = TestPlanAction.REMOTE_UPDATE;
+				testPlanActionDetails.TPAction = TestPlanAction.Update;
 				EventsHandler.RaiseOnSave(Test_Plan, new Selvivik.Common.Events.CommonEventArgs
 				{
 					Data = testPlanActionDetails

@@ -70,7 +70,7 @@ namespace Selvivik.TestPlans.ViewModel
 				}
 				catch { }
 				
-				if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.v_10G)
+				if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
 				{
 					Selvivik.Data.Service_10G.SASubjectArea subjectAreas = BIServiceContext.Instance.GetSubjectAreas_10G(model, new string[] { main_items.SubjectArea_Name });
 					// The list is cleared again after the service call, so anything added to it

@@ -779,7 +779,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
 
                     DB.Close(cmd);
 
-                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run_Plan, testPlan.Id, null);
+                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, null);
 
                 }
             }

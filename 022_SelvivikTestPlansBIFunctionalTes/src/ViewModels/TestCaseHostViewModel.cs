@@ -413,7 +413,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
             // Worksheets can be listed only through the web API. Without that access level, an
             // empty list is returned and the task opens with no worksheets.
-            if (!model.APIAccess.Contains(API_ACCESSLEVEL.WEBAPI))
+            if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
             {
                 Logger4Net.Write(LogLevel.INFO, "Current Connection does not have WebAPI access.");
                 return worksheetNames;

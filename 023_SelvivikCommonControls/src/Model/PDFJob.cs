@@ -291,7 +291,7 @@ namespace Selvivik.CommonControls.Model
                         Name = string.Format("Rule_{0}", new Random().Next(1, 999)),
                         Type = FunctionalRuleType.Assertion,
                         Condition = RuleCondition.Tableau_CompareDataWithBM,
-                        ConditionValue = EPDFCompare.AllText.ToString()
+                        ConditionValue = EPDFCompare.Text.ToString()
                     };
                     this.MetaDataRules.Add(rule);
                 }

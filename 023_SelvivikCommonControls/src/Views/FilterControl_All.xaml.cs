@@ -245,7 +245,7 @@ namespace Selvivik.CommonControls.Views
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
             PBIFilterViewModel viewModel = this.DataContext as PBIFilterViewModel;
-            viewModel.CheckAllFilters(((CheckBox)sender).IsChecked.Value, PowerBIFilterType.Basic);
+            viewModel.CheckAllFilters(((CheckBox)sender).IsChecked.Value, PowerBIFilterType.BASIC);
         }
         /// <summary>
         /// Same pattern for the Advanced tab, applied to Advanced filters.
@@ -253,7 +253,7 @@ namespace Selvivik.CommonControls.Views
         private void AdvCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             PBIFilterViewModel viewModel = this.DataContext as PBIFilterViewModel;
-            viewModel.CheckAllFilters(((CheckBox)sender).IsChecked.Value, PowerBIFilterType.Advanced);
+            viewModel.CheckAllFilters(((CheckBox)sender).IsChecked.Value, PowerBIFilterType.ADVANCED);
         }
 
         private void btnSaveFilterChanges_Click(object sender, RoutedEventArgs e)

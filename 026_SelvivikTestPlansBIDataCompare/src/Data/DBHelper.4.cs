@@ -149,7 +149,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     DB.Close(command);
                     // The audit entry runs only after the update succeeds, because an exception
                     // skips it. It always uses the login user id, even for server runs.
-                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.TEST_PLAN_RUN, testPlan.Id, status.ToString());
+                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, status.ToString());
                 }
             }
             catch (Exception ex)

@@ -1273,7 +1273,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // yet. A plan that is found is raised as Update and always written.
             if (node == null)
             {
-                tpActionDetails.TPAction = TestPlanAction.New;
+                tpActionDetails.TPAction = TestPlanAction.Add;
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs() { Data = tpActionDetails });
                 if (TestPlan.Id == 0)
                 {

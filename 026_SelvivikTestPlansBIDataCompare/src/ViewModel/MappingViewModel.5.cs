@@ -81,7 +81,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // that root must exist, or this throws.
                 if (TreeModelData.Instance.TestPlanCollection.Where(r => r.BenchmarkTestPlan == null && r.Id == Test_Plan.BenchmarkTestPlan.Id).FirstOrDefault().Children.Where(r => r.Id == Test_Plan.Id).FirstOrDefault() == null)
                 {
-                    testPlanActionDetails.TPAction = Entities.TestPlanAction.create;
+                    testPlanActionDetails.TPAction = Entities.TestPlanAction.Add;
                     // Listeners hear of the create before the database write happens.
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = testPlanActionDetails });
 
@@ -89,7 +89,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
                 else
                 {
-                    testPlanActionDetails.TPAction = Entities.TestPlanAction.update;
+                    testPlanActionDetails.TPAction = Entities.TestPlanAction.Update;
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = testPlanActionDetails });
 
                     TestPlanManager.UpdateToDatabase(Test_Plan);

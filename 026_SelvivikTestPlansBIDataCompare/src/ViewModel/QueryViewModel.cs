@@ -2083,7 +2083,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 var action_detail = new TestPlanActionDetails();
 
-                action_detail.TPAction = TestPlanAction.NONE;
+                action_detail.TPAction = TestPlanAction.None;
                 action_detail.TestPlan = Test_Plan;
 
                 // The plan is looked up under its parent in the tree, first by TestPlanId and then
@@ -2093,13 +2093,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 if (savedItem == null)
                 {
-                    action_detail.TPAction = TestPlanAction.ADDED;
+                    action_detail.TPAction = TestPlanAction.Add;
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs { Data = action_detail });
                     TestPlanManager.SaveToDataBase(Test_Plan);
                 }
                 else
                 {
-                    action_detail.TPAction = TestPlanAction.UPDATED;
+                    action_detail.TPAction = TestPlanAction.Update;
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs { Data = action_detail });
                     TestPlanManager.UpdateToDatabase(Test_Plan);
                 }

@@ -373,7 +373,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     if (msParameterData.Contains("\"" + PromptData.Key + "\"") &&
                                         !(item.Prompt_Data_selected.ContainsKey(PromptData.Key)))
                                     {
-                                        if (item.Prompt_Type == EnumWebPromptType.CONSTANTPROMPT)
+                                        if (item.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
                                         {
                                             var t = MicroStrategyServiceContext.Instance.ParseMSConstantPrompt(msParameterData, PromptData.Key);
                                             if (!string.IsNullOrEmpty(t))

@@ -981,7 +981,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                     if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
                                     {
-                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.CsharpSdk)
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                         {
                                             // The selection from the prompt list wins over a typed
                                             // value whenever they differ or the typed value is
@@ -1000,7 +1000,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                     if (e.ModelType == BIModelType.SapDashboard)
                                     {
-                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.CsharpSdk)
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                         {
                                             param_collectionvalue += row.Parameter_Crystal_Type.Item.ToString() + " #_# " + param_name + "=" + row.Parameter_Attribute_Type.Item.ToString() + " #-# " + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                         }

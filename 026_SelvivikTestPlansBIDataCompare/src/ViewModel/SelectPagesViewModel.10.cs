@@ -354,7 +354,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // again.
                                         if (!promptM.Prompt_Data_selected.ContainsKey(kvpDataItem.Key))
                                         {
-                                            if (promptM.Prompt_Type == Selvivik.Entities.EnumWebPromptType.Constant)
+                                            if (promptM.Prompt_Type == Selvivik.Entities.EnumWebPromptType.WebPromptTypeConstant)
                                             {
                                                 // Constant prompts take their value from the stored
                                                 // string when the service can parse one. Otherwise

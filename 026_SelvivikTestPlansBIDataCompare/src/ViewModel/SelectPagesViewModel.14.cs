@@ -325,7 +325,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				TestPlan Plan2 = Plan.Children.Where((TestPlan e) => e.Name.Equals("Test Plans")).FirstOrDefault();
 				if (Plan2 == null)
 				{
-					action.TPAction = TestPlanAction.NEW_TP;
+					action.TPAction = TestPlanAction.Add;
 					EventsHandler.RaiseOnSave(TestPlan_Details, new CommonEventArgs
 					{
 						Data = action

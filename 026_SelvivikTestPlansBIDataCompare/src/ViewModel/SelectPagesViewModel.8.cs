@@ -300,7 +300,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // guards against adding the same key twice.
                                     if (sourceParameters_MS.Contains("\"" + i.Key + "\"") && d.Prompt_Data_selected.ContainsKey(i.Key) == false)
                                     {
-                                        if (d.Prompt_Type == EnumWebPromptType.ObjectsPrompt)
+                                        if (d.Prompt_Type == EnumWebPromptType.WebPromptTypeObjects)
                                         {
                                             // For object prompts, the value parsed from the stored
                                             // string takes precedence. The catalogue value is used

@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     var value_ParameterName = HttpUtility.UrlEncode(page.Parameter_Name.Trim());
                                     if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAP_CR || e.ModelType == BIModelType.SAPBW)
                                     {
-                                        if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTFULAPI)
+                                        if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                         {
                                             if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAPBW)
                                             {

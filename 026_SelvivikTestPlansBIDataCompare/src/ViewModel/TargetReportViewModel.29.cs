@@ -165,7 +165,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // stored plan is updated.
                 if (tsModel == null)
                 {
-                    g_action.TPAction = TestPlanAction.Insert;
+                    g_action.TPAction = TestPlanAction.Add;
 
                     EventsHandler.RaiseOnSave(this.Test_Plan,
                         new CommonEventArgs()

@@ -167,7 +167,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         paramstring = paramstring + result_item.Prompt_Type + result_item.Prompt_Label_URL + " = " + def_val + "&";
                                     }
                                 if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
-                                    if (model.sap_bi_sdk_type.softwareType == SAPSdkType.RESTSDK)
+                                    if (model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
                                         string def_val = result_item.Prompt_DefaultValues_REST;
                                         paramstring = paramstring + result_item.Prompt_Label_URL + " = " + def_val + "&";
@@ -372,7 +372,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// key from being added twice.
 									if (paramstring.Contains("\"" + item_data.Key + "\"") && !item.Prompt_Data_selected.ContainsKey(item_data.Key))
 									{
-										if (item.Prompt_Type == EnumWebPromptType.CONSTANT)
+										if (item.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
 										{
 											// Constant prompts take their value parsed from the
 											// stored string and fall back to the option value when
@@ -491,7 +491,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									}
 									new_name_value_pair.Parameter_Name = new_name_value_pair.Parameter_Name.Trim().Substring(3, new_name_value_pair.Parameter_Name.Trim().Length - 3);
 								}
-								else if (model.sap_bi_sdk_type.softwareType == SAPSdkType.RESTSDK)
+								else if (model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
 								{
 									if (!string.IsNullOrEmpty(prompt_data))
 									{

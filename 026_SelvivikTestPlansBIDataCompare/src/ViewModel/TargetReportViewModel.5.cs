@@ -174,7 +174,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // exactly one of the two SDK checks adds text.
                                 if (modelType == BIModelType.Webi || modelType == BIModelType.FullClient)
                                 {
-                                    if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST_SDK)
+                                    if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
                                         string rest_values = report_param.Prompt_DefaultValues_REST;
                                         component_parameter = component_parameter + report_param.Prompt_Label_URL + " = " + rest_values + "&";

@@ -800,7 +800,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     // and no session is made.
                                     if (model.ModelType == BIModelType.CrossTab || model.ModelType == BIModelType.Value)
                                     {
-                                        if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebApi))
+                                        if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                         {
                                             Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                             {

@@ -719,7 +719,7 @@ namespace Selvivik.TestPlans.Data
                     // logged-in user's id even on a server run.
                     if (!lStatus.Equals(EStatus.NONE))
                     {
-                        DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.EXECUTE_STRESS_TESTPLAN, testPlan.Id, lStatus.ToString());
+                        DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, lStatus.ToString());
                     }
                 }
 

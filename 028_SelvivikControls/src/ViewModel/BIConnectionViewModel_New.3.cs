@@ -275,7 +275,7 @@ namespace Selvivik.Controls.ViewModel
                         {
                             BIConnection.ImpersonateUserName = string.Empty;
                         }
-                        else if (BIConnection.SelectedUserType == BIUserType.ImpersonateUserName)
+                        else if (BIConnection.SelectedUserType == BIUserType.Impersonate)
                         {
                             BIConnection.ActAsUserName = string.Empty;
                         }
@@ -484,7 +484,7 @@ namespace Selvivik.Controls.ViewModel
         private void FetchDatabaseNames()
         {
             string connString = string.Empty;
-            if (BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WINDOWS)
+            if (BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
             {
                 // SQL Server takes the port after a comma in Server, as in "host,1433". Windows
                 // authentication sends no user or password.

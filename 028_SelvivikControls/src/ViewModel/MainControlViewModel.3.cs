@@ -270,7 +270,7 @@ namespace Selvivik.Controls.ViewModel
                             // the user is alerted and the command stops here.
                             if (model.ModelType == BIModelType.TABLEAUWORKSHEET || model.ModelType == BIModelType.TABLEAUDASHBOARD)
                             {
-                                if (!model.APIAccess.Contains(API_ACCESSLEVEL.WEBAPI))
+                                if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                 {
                                     RadWindow.Alert(new DialogParameters
                                     {

@@ -527,7 +527,7 @@ namespace Selvivik.Controls.Views
 
                 // Windows authentication sends no credentials. Otherwise a null user or password
                 // becomes empty, because the builder does not accept null.
-                if (this.Repository.sqlserverAuthType == SupportedSQLServerAuthType.WindowAuthentication)
+                if (this.Repository.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
                 {
                     connectionBuilder.IntegratedSecurity = true;
                 }

@@ -421,7 +421,7 @@ namespace Selvivik.Controls.Views
                                 // state otherwise.
                                 if (model.ModelType == BIModelType.Microsoft_ReportServerConfig_ListView_Folders || model.ModelType == BIModelType.Cognos_ReportServerConfig_ListView_Folders)
                                 {
-                                    if (!model.APIAccess.Contains(API_ACCESSLEVEL.WEB_API))
+                                    if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                     {
                                         RadWindow.Alert(new DialogParameters()
                                         {

@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     // The audit entry is written only after the update has executed, and it
                     // carries the computed status as text. The user id always comes from the login
                     // credentials, even on server runs.
-                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.TEST_PLAN_RUN, testPlan.Id, status.ToString());
+                    DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, status.ToString());
                 }
             }
             catch (Exception ex)
@@ -498,29 +498,29 @@ namespace Selvivik.TestPlans.BISecurity.Data
                             string account_Type = row["ACCOUNT_TYPE"].ToString();
                             // Account types are compared case-insensitively with the enum names.
                             // An unrecognised type leaves Account_type unset.
-                            if (account_Type.ToUpper() == OBIEEAccountType.USERS.ToString().ToUpper())
+                            if (account_Type.ToUpper() == OBIEEAccountType.Users.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Users", "Users", OBIEEAccountType.USERS.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Users", "Users", OBIEEAccountType.Users.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.GROUPS.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.CatalogGroups.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Groups", "Groups", OBIEEAccountType.GROUPS.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Groups", "Groups", OBIEEAccountType.CatalogGroups.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.ROLES.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.Roles.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.ROLES.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.Roles.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.PRIVILEGES.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.Privileges.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.PRIVILEGES.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.Privileges.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.PROJECTS.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.Projects.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.PROJECTS.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.Projects.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.DATASOURCES.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.DataSources.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("DataSources", "DataSources", OBIEEAccountType.DATASOURCES.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("DataSources", "DataSources", OBIEEAccountType.DataSources.ToString(), string.Empty, string.Empty);
                             }
                             model_Item.BenchmarkUpdate = string.Empty;
                             // ACCESS is stored as the integer value of the EStatus enum and cast
@@ -988,29 +988,29 @@ namespace Selvivik.TestPlans.BISecurity.Data
                             model_Item.Account_ID = row["ACCOUNT_ID"].ToString();
                             model_Item.Account_CUID = row["ACCOUNT_CUID"].ToString();
                             string account_Type = row["ACCOUNT_TYPE"].ToString();
-                            if (account_Type.ToUpper() == OBIEEAccountType.USERS.ToString().ToUpper())
+                            if (account_Type.ToUpper() == OBIEEAccountType.Users.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Users", "Users", OBIEEAccountType.USERS.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Users", "Users", OBIEEAccountType.Users.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.GROUPS.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.CatalogGroups.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Groups", "Groups", OBIEEAccountType.GROUPS.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Groups", "Groups", OBIEEAccountType.CatalogGroups.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.ROLES.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.Roles.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.ROLES.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.Roles.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.PRIVILEGES.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.Privileges.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.PRIVILEGES.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.Privileges.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.PROJECTS.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.Projects.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.PROJECTS.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.Projects.ToString(), string.Empty, string.Empty);
                             }
-                            else if (account_Type.ToUpper() == OBIEEAccountType.DATASOURCES.ToString().ToUpper())
+                            else if (account_Type.ToUpper() == OBIEEAccountType.DataSources.ToString().ToUpper())
                             {
-                                model_Item.Account_type = new OBIEEAccounts("DataSources", "DataSources", OBIEEAccountType.DATASOURCES.ToString(), string.Empty, string.Empty);
+                                model_Item.Account_type = new OBIEEAccounts("DataSources", "DataSources", OBIEEAccountType.DataSources.ToString(), string.Empty, string.Empty);
                             }
 
                             object benchmarkStartTime = row["BENCHMARK_STARTTIME"];

@@ -1119,7 +1119,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
             if (selectedPlan == null)
             {
-                testPlanActionDetails.TPAction = TestPlanAction.New;
+                testPlanActionDetails.TPAction = TestPlanAction.Add;
                 // The save event is raised before the database write, so listeners see the action
                 // type (New or Edited) together with the plan.
                 EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = testPlanActionDetails });
@@ -1127,7 +1127,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             }
             else
             {
-                testPlanActionDetails.TPAction = TestPlanAction.Edited;
+                testPlanActionDetails.TPAction = TestPlanAction.Update;
                 EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = testPlanActionDetails });
                 TestPlanManager.UpdateToDatabase(Test_Plan);
             }

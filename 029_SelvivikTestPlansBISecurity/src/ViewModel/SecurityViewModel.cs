@@ -1200,7 +1200,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
                     TestPlanActionDetails modeldetails = new TestPlanActionDetails() 
                     {
-                        TPAction = TestPlanAction.NONE , TestPlan = this.TestPlan
+                        TPAction = TestPlanAction.None , TestPlan = this.TestPlan
                     };
                     TestPlan parentPlan = TreeModelData.Instance.TestPlanCollection.Where(p => p.TestPlanId == TestPlan.TestPlanId).FirstOrDefault();
                     // parentPlan comes from FirstOrDefault, so a TestPlanId that is not in
@@ -1208,13 +1208,13 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // the parent's children it is created; otherwise it is updated.
                     if (parentPlan.Children.Where(s => s.Id == TestPlan.Id).FirstOrDefault() == null)
                     {
-                        modeldetails.TPAction = TestPlanAction.CREATE;
+                        modeldetails.TPAction = TestPlanAction.Add;
                         EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs() { Data = modeldetails });
                         TestPlanManager.SaveToDataBase(TestPlan);
                     }
                     else
                     {
-                        modeldetails.TPAction = TestPlanAction.UPDATE;
+                        modeldetails.TPAction = TestPlanAction.Update;
                         EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs() { Data = modeldetails });
                         TestPlanManager.UpdateToDatabase(TestPlan);
 

@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.ViewModel
                 TestPlan existingTestPlan = testPlanInPlace.Children.Where(a => a.Name == TestPlan.Name).FirstOrDefault();
                 if (existingTestPlan == null)
                 {
-                    t.TPAction = TestPlanAction.CREATE;
+                    t.TPAction = TestPlanAction.Add;
                     // The save event is raised before the database write, so listeners see the
                     // CREATE or UPDATE action first.
                     Selvivik.Common.Events.EventsHandler.RaiseOnSave(this, new CommonEventArgs { Data = t });
@@ -66,7 +66,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else
                 {
-                    t.TPAction = TestPlanAction.UPDATE;
+                    t.TPAction = TestPlanAction.Update;
                     Selvivik.Common.Events.EventsHandler.RaiseOnSave(this, new CommonEventArgs { Data = t });
                     TestPlanManager.UpdateToDatabase(TestPlan);
                 }

@@ -174,7 +174,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                             // Settings.PdfCompare chooses between the appearance and text compare
                             // strings read from configuration.
-                            string compareType = Settings.PdfCompare == EPDFCompare.APPEARANCE ? appearanceCompareType : textCompareType;
+                            string compareType = Settings.PdfCompare == EPDFCompare.Appearance ? appearanceCompareType : textCompareType;
 
                             bool isUseDiffPdf = false;
                             // If the setting is missing or cannot be parsed, isUseDiffPdf stays

@@ -51,11 +51,11 @@ namespace Selvivik.CommonControls.Model.Catalog
 
                         // No fetch branch runs for any other web service version, so CatalogItem
                         // stays null. Enabled sections then take their error paths.
-                        if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_WEB_SERVICE_10G)
+                        if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             CatalogItem = BIServiceContext.Instance.GetCatalogObject_10G(bIModel, Path);
                         }
-                        else if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_WEB_SERVICE_11G)
+                        else if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                         {
                             CatalogItem = BIServiceContext.Instance.GetCatalogObject_11G(bIModel, Path);
                         }
@@ -460,7 +460,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                 // The version is read from the view model's bIModel field, not from the model
                 // passed to GetCatalogData. Any version other than 10G is treated as the 12C
                 // service type.
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_WEB_SERVICE_10G)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     // The cast is outside the try below. An object of another service type throws
                     // InvalidCastException, which only the caller's catch handles.

@@ -39,7 +39,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                 // The version setting picks the web-service type the catalog object is cast to.
                 // `cat` is dynamic so the same member names below serve both the 10G and 12C
                 // types.
-                if (this.bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEEAPI10G)
+                if (this.bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     cat = (Selvivik.Data.Service_10G.CatalogObject)catalog;
                     
@@ -144,7 +144,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                      string s = string.Empty;
  
                 dynamic cat = null;
-                if (this.bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEEAPI10G)
+                if (this.bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     cat = (Selvivik.Data.Service_10G.CatalogObject)catalog;
                 }

@@ -236,7 +236,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             if (Path == null)
                 this.Path = "";
             dynamic newObject = null;
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee10g)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 newObject = BIServiceContext.Instance.GetCatalogObject_10G(bIModel, this.Path);
             }

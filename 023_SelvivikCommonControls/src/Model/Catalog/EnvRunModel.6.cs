@@ -34,7 +34,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                     // The fetch picks its service version from the first child, but the cast below
                     // uses this model's own version; both must agree or the cast throws before the
                     // try block is reached.
-                    if (bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE10g)
+                    if (bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         catalog = BIServiceContext.Instance.GetCatalogObject_10G(bIModel.Children.FirstOrDefault(), this.Path);
                     }
@@ -46,7 +46,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                 dynamic objCatalog = null;
                 // The 10g and 12C catalog types are distinct, so the cast must match the version
                 // the object was fetched with.
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE10g)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     objCatalog = (Selvivik.Data.Service_10G.CatalogObject)catalog;
                 }
@@ -120,7 +120,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             {
                 if (catalog == null)
                 {
-                    if (bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE10g)
+                    if (bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         catalog = BIServiceContext.Instance.GetCatalogObject_10G(bIModel.Children.FirstOrDefault(), this.Path);
                     }
@@ -130,7 +130,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                     }
                 }
                 dynamic objCatalog = null;
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE10g)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     objCatalog = (Selvivik.Data.Service_10G.CatalogObject)catalog;
                     

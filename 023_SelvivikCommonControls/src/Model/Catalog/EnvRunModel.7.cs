@@ -38,7 +38,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             dtAccessControlTokens.Columns.Add(new DataColumn("PermissionMask"));
             DataRow accessControlToken = null;
 
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.WSDL_10G)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var catalog10 = (Data.Service_10G.CatalogObject)catalog;
                 foreach (var eachEntry in catalog10.itemInfo.acl.accessControlTokens)
@@ -142,7 +142,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             dtAuditData.Columns.Add(new DataColumn("Updated Date"));
             dtAuditData.Columns.Add(new DataColumn("Last Accessed Date"));
             DataRow auditData = dtAuditData.NewRow();
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.WSDL_10G)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var catalog10 = (Data.Service_10G.CatalogObject)catalog;
                 // On 10g the owner is optional, and the Owner cell stays DBNull when the ACL or

@@ -483,7 +483,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                     // The Obiee11g setting calls the 10G fetch, and every other version calls the
                     // 11G fetch. The choice of fetch is based on the first child's version, while
                     // the cast below is based on bIModel's own version.
-                    if (bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee11g)
+                    if (bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                     {
                         catalog = BIServiceContext.Instance.GetCatalogObject_10G(bIModel.Children.FirstOrDefault(), Path);
                     }
@@ -496,7 +496,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                 // The cast must match the type of catalog object that was fetched. If the child's
                 // version and the parent's version differ, the cast throws, and no catch block
                 // handles it here.
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee11g)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     Catalogobj = (Selvivik.Data.Service_10G.CatalogObject)catalog;
                 }

@@ -1013,7 +1013,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     reportname = reportname.Replace("/", "\\/");
                 }
-                if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject catalogObject = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(this.BIModel, Path.Combine(page_path, reportname));
                     Access = catalogObject != null ? EStatus.Found : EStatus.Not_Found;
@@ -1508,7 +1508,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     reportname = reportname.Replace("/", "\\/");
                 }
-                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject pageCatalogObject = null;
                     pageCatalogObject = BIServiceContext.Instance.GetCatalogObject_10G(BIModel, System.IO.Path.Combine(PagePath, reportname));
@@ -1780,7 +1780,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     reportname = reportname.Replace("/", "\\/");
                 }
-                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     catalogObject = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(BIModel, System.IO.Path.Combine(this.PagePath, reportname));
                 }
@@ -1799,7 +1799,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                         Selector_Model.Id = Selector_count;
                         Selector_Model.Report_Name = child.Name;
                         string page_xml = string.Empty;
-                        if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                        if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             var dashboard = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(BIModel, child.Paths);
                             if (dashboard != null)

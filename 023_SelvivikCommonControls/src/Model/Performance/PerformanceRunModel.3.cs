@@ -205,7 +205,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     {
                         url = url + "&" + initial_req_parameters;
                     }
-                    if (this.Model.BITab_runtype == BITableauRunType.MetricsRecorder)
+                    if (this.Model.BITab_runtype == BITableauRunType.Metrics)
                     {
                         url = url + "&" + metrics_recorder;
                     }

@@ -301,7 +301,7 @@ namespace Selvivik.CommonControls.Model.Performance
             {
                 this.Model.BITab_runtype = BITableauRunType.both;
             }
-            if (this.Model.BITab_runtype == BITableauRunType.metrics || this.Model.BITab_runtype == BITableauRunType.both)
+            if (this.Model.BITab_runtype == BITableauRunType.Metrics || this.Model.BITab_runtype == BITableauRunType.both)
             {
                 Run_Tableau_InitialRequest_Metrics(row_count, ref url, webresponse_col, ref webresult, W_value);
             }

@@ -737,7 +737,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
             try
             {
                 string catalogoObject = string.Empty;
-                if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_11G_WS)
+                if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     Data.Service_10G.CatalogObject catalogObject10G = BIServiceContext.Instance.GetCatalogObjectWithNewSession_10G(this.BIModel, this.ReportPath);
                     // A null catalog object marks this step as Error and returns early. This is

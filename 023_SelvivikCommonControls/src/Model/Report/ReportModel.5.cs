@@ -55,7 +55,7 @@ namespace Selvivik.CommonControls.Model.Report
                 // The service call depends on the web service version: v1001 uses the 10G catalog
                 // call and every other version uses the 11G/12C call. A null catalog object leaves
                 // the data empty, so no selectors are found.
-                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.v1001)
+                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     CatalogObject_10G catalogObject = BIServiceContext.Instance.GetCatalogObject_10G(BIModel, ReportPath);
                     if (catalogObject != null)

@@ -208,7 +208,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     // Both forms put the cleaned path in the URL path and again, escaped, as the
                     // _xdo query value; ver12 adds _xmode=2 and gives _xpf the value 2.
-                    if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.ver12)
+                    if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                         UrlString = UrlObj.GetLeftPart(UriPartial.Authority) + @"/xmlpserver/" + uripart.TrimStart('/') + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(uripart);
                     else
                         UrlString = UrlObj.GetLeftPart(UriPartial.Authority) + @"/xmlpserver/" + uripart.TrimStart('/') + "?_xpf=&_xpt=1&_xdo=" + Uri.EscapeDataString(uripart);

@@ -256,7 +256,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                 {
                     string XmlResult = string.Empty;
-                    if (BIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
+                    if (BIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
                     {
                         Selvivik.Data.Service_10G.CatalogObject catObj = null;
                         catObj = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(BIModel, ReportPath);
@@ -541,7 +541,7 @@ namespace Selvivik.CommonControls.Model.Report
                 string temp = (word.Substring(ReportPath.Trim().TrimStart(new char[] { '/' }).IndexOf('/')));
                 reportFoder = temp.TrimEnd(new char[] { '/' });
             }
-            if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
+            if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
             {
                 URL = baseUri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + reportFoder.TrimStart(new char[] { '/' }) + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(reportFoder) + "";
             }
@@ -560,7 +560,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             else if (SelectedFormat.ToUpper() == "EXCEL2003")
             {
-                if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
+                if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
                 {
                     URL = URL + "&_xf=xls";
                 }

@@ -237,7 +237,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (Model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     string xml = String.Empty;
-                    if (Model.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                    if (Model.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Data.Service_10G.CatalogObject reportObject = null;
                         reportObject = BIServiceContext.Instance.GetCatalogObject_10G(Model.BIModel, Model.ReportPath);

@@ -56,7 +56,7 @@ namespace Selvivik.CommonControls.Model.Security
             // the first one, so a new model starts on Users.
             AccountTypeCollection.Clear();
             AccountTypeCollection.Add(new OBIEEAccounts("Users", "Users", OBIEEAccountType.Users.ToString(), string.Empty, string.Empty));
-            AccountTypeCollection.Add(new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.AppRoles.ToString(), string.Empty, string.Empty));
+            AccountTypeCollection.Add(new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.Roles.ToString(), string.Empty, string.Empty));
             AccountTypeCollection.Add(new OBIEEAccounts("Groups", "Groups", OBIEEAccountType.ServerGroups.ToString(), string.Empty, string.Empty));
             AccountTypeCollection.Add(new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.ApplnRolePrivileges.ToString(), string.Empty, string.Empty));
             AccountTypeCollection.Add(new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.ServerGroupProjects.ToString(), string.Empty, string.Empty));

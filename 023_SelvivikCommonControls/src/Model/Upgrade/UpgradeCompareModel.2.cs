@@ -105,7 +105,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 if (this.ModelType == BIModelType.WebI || this.ModelType == BIModelType.DesignStudio)
                                 {
-                                    if (ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.DotNET)
+                                    if (ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                     {
                                         string default_value = prompt.Prompt_DefaultValues_URL;
                                         // With the .NET SDK, the prompt type goes directly in

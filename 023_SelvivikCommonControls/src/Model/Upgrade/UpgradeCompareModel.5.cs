@@ -431,7 +431,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 string xml = string.Empty;
                 // Catalog objects come from the 10g service or from the newer service, depending
                 // on the connection's web service version.
-                if (ConnectionOneModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.subVersion_10g)
+                if (ConnectionOneModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.CatalogObject catalogObject = BIServiceContext.Instance.GetCatalogObject_10G(ConnectionOneModel, ReportPath);
                     if (catalogObject != null)

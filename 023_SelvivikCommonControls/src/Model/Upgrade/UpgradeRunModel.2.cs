@@ -102,7 +102,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // The v2 web service form adds _xmode=2 and leaves _xpf empty-valued
                     // differently; the report path appears twice, once unescaped in the path and
                     // once escaped in _xdo.
-                    if (model.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.v2)
+                    if (model.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
                     {
                         url = uri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + reportpath.TrimStart('/') + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(reportpath);
                     }
