@@ -21,13 +21,13 @@ namespace Selvivik.CommonControls.Converter
                 // This product shows two sample addresses, one per line.
                 watermarkText = "http://localhost:8080/BOE/BI " + Environment.NewLine + "http://localhost:8080/InfoViewApp";
             }
-            else if (selectedSoftware.softwareType == BISoftware.BUSINESS_OBJECTS)
+            else if (selectedSoftware.softwareType == BISoftware.COGNOS)
             {
                 // Trailing spaces pad the hint text; keep them if a fixed-width look depends on
                 // them.
                 watermarkText = "http://localhost:19300/p2pd/servlet/dispatch                       ";
             }
-            else if (selectedSoftware.softwareType == BISoftware.POWER_BI)
+            else if (selectedSoftware.softwareType == BISoftware.TABLEAU)
             {
                 watermarkText = "https://localhost:8000/#/signin                                     ";
             }

@@ -160,7 +160,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
               CreateParameterCollection(DataCompare_Model, item.ToString(), is_target: true);
             });
-            if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+            if (bIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
               PageParameters s = new PageParameters
               {

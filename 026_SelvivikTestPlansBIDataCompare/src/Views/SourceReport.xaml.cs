@@ -755,7 +755,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             // the alert unless it is PowerBI.
                             if (model.ModelType != BIModelType.ConnectionGroup)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
+                                if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     if (!BIServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -918,7 +918,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 user.SessionId = model.SessionId;
                             }
 
-                            if (user != null && user.BI_Type.softwareType == BISoftware.OBIEE)
+                            if (user != null && user.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 // CommonTimeOut falls back to 0 when the setting is missing or not
                                 // an integer, because TryParse leaves the value at zero on
@@ -976,7 +976,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             }
                             else if (model.ModelType == BIModelType.Connection || model.ModelType == BIModelType.Application || model.ModelType == BIModelType.ServiceEndPoint || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.DataFolder || model.ModelType == BIModelType.VisualizationFolder || model.ModelType == BIModelType.ModelCube)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
+                                if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     await Task.Run(() => { BIServiceContext.Instance.ExtractDashboardReportList(model); });
                                 }
@@ -985,7 +985,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     await Task.Run(() => { SAPBOServiceContext.Instance.ExtractDashboardReportList(model); });
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.OBIEE)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 List<BIModel> sresults = await Task.Run(() => BIServiceContext.Instance.GetBIModelChildren(model));
                                 results = sresults;

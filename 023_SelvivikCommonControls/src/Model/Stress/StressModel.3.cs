@@ -41,7 +41,7 @@ namespace Selvivik.CommonControls.Model.Stress
                 ResponseCode = new Dictionary<string, int>();
                 // Purge settings are applied only for BObj and only before timing starts, so any
                 // time they take is not counted in the response time.
-                if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     ApplyPurgeSettings(settings, parameters);
                 // This start time is provisional. It is overwritten with the request model's start
                 // time once the request has been made.
@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Stress
                     {
                         string url = string.Empty;
                         string userToLogin = string.Empty;
-                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                        if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             // Users-only mode logs in with the admin account and tags the login as
                             // "admin:user". Only the first comma-separated entry of the user name
@@ -301,7 +301,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             Format = this.SelectedFormat,
                         };
                         webResponseModel.Bi_soft_type = BIModel.BI_Type.softwareType;
-                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                        if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             // BObj sends the caller's shared cookie container, while MicroStrategy
                             // uses the cookies stored on the BI model.
@@ -472,7 +472,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             webResponseModel.EndTime = DateTime.Now;
                             webResponseModel.TotalTime = ((webResponseModel.EndTime - webResponseModel.StartTime).TotalSeconds) - webResponseModel.Ignore_time;
                         }
-                        else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                        else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             var runResponseCount = StressRun_Details.Response_Counts.Where(r => r.Run_Id == runId).FirstOrDefault();
                             if (runResponseCount != null)
@@ -523,7 +523,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         webResponseModel.Bi_soft_type = BIModel.BI_Type.softwareType;
                         if (activeGroup.Contains(eGroup.WebResponseCodes))
                         {
-                            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 // BObj responses are counted by numeric HTTP status. All other
                                 // products are counted by the text status set in their branches
@@ -570,7 +570,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         }
                         // Only BObj CMC responses with a non-empty body are parsed further, to
                         // time the document's parts.
-                        if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                        if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             if (parameters.BIModel.ModelVersion == BIModelVersion.CMC && webResponseModel.Data != null && webResponseModel.Data.Length > 0)
                             {

@@ -97,13 +97,13 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                             {
 
                                 xml = System.Text.Encoding.UTF8.GetString(model.Data);
-                                if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
+                                if (model.Bi_soft_type == BISoftware.OBIEE)
                                 {
                                     string sapServerUrl = model.Url.Substring(0, model.Url.IndexOf("analytics") + 9);
                                     string path = string.Format("=\"{0}/res/", sapServerUrl);
                                     xml = xml.Replace("=\"res/", path);
                                 }
-                                else if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
+                                else if (model.Bi_soft_type == BISoftware.COGNOS)
                                 {
                                     string webiServerUrl = model.Url.Substring(0, model.Url.IndexOf("dispatch") + 8);
                                     string path = string.Format("=\"{0}?SM", webiServerUrl);
@@ -117,7 +117,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                             data = model.Data;
                         }
 
-                        if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
+                        if (model.Bi_soft_type == BISoftware.COGNOS)
                         {
                             if (model.Format.Trim().ToUpper() == "PDF" || model.Format.Trim().ToUpper() == "EXCEL2003" || model.Format.Trim().ToUpper() == "EXCEL2007")
                             {
@@ -166,7 +166,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                     {
                         responseFilepath = Path.Combine(outputDir, Guid.NewGuid().ToString().Replace("-", string.Empty) + ext);
                     }
-                    else if (model.Bi_soft_type == BISoftware.BUSINESS_OBJECTS)
+                    else if (model.Bi_soft_type == BISoftware.COGNOS)
                     {
                         bool isMHTHTML = false;
                         try
@@ -252,7 +252,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                     if (ext != ".xlsx" && ext != ".xls")
                     {
                         if (strvalue.Trim().StartsWith("<!DOCTYPE") || strvalue.Trim().StartsWith("<taskResponse") ||
-                            (softwareType == BISoftware.BUSINESS_OBJECTS && Entities.CheckHtml.ContainsHTML(strvalue.ToString().Trim())))
+                            (softwareType == BISoftware.OBIEE && Entities.CheckHtml.ContainsHTML(strvalue.ToString().Trim())))
                         {
                             ext = ".html";
                         }
