@@ -201,7 +201,7 @@ namespace Selvivik.Data
                     BIP_Service.SecurityService srv_security = new BIP_Service.SecurityService(model.Url);
                     srv_security.AllowAutoRedirect = true;
 
-                    if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                    if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                     {
 
                     }
@@ -272,7 +272,7 @@ namespace Selvivik.Data
                     BIP_Service.SecurityService srv_security = new BIP_Service.SecurityService(model.Url);
                     srv_security.AllowAutoRedirect = true;
 
-                    if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                    if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                     {
 
                     }
@@ -454,12 +454,12 @@ namespace Selvivik.Data
             BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(model.Url);
             srv_catalog.AllowAutoRedirect = true;
 
-            if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);   
                 srv_catalog.CookieContainer = finalSiteMinderCookie;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);  
 
@@ -553,7 +553,7 @@ namespace Selvivik.Data
                     // captured cookies.
                     if (string.IsNullOrEmpty(model.SessionId))
                     {
-                        if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                        if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                         {
                         }
                         else if ((model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_IE) || (model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_FIREFOX))
@@ -694,7 +694,7 @@ namespace Selvivik.Data
 
                     if (string.IsNullOrEmpty(model.SessionId))
                     {
-                        if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                        if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                         {
                         }
                         else if ((model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_IE) || (model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_FIREFOX))
@@ -830,12 +830,12 @@ namespace Selvivik.Data
                         BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(desktopUrl);
                         srv_catalog.AllowAutoRedirect = true;
 
-                        if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, true);
                             srv_catalog.CookieContainer = model.Additional_cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             srv_catalog.CookieContainer = model.Additional_cookie;
@@ -1055,7 +1055,7 @@ namespace Selvivik.Data
                             BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(desktopUrl);
                             srv_catalog.AllowAutoRedirect = true;
 
-                            if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, true);
 
@@ -1063,7 +1063,7 @@ namespace Selvivik.Data
 
                                 srv_catalog.CookieContainer = finalSiteMinderCookie;
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -1163,7 +1163,7 @@ namespace Selvivik.Data
                 webService.Timeout = timeout * 1000;
                 webService.AllowAutoRedirect = true;
 
-                if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Cookie_Container.CreateSiteMinderCookie(model, true);
 
@@ -1174,7 +1174,7 @@ namespace Selvivik.Data
 
                     webService.CookieContainer = finalSiteMinderCookie;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -1432,7 +1432,7 @@ namespace Selvivik.Data
                 webService.Timeout = timeout * 1000;
                 webService.AllowAutoRedirect = true;
 
-                if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Cookie_Container.CreateSiteMinderCookie(model, true);
                     CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);
@@ -1440,7 +1440,7 @@ namespace Selvivik.Data
 
                     webService.CookieContainer = finalSiteMinderCookie;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(model);         
                     CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);
@@ -1552,7 +1552,7 @@ namespace Selvivik.Data
                 BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(desktopUrl);
                 srv_catalog.AllowAutoRedirect = true;
 
-                if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Cookie_Container.CreateSiteMinderCookie(model, true);
 
@@ -1561,7 +1561,7 @@ namespace Selvivik.Data
 
                     srv_catalog.CookieContainer = finalSiteMinderCookie;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(model);
 

@@ -103,7 +103,7 @@ namespace Selvivik.Data
                     Service_10G.SecurityService ss = new Service_10G.SecurityService(url);
                     ss.AllowAutoRedirect = true;
                     ss.Timeout = timeout * 1000;
-                    if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                         var ss_cookie_container = DuplicateCookieChecker(model);
@@ -193,7 +193,7 @@ namespace Selvivik.Data
                     Service_12C.SecurityService ss = new Service_12C.SecurityService(url);
                     ss.AllowAutoRedirect = true;
                     ss.Timeout = timeout * 1000;
-                    if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                         var ss_cookie_container = DuplicateCookieChecker(model);

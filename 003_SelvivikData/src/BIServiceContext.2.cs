@@ -84,14 +84,14 @@ namespace Selvivik.Data
                             {
                                 var Instance = new Selvivik.Data.Service_10G.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                                 Instance.AllowAutoRedirect = true;
-                                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                                 {
                                     Cookie_Container.CreateSiteMinderCookie(model, SigninCheck);
                                     CookieContainer newCookies = DuplicateCookieChecker(model);
 
                                     Instance.CookieContainer = newCookies;
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -122,14 +122,14 @@ namespace Selvivik.Data
                             {
                                 var Instance = new Selvivik.Data.Service_12C.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                                 Instance.AllowAutoRedirect = true;
-                                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                                 {
                                     Cookie_Container.CreateSiteMinderCookie(model, SigninCheck);
                                     CookieContainer newCookies = DuplicateCookieChecker(model);
 
                                     Instance.CookieContainer = newCookies;
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -331,13 +331,13 @@ namespace Selvivik.Data
 
             var Instance = new Selvivik.Data.Service_10G.SAWSessionService(url);
             Instance.AllowAutoRedirect = true;
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 CookieContainer newCookies = DuplicateCookieChecker(model);
 
                 Instance.CookieContainer = newCookies;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 CookieContainer newCookies = DuplicateCookieChecker(model);
 
@@ -377,13 +377,13 @@ namespace Selvivik.Data
 
             var Instance = new Selvivik.Data.Service_12C.SAWSessionService(url);
             Instance.AllowAutoRedirect = true;
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 CookieContainer newCookies = DuplicateCookieChecker(model);
 
                 Instance.CookieContainer = newCookies;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 CookieContainer newCookies = DuplicateCookieChecker(model);
 
@@ -423,7 +423,7 @@ namespace Selvivik.Data
             var Instance = new Selvivik.Data.Service_10G.MetadataService(url);
             Instance.AllowAutoRedirect = true;
 
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 Cookie_Container.CreateSiteMinderCookie(model, true);
                 // Duplicate Cookie cleanup
@@ -431,7 +431,7 @@ namespace Selvivik.Data
 
                 Instance.CookieContainer = newCookies;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 Cookie_Container.CreateBrowserBasedCookie(model);
                 // Duplicate Cookie cleanup
@@ -497,7 +497,7 @@ namespace Selvivik.Data
             var Instance = new Selvivik.Data.Service_10G.MetadataService(url);
             Instance.AllowAutoRedirect = true;
 
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 Cookie_Container.CreateSiteMinderCookie(model, true);
                 // Duplicate Cookie cleanup
@@ -505,7 +505,7 @@ namespace Selvivik.Data
 
                 Instance.CookieContainer = newCookies;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 Cookie_Container.CreateBrowserBasedCookie(model);
                 // Duplicate Cookie cleanup
@@ -568,7 +568,7 @@ namespace Selvivik.Data
             var Instance = new Selvivik.Data.Service_12C.MetadataService(url);
             Instance.AllowAutoRedirect = true;
 
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 Cookie_Container.CreateSiteMinderCookie(model, true);
                 // Duplicate Cookie cleanup
@@ -576,7 +576,7 @@ namespace Selvivik.Data
 
                 Instance.CookieContainer = newCookies;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 Cookie_Container.CreateBrowserBasedCookie(model);
                 // Duplicate Cookie cleanup

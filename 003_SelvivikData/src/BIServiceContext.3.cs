@@ -51,19 +51,19 @@ namespace Selvivik.Data
             model.SessionId = CreateSessionId(model);
             MetadataService service = new MetadataService(url);
             service.AllowAutoRedirect = true;
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                 var container = DuplicateCookieChecker(model);
                 service.CookieContainer = container;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                 var container = DuplicateCookieChecker(model);
                 service.CookieContainer = container;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+            else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
             {
                 var refTime = Convert.ToDouble(0);
                 Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -206,20 +206,20 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_10G.WebCatalogService webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -272,20 +272,20 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_12C.WebCatalogService webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -333,13 +333,13 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_12C.WebCatalogService webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -347,7 +347,7 @@ namespace Selvivik.Data
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -403,13 +403,13 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_10G.WebCatalogService webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
@@ -417,7 +417,7 @@ namespace Selvivik.Data
 
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -463,13 +463,13 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_10G.WebCatalogService webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
@@ -477,7 +477,7 @@ namespace Selvivik.Data
 
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -523,20 +523,20 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_12C.WebCatalogService webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);

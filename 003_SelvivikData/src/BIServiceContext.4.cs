@@ -46,20 +46,20 @@ namespace Selvivik.Data
                 {
                     var service = new Service_10G.WebCatalogService(biurl);
                     service.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(model, true);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         double currentConnTimeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -80,19 +80,19 @@ namespace Selvivik.Data
                 {
                     var service = new Service_12C.WebCatalogService(biurl);
                     service.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(model, true);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         double currentConnTimeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -157,19 +157,19 @@ namespace Selvivik.Data
                         {
                             var service = new Service_10G.WebCatalogService(biurl);
                             service.AllowAutoRedirect = true;
-                            if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, true);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 double currentConnTimeOut = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -213,21 +213,21 @@ namespace Selvivik.Data
                             var service = new Service_12C.WebCatalogService(biurl);
                             service.AllowAutoRedirect = true;
 
-                            if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, true);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
 
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
 
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 double currentConnTimeOut = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -312,19 +312,19 @@ namespace Selvivik.Data
                     {
                         var service = new Service_10G.WebCatalogService(biurl);
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, true);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             double currentConnTimeOut = 0;
                             Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -348,20 +348,20 @@ namespace Selvivik.Data
                     {
                         var service = new Service_12C.WebCatalogService(biurl);
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, true);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
 
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             double currentConnTimeOut = 0;
                             Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -469,19 +469,19 @@ namespace Selvivik.Data
                             {
                                 var service = new Service_10G.WebCatalogService(biurl);
                                 service.AllowAutoRedirect = true;
-                                if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                                 {
                                     Cookie_Container.CreateSiteMinderCookie(model, true);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     Cookie_Container.CreateBrowserBasedCookie(model);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     double currentConnTimeOut = 0;
                                     Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -514,21 +514,21 @@ namespace Selvivik.Data
                                 var service = new Service_12C.WebCatalogService(biurl);
                                 service.AllowAutoRedirect = true;
 
-                                if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                                 {
                                     Cookie_Container.CreateSiteMinderCookie(model, true);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
 
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     Cookie_Container.CreateBrowserBasedCookie(model);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
 
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     double currentConnTimeOut = 0;
                                     Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);

@@ -72,7 +72,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
@@ -80,7 +80,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false,false);
@@ -147,7 +147,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
@@ -155,7 +155,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
@@ -326,7 +326,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
@@ -334,7 +334,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
@@ -402,7 +402,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         System.Net.CookieContainer cookie = DuplicateCookieChecker(model);
@@ -410,7 +410,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);

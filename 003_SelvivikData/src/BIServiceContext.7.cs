@@ -547,14 +547,14 @@ namespace Selvivik.Data
                         reportEditService.CookieContainer = cc;
                         catalog.CookieContainer = cc;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         CookieContainer cc = DuplicateCookieChecker(model);
                         reportEditService.CookieContainer = cc;
                         catalog.CookieContainer = cc;
                     }
-                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Automated_Selenium))
+                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Selenium))
                     {
                         double millisecondsManual = 0.0;
                         Cookie_Container.CheckSeleniumConnection(model, ref millisecondsManual);
@@ -590,14 +590,14 @@ namespace Selvivik.Data
                         reportEditService_12C.CookieContainer = cc;
                         catalog_12C.CookieContainer = cc;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         CookieContainer cc = DuplicateCookieChecker(model);
                         reportEditService_12C.CookieContainer = cc;
                         catalog_12C.CookieContainer = cc;
                     }
-                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Automated_Selenium))
+                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Selenium))
                     {
                         double millisecondsManual = 0.0;
                         Cookie_Container.CheckSeleniumConnection(model, ref millisecondsManual);

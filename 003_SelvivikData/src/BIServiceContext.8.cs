@@ -354,17 +354,17 @@ namespace Selvivik.Data
                 int common_timeout = 0;
                 Int32.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out common_timeout);
 
-                if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     //this sets the SiteMinder Cookie in the Cookie_container
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                 }
-                if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     //this sets the Browser Based Cookie in the Cookie_container
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                 }
-                if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     double logout_time = 0.0;
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -432,21 +432,21 @@ namespace Selvivik.Data
                     editingService.AllowAutoRedirect = true;
                     var webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(urlpath);
                     webCatalogService.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -473,21 +473,21 @@ namespace Selvivik.Data
                     editingService.AllowAutoRedirect = true;
                     var webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(urlpath);
                     webCatalogService.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -562,19 +562,19 @@ namespace Selvivik.Data
                     var xmlViewService = new Selvivik.Data.Service_10G.XmlViewService(urlpath);
                     xmlViewService.AllowAutoRedirect = true;
                     xmlViewService.Timeout = timeout * 1000;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -599,19 +599,19 @@ namespace Selvivik.Data
                     var xmlViewService = new Selvivik.Data.Service_12C.XmlViewService(urlpath);
                     xmlViewService.AllowAutoRedirect = true;
                     xmlViewService.Timeout = timeout * 1000;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);

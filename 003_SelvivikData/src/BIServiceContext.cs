@@ -328,17 +328,17 @@ namespace Selvivik.Data
                         {
                             Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(url);
                             service.AllowAutoRedirect = true;
-                            if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                            else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                             {
                                 double result_seleni = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref result_seleni, isCheckLoginStatus);
@@ -358,17 +358,17 @@ namespace Selvivik.Data
                         {
                             Selvivik.Data.Service_12C.SAWSessionService service = new Selvivik.Data.Service_12C.SAWSessionService(url);
                             service.AllowAutoRedirect = true;
-                            if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                            else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                             {
                                 double result_seleni = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref result_seleni, isCheckLoginStatus);
@@ -586,17 +586,17 @@ namespace Selvivik.Data
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                        else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                         {
                             double result_seleni = 0;
                             Cookie_Container.CheckSeleniumConnection(model, false, ref result_seleni, isCheckLoginStatus, true);
@@ -616,17 +616,17 @@ namespace Selvivik.Data
                     {
                         Selvivik.Data.Service_12C.SAWSessionService service = new Selvivik.Data.Service_12C.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                        else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                         {
                             double result_seleni = 0;
                             Cookie_Container.CheckSeleniumConnection(model, ref result_seleni, isCheckLoginStatus, true);

@@ -50,8 +50,8 @@ namespace Selvivik.Data
                 Logger4Net.Write(LogLevel.INFO, "Creating Session ID for : " + model.ActualUserName);
                 // Both Selenium connection types fill the model's Additional_cookie first, so the
                 // loop below can forward those cookies to the SOAP logon.
-                if (model.BI_Conn_Type == BIConnectionType.Selenium_auth ||
-                    model.BI_Conn_Type == BIConnectionType.None_Selenium_auth)
+                if (model.BI_Conn_Type == BIConnectionType.Selenium ||
+                    model.BI_Conn_Type == BIConnectionType.None)
                 {
                     var time = 0.0;
                     Cookie_Container.CheckSeleniumConnection(model, true, ref time);
@@ -344,8 +344,8 @@ namespace Selvivik.Data
             {
                 Logger4Net.Write(LogLevel.INFO, "Creating Selenium Session for : " + bIModel.ActualUserName);
 
-                if (bIModel.BI_Conn_Type == BIConnectionType.Selenium_auth ||
-                        bIModel.BI_Conn_Type == BIConnectionType.None_Selenium_auth)
+                if (bIModel.BI_Conn_Type == BIConnectionType.Selenium ||
+                        bIModel.BI_Conn_Type == BIConnectionType.None)
                 {
                     var time = 0.0;
                     Cookie_Container.CheckSeleniumConnection(bIModel, true, ref time);

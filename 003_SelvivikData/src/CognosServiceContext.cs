@@ -138,7 +138,7 @@ namespace Selvivik.Data
                 try
                 {
                     CookieContainer cookieContainer = new CookieContainer();
-                    if ((model.BI_Conn_Type == BIConnectionType.WEBSERVICE_API) || model.BI_Conn_Type == BIConnectionType.SELENIUM)
+                    if ((model.BI_Conn_Type == BIConnectionType.WEBSERVICE_API) || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double sessionexpirationvalue = 0;
                         Cookie_Container.CheckSeleniumConnection(model, true, ref sessionexpirationvalue);
@@ -271,7 +271,7 @@ namespace Selvivik.Data
                 {
                     CookieContainer cookieContainer = new CookieContainer();
                     
-                    if ((model.BI_Conn_Type == BIConnectionType.WEBSERVICE_API) || model.BI_Conn_Type == BIConnectionType.SELENIUM)
+                    if ((model.BI_Conn_Type == BIConnectionType.WEBSERVICE_API) || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double sessionexpirationvalue = 0;
                         Cookie_Container.CheckSeleniumConnection(model, true, ref sessionexpirationvalue);
@@ -473,7 +473,7 @@ namespace Selvivik.Data
                 {
                     CookieContainer cookieContainer = new CookieContainer();
 
-                    if ((model.BI_Conn_Type == BIConnectionType.WEBSERVICE_API) || model.BI_Conn_Type == BIConnectionType.SELENIUM)
+                    if ((model.BI_Conn_Type == BIConnectionType.WEBSERVICE_API) || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double sessionexpirationvalue = 0;
                         Cookie_Container.CheckSeleniumConnection(model, true, ref sessionexpirationvalue);

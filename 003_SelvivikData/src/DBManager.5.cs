@@ -361,7 +361,7 @@ namespace Selvivik.Data
                     cmd.SetParameter("V_PASSWORD", SecurityCryptography.Crypt("{LOGINPASSWORD}", ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));
                 }
 
-                if (bIModel.SSO_credential_type == BICustomSSOCredentials.LOGIN_VALUES)
+                if (bIModel.SSO_credential_type == BICustomSSOCredentials.Login)
                 {
                     cmd.SetParameter("V_USER_NAME", "{LOGINUSERNAME}");
                     cmd.SetParameter("V_PASSWORD", SecurityCryptography.Crypt("{LOGINPASSWORD}", ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));

@@ -65,7 +65,7 @@ namespace Selvivik.Data
 					text2 = text2.Replace("{USERNAME}", obieeDashboard.UserName);
 					text2 = text2.Replace("{PASSWORD}", obieeDashboard.Password);
 				}
-				else if (obieeDashboard.SSO_credential_type == BICustomSSOCredentials.CustomSSOCredential)
+				else if (obieeDashboard.SSO_credential_type == BICustomSSOCredentials.Custom)
 				{
 					text2 = text2.Replace("{LOGINUSERNAME}", TreeModelData.Instance.LoginCredentials.LoginUserName);
 					text2 = text2.Replace("{LOGINPASSWORD}", TreeModelData.Instance.LoginCredentials.LoginPassword);
@@ -167,7 +167,7 @@ namespace Selvivik.Data
 					text = text.Replace("{USERNAME}", obieeDashboard.UserName);
 					text = text.Replace("{PASSWORD}", obieeDashboard.Password);
 				}
-				else if (obieeDashboard.SSO_credential_type == BICustomSSOCredentials.CustomSSOCredential)
+				else if (obieeDashboard.SSO_credential_type == BICustomSSOCredentials.Custom)
 				{
 					text = text.Replace("{LOGINUSERNAME}", TreeModelData.Instance.LoginCredentials.LoginUserName);
 					text = text.Replace("{LOGINPASSWORD}", TreeModelData.Instance.LoginCredentials.LoginPassword);

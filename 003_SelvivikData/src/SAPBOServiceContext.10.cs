@@ -245,11 +245,11 @@ namespace Selvivik.Data
                                 }
                                 else if (par.Parameter_Name.ToUpper().StartsWith("ISM"))
                                 {
-                                    par.Parameter_Type = par.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.MULTIVALUE.ToString()).FirstOrDefault();
+                                    par.Parameter_Type = par.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
                                 }
                                 else if (par.Parameter_Name.ToUpper().StartsWith("ISR"))
                                 {
-                                    par.Parameter_Type = par.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.RANGE.ToString()).FirstOrDefault();
+                                    par.Parameter_Type = par.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
                                 }
                                 string prompt_text = promptInfo[y].PromptType;
                                 fillprompt = new FillPrompt();

@@ -242,15 +242,15 @@ namespace Selvivik.Data
 
                                         if (temp_par.Parameter_Name.ToUpper().StartsWith("ISS"))
                                         {
-                                            temp_par.Parameter_Type = temp_par.Parameter_Type_Collection.Where(r => r.Item == Entities.SAPPromptType.SingleValue.ToString()).FirstOrDefault();
+                                            temp_par.Parameter_Type = temp_par.Parameter_Type_Collection.Where(r => r.Item == Entities.SAPPromptType.IsS.ToString()).FirstOrDefault();
                                         }
                                         else if (temp_par.Parameter_Name.ToUpper().StartsWith("ISM"))
                                         {
-                                            temp_par.Parameter_Type = temp_par.Parameter_Type_Collection.Where(r => r.Item == Entities.SAPPromptType.MultipleValue.ToString()).FirstOrDefault();
+                                            temp_par.Parameter_Type = temp_par.Parameter_Type_Collection.Where(r => r.Item == Entities.SAPPromptType.IsM.ToString()).FirstOrDefault();
                                         }
                                         else if (temp_par.Parameter_Name.ToUpper().StartsWith("ISR"))
                                         {
-                                            temp_par.Parameter_Type = temp_par.Parameter_Type_Collection.Where(r => r.Item == Entities.SAPPromptType.Range.ToString()).FirstOrDefault();
+                                            temp_par.Parameter_Type = temp_par.Parameter_Type_Collection.Where(r => r.Item == Entities.SAPPromptType.IsR.ToString()).FirstOrDefault();
                                         }
 
                                         var temp_PromptType = promptInfo[pi].PromptType;

@@ -47,7 +47,7 @@ namespace Selvivik.Data
                 try
                 {
                     CrystalDecisions.ReportAppServer.ClientDoc.ISCDReportClientDocument cCRrdClientDoc;
-                    if (model.BI_Conn_Type == BIConnectionType.SELENIUM_AUTHENTICATION || model.BI_Conn_Type == BIConnectionType.SELENIUM_AUTHENTICATION_SSO)
+                    if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_AUTHENTICATION_SSO)
                     {
                         double timeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(model, true, ref timeOut);
@@ -96,17 +96,17 @@ namespace Selvivik.Data
             int MaxServicePointIdleTimeSeconds = 100;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeSeconds);
             ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTimeSeconds * 1000;
-            if (model.BI_Conn_Type == BIConnectionType.SITEMINDER_AUTHENTICATION)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 Cookie_Container.CreateSiteMinderCookie(model, true);
             }
 
-            else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED_AUTHENTICATION)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 Cookie_Container.CreateBrowserBasedCookie(model);
             }
 
-            else if (model.BI_Conn_Type == BIConnectionType.SELENIUM_AUTHENTICATION || model.BI_Conn_Type == BIConnectionType.SELENIUM_AUTHENTICATION_SSO)
+            else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_AUTHENTICATION_SSO)
             {
                 double timeOut = 0;
                 Cookie_Container.CheckSeleniumConnection(model, true, ref timeOut);
@@ -180,10 +180,10 @@ namespace Selvivik.Data
                                 type = data[0].ToString();
                                 string[] init = data[1].Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
                             }
-                            SAPCrystalAttributeType source_Type = SAPCrystalAttributeType.STRING;
+                            SAPCrystalAttributeType source_Type = SAPCrystalAttributeType.String;
                             source_Type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), type, true);
                             string sTK = string.Empty;
-                            if (source_Type.ToString() == SAPCrystalAttributeType.STRING.ToString())
+                            if (source_Type.ToString() == SAPCrystalAttributeType.String.ToString())
                             {
                                 sTK = "\'";
                             }
@@ -191,29 +191,29 @@ namespace Selvivik.Data
                             {
                                 sTK = "";
                             }
-                            else if (source_Type.ToString() == SAPCrystalAttributeType.NUMBER.ToString())
+                            else if (source_Type.ToString() == SAPCrystalAttributeType.Double.ToString())
                             {
                                 sTK = "";
                             }
-                            else if (source_Type.ToString() == SAPCrystalAttributeType.DATE.ToString())
+                            else if (source_Type.ToString() == SAPCrystalAttributeType.Date.ToString())
                             {
                                 sTK = "datetime\'";
                             }
-                            else if (source_Type.ToString() == SAPCrystalAttributeType.TIME.ToString())
+                            else if (source_Type.ToString() == SAPCrystalAttributeType.Time.ToString())
                             {
                                 sTK = "time\'";
                             }
-                            else if (source_Type.ToString() == SAPCrystalAttributeType.DATETIME.ToString())
+                            else if (source_Type.ToString() == SAPCrystalAttributeType.DateTime.ToString())
                             {
                                 sTK = "datetime\'";
                             }
-                            else if (source_Type.ToString() == SAPCrystalAttributeType.BOOLEAN.ToString())
+                            else if (source_Type.ToString() == SAPCrystalAttributeType.Boolean.ToString())
                             {
                                 sTK = "";
                             }
 
                             string aV = string.Empty;
-                            if (source_Type.ToString() != SAPCrystalAttributeType.BOOLEAN.ToString())
+                            if (source_Type.ToString() != SAPCrystalAttributeType.Boolean.ToString())
                             {
                                 string[] a = data[1].Split(sep3, StringSplitOptions.None);
                                 if (a.Length > 1)

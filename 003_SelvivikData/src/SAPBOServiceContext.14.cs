@@ -164,7 +164,7 @@ namespace Selvivik.Data
                                 string[] param_details = param_Details[1].Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
 
                             }
-                            SAPCrystalAttributeType attributeType_now = SAPCrystalAttributeType.STRING;
+                            SAPCrystalAttributeType attributeType_now = SAPCrystalAttributeType.String;
 
                             // An empty or unknown type (a value with no "#-#") makes Enum.Parse
                             // throw. The outer catch then logs it and the method returns null.
@@ -174,11 +174,11 @@ namespace Selvivik.Data
                             // get quotes, "a,b" becomes "'a','b'". DATE and DATETIME are wrapped
                             // as datetime'…' and TIME as time'…'. Numbers and BOOLEAN are left
                             // bare.
-                            if (attributeType_now.ToString() == SAPCrystalAttributeType.STRING.ToString())
+                            if (attributeType_now.ToString() == SAPCrystalAttributeType.String.ToString())
                             {
                                 startChar = "'";
                             }
-                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.FLOAT.ToString())
+                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.Double.ToString())
                             {
                                 startChar = "";
                             }
@@ -186,24 +186,24 @@ namespace Selvivik.Data
                             {
                                 startChar = "";
                             }
-                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.DATETIME.ToString())
+                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.DateTime.ToString())
                             {
                                 startChar = "datetime'";
                             }
-                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.TIME.ToString())
+                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.Time.ToString())
                             {
                                 startChar = "time'";
                             }
-                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.DATE.ToString())
+                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.Date.ToString())
                             {
                                 startChar = "datetime'";
                             }
-                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.BOOLEAN.ToString())
+                            else if (attributeType_now.ToString() == SAPCrystalAttributeType.Boolean.ToString())
                             {
                                 startChar = "";
                             }
                             string param_detail_value_n_type = string.Empty;
-                            if (!(attributeType_now.ToString() == SAPCrystalAttributeType.BOOLEAN.ToString()))
+                            if (!(attributeType_now.ToString() == SAPCrystalAttributeType.Boolean.ToString()))
                             {
                                 // A "]" in the value marks range groups. For INTEGER, "[1,5]"
                                 // splits into "[1,5" and "", the first part becomes "[1,5]", and

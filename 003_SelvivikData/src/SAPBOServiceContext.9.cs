@@ -486,11 +486,11 @@ namespace Selvivik.Data
                                     {
                                         if (answer_input.Contains("[") && answer_input.Contains("]"))
                                         {
-                                            current_model.CrystalPrompt_Type = SAPPromptType.MultiValue;
+                                            current_model.CrystalPrompt_Type = SAPPromptType.IsM;
                                         }
                                         else
                                         {
-                                            current_model.CrystalPrompt_Type = SAPPromptType.SingleValue;
+                                            current_model.CrystalPrompt_Type = SAPPromptType.IsS;
                                         }
                                     }
                                     else
@@ -501,7 +501,7 @@ namespace Selvivik.Data
                                         }
                                         else
                                         {
-                                            current_model.CrystalPrompt_Type = SAPPromptType.SingleValue;
+                                            current_model.CrystalPrompt_Type = SAPPromptType.IsS;
                                         }
                                     }
                                     current_model.CrystalPrompt_CurrentValues = answer_input;

@@ -231,7 +231,7 @@ namespace Selvivik.Data
                 // defaults are the ones used below. When nothing matches, Prompt_Type keeps its
                 // old value.
                 if(Prompt_DefaultValues != null && Prompt_DefaultValues.Length > 1 || Prompt_PreviousValues != null && Prompt_PreviousValues.Length > 1)
-	                Prompt_Type= SAPPromptType.Multi_Valued;
+	                Prompt_Type= SAPPromptType.IsM;
 
                 // Defaults win: previous values are used only when the default array is null, so
                 // an empty default array gives an empty string.
@@ -249,7 +249,7 @@ namespace Selvivik.Data
                             _Prompt_DefaultValues_URL = _Prompt_DefaultValues_URL + ((RangePromptValue)item).StartValue + " .. " + ((RangePromptValue)item).EndValue;
                             // This runs after the multi-valued check, so a range value always
                             // overrides it.
-                            Prompt_Type = SAPPromptType.Range_Value;
+                            Prompt_Type = SAPPromptType.IsR;
                         }
                     }
                 }
@@ -262,7 +262,7 @@ namespace Selvivik.Data
                         else if (item.GetType() == typeof(RangePromptValue))
                         {
                             _Prompt_DefaultValues_URL = _Prompt_DefaultValues_URL + ((RangePromptValue)item).StartValue + " .. " + ((RangePromptValue)item).EndValue;
-                            Prompt_Type = SAPPromptType.Range_Value;
+                            Prompt_Type = SAPPromptType.IsR;
                         }
                     }
                 }

@@ -442,11 +442,11 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.MultipleValues.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Range.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
                             }
 
                             // The three-character prefix is removed from every SDK name, whether
@@ -621,15 +621,15 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 if (promptNameType[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.CrystalReport_Parameter_FieldRangeValue.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (promptNameType[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.CrystalReport_Parameter_FieldDiscreteValue.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                 }
                                 if (promptNameType[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.CrystalReport_Parameter_FieldDiscreteandRangeValue.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (promptNameType.Length >= 2)
                                 {

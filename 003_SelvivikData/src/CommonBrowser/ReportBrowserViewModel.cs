@@ -270,7 +270,7 @@ namespace Selvivik.Data.CommonBrowser
 
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.QLIK)
                 {
-                    if (BIModel.BI_Conn_Type == BIConnectionType.Sitemider)
+                    if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(BIModel, true);
 
@@ -282,7 +282,7 @@ namespace Selvivik.Data.CommonBrowser
                             }
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.Webbased)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(BIModel);
                         if (BIModel.Additional_cookie != null && BIModel.Additional_cookie.Count > 0)

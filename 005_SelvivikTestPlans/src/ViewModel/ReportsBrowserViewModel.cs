@@ -264,7 +264,7 @@ namespace Selvivik.TestPlans.ViewModel
 				string skipCookies = ConfigSharedData.Instance.ConfigSettings["SkipDuplicateCookie"].ToString().ToUpper().Trim();
 				byte[] bytes = new UTF8Encoding().GetBytes(query);
 				string AdditionalHeaders = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString();
-				if (BIModel.BI_Conn_Type == BIConnectionType.SITEMINDER)
+				if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
 				{
 					Cookie_Container.CreateSiteMinderCookie(BIModel, true);
 					foreach (System.Net.Cookie passedcookie in BIModel.Additional_cookie.GetCookies(new Uri(BIModel.Additional_url)))

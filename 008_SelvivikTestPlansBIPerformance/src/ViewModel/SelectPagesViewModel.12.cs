@@ -449,11 +449,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     }
                                     else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                                     {
-                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.MULTIPLE.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
                                     }
                                     else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                                     {
-                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.RANGE.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
                                     }
                                     // The first three characters are cut off whether or not one of
                                     // the prefixes matched, so every SDK name is expected to start
@@ -633,15 +633,15 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             {
                                 if (temp_array_Keys[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.RANGEVALUE.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (temp_array_Keys[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DISCRETEVALUE.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                 }
                                 if (temp_array_Keys[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DISCRETERANGEVALUE.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                 }
                                 // With no "#_#" in the name, it keeps its full text.
                                 if (temp_array_Keys.Length >= 2)
@@ -810,15 +810,15 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 {
                                     if (tempArrayValueType[0].ToUpper().Contains("TEXT"))
                                     {
-                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.TextBox.ToString()).FirstOrDefault();
+                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Text.ToString()).FirstOrDefault();
                                     }
                                     if (tempArrayValueType[0].ToUpper().Contains("DATE"))
                                     {
-                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Calendar.ToString()).FirstOrDefault();
+                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Date.ToString()).FirstOrDefault();
                                     }
                                     if (tempArrayValueType[0].ToUpper().Contains("MENU"))
                                     {
-                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.ListBox.ToString()).FirstOrDefault();
+                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Menu.ToString()).FirstOrDefault();
                                     }
                                     if (tempArrayValueType.Length >= 2)
                                     {

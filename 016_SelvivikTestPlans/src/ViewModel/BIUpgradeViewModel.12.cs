@@ -802,15 +802,15 @@ namespace Selvivik.TestPlans.ViewModel
 							{
 								if (params_xml_values[0].ToUpper().Contains("TEXT"))
 								{
-									newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.TEXTBOX.ToString()).FirstOrDefault();
+									newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Text.ToString()).FirstOrDefault();
 								}
 								if (params_xml_values[0].ToUpper().Contains("DATE"))
 								{
-									newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.CALENDAR.ToString()).FirstOrDefault();
+									newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Date.ToString()).FirstOrDefault();
 								}
 								if (params_xml_values[0].ToUpper().Contains("MENU"))
 								{
-									newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.SELECT.ToString()).FirstOrDefault();
+									newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Menu.ToString()).FirstOrDefault();
 								}
 
 								if (params_xml_values.Length >= 2)

@@ -836,7 +836,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
-                    if (BIModel.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                    if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(BIModel, true);
                         foreach (Cookie cookie in BIModel.Additional_cookie.GetCookies(new Uri(BIModel.Additional_url)))
@@ -845,7 +845,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 InternetSetCookie(BIModel.Url, null, cookie.ToString() + @"; expires = Sun, 01-Jan-2099 00:00:00 GMT");
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(BIModel);
                         if (BIModel.Additional_cookie != null && BIModel.Additional_cookie.Count > 0)
@@ -873,7 +873,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.SELENIUM || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_SSO)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Selenium || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_SSO)
                     {
                         double timeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(BIModel, ref timeOut, true, false);

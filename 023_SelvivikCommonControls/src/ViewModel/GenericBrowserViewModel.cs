@@ -537,7 +537,7 @@ namespace Selvivik.CommonControls.ViewModel
                 string skipCookies = ConfigSharedData.Instance.ConfigSettings["SkipDuplicateCookie"].ToString().ToUpper().Trim();
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
-                    if (BIModel.BI_Conn_Type == BIConnectionType.HTTPSiteMinder)
+                    if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(BIModel, true);
                         CookieCollection cookieCollection = BIModel.Additional_cookie.GetCookies(new Uri(BIModel.Additional_url));

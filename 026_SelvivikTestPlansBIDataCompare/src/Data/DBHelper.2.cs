@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // Only the second connection matching the compare type is resolved here; for BI to
                 // BI it is a BI connection, for BI to SQL a database connection, and other types
                 // skip this step.
-                if (model.TC_Type == DataCompareTypes.BI_BI)
+                if (model.TC_Type == DataCompareTypes.ReportToReport)
                 {
 
                     if (model.BICONN_ID_TWO.Id == 0)
@@ -70,7 +70,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     }
                 }
 
-                else if (model.TC_Type == DataCompareTypes.BI_SQL)
+                else if (model.TC_Type == DataCompareTypes.ReportToQuery)
                 {
                     if (model.DBCONN_ID_TWO.Id == 0)
                     {

@@ -48,7 +48,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // Only one target kind is resolved, depending on TC_Type. For BI_DB the repository
                 // still comes from the source model, so the target models here feed nothing into
                 // the command.
-                if (runResult.Model.TC_Type == DataCompareTypes.BI_BI)
+                if (runResult.Model.TC_Type == DataCompareTypes.ReportToReport)
                 {
                     if (runResult.Model.BICONN_ID_TWO.Id == 0)
                     {
@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                         throw (new Exception("Save Pages - BI connection model can not be null."));
                     }
                 }
-                else if (runResult.Model.TC_Type == DataCompareTypes.BI_DB)
+                else if (runResult.Model.TC_Type == DataCompareTypes.ReportToQuery)
                 {
                     if (runResult.Model.DBCONN_ID_TWO.Id == 0)
                     {

@@ -224,11 +224,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private static bool PromptSingleSelected(SAPPromptTypeItem r)
         {
-            return r.Item == SAPPromptType.Single.ToString();
+            return r.Item == SAPPromptType.IsS.ToString();
         }
         private static bool PromptRangeSelected(SAPPromptTypeItem r)
         {
-            return r.Item == SAPPromptType.Range.ToString();
+            return r.Item == SAPPromptType.IsR.ToString();
         }
 
         /// <summary>

@@ -607,7 +607,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private string Validate_DetailsTarget()
         {
             var sb = new StringBuilder();
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report2BI)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Name))
                 {
@@ -619,14 +619,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     sb.AppendLine("Please Enter Target Path");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Report2DB)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
                 {
                     sb.AppendLine("Please Enter Target Query");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Report2ETL)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 // A Report-to-ETL target needs a verified test case and a component. Both checks
                 // report independently, so several messages can appear together.
@@ -904,7 +904,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             // ETL test cases and workbench schemas are restored only for Report-to-ETL
             // comparisons. A missing parameter leaves the current collections as they are.
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report2ETL)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 var etlTestCaseCollection =
                     CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.ETLTestCaseCollection);

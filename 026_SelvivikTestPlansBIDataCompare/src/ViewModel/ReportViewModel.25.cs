@@ -475,7 +475,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.SingleValuePrompt.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsS.ToString()).FirstOrDefault();
                             }
                             // The first three characters of an SDK name are the type marker
                             // checked just above, so they are cut off whatever they are. For
@@ -648,15 +648,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // of these checks sets the type.
                                     if (paramName[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                     {
-                                        newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterRangeValue.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                     }
                                     if (paramName[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                     {
-                                        newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterDiscreteValue.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                     }
                                     if (paramName[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                     {
-                                        newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterDiscreteRangeValue.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                     }
                                     if (paramName.Length >= 2)
                                     {
@@ -817,15 +817,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 if (sp[0].ToUpper().Contains("TEXT"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.textbox.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Text.ToString()).FirstOrDefault();
                                 }
                                 if (sp[0].ToUpper().Contains("DATE"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.date.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Date.ToString()).FirstOrDefault();
                                 }
                                 if (sp[0].ToUpper().Contains("MENU"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.combobox.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Menu.ToString()).FirstOrDefault();
                                 }
                                 if (sp.Count() >= 2)
                                 {

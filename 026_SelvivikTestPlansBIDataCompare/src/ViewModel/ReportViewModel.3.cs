@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void ExecuteTargetQueryAction(object obj)
         {
-            if (DataCompare_Model.Compare_Type == DataCompareTypes.BIToETL && DataCompare_Model.DBCONN_ID_TWO != null)
+            if (DataCompare_Model.Compare_Type == DataCompareTypes.ReportToETL && DataCompare_Model.DBCONN_ID_TWO != null)
             {
                 ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                 {
@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private bool SetTargetDetailsForReportToEtl()
         {
             bool is_success = true;
-            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToEtl)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 try
                 {
@@ -628,7 +628,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 string is_TargetRequired = string.Empty;
                 // Only EtlToBi sends "N"; every other type sends an empty flag.
-                if (Test_Plan.Compare_Type == DataCompareTypes.EtlToBi)
+                if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
                 {
                     is_TargetRequired = "N";
                 }
@@ -642,7 +642,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     string Target_Workbook_id = executeQueryRes.Target_Workbook_id;
                     string Target_View_id = executeQueryRes.Target_View_id;
 
-                    if (Test_Plan.Compare_Type == DataCompareTypes.BIToReport || Test_Plan.Compare_Type == DataCompareTypes.ReportToBi)
+                    if (Test_Plan.Compare_Type == DataCompareTypes.BIToReport || Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
                     {
                         // Report compares show xlsx or pdf, and other compares show csv or txt.
                         // Neither mapping yields "xls", so the xls viewer branches below are not

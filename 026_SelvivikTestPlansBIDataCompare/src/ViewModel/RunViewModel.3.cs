@@ -232,7 +232,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						}
 						// A BI target is checked only for BI-to-BI compares. DB and ETL compares
 						// check their databases instead.
-						if (base.Test_Plan.Compare_Type == DataCompareTypes.BItoBICompare)
+						if (base.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
 						{
 							base.Is_BusyModel.SetBusyIndicator(true, "Checking Target Connection ...");
 							EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs

@@ -442,7 +442,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     run_model.Model.Target_Data = Encoding.UTF8.GetBytes(DataCompareLib.Instance.GenerateCSV(trg_data_Table));
                                     run_model.Model.Target_DataTable = trg_data_Table;
                                 }
-                                else if ((run_model.Model.TC_Type == DataCompareTypes.SameDBCompare) || (run_model.Model.TC_Type == DataCompareTypes.ReportCompare))
+                                else if ((run_model.Model.TC_Type == DataCompareTypes.SameDBCompare) || (run_model.Model.TC_Type == DataCompareTypes.ReportToReport))
                                 {
                                     run_model.Source_Extract_startTime = DateTime.Now;
                                     if (run_model.Model.TC_Type == DataCompareTypes.SameDBCompare)

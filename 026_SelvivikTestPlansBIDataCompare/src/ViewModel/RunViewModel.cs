@@ -96,7 +96,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         LoadSavedTestCases();
                         CurrentStep.Parameters.SetParameterValue(ConstantNames.DataCompareModel_Collection, this.DataCompareModel_Collection);
                     }
-                    if (Test_Plan.Compare_Type == DataCompareTypes.Reports_ETL_Validation)
+                    if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
                     {
                         var etl_result = CurrentStep.Parameters.GetParameterValue(ConstantNames.ETLWorkschemaCollection);
                         if (etl_result != null)

@@ -464,15 +464,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // Parameter_Type.
                             if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISS"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.ISS.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.IsS.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.ISM.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.IsM.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.ISR.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.IsR.ToString()).FirstOrDefault();
                             }
 
                             // The first three characters are always removed, whether or not a
@@ -934,17 +934,17 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 if (strArr_bip[0].ToUpper().Contains("TEXT"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.TEXT.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.Text.ToString()).FirstOrDefault();
                                 }
 
                                 if (strArr_bip[0].ToUpper().Contains("DATE"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.DATE.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.Date.ToString()).FirstOrDefault();
                                 }
 
                                 if (strArr_bip[0].ToUpper().Contains("MENU"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.MENU.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.Menu.ToString()).FirstOrDefault();
                                 }
 
                                 if (strArr_bip.Length >= 2)

@@ -174,13 +174,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     await SaveTestCases_Import(model);
 
-                    if (model.TC_Type == DataCompareTypes.BIvsBI)
+                    if (model.TC_Type == DataCompareTypes.ReportToReport)
                     {
                         await CreateMainSourceAndTarget(model, DataCompareModelType.SourceReport);
                         await CreateMainSourceAndTarget(model, DataCompareModelType.TargetQuery);
                     }
 
-                    else if (model.TC_Type == DataCompareTypes.QueryvsBI)
+                    else if (model.TC_Type == DataCompareTypes.ReportToQuery)
                     {
                         await CreateMainSourceAndTarget(model, DataCompareModelType.SourceReport);
                         await CreateMainSourceAndTarget(model, DataCompareModelType.TargetQuery);

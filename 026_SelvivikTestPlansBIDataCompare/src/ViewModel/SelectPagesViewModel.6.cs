@@ -150,12 +150,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             await SaveTestCases_Import(page);
                             // Both compare types build the source from the source report and the
                             // target from the target query data.
-                            if (page.TC_Type == DataCompareTypes.BIReport2BIReport)
+                            if (page.TC_Type == DataCompareTypes.ReportToReport)
                             {
                                 await CreateMainSourceAndTarget(page, DataCompareModelType.SourceReport);
                                 await CreateMainSourceAndTarget(page, DataCompareModelType.TargetQuery);
                             }
-                            else if (page.TC_Type == DataCompareTypes.BIReport2Query)
+                            else if (page.TC_Type == DataCompareTypes.ReportToQuery)
                             {
                                 await CreateMainSourceAndTarget(page, DataCompareModelType.SourceReport);
                                 await CreateMainSourceAndTarget(page, DataCompareModelType.TargetQuery);

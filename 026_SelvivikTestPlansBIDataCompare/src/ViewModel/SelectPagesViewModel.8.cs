@@ -563,15 +563,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // overrides an earlier one.
                                 if (temCry[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                 {
-                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.RangeValue.ToString()).FirstOrDefault();
+                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (temCry[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                 {
-                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DiscreteValue.ToString()).FirstOrDefault();
+                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                 }
                                 if (temCry[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                 {
-                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DiscreteAndRangeValue.ToString()).FirstOrDefault();
+                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (temCry.Length >= 2)
                                 {

@@ -189,13 +189,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// SAPPromptType name with the same casing.
         /// </summary>
         private static bool isSinglePrompt(SAPPromptTypeItem r) =>
-            r.Item == SAPPromptType.Single.ToString();
+            r.Item == SAPPromptType.IsS.ToString();
 
         private static bool isMultiplePrompt(SAPPromptTypeItem r) =>
-            r.Item == SAPPromptType.Multiple.ToString();
+            r.Item == SAPPromptType.IsM.ToString();
 
         private static bool isRangePrompt(SAPPromptTypeItem r) =>
-            r.Item == SAPPromptType.Range.ToString();
+            r.Item == SAPPromptType.IsR.ToString();
 
         /// <summary>
         /// The "first" and "second" value types are the entries with Id 0 and Id 1; the range tests

@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 if (Test_Plan.BIModelTwo.Id != 0)
                 {
-                    if (Test_Plan.Compare_Type == DataCompareTypes.BIVsBI && !Test_Plan.TaskName.Equals("Performance"))
+                    if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && !Test_Plan.TaskName.Equals("Performance"))
                     {
                         TreeData.DB_Collection[0].Children.ToList().Select(c => { c.ShowInTree = Visibility.Collapsed; return c; }).ToList();
 
@@ -160,7 +160,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     }
 
-                    if (Test_Plan.Compare_Type == DataCompareTypes.DBVsBI)
+                    if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
                     {
                        ShowBothConnections = Visibility.Visible;
 

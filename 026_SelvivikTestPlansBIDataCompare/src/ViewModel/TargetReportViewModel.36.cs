@@ -478,16 +478,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// characters throws.
 									if (new_name_value_pair.Parameter_Name.ToUpper().StartsWith("ISS"))
 									{
-										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Single.ToString()).FirstOrDefault();
+										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsS.ToString()).FirstOrDefault();
 									}
 									else if (new_name_value_pair.Parameter_Name.ToUpper().StartsWith("ISM"))
 									{
-										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Multiple.ToString()).FirstOrDefault();
+										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
 									}
 
 									else if (new_name_value_pair.Parameter_Name.ToUpper().StartsWith("ISR"))
 									{
-										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Range.ToString()).FirstOrDefault();
+										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
 									}
 									new_name_value_pair.Parameter_Name = new_name_value_pair.Parameter_Name.Trim().Substring(3, new_name_value_pair.Parameter_Name.Trim().Length - 3);
 								}

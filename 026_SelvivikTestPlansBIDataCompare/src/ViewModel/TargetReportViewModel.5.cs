@@ -540,7 +540,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // The checks depend on the compare type, and other compare types produce no messages.
             // Messages are separated by new lines, and an empty result means the details are
             // valid.
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Name))
                 {
@@ -551,14 +551,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     sb.AppendLine("Please Enter Target Path");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Query_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
                 {
                     sb.AppendLine("Please Enter Target Query");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 if (SelectedTestCase == null)
                 {
@@ -591,7 +591,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             // These checks match Validate_Details line for line.
             var sb = new StringBuilder();
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Name))
                 {
@@ -602,14 +602,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     sb.AppendLine("Please Enter Target Path");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Query_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
                 {
                     sb.AppendLine("Please Enter Target Query");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 if (SelectedTestCase == null)
                 {
@@ -1195,7 +1195,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private void GetETLDataFromParameters()
         {
-            if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
 
                 var etlTestCaseValue = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.ETLTestCaseCollection);
@@ -1228,7 +1228,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             Is_BusyModel.SetBusyIndicator(true, "Loading...");
             Is_BusyModel.SetBusyIndicator(true, "Loading...");
-            if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
 
                 await Task.Run(() =>
@@ -1270,7 +1270,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // ETL_To_Report refreshes through the dispatcher, and Db_To_Db uses the
                 // target-specific loader. Other compare types load nothing more.
-                if (target_testplan.Compare_Type == Entities.DataCompareTypes.ETL_To_Report)
+                if (target_testplan.Compare_Type == Entities.DataCompareTypes.ReportToETL)
                 {
                     LoadETLConnectionData();
                 }

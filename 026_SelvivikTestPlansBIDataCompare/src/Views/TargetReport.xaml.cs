@@ -402,11 +402,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     // Rejects the case where the default format is not PDF and the dragged item is
                     // not a DashBoard. ToUpper makes "pdf" and "PDF" match. DefaultFormat must be
                     // non-null or this throws.
-                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
-                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }

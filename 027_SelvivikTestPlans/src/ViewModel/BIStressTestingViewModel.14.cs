@@ -420,15 +420,15 @@ namespace Selvivik.TestPlans.ViewModel
                             // unset, but three characters are still cut off below.
                             if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISS"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Single.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsS.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Multiple.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Range.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
                             }
                             // The first three characters are removed whatever they were.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);

@@ -805,7 +805,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
-                    if (this.BIModel.BI_Conn_Type == BIConnectionType.WithSITEMINDER)
+                    if (this.BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(this.BIModel, true);
 
@@ -818,7 +818,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(this.BIModel);
 
@@ -855,7 +855,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         }
                     }
-                      else if (this.BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_CON || this.BIModel.BI_Conn_Type == BIConnectionType.HYBRID_CON)
+                      else if (this.BIModel.BI_Conn_Type == BIConnectionType.Selenium || this.BIModel.BI_Conn_Type == BIConnectionType.HYBRID_CON)
                     {
                         double logon_Time = 0;
                         Cookie_Container.CheckSeleniumConnection(this.BIModel, ref logon_Time, true, false, false);

@@ -558,7 +558,7 @@ namespace Selvivik.Controls.ViewModel
                         {
                             OnSeleniumSelected();
                         }
-                        else if (SelectedConnectionType == BIConnectionType.ActiveDirectory_Authentication)
+                        else if (SelectedConnectionType == BIConnectionType.ActiveDirectory)
                         {
                             OnActiveDirectorySelected();
                         }

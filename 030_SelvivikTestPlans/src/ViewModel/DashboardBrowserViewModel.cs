@@ -490,7 +490,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                 }
-                else if (BIModel.BI_Conn_Type == BIConnectionType.API_WITH_BASIC_AUTH)
+                else if (BIModel.BI_Conn_Type == BIConnectionType.BasicAuthentication)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(BIModel);
                     if (BIModel.Additional_cookie != null && BIModel.Additional_cookie.Count > 0)
@@ -526,7 +526,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                 }
-                else if (BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_NORMAL || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_WEB_EMULATION)
+                else if (BIModel.BI_Conn_Type == BIConnectionType.Selenium || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_WEB_EMULATION)
                 {
                     double Timer = 0;
                     // Timer is required by the call's signature. Its value is not used afterwards.
