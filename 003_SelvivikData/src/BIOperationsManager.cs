@@ -232,7 +232,7 @@ namespace Selvivik.Data
                         Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "In Report Benchmark");
                         reportData = SAPBOServiceContext.Instance.GetReportDocumentData(BiConnection, reportId, format.ToUpper(), parameters, maxRowsCount, reportType,isNewReport, timeOut);
                     }
-                    else if (reportType == BIModelType.CRYSTALREPORT)
+                    else if (reportType == BIModelType.CrystalReport)
                     {
                         Logger4Net.Write(Selvivik.Common.Logging.LogLevel.ERROR, "In Crystal Report Benchmark");
                         reportData = SAPBOServiceContext.Instance.GetCrystalReportData(BiConnection, reportId, format.ToUpper(), parameters, maxRowsCount, isNewReport, timeOut);

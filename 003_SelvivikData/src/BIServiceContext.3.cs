@@ -594,7 +594,7 @@ namespace Selvivik.Data
 
                     try
                     {
-                        if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.PowerBI_Report)
+                        if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Report)
                             ExtractDashboardReportListTest(model);
                         else
                         {

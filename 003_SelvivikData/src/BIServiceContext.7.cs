@@ -243,7 +243,7 @@ namespace Selvivik.Data
                         Type = "UnKnown",
                         HasChild = true,
                         Image = "/Selvivik.Controls;component/Resources/Icons/sample.png",
-                        ModelType = BIModelType.Unknown
+                        ModelType = BIModelType.UnKnown
                     };
                     if (temp_item.type == Service_10G.ItemInfoType.Object)
                     {
@@ -309,7 +309,7 @@ namespace Selvivik.Data
                         Type = "UnKnown",
                         HasChild = true,
                         Image = "/Selvivik.Controls;component/Resources/Icons/sample.png",
-                        ModelType = BIModelType.Unknown
+                        ModelType = BIModelType.UnKnown
                     };
                     if (temp_item.type == Service_12C.ItemInfoType.Object)
                     {

@@ -86,9 +86,9 @@ namespace Selvivik.Data
         #region Constructor
         private BIServiceContext()
         {
-            _biLookup.Add(new BILookup() { Signature = string.Empty, Type = "Folder", HasChild = true, Image="/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.BIFOLDER});
+            _biLookup.Add(new BILookup() { Signature = string.Empty, Type = "Folder", HasChild = true, Image="/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.Folder});
             _biLookup.Add(new BILookup() { Signature = "queryitem1", Type = "Report", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Report.gif",  ModelType = BIModelType.BIANALYSIS });
-            _biLookup.Add(new BILookup() { Signature = "dashboarditem1", Type = "Folder", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",  ModelType = BIModelType.BIFOLDER });
+            _biLookup.Add(new BILookup() { Signature = "dashboarditem1", Type = "Folder", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",  ModelType = BIModelType.Folder });
             _biLookup.Add(new BILookup() { Signature = "dashboardpageitem1", Type = "Dashboard Page", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.BIPAGE });
             _biLookup.Add(new BILookup() { Signature = ".xdo", Type = "Published Report", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/PublishedReport.png", ModelType = BIModelType.BIPUBLISHREPORT });
             _biLookup.Add(new BILookup() { Signature = ".xdm", Type = "DataModel", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/datamodel.png", ModelType = BIModelType.BIDATAMODEL });

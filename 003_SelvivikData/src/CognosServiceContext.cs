@@ -44,7 +44,7 @@ namespace Selvivik.Data
                 Type = "Folder",
                 HasChild = true,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",
-                ModelType = BIModelType.FOLDER
+                ModelType = BIModelType.Folder
             });
             _biLookup.Add(new BILookup()
             {
@@ -52,7 +52,7 @@ namespace Selvivik.Data
                 Type = "Folder",
                 HasChild = true,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",
-                ModelType = BIModelType.FOLDER
+                ModelType = BIModelType.Folder
             });
             _biLookup.Add(new BILookup()
             {
@@ -60,7 +60,7 @@ namespace Selvivik.Data
                 Type = "Folder",
                 HasChild = true,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",
-                ModelType = BIModelType.FOLDER
+                ModelType = BIModelType.Folder
             });
             _biLookup.Add(new BILookup()
             {
@@ -68,7 +68,7 @@ namespace Selvivik.Data
                 Type = "Folder",
                 HasChild = true,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",
-                ModelType = BIModelType.FOLDER
+                ModelType = BIModelType.Folder
             });
             _biLookup.Add(new BILookup()
             {
@@ -76,7 +76,7 @@ namespace Selvivik.Data
                 Type = "Report",
                 HasChild = false,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Report.gif",
-                ModelType = BIModelType.REPORT
+                ModelType = BIModelType.Report
             });
             _biLookup.Add(new BILookup()
             {
@@ -84,7 +84,7 @@ namespace Selvivik.Data
                 Type = "Report",
                 HasChild = false,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Report.gif",
-                ModelType = BIModelType.REPORT
+                ModelType = BIModelType.Report
             });
             _biLookup.Add(new BILookup()
             {
@@ -100,7 +100,7 @@ namespace Selvivik.Data
                 Type = "Dashboard",
                 HasChild = true,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Dashboard.png",
-                ModelType = BIModelType.DASHBOARD
+                ModelType = BIModelType.Dashboard
             });
         }
 

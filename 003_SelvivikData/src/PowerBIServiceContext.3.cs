@@ -165,7 +165,7 @@ public List<BIModel> GetBIModelChildren(BIModel model, string DatasetId = null, 
 
                             // Datasets reuse the "Report" lookup, because no dataset-specific
                             // signature is looked up here.
-                            chidBIModelEnum = new List<BIModel>(client.Datasets.GetDatasetsInGroup(new Guid(model.Project_Id)).Value.Select(g => new BIModel(g.Id, g.Name, BIModelType.Dataset, model, g.WebUrl, string.Empty,string.Empty, lookup_DS,null)));
+                            chidBIModelEnum = new List<BIModel>(client.Datasets.GetDatasetsInGroup(new Guid(model.Project_Id)).Value.Select(g => new BIModel(g.Id, g.Name, BIModelType.DataSet, model, g.WebUrl, string.Empty,string.Empty, lookup_DS,null)));
                         }
                     }
                 }

@@ -325,7 +325,7 @@ namespace Selvivik.Data
 						// folder node copies its ids from model, so both pairs are expected to
 						// refer to the same report.
 						data = new List<BIModel>(client.Reports.GetPagesInGroup(new Guid(ProjectId), new Guid(ReportId)).Value.Select(g => new BIModel(g.Name, g.DisplayName,
-						BIModelType.PBI_Page, model, string.Empty, string.Empty, string.Empty, lookup_report, null)));
+						BIModelType.ReportPage, model, string.Empty, string.Empty, string.Empty, lookup_report, null)));
 						data.ForEach(f => { list.Add(f); });
 					}
 				}

@@ -103,8 +103,8 @@ namespace Selvivik.Data
             _biLookup.Add(new BILookup() { Signature = "project", Type = "Folder", HasChild = true, Image = "/Selvivik.ResourceManager;component/Images/Group.png", ModelType = BIModelType.WorkSpace });
             _biLookup.Add(new BILookup() { Signature = "Page", Type = "Report", HasChild = true, Image = "/Selvivik.ResourceManager;component/Images/ReportPage.png", ModelType = BIModelType.Report });
             _biLookup.Add(new BILookup() { Signature = "Dashboard", Type = "Groups", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.Dashboards });
-            _biLookup.Add(new BILookup() { Signature = "Dataset", Type = "Groups", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/datamodel.png", ModelType = BIModelType.Datasets });
-            _biLookup.Add(new BILookup() { Signature = "Dataflow", Type = "Groups", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.Datasets });
+            _biLookup.Add(new BILookup() { Signature = "Dataset", Type = "Groups", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/datamodel.png", ModelType = BIModelType.DataSets });
+            _biLookup.Add(new BILookup() { Signature = "Dataflow", Type = "Groups", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.DataSets });
             _biLookup.Add(new BILookup() { Signature = "Report", Type = "Groups", HasChild = true, Image = "/Selvivik.ResourceManager;component/Images/report.png", ModelType = BIModelType.WorkSpace });
             _biLookup.Add(new BILookup() { Signature = "PaginatedReport", Type = "PaginatedReport", HasChild = false, Image = "/Selvivik.ResourceManager;component/Images/PaginatedReport.png", ModelType = BIModelType.PaginatedReports });
             _biLookup.Add(new BILookup() { Signature = "Dashboard Page", Type = "Dashboard", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Report.png", ModelType = BIModelType.Dashboard });

@@ -181,7 +181,7 @@ namespace Selvivik.Data
                         biModel.tableau_content_url = prj_model.tableau_content_url + "/" + item.tableau_content_url;
                         // Set after Inherit so the project's model type is not kept on the
                         // workbook.
-                        biModel.ModelType = BIModelType.Tableau_Workbook;
+                        biModel.ModelType = BIModelType.TableauWorkbook;
                         if (biModel != null)
                         {
                             list.Add(biModel);

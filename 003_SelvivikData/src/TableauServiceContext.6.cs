@@ -117,7 +117,7 @@ namespace Selvivik.Data
                                 // The list is taken by reference from the dictionary, so Add
                                 // changes the cached list directly. If the key is missing, the
                                 // indexer throws and this merge is skipped, with only a log entry.
-                                collection = dictBIModelCollection[BIModelType.Tableau_User];
+                                collection = dictBIModelCollection[BIModelType.TableauUser];
                                 foreach (var mr in list)
                                 {
                                     if (collection.Where(r => r.sap_item_CUID == mr.sap_item_CUID).FirstOrDefault() == null)
@@ -125,7 +125,7 @@ namespace Selvivik.Data
                                         collection.Add(mr);
                                     }
                                 }
-                                dictBIModelCollection[BIModelType.Tableau_User] = collection;
+                                dictBIModelCollection[BIModelType.TableauUser] = collection;
                             }
                             catch (Exception ex)
                             {
@@ -166,7 +166,7 @@ namespace Selvivik.Data
                                         break;
 
                                     actualPath2 = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                                    if (model.ModelType == BIModelType.Tableau_Site)
+                                    if (model.ModelType == BIModelType.TableauSite)
                                     {
                                         // Only a site node gets the users endpoint. For any other
                                         // type, the request goes to the bare base URL.
@@ -280,7 +280,7 @@ namespace Selvivik.Data
                                 Logger4Net.WriteException(exp);
                             }
 
-                            if (model.ModelType == BIModelType.Tableau_Site)
+                            if (model.ModelType == BIModelType.TableauSite)
                             {
                                 BIModelCollection myfolders = new BIModelCollection();
                                 if (catalog != null)
@@ -348,7 +348,7 @@ namespace Selvivik.Data
                                         List<BIModel> collection_project = new List<BIModel>();
                                         try
                                         {
-                                            collection_project = dictBIModelCollection[BIModelType.Tableau_Project];
+                                            collection_project = dictBIModelCollection[BIModelType.TableauProject];
                                         }
                                         catch (Exception e)
                                         {
@@ -362,7 +362,7 @@ namespace Selvivik.Data
                                             }
                                         }
 
-                                        dictBIModelCollection[BIModelType.Tableau_Project] = collection_project;
+                                        dictBIModelCollection[BIModelType.TableauProject] = collection_project;
                                     }
                                     catch (Exception ex)
                                     {
@@ -402,7 +402,7 @@ namespace Selvivik.Data
                                         List<BIModel> collection_views = new List<BIModel>();
                                         try
                                         {
-                                            collection_views = dictBIModelCollection[BIModelType.Tableau_View];
+                                            collection_views = dictBIModelCollection[BIModelType.TableauView];
                                         }
                                         catch (Exception e)
                                         {
@@ -416,7 +416,7 @@ namespace Selvivik.Data
                                             }
                                         }
 
-                                        dictBIModelCollection[BIModelType.Tableau_View] = collection_views;
+                                        dictBIModelCollection[BIModelType.TableauView] = collection_views;
                                     }
                                     catch (Exception ex)
                                     {
@@ -432,7 +432,7 @@ namespace Selvivik.Data
                                     // Child projects of this folder come from the catalog by
                                     // Parent_Id and are turned into folder nodes. The ForEach
                                     // calls change the catalog's own items, not copies.
-                                    BIModelCollection collection_folders = new BIModelCollection(collection.ToList<BIModel>().Where<BIModel>(r => r.ModelType == BIModelType.Tableau_Project && r.Parent_Id == model.Project_Id));
+                                    BIModelCollection collection_folders = new BIModelCollection(collection.ToList<BIModel>().Where<BIModel>(r => r.ModelType == BIModelType.TableauProject && r.Parent_Id == model.Project_Id));
                                     collection_folders.ToList<BIModel>().ForEach(r => r.Paths = model.Paths + "|" + r.Name);
                                     collection_folders.ToList<BIModel>().ForEach(f => f.Tag = "project");
                                     collection_folders.ToList<BIModel>().ForEach(f => f.Name = f.Name == null ? null : f.Name);
@@ -462,11 +462,11 @@ namespace Selvivik.Data
                                         }
                                     }
 
-                                    collection_workbooks = new BIModelCollection(collection.ToList<BIModel>().Where<BIModel>(r => r.ModelType == BIModelType.Tableau_Workbook && r.Parent_Id == model.Project_Id));
+                                    collection_workbooks = new BIModelCollection(collection.ToList<BIModel>().Where<BIModel>(r => r.ModelType == BIModelType.TableauWorkbook && r.Parent_Id == model.Project_Id));
                                     collection_workbooks.ToList<BIModel>().ForEach(r => r.Paths = model.Paths + "|" + r.Name);
                                     collection_workbooks.ToList<BIModel>().ForEach(f => f.Tag = "workbook");
                                     collection_workbooks.ToList<BIModel>().ForEach(f => f.Project_Id = model.Project_Id);
-                                    collection_workbooks.ToList<BIModel>().ForEach(f => f.ModelType = BIModelType.Tableau_Workbook);
+                                    collection_workbooks.ToList<BIModel>().ForEach(f => f.ModelType = BIModelType.TableauWorkbook);
 
                                     ParallelOptions parallelOptions = new ParallelOptions();
                                     // Degree of parallelism is capped at 500. list is locked
@@ -482,7 +482,7 @@ namespace Selvivik.Data
                                             biModel.SiteId = model.SiteId;
                                             biModel.Project_Id = model.Project_Id;
                                             biModel.Paths = model.Paths + "/" + biModel.Name;
-                                            biModel.ModelType = BIModelType.Tableau_Workbook;
+                                            biModel.ModelType = BIModelType.TableauWorkbook;
                                             lock (list)
                                             {
                                                 list.Add(biModel);
@@ -510,7 +510,7 @@ namespace Selvivik.Data
                                         List<BIModel> collection_workbook_items = new List<BIModel>();
                                         try
                                         {
-                                            collection_workbook_items = dictBIModelCollection[BIModelType.Tableau_Workbook];
+                                            collection_workbook_items = dictBIModelCollection[BIModelType.TableauWorkbook];
                                         }
                                         catch (Exception e)
                                         {
@@ -525,7 +525,7 @@ namespace Selvivik.Data
                                             }
                                         }
 
-                                        dictBIModelCollection[BIModelType.Tableau_Workbook] = collection_workbook_items;
+                                        dictBIModelCollection[BIModelType.TableauWorkbook] = collection_workbook_items;
                                     }
                                     catch (Exception ex)
                                     {
@@ -546,7 +546,7 @@ namespace Selvivik.Data
                                     Selvivik.Common.Events.EventsHandler.RaiseOnBICatalogSave(model, new Selvivik.Common.Events.CommonEventArgs { Tag = model, Data = workbooks });
                                 }                                
                             }
-                            else if (model.ModelType == BIModelType.Tableau_Workbook)
+                            else if (model.ModelType == BIModelType.TableauWorkbook)
                             {
                                 List<BIModel> Site_OBJECTS_views = new List<BIModel>();
                                 actualPath2 = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
@@ -679,7 +679,7 @@ namespace Selvivik.Data
                                         for (; parentModel.Parent != null; parentModel = parentModel.Parent)
                                         {
                                             parentModel.Parent.Additional_Children = new BIModelCollection(Site_OBJECTS_views);
-                                            if (parentModel.Parent.Mapping == model.Mapping && parentModel.Parent.ModelType == BIModelType.Tableau_Site)
+                                            if (parentModel.Parent.Mapping == model.Mapping && parentModel.Parent.ModelType == BIModelType.TableauSite)
                                             {
                                                 siteModel = parentModel.Parent;
                                                 break;
@@ -723,7 +723,7 @@ namespace Selvivik.Data
                                         biModel.FromDashboard = true;
                                         biModel.Tab_Name = item.Tab_Name;
                                         biModel.Paths = model.Paths + "/" + biModel.Name;
-                                        biModel.ModelType = BIModelType.Tableau_View;
+                                        biModel.ModelType = BIModelType.TableauView;
 
                                         string[] tableau_content_url = model.tableau_content_url.Split(new string[] { "/" }, StringSplitOptions.None);
                                         string Bi_namespace_display = model.Bi_namespace_display;
@@ -767,7 +767,7 @@ namespace Selvivik.Data
                                 // workbook.
                                 continue;
                             }
-                            else if (model.ModelType == BIModelType.Tableau_Dashboard || model.ModelType == BIModelType.Tableau_View)
+                            else if (model.ModelType == BIModelType.Tableau_Dashboard || model.ModelType == BIModelType.TableauView)
                             {
                                 // For dashboards and views, the children are their worksheets,
                                 // sorted by name. This replaces list.

@@ -312,7 +312,7 @@ namespace Selvivik.Data
                                         List<BIModel> biModelList = new List<BIModel>();
                                         try
                                         {
-                                            biModelList = dictionary[BIModelType.workbook];
+                                            biModelList = dictionary[BIModelType.TableauWorkbook];
                                         }
                                         catch (Exception ex)
                                         {
@@ -326,7 +326,7 @@ namespace Selvivik.Data
                                             if (biModelList.Where<BIModel>((Func<BIModel, bool>)(r => r.Id == mr.Id)).FirstOrDefault<BIModel>() == null)
                                                 biModelList.Add(mr);
                                         }
-                                        dictionary[BIModelType.workbook] = biModelList;
+                                        dictionary[BIModelType.TableauWorkbook] = biModelList;
                                         foreach (BIModel mr in project_objects.Where<BIModel>((Func<BIModel, bool>)(r => r.Name != "Most Viewed" && r.Name != "Favorites")))
                                         {
                                             if (sub_prj.Where<BIModel>((Func<BIModel, bool>)(r => r.Id == mr.Id)).FirstOrDefault<BIModel>() == null)
@@ -400,11 +400,11 @@ namespace Selvivik.Data
                                         // folders, workbooks or data sources are presented as
                                         // workbooks. Their type and tag are rewritten to match
                                         // before they are shown.
-                                        biModelCollection = new BIModelCollection(catalogCollections.ToList<BIModel>().Where<BIModel>((Func<BIModel, bool>)(r => r.Parent_Id == model.Id && r.ModelType != BIModelType.Folder && r.ModelType != BIModelType.Workbook && r.ModelType != BIModelType.DataSource)));
+                                        biModelCollection = new BIModelCollection(catalogCollections.ToList<BIModel>().Where<BIModel>((Func<BIModel, bool>)(r => r.Parent_Id == model.Id && r.ModelType != BIModelType.Folder && r.ModelType != BIModelType.TableauWorkbook && r.ModelType != BIModelType.DataSource)));
                                         biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.SetbimodeltagNull()));
                                         biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.Tag = (object)"workbook"));
                                         biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.Inherit(model)));
-                                        biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.ModelType = BIModelType.Workbook));
+                                        biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.ModelType = BIModelType.TableauWorkbook));
                                         ParallelOptions parallelOptions = new ParallelOptions();
                                         parallelOptions.MaxDegreeOfParallelism = 500;
                                         // Each catalog workbook is processed concurrently, up to
@@ -422,7 +422,7 @@ namespace Selvivik.Data
                                             List<BIModel> biModelList = new List<BIModel>();
                                             try
                                             {
-                                                biModelList = dictionary[BIModelType.Workbook];
+                                                biModelList = dictionary[BIModelType.TableauWorkbook];
                                             }
                                             catch (Exception ex)
                                             {
@@ -436,7 +436,7 @@ namespace Selvivik.Data
                                                 if (biModelList.Where<BIModel>((Func<BIModel, bool>)(r => r.Id == mr.Id)).FirstOrDefault<BIModel>() == null)
                                                     biModelList.Add(mr);
                                             }
-                                            dictionary[BIModelType.Workbook] = biModelList;
+                                            dictionary[BIModelType.TableauWorkbook] = biModelList;
                                         }
                                         catch (Exception ex)
                                         {
@@ -460,7 +460,7 @@ namespace Selvivik.Data
                             }
                             else
                             {
-                                if (model.ModelType == BIModelType.Workbook)
+                                if (model.ModelType == BIModelType.TableauWorkbook)
                                 {
                                     List<BIModel> Site_OBJECTS_views = new List<BIModel>();
                                     ActualPath = model.SAP_Rest_Url.Split(new string[1] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault<string>();

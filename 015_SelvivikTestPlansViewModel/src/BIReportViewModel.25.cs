@@ -637,7 +637,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                                 catch
                                 {
-                                    reportModel.ModelType = BIModelType.View;
+                                    reportModel.ModelType = BIModelType.TableauView;
                                 }
 
                                 reportModel.BIModel = reportModel.UserCollection.Where(bimodel => bimodel == this.BIModel).FirstOrDefault();
@@ -652,14 +652,14 @@ namespace Selvivik.TestPlans.ViewModel
 
                                 // Crosstab is kept only for views. Other model types get Summary
                                 // instead, and any other setting passes through unchanged.
-                                if (reportModel.ModelType == BIModelType.View)
+                                if (reportModel.ModelType == BIModelType.TableauView)
                                     reportModel.Data_ResultSet = Settings.Data_ResultSet;
                                 else
                                     reportModel.Data_ResultSet = Settings.Data_ResultSet == ResultDataType.Crosstab ? ResultDataType.Summary : Settings.Data_ResultSet;
 
                                 // A workbook is expanded into its reports. Any other model type is
                                 // added as a single entry.
-                                if (reportModel.ModelType == BIModelType.Workbook)
+                                if (reportModel.ModelType == BIModelType.TableauWorkbook)
                                 {
                                     Selvivik.CommonControls.Model.Report.ReportModelCollection workbookReports = await System.Threading.Tasks.Task.Run(() => reportModel.GetReportDetails());
                                     this.ReportModelCollection.Add(workbookReports);

@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.ViewModel
 						try
 						{
 							item.final_status = EStatus.Running;
-							if(item.ModelType == BIModelType.Crystal)
+							if(item.ModelType == BIModelType.CrystalReport)
 							{
 								Logger4Net.Write(LogLevel.Debug, "ENtry Fetching worksheets.");
 	                            await Task.Run(() => item.FetchCrystalReportParameters());

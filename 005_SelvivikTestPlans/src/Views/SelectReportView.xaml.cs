@@ -466,7 +466,7 @@ namespace Selvivik.TestPlans.Views
                         {
                             // A PowerBI folder lists its contents through the service. Folders of
                             // other products fall through to no fetch at all, as do reports.
-                            if (model.ModelType == BIModelType.BIFolder && model.BI_Type.softwareType == BISoftware.POWER_BI)
+                            if (model.ModelType == BIModelType.Folder && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 var powerdatasources = await Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                 children = powerdatasources;
@@ -488,7 +488,7 @@ namespace Selvivik.TestPlans.Views
                                     model.HasChildren = false;
                                 }
                             }
-                            else if (!(model.ModelType == BIModelType.BIWorkspace || model.ModelType == BIModelType.BIFolder || model.ModelType == BIModelType.BIReport))
+                            else if (!(model.ModelType == BIModelType.BIWorkspace || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.BIReport))
                             {
                                 // Dashboards and documents do not return children here. The
                                 // extract call is awaited only for the two SAP products, and the
@@ -873,7 +873,7 @@ namespace Selvivik.TestPlans.Views
                             // can be favourites. The cast throws if any selected item is not a
                             // BIModel.
                             var selectedBIModels = xTreeView.SelectedItems.Select(r => (BIModel) r)
-                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard|| r.ModelType == BIModelType.Workbook);
+                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard|| r.ModelType == BIModelType.TableauWorkbook);
                             if (selectedBIModels.ToList().Count > 0)
                             {
                                 var a = new BIModelCollection(selectedBIModels);
@@ -895,7 +895,7 @@ namespace Selvivik.TestPlans.Views
                                 // Items are added only when the clicked node's parent is of type
                                 // BIForlder. Otherwise the existing list is saved back unchanged.
                                 // Matching by Name plus Paths keeps duplicates out.
-                                if (model.Parent != null && model.Parent.ModelType == BIModelType.BIForlder)
+                                if (model.Parent != null && model.Parent.ModelType == BIModelType.Folder)
                                 {
                                     a.ToList().ForEach(r =>
                                     {
@@ -977,7 +977,7 @@ namespace Selvivik.TestPlans.Views
                         case "RemoveFavourites":
                         {
                             var selectedBIModels = xTreeView.SelectedItems.Select(r => (BIModel) r)
-                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard || r.ModelType == BIModelType.Workbook);
+                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard || r.ModelType == BIModelType.TableauWorkbook);
                             if (selectedBIModels.ToList().Count > 0)
                             {
                                 var a = new BIModelCollection(selectedBIModels);
@@ -996,7 +996,7 @@ namespace Selvivik.TestPlans.Views
                                 // Removal passes the selected instance r rather than the matched
                                 // bIModel. The list only changes if the collection's Remove treats
                                 // r as equal to the matched item.
-                                if (model.Parent != null && model.Parent.ModelType == BIModelType.BIForlder)
+                                if (model.Parent != null && model.Parent.ModelType == BIModelType.Folder)
                                 {
                                     a.ToList().ForEach(r =>
                                     {

@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.Data
                         DataTable sortedTable = dataView.ToTable();
                         // Every row is placed under this synthetic "All Reports" root, so
                         // testPlanRuns[0] is always that root whenever the table is not null.
-                        testPlanRuns = new PBITestCaseRunModelCollection(new PBITestCaseBaseRunModel { Name = "All Reports", ModelType = BIModelType.ROOT, StartTime = runHistory.Time });
+                        testPlanRuns = new PBITestCaseRunModelCollection(new PBITestCaseBaseRunModel { Name = "All Reports", ModelType = BIModelType.Root, StartTime = runHistory.Time });
                         foreach (DataRow row in sortedTable.Rows)
                         {
                             PBITestCaseBaseRunModel runModel = GetReportRunModel(row);
@@ -231,9 +231,9 @@ namespace Selvivik.TestPlans.Data
                                         // Parent_Name stay unset.
                                         switch (runModel.ModelType)
                                         {
-                                            case BIModelType.POWERBI_REPORT:
+                                            case BIModelType.Report:
                                             case BIModelType.QUERY:
-                                            case BIModelType.VISUAL:
+                                            case BIModelType.Visual:
                                                 runModel.Parent_Name = parentRunModel.Name;
                                                 runModel.Parent = parentRunModel;
                                                 break;                                               
@@ -262,8 +262,8 @@ namespace Selvivik.TestPlans.Data
                 // flattened into one level. If the procedure returned no rows, testPlanRuns has no
                 // element 0, this line throws, and the catch below logs the error, so
                 // LoadRunTestCasesData is skipped.
-                runHistory.Tree_collection.Add(new PBITestCaseBaseRunModel { Name = testPlanRuns[0].Name, ModelType = BIModelType.ROOT, Model = testPlanRuns[0].Model });
-                runHistory.Tree_collection[0].Children = new PBITestCaseRunModelCollection(runHistory.Collection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.POWERBI_REPORT) || p.ModelType.Equals(BIModelType.FABRIC_ITEM)));
+                runHistory.Tree_collection.Add(new PBITestCaseBaseRunModel { Name = testPlanRuns[0].Name, ModelType = BIModelType.Root, Model = testPlanRuns[0].Model });
+                runHistory.Tree_collection[0].Children = new PBITestCaseRunModelCollection(runHistory.Collection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.FABRIC_ITEM)));
 
 
                 LoadRunTestCasesData(model, runHistory, runHistory.Collection);
@@ -331,14 +331,14 @@ namespace Selvivik.TestPlans.Data
                         // back to TABLEAU_VIEW.
                         if (model_type == 0 && response.PageId != 0) //Handling case for backward compatibility where pages will have 0
                         {
-                            response.Model_type = BIModelType.TABLEAU_VIEW;
+                            response.Model_type = BIModelType.TableauView;
                         }
                         else
                         {
                             response.Model_type = (BIModelType)model_type;
                         }
                     }
-                    catch { response.Model_type = BIModelType.TABLEAU_VIEW; }
+                    catch { response.Model_type = BIModelType.TableauView; }
 
                     try
                     {

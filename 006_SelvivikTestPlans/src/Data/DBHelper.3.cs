@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.Data
                                 ws.IsSaved = true;
                                 collection[0].Children.Add(ws);
                             }
-                            else if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.PowerBIReport.ToString())
+                            else if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.Report.ToString())
                                 || dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.CompareReports.ToString()))
                             {
                                 rep = new PBIReport();
@@ -111,10 +111,10 @@ namespace Selvivik.TestPlans.Data
                                 });
                                 foreach (var child in rep.Children)
                                 {
-                                    child.ModelType = Entities.BIModelType.PowerBIPage;
+                                    child.ModelType = Entities.BIModelType.ReportPage;
                                     foreach (var item in child.Children)
                                     {
-                                        item.ModelType = Entities.BIModelType.PowerBIVisual;
+                                        item.ModelType = Entities.BIModelType.Visual;
                                     }
                                 }
                                 rep.TestPlan = testPlan;
@@ -123,7 +123,7 @@ namespace Selvivik.TestPlans.Data
                                 if (biConnection != null)
                                     rep.Mapping_Connection = biConnection;
                                 rep.Children.FindItem(tc => tc.Children).ToList().ForEach(tc => { tc.BIModel = connection; });
-                                ws.ModelType = Entities.BIModelType.PowerBIReport;
+                                ws.ModelType = Entities.BIModelType.Report;
                                 ws.Description = dr["DESCRIPTION"].ToString();
                                 rep.Test_CaseId = dr["TC_ID"].ToString();
                                 rep.IsSaved = true;

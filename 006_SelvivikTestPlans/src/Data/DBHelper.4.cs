@@ -35,7 +35,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     switch (model.ModelType)
                     {
-                        case BIModelType.PowerBIPage:
+                        case BIModelType.ReportPage:
                             // Page deletion runs two procedure calls with different modes in this
                             // order, both keyed on the page id with V_TC_ID 0.
                             using (var command = DB.CreateProcedure(database, "DELETE_POWERBI_DATA"))
@@ -61,7 +61,7 @@ namespace Selvivik.TestPlans.Data
                             model.Parent.IsSaved = false;
                             Update_Report(model.Parent, bimodel, testplan);
                             break;
-                        case BIModelType.PowerBIVisual:
+                        case BIModelType.Visual:
                         case BIModelType.QlikSheet:
                             using (var command = DB.CreateProcedure(database, "DELETE_POWERBI_DATA"))
                             {

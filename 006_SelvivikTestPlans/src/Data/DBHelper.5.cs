@@ -55,9 +55,9 @@ namespace Selvivik.TestPlans.Data
                         {
                             PBITestCaseBaseRunModel runModel = new PBITestCaseBaseRunModel();
 
-                            if (dr["MODEL_TYPE"].ToString().Equals(BIModelType.PowerBI_Report.ToString()))
+                            if (dr["MODEL_TYPE"].ToString().Equals(BIModelType.Report.ToString()))
                             {
-                                runModel.ModelType = BIModelType.PowerBI_Report;
+                                runModel.ModelType = BIModelType.Report;
                                 runModel.TcRunId = int.Parse(dr["TC_RUN_ID"].ToString());
                                 runModel.TestCaseId = int.Parse(dr["TC_ID"].ToString());
                                 runModel.TestplanRunId = int.Parse(dr["TP_RUN_ID"].ToString());
@@ -114,10 +114,10 @@ namespace Selvivik.TestPlans.Data
 
                                 foreach (PBITestCaseBaseRunModel tcRunModel in runModel.Children)
                                 {
-                                    tcRunModel.ModelType = BIModelType.PowerBI_Page;
+                                    tcRunModel.ModelType = BIModelType.ReportPage;
                                     foreach (PBITestCaseBaseRunModel visualRunModel in tcRunModel.Children)
                                     {
-                                        visualRunModel.ModelType = BIModelType.PowerBI_Visual;
+                                        visualRunModel.ModelType = BIModelType.Visual;
                                     }
                                 }
 

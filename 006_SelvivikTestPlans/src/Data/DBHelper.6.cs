@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.Data
 
         // The cast holds only if every powerbi_visual model is a PBIVisual; a visual is stored
         // under its VisualId as name, all other types under Name.
-        if (model.ModelType.Equals(BIModelType.powerbi_visual))
+        if (model.ModelType.Equals(BIModelType.Visual))
         {
           command.SetParameter("V_TITLE", ((PBIVisual)model).Title);
           command.SetParameter("V_VISUALTYPE", ((PBIVisual)model).VisualType);
@@ -246,7 +246,7 @@ namespace Selvivik.TestPlans.Data
         {
           switch (model.ModelType)
           {
-            case BIModelType.powerbi_report:
+            case BIModelType.Report:
               Assign_Parameters(model, command, testPlan, ExecutedBIModel);
 
               if (model.Children.Count > 0)
@@ -369,7 +369,7 @@ namespace Selvivik.TestPlans.Data
               }
               break;
 
-            case BIModelType.powerbi_visual:
+            case BIModelType.Visual:
               Assign_Parameters(model, command, testPlan, ExecutedBIModel);
 
               break;
@@ -424,7 +424,7 @@ namespace Selvivik.TestPlans.Data
         {
           switch (model.ModelType)
           {
-            case BIModelType.powerbi_report:
+            case BIModelType.Report:
               Execute_Update_Parameters(model, command, command_Ins, testPlan, ExecutedBIModel);
               
               if (model.Children.Count > 0)
@@ -545,7 +545,7 @@ namespace Selvivik.TestPlans.Data
               }
               break;
 
-            case BIModelType.powerbi_visual:
+            case BIModelType.Visual:
               Execute_Update_Parameters(model, command, command_Ins, testPlan, ExecutedBIModel);
 
               break;

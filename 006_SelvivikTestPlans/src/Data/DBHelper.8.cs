@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.Data
                             }
                             catch
                             {
-                                report.ModelType = BIModelType.PowerBI_Report;
+                                report.ModelType = BIModelType.Report;
                             }
 
                             switch (modelType)
@@ -70,14 +70,14 @@ namespace Selvivik.TestPlans.Data
                                 case BIModelType.PowerBI_Workspace:
                                     report = new PBIWorkspace();
                                     break;
-                                case BIModelType.PowerBI_Report:
+                                case BIModelType.Report:
                                     report = new PBIReport();
                                     break;
-                                case BIModelType.PowerBI_ReportPage:
+                                case BIModelType.ReportPage:
                                     report = new PBIPage();
                                     report.IsExpanded = false;
                                     break;
-                                case BIModelType.PowerBI_Visual:
+                                case BIModelType.Visual:
                                     report = new PBIVisual();
                                     break;
                             }
@@ -391,7 +391,7 @@ namespace Selvivik.TestPlans.Data
                             }
                             // TITLE and VISUALTYPE are read without a guard. A missing column ends
                             // the whole load.
-                            if (report.ModelType.Equals(BIModelType.PowerBI_Visual))
+                            if (report.ModelType.Equals(BIModelType.Visual))
                             {
                                 (report as PBIVisual).Title = row["TITLE"].ToString();
                                 (report as PBIVisual).VisualType = row["VISUALTYPE"].ToString();
@@ -410,7 +410,7 @@ namespace Selvivik.TestPlans.Data
 
                             try
                             {
-                                if (report.ModelType.Equals(BIModelType.PowerBI_Report))
+                                if (report.ModelType.Equals(BIModelType.Report))
                                 {
                                     // BOOKMARKDATA is optional, and a missing column is skipped.
                                     // If APPLY_BOOKMARK cannot be parsed, only ApplyBookmark is
@@ -441,7 +441,7 @@ namespace Selvivik.TestPlans.Data
 
                             try
                             {
-                                if (report.ModelType.Equals(BIModelType.PowerBI_Report))
+                                if (report.ModelType.Equals(BIModelType.Report))
                                 {
                                     // If the mapping connection cannot be resolved, only the id
                                     // and connection are skipped. An error in the mapping names
@@ -499,7 +499,7 @@ namespace Selvivik.TestPlans.Data
                                         report.Parent = reportCollection[0];
                                         reportCollection[0].Children.Add(report);
                                         break;
-                                    case BIModelType.PowerBI_Report:
+                                    case BIModelType.Report:
                                         // A report is kept only when its group is already a direct
                                         // child of the workspace. Otherwise the report is silently
                                         // skipped, because rows are never deferred to wait for a
@@ -512,7 +512,7 @@ namespace Selvivik.TestPlans.Data
                                             // group is still added to Children, but its Parent is
                                             // left unset. Only the first one gets a back-reference
                                             // to the group.
-                                            if (repte.Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_Report) && p.ReportId.Equals(report.ReportId)).Count() == 0)
+                                            if (repte.Children.Where(p => p.ModelType.Equals(BIModelType.Report) && p.ReportId.Equals(report.ReportId)).Count() == 0)
                                             {
                                                 report.Parent = repte;
                                             }
@@ -520,7 +520,7 @@ namespace Selvivik.TestPlans.Data
                                         }
                                        
                                         break;
-                                    case BIModelType.PowerBI_ReportPage:
+                                    case BIModelType.ReportPage:
                                         // Pages and visuals search the whole flattened tree
                                         // through FindItem. A page attaches only to a report whose
                                         // TestCaseId equals the page's Parent_Id and whose group
@@ -528,10 +528,10 @@ namespace Selvivik.TestPlans.Data
                                         // already under that report, the new row is dropped.
                                         if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PowerBI_Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
                                         {
-                                            if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PowerBI_Report) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.TestCaseId.Equals(report.Parent_Id)).Count() > 0)
+                                            if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.TestCaseId.Equals(report.Parent_Id)).Count() > 0)
                                             {
-                                                var parentcheckval = reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PowerBI_Report) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.TestCaseId.Equals(report.Parent_Id)).FirstOrDefault();
-                                                if (parentcheckval.Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_ReportPage) && p.PageId.Equals(report.PageId)).Count() == 0)
+                                                var parentcheckval = reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.TestCaseId.Equals(report.Parent_Id)).FirstOrDefault();
+                                                if (parentcheckval.Children.Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.PageId.Equals(report.PageId)).Count() == 0)
                                                 {
                                                     report.Parent = parentcheckval;
                                                     parentcheckval.Children.Add(report);
@@ -540,7 +540,7 @@ namespace Selvivik.TestPlans.Data
                                         }
 
                                         break;
-                                    case BIModelType.PowerBI_Visual:
+                                    case BIModelType.Visual:
                                         if (reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
                                         {
                                             // Unlike the page branch, the group check here looks
@@ -548,10 +548,10 @@ namespace Selvivik.TestPlans.Data
                                             // page must match on group, report, page id and
                                             // TestCaseId. A visual whose VisualId is already
                                             // present under that page is dropped.
-                                            if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PowerBI_ReportPage) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.PageId.Equals(report.PageId) && p.TestCaseId.Equals(report.Parent_Id)).Count() > 0)
+                                            if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.PageId.Equals(report.PageId) && p.TestCaseId.Equals(report.Parent_Id)).Count() > 0)
                                             {
-                                                var parentPage = reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PowerBI_ReportPage) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.PageId.Equals(report.PageId) && p.TestCaseId.Equals(report.Parent_Id)).FirstOrDefault();
-                                                if (parentPage.Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_Visual) && p.VisualId.Equals(report.VisualId)).Count() == 0)
+                                                var parentPage = reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.PageId.Equals(report.PageId) && p.TestCaseId.Equals(report.Parent_Id)).FirstOrDefault();
+                                                if (parentPage.Children.Where(p => p.ModelType.Equals(BIModelType.Visual) && p.VisualId.Equals(report.VisualId)).Count() == 0)
                                                 {
                                                     report.Parent = parentPage;
                                                     parentPage.Children.Add(report);

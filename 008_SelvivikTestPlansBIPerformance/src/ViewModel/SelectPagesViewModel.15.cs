@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 // Plain reports, Webi and Crystal items produce no page here and return an empty
                 // collection.
-                if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Webi || model.ModelType == BIModelType.Crystal)
+                if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Webi || model.ModelType == BIModelType.CrystalReport)
                 {
                     return infoCollection;
                 }
@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     infoCollection.Add(dashboardPage);
                 }
 
-                if (model.ModelType == BIModelType.TableauReport || model.ModelType == BIModelType.Dashboard_Tabs || model.ModelType == BIModelType.Report_Page || model.ModelType == BIModelType.Infoview_Content || model.ModelType == BIModelType.Infoview_Publication || model.ModelType == BIModelType.Sap_Dashboard_Page)
+                if (model.ModelType == BIModelType.TableauReport || model.ModelType == BIModelType.Dashboard_Tabs || model.ModelType == BIModelType.ReportPage || model.ModelType == BIModelType.Infoview_Content || model.ModelType == BIModelType.Infoview_Publication || model.ModelType == BIModelType.Sap_Dashboard_Page)
                 {
                     PerformanceModel info = new PerformanceModel()
                     {

@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.ViewModel
                     BIModel model_temp = (BIModel)BIConnectionOne.Clone();
                     model_temp.Paths = model.Paths.ToString();
                     model_temp.ModelType = model.ModelType;
-                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Workbook)
+                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.TableauWorkbook)
                     {
                         // Paths are compared case-insensitively, so a report already in the
                         // selection under different casing is not added twice.
@@ -117,7 +117,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     return;
                 }
-                if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.Dataset)
+                if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.DataSet)
                 {
                     // For PowerBI datasets the busy indicator is cleared before dispatching,
                     // because the return leaves through the finally block but the dispatched view
@@ -146,7 +146,7 @@ namespace Selvivik.TestPlans.ViewModel
                         model_temp.Workbook_id = model.Report_Id;
                     }
                     // Unlike the loader above, Page items are also recorded in the selection here.
-                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Workbook || model.ModelType == BIModelType.Page)
+                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.TableauWorkbook || model.ModelType == BIModelType.Page)
                     {
                         List<string> matches = selectedPaths.Where(r => r.ToUpper() == model_temp.Paths.ToUpper()).ToList();
                         if (matches == null || matches.Count <= 0)

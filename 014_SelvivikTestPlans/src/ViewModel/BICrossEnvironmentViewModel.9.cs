@@ -190,7 +190,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
                         }
                     }
                 }
-                else if (model.ModelType == BIModelType.Workbook)
+                else if (model.ModelType == BIModelType.TableauWorkbook)
                 {
                     Logger4Net.Write(LogLevel.Information, string.Format("Retreiving workbook: {0} views..", model.Name));
                     // Workbook views are requested again on every visit, unlike the containers

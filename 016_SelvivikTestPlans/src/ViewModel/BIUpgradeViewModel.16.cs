@@ -527,7 +527,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
                     }
                 }
-                else if (model.ModelType == BIModelType.Tableau_Workbook)
+                else if (model.ModelType == BIModelType.TableauWorkbook)
                 {
                     Logger4Net.Write(LogLevel.Info, $"Retreiving workbook: {model.Name} views..");
                     // Workbook views are always fetched, even when children are already loaded.

@@ -45,7 +45,7 @@ namespace Selvivik.TestPlans.ViewModel
                     connModel1.tableau_content_url = reportTestCase.ReportPath;
                     // For every type except a server site, the last path segment is the sheet name
                     // and is cut off the content URL.
-                    if (reportTestCase.ModelType != Entities.BIModelType.Tableau_Server_Site)
+                    if (reportTestCase.ModelType != Entities.BIModelType.TableauSite)
                         connModel1.tableau_content_url = reportTestCase.ReportPath.Substring(0, reportTestCase.ReportPath.LastIndexOf('/'));
 
                     // The +6 skips past the word "sheets" itself. For "site/sheets/Book/View" the
@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
                         connModel1.tableau_content_url = connModel1.tableau_content_url.Substring(0, connModel1.tableau_content_url.LastIndexOf('/'));
 
                     string sheetName = string.Empty;
-                    if (reportTestCase.ModelType != Entities.BIModelType.Tableau_Server_Site)
+                    if (reportTestCase.ModelType != Entities.BIModelType.TableauSite)
                         sheetName = HttpUtility.UrlEncode(reportTestCase.ReportPath.Split('/').Last());
 
                     // The capture flags and the row limit are added after any parameters already
@@ -108,7 +108,7 @@ namespace Selvivik.TestPlans.ViewModel
                     string sheetNameMM = reportTestCase.ReportPath.Split('/').Last(); ;
                     // For a server site, the sheet name comes from the first child report when
                     // there is one.
-                    if (reportTestCase.ModelType == Entities.BIModelType.Tableau_Server_Site && reportTestCase.Children.Count > 0)
+                    if (reportTestCase.ModelType == Entities.BIModelType.TableauSite && reportTestCase.Children.Count > 0)
                         sheetNameMM = reportTestCase.Children[0].ReportPath.Split('/').Last();
 
                     DataTable capture_steps = service.PrepareSeleniumStepsForCapture(sheetNameMM, reportTestCase.Dashboard, selectedMarks, selectedFilters,

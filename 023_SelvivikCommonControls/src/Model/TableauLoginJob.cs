@@ -270,7 +270,7 @@ namespace Selvivik.CommonControls.Model
 			objBIMOdel.tableau_content_url = biObject.Path;
 			TableauObject tableauObj = biObject as TableauObject;
 			// Workbooks are opened through their Tag rather than their Path.
-			if (tableauObj.Type == BIModelType.WorkBook)
+			if (tableauObj.Type == BIModelType.TableauWorkbook)
 			{
 				objBIMOdel.tableau_content_url = biObject.Tag;
 			}
@@ -379,7 +379,7 @@ namespace Selvivik.CommonControls.Model
 
 			objBIMOdel.tableau_content_url = biObject.Path;
 			TableauObject tableauObj = biObject as TableauObject;
-			if (tableauObj.Type == BIModelType.WorkBook)
+			if (tableauObj.Type == BIModelType.TableauWorkbook)
 			{
 				objBIMOdel.tableau_content_url = biObject.Tag;
 			}

@@ -422,7 +422,7 @@ namespace Selvivik.CommonControls.ViewModel
                     // and dashboards are kept; an empty Collection throws here and is only logged.
                     this.PowerBIReport_Run_History = new PBITestCaseRunModelCollection(
                         PowerBI_Run_History.Collection[0].Children.FindItem(p => p.Children)
-                        .Where(p => p.ModelType.Equals(BIModelType.PBIReport) || p.ModelType.Equals(BIModelType.PBIDashboard)));
+                        .Where(p => p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.PBIDashboard)));
                 }
                 else if (this.Selected_TpHistType == TPHistType.BIUpgrade.ToString())
                 {

@@ -123,7 +123,7 @@ namespace Selvivik.CommonControls.Views
                                 if (testPlan.TaskName.Equals("DataCompare"))
                                 {
                                     string datasetId = string.Empty;
-                                    if(BIModelType.PowerBIReport.Equals(model.ModelType))
+                                    if(BIModelType.Report.Equals(model.ModelType))
                                     {
                                         // Only a PowerBIReport node passes its parent's dataset
                                         // id. Every other node passes an empty id.
@@ -149,7 +149,7 @@ namespace Selvivik.CommonControls.Views
                                 else
                                 {
                                     string datasetId = string.Empty;
-                                    if (BIModelType.PowerBIReport.Equals(model.ModelType))
+                                    if (BIModelType.Report.Equals(model.ModelType))
                                     {
                                         datasetId = model.Parent.DataSetId;
                                     }
@@ -198,7 +198,7 @@ namespace Selvivik.CommonControls.Views
                                         string datasetId = string.Empty;
                                         // In this branch a PowerBIReport uses its parent's dataset
                                         // id, and every other node uses its own.
-                                        if (BIModelType.PowerBIReport.Equals(model.ModelType))
+                                        if (BIModelType.Report.Equals(model.ModelType))
                                         {
                                             datasetId = model.Parent.DataSetId;
                                         }
@@ -216,7 +216,7 @@ namespace Selvivik.CommonControls.Views
                                     else
                                     {
                                         string datasetId = string.Empty;
-                                        if (BIModelType.PowerBIReport.Equals(model.ModelType))
+                                        if (BIModelType.Report.Equals(model.ModelType))
                                         {
                                             datasetId = model.Parent.DataSetId;
                                         }

@@ -45,7 +45,7 @@ namespace Selvivik.CommonControls.Views
                     {
                         // Ids are compared exactly after splitting. Spaces after commas are not
                         // trimmed, so an id such as " abc" will not match and stays unselected.
-                        PBITestCaseBase testcase = Report.Children.Where(p => p.ModelType == BIModelType.PowerBI_Page && p.PageId.Equals(page)).FirstOrDefault();
+                        PBITestCaseBase testcase = Report.Children.Where(p => p.ModelType == BIModelType.ReportPage && p.PageId.Equals(page)).FirstOrDefault();
                         if (testcase != null)
                         {
                             ((PBIPage)testcase).IsSelected = true;
@@ -61,7 +61,7 @@ namespace Selvivik.CommonControls.Views
                 // The grid shows only page children. This is a LINQ query re-evaluated on
                 // enumeration, so later changes to Report.Children show up when the grid re-reads
                 // it.
-                Pages_Data.ItemsSource = Report.Children.Where(p => p.ModelType == BIModelType.PowerBI_Page);
+                Pages_Data.ItemsSource = Report.Children.Where(p => p.ModelType == BIModelType.ReportPage);
 
                 this.selected_bookmark = select_bookmark;
 
@@ -150,7 +150,7 @@ namespace Selvivik.CommonControls.Views
                         {
                             for (int i = 1; i < Report.Children.Count; i++)
                             {
-                                if (Report.Children[i].ModelType == BIModelType.PowerBI_Page)
+                                if (Report.Children[i].ModelType == BIModelType.ReportPage)
                                 {
                                     Report.Children.RemoveAt(i);
                                     i--;
@@ -188,7 +188,7 @@ namespace Selvivik.CommonControls.Views
                     {
                         foreach (var page in select_pages)
                         {
-                            var testcase = Report.Children.Where(p => p.ModelType == BIModelType.PowerBI_Page && p.PageId.Equals(page)).FirstOrDefault();
+                            var testcase = Report.Children.Where(p => p.ModelType == BIModelType.ReportPage && p.PageId.Equals(page)).FirstOrDefault();
                             if (testcase != null)
                             {
                                 ((PBIPage)testcase).IsSelected = true;
@@ -202,7 +202,7 @@ namespace Selvivik.CommonControls.Views
 
                     // The source is reassigned because Report.Children may now be a new
                     // collection.
-                    Pages_Data.ItemsSource = Report.Children.Where(p => p.ModelType == BIModelType.PowerBI_Page);
+                    Pages_Data.ItemsSource = Report.Children.Where(p => p.ModelType == BIModelType.ReportPage);
 
                 }
             }

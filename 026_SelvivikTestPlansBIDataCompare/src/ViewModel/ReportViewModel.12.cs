@@ -106,7 +106,7 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
         BIModel reportModel = bimodel;
         // A dragged visual is captured through its report, two levels up in the parent chain; any
         // other model type is used as the report itself.
-        if (bimodel.ModelType.Equals((object) BIModelType.PBI_VISUAL))
+        if (bimodel.ModelType.Equals((object) BIModelType.Visual))
           reportModel = bimodel.Parent.Parent;
         PBIReport pbiReport1 = new PBIReport(reportModel);
         ((PBITestCaseBase) pbiReport1).TestPlan = this.Test_Plan;

@@ -91,7 +91,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // then that view's Worksheet children. These worksheets become the selectable
                     // sheet names.
                     List<BIModel> res_views_sheets = res_reports.FindItem(p => p.Children)
-                        .Where(p => p.ModelType.Equals(BIModelType.View))
+                        .Where(p => p.ModelType.Equals(BIModelType.TableauView))
                         .Where(p => p.View_id.Equals(this.captureModel.Source_View_id))
                         .ToList()
                         .FindItem(p => p.Children)

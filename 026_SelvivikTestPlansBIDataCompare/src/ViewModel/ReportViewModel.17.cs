@@ -167,7 +167,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 BIModel = UserCollection_One.Where(x => (x.SAP_REPORT_CUID == DataCompare_Model.Source_SAP_REPORT_CUID)).FirstOrDefault(),
                                 TestPlan = Test_Plan,
                                 TestCaseId = DataCompare_Model.TestCaseId,
-                                ModelType = BIModelType.PowerBI_Page,
+                                ModelType = BIModelType.ReportPage,
                                 Get_Page_Filters = true,
                                 FilterTableList = powerbiTableList
                             };
@@ -183,7 +183,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 BIModel = UserCollection_One.Where(x => (x.SAP_REPORT_CUID == DataCompare_Model.Source_SAP_REPORT_CUID)).FirstOrDefault(),
                                 TestPlan = Test_Plan,
                                 TestCaseId = DataCompare_Model.TestCaseId,
-                                ModelType = BIModelType.PowerBI_Visual,
+                                ModelType = BIModelType.Visual,
                                 Get_Visual_Filters = true,
                                 FilterTableList = powerbiTableList
                             };
@@ -263,7 +263,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 BIModel = UserCollection_Two.Where(x => (x.SAP_REPORT_CUID == DataCompare_Model.Target_SAP_REPORT_CUID)).FirstOrDefault(),
                                 TestPlan = Test_Plan,
                                 TestCaseId = DataCompare_Model.TestCaseId,
-                                ModelType = BIModelType.PowerBI_Page,
+                                ModelType = BIModelType.ReportPage,
                                 Get_Page_Filters = true,
                                 FilterTableList = powerbiTableList
                             };
@@ -279,7 +279,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 BIModel = UserCollection_Two.Where(x => (x.SAP_REPORT_CUID == DataCompare_Model.Target_SAP_REPORT_CUID)).FirstOrDefault(),
                                 TestPlan = Test_Plan,
                                 TestCaseId = DataCompare_Model.TestCaseId,
-                                ModelType = BIModelType.PowerBI_Visual,
+                                ModelType = BIModelType.Visual,
                                 Get_Visual_Filters = true,
                                 FilterTableList = powerbiTableList
                             };
@@ -367,7 +367,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     // Only a Tableau view gets a preselected VizObject named after that side's
                     // report. For other types the window receives an empty list.
-                    if (type == BIModelType.Tableau_VIEW)
+                    if (type == BIModelType.TableauView)
                     {
                         workbookobjmodelist.Add(new VizObject()
                         {
@@ -390,7 +390,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         objview.View_id = DataCompare_Model.Source_View_id;
                         objview.Worksheet_Id = DataCompare_Model.Source_worksheet_id;
 
-                        if (DataCompare_Model.Source_ModelType == BIModelType.Tableau_VIEW)
+                        if (DataCompare_Model.Source_ModelType == BIModelType.TableauView)
                         {
                             objview.Worksheet_Name = DataCompare_Model.Source_Name;
                         }

@@ -110,7 +110,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameter_collections = SAPBOServiceContext.Instance.GetReportPrompts(connModel, tab_name,
                             report_type_base, Settings.TimeOut);
                     }
-                    else if (report_type_base == BIModelType.CRYSTAL)
+                    else if (report_type_base == BIModelType.CrystalReport)
                     {
                         parameter_collections = SAPBOServiceContext.Instance.GetCrystalReportPrompts(connModel, objectID,
                             Settings.TimeOut);
@@ -161,7 +161,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         new_param_collection += m1.Prompt_Label_URL + " = " + new_param_values + "&";
                                     }
                                 }
-                                else if (report_type_base == BIModelType.CRYSTAL)
+                                else if (report_type_base == BIModelType.CrystalReport)
                                 {
                                     var new_param_values = m1.CrystalPrompt_CurrentValues;
                                     // Crystal entries take the form "<promptType>#_#<label> =

@@ -336,7 +336,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // uses UserCollection_Two. A miss sets BICONN_ID_TWO to null.
                                     DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_One.Where(p=>p==BIModel_Two).FirstOrDefault();
 
-                                    BIModelType modeltype = BIModelType.Unknown;
+                                    BIModelType modeltype = BIModelType.UnKnown;
                                     try
                                     {
                                         // Enum.Parse is case-sensitive here. A missing type
@@ -346,7 +346,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                     catch
                                     {
-                                        modeltype = BIModelType.Unknown;
+                                        modeltype = BIModelType.UnKnown;
                                     }
                                     DataCompare_Model.Model_type = modeltype;
                                     DataCompare_Model.Target_ModelType = modeltype;

@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 			try {
 				DataCompareModel model1 = new DataCompareModel();
 				DataCompareModelCollection reportModels = new DataCompareModelCollection();
-				if (model.ModelType == BIModelType.PowerBIPage) {
+				if (model.ModelType == BIModelType.ReportPage) {
 					if(DataCompare_Model.DefaultFormat.Equals("PDF")) {
 						PBIReport PBIReport = new PBIReport() {
 							Name = model.Parent.Parent.Name,
@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 							ReportId = model.Parent.Parent.Report_Id,
 							BIModel = DataCompare_Model.BICONN_ID_ONE,
 							EmbedUrl = model.Parent.Parent.EmbedUrl,
-							ModelType = BIModelType.PBIReport
+							ModelType = BIModelType.Report
 						};
 						// Finds the node whose Project_Id matches the name of the picked page's
 						// parent, so that its PowerBIVisual children can be added as pages next to
@@ -63,7 +63,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 						}
 						if (pages.Children.Count() > 0) {
 							foreach (var item in pages.Children) {
-								if (item.ModelType.Equals(BIModelType.PowerBIVisual)) {
+								if (item.ModelType.Equals(BIModelType.Visual)) {
 							 PBIPage page = new PBIPage(item) {
 									ReportId = model.Parent.Parent.Report_Id,
 									GroupId = model.Parent.Parent.Group_Id
@@ -77,7 +77,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 						ApplicationDispatcher.Instance.Dispatch(() => {
 						DataCompare_Model.BICONN_ID_ONE.LoadUIData();
 						});
-					} else if (model.ModelType == BIModelType.PowerBIPage) {
+					} else if (model.ModelType == BIModelType.ReportPage) {
 						Is_BusyModel.SetBusyIndicator(false);
 						ApplicationDispatcher.Instance.Dispatch(() => {
 							MessageBox.Show("Please select PowerBI Report.", "ALert");
@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 						DataCompare_Model.SourceBookmarkData = bookmarkdata;
 						DataCompare_Model.Source_Coordinates = model1.Source_Coordinates;
 						DataCompare_Model.Target_Coordinates = model1.Target_Coordinates;
-						if (model.ModelType == BIModelType.PowerBIPage) {
+						if (model.ModelType == BIModelType.ReportPage) {
 							DataCompare_Model.SourceBookmark_Id = model.Name;
 							DataCompare_Model.SourceBookmark_Name = model.Project_Id;
 						}
@@ -164,8 +164,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 							// mismatch an alert is shown, the busy state is cleared, the source
 							// fields are reset, and the method returns before the comparison
 							// starts.
-							if (DataCompare_Model.Model_type.Equals(BIModelType.PowerBIReport)) {
-								if (!DataCompare_Model.Source_ModelType.Equals(BIModelType.PowerBIReport)) {
+							if (DataCompare_Model.Model_type.Equals(BIModelType.Report)) {
+								if (!DataCompare_Model.Source_ModelType.Equals(BIModelType.Report)) {
 									Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters {
 										Content = new TextBlock {
 											MaxWidth = 350,
@@ -205,8 +205,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 									DataCompare_Model.Source_PageNames = string.Empty;
 									return;
 								}
-							} else if (DataCompare_Model.Model_type.Equals(BIModelType.PBIReport)) {
-								if (!DataCompare_Model.Source_ModelType.Equals(BIModelType.PBIReport)) {
+							} else if (DataCompare_Model.Model_type.Equals(BIModelType.Report)) {
+								if (!DataCompare_Model.Source_ModelType.Equals(BIModelType.Report)) {
 									Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters {
 										Content = new TextBlock {
 											MaxWidth = 350,

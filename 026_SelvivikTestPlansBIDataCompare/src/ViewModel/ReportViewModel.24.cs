@@ -254,7 +254,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     isRestrictedUser = true;
                                     Microsoft.PowerBI.Api.Models.EffectiveIdentity identity = new Microsoft.PowerBI.Api.Models.EffectiveIdentity();
-                                    if (!report.Model_type.Equals(BIModelType.PBI_PaginatedReport))
+                                    if (!report.Model_type.Equals(BIModelType.PaginatedReport))
                                     {
                                         List<string> roles = new List<string>();
                                         // Roles is a comma-separated string. For example, "A, B"
@@ -296,7 +296,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 CancellationToken cancellationToken = new CancellationToken();
                                 try
                                 {
-                                    if (report.Model_type.Equals(BIModelType.PBI_PaginatedReport))
+                                    if (report.Model_type.Equals(BIModelType.PaginatedReport))
                                     {
                                         var sourceDataTask = PowerBIServiceContext.Instance.Export_Paginated_Report(new Guid(report.Source_Workbook_id), new Guid(report.Source_Project_Id), "PDF", Settings.TimeOut, cancellationToken, modal, identities, isRestrictedUser);
                                         // Wait blocks the calling thread on the export. Any

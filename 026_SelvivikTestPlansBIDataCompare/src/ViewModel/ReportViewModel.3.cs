@@ -963,11 +963,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // and value in " #_# " and " #-# " markers. The continue keeps
                                     // the C# SDK branches below from appending the same row a
                                     // second time.
-                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal || e.ModelType == BIModelType.SapDashboard)
+                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport || e.ModelType == BIModelType.SapDashboard)
                                     {
                                         if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
                                         {
-                                            if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
+                                            if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport)
                                             {
                                                 param_collectionvalue += row.Parameter_Type.Item.ToString() + param_name + "=" +
                                                                   HttpUtility.UrlEncode(row.Parameter_Value) + "&";
@@ -979,7 +979,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             continue;
                                         }
                                     }
-                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
+                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport)
                                     {
                                         if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                         {

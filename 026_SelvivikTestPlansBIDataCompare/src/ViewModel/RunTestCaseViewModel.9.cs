@@ -161,7 +161,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Logger4Net.Write(LogLevel.Info, "In Report Benchmark");
                             reportData = SAPBOServiceContext.Instance.GetReportDocumentData(Report_Connection, reportId, report.DefaultFormat, parameters, report.Settings.ReportRowsCount, modelType, report.Is_New, Settings.TimeOut);
                         }
-                        else if (modelType == BIModelType.Crystal_Report)
+                        else if (modelType == BIModelType.CrystalReport)
                         {
                             Logger4Net.Write(LogLevel.Info, "In Crystal Report Benchmark");
                             reportData = SAPBOServiceContext.Instance.GetCrystalReportData(Report_Connection, reportId, report.DefaultFormat, parameters, report.Settings.ReportRowsCount, report.Is_New, Settings.TimeOut);
@@ -208,7 +208,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 try
                                 {
                                     CancellationToken cancellationToken = default(CancellationToken);
-                                    if (report.Model_type.Equals(BIModelType.Paginated_Report))
+                                    if (report.Model_type.Equals(BIModelType.PaginatedReport))
                                     {
                                         Task<byte[]> exportTask = PowerBIServiceContext.Instance.Export_Paginated_Report(new Guid(report.Source_Workbook_id), new Guid(report.Source_Project_Id), "PDF", Settings.TimeOut, cancellationToken, Report_Connection, identities, isEffectiveIdentity);
                                         exportTask.Wait();
@@ -271,7 +271,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 try
                                 {
                                     CancellationToken cancellationToken = default(CancellationToken);
-                                    if (report.Model_type.Equals(BIModelType.Paginated_Report))
+                                    if (report.Model_type.Equals(BIModelType.PaginatedReport))
                                     {
                                         Task<byte[]> exportTask = PowerBIServiceContext.Instance.Export_Paginated_Report(new Guid(report.Target_Workbook_id), new Guid(report.Target_Project_Id), "PDF", Settings.TimeOut, cancellationToken, Report_Connection, identities, isEffectiveIdentity);
                                         exportTask.Wait();

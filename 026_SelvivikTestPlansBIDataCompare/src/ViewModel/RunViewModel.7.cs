@@ -223,7 +223,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     // Paginated reports get an identity with the user name only.
                                     // Other reports also bind the dataset id and the role names.
-                                    if (!report.Model_type.Equals(BIModelType.PowerBI_Paginated_Report))
+                                    if (!report.Model_type.Equals(BIModelType.PaginatedReport))
                                     {
                                         foreach (var item in report.Source_UserandRoles.Roles.Split(','))
                                         {
@@ -259,7 +259,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                             try
                             {
-                                if (report.Model_type.Equals(BIModelType.PowerBI_Paginated_Report))
+                                if (report.Model_type.Equals(BIModelType.PaginatedReport))
                                 {
                                     var target = PowerBIServiceContext.Instance.Export_Paginated_Report(new Guid(report.Source_Workbook_id), new Guid(report.Source_Project_Id), "PDF",Settings.TimeOut, cancellationToken, bIModel, roles, isServer);
 
@@ -325,7 +325,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 List<string> roleNames = new List<string>();
                                 if (report.Target_UserandRoles.Roles.Count() > 0)
                                 {
-                                    if (!report.Model_type.Equals(BIModelType.PowerBI_Paginated_Report))
+                                    if (!report.Model_type.Equals(BIModelType.PaginatedReport))
                                     {
                                         foreach (var item in report.Target_UserandRoles.Roles.Split(','))
                                         {
@@ -359,7 +359,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                           
                             try
                             {
-                               if (report.Model_type.Equals(BIModelType.PowerBI_Paginated_Report))
+                               if (report.Model_type.Equals(BIModelType.PaginatedReport))
                                 {
                                     var target = PowerBIServiceContext.Instance.Export_Paginated_Report(new Guid(report.Target_Workbook_id), new Guid(report.Target_Project_Id), "PDF",Settings.TimeOut, cancellationToken, bIModel, roles, isServer);
 

@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // string is returned.
                             strPrompts = await Task.Run(() => Selvivik.Data.SAPBOServiceContext.Instance.GetWebiReportPrompts(model.Target_Path, model.BICONN_ID_TWO, temp_docid, true));
                         }
-                        else if (model.Model_type == BIModelType.CRYSTAL)
+                        else if (model.Model_type == BIModelType.CrystalReport)
                         {
                             strPrompts = await Task.Run(() => Selvivik.Data.SAPBOServiceContext.Instance.GetReportRESTPrompts(model.BICONN_ID_TWO, docID));
                         }
@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
 
-                                    if (model.Model_type == BIModelType.CRYSTAL)
+                                    if (model.Model_type == BIModelType.CrystalReport)
                                     {
                                         string temp_cr_pmt_ca_value = promptM.CrystalPrompt_CurrentValues;
 
@@ -686,7 +686,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS) && (model.Model_type == BIModelType.CRYSTAL))
+                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS) && (model.Model_type == BIModelType.CrystalReport))
                         {
                             string[] strKeysn = new string[1];
                             strKeysn[0] = "#_#";

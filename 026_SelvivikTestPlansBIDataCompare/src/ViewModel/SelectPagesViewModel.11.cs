@@ -229,7 +229,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // SAP picks its dialog by model type and SDK type. DASHBOARD or WORKSPACE
                         // uses the JAVA or REST control, and CRYSTAL uses the Crystal control. Any
                         // other combination leaves the window without content.
-                        if (TargetModel.Model_type == BIModelType.DASHBOARD || TargetModel.Model_type == BIModelType.WORKSPACE)
+                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WORKSPACE)
                         {
                             if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA)
                             {
@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // This is a separate if, not an else, so the REST check runs even after
                         // the JAVA check above.
-                        if (TargetModel.Model_type == BIModelType.DASHBOARD || TargetModel.Model_type == BIModelType.WORKSPACE)
+                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WORKSPACE)
                         {
                             if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                             {
@@ -266,7 +266,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         }
 
-                        if (TargetModel.Model_type == BIModelType.CRYSTAL)
+                        if (TargetModel.Model_type == BIModelType.CrystalReport)
                         {
                             SAPCrystalPageParameters Sapreports = new SAPCrystalPageParameters
                             {

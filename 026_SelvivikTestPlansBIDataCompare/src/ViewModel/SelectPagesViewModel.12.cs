@@ -364,7 +364,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
             try
             {
-                if (model.ModelType == BIModelType.ROOT || model.ModelType == BIModelType.SERVER || model.ModelType == BIModelType.FOLDER)
+                if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.SERVER || model.ModelType == BIModelType.Folder)
                 {
                     return collection;
                 }

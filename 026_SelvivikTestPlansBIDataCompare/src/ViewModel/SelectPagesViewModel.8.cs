@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 return SAPBOServiceContext.Instance.getSAP_Parameter_Values2(model.BICONN_ID_ONE, Convert.ToInt64(temp_docid));
                             });
                         }
-                        else if (model.Model_type == BIModelType.Crystal)
+                        else if (model.Model_type == BIModelType.CrystalReport)
                         {
                             result_SAP = await Task.Run(() => SAPBOServiceContext.Instance.getSAP_UNX_ParametersJson(model.BICONN_ID_ONE, doc_id, ""));
                         }
@@ -130,7 +130,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         var defValues = d.Prompt_DefaultValues_REST;
                                         sourceParameters = sourceParameters + d.Prompt_Label_URL + " = " + defValues + "&";
                                     }
-                                    else if (model.Model_type == BIModelType.Crystal)
+                                    else if (model.Model_type == BIModelType.CrystalReport)
                                     {
                                         string tempvalue = d.CrystalPrompt_CurrentValues;
                                         tempvalue = d.CrystalPromptValue_Type + " #-# " + tempvalue;
@@ -551,7 +551,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
 
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.Crystal)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.CrystalReport)
                         {
                             string[] sep_crystal_1 = { "#_#" };
                             string[] sep_crystal_2 = { "#-#" };

@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // When a report-level node is dragged, its grandparent is used to build the
                 // report, while the page is still built from the dragged node's parent and the
                 // visual from the dragged node itself.
-                if (bimodel.ModelType.Equals(BIModelType.REPORT))
+                if (bimodel.ModelType.Equals(BIModelType.Report))
                 {
                     model = bimodel.Parent.Parent;
                 }

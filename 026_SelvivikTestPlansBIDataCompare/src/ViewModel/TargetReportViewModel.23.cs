@@ -172,7 +172,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 Name = DataCompare_Model.Source_View_id, GroupId = DataCompare_Model.Source_Project_Id, ReportId = DataCompare_Model.Source_Workbook_id,
                                 Parent = reportObj, BIModel = UserCollection_One.Where(e => e == UserCollection_One.SelectedModel).FirstOrDefault(),
-                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIPage,
+                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.ReportPage,
                                 Get_Page_Filters = true, FilterTableList = tableList
                             };
                             var visualObj = new PBIVisual
@@ -181,7 +181,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 VisualId = DataCompare_Model.Source_Name, GroupId = DataCompare_Model.Source_Project_Id,
                                 ReportId = DataCompare_Model.Source_Workbook_id, Parent = pageObj, 
                                 BIModel = UserCollection_One.Where(e => e == UserCollection_One.SelectedModel).FirstOrDefault(),
-                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIVisual,
+                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.Visual,
                                 Get_Visual_Filters = true, FilterTableList = tableList
                             };
                             // Each child gets its Parent in its initializer, and the Children
@@ -252,14 +252,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 Name = DataCompare_Model.Target_View_id, GroupId = DataCompare_Model.Target_Project_Id, ReportId = DataCompare_Model.Target_Workbook_id,
                                 Parent = reportObj, BIModel = UserCollection_Two.Where(e => e == UserCollection_Two.SelectedModel).FirstOrDefault(), TestPlan = Test_Plan,
-                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIPage, Get_Page_Filters = true, FilterTableList = tableList
+                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.ReportPage, Get_Page_Filters = true, FilterTableList = tableList
                             };
                             var visualObj = new PBIVisual
                             {
                                 Name = DataCompare_Model.Target_Name,Data_ResultSet = PBIResultDataType.Data, VisualId = DataCompare_Model.Target_Name,
                                 GroupId = DataCompare_Model.Target_Project_Id, ReportId = DataCompare_Model.Target_Workbook_id, Parent = pageObj,
                                 BIModel = UserCollection_Two.Where(e => e == UserCollection_Two.SelectedModel).FirstOrDefault(), TestPlan = Test_Plan,
-                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIVisual, Get_Visual_Filters = true,
+                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.Visual, Get_Visual_Filters = true,
                                 FilterTableList = tableList
                             };
                             pageObj.Children.Add(visualObj);

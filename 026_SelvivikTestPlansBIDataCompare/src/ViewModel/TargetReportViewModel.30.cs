@@ -32,11 +32,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			{
 				// Containers yield nothing; for Power BI, DATA format keeps only visuals and PDF
 				// format keeps only reports, paginated reports and report pages.
-				if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.SharedFolder || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("DATA") && model.ModelType != BIModelType.Visual) || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("PDF") && model.ModelType != BIModelType.PowerBIReport && model.ModelType != BIModelType.PaginatedReport && model.ModelType != BIModelType.ReportPage))
+				if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.SharedFolder || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("DATA") && model.ModelType != BIModelType.Visual) || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("PDF") && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.PaginatedReport && model.ModelType != BIModelType.ReportPage))
 				{
 					return collection;
 				}
-				if (model.ModelType == BIModelType.PaginatedReport || model.ModelType == BIModelType.PowerBIReport || model.ModelType == BIModelType.Analysis || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Document || model.ModelType == BIModelType.View || model.ModelType == BIModelType.Worksheet || model.ModelType == BIModelType.Workbook || model.ModelType == BIModelType.Visual || model.ModelType == BIModelType.ReportPage)
+				if (model.ModelType == BIModelType.PaginatedReport || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Analysis || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Document || model.ModelType == BIModelType.TableauView || model.ModelType == BIModelType.Worksheet || model.ModelType == BIModelType.TableauWorkbook || model.ModelType == BIModelType.Visual || model.ModelType == BIModelType.ReportPage)
 				{
 					DataCompareModel dt = new DataCompareModel
 					{
@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								where p.IsChecked
 								select p.Page_Id).ToArray());
 							}
-							if (model.ModelType == BIModelType.PowerBIReport)
+							if (model.ModelType == BIModelType.Report)
 							{
 								dt.Source_SAP_REPORT_CUID = model.Name;
 								dt.Source_SiteId = model.EmbedUrl;
@@ -220,7 +220,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						IsBusy = true
 					});
 				}
-				else if (model.ModelType == BIModelType.Workbook)
+				else if (model.ModelType == BIModelType.TableauWorkbook)
 				{
 					Logger4Net.Write(LogLevel.Info, string.Format("Retreiving workbook: {0} views..", model.Name));
 					// Workbook views are always fetched again before recursing.

@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // For any other format, the else-if branch below matches, because it tests the
                 // same condition as this if, so a non-PDF Power BI report always stops with the
                 // alert.
-                if (model.ModelType == BIModelType.Power_BI_Report)
+                if (model.ModelType == BIModelType.Report)
                 {
                     if (DataCompare_Model.DefaultFormat.Equals("PDF"))
                     {
@@ -79,7 +79,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 // Only page nodes are copied here. Other kinds of children of the
                                 // matched report are skipped.
-                                if (column.ModelType.Equals(BIModelType.PBI_Page))
+                                if (column.ModelType.Equals(BIModelType.ReportPage))
                                 {
                                     PBIPage pbipage = new PBIPage(column);
                                     pbipage.ReportId = model.Parent.Parent.Report_Id;
@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         });
                     }
 
-                    else if (model.ModelType == BIModelType.Power_BI_Report)
+                    else if (model.ModelType == BIModelType.Report)
                     {
                         // Here only the indicator is cleared before returning. The busy cursor
                         // event is not raised with false on this path.
@@ -206,7 +206,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.Target_SAP_REPORT_CUID = reportModel.Source_SAP_REPORT_CUID;
                         DataCompare_Model.Target_Name = reportModel.Source_Name;
                         DataCompare_Model.TargetBookmarkData = bookmarkdata;
-                        if (model.ModelType == BIModelType.Power_BI_Report)
+                        if (model.ModelType == BIModelType.Report)
                         {
                             DataCompare_Model.TargetBookmark_Id = model.Name;
                             DataCompare_Model.TargetBookmark_Name = model.Project_Id;
@@ -254,9 +254,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             if (DataCompare_Model.DefaultFormat.Equals("PDF"))
                             {
                                 // A paginated source may only be paired with a paginated target.
-                                if (DataCompare_Model.Model_type.Equals(BIModelType.PowerBI_Paginated))
+                                if (DataCompare_Model.Model_type.Equals(BIModelType.PaginatedReport))
                                 {
-                                    if (!DataCompare_Model.Target_ModelType.Equals(BIModelType.PowerBI_Paginated))
+                                    if (!DataCompare_Model.Target_ModelType.Equals(BIModelType.PaginatedReport))
                                     {
 
                                         RadWindow.Alert(new DialogParameters
@@ -318,7 +318,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     // A Power BI source accepts either a Power_BI target or a
                                     // Power_BI_Report target. Any other target kind is refused.
-                                    if (DataCompare_Model.Model_type.Equals(BIModelType.Power_BI) && (!DataCompare_Model.Target_ModelType.Equals(BIModelType.Power_BI) && !DataCompare_Model.Target_ModelType.Equals(BIModelType.Power_BI_Report)))
+                                    if (DataCompare_Model.Model_type.Equals(BIModelType.Power_BI) && (!DataCompare_Model.Target_ModelType.Equals(BIModelType.Power_BI) && !DataCompare_Model.Target_ModelType.Equals(BIModelType.Report)))
                                     {
 
                                         RadWindow.Alert(new DialogParameters

@@ -129,7 +129,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         prompt_data = SAPBOServiceContext.Instance.GetReportPrompts(model, report_id_new, SAP_ModelType, fpo.Settings.TimeOut);
                     }
-                    else if (SAP_ModelType == BIModelType.CRYSTAL)
+                    else if (SAP_ModelType == BIModelType.CrystalReport)
                     {
                         // Crystal prompts are requested with the full id, suffix included.
                         prompt_data = SAPBOServiceContext.Instance.GetCrystalReportPrompts(model, report_id, fpo.Settings.TimeOut);
@@ -172,7 +172,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         string def_val = result_item.Prompt_DefaultValues_REST;
                                         paramstring = paramstring + result_item.Prompt_Label_URL + " = " + def_val + "&";
                                     }
-                                if (SAP_ModelType == BIModelType.CRYSTAL)
+                                if (SAP_ModelType == BIModelType.CrystalReport)
                                 {
                                     string def_val = result_item.CrystalPrompt_CurrentValues;
                                     def_val = result_item.CrystalPromptValue_Type + " #-# " + def_val;
@@ -636,7 +636,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									}
 								}
 							}
-							if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && SAP_ModelType == BIModelType.CRYSTAL)
+							if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && SAP_ModelType == BIModelType.CrystalReport)
 							{
 								string[] separator_value = { "#_#" };
 								string[] separator = { "#-#" };

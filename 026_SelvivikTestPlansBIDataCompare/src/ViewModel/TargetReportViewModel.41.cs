@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 };
                 rad_PropertiesView.Content = s3;
               }
-              else if (bIModelType == BIModelType.REPORT)
+              else if (bIModelType == BIModelType.Report)
               {
                 SAPCrystalPageParameters s4 = new SAPCrystalPageParameters
                 {

@@ -125,7 +125,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         prompt_string = SAPBOServiceContext.Instance.GetReportPrompts(BIModel, tReportId, modelType, Settings.TimeOut);
                     }
-                    else if (modelType == BIModelType.CRYSTAL_REPORT)
+                    else if (modelType == BIModelType.CrystalReport)
                     {
                         prompt_string = SAPBOServiceContext.Instance.GetCrystalReportPrompts(BIModel, report_id, Settings.TimeOut);
                     }
@@ -180,7 +180,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         component_parameter = component_parameter + report_param.Prompt_Label_URL + " = " + rest_values + "&";
                                     }
                                 }
-                                else if (modelType == BIModelType.CRYSTAL_REPORT)
+                                else if (modelType == BIModelType.CrystalReport)
                                 {
                                     var prompt_value_url = report_param.CrystalPrompt_CurrentValues;
                                     // Crystal values take the form "valueType #-# values", and the

@@ -797,7 +797,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     // Tableau workbooks and dashboards need WebDataConnector
                                     // access. Without it the node stops loading and no session is
                                     // requested.
-                                    if (((model.ModelType).Equals(BIModelType.Workbook) || (model.ModelType).Equals(BIModelType.Dashboard))
+                                    if (((model.ModelType).Equals(BIModelType.TableauWorkbook) || (model.ModelType).Equals(BIModelType.Dashboard))
                                         && !model.APIAccess.Contains(API_ACCESSLEVEL.WebDataConnector))
                                     {
                                         RadWindow.Alert(new DialogParameters

@@ -402,11 +402,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     // Rejects the case where the default format is not PDF and the dragged item is
                     // not a DashBoard. ToUpper makes "pdf" and "PDF" match. DefaultFormat must be
                     // non-null or this throws.
-                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.Dashboard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
-                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.Dashboard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
@@ -940,11 +940,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     // PowerBI DashBoard nodes load their children with the target
                                     // users and roles in this branch. All other types go through
                                     // the per-service branch below.
-                                    if (model.ModelType == BIModelType.DashBoard && model.BI_Type.softwareType == BISoftware.POWER_BI)
+                                    if (model.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.POWER_BI)
                                     {
                                         string datasetId = string.Empty;
 
-                                        if (model.ModelType.Equals(BIModelType.PowerBIVisual) || model.ModelType.Equals(BIModelType.PaginatedReportVisual))
+                                        if (model.ModelType.Equals(BIModelType.Visual) || model.ModelType.Equals(BIModelType.PaginatedReportVisual))
                                         {
                                             datasetId = model.Parent.DataSetId;
                                         }
@@ -988,7 +988,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     {
                                         // DashBoard and Report nodes are leaves here and get no
                                         // children request.
-                                        if (model.ModelType != BIModelType.None && model.ModelType != BIModelType.DashBoard && model.ModelType != BIModelType.Report)
+                                        if (model.ModelType != BIModelType.None && model.ModelType != BIModelType.Dashboard && model.ModelType != BIModelType.Report)
                                         {
                                             // For BOBJ and SAPBO, Dashboard and Document nodes
                                             // fill their report lists inside the service call
@@ -1069,7 +1069,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                                     // A PowerBIVisual node loads its children using the
                                                     // dataset id of its parent; every other PowerBI type
                                                     // passes an empty dataset id.
-                                                    if (((object)model.ModelType).Equals(BIModelType.PowerBIVisual))
+                                                    if (((object)model.ModelType).Equals(BIModelType.Visual))
                                                     {
                                                         datasetId = model.Parent.DataSetId;
                                                     }

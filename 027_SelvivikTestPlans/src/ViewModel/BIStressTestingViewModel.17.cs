@@ -72,7 +72,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (model.ModelType == BIModelType.ObieeDashboard
                     || model.ModelType == BIModelType.ObieePresentationReport
                     || model.ModelType == BIModelType.ObieePublisherReport
-                    || model.ModelType == BIModelType.PowerbiReport
+                    || model.ModelType == BIModelType.Report
                     || model.ModelType == BIModelType.TableauData
                     || model.ModelType == BIModelType.TableauView
                     )

@@ -199,7 +199,7 @@ namespace Selvivik.Controls.ViewModel
                         DispatchText("Verifying provided connection name already exist..");
                         // The name check applies only to new dataset models. An existing model
                         // keeps its own name without a clash.
-                        if (BIConnection.Id <= 0 && BIConnection.ModelType == BIModelType.DATASET && DBManager.ConnectionNameExists(BIConnection))
+                        if (BIConnection.Id <= 0 && BIConnection.ModelType == BIModelType.DataSet && DBManager.ConnectionNameExists(BIConnection))
                         {
                             System.Windows.Application.Current.Dispatcher.Invoke(
                            () => RadWindow.Alert(new DialogParameters()

@@ -229,7 +229,7 @@ namespace Selvivik.Controls.ViewModel
                     model.wSession = null;
                     model.Additional_cookie = null;
                     model.Cookie = null;
-                    if (model.ModelType != BIModelType.FOLDER)
+                    if (model.ModelType != BIModelType.Folder)
                     {
                         if (model.BI_Type.softwareType == BISoftware.OBIEE)
                         {

@@ -197,7 +197,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                             if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                             {
-                                                BIModelType type = BIModelType.Unknown;
+                                                BIModelType type = BIModelType.UnKnown;
 
                                                 // For MicroStrategy, the value under the
                                                 // COGNOSREPORTLASTUSETIME key is parsed as a
@@ -212,7 +212,7 @@ namespace Selvivik.TestPlans.ViewModel
                                                 // A known type that is not a dashboard is skipped,
                                                 // so only dashboards and untyped objects are
                                                 // imported.
-                                                if (type != BIModelType.Unknown && type != BIModelType.Dashboard)
+                                                if (type != BIModelType.UnKnown && type != BIModelType.Dashboard)
                                                     continue;
                                             }
 

@@ -84,8 +84,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     finalList.Add(item);
                                 }
                             break;
-                        case BIModelType.REPORT:
-                        case BIModelType.DASHBOARD:
+                        case BIModelType.Report:
+                        case BIModelType.Dashboard:
                             finalList.Add(model);
                             break;
                         case BIModelType.PAGE:
@@ -222,7 +222,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Pdf_Tab_Visibility = Visibility.Visible;
                     if (PBI_selected.Get_Report_PDF)
                         Pdf_Tab_Visibility = Visibility.Visible;
-                    if (PBI_selected.ModelType.Equals(BIModelType.REPORT) || PBI_selected.ModelType.Equals(BIModelType.PAGE))
+                    if (PBI_selected.ModelType.Equals(BIModelType.Report) || PBI_selected.ModelType.Equals(BIModelType.PAGE))
                     {
                         if (!PBI_selected.final_status.Equals(RunStatus.FAILED))
                         {
@@ -236,7 +236,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
                     else
                     {
-                        if (!PBI_selected.ModelType.Equals(BIModelType.REPORT) && PBI_selected.ModelType.Equals(BIModelType.DASHBOARD) && !PBI_selected.ModelType.Equals(BIModelType.PAGE))
+                        if (!PBI_selected.ModelType.Equals(BIModelType.Report) && PBI_selected.ModelType.Equals(BIModelType.Dashboard) && !PBI_selected.ModelType.Equals(BIModelType.PAGE))
                             Pdf_Tab_Visibility = Visibility.Collapsed;
                     }
                 }

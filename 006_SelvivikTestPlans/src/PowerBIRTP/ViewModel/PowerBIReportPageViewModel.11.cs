@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // This walks every descendant of the first root and keeps pages only, whether
                     // Power BI or SSAS. Each page gets the same Settings instance, so a later
                     // change to Settings shows on all of them.
-                    var pbiWorkspace = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiPage)||p.ModelType.Equals(BIModelType.SsasPage)).ToList();
+                    var pbiWorkspace = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage)||p.ModelType.Equals(BIModelType.SsasPage)).ToList();
                     pbiWorkspace.ForEach(p => { p.Settings = Settings; });
                     await Task.Run(() =>
                     {
@@ -214,7 +214,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // The report tree holds a single "All Reports" node. Its children are
                             // every Power BI or RDL report found anywhere under the first root,
                             // flattened into one level.
-                            Report_Tree_Collection[0].Children = new PBITestCaseBaseCollection(WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiReport) || p.ModelType.Equals(BIModelType.RdlReport)));
+                            Report_Tree_Collection[0].Children = new PBITestCaseBaseCollection(WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.RdlReport)));
 
                             PBI_selected = WorkspaceCollection[0];
                             Change_Grid_Selection(PBI_selected);
@@ -240,7 +240,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             //Added Pbi node to the Workspace Tree Collection
                             Report_Tree_Collection = new PBITestCaseBaseCollection();
                             Report_Tree_Collection.Add(model);
-                            Report_Tree_Collection[0].Children = new PBITestCaseBaseCollection(WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiReport) || p.ModelType.Equals(BIModelType.RdlReport)));
+                            Report_Tree_Collection[0].Children = new PBITestCaseBaseCollection(WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.RdlReport)));
 
                             PBI_selected = WorkspaceCollection[0];
                             Change_Grid_Selection(PBI_selected);

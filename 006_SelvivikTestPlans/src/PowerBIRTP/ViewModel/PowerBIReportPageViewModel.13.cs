@@ -73,8 +73,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // one report shares a pool. For example, plan 7, case 12 and name "Sales" give
                     // "7_12_Sales". Any other model type leaves the name empty.
                     string poolName = string.Empty;
-                    if (_model.ModelType == BIModelType.PowerBIReport) poolName = $"{this.TestPlan.Id}_{_model.TestCaseId}_{_model.Name}";
-                    else if (_model.ModelType == BIModelType.PowerBIReportPage) poolName = $"{this.TestPlan.Id}_{_model.Parent.TestCaseId}_{_model.Parent.Name}";
+                    if (_model.ModelType == BIModelType.Report) poolName = $"{this.TestPlan.Id}_{_model.TestCaseId}_{_model.Name}";
+                    else if (_model.ModelType == BIModelType.ReportPage) poolName = $"{this.TestPlan.Id}_{_model.Parent.TestCaseId}_{_model.Parent.Name}";
                     else if (_model.ModelType == BIModelType.PowerBIReportPageWidget) poolName = $"{this.TestPlan.Id}_{_model.Parent.Parent.TestCaseId}_{_model.Parent.Parent.Name}";
 
                     var powerBiService = new PowerBiDataService(BIModel);

@@ -40,7 +40,7 @@ public partial class PowerBIReportPageViewModel : SchedulerViewModelBase, IViewM
 
                     break;
                 }
-            case BIModelType.Dataset:
+            case BIModelType.DataSet:
                 {
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
@@ -53,7 +53,7 @@ public partial class PowerBIReportPageViewModel : SchedulerViewModelBase, IViewM
                 }
             case BIModelType.DataSource:
             // DataSource and DataFlow share one branch, and both are cast to PBIDataSource.
-            case BIModelType.DataFlow:
+            case BIModelType.Dataflow:
                 {
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {

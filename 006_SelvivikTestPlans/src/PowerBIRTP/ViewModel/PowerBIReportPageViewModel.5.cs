@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             var biModel = (BIModel)model;
             try
             {
-                if (biModel.ModelType == BIModelType.POWER_BI_REPORT)
+                if (biModel.ModelType == BIModelType.Report)
                 {
                     Report = new PBIReport(biModel)
                     {
@@ -109,7 +109,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // For a dragged page the bookmark is copied to the parent report as well,
                     // since the report was captured from the parent with the page as its only
                     // child.
-                    if (biModel.ModelType != BIModelType.POWER_BI_REPORT)
+                    if (biModel.ModelType != BIModelType.Report)
                     {
                         biModel.Bookmark_Data = Report.BookmarkData;
                         biModel.Parent.Bookmark_Data = Report.BookmarkData;
@@ -181,13 +181,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     switch (model.ModelType)
                     {
-                        case BIModelType.POWER_BI_REPORT:
+                        case BIModelType.Report:
                             selectedReport = BIModel.Children.FindItem(P => P.Children).Where(P => (P.ModelType).Equals(model.ModelType) && P.Group_Id.Equals(model.GroupId) && P.Report_Id.Equals(model.ReportId)).FirstOrDefault();
                             break;
                         case BIModelType.POWER_BI_PAGE:
                             selectedReport = BIModel.Children.FindItem(P => P.Children).Where(P => (P.ModelType).Equals(model.ModelType) && P.Group_Id.Equals(model.GroupId) && P.Report_Id.Equals(model.ReportId) && P.Page_Id.Equals(model.PageId)).FirstOrDefault();
                             break;
-                        case BIModelType.POWER_BI_VISUAL:
+                        case BIModelType.Visual:
                             // A visual falls back to matching by type and group only, so this may
                             // select any visual in the same group.
                             selectedReport = BIModel.Children.FindItem(P => P.Children).Where(P => (P.ModelType).Equals(model.ModelType) && P.Group_Id.Equals(model.GroupId)).FirstOrDefault();

@@ -43,7 +43,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // These two rejections run before the null check further down and before the try
             // block. That means model must not be null here, and the busy cursor raised above is
             // not cleared on this path.
-            if (this.TestPlan.IsStressRun && model.ModelType == BIModelType.PowerBIPage)
+            if (this.TestPlan.IsStressRun && model.ModelType == BIModelType.ReportPage)
             {
                 BusyModel.SetBusyIndicator(false);
                 ApplicationDispatcher.Instance.Dispatch(() =>
@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 // by these two early rejections.
                 return null;
             }
-            if (model.ModelType == BIModelType.PowerBIVisual)
+            if (model.ModelType == BIModelType.Visual)
             {
                 BusyModel.SetBusyIndicator(false);
                 ApplicationDispatcher.Instance.Dispatch(() =>
@@ -103,7 +103,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 // The switch in the next block is reached only for these five types. Any other
                 // type falls through and returns an empty Node.
-                if (model.ModelType == BIModelType.PowerBIPage || model.ModelType == BIModelType.PowerBIReport || model.ModelType == BIModelType.PowerBIDataFolder || model.ModelType == BIModelType.PowerBIWorkspace || model.ModelType == BIModelType.PowerBIReportFolder)
+                if (model.ModelType == BIModelType.ReportPage || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.PowerBIDataFolder || model.ModelType == BIModelType.PowerBIWorkspace || model.ModelType == BIModelType.PowerBIReportFolder)
                 {
                     switch (model.ModelType)
                     {
@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 // own settings.
                                 foreach (PBIReport Rnode in Drageddmodel.Children)
                                 {
-                                    if (Rnode.ModelType != BIModelType.PowerBIPage)
+                                    if (Rnode.ModelType != BIModelType.ReportPage)
                                         CopySettings(Rnode, WorkspaceCollection[0]);
                                 }
                                 break;
@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 break;
                             }
 
-                        case BIModelType.PowerBIReport:
+                        case BIModelType.Report:
                             {
                                 Drageddmodel = new PBIReport(model)
                                 {
@@ -363,7 +363,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 }
                                 break;
                             }
-                        case BIModelType.PowerBIPage:
+                        case BIModelType.ReportPage:
                             {
                                 Drageddmodel = new PBIReport(model)
                                 {
@@ -378,7 +378,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 // The PBIReport here takes its ModelType from a page model. For a
                                 // page this branch is normally taken, which turns on report PDF
                                 // and skips copying settings.
-                                if (Drageddmodel.ModelType == BIModelType.PowerBIPage)
+                                if (Drageddmodel.ModelType == BIModelType.ReportPage)
                                 {
                                     // In stress runs this overrides the Get_Report_PDF = false set
                                     // above, but only for this node.
@@ -723,7 +723,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 }
                             // PowerBIReportFolder has no case here, so the selection keeps the
                             // placeholder set at line 75.
-                            case BIModelType.PowerBIReport:
+                            case BIModelType.Report:
                                 {
                                     PBI_selected = Drageddmodel.Parent;
                                     break;
@@ -733,7 +733,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     PBI_selected = Drageddmodel.Parent.Parent;
                                     break;
                                 }
-                            case BIModelType.PowerBIPage:
+                            case BIModelType.ReportPage:
                                 {
                                     PBI_selected = Drageddmodel.Parent;
                                     break;

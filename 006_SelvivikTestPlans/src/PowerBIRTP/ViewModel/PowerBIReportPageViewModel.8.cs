@@ -231,7 +231,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             var organization = string.Empty;
             switch (item.ModelType)
             {
-              case BIModelType.REPORT:
+              case BIModelType.Report:
               case BIModelType.REPORT_USERS:
                 organization = string.Format("{0}_{1}_{2}", this.TestPlan.Id, item.TestCaseId, item.Name);
                 break;

@@ -229,7 +229,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 				PBITestCaseBaseRunModel run = item as PBITestCaseBaseRunModel;
 				if (run != null)
 				{
-					if (run.ModelType.Equals(BIModelType.PBIReport))
+					if (run.ModelType.Equals(BIModelType.Report))
 					{
 						RadWindow window = new RadWindow();
 						window.Header = "Results";

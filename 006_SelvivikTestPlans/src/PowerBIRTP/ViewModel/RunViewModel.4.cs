@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     case BIModelType.XlsxAnalyzerCasedPBIReport:
                         // Gathers every report and Xlsx analyzer sheet anywhere in the tree, not
                         // just those under the picked node.
-                        ReportRunCollection = new PBITestCaseRunModelCollection(RunModelCollection[0].Children.FindItem(p => p.Children).Where(p=>p.ModelType.Equals(BIModelType.PBIReport) || p.ModelType.Equals(BIModelType.XlsxAnalyzerSheet)));
+                        ReportRunCollection = new PBITestCaseRunModelCollection(RunModelCollection[0].Children.FindItem(p => p.Children).Where(p=>p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.XlsxAnalyzerSheet)));
                         TabSelectedIndex = 0;
                         break;
                     case BIModelType.PBIDataset:
@@ -70,10 +70,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // failure here only leaves the visual tabs and counts stale.
                         try
                         {
-                            PageRunCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p=>p.ModelType.Equals(BIModelType.PbiPage)));
+                            PageRunCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p=>p.ModelType.Equals(BIModelType.ReportPage)));
                             // Only selected visuals are marked. ToList takes a snapshot before any
                             // status is changed.
-                            foreach (var visual in PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p=>p.IsSelected).ToList())
+                            foreach (var visual in PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p=>p.IsSelected).ToList())
                             {
                                 var check = Array.FindAll(Exclude_visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                                 // Marking only ever sets ValidationFailed and never clears it, so
@@ -93,7 +93,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // list below takes the rest, so the two counts always add up to all
                             // visuals. For example, 5 visuals with 2 excluded gives "2 Visual(s)
                             // with out Data" and "3 Visual(s) with Data".
-                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
+                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
                             if (VisualWithNoDataCollection.Count( ) > 0)
                             {
                                 VisualwithoutDataText = VisualWithNoDataCollection.Count() + " Visual(s) with out Data";
@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 VisualwithoutDataText = "0 Visual(s) with out Data";
                             }
-                            VisualRunCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
+                            VisualRunCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
 
                             if (VisualRunCollection.Count( ) > 0)
                             {
@@ -120,10 +120,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         
 
                         break;
-                    case BIModelType.PBIReport:
+                    case BIModelType.Report:
                         // The report must match on report id, group id and run id. This keeps the
                         // same report from another run from being shown.
-                        var ReportItem = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => (p.ModelType.Equals(BIModelType.PBIReport) || p.ModelType.Equals(BIModelType.XlsxAnalyzerSheet)) && p.Model.ReportId.Equals(Item.Model.ReportId) && p.Model.GroupId.Equals(Item.Model.GroupId) && p.TcRunId.Equals(Item.TcRunId)).FirstOrDefault();
+                        var ReportItem = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => (p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.XlsxAnalyzerSheet)) && p.Model.ReportId.Equals(Item.Model.ReportId) && p.Model.GroupId.Equals(Item.Model.GroupId) && p.TcRunId.Equals(Item.TcRunId)).FirstOrDefault();
                         PageRunCollection = ReportItem.Children;
                         TabSelectedIndex = 1;
                         try
@@ -131,7 +131,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // The visual counts for a report come from all visuals under the
                             // group's dataset, not only from this report's pages.
                             var XlsxAnalyserdataset = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIDataset) && p.Model.GroupId.Equals(Item.Model.GroupId)).FirstOrDefault();
-                            foreach (var visual in XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p => p.IsSelected).ToList())
+                            foreach (var visual in XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.IsSelected).ToList())
                             {
                                 var check = Array.FindAll(Exclude_visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                                 if (check.Count() > 0)
@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 }
 
                             }
-                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
+                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
 
                             if (VisualWithNoDataCollection.Count() > 0)
                             {
@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 VisualwithoutDataText = "0 Visual(s) with out Data";
                             }
-                            VisualRunCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
+                            VisualRunCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
 
                             if (VisualRunCollection.Count() > 0)
                             {
@@ -171,15 +171,15 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         }
 
                         break;
-                    case BIModelType.PbiPage:
+                    case BIModelType.ReportPage:
                         // The page is matched on name, report id, group id and run id. Unlike the
                         // cases above, only its direct children are looked at.
-                        var VisualItem = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PbiPage) && p.Model.Name.Equals(Item.Model.Name) && p.Model.ReportId.Equals(Item.Model.ReportId) && p.Model.GroupId.Equals(Item.Model.GroupId) && p.TcRunId.Equals(Item.TcRunId)).FirstOrDefault();
+                        var VisualItem = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.Model.Name.Equals(Item.Model.Name) && p.Model.ReportId.Equals(Item.Model.ReportId) && p.Model.GroupId.Equals(Item.Model.GroupId) && p.TcRunId.Equals(Item.TcRunId)).FirstOrDefault();
                         TabSelectedIndex = 2;
                         // This case has no inner try, so a missing page, or a visual with a null
                         // type, falls through to the outer catch after TabSelectedIndex is already
                         // set.
-                        foreach (var visual in VisualItem.Children.Where(p => p.ModelType.Equals(BIModelType.PbiVisual)).Where(p => p.IsSelected).ToList())
+                        foreach (var visual in VisualItem.Children.Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.IsSelected).ToList())
                         {
                             var check = Array.FindAll(Exclude_visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                             if (check.Count() > 0)
@@ -214,7 +214,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             VisualwithDataText = "0 Visual(s) with Data";
                         }
                         break;
-                    case BIModelType.PbiVisual:
+                    case BIModelType.Visual:
                         // Picking a visual only swaps in its rule results. The selected tab is
                         // left as it was.
                         Visual_Rule_Run_Collection = Item.Rule_Run_Collection;

@@ -388,11 +388,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     // Only children whose model type is PBIPAGE are touched; other child types
                     // keep their values.
-                    orginal_Report.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPAGE)).ToList().ForEach(p =>
+                    orginal_Report.Children.Where(p => p.ModelType.Equals(BIModelType.ReportPage)).ToList().ForEach(p =>
                     {
                         (p as PBIPage).Mapping_Page_Name = string.Empty;
                     });
-                    orginal_Report.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPAGE)).ToList().ForEach(p =>
+                    orginal_Report.Children.Where(p => p.ModelType.Equals(BIModelType.ReportPage)).ToList().ForEach(p =>
                     {
                         (p as PBIPage).Mapping_Page_Id = string.Empty;
                     });

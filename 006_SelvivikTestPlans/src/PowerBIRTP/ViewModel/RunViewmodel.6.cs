@@ -19,13 +19,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             try
             {
 
-                if ((Value as PBIReport).ModelType.Equals(BIModelType.PBIReport))
+                if ((Value as PBIReport).ModelType.Equals(BIModelType.Report))
                 {
                     // Only the kind of the clicked report counts, so a report that is first of its
                     // kind does nothing even if a report of the other kind sits above it. A
                     // Test_CaseId that is not numeric makes int.Parse throw, and the outer catch
                     // logs it.
-                    if (ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.PBIReport)).Count() == 0)
+                    if (ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.Report)).Count() == 0)
                     {
                         return;
                     }
@@ -34,14 +34,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     // When any report of this kind has no mapping, only the clicked report and its
                     // predecessor swap, and the rotation below is skipped.
-                    if (ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.PBIReport) && string.IsNullOrEmpty((p as PBIReport).Mapping_Name)).Count() > 0)
+                    if (ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.Report) && string.IsNullOrEmpty((p as PBIReport).Mapping_Name)).Count() > 0)
                     {
                         try
                         {
                             // LastOrDefault follows collection order, not Test_CaseId order, so
                             // this is the predecessor only if ReportsCollection is already sorted
                             // by id.
-                            FromValue_Prev = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.PBIReport)).LastOrDefault() as PBIReport;
+                            FromValue_Prev = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.Report)).LastOrDefault() as PBIReport;
                             // tempfrom_value keeps the predecessor's mapping so the three-way swap
                             // does not lose it once the predecessor is overwritten.
                             tempfrom_value.CopyMapping(FromValue_Prev);
@@ -67,13 +67,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // place, with the first wrapping to the last. For ids 1, 2, 3 holding A, B, C
                     // the result is B, C, A.
                     PBIReport lm_firstValue = new PBIReport();
-                    lm_firstValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.PBIReport)).FirstOrDefault() as PBIReport;
+                    lm_firstValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.Report)).FirstOrDefault() as PBIReport;
                    
                     // get last report
                     PBIReport lm_lastValue = new PBIReport();
                     // The highest id is found by numeric order, while the first report comes from
                     // collection order.
-                    lm_lastValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.PBIReport)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
+                    lm_lastValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.Report)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
 
 
 
@@ -90,10 +90,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // Each pass finds the report just written and then its predecessor,
                             // walking down the ids.
                             lm_firstValue = ReportsCollection.Where(
-                p => p.ModelType.Equals(BIModelType.PBIReport) && int.Parse(p.Test_CaseId).Equals(int.Parse((lm_lastValue as PBIReport).Test_CaseId))).FirstOrDefault() as PBIReport;
+                p => p.ModelType.Equals(BIModelType.Report) && int.Parse(p.Test_CaseId).Equals(int.Parse((lm_lastValue as PBIReport).Test_CaseId))).FirstOrDefault() as PBIReport;
                         
                             lm_lastValue = ReportsCollection.Where(
-                            p => p.ModelType.Equals(BIModelType.PBIReport) && (int.Parse(p.Test_CaseId) < int.Parse((lm_firstValue as PBIReport).Test_CaseId))).LastOrDefault() as PBIReport;
+                            p => p.ModelType.Equals(BIModelType.Report) && (int.Parse(p.Test_CaseId) < int.Parse((lm_firstValue as PBIReport).Test_CaseId))).LastOrDefault() as PBIReport;
                         
                         // The predecessor's old mapping goes to tempto_value, and it then becomes
                         // the carried value for the next pass.

@@ -484,7 +484,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 }
 
                             }
-                            else if (model.ModelType != BIModelType.Repository && model.ModelType != BIModelType.Model && model.ModelType != BIModelType.Dashboards && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.Paginated_Report)
+                            else if (model.ModelType != BIModelType.Repository && model.ModelType != BIModelType.Model && model.ModelType != BIModelType.Dashboards && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.PaginatedReport)
                             {
                                 if (model.BI_Type.softwareType == BISoftware.POWER_BI && model.ModelType != BIModelType.Page)
                                 {
@@ -768,7 +768,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 // Favourites act on every selected tree item, not only the clicked
                                 // one. Only Report, Paginated_Report and CognosReport nodes are
                                 // kept. With none selected nothing is saved.
-                                List<BIModel> favouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.Paginated_Report || r.ModelType == BIModelType.CognosReport).ToList();
+                                List<BIModel> favouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.CognosReport).ToList();
                                 if (favouritesReport.Count > 0)
                                 {
                                     var favouritesReportCollection = new BIModelCollection(favouritesReport);
@@ -900,7 +900,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // Name and Paths. With FavoruiteId 0 it still creates a new row
                             // holding the reduced list.
                             case "RemoveFavourites":
-                                List<BIModel> removeFavouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.Paginated_Report || r.ModelType == BIModelType.CognosReport).ToList();
+                                List<BIModel> removeFavouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.CognosReport).ToList();
                                 if (removeFavouritesReport.Count > 0)
                                 {
 
@@ -1358,7 +1358,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         break;
 
                     case BIModelType.Model:
-                    case BIModelType.PBIPaginatedReport:
+                    case BIModelType.PaginatedReport:
 
                         // Clear runs before the shared TextBlocks and separators are added again.
                         // A UIElement can have only one parent, and adding a reused one while

@@ -99,13 +99,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                 case BIModelType.PowerBIWorkspace:
                     viewModel.TabSelectedIndex = 0;
                     break;
-                case BIModelType.PowerBIReport:
+                case BIModelType.Report:
                     viewModel.TabSelectedIndex = 1;
                     break;
                 case BIModelType.Page:
                     viewModel.TabSelectedIndex = 2;
                     break;
-                case BIModelType.PowerBIVisual:
+                case BIModelType.Visual:
                     break;
                 case BIModelType.PowerBIAllWorkspace:
                     break;
@@ -220,7 +220,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         break;
 
 
-                    case BIModelType.PowerBIReport:
+                    case BIModelType.Report:
                     // A dashboard sits at the same depth as a report, so it gets the same
                     // two-crumb trail.
                     case BIModelType.PBIDashboard:
@@ -301,7 +301,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         break;
 
 
-                    case BIModelType.PowerBIVisual:
+                    case BIModelType.Visual:
 
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);

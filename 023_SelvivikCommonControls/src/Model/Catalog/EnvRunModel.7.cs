@@ -203,7 +203,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         xml = projectWriter.GetStringBuilder().ToString();
                     }
                     break;
-                case BIModelType.TableauWorkBook:
+                case BIModelType.TableauWorkbook:
                     model.SessionId = targetConnection.SessionId;
                     xml = TableauServiceContext.Instance.GetWorkBookXml(model, targetConnection.SiteId, model.Workbook_id);
                     if (!string.IsNullOrEmpty(xml))
@@ -263,7 +263,7 @@ namespace Selvivik.CommonControls.Model.Catalog
 
 
                     break;
-                case BIModelType.TableauWorkBook:
+                case BIModelType.TableauWorkbook:
                     model.SessionId = targetConnection.SessionId;
                     // 1000 and 1 are passed through to the service as the page size and page
                     // number, so only the first page of revisions is read.
@@ -297,7 +297,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         fileXml = ParseTableauPermissionTables(fileXml);
                     }
                     break;
-                case BIModelType.TableauWorkBook:
+                case BIModelType.TableauWorkbook:
 
                     fileXml = TableauServiceContext.Instance.GetWorkBookPermissions(model, targetConnection.SiteId, model.Workbook_id, 1000, 1);
                     if (!string.IsNullOrEmpty(fileXml))

@@ -534,7 +534,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 temp.Type = biModel.ModelType;
                 temp.Path = biModel.tableau_content_url;
                 temp.RestApiPath = biModel.SAP_Rest_Url;
-                if (biModel.ModelType == BIModelType.Tableau_View)
+                if (biModel.ModelType == BIModelType.TableauView)
                 {
                     temp.ViewId = biModel.View_id;
                     temp.WorkBookId = biModel.Workbook_id;
@@ -543,7 +543,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     temp.UserId = biModel.Tab_UserId;
                     this.BiObject = temp;
                 }
-                else if (biModel.ModelType == BIModelType.Tableau_WorkBook)
+                else if (biModel.ModelType == BIModelType.TableauWorkbook)
                 {
                     temp.WorkBookId = biModel.Workbook_id;
                     temp.ProjectId = biModel.Project_Id;
@@ -574,11 +574,11 @@ namespace Selvivik.CommonControls.Model.Functional
                 if (this.BiObject is TableauObject)
                 {
                     var tempBiObject = this.BiObject as TableauObject;
-                    if (tempBiObject.Type == BIModelType.Tableau_View)
+                    if (tempBiObject.Type == BIModelType.TableauView)
                     {
                         tempBiObject.Icon = TableauServiceContext.Instance.GetTabViewPreviewImage(this.BIConnection, tempBiObject.SiteId, tempBiObject.WorkBookId, tempBiObject.ViewId);
                     }
-                    else if (tempBiObject.Type == BIModelType.Tableau_WorkBook)
+                    else if (tempBiObject.Type == BIModelType.TableauWorkbook)
                     {
                         tempBiObject.Icon = TableauServiceContext.Instance.GetWorkBookImage(this.BIConnection, tempBiObject.SiteId, tempBiObject.WorkBookId);
                     }

@@ -251,7 +251,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // This branch tests Model.ModelType, while the mapping branch further down
                     // tests runResult.ModelType. When the type says visual, Model must be a
                     // PBIVisual or the cast throws, and the run is only logged, not saved.
-                    if (runResult.Model.ModelType.Equals(BIModelType.PowerBI_Visual))
+                    if (runResult.Model.ModelType.Equals(BIModelType.Visual))
                     {
                         command.SetParameter("V_VISUAL_TYPE", ((PBIVisual)runResult.Model).VisualType);
                         command.SetParameter("V_VISUAL_TITLE", ((PBIVisual)runResult.Model).Title);
@@ -273,7 +273,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     
                     // When the type is PowerBI_Report, Model must be a PBIReport. The 'as' cast
                     // gives null otherwise, and the property access throws.
-                    if (runResult.ModelType.Equals(BIModelType.PowerBI_Report))
+                    if (runResult.ModelType.Equals(BIModelType.Report))
                     {
                         command.SetParameter("V_MAPPING_WORKSPACE", (runResult.Model as PBIReport).Mapping_WorkspaceName);
                         command.SetParameter("V_MAPPING_REPORT", (runResult.Model as PBIReport).Mapping_Name);

@@ -327,13 +327,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 VisualType = ((IDictionary<string, object>)Visualobj)["type"].ToString();
             }
             Test_CaseId = Guid.NewGuid().ToString();
-            ModelType = BIModelType.PowerBIVisual;
+            ModelType = BIModelType.Visual;
             IsExpanded = false;
         }
 
         public PBIVisual(BIModel Visualobj)
         {
-            ModelType = BIModelType.PowerBIVisual;
+            ModelType = BIModelType.Visual;
             Test_CaseId = Guid.NewGuid().ToString();
             VisualId = Visualobj.Name;
             Name = Visualobj.Name;

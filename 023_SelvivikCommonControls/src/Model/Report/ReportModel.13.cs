@@ -124,12 +124,12 @@ namespace Selvivik.CommonControls.Model.Report
                     if (temppath.Count() > 1)
                         report_id = report_id + "_" + temppath[1];
 
-                    if (this.ModelType == Selvivik.Entities.BIModelType.REPORT || this.ModelType == Selvivik.Entities.BIModelType.WEB_INTELLIGENCE)
+                    if (this.ModelType == Selvivik.Entities.BIModelType.Report || this.ModelType == Selvivik.Entities.BIModelType.WEB_INTELLIGENCE)
                     {
                         Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "In Report Benchmark");
                         this.BenchmarkData = Data.SAPBOServiceContext.Instance.GetReportDocumentData(this.BIModel, report_id, this.SelectedFormat.ToString(), this.Parameters, this.Settings.CompareRowsCount, this.ModelType, this.Is_New, this.Settings.TimeOut);
                     }
-                    else if (this.ModelType == Selvivik.Entities.BIModelType.CRYSTALREPORT)
+                    else if (this.ModelType == Selvivik.Entities.BIModelType.CrystalReport)
                     {
                         Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.DEBUG, "In Crystal Report Benchmark");
                         this.BenchmarkData = Data.SAPBOServiceContext.Instance.GetCrystalReportData(this.BIModel, report_id, this.SelectedFormat.ToString(), this.Parameters, this.Settings.CompareRowsCount, this.Is_New, this.Settings.TimeOut);
@@ -307,7 +307,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                 // A PDF workbook benchmark also measures the session duration against a clone, so
                 // this model's connection settings are not changed.
-                if (this.SelectedFormat.ToUpper().Trim() == "PDF" && this.ModelType == Selvivik.Entities.BIModelType.TABLEAUBOOK)
+                if (this.SelectedFormat.ToUpper().Trim() == "PDF" && this.ModelType == Selvivik.Entities.BIModelType.TableauWorkbook)
                 {
                     Selvivik.Entities.BIModel model = (Selvivik.Entities.BIModel)this.BIModel.Clone();
 
@@ -333,7 +333,7 @@ namespace Selvivik.CommonControls.Model.Report
                     Guid sequenceId = Guid.NewGuid();
                     Selvivik.Entities.BrowserProperties browserproperties = new Entities.BrowserProperties(sequenceId.ToString(), model.SelectedBrowser, browserTimeout, this.BIModel.Mapping);
 
-                    if (this.ModelType == Selvivik.Entities.BIModelType.REPORT)
+                    if (this.ModelType == Selvivik.Entities.BIModelType.Report)
                     {
                         // Drops the last path segment, which is the sheet name, to get the
                         // workbook content URL.
@@ -646,7 +646,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                     }
 
-                    else if (this.ModelType == Selvivik.Entities.BIModelType.TABLEAUBOOK)
+                    else if (this.ModelType == Selvivik.Entities.BIModelType.TableauWorkbook)
                     {
                         this.PostCallBack = PostMessage;
 

@@ -997,7 +997,7 @@ namespace Selvivik.CommonControls.Model.Report
                     // setParameters runs once for every DATA selection and again for non-VIEW
                     // models. Its contains checks keep the second call from appending anything
                     // twice.
-                    if (ModelType != BIModelType.VIEW)
+                    if (ModelType != BIModelType.TableauView)
                     {
                         Is_RunSettings_Enabled = true;
 
@@ -1006,7 +1006,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                     // BIModel is used without a null check on this branch, so choosing DATA with
                     // no BIModel throws.
-                    if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.VIEW)
+                    if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.TableauView)
                     {
                         ChildGridBinding = true;
                     }

@@ -190,7 +190,7 @@ namespace Selvivik.CommonControls.Model.Report
        /// </summary>
        public string GetPDFDataForTableau(string url)
        {
-           if ((this.SelectedFormat.ToUpper().Trim() == "PDF" && this.ModelType == Selvivik.Entities.BIModelType.REPORT) || (ModelType == Selvivik.Entities.BIModelType.TABLE || (this.SelectedFormat.ToUpper().Trim() != "DATA" && ModelType == Selvivik.Entities.BIModelType.CROSSTAB)))
+           if ((this.SelectedFormat.ToUpper().Trim() == "PDF" && this.ModelType == Selvivik.Entities.BIModelType.Report) || (ModelType == Selvivik.Entities.BIModelType.Table || (this.SelectedFormat.ToUpper().Trim() != "DATA" && ModelType == Selvivik.Entities.BIModelType.CROSSTAB)))
            {
                if (FiltersData != null && FiltersData.Length > 0)
                {

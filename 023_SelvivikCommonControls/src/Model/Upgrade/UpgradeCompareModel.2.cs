@@ -72,7 +72,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         }
                         report_param = SAPBOServiceContext.Instance.GetReportPrompts(ConnectionOneModel, webiReportId, ModelType, timeout);
                     }
-                    else if (this.ModelType == BIModelType.CrystalReports)
+                    else if (this.ModelType == BIModelType.CrystalReport)
                     {
                         report_param = SAPBOServiceContext.Instance.GetCrystalReportPrompts(ConnectionOneModel, reportId, timeout);
                     }
@@ -120,7 +120,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                         param = param + prompt.Prompt_Label_URL + " = " + default_value + "&";
                                     }
                                 }
-                                else if (this.ModelType == BIModelType.CrystalReports)
+                                else if (this.ModelType == BIModelType.CrystalReport)
                                 {
                                     var default_value = prompt.CrystalPrompt_CurrentValues;
                                     // Crystal entries take the form "promptType#_#label =

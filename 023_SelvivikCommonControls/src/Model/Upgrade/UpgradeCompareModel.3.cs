@@ -26,7 +26,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
         public UpgradeCompareModel()
         {
             ReportTypeCollection.Clear();
-            ReportTypeCollection.Add(BIModelType.Workbook);
+            ReportTypeCollection.Add(BIModelType.TableauWorkbook);
             ReportTypeCollection.Add(BIModelType.Story);
             ReportTypeCollection.Add(BIModelType.Page);
             ReportTypeCollection.Add(BIModelType.Report);
@@ -161,7 +161,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
         {
             if (ConnectionOneModel != null &&
                     _selectedFormat.ToUpper().Equals("DATA") &&
-                    ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.Workbook)
+                    ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU && ModelType == BIModelType.TableauWorkbook)
             {
                 //Default row-level formatting
                 if (!System.Web.HttpUtility.UrlDecode(Parameters).ToLower().Contains("valueformat".ToLower()))

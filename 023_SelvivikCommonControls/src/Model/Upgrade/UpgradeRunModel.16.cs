@@ -89,13 +89,13 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             try
                             {
                                 // Enum.Parse accepts both names and numbers. An empty or unknown
-                                // value falls back to BIModelType.Unknown and does not abort the
+                                // value falls back to BIModelType.UnKnown and does not abort the
                                 // row.
                                 model2.ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), row["MODEL_TYPE"].ToString());
                             }
                             catch
                             {
-                                model2.ModelType = BIModelType.Unknown;
+                                model2.ModelType = BIModelType.UnKnown;
                             }
 
                             reRunData.Model = model2;

@@ -176,7 +176,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             return url;
                         }
                     }
-                    else if (this.Model.ModelType == BIModelType.Tableau_workbook)
+                    else if (this.Model.ModelType == BIModelType.TableauWorkbook)
                     {
                         if (string.IsNullOrEmpty(this.Model.View_id))
                         {
@@ -193,7 +193,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         var fileurl = this.Model.tableau_content_url.Split(new string[] { "//" }, StringSplitOptions.RemoveEmptyEntries);
                         if (fileurl.Length > 1)
                         {
-                            if (this.Model.ModelType == Selvivik.Entities.BIModelType.Tableau_workbook)
+                            if (this.Model.ModelType == Selvivik.Entities.BIModelType.TableauWorkbook)
                             {
                                 // For workbooks the last segment after the final '/' is dropped,
                                 // leaving workbook/view; no '/' in that part makes LastIndexOf

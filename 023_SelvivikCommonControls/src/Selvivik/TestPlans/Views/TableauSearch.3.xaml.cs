@@ -35,7 +35,7 @@ if(Project.Paths.Equals("Most Viewed") && Project.Name.Equals("Most Viewed"))
 {
 return;
 }
-var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook)).ToList();
+var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
 foreach(var rd in vlistt)
 {
 // The lookup runs over the same list that holds rd, so it always finds rd itself.
@@ -98,7 +98,7 @@ else
             {
                 return;
             }
-            var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook)).ToList();
+            var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
             foreach (var rd in vlistt)
             {
                 BIModel breadcurmb = vlistt.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
@@ -124,7 +124,7 @@ Views_Count.Text = Project.Children.Count().ToString();
 }
 else
 {
-var toString = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook)).ToList();
+var toString = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
 foreach (var rd in toString)
 {
 BIModel breadcurmb = toString.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();

@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.Views
                 {
                     radBusyIndicator.BusyContent = "Loading...";
                     BIModel WorkBook = (((Hyperlink)sender).CommandParameter as BIModel);
-                    if (WorkBook.ModelType.Equals(BIModelType.Tableau_View))
+                    if (WorkBook.ModelType.Equals(BIModelType.TableauView))
                     {
                         // A view entry re-enters this handler through the dispatcher rather than
                         // opening anything here; the busy indicator is cleared by this call's
@@ -137,7 +137,7 @@ namespace Selvivik.TestPlans.Views
                             // Looks for the workbook with the same Workbook_id among the flattened
                             // children of BIConnection, so views fetched once can be copied
                             // instead of fetched again.
-                            var ModelUsers = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Tableau_Workbook) && p.Workbook_id.Equals(WorkBook.Workbook_id)).FirstOrDefault();
+                            var ModelUsers = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook) && p.Workbook_id.Equals(WorkBook.Workbook_id)).FirstOrDefault();
                             if (ModelUsers != null)
                             {
                                 // Only an empty matching entry triggers a server fetch; once it

@@ -45,10 +45,10 @@ namespace Selvivik.TestPlans.Views
                         // FirstOrDefault yields null when no workbook node carries this project's
                         // name, and the later ModelUsers.Children accesses then throw into the
                         // catch below.
-                        BIModel ModelUsers = BIConnection.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.Workbook) && p.Name.Equals(Project.Name)).FirstOrDefault();
+                        BIModel ModelUsers = BIConnection.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.TableauWorkbook) && p.Name.Equals(Project.Name)).FirstOrDefault();
                         if (Project.Children != null && Project.Children.Count() > 0 && ModelUsers.Children.Count == Project.Children.Count)
                         {
-                            List<BIModel> items = Project.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.Workbook)).ToList();
+                            List<BIModel> items = Project.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                             foreach (BIModel rd in items)
                             {
                                 // items is searched against itself, so each rd matches at least
@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.Views
             int num = 0;
             List<BIModel> biModels = new List<BIModel>();
             biModels = (from p in BI_Search.Children.FindItem((BIModel p) => p.Children)
-                        where p.ModelType.Equals(BIModelType.Workbook) && p.RefreshStatus != RefreshStatus.NotScheduled
+                        where p.ModelType.Equals(BIModelType.TableauWorkbook) && p.RefreshStatus != RefreshStatus.NotScheduled
                         select p).Skip(num).Take(1000).ToList();
             do
             {
@@ -179,7 +179,7 @@ namespace Selvivik.TestPlans.Views
                 // comes back empty.
                 num += 200;
                 biModels = (from p in BI_Search.Children.FindItem((BIModel p) => p.Children)
-                            where p.ModelType.Equals(BIModelType.Workbook)
+                            where p.ModelType.Equals(BIModelType.TableauWorkbook)
                             select p).Skip(num).Take(200)
                             .ToList();
                 mc_col.Add(biModels.AsEnumerable());

@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.Views
                     {
                         // Only nodes of type View, found at any depth under the project, are
                         // considered for the search results.
-                        var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View)).ToList();
+                        var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                         foreach (var rd in myViews)
                         {
                             var exists = myViews.Where(r => r.sap_item_CUID == rd.sap_item_CUID).FirstOrDefault();
@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.Views
                                 }
                                 else
                                 {
-                                    var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View)).ToList();
+                                    var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                                     foreach (var rd in myViews)
                                     {
                                         var exists = myViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
@@ -160,7 +160,7 @@ namespace Selvivik.TestPlans.Views
                             }
                             else
                             {
-                                var loadedViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View)).ToList();
+                                var loadedViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                                 foreach (var rd in loadedViews)
                                 {
                                     var exists = loadedViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
@@ -202,7 +202,7 @@ namespace Selvivik.TestPlans.Views
                         }
                         else
                         {
-                            var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View)).ToList();
+                            var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                             foreach (var rd in myViews)
                             {
                                 var exists = myViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();

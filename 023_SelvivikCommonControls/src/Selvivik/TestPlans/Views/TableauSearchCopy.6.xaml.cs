@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.Views
                 // method silently.
                 BIModel ModelUsers = this.BIConnection.Children
                     .FindItem(p => p.Children)
-                    .Where(p => ((BIModelType)p.ModelType).Equals(BIModelType.Datasets) && p.Name.Equals(Project.Name))
+                    .Where(p => ((BIModelType)p.ModelType).Equals(BIModelType.DataSets) && p.Name.Equals(Project.Name))
                     .FirstOrDefault();
                 // Equal child counts are taken to mean the project already mirrors the cache, so
                 // only the workbook merge runs.

@@ -34,7 +34,7 @@ namespace Selvivik.TestPlans.Views
                     // than workbooks, so workbook listing skips it.
                     if (!(Project.Paths.Equals("Most Viewed") && Project.Name.Equals("Most Viewed")))
                     {
-                        var list = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.Workbook)).ToList();
+                        var list = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                         foreach (var rd in list)
                         {
                             var result = list.Where(x => x.Name == rd.Name).FirstOrDefault();
@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.Views
                             });
                             if (!(Project.Paths.Equals("Most Viewed") && Project.Name.Equals("Most Viewed")))
                             {
-                                var workbooks = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.Workbook)).ToList();
+                                var workbooks = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                                 foreach (var rd in workbooks)
                                 {
                                     var result = workbooks.Where(x => x.Name == rd.Name).FirstOrDefault();
@@ -137,7 +137,7 @@ namespace Selvivik.TestPlans.Views
                     }
                     else
                     {
-                        var list = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.Workbook)).ToList();
+                        var list = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                         foreach (var rd in list)
                         {
                             var result = list.Where(x => x.Name == rd.Name).FirstOrDefault();

@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.Views
                     // equal to the project name, which avoids a server call.
                     if (All_WorkbookList != null && All_WorkbookList.Count > 0)
                     {
-                        list = All_WorkbookList.ToList().Where(p => p.ModelType.Equals(BIModelType.Workbook) && p.Parent_Name.Equals(Project.Name)).ToList();
+                        list = All_WorkbookList.ToList().Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook) && p.Parent_Name.Equals(Project.Name)).ToList();
                     }
                     else
                     {
@@ -298,7 +298,7 @@ namespace Selvivik.TestPlans.Views
 
                         // This replaces the ItemsSource set at line 240 with only Workbook nodes
                         // from the flattened tree, while the count shows direct children.
-                        WorkBooks_Data.ItemsSource = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Workbook)).ToList();
+                        WorkBooks_Data.ItemsSource = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                         workbookCount.Text = Project.Children.Count().ToString();
                     }
                 }

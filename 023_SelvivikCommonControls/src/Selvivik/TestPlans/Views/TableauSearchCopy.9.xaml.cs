@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.Views
                 {
                     radBusyIndicator.BusyContent = "Loading...";
                     BIModel BIModel = (sender as Hyperlink).CommandParameter as BIModel;
-                    if (BIModel.ModelType.Equals(BIModelType.View))
+                    if (BIModel.ModelType.Equals(BIModelType.TableauView))
                     {
                         // The lookup and any sign-in run off the UI thread. Only model properties
                         // are written inside, never controls.
@@ -68,10 +68,10 @@ namespace Selvivik.TestPlans.Views
                                 BIModel TableauView = null;
                                 // Searches the whole connection tree for a view with the same
                                 // View_id. The match supplies the missing Name, Owner and Id.
-                                TableauView = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View) && SelectedView.View_id.Equals(p.View_id)).FirstOrDefault();
+                                TableauView = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView) && SelectedView.View_id.Equals(p.View_id)).FirstOrDefault();
                                 if (TableauView == null)
                                 {
-                                    TableauView = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View) && SelectedView.View_id.Equals(p.View_id)).FirstOrDefault();
+                                    TableauView = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView) && SelectedView.View_id.Equals(p.View_id)).FirstOrDefault();
                                 }
                                 if (TableauView != null)
                                 {
@@ -91,7 +91,7 @@ namespace Selvivik.TestPlans.Views
                                         // FirstOrDefault can still return null here, and the
                                         // property reads below would then throw into the outer
                                         // catch, which logs it.
-                                        TableauView = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View) && SelectedView.View_id.Equals(p.View_id)).FirstOrDefault();
+                                        TableauView = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView) && SelectedView.View_id.Equals(p.View_id)).FirstOrDefault();
                                         SelectedView.Name = TableauView.Name;
                                         SelectedView.Owner = TableauView.Owner;
                                         SelectedView.Id = TableauView.Id;
@@ -181,7 +181,7 @@ namespace Selvivik.TestPlans.Views
                         }
                         // Looks in the connection tree for another model with the same View_id.
                         // Its views can be copied instead of fetched again.
-                        BIModel ModelUsers = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.View) && BIModel.View_id.Equals(p.View_id)).FirstOrDefault();
+                        BIModel ModelUsers = this.BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView) && BIModel.View_id.Equals(p.View_id)).FirstOrDefault();
                         if (ModelUsers != null)
                         {
                             if (ModelUsers.Children.Count() > 0)

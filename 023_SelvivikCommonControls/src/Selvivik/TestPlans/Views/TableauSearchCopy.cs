@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.Views
                 BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauProject)).Where(p => p.Name != "Most Viewed" && p.Name != "Favorites").ToList().ForEach(p => p.IsBusy = false);
 
                 List<BIModel> workbook_source = BI_Search.Children.FindItem(p => p.Children)
-                    .Where(p => p.ModelType.Equals(BIModelType.TableauWorkBook)).ToList();
+                    .Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
 
                 List<BIModel> mtestr = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauProject)).Where(p => p.Name != "Most Viewed" && p.Name != "Favorites").ToList();
 
@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.Views
                                   .Where(p => p.IsActive)
                                   .ToList()
                                   .FindItem(p => p.Children)
-                                  .Where(p => p.ModelType.Equals(BIModelType.TableauWorkBook)).ToList();
+                                  .Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
 
 
                 Workbooklist = Workbooklist.Distinct().ToList();

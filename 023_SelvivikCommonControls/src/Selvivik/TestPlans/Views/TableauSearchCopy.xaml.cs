@@ -43,7 +43,7 @@ namespace Selvivik.TestPlans.Views
         private void GetPageWiseWorkbooks(BIModel BI_Search)
         {
             // get the workbooks from every pagasize threads
-            List<BIModel> ModelcloneProjects = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook)).ToList();
+            List<BIModel> ModelcloneProjects = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
             Dictionary<int, List<BIModel>> tempcollection_dict = new Dictionary<int, List<BIModel>>();
 
             var mtest1 = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Project)).Where(p => p.Name != "Most Viewed" && p.Name != "Favorites").ToList();
@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.Views
                     List<BIModel> mtest = new List<BIModel>();
                     List<BIModel> ModelcloneProjects = new List<BIModel>();
                     ModelcloneProjects = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Project)).ToList();
-                    mtest.AddRange(BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook)).Where(p => p.Name != "Most Viewed" && p.Name != "Favorites").ToList());
+                    mtest.AddRange(BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).Where(p => p.Name != "Most Viewed" && p.Name != "Favorites").ToList());
                     // ss is each project of total projects mc_col
                     foreach (BIModel ss in mc_col)
                     {
@@ -536,7 +536,7 @@ namespace Selvivik.TestPlans.Views
             {
                 // Checked workbooks take priority. Checked queries are collected only when no
                 // workbook is checked.
-                var BI_list = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook) && p.IsChecked).ToList();
+                var BI_list = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook) && p.IsChecked).ToList();
                     
                 if (BI_list.Count > 0)
                 {
@@ -691,7 +691,7 @@ namespace Selvivik.TestPlans.Views
                 string ss = ((System.Windows.Controls.TextBlock)sender).Text;
                 // Always takes the first workbook under the connection, whichever text block was
                 // clicked.
-                var res = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkBook));
+                var res = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook));
                 if (res != null)
                 {
                     BIModel b1 = res.FirstOrDefault();
