@@ -602,7 +602,7 @@ namespace Selvivik.Data
                 string localDBPath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "SELVIVIK.FDB");
                 string connectionString = GetFbConnectionString(localDBPath);
                 DatabaseCollection databases = new DatabaseCollection();
-                databases.Add("sysdba", connectionString, DatabaseType.FIREBIRD);
+                databases.Add("sysdba", connectionString, DatabaseType.Firebird);
 
                 var database = databases["sysdba"];
                 using (DbCommand cmd = DB.CreateProcedure(database, "UPDATE_TRIALSTATUS_DATA"))

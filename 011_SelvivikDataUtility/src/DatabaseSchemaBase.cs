@@ -139,7 +139,7 @@ namespace Selvivik.Data.Utility
                 case DatabaseType.Firebird:
                     text = FirebirdScripts.GetDropAllProceduresScript();
                     break;
-                case DatabaseType.MSSQL:
+                case DatabaseType.SqlServer:
                     break;
                 case DatabaseType.Oracle:
                     break;
@@ -155,7 +155,7 @@ namespace Selvivik.Data.Utility
                 case DatabaseType.Firebird:
                     fileName = FirebirdScripts.GetTablesScript();
                     break;
-                case DatabaseType.MSSQL:
+                case DatabaseType.SqlServer:
                     break;
                 case DatabaseType.Oracle:
                     break;
@@ -171,7 +171,7 @@ namespace Selvivik.Data.Utility
                 case DatabaseType.Firebird:
                     fileName = FirebirdScripts.GetTableColumnsScript(tableName);
                     break;
-                case DatabaseType.MSSQL:
+                case DatabaseType.SqlServer:
                     break;
                 case DatabaseType.Oracle:
                     break;

@@ -126,7 +126,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Waits until no report is left in Normal or Failed status, polling every five
                     // seconds. If any report stays in one of those states, this loop never ends
                     // and the busy indicator is never cleared.
-                    int count = _collection.ToList().Where(r => r.final_status == EStatus.Normal || r.final_status == EStatus.Failed).Count();
+                    int count = _collection.ToList().Where(r => r.final_status == EStatus.Normal || r.final_status == EStatus.Fail).Count();
                     // The polling runs on a worker thread so the UI thread stays free while
                     // reports finish.
                     await Task.Run(() =>
@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.ViewModel
                         while (count > 0)
                         {
                             Thread.Sleep(5000);
-                            count = _collection.ToList().Where(r => r.final_status == EStatus.Normal || r.final_status == EStatus.Failed).Count();
+                            count = _collection.ToList().Where(r => r.final_status == EStatus.Normal || r.final_status == EStatus.Fail).Count();
                         }
                     });
                     bm_timer.Stop();

@@ -292,7 +292,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         // Prompt_DefaultValue.
                                         reportParsAll = reportParsAll + item.Prompt_Label.ToString() + " = " + item.Prompt_Type.ToString() + @"#_#" + tempStr + "&";
                                     }
-                                    else if (item.Prompt_Type == BIP_UIType.DropDown)
+                                    else if (item.Prompt_Type == BIP_UIType.Menu)
                                     {
                                         tempStr = String.Join(",", item.Prompt_Values);
                                         reportParsAll = reportParsAll + item.Prompt_Label.ToString() + " = " + item.Prompt_Type.ToString() + @"#_#" + tempStr + "&";

@@ -258,9 +258,9 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             else
                             {
-                                _model.REPORTXML_BENCHMARK_STATUS = EStatus.FAILED;
+                                _model.REPORTXML_BENCHMARK_STATUS = EStatus.Fail;
 
-                                _model.final_status = EStatus.FAILED;
+                                _model.final_status = EStatus.Fail;
                             }
 
 

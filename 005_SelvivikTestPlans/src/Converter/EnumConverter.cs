@@ -28,7 +28,7 @@ namespace Selvivik.TestPlans.Converter
                     {
                         return new SolidColorBrush(Colors.Black);
                     }
-                    else if (status == EStatus.Failed)
+                    else if (status == EStatus.Fail)
                     {
                         return new SolidColorBrush(Colors.Red);
                     }

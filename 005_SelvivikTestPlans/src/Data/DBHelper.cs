@@ -558,7 +558,7 @@ namespace Selvivik.TestPlans.Data
                     // less than totalTC.
                     int successTC = results.Where(r => (r.ReportXML_CompareRunStatus == EStatus.Success || r.ReportXML_CompareRunStatus == EStatus.SuccessWithUpdate) && (r.PhyQuery_CompareRunStatus == EStatus.Success || r.PhyQuery_CompareRunStatus == EStatus.SuccessWithUpdate) && (r.LogQuery_CompareRunStatus == EStatus.Success || r.LogQuery_CompareRunStatus == EStatus.SuccessWithUpdate)).Count();
                     int totalTC = results.Count;
-                    int failedTC = results.Where(r => (r.ReportXML_CompareRunStatus == EStatus.Failed || r.ReportXML_CompareRunStatus == EStatus.Warning) && (r.PhyQuery_CompareRunStatus == EStatus.Failed || r.PhyQuery_CompareRunStatus == EStatus.Warning) && (r.LogQuery_CompareRunStatus == EStatus.Failed || r.LogQuery_CompareRunStatus == EStatus.Warning)).Count();
+                    int failedTC = results.Where(r => (r.ReportXML_CompareRunStatus == EStatus.Fail || r.ReportXML_CompareRunStatus == EStatus.Warning) && (r.PhyQuery_CompareRunStatus == EStatus.Fail || r.PhyQuery_CompareRunStatus == EStatus.Warning) && (r.LogQuery_CompareRunStatus == EStatus.Fail || r.LogQuery_CompareRunStatus == EStatus.Warning)).Count();
                     int errorTC = results.Where(r => r.ReportXML_CompareRunStatus == EStatus.Error && r.PhyQuery_CompareRunStatus == EStatus.Error && r.LogQuery_CompareRunStatus == EStatus.Error).Count();
                     int timedOutTC = results.Where(r => r.ReportXML_CompareRunStatus == EStatus.TimedOut && r.PhyQuery_CompareRunStatus == EStatus.TimedOut && r.LogQuery_CompareRunStatus == EStatus.TimedOut).Count();
 
@@ -628,7 +628,7 @@ namespace Selvivik.TestPlans.Data
                     // timed out 1.
                     int successTC = results.Where(r => r.final_runStatus == EStatus.SuccessWithUpdate || r.final_runStatus == EStatus.Success).Count();
                     int totalTC = results.Count;
-                    int failedTC = results.Where(r => r.final_runStatus == EStatus.Warning || r.final_runStatus == EStatus.Failed).Count();
+                    int failedTC = results.Where(r => r.final_runStatus == EStatus.Warning || r.final_runStatus == EStatus.Fail).Count();
                     int errorTC = results.Where(r => r.final_runStatus == EStatus.Error).Count();
                     int timedOutTC = results.Where(r => r.final_runStatus == EStatus.TimedOut).Count();
 
@@ -650,7 +650,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (errorTC == 0 && failedTC > 0)
                     {
-                        runStatus = EStatus.Failed;
+                        runStatus = EStatus.Fail;
                     }
                     else if (errorTC == 0 && failedTC == 0 && timedOutTC > 0)
                     {

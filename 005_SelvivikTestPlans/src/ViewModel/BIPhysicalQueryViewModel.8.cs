@@ -98,7 +98,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // lets the per-type status through.
                 if (run_item.query_equal != true)
                 {
-                    run_item.final_runStatus = EStatus.Failed;
+                    run_item.final_runStatus = EStatus.Fail;
                 }
                 else
                 {

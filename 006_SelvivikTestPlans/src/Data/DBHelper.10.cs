@@ -60,18 +60,18 @@ namespace Selvivik.TestPlans.Data {
                     // V_TIMEOUT_TC are always written with equal values.
                     Fail_TC_Count = Timeout_TC_Count;
 
-                    PBIEStatus TP_run_Status = PBIEStatus.NONE;
+                    PBIEStatus TP_run_Status = PBIEStatus.None;
                     // The checks run in order, and the first match wins. A run with no timeouts is
                     // PASSED even if errors were counted. When there are timeouts, an error count
                     // above zero makes it CONNECTION_ERROR ahead of FAILED.
                     if (Total_TC_Count == Success_TC_Count) {
-                        TP_run_Status = PBIEStatus.PASSED;
+                        TP_run_Status = PBIEStatus.Pass;
                     } else if (Error_TC_Count > 0) {
                         TP_run_Status = PBIEStatus.CONNECTION_ERROR;
                     } else if (Error_TC_Count == 0 && Fail_TC_Count > 0) {
-                        TP_run_Status = PBIEStatus.FAILED;
+                        TP_run_Status = PBIEStatus.Fail;
                     } else if (Error_TC_Count == 0 && Fail_TC_Count == 0 && Timeout_TC_Count > 0) {
-                        TP_run_Status = PBIEStatus.TIMED_OUT;
+                        TP_run_Status = PBIEStatus.TimedOut;
                     }
 
                     command.SetParameter("V_TOTAL_TC", Total_TC_Count);
@@ -93,7 +93,7 @@ namespace Selvivik.TestPlans.Data {
                     // An audit entry is written only when a status was derived. It is written
                     // after the procedure has run and the command is closed, so the audit follows
                     // the stored result.
-                    if (TP_run_Status != PBIEStatus.NONE) {
+                    if (TP_run_Status != PBIEStatus.None) {
                         Selvivik.Data.DBManager.Insert_Audit_Information(model.Repository, Selvivik.Data.TreeModelData.Instance.LoginCredentials.UserId, Selvivik.Entities.EVENT_TYPE.Run, testPlan.Id, TP_run_Status.ToString());
                     }
                 }

@@ -122,8 +122,8 @@ namespace Selvivik.TestPlans.Data
                         // same status. An empty collection counts as Passed, because 0 equals 0.
                         int completedReportCount = runResult.DashboardModelCollection.Where(a => a.RunStatus == Selvivik.ArchitectedInterfaces.RunStatus.Success).Count();
 
-                        cmd.SetParameter("V_RUNSTATUS" + (iterationIndex + 1).ToString(), totalReportCount == completedReportCount ? (int)PBIEStatus.Passed : (int)PBIEStatus.Failed);
-                        Logger4Net.Write(LogLevel.Verbose, "\nNo Of Runs :" + (totalReportCount == completedReportCount ? PBIEStatus.Passed : PBIEStatus.Failed).ToString());
+                        cmd.SetParameter("V_RUNSTATUS" + (iterationIndex + 1).ToString(), totalReportCount == completedReportCount ? (int)PBIEStatus.Pass : (int)PBIEStatus.Fail);
+                        Logger4Net.Write(LogLevel.Verbose, "\nNo Of Runs :" + (totalReportCount == completedReportCount ? PBIEStatus.Pass : PBIEStatus.Fail).ToString());
 
                         double averageTime = 0;
                         double totalTime = 0;

@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.Data
                         int rc = runResult.DashboardModelCollection.Count;
                         int successCount = runResult.DashboardModelCollection.Where(a => a.RunStatus == RunStatus.Success).Count();
                         dbcomm.SetParameter("V_RUNSTATUS" + (i + 1).ToString(), rc == successCount ? (int)ArchitectedInterfaces.RunStatus.Success : (int)ArchitectedInterfaces.RunStatus.Failure);
-                        Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (rc == successCount ? PBIEStatus.Success : PBIEStatus.Failure).ToString());
+                        Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (rc == successCount ? PBIEStatus.Success : PBIEStatus.Fail).ToString());
 
                         double avgRuntime = 0.0;
                         double timeout = 0.0;

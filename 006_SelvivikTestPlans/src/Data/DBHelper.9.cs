@@ -44,7 +44,7 @@ namespace Selvivik.TestPlans.Data
                     // Culture is per thread, so each worker sets it again before parsing or
                     // formatting values.
                     ConfigurationHelper.SetCultureSettings();
-                    report.DataLoadStatus = PBIEStatus.InProgress;
+                    report.DataLoadStatus = PBIEStatus.Running;
 
                     using (var cmd = DB.CreateProcedure(database, "GET_BYTEA_DATA"))
                     {
@@ -151,11 +151,11 @@ namespace Selvivik.TestPlans.Data
                 // Counts top-level items still Queued or InProgress. The loop polls every 5
                 // seconds and has no timeout, so an item stuck in either state blocks this call
                 // for good.
-                result = collection.ToList().Where(r => r.DataLoadStatus == PBIEStatus.InProgress || r.DataLoadStatus == PBIEStatus.Queued).Count();
+                result = collection.ToList().Where(r => r.DataLoadStatus == PBIEStatus.Running || r.DataLoadStatus == PBIEStatus.Queued).Count();
                 while (result > 0)
                 {
                     System.Threading.Thread.Sleep(5000);
-                    result = collection.ToList().Where(r => r.DataLoadStatus == PBIEStatus.InProgress || r.DataLoadStatus == PBIEStatus.Queued).Count();
+                    result = collection.ToList().Where(r => r.DataLoadStatus == PBIEStatus.Running || r.DataLoadStatus == PBIEStatus.Queued).Count();
                 }
             }
             catch (Exception ex)

@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.Data
                                  else if (string.IsNullOrEmpty(DIFFERENCES_DATA.ToString()))
                                  {
                                      runModel.Catalogxml_DifferencesData = DIFFERENCES_DATA.ToString();
-                                     runModel.Catalogxml_run_status = EStatus.Passed;
+                                     runModel.Catalogxml_run_status = EStatus.Pass;
                                  }
 
                              }
@@ -164,14 +164,14 @@ namespace Selvivik.TestPlans.Data
                                  // With no stored differences, the comparison counts as Passed
                                  // only when both the pre and post catalog loads report Success or
                                  // Passed; otherwise the status is Other.
-                                 if (runModel.PreRunModel.CatalogXML_status == EStatus.Success || runModel.PreRunModel.CatalogXML_status == EStatus.Passed)
+                                 if (runModel.PreRunModel.CatalogXML_status == EStatus.Success || runModel.PreRunModel.CatalogXML_status == EStatus.Pass)
                                  {
-                                     if (runModel.PostRunModel.CatalogXML_status == EStatus.Success || runModel.PostRunModel.CatalogXML_status == EStatus.Passed)
+                                     if (runModel.PostRunModel.CatalogXML_status == EStatus.Success || runModel.PostRunModel.CatalogXML_status == EStatus.Pass)
                                      {
                                          // The value is DBNull here, so ToString() yields an empty
                                          // string.
                                          runModel.Catalogxml_DifferencesData = DIFFERENCES_DATA.ToString();
-                                         runModel.Catalogxml_run_status = EStatus.Passed;
+                                         runModel.Catalogxml_run_status = EStatus.Pass;
                                      }
                                      else
                                      {
@@ -212,18 +212,18 @@ namespace Selvivik.TestPlans.Data
                                      else if (string.IsNullOrEmpty(PERM_DIFF_DATA.ToString()))
                                      {
                                          runModel.Permissions_DifferencesData = PERM_DIFF_DATA.ToString();
-                                         runModel.Permissions_RunStatus = EStatus.Passed;
+                                         runModel.Permissions_RunStatus = EStatus.Pass;
                                      }
 
                                  }
                                  else
                                  {
-                                     if (runModel.PreRunModel.Permissions_Status == EStatus.Success || runModel.PreRunModel.Permissions_Status == EStatus.Passed)
+                                     if (runModel.PreRunModel.Permissions_Status == EStatus.Success || runModel.PreRunModel.Permissions_Status == EStatus.Pass)
                                      {
-                                         if (runModel.PostRunModel.Permissions_Status == EStatus.Success || runModel.PostRunModel.Permissions_Status == EStatus.Passed)
+                                         if (runModel.PostRunModel.Permissions_Status == EStatus.Success || runModel.PostRunModel.Permissions_Status == EStatus.Pass)
                                          {
                                              runModel.Permissions_DifferencesData = PERM_DIFF_DATA.ToString();
-                                             runModel.Permissions_RunStatus = EStatus.Passed;
+                                             runModel.Permissions_RunStatus = EStatus.Pass;
                                          }
                                          else
                                          {
@@ -261,18 +261,18 @@ namespace Selvivik.TestPlans.Data
                                      else if (string.IsNullOrEmpty(AUDIT_DIFF_DATA.ToString()))
                                      {
                                          runModel.AuditData_differencesData = AUDIT_DIFF_DATA.ToString();
-                                         runModel.AuditData_RunStatus = EStatus.Passed;
+                                         runModel.AuditData_RunStatus = EStatus.Pass;
                                      }
 
                                  }
                                  else
                                  {
-                                     if (runModel.PreRunModel.AuditData_Status == EStatus.Success || runModel.PreRunModel.AuditData_Status == EStatus.Passed)
+                                     if (runModel.PreRunModel.AuditData_Status == EStatus.Success || runModel.PreRunModel.AuditData_Status == EStatus.Pass)
                                      {
-                                         if (runModel.PostRunModel.AuditData_Status == EStatus.Success || runModel.PostRunModel.AuditData_Status == EStatus.Passed)
+                                         if (runModel.PostRunModel.AuditData_Status == EStatus.Success || runModel.PostRunModel.AuditData_Status == EStatus.Pass)
                                          {
                                              runModel.AuditData_differencesData = AUDIT_DIFF_DATA.ToString();
-                                             runModel.AuditData_RunStatus = EStatus.Passed;
+                                             runModel.AuditData_RunStatus = EStatus.Pass;
                                          }
                                          else
                                          {
@@ -367,7 +367,7 @@ namespace Selvivik.TestPlans.Data
                      }
                      // Set once the command is disposed, whether or not a row was returned; the
                      // wait loop relies on this.
-                     runModel.DataLoadStatus = EStatus.Passed;
+                     runModel.DataLoadStatus = EStatus.Pass;
                      return;
                  });
 

@@ -143,7 +143,7 @@ namespace Selvivik.TestPlans.Data
 					// both places.
 					var successCount = results.Where(r => r.final_Run_Status == EStatus.Pass || r.final_Run_Status == EStatus.KeyNotUnique).Count();
 					var totCount = results.Count;
-					var failedCount = results.Where(r => r.final_Run_Status == EStatus.Failed || r.final_Run_Status == EStatus.DefinitionChanges).Count();
+					var failedCount = results.Where(r => r.final_Run_Status == EStatus.Fail || r.final_Run_Status == EStatus.DefinitionChanges).Count();
 					var errCount = results.Where(r => r.final_Run_Status == EStatus.Error).Count();
 					var timeout = results.Where(r => r.final_Run_Status == EStatus.Timeout).Count();
 					jobCommand.SetParameter("V_TOTAL_TC", totCount);
@@ -203,7 +203,7 @@ namespace Selvivik.TestPlans.Data
 					jobCommand.SetParameter("V_SETTINGS", testPlan.Settings);
 					var successCount = results.Where(r => r.final_Run_Status == EStatus.Pass || r.final_Run_Status == EStatus.KeyNotUnique).Count();
 					var totCount = results.Count;
-					var failedCount = results.Where(r => r.final_Run_Status == EStatus.Failed || r.final_Run_Status == EStatus.DefinitionChanges).Count();
+					var failedCount = results.Where(r => r.final_Run_Status == EStatus.Fail || r.final_Run_Status == EStatus.DefinitionChanges).Count();
 					var errCount = results.Where(r => r.final_Run_Status == EStatus.Error).Count();
 					var timeout = results.Where(r => r.final_Run_Status == EStatus.Timeout).Count();
 					EStatus overAllRunStatus = EStatus.Unknown;
@@ -222,7 +222,7 @@ namespace Selvivik.TestPlans.Data
 					}
 					else if (errCount == 0 && failedCount > 0)
 					{
-						overAllRunStatus = EStatus.Failed;
+						overAllRunStatus = EStatus.Fail;
 					}
 					else if (errCount == 0 && failedCount == 0 && timeout > 0)
 					{

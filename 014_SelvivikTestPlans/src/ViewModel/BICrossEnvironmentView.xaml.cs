@@ -443,7 +443,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 if (rulerun.Bad_Records_Count > 0)
                                 {
                                     ve.RuleStatus = RunStatus.FAILED;
-                                    rulerun.Run_Status = EStatus.FAILED;
+                                    rulerun.Run_Status = EStatus.Fail;
                                 }
                                 else
                                 {
@@ -460,7 +460,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 if (rulerun.Bad_Records_Count > 0)
                                 {
 
-                                    rulerun.Run_Status = EStatus.FAILED;
+                                    rulerun.Run_Status = EStatus.Fail;
                                 }
                                 else
                                 {
@@ -481,9 +481,9 @@ namespace Selvivik.TestPlans.ViewModel
 
                     if (BIConnectionOne.BI_Type.softwareType != BISoftware.QLIK)
                     {
-                        if (ve.Catalog_Views_Runs.Where(p => p.Run_Status == EStatus.FAILED).Count() > 0)
+                        if (ve.Catalog_Views_Runs.Where(p => p.Run_Status == EStatus.Fail).Count() > 0)
                         {
-                            runModel.final_Run_Status = EStatus.FAILED;
+                            runModel.final_Run_Status = EStatus.Fail;
                         }
                         else
                         {
@@ -647,7 +647,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else
                     {
-                        runModel.final_Run_Status = EStatus.FAILED;
+                        runModel.final_Run_Status = EStatus.Fail;
                     }
                 }
                 #endregion

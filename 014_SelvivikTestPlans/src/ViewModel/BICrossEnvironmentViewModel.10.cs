@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.ViewModel
                                             // data came back.
                                             if (result.Trim().StartsWith("<!DOCTYPE"))
                                             {
-                                                model.Access = EStatus.Failure;
+                                                model.Access = EStatus.Fail;
                                                 model.CatalogXML_BenchmarkResult = string.Empty;
                                                 model.Messages = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV216")?.ToString();
                                             }
@@ -98,7 +98,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     catch (Exception ex)
                                     {
                                         Logger4Net.WriteException(ex);
-                                        model.Access = EStatus.Failure;
+                                        model.Access = EStatus.Fail;
                                         model.CatalogXML_BenchmarkResult = string.Empty;
                                         model.Messages = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV216")?.ToString() + ex.Message;
                                     }
@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         }
                                         else
                                         {
-                                            model.Access = EStatus.Failure;
+                                            model.Access = EStatus.Fail;
                                             model.CatalogXML_BenchmarkResult = string.Empty;
                                             model.Messages = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV216")?.ToString();
                                         }
@@ -151,7 +151,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                model.Access = EStatus.Failure;
+                                model.Access = EStatus.Fail;
                                 model.Message = ex.Message;
                                 Logger4Net.WriteException(ex);
                             }
@@ -342,7 +342,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             // On failure, only the permissions status and message are updated, and
                             // the busy indicator is still cleared in the finally block.
-                            model.Permissions_Status = EStatus.Failure;
+                            model.Permissions_Status = EStatus.Fail;
                             model.Message = ex.Message;
                             Logger4Net.WriteException(ex);
                         }
@@ -404,7 +404,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                model.Permissions_Status = EStatus.Failure;
+                                model.Permissions_Status = EStatus.Fail;
                                 model.Message = ex.Message;
                                 Logger4Net.WriteException(ex);
                             }

@@ -486,7 +486,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 Is_BusyModel.SetBusyIndicator(true, "Please Wait");
 
-                runModel.final_Run_Status = EStatus.Passed;
+                runModel.final_Run_Status = EStatus.Pass;
                 runModel.run_Started_Date = DateTime.Now;
                 runModel.run_completed = false;
 
@@ -506,7 +506,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // The plan is marked Errored only when a history row was saved.
                     if (TestPlan.Run_History_Save_UID != string.Empty)
-                        await Selvivik.Lib.DBUpdateUtil.UpdateTestPlanStatus(TestPlan, EStatus.Errored);
+                        await Selvivik.Lib.DBUpdateUtil.UpdateTestPlanStatus(TestPlan, EStatus.Error);
                     Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                 }
 
@@ -593,11 +593,11 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Error)).Count() == 0)
                     {
-                        runModel.final_Run_Status = EStatus.Passed;
+                        runModel.final_Run_Status = EStatus.Pass;
                     }
                     else
                     {
-                        runModel.final_Run_Status = EStatus.Failed;
+                        runModel.final_Run_Status = EStatus.Fail;
                     }
                 }
 
@@ -689,11 +689,11 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Error)).Count() == 0)
                     {
-                        runModel.final_Run_Status = EStatus.Passed;
+                        runModel.final_Run_Status = EStatus.Pass;
                     }
                     else
                     {
-                        runModel.final_Run_Status = EStatus.Errored;
+                        runModel.final_Run_Status = EStatus.Error;
                     }
                 }
 

@@ -274,7 +274,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         private static bool IsErrorOrNotRun(EnvRunModel r)
         {
-            return r.final_Run_Status == EStatus.ERROR || r.final_Run_Status == EStatus.NONE;
+            return r.final_Run_Status == EStatus.Error || r.final_Run_Status == EStatus.None;
         }
 
 
@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             // True for any status other than PASSED or FAILED, so RUNNING, PENDING, ERROR and NONE
             // all count as incomplete.
-            return r.Catalogxml_run_status != EStatus.PASSED && !(r.Catalogxml_run_status == EStatus.FAILED);
+            return r.Catalogxml_run_status != EStatus.Pass && !(r.Catalogxml_run_status == EStatus.Fail);
         }
         
         private void RebindRules()
@@ -296,7 +296,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         private static void MarkAsRunning(EnvRunModel f)
         {
-            f.final_Run_Status = EStatus.RUNNING;
+            f.final_Run_Status = EStatus.Running;
         }
 
         private static bool IsRunNotCompleted(EnvRunModel r)

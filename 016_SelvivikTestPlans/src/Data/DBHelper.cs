@@ -783,7 +783,7 @@ namespace Selvivik.TestPlans.Data
                     var total = results.Count;
                     // Warning counts as failed in the stored totals, so a Warning case raises
                     // FAILED_TC.
-                    var failed = results.Where(r => r.Status == EStatus.Failed || r.Status == EStatus.Warning).Count();
+                    var failed = results.Where(r => r.Status == EStatus.Fail || r.Status == EStatus.Warning).Count();
                     var error = results.Where(r => r.Status == EStatus.Error).Count();
                     var timedout = results.Where(r => r.Status == EStatus.TimeOut).Count();
 
@@ -845,7 +845,7 @@ namespace Selvivik.TestPlans.Data
 
                     var success = results.Where(r => r.Status == EStatus.Completed).Count();
                     var total = results.Count;
-                    var failed = results.Where(r => r.Status == EStatus.Failed || r.Status == EStatus.Warning).Count();
+                    var failed = results.Where(r => r.Status == EStatus.Fail || r.Status == EStatus.Warning).Count();
                     var error = results.Where(r => r.Status == EStatus.Error).Count();
                     var timedout = results.Where(r => r.Status == EStatus.TimeOut).Count();
 
@@ -864,7 +864,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (error == 0 && failed > 0)
                     {
-                        status = EStatus.Failed;
+                        status = EStatus.Fail;
                     }
                     else if (error == 0 && failed == 0 && timedout > 0)
                     {
@@ -1781,7 +1781,7 @@ namespace Selvivik.TestPlans.Data
                                 {
                                     string difference = Encoding.UTF8.GetString((byte[])diff_data);
                                     runModel.DifferencesData = difference;
-                                    runModel.Status = EStatus.Failed;
+                                    runModel.Status = EStatus.Fail;
                                 }
                                 else if (string.IsNullOrEmpty(diff_data.ToString()))
                                 {

@@ -264,7 +264,7 @@ namespace Selvivik.TestPlans.ViewModel
             // connections. Every report is then marked dirty and given the current settings.
             if (b == true)
             {
-                if (report.Status == EStatus.UNSUPPORTED || report.Status == EStatus.INFO)
+                if (report.Status == EStatus.UNSUPPORTED || report.Status == EStatus.Information)
                 {
                     report.Status = EStatus.EMPTY;
                     report.ConnectionOneStatus = EStatus.EMPTY;

@@ -49,9 +49,9 @@ namespace Selvivik.TestPlans.Data
 
                     // PASSED and PASSED_TC are both counted as success, and FAILED and FAILED_TC
                     // both as failure; ALREADY_RUNNING items are sent in the timeout column.
-                    int passed = results.Where(r => r.Run_Status == EStatus.PASSED_TC || r.Run_Status == EStatus.PASSED).Count();
+                    int passed = results.Where(r => r.Run_Status == EStatus.PASSED_TC || r.Run_Status == EStatus.Pass).Count();
                     int total = results.Count;
-                    int failed = results.Where(r => r.Run_Status == EStatus.FAILED || r.Run_Status == EStatus.FAILED_TC).Count();
+                    int failed = results.Where(r => r.Run_Status == EStatus.Fail || r.Run_Status == EStatus.FAILED_TC).Count();
                     int errored = results.Where(r => r.Run_Status == EStatus.ERROR_TC).Count();
                     int already_running = results.Where(r => r.Run_Status == EStatus.ALREADY_RUNNING).Count();
 
@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.Data
                     cmd.SetParameter("V_TIMEOUT_TC", already_running);
                     // A new run is always stored as RUNNING; UpdateTestPlanRun later writes the
                     // final status.
-                    cmd.SetParameter("V_STATUS", (int)EStatus.RUNNING);
+                    cmd.SetParameter("V_STATUS", (int)EStatus.Running);
                     cmd.SetParameter("V_RUN_USER", user);
                     cmd.SetParameter("V_IS_SERVER_RUN", Common.GlobalSharedData.Instance.IsServer ? 'Y' : 'N');
                     // V_TP_RUN_ID is passed in as 0, and the procedure returns the new run id
@@ -111,9 +111,9 @@ namespace Selvivik.TestPlans.Data
                     cmd.SetParameter("V_TP_TYPE", (int)testPlan.BIModel.ModelType);
                     cmd.SetParameter("V_SETTINGS", testPlan.Settings);
 
-                    int passed = results.Where(r => r.Run_Status == EStatus.PASSED_TC || r.Run_Status == EStatus.PASSED).Count();
+                    int passed = results.Where(r => r.Run_Status == EStatus.PASSED_TC || r.Run_Status == EStatus.Pass).Count();
                     int total = results.Count;
-                    int failed = results.Where(r => r.Run_Status == EStatus.FAILED || r.Run_Status == EStatus.FAILED_TC).Count();
+                    int failed = results.Where(r => r.Run_Status == EStatus.Fail || r.Run_Status == EStatus.FAILED_TC).Count();
                     int errored = results.Where(r => r.Run_Status == EStatus.ERROR_TC).Count();
                     int already_running = results.Where(r => r.Run_Status == EStatus.ALREADY_RUNNING).Count();
 
@@ -122,10 +122,10 @@ namespace Selvivik.TestPlans.Data
                     // passed, 1 failed and 1 errored gives ERROR_TC, and 10 total with 9 passed
                     // and 1 failed gives FAILED. With an empty result list, total and passed are
                     // both 0, so the run is PASSED.
-                    EStatus status = EStatus.NONE;
+                    EStatus status = EStatus.None;
                     if (total == passed)
                     {
-                        status = EStatus.PASSED;
+                        status = EStatus.Pass;
                     }
                     else if (errored > 0)
                     {
@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (errored == 0 && failed > 0)
                     {
-                        status = EStatus.FAILED;
+                        status = EStatus.Fail;
                     }
                     else if (errored == 0 && failed == 0 && already_running > 0)
                     {
@@ -161,7 +161,7 @@ namespace Selvivik.TestPlans.Data
                     DB.Close(cmd);
                     // An audit entry is written only when a final status was derived; the user id
                     // always comes from the login credentials, even on a server run.
-                    if (!status.Equals(EStatus.NONE))
+                    if (!status.Equals(EStatus.None))
                     {
                         DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, status.ToString());
                     }
@@ -487,22 +487,22 @@ namespace Selvivik.TestPlans.Data
                             // WARNING physical status with a passed result status still counts as
                             // PASSED. Any other status that is not PASSED or PASSED_TC on either
                             // side makes the run FAILED.
-                            testResult.Run_Status = EStatus.PASSED;
-                            if (testResult.PhysicalQuery_Run_Status == EStatus.ERROR.ToString() ||
-                                testResult.QueryResult_Run_Status == EStatus.ERROR.ToString())
+                            testResult.Run_Status = EStatus.Pass;
+                            if (testResult.PhysicalQuery_Run_Status == EStatus.Error.ToString() ||
+                                testResult.QueryResult_Run_Status == EStatus.Error.ToString())
                             {
-                                testResult.Run_Status = EStatus.ERROR;
+                                testResult.Run_Status = EStatus.Error;
                             }
-                            else if (testResult.PhysicalQuery_Run_Status == EStatus.WARNING.ToString() &&
-                                (testResult.QueryResult_Run_Status == EStatus.PASSED_TC.ToString() || testResult.QueryResult_Run_Status == EStatus.PASSED.ToString()))
+                            else if (testResult.PhysicalQuery_Run_Status == EStatus.Warning.ToString() &&
+                                (testResult.QueryResult_Run_Status == EStatus.PASSED_TC.ToString() || testResult.QueryResult_Run_Status == EStatus.Pass.ToString()))
                             {
-                                testResult.Run_Status = EStatus.PASSED;
+                                testResult.Run_Status = EStatus.Pass;
                             }
                             else if ((testResult.PhysicalQuery_Run_Status != EStatus.PASSED_TC.ToString()
-                                && testResult.PhysicalQuery_Run_Status != EStatus.PASSED.ToString()) ||
-                                (testResult.QueryResult_Run_Status != EStatus.PASSED_TC.ToString() && testResult.QueryResult_Run_Status != EStatus.PASSED.ToString()))
+                                && testResult.PhysicalQuery_Run_Status != EStatus.Pass.ToString()) ||
+                                (testResult.QueryResult_Run_Status != EStatus.PASSED_TC.ToString() && testResult.QueryResult_Run_Status != EStatus.Pass.ToString()))
                             {
-                                testResult.Run_Status = EStatus.FAILED;
+                                testResult.Run_Status = EStatus.Fail;
                             }
 
                             runResults.Add(testResult);
@@ -542,7 +542,7 @@ namespace Selvivik.TestPlans.Data
                           Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
                           // DataLoadStatus is RUNNING while an item loads and PASSED once done,
                           // even when no row was found.
-                          runModel.DataLoadStatus = EStatus.RUNNING;
+                          runModel.DataLoadStatus = EStatus.Running;
                           using (DbCommand cmd = DB.CreateProcedure(database, "GET_BYTEA_DATA"))
                           {
                               cmd.SetParameter("V_TESTPLAN_TYPE", "subjectarea");
@@ -596,12 +596,12 @@ namespace Selvivik.TestPlans.Data
                               }
                               DB.Close(cmd);
                           }
-                          runModel.DataLoadStatus = EStatus.PASSED;
+                          runModel.DataLoadStatus = EStatus.Pass;
                       });
 
                 int count = 0;
 
-                count = runHistory.Collection.ToList().Where(r => r.DataLoadStatus == EStatus.RUNNING || r.DataLoadStatus == EStatus.NONE).Count();
+                count = runHistory.Collection.ToList().Where(r => r.DataLoadStatus == EStatus.Running || r.DataLoadStatus == EStatus.None).Count();
 
                 // Parallel.ForEach returns only after every body has finished, so this poll ends
                 // at once when all bodies complete; if a body throws, the exception leaves ForEach
@@ -610,7 +610,7 @@ namespace Selvivik.TestPlans.Data
                 while (count > 0)
                 {
                     Thread.Sleep(5000);
-                    count = runHistory.Collection.ToList().Where(r => r.DataLoadStatus == EStatus.RUNNING || r.DataLoadStatus == EStatus.NONE).Count();
+                    count = runHistory.Collection.ToList().Where(r => r.DataLoadStatus == EStatus.Running || r.DataLoadStatus == EStatus.None).Count();
                 }
 
             }

@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.ViewModel
 		private async Task<SubjectAreaRunItem> RunSubjectAreaItemAsync(BIModel bi_model, SubjectAreaRunItem sa_item)
 		{
 			string text = string.Empty;
-			sa_item.Run_Status = EStatus.RUNNING;
+			sa_item.Run_Status = EStatus.Running;
 			sa_item.StartTime = DateTime.Now;
 			sa_item.EndTime = DateTime.Now;
 			sa_item.Disposition = string.Empty;
@@ -145,8 +145,8 @@ namespace Selvivik.TestPlans.ViewModel
 			// this same id.
 			string text2 = guid.ToString("N").Substring(0, 30);
 			bool flag = true;
-			sa_item.PhysicalQuery_Run_Status = EStatus.RUNNING.ToString();
-			sa_item.QueryResult_Run_Status = EStatus.RUNNING.ToString();
+			sa_item.PhysicalQuery_Run_Status = EStatus.Running.ToString();
+			sa_item.QueryResult_Run_Status = EStatus.Running.ToString();
 			int timeOut = Settings.TimeOut;
 			try
 			{
@@ -156,11 +156,11 @@ namespace Selvivik.TestPlans.ViewModel
 				// lowercased before Contains.
 				if (!string.IsNullOrEmpty(sa_item.Physical_Query) && !sa_item.Physical_Query.ToLower().Contains(text3))
 				{
-					sa_item.PhysicalQuery_Run_Status = EStatus.PASS.ToString();
+					sa_item.PhysicalQuery_Run_Status = EStatus.Pass.ToString();
 				}
 				else if (bi_model.AdvancedDetails_DBConnection != null && DBManager.Test_DBConnection(bi_model.AdvancedDetails_DBConnection))
 				{
-					sa_item.PhysicalQuery_Run_Status = EStatus.FAIL.ToString();
+					sa_item.PhysicalQuery_Run_Status = EStatus.Fail.ToString();
 					if (!string.IsNullOrEmpty(sa_item.Physical_Query) && sa_item.Physical_Query.ToLower().Contains(text3))
 					{
 						text = text + Environment.NewLine + string.Format(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV382").ToString(), text3);
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.ViewModel
 			catch (Exception ex2)
 			{
 				Logger4Net.WriteException(ex2);
-				sa_item.PhysicalQuery_Run_Status = EStatus.FAIL.ToString();
+				sa_item.PhysicalQuery_Run_Status = EStatus.Fail.ToString();
 				flag = false;
 			}
 			try
@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.ViewModel
 				// A null table or zero rows both count as no results.
 				if (sa_item.Run_Result != null && sa_item.Run_Result.Rows.Count > 0)
 				{
-					sa_item.QueryResult_Run_Status = EStatus.PASS.ToString();
+					sa_item.QueryResult_Run_Status = EStatus.Pass.ToString();
 				}
 				else
 				{
@@ -222,19 +222,19 @@ namespace Selvivik.TestPlans.ViewModel
 				catch
 				{
 				}
-				sa_item.QueryResult_Run_Status = EStatus.FAIL.ToString();
+				sa_item.QueryResult_Run_Status = EStatus.Fail.ToString();
 				flag = false;
 			}
 			catch (Exception ex4)
 			{
 				Logger4Net.WriteException(ex4);
 				text = text + Environment.NewLine + ex4.Message;
-				sa_item.QueryResult_Run_Status = EStatus.FAIL.ToString();
+				sa_item.QueryResult_Run_Status = EStatus.Fail.ToString();
 				flag = false;
 			}
 			if (flag)
 			{
-				sa_item.Run_Status = EStatus.PASS;
+				sa_item.Run_Status = EStatus.Pass;
 			}
 			else
 			{

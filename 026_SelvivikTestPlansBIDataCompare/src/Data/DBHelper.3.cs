@@ -570,7 +570,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
         }));
         // Polls every 5 seconds until no model is InProgress or NotStarted. Each pass takes a
         // fresh list snapshot of the collection before counting.
-        for (int remaining = Enumerable.Count<DataCompareModel>(Enumerable.Where<DataCompareModel>((IEnumerable<DataCompareModel>) Enumerable.ToList<DataCompareModel>((IEnumerable<DataCompareModel>) collection), (Func<DataCompareModel, bool>) (r => r.DataLoadStatus == EStatus.InProgress || r.DataLoadStatus == EStatus.NotStarted))); remaining > 0; remaining = Enumerable.Count<DataCompareModel>(Enumerable.Where<DataCompareModel>((IEnumerable<DataCompareModel>) Enumerable.ToList<DataCompareModel>((IEnumerable<DataCompareModel>) collection), (Func<DataCompareModel, bool>) (r => r.DataLoadStatus == EStatus.InProgress || r.DataLoadStatus == EStatus.NotStarted))))
+        for (int remaining = Enumerable.Count<DataCompareModel>(Enumerable.Where<DataCompareModel>((IEnumerable<DataCompareModel>) Enumerable.ToList<DataCompareModel>((IEnumerable<DataCompareModel>) collection), (Func<DataCompareModel, bool>) (r => r.DataLoadStatus == EStatus.Running || r.DataLoadStatus == EStatus.NotStarted))); remaining > 0; remaining = Enumerable.Count<DataCompareModel>(Enumerable.Where<DataCompareModel>((IEnumerable<DataCompareModel>) Enumerable.ToList<DataCompareModel>((IEnumerable<DataCompareModel>) collection), (Func<DataCompareModel, bool>) (r => r.DataLoadStatus == EStatus.Running || r.DataLoadStatus == EStatus.NotStarted))))
           Thread.Sleep(5000);
       }
       catch (Exception ex)

@@ -106,27 +106,27 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
 
                     // WARNING results count as passed, so a plan whose comparisons all end in PASS
                     // or WARNING is recorded as PASS overall.
-                    var testsPassed = results.Where((r) => r.RunStatus == EStatus.PASS || r.RunStatus == EStatus.WARNING).Count();
+                    var testsPassed = results.Where((r) => r.RunStatus == EStatus.Pass || r.RunStatus == EStatus.Warning).Count();
                     var testsCount = results.Count;
-                    var testsFailed = results.Where((r) => r.RunStatus == EStatus.FAIL || r.RunStatus == EStatus.FAILWARNING).Count();
-                    var testsError = results.Where((r) => r.RunStatus == EStatus.ERROR).Count();
+                    var testsFailed = results.Where((r) => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.FAILWARNING).Count();
+                    var testsError = results.Where((r) => r.RunStatus == EStatus.Error).Count();
                     var testsTimeout = results.Where((r) => r.RunStatus == EStatus.ABORT).Count();
 
-                    var status = EStatus.RUNNING;
+                    var status = EStatus.Running;
                     // Precedence is PASS, then ERROR, then FAIL, then ABORT. If none match, for
                     // example a run that still holds RUNNING results, the status stays RUNNING. An
                     // empty result list gives 0 == 0 and is recorded as PASS.
                     if (testsCount == testsPassed)
                     {
-                        status = EStatus.PASS;
+                        status = EStatus.Pass;
                     }
                     else if (testsError > 0)
                     {
-                        status = EStatus.ERROR;
+                        status = EStatus.Error;
                     }
                     else if (testsError == 0 && testsFailed > 0)
                     {
-                        status = EStatus.FAIL;
+                        status = EStatus.Fail;
                     }
                     else if (testsError == 0 && testsFailed == 0 && testsTimeout > 0)
                     {

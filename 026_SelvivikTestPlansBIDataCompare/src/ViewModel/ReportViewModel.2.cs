@@ -270,7 +270,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     new_param_collection += m1.Prompt_Label + " = " + m1.Prompt_Type + "#_#" +
                                                             new_param_values + "&";
                                 }
-                                else if (m1.Prompt_Type == BIP_UIType.DATE)
+                                else if (m1.Prompt_Type == BIP_UIType.Date)
                                 {
                                     // A date prompt stores its range as "start,end".
                                     new_param_values = m1.Prompt_StartDate + "," + m1.Prompt_EndDate;
@@ -507,7 +507,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     new_param_collection = new_param_collection + m1.Prompt_Label + " = " +
                                         m1.Prompt_Type + "#_#" + new_param_values + "&";
                                 }
-                                else if (m1.Prompt_Type == BIP_UIType.DATE)
+                                else if (m1.Prompt_Type == BIP_UIType.Date)
                                 {
                                     new_param_values = m1.Prompt_StartDate + "," + m1.Prompt_EndDate;
                                     new_param_collection = new_param_collection + m1.Prompt_Label + " = " +

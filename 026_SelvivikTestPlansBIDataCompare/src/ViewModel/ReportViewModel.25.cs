@@ -309,20 +309,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             if (!add && report.Is_New)
                             {
                                 string prompt_default_value = item.Prompt_DefaultValue;
-                                if (item.Prompt_Type == BIP_UIType.textbox)
+                                if (item.Prompt_Type == BIP_UIType.Text)
                                 {
                                     // BOBI entries have the form "Label = type#_#value". The edit
                                     // branch splits the value on "#_#" to get the type back.
                                     parameterData = parameterData + item.Prompt_Label.ToString() + " = " + item.Prompt_Type.ToString() + "#_#" + prompt_default_value + "&";
                                 }
-                                else if (item.Prompt_Type == BIP_UIType.combobox)
+                                else if (item.Prompt_Type == BIP_UIType.Menu)
                                 {
                                     // For a combo box, the default is all of its values joined by
                                     // commas.
                                     prompt_default_value = string.Join(",", item.Prompt_Values);
                                     parameterData = parameterData + item.Prompt_Label.ToString() + " = " + item.Prompt_Type.ToString() + "#_#" + prompt_default_value + "&";
                                 }
-                                else if (item.Prompt_Type == BIP_UIType.date)
+                                else if (item.Prompt_Type == BIP_UIType.Date)
                                 {
                                     // For a date, the default is "start,end".
                                     prompt_default_value = item.Prompt_StartDate + "," + item.Prompt_EndDate;

@@ -378,7 +378,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         if (resData != null && !string.IsNullOrEmpty(resData.ToString()))
                         {
                             captureModel.Message += resData.ToString();
-                            captureModel.Status = EStatus.Failed;
+                            captureModel.Status = EStatus.Fail;
                         }
                     }
 

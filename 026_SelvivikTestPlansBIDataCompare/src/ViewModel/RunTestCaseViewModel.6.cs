@@ -224,7 +224,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						}
 						runmodel.Model.Settings = Settings;
 						runmodel.StartTime = DateTime.Now;
-						runmodel.RunStatus = EStatus.INPROGRESS;
+						runmodel.RunStatus = EStatus.Running;
 						Run(runmodel, Settings);
 					}
 				});
@@ -305,13 +305,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				runModel.Model.Settings = Settings;
 
 				runModel.StartTime = DateTime.Now;
-				runModel.RunStatus = EStatus.INPROGRESS;
+				runModel.RunStatus = EStatus.Running;
 
 				await Run(runModel, Settings);
 			}
 			catch (Exception bix)
 			{
-				runModel.RunStatus = EStatus.ERROR;
+				runModel.RunStatus = EStatus.Error;
 				runModel.Message += bix.Message;
 				Logger4Net.WriteException(bix);
 			}

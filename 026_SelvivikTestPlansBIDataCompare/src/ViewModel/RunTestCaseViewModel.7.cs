@@ -448,7 +448,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // here.
                             if ((run_model.ONLY_IN_SRC_Count + run_model.ONLY_IN_TGT_Count + run_model.KEY_DATA_DIFF_Count) > 0)
                             {
-                                run_model.RunStatus = EStatus.Failed;
+                                run_model.RunStatus = EStatus.Fail;
                             }
                             else
                             {
@@ -459,7 +459,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     if (run_model.MATCHED_VAL_Count == 0)
                                     {
-                                        run_model.RunStatus = EStatus.Failed;
+                                        run_model.RunStatus = EStatus.Fail;
                                     }
                                     else
                                     {
@@ -626,7 +626,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             else if (!string.IsNullOrEmpty(compareResults) && is_warning == true)
                             {
                                 run_model.Message += GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
-                                run_model.RunStatus = EStatus.Failed;
+                                run_model.RunStatus = EStatus.Fail;
 
                             }
                             else
@@ -638,7 +638,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             if (isErrorForString)
                             {
                                 run_model.Message += Environment.NewLine + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV374").ToString();
-                                run_model.RunStatus = EStatus.Failed;
+                                run_model.RunStatus = EStatus.Fail;
                             }
                         }
                         else
@@ -672,7 +672,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             else if (!string.IsNullOrEmpty(id) && is_warning == true)
                             {
                                 run_model.Message += GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
-                                run_model.RunStatus = EStatus.Failed;
+                                run_model.RunStatus = EStatus.Fail;
 
                             }
                             else
@@ -708,7 +708,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     run_model.RunDuration = ((DateTime)run_model.EndTime - (DateTime)run_model.StartTime).TotalSeconds;
                 }
 
-                if (run_model.RunStatus != EStatus.Error || run_model.RunStatus != EStatus.Failed)
+                if (run_model.RunStatus != EStatus.Error || run_model.RunStatus != EStatus.Fail)
                 {
                     // release the browsers
                     BrowserPoolCallbackMessage(new CustomDelegateArgs()

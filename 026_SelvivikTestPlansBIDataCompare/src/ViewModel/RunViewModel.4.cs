@@ -192,7 +192,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             catch (Exception ex)
             {
-                runModel.RunStatus = EStatus.ERROR;
+                runModel.RunStatus = EStatus.Error;
                 // Appended, not replaced, so earlier messages on the model are kept.
                 runModel.Message += ex.Message;
                 Logger4Net.WriteException(ex);

@@ -316,7 +316,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// MENU inside the part before "#_#".
 									paramstring = paramstring + result_item.Prompt_Label + " = " + result_item.Prompt_Type + "#_#" + values + "&";
 								}
-								else if (result_item.Prompt_Type == BIP_UIType.DropDown)
+								else if (result_item.Prompt_Type == BIP_UIType.Menu)
 								{
 									values = string.Join(",", result_item.Prompt_Values);
 									paramstring = paramstring + result_item.Prompt_Label + " = " + result_item.Prompt_Type + "#_#" + values + "&";

@@ -607,7 +607,7 @@ namespace Selvivik.TestPlans.Data
                 command.SetParameter("V_FAILED_TC", failedTestCases);
                 command.SetParameter("V_ERROR_TC", errTests);
                 command.SetParameter("V_TIMEOUT_TC", timeoutTestCases);
-                command.SetParameter("V_STATUS", (int)EStatus.INPROGRESS);
+                command.SetParameter("V_STATUS", (int)EStatus.Running);
 
                 command.SetParameter("V_RUN_USER", lrunUser);
 
@@ -681,18 +681,18 @@ namespace Selvivik.TestPlans.Data
                     // result is FINISHED. Otherwise any error gives ERROR, and otherwise any
                     // failure gives FAILURE. Example: total 150, timeouts 5, errors 0 gives
                     // FAILURE; with errors 2 it gives ERROR.
-                    EStatus lStatus = EStatus.NONE;
+                    EStatus lStatus = EStatus.None;
                     if (totalTestCases == successTestCases)
                     {
                         lStatus = EStatus.FINISHED;
                     }
                     else if (errTests > 0)
                     {
-                        lStatus = EStatus.ERROR;
+                        lStatus = EStatus.Error;
                     }
                     else if (errTests == 0 && failedTestCases > 0)
                     {
-                        lStatus = EStatus.FAILURE;
+                        lStatus = EStatus.Fail;
                     }
                     else if (errTests == 0 && failedTestCases == 0 && timeoutTestCases > 0)
                     {
@@ -717,7 +717,7 @@ namespace Selvivik.TestPlans.Data
                     DB.Close(command);
                     // An audit entry is written only when a status was determined. It records the
                     // logged-in user's id even on a server run.
-                    if (!lStatus.Equals(EStatus.NONE))
+                    if (!lStatus.Equals(EStatus.None))
                     {
                         DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Run, testPlan.Id, lStatus.ToString());
                     }
@@ -825,7 +825,7 @@ namespace Selvivik.TestPlans.Data
                             var totalRunCount = runResult.DashboardModelCollection.Count;
                             var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.FINISHED).Count();
                             command.SetParameter("V_RUNSTATUS" + (runIndex + 1).ToString(), totalRunCount == totalRunCountSuccess ? 3 : 4);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.ERROR).ToString());
+                            Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.Error).ToString());
                             double averageRunTime = 0;
                             double totalTimeOut = 0;
                             double minTime = 0;
@@ -1149,7 +1149,7 @@ namespace Selvivik.TestPlans.Data
                             var totalRunCount = runResult.DashboardModelCollection.Count;
                             var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.FINISHED).Count();
                             command.SetParameter("V_RUNSTATUS" + (runIndex + 1).ToString(), totalRunCount == totalRunCountSuccess ? 3 : 4);
-                            Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.ERROR).ToString());
+                            Logger4Net.Write(LogLevel.DEBUG, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.Error).ToString());
                             double averageRunTime = 0;
                             double totalTimeOut = 0;
                             double minTime = 0;

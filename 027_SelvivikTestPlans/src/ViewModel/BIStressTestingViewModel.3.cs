@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.ViewModel
                 loginResults.TcId = -1;
                 loginResults.RunId = user.RunId;
                 loginResults.RunIndex = user.RunIndex;
-                loginResults.DashboardModel = new StressModel() { Name = "Average Login Time", PageName = "Average Login Time", RunStatus = EStatus.RUNNING, Model_type = BIModelType.Login };
+                loginResults.DashboardModel = new StressModel() { Name = "Average Login Time", PageName = "Average Login Time", RunStatus = EStatus.Running, Model_type = BIModelType.Login };
                 
                 if (Settings.UsersOnly)
                 {
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.ViewModel
                 loginResult = model.Login(LogInUrl);
                 if (!loginResult)
                 {
-                    loginResults.DashboardModel.Login_Status = EStatus.FAIL;
+                    loginResults.DashboardModel.Login_Status = EStatus.Fail;
                 }
 
                 loginResults.DashboardModel.EndTime = DateTime.Now;
@@ -323,7 +323,7 @@ namespace Selvivik.TestPlans.ViewModel
                 loginResults.TcId = -1;
                 loginResults.RunId = user.RunId;
                 loginResults.RunIndex = user.RunIndex;
-                loginResults.DashboardModel = new StressModel() { Name = "Average Login Time", PageName = "Average Login Time", RunStatus = EStatus.RUNNING, Model_type = BIModelType.Login };
+                loginResults.DashboardModel = new StressModel() { Name = "Average Login Time", PageName = "Average Login Time", RunStatus = EStatus.Running, Model_type = BIModelType.Login };
                 loginResults.DashboardModel.StartTime = DateTime.Now;
 
                 model.TimeOut = Settings.TimeOut;
@@ -331,13 +331,13 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (cookie == null)
                 {
-                    loginResults.DashboardModel.Login_Status = EStatus.FAIL;
+                    loginResults.DashboardModel.Login_Status = EStatus.Fail;
                 }
                 else
                 {
                     if (!cookie.isUserSiggnedin)
                     {
-                        loginResults.DashboardModel.Login_Status = EStatus.FAIL;
+                        loginResults.DashboardModel.Login_Status = EStatus.Fail;
                     }
                 }
 

@@ -340,7 +340,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         // Status codes are matched by substring, so one code can add its value to
                         // more than one bucket if it contains several of these names.
-                        if (status.StatusCode.Contains(eRunStatus.Ok.ToString()) ||
+                        if (status.StatusCode.Contains(eRunStatus.OK.ToString()) ||
                             status.StatusCode.Contains(eRunStatus.Success.ToString()) ||
                             status.StatusCode.Contains(eRunStatus.Completed.ToString()))
                         {
@@ -350,14 +350,14 @@ namespace Selvivik.TestPlans.ViewModel
                         // unauthorized, so the refused series covers every non-timeout failure.
                         if (status.StatusCode.Contains(eRunStatus.Forbidden.ToString()) ||
                             status.StatusCode.Contains(eRunStatus.Unauthorized.ToString()) ||
-                            status.StatusCode.Contains(eRunStatus.Failed.ToString()) ||
+                            status.StatusCode.Contains(eRunStatus.Fail.ToString()) ||
                             status.StatusCode.Contains(eRunStatus.NotFound.ToString()) ||
                             status.StatusCode.Contains(eRunStatus.Error.ToString()))
                         {
                             item.Forbiddenvalue += status.Value;
                         }
                         if (status.StatusCode.Contains(eRunStatus.GatewayTimeout.ToString()) ||
-                            status.StatusCode.Contains(eRunStatus.TimeOut.ToString()))
+                            status.StatusCode.Contains(eRunStatus.TimedOut.ToString()))
                         {
                             item.TimeOutvalue += status.Value;
                         }

@@ -63,10 +63,10 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     // INIT counts as passed and MODIFIED counts as failed. Results in any other
                     // state are counted only in the total, so the four counts can add up to less
                     // than total.
-                    int passed = results.Where(r => r.RunStatus == EStatus.PASSED || r.RunStatus == EStatus.INIT).Count();
+                    int passed = results.Where(r => r.RunStatus == EStatus.Pass || r.RunStatus == EStatus.INIT).Count();
                     int total = results.Count;
-                    int failed = results.Where(r => r.RunStatus == EStatus.FAILED || r.RunStatus == EStatus.MODIFIED).Count();
-                    int error = results.Where(r => r.RunStatus == EStatus.ERROR).Count();
+                    int failed = results.Where(r => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.MODIFIED).Count();
+                    int error = results.Where(r => r.RunStatus == EStatus.Error).Count();
                     int timeout = results.Where(r => r.RunStatus == EStatus.TIMEDOUT).Count();
                     dbCommand.SetParameter("V_TOTAL_TC", total);
                     dbCommand.SetParameter("V_SUCCESS_TC", passed);
@@ -137,15 +137,15 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     dbCommand.SetParameter("V_SETTINGS", testPlan.Settings);
                     // These counts use the same status grouping as CreateTestPlanRun, so the
                     // stored totals stay comparable between insert and update.
-                    int passed = results.Where(r => r.RunStatus == EStatus.PASSED || r.RunStatus == EStatus.INIT).Count();
+                    int passed = results.Where(r => r.RunStatus == EStatus.Pass || r.RunStatus == EStatus.INIT).Count();
                     int total = results.Count;
-                    int failed = results.Where(r => r.RunStatus == EStatus.FAILED || r.RunStatus == EStatus.MODIFIED).Count();
-                    int error = results.Where(r => r.RunStatus == EStatus.ERROR).Count();
+                    int failed = results.Where(r => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.MODIFIED).Count();
+                    int error = results.Where(r => r.RunStatus == EStatus.Error).Count();
                     int timeout = results.Where(r => r.RunStatus == EStatus.TIMEDOUT).Count();
 
                     // Stays NONE when some results are neither passed, failed, errored nor timed
                     // out. Example: 5 results, 4 PASSED and 1 STARTED gives NONE.
-                    EStatus status = EStatus.NONE;
+                    EStatus status = EStatus.None;
 
                     // Status precedence is all passed, then any error, then any failure, then any
                     // timeout. An empty result list has total 0 equal to passed 0, so it is stored
@@ -153,17 +153,17 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     // ERROR, because error is checked before failed.
                     if (total == passed)
                     {
-                        status = EStatus.PASSED;
+                        status = EStatus.Pass;
                     }
                     else if (error > 0)
                     {
-                        status = EStatus.ERROR;
+                        status = EStatus.Error;
                     }
                     else
                     {
                         if (error == 0 && failed > 0)
                         {
-                            status = EStatus.FAILED;
+                            status = EStatus.Fail;
                         }
                         else
                         {
@@ -698,14 +698,14 @@ namespace Selvivik.TestPlans.BISecurity.Data
 
 
                 int count = 0;
-                count = collection.ToList().Where(r => (r.DataLoadStatus == EStatus.STARTED || r.DataLoadStatus == EStatus.NONE)).Count();
+                count = collection.ToList().Where(r => (r.DataLoadStatus == EStatus.STARTED || r.DataLoadStatus == EStatus.None)).Count();
                 // The loop polls every 5 seconds until no item is STARTED or NONE. It exits at
                 // once when every item has reached ENDED.
                 while (count > 0)
                 {
                     // Wait for 5 seconds and check if data has been loaded for all rows.
                     System.Threading.Thread.Sleep(5000);
-                    count = collection.ToList().Where(r => (r.DataLoadStatus == EStatus.STARTED || r.DataLoadStatus == EStatus.NONE)).Count();
+                    count = collection.ToList().Where(r => (r.DataLoadStatus == EStatus.STARTED || r.DataLoadStatus == EStatus.None)).Count();
                 }
             }
             catch (Exception ex)
@@ -1144,12 +1144,12 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 // The loop waits in 5-second steps until every test case's load status has moved
                 // past STARTED and NONE.
                 int count = 0;
-                count = runHistory.Collection.ToList().Where(r => (r.SecurityModel_Item.DataLoadStatus == EStatus.STARTED || r.SecurityModel_Item.DataLoadStatus == EStatus.NONE)).Count();
+                count = runHistory.Collection.ToList().Where(r => (r.SecurityModel_Item.DataLoadStatus == EStatus.STARTED || r.SecurityModel_Item.DataLoadStatus == EStatus.None)).Count();
                 while (count > 0)
                 {
                     // Wait for 5 seconds and check if data has been loaded for all rows.
                     System.Threading.Thread.Sleep(5000);
-                    count = runHistory.Collection.ToList().Where(r => (r.SecurityModel_Item.DataLoadStatus == EStatus.STARTED || r.SecurityModel_Item.DataLoadStatus == EStatus.NONE)).Count();
+                    count = runHistory.Collection.ToList().Where(r => (r.SecurityModel_Item.DataLoadStatus == EStatus.STARTED || r.SecurityModel_Item.DataLoadStatus == EStatus.None)).Count();
                 }
             }
             catch (Exception ex)

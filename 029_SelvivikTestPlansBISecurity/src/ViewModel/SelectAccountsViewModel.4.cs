@@ -299,7 +299,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         model.BenchmarkResult = "Creating....";
                         model.BenchmarkUpdate = string.Empty;
 
-                        model.Access = EStatus.INPROGRESS;
+                        model.Access = EStatus.Running;
                         string accountID = string.Empty;
 
                         try
@@ -324,7 +324,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         }
                         catch (Exception exc)
                         {
-                            model.Access = EStatus.FAILED;
+                            model.Access = EStatus.Fail;
                             model.Message = exc.Message;
                             Logger4Net.WriteException(exc);
                         }

@@ -22,7 +22,7 @@ namespace Selvivik.TestPlans.Converter
                 
                 // The colour branches ignore the parameter. Failed and Missing always yield a
                 // brush, even when "Visibility" or "TEXT" is asked for.
-                if (status == EStatus.Failed)
+                if (status == EStatus.Fail)
                     return new SolidColorBrush(Colors.Black);
                 else if (status == EStatus.Missing)
                     return new SolidColorBrush(Colors.Red);
@@ -35,7 +35,7 @@ namespace Selvivik.TestPlans.Converter
                     return new SolidColorBrush(Colors.Blue);
 
                 }
-                else if (status == EStatus.Completed || status == EStatus.Passed)
+                else if (status == EStatus.Completed || status == EStatus.Pass)
                 {
                     // Only completed or passed steps get the "View" link text. Any other parameter
                     // for them falls through.

@@ -83,7 +83,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 await Cookie_Container.CreateUsersCookie(new List<BIModel>() { model.BIModel }, Settings.TimeOut);
                             }
                             Is_BusyModel.SetBusyIndicator(true, "Updating ...");
-                            model.Prompt_benchmark_status = EStatus.InProgress;
+                            model.Prompt_benchmark_status = EStatus.Running;
                             model.final_status = EStatus.None;
                             model.Prompt_BenchmarkResult = "Waiting....";
                             model.Prompt_BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();

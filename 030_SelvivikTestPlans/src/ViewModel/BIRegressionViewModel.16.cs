@@ -298,7 +298,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             Logger4Net.Write(LogLevel.Debug, $"{ex3.Message} (Terminating Timeout)");
                                             DashboardsRunModel dashboardsRunModel3 = (DashboardsRunModel)d;
-                                            dashboardsRunModel3.RunStatus = EStatus.FAIL;
+                                            dashboardsRunModel3.RunStatus = EStatus.Fail;
                                             dashboardsRunModel3.TestExecutionStatus = "Terminated (Timeout)";
                                         }
                                         catch (OperationCanceledException)
@@ -312,7 +312,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             Logger4Net.Write(LogLevel.Debug, $"Failed : {ex2.Message}");
                                             DashboardsRunModel dashboardsRunModel = (DashboardsRunModel)d;
-                                            dashboardsRunModel.RunStatus = EStatus.FAIL;
+                                            dashboardsRunModel.RunStatus = EStatus.Fail;
                                             dashboardsRunModel.TestExecutionStatus = "Terminated";
                                         }
                                         finally

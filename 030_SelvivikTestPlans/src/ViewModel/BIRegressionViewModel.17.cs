@@ -135,7 +135,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 // Any exception is recorded on the model instead of thrown, so the caller always
                 // gets the model back with a status.
-                runModel.RunStatus = EStatus.Failed;
+                runModel.RunStatus = EStatus.Fail;
                 runModel.Message = ex.Message;
                 Logger4Net.WriteException(ex);
             }
@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // Only dashboards whose Access ended as Passed are benchmarked; this runs after
                 // all verifications finish and is skipped if the loop was cancelled.
                 if (canBenchMark)
-                    BenchmarkSelectedModels(selectedModels.Where(d => d.Access == EStatus.Passed).ToList(), false);
+                    BenchmarkSelectedModels(selectedModels.Where(d => d.Access == EStatus.Pass).ToList(), false);
 
             }
             catch (System.OperationCanceledException ex)
