@@ -41,26 +41,26 @@ namespace Selvivik.Data
             bool result = false;
             switch (biConnectionType)
             {
-                case BISoftware.ObieeServer:
+                case BISoftware.OBIEE:
                     result = await BIServiceContext.Instance.CheckBISession(connectionUsers);
                     if (result)
                     {
                         await Cookie_Container.CreateUsersCookie(connectionUsers, timeOut);
                     }
                     break;
-                case BISoftware.BusinessObjects:
+                case BISoftware.BUSINESS_OBJECTS:
                     result = await SAPBOServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.IBMCognos:
+                case BISoftware.COGNOS:
                     result = await CognosServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.Tableau:
+                case BISoftware.TABLEAU:
                     result = await TableauServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.BusinessIntelligencePublisher:
+                case BISoftware.BI_PUBLISHER:
                     result = await BIPublisherServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
-                case BISoftware.MicroStrategy:
+                case BISoftware.MICROSTRATEGY:
                     result = await MicroStrategyServiceContext.Instance.CheckBISession(connectionUsers);
                     break;
             }
@@ -80,7 +80,7 @@ namespace Selvivik.Data
             }
             string RequestUrl = string.Empty;
             string Path = string.Empty;
-            if (bIModel.BI_Type.softwareType == BISoftware.BusinessIntelligencePublisher)
+            if (bIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 Path = ReportPath.Trim().TrimStart('/');
             }
@@ -91,7 +91,7 @@ namespace Selvivik.Data
                 var str = workingStr.Substring(ReportPath.Trim().TrimStart('/').IndexOf('/'));
                 Path = str.TrimEnd('/');
             }
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.obieeServerWeblogic_12CR1)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
             {
                 RequestUrl = myUri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + Path.TrimStart('/') + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(Path);
             }
@@ -111,7 +111,7 @@ namespace Selvivik.Data
             }
             else if (SelectedFormat.ToUpper() == "EXCEL2003")
             {
-                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.obieeServerWeblogic_12CR1)
+                if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     RequestUrl = RequestUrl + "&_xf=xls";
                 }
@@ -196,24 +196,24 @@ namespace Selvivik.Data
         {
             byte[] reportData = null;
             string TableauReportCUID = SAP_REPORT_CUID;
-            if (BiConnection.BI_Type.softwareType != BISoftware.MicroStrategy && !string.IsNullOrEmpty(parameters))
+            if (BiConnection.BI_Type.softwareType != BISoftware.MICROSTRATEGY && !string.IsNullOrEmpty(parameters))
             {
                 requestUrl = requestUrl + "&" + parameters;
             }
-            if (BiConnection.BI_Type.softwareType == BISoftware.ObieeServer)
+            if (BiConnection.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 reportData = Cookie_Container.Download11GFileBytes(requestUrl, BiConnection.Cookie, timeOut, BiConnection,BiConnection.ModelType);
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 reportData = Cookie_Container.Download11GFileBytes(requestUrl, BiConnection.Additional_cookie, timeOut, BiConnection,BiConnection.ModelType);
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.BusinessIntelligencePublisher)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
             {
                 reportData = BIPublisherServiceContext.Instance.GetReportDocumentData(BiConnection, requestUrl, format.ToUpper(), parameters, maxRowsCount, timeOut);
             }
 
-            else if (BiConnection.BI_Type.softwareType == BISoftware.BusinessObjects)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "In Benchmark");
                 if (!string.IsNullOrEmpty(requestUrl))
@@ -231,14 +231,14 @@ namespace Selvivik.Data
                         Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "In Report Benchmark");
                         reportData = SAPBOServiceContext.Instance.GetReportDocumentData(BiConnection, reportId, format.ToUpper(), parameters, maxRowsCount, reportType,isNewReport, timeOut);
                     }
-                    else if (reportType == BIModelType.CRYSTALREPORT)
+                    else if (reportType == BIModelType.CrystalReport)
                     {
                         Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, "In Crystal Report Benchmark");
                         reportData = SAPBOServiceContext.Instance.GetCrystalReportData(BiConnection, reportId, format.ToUpper(), parameters, maxRowsCount, isNewReport, timeOut);
                     }
                 }
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.IBMCognos)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.COGNOS)
             {
                 if (!string.IsNullOrEmpty(requestUrl))
                 {
@@ -251,7 +251,7 @@ namespace Selvivik.Data
                     parameters = parameterString;
                 }
             }
-            else if (BiConnection.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BiConnection.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 if (!string.IsNullOrEmpty(requestUrl))
                 {

@@ -199,7 +199,7 @@ namespace Selvivik.Data
                     BIP_Service.SecurityService srv_security = new BIP_Service.SecurityService(model.Url);
                     srv_security.AllowAutoRedirect = true;
 
-                    if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                    if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                     {
 
                     }
@@ -270,7 +270,7 @@ namespace Selvivik.Data
                     BIP_Service.SecurityService srv_security = new BIP_Service.SecurityService(model.Url);
                     srv_security.AllowAutoRedirect = true;
 
-                    if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                    if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                     {
 
                     }
@@ -452,12 +452,12 @@ namespace Selvivik.Data
             BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(model.Url);
             srv_catalog.AllowAutoRedirect = true;
 
-            if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);   
                 srv_catalog.CookieContainer = finalSiteMinderCookie;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);  
 
@@ -551,7 +551,7 @@ namespace Selvivik.Data
                     // captured cookies.
                     if (string.IsNullOrEmpty(model.SessionId))
                     {
-                        if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                        if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                         {
                         }
                         else if ((model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_IE) || (model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_FIREFOX))
@@ -692,7 +692,7 @@ namespace Selvivik.Data
 
                     if (string.IsNullOrEmpty(model.SessionId))
                     {
-                        if ((model.BI_Conn_Type == BIConnectionType.SITE_MINDER) || (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED))
+                        if ((model.BI_Conn_Type == BIConnectionType.SiteMinder) || (model.BI_Conn_Type == BIConnectionType.Browser))
                         {
                         }
                         else if ((model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_IE) || (model.BI_Conn_Type == BIConnectionType.SELENIUM_FOR_FIREFOX))
@@ -828,12 +828,12 @@ namespace Selvivik.Data
                         BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(desktopUrl);
                         srv_catalog.AllowAutoRedirect = true;
 
-                        if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, true);
                             srv_catalog.CookieContainer = model.Additional_cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             srv_catalog.CookieContainer = model.Additional_cookie;
@@ -1053,7 +1053,7 @@ namespace Selvivik.Data
                             BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(desktopUrl);
                             srv_catalog.AllowAutoRedirect = true;
 
-                            if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, true);
 
@@ -1061,7 +1061,7 @@ namespace Selvivik.Data
 
                                 srv_catalog.CookieContainer = finalSiteMinderCookie;
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -1161,7 +1161,7 @@ namespace Selvivik.Data
                 webService.Timeout = timeout * 1000;
                 webService.AllowAutoRedirect = true;
 
-                if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Cookie_Container.CreateSiteMinderCookie(model, true);
 
@@ -1172,7 +1172,7 @@ namespace Selvivik.Data
 
                     webService.CookieContainer = finalSiteMinderCookie;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -1430,7 +1430,7 @@ namespace Selvivik.Data
                 webService.Timeout = timeout * 1000;
                 webService.AllowAutoRedirect = true;
 
-                if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Cookie_Container.CreateSiteMinderCookie(model, true);
                     CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);
@@ -1438,7 +1438,7 @@ namespace Selvivik.Data
 
                     webService.CookieContainer = finalSiteMinderCookie;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(model);         
                     CookieContainer finalSiteMinderCookie = DuplicateCookieChecker(model);
@@ -1550,7 +1550,7 @@ namespace Selvivik.Data
                 BIP_Service.CatalogService srv_catalog = new BIP_Service.CatalogService(desktopUrl);
                 srv_catalog.AllowAutoRedirect = true;
 
-                if (model.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Cookie_Container.CreateSiteMinderCookie(model, true);
 
@@ -1559,7 +1559,7 @@ namespace Selvivik.Data
 
                     srv_catalog.CookieContainer = finalSiteMinderCookie;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -1615,7 +1615,7 @@ namespace Selvivik.Data
 
 
 
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.BIEE_10G)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(desktopUrl);
                         service.AllowAutoRedirect = true;

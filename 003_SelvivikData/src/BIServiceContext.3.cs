@@ -46,19 +46,19 @@ namespace Selvivik.Data
             model.SessionId = CreateSessionId(model);
             MetadataService service = new MetadataService(url);
             service.AllowAutoRedirect = true;
-            if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
             {
                 Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                 var container = DuplicateCookieChecker(model);
                 service.CookieContainer = container;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+            else if (model.BI_Conn_Type == BIConnectionType.Browser)
             {
                 Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                 var container = DuplicateCookieChecker(model);
                 service.CookieContainer = container;
             }
-            else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+            else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
             {
                 var refTime = Convert.ToDouble(0);
                 Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -154,7 +154,7 @@ namespace Selvivik.Data
                     int maxServicePointIdleTime = 100;
                     int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                     System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OAS_10G)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(url);
                         service.AllowAutoRedirect = true;
@@ -201,20 +201,20 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_10G.WebCatalogService webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -267,20 +267,20 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_12C.WebCatalogService webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -328,13 +328,13 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_12C.WebCatalogService webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
 
@@ -342,7 +342,7 @@ namespace Selvivik.Data
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -398,13 +398,13 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_10G.WebCatalogService webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
@@ -412,7 +412,7 @@ namespace Selvivik.Data
 
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -458,13 +458,13 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_10G.WebCatalogService webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
@@ -472,7 +472,7 @@ namespace Selvivik.Data
 
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -518,20 +518,20 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
                 Selvivik.Data.Service_12C.WebCatalogService webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(url);
                 webCatalogService.AllowAutoRedirect = true;
-                if (model.BI_Conn_Type == BIConnectionType.Siteminder)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Browser_Based)
+                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                     var container = DuplicateCookieChecker(model);
                     webCatalogService.CookieContainer = container;
 
                 }
-                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium_Browser)
+                else if (model.BI_Conn_Type == BIConnectionType.Headless_Browser || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     var refTime = Convert.ToDouble(0);
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref refTime, true);
@@ -571,7 +571,7 @@ namespace Selvivik.Data
                 {
                     if (!string.IsNullOrEmpty(model.SessionId))
                     {
-                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OAS_10G)
+                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             GetSessionEnvironment_10G(model);
                             result = true;
@@ -589,7 +589,7 @@ namespace Selvivik.Data
 
                     try
                     {
-                        if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.PowerBI_Report)
+                        if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Report)
                             ExtractDashboardReportListTest(model);
                         else
                         {

@@ -42,24 +42,24 @@ namespace Selvivik.Data
                 int MaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var service = new Service_10G.WebCatalogService(biurl);
                     service.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(model, true);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         double currentConnTimeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -80,19 +80,19 @@ namespace Selvivik.Data
                 {
                     var service = new Service_12C.WebCatalogService(biurl);
                     service.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(model, true);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookie = DuplicateCookieChecker(model);
                         service.CookieContainer = cookie;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         double currentConnTimeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -153,23 +153,23 @@ namespace Selvivik.Data
                         {
                             path = path.Replace("/" + portalText + "/", "/_portal/");
                         }
-                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             var service = new Service_10G.WebCatalogService(biurl);
                             service.AllowAutoRedirect = true;
-                            if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, true);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 double currentConnTimeOut = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -213,21 +213,21 @@ namespace Selvivik.Data
                             var service = new Service_12C.WebCatalogService(biurl);
                             service.AllowAutoRedirect = true;
 
-                            if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, true);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
 
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 var cookie = DuplicateCookieChecker(model);
                                 service.CookieContainer = cookie;
 
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                            else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 double currentConnTimeOut = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -308,23 +308,23 @@ namespace Selvivik.Data
                     {
                         path = path.Replace("/" + portalText + "/", "/_portal/");
                     }
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         var service = new Service_10G.WebCatalogService(biurl);
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, true);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             double currentConnTimeOut = 0;
                             Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -348,20 +348,20 @@ namespace Selvivik.Data
                     {
                         var service = new Service_12C.WebCatalogService(biurl);
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, true);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             var cookie = DuplicateCookieChecker(model);
                             service.CookieContainer = cookie;
 
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                        else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             double currentConnTimeOut = 0;
                             Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -383,7 +383,7 @@ namespace Selvivik.Data
             try
             {
                 string catalogObject = string.Empty;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var catalogOld = (Service_10G.CatalogObject)catalog;
                     if (catalogOld != null)
@@ -465,23 +465,23 @@ namespace Selvivik.Data
                             {
                                 path = path.Replace("/" + portalText + "/", "/_portal/");
                             }
-                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_10g)
+                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                             {
                                 var service = new Service_10G.WebCatalogService(biurl);
                                 service.AllowAutoRedirect = true;
-                                if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                                 {
                                     Cookie_Container.CreateSiteMinderCookie(model, true);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     Cookie_Container.CreateBrowserBasedCookie(model);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     double currentConnTimeOut = 0;
                                     Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);
@@ -514,21 +514,21 @@ namespace Selvivik.Data
                                 var service = new Service_12C.WebCatalogService(biurl);
                                 service.AllowAutoRedirect = true;
 
-                                if (model.BI_Conn_Type == BIConnectionType.SiteMinderBased)
+                                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                                 {
                                     Cookie_Container.CreateSiteMinderCookie(model, true);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
 
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     Cookie_Container.CreateBrowserBasedCookie(model);
                                     var cookie = DuplicateCookieChecker(model);
                                     service.CookieContainer = cookie;
 
                                 }
-                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.BIP_BrowserBased)
+                                else if (model.BI_Conn_Type == BIConnectionType.GuiBased || model.BI_Conn_Type == BIConnectionType.Browser)
                                 {
                                     double currentConnTimeOut = 0;
                                     Cookie_Container.CheckSeleniumConnection(model, ref currentConnTimeOut);

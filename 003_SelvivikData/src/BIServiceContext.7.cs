@@ -28,7 +28,7 @@ namespace Selvivik.Data
             BILookup lookup = null;
             bool isValidComposite = false;
             bool isValidComposite_Model = false;
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var temp_item = item as Service_10G.ItemInfo;
                 if (temp_item != null && temp_item.itemProperties != null)
@@ -125,7 +125,7 @@ namespace Selvivik.Data
             {
                 if (!string.IsNullOrEmpty(lookup.Type))
                 {
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Service_10G.ItemInfo temp_item1 = item as Service_10G.ItemInfo;
                         // With no caption, one is derived from the path. The parent path is split
@@ -230,7 +230,7 @@ namespace Selvivik.Data
         {
             BILookup lookup;
             BIModel modelData = new BIModel();
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 Service_10G.ItemInfo temp_item = item as Service_10G.ItemInfo;
                 lookup = BiLookup.Where(l => l.Signature.Equals(temp_item.signature)).FirstOrDefault();
@@ -243,7 +243,7 @@ namespace Selvivik.Data
                         Type = "UnKnown",
                         HasChild = true,
                         Image = "/Selvivik.Controls;component/Resources/Icons/sample.png",
-                        ModelType = BIModelType.Unknown
+                        ModelType = BIModelType.UnKnown
                     };
                     if (temp_item.type == Service_10G.ItemInfoType.Object)
                     {
@@ -309,7 +309,7 @@ namespace Selvivik.Data
                         Type = "UnKnown",
                         HasChild = true,
                         Image = "/Selvivik.Controls;component/Resources/Icons/sample.png",
-                        ModelType = BIModelType.Unknown
+                        ModelType = BIModelType.UnKnown
                     };
                     if (temp_item.type == Service_12C.ItemInfoType.Object)
                     {
@@ -352,7 +352,7 @@ namespace Selvivik.Data
 
             var lookup = BiLookup.Where(l => l.ModelType == BIModelType.Report).FirstOrDefault();
 
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var reportList = GetCatalogObject_10GTest(model, model.Paths);
                 if (reportList != null)
@@ -396,7 +396,7 @@ namespace Selvivik.Data
 
             var lookup = BiLookup.Where(l => l.ModelType == BIModelType.Report).FirstOrDefault();
 
-            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
 
                 var reportList_10G = GetCatalogObject_10G(model, model.Paths);
@@ -533,7 +533,7 @@ namespace Selvivik.Data
 
                 // A fresh session is created for each call and stored on model.
                 model.SessionId = CreateSessionId(model);
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.ReportEditingService reportEditService = new Service_10G.ReportEditingService(url);
                     Service_10G.WebCatalogService catalog = new Service_10G.WebCatalogService(url);
@@ -547,14 +547,14 @@ namespace Selvivik.Data
                         reportEditService.CookieContainer = cc;
                         catalog.CookieContainer = cc;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         CookieContainer cc = DuplicateCookieChecker(model);
                         reportEditService.CookieContainer = cc;
                         catalog.CookieContainer = cc;
                     }
-                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Automated_Selenium))
+                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Selenium))
                     {
                         double millisecondsManual = 0.0;
                         Cookie_Container.CheckSeleniumConnection(model, ref millisecondsManual);
@@ -590,14 +590,14 @@ namespace Selvivik.Data
                         reportEditService_12C.CookieContainer = cc;
                         catalog_12C.CookieContainer = cc;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBased)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(model);
                         CookieContainer cc = DuplicateCookieChecker(model);
                         reportEditService_12C.CookieContainer = cc;
                         catalog_12C.CookieContainer = cc;
                     }
-                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Automated_Selenium))
+                    else if ((model.BI_Conn_Type == BIConnectionType.Selenium) || (model.BI_Conn_Type == BIConnectionType.Selenium))
                     {
                         double millisecondsManual = 0.0;
                         Cookie_Container.CheckSeleniumConnection(model, ref millisecondsManual);

@@ -70,7 +70,7 @@ namespace Selvivik.Data
                 string temp_path = temp_var[0];
 
                 string catalog_xml = string.Empty;
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject sa_ws = null;
                     sa_ws = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(model, r_path);
@@ -132,7 +132,7 @@ namespace Selvivik.Data
                                             string action_path = action_reader.ReadInnerXml().ToString().Replace("&#38", "&").Replace("&amp;", "&");
 
                                             string catalog_xml_1 = string.Empty;
-                                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                                            if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                                             {
                                                 Selvivik.Data.Service_10G.CatalogObject sa_ws_1 = null;
                                                 sa_ws_1 = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(model, action_path);
@@ -352,17 +352,17 @@ namespace Selvivik.Data
                 int common_timeout = 0;
                 Int32.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out common_timeout);
 
-                if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                 {
                     //this sets the SiteMinder Cookie in the Cookie_container
                     Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model, true);
                 }
-                if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                if (model.BI_Conn_Type == BIConnectionType.Browser)
                 {
                     //this sets the Browser Based Cookie in the Cookie_container
                     Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                 }
-                if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                 {
                     double logout_time = 0.0;
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -424,27 +424,27 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxidletime * 1000;
 
                 model.SessionId = BIServiceContext.Instance.CreateSessionId(model);
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var editingService = new Selvivik.Data.Service_10G.ReportEditingService(urlpath);
                     editingService.AllowAutoRedirect = true;
                     var webCatalogService = new Selvivik.Data.Service_10G.WebCatalogService(urlpath);
                     webCatalogService.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -471,21 +471,21 @@ namespace Selvivik.Data
                     editingService.AllowAutoRedirect = true;
                     var webCatalogService = new Selvivik.Data.Service_12C.WebCatalogService(urlpath);
                     webCatalogService.AllowAutoRedirect = true;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainerCustom = this.DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -555,24 +555,24 @@ namespace Selvivik.Data
 
                 string urlpath = model.Url.Split(new Char[] { '?' }).FirstOrDefault();
                 model.SessionId = BIServiceContext.Instance.CreateSessionId(model);
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version_10G)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     var xmlViewService = new Selvivik.Data.Service_10G.XmlViewService(urlpath);
                     xmlViewService.AllowAutoRedirect = true;
                     xmlViewService.Timeout = timeout * 1000;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
@@ -597,19 +597,19 @@ namespace Selvivik.Data
                     var xmlViewService = new Selvivik.Data.Service_12C.XmlViewService(urlpath);
                     xmlViewService.AllowAutoRedirect = true;
                     xmlViewService.Timeout = timeout * 1000;
-                    if (model.BI_Conn_Type == BIConnectionType.SiteMinderLogin)
+                    if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.BrowserBasedLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
                         var cookieContainer = this.DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.SeleniumBrowserLogin)
+                    else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);

@@ -86,9 +86,9 @@ namespace Selvivik.Data
         #region Constructor
         private BIServiceContext()
         {
-            _biLookup.Add(new BILookup() { Signature = string.Empty, Type = "Folder", HasChild = true, Image="/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.BIFOLDER});
+            _biLookup.Add(new BILookup() { Signature = string.Empty, Type = "Folder", HasChild = true, Image="/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.Folder});
             _biLookup.Add(new BILookup() { Signature = "queryitem1", Type = "Report", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Report.gif",  ModelType = BIModelType.BIANALYSIS });
-            _biLookup.Add(new BILookup() { Signature = "dashboarditem1", Type = "Folder", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",  ModelType = BIModelType.BIFOLDER });
+            _biLookup.Add(new BILookup() { Signature = "dashboarditem1", Type = "Folder", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",  ModelType = BIModelType.Folder });
             _biLookup.Add(new BILookup() { Signature = "dashboardpageitem1", Type = "Dashboard Page", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.BIPAGE });
             _biLookup.Add(new BILookup() { Signature = ".xdo", Type = "Published Report", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/PublishedReport.png", ModelType = BIModelType.BIPUBLISHREPORT });
             _biLookup.Add(new BILookup() { Signature = ".xdm", Type = "DataModel", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/datamodel.png", ModelType = BIModelType.BIDATAMODEL });
@@ -102,7 +102,7 @@ namespace Selvivik.Data
             try
             {
                 BIModelCollection collection = new BIModelCollection();
-                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     BICollection = await Task.Run(() =>
                     {
@@ -127,7 +127,7 @@ namespace Selvivik.Data
                         return collection;
                     });
                 }
-                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_11_1_1_6_2)
+                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                 {
                     BICollection = await Task.Run(() =>
                     {
@@ -202,7 +202,7 @@ namespace Selvivik.Data
                             try
                             {
                                 BIModelCollection collection = new BIModelCollection();
-                                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                                if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                                 {
                                     await Task.Run(() =>
                                     {
@@ -219,7 +219,7 @@ namespace Selvivik.Data
                                         }
                                     });
                                 }
-                                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_11_1_1_6_2)
+                                else if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                                 {
                                     await Task.Run(() =>
                                     {
@@ -324,21 +324,21 @@ namespace Selvivik.Data
                         ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
                         bool isCheckLoginStatus = CheckLoginStatus(model);
-                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                        if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(url);
                             service.AllowAutoRedirect = true;
-                            if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                            else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                             {
                                 double result_seleni = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref result_seleni, isCheckLoginStatus);
@@ -358,17 +358,17 @@ namespace Selvivik.Data
                         {
                             Selvivik.Data.Service_12C.SAWSessionService service = new Selvivik.Data.Service_12C.SAWSessionService(url);
                             service.AllowAutoRedirect = true;
-                            if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                            if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                             {
                                 Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                            else if (model.BI_Conn_Type == BIConnectionType.Browser)
                             {
                                 Cookie_Container.CreateBrowserBasedCookie(model);
                                 service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                             }
-                            else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                            else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                             {
                                 double result_seleni = 0;
                                 Cookie_Container.CheckSeleniumConnection(model, ref result_seleni, isCheckLoginStatus);
@@ -582,21 +582,21 @@ namespace Selvivik.Data
                     ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
                     bool isCheckLoginStatus = CheckLoginStatus(model);
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.VER_10_1_3_4_X_Z)
+                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                     {
                         Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                        else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                         {
                             double result_seleni = 0;
                             Cookie_Container.CheckSeleniumConnection(model, false, ref result_seleni, isCheckLoginStatus, true);
@@ -616,17 +616,17 @@ namespace Selvivik.Data
                     {
                         Selvivik.Data.Service_12C.SAWSessionService service = new Selvivik.Data.Service_12C.SAWSessionService(model.Url.Split('?').FirstOrDefault());
                         service.AllowAutoRedirect = true;
-                        if (model.BI_Conn_Type == BIConnectionType.SITEMINDER)
+                        if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                         {
                             Cookie_Container.CreateSiteMinderCookie(model, isCheckLoginStatus);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                        else if (model.BI_Conn_Type == BIConnectionType.Browser)
                         {
                             Cookie_Container.CreateBrowserBasedCookie(model);
                             service.CookieContainer = BIServiceContext.DuplicateCookieChecker(model);
                         }
-                        else if (model.BI_Conn_Type == BIConnectionType.SELENIUM || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
+                        else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM2)
                         {
                             double result_seleni = 0;
                             Cookie_Container.CheckSeleniumConnection(model, ref result_seleni, isCheckLoginStatus, true);

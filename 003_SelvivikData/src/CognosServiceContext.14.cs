@@ -121,7 +121,7 @@ namespace Selvivik.Data
 
                 // Role and GROUP take the same path. Query the object at Account_Cuid, then
                 // resolve each member's search path one by one to learn its class.
-                if (acc_model.Account_Type == OBIEEAccountType.Role)
+                if (acc_model.Account_Type == OBIEEAccountType.Roles)
                 {
                     searchPaths.Value = acc_model.Account_Cuid;
                     baseClass[] group_members = objQueryService.query(searchPaths, properties, sorts, queryoptions);
@@ -147,7 +147,7 @@ namespace Selvivik.Data
                                     string typ = string.Empty;
                                     if (group_members_1[0].objectClass.value.ToString().ToUpper() == "GROUP")
                                     {
-                                        typ = OBIEEAccountType.GROUP.ToString();
+                                        typ = OBIEEAccountType.CatalogGroups.ToString();
                                         cognosdotnet_10_2.group group = (cognosdotnet_10_2.group)group_members_1[0];
 
                                         // Both name and display name come from defaultName.
@@ -159,7 +159,7 @@ namespace Selvivik.Data
                                     }
                                     else if (group_members_1[0].objectClass.value.ToString().ToUpper() == "ROLE")
                                     {
-                                        typ = OBIEEAccountType.Role.ToString();
+                                        typ = OBIEEAccountType.Roles.ToString();
                                         cognosdotnet_10_2.role role1 = (cognosdotnet_10_2.role)group_members_1[0];
 
                                         list.Add(new OBIEEAccounts(role1.defaultName.value.ToString(),
@@ -184,7 +184,7 @@ namespace Selvivik.Data
 
                     }
                 }
-                else if (acc_model.Account_Type == OBIEEAccountType.GROUP)
+                else if (acc_model.Account_Type == OBIEEAccountType.CatalogGroups)
                 {
 
 
@@ -209,7 +209,7 @@ namespace Selvivik.Data
                                     string typ = string.Empty;
                                     if (group_members_1[0].objectClass.value.ToString().ToUpper() == "GROUP")
                                     {
-                                        typ = OBIEEAccountType.GROUP.ToString();
+                                        typ = OBIEEAccountType.CatalogGroups.ToString();
                                         cognosdotnet_10_2.group group1 = (cognosdotnet_10_2.group)group_members_1[0];
 
                                         list.Add(new OBIEEAccounts(group1.defaultName.value.ToString(),
@@ -220,7 +220,7 @@ namespace Selvivik.Data
                                     }
                                     else if (group_members_1[0].objectClass.value.ToString().ToUpper() == "ROLE")
                                     {
-                                        typ = OBIEEAccountType.Role.ToString();
+                                        typ = OBIEEAccountType.Roles.ToString();
                                         cognosdotnet_10_2.role role = (cognosdotnet_10_2.role)group_members_1[0];
 
                                         list.Add(new OBIEEAccounts(role.defaultName.value.ToString(),
@@ -258,7 +258,7 @@ namespace Selvivik.Data
                                 string typ = string.Empty;
                                 if (group_members[i].objectClass.value.ToString().ToUpper() == "GROUP")
                                 {
-                                    typ = OBIEEAccountType.GROUP.ToString();
+                                    typ = OBIEEAccountType.CatalogGroups.ToString();
                                     cognosdotnet_10_2.group group = (cognosdotnet_10_2.group)group_members[i];
                                     searchPathMultipleObject[] member_arr = group.members.value;
                                     if (member_arr != null && member_arr.Length > 0)
@@ -294,7 +294,7 @@ namespace Selvivik.Data
                                 }
                                 else if (group_members[i].objectClass.value.ToString().ToUpper() == "ROLE")
                                 {
-                                    typ = OBIEEAccountType.Role.ToString();
+                                    typ = OBIEEAccountType.Roles.ToString();
                                     cognosdotnet_10_2.role role = (cognosdotnet_10_2.role)group_members[i];
                                     searchPathMultipleObject[] member_arr = role.members.value;
                                     if (member_arr != null && member_arr.Length > 0)

@@ -49,7 +49,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_DRIVER_PATH", string.Empty);
                 // For MySQL and PostgreSQL the owner is the schema name. For every other type the
                 // login user name is stored as the owner.
-                if (bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.mysql || bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.postgres)
+                if (bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.mysql || bIModel.AdvancedDetails_DBConnection.DBType == SupportedDBType.PostgreSql)
                 {
                     c.SetParameter("V_OWNER_NAME", bIModel.AdvancedDetails_DBConnection.SchemaName);
                 }
@@ -123,7 +123,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_SID", db_model.SID);
                 // For Snowflake the V_SERVICE_NAME column carries the role type instead of a
                 // service name, so readers of this row must interpret the column by DB type.
-                if (db_model.DBType_Connection != SupportedDBType_Connection.Snowflake)
+                if (db_model.DBType_Connection != SupportedDBType_Connection.SnowFlake)
                 {
                     c.SetParameter("V_SERVICE_NAME", db_model.Service_Name);
                 }
@@ -200,7 +200,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_HOST", db_model.Host);
                 c.SetParameter("V_PORT", db_model.Port);
                 c.SetParameter("V_SID", db_model.SID);
-                if (db_model.DBType_Connection != SupportedDBType_Connection.Snowflake)
+                if (db_model.DBType_Connection != SupportedDBType_Connection.SnowFlake)
                 {
                     c.SetParameter("V_SERVICE_NAME", db_model.Service_Name);
                 }
@@ -338,7 +338,7 @@ namespace Selvivik.Data
                 {
                     // The audit entry uses the logged-in user from TreeModelData, not
                     // testPlan.Owner, as the acting user.
-                    Insert_Audit_Information(testPlan.BIModel.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Created_TestPlan, testPlan.Id, null);
+                    Insert_Audit_Information(testPlan.BIModel.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.Create, testPlan.Id, null);
                 }
             }
         }

@@ -169,7 +169,7 @@ namespace Selvivik.Data
 						userOrGroupOrProjectAccounts.Add(new OBIEEAccountsCollection(aclAccounts));
 					}
 				}
-				else if (account_model.Account_Type == OBIEEAccountType.User_Groups)
+				else if (account_model.Account_Type == OBIEEAccountType.CatalogGroups)
 				{
 					int pageSize = 1000;
 					int.TryParse(ConfigSharedData.Instance.ConfigSettings["TableauPageSize"].ToString(), out pageSize);
@@ -253,7 +253,7 @@ namespace Selvivik.Data
 						userOrGroupOrProjectAccounts.Add(new OBIEEAccountsCollection(aclAccounts));
 					}
 				}
-				else if (account_model.Account_Type == OBIEEAccountType.Project)
+				else if (account_model.Account_Type == OBIEEAccountType.Projects)
 				{
 					int pageSize = 1000;
 					int.TryParse(ConfigSharedData.Instance.ConfigSettings["TableauPageSize"].ToString(), out pageSize);
@@ -491,7 +491,7 @@ namespace Selvivik.Data
 						userOrGroupOrProjectAccounts.Add(new OBIEEAccountsCollection(aclAccounts));
 					}
 				}
-				else if (account_model.Account_Type == OBIEEAccountType.DataSource)
+				else if (account_model.Account_Type == OBIEEAccountType.DataSources)
 				{
 					int pageSize = 1000;
 					int.TryParse(ConfigSharedData.Instance.ConfigSettings["TableauPageSize"].ToString(), out pageSize);

@@ -45,12 +45,12 @@ namespace Selvivik.Data
                     DataTable dt = new DataTable();
                     try
                     {
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE ||  model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle ||  model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             string[] restrictions = { model.Database, ownerName, tableName, null};
                             dt = connection.GetSchema("Tables", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = { ownerName };
                             dt = connection.GetSchema("Tables", restrictions);
@@ -60,7 +60,7 @@ namespace Selvivik.Data
                             string[] restrictions = { ownerName, null, tableName };
                             dt = connection.GetSchema("Tables", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             string[] restrictions = { model.Database, ownerName, tableName, null };
                             dt = connection.GetSchema("Tables", restrictions);
@@ -70,7 +70,7 @@ namespace Selvivik.Data
                             string[] restrictions = { model.Database, ownerName, tableName, null };
                             dt = connection.GetSchema("Tables", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             SnowFlake snowFlake = new SnowFlake();
                             // SNOWFLAKE tables come from a helper instead of GetSchema. If it
@@ -100,12 +100,12 @@ namespace Selvivik.Data
                             // stored in lower case. Oracle and Embedded_DataBase pass null here,
                             // which drops the owner filter altogether.
                             ownerName = ownerName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 string[] restrictions = { model.Database, null, tableName, null };
                                 dt = connection.GetSchema("Tables", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = { ownerName };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -115,7 +115,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { ownerName, null, tableName };
                                 dt = connection.GetSchema("Tables", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = { model.Database, ownerName, tableName, null };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -125,7 +125,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { model.Database, ownerName, tableName, null };
                                 dt = connection.GetSchema("Tables", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { ownerName };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -150,11 +150,11 @@ namespace Selvivik.Data
                             // The owner is already lower case after line 86, so lowering it again
                             // leaves it unchanged.
                             ownerName = ownerName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 dt = connection.GetSchema("Tables");
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 dt = connection.GetSchema("Tables");
                             }
@@ -162,7 +162,7 @@ namespace Selvivik.Data
                             {
                                 dt = connection.GetSchema("Tables");
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 dt = connection.GetSchema("Tables");
                             }
@@ -170,7 +170,7 @@ namespace Selvivik.Data
                             {
                                 dt = connection.GetSchema("Tables");
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { ownerName };
                                 dt = connection.GetSchema("Tables", restrictions);
@@ -187,7 +187,7 @@ namespace Selvivik.Data
                     {
                         DataRow[] dataRows = new DataRow[1];
 
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.POSTGRES || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.PostgreSql || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             // Single quotes are doubled so the name stays one literal inside the
                             // DataTable.Select filter. For example, O'Brien becomes 'O''Brien'.
@@ -197,14 +197,14 @@ namespace Selvivik.Data
                         {
                             dataRows = dt.Select("TABLE_NAME = '" + src_tble_name.Replace("'", "''") + "'");
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             // The SQL Server result is filtered on a column called NAME, while the
                             // other engines use TABLE_NAME. This key must match the one read at
                             // line 200.
                             dataRows = dt.Select("NAME = '" + src_tble_name.Replace("'", "''") + "'");
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             dataRows = dt.Select("TABLE_NAME = '" + src_tble_name.Replace("'", "''") + "'");
                         }
@@ -218,7 +218,7 @@ namespace Selvivik.Data
                             // The parent is marked as having children only once at least one row
                             // has matched.
                             model.HasChildren = true;
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.POSTGRES || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.PostgreSql || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -226,11 +226,11 @@ namespace Selvivik.Data
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 newModel.Name = row["NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -254,7 +254,7 @@ namespace Selvivik.Data
                         {
                             DBModel newModel = model.Clone();
                             model.HasChildren = true;
-                            if (model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase || model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase || model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -262,11 +262,11 @@ namespace Selvivik.Data
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 newModel.Name = row["NAME"].ToString();
                             }
-                            if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 newModel.Name = row["TABLE_NAME"].ToString();
                             }
@@ -293,12 +293,12 @@ namespace Selvivik.Data
                     DataTable dt = new DataTable();
                     try
                     {
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection ==SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection ==SupportedDBType_Connection.Embedded_DataBase)
                         {
                             string[] restrictions = { ownerName, null, tableName,null };
                             dt = connection.GetSchema("Columns", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             string[] restrictions = { ownerName, tableName };
                             dt = connection.GetSchema("Columns", restrictions);
@@ -308,7 +308,7 @@ namespace Selvivik.Data
                             string[] restrictions = { ownerName, null, tableName };
                             dt = connection.GetSchema("Columns", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                         {
                             // POSTGRES and REDSHIFT search only by the lower-cased table name,
                             // with no owner. Columns of same-named tables in other schemas can
@@ -321,7 +321,7 @@ namespace Selvivik.Data
                             string[] restrictions = { null, null, tableName.ToLower() };
                             dt = connection.GetSchema("Columns", restrictions);
                         }
-                        else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             // SNOWFLAKE columns come from a separate helper, which is given the
                             // connection string and the upper-cased table name. Only the first
@@ -348,12 +348,12 @@ namespace Selvivik.Data
                         if (dt == null || dt.Rows.Count == 0)
                         {
                             tableName = tableName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 string[] restrictions = { ownerName, null, tableName, null };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = { ownerName, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -363,7 +363,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { ownerName, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -373,7 +373,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { null,null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { ownerName, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -397,12 +397,12 @@ namespace Selvivik.Data
                             // The name is already lower case after line 302, so this call leaves
                             // it unchanged.
                             tableName = tableName.ToLower();
-                            if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                            if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                             {
                                 string[] restrictions = { null, null, tableName, null };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                             {
                                 string[] restrictions = { null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -412,7 +412,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.POSTGRES)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -422,7 +422,7 @@ namespace Selvivik.Data
                                 string[] restrictions = { null, null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
                             }
-                            else if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                            else if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                             {
                                 string[] restrictions = { null, tableName };
                                 dt = connection.GetSchema("Columns", restrictions);
@@ -441,7 +441,7 @@ namespace Selvivik.Data
                     foreach (DataRow row in dt.Rows)
                     {
                         DBModel newModel = new DBModel();
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE ||model.DBType_Connection == SupportedDBType_Connection.POSTGRES || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle ||model.DBType_Connection == SupportedDBType_Connection.PostgreSql || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             newModel.Name = row["COLUMN_NAME"].ToString();
                             newModel.Data_type = row["DATA_TYPE"].ToString();
@@ -452,7 +452,7 @@ namespace Selvivik.Data
                             // Data_lenghth keep their defaults.
                             newModel.Name = row["COLUMN_NAME"].ToString();
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SQLServer)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SqlServer)
                         {
                             // SQL Server column names are wrapped in double quotes. For example,
                             // Order Date becomes "Order Date".
@@ -462,14 +462,14 @@ namespace Selvivik.Data
                             // it at its default.
                             newModel.Data_lenghth = row["LENGTH"].ToString();
                         }
-                        if (model.DBType_Connection == SupportedDBType_Connection.SNOWFLAKE)
+                        if (model.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                         {
                             newModel.Name = row["COLUMN_NAME"].ToString();
                             newModel.Data_type = row["DATA_TYPE"].ToString();
                         }
                         // For ORACLE and Embedded_DataBase this sets the same COLUMN_NAME value as
                         // line 392, so the result is unchanged.
-                        if (model.DBType_Connection == SupportedDBType_Connection.ORACLE || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
+                        if (model.DBType_Connection == SupportedDBType_Connection.Oracle || model.DBType_Connection == SupportedDBType_Connection.Embedded_DataBase)
                         {
                             newModel.Name = row["COLUMN_NAME"].ToString();
                         }

@@ -514,13 +514,13 @@ namespace Selvivik.Data
 
             switch (repository.DBType)
             {
-                case SupportedDBType.FIREBIRD:
+                case SupportedDBType.Firebird:
                     valid = Validatefb();
                     break;
-                case SupportedDBType.ORACLE:
+                case SupportedDBType.Oracle:
                     valid = ValidateOrcl();
                     break;
-                case SupportedDBType.SNOWFLAKE:
+                case SupportedDBType.SnowFlake:
                     valid = true;
                     break;
             }
@@ -602,7 +602,7 @@ namespace Selvivik.Data
                 string localDBPath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "SELVIVIK.FDB");
                 string connectionString = GetFbConnectionString(localDBPath);
                 DatabaseCollection databases = new DatabaseCollection();
-                databases.Add("sysdba", connectionString, DatabaseType.FIREBIRD);
+                databases.Add("sysdba", connectionString, DatabaseType.Firebird);
 
                 var database = databases["sysdba"];
                 using (DbCommand cmd = DB.CreateProcedure(database, "UPDATE_TRIALSTATUS_DATA"))

@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     // Exactly one server branch runs. Each branch fills sapPrompts or
                     // microPromptList, which the row builder below reads again.
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         string docId = null;
                         reportParametersArray = model.Parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         reportParametersArray = model.Parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
                         String docId = model.ReportPath.Split(new[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -254,7 +254,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         reportParametersArray = model.Parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
 
@@ -290,7 +290,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         // Prompt_DefaultValue.
                                         reportParsAll = reportParsAll + item.Prompt_Label.ToString() + " = " + item.Prompt_Type.ToString() + @"#_#" + tempStr + "&";
                                     }
-                                    else if (item.Prompt_Type == BIP_UIType.DropDown)
+                                    else if (item.Prompt_Type == BIP_UIType.Menu)
                                     {
                                         tempStr = String.Join(",", item.Prompt_Values);
                                         reportParsAll = reportParsAll + item.Prompt_Label.ToString() + " = " + item.Prompt_Type.ToString() + @"#_#" + tempStr + "&";
@@ -315,7 +315,7 @@ namespace Selvivik.TestPlans.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         parameters = model.Parameters;
                         String errorMsg = string.Empty;
@@ -337,7 +337,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     // being added twice.
                                     if (parameters.Contains("\"" + item_S.Key + "\"") && !item.Prompt_Data_selected.ContainsKey(item_S.Key))
                                     {
-                                        if (item.Prompt_Type == EnumWebPromptType.PT_CONST)
+                                        if (item.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
                                         {
                                             // For constant prompts, the value parsed from the
                                             // stored string is used first. The server's data value
@@ -404,7 +404,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // MicroStrategy builds the rows from the local string rebuilt from the prompt
                     // list, and model.Parameters is left unchanged. The other servers read
                     // model.Parameters, which by now includes any appended defaults.
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         reportParametersArray = parameters.Split(reportParametersSplitArray1, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -430,7 +430,7 @@ namespace Selvivik.TestPlans.ViewModel
                             newNameValuePair.Parameter_Value = HttpUtility.UrlDecode(reportParametersNameValueArray[1]).Trim();
                         }
 
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.ModelType == BIModelType.FullClient || model.ModelType == BIModelType.WebIntelligence_Connection)
                             && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
                         {
@@ -440,18 +440,18 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.MultipleValues.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Range.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
                             }
 
                             // The three-character prefix is removed from every SDK name, whether
                             // or not it matched one of the three types.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.ModelType == BIModelType.FullClient || model.ModelType == BIModelType.WebIntelligence_Connection)
                             && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                         {
@@ -607,7 +607,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBusinessObject && model.ModelType == BIModelType.Crystal_reports_Project)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.ModelType == BIModelType.Crystal_reports_Project)
                         {
                             string[] promptTypeArray1 = new[] { "#_#" };
                             string[] promptTypeArray2 = new[] { "#-#" };
@@ -619,15 +619,15 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 if (promptNameType[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.CrystalReport_Parameter_FieldRangeValue.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (promptNameType[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.CrystalReport_Parameter_FieldDiscreteValue.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                 }
                                 if (promptNameType[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.CrystalReport_Parameter_FieldDiscreteandRangeValue.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (promptNameType.Length >= 2)
                                 {
@@ -649,7 +649,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 newNameValuePair.Parameter_Value = promptValueArray2[1].ToString();
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             CognosPromptModelCollection outFileList = XmlHelper.Deserialize<CognosPromptModelCollection>(sapPrompts);
                             // The row is matched to its Cognos prompt by the same "contains" rule
@@ -777,7 +777,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             string[] promptValueToSplitArray2 = new[] { "#_#" };
                             // The first "#_#" piece holds the prompt type name. The TEXT, DATE and
@@ -806,7 +806,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // MicroStrategy rows match their prompt by exact label, ignoring case,
                             // while the other servers use the "contains" match.

@@ -264,7 +264,7 @@ namespace Selvivik.TestPlans.ViewModel
 				string skipCookies = ConfigSharedData.Instance.ConfigSettings["SkipDuplicateCookie"].ToString().ToUpper().Trim();
 				byte[] bytes = new UTF8Encoding().GetBytes(query);
 				string AdditionalHeaders = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString();
-				if (BIModel.BI_Conn_Type == BIConnectionType.SITEMINDER)
+				if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
 				{
 					Cookie_Container.CreateSiteMinderCookie(BIModel, true);
 					foreach (System.Net.Cookie passedcookie in BIModel.Additional_cookie.GetCookies(new Uri(BIModel.Additional_url)))
@@ -412,7 +412,7 @@ namespace Selvivik.TestPlans.ViewModel
 										.Select(k => k.Value).FirstOrDefault() + "/";
 				string page = kvCollection.Where(k => k.Key.Trim().ToLower() == "page")
 												.Select(k => k.Value).FirstOrDefault();
-				if (BIModel.BI_Type.softwareType == BISoftware.POWERBI)
+				if (BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
 				{
 					dashboard = dashboard.TrimEnd('/');
 					dashboard = dashboard.TrimEnd('\\');

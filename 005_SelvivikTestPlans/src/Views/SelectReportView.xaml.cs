@@ -308,7 +308,7 @@ namespace Selvivik.TestPlans.Views
                         // children block further down is skipped for them as well.
                         if (model.ModelType != BIModelType.BIWorkspace)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                            if (model.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 if (!BIServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -323,7 +323,7 @@ namespace Selvivik.TestPlans.Views
                                     model.SessionId = await Task.Run(() => BIServiceContext.Instance.CreateSessionId(model));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.SAPBODS)
+                            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 if (!SAPBOServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -352,7 +352,7 @@ namespace Selvivik.TestPlans.Views
                                 // to update the SSO details.
                                 if (model.ModelType == BIModelType.BIWorkbooks || model.ModelType == BIModelType.BIViews)
                                 {
-                                    if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebApi))
+                                    if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                     {
                                         RadWindow.Alert(new DialogParameters()
                                         {
@@ -375,7 +375,7 @@ namespace Selvivik.TestPlans.Views
                                     model.SessionId = await Task.Run(() => TableauServiceContext.Instance.CreateSessionIdwithSite(model, false));
                                 }
                             }
-                            else if (model.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                 {
@@ -387,7 +387,7 @@ namespace Selvivik.TestPlans.Views
                                 }
                             }
 
-                            else if (model.BI_Type.softwareType == BISoftware.POWERBI)
+                            else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 // PowerBI uses an access token rather than a session id. That is
                                 // why the empty-session check below excludes POWERBI, and the
@@ -411,7 +411,7 @@ namespace Selvivik.TestPlans.Views
                             // An empty SessionId after the refresh means session creation failed.
                             // The load is abandoned here, so no children are requested with no
                             // session.
-                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWERBI)
+                            if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -424,7 +424,7 @@ namespace Selvivik.TestPlans.Views
                                 treeitem.IsLoadingOnDemand = false;
                                 return;
                             }
-                            else if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWERBI)
+                            else if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -441,7 +441,7 @@ namespace Selvivik.TestPlans.Views
                             // updated so that sibling branches under the same repository can reuse
                             // the fresh session. It is null when no ancestor is a repository.
                             var newBIModel = GetBIModelUser(model);
-                            if (newBIModel != null && model.BI_Type.softwareType != BISoftware.POWERBI)
+                            if (newBIModel != null && model.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 newBIModel.Additional_cookie = model.Additional_cookie;
                                 newBIModel.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
@@ -452,7 +452,7 @@ namespace Selvivik.TestPlans.Views
                             // For SAPBOBJ, user cookies are also built from the repository model.
                             // If the CommonTimeOut setting is missing or not numeric, TryParse
                             // leaves timeOut at 0.
-                            if (newBIModel != null && newBIModel.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                            if (newBIModel != null && newBIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 var timeOut = 0;
                                 Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"], out timeOut);
@@ -467,7 +467,7 @@ namespace Selvivik.TestPlans.Views
                         {
                             // A PowerBI folder lists its contents through the service. Folders of
                             // other products fall through to no fetch at all, as do reports.
-                            if (model.ModelType == BIModelType.BIFolder && model.BI_Type.softwareType == BISoftware.POWERBI)
+                            if (model.ModelType == BIModelType.Folder && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 var powerdatasources = await Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                 children = powerdatasources;
@@ -489,33 +489,33 @@ namespace Selvivik.TestPlans.Views
                                     model.HasChildren = false;
                                 }
                             }
-                            else if (!(model.ModelType == BIModelType.BIWorkspace || model.ModelType == BIModelType.BIFolder || model.ModelType == BIModelType.BIReport))
+                            else if (!(model.ModelType == BIModelType.BIWorkspace || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.BIReport))
                             {
                                 // Dashboards and documents do not return children here. The
                                 // extract call is awaited only for the two SAP products, and the
                                 // node's Children are left as they are.
                                 if (model.ModelType == BIModelType.BIDashboard || model.ModelType == BIModelType.BIDocument)
                                 {
-                                    if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                                    if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                         await Task.Run(() => BIServiceContext.Instance.ExtractDashboardReportList(model));
-                                    else if (model.BI_Type.softwareType == BISoftware.SAPBODS)
+                                    else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                         await Task.Run(() => SAPBOServiceContext.Instance.ExtractDashboardReportList(model));
                                 }
                                 else
                                 {
-                                    if (model.BI_Type.softwareType == BISoftware.SAPBOBJ)
+                                    if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                         children = await Task.Run(() => BIServiceContext.Instance.GetBIModelChildren(model));
-                                    else if (model.BI_Type.softwareType == BISoftware.SAPBODS)
+                                    else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                         children = await Task.Run(() => SAPBOServiceContext.Instance.GetBIModelChildren(model));
                                     else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                         children = await Task.Run(() => CognosServiceContext.Instance.GetBIModelChildren(model));
                                     else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                         children = await Task.Run(() => TableauServiceContext.Instance.GetBIModelChildren(model,""));
-                                    else if (model.BI_Type.softwareType == BISoftware.BIPUBLISHER)
+                                    else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                         children = await Task.Run(() => BIPublisherServiceContext.Instance.GetBIModelChildren(model));
                                     else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                         children = await Task.Run(() => MicroStrategyServiceContext.Instance.GetBIModelChildren(model));
-                                    else if (model.BI_Type.softwareType == BISoftware.POWERBI)
+                                    else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                         children = await Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                     // New children are appended, not merged. Loading the same node
                                     // twice adds the same items again.
@@ -874,7 +874,7 @@ namespace Selvivik.TestPlans.Views
                             // can be favourites. The cast throws if any selected item is not a
                             // BIModel.
                             var selectedBIModels = xTreeView.SelectedItems.Select(r => (BIModel) r)
-                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard|| r.ModelType == BIModelType.Workbook);
+                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard|| r.ModelType == BIModelType.TableauWorkbook);
                             if (selectedBIModels.ToList().Count > 0)
                             {
                                 var a = new BIModelCollection(selectedBIModels);
@@ -896,7 +896,7 @@ namespace Selvivik.TestPlans.Views
                                 // Items are added only when the clicked node's parent is of type
                                 // BIForlder. Otherwise the existing list is saved back unchanged.
                                 // Matching by Name plus Paths keeps duplicates out.
-                                if (model.Parent != null && model.Parent.ModelType == BIModelType.BIForlder)
+                                if (model.Parent != null && model.Parent.ModelType == BIModelType.Folder)
                                 {
                                     a.ToList().ForEach(r =>
                                     {
@@ -978,7 +978,7 @@ namespace Selvivik.TestPlans.Views
                         case "RemoveFavourites":
                         {
                             var selectedBIModels = xTreeView.SelectedItems.Select(r => (BIModel) r)
-                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard || r.ModelType == BIModelType.Workbook);
+                                .Where(r => r.ModelType == BIModelType.BIReport || r.ModelType == BIModelType.BIDashboard || r.ModelType == BIModelType.TableauWorkbook);
                             if (selectedBIModels.ToList().Count > 0)
                             {
                                 var a = new BIModelCollection(selectedBIModels);
@@ -997,7 +997,7 @@ namespace Selvivik.TestPlans.Views
                                 // Removal passes the selected instance r rather than the matched
                                 // bIModel. The list only changes if the collection's Remove treats
                                 // r as equal to the matched item.
-                                if (model.Parent != null && model.Parent.ModelType == BIModelType.BIForlder)
+                                if (model.Parent != null && model.Parent.ModelType == BIModelType.Folder)
                                 {
                                     a.ToList().ForEach(r =>
                                     {

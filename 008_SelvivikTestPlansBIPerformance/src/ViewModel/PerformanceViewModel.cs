@@ -406,7 +406,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // first read.
                     if (TestPlan.IsNew)
                     {
-                        if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.Tableau || TestPlan.BIModel.BI_Type.softwareType == BISoftware.PowerBI)
+                        if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             _settings.ParallelReports = 1;
                         }
@@ -1421,7 +1421,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 // The save event is raised before the database write, so listeners receive the
                 // Create or Update action before the row exists or has changed.
-                tpActionDetails.TPAction = TestPlanAction.Create;
+                tpActionDetails.TPAction = TestPlanAction.Add;
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs { Data = tpActionDetails });
                 TestPlanManager.SaveToDataBase(TestPlan);
             }

@@ -48,7 +48,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     string model_parameters = string.Empty;
                     string new_parameters = string.Empty;
                     MicroPromptModelCollection promptModelCollection = new MicroPromptModelCollection();
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         string doc_id = string.Empty;
                         // Split before any defaults are appended, so the presence check below
@@ -148,7 +148,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                         }
                                         if ((model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net))
                                         {
-                                            if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTful)
+                                            if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                             {
                                                 string defultValue = promptModel.Prompt_DefaultValues_REST;
                                                 // The RESTful form has no type prefix and no
@@ -184,7 +184,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         string[] param_Collection = model.Parameters.Split(param_Splitter, StringSplitOptions.RemoveEmptyEntries);
                         string doc_name = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -316,7 +316,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             model.Parameters = model.Parameters.Substring(0, model.Parameters.Length - 1);
                         }
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // The stored string is passed to the server call, and selected values are
                         // then read back from it by key.
@@ -345,7 +345,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             // Prompt_Data.
                                             if (!promptModel.Prompt_Data_selected.ContainsKey(item.Key))
                                             {
-                                                if (promptModel.Prompt_Type == EnumWebPromptType.Constant)
+                                                if (promptModel.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
                                                 {
                                                     // Constant prompts take their selected value from
                                                     // the stored string. The item's own value is used
@@ -409,7 +409,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // MicroStrategy entries come from the rebuilt string; every other platform
                     // parses the merged model.Parameters.
                     string[] param_Collection2 = null;
-                    if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         param_Collection2 = result_Parameters.Split(param_Splitter, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -434,7 +434,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         {
                             newNameValuePair.Parameter_Value = System.Web.HttpUtility.UrlDecode(_nameValueCollection[1]).Trim();
                         }
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net)
                             {
@@ -449,11 +449,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     }
                                     else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                                     {
-                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.MULTIPLE.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
                                     }
                                     else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                                     {
-                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.RANGE.ToString()).FirstOrDefault();
+                                        newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
                                     }
                                     // The first three characters are cut off whether or not one of
                                     // the prefixes matched, so every SDK name is expected to start
@@ -462,11 +462,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 }
                             }
                         }
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
                             if (model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net)
                             {
-                                if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.RESTful)
+                                if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                 {
                                     if (!string.IsNullOrEmpty(new_parameters))
                                     {
@@ -624,7 +624,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         // default format built above. Example: "ParameterFieldRangeValue#_#Year"
                         // gives type RANGEVALUE and name "Year". The three type checks are
                         // independent, as none of the upper-cased markers contains another.
-                        if (model.BIModel.BI_Type.softwareType == BISoftware.SAPBO && model.Model_type == BIModelType.SAPBO_Crystal)
+                        if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.SAPBO_Crystal)
                         {
                             string[] _splitterKey = { "#_#" };
                             string[] _splitterVal = { "#-#" };
@@ -633,15 +633,15 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             {
                                 if (temp_array_Keys[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.RANGEVALUE.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (temp_array_Keys[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DISCRETEVALUE.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                 }
                                 if (temp_array_Keys[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                 {
-                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DISCRETERANGEVALUE.ToString()).FirstOrDefault();
+                                    newNameValuePair.Parameter_Crystal_Type = newNameValuePair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                 }
                                 // With no "#_#" in the name, it keeps its full text.
                                 if (temp_array_Keys.Length >= 2)
@@ -663,7 +663,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 }
                             }
                         }
-                        else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             // Deserialized afresh per entry, as in the RESTful case. The first
                             // prompt whose raw, upper-cased label is contained in the decoded name
@@ -810,15 +810,15 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 {
                                     if (tempArrayValueType[0].ToUpper().Contains("TEXT"))
                                     {
-                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.TextBox.ToString()).FirstOrDefault();
+                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Text.ToString()).FirstOrDefault();
                                     }
                                     if (tempArrayValueType[0].ToUpper().Contains("DATE"))
                                     {
-                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Calendar.ToString()).FirstOrDefault();
+                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Date.ToString()).FirstOrDefault();
                                     }
                                     if (tempArrayValueType[0].ToUpper().Contains("MENU"))
                                     {
-                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.ListBox.ToString()).FirstOrDefault();
+                                        newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == BIPPromptType.Menu.ToString()).FirstOrDefault();
                                     }
                                     if (tempArrayValueType.Length >= 2)
                                     {
@@ -828,7 +828,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             }
                             else
                             {
-                                if (model.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     // Uses the first prompt whose label is contained in the
                                     // decoded name, matched as in the Cognos branch.

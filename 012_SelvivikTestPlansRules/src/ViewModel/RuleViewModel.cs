@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 // Every other type is treated as a local SQLite file named after the model id, for
                 // example model 7 uses "Database/SelvivikSQLLite7.db" under the app directory.
                 // New=False requires that file to exist already.
-                if (Repository.DBType == SupportedDBType.MSSQL || Repository.DBType == SupportedDBType.ORACLE || Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.SqlServer || Repository.DBType == SupportedDBType.Oracle || Repository.DBType == SupportedDBType.PostgreSql) {
                     DBManager.AddDatabase(Repository);
                     var database = DBManager.Databases[Repository.Display_name];
                     db_model_source.ConnectionString = database.ConnectionString;
@@ -122,7 +122,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 // PostgreSQL discards the owners collected so far and uses only the repository
                 // schema name. The other types add the repository user name, so SQLite ends up
                 // with both "main" and the user name.
-                if (Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.PostgreSql) {
                     owners = new List<string>();
                     owners.Add(Repository.SchemaName);
                 } else if (!owners.Contains(db_model_source.Repository.UserName)) {
@@ -430,7 +430,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 db_model_source.DBType_Connection = Repository.DBType;
                 var ModelId = _ModelEditorForm.ModelId;
                 db_model_source.DataModelId = ModelId;
-                if (Repository.DBType == SupportedDBType.MSSQL || Repository.DBType == SupportedDBType.ORACLE || Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.SqlServer || Repository.DBType == SupportedDBType.Oracle || Repository.DBType == SupportedDBType.PostgreSql) {
                     DBManager.AddDatabase(Repository);
                     var database = DBManager.Databases[Repository.Display_name];
                     db_model_source.ConnectionString = database.ConnectionString;
@@ -447,7 +447,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                     }
                 }
 
-                if (Repository.DBType == SupportedDBType.PostgreSQL) {
+                if (Repository.DBType == SupportedDBType.PostgreSql) {
                     owners = new List<string>();
                     owners.Add(Repository.SchemaName);
                 } else if (!owners.Contains(db_model_source.Repository.UserName)) {
@@ -584,7 +584,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 // Only the first child is used for the catalog request, so the model must have at
                 // least one child. FirstOrDefault on an empty Children collection returns null,
                 // and reading its version then throws.
-                if(bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G) {
+                if(bIModel.Children.FirstOrDefault().Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5) {
                     catalogobject = BIServiceContext.Instance.GetCatalogObject_10G(bIModel.Children.FirstOrDefault(),path);
                 } else {
                     catalogobject = BIServiceContext.Instance.GetCatalogObject_11G(bIModel.Children.FirstOrDefault(), path);
@@ -595,7 +595,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
             // The cast type is picked from the model's own web-service version, but the fetch
             // above is picked from the version of its first child. The 10G type is used only when
             // the model itself reports 10G, and every other version is cast to the 12C type.
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G) {
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5) {
                 catalogobject_2 = (Selvivik.Data.Service_10G.CatalogObject)catalogobject;
             } else {
                 catalogobject_2 = (Selvivik.Data.Service_12C.CatalogObject)catalogobject;
@@ -608,7 +608,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                     // older message can stay visible after a later successful fetch.
                     Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV216").ToString();
                 }
-            } else if (bIModel.BI_Type.softwareType == BISoftware.Tableau) {
+            } else if (bIModel.BI_Type.softwareType == BISoftware.TABLEAU) {
                 CatalogXmlvalue = GetTableauCatalogXml(bIModel);
             }
             // XmlHelper.ReAlignxml runs on every path, so an empty string reaches it when the

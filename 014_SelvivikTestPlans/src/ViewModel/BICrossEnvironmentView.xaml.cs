@@ -209,7 +209,7 @@ namespace Selvivik.TestPlans.ViewModel
                     ve.Only_In_Target_Query = query_CS.OnlyBQuery;
                     ve.Data_Diff_Query = query_CS.DifferenceQuery;
                 }
-                else if(srcProject.DBType_Connection == SupportedDBType_Connection.Postgres)
+                else if(srcProject.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                 {
                     if (BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
@@ -442,7 +442,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 if (rulerun.Bad_Records_Count > 0)
                                 {
                                     ve.RuleStatus = RunStatus.FAILED;
-                                    rulerun.Run_Status = EStatus.FAILED;
+                                    rulerun.Run_Status = EStatus.Fail;
                                 }
                                 else
                                 {
@@ -459,7 +459,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 if (rulerun.Bad_Records_Count > 0)
                                 {
 
-                                    rulerun.Run_Status = EStatus.FAILED;
+                                    rulerun.Run_Status = EStatus.Fail;
                                 }
                                 else
                                 {
@@ -480,9 +480,9 @@ namespace Selvivik.TestPlans.ViewModel
 
                     if (BIConnectionOne.BI_Type.softwareType != BISoftware.QLIK)
                     {
-                        if (ve.Catalog_Views_Runs.Where(p => p.Run_Status == EStatus.FAILED).Count() > 0)
+                        if (ve.Catalog_Views_Runs.Where(p => p.Run_Status == EStatus.Fail).Count() > 0)
                         {
-                            runModel.final_Run_Status = EStatus.FAILED;
+                            runModel.final_Run_Status = EStatus.Fail;
                         }
                         else
                         {
@@ -529,7 +529,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
 
                             }
-                            else if (srcProject.DBType_Connection == SupportedDBType_Connection.Postgres)
+                            else if (srcProject.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 string A = "from " + ve.ViewName + " A where " + " testcase_id =" + runModel.Id + " and testcase_run_id =0)";
                                 string B = "from " + ve.ViewName + " B where " + " testcase_run_id =" + runModel.tc_run_id + ")";
@@ -646,7 +646,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else
                     {
-                        runModel.final_Run_Status = EStatus.FAILED;
+                        runModel.final_Run_Status = EStatus.Fail;
                     }
                 }
                 #endregion

@@ -441,7 +441,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (!string.IsNullOrEmpty(Settings.Var_SelLectedProject))
                 {
                     // The project name is recorded only for Power BI workspace connections.
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         runModel.Project_Name = Settings.Var_SelLectedProject;
                     }
@@ -486,7 +486,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 Is_BusyModel.SetBusyIndicator(true, "Please Wait");
 
-                runModel.final_Run_Status = EStatus.Passed;
+                runModel.final_Run_Status = EStatus.Pass;
                 runModel.run_Started_Date = DateTime.Now;
                 runModel.run_completed = false;
 
@@ -506,7 +506,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // The plan is marked Errored only when a history row was saved.
                     if (TestPlan.Run_History_Save_UID != string.Empty)
-                        await Selvivik.Lib.DBUpdateUtil.UpdateTestPlanStatus(TestPlan, EStatus.Errored);
+                        await Selvivik.Lib.DBUpdateUtil.UpdateTestPlanStatus(TestPlan, EStatus.Error);
                     Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                 }
 
@@ -585,7 +585,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.final_Run_Status = EStatus.Stopped;
                 }
-                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Stopped)).Count() > 0)
                     {
@@ -593,18 +593,18 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Error)).Count() == 0)
                     {
-                        runModel.final_Run_Status = EStatus.Passed;
+                        runModel.final_Run_Status = EStatus.Pass;
                     }
                     else
                     {
-                        runModel.final_Run_Status = EStatus.Failed;
+                        runModel.final_Run_Status = EStatus.Fail;
                     }
                 }
 
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         DBHelper.UpdateTestCaseRun_powerbi(runModel, BIConnectionOne, TestPlan, Settings);
                     }
@@ -681,7 +681,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.final_Run_Status = EStatus.Stopped;
                 }
-                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Stopped)).Count() > 0)
                     {
@@ -689,11 +689,11 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Error)).Count() == 0)
                     {
-                        runModel.final_Run_Status = EStatus.Passed;
+                        runModel.final_Run_Status = EStatus.Pass;
                     }
                     else
                     {
-                        runModel.final_Run_Status = EStatus.Errored;
+                        runModel.final_Run_Status = EStatus.Error;
                     }
                 }
 
@@ -705,7 +705,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     DBHelper.Save_View_Regression_Results(runModel, BIConnectionOne, TestPlan);
-                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWorkspace || BIConnectionOne.BI_Type.softwareType == BISoftware.PowerBIWebURL)
+                    if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         DBHelper.UpdateTestCaseRun_powerbi(runModel, BIConnectionOne, TestPlan, Settings);
                     }

@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.ViewModel
                     BIModel model_temp = (BIModel)BIConnectionOne.Clone();
                     model_temp.Paths = model.Paths.ToString();
                     model_temp.ModelType = model.ModelType;
-                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Workbook)
+                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.TableauWorkbook)
                     {
                         // Paths are compared case-insensitively, so a report already in the
                         // selection under different casing is not added twice.
@@ -117,12 +117,12 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     return;
                 }
-                if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.Dataset)
+                if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.DataSet)
                 {
                     // For PowerBI datasets the busy indicator is cleared before dispatching,
                     // because the return leaves through the finally block but the dispatched view
                     // may take over first.
-                    if (connection.BI_Type.softwareType == BISoftware.PowerBI)
+                    if (connection.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         Is_BusyModel.SetBusyIndicator(false);
                         ApplicationDispatcher.Instance.Dispatch(nv);
@@ -140,13 +140,13 @@ namespace Selvivik.TestPlans.ViewModel
                     model_temp.sap_item_CUID = model.sap_item_CUID;
                     // PowerBI items carry their group and report ids in different fields, so these
                     // overwrite the site and workbook ids copied just above.
-                    if (model_temp.BI_Type.softwareType == BISoftware.PowerBI)
+                    if (model_temp.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         model_temp.SiteId = model.Group_Id;
                         model_temp.Workbook_id = model.Report_Id;
                     }
                     // Unlike the loader above, Page items are also recorded in the selection here.
-                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Workbook || model.ModelType == BIModelType.Page)
+                    if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.TableauWorkbook || model.ModelType == BIModelType.Page)
                     {
                         List<string> matches = selectedPaths.Where(r => r.ToUpper() == model_temp.Paths.ToUpper()).ToList();
                         if (matches == null || matches.Count <= 0)

@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
                     radWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     radWindow.ResizeMode = ResizeMode.NoResize;
                     radWindow.VerticalAlignment = VerticalAlignment.Top;
-                    TableauSearch f = new TableauSearch(Selvivik.Entities.TPType.BITest, BIConnectionOne, "DATA");
+                    TableauSearch f = new TableauSearch(Selvivik.Entities.TPType.Upgrade, BIConnectionOne, "DATA");
                     radWindow.Content = f;
                     // Blocks until the search dialog closes; Selected_List is read only after
                     // that.
@@ -98,14 +98,14 @@ namespace Selvivik.TestPlans.ViewModel
                         var count = 0;
                         // Benchmarking runs only for PBI connections; every other BI type goes
                         // straight to Verify.
-                        if (BIConnectionOne.BI_Type.softwareType == BISoftware.PBI)
+                        if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                         {
                             await BenchmarkModels(_collection.ToList());
                         }
                         await Verify(_collection.ToList(), false);
                         // Reports still Inprogress or Not_Started after Verify returns are
                         // counted; the wait below ends only when this reaches zero.
-                        count = _collection.ToList().Where(r => r.Status == EStatus.Inprogress || r.Status == EStatus.Not_Started).ToList().Count();
+                        count = _collection.ToList().Where(r => r.Status == EStatus.Running || r.Status == EStatus.Not_Started).ToList().Count();
                         await Task.Run(() =>
                         {
                             // Polls every 5 seconds on a pool thread so the UI stays responsive;
@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.ViewModel
                             while (count > 0)
                             {
                                 Thread.Sleep(5000);
-                                count = _collection.ToList().Where(r => r.Status == EStatus.Inprogress || r.Status == EStatus.Not_Started).ToList().Count();
+                                count = _collection.ToList().Where(r => r.Status == EStatus.Running || r.Status == EStatus.Not_Started).ToList().Count();
                             }
                         });
                     }

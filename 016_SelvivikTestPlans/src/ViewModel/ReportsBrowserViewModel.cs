@@ -370,7 +370,7 @@ namespace Selvivik.TestPlans.ViewModel
                     { 
                         parameters += "sIDType=CUID&iDocID=" + System.Uri.EscapeDataString(model.sap_Report_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
-                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOT_NET)
+                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                     {
                         parameters += "sIDType=CUID&iDocID=" + System.Uri.EscapeDataString(model.sap_Report_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + HttpUtility.UrlEncode(BIModel.SessionId.Trim().Trim('"'));
                     }
@@ -389,7 +389,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         parameters += "iDocID=" + reportID + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
-                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOT_NET)
+                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                     {
                         string finalReportID = reportID;
                         if (model.ModelType == BIModelType.WebiDocument)
@@ -592,7 +592,7 @@ namespace Selvivik.TestPlans.ViewModel
                 UpgradeCompareModel model = UpgradeCompareModelCollection.FirstOrDefault();
                 string parameters = string.Empty;
                 string parameterstosend = string.Empty;
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE_CLOUD)
+                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     parameters = GetOBIEEParameters(model);
                 }
@@ -616,7 +616,7 @@ namespace Selvivik.TestPlans.ViewModel
                 string temp = string.Empty;
                 if (model != null)
                 {
-                    if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE || model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE_CLOUD)
+                    if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE || model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         string path = model.ReportPath.EndsWith("/") ? model.ReportPath.Substring(0, model.ReportPath.Length - 1) : model.ReportPath;
                         if (model.ModelType != BIModelType.OBIEE_Dashboard)
@@ -634,7 +634,7 @@ namespace Selvivik.TestPlans.ViewModel
                         else
                         {
                             string filePath = string.Empty;
-                            if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE_CLOUD)
+                            if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 filePath = path.Trim().TrimStart('/');
                             }
@@ -835,7 +835,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE || BIModel.BI_Type.softwareType == BISoftware.TABLEAU || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
-                    if (BIModel.BI_Conn_Type == BIConnectionType.SITE_MINDER)
+                    if (BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(BIModel, true);
                         foreach (Cookie cookie in BIModel.Additional_cookie.GetCookies(new Uri(BIModel.Additional_url)))
@@ -844,7 +844,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 InternetSetCookie(BIModel.Url, null, cookie.ToString() + @"; expires = Sun, 01-Jan-2099 00:00:00 GMT");
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.BROWSER_BASED)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(BIModel);
                         if (BIModel.Additional_cookie != null && BIModel.Additional_cookie.Count > 0)
@@ -872,7 +872,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.SELENIUM || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_SSO)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Selenium || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_SSO)
                     {
                         double timeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(BIModel, ref timeOut, true, false);

@@ -73,7 +73,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Any report_type other than SOURCE_REPORT or TARGET_REPORT leaves connModel null,
                 // so this dereference throws into the catch below, which logs it and leaves the
                 // report's parameters unchanged.
-                if (connModel.BI_Type.softwareType == BISoftware.SAP_BI) // SAP BI
+                if (connModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) // SAP BI
                 {
                     var parameterArray = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -110,7 +110,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameter_collections = SAPBOServiceContext.Instance.GetReportPrompts(connModel, tab_name,
                             report_type_base, Settings.TimeOut);
                     }
-                    else if (report_type_base == BIModelType.CRYSTAL)
+                    else if (report_type_base == BIModelType.CrystalReport)
                     {
                         parameter_collections = SAPBOServiceContext.Instance.GetCrystalReportPrompts(connModel, objectID,
                             Settings.TimeOut);
@@ -161,7 +161,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         new_param_collection += m1.Prompt_Label_URL + " = " + new_param_values + "&";
                                     }
                                 }
-                                else if (report_type_base == BIModelType.CRYSTAL)
+                                else if (report_type_base == BIModelType.CrystalReport)
                                 {
                                     var new_param_values = m1.CrystalPrompt_CurrentValues;
                                     // Crystal entries take the form "<promptType>#_#<label> =
@@ -184,7 +184,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameters = parameters.Substring(0, parameters.Length - 1);
                     }
                 }
-                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS_BI)
+                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var parameterArray = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -270,7 +270,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     new_param_collection += m1.Prompt_Label + " = " + m1.Prompt_Type + "#_#" +
                                                             new_param_values + "&";
                                 }
-                                else if (m1.Prompt_Type == BIP_UIType.DATE)
+                                else if (m1.Prompt_Type == BIP_UIType.Date)
                                 {
                                     // A date prompt stores its range as "start,end".
                                     new_param_values = m1.Prompt_StartDate + "," + m1.Prompt_EndDate;
@@ -371,7 +371,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Unlike the synchronous variant, SAP prompts here are looked up by the full path,
                 // and the REST default values are always used, whatever SDK type the connection
                 // has.
-                if (connModel.BI_Type.softwareType == BISoftware.SAP_BI)
+                if (connModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var param_array = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -418,7 +418,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         parameters = parameters.Substring(0, parameters.Length - 1);
                     }
                 }
-                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS_BI)
+                else if (connModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var param_array = parameters.Split(splitcharacter, StringSplitOptions.RemoveEmptyEntries);
 
@@ -507,7 +507,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     new_param_collection = new_param_collection + m1.Prompt_Label + " = " +
                                         m1.Prompt_Type + "#_#" + new_param_values + "&";
                                 }
-                                else if (m1.Prompt_Type == BIP_UIType.DATE)
+                                else if (m1.Prompt_Type == BIP_UIType.Date)
                                 {
                                     new_param_values = m1.Prompt_StartDate + "," + m1.Prompt_EndDate;
                                     new_param_collection = new_param_collection + m1.Prompt_Label + " = " +
@@ -607,7 +607,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private string Validate_DetailsTarget()
         {
             var sb = new StringBuilder();
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report2BI)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Name))
                 {
@@ -619,14 +619,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     sb.AppendLine("Please Enter Target Path");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Report2DB)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
                 {
                     sb.AppendLine("Please Enter Target Query");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Report2ETL)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 // A Report-to-ETL target needs a verified test case and a component. Both checks
                 // report independently, so several messages can appear together.
@@ -904,7 +904,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             // ETL test cases and workbench schemas are restored only for Report-to-ETL
             // comparisons. A missing parameter leaves the current collections as they are.
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report2ETL)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 var etlTestCaseCollection =
                     CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.ETLTestCaseCollection);

@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
             }
-            else if (model.BI_Type.softwareType == BISoftware.SAP && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
             {
                 await Task.Factory.StartNew(() => AddDataToControlReportOne(DataCompare_Model.BICONN_ID_ONE));
             }
@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
             }
-            else if (model.BI_Type.softwareType == BISoftware.SAP && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
             {
                 await Task.Factory.StartNew(() => AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO));
             }
@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void ExecuteTargetQueryAction(object obj)
         {
-            if (DataCompare_Model.Compare_Type == DataCompareTypes.BIToETL && DataCompare_Model.DBCONN_ID_TWO != null)
+            if (DataCompare_Model.Compare_Type == DataCompareTypes.ReportToETL && DataCompare_Model.DBCONN_ID_TWO != null)
             {
                 ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                 {
@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private bool SetTargetDetailsForReportToEtl()
         {
             bool is_success = true;
-            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToEtl)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 try
                 {
@@ -628,7 +628,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 string is_TargetRequired = string.Empty;
                 // Only EtlToBi sends "N"; every other type sends an empty flag.
-                if (Test_Plan.Compare_Type == DataCompareTypes.EtlToBi)
+                if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
                 {
                     is_TargetRequired = "N";
                 }
@@ -642,7 +642,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     string Target_Workbook_id = executeQueryRes.Target_Workbook_id;
                     string Target_View_id = executeQueryRes.Target_View_id;
 
-                    if (Test_Plan.Compare_Type == DataCompareTypes.BIToReport || Test_Plan.Compare_Type == DataCompareTypes.ReportToBi)
+                    if (Test_Plan.Compare_Type == DataCompareTypes.BIToReport || Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
                     {
                         // Report compares show xlsx or pdf, and other compares show csv or txt.
                         // Neither mapping yields "xls", so the xls viewer branches below are not
@@ -941,7 +941,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // The branch is chosen by the plan's BIModel vendor, not by the source or
                         // target model picked above, so both sides are encoded with the plan's
                         // vendor rules.
-                        if (e.Plan.BIModel.BI_Type.softwareType != BISoftware.MicroStrategy)
+                        if (e.Plan.BIModel.BI_Type.softwareType != BISoftware.MICROSTRATEGY)
                         {
                             var coll = (ICollectionView)e.Tag;
                             var collparam_collectionvalue = (ObservableCollection<PageParameters>)coll.SourceCollection;
@@ -949,13 +949,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 // BOBJ_XI4 and CrystalReports are both caught here, so the
                                 // separate CrystalReports branch further down is never reached.
-                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BOBJ_XI4 || e.Plan.BIModel.BI_Type.softwareType == BISoftware.CrystalReports)
+                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) +
                                                              "=" +
                                                              HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.SAP)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     var param_name = HttpUtility.UrlEncode(row.Parameter_Name.Trim());
                                     // With the Java SDK, Webi and Crystal rows carry the parameter
@@ -963,11 +963,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // and value in " #_# " and " #-# " markers. The continue keeps
                                     // the C# SDK branches below from appending the same row a
                                     // second time.
-                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal || e.ModelType == BIModelType.SapDashboard)
+                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport || e.ModelType == BIModelType.SapDashboard)
                                     {
                                         if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
                                         {
-                                            if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
+                                            if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport)
                                             {
                                                 param_collectionvalue += row.Parameter_Type.Item.ToString() + param_name + "=" +
                                                                   HttpUtility.UrlEncode(row.Parameter_Value) + "&";
@@ -979,9 +979,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             continue;
                                         }
                                     }
-                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.Crystal)
+                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport)
                                     {
-                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.CsharpSdk)
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                         {
                                             // The selection from the prompt list wins over a typed
                                             // value whenever they differ or the typed value is
@@ -1000,7 +1000,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                     if (e.ModelType == BIModelType.SapDashboard)
                                     {
-                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.CsharpSdk)
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                         {
                                             param_collectionvalue += row.Parameter_Crystal_Type.Item.ToString() + " #_# " + param_name + "=" + row.Parameter_Attribute_Type.Item.ToString() + " #-# " + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                         }
@@ -1018,20 +1018,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     row.Parameter_Value = "(#" + row.Selected_Cognos_PromptValueType.Id + "#)" + HttpUtility.UrlEncode(row.Parameter_Value);
                                     param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) + "=" + row.Parameter_Value + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.CrystalReports)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     param_collectionvalue += HttpUtility.UrlEncode(row.Parameter_Name) +
                                                              "=" +
                                                              HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BIPLUS)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     var param_name = HttpUtility.UrlEncode(row.Parameter_Name.Trim());
                                     // BIPLUS puts the parameter type between the name and value
                                     // with a "#_#" marker, for example "Region=String#_#East".
                                     param_collectionvalue += param_name + "=" + row.BIP_Parameter_Type.Item.ToString() + "#_#" + HttpUtility.UrlEncode(row.Parameter_Value) + "&";
                                 }
-                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     // Every row overwrites the whole string with the text of the
                                     // Tag, so the result does not depend on the number of rows.
@@ -1060,7 +1060,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Dictionary<string, Dictionary<string, string>> promptelementslist_selected = new Dictionary<string, Dictionary<string, string>>();
                             foreach (PageParameters row in collparam_collectionvalue)
                             {
-                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                if (e.Plan.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     var name1 = row.Prompt_Data_List_MS_Key;
                                     Dictionary<string, string> dynamic = new Dictionary<string, string>();

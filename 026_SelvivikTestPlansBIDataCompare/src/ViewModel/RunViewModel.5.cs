@@ -214,7 +214,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                 }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.Snowflake)
+                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                 {
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                 }
@@ -442,7 +442,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     run_model.Model.Target_Data = Encoding.UTF8.GetBytes(DataCompareLib.Instance.GenerateCSV(trg_data_Table));
                                     run_model.Model.Target_DataTable = trg_data_Table;
                                 }
-                                else if ((run_model.Model.TC_Type == DataCompareTypes.SameDBCompare) || (run_model.Model.TC_Type == DataCompareTypes.ReportCompare))
+                                else if ((run_model.Model.TC_Type == DataCompareTypes.SameDBCompare) || (run_model.Model.TC_Type == DataCompareTypes.ReportToReport))
                                 {
                                     run_model.Source_Extract_startTime = DateTime.Now;
                                     if (run_model.Model.TC_Type == DataCompareTypes.SameDBCompare)
@@ -552,7 +552,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                     sqll = "CREATE TABLE " + trgTableName + " AS (" + run_model.Model.Target_Query_Builder + ")";
                                 }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.Snowflake)
+                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.SnowFlake)
                                 {
                                     sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                     sqll = "CREATE TABLE " + trgTableName + " AS (" + run_model.Model.Target_Query_Builder + ")";

@@ -42,7 +42,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     Selvivik.Data.MicroPromptModelCollection micropromptModelCollection = new MicroPromptModelCollection();
 
-                    if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+                    if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                     {
                         // Split before any defaults are appended, so the "already present" check
                         // below looks only at entries the test case already had.
@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // string is returned.
                             strPrompts = await Task.Run(() => Selvivik.Data.SAPBOServiceContext.Instance.GetWebiReportPrompts(model.Target_Path, model.BICONN_ID_TWO, temp_docid, true));
                         }
-                        else if (model.Model_type == BIModelType.CRYSTAL)
+                        else if (model.Model_type == BIModelType.CrystalReport)
                         {
                             strPrompts = await Task.Run(() => Selvivik.Data.SAPBOServiceContext.Instance.GetReportRESTPrompts(model.BICONN_ID_TWO, docID));
                         }
@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
 
-                                    if (model.Model_type == BIModelType.CRYSTAL)
+                                    if (model.Model_type == BIModelType.CrystalReport)
                                     {
                                         string temp_cr_pmt_ca_value = promptM.CrystalPrompt_CurrentValues;
 
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model.Target_Parameters = model.Target_Parameters.Substring(0, model.Target_Parameters.Length - 1);
                         }
                     }
-                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.IBM)
+                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                     {
                         string[] strArr = model.Target_Parameters.Split(strKey, StringSplitOptions.RemoveEmptyEntries);
 
@@ -255,7 +255,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model.Target_Parameters = model.Target_Parameters.Substring(0, model.Target_Parameters.Length - 1);
                         }
                     }
-                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BIP)
+                    else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BI_PUBLISHER)
                     {
                         string[] strArr = model.Target_Parameters.Split(strKey, StringSplitOptions.RemoveEmptyEntries);
 
@@ -354,7 +354,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // again.
                                         if (!promptM.Prompt_Data_selected.ContainsKey(kvpDataItem.Key))
                                         {
-                                            if (promptM.Prompt_Type == Selvivik.Entities.EnumWebPromptType.Constant)
+                                            if (promptM.Prompt_Type == Selvivik.Entities.EnumWebPromptType.WebPromptTypeConstant)
                                             {
                                                 // Constant prompts take their value from the stored
                                                 // string when the service can parse one. Otherwise
@@ -455,7 +455,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // These checks use BICONN_ID_ONE, while the defaults above were chosen
                         // from BICONN_ID_TWO.
-                        if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+                        if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                             && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
                             && (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.JS_SDK))
                         {
@@ -464,15 +464,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // Parameter_Type.
                             if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISS"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.ISS.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.IsS.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.ISM.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.IsM.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISR"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.ISR.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.SAPPromptType.IsR.ToString()).FirstOrDefault();
                             }
 
                             // The first three characters are always removed, whether or not a
@@ -481,7 +481,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // added.
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
-                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                             && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
                             && (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.REST))
                         {
@@ -686,7 +686,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP) && (model.Model_type == BIModelType.CRYSTAL))
+                        else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS) && (model.Model_type == BIModelType.CrystalReport))
                         {
                             string[] strKeysn = new string[1];
                             strKeysn[0] = "#_#";
@@ -745,7 +745,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.IBM)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                         {
                             Selvivik.Data.CognosPromptModelCollection cognosPromptModelCollection = Selvivik.Common.Helper.XmlHelper.Deserialize<Selvivik.Data.CognosPromptModelCollection>(strPrompts);
 
@@ -920,7 +920,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BIP)
+                        else if (model.BICONN_ID_TWO.BI_Type.softwareType == Selvivik.Entities.BISoftware.BI_PUBLISHER)
                         {
                             string[] strKeyn = new string[1];
                             strKeyn[0] = "#_#";
@@ -934,17 +934,17 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 if (strArr_bip[0].ToUpper().Contains("TEXT"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.TEXT.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.Text.ToString()).FirstOrDefault();
                                 }
 
                                 if (strArr_bip[0].ToUpper().Contains("DATE"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.DATE.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.Date.ToString()).FirstOrDefault();
                                 }
 
                                 if (strArr_bip[0].ToUpper().Contains("MENU"))
                                 {
-                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.MENU.ToString()).FirstOrDefault();
+                                    newNameValuePair.BIP_Parameter_Type = newNameValuePair.BIP_Parameter_Type_Collection.Where(r => r.Item == Selvivik.Entities.BIPPromptType.Menu.ToString()).FirstOrDefault();
                                 }
 
                                 if (strArr_bip.Length >= 2)

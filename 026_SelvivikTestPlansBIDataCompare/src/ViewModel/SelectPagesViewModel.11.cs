@@ -211,7 +211,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     await CreateTargetParameterCollection(TargetModel);
                     // Both BO and PBI_JAVA are matched here, so the later PBI_JAVA branch is never
                     // reached.
-                    if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BO || TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.PBI_JAVA)
+                    if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
                         PageParameters BOControl = new PageParameters
                         {
@@ -224,12 +224,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         window.Content = BOControl;
                         
                     }
-                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.SAP)
+                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // SAP picks its dialog by model type and SDK type. DASHBOARD or WORKSPACE
                         // uses the JAVA or REST control, and CRYSTAL uses the Crystal control. Any
                         // other combination leaves the window without content.
-                        if (TargetModel.Model_type == BIModelType.DASHBOARD || TargetModel.Model_type == BIModelType.WORKSPACE)
+                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WORKSPACE)
                         {
                             if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA)
                             {
@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // This is a separate if, not an else, so the REST check runs even after
                         // the JAVA check above.
-                        if (TargetModel.Model_type == BIModelType.DASHBOARD || TargetModel.Model_type == BIModelType.WORKSPACE)
+                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WORKSPACE)
                         {
                             if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                             {
@@ -266,7 +266,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         }
 
-                        if (TargetModel.Model_type == BIModelType.CRYSTAL)
+                        if (TargetModel.Model_type == BIModelType.CrystalReport)
                         {
                             SAPCrystalPageParameters Sapreports = new SAPCrystalPageParameters
                             {
@@ -294,7 +294,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         window.Height = 700;
                         window.Content = coginos;
                     }
-                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.PBI_JAVA)
+                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.POWER_BI)
                     {
 
                         PageParameters jasper = new PageParameters

@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     string sourceParameters_MS = string.Empty;
                     MicroPromptModelCollection MicroStrategyPrompts = new MicroPromptModelCollection();
 
-                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO)
+                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         // Split before the server call, so the prompts appended below are never
                         // matched against themselves. A prompt that arrives twice in the server
@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 return SAPBOServiceContext.Instance.getSAP_Parameter_Values2(model.BICONN_ID_ONE, Convert.ToInt64(temp_docid));
                             });
                         }
-                        else if (model.Model_type == BIModelType.Crystal)
+                        else if (model.Model_type == BIModelType.CrystalReport)
                         {
                             result_SAP = await Task.Run(() => SAPBOServiceContext.Instance.getSAP_UNX_ParametersJson(model.BICONN_ID_ONE, doc_id, ""));
                         }
@@ -130,7 +130,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         var defValues = d.Prompt_DefaultValues_REST;
                                         sourceParameters = sourceParameters + d.Prompt_Label_URL + " = " + defValues + "&";
                                     }
-                                    else if (model.Model_type == BIModelType.Crystal)
+                                    else if (model.Model_type == BIModelType.CrystalReport)
                                     {
                                         string tempvalue = d.CrystalPrompt_CurrentValues;
                                         tempvalue = d.CrystalPromptValue_Type + " #-# " + tempvalue;
@@ -153,7 +153,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model.Source_Parameters = model.Source_Parameters.Substring(0, model.Source_Parameters.Length-1);   
                         }
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS)
                     {
                         var srcParamsArr = model.Source_Parameters.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
                         // The Cognos report id is the part of Source_Path before the first "--".
@@ -218,7 +218,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                     }
 
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BIP)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                     {
                         var srcParamsArr = model.Source_Parameters.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
                         // The BIP service is given the path with forward slashes. For example,
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
 
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         // MicroStrategy does not append to model.Source_Parameters. The rebuilt
                         // string is kept in sourceParameters_MS, and only that string feeds the
@@ -300,7 +300,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // guards against adding the same key twice.
                                     if (sourceParameters_MS.Contains("\"" + i.Key + "\"") && d.Prompt_Data_selected.ContainsKey(i.Key) == false)
                                     {
-                                        if (d.Prompt_Type == EnumWebPromptType.ObjectsPrompt)
+                                        if (d.Prompt_Type == EnumWebPromptType.WebPromptTypeObjects)
                                         {
                                             // For object prompts, the value parsed from the stored
                                             // string takes precedence. The catalogue value is used
@@ -361,7 +361,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     }
                     string[] srcParamsArrBIP = null;
-                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+                    if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         srcParamsArrBIP = sourceParameters_MS.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -388,7 +388,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             tmpParam_Values.Parameter_Value = System.Web.HttpUtility.UrlDecode(splitArray1[1]).Trim();
                         }
 
-                        if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.Windows)
+                        if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.Windows)
                         {
                             // The prefixes written when defaults are added map to the picker type:
                             // "ISS" is Text, "ISM" is Value_Picker and "ISR" is Refresh. The
@@ -408,7 +408,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             tmpParam_Values.Parameter_Name = tmpParam_Values.Parameter_Name.Trim().Substring(3, tmpParam_Values.Parameter_Name.Trim().Length - 3);
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model.Model_type == BIModelType.Document || model.Model_type == BIModelType.FlashReport) && model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                         {
                             if (!string.IsNullOrEmpty(result_SAP))
                             {
@@ -551,7 +551,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
 
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SAPBO && model.Model_type == BIModelType.Crystal)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.Model_type == BIModelType.CrystalReport)
                         {
                             string[] sep_crystal_1 = { "#_#" };
                             string[] sep_crystal_2 = { "#-#" };
@@ -563,15 +563,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // overrides an earlier one.
                                 if (temCry[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
                                 {
-                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.RangeValue.ToString()).FirstOrDefault();
+                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (temCry[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
                                 {
-                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DiscreteValue.ToString()).FirstOrDefault();
+                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
                                 }
                                 if (temCry[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
                                 {
-                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.DiscreteAndRangeValue.ToString()).FirstOrDefault();
+                                    tmpParam_Values.Parameter_Crystal_Type = tmpParam_Values.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
                                 }
                                 if (temCry.Length >= 2)
                                 {
@@ -592,7 +592,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 tmpParam_Values.Parameter_Value = temArr[1].ToString();
                             }
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Cognos)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.COGNOS)
                         {
                             // result_Cog may be empty when the server returned nothing. How
                             // Deserialize handles that input cannot be seen here.
@@ -724,7 +724,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                         }
 
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BIP)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                         {
                             string[] separatingS = { "#_#" };
                             // Uses StringSplitOptions.None, so the type token is always at index
@@ -753,7 +753,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                         }
-                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MicroStrategy)
+                        else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         {
                             // Matched on the prompt Id containing the decoded parameter name,
                             // case-insensitively. The first match is used.

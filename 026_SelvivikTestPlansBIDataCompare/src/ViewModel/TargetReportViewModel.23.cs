@@ -125,7 +125,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 // A Power BI model uses the table list and filter JSON. Every other software type
                 // goes through the Tableau-style filter window below.
-                if (model!.BI_Type.softwareType.Equals(BISoftware.PowerBI))
+                if (model!.BI_Type.softwareType.Equals(BISoftware.POWER_BI))
                 {
                     ObservableCollection<PowerBIFilter> vizObject = new ObservableCollection<PowerBIFilter>();
                     ObservableCollection<DataSetTables> tableList = new ObservableCollection<DataSetTables>();
@@ -171,7 +171,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 Name = DataCompare_Model.Source_View_id, GroupId = DataCompare_Model.Source_Project_Id, ReportId = DataCompare_Model.Source_Workbook_id,
                                 Parent = reportObj, BIModel = UserCollection_One.Where(e => e == UserCollection_One.SelectedModel).FirstOrDefault(),
-                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIPage,
+                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.ReportPage,
                                 Get_Page_Filters = true, FilterTableList = tableList
                             };
                             var visualObj = new PBIVisual
@@ -180,7 +180,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 VisualId = DataCompare_Model.Source_Name, GroupId = DataCompare_Model.Source_Project_Id,
                                 ReportId = DataCompare_Model.Source_Workbook_id, Parent = pageObj, 
                                 BIModel = UserCollection_One.Where(e => e == UserCollection_One.SelectedModel).FirstOrDefault(),
-                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIVisual,
+                                TestPlan = Test_Plan, TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.Visual,
                                 Get_Visual_Filters = true, FilterTableList = tableList
                             };
                             // Each child gets its Parent in its initializer, and the Children
@@ -251,14 +251,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 Name = DataCompare_Model.Target_View_id, GroupId = DataCompare_Model.Target_Project_Id, ReportId = DataCompare_Model.Target_Workbook_id,
                                 Parent = reportObj, BIModel = UserCollection_Two.Where(e => e == UserCollection_Two.SelectedModel).FirstOrDefault(), TestPlan = Test_Plan,
-                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIPage, Get_Page_Filters = true, FilterTableList = tableList
+                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.ReportPage, Get_Page_Filters = true, FilterTableList = tableList
                             };
                             var visualObj = new PBIVisual
                             {
                                 Name = DataCompare_Model.Target_Name,Data_ResultSet = PBIResultDataType.Data, VisualId = DataCompare_Model.Target_Name,
                                 GroupId = DataCompare_Model.Target_Project_Id, ReportId = DataCompare_Model.Target_Workbook_id, Parent = pageObj,
                                 BIModel = UserCollection_Two.Where(e => e == UserCollection_Two.SelectedModel).FirstOrDefault(), TestPlan = Test_Plan,
-                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.PowerBIVisual, Get_Visual_Filters = true,
+                                TestCaseId = DataCompare_Model.TestCaseId, ModelType = BIModelType.Visual, Get_Visual_Filters = true,
                                 FilterTableList = tableList
                             };
                             pageObj.Children.Add(visualObj);

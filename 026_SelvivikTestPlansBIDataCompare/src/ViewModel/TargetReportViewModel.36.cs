@@ -76,7 +76,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Copy_Report_CUID = report.Target_SAP_REPORT_CUID;
                     SAP_ModelType = report.Target_ModelType;
                 }
-                if (model.BI_Type.softwareType == BISoftware.SAP)
+                if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // The existing entries are split on '&' so each prompt label can be checked
                     // against them below; empty segments such as a trailing "&" are dropped.
@@ -129,7 +129,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         prompt_data = SAPBOServiceContext.Instance.GetReportPrompts(model, report_id_new, SAP_ModelType, fpo.Settings.TimeOut);
                     }
-                    else if (SAP_ModelType == BIModelType.CRYSTAL)
+                    else if (SAP_ModelType == BIModelType.CrystalReport)
                     {
                         // Crystal prompts are requested with the full id, suffix included.
                         prompt_data = SAPBOServiceContext.Instance.GetCrystalReportPrompts(model, report_id, fpo.Settings.TimeOut);
@@ -167,12 +167,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         paramstring = paramstring + result_item.Prompt_Type + result_item.Prompt_Label_URL + " = " + def_val + "&";
                                     }
                                 if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
-                                    if (model.sap_bi_sdk_type.softwareType == SAPSdkType.RESTSDK)
+                                    if (model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
                                         string def_val = result_item.Prompt_DefaultValues_REST;
                                         paramstring = paramstring + result_item.Prompt_Label_URL + " = " + def_val + "&";
                                     }
-                                if (SAP_ModelType == BIModelType.CRYSTAL)
+                                if (SAP_ModelType == BIModelType.CrystalReport)
                                 {
                                     string def_val = result_item.CrystalPrompt_CurrentValues;
                                     def_val = result_item.CrystalPromptValue_Type + " #-# " + def_val;
@@ -284,7 +284,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					ApplicationDispatcher.Instance.Dispatch(new Action(() => { }));
 				}
-                else if (model.BI_Type.softwareType == BISoftware.BIP)
+                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
 					report_names = parameters.Split(arrAMPValue, StringSplitOptions.RemoveEmptyEntries);
 					// Only the BIP lookup runs off the UI thread; the SAP, Cognos and
@@ -316,7 +316,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// MENU inside the part before "#_#".
 									paramstring = paramstring + result_item.Prompt_Label + " = " + result_item.Prompt_Type + "#_#" + values + "&";
 								}
-								else if (result_item.Prompt_Type == BIP_UIType.DropDown)
+								else if (result_item.Prompt_Type == BIP_UIType.Menu)
 								{
 									values = string.Join(",", result_item.Prompt_Values);
 									paramstring = paramstring + result_item.Prompt_Label + " = " + result_item.Prompt_Type + "#_#" + values + "&";
@@ -372,7 +372,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// key from being added twice.
 									if (paramstring.Contains("\"" + item_data.Key + "\"") && !item.Prompt_Data_selected.ContainsKey(item_data.Key))
 									{
-										if (item.Prompt_Type == EnumWebPromptType.CONSTANT)
+										if (item.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant)
 										{
 											// Constant prompts take their value parsed from the
 											// stored string and fall back to the option value when
@@ -466,7 +466,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						if (name_value_pair_array.Length >= 2)
 							new_name_value_pair.Parameter_Value = HttpUtility.UrlDecode(name_value_pair_array[1]).Trim();
 
-						if (model.BI_Type.softwareType == BISoftware.SAP)
+						if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
 							if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
 							{
@@ -478,20 +478,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// characters throws.
 									if (new_name_value_pair.Parameter_Name.ToUpper().StartsWith("ISS"))
 									{
-										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Single.ToString()).FirstOrDefault();
+										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsS.ToString()).FirstOrDefault();
 									}
 									else if (new_name_value_pair.Parameter_Name.ToUpper().StartsWith("ISM"))
 									{
-										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Multiple.ToString()).FirstOrDefault();
+										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsM.ToString()).FirstOrDefault();
 									}
 
 									else if (new_name_value_pair.Parameter_Name.ToUpper().StartsWith("ISR"))
 									{
-										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.Range.ToString()).FirstOrDefault();
+										new_name_value_pair.Parameter_Type = new_name_value_pair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.IsR.ToString()).FirstOrDefault();
 									}
 									new_name_value_pair.Parameter_Name = new_name_value_pair.Parameter_Name.Trim().Substring(3, new_name_value_pair.Parameter_Name.Trim().Length - 3);
 								}
-								else if (model.sap_bi_sdk_type.softwareType == SAPSdkType.RESTSDK)
+								else if (model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
 								{
 									if (!string.IsNullOrEmpty(prompt_data))
 									{
@@ -636,7 +636,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									}
 								}
 							}
-							if (model.BI_Type.softwareType == BISoftware.SAP && SAP_ModelType == BIModelType.CRYSTAL)
+							if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && SAP_ModelType == BIModelType.CrystalReport)
 							{
 								string[] separator_value = { "#_#" };
 								string[] separator = { "#-#" };
@@ -799,7 +799,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								}
 							}
 						}
-						else if (model.BI_Type.softwareType == BISoftware.BIP)
+						else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
 						{
 							string[] seq_separator = { "#_#" };
 							// The BIP type is recovered from the text before "#_#". A later

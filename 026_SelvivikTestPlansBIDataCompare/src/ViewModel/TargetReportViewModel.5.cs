@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     modelType = report.Target_ModelType;
                 }
 
-                if (BIModel.BI_Type.softwareType == BISoftware.SAPBO4X)
+                if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // Parameters are held as a query-style string, so "a=1&b=2" splits into "a=1"
                     // and "b=2"; empty pieces from a leading, trailing or doubled "&" are dropped.
@@ -125,7 +125,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         prompt_string = SAPBOServiceContext.Instance.GetReportPrompts(BIModel, tReportId, modelType, Settings.TimeOut);
                     }
-                    else if (modelType == BIModelType.CRYSTAL_REPORT)
+                    else if (modelType == BIModelType.CrystalReport)
                     {
                         prompt_string = SAPBOServiceContext.Instance.GetCrystalReportPrompts(BIModel, report_id, Settings.TimeOut);
                     }
@@ -174,13 +174,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // exactly one of the two SDK checks adds text.
                                 if (modelType == BIModelType.Webi || modelType == BIModelType.FullClient)
                                 {
-                                    if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST_SDK)
+                                    if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
                                         string rest_values = report_param.Prompt_DefaultValues_REST;
                                         component_parameter = component_parameter + report_param.Prompt_Label_URL + " = " + rest_values + "&";
                                     }
                                 }
-                                else if (modelType == BIModelType.CRYSTAL_REPORT)
+                                else if (modelType == BIModelType.CrystalReport)
                                 {
                                     var prompt_value_url = report_param.CrystalPrompt_CurrentValues;
                                     // Crystal values take the form "valueType #-# values", and the
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         fetchingParameters = fetchingParameters.Substring(0, fetchingParameters.Length - 1);
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var originalParams = fetchingParameters.Split(list_of_params, StringSplitOptions.RemoveEmptyEntries);
                     // Cognos takes its report address from the part of the path before the first
@@ -251,7 +251,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         fetchingParameters = fetchingParameters.Substring(0, fetchingParameters.Length - 1);
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.BIP)
+                else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     var originalParams = fetchingParameters.Split(list_of_params, StringSplitOptions.RemoveEmptyEntries);
                     prompt_string = BIPublisherServiceContext.Instance.GetReportPrompts(BIModel, source_path, Settings.TimeOut);
@@ -308,7 +308,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
 
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy && string.IsNullOrEmpty(fetchingParameters.Trim()))
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY && string.IsNullOrEmpty(fetchingParameters.Trim()))
                 {
                     string dataset_id = string.Empty;
                     fetchingParameters = MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(BIModel, false, sap_report_id, ref dataset_id);
@@ -540,7 +540,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // The checks depend on the compare type, and other compare types produce no messages.
             // Messages are separated by new lines, and an empty result means the details are
             // valid.
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Name))
                 {
@@ -551,14 +551,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     sb.AppendLine("Please Enter Target Path");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Query_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
                 {
                     sb.AppendLine("Please Enter Target Query");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 if (SelectedTestCase == null)
                 {
@@ -591,7 +591,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             // These checks match Validate_Details line for line.
             var sb = new StringBuilder();
-            if (Test_Plan.Compare_Type == DataCompareTypes.Report_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToReport)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Name))
                 {
@@ -602,14 +602,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     sb.AppendLine("Please Enter Target Path");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.Query_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToQuery)
             {
                 if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
                 {
                     sb.AppendLine("Please Enter Target Query");
                 }
             }
-            else if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            else if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
                 if (SelectedTestCase == null)
                 {
@@ -1195,7 +1195,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private void GetETLDataFromParameters()
         {
-            if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
 
                 var etlTestCaseValue = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.ETLTestCaseCollection);
@@ -1228,7 +1228,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             Is_BusyModel.SetBusyIndicator(true, "Loading...");
             Is_BusyModel.SetBusyIndicator(true, "Loading...");
-            if (Test_Plan.Compare_Type == DataCompareTypes.ETL_To_Report)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
             {
 
                 await Task.Run(() =>
@@ -1270,7 +1270,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // ETL_To_Report refreshes through the dispatcher, and Db_To_Db uses the
                 // target-specific loader. Other compare types load nothing more.
-                if (target_testplan.Compare_Type == Entities.DataCompareTypes.ETL_To_Report)
+                if (target_testplan.Compare_Type == Entities.DataCompareTypes.ReportToETL)
                 {
                     LoadETLConnectionData();
                 }

@@ -403,11 +403,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     // Rejects the case where the default format is not PDF and the dragged item is
                     // not a DashBoard. ToUpper makes "pdf" and "PDF" match. DefaultFormat must be
                     // non-null or this throws.
-                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() != "PDF" && selectedtree_Item.ModelType != BIModelType.Dashboard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
-                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToBI && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.DashBoard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (ViewModel.Test_Plan.Compare_Type == DataCompareTypes.ReportToReport && ViewModel.DataCompare_Model.DefaultFormat.ToUpper() == "PDF" && selectedtree_Item.ModelType == BIModelType.Dashboard && ViewModel.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         drang = false;
                     }
@@ -742,7 +742,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         {
                             try
                             {
-                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     // Stale fields are cleared before the new session is
                                     // requested. If creation fails and returns empty, the node
@@ -764,7 +764,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     if (!SAPBOServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -779,7 +779,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                 {
                                     if (!CognosServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -794,14 +794,14 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                 {
                                     // Tableau CrossTab and Value nodes need WebApi access. Without
                                     // it the user is alerted, the loading indicator is cleared,
                                     // and no session is made.
                                     if (model.ModelType == BIModelType.CrossTab || model.ModelType == BIModelType.Value)
                                     {
-                                        if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebApi))
+                                        if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                         {
                                             Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                             {
@@ -835,7 +835,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     if (!BIPublisherServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -850,7 +850,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                 {
                                     if (!MicroStrategyServiceContext.Instance.IsSessionAlive(model))
                                     {
@@ -865,7 +865,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     }
 
                                 }
-                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     // PowerBI uses an access token rather than a session id, so it
                                     // is excluded from the SessionId check below and has its own
@@ -883,7 +883,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 // Stops with an alert when no session could be made.
                                 // IsLoadingOnDemand is cleared so the node does not keep showing a
                                 // loading indicator.
-                                if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.PowerBI)
+                                if (string.IsNullOrEmpty(model.SessionId) && model.BI_Type.softwareType != BISoftware.POWER_BI)
                                 {
                                     Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                     {
@@ -895,7 +895,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     radTreeViewItem.IsLoadingOnDemand = false;
                                     return;
                                 }
-                                if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.PowerBI)
+                                if (string.IsNullOrEmpty(model.AccessToken) && model.BI_Type.softwareType == BISoftware.POWER_BI)
                                 {
                                     Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                     {
@@ -911,7 +911,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 // itself if it is one. The returned user gets the node's session
                                 // so later siblings can take it from there.
                                 BIModel user = GetBIModelUser(model);
-                                if (model.BI_Type.softwareType != BISoftware.PowerBI)
+                                if (model.BI_Type.softwareType != BISoftware.POWER_BI)
                                 {
                                     // user can be null when no User ancestor exists. This block
                                     // dereferences it before the null check on the next condition.
@@ -920,7 +920,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     user.wSession = model.wSession;
                                     user.SessionId = model.SessionId;
                                 }
-                                if (user != null && user.BI_Type.softwareType == BISoftware.BOBJ)
+                                if (user != null && user.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     // CommonTimeOut comes from configuration. When it is missing
                                     // or not a number, TryParse leaves timeout at 0.
@@ -941,11 +941,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     // PowerBI DashBoard nodes load their children with the target
                                     // users and roles in this branch. All other types go through
                                     // the per-service branch below.
-                                    if (model.ModelType == BIModelType.DashBoard && model.BI_Type.softwareType == BISoftware.PowerBI)
+                                    if (model.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.POWER_BI)
                                     {
                                         string datasetId = string.Empty;
 
-                                        if (model.ModelType.Equals(BIModelType.PowerBIVisual) || model.ModelType.Equals(BIModelType.PaginatedReportVisual))
+                                        if (model.ModelType.Equals(BIModelType.Visual) || model.ModelType.Equals(BIModelType.PaginatedReportVisual))
                                         {
                                             datasetId = model.Parent.DataSetId;
                                         }
@@ -989,14 +989,14 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     {
                                         // DashBoard and Report nodes are leaves here and get no
                                         // children request.
-                                        if (model.ModelType != BIModelType.None && model.ModelType != BIModelType.DashBoard && model.ModelType != BIModelType.Report)
+                                        if (model.ModelType != BIModelType.None && model.ModelType != BIModelType.Dashboard && model.ModelType != BIModelType.Report)
                                         {
                                             // For BOBJ and SAPBO, Dashboard and Document nodes
                                             // fill their report lists inside the service call
                                             // itself. Nothing is assigned to biModels for them.
                                             if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Document)
                                             {
-                                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                                 {
                                                     await Task.Run(() =>
                                                     {
@@ -1004,7 +1004,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                                 {
                                                     await Task.Run(() =>
                                                     {
@@ -1015,7 +1015,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                             }
                                             else
                                             {
-                                                if (model.BI_Type.softwareType == BISoftware.BOBJ)
+                                                if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1023,7 +1023,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.SAPBO)
+                                                else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1031,7 +1031,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.Cognos)
+                                                else if (model.BI_Type.softwareType == BISoftware.COGNOS)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1039,7 +1039,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.Tableau)
+                                                else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1047,7 +1047,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.BIPublisher)
+                                                else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1055,7 +1055,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+                                                else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                                                 {
                                                     biModels = await Task<List<BIModel>>.Run(() =>
                                                     {
@@ -1063,14 +1063,14 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                                     });
                                                 }
-                                                else if (model.BI_Type.softwareType == BISoftware.PowerBI)
+                                                else if (model.BI_Type.softwareType == BISoftware.POWER_BI)
                                                 {
                                                     string datasetId = string.Empty;
 
                                                     // A PowerBIVisual node loads its children using the
                                                     // dataset id of its parent; every other PowerBI type
                                                     // passes an empty dataset id.
-                                                    if (((object)model.ModelType).Equals(BIModelType.PowerBIVisual))
+                                                    if (((object)model.ModelType).Equals(BIModelType.Visual))
                                                     {
                                                         datasetId = model.Parent.DataSetId;
                                                     }

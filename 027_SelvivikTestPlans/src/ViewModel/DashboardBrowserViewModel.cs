@@ -627,13 +627,13 @@ namespace Selvivik.TestPlans.ViewModel
                 string fragment_params = string.Empty;
                 if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.Custom)
                     querystring_parameters = GetOBIEEParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     querystring_parameters = GetSAPParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     querystring_parameters = GetCognosParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     querystring_parameters = GetTableauParameters(model);
-                else if (this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                else if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     querystring_parameters = GetMicroStrategyParameters(model);
 
                 string tempUrl = string.Empty;
@@ -688,7 +688,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (fragment_params.Trim().EndsWith("&"))
                             fragment_params = fragment_params.Substring(0, fragment_params.Length - 1);
                     }
-                    else if(model.BIModel.BI_Type.softwareType == BISoftware.SAPBO)
+                    else if(model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                     {
                         fragment_params += "&" + model.Parameters;
                         if (fragment_params.Trim().EndsWith("&"))
@@ -704,7 +704,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Url = Url + "BOE/OpenDocument/opendoc/openDocument.jsp";
 
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Cognos)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                     {
 
                         string cognos_instance_id = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -718,7 +718,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     }
 
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         fragment_params = fragment_params + "&" + model.Parameters;
 
@@ -729,7 +729,7 @@ namespace Selvivik.TestPlans.ViewModel
                         else
                             Url = BIModel.Additional_url.Split(new string[] { "signin" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                     }
-                    else if (model.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    else if (model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         fragment_params = querystring_parameters;
                         if (fragment_params.Trim().EndsWith("&"))
@@ -749,7 +749,7 @@ namespace Selvivik.TestPlans.ViewModel
                         else
                             Url = BIModel.Additional_url.Split('?').FirstOrDefault() + urlToken;
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         Uri myUri = new Uri(BIModel.Url);
                         if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
@@ -769,7 +769,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Url = local_url + tableau_site;
 
                     }
-                    else if (BIModel.BI_Type.softwareType == BISoftware.SAPBO || BIModel.BI_Type.softwareType == BISoftware.Cognos || BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS || BIModel.BI_Type.softwareType == BISoftware.COGNOS || BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     {
                         if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                             Url = BIModel.Url;
@@ -780,7 +780,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (!fragment_params.Trim().StartsWith("&"))
                 {
-                    if (this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         Url = Url + fragment_params;
                     else
                         Url = Url + "&" + fragment_params;
@@ -802,9 +802,9 @@ namespace Selvivik.TestPlans.ViewModel
 
                 string addtional_headers = ConfigSharedData.Instance.ConfigSettings["AdditionalHeadersForBrowserEmulation"].ToString(); 
 
-                if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.Tableau || this.BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                if (this.BIModel.BI_Type.softwareType == BISoftware.Oracle || this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
-                    if (this.BIModel.BI_Conn_Type == BIConnectionType.WithSITEMINDER)
+                    if (this.BIModel.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Cookie_Container.CreateSiteMinderCookie(this.BIModel, true);
 
@@ -817,7 +817,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.BROWSERBASED)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Cookie_Container.CreateBrowserBasedCookie(this.BIModel);
 
@@ -854,7 +854,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         }
                     }
-                      else if (this.BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_CON || this.BIModel.BI_Conn_Type == BIConnectionType.HYBRID_CON)
+                      else if (this.BIModel.BI_Conn_Type == BIConnectionType.Selenium || this.BIModel.BI_Conn_Type == BIConnectionType.HYBRID_CON)
                     {
                         double logon_Time = 0;
                         Cookie_Container.CheckSeleniumConnection(this.BIModel, ref logon_Time, true, false, false);
@@ -932,7 +932,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Logger4Net.Write(LogLevel.Error, "Captured results are empty.");
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     KeyValCollection kvCollection = new KeyValCollection();
                      result = this.ContentControl.GetSource().ToString();
@@ -1018,7 +1018,7 @@ namespace Selvivik.TestPlans.ViewModel
                 var report_Path = kvCollection.Where(k => k.Key.ToLower().Trim() == "portalpath").Select(k => k.Value).FirstOrDefault() + "/";
                 var report_Name = kvCollection.Where(k => k.Key.ToLower().Trim() == "page").Select(k => k.Value).FirstOrDefault();
 
-                if (this.BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (this.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     report_Path = report_Path.TrimEnd('/').TrimEnd('\\');
                 }

@@ -33,7 +33,7 @@ namespace Selvivik.Controls.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    if (BIConnection.BI_Type.softwareType == BISoftware.Tableau)
+                    if (BIConnection.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         if (string.IsNullOrEmpty(BIConnection.Url.Trim()))
                         {
@@ -106,19 +106,19 @@ namespace Selvivik.Controls.ViewModel
                             case BISoftware.OBIEE:
                                 helpfile = "OBIEEConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.BOBJ:
+                            case BISoftware.BUSINESS_OBJECTS:
                                 helpfile = "BOConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.Cognos:
+                            case BISoftware.COGNOS:
                                 helpfile = "CognosConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.Tableau:
+                            case BISoftware.TABLEAU:
                                 helpfile = "TableauConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.BIPublisher:
+                            case BISoftware.BI_PUBLISHER:
                                 helpfile = "BIPublisherConnectionDetails_Help.html";
                                 break;
-                            case BISoftware.MicroStrategy:
+                            case BISoftware.MICROSTRATEGY:
                                 helpfile = "MicroStrategyConnectionDetails_Help.html";
                                 break;
                         }
@@ -199,7 +199,7 @@ namespace Selvivik.Controls.ViewModel
                         DispatchText("Verifying provided connection name already exist..");
                         // The name check applies only to new dataset models. An existing model
                         // keeps its own name without a clash.
-                        if (BIConnection.Id <= 0 && BIConnection.ModelType == BIModelType.DATASET && DBManager.ConnectionNameExists(BIConnection))
+                        if (BIConnection.Id <= 0 && BIConnection.ModelType == BIModelType.DataSet && DBManager.ConnectionNameExists(BIConnection))
                         {
                             System.Windows.Application.Current.Dispatcher.Invoke(
                            () => RadWindow.Alert(new DialogParameters()
@@ -275,7 +275,7 @@ namespace Selvivik.Controls.ViewModel
                         {
                             BIConnection.ImpersonateUserName = string.Empty;
                         }
-                        else if (BIConnection.SelectedUserType == BIUserType.ImpersonateUserName)
+                        else if (BIConnection.SelectedUserType == BIUserType.Impersonate)
                         {
                             BIConnection.ActAsUserName = string.Empty;
                         }
@@ -484,7 +484,7 @@ namespace Selvivik.Controls.ViewModel
         private void FetchDatabaseNames()
         {
             string connString = string.Empty;
-            if (BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WINDOWS)
+            if (BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
             {
                 // SQL Server takes the port after a comma in Server, as in "host,1433". Windows
                 // authentication sends no user or password.

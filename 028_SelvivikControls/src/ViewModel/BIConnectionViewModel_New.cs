@@ -556,7 +556,7 @@ namespace Selvivik.Controls.ViewModel
                         {
                             OnSeleniumSelected();
                         }
-                        else if (SelectedConnectionType == BIConnectionType.ActiveDirectory_Authentication)
+                        else if (SelectedConnectionType == BIConnectionType.ActiveDirectory)
                         {
                             OnActiveDirectorySelected();
                         }
@@ -812,7 +812,7 @@ namespace Selvivik.Controls.ViewModel
             PowerBI_Save_Visibility = Visibility.Collapsed;
             switch (BIConnection.BI_Type.softwareType)
             {
-                case BISoftware.Cognos:
+                case BISoftware.COGNOS:
                     {
                         if (SEL_ACCESS)
                         {
@@ -833,7 +833,7 @@ namespace Selvivik.Controls.ViewModel
                         }
                         break;
                     }
-                case BISoftware.PowerBI:
+                case BISoftware.POWER_BI:
                     {
                         if (SEL_ACCESS)
                         {

@@ -413,7 +413,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Url = BIModel.Url.Split('?').FirstOrDefault() + urlToken;
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     // The document and event values differ between the two MicroStrategy web front
                     // ends, which are told apart by "mstrweb" in the URL.
@@ -450,7 +450,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // ".../saw.dll?Dashboard&PortalPath=...".
                 if (!navigateSecondString.Trim().StartsWith("&"))
                 {
-                    if (BIModel.BI_Type.softwareType == BISoftware.Microstrategy)
+                    if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                         Url = Url + navigateSecondString;
                     else
                         Url = Url + "&" + navigateSecondString;
@@ -490,7 +490,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                 }
-                else if (BIModel.BI_Conn_Type == BIConnectionType.API_WITH_BASIC_AUTH)
+                else if (BIModel.BI_Conn_Type == BIConnectionType.BasicAuthentication)
                 {
                     Cookie_Container.CreateBrowserBasedCookie(BIModel);
                     if (BIModel.Additional_cookie != null && BIModel.Additional_cookie.Count > 0)
@@ -526,7 +526,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                 }
-                else if (BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_NORMAL || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_WEB_EMULATION)
+                else if (BIModel.BI_Conn_Type == BIConnectionType.Selenium || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_WEB_EMULATION)
                 {
                     double Timer = 0;
                     // Timer is required by the call's signature. Its value is not used afterwards.
@@ -801,7 +801,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // instead of an entry being added.
                 string folder = kvCollection.Where(k => k.Key.Trim().ToLower() == "portalpath").Select(k => k.Value).FirstOrDefault().Replace("/" + portal + "/", "/_portal/") + "/";
                 string page = kvCollection.Where(k => k.Key.Trim().ToLower() == "page").Select(k => k.Value).FirstOrDefault();
-                if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+                if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     // Tableau paths are stored without trailing forward slashes or backslashes.
                     var lastfolder = folder.TrimEnd('/');

@@ -437,12 +437,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         // alive. An empty token stops the load.
                         if (model.ModelType != BIModelType.Repository)
                         {
-                            if (model.BI_Type.softwareType == BISoftware.PowerBI && (!PowerBIServiceContext.Instance.IsTokenAlive(model)))
+                            if (model.BI_Type.softwareType == BISoftware.POWER_BI && (!PowerBIServiceContext.Instance.IsTokenAlive(model)))
                             {
                                 model.AccessToken = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.Get_Token(model));
                             }
 
-                            if (string.IsNullOrEmpty(model.AccessToken) && (model.BI_Type.softwareType == BISoftware.PowerBI))
+                            if (string.IsNullOrEmpty(model.AccessToken) && (model.BI_Type.softwareType == BISoftware.POWER_BI))
                             {
                                 RadWindow.Alert(new DialogParameters()
                                 {
@@ -462,7 +462,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // Fetched children are appended to any already present, not swapped
                             // in. Children are fetched for Power BI Model nodes and for the
                             // generic types, except Page, which is never expanded here.
-                            if (model.ModelType == BIModelType.Model && model.BI_Type.softwareType == BISoftware.PowerBI)
+                            if (model.ModelType == BIModelType.Model && model.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
                                 refCloned = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
 
@@ -485,9 +485,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 }
 
                             }
-                            else if (model.ModelType != BIModelType.Repository && model.ModelType != BIModelType.Model && model.ModelType != BIModelType.Dashboards && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.Paginated_Report)
+                            else if (model.ModelType != BIModelType.Repository && model.ModelType != BIModelType.Model && model.ModelType != BIModelType.Dashboards && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.PaginatedReport)
                             {
-                                if (model.BI_Type.softwareType == BISoftware.PowerBI && model.ModelType != BIModelType.Page)
+                                if (model.BI_Type.softwareType == BISoftware.POWER_BI && model.ModelType != BIModelType.Page)
                                 {
                                     refCloned = await System.Threading.Tasks.Task.Run(() => PowerBIServiceContext.Instance.GetBIModelChildren(model));
                                 }
@@ -769,7 +769,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 // Favourites act on every selected tree item, not only the clicked
                                 // one. Only Report, Paginated_Report and CognosReport nodes are
                                 // kept. With none selected nothing is saved.
-                                List<BIModel> favouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.Paginated_Report || r.ModelType == BIModelType.CognosReport).ToList();
+                                List<BIModel> favouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.CognosReport).ToList();
                                 if (favouritesReport.Count > 0)
                                 {
                                     var favouritesReportCollection = new BIModelCollection(favouritesReport);
@@ -901,7 +901,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // Name and Paths. With FavoruiteId 0 it still creates a new row
                             // holding the reduced list.
                             case "RemoveFavourites":
-                                List<BIModel> removeFavouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.Paginated_Report || r.ModelType == BIModelType.CognosReport).ToList();
+                                List<BIModel> removeFavouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.CognosReport).ToList();
                                 if (removeFavouritesReport.Count > 0)
                                 {
 
@@ -1359,7 +1359,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         break;
 
                     case BIModelType.Model:
-                    case BIModelType.PBIPaginatedReport:
+                    case BIModelType.PaginatedReport:
 
                         // Clear runs before the shared TextBlocks and separators are added again.
                         // A UIElement can have only one parent, and adding a reused one while

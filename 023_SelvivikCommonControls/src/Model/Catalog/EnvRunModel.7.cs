@@ -38,7 +38,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             dtAccessControlTokens.Columns.Add(new DataColumn("PermissionMask"));
             DataRow accessControlToken = null;
 
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.WSDL_10G)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var catalog10 = (Data.Service_10G.CatalogObject)catalog;
                 foreach (var eachEntry in catalog10.itemInfo.acl.accessControlTokens)
@@ -142,7 +142,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             dtAuditData.Columns.Add(new DataColumn("Updated Date"));
             dtAuditData.Columns.Add(new DataColumn("Last Accessed Date"));
             DataRow auditData = dtAuditData.NewRow();
-            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.WSDL_10G)
+            if (bIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
                 var catalog10 = (Data.Service_10G.CatalogObject)catalog;
                 // On 10g the owner is optional, and the Owner cell stays DBNull when the ACL or
@@ -203,7 +203,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         xml = projectWriter.GetStringBuilder().ToString();
                     }
                     break;
-                case BIModelType.TableauWorkBook:
+                case BIModelType.TableauWorkbook:
                     model.SessionId = targetConnection.SessionId;
                     xml = TableauServiceContext.Instance.GetWorkBookXml(model, targetConnection.SiteId, model.Workbook_id);
                     if (!string.IsNullOrEmpty(xml))
@@ -235,7 +235,7 @@ namespace Selvivik.CommonControls.Model.Catalog
             // Replies starting with "ERROR:" are returned as they are, and PBIRS content is not
             // realigned.
             if (!reportXml.StartsWith("ERROR:") && !string.IsNullOrEmpty(reportXml)
-                                                      && model.BI_Type.softwareType != BISoftware.PBIRS)
+                                                      && model.BI_Type.softwareType != BISoftware.POWER_BI)
             {
                 reportXml = Common.Helper.XmlHelper.ReAlignxml(reportXml);
             }
@@ -263,7 +263,7 @@ namespace Selvivik.CommonControls.Model.Catalog
 
 
                     break;
-                case BIModelType.TableauWorkBook:
+                case BIModelType.TableauWorkbook:
                     model.SessionId = targetConnection.SessionId;
                     // 1000 and 1 are passed through to the service as the page size and page
                     // number, so only the first page of revisions is read.
@@ -297,7 +297,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                         fileXml = ParseTableauPermissionTables(fileXml);
                     }
                     break;
-                case BIModelType.TableauWorkBook:
+                case BIModelType.TableauWorkbook:
 
                     fileXml = TableauServiceContext.Instance.GetWorkBookPermissions(model, targetConnection.SiteId, model.Workbook_id, 1000, 1);
                     if (!string.IsNullOrEmpty(fileXml))

@@ -1013,7 +1013,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     reportname = reportname.Replace("/", "\\/");
                 }
-                if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject catalogObject = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(this.BIModel, Path.Combine(page_path, reportname));
                     Access = catalogObject != null ? EStatus.Found : EStatus.Not_Found;
@@ -1279,7 +1279,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
             {
                 BenchmarkData = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.BIDashboard);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 string webModel = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MicroStrategyApiForExport"].ToString();
                 MicroApi name = (MicroApi)Enum.Parse(typeof(MicroApi), webModel);
@@ -1508,7 +1508,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     reportname = reportname.Replace("/", "\\/");
                 }
-                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject pageCatalogObject = null;
                     pageCatalogObject = BIServiceContext.Instance.GetCatalogObject_10G(BIModel, System.IO.Path.Combine(PagePath, reportname));
@@ -1748,7 +1748,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                     Parsed_ClientStateXML = string.Empty;
                 }
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 if (this.MicroSelector_ModelCollection.Count <= 0)
                 {
@@ -1780,7 +1780,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     reportname = reportname.Replace("/", "\\/");
                 }
-                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     catalogObject = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(BIModel, System.IO.Path.Combine(this.PagePath, reportname));
                 }
@@ -1799,7 +1799,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                         Selector_Model.Id = Selector_count;
                         Selector_Model.Report_Name = child.Name;
                         string page_xml = string.Empty;
-                        if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.OBIEE_10G)
+                        if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                         {
                             var dashboard = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(BIModel, child.Paths);
                             if (dashboard != null)
@@ -3179,7 +3179,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                     }
                 }
             }
-            else if (userData.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (userData.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 var portalUrl = string.Empty;
                 if (userData.IsSeleniumConnection == false || userData.UseCustomCredentials == false)

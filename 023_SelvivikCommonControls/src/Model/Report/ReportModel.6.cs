@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.Model.Report
             string UrlString = string.Empty;
             // Chooses the view URL builder by BI software; any other software type returns an
             // empty string.
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (!ModelType.Equals(BIModelType.HPCCReports))
                 {
@@ -142,15 +142,15 @@ namespace Selvivik.CommonControls.Model.Report
                     UrlString = GetPublishedReportUrl(BIModel);
                 }
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.SAP)
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 UrlString = GetSAPUrl(BIModel);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.Tableau)
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
                 UrlString = GetTableauUrl(BIModel);
             }
-            else if (BIModel.BI_Type.softwareType == BISoftware.MSTR)
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 UrlString = GetMicroStrategyUrl(BIModel);
             }
@@ -161,7 +161,7 @@ namespace Selvivik.CommonControls.Model.Report
             // Only BO connections produce a download URL; every other software type returns an
             // empty string.
             string UrlString = string.Empty;
-            if (BIModel.BI_Type.softwareType == BISoftware.BO)
+            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if (!ModelType.Equals(BIModelType.HPCCReports))
                 {
@@ -208,7 +208,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     // Both forms put the cleaned path in the URL path and again, escaped, as the
                     // _xdo query value; ver12 adds _xmode=2 and gives _xpf the value 2.
-                    if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.ver12)
+                    if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
                         UrlString = UrlObj.GetLeftPart(UriPartial.Authority) + @"/xmlpserver/" + uripart.TrimStart('/') + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(uripart);
                     else
                         UrlString = UrlObj.GetLeftPart(UriPartial.Authority) + @"/xmlpserver/" + uripart.TrimStart('/') + "?_xpf=&_xpt=1&_xdo=" + Uri.EscapeDataString(uripart);

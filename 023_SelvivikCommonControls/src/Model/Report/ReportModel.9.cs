@@ -253,10 +253,10 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 this.IsDirty = true;
                 Message = Message + string.Empty;
-                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBO)
+                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                 {
                     string XmlResult = string.Empty;
-                    if (BIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
+                    if (BIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
                     {
                         Selvivik.Data.Service_10G.CatalogObject catObj = null;
                         catObj = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(BIModel, ReportPath);
@@ -297,7 +297,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                     }
                 }
-                else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBIP)
+                else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
                 {
                     string XmlResult = string.Empty;
                     string reportID = Selvivik.Data.SAPBOServiceContext.Instance.GetReportID(BIModel, sap_Report_CUID);
@@ -382,7 +382,7 @@ namespace Selvivik.CommonControls.Model.Report
                         REPORTXML_BENCHMARK_STATUS = EStatus.Pass;
                         ReportXML_benchmarkResult = string.Empty;
                     }
-                    else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.POWERBI)
+                    else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.POWER_BI)
                     {
                         REPORTXML_BENCHMARK_STATUS = EStatus.Pass;
                         ReportXML_benchmarkResult = string.Empty;
@@ -417,7 +417,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 Message = Message + string.Empty;
                 string QueryResult = string.Empty;
-                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAPBO)
+                if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.OBIEE)
                 {
                     QueryResult = Selvivik.Data.BIServiceContext.Instance.GetLogicalQuery(BIModel, this.ReportPath);
                     if (QueryResult != string.Empty)
@@ -541,7 +541,7 @@ namespace Selvivik.CommonControls.Model.Report
                 string temp = (word.Substring(ReportPath.Trim().TrimStart(new char[] { '/' }).IndexOf('/')));
                 reportFoder = temp.TrimEnd(new char[] { '/' });
             }
-            if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
+            if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
             {
                 URL = baseUri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + reportFoder.TrimStart(new char[] { '/' }) + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(reportFoder) + "";
             }
@@ -560,7 +560,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             else if (SelectedFormat.ToUpper() == "EXCEL2003")
             {
-                if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.soapApi_11G)
+                if (bIModel.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
                 {
                     URL = URL + "&_xf=xls";
                 }

@@ -34,7 +34,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 var delim = new string[] { "&" };
                 var equalDelim = new string[] { "=" };
                 string param = string.Empty;
-                if (ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BO)
+                if (ConnectionOneModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     var arrActiveParams = Parameters.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                     var reportId = SAPBOServiceContext.Instance.GetReportID(this.ConnectionOneModel, this.sap_Report_CUID);
@@ -72,7 +72,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         }
                         report_param = SAPBOServiceContext.Instance.GetReportPrompts(ConnectionOneModel, webiReportId, ModelType, timeout);
                     }
-                    else if (this.ModelType == BIModelType.CrystalReports)
+                    else if (this.ModelType == BIModelType.CrystalReport)
                     {
                         report_param = SAPBOServiceContext.Instance.GetCrystalReportPrompts(ConnectionOneModel, reportId, timeout);
                     }
@@ -105,7 +105,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 if (this.ModelType == BIModelType.WebI || this.ModelType == BIModelType.DesignStudio)
                                 {
-                                    if (ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.DotNET)
+                                    if (ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                     {
                                         string default_value = prompt.Prompt_DefaultValues_URL;
                                         // With the .NET SDK, the prompt type goes directly in
@@ -120,7 +120,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                         param = param + prompt.Prompt_Label_URL + " = " + default_value + "&";
                                     }
                                 }
-                                else if (this.ModelType == BIModelType.CrystalReports)
+                                else if (this.ModelType == BIModelType.CrystalReport)
                                 {
                                     var default_value = prompt.CrystalPrompt_CurrentValues;
                                     // Crystal entries take the form "promptType#_#label =
@@ -142,7 +142,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                     }
                 }
-                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BOE)
+                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
                     var arrActiveParams = Parameters.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                     var reportName = this.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -183,7 +183,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                     }
                 }
-                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.SAP_BOE_3X)
+                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                 {
                     var arrActiveParams = Parameters.Split(delim, StringSplitOptions.RemoveEmptyEntries);
                     report_param = BIPublisherServiceContext.Instance.GetReportPrompts(ConnectionOneModel, ReportPath, timeout);
@@ -242,7 +242,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         Parameters = Parameters.Substring(0, Parameters.Length - 1);
                     }
                 }
-                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.MicroStrategy)
+                else if (ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                 {
                     // MicroStrategy parameters are loaded only when none are set yet. The whole
                     // string is replaced with the XML returned, not appended to. The error text is

@@ -25,15 +25,15 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     url = this.GetPublishedReportUrl(model);
                 }
             }
-            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.SAP)
+            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
             {
                 url = this.Model.GetSAPUrl(model);
             }
-            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.Tableau)
+            else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.TABLEAU)
             {
                 url = GetTableauUrl(model);
             }
-            else if (model.BI_Type.softwareType == BISoftware.MicroStrategy)
+            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
                 url = GetMicroStrategyUrl(model);
             }
@@ -81,7 +81,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     var reportpath = string.Empty;
                     // This Cognos check sits inside the OBIEE branch, so the else-path that strips
                     // the first segment is the one taken here.
-                    if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.Cognos)
+                    if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.COGNOS)
                     {
                         reportpath = this.Model.ReportPath.Trim().TrimStart('/');
                     }
@@ -102,7 +102,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // The v2 web service form adds _xmode=2 and leaves _xpf empty-valued
                     // differently; the report path appears twice, once unescaped in the path and
                     // once escaped in _xdo.
-                    if (model.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.v2)
+                    if (model.Obiee_webservice_version == Selvivik.Entities.SupportedOBIEEWebServiceVersion.Version6)
                     {
                         url = uri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + reportpath.TrimStart('/') + "?_xpf=2&_xpt=1&_xmode=2&_xdo=" + Uri.EscapeDataString(reportpath);
                     }
@@ -176,7 +176,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             return url;
                         }
                     }
-                    else if (this.Model.ModelType == BIModelType.Tableau_workbook)
+                    else if (this.Model.ModelType == BIModelType.TableauWorkbook)
                     {
                         if (string.IsNullOrEmpty(this.Model.View_id))
                         {
@@ -193,7 +193,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         var fileurl = this.Model.tableau_content_url.Split(new string[] { "//" }, StringSplitOptions.RemoveEmptyEntries);
                         if (fileurl.Length > 1)
                         {
-                            if (this.Model.ModelType == Selvivik.Entities.BIModelType.Tableau_workbook)
+                            if (this.Model.ModelType == Selvivik.Entities.BIModelType.TableauWorkbook)
                             {
                                 // For workbooks the last segment after the final '/' is dropped,
                                 // leaving workbook/view; no '/' in that part makes LastIndexOf
