@@ -10,6 +10,7 @@ using Telerik.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Common.Logging;
+using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 
 
 
