@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using Microsoft.Web.WebView2.Wpf;
 
-using Selvivik.Common.Resources;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Common.Command;

@@ -7,7 +7,6 @@ using System.IO;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Chrome;
 using OpenQA.Selenium.Support.UI;
-using SeleniumExtras.WaitHelpers;
 using System.Data;
 using OpenQA.Selenium.Support.Events;
 using System.Diagnostics;

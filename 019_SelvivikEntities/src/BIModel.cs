@@ -10,6 +10,7 @@ using Selvivik.Common.Security;
 using Selvivik.Entities.SeleniumCustomIDE;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism;
+using Selvivik.CommonControls.Model.PowerBI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using System;
 using System.Reflection;
 using System.Diagnostics;
 using System.Web;
-using SeleniumExtras.WaitHelpers;
 using System.Threading;
 
 namespace Selvivik.Entities

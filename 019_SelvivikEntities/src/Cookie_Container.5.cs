@@ -11,7 +11,6 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Chrome;
-using SeleniumExtras.WaitHelpers;
 using WebDriverBy = OpenQA.Selenium.By;
 namespace Selvivik.Entities
 {

@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using ArchitectedInterfaces;
 using Selvivik.Common.Configuration;
 using Logger = Selvivik.Common.Logging.Logger4Net;
 

@@ -1,4 +1,3 @@
-using Selvivik.Common.CommonTypes;
 using Selvivik.Common.Data;
 
 namespace Selvivik.Entities

@@ -1,4 +1,3 @@
-using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using System.Collections.ObjectModel;

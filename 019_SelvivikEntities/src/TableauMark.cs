@@ -1,5 +1,4 @@
 using System;
-using Selvivik.ArchitectedInterfaces;
 using Telerik.Windows.Controls;
 
 namespace Selvivik.Entities

@@ -1,0 +1,44 @@
+using System.Collections.ObjectModel;
+
+namespace Selvivik.Entities
+{
+    /// <summary>
+    /// A filter of a Tableau worksheet with its values; Status and StatusMessage hold the outcome
+    /// of applying it in a test run.
+    /// </summary>
+    public class TableauFilter : PageObject
+    {
+        private ObservableCollection<IFilterValue> _filterValues;
+        private RunStatus _status;
+        private string _statusMessage;
+        private string _type;
+        private string _fieldName;
+        private bool _multiValue;
+        private bool _isEnabled = true;
+
+        public ObservableCollection<IFilterValue> FilterValues
+        {
+            get
+            {
+                if (_filterValues == null)
+                    _filterValues = new ObservableCollection<IFilterValue>();
+                return _filterValues;
+            }
+            set { _filterValues = value; OnPropertyChanged(() => FilterValues); }
+        }
+
+        public RunStatus Status { get { return _status; } set { _status = value; OnPropertyChanged(() => Status); } }
+
+        public string StatusMessage { get { return _statusMessage; } set { _statusMessage = value; OnPropertyChanged(() => StatusMessage); } }
+
+        public int Order_Number { get; set; }
+
+        public string Type { get { return _type; } set { _type = value; OnPropertyChanged(() => Type); } }
+
+        public string FieldName { get { return _fieldName; } set { _fieldName = value; OnPropertyChanged(() => FieldName); } }
+
+        public bool MultiValue { get { return _multiValue; } set { _multiValue = value; OnPropertyChanged(() => MultiValue); } }
+
+        public bool IsEnabled { get { return _isEnabled; } set { _isEnabled = value; OnPropertyChanged(() => IsEnabled); } }
+    }
+}
