@@ -22,6 +22,13 @@ namespace Selvivik.Common
         Headless,
         EdgeBrowser,
         WPFBrowser,
-        Other
+        Other,
+        // A Selenium-driven browser whose kind the settings decide.
+        OpenQABrowser,
+        // A phone browser; the drivers start it as Chromium.
+        IPHONE,
+        // Kinds that run on the Chrome driver.
+        SWT,
+        IChromeDomD
     }
 }

@@ -24,6 +24,15 @@ namespace Selvivik.Common
         /// <summary>True while a single sign-on login is being made.</summary>
         public bool In_SSO_Call { get; set; }
 
+        private Selvivik.Entities.SSOConnectionModelCollection _ssoConnectionCollection = new Selvivik.Entities.SSOConnectionModelCollection();
+
+        /// <summary>The password vault connections of the repository, which the start loads; never null.</summary>
+        public Selvivik.Entities.SSOConnectionModelCollection SSOConnectionCollection
+        {
+            get { return _ssoConnectionCollection; }
+            set { _ssoConnectionCollection = value ?? new Selvivik.Entities.SSOConnectionModelCollection(); }
+        }
+
         public class SettingsReader
         {
             private readonly ConfigSharedData owner;

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Diagnostics;
 using System.Web;
 using System.Threading;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 
 namespace Selvivik.Entities
 {

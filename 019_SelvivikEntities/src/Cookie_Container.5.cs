@@ -12,6 +12,7 @@ using Selvivik.Common.Logging;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Chrome;
 using WebDriverBy = OpenQA.Selenium.By;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 namespace Selvivik.Entities
 {
 	public partial class Cookie_Container

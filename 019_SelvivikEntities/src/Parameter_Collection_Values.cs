@@ -459,7 +459,7 @@ public class Parameter_Collection_Values
 /// <summary>
 /// A numbered Cognos value choice whose Value text is used for matching.
 /// </summary>
-public class CognosPromptValueType : Selvivik.ViewModel.SelvivikViewModelBase
+public class CognosPromptValueType : SelvivikViewModelBase
 {
     private int _Id;
     private string _Value;
@@ -545,7 +545,7 @@ public class CognosPromptValueTypeCollection : ObservableCollection<CognosPrompt
     }
 }
 
-public class CognosPromptTypeItem : Selvivik.ViewModel.SelvivikViewModelBase
+public class CognosPromptTypeItem : SelvivikViewModelBase
 {
     /// <summary>
     /// Key and Selection read as an empty string when null or empty. Every setter raises a change
@@ -659,7 +659,7 @@ public class CognosPromptTypeItemCollection : ObservableCollection<CognosPromptT
 
 #region SAP
 
-public class SAPCrystalAttributeTypeItem : Selvivik.ViewModel.SelvivikViewModelBase
+public class SAPCrystalAttributeTypeItem : SelvivikViewModelBase
 {
     private int _id;
     private string _Item;
@@ -713,7 +713,7 @@ public class SAPCrystalAttributeTypeItem : Selvivik.ViewModel.SelvivikViewModelB
     }
 }
 
-public class SAPPromptTypeItem : Selvivik.ViewModel.SelvivikViewModelBase
+public class SAPPromptTypeItem : SelvivikViewModelBase
 {
     private int _id;
     private string _Item;
@@ -767,7 +767,7 @@ public class SAPPromptTypeItem : Selvivik.ViewModel.SelvivikViewModelBase
     }
 }
 
-public class BIPPromptTypeItem : Selvivik.ViewModel.SelvivikViewModelBase
+public class BIPPromptTypeItem : SelvivikViewModelBase
 {
     private int _id;
     private string _Item;
@@ -889,7 +889,7 @@ public class SAPCrystalPromptValueTypeCollection : ObservableCollection<SAPCryst
 /// <summary>
 /// A numbered MS value choice whose Value text is used for matching.
 /// </summary>
-public class MSPromptValueType : Selvivik.ViewModel.SelvivikViewModelBase
+public class MSPromptValueType : SelvivikViewModelBase
 {
     private int _Id;
     private string _Value;
@@ -972,7 +972,7 @@ public class MSPromptValueTypeCollection : ObservableCollection<MSPromptValueTyp
 }
 
 [Serializable]
-public class MSPromptTypeItem : Selvivik.ViewModel.SelvivikViewModelBase
+public class MSPromptTypeItem : SelvivikViewModelBase
 {
     /// <summary>
     /// A parameterless constructor, needed alongside the other constructors so this type can be

@@ -33,6 +33,12 @@ namespace Selvivik.Common.Logging
                 Write(LogLevel.Error, Logger.FormatException(ex));
         }
 
+        public static void WriteException(LogLevel level, Exception ex)
+        {
+            if (ex != null)
+                Write(level, Logger.FormatException(ex));
+        }
+
         public static void WriteError(Exception ex)
         {
             WriteException(ex);
