@@ -35,7 +35,7 @@ using System.ComponentModel.Composition;
 namespace Selvivik.Entities
 {
    [Export(typeof(BIModel))]
-    public class BIModel : SelvivikViewModelBase
+    public partial class BIModel : SelvivikViewModelBase
     {
         #region variables
 
@@ -539,7 +539,7 @@ namespace Selvivik.Entities
             return RootHomeUrl;
         }
 
-        private CookieContainer DuplicateCookieChecker(CookieContainer Addcookie, BIModel userdata)
+        internal CookieContainer DuplicateCookieChecker(CookieContainer Addcookie, BIModel userdata)
         {
             bool IncludeDuplicateCookieCheckWebService = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeDuplicateCookieCheckWebService"].ToString(), out IncludeDuplicateCookieCheckWebService);
@@ -3793,7 +3793,7 @@ namespace Selvivik.Entities
                 browser.GetType().InvokeMember("Silent", BindingFlags.SetProperty, null, browser, new object[] { hide });
             }
         }
-        private void NavigateWebBrowser(BIModel model)
+        internal void NavigateWebBrowser(BIModel model)
         {
 
 
