@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Selvivik.Entities
 {
@@ -40,5 +42,18 @@ namespace Selvivik.Entities
         public bool MultiValue { get { return _multiValue; } set { _multiValue = value; OnPropertyChanged(() => MultiValue); } }
 
         public bool IsEnabled { get { return _isEnabled; } set { _isEnabled = value; OnPropertyChanged(() => IsEnabled); } }
+
+        /// <summary>
+        /// The selected values as a view's address takes them, comma separated: a categorical
+        /// value as the worksheet shows it, a hierarchical one by its value. Range and relative
+        /// date values have no such form and are left out.
+        /// </summary>
+        public string GetValues()
+        {
+            IEnumerable<string> values = FilterValues.Where(v => v != null && v.Selected).Select(v =>
+                v is CategoricalFilterValue ? ((CategoricalFilterValue)v).formattedValue :
+                v is HierarchicalFilterValue ? ((HierarchicalFilterValue)v).Value : null);
+            return string.Join(",", values.Where(v => !string.IsNullOrEmpty(v)));
+        }
     }
 }
