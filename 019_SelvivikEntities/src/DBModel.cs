@@ -58,6 +58,43 @@ namespace Selvivik.Entities
         public string Image { get { return _image; } set { _image = value; OnPropertyChanged(() => Image); } }
 
         /// <summary>
+        /// The data model a model editor made over this connection's data, and the service and
+        /// database it is served from.
+        /// </summary>
+        public bool SelectModelEditorData { get; set; }
+
+        public string DataModelContent { get; set; }
+
+        public string DataModelOptions { get; set; }
+
+        public string DataModelType { get; set; }
+
+        public string DataModelHost { get; set; }
+
+        public string DataModelPort { get; set; }
+
+        public string DataModelDBType { get; set; }
+
+        public string DataModelDBHost { get; set; }
+
+        public string DataModelDBPort { get; set; }
+
+        public string DataModeDBSid { get; set; }
+
+        public string DataModelDatabase { get; set; }
+
+        public string DataModelDBUsername { get; set; }
+
+        public string DataModelDBPassword { get; set; }
+
+        /// <summary>
+        /// The schemas a work-schema connection writes the source and the target data into.
+        /// </summary>
+        public string Work_Schema_Source_Name { get; set; }
+
+        public string Work_Schema_Target_Name { get; set; }
+
+        /// <summary>
         /// The connection kinds a model of this class may take; subclasses narrow it.
         /// </summary>
         [XmlIgnore]
