@@ -12,6 +12,7 @@ namespace Selvivik.Entities
     /// the test plans connect to. DBType and DBType_Connection share their numbers, so setting one
     /// sets the other.
     /// </summary>
+    [XmlInclude(typeof(DBModel))]
     public class Repository : INotifyPropertyChanged
     {
         private int _id;

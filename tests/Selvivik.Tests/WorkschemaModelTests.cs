@@ -37,5 +37,23 @@ namespace Selvivik.Tests
             Assert.StartsWith("Workschema_", model.Name);
             Assert.Equal("REPO", repository.Name);
         }
+    
+        [Fact]
+        public void Clone_KeepsTheConnection_WithoutTheTreeBelowIt()
+        {
+            WorkschemaModel model = WorkschemaModel.GetInstance(Repo(SupportedDBType.Oracle));
+            model.Children.Add(new DBModel { Name = "TABLE1", ModelType = BIModelType.Table });
+            model.Parent = new DBModel { Name = "ROOT" };
+
+            WorkschemaModel clone = model.Clone();
+
+            Assert.Equal("db", clone.Host);
+            Assert.Equal(SupportedDBType_Connection.Oracle, clone.DBType_Connection);
+            Assert.Equal("SELVI", clone.Repository.Database);
+            Assert.Empty(clone.Children);
+            Assert.Single(model.Children);
+            Assert.Equal("ROOT", clone.Parent.Name);
+            Assert.NotSame(model.Parent, clone.Parent);
+        }
     }
 }
