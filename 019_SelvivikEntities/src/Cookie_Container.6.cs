@@ -13,7 +13,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Firefox;
 using OpenQA.Selenium.Chrome;
 using OpenQA.Selenium.IE;
-using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism;
 using Selvivik;
 using System.Net.NetworkInformation;

@@ -2,7 +2,6 @@ using System;
 
 using System.Data;
 using System.Linq.Expressions;
-using Telerik.Windows.Controls;
 
 namespace Selvivik.Entities
 {

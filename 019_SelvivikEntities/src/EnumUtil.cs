@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.CSharp;
-using Telerik.Windows.Controls;
 
 namespace Selvivik.Entities;
 

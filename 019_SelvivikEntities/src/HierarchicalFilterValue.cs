@@ -1,4 +1,3 @@
-using Telerik.Windows.Controls;
 
 namespace Selvivik.Entities
 {

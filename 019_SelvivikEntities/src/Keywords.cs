@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
 
 using Selvivik.Common;

@@ -1,5 +1,4 @@
 using System;
-using Telerik.Windows.Controls;
 
 using Selvivik.Common;
 using System.Xml.Serialization;

@@ -1,5 +1,4 @@
 using System;
-using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
 namespace Selvivik.Entities
 {
