@@ -10,6 +10,7 @@ using Selvivik.Common.Security;
 using Selvivik.Entities.SeleniumCustomIDE;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism;
+using Selvivik.CommonControls.Model.PowerBI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,7 +35,7 @@ using System.ComponentModel.Composition;
 namespace Selvivik.Entities
 {
    [Export(typeof(BIModel))]
-    public class BIModel : SelvivikViewModelBase
+    public partial class BIModel : SelvivikViewModelBase
     {
         #region variables
 
@@ -538,7 +539,7 @@ namespace Selvivik.Entities
             return RootHomeUrl;
         }
 
-        private CookieContainer DuplicateCookieChecker(CookieContainer Addcookie, BIModel userdata)
+        internal CookieContainer DuplicateCookieChecker(CookieContainer Addcookie, BIModel userdata)
         {
             bool IncludeDuplicateCookieCheckWebService = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeDuplicateCookieCheckWebService"].ToString(), out IncludeDuplicateCookieCheckWebService);
@@ -3792,7 +3793,7 @@ namespace Selvivik.Entities
                 browser.GetType().InvokeMember("Silent", BindingFlags.SetProperty, null, browser, new object[] { hide });
             }
         }
-        private void NavigateWebBrowser(BIModel model)
+        internal void NavigateWebBrowser(BIModel model)
         {
 
 

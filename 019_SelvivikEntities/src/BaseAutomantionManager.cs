@@ -8,8 +8,8 @@ using System;
 using System.Reflection;
 using System.Diagnostics;
 using System.Web;
-using SeleniumExtras.WaitHelpers;
 using System.Threading;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 
 namespace Selvivik.Entities
 {

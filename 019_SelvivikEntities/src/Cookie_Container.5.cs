@@ -11,8 +11,8 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Chrome;
-using SeleniumExtras.WaitHelpers;
 using WebDriverBy = OpenQA.Selenium.By;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 namespace Selvivik.Entities
 {
 	public partial class Cookie_Container

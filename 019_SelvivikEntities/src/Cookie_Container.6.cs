@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using ArchitectedInterfaces;
 using Selvivik.Common.Configuration;
 using Logger = Selvivik.Common.Logging.Logger4Net;
 
@@ -14,7 +13,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Firefox;
 using OpenQA.Selenium.Chrome;
 using OpenQA.Selenium.IE;
-using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism;
 using Selvivik;
 using System.Net.NetworkInformation;
