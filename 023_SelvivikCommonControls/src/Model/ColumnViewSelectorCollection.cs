@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Data;
 using Selvivik.CommonControls;
 using Selvivik.Common.Helper;
-using Selvivik.Common.Model.Common.EditMain;
 using Selvivik.Lib;
 
 namespace Selvivik.CommonControls.Model

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Selvivik.Common.Encryption;
 using Newtonsoft.Json;
 
 namespace Selvivik.CommonControls.Model

@@ -2,7 +2,6 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
-using Selvivik.CommonControls.Mark;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -8,9 +8,7 @@ using System.Data;
 using System.Text;
 using System.ComponentModel;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.Model.Scheduler;
 using Microsoft.Practices.Prism.Commands;
-using Selvivik.Views;
 using Telerik.Windows.Controls;
 using System.Windows;
 using Selvivik.CommonControls.ViewModel;
@@ -22,12 +20,10 @@ using Selvivik.Entities;
 using System.Web;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.Model.Functional.ReConciliations;
 using Selvivik.Data;
 using static Selvivik.Framework.Common.Util;
 using System.Windows.Documents;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.CommonControls.Model.Data;
 
 namespace Selvivik.CommonControls.Model
 {

@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.FontProvider;
 using FontAwesome.WPF;
 using System.ComponentModel.Composition;
 using System.Linq;

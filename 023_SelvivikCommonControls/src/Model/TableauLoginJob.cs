@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Selvivik.Arch.Lib.ODFG;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.ArchitectedInterfaces.enums;
 using System.Linq;
 using System.Net;
-using Selvivik.Data.SQL;
 using System.Threading.Tasks;
 
 namespace Selvivik.CommonControls.Model

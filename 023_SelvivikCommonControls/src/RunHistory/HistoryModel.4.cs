@@ -20,7 +20,6 @@ using System;
 using Selvivik.Common.Configuration;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.Common.Utility;
 using Selvivik.CommonControls.Model.Report;
 
 namespace Selvivik.CommonControls.RunHistory

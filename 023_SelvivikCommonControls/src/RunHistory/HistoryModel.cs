@@ -1,7 +1,5 @@
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.Model.QueryAnalyzer;
-using Selvivik.CommonControls.Model.QueryAnalyzer.Operations;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;

@@ -6,8 +6,6 @@ using System.Data;
 
 using Selvivik.Entities;
 using Selvivik.Utility;
-using Selvivik.Data.Entities;
-using Selvivik.Data.BIServices;
 using Selvivik.Data;
 using Selvivik.Common;
 using Selvivik.Common.Helper;

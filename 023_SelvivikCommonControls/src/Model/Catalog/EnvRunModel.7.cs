@@ -6,7 +6,6 @@ using System.Xml;
 using Selvivik.Common;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Lib.Data;
 using System.IO;
 using System.Windows;
 using System.Runtime.CompilerServices;

@@ -6,12 +6,10 @@ using System.Linq;
 
 using System.Xml.Serialization;
 
-using Selvivik.CommonControls.ViewModel.Automation;
 using Selvivik.Entities;
 using Selvivik.Common;
 using Selvivik.Data;
 using Microsoft.PowerBI.Api.Models;
-using Selvivik.Common.Interfaces;
 using Newtonsoft.Json;
 
 namespace Selvivik.CommonControls.Model.Catalog

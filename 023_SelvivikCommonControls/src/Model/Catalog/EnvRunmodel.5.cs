@@ -9,7 +9,6 @@ using System.Windows.Media;
 using Selvivik.Common.Logging;
 using Selvivik.Common;
 using System.Windows;
-using Selvivik.Data.DAO;
 using System.Data;
 using System.IO;
 

@@ -2,11 +2,9 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Selvivik.CommonControls.ExtensionMethods;
 using Selvivik.CommonControls.Helper;
 using Telerik.Windows.Controls;
 using Selvivik.Entities;
-using Selvivik.CommonControls.Model.ManageEnvironments.UniverseOptions.ParameterModel;
 
 namespace Selvivik.CommonControls.Model.Catalog
 {

@@ -18,7 +18,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
-using Selvivik.CommonControls.Browser;
 using Selvivik.Common;
 using System.Data;
 using Selvivik.Common.Logging;

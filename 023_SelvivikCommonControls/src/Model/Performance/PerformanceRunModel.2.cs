@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Model.Performance.ExtendedResult;
 using System;
 using System.Data;
 using System.IO;
@@ -11,7 +10,6 @@ using Selvivik.Entities;
 using System.Xml.XPath;
 using System.Xml.Schema;
 using Selvivik.Common;
-using Selvivik.Common.ExceptionManagement;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Newtonsoft.Json;

@@ -7,33 +7,18 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using Selvivik.Common;
-using Selvivik.Common.Config;
-using Selvivik.Common.Connections;
 using Selvivik.Common.Data;
 using Selvivik.Common.Data.Mongo;
 using Selvivik.Common.Exceptions;
-using Selvivik.Common.ExtentReportCreation;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Performance;
-using Selvivik.Common.Native;
-using Selvivik.Common.ReportCreation;
-using Selvivik.Common.ReportCreation.Charts;
 using Selvivik.Common.Utils;
-using Selvivik.Common.Web;
 using Newtonsoft.Json;
-using Selvivik.ArchitectedInterfaces.Charts;
-using Selvivik.ArchitectedInterfaces.Config;
-using Selvivik.Base;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Telerik.Windows.Controls;
-using Selvivik.Data.Factory;
 using System.Windows;
-using Selvivik.Common.NLP;
-using Selvivik.Common.Native.NLP;
 using Microsoft.PowerBI.Api.Models;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.Data.Connector.Snowflake;
 
 namespace Selvivik.CommonControls.Model.Performance
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Common.Root_Control;
 
 namespace Selvivik.CommonControls.Model.PhysicalQuery
 {

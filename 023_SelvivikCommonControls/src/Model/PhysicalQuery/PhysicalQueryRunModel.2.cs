@@ -1,4 +1,3 @@
-using Selvivik.DataManagement.DataRules;
 using Selvivik.Entities;
 
 using System.Windows;

@@ -1,13 +1,9 @@
 using CefSharp;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.ArchitectedInterfaces.Execution;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Datawidget;
-using Selvivik.Entities.Datawidget.Table;
-using Selvivik.Lib.Helper;
 using Microsoft.PowerBI.Api.Models;
 using Newtonsoft.Json;
 using System;

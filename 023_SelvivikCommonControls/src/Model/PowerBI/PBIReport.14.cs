@@ -1,13 +1,10 @@
 namespace Selvivik.CommonControls.Model.PowerBI
 {
     using Selvivik.Common;
-    using Selvivik.Common.DBConnectors;
     using Selvivik.Common.Helper;
     using Selvivik.Common.Logging;
-    using Selvivik.CommonControls.SupportClasses;
     using Selvivik.Data;
     using Selvivik.Entities;
-    using Selvivik.Serializer;
     using DiffPlex;
     using DiffPlex.DiffBuilder;
     using DiffPlex.DiffBuilder.Model;
@@ -36,7 +33,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// Loads the dataset's tables and their columns into FilterTableList. Failures never throw;
         /// they end up as text in TableColumnerrorMessage, and an earlier list is kept.
         /// </summary>
-        public async Task GetTablesandColumns()
+        public override async Task GetTablesandColumns()
         {
             try
             {

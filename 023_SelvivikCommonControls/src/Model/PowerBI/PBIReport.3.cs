@@ -12,7 +12,6 @@ using Selvivik.CommonControls.ViewModel;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism;
 using System.Windows.Markup;
-using Selvivik.Common.Scheduler;
 using System.Threading;
 using Selvivik.Common.Logging;
 using Selvivik.Common;
@@ -504,10 +503,6 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 Logger4Net.WriteException(ex);
             }
-        }
-
-        public override async Task GetTablesandColumns()
-        {
         }
 
         public string WorkspaceName

@@ -11,7 +11,6 @@ using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.CommonControls.BusyIndicator;
 using Selvivik.ArchitectedInterfaces;
 using System.Threading.Tasks;
 using Selvivik.Common.Logging;

@@ -14,7 +14,6 @@ using Selvivik.ArchitectedInterfaces;
 using System.Threading.Tasks;
 using System.Web;
 using Selvivik.Lib;
-using Selvivik.BIEntities;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {

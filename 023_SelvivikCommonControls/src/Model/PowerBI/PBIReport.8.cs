@@ -17,7 +17,7 @@ using System.Data;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {
-    public class PBIReport : PBITestCaseBase
+    public partial class PBIReport : PBITestCaseBase
     {
         /// <summary>
         /// Runs one stress pass for the report, or for one page when pagename matches a child test

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Selvivik.Data.PowerBI;
 using Selvivik.Common.Logging;
 
 using System.Runtime.CompilerServices;

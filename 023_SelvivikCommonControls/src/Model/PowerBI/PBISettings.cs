@@ -3,7 +3,6 @@ using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Controls;
 using Selvivik.CommonControls.Model.Stress;
-using Selvivik.CommonControls.ValidationModel;
 using Selvivik.Entities;
 using Selvivik.CommonControls;
 using System;

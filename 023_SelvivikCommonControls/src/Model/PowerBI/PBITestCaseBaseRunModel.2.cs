@@ -9,18 +9,14 @@ using CefSharp;
 using CefSharp.Wpf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Selvivik.Common.Authentication;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.Browser;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.Reports;
-using Selvivik.CommonControls.Converters;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Sapbo;
 using Telerik.Windows.Controls;
 using FontAwesome.WPF;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using Selvivik.Entities.Auth;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {

@@ -9,15 +9,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
     /// a result table (alias B). Source and target mapping collections are walked in parallel by
     /// index, so entry i of each must describe the same logical column.
     /// </summary>
-    public class PBITestCaseBaseRunModel : SelvivikViewModelBase
+    public partial class PBITestCaseBaseRunModel : SelvivikViewModelBase
     {
-        /// <summary>
-        /// Holds a source-side duplicate query. The generators below return their own Queries
-        /// object and do not write this property.
-        /// </summary>
-        public string DuplicateQuerySource { get; set; }
-
-        public string DuplicateQueryTarget { get; set; }
 
         /// <summary>
         /// Table names are pasted into the SQL text as they are, so they must already be valid

@@ -15,7 +15,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
     /// and run id that every stored procedure here is keyed on. The query properties hold the
     /// comparison queries for rows only in source or target, differing, matched or duplicated.
     /// </summary>
-    public class PBITestCaseBaseRunModel : SelvivikViewModelBase
+    public partial class PBITestCaseBaseRunModel : SelvivikViewModelBase
     {
         public PBITestCaseBaseRunModel Parent { get; set; }
         public string Test_CaseId { get; set; }

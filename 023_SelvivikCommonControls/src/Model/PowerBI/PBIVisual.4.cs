@@ -10,7 +10,6 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Web;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
 using System.Xml.Serialization;
@@ -23,7 +22,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
     /// A report visual whose exported data or error fills either the benchmark fields or the run
     /// fields, chosen per call by isRun.
     /// </summary>
-    public class PBIVisual : PBITestCaseBase 
+    public partial class PBIVisual : PBITestCaseBase 
     {
         #region Internal Methods
         /// <summary>

@@ -18,7 +18,6 @@ using Selvivik.Controls.EdgeBrowser.Handlers;
 using Selvivik.Controls.EdgeBrowser.Views;
 using static Selvivik.Controls.EdgeBrowser.Models.EdgeModels;
 using Selvivik.Data;
-using Selvivik.Data.Common;
 using Selvivik.Entities;
 using Korzh.EasyQuery.ModelEditor;
 using System.Data.SQLite;

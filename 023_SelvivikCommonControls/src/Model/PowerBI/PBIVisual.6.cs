@@ -1,8 +1,6 @@
 using Selvivik.Common;
-using Selvivik.Common.AppModel;
 using Selvivik.Common.Logging;
 using Selvivik.Controls;
-using Selvivik.Controls.ReportViewer;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Rules;

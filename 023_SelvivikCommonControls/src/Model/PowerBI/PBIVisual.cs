@@ -18,19 +18,13 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Data;
-using Selvivik.Resources;
-using Selvivik.CommonControls.Events;
 using Selvivik.Controls.EdgeBrowser.Views;
-using Selvivik.Data.Managers;
 using Selvivik.Entities;
-using Selvivik.RESTAPIOperations.Factories;
 using SelviVik.Resources.Validations.PowerBI;
-using DataValidator.Controls.Visualization.BI;
 using Korzh.EasyQuery.ModelEditor;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telerik.Windows.Controls;
-using TestExecution.TestStepValidations;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {

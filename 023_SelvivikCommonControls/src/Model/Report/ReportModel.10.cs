@@ -13,7 +13,6 @@ using Selvivik.Common;
 using System.Data;
 using System.Net;
 using Selvivik.Common.Data;
-using Selvivik.Common.Data.StandardReports;
 using Selvivik.Data.Helper;
 using Selvivik.Data;
 using Selvivik.Common.Logging;

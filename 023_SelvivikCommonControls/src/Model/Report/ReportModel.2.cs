@@ -15,7 +15,6 @@ using Selvivik.Controls;
 using Selvivik.Common;
 using Selvivik.Common.JSONConverter;
 using Selvivik.Data;
-using Selvivik.Defaults;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Entities;
 using Selvivik.Entities.Interfaces;
@@ -24,12 +23,8 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Controls;
 using Selvivik.Lib;
 using Selvivik.Utility;
-using Selvivik.DWA.Data;
-using Selvivik.CommonControls.Validation;
 using System.Collections;
 using Selvivik.Common.Data;
-using Selvivik.CommonControls.Properties;
-using Selvivik.CommonControls.Localization;
 using Selvivik.CommonControls.Converter;
 
 
@@ -78,13 +73,11 @@ namespace Selvivik.CommonControls.Model.Report
         private bool _hasMarksErrors = false;
         private bool _hasFiltersErrors;
         ObservableCollection<string> _formatCollection = new ObservableCollection<string>();
-        ObservableCollection<BIModelType> _ReportTypeCollection;
         private bool _Is_RunSettings_Enabled;
         private bool _refreshReportData = false;
         private RelayCommand<Window> _OpenReportWithSelectedFieldsAsParameters;
         private ResultDataType _Data_ResultSet;
         private string _createView = "create";
-        private string _RunSettings_Xml;
         private string _ReportXML_benchmarkValidationResult;
         private string _LogQuery_benchmarkValidationResult;
         private DateTime? _ReportXML_BenchmarkStartTime = null;

@@ -26,12 +26,8 @@ namespace Selvivik.CommonControls.Model.Report
     public partial class ReportModel : SelvivikViewModelBase, ITableauEntity, IDisposable
     {
         private bool _isSelected = true;
-        private bool _is_new=true;
-        private string _createView = "View";
         public TimeSpan tableauDurationToExclude = new TimeSpan();
         private ReportSettings _settings = new ReportSettings();
-
-        private ObservableCollection<string> _formatCollection = new ObservableCollection<string>();
 
         private ObservableCollection<BIModelType> _ReportTypeCollection = new ObservableCollection<BIModelType>();
         

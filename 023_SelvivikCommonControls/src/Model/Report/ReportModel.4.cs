@@ -9,20 +9,14 @@ using Microsoft.PowerBI.Api.Models;
 using Telerik.Windows.Controls.GridView;
 
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.ArchitectedInterfaces.Comparison;
-using Selvivik.ArchitectedInterfaces.Extensions;
 using Selvivik.Common;
-using Selvivik.Common.Comparison;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Enums;
-using Selvivik.Common.ExceptionDefinitions;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
-using Selvivik.Data.Reporting;
 using Selvivik.Entities;
 using Selvivik.Entities.Interfaces;
-using Selvivik.Entities.Validation;
 
 namespace Selvivik.CommonControls.Model.Report
 {

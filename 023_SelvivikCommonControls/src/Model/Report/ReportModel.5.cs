@@ -1,14 +1,11 @@
 using Selvivik.Common.Behaviors;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
-using Selvivik.Common.GlobalSharedDataObjects;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.APIJsonEntities;
 using Selvivik.Entities.Interfaces;
-using Selvivik.CommonControls.XML;
 using Microsoft.PowerBI.Api.Models;
 using Newtonsoft.Json;
 using System;
@@ -19,11 +16,8 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
 using Selvivik.ArchitectedInterfaces.View_Interfaces.BusinessIntelligence.Parameters;
-using Selvivik.Common.MultiIdentifier;
-using Selvivik.CommonControls.Behaviors;
 using Selvivik.Controls.Browser.Views;
 using Selvivik.Controls.EdgeBrowser.Views;
-using Selvivik.Entities.View_Interfaces.BusinessIntelligence;
 using Newtonsoft.Json.Linq;
 using static Selvivik.Common.Constants.AppConstants;
 using static Selvivik.Common.Constants.Constants;
@@ -733,10 +727,6 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                 }
             }
-        }
-
-        public async Task Benchmark()
-        {
         }
 
         #endregion

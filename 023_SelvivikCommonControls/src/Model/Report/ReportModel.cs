@@ -8,22 +8,15 @@ using System.Linq.Expressions;
 using System.Net.Security;
 using System.Web;
 using System.Xml.Serialization;
-using ADMUtilities;
-using AdmUtilities;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Data;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
-using Selvivik.Common.Resources;
 using Selvivik.Data;
-using Selvivik.Data.Helpers;
 using Selvivik.Entities;
 using Selvivik.Entities.Interfaces;
-using Selvivik.Lib.Utilities;
-using Selvivik.SharePoint;
 using Newtonsoft.Json;
-using RestAPIEntities;
 
 namespace Selvivik.CommonControls.Model.Report
 {
@@ -96,88 +89,6 @@ namespace Selvivik.CommonControls.Model.Report
 		private string _SiteId;
 
 		private string _tableau_content_url;
-
-		private bool _isSaved;
-
-		private byte[] _benchmarkData;
-
-		private byte[] _marksData;
-
-		private bool _hasMarksErrors;
-
-		private List<TableauParameter> _parametersCollection;
-
-		private byte[] _filtersData;
-
-		private byte[] _defaultFiltersData;
-
-		private bool _hasFiltersErrors;
-
-		private bool _hasParameterErrors;
-
-		private byte[] _ReportXML_benchmarkData;
-
-		private byte[] _LogQuery_benchmarkData;
-
-		private string _Selectors_benchmarkResult;
-
-		private string _Selectors_benchmarkUpdate;
-
-		private string _clientStateXML;
-
-		private string _parsed_clientStateXML;
-
-		private bool _hasChildren;
-
-		private SelectorModelCollection _Selector_ModelCollection;
-
-		private double _benchmarkRunDuration;
-
-		private DateTime? _benchmarkStartTime;
-
-		private DateTime? _benchmarkEndTime;
-
-		private string _benchmarkResult;
-
-		private EStatus _final_status;
-
-		private EStatus _REPORTXML_BENCHMARK_STATUS;
-
-		private string _ReportXML_benchmarkResult;
-
-		private string _ReportXML_benchmarkUpdate;
-
-		private EStatus _LOGQUERY_BENCHMARK_STATUS;
-
-		private string _LogQuery_benchmarkResult;
-
-		private string _LogQuery_benchmarkUpdate;
-
-		private string _benchmarkUpdate;
-
-		private string _dashboard;
-
-		private string _page;
-
-		private string _parameters;
-
-		private string _name;
-
-		private TestCaseProperties _properties;
-
-		private TestCaseMetaData _runMetaData;
-
-		private string _message;
-
-		private string _progressMessage;
-
-		private string _selectedFormat;
-
-		private bool _Is_RunSettings_Enabled;
-
-		private bool _refreshReportData;
-
-		private ResultDataType _Data_ResultSet;
 
 		private string _uniqueId;
 

@@ -13,42 +13,10 @@ namespace Selvivik.CommonControls.Model.Report
     /// This is a model class for holding the data compare model details.
     /// </summary>
 
-    public class ReportRunModel : SelvivikViewModelBase
+    public partial class ReportRunModel : SelvivikViewModelBase
     {
 
         #region Public Properties
-
-        /// <summary>
-        /// Gets or sets the source table name.
-        /// </summary>
-        /// <value>
-        /// The source table name.
-        /// </value>
-        public string Source_Table_Name { get; set; }
-
-        /// <summary>
-        /// Gets or sets the target table name.
-        /// </summary>
-        /// <value>
-        /// The target table name.
-        /// </value>
-        public string Target_Table_Name { get; set; }
-
-        /// <summary>
-        /// Gets or sets the query name of the duplicates on source
-        /// </summary>
-        /// <value>
-        /// The name of the duplicate query source.
-        /// </value>
-        public string DuplicateQuerySource { get; set; }
-
-        /// <summary>
-        /// Gets or sets the query name of duplicates on target
-        /// </summary>
-        /// <value>
-        /// The name of the duplicate query target.
-        /// </value>
-        public string DuplicateQueryTarget { get; set; }
 
         #endregion
 

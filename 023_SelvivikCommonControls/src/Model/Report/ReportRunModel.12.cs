@@ -18,20 +18,10 @@ namespace Selvivik.CommonControls.Model.Report
 {
 	#region REPORT
 
-	public class ReportRunModel : SelvivikViewModelBase
+	public partial class ReportRunModel : SelvivikViewModelBase
 	{
 		#region Properties
 		public TestPlan Test_Plan { get; set; }
-
-		public ReportModel Model { get; set; }
-
-		public string Source_Table_Name { get; set; }
-
-		public string Target_Table_Name { get; set; }
-
-		public string DuplicateQuerySource { get; set; }
-
-		public string DuplicateQueryTarget { get; set; }
 
 		#endregion
 

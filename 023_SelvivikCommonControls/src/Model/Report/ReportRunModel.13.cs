@@ -18,70 +18,25 @@ namespace Selvivik.CommonControls.Model.Report
     /// Holds the result of one report comparison run, with its per-sheet sub-runs, ready for saving
     /// to the test repository.
     /// </summary>
-    public class ReportRunModel : SelvivikViewModelBase
+    public partial class ReportRunModel : SelvivikViewModelBase
     {
         public int TcRunId { get; set; }
         public string Disposition { get; set; }
         public EStatus RunStatus { get; set; }
-        public EStatus LogQuery_RunStatus { get; set; }
-        public EStatus ReportXML_RunStatus { get; set; }
         public bool IgnoreDataDifferences { get; set; }
         public DateTime? StartTime { get; set; }
         public DateTime? EndTime { get; set; }
-        public byte[] TargetData { get; set; }
         public byte[] TargetMarksData { get; set; }
         public List<TableauParameter> TargetParametersCollection { get; set; }
-        public byte[] TargetFiltersData { get; set; }
         public byte[] TargetDefaultFiltersData { get; set; }
-        public byte[] ReportXML_TargetData { get; set; }
-        public byte[] LogQuery_TargetData { get; set; }
-        public EStatus Differences { get; set; }
-        public EStatus ReportXML_Differences { get; set; }
-        public EStatus LogQuery_Differences { get; set; }
-        public ReportModel Model { get; set; }
-        public string Message { get; set; }
         public int TestplanRunId { get; set; }
-        public ReportSettings Settings { get; set; }
         public TestCaseProperties Properties { get; set; }
         public TestCaseMetaData RunMetaData { get; set; }
         public int Parent_RunId { get; set; }
 
         public ReportRunModelCollection SheetsModelRunCollection { get; set; }
 
-        public string Source_Table_Name { get; set; }
-        public string Target_Table_Name { get; set; }
 
-        public EStatus ONLY_IN_SRC_STATUS { get; set; }
-        public int ONLY_IN_SRC_Count { get; set; }
-        public string ONLY_IN_SRC_Data { get; set; }
-        public EStatus ONLY_IN_TGT_STATUS { get; set; }
-        public int ONLY_IN_TGT_Count { get; set; }
-        public string ONLY_IN_TGT_Data { get; set; }
-
-        public EStatus KEY_DATA_DIFF_STATUS { get; set; }
-        public int KEY_DATA_DIFF_Count { get; set; }
-        public string KEY_DATA_DIFF_Data { get; set; }
-
-        public EStatus MATCHED_VAL_STATUS { get; set; }
-        public int MATCHED_VAL_Count { get; set; }
-        public string MATCHED_VAL_Data { get; set; }
-
-        public EStatus DUPLICATE_SOURCE_STATUS { get; set; }
-        public int DUPLICATE_SOURCE_CNT { get; set; }
-        public string DUPLICATE_SOURCE_DATA { get; set; }
-        public EStatus DUPLICATE_TARGET_STATUS { get; set; }
-        public int DUPLICATE_TARGET_CNT { get; set; }
-        public string DUPLICATE_TARGET_DATA { get; set; }
-
-
-
-        public string Only_In_Src_Query { get; set; }
-        public string Only_In_Target_Query { get; set; }
-        public string Data_Diff_Query { get; set; }
-        public string Matched_Data_Query { get; set; }
-
-        public string DuplicateQuerySource { get; set; }
-        public string DuplicateQueryTarget { get; set; }
 
         /// <summary>
         /// Saves one run and then, recursively, its sheet runs. Every exception is logged and

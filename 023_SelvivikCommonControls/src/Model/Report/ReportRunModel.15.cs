@@ -4,11 +4,8 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
-using Selvivik.Data.Helper.DataCompare;
 
 using Selvivik.Entities;
-using Selvivik.Lib.Editor;
-using Selvivik.Reporting;
 using Microsoft.Practices.Prism.Commands;
 using System;
 using System.Collections.Generic;

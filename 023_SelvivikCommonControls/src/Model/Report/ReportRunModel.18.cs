@@ -1,6 +1,5 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Converter;
-using Selvivik.CommonControls.Properties;
 using Selvivik.Common;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;

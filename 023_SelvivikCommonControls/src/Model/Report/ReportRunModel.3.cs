@@ -16,15 +16,13 @@ using System.Web;
 
 namespace Selvivik.CommonControls.Model.Report
 {
-    public class ReportRunModel : SelvivikViewModelBase
+    public partial class ReportRunModel : SelvivikViewModelBase
     {
         public byte[] TargetData { get; set; }
 
         public byte[] TargetFiltersData { get; set; }
 
         public ReportModel Model { get; set; }
-
-        public string Message { get; set; }
 
         public ReportSettings Settings { get; set; }
 

@@ -1,7 +1,6 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.CommonControls.Converter;
-using Selvivik.CommonControls.View.ARViews;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;

@@ -10,7 +10,7 @@ namespace Selvivik.CommonControls.Model.Report
   /// Holds the pass/fail outcome for the report XML and the logical query of one run against
   /// ReportModel's reference bytes.
   /// </summary>
-  public class ReportRunModel : SelvivikViewModelBase
+  public partial class ReportRunModel : SelvivikViewModelBase
   {
     public EStatus LogQuery_RunStatus { get; set; }
 
@@ -25,8 +25,6 @@ namespace Selvivik.CommonControls.Model.Report
     public EStatus ReportXML_Differences { get; set; }
 
     public EStatus LogQuery_Differences { get; set; }
-
-    public ReportModel Model { get; set; }
 
     public string Message { get; set; }
 

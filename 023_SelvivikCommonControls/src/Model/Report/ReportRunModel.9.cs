@@ -10,11 +10,8 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Selvivik.CommonControls.Utilities;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
-using Selvivik.CommonControls.Views.Engines.Data;
-using Selvivik.CommonControls.Views.Engines.Schema;
 using System.IO;
 using System.Data.SQLite;
 

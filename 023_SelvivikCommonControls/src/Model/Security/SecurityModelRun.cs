@@ -9,7 +9,6 @@ using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Behaviors;
 using Selvivik.Entities;
-using Selvivik.Entities.Security;
 using Selvivik.Data;
 using Selvivik.Common.Data;
 using Newtonsoft.Json;

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Security;
 using System.Windows.Controls;
-using Selvivik.CommonControls.FontProvider;
-using Selvivik.CommonControls.Event;
 using Selvivik.Common;
 using Selvivik.Data;
 using Selvivik.Entities;

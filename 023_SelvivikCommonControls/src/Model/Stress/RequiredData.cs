@@ -1,7 +1,6 @@
 using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.ReportAutomation;
 using System.Collections.Generic;
 namespace Selvivik.CommonControls.Model.Stress
 {

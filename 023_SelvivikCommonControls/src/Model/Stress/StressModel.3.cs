@@ -6,18 +6,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Principal;
-using Selvivik.Data.SAP.Payloads;
 using Selvivik.Lib;
 using Selvivik.Data;
-using Selvivik.Common.MultiPurpose;
 using Selvivik.Entities;
-using Selvivik.Entities.POCOs;
 using Newtonsoft.Json;
 using System.Web;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Lib.SAP.UniverseDesigner.Domain;
 
 #endregion
 

@@ -1,7 +1,6 @@
 #region Imports
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Behaviors.Dependency;
 using Selvivik.Data;
 using Selvivik.Entities;
 using FuzzySharp;
@@ -20,11 +19,6 @@ namespace Selvivik.CommonControls.Model.Stress
     #region Model
     public partial class StressModel : SelvivikViewModelBase
     {
-        /// <summary>
-        /// This public property is separate from the private _webResponseModelCollection field
-        /// further below; assigning one does not change the other.
-        /// </summary>
-        public WebResponseModelCollection WebResponseModelCollection { get; set; }
         #region properties
 
         private const string standardParameters_one = "&:size=";

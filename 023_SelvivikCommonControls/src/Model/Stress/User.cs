@@ -1,7 +1,6 @@
 using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.ReportAutomation;
 using Selvivik.Lib;
 using System.Xml.Serialization;
 

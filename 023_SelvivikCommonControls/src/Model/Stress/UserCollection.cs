@@ -2,11 +2,9 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Html;
 using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.ReportAutomation;
 using Selvivik.Lib;
 
 namespace Selvivik.CommonControls.Model.Stress

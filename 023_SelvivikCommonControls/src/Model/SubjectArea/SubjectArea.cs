@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Selvivik.CommonControls.Common.Root_Control;
 
 namespace Selvivik.CommonControls.Model.SubjectArea
 {

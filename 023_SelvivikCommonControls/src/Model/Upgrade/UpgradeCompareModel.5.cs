@@ -7,7 +7,6 @@ namespace Selvivik.CommonControls.Model.Upgrade
     using Selvivik.Common.Logging;
     using Selvivik.Data;
     using Selvivik.Entities;
-    using Selvivik.Lib.Common;
     using System;
     using System.Collections.Generic;
     using System.IO;

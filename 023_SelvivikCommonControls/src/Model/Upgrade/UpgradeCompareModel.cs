@@ -5,12 +5,10 @@ using System.Linq;
 using System.Data;
 using Selvivik.Entities;
 using Selvivik.Common;
-using Selvivik.Controls.Dialogs;
 using Selvivik.Common.Events;
 using Selvivik.Data;
 using static Selvivik.Common.DelegateFactory;
 using System.Windows;
-using Selvivik.CommonControls.Utilities;
 using System.Collections.Concurrent;
 using Selvivik.Controls;
 using System.ComponentModel;
@@ -19,8 +17,6 @@ using Selvivik.ArchitectedInterfaces;
 using System.Windows.Forms;
 using Selvivik.CommonControls.Model.Upgrade;
 using Newtonsoft.Json;
-using Selvivik.Entities.Run_Settings;
-using Selvivik.Common.Dialogs;
 namespace Selvivik.CommonControls.Model.Upgrade
 {
     public partial class UpgradeCompareModel : SelvivikViewModelBase

@@ -6,7 +6,6 @@ namespace Selvivik.CommonControls.Model.Upgrade
     using Selvivik.Common.Helper;
     using Selvivik.Common.Logging;
     using Selvivik.Data;
-    using Selvivik.Data.CommonComponents;
     using Selvivik.Entities;
     using Selvivik.Lib;
     using System;
@@ -15,7 +14,6 @@ namespace Selvivik.CommonControls.Model.Upgrade
     using System.Linq;
     using System.IO;
     using System.Text;
-    using Selvivik.Common.Database_Table;
 
     public partial class UpgradeRunModel : SelvivikViewModelBase, IDisposable
     {

@@ -14,11 +14,9 @@ using System.Resources;
 using System.Collections;
 
 using System.Windows;
-using Selvivik.CommonControls.Controls.LoadWorkSchema;
 using Telerik.Windows.Controls;
 using System.Data.SQLite;
 using Selvivik.Common.Configuration;
-using Selvivik.CommonControls.Controls.Settings;
 using System.Diagnostics;
 using Selvivik.Common.Data;
 using Selvivik.Data;
