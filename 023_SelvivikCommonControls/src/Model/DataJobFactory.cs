@@ -27,22 +27,22 @@ namespace Selvivik.CommonControls.Model
                 case DataOption.TABLE_METADATA:
                 // TABLE_METADATA and METADATA share one job class, so Type records which of the
                 // two was requested.
-                case DataOption.METADATA:
+                case DataOption.Metadata:
                     job = new MetaDataJob(Guid.NewGuid()) {Type = jobType};
                     break;
-                case DataOption.SNAPSHOT:
+                case DataOption.Snapshot:
                     job = new SnapshotJob(Guid.NewGuid());
                     break;
-                case DataOption.PARAMETERS:
+                case DataOption.Parameters:
                     job = new ParametersJob(Guid.NewGuid());
                     break;
-                case DataOption.FILTERS:
+                case DataOption.Filters:
                     job = new FiltersJob(Guid.NewGuid());
                     break;
-                case DataOption.MARKS:
+                case DataOption.Marks:
                     job = new MarksJob(Guid.NewGuid());
                     break;
-                case DataOption.DATA:
+                case DataOption.Data:
                     job = new DataJob(Guid.NewGuid());
                     break;
             }

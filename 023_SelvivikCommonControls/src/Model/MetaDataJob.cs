@@ -125,7 +125,7 @@ namespace Selvivik.CommonControls.Model
 
                 switch (Type)
                 {
-                    case DataOption.WorkSheets:
+                    case DataOption.Worksheets:
                     case DataOption.Views:
                     case DataOption.Metrics:
                     case DataOption.Metadata:
@@ -202,7 +202,7 @@ namespace Selvivik.CommonControls.Model
             {
                 try
                 {
-                    if (Type == DataOption.WorkSheets)
+                    if (Type == DataOption.Worksheets)
                     {
                         // Data holds UTF-8 JSON of the list written by Benchmark, so it is decoded
                         // with the same encoding.
@@ -238,7 +238,7 @@ namespace Selvivik.CommonControls.Model
             {
                 switch (Type)
                 {
-                    case DataOption.WorkSheets:
+                    case DataOption.Worksheets:
                         {
                             List<VizObject> worksheets = await DownloadWorkSheets(testcase);
                             string json = JsonConvert.SerializeObject(worksheets);
@@ -294,7 +294,7 @@ namespace Selvivik.CommonControls.Model
                 RunLog = string.Empty;
                 switch (Type)
                 {
-                    case DataOption.WorkSheets:
+                    case DataOption.Worksheets:
                         {
                             List<VizObject> worksheets = await DownloadWorkSheets(testcase);
                             string json = JsonConvert.SerializeObject(worksheets);
@@ -344,7 +344,7 @@ namespace Selvivik.CommonControls.Model
                     Status = RunStatus.Error;
                     if (Type == DataOption.Views)
                         RunLog += "No Views Run Data available";
-                    else if (Type == DataOption.WorkSheets)
+                    else if (Type == DataOption.Worksheets)
                         RunLog += "No worksheets Run Data available";
                 }
             }
@@ -371,7 +371,7 @@ namespace Selvivik.CommonControls.Model
 
             switch (Type)
             {
-                case DataOption.WorkSheets:
+                case DataOption.Worksheets:
                     {
                         var worksheets = await DownloadWorkSheets(testcase);
                         return worksheets;
@@ -529,7 +529,7 @@ namespace Selvivik.CommonControls.Model
         {
             switch (Type)
             {
-                case DataOption.WorkSheets:
+                case DataOption.Worksheets:
                     RunWorkSheetsRules();
                     break;
                 case DataOption.Views:

@@ -1,6 +1,7 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -312,7 +313,7 @@ namespace Selvivik.CommonControls.Model.Functional
             }
 
             // After Evaluate completes, only Pass or Fail remains as the final status.
-            RunStatus = (result) ? RunStatus.Pass : RunStatus.Fail;
+            RunStatus = (result) ? RunStatus.Passed : RunStatus.Failed;
         }
     }
 }

@@ -490,7 +490,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     BusyModel.SetBusyIndicator(true, "Loading Worksheets...");
                    
                     MetaDataJob job = new MetaDataJob(Guid.NewGuid());
-                    job.Type = DataOption.MetaData;
+                    job.Type = DataOption.Metadata;
                     MetaDataJob metaDataJob = job;
 
                     metaDataJob.ParentTask = this;
