@@ -6,6 +6,7 @@ namespace Selvivik.ArchitectedInterfaces
     public enum RunStatus
     {
         None,
+        Undefined,
         NotStarted,
         Initialized,
         Waiting,

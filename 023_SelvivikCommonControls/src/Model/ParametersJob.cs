@@ -17,6 +17,7 @@ using System.Collections;
 using Selvivik.Common;
 using Selvivik.Framework.Common;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.Web;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;

@@ -15,7 +15,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using EStatus = Selvivik.CommonControls.Model.Catalog.EStatus;
+using EStatus = Selvivik.Entities.EStatus;
 
 namespace Selvivik.CommonControls.RunHistory
 {

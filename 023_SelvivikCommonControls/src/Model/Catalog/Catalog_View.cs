@@ -4,6 +4,7 @@ namespace Selvivik.CommonControls.Model.Catalog
     using System;
     using System.Collections.Generic;
     using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
     using System.Data;
     using Selvivik.ArchitectedInterfaces;
 

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Data;
 
 using Selvivik.Entities;
-using Selvivik.Utility;
 using Selvivik.Data;
 using Selvivik.Common;
 using Selvivik.Common.Helper;

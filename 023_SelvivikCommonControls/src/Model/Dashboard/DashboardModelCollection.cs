@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 using System.Diagnostics.CodeAnalysis;
-using Selvivik.CommonControls.Helpers;
 
 
 namespace Selvivik.CommonControls.Model.Dashboard

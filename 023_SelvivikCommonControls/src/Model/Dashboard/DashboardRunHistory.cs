@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using Selvivik.Entities;
 using System.Diagnostics.CodeAnalysis;
-using Selvivik.CommonControls.Helpers;
 
 namespace Selvivik.CommonControls.Model.Dashboard
 {

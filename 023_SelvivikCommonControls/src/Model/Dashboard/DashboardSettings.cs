@@ -13,7 +13,6 @@ using Selvivik.Common;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Newtonsoft.Json;
-using Selvivik.CommonControls.Helpers;
 using Selvivik.Data;
 
 namespace Selvivik.CommonControls.Model.Dashboard

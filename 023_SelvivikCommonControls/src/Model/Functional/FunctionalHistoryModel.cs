@@ -1,5 +1,6 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 
 namespace Selvivik.CommonControls.Model.Functional

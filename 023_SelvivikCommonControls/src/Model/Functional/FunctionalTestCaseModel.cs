@@ -2,6 +2,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Entities.Base;
 using Newtonsoft.Json;
 using System;
@@ -18,8 +19,6 @@ using Telerik.Windows.Controls;
 using Selvivik.Common.Logging;
 using System.Collections.Concurrent;
 using System.Resources;
-using static Selvivik.ArchitectedInterfaces.TestCaseModel;
-using static Selvivik.ArchitectedInterfaces.FunctionalTaskModelBase;
 
 namespace Selvivik.CommonControls.Model.Functional
 {
@@ -622,7 +621,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 this.BusyModel.SetBusyIndicator(true, mode.ToString() + " started....");
                 this.StartTime = DateTime.Now;
                 this.RunLog = string.Empty;
-                this.Status = RunStatus.In_Progress;
+                this.Status = RunStatus.InProgress;
                 foreach (IFunctionalTask task in this.SelectedTasksCollection)
                 {
                     switch (task.Type)

@@ -2,10 +2,10 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Utils;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -904,7 +904,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     catch (Exception excep)
                     {
                         Logger4Net.Write(LogLevel.Error, string.Format("Error Occured while downloading {0} for {1}", job.Type, functionalTC.Name));
-                        job.Status = RunStatus.Fail;
+                        job.Status = RunStatus.Failed;
                         job.RunLog = job.RunLog + Environment.NewLine + excep.Message;
                         Logger4Net.WriteException(excep);
                     }
@@ -995,7 +995,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 catch (Exception excep)
                 {
                     Logger4Net.Write(LogLevel.Error, string.Format("Error Occured while downloading {0} for {1}", job.Type, functionalTC.Name));
-                    job.Status = RunStatus.Fail;
+                    job.Status = RunStatus.Failed;
                     job.RunLog = job.RunLog + Environment.NewLine + excep.Message;
                     Logger4Net.WriteException(excep);
                 }
@@ -1091,7 +1091,7 @@ namespace Selvivik.CommonControls.Model.Functional
         /// </summary>
         public void TaskStatus_Finalize()
         {
-            RunStatus status = RunStatus.Fail;
+            RunStatus status = RunStatus.Failed;
             StringBuilder errorLog = new StringBuilder();
             if (!(Testcase as FunctionalTestCaseModel).IsWorkbookTestCase)
             {
@@ -1107,7 +1107,7 @@ namespace Selvivik.CommonControls.Model.Functional
             {
                 jobs.AddRange(WorksheetTaskcollection.Where(j => j.IsSelected).ToList());
             }
-            var passCount = jobs.Where(t => t.Status == RunStatus.Completed || t.Status == RunStatus.PASSED).Count();
+            var passCount = jobs.Where(t => t.Status == RunStatus.Completed || t.Status == RunStatus.Passed).Count();
             if (jobs.Count == passCount)
             {
                 status = RunStatus.Completed;
@@ -1115,16 +1115,16 @@ namespace Selvivik.CommonControls.Model.Functional
             else
             {
                 var warningCount = jobs.Where(t => t.Status == RunStatus.Warning).Count();
-                var exceptionCount = jobs.Where(t => t.Status == RunStatus.Fail).Count();
+                var exceptionCount = jobs.Where(t => t.Status == RunStatus.Failed).Count();
                 var skippedCount = jobs.Where(t => t.Status == RunStatus.Skipped).Count();
-                foreach (var job in jobs.Where(t => t.Status != RunStatus.Completed && t.Status != RunStatus.PASSED).ToList())
+                foreach (var job in jobs.Where(t => t.Status != RunStatus.Completed && t.Status != RunStatus.Passed).ToList())
                 {
                     errorLog.AppendLine(job.RunLog);
                 }
 
                 if (exceptionCount > 0)
                 {
-                    status = RunStatus.Fail;
+                    status = RunStatus.Failed;
                 }
                 else if (warningCount > 0 && exceptionCount == 0)
                 {

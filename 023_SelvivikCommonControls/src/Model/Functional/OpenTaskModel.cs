@@ -1,6 +1,7 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Microsoft.PowerBI.Api;
 using Microsoft.Rest;
 using Microsoft.Win32;

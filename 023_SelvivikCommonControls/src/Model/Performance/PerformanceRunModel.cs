@@ -19,7 +19,6 @@ using Selvivik.Data;
 using Microsoft.Rest;
 using Microsoft.PowerBI.Api;
 using Microsoft.PowerBI.Api.Models;
-using Selvivik.Controls.HeadlessBrowser;
 using System.Net;
 using System.IO;
 using Window = System.Windows.Window;

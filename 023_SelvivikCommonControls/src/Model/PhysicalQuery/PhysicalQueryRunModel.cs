@@ -1,6 +1,5 @@
 using Selvivik.Common.Logging;
 using Selvivik.Data;
-using Selvivik.Entities.BI;
 using System;
 using System.Data;
 using System.IO;

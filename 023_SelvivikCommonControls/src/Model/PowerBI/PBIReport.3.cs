@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Utils;
 using Selvivik.Entities;
 using Selvivik.Data;
 using System;

@@ -6,7 +6,6 @@ using CefSharp;
 using System.Data;
 using Selvivik.Common;
 using Selvivik.Controls.Browser;
-using Selvivik.Controls.HeadlessBrowser;
 using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using Selvivik.Data;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.Utils;
 using Selvivik.Entities;
 using Selvivik.Common;
 using Selvivik.ArchitectedInterfaces;

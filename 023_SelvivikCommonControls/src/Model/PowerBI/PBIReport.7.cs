@@ -22,7 +22,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// parameters are not read here; the body uses BIModel, Name, ReportId and EmbedUrl from
         /// the instance.
         /// </summary>
-        async public Task Execute_Scripts(Model.Dashboard bi_model, string scripts_Name, string report_ID, string color_Details, string arg_Url, string StrangeEventHandler)
+        async public Task Execute_Scripts(Microsoft.PowerBI.Api.Models.Dashboard bi_model, string scripts_Name, string report_ID, string color_Details, string arg_Url, string StrangeEventHandler)
         {
             string session_Id = string.Empty;
             // A fresh GUID per run keys the pooled browser session, so this run releases only the

@@ -6,7 +6,6 @@ using Selvivik.Common.Logging;
 using System.Runtime.CompilerServices;
 
 
-using Selvivik.Common.Util;
 
 using JsonConverter = Newtonsoft.Json.JsonConvert;
 using System.Dynamic;

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
-using MISFormats = Selvivik.ArchitectedInterfaces.MISFormats;
 using Newtonsoft.Json;
 using Selvivik.Common.Data;
 using System.Data;

@@ -4,6 +4,7 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
@@ -74,7 +75,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isPageExist)
                     {
                         sourcePage.StatusMessage = "Missing from Benchmark.";
-                        sourcePage.Status = RunStatus.Fail;
+                        sourcePage.Status = RunStatus.Failed;
                     }
                     else
                     {
@@ -105,7 +106,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isPageExist)
                     {
                         targetPage.StatusMessage = "Missing from Run.";
-                        targetPage.Status = RunStatus.Fail;
+                        targetPage.Status = RunStatus.Failed;
                     }
                     else
                     {
@@ -124,15 +125,15 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // This block runs even after an exception is logged. Failures counted here are
                 // whatever statuses had been set by then. Items the loops never reached keep the
                 // Status they were deserialized with.
-                int sourceValidationCount = (from e in sourcePageList where e.Status == RunStatus.Fail select e).Count();
-                int targetValidationCount = (from e in targetPageList where e.Status == RunStatus.Fail select e).Count();
+                int sourceValidationCount = (from e in sourcePageList where e.Status == RunStatus.Failed select e).Count();
+                int targetValidationCount = (from e in targetPageList where e.Status == RunStatus.Failed select e).Count();
 
                 // The result is either Fail or Undefined and is never Success. The error flag is
                 // only ever set to true here, never cleared.
                 if (sourceValidationCount > 0 || targetValidationCount > 0)
                 {
                     HasPageValidationErrors = true;
-                    validationStatus = RunStatus.Fail;
+                    validationStatus = RunStatus.Failed;
                 }
                 // The lists are written back with their per-page status and message so the results
                 // can be displayed and stored.
@@ -191,34 +192,34 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             if (!sourceVisual.VisualType.Equals(targetVisual.VisualType))
                             {
                                 sourceVisual.StatusMessage += ".\nVisual Type not matching.";
-                                sourceVisual.Status = RunStatus.Fail;
+                                sourceVisual.Status = RunStatus.Failed;
                             }
 
                             //Checking visual layout parameters matching or not
                             if (!sourceVisual.x.Equals(targetVisual.x))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter X value not matching.";
-                                sourceVisual.Status = RunStatus.Fail;
+                                sourceVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Y.Equals(targetVisual.Y))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Y value not matching.";
-                                sourceVisual.Status = RunStatus.Fail;
+                                sourceVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Z.Equals(targetVisual.Z))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Z value not matching.";
-                                sourceVisual.Status = RunStatus.Fail;
+                                sourceVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Width.Equals(targetVisual.Width))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Width value not matching.";
-                                sourceVisual.Status = RunStatus.Fail;
+                                sourceVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Height.Equals(targetVisual.Height))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Height value not matching.";
-                                sourceVisual.Status = RunStatus.Fail;
+                                sourceVisual.Status = RunStatus.Failed;
                             }
                             break;
 
@@ -229,7 +230,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isVisualExist)
                     {
                         sourceVisual.StatusMessage = "Missing from Benchmark.";
-                        sourceVisual.Status = RunStatus.Fail;
+                        sourceVisual.Status = RunStatus.Failed;
                     }
 
                 }
@@ -253,34 +254,34 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             if (!sourceVisual.VisualType.Equals(targetVisual.VisualType))
                             {
                                 targetVisual.StatusMessage += ".\nVisual Type not matching.";
-                                targetVisual.Status = RunStatus.Fail;
+                                targetVisual.Status = RunStatus.Failed;
                             }
 
                             //Checking visual layout parameters matching or not
                             if (!sourceVisual.x.Equals(targetVisual.x))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter X value not matching.";
-                                targetVisual.Status = RunStatus.Fail;
+                                targetVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Y.Equals(targetVisual.Y))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Y value not matching.";
-                                targetVisual.Status = RunStatus.Fail;
+                                targetVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Z.Equals(targetVisual.Z))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Z value not matching.";
-                                targetVisual.Status = RunStatus.Fail;
+                                targetVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Width.Equals(targetVisual.Width))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Width value not matching.";
-                                targetVisual.Status = RunStatus.Fail;
+                                targetVisual.Status = RunStatus.Failed;
                             }
                             if (!sourceVisual.Height.Equals(targetVisual.Height))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Height value not matching.";
-                                targetVisual.Status = RunStatus.Fail;
+                                targetVisual.Status = RunStatus.Failed;
                             }
 
                             break;
@@ -290,7 +291,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isVisualExist)
                     {
                         targetVisual.StatusMessage = "Missing from Run.";
-                        targetVisual.Status = RunStatus.Fail;
+                        targetVisual.Status = RunStatus.Failed;
                     }
                 }
             }
@@ -303,13 +304,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // A failure in either list makes the whole visual check fail. The lists are
                 // serialized with their messages whether or not an exception occurred.
-                int sourceValidationCount = (from e in sourceVisualList where e.Status == RunStatus.Fail select e).Count();
-                int targetValidationCount = (from e in targetVisualList where e.Status == RunStatus.Fail select e).Count();
+                int sourceValidationCount = (from e in sourceVisualList where e.Status == RunStatus.Failed select e).Count();
+                int targetValidationCount = (from e in targetVisualList where e.Status == RunStatus.Failed select e).Count();
 
                 if (sourceValidationCount > 0 || targetValidationCount > 0)
                 {
                     HasVisualValidationErrors = true;
-                    validationStatus = RunStatus.Fail;
+                    validationStatus = RunStatus.Failed;
                 }
 
                 TargetVisualListData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(targetVisualList));
@@ -373,7 +374,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // A run filter that is not in the benchmark is labelled "Filters in Run"
                         // and fails.
                         targetFilter.StatusMessage = "Filters in Run";
-                        targetFilter.Status = RunStatus.Fail;
+                        targetFilter.Status = RunStatus.Failed;
                     }
                     else
                     {
@@ -405,7 +406,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isFilterExist)
                     {
                         sourceFilter.StatusMessage = "Filters in Benchmark";
-                        sourceFilter.Status = RunStatus.Fail;
+                        sourceFilter.Status = RunStatus.Failed;
                     }
                     else
                     {
@@ -423,13 +424,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // The check fails if any filter on either side failed. Both lists are stored with
                 // their per-filter results.
-                int sourceValidationCount = (from e in sourcePowerBIFilters where e.Status == RunStatus.Fail select e).Count();
-                int targetValidationCount = (from e in targetPowerBIFilters where e.Status == RunStatus.Fail select e).Count();
+                int sourceValidationCount = (from e in sourcePowerBIFilters where e.Status == RunStatus.Failed select e).Count();
+                int targetValidationCount = (from e in targetPowerBIFilters where e.Status == RunStatus.Failed select e).Count();
 
                 if (sourceValidationCount > 0 || targetValidationCount > 0)
                 {
                     HasFiltersErrors = true;
-                    validationStatus = RunStatus.Fail;
+                    validationStatus = RunStatus.Failed;
                 }
 
                 TargetFiltersData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(targetPowerBIFilters));

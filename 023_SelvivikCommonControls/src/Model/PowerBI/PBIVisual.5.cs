@@ -15,8 +15,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.DataProvider;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.EdgeBrowser.Handlers;
-using Selvivik.Controls.EdgeBrowser.Views;
-using static Selvivik.Controls.EdgeBrowser.Models.EdgeModels;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Korzh.EasyQuery.ModelEditor;
@@ -34,7 +32,6 @@ using Selvivik.Lib.Helpers;
 using System.Windows.Controls;
 using Korzh.EasyQuery.ModelEditor;
 using System.Windows;
-using Selvivik.Controls.EdgeBrowser.Views;
 
 #endregion //Namespace Imports
 

@@ -11,7 +11,6 @@ using Telerik.Windows.Controls.GridView;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Enums;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;

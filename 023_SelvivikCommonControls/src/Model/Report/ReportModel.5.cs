@@ -19,7 +19,6 @@ using Selvivik.ArchitectedInterfaces.View_Interfaces.BusinessIntelligence.Parame
 using Selvivik.Controls.Browser.Views;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Newtonsoft.Json.Linq;
-using static Selvivik.Common.Constants.AppConstants;
 using static Selvivik.Common.Constants.Constants;
 
 namespace Selvivik.CommonControls.Model.Report

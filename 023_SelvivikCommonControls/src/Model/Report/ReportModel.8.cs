@@ -10,7 +10,6 @@ using entities = Selvivik.Entities;
 using System.Collections.Generic;
 using Selvivik.Entities;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.Framework.Common;
 using Selvivik.Data;
 using Selvivik.Entities.Interfaces;
 using Selvivik.Common.Data;

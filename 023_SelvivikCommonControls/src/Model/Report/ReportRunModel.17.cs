@@ -17,7 +17,6 @@ using Telerik.Windows.Documents.Spreadsheet.FormatProviders.Pdf;
 using System.Runtime.Remoting.Contexts;
 using System.Diagnostics;
 using Selvivik.Controls.Browser;
-using Selvivik.Controls.HeadlessBrowser;
 
 namespace Selvivik.CommonControls.Model.Report
 {

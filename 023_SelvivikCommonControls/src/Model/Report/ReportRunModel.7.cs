@@ -6,6 +6,7 @@ using System.Text;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 
 
@@ -22,7 +23,7 @@ namespace Selvivik.CommonControls.Model.Report
         public RunStatus Compare_Filters(ref ObservableCollection<TableauFilter> _runtimeFilters, bool compareDefaultFilters = true)
         {
             var defaultFilters = new ObservableCollection<TableauFilter>();
-            RunStatus status = RunStatus.Unknown;
+            RunStatus status = RunStatus.Undefined;
             try
             {
                 // The applied pair is the starting choice. The default pair replaces it when
@@ -56,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Report
                 foreach (var runitem in _runtimeFilters)
                 {
                     runitem.StatusMessage = string.Empty;
-                    status = RunStatus.Unknown; 
+                    status = RunStatus.Undefined; 
 
                     // Filters are paired by Name. With duplicate names, only the first benchmark
                     // match is used.
@@ -221,7 +222,7 @@ namespace Selvivik.CommonControls.Model.Report
                 // errors, so the caller sees them alongside the run filters.
                 foreach (var bmitem in defaultFilters)
                 {
-                    status = RunStatus.Unknown;
+                    status = RunStatus.Undefined;
                     var fltr = _runtimeFilters.Where(x => x.Name == bmitem.Name).FirstOrDefault();
                     if (fltr == null)
                     {

@@ -33,7 +33,6 @@ using Color = System.Drawing.Color;
 using DataRow = System.Data.DataRow;
 using DataRowView = System.Data.DataRowView;
 using DataTable = System.Data.DataTable;
-using static Selvivik.Entities.DataProvider;
 
 namespace Selvivik.CommonControls.Model.Upgrade
 {

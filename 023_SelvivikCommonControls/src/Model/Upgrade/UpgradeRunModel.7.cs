@@ -2,6 +2,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
