@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Web;
-using FuzzySharp;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
 using Rule = Selvivik.Entities.Rule;

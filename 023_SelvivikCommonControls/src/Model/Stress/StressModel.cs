@@ -3,7 +3,6 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data;
 using Selvivik.Entities;
-using FuzzySharp;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
