@@ -8,9 +8,7 @@ using System.Data;
 using System.Text;
 using System.ComponentModel;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.Model.Scheduler;
 using Microsoft.Practices.Prism.Commands;
-using Selvivik.Views;
 using Telerik.Windows.Controls;
 using System.Windows;
 using Selvivik.CommonControls.ViewModel;
@@ -19,15 +17,14 @@ using System.Collections;
 using Selvivik.Common;
 using Selvivik.Framework.Common;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.Web;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.Model.Functional.ReConciliations;
 using Selvivik.Data;
 using static Selvivik.Framework.Common.Util;
 using System.Windows.Documents;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.CommonControls.Model.Data;
 
 namespace Selvivik.CommonControls.Model
 {

@@ -7,9 +7,6 @@ using Selvivik.Configuration;
 using System.Data;
 using System.Data.Common;
 using Selvivik.CommonControls.Model.Functional;
-using GridError = Selvivik.CommonControls.Model.Report.GridError;
-using ProcedureColumnError = Selvivik.CommonControls.Model.Report.ProcedureColumnError;
-using Enums = Selvivik.CommonControls.Model.Report.EnumErrors;
 using System.Collections.ObjectModel;
 using Selvivik.CommonControls.Model;
 using System.Threading.Tasks;
@@ -20,7 +17,6 @@ using System;
 using Selvivik.Common.Configuration;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.Common.Utility;
 using Selvivik.CommonControls.Model.Report;
 
 namespace Selvivik.CommonControls.RunHistory

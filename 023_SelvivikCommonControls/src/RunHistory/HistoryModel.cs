@@ -1,7 +1,5 @@
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.Model.QueryAnalyzer;
-using Selvivik.CommonControls.Model.QueryAnalyzer.Operations;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
@@ -17,7 +15,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using EStatus = Selvivik.CommonControls.Model.Catalog.EStatus;
+using EStatus = Selvivik.Entities.EStatus;
 
 namespace Selvivik.CommonControls.RunHistory
 {

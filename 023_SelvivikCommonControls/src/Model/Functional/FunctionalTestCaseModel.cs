@@ -2,8 +2,8 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Entities.Base;
-using Selvivik.Lib.Services;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -16,12 +16,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Serialization;
 using Telerik.Windows.Controls;
-using Selvivik.UR.Lib;
 using Selvivik.Common.Logging;
 using System.Collections.Concurrent;
 using System.Resources;
-using static Selvivik.ArchitectedInterfaces.TestCaseModel;
-using static Selvivik.ArchitectedInterfaces.FunctionalTaskModelBase;
 
 namespace Selvivik.CommonControls.Model.Functional
 {
@@ -624,7 +621,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 this.BusyModel.SetBusyIndicator(true, mode.ToString() + " started....");
                 this.StartTime = DateTime.Now;
                 this.RunLog = string.Empty;
-                this.Status = RunStatus.In_Progress;
+                this.Status = RunStatus.InProgress;
                 foreach (IFunctionalTask task in this.SelectedTasksCollection)
                 {
                     switch (task.Type)

@@ -1,6 +1,7 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Microsoft.PowerBI.Api;
 using Microsoft.Rest;
 using Microsoft.Win32;
@@ -18,7 +19,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
-using Selvivik.CommonControls.Browser;
 using Selvivik.Common;
 using System.Data;
 using Selvivik.Common.Logging;

@@ -2,9 +2,9 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.EdgeBrowser;
-using Selvivik.Controls.HeadlessBrowser;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -490,7 +490,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     BusyModel.SetBusyIndicator(true, "Loading Worksheets...");
                    
                     MetaDataJob job = new MetaDataJob(Guid.NewGuid());
-                    job.Type = DataOption.MetaData;
+                    job.Type = DataOption.Metadata;
                     MetaDataJob metaDataJob = job;
 
                     metaDataJob.ParentTask = this;

@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Utils;
 using Selvivik.Entities;
 using Selvivik.Data;
 using System;
@@ -12,7 +11,6 @@ using Selvivik.CommonControls.ViewModel;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism;
 using System.Windows.Markup;
-using Selvivik.Common.Scheduler;
 using System.Threading;
 using Selvivik.Common.Logging;
 using Selvivik.Common;
@@ -504,10 +502,6 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 Logger4Net.WriteException(ex);
             }
-        }
-
-        public override async Task GetTablesandColumns()
-        {
         }
 
         public string WorkspaceName

@@ -7,14 +7,12 @@ using System.Linq;
 using System.Windows;
 using Selvivik.Data;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.Utils;
 using Selvivik.Entities;
 using Selvivik.Common;
 using Selvivik.ArchitectedInterfaces;
 using System.Threading.Tasks;
 using System.Web;
 using Selvivik.Lib;
-using Selvivik.BIEntities;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using Selvivik.Data.PowerBI;
 using Selvivik.Common.Logging;
 
 using System.Runtime.CompilerServices;
 
 
-using Selvivik.Common.Util;
 
 using JsonConverter = Newtonsoft.Json.JsonConvert;
 using System.Dynamic;

@@ -4,6 +4,7 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Text;
@@ -15,7 +16,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
     /// and run id that every stored procedure here is keyed on. The query properties hold the
     /// comparison queries for rows only in source or target, differing, matched or duplicated.
     /// </summary>
-    public class PBITestCaseBaseRunModel : SelvivikViewModelBase
+    public partial class PBITestCaseBaseRunModel : SelvivikViewModelBase
     {
         public PBITestCaseBaseRunModel Parent { get; set; }
         public string Test_CaseId { get; set; }

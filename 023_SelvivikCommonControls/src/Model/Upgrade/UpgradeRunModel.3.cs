@@ -7,7 +7,6 @@ using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Common.Security;
-using Selvivik.CommonControls.Control.Filters;
 using Selvivik.Controls.Browser;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
@@ -20,18 +19,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Rules;
-using Rules.BICompare;
-using Rules.Report;
-using Rules.Report.Cognos;
-using Rules.TableauRule;
-using Rules.Report.Tableau;
-using Rules.Report.SAPBO;
-using Rules.Report.SSRS;
-using Rules.Report.PBIRS;
-using Rules.Report.BIP;
-using Rules.Report.JSCognos;
-using Rules.Report.Qlik;
-using Rules.Report.PowerBI;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -46,9 +33,6 @@ using Color = System.Drawing.Color;
 using DataRow = System.Data.DataRow;
 using DataRowView = System.Data.DataRowView;
 using DataTable = System.Data.DataTable;
-using Selvivik.CommonControls.Control.Upgrade;
-using Selvivik.CommonControls.Converter.Conditions.Property;
-using static Selvivik.Entities.DataProvider;
 
 namespace Selvivik.CommonControls.Model.Upgrade
 {
