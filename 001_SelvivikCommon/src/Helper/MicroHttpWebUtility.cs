@@ -9,6 +9,21 @@ namespace Selvivik.Common.Helper
     public class MicroHttpWebUtility
     {
         /// <summary>
+        /// The parts of one imported page link, as read by ParseUrl.
+        /// </summary>
+        public string pagePath { get; set; }
+        public string tabuserid { get; set; }
+        public string viewid { get; set; }
+        public string report_type { get; set; }
+        public string tableauContenturl { get; set; }
+        public string projectid { get; set; }
+        public string siteid { get; set; }
+        public string sap_item_cuid { get; set; }
+        public string workbookid { get; set; }
+        public string pageName { get; set; }
+        public string Selected_format { get; set; }
+
+        /// <summary>
         /// Extracts the query string parameters into the generic KeyValue pairs collection.
         /// </summary>
         /// <param name="url">Input URL</param>

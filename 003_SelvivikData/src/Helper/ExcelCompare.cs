@@ -139,6 +139,47 @@ namespace Selvivik.Data.Helper
         }
 
         /// <summary>
+        /// Reads every used cell of the file's active sheet into a table, one row a sheet row and
+        /// one text column a sheet column. A file that cannot be read sets error and gives an
+        /// empty table.
+        /// </summary>
+        public DataTable ExtractExcelFile(string filename, ref bool error)
+        {
+            DataTable table = new DataTable();
+            try
+            {
+                var provider = new Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.XlsxFormatProvider();
+                Telerik.Windows.Documents.Spreadsheet.Model.Workbook workbook;
+                using (var stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
+                {
+                    workbook = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
+                }
+                var sheet = workbook.ActiveWorksheet;
+                int rows = sheet.UsedCellRange.ToIndex.RowIndex + 1;
+                int columns = sheet.UsedCellRange.ToIndex.ColumnIndex + 1;
+                for (int j = 0; j < columns; j++)
+                {
+                    table.Columns.Add("Column" + (j + 1), typeof(string));
+                }
+                for (int i = 0; i < rows; i++)
+                {
+                    DataRow row = table.NewRow();
+                    for (int j = 0; j < columns; j++)
+                    {
+                        row[j] = sheet.Cells[i, j].GetValue().Value.RawValue;
+                    }
+                    table.Rows.Add(row);
+                }
+            }
+            catch (Exception ex)
+            {
+                error = true;
+                Logger4Net.WriteException(ex);
+            }
+            return table;
+        }
+
+        /// <summary>
         /// Returns true when any row differs and also when either file fails to load or anything
         /// throws, so callers cannot tell a real difference from a failure by the result alone; the
         /// ref flag tells them.

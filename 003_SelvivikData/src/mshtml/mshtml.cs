@@ -100,5 +100,40 @@ namespace mshtml
             set;
         }
     }
+
+    /// <summary>
+    /// Base of IHTMLDocument2. None of its own members is called, so none is declared.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.TypeIdentifier()]
+    [System.Runtime.InteropServices.Guid("626FC520-A41E-11CF-A731-00A0C9082637")]
+    public interface IHTMLDocument
+    {
+    }
+
+    /// <summary>
+    /// Base of IHTMLWindow2 (the frames collection). None of its own members is called, so none
+    /// is declared.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.TypeIdentifier()]
+    [System.Runtime.InteropServices.Guid("332C4426-26CB-11D0-B483-00C04FD90119")]
+    public interface IHTMLFramesCollection2
+    {
+    }
+
+    /// <summary>
+    /// The event object handed to event handlers. Handlers receive it without reading a member,
+    /// so none is declared.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.TypeIdentifier()]
+    [System.Runtime.InteropServices.Guid("3050F32D-98B5-11CF-BB82-00AA00BDCE0B")]
+    public interface IHTMLEventObj
+    {
+    }
 }
 #pragma warning restore CS0108, CS1591

@@ -172,5 +172,93 @@ namespace Microsoft.Office.Interop.Excel
                                     [System.Runtime.InteropServices.In, System.Runtime.InteropServices.Optional, System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)] object OpenAfterPublish,
                                     [System.Runtime.InteropServices.In, System.Runtime.InteropServices.Optional, System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)] object FixedFormatExtClassPtr);
     }
+
+    /// <summary>
+    /// The workbook as callers name it: the coclass interface over _Workbook, with the same GUID.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.Guid("000208DA-0000-0000-C000-000000000046")]
+    [System.Runtime.InteropServices.TypeIdentifier()]
+    public interface Workbook : _Workbook
+    {
+    }
+
+    /// <summary>
+    /// Only Workbooks, DisplayAlerts, Quit and Visible are declared; the order must not change.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.Guid("000208D5-0000-0000-C000-000000000046")]
+    [System.Runtime.InteropServices.TypeIdentifier()]
+    public interface _Application
+    {
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        [System.Runtime.InteropServices.DispId(572)]
+        Workbooks Workbooks
+        {
+            [System.Runtime.InteropServices.DispId(572)]
+            [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
+            get;
+        }
+
+        [System.Runtime.InteropServices.DispId(343)]
+        bool DisplayAlerts
+        {
+            [System.Runtime.InteropServices.DispId(343)]
+            [System.Runtime.InteropServices.LCIDConversion(0)]
+            get;
+            [System.Runtime.InteropServices.DispId(343)]
+            [System.Runtime.InteropServices.LCIDConversion(0)]
+            [param: System.Runtime.InteropServices.In()]
+            set;
+        }
+
+        [System.Runtime.InteropServices.DispId(302)]
+        void Quit();
+
+        [System.Runtime.InteropServices.DispId(558)]
+        bool Visible
+        {
+            [System.Runtime.InteropServices.DispId(558)]
+            [System.Runtime.InteropServices.LCIDConversion(0)]
+            get;
+            [System.Runtime.InteropServices.DispId(558)]
+            [System.Runtime.InteropServices.LCIDConversion(0)]
+            [param: System.Runtime.InteropServices.In()]
+            set;
+        }
+    }
+
+    /// <summary>
+    /// The application as callers name it: the coclass interface over _Application.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.Guid("000208D5-0000-0000-C000-000000000046")]
+    [System.Runtime.InteropServices.TypeIdentifier()]
+    public interface Application : _Application
+    {
+    }
+
+    /// <summary>
+    /// Embedded copy of a type-library enum; only the member SaveAs is given is declared.
+    /// </summary>
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSaveAsAccessMode")]
+    public enum XlSaveAsAccessMode
+    {
+        xlNoChange = 1
+    }
+
+    /// <summary>
+    /// Embedded copy of a type-library enum; only the xlsx format is declared.
+    /// </summary>
+    [System.Runtime.CompilerServices.CompilerGenerated()]
+    [System.Runtime.InteropServices.TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlFileFormat")]
+    public enum XlFileFormat
+    {
+        xlOpenXMLWorkbook = 51
+    }
 }
 #pragma warning restore CS0108, CS1591
