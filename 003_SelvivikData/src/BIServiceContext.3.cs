@@ -14,7 +14,6 @@ using BusinessObjects.DSWS.ReportEngine;
 using Telerik.Windows.Controls;
 using System.Windows;
 
-using Selvivik.Common.Enums;
 using System.Windows.Documents.DocumentStructures;
 using System.Runtime.InteropServices.ComTypes;
 using BusinessObjects.DSWS.BICatalog;

@@ -7,7 +7,6 @@ using Selvivik.Common.Helper;
 using System.Net;
 using System.IO;
 using System.Web.Services.Protocols;
-using Selvivik.Common.Exceptions;
 using System.Web;
 using Telerik.Windows.Data;
 using System.Web.Services;

@@ -6,7 +6,6 @@ using Selvivik.Common.Logging;
 using System.Text;
 using Selvivik.Entities;
 using System.Web.Services.Protocols;
-using Selvivik.Common.Exceptions;
 
 using Selvivik.Common;
 using System.Net;

@@ -8,10 +8,8 @@ using System.Threading.Tasks;
 
 using System.Windows;
 using Selvivik.Entities;
-using Selvivik.Common.Exceptions;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Utilities;
 
 using static Selvivik.Data.CognosServiceContext;
 

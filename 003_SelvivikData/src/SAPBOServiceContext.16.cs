@@ -6,8 +6,6 @@ using BusinessObjects.DSWS.Session;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Common.ReportEngine.OBIEE11G;
-using Selvivik.Entities.DSWS;
 using Selvivik.Entities;
 using Newtonsoft.Json;
 using System;
@@ -25,9 +23,6 @@ using System.Windows.Controls;
 using System.Xml;
 using Telerik.Windows.Controls;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.ArchitectedInterfaces.Entities;
-using Selvivik.Entities.ReportEngine.OBIEE11G;
-using Selvivik.Common.ExecutionDetails;
 using Selvivik.Data;
 
 namespace Selvivik.Data

@@ -13,7 +13,6 @@ using BusinessObjects.DSWS;
 using BusinessObjects.DSWS.BIPlatform;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Common;
-using Selvivik.Common.ConnectionInfo;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;

@@ -1,7 +1,6 @@
 using BusinessObjects.DSWS;
 using BusinessObjects.DSWS.BICatalog;
 using BusinessObjects.DSWS.Session;
-using Selvivik.Authentication.Outh;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;

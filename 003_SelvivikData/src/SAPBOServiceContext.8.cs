@@ -5,7 +5,6 @@ using BusinessObjects.DSWS.BIPlatform.Desktop;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Compression;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;

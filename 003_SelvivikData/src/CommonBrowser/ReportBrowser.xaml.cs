@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Selvivik.Entities;
-using Selvivik.Utilities;
 using Selvivik.Common.Helper;
 
 namespace Selvivik.Data.CommonBrowser

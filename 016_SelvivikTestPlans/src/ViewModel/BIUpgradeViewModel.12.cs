@@ -297,7 +297,7 @@ namespace Selvivik.TestPlans.ViewModel
 						string ret_string1 = string.Empty;
 						// This receives the current parameter string, so the service can pre-apply
 						// existing answers. The out text is only logged.
-						micro_prompts_1 = MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model.ConnectionOneModel, false, model.sap_Report_CUID, out ret_string1, true, inputParameter);
+						micro_prompts_1 = MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model.ConnectionOneModel, false, model.sap_Report_CUID, ref ret_string1, true, inputParameter);
 						Logger4Net.Write(LogLevel.Debug, ret_string1);
 						if (micro_prompts_1 != null && micro_prompts_1.Count > 0)
 						{

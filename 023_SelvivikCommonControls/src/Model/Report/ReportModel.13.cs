@@ -74,7 +74,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                     this.Parameters = Selvivik.Data.MicroStrategyServiceContext.Instance.GetMicroStrategyParametersXML(this.BIModel, false,
                         this.sap_Report_CUID,
-                         out err_message);
+                         ref err_message);
 
                     Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, err_message);
 

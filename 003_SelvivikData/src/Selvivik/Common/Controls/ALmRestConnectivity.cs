@@ -11,8 +11,6 @@ using System.Text;
 using System.Xml;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Data.Model.Results.Alm;
-using Selvivik.Data.Resources;
 using Selvivik.Entities;
 
 #endregion Namespace
