@@ -15,7 +15,6 @@ using System.IO;
 using Devart.Data.Oracle;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
-using static Selvivik.PowerBI.PowerBIModel;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Events;
 using System.Security.Cryptography.X509Certificates;

@@ -8,7 +8,6 @@ using Selvivik.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
-using static Selvivik.Data.OBIEEStructures;
 using Newtonsoft.Json;
 using System.Net.WebSockets;
 using System.Net.Security;
