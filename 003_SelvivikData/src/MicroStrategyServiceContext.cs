@@ -299,7 +299,7 @@ namespace Selvivik.Data
                     if (type == 8)
                     {
                         child.Type = "Folder";
-                        child.ModelType = BIModelType.BIInstanceAccess;
+                        child.ModelType = BIModelType.Folder;
                         child.HasChildren = true;
                         child.Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png";
                     }
@@ -431,6 +431,14 @@ namespace Selvivik.Data
                     }
                 }
                 item.Prompt_Data = data;
+                JArray answered = prompt["answers"] as JArray;
+                if (item.Prompt_Type != EnumWebPromptType.WebPromptTypeConstant && answered != null)
+                {
+                    foreach (JToken answer in answered.Where(a => a.Type == JTokenType.Object && a["id"] != null))
+                    {
+                        item.Prompt_Data_selected[(string)answer["id"]] = (string)(answer["name"] ?? answer["id"]);
+                    }
+                }
                 item.Prompt_answerxml = AnswerOf(parameters, key);
                 collection.Add(item);
             }
@@ -456,8 +464,8 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// The prompt answers the server holds for the object (their defaults), as a parameter
-        /// string. Empty when the object has no prompts or the call fails.
+        /// The prompt answers the server holds for the object (value defaults and the elements
+        /// already answered), as a parameter string. Empty when the object has no prompts or the call fails.
         /// </summary>
         public string GetMicroStrategyParametersXML(BIModel model, bool isDocument, string objectId, ref string message)
         {
@@ -469,8 +477,14 @@ namespace Selvivik.Data
             MicroPrompts answers = new MicroPrompts();
             foreach (MicroPromptModel prompt in prompts)
             {
-                answers.prompttypelist[prompt.Id] = prompt.Prompt_Type.ToString();
-                answers.promptelementslist_selected[prompt.Id] = prompt.Prompt_Data.Where(d => !string.IsNullOrEmpty(d.Value)).ToDictionary(d => d.Key, d => d.Value);
+                Dictionary<string, string> given = prompt.Prompt_Type == EnumWebPromptType.WebPromptTypeConstant
+                    ? prompt.Prompt_Data.Where(d => !string.IsNullOrEmpty(d.Value)).ToDictionary(d => d.Key, d => d.Value)
+                    : new Dictionary<string, string>(prompt.Prompt_Data_selected);
+                if (given.Count > 0)
+                {
+                    answers.prompttypelist[prompt.Id] = prompt.Prompt_Type.ToString();
+                    answers.promptelementslist_selected[prompt.Id] = given;
+                }
             }
             return SetMicroStrategyParametersXML(model, answers, ref message);
         }
