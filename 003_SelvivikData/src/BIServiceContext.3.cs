@@ -6,7 +6,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Data.Service_12C;
-using Selvivik.Data.Service_10G;
 using Selvivik.Common;
 using System.Web;
 using BusinessObjects.DSWS.ReportEngine;
