@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -113,9 +114,10 @@ namespace Selvivik.Data
             {
                 request.Headers.Add("X-MSTR-AuthToken", model.SessionId);
             }
-            if (!string.IsNullOrEmpty(model.Project_Id))
+            string projectId = path == "projects" || path.StartsWith("auth/") ? string.Empty : ProjectId(model);
+            if (!string.IsNullOrEmpty(projectId))
             {
-                request.Headers.Add("X-MSTR-ProjectID", model.Project_Id);
+                request.Headers.Add("X-MSTR-ProjectID", projectId);
             }
             if (body != null)
             {
@@ -136,6 +138,36 @@ namespace Selvivik.Data
                 }
                 return reader.ReadToEnd();
             }
+        }
+
+        private readonly Dictionary<string, string> projectIds = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The id of the connection's project. The connection may name the project instead (as the
+        /// web urls do); then the id is looked up once among the projects the session sees.
+        /// </summary>
+        private string ProjectId(BIModel model)
+        {
+            string project = model.Project_Id;
+            if (string.IsNullOrEmpty(project) || Regex.IsMatch(project, "^[0-9A-Fa-f]{32}$"))
+            {
+                return project;
+            }
+            string id;
+            lock (projectIds)
+            {
+                if (projectIds.TryGetValue(project, out id))
+                {
+                    return id;
+                }
+            }
+            JToken match = JArray.Parse(Send(model, "GET", "projects", null)).FirstOrDefault(p => string.Equals((string)p["name"], project, StringComparison.OrdinalIgnoreCase));
+            id = match == null ? project : (string)match["id"];
+            lock (projectIds)
+            {
+                projectIds[project] = id;
+            }
+            return id;
         }
 
         private static string ErrorText(Exception ex)
