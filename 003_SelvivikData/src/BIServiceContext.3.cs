@@ -6,7 +6,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Data.Service_12C;
-using Selvivik.Data.Service_10G;
 using Selvivik.Common;
 using System.Web;
 using BusinessObjects.DSWS.ReportEngine;
@@ -14,7 +13,6 @@ using BusinessObjects.DSWS.ReportEngine;
 using Telerik.Windows.Controls;
 using System.Windows;
 
-using Selvivik.Common.Enums;
 using System.Windows.Documents.DocumentStructures;
 using System.Runtime.InteropServices.ComTypes;
 using BusinessObjects.DSWS.BICatalog;
