@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Npgsql;
+using Selvivik.Common.Data;
+using Selvivik.Controls.DBUpgrade;
 using Xunit;
 
 namespace Selvivik.Tests
@@ -38,6 +39,12 @@ namespace Selvivik.Tests
                 var failed = ApplyScripts(db.ConnectionString);
                 Assert.True(failed.Count == 0, "Script statements that failed:\n" + string.Join("\n", failed));
 
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT app_version FROM t_version_map", conn))
+                {
+                    conn.Open();
+                    Assert.Equal(Selvivik.Common.Product.ProductDet.Version, cmd.ExecuteScalar());
+                }
                 var routines = new List<string>();
                 using (var conn = new NpgsqlConnection(db.ConnectionString))
                 using (var cmd = new NpgsqlCommand("SELECT p.proname FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace WHERE n.nspname = 'public'", conn))
@@ -115,56 +122,12 @@ namespace Selvivik.Tests
         }
 
         /// <summary>
-        /// Runs every script file in name order, statement by statement, split at the section
-        /// headers ("-- DDL …", "-- DATA FOR TABLE …") as the repository upgrade code reads them.
-        /// Returns the statements that failed, with the error.
+        /// Creates the schema as the program does for a new PostgreSQL repository; returns the
+        /// statements that failed.
         /// </summary>
         private static List<string> ApplyScripts(string connectionString)
         {
-            var failed = new List<string>();
-            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts", "PostgreSQL");
-            using (var conn = new NpgsqlConnection(connectionString))
-            {
-                conn.Open();
-                foreach (var file in Directory.GetFiles(folder, "*.sql").OrderBy(f => f, StringComparer.Ordinal))
-                    foreach (var statement in Statements(File.ReadAllLines(file)))
-                    {
-                        try
-                        {
-                            using (var cmd = new NpgsqlCommand(statement, conn)) cmd.ExecuteNonQuery();
-                        }
-                        catch (PostgresException ex)
-                        {
-                            failed.Add(Path.GetFileName(file) + ": " + ex.MessageText + " in: " + statement.Split('\n')[0]);
-                        }
-                    }
-            }
-            return failed;
-        }
-
-        private static IEnumerable<string> Statements(IEnumerable<string> lines)
-        {
-            var headers = new[] { "DDL", "Constraints", "DATA FOR TABLE", "END DATA FOR TABLE" };
-            var text = new StringBuilder();
-            foreach (var line in lines)
-            {
-                var header = line.Trim().Trim('-').Trim();
-                if (headers.Any(h => header.StartsWith(h)))
-                {
-                    var statement = text.ToString().Trim().TrimEnd(';');
-                    text.Clear();
-                    if (statement.StartsWith("REM INSERTING", StringComparison.OrdinalIgnoreCase))
-                    {
-                        var start = statement.IndexOf("insert ", StringComparison.OrdinalIgnoreCase);
-                        foreach (var insert in statement.Substring(start).Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries))
-                            yield return insert;
-                    }
-                    else if (statement != "")
-                        yield return statement;
-                }
-                else if (line.Trim() != "" && !line.Trim().StartsWith("--"))
-                    text.Append("\n ").Append(line);
-            }
+            return RepositoryUpgrade.PostgreSQL_Repository_Scripts(new PostgresDatabase("repository", connectionString, 60, 600, 1000), true);
         }
 
         /// <summary>
