@@ -58,6 +58,17 @@ namespace Selvivik.Tests
                 // The procedure calls derive their parameters by name, which needs one routine per name.
                 var overloaded = routines.GroupBy(r => r).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
                 Assert.True(overloaded.Count == 0, "Routines with more than one signature: " + string.Join(", ", overloaded));
+
+                var arguments = new HashSet<string>();
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT upper(p.proname || '.' || a) FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace, unnest(p.proargnames) a WHERE n.nspname = 'public'", conn))
+                {
+                    conn.Open();
+                    using (var reader = cmd.ExecuteReader())
+                        while (reader.Read()) arguments.Add(reader.GetString(0));
+                }
+                var unknown = CalledParameters().Where(p => !arguments.Contains(p)).ToList();
+                Assert.True(unknown.Count == 0, "Parameters the code sets that the procedures lack: " + string.Join(", ", unknown));
             }
         }
 
@@ -148,6 +159,27 @@ namespace Selvivik.Tests
                     foreach (Match m in Regex.Matches(code, @"EnvLoad_SP\.(\w+)")) names.Add(m.Groups[1].Value.ToUpperInvariant());
                 }
             Assert.True(names.Count > 200, "Found only " + names.Count + " procedure calls in the source.");
+            return names;
+        }
+
+        /// <summary>
+        /// Every parameter the code sets by name, as PROCEDURE.V_NAME: the SetParameter("V_…") calls
+        /// that follow DB.CreateProcedure(…, "PROCEDURE") in the same file, up to the next one.
+        /// </summary>
+        private static SortedSet<string> CalledParameters()
+        {
+            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Selvivik.sln"))) root = root.Parent;
+            var names = new SortedSet<string>();
+            foreach (var dir in root.GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_")))
+                foreach (var file in dir.GetFiles("*.cs", SearchOption.AllDirectories).Where(f => f.Name != "EtlDBManager.cs"))
+                {
+                    string procedure = null;
+                    foreach (Match m in Regex.Matches(File.ReadAllText(file.FullName), @"CreateProcedure\([^;]*?""(\w+)""\s*\)|SetParameter\(\s*""(V_\w+)""\s*,"))
+                        if (m.Groups[1].Success) procedure = m.Groups[1].Value.ToUpperInvariant();
+                        else if (procedure != null) names.Add(procedure + "." + m.Groups[2].Value.ToUpperInvariant());
+                }
+            Assert.True(names.Count > 1000, "Found only " + names.Count + " parameters set in the source.");
             return names;
         }
 
