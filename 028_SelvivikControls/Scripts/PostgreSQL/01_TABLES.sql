@@ -795,7 +795,7 @@ CREATE TABLE IF NOT EXISTS t_catalog_tc_run (
   run_id integer,
   tp_id integer,
   tc_id integer,
-  tc_run_id text,
+  tc_run_id integer,
   tp_name text,
   tp_run_id integer,
   catalog_path text,
@@ -866,7 +866,7 @@ CREATE TABLE IF NOT EXISTS t_catalog_view (
 CREATE TABLE IF NOT EXISTS t_catalog_view_report_result (
   tp_run_id integer,
   testcase_id integer,
-  testcase_run_id text,
+  testcase_run_id integer,
   view_id integer,
   benchmark_query bytea,
   result_query bytea,

@@ -639,7 +639,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function GET_CATALOG_VIEW_REPORT_RESULTS
-CREATE OR REPLACE FUNCTION get_catalog_view_report_results(v_tp_run_id integer, v_testcase_id integer, v_testcase_run_id text)
+CREATE OR REPLACE FUNCTION get_catalog_view_report_results(v_tp_run_id integer, v_testcase_id integer, v_testcase_run_id integer)
 RETURNS refcursor
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -1778,7 +1778,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_PBI_BOOKMARKS
-CREATE OR REPLACE FUNCTION insert_pbi_bookmarks(v_testcase_id integer, v_testcase_run_id text, v_parent_bookmark_id integer, v_name text, v_display_name text, v_options_json text, v_bookmark_filters_json text, v_active_section text, v_sections_filters_json text, v_visualcontainers_json text, OUT v_bookmark_id text)
+CREATE OR REPLACE FUNCTION insert_pbi_bookmarks(v_testcase_id integer, v_testcase_run_id integer, v_parent_bookmark_id integer, v_name text, v_display_name text, v_options_json text, v_bookmark_filters_json text, v_active_section text, v_sections_filters_json text, v_visualcontainers_json text, OUT v_bookmark_id text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -1786,7 +1786,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_PBI_PAGES
-CREATE OR REPLACE FUNCTION insert_pbi_pages(v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, INOUT v_page_id integer, v_config_json text)
+CREATE OR REPLACE FUNCTION insert_pbi_pages(v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, INOUT v_page_id integer, v_config_json text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -1794,7 +1794,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_PBI_VISUALS
-CREATE OR REPLACE FUNCTION insert_pbi_visuals(v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_page_id integer, v_datatransform_json text, OUT v_visual_id text)
+CREATE OR REPLACE FUNCTION insert_pbi_visuals(v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_page_id integer, v_datatransform_json text, OUT v_visual_id text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2062,7 +2062,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_T_CATALOG_VIEW_REPORT_RESULTS
-CREATE OR REPLACE FUNCTION insert_t_catalog_view_report_results(v_testcase_id integer, v_testcase_run_id text, v_tp_run_id integer, v_view_id integer, v_benchmark_query bytea, v_result_query bytea, v_only_in_src_query bytea, v_only_in_tgt_query bytea, v_diff_query bytea, v_only_src_data text, v_only_tgt_data text, v_diff_data text, v_benchmark_data text, v_result_data text, v_only_in_src_cnt integer, v_only_in_tgt_cnt integer, v_data_diff_cnt integer, v_benchmark_count integer, v_result_count integer)
+CREATE OR REPLACE FUNCTION insert_t_catalog_view_report_results(v_testcase_id integer, v_testcase_run_id integer, v_tp_run_id integer, v_view_id integer, v_benchmark_query bytea, v_result_query bytea, v_only_in_src_query bytea, v_only_in_tgt_query bytea, v_diff_query bytea, v_only_src_data text, v_only_tgt_data text, v_diff_data text, v_benchmark_data text, v_result_data text, v_only_in_src_cnt integer, v_only_in_tgt_cnt integer, v_data_diff_cnt integer, v_benchmark_count integer, v_result_count integer)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2222,7 +2222,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_CATALOG_TC_RUN
-CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id text, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
+CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2347,7 +2347,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_PBI_PAGES
-CREATE OR REPLACE FUNCTION update_pbi_pages(v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, v_page_id integer, v_config_json text)
+CREATE OR REPLACE FUNCTION update_pbi_pages(v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_page_name text, v_page_displayname text, v_page_json text, v_filters_json text, v_page_id integer, v_config_json text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2356,7 +2356,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_PBI_VISUALS
-CREATE OR REPLACE FUNCTION update_pbi_visuals(v_visual_id text, v_testcase_id integer, v_testcase_run_id text, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_datatransform_json text)
+CREATE OR REPLACE FUNCTION update_pbi_visuals(v_visual_id text, v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_datatransform_json text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
