@@ -29,7 +29,7 @@ namespace Selvivik.Controls.DBUpgrade
         /// rewritten. When all files are done, the stored procedures are compiled and the outcome
         /// is shown to the user.
         /// </summary>
-        static void Oracle_Repository_Scripts(DBConnection repository)
+        static void Oracle_Repository_Scripts(Repository repository)
         {
             ConfigurationHelper.SetCultureSettings();
             Database db = DBManager.Databases[repository.Display_name];
