@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using System.Data.Common;
 using System.Threading.Tasks;
 using Selvivik.Common.Behaviors;
@@ -70,6 +70,44 @@ namespace Selvivik.Controls.DBUpgrade
                 }
                 return ReadVersion(db) == ProductDet.Version;
             });
+        }
+
+        /// <summary>
+        /// Tests a repository before it is stored: a renamed entry must not take the name of
+        /// another stored one, and its database must answer. On failure the reason is in
+        /// repository.ErrorMessage.
+        /// </summary>
+        public static bool TestRepository(Repository repository, RepositoryCollection repositories, bool isRenamed)
+        {
+            if (isRenamed && repositories != null && repositories.Any(r => r.Name.Trim().ToUpper() == repository.Name.Trim().ToUpper()))
+            {
+                repository.ErrorMessage = "Repository name already exists.";
+                return false;
+            }
+            String message = "";
+            bool connected = Test_DBConnectionWindow(repository, ref message);
+            repository.ErrorMessage = message;
+            return connected;
+        }
+
+        /// <summary>
+        /// Opens a connection to the given database; false, with the reason in message, when it
+        /// cannot be reached.
+        /// </summary>
+        public static bool Test_DBConnectionWindow(Repository connection, ref String message)
+        {
+            try
+            {
+                DBManager.AddDatabase(connection);
+                DB.CreateConnection(DBManager.Databases[connection.Display_name]).Close();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                message = ex.Message;
+                return false;
+            }
         }
 
         /// <summary>The program version the repository carries, or null when it has no version row.</summary>
