@@ -38,6 +38,9 @@ namespace Selvivik.Tests
             {
                 var failed = ApplyScripts(db.ConnectionString);
                 Assert.True(failed.Count == 0, "Script statements that failed:\n" + string.Join("\n", failed));
+                // An upgrade runs the same scripts over the existing schema.
+                failed = RepositoryUpgrade.PostgreSQL_Repository_Scripts(new PostgresDatabase("repository", db.ConnectionString, 60, 600, 1000), false);
+                Assert.True(failed.Count == 0, "Statements that failed on upgrade:\n" + string.Join("\n", failed));
 
                 using (var conn = new NpgsqlConnection(db.ConnectionString))
                 using (var cmd = new NpgsqlCommand("SELECT app_version FROM t_version_map", conn))
@@ -90,6 +93,21 @@ namespace Selvivik.Tests
                     var rows = Fill(cmd);
                     Assert.Equal("Testers", rows.Rows.Cast<DataRow>().Single()["GROUP_NAME"]);
                 }
+                // A test suite as DBManager saves it (dates as DateTime, the id made by the call)
+                // and lists it (the suite's name and description under TS_NAME, TS_DESCRIPTION).
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTSUITE"))
+                {
+                    Set(cmd, "V_TS_ID", 0, "V_NAME", "Suite", "V_BI_CONN_ID", 1, "V_DESCRIPTION", "Nightly", "V_CREATED_DATE", DateTime.Now,
+                        "V_UPDATED_DATE", DateTime.Now, "V_CREATED_BY", "admin", "V_UPDATED_BY", "admin");
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TS_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_ALL_TESTSUITES"))
+                {
+                    var suite = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("Suite", suite["TS_NAME"]);
+                    Assert.Equal("Nightly", suite["TS_DESCRIPTION"]);
+                }
                 using (var cmd = Procedure(db.ConnectionString, "GET_LOGIN_USER"))
                 {
                     cmd.Parameters["V_USER_NAME"].Value = "admin";
@@ -112,6 +130,11 @@ namespace Selvivik.Tests
             var cmd = new NpgsqlCommand(name, conn) { CommandType = CommandType.StoredProcedure };
             NpgsqlCommandBuilder.DeriveParameters(cmd);
             return cmd;
+        }
+
+        private static void Set(NpgsqlCommand cmd, params object[] namesAndValues)
+        {
+            for (int i = 0; i < namesAndValues.Length; i += 2) cmd.Parameters[(string)namesAndValues[i]].Value = namesAndValues[i + 1];
         }
 
         /// <summary>
