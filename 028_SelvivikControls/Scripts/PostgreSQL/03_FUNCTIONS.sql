@@ -1006,7 +1006,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.id AS id, t.name AS name, t.roles_list AS roles_list, t.security_model_json AS security_model_json, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_security_powerbi t WHERE (v_user_id IS NULL OR t.user_id = v_user_id);
+  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.id AS id, t.modelname AS name, t.roles AS roles_list, t.userlist AS security_model_json, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_security_powerbi t WHERE (v_user_id IS NULL OR t.user_id = v_user_id);
   RETURN cur;
 END;
 $$;
@@ -1150,7 +1150,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.description AS description, t.id AS id, t.name AS name, t.roles_list AS roles_list, t.security_model_json AS security_model_json, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_security_powerbi t WHERE (v_created_by IS NULL OR t.created_by = v_created_by);
+  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.description AS description, t.id AS id, t.modelname AS name, t.roles AS roles_list, t.userlist AS security_model_json, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_security_powerbi t WHERE (v_created_by IS NULL OR t.created_by = v_created_by);
   RETURN cur;
 END;
 $$;
@@ -1657,7 +1657,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_DB_CONNECTIONS
-CREATE OR REPLACE FUNCTION insert_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid integer, v_service_name integer, v_database text, v_db_type integer, v_driver_type integer, v_sqlserver_auth_type integer, INOUT v_id integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
+CREATE OR REPLACE FUNCTION insert_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid text, v_service_name text, v_database text, v_db_type integer, v_driver_type integer, v_sqlserver_auth_type integer, INOUT v_id integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -1901,11 +1901,11 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_SECURITY_POWERBI
-CREATE OR REPLACE FUNCTION insert_security_powerbi(v_modelname text, v_description text, v_created_by integer, v_roles text, v_userlist text, OUT v_id integer)
+CREATE OR REPLACE FUNCTION insert_security_powerbi(v_modelname text, v_description text, v_created_by integer, v_roles bytea, v_userlist bytea, OUT v_id integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_security_powerbi (id, modelname, description, created_by, roles, userlist) VALUES (nextval(pg_get_serial_sequence('t_security_powerbi','id')), v_modelname, v_description, v_created_by, v_roles, v_userlist) RETURNING id INTO v_id;
+  INSERT INTO t_security_powerbi (id, modelname, description, created_by, roles, userlist, created_date, updated_date) VALUES (nextval(pg_get_serial_sequence('t_security_powerbi','id')), v_modelname, v_description, v_created_by, v_roles, v_userlist, now(), now()) RETURNING id INTO v_id;
 END;
 $$;
 -- DDL for Function INSERT_SECURITY_TC_RUN
@@ -2249,7 +2249,7 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_DB_CONNECTIONS
-CREATE OR REPLACE FUNCTION update_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid integer, v_service_name integer, v_database text, v_db_type integer, v_driver_type integer, INOUT v_id integer, v_sqlserver_auth_type integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
+CREATE OR REPLACE FUNCTION update_db_connections(v_biconn_id integer, v_name text, v_path text, v_user_name text, v_password text, v_host text, v_port integer, v_sid text, v_service_name text, v_database text, v_db_type integer, v_driver_type integer, INOUT v_id integer, v_sqlserver_auth_type integer, v_isusagetracking integer, v_dsn text, v_driver text, v_driver_path text, v_owner_name text, v_ssl_mode text, v_is_workschema text, v_is_etl text, v_etl_userid integer, v_etl_containerid integer, v_etl_username text, v_etl_password text, v_etl_serverurl text, v_etl_jdbcurl text, v_additional_parameters text, v_usepassword_vault integer, v_password_vaultid integer, v_vault_password text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2464,12 +2464,12 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_SECURITY_POWERBI
-CREATE OR REPLACE FUNCTION update_security_powerbi(v_id integer, v_modelname text, v_description text, v_updated_by integer, v_roles text, v_userlist text)
+CREATE OR REPLACE FUNCTION update_security_powerbi(v_id integer, v_modelname text, v_description text, v_updated_by integer, v_roles bytea, v_userlist bytea)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_security_powerbi SET modelname = v_modelname, description = v_description, updated_by = v_updated_by, roles = v_roles, userlist = v_userlist WHERE id = v_id;
+  UPDATE t_security_powerbi SET modelname = v_modelname, description = v_description, updated_by = v_updated_by, roles = v_roles, userlist = v_userlist, updated_date = now() WHERE id = v_id;
 END;
 $$;
 -- DDL for Function UPDATE_SECURITY_TC_RUN
