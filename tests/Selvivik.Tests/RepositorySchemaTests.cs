@@ -108,6 +108,21 @@ namespace Selvivik.Tests
                     Assert.Equal("Suite", suite["TS_NAME"]);
                     Assert.Equal("Nightly", suite["TS_DESCRIPTION"]);
                 }
+                // A plan run as the run screens start it, then the plan's run history with its time.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 0,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 0, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", 'N', "V_TP_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TP_RUN_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var run = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("Plan", run["TP_NAME"]);
+                    Assert.IsType<DateTime>(run["TP_RUNTIME"]);
+                }
                 using (var cmd = Procedure(db.ConnectionString, "GET_LOGIN_USER"))
                 {
                     cmd.Parameters["V_USER_NAME"].Value = "admin";

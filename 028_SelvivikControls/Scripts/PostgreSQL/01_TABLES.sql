@@ -15,8 +15,8 @@ CREATE TABLE IF NOT EXISTS t_alm_connection (
   name text,
   created_by integer,
   updated_by integer,
-  created_date timestamp,
-  updated_date timestamp
+  created_date timestamp DEFAULT now(),
+  updated_date timestamp DEFAULT now()
 );
 -- DDL for Table T_BI_CATALOG
 CREATE TABLE IF NOT EXISTS t_bi_catalog (
@@ -55,7 +55,7 @@ CREATE TABLE IF NOT EXISTS t_testplan_run (
   alm_status text,
   alm_message text,
   alm_run_id text,
-  tp_runtime text,
+  tp_runtime timestamp DEFAULT now(),
   tp_status_code text,
   tp_status_count integer
 );
@@ -217,8 +217,8 @@ CREATE TABLE IF NOT EXISTS t_ldap_connection (
   name text,
   created_by integer,
   updated_by integer,
-  created_date timestamp,
-  updated_date timestamp
+  created_date timestamp DEFAULT now(),
+  updated_date timestamp DEFAULT now()
 );
 -- DDL for Table T_METADATA_MODEL
 CREATE TABLE IF NOT EXISTS t_metadata_model (
@@ -1331,8 +1331,8 @@ CREATE TABLE IF NOT EXISTS t_regr_data (
   utd_email text,
   utd_cnum text,
   utd_id integer,
-  created_date timestamp,
-  updated_date timestamp,
+  created_date timestamp DEFAULT now(),
+  updated_date timestamp DEFAULT now(),
   utd_contactnum text
 );
 -- DDL for Table T_REG_COUNT
