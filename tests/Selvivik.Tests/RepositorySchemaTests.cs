@@ -108,6 +108,24 @@ namespace Selvivik.Tests
                     Assert.Equal("Suite", suite["TS_NAME"]);
                     Assert.Equal("Nightly", suite["TS_DESCRIPTION"]);
                 }
+                // A test plan as DBManager.CreateTestPlan saves it, then duplicated as the plan menu does.
+                int planId;
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN"))
+                {
+                    Set(cmd, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_CONN_NAME", "bi", "V_BI_USER_NAME", "bi", "V_TP_TYPE_ID", 2, "V_REPOSITORY_NAME", "repo",
+                        "V_SETTINGS", "<s/>", "V_TP_ID", 0, "V_OWNER_ID", "1", "V_BI_CONN_TWO_ID", 0, "V_BI_CONN_TWO_NAME", "", "V_SELECTED_FOLDERS", new byte[] { 1 },
+                        "V_ALM_CONN_ID", 0, "V_ALM_TESTPLAN_PATH", "", "V_ALM_RUN_INFO", new byte[0], "V_DB_CONN_ID", 0, "V_COMPARE_TYPE", 0,
+                        "V_ADV_SETTINGS", new byte[0], "V_BI_SITE", "", "V_BI_SITE_TWO", "");
+                    cmd.ExecuteNonQuery();
+                    planId = Convert.ToInt32(cmd.Parameters["V_TP_ID"].Value);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "PROC_DUPLICATE_TEST_PLAN"))
+                {
+                    Set(cmd, "V_TP_ID", planId, "V_TP_TYPE_ID", 2, "V_USER_ID", 1);
+                    cmd.ExecuteNonQuery();
+                    Assert.Equal("T", cmd.Parameters["V_RESULT"].Value);
+                    Assert.NotEqual(planId, Convert.ToInt32(cmd.Parameters["V_NEW_TP_ID"].Value));
+                }
                 // A plan run as the run screens start it, then the plan's run history with its time.
                 using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
                 {
