@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Npgsql;
+using Selvivik.Common.Data;
+using Selvivik.Controls.DBUpgrade;
 using Xunit;
 
 namespace Selvivik.Tests
@@ -37,7 +38,16 @@ namespace Selvivik.Tests
             {
                 var failed = ApplyScripts(db.ConnectionString);
                 Assert.True(failed.Count == 0, "Script statements that failed:\n" + string.Join("\n", failed));
+                // An upgrade runs the same scripts over the existing schema.
+                failed = RepositoryUpgrade.PostgreSQL_Repository_Scripts(new PostgresDatabase("repository", db.ConnectionString, 60, 600, 1000), false);
+                Assert.True(failed.Count == 0, "Statements that failed on upgrade:\n" + string.Join("\n", failed));
 
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT app_version FROM t_version_map", conn))
+                {
+                    conn.Open();
+                    Assert.Equal(Selvivik.Common.Product.ProductDet.Version, cmd.ExecuteScalar());
+                }
                 var routines = new List<string>();
                 using (var conn = new NpgsqlConnection(db.ConnectionString))
                 using (var cmd = new NpgsqlCommand("SELECT p.proname FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace WHERE n.nspname = 'public'", conn))
@@ -51,6 +61,17 @@ namespace Selvivik.Tests
                 // The procedure calls derive their parameters by name, which needs one routine per name.
                 var overloaded = routines.GroupBy(r => r).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
                 Assert.True(overloaded.Count == 0, "Routines with more than one signature: " + string.Join(", ", overloaded));
+
+                var arguments = new HashSet<string>();
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT upper(p.proname || '.' || a) FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace, unnest(p.proargnames) a WHERE n.nspname = 'public'", conn))
+                {
+                    conn.Open();
+                    using (var reader = cmd.ExecuteReader())
+                        while (reader.Read()) arguments.Add(reader.GetString(0));
+                }
+                var unknown = CalledParameters().Where(p => !arguments.Contains(p)).ToList();
+                Assert.True(unknown.Count == 0, "Parameters the code sets that the procedures lack: " + string.Join(", ", unknown));
             }
         }
 
@@ -71,6 +92,54 @@ namespace Selvivik.Tests
                 {
                     var rows = Fill(cmd);
                     Assert.Equal("Testers", rows.Rows.Cast<DataRow>().Single()["GROUP_NAME"]);
+                }
+                // A test suite as DBManager saves it (dates as DateTime, the id made by the call)
+                // and lists it (the suite's name and description under TS_NAME, TS_DESCRIPTION).
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTSUITE"))
+                {
+                    Set(cmd, "V_TS_ID", 0, "V_NAME", "Suite", "V_BI_CONN_ID", 1, "V_DESCRIPTION", "Nightly", "V_CREATED_DATE", DateTime.Now,
+                        "V_UPDATED_DATE", DateTime.Now, "V_CREATED_BY", "admin", "V_UPDATED_BY", "admin");
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TS_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_ALL_TESTSUITES"))
+                {
+                    var suite = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("Suite", suite["TS_NAME"]);
+                    Assert.Equal("Nightly", suite["TS_DESCRIPTION"]);
+                }
+                // A test plan as DBManager.CreateTestPlan saves it, then duplicated as the plan menu does.
+                int planId;
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN"))
+                {
+                    Set(cmd, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_CONN_NAME", "bi", "V_BI_USER_NAME", "bi", "V_TP_TYPE_ID", 2, "V_REPOSITORY_NAME", "repo",
+                        "V_SETTINGS", "<s/>", "V_TP_ID", 0, "V_OWNER_ID", "1", "V_BI_CONN_TWO_ID", 0, "V_BI_CONN_TWO_NAME", "", "V_SELECTED_FOLDERS", new byte[] { 1 },
+                        "V_ALM_CONN_ID", 0, "V_ALM_TESTPLAN_PATH", "", "V_ALM_RUN_INFO", new byte[0], "V_DB_CONN_ID", 0, "V_COMPARE_TYPE", 0,
+                        "V_ADV_SETTINGS", new byte[0], "V_BI_SITE", "", "V_BI_SITE_TWO", "");
+                    cmd.ExecuteNonQuery();
+                    planId = Convert.ToInt32(cmd.Parameters["V_TP_ID"].Value);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "PROC_DUPLICATE_TEST_PLAN"))
+                {
+                    Set(cmd, "V_TP_ID", planId, "V_TP_TYPE_ID", 2, "V_USER_ID", 1);
+                    cmd.ExecuteNonQuery();
+                    Assert.Equal("T", cmd.Parameters["V_RESULT"].Value);
+                    Assert.NotEqual(planId, Convert.ToInt32(cmd.Parameters["V_NEW_TP_ID"].Value));
+                }
+                // A plan run as the run screens start it, then the plan's run history with its time.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 0,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 0, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", 'N', "V_TP_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TP_RUN_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var run = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("Plan", run["TP_NAME"]);
+                    Assert.IsType<DateTime>(run["TP_RUNTIME"]);
                 }
                 using (var cmd = Procedure(db.ConnectionString, "GET_LOGIN_USER"))
                 {
@@ -96,6 +165,11 @@ namespace Selvivik.Tests
             return cmd;
         }
 
+        private static void Set(NpgsqlCommand cmd, params object[] namesAndValues)
+        {
+            for (int i = 0; i < namesAndValues.Length; i += 2) cmd.Parameters[(string)namesAndValues[i]].Value = namesAndValues[i + 1];
+        }
+
         /// <summary>
         /// Reads a GET procedure as DB.CreateDataSet does: the call returns an unnamed portal,
         /// fetched inside the same transaction.
@@ -115,56 +189,12 @@ namespace Selvivik.Tests
         }
 
         /// <summary>
-        /// Runs every script file in name order, statement by statement, split at the section
-        /// headers ("-- DDL …", "-- DATA FOR TABLE …") as the repository upgrade code reads them.
-        /// Returns the statements that failed, with the error.
+        /// Creates the schema as the program does for a new PostgreSQL repository; returns the
+        /// statements that failed.
         /// </summary>
         private static List<string> ApplyScripts(string connectionString)
         {
-            var failed = new List<string>();
-            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts", "PostgreSQL");
-            using (var conn = new NpgsqlConnection(connectionString))
-            {
-                conn.Open();
-                foreach (var file in Directory.GetFiles(folder, "*.sql").OrderBy(f => f, StringComparer.Ordinal))
-                    foreach (var statement in Statements(File.ReadAllLines(file)))
-                    {
-                        try
-                        {
-                            using (var cmd = new NpgsqlCommand(statement, conn)) cmd.ExecuteNonQuery();
-                        }
-                        catch (PostgresException ex)
-                        {
-                            failed.Add(Path.GetFileName(file) + ": " + ex.MessageText + " in: " + statement.Split('\n')[0]);
-                        }
-                    }
-            }
-            return failed;
-        }
-
-        private static IEnumerable<string> Statements(IEnumerable<string> lines)
-        {
-            var headers = new[] { "DDL", "Constraints", "DATA FOR TABLE", "END DATA FOR TABLE" };
-            var text = new StringBuilder();
-            foreach (var line in lines)
-            {
-                var header = line.Trim().Trim('-').Trim();
-                if (headers.Any(h => header.StartsWith(h)))
-                {
-                    var statement = text.ToString().Trim().TrimEnd(';');
-                    text.Clear();
-                    if (statement.StartsWith("REM INSERTING", StringComparison.OrdinalIgnoreCase))
-                    {
-                        var start = statement.IndexOf("insert ", StringComparison.OrdinalIgnoreCase);
-                        foreach (var insert in statement.Substring(start).Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries))
-                            yield return insert;
-                    }
-                    else if (statement != "")
-                        yield return statement;
-                }
-                else if (line.Trim() != "" && !line.Trim().StartsWith("--"))
-                    text.Append("\n ").Append(line);
-            }
+            return RepositoryUpgrade.PostgreSQL_Repository_Scripts(new PostgresDatabase("repository", connectionString, 60, 600, 1000), true);
         }
 
         /// <summary>
@@ -185,6 +215,27 @@ namespace Selvivik.Tests
                     foreach (Match m in Regex.Matches(code, @"EnvLoad_SP\.(\w+)")) names.Add(m.Groups[1].Value.ToUpperInvariant());
                 }
             Assert.True(names.Count > 200, "Found only " + names.Count + " procedure calls in the source.");
+            return names;
+        }
+
+        /// <summary>
+        /// Every parameter the code sets by name, as PROCEDURE.V_NAME: the SetParameter("V_…") calls
+        /// that follow DB.CreateProcedure(…, "PROCEDURE") in the same file, up to the next one.
+        /// </summary>
+        private static SortedSet<string> CalledParameters()
+        {
+            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Selvivik.sln"))) root = root.Parent;
+            var names = new SortedSet<string>();
+            foreach (var dir in root.GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_")))
+                foreach (var file in dir.GetFiles("*.cs", SearchOption.AllDirectories).Where(f => f.Name != "EtlDBManager.cs"))
+                {
+                    string procedure = null;
+                    foreach (Match m in Regex.Matches(File.ReadAllText(file.FullName), @"CreateProcedure\([^;]*?""(\w+)""\s*\)|SetParameter\(\s*""(V_\w+)""\s*,"))
+                        if (m.Groups[1].Success) procedure = m.Groups[1].Value.ToUpperInvariant();
+                        else if (procedure != null) names.Add(procedure + "." + m.Groups[2].Value.ToUpperInvariant());
+                }
+            Assert.True(names.Count > 1000, "Found only " + names.Count + " parameters set in the source.");
             return names;
         }
 
