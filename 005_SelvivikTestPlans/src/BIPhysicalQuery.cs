@@ -1,6 +1,5 @@
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Entities;
-using Selvivik.Task;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.TestPlans.Views;
 using System;

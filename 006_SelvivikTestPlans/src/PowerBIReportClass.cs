@@ -3,7 +3,6 @@ using System.Linq;
 using Selvivik.Common.Business;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Task;
 using System.Windows;
 using Selvivik.TestPlans.PowerBIRTP.ViewModel;
 using Selvivik.TestPlans.PowerBIRTP.Views;

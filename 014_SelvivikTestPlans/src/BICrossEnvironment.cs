@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Selvivik.TestPlans
 {
-    public class BICrossEnvironment : Task.ITestPlanTask
+    public class BICrossEnvironment : ITestPlanTask
     {
         public void Execute()
         {

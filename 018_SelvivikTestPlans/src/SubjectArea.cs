@@ -1,6 +1,5 @@
 using Selvivik.Common.Events;
 using Selvivik.Lib;
-using Selvivik.Task;
 using Selvivik.Entities;
 using System;
 using System.Linq;

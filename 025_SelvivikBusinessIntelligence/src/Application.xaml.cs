@@ -20,7 +20,6 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.Browser.Handlers;
 using Selvivik.Entities;
-using Selvivik.BusinessIntelligence.Product;
 using Selvivik.Common.Helper;
 using Selvivik.Data;
 using System.ComponentModel;

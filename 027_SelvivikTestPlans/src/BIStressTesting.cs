@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Task;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.TestPlans.Views;
 using System.Linq;

@@ -14,7 +14,7 @@ using Selvivik.Utility;
 
 namespace Selvivik.TestPlans
 {
-    public class Dashboard : Selvivik.Task.ITestPlanTask
+    public class Dashboard : ITestPlanTask
     {
         private Views.BIRegressionView _control = null;
         public void Execute()

@@ -1,27 +1,17 @@
-using Selvivik.BICore;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Security;
 using Selvivik.Common.String;
-using Selvivik.Common.Web;
 using Selvivik.CommonControls;
-using Selvivik.Controls.Base;
 using Selvivik.Controls.Converter;
-using Selvivik.Controls.DataUserControl;
 using Selvivik.Controls.Util;
 using Selvivik.Controls.Views;
-using Selvivik.CustomControls.Settings;
 using Selvivik.Data;
-using Selvivik.Data.Knowi;
-using Selvivik.Data.Tableau;
 using Selvivik.Entities;
-using Selvivik.Entities.RulesModel;
 using Selvivik.Framework;
-using Selvivik.Task.Framework;
 using Selvivik.Lib;
-using Selvivik.Lib.Processors;
 using Korzh.EasyQuery.ModelEditor;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Win32;
@@ -68,11 +58,6 @@ namespace Selvivik.Controls.ViewModel
                 }
                 return _closeCommand;
             }
-        }
-
-        private void CloseCommandAction(object obj)
-        {
-                     
         }
 
         [DllImport("user32.dll", EntryPoint = "SetParent")]

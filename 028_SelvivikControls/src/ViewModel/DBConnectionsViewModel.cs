@@ -17,10 +17,8 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
-using Selvivik.TaskFactory;
 
 using Newtonsoft.Json;
-using Selvivik.Entities.Data;
 
 namespace Selvivik.Controls.ViewModel
 {

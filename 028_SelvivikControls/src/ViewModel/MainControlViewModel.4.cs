@@ -24,25 +24,10 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Entities.Logging;
 using Selvivik.Lib;
-using Selvivik.Lib.TestCase;
-using Selvivik.Models;
-using Selvivik.Rules.BusinessRules;
-using Selvivik.TaskFactory;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using Application = System.Windows.Application;
-using Selvivik.DBUtility;
-using Selvivik.Lib.TestCase.BI;
-using Selvivik.Lib.TestCase.Stress;
-using Selvivik.Lib.TestCase.Upgrade;
-using Selvivik.QueryBuilder;
-using Selvivik.Rules.StandardRules;
-using Selvivik.TaskFactory.Task;
-using Selvivik.Entities.Scheduler;
-using Selvivik.Lib.TestCase.Catalog;
-using Selvivik.Lib.TestCase.DataCompare;
 using System.Diagnostics;
-using Selvivik.Lib.TestCase.PhysicalQuery;
 using BIModel = Selvivik.Entities.BIModel;
 
 namespace Selvivik.Controls.ViewModel

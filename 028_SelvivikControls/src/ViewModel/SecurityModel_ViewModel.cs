@@ -4,7 +4,6 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.PubSub;
 using Selvivik.Data;
 using Selvivik.Entities;
 using System;

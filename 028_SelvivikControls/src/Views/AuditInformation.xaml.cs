@@ -1,8 +1,6 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Encryption;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Task;
 using Selvivik.Common.Utils;
 using Selvivik.CommonControls;
 using Selvivik.Controls;

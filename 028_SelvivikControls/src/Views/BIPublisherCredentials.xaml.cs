@@ -1,6 +1,5 @@
 using Selvivik.Common;
 using Selvivik.Controls.ViewModel;
-using Selvivik.Data.AutomationService;
 using System.Windows;
 using System.Windows.Controls;
 namespace Selvivik.Controls.Views

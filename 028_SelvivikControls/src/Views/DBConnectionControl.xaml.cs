@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Selvivik.Controls.Infrastructure;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
 

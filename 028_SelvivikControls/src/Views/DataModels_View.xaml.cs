@@ -1,7 +1,6 @@
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
-using Selvivik.Controls.View;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Data;

@@ -1,5 +1,4 @@
 using Selvivik.Common.Logging;
-using Selvivik.Controls.View;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Data;

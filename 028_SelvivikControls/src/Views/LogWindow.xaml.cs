@@ -1,7 +1,6 @@
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using Selvivik.Controls.Utility;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 

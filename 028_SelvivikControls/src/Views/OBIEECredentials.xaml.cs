@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Common;
-using Selvivik.Common.Encryption;
 using Selvivik.Common.Logging;
-using Selvivik.Controls.Utility;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Data;
-using Selvivik.Data.Test;
 using Selvivik.Entities;
 using Entities = Selvivik.Entities;
 using System.Xaml;

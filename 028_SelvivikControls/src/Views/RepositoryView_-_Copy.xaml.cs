@@ -11,7 +11,6 @@ namespace Selvivik.Controls.Views
 	using System.Windows.Input;
 	using Selvivik.Common.Behaviors;
 	using Selvivik.Common.Configuration;
-	using Selvivik.Common.ErrorHandling;
 	using Selvivik.Common.Events;
 	using Selvivik.Common.Helper;
 	using Selvivik.Common.Logging;
@@ -20,7 +19,6 @@ namespace Selvivik.Controls.Views
 	using Selvivik.Entities;
 	using Selvivik.Common;
 	using Telerik.Windows.Controls;
-	using Selvivik.Common.EncodingDecodingHelper;
 	using Selvivik.Data;
 	using System.Linq;
 	using Selvivik.Common.Data;

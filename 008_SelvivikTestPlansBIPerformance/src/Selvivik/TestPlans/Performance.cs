@@ -1,7 +1,6 @@
 using Selvivik.Entities;
 using System;
 using System.Linq;
-using Selvivik.Task;
 using Selvivik.Common.Events;
 using Selvivik.TestPlans.BIPerformance.Views;
 using Selvivik.TestPlans.BIPerformance.ViewModel;

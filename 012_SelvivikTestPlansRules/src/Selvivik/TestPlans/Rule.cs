@@ -1,7 +1,6 @@
 using Selvivik.TestPlans.Rules.ViewModel;
 using Selvivik.TestPlans.Rules.Views;
 using Selvivik.Entities;
-using Selvivik.Task;
 
 namespace Selvivik.TestPlans
 {

@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Model;
 using Selvivik.Common.Events;
 using Selvivik.Entities;
-using Selvivik.Task;
 using Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels;
 using Selvivik.TestPlans.BIFunctionalTestPlan.Views;
 using System;

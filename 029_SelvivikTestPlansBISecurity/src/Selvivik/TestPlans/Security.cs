@@ -6,7 +6,6 @@ using Selvivik.Common.SerializationService;
 using Selvivik.CommonControls.DataSource;
 using Selvivik.CommonControls.Model.Security;
 using Selvivik.Entities;
-using Selvivik.Task;
 using Selvivik.TestPlans.BISecurity.Behaviours;
 using Selvivik.TestPlans.BISecurity.ViewModel;
 using Selvivik.TestPlans.BISecurity.Views;
