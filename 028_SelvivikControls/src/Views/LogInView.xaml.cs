@@ -38,6 +38,11 @@ namespace Selvivik.Controls.Views
 
 		}
 
+		private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			ViewModel.LoginUser.LoginPassword = ((PasswordBox)sender).Password;
+		}
+
 
 	}
 }

@@ -1,0 +1,117 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
+using Selvivik.Common;
+using Selvivik.Common.Command;
+using Selvivik.Common.Events;
+using Selvivik.Data;
+using Selvivik.Entities;
+
+namespace Selvivik.Controls.ViewModel
+{
+    /// <summary>
+    /// The main screen's view model: made by the composition container for MainControl, it listens
+    /// to the program's events and shows the menu entry a navigation names.
+    /// </summary>
+    [Export(typeof(MainControlViewModel))]
+    public partial class MainControlViewModel
+    {
+        private ProgressBarItem _currentStep;
+        private TestPlan_Collection _testPlanCollection;
+        private DelegateCommand<object> _sortTestPlansCommand;
+        private DelegateCommand<object> _closeApplicationCommand;
+        private DelegateCommand<object> _exitApplicationCommand;
+        private DelegateCommand<object> _busyIndicatorCommand;
+
+        public MainControlViewModel()
+        {
+            OrderbyFormat = "Ascending";
+            OrderbyDateFormat = "Ascending";
+            MenuItems = new ObservableCollection<Menu_Item_Model>();
+            foreach (string text in new[] { "Home", "BI Connections", "DB Connections", "Test Plans", "Work Area", "Scheduler", "Admin options", "Security" })
+                MenuItems.Add(new Menu_Item_Model { Title = text, Text = text });
+
+            EventsHandler.OnChanged += EventsHandler_OnChanged;
+            EventsHandler.OnRefreshSession += EventsHandler_OnSessionRefreshed;
+            EventsHandler.OnNotifySave += EventsHandler_OnNotifySave;
+            EventsHandler.OnInitalize += EventsHandler_OnInitalize;
+            EventsHandler.OnNavigateToRunHistory += EventsHandler_OnNavigateToRunHistory;
+            EventsHandler.OnNewWizard += EventsHandler_OnNotifyNewWizard;
+            EventsHandler.OnAdd += DoActionForBIModelTreeItem;
+            EventsHandler.OnNavigate += EventsHandler_OnNavigate;
+            CurrentStep = new ProgressBarItem { Text = "Home" };
+        }
+
+        /// <summary>The menu entries of the main screen; MenuItemControlBehaviour shows the view of each.</summary>
+        public ObservableCollection<Menu_Item_Model> MenuItems { get; private set; }
+
+        /// <summary>The menu entry shown now (MenuItemControlBehaviour.CurrentStep).</summary>
+        public ProgressBarItem CurrentStep
+        {
+            get { return _currentStep; }
+            set
+            {
+                _currentStep = value;
+                OnPropertyChanged(() => CurrentStep);
+            }
+        }
+
+        public Repository SelectedRepository
+        {
+            get { return TreeModelData.Instance.SelectedRepository; }
+        }
+
+        public TestPlan_Collection TestPlanCollection
+        {
+            get { return _testPlanCollection ?? TreeModelData.Instance.TestPlanCollection; }
+            set
+            {
+                _testPlanCollection = value;
+                OnPropertyChanged(() => TestPlanCollection);
+            }
+        }
+
+        /// <summary>Direction of the next sort by name: "Ascending" or "Descending".</summary>
+        public string OrderbyFormat { get; set; }
+
+        /// <summary>Direction of the next sort by creation date.</summary>
+        public string OrderbyDateFormat { get; set; }
+
+        public DelegateCommand<object> SortTestPlansCommand
+        {
+            get { return _sortTestPlansCommand ?? (_sortTestPlansCommand = new DelegateCommand<object>(SorttestplansAction)); }
+        }
+
+        /// <summary>Logs out: closes the sessions and plans and starts the program again.</summary>
+        public DelegateCommand<object> CloseApplicationCommand
+        {
+            get { return _closeApplicationCommand ?? (_closeApplicationCommand = new DelegateCommand<object>(CloseApplication)); }
+        }
+
+        public DelegateCommand<object> ExitApplicationCommand
+        {
+            get { return _exitApplicationCommand ?? (_exitApplicationCommand = new DelegateCommand<object>(DoActionForApplicationClosing)); }
+        }
+
+        public DelegateCommand<object> BusyIndicatorCommand
+        {
+            get { return _busyIndicatorCommand ?? (_busyIndicatorCommand = new DelegateCommand<object>(DoActionForBusyIndicator)); }
+        }
+
+        /// <summary>
+        /// A navigation to a menu entry: e.Data is the entry itself, or the object the entry opens
+        /// (a test plan for the work area).
+        /// </summary>
+        private void EventsHandler_OnNavigate(object sender, CommonEventArgs e)
+        {
+            if (e.Data is ProgressBarItem)
+            {
+                CurrentStep = (ProgressBarItem)e.Data;
+                return;
+            }
+            var step = new ProgressBarItem { Text = e.Name };
+            if (e.Data != null)
+                step.Parameters.SetParameterValue("Test Plan Object", e.Data);
+            CurrentStep = step;
+        }
+    }
+}
