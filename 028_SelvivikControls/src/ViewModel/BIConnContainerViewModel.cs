@@ -1,0 +1,53 @@
+using System;
+using Telerik.Windows.Controls;
+using Selvivik.Entities;
+using Selvivik.Common.Events;
+
+namespace Selvivik.Controls.ViewModel
+{
+    /// <summary>
+    /// The BI Connections page: the step its container shows (the list, or the connection wizard
+    /// a navigation names, with the connection as BI_ConnectionObject).
+    /// </summary>
+    public class BIConnContainerViewModel : ViewModelBase, IViewModel
+    {
+        ProgressBarItem _selectedItem;
+
+        public ProgressBarItem SelectedItem
+        {
+            get { return _selectedItem; }
+            set
+            {
+                _selectedItem = value;
+                OnPropertyChanged(() => SelectedItem);
+            }
+        }
+
+        public BIConnContainerViewModel()
+        {
+            SelectedItem = new ProgressBarItem() { Text = "BI_Connections_Main" };
+            EventsHandler.OnNavigate_BIConnections += new EventHandler<CommonEventArgs>(EventsHandler_OnNavigate);
+        }
+
+        void EventsHandler_OnNavigate(object sender, CommonEventArgs e)
+        {
+            ProgressBarItem progressBarItem = new ProgressBarItem();
+            progressBarItem.Text = e.Name;
+            progressBarItem.Parameters.SetParameterValue("BI_ConnectionObject", e.Data);
+            SelectedItem = progressBarItem;
+        }
+
+        public void OnViewModelLoaded()
+        {
+        }
+
+        public void RefreshModelLoaded()
+        {
+        }
+
+        public void DisposeViewModel()
+        {
+            EventsHandler.OnNavigate_BIConnections -= EventsHandler_OnNavigate;
+        }
+    }
+}
