@@ -98,20 +98,32 @@ namespace Selvivik.Controls.ViewModel
         }
 
         /// <summary>
-        /// A navigation to a menu entry: e.Data is the entry itself, or the object the entry opens
-        /// (a test plan for the work area).
+        /// A navigation to the menu entry e.Name: e.Data carries the entry's parameters, or the
+        /// object the entry opens (a test plan for the work area).
         /// </summary>
         private void EventsHandler_OnNavigate(object sender, CommonEventArgs e)
         {
+            var step = new ProgressBarItem { Text = e.Name };
             if (e.Data is ProgressBarItem)
             {
-                CurrentStep = (ProgressBarItem)e.Data;
-                return;
+                foreach (var parameter in ((ProgressBarItem)e.Data).Parameters)
+                    step.Parameters.SetParameterValue(parameter.Key, parameter.Value);
             }
-            var step = new ProgressBarItem { Text = e.Name };
-            if (e.Data != null)
+            else if (e.Data != null)
                 step.Parameters.SetParameterValue("Test Plan Object", e.Data);
             CurrentStep = step;
+        }
+
+        /// <summary>
+        /// Opens the BI connection wizard on the BI Connections page for a new connection (or a new
+        /// user or site of one).
+        /// </summary>
+        private void AddBIConnectionAction(BIModel model)
+        {
+            var step = new ProgressBarItem { Text = "BI Connections" };
+            step.Parameters.SetParameterValue("BI_NewConnection", model);
+            EventsHandler.RaiseOnNavigate(this, new CommonEventArgs { Name = "BI Connections", Data = step });
+            EventsHandler.RaiseOnNavigate_BIConnections(this, new CommonEventArgs { Name = "BI_NewConnection", Data = model });
         }
     }
 }

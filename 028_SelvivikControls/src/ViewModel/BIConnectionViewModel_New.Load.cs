@@ -1,0 +1,41 @@
+using Selvivik.Entities;
+
+namespace Selvivik.Controls.ViewModel
+{
+    /// <summary>
+    /// Loading the wizard for the step it was opened with (Current_Parameters): the connection
+    /// passed as BI_ConnectionObject, new or to edit.
+    /// </summary>
+    public partial class BIConnectionViewModel_New
+    {
+        public void OnViewModelLoaded()
+        {
+            LoadConnection();
+        }
+
+        public void RefreshModelLoaded()
+        {
+            Radwizard_selectedpageindex = 0;
+            LoadConnection();
+        }
+
+        public void DisposeViewModel()
+        {
+        }
+
+        private void LoadConnection()
+        {
+            if (Current_Parameters == null || !Current_Parameters.Parameters.ContainsKey("BI_ConnectionObject"))
+                return;
+            var model = Current_Parameters.Parameters["BI_ConnectionObject"] as BIModel;
+            if (model == null)
+                return;
+            // The wizard edits its own copy; the connection it was opened with keeps its values
+            // (and gives a new connection its repository).
+            ParentBIConnection = model;
+            BIConnection = (BIModel)model.Clone();
+            Repository = model.Repository;
+            LoadWizardSteps();
+        }
+    }
+}
