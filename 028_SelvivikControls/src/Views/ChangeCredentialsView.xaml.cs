@@ -63,6 +63,17 @@ namespace Selvivik.Controls.Views
         }
    
 
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var box = (PasswordBox)sender;
+            if (box == currentPassword)
+                LoginUser.LoginPassword = box.Password;
+            else if (box == newPassword)
+                LoginUser.NewPassword = box.Password;
+            else
+                LoginUser.ConfrimPassword = box.Password;
+        }
+
         /// <summary>
         /// Steps run in order: local checks, then the credential check, then the update. Every
         /// failure clears the new and confirm fields and shows a red message. Success shows a blue
