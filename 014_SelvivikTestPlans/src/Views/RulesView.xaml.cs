@@ -9,6 +9,7 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.CommonControls.ViewModel;
+using RadWindowConfirmation = Selvivik.CommonControls.ViewModel.RadWindowConfirmation;
 using Selvivik.Entities;
 using Selvivik.TestPlans.ViewModel;
 using Telerik.Windows.Controls;

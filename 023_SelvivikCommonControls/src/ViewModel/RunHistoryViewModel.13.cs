@@ -28,7 +28,6 @@ namespace Selvivik.CommonControls.ViewModel
     {
         #region ViewPreResultsXMLCommand
 
-        public IsBusyModel Is_BusyModel { get; set; }
 
         /// <summary>
         /// Opens or shows the post-upgrade output of an UpgradeRunModel according to its format. An

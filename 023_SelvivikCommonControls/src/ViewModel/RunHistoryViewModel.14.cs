@@ -26,7 +26,6 @@ namespace Selvivik.CommonControls.ViewModel
 {
     public partial class RunHistoryViewModel : SelvivikViewModelBase, IViewModel
     {
-      public IsBusyModel Is_BusyModel { get; set; }
 
         /// <summary>
         /// Walks the children of item and, for each child whose Header also appears among

@@ -30,8 +30,6 @@ namespace Selvivik.CommonControls.ViewModel
         #region ViewAudit Data Command
 
         private DelegateCommand _viewAuditDataCommand;
-        public IsBusyModel Is_BusyModel { get; set; }
-        public TestPlan CurrentTestPlan { get; set; }
 
         public DelegateCommand ViewAuditDataCommand
         {

@@ -58,13 +58,9 @@ namespace Selvivik.CommonControls.ViewModel
         private SubjectAreaHistoryItem _SubjectArea_Run_History;
         private PerformanceHistoryModel _Performance_Run_History;
         private SecurityRunHistory _Security_Run_History;
-        private DataCompareHistoryModel _DataCompare_Run_History;
-        private FunctionalHistoryModel _Functional_Run_History;
         #endregion
 
         #region Dashboard Related variables
-        private DelegateCommand _ViewErrorMessageCommand;
-        private DelegateCommand _CatalogViewErrorMessageCommand;
         #endregion
 
         #region Stress Rest Related variables
@@ -73,92 +69,43 @@ namespace Selvivik.CommonControls.ViewModel
         #endregion
 
         #region TestSuite
-        private TestPlan _CurrentTestPlan;
         #endregion
 
         #region Dashboard Commands
 
-        private DelegateCommand<object> _DashboardviewBenchmarkDataCommand;
-        private DelegateCommand<object> _DashboardviewResultCommand;
-        private DelegateCommand<object> _DashboardviewDifferenceCommand;
-        private DelegateCommand<object> _DashboardviewPromptsBenchmarkDataCommand;
-        private DelegateCommand<object> _viewPromptsBenchmarkDataCommand;
-        private DelegateCommand<object> _DashboardViewPromptsResultDataCommand;
-        private DelegateCommand<object> _DashboardViewPromptsDifferenceCommand;
         #endregion
 
         #region Report Commands
-        private DelegateCommand<object> _ReportdifferencesCommand;
-        private DelegateCommand _ReportviewBenchMarkDataCommand;
-        private DelegateCommand _ReportviewTargetDataCommand;
-        private DelegateCommand<object> _ReportViewReportXMLDifferencesCommand;
-        private DelegateCommand<object> _ReportViewLogQueryDifferencesCommand;
 
         #endregion
 
         #region Upgrade Report Commands
-        private DelegateCommand _ViewUpgErrorMessageCommand;
-        private DelegateCommand<object> _UpgradeviewResultsFileCommandPre;
-        private DelegateCommand<object> _UpgradeviewResultsFileCommandPost;
-        private DelegateCommand<object> _UpgradeviewDifferencesCommand;
-        private DelegateCommand<object> _ViewCommand_Upgrade;
 
         #endregion
 
         #region Catalog Report Commands
-        private DelegateCommand _viewCatalogXMLDataCommand;
-        private DelegateCommand _viewPermissionsDataCommand;
-        private DelegateCommand _viewAuditDataCommand;
-        private DelegateCommand<object> _ViewCatalogDifferencesCommand;
-        private DelegateCommand<object> _viewPermissionsDifferencesCommand;
-        private DelegateCommand<object> _viewAuditDataDifferencesCommand;
-        private DelegateCommand<object> _webResponseInfoCommand;
 
         #endregion
 
         #region Dashboard Report Commands
-        private DelegateCommand<object> _ViewLogQuery_BM_DataCommand;
-        private DelegateCommand<object> _ViewLogQuery_RS_DataCommand;
-        private DelegateCommand<object> _ViewLogQueryDifferencesCommand;
         #endregion
 
         #region Physical Query Report Commands
-        private DelegateCommand<object> _ViewPhyQuery_BM_DataCommand;
-        private DelegateCommand<object> _ViewPhyQuery_RS_DataCommand;
-        private DelegateCommand<object> _ViewPhyQueryDifferencesCommand;
         #endregion
 
         #region Subject Area Report Commands
-        private DelegateCommand<object> _ViewReportXML_BM_DataCommand;
-        private DelegateCommand<object> _ViewReportXML_RS_DataCommand;
-        private DelegateCommand<object> _ViewReportXMLDifferencesCommand;
         #endregion
 
         #region Stress Commands
-        private DelegateCommand<object> _ViewPhysicalQueryCommand;
-        private DelegateCommand<object> _ViewLogicalQueryCommand;
-        private DelegateCommand _ViewSAErrorMessageCommand;
-        private DelegateCommand<object> _ViewQueryResultCommand;
         #endregion
 
         #region Security Commands
-        private DelegateCommand<object> _Security_ViewBenchmarkDataCommand;
-        private DelegateCommand<object> _Security_ViewResultDataCommand;
-        private DelegateCommand<object> _Security_ViewDifferencesCommand;
-        private DelegateCommand _Security_ViewErrorMessageCommand;
         #endregion
 
         #region Performance Commands
-        private DelegateCommand _ViewPFErrorMessageCommand;
-        private Common.Command.DelegateCommand<object> _viewPFRunMetaDataCommand;
-        private Common.Command.DelegateCommand<object> _PerformanceViewResultCommand;
         #endregion
 
         #region Data Compare Commands
-        private DelegateCommand<object> _ViewDataCompareResultCommand;
-        private DelegateCommand _ViewDCTPErrorMessageCommand;
-        private Common.Command.DelegateCommand<object> _ViewDCTPTargetQueryCommand;
-        private Common.Command.DelegateCommand<object> _viewDCTPResultCommand;
         #endregion
 
         #region Functional Commands
@@ -171,7 +118,6 @@ namespace Selvivik.CommonControls.ViewModel
 
         #region Dashboard Common Commands
         private DelegateCommand _DashboardViewErrorMessageCommand;
-        private DelegateCommand _ReportViewErrorMessageCommand;
         #endregion
 
         #region Differences Common Commands
@@ -185,11 +131,9 @@ namespace Selvivik.CommonControls.ViewModel
         #endregion
 
         #region Upgrade Commands
-        private DelegateCommand<object> _ViewUpgErrorMessageRunCommand;
         #endregion
 
         #region Reset commands
-        private DelegateCommand<object> _CatalogViewErrorMessageRunCommand;
         private DelegateCommand _ViewPhyQueryErrorMessageCommand;
         private DelegateCommand<object> _ViewMetricsCommand;
         #endregion

@@ -2,6 +2,7 @@ using Selvivik.CommonControls;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
+using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;

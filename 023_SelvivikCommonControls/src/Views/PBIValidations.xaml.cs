@@ -2,6 +2,7 @@ using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.ViewModel;
+using RadWindowConfirmation = Selvivik.CommonControls.ViewModel.RadWindowConfirmation;
 using Selvivik.Entities;
 using System;
 using System.CodeDom.Compiler;

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.CommonControls.ViewModel;
+using RadWindowConfirmation = Selvivik.CommonControls.ViewModel.RadWindowConfirmation;
 using Selvivik.Entities;
 using Telerik.Windows.Controls;
 using Selvivik.Data;

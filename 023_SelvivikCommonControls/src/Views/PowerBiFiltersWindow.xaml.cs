@@ -1,5 +1,6 @@
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.ViewModel;
+using RadWindowConfirmation = Selvivik.CommonControls.ViewModel.RadWindowConfirmation;
 using Selvivik.Common.Controls;
 using Selvivik.Entities;
 using System;

@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.ViewModel;
+using RadWindowConfirmation = Selvivik.CommonControls.ViewModel.RadWindowConfirmation;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Controls;

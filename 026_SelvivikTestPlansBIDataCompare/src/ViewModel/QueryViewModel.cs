@@ -6,6 +6,7 @@ using Selvivik.Common.Command;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Controls;
+using RadWindowConfirmation = Selvivik.Common.Controls.RadWindowConfirmation;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
