@@ -14,19 +14,11 @@ using System.Windows.Markup;
 using Telerik.Windows.Controls;
 namespace Selvivik.CommonControls.Views
 {
-	public class PBIValidations : RadWindow, IComponentConnector
+	public partial class PBIValidations : RadWindow
 	{
 		private PBITestCaseBase pBITestCaseBase;
 		private BIModel BIModel;
 		private RLS_PowerBI_Model rLS_PowerBI_Model;
-		internal RadBusyIndicator radBusyIndicator;
-		internal RadTabControl TreeTabControl;
-		internal RadButton btnSaveSettings;
-		internal Grid Benchmark;
-		internal RadButton btnSaveFilter;
-		internal RadComboBox User;
-		internal RadComboBox radComboBox;
-		private bool _contentLoaded;
 		public PBIValidations(PBITestCaseBase testCase, BIModel BIConn, RLS_PowerBI_Model rLS_PowerBI_Model, bool IsStressRun)
 		{
 			this.InitializeComponent();
@@ -153,59 +145,6 @@ namespace Selvivik.CommonControls.Views
 			catch (Exception exception)
 			{
 				Logger4Net.WriteException(exception);
-			}
-		}
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			bool contentLoaded = this._contentLoaded;
-			if (!contentLoaded)
-			{
-				this._contentLoaded = true;
-				Uri resourceLocator = new Uri("/Selvivik.CommonControls;component/views/pbivalidations1.xaml", UriKind.Relative);
-				Application.LoadComponent(this, resourceLocator);
-			}
-		}
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				this.radBusyIndicator = (RadBusyIndicator)target;
-				break;
-			case 2:
-				this.TreeTabControl = (RadTabControl)target;
-				this.TreeTabControl.SelectionChanged += new RadSelectionChangedEventHandler(this.TreeTabControl_SelectionChanged);
-				break;
-			case 3:
-				this.btnSaveSettings = (RadButton)target;
-				this.btnSaveSettings.Click += new RoutedEventHandler(this.btnSaveValidationsChanges_Click);
-				break;
-			case 4:
-				((RadButton)target).Click += new RoutedEventHandler(this.btnCancelValidationsChanges_Click);
-				break;
-			case 5:
-				this.Benchmark = (Grid)target;
-				break;
-			case 6:
-				this.btnSaveFilter = (RadButton)target;
-				this.btnSaveFilter.Click += new RoutedEventHandler(this.btnSaveRolesChanges_Click);
-				break;
-			case 7:
-				((RadButton)target).Click += new RoutedEventHandler(this.btnCancelRolesChanges_Click);
-				break;
-			case 8:
-				this.User = (RadComboBox)target;
-				this.User.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.User_SelectionChanged);
-				break;
-			case 9:
-				this.radComboBox = (RadComboBox)target;
-				this.radComboBox.Loaded += new RoutedEventHandler(this.OnComboBoxLoaded);
-				break;
-			default:
-				this._contentLoaded = true;
-				break;
 			}
 		}
 	}

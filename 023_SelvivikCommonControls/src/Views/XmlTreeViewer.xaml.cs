@@ -16,14 +16,10 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 namespace Selvivik.CommonControls.Views
 {
-	public class XmlTreeViewer : UserControl, IComponentConnector
+	public partial class XmlTreeViewer : UserControl
 	{
 		public XmlTreeViewModel ViewModel;
 		private XmlDocument _xmldocument;
-		internal RadTreeView xTree1;
-		internal TextBox txtXPath;
-		internal WebBrowser xmlViewer;
-		private bool _contentLoaded;
 		public XmlDocument xmlDocument
 		{
 			get
@@ -147,45 +143,6 @@ namespace Selvivik.CommonControls.Views
 				RadTreeViewItem radTreeViewItem = (RadTreeViewItem)e.OriginalSource;
 				ViewerNode viewerNode = (ViewerNode)radTreeViewItem.Tag;
 				this.txtXPath.Text = viewerNode.XPath;
-			}
-		}
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			bool contentLoaded = this._contentLoaded;
-			if (!contentLoaded)
-			{
-				this._contentLoaded = true;
-				Uri resourceLocator = new Uri("/Selvivik.CommonControls;component/views/xmltreeviewer.xaml", UriKind.Relative);
-				Application.LoadComponent(this, resourceLocator);
-			}
-		}
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			int num = connectionId;
-			if (num != 1)
-			{
-				if (num != 2)
-				{
-					if (num != 3)
-					{
-						this._contentLoaded = true;
-					}
-					else
-					{
-						this.xmlViewer = (WebBrowser)target;
-					}
-				}
-				else
-				{
-					this.txtXPath = (TextBox)target;
-				}
-			}
-			else
-			{
-				this.xTree1 = (RadTreeView)target;
-				this.xTree1.Selected += new EventHandler<RadRoutedEventArgs>(this.xTree1_Selected);
 			}
 		}
 	}
