@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.ScheduleView;
 
 namespace Selvivik.CommonControls.Resources.CustomStyles.AppointmentStyle
 {
