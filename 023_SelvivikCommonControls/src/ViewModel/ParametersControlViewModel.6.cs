@@ -16,15 +16,11 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Behaviors;
 using System.Data.SqlClient;
 using Selvivik.Common.Logging;
-using Selvivik.Mctesttoolwebapp.Resources;
-using Selvivik.Data.Bee;
 using System.Windows;
 using System.Windows.Controls;
-using Selvivik.CommonControls.Code.TreeHelpers.Functional;
 using System.ComponentModel.Composition.Primitives;
 using Microsoft.PowerBI.Api.Models;
 using System.CodeDom.Compiler;
-using Selvivik.CommonControls.Model.PDF;
 using System.Drawing.Drawing2D;
 using Microsoft.SqlServer.Server;
 

@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Control;
 using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.Model.Functional.PowerBILocal;
 using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Data;

@@ -4,7 +4,6 @@ using Selvivik.Entities;
 using Selvivik.Common.Configuration;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
-using Selvivik.Data.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,13 +19,11 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Views;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.CommonControls.PropertyView;
 using System.Linq;
 using System.Diagnostics;
 using System.IO.Compression;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Selvivik.CommonControls.Model.DVOConvert;
 using Selvivik.Common.Data.Entities.Export;
 
 namespace Selvivik.CommonControls.ViewModel

@@ -2,12 +2,9 @@ namespace Selvivik.CommonControls.ViewModel
 {
     using Selvivik.ArchitectedInterfaces;
     using Selvivik.CommonControls.Model.Catalog;
-    using Selvivik.CommonControls.Model.Dashboards;
     using Selvivik.CommonControls.Model.Dashboard;
     using Selvivik.CommonControls.Model.DataCompare;
-    using Selvivik.CommonControls.Model.DataCompareScript;
     using Selvivik.CommonControls.Model.Functional;
-    using Selvivik.CommonControls.Model.PerformanceScript;
     using Selvivik.CommonControls.Model.PhysicalQuery;
     using Selvivik.CommonControls.Model.Performance;
     using Selvivik.CommonControls.Model.Report;
@@ -40,7 +37,6 @@ namespace Selvivik.CommonControls.ViewModel
     using System.Runtime.InteropServices;
     using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
     using Selvivik.CommonControls.Model.PowerBI;
-    using Selvivik.CommonControls.Model.PowerBIScript;
 
     public partial class RunHistoryViewModel : SelvivikViewModelBase, IViewModel
     {

@@ -13,9 +13,7 @@ using Selvivik.Data;
 using Selvivik.Common;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Model.LSAT;
 using Newtonsoft.Json;
-using Selvivik.CommonControls.Model.HeadLess;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Helper;
 
