@@ -127,3 +127,11 @@ namespace Telerik.Windows.Controls.ScheduleView
             activeViewDefinition?.GetOrientation() == Orientation.Horizontal ? HorizontalStyle : VerticalStyle;
     }
 }
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>The schedule view's group descriptions, edited in place by its owner.</summary>
+    public class GroupDescriptionCollection : ObservableCollection<GroupDescription>
+    {
+    }
+}
