@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Selvivik.Common.Business;
 using Selvivik.Data;
 using Selvivik.Entities;
 using System.Windows;
@@ -11,7 +10,6 @@ using Newtonsoft.Json;
 using System;
 using System.Xml.Serialization;
 using Selvivik.Common.Configuration;
-using Selvivik.TestPlans.PowerBIRTP.Behaviours;
 #if DAAS_IN_BUILTIN
 using Selvivik.Lib.DAAS;
 

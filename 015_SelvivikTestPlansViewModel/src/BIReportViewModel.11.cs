@@ -9,16 +9,11 @@ using BusinessObjects.DSWS;
 using System.Linq;
 
 using Selvivik.CommonControls;
-using Selvivik.Common.AsyncFactory;
-using Selvivik.Common.Commands;
 using Selvivik.Common.Logging;
-using Selvivik.Common.ReportManagement;
-using Selvivik.Common.TestObjects;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Task;
 using System.Threading.Tasks;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

@@ -16,7 +16,6 @@ using Telerik.Windows.Controls.GridView;
 
 using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model.Report;
-using Selvivik.Common.Orm;
 using Selvivik.Entities;
 
 using System.Threading;

@@ -4,8 +4,6 @@ using Selvivik.Lib;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Selvivik.Entities.ModelAssembler;
-using Selvivik.CommonControls.ViewModel.Report;
 using Selvivik.Common;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
@@ -13,12 +11,9 @@ using Selvivik.Common.Utils;
 using Selvivik.Data;
 using Selvivik.CommonControls.Model.TestPlan;
 using Selvivik.CommonControls.Model.Result;
-using Selvivik.CommonControls.ViewModel.Result;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Model.Browser;
 using Selvivik.CommonControls.Model.Common;
-using Selvivik.Common.ComponentInterfaces;
-using Selvivik.CommonControls.Control.Report;
 
 namespace Selvivik.TestPlans.ViewModel
 {

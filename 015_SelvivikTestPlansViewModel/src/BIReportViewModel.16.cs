@@ -16,18 +16,8 @@ using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.DataService;
-using Selvivik.TestPlans.Entities;
-using Selvivik.TestPlans.Report;
 using Selvivik.TestPlans.Services;
-using Selvivik.TestPlans.Services.Selvivik.TestPlans.Services;
 using Selvivik.TestPlans.Utils;
-using Selvivik.TestPlans.Utils.Tableau;
-using Selvivik.TestPlans.ViewModel.UserControls;
-using Selvivik.TestPlans.ViewModel.UserControls.ConnectionsUserControls;
-using Selvivik.TestPlans.ViewModel.UserControls.DashboardAlertUserControls;
-using Selvivik.TestPlans.ViewModel.UserControls.DashboardUserControls;
-using Selvivik.TestPlans.ViewModel.UserControls.ReportAlertUserControls;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -14,7 +14,6 @@ using Selvivik.CommonControls.Model.Report;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.Events;
 using Selvivik.Data;
 using Selvivik.Lib;
 using Selvivik.Entities;

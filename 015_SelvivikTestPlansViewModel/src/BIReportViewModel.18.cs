@@ -12,7 +12,6 @@ using Selvivik.CommonControls.View;
 using System.Windows;
 using Selvivik.Data;
 using Selvivik.Common.Helper;
-using Selvivik.CommonControls.Command;
 using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
 using Selvivik.CommonControls;

@@ -1,14 +1,12 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
-using Selvivik.Common.Extensions;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -16,8 +16,6 @@ using System.Windows.Controls;
 using System.Threading.Tasks;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Model.Report;
-using Selvivik.Controls.Report;
-using Selvivik.Controls.Charting;
 using Selvivik.Data;
 using Selvivik.Lib;
 using Selvivik.Common.Helper;
@@ -29,7 +27,6 @@ using Selvivik.Common.Logging;
 using window = Selvivik.CommonControls.View.window;
 using fh = Selvivik.Common.Helper;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.EdgeBrowser;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.ExpanderTreeView;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
@@ -14,13 +13,11 @@ using Selvivik.Common.Security;
 using Telerik.Windows.Documents.Spreadsheet;
 using Selvivik.CommonControls;
 using System.Text.RegularExpressions;
-using Selvivik.Common.API;
 using System.Collections.ObjectModel;
 using Selvivik.Common.Behaviors.Commands;
 using Selvivik.CommonControls.Model;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.CommonControls.HTMLExpander;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -3,30 +3,20 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Selvivik.Common;
-using Selvivik.Common.Resources;
 using Selvivik.Lib;
-using Selvivik.Task;
 using Selvivik.Data;
-using Selvivik.Interfaces;
 using Selvivik.Entities;
 using Selvivik.CommonControls;
 using Telerik.Windows.Controls;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Model.NavigationModel;
-using Selvivik.Constants;
 using Selvivik.Controls.Browser.Views;
-using Selvivik.Reporting.BIReports;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Telerik.Windows.Controls.Charting;
-using Selvivik.Reporting.PDF.TableauPdfReports;
-using Selvivik.CommonControls.Utilities;
 using Selvivik.CommonControls.Resources;
-using Selvivik.ViewModelLocator;
-using Selvivik.CommonControls.AutoCRUD;
 using Selvivik.CommonControls.Views;
-using Selvivik.Common.Globalization;
 
 namespace Selvivik.TestPlans.ViewModel
 {

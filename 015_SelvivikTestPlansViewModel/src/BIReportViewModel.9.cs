@@ -1,11 +1,8 @@
 using Selvivik.CommonControls.Model.Report;
-using Selvivik.Common.DAO;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.ViewModel;
-using Selvivik.Task;
 using System;
 
 namespace Selvivik.TestPlans.ViewModel

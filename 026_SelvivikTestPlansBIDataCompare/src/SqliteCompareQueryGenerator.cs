@@ -11,8 +11,6 @@ using Selvivik.CommonControls.Model.Views;
 using Selvivik.CommonControls.View;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Security;
-using Selvivik.Entities.Views;
 using Selvivik.Lib;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -1,14 +1,10 @@
 using Selvivik.CommonControls.Model.Dashboard;
 using Selvivik.Entities;
-using Selvivik.Entities.TestLand;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.TestPlans.Views;
-using Selvivik.Util;
 using System;
 using System.Linq;using System.Text;
 using System.Threading.Tasks;
-using Selvivik.Model;
-using Selvivik.Task.TestDelegate;
 using Selvivik.Common;
 using Selvivik.Utility;
 

@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.Common.GlobalSharedData;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -11,20 +11,14 @@ using Telerik.Windows.Controls;
 using Selvivik.Common.Configuration;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
-using Selvivik.IO;
 using System.Windows.Controls;
 using Selvivik.Common.Logging;
-using Selvivik.Entities.Analysis;
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
-using Selvivik.Entities.Core;
 using Selvivik.Data;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.TestPlans.View;
-using Selvivik.Task.Utils;
-using Selvivik.Data.Core;
-using Selvivik.Task;
 
 namespace Selvivik.TestPlans.ViewModel
 {

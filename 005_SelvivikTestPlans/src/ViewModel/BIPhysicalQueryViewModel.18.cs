@@ -9,7 +9,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Lib;
 using Selvivik.Entities;
-using Selvivik.UIUtils;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 

@@ -13,30 +13,17 @@ using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
-using Selvivik.Common.UI;
 using Selvivik.Data;
-using Selvivik.Data.MDX;
 using Selvivik.Entities;
-using Selvivik.Entities.EAspect;
-using Selvivik.Entities.ETestPlan;
 using Selvivik.Lib;
-using Selvivik.Task.Data;
-using Selvivik.Task.TaskDetail.ViewModel.Component;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.UI.Util;
 using Telerik.Windows.Controls;
 using System.ComponentModel.Composition;
 
 
-using Selvivik.CommonControls.UI.QueryTest;
-using Selvivik.TestPlans.TestAssertions.UI;
-using Selvivik.Data.Math.Statistics;
-using Selvivik.TestPlans.Notification.Model;
 using System.Data.SqlClient;
 using Telerik.Windows.Controls.TransitionEffects;
-using Selvivik.TestPlans.UI;
 using Selvivik.Controls.EdgeBrowser;
-using Selvivik.Common.UI.Model;
 
 using BusinessObjects;
 

@@ -12,7 +12,6 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
 using Selvivik.TestPlans.View;
-using Selvivik.Utils;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls.Model.PhysicalQuery;

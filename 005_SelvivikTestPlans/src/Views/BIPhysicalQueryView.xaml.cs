@@ -1,7 +1,6 @@
 using System.Windows;
 using Telerik.Windows.Controls;
 using Selvivik.Lib;
-using Selvivik.Data.Entities;
 using System.Windows.Controls;
 using System;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Selvivik.Data.View.ViewModel;
 using Selvivik.Entities;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.Lib;
-using Selvivik.Data.Entities;
 using Selvivik.CommonControls.Model.PhysicalQuery;
 
 namespace Selvivik.TestPlans.Views

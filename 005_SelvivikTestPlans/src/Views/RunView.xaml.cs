@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using Microsoft.Expression.Interactivity.Core;
 using System.Windows.Media.Animation;
 using Selvivik.TestPlans.ViewModel;
-using Selvivik.TestPlans.Model;
-using Selvivik.Common.Dataset;
 
 
 

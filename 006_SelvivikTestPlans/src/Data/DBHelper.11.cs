@@ -5,17 +5,14 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using Selvivik.CommonControls.Common;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Common.Data;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Interfaces;
 using System.Text;
 using Selvivik.Common.Logging;
 using System.IO;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
-using Selvivik.Task;
 namespace Selvivik.TestPlans.Data
 {
     public partial class DBHelper

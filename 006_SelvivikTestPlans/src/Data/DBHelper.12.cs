@@ -2,9 +2,6 @@ using Selvivik.CommonControls.Model.FileParser;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;
-using Selvivik.Task.Entities;
-using Selvivik.TestPlans.PowerBIRTP.Logic;
-using Selvivik.TestPlans.PowerBIRTP.ViewModels;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -16,13 +13,10 @@ using System.Data;
 using System.Data.Common;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Converter;
-using Selvivik.Entities.GenAI;
-using Selvivik.CommonControls.Common;
 using Selvivik.CommonControls.Helper;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Enumerations;
 using Selvivik.ArchitectedInterfaces;
 
 namespace Selvivik.TestPlans.Data

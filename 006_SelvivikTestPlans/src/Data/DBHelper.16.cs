@@ -1,6 +1,5 @@
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.CommonControls.Common;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Newtonsoft.Json;

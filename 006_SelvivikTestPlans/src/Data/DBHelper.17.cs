@@ -4,7 +4,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Task;
 using System;
 using System.Data;
 using System.Data.Common;
@@ -14,7 +13,6 @@ using Selvivik.CommonControls.Model.Stress;
 using Selvivik.ArchitectedInterfaces;
 using System.Text;
 using System.Diagnostics;
-using Selvivik.Common.Serializers;
 
 namespace Selvivik.TestPlans.Data
 {

@@ -4,7 +4,6 @@ using Selvivik.Common.Configuration;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Data;
 using Selvivik.Common.Data;
-using Selvivik.Common.Data.Advanced;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 

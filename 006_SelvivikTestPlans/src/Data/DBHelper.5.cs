@@ -13,16 +13,12 @@ using Selvivik.Common.Logging;
 using System.Xml.Serialization;
 using Selvivik.Common;
 using Selvivik.Common.Data;
-using Selvivik.Common.Adapter;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Client;
 using Selvivik.Common.Helper;
 using Newtonsoft.Json;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.Data.JSON.LoadData;
-using Selvivik.Data.JSON;
 
 
 namespace Selvivik.TestPlans.Data

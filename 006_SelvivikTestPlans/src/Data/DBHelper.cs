@@ -9,11 +9,9 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using System.Configuration;
 using Newtonsoft.Json;
-using Selvivik.CommonControls.Reports.PowerBI;
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Controls.Browser;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.Lib.PowerBIStatistics;
 
 namespace Selvivik.TestPlans.Data
 {

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.PowerBIRTP.ViewModel;
-using Selvivik.TestPlans.PowerBIRTP.Model;
-using Selvivik.Lib.Views;
 
 namespace Selvivik.TestPlans.Views
 {

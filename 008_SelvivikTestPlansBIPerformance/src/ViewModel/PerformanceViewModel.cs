@@ -1,13 +1,9 @@
 using Selvivik.CommonControls.Model.Performance;
 using Selvivik.Common;
-using Selvivik.Common.ApplicationData;
-using Selvivik.Common.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Interface;
 using Selvivik.TestPlans.BIPerformance.Data;
 using Selvivik.Entities;
-using Selvivik.Task;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

@@ -9,7 +9,6 @@ using Selvivik.CommonControls;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Common.Helper;
-using Selvivik.Common.Communication;
 using System.IO;
 using Selvivik.CommonControls.Model.Performance;
 using Selvivik.Data;
@@ -21,7 +20,6 @@ using Selvivik.Common.Logging;
 using Microsoft.Win32;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Entities.XmlCustomSerializer;
 using Selvivik.Common;
 
 #endregion // Using Directives

@@ -11,7 +11,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Data.Cognos;
 using Selvivik.Entities;
-using Selvivik.Common.DAO;
 using Selvivik.Common.Logging;
 using System.Xml.Serialization;
 using Selvivik.Common.Exceptions;

@@ -15,7 +15,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
     using Selvivik.Common.Logging;
     using Selvivik.Data;
 
-    using Selvivik.Common.TestStepsTelerik;
     using BusinessObjects.DSWS.Session;
     using Selvivik.Common.Configuration;
 

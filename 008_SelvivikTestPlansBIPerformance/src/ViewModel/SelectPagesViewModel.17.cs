@@ -8,7 +8,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
     using Selvivik.Data;
     using Selvivik.Entities;
     using Selvivik.Lib;
-    using Selvivik.Task;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -16,8 +16,6 @@ using System.Web;
 using Selvivik.Common;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
-using Selvivik.Common.IO;
-using Selvivik.Controller;
 
 using Selvivik.Entities;
 
@@ -27,15 +25,11 @@ using OBJ = System.Collections.Generic.Dictionary<string, object>;
 using Selvivik.Data;
 using BO = Selvivik.Common.Database.BusinessObjectDatabaseConnection;
 using Selvivik.Common.Database;
-using Selvivik.Data.ConnectionPool;
 using Selvivik.CommonControls.Model.Performance;
-using Selvivik.Entities.Reader;
 using Selvivik.Lib;
 using System.Collections.ObjectModel;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Parameters;
-using Selvivik.CommonControls.Common;
 using Telerik.Windows.Controls.Charting;
 using Selvivik.CommonControls.Model.Data;
 using System.Windows.Interop;

@@ -8,15 +8,12 @@ using System.Windows;
 using Selvivik.CommonControls.Model.Performance;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
-using Selvivik.Data.Common;
-using Selvivik.Data.StorageLayer;
 using Selvivik.Entities;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Data;
 
 using Newtonsoft.Json;
-using Selvivik.Data.Mapping;
 using Selvivik.CommonControls.Views;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Lib;

@@ -24,14 +24,10 @@ using Selvivik.Common.Command;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common;
 using Selvivik.CommonControls.Model.Captures;
-using Selvivik.CommonControls.ViewModel.Captures;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Controls.DragDropTree.ViewModels;
-using Selvivik.CommonControls.Views.Schedule;
 using System.Data;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Operations;
-using Selvivik.CommonControls.Views.Capture;
 using Selvivik.CommonControls.Converter;
 using System.Windows;
 

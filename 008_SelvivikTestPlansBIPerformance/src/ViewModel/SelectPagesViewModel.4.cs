@@ -6,15 +6,12 @@ using Selvivik.Controls.Browser;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Plans.BIPerformance;
-using Selvivik.TestPlans.BIPerformance.Plans;
 using Microsoft.Practices.Prism.Commands;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using System.Linq.Expressions;
 using Telerik.Windows.Data;
-using Selvivik.Common.Data.Linq;
 namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {
 	public partial class SelectPagesViewModel : SchedulerViewModelBase, IViewModel

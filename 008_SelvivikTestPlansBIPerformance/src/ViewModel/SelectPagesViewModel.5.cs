@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using System.Security;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism.Commands;
-using Selvivik.TestPlans.Entities;
 
 namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {

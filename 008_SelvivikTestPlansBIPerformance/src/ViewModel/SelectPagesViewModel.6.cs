@@ -1,4 +1,3 @@
-using Selvivik.TestPlans.BIPerformance.Model;
 using Selvivik.Lib;
 using Selvivik.Entities;
 using System;

@@ -4,14 +4,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Constants;
     using Selvivik.Common.Controls;
-    using Selvivik.Common.Data.Utils;
     using Selvivik.Common.Events;
     using Selvivik.Common.Helper;
     using Selvivik.Common.Logging;
-    using Selvivik.CommonControls.HelperClasses;
     using Selvivik.CommonControls.Model.Performance;
     using Selvivik.CommonControls.ViewModel;
-    using Selvivik.CommonControls.ViewModel.Performance;
     using Selvivik.Entities;
     using Selvivik.Lib;
     using System;

@@ -13,25 +13,15 @@ using Selvivik.CommonControls.Model.Cognos;
 using Selvivik.CommonControls.Model.InfoAsset;
 using Selvivik.CommonControls.Model.Performance;
 using Selvivik.CommonControls.Model.SSRS;
-using Selvivik.CommonControls.Templates;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.CognosLib;
-using Selvivik.Lib.InfoAssetLib;
 using Selvivik.Lib.Models;
-using Selvivik.Lib.MSTRLib;
-using Selvivik.Lib.PowerBILib;
-using Selvivik.Lib.SSRSLib;
-using Selvivik.Lib.TableauLib;
-using Selvivik.Lib.Tools;
 using Selvivik.TestPlans.Views;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using static Selvivik.Lib.NativeImports;
 using Selvivik.CommonControls.Model.SAP;
-using Selvivik.Lib.SAPLib;
-using Selvivik.CognosClientLib;
 
 namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {

@@ -5,7 +5,6 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Data;
 using Selvivik.Lib;
 using Selvivik.Entities;
-using Selvivik.Utils;
 using Microsoft.Practices.Prism;
 using Newtonsoft.Json;
 using System;

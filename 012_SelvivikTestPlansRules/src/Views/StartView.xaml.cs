@@ -1,7 +1,5 @@
 using Selvivik.CommonControls;
 using Selvivik.Entities;
-using Selvivik.TestPlans.DataComparison.AzureML;
-using Selvivik.TestPlans.Rules.Model;
 using Selvivik.TestPlans.Rules.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

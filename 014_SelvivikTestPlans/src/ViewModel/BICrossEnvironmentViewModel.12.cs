@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.Lib;
-using Selvivik.Data.BI;
 using Selvivik.Entities;
 using System.Collections.Generic;
 using System.Windows;

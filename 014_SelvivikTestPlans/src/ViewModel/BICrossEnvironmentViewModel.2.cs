@@ -1,28 +1,15 @@
-using Selvivik.BIAutomation.Framework;
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.Common.Extensions;
-using Selvivik.Common.IO;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
-using Selvivik.Contracts.OPTICS;
 using Selvivik.Entities;
 using Selvivik.Framework;
 using Selvivik.Lib;
-using Selvivik.Reporting.Core.TCReport;
-using Selvivik.Reporting.Core.TPReport;
-using Selvivik.ExtensionMethods;
-using Selvivik.SapBOPlatform.ServiceDefinitions;
-using Selvivik.TestPlans.Common;
-using Selvivik.TestPlans.IO;
-using Selvivik.TestPlans.OPTICS;
-using Selvivik.TestPlans.Resources;
 using Selvivik.TestPlans.Views;
-using Selvivik.Utils;
 using DiffPlex.DiffBuilder;
 using DiffPlex.DiffBuilder.Model;
 using ICSharpCode.AvalonEdit;
@@ -38,17 +25,11 @@ using System.Text;
 using System.Xml;
 using BOEWS = Selvivik.TestPlans.SAP.WS.SapBOPlatform.BOEWS;
 using System.Data.SqlClient;
-using Selvivik.BIAutomation.Framework.Contracts;
 using DHA = DiffPlex.DiffBuilder.Model;
 using Selvivik.TestPlans.BIDataCompare;
 using Result_Difference = Selvivik.CommonControls.Model.Catalog.Result_Difference;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.SapBOPlatform.ServiceDefinitions.ServiceInfoStore.RetrievalService;
 using Microsoft.Win32;
-using Selvivik.RepositoryClasses;
-using Selvivik.ConnectionManager;
-using Selvivik.Entities.ReportServer;
-using Selvivik.TestPlans.TestCaseConfig.Access;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -1,7 +1,4 @@
 #region 
-using Selvivik.BI.DataLoader.Data;
-using Selvivik.BusinessObjects.DSWS.Session;
-using Selvivik.CommonControls.Dialog;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.CommonControls.Model.Grouping;
@@ -9,14 +6,10 @@ using Selvivik.CommonControls.Model.Run;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
-using Selvivik.Common.Encryption;
 using Selvivik.Common.Logging;
 using Selvivik.Core;
-using Selvivik.Engine.Report;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.QV.Data;
-using Selvivik.QV.Entities;
 using Selvivik.TestPlans.Data;
 using Selvivik.TestPlans.Views;
 using DiffPlex.Wpf.Controls;

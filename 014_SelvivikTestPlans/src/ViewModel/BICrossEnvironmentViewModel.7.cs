@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Catalog.ViewModel;
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
@@ -8,11 +7,7 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 
-using Selvivik.Task;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Interfaces;
-using Selvivik.TestPlans.Models;
-using Selvivik.TestPlans.Model;
 using Microsoft.Expression.Interactivity.Core;
 using System;
 using System.Collections.Generic;

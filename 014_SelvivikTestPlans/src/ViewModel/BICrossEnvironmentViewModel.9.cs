@@ -1,16 +1,10 @@
-using Selvivik.CommonControls.Behaviors;
 using Selvivik.CommonControls.Model.Catalog;
-using Selvivik.CommonControls.ViewModels;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
-using Selvivik.DataContracts.Response;
 using Selvivik.Lib;
-using Selvivik.Task;
-using Selvivik.DataCompare;
-using Selvivik.DataCompare.Plugins;
 using Selvivik.Entities;
 using ICSharpCode.AvalonEdit;
 using Microsoft.Win32;
@@ -25,11 +19,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.CommonControls.Interfaces;
 using Selvivik.TestPlans;
 using BusinessObjects.DSWS.Session;
-using Selvivik.BIData;
-using Selvivik.TestPlans.DataModels.BIDataCompare;
 namespace Selvivik.TestPlans.ViewModel;
 
 public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase

@@ -1,16 +1,12 @@
 namespace Selvivik.TestPlans.ViewModel
 {
-    using Selvivik.Architected;
     using Selvivik.CommonControls;
     using Selvivik.CommonControls.Model;
     using Selvivik.CommonControls.Model.Catalog;
     using Selvivik.CommonControls.Views;
     using Selvivik.Data;
-    using Selvivik.Data.BIXML;
     using Selvivik.Entities;
     using Selvivik.Lib;
-    using Selvivik.Lib.LogViewerActions;
-    using Selvivik.Response;
     using Selvivik.TestPlans.View;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

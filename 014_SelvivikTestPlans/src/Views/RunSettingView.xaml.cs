@@ -1,8 +1,6 @@
-using Selvivik.CommonControls.MetadataManager;
 using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.Entities;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Model;
 using Selvivik.TestPlans.ViewModel;
 using System;
 using System.ComponentModel;

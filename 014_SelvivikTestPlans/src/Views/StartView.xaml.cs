@@ -1,8 +1,5 @@
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Data.ConnectionHandler;
-using Selvivik.Data.CustomException;
-using Selvivik.Data.Utilities;
 using Selvivik.Entities;
 using Selvivik.Entities.Interfaces;
 using Selvivik.TestPlans.ViewModel;

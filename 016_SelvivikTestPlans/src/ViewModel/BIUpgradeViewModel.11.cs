@@ -6,13 +6,8 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.CommonControls.Model.Upgrade;
     using Selvivik.CommonControls.ViewModel;
     using Selvivik.Entities;
-    using Selvivik.Entities.Core;
     using Selvivik.Entities.TaskGalery;
     using Selvivik.Lib;
-    using Selvivik.Lib.Licensing;
-    using Selvivik.Lib.Util;
-    using Selvivik.Task.Atomic;
-    using Selvivik.TestPlans.Model;
     using System;
     using System.Linq;
     using System.Threading.Tasks;

@@ -13,7 +13,6 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.Common.Data.Providers;
 using System.Web;
 
 namespace Selvivik.TestPlans.ViewModel

@@ -4,14 +4,11 @@ using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.CoreUILib;
 
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Interfaces;
 using Selvivik.Lib;
-using Selvivik.TestPlans.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,24 +2,13 @@
 
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Upgrade;
-using Selvivik.CommonControls.Views.Common.Wizard;
-using Selvivik.CommonControls.Views.Upgrade;
-using Selvivik.CommonControls.WizardControl;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.ConnectionModel;
-using Selvivik.Common.Data.BI;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Plugins.BIUpgrade;
-using Selvivik.Plugins.Semosy.Tableau.Swagger;
-using Selvivik.PropertyGrid;
-using Selvivik.Task;
-using Selvivik.Task.Extraction;
-using IB.SL.ReportDebug;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

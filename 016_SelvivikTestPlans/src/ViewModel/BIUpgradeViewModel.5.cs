@@ -1,4 +1,3 @@
-using Selvivik.BI;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.Lib;

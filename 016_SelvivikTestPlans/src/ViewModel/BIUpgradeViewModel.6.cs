@@ -1,12 +1,9 @@
 using Selvivik.Data;
 using System;
 using System.Windows;
-using Selvivik.Exceptions;
 using System.Windows.Input;
 using Selvivik.Lib;
 using Selvivik.Entities;
-using Selvivik.Data.Util;
-using Selvivik.Lib.Actions;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -3,7 +3,6 @@ using Selvivik.Common.Api;
 using Selvivik.Common.Api.Upgrade;
 using Selvivik.Common.Data;
 using Selvivik.Common.Engine;
-using Selvivik.Common.Engine.Data;
 using Selvivik.Common.Engine.Scheduler;
 using Selvivik.Common.Exceptions;
 using Selvivik.Common.Helper;
@@ -13,11 +12,7 @@ using Selvivik.Entities;
 using Selvivik.TestPlans;
 using Selvivik.TestPlans.Data;
 using Selvivik.TestPlans.Helpers;
-using Selvivik.TestPlans.Messaging;
 using Selvivik.TestPlans.View;
-using Selvivik.TestPlans.View.TestPlans;
-using Selvivik.TestPlans.Ignite;
-using Selvivik.Task;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -30,8 +25,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.Utils;
-using Selvivik.TestPlans.Services.Shared;
-using Selvivik.TestPlans.Services.Common;
 
 namespace Selvivik.TestPlans.ViewModel
 {

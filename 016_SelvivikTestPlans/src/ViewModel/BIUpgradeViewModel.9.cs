@@ -17,7 +17,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Upgrade;
 using Microsoft.Win32;
-using Selvivik.TestPlans.BI;
 
 #endregion
 

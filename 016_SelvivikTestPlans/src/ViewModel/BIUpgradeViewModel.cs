@@ -6,21 +6,13 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using static Selvivik.Common.DelegateFactory;
-using Selvivik.Common.Extensions;
 using Selvivik.Common.Helper;
-using Selvivik.CommonControls.AboutWindow;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Upgrade;
-using Selvivik.CommonControls.ValueEditor;
 using Selvivik.CommonControls.Views;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Task.DataCompare.SAPTableau;
-using Selvivik.Task.Lib;
-using Selvivik.Task.Service;
-using Selvivik.TestPlans.ViewModel.Helper;
 using Telerik.Windows.Controls;
-using Selvivik.TestPlans.ViewModel.Upgrade;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 
 namespace Selvivik.TestPlans.ViewModel

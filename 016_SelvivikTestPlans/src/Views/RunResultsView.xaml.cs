@@ -11,7 +11,6 @@ using System.Xml;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.TestPlans.Models;
 using Selvivik.CommonControls.Views;
 using Selvivik.TestPlans.ViewModel;
 namespace Selvivik.TestPlans.Views

@@ -19,7 +19,6 @@ using Selvivik.Data;
 using System.Windows;
 using Telerik.Windows.Controls.Data.DataForm;
 
-using Selvivik.TestPlans.Events;
 
 using Selvivik.Common.Data;
 

@@ -3,7 +3,6 @@ using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.Model;
 using System;
 using System.ComponentModel.Composition;
 using System.Data;

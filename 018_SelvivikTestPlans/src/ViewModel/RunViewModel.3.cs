@@ -3,7 +3,6 @@ using System.Linq;
 using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
-using Selvivik.Data.DataSources;
 using Selvivik.Entities;
 using Selvivik.Lib;
 

@@ -10,7 +10,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Common.Runtime;
 using Selvivik.CommonControls.Model.SubjectArea;
 using ASub = Selvivik.CommonControls.Model.SubjectArea;
 using VSub = Selvivik.CommonControls.Views;

@@ -14,11 +14,9 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Controls;
 using Selvivik.TestPlans.Data;
 using Selvivik.Common;
 using CommonTaskEntities = Selvivik.Common.CommonTaskEntities;
-using Selvivik.Task;
 using System.Data.Common;
 using System.Linq.Expressions;
 

@@ -12,7 +12,6 @@ using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
-using Selvivik.Data.SchedulerRestClient;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans;

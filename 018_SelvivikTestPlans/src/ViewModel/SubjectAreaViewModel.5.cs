@@ -9,7 +9,6 @@ using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.DataSettings;
 using Selvivik.Common.Data;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.TestPlans.Data;

@@ -1,6 +1,5 @@
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Wpf.Behaviors;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.Object_List;
 using Selvivik.CommonControls.Model.SubjectArea;
@@ -8,8 +7,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.InfaHelper;
-using Selvivik.TestPlans.TabControl_TestPlan_Tc;
 using Selvivik.TestPlans.ViewModel;
 using System;
 using System.Data;

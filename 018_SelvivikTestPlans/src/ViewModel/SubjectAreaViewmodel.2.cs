@@ -15,7 +15,6 @@ using Selvivik.Common.Data;
 using Telerik.Windows.Controls;
 using Selvivik.Data;
 using Selvivik.TestPlans.Data;
-using Selvivik.Task;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Common.Logging;

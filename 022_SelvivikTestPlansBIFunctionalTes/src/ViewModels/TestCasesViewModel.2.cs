@@ -10,14 +10,9 @@ using Selvivik.Common.Events;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows;
-using Selvivik.Common.Settings;
-using Selvivik.Common.Async;
 using System.Threading.Tasks;
 using Selvivik.CommonControls.Model.Functional;
 using System.Data;
-using Selvivik.Common.Console;
-using Selvivik.Common.Array;
-using Selvivik.Tableau.Helpers;
 using System.Runtime.CompilerServices;
 using Selvivik.Common.Behaviors;
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels

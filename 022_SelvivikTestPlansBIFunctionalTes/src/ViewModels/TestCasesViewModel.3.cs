@@ -12,7 +12,6 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
     using Selvivik.Controls.XmlSerializer;
     using Selvivik.Data;
     using Selvivik.Entities;
-    using Selvivik.TestExecutionEngine.WorkFlowBoard;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;

@@ -19,17 +19,14 @@ using Selvivik.Data;
 using Selvivik.Common.Data;
 using Telerik.Windows.Controls.Diagrams;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Services;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Events;
 using Newtonsoft.Json;
-using Selvivik.CommonControls.Utilities;
 using Microsoft.Practices.Prism.Commands;
 using System.Threading;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.TestPlans.BIFunctionalTestPlan.Data;
-using Selvivik.CommonControls.Behaviors;
 using Telerik.Windows.Diagrams.Core;
 using Selvivik.TestPlans.BIFunctionalTestPlan.Views;
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels

@@ -6,7 +6,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.View.Base;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.CommonControls.Views;
 using Selvivik.Controls.Browser;

@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
-using Selvivik.TestPlans.BIFunctionalTestPlan.Model;
 using Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels;
 using Telerik.Windows.Controls.Diagrams;
 using System;

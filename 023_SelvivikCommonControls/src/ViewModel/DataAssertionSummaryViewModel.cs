@@ -1,7 +1,5 @@
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.Properties;
-using Selvivik.CommonControls.Views.Functional;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Common.Configuration;

@@ -1,4 +1,3 @@
-using Selvivik.PowerBIApis.Model;
 using System;
 using R = Selvivik.Common.Resources;
 using Telerik.Windows.Controls;
@@ -16,17 +15,13 @@ using System.Threading.Tasks;
 using Selvivik.Common.Logging;
 using Telerik.Windows.Data;
 using Rules;
-using Selvivik.CommonApiResults;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Converter;
-using Selvivik.CommonControls.Interfaces;
 using Selvivik.CommonControls.Controls;
 using Selvivik.Common.Behaviors;
-using Selvivik.CommonControls.Mapper;
 using CefSharp;
 using System.Windows.Documents;
-using Selvivik.PowerBIApis;
 
 namespace Selvivik.CommonControls.ViewModel
 {

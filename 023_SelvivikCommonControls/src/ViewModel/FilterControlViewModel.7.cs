@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using Selvivik.Common.UI.Models;
 using Selvivik.Entities;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.Functional;

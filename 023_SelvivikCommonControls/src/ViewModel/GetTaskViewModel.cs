@@ -2,7 +2,6 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Views;
-using Selvivik.CommonControls.Views.Functional;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;

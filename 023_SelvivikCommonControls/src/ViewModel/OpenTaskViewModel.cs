@@ -17,7 +17,6 @@ using Selvivik.Data;
 using Selvivik.Common.Events;
 using Selvivik.Controls.Browser;
 using Selvivik.Controls.EdgeBrowser;
-using Selvivik.ArchitectedInterfaces.Constants;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using System.Linq.Expressions;

@@ -4,15 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.CommonControls.View.Util;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Services;
-using Selvivik.CommonControls.Util;
 using Selvivik.CommonControls.View;
 using Selvivik.Common.Command;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
-using Selvivik.Lib.Utils;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 

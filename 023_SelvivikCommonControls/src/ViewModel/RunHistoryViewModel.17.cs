@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Selvivik.CommonControls.Commands;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data;

@@ -14,7 +14,6 @@ using Selvivik.CommonControls.Model.DataCompare;
 
 using Selvivik.Common.Logging;
 
-using Selvivik.Common.AgentModel;
 using Selvivik.Common.Command;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Selvivik.Common.Controls;
@@ -24,7 +23,6 @@ using Selvivik.Entities;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.Common.Crypto;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.CommonControls.Model.Dashboard;

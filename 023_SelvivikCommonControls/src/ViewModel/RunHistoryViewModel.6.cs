@@ -22,7 +22,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Common;
 
 using System.Web;
-using Selvivik.Common.Struct;
 using System.Timers;
 using System.Web.Services.Description;
 using System.Data.SqlClient;

@@ -1,6 +1,5 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.UserControls.Functional.DataTasks.Assertion;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;

@@ -14,10 +14,8 @@ using Newtonsoft.Json;
 using System.Text;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
-using Selvivik.CommonControls.Misc;
 using Selvivik.Common;
 using System.Threading.Tasks;
-using Selvivik.CommonControls.Messaging;
 using Selvivik.CommonControls.Model;
 
 using PBIViz = Selvivik.Entities.VizObject;

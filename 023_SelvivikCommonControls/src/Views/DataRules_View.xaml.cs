@@ -1,5 +1,4 @@
 using Selvivik.CommonControls.ViewModel;
-using Selvivik.CommonControls.ViewModel.PowerBI;
 using Selvivik.Entities;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
@@ -8,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.ViewModel.DataRule;
 using Telerik.Windows.Controls.GridView;
 
 

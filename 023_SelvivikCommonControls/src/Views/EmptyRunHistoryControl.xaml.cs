@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows;
-using Selvivik.Entities.Impl;
 
 namespace Selvivik.CommonControls.Views
 {

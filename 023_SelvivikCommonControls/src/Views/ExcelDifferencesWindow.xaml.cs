@@ -1,6 +1,5 @@
 using System.Web;
 using System.Windows;
-using Selvivik.CommonControls.ViewModels;
 using Selvivik.CommonControls.Views;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 

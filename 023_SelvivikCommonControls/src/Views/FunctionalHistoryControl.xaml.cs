@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Selvivik.CommonControls.ViewModels;
 
 namespace Selvivik.CommonControls.Views
 {

@@ -22,8 +22,6 @@ using Telerik.Windows.Documents.Fixed.Text;
 using Selvivik.Lib;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
-using Selvivik.Common.Performance;
-using Selvivik.ArchitectedInterfaces.Interfaces;
 using Selvivik.CommonControls.Model.Summary;
 using Selvivik.Common;
 

@@ -12,7 +12,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using System.ComponentModel.Composition;
 using Selvivik.Common.Events;
-using UniversalVerificationClasses;
 using Rules;
 using Rule = Selvivik.Lib.Rule;
 

@@ -10,8 +10,6 @@ using System.Windows;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.QueryEditor;
-using Selvivik.CommonControls.UserControls.DataAccess;
 using System.Windows.Documents;
 
 namespace Selvivik.CommonControls.Views

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using Selvivik.Entities;
-using Selvivik.Plugin.UserInterface;
-using Selvivik.Plugin.Model.Tableau;
 using Selvivik.CommonControls.Model.Tableau;
 using Telerik.Windows.Data;
 using Selvivik.ArchitectedInterfaces;

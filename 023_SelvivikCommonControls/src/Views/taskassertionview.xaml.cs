@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Entities;
-using Selvivik.Plugin.Model;
-using Selvivik.Plugin.UserInterface;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.CustomControls;
 using Selvivik.Lib;
 using Selvivik.CommonControls.Model.Tableau;
-using Selvivik.Data.Management;
 
 namespace Selvivik.CommonControls.Views
 {

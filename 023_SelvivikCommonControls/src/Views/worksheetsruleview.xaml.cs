@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Entities;
-using Selvivik.Plugin.Model.Tableau;
-using Selvivik.Plugin.UserInterface;
 using Selvivik.CommonControls.Model.Tableau;
 using Selvivik.CommonControls.ViewModel;
 namespace Selvivik.CommonControls.Views

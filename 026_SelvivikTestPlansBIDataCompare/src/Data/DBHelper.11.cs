@@ -11,7 +11,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Selvivik.Common.Data.General;
 using Selvivik.Common.Logging;
 
 namespace Selvivik.TestPlans.BIDataCompare.Data

@@ -6,7 +6,6 @@ using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Models.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Security;
 using System;
 using System.Data;
 using System.Data.Common;

@@ -1,12 +1,9 @@
-using Selvivik.AutomationServer.Data;
 using Selvivik.AutomationServer.Tasks;
 using Selvivik.AutomationServer.Tasks.Datacompare;
-using Selvivik.AutomationServer.Utilities;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.Common.Extensions;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -4,7 +4,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
-using Selvivik.Lib.Data;
 using System;
 using System.Data.Common;
 using System.Globalization;
@@ -13,7 +12,6 @@ using System.Windows;
 using Selvivik.Data;
 using Selvivik.CommonControls.Model.DataCompare;
 using System.Security.Cryptography;
-using Selvivik.Common.Helper.DataCompare;
 
 namespace Selvivik.TestPlans.BIDataCompare.Data
 {

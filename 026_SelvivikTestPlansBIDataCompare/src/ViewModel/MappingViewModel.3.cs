@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Common.Events;
 using Selvivik.CommonControls.Model;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
@@ -14,8 +13,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Utils;
 using Selvivik.Entities;
-using Selvivik.Entities.Helper;
-using Selvivik.Lib.Common.Utils;
 using System.Threading.Tasks;
 #endregion
 

@@ -12,8 +12,6 @@ using Selvivik.CommonControls.Helper;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Controls;
-using Selvivik.Data.Models;
-using Selvivik.Data.Utils;
 using Selvivik.Entities;
 using static Selvivik.Common.Controls.RadWindowConfirmation;
 

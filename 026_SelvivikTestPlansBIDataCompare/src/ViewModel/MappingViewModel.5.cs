@@ -1,12 +1,10 @@
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Entities;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using Selvivik.Data;
-using Selvivik.DataCompare;
 using Selvivik.Entities;
 using System;
 using System.Collections.Generic;

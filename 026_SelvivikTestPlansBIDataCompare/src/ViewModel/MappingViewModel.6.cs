@@ -2,26 +2,19 @@ using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Data.Common;
 using Selvivik.Entities;
 using System;
 using System.Linq;
-using Selvivik.Common.Service;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
-using Selvivik.Data.Adapter;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
-using Selvivik.Data.Common.Helper;
 using Selvivik.CommonControls.Model.ScriptDataStore;
 using System.Windows;
 using Newtonsoft.Json;
-using Selvivik.CommonControls.Common.Validation;
 using System.Web;
 using System.Threading;
 using System.Runtime.Remoting.Channels;
-using Selvivik.Metadata;
-using Selvivik.Entities.Web;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -1,6 +1,5 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Crypto;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
 using Selvivik.Common.Exceptions;

@@ -1,13 +1,9 @@
 using Selvivik.Common.Core.BIHelper;
 using Selvivik.Common.Core.BIHelper.Model.AnalyticsCloud;
-using Selvivik.Common.Core.BIHelper.SqlParser;
-using Selvivik.Common.Core.W3ViewModels.Utils;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.Views;
 using Selvivik.Entities;
-using Selvivik.Lib.Utils;
-using Selvivik.TestLib.ViewModel.Tasks;
 using Selvivik.TestPlans.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Win32;

@@ -8,14 +8,12 @@ using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.Setup;
 using Selvivik.Common.Behaviors;
 using Selvivik.Entities;
-using Selvivik.Task.Model;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Selvivik.Data;
 using Selvivik.TestPlans.BIDataCompare.Views;
 using Selvivik.Common;
 using Selvivik.Lib;
-using Selvivik.Lib.BI;
 using Selvivik.Common.Events;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -14,20 +14,12 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Behaviors;
 using Selvivik.CommonControls.Helper;
 using Selvivik.CommonControls.Model.BI;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Views;
-using Selvivik.CommonControls.Views.Filters;
-using Selvivik.Data.BIConnection.Helpers;
 using Selvivik.Entities;
-using Selvivik.TaskExecuter;
 using Selvivik.TestPlans.BIDataCompare.Behaviors;
-using Selvivik.TestPlans.BIDataCompare.DataConfig;
-using Selvivik.TestPlans.BIDataCompare.Model;
-using Selvivik.TestPlans.BIDataCompare.Model.Behaviors;
-using Selvivik.TestPlans.BIDataCompare.Model.BI;
 using Selvivik.TestPlans.BIDataCompare.Views;
 
 
@@ -54,7 +46,6 @@ using Selvivik.Entities;
 
 using Selvivik.CommonControls.Model.DataCompare;
 using Telerik.Windows.Controls;
-using Selvivik.Data.BIConnection.Helpers;
 
 
 

@@ -1,4 +1,3 @@
-using Selvivik.TestPing.ViewModel;
 using Selvivik.Entities;
 using Microsoft.Practices.Prism.Commands;
 using System;

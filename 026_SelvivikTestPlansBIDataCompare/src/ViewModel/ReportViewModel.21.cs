@@ -23,13 +23,9 @@ using Selvivik.Common;
 using System.Security.Policy;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.ChartView;
-using Customers.Common;
-using Selvivik.Entities.Validation;
 using System.Windows.Controls;
-using Selvivik.Common.SessionManager;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
-using Selvivik.Common.Config;
 using Selvivik.CommonControls.Model.DataCompare;
 using System.Web.UI.WebControls;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -9,8 +9,6 @@ using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.WorkerThread;
-using Selvivik.CommonControls.Events.DataCompare;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;

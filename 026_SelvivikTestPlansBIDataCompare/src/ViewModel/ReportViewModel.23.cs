@@ -17,14 +17,9 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.BIEngine.BusinessObject;
-using Selvivik.CommonControls.BIEngine.Tableau;
-using Selvivik.CommonControls.BIModel;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Data;
-using Selvivik.TestPlans.BIDataCompare.Properties;
-using Selvivik.TestPlans.BIDataCompare.Utils;
 
 using Excel = Telerik.Windows.Documents.Spreadsheet.Model;
 

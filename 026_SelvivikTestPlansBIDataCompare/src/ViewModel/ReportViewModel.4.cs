@@ -13,9 +13,6 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
-using BIDataCompare.Views;
-using Selvivik.CommonControls.Data.DataTestingData;
-using Selvivik.TestPlans.BIDataCompare.Helper;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -1,35 +1,20 @@
 using System;
 using Selvivik.Common;
 using Selvivik.Common.Data;
-using Selvivik.Common.Data.Reports;
-using Selvivik.Common.Data.TestPlan;
 
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Lib.BO;
-using Selvivik.Lib.Reports;
-using Selvivik.Lib.TestPlan;
-using Selvivik.Lib.Tasks;
 using Telerik.Windows.Controls;
 
-using Selvivik.Lib.Utils;
-using Selvivik.Lib.Reports.BO;
-using Selvivik.Lib.DataSource.BO;
 using Selvivik.Lib.BO.Entities;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Windows;
-using Selvivik.Lib.QueryManager.SQLServer;
-using Selvivik.Lib.DFT.BO;
-using Selvivik.Lib.CommonControls;
 using Selvivik.CommonControls;
-using Selvivik.Entities.Commands;
 using Telerik.Windows.Data;
 using System.Resources;
-using Selvivik.Lib.BA;
 using Microsoft.PowerBI.Api.Models;
-using Selvivik.BI;
-using Selvivik.TestPlans.BIDataCompare.Properties;
 using System.IO.MemoryMappedFiles;
 using static Selvivik.Lib.BO.Entities.DBSourceConnection;
 using System.Dynamic;

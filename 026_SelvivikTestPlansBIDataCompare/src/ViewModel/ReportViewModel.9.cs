@@ -1,27 +1,10 @@
-using Selvivik.Common.Activities.BIDataCompareLib;
-using Selvivik.Common.Entities.BusinessInsightsModel;
-using Selvivik.Common.Entities.FnModel;
-using Selvivik.Common.Entities.Light;
-using Selvivik.Common.Entities.Model;
-using Selvivik.Common.TestPlans.BIDataCompare.ChangeAnalyzer;
-using Selvivik.Common.TestPlans.BIDataCompare.Model;
-using Selvivik.Connect;
 using Selvivik.Entities;
-using Selvivik.TestPlans.BIDataCompare.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Helper;
-using Selvivik.Common.TestPlans.BIDataCompare.Client;
-using Selvivik.Common.TestPlans.Model;
-using Selvivik.Unitesk.Client.Services.Models;
 using static Selvivik.Common.Helper.MSDExtentions;
-using Selvivik.TestPlans.BIDataCompare.Helpers;
-using Selvivik.TestPlans.BIDataCompare.CustomControl;
-using Selvivik.Common.TestPlans.BIDataCompare.BIModel;
-using Selvivik.Lib.DataStore.OnPremise;
-using Selvivik.TestPlans.BIDataCompare.Filter;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

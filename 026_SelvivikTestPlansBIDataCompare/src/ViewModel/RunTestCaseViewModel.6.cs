@@ -11,20 +11,13 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.BusinessObjects;
-using Selvivik.BusinessObjects.Software;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Cryptography;
 using Selvivik.Common.Data;
-using Selvivik.Common.Data.DbHelpers;
 using Selvivik.Common.Events;
 using Selvivik.Common.Exceptions;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Software;
-using Selvivik.Common.Web;
-using Selvivik.Controls.BIExecutor;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.ViewModel;
@@ -32,11 +25,8 @@ using Selvivik.CommonControls.Views;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.BIDataCompare.Executors;
-using Selvivik.PowerBI.API;
 using Telerik.Windows.Controls;
 using IDataCompareService = Selvivik.TestPlans.BIDataCompare.Reference.IDataCompareService;
-using Selvivik.Controls.BIExecutor.Model;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -1,14 +1,11 @@
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.Settings;
 using Selvivik.CommonControls.Views;
-using Selvivik.CommonPrism.Modularity;
 using Selvivik.Data.Helper;
-using Selvivik.Data.Reporter;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.BIDataCompare.Models;
 using Selvivik.TestPlans.BIDataCompare.Views;
-using Selvivik.Tasks.Core;
 using Microsoft.Win32;
 using Selvivik.Common.Behaviors;
 using System;

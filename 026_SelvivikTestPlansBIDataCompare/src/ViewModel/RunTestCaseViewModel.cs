@@ -10,7 +10,6 @@ using Selvivik.Common.StaticClasses;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Task.TestTask;
 using Selvivik.TestPlans.BIDataCompare.Data;
 using Selvivik.TestPlans.BIDataCompare.Views;
 using Snowflake.Data.Core;
@@ -31,7 +30,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using Selvivik.Controls.Services;
 using System.Xml;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -5,17 +5,12 @@ using Selvivik.Common.Controls;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.SourceSoftware;
 using Selvivik.CommonControls.Model.DataCompare;
 
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Entities.EtlEntities;
 using Selvivik.Entities.SourcesSoftware.HOPSAndDAC;
-using Selvivik.Entities.SourcesSoftware.SAPBODSAndIPS;
-using Selvivik.Entities.SourcesSoftware.SAPHANAModel;
-using Selvivik.Entities.SourcesSoftware.SAPNetWeaverModel;
-using Selvivik.Entities.SourcesSoftware.Tableau;
 using Selvivik.Lib;
 using Selvivik.TestPlans.BIDataCompare.Data;
 using System;

@@ -16,7 +16,6 @@ using Selvivik.CommonControls.Model.RecordCount;
 using Selvivik.CommonControls.Model.Abstract;
 using Selvivik.CommonControls.Model.SAP;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Commands;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;

@@ -16,7 +16,6 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Entities;
 using Selvivik.Data;
-using Selvivik.Common.Globalization;
 using System.Runtime.CompilerServices;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -1,9 +1,5 @@
-using Selvivik.BIDataCompare.BI;
 using Selvivik.Common;
-using Selvivik.Common.Schema;
-using Selvivik.Controls.ExpertControls;
 using Selvivik.Entities;
-using Selvivik.TestPlans.BIDataCompare.VisualAggregator;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.PowerBI.Api;
 using Microsoft.Rest;

@@ -6,7 +6,6 @@ using Selvivik.CommonControls;
 using Selvivik.Common.Helper;
 using System.Windows.Threading;
 using Selvivik.Entities;
-using Selvivik.BIDataCompare.IConnector;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

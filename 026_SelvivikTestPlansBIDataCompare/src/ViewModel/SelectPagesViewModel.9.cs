@@ -3,10 +3,8 @@ using System;
 using Selvivik.Entities;
 using Selvivik.CommonControls.Views;
 using System.Windows;
-using Selvivik.Task;
 using Selvivik.Lib;
 using Telerik.Windows.Controls;
-using Selvivik.Common.Commands;
 using Selvivik.CommonControls.Model;
 
 using Selvivik.Common.Logging;
@@ -15,8 +13,6 @@ using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common.Behaviors;
 using System.Windows.Controls;
 using Selvivik.Common.Events;
-using Selvivik.TestPlans.Model;
-using Selvivik.TestPlans.BIDataCompare.View;
 using Selvivik.Data;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

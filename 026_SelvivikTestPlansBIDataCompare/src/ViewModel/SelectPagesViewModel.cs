@@ -1,7 +1,5 @@
-using Selvivik.BIDataCompare.ViewModel;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.PipeLineRuns;
-using Selvivik.CommonControls.UserControls;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
@@ -9,13 +7,9 @@ using Selvivik.Controls;
 using Selvivik.Controls.EdgeBrowser;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Templating;
-using Selvivik.Error;
 using Selvivik.Framework;
-using Selvivik.Framework.Export;
 using Selvivik.TestPlans;
 using Selvivik.TestPlans.ViewModel;
-using Selvivik.Common.RunningContext;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -28,7 +22,6 @@ using System.Linq.Expressions;
 using System.Web;
 using System.Windows;
 using System.Windows.Input;
-using Selvivik.Common.MessagePublisher;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -1,17 +1,9 @@
 using System;
-using Selvivik.Common.Logger;
-using Selvivik.Common.Model;
 using Selvivik.Common;
 using Newtonsoft.Json;
-using Selvivik.Common.BI;
 using Selvivik.Common.Helper;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Entities;
-using Selvivik.TestPlans.BIDataCompare.View;
-using Selvivik.Common.BI.Tableau;
-using Selvivik.Common.BI.PowerBI;
-using Selvivik.Common.BI.SAPBI;
-using Selvivik.Entities.Attributes;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -11,7 +11,6 @@ using Selvivik.Entities;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Helper;
 using Selvivik.Common;
-using Selvivik.Task;
 using Selvivik.CommonControls.Views;
 using Newtonsoft.Json;
 using Selvivik.Common.Events;

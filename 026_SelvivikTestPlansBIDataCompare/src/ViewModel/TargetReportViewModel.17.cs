@@ -10,20 +10,17 @@ using Selvivik.Common.Events;
 using Selvivik.Entities;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
-using Selvivik.TestPlans.DataCompareModel;
 using Selvivik.TestPlans.Views;
 using Telerik.Windows.Controls;
 using System.Threading;
 using Selvivik.Lib;
 using System.Runtime.Remoting.Channels;
 using static Selvivik.CommonControls.View.DataResultHistogram.DataResultHistogram;
-using Selvivik.Common.ImageLibrary;
 using System.Data.SqlClient;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data;
 using static Selvivik.Data.TableauDataService;
 using BusinessObjects.DSWS.Session;
-using Selvivik.Common.Logger;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

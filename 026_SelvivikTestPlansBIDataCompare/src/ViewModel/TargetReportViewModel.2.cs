@@ -2,7 +2,6 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.HttpHandlers;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.ViewModel;
@@ -34,13 +33,11 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Fixed.FormatProviders;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Fixed.Model.Editing;
-using Selvivik.Controls.Extenders;
 using Selvivik.Common.Data.Helper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using Telerik.Windows.Documents.Fixed.Model;
 using Path = System.IO.Path;
-using Selvivik.Data.PowerBi;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
     public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel

@@ -17,7 +17,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Newtonsoft.Json.Linq;
-using Selvivik.CommonControls.ExtendedControls;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

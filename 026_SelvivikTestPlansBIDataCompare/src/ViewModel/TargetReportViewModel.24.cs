@@ -1,9 +1,6 @@
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Library;
-using Selvivik.PowerBI.MdxExecutor;
 using Selvivik.TestPlans.BIDataCompare.Views;
 using System.Collections.Generic;
-using Selvivik.CommonControls.Services;
 using Selvivik.Entities;
 using System;
 using Selvivik.Common.Events;
@@ -16,16 +13,12 @@ using System.Linq;
 using Telerik.Windows.Data;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common;
-using Selvivik.TestPlans.BIDataCompare.Properties;
-using Selvivik.CommonControls.Behaviors;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using System.Windows.Automation.Peers;
 using Selvivik.Data;
-using Selvivik.CommonControls.Events;
 using System.Diagnostics.Eventing.Reader;
-using Selvivik.Util;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
     public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel

@@ -11,8 +11,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Utilities;
-using Selvivik.TestPlans.BIDataCompare.Utils;
 using Selvivik.TestPlans.BIDataCompare.Views;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -32,12 +30,6 @@ using System.Data;
 using System.Linq.Expressions;
 using Selvivik.TestPlans.BIDataCompare.Models;
 using System.IO;
-using Selvivik.Common.Client;
-using Selvivik.Common.Wpf; 
-using Selvivik.CommonControls.EventsArg;
-using Selvivik.Lib.Common;
-using Selvivik.Common.Helper.Wpf;
-using Selvivik.Common.HelperCore;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

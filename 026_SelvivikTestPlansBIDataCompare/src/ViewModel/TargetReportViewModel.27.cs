@@ -6,13 +6,11 @@ using Selvivik.Entities;
 using Selvivik.TestPlans.BIDataCompare.Views;
 using Microsoft.Win32;
 using System.Collections.ObjectModel;
-using Selvivik.TestPlans.BIDataCompare.Model;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Behaviors;
 using System.Windows;
 using System.Windows.Input;
 using System.IO;
-using Selvivik.Entities.DataCompare;
 using System.Windows.Controls;
 using System.Web;
 

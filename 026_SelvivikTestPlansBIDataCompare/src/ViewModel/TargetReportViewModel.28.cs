@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using Selvivik.Data;
 using Selvivik.Controls;
 using Selvivik.Entities;
-using Selvivik.Task.ViewModel;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.DataCompare;

@@ -1,6 +1,5 @@
 #nullable disable
 
-using Selvivik.TestPlans.BIDataCompare.Entities;
 using Microsoft.Practices.Prism.Commands;
 using System;
 using System.Collections;
@@ -17,39 +16,28 @@ using System.Data;
 using System.Data.SqlClient;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
-using Selvivik.DataCompare.Comparison;
 using Selvivik.Common;
-using Selvivik.CommonControls.View.PathControl;
 using Selvivik.Data;
 using Dgap = Selvivik.Entities.Parameter;
-using Selvivik.CommonControls.PathControls;
 using Selvivik.CommonControls.Model.DataCompare.Datasource;
 using System.Data.OleDb;
 using Selvivik.CommonControls.Model.DataCompare.ExportData;
 using Selvivik.CommonControls.Model.DataCompare.Results;
-using Selvivik.CommonControls.View.DataCompare;
 using System.Windows.Threading;
 using Selvivik.ArchitectedInterfaces;
 using Telerik.Windows.Data;
 using System.Timers;
-using Selvivik.CommonControls.Utilities;
 using Selvivik.CommonControls.View;
 using Newtonsoft.Json;
 using System.Web;
-using Selvivik.CommonControls.View.BIModule;
 using Telerik.Windows.Controls.Charting;
 using BusinessObjects.DSWS.Session;
 using ICSharpCode.AvalonEdit;
 using System.Net;
-using BOExcelExtractor;
 using System.Windows.Controls;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
-using Selvivik.License;
-using Selvivik.QlikSenseApi;
 using Selvivik.CommonControls.Model.DataCompare.Comparison;
-using Selvivik.TestPlans.BIDataCompare.View;
-using Selvivik.CommonControls.Export;
 using Microsoft.CSharp.RuntimeBinder;
 
 

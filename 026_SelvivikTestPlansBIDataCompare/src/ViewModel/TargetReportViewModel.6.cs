@@ -1,6 +1,5 @@
 using System;
 using Selvivik.Common.Helper;
-using Selvivik.DataCompareValidate;
 using Selvivik.Entities;
 using Microsoft.PowerBI.Api.Models;
 

@@ -5,17 +5,11 @@ using System.Security;
 using System.Windows;
 using System.Windows.Input;
 
-using Selvivik.Common.View;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
-using Selvivik.Task.ViewModel;
-using Selvivik.Task.DataService;
-using Selvivik.TestPlans.BIDataCompare.UI;
 using Selvivik.Common.Data;
 using Snowflake.Data.Client;
 using Selvivik.Common;
-using Selvivik.Task;
-using Selvivik.Common.Data.Driver;
 
 public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.Entities.BusinessIntelligence;
 using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.BIDataCompare.Views

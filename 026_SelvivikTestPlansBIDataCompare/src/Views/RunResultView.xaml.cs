@@ -1,10 +1,6 @@
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Utilities;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common.Logging;
-using Selvivik.Data.CommonInterface;
-using Selvivik.Data.DisplayModel.Common.DataCompare;
-using Selvivik.Data.SqlUtils;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using System;

@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Entities;
-using Selvivik.Common.Helpers;
 using Selvivik.Common.Logging;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 

@@ -5,7 +5,6 @@ using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;
 using Telerik.Windows.Controls.DragDrop;
-using Selvivik.Common.Utilities;
 using Selvivik.Common.Events;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;

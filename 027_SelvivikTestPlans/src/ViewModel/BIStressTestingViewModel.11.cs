@@ -17,14 +17,11 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Exceptions;
-using Selvivik.Common.GlobalConstants;
 using Selvivik.Common.Logging;
-using Selvivik.Controls.RadControls;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Packager;
 using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.ViewModel

@@ -4,7 +4,6 @@ using System.Windows;
 using Selvivik.Lib;
 using Selvivik.Data;
 using Selvivik.Common.Logging;
-using Selvivik.Task;
 using System.Windows.Threading;
 
 using Selvivik.Entities;
@@ -17,17 +16,8 @@ using System.Data.Common;
 using System.Web;
 using Selvivik.Common;
 using Selvivik.Common.Core;
-using Selvivik.Common.Core.Interfaces;
-using Selvivik.Common.Entities.Result;
 using Selvivik.Common.Helper;
-using Selvivik.Common.IO;
-using Selvivik.Data.Entities;
-using Selvivik.Data.Execution;
-using Selvivik.TestPlans.Common;
-using Selvivik.TestPlans.Common.Interfaces;
-using Selvivik.TestPlans.ViewModel.Entities;
 using BusinessObjects.DSWS.Session;
-using Selvivik.Engine.Utilities;
 
 namespace Selvivik.TestPlans.ViewModel
 {

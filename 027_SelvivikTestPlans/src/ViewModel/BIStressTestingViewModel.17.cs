@@ -10,7 +10,6 @@ using Telerik.Windows.Controls;
 using Selvivik.CommonControls.Model.Stress;
 using System.Windows.Controls;
 using Selvivik.Common;
-using Selvivik.Common.Logging.ExportHandlers;
 using Selvivik.Common.Helper;
 using System.IO;
 

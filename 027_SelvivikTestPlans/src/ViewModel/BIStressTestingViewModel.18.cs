@@ -9,7 +9,6 @@ using Telerik.Windows.Data;
 using System.Data;
 using System.Web;
 using Selvivik.Lib;
-using Selvivik.Common.Logger;
 using System.IO;
 using System.Windows.Controls;
 using System.Data.SQLite;

@@ -4,24 +4,17 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Selvivik.BIConfigurationControls;
 using Selvivik.CommonControls.Controls;
 using Selvivik.CommonControls.Infra.Exceptions;
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Infra;
-using Selvivik.Lib.TestPlanModel;
 using Selvivik.TestPlans.Views;
 using Selvivik.CommonControls;
 using Selvivik.Common.Configuration;
-using Selvivik.HelpVideo.Views;
-using Selvivik.CommonControls.Infra.Maintenance;
 using Selvivik.Common.Data;
-using Selvivik.CommonControls.SplitDashboard.DashboardDesigne;
 using System.Runtime.CompilerServices;
-using Selvivik.TestPlans.Views.ExecutionConfiguration;
 
 
 namespace Selvivik.TestPlans.ViewModel

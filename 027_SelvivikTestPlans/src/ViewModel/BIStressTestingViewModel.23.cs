@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Windows;
 using System.Windows.Threading;
-using Selvivik.Entities.Schedule;
 using System.Threading;
 using System.Runtime.Serialization.Json;
 using Selvivik.Common.Logging;
@@ -17,24 +16,16 @@ using System.Diagnostics;
 using System.ComponentModel.DataAnnotations;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Tasks.UI;
-using Selvivik.BI.Lib.Stress;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.CommonControls.Model.Stress;
-using Selvivik.TestPlans.Model;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.UI;
-using Selvivik.CommonControls.ExceptionHandling;
 
 using BusinessObjects.DSWS.Session;
 using System.Threading.Tasks;
 using Selvivik.TestPlans.Data;
 using Selvivik.Common;
-using Selvivik.Common.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Lib;
-using Selvivik.Task;
-using Selvivik.Controls.WPF;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -1,12 +1,8 @@
 using System;
 using System.Data;
 using System.Linq;
-using Selvivik.TestPlans.Common;
-using Selvivik.TestPlans.Common.Model.ModelObject;
-using Selvivik.Dataverity.Common;
 using Telerik.Windows.Controls;
 using Selvivik.Common;
-using Selvivik.Data.Common;
 using Selvivik.Controls;
 using Selvivik.Lib;
 using Selvivik.Entities;

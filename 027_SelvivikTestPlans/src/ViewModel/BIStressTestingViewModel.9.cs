@@ -3,11 +3,8 @@ using System.Windows;
 
 using Selvivik.Common;
 using Selvivik.Common.Helper;
-using Selvivik.Controls.Linq;
 using Selvivik.Lib;
 using Selvivik.Data;
-using Selvivik.Data.API;
-using Selvivik.Data.TestRun;
 using Selvivik.Entities;
 using Microsoft.Win32;
 using Microsoft.CSharp.RuntimeBinder;

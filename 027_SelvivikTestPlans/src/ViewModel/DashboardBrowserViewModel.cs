@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Selvivik.Common.Worker;
 using System.Timers;
 using System.Net.Cache;
 using Telerik.Windows.Controls.TreeView;
@@ -20,9 +19,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Common.Logging;
 using System.Threading;
-using Selvivik.Common.IO.Files;
 using System.IO;
-using Selvivik.Entities.Source;
 using Selvivik.TestPlans;
 using Selvivik.Common.Command;
 using Selvivik.Controls.EdgeBrowser.Views;

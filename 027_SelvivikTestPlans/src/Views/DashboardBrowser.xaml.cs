@@ -6,7 +6,6 @@ using Point = System.Windows.Point;
 using Selvivik.Entities;
 using Selvivik.TestPlans.ViewModel;
 using Telerik.Windows.Controls;
-using Selvivik.CommonControls.Util;
 using Selvivik.CommonControls.Model.Stress;
 
 namespace Selvivik.TestPlans.Views

@@ -13,7 +13,6 @@ using Telerik.Windows.Controls.Charting;
 using Selvivik.TestPlans.Utils;
 using Selvivik.CommonControls;
 using Selvivik.Controls;
-using Selvivik.TestPlans.Models;
 
 namespace Selvivik.TestPlans.Views
 {

@@ -9,7 +9,6 @@ using Selvivik.TestPlans.ViewModel;
 using Selvivik.Common.Events;
 using Selvivik.TestPlans.Utils;
 using Selvivik.CommonControls;
-using Selvivik.TestPlans.Models;
 using Telerik.Windows.Controls.Data.DataForm;
 using Selvivik.TestPlans.Views;
 

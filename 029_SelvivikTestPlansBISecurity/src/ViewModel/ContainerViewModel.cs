@@ -1,17 +1,9 @@
 using Selvivik.Common.Data;
-using Selvivik.Common.DataAccess;
-using Selvivik.Common.NetworkService;
-using Selvivik.Common.SerializationService;
-using Selvivik.CommonControls.DataSource;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Security;
-using Selvivik.CommonControls.SettingWindows;
 using Selvivik.CommonControls.ViewModel;
-using Selvivik.CommonSettingsControls.Model.Security;
-using Selvivik.Data.Common;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BISecurity.Behaviours;
-using Selvivik.TestPlans.BISecurity.Model;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
@@ -23,7 +15,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using TelerikInteractivity = System.Windows.Interactivity;
 using Selvivik.Common.Events;
-using Selvivik.Common.DataAccess.XPathCommandEngine;
 using System.Xml.XPath;
 
 namespace Selvivik.TestPlans.BISecurity.ViewModel

@@ -17,7 +17,6 @@ using Selvivik.Common.Command;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Threading;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.ETL;
 using Selvivik.CommonControls.Model.Security;

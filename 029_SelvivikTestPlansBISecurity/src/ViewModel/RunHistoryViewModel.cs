@@ -1,5 +1,3 @@
-using Selvivik.CommonControls.App;
-using Selvivik.CommonControls.Common;
 using Selvivik.CommonControls.Helper;
 using Selvivik.CommonControls.Model.Security;
 using Selvivik.CommonControls.Views;
@@ -8,9 +6,7 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Encryption;
 using Selvivik.Common.Events;
-using Selvivik.Common.ExcelUtil;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;

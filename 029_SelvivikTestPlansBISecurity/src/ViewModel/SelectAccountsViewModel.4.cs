@@ -8,26 +8,18 @@ using Selvivik.Common.Logging;
 using Selvivik.Common.Events;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.TestPlanEditor;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.CommonControls.Model.Security;
 using Telerik.Windows.Controls;
-using Selvivik.Common.Commands;
 using Selvivik.TestPlans.BISecurity.Data;
-using Selvivik.TestPlans.BISecurity.View;
 using Selvivik.Data;
-using Selvivik.Lib.Commands;
 using Selvivik.TestPlans.BISecurity.ViewModel;
 using System.Windows.Controls;
 using Selvivik.Common;
-using Selvivik.Entities.Exceptions;
 using System.Threading.Tasks;
-using Selvivik.TransactionalTestPlan.Data;
 using Selvivik.TestPlans.SelectiveDataCompare.View;
 using System.Linq.Expressions;
-using Selvivik.TestPlans.SelectiveDataCompare.ViewModel;
-using Selvivik.Data.Helpers;
 
 namespace Selvivik.TestPlans.BISecurity.ViewModel
 {

@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using Selvivik.CommonControls.UCControls;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
-using Selvivik.Common.ExceptionHandlingPattern;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.ViewModel;
 using System.Windows.Controls;
 
 namespace Selvivik.TestPlans.BISecurity.ViewModel

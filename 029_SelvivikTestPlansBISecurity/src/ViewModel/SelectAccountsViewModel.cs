@@ -7,10 +7,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.BISecurity.Data;
-using Selvivik.TestPlans.BISecurity.View;
-using Selvivik.Entities.Common;
-using Selvivik.Data.SFRMS;
-using Selvivik.Entities.Settings.ProjectInfo;
 
 using System;
 using System.Collections.Generic;
@@ -23,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using Telerik.Windows.Controls;
-using Selvivik.TestPlans.BISecurity.Automation;
 
 namespace Selvivik.TestPlans.BISecurity.ViewModel
 {

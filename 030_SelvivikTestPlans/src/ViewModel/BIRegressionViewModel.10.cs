@@ -5,15 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Selvivik.Entities;
 using Selvivik.Lib.ApplicationDialog;
-using Selvivik.Lib.Dashboard;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
 using Selvivik.Lib;
 using Telerik.Windows.Data;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
-using Selvivik.Lib.Utility;
-using Selvivik.TestPlans.ApplicationDialog;
 using Selvivik.Common.Configuration;
 
 namespace Selvivik.TestPlans.ViewModel

@@ -4,14 +4,10 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.Common.Encryption;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Dashboard;
 using Selvivik.Data;
-using Selvivik.DATAR;
 using Selvivik.Entities;
-using Selvivik.Entities.DatacompareSettings;
-using Selvivik.Entities.TestPlanSettings;
 using Selvivik.Lib;
 using System;
 using System.Collections.Generic;
@@ -20,12 +16,9 @@ using System.IO.Packaging;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.View;
 using Microsoft.Win32;
-using Selvivik.DataCompareApi;
 using System.Windows.Media.Animation;
-using Selvivik.TestPlans.ViewModel.NavigationChart;
 using System.Runtime.Remoting.Lifetime;
 using System.Runtime.InteropServices.ComTypes;
-using ProductStore;
 
 #endregion Using Directives
 

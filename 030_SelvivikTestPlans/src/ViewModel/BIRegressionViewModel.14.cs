@@ -9,21 +9,16 @@ using Selvivik.CommonControls.Model.Dashboard;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.Model;
-using Selvivik.TestPlans.ViewModel.Prompts;
 using Selvivik.Common.Behaviors;
 using System.Windows;
-using Selvivik.TestPlans.TestCase;
 using Selvivik.TestPlans.Data;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
-using Selvivik.Client.Services;
 using BusinessObjects.DSWS.Session;
 using System.Windows.Threading;
 using System.Web.UI.MobileControls;
 using Selvivik.Task.BIValidatorClasses.NativeMethods;
 using System.Threading.Tasks;
-using Selvivik.TestPlans.View.Utilities;
 using System.Web;
 
 namespace Selvivik.TestPlans.ViewModel

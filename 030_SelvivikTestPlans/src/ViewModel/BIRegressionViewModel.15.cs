@@ -9,7 +9,6 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Constants;
     using Selvivik.Common.Logging;
-    using Selvivik.Common.Security.Cryptography;
     using Selvivik.Common.Utils;
     using Selvivik.CommonControls.Model;
     using Selvivik.CommonControls.Model.Dashboard;
@@ -17,7 +16,6 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.Data;
     using Selvivik.Entities;
     using Selvivik.Lib;
-    using Selvivik.Task;
     using Selvivik.TestPlans.Dashboard;
     using Selvivik.TestPlans.Service;
     using Selvivik.TestPlans.View;

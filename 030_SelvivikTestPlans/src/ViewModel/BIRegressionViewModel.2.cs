@@ -19,7 +19,6 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.Common.Logging;
     using Selvivik.CommonControls.Model.Dashboard;
     using Selvivik.Data;
-    using Selvivik.EntityData;
     using Selvivik.Entities;
     using Selvivik.Lib;
     using Selvivik.TestPlans.Controls;

@@ -1,13 +1,10 @@
 using System;
 using System.Windows;
-using Selvivik.Common.Config;
 using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Common;
 using Selvivik.Lib;
-using Selvivik.Task;
-using Selvivik.TestPlans.Common;
 using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.ViewModel

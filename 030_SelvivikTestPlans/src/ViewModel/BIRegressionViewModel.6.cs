@@ -12,19 +12,15 @@ using Telerik.Windows.Data;
 using System.Windows.Controls;
 using Selvivik.CommonControls.Model.Task;
 using Selvivik.Lib;
-using Selvivik.Common.NetworkManager;
 using Selvivik.TestPlans.Data;
 using Selvivik.Core;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Events;
-using Selvivik.JobManagement;
-using Selvivik.Common.DataModel;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.Dashboard;
-using Selvivik.Task;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -1,5 +1,4 @@
 using Selvivik.CommonControls.Model.Dashboard;
-using Selvivik.TestPlans.Interface.Dashboard;
 using Selvivik.TestPlans.Views;
 using System;
 using System.Linq;
@@ -15,17 +14,7 @@ using Telerik.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Data.CloudServices;
-using Selvivik.Data.CloudServices.Catalogs;
-using Selvivik.Base.Data;
-using Selvivik.Common.Authentication;
-using Selvivik.Base;
-using Selvivik.Common.EventLogging;
-using Selvivik.Common.Task;
-using Selvivik.Common.TaskManager;
-using Selvivik.Engine.BIRegression;
 using Selvivik.Entities;
-using Selvivik.Task;
 using Selvivik.Common.Controls;
 
 namespace Selvivik.TestPlans.ViewModel

@@ -20,9 +20,6 @@ using Selvivik.Data;
 
 using Selvivik.Entities;
 
-using Selvivik.TestPlans.AppCodes.Common;
-using Selvivik.TestPlans.View.Common;
-using Selvivik.TestPlans.ViewModel.Data;
 
 namespace Selvivik.TestPlans.ViewModel
 {

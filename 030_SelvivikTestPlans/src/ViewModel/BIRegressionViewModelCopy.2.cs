@@ -6,7 +6,6 @@ using Selvivik.Common.Controls;
 using Selvivik.Common.Encrypt;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Services;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;

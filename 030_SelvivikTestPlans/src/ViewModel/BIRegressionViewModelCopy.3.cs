@@ -1,7 +1,6 @@
 #region Using
 
 using Selvivik.Entities;
-using Selvivik.BIImporter;
 using System;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -27,18 +26,12 @@ using System.Text;
 using System.Data;
 using Selvivik.TestPlans.Dashboard.Resources.Help;
 using Selvivik.Common.Converters;
-using Selvivik.Common.XmlHelper;
 using Selvivik.Data.Service;
 using Math = System.Math;
 using Selvivik.Data;
-using Selvivik.Common.Dialogs;
 using System.Data.SqlClient;
 using Selvivik.CommonControls.Model.Dashboard;
-using Selvivik.TestPlans.Dashboard.CrossGEN;
 using Selvivik.Common.Data;
-using Selvivik.Common.Data.DB;
-using Selvivik.Common.Serializers;
-using Selvivik.Lib.CrossGEN;
 using Microsoft.Win32;
 #endregion
 

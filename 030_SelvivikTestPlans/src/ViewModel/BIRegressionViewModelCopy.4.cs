@@ -11,7 +11,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Selvivik.Task.API;
 using Selvivik.Task.Services.Connection;
 using System.Threading.Tasks;
 using Selvivik.Common.Logging;
@@ -21,8 +20,6 @@ using Selvivik.Common.Controls;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Model.Dashboard;
 using Selvivik.CommonControls.View.Dashboard;
-using Selvivik.CommonControls.View.Report;
-using Selvivik.CommonControls.ViewModel.Report;
 using Selvivik.Common;
 using Selvivik.Entities;
 using Selvivik.Data;
@@ -31,9 +28,7 @@ using Telerik.Windows.Controls;
 using Selvivik.TestPlans.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Data.Service;
-using Selvivik.Common.Extension;
 using Selvivik.Common.Behaviors;
-using Selvivik.Entities.Models.Report;
 
 
 

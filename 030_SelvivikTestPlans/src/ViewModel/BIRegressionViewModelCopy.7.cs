@@ -4,34 +4,20 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Selvivik.CommonControls.Control.Helpers;
-using Selvivik.CommonControls.Control.UserDefinedMessageBox;
 using Selvivik.CommonControls.Model.Dashboard;
 using Selvivik.CommonControls.Model.Tree;
 using Selvivik.Common;
-using Selvivik.Common.BackUp;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;
-using Selvivik.Common.Interfaces;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Models;
-using Selvivik.Common.TestPlanDataProvider;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Lib.Control;
-using Selvivik.Lib.Control.Monitor;
-using Selvivik.Lib.Control_Helpers;
-using Selvivik.Lib.Control_Helpers.WIzard;
 
-using Selvivik.TestPlans.Models;
-using Selvivik.TestPlans.ViewModel.Status;
 using Selvivik.TestPlans.Views;
-using Selvivik.CommonControls.Control.Dashboard;
 using System.Windows;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using Selvivik.Common.Events;
-using Selvivik.Common.Models.TestPlanModels;
-using Selvivik.Common.Models.DashBoard;
 using Selvivik.Lib;
 
 namespace Selvivik.TestPlans.ViewModel

@@ -12,17 +12,11 @@ using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Events;
 using Selvivik.Common.Behaviors;
-using Selvivik.TestPlans.Core;
-using Selvivik.TestPlans.Helper;
 using Selvivik.TestPlans.Data;
 using Selvivik.Entities;
-using Selvivik.CommonControls.IOData;
-using Selvivik.Common.Business;
-using Selvivik.CommonControls.Startup;
 
 using ApplicationDispatcher = Selvivik.Common.Behaviors.ApplicationDispatcher;
 using Selvivik.Common.Framework.Serialization;
-using Selvivik.CommonControls.ComponentModels;
 using Selvivik.CommonControls.Constants;
 using Selvivik.CommonControls.Utils;
 using Selvivik.Data;

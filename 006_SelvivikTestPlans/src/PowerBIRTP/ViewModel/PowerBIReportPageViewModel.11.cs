@@ -1,4 +1,3 @@
-using Selvivik.AI.Entities;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Common;
 using Selvivik.Common.Events;
@@ -6,9 +5,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Task;
-using Selvivik.Task.Common;
-using Selvivik.Task.Helper;
 using Microsoft.Ajax.Utilities;
 using System;
 using System.Collections.Generic;
@@ -19,13 +15,11 @@ using System.Windows;
 using System.Xml.Serialization;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Model.ETE;
-using Selvivik.TestPlans.ModelerTPLib.Common;
 using Microsoft.Win32;
 using PowerBI.DevTools.RecordingDiagnosticController;
 using System.Web.UI.WebControls;
 using DataTable = System.Data.DataTable;
 using Selvivik.Controls.Browser;
-using Selvivik.Util.Helper;
 using System.Threading.Tasks;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel

@@ -1,7 +1,6 @@
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Entities.PowerBI.DefineTestCaseViewModel_PowerBI;
 using System;
 using System.Windows;
 using Selvivik.CommonControls.Model;

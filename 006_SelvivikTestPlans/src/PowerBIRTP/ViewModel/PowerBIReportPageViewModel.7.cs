@@ -15,10 +15,8 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using System;
-using Selvivik.Entities.ConvertData;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Selvivik.Entities.PowerBITPWrapperService;
 using Selvivik.CommonControls.Model.PowerBI;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel

@@ -11,7 +11,6 @@ using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.TestPlans.PowerBIRTP.Model;
 using Selvivik.Lib;
 using Telerik.Windows.Data;
 using System.Diagnostics;
@@ -19,9 +18,6 @@ using System.Windows.Controls;
 using System.Timers;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
-using Selvivik.Task;
-using Selvivik.Common.Enum;
-using Selvivik.CommonControls.Controls.PowerBIView;
 using Selvivik.CommonControls.Model.PowerBI.EnrichedModels;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel

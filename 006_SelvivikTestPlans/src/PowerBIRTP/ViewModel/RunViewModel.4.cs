@@ -11,10 +11,7 @@ using Selvivik.Common.Helper;
 using Selvivik.CommonControls.Model.TestCase;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Enums;
-using Selvivik.Task;
 using Selvivik.TestPlans.PowerBIRTP.Views;
-using Selvivik.Lib.PowerBI;
 using Selvivik.Data;
 using Selvivik.CommonControls.Model.PowerBI;  
 

@@ -7,7 +7,6 @@ using Selvivik.Lib;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Command;
 using Selvivik.Common.Helper;
-using Selvivik.Entities.DBMultiColumn;
 using Selvivik.CommonControls.Model.PowerBI;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel

@@ -1,14 +1,9 @@
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.CommonControls.Dialog;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.ViewData;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common.Helper;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Util;
-using Selvivik.TestPlans.PowerBIRTP.Helper;
-using Selvivik.TestPlans.PowerBIRTP.Model;
 using Selvivik.TestPlans.PowerBIRTP.View.Config;
 using Newtonsoft.Json;
 using System;
@@ -20,7 +15,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
-using Selvivik.CommonControls.Views.MessageBoxView;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 

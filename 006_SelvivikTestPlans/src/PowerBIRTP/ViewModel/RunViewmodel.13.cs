@@ -5,9 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Selvivik.PowerBI.Constants;
-using Selvivik.TestPlans.PowerBIRTP.Common;
-using Selvivik.TestPlans.PowerBIRTP.Model;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
@@ -15,13 +12,10 @@ using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Data;
-using Selvivik.TestPlans.PowerBIRTP.Model;
-using Selvivik.Task.Task;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using Selvivik.Controls.Browser;
 using Selvivik.Common;
-using Selvivik.Controls.Browser.Headless;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

@@ -4,25 +4,12 @@ using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Common;
 using Selvivik.Common.Data;
-using Selvivik.Common.Diagnostics;
-using Selvivik.Common.Extensions;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Controls.Messages;
-using Selvivik.Copilot;
-using Selvivik.Copilot.Models;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Common.Model;
-using Selvivik.Entities.Common.TestPlansExecution;
 using Selvivik.Entities.PowerBI.Model;
-using Selvivik.Entities.PowerBI.TestPlansExecution;
-using Selvivik.Entities.TestPlansExecution;
 using Selvivik.Lib;
-using Selvivik.Processes.Scheduler;
-using Selvivik.TestPlans.PowerBIRTP.Model;
-using Selvivik.TestPlans.PowerBIRTP.ViewModel.DashBoard;
-using Selvivik.TestPlans.PowerBIRTP.ViewModel.Report;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -34,11 +21,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Selvivik.Chrome;
 using Selvivik.Controls;
 using Selvivik.Controls.Browser;
 using Selvivik.TestPlans.PowerBIRTP.Views;
-using Selvivik.TestPlans.PowerBIRTP.Model.Report;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

@@ -11,9 +11,6 @@ using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Events;
-using Selvivik.Task;
-using Selvivik.Task.DataStructures;
 
 #endregion
 

@@ -22,7 +22,6 @@ using System.Threading.Tasks;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.PowerBI;
 using Selvivik.TestPlans.Views;
-using Selvivik.Common.Settings;
 using System.Windows;
 using Selvivik.Controls.Browser;
 

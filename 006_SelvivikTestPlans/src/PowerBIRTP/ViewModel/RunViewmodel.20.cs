@@ -10,26 +10,16 @@ using System.Windows.Controls;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Common;
-using Selvivik.Common.Dialogs.WPF;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Serialization;
-using Selvivik.Common.Tokens;
 using Selvivik.Data;
-using Selvivik.Engine.EngineTasks;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Commands;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Dialogs;
-using Selvivik.TestPlans.Enums;
-using Selvivik.TestPlans.Models;
-using Selvivik.TestPlans.Settings;
 using Selvivik.Utility;
 using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;
-using Selvivik.TestPlans.Dialogs.VisualData;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

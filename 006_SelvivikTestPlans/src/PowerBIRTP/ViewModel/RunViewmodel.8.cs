@@ -13,14 +13,11 @@ using Selvivik.ArchitectedInterfaces;
 using System.Windows.Controls;
 using Selvivik.TestPlans.Data;
 using Telerik.Windows.Controls;
-using Selvivik.Controls.Browser.Models;
 using Selvivik.Common;
 using Selvivik.TestPlans.PowerBIRTP.Report;
-using Selvivik.Entities.Configuration;
 using System.Collections.Concurrent;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.PowerBI;
-using Selvivik.CommonControls.View.PowerBI;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

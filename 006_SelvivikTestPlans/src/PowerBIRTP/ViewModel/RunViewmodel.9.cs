@@ -5,7 +5,6 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
-using Selvivik.Common.Helpers;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;

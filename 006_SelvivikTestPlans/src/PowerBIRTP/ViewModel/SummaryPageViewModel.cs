@@ -1,8 +1,6 @@
 using Selvivik.CommonControls.Model;
-using Selvivik.Common.Commands;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Utility;
 using Selvivik.Entities;
 using System;
 using System.Collections.ObjectModel;

@@ -7,12 +7,10 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Windows;
-using Selvivik.TestPlans.PowerBIRTP.Common;
 using System.Windows.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
-using Selvivik.Common.Model;
 using Selvivik.Data.Helper;
 using Selvivik.CommonControls.Model.PowerBI;
 

@@ -3,7 +3,6 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 	using Selvivik.TestPlans.PowerBIRTP.ViewModel;
 	using Selvivik.Common.Logging;
 	using Selvivik.Common.Events;
-	using Selvivik.Task.Entity;
 	using System;
 	using System.Windows;
 	using System.Windows.Controls;

@@ -4,7 +4,6 @@ namespace Selvivik.TestPlans
     using System.Linq;
     using Selvivik.TestPlans.BIDataCompare.ViewModel;
     using Selvivik.TestPlans.BIDataCompare.Views;
-    using Selvivik.Task;
     using Selvivik.TestPlans.BIDataCompare.Behaviors;
     using Selvivik.Entities;
     using Selvivik.Common.Events;

@@ -1,9 +1,5 @@
 using Selvivik.Common;
-using Selvivik.Common.Controls.ControlSetting;
-using Selvivik.Common.DataAccess;
 using Selvivik.Common.Events;
-using Selvivik.Common.SerializationService;
-using Selvivik.CommonControls.DataSource;
 using Selvivik.CommonControls.Model.Security;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BISecurity.Behaviours;

@@ -5,7 +5,6 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.TestPlans;
 using Selvivik.TestPlans.ViewModel;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Selvivik.ArchitectedInterfaces.Controllers;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
@@ -18,7 +17,6 @@ using Selvivik.Common;
 using System.Linq;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data.Helper;
-using Selvivik.CommonControls.CommonControls.ViewModel;
 using System.Windows.Threading;
 #pragma warning disable CS8625
 #pragma warning disable CS8604

@@ -1,6 +1,5 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Controllers;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;

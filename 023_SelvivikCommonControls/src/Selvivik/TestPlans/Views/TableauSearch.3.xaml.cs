@@ -7,11 +7,9 @@ using System.Data;
 using Selvivik.Entities;
 using System.Runtime.CompilerServices;
 using Selvivik.Common.Helper;
-using Selvivik.Controls.Infrastructure;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using System.Threading.Tasks;
-using Selvivik.Common.BCLExtensions;
 namespace Selvivik.TestPlans.Views
 {
     public partial class TableauSearch : UserControl

@@ -1,5 +1,3 @@
-using Selvivik.Analytics;
-using Selvivik.Analytics.Tableau;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
@@ -15,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Selvivik.Common.Apigee;
 using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.Views

@@ -15,15 +15,12 @@ namespace Selvivik.TestPlans.Views
     using System.Windows.Xps.Packaging;
     using System.Windows.Xps;
     using Selvivik.Entities;
-    using Selvivik.BI.Utils;
     using Selvivik.Common.Logging;
-    using Selvivik.Common.Interfaces;
     using System.Threading.Tasks;
     using Microsoft.PowerBI.Api.Models;
     using Selvivik.Controls.Browser;
     using Telerik.Windows.Controls.Charting;
     using Selvivik.Controls.HeadlessBrowser;
-    using Selvivik.Entities.OBIEE_DataModel;
     using System.Linq.Dynamic;
     using Selvivik.Common;
     public partial class TableauSearchCopy : UserControl

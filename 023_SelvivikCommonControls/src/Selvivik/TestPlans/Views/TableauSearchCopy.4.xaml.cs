@@ -1,8 +1,6 @@
 using Selvivik.Controls;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.TestPlans.Tasks;
-using Selvivik.TestPlans.Tasks.TestDataCompare;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,9 +11,6 @@ using System.Windows.Controls;
 using Controls = System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Logging;
-using Selvivik.TestPlans.Metadata;
-using Selvivik.TestPlans.Controls.ViewModel;
-using Selvivik.TestPlans.Globalization;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.Common;
 

@@ -1,19 +1,12 @@
 using Selvivik.Common;
-using Selvivik.Common.Archiving;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
-using Selvivik.Common.Entities;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Common.SQLConstants;
 using Selvivik.Data;
-using Selvivik.Data.BI.Tableau;
 using Selvivik.Entities;
-using Selvivik.Walkers;
 using FontAwesome.WPF;
-using GlisseTree.Utils;
 using Korzh.EasyQuery.ModelEditor;
-using MefEdit;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -32,7 +25,6 @@ using BusinessObjects.DSWS.Session;
 using BI_Search;
 using System.Xml.XPath;
 using Microsoft.Practices.Prism.Regions;
-using Selvivik.Rules.Grid;
 using FuzzySharp;
 
 namespace Selvivik.TestPlans.Views

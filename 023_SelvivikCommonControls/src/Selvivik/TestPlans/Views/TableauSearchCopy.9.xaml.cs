@@ -19,10 +19,6 @@ using Selvivik.Common.Logging;
 using System.Windows.Interop;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
-using Environments.Managers;
-using Selvivik.Common.Tree;
-using Selvivik.Common.UI;
-using Selvivik.Common.PowerBIUtils;
 
 namespace Selvivik.TestPlans.Views
 {

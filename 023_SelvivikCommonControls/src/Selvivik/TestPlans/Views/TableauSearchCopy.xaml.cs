@@ -11,15 +11,12 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Filter;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.TestPlan.Behaviors;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.Entities.Helper;
 
 namespace Selvivik.TestPlans.Views
 {
