@@ -18,7 +18,6 @@ using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Task.TestPlans.DataCompare;
 using System.Windows;
 using EventAggregator = Selvivik.Common.Util.EventAggregator;
 using CommonExtensions = Selvivik.Common.CommonExtensions;

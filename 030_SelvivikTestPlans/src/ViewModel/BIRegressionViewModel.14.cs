@@ -17,7 +17,6 @@ using Selvivik.Common.Logging;
 using BusinessObjects.DSWS.Session;
 using System.Windows.Threading;
 using System.Web.UI.MobileControls;
-using Selvivik.Task.BIValidatorClasses.NativeMethods;
 using System.Threading.Tasks;
 using System.Web;
 

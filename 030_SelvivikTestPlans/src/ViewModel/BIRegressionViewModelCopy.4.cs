@@ -11,7 +11,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Selvivik.Task.Services.Connection;
 using System.Threading.Tasks;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Command;
