@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Selvivik.ArchitectedInterfaces;
+using Selvivik.Common;
+using Selvivik.Controls.EdgeBrowser.Views;
+using Selvivik.Entities;
+using Telerik.Windows.Controls;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
+
+namespace Selvivik.CommonControls.Model.PowerBI
+{
+    /// <summary>
+    /// A node of a Power BI test case tree (workspace, report, page, visual): what it is, where it
+    /// sits, its saved benchmark and run data, and the status of its last benchmark or run.
+    /// Each kind of node does its own benchmark and filter reading.
+    /// </summary>
+    public abstract class PBITestCaseBase : ViewModelBase
+    {
+        private string _name;
+        private bool _isSelected;
+        private bool _isExpanded;
+        private RunStatus _final_status;
+        private RunStatus _run_status;
+        private RunStatus _access;
+        private string _message;
+        private string _run_Message;
+        private PBITestCaseBaseCollection _children;
+        private IsBusyModel _busyModel;
+
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; OnPropertyChanged(() => Name); }
+        }
+        public string Description { get; set; }
+        public BIModelType ModelType { get; set; }
+
+        /// <summary>The repository id of the saved test case; 0 until saved.</summary>
+        public int TestCaseId { get; set; }
+        /// <summary>The node's own key, a GUID given when the node is made.</summary>
+        public string Test_CaseId { get; set; }
+        public int Parent_Id { get; set; }
+        /// <summary>The key of the parent node, saved with the node so the tree can be rebuilt.</summary>
+        [JsonIgnore]
+        public string Parent_Testcase_Id { get { return Parent != null ? Parent.Test_CaseId : null; } }
+
+        [JsonIgnore]
+        public PBITestCaseBase Parent { get; set; }
+        public PBITestCaseBaseCollection Children
+        {
+            get { return _children ?? (_children = new PBITestCaseBaseCollection()); }
+            set { _children = value; OnPropertyChanged(() => Children); }
+        }
+
+        [JsonIgnore]
+        public BIModel BIModel { get; set; }
+        [JsonIgnore]
+        public TestPlan TestPlan { get; set; }
+        public PBISettings Settings { get; set; }
+        public string RunSettings_Xml { get; set; }
+        public RunSettingsCollection Run_Settings { get; set; }
+        public PBIResultDataType Data_ResultSet { get; set; }
+
+        public string GroupId { get; set; }
+        public string ReportId { get; set; }
+        public string PageId { get; set; }
+        public string EmbedUrl { get; set; }
+        public string Image { get; set; }
+        public string BookmarkData { get; set; }
+
+        public byte[] BenchmarkData { get; set; }
+        public byte[] RunData { get; set; }
+        public byte[] FiltersData { get; set; }
+        /// <summary>The users and roles the report is run as, saved as JSON of UsersRoleList.</summary>
+        public byte[] UsersList { get; set; }
+        public UserandRoles UsersRoleList { get; set; }
+
+        public bool IsSaved { get; set; }
+        public bool IsMissing { get; set; }
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { _isSelected = value; OnPropertyChanged(() => IsSelected); }
+        }
+        public bool IsExpanded
+        {
+            get { return _isExpanded; }
+            set { _isExpanded = value; OnPropertyChanged(() => IsExpanded); }
+        }
+
+        /// <summary>Outcome of the last benchmark or run of this node.</summary>
+        public RunStatus final_status
+        {
+            get { return _final_status; }
+            set { _final_status = value; OnPropertyChanged(() => final_status); }
+        }
+        public RunStatus Run_status
+        {
+            get { return _run_status; }
+            set { _run_status = value; OnPropertyChanged(() => Run_status); }
+        }
+        /// <summary>Whether the node could be reached with the connection's rights.</summary>
+        public RunStatus Access
+        {
+            get { return _access; }
+            set { _access = value; OnPropertyChanged(() => Access); }
+        }
+        public string Message
+        {
+            get { return _message; }
+            set { _message = value; OnPropertyChanged(() => Message); }
+        }
+        public string Run_Message
+        {
+            get { return _run_Message; }
+            set { _run_Message = value; OnPropertyChanged(() => Run_Message); }
+        }
+        public string BenchmarkResult { get; set; }
+        public string BenchmarkUpdate { get; set; }
+        public string FiltererrorMessage { get; set; }
+        public bool HasFiltersErrors { get; set; }
+
+        public DateTime BenchmarkStartTime { get; set; }
+        public DateTime BenchmarkEndTime { get; set; }
+        public DateTime RunStartTime { get; set; }
+        public DateTime RunEndTime { get; set; }
+        public double LoadTime { get; set; }
+        public double RunLoadTime { get; set; }
+        /// <summary>Seconds of a load that are not the report's own (login, waits), left out of the load times.</summary>
+        public double IgnoreTime { get; set; }
+
+        public bool Get_Page_Filters { get; set; }
+        public bool Get_Page_PDF { get; set; }
+        public bool Get_Visual_Data { get; set; }
+        public bool Comp_Visual_List { get; set; }
+
+        [JsonIgnore]
+        public IsBusyModel BusyModel
+        {
+            get { return _busyModel ?? (_busyModel = new IsBusyModel()); }
+            set { _busyModel = value; }
+        }
+        [JsonIgnore]
+        public EdgeBrowserControl BrowserControl { get; set; }
+        [JsonIgnore]
+        public DelegateFactory.PostMessageDelegate PostCallBack { get; set; }
+
+        public abstract Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, EdgeBrowserControl browserControl = null, string pageNames = null);
+        public abstract Task GetTablesandColumns();
+        public abstract Task GetAllFilters();
+        public abstract Task GetFilters();
+        public abstract Task GetFilters_New();
+
+        /// <summary>Unix milliseconds (as the browser reports times) to local time.</summary>
+        public DateTime FromUnixTime(long unixTimeMillis)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(unixTimeMillis).ToLocalTime();
+        }
+
+        /// <summary>
+        /// The error the browser script returned, one "key: value." line per non-empty entry;
+        /// entries that are themselves dictionaries or JSON objects give their own entries.
+        /// </summary>
+        public string ReadErrorMessage(object error)
+        {
+            IEnumerable<KeyValuePair<string, object>> entries = error as IDictionary<string, object>;
+            if (entries == null && error is JObject)
+                entries = ((JObject)error).Properties().Select(p => new KeyValuePair<string, object>(p.Name, p.Value.Type == JTokenType.Object ? (object)p.Value : p.Value.ToString()));
+            if (entries == null)
+                return error == null ? string.Empty : error.ToString();
+            string errorDetails = string.Empty;
+            foreach (var item in entries)
+            {
+                if (item.Value is IDictionary<string, object> || item.Value is JObject)
+                    errorDetails += ReadErrorMessage(item.Value);
+                else if (item.Value != null && !string.IsNullOrEmpty(item.Value.ToString()))
+                    errorDetails += item.Key + ": " + item.Value + ".\n";
+            }
+            return errorDetails;
+        }
+
+        /// <summary>
+        /// True when the script's answer for this node holds an "Error" entry: its text goes to
+        /// FiltererrorMessage when filters were read, else to Run_Message.
+        /// </summary>
+        public bool read_Report_Error(object data, bool get_Filters = false)
+        {
+            var details = data as IDictionary<string, object>;
+            if (details == null || !details.ContainsKey("Error"))
+                return false;
+            string errorMessage = ReadErrorMessage(details["Error"]);
+            if (get_Filters)
+            {
+                FiltererrorMessage = errorMessage;
+                HasFiltersErrors = true;
+            }
+            else
+            {
+                Run_Message = errorMessage;
+            }
+            return true;
+        }
+    }
+}
