@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Selvivik.ArchitectedInterfaces;
@@ -133,6 +135,45 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// <summary>Seconds of a load that are not the report's own (login, waits), left out of the load times.</summary>
         public double IgnoreTime { get; set; }
 
+        /// <summary>The plan's group id and the node's ids, the key a node is matched by when a plan is loaded.</summary>
+        public string IdName { get; set; }
+        public int Id { get; set; }
+        public string Test_VersionId { get; set; }
+        public string VisualId { get; set; }
+        public string VisualType { get; set; }
+        public string DatasetId { get; set; }
+        public string WebUrl { get; set; }
+        public string Mapping_Page_Name { get; set; }
+        public string SelectedFormat { get; set; }
+        public int NoOfUsers { get; set; }
+        public BIModelCollection UserCollection { get; set; }
+        public ObservableCollection<DataSetTables> FilterTableList { get; set; }
+        public PBIEStatus DataLoadStatus { get; set; }
+        public double BenchmarkRunDuration { get; set; }
+
+        public byte[] Page_List_Json { get; set; }
+        public byte[] Visual_List_Json { get; set; }
+        public byte[] Run_Page_List_Json { get; set; }
+        public byte[] Run_Visual_List_Json { get; set; }
+        public byte[] RunFiltersData { get; set; }
+        public byte[] SlicersData { get; set; }
+
+        public bool IsNew { get; set; }
+        public bool Is_New { get; set; }
+        public bool Is_Settings_Changed { get; set; }
+        public bool Is_Search_Benchmark { get; set; }
+        public bool IsEnabled { get; set; }
+        public Visibility Visible { get; set; }
+        public bool ExportUsingAPI { get; set; }
+        public bool ApplyBookmark { get; set; }
+        public bool FilterDataEdited { get; set; }
+        public bool Get_Report_Filters { get; set; }
+        public bool Get_Visual_Filters { get; set; }
+        public bool Get_Report_PDF { get; set; }
+        public bool Compare_Report_Filters { get; set; }
+        public bool Compare_Page_Filters { get; set; }
+        public bool Compare_Visual_Filters { get; set; }
+        public bool Comp_Page_List { get; set; }
         public bool Get_Page_Filters { get; set; }
         public bool Get_Page_PDF { get; set; }
         public bool Get_Visual_Data { get; set; }
