@@ -33,6 +33,14 @@ namespace Selvivik.Common
             set { _ssoConnectionCollection = value ?? new Selvivik.Entities.SSOConnectionModelCollection(); }
         }
 
+        /// <summary>The browser the Selenium drivers start: the SeleniumBrowserType setting.</summary>
+        public string WebDriverBrowserType { get { return ConfigSettings["SeleniumBrowserType"]; } }
+
+        private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<System.DateTime, string>> _userCookieScripts = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<System.DateTime, string>>();
+
+        /// <summary>The cookie scripts taken for users in this run, by user name, with the date each was taken.</summary>
+        public System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<System.DateTime, string>> UserCookieScripts { get { return _userCookieScripts; } }
+
         public class SettingsReader
         {
             private readonly ConfigSharedData owner;

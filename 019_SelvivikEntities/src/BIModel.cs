@@ -2990,7 +2990,7 @@ namespace Selvivik.Entities
             get { return _PBI_Credentials_Visibility; }
             set
             {
-                if (App_Type == PowerBiAppType.User_Credentials)
+                if (App_Type == PowerBiAppType.Master_User)
                 {
                     value = Visibility.Visible;
                 }

@@ -49,6 +49,9 @@ namespace Selvivik.Entities
         GroupHeader,
         PaginatedReport,
         Bookmarks,
-        Bookmark
+        Bookmark,
+        InteractiveReport,
+        InteractiveDashboard,
+        ScreenCapture
     }
 }

@@ -11,5 +11,7 @@ namespace Selvivik.Entities
         Ten_G = 0,
         [Description("11 G")]
         Eleven_G = 1,
+        [Description("4.0")]
+        Four_Zero_G = 2,
     }
 }

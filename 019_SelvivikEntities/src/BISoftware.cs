@@ -20,6 +20,12 @@ namespace Selvivik.Entities
         [Description("MicroStrategy")]
         MICROSTRATEGY,
         [Description("Power BI")]
-        POWER_BI
+        POWER_BI,
+        [Description("OAS")]
+        OAS,
+        [Description("CRNET")]
+        CRNET,
+        [Description("OAC")]
+        OAC
     }
 }

@@ -252,7 +252,7 @@ namespace Selvivik.Entities
 
             // A form body is built only for OBIEE12C. For every other software type the POST is
             // sent with an empty body.
-            if (userdata != null && userdata.BI_Type.softwareType == BISoftwareType.OBIEE12C)
+            if (userdata != null && userdata.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 // Credentials go into the body unless this is a Selenium connection that uses
                 // custom credentials. In that case the browser session cookies are relied on

@@ -342,7 +342,7 @@ namespace Selvivik.Entities
                 string parameters = string.Empty;
 
                 // For server types other than OBIEE the POST goes out with an empty body.
-                if (userdata != null && userdata.BI_Type.softwareType == Selvivik.SoftwareType.OBIEE)
+                if (userdata != null && userdata.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     // The value is not URL-encoded, so an act-as name containing '&', '=' or
                     // spaces changes the form body.

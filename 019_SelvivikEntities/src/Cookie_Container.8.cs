@@ -58,7 +58,7 @@ namespace Selvivik.Entities
 
                 // OBIEE users are signed in first so that userdata.Cookie holds the session used
                 // by the purge request.
-                if (userdata != null && userdata.BI_Type.softwareType == SoftwareType.OBIEE)
+                if (userdata != null && userdata.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     List<BIModel> userList = new List<BIModel>();
                     userList.Add(userdata);
@@ -88,7 +88,7 @@ namespace Selvivik.Entities
                 // For Selenium custom-credential users no NQUser or NQPassword is sent; only an
                 // Impersonate or RUNAS field is added, with a leading '&'. Impersonate takes
                 // precedence over ActAs.
-                if(userdata != null && userdata.BI_Type.softwareType == SoftwareType.OBIEE)
+                if(userdata != null && userdata.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     if (!userdata.IsSeleniumConnection || !userdata.UseCustomCredentials)
                     {

@@ -238,6 +238,7 @@ namespace Selvivik.Entities
     #region
     public enum SupportedOBIEEWebServiceVersion
     {
+        None = 0,
         Version5 = 1,
         Version6 = 2
     }
