@@ -29,6 +29,37 @@ namespace Selvivik.Common
         IPHONE,
         // Kinds that run on the Chrome driver.
         SWT,
-        IChromeDomD
+        IChromeDomD,
+        // Kinds appended after these; the numbers above stay as they are.
+        APIBrowser,
+        BAOBrowser,
+        BAOHTTP,
+        BI365Browser,
+        BI_4X,
+        Baker,
+        BrowserLess,
+        Browser_Playwright,
+        Browser_Stack,
+        CDP,
+        CEFAutomation,
+        Custom,
+        Embedded,
+        htmlunit,
+        HeadlessSelenium,
+        Lambda_Test,
+        POWERBI,
+        PowerBIHeadless,
+        Powerbiembeded,
+        PhantomJs,
+        PypowerBI,
+        Remote_MotifEmu,
+        Remote_WEB_Browser,
+        SafariWebApp,
+        SeleniumBrowser,
+        TableauCefsharp,
+        TableauJS,
+        TableauJSMobile,
+        cefextendedwpf,
+        undefined
     }
 }

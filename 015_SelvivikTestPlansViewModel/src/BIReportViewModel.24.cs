@@ -247,7 +247,7 @@ namespace Selvivik.TestPlans.ViewModel
                         _model.IsDirty = true;
                         // Only these two browser kinds get the pool callback, letting the
                         // benchmark post browser messages back to this view model while it runs.
-                        if (_model.BIModel.SelectedBrowser == Browser.PowerBi1 || _model.BIModel.SelectedBrowser == Browser.Browser_Playwright) 
+                        if (_model.BIModel.SelectedBrowser == Browser.POWERBI || _model.BIModel.SelectedBrowser == Browser.Browser_Playwright) 
                         { 
                             _model.BrowserPoolDelegate = new Selvivik.Common.DelegateFactory.PostMessageDelegate(this.BrowserPoolCallbackMessage); 
                         }

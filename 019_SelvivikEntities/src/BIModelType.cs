@@ -5,7 +5,7 @@ using System;
 namespace Selvivik.Entities
 {
     /// <summary>
-    /// Forty members with implicit values. Root is 0 and the default, while UnKnown is 9, so an
+    /// Members with implicit values, new ones appended at the end. Root is 0 and the default, while UnKnown is 9, so an
     /// unset value reads as Root.
     /// </summary>
     public enum BIModelType
@@ -52,6 +52,10 @@ namespace Selvivik.Entities
         Bookmark,
         InteractiveReport,
         InteractiveDashboard,
-        ScreenCapture
+        ScreenCapture,
+        Local,
+        BI_TASK,
+        WebAPI,
+        AmazonQuickSightReport
     }
 }

@@ -1292,7 +1292,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     pageModel.SelectedLoad = "TableauView";
-                    pageModel.Model_type = BIModelType.TableauReport;
+                    pageModel.Model_type = BIModelType.TableauView;
                 }
                 pageCollection.Add(pageModel);
                 #endregion

@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     infoCollection.Add(dashboardPage);
                 }
 
-                if (model.ModelType == BIModelType.TableauReport || model.ModelType == BIModelType.Dashboard_Tabs || model.ModelType == BIModelType.ReportPage || model.ModelType == BIModelType.Infoview_Content || model.ModelType == BIModelType.Infoview_Publication || model.ModelType == BIModelType.Sap_Dashboard_Page)
+                if (model.ModelType == BIModelType.TableauView || model.ModelType == BIModelType.Dashboard_Tabs || model.ModelType == BIModelType.ReportPage || model.ModelType == BIModelType.Infoview_Content || model.ModelType == BIModelType.Infoview_Publication || model.ModelType == BIModelType.Sap_Dashboard_Page)
                 {
                     PerformanceModel info = new PerformanceModel()
                     {
@@ -191,7 +191,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         info.PagePath = model.Name;
                     }
 
-                    if (info.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && info.Model_type == BIModelType.TableauReport)
+                    if (info.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && info.Model_type == BIModelType.TableauView)
                     {
 
 #region Populate_Export_Format_Handling_Canvas_Reports

@@ -326,7 +326,7 @@ namespace Selvivik.CommonControls.ViewModel
                     this.BusyModel.SetBusyIndicator(true, "Executing Mandatory Steps...");
 
                     var mappingTest = ((FunctionalTestCaseModel)TestCase);
-                    if (!Selvivik.Common.GlobalSharedData.Instance.IsServer && mappingTest.BIConnection.SelectedBrowser == Selvivik.Common.Browser.Power_BI)
+                    if (!Selvivik.Common.GlobalSharedData.Instance.IsServer && mappingTest.BIConnection.SelectedBrowser == Selvivik.Common.Browser.POWERBI)
                     {
                         var TempBIModels = TreeModelData.Instance.GetUserCollection(mappingTest.BIConnection.Mapping);
                         BIModel TempBIModel = TempBIModels.Where(r => r.Bi_namespace == mappingTest.BIConnection.Bi_namespace).FirstOrDefault();
@@ -426,7 +426,7 @@ namespace Selvivik.CommonControls.ViewModel
                     this.BusyModel.SetBusyIndicator(true, "Executing Mandatory Steps...");
 
                     var mappingTest = ((FunctionalTestCaseModel)TestCase);
-                    if (!Selvivik.Common.GlobalSharedData.Instance.IsServer && mappingTest.BIConnection.SelectedBrowser == Selvivik.Common.Browser.Power_BI)
+                    if (!Selvivik.Common.GlobalSharedData.Instance.IsServer && mappingTest.BIConnection.SelectedBrowser == Selvivik.Common.Browser.POWERBI)
                     {
                         var TempBIModels = TreeModelData.Instance.GetUserCollection(mappingTest.BIConnection.Mapping);
                         BIModel TempBIModel = TempBIModels.Where(r => r.Bi_namespace == mappingTest.BIConnection.Bi_namespace).FirstOrDefault();

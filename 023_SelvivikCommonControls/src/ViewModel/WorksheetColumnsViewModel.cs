@@ -290,7 +290,7 @@ namespace Selvivik.CommonControls.ViewModel
                 // The session check runs only on a client with a Power BI connection. An inactive
                 // session ends the action without a message, and the finally block clears the
                 // indicator.
-                if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Common.Browser.PowerBI)
+                if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Common.Browser.POWERBI)
                 {
                     var userCollection = TreeModelData.Instance.GetUserCollection(functionalTC.BIConnection.Mapping);
                     var BIConnection = userCollection.Where(r => r.Bi_namespace == functionalTC.BIConnection.Bi_namespace).FirstOrDefault();
@@ -372,7 +372,7 @@ namespace Selvivik.CommonControls.ViewModel
             {
                 var functionalTC = (FunctionalTestCaseModel)CurrentStep.Parameters.GetParameterValue("TestCase");
 
-                if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Common.Browser.PowerBI)
+                if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Common.Browser.POWERBI)
                 {
                     var userCollection = TreeModelData.Instance.GetUserCollection(functionalTC.BIConnection.Mapping);
                     var BIConnection = userCollection.Where(r => r.Bi_namespace == functionalTC.BIConnection.Bi_namespace).FirstOrDefault();

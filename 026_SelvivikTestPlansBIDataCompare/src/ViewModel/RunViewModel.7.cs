@@ -645,7 +645,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             model_type = report.Target_ModelType;
                         }
                         string contextValue = string.Empty;
-                        if (model_type == BIModelType.TableauReport)//export
+                        if (model_type == BIModelType.TableauView)//export
                         {
                             byte[] FiltersData = null;
                             List<TableauParameter> TableauParameters = new List<TableauParameter>();

@@ -147,7 +147,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // Source_Parameters "a=1" gives "&a=1".
                                         m.Target_Parameters += "&" + reportModel.Source_Parameters;
 
-                                        m.Model_type = BIModelType.TableauReport;
+                                        m.Model_type = BIModelType.TableauView;
                                         // The view id is the last non-empty segment of the content
                                         // URL, split on "//" and "/". For example,
                                         // "site/views/Book/Sheet" gives "Sheet". A URL with no

@@ -49,7 +49,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
         private MicroPromptModelCollection _MicroSelector_ModelCollection;
         private DataTable _Prompt_BM_ModelCollection_Table;
         private BIModelCollection _UserCollection;
-        private EStatus _access = EStatus.Not_Verified;
+        private EStatus _access = EStatus.NotVerified;
         private EStatus _dataLoadStatus;
         private DashBoardRunTypes _DashboardBenchmarkType;
         private bool _isDirty;
@@ -1016,12 +1016,12 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 if (this.BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Selvivik.Data.Service_10G.CatalogObject catalogObject = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_10G(this.BIModel, Path.Combine(page_path, reportname));
-                    Access = catalogObject != null ? EStatus.Found : EStatus.Not_Found;
+                    Access = catalogObject != null ? EStatus.Found : EStatus.NotFound;
                 }
                 else
                 {
                     Selvivik.Data.Service_12C.CatalogObject catalogObject = Selvivik.Data.BIServiceContext.Instance.GetCatalogObject_11G(this.BIModel, Path.Combine(page_path, reportname));
-                    Access = catalogObject != null ? EStatus.Found : EStatus.Not_Found;
+                    Access = catalogObject != null ? EStatus.Found : EStatus.NotFound;
                 }
 
                 if (this.Access == EStatus.Found)
@@ -1038,7 +1038,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                this.Access = EStatus.Not_Found;
+                this.Access = EStatus.NotFound;
                 BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                 BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
             }

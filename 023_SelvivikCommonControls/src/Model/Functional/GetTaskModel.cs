@@ -430,7 +430,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 var browsercheck = false;
                 // For the headless browser types the login check is skipped and treated as passed,
                 // so SSO_Login never runs for them.
-                if (functionalTC.BIConnection.SelectedBrowser == Browser.Headless || functionalTC.BIConnection.SelectedBrowser == Browser.HTMLUNIT)
+                if (functionalTC.BIConnection.SelectedBrowser == Browser.Headless || functionalTC.BIConnection.SelectedBrowser == Browser.htmlunit)
                 {
                     browsercheck = true;
                 }

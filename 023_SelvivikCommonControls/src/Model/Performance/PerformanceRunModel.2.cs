@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Performance
             // single segment after "sheets/" and the TableauUseViewNameFromPath setting parses as
             // true.
             var ViewName = this.Model.PageName;
-            if (this.Model.Model_type == BIModelType.TableauReport)
+            if (this.Model.Model_type == BIModelType.TableauView)
             {
 
                 if (!string.IsNullOrEmpty(this.Model.tableau_content_url))
@@ -245,7 +245,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 var bIModelCollection = TreeModelData.Instance.GetUserCollection(BIModel.Mapping);
                 var BImodel = bIModelCollection.Where(u => u.ActualUserName == BIModel.ActualUserName).FirstOrDefault();
                 var bIModelCollection_cp = BImodel.Children.FindItem<BIModel>(p => p.Children)
-                                        .Where(p => p.ModelType == BIModelType.TableauReport
+                                        .Where(p => p.ModelType == BIModelType.TableauView
                                          && p.tableau_content_url.Equals(Model.tableau_content_url));
 
                 var bimodel = bIModelCollection_cp.FirstOrDefault();

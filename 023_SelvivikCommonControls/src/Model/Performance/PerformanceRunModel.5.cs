@@ -11,7 +11,7 @@ namespace Selvivik.CommonControls.Model.Performance
 {
     public partial class PerformanceRunModel : SelvivikViewModelBase
     {
-        private byte[] DownloadCsvData(string url, CookieContainer cookie, BIModel bimodel, BIModelType bimodel_type = BIModelType.TableauReport)
+        private byte[] DownloadCsvData(string url, CookieContainer cookie, BIModel bimodel, BIModelType bimodel_type = BIModelType.TableauView)
         {
             try
             {

@@ -44,7 +44,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
 
-                if (bimodel_type == BIModelType.BI_REPORT)
+                if (bimodel_type == BIModelType.Report)
                 {
 
                     Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
