@@ -78,8 +78,8 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
-                                _model.REPORTXML_BENCHMARK_STATUS = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Passed;
-                                _model.final_status = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Passed;
+                                _model.REPORTXML_BENCHMARK_STATUS = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Pass;
+                                _model.final_status = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Pass;
                             });
                             _model.IsDirty = true;
                             _model.Settings = this.Settings;
@@ -218,8 +218,8 @@ namespace Selvivik.TestPlans.ViewModel
                     // any status it derives is computed last.
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        _model.REPORTXML_BENCHMARK_STATUS = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Passed;
-                        _model.final_status = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Passed;
+                        _model.REPORTXML_BENCHMARK_STATUS = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Pass;
+                        _model.final_status = Selvivik.CommonControls.Model.PhysicalQuery.EStatus.Pass;
                     });
                     _model.IsDirty = true;
                     // The model must carry this view model's settings before ResultXML_Benchmark

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Selvivik.Entities;
 
 namespace Selvivik.CommonControls.Model.Dashboard
 {
