@@ -56,6 +56,7 @@ namespace Selvivik.Entities
         Local,
         BI_TASK,
         WebAPI,
-        AmazonQuickSightReport
+        AmazonQuickSightReport,
+        BICOMPARISION
     }
 }

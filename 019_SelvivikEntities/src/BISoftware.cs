@@ -26,6 +26,10 @@ namespace Selvivik.Entities
         [Description("CRNET")]
         CRNET,
         [Description("OAC")]
-        OAC
+        OAC,
+        [Description("CompareInfo")]
+        CompareInfo,
+        [Description("FIREFLY")]
+        FIREFLY
     }
 }
