@@ -47,7 +47,7 @@ namespace Selvivik.Entities
 
             StringBuilder script = new StringBuilder();
             foreach (System.Net.Cookie cookie in user.Cookie.GetCookies(new Uri(url)))
-                script.AppendLine($"document.cookie = \"{cookie.Name}={cookie.Value}; path={(string.IsNullOrEmpty(cookie.Path) ? "/" : cookie.Path)}\";");
+                script.AppendLine($"document.cookie = \"{cookie.Name}={cookie.Value.Replace("\\", "\\\\").Replace("\"", "\\\"")}; path={(string.IsNullOrEmpty(cookie.Path) ? "/" : cookie.Path)}\";");
             if (script.Length == 0)
                 return string.Empty;
 
