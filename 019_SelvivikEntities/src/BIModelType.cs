@@ -5,7 +5,7 @@ using System;
 namespace Selvivik.Entities
 {
     /// <summary>
-    /// Forty members with implicit values. Root is 0 and the default, while UnKnown is 9, so an
+    /// Members with implicit values, new ones appended at the end. Root is 0 and the default, while UnKnown is 9, so an
     /// unset value reads as Root.
     /// </summary>
     public enum BIModelType
@@ -49,6 +49,14 @@ namespace Selvivik.Entities
         GroupHeader,
         PaginatedReport,
         Bookmarks,
-        Bookmark
+        Bookmark,
+        InteractiveReport,
+        InteractiveDashboard,
+        ScreenCapture,
+        Local,
+        BI_TASK,
+        WebAPI,
+        AmazonQuickSightReport,
+        BICOMPARISION
     }
 }
