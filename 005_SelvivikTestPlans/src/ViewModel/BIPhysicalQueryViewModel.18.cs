@@ -14,7 +14,7 @@ using Telerik.Windows.Controls.GridView;
 
 namespace Selvivik.TestPlans.ViewModel
 {
-    public class BIPhysicalQueryViewModel : SchedulerViewModelBase
+    public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
     {
         /// <summary>
         /// Checks the session for the model's server, then builds the logical query benchmark on a

@@ -148,7 +148,6 @@ namespace Selvivik.TestPlans.ViewModel
         /// Unlike the collections above, this has no lazy default and can be null until something
         /// assigns it.
         /// </summary>
-        PhysicalQueryRunModelCollection _history_collection;
         public PhysicalQueryRunModelCollection History_collection
         {
             get
@@ -364,7 +363,6 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
 
-        private PhysicalQueryHistoryModel _selectedRunHistory;
 
         public PhysicalQueryHistoryModel SelectedRunHistory
         {

@@ -653,11 +653,6 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 		Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV045").ToString());
 	}
 
-	private void HideBusyIndicator()
-	{
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
-	}
-
 	private void RefreshAfterRemove()
 	{
 		OnPropertyChanged(() => PhyQuery_ModelCollection);

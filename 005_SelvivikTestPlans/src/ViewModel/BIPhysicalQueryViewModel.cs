@@ -45,10 +45,6 @@ namespace Selvivik.TestPlans.ViewModel
 		private BISoftwareTypeCollection _BISoftwareTypes_Selected;
 		private Selvivik.Entities.TestPlan _testPlan;
 		private PhysicalQuerySettings _settings = null;
-		private Selvivik.CommonControls.Model.PhysicalQuery.PhysicalQueryModelCollection _PhyQuery_ModelCollection = null;
-		private PhysicalQueryRunModelCollection _PhyQuery_RunModelCollection = null;
-		private PhysicalQueryHistoryModelCollection _PhyQuery_HistoryModelCollection = null;
-		private ChartModelCollection _pieChartCollection;
 		private string _Final_Status = string.Empty;
 		private int _All_Value;
 		private int _Pass_Value;
@@ -63,25 +59,7 @@ namespace Selvivik.TestPlans.ViewModel
 		private bool _Is_Error_Checked;
 		private bool _Is_Running_Checked;
 		
-                Selvivik.Common.Command.DelegateCommand<string> _resultsSelectionCommand = null;
 #endregion
-		private Selvivik.Entities.AccessGroupsModelCollection _groupsCollection;
-		DelegateCommand _ViewErrorMessageCommand;
-		DelegateCommand _testPlanCommand;
-		DelegateCommand _navigationCommand;
-		private Selvivik.Common.Command.DelegateCommand<string> _startnavigationCommand;
-		DelegateCommand _importGoUrlsCommand;
-		DelegateCommand _exportGoUrlsCommand;
-		DelegateCommand _addConnectionCommand;
-		DelegateCommand _saveDataCommand;
-		DelegateCommand _saveCommand;
-		DelegateCommand _removeCommand;
-		DelegateCommand _BenchmarkCommand, _CreateOrViewReportXMLBenchmarkCommand, _UpdateReportXMLBenchmarkCommand, _CreateOrViewPhyQueryBenchmarkCommand, _UpdatePhyQueryBenchmarkCommand, _CreateOrViewLogQueryBenchmarkCommand, _UpdateLogQueryBenchmarkCommand;
-		DelegateCommand _addReportPagesCommand;
-		DelegateCommand _runCommand;
-		private Boolean _isStopEnable = false;
-		DelegateCommand _selectedRunHistoryChangeCommand;
-		Selvivik.Common.Command.DelegateCommand _stopCommand;
 		Selvivik.Common.Command.DelegateCommand _saveNotifyCommand;
 		DelegateCommand _ViewReportXML_BM_DataCommand, _ViewReportXML_RS_DataCommand, _ViewReportXMLDifferencesCommand, _ViewPhyQuery_BM_DataCommand, _ViewPhyQuery_RS_DataCommand, _ViewPhyQueryDifferencesCommand, _ViewLogQuery_BM_DataCommand, _ViewLogQuery_RS_DataCommand, _ViewLogQueryDifferencesCommand;
 		ICollectionView notify;

@@ -12,7 +12,7 @@ using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.Data
 {
-    public class DBHelper
+    public partial class DBHelper
     {
         /// <summary>
         /// Saves the case and, for RTP types, its ancestors, through SAVE_POWERBI_DATA; any failure

@@ -15,7 +15,7 @@ using System.Linq;
 
 namespace Selvivik.TestPlans.Data
 {
-    public class DBHelper
+    public partial class DBHelper
     {
         public static PBITestCaseBaseCollection LoadTestCases(Entities.BIModel model, TestPlan testPlan)
         {

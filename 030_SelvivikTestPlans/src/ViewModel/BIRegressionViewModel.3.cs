@@ -764,36 +764,6 @@ namespace Selvivik.TestPlans.ViewModel
                 return connectionStatus;
             }
         }
-        private async Task LoadStatistics()
-        {
-            try
-            {
-                Is_BusyModel.SetBusyIndicator(true);
-                //This is used to hide the fiter and progress if want to show
-                SetProgressType(ProgressType.Hide);
-                Settings = new DashboardSettings(this);
-                StatistcsRunModelCollection = TestPlanHelper.LoadAllStatistics(TestPlan, ServerData.Instance.ServerUrl);
-                DashboardAvarageDataCollection = new ChartModelCollection();
-                DashboardAvarageDataCollection.AddRange(StatistcsRunModelCollection.GetAvarageData());
-
-                DashboardHistoryCollection = new ChartModelCollection();
-                // History charts are built page by page. Each group goes through GetChartModels on
-                // its own.
-                foreach (var ResolutionModel in StatistcsRunModelCollection.GroupBy(s => s.Model.PageName))
-                {
-                    var Name = ResolutionModel.Key;
-                    var models = ResolutionModel.Where(s => s.Model.PageName == Name);
-                    DashboardHistoryCollection.AddRange(models.GetChartModels());
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-
-            }
-            Is_BusyModel.SetBusyIndicator(false);
-
-        }
 
         private async Task LoadRunHistoryDashboard(DashboardRunHistory Sel_runHistory)
         {
@@ -879,40 +849,9 @@ namespace Selvivik.TestPlans.ViewModel
 
         private async void OnRunHistorySelectionChanged_normal(object obj)
         {
-            await OnRunHistorySelectionChanged(obj);
+            await OnRunHistorySelectionChangedAsync(obj);
         }
 
-        private async Task OnRunHistorySelectionChanged(object param)
-        {
-            SelectedStatisticsItem selectedstatisticsitem = new SelectedStatisticsItem();
-            // If the parameter fails to deserialize, the default item is used, and its display
-            // option decides which view loads.
-            JsonHelper.TryDeserializeObject(param as string, ref selectedstatisticsitem);
-            Is_BusyModel.SetBusyIndicator(false);
-
-            // The old statistics are cleared before loading. History and Statistics don't reload
-            // them, so they see a null collection.
-            StatistcsRunModelCollection = null;
-            // This is set to 1 by default. Only the multi-dashboard option sets it to 0, to load
-            // every run.
-            selectedstatisticsitem.HistoryDashboards = 1;
-            switch (selectedstatisticsitem.DisplayOption)
-            {
-                case ListPickerDisplayOptions.RunHistoryDashboard:
-                    await LoadRunHistoryDashboard();
-                    break;
-                case ListPickerDisplayOptions.RunHistoryDashboards:
-                    selectedstatisticsitem.HistoryDashboards = 0;
-                    await LoadRunHistoryDashboard(selectedstatisticsitem);
-                    break;
-                case ListPickerDisplayOptions.History:
-                    LoadDashboardDetails(selectedstatisticsitem.Report, selectedstatisticsitem.User);
-                    break;
-                case ListPickerDisplayOptions.Statistics:
-                    LoadUserStats(selectedstatisticsitem.User);
-                    break;
-            }
-        }
         #endregion
     }
 }

@@ -152,11 +152,6 @@ namespace Selvivik.TestPlans.ViewModel
             Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString());
         }
 
-        private static bool IsDashboardSelected(DashboardModel d)
-        {
-            return d.IsSelected;
-        }
-
         private static void ShowAlertBIV330()
         {
             RadWindow.Alert(new DialogParameters() { Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330"), Header = "Alert", Owner = Application.Current.MainWindow }); Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV330").ToString());
@@ -273,11 +268,6 @@ namespace Selvivik.TestPlans.ViewModel
             OnPropertyChanged(() => this.RunHistoryCollection);
             OnPropertyChanged(() => this.ChartCollection);
             this.OnRunHistorySelectionChanged(this.SelectedRunHistory);
-        }
-
-        private static DateTime GetRunHistoryTime(DashboardRunHistory o)
-        {
-            return o.Time;
         }
 
         private static DateTime GetSingleRunHistoryTime(DashboardRunHistory o)

@@ -171,7 +171,7 @@ namespace Selvivik.TestPlans.ViewModel
                 });
                 // Runs after the dispatched block so the selection handler sees the run chosen
                 // there.
-                await OnRunHistorySelectionChanged(SelectedRunHistory);
+                await OnRunHistorySelectionChangedAsync(SelectedRunHistory);
             }
             catch (Exception ex)
             {

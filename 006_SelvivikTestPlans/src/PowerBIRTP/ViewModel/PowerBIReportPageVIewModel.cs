@@ -787,27 +787,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         #endregion
 
         #region Properties : TabSelectedIndex
-        private int _TabSelectedIndex;
 
         #endregion
 
         #region Properties : PBI_selected
         private PBITestCaseBase _PBI_selected;
-        public PBITestCaseBase PBI_selected
-        {
-            set
-            {
-                if (_PBI_selected != value)
-                {
-                    _PBI_selected = value;
-                    RaisePropertyChanged("PBI_selected");
-                }
-            }
-            get
-            {
-                return _PBI_selected;
-            }
-        }
         #endregion
 
        

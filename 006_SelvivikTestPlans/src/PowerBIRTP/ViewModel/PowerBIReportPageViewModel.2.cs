@@ -16,28 +16,19 @@ using System.Text;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {
-    public class PowerBIReportPageViewModel : SchedulerViewModelBase, IViewModel
+    public partial class PowerBIReportPageViewModel : SchedulerViewModelBase, IViewModel
     {
         public string VisualwithoutDataText { get; set; }
         public string VisualwithDataText { get; set; }
-        public PBITestCaseBaseCollection WorkspaceCollection { get; set; }
-        public string StatusText { get; set; }
         public PBITestCaseBaseCollection ReportCollection { get; set; }
         public PBITestCaseBaseCollection PageCollection { get; set; }
         public PBITestCaseBaseCollection VisualWithNoDataCollection { get; set; }
         public PBITestCaseBaseCollection VisualCollection { get; set; }
-        private Visibility _PageGridVisibility; public Visibility PageGridVisibility
-        { get { _PageGridVisibility = Visibility.Visible; return _PageGridVisibility; } set { _PageGridVisibility = value; OnPropertyChanged(() => PageGridVisibility); } }
-        private Visibility _VisualGridVisibility; public Visibility VisualGridVisibility
-        { get { _VisualGridVisibility = Visibility.Visible; return _VisualGridVisibility; } set { _VisualGridVisibility = value; OnPropertyChanged(() => VisualGridVisibility); } }
-        private Visibility _SummaryGridVisibility; public Visibility SummaryGridVisibility
-        { get { _SummaryGridVisibility = Visibility.Visible; return _SummaryGridVisibility; } set { _SummaryGridVisibility = value; OnPropertyChanged(() => SummaryGridVisibility); } }
         private int _TabSelectedIndex = 0; public int TabSelectedIndex
         { get { return _TabSelectedIndex; } set { _TabSelectedIndex = value; OnPropertyChanged(() => TabSelectedIndex); } }
         public PBISettings Settings { get; set; }
         public string filterscount { get; set; }
 
-        private PBITestCaseBase _PBI_selected;
         public PBITestCaseBase PBI_selected
         {
             // Lazily picks the first workspace node under the first root the first time it is read
@@ -48,12 +39,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // once, so these always follow the current selection.
             set { _PBI_selected = value; OnPropertyChanged(() => PBI_selected); PDf_Tab_Visibility_Method(); }
         }
-        public Visibility ReportGridVisibility { get; set; }
         public Visibility DeleteButtonVisibility { get; set; }
         public int ReportSelectedIndex { get; set; }
         public int ReportPageSelectedIndex { get; set; }
-        public string Header_Name { get; set; }
-        public Visibility Pdf_Tab_Visibility { get; set; }
 
         /// <summary>
         /// Refreshes the selection-dependent state: resets both report indexes to zero, recounts
