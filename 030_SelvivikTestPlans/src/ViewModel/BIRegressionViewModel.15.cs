@@ -16,7 +16,6 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.Data;
     using Selvivik.Entities;
     using Selvivik.Lib;
-    using Selvivik.TestPlans.Dashboard;
     using Selvivik.TestPlans.Service;
     using Selvivik.TestPlans.View;
     using Telerik.Windows.Controls;
