@@ -1,7 +1,5 @@
 using Selvivik.CommonControls.Helpers;
-using Selvivik.CommonControls.Model.Common;
 using Selvivik.CommonControls.Model.PhysicalQuery;
-using Selvivik.CommonControls.Model.Settings;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
 using Selvivik.CommonControls.Model.PhysicalQuery;
-using Selvivik.CommonControls.Model.Validation;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common;
 using Selvivik.Common.Data;

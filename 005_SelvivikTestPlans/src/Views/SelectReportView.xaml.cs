@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Selvivik.CommonControls.Model.BI;
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

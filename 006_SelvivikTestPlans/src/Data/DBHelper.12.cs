@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Model.FileParser;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;

@@ -23,7 +23,6 @@ using Microsoft.Practices.Prism.Commands;
 using System.Data.SqlClient;
 using Selvivik.Data;
 using Telerik.Windows.Data;
-using Selvivik.CommonControls.Model.Power_BI;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.TestPlans.Data;
 using System.Data;

@@ -14,7 +14,6 @@ using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
 using Selvivik.Common.Behaviors;
-using Selvivik.CommonControls.Model.ETE;
 using Microsoft.Win32;
 using PowerBI.DevTools.RecordingDiagnosticController;
 using System.Web.UI.WebControls;

@@ -22,7 +22,6 @@ using Selvivik.Common.Behaviors;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Events;
 using System.Windows.Threading;
-using Selvivik.CommonControls.Model.DIAG;
 using Selvivik.CommonControls.Model;
 using System.Resources;
 using Telerik.Windows.Data;

@@ -18,7 +18,6 @@ using System.Windows.Controls;
 using System.Timers;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
-using Selvivik.CommonControls.Model.PowerBI.EnrichedModels;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

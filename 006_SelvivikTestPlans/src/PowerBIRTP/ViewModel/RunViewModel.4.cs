@@ -8,7 +8,6 @@ using System.Windows;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
-using Selvivik.CommonControls.Model.TestCase;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.PowerBIRTP.Views;

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Selvivik.CommonControls.Model.Airflow;
-using Selvivik.CommonControls.Model.Testcase;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Common.Logging;

@@ -15,11 +15,6 @@ using System.Linq.Expressions;
 using System.Collections.Concurrent;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;
-using Selvivik.CommonControls.Model.Reports.PowerBI;
-using Selvivik.CommonControls.Model.Reports.QlikSense;
-using Selvivik.CommonControls.Model.TestCases;
-using Selvivik.CommonControls.Model.TestCases.ETL;
-using Selvivik.CommonControls.Model.TestCases.System;
 using Selvivik.CommonControls.Views;
 using Microsoft.Practices.Prism.Events;
 using Selvivik.TestPlans.Data;
@@ -27,15 +22,11 @@ using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using System.Security.Cryptography;
-using Selvivik.CommonControls.Model.TestCases.AutomationUI;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Utils;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
-using Selvivik.CommonControls.Model.TestCases.Automation;
-using Selvivik.CommonControls.Model.TestCases.Reports.Tableau;
 using Selvivik.Controls;
-using Selvivik.CommonControls.Model.PowerBI.PBIModel;
 using Selvivik.Common.Security;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel

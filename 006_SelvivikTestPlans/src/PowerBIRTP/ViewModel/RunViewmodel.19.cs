@@ -16,7 +16,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Model.Browser;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Lib;

@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Model.Tableau;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Entities;
 using Selvivik.TestPlans.PowerBIRTP.ViewModel;
