@@ -466,7 +466,7 @@ namespace Selvivik.Data
                     root_url = userdata.Url.Split('?').FirstOrDefault() + "?BIEEHome";
                 }
             }
-            if (!onlyurl && userdata.ModelVersion == BIModelVersion.Version12)
+            if (!onlyurl && userdata.ModelVersion == BIModelVersion.Twelve_C)
             {
                 if (userdata.IsImpersonate)
                 {

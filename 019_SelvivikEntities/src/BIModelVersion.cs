@@ -13,5 +13,7 @@ namespace Selvivik.Entities
         Eleven_G = 1,
         [Description("4.0")]
         Four_Zero_G = 2,
+        [Description("12 C")]
+        Twelve_C = 3,
     }
 }

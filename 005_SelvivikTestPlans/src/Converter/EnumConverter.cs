@@ -89,11 +89,11 @@ namespace Selvivik.TestPlans.Converter
                 string[] target = new string[source.Length];
                 foreach (BIModelVersion item in source)
                 {
-                    if (item == BIModelVersion._10G)
+                    if (item == BIModelVersion.Ten_G)
                     {
                         target[0] = "10G";
                     }
-                    else if (item == BIModelVersion._11G)
+                    else if (item == BIModelVersion.Eleven_G)
                     {
                         target[1] = "11G";
                     }
@@ -113,11 +113,11 @@ namespace Selvivik.TestPlans.Converter
             // Throws NullReferenceException on a null value; unknown strings give null.
             if (value.Equals("10G"))
             {
-                return BIModelVersion._10G;
+                return BIModelVersion.Ten_G;
             }
             else if (value.Equals("11G"))
             {
-                return BIModelVersion._11G;
+                return BIModelVersion.Eleven_G;
             }
             return null;
         }

@@ -21,14 +21,14 @@ namespace Selvivik.TestPlans.BIPerformance.Converter
                 string[] enumValuestring = new string[enumValue.Length];
                 foreach (BIModelVersion currentValue in enumValue)
                 {
-                    if (currentValue == BIModelVersion.V10G)
+                    if (currentValue == BIModelVersion.Ten_G)
                     {
                         // The label goes to a fixed slot picked by version, not by the value's
                         // position in the input, so "10G" always lands at index 0 and "11G" at
                         // index 1.
                         enumValuestring[0] = "10G";
                     }
-                   else if (currentValue == BIModelVersion.V11G)
+                   else if (currentValue == BIModelVersion.Eleven_G)
                     {
                         enumValuestring[1] = "11G";
                     }
@@ -48,11 +48,11 @@ namespace Selvivik.TestPlans.BIPerformance.Converter
             // value must not be null here. Any label other than "10G" or "11G" yields null.
             if (value.Equals("10G"))
             {
-                return BIModelVersion.V10G;
+                return BIModelVersion.Ten_G;
             }
              else if (value.Equals("11G"))
             {
-                return BIModelVersion.V11G;
+                return BIModelVersion.Eleven_G;
             }
             return null;
         }

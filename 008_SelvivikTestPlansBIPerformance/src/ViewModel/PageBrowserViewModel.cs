@@ -1151,7 +1151,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
 
-                    if (BIModel.ModelVersion==BIModelVersion.OBIEE11g)
+                    if (BIModel.ModelVersion==BIModelVersion.Eleven_G)
                     {
                         IScpritResult = (ContentControl.ExecuteJavaScript("SetHint();")).ToString();
                         isCaptured = true;

@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // 11g uses two-part names ("Dimension"."Column"). Every other model
                         // version prefixes the subject area to give three-part names. Aliases run
                         // s_0, s_1, ... in selection order.
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee11g)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Eleven_G)
                         {
                             Logicalquery = Logicalquery + "\"" + dimensionname + "\".\"" + itemname + "\"  s_" + i + ",";
                         }
@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             fact_column_name = fact_column_name.Substring(0, (fact_column_name.Length - 1));
                         }
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee11g)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Eleven_G)
                         {
                             Logicalquery = Logicalquery + "\"" + fact_table_name + "\".\"" + fact_column_name + "\"  s_" + i + ",";
                         }
@@ -162,7 +162,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Logicalquery = "Select " + Logicalquery + " FROM \"" + subjectareaname + "\" ";
                         // Only 12g queries get a row limit in the query text. 11g queries are sent
                         // without FETCH FIRST even when Limit_Rows is on.
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee12g && Settings.Limit_Rows)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Twelve_C && Settings.Limit_Rows)
                         {
                             Logicalquery = Logicalquery + "FETCH FIRST " + Settings.NO_OF_Rows + " ROWS ONLY";
                         }
@@ -224,7 +224,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             dimensionitemname = dimensionitemname.Substring(0, (dimensionitemname.Length - 1));
                         }
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee11g)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Eleven_G)
                         {
                             Logicalquery = Logicalquery + "\"" + dimensionname + "\".\"" + dimensionitemname + "\"  s_" + i + ",";
                         }
@@ -242,7 +242,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Logicalquery = Logicalquery.Substring(0, (Logicalquery.Length - 1));
                         }
                         Logicalquery = "Select " + Logicalquery + " FROM \"" + subjectareaname + "\" ";
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee12g && Settings.Limit_Rows)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Twelve_C && Settings.Limit_Rows)
                         {
                             Logicalquery = Logicalquery + "FETCH FIRST " + Settings.NO_OF_Rows + " ROWS ONLY";
                         }
@@ -302,7 +302,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             dimensionitemname = dimensionitemname.Substring(0, (dimensionitemname.Length - 1));
                         }
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee11g)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Eleven_G)
                         {
                             Logicalquery = Logicalquery + "\"" + dimensionname + "\".\"" + dimensionitemname + "\"  s_" + i + ",";
                         }
@@ -320,7 +320,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Logicalquery = Logicalquery.Substring(0, (Logicalquery.Length - 1));
                         }
                         Logicalquery = "Select " + Logicalquery + " FROM \"" + subjectareaname + "\" ";
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Obiee12g && Settings.Limit_Rows)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Twelve_C && Settings.Limit_Rows)
                         {
                             Logicalquery = Logicalquery + "FETCH FIRST " + Settings.NO_OF_Rows + " ROWS ONLY";
                         }

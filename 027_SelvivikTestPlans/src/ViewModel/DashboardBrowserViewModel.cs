@@ -913,7 +913,7 @@ namespace Selvivik.TestPlans.ViewModel
                 object result;
                 if (BIModel.BI_Type.softwareType == BISoftware.Oracle)
                 {
-                    if (BIModel.ModelVersion == BIModelVersion.Ver_11g)
+                    if (BIModel.ModelVersion == BIModelVersion.Eleven_G)
                     {
                        result  = this.ContentControl.ExecuteJavaScript("SetHint();").ToString();
                         isCaptured = true;

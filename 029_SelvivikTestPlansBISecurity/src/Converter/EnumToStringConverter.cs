@@ -23,11 +23,11 @@ namespace Selvivik.TestPlans.BISecurity.Converter
                 string[] valVersion = new string[obj.Length];
                 foreach (BIModelVersion e in obj)
                 {
-                    if (e == BIModelVersion.BIPublisher10G)
+                    if (e == BIModelVersion.Ten_G)
                     {
                         valVersion[0] = "10G"; 
                     }
-                    else if (e == BIModelVersion.BIPublisher11G)
+                    else if (e == BIModelVersion.Eleven_G)
                     {
                         valVersion[1] = "11G";
                     }
@@ -48,11 +48,11 @@ namespace Selvivik.TestPlans.BISecurity.Converter
             // Only the exact strings "10G" and "11G" map back. Anything else gives null.
             if (value.Equals("10G"))
             {
-                return BIModelVersion.BIPublisher10G;
+                return BIModelVersion.Ten_G;
             }
             else if (value.Equals("11G"))
             {
-                return BIModelVersion.BIPublisher11G;
+                return BIModelVersion.Eleven_G;
             }
             return null;
         }

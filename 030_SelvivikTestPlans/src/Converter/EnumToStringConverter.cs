@@ -23,11 +23,11 @@ namespace Selvivik.TestPlans.Converter
                 // An array shorter than two that holds 11G throws, and unmatched slots stay null.
                 foreach (BIModelVersion action in status)
                 {
-                    if (action == BIModelVersion.BIP10G)
+                    if (action == BIModelVersion.Ten_G)
                     {
                         result[0] = "10G";
                     }
-                    else if (action == BIModelVersion.BIP11G)
+                    else if (action == BIModelVersion.Eleven_G)
                     {
                         result[1] = "11G";
                     }
@@ -48,11 +48,11 @@ namespace Selvivik.TestPlans.Converter
             // value returns null.
             if (value.Equals("10G"))
             {
-                return BIModelVersion.BIP10G;
+                return BIModelVersion.Ten_G;
             }
             else if (value.Equals("11G"))
             {
-                return BIModelVersion.BIP11G;
+                return BIModelVersion.Eleven_G;
             }
             return null;
         }

@@ -492,7 +492,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 tmp_url = tmp_url + "&" + report.Parameters;
             }
-            if (userData.ModelVersion == BIModelVersion.OBIEE_11G)
+            if (userData.ModelVersion == BIModelVersion.Eleven_G)
             {
                 if (userData.IsImpersonate)
                 {
@@ -542,7 +542,7 @@ namespace Selvivik.CommonControls.Model.Report
 
             Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Debug, "Reloading client xml new selection Url: " + tmp_url);
 
-            if (userData.ModelVersion == BIModelVersion.OBIEE_11G)
+            if (userData.ModelVersion == BIModelVersion.Eleven_G)
             {
                 if (userData.IsImpersonate)
                 {

@@ -21,7 +21,7 @@ namespace Selvivik.CommonControls.Model.Stress
                     url = $"{settings.AdminUser.Additional_url.Split('?').FirstOrDefault()}?IssueRawSQL&_scid={settings.AdminUser.SessionId}&SQL=call+SAPurgeAllCache()&UseCache=no";
                 switch (settings.AdminUser.ModelVersion)
                 {
-                    case BIModelVersion.OBIEE12c:
+                    case BIModelVersion.Twelve_C:
                         if (String.IsNullOrEmpty(settings.AdminUser.ImpersonateUserName.Trim()) && String.IsNullOrEmpty(settings.AdminUser.ActAsUserName.Trim()))
                         {
                             url += string.Format("&NQUser={0}&NQPassword={1}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim());
@@ -36,7 +36,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         }
                         DownloadFileBytes(url, null, settings.AdminUser, false, 0, BIModelType.Custom);
                         break;
-                    case BIModelVersion.OBIEE11g:
+                    case BIModelVersion.Eleven_G:
                         var _model_cookie1 = Get11GDashboardCookie(settings.AdminUser, settings, UserName);
                         if (_model_cookie1 != null)
                         {
@@ -65,7 +65,7 @@ namespace Selvivik.CommonControls.Model.Stress
                 string url = string.Empty;
                 switch (settings.AdminUser.ModelVersion)
                 {
-                    case BIModelVersion.OBIEE12c:
+                    case BIModelVersion.Twelve_C:
                         url = string.Empty;
                         if ((settings.AdminUser.IsSeleniumConnection == false) || (settings.AdminUser.UseCustomCredentials == false))
                             url = $"{settings.AdminUser.Url.Split('?').FirstOrDefault()}?ManageSessions&_scid={settings.AdminUser.SessionId}&Action=CloseAllCursors&Done=Sessions%26Done%3dAdmin";
@@ -86,7 +86,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         }
                         DownloadFileBytes(url, null, settings.AdminUser, false, 0, BIModelType.Custom);
                         break;
-                    case BIModelVersion.OBIEE11g:
+                    case BIModelVersion.Eleven_G:
                         url = string.Empty;
                         if ((settings.AdminUser.IsSeleniumConnection == false) || (settings.AdminUser.UseCustomCredentials == false))
                             url = $"{settings.AdminUser.Url.Split('?').FirstOrDefault()}?ManageSessions&_scid={settings.AdminUser.SessionId}&Action=CloseAllCursors&Done=saw.dll%3fSessions";
