@@ -74,6 +74,39 @@ namespace Selvivik.Controls.EdgeBrowser.Views
             return JsonConvert.DeserializeObject(task.Result);
         }
 
+        /// <summary>
+        /// True once the browser has started loading its page.
+        /// </summary>
+        public bool CanUseBrowser
+        {
+            get
+            {
+                EdgeBrowserControlViewModel viewModel = this.DataContext as EdgeBrowserControlViewModel;
+                return viewModel != null && viewModel.CanUseBrowser;
+            }
+        }
+
+        /// <summary>
+        /// Runs a script in the page (on the control's thread) and gives its value, null for none.
+        /// </summary>
+        public async Task<object> RunScriptAsync(string script)
+        {
+            string json = await this.webView.CoreWebView2.ExecuteScriptAsync(script);
+            return JsonConvert.DeserializeObject(json);
+        }
+
+        /// <summary>
+        /// The page as the browser shows it, as a PNG image.
+        /// </summary>
+        public async Task<byte[]> CaptureAsync()
+        {
+            using (System.IO.MemoryStream image = new System.IO.MemoryStream())
+            {
+                await this.webView.CoreWebView2.CapturePreviewAsync(Microsoft.Web.WebView2.Core.CoreWebView2CapturePreviewImageFormat.Png, image);
+                return image.ToArray();
+            }
+        }
+
         public void Dispose()
         {
             EdgeBrowserControlViewModel viewModel = this.DataContext as EdgeBrowserControlViewModel;
