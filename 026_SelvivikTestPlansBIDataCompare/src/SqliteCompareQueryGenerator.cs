@@ -6,8 +6,6 @@ using Selvivik.TestPlans.Utils;
 using Selvivik;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.Scheduler;
-using Selvivik.CommonControls.Model.Views;
 using Selvivik.CommonControls.View;
 using Selvivik.Data;
 using Selvivik.Entities;

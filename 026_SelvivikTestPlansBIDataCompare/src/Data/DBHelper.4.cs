@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace Selvivik.TestPlans.BIDataCompare.Data
 {
-    public class DBHelper
+    public partial class DBHelper
     {
         /// <summary>
         /// Creates the run row with all counts at zero and status 1 before any comparison has run.

@@ -17,7 +17,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
     /// <summary>
     /// Static helpers that write data-comparison results into the run-history database.
     /// </summary>
-    public class DBHelper
+    public partial class DBHelper
     {
         /// <summary>
         /// Writes one test-case run through the INSERT_DC_TC_RUN procedure and stores the new run

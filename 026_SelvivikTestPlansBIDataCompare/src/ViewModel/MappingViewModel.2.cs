@@ -17,7 +17,6 @@ using Selvivik.CommonControls;
 using Selvivik.Data;
 using DateTime = System.DateTime;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.DataQuality;
 using Selvivik.Common.Data;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

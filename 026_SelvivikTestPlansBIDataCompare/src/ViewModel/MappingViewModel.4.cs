@@ -344,28 +344,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         /// <summary>
-        /// This is an async void command handler. Exceptions cannot reach a caller, so they are
-        /// caught and logged here.
-        /// </summary>
-        private async void ReMapColumns(object Item)
-        {
-            try
-            {
-                // Re-mapping discards the current pairs, so it runs only after the user confirms.
-                if (!Confirm("Are you sure you want to Re-Map the Columns ?"))
-                    return;
-
-                // Item is passed through unchanged. Its string form chooses between fuzzy and
-                // positional pairing.
-                await AutoMapColumns(Item);
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
-
-        /// <summary>
         /// The work runs on a thread-pool thread. Every change to a bound collection therefore goes
         /// through the UI dispatcher.
         /// </summary>

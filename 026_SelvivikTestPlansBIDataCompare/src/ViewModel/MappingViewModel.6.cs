@@ -9,7 +9,6 @@ using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
-using Selvivik.CommonControls.Model.ScriptDataStore;
 using System.Windows;
 using Newtonsoft.Json;
 using System.Web;

@@ -12,65 +12,29 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
     public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
     {
-        /// <summary>
-        /// Key match ignores case via ToUpper, so "tab_user_id" and "Tab_User_Id" both match; a
-        /// null Key throws NullReferenceException.
-        /// </summary>
-        private static bool IsTabUserIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "TAB_USER_ID";
-        }
         private static object TabUserIdValue(KeyVal k)
         {
             return k.Value;
-        }
-        private static bool IsViewIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "VIEW_ID";
         }
         private static object ViewIdValue(KeyVal k)
         {
             return k.Value;
         }
-        private static bool IsSiteIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "SITEID";
-        }
         private static object SiteIdValue(KeyVal k)
         {
             return k.Value;
-        }
-        /// <summary>
-        /// Unlike the sibling key tests, this compares case-sensitively, so only the exact spelling
-        /// "SAP_ITEM_CUID" matches.
-        /// </summary>
-        private static bool IsSapItemCuidKey(KeyVal k)
-        {
-            return k.Key == "SAP_ITEM_CUID";
         }
         private static object SapItemCuidValue(KeyVal k)
         {
             return k.Value;
         }
-        private static bool IsModelTypeKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "MODEL_TYPE";
-        }
         private static object ModelTypeValue(KeyVal k)
         {
             return k.Value;
         }
-        private static bool IsPageNameKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "PAGENAME";
-        }
         private static object PageNameValue(KeyVal k)
         {
             return k.Value;
-        }
-        private static bool IsRunFormatKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "RUNFORMAT";
         }
         private static object RunFormatValue(KeyVal k)
         {

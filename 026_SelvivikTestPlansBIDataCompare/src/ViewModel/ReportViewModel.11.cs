@@ -33,7 +33,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         public IsBusyModel Is_BusyModel { get; set; }
         public DataCompareSettings Settings { get; set; }
         public DataCompareModel DataCompare_Model { get; set; }
-        public RLS_PowerBI_Model Source_Selected_SecurityModel { get; set; }
 
         private static bool IsCrystalParameterAttribute(SAPCrystalAttributeTypeItem r)
         {

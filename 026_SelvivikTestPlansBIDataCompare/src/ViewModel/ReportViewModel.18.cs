@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.Setup;
 using Selvivik.Common.Behaviors;
 using Selvivik.Entities;
 using Telerik.Windows;

@@ -15,7 +15,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Helper;
-using Selvivik.CommonControls.Model.BI;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Views;
 using Selvivik.Entities;

@@ -27,7 +27,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     {
         public ICommand Command_Report_OpenFile;
 
-        public ReportViewModel()
+        private void InitReportOpenFileCommand()
         {
             // The command parameter is not used. A file is only read when the dialog returns true.
             Command_Report_OpenFile = new DelegateCommand<object>(async passedParameter =>

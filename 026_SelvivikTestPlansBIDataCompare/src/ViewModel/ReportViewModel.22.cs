@@ -22,7 +22,7 @@ using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
-	public class ReportViewModel : SelvivikViewModelBase, IViewModel {
+	public partial class ReportViewModel : SelvivikViewModelBase, IViewModel {
 		/// <summary>
 		/// Loads the picked report or page into one side of the comparison, fills the matching
 		/// Source_* or Target_* fields of DataCompare_Model, and then starts the run for that side.

@@ -23,25 +23,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
     public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
     {
-        /// <summary>
-        /// Predicate and selector pairs for picking report settings out of KeyVal lists; each
-        /// Is...Key matches a key ignoring case by upper-casing it, and the paired Get...Value
-        /// returns the raw value unconverted.
-        /// </summary>
-        private static Boolean IsReportTypeKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            // ToUpper uses the current culture, so under a culture with different casing rules an
-            // "i" in the key may not map to "I" and the match can fail; a null key throws here
-            // rather than returning false.
-            return k.Key.ToUpper() == ("REPORTTYPE");
-        }
-        /// <summary>
-        /// Returns the value as object with no conversion, so callers cast it themselves.
-        /// </summary>
-        private static object GetReportTypeValue(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Value;
-        }
         private static Boolean IsReportPathKey(Selvivik.Common.Helper.KeyVal k)
         {
             return k.Key.ToUpper() == ("REPORTPATH");

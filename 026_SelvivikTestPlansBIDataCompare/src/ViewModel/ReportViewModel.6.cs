@@ -16,15 +16,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
 	public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
 	{
-		/// <summary>
-		/// Predicate and selector pairs like this one find a setting in a report's key/value list.
-		/// Keys are upper-cased before comparison, so "project_id" and "Project_Id" both match. A
-		/// null key throws on ToUpper.
-		/// </summary>
-		private static bool IsProjectIdKey(KeyVal k)
-		{
-			return k.Key.ToUpper() == "PROJECT_ID";
-		}
 
 		/// <summary>
 		/// Returns the value as it is stored, boxed as object; callers cast or convert it
@@ -33,11 +24,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		private static object SelectProjectIdValue(KeyVal k)
 		{
 			return k.Value;
-		}
-
-		private static bool IsWorkbookIdKey(KeyVal k)
-		{
-			return k.Key.ToUpper() == "WORKBOOK_ID";
 		}
 
 		private static object SelectWorkbookIdValue(KeyVal k)
@@ -113,11 +99,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private static object SelectPageNameValue(KeyVal k)
         {
             return k.Value;
-        }
-
-        private static bool IsRunFormatKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "RUNFORMAT";
         }
 
         private static object SelectRunFormatValue(KeyVal k)

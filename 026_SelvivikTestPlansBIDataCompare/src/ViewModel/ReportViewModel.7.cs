@@ -45,38 +45,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             ExecuteSourceReportAction(DataCompare_Model);
         }
 
-        private static bool IsPathKey(KeyVal k)
-        {
-            // Key is resolved at run time through dynamic, so ToUpper is bound to whatever type
-            // Key holds; a non-string key fails with a binder exception and a null key throws.
-            return ((dynamic)k.Key).ToUpper() == "PATH";
-        }
-
-        private static object GetPathValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsRunFormatKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "RUNFORMAT";
-        }
-
-        private static object GetRunFormatValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsReportTypeKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "REPORTTYPE";
-        }
-
-        private static object GetReportTypeValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
         private bool IsSameUserAsSecondModel(BIModel u)
         {
             return u.ActualUserName == BIModel_Two.ActualUserName;
@@ -94,16 +62,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             return k.Value;
         }
 
-        private static bool IsSidTypeKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToString().ToUpper() == "SIDTYPE";
-        }
-
-        private static object GetSidTypeValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
         private static bool IsSecondReportTypeKey(KeyVal k)
         {
             // Matches the same key name as IsReportTypeKey, so both predicates select the same
@@ -112,18 +70,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         private static object GetSecondReportTypeValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsReportPathKey(KeyVal k)
-        {
-            // REPORTPATH is a separate key from PATH; a list holding only PATH will not match
-            // here.
-            return ((dynamic)k.Key).ToUpper() == "REPORTPATH";
-        }
-
-        private static object GetReportPathValue(KeyVal k)
         {
             return k.Value;
         }

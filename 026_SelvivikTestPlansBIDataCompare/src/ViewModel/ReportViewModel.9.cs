@@ -50,10 +50,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             return k.Key.ToUpper() == "RUNFORMAT";
         }
-        object GetRunFormatValue(KeyVal k)
-        {
-            return k.Value;
-        }
         bool SearchUserName(BIModel u)
         {
             // Matches a report by owner user name against BIModel_Two; the comparison is ordinal

@@ -74,6 +74,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ReportViewModel()
         {
+            InitReportOpenFileCommand();
             // Is set before any compare model exists, so the busy model is not shared with one
             // yet.
             Is_busyModel = new IsBusyModel();
@@ -507,42 +508,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		
 		private bool _Source_Apply_RLS = false;
 
-        public bool Source_Apply_RLS
-        {
-            get { return _Source_Apply_RLS; }
-            set { _Source_Apply_RLS = value; OnNotifyPropertyChanged(onPropertyChanged); }
-        }
-
         private UserandRoles _Source_UserandRoles = null;
-
-        public UserandRoles Source_UserandRoles
-        {
-            get { return _Source_UserandRoles; }
-            set { _Source_UserandRoles = value; OnNotifyPropertyChanged(onPropertyChanged); }
-        }
 
         private int _Source_Selected_SecurityModel_Id = 0;
 
-        public int Source_Selected_SecurityModel_Id
-        {
-            get
-            {
-                return _Source_Selected_SecurityModel_Id;
-            }
-            set
-            {
-                _Source_Selected_SecurityModel_Id = value;
-                OnNotifyPropertyChanged(onPropertyChanged);
-            }
-        }
-
         private RLS_PowerBI_Model _Source_Selected_SecurityModel = null;
-
-        public RLS_PowerBI_Model Source_Selected_SecurityModel
-        {
-            get { return _Source_Selected_SecurityModel; }
-            set { _Source_Selected_SecurityModel = value; OnNotifyPropertyChanged(onPropertyChanged); }
-        }
 
         #region Refresh_ETL_Data
 

@@ -7,7 +7,6 @@ using Selvivik.CommonControls.Constants;
 using Selvivik.CommonControls.Controls;
 using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.DataQuality;
 using Selvivik.CommonControls.Utils;
 using Selvivik.Entities;
 using Selvivik.Lib;

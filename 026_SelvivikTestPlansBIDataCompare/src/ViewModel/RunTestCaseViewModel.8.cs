@@ -1,5 +1,4 @@
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.Settings;
 using Selvivik.CommonControls.Views;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;

@@ -621,7 +621,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             try
             {
 
-                await SaveTestPlanData();
+                await SaveTestCaseData();
                 Selvivik.Common.Events.EventsHandler.RaiseOnSave(this, EventArgs.Empty);
 
                 EventsHandler.RaiseOnDCTCSave(Test_Plan, new CommonEventArgs() { Data = DataCompare_Model });
@@ -635,7 +635,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
         }
 
-        private async System.Threading.Tasks.Task SaveTestPlanData()
+        private async System.Threading.Tasks.Task SaveTestCaseData()
         {
             // The case is written only when it is not already in the collection and this is not a
             // history view. The description is cleared before saving. The current step must hold a

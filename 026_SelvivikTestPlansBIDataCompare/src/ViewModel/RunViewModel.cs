@@ -20,7 +20,6 @@ using Telerik.Windows.Controls;
 using Selvivik.Common.Data;
 using Microsoft.PowerBI.Api;
 using System.Dynamic;
-using Selvivik.CommonControls.Model.BIReportDataCompare;
 using System.Collections.Concurrent;
 using Selvivik.TestPlans.BIDataCompare.Data;
 using System.Windows.Threading;

@@ -10,11 +10,6 @@ using System.Windows;
 using Selvivik.Common;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.SchemaCompare;
-using Selvivik.CommonControls.Model.QueryAnalyzer;
-using Selvivik.CommonControls.Model.RecordCount;
-using Selvivik.CommonControls.Model.Abstract;
-using Selvivik.CommonControls.Model.SAP;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
@@ -24,7 +19,6 @@ using Selvivik.TestPlans.BIDataCompare.Data;
 using System.Diagnostics.Eventing.Reader;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using Selvivik.CommonControls.Views;
-using Selvivik.CommonControls.Model.QuerySpammer;
 using MasterReportModel = Selvivik.Entities.MasterReportModel;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -1,8 +1,6 @@
 using Selvivik.AuditServiceApp.Common.Configurations;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Model.BICompare;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.SmartComparison;
 using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

@@ -1807,29 +1807,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             await result;
         }
 
-        public async void NavigationAction(object item)
-        {
-            try
-            {
-                await Task.Run(() =>
-                {
-                    if (item is SecurityPair)
-                    {
-                        var secpair = (SecurityPair)item;
-
-                        // Nothing produced here is used, and the method has no effect beyond
-                        // evaluating the collection.
-                        var selecteditems = DataCompareModel_Collection.Where(c => c.IsSelected == true).Select(d => d.BI_One).Select(d => d.BIModelCategory.FirstOrDefault()).ToList();
-                        var test = DataCompareModel_Collection.FirstOrDefault();
-                    }
-                });
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
-
         private void BrowseAndAddPagesRed(object obj)
         {
             try

@@ -14,7 +14,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     /// Matching upper-cases the key with the current culture, so results can differ under cultures
     /// with special casing rules.
     /// </summary>
-    public class SelectPagesViewModel : SelvivikViewModelBase, IViewModel
+    public partial class SelectPagesViewModel : SelvivikViewModelBase, IViewModel
     {
         /// <summary>
         /// Matches "sidtype", "SidType" and so on; a KeyVal with a null Key throws instead of being

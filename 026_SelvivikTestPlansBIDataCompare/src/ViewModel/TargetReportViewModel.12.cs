@@ -15,12 +15,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel;
 public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel
 {
     #region Public Properties
-    public RLS_PowerBI_Model Target_Selected_SecurityModel { get; set; }
-    public BIModel BIModel_One { get; set; }
-    public BIModel BIModel_Two { get; set; }
-    public IsBusyModel Is_BusyModel { get; set; }
-    public DataCompareSettings Settings { get; set; }
-    public DataCompareModel DataCompare_Model { get; set; }
     #endregion
     #region Commands
     #region Business Objects Command

@@ -19,12 +19,10 @@ using Selvivik.Entities;
 using Telerik.Windows.Controls;
 using Microsoft.SqlServer.Server;
 using System.Diagnostics.Eventing;
-using Selvivik.CommonControls.Model.Tableau;
 using Selvivik.TestPlans.BIDataCompare.Models;
 using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Model.PowerBI;
 using System.Windows.Markup;
-using Selvivik.CommonControls.Model.BO;
 using Selvivik.ArchitectedInterfaces;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -7,7 +7,6 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.DataCompare.Dashboards;
 using Selvivik.Data;
 using Selvivik.Entities;
 using System;

@@ -21,8 +21,6 @@ using Selvivik.Data;
 using Dgap = Selvivik.Entities.Parameter;
 using Selvivik.CommonControls.Model.DataCompare.Datasource;
 using System.Data.OleDb;
-using Selvivik.CommonControls.Model.DataCompare.ExportData;
-using Selvivik.CommonControls.Model.DataCompare.Results;
 using System.Windows.Threading;
 using Selvivik.ArchitectedInterfaces;
 using Telerik.Windows.Data;
@@ -37,7 +35,6 @@ using System.Net;
 using System.Windows.Controls;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
-using Selvivik.CommonControls.Model.DataCompare.Comparison;
 using Microsoft.CSharp.RuntimeBinder;
 
 
@@ -234,174 +231,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             return dt;
         }
 
-        /// <summary>
-        /// Saves two "only in" bar charts, source first and then target, for the comparison report
-        /// and records their report path on the model. When the selected-tab setting is on, it also
-        /// starts a view export without awaiting it.
-        /// </summary>
-        public async Task CreateMainTable(DataCompareModel report, MappingColumnCollection ColumnCollection, string table_name, DataCompareModelType report_type)
-        {
-            bool replicateTabSetting = false;
-            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeSelectedTabInReport"].ToString(), out replicateTabSetting);
-
-            bool filterValuesSetting = false;
-            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeSelectedFilterValuesInReport"].ToString(), out filterValuesSetting);
-
-            string result_path = report_type == DataCompareModelType.COMBINED_COMPARE ? report.Result_Path + "_combined" : report.Result_Path + "_row";
-            string path_to_copy = "", pathToCopy = "";
-
-            string tableau_base_url = report.Properties.ContainsKey(Constants.PARAMETER_URL) ? report.Properties[Constants.PARAMETER_URL].ToString() : string.Empty;
-            if (!tableau_base_url.EndsWith(@"/#"))
-            {
-                tableau_base_url = tableau_base_url.EndsWith(@"/") ? $"{tableau_base_url}#" : $"{tableau_base_url}/#";
-            }
-            string siteSuffix = report.Properties.ContainsKey(Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_SITE_SUFFIX) ? report.Properties[Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_SITE_SUFFIX].ToString() : string.Empty;
-            if (!string.IsNullOrEmpty(siteSuffix))
-            {
-                tableau_base_url = $"{tableau_base_url}/t/{siteSuffix}";
-            }
-
-            string workbook_path = this.DataCompare_Model.Target_Path;
-            string workbook_name = report.Target_Path != null ? report.Target_Path.Split('/').Last() : string.Empty;
-            bool replacecharacters = false;
-            bool.TryParse(ConfigSharedData.Instance.ConfigSettings["ReplaceCharactersInWorksheetName"].ToString(), out replacecharacters);
-
-            if (replacecharacters)
-            {
-                // With character replacement on, an encoded slash gets an escaped backslash before
-                // it, so "a%2Fb" becomes "a%5C%2Fb".
-                tableau_base_url = tableau_base_url.Replace("%2F", "%5C%2F");
-                workbook_name = workbook_name.Replace("%2F", "%5C%2F");
-            }
-
-            Tuple<string, string> keyValue = !report.Properties.ContainsKey(Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_ACTIVITY_URL) ? null :
-                this.DataCompare_Model.FetchWorkbookAndViewUrl(report.Properties[Constants.PARAMETER_TABLEAU_SERVER_CONNECTION_ACTIVITY_URL].ToString());
-
-            string sheetName = keyValue != null ? keyValue.Item1 : string.Empty;
-
-            List<string> filter_Cols = new List<string>();
-            List<Mark> mark_Cols = new List<Mark>();
-            List<GroupMark> mark_Groups = new List<GroupMark>();
-            if (replicateTabSetting)
-            {
-                if (filterValuesSetting && report.SourceFiltersData != null && report.SourceFiltersData.Length > 0)
-                {
-                    string filterJson = Encoding.UTF8.GetString(report.SourceFiltersData);
-                    ObservableCollection<TableauFilter> filters = JsonConvert.DeserializeObject<ObservableCollection<TableauFilter>>(filterJson);
-                    filter_Cols = this.DataCompare_Model.GetTableauFilterValues(filters, report_type);
-                }
-
-                if (report.SourceMarksData != null && report.SourceMarksData.Length > 0)
-                {
-                    string markData = Encoding.UTF8.GetString(report.SourceMarksData);
-                    List<GroupMark> selectedGroupMarks = new List<GroupMark>();
-                    List<TableauMark> selectedMarks = new List<TableauMark>();
-                    GridViewDisplayHelper.CreateGroupMarks(ref selectedGroupMarks, ref selectedMarks, markData);
-                    DataCompareModel.OrderGroupsAndMarks(selectedGroupMarks, selectedMarks);
-
-                    // Marks resolved from the source filter are used when they exist. Otherwise
-                    // the selected groups and marks from the saved mark data are used directly.
-                    var result = this.DataCompare_Model.FetchFromSourceFilter(report_type != DataCompareModelType.TARGET_REPORT);
-                    if (result != null && result.Count() > 0)
-                    {
-                        TableauModelManager tableauModelManager = new TableauModelManager(true);
-                        mark_Cols = tableauModelManager.GetTableauMarkValues(result.Item1, result.Item2, result.Item3);
-                    }
-                    else
-                    {
-                        mark_Groups.AddRange(selectedGroupMarks);
-                        mark_Cols.AddRange(selectedMarks);
-                    }
-                }
-            }
-            // Columns for the charts come from the filtered set when it is non-empty, and
-            // otherwise from all columns; in both cases only columns marked Compare are used.
-            List<MappingColumn> mappedCols = ColumnCollection.FilteredColumns == null || ColumnCollection.FilteredColumns.Count() == 0 ? ColumnCollection.Columns.Where(c => c.Compare).ToList() : ColumnCollection.FilteredColumns.Where(c => c.Compare).ToList();
-
-            string table3 = table_name + "_columns";
-
-            await Task.Run(() =>
-            {
-                string count_query = string.Format("select count(*) from (select dimension from {0} group by dimension) a", QueryUtil.GetTableName(table3));
-                object count = new DuckDbExecutor().ExecuteScalar(count_query);
-                // The run stops when the count of distinct dimension values reaches 4294967196,
-                // before any charts are built.
-                if (count != null && Convert.ToInt64(count) >= 4294967196)
-                {
-                    throw new Exception(
-                        $"Distinct number of rows exceeds 4294967196, try using table or worksheet parameter to limit the data"
-                    );
-                }
-            });
-
-            await Task.Run(() => {
-                List<string> paths = new List<string>();
-                Selvivik.CommonControls.Model.ChartOptions chartOptions = new Selvivik.CommonControls.Model.ChartOptions();
-                chartOptions.SetChartData(mappedCols);
-                chartOptions.DefaultPath = this.DataCompare_Model.Target_Path;
-                chartOptions.Name = this.DataCompare_Model.Target_Path;
-                chartOptions.RegionToShow = this.DataCompare_Model.BarChartRegion;
-
-                pathToCopy = workbook_path != null ? workbook_path.Split('/').Last() : string.Empty;
-                // record only present in source
-                chartOptions.ChartType = this.DataCompare_Model.BarChartType;
-                chartOptions.Title = "Record count by category (record only in source data set)";
-                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
-                chartOptions.RecordOnlyInDataSet = DataSetType.Source_DataSet;
-
-                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
-                
-                chartOptions.RecordOnlyInDataSet = DataSetType.Source_DataSet;
-
-                // The sheet name is removed from the filter values so it does not become a chart
-                // filter.
-                if (replicateTabSetting && !string.IsNullOrEmpty(sheetName) && filter_Cols.Contains(sheetName))
-                {
-                    filter_Cols.Remove(sheetName);
-                }
-
-                chartOptions.Query = DataCompareUtilityMethods.GetQueryForMiniChart(chartOptions, table3, false, false, filter_Cols, mark_Cols, mark_Groups);
-                paths.Add(DataCompareUtilityMethods.PathForChartData(chartOptions.Save(result_path)));
-
-                // record only present in target
-                chartOptions = new Selvivik.CommonControls.Model.ChartOptions(mappedCols);
-                chartOptions.DefaultPath = this.DataCompare_Model.Target_Path;
-                chartOptions.Name = this.DataCompare_Model.Target_Path;
-                chartOptions.RegionToShow = this.DataCompare_Model.BarChartRegion;
-
-                pathToCopy = workbook_path != null ? workbook_path.Split('/').Last() : string.Empty;
-                chartOptions.ChartType = this.DataCompare_Model.BarChartType;
-                chartOptions.Title = "Record count by category (record only in target data set)";
-                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
-                chartOptions.RecordOnlyInDataSet = DataSetType.Target_DataSet;
-
-                chartOptions.ChartName = Constants.ONLY_IN_CHART_ID;
-                chartOptions.RecordOnlyInDataSet = DataSetType.Target_DataSet;
-
-                chartOptions.Query = DataCompareUtilityMethods.GetQueryForMiniChart(chartOptions, table3, false, false, filter_Cols, mark_Cols, mark_Groups);
-                paths.Add(DataCompareUtilityMethods.PathForChartData(chartOptions.Save(result_path)));
-
-                this.DataCompare_Model.BarChart_Path = ReportHelper.FilePathToCompareReports(paths, result_path, pathToCopy, tableau_base_url, report_type);
-                this.DataCompare_Model.IncludedParametersInReport = replicateTabSetting;
-                this.DataCompare_Model.ReplicateTableauFilters = replicateTabSetting;
-                this.DataCompare_Model.IncludedFilterValuesInReport = replicateTabSetting && filterValuesSetting;
-                if (replicateTabSetting)
-                {
-                    int exportCount = 0;
-                    // The export counter is read from settings on every call. It is incremented
-                    // only within this file name and never written back.
-                    int.TryParse(ConfigSharedData.Instance.ConfigSettings["TabluearExportImageCount"].ToString(), out exportCount);
-                    string ProcessId = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
-                    string _sheetName = $"data_{report_type}_{this.DataCompare_Model.Task.Project.Name}_{this.DataCompare_Model.Task.Name}_{report.Properties["EndTime"]}_{ProcessId}_{exportCount++}.csv";
-                    bool exportImage = false;
-                    bool.TryParse(ConfigSharedData.Instance.ConfigSettings["ExportUpdatedTableauImage"].ToString(), out exportImage);
-                    pathToCopy = workbook_path != null ? workbook_path.Split('/').Last() : string.Empty;
-                    // This export is started without being awaited, so it can still be running
-                    // after this method returns, and its exceptions are not observed here.
-                    Task.Run(() => DataCompareDesignerViewModel.ExportTableAuViewExcelAsync(this.DataCompare_Model.Source_DataCompareResults.QueryInfos, null, _sheetName, false, result_path, pathToCopy, tableau_base_url, exportImage));
-                }
-            }).ConfigureAwait(false);
-        }
         #region MailSettings
         /// <summary>
         /// Builds a cookie container for the session. When the web-service duplicate check is

@@ -77,36 +77,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             return u.ActualUserName == BIModel_One.ActualUserName;
         }
 
-        private static bool IsPagePathKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "PAGEPATH";
-        }
-
-        private static object GetPagePathValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsTableauContentUrlKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "TABLEAU_CONTENT_URL";
-        }
-
-        private static object GetTableauContentUrlValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsProjectIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "PROJECT_ID";
-        }
-
-        private static object GetProjectIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
         #endregion
 
     }
