@@ -282,8 +282,11 @@ namespace Telerik.Windows.DragDrop
 
 namespace Telerik.Windows.DragDrop.Behaviors
 {
-    public class DataConverter
+    public abstract class DataConverter
     {
+        public abstract object ConvertTo(object data, string format);
+
+        public abstract string[] GetConvertToFormats();
     }
 
     public static class DataObjectHelper
