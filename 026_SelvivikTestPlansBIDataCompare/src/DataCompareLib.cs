@@ -238,7 +238,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             string y = string.Empty;
             List<string> Columns;
             var dataRepo = TreeModelData.Instance.CurrentWorkschema;
-            var data = report_type == DataCompareModelType.Source ? report.Source_DataTable.Copy() : report.Target_DataTable.Copy();
+            var data = report_type == DataCompareModelType.SourceReport ? report.Source_DataTable.Copy() : report.Target_DataTable.Copy();
             DataTable dtTemp = data.Clone();
             DataTable dtTempr = data.Clone();
 

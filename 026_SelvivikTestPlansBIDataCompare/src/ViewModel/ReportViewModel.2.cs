@@ -20,7 +20,6 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using System.Windows;
 using EventAggregator = Selvivik.Common.Util.EventAggregator;
-using CommonExtensions = Selvivik.Common.CommonExtensions;
 using Selvivik.CommonControls;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

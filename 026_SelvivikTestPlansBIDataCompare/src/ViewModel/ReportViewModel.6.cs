@@ -10,7 +10,6 @@ using System.Data.SqlTypes;
 using System.Windows;
 using Selvivik.TestPlans.Properties;
 using static Selvivik.Lib.BiReports.BOXIScheduleDeliveryInfo;
-using ObservableObject = Selvivik.Common.ObservableObject;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -26,7 +26,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Telerik.Windows.Controls;
-using IDataCompareService = Selvivik.TestPlans.BIDataCompare.Reference.IDataCompareService;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

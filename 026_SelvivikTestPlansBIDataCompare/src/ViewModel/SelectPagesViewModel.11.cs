@@ -19,7 +19,6 @@ using Selvivik.TestPlans.BIDataCompare.Data;
 using System.Diagnostics.Eventing.Reader;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using Selvivik.CommonControls.Views;
-using MasterReportModel = Selvivik.Entities.MasterReportModel;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
     public partial class SelectPagesViewModel : SelvivikViewModelBase, Selvivik.Entities.IViewModel

@@ -30,7 +30,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using SelvivikAppUtils = Selvivik.Common.CustomControls.Utility;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

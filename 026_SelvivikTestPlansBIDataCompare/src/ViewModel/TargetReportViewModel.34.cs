@@ -41,7 +41,6 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BICONFIG = Selvivik.Entities.Configuration;
-using ConfigUtility = Selvivik.Entities.Configuration;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

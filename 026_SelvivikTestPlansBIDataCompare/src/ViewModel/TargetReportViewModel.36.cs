@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
 using Telerik.Windows.Controls;
-using Selvivik.Tasks;
 using Selvivik.Data.SAP;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Configuration;

@@ -18,7 +18,6 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using Selvivik.Common;
 using Selvivik.Data;
-using Dgap = Selvivik.Entities.Parameter;
 using Selvivik.CommonControls.Model.DataCompare.Datasource;
 using System.Data.OleDb;
 using System.Windows.Threading;
