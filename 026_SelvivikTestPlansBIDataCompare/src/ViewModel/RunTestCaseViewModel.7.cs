@@ -370,15 +370,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
 
                             DataCompareQueryFactory dataCompareQueryFactory = new DataCompareQueryFactory();
-                            DataCompareQueryGenerator dqg = dataCompareQueryFactory.GetCompareQueryGenerator(repo.DBType_Connection);
+                            ICompareQueryGenerator dqg = dataCompareQueryFactory.GetCompareQueryGenerator(repo.DBType_Connection);
 
                             // Duplicate detection has to run before the main queries, because
                             // whether duplicates exist changes how GenerateQueries builds them.
                             // The duplicate queries from this pass are only carried into dc when
                             // duplicates were found.
-                            DifferenceQueryCollection dqc = dqg.GenerateDuplicateQueries(run_model.Model, model_source_columns, model_target_columns);
+                            Queries dqc = dqg.GenerateDuplicateQueries(run_model.Model, model_source_columns, model_target_columns);
                             bool containsDuplicates = GetDuplicateCount(run_model, dqc);
-                            DifferenceQueryCollection dc = dqg.GenerateQueries(run_model.Model, model_source_columns, model_target_columns, containsDuplicates);
+                            Queries dc = dqg.GenerateQueries(run_model.Model, model_source_columns, model_target_columns, containsDuplicates);
                             if (containsDuplicates)
                             {
                                 dc.DuplicateQuerySource = dqc.DuplicateQuerySource;

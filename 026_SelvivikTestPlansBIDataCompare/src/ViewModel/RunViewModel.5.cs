@@ -17,7 +17,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.BIDataCompare.Data;
-using Selvivik.TestPlans.BIDataCompare.General;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
@@ -81,7 +80,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     File.Copy(source_db, dataDbPath);
                                 }
                             }
-                            Workschemata workschemaData = TreeModelData.Instance.CurrentWorkschema;
+                            WorkschemaModel workschemaData = TreeModelData.Instance.CurrentWorkschema;
                             // The Other compare type validates the source report against stored
                             // data rules instead of comparing two sides.
                             if (run_model.Model.Compare_Type.Equals(DataValidationTypes.Other))
@@ -588,14 +587,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     run_model.Model.Target_Table_Name = trg_table_name.Substring(0, trg_table_name.LastIndexOf("_M"));
 
                                 DataCompareQueryFactory dataCompareQueryFactory = new DataCompareQueryFactory();
-                                IDataCompareQueryGenerator dataCompareQueryGenerator = dataCompareQueryFactory.GetCompareQueryGenerator(workschemaData.DBType_Connection);
+                                ICompareQueryGenerator dataCompareQueryGenerator = dataCompareQueryFactory.GetCompareQueryGenerator(workschemaData.DBType_Connection);
                                 var duplicate_queries = dataCompareQueryGenerator.GenerateDuplicateQueries(run_model.Model, srcCols, trgCols);
 
                                 // Duplicate counts are checked first. The result decides whether
                                 // GenerateQueries accounts for duplicates and whether the
                                 // duplicate queries are kept on the generated model.
                                 bool getDuplicates = GetDuplicateCount(run_model, duplicate_queries);
-                                DataCompareGeneratedQueryModel generatedQuery = dataCompareQueryGenerator.GenerateQueries(run_model.Model, srcCols, trgCols, getDuplicates);
+                                Queries generatedQuery = dataCompareQueryGenerator.GenerateQueries(run_model.Model, srcCols, trgCols, getDuplicates);
                                 if (getDuplicates)
                                 {
                                     generatedQuery.DuplicateQuerySource = duplicate_queries.DuplicateQuerySource;
