@@ -29,25 +29,9 @@ namespace Selvivik.TestPlans.ViewModel
             return k.Value;
         }
 
-        private static bool IsViewIdKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "VIEW_ID";
-        }
 
-        private static object GetViewIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsSiteIdKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "SITEID";
-        }
 
-        private static object GetSiteIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
         private static bool IsItemCuidKey(KeyVal k)
         {
@@ -61,35 +45,11 @@ namespace Selvivik.TestPlans.ViewModel
             return k.Value;
         }
 
-        private static bool IsModelTypeKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "MODEL_TYPE";
-        }
 
-        private static object GetModelTypeValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsPageNameKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "PAGENAME";
-        }
 
-        private static object GetPageNameValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsRunFormatKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "RUNFORMAT";
-        }
 
-        private static object GetRunFormatValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
         private bool HasSameUserName(BIModel model)
         {
@@ -98,10 +58,6 @@ namespace Selvivik.TestPlans.ViewModel
             return model.ActualUserName == BIModel.ActualUserName;
         }
 
-        private bool IsDefaultFormat(string format)
-        {
-            return format.Equals(Settings.DefaultFormat);
-        }
 
         private void ShowErrorAndClearBusy()
         {
@@ -195,10 +151,6 @@ namespace Selvivik.TestPlans.ViewModel
             Logger4Net.Write(LogLevel.Error, message);
         }
 
-        private static void DeselectView(ViewSelector view)
-        {
-            view.Is_Selected = false;
-        }
 
         private static void DeselectColumnView(ColumnViewSelector column)
         {

@@ -19,7 +19,7 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 namespace Selvivik.TestPlans.ViewModel
 {
-	public class BIReportViewModel : SchedulerViewModelBase
+	public partial class BIReportViewModel : SchedulerViewModelBase
 	{
 		/// <summary>
 		/// Non-ReportModel items are ignored. Being async void, callers cannot await it, so every

@@ -17,7 +17,7 @@ using Selvivik.CommonControls.Model.Common;
 
 namespace Selvivik.TestPlans.ViewModel
 {
-    public class BIReportViewModel : SchedulerViewModelBase
+    public partial class BIReportViewModel : SchedulerViewModelBase
     {
 
         #region CONSTRUCTOR

@@ -101,63 +101,6 @@ namespace Selvivik.TestPlans.ViewModel
         #endregion
 
         #region AddReportsToCollection
-        /// <summary>
-        /// Builds a one-item collection for capture. On any exception it is logged and the
-        /// collection returns empty.
-        /// </summary>
-        private async Task<ReportModelCollection> AddReportsToCollection(ReportModel reportModel)
-        {
-            ReportModelCollection reportModelCollection = new ReportModelCollection();
-            try
-            {
-                // A "DATA" default format, in any case, captures through a cloned BIModel so the
-                // report's own BIModel is not changed.
-                if (Settings.DefaultFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
-                {
-                    var tModel = (BIModel)reportModel.BIModel.Clone();
-                    var reportName = reportModel.Page;
-					tModel.Name = reportName;
-                    tModel.ModelType = BIModelType.TableauWorkbook;
-                    tModel.tableau_content_url = reportModel.ReportPath;
-					tModel.Paths = reportModel.ReportPath;
-					var urlInfo = tModel.tableau_content_url.Split(new string[] { "//", "/" }, StringSplitOptions.RemoveEmptyEntries);
-					if (urlInfo.Length > 0)
-						tModel.View_id = urlInfo[urlInfo.Length - 1];
-					// Runs the other AddReportsToCollection overload, not this one, on a worker
-					// thread.
-					var result = await Task.Run(() => AddReportsToCollection(tModel, false));
-                    reportModelCollection.Add(result);
-                }
-                else
-                {
-                    ReportModel reportModelNew = new ReportModel
-                    {
-                        TestPlan = TestPlan,
-                        ReportPath = reportModel.ReportPath,
-                        Name = reportModel.Name,
-                        Dashboard = reportModel.Dashboard,
-                        Page = reportModel.Page,
-                        UserCollection = TreeModelData.Instance.GetUserCollection(reportModel.BIModel.Mapping),
-                        Parameters = reportModel.Parameters,
-                        ModelType = BIModelType.TableauWorkbook,
-                        tableau_content_url = reportModel.ReportPath,
-				};
-					var urlInfo = reportModelNew.tableau_content_url.Split(new string[] { "//", "/" }, StringSplitOptions.RemoveEmptyEntries);
-					if (urlInfo.Length > 0)
-						reportModelNew.View_id = urlInfo[urlInfo.Length - 1];
-					// Picks the user whose ActualUserName matches the source BIModel; with no
-					// match BIModel stays null.
-					reportModelNew.BIModel = reportModelNew.UserCollection.Where(u => u.ActualUserName == reportModel.BIModel.ActualUserName).FirstOrDefault();
-                    reportModelNew.SelectedFormat = Settings.DefaultFormat;
-                    reportModelCollection.Add(reportModelNew);
-                }
-            }
-            catch (Exception e)
-            {
-                Logger4Net.WriteException(e);
-            }
-            return reportModelCollection;
-        }
         #endregion AddReportsToCollection
     }
 }

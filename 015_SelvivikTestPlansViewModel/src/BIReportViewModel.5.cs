@@ -145,7 +145,6 @@ namespace Selvivik.TestPlans.ViewModel
             d.Is_Selected = false;
         }
 
-        private static bool IsPortalPathKey(KeyVal k) => k.Key.ToUpper() == "PORTALPATH";
 
         private static object GetPortalPathValue(KeyVal k) => k.Value;
     }

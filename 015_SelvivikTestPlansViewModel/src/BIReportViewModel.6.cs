@@ -21,29 +21,13 @@ namespace Selvivik.TestPlans.ViewModel;
 
 public partial class BIReportViewModel : SchedulerViewModelBase
 {
-    /// <summary>
-    /// Keys are matched case-insensitively by upper-casing, so "page" and "Page" both match. A null
-    /// Key throws.
-    /// </summary>
-    private static bool IsPageKey(Common.Helper.KeyVal k)
-    {
-        return k.Key.ToUpper() == "PAGE";
-    }
 
     private static object GetPageValue(Common.Helper.KeyVal k)
     {
         return k.Value;
     }
 
-    private static bool IsRunFormatKey(Common.Helper.KeyVal k)
-    {
-        return k.Key.ToUpper() == "RUNFORMAT";
-    }
 
-    private static object GetRunFormatValue(Common.Helper.KeyVal k)
-    {
-        return k.Value;
-    }
 
     /// <summary>
     /// Exact, case-sensitive comparison with Settings.DefaultFormat, unlike the key checks. A null
@@ -118,15 +102,7 @@ public partial class BIReportViewModel : SchedulerViewModelBase
         return k.Value;
     }
 
-    private static bool IsReportTypeKey(Common.Helper.KeyVal k)
-    {
-        return k.Key.ToUpper() == "REPORTTYPE";
-    }
 
-    private static object GetReportTypeValue(Common.Helper.KeyVal k)
-    {
-        return k.Value;
-    }
 
     private static bool IsReportPathKey(Common.Helper.KeyVal k)
     {

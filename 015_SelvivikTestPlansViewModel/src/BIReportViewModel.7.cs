@@ -36,17 +36,7 @@ namespace Selvivik.TestPlans.ViewModel
             return k.Value;
         }
 
-        private static bool IsRunFormatKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            // Unlike the portal path and page filters, this does not trim, so padded keys fail to
-            // match.
-            return k.Key.ToUpper() == "RUNFORMAT";
-        }
 
-        private static object GetRunFormatValue(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Value;
-        }
 
         private static bool IsPortalPathKey(Selvivik.Common.Helper.KeyVal k)
         {
@@ -54,40 +44,16 @@ namespace Selvivik.TestPlans.ViewModel
             return k.Key.Trim().ToLower() == "portalpath";
         }
 
-        private static object GetPortalPathValue(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Value;
-        }
 
         private static bool IsPageKey(Selvivik.Common.Helper.KeyVal k)
         {
             return k.Key.Trim().ToLower() == "page";
         }
 
-        private static object GetPageValue(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsDashboardPathKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Key.ToUpper() == "DASHBOARDPATH";
-        }
 
-        private static object GetDashboardPathValue(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsDashboardPageKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Key.ToUpper() == "DASHBOARDPAGE";
-        }
 
-        private static object GetDashboardPageValue(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Value;
-        }
 
         private static bool IsPagePathKey(Selvivik.Common.Helper.KeyVal k)
         {

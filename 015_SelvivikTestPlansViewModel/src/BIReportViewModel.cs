@@ -56,8 +56,6 @@ namespace Selvivik.TestPlans.ViewModel
 
         private ObservableCollection<ProgressBarItem> _testPlanSteps;
         private ObservableCollection<ProgressBarItem> _testPlanSteps_Tab;
-        private Selvivik.Common.Command.DelegateCommand<string> _testPlanCommand;
-        private DelegateCommand _ViewReportPathCommand;
         private TestPlan _testPlan;
         private ReportModel _reportModel;
         private string _t_site;
@@ -72,19 +70,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         private ProgressBarItem _selectedProgressItem;
 
-        private DelegateCommand _navigationCommand;
-        private Selvivik.Common.Command.DelegateCommand<string> _startnavigationCommand;
 
-        private DelegateCommand _addConnectionCommand;
-        private DelegateCommand _saveDataCommand;
-        private DelegateCommand _saveCommand;
-        private DelegateCommand _removeCommand;
-        private DelegateCommand _createOrViewBenchmarkCommand;
-        private DelegateCommand _updateBenchmarkCommand;
-        private DelegateCommand _CreateOrViewReportXMLBenchmarkCommand;
-        private DelegateCommand _CreateOrViewLogQueryBenchmarkCommand;
-        private DelegateCommand _UpdateLogQueryBenchmarkCommand;
-        private DelegateCommand _UpdateReportXMLBenchmarkCommand;
         private DelegateCommand _benchmarkReportsCommand;
         private DelegateCommand _SendEmailCommand;
         private DelegateCommand _DownloadFilesCommand;
@@ -234,36 +220,11 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region TestPlanSteps
 
-        public ObservableCollection<ProgressBarItem> TestPlanSteps
-        {
-            get { return _testPlanSteps; }
-            // Goes through SetDirtyProperty rather than a plain assignment, so replacing the step
-            // list is handled like the other tracked edits.
-            set
-            {
-                if (_testPlanSteps != value)
-                {
-                    SetDirtyProperty(ref _testPlanSteps, value, "TestPlanSteps");
-                }
-            }
-        }
 
         #endregion
 
         #region TestPlanSteps_Tab
 
-        public ObservableCollection<ProgressBarItem> TestPlanSteps_Tab
-        {
-            get { return _testPlanSteps_Tab; }
-            set
-            {
-                if (_testPlanSteps_Tab != value)
-                {
-                    _testPlanSteps_Tab = value;
-                    NotifyPropertyChanged("TestPlanSteps_Tab");
-                }
-            }
-        }
 
         #endregion
 
@@ -289,54 +250,17 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region TestPlanCommand
 
-        public Selvivik.Common.Command.DelegateCommand<string> TestPlanCommand
-        {
-            get { return _testPlanCommand; }
-            set
-            {
-                if (_testPlanCommand != value)
-                {
-                    _testPlanCommand = value;
-                    NotifyPropertyChanged("TestPlanCommand");
-                }
-            }
-        }
 
         #endregion
 
         #region ViewReportPathCommand
 
-        public DelegateCommand ViewReportPathCommand
-        {
-            get { return _ViewReportPathCommand; }
-            set
-            {
-                if (_ViewReportPathCommand != value)
-                {
-                    _ViewReportPathCommand = value;
-                    NotifyPropertyChanged("ViewReportPathCommand");
-                }
-            }
-        }
 
         #endregion
 
 
         #region TestPlan
 
-        public TestPlan TestPlan
-        {
-            get { return _testPlan; }
-            set
-            {
-                if (_testPlan != value)
-                {
-                    _testPlan = value;
-
-                    NotifyPropertyChanged("TestPlan");
-                }
-            }
-        }
 
         #endregion
 
@@ -375,106 +299,22 @@ namespace Selvivik.TestPlans.ViewModel
         #endregion
 
         #region TabDropdown_Visibility
-        public Visibility TabDropdown_Visibility
-        {
-            get { return _TabDropdown_Visibility; }
-            set
-            {
-                _TabDropdown_Visibility = value;
-                NotifyPropertyChanged("TabDropdown_Visibility");
-            }
-        }
         #endregion
 
         #region BIModelR
-        public BIModel BIModelR
-        {
-            get { return _bIModelR; }
-            set
-            {
-                if (_bIModelR != value)
-                {
-                    _bIModelR = value;
-                    NotifyPropertyChanged("BIModelR");
-                }
-            }
-        }
         #endregion
 
         #region BIModel
-        /// <summary>
-        /// The inequality check compares references. Assigning a different BIModel instance with
-        /// equal contents still goes through SetDirtyProperty.
-        /// </summary>
-        public BIModel BIModel
-        {
-            get { return _bIModel; }
-            set
-            {
-                if (_bIModel != value)
-                {
-                    SetDirtyProperty(ref _bIModel, value, "BIModel");
-                    NotifyPropertyChanged("BIModel");
-                }
-            }
-        }
         #endregion
 
 
         #region BISoftwareTypes_Selected
 
-        /// <summary>
-        /// Gets the selected bi software types.
-        /// </summary>
-        /// <value>The selected bi software types.</value>
-        public BISoftwareTypeCollection BISoftwareTypes_Selected
-        {
-            // The setter also recomputes AreBrowsersSelected. It is true only when at least one
-            // selected type has Category exactly "Browser"; the comparison is ordinal and
-            // case-sensitive.
-            get { return _BISoftwareTypes_Selected; }
-            set
-            {
-                // Assigning the same instance skips the recompute. Replacing the contents of the
-                // current collection in place leaves AreBrowsersSelected stale.
-                if (_BISoftwareTypes_Selected != value)
-                {
-                    // The field is stored before AreBrowsersSelected changes, so a handler of that
-                    // change already sees the new selection.
-                    _BISoftwareTypes_Selected = value;
-                    // value is read directly with Where, so the setter expects a non-null
-                    // collection.
-                    BISoftwareTypeCollection browserSoftwareTypes = new BISoftwareTypeCollection();
-                    browserSoftwareTypes.AddRange(value.Where(b => b.Category == "Browser"));
-                    // For example, selected types in the categories "Database", "Browser" and
-                    // "Browser" give a count of 2, which sets the flag to true.
-                    AreBrowsersSelected = browserSoftwareTypes.Count > 0;
-                    NotifyPropertyChanged("BISoftwareTypes_Selected");
-
-                }
-            }
-        }
 
         #endregion       
 
         #region UserCollection
 
-        /// <summary>
-        /// Replacing the collection goes through SetDirtyProperty. Adding or removing items in the
-        /// existing collection does not pass through this setter.
-        /// </summary>
-        public BIModelCollection UserCollection
-        {
-            get { return _userCollection; }
-            set
-            {
-                if (_userCollection != value)
-                {
-                    SetDirtyProperty(ref _userCollection, value, "UserCollection");
-                    NotifyPropertyChanged("UserCollection");
-                }
-            }
-        }
 
         #endregion        
 
@@ -498,39 +338,11 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region IsDirty
 
-        /// <summary>
-        /// Set directly here. The properties that go through SetDirtyProperty are T_Site, BIModel,
-        /// UserCollection, SettingsModel, SelectedAlmConnection and TestPlanSteps.
-        /// </summary>
-        public bool IsDirty
-        {
-            get { return _isDirty; }
-            set
-            {
-                if (_isDirty != value)
-                {
-                    _isDirty = value;
-                    NotifyPropertyChanged("IsDirty");
-                }
-            }
-        }
 
         #endregion
 
         #region SelectedProgressItem
 
-        public ProgressBarItem SelectedProgressItem
-        {
-            get { return _selectedProgressItem; }
-            set
-            {
-                if (_selectedProgressItem != value)
-                {
-                    _selectedProgressItem = value;
-                    NotifyPropertyChanged("SelectedProgressItem");
-                }
-            }
-        }
 
         #endregion        
 
@@ -558,135 +370,42 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region NavigationCommand
 
-        public DelegateCommand NavigationCommand
-        {
-            get { return _navigationCommand; }
-            set
-            {
-                if (_navigationCommand != value)
-                {
-                    _navigationCommand = value;
-                }
-            }
-        }
 
         #endregion               
 
         #region AddConnectionCommand
 
-        public DelegateCommand AddConnectionCommand
-        {
-            get { return _addConnectionCommand; }
-            set
-            {
-                if (_addConnectionCommand != value)
-                {
-                    _addConnectionCommand = value;
-                }
-            }
-        }
 
         #endregion
 
         #region SaveDataCommand
 
-        public DelegateCommand SaveDataCommand
-        {
-            get { return _saveDataCommand; }
-            set
-            {
-                if (_saveDataCommand != value)
-                {
-                    _saveDataCommand = value;
-                    NotifyPropertyChanged("SaveDataCommand");
-                }
-            }
-        }
 
         #endregion      
 
         #region SaveCommand
 
-        public DelegateCommand SaveCommand
-        {
-            get { return _saveCommand; }
-            set
-            {
-                if (_saveCommand != value)
-                {
-                    _saveCommand = value;
-                    NotifyPropertyChanged("SaveCommand");
-                }
-            }
-        }
 
 
         #endregion
 
         #region RemoveCommand
 
-        public DelegateCommand RemoveCommand
-        {
-            get { return _removeCommand; }
-            set
-            {
-                if (_removeCommand != value)
-                {
-                    _removeCommand = value;
-                    NotifyPropertyChanged("RemoveCommand");
-                }
-            }
-        }
         #endregion
 
         #region CreateOrViewBenchmarkCommand
 
-        public DelegateCommand CreateOrViewBenchmarkCommand
-        {
-            get { return _createOrViewBenchmarkCommand; }
-            set
-            {
-                if (_createOrViewBenchmarkCommand != value)
-                {
-                    _createOrViewBenchmarkCommand = value;
-                    NotifyPropertyChanged("CreateOrViewBenchmarkCommand");
-                }
-            }
-        }
 
         #endregion
 
         #region UpdateBenchmarkCommand
 
-        public DelegateCommand UpdateBenchmarkCommand
-        {
-            get { return _updateBenchmarkCommand; }
-            set
-            {
-                if (_updateBenchmarkCommand != value)
-                {
-                    _updateBenchmarkCommand = value;
-                    NotifyPropertyChanged("UpdateBenchmarkCommand");
-                }
-            }
-        }
 
         #endregion
 
 
         #region CreateOrViewReportXMLBenchmarkCommand
 
-        public DelegateCommand CreateOrViewReportXMLBenchmarkCommand
-        {
-            get { return _CreateOrViewReportXMLBenchmarkCommand; }
-            set
-            {
-                if (_CreateOrViewReportXMLBenchmarkCommand != value)
-                {
-                    _CreateOrViewReportXMLBenchmarkCommand = value;
-                }
-            }
-        }
 
         #endregion
 
@@ -694,91 +413,26 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region CreateOrViewLogQueryBenchmarkCommand
 
-        public DelegateCommand CreateOrViewLogQueryBenchmarkCommand
-        {
-            get { return _CreateOrViewLogQueryBenchmarkCommand; }
-            set
-            {
-                if (_CreateOrViewLogQueryBenchmarkCommand != value)
-                {
-                    _CreateOrViewLogQueryBenchmarkCommand = value;
-                }
-            }
-        }
         #endregion
 
 
         #region UpdateLogQueryBenchmarkCommand
 
-        public DelegateCommand UpdateLogQueryBenchmarkCommand
-        {
-            get { return _UpdateLogQueryBenchmarkCommand; }
-            set
-            {
-                if (_UpdateLogQueryBenchmarkCommand != value)
-                {
-                    _UpdateLogQueryBenchmarkCommand = value;
-                }
-            }
-        }
         #endregion
 
 
         #region UpdateReportXMLBenchmarkCommand
 
-        public DelegateCommand UpdateReportXMLBenchmarkCommand
-        {
-            get { return _UpdateReportXMLBenchmarkCommand; }
-            set
-            {
-                if (_UpdateReportXMLBenchmarkCommand != value)
-                {
-                    _UpdateReportXMLBenchmarkCommand = value;
-                }
-            }
-        }
         #endregion
 
         #region SendEmailCommand
 
-        /// <summary>
-        /// Gets the send email command.
-        /// </summary>
-        /// <value>The send email command.</value>
-        public DelegateCommand SendEmailCommand
-        {
-            get { return _SendEmailCommand; }
-            set
-            {
-                if (_SendEmailCommand != value)
-                {
-                    _SendEmailCommand = value;
-                }
-            }
-        }
 
         #endregion
 
 
         #region DownloadFilesCommand
 
-        /// <summary>
-        /// Gets the download files command.
-        /// </summary>
-        /// <value>The download files command.</value>
-        public DelegateCommand DownloadFilesCommand
-        {
-            get { return _DownloadFilesCommand; }
-            set
-            {
-                if (_DownloadFilesCommand != value)
-                {
-                    _DownloadFilesCommand = value;
-                    NotifyPropertyChanged("DownloadFilesCommand");
-
-                }
-            }
-        }
         #endregion
 
         #region ViewRunSettingsCommand
@@ -1731,22 +1385,6 @@ namespace Selvivik.TestPlans.ViewModel
         #endregion
 
         #region Control
-        /// <summary>
-        /// Gets the control.
-        /// </summary>
-        /// <value>The control.</value>
-        public UserControl BrowserControl
-        {
-            get { return _browserControl; }
-            set
-            {
-                if (_browserControl != value)
-                {
-                    _browserControl = value;
-                    NotifyPropertyChanged("BrowserControl");
-                }
-            }
-        }
 
         #endregion
 
@@ -1784,38 +1422,10 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region BrowseCommand
 
-        public Selvivik.Common.Command.DelegateCommand BrowseCommand
-        {
-            get { return _browseCommand; }
-            set
-            {
-                if (_browseCommand != value)
-                {
-                    _browseCommand = value;
-                    NotifyPropertyChanged("BrowseCommand");
-                }
-            }
-        }
 
         #endregion
 
         #region ALMVisibilty
-        /// <summary>
-        /// Gets the almvisibilty.
-        /// </summary>
-        /// <value>The almvisibilty.</value>
-        public Visibility ALMVisibilty
-        {
-            get { return _ALMVisibilty; }
-            set
-            {
-                if (_ALMVisibilty != value)
-                {
-                    _ALMVisibilty = value;
-                    NotifyPropertyChanged("ALMVisibilty");
-                }
-            }
-        }
         #endregion
 
         #region Avarage Data Collection

@@ -38,15 +38,9 @@ namespace Selvivik.TestPlans.ViewModel
         private VisualRule_Run _Visual_Rule_Run;
 
         #region private
-        /// <summary>
-        /// Public despite the region name, so it can be bound and set from outside this class.
-        /// </summary>
-        public CancellationTokenSource Task_Canceller_Views { get; set; }
         #endregion
 
         #region Public
-        public CancellationTokenSource Task_Canceller { get; set; }
-        public IsBusyModel Is_BusyModel { get; set; }
         /// <summary>
         /// Null until a pre-run is loaded. Callers must check it before indexing.
         /// </summary>

@@ -710,53 +710,6 @@ namespace Selvivik.TestPlans.ViewModel
             runModel.run_completed = true;
             return is_cancel;
         }
-        /// <summary>
-        /// Runs one view once per configured user. When MultiUsersCount is 0 or less, the loop does
-        /// not execute and the view stays Running.
-        /// </summary>
-        private async System.Threading.Tasks.Task RunCatalogView_List(EnvRunModel runModel, Catalog_View ve)
-        {
-            ve.Status = RunStatus.Running;
-
-            try
-            {
-
-
-                ve.Enumerate = 1;
-                ParallelOptions ops = new System.Threading.Tasks.ParallelOptions() { MaxDegreeOfParallelism = Settings.ParallelUsers };
-
-
-                for (int i = 0; i < Settings.MultiUsersCount; i++)
-                {
-                    await RunCatalogView_List_inside(runModel, ve, false);
-
-                }
-            }
-            catch (OperationCanceledException ex)
-            {
-                try
-                {
-                    ve.Status = RunStatus.Stopped;
-
-                }
-                catch (Exception ex1)
-                {
-                    Selvivik.Common.Logging.Logger4Net.WriteException(ex1);
-                }
-                throw ex;
-            }
-            catch (Exception ex)
-            {
-                // Other exceptions are logged and the view is marked Error without rethrowing, so
-                // the remaining views still run.
-                ve.Status = RunStatus.Error;
-
-                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
-                return;
-
-            }
-            return;
-        }
         #endregion RunCatalog_URL
     }
 }

@@ -103,29 +103,6 @@ namespace Selvivik.TestPlans.ViewModel
             Is_BusyModel.SetBusyIndicator(false);
         }
 
-        /// <summary>
-        /// Settings are saved before the per-catalog results. Any exception is logged, and the busy
-        /// indicator is always cleared.
-        /// </summary>
-        private void SaveOrUpdateTcRuns()
-        {
-            try
-            {
-                Is_BusyModel.SetBusyIndicator(true, "Saving ...");
-                SaveTestPlanSettings();
-                // The task from SaveDashboardCollection is not awaited, so its errors are not
-                // caught here and the indicator may clear before it finishes.
-                SaveDashboardCollection(PreRunCollection.ToList(), false);
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-            finally
-            {
-                Is_BusyModel.SetBusyIndicator(false);
-            }
-        }
 
         /// <summary>
         /// SaveOrUpdateTcRuns clears the busy indicator in its own finally block, so it turns off

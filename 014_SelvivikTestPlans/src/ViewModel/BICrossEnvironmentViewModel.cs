@@ -107,11 +107,6 @@ namespace Selvivik.TestPlans.ViewModel
         private VisualRule_RunCollection _Testcase_Catalog_Views_Run_History;
         private Telerik.Windows.Controls.DelegateCommand _viewRuleData;
         private Telerik.Windows.Controls.DelegateCommand _viewRunRuleData;
-        private VisualRule_Run _Visual_Rule_Run;
-        private Catalog_Rule _new_Rule;
-        private Telerik.Windows.Controls.DelegateCommand _viewCatalogXMLDataCommand;
-        private Telerik.Windows.Controls.DelegateCommand _viewPermissionsDataCommand;
-        private Telerik.Windows.Controls.DelegateCommand _viewAuditDataCommand;
         private EnvRunModel _Selected_Run_tc;
         private EnvRunModel _Selected_Run_tc_RH;
         private Catalog_View_Collection _view_List;

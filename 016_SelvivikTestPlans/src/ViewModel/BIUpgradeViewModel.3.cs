@@ -55,14 +55,6 @@ namespace Selvivik.TestPlans.ViewModel
             return k.Value;
         }
 
-        /// <summary>
-        /// Equals is ordinal and case-sensitive, unlike the key matchers, so "PDF" and "pdf"
-        /// differ. A null f throws instead of returning false.
-        /// </summary>
-        private bool IsDefaultFormat(string f)
-        {
-            return f.Equals(Settings.DefaultFormat);
-        }
 
         /// <summary>
         /// These reset helpers only clear Is_Selected and never remove items. A null element in the

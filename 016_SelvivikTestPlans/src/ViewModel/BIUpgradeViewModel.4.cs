@@ -19,10 +19,6 @@ namespace Selvivik.TestPlans.ViewModel
         {
             return k.Value;
         }
-        private static bool IsReportTypeKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            return k.Key.ToUpper() == "REPORTTYPE";
-        }
         private static object GetReportTypeValue(Selvivik.Common.Helper.KeyVal k)
         {
             return k.Value;

@@ -22,36 +22,6 @@ namespace Selvivik.TestPlans.ViewModel
     public partial class BIUpgradeViewModel : SchedulerViewModelBase
     {
         #region static methods
-        private static bool IsPagePathKey(KeyVal k)
-        {
-            // ToUpper makes the match case-insensitive, so "PagePath" and "pagepath" both match.
-            // ToUpper uses the current culture, and a null Key throws NullReferenceException here.
-            return k.Key.ToUpper() == "PAGEPATH";
-        }
-        /// <summary>
-        /// Returns the value as it is stored, with no conversion or null check. Each GetXValue
-        /// below does the same, so callers must cast it and handle a null value.
-        /// </summary>
-        private static object GetPagePathValue(KeyVal k)
-        {
-            return k.Value;
-        }
-        private static bool IsTableauContentUrlKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "TABLEAU_CONTENT_URL";
-        }
-        private static object GetTableauContentUrlValue(KeyVal k)
-        {
-            return k.Value;
-        }
-        private static bool IsProjectIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "PROJECT_ID";
-        }
-        private static object GetProjectIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
         private static bool IsWorkbookIdKey(KeyVal k)
         {
             return k.Key.ToUpper() == "WORKBOOK_ID";

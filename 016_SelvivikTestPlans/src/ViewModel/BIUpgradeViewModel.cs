@@ -21,7 +21,7 @@ namespace Selvivik.TestPlans.ViewModel
     /// View model for the BI upgrade test plan screen. It keeps its state in these backing fields
     /// and builds on SchedulerViewModelBase.
     /// </summary>
-    public class BIUpgradeViewModel : SchedulerViewModelBase
+    public partial class BIUpgradeViewModel : SchedulerViewModelBase
     {
         /// <summary>
         /// This resolves to System.Timers.Timer, the only imported namespace with a Timer. Its

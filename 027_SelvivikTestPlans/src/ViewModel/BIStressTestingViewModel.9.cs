@@ -13,40 +13,11 @@ namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIStressTestingViewModel : SchedulerViewModelBase
     {
-        private static bool IsProjectIdKey(KeyVal k)
-        {
-            // Upper-casing first lets "project_id" or "Project_Id" match; a null Key throws here,
-            // as in the other upper-casing tests.
-            return k.Key.ToUpper() == "PROJECT_ID";
-        }
 
-        /// <summary>
-        /// Each getter returns Value as object, unconverted; conversion is left to the caller.
-        /// </summary>
-        private static object GetProjectIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsWorkbookIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "WORKBOOK_ID";
-        }
 
-        private static object GetWorkbookIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
-        private static bool IsTabUserIdKey(KeyVal k)
-        {
-            return k.Key.ToUpper() == "TAB_USER_ID";
-        }
 
-        private static object GetTabUserIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
         private static bool IsViewIdKey(KeyVal k)
         {
