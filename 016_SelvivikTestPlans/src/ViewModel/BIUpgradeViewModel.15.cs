@@ -802,6 +802,22 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Finds the node with the given id anywhere below the given node, depth first; null when none has it.
+        /// </summary>
+        private static BIModel FindPageById(BIModel node, int id)
+        {
+            foreach (BIModel child in node.Children)
+            {
+                if (child.Id == id)
+                    return child;
+                BIModel found = FindPageById(child, id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// This works like GetDrillDownReports for selector drill-downs, but nothing is attached to
         /// the catalog tree, and exceptions from the lookup or the benchmark reach the caller.
         /// </summary>
