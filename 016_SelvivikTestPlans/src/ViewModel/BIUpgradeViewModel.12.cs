@@ -25,7 +25,7 @@ namespace Selvivik.TestPlans.ViewModel
 		/// see its exceptions; every failure ends in the catch below and is only logged.
 		/// is_displayBox and check_for_displayBox are not read here.
 		/// </summary>
-		public async void get_prompts(BIUpgradeModel model, bool is_displayBox, bool check_for_displayBox)
+		public async void get_prompts(Selvivik.CommonControls.Model.Upgrade.UpgradeCompareModel model, bool is_displayBox, bool check_for_displayBox)
 		{
 			// Cleared before the first await, so the bound list is empty while the server call
 			// runs and is refilled one entry at a time afterwards.
