@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
@@ -105,6 +106,22 @@ namespace Selvivik.Controls.EdgeBrowser.Views
                 await this.webView.CoreWebView2.CapturePreviewAsync(Microsoft.Web.WebView2.Core.CoreWebView2CapturePreviewImageFormat.Png, image);
                 return image.ToArray();
             }
+        }
+
+        /// <summary>
+        /// The cookies the browser holds for an address (none before it has started).
+        /// </summary>
+        public List<Cookie> GetCookies(string uri)
+        {
+            if (this.webView.CoreWebView2 == null)
+            {
+                return new List<Cookie>();
+            }
+            var task = this.webView.CoreWebView2.CookieManager.GetCookiesAsync(uri);
+            DispatcherFrame frame = new DispatcherFrame();
+            task.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+            Dispatcher.PushFrame(frame);
+            return task.Result.Select(c => c.ToSystemNetCookie()).ToList();
         }
 
         public void Dispose()
