@@ -66,7 +66,7 @@ namespace Selvivik.Controls.HeadlessBrowser
             ds.Tables.Add(dataScripts.Copy());
             using (StringWriter sw = new StringWriter())
             {
-                ds.WriteXml(sw);
+                ds.WriteXml(sw, XmlWriteMode.WriteSchema);
                 this.automation.Execute_Script(sw.ToString());
             }
         }
