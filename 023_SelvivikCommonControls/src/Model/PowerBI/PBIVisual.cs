@@ -20,7 +20,6 @@ using Selvivik.Common.Events;
 using Selvivik.Data;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
-using SelviVik.Resources.Validations.PowerBI;
 using Korzh.EasyQuery.ModelEditor;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
