@@ -5,6 +5,7 @@ using System.Reflection;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.ViewModel;
+using Selvivik.Entities;
 using Telerik.Windows.Controls;
 // ReSharper disable once CheckNamespace
 namespace Selvivik.Controls.Views
@@ -12,11 +13,26 @@ namespace Selvivik.Controls.Views
 	/// <summary>
 	///     Interaction logic for ManageGroupsView.xaml
 	/// </summary>
-	public partial class ManageGroupsView : UserControl
+	public partial class ManageGroupsView : UserControl, IView
 	{
 		public ManageGroupsView()
 		{
 			InitializeComponent();
+		}
+
+		public IViewModel DataSource
+		{
+			get { return DataContext as IViewModel; }
+			set { DataContext = value; }
+		}
+
+		public void InitializeViewSource()
+		{
+			DataSource = new AccountSettingsViewModel();
+		}
+
+		public void SetCurrentStep(ProgressBarItem step)
+		{
 		}
 
 		private void ShowInputForm_Click(object sender, RoutedEventArgs e)

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.ViewModel;
+using Selvivik.Entities;
 using Telerik.Windows.Controls;
 using System.Linq;
 // ReSharper disable once CheckNamespace
@@ -13,12 +14,36 @@ namespace Selvivik.Controls.Views
 	/// <summary>
 	///     Interaction logic for ManageUsers.xaml
 	/// </summary>
-	public partial class ManageUsers : UserControl
+	public partial class ManageUsers : UserControl, IView
 	{
 	
 		public ManageUsers()
 		{
 			InitializeComponent();
+		}
+
+		public IViewModel DataSource
+		{
+			get { return DataContext as IViewModel; }
+			set { DataContext = value; }
+		}
+
+		public void InitializeViewSource()
+		{
+			DataSource = new AccountSettingsViewModel();
+		}
+
+		public void SetCurrentStep(ProgressBarItem step)
+		{
+		}
+
+		private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			var viewModel = (AccountSettingsViewModel)DataContext;
+			if (sender == password)
+				viewModel.NewUser.LoginPassword = password.Password;
+			else
+				viewModel.NewUser.ConfrimPassword = confirmPassword.Password;
 		}
 
 		private void ShowInputForm_Click(object sender, RoutedEventArgs e)

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.ViewModel;
+using Selvivik.Entities;
 
 // ReSharper disable once CheckNamespace
 namespace Selvivik.Controls.Views
@@ -12,11 +13,31 @@ namespace Selvivik.Controls.Views
 	/// <summary>
 	///     Interaction logic for Manage_AlmConnections.xaml
 	/// </summary>
-	public partial class Manage_AlmConnections : UserControl
+	public partial class Manage_AlmConnections : UserControl, IView
 	{
 		public Manage_AlmConnections()
 		{
 			InitializeComponent();
+		}
+
+		public IViewModel DataSource
+		{
+			get { return DataContext as IViewModel; }
+			set { DataContext = value; }
+		}
+
+		public void InitializeViewSource()
+		{
+			DataSource = new AccountSettingsViewModel();
+		}
+
+		public void SetCurrentStep(ProgressBarItem step)
+		{
+		}
+
+		private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			((AccountSettingsViewModel)DataContext).NewAlm.Password = ((PasswordBox)sender).Password;
 		}
 
 		private void ShowInputForm_Click(object sender, RoutedEventArgs e)
