@@ -3,14 +3,11 @@ using Selvivik.Common.Command;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Security;
-using Selvivik.Common.String;
 using Selvivik.CommonControls;
 using Selvivik.Controls.Converter;
-using Selvivik.Controls.Util;
 using Selvivik.Controls.Views;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Framework;
 using Selvivik.Lib;
 using Korzh.EasyQuery.ModelEditor;
 using Microsoft.Practices.Prism.Regions;
@@ -35,13 +32,11 @@ using DataRow = System.Data.DataRow;
 using DataTable = System.Data.DataTable;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Environment = System.Environment;
-using IDataContainer = Selvivik.Entities.BI.IDataContainer;
 using IViewModel = Selvivik.Entities.IViewModel;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using Path = System.IO.Path;
 using ProgressBarItem = Selvivik.Entities.ProgressBarItem;
 using UserControl = System.Windows.Controls.UserControl;
-using WeakReferenceMessenger = Selvivik.Common.Messaging.WeakReferenceMessenger;
 
 namespace Selvivik.Controls.ViewModel
 {

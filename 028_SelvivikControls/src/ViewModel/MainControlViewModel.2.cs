@@ -287,7 +287,7 @@ namespace Selvivik.Controls.ViewModel
                             openedTabModel.IsSelected = true;
                             return;
                         }
-                        TreeData.TabsData.Add(new TabModel(this) { Header = "Rule Views", IsSelected = true, TestPlan = new TestPlan { Description = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV407").ToString(), Content = new RuleViews() { DataContext = this } } });
+                        TreeData.TabsData.Add(new TabModel(this) { Header = "Rule Views", IsSelected = true, TestPlan = new TestPlan { Description = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV407").ToString(), Content = new RuleView() { DataContext = this } } });
                         #endregion
                         break;
                     case "Test Suites":

@@ -22,7 +22,6 @@ using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Logging;
 using Selvivik.Lib;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;

@@ -1,7 +1,6 @@
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Utils;
 using Selvivik.CommonControls;
 using Selvivik.Controls;
 using Selvivik.Controls.ViewModel;

@@ -5,7 +5,6 @@ using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
-using Selvivik.Utility;
 
 namespace Selvivik.Controls.Views
 {

@@ -21,7 +21,6 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using Selvivik.Common.Data;
 using System.Data.Common;
-using Selvivik.Data.TableDataProvider;
 using Selvivik.Common;
 using BusinessObjects.DSWS.Session;
 using System.Runtime.InteropServices;
