@@ -5,6 +5,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Common.Security;
 using Selvivik.CommonControls;
 using Selvivik.Controls.Converter;
+using Selvivik.Controls.Util;
 using Selvivik.Controls.Views;
 using Selvivik.Data;
 using Selvivik.Entities;
