@@ -55,6 +55,9 @@ namespace Selvivik.Controls.ViewModel
             }
         }
 
+        /// <summary>The plan last opened in a tab, which a dragged connection is checked against.</summary>
+        public TestPlan CurrentWizard { get; set; }
+
         public Repository SelectedRepository
         {
             get { return TreeModelData.Instance.SelectedRepository; }

@@ -1,0 +1,93 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Selvivik.Common.Events;
+using Selvivik.Controls.Views;
+using Selvivik.Data;
+using Selvivik.Entities;
+
+namespace Selvivik.Controls.ViewModel
+{
+    /// <summary>
+    /// The work area's view model: the open plans are the shared tabs (TreeData.TabsData), the current
+    /// wizard is the plan of the selected tab, connections dropped on it are handed to that plan, and
+    /// the DB connection actions of its tree are those of the DB connections screen.
+    /// </summary>
+    public class WorkAreaViewModel : SelvivikViewModelBase, IViewModel
+    {
+        private readonly WorkAreaView _view;
+        private readonly DBConnectionsViewModel _dbConnections = new DBConnectionsViewModel();
+        private ProgressBarItem _current_Parameters;
+
+        public WorkAreaViewModel(WorkAreaView view)
+        {
+            _view = view;
+        }
+
+        public TreeModelData TreeData
+        {
+            get { return TreeModelData.Instance; }
+        }
+
+        /// <summary>The plan of the selected tab, or null when no tab is selected.</summary>
+        public TestPlan CurrentWizard
+        {
+            get
+            {
+                var tab = TreeData.TabsData.Where(t => t.IsSelected).FirstOrDefault();
+                return tab == null ? null : tab.TestPlan;
+            }
+        }
+
+        /// <summary>Whether the item being dragged may be dropped on the current wizard.</summary>
+        public bool canDrag { get; set; }
+
+        public ProgressBarItem Current_Parameters
+        {
+            get { return _current_Parameters; }
+            set
+            {
+                _current_Parameters = value;
+                OnPropertyChanged(() => Current_Parameters);
+            }
+        }
+
+        /// <summary>
+        /// Hands a dropped connection to the open plan's wizard: a Drop change event named after the plan.
+        /// </summary>
+        public void AddDataToControl(object item)
+        {
+            TestPlan plan = CurrentWizard;
+            if (plan == null)
+                return;
+            EventsHandler.RaiseOnChange(_view, new CommonEventArgs() { Data = item, TypeId = EventArgType.Drop, Name = plan.Name });
+        }
+
+        public void RefreshDBConnections()
+        {
+            _dbConnections.RefreshModelLoaded();
+        }
+
+        public Task RemoveDBConnectionFromDatabase(DBModel model)
+        {
+            return _dbConnections.RemoveDBConnectionFromDatabase(model);
+        }
+
+        public void Dispose()
+        {
+            _dbConnections.DisposeViewModel();
+        }
+
+        public void OnViewModelLoaded()
+        {
+        }
+
+        public void RefreshModelLoaded()
+        {
+        }
+
+        public void DisposeViewModel()
+        {
+            Dispose();
+        }
+    }
+}
