@@ -336,6 +336,9 @@ namespace Telerik.Windows.Controls.GridView
 
         public GridViewDataControl GridViewDataControl => this.ParentOfType<GridViewDataControl>();
 
+        /// <summary>The row's cells in display order.</summary>
+        public IList<GridViewCellBase> Cells => this.ChildrenOfType<GridViewCellBase>().OrderBy(c => c.Column.DisplayIndex).ToList();
+
         private sealed class RowHeaderVisibility : IValueConverter
         {
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
