@@ -336,6 +336,9 @@ namespace Telerik.Windows.Controls.GridView
 
         public GridViewDataControl GridViewDataControl => this.ParentOfType<GridViewDataControl>();
 
+        /// <summary>The row's place among the grid's items.</summary>
+        public int Index => GetIndex();
+
         /// <summary>The row's cells in display order.</summary>
         public IList<GridViewCellBase> Cells => this.ChildrenOfType<GridViewCellBase>().OrderBy(c => c.Column.DisplayIndex).ToList();
 
