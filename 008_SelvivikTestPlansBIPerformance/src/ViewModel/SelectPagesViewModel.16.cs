@@ -1,6 +1,4 @@
 #region Namespaces.
-using Selvivik.CommonControls.Model.Automation;
-using Selvivik.CommonControls.Model.ETL;
 using Selvivik.CommonControls.Model.Performance;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common;

@@ -31,7 +31,6 @@ using System.Collections.ObjectModel;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common.Behaviors;
 using Telerik.Windows.Controls.Charting;
-using Selvivik.CommonControls.Model.Data;
 using System.Windows.Interop;
 using System.Windows.Input.StylusPlugIns;
 #endregion

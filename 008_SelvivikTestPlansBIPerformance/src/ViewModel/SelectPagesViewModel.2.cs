@@ -23,7 +23,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Common.Command;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common;
-using Selvivik.CommonControls.Model.Captures;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Controls.DragDropTree.ViewModels;
 using System.Data;

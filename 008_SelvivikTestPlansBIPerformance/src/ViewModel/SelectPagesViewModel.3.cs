@@ -2,11 +2,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {
 	public partial class SelectPagesViewModel : Selvivik.Lib.SchedulerViewModelBase, Selvivik.Entities.IViewModel
     {
-        private static bool IsPageKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            // Upper-casing makes the match case-insensitive, so "page" and "Page" both count.
-            return ((dynamic)k.Key).ToUpper() == "PAGE";
-        }
         
         private static object SelectPageValue(Selvivik.Common.Helper.KeyVal k)
         {
@@ -16,18 +11,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         private bool IsSameUser(Selvivik.Entities.BIModel u)
         {
             return u.ActualUserName == BIModel.ActualUserName;
-        }
-        
-        private bool IsDefaultFormat(string f)
-        {
-            // This is an exact, case-sensitive match. A null f throws, and a null default format
-            // never matches.
-            return f.Equals(Settings.DefaultFormat);
-        }
-        
-        private static bool IsPortalPathKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "PORTALPATH";
         }
         
         private static object SelectPortalPathValue(Selvivik.Common.Helper.KeyVal k)
@@ -45,11 +28,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         private static object SelectRunPageValue(Selvivik.Common.Helper.KeyVal k)
         {
             return k.Value;
-        }
-        
-        private static bool IsRunFormatKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "RUNFORMAT";
         }
         
         private static object SelectRunFormatValue(Selvivik.Common.Helper.KeyVal k)
@@ -84,11 +62,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         private static object SelectSidTypeValue(Selvivik.Common.Helper.KeyVal k)
         {
             return k.Value;
-        }
-        
-        private static bool IsReportTypeKey(Selvivik.Common.Helper.KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "REPORTTYPE";
         }
         
         private static object SelectReportTypeValue(Selvivik.Common.Helper.KeyVal k)

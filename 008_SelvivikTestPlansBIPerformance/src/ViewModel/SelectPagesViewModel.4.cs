@@ -28,11 +28,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 			return k.Value;
 		}
 
-		private static bool IsRunFormatKey(KeyVal k)
-		{
-			return k.Key.ToUpper() == "RUNFORMAT";
-		}
-
 		private static object RunFormatValue(KeyVal k)
 		{
 			return k.Value;

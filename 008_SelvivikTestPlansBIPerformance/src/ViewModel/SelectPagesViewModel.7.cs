@@ -19,18 +19,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
     public partial class SelectPagesViewModel : SchedulerViewModelBase, IViewModel
     {
-        private static bool IsSiteIdKey(KeyVal k)
-        {
-            // The key is compared through dynamic so that ToUpper binds at run time. A key that is
-            // not a string, or a null key, throws here. The match ignores case, so "SiteId" and
-            // "SITEID" both count.
-            return ((dynamic)k.Key).ToUpper() == "SITEID";
-        }
-
-        private static object GetSiteIdValue(KeyVal k)
-        {
-            return k.Value;
-        }
 
         private static bool IsSapItemCuidKey(KeyVal k)
         {
@@ -40,36 +28,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         }
 
         private static object GetSapItemCuidValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsModelTypeKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "MODEL_TYPE";
-        }
-
-        private static object GetModelTypeValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsPageNameKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "PAGENAME";
-        }
-
-        private static object GetPageNameValue(KeyVal k)
-        {
-            return k.Value;
-        }
-
-        private static bool IsRunFormatKey(KeyVal k)
-        {
-            return ((dynamic)k.Key).ToUpper() == "RUNFORMAT";
-        }
-
-        private static object GetRunFormatValue(KeyVal k)
         {
             return k.Value;
         }

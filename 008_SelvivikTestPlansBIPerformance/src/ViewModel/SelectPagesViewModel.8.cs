@@ -270,15 +270,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             f.IsDirty = true;
         }
 
-        /// <summary>
-        /// Equals is called on f, so a null format string throws here. The comparison is ordinal
-        /// and case-sensitive.
-        /// </summary>
-        private bool IsDefaultFormat(string f)
-        {
-            return f.Equals(Settings.DefaultFormat);
-        }
-
         private bool IsDefaultFormatSelected(string f)
         {
             return f.Equals(Settings.DefaultFormat);

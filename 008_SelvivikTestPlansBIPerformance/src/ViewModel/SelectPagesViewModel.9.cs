@@ -9,10 +9,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Model.Cognos;
-using Selvivik.CommonControls.Model.InfoAsset;
 using Selvivik.CommonControls.Model.Performance;
-using Selvivik.CommonControls.Model.SSRS;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
@@ -21,7 +18,6 @@ using Selvivik.TestPlans.Views;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using static Selvivik.Lib.NativeImports;
-using Selvivik.CommonControls.Model.SAP;
 
 namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {
