@@ -9,6 +9,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
     using Selvivik.Common.Logging;
     using Selvivik.CommonControls.Model.Performance;
     using Selvivik.CommonControls.ViewModel;
+    using RadWindowConfirmation = Selvivik.CommonControls.ViewModel.RadWindowConfirmation;
     using Selvivik.Entities;
     using Selvivik.Lib;
     using System;
