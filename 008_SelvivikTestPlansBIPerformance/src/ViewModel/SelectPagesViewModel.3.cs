@@ -2,7 +2,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {
 	public partial class SelectPagesViewModel : Selvivik.Lib.SchedulerViewModelBase, Selvivik.Entities.IViewModel
     {
-        
         private static object SelectPageValue(Selvivik.Common.Helper.KeyVal k)
         {
             return k.Value;
@@ -11,6 +10,13 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         private bool IsSameUser(Selvivik.Entities.BIModel u)
         {
             return u.ActualUserName == BIModel.ActualUserName;
+        }
+        
+        private bool IsDefaultFormat(string f)
+        {
+            // This is an exact, case-sensitive match. A null f throws, and a null default format
+            // never matches.
+            return f.Equals(Settings.DefaultFormat);
         }
         
         private static object SelectPortalPathValue(Selvivik.Common.Helper.KeyVal k)

@@ -20,7 +20,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
     public partial class SelectPagesViewModel : SchedulerViewModelBase, IViewModel
     {
-
         private static bool IsSapItemCuidKey(KeyVal k)
         {
             // Unlike the other key checks, this one has no ToUpper, so only the exact upper-case
