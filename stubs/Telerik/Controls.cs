@@ -412,6 +412,12 @@ namespace Telerik.Windows.Controls
         }
     }
 
+    /// <summary>Puts a control back on the application's theme: its own theme setting is cleared.</summary>
+    public static class ThemeResetExtensions
+    {
+        public static void ResetTheme(this Control control) => control.ClearValue(StyleManager.ThemeProperty);
+    }
+
     public static class StyleManager
     {
         public static readonly DependencyProperty ThemeProperty = DependencyProperty.RegisterAttached(
