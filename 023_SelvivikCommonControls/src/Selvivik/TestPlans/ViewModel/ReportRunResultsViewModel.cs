@@ -15,6 +15,7 @@ using Telerik.Windows.Controls.GridView;
 using System.IO;
 using Selvivik.Common.Configuration;
 using DataTable = System.Data.DataTable;
+using SomeInfo = Selvivik.CommonControls.ViewModel.SomeInfo;
 
 namespace Selvivik.TestPlans.ViewModel
 {

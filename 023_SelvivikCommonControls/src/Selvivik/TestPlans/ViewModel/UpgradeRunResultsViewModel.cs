@@ -18,6 +18,7 @@ using System.Linq;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data.Helper;
 using System.Windows.Threading;
+using SomeInfo = Selvivik.CommonControls.ViewModel.SomeInfo;
 #pragma warning disable CS8625
 #pragma warning disable CS8604
 #pragma warning disable CS8619
