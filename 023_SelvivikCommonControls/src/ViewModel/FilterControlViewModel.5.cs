@@ -1,5 +1,4 @@
 using System;
-using R = Selvivik.Common.Resources;
 using Telerik.Windows.Controls;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Entities;

@@ -4,7 +4,6 @@ using System.Security.Policy;
 using System.Windows;
 using System.Windows.Controls;
 using System.Security.Permissions;
-using project = Selvivik.Lib.Project;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;

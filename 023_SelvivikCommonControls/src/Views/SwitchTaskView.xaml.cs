@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Security.Permissions;
-using project = Selvivik.Lib.Project;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;
@@ -13,7 +12,6 @@ using Telerik.Windows.Data;
 using System.ComponentModel.Composition;
 using Selvivik.Common.Events;
 using Rules;
-using Rule = Selvivik.Lib.Rule;
 
 namespace Selvivik.CommonControls.Views
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Security.Permissions;
-using project = Selvivik.Lib.Project;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Common.Logging;
