@@ -12,3 +12,5 @@ namespace Selvivik.Controls.Transitions
         public TransitionProvider BackwardTransition { get; set; }
     }
 }
+    /// The pair of effects the plan carousel plays: one when moving to the next plan, the other
+    /// when moving back.
