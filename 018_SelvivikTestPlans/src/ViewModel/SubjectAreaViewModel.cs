@@ -38,7 +38,6 @@ namespace Selvivik.TestPlans.ViewModel
         
 
         private DelegateCommand<String> _navigationCommand;
-        public ProgressBarItem CurrentStep { get; set; }
         public TreeModelData TreeData
         {
             get { return TreeModelData.Instance; }
@@ -579,31 +578,10 @@ namespace Selvivik.TestPlans.ViewModel
         private SubjectAreaItemCollection _SubjectArea_Collection_Search;
 
         private DelegateCommand<string> _SearchCommand;
-        public DelegateCommand<string> SearchCommand
-        {
-            get
-            {
-                return _SearchCommand ?? (_SearchCommand = new DelegateCommand<string>(SearchAction));
-            }
-        }
 
         private DelegateCommand<string> _ClearSearchCommand;
-        public DelegateCommand<string> ClearSearchCommand
-        {
-            get
-            {
-                return _ClearSearchCommand ?? (_ClearSearchCommand = new DelegateCommand<string>(ClearSearchAction));
-            }
-        }
 
         private DelegateCommand<string> _RefreshSACommand;
-        public DelegateCommand<string> RefreshSACommand
-        {
-            get
-            {
-                return _RefreshSACommand ?? (_RefreshSACommand = new DelegateCommand<string>(RefreshSASearch));
-            }
-        }
 
         private void RefreshSASearch(string obj)
         {

@@ -81,36 +81,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
         /// <summary>
-        /// Persists the whole test plan for the BI user stored on the current step. The error is
-        /// logged and rethrown so callers can stop their own flow. The busy indicator is cleared
-        /// either way.
-        /// </summary>
-        private async System.Threading.Tasks.Task SaveTestPlanData()
-        {
-            bool doNotCatchExceptions = true;
-            try
-            {
-                Is_BusyModel.ChangeMessage("Saving metrics... Please wait...");
-                // The cast assumes the step parameter holds a BIModel. Any other stored type
-                // throws InvalidCastException, which is logged and rethrown.
-                BIModel model = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);
-                await DBHelper.SaveTestPlanAsync(model, Test_Plan);
-            }
-            catch (Exception exception)
-            {
-                Logger4Net.WriteException(exception);
-                throw exception;
-            }
-            finally
-            {
-                if (doNotCatchExceptions)
-                {
-                    Is_BusyModel.SetBusyIndicator(false);
-                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = false });
-                }
-            }
-        }
-        /// <summary>
         /// Saves the subject area table selections. The path depends on whether the plan is already
         /// bound to a data source and schema.
         /// </summary>

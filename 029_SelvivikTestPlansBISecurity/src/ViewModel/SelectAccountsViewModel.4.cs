@@ -28,7 +28,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
     /// requires at least one to be chosen before moving to the run step, saves the choice with the
     /// plan, and benchmarks account access.
     /// </summary>
-    public class SelectAccountsViewModel : SchedulerViewModelBase, IViewModel
+    public partial class SelectAccountsViewModel : SchedulerViewModelBase, IViewModel
     {
         /// <summary>
         /// Handles the step's navigation command. The item is expected to be "Back", "Next" or
