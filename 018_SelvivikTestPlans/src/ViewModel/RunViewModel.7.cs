@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.CommonControls.Model.SubjectArea;
-using Selvivik.Common.Api;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;

@@ -1,7 +1,6 @@
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Model.Object_List;
 using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Data;
 using Selvivik.Entities;

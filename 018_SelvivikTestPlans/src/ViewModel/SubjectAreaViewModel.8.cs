@@ -1,6 +1,5 @@
 #region Using directives
 
-using Selvivik.CommonControls.Model.Graph;
 using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

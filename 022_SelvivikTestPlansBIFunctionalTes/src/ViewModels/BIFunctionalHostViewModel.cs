@@ -23,12 +23,10 @@ using Selvivik.Common.Configuration;
 using Selvivik.Data;
 using Selvivik.Common;
 using Selvivik;
-using Selvivik.CommonControls.Model.MetaData;
 using BusinessObjects.DSWS.Session;
 using Newtonsoft.Json;
 using static Selvivik.CommonControls.Model.Functional.SharedTestCaseModel;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.Model.Data;
 
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 {

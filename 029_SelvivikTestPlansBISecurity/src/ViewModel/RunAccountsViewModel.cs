@@ -18,7 +18,6 @@ using Selvivik.Common.Controls;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.ETL;
 using Selvivik.CommonControls.Model.Security;
 using Selvivik.CommonControls.Views;
 using Selvivik.Data;
