@@ -29,7 +29,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 switch (type)
                 {
-                    case SubjectAreaType.DimensionOnly:
+                    case SubjectAreaType.DimensionAttributesOnly:
                         // Dimension-only items are added even when their query comes back empty,
                         // for example when the folder has no selected attributes.
                         foreach (SubjectAreaItem each in DimensionOnly_Collection_SA)
@@ -37,18 +37,18 @@ namespace Selvivik.TestPlans.ViewModel
                             SubjectAreaRunItem item = new SubjectAreaRunItem();
                             item.SubjectArea_Item = each.Parent;
                             item.BI_Model = Test_Plan.BIModel;
-                            item.Test_Type = SubjectAreaType.DimensionOnly;
+                            item.Test_Type = SubjectAreaType.DimensionAttributesOnly;
                             item.Test_details = each.SubjectArea_Name ;
                             item.Logical_Query = CreateDimensionAttributesOnlyLogicalQuery(item, each);
                             coll.Add(item);
                         }
                         break;
-                    case SubjectAreaType.FactOnly:
+                    case SubjectAreaType.FactMeasuresOnly:
                         foreach (SubjectAreaItem each in FactOnly_Collection_SA)
                         {
                             SubjectAreaRunItem item = new SubjectAreaRunItem();
                             item.SubjectArea_Item = each.Parent;
-                            item.Test_Type = SubjectAreaType.FactOnly;
+                            item.Test_Type = SubjectAreaType.FactMeasuresOnly;
                             item.Test_details = each.SubjectArea_Name;
                             // A fact folder with no selected measures creates no run item, because
                             // its query would be empty.
@@ -59,7 +59,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                         break;
-                    case SubjectAreaType.DimensionAttributesandFactMeasures:
+                    case SubjectAreaType.SingleDimensiontoSingleFactTable:
 
                         foreach (SubjectAreaItem each_dim in DimensionOnly_Collection_SA)
                         {
@@ -73,7 +73,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 {
                                     SubjectAreaRunItem item = new SubjectAreaRunItem();
                                     item.SubjectArea_Item = each_dim.Parent;
-                                    item.Test_Type = SubjectAreaType.DimensionAttributesandFactMeasures;
+                                    item.Test_Type = SubjectAreaType.SingleDimensiontoSingleFactTable;
 
                                     // The details read as "dimension -- fact . measure" so that
                                     // each item can be told apart in the results.
@@ -84,14 +84,14 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                         break;
-                    case SubjectAreaType.DimensionAttributesandMultipleFacts:
+                    case SubjectAreaType.SingleDimensiontoMultipleFactTable:
                         foreach (SubjectAreaItem each_dim in DimensionOnly_Collection_SA)
                         {
                             foreach (SubjectAreaItem each_fact in FactOnly_Collection_SA)
                             {
                                 SubjectAreaRunItem item = new SubjectAreaRunItem();
                                 item.SubjectArea_Item = each_dim.Parent;
-                                item.Test_Type = SubjectAreaType.DimensionAttributesandMultipleFacts;
+                                item.Test_Type = SubjectAreaType.SingleDimensiontoMultipleFactTable;
                                 item.Test_details = each_dim.SubjectArea_Name + " -- " + each_fact.SubjectArea_Name;
 
                                 // The item is built before this check, but it is added only when
@@ -105,7 +105,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                         break;
-                    case SubjectAreaType.MultipleDimensionAttributesandFactMeasures:
+                    case SubjectAreaType.MultipleDimensiontoSingleFactTable:
                         // This type iterates only over facts. Every item gets all dimension
                         // folders together, so the item count equals the total number of selected
                         // measures.
@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 SubjectAreaRunItem item = new SubjectAreaRunItem();
                                 item.SubjectArea_Item = each_fact.Parent;
-                                item.Test_Type = SubjectAreaType.MultipleDimensionAttributesandFactMeasures;
+                                item.Test_Type = SubjectAreaType.MultipleDimensiontoSingleFactTable;
                                 item.Test_details = each_fact.SubjectArea_Name + " . " + fact_each_item.SubjectArea_Name;
 
                                 // The measure is passed as each_fact and its folder as fact_item.
@@ -127,7 +127,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                         break;
-                    case SubjectAreaType.ComprehensiveTest:
+                    case SubjectAreaType.MultipleDimensiontoMultipleFactTable:
                         SubjectAreaRunItem each_item = new SubjectAreaRunItem();
                         // The subject area comes from the first dimension folder's parent, or from
                         // the first fact folder's parent when there are no dimensions. With both
@@ -140,7 +140,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             each_item.SubjectArea_Item = FactOnly_Collection_SA[0].Parent;
                         }
-                        each_item.Test_Type = SubjectAreaType.ComprehensiveTest;
+                        each_item.Test_Type = SubjectAreaType.MultipleDimensiontoMultipleFactTable;
                         if(each_item.SubjectArea_Item!=null)
                         {
                             if (DimensionOnly_Collection_SA.Count != 0 || FactOnly_Collection_SA.Count != 0)

@@ -1362,7 +1362,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                     id = id + FTPDelay;
                                     Logger4Net.Write(LogLevel.Debug, "Main Waited for : " + id * 1000 + "");
 
-                                    await TestCaseTask.Execute(ExecutionMode.RUN);
+                                    await TestCaseTask.Execute(ExecutionMode.Run);
 
                                     var pdfWaitTime = 0;
                                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["FunctionalPDFRunWaitTime"].ToString(), out pdfWaitTime);

@@ -478,7 +478,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 switch (value)
                 {
-                    case FunctionalTaskType.OPEN:
+                    case FunctionalTaskType.Open:
                         _progressbarItem = new ProgressBarItem() { Id = 1, Text = "OPEN", Back = Visibility.Collapsed, Next = Visibility.Collapsed };
                         if (CurrentTestCase.SelectedTasksCollection.Where(t => t.Id == Id).Count() == 0)
                         {
@@ -502,7 +502,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         }
 
                         break;
-                    case FunctionalTaskType.GET:
+                    case FunctionalTaskType.Get:
                         _progressbarItem = new ProgressBarItem() { Id = 1, Text = "GET", Back = Visibility.Collapsed, Next = Visibility.Collapsed };
                         if (CurrentTestCase.SelectedTasksCollection.Where(t => t.Id == Id).Count() == 0)
                         {
@@ -525,7 +525,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                             task = (IFunctionalTask)getTask;
                         }
                         break;
-                    case FunctionalTaskType.SWITCH:
+                    case FunctionalTaskType.Switch:
                         _progressbarItem = new ProgressBarItem() { Id = 1, Text = "SWITCH", Back = Visibility.Collapsed, Next = Visibility.Collapsed };
 
                         if (CurrentTestCase.SelectedTasksCollection.Where(t => t.Id == Id).Count() == 0)
