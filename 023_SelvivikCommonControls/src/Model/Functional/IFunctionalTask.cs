@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.Entities;
 
 namespace Selvivik.CommonControls.Model.Functional
 {

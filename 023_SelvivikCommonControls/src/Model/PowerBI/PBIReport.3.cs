@@ -538,6 +538,40 @@ namespace Selvivik.CommonControls.Model.PowerBI
             }
         }
 
+        /// <summary>
+        /// The report's benchmark runs the report over its pages (all of them, or the
+        /// comma-separated pageNames); a browser control handed in is the one the run uses.
+        /// </summary>
+        public override async Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl browserControl = null, string pageNames = null)
+        {
+            if (browserControl != null)
+            {
+                BrowserControl = browserControl;
+            }
+            List<string> pages = string.IsNullOrEmpty(pageNames) ? null : pageNames.Split(',').Select(p => p.Trim()).ToList();
+            await Run(pages, IsDragged, IsPBIStress, IsSearch);
+        }
+
+        /// <summary>
+        /// Reads the report-level filters again through the mandatory steps; FiltersData is
+        /// cleared first so a failed read leaves it empty instead of stale.
+        /// </summary>
+        public override async Task GetFilters()
+        {
+            BusyModel.SetBusyIndicator(true, "Downloading Filters...");
+            FiltersData = null;
+            await Execute_Mandatory_Steps();
+            BusyModel.SetBusyIndicator(false);
+        }
+
+        /// <summary>Reads the report-level filters with the filter script of this report.</summary>
+        public override async Task GetFilters_New()
+        {
+            BusyModel.SetBusyIndicator(true, "Downloading Filters...");
+            await Execute_Scripts(null, Name, ReportId, null, EmbedUrl, null);
+            BusyModel.SetBusyIndicator(false);
+        }
+
         internal string SelectedUserListText()
         {
             StringBuilder result = new StringBuilder();
