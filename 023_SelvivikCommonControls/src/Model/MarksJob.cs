@@ -5,6 +5,7 @@ using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -187,7 +188,7 @@ namespace Selvivik.CommonControls.Model
                     Testcase = testCase;
                 }
                 StartTime = DateTime.Now;
-                Status = RunStatus.RUNNING;
+                Status = RunStatus.Running;
                 if (Data != null)
                 {
                     string strJson = Encoding.UTF8.GetString(Data);
@@ -198,16 +199,16 @@ namespace Selvivik.CommonControls.Model
                     if (lst != null && lst.Where(f => f.Selected).Count() > 0)
                     {
                         await ApplyMarksAction(lst);
-                        Status = RunStatus.COMPLETED;
+                        Status = RunStatus.Completed;
                     }
                     else
                     {
-                        Status = RunStatus.FAILED;
+                        Status = RunStatus.Failed;
                     }
                 }
                 else
                 {
-                    Status = RunStatus.NOTRUN;
+                    Status = RunStatus.NotExecuted;
                 }
             }
             catch (Exception e)
@@ -216,7 +217,7 @@ namespace Selvivik.CommonControls.Model
                 Data = new byte[] { };
                 Logger4Net.WriteException(e);
                 RunLog = "Error Occured while setting marks.";
-                Status = RunStatus.ERROR;
+                Status = RunStatus.Error;
             }
             finally
             {
@@ -227,11 +228,11 @@ namespace Selvivik.CommonControls.Model
 
                 if (Data == null || Data.Length == 0)
                 {
-                    Status = RunStatus.NOTRUN;
+                    Status = RunStatus.NotExecuted;
                 }
                 else
                 {
-                    Status = RunStatus.COMPLETED;
+                    Status = RunStatus.Completed;
                 }
             }
         }
@@ -251,7 +252,7 @@ namespace Selvivik.CommonControls.Model
                 if (string.IsNullOrEmpty(CurrentWorksheet))
                 {
                     RunLog = "Worksheet Cannot be null.";
-                    Status = RunStatus.ERROR;
+                    Status = RunStatus.Error;
                     return;
                 }
                 TableauDataService tdbService = new TableauDataService();

@@ -8,6 +8,7 @@ using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Microsoft.PowerBI.Api.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -883,11 +884,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             if (isRun)
                             {
-                                visual.Run_status = RunStatus.UnSupported;
+                                visual.Run_status = RunStatus.Unsupported;
                             }
                             else
                             {
-                                visual.final_status = RunStatus.UnSupported;
+                                visual.final_status = RunStatus.Unsupported;
                             }
                         }
                         else
@@ -902,11 +903,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 {
                                     if (isRun)
                                     {
-                                        visual.Run_status = RunStatus.UnSupported;
+                                        visual.Run_status = RunStatus.Unsupported;
                                     }
                                     else
                                     {
-                                        visual.final_status = RunStatus.UnSupported;
+                                        visual.final_status = RunStatus.Unsupported;
                                     }
                                     continue;
                                 }
@@ -1198,11 +1199,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             if (isRun)
                             {
-                                visual.Run_status = RunStatus.UnSupported;
+                                visual.Run_status = RunStatus.Unsupported;
                             }
                             else
                             {
-                                visual.final_status = RunStatus.UnSupported;
+                                visual.final_status = RunStatus.Unsupported;
                             }
                         }
                         else
@@ -1215,11 +1216,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 {
                                     if (isRun)
                                     {
-                                        visual.Run_status = RunStatus.UnSupported;
+                                        visual.Run_status = RunStatus.Unsupported;
                                     }
                                     else
                                     {
-                                        visual.final_status = RunStatus.UnSupported;
+                                        visual.final_status = RunStatus.Unsupported;
                                     }
                                     continue;
                                 }
@@ -1275,26 +1276,26 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 if (isRun)
                 {
-                    Run_status = RunStatus.UnSupported;
+                    Run_status = RunStatus.Unsupported;
                     Run_Message = "Page is missing from Report";
                     foreach (PBIVisual visual in Children)
                     {
                         visual.RunData = null;
                         visual.FiltersData = null;
-                        visual.Run_status = RunStatus.UnSupported;
+                        visual.Run_status = RunStatus.Unsupported;
                         visual.Run_Message = "Page is missing from Report";
                         visual.ProcessRunVisualData();
                     }
                 }
                 else
                 {
-                    final_status = RunStatus.UnSupported;
+                    final_status = RunStatus.Unsupported;
                     Message = "Page is missing from Report";
                     foreach (PBIVisual visual in Children)
                     {
                         visual.BenchmarkData = null;
                         visual.FiltersData = null;
-                        visual.final_status = RunStatus.UnSupported;
+                        visual.final_status = RunStatus.Unsupported;
                         visual.Message = "Page is missing from Report";
                         visual.ProcessVisualData();
                     }

@@ -4,6 +4,7 @@ using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Microsoft.PowerBI.Api.Models;
 using Newtonsoft.Json;
 using System;
@@ -74,7 +75,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             }
                             // PASSED is set whenever the script returned output, even when
                             // "Report_Bookmarks" was null.
-                            Bookmark_status = RunStatus.PASSED;
+                            Bookmark_status = RunStatus.Passed;
                         }
                     }
                 }
@@ -157,7 +158,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             {
                                 var message = ((IDictionary<string, object>)Report_Result)["Error"];
                                 bookmarkMessage = ReadErrorMessage((IDictionary<string, object>)message);
-                                RunStatus status = RunStatus.FAILED;
+                                RunStatus status = RunStatus.Failed;
                                 // Both message checks run in order, so a text containing both
                                 // phrases ends as Missing_Model.
                                 if (bookmarkMessage.Contains("Embed Token Generation Failed."))
@@ -177,7 +178,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             {
                                 BookmarkData = ((IDictionary<string, object>)Report_Result)["BookMarkData"].ToString();
                             }
-                            Bookmark_status = RunStatus.PASSED;
+                            Bookmark_status = RunStatus.Passed;
 
                         }
                     }
@@ -213,7 +214,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 if (!connection)
                 {
                     Message = "Failed to get token.";
-                    final_status = RunStatus.FAILED;
+                    final_status = RunStatus.Failed;
                 }
                 if (!capturewindow)
                 {
@@ -226,7 +227,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 bool result = await Execute_Mandatory_Steps(false, false, false, executionid, "", false,true,capturewindow);
                 if (result)
                 {
-                    Bookmark_status = RunStatus.PASSED;
+                    Bookmark_status = RunStatus.Passed;
                     if (Children.Count() > 0)
                     {
                         // Page-activation rows are appended to the schema table taken from the
@@ -262,7 +263,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 }
                 else
                 {
-                    RunStatus status = RunStatus.FAILED;
+                    RunStatus status = RunStatus.Failed;
                     // Message is read without a null check here, so it must already be set by this
                     // point; if it is null, the exception is only logged and Bookmark_status is
                     // not updated.
@@ -305,15 +306,15 @@ namespace Selvivik.CommonControls.Model.PowerBI
             if (!connection)
             {
                 Message = "Failed to get token.";
-                final_status = RunStatus.FAILED;
+                final_status = RunStatus.Failed;
                 // Only items still INPROCESS are switched to TOKEN_GENERATION_FAILED; statuses
                 // already settled by earlier runs are left as they are.
-                Children.ToList().ForEach(child => child.Status = child.Status == RunStatus.INPROCESS ? RunStatus.TOKEN_GENERATION_FAILED : child.Status);
+                Children.ToList().ForEach(child => child.Status = child.Status == RunStatus.InProgress ? RunStatus.TOKEN_GENERATION_FAILED : child.Status);
                 foreach (PBIPage page in Children)
                 {
                     // Visuals are updated the same way so that each page and its visuals show the
                     // same token failure.
-                    page.Children.ToList().ForEach(visual => visual.Status = visual.Status == RunStatus.INPROCESS ? RunStatus.TOKEN_GENERATION_FAILED : visual.Status);
+                    page.Children.ToList().ForEach(visual => visual.Status = visual.Status == RunStatus.InProgress ? RunStatus.TOKEN_GENERATION_FAILED : visual.Status);
                 }
 
                 // The busy indicator is cleared only on failure; on success the caller is expected

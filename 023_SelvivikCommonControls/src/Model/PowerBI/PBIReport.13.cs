@@ -12,6 +12,7 @@ using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Data;
 using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Microsoft.PowerBI.Api.Models;
@@ -37,7 +38,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // The run starts as INPROGRESS; if it stops early, leaves still in that state make
                 // the roll-up in the finally block report PARTIAL.
-                final_status = RunStatus.INPROGRESS;
+                final_status = RunStatus.InProgress;
                 Message = String.Empty;
                 BusyModel.SetBusyIndicator(true, "Benchmark Started...");
 
@@ -50,7 +51,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 if (!flg)
                 {
                     Message = "Failed to get token.";
-                    final_status = RunStatus.FAILED;
+                    final_status = RunStatus.Failed;
                     Children.ToList().ForEach(cbt);
                     foreach (PBIPage item in Children)
                     {
@@ -117,14 +118,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                     if (!response)
                     {
-                        RunStatus status_ = RunStatus.FAILED;
+                        RunStatus status_ = RunStatus.Failed;
                         if (Message.Contains("Embed Token Generation Failed."))
                         {
                             status_ = RunStatus.EXCEPTION;
                         }
                         if (Message.Contains("Couldn't load the model schema associated with this report."))
                         {
-                            status_ = RunStatus.ERROR;
+                            status_ = RunStatus.Error;
                         }
 
                         final_status = status_;
@@ -337,7 +338,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         }
                                         catch (Exception exceptn)
                                         {
-                                            page.Status = RunStatus.FAILED;
+                                            page.Status = RunStatus.Failed;
                                             page.Message = "No Data Retrieved.";
                                             page.Children.ToList().ForEach(ccb);
                                             Logger4Net.WriteException(exceptn);
@@ -426,7 +427,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         }
                                         catch (Exception exceptn)
                                         {
-                                            page.Status = RunStatus.FAILED;
+                                            page.Status = RunStatus.Failed;
                                             page.Message = "No Data Retrieved.";
                                             page.Children.ToList().ForEach(ccd);
                                             Logger4Net.WriteException(exceptn);
@@ -477,29 +478,29 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // more fails the whole run; only when none exist do PARTIAL or INPROGRESS leaves
                 // make it PARTIAL; otherwise it is SUCCESS unless already ERROR, and a FAILED or
                 // ERROR Access status overrides that last result.
-                if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Status == RunStatus.EXCEPTION || b.Status == RunStatus.ERROR || (int)b.Status >= 9).Count() > 0)
+                if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Status == RunStatus.EXCEPTION || b.Status == RunStatus.Error || (int)b.Status >= 9).Count() > 0)
                 {
-                    final_status = RunStatus.FAILED;
+                    final_status = RunStatus.Failed;
                 }
                 else
                 {
-                    if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Status == RunStatus.PARTIAL || b.Status == RunStatus.INPROGRESS).Count() > 0)
+                    if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Status == RunStatus.PartialPass || b.Status == RunStatus.InProgress).Count() > 0)
                     {
-                        final_status = RunStatus.PARTIAL;
+                        final_status = RunStatus.PartialPass;
                     }
                     else
                     {
-                        if (final_status != RunStatus.ERROR)
+                        if (final_status != RunStatus.Error)
                         {
-                            final_status = RunStatus.SUCCESS;
+                            final_status = RunStatus.Success;
                         }
-                        if (Access == RunStatus.FAILED)
+                        if (Access == RunStatus.Failed)
                         {
                             final_status = Access;
                         }
                         else
                         {
-                            if (Access == RunStatus.ERROR)
+                            if (Access == RunStatus.Error)
                                 final_status = Access;
                         }
                     }

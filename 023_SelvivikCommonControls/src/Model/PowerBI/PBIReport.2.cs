@@ -117,9 +117,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             if (foundcvtStrings.Count() > 0)
                             {
                                 if (IsRun)
-                                     visual.Run_status = RunStatus.NotSupported;
+                                     visual.Run_status = RunStatus.Unsupported;
                                 else
-                                    visual.final_status = RunStatus.NotSupported;
+                                    visual.final_status = RunStatus.Unsupported;
                                 continue;
                             }
                             // PowerBIExclude_Full_VisualTypes applies only when results are
@@ -130,9 +130,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 if (foundfvtStrings.Count() > 0)
                                 {
                                     if (IsRun)
-                                        visual.Run_status = RunStatus.NotSupported;
+                                        visual.Run_status = RunStatus.Unsupported;
                                     else
-                                        visual.final_status = RunStatus.NotSupported;
+                                        visual.final_status = RunStatus.Unsupported;
                                     continue;
                                 }
                             }
@@ -283,13 +283,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // Error or NotSupported.
                     if (IsRun)
                     {
-                        RPage.Run_status = RunStatus.Done;
-                        RPage.Access = RunStatus.Done;
+                        RPage.Run_status = RunStatus.Completed;
+                        RPage.Access = RunStatus.Completed;
                     }
                     else
                     {
-                        RPage.final_status = RunStatus.Done;
-                        RPage.Access = RunStatus.Done;
+                        RPage.final_status = RunStatus.Completed;
+                        RPage.Access = RunStatus.Completed;
                     }
                 }
               }

@@ -1,4 +1,5 @@
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Data;
 using System;
 using System.Collections.Generic;
@@ -35,9 +36,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // final_status, Benchmark* and Message fields, and for a test run (isRun true),
                 // which writes Run_status, Run* and Run_Message. The two sets of fields never mix.
                 if (!isRun)
-                    final_status = RunStatus.PROCESSING;
+                    final_status = RunStatus.InProgress;
                 else
-                    Run_status = RunStatus.PROCESSING;
+                    Run_status = RunStatus.InProgress;
 
                 if (!isRun)
                     BenchmarkStartTime = DateTime.Now;
@@ -56,17 +57,17 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                     if (!isRun) 
                         Process_Result(true);
-                    Access = RunStatus.SUCCEEDED;
+                    Access = RunStatus.Success;
 
                     if (!isRun)
                     {
                         BenchmarkEndTime = DateTime.Now;
-                        final_status = RunStatus.SUCCEEDED;
+                        final_status = RunStatus.Success;
                     }
                     else
                     {
                         RunEndTime = DateTime.Now;
-                        Run_status = RunStatus.SUCCEEDED;
+                        Run_status = RunStatus.Success;
                     }
                     // This early return happens inside the try, so the finally block runs and sets
                     // the end time a second time. Process_Result at the bottom is not reached on
@@ -212,13 +213,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // ex.InnerException, which a direct (unwrapped) exception may not have.
                 if (!isRun)
                 {
-                    this.final_status = RunStatus.WARNING;
+                    this.final_status = RunStatus.Warning;
                     Message += "PDF Export Issue: " + ex.InnerException.Message;
                     this.BenchmarkResult = "Create";
                 }
                 else
                 {
-                    this.Run_status = RunStatus.WARNING;
+                    this.Run_status = RunStatus.Warning;
                     if (!this.Run_Message.Equals("PDF Export Issue: " + ex.InnerException.Message + "."))
                         this.Run_Message += "PDF Export Issue: " + ex.InnerException.Message;
                 }
@@ -250,9 +251,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
             try
             {
                 if (!isRun)
-                    final_status = RunStatus.PROCESSING;
+                    final_status = RunStatus.InProgress;
                 else
-                    Run_status = RunStatus.PROCESSING;
+                    Run_status = RunStatus.InProgress;
 
                 if (!isRun)
                     BenchmarkStartTime = DateTime.Now;
@@ -267,17 +268,17 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                     if (!isRun)
                         Process_Result(true);
-                    Access = RunStatus.SUCCEEDED;
+                    Access = RunStatus.Success;
 
                     if (!isRun)
                     {
                         BenchmarkEndTime = DateTime.Now;
-                        final_status = RunStatus.SUCCEEDED;
+                        final_status = RunStatus.Success;
                     }
                     else
                     {
                         RunEndTime = DateTime.Now;
-                        Run_status = RunStatus.SUCCEEDED;
+                        Run_status = RunStatus.Success;
                     }
                     return;
                 }
@@ -400,13 +401,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 if (!isRun)
                 {
-                    this.final_status = RunStatus.WARNING;
+                    this.final_status = RunStatus.Warning;
                     Message += "PDF Export Issue: " + ex.InnerException.Message;
                     this.BenchmarkResult = "Create";
                 }
                 else
                 {
-                    this.Run_status = RunStatus.WARNING;
+                    this.Run_status = RunStatus.Warning;
                     if (!this.Run_Message.Equals("PDF Export Issue: " + ex.InnerException.Message + "."))
                         this.Run_Message += "PDF Export Issue: " + ex.InnerException.Message;
                 }
@@ -438,7 +439,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                         BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
                         if (String.IsNullOrEmpty(Message))
-                            Access = RunStatus.SUCCEEDED;
+                            Access = RunStatus.Success;
                     }
                     else if (BenchmarkData == null || BenchmarkData.Count() <= 0)
                     {
@@ -455,14 +456,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             Logger4Net.Write(LogLevel.Warn, string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name));
                             BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                             BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
-                            Access = RunStatus.SUCCEEDED_WITH_WARNING;
+                            Access = RunStatus.PassedWithWarning;
                             Message += System.Environment.NewLine + string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name);
                         }
                         else if (Get_Report_PDF)
                         {
                             BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV257").ToString();
                             BenchmarkUpdate = string.Empty;
-                            Access = RunStatus.FAILED;
+                            Access = RunStatus.Failed;
                         }
                     }
                 }
@@ -476,7 +477,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
                         BenchmarkUpdate = "/ " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
                         if (String.IsNullOrEmpty(Message))
-                            Access = RunStatus.SUCCEEDED;
+                            Access = RunStatus.Success;
                     }
                     else if (RunData == null || RunData.Count() <= 0)
                     {
@@ -486,14 +487,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         if (EmptyDataAsWarning && !ispdf)
                         {
                             Logger4Net.Write(LogLevel.Warn, string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name));
-                            Access = RunStatus.SUCCEEDED_WITH_WARNING;
+                            Access = RunStatus.PassedWithWarning;
                             Run_Message += System.Environment.NewLine + string.Format(CultureInfo.InvariantCulture, "Empty Data returned for : {0} ", this.Name);
                         }
                         else if (Get_Report_PDF)
                         {
                             // For an empty run, only Run_status is set to FAILED. Unlike the
                             // baseline branch, Access and BenchmarkResult are left as they were.
-                            Run_status = RunStatus.FAILED;
+                            Run_status = RunStatus.Failed;
                         }
                     }
                 }
@@ -805,7 +806,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// </summary>
         internal async void Read_Capture_Bookmark(string browserID)
         {
-            RunStatus tableResult = RunStatus.SUCCEEDED;
+            RunStatus tableResult = RunStatus.Success;
             string errorMessage = string.Empty;
 
             BusyModel.SetBusyIndicator(true, $"Reading bookmark details from '{Name}' report...");
@@ -818,7 +819,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 Bookmark_Id = bookmarkData.Id;
                 BookmarkData = bookmarkData.Data;               
                 Message = "Bookmark Id and Data were retrieved successfully";
-                Access = RunStatus.SUCCEEDED;
+                Access = RunStatus.Success;
                 BusyModel.SetBusyIndicator(false, "");
 
                 string message = $"Bookmark ID: {Bookmark_Id} Data updated for Testcase: {Name}";
@@ -827,7 +828,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             else
             {
                 Message = "Bookmark failure.";
-                Access = RunStatus.WARNING;
+                Access = RunStatus.Warning;
                 BusyModel.SetBusyIndicator(false, "");
 
                 string message = $"Bookmark creation Failed. Bookmark ID and Data couldn't be updated for Testcase: {Name}";

@@ -6,6 +6,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Microsoft.PowerBI.Api;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.Rest;
@@ -22,8 +23,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private void cav(PBITestCaseBase p)
         {
             p.IsSaved = false;
-            p.Access = RunStatus.ERROR;
-            p.final_status = RunStatus.FAIL;
+            p.Access = RunStatus.Error;
+            p.final_status = RunStatus.Failed;
             p.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV257").ToString();
             p.BenchmarkUpdate = string.Empty;
             p.BenchmarkData = null;
@@ -46,11 +47,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// <summary>
         /// Matches on final_status, the benchmark outcome, not on Run_status.
         /// </summary>
-        private static bool cba(PBITestCaseBase r) => r.final_status == RunStatus.ERROR;
+        private static bool cba(PBITestCaseBase r) => r.final_status == RunStatus.Error;
 
         private static IEnumerable<PBITestCaseBase> cbb(PBITestCaseBase p) => p.Children;
 
-        private static bool cbc(PBITestCaseBase r) => r.final_status == RunStatus.FAILED;
+        private static bool cbc(PBITestCaseBase r) => r.final_status == RunStatus.Failed;
 
         /// <summary>
         /// Resets a child for a new run. The load time goes back to 0 and the end time is set to
@@ -59,7 +60,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private void cbd(PBITestCaseBase p)
         {
             p.IsSaved = false;
-            p.Run_status = RunStatus.INPROGRESS;
+            p.Run_status = RunStatus.InProgress;
             // Carries the report's Run_Message down after a newline and a space.
             p.Run_Message = Environment.NewLine + " " + Run_Message;
             p.RunData = null;
@@ -72,7 +73,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             p.IsSaved = false;
             p.RunLoadTime = 0d;
-            p.Run_status = RunStatus.INPROGRESS;
+            p.Run_status = RunStatus.InProgress;
             p.Run_Message = Environment.NewLine + " " + Run_Message;
             p.RunData = null;
             p.RunFiltersData = null;
@@ -86,8 +87,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private void cbf(PBITestCaseBase p)
         {
             p.IsSaved = false;
-            p.Access = RunStatus.ERROR;
-            p.Run_status = RunStatus.ERROR;
+            p.Access = RunStatus.Error;
+            p.Run_status = RunStatus.Error;
             p.Run_Message = Environment.NewLine + " " + Run_Message;
         }
 
@@ -98,8 +99,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private void cbg(PBITestCaseBase p)
         {
             p.IsSaved = false;
-            p.Access = RunStatus.ERROR;
-            p.Run_status = RunStatus.ERROR;
+            p.Access = RunStatus.Error;
+            p.Run_status = RunStatus.Error;
             p.RunData = null;
             p.Run_Message = Environment.NewLine + " " + Message;
         }
@@ -119,11 +120,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// <summary>
         /// Matches on Run_status, the run outcome, not on final_status.
         /// </summary>
-        private static bool cbn(PBITestCaseBase r) => r.Run_status == RunStatus.ERROR;
+        private static bool cbn(PBITestCaseBase r) => r.Run_status == RunStatus.Error;
 
         private static IEnumerable<PBITestCaseBase> cbo(PBITestCaseBase p) => p.Children;
 
-        private static bool cbp(PBITestCaseBase r) => r.Run_status == RunStatus.FAILED;
+        private static bool cbp(PBITestCaseBase r) => r.Run_status == RunStatus.Failed;
 
         /// <summary>
         /// Marks a child as bugged in both Access and final_status, and clears its benchmark data.
@@ -219,7 +220,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private void ccb(PBITestCaseBase p)
         {
             p.IsSaved = false;
-            p.Access = RunStatus.ERROR;
+            p.Access = RunStatus.Error;
             p.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV257").ToString();
             p.BenchmarkUpdate = string.Empty;
             p.BenchmarkData = null;
@@ -237,7 +238,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private void ccd(PBITestCaseBase p)
         {
             p.IsSaved = false;
-            p.Access = RunStatus.ERROR;
+            p.Access = RunStatus.Error;
             p.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV257").ToString();
             p.BenchmarkUpdate = string.Empty;
             p.BenchmarkData = null;
@@ -246,10 +247,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
         private static IEnumerable<PBITestCaseBase> cce(PBITestCaseBase p) => p.Children;
 
-        private static bool ccf(PBITestCaseBase r) => r.final_status == RunStatus.ERROR;
+        private static bool ccf(PBITestCaseBase r) => r.final_status == RunStatus.Error;
 
         private static IEnumerable<PBITestCaseBase> ccg(PBITestCaseBase p) => p.Children;
 
-        private static bool cch(PBITestCaseBase r) => r.final_status == RunStatus.FAILED;
+        private static bool cch(PBITestCaseBase r) => r.final_status == RunStatus.Failed;
     }
 }

@@ -9,6 +9,7 @@ using Selvivik.Controls.Browser;
 using Selvivik.Controls.HeadlessBrowser.Pooling;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Lib;
 using Selvivik.ArchitectedInterfaces;
 using System.Threading.Tasks;

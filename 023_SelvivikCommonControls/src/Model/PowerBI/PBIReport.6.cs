@@ -8,6 +8,7 @@ using System.Windows;
 using Selvivik.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Common;
 using Selvivik.ArchitectedInterfaces;
 using System.Threading.Tasks;

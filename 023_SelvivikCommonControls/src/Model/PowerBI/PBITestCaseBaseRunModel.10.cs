@@ -12,6 +12,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {
@@ -49,16 +50,16 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 {
                     if (Model.BenchmarkData == null || Model.BenchmarkData.Length <= 0)
                     {
-                        RunStatus = RunStatus.ERROR;
+                        RunStatus = RunStatus.Error;
                         Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV255").ToString();
-                        Differences = RunStatus.SKIPPED;
+                        Differences = RunStatus.Skipped;
                         proceedToCompare = false;
                     }
                     if (TargetData == null || TargetData.Length <= 0)
                     {
-                        RunStatus = RunStatus.ERROR;
+                        RunStatus = RunStatus.Error;
                         Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV254").ToString();
-                        Differences = RunStatus.SKIPPED;
+                        Differences = RunStatus.Skipped;
                         proceedToCompare = false;
                     }
                 }
@@ -78,7 +79,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                             if (treatEmptyDataAsWarning)
                             {
-                                RunStatus = RunStatus.WARNING;
+                                RunStatus = RunStatus.Warning;
                                 Message = Message + System.Environment.NewLine + string.Format("Empty Data returned from Benchmark : {0} ", Model.Name);
                                 // With the warning switch, Differences is NO rather than SKIPPED,
                                 // so an empty side does not count as a difference.
@@ -87,17 +88,17 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             }
                             else
                             {
-                                RunStatus = RunStatus.ERROR;
+                                RunStatus = RunStatus.Error;
                                 Message = Message + System.Environment.NewLine + string.Format("Empty Data returned from Benchmark : {0} ", Model.Name);
-                                Differences = RunStatus.SKIPPED;
+                                Differences = RunStatus.Skipped;
                                 proceedToCompare = false;
                             }
                         }
                         else
                         {
-                            RunStatus = RunStatus.ERROR;
+                            RunStatus = RunStatus.Error;
                             Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV255").ToString();
-                            Differences = RunStatus.SKIPPED;
+                            Differences = RunStatus.Skipped;
                             proceedToCompare = false;
                         }
                     }
@@ -113,24 +114,24 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                             if (treatEmptyDataAsWarning)
                             {
-                                RunStatus = RunStatus.WARNING;
+                                RunStatus = RunStatus.Warning;
                                 Message = Message + System.Environment.NewLine + string.Format("Empty Data returned from Run : {0} ", Model.Name);
                                 Differences = RunStatus.NO;
                                 proceedToCompare = false;
                             }
                             else
                             {
-                                RunStatus = RunStatus.ERROR;
+                                RunStatus = RunStatus.Error;
                                 Message = Message + System.Environment.NewLine + string.Format("Empty Data returned from Run : {0} ", Model.Name);
-                                Differences = RunStatus.SKIPPED;
+                                Differences = RunStatus.Skipped;
                                 proceedToCompare = false;
                             }
                         }
                         else
                         {
-                            RunStatus = RunStatus.ERROR;
+                            RunStatus = RunStatus.Error;
                             Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV254").ToString();
-                            Differences = RunStatus.SKIPPED;
+                            Differences = RunStatus.Skipped;
                             proceedToCompare = false;
                         }
                     }
@@ -138,18 +139,18 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // RunStatus may already be ERROR from the empty-data checks above, so this block
                 // also fires for those cases and appends the 0xBIV254 text a second time. The
                 // status check at 125 is always true here because 120 has just set it.
-                if (Model.Access == RunStatus.ERROR || RunStatus == RunStatus.ERROR)
+                if (Model.Access == RunStatus.Error || RunStatus == RunStatus.Error)
                 {
-                    RunStatus = RunStatus.ERROR;
-                    if (Model.Access == RunStatus.ERROR)
+                    RunStatus = RunStatus.Error;
+                    if (Model.Access == RunStatus.Error)
                     {
                         Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV255").ToString();
                     }
-                    if (RunStatus == RunStatus.ERROR)
+                    if (RunStatus == RunStatus.Error)
                     {
                         Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV254").ToString();
                     }
-                    Differences = RunStatus.SKIPPED;
+                    Differences = RunStatus.Skipped;
                     proceedToCompare = false;
                 }
                 // This is the single exit point for all validation failures. Nothing has been
@@ -277,13 +278,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (src_data_Table == null)
                     {
                         Message += "No Data Returned for Benchmark";
-                        RunStatus = RunStatus.ERROR;
+                        RunStatus = RunStatus.Error;
                         return;
                     }
                     if (trg_data_Table == null)
                     {
                         Message += "No Data Returned for Target";
-                        RunStatus = RunStatus.ERROR;
+                        RunStatus = RunStatus.Error;
                         return;
                     }
                     // This builds the mapping for each benchmark column. The type comes from a
@@ -597,16 +598,16 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         Message += "Unable to get source columns";
                         Logger4Net.Write(LogLevel.Error, Message);
-                        RunStatus = RunStatus.ERROR;
-                        Differences = RunStatus.SKIPPED;
+                        RunStatus = RunStatus.Error;
+                        Differences = RunStatus.Skipped;
                         return;
                     }
                     if (string.IsNullOrEmpty(target_Col_datatypes.Trim()))
                     {
                         Message += "Unable to get target columns";
                         Logger4Net.Write(LogLevel.Error, Message);
-                        RunStatus = RunStatus.ERROR;
-                        Differences = RunStatus.SKIPPED;
+                        RunStatus = RunStatus.Error;
+                        Differences = RunStatus.Skipped;
                         return;
                     }
                     string[] src_col_Insert_List = source_Col_Insert_List.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
@@ -845,7 +846,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // change the status.
                     if (ONLY_IN_SRC_Count + ONLY_IN_TGT_Count + KEY_DATA_DIFF_Count > 0)
                     {
-                        RunStatus = RunStatus.Fail;
+                        RunStatus = RunStatus.Failed;
                         Differences = RunStatus.YES;
                     }
                     else
@@ -854,19 +855,19 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             if (MATCHED_VAL_Count == 0)
                             {
-                                RunStatus = RunStatus.Fail;
+                                RunStatus = RunStatus.Failed;
                                 Differences = RunStatus.YES;
 
                             }
                             else
                             {
-                                RunStatus = RunStatus.PASS;
+                                RunStatus = RunStatus.Passed;
                                 Differences = RunStatus.NO;
                             }
                         }
                         else
                         {
-                            RunStatus = RunStatus.PASS;
+                            RunStatus = RunStatus.Passed;
                             Differences = RunStatus.NO;
                         }
                     }
@@ -956,24 +957,24 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!string.IsNullOrEmpty(comparison_Result) && comparison_Result.Contains(Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString()))
                     {
                         Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV230").ToString();
-                        RunStatus = RunStatus.ERROR;
-                        Differences = RunStatus.NONE;
+                        RunStatus = RunStatus.Error;
+                        Differences = RunStatus.None;
                     }
                     else if (!string.IsNullOrEmpty(comparison_Result) && hasFailedPDFComparison == true)
                     {
                         Message += Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
-                        RunStatus = RunStatus.Fail;
+                        RunStatus = RunStatus.Failed;
                         Differences = RunStatus.YES;
                     }
                     else
                     {
-                        RunStatus = RunStatus.PASS;
+                        RunStatus = RunStatus.Passed;
                         Differences = RunStatus.NO;
                     }
                     if (pdfhasErrorsInBenchmark)
                     {
                         Message = Message + System.Environment.NewLine + Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV374").ToString();
-                        RunStatus = RunStatus.Fail;
+                        RunStatus = RunStatus.Failed;
                         Differences = RunStatus.YES;
                     }
 
@@ -989,8 +990,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     Logger4Net.Write(LogLevel.Fatal, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV322").ToString());
                     Logger4Net.WriteException(e);
                     this.Message += e.Message.ToString();
-                    this.RunStatus = RunStatus.ERROR;
-                    this.Differences = RunStatus.NONE;
+                    this.RunStatus = RunStatus.Error;
+                    this.Differences = RunStatus.None;
                 }));
 
             }

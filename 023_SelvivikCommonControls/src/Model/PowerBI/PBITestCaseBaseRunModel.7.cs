@@ -6,6 +6,7 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Data;

@@ -5,6 +5,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
@@ -103,7 +104,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             // example, 3 failed visuals under workspace A, one of them carrying
                             // workspace B's GroupId, gives A the value 2.
                             int count = model.Children.FindItem(p => p.Children)
-                                .Where(p => p.ModelType.Equals(BIModelType.PBIVisualRun) && p.final_runStatus.Equals(RunStatus.FAIL) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                                .Where(p => p.ModelType.Equals(BIModelType.PBIVisualRun) && p.final_runStatus.Equals(RunStatus.Failed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -135,7 +136,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         foreach (var model in this.Children)
                         {
                             int count = model.Children.FindItem(p => p.Children)
-                                .Where(p => p.ModelType.Equals(BIModelType.PBIVisualRun) && p.final_runStatus.Equals(RunStatus.PASS) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                                .Where(p => p.ModelType.Equals(BIModelType.PBIVisualRun) && p.final_runStatus.Equals(RunStatus.Passed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -167,7 +168,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         foreach (var model in this.Children)
                         {
                             int count = model.Children.FindItem(p => p.Children)
-                                .Where(p => p.ModelType.Equals(BIModelType.PBIVisualRun) && p.final_runStatus.Equals(RunStatus.RUNNING) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                                .Where(p => p.ModelType.Equals(BIModelType.PBIVisualRun) && p.final_runStatus.Equals(RunStatus.Running) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -238,7 +239,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             // recursive FindItem and no GroupId filter, so reports nested deeper
                             // are not counted.
                             int count = isol.Children
-                                .Where(p => p.ModelType.Equals(BIModelType.PBIReportRun) && p.final_runStatus.Equals(RunStatus.FAIL)).Count();
+                                .Where(p => p.ModelType.Equals(BIModelType.PBIReportRun) && p.final_runStatus.Equals(RunStatus.Failed)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = isol.Model.Name;
                             summaryInfo.Value = count;
@@ -273,8 +274,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             // Reports with WARNING status count as successes here. Visual and page
                             // success counts take PASS only.
                             int count = isol.Children
-                                .Where(p => p.ModelType.Equals(BIModelType.PBIReportRun) && (p.final_runStatus.Equals(RunStatus.PASS) 
-                                || p.final_runStatus.Equals(RunStatus.WARNING))).Count();
+                                .Where(p => p.ModelType.Equals(BIModelType.PBIReportRun) && (p.final_runStatus.Equals(RunStatus.Passed) 
+                                || p.final_runStatus.Equals(RunStatus.Warning))).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = isol.Model.Name;
                             summaryInfo.Value = count;
@@ -307,7 +308,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         foreach (var isol in this.Children)
                         {
                             int count = isol.Children
-                                .Where(p => p.ModelType.Equals(BIModelType.PBIReportRun) && p.final_runStatus.Equals(RunStatus.RUNNING)).Count();
+                                .Where(p => p.ModelType.Equals(BIModelType.PBIReportRun) && p.final_runStatus.Equals(RunStatus.Running)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = isol.Model.Name;
                             summaryInfo.Value = count;
@@ -374,7 +375,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             // Page counts look only at direct children of the workspace. Pages
                             // nested below reports are not found here, unlike the visual counts
                             // that use FindItem.
-                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.FAIL) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Failed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -405,7 +406,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         foreach (var model in this.Children)
                         {
-                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.PASS) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Passed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -436,7 +437,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         foreach (var model in this.Children)
                         {
-                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.RUNNING) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Running) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;

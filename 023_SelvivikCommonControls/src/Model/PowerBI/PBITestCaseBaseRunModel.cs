@@ -6,6 +6,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Collections.Generic;
 using System.Data;

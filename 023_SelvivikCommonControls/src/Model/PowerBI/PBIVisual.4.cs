@@ -12,6 +12,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.Xml.Serialization;
 using Selvivik.Data;
 using Selvivik.Common.Configuration;

@@ -20,6 +20,7 @@ using Selvivik.Common.Events;
 using Selvivik.Data;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Korzh.EasyQuery.ModelEditor;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -393,7 +394,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 {
                     if (Message.Contains("detailedMessage: Export data is not supported for this visual."))
                     {
-                        Access = RunStatus.NotSupported;
+                        Access = RunStatus.Unsupported;
                     }
                     else
                     {
@@ -425,7 +426,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             // NotSupported and Warning statuses are final and are never overwritten by the run
             // result.
-            if (Run_status == RunStatus.NotSupported || Run_status == RunStatus.Warning)
+            if (Run_status == RunStatus.Unsupported || Run_status == RunStatus.Warning)
             {
                 return;
             }

@@ -9,6 +9,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using BIModel = Selvivik.Entities.BIModel;
 using Selvivik.Data;
 using Selvivik.Utilities;
@@ -435,9 +436,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             // The result starts as PASSED and only ERROR, FAILED or WARNING children replace it.
             // The value assigned after the if/else is the one that stays.
-            RunStatus final_status1 = RunStatus.PASSED;
+            RunStatus final_status1 = RunStatus.Passed;
 
-            var passedcount = Children.Where(t => t.final_status == RunStatus.PASSED || t.final_status == RunStatus.NA).Count();
+            var passedcount = Children.Where(t => t.final_status == RunStatus.Passed || t.final_status == RunStatus.NA).Count();
             if (Children.Count() == passedcount)
             {
                 this.final_status = RunStatus.NA;
@@ -446,22 +447,22 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // The precedence is ERROR over FAILED over WARNING. For example, children with
                 // statuses {FAILED, WARNING, ERROR} give ERROR, and {FAILED, WARNING} give FAILED.
-                var success = Children.Where(t => t.final_status == RunStatus.SUCCESS).Count();
-                var error = Children.Where(t => t.final_status == RunStatus.ERROR).Count();
-                var failed = Children.Where(t => t.final_status == RunStatus.FAILED).Count();
-                var warning = Children.Where(t => t.final_status == RunStatus.WARNING).Count();
+                var success = Children.Where(t => t.final_status == RunStatus.Success).Count();
+                var error = Children.Where(t => t.final_status == RunStatus.Error).Count();
+                var failed = Children.Where(t => t.final_status == RunStatus.Failed).Count();
+                var warning = Children.Where(t => t.final_status == RunStatus.Warning).Count();
 
                 if (error > 0)
                 {
-                    final_status1 = RunStatus.ERROR;
+                    final_status1 = RunStatus.Error;
                 }
                 else if (failed > 0 && error == 0)
                 {
-                    final_status1 = RunStatus.FAILED;
+                    final_status1 = RunStatus.Failed;
                 }
                 else if (failed == 0 && error == 0 && warning > 0)
                 {
-                    final_status1 = RunStatus.WARNING;
+                    final_status1 = RunStatus.Warning;
                 }
             }
 
