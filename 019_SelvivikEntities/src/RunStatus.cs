@@ -12,6 +12,8 @@ namespace Selvivik.Entities
         [Description("Error")]
         Error,
         [Description("Running")]
-        Running
+        Running,
+        [Description("Warning")]
+        Warning
     }
 }

@@ -96,7 +96,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 if (value != null && value.Length > 0)
                 {
                     List<TableauFilter> tableauFilters = JsonConvert.DeserializeObject<List<TableauFilter>>(System.Text.Encoding.UTF8.GetString(value), new FilterValueConverter());
-                    int errors = tableauFilters.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Failed).Count();
+                    int errors = tableauFilters.Where(s => s.Status == Selvivik.Entities.RunStatus.Error).Count();
                     if (errors > 0)
                         HasFiltersErrors = true;
                     else
@@ -120,7 +120,7 @@ namespace Selvivik.CommonControls.Model.Performance
 
                 if (value != null)
                 {
-                    int errors = value.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Failed && s.Selected == true).Count();
+                    int errors = value.Where(s => s.Status == Selvivik.Entities.RunStatus.Error && s.Selected == true).Count();
                     if (errors > 0)
                         HasParameterErrors = true;
                     else

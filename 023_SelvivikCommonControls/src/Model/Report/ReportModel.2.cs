@@ -16,6 +16,7 @@ using Selvivik.Common.JSONConverter;
 using Selvivik.Data;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Entities;
+using RunStatus = Selvivik.Entities.RunStatus;
 using Selvivik.Entities.Interfaces;
 using Selvivik.CommonControls;
 using Selvivik.ArchitectedInterfaces;

@@ -4,6 +4,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.Entities.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -433,7 +434,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 {
                     // Only parameters that are selected and have failed count as errors. Assigning
                     // null clears the list but leaves HasParameterErrors as it was.
-                    var erroPara = value.Where(s => s.Status == RunStatus.Failed && s.Selected == true).Count();
+                    var erroPara = value.Where(s => s.Status == RunStatus.Error && s.Selected == true).Count();
                     if (erroPara > 0)
                     {
                         HasParameterErrors = true;
@@ -463,7 +464,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 {
                     var filterItems = JsonConvert.DeserializeObject<List<TableauFilter>>(Encoding.UTF8.GetString(value), new FilterValueConverter());
                     // As with parameters, only selected filters with a failed status set the flag.
-                    var errorFilters = filterItems.Where(s => s.Status == RunStatus.Failed && s.Selected == true).Count();
+                    var errorFilters = filterItems.Where(s => s.Status == RunStatus.Error && s.Selected == true).Count();
                     if (errorFilters > 0)
                     {
                         HasFiltersErrors = true;
