@@ -12,7 +12,6 @@ namespace Selvivik.Data
     using Selvivik.Common.Data;
     using static Selvivik.Common.DelegateFactory;
     using Telerik.Windows.Controls;
-    using Selvivik.Common.Data.ModelHelper;
     using Selvivik.Entities;
     using System;
     using System.Linq;

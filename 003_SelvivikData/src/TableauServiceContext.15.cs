@@ -2,8 +2,6 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
-using Selvivik.Controls.Tableau;
-using Selvivik.Controls.Tableau.Models;
 using Selvivik.Entities;
 using System;
 using System.Collections.Generic;

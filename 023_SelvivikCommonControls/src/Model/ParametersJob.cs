@@ -15,7 +15,6 @@ using Selvivik.CommonControls.ViewModel;
 using Newtonsoft.Json;
 using System.Collections;
 using Selvivik.Common;
-using Selvivik.Framework.Common;
 using Selvivik.Entities;
 using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.Web;

@@ -17,7 +17,6 @@ using Rules;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Converter;
-using Selvivik.CommonControls.Controls;
 using Selvivik.Common.Behaviors;
 using CefSharp;
 using System.Windows.Documents;

@@ -9,7 +9,6 @@ using Telerik.Windows.Data;
 using Selvivik.Entities;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.Common.Utils;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Newtonsoft.Json;

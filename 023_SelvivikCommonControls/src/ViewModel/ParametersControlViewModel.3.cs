@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.View;
 using Selvivik.Common.Command;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;

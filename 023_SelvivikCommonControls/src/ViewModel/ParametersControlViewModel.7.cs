@@ -1,7 +1,4 @@
-using Selvivik.CommonControls.Control;
-using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model.Functional;
-using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Data;
 using static Selvivik.Common.DelegateFactory;

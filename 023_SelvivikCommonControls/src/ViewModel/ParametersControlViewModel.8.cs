@@ -18,8 +18,6 @@ using Newtonsoft.Json;
 using Selvivik.CommonControls.Model.Functional;
 using System.Windows.Controls;
 using System.Data.SQLite;
-using Selvivik.CommonControls.Controls;
-using Selvivik.Entities.BI;
 using static Selvivik.Common.DelegateFactory;
 using System.Windows.Media.Animation;
 using Telerik.Windows.Controls.GridView;

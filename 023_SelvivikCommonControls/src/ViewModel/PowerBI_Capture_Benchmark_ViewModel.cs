@@ -20,7 +20,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Common.Configuration;
 using Selvivik.Entities;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.CommonControls.View;
 using Selvivik.Controls.Browser.Views;
 using Selvivik.CommonControls;
 using Selvivik.Common.Controls;

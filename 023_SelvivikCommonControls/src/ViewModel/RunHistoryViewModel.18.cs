@@ -24,7 +24,6 @@ using System.Diagnostics;
 using System.IO.Compression;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Selvivik.Common.Data.Entities.Export;
 
 namespace Selvivik.CommonControls.ViewModel
 {

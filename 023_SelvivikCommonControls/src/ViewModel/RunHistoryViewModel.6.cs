@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Selvivik.CommonControls.Model.Dashboard;
-using Selvivik.CommonControls.Models;
 using Selvivik.CommonControls.Views;
 using Selvivik.Entities;
 using Selvivik.Lib;

@@ -13,7 +13,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
-using Selvivik.CommonControls.View;
 using Selvivik.CommonControls.Views;
 
 namespace Selvivik.CommonControls.ViewModel

@@ -8,7 +8,6 @@ using Selvivik.Common.Data;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Util;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Views;

@@ -8,9 +8,7 @@ using System.Text;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Selvivik.Common.Utils;
 using Selvivik.Common.Controls;
-using Selvivik.Common.Exceptions;
 using Selvivik.Data;
 
 namespace Selvivik.CommonControls.Views

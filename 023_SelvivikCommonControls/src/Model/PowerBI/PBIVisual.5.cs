@@ -12,22 +12,18 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
-using Selvivik.Common.DataProvider;
 using Selvivik.Common.Logging;
-using Selvivik.Controls.EdgeBrowser.Handlers;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Korzh.EasyQuery.ModelEditor;
 using System.Data.SQLite;
 
 using Selvivik.Common.Data;
-using Selvivik.Common.DataProvider;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.Helpers;
 
 using System.Windows.Controls;
 using Korzh.EasyQuery.ModelEditor;

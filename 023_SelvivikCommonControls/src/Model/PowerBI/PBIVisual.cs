@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using com.selvivik.protocol.TransportLayer.Messaging.Classes.PBIGatewayMessage;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Events;

@@ -12,7 +12,6 @@ using Selvivik.Entities;
 using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using BIModel = Selvivik.Entities.BIModel;
 using Selvivik.Data;
-using Selvivik.Utilities;
 using System.Windows.Controls;
 using Newtonsoft.Json;
 using System.Threading.Tasks;

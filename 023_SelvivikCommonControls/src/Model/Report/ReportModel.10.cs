@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Selvivik.Entities.Logging;
 using System.IO;
 using System.Windows.Input;
 using Selvivik.CommonControls.Views;

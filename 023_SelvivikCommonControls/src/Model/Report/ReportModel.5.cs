@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
-using Selvivik.ArchitectedInterfaces.View_Interfaces.BusinessIntelligence.Parameters;
 using Selvivik.Controls.Browser.Views;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 namespace Selvivik.CommonControls.Model.Upgrade
 {
-    using Selvivik.CommonControls.Model.Compare;
     using Selvivik.Common;
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Helper;
