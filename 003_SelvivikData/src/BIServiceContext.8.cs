@@ -20,7 +20,6 @@ using System.Web.Services;
 using System.Runtime.Remoting.Channels;
 using System.Data.SqlClient;
 using BusinessObjects.DSWS;
-using Settings = Selvivik.Entities.Settings;
 
 namespace Selvivik.Data
 {

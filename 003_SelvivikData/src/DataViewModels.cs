@@ -8,7 +8,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Controls.Browser;
 using System.Xml.Serialization;
 using System.Windows;
-using ENT = Selvivik.Entities.QMS;
 using System.Windows.Input;
 using Microsoft.Win32;
 using EE = Selvivik.Controls.EdgeBrowser;

@@ -24,7 +24,6 @@ using System.Xml.Serialization;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.ObjectModel;
 using Selvivik.Common.Events;
-using static Selvivik.Entities.DQMetricsCalculationFactor;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 

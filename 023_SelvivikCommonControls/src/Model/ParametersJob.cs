@@ -21,7 +21,6 @@ using System.Web;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
-using static Selvivik.Framework.Common.Util;
 using System.Windows.Documents;
 using Selvivik.ArchitectedInterfaces;
 

@@ -20,7 +20,6 @@ using Selvivik.Controls.EdgeBrowser;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using System.Linq.Expressions;
-using static Selvivik.CommonControls.Model.Functional.BrowserTaskModel;
 using Microsoft.PowerBI.Api.Models;
 using Selvivik.Common.Logging;
 

@@ -22,7 +22,6 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using static Selvivik.CommonControls.DesignControl.BIReportControlValidation;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 
 namespace Selvivik.CommonControls.ViewModel

@@ -18,7 +18,6 @@ using System.Xml.Serialization;
 using Selvivik.Controls.Browser.Views;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Newtonsoft.Json.Linq;
-using static Selvivik.Common.Constants.Constants;
 
 namespace Selvivik.CommonControls.Model.Report
 {
