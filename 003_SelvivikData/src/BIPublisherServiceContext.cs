@@ -77,7 +77,7 @@ namespace Selvivik.Data
             _biLookup.Add(new BILookup() { Signature = "", Type = "FOLDER", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.TABLE_FOLDER });
             _biLookup.Add(new BILookup() { Signature = "", Type = "REPORT", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.TABLE_FOLDER });
             _biLookup.Add(new BILookup() { Signature = "dashboarditem1", Type = "Dashboard", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/Dashboard.png", ModelType = BIModelType.Orcl_BI_Dashboard });
-            _biLookup.Add(new BILookup() { Signature = "dashboardpageitem1", Type = "Dashboard Page", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.Dashboard_Page });
+            _biLookup.Add(new BILookup() { Signature = "dashboardpageitem1", Type = "Dashboard Page", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.DashboardPage });
             _biLookup.Add(new BILookup() { Signature = ".xdo", Type = "REPORT", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/PublishedReport.png", ModelType = BIModelType.Orcl_BI_BI_Publisher_Report });
             _biLookup.Add(new BILookup() { Signature = ".xdm", Type = "DataModel", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/datamodel.png", ModelType = BIModelType.Orcl_BI_BI_Publisher_Data_Model});
         }
@@ -597,7 +597,7 @@ namespace Selvivik.Data
                         // overwritten.
                         while (currentModel.Parent != null)
                         {
-                            if (currentModel.Parent.Mapping == model.Mapping && currentModel.Parent.ModelType == BIModelType.TABLE_CONNECTION)
+                            if (currentModel.Parent.Mapping == model.Mapping && currentModel.Parent.ModelType == BIModelType.Table_Connection)
                             {
                                 if (currentModel.Parent.CookieSession_CreatedTime <= currentModel.CookieSession_CreatedTime)
                                 {
@@ -728,7 +728,7 @@ namespace Selvivik.Data
 
                         while (currentModel.Parent != null)
                         {
-                            if (currentModel.Parent.Mapping == model.Mapping && currentModel.Parent.ModelType == BIModelType.TABLE_CONNECTION)
+                            if (currentModel.Parent.Mapping == model.Mapping && currentModel.Parent.ModelType == BIModelType.Table_Connection)
                             {
                                 if (currentModel.Parent.CookieSession_CreatedTime <= currentModel.CookieSession_CreatedTime)
                                 {

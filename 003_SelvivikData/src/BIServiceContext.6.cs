@@ -80,7 +80,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumChrome)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false,false);
@@ -155,7 +155,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumChrome)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
@@ -334,7 +334,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumChrome)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);
@@ -410,7 +410,7 @@ namespace Selvivik.Data
                         securityService_OBIEE.CookieContainer = cookie;
 
                     }
-                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SELENIUM_CHROME)
+                    else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumChrome)
                     {
                         double time = 0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref time, true, false, false);

@@ -42,7 +42,7 @@ namespace Selvivik.Data
                 }
                 else
                 {
-                    if (model.BI_Conn_Type == BIConnectionType.POWERBI || model.BI_Conn_Type == BIConnectionType.TABLEAU)
+                    if (model.BI_Conn_Type == BIConnectionType.POWERBI || model.BI_Conn_Type == BIConnectionType.Tableau)
                     {
                         double receiveTimeout = 0;
                         Entities.Cookie_Container.CheckSeleniumConnection(model, true, ref receiveTimeout, false, false, false);
@@ -357,7 +357,7 @@ namespace Selvivik.Data
                 }
                 else
                 {
-                    if (model.BI_Conn_Type == BIConnectionType.POWERBI || model.BI_Conn_Type == BIConnectionType.TABLEAU)
+                    if (model.BI_Conn_Type == BIConnectionType.POWERBI || model.BI_Conn_Type == BIConnectionType.Tableau)
                     {
                         double receiveTimeout = 0;
                         Entities.Cookie_Container.CheckSeleniumConnection(model, true, ref receiveTimeout, false, false, false);

@@ -92,7 +92,7 @@ namespace Selvivik.Data
                 Type = "Published Report",
                 HasChild = false,
                 Image = "/Selvivik.Controls;component/Resources/Icons/PublishedReport.png",
-                ModelType = BIModelType.PUBLISHED_REPORT
+                ModelType = BIModelType.PublishedReport
             });
             _biLookup.Add(new BILookup()
             {
@@ -363,7 +363,7 @@ namespace Selvivik.Data
                     var commonParent = model;
                     while (currentModel.Parent != null)
                     {
-                        if (currentModel.Parent.Mapping == model.Mapping && currentModel.Parent.ModelType == BIModelType.CONNECTION)
+                        if (currentModel.Parent.Mapping == model.Mapping && currentModel.Parent.ModelType == BIModelType.Connection)
                         {
                             if (currentModel.Parent.CookieSession_CreatedTime <= currentModel.CookieSession_CreatedTime)
                             {

@@ -349,7 +349,7 @@ namespace Selvivik.Data
                             {
                                 Id = int.Parse(row["SA_ID"].ToString()),
                                 Name = row["NAME"].ToString(),
-                                ModelType = EtlModelType.TEST_SUITE,
+                                ModelType = EtlModelType.TestArea,
                                 ParentId = 0
                             };
 

@@ -187,7 +187,7 @@ namespace Selvivik.Data
 						BILookup lookup_group = BiLookup.Where(l => l.Signature.Equals("Group")).FirstOrDefault();
 						// ProjectId is not used; the group comes from model.Project_Id. The
 						// reports are ordered by Project_Name.
-						list = new List<BIModel>(client.Reports.GetReportsInGroup(new Guid(model.Project_Id)).Value.Select(g => new BIModel(g.Id.ToString(), g.Name, g.ReportType == "PaginatedReport" ? BIModelType.Project_Paginated_Report : BIModelType.Project_Report,
+						list = new List<BIModel>(client.Reports.GetReportsInGroup(new Guid(model.Project_Id)).Value.Select(g => new BIModel(g.Id.ToString(), g.Name, g.ReportType == "PaginatedReport" ? BIModelType.Project_Paginated_Report : BIModelType.ProjectReport,
 						model, g.WebUrl, g.EmbedUrl, g.DatasetId, lookup_group, null)).OrderBy(p => p.Project_Name));
 
 					}

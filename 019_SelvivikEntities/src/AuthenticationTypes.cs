@@ -7,6 +7,7 @@ namespace Selvivik.Entities
     {
         None = 0,
         Secure = 1,
-        SecureSocketsLayer = 3
+        SecureSocketsLayer = 3,
+        Ssl3 = 4
     }
 }

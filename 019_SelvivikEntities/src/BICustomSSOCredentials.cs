@@ -8,7 +8,14 @@ namespace Selvivik.Entities
         Default,
         Custom,
         Login,
-        Email
+        Email,
+        BICustomCredential,
+        Current,
+        CustomSSOandBICredential,
+        FORMS,
+        LDAP_AD,
+        Prompt,
+        SSOORTOKEN
 
     }
 }

@@ -15,5 +15,8 @@ namespace Selvivik.Entities
         Four_Zero_G = 2,
         [Description("12 C")]
         Twelve_C = 3,
+        OBIEE = 4,
+        Old = 5,
+        SelfService = 6
     }
 }

@@ -30,6 +30,10 @@ namespace Selvivik.Entities
         [Description("CompareInfo")]
         CompareInfo,
         [Description("FIREFLY")]
-        FIREFLY
+        FIREFLY,
+        ALTERYX,
+        CLASSIC,
+        LumiraD,
+        QLIK
     }
 }

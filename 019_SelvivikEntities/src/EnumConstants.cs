@@ -32,7 +32,10 @@ namespace Selvivik.Entities
         DateTime, [Description("Time")]
         Time, [Description("Date")]
         Date, [Description("Null")]
-        Null
+        Null,
+        INTEGER,
+        STRINGBOOL,
+        unKnown
     }
     #endregion
 
@@ -49,14 +52,30 @@ namespace Selvivik.Entities
         IsR, [Description("ParameterFieldDiscreteValue")]
         ParameterFieldDiscreteValue, [Description("ParameterFieldRangeValue")]
         ParameterFieldRangeValue, [Description("ParameterFieldDiscreteRangeValue")]
-        ParameterFieldDiscreteRangeValue
+        ParameterFieldDiscreteRangeValue,
+        DISCRETE,
+        MultiRangeValue
     }
     #endregion
 
     #region
     public enum SAPSdkType
     {
-        REST, DOTNET
+        REST, DOTNET,
+        CrystalReports,
+        DSWS,
+        HTTP_URL_BO_SDK,
+        Java,
+        REST_TO_SOAP,
+        SAP4X,
+        SAPBIPlatformSdk,
+        SAPBOSdk,
+        SAPCrystalReport,
+        SAPDSWS,
+        SAP_BO_4_2_SP_01,
+        SBOP_WebServices,
+        SDK_Java,
+        WebApi
     }
     #endregion
 
@@ -171,7 +190,11 @@ namespace Selvivik.Entities
         /// <summary>
         /// Pinned to 93, leaving 91 and 92 unassigned after GetParameters.
         /// </summary>
-        GetTestAreaAndTestFolders = 93
+        GetTestAreaAndTestFolders = 93,
+        GET_ALL_WORKSCHEMA_CONNECTIONS,
+        GET_COMPONENTS_BY_TC_ID,
+        GET_COMPONENTS_DETAILS_BY_TC_ID,
+        GET_TEST_SUITES_AND_FOLDERS
     }
     #endregion    
 
@@ -201,7 +224,11 @@ namespace Selvivik.Entities
         PostgreSql = 7,
         OLEDB = 8,
         SnowFlake=9,
-        AzureSynapse=10
+        AzureSynapse=10,
+        mysql = 11,
+        MongoDB = 18,
+        SFDC = 19,
+        OracleOdbc = 20
     }
     #endregion
 
@@ -231,7 +258,14 @@ namespace Selvivik.Entities
         PostgreSql = 7,
         OLEDB = 8,
         SnowFlake=9,
-        AzureSynapse=10
+        AzureSynapse=10,
+        My_SQL = 11,
+        ORACLE_SERVICE = 12,
+        ORACLE_SID = 13,
+        DB2 = 14,
+        REDSHIFT = 15,
+        Embedded_DataBase = 16,
+        Advanced_Server = 17
     }
     #endregion    
 
@@ -240,7 +274,8 @@ namespace Selvivik.Entities
     {
         None = 0,
         Version5 = 1,
-        Version6 = 2
+        Version6 = 2,
+        ObieePS4 = 3
     }
     #endregion
 
@@ -266,7 +301,8 @@ namespace Selvivik.Entities
     #region
     public enum TPType
     {
-        TestPlan, TestCase, Dashboard, Stress, Upgrade, Report, Catalog, PhysicalQuery, SubjectArea, Performance, Security, DataCompare, Rules, TestSuite, Functional, PowerBIReport, PowerBIStress
+        TestPlan, TestCase, Dashboard, Stress, Upgrade, Report, Catalog, PhysicalQuery, SubjectArea, Performance, Security, DataCompare, Rules, TestSuite, Functional, PowerBIReport, PowerBIStress,
+        MigrationTesting
     }
     #endregion
 

@@ -12,5 +12,9 @@ namespace Selvivik.Entities
         Projects,
         DataSources,
         Workbook,
+        Account,
+        AlertAndAgents,
+        DefaultGroup,
+        Reports
     }
 }

@@ -15,7 +15,11 @@ namespace Selvivik.Entities
         [Description("Interactive")]
         Interactive_Login,
         [Description("Power Shell")]
-        Power_Shell
+        Power_Shell,
+        BI_POWERBI_FORGO_AUTH_AND_SERVICE_ACCOUNT,
+        BI_POWERBI_USER_AUTHENTICATION,
+        EMBED,
+        PaginatedReport
 
     }
     /// <summary>
