@@ -2,6 +2,7 @@ using Selvivik.Common;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 using System.DirectoryServices;
 using Selvivik.Entities;
 using Selvivik.Data.Service_10G;

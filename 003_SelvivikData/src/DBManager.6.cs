@@ -95,7 +95,7 @@ namespace Selvivik.Data
       string connectionString = string.Empty;
       // Windows authentication uses SSPI. The other branch sends the user name and password and
       // forces TCP through Network Library=DBMSSOCN.
-      if (repository.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
+      if (repository.sqlserverAuthType == (int)SupportedSQLServerAuthType.WindowsAuthentication)
       {
         connectionString = "Server=" + repository.Host + "," + repository.Port +
             ";Database=" + repository.Database.ToString() + ";Integrated Security=SSPI;Connection Timeout=30;";

@@ -140,7 +140,7 @@ namespace Selvivik.Data
                                 {
                                     // For Snowflake, the SERVICE_NAME column carries the role, so
                                     // Service_Name and SnowFlakeRoleType hold the same text.
-                                    d.SnowFlakeRoleType = row["SERVICE_NAME"].ToString();
+                                    d.SnowFlakeRoleType = (SnowFlakeRoleType)Enum.Parse(typeof(SnowFlakeRoleType), row["SERVICE_NAME"].ToString(), true);
                                 }
                                 //Here,If SID is not given and Service name is given .Service Option Selected or SID option has selected
 
@@ -166,7 +166,7 @@ namespace Selvivik.Data
                                     // This cast does not check the number, so a value outside
                                     // SupportedSQLServerAuthType is kept as an undefined enum
                                     // value.
-                                    d.sqlserverAuthType = (SupportedSQLServerAuthType)Convert.ToInt32(row["SQLSERVER_AUTH_TYPE"]);
+                                    d.sqlserverAuthType = Convert.ToInt32(row["SQLSERVER_AUTH_TYPE"]);
                                 }
                                 catch { }
 

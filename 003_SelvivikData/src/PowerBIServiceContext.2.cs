@@ -5,6 +5,7 @@ using System.Net.Http;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;

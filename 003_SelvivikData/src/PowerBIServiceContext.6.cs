@@ -2,6 +2,7 @@ using Selvivik.Common;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 using Selvivik.Entities;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using Microsoft.PowerBI.Api;

@@ -9,6 +9,7 @@ using Selvivik.Entities;
 using Selvivik.Common;
 using System.Threading;
 using Selvivik.Common.Logging;
+using LogLevel = Selvivik.Common.Logging.LogLevel;
 using System.Dynamic;
 using Newtonsoft.Json;
 using System.IO.Compression;

@@ -6,6 +6,7 @@ namespace Selvivik.Data
 
     using Selvivik.Common;
     using Selvivik.Common.Logging;
+    using LogLevel = Selvivik.Common.Logging.LogLevel;
     using Selvivik.Common.Behaviors;
     using Selvivik.Common.Events;
     using Selvivik.Common.Helper;

@@ -12,6 +12,7 @@ using Selvivik.Entities;
 using BusinessObjects.DSWS;
 using BusinessObjects.DSWS.BIPlatform;
 using BusinessObjects.DSWS.BIPlatform.Desktop;
+using InfoObjects = BusinessObjects.DSWS.BIPlatform.InfoObjects;
 using BusinessObjects.DSWS.BICatalog;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;

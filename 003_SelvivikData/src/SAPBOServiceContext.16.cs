@@ -1,6 +1,7 @@
 using BusinessObjects.DSWS;
 using BusinessObjects.DSWS.BIPlatform;
 using BusinessObjects.DSWS.BIPlatform.Desktop;
+using InfoObjects = BusinessObjects.DSWS.BIPlatform.InfoObjects;
 using BusinessObjects.DSWS.ReportEngine;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Common;

@@ -21,6 +21,7 @@ using System.Net.Security;
 using System.Xml;
 using System.Data.SqlClient;
 using BusinessObjects.DSWS.BIPlatform.Desktop;
+using InfoObjects = BusinessObjects.DSWS.BIPlatform.InfoObjects;
 
 namespace Selvivik.Data
 {

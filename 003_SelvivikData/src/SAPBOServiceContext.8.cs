@@ -2,6 +2,7 @@ using BusinessObjects.DSWS;
 using BusinessObjects.DSWS.BICatalog;
 using BusinessObjects.DSWS.BIPlatform;
 using BusinessObjects.DSWS.BIPlatform.Desktop;
+using InfoObjects = BusinessObjects.DSWS.BIPlatform.InfoObjects;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;

@@ -24,6 +24,7 @@ namespace Selvivik.Data {
         public event EventHandler<PropertyChangedEventArgs> OnTestPlanPropertyChanged;
 
         private static TreeModelData instance = null;
+        private static readonly object sysobj = new object();
 
         /// <summary>
         /// Double-checked lock on sysobj, so concurrent first calls create only one instance; later

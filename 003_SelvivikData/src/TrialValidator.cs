@@ -789,7 +789,7 @@ namespace Selvivik.Data
         public static string GetSqlConnectionString(Repository repository)
         {
             string connectionString = string.Empty;
-            if (repository.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
+            if (repository.sqlserverAuthType == (int)SupportedSQLServerAuthType.WindowsAuthentication)
             {
                 connectionString = "Server=" + repository.Host + "," + repository.Port + ";Database=" + repository.Database.ToString() + ";" + "Integrated Security=SSPI;";
                 if (!string.IsNullOrEmpty(repository.UserName))

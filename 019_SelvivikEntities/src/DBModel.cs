@@ -95,6 +95,25 @@ namespace Selvivik.Entities
         public string Work_Schema_Target_Name { get; set; }
 
         /// <summary>
+        /// ODBC connections: the data source name, and the driver library's path.
+        /// </summary>
+        public string DSN { get; set; }
+
+        public string DriverPath { get; set; }
+
+        /// <summary>
+        /// The BI connection this connection belongs to (BICONN_ID), and whether it holds that
+        /// BI server's usage tracking data.
+        /// </summary>
+        public int biconn_id { get; set; }
+
+        public bool Is_UsageTracking { get; set; }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public MenuItemCollection ContextMenuCollection { get; set; }
+
+        /// <summary>
         /// The connection kinds a model of this class may take; subclasses narrow it.
         /// </summary>
         [XmlIgnore]

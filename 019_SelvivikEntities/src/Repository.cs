@@ -40,6 +40,9 @@ namespace Selvivik.Entities
         private int _sqlserverAuthType;
         private SnowFlakeRoleType _snowFlakeRoleType = SnowFlakeRoleType.Public;
         private string _driver;
+        private bool _usePasswordVault;
+        private int _passwordVaultId;
+        private string _vaultPassword;
         private string _additionalParameters;
         private string _connectionString;
         private string _dataType;
@@ -157,6 +160,16 @@ namespace Selvivik.Entities
         public SnowFlakeRoleType SnowFlakeRoleType { get { return _snowFlakeRoleType; } set { _snowFlakeRoleType = value; OnPropertyChanged(() => SnowFlakeRoleType); } }
 
         public string Driver { get { return _driver; } set { _driver = value; OnPropertyChanged(() => Driver); } }
+
+        /// <summary>
+        /// When UsePassword_Vault is set, the password is taken from the vault entry
+        /// Password_Vault_Id, opened with Vault_Password.
+        /// </summary>
+        public bool UsePassword_Vault { get { return _usePasswordVault; } set { _usePasswordVault = value; OnPropertyChanged(() => UsePassword_Vault); } }
+
+        public int Password_Vault_Id { get { return _passwordVaultId; } set { _passwordVaultId = value; OnPropertyChanged(() => Password_Vault_Id); } }
+
+        public string Vault_Password { get { return _vaultPassword; } set { _vaultPassword = value; OnPropertyChanged(() => Vault_Password); } }
 
         public string AdditionalParameters { get { return _additionalParameters; } set { _additionalParameters = value; OnPropertyChanged(() => AdditionalParameters); } }
 
