@@ -588,7 +588,7 @@ namespace Selvivik.Data
                         var s=xmlViewService.executeSQLQuery(logicalquery, Selvivik.Data.Service_10G.XMLQueryOutputFormat.SAWRowsetData,
                                                          queryOptions, model.SessionId);
                         System.Threading.Thread.Sleep(sleep_time * 1000);
-                        physicalquery = Selvivik.Common.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
+                        physicalquery = Selvivik.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
                     }
                 }
                 else
@@ -625,7 +625,7 @@ namespace Selvivik.Data
                         xmlViewService.executeSQLQuery(logicalquery, Selvivik.Data.Service_12C.XMLQueryOutputFormat.SAWRowsetData,
                                                          queryOptions, model.SessionId);
                         System.Threading.Thread.Sleep(sleep_time * 1000);
-                        physicalquery = Selvivik.Common.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
+                        physicalquery = Selvivik.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
                     }
                 }
 

@@ -22,6 +22,11 @@ namespace Selvivik.Data
             databases.Add(name, connectionString, dbType, DefaultTimeout, DefaultTimeout, DefaultFetchRowCount);
         }
 
+        public static void Add(this DatabaseCollection databases, string name, string connectionString, DatabaseType dbType)
+        {
+            databases.Add(name, connectionString, dbType, DefaultTimeout, DefaultTimeout, DefaultFetchRowCount);
+        }
+
         public static void Add(this DatabaseCollection databases, string name, string connectionString, SupportedDBType dbType, int connectionTimeout, int commandTimeout, int fetchRowCount)
         {
             databases.Add(name, connectionString, (DatabaseType)(int)dbType, connectionTimeout, commandTimeout, fetchRowCount);

@@ -308,17 +308,17 @@ namespace Selvivik.Data
                     // Purge Cache depends only on the platform, not on edit access.
                     if (model.BI_Type.softwareType == BISoftware.CLASSIC)
                     {
-                        RadMenuItem menu1 = new RadMenuItem();
-                        menu1.Name = "PurgeCache";
-                        menu1.Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV339").ToString();
-                        menu1.Icon = new Image()
+                        RadMenuItem purgeMenu = new RadMenuItem();
+                        purgeMenu.Name = "PurgeCache";
+                        purgeMenu.Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV339").ToString();
+                        purgeMenu.Icon = new Image()
                         {
                             Source = new BitmapImage(new Uri(myImage, UriKind.Relative)),
                             Margin = new Thickness(0, 0, 6, 0),
                             Height = 15,
                             Width = 15
                         };
-                        itemsCollection.Add(menu1);
+                        itemsCollection.Add(purgeMenu);
                     }
                     // Reconnect is offered when the node is either a browser-driven or a
                     // Selenium-driven connection.
@@ -477,11 +477,11 @@ namespace Selvivik.Data
                     }
                     if (model.BI_Type.softwareType == BISoftware.CLASSIC)
                     {
-                        RadMenuItem menu1 = new RadMenuItem();
-                        menu1.Name = "PurgeCache";
-                        menu1.Tag = model;
-                        menu1.Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV339").ToString();
-                        menu1.Icon = new Image()
+                        RadMenuItem purgeMenu = new RadMenuItem();
+                        purgeMenu.Name = "PurgeCache";
+                        purgeMenu.Tag = model;
+                        purgeMenu.Header = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV339").ToString();
+                        purgeMenu.Icon = new Image()
                         {
                             Source = new BitmapImage(new Uri(myImage, UriKind.Relative)),
                             Margin = new Thickness(0, 0, 6, 0),

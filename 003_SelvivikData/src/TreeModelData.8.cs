@@ -176,21 +176,21 @@ namespace Selvivik.Data
                     if (item != null)
                     {
                         BIModelCollection projectModels1 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_prj1.ToString());
-                        bIModelCollection.Add(projectModels1.AsEnumerable());
+                        bIModelCollection.AddRange(projectModels1.AsEnumerable());
                         BIModelCollection projectModels2 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_prj2.ToString());
-                        bIModelCollection.Add(projectModels2.AsEnumerable());
+                        bIModelCollection.AddRange(projectModels2.AsEnumerable());
                         BIModelCollection workModels1 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_wrk1.ToString());
-                        bIModelCollection.Add(workModels1.AsEnumerable());
+                        bIModelCollection.AddRange(workModels1.AsEnumerable());
                         BIModelCollection workModels2 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_wrk2.ToString());
-                        bIModelCollection.Add(workModels2.AsEnumerable());
+                        bIModelCollection.AddRange(workModels2.AsEnumerable());
                         BIModelCollection workModels3 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_wrk3.ToString());
-                        bIModelCollection.Add(workModels3.AsEnumerable());
+                        bIModelCollection.AddRange(workModels3.AsEnumerable());
                         BIModelCollection viewModels1 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_view1.ToString());
-                        bIModelCollection.Add(viewModels1.AsEnumerable());
+                        bIModelCollection.AddRange(viewModels1.AsEnumerable());
                         BIModelCollection viewModels2 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_view2.ToString());
-                        bIModelCollection.Add(viewModels2.AsEnumerable());
+                        bIModelCollection.AddRange(viewModels2.AsEnumerable());
                         BIModelCollection viewModels3 = JsonConvert.DeserializeObject<BIModelCollection>(item.Bi_catalog_view3.ToString());
-                        bIModelCollection.Add(viewModels3.AsEnumerable());
+                        bIModelCollection.AddRange(viewModels3.AsEnumerable());
                         item.BI_Collection = bIModelCollection;
                         try
                         {
@@ -203,10 +203,10 @@ namespace Selvivik.Data
                             // General, Report to Dashboard, Snapshot to DatasetDatasource and
                             // Share to SharedResource. Models of other types stay only in
                             // BI_Collection.
-                            folders = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Folder).ToList();
-                            reports = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Report).ToList();
-                            snapshots = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Snapshot).ToList();
-                            shares = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Share).ToList();
+                            folders = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Folder.ToString()).ToList();
+                            reports = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Report.ToString()).ToList();
+                            snapshots = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Snapshot.ToString()).ToList();
+                            shares = bIModelCollection.Where((BIModel z) => z.Type == BIModelType.Share.ToString()).ToList();
                             dictionary[BIModelType.General] = folders;
                             dictionary[BIModelType.Dashboard] = reports;
                             dictionary[BIModelType.DatasetDatasource] = snapshots;

@@ -43,6 +43,7 @@ namespace Selvivik.Entities
         private bool _usePasswordVault;
         private int _passwordVaultId;
         private string _vaultPassword;
+        private DateTime _lastLogin;
         private string _additionalParameters;
         private string _connectionString;
         private string _dataType;
@@ -170,6 +171,11 @@ namespace Selvivik.Entities
         public int Password_Vault_Id { get { return _passwordVaultId; } set { _passwordVaultId = value; OnPropertyChanged(() => Password_Vault_Id); } }
 
         public string Vault_Password { get { return _vaultPassword; } set { _vaultPassword = value; OnPropertyChanged(() => Vault_Password); } }
+
+        /// <summary>
+        /// When the user last logged in to this repository; the most recent one is selected at start.
+        /// </summary>
+        public DateTime LastLogin { get { return _lastLogin; } set { _lastLogin = value; OnPropertyChanged(() => LastLogin); } }
 
         public string AdditionalParameters { get { return _additionalParameters; } set { _additionalParameters = value; OnPropertyChanged(() => AdditionalParameters); } }
 
