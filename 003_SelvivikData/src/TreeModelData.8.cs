@@ -167,7 +167,7 @@ namespace Selvivik.Data
         /// </summary>
         public async Task GetSQLServierConnectionAsync()
         {
-            BICatalog_Collection = await Task.Run(() => DBManager.GetCatalog());
+            BICatalog_Collection = await Task.Run(() => DBManager.GetBICatalogs(SelectedRepository));
             foreach (BICatalog item in BICatalog_Collection)
             {
                 try

@@ -39,5 +39,30 @@ namespace Selvivik.Data {
                 return new List<string>();
             return LoginCredentials.AccessGroups.Select(g => g.GroupId.ToString()).ToList();
         }
+
+        /// <summary>
+        /// The BI connection of the tree with this id, or null.
+        /// </summary>
+        public BIModel GetBIConnection(int connectionId)
+        {
+            return Collection == null ? null : Collection.FirstOrDefault(c => c.Id == connectionId);
+        }
+
+        /// <summary>
+        /// Reads the stored catalogs of one BI connection and its user into BICatalog_Collection.
+        /// </summary>
+        public void LoadBICatalogsByConnection(BIModel model)
+        {
+            foreach (BICatalog catalog in DBManager.GetBICatalogsByConnection(SelectedRepository, model))
+                BICatalog_Collection.Add(catalog);
+        }
+
+        /// <summary>
+        /// Deletes the connection's stored catalog and drops it from the cached catalogs.
+        /// </summary>
+        public void RemoveCatalogFromDatabase(BIModel model)
+        {
+            DeleteSQLServerConnection(model);
+        }
     }
 }
