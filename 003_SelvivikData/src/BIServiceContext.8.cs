@@ -432,14 +432,14 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -447,7 +447,7 @@ namespace Selvivik.Data
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -459,7 +459,7 @@ namespace Selvivik.Data
                         reportRef.reportXml = cat_object.catalogObject;
                     }
                     xml = reportRef.reportXml;
-                    var cookieContainer = this.DuplicateCookieChecker(model);
+                    var cookieContainer = DuplicateCookieChecker(model);
                     editingService.CookieContainer = cookieContainer;
                     logical_query = editingService.generateReportSQL(reportRef, null, model.SessionId);
 
@@ -473,14 +473,14 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -488,7 +488,7 @@ namespace Selvivik.Data
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -504,7 +504,7 @@ namespace Selvivik.Data
                         }
                     }
                     xml = reportRef.reportXml;
-                    var cookieContainer = this.DuplicateCookieChecker(model);
+                    var cookieContainer = DuplicateCookieChecker(model);
                     editingService.CookieContainer = cookieContainer;
                     logical_query = editingService.generateReportSQL(reportRef, null, model.SessionId);
                 }
@@ -562,20 +562,20 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     if (!string.IsNullOrEmpty(logicalquery))
@@ -599,20 +599,20 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     if (!string.IsNullOrEmpty(logicalquery))

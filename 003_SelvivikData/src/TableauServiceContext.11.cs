@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using Selvivik.Common.Logging;
+using Selvivik.Common.Helper;
 namespace Selvivik.Data
 {
     public partial class TableauServiceContext
@@ -32,10 +33,10 @@ namespace Selvivik.Data
             // "&amp;".
             data = data.Replace("&", "&#38;");
             Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group: " + Environment.NewLine);
-            Logger4Net.Write(LogLevel.Debug, ReAlignxml(data));
+            Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(data));
             // MoveToContent skips the declaration, whitespace and comments, so each name check
             // below sees an element or end tag.
-            XmlReader xmlReader = XmlReader.Create(new StringReader(ReAlignxml(data)), settings);
+            XmlReader xmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(data)), settings);
             while (!xmlReader.EOF)
             {
                 xmlReader.MoveToContent();
@@ -48,11 +49,11 @@ namespace Selvivik.Data
                     // section checks in this pass then test the node that follows, not this one.
                     String r = xmlReader.ReadOuterXml();
                     Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group -- users: " + Environment.NewLine);
-                    Logger4Net.Write(LogLevel.Debug, ReAlignxml(r));
+                    Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(r));
                     
                     // The section is re-parsed on its own with the same settings, so the loop only
                     // walks this subtree.
-                    XmlReader userxmlReader = XmlReader.Create(new StringReader(ReAlignxml(r)), settings);
+                    XmlReader userxmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(r)), settings);
                     while (!userxmlReader.EOF)
                     {
                         userxmlReader.MoveToContent();
@@ -94,9 +95,9 @@ namespace Selvivik.Data
                     temp.Account_Type = Get_Type;
                     String r = xmlReader.ReadOuterXml();
                     Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group -- groups: " + Environment.NewLine);
-                    Logger4Net.Write(LogLevel.Debug, ReAlignxml(r));
+                    Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(r));
                     
-                    XmlReader groupxmlReader = XmlReader.Create(new StringReader(ReAlignxml(r)), settings);
+                    XmlReader groupxmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(r)), settings);
                     while (!groupxmlReader.EOF)
                     {
                         groupxmlReader.MoveToContent();
@@ -122,9 +123,9 @@ namespace Selvivik.Data
                     temp.Account_Type = Get_Type;
                     String r = xmlReader.ReadOuterXml();
                     Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group -- projects: " + Environment.NewLine);
-                    Logger4Net.Write(LogLevel.Debug, ReAlignxml(r));
+                    Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(r));
                     
-                    XmlReader projectxmlReader = XmlReader.Create(new StringReader(ReAlignxml(r)), settings);
+                    XmlReader projectxmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(r)), settings);
                     while (!projectxmlReader.EOF)
                     {
                         projectxmlReader.MoveToContent();
@@ -150,9 +151,9 @@ namespace Selvivik.Data
                     temp.Account_Type = Get_Type;
                     String r = xmlReader.ReadOuterXml();
                     Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group -- datasources: " + Environment.NewLine);
-                    Logger4Net.Write(LogLevel.Debug, ReAlignxml(r));
+                    Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(r));
                     
-                    XmlReader dsxmlReader = XmlReader.Create(new StringReader(ReAlignxml(r)), settings);
+                    XmlReader dsxmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(r)), settings);
                     while (!dsxmlReader.EOF)
                     {
                         dsxmlReader.MoveToContent();
@@ -181,9 +182,9 @@ namespace Selvivik.Data
                     temp.Account_Type = Get_Type;
                     String r = xmlReader.ReadOuterXml();
                     Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group -- workbooks: " + Environment.NewLine);
-                    Logger4Net.Write(LogLevel.Debug, ReAlignxml(r));
+                    Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(r));
                     
-                    XmlReader workbookxmlReader = XmlReader.Create(new StringReader(ReAlignxml(r)), settings);
+                    XmlReader workbookxmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(r)), settings);
                     while (!workbookxmlReader.EOF)
                     {
                         workbookxmlReader.MoveToContent();
@@ -208,9 +209,9 @@ namespace Selvivik.Data
                     temp.Account_Type = Get_Type;
                     String r = xmlReader.ReadOuterXml();
                     Logger4Net.Write(LogLevel.Debug, "XML while parsing tableau user or group -- permissions: " + Environment.NewLine);
-                    Logger4Net.Write(LogLevel.Debug, ReAlignxml(r));
+                    Logger4Net.Write(LogLevel.Debug, XmlHelper.ReAlignxml(r));
                     
-                    XmlReader permxmlReader = XmlReader.Create(new StringReader(ReAlignxml(r)), settings);
+                    XmlReader permxmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(r)), settings);
                     while (!permxmlReader.EOF)
                     {
                         permxmlReader.MoveToContent();
@@ -224,7 +225,7 @@ namespace Selvivik.Data
                             String permInner = permxmlReader.ReadOuterXml();
                             temp = new OBIEEAccounts();
                             temp.Account_Type = Get_Type;
-                            XmlReader permInnerXmlReader = XmlReader.Create(new StringReader(ReAlignxml(permInner)), settings);
+                            XmlReader permInnerXmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(permInner)), settings);
                             while (!permInnerXmlReader.EOF)
                             {
                                 permInnerXmlReader.MoveToContent();
@@ -277,7 +278,7 @@ namespace Selvivik.Data
                                 {
                                     String permInnerInner = permInnerXmlReader.ReadOuterXml();
                                     
-                                    XmlReader permInnerInnerXmlReader = XmlReader.Create(new StringReader(ReAlignxml(permInnerInner)), settings);
+                                    XmlReader permInnerInnerXmlReader = XmlReader.Create(new StringReader(XmlHelper.ReAlignxml(permInnerInner)), settings);
                                     while (!permInnerInnerXmlReader.EOF)
                                     {
                                         permInnerInnerXmlReader.MoveToContent();

@@ -41,7 +41,7 @@ namespace Selvivik.Data
             headerCollection.Add("X-Tableau-auth", model.SessionId);
 
             HttpWebUtility.Set_ServicePointManagerParams();
-            var queryResponse = HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", nCommonTimeOut,
+            var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", nCommonTimeOut,
                     userAgent, headerCollection, model.Additional_cookie, string.Empty);
             StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             content = reader.ReadToEnd();
@@ -74,7 +74,7 @@ namespace Selvivik.Data
             headerCollection.Add("X-Tableau-auth", model.SessionId);
 
             HttpWebUtility.Set_ServicePointManagerParams();
-            var queryResponse = HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", nCommonTimeOut,
+            var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", nCommonTimeOut,
                     userAgent, headerCollection, model.Additional_cookie, string.Empty);
             StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             content = reader.ReadToEnd();
@@ -101,7 +101,7 @@ namespace Selvivik.Data
 
             WebHeaderCollection headerCollection = new WebHeaderCollection();
             headerCollection.Add("X-Tableau-auth", model.SessionId);
-            var queryResponse = HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", commonTimeout, userAgent,
+            var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", commonTimeout, userAgent,
                 headerCollection, model.Additional_cookie, string.Empty);
             StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             content = reader.ReadToEnd();
@@ -172,7 +172,7 @@ namespace Selvivik.Data
 
             // The header carries the session id that is current after any refresh above.
             headerCollection.Add("X-Tableau-auth", model.SessionId);
-            var queryResponse = HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", commonTimeout, userAgent,
+            var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", commonTimeout, userAgent,
                 headerCollection, model.Additional_cookie, string.Empty);
             StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             var content = reader.ReadToEnd();
@@ -205,7 +205,7 @@ namespace Selvivik.Data
             string userAgent = @ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 
             WebHeaderCollection headerCollection = new WebHeaderCollection();
-            var result = HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", commonTimeOut, userAgent, headerCollection, null, string.Empty);
+            var result = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", commonTimeOut, userAgent, headerCollection, null, string.Empty);
             StreamReader reader = new (result.GetResponseStream(), Encoding.UTF8);
             var content = reader.ReadToEnd();
 
