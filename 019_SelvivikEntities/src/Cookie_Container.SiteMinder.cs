@@ -15,16 +15,16 @@ namespace Selvivik.Entities
         /// cookies the agent sets end in the user's Additional_cookie. With signedIn true the
         /// cookies the user holds are kept while they are younger than the
         /// CookieSessionRefreshInterval setting (seconds). A failure is logged and leaves the
-        /// user's cookies as they were.
+        /// user's cookies as they were. Returns the user's Additional_cookie.
         /// </summary>
-        public static void CreateSiteMinderCookie(BIModel user, bool signedIn)
+        public static CookieContainer CreateSiteMinderCookie(BIModel user, bool signedIn = true)
         {
             if (signedIn && user.Additional_cookie != null && user.Additional_cookie.Count > 0)
             {
                 int refreshInterval = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out refreshInterval);
                 if (user.AddtionalSSOSession_CreatedTime.AddSeconds(refreshInterval) > DateTime.Now)
-                    return;
+                    return user.Additional_cookie;
             }
             try
             {
@@ -54,6 +54,7 @@ namespace Selvivik.Entities
             {
                 Logger4Net.WriteException(exception);
             }
+            return user.Additional_cookie;
         }
     }
 }

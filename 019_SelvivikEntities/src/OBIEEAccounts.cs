@@ -36,6 +36,10 @@ namespace Selvivik.Entities
 		}
 		#region Properties
 		public OBIEEAccounts() { }
+		/// <summary>
+		/// An account of a server that gives no CUID or id (OBIEE's own users, groups and roles).
+		/// </summary>
+		public OBIEEAccounts(string acc_name, string acc_desc, string acc_type) : this(acc_name, acc_desc, acc_type, null, null) { }
 		public OBIEEAccounts(string acc_name, string acc_desc, string acc_type, string acc_Cuid, string acc_id)
 		{
 			// Any type string that matches none of the names below, compared case-insensitively,
