@@ -18,6 +18,12 @@ namespace Selvivik.Data
 {
     public partial class BIServiceContext
     {
+        /// <summary>
+        /// The certificate check set for the web services, made once: only certificates without
+        /// policy errors pass.
+        /// </summary>
+        private static System.Net.Security.RemoteCertificateValidationCallback sslCallBack;
+
         public async Task<bool> Populate_SubjectAreas(List<BIModel> biModels)
         {
             bool status = true;

@@ -1,5 +1,7 @@
 using BusinessObjects.DSWS;
 using BusinessObjects.DSWS.BICatalog;
+using BusinessObjects.DSWS.BIPlatform;
+using BICatalog = BusinessObjects.DSWS.BICatalog.BICatalog;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
