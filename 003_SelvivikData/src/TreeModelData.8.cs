@@ -230,7 +230,7 @@ namespace Selvivik.Data
 
         public async Task GetSecurityPowerbiCollection()
         {
-            SecurityPowerbiCollection = await Task.Run(() => DBManager.Instance.GetSecurityPowerbi());
+            SecurityPowerbiCollection = await Task.Run(() => DBManager.Get_RLS_PowerBI_SecurityModels(SelectedRepository, LoginCredentials));
         }
 
         public async void AddWebBIUserAsync(BIModel model)
