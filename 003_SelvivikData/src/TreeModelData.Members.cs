@@ -1,6 +1,11 @@
 namespace Selvivik.Data {
+    using Selvivik.Common;
+    using Selvivik.Common.Configuration;
+    using Selvivik.Common.Helper;
+    using Selvivik.Common.Security;
     using Selvivik.Entities;
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
 
     public partial class TreeModelData
@@ -63,6 +68,29 @@ namespace Selvivik.Data {
         public void RemoveCatalogFromDatabase(BIModel model)
         {
             DeleteSQLServerConnection(model);
+        }
+
+        /// <summary>
+        /// Fills Repositories: with the given list, or, for null, with Repository.xml of the
+        /// application directory, its stored passwords decrypted as the other readers of that file
+        /// do. A missing file gives an empty list.
+        /// </summary>
+        public void LoadRepositoryData(RepositoryCollection repositories)
+        {
+            if (repositories == null)
+            {
+                string filePath = Path.Combine(ConfigurationHelper.AppDirectory, "Repository", "Repository.xml");
+                if (File.Exists(filePath))
+                {
+                    repositories = XmlHelper.Deserialize<RepositoryCollection>(File.ReadAllText(filePath));
+                    foreach (Repository repository in repositories)
+                    {
+                        repository.Password = SecurityCryptography.Crypt(repository.Password, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false);
+                        repository.Login_Password = SecurityCryptography.Crypt(repository.Login_Password, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false);
+                    }
+                }
+            }
+            Repositories = repositories ?? new RepositoryCollection();
         }
     }
 }
