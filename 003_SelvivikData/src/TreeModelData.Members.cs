@@ -46,11 +46,13 @@ namespace Selvivik.Data {
         }
 
         /// <summary>
-        /// The BI connection of the tree with this id, or null.
+        /// The BI connection of the tree (below the BIConnections folder) with this id, or null.
         /// </summary>
         public BIModel GetBIConnection(int connectionId)
         {
-            return Collection == null ? null : Collection.FirstOrDefault(c => c.Id == connectionId);
+            if (BIConnections == null || BIConnections.Children == null)
+                return null;
+            return BIConnections.Children.FirstOrDefault(c => c.Id == connectionId);
         }
 
         /// <summary>
