@@ -431,14 +431,14 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -446,7 +446,7 @@ namespace Selvivik.Data
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -458,7 +458,7 @@ namespace Selvivik.Data
                         reportRef.reportXml = cat_object.catalogObject;
                     }
                     xml = reportRef.reportXml;
-                    var cookieContainer = this.DuplicateCookieChecker(model);
+                    var cookieContainer = DuplicateCookieChecker(model);
                     editingService.CookieContainer = cookieContainer;
                     logical_query = editingService.generateReportSQL(reportRef, null, model.SessionId);
 
@@ -472,14 +472,14 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -487,7 +487,7 @@ namespace Selvivik.Data
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainerCustom = this.DuplicateCookieChecker(model);
+                        var cookieContainerCustom = DuplicateCookieChecker(model);
                         editingService.CookieContainer = cookieContainerCustom;
                         webCatalogService.CookieContainer = cookieContainerCustom;
                     }
@@ -503,7 +503,7 @@ namespace Selvivik.Data
                         }
                     }
                     xml = reportRef.reportXml;
-                    var cookieContainer = this.DuplicateCookieChecker(model);
+                    var cookieContainer = DuplicateCookieChecker(model);
                     editingService.CookieContainer = cookieContainer;
                     logical_query = editingService.generateReportSQL(reportRef, null, model.SessionId);
                 }
@@ -561,20 +561,20 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     if (!string.IsNullOrEmpty(logicalquery))
@@ -587,7 +587,7 @@ namespace Selvivik.Data
                         var s=xmlViewService.executeSQLQuery(logicalquery, Selvivik.Data.Service_10G.XMLQueryOutputFormat.SAWRowsetData,
                                                          queryOptions, model.SessionId);
                         System.Threading.Thread.Sleep(sleep_time * 1000);
-                        physicalquery = Selvivik.Common.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
+                        physicalquery = Selvivik.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
                     }
                 }
                 else
@@ -598,20 +598,20 @@ namespace Selvivik.Data
                     if (model.BI_Conn_Type == BIConnectionType.SiteMinder)
                     {
                         Selvivik.Entities.Cookie_Container.CreateSiteMinderCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.Browser)
                     {
                         Selvivik.Entities.Cookie_Container.CreateBrowserBasedCookie(model);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     else if (model.BI_Conn_Type == BIConnectionType.SeleniumSchemeLogin || model.BI_Conn_Type == BIConnectionType.Selenium)
                     {
                         double logout_time = 0.0;
                         Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, ref logout_time, true);
-                        var cookieContainer = this.DuplicateCookieChecker(model);
+                        var cookieContainer = DuplicateCookieChecker(model);
                         xmlViewService.CookieContainer = cookieContainer;
                     }
                     if (!string.IsNullOrEmpty(logicalquery))
@@ -624,7 +624,7 @@ namespace Selvivik.Data
                         xmlViewService.executeSQLQuery(logicalquery, Selvivik.Data.Service_12C.XMLQueryOutputFormat.SAWRowsetData,
                                                          queryOptions, model.SessionId);
                         System.Threading.Thread.Sleep(sleep_time * 1000);
-                        physicalquery = Selvivik.Common.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
+                        physicalquery = Selvivik.Data.DBManager.GetPhysicalQueryText(model, guid, ref subject_area);
                     }
                 }
 
