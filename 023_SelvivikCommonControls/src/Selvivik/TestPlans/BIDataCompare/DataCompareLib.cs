@@ -70,6 +70,31 @@ namespace Selvivik.TestPlans.BIDataCompare
             return DistinctDB;
         }
 
+        /// <summary>
+        /// Runs a query on the given database and returns its rows; an error the database reports
+        /// on the result is thrown.
+        /// </summary>
+        public static DataSet ExecuteTargetQuery(DBModel db_model, string query, string table_name)
+        {
+            DataSet dataset = new DataSet();
+            ConfigurationHelper.SetCultureSettings();
+            DBManager.AddDatabase((Repository)db_model, true);
+            Database database = DBManager.Databases[db_model.Display_name];
+            System.Data.Common.DbProviderFactory factory = DB.GetFactory(database.ConnectionStringBuilder);
+            System.Data.Common.DbConnection connection = factory.CreateConnection();
+            connection.ConnectionString = database.ConnectionStringBuilder.ConnectionString;
+            System.Data.Common.DbCommand command = factory.CreateCommand();
+            command.Connection = connection;
+            command.CommandText = query;
+            command.CommandTimeout = database.CommandTimeout;
+            dataset = DB.CreateDataSet(command, table_name);
+            if (dataset.ExtendedProperties != null && dataset.ExtendedProperties.ContainsKey("Error"))
+            {
+                throw new Exception(Convert.ToString(dataset.ExtendedProperties["Error"]));
+            }
+            return dataset;
+        }
+
         internal bool CreateTable(string createTable_ddl, Repository repository, int testCaseId, int testPlanId)
         {
             bool IsSuccess = false;
@@ -1235,7 +1260,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             return ColumnName;
         }
 
-        private string RemoveSpecialCharactersInColumnName(string dataString)
+        public string RemoveSpecialCharactersInColumnName(string dataString)
         {
             //Replacing double quotes with empty in source value.
             dataString = dataString.Replace("\"", "");
