@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
@@ -24,6 +25,115 @@ namespace Selvivik.CommonControls.Model.DataCompare
         {
             _Executable_Folder = executable_Folder;
         }
+
+        /// <summary>
+        /// Where a side's data comes from.
+        /// </summary>
+        public enum DatasourceEnum
+        {
+            Page
+        }
+
+        /// <summary>
+        /// Which sides of the test case the reports or dashboards are chosen for.
+        /// </summary>
+        public enum Data_Source
+        {
+            Main_Source_Target
+        }
+
+        private int _Id;
+        public int Id { get { return _Id; } set { _Id = value; OnPropertyChanged(() => Id); } }
+
+        private int _Report_Count;
+        public int Report_Count { get { return _Report_Count; } set { _Report_Count = value; OnPropertyChanged(() => Report_Count); } }
+
+        private ObservableCollection<string> _Message_window = new ObservableCollection<string>();
+        public ObservableCollection<string> Message_window { get { return _Message_window; } set { _Message_window = value; OnPropertyChanged(() => Message_window); } }
+
+        private BISoftware _Type;
+        public BISoftware Type { get { return _Type; } set { _Type = value; OnPropertyChanged(() => Type); } }
+
+        private int _TestplanId;
+        public int TestplanId { get { return _TestplanId; } set { _TestplanId = value; OnPropertyChanged(() => TestplanId); } }
+
+        private string _TestplanName;
+        public string TestplanName { get { if (_TestplanName == null) { _TestplanName = string.Empty; } return _TestplanName; } set { _TestplanName = value; OnPropertyChanged(() => TestplanName); } }
+
+        private string _TestcaseName;
+        public string TestcaseName { get { if (_TestcaseName == null) { _TestcaseName = string.Empty; } return _TestcaseName; } set { _TestcaseName = value; OnPropertyChanged(() => TestcaseName); } }
+
+        private string _BIConnectionName1;
+        public string BIConnectionName1 { get { if (_BIConnectionName1 == null) { _BIConnectionName1 = string.Empty; } return _BIConnectionName1; } set { _BIConnectionName1 = value; OnPropertyChanged(() => BIConnectionName1); } }
+
+        private string _BIConnectionName2;
+        public string BIConnectionName2 { get { if (_BIConnectionName2 == null) { _BIConnectionName2 = string.Empty; } return _BIConnectionName2; } set { _BIConnectionName2 = value; OnPropertyChanged(() => BIConnectionName2); } }
+
+        private DatasourceEnum _Source_Model;
+        public DatasourceEnum Source_Model { get { return _Source_Model; } set { _Source_Model = value; OnPropertyChanged(() => Source_Model); } }
+
+        private DatasourceEnum _Target_Model;
+        public DatasourceEnum Target_Model { get { return _Target_Model; } set { _Target_Model = value; OnPropertyChanged(() => Target_Model); } }
+
+        private Data_Source _DashboardsOrReports;
+        public Data_Source DashboardsOrReports { get { return _DashboardsOrReports; } set { _DashboardsOrReports = value; OnPropertyChanged(() => DashboardsOrReports); } }
+
+        private string _Source_CUID;
+        public string Source_CUID { get { if (_Source_CUID == null) { _Source_CUID = string.Empty; } return _Source_CUID; } set { _Source_CUID = value; OnPropertyChanged(() => Source_CUID); } }
+
+        private string _Target_CUID;
+        public string Target_CUID { get { if (_Target_CUID == null) { _Target_CUID = string.Empty; } return _Target_CUID; } set { _Target_CUID = value; OnPropertyChanged(() => Target_CUID); } }
+
+        private string _Navigation_Url_One;
+        public string Navigation_Url_One { get { if (_Navigation_Url_One == null) { _Navigation_Url_One = string.Empty; } return _Navigation_Url_One; } set { _Navigation_Url_One = value; OnPropertyChanged(() => Navigation_Url_One); } }
+
+        private bool _Is_External;
+        public bool Is_External { get { return _Is_External; } set { _Is_External = value; OnPropertyChanged(() => Is_External); } }
+
+        private bool _Istestcasename_readonly;
+        public bool Istestcasename_readonly { get { return _Istestcasename_readonly; } set { _Istestcasename_readonly = value; OnPropertyChanged(() => Istestcasename_readonly); } }
+
+        private bool _Iswebservice_url_one;
+        public bool Iswebservice_url_one { get { return _Iswebservice_url_one; } set { _Iswebservice_url_one = value; OnPropertyChanged(() => Iswebservice_url_one); } }
+
+        private string _Source_Tab_Ws_Name;
+        public string Source_Tab_Ws_Name { get { if (_Source_Tab_Ws_Name == null) { _Source_Tab_Ws_Name = string.Empty; } return _Source_Tab_Ws_Name; } set { _Source_Tab_Ws_Name = value; OnPropertyChanged(() => Source_Tab_Ws_Name); } }
+
+        private string _Target_Tab_Ws_Name;
+        public string Target_Tab_Ws_Name { get { if (_Target_Tab_Ws_Name == null) { _Target_Tab_Ws_Name = string.Empty; } return _Target_Tab_Ws_Name; } set { _Target_Tab_Ws_Name = value; OnPropertyChanged(() => Target_Tab_Ws_Name); } }
+
+        private string _SourceBookmark_Id;
+        public string SourceBookmark_Id { get { if (_SourceBookmark_Id == null) { _SourceBookmark_Id = string.Empty; } return _SourceBookmark_Id; } set { _SourceBookmark_Id = value; OnPropertyChanged(() => SourceBookmark_Id); } }
+
+        private string _TargetBookmark_Id;
+        public string TargetBookmark_Id { get { if (_TargetBookmark_Id == null) { _TargetBookmark_Id = string.Empty; } return _TargetBookmark_Id; } set { _TargetBookmark_Id = value; OnPropertyChanged(() => TargetBookmark_Id); } }
+
+        private string _Source_Model_Xml;
+        public string Source_Model_Xml { get { if (_Source_Model_Xml == null) { _Source_Model_Xml = string.Empty; } return _Source_Model_Xml; } set { _Source_Model_Xml = value; OnPropertyChanged(() => Source_Model_Xml); } }
+
+        private string _Target_Model_Xml;
+        public string Target_Model_Xml { get { if (_Target_Model_Xml == null) { _Target_Model_Xml = string.Empty; } return _Target_Model_Xml; } set { _Target_Model_Xml = value; OnPropertyChanged(() => Target_Model_Xml); } }
+
+        private string _Error_Message;
+        public string Error_Message { get { return _Error_Message; } set { _Error_Message = value; OnPropertyChanged(() => Error_Message); } }
+
+        private string _Source_Data_String;
+        public string Source_Data_String { get { return _Source_Data_String; } set { _Source_Data_String = value; OnPropertyChanged(() => Source_Data_String); } }
+
+        private string _Target_Data_String;
+        public string Target_Data_String { get { return _Target_Data_String; } set { _Target_Data_String = value; OnPropertyChanged(() => Target_Data_String); } }
+
+        private Telerik.Windows.Documents.Fixed.PdfDocumentSource _Source_PDFDocument;
+        public Telerik.Windows.Documents.Fixed.PdfDocumentSource Source_PDFDocument { get { return _Source_PDFDocument; } set { _Source_PDFDocument = value; OnPropertyChanged(() => Source_PDFDocument); } }
+
+        private Telerik.Windows.Documents.Fixed.PdfDocumentSource _Target_PDFDocument;
+        public Telerik.Windows.Documents.Fixed.PdfDocumentSource Target_PDFDocument { get { return _Target_PDFDocument; } set { _Target_PDFDocument = value; OnPropertyChanged(() => Target_PDFDocument); } }
+
+        private Telerik.Windows.Documents.Fixed.PdfDocumentSource _Source_Temp_PDFDocument;
+        public Telerik.Windows.Documents.Fixed.PdfDocumentSource Source_Temp_PDFDocument { get { return _Source_Temp_PDFDocument; } set { _Source_Temp_PDFDocument = value; OnPropertyChanged(() => Source_Temp_PDFDocument); } }
+
+        private Telerik.Windows.Documents.Fixed.PdfDocumentSource _Target_Temp_PDFDocument;
+        public Telerik.Windows.Documents.Fixed.PdfDocumentSource Target_Temp_PDFDocument { get { return _Target_Temp_PDFDocument; } set { _Target_Temp_PDFDocument = value; OnPropertyChanged(() => Target_Temp_PDFDocument); } }
 
         private string _Executable_Folder;
         public string Executable_Folder { get { if (_Executable_Folder == null) { _Executable_Folder = string.Empty; } return _Executable_Folder; } set { _Executable_Folder = value; OnPropertyChanged(() => Executable_Folder); } }
