@@ -492,6 +492,63 @@ namespace Selvivik.CommonControls.Model.DataCompare
         private DelegateFactory.PostMessageDelegate _Target_PostCallBack;
         public DelegateFactory.PostMessageDelegate Target_PostCallBack { get { return _Target_PostCallBack; } set { _Target_PostCallBack = value; OnPropertyChanged(() => Target_PostCallBack); } }
 
+        private bool _IsSaved;
+        public bool IsSaved { get { return _IsSaved; } set { _IsSaved = value; OnPropertyChanged(() => IsSaved); } }
+
+        private string _Owner_Created;
+        public string Owner_Created { get { if (_Owner_Created == null) { _Owner_Created = string.Empty; } return _Owner_Created; } set { _Owner_Created = value; OnPropertyChanged(() => Owner_Created); } }
+
+        private string _Owner_updated;
+        public string Owner_updated { get { if (_Owner_updated == null) { _Owner_updated = string.Empty; } return _Owner_updated; } set { _Owner_updated = value; OnPropertyChanged(() => Owner_updated); } }
+
+        private string _Mapping;
+        public string Mapping { get { if (_Mapping == null) { _Mapping = string.Empty; } return _Mapping; } set { _Mapping = value; OnPropertyChanged(() => Mapping); } }
+
+        private string _Target_REPORT_CUID;
+        public string Target_REPORT_CUID { get { if (_Target_REPORT_CUID == null) { _Target_REPORT_CUID = string.Empty; } return _Target_REPORT_CUID; } set { _Target_REPORT_CUID = value; OnPropertyChanged(() => Target_REPORT_CUID); } }
+
+        private string _Source_DataTypes;
+        public string Source_DataTypes { get { if (_Source_DataTypes == null) { _Source_DataTypes = string.Empty; } return _Source_DataTypes; } set { _Source_DataTypes = value; OnPropertyChanged(() => Source_DataTypes); } }
+
+        private string _Target_DataTypes;
+        public string Target_DataTypes { get { if (_Target_DataTypes == null) { _Target_DataTypes = string.Empty; } return _Target_DataTypes; } set { _Target_DataTypes = value; OnPropertyChanged(() => Target_DataTypes); } }
+
+        private string _Source_Message;
+        public string Source_Message { get { if (_Source_Message == null) { _Source_Message = string.Empty; } return _Source_Message; } set { _Source_Message = value; OnPropertyChanged(() => Source_Message); } }
+
+        private string _Target_Message;
+        public string Target_Message { get { if (_Target_Message == null) { _Target_Message = string.Empty; } return _Target_Message; } set { _Target_Message = value; OnPropertyChanged(() => Target_Message); } }
+
+        private string _Source_Table_Name_Old;
+        public string Source_Table_Name_Old { get { if (_Source_Table_Name_Old == null) { _Source_Table_Name_Old = string.Empty; } return _Source_Table_Name_Old; } set { _Source_Table_Name_Old = value; OnPropertyChanged(() => Source_Table_Name_Old); } }
+
+        private string _Target_Table_Name_Old;
+        public string Target_Table_Name_Old { get { if (_Target_Table_Name_Old == null) { _Target_Table_Name_Old = string.Empty; } return _Target_Table_Name_Old; } set { _Target_Table_Name_Old = value; OnPropertyChanged(() => Target_Table_Name_Old); } }
+
+        private int _Row_Count;
+        public int Row_Count { get { return _Row_Count; } set { _Row_Count = value; OnPropertyChanged(() => Row_Count); } }
+
+        private string _Source_Value;
+        public string Source_Value { get { return _Source_Value; } set { _Source_Value = value; OnPropertyChanged(() => Source_Value); } }
+
+        private string _Target_Value;
+        public string Target_Value { get { return _Target_Value; } set { _Target_Value = value; OnPropertyChanged(() => Target_Value); } }
+
+        private string _SourceChangeURL;
+        public string SourceChangeURL { get { if (_SourceChangeURL == null) { _SourceChangeURL = string.Empty; } return _SourceChangeURL; } set { _SourceChangeURL = value; OnPropertyChanged(() => SourceChangeURL); } }
+
+        private string _TargetChangeURL;
+        public string TargetChangeURL { get { if (_TargetChangeURL == null) { _TargetChangeURL = string.Empty; } return _TargetChangeURL; } set { _TargetChangeURL = value; OnPropertyChanged(() => TargetChangeURL); } }
+
+        private string _Source_TestSuiteName;
+        public string Source_TestSuiteName { get { if (_Source_TestSuiteName == null) { _Source_TestSuiteName = string.Empty; } return _Source_TestSuiteName; } set { _Source_TestSuiteName = value; OnPropertyChanged(() => Source_TestSuiteName); } }
+
+        private string _Target_TestSuiteName;
+        public string Target_TestSuiteName { get { if (_Target_TestSuiteName == null) { _Target_TestSuiteName = string.Empty; } return _Target_TestSuiteName; } set { _Target_TestSuiteName = value; OnPropertyChanged(() => Target_TestSuiteName); } }
+
+        private DelegateFactory.PostMessageDelegate _BrowserPoolDelegate;
+        public DelegateFactory.PostMessageDelegate BrowserPoolDelegate { get { return _BrowserPoolDelegate; } set { _BrowserPoolDelegate = value; OnPropertyChanged(() => BrowserPoolDelegate); } }
+
         /// <summary>
         /// Releases the browser controls and the loaded data of both sides.
         /// </summary>
