@@ -1,5 +1,6 @@
 using Selvivik.Common.Behaviors;
 using static Selvivik.Common.DelegateFactory;
+using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;

@@ -4,7 +4,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
-
+using Selvivik.Common;
 using Selvivik.Entities;
 using Microsoft.Practices.Prism.Commands;
 using System;
