@@ -11,7 +11,7 @@ namespace Selvivik.Entities
     public class TableauFilter : PageObject
     {
         private ObservableCollection<IFilterValue> _filterValues;
-        private RunStatus _status;
+        private Selvivik.ArchitectedInterfaces.RunStatus _status;
         private string _statusMessage;
         private string _type;
         private string _fieldName;
@@ -29,7 +29,7 @@ namespace Selvivik.Entities
             set { _filterValues = value; OnPropertyChanged(() => FilterValues); }
         }
 
-        public RunStatus Status { get { return _status; } set { _status = value; OnPropertyChanged(() => Status); } }
+        public Selvivik.ArchitectedInterfaces.RunStatus Status { get { return _status; } set { _status = value; OnPropertyChanged(() => Status); } }
 
         public string StatusMessage { get { return _statusMessage; } set { _statusMessage = value; OnPropertyChanged(() => StatusMessage); } }
 

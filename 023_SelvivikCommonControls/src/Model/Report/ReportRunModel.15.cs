@@ -729,7 +729,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     else
                     {
-                        UpdateTestCaseRun(this, Test_Plan.BIModel, Test_Plan);
+                        Selvivik.CommonControls.ViewModel.RunHistoryViewModel.ReportUpdateTestCaseRun(this, Test_Plan.BIModel, Test_Plan);
                     }
 
                     // The run fails on any row that exists only on one side or differs by key. It

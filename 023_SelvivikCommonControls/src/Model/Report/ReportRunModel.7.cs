@@ -23,7 +23,7 @@ namespace Selvivik.CommonControls.Model.Report
         public RunStatus Compare_Filters(ref ObservableCollection<TableauFilter> _runtimeFilters, bool compareDefaultFilters = true)
         {
             var defaultFilters = new ObservableCollection<TableauFilter>();
-            RunStatus status = RunStatus.Undefined;
+            RunStatus status = Selvivik.ArchitectedInterfaces.RunStatus.Undefined;
             try
             {
                 // The applied pair is the starting choice. The default pair replaces it when
@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Report
                 foreach (var runitem in _runtimeFilters)
                 {
                     runitem.StatusMessage = string.Empty;
-                    status = RunStatus.Undefined; 
+                    status = Selvivik.ArchitectedInterfaces.RunStatus.Undefined; 
 
                     // Filters are paired by Name. With duplicate names, only the first benchmark
                     // match is used.
@@ -67,7 +67,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (drun == null)
                     {
                         runitem.StatusMessage ="Filter in Run.";
-                        runitem.Status = RunStatus.Error;
+                        runitem.Status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
                         continue;
                     }
 
@@ -91,7 +91,7 @@ namespace Selvivik.CommonControls.Model.Report
                                     break;
                                 else
                                 {
-                                    status = RunStatus.Error;
+                                    status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
                                     runitem.StatusMessage += string.Format("Benchmark Values {0}Min: {1}, Max: {2} {0}Run Values{0}Min: {3}, Max: {4} ", System.Environment.NewLine,
                                         defaultquantitativeValue.min.formattedValue, defaultquantitativeValue.max.formattedValue, quantitativeValueRun.min.formattedValue, quantitativeValueRun.max.formattedValue);
                                 }
@@ -108,7 +108,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                             if (hierichalvaluedrun.Value != hierichalvalueRun.Value)
                             {
-                                status = RunStatus.Error;
+                                status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
                                 runitem.Status = status;
                                 runitem.StatusMessage += string.Format("Benchmark Values {0}{1}, Run Values{0}{2} ", System.Environment.NewLine,
                                      hierichalvaluedrun.Value, hierichalvalueRun.Value);
@@ -153,7 +153,7 @@ namespace Selvivik.CommonControls.Model.Report
                             if (matchingFilterValue == null)
                             {
 
-                                status = RunStatus.Error;
+                                status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
                                 runitem.Status = status;
                                 benchmarkValues.Append(string.Format(" {0},",cvalue.formattedValue));
                                 
@@ -187,7 +187,7 @@ namespace Selvivik.CommonControls.Model.Report
                             if (matchingFilterValue == null)
                             {
 
-                                status = RunStatus.Error;
+                                status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
                                 runitem.Status = status;
 
                                 defaultValues.Append(string.Format(" {0},", cvalue.formattedValue));
@@ -222,12 +222,12 @@ namespace Selvivik.CommonControls.Model.Report
                 // errors, so the caller sees them alongside the run filters.
                 foreach (var bmitem in defaultFilters)
                 {
-                    status = RunStatus.Undefined;
+                    status = Selvivik.ArchitectedInterfaces.RunStatus.Undefined;
                     var fltr = _runtimeFilters.Where(x => x.Name == bmitem.Name).FirstOrDefault();
                     if (fltr == null)
                     {
                         bmitem.StatusMessage ="Filter in Benchmark.";
-                        bmitem.Status = RunStatus.Error;
+                        bmitem.Status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
                         _runtimeFilters.Add(bmitem);
 
                     }
@@ -245,13 +245,13 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 // Benchmark items are marked Error only by the loop above, and those same items
                 // were also added to the runtime collection.
-                var benchMarkerrors = defaultFilters.Where(f => f.Status == RunStatus.Error).Count();
-                var runtimeerrors = _runtimeFilters.Where(f => f.Status == RunStatus.Error).Count();
+                var benchMarkerrors = defaultFilters.Where(f => f.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
+                var runtimeerrors = _runtimeFilters.Where(f => f.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
 
                 // Any error on either side overrides the per-filter status left over from the
                 // loop.
                 if (benchMarkerrors > 0 || runtimeerrors > 0)
-                    status = RunStatus.Error;
+                    status = Selvivik.ArchitectedInterfaces.RunStatus.Error;
 
 
 
@@ -264,7 +264,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (data != null && data.Length > 0)
                     {
                         var dfilters = JsonConvert.DeserializeObject<List<TableauFilter>>(System.Text.Encoding.UTF8.GetString(data), new FilterValueConverter());
-                        var error = dfilters.Where(s => s.Status == RunStatus.Error).Count();
+                        var error = dfilters.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
                         if (error > 0)
                         {
                             DefaultFiltersHasErrors = true;
@@ -283,7 +283,7 @@ namespace Selvivik.CommonControls.Model.Report
                     if (data != null && data.Length > 0)
                     {
                         var dfilters = JsonConvert.DeserializeObject<List<TableauFilter>>(System.Text.Encoding.UTF8.GetString(data), new FilterValueConverter());
-                        var error = dfilters.Where(s => s.Status == RunStatus.Error).Count();
+                        var error = dfilters.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
                         if (error > 0)
                         {
                             AppliedFiltersHasErrors = true;

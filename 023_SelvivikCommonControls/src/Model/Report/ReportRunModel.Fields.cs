@@ -1,6 +1,8 @@
 using System;
 using Selvivik.Data;
 using Selvivik.Entities;
+using Selvivik.Common.Events;
+using static Selvivik.Common.DelegateFactory;
 
 namespace Selvivik.CommonControls.Model.Report
 {
@@ -41,6 +43,8 @@ namespace Selvivik.CommonControls.Model.Report
         double _runDuration;
         EStatus _final_runStatus;
         string _progressMessage;
+        object _browserControl;
+        public PostMessageDelegate PostCallBack;
 
         public double RunDuration { get { return _runDuration; } set { _runDuration = value; OnPropertyChanged(() => RunDuration); } }
         public EStatus final_runStatus { get { return _final_runStatus; } set { _final_runStatus = value; OnPropertyChanged(() => final_runStatus); } }
@@ -49,5 +53,20 @@ namespace Selvivik.CommonControls.Model.Report
         public CompareResults CsvCompareResults { get; set; }
         public bool DefaultFiltersHasErrors { get; set; }
         public bool AppliedFiltersHasErrors { get; set; }
+        public object BrowserControl { get { return _browserControl; } set { _browserControl = value; OnPropertyChanged(() => BrowserControl); } }
+
+        /// <summary>
+        /// Keeps the browser a run reports and hands it to the report's browser pool under this
+        /// run's UniqueId, as the report model does for its own runs.
+        /// </summary>
+        public void PostMessage(CustomDelegateArgs args)
+        {
+            if (args != null && args.Type == CustomEventArgType.Request && args.Data != null && args.Name.Equals("browser", StringComparison.InvariantCultureIgnoreCase))
+            {
+                BrowserControl = args.Data;
+                if (Model != null && Model.BrowserPoolDelegate != null)
+                    Model.BrowserPoolDelegate(new CustomDelegateArgs() { Name = Model.Name, Data = BrowserControl, Message = UniqueId, Action = "Add", Type = CustomEventArgType.Request, Id = Model.TestCaseId, PlanId = Test_Plan != null ? Test_Plan.Id : 0 });
+            }
+        }
     }
 }

@@ -81,7 +81,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     else
                     {
-                        UpdateTestCaseRun(this, Test_Plan.BIModel, Test_Plan);
+                        Selvivik.CommonControls.ViewModel.RunHistoryViewModel.ReportUpdateTestCaseRun(this, Test_Plan.BIModel, Test_Plan);
                     }
                     if ((Model.ModelType == BIModelType.TABLEAU) && Model.SelectedFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
                     {                        
@@ -203,14 +203,14 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         if (Settings.CompareFilters)
                         {                            
-                            if (Compare_Filters(ref Filters, true) == Selvivik.ArchitectedInterfaces.RunStatus.Fail)
+                            if (Compare_Filters(ref Filters, true) == Selvivik.ArchitectedInterfaces.RunStatus.Failed)
                             {
                                 final_runStatus = EStatus.Fail;
                             }
                         }
                         if (Settings.CompareAppliedfilters)
                         {
-                            if (Compare_Filters(ref Filters,false) == Selvivik.ArchitectedInterfaces.RunStatus.Fail)
+                            if (Compare_Filters(ref Filters,false) == Selvivik.ArchitectedInterfaces.RunStatus.Failed)
                             {
                                 final_runStatus = EStatus.Fail;
                             }

@@ -768,7 +768,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                     else
                     {
-                        UpdateTestCaseRun(this, Test_Plan.BIModel, Test_Plan);
+                        Selvivik.CommonControls.ViewModel.RunHistoryViewModel.UpgradeUpdateTestCaseRuns(Test_Plan, Test_Plan.BIModel, this);
                     }
                     ComparedResults = new CompareResults();
                     // ComparedRows counts only the rows that differ. For example, 2 key

@@ -5,6 +5,7 @@ using System.Text;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Converter;
 
