@@ -433,6 +433,20 @@ namespace Selvivik.Common.Data
         /// Is Column or not
         /// </summary>
         public abstract bool IsColumn(string schemaName, string tableName, string columnName);
+        /// <summary>
+        /// A command that calls the stored procedure on this database (as DB.CreateProcedure)
+        /// </summary>
+        public DbCommand CreateProcedure(string storedProcedureName)
+        {
+            return DB.CreateProcedure(this, storedProcedureName);
+        }
+        /// <summary>
+        /// Runs the command and reads its whole result into a table of that name (as DB.CreateCachedDataSet)
+        /// </summary>
+        public System.Data.DataSet CreateCachedDataSet(DbCommand command, string tableName)
+        {
+            return DB.CreateCachedDataSet(command, tableName);
+        }
         #region IDisposable
         public void Dispose()
         {

@@ -51,6 +51,9 @@ namespace Selvivik.CommonControls.Model.Performance
         public string DrilldownConfig { get; set; }
         public string SelectedLoad { get; set; }
         public string UniqueId { get; set; }
+        public PerformanceSettings Settings { get; set; } = new PerformanceSettings();
+        /// <summary>The browser the page is opened in: that of its connection.</summary>
+        public Selvivik.Common.Browser SelectedBrowser { get { return BIModel != null ? BIModel.SelectedBrowser : default(Selvivik.Common.Browser); } }
 
         public bool Is_New { get; set; }
         public bool IsDirty { get; set; }

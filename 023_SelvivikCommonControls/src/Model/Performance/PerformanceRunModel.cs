@@ -1,4 +1,5 @@
 using Selvivik.ArchitectedInterfaces;
+using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Entities;
 using Microsoft.Practices.Prism.Regions;
