@@ -5,6 +5,7 @@ using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,6 +2,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -162,9 +162,9 @@ namespace Selvivik.CommonControls.Model.Report
 				_modelType = value;
 				if (BIModel != null)
 				{
-					FormatCollection = new ObservableCollection<string>(from r in TreeModelData.Instance.Export_Format_collection.Where((AllowedFormat r) => r.Soft_type == BIModel.BI_Type.softwareType && r.Format.ToUpper() != "HTML" && r.Model_Type == _modelType).OrderBy((AllowedFormat r) => r.ID)
+					FormatCollection = new ObservableCollection<string>((from r in TreeModelData.Instance.Export_Format_collection.Where((AllowedFormat r) => r.Soft_type == BIModel.BI_Type.softwareType && r.Format.ToUpper() != "HTML" && r.Model_Type == _modelType).OrderBy((AllowedFormat r) => r.ID)
 																		 select r.Format into r
-																		 select r).Distinct().ToArray();
+																		 select r).Distinct().ToArray());
 				}
 				OnPropertyChanged((Expression<Func<ObservableCollection<string>>>)(() => FormatCollection));
 				OnPropertyChanged((Expression<Func<BIModelType>>)(() => ModelType));
@@ -293,9 +293,9 @@ namespace Selvivik.CommonControls.Model.Report
 						// Formats are those allowed for the user's software type and the current
 						// model type, never HTML, in ID order with duplicates removed. For
 						// example, rows "PDF"(1), "Excel"(2), "PDF"(3) give PDF, Excel.
-						FormatCollection = new ObservableCollection<string>(from r in TreeModelData.Instance.Export_Format_collection.Where((AllowedFormat r) => r.Soft_type == _bIModel.BI_Type.softwareType && r.Format.ToUpper() != "HTML" && r.Model_Type == ModelType).OrderBy((AllowedFormat r) => r.ID)
+						FormatCollection = new ObservableCollection<string>((from r in TreeModelData.Instance.Export_Format_collection.Where((AllowedFormat r) => r.Soft_type == _bIModel.BI_Type.softwareType && r.Format.ToUpper() != "HTML" && r.Model_Type == ModelType).OrderBy((AllowedFormat r) => r.ID)
 																			 select r.Format into r
-																			 select r).Distinct().ToArray();
+																			 select r).Distinct().ToArray());
 					}
 				}
 				OnPropertyChanged((Expression<Func<ObservableCollection<string>>>)(() => FormatCollection));
