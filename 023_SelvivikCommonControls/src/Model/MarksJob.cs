@@ -199,7 +199,7 @@ namespace Selvivik.CommonControls.Model
                     if (lst != null && lst.Where(f => f.Selected).Count() > 0)
                     {
                         await ApplyMarksAction(lst);
-                        Status = RunStatus.COMPLETED;
+                        Status = RunStatus.Completed;
                     }
                     else
                     {
@@ -208,7 +208,7 @@ namespace Selvivik.CommonControls.Model
                 }
                 else
                 {
-                    Status = RunStatus.NOTRUN;
+                    Status = RunStatus.NotExecuted;
                 }
             }
             catch (Exception e)
@@ -217,7 +217,7 @@ namespace Selvivik.CommonControls.Model
                 Data = new byte[] { };
                 Logger4Net.WriteException(e);
                 RunLog = "Error Occured while setting marks.";
-                Status = RunStatus.ERROR;
+                Status = RunStatus.Error;
             }
             finally
             {
@@ -228,11 +228,11 @@ namespace Selvivik.CommonControls.Model
 
                 if (Data == null || Data.Length == 0)
                 {
-                    Status = RunStatus.NOTRUN;
+                    Status = RunStatus.NotExecuted;
                 }
                 else
                 {
-                    Status = RunStatus.COMPLETED;
+                    Status = RunStatus.Completed;
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace Selvivik.CommonControls.Model
                 if (string.IsNullOrEmpty(CurrentWorksheet))
                 {
                     RunLog = "Worksheet Cannot be null.";
-                    Status = RunStatus.ERROR;
+                    Status = RunStatus.Error;
                     return;
                 }
                 TableauDataService tdbService = new TableauDataService();

@@ -114,7 +114,7 @@ namespace Selvivik.CommonControls.Model
                 }
                 else
                 {
-                    Status = RunStatus.Pass;
+                    Status = RunStatus.Passed;
                     // Adds the default rule only when there are no rules yet, so user-edited rules
                     // survive a re-benchmark.
                     CreateDefaultAssertions();
@@ -124,7 +124,7 @@ namespace Selvivik.CommonControls.Model
             {
                 Data = new byte[0];
                 RunLog = exception.Message;
-                Status = RunStatus.Fail;
+                Status = RunStatus.Failed;
                 Logger4Net.WriteException(exception);
             }
         }
@@ -393,9 +393,9 @@ namespace Selvivik.CommonControls.Model
                             {
                                 // Any rule that ends other than Pass or Success sets the job to
                                 // Fail for now. The finally block may then change it.
-                                if(_rule.RunStatus != RunStatus.Pass && _rule.RunStatus != RunStatus.Success)
+                                if(_rule.RunStatus != RunStatus.Passed && _rule.RunStatus != RunStatus.Success)
                                 {
-                                    Status = RunStatus.Fail;
+                                    Status = RunStatus.Failed;
                                 }
                             });
                         }
@@ -437,15 +437,15 @@ namespace Selvivik.CommonControls.Model
                 // skipped, the Status set earlier is kept. With no rules, the job passes.
                 if(this.MetaDataRules.Count() > 0)
                 {
-                    var noOfpass = this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Pass)).Count() + this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Success)).Count();
-                    var noOfFails = this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Fail)).Count();
+                    var noOfpass = this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Passed)).Count() + this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Success)).Count();
+                    var noOfFails = this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Failed)).Count();
                     var noOfErrors = this.MetaDataRules.Where(p => (p as PdfRuleModel).RunStatus.Equals(RunStatus.Error)).Count();
                     if(noOfpass == this.MetaDataRules.Count)
                     {
-                        this.Status = RunStatus.Pass;
+                        this.Status = RunStatus.Passed;
                     }else if(noOfFails > 0 && noOfErrors==0)
                     {
-                        this.Status = RunStatus.Fail;
+                        this.Status = RunStatus.Failed;
                     }else if(noOfErrors>0)
                     {
                         this.Status = RunStatus.Error;
@@ -453,7 +453,7 @@ namespace Selvivik.CommonControls.Model
                 }
                 else
                 {
-                    this.Status = RunStatus.Pass;
+                    this.Status = RunStatus.Passed;
                 }
             }
         }
@@ -507,7 +507,7 @@ namespace Selvivik.CommonControls.Model
                 if (hasFailedString)
                 {
                     this.RunLog = this.RunLog + "PDF : " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
-                    rule.RunStatus = RunStatus.Fail;
+                    rule.RunStatus = RunStatus.Failed;
                     return;
                 }
                 
