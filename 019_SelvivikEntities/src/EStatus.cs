@@ -40,6 +40,8 @@ namespace Selvivik.Entities
         [Description("No Differences")]
         No_Differences = 14,
         [Description("Success")]
-        Success = 15
+        Success = 15,
+        [Description("Not Required")]
+        NotRequired = 16
     }
 }

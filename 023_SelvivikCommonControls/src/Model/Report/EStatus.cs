@@ -44,6 +44,8 @@ namespace Selvivik.CommonControls.Model.Report
         [Description("Queued")]
         Queued,
         [Description("Aborted")]
-        Aborted
+        Aborted,
+        [Description("Skip")]
+        Skip
     }
 }

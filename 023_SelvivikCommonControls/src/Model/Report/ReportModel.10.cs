@@ -215,7 +215,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
         }
 
-        private string GetUrl(BIModel bIModel)
+        internal string GetUrl(BIModel bIModel)
         {
             string url = string.Empty;
             if (!bIModel.IsSeleniumConnection || !bIModel.UseCustomCredentials)

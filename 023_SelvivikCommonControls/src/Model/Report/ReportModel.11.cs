@@ -16,7 +16,7 @@ namespace Selvivik.CommonControls.Model.Report
 {
     public partial class ReportModel : SelvivikViewModelBase,ITableauEntity,IDisposable
     {
-        private byte[] DownloadCsvData(string url, System.Net.CookieContainer cookie, BIModel bimodel, BIModelType bimodel_type = BIModelType.Local)
+        internal byte[] DownloadCsvData(string url, System.Net.CookieContainer cookie, BIModel bimodel, BIModelType bimodel_type = BIModelType.Local)
         {
 
             bool isReportAccess = false;

@@ -51,7 +51,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (this.SelectedFormat.ToUpper().Equals("DATA"))
                 {
 
-                    this.BenchmarkData = this.DownloadCsvData(url, this.BIModel.Cookie, this.BIModel, ModelType).Result;
+                    this.BenchmarkData = this.DownloadCsvData(url, this.BIModel.Cookie, this.BIModel, ModelType);
                 }
 
                 else
@@ -92,7 +92,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                 if (this.SelectedFormat.ToUpper().Equals("DATA"))
                 {
-                    this.BenchmarkData = this.DownloadCsvData(url, this.BIModel.Additional_cookie, this.BIModel, ModelType).Result;
+                    this.BenchmarkData = this.DownloadCsvData(url, this.BIModel.Additional_cookie, this.BIModel, ModelType);
                 }
                 else
                 {

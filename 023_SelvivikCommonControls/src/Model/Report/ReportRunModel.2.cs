@@ -33,7 +33,7 @@ namespace Selvivik.CommonControls.Model.Report
             if (Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
             {
                 if(Model.ModelType!= BIModelType.Publisher)
-                    url = GetUrl(Model.BIModel);
+                    url = Model.GetUrl(Model.BIModel);
                 else
                     url = GetPublishedReportUrl(Model.BIModel);
             }
@@ -61,7 +61,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
-                    TargetData = DownloadCsvData(url, Container, Model.BIModel, Model.ModelType);
+                    TargetData = Model.DownloadCsvData(url, Container, Model.BIModel, Model.ModelType);
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
-                    TargetData = DownloadCsvData(url, Model.BIModel.Additional_cookie, Model.BIModel, Model.ModelType);
+                    TargetData = Model.DownloadCsvData(url, Model.BIModel.Additional_cookie, Model.BIModel, Model.ModelType);
                 }
                 else
                 {

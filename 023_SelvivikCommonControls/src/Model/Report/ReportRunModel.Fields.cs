@@ -51,6 +51,7 @@ namespace Selvivik.CommonControls.Model.Report
         public string ProgressMessage { get { return _progressMessage; } set { _progressMessage = value; OnPropertyChanged(() => ProgressMessage); } }
         public string targetdataString { get { return _targetdataString; } set { _targetdataString = value; } }
         public CompareResults CsvCompareResults { get; set; }
+        public string RunUser { get; set; }
         public bool DefaultFiltersHasErrors { get; set; }
         public bool AppliedFiltersHasErrors { get; set; }
         public object BrowserControl { get { return _browserControl; } set { _browserControl = value; OnPropertyChanged(() => BrowserControl); } }
