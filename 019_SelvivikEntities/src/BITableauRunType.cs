@@ -7,7 +7,11 @@ namespace Selvivik.Entities
     {
         Metrics,
         InitialRequest,
-        TabChange
-
+        TabChange,
+        Instance_new,
+        Instance_New_Sheet,
+        Instance_bootstrap,
+        both,
+        PDFData
     }
 }

@@ -22,6 +22,12 @@ namespace Selvivik.Common.Logging
                 LogWriter.Write(level.ToString().ToUpperInvariant().PadRight(7) + message);
         }
 
+        /// <summary>A line naming the type that writes it.</summary>
+        public static void Write(Type source, LogLevel level, string message)
+        {
+            Write(level, (source != null ? source.Name + ": " : string.Empty) + message);
+        }
+
         public static void WriteLine(LogLevel level, string message)
         {
             Write(level, message);

@@ -248,7 +248,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     var val = _metaData.Where(d => d.Key == "JavaScript_RunDuration").FirstOrDefault();
                     if (val != null)
                     {
-                        JavascriptRunDuration = Selvivik.Common.Helper.TypeHelper.ToDouble(val.Value);
+                        JavascriptRunDuration = Selvivik.Entities.TypeHelper.ToDouble(val.Value);
                     }
                     OnPropertyChanged(() => RunDuration);
                 }

@@ -8,7 +8,6 @@ using System.Text;
 using System.Web;
 using Selvivik.Common;
 using Selvivik.Common.Data;
-using Selvivik.Common.Data.Mongo;
 using Selvivik.Common.Logging;
 using Newtonsoft.Json;
 using Selvivik.Data;

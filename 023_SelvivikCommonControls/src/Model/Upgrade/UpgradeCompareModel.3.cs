@@ -283,6 +283,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             }
         }
         #endregion
+        EventHandler<CommonEventArgs> dia;
         /// <summary>
         /// Subscriptions are forwarded to the dia handler.
         /// </summary>
