@@ -11,6 +11,7 @@ namespace Selvivik.CommonControls.RunHistory
     using Selvivik.CommonControls.Model.Stress;
     using Selvivik.Data;
     using Selvivik.Entities;
+    using EStatus = Selvivik.CommonControls.Model.Stress.EStatus;
     using Newtonsoft.Json;
     using System;
     using System.Collections.ObjectModel;

@@ -17,6 +17,7 @@ using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
 using Newtonsoft.Json;
+using WebResponseModelCollection = Selvivik.CommonControls.Model.Performance.WebResponseModelCollection;
 namespace Selvivik.CommonControls.RunHistory
 {
     public partial class HistoryModel

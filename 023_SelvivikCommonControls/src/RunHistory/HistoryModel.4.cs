@@ -3,7 +3,6 @@ using System.Text;
 using Selvivik.Common.Data;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Configuration;
 using System.Data;
 using System.Data.Common;
 using Selvivik.CommonControls.Model.Functional;
