@@ -12,5 +12,8 @@ namespace Selvivik.Entities
         Projects,
         DataSources,
         Workbook,
+        ServerGroups,
+        ApplnRolePrivileges,
+        ServerGroupProjects,
     }
 }
