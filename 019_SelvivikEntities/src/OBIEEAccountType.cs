@@ -16,5 +16,8 @@ namespace Selvivik.Entities
         AlertAndAgents,
         DefaultGroup,
         Reports
+        ServerGroups,
+        ApplnRolePrivileges,
+        ServerGroupProjects,
     }
 }
