@@ -15,7 +15,7 @@ namespace Selvivik.Entities
         Account,
         AlertAndAgents,
         DefaultGroup,
-        Reports
+        Reports,
         ServerGroups,
         ApplnRolePrivileges,
         ServerGroupProjects,

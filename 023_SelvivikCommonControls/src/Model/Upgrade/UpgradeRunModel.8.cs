@@ -5,7 +5,6 @@ using System.Text;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
-using RunStatus = Selvivik.Entities.RunStatus;
 using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Converter;
