@@ -403,7 +403,8 @@ namespace Selvivik.Entities
         [Description("Test Case")]
         TestCase,
         [Description("Test Plan")]
-        TestPlan
+        TestPlan,
+        BIValidator
     }
     #endregion
 

@@ -45,6 +45,10 @@ namespace Selvivik.Entities
         private string _dataType;
         private string _dataLength;
         private string _errorMessage;
+        private string _loginUserName;
+        private bool _rememberMe;
+        private DateTime _lastLogin;
+        private bool _isNew;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -169,6 +173,22 @@ namespace Selvivik.Entities
         [XmlIgnore]
         [JsonIgnore]
         public string ErrorMessage { get { return _errorMessage; } set { _errorMessage = value; OnPropertyChanged(() => ErrorMessage); } }
+
+        /// <summary>
+        /// The user last logged in to this repository, kept when Remember_me was ticked.
+        /// </summary>
+        public string Login_UserName { get { return _loginUserName; } set { _loginUserName = value; OnPropertyChanged(() => Login_UserName); } }
+
+        public bool Remember_me { get { return _rememberMe; } set { _rememberMe = value; OnPropertyChanged(() => Remember_me); } }
+
+        /// <summary>
+        /// When this repository was last logged in to; the latest one is selected at start.
+        /// </summary>
+        public DateTime LastLogin { get { return _lastLogin; } set { _lastLogin = value; OnPropertyChanged(() => LastLogin); } }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public bool IsNew { get { return _isNew; } set { _isNew = value; OnPropertyChanged(() => IsNew); } }
 
         /// <summary>
         /// Checks that the connection has what its kind needs to connect; the lines of what is

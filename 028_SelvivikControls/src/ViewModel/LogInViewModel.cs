@@ -1050,7 +1050,7 @@ namespace Selvivik.Controls.ViewModel
                     if (SelectedRepository != null)
                     {
                         string message = "";
-                        result = DBManager.ValidateLoginCredentials(SelectedRepository, LoginUser, ref message);
+                        result = DBManager.ValidateLoginCredentials(SelectedRepository, LoginUser, out message);
 
                         if (!result)
                         {
@@ -1234,7 +1234,7 @@ namespace Selvivik.Controls.ViewModel
                             return;
                         }
                         string message = "";
-                        bool result = DBManager.ValidateLoginCredentials(SelectedRepository, LoginUser, ref message, true);
+                        bool result = DBManager.ValidateLoginCredentials(SelectedRepository, LoginUser, out message, true);
                         if (!result)
                         {
                             LoginUser.Message = Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV159").ToString();

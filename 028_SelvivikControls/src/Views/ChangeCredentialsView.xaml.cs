@@ -95,7 +95,7 @@ namespace Selvivik.Controls.Views
             else
             {
                 var encryptedPwd = string.Empty;
-                var ret =DBManager.ValidateLoginCredentials(SelectedRepository,LoginUser,ref encryptedPwd, false);
+                var ret =DBManager.ValidateLoginCredentials(SelectedRepository,LoginUser,out encryptedPwd, false);
                 // A false result returns before UpdateLoginCredentials, so nothing is written
                 // unless this check passes.
                 if(!ret)
