@@ -37,7 +37,7 @@ namespace Selvivik.Entities
         private string _tabCmdPath;
         private string _softwareTypes;
         private DBSSLMode _sslMode = DBSSLMode.Disable;
-        private int _sqlserverAuthType;
+        private SupportedSQLServerAuthType _sqlserverAuthType;
         private SnowFlakeRoleType _snowFlakeRoleType = SnowFlakeRoleType.Public;
         private string _driver;
         private string _additionalParameters;
@@ -156,7 +156,7 @@ namespace Selvivik.Entities
 
         public DBSSLMode SSLMode { get { return _sslMode; } set { _sslMode = value; OnPropertyChanged(() => SSLMode); } }
 
-        public int sqlserverAuthType { get { return _sqlserverAuthType; } set { _sqlserverAuthType = value; OnPropertyChanged(() => sqlserverAuthType); } }
+        public SupportedSQLServerAuthType sqlserverAuthType { get { return _sqlserverAuthType; } set { _sqlserverAuthType = value; OnPropertyChanged(() => sqlserverAuthType); } }
 
         public SnowFlakeRoleType SnowFlakeRoleType { get { return _snowFlakeRoleType; } set { _snowFlakeRoleType = value; OnPropertyChanged(() => SnowFlakeRoleType); } }
 

@@ -326,7 +326,7 @@ namespace Selvivik.Controls.ViewModel
                     BIModel sessionRoot = model;
                     while (current.Parent != null)
                     {
-                        if (current.Parent.Mapping == model.Mapping && current.Parent.ModelType == BIModelType.USER)
+                        if (current.Parent.Mapping == model.Mapping && current.Parent.ModelType == BIModelType.User)
                         {
                             // An equal creation time still copies, so the parent takes the
                             // reconnected values.

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using System.DirectoryServices;
+using AuthenticationTypes = System.DirectoryServices.AuthenticationTypes;
 
 namespace Selvivik.Controls.Views
 {

@@ -1,0 +1,24 @@
+using Selvivik.Entities;
+
+namespace Selvivik.Controls.Registration
+{
+    /// <summary>
+    /// The admin options page: the page keeps the data context its constructor or XAML gives it.
+    /// </summary>
+    public partial class BIToolSelection : IView
+    {
+        public IViewModel DataSource
+        {
+            get { return DataContext as IViewModel; }
+            set { DataContext = value; }
+        }
+
+        public void InitializeViewSource()
+        {
+        }
+
+        public void SetCurrentStep(ProgressBarItem step)
+        {
+        }
+    }
+}
