@@ -84,6 +84,7 @@ namespace Selvivik.Controls.ViewModel
         LoginUserModel _newUser = new LoginUserModel();
         AccessGroupsModel _newGroup = new AccessGroupsModel();
         ALMConnectionModel _newAlm = new ALMConnectionModel();
+        LdapConnectionModel _newLdap = new LdapConnectionModel();
         string _userMessage = string.Empty;
         string _groupMessage = string.Empty;
 
@@ -99,6 +100,8 @@ namespace Selvivik.Controls.ViewModel
         public AccessGroupsModel NewGroup { get { return _newGroup; } set { _newGroup = value; OnPropertyChanged(() => NewGroup); } }
 
         public ALMConnectionModel NewAlm { get { return _newAlm; } set { _newAlm = value; OnPropertyChanged(() => NewAlm); } }
+
+        public LdapConnectionModel NewLdap { get { return _newLdap; } set { _newLdap = value; OnPropertyChanged(() => NewLdap); } }
 
         public string UserMessage { get { return _userMessage; } set { _userMessage = value; OnPropertyChanged(() => UserMessage); } }
 
@@ -120,6 +123,11 @@ namespace Selvivik.Controls.ViewModel
         public void ResetNewAlmModel()
         {
             NewAlm = new ALMConnectionModel();
+        }
+
+        public void ResetNewLDAPModel()
+        {
+            NewLdap = new LdapConnectionModel();
         }
 
         /// <summary>Takes a listed user into the form for editing, with its groups ticked.</summary>

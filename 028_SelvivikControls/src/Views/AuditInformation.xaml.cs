@@ -10,6 +10,7 @@ using Selvivik.Entities;
 using System;
 using System.Data;
 using System.DirectoryServices;
+using AuthenticationTypes = System.DirectoryServices.AuthenticationTypes;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -90,7 +90,7 @@ namespace Selvivik.Controls.Views
                     Repository selectedRepository = mainControlViewModel.TreeData.SelectedRepository;
                     DBModel db_model_source = new DBModel();
                     db_model_source.CreateDBModel(selectedRepository);
-                    db_model_source.DBType_Connection = selectedRepository.DBType;
+                    db_model_source.DBType_Connection = selectedRepository.DBType_Connection;
                     // The editor's model id is read before the editor is set up; zero makes the
                     // constructor call below pass true for its fourth argument, and any other id
                     // passes false.

@@ -124,7 +124,7 @@ namespace Selvivik.Controls.Views
                     var repository = viewmodel.TreeData.SelectedRepository;
                     var db_model_source = new DBModel();
                     db_model_source.CreateDBModel(repository);
-                    db_model_source.DBType_Connection = repository.DBType;
+                    db_model_source.DBType_Connection = repository.DBType_Connection;
                     // The editor's ModelId is read before anything is set on it; a value of 0 is
                     // passed on as the "new model" flag.
                     int editorDataModelId = modelEditorForm.ModelId;
