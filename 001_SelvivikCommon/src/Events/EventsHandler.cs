@@ -148,6 +148,11 @@ namespace Selvivik.Common.Events
 
         public static event EventHandler<CommonEventArgs> OnBusyCursorChanged;
 
+        /// <summary>
+        /// Raised at exit once the running test plans have been stopped and their tabs closed.
+        /// </summary>
+        public static event EventHandler<CommonEventArgs> OnActiveTestsStoppedAndClosed;
+
         public static event EventHandler<CommonEventArgs> OnAddReportPageChanged;
 
         public static event EventHandler<CommonEventArgs> OnStartMenuSelectionChanged;
@@ -300,6 +305,12 @@ namespace Selvivik.Common.Events
         {
             if (OnStopTestRun != null)
                 OnStopTestRun(sender, e);
+        }
+
+        public static void RaiseActiveTestsStoppedAndClosed(object sender, CommonEventArgs e)
+        {
+            if (OnActiveTestsStoppedAndClosed != null)
+                OnActiveTestsStoppedAndClosed(sender, e);
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Task = System.Threading.Tasks.Task;
+using Browser = Selvivik.Common.Browser;
 
 namespace Selvivik.Controls.ViewModel
 {
@@ -353,7 +354,7 @@ namespace Selvivik.Controls.ViewModel
             }
             else if (e.Tag.ToString().Trim() == "PurgeCache" && model != null && model.BI_Type.softwareType == BISoftware.OBIEE)
             {
-                await Cookie_Container.PurgeAllCache(model);
+                await new Cookie_Container().PurgeAllCache(model);
             }
             // Reached by every branch except the Tableau early return.
             radItem.IsLoadingOnDemand = false;
