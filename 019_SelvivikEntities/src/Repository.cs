@@ -37,7 +37,7 @@ namespace Selvivik.Entities
         private string _tabCmdPath;
         private string _softwareTypes;
         private DBSSLMode _sslMode = DBSSLMode.Disable;
-        private SupportedSQLServerAuthType _sqlserverAuthType;
+        private int _sqlserverAuthType;
         private SnowFlakeRoleType _snowFlakeRoleType = SnowFlakeRoleType.Public;
         private string _driver;
         private string _additionalParameters;
@@ -45,10 +45,6 @@ namespace Selvivik.Entities
         private string _dataType;
         private string _dataLength;
         private string _errorMessage;
-        private string _loginUserName;
-        private bool _rememberMe;
-        private DateTime _lastLogin;
-        private bool _isNew;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -103,6 +99,20 @@ namespace Selvivik.Entities
 
         public string Login_Password { get { return _loginPassword; } set { _loginPassword = value; OnPropertyChanged(() => Login_Password); } }
 
+        private string _loginUserName;
+        private bool _rememberMe;
+        private bool _isNew;
+        /// <summary>
+        /// The user last logged in to this repository, kept when Remember_me was ticked.
+        /// </summary>
+        public string Login_UserName { get { return _loginUserName; } set { _loginUserName = value; OnPropertyChanged(() => Login_UserName); } }
+
+        public bool Remember_me { get { return _rememberMe; } set { _rememberMe = value; OnPropertyChanged(() => Remember_me); } }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public bool IsNew { get { return _isNew; } set { _isNew = value; OnPropertyChanged(() => IsNew); } }
+
         public string Host { get { return _host; } set { _host = value; OnPropertyChanged(() => Host); } }
 
         public int Port { get { return _port; } set { _port = value; OnPropertyChanged(() => Port); } }
@@ -156,7 +166,7 @@ namespace Selvivik.Entities
 
         public DBSSLMode SSLMode { get { return _sslMode; } set { _sslMode = value; OnPropertyChanged(() => SSLMode); } }
 
-        public SupportedSQLServerAuthType sqlserverAuthType { get { return _sqlserverAuthType; } set { _sqlserverAuthType = value; OnPropertyChanged(() => sqlserverAuthType); } }
+        public int sqlserverAuthType { get { return _sqlserverAuthType; } set { _sqlserverAuthType = value; OnPropertyChanged(() => sqlserverAuthType); } }
 
         public SnowFlakeRoleType SnowFlakeRoleType { get { return _snowFlakeRoleType; } set { _snowFlakeRoleType = value; OnPropertyChanged(() => SnowFlakeRoleType); } }
 
@@ -173,22 +183,6 @@ namespace Selvivik.Entities
         [XmlIgnore]
         [JsonIgnore]
         public string ErrorMessage { get { return _errorMessage; } set { _errorMessage = value; OnPropertyChanged(() => ErrorMessage); } }
-
-        /// <summary>
-        /// The user last logged in to this repository, kept when Remember_me was ticked.
-        /// </summary>
-        public string Login_UserName { get { return _loginUserName; } set { _loginUserName = value; OnPropertyChanged(() => Login_UserName); } }
-
-        public bool Remember_me { get { return _rememberMe; } set { _rememberMe = value; OnPropertyChanged(() => Remember_me); } }
-
-        /// <summary>
-        /// When this repository was last logged in to; the latest one is selected at start.
-        /// </summary>
-        public DateTime LastLogin { get { return _lastLogin; } set { _lastLogin = value; OnPropertyChanged(() => LastLogin); } }
-
-        [XmlIgnore]
-        [JsonIgnore]
-        public bool IsNew { get { return _isNew; } set { _isNew = value; OnPropertyChanged(() => IsNew); } }
 
         /// <summary>
         /// Checks that the connection has what its kind needs to connect; the lines of what is

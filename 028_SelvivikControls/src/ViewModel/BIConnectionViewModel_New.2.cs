@@ -529,7 +529,7 @@ namespace Selvivik.Controls.ViewModel {
 
 				if ( BIConnection != null && BIConnection.AdvancedDetails_DBConnection != null ) {
 					if ( BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType ==
-					     SupportedSQLServerAuthType.WindowsAuthentication ) {
+					     (int)SupportedSQLServerAuthType.WindowsAuthentication ) {
 						// With Windows authentication, the current Windows identity is used and no
 						// user name or password is sent. Host and port are joined with a comma,
 						// the SQL Server form for an explicit port.

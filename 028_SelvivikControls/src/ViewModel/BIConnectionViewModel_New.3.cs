@@ -484,7 +484,7 @@ namespace Selvivik.Controls.ViewModel
         private void FetchDatabaseNames()
         {
             string connString = string.Empty;
-            if (BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
+            if (BIConnection.AdvancedDetails_DBConnection.sqlserverAuthType == (int)SupportedSQLServerAuthType.WindowsAuthentication)
             {
                 // SQL Server takes the port after a comma in Server, as in "host,1433". Windows
                 // authentication sends no user or password.

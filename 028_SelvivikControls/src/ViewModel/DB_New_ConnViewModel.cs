@@ -953,7 +953,7 @@ namespace Selvivik.Controls.ViewModel {
         private void ReloadSQLServerDatabases() {
             try {
                 string connectionString = string.Empty;
-                if(DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication) {
+                if(DBConnection.sqlserverAuthType == (int)SupportedSQLServerAuthType.WindowsAuthentication) {
                     connectionString = "Server=" + DBConnection.Host + "," + DBConnection.Port + ";Integrated Security=SSPI;";
                 } else {
                     connectionString = "Server=" + DBConnection.Host + "," + DBConnection.Port + ";UID=" + DBConnection.UserName + ";PWD=" + DBConnection.Password + ";";

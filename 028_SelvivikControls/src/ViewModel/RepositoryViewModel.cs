@@ -535,7 +535,7 @@ namespace Selvivik.Controls.ViewModel
             try
             {
                 string conString = string.Empty;
-                if (Repository.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication)
+                if (Repository.sqlserverAuthType == (int)SupportedSQLServerAuthType.WindowsAuthentication)
                 {
                     conString = "Server=" + Repository.Host + "," + Repository.Port + ";Integrated Security=SSPI;";
                 }
