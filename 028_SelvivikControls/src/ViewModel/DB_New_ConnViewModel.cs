@@ -1145,7 +1145,7 @@ namespace Selvivik.Controls.ViewModel {
         /// </summary>
         private void EventsHandler_OnConnectionParametersSave(object sender, CommonEventArgs e) {
             try {
-                string id = e.Id;
+                int id = e.Id;
                 if(e.Tag != null) {
                     string parameterValue = string.Empty;
                     ICollectionView _parametersllection = (ICollectionView)e.Tag;

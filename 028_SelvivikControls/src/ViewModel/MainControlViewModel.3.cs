@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Task = System.Threading.Tasks.Task;
-using Browser = Selvivik.Common.Browser;
 
 namespace Selvivik.Controls.ViewModel
 {
@@ -34,7 +33,7 @@ namespace Selvivik.Controls.ViewModel
                 }
                 if (obj != null)
                 {
-                    Browser browser1 = SelectedBrowser;
+                    Selvivik.Common.Browser browser1 = SelectedBrowser;
                     // TryParse is case-insensitive. If it fails, browser1 is reset to the enum
                     // default, not kept at SelectedBrowser.
                     Enum.TryParse(obj.ToString(), true, out browser1);
