@@ -344,7 +344,7 @@ namespace Selvivik.Controls.ViewModel
                         current = current.Parent;
                     }
                     if (sessionRoot.Children != null)
-                        ChildRecursive(sessionRoot);
+                        Views.WorkAreaView.ChildRecursive(sessionRoot);
                 }
                 catch (Exception ex)
                 {

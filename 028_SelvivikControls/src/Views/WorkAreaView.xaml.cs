@@ -769,7 +769,7 @@ namespace Selvivik.Controls.Views
         /// recurses depth first, so one newer session flows down all levels. Null children are
         /// skipped, but a null Children collection on a child will throw.
         /// </summary>
-        void ChildRecursive(BIModel parent)
+        internal static void ChildRecursive(BIModel parent)
         {
 
             foreach (var child in parent.Children)
