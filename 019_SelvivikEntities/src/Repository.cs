@@ -103,6 +103,20 @@ namespace Selvivik.Entities
 
         public string Login_Password { get { return _loginPassword; } set { _loginPassword = value; OnPropertyChanged(() => Login_Password); } }
 
+        private string _loginUserName;
+        private bool _rememberMe;
+        private bool _isNew;
+        /// <summary>
+        /// The user last logged in to this repository, kept when Remember_me was ticked.
+        /// </summary>
+        public string Login_UserName { get { return _loginUserName; } set { _loginUserName = value; OnPropertyChanged(() => Login_UserName); } }
+
+        public bool Remember_me { get { return _rememberMe; } set { _rememberMe = value; OnPropertyChanged(() => Remember_me); } }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public bool IsNew { get { return _isNew; } set { _isNew = value; OnPropertyChanged(() => IsNew); } }
+
         public string Host { get { return _host; } set { _host = value; OnPropertyChanged(() => Host); } }
 
         public int Port { get { return _port; } set { _port = value; OnPropertyChanged(() => Port); } }

@@ -953,7 +953,7 @@ namespace Selvivik.Controls.ViewModel {
         private void ReloadSQLServerDatabases() {
             try {
                 string connectionString = string.Empty;
-                if(DBConnection.sqlserverAuthType == SupportedSQLServerAuthType.WindowsAuthentication) {
+                if(DBConnection.sqlserverAuthType == (int)SupportedSQLServerAuthType.WindowsAuthentication) {
                     connectionString = "Server=" + DBConnection.Host + "," + DBConnection.Port + ";Integrated Security=SSPI;";
                 } else {
                     connectionString = "Server=" + DBConnection.Host + "," + DBConnection.Port + ";UID=" + DBConnection.UserName + ";PWD=" + DBConnection.Password + ";";
@@ -1145,7 +1145,7 @@ namespace Selvivik.Controls.ViewModel {
         /// </summary>
         private void EventsHandler_OnConnectionParametersSave(object sender, CommonEventArgs e) {
             try {
-                string id = e.Id;
+                int id = e.Id;
                 if(e.Tag != null) {
                     string parameterValue = string.Empty;
                     ICollectionView _parametersllection = (ICollectionView)e.Tag;

@@ -33,7 +33,7 @@ namespace Selvivik.Controls.ViewModel
                 }
                 if (obj != null)
                 {
-                    Browser browser1 = SelectedBrowser;
+                    Selvivik.Common.Browser browser1 = SelectedBrowser;
                     // TryParse is case-insensitive. If it fails, browser1 is reset to the enum
                     // default, not kept at SelectedBrowser.
                     Enum.TryParse(obj.ToString(), true, out browser1);
@@ -326,7 +326,7 @@ namespace Selvivik.Controls.ViewModel
                     BIModel sessionRoot = model;
                     while (current.Parent != null)
                     {
-                        if (current.Parent.Mapping == model.Mapping && current.Parent.ModelType == BIModelType.USER)
+                        if (current.Parent.Mapping == model.Mapping && current.Parent.ModelType == BIModelType.User)
                         {
                             // An equal creation time still copies, so the parent takes the
                             // reconnected values.
@@ -344,7 +344,7 @@ namespace Selvivik.Controls.ViewModel
                         current = current.Parent;
                     }
                     if (sessionRoot.Children != null)
-                        ChildRecursive(sessionRoot);
+                        Views.WorkAreaView.ChildRecursive(sessionRoot);
                 }
                 catch (Exception ex)
                 {
@@ -353,7 +353,7 @@ namespace Selvivik.Controls.ViewModel
             }
             else if (e.Tag.ToString().Trim() == "PurgeCache" && model != null && model.BI_Type.softwareType == BISoftware.OBIEE)
             {
-                await Cookie_Container.PurgeAllCache(model);
+                await new Cookie_Container().PurgeAllCache(model);
             }
             // Reached by every branch except the Tableau early return.
             radItem.IsLoadingOnDemand = false;
