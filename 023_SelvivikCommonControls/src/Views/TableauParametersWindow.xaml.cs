@@ -141,7 +141,7 @@ namespace Selvivik.CommonControls.Views
                         var dv2 = combo.Items[i] as DataValue;
                         // Items that are not DataValue make dv2 null and throw here; the catch
                         // only logs it. If several items match, the last one wins.
-                        if (string.Equals(dv.formattedValue, dv2.formattedValue, StringComparison.InvariantCultureIgnoreCase))
+                        if (string.Equals(dv.formattedValue?.ToString(), dv2.formattedValue?.ToString(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             combo.SelectedIndex = i;
                         }

@@ -16,6 +16,7 @@ using System.IO;
 using Selvivik.Common.Configuration;
 using DataTable = System.Data.DataTable;
 using SomeInfo = Selvivik.CommonControls.ViewModel.SomeInfo;
+using RunStatus = Selvivik.CommonControls.ViewModel.RunStatus;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -19,6 +19,7 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Data.Helper;
 using System.Windows.Threading;
 using SomeInfo = Selvivik.CommonControls.ViewModel.SomeInfo;
+using RunStatus = Selvivik.CommonControls.ViewModel.RunStatus;
 #pragma warning disable CS8625
 #pragma warning disable CS8604
 #pragma warning disable CS8619
