@@ -134,4 +134,31 @@ namespace Telerik.Windows.Controls
     public class GroupDescriptionCollection : ObservableCollection<GroupDescription>
     {
     }
+
+    /// <summary>
+    /// The window a schedule dialog opens in; the dialog is its content.
+    /// </summary>
+    public class SchedulerWindow : RadWindow
+    {
+    }
+
+    /// <summary>
+    /// A schedule dialog's content host, held by a SchedulerWindow.
+    /// </summary>
+    public class SchedulerDialog : ContentControl
+    {
+    }
+
+    /// <summary>
+    /// The data context of a confirmation dialog: the appointments it asks about.
+    /// </summary>
+    public class ConfirmDialogViewModel
+    {
+        public ConfirmDialogViewModel(IEnumerable<ScheduleView.Appointment> appointments)
+        {
+            Appointments = new ReadOnlyCollection<ScheduleView.Appointment>(appointments.ToList());
+        }
+
+        public ReadOnlyCollection<ScheduleView.Appointment> Appointments { get; }
+    }
 }
