@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.Views
 									// stored under ModelUsers.
 									Report_Page.Children.Clear();
 
-									await Task.Run(() => list.ForEach(f => Report_Page.Children.Add(f.TreeClone())));
+									await Task.Run(() => list.ForEach(f => Report_Page.Children.Add((BIModel)f.TreeClone())));
 
 									Report_Page.Children.ToList().ForEach(f => f.Parent = Report_Page);
 									Visual_Data.ItemsSource = Report_Page.Children.ToList(); Visual_Count.Text = "Total Visuals Count: " + Report_Page.Children.Count();
