@@ -140,11 +140,11 @@ namespace Selvivik.CommonControls.Views
             // ObservableCollection<PageParameters>. Any other source gives null, and the loop
             // below throws.
             var CollectionView = myRadDataForm.ItemsSource as System.ComponentModel.ICollectionView;
-            var parameterList = CollectionView.SourceCollection as System.Collections.ObjectModel.ObservableCollection<PageParameters>;
+            var parameterList = CollectionView.SourceCollection as System.Collections.ObjectModel.ObservableCollection<Selvivik.Entities.PageParameters>;
             string value;
 
             // Every parameter is rebuilt on each click, not just the one whose checkbox changed.
-            foreach (PageParameters parameter in parameterList)
+            foreach (Selvivik.Entities.PageParameters parameter in parameterList)
             {
                  value = string.Empty;
                 foreach (MSPromptTypeItem objMSPrompt in parameter.Prompt_Data_List_MS)

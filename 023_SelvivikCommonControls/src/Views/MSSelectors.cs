@@ -120,10 +120,10 @@ namespace Selvivik.CommonControls.Views
             // ObservableCollection<PageParameters>. Otherwise the cast yields null and the loop
             // throws.
             var CollectionView = myRadDataForm.ItemsSource as System.ComponentModel.ICollectionView;
-            var parameterList = CollectionView.SourceCollection as System.Collections.ObjectModel.ObservableCollection<PageParameters>;
+            var parameterList = CollectionView.SourceCollection as System.Collections.ObjectModel.ObservableCollection<Selvivik.Entities.PageParameters>;
             string value;
 
-            foreach (PageParameters parameter in parameterList)
+            foreach (Selvivik.Entities.PageParameters parameter in parameterList)
             {
                 value = string.Empty;
                 foreach (MSPromptTypeItem objMSPrompt in parameter.Prompt_Data_List_MS)

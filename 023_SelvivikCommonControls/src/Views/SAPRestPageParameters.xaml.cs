@@ -135,9 +135,9 @@ namespace Selvivik.CommonControls.Views
             // ItemsSource must be a collection view over an ObservableCollection<PageParameters>,
             // or these casts throw.
             ICollectionView view = (ICollectionView)myRadDataForm.ItemsSource;
-            ObservableCollection<PageParameters> parameter_list = (ObservableCollection<PageParameters>)view.SourceCollection;
+            ObservableCollection<Selvivik.Entities.PageParameters> parameter_list = (ObservableCollection<Selvivik.Entities.PageParameters>)view.SourceCollection;
             string selection;
-            foreach (PageParameters parameter in parameter_list)
+            foreach (Selvivik.Entities.PageParameters parameter in parameter_list)
             {
                 selection = string.Empty;
                 foreach (CognosPromptTypeItem data in parameter.Prompt_Data_List)
