@@ -215,17 +215,17 @@ namespace Selvivik.CommonControls.ViewModel
                                     Message = cc["Error"].ToString();
                                     if (string.IsNullOrEmpty(Message))
                                     {
-                                        CurrentJob.Status = RunStatus.Pass;
+                                        CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                                         Message = "Filters Applied Succesfully.";
                                     }
                                     else
                                     {
-                                        CurrentJob.Status = RunStatus.Fail;
+                                        CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                                     }
                                 }
                                 else
                                 {
-                                    CurrentJob.Status = RunStatus.Pass;
+                                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                                     Message = "Filters Applied Succesfully.";
 
                                 }
@@ -233,7 +233,7 @@ namespace Selvivik.CommonControls.ViewModel
                             else
                             {
                                 Message = "Failed to Login to tableau environment.";
-                                CurrentJob.Status = RunStatus.Fail;
+                                CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                                 Logger4Net.Write(LogLevel.Debug,
                                     $"{System.Reflection.MethodBase.GetCurrentMethod().Name}:{"Selenium Login Failed."}.");
 

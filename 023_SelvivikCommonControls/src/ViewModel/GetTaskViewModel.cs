@@ -1174,13 +1174,13 @@ namespace Selvivik.CommonControls.ViewModel {
             try
             {
                 await GetTask.Execute(ExecutionMode.GET_EXPECTED);
-                if (((FunctionalTestCaseModel)testcase).SelectedTasksCollection.Where(p => p.Status.Equals(RunStatus.FAILED)).Count() == 0)
+                if (((FunctionalTestCaseModel)testcase).SelectedTasksCollection.Where(p => p.Status.Equals(ArchitectedInterfaces.RunStatus.Failed)).Count() == 0)
                 {
-                    ((FunctionalTestCaseModel)testcase).Status = RunStatus.PASSED;
+                    ((FunctionalTestCaseModel)testcase).Status = ArchitectedInterfaces.RunStatus.Passed;
                 }
                 else
                 {
-                    ((FunctionalTestCaseModel)testcase).Status = RunStatus.FAILED;
+                    ((FunctionalTestCaseModel)testcase).Status = ArchitectedInterfaces.RunStatus.Failed;
                 }
                 Thread.Sleep(1000);
                 try

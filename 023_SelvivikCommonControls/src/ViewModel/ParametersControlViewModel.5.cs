@@ -7,7 +7,7 @@ using Selvivik.Common;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Command;
-using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Events;
 using Selvivik.Entities;

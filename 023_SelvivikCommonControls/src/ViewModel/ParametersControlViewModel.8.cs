@@ -300,11 +300,11 @@ namespace Selvivik.CommonControls.ViewModel
                             if (string.IsNullOrEmpty(Message))
                             {
                                 Message = "Parameters Applied Succesfully.";
-                                CurrentJob.Status = RunStatus.Passed;
+                                CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                             }
                             else
                             {
-                                CurrentJob.Status = RunStatus.Failed;
+                                CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                                 CurrentJob.Message = Message;
                             }
                         }
@@ -320,7 +320,7 @@ namespace Selvivik.CommonControls.ViewModel
                     else
                     {
                         Message = "Failed to Login to tableau environment.";
-                        CurrentJob.Status = RunStatus.Failed;
+                        CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                         // The same log text is used for both login paths, the Selenium one and the
                         // SSO one.
                         Logger4Net.Write(LogLevel.Error, string.Format("{0}:{1}.", MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));

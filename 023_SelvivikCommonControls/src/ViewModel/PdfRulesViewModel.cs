@@ -424,7 +424,7 @@ namespace Selvivik.CommonControls.ViewModel
                             updateRule.SelectionText = rule.SelectionText;
                             // An edited rule's previous result no longer applies, so its status is
                             // reset.
-                            updateRule.RunStatus = RunStatus.notstarted;
+                            updateRule.RunStatus = ArchitectedInterfaces.RunStatus.NotStarted;
                             List<PdfRuleModel> newRules = new List<PdfRuleModel>();
                             newRules.Add(updateRule);
                         }
@@ -973,7 +973,7 @@ namespace Selvivik.CommonControls.ViewModel
                             // attempting a selection.
                             if (rule.PageNumber > this.PDFDocument.Document.Pages.Count)
                             {
-                                rule.RunStatus = RunStatus.fail;
+                                rule.RunStatus = ArchitectedInterfaces.RunStatus.Failed;
                                 rule.IsRunning.SetBusyIndicator(false);
                                 return;
                             }
@@ -988,7 +988,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // against an empty string.
                         if (string.IsNullOrEmpty(targetSelection))
                         {
-                            rule.RunStatus = RunStatus.fail;
+                            rule.RunStatus = ArchitectedInterfaces.RunStatus.Failed;
                         }
                         else
                         {
@@ -1066,7 +1066,7 @@ namespace Selvivik.CommonControls.ViewModel
             await this.CurrentJob.Benchmark(functionalTC);
             // On failure or error the run log is shown and the previously loaded document stays in
             // place.
-            if (this.CurrentJob.Status == RunStatus.failed || this.CurrentJob.Status == RunStatus.error)
+            if (this.CurrentJob.Status == ArchitectedInterfaces.RunStatus.Failed || this.CurrentJob.Status == ArchitectedInterfaces.RunStatus.Error)
             {
                 this.Message = this.CurrentJob.RunLog;
                 return;

@@ -353,7 +353,7 @@ namespace Selvivik.CommonControls.ViewModel
                 Logger4Net.WriteException(ex);
                 // Any failure while benchmarking leaves the job marked as having no benchmark
                 // data, with the exception text as its log.
-                CurrentJob.Status = RunStatus.NoBechmarkData;
+                CurrentJob.Status = ArchitectedInterfaces.RunStatus.NoData;
                 CurrentJob.RunLog = ex.Message;
             }
             finally
@@ -541,11 +541,11 @@ namespace Selvivik.CommonControls.ViewModel
                         // the step fails.
                         if (rule_cols.RuleResult.Count==0 && rule_missing_cols.RuleResult.Count == 0)  // 结果进行判断，如果两个list里面没有值，则pass
                         {
-                            CurrentJob.Status = RunStatus.AssertionPass;
+                            CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                         }
                         else
                         {
-                            CurrentJob.Status = RunStatus.AssertionFail;
+                            CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                         }                       
                     }
                 });

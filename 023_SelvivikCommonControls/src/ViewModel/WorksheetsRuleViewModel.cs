@@ -355,7 +355,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                CurrentJob.Status = RunStatus.Error;
+                CurrentJob.Status = ArchitectedInterfaces.RunStatus.Error;
                 CurrentJob.RunLog = ex.Message;
             }
             finally
@@ -643,11 +643,11 @@ namespace Selvivik.CommonControls.ViewModel
                 // Missing and once as Added.
                 if (missingCount == 0 && addedCount == 0)
                 {
-                    CurrentJob.Status = RunStatus.Pass;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                 }
                 else
                 {
-                    CurrentJob.Status = RunStatus.Fail;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                 }
             }
             catch (Exception ex)
@@ -717,11 +717,11 @@ namespace Selvivik.CommonControls.ViewModel
                 CurrentJob.MetaDataRules = RulesCollection;
                 if (missingCount == 0 && addedCount == 0)
                 {
-                    CurrentJob.Status = RunStatus.Pass;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                 }
                 else
                 {
-                    CurrentJob.Status = RunStatus.Fail;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                 }
             }
             catch (Exception ex)
