@@ -89,7 +89,7 @@ namespace Selvivik.CommonControls.ViewModel
                     parameters.ShowCaptureButton = true;
                 }
 
-                List<JobBase> JobsList = nio.CurrentJob.ParentTask.GetSettableJobs();
+                List<JobBase> JobsList = (List<JobBase>)nio.CurrentJob.ParentTask.GetSettableJobs();
 
                 List<TableauFilter> selectedFilters = new List<TableauFilter>();
                 List<TableauMark> selectedMarks = new List<TableauMark>();

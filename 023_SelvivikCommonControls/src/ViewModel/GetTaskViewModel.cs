@@ -545,7 +545,7 @@ namespace Selvivik.CommonControls.ViewModel {
                             Owner = Application.Current.MainWindow
                         } );                       
                                                
-                        List<JobBase> settablejob = GetTask.GetSettableJobs();
+                        List<JobBase> settablejob = (List<JobBase>)GetTask.GetSettableJobs();
 
                         if (settablejob != null )
                         {
@@ -1564,7 +1564,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 if (existingTask != null)
                 {
                     this.GetTask.WorksheetsCollection = ((GetTaskModel)existingTask).WorksheetsCollection;
-                    List<JobBase> jobs = existingTask.GetSelectedJobs();
+                    List<JobBase> jobs = (List<JobBase>)existingTask.GetSelectedJobs();
                     foreach (var item in jobs)
                     {
                         var selectedJob = GetTask.SubTaskCollection.Where(f => f.Type == item.Type).FirstOrDefault();
@@ -1578,7 +1578,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 
                 if (existingTask != null)
                 {
-                    List<JobBase> jobs = existingTask.GetSettableJobs();
+                    List<JobBase> jobs = (List<JobBase>)existingTask.GetSettableJobs();
 
 
                     foreach (var item in jobs)

@@ -663,7 +663,7 @@ namespace Selvivik.CommonControls.ViewModel
                 IFunctionalTask task = (fModel.SelectedTasksCollection.Where(t => t.Id == OpenTask.Previous_Task_Id).FirstOrDefault());
                 if (task != null)
                 {
-                    List<JobBase> taskJobs = task.GetSelectedJobs();
+                    List<JobBase> taskJobs = (List<JobBase>)task.GetSelectedJobs();
                     foreach (var tJob in taskJobs)
                     {
                         var taskJob = OpenTask.SubTaskCollection.Where(s => s.Type == tJob.Type).FirstOrDefault();

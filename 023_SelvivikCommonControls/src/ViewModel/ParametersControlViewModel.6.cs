@@ -128,7 +128,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             //....Construction of parameters list in testcase....
             List<TableauParameter> ExistingData = null;
-            ExistingData = await CurrentJob.GetData(TestCase);
+            ExistingData = (List<TableauParameter>)await CurrentJob.GetData(TestCase);
             if (ExistingData != null)
             {
                 // A parameter with Order_Number 0 gets the current maximum plus one. Max is

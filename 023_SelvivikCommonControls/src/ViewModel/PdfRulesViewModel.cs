@@ -1097,7 +1097,7 @@ namespace Selvivik.CommonControls.ViewModel
         private string GetParametersToSet()
         {
             var strBuilder = new StringBuilder("");
-            List<JobBase> porpList = this.CurrentJob.ParentTask.GetSettableJobs();
+            List<JobBase> porpList = (List<JobBase>)this.CurrentJob.ParentTask.GetSettableJobs();
 
             var parametrJob = porpList.Where(j => j.Type == DataOption.Parameter && j.IsSelected).FirstOrDefault();
             if (parametrJob != null && parametrJob.Data != null && parametrJob.Data.Length > 0)
@@ -1118,7 +1118,7 @@ namespace Selvivik.CommonControls.ViewModel
         private string GetFiltersToSet()
         {
             var strBuilder = new StringBuilder("");
-            List<JobBase> porpList = this.CurrentJob.ParentTask.GetSettableJobs();
+            List<JobBase> porpList = (List<JobBase>)this.CurrentJob.ParentTask.GetSettableJobs();
             var parametrJob = porpList.Where(j => j.Type == DataOption.Filter && j.IsSelected).FirstOrDefault();
             if (parametrJob != null && parametrJob.Data != null && parametrJob.Data.Length > 0)
             {

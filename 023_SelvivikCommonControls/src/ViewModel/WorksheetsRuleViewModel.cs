@@ -582,7 +582,7 @@ namespace Selvivik.CommonControls.ViewModel
                 var rulejson = JsonConvert.SerializeObject(SourceCollection);
                 prev_data = JsonConvert.DeserializeObject<List<PBIViz>>(rulejson);
 
-                List<PBIViz> new_data = await CurrentJob.GetData(TestCase);
+                List<PBIViz> new_data = (List<PBIViz>)await CurrentJob.GetData(TestCase);
                 // set1 holds the fetched names and set2 the recorded names. The rule conditions
                 // below depend on this order, so swapping the two swaps the Missing and Added
                 // results.
