@@ -59,7 +59,7 @@ namespace Selvivik.CommonControls.ViewModel
                     string[] args = helpText.Split('\\', '#');
                     if (args.Count() > 2)
                     {
-                        Uri helpLink = GlobalSharedData.Instance.HelpLinkCodeCollection.GetHelpLink(args[0], args[2]);
+                        string helpLink = GlobalSharedData.Instance.HelpLinkCodeCollection.GetHelpLink(args[0], args[2]);
                         if (!string.IsNullOrEmpty(helpLink.ToString().Trim()))
                         {
                             Process.Start(helpLink.ToString());
@@ -414,7 +414,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     foreach (ResultDataType o in enumList)
                     {
-                        if (o != ResultDataType.NONE)
+                        if (o != ResultDataType.None)
                         {
                             if (TaskProperties.DataRequestType == o)
                                 _resultSetOptions.Add(new ValueSelectionPair<ResultDataType>
@@ -619,7 +619,7 @@ namespace Selvivik.CommonControls.ViewModel
                 var data = await wj.GetData(tc);
                 if (data != null)
                 {
-                    ViewsCollection = new BIModelCollection(data);
+                    ViewsCollection = new BIModelCollection((IEnumerable<BIModel>)data);
                     _selectedView = ViewsCollection.Where(v => v.Name == SwitchTask.BiObject.Name).FirstOrDefault();
                     OnPropertyChanged(() => SelectedView);
                 }
