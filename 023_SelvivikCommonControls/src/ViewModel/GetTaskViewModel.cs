@@ -3,6 +3,7 @@ using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common;
+using Logging = Selvivik.Common.Logging;
 using Selvivik.Common.Command;
 using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Configuration;
@@ -180,17 +181,17 @@ namespace Selvivik.CommonControls.ViewModel {
             if (existingTask != null)
             {
                 String properties = null;
-                if (existingTask.Type ==FunctionalTaskType.OPEN)
+                if (existingTask.Type ==FunctionalTaskType.Open)
                 {
                     OpenTaskModel openTaskModel = (OpenTaskModel)existingTask;
                     properties = JsonConvert.SerializeObject(openTaskModel.Properties);
                 }
-                else if (existingTask.Type ==FunctionalTaskType.GET)
+                else if (existingTask.Type ==FunctionalTaskType.Get)
                 {
                     GetTaskModel openTaskModel = (GetTaskModel)existingTask;
                     properties = JsonConvert.SerializeObject(openTaskModel.Properties);
                 }
-                else if (existingTask.Type == FunctionalTaskType.SWITCH)
+                else if (existingTask.Type == FunctionalTaskType.Switch)
                 {
                     SwitchTaskModel openTaskModel = (SwitchTaskModel)existingTask;
                     properties = JsonConvert.SerializeObject(openTaskModel.Properties);
@@ -544,7 +545,7 @@ namespace Selvivik.CommonControls.ViewModel {
                             Owner = Application.Current.MainWindow
                         } );                       
                                                
-                        List<JobBase> settablejob = GetTask.GetSettableJobs();
+                        List<JobBase> settablejob = (List<JobBase>)GetTask.GetSettableJobs();
 
                         if (settablejob != null )
                         {
@@ -736,7 +737,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 bool isConnected = await BIOperationsManager.Instance.CheckConnectionSession(model.BI_Type.softwareType, new List<BIModel>() { model });
                 if (isConnected)
                 {
-                    MetaDataJob viewsJob = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.METADATA };
+                    MetaDataJob viewsJob = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Metadata };
                     dynamic data = await viewsJob.GetData(tcModel);
                     if (data != null)
                     {
@@ -802,7 +803,7 @@ namespace Selvivik.CommonControls.ViewModel {
                     Id = GetTask.Id,
                     Name = "Worksheets",
                     IsSelected = true,
-                    Type = DataOption.WORKSHEETS,
+                    Type = DataOption.Worksheets,
                     ParentTask = GetTask
 
                 };
@@ -998,7 +999,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         taskId = GetTask.SubTaskCollection[0].Id;
                     }
 
-                    List<JobBase> jobs = GetTask.SubTaskCollection.Where(p => !p.Type.Equals(DataOption.TABLEAU_MARKS_SELECTION) && !p.Type.Equals(DataOption.SETTABLE) && !p.Type.Equals(DataOption.WORKSHEET)).ToList();
+                    List<JobBase> jobs = GetTask.SubTaskCollection.Where(p => !p.Type.Equals(DataOption.TABLEAU_MARKS_SELECTION) && !p.Type.Equals(DataOption.SETTABLE) && !p.Type.Equals(DataOption.Worksheet)).ToList();
 
                     if (TaskAssertionsControl == null)
                     {
@@ -1074,7 +1075,7 @@ namespace Selvivik.CommonControls.ViewModel {
                             Id = GetTask.Id,
                             Name = "Worksheets",
                             IsSelected = true,
-                            Type = DataOption.WORKSHEETS,
+                            Type = DataOption.Worksheets,
                             ParentTask = GetTask
 
                         };
@@ -1174,13 +1175,13 @@ namespace Selvivik.CommonControls.ViewModel {
             try
             {
                 await GetTask.Execute(ExecutionMode.GET_EXPECTED);
-                if (((FunctionalTestCaseModel)testcase).SelectedTasksCollection.Where(p => p.Status.Equals(RunStatus.FAILED)).Count() == 0)
+                if (((FunctionalTestCaseModel)testcase).SelectedTasksCollection.Where(p => p.Status.Equals(ArchitectedInterfaces.RunStatus.Failed)).Count() == 0)
                 {
-                    ((FunctionalTestCaseModel)testcase).Status = RunStatus.PASSED;
+                    ((FunctionalTestCaseModel)testcase).Status = ArchitectedInterfaces.RunStatus.Passed;
                 }
                 else
                 {
-                    ((FunctionalTestCaseModel)testcase).Status = RunStatus.FAILED;
+                    ((FunctionalTestCaseModel)testcase).Status = ArchitectedInterfaces.RunStatus.Failed;
                 }
                 Thread.Sleep(1000);
                 try
@@ -1330,7 +1331,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         {
                             if (page.Selected)
                             {
-                                JobBase worksheetJob = DataJobFactory.CreateJob(DataOption.WORKSHEET);
+                                JobBase worksheetJob = DataJobFactory.CreateJob(DataOption.Worksheet);
                                 worksheetJob.Name = page.Name;
                                 worksheetJob.IsSelected = true;
                                 GetTask.SubTaskCollection.Add(worksheetJob);
@@ -1558,12 +1559,12 @@ namespace Selvivik.CommonControls.ViewModel {
                 }
 
                 FunctionalTestCaseModel tc = Testcase as FunctionalTestCaseModel;
-                IFunctionalTask existingTask = tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Previous_Task_Id && !t.Type.Equals(FunctionalTaskType.SWITCH)).FirstOrDefault();
+                IFunctionalTask existingTask = tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Previous_Task_Id && !t.Type.Equals(FunctionalTaskType.Switch)).FirstOrDefault();
 
                 if (existingTask != null)
                 {
                     this.GetTask.WorksheetsCollection = ((GetTaskModel)existingTask).WorksheetsCollection;
-                    List<JobBase> jobs = existingTask.GetSelectedJobs();
+                    List<JobBase> jobs = (List<JobBase>)existingTask.GetSelectedJobs();
                     foreach (var item in jobs)
                     {
                         var selectedJob = GetTask.SubTaskCollection.Where(f => f.Type == item.Type).FirstOrDefault();
@@ -1577,7 +1578,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 
                 if (existingTask != null)
                 {
-                    List<JobBase> jobs = existingTask.GetSettableJobs();
+                    List<JobBase> jobs = (List<JobBase>)existingTask.GetSettableJobs();
 
 
                     foreach (var item in jobs)
@@ -1682,7 +1683,7 @@ namespace Selvivik.CommonControls.ViewModel {
             {
                 switch (functionalTask.Type)
                 {
-                    case FunctionalTaskType.OPEN:
+                    case FunctionalTaskType.Open:
                         OpenTaskModel openTask = (OpenTaskModel)functionalTask;
                         foreach (JobBase job in openTask.SubTaskCollection.Where(j => j.IsSelected))
                         {
@@ -1695,7 +1696,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         }
                         break;
 
-                    case FunctionalTaskType.GET:
+                    case FunctionalTaskType.Get:
                         GetTaskModel getTask = (GetTaskModel)functionalTask;
                         foreach (JobBase job in getTask.SubTaskCollection.Where(j => j.IsSelected))
                         {
@@ -1714,7 +1715,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         }
                         break;
 
-                    case FunctionalTaskType.SWITCH:
+                    case FunctionalTaskType.Switch:
                         SwitchTaskModel switchTask = (SwitchTaskModel)functionalTask;
                         foreach (JobBase job in switchTask.SubTaskCollection.Where(j => j.IsSelected))
                         {

@@ -312,7 +312,7 @@ namespace Selvivik.CommonControls.ViewModel
                             if (CurrentJob.ParentTask != null && !string.IsNullOrEmpty(CurrentJob.ParentTask.Id))
                             {
                                 var task = functionalTC.SelectedTasksCollection.Where(t => t.Id == CurrentJob.ParentTask.Id).FirstOrDefault();
-                                if (task.Type == FunctionalTaskType.GetTask)
+                                if (task.Type == FunctionalTaskType.Get)
                                 {
                                     // Swaps in the task's own busy model, so the finally block in
                                     // BenchmarkDataAction clears that task's indicator rather than
@@ -323,7 +323,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     // called.
                                     errorString = await task.Execute_Mandatory(false, true);
                                 }
-                                else if (task.Type == FunctionalTaskType.SwitchTask)
+                                else if (task.Type == FunctionalTaskType.Switch)
                                 {
                                     BusyModel = (task as SwitchTaskModel).BusyModel;
                                     errorString = await task.Execute_Mandatory(false, true);
@@ -355,7 +355,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-                CurrentJob.Status = RunStatus.Error;
+                CurrentJob.Status = ArchitectedInterfaces.RunStatus.Error;
                 CurrentJob.RunLog = ex.Message;
             }
             finally
@@ -524,14 +524,14 @@ namespace Selvivik.CommonControls.ViewModel
                                 // This message is set on the view model's own busy model, which is
                                 // replaced just below by the task's model.
                                 BusyModel.SetBusyIndicator(true, "Executing Mandatory...");
-                                if (task.Type == FunctionalTaskType.GetTask)
+                                if (task.Type == FunctionalTaskType.Get)
                                 {
                                     // The finally block in AssertDataAction then clears the task's
                                     // indicator.
                                     BusyModel = (task as GetTaskModel).BusyModel;
                                     errorString = await task.Execute_Mandatory(false, true);
                                 }
-                                else if (task.Type == FunctionalTaskType.SwitchTask)
+                                else if (task.Type == FunctionalTaskType.Switch)
                                 {
                                     BusyModel = (task as SwitchTaskModel).BusyModel;
                                     errorString = await task.Execute_Mandatory(false, true);
@@ -582,7 +582,7 @@ namespace Selvivik.CommonControls.ViewModel
                 var rulejson = JsonConvert.SerializeObject(SourceCollection);
                 prev_data = JsonConvert.DeserializeObject<List<PBIViz>>(rulejson);
 
-                List<PBIViz> new_data = await CurrentJob.GetData(TestCase);
+                List<PBIViz> new_data = (List<PBIViz>)await CurrentJob.GetData(TestCase);
                 // set1 holds the fetched names and set2 the recorded names. The rule conditions
                 // below depend on this order, so swapping the two swaps the Missing and Added
                 // results.
@@ -643,11 +643,11 @@ namespace Selvivik.CommonControls.ViewModel
                 // Missing and once as Added.
                 if (missingCount == 0 && addedCount == 0)
                 {
-                    CurrentJob.Status = RunStatus.Pass;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                 }
                 else
                 {
-                    CurrentJob.Status = RunStatus.Fail;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                 }
             }
             catch (Exception ex)
@@ -717,11 +717,11 @@ namespace Selvivik.CommonControls.ViewModel
                 CurrentJob.MetaDataRules = RulesCollection;
                 if (missingCount == 0 && addedCount == 0)
                 {
-                    CurrentJob.Status = RunStatus.Pass;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                 }
                 else
                 {
-                    CurrentJob.Status = RunStatus.Fail;
+                    CurrentJob.Status = ArchitectedInterfaces.RunStatus.Failed;
                 }
             }
             catch (Exception ex)
