@@ -52,6 +52,16 @@ namespace Korzh.EasyQuery
         {
         }
 
+        /// <summary>A database table of the model, with the schema that holds it.</summary>
+        public class DbTable : Table
+        {
+            public DbTable(string name, string schemaName) : base(name) { SchemaName = schemaName; }
+            public string SchemaName { get; set; }
+        }
+
+        /// <summary>The database tables the model is built from.</summary>
+        public TableList Tables { get; } = new TableList();
+
         public class Operator
         {
             public string ID { get; set; }

@@ -13,7 +13,7 @@ namespace Microsoft.PowerBI.Api.Models
     public class ODataResponseListCapacity : ODataResponseList<Capacity> { }
     public class ODataResponseListDashboard : ODataResponseList<Dashboard> { }
 
-    public class Report { public Guid Id { get; set; } public string Name { get; set; } public string ReportType { get; set; } public string DatasetId { get; set; } }
+    public class Report { public Guid Id { get; set; } public string Name { get; set; } public string ReportType { get; set; } public string DatasetId { get; set; } public string WebUrl { get; set; } public string EmbedUrl { get; set; } }
     public class Page { public string Name { get; set; } public string DisplayName { get; set; } }
     public class Dataset { public string Id { get; set; } public string Name { get; set; } public string WebUrl { get; set; } }
     public class Group { public string Id { get; set; } public string Name { get; set; } public string CapacityId { get; set; } public bool? IsOnDedicatedCapacity { get; set; } }

@@ -77,6 +77,7 @@ namespace Korzh.EasyQuery.ModelEditor
                     }
                 }
                 model.EntityRoot.SubEntities.Add(entity);
+                model.Tables.Add(new DataModel.DbTable(table.Name, source.Owner_Name));
             }
             if (schemas != null && schemas.Count > 0 && string.IsNullOrEmpty(this.Default_Schema_Name))
             {
@@ -98,6 +99,7 @@ namespace Korzh.EasyQuery.ModelEditor
                 entity.Attributes.Add(NewAttribute(table.TableName, column.ColumnName));
             }
             model.EntityRoot.SubEntities.Add(entity);
+            model.Tables.Add(new DataModel.DbTable(table.TableName, this.Default_Schema_Name));
             this.SetModel(model);
             return Task.CompletedTask;
         }

@@ -16,6 +16,7 @@ using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
 using static Korzh.EasyQuery.DataModel;
+using static Korzh.EasyQuery.DataModel;
 using Korzh.EasyQuery.ModelEditor;
 using Newtonsoft.Json;
 using Rules;
