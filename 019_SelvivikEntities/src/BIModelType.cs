@@ -57,6 +57,10 @@ namespace Selvivik.Entities
         BI_TASK,
         WebAPI,
         AmazonQuickSightReport,
-        BICOMPARISION
+        BICOMPARISION,
+        BITestCaseRun,
+        PBIReportRun,
+        PBIPageRun,
+        PBIVisualRun
     }
 }

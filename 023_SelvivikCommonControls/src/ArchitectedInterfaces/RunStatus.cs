@@ -34,6 +34,12 @@ namespace Selvivik.ArchitectedInterfaces
         NoDifferencesFound,
         DatapassedIssueFound,
         DatapassednoIssueFound,
-        FILE_OR_LOCATION_NOT_VALID
+        FILE_OR_LOCATION_NOT_VALID,
+        NA,
+        NO,
+        YES,
+        BUG,
+        Missing,
+        TOKEN_GENERATION_FAILED
     }
 }

@@ -1181,7 +1181,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                             url_string = GetTempUrl(this, BIModel, clientstatexml, main_SelectorModel.url_string);
                             if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                             {
-                                data = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.BIDashboard);
+                                data = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.Dashboard);
                             }
                             if (data != null)
                             {
@@ -1236,7 +1236,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
 
             if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
-                data = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.BIDashboard);
+                data = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.Dashboard);
             }
             if (data != null)
             {
@@ -1277,7 +1277,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
 
             if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
-                BenchmarkData = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.BIDashboard);
+                BenchmarkData = Cookie_Container.Download11GFileBytes(url_string, BIModel.Cookie, this.Settings.TimeOut, BIModel, BIModelType.Dashboard);
             }
             else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
@@ -1318,7 +1318,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 }
                 else
                 {
-                    BenchmarkData = Cookie_Container.Download11GFileBytes(url_string, BIModel.Additional_cookie, Settings.TimeOut, BIModel, BIModelType.BIDashboard);
+                    BenchmarkData = Cookie_Container.Download11GFileBytes(url_string, BIModel.Additional_cookie, Settings.TimeOut, BIModel, BIModelType.Dashboard);
                 }
             }
             else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)

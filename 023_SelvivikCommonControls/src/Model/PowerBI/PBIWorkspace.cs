@@ -75,7 +75,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     _PageCount = 0;
                     try
                     {
-                        _PageCount = Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Page))
+                        _PageCount = Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage))
                             .Count();
                     }
                     catch
@@ -281,12 +281,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                     CopySettings(Report, Parent);
                                 }
                             }
-                            foreach (var Page in report.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Page)))
+                            foreach (var Page in report.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage)))
                             {
                                 PBIPage pbPage;
-                                if (Report.Children.Where(p => p.ModelType.Equals(BIModelType.Page) && p.PageId.Equals(Page.Page_Id)).Count() > 0)
+                                if (Report.Children.Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.PageId.Equals(Page.Page_Id)).Count() > 0)
                                 {
-                                    pbPage = (PBIPage)Report.Children.Where(p => p.ModelType.Equals(BIModelType.Page) && p.PageId.Equals(Page.Page_Id)).FirstOrDefault();
+                                    pbPage = (PBIPage)Report.Children.Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.PageId.Equals(Page.Page_Id)).FirstOrDefault();
                                     pbPage.Data_ResultSet = Report.Data_ResultSet;
                                 }
                                 else
