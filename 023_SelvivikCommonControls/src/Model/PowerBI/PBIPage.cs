@@ -949,7 +949,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         });
                         Children.ToList().ForEach(p =>
                         {
-                            p.Status = RunStatus.Error;
+                            p.Run_status = RunStatus.Error;
                         });
                     }
                 }
@@ -1260,7 +1260,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         });
                         Children.ToList().ForEach(p =>
                         {
-                            p.Status = RunStatus.Error;
+                            p.Run_status = RunStatus.Error;
                         });
                     }
                 }

@@ -309,12 +309,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 final_status = RunStatus.Failed;
                 // Only items still INPROCESS are switched to TOKEN_GENERATION_FAILED; statuses
                 // already settled by earlier runs are left as they are.
-                Children.ToList().ForEach(child => child.Status = child.Status == RunStatus.InProgress ? RunStatus.TOKEN_GENERATION_FAILED : child.Status);
+                Children.ToList().ForEach(child => child.Run_status = child.Run_status == RunStatus.InProgress ? RunStatus.TOKEN_GENERATION_FAILED : child.Run_status);
                 foreach (PBIPage page in Children)
                 {
                     // Visuals are updated the same way so that each page and its visuals show the
                     // same token failure.
-                    page.Children.ToList().ForEach(visual => visual.Status = visual.Status == RunStatus.InProgress ? RunStatus.TOKEN_GENERATION_FAILED : visual.Status);
+                    page.Children.ToList().ForEach(visual => visual.Run_status = visual.Run_status == RunStatus.InProgress ? RunStatus.TOKEN_GENERATION_FAILED : visual.Run_status);
                 }
 
                 // The busy indicator is cleared only on failure; on success the caller is expected

@@ -478,13 +478,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // more fails the whole run; only when none exist do PARTIAL or INPROGRESS leaves
                 // make it PARTIAL; otherwise it is SUCCESS unless already ERROR, and a FAILED or
                 // ERROR Access status overrides that last result.
-                if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Status == RunStatus.EXCEPTION || b.Status == RunStatus.Error || (int)b.Status >= 9).Count() > 0)
+                if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Run_status == RunStatus.EXCEPTION || b.Run_status == RunStatus.Error || (int)b.Run_status >= 9).Count() > 0)
                 {
                     final_status = RunStatus.Failed;
                 }
                 else
                 {
-                    if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Status == RunStatus.PartialPass || b.Status == RunStatus.InProgress).Count() > 0)
+                    if (Children.FindItem(b => (b as PBITestCaseBase).Children).Where(b => b.Run_status == RunStatus.PartialPass || b.Run_status == RunStatus.InProgress).Count() > 0)
                     {
                         final_status = RunStatus.PartialPass;
                     }

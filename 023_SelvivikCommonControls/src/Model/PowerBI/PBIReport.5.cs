@@ -108,10 +108,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             Status_Temp = RunStatus.Failed;
                         }
                         this.Run_status = Status_Temp;
-                        this.Children.ToList().ForEach(x => { x.Status = Status_Temp; });
+                        this.Children.ToList().ForEach(x => { x.Run_status = Status_Temp; });
                         foreach (PBIPage item in this.Children)
                         {
-                            item.Children.ToList().ForEach(x => { x.Status = Status_Temp; });
+                            item.Children.ToList().ForEach(x => { x.Run_status = Status_Temp; });
                         }
                         return;
                     }
@@ -134,10 +134,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             Status_Temp = RunStatus.Failed;
                         }
                         this.Run_status = Status_Temp;
-                        this.Children.ToList().ForEach(x => { x.Status = Status_Temp; });
+                        this.Children.ToList().ForEach(x => { x.Run_status = Status_Temp; });
                         foreach (PBIPage item in this.Children)
                         {
-                            item.Children.ToList().ForEach(x => { x.Status = Status_Temp; });
+                            item.Children.ToList().ForEach(x => { x.Run_status = Status_Temp; });
                         }
                         return;
 
@@ -372,7 +372,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             page.Run_status = Selvivik.ArchitectedInterfaces.RunStatus.Failed;
                             page.Run_Message = "No Data Retrieved.";
-                            page.Children.ToList().ForEach(x => x.Status = Selvivik.ArchitectedInterfaces.RunStatus.Failed);
+                            page.Children.ToList().ForEach(x => x.Run_status = Selvivik.ArchitectedInterfaces.RunStatus.Failed);
                             Selvivik.Common.Logging.Logger4Net.WriteException(e);
                         }
                     }
@@ -383,7 +383,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         page.Run_status = Selvivik.ArchitectedInterfaces.RunStatus.Failed;
                         page.Run_Message = "No Data Retrieved.";
-                        page.Children.ToList().ForEach(x => x.Status = Selvivik.ArchitectedInterfaces.RunStatus.Failed);
+                        page.Children.ToList().ForEach(x => x.Run_status = Selvivik.ArchitectedInterfaces.RunStatus.Failed);
                     }
                 }
             }

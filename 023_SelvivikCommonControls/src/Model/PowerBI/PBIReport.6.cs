@@ -201,12 +201,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 }
                                 int counter = 0;
                                 bool lastpage = false;
-                                foreach (PBIVisual item3 in item2.Children.Where((PBITestCaseBase r) => r.Selected).ToList())
+                                foreach (PBIVisual item3 in item2.Children.Where((PBITestCaseBase r) => r.IsSelected).ToList())
                                 {
                                     counter++;
                                     // lastpage is true only for the final selected visual, and
                                     // Get_Visual_Data receives it as such.
-                                    if (counter == item2.Children.Where((PBITestCaseBase r) => r.Selected).Count())
+                                    if (counter == item2.Children.Where((PBITestCaseBase r) => r.IsSelected).Count())
                                     {
                                         lastpage = true;
                                     }
@@ -306,7 +306,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             // below.
                             dynamic val = result.ContainsKey(string.Format("{0}_{1}", HttpUtility.UrlDecode(item5.Name), "Visual_Data")) ? result[string.Format("{0}_{1}", HttpUtility.UrlDecode(item5.Name), "Visual_Data")] : null;
                             string ss = string.Empty;
-                            foreach (PBIVisual item6 in item5.Children.Where((PBITestCaseBase r) => r.Selected).ToList())
+                            foreach (PBIVisual item6 in item5.Children.Where((PBITestCaseBase r) => r.IsSelected).ToList())
                             {
                                 // Keys take the form "<decoded page name>_<VisualId>_Data", for
                                 // example "Sales_v1_Data". Each match overwrites ss, so only the

@@ -76,6 +76,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
         public byte[] BenchmarkData { get; set; }
         public byte[] RunData { get; set; }
+        /// <summary>What the last load of the node returned: its snapshot, its data, or the load message.</summary>
+        public byte[] Data { get; set; }
         public byte[] FiltersData { get; set; }
         /// <summary>The users and roles the report is run as, saved as JSON of UsersRoleList.</summary>
         public byte[] UsersList { get; set; }

@@ -731,7 +731,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             PBIReport report = (PBIReport)Parent.Parent;
 
-            PBIWorkSpace workspace = (PBIWorkSpace)report.Parent;
+            PBIWorkspace workspace = (PBIWorkspace)report.Parent;
             string filters_script = string.Empty;
             string filtersApi = "/report/filters";
             // Personal workspaces use the shorter "/filters" route instead of "/report/filters".
@@ -898,7 +898,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public async override Task GetFilters_New()
         {
             PBIReport report = (PBIReport)Parent.Parent;
-            PBIWorkSpace workspace = (PBIWorkSpace)report.Parent;
+            PBIWorkspace workspace = (PBIWorkspace)report.Parent;
 
             string BrowserUrl = null;
             BrowserControl = await Parent.GetBrowser();
@@ -954,7 +954,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             int filterValueLimit = 200;
             PBIReport report = (PBIReport)Parent.Parent;
-            PBIWorkSpace workspace = (PBIWorkSpace)report.Parent;
+            PBIWorkspace workspace = (PBIWorkspace)report.Parent;
 
             string BrowserUrl = null;
             if (Parent.ExportUsingAPI)
