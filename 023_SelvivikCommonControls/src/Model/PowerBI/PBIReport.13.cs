@@ -338,7 +338,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         }
                                         catch (Exception exceptn)
                                         {
-                                            page.Status = RunStatus.Failed;
+                                            page.Run_status = RunStatus.Failed;
                                             page.Message = "No Data Retrieved.";
                                             page.Children.ToList().ForEach(ccb);
                                             Logger4Net.WriteException(exceptn);
@@ -427,7 +427,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         }
                                         catch (Exception exceptn)
                                         {
-                                            page.Status = RunStatus.Failed;
+                                            page.Run_status = RunStatus.Failed;
                                             page.Message = "No Data Retrieved.";
                                             page.Children.ToList().ForEach(ccd);
                                             Logger4Net.WriteException(exceptn);

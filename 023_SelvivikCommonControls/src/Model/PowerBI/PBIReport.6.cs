@@ -138,7 +138,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         p.Access = Status_Temp;
                         // Each page takes the report's Status as its Run_status, while its Access
                         // is set to Status_Temp.
-                        p.Run_status = report.Status;
+                        p.Run_status = report.Run_status;
                         p.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV257").ToString();
                         p.BenchmarkUpdate = string.Empty;
                         p.BenchmarkData = null;
