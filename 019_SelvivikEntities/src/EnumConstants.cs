@@ -201,7 +201,8 @@ namespace Selvivik.Entities
         PostgreSql = 7,
         OLEDB = 8,
         SnowFlake=9,
-        AzureSynapse=10
+        AzureSynapse=10,
+        SQLite=11
     }
     #endregion
 
@@ -231,7 +232,8 @@ namespace Selvivik.Entities
         PostgreSql = 7,
         OLEDB = 8,
         SnowFlake=9,
-        AzureSynapse=10
+        AzureSynapse=10,
+        File=12
     }
     #endregion    
 

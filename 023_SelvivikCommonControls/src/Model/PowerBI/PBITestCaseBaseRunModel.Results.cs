@@ -31,6 +31,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public TestPlan Test_Plan { get; set; }
         public PBISettings Settings { get; set; }
         public string Name { get; set; }
+        /// <summary>A target table named by the test case; the benchmark side is then its "_BM" table.</summary>
+        public string Table_Name { get; set; }
         public int TcRunId { get; set; }
         public int TestplanRunId { get; set; }
         public int Parent_RunId { get; set; }
