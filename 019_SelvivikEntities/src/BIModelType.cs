@@ -61,6 +61,10 @@ namespace Selvivik.Entities
         BITestCaseRun,
         PBIReportRun,
         PBIPageRun,
-        PBIVisualRun
+        PBIVisualRun,
+        Pdf,
+        Csv,
+        Conversion,
+        ALL
     }
 }

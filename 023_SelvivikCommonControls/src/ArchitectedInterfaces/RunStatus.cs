@@ -40,6 +40,7 @@ namespace Selvivik.ArchitectedInterfaces
         YES,
         BUG,
         Missing,
-        TOKEN_GENERATION_FAILED
+        TOKEN_GENERATION_FAILED,
+        QUEUED
     }
 }
