@@ -75,12 +75,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isPageExist)
                     {
                         sourcePage.StatusMessage = "Missing from Benchmark.";
-                        sourcePage.Status = RunStatus.Failed;
+                        sourcePage.Status = Selvivik.Entities.RunStatus.Error;
                     }
                     else
                     {
                         sourcePage.StatusMessage = "Page Matching";
-                        sourcePage.Status = RunStatus.Success;
+                        sourcePage.Status = Selvivik.Entities.RunStatus.Success;
                     }
                 }
 
@@ -106,12 +106,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isPageExist)
                     {
                         targetPage.StatusMessage = "Missing from Run.";
-                        targetPage.Status = RunStatus.Failed;
+                        targetPage.Status = Selvivik.Entities.RunStatus.Error;
                     }
                     else
                     {
                         targetPage.StatusMessage = "Page Matching";
-                        targetPage.Status = RunStatus.Success;
+                        targetPage.Status = Selvivik.Entities.RunStatus.Success;
                     }
                 }
             }
@@ -125,8 +125,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // This block runs even after an exception is logged. Failures counted here are
                 // whatever statuses had been set by then. Items the loops never reached keep the
                 // Status they were deserialized with.
-                int sourceValidationCount = (from e in sourcePageList where e.Status == RunStatus.Failed select e).Count();
-                int targetValidationCount = (from e in targetPageList where e.Status == RunStatus.Failed select e).Count();
+                int sourceValidationCount = (from e in sourcePageList where e.Status == Selvivik.Entities.RunStatus.Error select e).Count();
+                int targetValidationCount = (from e in targetPageList where e.Status == Selvivik.Entities.RunStatus.Error select e).Count();
 
                 // The result is either Fail or Undefined and is never Success. The error flag is
                 // only ever set to true here, never cleared.
@@ -188,38 +188,38 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             // Width value not matching." and the status Fail. Any single mismatch
                             // is enough to fail the visual.
                             sourceVisual.StatusMessage = "Visual Matching";
-                            sourceVisual.Status = RunStatus.Success;
+                            sourceVisual.Status = Selvivik.Entities.RunStatus.Success;
                             if (!sourceVisual.VisualType.Equals(targetVisual.VisualType))
                             {
                                 sourceVisual.StatusMessage += ".\nVisual Type not matching.";
-                                sourceVisual.Status = RunStatus.Failed;
+                                sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
 
                             //Checking visual layout parameters matching or not
                             if (!sourceVisual.x.Equals(targetVisual.x))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter X value not matching.";
-                                sourceVisual.Status = RunStatus.Failed;
+                                sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Y.Equals(targetVisual.Y))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Y value not matching.";
-                                sourceVisual.Status = RunStatus.Failed;
+                                sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Z.Equals(targetVisual.Z))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Z value not matching.";
-                                sourceVisual.Status = RunStatus.Failed;
+                                sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Width.Equals(targetVisual.Width))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Width value not matching.";
-                                sourceVisual.Status = RunStatus.Failed;
+                                sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Height.Equals(targetVisual.Height))
                             {
                                 sourceVisual.StatusMessage += ".\nLayout Parameter Height value not matching.";
-                                sourceVisual.Status = RunStatus.Failed;
+                                sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             break;
 
@@ -230,7 +230,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isVisualExist)
                     {
                         sourceVisual.StatusMessage = "Missing from Benchmark.";
-                        sourceVisual.Status = RunStatus.Failed;
+                        sourceVisual.Status = Selvivik.Entities.RunStatus.Error;
                     }
 
                 }
@@ -250,38 +250,38 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             isVisualExist = true;
                             targetVisual.StatusMessage = "Visual Matching";
-                            targetVisual.Status = RunStatus.Success;
+                            targetVisual.Status = Selvivik.Entities.RunStatus.Success;
                             if (!sourceVisual.VisualType.Equals(targetVisual.VisualType))
                             {
                                 targetVisual.StatusMessage += ".\nVisual Type not matching.";
-                                targetVisual.Status = RunStatus.Failed;
+                                targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
 
                             //Checking visual layout parameters matching or not
                             if (!sourceVisual.x.Equals(targetVisual.x))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter X value not matching.";
-                                targetVisual.Status = RunStatus.Failed;
+                                targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Y.Equals(targetVisual.Y))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Y value not matching.";
-                                targetVisual.Status = RunStatus.Failed;
+                                targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Z.Equals(targetVisual.Z))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Z value not matching.";
-                                targetVisual.Status = RunStatus.Failed;
+                                targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Width.Equals(targetVisual.Width))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Width value not matching.";
-                                targetVisual.Status = RunStatus.Failed;
+                                targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
                             if (!sourceVisual.Height.Equals(targetVisual.Height))
                             {
                                 targetVisual.StatusMessage += ".\nLayout Parameter Height value not matching.";
-                                targetVisual.Status = RunStatus.Failed;
+                                targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                             }
 
                             break;
@@ -291,7 +291,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isVisualExist)
                     {
                         targetVisual.StatusMessage = "Missing from Run.";
-                        targetVisual.Status = RunStatus.Failed;
+                        targetVisual.Status = Selvivik.Entities.RunStatus.Error;
                     }
                 }
             }
@@ -304,8 +304,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // A failure in either list makes the whole visual check fail. The lists are
                 // serialized with their messages whether or not an exception occurred.
-                int sourceValidationCount = (from e in sourceVisualList where e.Status == RunStatus.Failed select e).Count();
-                int targetValidationCount = (from e in targetVisualList where e.Status == RunStatus.Failed select e).Count();
+                int sourceValidationCount = (from e in sourceVisualList where e.Status == Selvivik.Entities.RunStatus.Error select e).Count();
+                int targetValidationCount = (from e in targetVisualList where e.Status == Selvivik.Entities.RunStatus.Error select e).Count();
 
                 if (sourceValidationCount > 0 || targetValidationCount > 0)
                 {
@@ -374,12 +374,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // A run filter that is not in the benchmark is labelled "Filters in Run"
                         // and fails.
                         targetFilter.StatusMessage = "Filters in Run";
-                        targetFilter.Status = RunStatus.Failed;
+                        targetFilter.Status = Selvivik.Entities.RunStatus.Error;
                     }
                     else
                     {
                         targetFilter.StatusMessage = "Filter Matching";
-                        targetFilter.Status = RunStatus.Success;
+                        targetFilter.Status = Selvivik.Entities.RunStatus.Success;
                     }
                 }
 
@@ -406,12 +406,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (!isFilterExist)
                     {
                         sourceFilter.StatusMessage = "Filters in Benchmark";
-                        sourceFilter.Status = RunStatus.Failed;
+                        sourceFilter.Status = Selvivik.Entities.RunStatus.Error;
                     }
                     else
                     {
                         sourceFilter.StatusMessage = "Filter Matching";
-                        sourceFilter.Status = RunStatus.Success;
+                        sourceFilter.Status = Selvivik.Entities.RunStatus.Success;
                     }
                 }
             }
@@ -424,8 +424,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
             {
                 // The check fails if any filter on either side failed. Both lists are stored with
                 // their per-filter results.
-                int sourceValidationCount = (from e in sourcePowerBIFilters where e.Status == RunStatus.Failed select e).Count();
-                int targetValidationCount = (from e in targetPowerBIFilters where e.Status == RunStatus.Failed select e).Count();
+                int sourceValidationCount = (from e in sourcePowerBIFilters where e.Status == Selvivik.Entities.RunStatus.Error select e).Count();
+                int targetValidationCount = (from e in targetPowerBIFilters where e.Status == Selvivik.Entities.RunStatus.Error select e).Count();
 
                 if (sourceValidationCount > 0 || targetValidationCount > 0)
                 {

@@ -54,6 +54,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public byte[] BenchmarkPageListData { get; set; }
         public byte[] TargetVisualListData { get; set; }
         public byte[] BenchmarkVisualListData { get; set; }
+        public bool HasPageValidationErrors { get; set; }
+        public bool HasVisualValidationErrors { get; set; }
+        public bool HasFiltersErrors { get; set; }
 
         public RunStatus ONLY_IN_SRC_STATUS { get; set; }
         public int ONLY_IN_SRC_Count { get; set; }
