@@ -228,7 +228,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out MaxCount);
                         // visualData is filled only inside this block; if the file already
                         // existed, the columns come from whatever visualData held before.
-                        visualData = ByteDataHelper.ReadToDataTable(BenchmarkData, MaxCount, isHeader: true, isExport: false, ".csv");
+                        visualData = ByteDataHelper.ReadToDataTable(BenchmarkData, MaxCount, firstRowIsColumn: true, KeepFileAfterReading: false, ".csv");
                     }
 
                     MappingColumnCollection ModelMappingColums = new MappingColumnCollection();
@@ -349,7 +349,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     // The CSV is read again after the tables are created; uniqueCols is keyed by
                     // the column names of this read, so the renaming below depends on both reads
                     // giving the same headers.
-                    visualData = ByteDataHelper.ReadToDataTable(BenchmarkData, MaxCount, isHeader: true, isExport: false, ".csv");
+                    visualData = ByteDataHelper.ReadToDataTable(BenchmarkData, MaxCount, firstRowIsColumn: true, KeepFileAfterReading: false, ".csv");
                     DataTable dtMetaData = visualData.Copy();
 
                     // Rows are uploaded only when there are some; the data model is still created
