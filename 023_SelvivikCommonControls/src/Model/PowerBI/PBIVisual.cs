@@ -602,7 +602,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     Type = "VISUAL";
                     IsBmExecuted = true;
                     this.IsAvoidPBIGateway = report.IsAvoidGateway;
-                    this.Dataset_Id = report.Parent.Dataset_Id;
+                    this.DatasetId = report.Parent.DatasetId;
                     this.clientId = Parent.ClientID;
                     this.reportGroupId = this.Parent.WorkSpace_Id;
                     this.gateway = report.Parent.Gateway;
@@ -867,7 +867,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         {
                             // With an API key, the request body is the one holding only the access
                             // token. Without one, the full credential body below is built instead.
-                            filters_Details = await BrowserControl.GetFromRestAPI_get(filters_script, Dataset_Id, Parent.GroupID, Parent.Client_Secret, requestBody);
+                            filters_Details = await BrowserControl.GetFromRestAPI_get(filters_script, DatasetId, Parent.GroupID, Parent.Client_Secret, requestBody);
                         }
                         else
                         {
@@ -882,9 +882,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 workSpace_Id = Parent.WorkSpace_Id,
                                 report_Id = Parent.isTreeFileImport == true ? Parent.Groups_Item_Value : Parent.ID,
                                 visual_ID = this.Name,
-                                Dataset_Id = Dataset_Id
+                                Dataset_Id = DatasetId
                             };
-                            filters_Details = await BrowserControl.GetFromRestAPI_get(filters_script, Dataset_Id, Parent.GroupID, Parent.Client_Secret, requestBody);
+                            filters_Details = await BrowserControl.GetFromRestAPI_get(filters_script, DatasetId, Parent.GroupID, Parent.Client_Secret, requestBody);
                         }
                     }
                 });
