@@ -568,7 +568,7 @@ namespace Selvivik.CommonControls.Model.Functional
                         Type = DataOption.Metadata
                     };
                     (metadata as JobBase).ParentTask = this;
-                    List<VizObject> worksheets = await metadata.GetData(Testcase);
+                    List<VizObject> worksheets = (List<VizObject>)await metadata.GetData(Testcase);
                     // The collection is replaced rather than merged, so earlier worksheet
                     // selections on VizObject are lost.
                     WorksheetsCollection = new ObservableCollection<VizObject>(worksheets);

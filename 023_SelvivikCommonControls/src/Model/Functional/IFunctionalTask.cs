@@ -18,6 +18,7 @@ namespace Selvivik.CommonControls.Model.Functional
         int Run_Id { get; set; }
         RunStatus Status { get; set; }
         string Message { get; set; }
+        string RunLog { get; }
         DateTime? StartTime { get; set; }
         DateTime? EndTime { get; set; }
         IBIObject BiObject { get; set; }

@@ -606,7 +606,7 @@ namespace Selvivik.CommonControls.Model.Functional
                             var mdJob = new MetaDataJob(Guid.NewGuid());
                             mdJob.Type = DataOption.Worksheet;
                             mdJob.ParentTask = this;
-                            List<VizObject> wsCollection = await mdJob.GetData(this.Testcase);
+                            List<VizObject> wsCollection = (List<VizObject>)await mdJob.GetData(this.Testcase);
                             this.WorksheetsCollection = new ObservableCollection<VizObject>(wsCollection);
                         }
                     }

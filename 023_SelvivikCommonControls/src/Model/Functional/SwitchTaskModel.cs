@@ -494,7 +494,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     MetaDataJob metaDataJob = job;
 
                     metaDataJob.ParentTask = this;
-                    List<VizObject> AllSheets = await metaDataJob.GetData(Testcase);
+                    List<VizObject> AllSheets = (List<VizObject>)await metaDataJob.GetData(Testcase);
                     WorksheetsCollection = new ObservableCollection<VizObject>(AllSheets);
                     // Clearing the flag means the worksheet list is fetched once per request; set
                     // LoadWS again to refresh it.
