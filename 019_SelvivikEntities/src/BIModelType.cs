@@ -129,6 +129,14 @@ namespace Selvivik.Entities
         WebiFileConnection,
         WidgetPage,
         WorkSheet,
-        WorkSpace
+        WorkSpace,
+        BITestCaseRun,
+        PBIReportRun,
+        PBIPageRun,
+        PBIVisualRun,
+        Pdf,
+        Csv,
+        Conversion,
+        ALL
     }
 }

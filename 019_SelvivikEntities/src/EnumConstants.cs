@@ -214,7 +214,7 @@ namespace Selvivik.Entities
     public enum SupportedDBType
     {
         /// <summary>
-        /// Values 5 and 6 are unused; new kinds need a distinct number so stored values keep their
+        /// Value 6 is unused; new kinds need a distinct number so stored values keep their
         /// meaning.
         /// </summary>
         SqlServer = 1,
@@ -228,7 +228,8 @@ namespace Selvivik.Entities
         mysql = 11,
         MongoDB = 18,
         SFDC = 19,
-        OracleOdbc = 20
+        OracleOdbc = 20,
+        SQLite = 5
     }
     #endregion
 
@@ -265,7 +266,8 @@ namespace Selvivik.Entities
         DB2 = 14,
         REDSHIFT = 15,
         Embedded_DataBase = 16,
-        Advanced_Server = 17
+        Advanced_Server = 17,
+        File = 21
     }
     #endregion    
 
