@@ -14,10 +14,10 @@ namespace Microsoft.PowerBI.Api.Models
     public class ODataResponseListDashboard : ODataResponseList<Dashboard> { }
 
     public class Report { public Guid Id { get; set; } public string Name { get; set; } public string ReportType { get; set; } public string DatasetId { get; set; } public string WebUrl { get; set; } public string EmbedUrl { get; set; } }
-    public class Page { public string Name { get; set; } public string DisplayName { get; set; } }
+    public class Page { public string Name { get; set; } public string DisplayName { get; set; } public int? Order { get; set; } }
     public class Dataset { public string Id { get; set; } public string Name { get; set; } public string WebUrl { get; set; } }
     public class Group { public string Id { get; set; } public string Name { get; set; } public string CapacityId { get; set; } public bool? IsOnDedicatedCapacity { get; set; } }
-    public class Dashboard { public Guid Id { get; set; } public string DisplayName { get; set; } }
+    public class Dashboard { public Guid Id { get; set; } public string DisplayName { get; set; } public string EmbedUrl { get; set; } }
     public enum CapacityState { NotActivated, Active, Provisioning, ProvisionFailed, Suspended, PreSuspended, Deleting, Deleted, Invalid, UpdatingSku }
     public class Capacity { public Guid Id { get; set; } public string DisplayName { get; set; } public CapacityState State { get; set; } }
 
