@@ -7,7 +7,13 @@ namespace Selvivik.Data
         /// </summary>
         Date,
         Menu,
-        Text
+        Text,
+        DateRange,
+        DateTime,
+        List,
+        dateRange_DateRange,
+        selectmany_SelectMany,
+        string_String
     };
 
 }

@@ -10,6 +10,8 @@ namespace Selvivik.Entities
         SoapAPI,
         JSAPI,
         WebAPI,
-        Full
+        Full,
+        SCHEMA,
+        SCRIPT_RECORDING
     }
 }

@@ -91,6 +91,13 @@ namespace Selvivik.Entities
         WEB_SDK,
         WEB_SDK_Proxy,
         WebServices,
-        WebiFileConnection
+        WebiFileConnection,
+        BrowserOIDC,
+        Database,
+        SeleniumBrowserWithSiteMinder,
+        SeleniumBrowserWithoutSiteMinder,
+        Selenium_Generic,
+        SingleSignOn,
+        Tableau_REST_API
     }
 }

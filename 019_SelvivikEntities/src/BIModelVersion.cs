@@ -17,6 +17,9 @@ namespace Selvivik.Entities
         Twelve_C = 3,
         OBIEE = 4,
         Old = 5,
-        SelfService = 6
+        SelfService = 6,
+        CMC = 7,
+        MSTR_9 = 8,
+        OBIEE12c_v2 = 9
     }
 }

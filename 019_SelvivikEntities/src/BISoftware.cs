@@ -34,6 +34,13 @@ namespace Selvivik.Entities
         ALTERYX,
         CLASSIC,
         LumiraD,
-        QLIK
+        QLIK,
+        HPCC,
+        INSIGHTS,
+        Microsoft,
+        None,
+        QlikView,
+        SSRS_SOAP_5_5,
+        msreports
     }
 }

@@ -12,6 +12,7 @@ namespace Selvivik.Entities
         Instance_New_Sheet,
         Instance_bootstrap,
         both,
-        PDFData
+        PDFData,
+        Offline_Data
     }
 }

@@ -13,6 +13,8 @@ namespace Selvivik.Entities
         [Description("Impersonate User")]
         Impersonate,
         [Description("Act As User")]
-        ActAs
+        ActAs,
+        AccessUsingSapToken,
+        NormalUserName
     }
 }

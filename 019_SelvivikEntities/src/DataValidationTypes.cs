@@ -12,7 +12,8 @@ namespace Selvivik.Entities
         VALUES,
         [Description("CHECKSUM")]
         CHECKSUM,
-        DATARULE
+        DATARULE,
+        RULE_BASED_TABLE
 
 
     }

@@ -75,7 +75,9 @@ namespace Selvivik.Entities
         SAP_BO_4_2_SP_01,
         SBOP_WebServices,
         SDK_Java,
-        WebApi
+        WebApi,
+        SOAP,
+        WSDL
     }
     #endregion
 
@@ -228,7 +230,19 @@ namespace Selvivik.Entities
         mysql = 11,
         MongoDB = 18,
         SFDC = 19,
-        OracleOdbc = 20
+        OracleOdbc = 20,
+        SQLite = 21,
+        OBIEE = 22,
+        CSV = 23,
+        ExternalConnection = 29,
+        H2 = 26,
+        JDBC = 27,
+        ODBC = 28,
+        Redshift = 15,
+        SQLITE64 = 30,
+        SQLITETEMPL = 31,
+        Sybase = 25,
+        TERADATA = 24
     }
     #endregion
 
@@ -265,7 +279,11 @@ namespace Selvivik.Entities
         DB2 = 14,
         REDSHIFT = 15,
         Embedded_DataBase = 16,
-        Advanced_Server = 17
+        Advanced_Server = 17,
+        CSV = 23,
+        File = 32,
+        GENERIC_JDBC = 27,
+        TERADATA = 24
     }
     #endregion    
 
@@ -275,7 +293,8 @@ namespace Selvivik.Entities
         None = 0,
         Version5 = 1,
         Version6 = 2,
-        ObieePS4 = 3
+        ObieePS4 = 3,
+        All = 4
     }
     #endregion
 
@@ -294,7 +313,19 @@ namespace Selvivik.Entities
         /// Order differs from TPType: same-named members have different underlying values, so
         /// convert by name, not by cast.
         /// </summary>
-        Dashboard, BIStressTesting, BIUpgrade, BIReport, BICrossEnvironment, BIPhysicalQuery, SubjectArea, Performance, Security, DataCompare, Rules, TestSuite, Functional, PowerBIReport, PowerBIStress
+        Dashboard, BIStressTesting, BIUpgrade, BIReport, BICrossEnvironment, BIPhysicalQuery, SubjectArea, Performance, Security, DataCompare, Rules, TestSuite, Functional, PowerBIReport, PowerBIStress,
+        JMeter,
+        PowerBIComparison,
+        PowerBICompatibility,
+        PowerBIDependency,
+        PowerBIDevOps,
+        PowerBIEntToUser,
+        PowerBIPerformance,
+        PowerBIRegression,
+        PowerBIReportConversion,
+        PowerBIUsage,
+        PowerBIValidation,
+        SSASValidation
     }
     #endregion
 
@@ -302,7 +333,20 @@ namespace Selvivik.Entities
     public enum TPType
     {
         TestPlan, TestCase, Dashboard, Stress, Upgrade, Report, Catalog, PhysicalQuery, SubjectArea, Performance, Security, DataCompare, Rules, TestSuite, Functional, PowerBIReport, PowerBIStress,
-        MigrationTesting
+        MigrationTesting,
+        DG_APPROVAL,
+        JMeter,
+        PowerBIComparison,
+        PowerBICompatibility,
+        PowerBIDependency,
+        PowerBIDevOps,
+        PowerBIEntToUser,
+        PowerBIPerformance,
+        PowerBIRegression,
+        PowerBIReportConversion,
+        PowerBIUsage,
+        PowerBIValidation,
+        RunMapping
     }
     #endregion
 
@@ -351,7 +395,8 @@ namespace Selvivik.Entities
         Add,
         Update,
         Remove,
-        Get
+        Get,
+        Save
     }
     #endregion
 

@@ -8,5 +8,6 @@ namespace Selvivik.Entities
         INFO,
         WARNING,
         ERROR,
+        SUCCESS
     }
 }

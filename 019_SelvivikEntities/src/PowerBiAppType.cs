@@ -19,7 +19,13 @@ namespace Selvivik.Entities
         BI_POWERBI_FORGO_AUTH_AND_SERVICE_ACCOUNT,
         BI_POWERBI_USER_AUTHENTICATION,
         EMBED,
-        PaginatedReport
+        PaginatedReport,
+        App,
+        Desktop_Server,
+        EmbedBasic,
+        ON_PREMIUM,
+        Private,
+        open
 
     }
     /// <summary>

@@ -22,6 +22,8 @@ namespace Selvivik.ArchitectedInterfaces
         DATACOMPARE,
         BIPublisherTask,
         PowerBI_Get_Visuals,
-        PowerBI_Switch_Report
+        PowerBI_Switch_Report,
+        GetTask,
+        SwitchTask
     }
 }

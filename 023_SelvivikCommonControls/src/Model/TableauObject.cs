@@ -161,7 +161,7 @@ namespace Selvivik.CommonControls.Model
             TableauObject returnVal = null;
 
             // TabObject if model type is Tableau
-            if (biModel.ModelType == BIModelType.TABLEAU)
+            if (biModel.ModelType == BIModelType.Tableau)
             {
                 returnVal = new TableauObject();
                 returnVal.Name = biModel.Name;

@@ -180,17 +180,17 @@ namespace Selvivik.CommonControls.ViewModel {
             if (existingTask != null)
             {
                 String properties = null;
-                if (existingTask.Type ==FunctionalTaskType.OPEN)
+                if (existingTask.Type ==FunctionalTaskType.Open)
                 {
                     OpenTaskModel openTaskModel = (OpenTaskModel)existingTask;
                     properties = JsonConvert.SerializeObject(openTaskModel.Properties);
                 }
-                else if (existingTask.Type ==FunctionalTaskType.GET)
+                else if (existingTask.Type ==FunctionalTaskType.Get)
                 {
                     GetTaskModel openTaskModel = (GetTaskModel)existingTask;
                     properties = JsonConvert.SerializeObject(openTaskModel.Properties);
                 }
-                else if (existingTask.Type == FunctionalTaskType.SWITCH)
+                else if (existingTask.Type == FunctionalTaskType.Switch)
                 {
                     SwitchTaskModel openTaskModel = (SwitchTaskModel)existingTask;
                     properties = JsonConvert.SerializeObject(openTaskModel.Properties);
@@ -736,7 +736,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 bool isConnected = await BIOperationsManager.Instance.CheckConnectionSession(model.BI_Type.softwareType, new List<BIModel>() { model });
                 if (isConnected)
                 {
-                    MetaDataJob viewsJob = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.METADATA };
+                    MetaDataJob viewsJob = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Metadata };
                     dynamic data = await viewsJob.GetData(tcModel);
                     if (data != null)
                     {
@@ -802,7 +802,7 @@ namespace Selvivik.CommonControls.ViewModel {
                     Id = GetTask.Id,
                     Name = "Worksheets",
                     IsSelected = true,
-                    Type = DataOption.WORKSHEETS,
+                    Type = DataOption.Worksheets,
                     ParentTask = GetTask
 
                 };
@@ -998,7 +998,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         taskId = GetTask.SubTaskCollection[0].Id;
                     }
 
-                    List<JobBase> jobs = GetTask.SubTaskCollection.Where(p => !p.Type.Equals(DataOption.TABLEAU_MARKS_SELECTION) && !p.Type.Equals(DataOption.SETTABLE) && !p.Type.Equals(DataOption.WORKSHEET)).ToList();
+                    List<JobBase> jobs = GetTask.SubTaskCollection.Where(p => !p.Type.Equals(DataOption.TABLEAU_MARKS_SELECTION) && !p.Type.Equals(DataOption.SETTABLE) && !p.Type.Equals(DataOption.Worksheet)).ToList();
 
                     if (TaskAssertionsControl == null)
                     {
@@ -1074,7 +1074,7 @@ namespace Selvivik.CommonControls.ViewModel {
                             Id = GetTask.Id,
                             Name = "Worksheets",
                             IsSelected = true,
-                            Type = DataOption.WORKSHEETS,
+                            Type = DataOption.Worksheets,
                             ParentTask = GetTask
 
                         };
@@ -1330,7 +1330,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         {
                             if (page.Selected)
                             {
-                                JobBase worksheetJob = DataJobFactory.CreateJob(DataOption.WORKSHEET);
+                                JobBase worksheetJob = DataJobFactory.CreateJob(DataOption.Worksheet);
                                 worksheetJob.Name = page.Name;
                                 worksheetJob.IsSelected = true;
                                 GetTask.SubTaskCollection.Add(worksheetJob);
@@ -1558,7 +1558,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 }
 
                 FunctionalTestCaseModel tc = Testcase as FunctionalTestCaseModel;
-                IFunctionalTask existingTask = tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Previous_Task_Id && !t.Type.Equals(FunctionalTaskType.SWITCH)).FirstOrDefault();
+                IFunctionalTask existingTask = tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Previous_Task_Id && !t.Type.Equals(FunctionalTaskType.Switch)).FirstOrDefault();
 
                 if (existingTask != null)
                 {
@@ -1682,7 +1682,7 @@ namespace Selvivik.CommonControls.ViewModel {
             {
                 switch (functionalTask.Type)
                 {
-                    case FunctionalTaskType.OPEN:
+                    case FunctionalTaskType.Open:
                         OpenTaskModel openTask = (OpenTaskModel)functionalTask;
                         foreach (JobBase job in openTask.SubTaskCollection.Where(j => j.IsSelected))
                         {
@@ -1695,7 +1695,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         }
                         break;
 
-                    case FunctionalTaskType.GET:
+                    case FunctionalTaskType.Get:
                         GetTaskModel getTask = (GetTaskModel)functionalTask;
                         foreach (JobBase job in getTask.SubTaskCollection.Where(j => j.IsSelected))
                         {
@@ -1714,7 +1714,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         }
                         break;
 
-                    case FunctionalTaskType.SWITCH:
+                    case FunctionalTaskType.Switch:
                         SwitchTaskModel switchTask = (SwitchTaskModel)functionalTask;
                         foreach (JobBase job in switchTask.SubTaskCollection.Where(j => j.IsSelected))
                         {

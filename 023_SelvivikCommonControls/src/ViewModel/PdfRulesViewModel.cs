@@ -634,7 +634,7 @@ namespace Selvivik.CommonControls.ViewModel
                 if (obj != null)
                 {
                     var rule = obj as PdfRuleModel;
-                    if (rule.Type == FunctionalRuleType.PDF)
+                    if (rule.Type == FunctionalRuleType.Pdf)
                     {
                         // The rule is cloned through JSON so that editing does not change the
                         // listed rule until it is saved.

@@ -414,7 +414,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     foreach (ResultDataType o in enumList)
                     {
-                        if (o != ResultDataType.NONE)
+                        if (o != ResultDataType.None)
                         {
                             if (TaskProperties.DataRequestType == o)
                                 _resultSetOptions.Add(new ValueSelectionPair<ResultDataType>

@@ -31,7 +31,7 @@ namespace Selvivik.CommonControls.Views
         /// <summary>
         /// Stays POWERBI unless the caller sets it before Ok is clicked.
         /// </summary>
-        BIModelType _Model_Type = BIModelType.POWERBI;
+        BIModelType _Model_Type = BIModelType.PowerBI;
         public BIModelType Model_Type
         {
             get

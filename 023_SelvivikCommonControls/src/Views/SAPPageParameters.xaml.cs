@@ -30,7 +30,7 @@ namespace Selvivik.CommonControls.Views
         /// <summary>
         /// Stays POWERBI unless the caller sets it before the dialog is used.
         /// </summary>
-        BIModelType _Model_Type = BIModelType.POWERBI;
+        BIModelType _Model_Type = BIModelType.PowerBI;
         public BIModelType Model_Type
         {
             get

@@ -35,7 +35,7 @@ namespace Selvivik.CommonControls.Views
                 _id = value;
             }
         }
-        BIModelType _Model_Type = BIModelType.POWERBI;
+        BIModelType _Model_Type = BIModelType.PowerBI;
         public BIModelType Model_Type
         {
             get

@@ -268,7 +268,7 @@ namespace Selvivik.Controls.ViewModel
                         {
                             // Tableau worksheets and dashboards need Web API access. Without it
                             // the user is alerted and the command stops here.
-                            if (model.ModelType == BIModelType.TABLEAUWORKSHEET || model.ModelType == BIModelType.TABLEAUDASHBOARD)
+                            if (model.ModelType == BIModelType.Tableau_Worksheet || model.ModelType == BIModelType.Tableau_Dashboard)
                             {
                                 if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                 {

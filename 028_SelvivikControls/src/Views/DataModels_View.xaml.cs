@@ -153,7 +153,7 @@ namespace Selvivik.Controls.Views
                     // Snowflake gets only the repository schema name, and its list is replaced
                     // rather than extended. Other types add the repository user name without
                     // duplicates.
-                    if (repository.DBType == SupportedDBType.SQLITE && !users.Contains(db_model_source.Owner_Name))
+                    if (repository.DBType == SupportedDBType.SQLite && !users.Contains(db_model_source.Owner_Name))
                     {
                         users.Add(db_model_source.Owner_Name);
                     }
@@ -173,7 +173,7 @@ namespace Selvivik.Controls.Views
                     // Both branches run the same two-level load: top-level children first, then
                     // each child's own children, each on a worker thread. Only the top-level names
                     // go into the name list.
-                    if (repository.DBType == SupportedDBType.SQLITE)
+                    if (repository.DBType == SupportedDBType.SQLite)
                     {
                         lstOtherPlatFormDBmodelChildren = await Task.Run(() => TreeModelData.Instance.GetDBModelChildrenViews(db_model_source));
                         foreach (var lr in lstOtherPlatFormDBmodelChildren)

@@ -467,7 +467,7 @@ namespace Selvivik.CommonControls.Model.Functional
                     // reference here.
                     _biConnection.tableau_content_url = this.BiObject.Path;
                     var biObject = this.BiObject as TableauObject;
-                    if (biObject.Type == BIModelType.TableauDashboard)
+                    if (biObject.Type == BIModelType.Tableau_Dashboard)
                     {
                         _biConnection.tableau_content_url = this.BiObject.Tag;
                     }

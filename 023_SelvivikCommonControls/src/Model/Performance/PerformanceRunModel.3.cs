@@ -139,7 +139,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     }
                 }
             }
-            else if (this.Model.Model_type == BIModelType.PowerBi)
+            else if (this.Model.Model_type == BIModelType.PowerBI)
             {
                 // The javascript format reuses the same content-url and query steps as the Tableau
                 // branch.

@@ -751,7 +751,7 @@ namespace Selvivik.CommonControls.Model.Report
                 
                 sheetModel.Image = "/Selvivik.Controls;component/Resources/Icons/table.gif";
                 sheetModel.Paths = model.Paths + "/" + name;
-                sheetModel.ModelType = BIModelType.Worksheet;
+                sheetModel.ModelType = BIModelType.WorkSheet;
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     sheetModel.ContextMenuCollection = model.GetMenuItems(sheetModel);

@@ -387,7 +387,7 @@ namespace Selvivik.CommonControls.Model.Report
                         REPORTXML_BENCHMARK_STATUS = EStatus.Pass;
                         ReportXML_benchmarkResult = string.Empty;
                     }
-                    else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.QLIKVIEW)
+                    else if (BIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.QlikView)
                     {
                         REPORTXML_BENCHMARK_STATUS = EStatus.Pass;
                         ReportXML_benchmarkResult = string.Empty;
@@ -531,7 +531,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             string URL = string.Empty;
             string reportFoder = string.Empty;
-            if (bIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.QLIKVIEW)
+            if (bIModel.BI_Type.softwareType == Selvivik.Entities.BISoftware.QlikView)
             {
                 reportFoder = ReportPath.Trim().TrimStart(new char[] { '/' });
             }

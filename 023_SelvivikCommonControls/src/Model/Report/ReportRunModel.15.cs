@@ -71,7 +71,7 @@ namespace Selvivik.CommonControls.Model.Report
                         flag = false;
                     }
                 }
-                else if (this.Model.ModelType != BIModelType.csv && !this.Model.SelectedFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
+                else if (this.Model.ModelType != BIModelType.Csv && !this.Model.SelectedFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (this.Model.BenchmarkData == null || this.Model.BenchmarkData.Length <= 0)
                     {
@@ -185,7 +185,7 @@ namespace Selvivik.CommonControls.Model.Report
                 // A DATA report whose model type is csv fails this test. It falls into the else
                 // branch and is compared as a spreadsheet, because its format is not exactly
                 // "PDF".
-                if (this.Model.SelectedFormat.ToUpper().Equals("DATA") && this.Model.ModelType != BIModelType.csv)
+                if (this.Model.SelectedFormat.ToUpper().Equals("DATA") && this.Model.ModelType != BIModelType.Csv)
                 {
                     Selvivik.Data.Csv csv = new Selvivik.Data.Csv();
 

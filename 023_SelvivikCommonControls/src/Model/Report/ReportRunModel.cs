@@ -29,7 +29,7 @@ namespace Selvivik.CommonControls.Model.Report
             Settings = settings;
             final_runStatus = EStatus.Running;
             RunStatus = EStatus.Running;
-            if (Model.ModelType == BIModelType.TABLEAU)
+            if (Model.ModelType == BIModelType.Tableau)
             {
                 SheetsModelRunCollection.ToList().ForEach(r =>
                 {
@@ -83,7 +83,7 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         Selvivik.CommonControls.ViewModel.RunHistoryViewModel.ReportUpdateTestCaseRun(this, Test_Plan.BIModel, Test_Plan);
                     }
-                    if ((Model.ModelType == BIModelType.TABLEAU) && Model.SelectedFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
+                    if ((Model.ModelType == BIModelType.Tableau) && Model.SelectedFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
                     {                        
                         foreach (ReportRunModel sheet in this.SheetsModelRunCollection)
                         {                          

@@ -597,7 +597,7 @@ namespace Selvivik.CommonControls.Model.Stress
         public StressModel()
         {
             ReportTypeCollection.Clear();
-            ReportTypeCollection.Add(BIModelType.PDF);
+            ReportTypeCollection.Add(BIModelType.Pdf);
             ReportTypeCollection.Add(BIModelType.IMAGE);
             ReportTypeCollection.Add(BIModelType.DYNAMIC_HTML);
             ReportTypeCollection.Add(BIModelType.STATIC_HTML);

@@ -296,7 +296,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // not inside a try block.
                         PreRunModel.Data = File.ReadAllBytes(TempFile);
                     }
-                    else if (this.Model.SelectedFormat.ToUpper().Trim() != "DATA" && this.Model.ModelType == BIModelType.Tableau || this.Model.SelectedFormat.ToUpper().Trim() != "DATA" && this.Model.ModelType == BIModelType.Report || this.Model.ModelType == BIModelType.Tableau_Cloud)
+                    else if (this.Model.SelectedFormat.ToUpper().Trim() != "DATA" && this.Model.ModelType == BIModelType.Tableau || this.Model.SelectedFormat.ToUpper().Trim() != "DATA" && this.Model.ModelType == BIModelType.Report || this.Model.ModelType == BIModelType.TableauCloud)
                     {
 
                         // Only selected filters with a non-empty value are appended, as

@@ -253,7 +253,7 @@ namespace Selvivik.CommonControls.Views.PowerBI
                     return;
                 }
 
-                else if (model.ModelType == BIModelType.Workspace && model.BI_Type.softwareType == BISoftware.POWER_BI)
+                else if (model.ModelType == BIModelType.WorkSpace && model.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     bIModels = await System.Threading.Tasks.Task.Run<List<BIModel>>(() => Selvivik.Data.PowerBIServiceContext.Instance.GetBIModelChildren(model, null, null));
                     if (bIModels != null && bIModels.Count > 0)

@@ -425,7 +425,7 @@ namespace Selvivik.TestPlans.ViewModel
                 dtSrc = new DataTable();
                 DataSet dsTargetSqlLite = new DataSet();
                 string sCnt = "0";
-                if (SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLITE || SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLITETEMPL)
+                if (SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLite || SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLITETEMPL)
                 {
                     // The count comes from the run's own SQLite file for SQLite repositories, and
                     // from the repository connection for every other type.
@@ -453,7 +453,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
 
 
-                if (SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLITE || SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLITETEMPL)
+                if (SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLite || SelectedRun_Model.Model.BIModel.Repository.DBType == SupportedDBType.SQLITETEMPL)
                 {
                     dsTargetSqlLite = ExceuteSQLLIteQuery(this.Test_Plan, this.SelectedRun_Model, "Select Count(*) as cnt from " + SelectedRun_Model.Target_Table_Name);
                 }

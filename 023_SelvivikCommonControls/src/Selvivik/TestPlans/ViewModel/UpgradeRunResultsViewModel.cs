@@ -399,7 +399,7 @@ namespace Selvivik.TestPlans.ViewModel
                 string Cnt = "0";
                 // SQLite repositories are read from the local per-test-case file; every other
                 // DBType goes through the registered database.
-                if (SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLITE || SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLITE64)
+                if (SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLite || SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLITE64)
                 {
                     // The table name is put into the SQL text exactly as stored, with no quoting.
                     dt_source = ExceuteSQLLIteQuery(Test_Plan, SelectedRun_Model, "Select Count(*) as cnt from " + SelectedRun_Model.Source_Table_Name);
@@ -419,7 +419,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Run_Status.SourceCount = Int32.Parse(Cnt);
                     }
                 }
-                if (SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLITE || SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLITE64)
+                if (SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLite || SelectedRun_Model.Model.ConnectionOneModel.Repository.DBType == SupportedDBType.SQLITE64)
                 {
                     dt_source = ExceuteSQLLIteQuery(Test_Plan, SelectedRun_Model, "Select Count(*) as cnt from " + SelectedRun_Model.Target_Table_Name);
                 }
