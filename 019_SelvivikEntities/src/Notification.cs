@@ -15,7 +15,9 @@ namespace Selvivik.Entities
             [Description("All Notifications")]
             AllNotifications,
             [Description("Failures Only")]
-            FailuresOnly
+            FailuresOnly,
+            SubscriptionType,
+            NotificationType
         };
 
         /// <summary>

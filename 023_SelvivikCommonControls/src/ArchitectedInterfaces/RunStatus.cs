@@ -34,6 +34,14 @@ namespace Selvivik.ArchitectedInterfaces
         NoDifferencesFound,
         DatapassedIssueFound,
         DatapassednoIssueFound,
-        FILE_OR_LOCATION_NOT_VALID
+        FILE_OR_LOCATION_NOT_VALID,
+        Access_Denied,
+        BUG,
+        EXCEPTION,
+        FailedAsWarning,
+        Missing,
+        Missing_Model,
+        NA,
+        TOKEN_GENERATION_FAILED
     }
 }

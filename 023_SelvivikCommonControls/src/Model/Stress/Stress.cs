@@ -18,7 +18,8 @@ namespace Selvivik.CommonControls.Model.Stress
         WebResponseDetails,
         BytesPerSec,
         WebResponseCodes,
-        LoginTimeOuts
+        LoginTimeOuts,
+        Run
     }
 
     /// <summary>
