@@ -227,7 +227,6 @@ namespace Selvivik.Entities
         TableauPDF,
         TableauPage,
         TableauReports,
-        TableauViews,
         TableauWebDataConnector,
         Tableau_2020_4_Dashboard,
         Tableau_Cloud_Coin,

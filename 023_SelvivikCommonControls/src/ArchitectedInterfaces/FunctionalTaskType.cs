@@ -22,8 +22,6 @@ namespace Selvivik.ArchitectedInterfaces
         DATACOMPARE,
         BIPublisherTask,
         PowerBI_Get_Visuals,
-        PowerBI_Switch_Report,
-        GetTask,
-        SwitchTask
+        PowerBI_Switch_Report
     }
 }

@@ -312,7 +312,7 @@ namespace Selvivik.CommonControls.ViewModel
                             if (CurrentJob.ParentTask != null && !string.IsNullOrEmpty(CurrentJob.ParentTask.Id))
                             {
                                 var task = functionalTC.SelectedTasksCollection.Where(t => t.Id == CurrentJob.ParentTask.Id).FirstOrDefault();
-                                if (task.Type == FunctionalTaskType.GetTask)
+                                if (task.Type == FunctionalTaskType.Get)
                                 {
                                     // Swaps in the task's own busy model, so the finally block in
                                     // BenchmarkDataAction clears that task's indicator rather than
@@ -323,7 +323,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     // called.
                                     errorString = await task.Execute_Mandatory(false, true);
                                 }
-                                else if (task.Type == FunctionalTaskType.SwitchTask)
+                                else if (task.Type == FunctionalTaskType.Switch)
                                 {
                                     BusyModel = (task as SwitchTaskModel).BusyModel;
                                     errorString = await task.Execute_Mandatory(false, true);
@@ -524,14 +524,14 @@ namespace Selvivik.CommonControls.ViewModel
                                 // This message is set on the view model's own busy model, which is
                                 // replaced just below by the task's model.
                                 BusyModel.SetBusyIndicator(true, "Executing Mandatory...");
-                                if (task.Type == FunctionalTaskType.GetTask)
+                                if (task.Type == FunctionalTaskType.Get)
                                 {
                                     // The finally block in AssertDataAction then clears the task's
                                     // indicator.
                                     BusyModel = (task as GetTaskModel).BusyModel;
                                     errorString = await task.Execute_Mandatory(false, true);
                                 }
-                                else if (task.Type == FunctionalTaskType.SwitchTask)
+                                else if (task.Type == FunctionalTaskType.Switch)
                                 {
                                     BusyModel = (task as SwitchTaskModel).BusyModel;
                                     errorString = await task.Execute_Mandatory(false, true);

@@ -214,7 +214,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             {
                                 // Tableau builds a URL only for views and workbooks. The site name
                                 // is taken from the same account that is used to log in.
-                                if (Model_type == BIModelType.TableauViews || Model_type == BIModelType.TableauWorkbook)
+                                if (Model_type == BIModelType.TableauView || Model_type == BIModelType.TableauWorkbook)
                                 {
                                     url = GetTableauParameters(settings.AdminUser, settings, userName);
                                 }
@@ -227,7 +227,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                 if (parameters != null && !string.IsNullOrEmpty(userName))
                                 {
 
-                                    if (Model_type == BIModelType.TableauViews || Model_type == BIModelType.TableauWorkbook)
+                                    if (Model_type == BIModelType.TableauView || Model_type == BIModelType.TableauWorkbook)
                                     {
                                         url = GetTableauParameters(parameters.BIModel, settings, userName);
                                     }
@@ -238,7 +238,7 @@ namespace Selvivik.CommonControls.Model.Stress
                             }
                             else
                             {
-                                if (Model_type == BIModelType.TableauViews || Model_type == BIModelType.TableauWorkbook)
+                                if (Model_type == BIModelType.TableauView || Model_type == BIModelType.TableauWorkbook)
                                 {
                                     url = GetTableauParameters(parameters.BIModel, settings, userName);
                                 }
@@ -576,7 +576,7 @@ namespace Selvivik.CommonControls.Model.Stress
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
-                            if (Model_type == BIModelType.TableauViews || Model_type == BIModelType.TableauWorkbook)
+                            if (Model_type == BIModelType.TableauView || Model_type == BIModelType.TableauWorkbook)
                             {
                                 // An HTML Tableau render needs a second "bootstrap session"
                                 // request. Its address is built from the server root, the optional
@@ -605,7 +605,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                     domain = domain + "vizql/";
                                     string workBookName = string.Empty;
                                     string viewName = this.PageName;
-                                    if (Model_type == BIModelType.TableauViews)
+                                    if (Model_type == BIModelType.TableauView)
                                     {
                                         if (!string.IsNullOrEmpty(this.tableau_content_url))
                                         {
@@ -801,7 +801,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                         // leaves it empty, and the page name is used instead.
                                         var tree_coll = TreeModelData.Instance.GetUserCollection(BIModel.Mapping);
                                         var userNode = tree_coll.Where(u => u.ActualUserName == BIModel.ActualUserName).FirstOrDefault();
-                                        var objNode = userNode.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauViews) && p.tableau_content_url.Equals(this.tableau_content_url)).FirstOrDefault();
+                                        var objNode = userNode.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView) && p.tableau_content_url.Equals(this.tableau_content_url)).FirstOrDefault();
                                         tab_Name = objNode.Tab_Name;
                                     }
                                     catch
