@@ -12,8 +12,7 @@ namespace Selvivik.Entities
         VALUES,
         [Description("CHECKSUM")]
         CHECKSUM,
-        DATARULE,
-        RULE_BASED_TABLE
+        DATARULE
 
 
     }
