@@ -41,6 +41,10 @@ namespace Selvivik.ArchitectedInterfaces
         BUG,
         Missing,
         TOKEN_GENERATION_FAILED,
-        QUEUED
+        QUEUED,
+        Access_Denied,
+        EXCEPTION,
+        FailedAsWarning,
+        Missing_Model
     }
 }
