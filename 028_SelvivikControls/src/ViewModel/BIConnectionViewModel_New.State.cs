@@ -2,6 +2,7 @@ using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data;
 using Selvivik.Entities;
+using System.Windows;
 
 namespace Selvivik.Controls.ViewModel
 {
@@ -18,6 +19,38 @@ namespace Selvivik.Controls.ViewModel
             {
                 _selectedConnectionType = value;
                 OnPropertyChanged(() => SelectedConnectionType);
+            }
+        }
+
+        private bool _isNew;
+        private Visibility _usageTrackingVisibility;
+        private Visibility _buttonsVisibility;
+        private Visibility _powerBI_Save_Visibility;
+
+        /// <summary>
+        /// Shows the single sign-on template choice; hidden for the connection kinds that log in
+        /// without it.
+        /// </summary>
+        public Visibility Sso_template_Visibility
+        {
+            get { return _Sso_template_Visibility; }
+            set
+            {
+                _Sso_template_Visibility = value;
+                OnPropertyChanged(() => Sso_template_Visibility);
+            }
+        }
+
+        /// <summary>
+        /// Shows the save button of the Power BI connection page.
+        /// </summary>
+        public Visibility PowerBI_Save_Visibility
+        {
+            get { return _powerBI_Save_Visibility; }
+            set
+            {
+                _powerBI_Save_Visibility = value;
+                OnPropertyChanged(() => PowerBI_Save_Visibility);
             }
         }
 

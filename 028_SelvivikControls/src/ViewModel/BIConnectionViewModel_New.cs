@@ -373,7 +373,7 @@ namespace Selvivik.Controls.ViewModel
                 bool isAccessToken = connectionType == BIConnectionType.Tableau_REST_API;             
                            
                 List<TableauVersionInfo> versionsList = await KWBiDataExtractor.FetchApiVersionsInfo(BIConnection.Url,
-                                                                BIConnection.Username, 
+                                                                BIConnection.UserName, 
                                                                 BIConnection.Password, 
                                                                 BIConnection.Client_id, 
                                                                 BIConnection.Provider_id, 
