@@ -8,6 +8,19 @@ namespace Selvivik.Controls.ViewModel
     /// </summary>
     public partial class BIConnectionViewModel_New
     {
+        public BIConnectionViewModel_New()
+        {
+        }
+
+        /// <summary>
+        /// A wizard for the given connection, new or to edit, made by the view that shows it.
+        /// </summary>
+        public BIConnectionViewModel_New(BIModel connectionModel)
+        {
+            if (connectionModel != null)
+                OpenConnection(connectionModel);
+        }
+
         public void OnViewModelLoaded()
         {
             LoadConnection();
@@ -28,8 +41,12 @@ namespace Selvivik.Controls.ViewModel
             if (Current_Parameters == null || !Current_Parameters.Parameters.ContainsKey("BI_ConnectionObject"))
                 return;
             var model = Current_Parameters.Parameters["BI_ConnectionObject"] as BIModel;
-            if (model == null)
-                return;
+            if (model != null)
+                OpenConnection(model);
+        }
+
+        private void OpenConnection(BIModel model)
+        {
             // The wizard edits its own copy; the connection it was opened with keeps its values
             // (and gives a new connection its repository).
             ParentBIConnection = model;
