@@ -21,6 +21,7 @@ namespace Selvivik.Entities
         private bool _hasChildren;
         private bool _isETLModel;
         private bool _isWorkschemaConnection;
+        private bool _isEnabled;
         private int _dataModelId;
         private string _dataModelXml;
         private string _image;
@@ -50,6 +51,8 @@ namespace Selvivik.Entities
         public bool IsETLModel { get { return _isETLModel; } set { _isETLModel = value; OnPropertyChanged(() => IsETLModel); } }
 
         public bool IsWorkschemaConnection { get { return _isWorkschemaConnection; } set { _isWorkschemaConnection = value; OnPropertyChanged(() => IsWorkschemaConnection); } }
+
+        public bool IsEnabled { get { return _isEnabled; } set { _isEnabled = value; OnPropertyChanged(() => IsEnabled); } }
 
         public int DataModelId { get { return _dataModelId; } set { _dataModelId = value; OnPropertyChanged(() => DataModelId); } }
 
