@@ -12,6 +12,7 @@ namespace Selvivik.CommonControls.RunHistory
     using Selvivik.Data;
     using Selvivik.Entities;
     using EStatus = Selvivik.CommonControls.Model.Stress.EStatus;
+    using RunStatus = Selvivik.Entities.RunStatus;
     using Newtonsoft.Json;
     using System;
     using System.Collections.ObjectModel;

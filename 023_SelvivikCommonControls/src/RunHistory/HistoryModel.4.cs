@@ -17,6 +17,8 @@ using Selvivik.Common.Configuration;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.Entities.EStatus;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.CommonControls.RunHistory
 {
