@@ -394,7 +394,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                     // Paramvalues is an out argument, so the service can rewrite
                                     // the parameter string. It is stored back into this.Parameters
                                     // below, and later runs send the updated values.
-                                    report_data = Selvivik.Data.CognosServiceContext.Instance.GetHTMLReportDocumentData(BIModel, this.PagePath, this.SAP_REPORT_CUID, out Paramvalues, this.TimeOut, out ignore_time, Is_New, this.SelectedFormat);
+                                    report_data = Selvivik.Data.CognosServiceContext.Instance.GetHTMLReportDocumentData(BIModel, this.PagePath, this.SAP_REPORT_CUID, ref Paramvalues, this.TimeOut, ref ignore_time, Is_New, this.SelectedFormat);
                                     if (report_data != null && report_data.Length > 0)
                                     {
                                         webResponseModel.StatusCode = "Pass";
@@ -446,7 +446,7 @@ namespace Selvivik.CommonControls.Model.Stress
                                     // script_string is filled here as an out value. The HTML
                                     // bootstrap step later appends it to the session URL, so this
                                     // call must run before that step.
-                                    report_data = Selvivik.Data.TableauServiceContext.Instance.GetHTMLReportDocumentData(parameters.BIModel, url, this.TimeOut, ck, out script_string, false);
+                                    report_data = Selvivik.Data.TableauServiceContext.Instance.GetHTMLReportDocumentData(parameters.BIModel, url, this.TimeOut, ck, ref script_string, false);
                                     if (report_data != null && report_data.Length > 0)
                                     {
                                         webResponseModel.StatusCode = "Pass";
