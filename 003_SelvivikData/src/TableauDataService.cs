@@ -719,7 +719,7 @@ namespace Selvivik.Data
                     {
                         Stopwatch stopWatch = new Stopwatch();
                         stopWatch.Start();
-                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, usePooling: true))
+                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, useSinglePool: true))
                         {
                             bool isLoggedIn;
                             if (usePooling)
@@ -1803,7 +1803,7 @@ namespace Selvivik.Data
                         AutoResetEvent waitHandle = new AutoResetEvent(false);
                         int browserTimeout = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out browserTimeout);
-                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, usePooling: true))
+                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, useSinglePool: true))
                         {
                             DataSet dataSet = new DataSet();
                             dataSet.Tables.Add(executionSteps);
@@ -1916,7 +1916,7 @@ namespace Selvivik.Data
                         AutoResetEvent waitHandle = new AutoResetEvent(false);
                         int browserTimeout = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out browserTimeout);
-                        using (manager = new AutomationManager(browserProperties, waitHandle, null, usePooling: true))
+                        using (manager = new AutomationManager(browserProperties, waitHandle, null, useSinglePool: true))
                         {
                             DataSet dataSet = new DataSet();
                             dataSet.Tables.Add(executionSteps);

@@ -120,6 +120,10 @@ namespace Selvivik.Entities
 
             Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
         }
+        // The OBIEE callers name the fourth argument debug and the seventh isOBIPSelenium; they stand
+        // where usePooling and is_obiee stand above.
+        public AutomationManager(string poolKey, Common.Browser browserType, int seleniumtimeout, bool debug, AutoResetEvent waitHandle, string con_name, bool isOBIPSelenium)
+            : this(poolKey, browserType, seleniumtimeout, debug, waitHandle, con_name, isOBIPSelenium, null) { }
         public AutomationManager(BrowserProperties properties, AutoResetEvent waitHandle, Selvivik.Common.DelegateFactory.PostMessageDelegate logCallBack = null, bool useSinglePool = true)
         {
             Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "Constructor Entry: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);

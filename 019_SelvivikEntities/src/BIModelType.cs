@@ -129,6 +129,10 @@ namespace Selvivik.Entities
         WebiFileConnection,
         WidgetPage,
         WorkSheet,
-        WorkSpace
+        WorkSpace,
+        Tableau9,
+        Tableau10,
+        Tableau2018,
+        TableauServer_TabAuto_DataAPI
     }
 }

@@ -228,7 +228,9 @@ namespace Selvivik.Entities
         mysql = 11,
         MongoDB = 18,
         SFDC = 19,
-        OracleOdbc = 20
+        OracleOdbc = 20,
+        SQLite = 21,
+        OBIEE = 22
     }
     #endregion
 

@@ -37,6 +37,8 @@ namespace BusinessObjects.DSWS.BIPlatform
         public string CUID { get; set; }
         public string Name { get; set; }
         public string ParentCUID { get; set; }
+        public string Description { get; set; }
+        public string Kind { get; set; }
     }
 
     public class Folder

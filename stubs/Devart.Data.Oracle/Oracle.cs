@@ -67,6 +67,8 @@ namespace Devart.Data.Oracle
         public new OracleParameter this[string name] { get => items[IndexOf(name)]; set => items[IndexOf(name)] = value; }
         public OracleParameter Add(OracleParameter p) { items.Add(p); return p; }
         public OracleParameter Add(string name, OracleDbType type) => Add(new OracleParameter(name, type));
+        // A value given here (an array for array binding) is the parameter's value.
+        public OracleParameter Add(string name, object value) => Add(new OracleParameter { ParameterName = name, Value = value });
         public override int Add(object value) { items.Add((OracleParameter)value); return items.Count - 1; }
         public override void AddRange(Array values) { foreach (var v in values) Add(v); }
         public override void Clear() => items.Clear();

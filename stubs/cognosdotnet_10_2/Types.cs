@@ -21,11 +21,12 @@ namespace cognosdotnet_10_2
 
     public enum orderEnum { ascending, descending }
     public class sort { public orderEnum order { get; set; } public propEnum propName { get; set; } }
-    public class queryOptions { public int maxDataBytes { get; set; } public DateTime asOf { get; set; } }
+    public class queryOptions { public string maxDataBytes { get; set; } public DateTime asOf { get; set; } }
 
     public enum classEnum { account, folder, group, output, package, query, report, role }
     public class classEnumProp { public classEnum value { get; set; } }
     public class stringProp { public string value { get; set; } }
+    public class base64BinaryProp { public byte[] value { get; set; } }
     public class tokenProp { public string value { get; set; } }
     public class dateTimeProp { public DateTime value { get; set; } }
     public class storeID { public string Value { get; set; } }
@@ -43,7 +44,7 @@ namespace cognosdotnet_10_2
     public class account : baseClass { }
     public class group : baseClass { public searchPathMultipleObjectArrayProp members { get; set; } }
     public class role : baseClass { public searchPathMultipleObjectArrayProp members { get; set; } }
-    public class output : baseClass { public stringProp format { get; set; } }
+    public class output : baseClass { public stringProp format { get; set; } public base64BinaryProp data { get; set; } }
 
     public enum runOptionEnum
     {

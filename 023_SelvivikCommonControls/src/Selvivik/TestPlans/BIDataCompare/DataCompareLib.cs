@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             bool IsSuccess = false;
             try
             {
-                if (repository.DBType == SupportedDBType.SQLLITE || repository.DBType == SupportedDBType.OBIEE)
+                if (repository.DBType == SupportedDBType.SQLite || repository.DBType == SupportedDBType.OBIEE)
                 {
                     string file_path_test_plan = Path.Combine(ConfigurationHelper.AppDirectory, "Database", "SelvivikSQLLite" + testPlanId + "_" + testCaseId + ".db").ToString();
                     string string_connection = "Data Source=" + file_path_test_plan.ToString() + ";Version=3;New=False;Compress=True;";
@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIDataCompare
         {
             try
             {
-                if (repository.DBType == SupportedDBType.SQLLITE || repository.DBType == SupportedDBType.OBIEE)
+                if (repository.DBType == SupportedDBType.SQLite || repository.DBType == SupportedDBType.OBIEE)
                 {
                     string file_path_test_plan = Path.Combine(ConfigurationHelper.AppDirectory, "Database", "SelvivikSQLLite" + testPlanId + "_" + testCaseId + ".db").ToString();
                     string string_connection = "Data Source=" + file_path_test_plan.ToString() + ";Version=3;New=False;Compress=True;";
@@ -238,7 +238,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                         END;", tableToDropped);
                     break;
 
-                case SupportedDBType.SQLLITE:
+                case SupportedDBType.SQLite:
                     ddl = string.Format("DROP TABLE IF EXISTS {0}", tableToDropped);
                     break;
 
@@ -1319,7 +1319,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             {
                 url = url + "?Go&Path=" + Uri.EscapeDataString(reportpath.Trim().TrimEnd(new char[] { '/' }));
             }
-            if (bIModel.ModelVersion == SupportedBIVersion.OBIEE)
+            if (bIModel.ModelVersion == BIModelVersion.OBIEE)
             {
                 if (bIModel.IsImpersonate)
                 {
