@@ -404,28 +404,18 @@ namespace Selvivik.Data
         /// </summary>
         public async Task<byte[]> Export_Paginated_Report(Guid reportId, Guid groupId, string format_type, int pollingtimeOutInMinutes, CancellationToken token, BIModel model, List<EffectiveIdentity> UsersRoleList = null, bool ApplyIdentities = false)
         {
-            PowerBIClient pbiClient = await this.GetPowerBiClient(model);
-
-            // Export the report to file
-            Export exportedFile = await this.ExportReport(reportId, groupId, format_type, pollingtimeOutInMinutes, token, pbiClient, null, null, false, UsersRoleList, ApplyIdentities: ApplyIdentities);
-
-            // Save the file to disk
-            return this.ReadFully(exportedFile.FileStream);
+            // Export the report to file (PDF, as every caller asks)
+            return await this.ExportReport_PaginatedReport(reportId, groupId, pollingtimeOutInMinutes, token, model, UsersRoleList, ApplyIdentities);
         }
 
 
         /// <summary>
-        /// Bookmark, identity and page-name options are passed straight through to ExportReport.
+        /// Bookmark, identity and page-name options are passed straight through to ExportReport_PaginatedReport.
         /// </summary>
         public async Task<byte[]> ExportPowerBIReport(Guid reportId, Guid groupId, string format_type, int pollingtimeOutInMinutes, CancellationToken token, BIModel model, string BookmarkState = null, string BookmarkName = null, bool ApplyBookmark = false, List<EffectiveIdentity> UsersRoleList = null, bool ApplyIdentities = false, string PageNames = null)
         {
-            PowerBIClient pbiClient = await this.GetPowerBiClient(model);
-
-            // Export the report to file
-            Export exportedFile = await this.ExportReport(reportId, groupId, format_type, pollingtimeOutInMinutes, token, pbiClient, BookmarkState, BookmarkName, ApplyBookmark, UsersRoleList, ApplyIdentities, pageNames: PageNames);
-
-            // Save the file to disk
-            return this.ReadFully(exportedFile.FileStream);
+            // Export the report to file (PDF, as every caller asks)
+            return await this.ExportReport_PaginatedReport(reportId, groupId, pollingtimeOutInMinutes, token, model, PageNames, BookmarkState, BookmarkName, ApplyBookmark, UsersRoleList, ApplyIdentities);
         }
 
         /// <summary>
