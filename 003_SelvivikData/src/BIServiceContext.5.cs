@@ -68,7 +68,7 @@ namespace Selvivik.Data
                     else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumHeadless)
                     {
                         var diffSec = 0.0;
-                        var seleniumSessionCreated = Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
+                        Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
                         var cookieContainer = DuplicateCookieChecker(model);
                         WebCatalogService.CookieContainer = cookieContainer;
                     }
@@ -124,7 +124,7 @@ namespace Selvivik.Data
                     else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumHeadless)
                     {
                         var diffSec = 0.0;
-                        var seleniumSessionCreated = Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
+                        Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
                         var cookieContainer = DuplicateCookieChecker(model);
                         WebCatalogService.CookieContainer = cookieContainer;
 
@@ -218,7 +218,7 @@ namespace Selvivik.Data
                 else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumHeadless)
                 {
                     var diffSec = 0.0;
-                    var seleniumSessionCreated = Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
+                    Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
                     var cookieContainer = DuplicateCookieChecker(model);
                     securityService.CookieContainer = cookieContainer;
                 }
@@ -292,7 +292,7 @@ namespace Selvivik.Data
                 else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumHeadless)
                 {
                     var diffSec = 0.0;
-                    var seleniumSessionCreated = Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
+                    Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
                     var cookieContainer = DuplicateCookieChecker(model);
                     securityService12c.CookieContainer = cookieContainer;
                 }
@@ -369,7 +369,7 @@ namespace Selvivik.Data
                     else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumHeadless)
                     {
                         var diffSec = 0.0;
-                        var seleniumSessionCreated = Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
+                        Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
                         var cookieContainer = DuplicateCookieChecker(model);
                         securityService.CookieContainer = cookieContainer;
                     }
@@ -422,7 +422,7 @@ namespace Selvivik.Data
                     else if (model.BI_Conn_Type == BIConnectionType.Selenium || model.BI_Conn_Type == BIConnectionType.SeleniumHeadless)
                     {
                         var diffSec = 0.0;
-                        var seleniumSessionCreated = Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
+                        Cookie_Container.CheckSeleniumConnection(model, ref diffSec,true,false,false);
                         var cookieContainer = DuplicateCookieChecker(model);
                         securityService.CookieContainer = cookieContainer;
                     }

@@ -580,7 +580,7 @@ namespace Selvivik.Data
                             model1.Type_Specified = Parameter.typeSpecified;
 
                             string Id = "";
-                            var values = GetPromptData(model, docUID, model1.Prompt_Label, timeout, ref Id);
+                            var values = GetPromptData(model, docUID, model1.Prompt_Label, timeout, out Id);
                             model1.Id = Id;
                             model1.Prompt_Data = values;
                             model1.Prompt_Caption = Parameter.caption;

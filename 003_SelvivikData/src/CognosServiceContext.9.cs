@@ -328,7 +328,7 @@ namespace Selvivik.Data
                         string id = "";
                         // GetPromptData makes a separate call per prompt, so the total time grows
                         // with the number of prompts.
-                        parmValueItem[] values = GetPromptData(model, docUID, CogApply.Prompt_Label, timeout, ref id);
+                        parmValueItem[] values = GetPromptData(model, docUID, CogApply.Prompt_Label, timeout, out id);
                         CogApply.Id = id;
 
                         CogApply.Prompt_Data = values;

@@ -47,7 +47,7 @@ namespace cognosdotnet_10_2
     }
 
     public class cookieVar { public string name { get; set; } public string value { get; set; } }
-    public class setCookieVar : cookieVar { public string domain { get; set; } public string path { get; set; } }
+    public class setCookieVar : cookieVar { public string domain { get; set; } public string path { get; set; } public bool secure { get; set; } }
     public class CAM { public CAMPassport CAMPassport { get; set; } }
     public class CAMPassport { public string id { get; set; } }
 

@@ -21,7 +21,7 @@ namespace cognosdotnet_10_2
 
     public enum orderEnum { ascending, descending }
     public class sort { public orderEnum order { get; set; } public propEnum propName { get; set; } }
-    public class queryOptions { public string maxDataBytes { get; set; } public DateTime asOf { get; set; } }
+    public class queryOptions { public string maxDataBytes { get; set; } public DateTime? asOf { get; set; } }
 
     public enum classEnum { account, folder, group, output, package, query, report, role }
     public class classEnumProp { public classEnum value { get; set; } }
@@ -100,7 +100,7 @@ namespace cognosdotnet_10_2
     public class asynchReply
     {
         public asynchReplyStatusEnum status { get; set; }
-        public asynchRequest primaryRequest { get; set; }
+        public reportPrimaryRequest primaryRequest { get; set; }
         public asynchSecondaryRequest[] secondaryRequests { get; set; }
         public asynchDetail[] details { get; set; }
     }
@@ -110,6 +110,6 @@ namespace cognosdotnet_10_2
     public class asynchDetailParameterValues : asynchDetail { public parameterValue[] parameters { get; set; } }
     public class asynchDetailParameters : asynchDetail { public baseParameter[] parameters { get; set; } }
     public class asynchDetailReportOutput : asynchDetail { public string[] outputPages { get; set; } }
-    public class asynchDetailReportMetadata : asynchDetail { }
-    public class asynchDetailReportValidation : asynchDetail { }
+    public class asynchDetailReportMetadata : asynchDetail { public xmlEncodedXML metadata { get; set; } }
+    public class asynchDetailReportValidation : asynchDetail { public xmlEncodedXML queryInfo { get; set; } }
 }
