@@ -441,6 +441,16 @@ namespace Selvivik.Data
             return connected;
         }
 
+        /// <summary>
+        /// CheckBISessionNormal on the thread pool, with the common time-out of the configuration.
+        /// </summary>
+        public async System.Threading.Tasks.Task<bool> CheckBISession(List<BIModel> biModels)
+        {
+            int timeout = 0;
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
+            return await System.Threading.Tasks.Task.Run(() => CheckBISessionNormal(biModels, timeout));
+        }
+
         public baseClass[] getReports(contentManagerService1 _cmService, string _path, string _package)
         {
             // The numeric casts choose extra properties by their enum value, so this list depends
