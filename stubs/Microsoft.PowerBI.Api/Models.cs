@@ -13,11 +13,11 @@ namespace Microsoft.PowerBI.Api.Models
     public class ODataResponseListCapacity : ODataResponseList<Capacity> { }
     public class ODataResponseListDashboard : ODataResponseList<Dashboard> { }
 
-    public class Report { public Guid Id { get; set; } public string Name { get; set; } public string ReportType { get; set; } public string DatasetId { get; set; } }
-    public class Page { public string Name { get; set; } public string DisplayName { get; set; } }
+    public class Report { public Guid Id { get; set; } public string Name { get; set; } public string ReportType { get; set; } public string DatasetId { get; set; } public string WebUrl { get; set; } public string EmbedUrl { get; set; } }
+    public class Page { public string Name { get; set; } public string DisplayName { get; set; } public int? Order { get; set; } }
     public class Dataset { public string Id { get; set; } public string Name { get; set; } public string WebUrl { get; set; } }
-    public class Group { public string Id { get; set; } public string Name { get; set; } public string CapacityId { get; set; } public bool? IsOnDedicatedCapacity { get; set; } }
-    public class Dashboard { public Guid Id { get; set; } public string DisplayName { get; set; } }
+    public class Group { public Guid Id { get; set; } public string Name { get; set; } public Guid? CapacityId { get; set; } public bool? IsOnDedicatedCapacity { get; set; } }
+    public class Dashboard { public Guid Id { get; set; } public string DisplayName { get; set; } public string EmbedUrl { get; set; } }
     public enum CapacityState { NotActivated, Active, Provisioning, ProvisionFailed, Suspended, PreSuspended, Deleting, Deleted, Invalid, UpdatingSku }
     public class Capacity { public Guid Id { get; set; } public string DisplayName { get; set; } public CapacityState State { get; set; } }
 
@@ -83,5 +83,5 @@ namespace Microsoft.PowerBI.Api.Models
     public class PaginatedReportExportConfiguration { public IList<EffectiveIdentity> Identities { get; set; } }
     public class ExportReportSettings { public string Locale { get; set; } }
     public class PageBookmark { public string Name { get; set; } public string State { get; set; } }
-    public class ExportReportPage { public ExportReportPage() { } public ExportReportPage(string pageName) { PageName = pageName; } public string PageName { get; set; } }
+    public class ExportReportPage { public ExportReportPage() { } public ExportReportPage(string pageName) { PageName = pageName; } public ExportReportPage(string pageName, string visualName, string bookmark) { PageName = pageName; VisualName = visualName; Bookmark = bookmark; } public string VisualName { get; set; } public string Bookmark { get; set; } public string PageName { get; set; } }
 }
