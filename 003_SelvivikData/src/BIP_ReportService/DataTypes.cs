@@ -53,6 +53,21 @@ namespace Selvivik.Data.BIP_ReportService {
             get;
             set;
         }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        public string defaultValue {
+            get;
+            set;
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("item", IsNullable=false)]
+        public string[] lovLabels {
+            get;
+            set;
+        }
     }
     
     /// <remarks/>
