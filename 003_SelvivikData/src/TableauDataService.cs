@@ -263,7 +263,7 @@ namespace Selvivik.Data
                             vizAutomationSteps.Rows.Add("runScript", "sessionStorage.clear();", string.Empty);
                             if (biModel.Type == "storypoint")
                             {
-                                vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag) + ");", "Reading Worksheets List.");
+                                vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag?.ToString()) + ");", "Reading Worksheets List.");
                                 vizAutomationSteps.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
                                 vizAutomationSteps.Rows.Add("runScript", "return sessionStorage.Worksheets;", "WorkSheetsList");
                             }
@@ -350,7 +350,7 @@ namespace Selvivik.Data
                                 vizAutomationSteps.Rows.Add("runScript", "window.sessionStorage.clear();", string.Empty);
                                 if (biModel.Type == "storypoint")
                                 {
-                                    vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag) + ");", "Reading Worksheets List.");
+                                    vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag?.ToString()) + ");", "Reading Worksheets List.");
                                     vizAutomationSteps.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
                                     vizAutomationSteps.Rows.Add("runScript", "return sessionStorage.Worksheets;", "WorkSheetsList");
                                 }
