@@ -333,7 +333,7 @@ namespace Selvivik.Data
         {
             return await Task.Run(delegate ()
             {
-                return LoadEACHAccountDetails(model, account_model.Account_Model_CUID, account_model.Account_Model_ID, account_model.Account_Model_Type, timeout);
+                return LoadEACHAccountDetails(model, account_model.Account_Cuid, account_model.Account_id, account_model.Account_Type.ToString(), timeout);
             });
         }
 
