@@ -18,6 +18,8 @@ namespace Selvivik.Data
 {
     public partial class PowerBIServiceContext : IViewModel
     {
+        private EventHandler<CommonEventArgs> ahf;
+
         /// <summary>
         /// The event is backed by the ahf delegate, so subscribers are invoked from the
         /// BrowserControl setter.
