@@ -263,7 +263,7 @@ namespace Selvivik.Data
                             vizAutomationSteps.Rows.Add("runScript", "sessionStorage.clear();", string.Empty);
                             if (biModel.Type == "storypoint")
                             {
-                                vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag) + ");", "Reading Worksheets List.");
+                                vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag?.ToString()) + ");", "Reading Worksheets List.");
                                 vizAutomationSteps.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
                                 vizAutomationSteps.Rows.Add("runScript", "return sessionStorage.Worksheets;", "WorkSheetsList");
                             }
@@ -350,7 +350,7 @@ namespace Selvivik.Data
                                 vizAutomationSteps.Rows.Add("runScript", "window.sessionStorage.clear();", string.Empty);
                                 if (biModel.Type == "storypoint")
                                 {
-                                    vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag) + ");", "Reading Worksheets List.");
+                                    vizAutomationSteps.Rows.Add("runScript", "window.Get_StoryPointWorksheets(" + ToScriptString(biModel.Tag?.ToString()) + ");", "Reading Worksheets List.");
                                     vizAutomationSteps.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
                                     vizAutomationSteps.Rows.Add("runScript", "return sessionStorage.Worksheets;", "WorkSheetsList");
                                 }
@@ -719,7 +719,7 @@ namespace Selvivik.Data
                     {
                         Stopwatch stopWatch = new Stopwatch();
                         stopWatch.Start();
-                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, usePooling: true))
+                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, useSinglePool: true))
                         {
                             bool isLoggedIn;
                             if (usePooling)
@@ -1803,7 +1803,7 @@ namespace Selvivik.Data
                         AutoResetEvent waitHandle = new AutoResetEvent(false);
                         int browserTimeout = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out browserTimeout);
-                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, usePooling: true))
+                        using (manager = new AutomationManager(browserProperties, waitHandle, CallBackDelegate, useSinglePool: true))
                         {
                             DataSet dataSet = new DataSet();
                             dataSet.Tables.Add(executionSteps);
@@ -1916,7 +1916,7 @@ namespace Selvivik.Data
                         AutoResetEvent waitHandle = new AutoResetEvent(false);
                         int browserTimeout = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out browserTimeout);
-                        using (manager = new AutomationManager(browserProperties, waitHandle, null, usePooling: true))
+                        using (manager = new AutomationManager(browserProperties, waitHandle, null, useSinglePool: true))
                         {
                             DataSet dataSet = new DataSet();
                             dataSet.Tables.Add(executionSteps);

@@ -1319,7 +1319,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             {
                 url = url + "?Go&Path=" + Uri.EscapeDataString(reportpath.Trim().TrimEnd(new char[] { '/' }));
             }
-            if (bIModel.ModelVersion == SupportedBIVersion.OBIEE)
+            if (bIModel.ModelVersion == BIModelVersion.OBIEE)
             {
                 if (bIModel.IsImpersonate)
                 {
