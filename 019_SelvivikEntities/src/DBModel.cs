@@ -112,9 +112,6 @@ namespace Selvivik.Entities
 
         public bool Is_UsageTracking { get; set; }
 
-        [XmlIgnore]
-        [JsonIgnore]
-        public MenuItemCollection ContextMenuCollection { get; set; }
 
         /// <summary>
         /// The connection kinds a model of this class may take; subclasses narrow it.
