@@ -47,6 +47,10 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        private void ExporttoExcelReport(object obj)
+        {
+        }
+
         private RunStatus _run_status = null;
 
         public RunStatus Run_Status

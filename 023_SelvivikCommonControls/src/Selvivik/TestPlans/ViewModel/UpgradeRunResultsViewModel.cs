@@ -53,6 +53,10 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        private void ExporttoExcelReport(object obj)
+        {
+        }
+
         private RunStatus _run_status;
 
         public RunStatus Run_Status

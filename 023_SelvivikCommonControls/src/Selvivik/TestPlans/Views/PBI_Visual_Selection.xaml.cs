@@ -223,7 +223,7 @@ namespace Selvivik.TestPlans.Views
 						{
 							Report_Page.Children.Clear();
 
-							await Task.Run(() => ModelUsers.Children.ToList().ForEach(f => Report_Page.Children.Add(f.TreeClone())));
+							await Task.Run(() => ModelUsers.Children.ToList().ForEach(f => Report_Page.Children.Add((BIModel)f.TreeClone())));
 
 							Report_Page.Children.ToList().ForEach(f => f.Parent = Report_Page);
 							// Loaded visuals start with the page's checked state, so a checked
