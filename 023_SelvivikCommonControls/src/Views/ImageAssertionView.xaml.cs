@@ -162,15 +162,15 @@ namespace Selvivik.CommonControls.Views
 
                         // Success is drawn in green, Fail and Error in red, and any other status
                         // in blue.
-                        if (rule.RunStatus.Equals(Model.DataCompare.EStatus.Success))
+                        if (rule.RunStatus.Equals(Selvivik.ArchitectedInterfaces.RunStatus.Passed))
                         {
                             rect.Stroke = System.Windows.Media.Brushes.Green;
                         }
-                        else if (rule.RunStatus.Equals(Model.DataCompare.EStatus.Fail))
+                        else if (rule.RunStatus.Equals(Selvivik.ArchitectedInterfaces.RunStatus.Failed))
                         {
                             rect.Stroke = System.Windows.Media.Brushes.Red;
                         }
-                        else if (rule.RunStatus.Equals(Model.DataCompare.EStatus.Error))
+                        else if (rule.RunStatus.Equals(Selvivik.ArchitectedInterfaces.RunStatus.Error))
                         {
                             rect.Stroke = System.Windows.Media.Brushes.Red;
                         }
