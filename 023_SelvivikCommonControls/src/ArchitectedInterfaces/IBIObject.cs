@@ -3,7 +3,7 @@ namespace Selvivik.ArchitectedInterfaces
     /// <summary>
     /// An object of a BI server (a sheet, workbook, site, project …) a test case or task runs on.
     /// </summary>
-    public interface IBIObject
+    public partial interface IBIObject
     {
         string Name { get; }
         string Path { get; }

@@ -70,7 +70,7 @@ namespace Selvivik.CommonControls.ViewModel
                             {
                                 #region BIP Worksheet collection Fetching and assignment
 
-                                var task = functionalTC.SelectedTasksCollection.Where(a => a.Type == functionalTC.ParentTask.Type).FirstOrDefault();
+                                var task = functionalTC.SelectedTasksCollection.Where(a => a.Type == CurrentJob.ParentTask.Type).FirstOrDefault();
                                 if (task.Type == FunctionalTaskType.BIPublisherTask)
                                 {
                                     var bipTask = task as GetTaskModel;

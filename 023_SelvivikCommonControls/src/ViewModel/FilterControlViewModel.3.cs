@@ -138,7 +138,7 @@ namespace Selvivik.CommonControls.ViewModel
                 }
                 else
                 {
-                    ResponseData = tableauService.GetSheetDataFromViz(newModel, dashBoardInitializeParams, dt);
+                    ResponseData = tableauService.GetSheetDataFromViz(newModel, dashBoardInitializeParams, dt, true);
                 }
 
                 // The response is expected to be a Dictionary<string, object>; anything else makes

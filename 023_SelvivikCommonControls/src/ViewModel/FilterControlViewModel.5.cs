@@ -87,9 +87,9 @@ namespace Selvivik.CommonControls.ViewModel
 
                 await Task.Run(() =>
                 {
-                    switch (functionalTC.BI_Software_Name)
+                    switch (functionalTC.BIConnection.BI_Type.softwareType)
                     {
-                        case Selvivik.Common.Constants.SOFTWARE_TABLEAU:
+                        case BISoftware.TABLEAU:
                             break;
                     }
                 });
@@ -99,7 +99,7 @@ namespace Selvivik.CommonControls.ViewModel
                 Logger4Net.WriteException(ex);
                 // The message box is dispatched because this catch may be reached off the UI
                 // thread after an await.
-                ApplicationDispatcher.Instance.Dispatch(() => { Model.Functional.MessageBox.Show(ex.Message); });
+                ApplicationDispatcher.Instance.Dispatch(() => { System.Windows.MessageBox.Show(ex.Message); });
             }
             finally
             {
@@ -167,11 +167,11 @@ namespace Selvivik.CommonControls.ViewModel
             }
             await Task.Run(async () =>
             {
-                switch (functionalTC.BI_Software_Name)
+                switch (functionalTC.BIConnection.BI_Type.softwareType)
                 {
-                    case Selvivik.Common.Constants.SOFTWARE_POWERBI:
+                    case BISoftware.POWER_BI:
                         break;
-                    case Selvivik.Common.Constants.SOFTWARE_TABLEAU:
+                    case BISoftware.TABLEAU:
                     default:
                         break;
                 }

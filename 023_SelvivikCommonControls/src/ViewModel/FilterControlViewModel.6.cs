@@ -66,7 +66,7 @@ namespace Selvivik.CommonControls.ViewModel
             ApplicationDispatcher.Instance.Dispatch(() =>
             {
                 Message = "Fetching Filters";
-                BusyModel.SetBusyIndicator(true, "Fetching Filters....", "Fetching Filters");
+                BusyModel.SetBusyIndicator(true, "Fetching Filters....");
             });
 
             string wrkshts = Selvivik.Entities.SeleniumDriverPool.Modify_names(WorksheetsCollection);

@@ -44,7 +44,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// </summary>
         public async Task<bool> CheckConnectionSession(BISoftware softwareType, List <BIModel> connectionUsers)
         {
-            bool result = await TableauServiceContext.Instance.CheckBISession(connectionUsers, false);
+            bool result = await BIOperationsManager.Instance.CheckConnectionSession(BISoftware.TABLEAU, connectionUsers);
             return result;
         }
     }

@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     "/" + this.CurrentJob.ParentTask.BiObject.GetActualName();
 
                                 string url = _tableauService.ConstructDashboardUrl(con);
-                                var operationsToPerformBeforeComparison = TableauTemplateService.GetLaunch_StepsTemplate(null);
+                                var operationsToPerformBeforeComparison = TableauTemplateService.GetLaunch_StepsTemplate();
                                 tableauJSApiManager.AddApiParameters(new ApiParameters(url, "", 1000, false), operationsToPerformBeforeComparison.ToArray(), true);
                                 var operationsResultTable = _tableauService.SeleniumCommandsSchemaStructure;
 
@@ -197,11 +197,11 @@ namespace Selvivik.CommonControls.ViewModel
                                     // The CefSharp check here repeats the IsServer test from the
                                     // launch step, so a server run with CefSharp selected uses
                                     // Selenium for both steps.
-                                    c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Cefsharp_WPFBrowser(functionalTC.BIConnection, browserProp, table, 60000, false, false, GetTaskModel.WaitOption.JSReadyState));
+                                    c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Cefsharp_WPFBrowser(functionalTC.BIConnection, browserProp, table));
                                 }
                                 else if(functionalTC.BIConnection.SelectedBrowser == Browser.EdgeBrowser)
                                 {
-                                    c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_Edgium_WebView2Browser(functionalTC.BIConnection, browserProp, table));
+                                    c = await System.Threading.Tasks.Task.Run(() => _tableauService.ExecuteUsing_EdgeBrowser(functionalTC.BIConnection, table, string.Empty, Guid.NewGuid().ToString(), false, BrowserControl, PostCallBack));
                                 }
                                 else
                                 {

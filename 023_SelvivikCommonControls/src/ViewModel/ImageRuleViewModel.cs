@@ -5,7 +5,6 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Entities;
-using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -128,7 +127,7 @@ namespace Selvivik.CommonControls.ViewModel
                 if (ReadOnly || CurrentJob == null || string.IsNullOrEmpty(NewRule.Name.Trim()) || NewRule.SelectedImage == null || NewRule.SelectedImage.Length == 0)
                     return;
                 ImageRuleModel rule = (ImageRuleModel)NewRule.DeepCopy();
-                rule.RunStatus = RunStatus.NotStarted;
+                rule.RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.NotStarted;
                 rule.ResultImage = null;
                 IRule listed = RulesCollection.FirstOrDefault(r => r.Id == rule.Id);
                 if (listed == null || string.IsNullOrEmpty(rule.Id))

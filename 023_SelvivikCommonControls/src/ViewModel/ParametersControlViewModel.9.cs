@@ -21,7 +21,7 @@ namespace Selvivik.CommonControls.ViewModel
 		public async Task<bool> GetBICredentials(List<BIModel> connectionUsers)
 		{
 			// The second argument is always false here.
-			if (!await TableauServiceContext.Instance.CheckBISession(connectionUsers, false))
+			if (!await BIOperationsManager.Instance.CheckConnectionSession(BISoftware.TABLEAU, connectionUsers))
 			{
 				return false;
 			}
