@@ -256,7 +256,7 @@ namespace Selvivik.CommonControls.ViewModel
         {
             get
             {
-                _assertParametersCommand = _assertParametersCommand ?? new DelegateCommand<object>(AssertParametersAction);
+                _assertParametersCommand = _assertParametersCommand ?? new DelegateCommand<object>(AssertAction);
                 return _assertParametersCommand;
             }
         }

@@ -16,9 +16,9 @@ namespace Selvivik.CommonControls.ViewModel
         /// Status and StatusMessage mostly onto the benchmark entry. Returns the status of the last
         /// parameter looked at, not an overall result.
         /// </summary>
-        private RunStatus Compare_Parameters(List<TableauParameter> _benchmarkParameters, List<TableauParameter> _runtimeParameters)
+        private Entities.RunStatus Compare_Parameters(List<TableauParameter> _benchmarkParameters, List<TableauParameter> _runtimeParameters)
         {
-            RunStatus _parameterCompariosisonMetric = RunStatus.Passed;
+            Entities.RunStatus _parameterCompariosisonMetric = Entities.RunStatus.Success;
 
             try
             {
@@ -27,7 +27,7 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     // Reset per parameter, so a failure on an earlier parameter does not carry
                     // into the status written for this one.
-                    _parameterCompariosisonMetric = RunStatus.Passed;
+                    _parameterCompariosisonMetric = Entities.RunStatus.Success;
                     // Matching is by exact, case-sensitive name. With duplicate names only the
                     // first benchmark entry is used.
                     TableauParameter bmparam= _benchmarkParameters.Where(x => x.Name == runitem.Name).FirstOrDefault();
@@ -37,7 +37,7 @@ namespace Selvivik.CommonControls.ViewModel
                     if (bmparam == null)
                     {
                         runitem.StatusMessage ="Parameter missing from Benchmark.";
-                        runitem.Status = RunStatus.Failed;
+                        runitem.Status = Entities.RunStatus.Error;
                         continue;
                     }
 
@@ -50,7 +50,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 StringBuilder _range = new StringBuilder("");
                                 if (runitem.CurrentValue.value.ToString() != bmparam.CurrentValue.value.ToString())
                                 {
-                                    _parameterCompariosisonMetric = RunStatus.Failed;
+                                    _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     _range.AppendLine("- Selected Value is " + runitem.CurrentValue.value.ToString() + " for Result.");
                                 }
 
@@ -59,13 +59,13 @@ namespace Selvivik.CommonControls.ViewModel
                                 // bound present on one side only is not reported.
                                 if (runitem.MinValue != null && (runitem.MinValue.value != null) && (bmparam.MinValue.value != null) && (runitem.MinValue.value.ToString() != bmparam.MinValue.value.ToString()))
                                 {
-                                    _parameterCompariosisonMetric = RunStatus.Failed;
+                                    _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     _range.AppendLine("- Minimum Value is " + runitem.MinValue.value.ToString() + " for Result.");
                                 }
 
                                 if (runitem.MaxValue != null && (runitem.MaxValue.value != null) && (bmparam.MaxValue.value != null) && (runitem.MaxValue.value.ToString() != bmparam.MaxValue.value.ToString()))
                                 {
-                                    _parameterCompariosisonMetric = RunStatus.Failed;
+                                    _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     _range.AppendLine("- Maximum Value Value is " + runitem.MaxValue.value.ToString() + " for Result.");
                                 }
 
@@ -81,7 +81,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                                 if (bmparam.CurrentValue.value.ToString() != bmcurvalue.value.ToString())
                                 {
-                                    _parameterCompariosisonMetric = RunStatus.Failed;
+                                    _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     _firstmessage.Append(string.Format("Current Value Changed to {0} in result",bmcurvalue.value));
                                 }
 
@@ -94,7 +94,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                                     if (bmvaluematch == null)
                                     {
-                                        _parameterCompariosisonMetric = RunStatus.Failed;
+                                        _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                         runitem.Status = _parameterCompariosisonMetric;
                                         _firstmessage.Append(string.Format(" {0},", bmvalue.value.ToString()));
                                         
@@ -116,7 +116,7 @@ namespace Selvivik.CommonControls.ViewModel
                                     DataValue bmvaluematch = bmparam.AllowableValues.Where(x => x.value.ToString() == bmvalue.value.ToString()).FirstOrDefault();
                                     if (bmvaluematch == null)
                                     {
-                                        _parameterCompariosisonMetric = RunStatus.Failed;
+                                        _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                         runitem.Status = _parameterCompariosisonMetric;
                                         _secondmessage.Append(string.Format(" {0},", bmvalue.value.ToString()));
                                     }
@@ -142,7 +142,7 @@ namespace Selvivik.CommonControls.ViewModel
                                 // the values match.
                                 if (!bmValue.value.Equals(runValue.value))
                                 {
-                                    _parameterCompariosisonMetric = RunStatus.Failed;
+                                    _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     runitem.Status = _parameterCompariosisonMetric;
                                     bmparam.StatusMessage = String.Format("Benchmark Values {0}{1}, Run Values{0}{2} ", Environment.NewLine, bmValue.value.ToString(), runValue.value.ToString());
                                 }
@@ -163,13 +163,13 @@ namespace Selvivik.CommonControls.ViewModel
                     // objects.
                     foreach (TableauParameter bmitem in _benchmarkParameters )
                      {
-                        _parameterCompariosisonMetric = RunStatus.Passed;
+                        _parameterCompariosisonMetric = Entities.RunStatus.Success;
                         TableauParameter runningparam = _runtimeParameters.Where(x => x.Name == bmitem.Name).FirstOrDefault();
 
                         if(runningparam == null)
                         {
                             bmitem.StatusMessage = "Parameter missing in Result.";
-                            bmitem.Status = RunStatus.Failed;
+                            bmitem.Status = Entities.RunStatus.Error;
                             _runtimeParameters.Add(bmitem);
                         }
                          
@@ -185,7 +185,7 @@ namespace Selvivik.CommonControls.ViewModel
             {             
                 // Runs even after an exception, so the job status reflects whatever benchmark
                 // statuses were set before the failure. An empty benchmark list gives Passed.
-                CurrentJob.Status = _benchmarkParameters.Where(p => p.Status == RunStatus.Failed).Count() == 0 ? RunStatus.Passed : RunStatus.Failed;
+                CurrentJob.Status = _benchmarkParameters.Where(p => p.Status == Entities.RunStatus.Error).Count() == 0 ? ArchitectedInterfaces.RunStatus.Passed : ArchitectedInterfaces.RunStatus.Failed;
             }
             return _parameterCompariosisonMetric;
            

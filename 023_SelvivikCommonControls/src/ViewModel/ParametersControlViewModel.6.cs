@@ -202,7 +202,7 @@ namespace Selvivik.CommonControls.ViewModel
                         TextWrapping = TextWrapping.Wrap,
                         Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1074").ToString()
                     },
-                    Header = global::Selvivik.Mctesttoolwebapp.Resources.commonstrings.strAlert,
+                    Header = "Alert",
                     Owner = Application.Current.MainWindow,
 
                 }));

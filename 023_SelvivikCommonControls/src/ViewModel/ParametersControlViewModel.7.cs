@@ -84,7 +84,7 @@ namespace Selvivik.CommonControls.ViewModel
                 case Browser.Firefox:
                 case Browser.HeadlessChrome:
                     {
-                        vizData = tableauService.ExecuteSeleniumSteps(updatedBIModel, table);
+                        vizData = tableauService.ExecuteSeleniumSteps(updatedBIModel, table, true);
                         break;
                     }
                 case Browser.Headless:
@@ -97,19 +97,19 @@ namespace Selvivik.CommonControls.ViewModel
                         // The Edge and CefSharp WPF branches drive the visible BrowserControl and
                         // report progress back through PostMessage.
                         PostCallBack = PostMessage;
-                        vizData = tableauService.ExecuteUsing_EdgeBrowser(updatedBIModel, table, string.Empty, Guid.NewGuid().ToString(), false, BrowserControl, PostCallBack);
+                        vizData = tableauService.ExecuteUsing_EdgeBrowser(updatedBIModel, table, string.Empty, Guid.NewGuid().ToString(), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                         break;
                     }
                 case Browser.CefSharp:
                     {
                         var browserProp = new BrowserProperties(Guid.NewGuid().ToString(), selectedBrowser, browserTimeOut, updatedBIModel.Mapping);
                         PostCallBack = new PostMessageDelegate(PostMessage);
-                        vizData = tableauService.ExecuteUsing_Cefsharp_WPFBrowser(updatedBIModel, browserProp, table, containerState: String.Empty, isHeadless: false, postCallback: PostCallBack);
+                        vizData = tableauService.ExecuteUsing_Cefsharp_WPFBrowser(updatedBIModel, browserProp, table, String.Empty, false, PostCallBack);
                         break;
                     }
                 default:
                     {
-                        vizData = tableauService.ExecuteSeleniumSteps(updatedBIModel, table);
+                        vizData = tableauService.ExecuteSeleniumSteps(updatedBIModel, table, true);
                         break;
                     }
             }
