@@ -37,7 +37,7 @@ namespace Selvivik.CommonControls.ViewModel
             {
                 FunctionalTestCaseModel functionalTC = TestCase as FunctionalTestCaseModel;
 
-                if (functionalTC.BIConnection.Bi_software != BISoftware.POWER_BI)
+                if (functionalTC.BIConnection.BI_Type.softwareType != BISoftware.POWER_BI)
                 {
                     // Non-PowerBI test cases need a selected BI connection. Without one, an alert
                     // is shown, the busy indicator is cleared, and the method stops.
@@ -112,7 +112,7 @@ namespace Selvivik.CommonControls.ViewModel
                             {
                                 site_name = "%23/";
                             }
-                            if (functionalTC.BIConnection.Bi_software != BISoftware.POWER_BI)
+                            if (functionalTC.BIConnection.BI_Type.softwareType != BISoftware.POWER_BI)
                             {
                                 // Without a workbook name, no connection is attempted and the busy
                                 // indicator is cleared.
@@ -256,7 +256,7 @@ namespace Selvivik.CommonControls.ViewModel
             FunctionalTestCaseModel functionalTC = TestCase as FunctionalTestCaseModel;
             FTTableau functionalTableau = functionalTC.SetInformation as FTTableau;
 
-            if (functionalTC.BIConnection.Bi_software != BISoftware.POWER_BI)
+            if (functionalTC.BIConnection.BI_Type.softwareType != BISoftware.POWER_BI)
             {
                 string workbookName = functionalTableau.WorkbookName;
                 if (!string.IsNullOrEmpty(functionalTableau.CustomView))
