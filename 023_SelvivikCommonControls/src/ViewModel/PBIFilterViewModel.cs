@@ -63,7 +63,9 @@ namespace Selvivik.CommonControls.ViewModel
                 _selectedFilter = value;
                 SelectedFilterValues = new ObservableCollection<StringWrapper>(value == null ? Enumerable.Empty<StringWrapper>()
                     : value.values.Select(v => new StringWrapper() { Text = v }));
-                SelectedConditions = new ObservableCollection<conditions>();
+                AdvancedFilter advanced = value as AdvancedFilter;
+                SelectedConditions = advanced == null || string.IsNullOrEmpty(advanced.conditionString) ? new ObservableCollection<conditions>()
+                    : JsonConvert.DeserializeObject<ObservableCollection<conditions>>("[" + advanced.conditionString + "]");
                 OnPropertyChanged(() => SelectedFilter);
             }
         }
