@@ -280,8 +280,8 @@ namespace Selvivik.CommonControls.RunHistory
 
                 }
 
-                int BenchmarkFiltersCount = BenchmarkFilters.Where(f => f.Status == RunStatus.Fail).Count();
-                int TargetFiltersCount = TargetFilters.Where(f => f.Status == RunStatus.Fail).Count();
+                int BenchmarkFiltersCount = BenchmarkFilters.Where(f => f.Status == RunStatus.Error).Count();
+                int TargetFiltersCount = TargetFilters.Where(f => f.Status == RunStatus.Error).Count();
                 if (BenchmarkFiltersCount > 0 || TargetFiltersCount > 0)
                 {
                     runModel.HasFiltersErrors = true;
@@ -316,8 +316,8 @@ namespace Selvivik.CommonControls.RunHistory
                     BenchmarkPageValidation = JsonConvert.DeserializeObject<ObservableCollection<PageValidation>>(datastring);
                 }
 
-                int BenchmarkPageValidationCount = BenchmarkPageValidation.Where(f => f.Status == RunStatus.Fail).Count();
-                int TargetPageValidationCount = TargetPageValidation.Where(f => f.Status == RunStatus.Fail).Count();
+                int BenchmarkPageValidationCount = BenchmarkPageValidation.Where(f => f.Status == RunStatus.Error).Count();
+                int TargetPageValidationCount = TargetPageValidation.Where(f => f.Status == RunStatus.Error).Count();
                 if (BenchmarkPageValidationCount > 0 || TargetPageValidationCount > 0)
                 {
                     runModel.HasPageValidationErrors = true;
@@ -351,8 +351,8 @@ namespace Selvivik.CommonControls.RunHistory
                     BenchmarkVisualValidation = JsonConvert.DeserializeObject<ObservableCollection<VisualValidation>>(datastring);
                 }
 
-                int BenchmarkVisualValidationCount = BenchmarkVisualValidation.Where(f => f.Status == RunStatus.Fail).Count();
-                int TargetVisualValidationCount = TargetVisualValidation.Where(f => f.Status == RunStatus.Fail).Count();
+                int BenchmarkVisualValidationCount = BenchmarkVisualValidation.Where(f => f.Status == RunStatus.Error).Count();
+                int TargetVisualValidationCount = TargetVisualValidation.Where(f => f.Status == RunStatus.Error).Count();
                 if (BenchmarkVisualValidationCount > 0 || TargetVisualValidationCount > 0)
                 {
                     runModel.HasVisualValidationErrors = true;

@@ -22,6 +22,11 @@ namespace Selvivik.CommonControls.RunHistory
     public partial class HistoryModel
     {
         /// <summary>
+        /// The one history loader the run history screens share.
+        /// </summary>
+        public static HistoryModel Instance { get; } = new HistoryModel();
+
+        /// <summary>
         /// Loads the stored pre-run, post-run and difference data for every test case of one
         /// catalog plan run. Each case is fetched with its own GET_BYTEA_DATA call, and the calls
         /// run in parallel.

@@ -72,7 +72,7 @@ namespace Selvivik.CommonControls.ViewModel
                            
                             // A passed run has nothing to compare, so it returns silently with no
                             // dialog.
-                            if (runResult.RunStatus == EStatus.Pass)
+                            if (runResult.RunStatus == Entities.EStatus.Pass)
                                 return;
 
                             string path = System.IO.Path.Combine(ConfigurationHelper.ExecutingDirectory, "diffpdf.exe");

@@ -439,11 +439,11 @@ namespace Selvivik.CommonControls.ViewModel
                         // errors.
                         if (runModel.PreRunModel.ConnectionOneModel.BI_Type.softwareType == BISoftware.POWER_BI && runModel.Model.SelectedFormat == "Data" && settings.CompareFilters)
                         {
-                            RunStatus runStatus = runModel.Compare_Filters();
+                            ArchitectedInterfaces.RunStatus runStatus = runModel.Compare_Filters();
 
-                            if (runStatus == RunStatus.FAIL)
+                            if (runStatus == ArchitectedInterfaces.RunStatus.Failed)
                             {
-                                runModel.Status = EStatus.Fail;
+                                runModel.Status = Model.Upgrade.EStatus.Fail;
                                 runModel.HasFiltersErrors = true;
                             }
                         }

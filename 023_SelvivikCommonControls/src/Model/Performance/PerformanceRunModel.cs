@@ -97,7 +97,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 if (value != null && value.Length > 0)
                 {
                     List<TableauFilter> tableauFilters = JsonConvert.DeserializeObject<List<TableauFilter>>(System.Text.Encoding.UTF8.GetString(value), new FilterValueConverter());
-                    int errors = tableauFilters.Where(s => s.Status == Selvivik.Entities.RunStatus.Error).Count();
+                    int errors = tableauFilters.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
                     if (errors > 0)
                         HasFiltersErrors = true;
                     else

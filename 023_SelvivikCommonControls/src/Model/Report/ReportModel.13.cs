@@ -605,7 +605,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                 // A result is matched to a filter by exact name. The
                                                 // first match is updated.
                                                 TableauFilter filter = filterResults.Where(f => f.Name == item.Name).FirstOrDefault();
-                                                RunStatus filtersTask;
+                                                Selvivik.ArchitectedInterfaces.RunStatus filtersTask;
                                                 Enum.TryParse(item.Result, true, out filtersTask);
                                                 filter.Status = filtersTask;
                                                 filter.StatusMessage = item.Message;
@@ -613,7 +613,7 @@ namespace Selvivik.CommonControls.Model.Report
                                             else if (item.Type == "Mark")
                                             {
                                                 TableauMark mark = markResults.Where(f => f.Name == item.Name).FirstOrDefault();
-                                                RunStatus marksTask;
+                                                Selvivik.Entities.RunStatus marksTask;
                                                 Enum.TryParse(item.Result, true, out marksTask);
                                                 mark.Status = marksTask;
                                                 mark.StatusMessage = item.Message;
@@ -621,7 +621,7 @@ namespace Selvivik.CommonControls.Model.Report
                                             else if (item.Type == "Parameter")
                                             {
                                                 TableauParameter para = this.ParametersCollection.Where(f => f.Name == item.Name).FirstOrDefault();
-                                                RunStatus paraTask;
+                                                Selvivik.Entities.RunStatus paraTask;
                                                 Enum.TryParse(item.Result, true, out paraTask);
                                                 para.Status = paraTask;
                                                 para.StatusMessage = item.Message;

@@ -287,7 +287,7 @@ namespace Selvivik.CommonControls.Model.Report
                     _FiltersCollection = JsonConvert.DeserializeObject<List<TableauFilter>>(ppp, new FilterValueConverter());
                 }
 
-                var count = _FiltersCollection.Where(s => s.Status == RunStatus.Error).Count();
+                var count = _FiltersCollection.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
                 if (count > 0)
                     HasFiltersErrors = true;
                 else

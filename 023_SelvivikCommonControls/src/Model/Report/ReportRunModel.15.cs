@@ -315,7 +315,7 @@ namespace Selvivik.CommonControls.Model.Report
                         // .NET type exactly. Int64 and Single also match the Int32 entry, and any
                         // entry for DateTime matches every non-null type. If nothing matches, the
                         // column is treated as STRING.
-                        var dtype1 = mappingColumn.Column_DataTypeCollection.Where(r => (dc.DataType != null ? (dc.DataType.ToString().Equals(r.COLUMN_TYPE) ? true : (r.COLUMN_TYPE.Equals("System.Int32") && (dc.DataType.ToString().Equals("System.Int64") || dc.DataType.ToString().Equals("System.Single"))) || (r.COLUMN_TYPE.Equals("System.DateTime"))) : false)).FirstOrDefault();
+                        var dtype1 = mappingColumn.Column_DataTypeCollection.Where(r => (dc.DataType != null ? (dc.DataType.ToString().Equals(r.MAPPED_TYPE) ? true : (r.MAPPED_TYPE.Equals("System.Int32") && (dc.DataType.ToString().Equals("System.Int64") || dc.DataType.ToString().Equals("System.Single"))) || (r.MAPPED_TYPE.Equals("System.DateTime"))) : false)).FirstOrDefault();
 
                         if (dtype1 != null)
                         {
@@ -379,7 +379,7 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         mappingColumn = new MappingColumn();
                         mappingColumn.Column_Name = dc.ColumnName;
-                        var dtype2 = mappingColumn.Column_DataTypeCollection.Where(r => (dc.DataType != null ? (dc.DataType.ToString().Equals(r.COLUMN_TYPE) ? true : (r.COLUMN_TYPE.Equals("System.Int32") && (dc.DataType.ToString().Equals("System.Int64") || dc.DataType.ToString().Equals("System.Single"))) || (r.COLUMN_TYPE.Equals("System.DateTime"))) : false)).FirstOrDefault();
+                        var dtype2 = mappingColumn.Column_DataTypeCollection.Where(r => (dc.DataType != null ? (dc.DataType.ToString().Equals(r.MAPPED_TYPE) ? true : (r.MAPPED_TYPE.Equals("System.Int32") && (dc.DataType.ToString().Equals("System.Int64") || dc.DataType.ToString().Equals("System.Single"))) || (r.MAPPED_TYPE.Equals("System.DateTime"))) : false)).FirstOrDefault();
 
 
                         if (dtype2 != null)

@@ -464,7 +464,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 {
                     var filterItems = JsonConvert.DeserializeObject<List<TableauFilter>>(Encoding.UTF8.GetString(value), new FilterValueConverter());
                     // As with parameters, only selected filters with a failed status set the flag.
-                    var errorFilters = filterItems.Where(s => s.Status == RunStatus.Error && s.Selected == true).Count();
+                    var errorFilters = filterItems.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error && s.Selected == true).Count();
                     if (errorFilters > 0)
                     {
                         HasFiltersErrors = true;

@@ -355,7 +355,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // Run_Settings entries are matched by column name, ignoring case. A match
                         // renames the DataTable column itself to SpecialisedColumnName, so the
                         // bulk upload and the lookups below see the new name.
-                        var specRow = Model.Run_Settings.Where(r => r.ColumnName.ToUpper().Equals(dc.ColumnName.ToUpper())).FirstOrDefault();
+                        var specRow = Model.Run_Settings.Where(r => r.Column_Name.ToUpper().Equals(dc.ColumnName.ToUpper())).FirstOrDefault();
                         bool Isprimary = false;
                         bool IsInteger = false;
                         // Source columns with no Run_Settings entry default to not mapped. Such
@@ -409,7 +409,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             newMappingColumn.DataType = "STRING";
                         newMappingColumn.Column_Format = "NONE";
 
-                        var specRow = Model.Run_Settings.Where(r => r.ColumnName.ToUpper().Equals(dc.ColumnName.ToUpper())).FirstOrDefault();
+                        var specRow = Model.Run_Settings.Where(r => r.Column_Name.ToUpper().Equals(dc.ColumnName.ToUpper())).FirstOrDefault();
                         bool Isprimary = false;
                         bool IsInteger = false;
                         // Unlike the source, target columns with no Run_Settings entry default to
