@@ -515,7 +515,7 @@ namespace Selvivik.CommonControls.Model
                         RunLog += "Parameter missing from Benchmark.";
                         Status = RunStatus.Error;
                         runitem.StatusMessage = "Parameter missing from Benchmark.";
-                        runitem.Status = RunStatus.Error;
+                        runitem.Status = Selvivik.Entities.RunStatus.Error;
                         continue;
                     }
                     switch (runitem.AllowableValuesType)
@@ -564,7 +564,7 @@ namespace Selvivik.CommonControls.Model
                                 if (rValue == null)
                                 {
                                     status = RunStatus.Error;
-                                    runitem.Status = status;
+                                    runitem.Status = Selvivik.Entities.RunStatus.Error;
                                     result.Append($" {cvalue.formattedValue},");
                                 }
                             }
@@ -582,7 +582,7 @@ namespace Selvivik.CommonControls.Model
                                 {
                                     status = RunStatus.Error;
 
-                                    runitem.Status = status;
+                                    runitem.Status = Selvivik.Entities.RunStatus.Error;
                                     runlist.Append($" {cvalue.formattedValue},");
                                 }
                             }
@@ -604,12 +604,12 @@ namespace Selvivik.CommonControls.Model
                             if (!bvalue.value.Equals(rvalue.value))
                             {
                                 status = RunStatus.Error;
-                                runitem.Status = status;
+                                runitem.Status = Selvivik.Entities.RunStatus.Error;
                                 mark.StatusMessage += $"Benchmark Values {Environment.NewLine}{bvalue.value}, Run Values{Environment.NewLine}{rvalue.value} ";
                             }
                             break;
                     }
-                    mark.Status = status;
+                    mark.Status = status == RunStatus.Error ? Selvivik.Entities.RunStatus.Error : Selvivik.Entities.RunStatus.Success;
                 }
                 foreach (var bmitem in _benchmarkParameters)
                 {
@@ -618,7 +618,7 @@ namespace Selvivik.CommonControls.Model
                     if (mark == null)
                     {
                         bmitem.StatusMessage = "Parameter missing in Result.";
-                        bmitem.Status = RunStatus.Error;
+                        bmitem.Status = Selvivik.Entities.RunStatus.Error;
                         // A baseline parameter absent from the run is flagged Error and appended
                         // to the caller's runtime list, so that list also shows the missing entry.
                         _runtimeParameters.Add(bmitem);
@@ -634,7 +634,7 @@ namespace Selvivik.CommonControls.Model
             {
                 // Success only when no baseline entry carries Error. This is evaluated even if the
                 // comparison threw partway through.
-                Status = _benchmarkParameters.Where(p => p.Status == RunStatus.Error).Count() == 0 ? RunStatus.Success: RunStatus.Error ;
+                Status = _benchmarkParameters.Where(p => p.Status == Selvivik.Entities.RunStatus.Error).Count() == 0 ? RunStatus.Success: RunStatus.Error ;
                 if(Status == RunStatus.Error)
                 {
                     RunLog += "Differences in Workbook Parameters.";

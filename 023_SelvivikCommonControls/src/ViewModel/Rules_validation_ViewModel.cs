@@ -15,6 +15,7 @@ using Selvivik.Controls;
 using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
+using Selvivik.TestPlans.BIDataCompare;
 using static Korzh.EasyQuery.DataModel;
 using static Korzh.EasyQuery.DataModel;
 using Korzh.EasyQuery.ModelEditor;

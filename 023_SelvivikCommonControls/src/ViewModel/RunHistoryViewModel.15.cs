@@ -332,7 +332,7 @@ namespace Selvivik.CommonControls.ViewModel
                             else
                             {
                                 string str = System.Text.Encoding.Unicode.GetString(model.MetricsData);
-                                WebResponseModelCollection componentsCollection = JsonConvert.DeserializeObject<WebResponseModelCollection>(str);
+                                Model.Performance.WebResponseModelCollection componentsCollection = JsonConvert.DeserializeObject<Model.Performance.WebResponseModelCollection>(str);
                                 dataTable = componentsCollection.ModelCollectionToDataTable();
                             }
                             // An empty table gives the "no data" alert, not an empty window.

@@ -323,7 +323,7 @@ namespace Selvivik.CommonControls.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     this.Is_BusyModel.IsBusy = false;
-                    this.Is_BusyModel.BusyContent = string.Empty;
+                    this.Is_BusyModel.Content = string.Empty;
                 });
             }
             
@@ -562,7 +562,7 @@ namespace Selvivik.CommonControls.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     this.Is_BusyModel.IsBusy = false;
-                    this.Is_BusyModel.BusyContent = string.Empty;
+                    this.Is_BusyModel.Content = string.Empty;
                 });
             }
         }

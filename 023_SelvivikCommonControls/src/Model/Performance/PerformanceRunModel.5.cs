@@ -76,7 +76,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["IncludeKeepAlive"].ToString(), out includeKeepAlive);
                     request.KeepAlive = includeKeepAlive;
                     request.Method = "POST";
-                    request.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
+                    request.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                     request.Timeout = Model.Settings.TimeOut * 1000;
                     string postData = "id=" + bimodel.UserName + "&" + "passwd=" + bimodel.Password;
 
@@ -165,7 +165,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     }
                     request.KeepAlive = includeKeepAlive;
                     request.Method = "POST";
-                    request.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
+                    request.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                     request.Timeout = Model.Settings.TimeOut * 1000;
                     string postData2 = "&" + "fromLoadingPage=true" + "&" + "finalRequest=true";
                     Common.Logging.Logger4Net.Write(Common.Logging.LogLevel.Debug, "Requested Url Post Data : " + postData2);
@@ -298,7 +298,7 @@ namespace Selvivik.CommonControls.Model.Performance
 
                     if (cookie != null)
                     {
-                        request.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
+                        request.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                     }
 
                     System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -444,7 +444,7 @@ namespace Selvivik.CommonControls.Model.Performance
 
                                             if (cookie != null)
                                             {
-                                                request1.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
+                                                request1.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                                             }
 
                                             if (webrequestautoredirect)

@@ -340,7 +340,7 @@ namespace Selvivik.CommonControls.Model.Report
                             }
                             else if (model.SelectedBrowser == Browser.Edge)
                             {
-                                response = tableauService.ExecuteUsing_EdgeBrowser(model, worksheet_selenium_commands, viewerUrl, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl, PostCallBack);
+                                response = tableauService.ExecuteUsing_EdgeBrowser(model, worksheet_selenium_commands, viewerUrl, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                             }
                             else
                             {
@@ -485,7 +485,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                         else if (model.SelectedBrowser == Browser.Edge)
                         {
-                            response = tableauService.ExecuteUsing_EdgeBrowser(model, seleniumRunCommands, string.Empty, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl, PostCallBack);
+                            response = tableauService.ExecuteUsing_EdgeBrowser(model, seleniumRunCommands, string.Empty, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                         }
                         else
                         {

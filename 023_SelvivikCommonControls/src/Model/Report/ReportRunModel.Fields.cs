@@ -13,6 +13,7 @@ namespace Selvivik.CommonControls.Model.Report
     public partial class ReportRunModel : SelvivikViewModelBase
     {
         string _src_table_name;
+        bool _isExpanded;
         string _trg_table_name;
         EStatus _ONLY_IN_SRC_STATUS;
         int _ONLY_IN_SRC_Count;
@@ -55,6 +56,7 @@ namespace Selvivik.CommonControls.Model.Report
         public bool DefaultFiltersHasErrors { get; set; }
         public bool AppliedFiltersHasErrors { get; set; }
         public object BrowserControl { get { return _browserControl; } set { _browserControl = value; OnPropertyChanged(() => BrowserControl); } }
+        public bool IsExpanded { get { return _isExpanded; } set { _isExpanded = value; OnPropertyChanged(() => IsExpanded); } }
 
         /// <summary>
         /// Keeps the browser a run reports and hands it to the report's browser pool under this

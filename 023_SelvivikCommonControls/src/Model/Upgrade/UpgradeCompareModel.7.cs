@@ -59,7 +59,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     {
                         PostCallBack = new Common.DelegateFactory.PostMessageDelegate(PostMessage);
                         responseData = dataService.ExecuteUsing_EdgeBrowser(biModelClone, dtSelenium, string.Empty,
-                                                    string.Format("{0}_{1}_{2}" + Guid.NewGuid(), TestPlan.Id, TestCaseId, Name), false, BrowserControl, PostCallBack);
+                                                    string.Format("{0}_{1}_{2}" + Guid.NewGuid(), TestPlan.Id, TestCaseId, Name), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                     }
                     else
                     {
@@ -106,7 +106,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         PostCallBack = new Common.DelegateFactory.PostMessageDelegate(PostMessage);
 
                         responseData = dataService.ExecuteUsing_EdgeBrowser(biModelClone, dtSelenium, mParams,
-                                                            string.Format("{0}_{1}_{2}" + Guid.NewGuid(), TestPlan.Id, TestCaseId, Name), false, BrowserControl, PostCallBack);
+                                                            string.Format("{0}_{1}_{2}" + Guid.NewGuid(), TestPlan.Id, TestCaseId, Name), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                     }
                     else
                     {

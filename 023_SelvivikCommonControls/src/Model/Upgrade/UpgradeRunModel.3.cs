@@ -357,7 +357,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 PostRunModel.BrowserPoolDelegate = BrowserPoolDelegate;
                                 PostRunModel.PostCallBack = PostRunModel.PostMessage;
-                                response = tableauDataService.ExecuteUsing_EdgeBrowser(sClone, sData, string.Empty, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl, PostRunModel.PostCallBack);
+                                response = tableauDataService.ExecuteUsing_EdgeBrowser(sClone, sData, string.Empty, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostRunModel.PostCallBack);
                             }
                             else
                                 response = tableauDataService.ExecuteSeleniumSteps(sClone, sData, true, null);
@@ -576,7 +576,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 PostRunModel.BrowserPoolDelegate = BrowserPoolDelegate;
                                 PostRunModel.PostCallBack = PostRunModel.PostMessage;
-                                response = tabledataService.ExecuteUsing_EdgeBrowser(sClone, sData, parameter, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl, PostRunModel.PostCallBack);
+                                response = tabledataService.ExecuteUsing_EdgeBrowser(sClone, sData, parameter, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostRunModel.PostCallBack);
                             }
                             else
                                 response = tabledataService.GetSheetDataFromViz(sClone, parameter, sData,true);

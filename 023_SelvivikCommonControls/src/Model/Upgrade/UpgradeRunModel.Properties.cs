@@ -14,6 +14,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
         RunModel _preRunModel;
         RunModel _postRunModel;
         EStatus _status;
+        bool _isExpanded;
         EStatus _differences;
         string _message;
         string _runUser;
@@ -83,5 +84,6 @@ namespace Selvivik.CommonControls.Model.Upgrade
         public EStatus DUPLICATE_TARGET_STATUS { get { return _DUPLICATE_TARGET_STATUS; } set { _DUPLICATE_TARGET_STATUS = value; OnPropertyChanged(() => DUPLICATE_TARGET_STATUS); } }
         public int DUPLICATE_TARGET_CNT { get { return _DUPLICATE_TARGET_CNT; } set { _DUPLICATE_TARGET_CNT = value; OnPropertyChanged(() => DUPLICATE_TARGET_CNT); } }
         public string DUPLICATE_TARGET_DATA { get { return _DUPLICATE_TARGET_DATA; } set { _DUPLICATE_TARGET_DATA = value; OnPropertyChanged(() => DUPLICATE_TARGET_DATA); } }
+        public bool IsExpanded { get { return _isExpanded; } set { _isExpanded = value; OnPropertyChanged(() => IsExpanded); } }
     }
 }

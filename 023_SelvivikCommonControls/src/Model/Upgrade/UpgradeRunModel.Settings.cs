@@ -49,5 +49,14 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     side.Run.CreateImageFile();
             }
         }
+
+        /// <summary>
+        /// The file name, without extension, that SetFileNames gives the run's result of one side
+        /// ("Pre" or "Post").
+        /// </summary>
+        public string CreateFileName(string side)
+        {
+            return Path.Combine(ConfigurationHelper.AppDirectory, "Upgrade", string.Format("{0}_{1}_{2}", Id, Model.TestCaseId, side));
+        }
     }
 }

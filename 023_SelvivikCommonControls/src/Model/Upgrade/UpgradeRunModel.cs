@@ -398,7 +398,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 this.PreRunModel.PostCallBack = new Common.DelegateFactory.PostMessageDelegate(this.PreRunModel.PostMessage);
                                 this.PreRunModel.BrowserPoolDelegate = new Common.DelegateFactory.PostMessageDelegate(BrowserPoolDelegate.Invoke);
-                                returnedData = tableauService.ExecuteUsing_EdgeBrowser(mod, table, url, string.Format("{0}_{1}_{2}{3}", Test_Plan.Id, Model.TestCaseId, Model.Name, Guid.NewGuid().ToString()), false, this.PreRunModel.BrowserControl, this.PreRunModel.PostCallBack);
+                                returnedData = tableauService.ExecuteUsing_EdgeBrowser(mod, table, url, string.Format("{0}_{1}_{2}{3}", Test_Plan.Id, Model.TestCaseId, Model.Name, Guid.NewGuid().ToString()), false, this.PreRunModel.BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, this.PreRunModel.PostCallBack);
                             }
                             else
                                 returnedData = tableauService.GetSheetDataFromViz(mod, url, table, true);
@@ -574,7 +574,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 this.PreRunModel.BrowserPoolDelegate = this.BrowserPoolDelegate;
                                 this.PreRunModel.PostCallBack = new Common.DelegateFactory.PostMessageDelegate(this.PreRunModel.PostMessage);
-                                returnedData = tableauService.ExecuteUsing_EdgeBrowser(mod, steps, string.Empty, string.Format("{0}_{1}_{2}{3}", Test_Plan.Id, Model.TestCaseId, Model.Name, Guid.NewGuid().ToString()), false, this.PreRunModel.BrowserControl, this.PreRunModel.PostCallBack);
+                                returnedData = tableauService.ExecuteUsing_EdgeBrowser(mod, steps, string.Empty, string.Format("{0}_{1}_{2}{3}", Test_Plan.Id, Model.TestCaseId, Model.Name, Guid.NewGuid().ToString()), false, this.PreRunModel.BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, this.PreRunModel.PostCallBack);
                             }
                             else
                                 returnedData = tableauService.ExecuteSeleniumSteps(mod, steps, true);
