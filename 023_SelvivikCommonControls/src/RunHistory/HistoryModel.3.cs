@@ -306,7 +306,7 @@ namespace Selvivik.CommonControls.RunHistory
                                         var metricsoffset = 0;
                                         try
                                         {
-                                            ret = runModel.MetricsData.ReadToDataTable(metricsoffset, true);
+                                            ret = ByteDataHelper.ReadToDataTable(runModel.MetricsData, metricsoffset, true);
                                             var val = JsonConvert.SerializeObject(ret);
                                             runModel.MetricsData = System.Text.Encoding.Unicode.GetBytes(val);
                                             

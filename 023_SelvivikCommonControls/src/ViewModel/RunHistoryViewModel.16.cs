@@ -33,6 +33,8 @@ namespace Selvivik.CommonControls.ViewModel
 
     public partial class RunHistoryViewModel : SelvivikViewModelBase, IViewModel
     {
+        private int ip;
+
         /// <summary>
         /// Called once per child plan, likely from a Parallel.ForEach since it takes a
         /// ParallelLoopState, so several plans can run this method at the same time. Only the

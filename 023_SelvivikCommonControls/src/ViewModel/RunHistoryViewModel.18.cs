@@ -344,7 +344,8 @@ namespace Selvivik.CommonControls.ViewModel
 
                     // The cast gives null when the plan settings are not UpgradeSettings. The
                     // later PdfCompare access then throws, and the catch shows the alert.
-                    UpgradeSettings upgradeSettings = this.CurrentTestPlan.Settings as UpgradeSettings;
+                    UpgradeSettings upgradeSettings = new UpgradeSettings();
+                    upgradeSettings.LoadSettings(this.CurrentTestPlan.Settings);
                     // Upgrade files are stored as Report/Upgrade/<suite id>/<plan id>/<run id>
                     // under the application directory.
                     var path = System.IO.Path.Combine(ConfigurationHelper.AppDirectory, "Report", "Upgrade");
@@ -361,7 +362,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     path = System.IO.Path.Combine(path, this.CurrentTestPlan.Id.ToString());
 
-                    string directoryPath = System.IO.Path.Combine(path, runModel.Id);
+                    string directoryPath = System.IO.Path.Combine(path, runModel.Id.ToString());
 
                     if (!System.IO.Directory.Exists(directoryPath))
                     {
@@ -405,7 +406,7 @@ namespace Selvivik.CommonControls.ViewModel
                     {
                         // Exports that are not DVO are written into the run folder under their
                         // original file name.
-                        runModel.PreRunModel.Data.CopyTo(preInstallPath);
+                        File.WriteAllBytes(preInstallPath, runModel.PreRunModel.Data);
                     }
                     // Same DVO handling as above, applied to the after-install export.
                     if (runModel.PostRunModel.FileType.Equals("DVO", StringComparison.CurrentCultureIgnoreCase))
@@ -429,7 +430,7 @@ namespace Selvivik.CommonControls.ViewModel
                     }
                     else
                     {
-                        runModel.PostRunModel.Data.CopyTo(postInstallPath);
+                        File.WriteAllBytes(postInstallPath, runModel.PostRunModel.Data);
                     }
 
                     path = System.IO.Path.Combine(ConfigurationHelper.ExecutingDirectory, "diffpdf.exe");

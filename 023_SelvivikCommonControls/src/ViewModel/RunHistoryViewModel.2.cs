@@ -707,7 +707,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// bytes come back unchanged when the dialog is cancelled, returns no collection, or any
         /// step throws.
         /// </summary>
-        private byte[] DisplayTableauFiltersUpgrade(BIModel biConnection, string reportPath, byte[] filtersData, Collection<VizObject> worksheetsList,bool readOnly=false)
+        private byte[] DisplayTableauFiltersUpgrade(BIModel biConnection, string reportPath, byte[] filtersData, ObservableCollection<VizObject> worksheetsList,bool readOnly=false)
         {
             byte[] _filtersData = filtersData;
             try

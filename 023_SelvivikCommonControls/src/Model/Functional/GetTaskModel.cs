@@ -635,7 +635,7 @@ namespace Selvivik.CommonControls.Model.Functional
                             var selectedFilters = filterValues.Where(f => f.Selected).ToList();
                             foreach (var filter in selectedFilters)
                             {
-                                if (filter.CurrentValue != null && !String.IsNullOrEmpty(filter.CurrentValue.value))
+                                if (filter.CurrentValue != null && !String.IsNullOrEmpty(Convert.ToString(filter.CurrentValue.value)))
                                     filters.Append(string.Format("&{0}={1}", filter.Name, filter.CurrentValue.value));
                             }
                         }

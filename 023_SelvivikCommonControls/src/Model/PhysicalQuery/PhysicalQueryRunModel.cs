@@ -1009,7 +1009,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
                 // A new N-format GUID is 32 hex characters. The first 30 are used as the request
                 // identifier and kept in Guid_Val.
                 Guid_Val = Guid.NewGuid().ToString("N").Substring(0, 30);
-                res = BIServiceContext.Instance.GetPhysicalQuery(PreRunModel.BIModel, System.Text.Encoding.UTF8.GetString(this.LogQuery_TargetData), Guid_Val, Settings.TimeOut, out reportquery);
+                res = BIServiceContext.Instance.GetPhysicalQuery(PreRunModel.BIModel, System.Text.Encoding.UTF8.GetString(this.LogQuery_TargetData), Guid_Val, Settings.TimeOut, ref reportquery);
                 // An empty reply is treated as failure. A null reply is not equal to string.Empty,
                 // so it takes the success path and GetBytes on it throws into the catch.
                 if (res != string.Empty)

@@ -955,7 +955,7 @@ namespace Selvivik.CommonControls.Model.Report
                         // format leaves null, and the fallback below then tries PDF.
                         _selectedFormat = FormatCollection.Where(r => r.ToUpper() == value.ToUpper()).FirstOrDefault();
                     }
-                    if (_selectedFormat.IsNull())
+                    if (_selectedFormat == null)
                     {
                         _selectedFormat = FormatCollection.Where(r => r.ToUpper() == "PDF").FirstOrDefault();
                     }

@@ -228,7 +228,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                 
                     if (!string.IsNullOrEmpty (promptTemplateXML)) {
-                        var sapPromptColl = promptTemplateXML.Deserialize<SAPPromptModelCollection> ();
+                        var sapPromptColl = XmlHelper.Deserialize<SAPPromptModelCollection> (promptTemplateXML);
                         foreach (var model in sapPromptColl) {
                             //Check if inside the parameter any value for parameter exist (User Specified Value)
                             var doesValueExist = false;
@@ -298,7 +298,7 @@ namespace Selvivik.CommonControls.Model.Report
                     promptTemplateXML = CognosServiceContext.Instance.GetReportPrompts(BIModel, reportFolder, "PDF", sap_Report_CUID, Settings.TimeOut);
 
                     if (!string.IsNullOrEmpty (promptTemplateXML)) {
-                        var cognosPromptColl = promptTemplateXML.Deserialize<CognosPromptModelCollection> ();
+                        var cognosPromptColl = XmlHelper.Deserialize<CognosPromptModelCollection> (promptTemplateXML);
                         foreach (Data.CognosPromptModel cognosModel in cognosPromptColl) {
                             //Check if inside the parameter any value for parameter exist (User Specified Value)
                             var doesValueExist = false;
@@ -336,7 +336,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                     if (!string.IsNullOrEmpty(promptTemplateXML))
                     {
-                        var bipPromptColl = promptTemplateXML.Deserialize<BIP_PromptModelCollection>();
+                        var bipPromptColl = XmlHelper.Deserialize<BIP_PromptModelCollection>(promptTemplateXML);
                         foreach (BIP_PromptModel bipModel in bipPromptColl)
                         {
                             //Check if inside the parameter any value for parameter exist (User Specified Value)

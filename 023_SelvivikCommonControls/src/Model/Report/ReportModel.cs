@@ -95,6 +95,11 @@ namespace Selvivik.CommonControls.Model.Report
 		private object _browserControl;
 
 		/// <summary>
+		/// Raised with the test case id and name each time the browser control is set.
+		/// </summary>
+		public event EventHandler<CommonEventArgs> com;
+
+		/// <summary>
 		/// Callbacks supplied by the owner for posting browser messages. They are public fields, so
 		/// any holder can replace them.
 		/// </summary>

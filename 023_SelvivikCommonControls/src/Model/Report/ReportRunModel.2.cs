@@ -61,12 +61,12 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
-                    TargetData = Model.DownloadCsvData(url, Container, Model.BIModel, Model.ModelType);
+                    TargetData = Model.DownloadCsvData(url, Model.BIModel.Cookie, Model.BIModel, Model.ModelType);
                 }
                 else
                 {
                     TargetData =Cookie_Container.Download11GFileBytes
-                           (url, Container, Settings.TimeOut, Model.BIModel, Model.ModelType);
+                           (url, Model.BIModel.Cookie, Settings.TimeOut, Model.BIModel, Model.ModelType);
                 }
             }
            else if (Model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)

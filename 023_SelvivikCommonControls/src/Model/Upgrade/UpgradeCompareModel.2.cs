@@ -505,6 +505,22 @@ namespace Selvivik.CommonControls.Model.Upgrade
         }
 
         /// <summary>
+        /// What the test case found on its object, such as its worksheets.
+        /// </summary>
+        public TestCaseProperties Properties
+        {
+            get
+            {
+                if (_properties == null)
+                {
+                    _properties = new TestCaseProperties();
+                }
+                return _properties;
+            }
+            set { _properties = value; OnPropertyChanged(() => this.Properties); }
+        }
+
+        /// <summary>
         /// Model Type (report/universe)
         /// </summary>
         public String Type

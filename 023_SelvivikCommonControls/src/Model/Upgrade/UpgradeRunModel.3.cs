@@ -553,7 +553,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             string pdf_filename = this.Model.ReportPath.Split('/').Last();
                             string url_constructed = tabledataService.ConstructDashboardUrl(sClone);
                             TableauInitializationParameters param = new TableauInitializationParameters(url_constructed);
-                            param.WorksheetName = pdf_filename.Modify_names();
+                            param.WorksheetName = SeleniumDriverPool.Modify_names(pdf_filename);
                             param.MaxRows = rowsCount;
                             param.DataSetType = this.Model.Data_ResultSet.ToString();
                             param.RefreshData = this.Model.RefreshReportData;
