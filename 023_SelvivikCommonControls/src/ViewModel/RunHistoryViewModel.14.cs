@@ -374,7 +374,7 @@ namespace Selvivik.CommonControls.ViewModel
                     ddv.HorizontalAlignment = HorizontalAlignment.Stretch;
                     ddv.VerticalAlignment = VerticalAlignment.Stretch;
 
-                    ddv.SetDataBindings(cr, true, (List<Dictionary<string, string>>)cr.ComparedRows);
+                    ddv.SetDataBindings(cr, true, cr.ComparedRows);
 
                     r.Content = ddv;
 
@@ -471,7 +471,7 @@ namespace Selvivik.CommonControls.ViewModel
                     ddv.HorizontalAlignment = HorizontalAlignment.Stretch;
                     ddv.VerticalAlignment = VerticalAlignment.Stretch;
 
-                    ddv.SetDataBindings(cr, true, (List<Dictionary<string, string>>)cr.ComparedRows);
+                    ddv.SetDataBindings(cr, true, cr.ComparedRows);
 
                     r.Content = ddv;
 

@@ -3156,7 +3156,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     portalUrl = portalUrl + "&ClientStateXML=" + this.Parsed_ClientStateXML;
                 }
-                if (userData.ModelVersion == OBIEEModelVersion.OBIEE11G)
+                if (userData.ModelVersion == BIModelVersion.Eleven_G)
                 {
                     if (userData.IsImpersonate == true)
                     {
@@ -3321,7 +3321,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
             {
                 url = url + "&ClientStateXML=" + this.ClientStateXML;
             }
-            if (userData.ModelVersion == OBIEEModelVersion.OBIEE11G)
+            if (userData.ModelVersion == BIModelVersion.Eleven_G)
             {
                 if (userData.IsImpersonate == true)
                 {
@@ -3376,7 +3376,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
             {
                 url = url + reloadurl;
             }
-            if (userData.ModelVersion == OBIEEModelVersion.OBIEE11G)
+            if (userData.ModelVersion == BIModelVersion.Eleven_G)
             {
 
                 if (userData.IsImpersonate == true)

@@ -1,0 +1,8 @@
+namespace Selvivik.Data.Service_12C
+{
+    public partial class Account
+    {
+        /// <remarks/>
+        public string displayName { get; set; }
+    }
+}
