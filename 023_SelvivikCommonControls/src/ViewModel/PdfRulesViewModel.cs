@@ -799,7 +799,7 @@ namespace Selvivik.CommonControls.ViewModel
                             DialogParameters parameters = new DialogParameters();
                             parameters.Owner = Application.Current.MainWindow;
                             parameters.DialogStartupLocation = WindowStartupLocation.CenterOwner;
-                            parameters.Content = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV383")).ToString();
+                            parameters.Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV383").ToString();
                             // The answer arrives in this callback, so e.Close as read below still
                             // holds the value set before the dialog.
                             parameters.Closed = (s, args) =>
@@ -1232,7 +1232,7 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     RadWindow.Alert(new DialogParameters()
                     {
-                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1074")).ToString() },
+                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV1074").ToString() },
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });
@@ -1344,14 +1344,14 @@ namespace Selvivik.CommonControls.ViewModel
                         var errorMsg = string.Empty;
                         if (string.IsNullOrEmpty(benchmarkfile))
                         {
-                            errorMsg = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223")).ToString();
+                            errorMsg = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV223").ToString();
                             Logger4Net.Write(LogLevel.Warn, errorMsg);
                             return;
                         }
 
                         if (string.IsNullOrEmpty(targetfile))
                         {
-                            errorMsg = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224")).ToString();
+                            errorMsg = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV224").ToString();
                             Logger4Net.Write(LogLevel.Warn, errorMsg);
                             return;
                         }
@@ -1476,7 +1476,7 @@ namespace Selvivik.CommonControls.ViewModel
             {
                 RadWindow.Alert(new DialogParameters()
                 {
-                    Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = ((XmlMessage)GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV273")).ToString() },
+                    Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV273").ToString() },
                     Header = "Alert",
                     Owner = Application.Current.MainWindow
                 });
