@@ -49,7 +49,7 @@ namespace Selvivik.CommonControls.Model.Report
                 // the data empty, so no selectors are found.
                 if (BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
-                    CatalogObject_10G catalogObject = BIServiceContext.Instance.GetCatalogObject_10G(BIModel, ReportPath);
+                    Data.Service_10G.CatalogObject catalogObject = BIServiceContext.Instance.GetCatalogObject_10G(BIModel, ReportPath);
                     if (catalogObject != null)
                         data = catalogObject.catalogObject;
                 }

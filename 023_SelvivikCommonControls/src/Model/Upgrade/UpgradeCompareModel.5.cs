@@ -431,7 +431,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 // on the connection's web service version.
                 if (ConnectionOneModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
-                    Service_10G.CatalogObject catalogObject = BIServiceContext.Instance.GetCatalogObject_10G(ConnectionOneModel, ReportPath);
+                    Data.Service_10G.CatalogObject catalogObject = BIServiceContext.Instance.GetCatalogObject_10G(ConnectionOneModel, ReportPath);
                     if (catalogObject != null)
                     {
                         xml = catalogObject.catalogObject;
@@ -439,7 +439,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
                 else
                 {
-                    Service_12C.CatalogObject catalogObject = BIServiceContext.Instance.GetCatalogObject_11G(ConnectionOneModel, ReportPath);
+                    Data.Service_12C.CatalogObject catalogObject = BIServiceContext.Instance.GetCatalogObject_11G(ConnectionOneModel, ReportPath);
                     if (catalogObject != null)
                     {
                         xml = catalogObject.catalogObject;
