@@ -287,7 +287,7 @@ namespace Selvivik.CommonControls.Model.Report
                     _FiltersCollection = JsonConvert.DeserializeObject<List<TableauFilter>>(ppp, new FilterValueConverter());
                 }
 
-                var count = _FiltersCollection.Where(s => s.Status == RunStatus.Error).Count();
+                var count = _FiltersCollection.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();
                 if (count > 0)
                     HasFiltersErrors = true;
                 else
@@ -955,7 +955,7 @@ namespace Selvivik.CommonControls.Model.Report
                         // format leaves null, and the fallback below then tries PDF.
                         _selectedFormat = FormatCollection.Where(r => r.ToUpper() == value.ToUpper()).FirstOrDefault();
                     }
-                    if (_selectedFormat.IsNull())
+                    if (_selectedFormat == null)
                     {
                         _selectedFormat = FormatCollection.Where(r => r.ToUpper() == "PDF").FirstOrDefault();
                     }

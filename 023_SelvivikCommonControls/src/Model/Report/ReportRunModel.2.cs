@@ -61,12 +61,12 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {
-                    TargetData = Model.DownloadCsvData(url, Container, Model.BIModel, Model.ModelType);
+                    TargetData = Model.DownloadCsvData(url, Model.BIModel.Cookie, Model.BIModel, Model.ModelType);
                 }
                 else
                 {
                     TargetData =Cookie_Container.Download11GFileBytes
-                           (url, Container, Settings.TimeOut, Model.BIModel, Model.ModelType);
+                           (url, Model.BIModel.Cookie, Settings.TimeOut, Model.BIModel, Model.ModelType);
                 }
             }
            else if (Model.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
@@ -340,7 +340,7 @@ namespace Selvivik.CommonControls.Model.Report
                             }
                             else if (model.SelectedBrowser == Browser.Edge)
                             {
-                                response = tableauService.ExecuteUsing_EdgeBrowser(model, worksheet_selenium_commands, viewerUrl, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl, PostCallBack);
+                                response = tableauService.ExecuteUsing_EdgeBrowser(model, worksheet_selenium_commands, viewerUrl, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                             }
                             else
                             {
@@ -485,7 +485,7 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                         else if (model.SelectedBrowser == Browser.Edge)
                         {
-                            response = tableauService.ExecuteUsing_EdgeBrowser(model, seleniumRunCommands, string.Empty, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl, PostCallBack);
+                            response = tableauService.ExecuteUsing_EdgeBrowser(model, seleniumRunCommands, string.Empty, string.Format("{0}_{1}_{2}", this.Test_Plan.Id, this.Model.TestCaseId, this.Model.Name + Guid.NewGuid()), false, BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostCallBack);
                         }
                         else
                         {

@@ -464,7 +464,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 {
                     var filterItems = JsonConvert.DeserializeObject<List<TableauFilter>>(Encoding.UTF8.GetString(value), new FilterValueConverter());
                     // As with parameters, only selected filters with a failed status set the flag.
-                    var errorFilters = filterItems.Where(s => s.Status == RunStatus.Error && s.Selected == true).Count();
+                    var errorFilters = filterItems.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error && s.Selected == true).Count();
                     if (errorFilters > 0)
                     {
                         HasFiltersErrors = true;
@@ -502,6 +502,22 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 return _Run_Settings;
             }
             set { _Run_Settings = value; OnPropertyChanged(() => this.Run_Settings); }
+        }
+
+        /// <summary>
+        /// What the test case found on its object, such as its worksheets.
+        /// </summary>
+        public TestCaseProperties Properties
+        {
+            get
+            {
+                if (_properties == null)
+                {
+                    _properties = new TestCaseProperties();
+                }
+                return _properties;
+            }
+            set { _properties = value; OnPropertyChanged(() => this.Properties); }
         }
 
         /// <summary>

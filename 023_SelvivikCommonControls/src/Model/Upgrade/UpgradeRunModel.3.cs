@@ -357,7 +357,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 PostRunModel.BrowserPoolDelegate = BrowserPoolDelegate;
                                 PostRunModel.PostCallBack = PostRunModel.PostMessage;
-                                response = tableauDataService.ExecuteUsing_EdgeBrowser(sClone, sData, string.Empty, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl, PostRunModel.PostCallBack);
+                                response = tableauDataService.ExecuteUsing_EdgeBrowser(sClone, sData, string.Empty, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostRunModel.PostCallBack);
                             }
                             else
                                 response = tableauDataService.ExecuteSeleniumSteps(sClone, sData, true, null);
@@ -553,7 +553,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             string pdf_filename = this.Model.ReportPath.Split('/').Last();
                             string url_constructed = tabledataService.ConstructDashboardUrl(sClone);
                             TableauInitializationParameters param = new TableauInitializationParameters(url_constructed);
-                            param.WorksheetName = pdf_filename.Modify_names();
+                            param.WorksheetName = SeleniumDriverPool.Modify_names(pdf_filename);
                             param.MaxRows = rowsCount;
                             param.DataSetType = this.Model.Data_ResultSet.ToString();
                             param.RefreshData = this.Model.RefreshReportData;
@@ -576,7 +576,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             {
                                 PostRunModel.BrowserPoolDelegate = BrowserPoolDelegate;
                                 PostRunModel.PostCallBack = PostRunModel.PostMessage;
-                                response = tabledataService.ExecuteUsing_EdgeBrowser(sClone, sData, parameter, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl, PostRunModel.PostCallBack);
+                                response = tabledataService.ExecuteUsing_EdgeBrowser(sClone, sData, parameter, $"{Test_Plan.Id}_{this.Model.TestCaseId}_{this.Model.Name}" + Guid.NewGuid().ToString(), false, PostRunModel.BrowserControl as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl, PostRunModel.PostCallBack);
                             }
                             else
                                 response = tabledataService.GetSheetDataFromViz(sClone, parameter, sData,true);
