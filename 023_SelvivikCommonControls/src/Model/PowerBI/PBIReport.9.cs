@@ -35,7 +35,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
          * GetFilters: True, means it gets filters and computed filters in report.
          * takesnapshot: True, used to Get Screenshot of report that is loaded.
          */
-        public async Task<bool> Load_Report_VizAsync(bool GetFilters = false, bool isRun = false, bool takesnapshot = false, String pagename = "")
+        public async Task<bool> Execute_Mandatory_Steps(bool isRun, bool GetFilters = false, bool takesnapshot = false, string browser_name = "", String pagename = "", bool IsPBIStress = false, bool CaptureBookmarks = false, bool CaptureBookmarksWindow = false)
         {
             try
             {
@@ -190,7 +190,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     BIModel model = (BIModel)BIModel.Clone();
                     if (CaptureBookmarksWindow)
                     {
-                        model.SelectedBrowser = browserType.Cefsharp_Wpf;
+                        model.SelectedBrowser = browserType.CefSharp;
                         // The bookmark window loads a local page with the embed URL passed as the
                         // uri query value.
                         String url = urlBuilder.ToString() + "?uri=" + EmbedUrl;
@@ -206,7 +206,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
                     else
                     {
-                        model.SelectedBrowser = browserType.SeleniumWebdriver;
+                        model.SelectedBrowser = browserType.Chrome;
                         // Any other browser captures bookmarks through Selenium.
                         res = pbiDataService.ExecuteSeleniumSteps(model, scenario_dt, true, browser_name, takesnapshot);
                     }

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using System.Web;
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
+using Selvivik.CommonControls.Converter;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
 using Telerik.Windows.Controls;
@@ -224,6 +227,67 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     errorDetails += item.Key + ": " + item.Value + ".\n";
             }
             return errorDetails;
+        }
+
+        /// <summary>
+        /// The node's saved filters that are not excluded, each as the filter request the report
+        /// script applies, joined by commas; empty when none are saved.
+        /// </summary>
+        public string Apply_Filters_Text()
+        {
+            if (FiltersData == null || FiltersData.Length == 0)
+                return string.Empty;
+            var filters = JsonConvert.DeserializeObject<ObservableCollection<PowerBIFilter>>(Encoding.UTF8.GetString(FiltersData), new PowerBIFilterValueConverter());
+            if (filters == null)
+                return string.Empty;
+            return string.Join(",", filters.Where(f => !f.IsExcluded).Select(f => f.FilterData()));
+        }
+
+        /// <summary>
+        /// Keeps the filters the script read for this node (benchmark: FiltersData, run:
+        /// RunFiltersData) when filters are asked for; a filter error goes to FiltererrorMessage.
+        /// </summary>
+        public void Extract_Filters_New(dynamic filters, dynamic filterError, bool isRun, bool getFilters)
+        {
+            if (filterError != null)
+            {
+                FiltererrorMessage = ReadErrorMessage((object)filterError);
+                HasFiltersErrors = true;
+            }
+            if (!getFilters || filters == null)
+                return;
+            string json = filters is string ? (string)filters : JsonConvert.SerializeObject((object)filters);
+            if (isRun)
+                RunFiltersData = Encoding.UTF8.GetBytes(json);
+            else
+                FiltersData = Encoding.UTF8.GetBytes(json);
+        }
+
+        /// <summary>The filters the script read for another node of the tree, kept on that node.</summary>
+        public void Extract_Filters_New(PBITestCaseBase testCase, dynamic filters, dynamic filterError, bool isRun, bool getFilters)
+        {
+            testCase.Extract_Filters_New((object)filters, (object)filterError, isRun, getFilters);
+        }
+
+        /// <summary>
+        /// Reads this node's "&lt;name&gt;_Filters" and "&lt;name&gt;_Filter_Error" entries from the
+        /// script's details of the node (a dictionary, or JSON text from the Edge browser).
+        /// </summary>
+        public void Extract_Filters(dynamic details, bool isRun, bool getFilters)
+        {
+            object data = details;
+            if (data is string)
+                data = JObject.Parse((string)data);
+            IDictionary<string, object> entries = data as IDictionary<string, object>;
+            if (entries == null && data is JObject)
+                entries = ((JObject)data).Properties().ToDictionary(p => p.Name, p => (object)(p.Value.Type == JTokenType.Object ? (object)p.Value : p.Value.ToString()));
+            if (entries == null)
+                return;
+            string key = HttpUtility.UrlDecode(Name);
+            object filters, filterError;
+            entries.TryGetValue(key + "_Filters", out filters);
+            entries.TryGetValue(key + "_Filter_Error", out filterError);
+            Extract_Filters_New(filters, filterError, isRun, getFilters);
         }
 
         /// <summary>
