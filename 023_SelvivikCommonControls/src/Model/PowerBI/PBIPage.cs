@@ -261,7 +261,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // The Edge path sends its browser control back through PostMessage, which
                         // stores it in BrowserControl.
                         PostCallBack = PostMessage;
-                        data = PowerBiDataService_Current.ExecuteUsing_EdgeBrowser(PowerBiDataService_Current, BIModel, SeleniumCommands, string.Empty, requestid, false, report.BrowserControl, PostCallBack);
+                        data = PowerBiDataService_Current.ExecuteUsing_EdgeBrowser(BIModel, SeleniumCommands, string.Empty, requestid, false, report.BrowserControl, PostCallBack);
                     }
                     else
                     {
@@ -345,7 +345,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             {
                                 PostCallBack = PostMessage;
 
-                                data_1 = PowerBiDataService_Current.ExecuteUsing_EdgeBrowser(PowerBiDataService_Current, BIModel, SeleniumCommands1, string.Empty, requestid, false, report.BrowserControl, PostCallBack);
+                                data_1 = PowerBiDataService_Current.ExecuteUsing_EdgeBrowser(BIModel, SeleniumCommands1, string.Empty, requestid, false, report.BrowserControl, PostCallBack);
                             }
                             else
                             {
@@ -515,7 +515,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 else if (BIModel.SelectedBrowser == Browser.EdgeBrowser)
                 {
                     PostCallBack = PostMessage;
-                    data = PowerBiDataService_Current.ExecuteUsing_EdgeBrowser(PowerBiDataService_Current, BIModel, SeleniumCommands, string.Empty, string.Format("{0}_{1}_{2}", TestPlan.Id, report.TestCaseId, report.Name), false, report.BrowserControl, PostCallBack);
+                    data = PowerBiDataService_Current.ExecuteUsing_EdgeBrowser(BIModel, SeleniumCommands, string.Empty, string.Format("{0}_{1}_{2}", TestPlan.Id, report.TestCaseId, report.Name), false, report.BrowserControl, PostCallBack);
                 }
                 else
                 {

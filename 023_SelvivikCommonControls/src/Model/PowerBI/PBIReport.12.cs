@@ -143,7 +143,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             }                            
                         }
                         
-                        DataTable script = _powerbiservice.Load_Report_to_Capture(BIModel, Name, ReportId, EmbedUrl, error_msg, PageId : PageId, VisualId : visualId);
+                        DataTable script = _powerbiservice.Load_Report_to_Capture(BIModel, Name, ReportId, EmbedUrl, error_msg, Page_Id : PageId, Visual_Id : visualId);
                         dynamic Scriptoutput = null;
                         Scriptoutput = Browser_Executing_code(script, executionid, true);
                         var result = new Dictionary<string, object>();

@@ -192,7 +192,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
                     if (this.BIModel.SelectedBrowser == Browser.Headless)
                     {
-                        result = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "PowerBI", isDebug:false, driverpath: "");
+                        result = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "PowerBI", false, "");
                     }
                     else if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                     {
@@ -283,7 +283,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 dynamic dyResult = null;
                                 if (this.BIModel.SelectedBrowser == Browser.Headless)
                                 {
-                                    dyResult = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "powerbi", isDebug:false, driverpath:string.Empty);
+                                    dyResult = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "powerbi", false, string.Empty);
                                 }
 
                                 else if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
@@ -296,7 +296,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 }
                                 else
                                 {
-                                    dyResult = PBIService.ExecuteSeleniumSteps(BIModel, SeleniumCommands, outputrequired:true, sessionId);
+                                    dyResult = PBIService.ExecuteSeleniumSteps(BIModel, SeleniumCommands, true, sessionId);
                                 }
                                 BusyModel.SetBusyIndicator(true, $@"Executing Script to get Visual(s) Data  for ""{Name}"" Report Completed...");
 
@@ -387,7 +387,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                     result = null;
                                     if (this.BIModel.SelectedBrowser == Browser.Headless)
                                     {
-                                        result = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "powerbi", isDebug: false, driverpath: string.Empty);
+                                        result = PBIService.ExecuteUsing_Cefsharp_HeadlessBrowser(BIModel, SeleniumCommands, sessionId, "powerbi", false, string.Empty);
                                     }
                                     else if (this.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                                     {
@@ -395,7 +395,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                     }
                                     else
                                     {
-                                        result = PBIService.ExecuteSeleniumSteps(BIModel, SeleniumCommands, outputrequired: true, sessionId);
+                                        result = PBIService.ExecuteSeleniumSteps(BIModel, SeleniumCommands, true, sessionId);
                                     }
 
                                     BusyModel.SetBusyIndicator(true, $@"Executing Script to get Visual(s) Data  for ""{Name}"" Report Completed...");

@@ -854,7 +854,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 {
                     if (args.Data != null && args.Name.Equals("browser", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        this.BrowserControl = args.Data;
+                        this.BrowserControl = args.Data as Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl;
                         if (BrowserPoolDelegate != null)
                         {
                             BrowserPoolDelegate(new CustomDelegateArgs() { Name = Name, Data = BrowserControl, Message = UniqueId,Action="Add", Type = CustomEventArgType.REPORTOBJECT, Id = TestCaseId, PlanId=TestPlan.Id });

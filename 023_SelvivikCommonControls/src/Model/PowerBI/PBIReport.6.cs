@@ -187,13 +187,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             if (await PowerBIServiceContext.Instance.CheckConnection(base.BIModel))
                             {
                                 string page_filters2 = item2.Apply_Filters_Text();
-                                DataTable pageData = powerBiDataService.Set_Page_Active(item2.Name, base.BIModel, CloseSource: false, page_filters2, item2.Get_Page_Filters, false, null);
+                                DataTable pageData = powerBiDataService.Set_Page_Active(item2.Name, base.BIModel, clearlogs: false, page_filters2, item2.Get_Page_Filters, false, null);
                                 DataRow[] array = pageData.Select();
                                 foreach (DataRow dataRow in array)
                                 {
                                     seleniumCommandsSchemaStructure.Rows.Add(dataRow.ItemArray);
                                 }
-                                DataTable visualList = powerBiDataService.GetPage_VisualList(base.BIModel, item2.Name);
+                                DataTable visualList = powerBiDataService.GetPage_VisualList(base.BIModel, item2.Name, string.Empty);
                                 array = visualList.Select();
                                 foreach (DataRow dataRow in array)
                                 {

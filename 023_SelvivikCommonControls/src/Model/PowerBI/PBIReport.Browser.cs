@@ -13,6 +13,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
 {
     public partial class PBIReport : PBITestCaseBase
     {
+        /// <summary>Told of the browser the report loads in, to keep it in the browser pool.</summary>
+        public DelegateFactory.PostMessageDelegate BrowserPoolDelegate;
+
         /// <summary>
         /// Whether the report's connection can be reached; when not, Message says so.
         /// </summary>

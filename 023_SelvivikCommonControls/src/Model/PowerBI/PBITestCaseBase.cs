@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
+using Selvivik.Common.Events;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
@@ -35,6 +36,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private string _run_Message;
         private PBITestCaseBaseCollection _children;
         private IsBusyModel _busyModel;
+        private EdgeBrowserControl _browserControl;
+        private string _uniqueId;
 
         public string Name
         {
@@ -190,8 +193,25 @@ namespace Selvivik.CommonControls.Model.PowerBI
             get { return _busyModel ?? (_busyModel = new IsBusyModel()); }
             set { _busyModel = value; }
         }
+        /// <summary>Raised with the report's browser (in Data) each time BrowserControl is set.</summary>
+        public event EventHandler<CommonEventArgs> OnBrowserChanged;
         [JsonIgnore]
-        public EdgeBrowserControl BrowserControl { get; set; }
+        public EdgeBrowserControl BrowserControl
+        {
+            get { return _browserControl; }
+            set
+            {
+                _browserControl = value;
+                OnBrowserChanged?.Invoke(this, new CommonEventArgs() { Data = value });
+            }
+        }
+        /// <summary>The node's key in the browser pool, made on first read; not saved.</summary>
+        [JsonIgnore]
+        public string UniqueId
+        {
+            get { return _uniqueId ?? (_uniqueId = Guid.NewGuid().ToString()); }
+            set { _uniqueId = value; }
+        }
         [JsonIgnore]
         public DelegateFactory.PostMessageDelegate PostCallBack { get; set; }
 
