@@ -28,7 +28,7 @@ using Telerik.Windows.Controls;
 
 namespace Selvivik.CommonControls.Model.PowerBI
 {
-    public class PBIPage : PBITestCaseBase
+    public partial class PBIPage : PBITestCaseBase
     {
         public PBIPage(BIModel model)
         {

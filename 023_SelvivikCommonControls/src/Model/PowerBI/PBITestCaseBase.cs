@@ -215,6 +215,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
         [JsonIgnore]
         public DelegateFactory.PostMessageDelegate PostCallBack { get; set; }
 
+        /// <summary>Whether this node, or a node below it, is chosen to run.</summary>
+        [JsonIgnore]
+        public bool ExecuteTestCase
+        {
+            get { return IsSelected || Children.Any(c => c.ExecuteTestCase); }
+        }
+
         public abstract Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, EdgeBrowserControl browserControl = null, string pageNames = null);
         public abstract Task GetTablesandColumns();
         public abstract Task GetAllFilters();
