@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.PowerBI.Api.Models;
 using Newtonsoft.Json;
 using Selvivik.Common.Logging;
@@ -92,6 +94,40 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             if (Comp_Page_List)
                 Run_Page_List_Json = ReadPageList();
+        }
+
+        /// <summary>
+        /// Loads the report the run is mapped to (its connection, ids and filters) in the browser
+        /// and reads its load times, bookmark and filters.
+        /// </summary>
+        public Task<bool> Execute_Mandatory_Steps_Run_Mapping(bool isRun, bool GetFilters = false, bool takesnapshot = false, string browser_name = "", string pagename = null, bool CaptureBookmarks = false, bool CaptureBookmarksWindow = false)
+        {
+            return Load_PowerBi_Report_ApplyFilters(null, CaptureBookmarks, browser_name, takesnapshot, isRun, pagename, GetFilters);
+        }
+
+        /// <summary>The filters of the mapped report, read from its script details.</summary>
+        internal void Extract_Filters_Run_Mapping(dynamic details, bool isRun, bool getFilters)
+        {
+            Extract_Filters((object)details, Mapping_Name, isRun, getFilters);
+        }
+
+        /// <summary>Each page (not missing) whose data the scripts returned keeps the filters read with it.</summary>
+        internal void Extract_Page_Filters(Dictionary<string, object> results)
+        {
+            foreach (PBITestCaseBase page in Children.Where(p => !p.IsMissing && results.ContainsKey(string.Format("{0}_{1}", p.Name, "Data"))))
+            {
+                page.FiltersData = null;
+                page.Extract_Filters(results[string.Format("{0}_{1}", page.Name, "Data")], false, true);
+            }
+        }
+
+        /// <summary>Each page whose data the scripts returned reads its load times, filters and visual list from it.</summary>
+        internal void Extract_Visuals_List(Dictionary<string, object> results, bool IsDragged)
+        {
+            foreach (PBIPage page in Children.OfType<PBIPage>().Where(p => results.ContainsKey(string.Format("{0}_{1}", p.Name, "Data"))).ToList())
+            {
+                page.Extract_Visuals_List(results, this);
+            }
         }
 
         private byte[] ReadPageList()

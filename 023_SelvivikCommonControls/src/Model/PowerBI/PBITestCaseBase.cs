@@ -302,15 +302,20 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// </summary>
         public void Extract_Filters(dynamic details, bool isRun, bool getFilters)
         {
-            object data = details;
-            if (data is string)
-                data = JObject.Parse((string)data);
-            IDictionary<string, object> entries = data as IDictionary<string, object>;
-            if (entries == null && data is JObject)
-                entries = ((JObject)data).Properties().ToDictionary(p => p.Name, p => (object)(p.Value.Type == JTokenType.Object ? (object)p.Value : p.Value.ToString()));
+            Extract_Filters((object)details, Name, isRun, getFilters);
+        }
+
+        /// <summary>The "&lt;name&gt;_Filters" and "&lt;name&gt;_Filter_Error" entries of the details, kept on this node.</summary>
+        protected void Extract_Filters(object details, string name, bool isRun, bool getFilters)
+        {
+            if (details is string)
+                details = JObject.Parse((string)details);
+            IDictionary<string, object> entries = details as IDictionary<string, object>;
+            if (entries == null && details is JObject)
+                entries = ((JObject)details).Properties().ToDictionary(p => p.Name, p => (object)(p.Value.Type == JTokenType.Object ? (object)p.Value : p.Value.ToString()));
             if (entries == null)
                 return;
-            string key = HttpUtility.UrlDecode(Name);
+            string key = HttpUtility.UrlDecode(name);
             object filters, filterError;
             entries.TryGetValue(key + "_Filters", out filters);
             entries.TryGetValue(key + "_Filter_Error", out filterError);
