@@ -130,6 +130,30 @@ namespace Selvivik.CommonControls.Model.PowerBI
             }
         }
 
+        /// <summary>The page's load times read from the script data.</summary>
+        void Read_Durations_Times(PBIPage page, dynamic data, bool isRun)
+        {
+            page.Read_Durations_Times((object)data, isRun);
+        }
+
+        /// <summary>The page's visual list as the script read it, for the visual-list comparison.</summary>
+        byte[] Extract_Visuals_List_Valiadtion_New(PBIPage page, dynamic visualList)
+        {
+            return page.Extract_Visuals_List_Valiadtion_New((object)visualList);
+        }
+
+        /// <summary>The page's visuals made from the visual list the script read, when it has none.</summary>
+        void Extract_Visuals_List_New(PBIPage page, dynamic visualList)
+        {
+            page.Extract_Visuals_List_New((object)visualList);
+        }
+
+        /// <summary>The visual's data (or data error) and row count read from the script data.</summary>
+        void Read_Data_New(PBIVisual visual, dynamic data, dynamic dataError, bool isRun, string dataCount)
+        {
+            visual.Read_Data_New((object)data, (object)dataError, isRun, dataCount);
+        }
+
         private byte[] ReadPageList()
         {
             List<PageValidation> pages = PowerBIServiceContext.Instance.GetPageList_OriginalCollection(BIModel, GroupId, ReportId);

@@ -149,6 +149,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public string Test_VersionId { get; set; }
         public string VisualId { get; set; }
         public string VisualType { get; set; }
+        /// <summary>The kind of node a filter or load is for (e.g. "PageLevelFilter"), as the scripts name it.</summary>
+        public string Type { get; set; }
         public string DatasetId { get; set; }
         public string WebUrl { get; set; }
         public string Mapping_Page_Name { get; set; }
