@@ -306,7 +306,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             col1.DataType = "STRING";
                         }
                         col1.Column_Format = "NONE";
-                        RunSettings runSettings = Model.Run_Settings.Where(r => r.ColumnName.Equals(dc.ColumnName)).FirstOrDefault();
+                        RunSettings runSettings = Model.Run_Settings.Where(r => r.Column_Name.Equals(dc.ColumnName)).FirstOrDefault();
                         bool isPrimary = false;
                         bool isInteger = false;
                         bool isMapped = true;
@@ -374,7 +374,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             col1.DataType = "STRING";
                         }
                         col1.Column_Format = "NONE";
-                        RunSettings runSettings = Model.Run_Settings.Where(r => r.ColumnName.Equals(dc.ColumnName)).FirstOrDefault();
+                        RunSettings runSettings = Model.Run_Settings.Where(r => r.Column_Name.Equals(dc.ColumnName)).FirstOrDefault();
                         bool isPrimary = false;
                         bool isInteger = false;
                         bool isMapped = true;

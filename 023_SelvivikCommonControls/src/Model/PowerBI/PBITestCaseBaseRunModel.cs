@@ -188,7 +188,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				// A run setting keyed by the benchmark column name renames the column to
 				// SpecialisedColumnName. From there on the DataTable and the mapping use the new
 				// name. Without a setting the column is mapped and is not a join key.
-				var mapSetting = this.Model.Run_Settings.Where(r => r.BenchMarkColumnName == MapCol.Column_Name).FirstOrDefault();
+				var mapSetting = this.Model.Run_Settings.Where(r => r.Column_Name == MapCol.Column_Name).FirstOrDefault();
 				bool FlagJoin = false, FlagMatched = false;
 				bool is_mapped = true;
 				if (mapSetting != null)
@@ -254,7 +254,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				MapCol.Column_Format = "NONE";
 				// The target side looks up settings by TargetColumnName. Because both sides are
 				// renamed to SpecialisedColumnName, a mapped pair ends up with the same name.
-				var mapSetting = this.Model.Run_Settings.Where(r => r.TargetColumnName == MapCol.Column_Name).FirstOrDefault();
+				var mapSetting = this.Model.Run_Settings.Where(r => r.Column_Name == MapCol.Column_Name).FirstOrDefault();
 				bool FlagJoin = false, FlagMatched = false;
 				bool is_mapped = true;
 				if (mapSetting != null)

@@ -242,7 +242,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // A column type is chosen by looking for the .NET type name in upper case,
                         // e.g. "INT32", in each known TYPENAME; with no match it falls back to
                         // STRING.
-                        var column_DataTypeCollection = column.Column_DataTypeCollection.Where(r => r.TYPENAME.Contains(dc.DataType.Name.ToString().ToUpper())).FirstOrDefault();
+                        var column_DataTypeCollection = column.Column_DataTypeCollection.Where(r => r.MAPPED_TYPE.ToUpper().Contains(dc.DataType.Name.ToString().ToUpper())).FirstOrDefault();
                         if (column_DataTypeCollection != null)
                         {
                             column.DataType = column_DataTypeCollection.DATATYPE;

@@ -48,7 +48,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                     // Matches by substring of the lowercased CLR type name, so "Int32" matches any
                     // identifier containing "int32"; the first match in collection order wins.
-                    MAPPING_TYPE result = (col.Column_DataTypeCollection.Where(type => type.DATATYPE_IDENTIFIER.ToLowerInvariant().Contains(dc.DataType.Name.ToLowerInvariant())).FirstOrDefault());
+                    MAPPING_TYPE result = (col.Column_DataTypeCollection.Where(type => type.MAPPED_TYPE.ToLowerInvariant().Contains(dc.DataType.Name.ToLowerInvariant())).FirstOrDefault());
                     if (result != null)
                     {
                         col.DataType = result.DATATYPE;
@@ -65,7 +65,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
             db_model_source = new DBModel();
             db_model_source.CreateDBModel(workschemaModel);
-            db_model_source.Repository.DBType_Connection = workschemaModel.DBType;
+            db_model_source.Repository.DBType_Connection = workschemaModel.DBType_Connection;
 
             #endregion
 
