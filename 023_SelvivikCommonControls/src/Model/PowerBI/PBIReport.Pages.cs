@@ -105,6 +105,15 @@ namespace Selvivik.CommonControls.Model.PowerBI
             return Load_PowerBi_Report_ApplyFilters(null, CaptureBookmarks, browser_name, takesnapshot, isRun, pagename, GetFilters);
         }
 
+        /// <summary>
+        /// The stress load of the report (or the named page) for one repeat, measured as
+        /// RunFilter_Validation_Stress does; lastRun (the thread's last repeat) does not change the load.
+        /// </summary>
+        public Task<PBI_Stress_output> Execute_Mandatory_Steps_Stress(bool isRun, bool GetFilters, bool takesnapshot, string browser_name, string pagename, bool lastRun)
+        {
+            return RunFilter_Validation_Stress(isRun, GetFilters, browser_name, pagename, takesnapshot);
+        }
+
         /// <summary>The filters of the mapped report, read from its script details.</summary>
         internal void Extract_Filters_Run_Mapping(dynamic details, bool isRun, bool getFilters)
         {

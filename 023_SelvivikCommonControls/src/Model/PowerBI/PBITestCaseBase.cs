@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -11,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
 using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Converter;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
@@ -229,6 +232,44 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public abstract Task GetAllFilters();
         public abstract Task GetFilters();
         public abstract Task GetFilters_New();
+
+        /// <summary>
+        /// Rebuilds Run_Settings from RunSettings_Xml (the XML of a "Run_Settings" table); a bad
+        /// row stops the reading and is logged, the rows read before it stay.
+        /// </summary>
+        public void CreateRunSettings()
+        {
+            Run_Settings = new RunSettingsCollection();
+            try
+            {
+                if (string.IsNullOrWhiteSpace(RunSettings_Xml))
+                    return;
+                DataSet settings = new DataSet();
+                settings.ReadXml(new StringReader(RunSettings_Xml));
+                if (settings.Tables.Count == 0)
+                    return;
+                foreach (DataRow row in settings.Tables[0].Rows)
+                {
+                    RunSettings runSetting = new RunSettings();
+                    runSetting.Id = Convert.ToInt32(row["Id"].ToString());
+                    runSetting.Is_Integer = Convert.ToBoolean(row["Is_Integer"].ToString());
+                    runSetting.Column_Name = row["Column_Name"].ToString();
+                    runSetting.Var_Percentage = Convert.ToInt32(row["Var_Percentage"].ToString());
+                    bool flag;
+                    if (row.Table.Columns.Contains("Is_Primary") && bool.TryParse(row["Is_Primary"].ToString(), out flag))
+                        runSetting.Is_Primary = flag;
+                    if (row.Table.Columns.Contains("Is_Mapped") && bool.TryParse(row["Is_Mapped"].ToString(), out flag))
+                        runSetting.Is_Mapped = flag;
+                    if (row.Table.Columns.Contains("SpecialisedColumnName"))
+                        runSetting.SpecialisedColumnName = row["SpecialisedColumnName"].ToString();
+                    Run_Settings.Add(runSetting);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
 
         /// <summary>Unix milliseconds (as the browser reports times) to local time.</summary>
         public DateTime FromUnixTime(long unixTimeMillis)
