@@ -301,16 +301,24 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
         /// <summary>
         /// The node's saved filters that are not excluded, each as the filter request the report
-        /// script applies, joined by commas; empty when none are saved.
+        /// script applies, joined by commas; empty when none are saved or they cannot be read.
         /// </summary>
         public string Apply_Filters_Text()
         {
             if (FiltersData == null || FiltersData.Length == 0)
                 return string.Empty;
-            var filters = JsonConvert.DeserializeObject<ObservableCollection<PowerBIFilter>>(Encoding.UTF8.GetString(FiltersData), new PowerBIFilterValueConverter());
-            if (filters == null)
+            try
+            {
+                var filters = JsonConvert.DeserializeObject<ObservableCollection<PowerBIFilter>>(Encoding.UTF8.GetString(FiltersData), new PowerBIFilterValueConverter());
+                if (filters == null)
+                    return string.Empty;
+                return string.Join(",", filters.Where(f => !f.IsExcluded).Select(f => f.FilterData()));
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
                 return string.Empty;
-            return string.Join(",", filters.Where(f => !f.IsExcluded).Select(f => f.FilterData()));
+            }
         }
 
         /// <summary>
