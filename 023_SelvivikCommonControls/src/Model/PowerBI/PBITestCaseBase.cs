@@ -1,13 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using System.Web;
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Converter;
 using Selvivik.Controls.EdgeBrowser.Views;
 using Selvivik.Entities;
 using Telerik.Windows.Controls;
@@ -32,6 +39,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         private string _run_Message;
         private PBITestCaseBaseCollection _children;
         private IsBusyModel _busyModel;
+        private EdgeBrowserControl _browserControl;
+        private string _uniqueId;
 
         public string Name
         {
@@ -143,6 +152,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public string Test_VersionId { get; set; }
         public string VisualId { get; set; }
         public string VisualType { get; set; }
+        /// <summary>The kind of node a filter or load is for (e.g. "PageLevelFilter"), as the scripts name it.</summary>
+        public string Type { get; set; }
         public string DatasetId { get; set; }
         public string WebUrl { get; set; }
         public string Mapping_Page_Name { get; set; }
@@ -187,16 +198,78 @@ namespace Selvivik.CommonControls.Model.PowerBI
             get { return _busyModel ?? (_busyModel = new IsBusyModel()); }
             set { _busyModel = value; }
         }
+        /// <summary>Raised with the report's browser (in Data) each time BrowserControl is set.</summary>
+        public event EventHandler<CommonEventArgs> OnBrowserChanged;
         [JsonIgnore]
-        public EdgeBrowserControl BrowserControl { get; set; }
+        public EdgeBrowserControl BrowserControl
+        {
+            get { return _browserControl; }
+            set
+            {
+                _browserControl = value;
+                OnBrowserChanged?.Invoke(this, new CommonEventArgs() { Data = value });
+            }
+        }
+        /// <summary>The node's key in the browser pool, made on first read; not saved.</summary>
+        [JsonIgnore]
+        public string UniqueId
+        {
+            get { return _uniqueId ?? (_uniqueId = Guid.NewGuid().ToString()); }
+            set { _uniqueId = value; }
+        }
         [JsonIgnore]
         public DelegateFactory.PostMessageDelegate PostCallBack { get; set; }
+
+        /// <summary>Whether this node, or a node below it, is chosen to run.</summary>
+        [JsonIgnore]
+        public bool ExecuteTestCase
+        {
+            get { return IsSelected || Children.Any(c => c.ExecuteTestCase); }
+        }
 
         public abstract Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, EdgeBrowserControl browserControl = null, string pageNames = null);
         public abstract Task GetTablesandColumns();
         public abstract Task GetAllFilters();
         public abstract Task GetFilters();
         public abstract Task GetFilters_New();
+
+        /// <summary>
+        /// Rebuilds Run_Settings from RunSettings_Xml (the XML of a "Run_Settings" table); a bad
+        /// row stops the reading and is logged, the rows read before it stay.
+        /// </summary>
+        public void CreateRunSettings()
+        {
+            Run_Settings = new RunSettingsCollection();
+            try
+            {
+                if (string.IsNullOrWhiteSpace(RunSettings_Xml))
+                    return;
+                DataSet settings = new DataSet();
+                settings.ReadXml(new StringReader(RunSettings_Xml));
+                if (settings.Tables.Count == 0)
+                    return;
+                foreach (DataRow row in settings.Tables[0].Rows)
+                {
+                    RunSettings runSetting = new RunSettings();
+                    runSetting.Id = Convert.ToInt32(row["Id"].ToString());
+                    runSetting.Is_Integer = Convert.ToBoolean(row["Is_Integer"].ToString());
+                    runSetting.Column_Name = row["Column_Name"].ToString();
+                    runSetting.Var_Percentage = Convert.ToInt32(row["Var_Percentage"].ToString());
+                    bool flag;
+                    if (row.Table.Columns.Contains("Is_Primary") && bool.TryParse(row["Is_Primary"].ToString(), out flag))
+                        runSetting.Is_Primary = flag;
+                    if (row.Table.Columns.Contains("Is_Mapped") && bool.TryParse(row["Is_Mapped"].ToString(), out flag))
+                        runSetting.Is_Mapped = flag;
+                    if (row.Table.Columns.Contains("SpecialisedColumnName"))
+                        runSetting.SpecialisedColumnName = row["SpecialisedColumnName"].ToString();
+                    Run_Settings.Add(runSetting);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
 
         /// <summary>Unix milliseconds (as the browser reports times) to local time.</summary>
         public DateTime FromUnixTime(long unixTimeMillis)
@@ -224,6 +297,80 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     errorDetails += item.Key + ": " + item.Value + ".\n";
             }
             return errorDetails;
+        }
+
+        /// <summary>
+        /// The node's saved filters that are not excluded, each as the filter request the report
+        /// script applies, joined by commas; empty when none are saved or they cannot be read.
+        /// </summary>
+        public string Apply_Filters_Text()
+        {
+            if (FiltersData == null || FiltersData.Length == 0)
+                return string.Empty;
+            try
+            {
+                var filters = JsonConvert.DeserializeObject<ObservableCollection<PowerBIFilter>>(Encoding.UTF8.GetString(FiltersData), new PowerBIFilterValueConverter());
+                if (filters == null)
+                    return string.Empty;
+                return string.Join(",", filters.Where(f => !f.IsExcluded).Select(f => f.FilterData()));
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the filters the script read for this node (benchmark: FiltersData, run:
+        /// RunFiltersData) when filters are asked for; a filter error goes to FiltererrorMessage.
+        /// </summary>
+        public void Extract_Filters_New(dynamic filters, dynamic filterError, bool isRun, bool getFilters)
+        {
+            if (filterError != null)
+            {
+                FiltererrorMessage = ReadErrorMessage((object)filterError);
+                HasFiltersErrors = true;
+            }
+            if (!getFilters || filters == null)
+                return;
+            string json = filters is string ? (string)filters : JsonConvert.SerializeObject((object)filters);
+            if (isRun)
+                RunFiltersData = Encoding.UTF8.GetBytes(json);
+            else
+                FiltersData = Encoding.UTF8.GetBytes(json);
+        }
+
+        /// <summary>The filters the script read for another node of the tree, kept on that node.</summary>
+        public void Extract_Filters_New(PBITestCaseBase testCase, dynamic filters, dynamic filterError, bool isRun, bool getFilters)
+        {
+            testCase.Extract_Filters_New((object)filters, (object)filterError, isRun, getFilters);
+        }
+
+        /// <summary>
+        /// Reads this node's "&lt;name&gt;_Filters" and "&lt;name&gt;_Filter_Error" entries from the
+        /// script's details of the node (a dictionary, or JSON text from the Edge browser).
+        /// </summary>
+        public void Extract_Filters(dynamic details, bool isRun, bool getFilters)
+        {
+            Extract_Filters((object)details, Name, isRun, getFilters);
+        }
+
+        /// <summary>The "&lt;name&gt;_Filters" and "&lt;name&gt;_Filter_Error" entries of the details, kept on this node.</summary>
+        protected void Extract_Filters(object details, string name, bool isRun, bool getFilters)
+        {
+            if (details is string)
+                details = JObject.Parse((string)details);
+            IDictionary<string, object> entries = details as IDictionary<string, object>;
+            if (entries == null && details is JObject)
+                entries = ((JObject)details).Properties().ToDictionary(p => p.Name, p => (object)(p.Value.Type == JTokenType.Object ? (object)p.Value : p.Value.ToString()));
+            if (entries == null)
+                return;
+            string key = HttpUtility.UrlDecode(name);
+            object filters, filterError;
+            entries.TryGetValue(key + "_Filters", out filters);
+            entries.TryGetValue(key + "_Filter_Error", out filterError);
+            Extract_Filters_New(filters, filterError, isRun, getFilters);
         }
 
         /// <summary>
