@@ -16,7 +16,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
     /// Dialog model that edits one RuleItem, taken from the current step's parameters, and turns
     /// its columns into an xmltable query.
     /// </summary>
-    public class RuleBuilderViewModel : SchedulerViewModelBase
+    public partial class RuleBuilderViewModel : SchedulerViewModelBase
     {
         private DelegateCommand<object> _saveCommand;
         private bool _canDrag = true;

@@ -12,7 +12,6 @@ using System.Windows;
 using Selvivik.Common.Configuration;
 using Telerik.Windows.Controls;
 using System.Collections.Generic;
-using Selvivik.Lib.Helpers;
 using System.Linq;
 using Selvivik.Common.Helper;
 using System.Xml;
@@ -91,7 +90,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 var Repository = TreeModelData.Instance.SelectedRepository;
                 var db_model_source = new DBModel();
                 db_model_source.CreateDBModel(Repository);
-                db_model_source.DBType_Connection = Repository.DBType;
+                db_model_source.DBType_Connection = Repository.DBType_Connection;
                 var ModelId = _ModelEditorForm.ModelId;
                 db_model_source.DataModelId = ModelId;
                 // MSSQL, Oracle and PostgreSQL take their connection from the registered database.
@@ -423,7 +422,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 var Repository = TreeModelData.Instance.SelectedRepository;
                 var db_model_source = new DBModel();
                 db_model_source.CreateDBModel(Repository);
-                db_model_source.DBType_Connection = Repository.DBType;
+                db_model_source.DBType_Connection = Repository.DBType_Connection;
                 var ModelId = _ModelEditorForm.ModelId;
                 db_model_source.DataModelId = ModelId;
                 if (Repository.DBType == SupportedDBType.SqlServer || Repository.DBType == SupportedDBType.Oracle || Repository.DBType == SupportedDBType.PostgreSql) {
@@ -620,7 +619,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
             // to Worksheet and "Folder" maps to Project, and this mutates the caller's model. Any
             // other ModelType value returns an empty string.
             if (model.Type == "Dashboard Page")
-                model.ModelType = BIModelType.Worksheet;
+                model.ModelType = BIModelType.WorkSheet;
             if (model.Type == "Folder")
                 model.ModelType = BIModelType.Project;
             switch (model.ModelType) {
@@ -641,7 +640,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                         }
                     }
                     break;
-                case BIModelType.Worksheet:
+                case BIModelType.WorkSheet:
                     model.SessionId = model.SessionId;
                     result = TableauServiceContext.Instance.GetWorkBookXml(model, model.SiteId, model.Workbook_id);
                     // The reformat step is skipped for null or empty results, so an empty workbook

@@ -163,7 +163,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
 
                 var db_model_source = new DBModel();
                 db_model_source.CreateDBModel(repository);
-                db_model_source.DBType_Connection = repository.DBType;
+                db_model_source.DBType_Connection = repository.DBType_Connection;
 
                 // The editor's model id drives both the SQLite file name below and whether the
                 // editor opens in new-model mode (id 0 means new).
@@ -171,7 +171,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 db_model_source.DataModelId = modelid;
 
                 // Computing the database connection string
-                if ((repository.DBType == SupportedDBType.Oracle) || (repository.DBType == SupportedDBType.SqlServer) || (repository.DBType == SupportedDBType.MONGODB))
+                if ((repository.DBType == SupportedDBType.Oracle) || (repository.DBType == SupportedDBType.SqlServer) || (repository.DBType == SupportedDBType.MongoDB))
                 {
                     // Oracle, SQL Server and MongoDB take their connection string from the
                     // registered database, looked up by display name, so AddDatabase must run
@@ -196,14 +196,14 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 var owner_names = new List<string>();
 
                 // -- For DB2 OWNER_NAME = Schema 
-                if (repository.DBType == SupportedDBType.DB2 && (!owner_names.Contains(db_model_source.Owner_Name)))
+                if (repository.DBType_Connection == SupportedDBType_Connection.DB2 && (!owner_names.Contains(db_model_source.Owner_Name)))
                 {
                     owner_names.Add(db_model_source.Owner_Name);
                 }
 
                 // MongoDB replaces any earlier entries with the repository's schema name; every
                 // other type adds the repository user name if it is not already listed.
-                if (repository.DBType == SupportedDBType.MONGODB)
+                if (repository.DBType == SupportedDBType.MongoDB)
                 {
                     owner_names = new List<string>();
                     owner_names.Add(repository.SchemaName);
@@ -217,7 +217,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 List<DBModel> dbModelChildrenCollection = new List<DBModel>(); 
 
 
-                if (repository.DBType == SupportedDBType.DB2)
+                if (repository.DBType_Connection == SupportedDBType_Connection.DB2)
                 {
                     // Each load runs on a worker thread so the UI stays responsive; children are
                     // fetched two levels deep, each top-level item filling its own Children

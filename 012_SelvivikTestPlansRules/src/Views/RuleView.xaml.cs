@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.Converter;
+using Selvivik.CommonControls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.TestPlans.Rules.ViewModel;
 using System;

@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using Selvivik.Entities;
 using System.Data.Common;
 using Selvivik.ArchitectedInterfaces;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.IO;
 using Selvivik.Common;
 

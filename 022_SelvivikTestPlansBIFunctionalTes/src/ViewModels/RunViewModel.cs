@@ -1,4 +1,5 @@
 using Selvivik.ArchitectedInterfaces;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Command;
