@@ -18,14 +18,12 @@ using Selvivik.Entities;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Telerik.Windows.Controls.TreeView;
-using Selvivik.Common.Exceptions;
 using Selvivik.Common.Configuration;
 using Selvivik.Data;
 using Selvivik.Common;
 using Selvivik;
 using BusinessObjects.DSWS.Session;
 using Newtonsoft.Json;
-using static Selvivik.CommonControls.Model.Functional.SharedTestCaseModel;
 using Selvivik.CommonControls.Model.Functional;
 
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
