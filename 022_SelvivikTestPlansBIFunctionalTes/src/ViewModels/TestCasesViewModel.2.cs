@@ -261,7 +261,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         Logger4Net.Write(LogLevel.Debug, string.Format("Added : {0} pages.", TestCaseCollection.Count));
                         // The list is copied with ToList, so benchmarking works on the entries
                         // present at this point.
-                        await BenchmarkSelectedModels(TestCaseCollection.ToList());
+                        await PerformBenchmark(TestCaseCollection.ToList());
 
                         this.BusyModel.SetBusyIndicator(true, "Loading ...");
                         CommonEventArgs benchArgs = new CommonEventArgs();

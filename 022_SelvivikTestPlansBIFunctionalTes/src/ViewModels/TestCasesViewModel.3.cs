@@ -6,7 +6,6 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
     using Selvivik.Common.Controls;
     using Selvivik.Common.Events;
     using Selvivik.Common.Logging;
-    using Selvivik.CommonControls.Controls;
     using Selvivik.CommonControls.Model;
     using Selvivik.CommonControls.Model.Functional;
     using Selvivik.Controls.XmlSerializer;
