@@ -255,7 +255,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
         {
             // PlaybackSessionsSimultaneously must be -1 or greater than zero, or ParallelOptions
             // throws.
-            var options = new ParallelOptions { MaxDegreeOfParallelism = this.Settings.PlaybackSessionsSimultaneously };
+            var options = new ParallelOptions { MaxDegreeOfParallelism = this.Settings.ParallelRunCount };
 
             // The lambda is async void, so Parallel.ForEach returns once each body reaches its
             // first await, and MaxDegreeOfParallelism only limits the synchronous part before that

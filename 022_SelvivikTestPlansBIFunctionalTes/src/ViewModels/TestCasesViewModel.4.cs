@@ -71,14 +71,14 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         IsBusy = true
                     });
 
-                    MetaDataJob job = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Meta };
+                    MetaDataJob job = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Metadata };
                     bmModel.ViewsList = (List<BIModel>)await job.GetData(bmModel as ITestCaseModel);
 
                     var activeTask = bmModel.SelectedTasksCollection.FirstOrDefault();
                     if (bmModel.IsWorkbookTestCase&&activeTask!=null)
                     {
                         var task = activeTask as GetTaskModel;
-                        var metaDataJob = task.SubTaskCollection.Where(j => j.Type == DataOption.Meta).FirstOrDefault();
+                        var metaDataJob = task.SubTaskCollection.Where(j => j.Type == DataOption.Metadata).FirstOrDefault();
                         if (metaDataJob != null)
                         {
                             var jsonData = JsonConvert.SerializeObject(bmModel.ViewsList);

@@ -26,7 +26,7 @@ namespace Selvivik.CommonControls.Model.Functional
     /// View model for one functional test case: its settings, report connection and tasks, plus run
     /// timing and an overall status taken from the task results.
     /// </summary>
-    public class FunctionalTestCaseModel : ViewModelBase, ITestCaseModel
+    public partial class FunctionalTestCaseModel : ViewModelBase, ITestCaseModel
     {
         #region Fields
 
