@@ -13,6 +13,9 @@ namespace Selvivik.Common.Logging
     {
         private static readonly object sync = new object();
 
+        /// <summary>Raised with each line written, for a view that shows the log as it grows.</summary>
+        public static event Action<string> LineWritten;
+
         public static string CurrentFile
         {
             get
@@ -31,6 +34,7 @@ namespace Selvivik.Common.Logging
         /// <summary>Writes the text as it is, as one line.</summary>
         public static void WriteLine(string text)
         {
+            LineWritten?.Invoke(text);
             string file = CurrentFile;
             if (file == null)
             {

@@ -90,7 +90,7 @@ namespace Selvivik.Controls.Views
                 var dataContext = ((Selvivik.Controls.ViewModel.EmailTemplateViewModel)this.DataContext);
                 // Both bodies come back from one call, the summary as the result and the details
                 // through the ref argument; which one is used depends on the selected tab.
-                templateContent = TestPlansData.Instance.LoadDefaultTemplate(dataContext.SelectedTpType.TestPlanName, this.rbiSummary.IsSelected, ref templatsubContent);
+                templateContent = TestPlansData.Instance.LoadDefaultTemplate(dataContext.SelectedTpType.TestPlanName, this.rbiSummary.IsSelected, false, ref templatsubContent);
 
                 try
                 {

@@ -1,0 +1,76 @@
+namespace Selvivik.Data {
+    using Selvivik.Entities;
+
+    public partial class TreeModelData
+    {
+        /// <summary>
+        /// Drops what a previous login loaded, so a new login (or another repository) starts with
+        /// empty connection and plan collections.
+        /// </summary>
+        public void Clear()
+        {
+            Collection = new BIModelCollection();
+            DB_Collection = new DBModelCollection();
+            TestPlans = new TestPlan_Collection();
+            TestPlanCollection = new TestPlan_Collection();
+            RecentTestPlansCollection = new TestPlan_Collection();
+        }
+
+        /// <summary>
+        /// After a login: runs the start-up load steps of DataLoad_Collection in their order, each
+        /// marked Running, then Pass, or Fail when its read throws (logged; the next step still
+        /// runs), and builds the trees. A step the repository code has no reader for stays None.
+        /// </summary>
+        public void fillRepositoryCollections(Repository repository)
+        {
+            SelectedRepository = repository;
+            foreach (InitLoadData step in DataLoad_Collection)
+            {
+                System.Action load = GetLoadStep(step.LoadType, repository);
+                if (load == null)
+                    continue;
+                step.LoadStatus = InitLoadDataStatus.Running;
+                try
+                {
+                    load();
+                    step.LoadStatus = InitLoadDataStatus.Pass;
+                }
+                catch (System.Exception ex)
+                {
+                    step.LoadStatus = InitLoadDataStatus.Fail;
+                    Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                }
+            }
+            LoadTreeData(repository);
+        }
+
+        private System.Action GetLoadStep(string loadType, Repository repository)
+        {
+            switch (loadType)
+            {
+                case "alm": return () => AlmConnectionCollection = DBManager.GetAlmConnections(repository, LoginCredentials);
+                case "ldap": return () => LoadLDAPConnections(repository, LoginCredentials);
+                case "mapping": return () => Mapping_collection = DBManager.GetAllMappingDataTypes(repository);
+                case "format": return () => Format_collection = DBManager.GetAllFormatTypes(repository);
+                case "keyword": return () => Keywords_collection = DBManager.GetAllKeywords(repository);
+                case "db": return () => LoadDBConnections(repository);
+                case "favourite": return () => FavouritesCollection = DBManager.GetBIFavourites(repository, LoginCredentials);
+                case "powerbi_security": return () => GetSecurityPowerbiCollection().GetAwaiter().GetResult();
+                case "BI_CATALOG": return () => GetSQLServierConnectionAsync().GetAwaiter().GetResult();
+                default: return null;
+            }
+        }
+
+        /// <summary>Reads the repository's DB connections into DB_Collection.</summary>
+        public void LoadDBConnections(Repository repository)
+        {
+            DB_Collection = DBManager.GetDBConnections(repository);
+        }
+
+        /// <summary>Adds a new connection to the connections the BI services work with.</summary>
+        public void AddToBICollection(BIModel model)
+        {
+            BIServiceContext.Instance.BICollection.Add(model);
+        }
+    }
+}
