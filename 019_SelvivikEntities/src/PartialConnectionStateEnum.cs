@@ -1,0 +1,10 @@
+namespace Selvivik.Entities
+{
+    /// <summary>Where closing a BI connection's cached sessions stands.</summary>
+    public enum PartialConnectionStateEnum
+    {
+        NONE,
+        CLEARED,
+        CLEARFAILED
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace Selvivik.CommonControls.TestSuites
+{
+    /// <summary>
+    /// The "Test Suites" tab: shows the test-suite screen of the TESTSUITE module beside the
+    /// program, found through TestPlanTaskFactory; empty when that module is not there.
+    /// </summary>
+    public class TestSuites : ContentControl
+    {
+        public TestSuites()
+        {
+            ITestPlanTask task = TestPlanTaskFactory.CreateWizardTask("TESTSUITE");
+            if (task != null)
+                Content = task.GetTestPlan();
+        }
+    }
+}
