@@ -1,0 +1,138 @@
+using Selvivik.Common.Behaviors;
+using Selvivik.Common.Logging;
+using Selvivik.Controls.Util;
+using Selvivik.Data;
+using Selvivik.Entities;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Selvivik.Controls.ViewModel
+{
+    public partial class BIConnectionViewModel_New
+    {
+        /// <summary>
+        /// A credentials or sign-on page was shown: its bindings read the connection afresh.
+        /// </summary>
+        public void BIConnectionView_Loaded()
+        {
+            OnPropertyChanged(() => BIConnection);
+        }
+
+        /// <summary>
+        /// Tableau's sign-in address on the server of Url for the chosen API version, e.g.
+        /// "https://host/api/3.20/auth/signin"; the session calls cut it at "auth".
+        /// </summary>
+        private void SetRestUrl()
+        {
+            Uri uri = new Uri(BIConnection.Url.Trim());
+            string server = uri.IsDefaultPort ? uri.Host : uri.Host + ":" + uri.Port;
+            string version = SelectedApiVersion != null ? SelectedApiVersion.RestApi : new TableauVersionInfo().RestApi;
+            BIConnection.SAP_Rest_Url = string.Format("{0}://{1}/api/{2}/auth/signin", uri.Scheme, server, version);
+        }
+
+        /// <summary>
+        /// True when the connection has its name, address and user; otherwise the missing entries
+        /// are shown as the wizard's error message.
+        /// </summary>
+        private bool Validate(BIModel model)
+        {
+            List<string> missing = new List<string>();
+            if (string.IsNullOrWhiteSpace(model.Name))
+                missing.Add("Connection Name");
+            if (string.IsNullOrWhiteSpace(model.Url))
+                missing.Add("Url");
+            if (string.IsNullOrWhiteSpace(model.UserName))
+                missing.Add("User Name");
+            if (missing.Count == 0)
+                return true;
+            ApiErrorMessage = new MessageModel { Content = "Please provide " + MessageUtils.ConvertToDisplayString(missing) + ".", Type = MESSAGETYPE.ERROR };
+            return false;
+        }
+
+        private async void Test_BiConnectionAction(object obj)
+        {
+            if (!Validate(BIConnection))
+                return;
+            Is_BusyModel.SetBusyIndicator(true, "Testing Connection...");
+            try
+            {
+                await Task.Run(() => Test_BiConnectionAsync(obj));
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// Signs in to the connection's server: a session makes the connection valid and is kept on
+        /// it; the server's refusal (or an unreachable server) is shown as the error message.
+        /// </summary>
+        private void Test_BiConnectionAsync(object obj)
+        {
+            string message = string.Empty;
+            string sessionId = null;
+            try
+            {
+                switch (BIConnection.BI_Type.softwareType)
+                {
+                    case BISoftware.OBIEE: sessionId = BIServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
+                    case BISoftware.BUSINESS_OBJECTS: sessionId = SAPBOServiceContext.Instance.CreateSessionId(BIConnection); break;
+                    case BISoftware.COGNOS: sessionId = CognosServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
+                    case BISoftware.TABLEAU:
+                        SetRestUrl();
+                        sessionId = TableauServiceContext.Instance.CreateSessionIdwithSite(BIConnection);
+                        break;
+                    case BISoftware.BI_PUBLISHER: sessionId = BIPublisherServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
+                    case BISoftware.MICROSTRATEGY: sessionId = MicroStrategyServiceContext.Instance.CreateSessionId(BIConnection); break;
+                    default: message = "This connection type cannot be tested here."; break;
+                }
+            }
+            catch (Exception ex)
+            {
+                message = ex.Message;
+                Logger4Net.WriteException(ex);
+            }
+            IsConnectionValid = !string.IsNullOrEmpty(sessionId);
+            if (IsConnectionValid)
+            {
+                BIConnection.SessionId = sessionId;
+                ApiErrorMessage = new MessageModel { Content = "Connection succeeded.", Type = MESSAGETYPE.SUCCESS };
+            }
+            else
+                ApiErrorMessage = new MessageModel { Content = string.IsNullOrEmpty(message) ? "Connection failed." : message, Type = MESSAGETYPE.ERROR };
+        }
+
+        /// <summary>Stores the new connection (it gets its Id) and its mappings to the selected groups.</summary>
+        private void SaveNewModel()
+        {
+            DBManager.SaveConnetionMappings(BIConnection, GroupsCollection.Where(g => g.IsSelected).ToList());
+            DBManager.CreateBIConnection(BIConnection);
+        }
+
+        private void UpDateExistingModel()
+        {
+            DBManager.UpdateBIConnection(BIConnection);
+        }
+
+        /// <summary>
+        /// The saved connection is shown in the connections tree with its menu; a new one is added
+        /// below the BI Connections folder and to the connections the BI services work with.
+        /// </summary>
+        private void RefreshBIConnectionModels()
+        {
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                BIConnection.ContextMenuCollection = TreeModelData.Instance.GetMenuItems(BIConnection);
+                BIModel root = TreeModelData.Instance.BIConnections;
+                if (root != null && !root.Children.Any(c => c.Id == BIConnection.Id))
+                {
+                    TreeModelData.Instance.AddToBICollection(BIConnection);
+                    root.Children.Add(BIConnection);
+                }
+            });
+        }
+    }
+}
