@@ -933,7 +933,7 @@ namespace Selvivik.Controls.ViewModel {
 					// the step still displays.
 					if ( BIConnection.AdvancedDetails_DBConnection.DBType == SupportedDBType.SqlServer ) {
 						try {
-							RetrieveMSSqlDatabasesAction( null );
+							Retrieve_ClickAction( null );
 						} catch {
 						}
 					}

@@ -1,3 +1,4 @@
+using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.Controls.Util;
@@ -18,6 +19,24 @@ namespace Selvivik.Controls.ViewModel
         public void BIConnectionView_Loaded()
         {
             OnPropertyChanged(() => BIConnection);
+        }
+
+        /// <summary>The sign-on page with a Selenium login script: the connection logs in by script.</summary>
+        private void OnSeleniumSelected()
+        {
+            BIConnection.IsNormalConnection = false;
+            BIConnection.IsActiveDirectoryConnection = false;
+            BIConnection.IsSeleniumConnection = true;
+            Sso_template_Visibility = System.Windows.Visibility.Visible;
+        }
+
+        /// <summary>The sign-on page with Active Directory: the connection logs in with the Windows account.</summary>
+        private void OnActiveDirectorySelected()
+        {
+            BIConnection.IsNormalConnection = false;
+            BIConnection.IsSeleniumConnection = false;
+            BIConnection.IsActiveDirectoryConnection = true;
+            Sso_template_Visibility = System.Windows.Visibility.Collapsed;
         }
 
         /// <summary>
@@ -133,6 +152,62 @@ namespace Selvivik.Controls.ViewModel
                     root.Children.Add(BIConnection);
                 }
             });
+        }
+        /// <summary>
+        /// Opens a connection to the usage-tracking database; a failure is alerted by the test
+        /// itself.
+        /// </summary>
+        private async void TestDBConnectionAction(object obj)
+        {
+            Is_BusyModel.SetBusyIndicator(true, "Testing DB Connection...");
+            try
+            {
+                if (await Task.Run(() => TreeModelData.TestRepository(BIConnection.AdvancedDetails_DBConnection, new RepositoryCollection(), false)))
+                    ApiErrorMessage = new MessageModel { Content = "DB connection succeeded.", Type = MESSAGETYPE.SUCCESS };
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// The Usage Tracking step's save: once its database answers, the connection is stored (new
+        /// or updated) with it and shown in the tree.
+        /// </summary>
+        private async void SaveDBConnectionAction(object obj)
+        {
+            Is_BusyModel.SetBusyIndicator(true, "Saving Connection...");
+            try
+            {
+                if (!await Task.Run(() => TreeModelData.TestRepository(BIConnection.AdvancedDetails_DBConnection, new RepositoryCollection(), false)))
+                    return;
+                await Task.Run(() =>
+                {
+                    if (BIConnection.Id <= 0)
+                    {
+                        BIConnection.Repository = ParentBIConnection.Repository;
+                        BIConnection.ModelType = this.ModelType;
+                        SaveNewModel();
+                    }
+                    else
+                        UpDateExistingModel();
+                });
+                if (BIConnection.Id == 0)
+                    return;
+                RefreshBIConnectionModels();
+                IsNew = false;
+                ApiErrorMessage = new MessageModel { Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV333").ToString(), Type = MESSAGETYPE.SUCCESS };
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                ApiErrorMessage = new MessageModel { Content = ex.Message, Type = MESSAGETYPE.ERROR };
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
         }
     }
 }
