@@ -439,6 +439,13 @@ namespace Telerik.Windows.Controls.GridView
         public new event EventHandler<GridViewAutoGeneratingColumnEventArgs> AutoGeneratingColumn;
         public new event EventHandler<SelectionChangeEventArgs> SelectionChanged;
 
+        /// <summary>Any list source, as the grid takes it: a DataTable shows its rows through its default view.</summary>
+        public new object ItemsSource
+        {
+            get => base.ItemsSource;
+            set => base.ItemsSource = value is System.ComponentModel.IListSource listSource ? listSource.GetList() : (IEnumerable)value;
+        }
+
         public void Rebind() => Items.Refresh();
 
         /// <summary>Moves the column at sourceIndex to targetIndex.</summary>
