@@ -53,6 +53,7 @@ namespace Selvivik.Data {
                 case "mapping": return () => Mapping_collection = DBManager.GetAllMappingDataTypes(repository);
                 case "format": return () => Format_collection = DBManager.GetAllFormatTypes(repository);
                 case "keyword": return () => Keywords_collection = DBManager.GetAllKeywords(repository);
+                case "email": return () => emailTemplates = DBManager.LoadEmailTemplates(repository);
                 case "db": return () => LoadDBConnections(repository);
                 case "favourite": return () => FavouritesCollection = DBManager.GetBIFavourites(repository, LoginCredentials);
                 case "powerbi_security": return () => GetSecurityPowerbiCollection().GetAwaiter().GetResult();

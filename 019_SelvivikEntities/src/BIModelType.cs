@@ -245,6 +245,11 @@ namespace Selvivik.Entities
         WebI,
         WebiReadable,
         WebiView,
-        Workbook2x
+        Workbook2x,
+        Server,
+        Element,
+        UniverseFolder,
+        ConnectionFolder,
+        TopFolder
     }
 }
