@@ -6,7 +6,9 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 
 namespace Selvivik.Controls.ViewModel
@@ -208,6 +210,36 @@ namespace Selvivik.Controls.ViewModel
             {
                 Is_BusyModel.SetBusyIndicator(false);
             }
+        }
+        /// <summary>
+        /// Adds a Selenium login script (.html or .side) chosen on disk to the templates of this BI
+        /// software (a file of the same name is replaced) and selects it.
+        /// </summary>
+        private void BrowseSeleniumScriptAction(object obj)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Selenium scripts (*.html;*.side)|*.html;*.side" };
+            if (dialog.ShowDialog() != true)
+                return;
+            try
+            {
+                string folder = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "SeleniumTemplates", BIConnection.BI_Type.softwareType.ToString());
+                Directory.CreateDirectory(folder);
+                File.Copy(dialog.FileName, Path.Combine(folder, Path.GetFileName(dialog.FileName)), true);
+                BIConnection.SSOTemplate = Path.GetFileNameWithoutExtension(dialog.FileName);
+                LoadSeleniumTemplates();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                ApiErrorMessage = new MessageModel { Content = ex.Message, Type = MESSAGETYPE.ERROR };
+            }
+        }
+
+        /// <summary>Selects the template passed (a name and path pair of the template list) for the connection.</summary>
+        private void LoadSelectedTemplateAction(object obj)
+        {
+            if (obj is KeyValuePair<string, string>)
+                SelectedTemplate = (KeyValuePair<string, string>)obj;
         }
     }
 }
