@@ -1,5 +1,10 @@
 namespace Selvivik.Data {
+    using Selvivik.Common;
+    using Selvivik.Common.Data;
+    using Selvivik.Common.Security;
     using Selvivik.Entities;
+    using System;
+    using System.Data;
 
     public partial class TreeModelData
     {
@@ -72,6 +77,38 @@ namespace Selvivik.Data {
         public void AddToBICollection(BIModel model)
         {
             BIServiceContext.Instance.BICollection.Add(model);
+        }
+        /// <summary>
+        /// Reads the repository's mail server settings (the T_SMTP_SETTING row) into SMTPSettings,
+        /// the password decrypted with the SecurityKey it was stored with; without a row the
+        /// settings are empty.
+        /// </summary>
+        public void FillSMTPSettings(Repository repository)
+        {
+            DBManager.AddDatabase(repository);
+            Database database = DBManager.Databases[repository.Display_name];
+            SMTPSettingsModel settings = new SMTPSettingsModel();
+            using (DataTable table = DB.CreateDataSet(database, "SELECT * FROM T_SMTP_SETTING", "Result").Tables[0])
+            {
+                if (table.Rows.Count > 0)
+                {
+                    DataRow row = table.Rows[0];
+                    string password = SecurityCryptography.Crypt(row["SMTP_PASSWORD"].ToString(), ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false);
+                    settings.Id = Convert.ToInt32(row["ID"]);
+                    settings.USER_ID = row["SMTP_USER_ID"] == DBNull.Value ? 0 : Convert.ToInt32(row["SMTP_USER_ID"]);
+                    settings.SMTPServer = row["SMTP_SERVER"].ToString();
+                    settings.Port = row["SMTP_PORT"].ToString();
+                    settings.UserName = row["SMTP_USERNAME"].ToString();
+                    settings.Password = password;
+                    settings.ConfirmPassword = password;
+                    settings.Timeout = row["SMTP_TIMEOUT"].ToString();
+                    settings.EnableSSL = row["SMTP_ENABLE_SSL"].ToString() == "Y";
+                    settings.CreatedBy = row["SMTP_CREATED_BY"].ToString();
+                    settings.UpdatedBy = row["SMTP_UPDATED_BY"].ToString();
+                    settings.Authentication_Type = row["SMTP_AUTH_TYPE"] == DBNull.Value ? default(SMTP_Auth_Types) : (SMTP_Auth_Types)Convert.ToInt32(row["SMTP_AUTH_TYPE"]);
+                }
+            }
+            SMTPSettings = settings;
         }
     }
 }
