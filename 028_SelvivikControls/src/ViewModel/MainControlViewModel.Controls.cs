@@ -15,7 +15,7 @@ namespace Selvivik.Controls.ViewModel
         /// </summary>
         private void BrowseBIModels(object item)
         {
-            var models = item is BIModel ? new[] { (BIModel)item } : TreeData.Collection.SelectMany(BIModelSessions.WithDescendants).ToArray();
+            var models = item is BIModel ? new[] { (BIModel)item } : (TreeData.Collection ?? new BIModelCollection()).SelectMany(BIModelSessions.WithDescendants).ToArray();
             foreach (BIModel model in models)
                 model.SelectedBrowser = SelectedBrowser;
             Is_BusyModel.SetBusyIndicator(false);
@@ -39,7 +39,7 @@ namespace Selvivik.Controls.ViewModel
         /// </summary>
         private void ClearRelatedLoginSessions(BIModel model)
         {
-            foreach (BIModel related in TreeData.Collection.SelectMany(BIModelSessions.WithDescendants).Where(m => m != model && m.Mapping == model.Mapping))
+            foreach (BIModel related in (TreeData.Collection ?? new BIModelCollection()).SelectMany(BIModelSessions.WithDescendants).Where(m => m != model && m.Mapping == model.Mapping))
                 BIModelSessions.ResetSession(related);
         }
     }
