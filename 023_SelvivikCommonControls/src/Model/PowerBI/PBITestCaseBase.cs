@@ -227,11 +227,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
             get { return IsSelected || Children.Any(c => c.ExecuteTestCase); }
         }
 
-        public abstract Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, EdgeBrowserControl browserControl = null, string pageNames = null);
-        public abstract Task GetTablesandColumns();
-        public abstract Task GetAllFilters();
-        public abstract Task GetFilters();
-        public abstract Task GetFilters_New();
+        // The visual's own versions of these steps (PBIVisual.Benchmark.cs, PBIVisual.5.cs) come from
+        // another version of the program and stay out of the build; a visual does nothing in them here.
+        public virtual Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, EdgeBrowserControl browserControl = null, string pageNames = null) { return Task.CompletedTask; }
+        public virtual Task GetTablesandColumns() { return Task.CompletedTask; }
+        public virtual Task GetAllFilters() { return Task.CompletedTask; }
+        public virtual Task GetFilters() { return Task.CompletedTask; }
+        public virtual Task GetFilters_New() { return Task.CompletedTask; }
 
         /// <summary>
         /// Rebuilds Run_Settings from RunSettings_Xml (the XML of a "Run_Settings" table); a bad
