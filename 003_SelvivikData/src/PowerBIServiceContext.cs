@@ -246,7 +246,7 @@ namespace Selvivik.Data
                         {                            
                             R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, new UserPasswordCredential(model.ActualUserName, model.ActualPassword));
                             model.AccessToken = R.AccessToken;
-                            model.TokenCache = authContext.TokenCache;
+                            model.TokenCache = authContext.TokenCache.Serialize();
                             model.ExpiresOn = R.ExpiresOn.LocalDateTime;
                         }
                         catch (Exception ex)
@@ -291,7 +291,7 @@ namespace Selvivik.Data
                     default:
                         R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, this.PostCallBack);
                         model.AccessToken = R.AccessToken;
-                        model.TokenCache = authContext.TokenCache;
+                        model.TokenCache = authContext.TokenCache.Serialize();
                         model.ExpiresOn = R.ExpiresOn.LocalDateTime;
                         break;
                 } 
@@ -321,7 +321,7 @@ namespace Selvivik.Data
                 }
                 var R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, this.PostCallBack);
                 model.AccessToken = R.AccessToken;
-                model.TokenCache = authContext.TokenCache;
+                model.TokenCache = authContext.TokenCache.Serialize();
                 model.ExpiresOn = R.ExpiresOn.LocalDateTime;
             }
             catch (Exception exception)

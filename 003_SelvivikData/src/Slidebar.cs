@@ -190,7 +190,7 @@ namespace Selvivik.Data
             return (enumerable == null) || !enumerable.Any();
         }
 
-        public static bool CompareStruture(DataTable dt1,DataTable dt2)
+        public static bool CompareStruture(this DataTable dt1,DataTable dt2)
         {
             if (dt1.Columns.Count == dt2.Columns.Count)
             {

@@ -255,7 +255,7 @@ namespace Selvivik.Data
                             BICatalog catalog = new BICatalog();
                             // Prefers a catalog already held for this connection. If there is
                             // none, the catalogs are loaded once and the lookup is retried.
-                            catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.Connection_Id == model.Id).FirstOrDefault();
+                            catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.BI_Conn_Id == model.Id).FirstOrDefault();
                             BIModelCollection collection = new BIModelCollection();
                             try
                             {
@@ -266,7 +266,7 @@ namespace Selvivik.Data
                                 else
                                 {
                                     TreeModelData.Instance.LoadBICatalogsByConnection(model);
-                                    catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.Connection_Id == model.Id).FirstOrDefault();
+                                    catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.BI_Conn_Id == model.Id).FirstOrDefault();
                                     if (catalog != null)
                                         collection = catalog.BI_Collection;
                                 }

@@ -218,7 +218,7 @@ namespace Selvivik.Data
                             // Catalog data stored earlier for this connection is preferred over
                             // live requests. A server call is made only when the catalog yields
                             // nothing for the node.
-                            BICatalog catalog = TreeModelData.Instance.BICatalog_Collection.Where<BICatalog>((Func<BICatalog, bool>)(r => r.bimodel == null ? false : r.bimodel.Id == model.Id)).FirstOrDefault<BICatalog>();
+                            BICatalog catalog = TreeModelData.Instance.BICatalog_Collection.Where<BICatalog>((Func<BICatalog, bool>)(r => r.BI_Conn_Id == model.Id)).FirstOrDefault<BICatalog>();
                             BIModelCollection catalogCollections = new BIModelCollection();
                             try
                             {
@@ -232,7 +232,7 @@ namespace Selvivik.Data
                                     // This fallback predicate also matches a catalog that has no
                                     // bimodel, unlike the first lookup, so the first such catalog
                                     // loaded can be picked up here.
-                                    catalog = TreeModelData.Instance.BICatalog_Collection.Where<BICatalog>((Func<BICatalog, bool>)(r => r.bimodel == null ? true : r.bimodel.Id == model.Id)).FirstOrDefault<BICatalog>();
+                                    catalog = TreeModelData.Instance.BICatalog_Collection.Where<BICatalog>((Func<BICatalog, bool>)(r => r.BI_Conn_Id == model.Id)).FirstOrDefault<BICatalog>();
                                     if (catalog != null)
                                         catalogCollections = catalog.BI_Collection;
                                 }
@@ -396,7 +396,7 @@ namespace Selvivik.Data
                                         // folders, workbooks or data sources are presented as
                                         // workbooks. Their type and tag are rewritten to match
                                         // before they are shown.
-                                        biModelCollection = new BIModelCollection(catalogCollections.ToList<BIModel>().Where<BIModel>((Func<BIModel, bool>)(r => r.Parent_Id == model.Id && r.ModelType != BIModelType.Folder && r.ModelType != BIModelType.TableauWorkbook && r.ModelType != BIModelType.DataSource)));
+                                        biModelCollection = new BIModelCollection(catalogCollections.ToList<BIModel>().Where<BIModel>((Func<BIModel, bool>)(r => r.Parent_Id == model.Id.ToString() && r.ModelType != BIModelType.Folder && r.ModelType != BIModelType.TableauWorkbook && r.ModelType != BIModelType.DataSource)));
                                         biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.SetbimodeltagNull()));
                                         biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.Tag = (object)"workbook"));
                                         biModelCollection.ToList<BIModel>().ForEach((Action<BIModel>)(f => f.Inherit(model)));
@@ -582,7 +582,7 @@ namespace Selvivik.Data
                                     }
                                     // Views are kept only if they belong to this node's project,
                                     // and are then ordered by name.
-                                    List<BIModel> project_objectsr = Site_OBJECTS_views.Where<BIModel>((Func<BIModel, bool>)(r => r.tableau_project_id == model.Project_Id)).ToList<BIModel>();
+                                    List<BIModel> project_objectsr = Site_OBJECTS_views.Where<BIModel>((Func<BIModel, bool>)(r => r.Project_Id == model.Project_Id)).ToList<BIModel>();
                                     project_objectsr = project_objectsr.OrderBy<BIModel, string>((Func<BIModel, string>)(r => r.Name)).ToList<BIModel>();
                                     MenuItemCollection menu_collection = new MenuItemCollection();
                                     if (project_objectsr.Count > 0)

@@ -522,7 +522,7 @@ namespace Selvivik.Data
                                         });
 
                                         biModel.SiteId = model.SiteId;
-                                        biModel.Tab_ProjectId = item.Project_Id;
+                                        biModel.Project_Id = item.Project_Id;
                                         biModel.Workbook_id = item.Workbook_id;
                                         biModel.tableau_content_url = item.tableau_content_url;
                                         biModel.Paths = item.Paths;

@@ -449,7 +449,7 @@ namespace Selvivik.Data
                     {
                         // A flagged entry on the right host is still tested. Only a reachable
                         // connection is used as-is.
-                        var testConnectionResult = TestRepository(wsConnection);
+                        var testConnectionResult = TestRepository(wsConnection, null, false);
                         if (testConnectionResult)
                         {
                             CurrentWorkschema = WorkschemaModel.GetInstance(wsConnection);

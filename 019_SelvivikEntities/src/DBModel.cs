@@ -12,7 +12,7 @@ namespace Selvivik.Entities
     /// was made from.
     /// </summary>
     [XmlInclude(typeof(WorkschemaModel))]
-    public class DBModel : Repository
+    public partial class DBModel : Repository
     {
         private DBModelCollection _children;
         private Repository _repository;

@@ -173,6 +173,10 @@ namespace Selvivik.Data.CommonBrowser
 
         }
 
+        private void ContentControl_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+        }
+
         private void iEvent_onclick(IHTMLEventObj pEvtObj)
         {
         }
