@@ -31,6 +31,18 @@ namespace Selvivik.Entities
         /// <summary>Why the last sign-in could not run.</summary>
         public string ErrorMessage { get; set; }
 
+        /// <summary>The address of the query service the connection's filters are read through.</summary>
+        public string IPAddress { get; set; }
+
+        /// <summary>The key the query service takes with a request.</summary>
+        public string APIKey { get; set; }
+
+        /// <summary>The id the query service knows the connection by.</summary>
+        public string ConnectionId { get; set; }
+
+        /// <summary>The BI tool versions of the connection, the newest last.</summary>
+        public List<string> BIToolVersionList { get; set; }
+
         /// <summary>The password that goes with ActualUserName.</summary>
         public string ActualPassword
         {

@@ -1,0 +1,54 @@
+namespace Selvivik.Data
+{
+    using System.Linq;
+    using Selvivik.Common.Logging;
+    using Selvivik.Entities;
+
+    public partial class TreeModelData
+    {
+        /// <summary>
+        /// Reads the repository's DB connections the login user may see into DB_Collection; the
+        /// tree around them is built by LoadTreeData.
+        /// </summary>
+        public void LoadDBConnections(Repository repository)
+        {
+            DB_Collection = DBManager.GetDBConnections(repository);
+        }
+
+        /// <summary>
+        /// Rebuilds the root "BI Connections" node around the current connection nodes (the root
+        /// of an earlier call is unwrapped, not nested) and makes Collection hold just that root.
+        /// </summary>
+        private void LoadConnectionTree(Repository repository)
+        {
+            BIConnections = new BIModel()
+            {
+                Name = " BI Connections",
+                ModelType = BIModelType.Root,
+                Repository = repository,
+                Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",
+            };
+
+            if (Collection != null && Collection.Count > 0)
+            {
+                BIModelCollection current = Collection;
+                BIConnections.Children = new BIModelCollection((current[0].ModelType == BIModelType.Root ? current[0].Children : current).ToList());
+            }
+
+            BIConnections.ContextMenuCollection = GetMenuItems(BIConnections);
+
+            if (repository != null)
+            {
+                Logger4Net.Write(LogLevel.Debug, string.Format("Available BI connections({0}) for repository - {1}", BIConnections.Children.Count, repository.Name));
+                foreach (BIModel connection in BIConnections.Children)
+                {
+                    connection.Parent = BIConnections;
+                    connection.Repository = repository;
+                    connection.ContextMenuCollection = GetMenuItems(connection);
+                }
+            }
+
+            Collection = new BIModelCollection(BIConnections);
+        }
+    }
+}
