@@ -2,8 +2,12 @@ namespace Selvivik.Data
 {
     using System;
     using System.Collections.Generic;
+    using System.Diagnostics;
     using System.Linq;
+    using System.Threading.Tasks;
     using System.Xml;
+    using Selvivik.Common;
+    using Selvivik.Common.Logging;
     using Selvivik.Entities;
 
     public partial class TableauServiceContext
@@ -60,6 +64,85 @@ namespace Selvivik.Data
                 }
             }
             return list;
+        }
+
+        /// <summary>
+        /// True when every model's session still works; a model whose session the server no
+        /// longer accepts signs in again (CreateSessionIdwithSite) and counts as working when that
+        /// gives a session. A model without a session fails the check. A null or empty list is true.
+        /// </summary>
+        public async Task<bool> CheckBISession(List<BIModel> biModels, bool isstressrun = false)
+        {
+            if (biModels == null || biModels.Count == 0)
+                return true;
+            return await Task.Run(() =>
+            {
+                foreach (BIModel biModel in biModels)
+                {
+                    if (string.IsNullOrEmpty(biModel.SessionId))
+                    {
+                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
+                        return false;
+                    }
+                    if (!IsSessionAlive(biModel))
+                    {
+                        biModel.SessionId = CreateSessionIdwithSite(biModel, isstressrun);
+                        if (string.IsNullOrEmpty(biModel.SessionId))
+                            return false;
+                    }
+                }
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Runs a command line (tabcmd through cmd) in workingDirectory without a window; with
+        /// waitForExit the call returns when the command has ended.
+        /// </summary>
+        public void ExecuteCommand(string fileName, string arguments, string workingDirectory, bool waitForExit)
+        {
+            ProcessStartInfo startInfo = new ProcessStartInfo(fileName, arguments) { WorkingDirectory = workingDirectory };
+            if (waitForExit)
+            {
+                RunCommands.GetCommandOutputSimple(startInfo, false);
+            }
+            else
+            {
+                startInfo.UseShellExecute = false;
+                startInfo.CreateNoWindow = true;
+                Process.Start(startInfo);
+            }
+        }
+
+        /// <summary>
+        /// The site's users, groups, projects, data sources or workbooks (all pages), those named
+        /// searchstring only when it is given and not "*". Other account types give an empty list.
+        /// </summary>
+        public OBIEEAccountsCollection LoadAccountsData(BIModel model, int timeout, OBIEEAccountType acc_search_type, string searchstring = "")
+        {
+            OBIEEAccountsCollection collection = new OBIEEAccountsCollection();
+            string list;
+            switch (acc_search_type)
+            {
+                case OBIEEAccountType.Users: list = "users"; break;
+                case OBIEEAccountType.CatalogGroups: list = "groups"; break;
+                case OBIEEAccountType.Projects: list = "projects"; break;
+                case OBIEEAccountType.DataSources: list = "datasources"; break;
+                case OBIEEAccountType.Workbook: list = "workbooks"; break;
+                default: return collection;
+            }
+            string filter = string.IsNullOrEmpty(searchstring) || searchstring == "*" ? string.Empty : "&filter=name:eq:" + Uri.EscapeDataString(searchstring);
+            const int pageSize = 1000;
+            for (int page = 1; ; page++)
+            {
+                string xml = TableauRestCall(model, "sites/" + model.SiteId + "/" + list + "?pageSize=" + pageSize + "&pageNumber=" + page + filter, "GET", timeout);
+                List<OBIEEAccounts> accounts = ParseTableauUserOrGroup(model, timeout, xml, acc_search_type);
+                foreach (OBIEEAccounts account in accounts)
+                    collection.Add(account);
+                if (accounts.Count == 0 || page * pageSize >= ParseTableauPagination(xml))
+                    break;
+            }
+            return collection;
         }
 
         private static XmlElement ChildElement(XmlElement parent, string name)
