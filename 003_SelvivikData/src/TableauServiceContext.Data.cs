@@ -31,32 +31,7 @@ namespace Selvivik.Data
             {
                 foreach (XmlElement item in container.ChildNodes.OfType<XmlElement>())
                 {
-                    BIModel model = new BIModel
-                    {
-                        Name = item.GetAttribute("name"),
-                        sap_item_CUID = item.GetAttribute("id"),
-                        Tag = item.LocalName,
-                        tableau_content_url = item.GetAttribute("contentUrl"),
-                        Parent_Id = item.GetAttribute("parentProjectId"),
-                    };
-                    XmlElement owner = ChildElement(item, "owner");
-                    if (owner != null)
-                        model.Owner = owner.HasAttribute("name") ? owner.GetAttribute("name") : owner.GetAttribute("id");
-                    XmlElement project = ChildElement(item, "project");
-                    if (project != null)
-                        model.Project_Id = project.GetAttribute("id");
-                    XmlElement workbook = ChildElement(item, "workbook");
-                    if (workbook != null)
-                        model.Workbook_id = workbook.GetAttribute("id");
-                    XmlElement usage = ChildElement(item, "usage");
-                    int views;
-                    if (usage != null && int.TryParse(usage.GetAttribute("totalViewCount"), out views))
-                        model.Views_count = views;
-                    DateTime date;
-                    if (DateTime.TryParse(item.GetAttribute("createdAt"), out date))
-                        model.CreatedDate = date;
-                    if (DateTime.TryParse(item.GetAttribute("updatedAt"), out date))
-                        model.ModifiedDate = date;
+                    BIModel model = TableauItemToModel(item);
                     if (!string.IsNullOrEmpty(workbookId) && string.IsNullOrEmpty(model.Workbook_id))
                         model.Workbook_id = workbookId;
                     if (string.IsNullOrEmpty(workbookId) || model.Workbook_id == workbookId)
@@ -143,6 +118,71 @@ namespace Selvivik.Data
                     break;
             }
             return collection;
+        }
+
+        /// <summary>
+        /// Every view of the model's site (all pages) with its view count.
+        /// </summary>
+        public List<BIModel> ExtractAllViews(BIModel model, int timeout)
+        {
+            List<BIModel> views = new List<BIModel>();
+            const int pageSize = 1000;
+            for (int page = 1; ; page++)
+            {
+                string xml = TableauRestCall(model, "sites/" + model.SiteId + "/views?includeUsageStatistics=true&pageSize=" + pageSize + "&pageNumber=" + page, "GET", timeout);
+                List<BIModel> items = ParseTableauObjectsSites(xml);
+                views.AddRange(items);
+                if (items.Count == 0 || page * pageSize >= ParseTableauPagination(xml))
+                    break;
+            }
+            return views;
+        }
+
+        /// <summary>
+        /// The site's workbook with this id, in the model's site namespace; null when the server
+        /// lists none.
+        /// </summary>
+        public BIModel GetWorkbook(BIModel model, string siteId, string workbookId)
+        {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(TableauRestCall(model, "sites/" + siteId + "/workbooks/" + workbookId, "GET"));
+            XmlElement element = ChildElement(document.DocumentElement, "workbook");
+            if (element == null)
+                return null;
+            BIModel workbook = TableauItemToModel(element);
+            workbook.Bi_namespace = model.Bi_namespace;
+            return workbook;
+        }
+
+        private static BIModel TableauItemToModel(XmlElement item)
+        {
+            BIModel model = new BIModel
+            {
+                Name = item.GetAttribute("name"),
+                sap_item_CUID = item.GetAttribute("id"),
+                Tag = item.LocalName,
+                tableau_content_url = item.GetAttribute("contentUrl"),
+                Parent_Id = item.GetAttribute("parentProjectId"),
+            };
+            XmlElement owner = ChildElement(item, "owner");
+            if (owner != null)
+                model.Owner = owner.HasAttribute("name") ? owner.GetAttribute("name") : owner.GetAttribute("id");
+            XmlElement project = ChildElement(item, "project");
+            if (project != null)
+                model.Project_Id = project.GetAttribute("id");
+            XmlElement workbook = ChildElement(item, "workbook");
+            if (workbook != null)
+                model.Workbook_id = workbook.GetAttribute("id");
+            XmlElement usage = ChildElement(item, "usage");
+            int views;
+            if (usage != null && int.TryParse(usage.GetAttribute("totalViewCount"), out views))
+                model.Views_count = views;
+            DateTime date;
+            if (DateTime.TryParse(item.GetAttribute("createdAt"), out date))
+                model.CreatedDate = date;
+            if (DateTime.TryParse(item.GetAttribute("updatedAt"), out date))
+                model.ModifiedDate = date;
+            return model;
         }
 
         private static XmlElement ChildElement(XmlElement parent, string name)
