@@ -1,6 +1,7 @@
 namespace Selvivik.Data
 {
     using System.Linq;
+    using Selvivik.Common.Behaviors;
     using Selvivik.Common.Logging;
     using Selvivik.Entities;
 
@@ -49,6 +50,33 @@ namespace Selvivik.Data
             }
 
             Collection = new BIModelCollection(BIConnections);
+        }
+
+        /// <summary>
+        /// The context menus of a web BI user's node (built on the UI thread by the caller).
+        /// </summary>
+        private void SetWebBIProperties(BIModel model)
+        {
+            model.ContextMenuCollection = GetMenuItems(model);
+            model.ContextMenuCollection_Group = GetMenuItemsGroup(model);
+        }
+
+        /// <summary>
+        /// Puts the user under its connection in the tree (the connection with the user's
+        /// Mapping, as GetUserCollection finds it) and gives it the platform's default folders; a
+        /// user whose connection is not in the tree is left out of it.
+        /// </summary>
+        private void AddBIUser(BIModel model)
+        {
+            BIModel connection = BIConnections == null ? null : BIConnections.Children.FirstOrDefault(c => c.Mapping == model.Mapping);
+            if (connection == null)
+                return;
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                model.Parent = connection;
+                connection.Children.Add(model);
+            });
+            AddBIFolders(model);
         }
     }
 }
