@@ -6,6 +6,7 @@ namespace Selvivik.Data
     using System.Linq;
     using System.Threading.Tasks;
     using System.Xml;
+    using Newtonsoft.Json;
     using Selvivik.Common;
     using Selvivik.Common.Logging;
     using Selvivik.Entities;
@@ -152,6 +153,34 @@ namespace Selvivik.Data
             BIModel workbook = TableauItemToModel(element);
             workbook.Bi_namespace = model.Bi_namespace;
             return workbook;
+        }
+
+        /// <summary>
+        /// The worksheets of a view or dashboard, as the visualization lists them when it is loaded
+        /// in the browser (TableauDataService.GetSheetsFromViz); each takes the view's connection
+        /// settings. Empty when the visualization gives no list.
+        /// </summary>
+        public List<BIModel> RetrieveWorkSheets(BIModel model)
+        {
+            List<BIModel> worksheets = new List<BIModel>();
+            int timeout = 0;
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
+            Dictionary<string, object> result;
+            using (TableauDataService dataService = new TableauDataService())
+                result = dataService.GetSheetsFromViz(model, timeout, true) as Dictionary<string, object>;
+            if (result == null || !result.ContainsKey("WorkSheetsList") || result["WorkSheetsList"] == null)
+                return worksheets;
+            List<VizObject> sheets = JsonConvert.DeserializeObject<List<VizObject>>(result["WorkSheetsList"].ToString()) ?? new List<VizObject>();
+            foreach (VizObject sheet in sheets)
+            {
+                BIModel worksheet = new BIModel();
+                worksheet.Inherit(model);
+                worksheet.Name = sheet.Name;
+                worksheet.Type = sheet.Type;
+                worksheet.ModelType = BIModelType.WorkSheet;
+                worksheets.Add(worksheet);
+            }
+            return worksheets;
         }
 
         private static BIModel TableauItemToModel(XmlElement item)
