@@ -126,17 +126,7 @@ namespace Selvivik.Data
         /// </summary>
         public List<BIModel> ExtractAllViews(BIModel model, int timeout)
         {
-            List<BIModel> views = new List<BIModel>();
-            const int pageSize = 1000;
-            for (int page = 1; ; page++)
-            {
-                string xml = TableauRestCall(model, "sites/" + model.SiteId + "/views?includeUsageStatistics=true&pageSize=" + pageSize + "&pageNumber=" + page, "GET", timeout);
-                List<BIModel> items = ParseTableauObjectsSites(xml);
-                views.AddRange(items);
-                if (items.Count == 0 || page * pageSize >= ParseTableauPagination(xml))
-                    break;
-            }
-            return views;
+            return TableauListAll(model, "sites/" + model.SiteId + "/views?includeUsageStatistics=true", timeout);
         }
 
         /// <summary>
