@@ -228,7 +228,7 @@ namespace Selvivik.Data
             }
         }
 
-        public async Task GetSecurityPowerbiCollection()
+        public async Task LoadSecurityPowerbi()
         {
             SecurityPowerbiCollection = await Task.Run(() => DBManager.Get_RLS_PowerBI_SecurityModels(SelectedRepository, LoginCredentials));
         }

@@ -78,5 +78,30 @@ namespace Selvivik.Data
             });
             AddBIFolders(model);
         }
+
+        /// <summary>
+        /// Adds a new connection to the flat list of BI connections (the tree node is added by
+        /// the caller).
+        /// </summary>
+        public void AddToBICollection(BIModel model)
+        {
+            BI_Connections_List.Add(model);
+        }
+
+        /// <summary>
+        /// Forgets the connections, catalogs and test plans read for the last login, before
+        /// another login reads them again.
+        /// </summary>
+        public void Clear()
+        {
+            BIConnections = null;
+            Collection = new BIModelCollection();
+            BI_Connections_List = new BIModelCollection();
+            DBConnections = null;
+            DB_Collection = new DBModelCollection();
+            BICatalog_Collection = new BICatalogCollection();
+            BI_Model_Collection_Data = null;
+            TestPlans = new TestPlan_Collection();
+        }
     }
 }
