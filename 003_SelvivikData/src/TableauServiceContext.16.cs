@@ -33,7 +33,7 @@ namespace Selvivik.Data
 		/// gets whatever pages were read before the failure. An empty collection means either
 		/// nothing was found or the very first call failed. timeout is in seconds.
 		/// </summary>
-		private async Task<OBIEEAccountsCollection> GetTableauUsersOrGroupsOrProjectOrDatasourceOrWorkbookPermissionsHttpAPI(BIModel model, OBIEEAccounts account_model, int timeout)
+		public async Task<OBIEEAccountsCollection> LoadAccountDetails(BIModel model, OBIEEAccounts account_model, int timeout)
 		{
 			OBIEEAccountsCollection userOrGroupOrProjectAccounts = new OBIEEAccountsCollection();
 			try
