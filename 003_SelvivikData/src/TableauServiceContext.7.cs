@@ -229,9 +229,8 @@ namespace Selvivik.Data
                                 else
                                 {
                                     TreeModelData.Instance.LoadBICatalogsByConnection(model);
-                                    // This fallback predicate also matches a catalog that has no
-                                    // bimodel, unlike the first lookup, so the first such catalog
-                                    // loaded can be picked up here.
+                                    // The catalogs just loaded for this connection are looked
+                                    // up again by its id.
                                     catalog = TreeModelData.Instance.BICatalog_Collection.Where<BICatalog>((Func<BICatalog, bool>)(r => r.BI_Conn_Id == model.Id)).FirstOrDefault<BICatalog>();
                                     if (catalog != null)
                                         catalogCollections = catalog.BI_Collection;
