@@ -9,19 +9,6 @@ namespace Selvivik.Data {
     public partial class TreeModelData
     {
         /// <summary>
-        /// Drops what a previous login loaded, so a new login (or another repository) starts with
-        /// empty connection and plan collections.
-        /// </summary>
-        public void Clear()
-        {
-            Collection = new BIModelCollection();
-            DB_Collection = new DBModelCollection();
-            TestPlans = new TestPlan_Collection();
-            TestPlanCollection = new TestPlan_Collection();
-            RecentTestPlansCollection = new TestPlan_Collection();
-        }
-
-        /// <summary>
         /// After a login: runs the start-up load steps of DataLoad_Collection in their order, each
         /// marked Running, then Pass, or Fail when its read throws (logged; the next step still
         /// runs), and builds the trees. A step the repository code has no reader for stays None.
@@ -67,17 +54,6 @@ namespace Selvivik.Data {
             }
         }
 
-        /// <summary>Reads the repository's DB connections into DB_Collection.</summary>
-        public void LoadDBConnections(Repository repository)
-        {
-            DB_Collection = DBManager.GetDBConnections(repository);
-        }
-
-        /// <summary>Adds a new connection to the connections the BI services work with.</summary>
-        public void AddToBICollection(BIModel model)
-        {
-            BIServiceContext.Instance.BICollection.Add(model);
-        }
         /// <summary>
         /// Reads the repository's mail server settings (the T_SMTP_SETTING row) into SMTPSettings,
         /// the password decrypted with the SecurityKey it was stored with; without a row the

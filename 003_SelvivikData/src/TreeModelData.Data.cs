@@ -102,6 +102,8 @@ namespace Selvivik.Data
             BICatalog_Collection = new BICatalogCollection();
             BI_Model_Collection_Data = null;
             TestPlans = new TestPlan_Collection();
+            TestPlanCollection = new TestPlan_Collection();
+            RecentTestPlansCollection = new TestPlan_Collection();
         }
     }
 }
