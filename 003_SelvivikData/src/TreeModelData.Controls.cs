@@ -48,7 +48,7 @@ namespace Selvivik.Data {
                 case "email": return () => emailTemplates = DBManager.LoadEmailTemplates(repository);
                 case "db": return () => LoadDBConnections(repository);
                 case "favourite": return () => FavouritesCollection = DBManager.GetBIFavourites(repository, LoginCredentials);
-                case "powerbi_security": return () => GetSecurityPowerbiCollection().GetAwaiter().GetResult();
+                case "powerbi_security": return () => LoadSecurityPowerbi().GetAwaiter().GetResult();
                 case "BI_CATALOG": return () => GetSQLServierConnectionAsync().GetAwaiter().GetResult();
                 default: return null;
             }
