@@ -13,7 +13,7 @@ namespace Selvivik.Lib
     /// busy state, run step and ALM result, and the schedule that ties the plan to JobScheduler.
     /// The virtual members are the steps each test plan fills in; here they do nothing.
     /// </summary>
-    public class SchedulerViewModelBase : SelvivikViewModelBase
+    public partial class SchedulerViewModelBase : SelvivikViewModelBase
     {
         public SchedulerViewModelBase()
         {

@@ -11,6 +11,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
     using System.Collections.ObjectModel;
     using Selvivik.Common.Data;
     using Selvivik.CommonControls.Model.Security;
+    using EStatus = Selvivik.CommonControls.Model.Security.EStatus;
     using Selvivik.Common.Logging;
     using Selvivik.Data;
     using Selvivik.Entities;
@@ -67,7 +68,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     int total = results.Count;
                     int failed = results.Where(r => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.MODIFIED).Count();
                     int error = results.Where(r => r.RunStatus == EStatus.Error).Count();
-                    int timeout = results.Where(r => r.RunStatus == EStatus.TIMEDOUT).Count();
+                    int timeout = results.Where(r => r.RunStatus == EStatus.TimedOut).Count();
                     dbCommand.SetParameter("V_TOTAL_TC", total);
                     dbCommand.SetParameter("V_SUCCESS_TC", passed);
                     dbCommand.SetParameter("V_FAILED_TC", failed);
@@ -141,7 +142,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     int total = results.Count;
                     int failed = results.Where(r => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.MODIFIED).Count();
                     int error = results.Where(r => r.RunStatus == EStatus.Error).Count();
-                    int timeout = results.Where(r => r.RunStatus == EStatus.TIMEDOUT).Count();
+                    int timeout = results.Where(r => r.RunStatus == EStatus.TimedOut).Count();
 
                     // Stays NONE when some results are neither passed, failed, errored nor timed
                     // out. Example: 5 results, 4 PASSED and 1 STARTED gives NONE.
@@ -169,7 +170,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                         {
                             if (error == 0 && failed == 0 && timeout > 0)
                             {
-                                status = EStatus.TIMEDOUT;
+                                status = EStatus.TimedOut;
                             }
                         }
                     }

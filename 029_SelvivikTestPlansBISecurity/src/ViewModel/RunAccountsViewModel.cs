@@ -19,6 +19,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.Security;
+using EStatus = Selvivik.CommonControls.Model.Security.EStatus;
 using Selvivik.CommonControls.Views;
 using Selvivik.Data;
 using Selvivik.Entities;

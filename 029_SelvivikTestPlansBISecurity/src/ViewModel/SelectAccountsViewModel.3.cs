@@ -10,6 +10,7 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Security;
+using EStatus = Selvivik.CommonControls.Model.Security.EStatus;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;

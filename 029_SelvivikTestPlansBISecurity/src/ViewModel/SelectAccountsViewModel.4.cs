@@ -11,6 +11,7 @@ using Selvivik.Lib;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.CommonControls.Model.Security;
+using EStatus = Selvivik.CommonControls.Model.Security.EStatus;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.BISecurity.Data;
 using Selvivik.Data;
@@ -312,7 +313,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                             model.Benchmark(accountID);
                             model.BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
                             model.IsDirty = true;
-                            model.Access = EStatus.SUCCESS;
+                            model.Access = EStatus.Success;
                         }
                         catch (Exception exc)
                         {

@@ -4,8 +4,10 @@ using Selvivik.CommonControls.Model;
 namespace Selvivik.CommonControls.Model.Security
 {
     /// <summary>
-    /// Ends at Success = 15 with no Queued or Aborted, so a Report status of 16 or 17 has no named
-    /// member here.
+    /// Queued and Aborted are 16 and 17 as in the Report status; the members after them are the
+    /// security plan's own: an account not yet run, the run states shown in the grid, a benchmark
+    /// compare (INIT passes, MODIFIED fails), the data load of a run (STARTED, ENDED) and an
+    /// account picked for benchmarking (SELECTED).
     /// </summary>
     public enum EStatus
     {
@@ -40,6 +42,28 @@ namespace Selvivik.CommonControls.Model.Security
         [Description("No Differences")]
         No_Differences,
         [Description("Success")]
-        Success
+        Success,
+        [Description("Queued")]
+        Queued,
+        [Description("Aborted")]
+        Aborted,
+        [Description("Not Run")]
+        NotRun,
+        [Description("Ready")]
+        Ready,
+        [Description("Completing")]
+        Completing,
+        [Description("Scheduled")]
+        Scheduled,
+        [Description("Init")]
+        INIT,
+        [Description("Modified")]
+        MODIFIED,
+        [Description("Started")]
+        STARTED,
+        [Description("Ended")]
+        ENDED,
+        [Description("Selected")]
+        SELECTED
     }
 }
