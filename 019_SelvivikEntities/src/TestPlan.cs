@@ -25,7 +25,7 @@ using Newtonsoft.Json.Converters;
 namespace Selvivik.Entities
 {
     [Export(typeof(TestPlan))]
-    public class TestPlan : SelvivikViewModelBase, IDisposable
+    public partial class TestPlan : SelvivikViewModelBase, IDisposable
     {
         public TestPlan()
         { }

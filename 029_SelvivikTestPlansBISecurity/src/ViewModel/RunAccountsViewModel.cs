@@ -834,19 +834,19 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         // stays empty.
                         if (Settings.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
-                            ITEMcollection = BIServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = BIServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
-                            ITEMcollection = SAPBOServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = SAPBOServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
-                            ITEMcollection = CognosServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = CognosServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
-                            ITEMcollection = TableauServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = TableauServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
 
                         // Additions to the shared collection go through the dispatcher, so they

@@ -135,7 +135,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                             Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs { Data = this.Test_Plan, IsBusy = true });
 
-                            var AllITEMcollection = new OBIEEAccountsCollection(Sel_Accounts_Collection.Where(r => r.IsSelected).ToList());
+                            var AllITEMcollection = new OBIEEAccountsCollection(Sel_Accounts_Collection.Where(r => r.Is_selected).ToList());
 
                             if (AllITEMcollection.Count > 0)
                             {

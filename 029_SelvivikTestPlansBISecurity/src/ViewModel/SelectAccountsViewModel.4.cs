@@ -175,13 +175,13 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                 Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
                 var args = new TestPlanActionDetails { TPAction = TestPlanAction.Save, TestPlan = Test_Plan };
-                var tptest = TreeModelData.Instance.TestPlanCollection.Where(p => p.Test_Plan_ID == Test_Plan.Test_Plan_ID).FirstOrDefault();
-                var testplanid = tptest.Children.Where(s => s.Test_Plan_ID == Test_Plan.Test_Plan_ID).FirstOrDefault();
+                var tptest = TreeModelData.Instance.TestPlanCollection.Where(p => p.TestPlanId == Test_Plan.TestPlanId).FirstOrDefault();
+                var testplanid = tptest.Children.Where(s => s.TestPlanId == Test_Plan.TestPlanId).FirstOrDefault();
                 // A plan whose id has no matching child under its tree entry is treated as new and
                 // saved with SaveAs. Otherwise the existing record is updated.
                 if (testplanid == null)
                 {
-                    args.TPAction = TestPlanAction.SaveAs;
+                    args.TPAction = TestPlanAction.Add;
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs { Data = args });
                     TestPlanManager.SaveToDataBase(Test_Plan);
                 }
@@ -298,7 +298,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         try
                         {
                             var a_type = model.Account_type.Account_Type;
-                            var dataCollection = BIServiceContext.Instance.CheckAccountsData(BIModel, Settings.TimeOut, a_type, "");
+                            var dataCollection = BIServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, a_type, "");
                             // The live account id is matched on type and name. When there is no
                             // match, the id stored on the model is used instead.
                             var ITEMcollection = dataCollection.Where(r => r.Account_Type.ToString() == model.Account_type.Account_Type.ToString() && r.Account_Name == model.Account_Name).FirstOrDefault();

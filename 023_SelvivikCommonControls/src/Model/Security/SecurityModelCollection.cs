@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Selvivik.CommonControls.Model.Security
 {
-    public class SecurityModelCollection : ObservableCollection<SecurityModel>
+    public partial class SecurityModelCollection : ObservableCollection<SecurityModel>
     {
         public SecurityModelCollection()
         {
