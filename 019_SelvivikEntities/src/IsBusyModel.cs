@@ -6,7 +6,7 @@ namespace Selvivik.Entities
     /// <summary>
     /// Holds the state a busy indicator binds to: whether it shows, its message and its progress.
     /// </summary>
-    public class IsBusyModel : ViewModelBase
+    public partial class IsBusyModel : ViewModelBase
     {
         bool _isBusy = false;
 

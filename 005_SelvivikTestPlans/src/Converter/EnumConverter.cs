@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using Selvivik.Entities;
 
 namespace Selvivik.TestPlans.Converter

@@ -1,4 +1,6 @@
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
+using Selvivik.Common;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
@@ -682,7 +684,7 @@ namespace Selvivik.TestPlans.Data
                     // It uses the login user's id even for server runs, and records the computed
                     // run status as text.
                     DBManager.Insert_Audit_Information(model.Repository, TreeModelData.Instance.LoginCredentials.UserId,
-                        EVENT_TYPE.TEST_RUN_COMPLETED,
+                        EVENT_TYPE.Run,
                         testPlan.Id, runStatus.ToString()); 
                 }
             }

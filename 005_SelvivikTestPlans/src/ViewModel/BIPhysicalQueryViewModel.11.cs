@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
@@ -172,9 +173,9 @@ namespace Selvivik.TestPlans.ViewModel
             bool exit = false;
             ApplicationDispatcher.Instance.Dispatch(() =>
             {
-                int count = PhyQuery_ModelCollection.Where(b => (b.REPORTXML_BENCHMARK_STATUS == EStatus.Not_Started || b.REPORTXML_BENCHMARK_STATUS == EStatus.Current)
-                        && (( b.PHYQUERY_BENCHMARK_STATUS == EStatus.Not_Started || b.PHYQUERY_BENCHMARK_STATUS == EStatus.Current)
-                        && ( b.LOGQUERY_BENCHMARK_STATUS == EStatus.Not_Started || b.LOGQUERY_BENCHMARK_STATUS == EStatus.Current))
+                int count = PhyQuery_ModelCollection.Where(b => (b.REPORTXML_BENCHMARK_STATUS == EStatus.NotStarted || b.REPORTXML_BENCHMARK_STATUS == EStatus.Current)
+                        && (( b.PHYQUERY_BENCHMARK_STATUS == EStatus.NotStarted || b.PHYQUERY_BENCHMARK_STATUS == EStatus.Current)
+                        && ( b.LOGQUERY_BENCHMARK_STATUS == EStatus.NotStarted || b.LOGQUERY_BENCHMARK_STATUS == EStatus.Current))
                         && b.ReportXML_benchmarkData == null && b.PhyQuery_benchmarkData == null && b.LogQuery_benchmarkData == null).Count();
 
                 if (count > 0)

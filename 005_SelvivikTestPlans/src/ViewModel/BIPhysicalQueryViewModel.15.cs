@@ -14,6 +14,7 @@ using System.Security.Cryptography;
 using System.Windows.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Data;

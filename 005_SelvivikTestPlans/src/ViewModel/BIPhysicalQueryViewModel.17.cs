@@ -5,6 +5,7 @@ using System.Threading;
 using Telerik.Windows.Controls;
 using System.Data;
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using Selvivik.Entities;
 using Selvivik.Data;
 using Selvivik.Lib;

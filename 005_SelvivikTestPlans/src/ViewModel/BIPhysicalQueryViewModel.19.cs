@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common;
 using Selvivik.Common.Data;
@@ -136,7 +137,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // Only runs not yet completed are marked ABORTED, so finished runs
                             // keep their real status; this runs on the dispatcher because the
                             // collection is bound to the UI.
-                            PhyQuery_RunModelCollection.Where(r => r.run_completed == false).ToList().ForEach(r => r.final_runStatus = EStatus.ABORTED);
+                            PhyQuery_RunModelCollection.Where(r => r.run_completed == false).ToList().ForEach(r => r.final_runStatus = EStatus.Aborted);
 
                             Logger4Net.Write(LogLevel.Warn, string.Format("{0} Test Plan Execution Aborted", TestPlan.Name));
 

@@ -182,7 +182,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 	private void RefreshPhysicalQueries()
 	{
 		OnPropertyChanged(() => PhyQuery_ModelCollection);
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
+		Is_BusyModel.SetBusyIndicator(isBusy: false);
 	}
 
 	private static bool IsSelectedTab2(TabModel r)
@@ -193,7 +193,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 	private void RefreshPhysicalQueries2()
 	{
 		OnPropertyChanged(() => PhyQuery_ModelCollection);
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
+		Is_BusyModel.SetBusyIndicator(isBusy: false);
 	}
 
 	private static bool IsGroupNotSelected(AccessGroupsModel g)
@@ -255,7 +255,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 			Owner = Application.Current.MainWindow
 		});
 		Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
+		Is_BusyModel.SetBusyIndicator(isBusy: false);
 		// Both IsNext and Can_navigate are cleared, so the wizard stays on the current step until
 		// a later action sets them again.
 		IsNext = false;
@@ -296,7 +296,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 	{
 		// The busy indicator is raised before loading. LoadRunHistory or its callback must clear
 		// it.
-		Is_BusyModel.SetBusyIndicator(isbusy: true, "Loading run history ...");
+		Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading run history ...");
 		LoadRunHistory();
 	}
 
@@ -430,7 +430,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 			Owner = Application.Current.MainWindow
 		});
 		Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV263").ToString());
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
+		Is_BusyModel.SetBusyIndicator(isBusy: false);
 		IsNext = false;
 		Can_navigate = false;
 	}
@@ -526,7 +526,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 						Owner = Application.Current.MainWindow
 					});
 					Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
-					Is_BusyModel.SetBusyIndicator(isbusy: false);
+					Is_BusyModel.SetBusyIndicator(isBusy: false);
 				};
 				instance.Dispatch(showAlert);
 				return;
@@ -544,7 +544,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 			// second busy-indicator clear, which is harmless.
 			if (!isConfirmed)
 			{
-				Is_BusyModel.SetBusyIndicator(isbusy: false);
+				Is_BusyModel.SetBusyIndicator(isBusy: false);
 				return;
 			}
 			int result = 0;
@@ -597,7 +597,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 			// on a non-UI thread.
 			ApplicationDispatcher.Instance.Dispatch(new Action(delegate
 			{
-				Is_BusyModel.SetBusyIndicator(isbusy: false);
+				Is_BusyModel.SetBusyIndicator(isBusy: false);
 			}));
 		}
 	}
@@ -621,7 +621,7 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 			Owner = Application.Current.MainWindow
 		});
 		Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV028").ToString());
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
+		Is_BusyModel.SetBusyIndicator(isBusy: false);
 	}
 
 	/// <summary>
@@ -656,11 +656,11 @@ public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
 	private void RefreshAfterRemove()
 	{
 		OnPropertyChanged(() => PhyQuery_ModelCollection);
-		Is_BusyModel.SetBusyIndicator(isbusy: false);
+		Is_BusyModel.SetBusyIndicator(isBusy: false);
 	}
 
 	private void ShowProcessingIndicator()
 	{
-		Is_BusyModel.SetBusyIndicator(isbusy: true, "Processing ...");
+		Is_BusyModel.SetBusyIndicator(isBusy: true, "Processing ...");
 	}
 }

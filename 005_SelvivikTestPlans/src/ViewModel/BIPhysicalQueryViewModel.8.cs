@@ -15,6 +15,7 @@ using Selvivik.TestPlans.View;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Helper;
 using Selvivik.CommonControls.Model.PhysicalQuery;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using System.Threading.Tasks;
 using System.Xml.XPath;
 using System.Timers;

@@ -44,6 +44,28 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
         [Description("No Differences")]
         No_Differences,
         [Description("Success")]
-        Success
+        Success,
+        [Description("Not Started")]
+        NotStarted,
+        [Description("Started")]
+        Started,
+        [Description("Current")]
+        Current,
+        [Description("In Progress")]
+        Progress,
+        [Description("Comparing")]
+        Comparing,
+        [Description("Ready")]
+        Ready,
+        [Description("Canceled")]
+        Cenceled,
+        [Description("Aborted")]
+        Aborted,
+        [Description("Exception")]
+        Exception,
+        [Description("Benchmark Error")]
+        BENCHMARKERROR,
+        [Description("Success With Update")]
+        SuccessWithUpdate
     }
 }
