@@ -1,0 +1,187 @@
+using Selvivik.CommonControls.Model.PhysicalQuery;
+using Selvivik.CommonControls.Views;
+using Selvivik.Common;
+using Selvivik.Common.Behaviors;
+using Selvivik.Common.Logging;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using System;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+using Telerik.Windows.Controls;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
+    {
+        private PQMenuItem _root;
+        /// <summary>
+        /// The "Home" node of the plan's menu; its children are Run, Run History and Properties.
+        /// </summary>
+        public PQMenuItem Root
+        {
+            get { return _root; }
+            set
+            {
+                _root = value;
+                OnPropertyChanged(() => Root);
+            }
+        }
+
+        private PQMenuItem _selectedDCITEM;
+        /// <summary>
+        /// The menu node chosen; the wizard moves to the step of the same tag (the root is Home).
+        /// </summary>
+        public PQMenuItem SelectedDCITEM
+        {
+            get { return _selectedDCITEM; }
+            set
+            {
+                _selectedDCITEM = value;
+                OnPropertyChanged(() => SelectedDCITEM);
+                if (_selectedDCITEM != null && TestPlanSteps != null)
+                {
+                    string tag = _selectedDCITEM == Root ? "Home" : _selectedDCITEM.Header;
+                    ProgressBarItem step = TestPlanSteps.Where(s => string.Equals(s.Tag, tag, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                    if (step != null)
+                    {
+                        SelectedProgressItem = step;
+                    }
+                }
+            }
+        }
+
+        private bool _can_navigate = true;
+        /// <summary>
+        /// False while a check keeps the wizard on its step.
+        /// </summary>
+        public bool Can_navigate
+        {
+            get { return _can_navigate; }
+            set
+            {
+                _can_navigate = value;
+                OnPropertyChanged(() => Can_navigate);
+            }
+        }
+
+        /// <summary>
+        /// Checks the plan's properties and saves the plan (a new one is added, else updated).
+        /// False, with the reasons shown, when a check fails or the save throws.
+        /// </summary>
+        public bool Savecommand(object parameter)
+        {
+            StringBuilder builder = new StringBuilder();
+            if (TestPlan == null || string.IsNullOrEmpty(TestPlan.Name) || string.IsNullOrEmpty(TestPlan.Name.Trim()))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV197").ToString());
+            }
+            if (TestPlan != null && TestPlan.BIModel == null)
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV209").ToString());
+            }
+            if (!GlobalSharedData.Instance.IsServer && (GroupsCollection == null || !GroupsCollection.Any(g => g.IsSelected)))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV137").ToString());
+            }
+            if (builder.Length > 0)
+            {
+                _message = builder.ToString();
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(ShowMessageAlert);
+                }
+                Can_navigate = false;
+                return false;
+            }
+            try
+            {
+                TestPlan.Settings = Settings.ToString();
+                if (TestPlan.IsNew || TestPlan.Id <= 0)
+                {
+                    TestPlanManager.SaveToDataBase(TestPlan);
+                }
+                else
+                {
+                    TestPlanManager.UpdateToDatabase(TestPlan);
+                }
+                Can_navigate = true;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return false;
+            }
+        }
+
+        private void SavecommandNormal(object parameter)
+        {
+            Savecommand(parameter);
+        }
+
+        /// <summary>
+        /// Shows stored benchmark or run data; empty data gives an alert.
+        /// </summary>
+        private void ViewBenchmarkData(byte[] data, bool isText = false, string header = "")
+        {
+            if (data == null || data.Length == 0)
+            {
+                RadWindow.Alert(new DialogParameters { Content = "No data to show.", Header = header, Owner = Application.Current.MainWindow });
+                return;
+            }
+            ViewXml(isText, Encoding.UTF8.GetString(data), header);
+        }
+
+        /// <summary>
+        /// Shows text in an 850x640 dialog owned by the main window. When isText is false the XML
+        /// schema window is tried first; XML that does not parse is shown as text.
+        /// </summary>
+        private void ViewXml(bool isText, string xml, string header = "")
+        {
+            try
+            {
+                if (!isText)
+                {
+                    try
+                    {
+                        var doc = new XmlDocument();
+                        doc.LoadXml(xml);
+                        ViewSchemaWindow view = new ViewSchemaWindow { xmlDocument = doc };
+                        view.Title = header;
+                        view.Height = 600;
+                        view.Width = 800;
+                        view.Owner = Application.Current.MainWindow;
+                        view.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        view.ResizeMode = ResizeMode.NoResize;
+                        view.ShowDialog();
+                        return;
+                    }
+                    catch (XmlException)
+                    {
+                    }
+                }
+                RadWindow xmlViewer = new RadWindow();
+                xmlViewer.Header = header;
+                xmlViewer.Height = 640;
+                xmlViewer.Width = 850;
+                xmlViewer.Owner = Application.Current.MainWindow;
+                xmlViewer.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                xmlViewer.ResizeMode = ResizeMode.NoResize;
+                TextBox text = new TextBox { Text = xml, TextWrapping = TextWrapping.Wrap, VerticalContentAlignment = VerticalAlignment.Top, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+                text.Height = 600;
+                text.Width = 800;
+                xmlViewer.Content = new ScrollViewer { Content = text };
+                xmlViewer.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+    }
+}
