@@ -6,7 +6,7 @@ namespace Selvivik.Common.Controls
     /// <summary>
     /// Shows a modal Telerik confirmation centred on the main window and reports the answer.
     /// </summary>
-    public class RadWindowConfirmation
+    public partial class RadWindowConfirmation
     {
         public static bool Confirm(string message)
         {

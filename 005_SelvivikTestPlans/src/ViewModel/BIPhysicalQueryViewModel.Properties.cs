@@ -6,7 +6,10 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Selvivik.Common.Events;
+using Selvivik.TestPlans.Data;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -122,6 +125,125 @@ namespace Selvivik.TestPlans.ViewModel
         private void SavecommandNormal(object parameter)
         {
             Savecommand(parameter);
+        }
+
+        private bool IsThisPlanInTab(CommonEventArgs e, Func<TabModel, bool> isTab)
+        {
+            TestPlan plan = e.Plan as TestPlan;
+            TabModel tab = TreeModelData.Instance.TabsData.Where(isTab).FirstOrDefault();
+            return plan != null && TestPlan != null && plan.Id == TestPlan.Id && tab != null && tab.TestPlan.Name == TestPlan.Name;
+        }
+
+        private void EventsHandler_OnDescriptionSave(object sender, CommonEventArgs e)
+        {
+            Instance_OnReportProgress(sender, e);
+        }
+
+        private void EventsHandler_OnImportTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInTab(e, IsImportTabSelected))
+            {
+                ApplicationDispatcher.Instance.Dispatch(InvokeImportGoUrls);
+            }
+        }
+
+        private void EventsHandler_OnExportTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInTab(e, IsExportTabSelected))
+            {
+                ApplicationDispatcher.Instance.Dispatch(InvokeExportGoUrls);
+            }
+        }
+
+        private void EventsHandler_OnRemoveTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInTab(e, IsRemoveTabSelected))
+            {
+                ApplicationDispatcher.Instance.Dispatch(InvokeRemoveAction);
+            }
+        }
+
+        /// <summary>
+        /// A catalog item dropped on this plan's report view is added as test cases.
+        /// </summary>
+        private void EventsHandler_OnChanged(object sender, CommonEventArgs e)
+        {
+            if (e.TypeId == EventArgType.Drop && TestPlan != null && e.Name == TestPlan.Name && e.Data is BIModel)
+            {
+                DragDropAsync(sender, (BIModel)e.Data);
+            }
+        }
+
+        /// <summary>
+        /// Moves the menu to the node named by the event's tag ("Home" is the root) when the event
+        /// is for this plan.
+        /// </summary>
+        private void EventsHandler_OnMenuSelectionChanged(object sender, CommonEventArgs e)
+        {
+            TestPlan plan = e.Data as TestPlan;
+            if (plan == null || TestPlan == null || plan.Id != TestPlan.Id || Root == null || e.Tag == null)
+            {
+                return;
+            }
+            string tag = e.Tag.ToString();
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                SelectedDCITEM = string.Equals(tag, Root.Header, StringComparison.OrdinalIgnoreCase)
+                    ? Root
+                    : Root.Children.Where(r => string.Equals(r.Header, tag, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            });
+        }
+
+        /// <summary>
+        /// Saves the run results gathered so far while a run goes on (RunDataSaveTimer seconds).
+        /// </summary>
+        private void OnTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        {
+            SaveOrUpdateTcRuns();
+        }
+
+        /// <summary>
+        /// Saves the test cases benchmarked so far while a benchmark goes on.
+        /// </summary>
+        private async void OnBMTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        {
+            try
+            {
+                List<PhysicalQueryModel> dirty = PhyQuery_ModelCollection.ToList().Where(m => m.IsSelected && m.IsDirty).ToList();
+                if (dirty.Count > 0)
+                {
+                    await SaveReportsCollection(dirty);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Inserts the run result of each test case not yet stored and updates the others.
+        /// </summary>
+        private void SaveOrUpdateTcRuns()
+        {
+            foreach (PhysicalQueryRunModel run in PhyQuery_RunModelCollection.ToList())
+            {
+                try
+                {
+                    if (run.TcRunId == 0)
+                    {
+                        DBHelper.SaveTestCaseRun(run, BIModel, TestPlan);
+                    }
+                    else
+                    {
+                        DBHelper.UpdateTestCaseRun(run, BIModel, TestPlan);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+            }
         }
 
         /// <summary>
