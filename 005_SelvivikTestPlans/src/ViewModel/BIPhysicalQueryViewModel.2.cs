@@ -694,7 +694,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_CreateOrViewReportXMLBenchmarkCommand == null)
                 {
-                    _CreateOrViewReportXMLBenchmarkCommand = new DelegateCommand(CreateOrViewReportXMLBenchmarkAction);
+                    _CreateOrViewReportXMLBenchmarkCommand = new DelegateCommand(LoadModelAsync);
                 }
                 return _CreateOrViewReportXMLBenchmarkCommand;
             }
@@ -707,7 +707,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_UpdateReportXMLBenchmarkCommand == null)
                 {
-                    _UpdateReportXMLBenchmarkCommand = new DelegateCommand(UpdateReportXMLBenchmarkAction);
+                    _UpdateReportXMLBenchmarkCommand = new DelegateCommand(CheckSessionAndLoadModelAsync);
                 }
                 return _UpdateReportXMLBenchmarkCommand;
             }
@@ -720,7 +720,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_CreateOrViewPhyQueryBenchmarkCommand == null)
                 {
-                    _CreateOrViewPhyQueryBenchmarkCommand = new DelegateCommand(CreateOrViewPhyQueryBenchmarkAction);
+                    _CreateOrViewPhyQueryBenchmarkCommand = new DelegateCommand(ViewPhysicalQueryBenchmark);
                 }
                 return _CreateOrViewPhyQueryBenchmarkCommand;
             }
@@ -733,7 +733,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_UpdatePhyQueryBenchmarkCommand == null)
                 {
-                    _UpdatePhyQueryBenchmarkCommand = new DelegateCommand(UpdatePhyQueryBenchmarkAction);
+                    _UpdatePhyQueryBenchmarkCommand = new DelegateCommand(PhysicalQueryBenchmark);
                 }
                 return _UpdatePhyQueryBenchmarkCommand;
             }
@@ -746,7 +746,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_CreateOrViewLogQueryBenchmarkCommand == null)
                 {
-                    _CreateOrViewLogQueryBenchmarkCommand = new DelegateCommand(CreateOrViewLogQueryBenchmarkAction);
+                    _CreateOrViewLogQueryBenchmarkCommand = new DelegateCommand(ExecuteLoadAndRetreiveCommand);
                 }
                 return _CreateOrViewLogQueryBenchmarkCommand;
             }
@@ -760,7 +760,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_UpdateLogQueryBenchmarkCommand == null)
                 {
-                    _UpdateLogQueryBenchmarkCommand = new DelegateCommand(UpdateLogQueryBenchmarkAction);
+                    _UpdateLogQueryBenchmarkCommand = new DelegateCommand(ExecuteEditBenchmarkCommand);
                 }
                 return _UpdateLogQueryBenchmarkCommand;
             }
@@ -776,7 +776,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // The command calls BrowseAndAddReports directly, not the event-raising
                     // BrowseAndAddReports_Normal.
-                    _addReportPagesCommand = new DelegateCommand(BrowseAndAddReports);
+                    _addReportPagesCommand = new DelegateCommand(AddReports);
                 }
                 return _addReportPagesCommand;
             }
@@ -806,7 +806,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // selected, the event is ignored.
                 if ((testPlan.Id == TestPlan.Id) && (selectedTab != null && selectedTab.TestPlan.Name == TestPlan.Name))
                 {
-                    BrowseAndAddReports(null);
+                    AddReports(null);
                 }
             }
             catch (Exception ex)

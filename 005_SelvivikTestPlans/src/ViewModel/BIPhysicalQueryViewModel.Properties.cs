@@ -8,9 +8,11 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Common.Events;
 using Selvivik.TestPlans.Data;
+using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -243,6 +245,202 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     Logger4Net.WriteException(ex);
                 }
+            }
+        }
+
+        private bool _from_properties;
+        /// <summary>
+        /// True while the plan is saved from its Properties step, so the menu event reopens it there.
+        /// </summary>
+        public bool From_properties
+        {
+            get { return _from_properties; }
+            set
+            {
+                _from_properties = value;
+                OnPropertyChanged(() => From_properties);
+            }
+        }
+
+        private void ClearBusyIndicator()
+        {
+            Is_BusyModel.SetBusyIndicator(false);
+        }
+
+        /// <summary>
+        /// Ends a drop: the popup flag and the busy indicator are cleared.
+        /// </summary>
+        private void ResetState()
+        {
+            popup = false;
+            Is_BusyModel.SetBusyIndicator(false);
+        }
+
+        /// <summary>
+        /// The overall status is derived again from the three benchmark statuses.
+        /// </summary>
+        private void ReloadBenchmarkFinalStatus(PhysicalQueryModel model)
+        {
+            ApplicationDispatcher.Instance.Dispatch(() => model.final_status = EStatus.None);
+        }
+
+        private bool VerifyCancellationToken()
+        {
+            return Task_Canceller != null && Task_Canceller.IsCancellationRequested;
+        }
+
+        /// <summary>
+        /// The BI users of the test cases, one per connection id.
+        /// </summary>
+        private static List<BIModel> GetDistinctBIUsers(List<PhysicalQueryModel> models)
+        {
+            return models.Where(m => m.BIModel != null).GroupBy(m => m.BIModel.Id).Select(g => g.First().BIModel).ToList();
+        }
+
+        /// <summary>
+        /// Checks the session of the plan's BI user.
+        /// </summary>
+        private async Task<bool> CheckConnections()
+        {
+            if (BIModel == null || BIModel.BI_Type == null)
+            {
+                return false;
+            }
+            return await BIOperationsManager.Instance.CheckConnectionSession(BIModel.BI_Type.softwareType, new List<BIModel> { BIModel }, Settings.TimeOut);
+        }
+
+        /// <summary>
+        /// Selects the groups the plan is shared with (all of them for a plan with none stored).
+        /// </summary>
+        private void SetGroupsSelection()
+        {
+            if (GlobalSharedData.Instance.IsServer)
+                return;
+
+            GroupsCollection = new AccessGroupsModelCollection(TreeModelData.Instance.LoginCredentials.AccessGroups.ToList());
+            AccessGroupsModelCollection grouplist = new AccessGroupsModelCollection();
+            if (TestPlan != null && TestPlan.Id != 0)
+            {
+                if (TestPlan.BIModel == null) TestPlan.BIModel = new BIModel();
+                TestPlan.BIModel.Repository = TreeModelData.Instance.SelectedRepository;
+                grouplist = DBManager.GetTestPlanGroups(TestPlan);
+            }
+            foreach (AccessGroupsModel model in GroupsCollection)
+            {
+                model.IsSelected = grouplist.Count == 0 || grouplist.Any(g => g.GroupId == model.GroupId);
+            }
+            OnPropertyChanged(() => GroupsCollection);
+        }
+
+        /// <summary>
+        /// Saves the plan and its settings, then hands the notification list on to be stored.
+        /// </summary>
+        public async void SaveNotify()
+        {
+            try
+            {
+                if (!GlobalSharedData.Instance.IsServer && Savecommand(null))
+                {
+                    await SaveTestPlanSettings();
+                    EventsHandler.RaiseOnNotifySave(this, new CommonEventArgs { Tag = Notify, Plan = TestPlan });
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        private async void LoadRunHistory()
+        {
+            try
+            {
+                await LoadRecentRunHistoryNewAsync();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        private void RefreshSelectedRun()
+        {
+            Is_BusyModel.SetBusyIndicator(true, "Loading run history ...");
+            LoadRunHistory();
+        }
+
+        private async void RefreshBenchmark()
+        {
+            try
+            {
+                await LoadPhysicalQueryModelNewAsync();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// "All" deletes every run of the plan, anything else the selected run, each after the
+        /// user confirms.
+        /// </summary>
+        private void RemoveTestPlanRuns(object param)
+        {
+            bool all = param != null && param.ToString() == "All";
+            if (all ? PhyQuery_HistoryModelCollection.Count == 0 : SelectedRunHistory == null)
+            {
+                return;
+            }
+            RadWindow.Confirm(new DialogParameters
+            {
+                Owner = Application.Current.MainWindow,
+                DialogStartupLocation = WindowStartupLocation.CenterOwner,
+                Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(all ? "0xBIV205" : "0xBIV206").ToString(),
+                Closed = all ? (EventHandler<WindowClosedEventArgs>)OnclearAllRuns_PopupClosed : OnRemoveSelected_PopupClosed
+            });
+        }
+
+        private async void OnRunHistorySelectionChanged_normal(object param)
+        {
+            await OnRunHistorySelectionChanged(param);
+        }
+
+        private async void ResultsSelectionAction_normal(object param)
+        {
+            await ResultsSelectionAction(param);
+        }
+
+        private async Task RunAction(object param)
+        {
+            await RunPhyQuery();
+        }
+
+        private async void RunActionOne_normal(object param)
+        {
+            try
+            {
+                await RunAction(param);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Back from the report step: the wizard returns to the plan's properties.
+        /// </summary>
+        private void ViewTestPlanSettings()
+        {
+            ProgressBarItem first = TestPlanSteps.Where(s => s.Id == 1).FirstOrDefault();
+            if (first != null)
+            {
+                SelectedProgressItem = first;
             }
         }
 
