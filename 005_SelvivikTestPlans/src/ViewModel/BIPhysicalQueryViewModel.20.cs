@@ -96,7 +96,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Task_Canceller = new CancellationTokenSource();
 
                 // Run only checked models
-                List<PhysicalQueryModel> selectedModels = PhyQuery_ModelCollection.Where(model => (bool)model.IsChecked).ToList();
+                List<PhysicalQueryModel> selectedModels = PhyQuery_ModelCollection.Where(model => (bool)model.IsSelected).ToList();
 
                 // Nothing is checked, so the method returns before any busy indicator, run row or
                 // save is touched. The finally block still re-enables Run.

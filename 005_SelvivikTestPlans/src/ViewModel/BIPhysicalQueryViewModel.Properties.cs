@@ -6,6 +6,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Selvivik.Common.Controls;
 using Selvivik.Common.Events;
 using Selvivik.TestPlans.Data;
 using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
@@ -442,6 +443,69 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 SelectedProgressItem = first;
             }
+        }
+
+        /// <summary>
+        /// Saves the plan's test cases.
+        /// </summary>
+        private Task SaveTestPlans()
+        {
+            return SaveReportsCollection(PhyQuery_ModelCollection.ToList());
+        }
+
+        /// <summary>
+        /// The plan is saved: it has no unsaved data and the tree hears of the update.
+        /// </summary>
+        private void OnSave(object parameter)
+        {
+            TestPlan.Has_UnsavedData = false;
+            IsDirty = false;
+            EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs { Data = new TestPlanActionDetails { TPAction = TestPlanAction.Update, TestPlan = TestPlan } });
+        }
+
+        /// <summary>
+        /// Moves the wizard to the step after the current one.
+        /// </summary>
+        private void NextSelect(object parameter)
+        {
+            ProgressBarItem next = SelectedProgressItem == null ? null : TestPlanSteps.Where(s => s.Id == SelectedProgressItem.Id + 1).FirstOrDefault();
+            if (next != null)
+            {
+                SelectedProgressItem = next;
+            }
+        }
+
+        /// <summary>
+        /// Deletes the checked test cases after the user confirms.
+        /// </summary>
+        private void RemoveAction(object parameter)
+        {
+            List<PhysicalQueryModel> selected = PhyQuery_ModelCollection.Where(IsQuerySelected).ToList();
+            if (selected.Count == 0)
+            {
+                ShowBIV273Alert();
+                return;
+            }
+            if (!RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV029").ToString()))
+            {
+                return;
+            }
+            foreach (PhysicalQueryModel model in selected)
+            {
+                try
+                {
+                    if (model.TestCaseId > 0)
+                    {
+                        DBHelper.DropReport(model.TestCaseId, BIModel);
+                    }
+                    PhyQuery_ModelCollection.Remove(model);
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+            }
+            OnPropertyChanged(() => PhyQuery_ModelCollection);
         }
 
         /// <summary>
