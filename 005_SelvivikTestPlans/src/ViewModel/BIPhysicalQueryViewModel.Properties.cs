@@ -509,6 +509,41 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Benchmarks the test cases (session check, then each one in parallel); a stop request
+        /// ends it with OperationCanceledException.
+        /// </summary>
+        private async Task BenchmarkSelectedModels(List<PhysicalQueryModel> models, bool isCreate)
+        {
+            if (models == null || models.Count == 0)
+            {
+                return;
+            }
+            await Preparemodel(models);
+            Task_Canceller.Token.ThrowIfCancellationRequested();
+        }
+
+        private void AddSelectedReports(PhysicalQueryModelCollection reports)
+        {
+            PhyQuery_ModelCollection.Add(reports);
+            OnPropertyChanged(() => PhyQuery_ModelCollection);
+        }
+
+        private Task AutoBenchmarkReports(PhysicalQueryModelCollection reports)
+        {
+            return BenchmarkSelectedModels(reports.ToList(), true);
+        }
+
+        private Task SaveReportsAsync(PhysicalQueryModelCollection reports)
+        {
+            return SaveReportsCollection(reports.ToList());
+        }
+
+        private void RefreshReportList()
+        {
+            OnPropertyChanged(() => PhyQuery_ModelCollection);
+        }
+
+        /// <summary>
         /// Shows stored benchmark or run data; empty data gives an alert.
         /// </summary>
         private void ViewBenchmarkData(byte[] data, bool isText = false, string header = "")
