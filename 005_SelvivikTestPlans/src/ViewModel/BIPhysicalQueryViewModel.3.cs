@@ -660,11 +660,11 @@ namespace Selvivik.TestPlans.ViewModel
                         // or lowercase "y", makes the recipient CC.
                         if (users.EMAIL_SUBSCRIPTION == "Y")
                         {
-                            notify_collection.Add(new Entities.Notification(users.NAME, users.EMAIL_ADDRESS, Entities.Notification.NotificationType.TO, users.ID, TestPlan));
+                            notify_collection.Add(new Entities.Notification(users.NAME, users.EMAIL_ADDRESS, Entities.Notification.NotificationType.SubscriptionType, users.ID, TestPlan));
                         }
                         else
                         {
-                            notify_collection.Add(new Entities.Notification(users.NAME, users.EMAIL_ADDRESS, Entities.Notification.NotificationType.CC, users.ID, TestPlan));
+                            notify_collection.Add(new Entities.Notification(users.NAME, users.EMAIL_ADDRESS, Entities.Notification.NotificationType.NotificationType, users.ID, TestPlan));
                         }
                     }
                     // Wrapped in a Telerik QueryableCollectionView so the grid can sort and filter

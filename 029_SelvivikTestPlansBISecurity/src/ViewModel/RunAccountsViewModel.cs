@@ -1334,11 +1334,11 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         // value, including null, gives NoMail.
                         if (notifyModel.EMAIL_SUBSCRIPTION == "Y")
                         {
-                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.To, notifyModel.ID, Test_Plan));
+                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, notifyModel.ID, Test_Plan));
                         }
                         else
                         {
-                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.NoMail, notifyModel.ID, Test_Plan));
+                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, notifyModel.ID, Test_Plan));
                         }
                     }
                     notify = new QueryableCollectionView(nMCollection);

@@ -150,9 +150,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     {
                         new Notification();
                         if (model.EMAIL_SUBSCRIPTION == "Y")
-                            notifies.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.NotifyOnBoth, model.ID, TestPlan));
+                            notifies.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, model.ID, TestPlan));
                         else
-                            notifies.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.NotifyOnConsole, model.ID, TestPlan));
+                            notifies.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, model.ID, TestPlan));
 
 
                     }
