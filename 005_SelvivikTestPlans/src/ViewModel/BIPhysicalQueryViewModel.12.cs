@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // view refreshes even if the property setter does not notify when the same
                 // instance is assigned again.
                 OnPropertyChanged(() => PhyQuery_ModelCollection);
-                ScheduleConfiguration.Is_Benchmark = false;
+                Schedule_Model.Is_Benchmark = false;
                 PhyQuery_ModelCollection = collection;
                 IsDirty = false;
             }

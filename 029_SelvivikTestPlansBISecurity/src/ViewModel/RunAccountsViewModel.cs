@@ -391,7 +391,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             Test_Plan.Settings = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.Settings)).ToString();
             BIModel = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser)) as BIModel;
             bool isB = false;
-            ScheduleConfiguration.Is_Benchmark = Boolean.TryParse(isbench, out isB) && isB;
+            Schedule_Model.Is_Benchmark = Boolean.TryParse(isbench, out isB) && isB;
             Settings.LoadSettings(Test_Plan.Settings.ToString());
         }
 
@@ -523,12 +523,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
                     // Each navigation clears the benchmark flag first. Only Back sets the step
                     // parameter again, so the accounts step it returns to knows to benchmark.
-                    ScheduleConfiguration.Is_Benchmark = false;
+                    Schedule_Model.Is_Benchmark = false;
                     if (item.ToString().Equals("Back"))
                     {
                         this.CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBack, true);
                         this.CurrentStep.NavigateToName = "ACCOUNTS";
-                        ScheduleConfiguration.Is_Benchmark = false;
+                        Schedule_Model.Is_Benchmark = false;
                         this.CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBenchmarkSchedule, true);
                     }
                     else if (item.ToString().Equals("Next"))
