@@ -483,7 +483,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_navigationCommand == null)
                 {
-                    _navigationCommand = new DelegateCommand(NavigationAction);
+                    _navigationCommand = new DelegateCommand(Save_Click);
                 }
                 return _navigationCommand;
             }

@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // Groups the selected run's cases by status, one slice per distinct status. This
                 // runs after the null check's block, so a run id with no match in the history
                 // collection fails here and ends in the catch with the chart unchanged.
-                var list = selected_item.Collection.GroupBy(i => new { i.Status }).Select(grp => new { DisplayName = grp.Key.Status.ToString(), Status = grp.Key.Status, Count = grp.Count() }).ToList();
+                var list = selected_item.Collection.GroupBy(i => new { Status = i.final_runStatus }).Select(grp => new { DisplayName = grp.Key.Status.ToString(), Status = grp.Key.Status, Count = grp.Count() }).ToList();
 
                 int j = 0;
 
@@ -158,7 +158,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 Logger4Net.Write(LogLevel.Info, "Physical Query Load.");
 
-                var collection = DBHelper.LoadPhysicalQueryModel(this.TestPlan, this.BIModel);
+                var collection = DBHelper.LoadReports(this.TestPlan, this.BIModel);
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     // Keeps rows the user added but has not saved, appending them to the freshly
@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // Only positive ids are loaded, and never while another load is running. The
                 // filter reset below still runs in both cases.
                 if (Sel_runHistory.Id > 0 && !this.Is_BusyModel.IsStillLoadingData)
-                    await this.LoadRunHistoryPhysical(Sel_runHistory);
+                    await this.LoadRunHistoryNewAsync(Sel_runHistory);
                 await this.ResultsSelectionAction("All");
             }
             catch (Exception ex)
