@@ -148,7 +148,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         // The database insert runs off the UI thread. Its returned id links every
                         // run model and the final save to this run.
-                        currentRunId = await Task.Run(() => DBManager.Insert_Testplan_RunData(TestPlan, BIModel));
+                        currentRunId = await Task.Run(() => DBHelper.CreateTestPlanRun(BIModel, TestPlan, PhyQuery_RunModelCollection.ToList()));
                     }
                     else
                         currentRunId = GlobalSharedData.Instance.Server_runid;

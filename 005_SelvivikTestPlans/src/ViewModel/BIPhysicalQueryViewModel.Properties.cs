@@ -12,6 +12,7 @@ using Selvivik.TestPlans.Data;
 using EStatus = Selvivik.CommonControls.Model.PhysicalQuery.EStatus;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Text;
@@ -541,6 +542,49 @@ namespace Selvivik.TestPlans.ViewModel
         private void RefreshReportList()
         {
             OnPropertyChanged(() => PhyQuery_ModelCollection);
+        }
+
+        /// <summary>
+        /// Runs and compares every run row, ParallelReports at a time; a stop request ends it with
+        /// OperationCanceledException.
+        /// </summary>
+        private void RunPhyQueries()
+        {
+            ParallelOptions options = new ParallelOptions
+            {
+                MaxDegreeOfParallelism = Settings.ParallelReports == 0 ? 1 : Settings.ParallelReports,
+                CancellationToken = Task_Canceller.Token
+            };
+            Parallel.ForEach(PhyQuery_RunModelCollection.ToList(), options, run => RunAndCompareTest(run).Wait());
+        }
+
+        /// <summary>
+        /// One row per run result: the report, its dashboard, the run status and the status of each
+        /// comparison, for the e-mail and the ALM upload.
+        /// </summary>
+        private DataTable Format_Run_Data(PhysicalQueryRunModelCollection runs)
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add(new DataColumn("Report"));
+            table.Columns.Add(new DataColumn("Dashboard"));
+            table.Columns.Add(new DataColumn("Run Status"));
+            table.Columns.Add(new DataColumn("Catalog XML"));
+            table.Columns.Add(new DataColumn("Physical Query"));
+            table.Columns.Add(new DataColumn("Logical Query"));
+            table.Columns.Add(new DataColumn("Message"));
+            foreach (PhysicalQueryRunModel run in runs)
+            {
+                DataRow row = table.NewRow();
+                row["Report"] = run.PreRunModel != null ? run.PreRunModel.Name : run.Unique_name;
+                row["Dashboard"] = run.PreRunModel != null ? run.PreRunModel.Dashboard : string.Empty;
+                row["Run Status"] = run.final_runStatus.ToString();
+                row["Catalog XML"] = run.ReportXML_CompareRunStatus.ToString();
+                row["Physical Query"] = run.PhyQuery_CompareRunStatus.ToString();
+                row["Logical Query"] = run.LogQuery_CompareRunStatus.ToString();
+                row["Message"] = run.Message;
+                table.Rows.Add(row);
+            }
+            return table;
         }
 
         /// <summary>
