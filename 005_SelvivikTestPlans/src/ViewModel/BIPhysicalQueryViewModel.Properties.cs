@@ -588,6 +588,44 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Builds the physical query benchmark of one test case on the calling thread.
+        /// </summary>
+        private void CreatePhyQueryBenchmark(PhysicalQueryModel model)
+        {
+            model.IsDirty = true;
+            model.Settings = Settings;
+            model.PhyQuery_Benchmark();
+            ReloadBenchmarkFinalStatus(model);
+            ApplicationDispatcher.Instance.Dispatch(() => OnPropertyChanged(() => PhyQuery_ModelCollection));
+        }
+
+        /// <summary>
+        /// Builds the logical query benchmark of one test case on the calling thread.
+        /// </summary>
+        private void CreateLogQueryBenchmark(PhysicalQueryModel model)
+        {
+            model.IsDirty = true;
+            model.Settings = Settings;
+            model.LogQuery_Benchmark();
+            ReloadBenchmarkFinalStatus(model);
+            ApplicationDispatcher.Instance.Dispatch(() => OnPropertyChanged(() => PhyQuery_ModelCollection));
+        }
+
+        private void OnPhyQueryBenchmarkCreated()
+        {
+            OnPropertyChanged(() => PhyQuery_ModelCollection);
+            Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+        }
+
+        /// <summary>
+        /// Shows the logical query benchmark just retrieved.
+        /// </summary>
+        private void LogQueryRetreive(PhysicalQueryModel model)
+        {
+            ViewBenchmarkData(model.LogQuery_benchmarkData, false, "Logical Query");
+        }
+
+        /// <summary>
         /// Shows stored benchmark or run data; empty data gives an alert.
         /// </summary>
         private void ViewBenchmarkData(byte[] data, bool isText = false, string header = "")
