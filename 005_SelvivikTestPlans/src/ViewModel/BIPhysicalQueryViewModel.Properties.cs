@@ -626,6 +626,67 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Next: from the properties the plan is saved and its test cases loaded; from the test
+        /// cases, with one checked, they are saved and the run step opens; from the run step the
+        /// run history opens.
+        /// </summary>
+        private async Task ProcessNextClick()
+        {
+            if (SelectedProgressItem == null)
+            {
+                return;
+            }
+            switch (SelectedProgressItem.Id)
+            {
+                case 1:
+                    if (!Savecommand(null))
+                    {
+                        return;
+                    }
+                    SaveSettingsAndGroups();
+                    await LoadPhysicalQueryModelNewAsync();
+                    ApplicationDispatcher.Instance.Dispatch(MoveToStepTwo);
+                    break;
+                case 2:
+                    if (!PhyQuery_ModelCollection.Any(IsQuerySelected2))
+                    {
+                        ApplicationDispatcher.Instance.Dispatch(ShowBiv331Alert);
+                        IsNext = false;
+                        return;
+                    }
+                    try
+                    {
+                        await SaveAllQueries();
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger4Net.WriteException(ex);
+                        ApplicationDispatcher.Instance.Dispatch(ShowBiv263AlertAndStop);
+                        return;
+                    }
+                    ApplicationDispatcher.Instance.Dispatch(MoveToStepThree);
+                    break;
+                case 3:
+                    ApplicationDispatcher.Instance.Dispatch(MoveToStepFour);
+                    ApplicationDispatcher.Instance.Dispatch(LoadRunHistoryWithBusyIndicator);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The test cases of a report picked in the browser: each report of a dashboard page, or
+        /// the report itself.
+        /// </summary>
+        private async Task<PhysicalQueryModelCollection> GetPhysicalQueries(PhysicalQueryModel model)
+        {
+            if (!string.IsNullOrEmpty(model.Page) && !string.IsNullOrEmpty(model.Dashboard))
+            {
+                return await ExtractDashboardReports(model);
+            }
+            return new PhysicalQueryModelCollection(model);
+        }
+
+        /// <summary>
         /// Shows stored benchmark or run data; empty data gives an alert.
         /// </summary>
         private void ViewBenchmarkData(byte[] data, bool isText = false, string header = "")
