@@ -5,7 +5,6 @@ using System.Linq;
 using Selvivik.Data;
 using System.Threading.Tasks;
 using Selvivik.Common;
-using Selvivik.TestPlans.Helpers;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Model;
 using Selvivik.TestPlans.Data;

@@ -19,7 +19,6 @@ using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
 using Selvivik.Data;
 using Selvivik.CommonControls.ViewModel;
-using Selvivik.TestPlans.View;
 
 namespace Selvivik.TestPlans.ViewModel
 {

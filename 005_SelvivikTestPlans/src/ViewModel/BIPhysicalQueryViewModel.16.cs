@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common;
@@ -9,7 +8,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans;
-using Selvivik.TestPlans.View;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -8,7 +8,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.View;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;

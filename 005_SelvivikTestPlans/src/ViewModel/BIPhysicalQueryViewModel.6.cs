@@ -1,5 +1,4 @@
 using BusinessObjects.DSWS.Session;
-using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Common;
@@ -12,7 +11,6 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Converter;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -687,6 +687,35 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Benchmarks the checked test cases.
+        /// </summary>
+        private void BenchmarkAction(object parameter)
+        {
+            RunPhysicalQuery();
+        }
+
+        /// <summary>
+        /// Saves the test case step: the settings and every test case.
+        /// </summary>
+        private async void SaveScreenTwo(object parameter)
+        {
+            try
+            {
+                Is_BusyModel.SetBusyIndicator(true, "Saving ...");
+                await SaveTestPlanSettings();
+                await SaveAllQueries();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
         /// Shows stored benchmark or run data; empty data gives an alert.
         /// </summary>
         private void ViewBenchmarkData(byte[] data, bool isText = false, string header = "")
