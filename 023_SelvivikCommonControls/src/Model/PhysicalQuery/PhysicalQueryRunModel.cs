@@ -21,7 +21,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
     /// the benchmark held in PreRunModel. Each part keeps a run status and a differences status,
     /// and final_runStatus rolls the three run statuses up into one.
     /// </summary>
-    public class PhysicalQueryRunModel : SelvivikViewModelBase
+    public partial class PhysicalQueryRunModel : SelvivikViewModelBase
     {
         #region fields
 
