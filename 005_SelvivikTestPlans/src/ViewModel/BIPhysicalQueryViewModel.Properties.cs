@@ -89,7 +89,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             if (TestPlan != null && TestPlan.BIModel == null)
             {
-                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV209").ToString());
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV003").ToString());
             }
             if (!GlobalSharedData.Instance.IsServer && (GroupsCollection == null || !GroupsCollection.Any(g => g.IsSelected)))
             {
@@ -614,7 +614,6 @@ namespace Selvivik.TestPlans.ViewModel
         private void OnPhyQueryBenchmarkCreated()
         {
             OnPropertyChanged(() => PhyQuery_ModelCollection);
-            Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
         }
 
         /// <summary>
