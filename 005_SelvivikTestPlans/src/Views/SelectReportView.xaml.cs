@@ -548,7 +548,7 @@ namespace Selvivik.TestPlans.Views
                     {
                         if (tempMdel.Parent.Mapping == model.Mapping)
                         {
-                            if(tempMdel.Parent.ModelType == BIModelType.BIRepository)
+                            if(tempMdel.Parent.ModelType == BIModelType.User)
                             {
                                 // This is the mirror of the downward rule at the top of the
                                 // method. Here an equal timestamp also lets the child overwrite
@@ -619,7 +619,7 @@ namespace Selvivik.TestPlans.Views
         private BIModel GetBIModelUser(BIModel model)
         {
             BIModel userModel = null;
-            if (model.ModelType == BIModelType.BIRepository)
+            if (model.ModelType == BIModelType.User)
             {
                 userModel = model;
             }
@@ -878,7 +878,7 @@ namespace Selvivik.TestPlans.Views
                                 // matching ancestor wins.
                                 while (tempMdel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.BIRepository)
+                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
                                     {
                                         model.FavoruiteId = tempMdel.Parent.FavoruiteId;
                                         model.Favourites = tempMdel.Parent.Favourites;
@@ -933,7 +933,7 @@ namespace Selvivik.TestPlans.Views
                                 // its menus rebuilt on the UI dispatcher.
                                 while (tempMdel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.BIRepository)
+                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
                                     {
                                         var favColl = TreeModelData.Instance.FavouritesCollection.Where(r => r.Fav_Id == model.FavoruiteId).FirstOrDefault();
                                         if (favColl == null)
@@ -979,7 +979,7 @@ namespace Selvivik.TestPlans.Views
                                 var tempMdel = model;
                                 while (tempMdel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.BIRepository)
+                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
                                     {
                                         model.FavoruiteId = tempMdel.Parent.FavoruiteId;
                                         model.Favourites = tempMdel.Parent.Favourites;
@@ -1028,7 +1028,7 @@ namespace Selvivik.TestPlans.Views
                                 tempMdel = model;
                                 while (tempMdel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.BIRepository)
+                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
                                     {
                                         var favColl = TreeModelData.Instance.FavouritesCollection.Where(r => r.Fav_Id == model.FavoruiteId).FirstOrDefault();
                                         if (favColl == null)
