@@ -205,7 +205,7 @@ namespace Selvivik.TestPlans.ViewModel
                 _model.Settings = Settings;
                 _model.IsDirty = true;
 
-                await _model.Benchmark();
+                _model.Benchmark();
                 // The collection change is raised so the grid picks up the new benchmark results.
                 ApplicationDispatcher.Instance.Dispatch(new Action(() => { OnPropertyChanged(() => PhyQuery_ModelCollection); Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString()); }));
             }
