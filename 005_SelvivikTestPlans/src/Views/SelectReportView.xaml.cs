@@ -278,7 +278,7 @@ namespace Selvivik.TestPlans.Views
                         // copy is older than the parent's and is cleared, which forces the
                         // liveness check below to create a new one. Parents of type BIEntity are
                         // skipped.
-                        if (model.Parent != null && model.Parent.ModelType != BIModelType.BIEntity)
+                        if (model.Parent != null && model.Parent.ModelType != BIModelType.Root)
                         {
                             // With equal timestamps the parent still wins, so a node always adopts
                             // its parent's session when the two were made at the same time.
@@ -300,7 +300,7 @@ namespace Selvivik.TestPlans.Views
                         }
                         // Workspace nodes never get a session check or a child fetch here. The
                         // children block further down is skipped for them as well.
-                        if (model.ModelType != BIModelType.BIWorkspace)
+                        if (model.ModelType != BIModelType.None)
                         {
                             if (model.BI_Type.softwareType == BISoftware.OBIEE)
                             {
@@ -344,7 +344,7 @@ namespace Selvivik.TestPlans.Views
                                 // Tableau workbooks and views need WebApi access. Without it the
                                 // load stops before any session is created, and the user is told
                                 // to update the SSO details.
-                                if (model.ModelType == BIModelType.BIWorkbooks || model.ModelType == BIModelType.BIViews)
+                                if (model.ModelType == BIModelType.TableauWorkbook || model.ModelType == BIModelType.TableauView)
                                 {
                                     if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                     {
@@ -457,7 +457,7 @@ namespace Selvivik.TestPlans.Views
                         }
 
                         var children = new List<BIModel>();
-                        if (model.ModelType != BIModelType.BIWorkspace)
+                        if (model.ModelType != BIModelType.None)
                         {
                             // A PowerBI folder lists its contents through the service. Folders of
                             // other products fall through to no fetch at all, as do reports.
@@ -483,12 +483,12 @@ namespace Selvivik.TestPlans.Views
                                     model.HasChildren = false;
                                 }
                             }
-                            else if (!(model.ModelType == BIModelType.BIWorkspace || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.BIReport))
+                            else if (!(model.ModelType == BIModelType.None || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.BIReport))
                             {
                                 // Dashboards and documents do not return children here. The
                                 // extract call is awaited only for the two SAP products, and the
                                 // node's Children are left as they are.
-                                if (model.ModelType == BIModelType.BIDashboard || model.ModelType == BIModelType.BIDocument)
+                                if (model.ModelType == BIModelType.BIDashboard || model.ModelType == BIModelType.Document)
                                 {
                                     if (model.BI_Type.softwareType == BISoftware.OBIEE)
                                         await Task.Run(() => BIServiceContext.Instance.ExtractDashboardReportList(model));
@@ -646,7 +646,7 @@ namespace Selvivik.TestPlans.Views
                     var model = (DBModel) (treeitem.Item);
                     try
                     {
-                        if (model.ModelType != BIModelType.BIWorkspace && model.ModelType != BIModelType.Database)
+                        if (model.ModelType != BIModelType.None && model.ModelType != BIModelType.Database)
                         {
                             var children = new List<DBModel>();
                             children = await Task.Run(() => TreeModelData.Instance.GetDBModelChildren(model, ""));
