@@ -275,7 +275,7 @@ namespace Selvivik.TestPlans.ViewModel
 						}
 					}
 				}
-				else if (BIModel.BI_Conn_Type == BIConnectionType.FORM_BASED)
+				else if (BIModel.BI_Conn_Type == BIConnectionType.Browser)
 				{
 					Cookie_Container.CreateBrowserBasedCookie(BIModel);
 					if (BIModel.Additional_cookie != null)
@@ -315,7 +315,7 @@ namespace Selvivik.TestPlans.ViewModel
 				else if (BIModel.BI_Conn_Type == BIConnectionType.AZURE_SSO || BIModel.BI_Conn_Type == BIConnectionType.OKTA)
 				{
 					double timeout1 = 0;
-					Cookie_Container.CheckSeleniumConnection(BIModel, ref timeout1, mReuseContextCookies: true, mReturnCookiesOnly: false);
+					Cookie_Container.CheckSeleniumConnection(BIModel, ref timeout1, true, false);
 					if (BIModel.Additional_cookie != null)
 					{
 						if (BIModel.Additional_cookie.Count > 0)
