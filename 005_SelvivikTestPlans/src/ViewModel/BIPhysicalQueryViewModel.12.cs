@@ -5,7 +5,6 @@ using System.Linq;
 using Selvivik.Data;
 using System.Threading.Tasks;
 using Selvivik.Common;
-using Selvivik.TestPlans.Helpers;
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Model;
 using Selvivik.TestPlans.Data;
@@ -133,7 +132,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // view refreshes even if the property setter does not notify when the same
                 // instance is assigned again.
                 OnPropertyChanged(() => PhyQuery_ModelCollection);
-                ScheduleConfiguration.Is_Benchmark = false;
+                Schedule_Model.Is_Benchmark = false;
                 PhyQuery_ModelCollection = collection;
                 IsDirty = false;
             }

@@ -8,7 +8,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.View;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -96,7 +95,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Task_Canceller = new CancellationTokenSource();
 
                 // Run only checked models
-                List<PhysicalQueryModel> selectedModels = PhyQuery_ModelCollection.Where(model => (bool)model.IsChecked).ToList();
+                List<PhysicalQueryModel> selectedModels = PhyQuery_ModelCollection.Where(model => (bool)model.IsSelected).ToList();
 
                 // Nothing is checked, so the method returns before any busy indicator, run row or
                 // save is touched. The finally block still re-enables Run.
@@ -148,7 +147,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         // The database insert runs off the UI thread. Its returned id links every
                         // run model and the final save to this run.
-                        currentRunId = await Task.Run(() => DBManager.Insert_Testplan_RunData(TestPlan, BIModel));
+                        currentRunId = await Task.Run(() => DBHelper.CreateTestPlanRun(BIModel, TestPlan, PhyQuery_RunModelCollection.ToList()));
                     }
                     else
                         currentRunId = GlobalSharedData.Instance.Server_runid;

@@ -19,6 +19,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model.Security;
+using EStatus = Selvivik.CommonControls.Model.Security.EStatus;
 using Selvivik.CommonControls.Views;
 using Selvivik.Data;
 using Selvivik.Entities;
@@ -390,7 +391,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             Test_Plan.Settings = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.Settings)).ToString();
             BIModel = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser)) as BIModel;
             bool isB = false;
-            ScheduleConfiguration.Is_Benchmark = Boolean.TryParse(isbench, out isB) && isB;
+            Schedule_Model.Is_Benchmark = Boolean.TryParse(isbench, out isB) && isB;
             Settings.LoadSettings(Test_Plan.Settings.ToString());
         }
 
@@ -522,12 +523,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
                     // Each navigation clears the benchmark flag first. Only Back sets the step
                     // parameter again, so the accounts step it returns to knows to benchmark.
-                    ScheduleConfiguration.Is_Benchmark = false;
+                    Schedule_Model.Is_Benchmark = false;
                     if (item.ToString().Equals("Back"))
                     {
                         this.CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBack, true);
                         this.CurrentStep.NavigateToName = "ACCOUNTS";
-                        ScheduleConfiguration.Is_Benchmark = false;
+                        Schedule_Model.Is_Benchmark = false;
                         this.CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBenchmarkSchedule, true);
                     }
                     else if (item.ToString().Equals("Next"))
@@ -833,19 +834,19 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         // stays empty.
                         if (Settings.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                         {
-                            ITEMcollection = BIServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = BIServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
-                            ITEMcollection = SAPBOServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = SAPBOServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
-                            ITEMcollection = CognosServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = CognosServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
                         else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
-                            ITEMcollection = TableauServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type);
+                            ITEMcollection = TableauServiceContext.Instance.LoadAccountsData(Settings.BIModel, Settings.TimeOut, a_type, "");
                         }
 
                         // Additions to the shared collection go through the dispatcher, so they
@@ -1333,11 +1334,11 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         // value, including null, gives NoMail.
                         if (notifyModel.EMAIL_SUBSCRIPTION == "Y")
                         {
-                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.To, notifyModel.ID, Test_Plan));
+                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, notifyModel.ID, Test_Plan));
                         }
                         else
                         {
-                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.NoMail, notifyModel.ID, Test_Plan));
+                            nMCollection.Add(new Notification(notifyModel.NAME, notifyModel.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, notifyModel.ID, Test_Plan));
                         }
                     }
                     notify = new QueryableCollectionView(nMCollection);

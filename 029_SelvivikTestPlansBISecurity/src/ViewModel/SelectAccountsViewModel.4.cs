@@ -11,6 +11,7 @@ using Selvivik.Lib;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.CommonControls.Model.Security;
+using EStatus = Selvivik.CommonControls.Model.Security.EStatus;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.BISecurity.Data;
 using Selvivik.Data;
@@ -174,13 +175,13 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                 Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
                 var args = new TestPlanActionDetails { TPAction = TestPlanAction.Save, TestPlan = Test_Plan };
-                var tptest = TreeModelData.Instance.TestPlanCollection.Where(p => p.Test_Plan_ID == Test_Plan.Test_Plan_ID).FirstOrDefault();
-                var testplanid = tptest.Children.Where(s => s.Test_Plan_ID == Test_Plan.Test_Plan_ID).FirstOrDefault();
+                var tptest = TreeModelData.Instance.TestPlanCollection.Where(p => p.TestPlanId == Test_Plan.TestPlanId).FirstOrDefault();
+                var testplanid = tptest.Children.Where(s => s.TestPlanId == Test_Plan.TestPlanId).FirstOrDefault();
                 // A plan whose id has no matching child under its tree entry is treated as new and
                 // saved with SaveAs. Otherwise the existing record is updated.
                 if (testplanid == null)
                 {
-                    args.TPAction = TestPlanAction.SaveAs;
+                    args.TPAction = TestPlanAction.Add;
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs { Data = args });
                     TestPlanManager.SaveToDataBase(Test_Plan);
                 }
@@ -297,7 +298,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         try
                         {
                             var a_type = model.Account_type.Account_Type;
-                            var dataCollection = BIServiceContext.Instance.CheckAccountsData(BIModel, Settings.TimeOut, a_type, "");
+                            var dataCollection = BIServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, a_type, "");
                             // The live account id is matched on type and name. When there is no
                             // match, the id stored on the model is used instead.
                             var ITEMcollection = dataCollection.Where(r => r.Account_Type.ToString() == model.Account_type.Account_Type.ToString() && r.Account_Name == model.Account_Name).FirstOrDefault();
@@ -312,7 +313,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                             model.Benchmark(accountID);
                             model.BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217").ToString();
                             model.IsDirty = true;
-                            model.Access = EStatus.SUCCESS;
+                            model.Access = EStatus.Success;
                         }
                         catch (Exception exc)
                         {
