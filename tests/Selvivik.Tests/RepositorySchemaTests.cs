@@ -152,6 +152,23 @@ namespace Selvivik.Tests
             }
         }
 
+        [PostgresFact]
+        public void DBManager_SavesAGroupAndFindsItByName()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                SettingsFileTests.LoadSettings();
+                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+                var repository = new Selvivik.Entities.Repository { Name = "repository", DBType = Selvivik.Entities.SupportedDBType.PostgreSql, Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                var group = new Selvivik.Entities.AccessGroupsModel { GroupName = "Testers" };
+                Selvivik.Data.DBManager.SaveGroups(repository, group);
+                Assert.True(group.GroupId > 0);
+                Assert.True(Selvivik.Data.DBManager.GroupExists(repository, "Testers"));
+                Assert.False(Selvivik.Data.DBManager.GroupExists(repository, "Auditors"));
+            }
+        }
+
         /// <summary>
         /// Opens a stored-procedure command with its parameters derived from the catalog, as
         /// DB.CreateProcedure does.

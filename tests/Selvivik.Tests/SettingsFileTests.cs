@@ -36,8 +36,8 @@ namespace Selvivik.Tests
             return Path.Combine(dir.FullName, "025_SelvivikBusinessIntelligence", "App.config");
         }
 
-        [Fact]
-        public void SettingsFile_HoldsEverySettingTheStartReads()
+        /// <summary>Reads the settings file into ConfigSharedData as the start does.</summary>
+        internal static void LoadSettings()
         {
             var doc = new XmlDocument { XmlResolver = null };
             doc.Load(SettingsFile());
@@ -45,6 +45,12 @@ namespace Selvivik.Tests
             foreach (XmlNode node in doc.SelectNodes("configuration/BIValidatorConfiguration/BISettings/add"))
                 properties.AddProperty(node.Attributes["key"].Value, node.Attributes["value"].Value, node.Attributes["key"].Value, "BISettings", typeof(string), false, false, false);
             ConfigSharedData.Instance.Properties_Collection = properties;
+        }
+
+        [Fact]
+        public void SettingsFile_HoldsEverySettingTheStartReads()
+        {
+            LoadSettings();
             var settings = ConfigSharedData.Instance.ConfigSettings;
 
             foreach (string key in StartKeys)

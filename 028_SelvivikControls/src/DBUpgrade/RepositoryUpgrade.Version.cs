@@ -14,8 +14,16 @@ namespace Selvivik.Controls.DBUpgrade
 {
     public static partial class RepositoryUpgrade
     {
-        /// <summary>The window the script runners write their progress to.</summary>
-        static logwindow obj;
+        /// <summary>
+        /// The window the script runners write their progress to; held in a nested class, so the
+        /// scripts can run where the window's type cannot be loaded (no WPF).
+        /// </summary>
+        static logwindow obj { get { return LogWindowHolder.Window; } set { LogWindowHolder.Window = value; } }
+
+        static class LogWindowHolder
+        {
+            internal static logwindow Window;
+        }
 
         /// <summary>True when the repository has no version row yet, so the scripts create it.</summary>
         static bool _isNewRun;
