@@ -4,6 +4,7 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using EStatus = Selvivik.CommonControls.Model.SubjectArea.EStatus;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -153,9 +153,9 @@ namespace Selvivik.TestPlans.ViewModel
 					foreach (NotifyModel item in notificaitons)
 					{
 						new Notification();
-						// EMAIL_SUBSCRIPTION "Y" maps to NotificationType.AllNotifications. Any other value,
-						// including null, maps to None.
-						source.Add((!(item.EMAIL_SUBSCRIPTION == "Y")) ? new Notification(item.NAME, item.EMAIL_ADDRESS, Notification.NotificationType.None, item.ID, TestPlan) : new Notification(item.NAME, item.EMAIL_ADDRESS, Notification.NotificationType.All, item.ID, TestPlan));
+						// EMAIL_SUBSCRIPTION "Y" maps to SubscriptionType (saved back as "Y"). Any other value,
+						// including null, maps to NotificationType ("N").
+						source.Add((!(item.EMAIL_SUBSCRIPTION == "Y")) ? new Notification(item.NAME, item.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, item.ID, TestPlan) : new Notification(item.NAME, item.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, item.ID, TestPlan));
 					}
 					notify = new QueryableCollectionView(source);
 				}

@@ -295,7 +295,7 @@ namespace Selvivik.TestPlans.ViewModel
                         Logical_Query = "Select " + Logical_Query + " FROM \"" + subject_area_name + "\" ";
                         // A row limit is added only for BI_ServerXE, and only when Limit_Rows is
                         // on. Other versions always return every row.
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.BI_ServerXE && Settings.Limit_Rows)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Twelve_C && Settings.Limit_Rows)
                         {
                             Logical_Query = Logical_Query + "FETCH FIRST " + Settings.NO_OF_Rows + " ROWS ONLY";
                         }
@@ -430,7 +430,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         if (Logical_Query.EndsWith(",")) { Logical_Query = Logical_Query.Substring(0, Logical_Query.Length - 1); }
                         Logical_Query = "Select " + Logical_Query + " FROM \"" + subject_area_name + "\" ";
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.BI_ServerXE && Settings.Limit_Rows)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Twelve_C && Settings.Limit_Rows)
                         {
                             Logical_Query = Logical_Query + "FETCH FIRST " + Settings.NO_OF_Rows + " ROWS ONLY";
                         }
@@ -562,7 +562,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         if (Logical_Query.EndsWith(",")) { Logical_Query = Logical_Query.Substring(0, Logical_Query.Length - 1); }
                         Logical_Query = "Select " + Logical_Query + " FROM \"" + subject_area_name + "\" ";
-                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.BI_ServerXE && Settings.Limit_Rows)
+                        if (Test_Plan.BIModel.ModelVersion == BIModelVersion.Twelve_C && Settings.Limit_Rows)
                         {
                             Logical_Query = Logical_Query + "FETCH FIRST " + Settings.NO_OF_Rows + " ROWS ONLY";
                         }

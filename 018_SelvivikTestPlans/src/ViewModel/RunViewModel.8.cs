@@ -13,6 +13,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using EStatus = Selvivik.CommonControls.Model.SubjectArea.EStatus;
 using Selvivik.Lib;
 using Selvivik.TestPlans;
 using Telerik.Windows.Controls;
@@ -31,8 +32,8 @@ namespace Selvivik.TestPlans.ViewModel
 		{
 			try
 			{
-				Is_BusyModel.SetBusyIndicator(flag: true, "Saving ...");
-				Is_BusyModel.SetBusyIndicator(flag: true, "Saving Results ...");
+				Is_BusyModel.SetBusyIndicator(isBusy: true, "Saving ...");
+				Is_BusyModel.SetBusyIndicator(isBusy: true, "Saving Results ...");
 				TestPlan testPlan = Test_Plan;
 				Selvivik.Common.Events.CommonEventArgs busyArgs = new Selvivik.Common.Events.CommonEventArgs();
 				busyArgs.Data = Test_Plan;
@@ -63,7 +64,7 @@ namespace Selvivik.TestPlans.ViewModel
 			}
 			finally
 			{
-				Is_BusyModel.SetBusyIndicator(flag: false);
+				Is_BusyModel.SetBusyIndicator(isBusy: false);
 				EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Selvivik.Common.Events.CommonEventArgs
 				{
 					Data = Test_Plan,
@@ -93,7 +94,7 @@ namespace Selvivik.TestPlans.ViewModel
 			Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 			Selvivik.Entities.TestPlanActionDetails testPlanActionDetails = new Selvivik.Entities.TestPlanActionDetails
 			{
-				TPAction = TestPlanAction.LOCAL_SAVE,
+				TPAction = TestPlanAction.Save,
 				TestPlan = Test_Plan
 			};
 			// Assumes lw always matches a plan; if none does, testPlan is null and reading
@@ -101,11 +102,11 @@ namespace Selvivik.TestPlans.ViewModel
 			TestPlan testPlan = TreeModelData.Instance.TestPlanCollection.Where(new Func<TestPlan, bool>(lw)).FirstOrDefault();
 			TestPlan testPlan2 = testPlan.Children.Where(new Func<TestPlan, bool>(lx)).FirstOrDefault();
 			// Whether a matching child exists decides the action. With no child the plan is
-			// inserted (REMOTE_SAVE); with one it is updated (REMOTE_UPDATE). The save event is
+			// inserted (Add); with one it is updated (Update). The save event is
 			// raised before the database call in both branches.
 			if (testPlan2 == null)
 			{
-				testPlanActionDetails.TPAction = TestPlanAction.REMOTE_SAVE;
+				testPlanActionDetails.TPAction = TestPlanAction.Add;
 				EventsHandler.RaiseOnSave(Test_Plan, new Selvivik.Common.Events.CommonEventArgs
 				{
 					Data = testPlanActionDetails

@@ -488,15 +488,15 @@ namespace Selvivik.TestPlans.ViewModel
                     foreach (NotifyModel model in dataNotification)
                     {
                         Entities.Notification newMessage = new Notification();
-                        // A subscription flag of exactly "Y" maps to SUCCESS. Any other value,
-                        // including null, maps to FAIL.
+                        // A subscription flag of exactly "Y" maps to SubscriptionType. Any other value,
+                        // including null, maps to NotificationType.
                         if (model.EMAIL_SUBSCRIPTION == "Y")
                         {
-                            abc.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.SUCCESS, model.ID, Test_Plan));
+                            abc.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, model.ID, Test_Plan));
                         }
                         else
                         {
-                            abc.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.FAIL, model.ID, Test_Plan));
+                            abc.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, model.ID, Test_Plan));
                         }
                     }
                     // Wrapped in a QueryableCollectionView so the grid can sort and filter the
