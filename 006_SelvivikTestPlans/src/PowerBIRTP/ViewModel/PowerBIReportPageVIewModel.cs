@@ -250,11 +250,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         private TestPlan _testPlan;
         /// <summary>
         /// Hides the base TestPlan with new, so code that reads through a base-class reference sees
-        /// the base value, not this field. The property has no getter here.
+        /// the base value, not this field.
         /// </summary>
         public new TestPlan TestPlan
         {
-
+            get { return _testPlan; }
             set
             {
                 if (_testPlan != value)
