@@ -1,6 +1,7 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Data;
 using System.Data.Common;

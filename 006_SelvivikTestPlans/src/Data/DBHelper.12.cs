@@ -1,6 +1,7 @@
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -13,6 +13,10 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using eGroup = Selvivik.CommonControls.Model.PowerBI.eGroup;
+using RunInformation = Selvivik.CommonControls.Model.PowerBI.RunInformation;
+using RunInformationCollection = Selvivik.CommonControls.Model.PowerBI.RunInformationCollection;
+using WebResponseModelCollection = Selvivik.CommonControls.Model.PowerBI.WebResponseModelCollection;
 
 using ExtendedProperty = Selvivik.CommonControls.DesignerControls.AdvancedGridView.ExtendedProperty;
 
@@ -129,40 +133,40 @@ namespace Selvivik.TestPlans.Data
                                 // across runs for the grid.
                                 if (!string.IsNullOrEmpty(valueAvg))
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.Average, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = valueAvg });
+                                    rc.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.AverageRuntime, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = valueAvg });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.Average, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    rc.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.AverageRuntime, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
                                 var value = row["TOTAL_TIMEOUT" + (index + 1).ToString()].ToString();
 
                                 if (!string.IsNullOrEmpty(value))
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.Timeout, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = value });
+                                    rc.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.TotalTimeouts, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = value });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.Timeout, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    rc.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.TotalTimeouts, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 var value1 = row["MIN_TIME_RUN" + (index + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(value1))
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.Minimun, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = value1 });
+                                    rc.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.MinimumRuntime, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = value1 });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.Minimun, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    rc.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.MinimumRuntime, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
                                 var value2 = row["MAX_TIME_RUN" + (index + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(value2))
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.Maximum, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = value2 });
+                                    rc.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.MaximumRuntime, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = value2 });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.Maximum, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    rc.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.MaximumRuntime, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
                                 var value3 = row["TOTAL_RUN" + (index + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(value3))
@@ -177,11 +181,11 @@ namespace Selvivik.TestPlans.Data
                                 var value4 = row["MESSAGE" + (index + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(value4))
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.StatusMessage, GroupName = "Status Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = value4 });
+                                    rc.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.Message, GroupName = "Status Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = value4 });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.StatusMessage, GroupName = "Status Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = "" });
+                                    rc.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.Message, GroupName = "Status Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = "" });
 
                                 }
 
@@ -193,16 +197,16 @@ namespace Selvivik.TestPlans.Data
                                     var value5 = row["LOGIN_FAILURES_RUN" + (index + 1).ToString()].ToString();
                                     if (!string.IsNullOrEmpty(value5))
                                     {
-                                        rc.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginFailures, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = value5 });
+                                        rc.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginTimeOuts, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = value5 });
                                     }
                                     else
                                     {
-                                        rc.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginFailures, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                        rc.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginTimeOuts, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                     }
                                 }
                                 catch
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginFailures, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    rc.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginTimeOuts, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 // This is one extra database lookup per run of every test case.
@@ -213,21 +217,21 @@ namespace Selvivik.TestPlans.Data
                                     // Web response details are carried in Tag rather than Value.
                                     // An empty collection is stored when nothing comes back, so
                                     // consumers never see a null Tag.
-                                    rc.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WebResponse, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = lst });
+                                    rc.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WebResponseDetails, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = lst });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WebResponse, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = new WebResponseModelCollection() });
+                                    rc.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WebResponseDetails, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = new WebResponseModelCollection() });
 
                                 }
                                 var value6 = row["WEBRESPONSE_CODE_" + (index + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(value6))
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WebResponseCode, GroupName = "Web Response Code", RunIndex = runIndex, Key = runIndex.ToString(), Value = value6 });
+                                    rc.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WebResponseCodes, GroupName = "Web Response Code", RunIndex = runIndex, Key = runIndex.ToString(), Value = value6 });
                                 }
                                 else
                                 {
-                                    rc.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WebResponseCode, GroupName = "Web Response Code", RunIndex = runIndex, Key = runIndex.ToString(), Value = "" });
+                                    rc.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WebResponseCodes, GroupName = "Web Response Code", RunIndex = runIndex, Key = runIndex.ToString(), Value = "" });
                                 }
 
                             }

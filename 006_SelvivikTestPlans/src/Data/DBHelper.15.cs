@@ -10,6 +10,8 @@ using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Data;
 using Selvivik.Entities;
+using eGroup = Selvivik.CommonControls.Model.PowerBI.eGroup;
+using RunInformation = Selvivik.CommonControls.Model.PowerBI.RunInformation;
 
 namespace Selvivik.TestPlans.Data
 {
@@ -132,16 +134,16 @@ namespace Selvivik.TestPlans.Data
                         double totalContentPageCount = 0;
 
                         // Response Time related parameterssetting
-                        averageTime = runResult.RunCollection.Where(a => a.GroupType == eGroup.AvgResponseTime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.AvgResponseTime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
+                        averageTime = runResult.RunCollection.Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
                         totalTime = Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalTimeInMs && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
-                        minTime = Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MinResponseTime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
-                        maxTime = Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MaxResponseTime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
+                        minTime = Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
+                        maxTime = Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
                         totalContentPageCount = Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.ContentPageCount && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
 
                         int iLoginFailures = 0;
                         try
                         {
-                            iLoginFailures = runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginFailureCount && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToInt32(runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginFailureCount && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
+                            iLoginFailures = runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginTimeOuts && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToInt32(runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginTimeOuts && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault());
                         }
                         catch
                         {
@@ -185,7 +187,7 @@ namespace Selvivik.TestPlans.Data
                             }
                         }
 
-                        string messages = runResult.RunCollection.Where(a => a.GroupType == eGroup.DisplayErrorMessage && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault();
+                        string messages = runResult.RunCollection.Where(a => a.GroupType == eGroup.Message && a.RunIndex == runIndex).Select(a => a.Value).FirstOrDefault();
                         if (size > 0 && !string.IsNullOrEmpty(messages) && messages.Length >= size)
                         {
                             // When the stored message is at least the declared parameter size, it

@@ -4,6 +4,8 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
+using eGroup = Selvivik.CommonControls.Model.PowerBI.eGroup;
 using System;
 using System.Data;
 using System.Data.Common;
@@ -114,11 +116,11 @@ namespace Selvivik.TestPlans.Data
                         double totalRuns = 0.0;
 
 
-                        avgRuntime = (runResult.RunCollection.Where(a => a.GroupType == eGroup.RunDetailsGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.RunDetailsGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault()));
-                        timeout = runResult.RunCollection.Where(a => a.GroupType == eGroup.TimeoutsGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.TimeoutsGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
-                        mintime = runResult.RunCollection.Where(a => a.GroupType == eGroup.MinimumRunTimeGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MinimumRunTimeGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
-                        maxTime = runResult.RunCollection.Where(a => a.GroupType == eGroup.MaximumRunTimeGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MaximumRunTimeGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
-                        totalRuns = runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalRunsGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalRunsGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
+                        avgRuntime = (runResult.RunCollection.Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == r).Select(a => a.Value).FirstOrDefault()));
+                        timeout = runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalTimeouts && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalTimeouts && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
+                        mintime = runResult.RunCollection.Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
+                        maxTime = runResult.RunCollection.Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
+                        totalRuns = runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalRuns && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() == null ? 0.0 : Convert.ToDouble(runResult.RunCollection.Where(a => a.GroupType == eGroup.TotalRuns && a.RunIndex == r).Select(a => a.Value).FirstOrDefault());
 
 
                         int loginFailures = 0;
@@ -126,7 +128,7 @@ namespace Selvivik.TestPlans.Data
                         // of failing the whole save.
                         try
                         {
-                            loginFailures = runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginFailuers && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() != null ? Convert.ToInt32(runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginFailuers && a.RunIndex == r).Select(a => a.Value).FirstOrDefault()) : 0;
+                            loginFailures = runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginTimeOuts && a.RunIndex == r).Select(a => a.Value).FirstOrDefault() != null ? Convert.ToInt32(runResult.RunCollection.Where(a => a.GroupType == eGroup.LoginTimeOuts && a.RunIndex == r).Select(a => a.Value).FirstOrDefault()) : 0;
                         }
                         catch
                         {
@@ -170,7 +172,7 @@ namespace Selvivik.TestPlans.Data
                             }
                         }
 
-                        var messages = runResult.RunCollection.Where(a => a.GroupType == eGroup.MessagesGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault();
+                        var messages = runResult.RunCollection.Where(a => a.GroupType == eGroup.Message && a.RunIndex == r).Select(a => a.Value).FirstOrDefault();
                         // Text at or over the column size is cut to size minus 2; with a size of
                         // 4000, a 4000-character message keeps 3998 characters. Text shorter than
                         // the size is left as is.
@@ -189,7 +191,7 @@ namespace Selvivik.TestPlans.Data
                         dbcomm.SetParameter("V_BYTE_SEC" + (i + 1).ToString(), bytesPerSecond);
                         Logger4Net.Write(LogLevel.Debug, "\nBytes Per Second -Run" + (i + 1).ToString() + " :" + bytesPerSecond);
 
-                        var responceCodes = runResult.RunCollection.Where(a => a.GroupType == eGroup.ResponseCodesGroup && a.RunIndex == r).Select(a => a.Value).FirstOrDefault();
+                        var responceCodes = runResult.RunCollection.Where(a => a.GroupType == eGroup.WebResponseCodes && a.RunIndex == r).Select(a => a.Value).FirstOrDefault();
                         // The response codes follow the same rule as the messages: cut to size
                         // minus 2 when at or over the column size.
                         if (responseCodeSizeParam > 0 && !string.IsNullOrEmpty(responceCodes) && responceCodes.Length >= responseCodeSizeParam)

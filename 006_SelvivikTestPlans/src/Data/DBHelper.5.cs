@@ -5,6 +5,7 @@ using System.Linq;
 using System.Drawing;
 using System.Text;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Data;
 using Selvivik.ArchitectedInterfaces;
 using System.Collections.ObjectModel;

@@ -10,6 +10,7 @@ using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Newtonsoft.Json;
 using System.Data.Common;
 using System.Text;

@@ -7,6 +7,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Common.Security;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -7,6 +7,7 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.Configuration;
 using Newtonsoft.Json;
 using Selvivik.CommonControls.Model.Stress;

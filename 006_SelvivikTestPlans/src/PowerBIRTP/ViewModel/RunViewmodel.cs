@@ -3,6 +3,8 @@ using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Controls.Browser;
 using Selvivik.Entities;
+using LineChartModel = Selvivik.CommonControls.Model.PowerBI.LineChartModel;
+using ChartModelCollection = Selvivik.CommonControls.Model.PowerBI.ChartModelCollection;
 using Selvivik.Lib;
 using System.IO.Compression;
 using System.Threading;
