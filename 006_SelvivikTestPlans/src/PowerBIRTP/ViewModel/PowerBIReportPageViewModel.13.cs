@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     if (!capturebm)
                         return;
 
-                    (_model as PBIReport).final_status = RunStatus.Running;
+                    (_model as PBIReport).final_status = ArchitectedInterfaces.RunStatus.Running;
                     // Capture runs off the UI thread, so the dialogs and busy indicator stay
                     // responsive.
                     await Task.Run(() => (_model as PBIReport).CaptureBookMark_New(false, false));
@@ -208,7 +208,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     // Only a Passed bookmark goes on to benchmarking. A failure with an empty
                     // bookmarkMessage returns without an alert.
-                    if (!(_model as PBIReport).Bookmark_status.Equals(RunStatus.Passed))
+                    if (!(_model as PBIReport).Bookmark_status.Equals(ArchitectedInterfaces.RunStatus.Passed))
                     {
                         if (!string.IsNullOrEmpty((_model as PBIReport).bookmarkMessage))
                         {

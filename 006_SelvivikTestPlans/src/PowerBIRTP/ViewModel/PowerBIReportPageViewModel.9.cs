@@ -191,11 +191,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 						{
 							loopstate.Break();
 						}
-						report.final_status = RunStatus.Running;
+						report.final_status = ArchitectedInterfaces.RunStatus.Running;
 						// Any page not Running or NotStarted counts as completed. For example,
 						// with 10 pages, 3 finished and 1 running, the message reads "Completed 3
 						// of 10".
-						rp_count = finalList.Where(r => r.final_status != RunStatus.Running && r.final_status != RunStatus.NotStarted).Count();
+						rp_count = finalList.Where(r => r.final_status != ArchitectedInterfaces.RunStatus.Running && r.final_status != ArchitectedInterfaces.RunStatus.NotStarted).Count();
 						Report_Benchmark_Message = $"Completed {rp_count} of {finalList.Count()}";
 							ConfigurationHelper.SetCultureSettings();
 							ApplicationDispatcher.Instance.Dispatch(() =>
@@ -235,7 +235,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 					while(count > 0)
 					{
 						Thread.Sleep(5000);
-						count = finalList.ToList().Where(r => r.final_status == RunStatus.Running || r.final_status == RunStatus.NotStarted).Count();
+						count = finalList.ToList().Where(r => r.final_status == ArchitectedInterfaces.RunStatus.Running || r.final_status == ArchitectedInterfaces.RunStatus.NotStarted).Count();
 						// With 10 pages and 4 still Running or NotStarted, this reads "Completed 6
 						// of 10".
 						Report_Benchmark_Message = $"Completed {finalList.Count()-count} of {finalList.Count()}";
@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 				});
 				// Results are saved and the busy state is cleared only when at least one page
 				// reached Warning, Finished or Error.
-				if (finalList.Any(r => r.final_status == RunStatus.Warning || r.final_status == RunStatus.Finished || r.final_status == RunStatus.Error))
+				if (finalList.Any(r => r.final_status == ArchitectedInterfaces.RunStatus.Warning || r.final_status == RunStatus.Finished || r.final_status == ArchitectedInterfaces.RunStatus.Error))
 				{
 					// The shared browser is stopped only in one-at-a-time mode, where
 					// ParallelReports is 0.
@@ -264,7 +264,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 								// When any page in the run ended in Warning or Error, each page
 								// whose detail lists missing visuals is saved with an error status
 								// and a visual count of 0.
-								if (finalList.Any(r => r.final_status == RunStatus.Warning || r.final_status == RunStatus.Error))
+								if (finalList.Any(r => r.final_status == ArchitectedInterfaces.RunStatus.Warning || r.final_status == ArchitectedInterfaces.RunStatus.Error))
 								{
 									if (report.ReportDetail != null && !string.IsNullOrWhiteSpace(report.ReportDetail.MissingVisuals))
 									{

@@ -265,8 +265,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 							// INCOMPLETE is promoted to PARTIALLYEXECUTED. An existing
 							// PARTIALLYEXECUTED is written again to both fields. Any other status
 							// is left as it is.
-							RunStatus final_runStatus = runModelUpdate.final_runStatus;
-							RunStatus runStatus = final_runStatus;
+							ArchitectedInterfaces.RunStatus final_runStatus = runModelUpdate.final_runStatus;
+							ArchitectedInterfaces.RunStatus runStatus = final_runStatus;
 							if (runStatus != RunStatus.PARTIALLYEXECUTED)
 							{
 								if (runStatus == RunStatus.INCOMPLETE)

@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     login_summary.DashboardModel = new PBITestCaseBaseRunModel
                     {
                         Name = "Average Login Time",
-                        RunStatus = RunStatus.Passed,
+                        RunStatus = ArchitectedInterfaces.RunStatus.Passed,
                         ModelType = BIModelType.StressRunLogin
                     };
 
@@ -135,7 +135,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     if (status == false)
                     {
-                        login_summary.DashboardModel.Login_Status = RunStatus.Failed;
+                        login_summary.DashboardModel.Login_Status = ArchitectedInterfaces.RunStatus.Failed;
                         overallRunStatus = "Fail";
                     }
                     else
@@ -289,9 +289,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         if (status == false)
                         {
 
-                            formattedItm.Login_Status = RunStatus.Failed;
+                            formattedItm.Login_Status = ArchitectedInterfaces.RunStatus.Failed;
                             formattedItm.Message = "Login Failed";
-                            formattedItm.RunStatus = RunStatus.Error;
+                            formattedItm.RunStatus = ArchitectedInterfaces.RunStatus.Error;
 
                             Logger4Net.Write(LogLevel.Fatal, $"Login Failed--Stopped running ReportPage for Stress User  for test plan : {TestPlan.Name} and Run-Id :{requiredData.RunId} and User Number :{requiredData.UserNumber} and DashboardId :{requiredData.TcId}");
                         }
@@ -303,7 +303,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
 
                                 formattedItm.StartTime = DateTime.Now;
-                                formattedItm.final_runStatus = RunStatus.Running;
+                                formattedItm.final_runStatus = ArchitectedInterfaces.RunStatus.Running;
                                 // The insert runs through the application dispatcher rather than
                                 // on this worker thread.
                                 ApplicationDispatcher.Instance.Dispatch(new Action(delegate
@@ -325,7 +325,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     }
                                     PBIReport.ChangeUniqueKey(requiredData.Browser_Key);
                                     formattedItm.TimeOut = Settings.TimeOut;
-                                    formattedItm.RunStatus = RunStatus.Running;
+                                    formattedItm.RunStatus = ArchitectedInterfaces.RunStatus.Running;
                                     formattedItm.ResponseCode = new Dictionary<string, int>();
                                     WebResponseModel data = new WebResponseModel();
                                     data.Url = formattedItm.Parent.Name + "---" + formattedItm.Name;
@@ -412,18 +412,18 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     // RP_PG_Success.
                                     if (formattedItm.TotalTime > Settings.SLA)
                                     {
-                                        formattedItm.RunStatus = RunStatus.Failed;
+                                        formattedItm.RunStatus = ArchitectedInterfaces.RunStatus.Failed;
                                         formattedItm.Message += $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV242").ToString()}";
                                     }
                                     else
                                     {
                                         if (responseExt.RP_PG_Success)
                                         {
-                                            formattedItm.RunStatus = RunStatus.Passed;
+                                            formattedItm.RunStatus = ArchitectedInterfaces.RunStatus.Passed;
                                         }
                                         else
                                         {
-                                            formattedItm.RunStatus = RunStatus.Error;
+                                            formattedItm.RunStatus = ArchitectedInterfaces.RunStatus.Error;
                                         }
                                     }
 
@@ -444,11 +444,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 catch (Exception ex)
                                 {
                                     Logger4Net.WriteException(ex);
-                                    formattedItm.Status = RunStatus.Error;
+                                    formattedItm.Status = ArchitectedInterfaces.RunStatus.Error;
                                     formattedItm.EndTime = DateTime.Now;
                                     // A message containing "timed out" marks the page Failed. Any
                                     // other exception marks it Exception.
-                                    formattedItm.RunStatus = !ex.Message.Contains("timed out") ? RunStatus.Exception : RunStatus.Failed;
+                                    formattedItm.RunStatus = !ex.Message.Contains("timed out") ? RunStatus.Exception : ArchitectedInterfaces.RunStatus.Failed;
                                     formattedItm.Message += ex.Message;
                                 }
 
@@ -458,7 +458,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 Logger4Net.Write(LogLevel.Fatal, $"Exception while running ReportPage for Stress User  for test plan : {TestPlan.Name} and Run-Id :{requiredData.RunId} and User Number :{requiredData.UserNumber} and DashboardId :{requiredData.TcId}");
                                 Logger4Net.WriteException(exp1);
-                                formattedItm.RunStatus = RunStatus.Error;
+                                formattedItm.RunStatus = ArchitectedInterfaces.RunStatus.Error;
                             }
                         }
                         // The lock serialises adds to resultsCollection, which other user threads

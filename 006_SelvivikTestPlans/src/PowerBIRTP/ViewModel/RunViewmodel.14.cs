@@ -42,11 +42,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     run_count =
                         RunModelCollection[0].Children.FindItem(p => p.Children)
-                            .Where(r => r.final_runStatus == RunStatus.Running).Count();
+                            .Where(r => r.final_runStatus == ArchitectedInterfaces.RunStatus.Running).Count();
 
                     rp_count =
                         RunModelCollection[0].Children
-                            .Where(r => r.final_runStatus != RunStatus.Running && r.final_runStatus != RunStatus.NotRun)
+                            .Where(r => r.final_runStatus != ArchitectedInterfaces.RunStatus.Running && r.final_runStatus != RunStatus.NotRun)
                             .Count();
 
                     // The message counts top-level children, so "Completed" shows those still
@@ -59,8 +59,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
             if (Settings.N1qlExecutes)
             {
-                Workspace.final_runStatus = RunStatus.Running;
-                Workspace.RunStatus = RunStatus.Running;
+                Workspace.final_runStatus = ArchitectedInterfaces.RunStatus.Running;
+                Workspace.RunStatus = ArchitectedInterfaces.RunStatus.Running;
             }
 
             Logger4Net.Write(LogLevel.Debug, "In parallel Running  testcases");
@@ -88,7 +88,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                  // Every descendant is marked Running before work starts, so the progress loop
                  // counts it as in flight.
-                 runModel.Children.FindItem(p => p.Children).ToList().ForEach(p => p.final_runStatus = RunStatus.Running);
+                 runModel.Children.FindItem(p => p.Children).ToList().ForEach(p => p.final_runStatus = ArchitectedInterfaces.RunStatus.Running);
 
                  //delete datasource run page models
                  using (var logPDFTableHelper = new DataTableHelper(DataTableName.ReportPageLogPDF))

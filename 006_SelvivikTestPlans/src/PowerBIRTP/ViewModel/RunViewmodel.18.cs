@@ -246,7 +246,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         {
                             // Reports that already finished as Error, Failed or Passed are
                             // skipped. Only pending or incomplete reports run again.
-                            Parallel.ForEach(workspace.Children.Where(x => x.IsEnabled == true && x.IsSelected == true && x.TaskStatus != RunStatus.Error && x.TaskStatus != RunStatus.Failed && x.TaskStatus != RunStatus.Passed), paraller_option, reportTest =>
+                            Parallel.ForEach(workspace.Children.Where(x => x.IsEnabled == true && x.IsSelected == true && x.TaskStatus != ArchitectedInterfaces.RunStatus.Error && x.TaskStatus != ArchitectedInterfaces.RunStatus.Failed && x.TaskStatus != ArchitectedInterfaces.RunStatus.Passed), paraller_option, reportTest =>
                             {
                                 try
                                 {
@@ -254,8 +254,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     // that is already running is not interrupted here.
                                     this.Task_Canceller.Token.ThrowIfCancellationRequested();
 
-                                    reportTest.RunStatus = RunStatus.Running;
-                                    reportTest.TaskStatus = RunStatus.Running;
+                                    reportTest.RunStatus = ArchitectedInterfaces.RunStatus.Running;
+                                    reportTest.TaskStatus = ArchitectedInterfaces.RunStatus.Running;
                                     if (reportTest.ModelType == BIModelType.Report || reportTest.ModelType == BIModelType.Live_Report)
                                     {
                                         reportTest.Report_Type = ReportType.Informational;
@@ -287,7 +287,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         var count = 0;
                         // The count covers finished reports in this workspace only, while rp_count
                         // counts workspaces. As an example, "Completed 5 of 2" is possible.
-                        count = workspace.Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.TaskStatus == RunStatus.Passed || x.TaskStatus == RunStatus.Failed || x.TaskStatus == RunStatus.Incomplete)).Count();
+                        count = workspace.Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.TaskStatus == ArchitectedInterfaces.RunStatus.Passed || x.TaskStatus == ArchitectedInterfaces.RunStatus.Failed || x.TaskStatus == ArchitectedInterfaces.RunStatus.Incomplete)).Count();
 
                         await Task.Run(() =>
                         {
@@ -308,11 +308,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     // calc
                     var run_count = 0;
-                    run_count = RunModelCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.TaskStatus == RunStatus.Passed || x.TaskStatus == RunStatus.Failed || x.TaskStatus == RunStatus.Incomplete)).Count();
+                    run_count = RunModelCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.TaskStatus == ArchitectedInterfaces.RunStatus.Passed || x.TaskStatus == ArchitectedInterfaces.RunStatus.Failed || x.TaskStatus == ArchitectedInterfaces.RunStatus.Incomplete)).Count();
 
                     // rp_count is recomputed as the number of finished workspaces and shown
                     // against the total workspace count.
-                    rp_count = RunModelCollection[0].Children.Where(x => x.IsEnabled == true && x.IsSelected == true && (x.TaskStatus == RunStatus.Passed || x.TaskStatus == RunStatus.Failed || x.TaskStatus == RunStatus.Incomplete)).Count();
+                    rp_count = RunModelCollection[0].Children.Where(x => x.IsEnabled == true && x.IsSelected == true && (x.TaskStatus == ArchitectedInterfaces.RunStatus.Passed || x.TaskStatus == ArchitectedInterfaces.RunStatus.Failed || x.TaskStatus == ArchitectedInterfaces.RunStatus.Incomplete)).Count();
 
                     Report_Run_Message = $"Completed {rp_count} of {RunModelCollection[0].Children.Count()}";
 

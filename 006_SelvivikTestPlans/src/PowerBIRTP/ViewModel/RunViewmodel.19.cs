@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 Name = testcase.Name,
                                 Test_CaseId = testcase.Test_CaseId,
                                 Test_Plan = TestPlan,
-                                RunStatus = RunStatus.None,
+                                RunStatus = ArchitectedInterfaces.RunStatus.None,
                                 TestplanRunId = currentRunId,
                                 ModelType = BIModelType.Custom_SQL_Test_Case,
                                 Description = testcase.Description,
@@ -157,7 +157,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                         Test_CaseId = report.Test_CaseId,
                                         TestCaseId = report.TestCaseId,
                                         Test_Plan = TestPlan,
-                                        RunStatus = RunStatus.None,
+                                        RunStatus = ArchitectedInterfaces.RunStatus.None,
                                         TestplanRunId = currentRunId,
                                         Model = report,
                                         ModelType = report.ModelType,
@@ -172,7 +172,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     TestRunReport.BenchmarkData = report.BenchmarkData;
                                     TestRunReport.TargetData = null;
                                     TestRunReport.Message = string.Empty;
-                                    TestRunReport.final_runStatus = RunStatus.None;
+                                    TestRunReport.final_runStatus = ArchitectedInterfaces.RunStatus.None;
                                     TestRunReport.Settings = report.Settings;
 
                                     if (report.Children.FindItem(p => p.Children).Where(p => p.IsSelected).Count() > 0)
@@ -192,7 +192,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                     Test_CaseId = visual.Test_CaseId,
                                                     TestCaseId = visual.TestCaseId,
                                                     Test_Plan = TestPlan,
-                                                    RunStatus = RunStatus.None,
+                                                    RunStatus = ArchitectedInterfaces.RunStatus.None,
                                                     TestplanRunId = currentRunId,
                                                     ModelType = BIModelType.Visual_Test_Case,
                                                     Description = visual.Description
@@ -205,7 +205,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                 TestRunVisual.TargetData = null;
                                                 TestRunVisual.Message = string.Empty;
                                                 TestRunReport.Settings = report.Settings;
-                                                TestRunVisual.final_runStatus = RunStatus.None;
+                                                TestRunVisual.final_runStatus = ArchitectedInterfaces.RunStatus.None;
 
                                                 // Interactions are read only when the visual has a
                                                 // selected item two levels down; the inner loop then
@@ -226,7 +226,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                             Test_CaseId = interaction.Test_CaseId,
                                                             TestCaseId = interaction.TestCaseId,
                                                             Test_Plan = TestPlan,
-                                                            RunStatus = RunStatus.None,
+                                                            RunStatus = ArchitectedInterfaces.RunStatus.None,
                                                             TestplanRunId = currentRunId,
                                                             ModelType = BIModelType.Visual_Interactions_Test_Case
                                                         };
@@ -252,7 +252,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                         // from an earlier run of the same model.
                                                         TestRunInteraction.TargetData = null;
                                                         TestRunInteraction.Message = string.Empty;
-                                                        TestRunInteraction.final_runStatus = RunStatus.None;
+                                                        TestRunInteraction.final_runStatus = ArchitectedInterfaces.RunStatus.None;
                                                         TestRunInteraction.Settings = report.Settings;
                                                         TestRunVisual.Children.Add(TestRunInteraction);
                                                     }

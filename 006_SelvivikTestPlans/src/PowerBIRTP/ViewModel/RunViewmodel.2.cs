@@ -436,7 +436,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             // Status is forced to Running before Compare so the comparison sees an in-progress run
             // rather than a terminal status.
-            Visual.final_runStatus = RunStatus.Running;
+            Visual.final_runStatus = ArchitectedInterfaces.RunStatus.Running;
             BusyModel = Visual.Is_BusyModel;
             Visual.Compare();
             // RunData is bound to the UI, so it is only touched on the dispatcher; the stats above
@@ -551,7 +551,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 // Waiting; visual index 13 is exempt from this wait.
                                 while (true && visualCount != 13)
                                 {
-                                    if (PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].Children[visualCount].Children.All(s => s.final_runStatus == RunStatus.Waiting))
+                                    if (PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].Children[visualCount].Children.All(s => s.final_runStatus == ArchitectedInterfaces.RunStatus.Waiting))
                                     {
                                         break;
                                     }
@@ -564,7 +564,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 while (true)
                                 {
                                     if (visualCount == 0) break;
-                                    else if (PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].Children[visualCount - 1].Children[user_itr].final_runStatus != RunStatus.Running) break;
+                                    else if (PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].Children[visualCount - 1].Children[user_itr].final_runStatus != ArchitectedInterfaces.RunStatus.Running) break;
                                 }
 
                                 // Busy-waits while the grandparent model exists and is not
@@ -576,7 +576,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     {
                                         if (runModel.ParentModel.ParentModel != null)
                                         {
-                                            if (runModel.ParentModel.ParentModel.final_runStatus != RunStatus.Completed)
+                                            if (runModel.ParentModel.ParentModel.final_runStatus != ArchitectedInterfaces.RunStatus.Completed)
                                             {
                                                 continue;
                                             }
@@ -599,7 +599,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                                         // Spins until ProcessRun leaves Waiting; if the status
                                         // never changes this never returns.
-                                        while (runModel.final_runStatus == RunStatus.Waiting)
+                                        while (runModel.final_runStatus == ArchitectedInterfaces.RunStatus.Waiting)
                                         {
                                         }
 
@@ -608,7 +608,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                             return;
                                         }
 
-                                        if (runModel.final_runStatus == RunStatus.Failed)
+                                        if (runModel.final_runStatus == ArchitectedInterfaces.RunStatus.Failed)
                                         {
                                             runModel.Message = ErrorCodeMessages.InnerRunException;
                                             // When the first user fails, a NoUsers clone is added
@@ -642,7 +642,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                     {
                                                         if (String.Compare(key, Settings.userdetails[x].username) == 0)
                                                         {
-                                                            runModel.final_runStatus = RunStatus.Failed;
+                                                            runModel.final_runStatus = ArchitectedInterfaces.RunStatus.Failed;
                                                             break;
                                                         }
                                                     }
@@ -676,7 +676,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                         {
                                                             if (String.Compare(key, Settings.userdetails[x].username) == 0)
                                                             {
-                                                                runModel.final_runStatus = RunStatus.Failed;
+                                                                runModel.final_runStatus = ArchitectedInterfaces.RunStatus.Failed;
                                                                 break;
                                                             }
                                                         }
@@ -756,7 +756,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                         {
                                                             if (String.Compare(key, Settings.userdetails[x].username) == 0)
                                                             {
-                                                                runModel.final_runStatus = RunStatus.Failed;
+                                                                runModel.final_runStatus = ArchitectedInterfaces.RunStatus.Failed;
                                                                 break;
                                                             }
                                                         }
@@ -849,11 +849,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // always marked Completed here.
                         if (wsresult)
                         {
-                            PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].final_runStatus = RunStatus.Completed;
+                            PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].final_runStatus = ArchitectedInterfaces.RunStatus.Completed;
                         }
                         else
                         {
-                            PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].final_runStatus = RunStatus.Failed;
+                            PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].final_runStatus = ArchitectedInterfaces.RunStatus.Failed;
                         }
                         // runcount is always below run_count here, so every configured user's
                         // status is reset to false and status goes back to "Pass" before the next
@@ -1321,28 +1321,28 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         public void TaskStatus_Finalize(PBITestCaseBaseRunModel workspace)
         {
-            RunStatus status = RunStatus.Passed;
+            ArchitectedInterfaces.RunStatus status = ArchitectedInterfaces.RunStatus.Passed;
             // All children Passed or Completed gives Completed; otherwise any Failed gives Failed,
             // then any Warning gives Warning, then any NetworkFailed gives NetworkFailed, else
             // Passed.
-            int completedCount = workspace.Children.Where(t => t.final_runStatus == RunStatus.Passed || t.final_runStatus == RunStatus.Completed).Count();
+            int completedCount = workspace.Children.Where(t => t.final_runStatus == ArchitectedInterfaces.RunStatus.Passed || t.final_runStatus == ArchitectedInterfaces.RunStatus.Completed).Count();
             if (workspace.Children.Count() == completedCount)
             {
-                workspace.final_runStatus = RunStatus.Completed;
+                workspace.final_runStatus = ArchitectedInterfaces.RunStatus.Completed;
             }
             else
             {
-                int warningCount = workspace.Children.Where(t => t.final_runStatus == RunStatus.Warning).Count();
-                int failedCount = workspace.Children.Where(t => t.final_runStatus == RunStatus.Failed).Count();
+                int warningCount = workspace.Children.Where(t => t.final_runStatus == ArchitectedInterfaces.RunStatus.Warning).Count();
+                int failedCount = workspace.Children.Where(t => t.final_runStatus == ArchitectedInterfaces.RunStatus.Failed).Count();
                 int networkFailedCount = workspace.Children.Where(t => t.final_runStatus == RunStatus.NetworkFailed).Count();
 
                 if (failedCount > 0)
                 {
-                    status = RunStatus.Failed;
+                    status = ArchitectedInterfaces.RunStatus.Failed;
                 }
                 else if (warningCount > 0 && failedCount == 0)
                 {
-                    status = RunStatus.Warning;
+                    status = ArchitectedInterfaces.RunStatus.Warning;
                 }
                 else if (warningCount == 0 && failedCount == 0 && networkFailedCount > 0)
                 {

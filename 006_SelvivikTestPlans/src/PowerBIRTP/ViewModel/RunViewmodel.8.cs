@@ -354,7 +354,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             // This needs at least one root item in RunModelCollection and throws on an empty
             // collection. Every node that FindItem reaches through Children is set back to QUEUED.
-            RunModelCollection[0].Children.FindItem(p => p.Children).ToList().ForEach(p => { p.final_runStatus = RunStatus.QUEUED; });
+            RunModelCollection[0].Children.FindItem(p => p.Children).ToList().ForEach(p => { p.final_runStatus = ArchitectedInterfaces.RunStatus.QUEUED; });
 
             // The change is raised on the whole collection so bound views refresh the reset
             // statuses.
@@ -425,7 +425,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static void Func_SetFinalRunStatus(PBITestCaseBaseRunModel p)
         {
-            p.final_runStatus = RunStatus.QUEUED;
+            p.final_runStatus = ArchitectedInterfaces.RunStatus.QUEUED;
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R20(PBITestCaseBaseRunModel p)
         {
@@ -477,7 +477,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             // This has the same rules as Func_ResetAllRunStatus. The first root item must exist,
             // and every descendant is set back to QUEUED.
-            RunModelCollection[0].Children.FindItem(p => p.Children).ToList().ForEach(p => { p.final_runStatus = RunStatus.QUEUED; });
+            RunModelCollection[0].Children.FindItem(p => p.Children).ToList().ForEach(p => { p.final_runStatus = ArchitectedInterfaces.RunStatus.QUEUED; });
 
             OnPropertyChanged(() => RunModelCollection);
         }
@@ -511,7 +511,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static void Func_SetFinalRunStatus_R2(PBITestCaseBaseRunModel p)
         {
-            p.final_runStatus = RunStatus.QUEUED;
+            p.final_runStatus = ArchitectedInterfaces.RunStatus.QUEUED;
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R21(PBITestCaseBaseRunModel p)
         {
