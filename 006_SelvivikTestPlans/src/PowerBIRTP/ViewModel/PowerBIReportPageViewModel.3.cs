@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
+using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Events;

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Threading;
+using Selvivik.Entities;
+using Selvivik.Lib;
+
+namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
+{
+    public partial class PowerBIReportPageViewModel : SchedulerViewModelBase, IViewModel
+    {
+        private RunSettingsCollection _PBITCModel_Run_Settings;
+        private RLS_PowerBI_Model _rLS_PowerBI_Model;
+        private UserandRoles _SelectedUser;
+
+        public CancellationTokenSource Task_Canceller
+        {
+            get { return _Task_Canceller; }
+            set
+            {
+                _Task_Canceller = value;
+                OnPropertyChanged(() => Task_Canceller);
+            }
+        }
+
+        /// <summary>
+        /// The run settings of the selected test case, as the run settings grid edits them.
+        /// </summary>
+        public RunSettingsCollection PBITCModel_Run_Settings
+        {
+            get { return _PBITCModel_Run_Settings; }
+            set
+            {
+                _PBITCModel_Run_Settings = value;
+                OnPropertyChanged(() => PBITCModel_Run_Settings);
+            }
+        }
+
+        /// <summary>
+        /// The security model chosen in the settings; its users are offered for the selected case.
+        /// </summary>
+        public RLS_PowerBI_Model rLS_PowerBI_Model
+        {
+            get { return _rLS_PowerBI_Model; }
+            set
+            {
+                _rLS_PowerBI_Model = value;
+                OnPropertyChanged(() => rLS_PowerBI_Model);
+            }
+        }
+
+        public UserandRoles SelectedUser
+        {
+            get { return _SelectedUser; }
+            set
+            {
+                _SelectedUser = value;
+                OnPropertyChanged(() => SelectedUser);
+            }
+        }
+
+        /// <summary>
+        /// Path of the PDF file written for the page shown in the PDF browser.
+        /// </summary>
+        public string Src_Path
+        {
+            get { return _src_path; }
+            set
+            {
+                _src_path = value;
+                OnPropertyChanged(() => Src_Path);
+            }
+        }
+
+        public ObservableCollection<ValueSelectionPair<Object>> BrowserCollection
+        {
+            get
+            {
+                if (_browserCollection == null)
+                {
+                    _browserCollection = new ObservableCollection<ValueSelectionPair<Object>>();
+                }
+                return _browserCollection;
+            }
+            set
+            {
+                _browserCollection = value;
+                OnPropertyChanged(() => BrowserCollection);
+            }
+        }
+
+        /// <summary>
+        /// Callers raise the change notification themselves after setting it.
+        /// </summary>
+        public string Report_Benchmark_Message { get; set; }
+    }
+}
