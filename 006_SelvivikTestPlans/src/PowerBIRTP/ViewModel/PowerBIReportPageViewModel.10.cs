@@ -79,7 +79,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         case BIModelType.Dashboard:
                             finalList.Add(model);
                             break;
-                        case BIModelType.PAGE:
+                        case BIModelType.Page:
                             finalList.Add(model);
                             model.Parent.IsSaved = false;                          
                             break;
@@ -213,7 +213,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Pdf_Tab_Visibility = Visibility.Visible;
                     if (PBI_selected.Get_Report_PDF)
                         Pdf_Tab_Visibility = Visibility.Visible;
-                    if (PBI_selected.ModelType.Equals(BIModelType.Report) || PBI_selected.ModelType.Equals(BIModelType.PAGE))
+                    if (PBI_selected.ModelType.Equals(BIModelType.Report) || PBI_selected.ModelType.Equals(BIModelType.Page))
                     {
                         if (!PBI_selected.final_status.Equals(RunStatus.FAILED))
                         {
@@ -227,7 +227,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
                     else
                     {
-                        if (!PBI_selected.ModelType.Equals(BIModelType.Report) && PBI_selected.ModelType.Equals(BIModelType.Dashboard) && !PBI_selected.ModelType.Equals(BIModelType.PAGE))
+                        if (!PBI_selected.ModelType.Equals(BIModelType.Report) && PBI_selected.ModelType.Equals(BIModelType.Dashboard) && !PBI_selected.ModelType.Equals(BIModelType.Page))
                             Pdf_Tab_Visibility = Visibility.Collapsed;
                     }
                 }

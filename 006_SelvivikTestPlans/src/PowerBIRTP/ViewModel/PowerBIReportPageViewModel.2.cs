@@ -34,7 +34,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // Lazily picks the first workspace node under the first root the first time it is read
             // while unset, so WorkspaceCollection must hold at least one root with children before
             // this is read. Setting null makes the next read pick that workspace again.
-            get { if (_PBI_selected == null) { _PBI_selected = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Workspace)).FirstOrDefault(); } return _PBI_selected; }
+            get { if (_PBI_selected == null) { _PBI_selected = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkSpace)).FirstOrDefault(); } return _PBI_selected; }
             // Setting a node recomputes the filter count, the PDF tab visibility and the header at
             // once, so these always follow the current selection.
             set { _PBI_selected = value; OnPropertyChanged(() => PBI_selected); PDf_Tab_Visibility_Method(); }
@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 switch (PBI_selected.ModelType)
                 {
                     case BIModelType.Summary: { Header_Name = PBI_selected.Name; break; }
-                    case BIModelType.Report: case BIModelType.Workspace: case BIModelType.Page: { Header_Name = PBI_selected.Name; break; }
+                    case BIModelType.Report: case BIModelType.WorkSpace: case BIModelType.Page: { Header_Name = PBI_selected.Name; break; }
                     // A visual with no title falls back to its VisualId, so the header is never
                     // left as an empty title.
                     case BIModelType.Visual: { if (!string.IsNullOrEmpty((PBI_selected as PBIVisual).Title)) { Header_Name = (PBI_selected as PBIVisual).Title; } else { Header_Name = (PBI_selected as PBIVisual).VisualId; } break; }
@@ -131,9 +131,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 switch (PBI_selected.ModelType)
                 {
                     #region Workspace
-                    case BIModelType.Workspace:
+                    case BIModelType.WorkSpace:
                         ReportGridVisibility = Visibility.Visible;
-                        var a = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Workspace) && p.GroupId.Equals(PBI_selected.GroupId)).FirstOrDefault();
+                        var a = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkSpace) && p.GroupId.Equals(PBI_selected.GroupId)).FirstOrDefault();
                         ReportCollection = a.Children;
                         // Failures while building the page and visual lists are swallowed so the
                         // report list and status text below are still set.
@@ -169,7 +169,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // The visual counts for a report are taken across its whole workspace,
                             // not just this report, so they match the counts shown for the
                             // workspace.
-                            var r1 = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Workspace) && p.GroupId.Equals(PBI_selected.GroupId)).FirstOrDefault();
+                            var r1 = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkSpace) && p.GroupId.Equals(PBI_selected.GroupId)).FirstOrDefault();
                             VisualWithNoDataCollection = new PBITestCaseBaseCollection(r1.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_status.Equals(RunStatus.SinglePassed)).ToList());
                             if (VisualWithNoDataCollection.Count() > 0)
                             { VisualwithoutDataText = $"{VisualWithNoDataCollection.Count()} Visual(s) with out Data"; }

@@ -62,7 +62,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     case BIModelType.Report:
                         reportLevelObjectsList = ReportCollection.Where(r => (r.ModelType.Equals(BIModelType.ReportNative) || r.ModelType.Equals(BIModelType.ReportVisualization)) && r.IsSelected == true).ToList();
                         break;
-                    case BIModelType.Workspace:
+                    case BIModelType.WorkSpace:
                         reportLevelObjectsList = ReportCollection.Where(r => (r.ModelType.Equals(BIModelType.ReportNative) || r.ModelType.Equals(BIModelType.ReportVisualization)) && r.IsSelected == true).ToList();
                         break;
                     case BIModelType.ReportNative:
@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 #region clear old
                 //Load Tree and rebind the tree
-                var NonReportCategoryWorkSpaceItmes = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(r => !r.ModelType.Equals(BIModelType.Report) && r.ModelType.Equals(BIModelType.Workspace));
+                var NonReportCategoryWorkSpaceItmes = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(r => !r.ModelType.Equals(BIModelType.Report) && r.ModelType.Equals(BIModelType.WorkSpace));
 
                 var parallelSaveOptions1 = new ParallelOptions();
                 parallelSaveOptions1.MaxDegreeOfParallelism = (recordsInParallel == 0) ? 1 : recordsInParallel;

@@ -197,5 +197,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// Callers raise the change notification themselves after setting it.
         /// </summary>
         public string Report_Run_Message { get; set; }
+
+        /// <summary>
+        /// True once the current run's cancellation source has been cancelled; false while no
+        /// source exists.
+        /// </summary>
+        private bool VerifyCancellationToken()
+        {
+            return _Task_Canceller != null && _Task_Canceller.IsCancellationRequested;
+        }
     }
 }

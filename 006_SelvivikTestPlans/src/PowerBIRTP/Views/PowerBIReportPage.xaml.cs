@@ -1083,7 +1083,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             PBITestCaseBase pbiTestCase = (PBITestCaseBase)((RadTreeViewItem)e.OriginalSource).Item;
             switch (pbiTestCase.ModelType)
             {
-                case BIModelType.Workspace:
+                case BIModelType.WorkSpace:
                     viewModel.TabSelectedIndex = 0;
                     break;
                 case BIModelType.Model:
@@ -1348,7 +1348,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 
                     // Setting Text replaces any hyperlink inline that an earlier call placed in
                     // this reused TextBlock.
-                    case BIModelType.Workspace:
+                    case BIModelType.WorkSpace:
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
                         Breadcrumb.Children.Add(Separator0);

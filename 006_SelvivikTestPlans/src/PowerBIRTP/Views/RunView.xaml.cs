@@ -500,7 +500,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 // clicked node sits directly under a Workspace. Otherwise the
                                 // existing list is saved back unchanged.
                                 BIModelCollection favo =  new BIModelCollection(menu.Favourites);
-                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.Workspace)
+                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.WorkSpace)
                                 {
                                     List<BIModel> fav = favModels.ToList();
                                     Action<BIModel> action = (r) => {
@@ -624,7 +624,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 
                                 }
                                 BIModelCollection favo =  new BIModelCollection(menu.Favourites);
-                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.Workspace)
+                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.WorkSpace)
                                 {
                                     List<BIModel> fav = favModels.ToList();
                                     Action<BIModel> action = (r) => {
