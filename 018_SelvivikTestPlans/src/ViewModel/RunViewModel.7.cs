@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // thread and its id is used for this run.
                             currentRunId = await System.Threading.Tasks.Task.Run(() =>
                             {
-                                return DBHelper.InsertTestPlanRun(bi_model, Test_Plan, SubjectAreaRun_Collection.Where(x => x.IsChecked).ToList());
+                                return DBHelper.CreateTestPlanRun(bi_model, Test_Plan, SubjectAreaRun_Collection.Where(x => x.Is_Selected).ToList());
                             });
                         }
                         else
@@ -128,12 +128,12 @@ namespace Selvivik.TestPlans.ViewModel
                             // A server-supplied id reuses an existing run row, which is updated
                             // rather than inserted.
                             currentRunId = GlobalSharedData.Instance.Server_runid;
-                            DBHelper.UpdateTestPlanRun(bi_model, Test_Plan, SubjectAreaRun_Collection.Where(x => x.IsChecked).ToList(), currentRunId, alm_status, alm_Message, alm_run_Id);
+                            DBHelper.UpdateTestPlanRun(bi_model, Test_Plan, SubjectAreaRun_Collection.Where(x => x.Is_Selected).ToList(), currentRunId, alm_status, alm_Message, alm_run_Id);
                         }
 
                         // Only checked items are kept; the bound collection is replaced with this
                         // filtered copy, so unchecked items drop out of the view.
-                        var checkedRunItems = new SubjectAreaRunItemCollection(SubjectAreaRun_Collection.Where(x => x.IsChecked == true));
+                        var checkedRunItems = new SubjectAreaRunItemCollection(SubjectAreaRun_Collection.Where(x => x.Is_Selected == true));
 
                         foreach (var runitem in checkedRunItems)
                         {
@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.ViewModel
                         await System.Threading.Tasks.Task.Run(() => UpdateElapsedTime());
 
                         // Run id is stamped again after execution for items still checked.
-                        foreach (var runitem in SubjectAreaRun_Collection.Where(x => x.IsChecked == true))
+                        foreach (var runitem in SubjectAreaRun_Collection.Where(x => x.Is_Selected == true))
                         {
                             runitem.tpRunId = currentRunId;
                         }
@@ -166,7 +166,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             try
                             {
-                                var subjectAreaRunItemCollections = new SubjectAreaRunItemCollection(SubjectAreaRun_Collection.Where(x => x.IsChecked == true));
+                                var subjectAreaRunItemCollections = new SubjectAreaRunItemCollection(SubjectAreaRun_Collection.Where(x => x.Is_Selected == true));
                                 var dataTable = Format_Run_Data(subjectAreaRunItemCollections);
                                 var htmlData = TreeModelData.Instance.Parse_Email_Data(Test_Plan, dataTable);
 
@@ -193,7 +193,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         // This update stores the ALM status, message and run id next to the run's
                         // results.
-                        DBHelper.UpdateTestPlanRun(bi_model, Test_Plan, SubjectAreaRun_Collection.Where(x => x.IsChecked == true).ToList(), currentRunId, alm_status, alm_Message, alm_run_Id);
+                        DBHelper.UpdateTestPlanRun(bi_model, Test_Plan, SubjectAreaRun_Collection.Where(x => x.Is_Selected == true).ToList(), currentRunId, alm_status, alm_Message, alm_run_Id);
 
                         await SaveRunData(currentRunId, bi_model);
 
@@ -204,7 +204,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // asks for them.
                         if (Settings.NotifyEmail)
                         {
-                            CreateAndSendNotificationData(new SubjectAreaRunItemCollection(SubjectAreaRun_Collection.Where(x => x.IsChecked == true)), currentRunId);
+                            CreateAndSendNotificationData(new SubjectAreaRunItemCollection(SubjectAreaRun_Collection.Where(x => x.Is_Selected == true)), currentRunId);
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 //These runitems are cancelled because of user inititated cancellation.
                 //For the runitems that are running, mark them as cancelled            
-                SubjectAreaRun_Collection.Where(x => (x.IsChecked == true) && x.IsRunning).ToList().ForEach((x) =>
+                SubjectAreaRun_Collection.Where(x => (x.Is_Selected == true) && x.IsRunning).ToList().ForEach((x) =>
                 {
                     x.IsRunning = false;
                     x.Status = CommonTaskEntities.RunStatus.Cancelled;

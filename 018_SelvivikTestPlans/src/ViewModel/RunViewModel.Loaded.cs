@@ -1,0 +1,17 @@
+using Selvivik.Entities;
+using Selvivik.Lib;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class RunViewModel : SchedulerViewModelBase, IViewModel
+    {
+        /// <summary>
+        /// Called once the run view and its bindings are loaded: reads the plan and its settings
+        /// from the current step and loads the test cases.
+        /// </summary>
+        public void OnViewModelLoaded()
+        {
+            ExecuteLoaded(null);
+        }
+    }
+}
