@@ -89,7 +89,7 @@ namespace Selvivik.TestPlans.Data
                     // A dataset-level case saves its grandparent row and then itself, both keyed
                     // by the grandparent's id. Parent must be set twice over here, or the access
                     // throws and the catch only logs it.
-                    case BIModelType.PowerBIRTP_Dataset:
+                    case BIModelType.DataSet:
                         using (DbCommand cmd = db.CreateProcedure("SAVE_POWERBI_DATA"))
                         {
                             // V_TC_ID

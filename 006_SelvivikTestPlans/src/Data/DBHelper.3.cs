@@ -71,11 +71,11 @@ namespace Selvivik.TestPlans.Data
                             }
 
 
-                            if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.PowerBIWorkspace.ToString()))
+                            if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.WorkSpace.ToString()))
                             {
                                 p.Test_CaseId = dr["TC_ID"].ToString();
                                 p.Name = dr["NAME"].ToString();
-                                p.ModelType = Entities.BIModelType.PowerBIWorkspace;
+                                p.ModelType = Entities.BIModelType.WorkSpace;
                                 p.GroupId = dr["GROUP_ID"].ToString();
                                 p.Description = dr["DESCRIPTION"].ToString();
                                 p.IsSaved = true;
@@ -84,7 +84,7 @@ namespace Selvivik.TestPlans.Data
                                 if (collection.Count == 0)
                                     collection.Add(p);
                             }
-                            if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.PowerBIDataSet.ToString()))
+                            if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.DataSet.ToString()))
                             {
                                 ws.Test_CaseId = dr["TC_ID"].ToString();
                                 ws.Name = dr["NAME"].ToString();
@@ -93,7 +93,7 @@ namespace Selvivik.TestPlans.Data
                                 ws.BIModel = connection;
                                 ws.Parent = p;
                                 ws.TestPlan = testPlan;
-                                ws.ModelType = Entities.BIModelType.PowerBIDataSet;
+                                ws.ModelType = Entities.BIModelType.DataSet;
                                 ws.IsSaved = true;
                                 collection[0].Children.Add(ws);
                             }

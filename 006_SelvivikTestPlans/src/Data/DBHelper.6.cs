@@ -145,7 +145,7 @@ namespace Selvivik.TestPlans.Data
 
         // Bookmark data is read only for dashboards and cast to PBIReport; a dashboard model of
         // any other type gives null from the as cast and throws here.
-        if (model.ModelType.Equals(BIModelType.powerbi_dashboard))
+        if (model.ModelType.Equals(BIModelType.Dashboard))
         {
           command.SetParameter("V_BOOKMARKDATA",  ((model as PBIReport)).BookmarkData);
           command.SetParameter("V_APPLY_BOOKMARK", (model as PBIReport).ApplyBookmark.ToString());
@@ -326,7 +326,7 @@ namespace Selvivik.TestPlans.Data
               }
               break;
 
-            case BIModelType.powerbi_dashboard:
+            case BIModelType.Dashboard:
               Assign_Parameters(model, command, testPlan, ExecutedBIModel);
 
               if (model.Children.Count > 0)
@@ -354,7 +354,7 @@ namespace Selvivik.TestPlans.Data
 
               break;
 
-            case BIModelType.powerbi_dataset:
+            case BIModelType.DataSet:
               Assign_Parameters(model, command, testPlan, ExecutedBIModel);
               if (model.Children.Count > 0)
               {
@@ -503,7 +503,7 @@ namespace Selvivik.TestPlans.Data
               }
               break;
 
-            case BIModelType.powerbi_dashboard:
+            case BIModelType.Dashboard:
               Execute_Update_Parameters(model, command, command_Ins, testPlan, ExecutedBIModel);
 
               if (model.Children.Count > 0)
@@ -530,7 +530,7 @@ namespace Selvivik.TestPlans.Data
               }
               break;
 
-            case BIModelType.powerbi_dataset:
+            case BIModelType.DataSet:
               Execute_Update_Parameters(model, command, command_Ins, testPlan, ExecutedBIModel);
               if (model.Children.Count > 0)
               {

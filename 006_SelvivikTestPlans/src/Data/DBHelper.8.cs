@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.Data
                     {
                         foreach (DataRow row in dt.Rows)
                         {
-                            var modelType = BIModelType.PowerBI_Workspace;
+                            var modelType = BIModelType.WorkSpace;
                             PBITestCaseBase report = new PBIWorkspace();
                             try
                             {
@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.Data
 
                             switch (modelType)
                             {
-                                case BIModelType.PowerBI_Workspace:
+                                case BIModelType.WorkSpace:
                                     report = new PBIWorkspace();
                                     break;
                                 case BIModelType.Report:
@@ -85,7 +85,7 @@ namespace Selvivik.TestPlans.Data
                             report.Name = row["NAME"].ToString();
                             // The workspace node is always shown under a fixed display name,
                             // whatever NAME is stored.
-                            if(modelType.Equals(BIModelType.PowerBI_Workspace))
+                            if(modelType.Equals(BIModelType.WorkSpace))
                             {
                                 report.Name = "All Reports";
                             }
@@ -486,7 +486,7 @@ namespace Selvivik.TestPlans.Data
                             // anything attached before it is dropped. If a non-workspace row comes
                             // first while the collection is still empty, reportCollection[0]
                             // throws and the outer catch ends the whole load.
-                            if (report.Parent_Id == 0 && report.ModelType.Equals(BIModelType.PowerBI_Workspace))
+                            if (report.Parent_Id == 0 && report.ModelType.Equals(BIModelType.WorkSpace))
                             {
                                 reportCollection = new PBITestCaseBaseCollection(report);
                             }
@@ -496,7 +496,7 @@ namespace Selvivik.TestPlans.Data
                                 {
                                     // Groups always hang directly from the workspace root, with no
                                     // check for duplicates.
-                                    case BIModelType.PowerBI_Group:
+                                    case BIModelType.Group:
                                         report.Parent = reportCollection[0];
                                         reportCollection[0].Children.Add(report);
                                         break;
@@ -505,9 +505,9 @@ namespace Selvivik.TestPlans.Data
                                         // child of the workspace. Otherwise the report is silently
                                         // skipped, because rows are never deferred to wait for a
                                         // parent that comes later.
-                                        if (reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
+                                        if (reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
                                         {
-                                            var repte = reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_Group) && p.GroupId.Equals(report.GroupId)).FirstOrDefault();
+                                            var repte = reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.Group) && p.GroupId.Equals(report.GroupId)).FirstOrDefault();
 
                                             // A second report with the same ReportId in the same
                                             // group is still added to Children, but its Parent is
@@ -527,7 +527,7 @@ namespace Selvivik.TestPlans.Data
                                         // TestCaseId equals the page's Parent_Id and whose group
                                         // and report ids match. If a page with the same PageId is
                                         // already under that report, the new row is dropped.
-                                        if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PowerBI_Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
+                                        if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
                                         {
                                             if (reportCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report) && p.GroupId.Equals(report.GroupId) && p.ReportId.Equals(report.ReportId) && p.TestCaseId.Equals(report.Parent_Id)).Count() > 0)
                                             {
@@ -542,7 +542,7 @@ namespace Selvivik.TestPlans.Data
 
                                         break;
                                     case BIModelType.Visual:
-                                        if (reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.PowerBI_Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
+                                        if (reportCollection[0].Children.Where(p => p.ModelType.Equals(BIModelType.Group) && p.GroupId.Equals(report.GroupId)).Count() > 0)
                                         {
                                             // Unlike the page branch, the group check here looks
                                             // only at direct children of the workspace. The parent

@@ -198,7 +198,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 Name = "All Reports",
                                 Test_CaseId = WorkspaceCollection[0].Test_CaseId,
-                                ModelType = BIModelType.PbiWorkspace,
+                                ModelType = BIModelType.WorkSpace,
                                 BIModel = BIModel
                             };
                             //Added Pbi node to the Workspace Tree Collection
@@ -227,7 +227,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             var model = new PBIWorkspace
                             {
                                 Name = "All Reports",
-                                ModelType = BIModelType.PbiWorkspace,
+                                ModelType = BIModelType.WorkSpace,
                                 BIModel = BIModel
                             };
                             //Added Pbi node to the Workspace Tree Collection

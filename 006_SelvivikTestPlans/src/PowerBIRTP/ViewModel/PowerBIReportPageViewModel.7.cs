@@ -101,11 +101,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 // The switch in the next block is reached only for these five types. Any other
                 // type falls through and returns an empty Node.
-                if (model.ModelType == BIModelType.ReportPage || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.PowerBIDataFolder || model.ModelType == BIModelType.PowerBIWorkspace || model.ModelType == BIModelType.PowerBIReportFolder)
+                if (model.ModelType == BIModelType.ReportPage || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.PowerBIDataFolder || model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.PowerBIReportFolder)
                 {
                     switch (model.ModelType)
                     {
-                        case BIModelType.PowerBIWorkspace:
+                        case BIModelType.WorkSpace:
                             {
                                 if (!IsSearch)
                                 {
@@ -714,7 +714,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // up.
                         switch (model.ModelType)
                         {
-                            case BIModelType.PowerBIWorkspace:
+                            case BIModelType.WorkSpace:
                                 {
                                     PBI_selected = Drageddmodel;
                                     break;

@@ -54,11 +54,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         ReportRunCollection = new PBITestCaseRunModelCollection(RunModelCollection[0].Children.FindItem(p => p.Children).Where(p=>p.ModelType.Equals(BIModelType.Report) || p.ModelType.Equals(BIModelType.XlsxAnalyzerSheet)));
                         TabSelectedIndex = 0;
                         break;
-                    case BIModelType.PBIDataset:
+                    case BIModelType.DataSet:
                         // The dataset is matched on GroupId alone, and the first match wins. If
                         // nothing matches, the next line throws, and the outer catch leaves the
                         // remaining tabs unchanged.
-                        var PbiDataSetItem = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIDataset) && p.Model.GroupId.Equals(Item.Model.GroupId)).FirstOrDefault();
+                        var PbiDataSetItem = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.DataSet) && p.Model.GroupId.Equals(Item.Model.GroupId)).FirstOrDefault();
                         ReportRunCollection = PbiDataSetItem.Children;
                         TabSelectedIndex = 0;
 
@@ -126,7 +126,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         {
                             // The visual counts for a report come from all visuals under the
                             // group's dataset, not only from this report's pages.
-                            var XlsxAnalyserdataset = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIDataset) && p.Model.GroupId.Equals(Item.Model.GroupId)).FirstOrDefault();
+                            var XlsxAnalyserdataset = RunModelCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.DataSet) && p.Model.GroupId.Equals(Item.Model.GroupId)).FirstOrDefault();
                             foreach (var visual in XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.IsSelected).ToList())
                             {
                                 var check = Array.FindAll(Exclude_visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));

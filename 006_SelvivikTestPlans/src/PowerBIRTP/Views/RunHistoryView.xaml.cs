@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             // all-workspace selections leave the current tab unchanged.
             switch (selected.ModelType)
             {
-                case BIModelType.PowerBIWorkspace:
+                case BIModelType.WorkSpace:
                     viewModel.TabSelectedIndex = 0;
                     break;
                 case BIModelType.Report:
@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         break;
 
 
-                    case BIModelType.PowerBIWorkspace:
+                    case BIModelType.WorkSpace:
 
                         Breadcrumb.Children.Clear();
                         // This reuses the All Reports link built the last time the

@@ -756,7 +756,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             {
                 case BIModelType.RepositoryMapping:
                     break;
-                case BIModelType.PBIWorkspace:
+                case BIModelType.WorkSpace:
                     runViewmodel.TabSelectedIndex = 0;
                     break;
                 case BIModelType.Report:
@@ -1215,7 +1215,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         Outline_Textblock_All_Workspace.Inlines.Add(Hyper_All_Workspace);
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
                         break;
-                    case BIModelType.PBIWorkspace:
+                    case BIModelType.WorkSpace:
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
                         Breadcrumb.Children.Add(Separator0);                        
