@@ -240,7 +240,7 @@ namespace Selvivik.TestPlans.Data
                     sp.ExecuteNonQuery();
                     // The command is closed through the database object before leaving the using
                     // block, which then disposes it.
-                    db.Close(sp);
+                    DB.Close(sp);
                 }
                 // Children are written only after the parent's procedure call has run, so each
                 // parent row is stored before its child rows; each child passes through this same
@@ -272,7 +272,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     sp.SetParameter("V_TP_ID", testPlan.Id);
                     // Only the first table of the returned data set is read.
-                    DataSet set = sp.CreateCachedDataSet("Result");
+                    DataSet set = db.CreateCachedDataSet(sp, "Result");
 
 
                     DataTable resultData = set.Tables[0];
@@ -330,7 +330,7 @@ namespace Selvivik.TestPlans.Data
                             run.Add(record);
                         }
                     }
-                    db.Close(sp);
+                    DB.Close(sp);
                 }
             }
             catch (Exception e)
@@ -784,8 +784,8 @@ namespace Selvivik.TestPlans.Data
                 }
                 // Counting errors in both lists and testing for any over zero means the order of
                 // the two lists does not change the result.
-                int Tp_page_out = pagevallist.Where(f => f.Status == RunStatus.ERROR).Count();
-                int Bench_page_out = benchpagevallist.Where(f => f.Status == RunStatus.ERROR).Count();
+                int Tp_page_out = pagevallist.Where(f => f.Status == Entities.RunStatus.Error).Count();
+                int Bench_page_out = benchpagevallist.Where(f => f.Status == Entities.RunStatus.Error).Count();
                 if (Tp_page_out > 0 || Bench_page_out > 0)
                 {
                     runModel.HasPageValidationErrors = true;

@@ -52,8 +52,8 @@ namespace Selvivik.TestPlans.Data
                     benchmarkVisuals = JsonConvert.DeserializeObject<ObservableCollection<VisualValidation>>(benchmarkVisualString);
                 }
 
-                int benchVisualErrorCount = benchmarkVisuals.Where(f =>f.Status == RunStatus.FAILED).Count();
-                int targetVisualErrorCount = targetVisuals.Where(f => f.Status == RunStatus.FAILED).Count();
+                int benchVisualErrorCount = benchmarkVisuals.Where(f =>f.Status == Entities.RunStatus.Error).Count();
+                int targetVisualErrorCount = targetVisuals.Where(f => f.Status == Entities.RunStatus.Error).Count();
                 if (benchVisualErrorCount > 0 || targetVisualErrorCount > 0)
                 {
                     runModel.HasVisualValidationErrors = true;
@@ -92,8 +92,8 @@ namespace Selvivik.TestPlans.Data
                 }
 
 
-                int benchFilterErrorCount = benchmarkFilters.Where(f => f.Status == RunStatus.FAILED).Count();
-                int targetFilterErrorCount = targetFilters.Where(f => f.Status == RunStatus.FAILED).Count();
+                int benchFilterErrorCount = benchmarkFilters.Where(f => f.Status == Entities.RunStatus.Error).Count();
+                int targetFilterErrorCount = targetFilters.Where(f => f.Status == Entities.RunStatus.Error).Count();
                 if (benchFilterErrorCount > 0 || targetFilterErrorCount > 0)
                 {
                     runModel.HasFiltersErrors = true;

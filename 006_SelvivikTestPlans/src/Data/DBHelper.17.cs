@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.Data
                         // collection gives 0 == 0, which counts as Success.
                         int rc = runResult.DashboardModelCollection.Count;
                         int successCount = runResult.DashboardModelCollection.Where(a => a.RunStatus == RunStatus.Success).Count();
-                        dbcomm.SetParameter("V_RUNSTATUS" + (i + 1).ToString(), rc == successCount ? (int)ArchitectedInterfaces.RunStatus.Success : (int)ArchitectedInterfaces.RunStatus.Failure);
+                        dbcomm.SetParameter("V_RUNSTATUS" + (i + 1).ToString(), rc == successCount ? (int)ArchitectedInterfaces.RunStatus.Success : (int)ArchitectedInterfaces.RunStatus.Failed);
                         Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (rc == successCount ? PBIEStatus.Success : PBIEStatus.Fail).ToString());
 
                         double avgRuntime = 0.0;
