@@ -63,11 +63,11 @@ namespace Selvivik.TestPlans.Data {
                     PBIEStatus TP_run_Status = PBIEStatus.None;
                     // The checks run in order, and the first match wins. A run with no timeouts is
                     // PASSED even if errors were counted. When there are timeouts, an error count
-                    // above zero makes it CONNECTION_ERROR ahead of FAILED.
+                    // above zero makes it Error ahead of Fail.
                     if (Total_TC_Count == Success_TC_Count) {
                         TP_run_Status = PBIEStatus.Pass;
                     } else if (Error_TC_Count > 0) {
-                        TP_run_Status = PBIEStatus.CONNECTION_ERROR;
+                        TP_run_Status = PBIEStatus.Error;
                     } else if (Error_TC_Count == 0 && Fail_TC_Count > 0) {
                         TP_run_Status = PBIEStatus.Fail;
                     } else if (Error_TC_Count == 0 && Fail_TC_Count == 0 && Timeout_TC_Count > 0) {

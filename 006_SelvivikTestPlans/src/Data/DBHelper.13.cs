@@ -305,7 +305,7 @@ namespace Selvivik.TestPlans.Data
                     // An exception inside one item escapes Parallel.ForEach as an
                     // AggregateException, and that item stays Loading. The outer catch then skips
                     // the wait loop entirely.
-                    runModel.DataLoadStatus = PBIEStatus.Loading;
+                    runModel.DataLoadStatus = PBIEStatus.Running;
                     using (DbCommand command = DB.CreateProcedure(database, "GET_BYTEA_DATA"))
                     {
                         command.SetParameter("V_TESTPLAN_TYPE", Selvivik.Common.eTestPlan.powerbireporttp.ToString());
@@ -459,11 +459,11 @@ namespace Selvivik.TestPlans.Data
                         DB.Close(command);
                     }
 
-                    runModel.DataLoadStatus = PBIEStatus.Loaded;
+                    runModel.DataLoadStatus = PBIEStatus.Pass;
                 });
 
                 var count = 0;
-                count = runHistoryCollection[0].Children.FindItem(p => p.Children).ToList().Where(r => r.DataLoadStatus == PBIEStatus.Loading || r.DataLoadStatus == PBIEStatus.None).Count();
+                count = runHistoryCollection[0].Children.FindItem(p => p.Children).ToList().Where(r => r.DataLoadStatus == PBIEStatus.Running || r.DataLoadStatus == PBIEStatus.None).Count();
 
                 // Parallel.ForEach already returns only after all items finish, so this loop
                 // normally exits at once. If an item is left Loading or None, it polls every 5
@@ -471,7 +471,7 @@ namespace Selvivik.TestPlans.Data
                 while (count > 0)
                 {
                     System.Threading.Thread.Sleep(5000);
-                    count = runHistoryCollection[0].Children.FindItem(p => p.Children).ToList().Where(r => r.DataLoadStatus == PBIEStatus.Loading || r.DataLoadStatus == PBIEStatus.None).Count();
+                    count = runHistoryCollection[0].Children.FindItem(p => p.Children).ToList().Where(r => r.DataLoadStatus == PBIEStatus.Running || r.DataLoadStatus == PBIEStatus.None).Count();
                 }
             }
             catch (Exception ex)
