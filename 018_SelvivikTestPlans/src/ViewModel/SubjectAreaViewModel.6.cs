@@ -78,9 +78,9 @@ namespace Selvivik.TestPlans.ViewModel
                     // item again.
                     foreach (var r1 in selected_type)
                     {
-                        if (SubjectAreaTestType_Collection.Where(r => r.Test_Type_Name == r1).FirstOrDefault() != null)
+                        if (SubjectAreaTestType_Collection.Where(r => r.SubjectArea_type.ToString() == r1).FirstOrDefault() != null)
                         {
-                            SubjectAreaTestType_Collection.Where(r => r.Test_Type_Name == r1).FirstOrDefault().Is_Selected = true;
+                            SubjectAreaTestType_Collection.Where(r => r.SubjectArea_type.ToString() == r1).FirstOrDefault().Is_Selected = true;
                         }
                     }
 
