@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;
+using System.Windows.Controls;
 using Selvivik.Entities;
 using Selvivik.Lib;
 
@@ -85,6 +86,48 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             {
                 _browserCollection = value;
                 OnPropertyChanged(() => BrowserCollection);
+            }
+        }
+
+        public bool Get_Page_PDF_Enabled
+        {
+            get { return _Get_Page_PDF_Enabled; }
+            set
+            {
+                _Get_Page_PDF_Enabled = value;
+                OnPropertyChanged(() => Get_Page_PDF_Enabled);
+            }
+        }
+
+        public ContentControl Variance_Control
+        {
+            set
+            {
+                if (_Variance_Control != value)
+                {
+                    _Variance_Control = value;
+                    RaisePropertyChanged("Variance_Control");
+                }
+            }
+            get
+            {
+                return _Variance_Control;
+            }
+        }
+
+        public ContentControl Visual_Assertions_Control
+        {
+            set
+            {
+                if (_Visual_Assertions_Control != value)
+                {
+                    _Visual_Assertions_Control = value;
+                    RaisePropertyChanged("Visual_Assertions_Control");
+                }
+            }
+            get
+            {
+                return _Visual_Assertions_Control;
             }
         }
 
