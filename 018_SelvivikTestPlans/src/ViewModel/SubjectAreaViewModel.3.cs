@@ -60,11 +60,11 @@ namespace Selvivik.TestPlans.ViewModel
 
             // The two branches do the same work against different service proxy types. A change to
             // one branch needs the same change in the other.
-            if (selectedBIUser.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Obiee_32)
+            if (selectedBIUser.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
             {
-                Data.Service_10G.SASubjectArea[] subjectAreas = BIServiceContext.Instance.GetSubjectAreas_10G(selectedBIUser);
+                Selvivik.Data.Service_10G.SASubjectArea[] subjectAreas = BIServiceContext.Instance.GetSubjectAreas_10G(selectedBIUser);
                 var sq = 0;
-                foreach (Data.Service_10G.SASubjectArea subjectArea in subjectAreas)
+                foreach (Selvivik.Data.Service_10G.SASubjectArea subjectArea in subjectAreas)
                 {
                     SubjectAreaItem saItem = new SubjectAreaItem();
 
@@ -85,7 +85,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // A subject area starts out selected only when the server returned at
                         // least one table for it.
                         saItem.Is_Selected = true;
-                        foreach (Data.Service_10G.SATable table in subjectArea.tables)
+                        foreach (Selvivik.Data.Service_10G.SATable table in subjectArea.tables)
                         {
                             string temp_tableName = string.Empty;
                             if (res_type == 0)
@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     {
                                         has_Fact = true;
                                     }
-                                    foreach (Data.Service_10G.SAColumn column in table.columns)
+                                    foreach (Selvivik.Data.Service_10G.SAColumn column in table.columns)
                                     {
                                         string temp_columnName = string.Empty;
                                         if (res_type == 0)
@@ -174,10 +174,10 @@ namespace Selvivik.TestPlans.ViewModel
             }
             else
             {
-                Data.Service_12C.SASubjectArea[] subjectAreas = BIServiceContext.Instance.GetSubjectAreas_11G(selectedBIUser);
+                Selvivik.Data.Service_12C.SASubjectArea[] subjectAreas = BIServiceContext.Instance.GetSubjectAreas_11G(selectedBIUser);
 
                 var sq = 0;
-                foreach (Data.Service_12C.SASubjectArea subjectArea in subjectAreas)
+                foreach (Selvivik.Data.Service_12C.SASubjectArea subjectArea in subjectAreas)
                 {
                     SubjectAreaItem saItem = new SubjectAreaItem();
 
@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (subjectArea.tables != null && subjectArea.tables.Count() > 0)
                     {
                         saItem.Is_Selected = true;
-                        foreach (Data.Service_12C.SATable table in subjectArea.tables)
+                        foreach (Selvivik.Data.Service_12C.SATable table in subjectArea.tables)
                         {
                             string temp_tableName = string.Empty;
                             if (res_type == 0)
@@ -228,7 +228,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     {
                                         has_Fact = true;
                                     }
-                                    foreach (Data.Service_12C.SAColumn column in table.columns)
+                                    foreach (Selvivik.Data.Service_12C.SAColumn column in table.columns)
                                     {
                                         string temp_columnName = string.Empty;
                                         if (res_type == 0)
