@@ -500,7 +500,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 // clicked node sits directly under a Workspace. Otherwise the
                                 // existing list is saved back unchanged.
                                 BIModelCollection favo =  new BIModelCollection(menu.Favourites);
-                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.Workspace)
+                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.WorkSpace)
                                 {
                                     List<BIModel> fav = favModels.ToList();
                                     Action<BIModel> action = (r) => {
@@ -624,7 +624,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 
                                 }
                                 BIModelCollection favo =  new BIModelCollection(menu.Favourites);
-                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.Workspace)
+                                if (menu.Parent!=null&&menu.Parent.ModelType == BIModelType.WorkSpace)
                                 {
                                     List<BIModel> fav = favModels.ToList();
                                     Action<BIModel> action = (r) => {
@@ -756,7 +756,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             {
                 case BIModelType.RepositoryMapping:
                     break;
-                case BIModelType.PBIWorkspace:
+                case BIModelType.WorkSpace:
                     runViewmodel.TabSelectedIndex = 0;
                     break;
                 case BIModelType.Report:
@@ -1215,7 +1215,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         Outline_Textblock_All_Workspace.Inlines.Add(Hyper_All_Workspace);
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
                         break;
-                    case BIModelType.PBIWorkspace:
+                    case BIModelType.WorkSpace:
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
                         Breadcrumb.Children.Add(Separator0);                        
