@@ -347,7 +347,7 @@ namespace Selvivik.Controls.ViewModel
                     DBManager.Update_Security_RLS_PowerBI(_SelectedRepository, SecurityModel);
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        TreeModelData.Instance.GetSecurityPowerbiCollection();
+                        TreeModelData.Instance.LoadSecurityPowerbi();
                     });
                     CloseCommand.Execute("");
                 }
@@ -653,7 +653,7 @@ namespace Selvivik.Controls.ViewModel
             // An unnamed one navigates with the parameters this screen was opened with.
             if (!string.IsNullOrEmpty(SecurityModel.ModelName))
             {
-                TreeData.GetSecurityPowerbiCollection();
+                TreeData.LoadSecurityPowerbi();
                 ProgressBarItem __parameters = new ProgressBarItem();
                 __parameters.NavigateToName = "SecurityModel_Main";
                 EventsHandler.RaiseOnNavigate_SecurityModel(this, new CommonEventArgs { Name = "SecurityModel_Main", Data = __parameters });

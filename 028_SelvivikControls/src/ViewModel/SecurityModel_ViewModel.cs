@@ -152,7 +152,7 @@ namespace Selvivik.Controls.ViewModel
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Refreshing Security");
 
-                    TreeData.GetSecurityPowerbiCollection();
+                    TreeData.LoadSecurityPowerbi();
                     SecurityPowerbiCollection = TreeModelData.Instance.SecurityPowerbiCollection;
                 });
             }
@@ -275,7 +275,7 @@ namespace Selvivik.Controls.ViewModel
         {
             try
             {
-                 await TreeData.GetSecurityPowerbiCollection();
+                 await TreeData.LoadSecurityPowerbi();
                 // The shared collection instance from TreeModelData is assigned, and the property
                 // setter raises change notification so the bound list is rebuilt.
                 SecurityPowerbiCollection = TreeModelData.Instance.SecurityPowerbiCollection;
