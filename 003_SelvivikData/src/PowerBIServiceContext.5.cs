@@ -306,62 +306,6 @@ namespace Selvivik.Data
 			var response = (HttpWebResponse)webRequest.GetResponse();
 			var responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
 		}
-		/// <summary>
-		/// This function checks the capacity status based on the connection Json.Also refresh the token if required.
-		/// </summary>
-		/// <param name="model"></param>
-		/// <returns>string</returns>
-
-		public async Task<string> Capacity_Check(BIModel model)
-		{
-			if (IsTokenAlive(model) == false)
-			{
-				var result_ = await Login_Authenticate(model);
-			}
-			JObject resultp = new JObject();
-			try
-			{
-				using (var client = new PowerBIClient(new Uri("https://api.powerbi.com/"), new TokenCredentials(model.AccessToken, "Bearer")))
-				{
-
-					// Capacity states are read only when the account's service plan matches this
-					// id; every other plan reports Capacity_Unavailable.
-					if (await GetServicePlanId(client) == "58fa3c24-4efc-4ea7-904a-b1e5195c16a2")
-					{
-						var capacities = await client.Capacities.GetCapacitiesAsync();
-						List<PowerbiCapacities> a = new List<PowerbiCapacities>();
-						foreach (var i in capacities.Value)
-						{
-							a.Add(new PowerbiCapacities() { State = ((State)i.State).ToString(), Capacity_Id = i.Id.ToString(), Capacity_Name = i.DisplayName });
-						}
-						// A capacity id not found in the list gives a null state. That is not
-						// "Paused", so Capacity_State is added with a null value.
-						if (a.Where(c => c.Capacity_Id == model.Capcity_Id).Select(c => c.State).FirstOrDefault() != "Paused")
-						{
-							resultp.Add("Capacity_State", a.Where(c => c.Capacity_Id == model.Capcity_Id).Select(c => c.State).FirstOrDefault());
-						}
-						else
-						{
-							resultp.Add("Message", "Capacity_Unavailable");
-						}
-						return resultp.ToString();
-					}
-					else
-					{
-						resultp.Add("Message", "Capacity_Unavailable");
-						return resultp.ToString();
-					}
-				}
-			}
-			catch (Exception ex)
-			{
-				Logger4Net.WriteException(ex);
-				resultp["Message"] = "Capacity_Unavailable";
-				resultp["Error"] = ex.Message;
-				return resultp.ToString();
-			}
-
-		}
 
 		#region IViewModel Members
 
