@@ -46,7 +46,11 @@ namespace Selvivik.Data {
                 case "format": return () => Format_collection = DBManager.GetAllFormatTypes(repository);
                 case "keyword": return () => Keywords_collection = DBManager.GetAllKeywords(repository);
                 case "email": return () => emailTemplates = DBManager.LoadEmailTemplates(repository);
+                case "label": return () => LoadLabelsTreeCollection(repository);
                 case "db": return () => LoadDBConnections(repository);
+                case "bi": return () => LoadBiConnections(repository, true);
+                case "testplan": return () => RefreshTestPlans(repository);
+                case "recent": return () => FillHomeGridTestPlans(repository);
                 case "favourite": return () => FavouritesCollection = DBManager.GetBIFavourites(repository, LoginCredentials);
                 case "powerbi_security": return () => LoadSecurityPowerbi().GetAwaiter().GetResult();
                 case "BI_CATALOG": return () => GetSQLServierConnectionAsync().GetAwaiter().GetResult();
