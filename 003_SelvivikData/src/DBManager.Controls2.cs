@@ -253,12 +253,14 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// Deletes one stored BI connection row (a connection's user) with its stored catalogs.
+        /// Deletes one stored BI connection row (a connection's user) with its stored catalogs,
+        /// from the model's repository or, without one, the tree's selected repository.
         /// </summary>
         public static void DeleteBIConnection(BIModel model)
         {
-            AddDatabase(model.Repository);
-            Database database = Databases[model.Repository.Display_name];
+            Repository repository = model.Repository ?? TreeModelData.Instance.SelectedRepository;
+            AddDatabase(repository);
+            Database database = Databases[repository.Display_name];
             using (DbCommand cmd = DB.CreateProcedure(database, "DELETE_BICONNECTIONS"))
             {
                 cmd.SetParameter("V_ID", model.Id);
