@@ -45,6 +45,7 @@ namespace cognosdotnet_10_2
     public class group : baseClass { public searchPathMultipleObjectArrayProp members { get; set; } }
     public class role : baseClass { public searchPathMultipleObjectArrayProp members { get; set; } }
     public class output : baseClass { public stringProp format { get; set; } public base64BinaryProp data { get; set; } }
+    public class report : baseClass { public stringProp specification { get; set; } }
 
     public enum runOptionEnum
     {
