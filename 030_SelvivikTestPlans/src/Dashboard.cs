@@ -6,7 +6,6 @@ using System;
 using System.Linq;using System.Text;
 using System.Threading.Tasks;
 using Selvivik.Common;
-using Selvivik.Utility;
 
 namespace Selvivik.TestPlans
 {

@@ -14,7 +14,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
     /// One run of a dashboard test case in a test plan run: the dashboard (Model), the file and
     /// prompts the run got, and how they compare with the dashboard's benchmark.
     /// </summary>
-    public class DashboardsRunModel : SelvivikViewModelBase
+    public partial class DashboardsRunModel : SelvivikViewModelBase
     {
         private EStatus _runStatus;
         private EStatus _prompt_RunStatus;

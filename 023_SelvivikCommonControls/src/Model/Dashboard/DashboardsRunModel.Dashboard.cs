@@ -1,0 +1,10 @@
+namespace Selvivik.CommonControls.Model.Dashboard
+{
+    public partial class DashboardsRunModel
+    {
+        /// <summary>
+        /// Seconds from the benchmark's start to its end, as loaded with the run.
+        /// </summary>
+        public double BenchmarkRunDuration { get; set; }
+    }
+}
