@@ -323,7 +323,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// </summary>
         private void AddConnectionAction(object obj)
         {
-            var con = Data.TreeModelData.Instance.Collection.FirstOrDefault();
+            var con = Selvivik.Data.TreeModelData.Instance.Collection.FirstOrDefault();
 
             if (con != null)
             {
@@ -332,7 +332,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 switch (obj.ToString().ToUpper())
                 {
                     case "OBIEE":
-                        con.BI_Type.softwareType = BISoftware.SAPBO_OBIEE;
+                        con.BI_Type.softwareType = BISoftware.OBIEE;
                         break;
                     case "TABLEAU":
                         con.BI_Type.softwareType = BISoftware.TABLEAU;
@@ -616,11 +616,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             get
             {
                 var BICollection = new BIModelCollection();
-                if (Data.TreeModelData.Instance.Collection.Count > 0)
+                if (Selvivik.Data.TreeModelData.Instance.Collection.Count > 0)
                 {
                     // FirstOrDefault cannot return null here because of the count check. ToList
                     // never returns null, so the null check below always passes.
-                    var temp3 = Data.TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => !c.BI_Type.softwareType.Equals(BISoftware.POWER_BI)).ToList();
+                    var temp3 = Selvivik.Data.TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => !c.BI_Type.softwareType.Equals(BISoftware.POWER_BI)).ToList();
 
                     if (temp3 != null)
                     {
@@ -865,7 +865,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 {
                     try
                     {
-                        UserCollection = Data.TreeModelData.Instance.GetUserCollection(value.Mapping);
+                        UserCollection = Selvivik.Data.TreeModelData.Instance.GetUserCollection(value.Mapping);
 
                         if (!string.IsNullOrEmpty(Tab_Site))
                         {
@@ -948,7 +948,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // starts as an empty BIModel, so the first read uses its default Mapping.
                 if (_UserCollectionOne == null)
                 {
-                    _UserCollectionOne = Data.TreeModelData.Instance.GetUserCollection(Selected_bIConnectionR.Mapping);
+                    _UserCollectionOne = Selvivik.Data.TreeModelData.Instance.GetUserCollection(Selected_bIConnectionR.Mapping);
                 }
 
                 return _UserCollectionOne;
@@ -1582,7 +1582,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // becomes null.
                     if (Selected_bIConnection.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
-                        Settings.DefaultFormat = Data.TreeModelData.Instance.Export_Format_collection.Where(r => r.Soft_type == Selected_bIConnection.BI_Type.softwareType && r.Format.Equals("javascript", StringComparison.InvariantCultureIgnoreCase)).Select(s => s.Format).FirstOrDefault();
+                        Settings.DefaultFormat = Selvivik.Data.TreeModelData.Instance.Export_Format_collection.Where(r => r.Soft_type == Selected_bIConnection.BI_Type.softwareType && r.Format.Equals("javascript", StringComparison.InvariantCultureIgnoreCase)).Select(s => s.Format).FirstOrDefault();
                     }
                 }
 
