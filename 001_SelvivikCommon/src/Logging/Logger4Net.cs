@@ -6,7 +6,7 @@ namespace Selvivik.Common.Logging
     /// <summary>
     /// The program's log: one line per call in the day's file of the log folder (LogWriter).
     /// </summary>
-    public static class Logger4Net
+    public static partial class Logger4Net
     {
         /// <summary>Lines below this level are not written.</summary>
         public static LogLevel Threshold { get; set; } = LogLevel.Trace;

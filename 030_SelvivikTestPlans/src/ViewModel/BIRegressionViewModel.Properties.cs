@@ -503,6 +503,27 @@ namespace Selvivik.TestPlans.ViewModel
                 .ToList();
         }
 
+        /// <summary>
+        /// Shows the results of the run chosen with the status named (Pass, Fail, Warning, Error,
+        /// Running), or all of them for "All"; the flag of the status shown is the one set.
+        /// </summary>
+        private void ResultsSelectionAction(object param)
+        {
+            if (param == null) return;
+            string selection = param.ToString().ToUpper();
+            Is_All_Checked = selection == "ALL";
+            Is_Pass_Checked = selection == "PASS";
+            Is_Fail_Checked = selection == "FAIL";
+            Is_Warning_Checked = selection == "WARNING";
+            Is_Error_Checked = selection == "ERROR";
+            Is_Running_Checked = selection == "RUNNING";
+            if (SelectedRunHistory != null)
+            {
+                var runs = SelectedRunHistory.Collection.ToList();
+                History_collection = new DashboardsRunModelCollection(Is_All_Checked ? runs : runs.Where(r => r.RunStatus.ToString().ToUpper() == selection).ToList());
+            }
+        }
+
         private static bool IsRunToCancel(DashboardsRunModel run)
         {
             return !run.run_completed;
