@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Owner = Application.Current.MainWindow
                         });
                         Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV034").ToString());
-                        Is_BusyModel.SetBusyIndicator(value: false);
+                        Is_BusyModel.SetBusyIndicator(isBusy: false);
                         return;
                     }
                 }
@@ -72,7 +72,7 @@ namespace Selvivik.TestPlans.ViewModel
                         });
                     }
                     Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV035").ToString());
-                    Is_BusyModel.SetBusyIndicator(value: false);
+                    Is_BusyModel.SetBusyIndicator(isBusy: false);
                     return;
                 }
                 string error = Settings.validateInputs();
@@ -89,7 +89,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Owner = Application.Current.MainWindow
                         });
                     }
-                    Is_BusyModel.SetBusyIndicator(value: false);
+                    Is_BusyModel.SetBusyIndicator(isBusy: false);
                     return;
                 }
                 List<DashboardModel> data = DashboardCollection.Where((DashboardModel d) => d.IsSelected).ToList();
@@ -108,9 +108,9 @@ namespace Selvivik.TestPlans.ViewModel
                     });
                     return;
                 }
-                Is_BusyModel.SetBusyIndicator(value: true, "Loading ...");
+                Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
                 List<BIModel> distinctBIUsers = GetDistinctBIUsers(data);
-                Is_BusyModel.SetBusyIndicator(value: true, "Checking Connection ...");
+                Is_BusyModel.SetBusyIndicator(isBusy: true, "Checking Connection ...");
                 bool flag = true;
                 // In a different environment only Settings.BIModel's session is checked. Otherwise
                 // the BI type of the first distinct user picks which service context checks all of
@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.ViewModel
                 run_test_plan_id = await Task.Run(() => DBManager.GetNextRunId());
                 Logger4Net.Write(LogLevel.Debug, $"Created RunId: {run_test_plan_id}");
                 SaveTestPlanSettings();
-                Is_BusyModel.SetBusyIndicator(value: true, "Running ...");
+                Is_BusyModel.SetBusyIndicator(isBusy: true, "Running ...");
                 DashboardsRunModelCollection dashboardsRunModelCollection = new DashboardsRunModelCollection();
                 foreach (DashboardModel item in data)
                 {
@@ -412,7 +412,7 @@ namespace Selvivik.TestPlans.ViewModel
                 IsStopEnable = false;
                 timer.Stop();
                 Logger4Net.Write(LogLevel.Debug, "[dashboard] Timer stopped");
-                Is_BusyModel.SetBusyIndicator(value: false);
+                Is_BusyModel.SetBusyIndicator(isBusy: false);
             }
             // After a cancellation the partial results are saved here. The normal save in the try
             // block was skipped when the exception was thrown.

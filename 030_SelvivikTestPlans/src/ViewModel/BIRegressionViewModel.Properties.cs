@@ -481,7 +481,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// The dashboard's overall status is derived again from its benchmark statuses.
         /// </summary>
-        private void ReloadBenchmarkFinalStatus(DashboardModel model)
+        private static void ReloadBenchmarkFinalStatus(DashboardModel model)
         {
             ApplicationDispatcher.Instance.Dispatch(() => model.final_status = EStatus.None);
         }
