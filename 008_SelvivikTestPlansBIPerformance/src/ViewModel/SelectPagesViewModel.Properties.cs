@@ -1,8 +1,12 @@
 using Selvivik.CommonControls.Model.Performance;
 using Selvivik.Common.Command;
 using Selvivik.Entities;
+using Selvivik.Data;
 using Selvivik.Lib;
+using Selvivik.TestPlans.BIPerformance.Data;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading;
@@ -158,6 +162,81 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 _isKeyColumn = value;
                 OnPropertyChanged(() => IsKeyColumn);
             }
+        }
+        /// <summary>
+        /// The users of the plan's connection.
+        /// </summary>
+        public BIModelCollection UserCollection
+        {
+            get { return TreeModelData.Instance.GetUserCollection(BIModel.Mapping); }
+        }
+
+        /// <summary>
+        /// Checks the sessions of the users given (all users of the plan's connection when none
+        /// are given) through the service of the connection's BI kind; other kinds count as connected.
+        /// </summary>
+        private async Task<bool> CheckConnections(List<BIModel> users = null)
+        {
+            bool flag = true;
+            List<BIModel> usersList = users ?? UserCollection.ToList();
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
+                flag = await BIServiceContext.Instance.CheckBISession(usersList);
+            else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                flag = await SAPBOServiceContext.Instance.CheckBISession(usersList);
+            else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
+                flag = await CognosServiceContext.Instance.CheckBISession(usersList);
+            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                flag = await TableauServiceContext.Instance.CheckBISession(usersList, false);
+            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
+                flag = await BIPublisherServiceContext.Instance.CheckBISession(usersList);
+            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
+                flag = await MicroStrategyServiceContext.Instance.CheckBISession(usersList);
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
+                await Cookie_Container.CreateUsersCookie(usersList, Settings.TimeOut, false);
+            return flag;
+        }
+
+        /// <summary>
+        /// The first connection user of each distinct user Id among the pages, in order of first
+        /// appearance; pages without one are skipped.
+        /// </summary>
+        private static List<BIModel> GetDistinctBIUsers(List<PerformanceModel> models)
+        {
+            return models.Where(m => m.BIModel != null)
+                .GroupBy(m => m.BIModel.Id)
+                .Select(g => g.First().BIModel)
+                .ToList();
+        }
+
+        private bool VerifyCancellationToken()
+        {
+            return _task_Canceller != null && _task_Canceller.IsCancellationRequested;
+        }
+
+        /// <summary>
+        /// New pages (TestCaseId 0) are inserted and saved ones updated, several at once as the
+        /// SaveRecordsInParallel setting allows.
+        /// </summary>
+        private async Task SaveTestCases()
+        {
+            int maxDegreeOfParallelism = 0;
+            int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["SaveRecordsInParallel"], out maxDegreeOfParallelism);
+            var parallelOptions = new ParallelOptions { MaxDegreeOfParallelism = maxDegreeOfParallelism == 0 ? 1 : maxDegreeOfParallelism };
+            TestPlan testPlan = TestPlan_Details;
+            BIModel biModel = BIModel;
+            await Task.Run(() => Parallel.ForEach(PerformanceModel_Collection.ToList(), parallelOptions, model =>
+            {
+                if (model.TestCaseId == 0)
+                {
+                    DBHelper.SavePages(testPlan, biModel, model);
+                }
+                else if (model.TestCaseId > 0)
+                {
+                    DBHelper.UpdatePages(testPlan, biModel, model);
+                    model.IsDirty = false;
+                }
+            }));
+            testPlan.Has_UnsavedData = false;
         }
     }
 }

@@ -9,6 +9,7 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
+using Selvivik.Lib;
 using System;
 using System.Collections.Generic;
 using System.Data;
