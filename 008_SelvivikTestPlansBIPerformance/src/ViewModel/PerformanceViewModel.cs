@@ -1408,7 +1408,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
             Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
             Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
-            TestPlanActionDetails tpActionDetails = new TestPlanActionDetails { TPAction = TestPlanAction.SaveTestCase, TestPlan = TestPlan };
+            TestPlanActionDetails tpActionDetails = new TestPlanActionDetails { TPAction = TestPlanAction.Save, TestPlan = TestPlan };
             // The plan is classed as new or existing by looking its Id up under its parent in the
             // tree. This lookup throws if no parent has a matching TestPlanId.
             var parent_tp = TreeModelData.Instance.TestPlanCollection.Where(p => p.TestPlanId == TestPlan.TestPlanId).FirstOrDefault();

@@ -238,5 +238,12 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }));
             testPlan.Has_UnsavedData = false;
         }
+        /// <summary>
+        /// The plan's pages as stored for its connection.
+        /// </summary>
+        private async Task LoadSavedTestCases()
+        {
+            PerformanceModel_Collection = await Task.Run(() => LoadPagesFromDatabase());
+        }
     }
 }
