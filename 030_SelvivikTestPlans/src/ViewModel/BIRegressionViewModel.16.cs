@@ -375,12 +375,12 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         alm_run_Id = aLmRestConnectivity.Post_Alm_Result(data_to_post, TestPlan.ALM_Run_Info, s);
                         alm_status = "Success";
-                        alm_Message = "Test Run Id: " + alm_run_Id + " \nTest Plan Run results posted in ALM successfully.";
+                        alm_message = "Test Run Id: " + alm_run_Id + " \nTest Plan Run results posted in ALM successfully.";
                     }
                     catch (Exception ex)
                     {
                         alm_status = "Failure";
-                        alm_Message = ex.Message;
+                        alm_message = ex.Message;
                         Logger4Net.WriteException(ex);
                     }
                 }

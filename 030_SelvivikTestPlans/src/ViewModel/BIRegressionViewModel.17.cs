@@ -36,7 +36,7 @@ namespace Selvivik.TestPlans.ViewModel
                 TestPlan.Settings = Settings.ToString();
                 await Task.Run(() =>
                 {
-                    DBHelper.UpdateTestPlanRun(BIModel, TestPlan, DashboardsRunResultCollection.ToList(), currentRunId, alm_status, alm_Message, alm_run_Id);
+                    DBHelper.UpdateTestPlanRun(BIModel, TestPlan, DashboardsRunResultCollection.ToList(), currentRunId, alm_status, alm_message, alm_run_Id);
                 });
                 Logger4Net.Write(LogLevel.Info, string.Format("{0} updated. runId:{1}", TestPlan.Name, currentRunId));
                 // The timer is stopped only after the run row is written; if the update throws,

@@ -25,7 +25,6 @@ namespace Selvivik.TestPlans.ViewModel
         private string _columnsToHide;
         private bool _can_navigate;
         private string _message;
-        private string alm_Message;
 
         public TestPlan TestPlan
         {
