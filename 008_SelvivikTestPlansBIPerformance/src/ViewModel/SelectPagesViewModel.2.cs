@@ -444,8 +444,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // Connections are reloaded before the tree so that the tree is built from the
                     // fresh connections. Driver pools are disposed afterwards, so later captures
                     // start new browsers.
-                    Data.TreeModelData.Instance.LoadBiConnections(Data.TreeModelData.Instance.SelectedRepository, new List<string>(), true);
-                    Data.TreeModelData.Instance.LoadTreeData(Data.TreeModelData.Instance.SelectedRepository);
+                    Selvivik.Data.TreeModelData.Instance.LoadBiConnections(Selvivik.Data.TreeModelData.Instance.SelectedRepository, new List<string>(), true);
+                    Selvivik.Data.TreeModelData.Instance.LoadTreeData(Selvivik.Data.TreeModelData.Instance.SelectedRepository);
                     SeleniumDriverPoolManager.Instance.DisposeAllPools();
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
@@ -501,8 +501,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     {
                         this.Is_BusyModel.SetBusyIndicator(true, "Refreshing Connections");
                     });
-                    Data.TreeModelData.Instance.LoadDBConnections(Data.TreeModelData.Instance.SelectedRepository);
-                    Data.TreeModelData.Instance.LoadTreeData(Data.TreeModelData.Instance.SelectedRepository);
+                    Selvivik.Data.TreeModelData.Instance.LoadDBConnections(Selvivik.Data.TreeModelData.Instance.SelectedRepository);
+                    Selvivik.Data.TreeModelData.Instance.LoadTreeData(Selvivik.Data.TreeModelData.Instance.SelectedRepository);
                     SeleniumDriverPoolManager.Instance.DisposeAllPools();
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
