@@ -42,25 +42,23 @@ namespace Selvivik.CommonControls.Model.PowerBI
             try
             {
                 ModelEditorForm f = new ModelEditorForm();
-                StandardDataAdapter standardDataAdapter = new StandardDataAdapter();
+                DataTable dummyTable = Source_Data.Clone();
 
-                var dummyTable = ModelHelpers.GetDummyTable(standardDataAdapter, Source_Data, table_name);
+                dummyTable.TableName = table_name;
                 try
                 {
                     f.SetSchemaTimeout(10);
                     // The schema is built from a table derived from the page data; the ten-second
                     // timeout above applies to this step.
                     await f.SetSchemaAllString(dummyTable);
-                    var nsch = ModelHelpers.GetSchemaNameFromDataAdapter(standardDataAdapter);
-                    f.Default_Schema_Name = nsch;
                 }
                 catch (Exception ex)
                 {
                     Logger4Net.WriteException(ex);
 
-                    if (WorkspaceMessageBox.Instance.LoadUI())
+                    if (Application.Current?.MainWindow != null)
                     {
-                        WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Error Opening Query Builder." + "Please open it from Source steps", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        MessageBox.Show(Application.Current.MainWindow, "Error Opening Query Builder." + "Please open it from Source steps", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     // If the schema step fails, the user may be told, and the caller gets null
                     // rather than a half-built form.
@@ -112,11 +110,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
         }
         async Task Create_Data_Model(WorkschemaModel workschema, DataTable dr_data, string table_name)
         {
-            foreach (var item in workschema.Tables)
+            foreach (var item in workschema.Children)
             {
-                if (item.TableName != table_name)
+                if (item.Name != table_name)
                 {
-                    workschema.Tables.Remove(item);
+                    workschema.Children.Remove(item);
                     // The loop must stop right after Remove, because changing a collection while a
                     // foreach walks it throws on the next step. So one call removes at most one
                     // table whose name differs from table_name.
@@ -133,7 +131,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 // The database type decides which identifier is passed on: Oracle gets a service
                 // name and an empty database name, SQL Server gets a database name and an empty
                 // SID, and any other type gets both empty with the SQL Server type label.
-                string servicetype = "SeleniumEasyDB", servicehostaddress = "203.0.113.10", servicehostport = "9108", servicedbtype = workschema.DBType == SupportedDBType.Oracle ? "Oracle" : "SQLServer", servicedbhostaddress = workschema.Host_Name, servicedbport = workschema.Port_Number, servicesid = workschema.DBType == SupportedDBType.Oracle ? workschema.ServiceName : "", servicedatabasename = workschema.DBType == SupportedDBType.SqlServer ? workschema.Database_Name : "", servicedbusername = workschema.User_Name, servicedbpassword = workschema.Password;
+                string servicetype = "SeleniumEasyDB", servicehostaddress = "203.0.113.10", servicehostport = "9108", servicedbtype = workschema.DBType == SupportedDBType.Oracle ? "Oracle" : "SQLServer", servicedbhostaddress = workschema.Host, servicedbport = workschema.Port.ToString(), servicesid = workschema.DBType == SupportedDBType.Oracle ? workschema.Service_Name : "", servicedatabasename = workschema.DBType == SupportedDBType.SqlServer ? workschema.DatabaseName : "", servicedbusername = workschema.UserName, servicedbpassword = workschema.Password;
                 // The settings below are written into the same object that was passed in, so the
                 // caller's workschema carries the model content and connection details afterwards.
                 convertClass.SelectModelEditorData = true;
@@ -209,114 +207,6 @@ namespace Selvivik.CommonControls.Model.PowerBI
         }
         #endregion //Methods
 
-        #region Async Methods
-        public override async Task GetTablesandColumns()
-        {
-            try
-            {
-                string type = "PowerBI";
-                // The provider lookups run on a worker thread so the UI thread stays free.
-                var executioninstance = await Task.Run(() => DataProviderFactory.Instance.GetDataprovider(type));
-                string testsetname = "";
-                // The test set name stays empty when there is no test case or no test set.
-                if (TestCase != null)
-                {
-                    if (TestCase.Test_Set != null)
-                    {
-                        testsetname = TestCase.Test_Set.Name;
-                    }
-                }
-                var testplancreator = await Task.Run(() => DataProviderFactory.Instance.GetTestplanCreator(type));
-                WorkschemaModel bimodel = BIModel;
-                string workschemaName = "";
-                if (bimodel != null)
-                {
-                    workschemaName = bimodel.Display_name;
-                    // Spaces and hyphens become underscores so the name can be part of a table
-                    // name, for example "Sales Report-EU" gives "Sales_Report_EU".
-                    workschemaName = workschemaName.Replace(" ", "_");
-                    workschemaName = workschemaName.Replace("-", "_");
-                    
-                }
-
-                // The page data is read through the BI model; when the result is not a DataTable
-                // the value is null and the "Table not loaded" path runs.
-                DataTable dr_data = GetPagesData(bimodel) as DataTable;
-
-
-                if (dr_data != null)
-                {
-                    // When the page data carries row errors, only the error rows are kept and no
-                    // data model is built.
-                    if (dr_data.HasErrors)
-                    {
-                        dr_data = dr_data.GetErrors().CopyToDataTable();
-                    }
-                    else
-                    {
-                        // The table name joins the cleaned workschema name and the test case id,
-                        // for example "Sales_Report_EU_42".
-                        string table_name = workschemaName+"_" + TestCaseId;
-                        try
-                        {
-                            bool IserrorOccured = false;
-                            // Rows whose Datatype column holds this code are treated as
-                            // unsupported; Any() stops at the first match, so the rewrite loop
-                            // below runs only when at least one such row exists.
-                            var result = dr_data.AsEnumerable().Where(col => col.Field<string>("Datatype").ToString().Equals("16777232")).Any();
-                            if (result.Equals(true))
-                            {
-                                // The Select filter compares the column against the same code as
-                                // the check above; each matching row is marked with a different
-                                // value and the error flag is set.
-                                foreach (DataRow row in dr_data.Select("Datatype = 16777232"))
-                                {
-                                    row["Datatype"] = "1234";
-                                    IserrorOccured = true;
-                                }
-                            }
-                            // When any row was unsupported, no data model is built, and the user
-                            // sees a message instead.
-                            if (IserrorOccured == true)
-                            {
-                                Message = "Invalid Query";
-                                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
-                                MessageBoxResult result1 = WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Data Not Supported, \nPlease Check Data Details...", "Missing / Wrong Arguments", MessageBoxButton.OK, MessageBoxImage.Error);
-                            }
-                            else
-                            {
-                                Create_Data_Model(BIModel, dr_data, table_name);
-                            }
-                        }
-                        catch (Exception ex)
-                        {
-                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, ex.ToString());
-                            Message = "Failed";
-                            Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
-                            // Every exception in this block is reported to the user as an existing
-                            // table.
-                            MessageBoxResult result1 = WorkspaceMessageBox.Instance.Show(Application.Current.MainWindow, "Table Already Exists!! \nPlease Choose Another Table To Proceed..", "Table already Exists", MessageBoxButton.OK, MessageBoxImage.Error);
-                        }
-                    }
-                }
-                else
-                {
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Warn, "SetBenchmarkData():Failed to load Visual data for the Schema:" + Repository?.Display_name + ", Database:" + Repository?.Database_Name + ",TestPlan Id:" + TestPlan?.Id + ",Report Name:" + Parent?.Name + ",TestCaseId:" + TestCaseId + ",Visual Name:" + this.VisualId);
-                    Message = "Table not loaded";
-                    Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, $"TestPlage id:{TestPlan?.Id},ReportName:{Parent?.Name},TestCaseId:{TestCaseId},Result:{Message}");
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, ex.ToString());
-                // After an unexpected failure, a full collection is forced and the result is set
-                // to "Failed".
-                GC.Collect();
-                Message = "Failed";
-
-            }
-        }
-        #endregion //Async Methods
 
         #region  Async Events
         #endregion  //Async Events
