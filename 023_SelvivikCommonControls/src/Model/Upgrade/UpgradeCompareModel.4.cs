@@ -98,7 +98,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                 // Custom views use a different step template from plain views.
                 bool custom_View = ModelType == Selvivik.Entities.BIModelType.CustomView ? true : false;
-                List<DataRow> templateStepsitemslist = TableauTemplateService.GetViz_Worksheets_StepsTemplate(custom_View);
+                List<DataRow> templateStepsitemslist = TableauTemplateService.GetViz_Worksheets_StepsTemplate(custom_View, 0);
                 foreach (DataRow templateRow in templateStepsitemslist)
                 {
                     stepsDataTable.Rows.Add(templateRow.ItemArray);
@@ -108,7 +108,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 object workspacesJSONString = null;
                 if (model.SelectedBrowser == Selvivik.Common.Browser.CefSharp)
                 {
-                    string cksessionid = ConnectionOneModel.GetCookiesList();
+                    var cksessionid = ConnectionOneModel.GetCookiesList();
                     // The first step row, column 1, is read as the cookie value.
                     string cookieValue = manager.dataTable.Rows[0][1].ToString();
 

@@ -133,7 +133,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             // Steps run in order: check the title, wait for the page, start the viz, then wait
             // until it is loaded and interactive before any parameters, filters or marks are
             // applied.
-            table.Rows.Add("assertTitle", initParams.Title, string.Empty);
+            table.Rows.Add("assertTitle", "Selvivik Embed", string.Empty);
             table.Rows.Add("runScriptAndWait", "return window.IsDOMReady;", "true");
             // The serialized parameters are placed inside a single-quoted script string, so the
             // page receives them as JSON text.

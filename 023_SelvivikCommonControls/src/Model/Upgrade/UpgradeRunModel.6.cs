@@ -345,7 +345,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // The .NET column type is matched against the display names of the mapping
                         // data types, ignoring case. Any type without a match is treated as
                         // STRING.
-                        var DataType = newMappingColumn.Column_DataTypeCollection.FirstOrDefault(r => r.DISPLAYTEXT.ToUpper().Equals(dc.DataType.Name.ToString().ToUpper()));
+                        var DataType = newMappingColumn.Column_DataTypeCollection.FirstOrDefault(r => r.MAPPED_TYPE.ToUpper().Equals(dc.DataType.FullName.ToString().ToUpper()));
                         if (DataType != null)
                             newMappingColumn.DataType = DataType.DATATYPE;
                         else
@@ -402,7 +402,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     {
                         newMappingColumn = new MappingColumn();
                         newMappingColumn.Column_Name = dc.ColumnName;
-                        var DataType = newMappingColumn.Column_DataTypeCollection.FirstOrDefault(r => r.DISPLAYTEXT.ToUpper().Equals(dc.DataType.Name.ToString().ToUpper()));
+                        var DataType = newMappingColumn.Column_DataTypeCollection.FirstOrDefault(r => r.MAPPED_TYPE.ToUpper().Equals(dc.DataType.FullName.ToString().ToUpper()));
                         if (DataType != null)
                             newMappingColumn.DataType = DataType.DATATYPE;
                         else
