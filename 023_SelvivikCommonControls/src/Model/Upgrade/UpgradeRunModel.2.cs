@@ -22,7 +22,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
                 else
                 {
-                    url = this.GetPublishedReportUrl(model);
+                    url = Selvivik.TestPlans.BIDataCompare.DataCompareLib.Instance.GetPublishedReportUrl(model, this.Model.ReportPath, this.Model.SelectedFormat);
                 }
             }
             else if (model.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
@@ -35,7 +35,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             }
             else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
             {
-                url = GetMicroStrategyUrl(model);
+                url = Selvivik.TestPlans.BIDataCompare.DataCompareLib.Instance.GetMicroStrategyUrl(model, this.Model.sap_Report_CUID, this.Model.Parameters, this.Model.SelectedFormat, 1);
             }
 
             return url;

@@ -491,7 +491,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             // Credentials go into the query only for v1 models. Impersonate is checked before
             // ActAs, so when both are set only Impersonate is added. UserName, Password and the
             // chosen user name are trimmed, so none of them may be null.
-            if (bIModel.ModelVersion == SAPBORestAPIVersion.v1)
+            if (bIModel.ModelVersion == 0)
             {
                 if (bIModel.IsImpersonate)
                 {
