@@ -554,7 +554,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 {
                     // This clone and its content url are built but not passed on; the login below
                     // uses the original connection.
-                    var biconn = (BIModel)functionalTC.BIConnection.Clone(buildTransient: true);
+                    var biconn = (BIModel)functionalTC.BIConnection.Clone();
                     biconn.tableau_content_url = this.BiObject.Path;
                     var TableauObject = this.BiObject as TableauObject;
                     if (TableauObject.Type == BIModelType.OpenLink)
