@@ -10,6 +10,10 @@ namespace Selvivik.Data
         fulldata,
         marks,
         sheetslist,
-        sheetswithdata
+        sheetswithdata,
+        apiResponse,
+        foreachRowAdHoc,
+        Headers,
+        Steps
     }
 }

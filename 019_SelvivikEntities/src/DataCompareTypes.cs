@@ -13,7 +13,8 @@ namespace Selvivik.Entities
         [Description("Report To Query")]
         ReportToQuery,
         [Description("Report To ETL Validator")]
-        ReportToETL
+        ReportToETL,
+        RULE_BASED_TABLE
 
     }
 }

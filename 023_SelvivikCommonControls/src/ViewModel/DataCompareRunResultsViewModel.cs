@@ -171,7 +171,7 @@ namespace Selvivik.CommonControls.ViewModel
                     // Rule-based runs skip the compare view entirely and read their per-rule
                     // outcomes from T_RULES_RUN instead. Counts, source and target data and the
                     // status colour are filled only for the other compare types.
-                    if (_selectedRun.Model.Compare_Type != DataValidationTypes.RULE_BASED_TABLE)
+                    if (_selectedRun.Model.Compare_Type != DataCompareTypes.RULE_BASED_TABLE)
                     {
                         FillRunView();
                         // Status is compared on the upper-cased text of RunStatus. Any value
@@ -1490,7 +1490,7 @@ namespace Selvivik.CommonControls.ViewModel
                         rw.Width = SystemParameters.PrimaryScreenWidth * 0.75;
                         rw.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                         rw.ResizeMode = System.Windows.ResizeMode.CanResizeWithGrip;
-                        rw.SizeToContent = true;
+                        rw.SizeToContent = System.Windows.SizeToContent.WidthAndHeight;
                         rw.Header = "Browser";
                         rw.Owner = System.Windows.Application.Current.MainWindow;
                         StyleManager.SetTheme(rw, new Telerik.Windows.Controls.FluentTheme());
@@ -1525,7 +1525,7 @@ namespace Selvivik.CommonControls.ViewModel
                         rw.Width = SystemParameters.PrimaryScreenWidth * 0.75;
                         rw.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                         rw.ResizeMode = System.Windows.ResizeMode.CanResizeWithGrip;
-                        rw.SizeToContent = true;
+                        rw.SizeToContent = System.Windows.SizeToContent.WidthAndHeight;
                         rw.Header = "Browser";
                         rw.Owner = System.Windows.Application.Current.MainWindow;
                         StyleManager.SetTheme(rw, new Telerik.Windows.Controls.FluentTheme());

@@ -920,7 +920,7 @@ namespace Selvivik.CommonControls.ViewModel
                 TableauJSApiManager jsObj = new TableauJSApiManager();
                 _model.tableau_content_url = SwitchTask.BiObject.Path;
                 string u_url = dataSvc.ConstructDashboardUrl(_model);
-                jsObj.AddApiParameters(new ApiParameters(u_url, "", 1000, false, ResponseData.Headers));
+                jsObj.AddApiParameters(new ApiParameters(u_url, "", 1000, false, ResponseData.Headers), null);
                 string dataTableName = jsObj.dataTable.Rows[0][1].ToString();
                 string projects_url = String.Empty;
                 projects_url = _model.Url.Split(new string[] { "signin" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();

@@ -27,7 +27,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
     /// sits, its saved benchmark and run data, and the status of its last benchmark or run.
     /// Each kind of node does its own benchmark and filter reading.
     /// </summary>
-    public abstract class PBITestCaseBase : ViewModelBase
+    public abstract partial class PBITestCaseBase : ViewModelBase
     {
         private string _name;
         private bool _isSelected;
