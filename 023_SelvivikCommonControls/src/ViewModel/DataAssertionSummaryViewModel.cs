@@ -1,5 +1,6 @@
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Functional;
+using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Common.Configuration;
