@@ -30,6 +30,14 @@ namespace Selvivik.CommonControls.ViewModel
 {
     public partial class RunHistoryViewModel
     {
+        private bool _isolateSelectedRuns;
+        /// <summary>Set once a PDF comparison of the selected runs has ended, whatever its outcome.</summary>
+        public bool IsolateSelectedRuns
+        {
+            get { return _isolateSelectedRuns; }
+            set { _isolateSelectedRuns = value; OnPropertyChanged(() => IsolateSelectedRuns); }
+        }
+
         private void ViewQueryResultAction(object obj)
         {
             try
