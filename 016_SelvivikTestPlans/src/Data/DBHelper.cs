@@ -18,6 +18,7 @@ using System.Text;
 using System.Windows;
 using System.Data.SQLite;
 using System.Threading.Tasks;
+using EStatus = Selvivik.CommonControls.Model.Upgrade.EStatus;
 
 namespace Selvivik.TestPlans.Data
 {

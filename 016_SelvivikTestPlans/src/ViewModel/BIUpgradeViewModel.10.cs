@@ -12,6 +12,8 @@ using System;
 using System.Linq;
 using System.Windows;
 using Telerik.Windows.Controls;
+using EStatus = Selvivik.CommonControls.Model.Upgrade.EStatus;
+using PageParameters = Selvivik.CommonControls.Views.PageParameters;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -25,6 +25,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.Utils;
+using EStatus = Selvivik.CommonControls.Model.Upgrade.EStatus;
 
 namespace Selvivik.TestPlans.ViewModel
 {

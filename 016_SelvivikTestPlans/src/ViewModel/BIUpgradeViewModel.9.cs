@@ -17,6 +17,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Upgrade;
 using Microsoft.Win32;
+using EStatus = Selvivik.CommonControls.Model.Upgrade.EStatus;
 
 #endregion
 
