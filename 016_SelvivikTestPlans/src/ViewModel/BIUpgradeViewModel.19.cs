@@ -216,7 +216,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = SAPHttpWebUtility.ParseUrl(line, true);
-                                string docId = GetValue(kvCollection, IsDocumentIdKey);
+                                string docId = GetValue(kvCollection, IsDocIdKey);
                                 string sidType = GetValue(kvCollection, IsSidTypeKey);
                                 string reportType = GetValue(kvCollection, IsReportTypeKey);
                                 string reportPath = GetValue(kvCollection, IsReportPathKey);
@@ -233,7 +233,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = CognosHttpWebUtility.ParseUrl(line, true);
-                                string docId = GetValue(kvCollection, IsDocumentIdKey);
+                                string docId = GetValue(kvCollection, IsDocIdKey);
                                 if (string.IsNullOrEmpty(docId))
                                 {
                                     ApplicationDispatcher.Instance.Dispatch(() => ShowInvalidUrlMessage(lineCount));
@@ -251,13 +251,13 @@ namespace Selvivik.TestPlans.ViewModel
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = TableauHttpWebUtility.ParseUrl(line, true);
                                 string reportPath = GetValue(kvCollection, IsReportPathKey);
-                                string contentUrl = GetValue(kvCollection, IsContentUrlKey);
+                                string contentUrl = GetValue(kvCollection, IsTableauContentUrlKey);
                                 string projectId = GetValue(kvCollection, IsProjectIdKey);
                                 string workbookId = GetValue(kvCollection, IsWorkbookIdKey);
-                                string userId = GetValue(kvCollection, IsUserIdKey);
+                                string userId = GetValue(kvCollection, IsTabUserIdKey);
                                 string viewId = GetValue(kvCollection, IsViewIdKey);
                                 string siteId = GetValue(kvCollection, IsSiteIdKey);
-                                string reportCuid = GetValue(kvCollection, IsReportCuidKey);
+                                string reportCuid = GetValue(kvCollection, IsSapItemCuidKey);
                                 string modelType = GetValue(kvCollection, IsModelTypeKey);
                                 string page = GetValue(kvCollection, IsPageKey);
                                 string selectedFormat = GetValue(kvCollection, IsFormatKey);
@@ -335,13 +335,13 @@ namespace Selvivik.TestPlans.ViewModel
                                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
                                 kvCollection = MicroHttpWebUtility.ParseUrl(line, true);
                                 string reportPath = GetValue(kvCollection, IsReportPathKey);
-                                string contentUrl = GetValue(kvCollection, IsContentUrlKey);
+                                string contentUrl = GetValue(kvCollection, IsTableauContentUrlKey);
                                 string projectId = GetValue(kvCollection, IsProjectIdKey);
                                 string workbookId = GetValue(kvCollection, IsWorkbookIdKey);
-                                string userId = GetValue(kvCollection, IsUserIdKey);
+                                string userId = GetValue(kvCollection, IsTabUserIdKey);
                                 string viewId = GetValue(kvCollection, IsViewIdKey);
                                 string siteId = GetValue(kvCollection, IsSiteIdKey);
-                                string reportCuid = GetValue(kvCollection, IsReportCuidKey);
+                                string reportCuid = GetValue(kvCollection, IsSapItemCuidKey);
                                 string modelType = GetValue(kvCollection, IsModelTypeKey);
                                 string page = GetValue(kvCollection, IsPageKey);
                                 string selectedFormat = GetValue(kvCollection, IsFormatKey);
@@ -505,7 +505,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 SelectorModel target = combination.SelectorModel_Collection.Where(x => IsSameSelectorModel(x, selectorModel)).FirstOrDefault();
                                 // Clear every view, then select only the matching one, so each
                                 // combination has exactly one selected view.
-                                target.ViewSelector_Collection.ToList().ForEach(UnselectView);
+                                target.ViewSelector_Collection.ToList().ForEach(SelectionFalse);
                                 target.ViewSelector_Collection.Where(x => IsSameView(x, view)).FirstOrDefault().Is_Selected = true;
                                 combination.ExtractAndProcessSelectors();
                                 ReportsCollection.Add(combination);
@@ -537,11 +537,11 @@ namespace Selvivik.TestPlans.ViewModel
                                         UpgradeCompareModel combination = model.Clone();
                                         combination.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(selectorsXml);
                                         SelectorModel target = combination.SelectorModel_Collection.Where(x => IsSameSelectorModel(x, selectorModel)).FirstOrDefault();
-                                        target.ColumnViewSelector_Collection.ToList().ForEach(UnselectColumn);
+                                        target.ColumnViewSelector_Collection.ToList().ForEach(ColumnSelectionFalse);
                                         target.ColumnViewSelector_Collection.Where(x => IsSameColumn(x, column)).FirstOrDefault().Is_Selected = true;
-                                        column.Child_Collection.ToList().ForEach(UnselectColumn);
+                                        column.Child_Collection.ToList().ForEach(ColumnSelectionFalse);
                                         column.Child_Collection.Where(x => IsSameColumn(x, child)).FirstOrDefault().Is_Selected = true;
-                                        child.Child_Collection.ToList().ForEach(UnselectColumn);
+                                        child.Child_Collection.ToList().ForEach(ColumnSelectionFalse);
                                         child.Child_Collection.Where(x => IsSameColumn(x, grandChild)).FirstOrDefault().Is_Selected = true;
                                         // The combination's selectors are replaced by a fresh
                                         // snapshot of columnModel's collection. They are taken
@@ -570,9 +570,9 @@ namespace Selvivik.TestPlans.ViewModel
                             UpgradeCompareModel combination = model.Clone();
                             combination.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(selectorsXml);
                             SelectorModel target = combination.SelectorModel_Collection.Where(x => IsSameSelectorModel(x, selectorModel)).FirstOrDefault();
-                            target.ViewSelector_Collection.ToList().ForEach(UnselectView);
+                            target.ViewSelector_Collection.ToList().ForEach(SelectionFalse);
                             target.ViewSelector_Collection.Where(x => IsSameView(x, pair.View)).FirstOrDefault().Is_Selected = true;
-                            target.ColumnViewSelector_Collection.ToList().ForEach(UnselectColumn);
+                            target.ColumnViewSelector_Collection.ToList().ForEach(ColumnSelectionFalse);
                             target.ColumnViewSelector_Collection.Where(x => IsSameColumn(x, pair.Column)).FirstOrDefault().Is_Selected = true;
                             combination.ExtractAndProcessSelectors();
                             ReportsCollection.Add(combination);

@@ -334,5 +334,18 @@ namespace Selvivik.TestPlans.ViewModel
                 OnPropertyChanged(() => Parameters_Collection);
             }
         }
+
+        /// <summary>
+        /// The access groups the plan can be shared with; the selected ones are saved with it.
+        /// </summary>
+        public AccessGroupsModelCollection GroupsCollection
+        {
+            get { return _groupsCollection; }
+            set
+            {
+                _groupsCollection = value;
+                OnPropertyChanged(() => GroupsCollection);
+            }
+        }
     }
 }

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model.Upgrade;
+using Selvivik.Data;
+using Selvivik.Lib;
+using Selvivik.TestPlans.Data;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIUpgradeViewModel : SchedulerViewModelBase
+    {
+        /// <summary>
+        /// Saves the given report pairs with the plan: a pair not yet saved (TestCaseId 0) is
+        /// inserted, a saved one updated. A pair that fails is logged and the rest still saved.
+        /// </summary>
+        public Task SaveReportsCollection(List<UpgradeCompareModel> collection)
+        {
+            return Task.Run(() =>
+            {
+                if (GlobalSharedData.Instance.IsServer && !GlobalSharedData.Instance.IsBenchmark) return;
+                foreach (UpgradeCompareModel model in collection)
+                {
+                    try
+                    {
+                        if (model.TestCaseId == 0)
+                        {
+                            DBHelper.SaveReports(TestPlan, model);
+                        }
+                        else
+                        {
+                            DBHelper.UpdateReports(TestPlan, model);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger4Net.WriteException(ex);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Writes the upgrade settings into the plan and raises the plan's save.
+        /// </summary>
+        public async Task SaveTestPlanSettings()
+        {
+            if (GlobalSharedData.Instance.IsServer) return;
+
+            try
+            {
+                TestPlan.Settings = Settings.ToString();
+                EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Replaces the plan's group mappings with the groups selected now (none when none is).
+        /// </summary>
+        private async Task SaveTestPlanGroups()
+        {
+            if (!GlobalSharedData.Instance.IsServer)
+            {
+                try
+                {
+                    DBManager.DeleteTPGroupMapping(this.TestPlan);
+                    var selectedGroups = this.GroupsCollection.Where(g => g.IsSelected).ToList();
+                    DBManager.SaveTPGroupMapping(this.TestPlan, selectedGroups);
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+            }
+        }
+    }
+}
