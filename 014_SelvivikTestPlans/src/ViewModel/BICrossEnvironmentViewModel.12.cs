@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // "Final Save" log can be written before the run log file is saved.
                 await Task.Run(act = () =>
                 {
-                    DBHelper.UpdateTestPlanRun(this.BIConnectionOne, this.TestPlan, RunCollection.ToList(), RunId, this.alm_status, this.alm_Message, this.alm_run_id);
+                    DBHelper.UpdateTestPlanRun(this.BIConnectionOne, this.TestPlan, RunCollection.ToList(), RunId, this.alm_status, this.alm_message, this.alm_run_Id);
                     Logger4Net.Write(LogLevel.Info, string.Format("{0} updated. runId:{1}", this.TestPlan.Name, RunId));
                     this.timer.Stop();
                     this.SaveOrUpdateTcRuns();
@@ -231,7 +231,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // Unlike DoFinalSaveAsync, this updates the run on the calling thread, leaves the
                 // timer running and does not touch the busy indicator.
                 this.TestPlan.Settings = this.Settings.ToString();
-                DBHelper.UpdateTestPlanRun(this.BIConnectionOne, this.TestPlan, RunCollection.ToList(), RunId, this.alm_status, this.alm_Message, this.alm_run_id);
+                DBHelper.UpdateTestPlanRun(this.BIConnectionOne, this.TestPlan, RunCollection.ToList(), RunId, this.alm_status, this.alm_message, this.alm_run_Id);
                 Logger4Net.Write(LogLevel.Info, string.Format("{0} updated. runId:{1}", this.TestPlan.Name, RunId));
 
                 await Task.Run(() =>
@@ -273,7 +273,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 await Task.Run(() =>
                 {
-                    DBHelper.UpdateTestPlanRunLogFile(this.TestPlan, alm_Message, tc_run_mapping);
+                    DBHelper.UpdateTestPlanRunLogFile(this.TestPlan, alm_message, tc_run_mapping);
                 });
 
             }

@@ -197,13 +197,13 @@ namespace Selvivik.TestPlans.ViewModel {
                     String postTestStatus = "Passed";
                     if (result_data.Select(failcriteria).Count() > 0)
                       postTestStatus = "Failed";
-                    alm_run_id = client.Post_Alm_Result(postdata, TestPlan.ALM_Run_Info, postTestStatus);
+                    alm_run_Id = client.Post_Alm_Result(postdata, TestPlan.ALM_Run_Info, postTestStatus);
                     alm_status = "Success";
-                    alm_Message = "Test Run Id: " + alm_run_id + " \nTest Plan Run results posted in ALM successfully.";
+                    alm_message = "Test Run Id: " + alm_run_Id + " \nTest Plan Run results posted in ALM successfully.";
                   }
                   catch (Exception x) {
                     alm_status = "Failure";
-                    alm_Message = x.Message;
+                    alm_message = x.Message;
                     Logger4Net.WriteException(x);
                   }
                 }
