@@ -95,7 +95,7 @@ namespace Selvivik.TestPlans.Data
                     command1.SetParameter("V_PROPERTIES", "{}");
                     command1.SetParameter("V_META_DATA", "{}");
                     command1.ExecuteNonQuery();
-                    command1.Close();
+                    DB.Close(command1);
                 }
 
                 if (rebenchmark)
@@ -104,7 +104,7 @@ namespace Selvivik.TestPlans.Data
                     {
                         command2.SetParameter("V_TESTCASE_ID", model.Id);
                         command2.ExecuteNonQuery();
-                        command2.Close();
+                        DB.Close(command2);
                     }
                 }
                 // Bookmarks are saved only when the page list is non-empty; a report with
@@ -150,7 +150,7 @@ namespace Selvivik.TestPlans.Data
                             command3.SetParameter("V_TESTCASE_RUN_ID", 0);
                             command3.SetParameter("V_CATALOG_XML", model.CatalogXML);
                             command3.ExecuteNonQuery();
-                            command3.Close();
+                            DB.Close(command3);
                         }
                     }
                     catch (Exception ex)
@@ -270,7 +270,7 @@ namespace Selvivik.TestPlans.Data
                                 Command1.SetParameter("V_BENCHMARK_COUNT", Vews.Benchmark_Data == null ? 0 : Vews.Benchmark_Data.Rows.Count);
                                 Command1.SetParameter("V_RESULT_COUNT", Vews.Result_Data == null ? 0 : Vews.Result_Data.Rows.Count);
                                 Command1.ExecuteNonQuery();
-                                Command1.Close();
+                                DB.Close(Command1);
                             }
                         }
                     }
@@ -317,7 +317,7 @@ namespace Selvivik.TestPlans.Data
                     // The procedure returns the new page key through V_PAGE_ID; the visuals below
                     // are stamped with this value, so it must be read before they are saved.
                     model.PageId = Int32.Parse(Command1.GetParameterValue("V_PAGE_ID").ToString());
-                    Command1.Close();
+                    DB.Close(Command1);
                 }
 
                 // Visuals take their test case, run and page keys from the page, so they are saved
@@ -372,7 +372,7 @@ namespace Selvivik.TestPlans.Data
                     Command1.SetParameter("V_PAGE_ID", model.PageId);
                     Command1.SetParameter("V_CONFIG_JSON", model.config_json == "" ? "[{}]" : model.config_json);
                     Command1.ExecuteNonQuery();
-                    Command1.Close();
+                    DB.Close(Command1);
                 }
 
                 if (model.VisualCollection != null && model.VisualCollection.Count > 0)

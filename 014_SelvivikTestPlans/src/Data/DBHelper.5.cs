@@ -5,7 +5,7 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using System.IO;
-
+using Selvivik.Common.Data;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -10,6 +10,7 @@ using Selvivik.Entities;
 using Selvivik.Common.Data;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common.Configuration;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.TestPlans.Data
 {

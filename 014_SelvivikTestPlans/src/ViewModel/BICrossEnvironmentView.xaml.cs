@@ -27,6 +27,7 @@ using Selvivik.Common;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.TestPlans.BIDataCompare;
 using Selvivik.TestPlans.Data;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 
 namespace Selvivik.TestPlans.ViewModel

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Selvivik.Data;
 using Selvivik.Common.Data;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.TestPlans.ViewModel
 {

@@ -18,6 +18,7 @@ using System.Linq;
 namespace Selvivik.TestPlans.ViewModel
 {
     using Task = System.Threading.Tasks.Task;
+    using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
     public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
     {

@@ -25,6 +25,7 @@ using System.Data.OleDb;
 using BusinessObjects.DSWS.Session;
 using Selvivik.Common.Behaviors;
 using Selvivik.TestPlans.BIDataCompare;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 
 namespace Selvivik.TestPlans.ViewModel

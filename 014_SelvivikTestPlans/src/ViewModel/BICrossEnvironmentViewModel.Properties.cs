@@ -349,5 +349,32 @@ namespace Selvivik.TestPlans.ViewModel
                 OnPropertyChanged(() => SelectedDCITEM);
             }
         }
+
+        /// <summary>
+        /// True while a run is in progress and can be stopped.
+        /// </summary>
+        public bool IsStopEnable
+        {
+            get { return _isStopEnable; }
+            set
+            {
+                _isStopEnable = value;
+                OnPropertyChanged(() => IsStopEnable);
+            }
+        }
+
+        private bool _isRunEnable = true;
+        /// <summary>
+        /// False while a run is in progress.
+        /// </summary>
+        public bool IsRunEnable
+        {
+            get { return _isRunEnable; }
+            set
+            {
+                _isRunEnable = value;
+                OnPropertyChanged(() => IsRunEnable);
+            }
+        }
     }
 }
