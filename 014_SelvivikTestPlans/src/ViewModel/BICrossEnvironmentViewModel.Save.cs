@@ -1,16 +1,75 @@
 using System;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
+using Selvivik.Common.Behaviors;
 using Selvivik.Lib;
 
 namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
     {
+        private string _message;
+
+        /// <summary>
+        /// Checks the plan's properties and saves the plan (a new one is added, else updated).
+        /// False, with the reasons shown, when a check fails or the save throws.
+        /// </summary>
+        public bool Savecommand()
+        {
+            StringBuilder builder = new StringBuilder();
+            if (TestPlan == null || string.IsNullOrEmpty(TestPlan.Name) || string.IsNullOrEmpty(TestPlan.Name.Trim()))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV197").ToString());
+            }
+            if (BIConnectionOne == null)
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV003").ToString());
+            }
+            if (!GlobalSharedData.Instance.IsServer && (GroupsCollection == null || !GroupsCollection.Any(g => g.IsSelected)))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV137").ToString());
+            }
+            if (builder.Length > 0)
+            {
+                _message = builder.ToString();
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(AddUserAction);
+                }
+                Can_navigate = false;
+                return false;
+            }
+            try
+            {
+                TestPlan.Settings = Settings.ToString();
+                if (TestPlan.IsNew || TestPlan.Id <= 0)
+                {
+                    TestPlanManager.SaveToDataBase(TestPlan);
+                }
+                else
+                {
+                    TestPlanManager.UpdateToDatabase(TestPlan);
+                }
+                Can_navigate = true;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return false;
+            }
+        }
+
+        private void SavecommandNormal()
+        {
+            Savecommand();
+        }
+
         /// <summary>
         /// Writes the catalog settings into the plan and raises the plan's save.
         /// </summary>
