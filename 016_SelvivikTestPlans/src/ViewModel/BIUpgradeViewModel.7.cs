@@ -26,6 +26,7 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.TestPlans.Utils;
 using EStatus = Selvivik.CommonControls.Model.Upgrade.EStatus;
+using Selvivik.Common;
 
 namespace Selvivik.TestPlans.ViewModel
 {
