@@ -9,7 +9,7 @@ namespace Selvivik.TestPlans.ViewModel
 {
     /// <summary>
     /// The bound state of the upgrade plan's screens, over the backing fields declared in
-    /// BIUpgradeViewModel.cs.
+    /// BIUpgradeViewModel.cs. Its lists are created on first read, so they are never null.
     /// </summary>
     public partial class BIUpgradeViewModel : SchedulerViewModelBase
     {
@@ -75,7 +75,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> TestPlanSteps
         {
-            get { return _testPlanSteps; }
+            get
+            {
+                if (_testPlanSteps == null)
+                    _testPlanSteps = new ObservableCollection<ProgressBarItem>();
+                return _testPlanSteps;
+            }
             set
             {
                 _testPlanSteps = value;
@@ -222,7 +227,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public UpgradeRunModelCollection RunModelCollection
         {
-            get { return _runModelCollection; }
+            get
+            {
+                if (_runModelCollection == null)
+                    _runModelCollection = new UpgradeRunModelCollection();
+                return _runModelCollection;
+            }
             set
             {
                 _runModelCollection = value;
@@ -248,7 +258,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public UpgradeRunHistoryCollection RunHistoryCollection
         {
-            get { return _runHistoryCollection; }
+            get
+            {
+                if (_runHistoryCollection == null)
+                    _runHistoryCollection = new UpgradeRunHistoryCollection();
+                return _runHistoryCollection;
+            }
             set
             {
                 _runHistoryCollection = value;
@@ -275,7 +290,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public ChartModelCollection ChartCollection
         {
-            get { return _chartCollection; }
+            get
+            {
+                if (_chartCollection == null)
+                    _chartCollection = new ChartModelCollection();
+                return _chartCollection;
+            }
             set
             {
                 _chartCollection = value;
@@ -288,7 +308,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public ChartModelCollection PieChartCollection
         {
-            get { return _pieChartCollection; }
+            get
+            {
+                if (_pieChartCollection == null)
+                    _pieChartCollection = new ChartModelCollection();
+                return _pieChartCollection;
+            }
             set
             {
                 _pieChartCollection = value;
@@ -314,7 +339,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public ObservableCollection<Parameter_Collection_Values> Param_Collection
         {
-            get { return _Param_Collection; }
+            get
+            {
+                if (_Param_Collection == null)
+                    _Param_Collection = new ObservableCollection<Parameter_Collection_Values>();
+                return _Param_Collection;
+            }
             set
             {
                 _Param_Collection = value;
