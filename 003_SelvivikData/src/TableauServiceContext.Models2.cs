@@ -20,7 +20,7 @@ namespace Selvivik.Data
             int timeout = 0;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
             List<BIModel> views = TableauListAll(model, "sites/" + siteId + "/workbooks/" + workbookId + "/views?includeUsageStatistics=true", timeout);
-            views.ForEach(v => { if (string.IsNullOrEmpty(v.Workbook_id)) v.Workbook_id = workbookId; });
+            views.ForEach(v => { v.Bi_namespace = model.Bi_namespace; if (string.IsNullOrEmpty(v.Workbook_id)) v.Workbook_id = workbookId; });
             return views;
         }
 
