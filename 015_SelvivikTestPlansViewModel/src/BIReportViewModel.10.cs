@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using Selvivik.Lib;
 using Selvivik.Common;
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;

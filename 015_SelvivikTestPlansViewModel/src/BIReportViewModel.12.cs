@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Data;
@@ -24,7 +25,6 @@ using Selvivik.ArchitectedInterfaces;
 using BusinessObjects.DSWS.Session;
 using Microsoft.CSharp.RuntimeBinder;
 using Selvivik.Common.Helper;
-using Selvivik.CommonControls.Model.DescriptiveMonitor;
 using Selvivik.TestPlans.Utils;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
@@ -33,7 +33,6 @@ using System.Data;
 using Selvivik.TestPlans.Views;
 using System.Windows.Controls.Primitives;
 using System.Security.Cryptography;
-using Selvivik.CommonControls.Model.Metadata;
 
 namespace Selvivik.TestPlans.ViewModel
 {

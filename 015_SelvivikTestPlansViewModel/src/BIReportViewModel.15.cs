@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using System;
@@ -9,11 +10,7 @@ using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Utils;
 using Selvivik.Data;
-using Selvivik.CommonControls.Model.TestPlan;
-using Selvivik.CommonControls.Model.Result;
 using Selvivik.Common.Behaviors;
-using Selvivik.CommonControls.Model.Browser;
-using Selvivik.CommonControls.Model.Common;
 
 namespace Selvivik.TestPlans.ViewModel
 {

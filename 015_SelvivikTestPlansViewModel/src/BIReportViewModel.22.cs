@@ -3,6 +3,7 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Selvivik.Controls;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;

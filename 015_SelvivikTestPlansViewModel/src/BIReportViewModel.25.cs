@@ -21,8 +21,6 @@ using Selvivik.Lib;
 using Selvivik.Common.Helper;
 using Microsoft.Win32;
 using System.Security.Permissions;
-using Selvivik.CommonControls.Model.Profile;
-using Selvivik.CommonControls.Model.Tree;
 using Selvivik.Common.Logging;
 using window = Selvivik.CommonControls.View.window;
 using fh = Selvivik.Common.Helper;

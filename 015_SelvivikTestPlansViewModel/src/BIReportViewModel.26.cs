@@ -18,7 +18,6 @@ using Newtonsoft.Json;
 using System.Security;
 using System.Diagnostics.Eventing.Reader;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Model.Report.Sourcemodel;
 using BusinessObjects.DSWS.Session;
 
 namespace Selvivik.TestPlans.ViewModel

@@ -5,14 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using Selvivik.CommonControls.Model.DataRule;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Data;
-using Selvivik.CommonControls.Model.Tc;
 
 using Selvivik.Common.Events;
 using Selvivik.CommonControls.Views;

@@ -4,13 +4,8 @@ using System.Windows;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using Selvivik.CommonControls.Model;
-using Selvivik.CommonControls.Model.AddUser;
-using Selvivik.CommonControls.Model.BusyIndication;
-using Selvivik.CommonControls.Model.LogConsole;
-using Selvivik.CommonControls.Model.Metadata;
 using Selvivik.CommonControls.Model.Report;
 
-using Selvivik.CommonControls.Model.TestPlan;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;

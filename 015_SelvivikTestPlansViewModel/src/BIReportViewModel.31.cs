@@ -2,6 +2,7 @@ using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

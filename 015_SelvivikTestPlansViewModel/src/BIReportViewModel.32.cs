@@ -10,7 +10,6 @@ using Selvivik.CommonControls;
 using Telerik.Windows.Controls;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
-using Selvivik.CommonControls.Model.NavigationModel;
 using Selvivik.Controls.Browser.Views;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Controls.EdgeBrowser.Views;

@@ -12,8 +12,9 @@ using System.Windows.Controls;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Report;
+using ChartModel = Selvivik.CommonControls.Model.PowerBI.ChartModel;
+using ChartModelCollection = Selvivik.CommonControls.Model.PowerBI.ChartModelCollection;
 using Selvivik.CommonControls.Views;
-using Selvivik.CommonControls.Views.Shell;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Common.Controls;
@@ -594,13 +595,13 @@ namespace Selvivik.TestPlans.ViewModel
         /// Has no equality guard, so every assignment, even of the same instance, goes through
         /// SetDirtyProperty.
         /// </summary>
-        public ReportSettings SettingsModel
+        public ReportSettings Settings
         {
             get { return _settings; }
             set
             {
-                SetDirtyProperty(ref _settings, value, "SettingsModel");
-                NotifyPropertyChanged("SettingsModel");
+                SetDirtyProperty(ref _settings, value, "Settings");
+                NotifyPropertyChanged("Settings");
             }
         }
 

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using Selvivik.CommonControls.Model.Report;
+using Selvivik.Entities;
+using Selvivik.Lib;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIReportViewModel : SchedulerViewModelBase
+    {
+        private MenuItemCollection _contextMenuCollection_Group;
+        private String _columnsToHide;
+        private String _Report_Benchmark_Message;
+        private String _Report_Run_Message;
+        private ObservableCollection<String> _formatCollection;
+        private Visibility _TabTextBox_Visibility;
+        private Visibility _SITEVisibilty = Visibility.Collapsed;
+
+        /// <summary>
+        /// Sets a tracked field and marks the plan as edited; the caller raises the change.
+        /// </summary>
+        private void SetDirtyProperty<T>(ref T field, T value, string propertyName)
+        {
+            field = value;
+            IsDirty = true;
+        }
+
+        private ReportRunHistory _selectedRunHistory;
+        /// <summary>
+        /// The run chosen in the run history; its results, exports and removal act on it.
+        /// </summary>
+        public ReportRunHistory SelectedRunHistory
+        {
+            get { return _selectedRunHistory; }
+            set
+            {
+                _selectedRunHistory = value;
+                OnPropertyChanged(() => SelectedRunHistory);
+            }
+        }
+
+        private ReportRunModelCollection _history_collection;
+        /// <summary>
+        /// The report runs of the chosen run history.
+        /// </summary>
+        public ReportRunModelCollection History_collection
+        {
+            get { return _history_collection; }
+            set
+            {
+                _history_collection = value;
+                OnPropertyChanged(() => History_collection);
+            }
+        }
+
+        private bool _can_navigate = true;
+        /// <summary>
+        /// False while a check keeps the wizard on its step.
+        /// </summary>
+        public bool Can_navigate
+        {
+            get { return _can_navigate; }
+            set
+            {
+                _can_navigate = value;
+                OnPropertyChanged(() => Can_navigate);
+            }
+        }
+
+        private bool _from_properties;
+        /// <summary>
+        /// True while the properties step raises the menu event.
+        /// </summary>
+        public bool From_properties
+        {
+            get { return _from_properties; }
+            set
+            {
+                _from_properties = value;
+                OnPropertyChanged(() => From_properties);
+            }
+        }
+
+        private bool _isRunEnable = true;
+        /// <summary>
+        /// False while a run is going on, so no second run starts.
+        /// </summary>
+        public bool IsRunEnable
+        {
+            get { return _isRunEnable; }
+            set
+            {
+                _isRunEnable = value;
+                OnPropertyChanged(() => IsRunEnable);
+            }
+        }
+
+        private List<string> _browser_list = new List<string>();
+        /// <summary>
+        /// The ids of the browsers the run has opened.
+        /// </summary>
+        public List<string> Browser_List
+        {
+            get { return _browser_list; }
+            set
+            {
+                _browser_list = value;
+                OnPropertyChanged(() => Browser_List);
+            }
+        }
+    }
+}
