@@ -12,6 +12,7 @@ using Selvivik.Data;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Stress;
+using EStatus = Selvivik.CommonControls.Model.Stress.EStatus;
 using Selvivik.Common;
 using System.Collections;
 using System.Data;
@@ -280,7 +281,7 @@ namespace Selvivik.TestPlans.Data
                 command.SetParameter("V_TP_ID", testPlan.Id);
 
                 // Only the first table of the result set is read.
-                var result = command.CreateCachedDataSet("Result");
+                var result = db.CreateCachedDataSet(command, "Result");
                 var table = result.Tables[0];
                 if (table != null)
                 {
@@ -491,7 +492,7 @@ namespace Selvivik.TestPlans.Data
                         // The run id slot is given the test case id here.
                         command.SetParameter("V_TP_RUN_ID", dashboard.Id);
 
-                        var result = command.CreateCachedDataSet("Result");
+                        var result = database.CreateCachedDataSet(command, "Result");
                         var table = result.Tables[0];
 
                         if (table != null && table.Rows.Count > 0)
@@ -1047,7 +1048,7 @@ namespace Selvivik.TestPlans.Data
                     command.SetParameter("V_TC_ID", tc_id);
                     command.SetParameter("V_TP_RUN_ID", tp_runid);
 
-                    var result = command.CreateCachedDataSet("Result");
+                    var result = db.CreateCachedDataSet(command, "Result");
                     var table = result.Tables[0];
                     if (table != null && table.Rows.Count > 0)
                     {
@@ -1305,7 +1306,7 @@ namespace Selvivik.TestPlans.Data
             {
                 command.SetParameter("V_TP_ID", testPlan.Id);
 
-                var result = command.CreateCachedDataSet("Result");
+                var result = db.CreateCachedDataSet(command, "Result");
                 var table = result.Tables[0];
                 if (table != null)
                 {
@@ -1348,7 +1349,7 @@ namespace Selvivik.TestPlans.Data
             {
                 command.SetParameter("V_TP_ID", testPlan.Id);
 
-                var result = command.CreateCachedDataSet("Result");
+                var result = db.CreateCachedDataSet(command, "Result");
                 var table = result.Tables[0];
                 if (table != null)
                 {
@@ -1391,7 +1392,7 @@ namespace Selvivik.TestPlans.Data
                     command.SetParameter("V_TP_RUN_ID", runHistory.Id);
                     command.SetParameter("V_TP_ID", runHistory.TP_Id);
 
-                    var result = command.CreateCachedDataSet("Result");
+                    var result = db.CreateCachedDataSet(command, "Result");
                     var table = result.Tables[0];
                     if (table != null)
                     {
@@ -1638,7 +1639,7 @@ namespace Selvivik.TestPlans.Data
                 command.SetParameter("V_TESTCASEID", testCaseId);
                 command.SetParameter("V_TESTPLANRUNID", testPlanRunId);
                 command.SetParameter("V_RUNID", run);
-                dataTable = command.CreateCachedDataSet("Result").Tables[0];
+                dataTable = db.CreateCachedDataSet(command, "Result").Tables[0];
             }
             WebResponseModelCollection responseCollection = new WebResponseModelCollection();
             foreach (DataRow row in dataTable.Rows)
@@ -1858,7 +1859,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     command.SetParameter("V_TESTPLANID", testPlan.Id);
                     command.SetParameter("V_TESTPLANRUNID", tpRunId);
-                    data = command.CreateCachedDataSet("Result").Tables[0];
+                    data = db.CreateCachedDataSet(command, "Result").Tables[0];
                 }
                 StressRunWebDetails runData;
                 foreach (DataRow row in data.Rows)
@@ -1905,7 +1906,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     command.SetParameter("V_TESTPLANID", tpId);
                     command.SetParameter("V_TESTPLANRUNID", tpRunId);
-                    data = command.CreateCachedDataSet("Result").Tables[0];
+                    data = db.CreateCachedDataSet(command, "Result").Tables[0];
                     try
                     {
                         // The byte column is renamed, and a text column takes over its name, so
@@ -1982,7 +1983,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     command.SetParameter("V_TESTPLANID", tpId);
                     command.SetParameter("V_TESTPLANRUNID", tpRunId);
-                    data = command.CreateCachedDataSet("Result").Tables[0];
+                    data = db.CreateCachedDataSet(command, "Result").Tables[0];
                     try
                     {
                         if (data.Columns.Contains("Parameters"))

@@ -162,7 +162,7 @@ namespace Selvivik.TestPlans.ViewModel
                             this.OnPropertyChanged(() => StressDataCollection);
                         }
                     );
-                    if (Data.TreeModelData.Instance.AutoBenchmarkOrVerify)
+                    if (Selvivik.Data.TreeModelData.Instance.AutoBenchmarkOrVerify)
                         await Verify(collection.ToList(), false);
                     // Saving uses a snapshot list and runs after any verification, so the run
                     // cache receives the pages as they stand once the checks have finished.

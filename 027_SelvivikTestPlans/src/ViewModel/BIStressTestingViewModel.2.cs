@@ -15,6 +15,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Entities;
+using PageParameters = Selvivik.Entities.PageParameters;
 using Selvivik.Data;
 using System.Windows.Media;
 using Selvivik.Common.Helper;

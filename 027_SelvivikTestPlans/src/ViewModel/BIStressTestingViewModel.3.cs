@@ -1,4 +1,5 @@
 using Selvivik.CommonControls.Model.Stress;
+using EStatus = Selvivik.CommonControls.Model.Stress.EStatus;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.Data;

@@ -1,0 +1,390 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows;
+using System.Windows.Media;
+using Selvivik.CommonControls.Model.Stress;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Telerik.Windows.Data;
+
+namespace Selvivik.TestPlans.ViewModel
+{
+    public partial class BIStressTestingViewModel : SchedulerViewModelBase
+    {
+        /// <summary>
+        /// The chart palette; run states and statuses take their brushes from it by position.
+        /// </summary>
+        private readonly string[] coloritems = { "#FF8EBC00", "#FF25A0DA", "#FFEB7A2A", "#FFD8E404", "#FF309B46", "#FF16ABA9", "#FFF3AB9D", "#FFC3AB9D", "#FF13FB9D", "#FF93FB9D", "#FF93FB9D", "#FF478926" };
+        private Dictionary<eRun, SolidColorBrush> colors = new Dictionary<eRun, SolidColorBrush>();
+        private Dictionary<eRunStatus, SolidColorBrush> colorsStatus;
+
+        private Stopwatch _stopWatch = new Stopwatch();
+        private string _message = string.Empty;
+        private ChartModelCollection _SMCollection;
+        private ChartStatusCollection _SCollection;
+
+        public int Radwizard_selectedpageindex
+        {
+            get { return _radwizard_selectedpageindex; }
+            set
+            {
+                _radwizard_selectedpageindex = value;
+                OnPropertyChanged(() => Radwizard_selectedpageindex);
+            }
+        }
+
+        public CancellationTokenSource Task_Canceller
+        {
+            get { return _Task_Canceller; }
+            set { _Task_Canceller = value; }
+        }
+
+        public TestPlan TestPlan
+        {
+            get { return _testPlan; }
+            set
+            {
+                _testPlan = value;
+                OnPropertyChanged(() => TestPlan);
+            }
+        }
+
+        public string Tab_Site
+        {
+            get { return _t_site; }
+            set
+            {
+                _t_site = value;
+                OnPropertyChanged(() => Tab_Site);
+            }
+        }
+
+        public string Adv_Settings
+        {
+            get { return _Adv_Settings; }
+            set
+            {
+                _Adv_Settings = value;
+                OnPropertyChanged(() => Adv_Settings);
+            }
+        }
+
+        private StressSettings _settings = new StressSettings();
+        /// <summary>
+        /// The plan's stress settings: users, admin user, parallel runs and the rest the run reads.
+        /// </summary>
+        public StressSettings Settings
+        {
+            get { return _settings; }
+            set
+            {
+                _settings = value;
+                OnPropertyChanged(() => Settings);
+            }
+        }
+
+        private BIModel _bIModelR;
+        /// <summary>
+        /// The BI connection chosen for the plan.
+        /// </summary>
+        public BIModel BIModelR
+        {
+            get { return _bIModelR; }
+            set
+            {
+                _bIModelR = value;
+                OnPropertyChanged(() => BIModelR);
+            }
+        }
+
+        /// <summary>
+        /// The BI connections of the connection tree.
+        /// </summary>
+        public BIModelCollection BICollection
+        {
+            get
+            {
+                BIModel connections = Selvivik.Data.TreeModelData.Instance.BIConnections;
+                if (connections == null || connections.Children == null)
+                {
+                    return new BIModelCollection();
+                }
+                return new BIModelCollection(connections.Children);
+            }
+        }
+
+        private ObservableCollection<ProgressBarItem> _testPlanSteps = new ObservableCollection<ProgressBarItem>();
+        public ObservableCollection<ProgressBarItem> TestPlanSteps
+        {
+            get { return _testPlanSteps; }
+            set
+            {
+                _testPlanSteps = value;
+                OnPropertyChanged(() => TestPlanSteps);
+            }
+        }
+
+        private ProgressBarItem _selectedProgressItem;
+        /// <summary>
+        /// The wizard step shown.
+        /// </summary>
+        public ProgressBarItem SelectedProgressItem
+        {
+            get { return _selectedProgressItem; }
+            set
+            {
+                _selectedProgressItem = value;
+                OnPropertyChanged(() => SelectedProgressItem);
+            }
+        }
+
+        public STMenuItem Root
+        {
+            get { return _root; }
+            set
+            {
+                _root = value;
+                OnPropertyChanged(() => Root);
+            }
+        }
+
+        public STMenuItem SelectedDCITEM
+        {
+            get { return _SelectedDCITEM; }
+            set
+            {
+                _SelectedDCITEM = value;
+                OnPropertyChanged(() => SelectedDCITEM);
+            }
+        }
+
+        public bool IsNext
+        {
+            get { return _isNext; }
+            set
+            {
+                _isNext = value;
+                OnPropertyChanged(() => IsNext);
+            }
+        }
+
+        public bool From_properties
+        {
+            get { return _from_properties; }
+            set
+            {
+                _from_properties = value;
+                OnPropertyChanged(() => From_properties);
+            }
+        }
+
+        public IsBusyModel IsBuzySetting
+        {
+            get { return _isBuzySetting; }
+            set
+            {
+                _isBuzySetting = value;
+                OnPropertyChanged(() => IsBuzySetting);
+            }
+        }
+
+        public bool IsStopEnable
+        {
+            get { return _isStopEnable; }
+            set
+            {
+                _isStopEnable = value;
+                OnPropertyChanged(() => IsStopEnable);
+            }
+        }
+
+        private bool _isRunEnable = true;
+        public bool IsRunEnable
+        {
+            get { return _isRunEnable; }
+            set
+            {
+                _isRunEnable = value;
+                OnPropertyChanged(() => IsRunEnable);
+            }
+        }
+
+        private Visibility _downloadVisibility = Visibility.Hidden;
+        public Visibility DownloadVisibility
+        {
+            get { return _downloadVisibility; }
+            set
+            {
+                _downloadVisibility = value;
+                OnPropertyChanged(() => DownloadVisibility);
+            }
+        }
+
+        /// <summary>
+        /// The dashboards and reports of the plan.
+        /// </summary>
+        public StressModelCollection StressDataCollection
+        {
+            get { return _stressDataCollection; }
+            set
+            {
+                _stressDataCollection = value;
+                OnPropertyChanged(() => StressDataCollection);
+            }
+        }
+
+        private StressRunResultCollection _resultsCollection = new StressRunResultCollection();
+        /// <summary>
+        /// The results of the run going on, as the users' sessions report them.
+        /// </summary>
+        public StressRunResultCollection resultsCollection
+        {
+            get { return _resultsCollection; }
+            set { _resultsCollection = value; }
+        }
+
+        public StressRunResultCollection RunData
+        {
+            get { return _runData; }
+            set
+            {
+                _runData = value;
+                OnPropertyChanged(() => RunData);
+            }
+        }
+
+        public StressRunResultCollection StressRunsCollection
+        {
+            get { return _stressRunsCollection; }
+            set
+            {
+                _stressRunsCollection = value;
+                OnPropertyChanged(() => StressRunsCollection);
+            }
+        }
+
+        public StressTestRunHistoryCollection RunHistoryCollection
+        {
+            get { return _runHistoryCollection; }
+            set
+            {
+                _runHistoryCollection = value;
+                OnPropertyChanged(() => RunHistoryCollection);
+            }
+        }
+
+        private StressTestRunHistory _selectedRunHistory;
+        /// <summary>
+        /// The run chosen in the run history.
+        /// </summary>
+        public StressTestRunHistory SelectedRunHistory
+        {
+            get { return _selectedRunHistory; }
+            set
+            {
+                _selectedRunHistory = value;
+                OnPropertyChanged(() => SelectedRunHistory);
+            }
+        }
+
+        public StressRunResultCollection RunHistoryData
+        {
+            get { return _runHistoryData; }
+            set
+            {
+                _runHistoryData = value;
+                OnPropertyChanged(() => RunHistoryData);
+            }
+        }
+
+        public ChartModelCollection ChartCollection
+        {
+            get { return _chartCollection; }
+            set
+            {
+                _chartCollection = value;
+                OnPropertyChanged(() => ChartCollection);
+            }
+        }
+
+        public ChartModelCollection ChartModeCollection
+        {
+            get { return _chartModeCollection; }
+            set
+            {
+                _chartModeCollection = value;
+                OnPropertyChanged(() => ChartModeCollection);
+            }
+        }
+
+        private ChartModelCollection _pieChartCollection = new ChartModelCollection();
+        public ChartModelCollection PieChartCollection
+        {
+            get { return _pieChartCollection; }
+            set
+            {
+                _pieChartCollection = value;
+                OnPropertyChanged(() => PieChartCollection);
+            }
+        }
+
+        private ChartStatusCollection _chartStatCollection = new ChartStatusCollection();
+        public ChartStatusCollection ChartStatCollection
+        {
+            get { return _chartStatCollection; }
+            set
+            {
+                _chartStatCollection = value;
+                OnPropertyChanged(() => ChartStatCollection);
+            }
+        }
+
+        private ChartStatusCollection _statCollection = new ChartStatusCollection();
+        public ChartStatusCollection StatCollection
+        {
+            get { return _statCollection; }
+            set
+            {
+                _statCollection = value;
+                OnPropertyChanged(() => StatCollection);
+            }
+        }
+
+        private BarChartModelCollection _barChartCollection = new BarChartModelCollection();
+        public BarChartModelCollection BarChartCollection
+        {
+            get { return _barChartCollection; }
+            set
+            {
+                _barChartCollection = value;
+                OnPropertyChanged(() => BarChartCollection);
+            }
+        }
+
+        public RadObservableCollection<LineChartModel> BarChartData
+        {
+            get { return _barChartData; }
+            set
+            {
+                _barChartData = value;
+                OnPropertyChanged(() => BarChartData);
+            }
+        }
+
+        private RadObservableCollection<LineChartModel> _lineChartCollection = new RadObservableCollection<LineChartModel>();
+        /// <summary>
+        /// The line chart's points of the run going on.
+        /// </summary>
+        public RadObservableCollection<LineChartModel> LineChartCollection
+        {
+            get { return _lineChartCollection; }
+            set
+            {
+                _lineChartCollection = value;
+                OnPropertyChanged(() => LineChartCollection);
+            }
+        }
+    }
+}
