@@ -315,7 +315,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// current selection is written. An empty selection leaves the plan with no groups. Server
         /// mode never changes the mapping.
         /// </summary>
-        public async System.Threading.Tasks.Task OnSaveClicked()
+        public async System.Threading.Tasks.Task SaveTestPlanGroups()
         {
             if (GlobalSharedData.Instance.IsServer)
                 return;

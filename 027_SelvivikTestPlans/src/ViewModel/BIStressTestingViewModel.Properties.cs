@@ -1,12 +1,21 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Diagnostics;
 using System.Threading;
+using System.Timers;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media;
+using Selvivik.Common.Behaviors;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 
 namespace Selvivik.TestPlans.ViewModel
@@ -341,13 +350,13 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private ChartStatusCollection _statCollection = new ChartStatusCollection();
+        private ChartStatusCollection _StatCollection = new ChartStatusCollection();
         public ChartStatusCollection StatCollection
         {
-            get { return _statCollection; }
+            get { return _StatCollection; }
             set
             {
-                _statCollection = value;
+                _StatCollection = value;
                 OnPropertyChanged(() => StatCollection);
             }
         }
@@ -385,6 +394,180 @@ namespace Selvivik.TestPlans.ViewModel
                 _lineChartCollection = value;
                 OnPropertyChanged(() => LineChartCollection);
             }
+        }
+
+        /// <summary>
+        /// Raised when the run data the run view shows has changed.
+        /// </summary>
+        public static event EventHandler<CommonEventArgs> OnDataChange;
+
+        public ObservableCollection<Selvivik.Common.Controls.ColumnDefinition> RunHistoryColumnCollection
+        {
+            get { return _runHistoryColumnCollection; }
+            set
+            {
+                _runHistoryColumnCollection = value;
+                OnPropertyChanged(() => RunHistoryColumnCollection);
+            }
+        }
+
+        public bool IsSettingsChecked
+        {
+            get { return _isSettingsChecked; }
+            set
+            {
+                _isSettingsChecked = value;
+                OnPropertyChanged(() => IsSettingsChecked);
+            }
+        }
+
+        public string AvarageLoginTime
+        {
+            get { return _avarageLoginTime; }
+            set
+            {
+                _avarageLoginTime = value;
+                OnPropertyChanged(() => AvarageLoginTime);
+            }
+        }
+
+        private BIModel _allConnectionCollection;
+        /// <summary>
+        /// The root of the BI connection tree the plan's connection is chosen from.
+        /// </summary>
+        public BIModel AllConnectionCollection
+        {
+            get { return _allConnectionCollection; }
+            set
+            {
+                _allConnectionCollection = value;
+                OnPropertyChanged(() => AllConnectionCollection);
+            }
+        }
+
+        public AccessGroupsModelCollection GroupsCollection
+        {
+            get { return _groupsCollection; }
+            set
+            {
+                _groupsCollection = value;
+                OnPropertyChanged(() => GroupsCollection);
+            }
+        }
+
+        public int usersRunning
+        {
+            get { return _usersRunning; }
+            set
+            {
+                _usersRunning = value;
+                OnPropertyChanged(() => usersRunning);
+            }
+        }
+
+        /// <summary>
+        /// Opens the connections page to add a BI connection of the type the menu item names.
+        /// </summary>
+        public Telerik.Windows.Controls.DelegateCommand AddConnectionCommand
+        {
+            get
+            {
+                if (_addConnectionCommand == null)
+                {
+                    _addConnectionCommand = new Telerik.Windows.Controls.DelegateCommand(AddConnectionAction);
+                }
+                return _addConnectionCommand;
+            }
+        }
+
+        private void AddConnectionAction(object obj)
+        {
+            var con = Selvivik.Data.TreeModelData.Instance.Collection.FirstOrDefault();
+            if (con != null)
+            {
+                switch (obj.ToString().ToUpper())
+                {
+                    case "OBIEE":
+                        con.BI_Type.softwareType = BISoftware.OBIEE;
+                        break;
+                    case "TABLEAU":
+                        con.BI_Type.softwareType = BISoftware.TABLEAU;
+                        break;
+                    case "BUSINESSOBJECTS":
+                        con.BI_Type.softwareType = BISoftware.BUSINESS_OBJECTS;
+                        break;
+                    case "COGNOS":
+                        con.BI_Type.softwareType = BISoftware.COGNOS;
+                        break;
+                    case "MICROSTRATEGY":
+                        con.BI_Type.softwareType = BISoftware.MICROSTRATEGY;
+                        break;
+                    case "BI PUBLISHER":
+                        con.BI_Type.softwareType = BISoftware.BI_PUBLISHER;
+                        break;
+                    case "POWER BI":
+                        con.BI_Type.softwareType = BISoftware.POWER_BI;
+                        break;
+                }
+                con.IsEnabled = true;
+                EventsHandler.RaiseOnAdd(con, new CommonEventArgs() { Data = true, Tag = "AddBIConnection" });
+            }
+            else
+            {
+                RadAlert(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+            }
+        }
+
+        /// <summary>
+        /// Starts the run-data save timer and the chart refresh timer.
+        /// </summary>
+        private void StartTimer()
+        {
+            timer.Start();
+            refreshtimer.Start();
+        }
+
+        private void StopTimer()
+        {
+            timer.Stop();
+            refreshtimer.Stop();
+        }
+
+        /// <summary>
+        /// The save timer's tick: the run results gathered so far are saved.
+        /// </summary>
+        private void OnTimer(object sender, ElapsedEventArgs e)
+        {
+            RefreshData1();
+        }
+
+        /// <summary>
+        /// The refresh timer's tick: the charts are brought up to the run results gathered so far.
+        /// </summary>
+        private void OnRefreshTimer(object sender, ElapsedEventArgs e)
+        {
+            RefreshData();
+        }
+
+        private bool VerifyCancellationToken()
+        {
+            return Task_Canceller != null && Task_Canceller.IsCancellationRequested;
+        }
+
+        /// <summary>
+        /// Shows a message box over the plan, on the UI thread.
+        /// </summary>
+        private void RadAlert(string message)
+        {
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                RadWindow.Alert(new DialogParameters
+                {
+                    Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = message },
+                    Header = "Alert"
+                });
+            });
         }
     }
 }
