@@ -520,6 +520,109 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// True when the event is for this plan and this plan's tab is the one selected; every open
+        /// plan gets the same events.
+        /// </summary>
+        private bool IsThisPlanInSelectedTab(CommonEventArgs e)
+        {
+            TestPlan plan = e.Plan as TestPlan;
+            TabModel tab = Selvivik.Data.TreeModelData.Instance.TabsData.Where(r => r.IsSelected).FirstOrDefault();
+            return plan != null && TestPlan != null && plan.Id == TestPlan.Id && tab != null && tab.TestPlan.Name == TestPlan.Name;
+        }
+
+        /// <summary>
+        /// Stops the run going on: no further run starts once the current one has finished.
+        /// </summary>
+        private void EventsHandler_OnStopTestRun(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                if (IsThisPlanInSelectedTab(e) && Task_Canceller != null)
+                {
+                    Task_Canceller.Cancel();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Adds the dashboards of the plan's connection.
+        /// </summary>
+        private void EventsHandler_OnAddTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(() => AddButtonFunction(BIModel));
+            }
+        }
+
+        /// <summary>
+        /// Removes the checked dashboards, off the UI thread: the removal dispatches its own UI work.
+        /// </summary>
+        private void EventsHandler_OnRemoveTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                System.Threading.Tasks.Task.Run(() => ApplySettings_Click());
+            }
+        }
+
+        private void EventsHandler_OnSearchTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(Search_Tableau);
+            }
+        }
+
+        private void EventsHandler_OnImportTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(Import_URLsFromText);
+            }
+        }
+
+        private void EventsHandler_OnExportTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(() => ExportDashboard(null));
+            }
+        }
+
+        /// <summary>
+        /// A dashboard's description or a run result's disposition edited for this plan.
+        /// </summary>
+        private void EventsHandler_OnDescriptionSave(object sender, CommonEventArgs e)
+        {
+            HandleDashboardUpdatedEvent(e);
+        }
+
+        /// <summary>
+        /// Moves the menu to the node named by the event's tag ("Home" is the root) when the event
+        /// is for this plan.
+        /// </summary>
+        private void EventsHandler_OnMenuSelectionChanged(object sender, CommonEventArgs e)
+        {
+            TestPlan plan = e.Data as TestPlan;
+            if (plan == null || TestPlan == null || plan.Id != TestPlan.Id || Root == null || e.Tag == null)
+            {
+                return;
+            }
+            string tag = e.Tag.ToString();
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                SelectedDCITEM = string.Equals(tag, Root.Header, StringComparison.OrdinalIgnoreCase)
+                    ? Root
+                    : Root.Children.Where(r => string.Equals(r.Header, tag, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            });
+        }
+
+        /// <summary>
         /// Starts the run-data save timer and the chart refresh timer.
         /// </summary>
         private void StartTimer()
