@@ -480,7 +480,7 @@ namespace Selvivik.TestPlans.Data
                     // Status moves LODING to LODED around the fetch. A failure inside the body
                     // skips the LODED step for that item, and the exception surfaces from
                     // Parallel.ForEach to the catch below.
-                    dashboard.DataLoadStatus = EStatus.LODING;
+                    dashboard.DataLoadStatus = EStatus.Running;
                     using (DbCommand command = database.CreateProcedure("GET_BYTEA_DATA"))
                     {
                         // "stress" and "benchmark" select which stored byte data the shared
@@ -521,20 +521,20 @@ namespace Selvivik.TestPlans.Data
 
                         DB.Close(command);
                     }
-                    dashboard.DataLoadStatus = EStatus.LODED;
+                    dashboard.DataLoadStatus = EStatus.Pass;
                 });
                 int completed = 0;
                 // Counts items that are still loading or were never started. Example: with 10
                 // items of which 2 are still LODING, completed is 2 and the loop sleeps 5 s before
                 // counting again.
-                completed = collection.ToList().Where(r => r.DataLoadStatus == EStatus.LODING || r.DataLoadStatus == EStatus.EMPTY).Count();
+                completed = collection.ToList().Where(r => r.DataLoadStatus == EStatus.Running || r.DataLoadStatus == EStatus.None).Count();
 
                 // This loop ends only when every item has left LODING and EMPTY. An item that
                 // never reaches LODED keeps the loop polling every 5 seconds.
                 while (completed > 0)
                 {
                     System.Threading.Thread.Sleep(5000);
-                    completed = collection.ToList().Where(r => r.DataLoadStatus == EStatus.LODING || r.DataLoadStatus == EStatus.EMPTY).Count();
+                    completed = collection.ToList().Where(r => r.DataLoadStatus == EStatus.Running || r.DataLoadStatus == EStatus.None).Count();
                 }
             }
             catch (Exception e)
@@ -592,9 +592,9 @@ namespace Selvivik.TestPlans.Data
                 {
                     // COUNT, TIMEOUT and ERROR values are summed over all entries and all runs.
                     // int.Parse throws on any value that is not a whole number, such as "12.5".
-                    totalTestCases = totalTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.COUNT).Select(s => int.Parse(s.Value)).Sum();
-                    timeoutTestCases = timeoutTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.TIMEOUT).Select(s => int.Parse(s.Value)).Sum();
-                    errTests = errTests + result.RunCollection.Where(w => w.GroupType == eGroup.ERROR).Select(s => int.Parse(s.Value)).Sum();
+                    totalTestCases = totalTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.RunCount).Select(s => int.Parse(s.Value)).Sum();
+                    timeoutTestCases = timeoutTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.TotalTimeouts).Select(s => int.Parse(s.Value)).Sum();
+                    errTests = errTests + result.RunCollection.Where(w => w.GroupType == eGroup.NumberOfFailures).Select(s => int.Parse(s.Value)).Sum();
 
                 }
                 // Success is the total minus timeouts, and failed equals timeouts; error counts do
@@ -668,9 +668,9 @@ namespace Selvivik.TestPlans.Data
                     var users_results = results.Where(r => !r.DashboardModel.PageName.Equals("Average Login Time")).ToList();
                     foreach (var result in users_results)
                     {
-                        totalTestCases = totalTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.COUNT).Select(s => int.Parse(s.Value)).Sum();
-                        timeoutTestCases = timeoutTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.TIMEOUT).Select(s => int.Parse(s.Value)).Sum();
-                        errTests = errTests + result.RunCollection.Where(w => w.GroupType == eGroup.ERROR).Select(s => int.Parse(s.Value)).Sum();
+                        totalTestCases = totalTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.RunCount).Select(s => int.Parse(s.Value)).Sum();
+                        timeoutTestCases = timeoutTestCases + result.RunCollection.Where(w => w.GroupType == eGroup.TotalTimeouts).Select(s => int.Parse(s.Value)).Sum();
+                        errTests = errTests + result.RunCollection.Where(w => w.GroupType == eGroup.NumberOfFailures).Select(s => int.Parse(s.Value)).Sum();
 
                     }
                     successTestCases = totalTestCases - timeoutTestCases;
@@ -685,7 +685,7 @@ namespace Selvivik.TestPlans.Data
                     EStatus lStatus = EStatus.None;
                     if (totalTestCases == successTestCases)
                     {
-                        lStatus = EStatus.FINISHED;
+                        lStatus = EStatus.Pass;
                     }
                     else if (errTests > 0)
                     {
@@ -697,7 +697,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (errTests == 0 && failedTestCases == 0 && timeoutTestCases > 0)
                     {
-                        lStatus = EStatus.TIMEOUT;
+                        lStatus = EStatus.TimedOut;
                     }
                     command.SetParameter("V_TOTAL_TC", totalTestCases);
                     command.SetParameter("V_SUCCESS_TC", successTestCases);
@@ -824,9 +824,9 @@ namespace Selvivik.TestPlans.Data
                             // from the whole DashboardModelCollection rather than per run. The log
                             // line below maps 3 to FINISHED and 4 to ERROR.
                             var totalRunCount = runResult.DashboardModelCollection.Count;
-                            var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.FINISHED).Count();
+                            var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.Pass).Count();
                             command.SetParameter("V_RUNSTATUS" + (runIndex + 1).ToString(), totalRunCount == totalRunCountSuccess ? 3 : 4);
-                            Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.Error).ToString());
+                            Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.Pass : EStatus.Error).ToString());
                             double averageRunTime = 0;
                             double totalTimeOut = 0;
                             double minTime = 0;
@@ -834,40 +834,40 @@ namespace Selvivik.TestPlans.Data
                             double totalCounter = 0;
 
                             averageRunTime = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TOTALTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TOTALTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             totalTimeOut = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TIMEOUT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.TotalTimeouts && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TIMEOUT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.TotalTimeouts && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             minTime = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MINTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MINTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             maxTime = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MAXTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MAXTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             totalCounter = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.COUNT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.RunCount && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.COUNT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.RunCount && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
                             int loginFailures = 0;
                             // A login-failure value that is not an integer is stored as 0 instead
                             // of aborting the insert.
                             try
                             {
-                                loginFailures = runResult.RunCollection.Where(w => w.GroupType == eGroup.LOGIN_FAILURES && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault() == null ? 0 : Convert.ToInt32(runResult.RunCollection.Where(w => w.GroupType == eGroup.LOGIN_FAILURES && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault());
+                                loginFailures = runResult.RunCollection.Where(w => w.GroupType == eGroup.LoginTimeOuts && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault() == null ? 0 : Convert.ToInt32(runResult.RunCollection.Where(w => w.GroupType == eGroup.LoginTimeOuts && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault());
                             }
                             catch
                             {
@@ -907,7 +907,7 @@ namespace Selvivik.TestPlans.Data
                                 }
                             }
                             string messages = (runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MESSAGE && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.Message && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
 
@@ -924,14 +924,14 @@ namespace Selvivik.TestPlans.Data
                             Logger4Net.Write(LogLevel.Debug, "\nMessages :" + System.Convert.ToString(message));
                             double ByteSec = 0;
                             ByteSec = runResult.RunCollection.
-                           Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
+                           Where(a => a.GroupType == eGroup.BytesPerSec && a.RunIndex == runTime).
                            Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                           Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
+                           Where(a => a.GroupType == eGroup.BytesPerSec && a.RunIndex == runTime).
                            Select(a => a.Value).FirstOrDefault());
                             command.SetParameter("V_BYTE_SEC" + (runIndex + 1).ToString(), ByteSec);
                             Logger4Net.Write(LogLevel.Debug, "\nBytes Per Second -Run" + ((runIndex + 1).ToString()) + " :" + ByteSec);
                             string webreponesCodes = (runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.WEBRESPONSECODES && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.WebResponseCodes && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
 
@@ -1148,47 +1148,47 @@ namespace Selvivik.TestPlans.Data
                         {
                             var runTime = (eRun)runIndex;
                             var totalRunCount = runResult.DashboardModelCollection.Count;
-                            var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.FINISHED).Count();
+                            var totalRunCountSuccess = runResult.DashboardModelCollection.Where(a => a.RunStatus == EStatus.Pass).Count();
                             command.SetParameter("V_RUNSTATUS" + (runIndex + 1).ToString(), totalRunCount == totalRunCountSuccess ? 3 : 4);
-                            Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.FINISHED : EStatus.Error).ToString());
+                            Logger4Net.Write(LogLevel.Debug, "\nNo Of Runs :" + (totalRunCount == totalRunCountSuccess ? EStatus.Pass : EStatus.Error).ToString());
                             double averageRunTime = 0;
                             double totalTimeOut = 0;
                             double minTime = 0;
                             double maxTime = 0;
                             double totalCounter = 0;
                             averageRunTime = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TOTALTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TOTALTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.AverageRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             totalTimeOut = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TIMEOUT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.TotalTimeouts && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.TIMEOUT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.TotalTimeouts && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             minTime = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MINTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MINTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MinimumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             maxTime = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MAXTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MAXTIME && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.MaximumRuntime && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             totalCounter = runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.COUNT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.RunCount && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.COUNT && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.RunCount && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
                             int loginFailures = 0;
                             try
                             {
-                                loginFailures = runResult.RunCollection.Where(w => w.GroupType == eGroup.LOGIN_FAILURES && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault() == null ? 0 : Convert.ToInt32(runResult.RunCollection.Where(w => w.GroupType == eGroup.LOGIN_FAILURES && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault());
+                                loginFailures = runResult.RunCollection.Where(w => w.GroupType == eGroup.LoginTimeOuts && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault() == null ? 0 : Convert.ToInt32(runResult.RunCollection.Where(w => w.GroupType == eGroup.LoginTimeOuts && w.RunIndex == runTime).Select(s => s.Value).FirstOrDefault());
                             }
                             catch
                             {
@@ -1223,7 +1223,7 @@ namespace Selvivik.TestPlans.Data
                                 }
                             }
                             string messages = (runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.MESSAGE && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.Message && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
 
@@ -1237,14 +1237,14 @@ namespace Selvivik.TestPlans.Data
                             Logger4Net.Write(LogLevel.Debug, "\nMessages :" + System.Convert.ToString(message));
                             double ByteSec = 0;
                             ByteSec = runResult.RunCollection.
-                           Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
+                           Where(a => a.GroupType == eGroup.BytesPerSec && a.RunIndex == runTime).
                            Select(a => a.Value).FirstOrDefault() == null ? 0 : Convert.ToDouble(runResult.RunCollection.
-                           Where(a => a.GroupType == eGroup.BYTESEC && a.RunIndex == runTime).
+                           Where(a => a.GroupType == eGroup.BytesPerSec && a.RunIndex == runTime).
                            Select(a => a.Value).FirstOrDefault());
                             command.SetParameter("V_BYTE_SEC" + (runIndex + 1).ToString(), ByteSec);
                             Logger4Net.Write(LogLevel.Debug, "\nBytes Per Second -Run" + ((runIndex + 1).ToString()) + " :" + ByteSec);
                             string webreponesCodes = (runResult.RunCollection.
-                                Where(a => a.GroupType == eGroup.WEBRESPONSECODES && a.RunIndex == runTime).
+                                Where(a => a.GroupType == eGroup.WebResponseCodes && a.RunIndex == runTime).
                                 Select(a => a.Value).FirstOrDefault());
 
                             if (webResParameterSize > 0 && !string.IsNullOrEmpty(webreponesCodes) && webreponesCodes.Length >= webResParameterSize)
@@ -1466,11 +1466,11 @@ namespace Selvivik.TestPlans.Data
                                 // present for each run.
                                 if (!string.IsNullOrEmpty(avgTimeRun))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.TOTALTIME, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = avgTimeRun });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.AverageRuntime, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = avgTimeRun });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.TOTALTIME, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 1, GroupType = eGroup.AverageRuntime, GroupName = "Average Runtime in Sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 //SLA Failures -  Time out count
@@ -1478,11 +1478,11 @@ namespace Selvivik.TestPlans.Data
 
                                 if (!string.IsNullOrEmpty(totalTimeOut))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.TIMEOUT, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = totalTimeOut });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.TotalTimeouts, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = totalTimeOut });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.TIMEOUT, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 7, GroupType = eGroup.TotalTimeouts, GroupName = "SLA Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 //minimum
@@ -1490,11 +1490,11 @@ namespace Selvivik.TestPlans.Data
 
                                 if (!string.IsNullOrEmpty(minTime))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.MINTIME, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = minTime });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.MinimumRuntime, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = minTime });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.MINTIME, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 3, GroupType = eGroup.MinimumRuntime, GroupName = "Minimun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 //maximum
@@ -1502,11 +1502,11 @@ namespace Selvivik.TestPlans.Data
 
                                 if (!string.IsNullOrEmpty(maxtime))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.MAXTIME, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = maxtime });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.MaximumRuntime, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = maxtime });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.MAXTIME, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 4, GroupType = eGroup.MaximumRuntime, GroupName = "Maximun Runtime in sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 //runtime count
@@ -1514,22 +1514,22 @@ namespace Selvivik.TestPlans.Data
 
                                 if (!string.IsNullOrEmpty(runCount))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 5, GroupType = eGroup.COUNT, GroupName = "RunCount", RunIndex = runIndex, Key = runIndex.ToString(), Value = runCount });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 5, GroupType = eGroup.RunCount, GroupName = "RunCount", RunIndex = runIndex, Key = runIndex.ToString(), Value = runCount });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 5, GroupType = eGroup.COUNT, GroupName = "RunCount", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 5, GroupType = eGroup.RunCount, GroupName = "RunCount", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
 
                                 string message = row["MESSAGE" + (i + 1).ToString()].ToString();
 
                                 if (!string.IsNullOrEmpty(message))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.MESSAGE, GroupName = "Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = message });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.Message, GroupName = "Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = message });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.MESSAGE, GroupName = "Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = string.Empty });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 9, GroupType = eGroup.Message, GroupName = "Message", RunIndex = runIndex, Key = runIndex.ToString(), Value = string.Empty });
                                 }
 
                                 try
@@ -1540,27 +1540,27 @@ namespace Selvivik.TestPlans.Data
 
                                     if (!string.IsNullOrEmpty(lFailures))
                                     {
-                                        runInfoCollection.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LOGIN_FAILURES, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = lFailures });
+                                        runInfoCollection.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginTimeOuts, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = lFailures });
                                     }
                                     else
                                     {
-                                        runInfoCollection.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LOGIN_FAILURES, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                        runInfoCollection.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginTimeOuts, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                     }
                                 }
                                 catch
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LOGIN_FAILURES, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 8, GroupType = eGroup.LoginTimeOuts, GroupName = "Login Failures", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
                                 //dashboard messages from web response
 
                                 WebResponseModelCollection webResponse = GetWebResponseDetails(runHistory.TP_Id, runHistory.Id, model1.Id, i + 1, model);
                                 if (webResponse != null && webResponse.Count > 0)
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WEBRESPONSE, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = webResponse });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WebResponseDetails, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = webResponse });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WEBRESPONSE, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = new WebResponseModelCollection() });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 11, GroupType = eGroup.WebResponseDetails, GroupName = "Web Response details", RunIndex = runIndex, Key = runIndex.ToString(), Tag = new WebResponseModelCollection() });
                                 }
 
                                 // Columns are read back under the names BYTE_SEC_n and
@@ -1569,20 +1569,20 @@ namespace Selvivik.TestPlans.Data
                                 string byteSecs = row["BYTE_SEC_" + (i + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(byteSecs))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 2, GroupType = eGroup.BYTESEC, GroupName = "KB per sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = byteSecs });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 2, GroupType = eGroup.BytesPerSec, GroupName = "KB per sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = byteSecs });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 2, GroupType = eGroup.BYTESEC, GroupName = "KB per sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 2, GroupType = eGroup.BytesPerSec, GroupName = "KB per sec", RunIndex = runIndex, Key = runIndex.ToString(), Value = "0" });
                                 }
                                 string webResponseCodes = row["WEBRESPONSE_CODE_" + (i + 1).ToString()].ToString();
                                 if (!string.IsNullOrEmpty(webResponseCodes))
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WEBRESPONSECODES, GroupName = "Web Response Codes", RunIndex = runIndex, Key = runIndex.ToString(), Value = webResponseCodes });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WebResponseCodes, GroupName = "Web Response Codes", RunIndex = runIndex, Key = runIndex.ToString(), Value = webResponseCodes });
                                 }
                                 else
                                 {
-                                    runInfoCollection.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WEBRESPONSECODES, GroupName = "Web Response Codes", RunIndex = runIndex, Key = runIndex.ToString(), Value = string.Empty });
+                                    runInfoCollection.Add(new RunInformation() { GroupId = 10, GroupType = eGroup.WebResponseCodes, GroupName = "Web Response Codes", RunIndex = runIndex, Key = runIndex.ToString(), Value = string.Empty });
                                 }
                             }
                             // Entries are sorted by GroupId, then by GroupName. This orders the
