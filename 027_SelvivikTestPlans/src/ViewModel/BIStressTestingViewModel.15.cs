@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 // Validation, duplicate-name checks and the save run on a worker thread; any alert
                 // it raises is marshalled to the UI thread through the dispatcher.
-                var IsSuccess = await Task.Run( () => SaveTestPlanModel());
+                var IsSuccess = await Task.Run( () => SaveScreenOneAction());
 
                 // A false result means validation or the duplicate-name check failed and the user
                 // has already been alerted, so navigation stops here.
@@ -303,7 +303,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private async Task<bool> SaveTestPlanModel()
+        public async Task<bool> SaveScreenOneAction()
         {
             bool isValid = Validate();
             if (!isValid)

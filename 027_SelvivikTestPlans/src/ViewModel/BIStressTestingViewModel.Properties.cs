@@ -623,6 +623,40 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// The properties step's save for callers that do not wait for it.
+        /// </summary>
+        public async void SaveScreenOneAction_normal()
+        {
+            await SaveScreenOneAction();
+        }
+
+        /// <summary>
+        /// True when the plan has a name and a BI connection, the fields the properties step
+        /// requires.
+        /// </summary>
+        private bool Validate()
+        {
+            return TestPlan != null && !string.IsNullOrWhiteSpace(TestPlan.Name) && BIModel != null;
+        }
+
+        /// <summary>
+        /// Replaces the plan's dashboards with those saved for it.
+        /// </summary>
+        private async System.Threading.Tasks.Task LoadReportsCollection()
+        {
+            try
+            {
+                Logger4Net.Write(LogLevel.Debug, "Loading dashboards of the test plan.");
+                StressModelCollection collection = await System.Threading.Tasks.Task.Run(() => LoadDashboardCollection());
+                ApplicationDispatcher.Instance.Dispatch(() => StressDataCollection = collection);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
         /// Starts the run-data save timer and the chart refresh timer.
         /// </summary>
         private void StartTimer()
