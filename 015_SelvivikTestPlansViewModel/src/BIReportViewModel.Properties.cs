@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
+using Selvivik.Common;
+using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
+using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 
@@ -108,6 +113,58 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _browser_list = value;
                 OnPropertyChanged(() => Browser_List);
+            }
+        }
+
+        private string alm_Message = "";
+
+        private bool VerifyCancellationToken()
+        {
+            return Task_Canceller != null && Task_Canceller.IsCancellationRequested;
+        }
+
+        /// <summary>
+        /// Lists the user's access groups, checked as saved for the plan; a plan with none saved
+        /// (or a new plan) has every group checked.
+        /// </summary>
+        private void SetGroupsSelection()
+        {
+            if (GlobalSharedData.Instance.IsServer)
+                return;
+
+            GroupsCollection = new AccessGroupsModelCollection(TreeModelData.Instance.LoginCredentials.AccessGroups.ToList());
+            AccessGroupsModelCollection grouplist = new AccessGroupsModelCollection();
+            if (TestPlan != null && TestPlan.Id != 0)
+            {
+                if (TestPlan.BIModel == null) TestPlan.BIModel = new BIModel();
+                TestPlan.BIModel.Repository = TreeModelData.Instance.SelectedRepository;
+                grouplist = DBManager.GetTestPlanGroups(TestPlan);
+            }
+            foreach (AccessGroupsModel model in GroupsCollection)
+            {
+                model.IsSelected = grouplist.Count == 0 || grouplist.Any(g => g.GroupId == model.GroupId);
+            }
+            OnPropertyChanged(() => GroupsCollection);
+        }
+
+        /// <summary>
+        /// Replaces the plan's group mapping with the checked groups (not on a server).
+        /// </summary>
+        private async Task SaveTestPlanGroups()
+        {
+            if (GlobalSharedData.Instance.IsServer)
+                return;
+            try
+            {
+                await Task.Run(() =>
+                {
+                    DBManager.DeleteTPGroupMapping(TestPlan);
+                    DBManager.SaveTPGroupMapping(TestPlan, GroupsCollection.Where(g => g.IsSelected).ToList());
+                });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
             }
         }
     }
