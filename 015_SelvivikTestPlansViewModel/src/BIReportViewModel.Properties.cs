@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Selvivik.Common;
+using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Data;
@@ -161,6 +162,38 @@ namespace Selvivik.TestPlans.ViewModel
                     DBManager.DeleteTPGroupMapping(TestPlan);
                     DBManager.SaveTPGroupMapping(TestPlan, GroupsCollection.Where(g => g.IsSelected).ToList());
                 });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// True when the users' sessions on the connection's BI server are open (logging in where
+        /// needed).
+        /// </summary>
+        private async Task<bool> CheckConnections(List<BIModel> users)
+        {
+            if (BIModel == null || BIModel.BI_Type == null)
+            {
+                return false;
+            }
+            return await BIOperationsManager.Instance.CheckConnectionSession(BIModel.BI_Type.softwareType, users, Settings.TimeOut);
+        }
+
+        /// <summary>
+        /// Writes the connection and settings into the plan and saves it (not on a server).
+        /// </summary>
+        public async Task SaveTestPlanSettings()
+        {
+            if (GlobalSharedData.Instance.IsServer) return;
+
+            try
+            {
+                TestPlan.BIModel = BIModel;
+                TestPlan.Settings = Settings.ToString();
+                EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
             }
             catch (Exception ex)
             {
