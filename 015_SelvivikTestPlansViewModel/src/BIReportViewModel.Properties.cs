@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Selvivik.Common;
+using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
@@ -198,6 +199,17 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// The browser pool's messages (a report's browser opened or closed) for this plan.
+        /// </summary>
+        public void BrowserPoolCallbackMessage(CustomDelegateArgs args)
+        {
+            if (args != null)
+            {
+                ApplicationDispatcher.Instance.Dispatch(() => HandleCustomMessageCallBack(this, args));
             }
         }
     }
