@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
@@ -12,6 +14,7 @@ using Selvivik.CommonControls.Model.Report;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -211,6 +214,67 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 ApplicationDispatcher.Instance.Dispatch(() => HandleCustomMessageCallBack(this, args));
             }
+        }
+
+        /// <summary>
+        /// Checks the plan's properties and saves the plan (a new one is added, else updated).
+        /// False, with the reasons shown, when a check fails or the save throws.
+        /// </summary>
+        public bool Savecommand(object parameter)
+        {
+            StringBuilder builder = new StringBuilder();
+            if (TestPlan == null || string.IsNullOrEmpty(TestPlan.Name) || string.IsNullOrEmpty(TestPlan.Name.Trim()))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV197").ToString());
+            }
+            if (TestPlan != null && TestPlan.BIModel == null)
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV003").ToString());
+            }
+            if (!GlobalSharedData.Instance.IsServer && (GroupsCollection == null || !GroupsCollection.Any(g => g.IsSelected)))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV137").ToString());
+            }
+            if (builder.Length > 0)
+            {
+                string message = builder.ToString();
+                Logger4Net.Write(LogLevel.Error, message);
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() => RadWindow.Alert(new DialogParameters
+                    {
+                        Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = message },
+                        Header = "Alert",
+                        Owner = Application.Current.MainWindow
+                    }));
+                }
+                Can_navigate = false;
+                return false;
+            }
+            try
+            {
+                TestPlan.Settings = Settings.ToString();
+                if (TestPlan.IsNew || TestPlan.Id <= 0)
+                {
+                    TestPlanManager.SaveToDataBase(TestPlan);
+                }
+                else
+                {
+                    TestPlanManager.UpdateToDatabase(TestPlan);
+                }
+                Can_navigate = true;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return false;
+            }
+        }
+
+        private void SavecommandNormal(object parameter)
+        {
+            Savecommand(parameter);
         }
     }
 }
