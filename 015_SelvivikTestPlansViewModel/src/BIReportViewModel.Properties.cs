@@ -11,6 +11,7 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Report;
+using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
@@ -275,6 +276,37 @@ namespace Selvivik.TestPlans.ViewModel
         private void SavecommandNormal(object parameter)
         {
             Savecommand(parameter);
+        }
+
+        /// <summary>
+        /// Derives a report's final status from its data benchmark (Access) and the report XML and
+        /// logical query benchmarks its settings take, on the UI thread. Precedence: Running (while
+        /// no step is Stopped), Stopped, Error, Fail, Warning, None; Pass only when every step
+        /// passed.
+        /// </summary>
+        private void ReloadBenchmarkFinalStatus(ReportModel model)
+        {
+            if (model == null)
+                return;
+            List<EStatus> steps = new List<EStatus> { model.Access };
+            if (model.Settings != null && model.Settings.Is_Report_xml)
+                steps.Add(model.REPORTXML_BENCHMARK_STATUS);
+            if (model.Settings != null && model.Settings.Is_Logical_Query)
+                steps.Add(model.LOGQUERY_BENCHMARK_STATUS);
+            EStatus status = EStatus.Pass;
+            if (steps.Contains(EStatus.Running) && !steps.Contains(EStatus.Stopped))
+                status = EStatus.Running;
+            else if (steps.Contains(EStatus.Stopped))
+                status = EStatus.Stopped;
+            else if (steps.Contains(EStatus.Error))
+                status = EStatus.Error;
+            else if (steps.Contains(EStatus.Fail))
+                status = EStatus.Fail;
+            else if (steps.Contains(EStatus.Warning))
+                status = EStatus.Warning;
+            else if (steps.Contains(EStatus.None))
+                status = EStatus.None;
+            ApplicationDispatcher.Instance.Dispatch(() => model.final_status = status);
         }
     }
 }
