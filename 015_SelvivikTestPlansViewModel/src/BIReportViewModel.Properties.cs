@@ -308,5 +308,29 @@ namespace Selvivik.TestPlans.ViewModel
                 status = EStatus.None;
             ApplicationDispatcher.Instance.Dispatch(() => model.final_status = status);
         }
+
+        /// <summary>
+        /// Lists the reports as test cases of the plan (those not listed yet), on the UI thread.
+        /// </summary>
+        private void AddToTestCaseCollection(ReportModelCollection models)
+        {
+            if (models == null)
+                return;
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                if (ReportModelCollection == null)
+                {
+                    ReportModelCollection = new ReportModelCollection();
+                }
+                foreach (ReportModel model in models.ToList())
+                {
+                    if (!ReportModelCollection.Contains(model))
+                    {
+                        ReportModelCollection.Add(model);
+                    }
+                }
+                OnPropertyChanged(() => ReportModelCollection);
+            });
+        }
     }
 }
