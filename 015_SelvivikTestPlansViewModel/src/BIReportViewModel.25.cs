@@ -324,7 +324,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                                 catch
                                 {
-                                    importModel.SelectedFormat = importModel.FormatCollection.Where(format => format == this.DefaultFormat).FirstOrDefault();
+                                    importModel.SelectedFormat = importModel.FormatCollection.Where(format => format == this.Settings.DefaultFormat).FirstOrDefault();
                                 }
 
                                 Is_BusyModel.SetBusyIndicator(true, "Loading Reports...");
@@ -642,7 +642,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                                 catch
                                 {
-                                    reportModel.SelectedFormat = reportModel.FormatCollection.Where(format => format == this.DefaultFormat).FirstOrDefault();
+                                    reportModel.SelectedFormat = reportModel.FormatCollection.Where(format => format == this.Settings.DefaultFormat).FirstOrDefault();
                                 }
 
                                 // Crosstab is kept only for views. Other model types get Summary
@@ -737,7 +737,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch
                             {
-                                reportModel.SelectedFormat = reportModel.FormatCollection.Where(format => format == this.DefaultFormat).FirstOrDefault();
+                                reportModel.SelectedFormat = reportModel.FormatCollection.Where(format => format == this.Settings.DefaultFormat).FirstOrDefault();
                             }
 
                             // Folders and subfolders are never added as test entries.
