@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Diagnostics;
 using System.Threading;
 using System.Timers;
+using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -14,6 +16,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Stress;
 using Selvivik.Entities;
+using PageParameters = Selvivik.Entities.PageParameters;
 using Selvivik.Lib;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
@@ -600,6 +603,68 @@ namespace Selvivik.TestPlans.ViewModel
         private void EventsHandler_OnDescriptionSave(object sender, CommonEventArgs e)
         {
             HandleDashboardUpdatedEvent(e);
+        }
+
+        /// <summary>
+        /// The parameters edited for one dashboard of this plan (e.Id) are stored on it as a query
+        /// string (name=value pairs joined by "&amp;", URL-encoded).
+        /// </summary>
+        private void EventsHandler_OnParametersSave(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                if (IsThisPlanInSelectedTab(e) && e.Tag is ICollectionView)
+                {
+                    var parameters = ((ICollectionView)e.Tag).SourceCollection as IEnumerable<PageParameters>;
+                    if (parameters == null)
+                        return;
+                    string queryParams = string.Join("&", parameters.Select(p => HttpUtility.UrlEncode(p.Parameter_Name) + "=" + HttpUtility.UrlEncode(p.Parameter_Value)));
+                    StressModel model = StressDataCollection.Where(r => r.Id == e.Id).FirstOrDefault();
+                    if (model != null)
+                    {
+                        model.Parameters = queryParams;
+                        model.IsDirty = true;
+                    }
+                    OnPropertyChanged(() => StressDataCollection);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Undoes InitializeData when the plan closes: the plan's events are no longer handled and
+        /// the timers are stopped.
+        /// </summary>
+        private void UnInitializeData()
+        {
+            EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            EventsHandler.OnChanged -= EventsHandler_OnChanged;
+            EventsHandler.OnInitalize -= EventsHandler_OnInitalize;
+            EventsHandler.OnParametersSave -= EventsHandler_OnParametersSave;
+            EventsHandler.OnReplaceGridTextChanged -= EventsHandler_OnReplaceGridTextChanged;
+            EventsHandler.OnRefreshParameters -= EventsHandler_OnRefreshParameters;
+            EventsHandler.OnDescriptionSave -= EventsHandler_OnDescriptionSave;
+            EventsHandler.OnAddTestCase -= EventsHandler_OnAddTestCase;
+            EventsHandler.OnRemoveTestCase -= EventsHandler_OnRemoveTestCase;
+            EventsHandler.OnSearchTestCase -= EventsHandler_OnSearchTestCase;
+            EventsHandler.OnImportTestCase -= EventsHandler_OnImportTestCase;
+            EventsHandler.OnExportTestCase -= EventsHandler_OnExportTestCase;
+            EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
+            EventsHandler.OnSendEmail -= EventsHandler_OnSendEmail;
+            EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Elapsed -= OnTimer;
+            }
+            if (refreshtimer != null)
+            {
+                refreshtimer.Stop();
+                refreshtimer.Elapsed -= OnRefreshTimer;
+            }
         }
 
         /// <summary>
