@@ -24,7 +24,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// current collection by appending them to the fresh one, so entries not yet stored are not
         /// lost on reload.
         /// </summary>
-        private async Task GetRunDetails()
+        private async Task LoadReportsCollection()
         {
             try
             {
@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
             }
         //captures time based execution status and duration information to be displayed in the chart
-        private async Task UpdateChartFilter(StressTestRunHistory runHistory)
+        private async Task OnSelectedRunHistory(StressTestRunHistory runHistory)
         {
             try
             {

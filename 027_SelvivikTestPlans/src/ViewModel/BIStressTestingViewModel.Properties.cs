@@ -705,23 +705,6 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Replaces the plan's dashboards with those saved for it.
-        /// </summary>
-        private async System.Threading.Tasks.Task LoadReportsCollection()
-        {
-            try
-            {
-                Logger4Net.Write(LogLevel.Debug, "Loading dashboards of the test plan.");
-                StressModelCollection collection = await System.Threading.Tasks.Task.Run(() => LoadDashboardCollection());
-                ApplicationDispatcher.Instance.Dispatch(() => StressDataCollection = collection);
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
-
-        /// <summary>
         /// Starts the run-data save timer and the chart refresh timer.
         /// </summary>
         private void StartTimer()
