@@ -903,7 +903,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_CreateOrViewReportXMLBenchmarkCommand == null)
                 {
-                    _CreateOrViewReportXMLBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(CreateOrViewReportXMLBenchmarkAction);
+                    _CreateOrViewReportXMLBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(RunReportXMLBenchmark);
                 }
                 return _CreateOrViewReportXMLBenchmarkCommand;
             }
@@ -918,7 +918,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_CreateOrViewLogQueryBenchmarkCommand == null)
                 {
-                    _CreateOrViewLogQueryBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(CreateOrViewLogQueryBenchmarkAction);
+                    _CreateOrViewLogQueryBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(CreateLogQueryFile);
                 }
                 return _CreateOrViewLogQueryBenchmarkCommand;
             }
@@ -933,7 +933,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_UpdateLogQueryBenchmarkCommand == null)
                 {
-                    _UpdateLogQueryBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(UpdateLogQueryBenchmarkAction);
+                    _UpdateLogQueryBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(UpdateLogicalQueryBenchmark);
                 }
                 return _UpdateLogQueryBenchmarkCommand;
             }
@@ -948,7 +948,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_UpdateReportXMLBenchmarkCommand == null)
                 {
-                    _UpdateReportXMLBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(UpdateReportXMLBenchmarkAction);
+                    _UpdateReportXMLBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(UpdateReportXmlBenchmark);
                 }
                 return _UpdateReportXMLBenchmarkCommand;
             }

@@ -332,5 +332,23 @@ namespace Selvivik.TestPlans.ViewModel
                 OnPropertyChanged(() => ReportModelCollection);
             });
         }
+
+        /// <summary>
+        /// A report's logical query benchmark was rebuilt.
+        /// </summary>
+        private void OnLogicalQueryBenchmarkUpdated()
+        {
+            Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV269").ToString());
+        }
+
+        /// <summary>
+        /// The logical query benchmark update ended (done, failed or no session): the grid is
+        /// refreshed and the busy indicator cleared.
+        /// </summary>
+        private void OnLogicalQueryBenchmarkFinished()
+        {
+            OnPropertyChanged(() => ReportModelCollection);
+            Is_BusyModel.SetBusyIndicator(false);
+        }
     }
 }
