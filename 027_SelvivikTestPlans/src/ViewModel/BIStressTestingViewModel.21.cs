@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// Saves new dashboards and updates existing ones in parallel.
         /// </summary>
         /// <param name="collection"></param>
-        private async Task SaveAndUpdateDashboard(List<Selvivik.CommonControls.Model.Stress.StressModel> collection)
+        private async Task SaveDashboardCollection(List<Selvivik.CommonControls.Model.Stress.StressModel> collection)
         {
             if (GlobalSharedData.Instance.IsServer)
             {
