@@ -350,5 +350,35 @@ namespace Selvivik.TestPlans.ViewModel
             OnPropertyChanged(() => ReportModelCollection);
             Is_BusyModel.SetBusyIndicator(false);
         }
+
+        /// <summary>
+        /// Shows the chosen run's report runs of one final status ("All" shows every one; the name
+        /// is compared ignoring case). Nothing is shown without a filter or a chosen run.
+        /// </summary>
+        private async Task ResultsSelectionAction(object param)
+        {
+            try
+            {
+                if (param == null || SelectedRunHistory == null || SelectedRunHistory.Collection == null)
+                {
+                    History_collection = new ReportRunModelCollection();
+                    return;
+                }
+                string filter = param.ToString();
+                if (filter.ToUpper() != "ALL")
+                {
+                    History_collection = new ReportRunModelCollection(SelectedRunHistory.Collection.Where(r => r.final_runStatus.ToString().ToUpper() == filter.ToUpper()));
+                }
+                else
+                {
+                    History_collection = new ReportRunModelCollection(SelectedRunHistory.Collection);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            await Task.CompletedTask;
+        }
     }
 }
