@@ -289,7 +289,7 @@ namespace Selvivik.Data
                         }
                         break;
                     default:
-                        R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, this.PostCallBack);
+                        R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, new Uri(RedirectURL), new PlatformParameters(PromptBehavior.Always));
                         model.AccessToken = R.AccessToken;
                         model.TokenCache = authContext.TokenCache.Serialize();
                         model.ExpiresOn = R.ExpiresOn.LocalDateTime;
@@ -319,7 +319,7 @@ namespace Selvivik.Data
                     model.ErrorMessage = string.Format("{0 }{1}{2}", "Power BI ", "Dashboard", " will hung while Interactive Login with AD Credential/Saved Credential");
                     return;
                 }
-                var R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, this.PostCallBack);
+                var R = await authContext.AcquireTokenAsync(model.ResourceUrl, model.ClientId, new Uri(RedirectURL), new PlatformParameters(PromptBehavior.Always));
                 model.AccessToken = R.AccessToken;
                 model.TokenCache = authContext.TokenCache.Serialize();
                 model.ExpiresOn = R.ExpiresOn.LocalDateTime;
@@ -341,7 +341,7 @@ namespace Selvivik.Data
             WPFControl _wpfControl=null;
             try
             {
-                MVVMDataService.PerformOperationVoid((Action)(() =>
+                ApplicationDispatcher.Instance.Dispatch((Action)(() =>
                 {
                     try
                     {
@@ -393,7 +393,7 @@ namespace Selvivik.Data
                 // returned as it is.
                 if ((((tokendata != string.Empty) && (tokendata.Length > 2)) && ((tokendata.Substring(0, 2) == "OK") && tokendata.Contains("accessToken"))) && !tokendata.Contains("waitXMLHTTPRequest timeout"))
                 {
-                    MVVMDataService.PerformOperationVoid((Action)(() =>
+                    ApplicationDispatcher.Instance.Dispatch((Action)(() =>
                     {
                         Logger4Net.Write(LogLevel.Info, "Power BI Service SignIn Completed");
                         _wpfControl.LoadPowerBIAzure();
@@ -402,7 +402,7 @@ namespace Selvivik.Data
                     // Each exchange gets its own browser under a fresh GUID key, so several logins
                     // can run at once without clashing. The entry is set to null after disposal
                     // rather than removed, so the key stays in the dictionary.
-                    this.pools.Add(guid.ToString(), new BrowserProcess(BrowserType.SeleniumChrome));
+                    this.pools.Add(guid.ToString(), new BrowserProcess(BIConnectionType.SeleniumChrome));
 
                     // The returned code replaces tokendata, so on success the caller receives the
                     // authorization code, not the localStorage dump.
@@ -414,7 +414,7 @@ namespace Selvivik.Data
                     this.pools[guid.ToString()] = null;
                 }
 
-                MVVMDataService.PerformOperationVoid((Action)(() =>
+                ApplicationDispatcher.Instance.Dispatch((Action)(() =>
                 {
                     if (_wpfControl != null) _wpfControl.Dispose();
                 }));
@@ -449,7 +449,7 @@ namespace Selvivik.Data
             }
             catch (AdalException exception)
             {
-                MVVMDataService.PerformOperationVoid((Action)(() =>
+                ApplicationDispatcher.Instance.Dispatch((Action)(() =>
                 {
                     model.Token_Duration = 0;
                     model.AccessToken = string.Empty;

@@ -16,7 +16,7 @@ namespace Selvivik.Controls.HeadlessBrowser
     /// under the caller's key, opens the page (after setting the given cookies on their site), runs
     /// a Command/Target/Value step table and signals the wait handle when the steps are done.
     /// </summary>
-    public class BrowserProcess : IDisposable
+    public partial class BrowserProcess : IDisposable
     {
         private readonly AutomationManager automation;
 
