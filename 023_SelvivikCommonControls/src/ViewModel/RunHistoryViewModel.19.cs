@@ -38,7 +38,7 @@ namespace Selvivik.CommonControls.ViewModel
                     // Settings come from the current test plan each time results are opened, so
                     // changes made to the plan since the run are applied when viewing. The cast
                     // yields null if the plan is not an UpgradeTestPlan.
-                    settings.LoadSettings((CurrentTestPlan as UpgradeTestPlan).Settings);
+                    settings.LoadSettings(CurrentTestPlan.Settings);
                     run.Settings = settings;
                     // SelectedFormat is compared after ToUpper, so "Data", "pdf" and similar
                     // spellings all match. A format matching no branch does nothing beyond
@@ -64,7 +64,7 @@ namespace Selvivik.CommonControls.ViewModel
                             run.CompareData();
                         }
 
-                        UpgradeRunResultsView results = new UpgradeRunResultsView(run, CurrentTestPlan as UpgradeTestPlan);
+                        UpgradeRunResultsView results = new UpgradeRunResultsView(run, CurrentTestPlan);
                         results.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                         results.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                         win.Content = results;

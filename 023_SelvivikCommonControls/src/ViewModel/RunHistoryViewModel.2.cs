@@ -394,19 +394,6 @@ namespace Selvivik.CommonControls.ViewModel
 
         #region "Report Command Section"
 
-        DelegateCommand<object> _ReportdifferencesCommand;
-        public DelegateCommand<object> ReportDifferencesCommand
-        {
-            get
-            {
-                if (_ReportdifferencesCommand == null)
-                {
-                    _ReportdifferencesCommand = new DelegateCommand<object>(ReportViewDifferences);
-                }
-                return _ReportdifferencesCommand;
-            }
-        }
-
         Telerik.Windows.Controls.DelegateCommand _ReportviewBenchMarkDataCommand;
         public Telerik.Windows.Controls.DelegateCommand ReportViewBenchMarkDataCommand
         {
@@ -672,19 +659,6 @@ namespace Selvivik.CommonControls.ViewModel
                     _UpgradeviewResultsFileCommandPost = new DelegateCommand<object>(UpgradeViewResultsFilePost);
                 }
                 return _UpgradeviewResultsFileCommandPost;
-            }
-        }
-
-        DelegateCommand<object> _UpgradeviewDifferencesCommand;
-        public DelegateCommand<object> UpgradeViewDifferencesCommand
-        {
-            get
-            {
-                if (_UpgradeviewDifferencesCommand == null)
-                {
-                    _UpgradeviewDifferencesCommand = new DelegateCommand<object>(UpgradeViewDifferences);
-                }
-                return _UpgradeviewDifferencesCommand;
             }
         }
 
