@@ -27,7 +27,7 @@ using System.Xml;
 
 namespace Selvivik.Data
 {
-    public class TableauDataService : IDisposable
+    public partial class TableauDataService : IDisposable
     {
         public TableauDataService(BIModel tableauConnection, string browserPoolHandles, int browserWidth = 0, int browserHeight = 0)
         {

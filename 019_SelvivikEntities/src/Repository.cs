@@ -13,7 +13,7 @@ namespace Selvivik.Entities
     /// sets the other.
     /// </summary>
     [XmlInclude(typeof(DBModel))]
-    public class Repository : INotifyPropertyChanged
+    public partial class Repository : INotifyPropertyChanged
     {
         private int _id;
         private string _name;

@@ -174,7 +174,7 @@ namespace Selvivik.CommonControls.Model.Report
             ModelType = ReportTypeCollection.FirstOrDefault();
             // This subscribes to a static event, so the handler keeps the instance alive until the
             // handler is removed.
-            EventsHandler.OnSeleniumBrowserChanged += EventsHandler_OnSeleniumBrowserChange;
+            EventsHandler.OnSeleniumBrowserChanged += PowerBI_CtrlIdle;
         }
 
         #endregion

@@ -193,7 +193,7 @@ namespace Selvivik.CommonControls.Model.Report
                 string url = service.ConstructDashboardUrl(model) + parameterStr.TrimStart(new char[] { '&' });
 
                 service.apiManager = new TableauJSApiManager();
-                List<DataRow> commands = TableauTemplateService.GetLaunch_StepsTemplate(null);
+                List<DataRow> commands = TableauTemplateService.GetLaunch_StepsTemplate((List<TableauFilter>)null);
 
 
 
@@ -209,7 +209,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                 // Only the 2020.4 dashboard type selects the alternate worksheet-listing template.
                 bool isTableau_2020_4_WaySheets = model.ModelType != BIModelType.Tableau_2020_4_Dashboard ? false : true;
-                List<DataRow> worksheetsCommands = TableauTemplateService.GetViz_Worksheets_StepsTemplate(isTableau_2020_4_WaySheets);
+                List<DataRow> worksheetsCommands = TableauTemplateService.GetViz_Worksheets_StepsTemplate(isTableau_2020_4_WaySheets, 0);
 
 
                 foreach (DataRow dr in worksheetsCommands)

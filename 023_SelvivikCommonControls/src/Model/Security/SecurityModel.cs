@@ -569,7 +569,7 @@ namespace Selvivik.CommonControls.Model.Security
                 {
                     var reportlView = new OBIEEAccounts(Account_Name, Account_Name, Account_type.Account_Type.ToString(), Account_CUID, acc_id);
                     
-                    var inputDocument = await TableauServiceContext.Instance.ReadAccountAsync(BIModel, reportlView, Settings.TimeOut);
+                    var inputDocument = await TableauServiceContext.Instance.LoadAccountDetails(BIModel, reportlView, Settings.TimeOut);
                     outxml = CatalogAccounts(inputDocument);
                 }
                 // For a server kind not listed above, outxml stays empty, so BenchmarkData becomes

@@ -512,7 +512,7 @@ namespace Selvivik.CommonControls.Model.Security
                         // SecurityModel_Item.Account_ID, and switches on BIModel rather than
                         // Settings.BIModel.
                         OBIEEAccounts accounts = new OBIEEAccounts(SecurityModel_Item.Account_Name, SecurityModel_Item.Account_Name, SecurityModel_Item.Account_type.Account_Type.ToString(), SecurityModel_Item.Account_CUID, accid);
-                        OBIEEAccountsCollection res4 = await TableauServiceContext.Instance.ReadAccountAsync(BIModel, accounts, Settings.TimeOut).ConfigureAwait(true);
+                        OBIEEAccountsCollection res4 = await TableauServiceContext.Instance.LoadAccountDetails(BIModel, accounts, Settings.TimeOut).ConfigureAwait(true);
                         str = SecurityModel_Item.CatalogAccounts(res4);
                     }
  
