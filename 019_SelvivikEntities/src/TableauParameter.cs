@@ -5,7 +5,7 @@ namespace Selvivik.Entities
     /// <summary>
     /// represents the parameter on a tableau worksheet
     /// </summary>
-    public class TableauParameter : PageObject
+    public partial class TableauParameter : PageObject
     {
 
         /// <summary>

@@ -194,15 +194,5 @@ namespace Selvivik.CommonControls.ViewModel
             // skips this line.
             BusyModel.SetBusyIndicator(false);
         }
-
-        private async Task PopulateWorkbook()
-        {
-            TreeModelData.Instance.GetUserCollection(BIConnection.Mapping);
-            // The offline engine starts only after the server session check succeeds. It runs on a
-            // worker thread so the UI stays responsive.
-            bool success = await CheckConnectionSession(BIConnection.BI_Type.softwareType, new List<BIModel>() { BIConnection });
-            if (success)
-                await Task.Run(() => LaunchOfflineEngine());
-        }
     }
 }

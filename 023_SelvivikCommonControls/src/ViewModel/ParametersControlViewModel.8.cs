@@ -328,30 +328,5 @@ namespace Selvivik.CommonControls.ViewModel
                 }
             }
         }
-
-        private async void Apply()
-        {
-            try
-            {
-                BusyModel.SetBusyIndicator(true, "Applying...");
-                Message = string.Empty;
-
-                // The two steps run one after the other. The refresh waits until applying has
-                // finished.
-                await Task.Run(() => ApplyParametersTask());
-                await Task.Run(() => RefreshAfterApply());
-            }
-            catch (Exception ex)
-            {
-                // async void cannot return errors to the caller, so every exception is logged
-                // here.
-                Logger4Net.WriteException(ex);
-            }
-            finally
-            {
-                // The busy indicator is always cleared, even on failure.
-                BusyModel.SetBusyIndicator(false);
-            }
-        }
     }
 }

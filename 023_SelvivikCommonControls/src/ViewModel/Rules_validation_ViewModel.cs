@@ -925,7 +925,7 @@ namespace Selvivik.CommonControls.ViewModel
                     }
 
 
-                    var query = DataCompareLib.Instance.CreateMainTable(this.WorksheetDatajob, ColumnCollection, Source_tab_Name, DataCompareModelType.SourceReport, this.Test_Plan.Id, this.Testcase.Id);
+                    var query = DataCompareLib.Instance.CreateMainTable(this.WorksheetDatajob, ColumnCollection, Source_tab_Name, this.Test_Plan.Id, this.Testcase.Id);
                     this.WorksheetDatajob.Source_Query_Builder = " Select \"" + string.Join("\",\"", query) + "\" from " + this.Source_tab_Name;
 
                     // isrename skips Get_Data and drops DataRulesControl, so the later
@@ -1326,7 +1326,7 @@ namespace Selvivik.CommonControls.ViewModel
                     this.WorksheetDatajob.Source_DataTable = dataTable;
                     this.WorksheetDatajob.Source_Table_Name = Source_tab_Name;
 
-                    var query = DataCompareLib.Instance.CreateMainTable(this.WorksheetDatajob, ColumnCollection, Source_tab_Name, DataCompareModelType.SourceReport, this.Test_Plan.Id, this.Testcase.Id);
+                    var query = DataCompareLib.Instance.CreateMainTable(this.WorksheetDatajob, ColumnCollection, Source_tab_Name, this.Test_Plan.Id, this.Testcase.Id);
                     // The column list is quoted and comma-joined. For example, columns A and B
                     // give ` Select "A","B" from T_7_12_Sales`.
                     this.WorksheetDatajob.Source_Query_Builder = " Select \"" + string.Join("\",\"", query) + "\" from " + Source_tab_Name;

@@ -23,7 +23,7 @@ namespace Selvivik.CommonControls.Model.Report
         /// value), and rows run in the order they are added. The table is cloned from
         /// model.Selenium_Scripts, so it takes that table's columns but none of its rows.
         /// </summary>
-        private DataTable GetSeleniumStepsForRun(BIModel model, string worksheetName, TableauInitializationParameters initParams)
+        internal DataTable GetSeleniumStepsForRun(BIModel model, string worksheetName, TableauInitializationParameters initParams)
         {
             // When the config flag is set, "%2F" and "%5C" in the name become "/" and "\" before
             // it is normalized. A missing setting key or a value that does not parse as a bool

@@ -26,7 +26,7 @@ namespace Selvivik.CommonControls.Model.Report
         /// </summary>
         /// <param name="model">The dataTable model.</param>
         /// <returns>a datatable containing all the selenium steps</returns>
-        private DataTable GetSeleniumStepsForRun(BIModel model)
+        internal DataTable GetSeleniumStepsForRun(BIModel model)
         {
             int rowsCount = Model.Settings.CompareRowsCount;
             // A setting of zero or less falls back to the configured MaxRowsCount. If that value

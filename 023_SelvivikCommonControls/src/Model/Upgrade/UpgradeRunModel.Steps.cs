@@ -13,7 +13,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
         /// parameters (its worksheet, the row limit, data set type, refresh and default filters)
         /// built as the view runs build them, then the steps for those parameters.
         /// </summary>
-        private DataTable GetSeleniumStepsForRun(BIModel model)
+        internal DataTable GetSeleniumStepsForRun(BIModel model)
         {
             int rowsCount = Settings.CompareRowsCount;
             if (rowsCount <= 0)

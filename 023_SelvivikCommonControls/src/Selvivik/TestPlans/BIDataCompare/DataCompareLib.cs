@@ -25,7 +25,7 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 
 namespace Selvivik.TestPlans.BIDataCompare
 {
-    public sealed class DataCompareLib : IDisposable
+    public sealed partial class DataCompareLib : IDisposable
     {
         private static readonly DataCompareLib instance = new DataCompareLib();
 
