@@ -550,7 +550,7 @@ namespace Selvivik.CommonControls.Model.Security
                 if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     var oldAccount = new OBIEEAccounts(Account_Name, Account_Name, Account_type.Account_Type.ToString(), Account_CUID, Account_ID);
-                    var inputDocument = await BIServiceContext.Instance.LoadAccountDetails(BIModel, oldAccount, Settings.TimeOut);
+                    var inputDocument = await BIServiceContext.Instance.Populate_OBIEE_Accounts_Async(BIModel, oldAccount, Settings.TimeOut);
                     outxml = CatalogAccounts(inputDocument);
                 }
                 else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)

@@ -491,7 +491,7 @@ namespace Selvivik.CommonControls.Model.Security
                     if (Settings.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         OBIEEAccounts accounts = new OBIEEAccounts(SecurityModel_Item.Account_Name, SecurityModel_Item.Account_Name, SecurityModel_Item.Account_type.Account_Type.ToString(), SecurityModel_Item.Account_CUID, SecurityModel_Item.Account_ID);
-                        OBIEEAccountsCollection res1 = await BIServiceContext.Instance.LoadAccountDetails(BIModel, accounts, Settings.TimeOut).ConfigureAwait(true);
+                        OBIEEAccountsCollection res1 = await BIServiceContext.Instance.Populate_OBIEE_Accounts_Async(BIModel, accounts, Settings.TimeOut).ConfigureAwait(true);
                         str = SecurityModel_Item.CatalogAccounts(res1);
                     }
                     else if (Settings.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)

@@ -61,8 +61,8 @@ namespace Selvivik.CommonControls.Model.Stress {
 					// cache.
 					switch (settings.SelectedPurgeModel.Id) {
 						case 2:
-							PurgeBIServerCache(settings, paramters);
-							PurgePresentationServicesCache(settings, paramters);
+							SetUserSession(settings, paramters);
+							ResetUserSession(settings, paramters);
 							break;
 						case 3:
 							RefreshBIServerCache(settings, paramters);

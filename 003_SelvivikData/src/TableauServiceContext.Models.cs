@@ -1,0 +1,31 @@
+using Selvivik.Entities;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Selvivik.Data
+{
+    public partial class TableauServiceContext
+    {
+        /// <summary>
+        /// The items at path (names joined by "/" or "|", from the connection's top level down)
+        /// whose model type is named objectType (any type when objectType is empty). Each level of
+        /// the path is read from the server; an empty list means the path was not found.
+        /// </summary>
+        public List<BIModel> FindItem(BIModel model, string path, string objectType)
+        {
+            string[] names = (path ?? string.Empty).Split(new[] { '/', '|' }, StringSplitOptions.RemoveEmptyEntries);
+            List<BIModel> level = GetBIModelChildren(model);
+            for (int i = 0; i < names.Length && level.Count > 0; i++)
+            {
+                List<BIModel> matches = level.Where(m => string.Equals(m.Name, names[i], StringComparison.OrdinalIgnoreCase)).ToList();
+                if (i == names.Length - 1)
+                {
+                    return matches.Where(m => string.IsNullOrEmpty(objectType) || string.Equals(m.ModelType.ToString(), objectType, StringComparison.OrdinalIgnoreCase)).ToList();
+                }
+                level = matches.SelectMany(m => GetBIModelChildren(m)).ToList();
+            }
+            return new List<BIModel>();
+        }
+    }
+}
