@@ -1,7 +1,9 @@
 using Selvivik.Entities;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace Selvivik.Data
 {
@@ -26,6 +28,23 @@ namespace Selvivik.Data
                 level = matches.SelectMany(m => GetBIModelChildren(m)).ToList();
             }
             return new List<BIModel>();
+        }
+
+        /// <summary>
+        /// Signs in to the report's site with the given connection (a copy: its session is
+        /// replaced) and, when that works, stores the time the sign-in took in the report's
+        /// tableauDurationToExclude, so the report's benchmark leaves the sign-in of its export out.
+        /// </summary>
+        public Task GetSessionDurationForSpecificReportAsync(BIModel model, dynamic report)
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            model.SessionId = CreateSessionIdwithSite(model);
+            stopwatch.Stop();
+            if (!string.IsNullOrEmpty(model.SessionId))
+            {
+                report.tableauDurationToExclude = stopwatch.Elapsed;
+            }
+            return Task.CompletedTask;
         }
     }
 }

@@ -19,13 +19,11 @@ namespace Rules
         public static event EventHandler Rules_Changed;
 
         private DBModel _connection;
-        private List<string> _selectedColumns;
         private string _tableName;
         private string _columnName;
         private string _columnType;
         private ObservableCollection<DBModel> _tableColumns;
         private string _schemaName;
-        private bool _isEdit;
         private int _ruleId;
         private int _testPlanId;
         private int _modelId;
@@ -34,7 +32,6 @@ namespace Rules
         public AddRules(DBModel connection, List<string> selectedColumns, string tableName, string columnName, string columnType, ObservableCollection<DBModel> tableColumns, string schemaName, bool isEdit, int ruleId, int testPlanId, int modelId, string sqlQuery)
         {
             InitializeComponent();
-            _selectedColumns = selectedColumns;
             _ruleId = ruleId;
             _modelId = modelId;
             _sqlQuery = sqlQuery;
@@ -56,7 +53,6 @@ namespace Rules
         public void UpdateRules(DBModel connection, bool isEdit, string tableName, string columnName, string columnType, ObservableCollection<DBModel> tableColumns, int testPlanId, string schemaName)
         {
             _connection = connection;
-            _isEdit = isEdit;
             _tableName = tableName;
             _columnName = columnName;
             _columnType = columnType;
