@@ -11,8 +11,8 @@ namespace Selvivik.Data
     {
         /// <summary>
         /// The items at path (names joined by "/" or "|", from the connection's top level down)
-        /// whose model type is named objectType (any type when objectType is empty). Each level of
-        /// the path is read from the server; an empty list means the path was not found.
+        /// whose model type or Type is named objectType (any type when objectType is empty).
+        /// Each level of the path is read from the server; an empty list means it was not found.
         /// </summary>
         public List<BIModel> FindItem(BIModel model, string path, string objectType)
         {
@@ -23,7 +23,7 @@ namespace Selvivik.Data
                 List<BIModel> matches = level.Where(m => string.Equals(m.Name, names[i], StringComparison.OrdinalIgnoreCase)).ToList();
                 if (i == names.Length - 1)
                 {
-                    return matches.Where(m => string.IsNullOrEmpty(objectType) || string.Equals(m.ModelType.ToString(), objectType, StringComparison.OrdinalIgnoreCase)).ToList();
+                    return matches.Where(m => string.IsNullOrEmpty(objectType) || string.Equals(m.ModelType.ToString(), objectType, StringComparison.OrdinalIgnoreCase) || string.Equals(m.Type, objectType, StringComparison.OrdinalIgnoreCase)).ToList();
                 }
                 level = matches.SelectMany(m => GetBIModelChildren(m)).ToList();
             }
