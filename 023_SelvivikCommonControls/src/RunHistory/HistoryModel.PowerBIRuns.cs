@@ -125,15 +125,14 @@ namespace Selvivik.CommonControls.RunHistory
                 {
                     record.EndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(value));
                 }
-                value = row["BENCHMARK_STARTTIME"];
-                if (value != DBNull.Value)
+                // The benchmark times are read only where the run table has them.
+                if (row.Table.Columns.Contains("BENCHMARK_STARTTIME") && row["BENCHMARK_STARTTIME"] != DBNull.Value)
                 {
-                    record.BenchmarkStartTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(value));
+                    record.BenchmarkStartTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(row["BENCHMARK_STARTTIME"]));
                 }
-                value = row["BENCHMARK_ENDTIME"];
-                if (value != DBNull.Value)
+                if (row.Table.Columns.Contains("BENCHMARK_ENDTIME") && row["BENCHMARK_ENDTIME"] != DBNull.Value)
                 {
-                    record.BenchmarkEndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(value));
+                    record.BenchmarkEndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(row["BENCHMARK_ENDTIME"]));
                 }
                 record.Message = row["MESSAGE"].ToString();
                 try
