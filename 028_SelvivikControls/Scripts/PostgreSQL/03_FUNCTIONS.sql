@@ -478,7 +478,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.parameters AS parameters, t.parameters_temp AS parameters_temp FROM t_web_response_detail t WHERE (v_testplanid IS NULL OR t.testplanid = v_testplanid) AND (v_testplanrunid IS NULL OR t.testplanrunid = v_testplanrunid);
+  OPEN cur FOR SELECT t.* FROM t_web_response_detail t WHERE (v_testplanid IS NULL OR t.testplanid = v_testplanid) AND (v_testplanrunid IS NULL OR t.testplanrunid = v_testplanrunid);
   RETURN cur;
 END;
 $$;
@@ -2077,6 +2077,14 @@ LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
   INSERT INTO t_testplan_run_user (id, testplan_id, testplan_runid, start_time, end_time, time_diff, user_count, avgresp_time, run_id, response_count) VALUES (COALESCE(NULLIF(v_id,0),nextval(pg_get_serial_sequence('t_testplan_run_user','id'))), v_testplan_id, v_testplan_runid, v_start_time, v_end_time, v_time_diff, v_user_count, v_avgresp_time, v_run_id, v_response_count);
+END;
+$$;
+-- DDL for Function INSERT_T_WEB_RESPONSE_DETAILS
+CREATE OR REPLACE FUNCTION insert_t_web_response_details(v_testplanid integer, v_testcaseid integer, v_testplanrunid integer, v_runid integer, v_requesttype text, v_pagename text, v_username text, v_statuscode text, v_contentlength bigint, v_ignoretime double precision, v_totaltime double precision, v_usercount integer, v_runtime double precision, v_pageid integer, v_page_model_type integer, v_bi_soft_type integer, v_starttime timestamp, v_endtime timestamp, v_runstarttime timestamp, v_format text, v_parameters bytea, OUT v_id integer)
+LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+BEGIN
+  INSERT INTO t_web_response_detail (testplanid, testcaseid, testplanrunid, runid, requesttype, pagename, username, statuscode, contentlength, ignoretime, totaltime, usercount, runtime, pageid, page_model_type, bi_soft_type, starttime, endtime, runstarttime, format, parameters) VALUES (v_testplanid, v_testcaseid, v_testplanrunid, v_runid, v_requesttype, v_pagename, v_username, v_statuscode, v_contentlength, v_ignoretime, v_totaltime, v_usercount, v_runtime, v_pageid, v_page_model_type, v_bi_soft_type, v_starttime, v_endtime, v_runstarttime, v_format, v_parameters) RETURNING id INTO v_id;
 END;
 $$;
 -- DDL for Function INSERT_UPDATE_CATALOG_VIEW_COLUMNS
