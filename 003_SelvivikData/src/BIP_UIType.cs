@@ -13,7 +13,14 @@ namespace Selvivik.Data
         List,
         dateRange_DateRange,
         selectmany_SelectMany,
-        string_String
+        string_String,
+        StrictList,
+        Calendar,
+        MULTISELECT,
+        MULTISELECTLOV,
+        Choice,
+        Box,
+        CheckBox
     };
 
 }

@@ -14,6 +14,8 @@ namespace Selvivik.Data
         apiResponse,
         foreachRowAdHoc,
         Headers,
-        Steps
+        Steps,
+        ColumnIndex,
+        Get
     }
 }

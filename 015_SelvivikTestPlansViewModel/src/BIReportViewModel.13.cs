@@ -143,7 +143,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 {
                                     if (model.ModelType == BIModelType.FullClient || model.ModelType == BIModelType.WebIntelligence_Connection)
                                     {
-                                        if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                                        if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                         {
                                             string promptDefaultString = item.Prompt_DefaultValues_URL;
 
@@ -430,7 +430,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         if (model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS
                             && (model.ModelType == BIModelType.FullClient || model.ModelType == BIModelType.WebIntelligence_Connection)
-                            && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                            && model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                         {
                             if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISS"))
                             {
@@ -639,7 +639,7 @@ namespace Selvivik.TestPlans.ViewModel
                             string[] promptValueArray2 = newNameValuePair.Parameter_Value.Split(promptTypeArray2, StringSplitOptions.RemoveEmptyEntries);
                             // This default attribute type stays in place when the value has no
                             // "#-#" piece.
-                            newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.value.ToString()).FirstOrDefault();
+                            newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Value.ToString()).FirstOrDefault();
                             if (promptValueArray2.Length >= 1)
                             {
                                 SAPCrystalAttributeType att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), promptValueArray2[0].ToString(), true);

@@ -93,14 +93,14 @@ namespace Selvivik.TestPlans.ViewModel
                                 ObservableCollection<TableauFilter> tableauFilters = new ObservableCollection<TableauFilter>();
                                 if (Settings.CompareFilters)
                                 {
-                                    if (r.Compare_Filters(ref tableauFilters) == RunStatus.FAILED)
+                                    if (r.Compare_Filters(ref tableauFilters) == RunStatus.Failed)
                                     {
                                         r.final_runStatus = EStatus.Fail;
                                     }
                                 }
                                 if (Settings.CompareAppliedfilters)
                                 {
-                                    if (r.Compare_Filters(ref tableauFilters, false) == RunStatus.FAILED)
+                                    if (r.Compare_Filters(ref tableauFilters, false) == RunStatus.Failed)
                                     {
                                         r.final_runStatus = EStatus.Fail;
                                     }

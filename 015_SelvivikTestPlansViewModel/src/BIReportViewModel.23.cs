@@ -150,7 +150,7 @@ namespace Selvivik.TestPlans.ViewModel
 					ApplicationDispatcher.Instance.Dispatch(() =>
 					{
 						reportModel.REPORTXML_BENCHMARK_STATUS = EStatus.Running;
-						reportModel.final_status = EStatus.NOTRUN;
+						reportModel.final_status = EStatus.NotRun;
 					});
 					reportModel.Settings = Settings;
 					reportModel.IsDirty = true;

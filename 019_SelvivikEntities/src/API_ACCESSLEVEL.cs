@@ -1,7 +1,7 @@
 namespace Selvivik.Entities
 {
     /// <summary>
-    /// None is 0 and the default. Full has the highest value, 5.
+    /// None is 0 and the default, Full is 5; later members are appended after it.
     /// </summary>
     public enum API_ACCESSLEVEL
     {
@@ -12,6 +12,10 @@ namespace Selvivik.Entities
         WebAPI,
         Full,
         SCHEMA,
-        SCRIPT_RECORDING
+        SCRIPT_RECORDING,
+        PixelPerfect,
+        SQLViews,
+        DataAPI,
+        WebDataConnector
     }
 }

@@ -98,6 +98,24 @@ namespace Selvivik.Entities
         SeleniumBrowserWithoutSiteMinder,
         Selenium_Generic,
         SingleSignOn,
-        Tableau_REST_API
+        Tableau_REST_API,
+        [Description("OKTA")]
+        OKTA,
+        [Description("AZURE SSO")]
+        AZURE_SSO,
+        [Description("Service Principal")]
+        ServicePrincipal,
+        [Description("SSO MSAL")]
+        SSO_MSAL,
+        [Description("Form Based")]
+        FormBased,
+        [Description("Selenium Local")]
+        Selenium_Local,
+        [Description("HYBRID CON")]
+        HYBRID_CON,
+        [Description("API WITH Cookie")]
+        API_WITH_Cookie,
+        [Description("SELENIUM WEB EMULATION")]
+        SELENIUM_WEB_EMULATION
     }
 }

@@ -20,6 +20,12 @@ namespace Selvivik.Entities
         SelfService = 6,
         CMC = 7,
         MSTR_9 = 8,
-        OBIEE12c_v2 = 9
+        OBIEE12c_v2 = 9,
+        [Description("V1")]
+        V1 = 10,
+        [Description("BO11G")]
+        BO11G = 11,
+        [Description("BIP4X")]
+        BIP4X = 12
     }
 }

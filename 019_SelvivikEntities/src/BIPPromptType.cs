@@ -12,6 +12,18 @@ namespace Selvivik.Entities
         [Description("Menu")]
         Menu,
         [Description("Text")]
-        Text
+        Text,
+        [Description("Multiple Selection")]
+        MultipleSelection,
+        [Description("Value")]
+        Value,
+        [Description("Default Value")]
+        DefaultValue,
+        [Description("Boolean")]
+        Boolean,
+        [Description("String")]
+        String,
+        [Description("Number")]
+        Number
     }
 }

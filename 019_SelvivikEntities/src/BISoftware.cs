@@ -41,6 +41,62 @@ namespace Selvivik.Entities
         None,
         QlikView,
         SSRS_SOAP_5_5,
-        msreports
+        msreports,
+        [Description("SQLServer")]
+        SQLServer,
+        [Description("PMD")]
+        PMD,
+        [Description("BIPlatform")]
+        BIPlatform,
+        [Description("Windows Client")]
+        Windows_Client,
+        [Description("Postgre SQL")]
+        PostgreSQL,
+        [Description("MYSQL")]
+        MYSQL,
+        [Description("Dremio")]
+        Dremio,
+        [Description("Oracle")]
+        Oracle,
+        [Description("AWSRed Shift")]
+        AWSRedShift,
+        [Description("Azure Synapse")]
+        AzureSynapse,
+        [Description("Sap BW")]
+        SapBW,
+        [Description("DOMO")]
+        DOMO,
+        [Description("SAC")]
+        SAC,
+        [Description("SFA")]
+        SFA,
+        [Description("FOLDER")]
+        FOLDER,
+        [Description("Server")]
+        Server,
+        [Description("MSPRS Reports")]
+        MSPRS_Reports,
+        [Description("Web Page BI")]
+        WebPageBI,
+        [Description("MSMS Reports")]
+        MSMS_Reports,
+        [Description("Bi Server")]
+        BiServer,
+        [Description("CSV")]
+        CSV,
+        [Description("SSAS")]
+        SSAS,
+        [Description("SAP Fiori Design")]
+        SAP_FioriDesign,
+        [Description("Unspecified")]
+        Unspecified,
+        [Description("Custom")]
+        Custom,
+        [Description("Infomatica")]
+        Infomatica,
+        [Description("Alyx Classic")]
+        AlyxClassic,
+        [Description("SAPHANA")]
+        SAPHANA
     }
 }

@@ -13,6 +13,11 @@ namespace Selvivik.Entities
         Instance_bootstrap,
         both,
         PDFData,
-        Offline_Data
+        Offline_Data,
+        Excel,
+        Tableau_API,
+        VIZ,
+        View,
+        Views
     }
 }

@@ -14,7 +14,69 @@ namespace Selvivik.Entities
         ReportToQuery,
         [Description("Report To ETL Validator")]
         ReportToETL,
-        RULE_BASED_TABLE
+        RULE_BASED_TABLE,
+        [Description("Data")]
+        Data,
+        [Description("BI")]
+        BI,
+        [Description("DB")]
+        DB,
+        [Description("RDF")]
+        RDF,
+        [Description("PBI")]
+        PBI,
+        [Description("BI Report")]
+        BI_Report,
+        [Description("Db Big Data Self Join")]
+        Db_BigDataSelfJoin,
+        [Description("BIModel")]
+        BIModel,
+        [Description("Table View")]
+        TableView,
+        [Description("ETL COMPARE")]
+        ETL_COMPARE,
+        [Description("Query")]
+        Query,
+        [Description("DATASET")]
+        DATASET,
+        [Description("BITo Report")]
+        BIToReport,
+        [Description("QUERY PAIRS")]
+        QUERY_PAIRS,
+        [Description("REPORT AND DATASET PAIRS")]
+        REPORT_AND_DATASET_PAIRS,
+        [Description("REPORT BI QUERYBUILDER")]
+        REPORT_BI_QUERYBUILDER,
+        [Description("REPORT JDBC QUERYBUILDER")]
+        REPORT_JDBC_QUERYBUILDER,
+        [Description("REPORT ODBC QUERYBUILDER")]
+        REPORT_ODBC_QUERYBUILDER,
+        [Description("Report")]
+        Report,
+        [Description("File Query")]
+        FileQuery,
+        [Description("ETLValidator")]
+        ETLValidator,
+        [Description("DBto DBCompare")]
+        DBtoDBCompare,
+        [Description("Data Compare")]
+        DataCompare,
+        [Description("Same DBCompare")]
+        SameDBCompare,
+        [Description("Enterprise ETL")]
+        Enterprise_ETL,
+        [Description("File To File")]
+        File_To_File,
+        [Description("Tableau")]
+        Tableau,
+        [Description("Power BI")]
+        PowerBI,
+        [Description("Db To Db")]
+        Db_To_Db,
+        [Description("Hybrid Comparison")]
+        Hybrid_Comparison,
+        [Description("Visual Comparison")]
+        Visual_Comparison
 
     }
 }

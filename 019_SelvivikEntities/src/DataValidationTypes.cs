@@ -12,7 +12,17 @@ namespace Selvivik.Entities
         VALUES,
         [Description("CHECKSUM")]
         CHECKSUM,
-        DATARULE
+        DATARULE,
+        [Description("None")]
+        None,
+        [Description("Compare Whole Data")]
+        CompareWholeData,
+        [Description("multiple Report Compare")]
+        multipleReportCompare,
+        [Description("Other")]
+        Other,
+        [Description("Both")]
+        Both
 
 
     }

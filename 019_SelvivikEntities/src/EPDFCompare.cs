@@ -12,6 +12,8 @@ namespace Selvivik.Entities
         [Description("Text")]
         Text,
         [Description("Appearance")]
-        Appearance
+        Appearance,
+        [Description("Y PDF")]
+        Y_PDF
     }
 }

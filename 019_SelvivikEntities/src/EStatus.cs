@@ -42,6 +42,74 @@ namespace Selvivik.Entities
         [Description("Success")]
         Success = 15,
         [Description("Not Required")]
-        NotRequired = 16
+        NotRequired = 16,
+        [Description("Waiting")]
+        Waiting = 17,
+        [Description("NA")]
+        NA = 18,
+        [Description("Skip")]
+        Skip = 19,
+        [Description("Cancelled")]
+        Cancelled = 20,
+        [Description("Aborted")]
+        Aborted = 21,
+        [Description("Completed")]
+        Completed = 22,
+        [Description("Empty")]
+        Empty = 23,
+        [Description("Queued")]
+        Queued = 24,
+        [Description("Success With Differences")]
+        SuccessWithDifferences = 25,
+        [Description("Warning With Differences")]
+        WarningWithDifferences = 26,
+        [Description("Modified")]
+        Modified = 27,
+        [Description("Started")]
+        Started = 28,
+        [Description("Other")]
+        Other = 29,
+        [Description("Loading")]
+        Loading = 30,
+        [Description("Not Run")]
+        NotRun = 31,
+        [Description("Key Not Unique")]
+        KeyNotUnique = 32,
+        [Description("Definition Changes")]
+        DefinitionChanges = 33,
+        [Description("Not Started")]
+        NotStarted = 34,
+        [Description("Unknown")]
+        Unknown = 35,
+        [Description("Saved")]
+        Saved = 36,
+        [Description("Scheduled")]
+        Scheduled = 37,
+        [Description("FAILWARNING")]
+        FAILWARNING = 38,
+        [Description("Ready")]
+        Ready = 39,
+        [Description("UNSELECTED")]
+        UNSELECTED = 40,
+        [Description("INTERRUPTED")]
+        INTERRUPTED = 41,
+        [Description("Validation Warning")]
+        ValidationWarning = 42,
+        [Description("Validation Failure")]
+        ValidationFailure = 43,
+        [Description("Validation Success")]
+        ValidationSuccess = 44,
+        [Description("Error Query Data Sql Exception")]
+        Error_QueryData_Sql_Exception = 45,
+        [Description("Missing")]
+        Missing = 46,
+        [Description("Additional")]
+        Additional = 47,
+        [Description("Creating")]
+        Creating = 48,
+        [Description("CREATE ERROR")]
+        CREATE_ERROR = 49,
+        [Description("No Access")]
+        NoAccess = 50
     }
 }

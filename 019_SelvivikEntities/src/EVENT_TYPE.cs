@@ -16,6 +16,10 @@ namespace Selvivik.Entities
         [Description("Create")]
         Create = 3,
         [Description("Run")]
-        Run = 4
+        Run = 4,
+        [Description("RUN FINISHED")]
+        RUN_FINISHED = 5,
+        [Description("QUEUE")]
+        QUEUE = 6
     }
 }

@@ -35,7 +35,25 @@ namespace Selvivik.Entities
         Null,
         INTEGER,
         STRINGBOOL,
-        unKnown
+        unKnown,
+        [Description("Value")]
+        Value,
+        [Description("Query")]
+        Query,
+        [Description("LOV")]
+        LOV,
+        [Description("Parameter")]
+        Parameter,
+        [Description("NA")]
+        NA,
+        [Description("Range Value")]
+        RangeValue,
+        [Description("Type")]
+        Type,
+        [Description("Parameter Attribute Value")]
+        ParameterAttributeValue,
+        [Description("Prompt")]
+        Prompt
     }
     #endregion
 
@@ -54,7 +72,63 @@ namespace Selvivik.Entities
         ParameterFieldRangeValue, [Description("ParameterFieldDiscreteRangeValue")]
         ParameterFieldDiscreteRangeValue,
         DISCRETE,
-        MultiRangeValue
+        MultiRangeValue,
+        [Description("SELECTION")]
+        SELECTION,
+        [Description("Value")]
+        Value,
+        [Description("Optional Promt")]
+        OptionalPromt,
+        [Description("Descriptive Text")]
+        DescriptiveText,
+        [Description("Allow Custom Values")]
+        AllowCustomValues,
+        [Description("Allow Multiple Values")]
+        AllowMultipleValues,
+        [Description("Allow Range Values")]
+        AllowRangeValues,
+        [Description("List Of Values")]
+        ListOfValues,
+        [Description("STRINGBOX")]
+        STRINGBOX,
+        [Description("MENU")]
+        MENU,
+        [Description("DATEBOX")]
+        DATEBOX,
+        [Description("BOX")]
+        BOX,
+        [Description("LIST")]
+        LIST,
+        [Description("BETWEEN")]
+        BETWEEN,
+        [Description("BValue")]
+        BValue,
+        [Description("Approx Value")]
+        ApproxValue,
+        [Description("Line")]
+        Line,
+        [Description("Multiple Value Restriction")]
+        MultipleValueRestriction,
+        [Description("Text")]
+        Text,
+        [Description("Value Picker")]
+        Value_Picker,
+        [Description("Refresh")]
+        Refresh,
+        [Description("Optional")]
+        Optional,
+        [Description("String")]
+        String,
+        [Description("Number")]
+        Number,
+        [Description("Date")]
+        Date,
+        [Description("Crystal Table")]
+        CrystalTable,
+        [Description("Bool")]
+        Bool,
+        [Description("Variable")]
+        Variable
     }
     #endregion
 
@@ -77,7 +151,13 @@ namespace Selvivik.Entities
         SDK_Java,
         WebApi,
         SOAP,
-        WSDL
+        WSDL,
+        Xi31_XiR2,
+        JavaAddIn,
+        AWS,
+        JS_SDK,
+        Windows,
+        SAPBI2020
     }
     #endregion
 
@@ -242,7 +322,9 @@ namespace Selvivik.Entities
         SQLITE64 = 30,
         SQLITETEMPL = 31,
         Sybase = 25,
-        TERADATA = 24
+        TERADATA = 24,
+        SQLLITE = 32,
+        IBMDB2 = 33
     }
     #endregion
 
@@ -283,7 +365,8 @@ namespace Selvivik.Entities
         CSV = 23,
         File = 32,
         GENERIC_JDBC = 27,
-        TERADATA = 24
+        TERADATA = 24,
+        Google = 33
     }
     #endregion    
 
@@ -396,7 +479,14 @@ namespace Selvivik.Entities
         Update,
         Remove,
         Get,
-        Save
+        Save,
+        Run,
+        NotModified,
+        TestPlanCreated,
+        TestPlanUpdated,
+        SAVE_TP,
+        CHANGE_TP,
+        Test_Plan_detail
     }
     #endregion
 

@@ -10,6 +10,9 @@ namespace Selvivik.Entities
         WebPromptTypeElements = 2,
         WebPromptTypeExpression = 3,
         WebPromptTypeObjects = 4,
-        WebPromptTypeDimty = 5      
+        WebPromptTypeDimty = 5,
+        STRING = 6,
+        Constant_List = 7,
+        EnumWebPrompt_Value = 8      
     }
 }

@@ -17,7 +17,13 @@ namespace Selvivik.Entities
             [Description("Failures Only")]
             FailuresOnly,
             SubscriptionType,
-            NotificationType
+            NotificationType,
+            [Description("Subscribed")]
+            Subscribed,
+            [Description("Unsubscribed")]
+            Unsubscribed,
+            [Description("Avaliable")]
+            Avaliable
         };
 
         /// <summary>

@@ -12,6 +12,11 @@ namespace Selvivik.Entities
         RELATIVEDATE,
         TOPN,
         TUPLE,
-        RELATIVETIME
+        RELATIVETIME,
+        CompareCSV,
+        ExportToPDF,
+        ExportToPPT,
+        ValidatePageTitles,
+        ValidateVisualTitles
     }
 }

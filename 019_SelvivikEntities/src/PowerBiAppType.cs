@@ -25,7 +25,15 @@ namespace Selvivik.Entities
         EmbedBasic,
         ON_PREMIUM,
         Private,
-        open
+        open,
+        [Description("Work Space")]
+        WorkSpace,
+        [Description("PBI Desktop")]
+        PBI_Desktop,
+        [Description("App Owns Data")]
+        App_Owns_Data,
+        [Description("BIModel App")]
+        BIModelApp
 
     }
     /// <summary>

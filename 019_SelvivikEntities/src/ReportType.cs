@@ -7,6 +7,11 @@ namespace Selvivik.Entities
     {
         NewReport,
         NewReportWithQuery,
-        SavedReport
+        SavedReport,
+        Informational,
+        Scorecard,
+        Tableau,
+        SOURCE_REPORT,
+        TARGET_REPORT
     }
 }

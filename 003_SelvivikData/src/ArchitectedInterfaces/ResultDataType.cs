@@ -29,6 +29,8 @@ namespace Selvivik.ArchitectedInterfaces
         LoadTestRawData,
         Store_In_CSV,
         DB_Table,
-        DB_Table_With_Web_Page
+        DB_Table_With_Web_Page,
+        SummaryData,
+        FullData
     }
 }

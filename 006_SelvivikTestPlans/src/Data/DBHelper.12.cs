@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.Data
                             if (runModel != null)
                             {
                                 runModel.RunUser = runHistory.RunUser;
-                                if (runModel.ModelType == BIModelType.REPORTS)
+                                if (runModel.ModelType == BIModelType.Reports)
                                 {
                                     // REPORTS rows start a new branch directly under the root.
                                     // Each one is wrapped in its own collection.

@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.Data
                                 catch { model1.IgnoreDataDifferences = false; }
 
                                 try { model1.ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), row["MODEL_TYPE"].ToString()); }
-                                catch { model1.ModelType = BIModelType.POWERBI; }
+                                catch { model1.ModelType = BIModelType.PowerBI; }
 
                                 // Connection lookup failures leave UserCollection and BIModel
                                 // unset but still keep the row.

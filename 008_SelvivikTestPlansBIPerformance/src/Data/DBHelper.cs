@@ -658,7 +658,7 @@ namespace Selvivik.TestPlans.BIPerformance.Data
                     int totalTC = results.Count;
                     int warningTC = results.Where(r => r.RunStatus == EStatus.Warning || r.RunStatus == EStatus.WarningWithDifferences).Count();
                     int errorTC = results.Where(r => r.RunStatus == EStatus.Error).Count();
-                    int timedout = results.Where(r => r.RunStatus == EStatus.TimeOut).Count();
+                    int timedout = results.Where(r => r.RunStatus == EStatus.TimedOut).Count();
                     EStatus overAllStatus = EStatus.None;
                     // With an empty results list, totalTC and successCount are both 0, so the run
                     // is recorded as Success.
@@ -676,7 +676,7 @@ namespace Selvivik.TestPlans.BIPerformance.Data
                     }
                     else if (errorTC == 0 && warningTC == 0 && timedout > 0)
                     {
-                        overAllStatus = EStatus.TimeOut;
+                        overAllStatus = EStatus.TimedOut;
                     }
                     cmd.SetParameter("V_TOTAL_TC", totalTC);
                     cmd.SetParameter("V_SUCCESS_TC", successCount);

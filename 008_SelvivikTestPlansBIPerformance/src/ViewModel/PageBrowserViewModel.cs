@@ -467,7 +467,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // portalpath and parameters
                 if (!string.IsNullOrEmpty(model.SAP_REPORT_CUID))
                 {
-                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Bi4)
+                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAP4X)
                     {
                         url += "sIDType=CUID&iDocID=" + Uri.EscapeDataString(model.SAP_REPORT_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
@@ -489,7 +489,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         reportid = reportid + "_" + splits2[1];
                     }
 
-                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Bi4)
+                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAP4X)
                     {
                         url += "iDocID=" + reportid + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }

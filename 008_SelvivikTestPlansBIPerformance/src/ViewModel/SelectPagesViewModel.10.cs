@@ -243,7 +243,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             // empty-item check.
                             if (!ProcessYesOption)
                             {
-                                if (SelectedBIModel.BIModelType == BIModelType.CR || SelectedBIModel.BIModelType == BIModelType.WEBI)
+                                if (SelectedBIModel.BIModelType == BIModelType.CrystalReport || SelectedBIModel.BIModelType == BIModelType.WebI)
                                 {
                                     string[] docId_arry = { item };
                                     if (!SAPBOServiceContext.Instance.CheckSAPObjectExists(SelectedBIModel, docId_arry, ref mapped_docs))
@@ -256,7 +256,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 continue;
                             }
 
-                            if (SelectedBIModel.BIModelType == BIModelType.CR || SelectedBIModel.BIModelType == BIModelType.WEBI)
+                            if (SelectedBIModel.BIModelType == BIModelType.CrystalReport || SelectedBIModel.BIModelType == BIModelType.WebI)
                             {                                
                                 // One entry is built for every field of the row, not just the id
                                 // column. A row with three fields, for example, yields three
@@ -286,7 +286,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     {
                                         performanceModel.PagePath = performanceModel.PagePath + "_" + temp_[1];
                                     }
-                                    performanceModel.Model_type = BIModelType.CR;
+                                    performanceModel.Model_type = BIModelType.CrystalReport;
                                     performanceModel.BIModel = BIModel;
 
                                     performanceModel.PageName = SAPBOServiceContext.Instance.GetReportName(performanceModel.BIModel, performanceModel.SAP_REPORT_CUID);
@@ -299,7 +299,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     }
                                     catch
                                     {
-                                        performanceModel.Model_type = BIModelType.CR;
+                                        performanceModel.Model_type = BIModelType.CrystalReport;
                                     }
                                     string path = "";
                                     // When R_PATH has no part after "--", indexing [1] throws and
@@ -312,7 +312,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     }
                                     try
                                     {
-                                        if (performanceModel.Model_type == BIModelType.CR)
+                                        if (performanceModel.Model_type == BIModelType.CrystalReport)
                                         {
                                             // For CR entries the page name is replaced by the last
                                             // segment of the path, split on either kind of slash.
@@ -335,14 +335,14 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     reportBindingCollection.Add(performanceModel);
                                 }
                             }
-                            else if (SelectedBIModel.Model_type == BIModelType.COGNOS ||
+                            else if (SelectedBIModel.Model_type == BIModelType.Cognos ||
                             SelectedBIModel.Model_type == BIModelType.WEBFOCUS || SelectedBIModel.BIModelCategory == BIModelCategory.POWERBI_REPORTSERVER ||
-                            SelectedBIModel.Model_type == BIModelType.POWERBI_REPORT_SERVER || SelectedBIModel.Model_type == BIModelType.LOOKERSTUDIO || SelectedBIModel.BIModelCategory == BIModelCategory.LOOKERSTUDIO || SelectedBIModel.BIModelCategory == BIModelCategory.POWERBI_REPORTSERVER)
+                            SelectedBIModel.Model_type == BIModelType.PowerBIReportServer || SelectedBIModel.Model_type == BIModelType.LOOKERSTUDIO || SelectedBIModel.BIModelCategory == BIModelCategory.LOOKERSTUDIO || SelectedBIModel.BIModelCategory == BIModelCategory.POWERBI_REPORTSERVER)
                             {
                                 PerformanceModel reportModel = new PerformanceModel();
                                 reportModel.PagePath = item;
                                 reportModel.SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(BIModel, item);
-                                reportModel.Model_type = BIModelType.CR;
+                                reportModel.Model_type = BIModelType.CrystalReport;
                                 reportModel.PageName = CognosServiceContext.Instance.GetReportName(BIModel, item);
                                 reportModel.BIModel = BIModel;
                                 reportModel.Parameters = kvCollection.CognosParameters;
@@ -388,7 +388,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 catch { reportModel.SelectedFormat = reportModel.FormatCollection.Where(f => f.Equals(Settings.DefaultFormat)).FirstOrDefault(); }
                                 
                             }
-                            else if (SelectedBIModel.Model_type == BIModelType.TABLEAU)
+                            else if (SelectedBIModel.Model_type == BIModelType.Tableau)
                             {
                                 // Tableau rows are positional: project, workbook, site and content
                                 // URL are required, and the view name is optional. Fewer than four
@@ -483,7 +483,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     }
                                     catch
                                     {
-                                        reportModel.Model_type = BIModelType.CR;
+                                        reportModel.Model_type = BIModelType.CrystalReport;
                                     }
                                     try
                                     {
@@ -627,7 +627,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 documentID = documentID.Trim();
                                 // Power BI ids wrapped in square brackets are skipped without
                                 // validation.
-                                if (SelectedBIModel.BIModelType == BIModelType.POWERBI)
+                                if (SelectedBIModel.BIModelType == BIModelType.PowerBI)
                                 {
                                     //check Power BI mode []
                                     if ((documentID.StartsWith("[") && (documentID.EndsWith("]"))))
@@ -639,7 +639,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 String[] sql = new string[] { documentID };
                                 string errorMessage;
                                 bool isError = false;
-                                if (SelectedBIModel.BIModelType == BIModelType.TABLEAU)
+                                if (SelectedBIModel.BIModelType == BIModelType.Tableau)
                                     isError = !SelectedBIModel.ValiadteDocIDs(sql, out errorMessage);
                                 else
                                     isError = !SelectedBIModel.ValiadteDashBoardIDs(sql, out errorMessage);
@@ -677,7 +677,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             {
                                 // With report_type never set in this loop, Enum.Parse always
                                 // throws here, so dashboard entries are typed TABLEAU.
-                                reportModel.Model_type = BIModelType.TABLEAU;
+                                reportModel.Model_type = BIModelType.Tableau;
                             }
 
                             try

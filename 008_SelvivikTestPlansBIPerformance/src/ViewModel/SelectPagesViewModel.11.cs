@@ -204,7 +204,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             }
                                             catch
                                             {
-                                                importModel.Model_type = BIModelType.WEBI;
+                                                importModel.Model_type = BIModelType.WebI;
                                             }
                                             // The BIModel set in the initializer is replaced by
                                             // the first user in UserCollection with the same

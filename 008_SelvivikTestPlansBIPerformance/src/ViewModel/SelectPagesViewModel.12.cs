@@ -134,7 +134,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     {
                                         if ((model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net))
                                         {
-                                            if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                                            if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                             {
                                                 string defultValue = promptModel.Prompt_DefaultValues_URL;
                                                 // In the SDK form the prompt type text goes directly
@@ -321,7 +321,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         // then read back from it by key.
                         result_Parameters = model.Parameters;
                         string sessionErrorString = string.Empty;
-                        if (model.Model_type == BIModelType.MicroStrategyReport)
+                        if (model.Model_type == BIModelType.MICROSTRATEGYREPORT)
                             promptModelCollection = Selvivik.Data.MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model.BIModel, false, model.SAP_REPORT_CUID, ref sessionErrorString, true, result_Parameters);
                         else
                             promptModelCollection = Selvivik.Data.MicroStrategyServiceContext.Instance.GetMicroStrategyPromptsData(model.BIModel, true, model.SAP_REPORT_CUID, ref sessionErrorString, true, result_Parameters);
@@ -437,7 +437,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         {
                             if (model.Model_type == BIModelType.SAPBO_Webi_Wav || model.Model_type == BIModelType.SAPBO_Webi_Wav_Dot_Net)
                             {
-                                if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                                if (model.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                 {
                                     // SDK names carry a type prefix, compared without regard to
                                     // case: ISS selects SELECTION, ISM MULTIPLE and ISR RANGE.
@@ -651,7 +651,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             var temp_array_Values = newNameValuePair.Parameter_Value.Split(_splitterVal, StringSplitOptions.RemoveEmptyEntries);
                             // The attribute type is VALUE unless the value names another one
                             // before "#-#"; Enum.Parse ignores case here.
-                            newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.VALUE.ToString()).FirstOrDefault();
+                            newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Value.ToString()).FirstOrDefault();
                             if (temp_array_Values.Length >= 1)
                             {
                                 var att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), temp_array_Values[0].ToString(), true);

@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 // Plain reports, Webi and Crystal items produce no page here and return an empty
                 // collection.
-                if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Webi || model.ModelType == BIModelType.CrystalReport)
+                if (model.ModelType == BIModelType.Report || model.ModelType == BIModelType.WebI || model.ModelType == BIModelType.CrystalReport)
                 {
                     return infoCollection;
                 }
@@ -101,7 +101,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             info.PagePath += "--" + model.Parent_Paths;
                         }
 
-                        if (info.SelectedFormat.ToUpper().Equals("DATA") && info.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA && info.Model_type == BIModelType.Infoview_Publication)
+                        if (info.SelectedFormat.ToUpper().Equals("DATA") && info.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Java && info.Model_type == BIModelType.Infoview_Publication)
                         {
                             // Children are fetched only when none are loaded yet, so a repeat call
                             // does not fetch them again.

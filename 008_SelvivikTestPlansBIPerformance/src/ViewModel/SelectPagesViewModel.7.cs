@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
         private static void SetPendingStatus(PerformanceModel model)
         {
-            model.Status = EStatus.Pending;
+            model.Status = EStatus.Waiting;
         }
 
         /// <summary>

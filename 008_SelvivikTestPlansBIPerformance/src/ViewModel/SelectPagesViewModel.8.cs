@@ -257,7 +257,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// </summary>
         private static void MarkPending(PerformanceModel f)
         {
-            f.Status = EStatus.Pending;
+            f.Status = EStatus.Waiting;
         }
 
         /// <summary>

@@ -150,7 +150,7 @@ namespace Selvivik.TestPlans.Data
                                      // Differences are stored as UTF-8 text.
                                      string differencesData = Encoding.UTF8.GetString((byte[])DIFFERENCES_DATA);
                                      runModel.Catalogxml_DifferencesData = differencesData;
-                                     runModel.Catalogxml_run_status = EStatus.Differences;
+                                     runModel.Catalogxml_run_status = EStatus.Differences_Found;
                                  }
                                  else if (string.IsNullOrEmpty(DIFFERENCES_DATA.ToString()))
                                  {
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.Data
                                      {
                                          string perm_differencesData = Encoding.UTF8.GetString((byte[])PERM_DIFF_DATA);
                                          runModel.Permissions_DifferencesData = perm_differencesData;
-                                         runModel.Permissions_RunStatus = EStatus.Differences;
+                                         runModel.Permissions_RunStatus = EStatus.Differences_Found;
                                      }
                                      else if (string.IsNullOrEmpty(PERM_DIFF_DATA.ToString()))
                                      {
@@ -256,7 +256,7 @@ namespace Selvivik.TestPlans.Data
                                      {
                                          string audit_differencesData = Encoding.UTF8.GetString((byte[])AUDIT_DIFF_DATA);
                                          runModel.AuditData_differencesData = audit_differencesData;
-                                         runModel.AuditData_RunStatus = EStatus.Differences;
+                                         runModel.AuditData_RunStatus = EStatus.Differences_Found;
                                      }
                                      else if (string.IsNullOrEmpty(AUDIT_DIFF_DATA.ToString()))
                                      {

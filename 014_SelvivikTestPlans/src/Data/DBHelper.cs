@@ -145,7 +145,7 @@ namespace Selvivik.TestPlans.Data
 					var totCount = results.Count;
 					var failedCount = results.Where(r => r.final_Run_Status == EStatus.Fail || r.final_Run_Status == EStatus.DefinitionChanges).Count();
 					var errCount = results.Where(r => r.final_Run_Status == EStatus.Error).Count();
-					var timeout = results.Where(r => r.final_Run_Status == EStatus.Timeout).Count();
+					var timeout = results.Where(r => r.final_Run_Status == EStatus.TimedOut).Count();
 					jobCommand.SetParameter("V_TOTAL_TC", totCount);
 					jobCommand.SetParameter("V_SUCCESS_TC", successCount);
 					jobCommand.SetParameter("V_FAILED_TC", failedCount);
@@ -205,7 +205,7 @@ namespace Selvivik.TestPlans.Data
 					var totCount = results.Count;
 					var failedCount = results.Where(r => r.final_Run_Status == EStatus.Fail || r.final_Run_Status == EStatus.DefinitionChanges).Count();
 					var errCount = results.Where(r => r.final_Run_Status == EStatus.Error).Count();
-					var timeout = results.Where(r => r.final_Run_Status == EStatus.Timeout).Count();
+					var timeout = results.Where(r => r.final_Run_Status == EStatus.TimedOut).Count();
 					EStatus overAllRunStatus = EStatus.Unknown;
 
 					// Precedence when not every case passed: any error gives Error, else any
@@ -226,7 +226,7 @@ namespace Selvivik.TestPlans.Data
 					}
 					else if (errCount == 0 && failedCount == 0 && timeout > 0)
 					{
-						overAllRunStatus = EStatus.Timeout;
+						overAllRunStatus = EStatus.TimedOut;
 					}
 
 

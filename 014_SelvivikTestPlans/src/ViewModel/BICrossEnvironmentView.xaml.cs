@@ -109,8 +109,8 @@ namespace Selvivik.TestPlans.ViewModel
 
         private void RunCatalogView_ListNormal(EnvRunModel runModel, Catalog_View ve)
         {
-            ve.Regression_Status = RunStatus.IN_PROGRESS;
-            ve.Status = RunStatus.IN_PROGRESS;
+            ve.Regression_Status = RunStatus.InProgress;
+            ve.Status = RunStatus.InProgress;
             Is_BusyModel.SetBusyIndicator(true, " Running ...");
             if (BIConnectionOne.BI_Type.softwareType != BISoftware.QLIK && BIConnectionOne.BI_Type.softwareType != BISoftware.TABLEAU)
             {
@@ -321,26 +321,26 @@ namespace Selvivik.TestPlans.ViewModel
                 #endregion
                 if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                 {
-                    ve.Regression_Status = RunStatus.FAILED;
+                    ve.Regression_Status = RunStatus.Failed;
                 }
                 else
                 {
-                    ve.Regression_Status = RunStatus.PASSED;
+                    ve.Regression_Status = RunStatus.Passed;
                 }
                 ve.Result_Datatable = DT_Diff;
                 ve.Result_Data_Count = ve.Data_Diff_Cnt + ve.Only_In_Target_Cnt + ve.Only_In_Src_Cnt;
                 
-                if(ve.Regression_Status == RunStatus.FAILED)
+                if(ve.Regression_Status == RunStatus.Failed)
                 {
-                    ve.Status = RunStatus.FAILED;
-                    if (ve.Regression_Status == RunStatus.FAILED)
+                    ve.Status = RunStatus.Failed;
+                    if (ve.Regression_Status == RunStatus.Failed)
                     {
                         runModel.Message = runModel.Message + ve.ViewName + " Failed. ";
                     }
                 }
                 else
                 {
-                   ve.Status = RunStatus.PASSED;
+                   ve.Status = RunStatus.Passed;
                 }
 
 
@@ -377,7 +377,7 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     Is_BusyModel.SetBusyIndicator(true, " Running ...");
                     VisualRule_RunCollection visrun = new VisualRule_RunCollection();
-                    ve.RuleStatus = RunStatus.PASSED;
+                    ve.RuleStatus = RunStatus.Passed;
                     foreach (var rule in ve.CatalogRules.Where(r => r.IsSelected).ToList())
                     {
                         try
@@ -390,7 +390,7 @@ namespace Selvivik.TestPlans.ViewModel
                             rulerun.View_Name = ve.ViewName;
                             rulerun.Report_Name = runModel.Path_Name;
                             rulerun.View_Id = ve.ViewId;
-                            rulerun.Run_Status = EStatus.SCHEDULED;
+                            rulerun.Run_Status = EStatus.Scheduled;
                             rulerun.tp_Run_Id = RunId;
                             rulerun.Total_Count = 0;
                             rulerun.Good_Records_Count = 0;
@@ -442,12 +442,12 @@ namespace Selvivik.TestPlans.ViewModel
                                 rulerun.Good_Records_Count = rulerun.Total_Count - rulerun.Bad_Records_Count;
                                 if (rulerun.Bad_Records_Count > 0)
                                 {
-                                    ve.RuleStatus = RunStatus.FAILED;
+                                    ve.RuleStatus = RunStatus.Failed;
                                     rulerun.Run_Status = EStatus.Fail;
                                 }
                                 else
                                 {
-                                    rulerun.Run_Status = EStatus.SUCCESS;
+                                    rulerun.Run_Status = EStatus.Success;
                                 }
                                 rulerun.Bad_Records_Data = xmlString;
                             }
@@ -464,7 +464,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                                 else
                                 {
-                                    rulerun.Run_Status = EStatus.SUCCESS;
+                                    rulerun.Run_Status = EStatus.Success;
                                 }
                             }
                             visrun.Add(rulerun);
@@ -487,7 +487,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         else
                         {
-                            runModel.final_Run_Status = EStatus.SUCCESS;
+                            runModel.final_Run_Status = EStatus.Success;
                         }
                     }
                     else
@@ -586,11 +586,11 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                             {
-                                ve.Regression_Status = RunStatus.FAILED;
+                                ve.Regression_Status = RunStatus.Failed;
                             }
                             else
                             {
-                                ve.Regression_Status = RunStatus.PASSED;
+                                ve.Regression_Status = RunStatus.Passed;
                             }
                             ve.Result_Datatable = DT;
                             ve.Result_Data_Count = ve.Data_Diff_Cnt + ve.Only_In_Target_Cnt + ve.Only_In_Src_Cnt;
@@ -616,17 +616,17 @@ namespace Selvivik.TestPlans.ViewModel
                                 Logger4Net.Write(LogLevel.Error, "Result Query execution Failed. " + ve.Result_Query + "=>" + ex.Message);
                             }
                             #endregion
-                            if (ve.Regression_Status == RunStatus.FAILED)
+                            if (ve.Regression_Status == RunStatus.Failed)
                             {
-                                ve.Status = RunStatus.FAILED;
-                                if (ve.Regression_Status == RunStatus.FAILED)
+                                ve.Status = RunStatus.Failed;
+                                if (ve.Regression_Status == RunStatus.Failed)
                                 {
                                     runModel.Message = runModel.Message + ve.ViewName + " Failed. ";
                                 }
                             }
                             else
                             {
-                                ve.Status = RunStatus.PASSED;
+                                ve.Status = RunStatus.Passed;
                             }
                         }
                         catch (Exception e)
@@ -641,9 +641,9 @@ namespace Selvivik.TestPlans.ViewModel
                 if (BIConnectionOne.BI_Type.softwareType == BISoftware.QLIK)
                 {
                     var kk = runModel.View_List;
-                    if (kk.Where(p => p.Status.Equals(RunStatus.FAILED)).Count() == 0)
+                    if (kk.Where(p => p.Status.Equals(RunStatus.Failed)).Count() == 0)
                     {
-                        runModel.final_Run_Status = EStatus.SUCCESS;
+                        runModel.final_Run_Status = EStatus.Success;
                     }
                     else
                     {

@@ -77,7 +77,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                                             string result = reader.ReadToEnd();
 
-                                            model.Access = EStatus.Complete;
+                                            model.Access = EStatus.Completed;
                                             // A payload that starts with a DOCTYPE declaration is
                                             // taken as a page from the server rather than catalog
                                             // XML, so the object is marked as failed even though
@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.ViewModel
                                             }
                                             else
                                             {
-                                                model.Access = EStatus.Complete;
+                                                model.Access = EStatus.Completed;
                                                 model.CatalogXML_BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")?.ToString();
                                             }
                                         }
@@ -115,7 +115,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         // " folder" and "Folder" match as well.
                                         if (model.EnvObject.ObjectType.Trim().ToUpper() == "FOLDER")
                                         {
-                                            model.Access = EStatus.Complete;
+                                            model.Access = EStatus.Completed;
                                             model.CatalogXML_BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")?.ToString();
                                             model.Messages = "Cannot view data of this object type";
                                         }
@@ -130,12 +130,12 @@ namespace Selvivik.TestPlans.ViewModel
                                     {
                                         model.CatalogXML_BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")?.ToString();
                                         model.Messages = "Cannot view data of this object type";
-                                        model.Access = EStatus.Complete;
+                                        model.Access = EStatus.Completed;
                                     }
                                 }
                                 model.CatalogXML_BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217")?.ToString();
                                 model.IsDirty = true;
-                                model.final_Status = EStatus.Complete;
+                                model.final_Status = EStatus.Completed;
                                 model.BenchmarkEndTime = DateTime.Now;
                                 // Both times were set just above, so this check only protects the
                                 // Value reads. Example: a start of 10:00:00.000 and an end of
@@ -392,7 +392,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 ApplicationDispatcher.Instance.Dispatch(() => OnPropertyChanged(() => PreRunCollection));
                                 model.Permissions_BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217")?.ToString();
                                 model.IsDirty = true;
-                                model.final_Status = EStatus.Complete;
+                                model.final_Status = EStatus.Completed;
                                 model.BenchmarkEndTime = DateTime.Now;
                                 if (model.BenchmarkEndTime != null && model.BenchmarkStartTime != null)
                                 {

@@ -125,23 +125,23 @@ namespace Selvivik.TestPlans.ViewModel
                 // aborted.
                 if (isAborted)
                 {
-                    runModel.final_Run_Status = EStatus.B;
+                    runModel.final_Run_Status = EStatus.Aborted;
                 }
                 else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
                     if (runModel.View_List.Where((Catalog_View p) => p.Status.Equals(RunStatus.Aborted)).Count() > 0)
                     {
-                        runModel.final_Run_Status = EStatus.B;
+                        runModel.final_Run_Status = EStatus.Aborted;
                     }
                     else
                     {
                         if (runModel.View_List.Where((Catalog_View p) => p.Status.Equals(RunStatus.Failed)).Count() == 0)
                         {
-                            runModel.final_Run_Status = EStatus.S;
+                            runModel.final_Run_Status = EStatus.Success;
                         }
                         else
                         {
-                            runModel.final_Run_Status = EStatus.F;
+                            runModel.final_Run_Status = EStatus.Fail;
                         }
                     }
                 }

@@ -490,7 +490,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // The history row is saved as InProcess before any view runs, so that a
                     // failure can later mark it as Errored.
-                    await Selvivik.Lib.DBUpdateUtil.Save_TestPlan_Run_History_PrestoDB(runModel, TestPlan, EStatus.InProcess, Settings.Var_FlowVer);
+                    await Selvivik.Lib.DBUpdateUtil.Save_TestPlan_Run_History_PrestoDB(runModel, TestPlan, EStatus.Running, Settings.Var_FlowVer);
 
                     await RunCatalog_additonal(runModel);
 
@@ -541,7 +541,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }              
 
                 int run_count = 0;
-                run_count = runModel.View_List.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotRun).Count();
+                run_count = runModel.View_List.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotExecuted).Count();
                 // This polling task is started without being awaited, so the method does not wait
                 // for running views to finish.
                 System.Threading.Tasks.Task.Run(new Action(() =>
@@ -549,7 +549,7 @@ namespace Selvivik.TestPlans.ViewModel
                     while (run_count > 0)
                     {
                         System.Threading.Tasks.Task.Delay(5000).Wait();
-                        run_count = runModel.View_List.Where(r => (r.Is_Selected == true && r.Status == RunStatus.Running) || r.Status == RunStatus.NotRun).Count();
+                        run_count = runModel.View_List.Where(r => (r.Is_Selected == true && r.Status == RunStatus.Running) || r.Status == RunStatus.NotExecuted).Count();
                     }
                 }));
             }
@@ -560,7 +560,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.View_List.ToList().ForEach(f =>
                     {
-                        f.Status = RunStatus.Stopped;
+                        f.Status = RunStatus.Aborted;
                     });
                 }
                 catch (Exception ex1)
@@ -583,7 +583,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
-                    if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Stopped)).Count() > 0)
+                    if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Aborted)).Count() > 0)
                     {
                         runModel.final_Run_Status = EStatus.Stopped;
                     }
@@ -638,13 +638,13 @@ namespace Selvivik.TestPlans.ViewModel
                 }                
 
                 int run_count = 0;
-                run_count = runModel.View_List.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotRun).Count();
+                run_count = runModel.View_List.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotExecuted).Count();
                 System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     while (run_count > 0)
                     {
                         System.Threading.Tasks.Task.Delay(5000).Wait();
-                        run_count = runModel.View_List.Where(r => (r.Is_Selected == true) && (r.Status == RunStatus.Running || r.Status == RunStatus.NotRun)).Count();
+                        run_count = runModel.View_List.Where(r => (r.Is_Selected == true) && (r.Status == RunStatus.Running || r.Status == RunStatus.NotExecuted)).Count();
                     }
                 }));
             }
@@ -655,7 +655,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     runModel.View_List.ToList().ForEach(f =>
                     {
-                        f.Status = RunStatus.Stopped;
+                        f.Status = RunStatus.Aborted;
                     });
                 }
                 catch (Exception ex1)
@@ -679,7 +679,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else if (BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI || BIConnectionOne.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
-                    if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Stopped)).Count() > 0)
+                    if (runModel.View_List.Where(p => (p.Status).Equals(RunStatus.Aborted)).Count() > 0)
                     {
                         runModel.final_Run_Status = EStatus.Stopped;
                     }

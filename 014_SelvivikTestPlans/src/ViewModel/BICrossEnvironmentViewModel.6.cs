@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // Only server-sourced models have a path in the comma-separated folder
                     // selection; other model types leave it untouched.
-                    if (page.ModelType == BIModelType.WEBISERVER || page.ModelType == BIModelType.POWERBI_SERVER)
+                    if (page.ModelType == BIModelType.WEBISERVER || page.ModelType == BIModelType.PowerBIServer)
                     {
                         string[] separator = new string[] { ",", };
                         // Empty entries are dropped, so a trailing comma or doubled commas in the
@@ -298,12 +298,12 @@ namespace Selvivik.TestPlans.ViewModel
 
         private static bool IsVisualRunPending(VisualRule_Run p)
         {
-            return p.Run_Status == EStatus.PENDING;
+            return p.Run_Status == EStatus.Waiting;
         }
 
         private static bool IsVisualRulePending(VisualRule_Run p)
         {
-            return p.Run_Status == EStatus.PENDING;
+            return p.Run_Status == EStatus.Waiting;
         }
 
         private void SaveTcRuns()

@@ -108,11 +108,11 @@ namespace Selvivik.TestPlans.ViewModel
                 // Workspaces return here before the PowerBI check below, so that check only acts
                 // on datasets. This early return also skips the trailing-comma trim, which leaves
                 // a trailing comma on the selection.
-                if (model.ModelType == BIModelType.Workspace)
+                if (model.ModelType == BIModelType.WorkSpace)
                 {
                     return;
                 }
-                if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.DataSet)
+                if (model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.DataSet)
                 {
                     // For PowerBI datasets the busy indicator is cleared before dispatching,
                     // because the return leaves through the finally block but the dispatched view

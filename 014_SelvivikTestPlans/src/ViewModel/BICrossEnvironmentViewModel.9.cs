@@ -39,13 +39,13 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
             // Folder-like nodes return an empty collection without recursing. For Tableau, Server
             // and User nodes and for Power BI, Apps and MyWorkspace nodes count as containers too,
             // but the same node types on other platforms fall through.
-            if (model.ModelType == BIModelType.ReportFolder || model.ModelType == BIModelType.Folder ||
+            if (model.ModelType == BIModelType.ReportFoler || model.ModelType == BIModelType.Folder ||
                 model.ModelType == BIModelType.UserFolder || ((model.ModelType == BIModelType.Server || model.ModelType == BIModelType.User) && model.BI_Type.softwareType == BISoftware.TABLEAU)
                 || ((model.ModelType == BIModelType.Apps || model.ModelType == BIModelType.MyWorkspace) && model.BI_Type.softwareType == BISoftware.OBIEE))
             {
                 return collection;
             }
-            else if (model.ModelType == BIModelType.WebSite || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.Favorites || model.ModelType == BIModelType.ReportFolder)
+            else if (model.ModelType == BIModelType.WebSite || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.Favorites || model.ModelType == BIModelType.ReportFoler)
             {
                 return collection;
             }
@@ -219,13 +219,13 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
             else if (webModel.BiModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 runModel.Path = webModel.Path;
-                if (model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.SharedWithMe || model.ModelType == BIModelType.More)
+                if (model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.SharedWithMe || model.ModelType == BIModelType.More)
                 {
                     // Power BI grouping nodes get their type appended to the path, e.g. a
                     // Workspace at "/Sales" becomes "/Sales/Workspace".
                     runModel.Path = runModel.Path + "/" + model.ModelType.ToString();
                 }
-                if ((model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.SharedWithMe || model.ModelType == BIModelType.More)
+                if ((model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.SharedWithMe || model.ModelType == BIModelType.More)
                     && model.Children.Count == 0)
                 {
                     List<BIModel> models = new List<BIModel>();

@@ -786,7 +786,7 @@ namespace Selvivik.TestPlans.Data
                     // FAILED_TC.
                     var failed = results.Where(r => r.Status == EStatus.Fail || r.Status == EStatus.Warning).Count();
                     var error = results.Where(r => r.Status == EStatus.Error).Count();
-                    var timedout = results.Where(r => r.Status == EStatus.TimeOut).Count();
+                    var timedout = results.Where(r => r.Status == EStatus.TimedOut).Count();
 
                     command.SetParameter("V_TOTAL_TC", total);
                     command.SetParameter("V_SUCCESS_TC", success);
@@ -848,7 +848,7 @@ namespace Selvivik.TestPlans.Data
                     var total = results.Count;
                     var failed = results.Where(r => r.Status == EStatus.Fail || r.Status == EStatus.Warning).Count();
                     var error = results.Where(r => r.Status == EStatus.Error).Count();
-                    var timedout = results.Where(r => r.Status == EStatus.TimeOut).Count();
+                    var timedout = results.Where(r => r.Status == EStatus.TimedOut).Count();
 
                     // Precedence is all success, then any error, then failures, then timeouts. For
                     // example, 10 cases with 8 completed, 1 failed and 1 error give Error. Cases
@@ -869,7 +869,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (error == 0 && failed == 0 && timedout > 0)
                     {
-                        status = EStatus.TimeOut;
+                        status = EStatus.TimedOut;
                     }
 
                     command.SetParameter("V_TOTAL_TC", total);
@@ -1817,7 +1817,7 @@ namespace Selvivik.TestPlans.Data
                             }
                             else
                             {
-                                runModel.Differences = EStatus.Difference;
+                                runModel.Differences = EStatus.Differences_Found;
                             }
 
                             try

@@ -190,8 +190,8 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         // Both Webi model types share one editor per SDK; the SDK setting picks
                         // between the SDK and REST pages.
-                        bool isWebi = model.ModelType == BIModelType.SAPWebi || model.ModelType == BIModelType.SAPWebiReport;
-                        if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.Sdk)
+                        bool isWebi = model.ModelType == BIModelType.SAP_Webi || model.ModelType == BIModelType.SAPWebIReport;
+                        if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                         {
                             SAPPageParameters parameters = new SAPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;
@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.ViewModel
                             SAPRestPageParameters parameters = new SAPRestPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;
                         }
-                        else if (model.ModelType == BIModelType.SAPCrystal)
+                        else if (model.ModelType == BIModelType.SAP_Crystalreport)
                         {
                             SAPCrystalPageParameters parameters = new SAPCrystalPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;
@@ -218,7 +218,7 @@ namespace Selvivik.TestPlans.ViewModel
                         BIPPageParameters parameters = new BIPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                         window.Content = parameters;
                     }
-                    else if (software == BISoftware.SSRS)
+                    else if (software == BISoftware.msreports)
                     {
                         MSPageParameters parameters = new MSPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                         window.Height = 600;

@@ -112,7 +112,7 @@ namespace Selvivik.TestPlans.ViewModel
 								if ((prompt_found == false) && model.Is_New == true)
 								{
 									if ((model.ModelType == BIModelType.SAPBI_XLSX || model.ModelType == BIModelType.SAPBI_PDF)
-											&& (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.WebService))
+											&& (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.SBOP_WebServices))
 									{
 										string prompt_value = prompt4.Prompt_DefaultValues_URL;
 
@@ -406,7 +406,7 @@ namespace Selvivik.TestPlans.ViewModel
 							if ((model.ModelType == BIModelType.SAPBI_PDF)
 								|| (model.ModelType == BIModelType.SAPBI_XLSX))
 							{
-								if (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.WebService)
+								if (model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.SBOP_WebServices)
 								{
 									// This prefix test is case-insensitive. A name matching none
 									// of the three prefixes keeps its default type, but still

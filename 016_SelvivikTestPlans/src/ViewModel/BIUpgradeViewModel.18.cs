@@ -297,7 +297,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 reportModel_r.ConnectionTwoModel = this.BIConnectionTwo;
                                 var tModel = (BIModel)reportModel_r.ConnectionOneModel.Clone();
                                 tModel.Name = reportModel_r.Page;
-                                tModel.ModelType = BIModelType.TABLEAU_DATA;
+                                tModel.ModelType = BIModelType.TableauData;
                                 tModel.tableau_content_url = reportModel_r.ReportPath;
                                 tModel.Paths = reportModel_r.ReportPath;
                                 // The view id is the last non-empty path segment. For example,
@@ -329,7 +329,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 _model.Dashboard = reportModel_r.Dashboard;
                                 _model.Page = reportModel_r.Page;
                                 _model.Parameters = reportModel_r.Parameters;
-                                _model.ModelType = BIModelType.TABLEAU_DATA;
+                                _model.ModelType = BIModelType.TableauData;
                                 _model.tableau_content_url = reportModel_r.ReportPath;
                                 string[] views = _model.tableau_content_url.Split(new string[] { "//", "/" }, StringSplitOptions.RemoveEmptyEntries);
                                 if (views.Length > 0)

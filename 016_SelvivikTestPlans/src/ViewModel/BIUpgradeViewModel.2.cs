@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.ViewModel
         private static bool CheckBIModelType(BIModel w)
         {
             // Every model type except UNIVERSE passes.
-            return w.ModelType != BIModelType.UNIVERSE;
+            return w.ModelType != BIModelType.Universe;
         }
 
         /// <summary>

@@ -105,7 +105,7 @@ namespace Selvivik.TestPlans.ViewModel
                         await Verify(_collection.ToList(), false);
                         // Reports still Inprogress or Not_Started after Verify returns are
                         // counted; the wait below ends only when this reaches zero.
-                        count = _collection.ToList().Where(r => r.Status == EStatus.Running || r.Status == EStatus.Not_Started).ToList().Count();
+                        count = _collection.ToList().Where(r => r.Status == EStatus.Running || r.Status == EStatus.NotStarted).ToList().Count();
                         await Task.Run(() =>
                         {
                             // Polls every 5 seconds on a pool thread so the UI stays responsive;
@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.ViewModel
                             while (count > 0)
                             {
                                 Thread.Sleep(5000);
-                                count = _collection.ToList().Where(r => r.Status == EStatus.Running || r.Status == EStatus.Not_Started).ToList().Count();
+                                count = _collection.ToList().Where(r => r.Status == EStatus.Running || r.Status == EStatus.NotStarted).ToList().Count();
                             }
                         });
                     }

@@ -302,7 +302,7 @@ namespace Selvivik.TestPlans.ViewModel
             string parameters = string.Empty;
             if (model != null)
             {
-                if (model.ModelType != BIModelType.OBIEE_Dashboard)
+                if (model.ModelType != BIModelType.ObieeDashboard)
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
@@ -363,7 +363,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (!string.IsNullOrEmpty(model.sap_Report_CUID))
                 {
-                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA)
+                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Java)
                     { 
                         parameters += "sIDType=CUID&iDocID=" + System.Uri.EscapeDataString(model.sap_Report_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
@@ -382,7 +382,7 @@ namespace Selvivik.TestPlans.ViewModel
                         reportID = reportID + "_" + fiList[1];
                     }
 
-                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA)
+                    if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Java)
                     {
                         parameters += "iDocID=" + reportID + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
                     }
@@ -541,7 +541,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (BIModel.Url.ToLower().Contains("mstrweb"))
                 {
-                    if (model.ModelType == BIModelType.MicroStrategy_Report)
+                    if (model.ModelType == BIModelType.MICROSTRATEGYREPORT)
                     {
                         parameters = "server=" + model.ConnectionOneModel.Bi_namespace + "&project=" + WebUtility.HtmlEncode(model.ConnectionOneModel.Project_Id) + "&port=" + model.ConnectionOneModel.Port + "&reportID=" + model.sap_Report_CUID + "&evt=4001&src=mstrWeb.4001&showOptionsPage=false";
                     }
@@ -552,7 +552,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else
                 {
-                    if (model.ModelType == BIModelType.MicroStrategy_Report)
+                    if (model.ModelType == BIModelType.MICROSTRATEGYREPORT)
                     {
                         parameters = "server=" + model.ConnectionOneModel.Bi_namespace + "&project=" + WebUtility.HtmlEncode(model.ConnectionOneModel.Project_Id) + "&port=" + model.ConnectionOneModel.Port + "&reportID=" + model.sap_Report_CUID + "&evt=4001&src=Main.aspx.4001&showOptionsPage=false";
                     }
@@ -616,7 +616,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE || model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         string path = model.ReportPath.EndsWith("/") ? model.ReportPath.Substring(0, model.ReportPath.Length - 1) : model.ReportPath;
-                        if (model.ModelType != BIModelType.OBIEE_Dashboard)
+                        if (model.ModelType != BIModelType.ObieeDashboard)
                         {
                             temp = "&Path=" + HttpUtility.UrlEncode(path) + "&Action=Navigate&" + model.Parameters;
                             if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
@@ -869,7 +869,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                         }
                     }
-                    else if (BIModel.BI_Conn_Type == BIConnectionType.Selenium || BIModel.BI_Conn_Type == BIConnectionType.SELENIUM_SSO)
+                    else if (BIModel.BI_Conn_Type == BIConnectionType.Selenium || BIModel.BI_Conn_Type == BIConnectionType.Selenium_SSO)
                     {
                         double timeOut = 0;
                         Cookie_Container.CheckSeleniumConnection(BIModel, ref timeOut, true, false);

@@ -640,7 +640,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                     cmd.SetParameter("V_FAILED_TC", 0);
                     cmd.SetParameter("V_ERROR_TC", 0);
                     cmd.SetParameter("V_TIMEOUT_TC", 0);
-                    cmd.SetParameter("V_STATUS", (int)RunStatus.Pending);
+                    cmd.SetParameter("V_STATUS", (int)RunStatus.Waiting);
                     cmd.SetParameter("V_RUN_USER", user);
                     cmd.SetParameter("V_IS_SERVER_RUN", (GlobalSharedData.Instance.IsServer) ? 'Y' : 'N');
                     cmd.SetParameter("V_TP_RUN_ID", runId);
@@ -733,15 +733,15 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                     var inprogress_count = results.Where(r => r.Status == RunStatus.InProgress).Count();
                     var error_count = results.Where(r => r.Status == RunStatus.Error).Count();
                     var timedout_count = results.Where(r => r.Status == RunStatus.TimedOut).Count();
-                    RunStatus status = RunStatus.Unknown;
+                    RunStatus status = RunStatus.Undefined;
                     if (total_count == passed_count)
                     {
                         status = RunStatus.Passed;
                     }
                     else
                     {
-                        var stop_count = results.Where(r => r.Status == RunStatus.Stopped).Count();
-                        var pending_count = results.Where(r => r.Status == RunStatus.Pending).Count();
+                        var stop_count = results.Where(r => r.Status == RunStatus.Aborted).Count();
+                        var pending_count = results.Where(r => r.Status == RunStatus.Waiting).Count();
                         if (error_count > 0)
                         {
                             status = RunStatus.Error;
@@ -756,11 +756,11 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                         }
                         else if (stop_count == total_count)
                         {
-                            status = RunStatus.Stopped;
+                            status = RunStatus.Aborted;
                         }
                         else if (pending_count == total_count)
                         {
-                            status = RunStatus.Pending;
+                            status = RunStatus.Waiting;
                         }
                     }
 

@@ -1246,7 +1246,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
                 try
                 {
-                    models.ForEach(t => t.Status = RunStatus.Pending);
+                    models.ForEach(t => t.Status = RunStatus.Waiting);
                     DisposeBrowserInstanceCollection();
 
                     timer.Start();
@@ -1322,7 +1322,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                 }
                                 foreach (var task in functionalTC.SelectedTasksCollection.ToList())
                                 {
-                                    task.Status = RunStatus.Pending;
+                                    task.Status = RunStatus.Waiting;
                                 }
                                 if (TestCaseHostControl != null)
                                 {
@@ -1452,7 +1452,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         });
                     });
                     var run_count = 0;
-                    run_count = RunModelCollection.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotRun || r.Status == RunStatus.Pending).Count();
+                    run_count = RunModelCollection.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotExecuted || r.Status == RunStatus.Waiting).Count();
                     await Task.Run(() =>
                     {
                         while (run_count > 0)
@@ -1460,7 +1460,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                             BusyModel.SetBusyIndicator(true, "Loading ...");
                             EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
                             Thread.Sleep(5000);
-                            run_count = RunModelCollection.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotRun || r.Status == RunStatus.Pending).Count();
+                            run_count = RunModelCollection.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotExecuted || r.Status == RunStatus.Waiting).Count();
                         }
                     });
 

@@ -45,6 +45,9 @@ namespace Selvivik.ArchitectedInterfaces
         Access_Denied,
         EXCEPTION,
         FailedAsWarning,
-        Missing_Model
+        Missing_Model,
+        Initializing,
+        TimedOut,
+        Cancelled
     }
 }

@@ -110,7 +110,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     var testsCount = results.Count;
                     var testsFailed = results.Where((r) => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.FAILWARNING).Count();
                     var testsError = results.Where((r) => r.RunStatus == EStatus.Error).Count();
-                    var testsTimeout = results.Where((r) => r.RunStatus == EStatus.ABORT).Count();
+                    var testsTimeout = results.Where((r) => r.RunStatus == EStatus.Aborted).Count();
 
                     var status = EStatus.Running;
                     // Precedence is PASS, then ERROR, then FAIL, then ABORT. If none match, for
@@ -130,7 +130,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     }
                     else if (testsError == 0 && testsFailed == 0 && testsTimeout > 0)
                     {
-                        status = EStatus.ABORT;
+                        status = EStatus.Aborted;
                     }
 
                     command.SetParameter("V_TOTAL_TC", testsCount);

@@ -437,7 +437,7 @@ namespace  Selvivik.TestPlans.BIDataCompare.Data
                                 }
                                 catch
                                 {
-                                    tempModel.Model_type = BIModelType.TABLEAU;
+                                    tempModel.Model_type = BIModelType.Tableau;
                                 }
 
                                 try

@@ -136,7 +136,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     case SupportedDBType_Connection.Oracle:
                         Query = "select  * from (" + Query.Replace(";", "") + ")  Test WHERE ROWNUM <=" + RowCount;
                         break;
-                    case SupportedDBType_Connection.MYSQL:
+                    case SupportedDBType_Connection.My_SQL:
                         Query = "select  top " + RowCount + " * from (" + Query.Replace(";", "") + ") as Test";
                         break;
                     case SupportedDBType_Connection.PostgreSql:

@@ -522,7 +522,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     _settings = new DataCompareSettings();
                     if (TestPlan.IsNew)
                     {
-                        if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.Qlik)
+                        if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.QLIK)
                         {
                             _settings.ParallelReports = 1;
                         }
@@ -1292,7 +1292,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // matching the default in the Settings getter.
             if (TestPlan.IsNew)
                 Settings = new DataCompareSettings();
-            if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.Qlik)
+            if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.QLIK)
             {
                 if (TestPlan.IsNew)
                     Settings.ParallelReports = 1;

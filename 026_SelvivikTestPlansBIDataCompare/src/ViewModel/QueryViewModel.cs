@@ -365,7 +365,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.SourceQueryResults = new DataTable();
                             if (DataCompare_Model.Source_Query_Builder.Trim() != string.Empty)
                             {
-                                if (db_model_source.DBType_Connection == SupportedDBType_Connection.MYSQL)
+                                if (db_model_source.DBType_Connection == SupportedDBType_Connection.My_SQL)
                                 {
                                     try
                                     {
@@ -428,7 +428,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.TargetQueryResults = new DataTable();
                             if (DataCompare_Model.Target_Query_Builder.Trim() != string.Empty)
                             {
-                                if (db_model_source.DBType_Connection == SupportedDBType_Connection.MYSQL)
+                                if (db_model_source.DBType_Connection == SupportedDBType_Connection.My_SQL)
                                 {
                                     try
                                     {
@@ -657,7 +657,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.SourceQueryResults = new DataTable();
                         if (DataCompare_Model.Source_Query_Builder.Trim() != string.Empty)
                         {
-                            if (db_model_source.DBType_Connection == SupportedDBType_Connection.MYSQL)
+                            if (db_model_source.DBType_Connection == SupportedDBType_Connection.My_SQL)
                             {
                                 try
                                 {
@@ -712,7 +712,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.TargetQueryResults = new DataTable();
                         if (DataCompare_Model.Target_Query_Builder.Trim() != string.Empty)
                         {
-                            if (db_model_source.DBType_Connection == SupportedDBType_Connection.MYSQL)
+                            if (db_model_source.DBType_Connection == SupportedDBType_Connection.My_SQL)
                             {
                                 try
                                 {
@@ -1547,7 +1547,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         CurrentStep_Mapping.Is_ReopenTc = false;
                         // The back target depends on the test case type: QUERY, DATASET, or
                         // "REPORT B" for everything else.
-                        if (DataCompare_Model.TC_Type == DataCompareTypes.QUERY)
+                        if (DataCompare_Model.TC_Type == DataCompareTypes.Query)
                         {
                             CurrentStep_Mapping.NavigateToName = "QUERY";
                         }
@@ -1564,7 +1564,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     else if (item.ToString().Equals("Back_validation"))
                     {
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        if (DataCompare_Model.TC_Type == DataCompareTypes.QUERY)
+                        if (DataCompare_Model.TC_Type == DataCompareTypes.Query)
                         {
                             CurrentStep_Mapping.NavigateToName = "QUERY";
                         }

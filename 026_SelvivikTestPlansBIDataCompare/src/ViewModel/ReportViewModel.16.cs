@@ -91,7 +91,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         .Where(p => p.View_id.Equals(this.captureModel.Source_View_id))
                         .ToList()
                         .FindItem(p => p.Children)
-                        .Where(p => p.ModelType.Equals(BIModelType.Worksheet))
+                        .Where(p => p.ModelType.Equals(BIModelType.WorkSheet))
                         .ToList();
                     if (res_views_sheets != null && res_views_sheets.Count > 0)
                     {

@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             var parameters = string.Empty;
             var Path = string.Empty;
             var obj_cuid = string.Empty;
-            BIModelType report_type_base = BIModelType.WEBI;
+            BIModelType report_type_base = BIModelType.WebI;
 
             try
             {
@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         objectID = objectID + "_" + reportName[1];
                     }
-                    if (report_type_base == BIModelType.WEBI || report_type_base == BIModelType.WEBI_BOE)
+                    if (report_type_base == BIModelType.WebI || report_type_base == BIModelType.WEBI_BOE)
                     {
                         tab_name = objectID;
                         // Plain WEBI asks for prompts by the object id cut at its first "_", which
@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // exactly as it is.
                             if (!callbackPromptflag && report.Is_New)
                             {
-                                if (report_type_base == BIModelType.WEBI || report_type_base == BIModelType.WEBI_BOE)
+                                if (report_type_base == BIModelType.WebI || report_type_base == BIModelType.WEBI_BOE)
                                 {
                                     if (connModel.sap_bi_sdk_type.softwareType == SAPSdkType.AWS)
                                     {

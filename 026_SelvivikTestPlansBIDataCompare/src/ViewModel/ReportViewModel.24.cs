@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 BIModel modal = null;
                 string Parameter_string = string.Empty;
-                BIModelType model_type = BIModelType.BO_WebIntelligence;
+                BIModelType model_type = BIModelType.WEB_INTELLIGENCE;
                 string path = string.Empty;
                 string catalog = string.Empty;
 
@@ -203,12 +203,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // Only Web Intelligence, WorkSpaces and Crystal Reports are fetched. Any
                         // other model type leaves reportData null.
-                        if (report.Model_type == BIModelType.BO_WebIntelligence || report.Model_type == BIModelType.BO_WorkSpaces)
+                        if (report.Model_type == BIModelType.WEB_INTELLIGENCE || report.Model_type == BIModelType.BO_WorkSpaces)
                         {
                             Logger4Net.Write(LogLevel.Info, "In Report Benchmark");
                             reportData = SAPBOServiceContext.Instance.GetReportDocumentData(modal, sapDocumentId, report.DefaultFormat, Parameter_string, maxRowsCount, report.Model_type, report.Is_New, Settings.TimeOut);
                         }
-                        else if (report.Model_type == BIModelType.BO_CrystalReports)
+                        else if (report.Model_type == BIModelType.BO_Crystal_Report)
                         {
                             Logger4Net.Write(LogLevel.Info, "In Crystal Report Benchmark");
                             reportData = SAPBOServiceContext.Instance.GetCrystalReportData(modal, sapDocumentId, report.DefaultFormat, Parameter_string, maxRowsCount, report.Is_New, Settings.TimeOut);
@@ -250,7 +250,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // An effective identity is sent only for Embedded apps that have
                                 // user and roles set. isRestrictedUser tells the export that
                                 // row-level identity applies.
-                                if (modal.App_Type.Equals(PowerBiAppType.Embedded) && report.Source_UserandRoles != null)
+                                if (modal.App_Type.Equals(PowerBiAppType.EMBED) && report.Source_UserandRoles != null)
                                 {
                                     isRestrictedUser = true;
                                     Microsoft.PowerBI.Api.Models.EffectiveIdentity identity = new Microsoft.PowerBI.Api.Models.EffectiveIdentity();
@@ -630,7 +630,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             refreshReportData = report.RefreshTargetReportData ? "yes" : "no";
                         }
 
-                        if (reportModelType == BIModelType.BO_WebIntelligence)
+                        if (reportModelType == BIModelType.WEB_INTELLIGENCE)
                         {
                             // The connection is cloned before its tableau_content_url is changed,
                             // so the shared model keeps its own value.

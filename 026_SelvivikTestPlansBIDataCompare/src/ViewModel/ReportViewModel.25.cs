@@ -40,7 +40,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             string reportpath = string.Empty;
 
             string datasourcecuid = string.Empty;
-            BIModelType model1 = BIModelType.SAPBOWebi;
+            BIModelType model1 = BIModelType.SAP_Webi;
             try
             {
                 if (report_type.ToUpper() == "SOURCE_REPORT")
@@ -103,7 +103,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             reportID = reportID + "_" + FhysicalFile[1];
                         }
                     }
-                    if (model1 == BIModelType.SAPBICrystal || model1 == BIModelType.SAPBOWebi)
+                    if (model1 == BIModelType.SAPBICrystal || model1 == BIModelType.SAP_Webi)
                     {
                         string rID = reportID;
                         // Webi keeps only the part of reportID before the first "_", which drops
@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         prompt = SAPBOServiceContext.Instance.GetReportPrompts(bIModel, rID, model1, viewModel.Settings.TimeOut);
                     }
-                    else if(model1 == BIModelType.SAPBIPDF)
+                    else if(model1 == BIModelType.SAPBI_PDF)
                     {
                         // The PDF model sends the full reportID, including any "_" suffix taken
                         // from the file name.
@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // exactly the parameters that were stored.
                             if (!add && report.Is_New)
                             {
-                                if ((model1 == BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                                if ((model1 == BIModelType.SAP_Webi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                 {
                                     string prompt_default_urlvalue = item.Prompt_DefaultValues_URL;
                                     // SDK entries glue the prompt type directly in front of the
@@ -162,14 +162,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // step.
                                     parameterData += item.Prompt_Type + item.Prompt_Label_URL + @" = " + prompt_default_urlvalue + @"&";
                                 }
-                                else if ((model1 == BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+                                else if ((model1 == BIModelType.SAP_Webi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                 {
                                     string prompt_default_restvalue = item.Prompt_DefaultValues_REST;
                                     // REST entries carry no type prefix, because the edit branch
                                     // matches them to prompts by label instead.
                                     parameterData += item.Prompt_Label_URL + @" = " + prompt_default_restvalue + @"&";
                                 }
-                                else if (model1==BIModelType.SAPBIPDF)
+                                else if (model1==BIModelType.SAPBI_PDF)
                                 {
                                     string prompt_crystal_values = item.CrystalPrompt_CurrentValues;
                                     prompt_crystal_values = item.CrystalPromptValue_Type + " #-# " + prompt_crystal_values;
@@ -463,11 +463,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             newNameValuePair.Parameter_Name = HttpUtility.UrlDecode(individualParam[0]).Trim();
                         if (individualParam.Length >= 2)
                             newNameValuePair.Parameter_Value = HttpUtility.UrlDecode(individualParam[1]).Trim();
-                        if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model1== BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                        if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && (model1== BIModelType.SAP_Webi || model1 == BIModelType.SAPBICrystal) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                         {
                             if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISS"))
                             {
-                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.ListofValues.ToString()).FirstOrDefault();
+                                newNameValuePair.Parameter_Type = newNameValuePair.Parameter_Type_Collection.Where(r => r.Item == SAPPromptType.ListOfValues.ToString()).FirstOrDefault();
                             }
                             else if (newNameValuePair.Parameter_Name.ToUpper().StartsWith("ISM"))
                             {
@@ -486,7 +486,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         else if (bIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                         {
-                            if (model1 == BIModelType.SAPBOWebi || model1 == BIModelType.SAPBICrystal)
+                            if (model1 == BIModelType.SAP_Webi || model1 == BIModelType.SAPBICrystal)
                             {
                                 if (bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                 {
@@ -635,7 +635,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                 }
                             }
-                            else if (model1 == BIModelType.SAPBIPDF)
+                            else if (model1 == BIModelType.SAPBI_PDF)
                             {
                                 string[] delimiterPram = { "#_#" };
                                 string[] delimiterPramValue = { "#-#" };

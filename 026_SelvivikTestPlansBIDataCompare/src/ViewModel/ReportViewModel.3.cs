@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
             }
-            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
             {
                 await Task.Factory.StartNew(() => AddDataToControlReportOne(DataCompare_Model.BICONN_ID_ONE));
             }
@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
             }
-            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+            else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
             {
                 await Task.Factory.StartNew(() => AddDataToControlReportTwo(DataCompare_Model.BICONN_ID_TWO));
             }
@@ -963,11 +963,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // and value in " #_# " and " #-# " markers. The continue keeps
                                     // the C# SDK branches below from appending the same row a
                                     // second time.
-                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport || e.ModelType == BIModelType.SapDashboard)
+                                    if (e.ModelType == BIModelType.WebI || e.ModelType == BIModelType.CrystalReport || e.ModelType == BIModelType.SapDashboard)
                                     {
-                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JavaSdk)
+                                        if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
                                         {
-                                            if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport)
+                                            if (e.ModelType == BIModelType.WebI || e.ModelType == BIModelType.CrystalReport)
                                             {
                                                 param_collectionvalue += row.Parameter_Type.Item.ToString() + param_name + "=" +
                                                                   HttpUtility.UrlEncode(row.Parameter_Value) + "&";
@@ -979,7 +979,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             continue;
                                         }
                                     }
-                                    if (e.ModelType == BIModelType.Webi || e.ModelType == BIModelType.CrystalReport)
+                                    if (e.ModelType == BIModelType.WebI || e.ModelType == BIModelType.CrystalReport)
                                     {
                                         if (e.Plan.BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                                         {

@@ -175,11 +175,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			// model's result set type, and "fulldata" is checked first when both appear.
 			if (text2.Contains("fulldata"))
 			{
-				text4 = ResultDataType.fulldata.ToString().ToLower();
+				text4 = ResultDataType.FullData.ToString().ToLower();
 			}
 			else if (text2.Contains("summarydata"))
 			{
-				text4 = ResultDataType.summarydata.ToString().ToLower();
+				text4 = ResultDataType.SummaryData.ToString().ToLower();
 			}
 
 			TableauDataOptions tableauDataOptions = new TableauDataOptions

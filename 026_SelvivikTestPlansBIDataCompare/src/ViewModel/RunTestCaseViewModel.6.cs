@@ -185,7 +185,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						{
 							TestplanRunId = _current_TestplanRun_Id,
 							TestCaseId = model.TestCaseId,
-							RunStatus = EStatus.READY,
+							RunStatus = EStatus.Ready,
 							Test_Plan = Test_Plan,
 							Model = model
 						};

@@ -313,7 +313,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             string src_table_sql = string.Empty;
                             string trg_table_sql = string.Empty;
 
-                            if (repo.DBType_Connection == SupportedDBType_Connection.MySql)
+                            if (repo.DBType_Connection == SupportedDBType_Connection.My_SQL)
                             {
                                 // For MySql the builder query gets an INTO clause in place of
                                 // FROM. Replace changes every "FROM" in the text, including any
@@ -328,7 +328,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 src_table_sql = "CREATE TABLE " + src_Table_Name + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                 trg_table_sql = "CREATE TABLE " + trg_Table_Name + " AS (" + run_model.Model.Target_Query_Builder + ")";
                             }
-                            else if (repo.DBType_Connection == SupportedDBType_Connection.Redshift)
+                            else if (repo.DBType_Connection == SupportedDBType_Connection.REDSHIFT)
                             {
                                 src_table_sql = "CREATE TABLE " + src_Table_Name + " AS (" + run_model.Model.Source_Query_Builder + ")";
                                 trg_table_sql = "CREATE TABLE " + trg_Table_Name + " AS (" + run_model.Model.Target_Query_Builder + ")";

@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             string reportURL = string.Empty;
             if (Report_Connection.BI_Type.softwareType == BISoftware.OBIEE)
             {
-                if (modelType != BIModelType.Published_Report)
+                if (modelType != BIModelType.PublishedReport)
                 {
                     reportURL = DataCompareLib.Instance.GetUrl(Report_Connection, reportPath, report.DefaultFormat);
                 }

@@ -336,7 +336,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								{
 									TestplanRunId = currentRunId,
 									TestCaseId = item3.TestCaseId,
-									RunStatus = EStatus.Q,
+									RunStatus = EStatus.Queued,
 									Test_Plan = base.Test_Plan,
 									Model = item3
 								};
@@ -415,7 +415,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				// On a stop, only models still in progress (I) become aborted (A). Queued and
 				// finished ones keep their status. The data is then saved under the current run
 				// id.
-				DataCompareModelRun_Collection.Where((DataCompareRunModel x) => x.RunStatus == EStatus.I).ToList().ForEach(delegate(DataCompareRunModel x)
+				DataCompareModelRun_Collection.Where((DataCompareRunModel x) => x.RunStatus == EStatus.Running).ToList().ForEach(delegate(DataCompareRunModel x)
 				{
 					x.RunStatus = EStatus.A;
 				});

@@ -160,7 +160,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 //checks whether the run should be processed or not
                 if (!IsStopEnable)
                 {
-                    runModel.RunStatus = EStatus.CANCELED;
+                    runModel.RunStatus = EStatus.Cancelled;
                 }
                 else
                 {
@@ -174,7 +174,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     // Execute the selected test plans
                     runModel.StartTime = DateTime.Now;
-                    runModel.RunStatus = EStatus.STARTED;
+                    runModel.RunStatus = EStatus.Started;
                     // Start time and STARTED status are set before awaiting, so a failure inside
                     // Run keeps the start time while the status becomes ERROR.
                     await Run(runModel, Settings);

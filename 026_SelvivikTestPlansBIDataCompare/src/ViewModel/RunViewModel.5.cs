@@ -203,7 +203,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // Teradata gets an INTO clause inserted before FROM, while Oracle
                                 // and Snowflake wrap the query in CREATE TABLE ... AS. For any
                                 // other type, sql stays empty.
-                                if (workschemaData.DBType_Connection == SupportedDBType_Connection.Teradata)
+                                if (workschemaData.DBType_Connection == SupportedDBType_Connection.TERADATA)
                                 {
                                     // Replace acts on every occurrence of "FROM" in the query,
                                     // matched by case, including any inside subqueries.
@@ -541,7 +541,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompareLib.Instance.DropTable(trgTableName, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
                                 string sql = string.Empty;
                                 string sqll = string.Empty;
-                                if (workschemaData.DBType_Connection == SupportedDBType_Connection.Teradata)
+                                if (workschemaData.DBType_Connection == SupportedDBType_Connection.TERADATA)
                                 {
                                     sql = run_model.Model.Source_Query_Builder.Replace("FROM", " INTO " + srcTableName + " FROM ");
                                     sqll = run_model.Model.Target_Query_Builder.Replace("FROM", " INTO " + trgTableName + " FROM ");

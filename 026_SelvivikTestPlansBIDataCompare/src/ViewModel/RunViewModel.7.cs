@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // Identities are sent only for embedded apps that have user/role
                             // settings, and isServer marks that case. Otherwise the roles list
                             // stays empty.
-                            if (bIModel.App_Type.Equals(PowerBiAppType.EMBEDDED) && report.Source_UserandRoles != null)
+                            if (bIModel.App_Type.Equals(PowerBiAppType.EMBED) && report.Source_UserandRoles != null)
                             {
                                 isServer = true;
                                 List<string> roleNames = new List<string>();
@@ -311,7 +311,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             bool isServer = false;
                             List<EffectiveIdentity> roles = new List<EffectiveIdentity>(); 
                             EffectiveIdentity effectiveIdentity = new EffectiveIdentity();
-                            if (bIModel.App_Type.Equals(PowerBiAppType.EMBEDDED) && report.Target_UserandRoles != null)
+                            if (bIModel.App_Type.Equals(PowerBiAppType.EMBED) && report.Target_UserandRoles != null)
                             {
                                 isServer = true;
                                 List<string> roleNames = new List<string>();

@@ -61,13 +61,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         if (strA.Count() > 1)
                             docID = docID + "_" + strA[1];
 
-                        if ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
+                        if ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WebI))
                         {
                             string temp_docid = docID;
 
                             // WEBI keeps the full docID, including any "_" suffix added above.
                             // DISCO_AppDefined keeps only the part before the first "_".
-                            if (model.Model_type == BIModelType.WEBI)
+                            if (model.Model_type == BIModelType.WebI)
                                 temp_docid = docID;
                             else
                             {
@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // normalisation.
                                 if (!isExistsOrig && model.Is_New)
                                 {
-                                    if ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
+                                    if ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WebI))
                                     {
                                         if (model.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.JS_SDK)
                                         {
@@ -140,7 +140,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
 
-                                    if ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
+                                    if ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WebI))
                                     {
                                         if (model.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.REST)
                                         {
@@ -288,11 +288,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // as the token.
                                     string token = promptM.Prompt_DefaultValue;
 
-                                    if (promptM.Prompt_Type == Selvivik.Data.BIP_UIType.TEXT)
+                                    if (promptM.Prompt_Type == Selvivik.Data.BIP_UIType.Text)
                                     {
                                         prm_parameters = prm_parameters + promptM.Prompt_Label.ToString() + " = " + promptM.Prompt_Type.ToString() + "#_#" + token + "&";
                                     }
-                                    else if (promptM.Prompt_Type == Selvivik.Data.BIP_UIType.MENU)
+                                    else if (promptM.Prompt_Type == Selvivik.Data.BIP_UIType.Menu)
                                     {
                                         // A MENU default lists every offered value joined with
                                         // ",".
@@ -300,7 +300,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                         prm_parameters = prm_parameters + promptM.Prompt_Label.ToString() + " = " + promptM.Prompt_Type.ToString() + "#_#" + token + "&";
                                     }
-                                    else if (promptM.Prompt_Type == Selvivik.Data.BIP_UIType.DATE)
+                                    else if (promptM.Prompt_Type == Selvivik.Data.BIP_UIType.Date)
                                     {
                                         // A DATE default is "start,end" built from the prompt's
                                         // start and end dates.
@@ -456,7 +456,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // These checks use BICONN_ID_ONE, while the defaults above were chosen
                         // from BICONN_ID_TWO.
                         if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
-                            && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
+                            && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WebI))
                             && (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.JS_SDK))
                         {
                             // Checks are case-insensitive and only the first matching prefix sets
@@ -482,7 +482,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             newNameValuePair.Parameter_Name = newNameValuePair.Parameter_Name.Trim().Substring(3, newNameValuePair.Parameter_Name.Trim().Length - 3);
                         }
                         else if ((model.BICONN_ID_ONE.BI_Type.softwareType == Selvivik.Entities.BISoftware.BUSINESS_OBJECTS)
-                            && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WEBI))
+                            && ((model.Model_type == BIModelType.DISCO_AppDefined) || (model.Model_type == BIModelType.WebI))
                             && (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == Selvivik.Entities.SAPSdkType.REST))
                         {
                             if (!string.IsNullOrEmpty(strPrompts))

@@ -221,9 +221,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // SAP picks its dialog by model type and SDK type. DASHBOARD or WORKSPACE
                         // uses the JAVA or REST control, and CRYSTAL uses the Crystal control. Any
                         // other combination leaves the window without content.
-                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WORKSPACE)
+                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WorkSpace)
                         {
-                            if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA)
+                            if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.Java)
                             {
 
                                 SAPPageParameters Sapreports = new SAPPageParameters
@@ -240,7 +240,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // This is a separate if, not an else, so the REST check runs even after
                         // the JAVA check above.
-                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WORKSPACE)
+                        if (TargetModel.Model_type == BIModelType.Dashboard || TargetModel.Model_type == BIModelType.WorkSpace)
                         {
                             if (TargetModel.BICONN_ID_TWO.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                             {
@@ -312,7 +312,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         window.Content = micro;
                     }
 
-                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.MSREPORTING)
+                    else if (TargetModel.BICONN_ID_TWO.BI_Type.softwareType == BISoftware.msreports)
                     {
                         MSPageParameters mspage = new MSPageParameters
                         {

@@ -90,7 +90,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 var collection = new DataCompareModelCollection();
                 if (TestPlan_Details.Test_Plan_Type == TestPlanType.BIDataCompare)
                 {
-                    if (BIModel_One.ModelType == BIModelType.COGNOS_REPORT)
+                    if (BIModel_One.ModelType == BIModelType.Cognos_Report)
                     {
 
                         // The task is not awaited. The method returns right away, and the callback
@@ -221,7 +221,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         });
                     }
 
-                    else if (BIModel_One.ModelType == BIModelType.TABLEAU_DASHBOARD || BIModel_One.ModelType == BIModelType.TABLEAU_PAGE)
+                    else if (BIModel_One.ModelType == BIModelType.Tableau_Dashboard || BIModel_One.ModelType == BIModelType.TableauPage)
                     {
 
                         Task.Run(() =>
@@ -363,13 +363,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
             try
             {
-                if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.SERVER || model.ModelType == BIModelType.Folder)
+                if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Server || model.ModelType == BIModelType.Folder)
                 {
                     return collection;
                 }
 
-                if (model.ModelType == BIModelType.COGNOS_REPORT || model.ModelType == BIModelType.SSRS_REPORT || model.ModelType == BIModelType.BOBJ_REPORT
-                    || model.ModelType == BIModelType.SSAS_REPORT || model.ModelType == BIModelType.TABLEAU_DASHBOARD || model.ModelType == BIModelType.TABLEAU_PAGE)
+                if (model.ModelType == BIModelType.Cognos_Report || model.ModelType == BIModelType.SSRS_REPORT || model.ModelType == BIModelType.BOBJ_REPORT
+                    || model.ModelType == BIModelType.SSAS_REPORT || model.ModelType == BIModelType.Tableau_Dashboard || model.ModelType == BIModelType.TableauPage)
                 {
                     var reportModel = new DataCompareModel()
                     {

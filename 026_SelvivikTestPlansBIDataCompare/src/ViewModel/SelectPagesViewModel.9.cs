@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // leaves no content.
                         if (model.Model_type == BIModelType.Web_ID || model.Model_type == BIModelType.Info_Object)
                         {
-                            if (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBIPlatformSDK)
+                            if (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBIPlatformSdk)
                             {
                                 SAPPageParameters pageparameters = new SAPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                                 EditParameters.Content = pageparameters;
@@ -105,7 +105,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         if (model.Model_type == BIModelType.Web_ID || model.Model_type == BIModelType.Info_Object)
                         {
-                            if (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOPlatformSDK)
+                            if (model.BICONN_ID_ONE.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                             {
                                 SAPRestPageParameters pageparameters = new SAPRestPageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                                 EditParameters.Content = pageparameters;
@@ -138,7 +138,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         BIPPageParameters pageparameters = new BIPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                         EditParameters.Content = pageparameters;
                     }
-                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.Microsoft_SQL_Server)
+                    else if (model.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.SQLServer)
                     {
                         MSPageParameters pageparameters = new MSPageParameters { DataContext = this, Id = model.TestCaseId, Plan = this.TestPlan_Details, Model_Type = model.Model_type, Is_target = false };
                         // Overrides the default 650 height for this view.

@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     var value_ParameterName = HttpUtility.UrlEncode(page.Parameter_Name.Trim());
-                                    if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAP_CR || e.ModelType == BIModelType.SAPBW)
+                                    if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAP_Crystalreport || e.ModelType == BIModelType.SAPBW)
                                     {
                                         if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                         {
@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                 // consumer expects.
                                                 Parameters += page.Parameter_Type.Item.ToString() + value_ParameterName + "=" + HttpUtility.UrlEncode(page.Parameter_Value) + "&";
                                             }
-                                            else if (e.ModelType == BIModelType.SAP_CR)
+                                            else if (e.ModelType == BIModelType.SAP_Crystalreport)
                                             {
                                                 // Crystal prompts use " #_# " and " #-# " as field
                                                 // separators. These tokens must stay exactly as
@@ -132,7 +132,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                     if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAPBW)
                                     {
-                                        if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                                        if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                         {
                                             // An empty value or one that differs from the picker
                                             // selection is replaced by the selection, so the
@@ -152,9 +152,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             continue;
                                         }
                                     }
-                                    if (e.ModelType == BIModelType.SAP_CR)
+                                    if (e.ModelType == BIModelType.SAP_Crystalreport)
                                     {
-                                        if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SDK)
+                                        if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                         {
                                             Parameters += page.Parameter_Crystal_Type.Item.ToString() + " #_# " + value_ParameterName + "=" + page.Parameter_Attribute_Type.Item.ToString() + " #-# " + HttpUtility.UrlEncode(page.Parameter_Value) + "&";
                                         }

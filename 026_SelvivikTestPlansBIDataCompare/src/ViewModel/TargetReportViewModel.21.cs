@@ -129,7 +129,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // For Power BI, every "*_Filters" entry except "Default_Filters" is
                         // merged. Only the first filter seen for each name is kept, so an earlier
                         // sheet's filter wins over a later one with the same name.
-                        if (captureModel.Source_ModelType == BIModelType.Powerbi)
+                        if (captureModel.Source_ModelType == BIModelType.PowerBI)
                         {
                             foreach (var keyValue in dictionary.Where(f => !f.Key.Equals("Default_Filters", StringComparison.InvariantCultureIgnoreCase)))
                             {

@@ -135,7 +135,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // result always begins with "&" before the browsed
                                         // parameters.
                                         dataCompareModel.Source_Parameters += "&" + reportModel.Source_Parameters;
-                                        dataCompareModel.Model_type = BIModelType.REPORTS;
+                                        dataCompareModel.Model_type = BIModelType.Reports;
                                         // Splitting on both "//" and "/" with empty entries
                                         // removed leaves the last path segment as the view id; for
                                         // "a/b/views/X" the id is "X". An empty path gives no

@@ -52,11 +52,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             ReportId = model.Parent.Parent.Report_Id,
                             BIModel = DataCompare_Model.BICONN_ID_ONE,
                             EmbedUrl = model.Parent.Parent.EmbedUrl,
-                            ModelType = BIModelType.Power_BI
+                            ModelType = BIModelType.PowerBI
                         };
 
                         //for obtaining the DataSetId ,created the new PBIReport as we don't have any children of the report so we needed to pass the collection of BiModel.
-                        var pbireporttype = DataCompare_Model.BICONN_ID_TWO.Children.FindItem(x => x.Children).Where(x => x.Parent.Parent.Report_Id.ToLower() == pbireport.ReportId.ToLower() && x.Parent.Parent.Group_Id.ToLower() == pbireport.GroupId.ToLower() && x.ModelType == BIModelType.Power_BI).FirstOrDefault();
+                        var pbireporttype = DataCompare_Model.BICONN_ID_TWO.Children.FindItem(x => x.Children).Where(x => x.Parent.Parent.Report_Id.ToLower() == pbireport.ReportId.ToLower() && x.Parent.Parent.Group_Id.ToLower() == pbireport.GroupId.ToLower() && x.ModelType == BIModelType.PowerBI).FirstOrDefault();
                         // Pages come from two places: first all children of the selected report
                         // node, then the PBI_Page children of the matching node under the second
                         // connection. Both sets are stamped with the selected report's ReportId
@@ -318,7 +318,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     // A Power BI source accepts either a Power_BI target or a
                                     // Power_BI_Report target. Any other target kind is refused.
-                                    if (DataCompare_Model.Model_type.Equals(BIModelType.Power_BI) && (!DataCompare_Model.Target_ModelType.Equals(BIModelType.Power_BI) && !DataCompare_Model.Target_ModelType.Equals(BIModelType.Report)))
+                                    if (DataCompare_Model.Model_type.Equals(BIModelType.PowerBI) && (!DataCompare_Model.Target_ModelType.Equals(BIModelType.PowerBI) && !DataCompare_Model.Target_ModelType.Equals(BIModelType.Report)))
                                     {
 
                                         RadWindow.Alert(new DialogParameters
@@ -467,9 +467,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // A source token is fetched only when both sides are Tableau or non-Local
                     // Power BI and the source has no token yet. Power BI uses the OAuth path, and
                     // Tableau uses the item's source model type.
-                    if ((entity.Source_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Source_Model.ModelType == BIModelType.Power_BI && !entity.Source_Model.BI_NAME.Equals("Local"))) && (entity.Target_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Target_Model.ModelType == BIModelType.Power_BI && !entity.Target_Model.BI_NAME.Equals("Local"))) && string.IsNullOrWhiteSpace(entity.Source_Model.AccessToken))
+                    if ((entity.Source_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Source_Model.ModelType == BIModelType.PowerBI && !entity.Source_Model.BI_NAME.Equals("Local"))) && (entity.Target_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Target_Model.ModelType == BIModelType.PowerBI && !entity.Target_Model.BI_NAME.Equals("Local"))) && string.IsNullOrWhiteSpace(entity.Source_Model.AccessToken))
                     {
-                        if (entity.Source_Model.ModelType == BIModelType.Power_BI)
+                        if (entity.Source_Model.ModelType == BIModelType.PowerBI)
                         {
                             await ReportAuthenticationService.GetOAuthAccessToken(entity.Source_Model);
                         }
@@ -481,9 +481,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // This applies the same rule to the target side. Both sides have to qualify,
                     // and the check uses the target's own token, so a token already fetched for
                     // the source is not reused.
-                    if ((entity.Target_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Target_Model.ModelType == BIModelType.Power_BI && !entity.Target_Model.BI_NAME.Equals("Local"))) && ((entity.Source_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Source_Model.ModelType == BIModelType.Power_BI && !entity.Source_Model.BI_NAME.Equals("Local")))) && string.IsNullOrWhiteSpace(entity.Target_Model.AccessToken))
+                    if ((entity.Target_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Target_Model.ModelType == BIModelType.PowerBI && !entity.Target_Model.BI_NAME.Equals("Local"))) && ((entity.Source_Model.BI_Type.platFormType == BIPlatform.Tableau || (entity.Source_Model.ModelType == BIModelType.PowerBI && !entity.Source_Model.BI_NAME.Equals("Local")))) && string.IsNullOrWhiteSpace(entity.Target_Model.AccessToken))
                     {
-                        if (entity.Target_Model.ModelType == BIModelType.Power_BI)
+                        if (entity.Target_Model.ModelType == BIModelType.PowerBI)
                         {
                             await ReportAuthenticationService.GetOAuthAccessToken(entity.Target_Model);
                         }

@@ -70,7 +70,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 BIModel bIModel = null;
                 string defaultParameters = string.Empty;
-                BIModelType modelType = BIModelType.tableau;
+                BIModelType modelType = BIModelType.Tableau;
                 string defaultPath = string.Empty;
                 string path_SAP = string.Empty;
                 byte[] file = null;
@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     // The OBIEE URL builder is chosen from the report's overall Model_type, not
                     // from the side-specific modelType.
-                    if(report.Model_type != BIModelType.PowerBI_Rdl)
+                    if(report.Model_type != BIModelType.PowerBIReportRDL)
                         url = GetUrl(bIModel, defaultPath, report.DefaultFormat);
                     else
                         url = GetPublishedReportUrl(bIModel, defaultPath, report.DefaultFormat);
@@ -216,13 +216,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         // Only Webi, BIRST and Crystal Reports are fetched for SAP BO. Other model
                         // types leave file null.
-                        if (report.Model_type == BIModelType.Webi || report.Model_type == BIModelType.BIRST)
+                        if (report.Model_type == BIModelType.WebI || report.Model_type == BIModelType.BIRST)
                         {
                             Logger4Net.Write(LogLevel.Info, "In Report Benchmark");
                             file = SAPBOServiceContext.Instance.GetReportDocumentData(bIModel, reportid, report.DefaultFormat, defaultParameters, maxRows, report.Model_type, report.Is_New, Settings.TimeOut);
 
                         }
-                        else if (report.Model_type == BIModelType.CRYSTALREPORTS)
+                        else if (report.Model_type == BIModelType.CrystalReport)
                         {
                             Logger4Net.Write(LogLevel.Info, "In Crystal Report Benchmark");
                             file = SAPBOServiceContext.Instance.GetCrystalReportData(bIModel, reportid, report.DefaultFormat, defaultParameters, maxRows, report.Is_New, Settings.TimeOut);
@@ -286,7 +286,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     rls = true;
                                     Microsoft.PowerBI.Api.Models.EffectiveIdentity effectiveIdentity = new Microsoft.PowerBI.Api.Models.EffectiveIdentity();
-                                    if (!report.Model_type.Equals(BIModelType.PowerBI_Rdl))
+                                    if (!report.Model_type.Equals(BIModelType.PowerBIReportRDL))
                                     {
                                         List<string> roleNames = new List<string>();
                                         // An empty role string adds no identity, yet rls stays
@@ -316,7 +316,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 CancellationToken cancellationToken = new CancellationToken();
                                 try
                                 {
-                                    if (report.Model_type.Equals(BIModelType.PowerBI_Rdl))
+                                    if (report.Model_type.Equals(BIModelType.PowerBIReportRDL))
                                     {
                                         Task<byte[]> task = PowerBIServiceContext.Instance.Export_Paginated_Report(reportId, groupId, "PDF", Settings.TimeOut, cancellationToken, bIModel, effectiveIdentities, rls);
                                         task.Wait();
@@ -609,7 +609,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             string path = arr.Last();
 
 
-                            if (currentModelType == BIModelType.tableau)
+                            if (currentModelType == BIModelType.Tableau)
                             {
                                 // The connection is cloned so that setting tableau_content_url for
                                 // this sheet does not change the shared BIModel used by other

@@ -47,7 +47,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 
                 string Copy_Report_CUID = string.Empty;
 
-                Selvivik.Entities.BIModelType SAP_ModelType = Selvivik.Entities.BIModelType.WEBI;
+                Selvivik.Entities.BIModelType SAP_ModelType = Selvivik.Entities.BIModelType.WebI;
                 if (report_type.ToUpper() == "SOURCE_REPORT")
                 {
                     // Clearing before the fetch means the edit list is rebuilt from scratch and
@@ -104,7 +104,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     // WEBI asks for prompts with only the part of the id before the first "_", so
                     // an appended path suffix is dropped again. DESKTOPI keeps the full id.
-                    if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType==BIModelType.DESKTOPI)
+                    if (SAP_ModelType == BIModelType.WebI || SAP_ModelType==BIModelType.DESKTOPI)
                     {
                         string report_id_new = report_id;
                         if (SAP_ModelType == BIModelType.DESKTOPI)
@@ -150,8 +150,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // an existing report keeps only the prompts it already names.
                             if (!contains_flag && report.Is_New)
                             {
-                                if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
-                                    if (model.sap_bi_sdk_type.softwareType == SAPSdkType.JAVASDK)
+                                if (SAP_ModelType == BIModelType.WebI || SAP_ModelType == BIModelType.DESKTOPI)
+                                    if (model.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
                                     {
                                         string def_val = result_item.Prompt_DefaultValues_URL;
                                         // With the Java SDK the prompt type is prefixed directly
@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // three-character "ISS"/"ISM"/"ISR" prefix and strips it.
                                         paramstring = paramstring + result_item.Prompt_Type + result_item.Prompt_Label_URL + " = " + def_val + "&";
                                     }
-                                if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
+                                if (SAP_ModelType == BIModelType.WebI || SAP_ModelType == BIModelType.DESKTOPI)
                                     if (model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
                                         string def_val = result_item.Prompt_DefaultValues_REST;
@@ -461,9 +461,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
 						if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
 						{
-							if (SAP_ModelType == BIModelType.WEBI || SAP_ModelType == BIModelType.DESKTOPI)
+							if (SAP_ModelType == BIModelType.WebI || SAP_ModelType == BIModelType.DESKTOPI)
 							{
-								if (model.sap_bi_sdk_type.softwareType == SAPSdkType.JAVASDK)
+								if (model.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
 								{
 									// Checks for the type prefix written by the Java SDK default
 									// entries. The first three characters are removed whether or

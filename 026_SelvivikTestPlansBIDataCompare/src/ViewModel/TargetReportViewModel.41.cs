@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
           EventsHandler.RaiseOnBusyCursorChanged(tpanTootIteam, commonEventArgs);
           // These defaults stay in place when item is neither known key. In that case bIModel
           // remains null, and reading BI_Type later throws. The catch below logs that exception.
-          BIModelType bIModelType = BIModelType.WEBI;
+          BIModelType bIModelType = BIModelType.WebI;
           BIModel bIModel = null;
           bool flag = false;
           if (item.ToString() == "SOURCE_REPORT")
@@ -176,7 +176,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
               // SAP picks its dialog by SDK type for WEBI and UNIVERSE, and by REPORT otherwise.
               // Any other SAP combination leaves the window without content.
-              if ((bIModelType == BIModelType.WEBI || bIModelType == BIModelType.UNIVERSE) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.JAVA)
+              if ((bIModelType == BIModelType.WebI || bIModelType == BIModelType.Universe) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.Java)
               {
                 SAPPageParameters s2 = new SAPPageParameters
                 {
@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 };
                 rad_PropertiesView.Content = s2;
               }
-              else if ((bIModelType == BIModelType.WEBI || bIModelType == BIModelType.UNIVERSE) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+              else if ((bIModelType == BIModelType.WebI || bIModelType == BIModelType.Universe) && bIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
               {
                 SAPRestPageParameters s3 = new SAPRestPageParameters
                 {

@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             BIModel BIModel = null;
             var fetchingParameters = string.Empty;
             string source_path = string.Empty, sap_report_id = string.Empty;
-            BIModelType modelType = BIModelType.Webi;
+            BIModelType modelType = BIModelType.WebI;
 
             try
             {
@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         report_id = report_id + "_" + tsArr[1];
                     }
 
-                    if (modelType == BIModelType.Webi || modelType == BIModelType.FullClient)
+                    if (modelType == BIModelType.WebI || modelType == BIModelType.FullClient)
                     {
                         var tReportId = report_id;
 
@@ -153,12 +153,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // server lists prompts that are not among them.
                             if (!params_check && report.Is_New)
                             {
-                                if (modelType == BIModelType.Webi || modelType == BIModelType.FullClient)
+                                if (modelType == BIModelType.WebI || modelType == BIModelType.FullClient)
                                 {
                                     // The SAP SDK and the REST SDK write different default-value
                                     // fields. The SAP SDK form also puts the prompt type in front
                                     // of the label.
-                                    if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAP_SDK)
+                                    if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                     {
                                         var prompt_values = (report_param.Prompt_DefaultValues_URL);
                                         component_parameter = component_parameter + report_param.Prompt_Type + report_param.Prompt_Label_URL + " = " + prompt_values + "&";
@@ -167,7 +167,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // This second Webi/full-client test exists so that the Crystal
                                 // branch can hang off it as an else. For Webi and full client,
                                 // exactly one of the two SDK checks adds text.
-                                if (modelType == BIModelType.Webi || modelType == BIModelType.FullClient)
+                                if (modelType == BIModelType.WebI || modelType == BIModelType.FullClient)
                                 {
                                     if (BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
@@ -650,7 +650,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
 
 
-                    if (report_type == DataCompareModelType.Source)
+                    if (report_type == DataCompareModelType.SourceReport)
                     {
                         try
                         {
@@ -882,7 +882,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Logger4Net.WriteException(ex);
                         }
                     }
-                    if (report_type == DataCompareModelType.Target)
+                    if (report_type == DataCompareModelType.TargetReport)
                     {
                         try
                         {
@@ -1255,7 +1255,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
 
             var dc_model = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.DataCompareModel) as DataCompareModel;
-            DataCompareModelType report_type = DataCompareModelType.Target;
+            DataCompareModelType report_type = DataCompareModelType.TargetReport;
             // The target ETL data is loaded before the connection loaders below, which read from
             // it.
             await CreateMainSourceAndTarget(dc_model, report_type);
@@ -1492,7 +1492,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // When the view model does not implement IDataCompareConfigSource, only the busy
             // indicator is reset.
             IDataCompareConfigSource dataCompareConfigSource = this as IDataCompareConfigSource;
-            DataCompareModelType compareModel_type = DataCompareModelType.Target;
+            DataCompareModelType compareModel_type = DataCompareModelType.TargetReport;
             if (dataCompareConfigSource != null)
             {
                 await ApplicationDispatcher.Instance.InvokeAsync(() =>

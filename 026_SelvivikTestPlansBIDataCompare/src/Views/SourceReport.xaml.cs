@@ -1190,7 +1190,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     var model = (DBModel)item.Item;
                     try
                     {
-                        if (model.ModelType != BIModelType.ConnectionGroup && model.ModelType != BIModelType.DataBaseModel && model.ModelType != BIModelType.Attribute)
+                        if (model.ModelType != BIModelType.ConnectionGroup && model.ModelType != BIModelType.DATABASE_MODEL && model.ModelType != BIModelType.Attribute)
                         {
                             List<DBModel> results = new List<DBModel>();
 

@@ -799,7 +799,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     // Tableau CrossTab and Value nodes need WebApi access. Without
                                     // it the user is alerted, the loading indicator is cleared,
                                     // and no session is made.
-                                    if (model.ModelType == BIModelType.CrossTab || model.ModelType == BIModelType.Value)
+                                    if (model.ModelType == BIModelType.CROSSTAB || model.ModelType == BIModelType.Value)
                                     {
                                         if (!model.APIAccess.Contains(API_ACCESSLEVEL.WebAPI))
                                         {

@@ -22,17 +22,17 @@ namespace Selvivik.TestPlans.Converter
             if (value is Enum)
             {
                 Selvivik.CommonControls.Model.Stress.EStatus status = (Selvivik.CommonControls.Model.Stress.EStatus)value;
-                if (status == CommonControls.Model.Stress.EStatus.SKIPPED)
+                if (status == CommonControls.Model.Stress.EStatus.Skipped)
                 {
                     return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Black);
                 }
-                if (status == CommonControls.Model.Stress.EStatus.FAILED)
+                if (status == CommonControls.Model.Stress.EStatus.Fail)
                 {
                     return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Red);
                 }
                 // Done and running steps hide their element when the parameter is "Visibility" and
                 // are blue otherwise.
-                if (status == CommonControls.Model.Stress.EStatus.DONE || status == CommonControls.Model.Stress.EStatus.RUNNING)
+                if (status == CommonControls.Model.Stress.EStatus.DONE || status == CommonControls.Model.Stress.EStatus.Running)
                 {
                     if (parameterString.Equals("Visibility", StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -42,7 +42,7 @@ namespace Selvivik.TestPlans.Converter
                 }
                 // Completed steps get the "View" label only for the "TEXT" parameter; other
                 // parameters fall through to the defaults below.
-                if (status == CommonControls.Model.Stress.EStatus.COMPLETED ||
+                if (status == CommonControls.Model.Stress.EStatus.Completed ||
                     status == CommonControls.Model.Stress.EStatus.RIGHTCLICKCOMPLETED)
                 {
                     if (parameterString.Equals("TEXT", StringComparison.InvariantCultureIgnoreCase))

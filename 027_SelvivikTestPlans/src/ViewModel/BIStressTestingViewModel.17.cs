@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // and never reach the branches below.
                 if (model.ModelType == BIModelType.MicroStrategyDashboard
                     || model.ModelType == BIModelType.MicroStratgeyDocument
-                    || model.ModelType == BIModelType.MicroStrategyReport
+                    || model.ModelType == BIModelType.MICROSTRATEGYREPORT
                     )
                 {
                     return collection;
@@ -472,7 +472,7 @@ namespace Selvivik.TestPlans.ViewModel
                     var reportModel = new StressModel();
                     reportModel.PagePath = docId;
                     reportModel.SAP_REPORT_CUID = CognosServiceContext.Instance.GetInfoObjectCUID(this.BIModel, docId);
-                    reportModel.Model_type = BIModelType.CognosReport;
+                    reportModel.Model_type = BIModelType.Cognos_Report;
                     reportModel.PageName = CognosServiceContext.Instance.GetReportName(this.BIModel, docId);
                     reportModel.BIModel = this.BIModel;
                     reportModel.Parameters = kvCollection.CognosParameters;

@@ -61,7 +61,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // Qlik selections are added as one nested collection, while other BI types
                         // are rebuilt one StressModel per dashboard with Html format and a cloned
                         // BIModel.
-                        if (BIModel.BI_Type.softwareType == BISoftware.Qlik_Software)
+                        if (BIModel.BI_Type.softwareType == BISoftware.QLIK)
                         {
                             temp_collection.Add(dashboards);
                             StressDataCollection.Add(temp_collection);

@@ -474,13 +474,13 @@ namespace Selvivik.TestPlans.ViewModel
                 foreach (var runId in runIds)
                 {
                     var run = runId;
-                    var runningTime = result.RunCollection.Where(r => r.GroupType == eGroup.RUN && r.RunIndex == run).Select(s => s.Value).FirstOrDefault();
+                    var runningTime = result.RunCollection.Where(r => r.GroupType == eGroup.Run && r.RunIndex == run).Select(s => s.Value).FirstOrDefault();
                     // A run with no positive RUN value is left out, so it adds neither time nor
                     // count to its bar.
                     if (Convert.ToDouble(runningTime) > 0)
                     {
                         var renderTime = result.RunCollection.Where(r => r.GroupType == eGroup.TOTALRUNTIME && r.RunIndex == run).Select(s => s.Value).FirstOrDefault();
-                        var bytePerSecond = result.RunCollection.Where(r => r.GroupType == eGroup.BYTE_PER_SEC && r.RunIndex == run).Select(s => s.Value).FirstOrDefault();
+                        var bytePerSecond = result.RunCollection.Where(r => r.GroupType == eGroup.BytesPerSec && r.RunIndex == run).Select(s => s.Value).FirstOrDefault();
                         var currentBarModel = barChartCollection.Where(w => w.RunNumber == run.ToString() && w.Run == run).FirstOrDefault();                      
                         // Response counts are keyed by a 1-based run id, so the 0-based RunIndex
                         // is shifted by one here and in RunId below.

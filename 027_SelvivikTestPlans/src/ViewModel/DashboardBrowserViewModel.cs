@@ -400,7 +400,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBI2020)
                         url += "sIDType=CUID&iDocID=" + Uri.EscapeDataString(model.SAP_REPORT_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + this.BIModel.SessionId;
-                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOXI4)
+                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAP4X)
                         url += "sIDType=CUID&iDocID=" + Uri.EscapeDataString(model.SAP_REPORT_CUID.Trim()) + "&sOutputFormat=&sRefresh=Y&token=" + HttpUtility.UrlEncode(BIModel.SessionId.Trim().Trim('"'));
 
                 }
@@ -416,10 +416,10 @@ namespace Selvivik.TestPlans.ViewModel
 
                     if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBI2020)
                         url += "iDocID=" + reportid + "&sOutputFormat=&sRefresh=Y&token=" + BIModel.SessionId;
-                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOXI4)
+                    else if (BIModel.sap_bi_sdk_type != null && BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAP4X)
                     {
                         string sfrag_DocParams = reportid;
-                        if (model.Model_type == BIModelType.WebiReport)
+                        if (model.Model_type == BIModelType.WebI)
                             sfrag_DocParams = reportid;
                         else
                         {
@@ -488,14 +488,14 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (this.BIModel.Url.ToLower().Contains("mstrweb"))
                 {
-                    if (model.Model_type == BIModelType.MstrReport)
+                    if (model.Model_type == BIModelType.MICROSTRATEGYREPORT)
                         url = "?server=" + model.BIModel.Bi_namespace + "&project=" + WebUtility.HtmlEncode(model.BIModel.Project_Id) + "&port=" + model.BIModel.Port + "&reportID=" + model.SAP_REPORT_CUID + "&evt=4001&src=mstrWeb.4001&showOptionsPage=false";
                     else
                         url = "?server=" + model.BIModel.Bi_namespace + "&project=" + WebUtility.HtmlEncode(model.BIModel.Project_Id) + "&port=" + model.BIModel.Port + "&documentID=" + model.SAP_REPORT_CUID + "&evt=2048001&src=mstrWeb.2048001&showOptionsPage=false";
                 }
                 else
                 {
-                    if (model.Model_type == BIModelType.MstrReport)
+                    if (model.Model_type == BIModelType.MICROSTRATEGYREPORT)
                         url = "?server=" + model.BIModel.Bi_namespace + "&project=" + WebUtility.HtmlEncode(model.BIModel.Project_Id) + "&port=" + model.BIModel.Port + "&reportID=" + model.SAP_REPORT_CUID + "&evt=4001&src=Main.aspx.4001&showOptionsPage=false";
                     else
                         url = "?server=" + model.BIModel.Bi_namespace + "&project=" + WebUtility.HtmlEncode(model.BIModel.Project_Id) + "&port=" + model.BIModel.Port + "&documentID=" + model.SAP_REPORT_CUID + "&evt=2048001&src=Main.aspx.2048001&showOptionsPage=false";

@@ -26,7 +26,7 @@ namespace Selvivik.TestPlans.Converter
                     return new SolidColorBrush(Colors.Black);
                 else if (status == EStatus.Missing)
                     return new SolidColorBrush(Colors.Red);
-                else if (status == EStatus.Skipped || status == EStatus.Additional)
+                else if (status == EStatus.Skip || status == EStatus.Additional)
                 {
                     // With "Visibility", skipped and additional steps are hidden. Every other
                     // status falls through to Visible.

@@ -944,7 +944,7 @@ namespace Selvivik.TestPlans.Data
                     int totalCount = results.Count;
                     int warningCount = results.Where(r => r.RunStatus == EStatus.Warning || r.RunStatus == EStatus.Fail).Count();
                     int errorCount = results.Where(r => r.RunStatus == EStatus.Error).Count();
-                    int timedoutCount = results.Where(r => r.RunStatus == EStatus.TimeOut).Count();
+                    int timedoutCount = results.Where(r => r.RunStatus == EStatus.TimedOut).Count();
                     EStatus finalStatus = EStatus.NotRun;
                     if (totalCount == successCount)
                     {
@@ -960,7 +960,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (errorCount == 0 && warningCount == 0 && timedoutCount > 0)
                     {
-                        finalStatus = EStatus.TimeOut;
+                        finalStatus = EStatus.TimedOut;
                     }
                     cmd.SetParameter("V_TOTAL_TC", totalCount);
                     cmd.SetParameter("V_SUCCESS_TC", successCount);
@@ -1151,11 +1151,11 @@ namespace Selvivik.TestPlans.Data
 
                             if (runModel.Message.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV210").ToString()) || runModel.Message.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV211").ToString()))
                             {
-                                runModel.Differences = EStatus.TimeOut;
+                                runModel.Differences = EStatus.TimedOut;
                             }
                             else if (!string.IsNullOrEmpty(runModel.Message) && chkComp != false)
                             {
-                                runModel.Differences = EStatus.NotApplicable;
+                                runModel.Differences = EStatus.NA;
                             }
                             else if (runModel.Message.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV213").ToString()))
                             {
@@ -1277,7 +1277,7 @@ namespace Selvivik.TestPlans.Data
                             }
                             catch
                             {
-                                runModel.Prompt_Differences = EStatus.NotApplicable;
+                                runModel.Prompt_Differences = EStatus.NA;
                             }
                             dashboard.Access = (EStatus)int.Parse(tcRow["PAGE_ACCESS"].ToString());
                             try

@@ -44,15 +44,15 @@ namespace Selvivik.TestPlans.ViewModel
 				model.Settings = ViewModel.Settings;
 				if (ViewModel.Settings.Only_Dashboard)
 				{
-					model.DashboardBenchmarkType = DashBoardRunTypes.Dashboards;
+					model.DashboardBenchmarkType = DashBoardRunTypes.OnlyDashboard;
 				}
 				else if (ViewModel.Settings.Only_Prompts)
 				{
-					model.DashboardBenchmarkType = DashBoardRunTypes.Prompt;
+					model.DashboardBenchmarkType = DashBoardRunTypes.OnlyPrompts;
 				}
 				else
 				{
-					model.DashboardBenchmarkType = DashBoardRunTypes.Both;
+					model.DashboardBenchmarkType = DashBoardRunTypes.Default;
 				}
 				model.Benchmark(ViewModel.Settings.TimeOut);
 				Count++;
@@ -81,15 +81,15 @@ namespace Selvivik.TestPlans.ViewModel
 				model.Settings = ViewModel.Settings;
 				if (ViewModel.Settings.Only_Dashboard)
 				{
-					model.DashboardBenchmarkType = DashBoardRunTypes.Dashboards;
+					model.DashboardBenchmarkType = DashBoardRunTypes.OnlyDashboard;
 				}
 				else if (ViewModel.Settings.Only_Prompts)
 				{
-					model.DashboardBenchmarkType = DashBoardRunTypes.Prompt;
+					model.DashboardBenchmarkType = DashBoardRunTypes.OnlyPrompts;
 				}
 				else
 				{
-					model.DashboardBenchmarkType = DashBoardRunTypes.Both;
+					model.DashboardBenchmarkType = DashBoardRunTypes.Default;
 				}
 				model.Benchmark(ViewModel.Settings.TimeOut);
 				ApplicationDispatcher.Instance.Dispatch(delegate
@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.ViewModel
 				// models that had already finished.
 				selectedModels.ForEach(delegate(DashboardModel m)
 				{
-					m.final_status = EStatus.aborted;
+					m.final_status = EStatus.Aborted;
 					m.IsDirty = true;
 					m.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
 					m.Prompt_BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.ViewModel
 			// shows the whole batch as pending.
 			Models.ForEach(delegate(DashboardModel m)
 			{
-				m.Access = EStatus.empty;
+				m.Access = EStatus.Empty;
 				m.IsDirty = true;
 				m.BenchmarkResult = "Waiting ...";
 				m.Prompt_BenchmarkResult = "Waiting ...";
@@ -246,15 +246,15 @@ namespace Selvivik.TestPlans.ViewModel
 					model.IsDirty = true;
 					if (Settings.Only_Dashboard)
 					{
-						model.DashboardBenchmarkType = DashBoardRunTypes.Dashboards;
+						model.DashboardBenchmarkType = DashBoardRunTypes.OnlyDashboard;
 					}
 					else if (Settings.Only_Prompts)
 					{
-						model.DashboardBenchmarkType = DashBoardRunTypes.Prompt;
+						model.DashboardBenchmarkType = DashBoardRunTypes.OnlyPrompts;
 					}
 					else
 					{
-						model.DashboardBenchmarkType = DashBoardRunTypes.Both;
+						model.DashboardBenchmarkType = DashBoardRunTypes.Default;
 					}
 					model.Benchmark(Settings.TimeOut);
 					// count is incremented from several worker threads without synchronization, so

@@ -148,11 +148,11 @@ namespace Selvivik.TestPlans.ViewModel
 					// Only_Dashboard wins over Only_Prompts when both are set; with neither set,
 					// both are run.
 					if (Settings.Only_Dashboard == true)
-						model.DashboardBenchmarkType = DashBoardRunTypes.RunDashboard;
+						model.DashboardBenchmarkType = DashBoardRunTypes.OnlyDashboard;
 					else if (Settings.Only_Prompts == true)
-						model.DashboardBenchmarkType = DashBoardRunTypes.RunPrompts;
+						model.DashboardBenchmarkType = DashBoardRunTypes.OnlyPrompts;
 					else
-						model.DashboardBenchmarkType = DashBoardRunTypes.RunDashboardAndPrompts;
+						model.DashboardBenchmarkType = DashBoardRunTypes.Default;
 
 					model.DashboardPrompts_Benchmark();
 
@@ -279,11 +279,11 @@ namespace Selvivik.TestPlans.ViewModel
 					model.Prompt_BenchmarkResult = "Creating....";
 
 					if (Settings.Only_Dashboard == true)
-						model.DashboardBenchmarkType = DashBoardRunTypes.RunDashboard;
+						model.DashboardBenchmarkType = DashBoardRunTypes.OnlyDashboard;
 					else if (Settings.Only_Prompts == true)
-						model.DashboardBenchmarkType = DashBoardRunTypes.RunPrompts;
+						model.DashboardBenchmarkType = DashBoardRunTypes.OnlyPrompts;
 					else
-						model.DashboardBenchmarkType = DashBoardRunTypes.RunDashboardAndPrompts;
+						model.DashboardBenchmarkType = DashBoardRunTypes.Default;
 
 					model.DashboardPrompts_Benchmark();
 

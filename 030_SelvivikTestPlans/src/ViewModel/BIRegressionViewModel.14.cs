@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             else
                             {
-                                model.DashboardBenchmarkType = DashBoardRunTypes.Both;
+                                model.DashboardBenchmarkType = DashBoardRunTypes.Default;
                             }
                             // This runs on the calling thread, unlike the selector benchmark,
                             // which is moved to a worker task.

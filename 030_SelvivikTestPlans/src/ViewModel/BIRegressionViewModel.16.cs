@@ -202,7 +202,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             TestplanRunId = run_test_plan_id,
                             TestCaseId = item.Id,
-                            RunStatus = EStatus.PENDING,
+                            RunStatus = EStatus.Waiting,
                             Model = item
                         };
                         if (Settings.DifferentEnvironment)
@@ -212,11 +212,11 @@ namespace Selvivik.TestPlans.ViewModel
                         // Only_Dashboard is checked before Only_Prompts. When neither is set, both
                         // dashboard and prompts are tested.
                         if (Settings.Only_Dashboard)
-                            dashboardsRunModel.DashboardRunType = DashBoardRunTypes.Dashboard_Only;
+                            dashboardsRunModel.DashboardRunType = DashBoardRunTypes.OnlyDashboard;
                         else if (Settings.Only_Prompts)
-                            dashboardsRunModel.DashboardRunType = DashBoardRunTypes.Prompts_Only;
+                            dashboardsRunModel.DashboardRunType = DashBoardRunTypes.OnlyPrompts;
                         else
-                            dashboardsRunModel.DashboardRunType = DashBoardRunTypes.Dashboard_and_Prompts;
+                            dashboardsRunModel.DashboardRunType = DashBoardRunTypes.Default;
                         dashboardsRunModel.run_completed = false;
                         dashboardsRunModelCollection.Add(dashboardsRunModel);
                     }
@@ -305,7 +305,7 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             Logger4Net.Write(LogLevel.Debug, "Run Cancelled");
                                             DashboardsRunModel dashboardsRunModel2 = (DashboardsRunModel)d;
-                                            dashboardsRunModel2.RunStatus = EStatus.CANCELLED;
+                                            dashboardsRunModel2.RunStatus = EStatus.Cancelled;
                                             dashboardsRunModel2.TestExecutionStatus = "Cancelled";
                                         }
                                         catch (Exception ex2)

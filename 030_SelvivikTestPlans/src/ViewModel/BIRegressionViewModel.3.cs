@@ -414,12 +414,12 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 // Container types add no pages of their own and return an empty collection, even
                 // when they have children. Only the HasChildren branch below walks into children.
-                if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Workspace || model.ModelType == BIModelType.Folder || model.ModelType== BIModelType.Project)
+                if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.Folder || model.ModelType== BIModelType.Project)
                 {
                     return collection;
                 }
                 
-                if (model.ModelType == BIModelType.Page || model.ModelType == BIModelType.AuthorView || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Page_tableau )
+                if (model.ModelType == BIModelType.Page || model.ModelType == BIModelType.AuthorView || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.TableauPage )
                 {
                     Logger4Net.Write(LogLevel.Debug, $" Added dashboard page - {model.Name}");
 
@@ -673,7 +673,7 @@ namespace Selvivik.TestPlans.ViewModel
                         return;
                     }
 
-                    if (model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.Workspace)
+                    if (model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.WorkSpace)
                     {
                         model.IsParallelEnabled = SelectedProgressItem.BasicSettingParallelEnabled;
                         model.MaxJobs = SelectedProgressItem.BasicSettingMaxJobs;

@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // skipped.
             var datasources =
                 Workspace.Children.FindItem(p => p.Children)
-                .Where(d => (d.Model.ModelType.Equals(BIModelType.PbiDesktop) || d.Model.ModelType.Equals(BIModelType.PowerBIDesktop))).ToList();
+                .Where(d => (d.Model.ModelType.Equals(BIModelType.PowerBIDesktop) || d.Model.ModelType.Equals(BIModelType.PowerBIDesktop))).ToList();
 
             var po = new ParallelOptions() {
                 MaxDegreeOfParallelism = Settings.ParallelReports == 0 ? 1 : Settings.ParallelReports,

@@ -769,7 +769,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 // Favourites act on every selected tree item, not only the clicked
                                 // one. Only Report, Paginated_Report and CognosReport nodes are
                                 // kept. With none selected nothing is saved.
-                                List<BIModel> favouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.CognosReport).ToList();
+                                List<BIModel> favouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.Cognos_Report).ToList();
                                 if (favouritesReport.Count > 0)
                                 {
                                     var favouritesReportCollection = new BIModelCollection(favouritesReport);
@@ -901,7 +901,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             // Name and Paths. With FavoruiteId 0 it still creates a new row
                             // holding the reduced list.
                             case "RemoveFavourites":
-                                List<BIModel> removeFavouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.CognosReport).ToList();
+                                List<BIModel> removeFavouritesReport = xTreeView.SelectedItems.Select(r => ((BIModel)r)).Where(r => r.ModelType == BIModelType.Report || r.ModelType == BIModelType.PaginatedReport || r.ModelType == BIModelType.Cognos_Report).ToList();
                                 if (removeFavouritesReport.Count > 0)
                                 {
 

@@ -8,6 +8,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
     {
         Default,
         OnlyDashboard,
-        OnlyPrompts
+        OnlyPrompts,
+        Manual
     }
 }

@@ -20,7 +20,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
         NumberOfFailures,
         WebResponseDetails,
         WebResponseCodes,
-        LoginTimeOuts
+        LoginTimeOuts,
+        EXECUTION_CHANGES,
+        TIMED_OUT_WAITING_TO_FINISH,
+        NOT_EXECUTED,
+        TotalTimeInMs,
+        ContentPageCount,
+        LogTestResult,
+        HTTPStatus
     }
 
     /// <summary>

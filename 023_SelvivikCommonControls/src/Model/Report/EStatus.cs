@@ -46,6 +46,24 @@ namespace Selvivik.CommonControls.Model.Report
         [Description("Aborted")]
         Aborted,
         [Description("Skip")]
-        Skip
+        Skip,
+        [Description("Not Run")]
+        NotRun,
+        [Description("Normal")]
+        Normal,
+        [Description("TOREBUILD")]
+        TOREBUILD,
+        [Description("TOBUILD")]
+        TOBUILD,
+        [Description("Cancelled")]
+        Cancelled,
+        [Description("Completed")]
+        Completed,
+        [Description("DISABLED")]
+        DISABLED,
+        [Description("INITIATED")]
+        INITIATED,
+        [Description("Waiting")]
+        Waiting
     }
 }

@@ -19,7 +19,13 @@ namespace Selvivik.CommonControls.Model.Stress
         BytesPerSec,
         WebResponseCodes,
         LoginTimeOuts,
-        Run
+        Run,
+        RepeatCount,
+        TestCaseResult,
+        AfterApply,
+        AfterFilter,
+        AfterRefresh,
+        TOTALRUNTIME
     }
 
     /// <summary>
@@ -45,12 +51,17 @@ namespace Selvivik.CommonControls.Model.Stress
         Error,
         TimedOut,
         Stopped,
-        Running
+        Running,
+        Success,
+        Completed,
+        Unauthorized,
+        NotFound,
+        GatewayTimeout
     }
 
     /// <summary>
-    /// Has no Description attributes and ends at TimedOut = 12, so the "Not Found" style labels are
-    /// not available here.
+    /// Has no Description attributes, so the "Not Found" style labels are not available here;
+    /// TimedOut = 12, and the stress plan's own states are appended after it.
     /// </summary>
     public enum EStatus
     {
@@ -66,6 +77,10 @@ namespace Selvivik.CommonControls.Model.Stress
         Error,
         Verified,
         NotVerified,
-        TimedOut
+        TimedOut,
+        Skipped,
+        Completed,
+        DONE,
+        RIGHTCLICKCOMPLETED
     }
 }

@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace Selvivik.CommonControls.Model.SubjectArea
 {
     /// <summary>
-    /// Labels come from the Description text; values run 0 to 5 in this order, so reordering
+    /// Labels come from the Description text; values run from 0 in this order, so reordering
     /// changes which test kind a stored number means.
     /// </summary>
     public enum SubjectAreaType
@@ -19,7 +19,19 @@ namespace Selvivik.CommonControls.Model.SubjectArea
         [Description("Multiple Dimension to Single Fact Table")]
         MultipleDimensiontoSingleFactTable,
         [Description("Multiple Dimension to Multiple Fact Table")]
-        MultipleDimensiontoMultipleFactTable
+        MultipleDimensiontoMultipleFactTable,
+        [Description("Data Validation Counts Dim Measure")]
+        DataValidationCountsDimMeasure,
+        [Description("Data Validation Counts Fact Folder")]
+        DataValidationCountsFactFolder,
+        [Description("Data Validation Counts Column Level")]
+        DataValidationCountsColumnLevel,
+        [Description("Duplicates")]
+        Duplicates,
+        [Description("Bench Mark Count Dim Measure")]
+        BenchMarkCountDimMeasure,
+        [Description("Bench Mark Count Fact Folder")]
+        BenchMarkCountFactFolder
     }
 
     /// <summary>
@@ -60,6 +72,18 @@ namespace Selvivik.CommonControls.Model.SubjectArea
         /// Not_Available is found only in this status list.
         /// </summary>
         [Description("Not Available")]
-        Not_Available
+        Not_Available,
+        [Description("PASSED TC")]
+        PASSED_TC,
+        [Description("FAILED TC")]
+        FAILED_TC,
+        [Description("ERROR TC")]
+        ERROR_TC,
+        [Description("ALREADY RUNNING")]
+        ALREADY_RUNNING,
+        [Description("NA")]
+        NA,
+        [Description("NORESULTS")]
+        NORESULTS
     }
 }

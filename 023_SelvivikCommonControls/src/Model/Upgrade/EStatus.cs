@@ -4,8 +4,8 @@ using Selvivik.CommonControls.Model;
 namespace Selvivik.CommonControls.Model.Upgrade
 {
     /// <summary>
-    /// Ends at No_Differences = 14 with no Success member, so any value above 14 has no named
-    /// member here.
+    /// No_Differences = 14 and no Success member; the upgrade plan's own states (from NotStarted
+    /// on) are appended after it, so their numbers are not those of the other status lists.
     /// </summary>
     public enum EStatus
     {
@@ -38,6 +38,18 @@ namespace Selvivik.CommonControls.Model.Upgrade
         [Description("Differences Found")]
         Differences_Found,
         [Description("No Differences")]
-        No_Differences
+        No_Differences,
+        [Description("Not Started")]
+        NotStarted,
+        [Description("Completed")]
+        Completed,
+        [Description("Not Run")]
+        NotRun,
+        [Description("Waiting")]
+        Waiting,
+        [Description("UNSUPPORTED")]
+        UNSUPPORTED,
+        [Description("EMPTY")]
+        EMPTY
     }
 }

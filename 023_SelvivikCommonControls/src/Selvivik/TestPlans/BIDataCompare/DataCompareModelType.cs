@@ -8,6 +8,7 @@ namespace Selvivik.TestPlans.BIDataCompare
     {
         SourceReport = 0,
         TargetReport = 1,
-        TargetQuery = 2
+        TargetQuery = 2,
+        BI = 3
     }
 }
