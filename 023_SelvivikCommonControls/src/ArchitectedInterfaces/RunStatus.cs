@@ -48,6 +48,13 @@ namespace Selvivik.ArchitectedInterfaces
         Missing_Model,
         Initializing,
         TimedOut,
-        Cancelled
+        Cancelled,
+        ValidationFailed,
+        SinglePassed,
+        NetworkFailed,
+        PARTIALLYEXECUTED,
+        Benchmarking,
+        Invalid,
+        NoUsers
     }
 }

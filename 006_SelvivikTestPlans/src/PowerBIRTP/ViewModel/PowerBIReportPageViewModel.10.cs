@@ -157,8 +157,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 Logger4Net.Write(LogLevel.Info, "Create benchmark initialized for Report: " + (model as PBITestCaseBase).Name);
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
-                    (model as PBITestCaseBase).final_status = RunStatus.RUNNING;
-                    (model as PBITestCaseBase).Access = RunStatus.RUNNING;
+                    (model as PBITestCaseBase).final_status = ArchitectedInterfaces.RunStatus.Running;
+                    (model as PBITestCaseBase).Access = ArchitectedInterfaces.RunStatus.Running;
                 });
 
                 BusyModel.SetBusyIndicator(true, "Benchmarking...");
@@ -189,7 +189,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
 
                 BusyModel = null;
-                if ((model as PBITestCaseBase).final_status != RunStatus.ERRORED)
+                if ((model as PBITestCaseBase).final_status != ArchitectedInterfaces.RunStatus.Error)
                 {
                     BrowserPoolCallbackMessage(new CustomDelegateArgs()
                     {
@@ -215,7 +215,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Pdf_Tab_Visibility = Visibility.Visible;
                     if (PBI_selected.ModelType.Equals(BIModelType.Report) || PBI_selected.ModelType.Equals(BIModelType.Page))
                     {
-                        if (!PBI_selected.final_status.Equals(RunStatus.FAILED))
+                        if (!PBI_selected.final_status.Equals(ArchitectedInterfaces.RunStatus.Failed))
                         {
                             if (PBI_selected.BenchmarkData != null && PBI_selected.BenchmarkData.Length > 0)
                             {

@@ -76,7 +76,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 // A report that has been run overrides the settings flag: the PDF tab shows only
                 // when benchmark data exists. A report that has not run keeps whatever the
                 // settings flag chose.
-                if (PBI_selected.ModelType.Equals(BIModelType.Report) && !PBI_selected.final_status.Equals(RunStatus.NotRun))
+                if (PBI_selected.ModelType.Equals(BIModelType.Report) && !PBI_selected.final_status.Equals(ArchitectedInterfaces.RunStatus.NotExecuted))
                 {
                     if (PBI_selected.BenchmarkData != null && PBI_selected.BenchmarkData.Length > 0)
                     {
@@ -143,11 +143,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // Visuals whose final status is SinglePassed are the ones counted as
                             // having no data; every other status counts as having data. Both lists
                             // together cover every visual under the workspace.
-                            VisualWithNoDataCollection = new PBITestCaseBaseCollection(a.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_status.Equals(RunStatus.SinglePassed)).ToList());
+                            VisualWithNoDataCollection = new PBITestCaseBaseCollection(a.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_status.Equals(ArchitectedInterfaces.RunStatus.SinglePassed)).ToList());
                             if (VisualWithNoDataCollection.Count() > 0)
                             { VisualwithoutDataText = $"{VisualWithNoDataCollection.Count()} Visual(s) with out Data"; }
                             else { VisualwithoutDataText = $"{0} Visual(s) with out Data"; }
-                            VisualCollection = new PBITestCaseBaseCollection(a.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_status.Equals(RunStatus.SinglePassed)));
+                            VisualCollection = new PBITestCaseBaseCollection(a.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_status.Equals(ArchitectedInterfaces.RunStatus.SinglePassed)));
                             if (VisualCollection.Count() > 0)
                             { VisualwithDataText = $"{VisualCollection.Count()} Visual(s) with Data"; }
                             else { VisualwithDataText = $"{0} Visual(s) with Data"; }
@@ -170,11 +170,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // not just this report, so they match the counts shown for the
                             // workspace.
                             var r1 = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.WorkSpace) && p.GroupId.Equals(PBI_selected.GroupId)).FirstOrDefault();
-                            VisualWithNoDataCollection = new PBITestCaseBaseCollection(r1.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_status.Equals(RunStatus.SinglePassed)).ToList());
+                            VisualWithNoDataCollection = new PBITestCaseBaseCollection(r1.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_status.Equals(ArchitectedInterfaces.RunStatus.SinglePassed)).ToList());
                             if (VisualWithNoDataCollection.Count() > 0)
                             { VisualwithoutDataText = $"{VisualWithNoDataCollection.Count()} Visual(s) with out Data"; }
                             else { VisualwithoutDataText = $"{0} Visual(s) with out Data"; }
-                            VisualCollection = new PBITestCaseBaseCollection(r1.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_status.Equals(RunStatus.SinglePassed)));
+                            VisualCollection = new PBITestCaseBaseCollection(r1.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_status.Equals(ArchitectedInterfaces.RunStatus.SinglePassed)));
                             if (VisualCollection.Count() > 0)
                             { VisualwithDataText = $"{VisualCollection.Count()} Visual(s) with Data"; }
                             else { VisualwithDataText = $"{0} Visual(s) with Data"; }
@@ -192,11 +192,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // Here the counts cover only the direct children of this page. For
                         // example, a page with 5 visuals of which 2 are SinglePassed shows "2
                         // Visual(s) with out Data" and "3 Visual(s) with Data".
-                        VisualWithNoDataCollection = new PBITestCaseBaseCollection(y.Children.Where(p => p.final_status.Equals(RunStatus.SinglePassed)).ToList());
+                        VisualWithNoDataCollection = new PBITestCaseBaseCollection(y.Children.Where(p => p.final_status.Equals(ArchitectedInterfaces.RunStatus.SinglePassed)).ToList());
                         if (VisualWithNoDataCollection.Count() > 0)
                         { VisualwithoutDataText = $"{VisualWithNoDataCollection.Count()} Visual(s) with out Data"; }
                         else { VisualwithoutDataText = $"{0} Visual(s) with out Data"; }
-                        VisualCollection = new PBITestCaseBaseCollection(y.Children.Where(p => !p.final_status.Equals(RunStatus.SinglePassed)));
+                        VisualCollection = new PBITestCaseBaseCollection(y.Children.Where(p => !p.final_status.Equals(ArchitectedInterfaces.RunStatus.SinglePassed)));
                         if (VisualCollection.Count() > 0)
                         { VisualwithDataText = $"{VisualCollection.Count()} Visual(s) with Data"; }
                         else { VisualwithDataText = $"{0} Visual(s) with Data"; }

@@ -94,7 +94,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     RadWindow.Alert(new DialogParameters() { Header = "Alert", Content = Report.Message, Owner = Application.Current.MainWindow });
                 }
-                else if (Report.Bookmark_status.Equals(RunStatus.COMPLETED))
+                else if (Report.Bookmark_status.Equals(ArchitectedInterfaces.RunStatus.Completed))
                 {
                     Report.IsSaved = false;
                     BusyModel.SetBusyIndicator(true, "Re-benchmark report started...");

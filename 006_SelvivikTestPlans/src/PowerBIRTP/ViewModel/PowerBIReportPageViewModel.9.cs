@@ -179,7 +179,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 					// not waited on.
 					finalList.ToList().ForEach(p => {
 
-						p.final_status = RunStatus.Benchmarking;
+						p.final_status = ArchitectedInterfaces.RunStatus.Benchmarking;
 					});
 					
 					// Pages run at most Settings.ParallelReports at a time, and a setting of 0
@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 				});
 				// Results are saved and the busy state is cleared only when at least one page
 				// reached Warning, Finished or Error.
-				if (finalList.Any(r => r.final_status == ArchitectedInterfaces.RunStatus.Warning || r.final_status == RunStatus.Finished || r.final_status == ArchitectedInterfaces.RunStatus.Error))
+				if (finalList.Any(r => r.final_status == ArchitectedInterfaces.RunStatus.Warning || r.final_status == ArchitectedInterfaces.RunStatus.Completed || r.final_status == ArchitectedInterfaces.RunStatus.Error))
 				{
 					// The shared browser is stopped only in one-at-a-time mode, where
 					// ParallelReports is 0.

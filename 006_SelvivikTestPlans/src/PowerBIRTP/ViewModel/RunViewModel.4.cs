@@ -75,12 +75,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 // Marking only ever sets ValidationFailed and never clears it, so
                                 // a visual marked here stays in the no-data list on later picks.
                                 if (check.Count( )>0)
-                                    visual.final_runStatus = RunStatus.ValidationFailed;  
+                                    visual.final_runStatus = ArchitectedInterfaces.RunStatus.ValidationFailed;  
                                 else if (visual.Data_ResultSet.Equals(PBIResultDataType.Single_CellValue))
                                 {
                                     var check_full_visual = Array.FindAll(Exclude_Full_Visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                                     if(check_full_visual.Count() > 0 )
-                                        visual.final_runStatus = RunStatus.ValidationFailed;
+                                        visual.final_runStatus = ArchitectedInterfaces.RunStatus.ValidationFailed;
                                 }
 
                             }
@@ -89,7 +89,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // list below takes the rest, so the two counts always add up to all
                             // visuals. For example, 5 visuals with 2 excluded gives "2 Visual(s)
                             // with out Data" and "3 Visual(s) with Data".
-                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
+                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.ValidationFailed)).ToList());
                             if (VisualWithNoDataCollection.Count( ) > 0)
                             {
                                 VisualwithoutDataText = VisualWithNoDataCollection.Count() + " Visual(s) with out Data";
@@ -98,7 +98,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 VisualwithoutDataText = "0 Visual(s) with out Data";
                             }
-                            VisualRunCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
+                            VisualRunCollection = new PBITestCaseRunModelCollection(PbiDataSetItem.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.ValidationFailed)));
 
                             if (VisualRunCollection.Count( ) > 0)
                             {
@@ -131,16 +131,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 var check = Array.FindAll(Exclude_visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                                 if (check.Count() > 0)
-                                    visual.final_runStatus = RunStatus.ValidationFailed;
+                                    visual.final_runStatus = ArchitectedInterfaces.RunStatus.ValidationFailed;
                                 else if (visual.Data_ResultSet.Equals(PBIResultDataType.Single_CellValue))
                                 {
                                     var check_full_visual = Array.FindAll(Exclude_Full_Visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                                     if (check_full_visual.Count() > 0)
-                                        visual.final_runStatus = RunStatus.ValidationFailed;
+                                        visual.final_runStatus = ArchitectedInterfaces.RunStatus.ValidationFailed;
                                 }
 
                             }
-                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
+                            VisualWithNoDataCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => p.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.ValidationFailed)).ToList());
 
                             if (VisualWithNoDataCollection.Count() > 0)
                             {
@@ -150,7 +150,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 VisualwithoutDataText = "0 Visual(s) with out Data";
                             }
-                            VisualRunCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
+                            VisualRunCollection = new PBITestCaseRunModelCollection(XlsxAnalyserdataset.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Visual)).Where(p => !p.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.ValidationFailed)));
 
                             if (VisualRunCollection.Count() > 0)
                             {
@@ -179,18 +179,18 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         {
                             var check = Array.FindAll(Exclude_visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                             if (check.Count() > 0)
-                                visual.final_runStatus = RunStatus.ValidationFailed;
+                                visual.final_runStatus = ArchitectedInterfaces.RunStatus.ValidationFailed;
                             else if (visual.Data_ResultSet.Equals(PBIResultDataType.Single_CellValue))
                             {
                                 var check_full_visual = Array.FindAll(Exclude_Full_Visual_arr, s => s.ToLower().Trim().Equals(visual.Visual_Type.ToLower().Trim()));
                                 if (check_full_visual.Count() > 0)
-                                    visual.final_runStatus = RunStatus.ValidationFailed;
+                                    visual.final_runStatus = ArchitectedInterfaces.RunStatus.ValidationFailed;
                             }
 
                         }
                         // The direct children are not filtered by type here, so every child of the
                         // page counts toward the totals.
-                        VisualWithNoDataCollection = new PBITestCaseRunModelCollection(VisualItem.Children.Where(p => p.final_runStatus.Equals(RunStatus.ValidationFailed)).ToList());
+                        VisualWithNoDataCollection = new PBITestCaseRunModelCollection(VisualItem.Children.Where(p => p.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.ValidationFailed)).ToList());
 
                         if (VisualWithNoDataCollection.Count() > 0)
                         {
@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         {
                             VisualwithoutDataText = "0 Visual(s) with out Data";
                         }
-                        VisualRunCollection = new PBITestCaseRunModelCollection(VisualItem.Children.Where(p => !p.final_runStatus.Equals(RunStatus.ValidationFailed)));
+                        VisualRunCollection = new PBITestCaseRunModelCollection(VisualItem.Children.Where(p => !p.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.ValidationFailed)));
                         if (VisualRunCollection.Count() > 0)
                         {
                             VisualwithDataText = VisualRunCollection.Count() + " Visual(s) with Data";

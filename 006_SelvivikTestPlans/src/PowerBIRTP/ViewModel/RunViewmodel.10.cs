@@ -176,11 +176,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         {
                             runModel.Children.FindItem((PBITestCaseBaseRunModel p) => p.Children).ToList<PBITestCaseBaseRunModel>().ForEach(delegate (PBITestCaseBaseRunModel p)
                             {
-                                p.final_runStatus = RunStatus.NOTSTARTED;
+                                p.final_runStatus = ArchitectedInterfaces.RunStatus.NotStarted;
                             });
                             runModel.Children.FindItem((PBITestCaseBaseRunModel p) => p.Children).ToList<PBITestCaseBaseRunModel>().ForEach(delegate (PBITestCaseBaseRunModel p)
                             {
-                                p.RunStatus = RunStatus.NOTSTARTED;
+                                p.RunStatus = ArchitectedInterfaces.RunStatus.NotStarted;
                             });
                             this.OnPropertyChanged<PBITestCaseRunModelCollection>(() => this.RunModelCollection);
                         };
@@ -199,11 +199,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 						{
                             runModel.Children.FindItem((PBITestCaseBaseRunModel p) => p.Children).ToList<PBITestCaseBaseRunModel>().ForEach(delegate (PBITestCaseBaseRunModel p)
                             {
-                                p.final_runStatus = RunStatus.TERMINATED;
+                                p.final_runStatus = ArchitectedInterfaces.RunStatus.Killed;
                             });
                             runModel.Children.FindItem((PBITestCaseBaseRunModel p) => p.Children).ToList<PBITestCaseBaseRunModel>().ForEach(delegate (PBITestCaseBaseRunModel p)
                             {
-                                p.RunStatus = RunStatus.TERMINATED;
+                                p.RunStatus = ArchitectedInterfaces.RunStatus.Killed;
                             });
                             base.OnPropertyChanged<PBITestCaseRunModelCollection>(() => this.RunModelCollection);
                             return;
@@ -267,18 +267,18 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 							// is left as it is.
 							ArchitectedInterfaces.RunStatus final_runStatus = runModelUpdate.final_runStatus;
 							ArchitectedInterfaces.RunStatus runStatus = final_runStatus;
-							if (runStatus != RunStatus.PARTIALLYEXECUTED)
+							if (runStatus != ArchitectedInterfaces.RunStatus.PARTIALLYEXECUTED)
 							{
-								if (runStatus == RunStatus.INCOMPLETE)
+								if (runStatus == ArchitectedInterfaces.RunStatus.Incomplete)
 								{
-                                    runModelUpdate.final_runStatus = RunStatus.PARTIALLYEXECUTED;
-                                    runModelUpdate.RunStatus = RunStatus.PARTIALLYEXECUTED;
+                                    runModelUpdate.final_runStatus = ArchitectedInterfaces.RunStatus.PARTIALLYEXECUTED;
+                                    runModelUpdate.RunStatus = ArchitectedInterfaces.RunStatus.PARTIALLYEXECUTED;
                                 }
                             }
 							else
 							{
-                                runModelUpdate.final_runStatus = RunStatus.PARTIALLYEXECUTED;
-                                runModelUpdate.RunStatus = RunStatus.PARTIALLYEXECUTED;
+                                runModelUpdate.final_runStatus = ArchitectedInterfaces.RunStatus.PARTIALLYEXECUTED;
+                                runModelUpdate.RunStatus = ArchitectedInterfaces.RunStatus.PARTIALLYEXECUTED;
                             }
 							bool isLoggedInToService3 = SelvivikSignIn<Dashboard>.Instance.IsLoggedInToService;
 							if (isLoggedInToService3)

@@ -317,7 +317,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     BusyModel = PBIReport.BusyModel;
                                     if (string.IsNullOrEmpty(requiredData.Browser_Key))
                                     {
-                                        PBIReport.Status = RunStatus.Invalid;
+                                        PBIReport.Status = ArchitectedInterfaces.RunStatus.Invalid;
                                         PBIReport.RunLog = "Testcase Id is null.";
                                         // Returning here skips adding the result, decrementing
                                         // usersRunning and aggregating below.
@@ -448,7 +448,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     formattedItm.EndTime = DateTime.Now;
                                     // A message containing "timed out" marks the page Failed. Any
                                     // other exception marks it Exception.
-                                    formattedItm.RunStatus = !ex.Message.Contains("timed out") ? RunStatus.Exception : ArchitectedInterfaces.RunStatus.Failed;
+                                    formattedItm.RunStatus = !ex.Message.Contains("timed out") ? ArchitectedInterfaces.RunStatus.EXCEPTION : ArchitectedInterfaces.RunStatus.Failed;
                                     formattedItm.Message += ex.Message;
                                 }
 

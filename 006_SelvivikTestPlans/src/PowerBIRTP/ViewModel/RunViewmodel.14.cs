@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     rp_count =
                         RunModelCollection[0].Children
-                            .Where(r => r.final_runStatus != ArchitectedInterfaces.RunStatus.Running && r.final_runStatus != RunStatus.NotRun)
+                            .Where(r => r.final_runStatus != ArchitectedInterfaces.RunStatus.Running && r.final_runStatus != ArchitectedInterfaces.RunStatus.NotExecuted)
                             .Count();
 
                     // The message counts top-level children, so "Completed" shows those still

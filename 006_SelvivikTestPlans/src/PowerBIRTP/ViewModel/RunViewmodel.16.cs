@@ -75,8 +75,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // results keep their real status.
                             if (!runModel.run_completed)
                             {
-                                runModel.final_runStatus = RunStatus.Stopped;
-                                runModel.RunStatus = RunStatus.Stopped;
+                                runModel.final_runStatus = ArchitectedInterfaces.RunStatus.Aborted;
+                                runModel.RunStatus = ArchitectedInterfaces.RunStatus.Aborted;
                                 // Status properties are set on this thread, but the view refresh
                                 // is sent through the dispatcher because the tree is bound to the
                                 // UI.

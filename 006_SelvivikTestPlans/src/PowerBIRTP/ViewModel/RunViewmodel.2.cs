@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                     // A network failure gives back the claimed user slot, so the
                                     // outer loop retries the same user after connectivity returns
                                     // instead of counting it as done.
-                                    if (VisualRunModel.final_runStatus == RunStatus.NetworkFailed)
+                                    if (VisualRunModel.final_runStatus == ArchitectedInterfaces.RunStatus.NetworkFailed)
                                     {
                                         isReneat = true;
                                         Settings.Start_user_Count--;
@@ -274,7 +274,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                                 // After a network failure this only waits for connectivity; the
                                 // failed run is not repeated and DoWork is not called for it.
-                                if (VisualRunModel.final_runStatus == RunStatus.NetworkFailed)
+                                if (VisualRunModel.final_runStatus == ArchitectedInterfaces.RunStatus.NetworkFailed)
                                 {
                                     while (Util_Functions.Instance.IsconnectionAvailable() == (int)ErrorCode.NotAvailable)
                                     {
@@ -317,7 +317,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 }
                                 await VisualRunModel.ProcessRun(Task_Canceller.Token, userindex);
 
-                                if (VisualRunModel.final_runStatus == RunStatus.NetworkFailed)
+                                if (VisualRunModel.final_runStatus == ArchitectedInterfaces.RunStatus.NetworkFailed)
                                 {
                                     while (Util_Functions.Instance.IsconnectionAvailable() == (int)ErrorCode.NotAvailable)
                                     {
@@ -626,7 +626,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                         if (String.Compare(key, Settings.userdetails[x].username) == 0)
                                                         {
                                                             PBITestCaseBaseRunModel clone = new PBITestCaseBaseRunModel(runModel);
-                                                            clone.final_runStatus = RunStatus.NoUsers;
+                                                            clone.final_runStatus = ArchitectedInterfaces.RunStatus.NoUsers;
                                                             clone.Message = ErrorCodeMessages.UserNoLoginRun;
                                                             PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].Children[visualCount]._children.Add(clone);
                                                             break;
@@ -662,7 +662,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                             // the lookup throws.
                                             if (runModel.Log_Details["response_status"].ToString() == "Network Error" && runModel.Log_Details["response_status_code"].ToString() == "0")//network failure
                                             {
-                                                runModel.final_runStatus = RunStatus.NetworkFailed;
+                                                runModel.final_runStatus = ArchitectedInterfaces.RunStatus.NetworkFailed;
                                                 if (rescount == 0)
                                                 {
                                                     PBITestCaseBaseRunModel.WSModelCollection[workspaceCount].userRunStatus[runModel.BIModel.UserName] = true;
@@ -1334,7 +1334,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             {
                 int warningCount = workspace.Children.Where(t => t.final_runStatus == ArchitectedInterfaces.RunStatus.Warning).Count();
                 int failedCount = workspace.Children.Where(t => t.final_runStatus == ArchitectedInterfaces.RunStatus.Failed).Count();
-                int networkFailedCount = workspace.Children.Where(t => t.final_runStatus == RunStatus.NetworkFailed).Count();
+                int networkFailedCount = workspace.Children.Where(t => t.final_runStatus == ArchitectedInterfaces.RunStatus.NetworkFailed).Count();
 
                 if (failedCount > 0)
                 {
@@ -1346,7 +1346,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
                 else if (warningCount == 0 && failedCount == 0 && networkFailedCount > 0)
                 {
-                    status = RunStatus.NetworkFailed;
+                    status = ArchitectedInterfaces.RunStatus.NetworkFailed;
                 }
             }
             // This assignment overrides the Completed set above, so a fully passed workspace ends

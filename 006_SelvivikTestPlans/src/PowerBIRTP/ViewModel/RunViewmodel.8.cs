@@ -131,19 +131,19 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // checked in the order HTML comparison, Python notebook, then open
                             // URL. If none of them succeeded, browserView stays null and duration
                             // stays 0.
-                            if(((PBITestCaseBaseRunModel)obj).final_runStatus!= RunStatus.SUCCESSFUL)
+                            if(((PBITestCaseBaseRunModel)obj).final_runStatus!= ArchitectedInterfaces.RunStatus.Success)
                             {
-                                if (report.HTMLComparison_Status == RunStatus.SUCCESSFUL)
+                                if (report.HTMLComparison_Status == ArchitectedInterfaces.RunStatus.Success)
                                 {
                                     browserView = report.HtmlComparer_Path;
                                     duration = report.HTMLComparisonTime;
                                 }
-                                else if (report.PythonNB_Status == RunStatus.SUCCESSFUL)
+                                else if (report.PythonNB_Status == ArchitectedInterfaces.RunStatus.Success)
                                 {
                                     browserView = report.PythonHtml_Path;
                                     duration = report.PythonTime;
                                 }
-                                else if (report.OpenURLConnection_Status == RunStatus.SUCCESSFUL)
+                                else if (report.OpenURLConnection_Status == ArchitectedInterfaces.RunStatus.Success)
                                 {
                                     browserView = report.OpenURL_Path;
                                     duration = report.OpenURLTime;
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             // The sel filters keep only filters of one type that have actually been run, so NOTRUN
             // entries are excluded.
-            return p.filterType.Equals(PowerBIFilterType.CompareCSV) && !p.Status.Equals(RunStatus.NOTRUN);
+            return p.filterType.Equals(PowerBIFilterType.CompareCSV) && !p.Status.Equals(ArchitectedInterfaces.RunStatus.NotExecuted);
         }
         private static bool Func_ExportToPDF_R5_filter(PowerBIFilter p)
         {
@@ -215,7 +215,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_ExportToPDF_R5_selFilter(PowerBIFilter p)
         {
-            return p.filterType.Equals(PowerBIFilterType.ExportToPDF) && !p.Status.Equals(RunStatus.NOTRUN);
+            return p.filterType.Equals(PowerBIFilterType.ExportToPDF) && !p.Status.Equals(ArchitectedInterfaces.RunStatus.NotExecuted);
         }
         private static bool Func_ExportToPPT_R5_filter(PowerBIFilter p)
         {
@@ -223,7 +223,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_ExportToPPT_R5_selFilter(PowerBIFilter p)
         {
-            return p.filterType.Equals(PowerBIFilterType.ExportToPPT) && !p.Status.Equals(RunStatus.NOTRUN);
+            return p.filterType.Equals(PowerBIFilterType.ExportToPPT) && !p.Status.Equals(ArchitectedInterfaces.RunStatus.NotExecuted);
         }
         private static bool Func_ValidatePageTitles_R5_filter(PowerBIFilter p)
         {
@@ -231,7 +231,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_ValidatePageTitles_R5_selFilter(PowerBIFilter p)
         {
-            return p.filterType.Equals(PowerBIFilterType.ValidatePageTitles) && !p.Status.Equals(RunStatus.NOTRUN);
+            return p.filterType.Equals(PowerBIFilterType.ValidatePageTitles) && !p.Status.Equals(ArchitectedInterfaces.RunStatus.NotExecuted);
         }
         private static bool Func_ValidateVisualTitles_R5_filter(PowerBIFilter p)
         {
@@ -239,7 +239,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_ValidateVisualTitles_R5_selFilter(PowerBIFilter p)
         {
-            return p.filterType.Equals(PowerBIFilterType.ValidateVisualTitles) && !p.Status.Equals(RunStatus.NOTRUN);
+            return p.filterType.Equals(PowerBIFilterType.ValidateVisualTitles) && !p.Status.Equals(ArchitectedInterfaces.RunStatus.NotExecuted);
         }
         private static void EdgeBrowserUnitTest_Closed(object sender, WindowClosedEventArgs e)
         {
@@ -380,7 +380,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             // Matches runs that are neither SUCCESSFUL nor CANCELLED. Failed, queued and other
             // unfinished states all pass.
-            return r.final_runStatus != RunStatus.SUCCESSFUL && !r.final_runStatus.Equals(RunStatus.CANCELLED);
+            return r.final_runStatus != ArchitectedInterfaces.RunStatus.Success && !r.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.Cancelled);
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R17(PBITestCaseBaseRunModel p)
         {
@@ -388,7 +388,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_SigmaValidationRunModel_r24_filter(PBITestCaseBaseRunModel r)
         {
-            return r.final_runStatus == RunStatus.SUCCESSFUL;
+            return r.final_runStatus == ArchitectedInterfaces.RunStatus.Success;
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R5(PBITestCaseBaseRunModel p)
         {
@@ -396,13 +396,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_SigmaValidationRunModel_r25_filter(PBITestCaseBaseRunModel r)
         {
-            return r.final_runStatus == RunStatus.SUCCESSFUL;
+            return r.final_runStatus == ArchitectedInterfaces.RunStatus.Success;
         }
         private static bool Func_SigmaValidationRunModel_r26_filter(PBITestCaseBaseRunModel r)
         {
             // Matches runs that are neither SUCCESSFUL nor CANCELLED, the same rule as the r21
             // filter.
-            return r.final_runStatus != RunStatus.SUCCESSFUL && !r.final_runStatus.Equals(RunStatus.CANCELLED);
+            return r.final_runStatus != ArchitectedInterfaces.RunStatus.Success && !r.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.Cancelled);
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R2(PBITestCaseBaseRunModel p)
         {
@@ -485,7 +485,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             // Matches runs that are neither SUCCESSFUL nor CANCELLED. A cancelled run is not
             // counted among the unsuccessful ones.
-            return r.final_runStatus != RunStatus.SUCCESSFUL && !r.final_runStatus.Equals(RunStatus.CANCELLED);
+            return r.final_runStatus != ArchitectedInterfaces.RunStatus.Success && !r.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.Cancelled);
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R6(PBITestCaseBaseRunModel p)
         {
@@ -493,7 +493,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_SigmaReportRunModel_r31_filter(PBITestCaseBaseRunModel r)
         {
-            return r.final_runStatus == RunStatus.SUCCESSFUL;
+            return r.final_runStatus == ArchitectedInterfaces.RunStatus.Success;
         }
         private static IEnumerable<PBITestCaseBaseRunModel> Func_Children_R8(PBITestCaseBaseRunModel p)
         {
@@ -501,13 +501,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private static bool Func_SigmaReportRunModel_r32_filter(PBITestCaseBaseRunModel r)
         {
-            return r.final_runStatus == RunStatus.SUCCESSFUL;
+            return r.final_runStatus == ArchitectedInterfaces.RunStatus.Success;
         }
         private static bool Func_SigmaTestCaseRunModel_r33_filter(PBITestCaseBaseRunModel r)
         {
             // Matches runs that are neither SUCCESSFUL nor CANCELLED, the same rule as the other
             // unsuccessful filters.
-            return r.final_runStatus != RunStatus.SUCCESSFUL && !r.final_runStatus.Equals(RunStatus.CANCELLED);
+            return r.final_runStatus != ArchitectedInterfaces.RunStatus.Success && !r.final_runStatus.Equals(ArchitectedInterfaces.RunStatus.Cancelled);
         }
         private static void Func_SetFinalRunStatus_R2(PBITestCaseBaseRunModel p)
         {
