@@ -106,7 +106,7 @@ namespace Selvivik.Data
                     if (model.Paths.Split('/').Length > 3 && !model.IsModelTreeNode)
                     {
                         string project_name = model.Paths.Split('/')[3];
-                        var project = desc.Models.Find(r => r.Name == project_name && (r.ModelType == BIModelType.Tableau_Project2));
+                        var project = desc.Models.Find(r => r.Name == project_name && (r.ModelType == BIModelType.TableauProject));
                         if (project != null)
                         {
                             // Narrows the description to the one matching project; if none

@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.Data
                         command.SetParameter("V_FILTERSTABLELIST", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(model.FilterTableList)));
                         // Bookmark data applies only to reports. Pages and visuals get an empty
                         // bookmark and "False", so values from an earlier save are cleared.
-                        if (model.ModelType.Equals(BIModelType.PowerBIreports))
+                        if (model.ModelType.Equals(BIModelType.PBI_Reports))
                         {
                             command.SetParameter("V_BOOKMARKDATA", (model as PBIReport).BookmarkData);
                             command.SetParameter("V_APPLY_BOOKMARK", (model as PBIReport).ApplyBookmark.ToString());

@@ -45,7 +45,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
             {
                 return collection;
             }
-            else if (model.ModelType == BIModelType.WebSite || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.Favorites || model.ModelType == BIModelType.ReportFoler)
+            else if (model.ModelType == BIModelType.WebSite || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.BIFAVOURITES || model.ModelType == BIModelType.ReportFoler)
             {
                 return collection;
             }

@@ -302,7 +302,7 @@ namespace Selvivik.TestPlans.ViewModel
             string parameters = string.Empty;
             if (model != null)
             {
-                if (model.ModelType != BIModelType.ObieeDashboard)
+                if (model.ModelType != BIModelType.Orcl_BI_Dashboard)
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
@@ -616,7 +616,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE || model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         string path = model.ReportPath.EndsWith("/") ? model.ReportPath.Substring(0, model.ReportPath.Length - 1) : model.ReportPath;
-                        if (model.ModelType != BIModelType.ObieeDashboard)
+                        if (model.ModelType != BIModelType.Orcl_BI_Dashboard)
                         {
                             temp = "&Path=" + HttpUtility.UrlEncode(path) + "&Action=Navigate&" + model.Parameters;
                             if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)

@@ -417,7 +417,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				// id.
 				DataCompareModelRun_Collection.Where((DataCompareRunModel x) => x.RunStatus == EStatus.Running).ToList().ForEach(delegate(DataCompareRunModel x)
 				{
-					x.RunStatus = EStatus.A;
+					x.RunStatus = EStatus.Aborted;
 				});
 				Logger4Net.Write(LogLevel.Debug, $"{base.Test_Plan.Name} Test Plan Execution Aborted");
 				Logger4Net.WriteException(ex4);

@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
                         PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("/" + dashboard_text + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"),
 
                         BIModel = model,
-                        Model_type = BIModelType.ObieeDashboard
+                        Model_type = BIModelType.Orcl_BI_Dashboard
                     };
 
                     stressModel.BIModel.SessionId = model.SessionId;
@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.ViewModel
                     return collection;
                 }
 
-                if (model.ModelType == BIModelType.ObieeDashboard
+                if (model.ModelType == BIModelType.Orcl_BI_Dashboard
                     || model.ModelType == BIModelType.ObieePresentationReport
                     || model.ModelType == BIModelType.ObieePublisherReport
                     || model.ModelType == BIModelType.Report
@@ -271,7 +271,7 @@ namespace Selvivik.TestPlans.ViewModel
 
 
                         dreportModel.BIModel = item;
-                        dreportModel.Model_type = BIModelType.ObieeDashboard;
+                        dreportModel.Model_type = BIModelType.Orcl_BI_Dashboard;
                         dreportModel.SelectedFormat = "Html";
                         collection.Add(dreportModel);
                         continue;

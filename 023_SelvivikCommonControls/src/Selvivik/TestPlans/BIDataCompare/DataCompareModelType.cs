@@ -9,6 +9,8 @@ namespace Selvivik.TestPlans.BIDataCompare
         SourceReport = 0,
         TargetReport = 1,
         TargetQuery = 2,
-        BI = 3
+        BI = 3,
+        ETL = 4,
+        DB = 5
     }
 }
