@@ -42,15 +42,15 @@ namespace Selvivik.Entities
         QlikView,
         SSRS_SOAP_5_5,
         msreports,
-        [Description("SQLServer")]
+        [Description("SQL Server")]
         SQLServer,
         [Description("PMD")]
         PMD,
-        [Description("BIPlatform")]
+        [Description("BI Platform")]
         BIPlatform,
         [Description("Windows Client")]
         Windows_Client,
-        [Description("Postgre SQL")]
+        [Description("PostgreSQL")]
         PostgreSQL,
         [Description("MYSQL")]
         MYSQL,
@@ -58,7 +58,7 @@ namespace Selvivik.Entities
         Dremio,
         [Description("Oracle")]
         Oracle,
-        [Description("AWSRed Shift")]
+        [Description("AWS Red Shift")]
         AWSRedShift,
         [Description("Azure Synapse")]
         AzureSynapse,

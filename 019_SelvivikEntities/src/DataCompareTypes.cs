@@ -23,13 +23,11 @@ namespace Selvivik.Entities
         DB,
         [Description("RDF")]
         RDF,
-        [Description("PBI")]
-        PBI,
         [Description("BI Report")]
         BI_Report,
         [Description("Db Big Data Self Join")]
         Db_BigDataSelfJoin,
-        [Description("BIModel")]
+        [Description("BI Model")]
         BIModel,
         [Description("Table View")]
         TableView,
@@ -39,7 +37,7 @@ namespace Selvivik.Entities
         Query,
         [Description("DATASET")]
         DATASET,
-        [Description("BITo Report")]
+        [Description("BI To Report")]
         BIToReport,
         [Description("QUERY PAIRS")]
         QUERY_PAIRS,
@@ -55,13 +53,11 @@ namespace Selvivik.Entities
         Report,
         [Description("File Query")]
         FileQuery,
-        [Description("ETLValidator")]
+        [Description("ETL Validator")]
         ETLValidator,
-        [Description("DBto DBCompare")]
-        DBtoDBCompare,
         [Description("Data Compare")]
         DataCompare,
-        [Description("Same DBCompare")]
+        [Description("Same DB Compare")]
         SameDBCompare,
         [Description("Enterprise ETL")]
         Enterprise_ETL,

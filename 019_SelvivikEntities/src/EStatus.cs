@@ -5,7 +5,8 @@ namespace Selvivik.Entities
     /// <summary>
     /// The status of a run or a check, stored by its number (RUNSTATUS, STATUS and the other
     /// status columns); the numbers are those of the status enums of the upgrade, physical query,
-    /// security and report models, and the descriptions give the display text.
+    /// security and report models (Aborted and Skip those of the report status; the members after
+    /// them are the plans' own), and the descriptions give the display text.
     /// </summary>
     public enum EStatus
     {
@@ -43,16 +44,16 @@ namespace Selvivik.Entities
         Success = 15,
         [Description("Not Required")]
         NotRequired = 16,
-        [Description("Waiting")]
-        Waiting = 17,
-        [Description("NA")]
-        NA = 18,
-        [Description("Skip")]
-        Skip = 19,
-        [Description("Cancelled")]
-        Cancelled = 20,
         [Description("Aborted")]
-        Aborted = 21,
+        Aborted = 17,
+        [Description("Skip")]
+        Skip = 18,
+        [Description("Waiting")]
+        Waiting = 19,
+        [Description("NA")]
+        NA = 20,
+        [Description("Cancelled")]
+        Cancelled = 21,
         [Description("Completed")]
         Completed = 22,
         [Description("Empty")]

@@ -101,7 +101,7 @@ namespace Selvivik.Entities
         LIST,
         [Description("BETWEEN")]
         BETWEEN,
-        [Description("BValue")]
+        [Description("B Value")]
         BValue,
         [Description("Approx Value")]
         ApproxValue,

@@ -32,7 +32,7 @@ namespace Selvivik.Entities
         PBI_Desktop,
         [Description("App Owns Data")]
         App_Owns_Data,
-        [Description("BIModel App")]
+        [Description("BI Model App")]
         BIModelApp
 
     }

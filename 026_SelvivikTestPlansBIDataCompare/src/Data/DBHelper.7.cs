@@ -486,7 +486,7 @@ namespace  Selvivik.TestPlans.BIDataCompare.Data
                                 // This always overrides ShowChildGrid from the ETL block above. It
                                 // ends true only for PBI test cases, and false for every other
                                 // type even when ETL details parsed.
-                                if (tempModel.TC_Type == DataCompareTypes.PBI)
+                                if (tempModel.TC_Type == DataCompareTypes.PowerBI)
                                 {
                                     Model.IsExpanded = true;
                                     Model.ShowChildGrid = true;

@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								return;
 							}
 						}
-						else if (base.Test_Plan.Compare_Type == DataCompareTypes.DBtoDBCompare || base.Test_Plan.Compare_Type == DataCompareTypes.ETLValidator)
+						else if (base.Test_Plan.Compare_Type == DataCompareTypes.Db_To_Db || base.Test_Plan.Compare_Type == DataCompareTypes.ETLValidator)
 						{
 							base.Is_BusyModel.SetBusyIndicator(true, "Checking DB Connection ...");
 							EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs
