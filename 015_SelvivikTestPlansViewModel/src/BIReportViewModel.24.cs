@@ -86,7 +86,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Power BI paginated reports in DATA format keep their benchmark as an image,
                     // so it is written to a .png file and opened with the shell's default viewer
                     // instead of the in-app view.
-                    if (_model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI && _model.ModelType == BIModelType.PAGINATED && _model.SelectedFormat.ToUpper() == "DATA")
+                    if (_model.BIModel.BI_Type.softwareType == BISoftware.POWER_BI && _model.ModelType == BIModelType.PaginatedReport && _model.SelectedFormat.ToUpper() == "DATA")
                     {
                         string fileName = CreateBenchmarkFile(_model.BenchmarkData, ".png");
                         // An empty file name means no file was written, so nothing is opened.
@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         // Connection-type models have no report XML benchmark, so their status is
                         // None instead of Running.
-                        _model.REPORTXML_BENCHMARK_STATUS = _model.ModelType == BIModelType.BICONN ? EStatus.None : EStatus.Running;
+                        _model.REPORTXML_BENCHMARK_STATUS = _model.ModelType == BIModelType.BIConnection ? EStatus.None : EStatus.Running;
                     }
                     if (_model.Settings.Is_Logical_Query)
                     {
@@ -178,7 +178,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // the check uses the view model's BIModel, not the report's.
                         if (this.BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY || this.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
-                            _model.LOGQUERY_BENCHMARK_STATUS = _model.ModelType == BIModelType.BICONN ? EStatus.None : EStatus.Running;
+                            _model.LOGQUERY_BENCHMARK_STATUS = _model.ModelType == BIModelType.BIConnection ? EStatus.None : EStatus.Running;
                         }
                     }
                    

@@ -88,8 +88,6 @@ namespace Selvivik.Entities
         SSAS,
         [Description("SAP Fiori Design")]
         SAP_FioriDesign,
-        [Description("Unspecified")]
-        Unspecified,
         [Description("Custom")]
         Custom,
         [Description("Infomatica")]

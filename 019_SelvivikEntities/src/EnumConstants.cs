@@ -481,12 +481,7 @@ namespace Selvivik.Entities
         Get,
         Save,
         Run,
-        NotModified,
-        TestPlanCreated,
-        TestPlanUpdated,
-        SAVE_TP,
-        CHANGE_TP,
-        Test_Plan_detail
+        NotModified
     }
     #endregion
 

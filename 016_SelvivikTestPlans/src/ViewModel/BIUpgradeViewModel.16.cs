@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     return collection;
                 }
-                if (model.ModelType == BIModelType.AdhocReport || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Analysis || model.ModelType == BIModelType.DashboardReport || model.ModelType == BIModelType.Tableau_Dashboard)
+                if (model.ModelType == BIModelType.AdhocReport || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.BIANALYSIS || model.ModelType == BIModelType.DashboardReport || model.ModelType == BIModelType.Tableau_Dashboard)
                 {
                     UpgradeCompareModel upgradeCompareModel = new UpgradeCompareModel
                     {

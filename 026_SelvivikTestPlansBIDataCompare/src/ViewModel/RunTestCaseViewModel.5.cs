@@ -84,14 +84,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 var exsitingTP = parentTP.Children.Where(p => p.ID == Test_Plan.ID).FirstOrDefault();
                 if (exsitingTP == null)
                 {
-                    details.TPAction = TestPlanAction.TestPlanCreated;
+                    details.TPAction = TestPlanAction.Add;
                     //Save the test plan
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = details });
                     TestPlanManager.SaveToDataBase(Test_Plan);
                 }
                 else
                 {
-                    details.TPAction = TestPlanAction.TestPlanUpdated;
+                    details.TPAction = TestPlanAction.Update;
                     //Save the test plan
                     EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = details });
                     TestPlanManager.UpdateToDatabase(Test_Plan);

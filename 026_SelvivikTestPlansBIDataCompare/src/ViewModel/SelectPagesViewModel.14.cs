@@ -311,7 +311,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 				TestPlanActionDetails action = new TestPlanActionDetails
 				{
-					TPAction = TestPlanAction.SAVE_TP,
+					TPAction = TestPlanAction.Save,
 					TestPlan = TestPlan_Details
 				};
 				// The plan tree must contain a "Favorites" node, or Plan.Children throws. The
@@ -330,7 +330,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				}
 				else
 				{
-					action.TPAction = TestPlanAction.CHANGE_TP;
+					action.TPAction = TestPlanAction.Update;
 					EventsHandler.RaiseOnSave(TestPlan_Details, new CommonEventArgs
 					{
 						Data = action

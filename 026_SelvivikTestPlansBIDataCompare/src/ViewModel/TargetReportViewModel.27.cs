@@ -504,7 +504,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // Each batch is converted with software type Unspecified, and
                                     // the model type is then set per report by
                                     // SetModelTypeForBIReports.
-                                    this.CurrentCollection = Selvivik.Data.DataCompareService.ModifyModelView(batch.ToList(), BISoftware.Unspecified);
+                                    this.CurrentCollection = Selvivik.Data.DataCompareService.ModifyModelView(batch.ToList(), BISoftware.None);
 
 
                                     SetModelTypeForBIReports(this.CurrentCollection);
@@ -534,7 +534,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             else
                             {
-                                this.CurrentCollection = Selvivik.Data.DataCompareService.ModifyModelView(this.collection.ToList(), BISoftware.Unspecified);
+                                this.CurrentCollection = Selvivik.Data.DataCompareService.ModifyModelView(this.collection.ToList(), BISoftware.None);
 
 
                                 SetModelTypeForBIReports(this.CurrentCollection);

@@ -151,7 +151,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 TestPlanActionDetails g_action = new TestPlanActionDetails();
 
-                g_action.TPAction = TestPlanAction.Test_Plan_detail;
+                g_action.TPAction = TestPlanAction.Save;
 
                 g_action.TestPlan = this.Test_Plan;
 

@@ -36,7 +36,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				{
 					return collection;
 				}
-				if (model.ModelType == BIModelType.PaginatedReport || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Analysis || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Document || model.ModelType == BIModelType.TableauView || model.ModelType == BIModelType.WorkSheet || model.ModelType == BIModelType.TableauWorkbook || model.ModelType == BIModelType.Visual || model.ModelType == BIModelType.ReportPage)
+				if (model.ModelType == BIModelType.PaginatedReport || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.BIANALYSIS || model.ModelType == BIModelType.Report || model.ModelType == BIModelType.Document || model.ModelType == BIModelType.TableauView || model.ModelType == BIModelType.WorkSheet || model.ModelType == BIModelType.TableauWorkbook || model.ModelType == BIModelType.Visual || model.ModelType == BIModelType.ReportPage)
 				{
 					DataCompareModel dt = new DataCompareModel
 					{

@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // MicroStrategy dashboards, documents and reports yield an empty collection here
                 // and never reach the branches below.
                 if (model.ModelType == BIModelType.MicroStrategyDashboard
-                    || model.ModelType == BIModelType.MicroStratgeyDocument
+                    || model.ModelType == BIModelType.MSTR_DOCUMENT
                     || model.ModelType == BIModelType.MICROSTRATEGYREPORT
                     )
                 {
