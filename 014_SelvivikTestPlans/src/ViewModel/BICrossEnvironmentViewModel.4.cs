@@ -393,7 +393,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // starts from a clean status.
                 View_List.Where(x => x.Is_Selected == true).ForEach(f =>
                 {
-                    f.Status = RunStatus.NotRun;
+                    f.Status = RunStatus.NotExecuted;
                 });
                 Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV038").ToString());
                

@@ -176,7 +176,7 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
             this._window.Close();
             ((PBITestCaseBase) report).OnBrowserChanged -= new EventHandler<CommonEventArgs>(this.report_Capture_OnBrowserChanged);
           }
-          if (!((PBITestCaseBase) report).Bookmark_status.Equals((object) RunStatus.Pass))
+          if (!((PBITestCaseBase) report).Bookmark_status.Equals((object) RunStatus.Passed))
           {
             // bookmarkMessage is trimmed before the check, so a failed status with no message, or
             // with only whitespace, shows no alert.
@@ -266,7 +266,7 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
         }
         else
         {
-          if (!((PBITestCaseBase) report).Bookmark_status.Equals((object) RunStatus.Pass))
+          if (!((PBITestCaseBase) report).Bookmark_status.Equals((object) RunStatus.Passed))
           {
             if (!string.IsNullOrEmpty(((PBITestCaseBase) report).bookmarkMessage.Trim()))
             {

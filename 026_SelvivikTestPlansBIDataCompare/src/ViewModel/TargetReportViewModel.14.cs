@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     _window.Close();
                     report.OnBrowserChanged -= report_Capture_OnBrowserChanged;
                 }
-                if (!report.Bookmark_status.Equals(RunStatus.PASS))
+                if (!report.Bookmark_status.Equals(RunStatus.Passed))
                 {
                     // bookmarkMessage is trimmed before the check, so a null value throws here and
                     // ends in the logged catch.
@@ -202,7 +202,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     RadWindow.Alert(new DialogParameters { Header = "Alert", Content = report.Message, Owner = Application.Current.MainWindow });
                     return;
                 }
-                if (!report.Bookmark_status.Equals(RunStatus.PASS))
+                if (!report.Bookmark_status.Equals(RunStatus.Passed))
                 {
                     if (!string.IsNullOrEmpty(report.bookmarkMessage.Trim()))
                     {
