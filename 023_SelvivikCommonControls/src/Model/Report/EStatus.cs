@@ -4,8 +4,8 @@ using Selvivik.CommonControls.Model;
 namespace Selvivik.CommonControls.Model.Report
 {
     /// <summary>
-    /// Same members and order as the PowerBI status list, including Queued and Aborted, so both
-    /// give the same number for each outcome.
+    /// Same members and order as the PowerBI status list up to Queued and Aborted, so both give
+    /// the same number for each of those outcomes; the members after them are the report plan's own.
     /// </summary>
     public enum EStatus
     {
