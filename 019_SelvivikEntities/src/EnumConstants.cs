@@ -323,8 +323,7 @@ namespace Selvivik.Entities
         SQLITETEMPL = 31,
         Sybase = 25,
         TERADATA = 24,
-        SQLLITE = 32,
-        IBMDB2 = 33
+        IBMDB2 = 14
     }
     #endregion
 

@@ -1246,7 +1246,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             DataSet dr_data1 = new DataSet();
             // For IBMDB2 and SQLLITE workschemas, the target table is read through the SQLite
             // helper, keyed by plan id and test case id.
-            if (workschema.DBType == SupportedDBType.IBMDB2 || workschema.DBType == SupportedDBType.SQLLITE)
+            if (workschema.DBType == SupportedDBType.IBMDB2 || workschema.DBType == SupportedDBType.SQLite)
             {
                 dr_data1 = DBHelper.ExceuteSQLLIteQuery(workschema, "Select * from " + trg_tab_name, Test_Plan.Id, DataCompare_Model.TestCaseId);
             }
