@@ -21,9 +21,7 @@ namespace Selvivik.Entities
             [Description("Subscribed")]
             Subscribed,
             [Description("Unsubscribed")]
-            Unsubscribed,
-            [Description("Avaliable")]
-            Avaliable
+            Unsubscribed
         };
 
         /// <summary>

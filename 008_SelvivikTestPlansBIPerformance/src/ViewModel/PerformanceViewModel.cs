@@ -188,7 +188,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         }
                         else
                         {
-                            col.Add(new Notification(r.NAME, r.EMAIL_ADDRESS, Notification.NotificationType.Avaliable, r.ID, TestPlan));
+                            col.Add(new Notification(r.NAME, r.EMAIL_ADDRESS, Notification.NotificationType.Unsubscribed, r.ID, TestPlan));
                         }
                     }
                     notify = new QueryableCollectionView(col);
