@@ -41,6 +41,60 @@ namespace Selvivik.Entities
         None,
         QlikView,
         SSRS_SOAP_5_5,
-        msreports
+        msreports,
+        [Description("SQL Server")]
+        SQLServer,
+        [Description("PMD")]
+        PMD,
+        [Description("BI Platform")]
+        BIPlatform,
+        [Description("Windows Client")]
+        Windows_Client,
+        [Description("PostgreSQL")]
+        PostgreSQL,
+        [Description("MYSQL")]
+        MYSQL,
+        [Description("Dremio")]
+        Dremio,
+        [Description("Oracle")]
+        Oracle,
+        [Description("AWS Red Shift")]
+        AWSRedShift,
+        [Description("Azure Synapse")]
+        AzureSynapse,
+        [Description("Sap BW")]
+        SapBW,
+        [Description("DOMO")]
+        DOMO,
+        [Description("SAC")]
+        SAC,
+        [Description("SFA")]
+        SFA,
+        [Description("FOLDER")]
+        FOLDER,
+        [Description("Server")]
+        Server,
+        [Description("MSPRS Reports")]
+        MSPRS_Reports,
+        [Description("Web Page BI")]
+        WebPageBI,
+        [Description("MSMS Reports")]
+        MSMS_Reports,
+        [Description("Bi Server")]
+        BiServer,
+        [Description("CSV")]
+        CSV,
+        [Description("SSAS")]
+        SSAS,
+        [Description("SAP Fiori Design")]
+        SAP_FioriDesign,
+        [Description("Custom")]
+        Custom,
+        [Description("Infomatica")]
+        Infomatica,
+        [Description("Alyx Classic")]
+        AlyxClassic,
+        [Description("SAPHANA")]
+        SAPHANA
     }
 }

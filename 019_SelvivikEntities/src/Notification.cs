@@ -17,7 +17,11 @@ namespace Selvivik.Entities
             [Description("Failures Only")]
             FailuresOnly,
             SubscriptionType,
-            NotificationType
+            NotificationType,
+            [Description("Subscribed")]
+            Subscribed,
+            [Description("Unsubscribed")]
+            Unsubscribed
         };
 
         /// <summary>

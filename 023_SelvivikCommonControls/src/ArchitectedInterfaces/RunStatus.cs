@@ -45,6 +45,16 @@ namespace Selvivik.ArchitectedInterfaces
         Access_Denied,
         EXCEPTION,
         FailedAsWarning,
-        Missing_Model
+        Missing_Model,
+        Initializing,
+        TimedOut,
+        Cancelled,
+        ValidationFailed,
+        SinglePassed,
+        NetworkFailed,
+        PARTIALLYEXECUTED,
+        Benchmarking,
+        Invalid,
+        NoUsers
     }
 }

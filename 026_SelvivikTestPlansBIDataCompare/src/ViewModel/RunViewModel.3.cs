@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								return;
 							}
 						}
-						else if (base.Test_Plan.Compare_Type == DataCompareTypes.DBtoDBCompare || base.Test_Plan.Compare_Type == DataCompareTypes.ETLValidator)
+						else if (base.Test_Plan.Compare_Type == DataCompareTypes.Db_To_Db || base.Test_Plan.Compare_Type == DataCompareTypes.ETLValidator)
 						{
 							base.Is_BusyModel.SetBusyIndicator(true, "Checking DB Connection ...");
 							EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs
@@ -336,7 +336,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								{
 									TestplanRunId = currentRunId,
 									TestCaseId = item3.TestCaseId,
-									RunStatus = EStatus.Q,
+									RunStatus = EStatus.Queued,
 									Test_Plan = base.Test_Plan,
 									Model = item3
 								};
@@ -415,9 +415,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				// On a stop, only models still in progress (I) become aborted (A). Queued and
 				// finished ones keep their status. The data is then saved under the current run
 				// id.
-				DataCompareModelRun_Collection.Where((DataCompareRunModel x) => x.RunStatus == EStatus.I).ToList().ForEach(delegate(DataCompareRunModel x)
+				DataCompareModelRun_Collection.Where((DataCompareRunModel x) => x.RunStatus == EStatus.Running).ToList().ForEach(delegate(DataCompareRunModel x)
 				{
-					x.RunStatus = EStatus.A;
+					x.RunStatus = EStatus.Aborted;
 				});
 				Logger4Net.Write(LogLevel.Debug, $"{base.Test_Plan.Name} Test Plan Execution Aborted");
 				Logger4Net.WriteException(ex4);
