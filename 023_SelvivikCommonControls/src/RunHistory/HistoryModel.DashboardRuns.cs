@@ -88,11 +88,11 @@ namespace Selvivik.CommonControls.RunHistory
 
                             if (runModel.Message.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV210").ToString()) || runModel.Message.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV211").ToString()))
                             {
-                                runModel.Differences = EStatus.TimeOut;
+                                runModel.Differences = EStatus.TimedOut;
                             }
                             else if (!string.IsNullOrEmpty(runModel.Message) && chkComp != false)
                             {
-                                runModel.Differences = EStatus.NotApplicable;
+                                runModel.Differences = EStatus.NA;
                             }
                             else if (runModel.Message.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV213").ToString()))
                             {
@@ -214,7 +214,7 @@ namespace Selvivik.CommonControls.RunHistory
                             }
                             catch
                             {
-                                runModel.Prompt_Differences = EStatus.NotApplicable;
+                                runModel.Prompt_Differences = EStatus.NA;
                             }
                             dashboard.Access = (EStatus)int.Parse(tcRow["PAGE_ACCESS"].ToString());
                             try

@@ -440,7 +440,7 @@ namespace Selvivik.CommonControls.RunHistory
                                 }
                                 catch
                                 {
-                                    tempModel.Model_type = BIModelType.TABLEAU;
+                                    tempModel.Model_type = BIModelType.Tableau;
                                 }
 
                                 try
@@ -489,7 +489,7 @@ namespace Selvivik.CommonControls.RunHistory
                                 // This always overrides ShowChildGrid from the ETL block above. It
                                 // ends true only for PBI test cases, and false for every other
                                 // type even when ETL details parsed.
-                                if (tempModel.TC_Type == DataCompareTypes.PBI)
+                                if (tempModel.TC_Type == DataCompareTypes.PowerBI)
                                 {
                                     Model.IsExpanded = true;
                                     Model.ShowChildGrid = true;

@@ -385,7 +385,7 @@ namespace Selvivik.CommonControls.RunHistory
                             }
                             else
                             {
-                                runModel.Differences = EStatus.Difference;
+                                runModel.Differences = EStatus.Differences_Found;
                             }
 
                             try
