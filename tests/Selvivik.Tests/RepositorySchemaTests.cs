@@ -153,6 +153,72 @@ namespace Selvivik.Tests
         }
 
         [PostgresFact]
+        public void RunHistoryProcedures_AnswerTheReadersCalls()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                // A stress case run as the stress plans save it, read back under the names the
+                // stress run history reads (AVG_TIME_RUN1 ... WEBRESPONSE_CODE_5).
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_STRESS_TC_RUN"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TC_ID", 3, "V_TP_RUN_ID", 9, "V_BI_CONN_ID", 1, "V_PAGE_PATH", "Sales", "V_PAGE", "Page", "V_MODEL_TYPE", 2,
+                        "V_PARAMETERS", new byte[] { 1 }, "V_NOOFRUNS", 1, "V_AVG_TIME_RUN1", "1.5", "V_BYTE_SEC1", 2.5, "V_WEBRESPONSECODES1", "200");
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_STRESS_TC_RUN"))
+                {
+                    Set(cmd, "V_TP_RUN_ID", 9, "V_TP_ID", 7);
+                    var row = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    for (int run = 1; run <= 5; run++)
+                        foreach (var column in new[] { "AVG_TIME_RUN", "TOTAL_TIMEOUT", "MIN_TIME_RUN", "MAX_TIME_RUN", "TOTAL_RUN", "MESSAGE", "LOGIN_FAILURES_RUN", "BYTE_SEC_", "WEBRESPONSE_CODE_" })
+                            Assert.True(row.Table.Columns.Contains(column + run), column + run);
+                    Assert.Equal("200", row["WEBRESPONSE_CODE_1"]);
+                    Assert.Equal("2.5", row["BYTE_SEC_1"].ToString());
+                    Assert.Equal("2", row["PAGE_MODEL_TYPE"].ToString());
+                    Assert.IsType<byte[]>(row["PARAMETER"]);
+                    Assert.Equal("Sales", row["PAGE_PATH"]);
+                }
+                // The Power BI report run history gives the test case id as text, the others as a number.
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var insert = new NpgsqlCommand("INSERT INTO t_bytea_data (testplan_type, type, tp_id, tc_id, tp_run_id) VALUES (@plan, @type, 7, 5, 9)", conn))
+                {
+                    conn.Open();
+                    insert.Parameters.AddWithValue("plan", "powerbireporttp");
+                    insert.Parameters.AddWithValue("type", "runhistory");
+                    insert.ExecuteNonQuery();
+                }
+                foreach (var caseId in new object[] { "5", 5 })
+                    using (var cmd = Procedure(db.ConnectionString, "GET_BYTEA_DATA"))
+                    {
+                        Set(cmd, "V_TESTPLAN_TYPE", "powerbireporttp", "V_TYPE", "runhistory", "V_TP_ID", 7, "V_TC_ID", caseId, "V_TP_RUN_ID", 9);
+                        Assert.Equal(7, Fill(cmd).Rows.Cast<DataRow>().Single()["TP_ID"]);
+                    }
+                // A functional task's jobs as the run saves them (task and job ids are GUID text),
+                // read back by the functional run history.
+                string taskId = Guid.NewGuid().ToString(), jobId = Guid.NewGuid().ToString();
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_FT_TASK_RUN_DETAILS"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TASK_ID", taskId, "V_TC_RUN_ID", 4, "V_TP_RUN_ID", 9, "V_TASK_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_FT_JOB_RUN_DETAILS"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_JOB_ID", jobId, "V_TASK_ID", taskId, "V_TASK_RUN_ID", 6, "V_TC_RUN_ID", 4, "V_TP_RUN_ID", 9, "V_JOB_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_FT_TC_RUN_JOBDATA"))
+                {
+                    Set(cmd, "V_TASK_ID", taskId, "V_TASK_RUN_ID", 6, "V_TC_RUN_ID", 4, "V_TP_RUN_ID", 9);
+                    Assert.Equal(jobId, Fill(cmd).Rows.Cast<DataRow>().Single()["JOB_ID"]);
+                }
+            }
+        }
+
+        [PostgresFact]
         public void DBManager_SavesAGroupAndFindsItByName()
         {
             using (var db = new ScratchDatabase())
@@ -180,6 +246,11 @@ namespace Selvivik.Tests
             var cmd = new NpgsqlCommand(name, conn) { CommandType = CommandType.StoredProcedure };
             NpgsqlCommandBuilder.DeriveParameters(cmd);
             return cmd;
+        }
+
+        private static void Unset(NpgsqlCommand cmd)
+        {
+            foreach (NpgsqlParameter parameter in cmd.Parameters) parameter.Value = DBNull.Value;
         }
 
         private static void Set(NpgsqlCommand cmd, params object[] namesAndValues)

@@ -762,7 +762,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function GET_FT_TC_RUN_JOBDATA
-CREATE OR REPLACE FUNCTION get_ft_tc_run_jobdata(v_task_id integer, v_task_run_id integer, v_tc_run_id integer, v_tp_run_id integer)
+DROP FUNCTION IF EXISTS get_ft_tc_run_jobdata(integer, integer, integer, integer);
+CREATE OR REPLACE FUNCTION get_ft_tc_run_jobdata(v_task_id text, v_task_run_id integer, v_tc_run_id integer, v_tp_run_id integer)
 RETURNS refcursor
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -1700,7 +1701,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_FT_JOB_RUN_DETAILS
-CREATE OR REPLACE FUNCTION insert_ft_job_run_details(v_job_id integer, v_task_id integer, v_task_run_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_run_id integer, v_bi_conn_id integer, v_bi_user text, v_bm_data bytea, v_run_data bytea, v_runstatus integer, v_start_time timestamp, v_end_time timestamp, v_message text, INOUT v_job_run_id integer)
+DROP FUNCTION IF EXISTS insert_ft_job_run_details(integer, integer, integer, integer, integer, integer, integer, text, bytea, bytea, integer, timestamp, timestamp, text, integer);
+CREATE OR REPLACE FUNCTION insert_ft_job_run_details(v_job_id text, v_task_id text, v_task_run_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_run_id integer, v_bi_conn_id integer, v_bi_user text, v_bm_data bytea, v_run_data bytea, v_runstatus integer, v_start_time timestamp, v_end_time timestamp, v_message text, INOUT v_job_run_id integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -1708,7 +1710,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_FT_TASK_RUN_DETAILS
-CREATE OR REPLACE FUNCTION insert_ft_task_run_details(v_task_id integer, v_tc_id integer, v_tc_run_id integer, v_tp_run_id integer, v_tp_id integer, v_bi_conn_id integer, v_bi_user text, v_runstatus integer, v_start_time timestamp, v_end_time timestamp, v_message text, INOUT v_task_run_id integer)
+DROP FUNCTION IF EXISTS insert_ft_task_run_details(integer, integer, integer, integer, integer, integer, text, integer, timestamp, timestamp, text, integer);
+CREATE OR REPLACE FUNCTION insert_ft_task_run_details(v_task_id text, v_tc_id integer, v_tc_run_id integer, v_tp_run_id integer, v_tp_id integer, v_bi_conn_id integer, v_bi_user text, v_runstatus integer, v_start_time timestamp, v_end_time timestamp, v_message text, INOUT v_task_run_id integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
