@@ -195,6 +195,38 @@ namespace Selvivik.Tests
                         Set(cmd, "V_TESTPLAN_TYPE", "powerbireporttp", "V_TYPE", "runhistory", "V_TP_ID", 7, "V_TC_ID", caseId, "V_TP_RUN_ID", 9);
                         Assert.Equal(7, Fill(cmd).Rows.Cast<DataRow>().Single()["TP_ID"]);
                     }
+                // A report case run's result bytes (UTF-16 text, so with zero bytes) as the report
+                // run saves them, read back as bytes by the report run history.
+                int reportRunId;
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_REPORT_TC_RUN"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TC_ID", 3, "V_TP_RUN_ID", 9, "V_RESULT_DATA", System.Text.Encoding.Unicode.GetBytes("a,b"));
+                    cmd.ExecuteNonQuery();
+                    reportRunId = Convert.ToInt32(cmd.Parameters["V_TC_RUN_ID"].Value);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_REPORT_RUN_TESTCASE"))
+                {
+                    Set(cmd, "V_TC_RUN_ID", reportRunId, "V_TP_ID", 7);
+                    Assert.Equal("a,b", System.Text.Encoding.Unicode.GetString((byte[])Fill(cmd).Rows.Cast<DataRow>().Single()["RESULT_DATA"]));
+                }
+                // A catalog view's results as the catalog run saves them, with the query texts the
+                // catalog run history reads back.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_T_CATALOG_VIEW_REPORT_RESULTS"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TESTCASE_ID", 3, "V_TESTCASE_RUN_ID", 4, "V_TP_RUN_ID", 9, "V_VIEW_ID", 2, "V_ONLY_IN_SRC_QUERY", System.Text.Encoding.UTF8.GetBytes("select 1"));
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_CATALOG_VIEW_REPORT_RESULTS"))
+                {
+                    Set(cmd, "V_TP_RUN_ID", 9, "V_TESTCASE_ID", 3, "V_TESTCASE_RUN_ID", 4);
+                    var row = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal(2, row.Field<int>("view_id"));
+                    Assert.Equal("select 1", System.Text.Encoding.UTF8.GetString((byte[])row["ONLY_SRC_QUERY"]));
+                    foreach (var column in new[] { "BENCHMARK_QUERY", "RESULT_QUERY", "ONLY_TGT_QUERY", "DIFF_QUERY", "ONLY_SRC_DATA", "ONLY_TGT_DATA", "DIFF_DATA", "BENCHMARK_DATA", "RESULT_DATA", "ONLY_IN_SRC_CNT", "ONLY_IN_TGT_CNT", "DATA_DIFF_CNT", "BENCHMARK_COUNT", "RESULT_COUNT" })
+                        Assert.True(row.Table.Columns.Contains(column), column);
+                }
                 // A functional task's jobs as the run saves them (task and job ids are GUID text),
                 // read back by the functional run history.
                 string taskId = Guid.NewGuid().ToString(), jobId = Guid.NewGuid().ToString();
