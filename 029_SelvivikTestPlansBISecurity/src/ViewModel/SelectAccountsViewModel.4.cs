@@ -243,7 +243,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     commonEventArgs.IsBusy = true;
 
                     EventsHandler.RaiseOnBusyCursorChanged(testPlan, commonEventArgs);
-                    await Task.Run(() => DBHelper.SaveSelectedAccounts(Accounts_Model_Collection));
+                    await Task.Run(() => SaveTestCases(Accounts_Model_Collection.ToList()));
                     await Task.Run(() => Save());
                 }
             }

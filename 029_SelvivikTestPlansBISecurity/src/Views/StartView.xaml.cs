@@ -1,5 +1,5 @@
 using Selvivik.Entities;
-using Selvivik.TestPlans.ViewModel;
+using Selvivik.TestPlans.BISecurity.ViewModel;
 using System.Windows.Controls;
 
 namespace Selvivik.TestPlans.BISecurity.Views
