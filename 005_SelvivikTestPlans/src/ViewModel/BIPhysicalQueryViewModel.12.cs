@@ -145,29 +145,5 @@ namespace Selvivik.TestPlans.ViewModel
                 Is_BusyModel.SetBusyIndicator(false);
             }
         }
-
-        /// <summary>
-        /// An async void entry point for the UI, so callers cannot await it and its errors are
-        /// never rethrown; every exception is caught and logged here.
-        /// </summary>
-        public async void SaveGroups()
-        {
-            Is_BusyModel.SetBusyIndicator(true, "Saving ...");
-            try
-            {
-                await SaveTestPlanSettings();
-                // The group save runs on a worker thread so the busy indicator stays responsive
-                // while it works.
-                await Task.Run(() => DBHelper.SaveGroups(TreeModelData.Instance.TestPlanCollection));
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-            finally
-            {
-                Is_BusyModel.SetBusyIndicator(false);
-            }
-        }
     }
 }

@@ -79,41 +79,5 @@ namespace Selvivik.TestPlans.ViewModel
         #endregion
 
 
-        #region Task
-        /// <summary>
-        /// Task Execute method.
-        /// This is where task execution is started.
-        /// </summary>
-        async void Execute(object obj)
-        {
-            // Refuses to start while a drag-drop load or another run holds the busy indicator,
-            // alerting the user instead.
-            if (Is_BusyModel.IsBusy)
-            {
-                ApplicationDispatcher.Instance.Dispatch(() =>
-                {
-                    RadWindow.Alert(new DialogParameters
-                    {
-                        Content = new TextBlock
-                        {
-                            MaxWidth = 350,
-                            TextWrapping = TextWrapping.Wrap,
-                            Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString()
-                        },
-                        Header = "Alert",
-                        Owner = Application.Current.MainWindow
-                    });
-                    Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271").ToString());
-                });
-                return;
-            }
-
-            Is_BusyModel.SetBusyIndicator(true, "Loading ...");
-
-            // The returned task is not awaited inside the lambda, so this await finishes once
-            // execution has been started, not completed.
-            await Task.Run(() => { TestPlan.Instance.ExecuteAsync(); });
-        }
-        #endregion
     }
 }

@@ -3,7 +3,7 @@ namespace Selvivik.CommonControls.Model
     /// <summary>
     /// Maps a view of the source connection to the view of the target connection it is compared with.
     /// </summary>
-    public class ViewsMappingModel
+    public partial class ViewsMappingModel
     {
         public int Id { get; set; }
         public string SourceName { get; set; }

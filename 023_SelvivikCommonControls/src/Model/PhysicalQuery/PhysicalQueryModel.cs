@@ -17,7 +17,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
     /// query. It stores each as UTF-8 bytes with its own status, and derives the overall status and
     /// duration from them.
     /// </summary>
-    public class PhysicalQueryModel : SelvivikViewModelBase
+    public partial class PhysicalQueryModel : SelvivikViewModelBase
     {
         private int _testCaseid;
         private string _description;
