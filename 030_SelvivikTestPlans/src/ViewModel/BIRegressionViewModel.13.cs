@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.IO.Packaging;
 using Telerik.Windows.Controls;
-using Selvivik.TestPlans.View;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
 using System.Runtime.Remoting.Lifetime;

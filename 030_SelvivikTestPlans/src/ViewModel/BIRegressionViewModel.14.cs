@@ -244,16 +244,5 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        /// <summary>
-        /// The exception from the awaited task is not caught here, so a throw inside
-        /// StopDashboardPromptsBenchmarkWork escapes this async void method.
-        /// </summary>
-        async private void StopDashboardPromptsBenchmark(Object item)
-        {
-            await System.Threading.Tasks.Task.Run(() =>
-            {
-                StopDashboardPromptsBenchmarkWork();
-            });
-        }
     }
 }

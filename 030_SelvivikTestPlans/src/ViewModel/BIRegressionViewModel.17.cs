@@ -18,8 +18,6 @@ using System.Threading.Tasks;
 using Selvivik.Common.Behaviors;
 using Selvivik.TestPlans.Data;
 using Selvivik.Common.Data;
-using Selvivik.CommonControls.Utils;
-using Selvivik.Entities.BI;
 using System.Windows;
 
 namespace Selvivik.TestPlans.ViewModel
@@ -94,47 +92,6 @@ namespace Selvivik.TestPlans.ViewModel
             DBManager.SaveTPGroupMapping(TestPlan, selectedGroups);
         }
 
-        /// <summary>
-        /// async void: callers cannot await this, so exceptions are caught and logged here rather
-        /// than propagated.
-        /// </summary>
-        public async void UpdateStatusAsyncTask()
-        {
-            try
-            {
-                await Task.Run(() => { UpdateStatus(); });
-            }
-            catch (Exception e)
-            {
-                Logger4Net.WriteException(e);
-
-            }
-        }
-        public async Task<DashboardsRunModel> DoRunTask(DashboardsRunModel runModel)
-        {
-            try
-            {
-                ConfigurationHelper.SetCultureSettings();
-                // When stop is no longer enabled the run was aborted, so the model is marked
-                // Aborted without running.
-                if (!IsStopEnable)
-                    runModel.RunStatus = EStatus.Aborted;
-                else
-                {
-                    runModel.RunStatus = EStatus.Running;
-                    runModel.Run(Settings);
-                }
-            }
-            catch (Exception ex)
-            {
-                // Any exception is recorded on the model instead of thrown, so the caller always
-                // gets the model back with a status.
-                runModel.RunStatus = EStatus.Fail;
-                runModel.Message = ex.Message;
-                Logger4Net.WriteException(ex);
-            }
-            return runModel;
-        }
         public void DoRunDashboardsParallel(List<DashboardModel> selectedModels, bool canBenchMark)
         {
 

@@ -21,8 +21,6 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.Data;
     using Selvivik.Entities;
     using Selvivik.Lib;
-    using Selvivik.TestPlans.Controls;
-    using Selvivik.TestPlans.Controls.HomeScreen;
     using System;
     using System.ComponentModel;
     using System.Diagnostics;

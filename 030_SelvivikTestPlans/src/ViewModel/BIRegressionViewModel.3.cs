@@ -1,6 +1,5 @@
 using Selvivik.CommonControls.Helper;
 using Selvivik.CommonControls.Model.Dashboard;
-using Selvivik.CommonControls.Model.ProfilePlan.Connection;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;

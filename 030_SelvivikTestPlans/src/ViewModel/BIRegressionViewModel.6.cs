@@ -10,10 +10,8 @@ using Selvivik.Common.Logging;
 using System.ComponentModel;
 using Telerik.Windows.Data;
 using System.Windows.Controls;
-using Selvivik.CommonControls.Model.Task;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.Core;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Events;
@@ -162,46 +160,13 @@ namespace Selvivik.TestPlans.ViewModel
             return DBHelper.CreateTestPlanRun(this.BIModel, this.TestPlan, this.DashboardsRunResultCollection.ToList());
         }
 
-        private void RunDashboardsInParallel()
-        {
-            DashboardsRunModelCollection models = this.DashboardsRunResultCollection;
-            var options = new ParallelOptions();
-            // A ParallelReports setting of 0 is mapped to 1, so one report runs at a time. Any
-            // other value is passed on unchanged as the maximum degree of parallelism.
-            options.MaxDegreeOfParallelism = Settings.ParallelReports == 0 ? 1 : Settings.ParallelReports;
-            options.CancellationToken = Task_Canceller.Token;
-            // Parallel.ForEach does not await an async lambda, so the loop body becomes async
-            // void. ForEach returns once each body has been started, not when every comparison has
-            // finished. The parallel limit and the cancellation token only govern how the bodies
-            // are started.
-            Parallel.ForEach(models, options, async (run_item, loopstate) =>
-            {
-                // A controller is obtained for each item rather than shared across the loop. Each
-                // body therefore calls RunCurrentCompareReport on its own instance, chosen by the
-                // model's DataBaseType.
-                var runHistoryController = PluginsLoader.PluginsLoaderInstance.GetObjectInstance(this.BIModel.DataBaseType, this) as IRunHistoryReportController;
-                runHistoryController.RunCurrentCompareReport(ref run_item);
-            });
-        }
 
-        private static void MarkRunAborted(DashboardsRunModel f)
-        {
-            // All three status fields are set to Aborted so that the prompt status and the final
-            // status agree with the run status.
-            f.RunStatus = EStatus.Aborted;
-            f.Prompt_RunStatus = EStatus.Aborted;
-            f.final_runStatus = EStatus.Aborted;
-        }
 
         private static bool IsRunIncomplete(DashboardsRunModel r)
         {
             return !r.run_completed;
         }
 
-        private void SaveRuns()
-        {
-            this.SaveOrUpdateTcRuns();
-        }
 
         private bool IsCurrentBIModel(BIModel r)
         {

@@ -13,7 +13,6 @@ using BusinessObjects.DSWS.Session;
 using Selvivik.Common;
 using Selvivik.Common.Security;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Exceptions;
 using System.Security.Cryptography.X509Certificates;
 using Selvivik.Lib;
 using Selvivik.CommonControls.Model.Dashboard;
