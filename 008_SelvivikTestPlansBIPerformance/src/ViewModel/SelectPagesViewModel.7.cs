@@ -2,7 +2,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {
     using Selvivik.Common;
     using Selvivik.Common.Behaviors;
-    using Selvivik.Common.Constants;
     using Selvivik.Common.Controls;
     using Selvivik.Common.Events;
     using Selvivik.Common.Helper;

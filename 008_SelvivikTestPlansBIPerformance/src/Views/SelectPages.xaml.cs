@@ -1039,7 +1039,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                             // updated.
                             if (menu.FavoruiteId == 0)
                             {
-                                var Fav_Id = DBManager.SaveBIFavourites(TreeModelData.Instance.SelectedRepository, menu, xml);
+                                DBManager.SaveBIFavourites(TreeModelData.Instance.SelectedRepository, menu, xml);
                                 var bi_fav = new BIFavourite();
                                 bi_fav.Fav_Id = menu.FavoruiteId;
                                 bi_fav.BI_Conn_Id = menu.Id;
@@ -1150,7 +1150,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
 
                             if (menu.FavoruiteId == 0)
                             {
-                                var Fav_Id = DBManager.SaveBIFavourites(TreeModelData.Instance.SelectedRepository, menu, xml);
+                                DBManager.SaveBIFavourites(TreeModelData.Instance.SelectedRepository, menu, xml);
                                 var bi_fav = new BIFavourite();
                                 bi_fav.Fav_Id = menu.FavoruiteId;
                                 bi_fav.BI_Conn_Id = menu.Id;

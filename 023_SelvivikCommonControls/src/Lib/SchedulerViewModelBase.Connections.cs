@@ -5,18 +5,16 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Selvivik.CommonControls.Model.PhysicalQuery;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Lib;
 using Telerik.Windows.Controls;
 
-namespace Selvivik.TestPlans.ViewModel
+namespace Selvivik.Lib
 {
-    public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
+    public partial class SchedulerViewModelBase
     {
         /// <summary>
         /// Reloads the BI connections and the catalog tree of the selected repository off the UI
@@ -96,22 +94,6 @@ namespace Selvivik.TestPlans.ViewModel
                     Logger4Net.WriteException(ex);
                 });
             }
-        }
-
-        /// <summary>
-        /// The test case of a catalog report dropped on the plan, run under the dropped item's user
-        /// (or the plan's connection when that user is not among the connection's users).
-        /// </summary>
-        private PhysicalQueryModelCollection AddReportsToCollection(BIModel model)
-        {
-            var report = new PhysicalQueryModel
-            {
-                ReportPath = model.Paths,
-                Name = model.Name,
-                UserCollection = TreeModelData.Instance.GetUserCollection(model.Mapping)
-            };
-            report.BIModel = report.UserCollection.Where(u => u.ActualUserName == model.ActualUserName).FirstOrDefault() ?? BIModel;
-            return new PhysicalQueryModelCollection(report);
         }
     }
 }
