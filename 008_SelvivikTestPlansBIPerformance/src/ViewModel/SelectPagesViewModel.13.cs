@@ -10,6 +10,7 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Newtonsoft.Json.Linq;
+using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
