@@ -216,7 +216,7 @@ namespace Selvivik.TestPlans.ViewModel
 			// session check alone.
 			if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
 			{
-				await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut, isRestFul: false);
+				await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut, false);
 			}
 			Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
 			await AsyncDataManager.ExecuteAction(() =>
