@@ -162,7 +162,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 // FindItem flattens the whole subtree, so nested reports of all four report types
                 // are listed directly under the root.
-                Report_Tree_Collection[0].Children = new PBITestCaseRunModelCollection(this.RunModelCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.Type == BIModelType.Report || x.Type == BIModelType.Live_Report || x.Type == BIModelType.PowerBI_Pixel_Report || x.Type == BIModelType.Web_Report)));
+                Report_Tree_Collection[0].Children = new PBITestCaseRunModelCollection(this.RunModelCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.ModelType == BIModelType.Report || x.ModelType == BIModelType.Live_Report || x.ModelType == BIModelType.PowerBI_Pixel_Report || x.ModelType == BIModelType.Web_Report)));
 
                 BusyModel.SetBusyIndicator(true, "Loading ...");
                 BusyModel.SetBusyIndicator(true, "Checking Connection ...");
