@@ -26,7 +26,7 @@ using Telerik.Windows.Documents.Fixed.Model.Editing;
 using Telerik.Windows.Documents.Fixed.Model.ColorSpaces;
 using Telerik.Windows;
 using static Selvivik.Common.DelegateFactory;
-using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.TestPlans.PowerBIRTP.Views;
 using Selvivik.Data;
 using Selvivik.Common.Data;
 using Newtonsoft.Json;

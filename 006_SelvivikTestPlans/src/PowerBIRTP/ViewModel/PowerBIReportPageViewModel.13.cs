@@ -18,7 +18,6 @@ using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Controls.Browser.Views;
 using Telerik.Windows.Data;
 using Selvivik.Common.Data;
-using Selvivik.Common.Constants;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

@@ -22,7 +22,7 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.Lib.Helpers;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.TestPlans.PowerBIRTP.Views;
 using Selvivik.TestPlans.ProviderEngine.BIModel.Helpers;
 using Selvivik.TestPlans.ProviderEngine.PowerBI;
 using Microsoft.Win32;

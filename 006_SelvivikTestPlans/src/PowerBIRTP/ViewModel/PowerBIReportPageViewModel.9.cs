@@ -30,7 +30,7 @@ using System.Windows.Controls;
 using Selvivik.Controls.Browser;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.CommonControls;
-using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.TestPlans.PowerBIRTP.Views;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using ToastNotifications.Messages;
 using Selvivik.TestPlans.PowerBIRTP.helpers;
@@ -38,7 +38,7 @@ using System.CodeDom;
 using System.Security.Policy;
 using PBI = Selvivik.CommonControls.Model.PowerBI;
 using System.Text.Json;
-using static Selvivik.TestPlans.PowerBIRTP.View.PowerBIReportPage;
+using static Selvivik.TestPlans.PowerBIRTP.Views.PowerBIReportPage;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

@@ -144,5 +144,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             return _Task_Canceller != null && _Task_Canceller.IsCancellationRequested;
         }
+
+        /// <summary>Makes the node the selected one, then shows the grid and lists for it.</summary>
+        public void Change_Grid_Selection(Selvivik.CommonControls.Model.PowerBI.PBITestCaseBase item)
+        {
+            PBI_selected = item;
+            Change_Grid_Selection();
+        }
     }
 }

@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Data;
-using Selvivik.Common.Enums;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Security;
@@ -19,14 +18,12 @@ using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.CommonControls.ViewModel;
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Utils;
 using System.Windows.Markup;
 using Selvivik.Lib;
 using Selvivik.Entities;
 using Selvivik.Data;
-using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.TestPlans.PowerBIRTP.Views;
 using System.Collections.ObjectModel;
-using Selvivik.Common.Utils;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

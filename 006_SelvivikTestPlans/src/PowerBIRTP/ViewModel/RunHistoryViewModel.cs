@@ -15,7 +15,6 @@ using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Controls;
 using Telerik.Windows.Controls;
 using Selvivik.ArchitectedInterfaces;
-using static Selvivik.Entities.Enums;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {

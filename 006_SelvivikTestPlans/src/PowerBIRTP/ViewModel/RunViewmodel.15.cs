@@ -107,13 +107,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // The row copies the visual's data count before Compare, so the
                             // comparison uses the count from this run.
                             visual_run.Run_Data_Count = (visual_run.Model as PBIVisual).Run_Data_Count;;
-                            visual_run.CompareReportData();
+                            visual_run.Compare();
                             // Grid refreshes and saves go through the dispatcher because this body
                             // runs on worker threads.
                             ApplicationDispatcher.Instance.Dispatch(() => this.RunModel.RefreshSelected_command());
                         }
                         Is_BusyModel.SetBusyIndicator(true, "Running ...");
-                        page_run.CompareReportData();
+                        page_run.Compare();
                         page_run.run_completed = true;
                        
                         // Each page is saved by its UniqueKey as soon as it completes, so finished
@@ -125,7 +125,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     Is_BusyModel.SetBusyIndicator(true, "Running ...");
                     runModel.Message = string.Empty;
                     runModel.Settings = Settings;
-                    runModel.CompareReportData();
+                    runModel.Compare();
                     runModel.run_completed = true;
                     
                     // The report level is saved the same way once the whole report has been

@@ -21,7 +21,7 @@ using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common.Utils;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.TestPlans.PowerBIRTP.Views;
 using Selvivik.TestPlans.Data;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -17,7 +17,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.Utility;
 using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;
 

@@ -10,6 +10,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
     public partial class RunViewmodel : SchedulerViewModelBase, IViewModel
     {
         private bool _isRunEnable = true;
+        private Telerik.Windows.Data.RadObservableCollection<LineChartModel> _lineChartCollection;
+        private BarChartModelCollection _barChartCollection;
+        private string _VisualwithDataText;
+        private string _VisualwithoutDataText;
+
+        /// <summary>Measures the run in progress; stopped when the run ends or is stopped.</summary>
+        private readonly System.Diagnostics.Stopwatch _stopWatch = new System.Diagnostics.Stopwatch();
 
         /// <summary>
         /// Keys free for the next simulated user; a key moves to _inUseKeys while its user runs.

@@ -19,7 +19,6 @@ using Selvivik.CommonControls.Model;
 using Selvivik.Controls.EdgeBrowser;
 using Selvivik.Common.Data;
 using Selvivik.Controls.HeadlessBrowser;
-using Selvivik.CommonControls.View;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {
