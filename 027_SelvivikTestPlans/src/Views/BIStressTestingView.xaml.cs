@@ -10,7 +10,6 @@ using Selvivik.TestPlans.ViewModel;
 using System.Windows.Controls.Primitives;
 using Selvivik.CommonControls;
 using System.Windows.Threading;
-using Selvivik.CommonControls.Controls;
 using Selvivik.Entities;
 using Selvivik.TestPlans.Views;
 

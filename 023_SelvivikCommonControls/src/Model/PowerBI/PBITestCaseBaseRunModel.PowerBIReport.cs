@@ -48,6 +48,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
             get { return _taskStatus; }
             set { _taskStatus = value; OnPropertyChanged(() => TaskStatus); }
         }
+        /// <summary>The kind of report the run row stands for, set when the report's run starts.</summary>
+        public ReportType Report_Type { get; set; }
         public bool run_completed { get; set; }
         public bool IsCopilotPrompt { get; set; }
 
