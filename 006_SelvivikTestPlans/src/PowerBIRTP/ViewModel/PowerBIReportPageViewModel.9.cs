@@ -62,13 +62,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 				// throws, is logged, and also returns false.
 				if (int.Parse(model.Test_CaseId) == 0)
 				{
-					DBHelper.SaveTestCase(TestPlan, (PBITestCaseBase)BIModel, model);
+					DBHelper.SaveTestCase(TestPlan, BIModel, model);
 					model.IsSaved = true;
 					save_status = true;
 				}
 				else if(int.Parse(model.Test_CaseId) > 0)
 				{
-					DBHelper.UpdateTestCase(TestPlan, (PBITestCaseBase)BIModel, model);
+					DBHelper.UpdateTestCase(TestPlan, BIModel, model);
 					update_status = true;
 				}
 				// The step's stored collection is refreshed after every save, so the test plan's
@@ -95,14 +95,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 				// is logged and the method returns false.
 				if (model.TestCaseId == 0)
 				{
-					DBHelper.SaveTestCase(TestPlan, (PBITestCaseBase)BIModel, model);
+					DBHelper.SaveTestCase(TestPlan, BIModel, model);
 					model.IsSaved = true;
 					save_status = true;
 
 				}
 				else if (model.TestCaseId > 0)
 				{
-					DBHelper.UpdateReports(TestPlan, (PBITestCaseBase)BIModel, model);
+					DBHelper.UpdateReports(TestPlan, BIModel, model);
 					update_status = true;
 				}
 				this.CurrentStep.Parameters[ConstantNames.PBITestCaseBaseModel_Collection] = WorkspaceCollection;

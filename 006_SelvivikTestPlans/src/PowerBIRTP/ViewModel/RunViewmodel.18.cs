@@ -119,7 +119,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
                 // Only selected, enabled nodes of workspace or standalone-workspace type count. A
                 // tree that contains only reports yields zero and stops the run.
-                var workspaces = workspaceCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsSelected == true && x.IsEnabled == true && ((x.Type == BIModelType.WorkSpace || x.Type == BIModelType.Standalone_Workspace))).ToList();
+                var workspaces = workspaceCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsSelected == true && x.IsEnabled == true && ((x.ModelType == BIModelType.WorkSpace || x.ModelType == BIModelType.Standalone_Workspace))).ToList();
 
                 if (workspaces.Count == 0)
                 {

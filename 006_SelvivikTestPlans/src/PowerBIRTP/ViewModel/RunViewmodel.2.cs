@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 _stopWatch.Stop();
 
 
-               await DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, new List<PBITestCaseBaseRunModel>(), currentRunId, "", "", "0");
+               DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, new List<PBITestCaseBaseRunModel>(), currentRunId, "", "", "0");
 
                 Logger4Net.Write(LogLevel.Info, "Stress Final save");
             }
