@@ -7,7 +7,6 @@ using Selvivik.Controls;
 using Selvivik.Lib;
 using Selvivik.Entities;
 using System.Windows;
-using Selvivik.TestPlans.View;
 
 
 using System.Security.Policy;

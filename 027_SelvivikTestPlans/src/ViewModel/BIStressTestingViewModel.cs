@@ -10,7 +10,6 @@ using Selvivik.CommonControls.Views;
 using Selvivik.Entities;
 
 using Selvivik.Lib;
-using Selvivik.TestPlans.Properties;
 using Microsoft.Win32;
 using System.Windows;
 using Telerik.Windows.Controls;

@@ -10,7 +10,6 @@ using Selvivik.CommonControls.Model.Stress;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.Charting;
-using Selvivik.TestPlans.Utils;
 using Selvivik.CommonControls;
 using Selvivik.Controls;
 

@@ -7,7 +7,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.Charting;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.Common.Events;
-using Selvivik.TestPlans.Utils;
 using Selvivik.CommonControls;
 using Telerik.Windows.Controls.Data.DataForm;
 using Selvivik.TestPlans.Views;
