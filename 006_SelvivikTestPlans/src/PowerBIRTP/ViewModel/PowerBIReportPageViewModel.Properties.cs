@@ -151,5 +151,17 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             PBI_selected = item;
             Change_Grid_Selection();
         }
+
+        /// <summary>
+        /// Saves the plan's report tree: the root collection with its workspaces and their
+        /// reports, inserted while the root has no saved id yet and updated afterwards.
+        /// </summary>
+        public void SaveReportsCollection()
+        {
+            if (WorkspaceCollection != null && WorkspaceCollection.Count > 0)
+            {
+                SaveTestCase(WorkspaceCollection[0]);
+            }
+        }
     }
 }
