@@ -169,7 +169,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 if (obj != null && obj is PBITestCaseBaseRunModel)
                 {
                     PBI_selected = obj as PBITestCaseBaseRunModel;
-                    base.Change_Grid_Selection(PBI_selected);
+                    Change_Grid_Selection(PBI_selected);
                 }
             }
             catch (Exception ex)

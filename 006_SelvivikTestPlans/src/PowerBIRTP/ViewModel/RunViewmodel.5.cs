@@ -12,6 +12,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
     using Lib;
     using Entities;
     using Data;
+    using Selvivik.Data;
     using Telerik.Windows.Controls;
     using Selvivik.CommonControls.Views.PowerBI;
     using DelegateCommand = Selvivik.Common.Command.DelegateCommand;

@@ -6,7 +6,6 @@ using System.Xml;
 using Selvivik.Lib;
 using Selvivik.Common;
 using Telerik.Windows.Controls;
-using Selvivik.Common.Util;
 using Selvivik.TestPlans.PowerBIRTP.ViewModel;
 using Telerik.Windows.Controls.GridView;
 using Selvivik.CommonControls.Views;
