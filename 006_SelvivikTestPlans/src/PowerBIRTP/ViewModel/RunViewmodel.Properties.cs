@@ -213,5 +213,18 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             return _Task_Canceller != null && _Task_Canceller.IsCancellationRequested;
         }
+
+        /// <summary>Starts the save and refresh timers that LoadDetails created.</summary>
+        private void StartTimer()
+        {
+            timer.Start();
+            refreshtimer.Start();
+        }
+
+        private void StopTimer()
+        {
+            timer.Stop();
+            refreshtimer.Stop();
+        }
     }
 }
