@@ -127,7 +127,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 					{
 						// A report belongs to this user only if one of its children has the user's
 						// TcId. Copilot prompts never match here.
-						isUserTestCase = (testCaseBaseRunModel.Children.FirstOrDefault((PBITestCaseBaseRunModel m) => m.Test_CaseId == userPassingtoThread.TcId) != null);
+						isUserTestCase = (testCaseBaseRunModel.ChildrenRunModel.FirstOrDefault((PBITestCaseBaseRunModel m) => m.Test_CaseId == userPassingtoThread.TcId) != null);
 					}
 					else
 					{
@@ -141,7 +141,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         User runUser = (from u in users
                                         where (u.UserId == userPassingtoThread.UserId && u.RunId == runId)
                                         select u).FirstOrDefault<User>();
-                        PBITestCaseBaseRunModel runModel = testCaseBaseRunModel.Children.FirstOrDefault((PBITestCaseBaseRunModel m) => m.Test_CaseId == runUser.TcId);
+                        PBITestCaseBaseRunModel runModel = testCaseBaseRunModel.ChildrenRunModel.FirstOrDefault((PBITestCaseBaseRunModel m) => m.Test_CaseId == runUser.TcId);
                         // Both status fields of every nested child are reset to NOTSTARTED before
                         // the run. The reset runs on the UI thread through the dispatcher because
                         // bound properties change.
