@@ -163,5 +163,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 SaveTestCase(WorkspaceCollection[0]);
             }
         }
+
+        /// <summary>Writes the PDF bytes to a new file under the Report folder and returns its path.</summary>
+        private string CreatePdfFile(byte[] data)
+        {
+            return Selvivik.TestPlans.BIDataCompare.DataCompareLib.Instance.CreatePdfFile(data);
+        }
     }
 }

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using Selvivik.ArchitectedInterfaces;
-using Selvivik.Common.Configuration;
-using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
@@ -78,27 +75,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
         /// <summary>
         /// Writes the bytes to a new PDF file under the Report folder and returns its path; an
-        /// empty string when there is nothing to write or the write fails.
+        /// empty string when the write fails.
         /// </summary>
         public string CreatePdfFile(byte[] data)
         {
-            if (data == null || data.Length == 0)
-            {
-                return string.Empty;
-            }
-            try
-            {
-                string folder = Path.Combine(ConfigurationHelper.AppDirectory, "Report");
-                Directory.CreateDirectory(folder);
-                string path = Path.Combine(folder, Guid.NewGuid().ToString() + ".pdf");
-                File.WriteAllBytes(path, data);
-                return path;
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-                return string.Empty;
-            }
+            return Selvivik.TestPlans.BIDataCompare.DataCompareLib.Instance.CreatePdfFile(data);
         }
     }
 }
