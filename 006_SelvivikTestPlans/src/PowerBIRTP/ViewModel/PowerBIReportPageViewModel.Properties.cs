@@ -144,5 +144,30 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             return _Task_Canceller != null && _Task_Canceller.IsCancellationRequested;
         }
+
+        /// <summary>Makes the node the selected one, then shows the grid and lists for it.</summary>
+        public void Change_Grid_Selection(Selvivik.CommonControls.Model.PowerBI.PBITestCaseBase item)
+        {
+            PBI_selected = item;
+            Change_Grid_Selection();
+        }
+
+        /// <summary>
+        /// Saves the plan's report tree: the root collection with its workspaces and their
+        /// reports, inserted while the root has no saved id yet and updated afterwards.
+        /// </summary>
+        public void SaveReportsCollection()
+        {
+            if (WorkspaceCollection != null && WorkspaceCollection.Count > 0)
+            {
+                SaveTestCase(WorkspaceCollection[0]);
+            }
+        }
+
+        /// <summary>Writes the PDF bytes to a new file under the Report folder and returns its path.</summary>
+        private string CreatePdfFile(byte[] data)
+        {
+            return Selvivik.TestPlans.BIDataCompare.DataCompareLib.Instance.CreatePdfFile(data);
+        }
     }
 }

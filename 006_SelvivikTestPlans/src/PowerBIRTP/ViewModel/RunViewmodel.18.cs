@@ -21,7 +21,7 @@ using Selvivik.CommonControls.ViewModel;
 using Selvivik.Common.Utils;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.PowerBIRTP.View;
+using Selvivik.TestPlans.PowerBIRTP.Views;
 using Selvivik.TestPlans.Data;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -119,7 +119,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
                 // Only selected, enabled nodes of workspace or standalone-workspace type count. A
                 // tree that contains only reports yields zero and stops the run.
-                var workspaces = workspaceCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsSelected == true && x.IsEnabled == true && ((x.Type == BIModelType.WorkSpace || x.Type == BIModelType.Standalone_Workspace))).ToList();
+                var workspaces = workspaceCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsSelected == true && x.IsEnabled == true && ((x.ModelType == BIModelType.WorkSpace || x.ModelType == BIModelType.Standalone_Workspace))).ToList();
 
                 if (workspaces.Count == 0)
                 {
@@ -162,7 +162,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 // FindItem flattens the whole subtree, so nested reports of all four report types
                 // are listed directly under the root.
-                Report_Tree_Collection[0].Children = new PBITestCaseRunModelCollection(this.RunModelCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.Type == BIModelType.Report || x.Type == BIModelType.Live_Report || x.Type == BIModelType.PowerBI_Pixel_Report || x.Type == BIModelType.Web_Report)));
+                Report_Tree_Collection[0].Children = new PBITestCaseRunModelCollection(this.RunModelCollection[0].Children.FindItem(x => x.Children).Where(x => x.IsEnabled == true && x.IsSelected == true && (x.ModelType == BIModelType.Report || x.ModelType == BIModelType.Live_Report || x.ModelType == BIModelType.PowerBI_Pixel_Report || x.ModelType == BIModelType.Web_Report)));
 
                 BusyModel.SetBusyIndicator(true, "Loading ...");
                 BusyModel.SetBusyIndicator(true, "Checking Connection ...");
