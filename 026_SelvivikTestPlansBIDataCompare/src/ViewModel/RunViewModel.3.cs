@@ -42,7 +42,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				IsRunEnable = false;
 				IsStopEnable = true;
 				Task_Canceller = new CancellationTokenSource();
-				base.Settings.LoadSettings(Test_Plan.Settings.ToString());
+				Settings.LoadSettings(Test_Plan.Settings.ToString());
 				DataCompareModelRun_Collection.Clear();
 				// A client refuses to start while another operation holds the busy indicator. A
 				// server skips this check.
@@ -401,7 +401,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						// The audit entry is written whether or not ALM posting succeeded.
 						DBManager.Insert_Audit_Information(BIModel_One.Repository, TreeModelData.Instance.LoginCredentials.UserId, EVENT_TYPE.QUEUE, base.Test_Plan.Id, string.Empty);
 						// Notification mail is sent only when the plan's settings ask for it.
-						if (!base.Settings.NotifyEmail)
+						if (!Settings.NotifyEmail)
 						{
 							return;
 						}

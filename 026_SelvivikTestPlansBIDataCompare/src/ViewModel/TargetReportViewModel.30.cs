@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			{
 				// Containers yield nothing; for Power BI, DATA format keeps only visuals and PDF
 				// format keeps only reports, paginated reports and report pages.
-				if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.SharedFolder || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("DATA") && model.ModelType != BIModelType.Visual) || (model.BI_Type.softwareType == BISoftware.POWER_BI && base.DataCompare_Model.DefaultFormat.Equals("PDF") && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.PaginatedReport && model.ModelType != BIModelType.ReportPage))
+				if (model.ModelType == BIModelType.Root || model.ModelType == BIModelType.Folder || model.ModelType == BIModelType.SharedFolder || (model.BI_Type.softwareType == BISoftware.POWER_BI && DataCompare_Model.DefaultFormat.Equals("DATA") && model.ModelType != BIModelType.Visual) || (model.BI_Type.softwareType == BISoftware.POWER_BI && DataCompare_Model.DefaultFormat.Equals("PDF") && model.ModelType != BIModelType.Report && model.ModelType != BIModelType.PaginatedReport && model.ModelType != BIModelType.ReportPage))
 				{
 					return collection;
 				}
@@ -43,7 +43,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						Source_Path = model.Paths,
 						Source_SAP_REPORT_CUID = model.sap_item_CUID,
 						Source_Name = model.Name,
-						Data_ResultSet = base.Settings.Data_ResultSet,
+						Data_ResultSet = Settings.Data_ResultSet,
 						BICONN_ID_ONE = model,
 						Model_type = model.ModelType
 					};
@@ -104,9 +104,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						dt.Source_Workbook_id = model.Report_Id;
 						dt.Source_DatasetId = model.DataSetId;
 						dt.Source_Path = model.Paths;
-						dt.Source_Selected_SecurityModel_Id = base.Target_Selected_SecurityModel.Id;
-						dt.Source_UserandRoles = base.Target_UserandRoles;
-						if (base.DataCompare_Model.DefaultFormat.Equals("DATA"))
+						dt.Source_Selected_SecurityModel_Id = Target_Selected_SecurityModel.Id;
+						dt.Source_UserandRoles = Target_UserandRoles;
+						if (DataCompare_Model.DefaultFormat.Equals("DATA"))
 						{
 							// Read before the null check below, so a visual with no parent throws
 							// here and is skipped.
@@ -147,7 +147,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						dt.Source_Path = model.Name;
 					}
 					// In PDF mode only the first checked page name is added to the path.
-					if (base.DataCompare_Model.DefaultFormat.Equals("PDF") && dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI && model.Children.Count > 0 && model.Children.Where((BIModel p) => p.IsChecked).Count() > 0)
+					if (DataCompare_Model.DefaultFormat.Equals("PDF") && dt.BICONN_ID_ONE.BI_Type.softwareType == BISoftware.POWER_BI && model.Children.Count > 0 && model.Children.Where((BIModel p) => p.IsChecked).Count() > 0)
 					{
 						BIModel page = model.Children.Where((BIModel p) => p.IsChecked).FirstOrDefault();
 						dt.Source_Path = dt.Source_Path + "//" + page.Name;
@@ -177,10 +177,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						// dashboard page.
 						if (_parseDefaultParameters && model.ModelType == BIModelType.Dashboard)
 						{
-							base.Is_BusyModel.SetBusyIndicator(IsBusy: true, "Downloading parameters...");
-							EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs
+							Is_BusyModel.SetBusyIndicator(IsBusy: true, "Downloading parameters...");
+							EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
 							{
-								Data = base.Test_Plan,
+								Data = Test_Plan,
 								IsBusy = true
 							});
 							OBIEEDataService oBIEEDataService = new OBIEEDataService();
@@ -213,10 +213,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					// Sets the busy state again after the dashboard is processed; nothing here
 					// clears it.
-					base.Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
-					EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs
+					Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
+					EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
 					{
-						Data = base.Test_Plan,
+						Data = Test_Plan,
 						IsBusy = true
 					});
 				}
@@ -248,10 +248,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		public async Task DataCompareReport(DBModel model, DataCompareModelType Report_Type)
 		{
 			Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-			base.Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
-			EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs
+			Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
+			EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
 			{
-				Data = base.Test_Plan,
+				Data = Test_Plan,
 				IsBusy = true
 			});
 			try
@@ -271,17 +271,17 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					// the list.
 					if (Report_Type == DataCompareModelType.TargetQuery)
 					{
-						base.DataCompare_Model.Target_Name = model2.Target_Name;
-						base.DataCompare_Model.Target_Query = model2.Target_Query;
-						base.DataCompare_Model.DBCONN_ID_TWO = model;
+						DataCompare_Model.Target_Name = model2.Target_Name;
+						DataCompare_Model.Target_Query = model2.Target_Query;
+						DataCompare_Model.DBCONN_ID_TWO = model;
 					}
 					OnPropertyChanged(() => DataCompare_Model);
 					await Task.Run(delegate
 					{
-						base.Source_Reports = new ObservableCollection<DataCompareModelCollection>();
+						Source_Reports = new ObservableCollection<DataCompareModelCollection>();
 						// Sync is enabled because the collection is created off the UI thread and
 						// bound to WPF controls.
-						BindingOperations.EnableCollectionSynchronization(base.Source_Reports, base._Source_Lock);
+						BindingOperations.EnableCollectionSynchronization(Source_Reports, _Source_Lock);
 					});
 					Logger4Net.Write(LogLevel.Info, string.Format("Added : {0} pages.", _hModelCollection.Count));
 				}
@@ -303,7 +303,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			}
 			catch (OperationCanceledException ex)
 			{
-				Logger4Net.Write(LogLevel.Error, string.Format("{0} Test Plan Execution Aborted", base.Test_Plan.Name));
+				Logger4Net.Write(LogLevel.Error, string.Format("{0} Test Plan Execution Aborted", Test_Plan.Name));
 				Logger4Net.WriteException(ex);
 			}
 			catch (Exception ex2)

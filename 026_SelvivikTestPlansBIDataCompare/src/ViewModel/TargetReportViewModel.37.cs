@@ -34,7 +34,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // Rejects re-entry while a previous navigation is still busy on a client; on the
             // server the busy flag does not block. This return happens before the try, so the
             // finally does not reset the indicator started by the other call.
-            if (base.Is_BusyModel.IsBusy && !GlobalSharedData.Instance.IsServer)
+            if (Is_BusyModel.IsBusy && !GlobalSharedData.Instance.IsServer)
             {
                 RadWindow.Alert(new DialogParameters
                 {
@@ -53,10 +53,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 try
                 {
-                    base.Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
-                    TestPlan test_Plan = base.Test_Plan;
+                    Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
+                    TestPlan test_Plan = Test_Plan;
                     CommonEventArgs commonEventArgs = new CommonEventArgs();
-                    commonEventArgs.Data = base.Test_Plan;
+                    commonEventArgs.Data = Test_Plan;
                     commonEventArgs.IsBusy = true;
                     EventsHandler.RaiseOnBusyCursorChanged(test_Plan, commonEventArgs);
                     if (item != null)
@@ -65,30 +65,30 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         {
                             // The model is stored before navigating back so the report selection
                             // step can restore what the user entered.
-                            base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                            base.CurrentStep_Mapping.Is_ReopenTc = false;
+                            CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                            CurrentStep_Mapping.Is_ReopenTc = false;
                             if (DataCompare_Model.TC_Type == DataCompareTypes.Report)
                             {
                                 // Report cases return to the "REPORT A" step, while Power BI and
                                 // Tableau share the "REPORT" step; other types keep whatever
                                 // NavigateToName already held.
-                                base.CurrentStep_Mapping.NavigateToName = "REPORT A";
+                                CurrentStep_Mapping.NavigateToName = "REPORT A";
                             }
                             else if (DataCompare_Model.TC_Type == DataCompareTypes.PowerBI)
                             {
-                                base.CurrentStep_Mapping.NavigateToName = "REPORT";
+                                CurrentStep_Mapping.NavigateToName = "REPORT";
                             }
                             else if (DataCompare_Model.TC_Type == DataCompareTypes.Tableau)
                             {
-                                base.CurrentStep_Mapping.NavigateToName = "REPORT";
+                                CurrentStep_Mapping.NavigateToName = "REPORT";
                             }
-                            base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.IsBack, true);
+                            CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.IsBack, true);
                         }
                         else if (item.ToString().Equals("Next"))
                         {
                             // For Tableau Server and Power BI Server, a new test plan is limited
                             // to one parallel report; existing plans keep their stored value.
-                            if ((base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI) && base.Test_Plan.IsNew)
+                            if ((Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI) && Test_Plan.IsNew)
                             {
                                 Settings.ParallelReports = 1;
                             }
@@ -147,9 +147,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     });
                                     return;
                                 }
-                                base.Test_Plan.Settings = Settings.ToString();
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, base.Test_Plan);
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                                Test_Plan.Settings = Settings.ToString();
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
                                 // Saved once before the source/target queries are built and again
                                 // after, so the test case exists even if CreateMainSourceAndTarget
                                 // throws, and the second save stores the serialized column
@@ -201,10 +201,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // any change made while preparing the queries.
                                 DataCompare_Model.Source_Columns_Main = XmlHelper.Serialize(DataCompare_Model.Source_ColumnMapping_Col);
                                 DataCompare_Model.Target_Columns_Main = XmlHelper.Serialize(DataCompare_Model.Target_ColumnMapping_Col);
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                                base.Test_Plan.Settings = Settings.ToString();
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                                Test_Plan.Settings = Settings.ToString();
                                 await SaveTestCases();
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, base.Test_Plan);
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
                                 if (action3 == null)
                                 {
                                     action3 = WorkInProgress_Run;
@@ -213,60 +213,60 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // model is stored again afterwards because that routine may have
                                 // changed it.
                                 await System.Threading.Tasks.Task.Run(action3);
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                                base.CurrentStep_Mapping.NavigateToName = "TRANSFORM";
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                                CurrentStep_Mapping.NavigateToName = "TRANSFORM";
                             }
                             else
                             {
-                                base.Test_Plan.Settings = Settings.ToString();
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, base.Test_Plan);
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                                Test_Plan.Settings = Settings.ToString();
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
                                 // The test-run step receives a one-item collection holding just
                                 // this model.
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel_Collection_TempRun, new DataCompareModelCollection(DataCompare_Model));
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel_Collection_TempRun, new DataCompareModelCollection(DataCompare_Model));
                                 await SaveTestCases();
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, base.Test_Plan);
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
                                 if (action == null)
                                 {
                                     action = WorkInProgress;
                                 }
                                 await System.Threading.Tasks.Task.Run(action);
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                                base.CurrentStep_Mapping.NavigateToName = "TEST RUN";
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                                CurrentStep_Mapping.NavigateToName = "TEST RUN";
                             }
                             // Cleared only on the Next path; Back sets it to true, and
                             // Next_validation leaves it as it was.
-                            base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.IsBack, false);
+                            CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.IsBack, false);
                         }
                         else if (item.ToString().Equals("Next_validation"))
                         {
                             // Validation mode uses only the source side, so only the source
                             // mapping is serialized and only source columns are required.
                             DataCompare_Model.Source_Columns_Main = XmlHelper.Serialize(DataCompare_Model.Source_ColumnMapping_Col);
-                            base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                            if (base.Test_Plan.IsNew)
+                            CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                            if (Test_Plan.IsNew)
                             {
                                 // A new plan starts from default settings here, discarding any
                                 // settings built earlier in this view model, before the server
                                 // parallelism limit is applied.
                                 Settings = new DataCompareSettings();
                             }
-                            if (base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || base.Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
+                            if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
                             {
-                                if (base.Test_Plan.IsNew)
+                                if (Test_Plan.IsNew)
                                 {
                                     Settings.ParallelReports = 1;
                                 }
                             }
                             if (DataCompare_Model.Source_ColumnMapping_Col.Count > 0)
                             {
-                                base.Test_Plan.Settings = Settings.ToString();
+                                Test_Plan.Settings = Settings.ToString();
                                 // Validation always compares in both directions, and the save is
                                 // tagged "Validation" to set it apart from the normal comparison
                                 // save.
                                 DataCompare_Model.Compare_Type = DataValidationTypes.Both;
                                 await SaveTestCases("Validation");
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, base.Test_Plan);
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, Test_Plan);
                                 if (action2 == null)
                                 {
                                     action2 = WorkInProgress_validation;
@@ -282,8 +282,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     await CreateMainSourceAndTarget(DataCompare_Model, DataCompareModelType.SourceReport);
                                 }
-                                base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                                base.CurrentStep_Mapping.NavigateToName = "TRANSFORM";
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                                CurrentStep_Mapping.NavigateToName = "TRANSFORM";
                             }
                             else
                             {
@@ -306,10 +306,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // DataCompare_Model is stored again, and the target browser control is
                     // disposed after publishing, so the next step never receives a live control
                     // from this one.
-                    base.CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                    base.CurrentStep_Mapping.Is_ReopenTc = false;
+                    CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
+                    CurrentStep_Mapping.Is_ReopenTc = false;
                     UnInitializeData();
-                    EventAggManager.Publish(base.CurrentStep_Mapping, ApplicationEventAggregator.Instance.EventAggregator);
+                    EventAggManager.Publish(CurrentStep_Mapping, ApplicationEventAggregator.Instance.EventAggregator);
                     if (DataCompare_Model.Target_BrowserControl != null)
                     {
                         DataCompare_Model.Target_BrowserControl.Dispose();
@@ -345,10 +345,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Runs on every exit path, including the early returns after validation alerts, so
                 // the busy indicator and busy cursor are always cleared once the guard at the top
                 // has been passed.
-                base.Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(base.Test_Plan, new CommonEventArgs
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
                 {
-                    Data = base.Test_Plan,
+                    Data = Test_Plan,
                     IsBusy = false
                 });
             }

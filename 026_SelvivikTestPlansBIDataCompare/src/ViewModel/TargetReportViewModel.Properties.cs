@@ -1,0 +1,116 @@
+using System.Threading.Tasks;
+using System.Collections.Generic;
+using Selvivik.Data;
+using Selvivik.CommonControls.Model.DataCompare;
+using Selvivik.Entities;
+using Selvivik.TestPlans.BIDataCompare.Data;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using Telerik.Windows.Controls;
+
+namespace Selvivik.TestPlans.BIDataCompare.ViewModel
+{
+    public partial class TargetReportViewModel : SelvivikViewModelBase, IViewModel
+    {
+        private TestPlan _testPlan;
+        private BIModel _bIModel_One;
+        private BIModel _bIModel_Two;
+        private DBModel _dbModel;
+        private RadWindow _window;
+        private bool addByDefault = true;
+        private string _target_Parameters;
+        private ObservableCollection<VizObject> _worksheetsList_n;
+        private ObservableCollection<DataCompareModelCollection> _source_Reports;
+        private readonly object _Source_Lock = new object();
+        private DBHelper_New dbhelper_new = new DBHelper_New();
+
+        /// <summary>
+        /// The helper that runs the target query; the same one as dbhelper_new.
+        /// </summary>
+        private DBHelper_New Dbhelper_new
+        {
+            get { return dbhelper_new; }
+        }
+
+        public ObservableCollection<Parameter_Collection_Values> Param_Collection
+        {
+            get
+            {
+                if (_Param_Collection == null)
+                {
+                    _Param_Collection = new ObservableCollection<Parameter_Collection_Values>();
+                }
+                return _Param_Collection;
+            }
+            set
+            {
+                _Param_Collection = value;
+                OnPropertyChanged(() => Param_Collection);
+            }
+        }
+
+        public ICollectionView Parameters_Collection
+        {
+            get { return _Parameters_Collection; }
+            set
+            {
+                _Parameters_Collection = value;
+                OnPropertyChanged(() => Parameters_Collection);
+            }
+        }
+
+        /// <summary>
+        /// The target report's parameters as one query string.
+        /// </summary>
+        public string Target_Parameters
+        {
+            get { return _target_Parameters; }
+            set
+            {
+                _target_Parameters = value;
+                OnPropertyChanged(() => Target_Parameters);
+            }
+        }
+
+        /// <summary>
+        /// The worksheets of the captured workbook.
+        /// </summary>
+        public ObservableCollection<VizObject> WorksheetsList_n
+        {
+            get
+            {
+                if (_worksheetsList_n == null)
+                {
+                    _worksheetsList_n = new ObservableCollection<VizObject>();
+                }
+                return _worksheetsList_n;
+            }
+            set
+            {
+                _worksheetsList_n = value;
+                OnPropertyChanged(() => WorksheetsList_n);
+            }
+        }
+
+        /// <summary>
+        /// The source reports, grouped per test case; filled from other threads under _Source_Lock.
+        /// </summary>
+        public ObservableCollection<DataCompareModelCollection> Source_Reports
+        {
+            get { return _source_Reports; }
+            set
+            {
+                _source_Reports = value;
+                OnPropertyChanged(() => Source_Reports);
+            }
+        }
+
+        /// <summary>
+        /// True when the users' sessions on the BI server are open (logging in where needed).
+        /// </summary>
+        public async Task<bool> CheckConnectionSession(BISoftware biConnectionType, List<BIModel> connectionUsers)
+        {
+            return await BIOperationsManager.Instance.CheckConnectionSession(biConnectionType, connectionUsers, Settings.TimeOut);
+        }
+    }
+}
