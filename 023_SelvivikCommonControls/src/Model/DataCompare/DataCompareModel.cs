@@ -12,7 +12,7 @@ namespace Selvivik.CommonControls.Model.DataCompare
     /// One data-compare test case: the source and target connections, the reports or queries that
     /// give each side's data, the column mappings, the settings and the data and status of the last load.
     /// </summary>
-    public class DataCompareModel : SelvivikViewModelBase, IDisposable
+    public partial class DataCompareModel : SelvivikViewModelBase, IDisposable
     {
         public DataCompareModel()
         {
