@@ -240,7 +240,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 										// unfiltered and the navigation callback captures it.
 										DispatcherHelper.DoEvents();
 										CefApp.cefBrowser.ClientWindow_Navigated = CaptureTargetSreenshot;
-										CefApp.cefBrowser.Address = ExecutedStringUrl;
+										CefApp.cefBrowser.Address = base.ExecutedStringUrl;
 									}
 								}
 								else
