@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 #nullable disable
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel;

@@ -22,6 +22,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     using Selvivik.Entities;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
+    using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
     public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
     {

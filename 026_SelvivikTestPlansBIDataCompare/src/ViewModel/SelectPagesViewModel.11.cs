@@ -19,6 +19,7 @@ using Selvivik.TestPlans.BIDataCompare.Data;
 using System.Diagnostics.Eventing.Reader;
 using Selvivik.TestPlans.BIDataCompare.ViewModel;
 using Selvivik.CommonControls.Views;
+using PageParameters = Selvivik.CommonControls.Views.PageParameters;
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
     public partial class SelectPagesViewModel : SelvivikViewModelBase, Selvivik.Entities.IViewModel

@@ -14,6 +14,7 @@ using Selvivik.Common.Behaviors;
 using System.Windows.Controls;
 using Selvivik.Common.Events;
 using Selvivik.Data;
+using PageParameters = Selvivik.CommonControls.Views.PageParameters;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -20,6 +20,7 @@ using Selvivik.Utilities;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.TreeView;
 using Application = System.Windows.Application;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

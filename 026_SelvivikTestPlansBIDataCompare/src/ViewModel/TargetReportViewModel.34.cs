@@ -41,6 +41,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BICONFIG = Selvivik.Entities.Configuration;
+using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

@@ -13,6 +13,7 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Views;
+using PageParameters = Selvivik.CommonControls.Views.PageParameters;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
