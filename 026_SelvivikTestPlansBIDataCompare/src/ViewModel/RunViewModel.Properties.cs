@@ -1,3 +1,5 @@
+using Selvivik.Common.Logging;
+using Selvivik.Common;
 using System.Threading.Tasks;
 using Selvivik.Data;
 using Selvivik.CommonControls.Model.DataCompare;
@@ -170,6 +172,29 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         public async Task<bool> CheckConnectionSession(BISoftware biConnectionType, List<BIModel> connectionUsers)
         {
             return await BIOperationsManager.Instance.CheckConnectionSession(biConnectionType, connectionUsers, Settings.TimeOut);
+        }
+
+        /// <summary>
+        /// Stores the plan: a plan without an Id is inserted, any other updated. On the server the
+        /// plan is not stored from here.
+        /// </summary>
+        private async Task SaveTestPlanData()
+        {
+            if (Test_Plan == null || GlobalSharedData.Instance.IsServer)
+            {
+                return;
+            }
+            await Task.Run(() =>
+            {
+                if (Test_Plan.Id == 0)
+                {
+                    TestPlanManager.SaveToDataBase(Test_Plan);
+                }
+                else
+                {
+                    TestPlanManager.UpdateToDatabase(Test_Plan);
+                }
+            });
         }
     }
 }

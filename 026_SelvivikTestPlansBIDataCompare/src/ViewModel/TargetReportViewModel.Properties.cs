@@ -1,3 +1,5 @@
+using Selvivik.Common.Logging;
+using Selvivik.Common;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Selvivik.Data;
@@ -111,6 +113,54 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         public async Task<bool> CheckConnectionSession(BISoftware biConnectionType, List<BIModel> connectionUsers)
         {
             return await BIOperationsManager.Instance.CheckConnectionSession(biConnectionType, connectionUsers, Settings.TimeOut);
+        }
+
+        /// <summary>
+        /// Stores the open test case: a TestCaseId of 0 is inserted, a positive one updated and
+        /// marked clean. saveType names the kind of save ("Validation" or empty) in the log.
+        /// </summary>
+        public async Task SaveTestCases(string saveType = "")
+        {
+            if (Test_Plan == null || DataCompare_Model == null)
+            {
+                return;
+            }
+            Logger4Net.Write(LogLevel.Trace, "Saving test case " + DataCompare_Model.TestcaseName + (string.IsNullOrEmpty(saveType) ? string.Empty : " (" + saveType + ")"));
+            await Task.Run(() =>
+            {
+                if (DataCompare_Model.TestCaseId == 0)
+                {
+                    DBHelper.SavePages(Test_Plan, DataCompare_Model);
+                }
+                else if (DataCompare_Model.TestCaseId > 0)
+                {
+                    DBHelper.UpdatePages(Test_Plan, DataCompare_Model);
+                    DataCompare_Model.IsDirty = false;
+                }
+            });
+        }
+
+        /// <summary>
+        /// Stores the plan: a plan without an Id is inserted, any other updated. On the server the
+        /// plan is not stored from here.
+        /// </summary>
+        private async Task SaveTestPlanData()
+        {
+            if (Test_Plan == null || GlobalSharedData.Instance.IsServer)
+            {
+                return;
+            }
+            await Task.Run(() =>
+            {
+                if (Test_Plan.Id == 0)
+                {
+                    TestPlanManager.SaveToDataBase(Test_Plan);
+                }
+                else
+                {
+                    TestPlanManager.UpdateToDatabase(Test_Plan);
+                }
+            });
         }
     }
 }
