@@ -1,3 +1,4 @@
+using System.Windows;
 using Selvivik.Common.Logging;
 using Selvivik.Common;
 using System.Threading.Tasks;
@@ -25,6 +26,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private ObservableCollection<DataCompareModelCollection> _source_Reports;
         private readonly object _Source_Lock = new object();
         private DBHelper_New dbhelper_new = new DBHelper_New();
+        private bool _ShowBiCons;
+        private Visibility _ShowBothConnections;
+        private bool _busyIndicator_Parallel;
 
         /// <summary>
         /// The helper that runs the target query; the same one as dbhelper_new.
@@ -71,6 +75,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 _target_Parameters = value;
                 OnPropertyChanged(() => Target_Parameters);
+            }
+        }
+
+        /// <summary>
+        /// True while the reports of the list are run side by side.
+        /// </summary>
+        public bool BusyIndicator_Parallel
+        {
+            get { return _busyIndicator_Parallel; }
+            set
+            {
+                _busyIndicator_Parallel = value;
+                OnPropertyChanged(() => BusyIndicator_Parallel);
             }
         }
 
