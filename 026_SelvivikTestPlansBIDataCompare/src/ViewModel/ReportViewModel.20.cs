@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // Replaces the assignment above with the matching user from
                                 // UserCollection_One. This is null when no BI_Id matches, and the
                                 // try below then swallows the failed session copy.
-                                DataCompare_Model.BICONN_ID_ONE = DataCompare_Model.UserCollection_One.Where(x => x.BI_Id == this.BIModel_One.BI_Id).FirstOrDefault();
+                                DataCompare_Model.BICONN_ID_ONE = DataCompare_Model.UserCollection_One.Where(x => x.Id == this.BIModel_One.Id).FirstOrDefault();
                                 try
                                 {
                                     this.DataCompare_Model.BICONN_ID_ONE.SessionId = this.BIModel_One.SessionId;
@@ -521,7 +521,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                                 // Replaces the BIModel_One set above with the matching user entry.
                                 // This is null when no BI_Id matches.
-                                DataCompare_Model.BICONN_ID_ONE = DataCompare_Model.UserCollection_One.Where(x => x.BI_Id == this.BIModel_One.BI_Id).FirstOrDefault();
+                                DataCompare_Model.BICONN_ID_ONE = DataCompare_Model.UserCollection_One.Where(x => x.Id == this.BIModel_One.Id).FirstOrDefault();
                                 BIModelType modelTypeTableau = BIModelType.Tableau;
                                 try
                                 {
@@ -587,7 +587,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.Source_SiteId = siteId;
                                 DataCompare_Model.Source_SAP_REPORT_CUID = SAP_REPORT_CUID;
                                 DataCompare_Model.Source_tableau_content_url = tableau_content_url;
-                                DataCompare_Model.BICONN_ID_ONE = DataCompare_Model.UserCollection_One.Where(x => x.BI_Id == this.BIModel_One.BI_Id).FirstOrDefault();
+                                DataCompare_Model.BICONN_ID_ONE = DataCompare_Model.UserCollection_One.Where(x => x.Id == this.BIModel_One.Id).FirstOrDefault();
 
                                 // Links of either SAPBWREPORTS model type are not added. Reading
                                 // still stops, so the not-found message follows.

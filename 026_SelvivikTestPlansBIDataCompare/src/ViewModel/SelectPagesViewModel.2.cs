@@ -574,7 +574,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // first field assignment throws.
                             var model = BIModel_One;
                             DataCompareModel DataCompare_Model = null;
-                            if (BIModel_One.softwareType == BISoftware.OBIEE)
+                            if (BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
                             {
                                 DataCompare_Model = new DataCompareModel();
                                 DataCompare_Model.BORuntime = false;
@@ -595,7 +595,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
                             }
 
-                            if (BIModel_One.softwareType == BISoftware.BUSINESS_OBJECTS)
+                            if (BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                             {
                                 DataCompare_Model = new DataCompareModel
                                 {
@@ -615,7 +615,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 };
                             }
 
-                            if (BIModel_One.softwareType == BISoftware.COGNOS)
+                            if (BIModel_One.BI_Type.softwareType == BISoftware.COGNOS)
                             {
                                 DataCompare_Model = new DataCompareModel();
                                 DataCompare_Model.BIConnectionName1 = model.Name;
@@ -633,7 +633,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.DashboardsOrReports = DataCompareModel.Data_Source.Main_Source_Target; ;
                             }
 
-                            if (BIModel_One.softwareType == BISoftware.TABLEAU)
+                            if (BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 DataCompare_Model = new DataCompareModel(BIModel_One.Executable_Folder);
                                 // Both credentials are assigned and the second replaces the first,
@@ -723,7 +723,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.Source_Path = details[2];
                             DataCompare_Model.SourceChangeURL = details[2];
 
-                            if (BIModel_One.softwareType == BISoftware.TABLEAU)
+                            if (BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 DataCompare_Model.Source_Name = details[1];
                                 // The change URL appends workbook and view names taken from fields
@@ -757,13 +757,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // survives.
                                 DataCompare_Model.Source_Parameters = line.Split(new string[] { "?" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
 
-                                if (BIModel_One.softwareType == BISoftware.OBIEE)
+                                if (BIModel_One.BI_Type.softwareType == BISoftware.OBIEE)
                                 {
                                     DataCompare_Model.Source_Report_Type = "Comparison"; //Report sub-type is always comparison for business objects
                                     DataCompare_Model.SubType = ReportSubTypeEnum.Comparison;
                                 }
-                                else if (BIModel_One.softwareType == BISoftware.BUSINESS_OBJECTS ||
-                                            BIModel_One.softwareType == BISoftware.COGNOS
+                                else if (BIModel_One.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS ||
+                                            BIModel_One.BI_Type.softwareType == BISoftware.COGNOS
                                             )
                                 {
                                     // For BusinessObjects4 and Cognos, field 5 carries the report
@@ -799,7 +799,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             //-----------------------
                             DataCompare_Model.Target_Path = details[3];
                             DataCompare_Model.TargetChangeURL = details[3];
-                            if (BIModel_One.softwareType == BISoftware.TABLEAU)
+                            if (BIModel_One.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 DataCompare_Model.Target_Name = details[1];
                                 DataCompare_Model.TargetChangeURL = details[3] + "?" + "workbookname=" + details[20] + "&viewname=" + details[21];

@@ -165,7 +165,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // The first assignment is replaced at once by the matching
                                         // entry from UserCollection_Two, so the value kept is that
                                         // entry, or null when no entry has the same BI_ID.
-                                        DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_Two.Where(bI => bI.BI_ID == this.BIModel_Two.BI_ID).FirstOrDefault();
+                                        DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_Two.Where(bI => bI.Id == this.BIModel_Two.Id).FirstOrDefault();
                                         // When no matching entry is found the property sets throw,
                                         // and the empty catch lets the report load go on with a
                                         // null connection.
@@ -301,7 +301,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // Unlike the OBIEE branch, this lookup uses
                                         // UserCollection_One, so BICONN_ID_TWO becomes null when
                                         // BIModel_Two is not listed there.
-                                        DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_One.Where(bI => bI.BI_ID == this.BIModel_Two.BI_ID).FirstOrDefault();
+                                        DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_One.Where(bI => bI.Id == this.BIModel_Two.Id).FirstOrDefault();
                                         BIModelType Report_type = BIModelType.TABLEAU_ACTUAL;
                                         // An unknown or missing report type falls back to
                                         // TABLEAU_ACTUAL. A null type throws inside the try and
@@ -360,7 +360,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         DataCompare_Model.Target_SiteId = targetReportSiteID;
                                         DataCompare_Model.Target_SAP_REPORT_CUID = targetReportCUID;
                                         DataCompare_Model.Target_tableau_content_url = TargetTableauContentURL;
-                                        DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_One.Where(bI => bI.BI_ID == this.BIModel_Two.BI_ID).FirstOrDefault();
+                                        DataCompare_Model.BICONN_ID_TWO = DataCompare_Model.UserCollection_One.Where(bI => bI.Id == this.BIModel_Two.Id).FirstOrDefault();
                                         // Links whose actual type is MICROSTRATEGY_ACTUAL or
                                         // SAPBW_ACTUAL are not added. The loop still breaks, so
                                         // those links end in the empty-collection error.
