@@ -13,6 +13,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
     {
         private TestPlan _test_Plan;
+        private DBModel _dbModel;
         private RLS_PowerBI_Model _rLS_PowerBI_Model_Primary;
         private BIModel _bIModel_connection_String_Primary;
         private System.Windows.Threading.DispatcherTimer timer_old;
@@ -27,6 +28,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 _test_Plan = value;
                 OnPropertyChanged(() => Test_Plan);
+            }
+        }
+
+        /// <summary>
+        /// The database connection of the plan's query side.
+        /// </summary>
+        public DBModel DBModel
+        {
+            get { return _dbModel; }
+            set
+            {
+                _dbModel = value;
+                OnPropertyChanged(() => DBModel);
             }
         }
 

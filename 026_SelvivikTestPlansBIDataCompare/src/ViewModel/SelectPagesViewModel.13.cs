@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     string dashboradName = null;
                     string pageName = null;
                     string pagePath = null;
-                    Is_BusyModel.SetBusyIndicator(isBusy: true, busyContent: String.Format("Importing Dashboards/Reports"));
+                    Is_BusyModel.SetBusyIndicator(isBusy: true, content: String.Format("Importing Dashboards/Reports"));
 
                     EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = true });
 
@@ -282,7 +282,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
                         return;
                     }
-                    Is_BusyModel.SetBusyIndicator(isBusy: true, busyContent: String.Format("Verifying Imported dashboard/report pages..."));
+                    Is_BusyModel.SetBusyIndicator(isBusy: true, content: String.Format("Verifying Imported dashboard/report pages..."));
 
                     EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = true });
 

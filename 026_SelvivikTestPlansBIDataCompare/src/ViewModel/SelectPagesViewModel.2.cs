@@ -1092,7 +1092,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // row eligible for the next save.
                                 DataCompare_Model.IsDirty = false;
 
-                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+                                EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
 
                                 Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString() }, Header = "Information", Owner = System.Windows.Application.Current.MainWindow });
 
@@ -1101,7 +1101,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             else
                             {
                                 Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007"));
-                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                                EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
                                 EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
                             }
                         }
@@ -1130,7 +1130,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
 
                                 DataCompare_Model.IsDirty = false;
-                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+                                EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
 
                                 Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020").ToString() }, Header = "Information", Owner = System.Windows.Application.Current.MainWindow });
 
@@ -1138,7 +1138,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             else
                             {
-                                EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() });
+                                EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() });
                                 EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
                                 Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004"));
                                 RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() }, Header = "Error", Owner = System.Windows.Application.Current.MainWindow });
@@ -1151,7 +1151,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Logger4Net.WriteException(ex);
                     Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") + DataCompare_Model.TestcaseName);
                     RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007").ToString() }, Header = "Error", Owner = System.Windows.Application.Current.MainWindow });
-                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                    EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
                 }
             });
         }
@@ -1243,12 +1243,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                     DataCompare_Model.IsDirty = false;
 
-                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+                                    EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
                                 }
                                 else
                                 {
                                     Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007"));
-                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                                    EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
                                     EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
                                 }
                             }
@@ -1275,11 +1275,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
 
                                     DataCompare_Model.IsDirty = false;
-                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
+                                    EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model });
                                 }
                                 else
                                 {
-                                    EventsHandler.RaiseOnChanged(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() });
+                                    EventsHandler.RaiseOnChange(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004").ToString() });
                                     EventsHandler.RaiseBusyIndicatorOnOff(DataCompare_Model, new CommonEventArgs { Data = DataCompare_Model, IsBusy = false });
                                     Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV004"));
                                 }
@@ -1305,7 +1305,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     Logger4Net.WriteException(ex);
                     Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007"));
-                    EventsHandler.RaiseOnChanged(null, new CommonEventArgs { Data = null, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
+                    EventsHandler.RaiseOnChange(null, new CommonEventArgs { Data = null, Name = BIDataCompareConstants.ERRORMESSAGE, Message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV007") });
                 }
             });
         }
@@ -1347,7 +1347,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020"));
                                 // The "TestPlanSaved" event uses the plan name as its tag, the
                                 // same key other handlers here compare to filter by plan.
-                                EventsHandler.RaiseOnChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, Name = "TestPlanSaved", Tag = RequestData.Name });
+                                EventsHandler.RaiseOnChange(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, Name = "TestPlanSaved", Tag = RequestData.Name });
                             }
                         }
                     }

@@ -573,9 +573,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
 		private async void TableauSearchAction(object obj)
 		{
-			Is_BusyModel.Set(true, "Capturing the reports...");
+			Is_BusyModel.SetBusyIndicator(true, "Capturing the reports...");
 
-			Is_BusyModel.Set(false, "Capturing the reports...");
+			Is_BusyModel.SetBusyIndicator(false, "Capturing the reports...");
 
 		}
 
@@ -629,10 +629,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		{
 			// The busy overlay stays up for both captures and is cleared only after the second one
 			// finishes.
-			Is_BusyModel.Set(true, "Please wait, capturing marks ....");
+			Is_BusyModel.SetBusyIndicator(true, "Please wait, capturing marks ....");
 			var tuple1 = await CaptureTableau_Marks_Filters(Convert.ToString(category), DataCompare_Model, BIModel_One, true, false, true);
 			var tuple2 = await CaptureTableau_Marks_Filters(Convert.ToString(category), DataCompare_Model, BIModel_Two, true, false, true);
-			Is_BusyModel.Set(false);
+			Is_BusyModel.SetBusyIndicator(false);
 
 		}
 

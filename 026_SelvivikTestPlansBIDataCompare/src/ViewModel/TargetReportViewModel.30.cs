@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						// dashboard page.
 						if (_parseDefaultParameters && model.ModelType == BIModelType.Dashboard)
 						{
-							Is_BusyModel.SetBusyIndicator(IsBusy: true, "Downloading parameters...");
+							Is_BusyModel.SetBusyIndicator(isBusy: true, "Downloading parameters...");
 							EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
 							{
 								Data = Test_Plan,
@@ -213,7 +213,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					// Sets the busy state again after the dashboard is processed; nothing here
 					// clears it.
-					Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
+					Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
 					EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
 					{
 						Data = Test_Plan,
@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		public async Task DataCompareReport(DBModel model, DataCompareModelType Report_Type)
 		{
 			Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-			Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
+			Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
 			EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
 			{
 				Data = Test_Plan,

@@ -15,8 +15,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private async Task BenchmarkReportsAsync(List<DataCompareModel> reportModels, string report_type, string action)
         {
             ConfigurationHelper.SetCultureSettings();
-            Is_BusyModel.SetBusyIndicator(IsBusy: true, "Checking Connection ...");
-            Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading ...");
+            Is_BusyModel.SetBusyIndicator(isBusy: true, "Checking Connection ...");
+            Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading ...");
             EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
             {
                 Data = Test_Plan,
@@ -47,7 +47,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // sign-in, but parameters and the benchmark are still built.
                     if (report_type.ToUpper() == "SOURCE_REPORT")
                     {
-                        Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading Source Report...");
+                        Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading Source Report...");
                         EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
                         {
                             Data = Test_Plan,
@@ -65,7 +65,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     else if (report_type.ToUpper() == "TARGET_REPORT")
                     {
-                        Is_BusyModel.SetBusyIndicator(IsBusy: true, "Loading Target Report ...");
+                        Is_BusyModel.SetBusyIndicator(isBusy: true, "Loading Target Report ...");
                         EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs
                         {
                             Data = Test_Plan,
