@@ -124,7 +124,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // Next continues only when the column counts and the join counts are each
                         // equal on both sides. SaveAction runs before NavigateToName is set to the
                         // test run.
-                        if (TypeHelper.ToInt32(this.ColumnMapping_One.AsEnumerable().Count()) == TypeHelper.ToInt32(this.ColumnMapping_Two.AsEnumerable().Count()) && TypeHelper.ToInt32(this.JoinMapping_One.AsEnumerable().Count()) == TypeHelper.ToInt32(this.JoinMapping_Two.AsEnumerable().Count()))
+                        if (TypeHelper.ToInt(this.ColumnMapping_One.AsEnumerable().Count()) == TypeHelper.ToInt(this.ColumnMapping_Two.AsEnumerable().Count()) && TypeHelper.ToInt(this.JoinMapping_One.AsEnumerable().Count()) == TypeHelper.ToInt(this.JoinMapping_Two.AsEnumerable().Count()))
                         {
                             this.SaveAction();
                             CurrentStep_Mapping.NavigateToName = "TEST RUN";

@@ -129,7 +129,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     if (!string.IsNullOrEmpty(prompt_data))
                     {
-                        SAPPromptModelCollection collection = prompt_data.Deserialize<SAPPromptModelCollection>();
+                        SAPPromptModelCollection collection = XmlHelper.Deserialize<SAPPromptModelCollection>(prompt_data);
                         foreach (SAPPromptModel result_item in collection)
                         {
                             bool contains_flag = false;
@@ -197,7 +197,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						prompt_data = CognosServiceContext.Instance.GetReportPrompts(model, path1, "PDF", Copy_Report_CUID, fpo.Settings.TimeOut);
 						if (!string.IsNullOrEmpty(prompt_data))
 						{
-							CognosPromptModelCollection prompt_collection_cog = prompt_data.Deserialize<CognosPromptModelCollection>();
+							CognosPromptModelCollection prompt_collection_cog = XmlHelper.Deserialize<CognosPromptModelCollection>(prompt_data);
 							foreach (CognosPromptModel result_item in prompt_collection_cog)
 							{
 								bool contains_flag = false;
@@ -227,7 +227,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						prompt_data = CognosServiceContext.Instance.GetReportPrompts(model, path1, "PDF", Copy_Report_CUID, fpo.Settings.TimeOut);
 						if (!string.IsNullOrEmpty(prompt_data))
 						{
-							CognosPromptModelCollection prompt_collection_cog = prompt_data.Deserialize<CognosPromptModelCollection>();
+							CognosPromptModelCollection prompt_collection_cog = XmlHelper.Deserialize<CognosPromptModelCollection>(prompt_data);
 							foreach (CognosPromptModel result_item in prompt_collection_cog)
 							{
 								bool contains_flag = false;
@@ -285,7 +285,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					prompt_data = await Task.Run(() => { return (string)BIPServiceContext.Instance.GetParameters(model, reportpath, Copy_Report_CUID, fpo.Settings.TimeOut); });
 					if (!string.IsNullOrEmpty(prompt_data))
 					{
-						BIP_PromptModelCollection prompt_collection = prompt_data.Deserialize<BIP_PromptModelCollection>();
+						BIP_PromptModelCollection prompt_collection = XmlHelper.Deserialize<BIP_PromptModelCollection>(prompt_data);
 						foreach (BIP_PromptModel result_item in prompt_collection)
 						{
 							bool contains_flag = false;
@@ -488,7 +488,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								{
 									if (!string.IsNullOrEmpty(prompt_data))
 									{
-										SAPPromptModelCollection collection = prompt_data.Deserialize<SAPPromptModelCollection>();
+										SAPPromptModelCollection collection = XmlHelper.Deserialize<SAPPromptModelCollection>(prompt_data);
 										foreach (SAPPromptModel result_item in collection)
 										{
 											// Each REST prompt whose label is contained in the
@@ -674,7 +674,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 							// In edit mode prompt_data always comes from the Cognos fetch above.
 							// If that fetch returned nothing, the deserialize result decides
 							// whether matching can proceed.
-							cog_result_collection = prompt_data.Deserialize<CognosPromptModelCollection>();
+							cog_result_collection = XmlHelper.Deserialize<CognosPromptModelCollection>(prompt_data);
 							CognosPromptModel cog_item_new = cog_result_collection.Where(r => HttpUtility.UrlDecode(name_value_pair_array[0]).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim())).FirstOrDefault();
 							if (cog_item_new != null)
 							{
