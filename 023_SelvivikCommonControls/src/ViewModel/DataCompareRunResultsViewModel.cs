@@ -171,7 +171,7 @@ namespace Selvivik.CommonControls.ViewModel
                     // Rule-based runs skip the compare view entirely and read their per-rule
                     // outcomes from T_RULES_RUN instead. Counts, source and target data and the
                     // status colour are filled only for the other compare types.
-                    if (_selectedRun.Model.Compare_Type != DataCompareTypes.RULE_BASED_TABLE)
+                    if (_selectedRun.Model.TC_Type != DataCompareTypes.RULE_BASED_TABLE)
                     {
                         FillRunView();
                         // Status is compared on the upper-cased text of RunStatus. Any value

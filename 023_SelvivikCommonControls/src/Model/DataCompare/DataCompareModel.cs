@@ -165,8 +165,8 @@ namespace Selvivik.CommonControls.Model.DataCompare
         private DataCompareTypes _TC_Type;
         public DataCompareTypes TC_Type { get { return _TC_Type; } set { _TC_Type = value; OnPropertyChanged(() => TC_Type); } }
 
-        private DataCompareTypes _Compare_Type;
-        public DataCompareTypes Compare_Type { get { return _Compare_Type; } set { _Compare_Type = value; OnPropertyChanged(() => Compare_Type); } }
+        private DataValidationTypes _Compare_Type;
+        public DataValidationTypes Compare_Type { get { return _Compare_Type; } set { _Compare_Type = value; OnPropertyChanged(() => Compare_Type); } }
 
         private BIModelType _Model_type;
         public BIModelType Model_type { get { return _Model_type; } set { _Model_type = value; OnPropertyChanged(() => Model_type); } }
@@ -462,23 +462,23 @@ namespace Selvivik.CommonControls.Model.DataCompare
         private EStatus _DataLoadStatus;
         public EStatus DataLoadStatus { get { return _DataLoadStatus; } set { _DataLoadStatus = value; OnPropertyChanged(() => DataLoadStatus); } }
 
-        private DateTime _Source_startTime;
-        public DateTime Source_startTime { get { return _Source_startTime; } set { _Source_startTime = value; OnPropertyChanged(() => Source_startTime); } }
+        private DateTime? _Source_startTime;
+        public DateTime? Source_startTime { get { return _Source_startTime; } set { _Source_startTime = value; OnPropertyChanged(() => Source_startTime); } }
 
-        private DateTime _Source_EndTime;
-        public DateTime Source_EndTime { get { return _Source_EndTime; } set { _Source_EndTime = value; OnPropertyChanged(() => Source_EndTime); } }
+        private DateTime? _Source_EndTime;
+        public DateTime? Source_EndTime { get { return _Source_EndTime; } set { _Source_EndTime = value; OnPropertyChanged(() => Source_EndTime); } }
 
-        private DateTime _Target_startTime;
-        public DateTime Target_startTime { get { return _Target_startTime; } set { _Target_startTime = value; OnPropertyChanged(() => Target_startTime); } }
+        private DateTime? _Target_startTime;
+        public DateTime? Target_startTime { get { return _Target_startTime; } set { _Target_startTime = value; OnPropertyChanged(() => Target_startTime); } }
 
-        private DateTime _Target_EndTime;
-        public DateTime Target_EndTime { get { return _Target_EndTime; } set { _Target_EndTime = value; OnPropertyChanged(() => Target_EndTime); } }
+        private DateTime? _Target_EndTime;
+        public DateTime? Target_EndTime { get { return _Target_EndTime; } set { _Target_EndTime = value; OnPropertyChanged(() => Target_EndTime); } }
 
-        private DateTime _CreatedDate;
-        public DateTime CreatedDate { get { return _CreatedDate; } set { _CreatedDate = value; OnPropertyChanged(() => CreatedDate); } }
+        private DateTime? _CreatedDate;
+        public DateTime? CreatedDate { get { return _CreatedDate; } set { _CreatedDate = value; OnPropertyChanged(() => CreatedDate); } }
 
-        private DateTime _ModifiedDate;
-        public DateTime ModifiedDate { get { return _ModifiedDate; } set { _ModifiedDate = value; OnPropertyChanged(() => ModifiedDate); } }
+        private DateTime? _ModifiedDate;
+        public DateTime? ModifiedDate { get { return _ModifiedDate; } set { _ModifiedDate = value; OnPropertyChanged(() => ModifiedDate); } }
 
         private dynamic _Source_BrowserControl;
         public dynamic Source_BrowserControl { get { return _Source_BrowserControl; } set { _Source_BrowserControl = value; OnPropertyChanged(() => Source_BrowserControl); } }
