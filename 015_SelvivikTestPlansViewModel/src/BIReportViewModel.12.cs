@@ -25,7 +25,6 @@ using Selvivik.ArchitectedInterfaces;
 using BusinessObjects.DSWS.Session;
 using Microsoft.CSharp.RuntimeBinder;
 using Selvivik.Common.Helper;
-using Selvivik.TestPlans.Utils;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Selvivik.CommonControls;

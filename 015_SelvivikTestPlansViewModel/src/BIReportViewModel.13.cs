@@ -16,20 +16,12 @@ using Selvivik.Controls;
 using Selvivik.Controls.Browser;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Framework;
 using Selvivik.Lib;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Formatting;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Task = Selvivik.Entities.Task;
-using CE = Selvivik.Data.CognosRootElement;
-using CC = Selvivik.Data.CognosBIService;
-using CognosModelDataSource = Selvivik.Data.CognosBIService.CognosModelDataSource;
-using ResolvedCognosModelDataSets = Selvivik.Data.CognosBIService.ResolvedCognosModelDataSets;
-using CognosModelColumn = Selvivik.Data.CognosBIService.CognosModelColumn;
-using Run = Selvivik.Entities.Run;
 namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIReportViewModel : SchedulerViewModelBase

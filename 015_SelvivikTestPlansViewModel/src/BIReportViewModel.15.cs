@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Selvivik.Common;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Utils;
 using Selvivik.Data;
 using Selvivik.Common.Behaviors;
 

@@ -20,8 +20,6 @@ using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Services;
-using Selvivik.TestPlans.Utils;
 
 namespace Selvivik.TestPlans.ViewModel
 {

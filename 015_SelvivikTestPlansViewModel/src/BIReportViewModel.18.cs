@@ -8,7 +8,6 @@ using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using Selvivik.CommonControls.View;
 using System.Windows;
 using Selvivik.Data;
 using Selvivik.Common.Helper;

@@ -25,7 +25,6 @@ using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using Telerik.Windows.Controls.Charting;
 using Selvivik.Common.Events;
-using Selvivik.Controls.Service.Network;
 using Selvivik.CommonControls.Views;
 using System.IO;
 using Telerik.Windows.Controls;
@@ -709,17 +708,6 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region commands
         Telerik.Windows.Controls.DelegateCommand _navigationCommand = null;
-        public Telerik.Windows.Controls.DelegateCommand NavigationCommand
-        {
-            get
-            {
-                if (_navigationCommand == null)
-                {
-                    _navigationCommand = new Telerik.Windows.Controls.DelegateCommand(NavigationAction);
-                }
-                return _navigationCommand;
-            }
-        }
 
        
         DelegateCommand<String> _startnavigationCommand = null;

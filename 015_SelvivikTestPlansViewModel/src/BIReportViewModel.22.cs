@@ -7,7 +7,6 @@ using EStatus = Selvivik.CommonControls.Model.Report.EStatus;
 using Selvivik.Controls;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Entities.Report;
 using Selvivik.Lib;
 using DiffPlex.Wpf.Controls;
 using Newtonsoft.Json;

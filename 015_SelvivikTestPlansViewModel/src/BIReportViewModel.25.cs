@@ -6,9 +6,7 @@ using System.Linq;
 using System.Web;
 using System.Windows;
 using System.Windows.Threading;
-using Selvivik.CommonControls.View;
 using Telerik.Windows.Controls;
-using MSTF = Selvivik.Task;
 using Selvivik.CommonControls.Model;
 using Selvivik.Entities;
 using System.Windows.Input;
@@ -22,7 +20,6 @@ using Selvivik.Common.Helper;
 using Microsoft.Win32;
 using System.Security.Permissions;
 using Selvivik.Common.Logging;
-using window = Selvivik.CommonControls.View.window;
 using fh = Selvivik.Common.Helper;
 using Selvivik.ArchitectedInterfaces;
 

@@ -42,18 +42,6 @@ namespace Selvivik.TestPlans.ViewModel
         #region Testing Tools
         #region Events
 
-        public DelegateCommand BenchmarkReportsCommand
-        {
-            get
-            {
-                if (_benchmarkReportsCommand == null)
-                {
-                    _benchmarkReportsCommand = new DelegateCommand(BenchmarkAction);
-                }
-                return _benchmarkReportsCommand;
-            }
-        }
-
 
         public DelegateCommand SendEmailCommand
         {

@@ -15,7 +15,6 @@ using Telerik.Windows.Documents.Spreadsheet;
 using Selvivik.CommonControls;
 using System.Text.RegularExpressions;
 using System.Collections.ObjectModel;
-using Selvivik.Common.Behaviors.Commands;
 using Selvivik.CommonControls.Model;
 using Selvivik.Entities;
 using Selvivik.Lib;
