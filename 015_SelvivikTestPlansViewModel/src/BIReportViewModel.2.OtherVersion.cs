@@ -49,5 +49,27 @@ namespace Selvivik.TestPlans.ViewModel
                 return _navigationCommand;
             }
         }
-    }
+    
+        private async void EventsHandler_OnRemoveTestCase(object sender, Selvivik.Common.Events.CommonEventArgs e)
+        {
+            IsNext = true;
+            SetProgressStep();
+            LabelControl.IsUserAddingLabel_newArtifact = false;
+            // The one-second wait gives other handlers of the remove event time to finish before
+            // the labels are refreshed and the folder is reopened.
+            await System.Threading.Tasks.Task.Delay(1000);
+            LabelControl.Refresh();
+            Selvivik.Common.Events.EventsHandler.RaiseOnMenuSelectionChanged(this, new Selvivik.Common.Events.CommonEventArgs() { Tag = "CLOSE_INTERFACES" });
+            // The test plan's own folder is opened first. When the event carries a task record,
+            // that record's folder is then looked up and opened, and it becomes the last folder
+            // selected.
+            Selvivik.Common.Events.EventsHandler.RaiseOnChangeOfSelectedObject(new FolderModel { ID = TestPlan.FolderId }, new Common.Events.CommonEventArgs() { Tag = "Open Folder" });
+            if (e.Records != null)
+            {
+                var selectedRecord = (Selvivik.Task.ITask)e.Records;
+                var folderModel = WebServiceHelper.GetFolderObjectById(selectedRecord.FolderId);
+                Selvivik.Common.Events.EventsHandler.RaiseOnChangeOfSelectedObject(folderModel, new Selvivik.Common.Events.CommonEventArgs() { Tag = "Open Folder" });
+            }
+        }
+}
 }
