@@ -9,7 +9,6 @@ using Selvivik.Lib;
 using Selvivik.TestPlans;
 using System.Collections.ObjectModel;
 using Selvivik.Entities;
-using Selvivik.Logging;
 using Selvivik.Common;
 using System.Data;
 using Selvivik.Common.Logging;
@@ -24,9 +23,7 @@ using Telerik.Windows.Controls.GridView;
 using Selvivik.CommonControls;
 using System.Windows.Controls;
 using RadComboBox = Telerik.Windows.Controls.RadComboBox;
-using Selvivik.Common.Exceptions;
 using Timer = System.Threading.Timer;
-using Selvivik.CommonControls.Model.Benchmark;
 using System.Windows.Interop;
 
 using Selvivik.TestPlans.Views.BI.Upgrade;

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Data;
 using System.Threading.Tasks;
-using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.CommonControls.Views;
@@ -20,7 +19,6 @@ using Selvivik.Lib;
 using Selvivik.TestPlans.Views;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Selvivik.Core;
 using Newtonsoft.Json;
 using System.Windows.Controls;
 namespace Selvivik.TestPlans.ViewModel

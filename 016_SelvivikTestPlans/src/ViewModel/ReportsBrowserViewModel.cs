@@ -24,7 +24,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.Dashboard;
-using Selvivik.CommonControls.Model.Reports;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.Data;
 using Selvivik.Entities;
