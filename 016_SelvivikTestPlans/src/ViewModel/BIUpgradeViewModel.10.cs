@@ -108,5 +108,141 @@ namespace Selvivik.TestPlans.ViewModel
             return collection;
         }
 
+        public async void Edit_Report_Parameters(object item)
+        {
+            try
+            {
+                // A second edit is refused while any busy indicator is shown, so a load, save or
+                // verify in progress is never overlapped by the parameter editor.
+                if (Is_BusyModel.IsBusy)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        RadWindow.Alert(new DialogParameters
+                        {
+                            Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039"),
+                            Header = "Alert",
+                            Owner = Application.Current.MainWindow
+                        });
+                        Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+                    });
+                    return;
+                }
+                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                UpgradeCompareModel model = item as UpgradeCompareModel;
+                // A negative or zero TestCaseId means the report has no stored test case yet; it
+                // is saved first so the editor below can open against a real id.
+                if (model.TestCaseId <= 0)
+                {
+                    await System.Threading.Tasks.Task.Run(() =>
+                    {
+                        try
+                        {
+                            Is_BusyModel.SetBusyIndicator(true, "Saving ...");
+                            // Only an id of exactly zero is inserted; a negative id skips both
+                            // branches, stays unsaved, and so the editor below never opens for it.
+                            if (model.TestCaseId == 0)
+                            {
+                                DBHelper.SaveReports(TestPlan, model);
+                                model.IsSaved = true;
+                                Logger4Net.Write(LogLevel.Info, model.ReportPath + " saved.");
+                            }
+                            else if (model.IsDirty && model.TestCaseId > 0)
+                            {
+                                DBHelper.UpdateReports(TestPlan, model);
+                                model.IsSaved = true;
+                                Logger4Net.Write(LogLevel.Info, "Changes to " + model.ReportPath + " saved.");
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger4Net.WriteException(ex);
+                        }
+                        finally
+                        {
+                            Is_BusyModel.SetBusyIndicator(false);
+                        }
+                    });
+                }
+                // Checked again after the save because SaveReports is expected to assign the id;
+                // if saving failed the id stays at or below zero and no window is shown.
+                if (model.TestCaseId > 0)
+                {
+                    RadWindow window = new RadWindow();
+                    window.Header = "Edit Page Parameters";
+                    window.Height = 580;
+                    window.Width = 680;
+                    window.Owner = Application.Current.MainWindow;
+                    window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    window.ResizeMode = ResizeMode.NoResize;
+                    window.VerticalAlignment = VerticalAlignment.Top;
+                    Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                    // The parameter collection must be filled before any editor page is created,
+                    // because each page takes this view model as its DataContext.
+                    await CreateParameterCollection(model);
+                    BISoftware software = model.ConnectionOneModel.BI_Type.softwareType;
+                    if (software == BISoftware.OBIEE || software == BISoftware.TABLEAU)
+                    {
+                        PageParameters parameters = new PageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                        window.Content = parameters;
+                    }
+                    else if (software == BISoftware.BUSINESS_OBJECTS)
+                    {
+                        // Both Webi model types share one editor per SDK; the SDK setting picks
+                        // between the SDK and REST pages.
+                        bool isWebi = model.ModelType == BIModelType.SAPWebi || model.ModelType == BIModelType.SAPWebiReport;
+                        if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.Sdk)
+                        {
+                            SAPPageParameters parameters = new SAPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                            window.Content = parameters;
+                        }
+                        else if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+                        {
+                            SAPRestPageParameters parameters = new SAPRestPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                            window.Content = parameters;
+                        }
+                        else if (model.ModelType == BIModelType.SAPCrystal)
+                        {
+                            SAPCrystalPageParameters parameters = new SAPCrystalPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                            window.Content = parameters;
+                        }
+                    }
+                    else if (software == BISoftware.COGNOS)
+                    {
+                        CognosPageParameters parameters = new CognosPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                        window.Height = 600;
+                        window.Content = parameters;
+                    }
+                    else if (software == BISoftware.BI_PUBLISHER)
+                    {
+                        BIPPageParameters parameters = new BIPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                        window.Content = parameters;
+                    }
+                    else if (software == BISoftware.SSRS)
+                    {
+                        MSPageParameters parameters = new MSPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
+                        window.Height = 600;
+                        window.Content = parameters;
+                    }
+                    // The Cognos editor is built and sized but not shown here, so that path relies
+                    // on the Cognos page to display itself; every other platform gets a modal
+                    // dialog.
+                    if (model.ConnectionOneModel.BI_Type.softwareType != BISoftware.COGNOS)
+                    {
+                        window.ShowDialog();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                // Runs on every exit, including the early busy return, so the finish callback
+                // always fires once per call.
+                ApplicationDispatcher.Instance.Dispatch(EditParametersFinished);
+            }
+        }
     }
 }

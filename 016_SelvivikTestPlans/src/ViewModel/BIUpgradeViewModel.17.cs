@@ -86,5 +86,58 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
 
+        /// <summary>
+        /// Brings each model online in parallel, recording progress under the test plan name. The
+        /// returned value is always true, even when an exception was caught and logged.
+        /// </summary>
+        private async Task<bool> LoadModelsRESTAPI(List<BIModel> modelCollection, bool isBaseModel)
+        {
+            return await Task.Run(() =>
+            {
+                try
+                {
+                    int count = 0;
+                    // Base models are tracked as Base operations and all others as Extract, so the
+                    // two runs are reported separately.
+                    BIOperationType type = BIOperationType.Extract;
+                    if (isBaseModel)
+                    {
+                        type = BIOperationType.Base;
+                    }
+                    // The tracker total is the number of objects in scope, not
+                    // modelCollection.Count.
+                    OperationTracker tracker = OperationTrackerContext.Instance.StartTracking(TestPlan.ReportModel.Model.TestPlanName, type, this.TestPlan.Scope.BIObjectCollection.Count);
+                    ParallelOptions parallelOptions = new ParallelOptions();
+                    // As in Benchmark, zero parallel users means one worker at a time.
+                    parallelOptions.MaxDegreeOfParallelism = this.Settings.ParallelUsers == 0 ? 1 : this.Settings.ParallelUsers;
+                    parallelOptions.CancellationToken = this.Task_Canceller.Token;
+                    Parallel.ForEach<BIModel>(modelCollection, parallelOptions, delegate (BIModel model, ParallelLoopState loopstate)
+                    {
+                        if (this.VerifyCancellationToken())
+                        {
+                            loopstate.Break();
+                        }
+                        Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
+                        this.Is_BusyModel.SetBusyIndicator(true, "Verifying Model ...");
+                        BIModelVerifierContext instance = BIModelVerifierContext.Instance;
+                        if (instance != null)
+                        {
+                            instance.MakeModelsOnline(model, false);
+                        }
+                        count++;
+                        Logger4Net.Write(LogLevel.Debug, $"Loaded : {count}/{modelCollection.Count} pages");
+                        tracker.Completed = count;
+                    });
+                    // EndTracking sits inside the same try block, so it does not run when the loop
+                    // throws or is cancelled.
+                    OperationTrackerContext.Instance.EndTracking(this.TestPlan.ReportModel.Model.TestPlanName, type);
+                }
+                catch (Exception exception)
+                {
+                    Logger4Net.WriteException(exception);
+                }
+                return true;
+            });
+        }
     }
 }

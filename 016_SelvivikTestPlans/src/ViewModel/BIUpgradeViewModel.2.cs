@@ -187,16 +187,6 @@ namespace Selvivik.TestPlans.ViewModel
             });
         }
 
-        private void ShowAlertMessage()
-        {
-            RadWindow.Alert(new DialogParameters
-            {
-                Content = _message,
-                Header = "Alert",
-                Owner = Application.Current.MainWindow
-            });
-        }
-
         /// <summary>
         /// Show warning for no views.
         /// </summary>

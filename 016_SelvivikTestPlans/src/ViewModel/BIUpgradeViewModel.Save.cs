@@ -103,5 +103,57 @@ namespace Selvivik.TestPlans.ViewModel
                 Logger4Net.WriteException(ex);
             }
         }
+
+        /// <summary>
+        /// Checks the plan's name and its two connections and saves the plan (added when new,
+        /// else updated). False, with the reasons shown, when a check fails or the save throws.
+        /// </summary>
+        public bool Savecommand()
+        {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            if (TestPlan == null || string.IsNullOrWhiteSpace(TestPlan.Name))
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV197").ToString());
+            }
+            if (BIConnectionOne == null || BIConnectionTwo == null)
+            {
+                builder.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV003").ToString());
+            }
+            if (builder.Length > 0)
+            {
+                string message = builder.ToString();
+                Logger4Net.Write(LogLevel.Error, message);
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => Telerik.Windows.Controls.RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters
+                    {
+                        Content = message,
+                        Header = "Alert",
+                        Owner = System.Windows.Application.Current.MainWindow
+                    }));
+                }
+                Can_navigate = false;
+                return false;
+            }
+            try
+            {
+                TestPlan.Settings = Settings.ToString();
+                if (TestPlan.IsNew || TestPlan.Id <= 0)
+                {
+                    TestPlanManager.SaveToDataBase(TestPlan);
+                }
+                else
+                {
+                    TestPlanManager.UpdateToDatabase(TestPlan);
+                }
+                Can_navigate = true;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return false;
+            }
+        }
     }
 }
