@@ -1,13 +1,10 @@
 #region 
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Catalog;
-using Selvivik.CommonControls.Model.Grouping;
-using Selvivik.CommonControls.Model.Run;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Logging;
-using Selvivik.Core;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;

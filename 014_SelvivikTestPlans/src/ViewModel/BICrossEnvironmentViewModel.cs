@@ -7,7 +7,6 @@ namespace Selvivik.TestPlans.ViewModel
     using Selvivik.Data;
     using Selvivik.Entities;
     using Selvivik.Lib;
-    using Selvivik.TestPlans.View;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;

@@ -1,5 +1,4 @@
 using Selvivik.Common.Logging;
-using Selvivik.Common.Utils;
 using Selvivik.Entities;
 using System;
 using System.Collections.Generic;
@@ -26,7 +25,6 @@ using System.Threading.Tasks;
 using Telerik.Windows.Data;
 using BusinessObjects.DSWS.Session;
 using static Selvivik.TestPlans.Data.DBHelper;
-using Name = Selvivik.Common.Utils.Name;
 using Telerik.Windows;
 
 namespace Selvivik.TestPlans.ViewModel
