@@ -488,7 +488,7 @@ public partial class DBHelper
                                 // RUN_STATUS must match an EStatus member name exactly, in letter
                                 // case too. Anything else throws, and the run is not added to
                                 // either list.
-                                catalogRule_Run.Run_Status = (CommonControls.Model.Catalog.EStatus)Enum.Parse(typeof(CommonControls.Model.Catalog.EStatus), row["RUN_STATUS"].ToString());
+                                catalogRule_Run.Run_Status = (Selvivik.Entities.EStatus)Enum.Parse(typeof(Selvivik.Entities.EStatus), row["RUN_STATUS"].ToString());
                                 myCollection.Add(catalogRule_Run);
                                 // The run goes into the caller's history here. myCollection is
                                 // local and is not returned.

@@ -449,39 +449,6 @@ namespace Selvivik.TestPlans.Data
                 Logger4Net.WriteException(ex);
             }
         }
-        /// <summary>
-        /// Loads sample rows for the given test case ids, filtered to testcase_run_id = 0; nothing
-        /// is loaded when tc_ids is null or empty.
-        /// </summary>
-        public static void Load_View_Sample_Data(TestPlan testPlan, BIModel model, Catalog_View Catalog, string tc_ids = null)
-        {
-
-            try
-            {
-                // Power BI views key test cases by tc_id; other BI types use testcase_id.
-                if (testPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
-                {
-                    if (!string.IsNullOrEmpty(tc_ids))
-                    {
-                        // The view name is concatenated into the SQL as is; only the id list is
-                        // filtered.
-                        Catalog.ViewData = ExecuteQuery(model.Repository, "Select * from " + Catalog.ViewName + " where  tc_id in (" + SanitizeIdList(tc_ids) + ") and testcase_run_id=0 ");
-                    }
-                }
-                else
-                {
-                    if (!string.IsNullOrEmpty(tc_ids))
-                    {
-                        Catalog.ViewData = ExecuteQuery(model.Repository, "Select * from " + Catalog.ViewName + " where  testcase_id in (" + SanitizeIdList(tc_ids) + ") and testcase_run_id=0");
-                    }
-                }
-
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
 
         /// <summary>
         /// Keeps only items that parse as integers, optionally wrapped in single quotes, and

@@ -541,29 +541,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
             return isCancalationRequested;
         }
-        /// <summary>
-        /// Never throws. Any failure is recorded on the model as Fail with the exception's message,
-        /// and the same instance is returned. The busy indicator is turned on here but not turned
-        /// off in this method.
-        /// </summary>
-        private EnvRunModel CatalogRun(EnvRunModel runModel)
-        {
-            try
-            {
-                // The indicator is set before the culture settings and the benchmark run, so it is
-                // visible for the whole run.
-                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
-                ConfigurationHelper.SetCultureSettings();
-                RunBenchmark(runModel);
-            }
-            catch (Exception e)
-            {
-                runModel.Catalogxml_run_status = EStatus.Fail;
-                runModel.Message = e.Message;
-                Logger4Net.WriteException(e);
-            }
-            return runModel;
-        }
         #endregion
     }
 }

@@ -341,34 +341,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        /// <summary>
-        /// Catalogs load only for a saved plan (Id &gt; 0) whose list is still empty, so returning
-        /// to this step does not add them twice.
-        /// </summary>
-        private void OnIperationalAlertOccurrenceExecute()
-        {
-            if (TestPlan.Id > 0 && PreRunCollection.Count <= 0)
-            {
-                ScheduleConfiguration.Is_Benchmark = false;
-                Is_BusyModel.SetBusyIndicator(true, "Loading test cases ...");
-
-                EnvRunModelCollection catalogcol = DBHelper.LoadCatalogs(TestPlan, TestPlan.BIModel);
-
-                // Items are added one by one on the dispatcher so the bound collection raises its
-                // add notifications there.
-                ApplicationDispatcher.Instance.Dispatch(new Action(() =>
-                {
-                    SelectedProgressItem.Isinitialized = true;
-                    ScheduleConfiguration.Is_Benchmark = false;
-                    foreach (var catalog in catalogcol)
-                    {
-
-                        PreRunCollection.Add(catalog);
-                    }
-                }));
-            }
-        }
-
         private static bool OnexecuteExecCules(EnvRunModel r)
         {
             return r.IsSelected;
@@ -444,11 +416,6 @@ namespace Selvivik.TestPlans.ViewModel
             Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV331").ToString());
         }
 
-        private Task OnSendEmailActionAsync()
-        {
-            return SaveDashboardCollection(PreRunCollection.ToList(), false);
-        }
-
         /// <summary>
         /// Selects the step two ahead, for skipping a step.
         /// </summary>
@@ -493,13 +460,6 @@ namespace Selvivik.TestPlans.ViewModel
             return Savecommand();
         }
 
-
-        private void OnExecuteGenerateToken()
-        {
-
-            SaveTestPlanSettings();
-            SaveDashboardCollection(PreRunCollection.ToList(), false);
-        }
 
         /// <summary>
         /// Only logs a warning; nothing is shown to the user.
@@ -557,15 +517,6 @@ namespace Selvivik.TestPlans.ViewModel
         private static bool OnExecuteRefreshTestPlanActive1(EnvRunModel r)
         {
             return r.final_Status == EStatus.NotRun;
-        }
-
-        /// <summary>
-        /// The true flag separates this save from the false used by the other callers of
-        /// SaveDashboardCollection.
-        /// </summary>
-        private Task OnExecuteRefreshTestPlanActive2()
-        {
-            return SaveDashboardCollection(PreRunCollection.ToList(), true);
         }
 
         /// <summary>

@@ -161,19 +161,6 @@ namespace Selvivik.TestPlans.ViewModel
 
         }
 
-        /// <summary>
-        /// Reloads run-history data on a background thread before applying the current selection,
-        /// and only when the Run History tab is selected.
-        /// </summary>
-        private async void OnRunHistoryTabSelected(object obj)
-        {
-            if (SelectedProgressItem.Tag == "Run History")
-            {
-                await Task.Run(() => mv());
-                await OnRunHistorySelectionChanged(obj);
-            }
-        }
-
         private async void RunAllrules()
         {
             await RunAction();
@@ -274,15 +261,6 @@ namespace Selvivik.TestPlans.ViewModel
             return r.Catalogxml_run_status != EStatus.Pass && !(r.Catalogxml_run_status == EStatus.Fail);
         }
         
-        private void RebindRules()
-        {
-            BindRules();
-            // Assigning the property to itself goes through its setter, which is how the bound
-            // view is refreshed.
-            Catalog_Views_Runs = Catalog_Views_Runs;
-            Catalog_Views_Runs = Catalog_Views_Runs;
-        }
-
         private static void MarkAsRunning(EnvRunModel f)
         {
             f.final_Run_Status = EStatus.Running;
@@ -354,19 +332,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        /// <summary>
-        /// The database row is removed before the list entry, while SelectedRunHistory still refers
-        /// to the run being removed.
-        /// </summary>
-        private void OnRemoveRunDialogClosed(object s, WindowClosedEventArgs args)
-        {
-            if (args.DialogResult == true)
-            {
-                DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, TestPlan.BIModel);
-                Logger4Net.Write(LogLevel.Debug, SelectedRunHistory.TP_Name + " " + SelectedRunHistory.Time + " removed.");
-                RunHistoryCollection.Remove(SelectedRunHistory);
-            }
-        }
         Task SaveAllPreRuns()
         {
             return SaveDashboardCollection(PreRunCollection.ToList(), false);
