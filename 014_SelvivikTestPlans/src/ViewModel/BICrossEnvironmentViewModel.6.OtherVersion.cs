@@ -62,5 +62,10 @@ namespace Selvivik.TestPlans.ViewModel
                 RunHistoryCollection.Remove(SelectedRunHistory);
             }
         }
-    }
+    
+        private async void RunAllrules()
+        {
+            await RunAction();
+        }
+}
 }
