@@ -67,5 +67,10 @@ namespace Selvivik.TestPlans.ViewModel
         {
             await RunAction();
         }
+
+        Task SaveAllPreRuns()
+        {
+            return SaveDashboardCollection(PreRunCollection.ToList(), false);
+        }
 }
 }

@@ -327,11 +327,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        Task SaveAllPreRuns()
-        {
-            return SaveDashboardCollection(PreRunCollection.ToList(), false);
-        }
-
 
         private void ShowLoadingDataIndicator()
         {
