@@ -203,12 +203,5 @@ namespace Selvivik.TestPlans.ViewModel
             });
         }
 
-        private ReportModelCollection LoadReportCollection()
-        {
-            // Reports are read for the current test plan and BI model, so both must be set before
-            // this is called.
-            ReportModelCollection reports = DBHelper.LoadReports(TestPlan, BIModel);
-            return reports;
-        }
     }
 }

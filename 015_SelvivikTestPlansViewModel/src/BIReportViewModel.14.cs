@@ -125,6 +125,190 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        /// <summary>
+        /// Navigation handler for string commands; any other item type, and the "Close" command,
+        /// only toggle the busy indicator. Errors are shown and logged, and the indicator is always
+        /// cleared.
+        /// </summary>
+        private async void OnNavigateNew(object item)
+        {
+            try
+            {
+                this.Is_BusyModel.SetBusyIndicator(true, string.Format("Navigating from {0}", this.SelectedProgressItem.Text));
+                if (item is string)
+                {
+                    switch (item.ToString())
+                    {
+                        case "Back":
+                            ApplicationDispatcher.Instance.Dispatch(delegate
+                            {
+                                TestPlanDashboard.Instance.SelectedIndex = 1;
+                                // A QueueID of 0 means no queue entry, so the dashboard selection
+                                // is left unchanged.
+                                if (this.TestPlan.QueueID != 0L)
+                                {
+                                    TestPlanDashboard.Instance.SelectedItemID = this.TestPlan.QueueID;
+                                }
+                            });
+                            break;
+
+                        case "Close":
+                            break;
+
+                        case "Next":
+                            await this.ProcessNextClickNew();
+                            break;
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350.0, TextWrapping = TextWrapping.Wrap, Text = exception.Message.ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
+                Logger4Net.WriteException(exception);
+            }
+            finally
+            {
+                this.Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// Writes the current settings into the test plan before handling the command, so "Next"
+        /// saves up-to-date settings.
+        /// </summary>
+        private async void OnNavigate(object item)
+        {
+            try
+            {
+                this.Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
+                try
+                {
+                    ConfigurationHelper.SetCultureSettings();
+                    string defaultFormat = string.Empty;
+                    // For a new plan the settings are reset to defaults, but the previously chosen
+                    // DefaultFormat is kept and written back below when it is not empty.
+                    if (this.TestPlan.IsNew)
+                    {
+                        defaultFormat = this.Settings.DefaultFormat;
+                        this.Settings = new ReportSettings();
+                    }
+                    if ((this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS) || (this.TestPlan.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS))
+                    {
+                        if (this.TestPlan.IsNew)
+                        {
+                            // New plans for BOXIR4 and BOXI3X are limited to one parallel report.
+                            this.Settings.ParallelReports = 1;
+                        }
+                    }
+                    if (!string.IsNullOrEmpty(defaultFormat))
+                    {
+                        this.Settings.DefaultFormat = defaultFormat;
+                    }
+                    this.TestPlan.Settings = this.Settings.ToString();
+                    if (item is string)
+                    {
+                        switch (item.ToString())
+                        {
+                            case "Back":
+                                ApplicationDispatcher.Instance.Dispatch(delegate
+                                {
+                                    TestPlanDashboard.Instance.SelectedIndex = 1;
+                                });
+                                break;
+
+                            case "Close":
+                                break;
+
+                            case "Next":
+                                await this.ProcessNextClick();
+                                break;
+                        }
+                    }
+                }
+                catch (Exception exception)
+                {
+                    Logger4Net.WriteException(exception);
+                }
+                finally
+                {
+                    // The indicator is left on while IsStillLoadingData is set so that a load
+                    // started by the next screen keeps it visible.
+                    if (!this.Is_BusyModel.IsStillLoadingData)
+                    {
+                        this.Is_BusyModel.SetBusyIndicator(false);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                if (!GlobalSharedData.Instance.IsServer)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        RadWindow.Alert(new DialogParameters { Content = new TextBlock { MaxWidth = 350.0, TextWrapping = TextWrapping.Wrap, Text = ex.Message.ToString() }, Header = "Alert", Owner = Application.Current.MainWindow });
+                        Logger4Net.WriteException(ex);
+                    });
+                }
+                this.Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// Saves the current step where it has data, then selects the step with the next Id. A
+        /// step's view and data are created only on its first visit (Control is null), so later
+        /// visits reuse the loaded view. Step 5 and unknown Ids do nothing; the next step must
+        /// exist or the Control access throws.
+        /// </summary>
+        private async Task MoveToNextScreen()
+        {
+            int currentPageId = this.SelectedProgressItem.Id;
+            switch (currentPageId)
+            {
+                case 1:
+                    this.Is_BusyModel.ChangeMessage("Saving first screen details.. Please wait...");
+                    // The save must finish before moving on, because the next screen loads its
+                    // data after it.
+                    await this.SaveFirstScreenData();
+                    this.SelectedProgressItem = this.TestPlanSteps.Where(t => t.Id == (currentPageId + 1)).FirstOrDefault();
+                    if (this.SelectedProgressItem.Control == null)
+                    {
+                        this.SelectedProgressItem.Control = new SelectReportsView();
+                        this.Is_BusyModel.ChangeMessage("Loading second screen details.. Please wait...");
+                        await this.LoadSecondScreenData();
+                    }
+                    break;
+
+                case 2:
+                    this.Is_BusyModel.ChangeMessage("Saving second screen details.. Please wait...");
+                    await this.SaveSecondScreen();
+                    this.SelectedProgressItem = this.TestPlanSteps.Where(t => t.Id == (currentPageId + 1)).FirstOrDefault();
+                    if (this.SelectedProgressItem.Control == null)
+                    {
+                        this.SelectedProgressItem.Control = new ResultsView();
+                    }
+                    break;
+
+                case 3:
+                    this.SelectedProgressItem = this.TestPlanSteps.Where(t => t.Id == (currentPageId + 1)).FirstOrDefault();
+                    if (this.SelectedProgressItem.Control == null)
+                    {
+                        this.SelectedProgressItem.Control = new RunHistoryView();
+                        this.Is_BusyModel.ChangeMessage("Loading run history details.. Please wait...");
+                        await this.LoadRunHistoryData();
+                    }
+                    break;
+
+                case 4:
+                    this.SelectedProgressItem = this.TestPlanSteps.Where(t => t.Id == (currentPageId + 1)).FirstOrDefault();
+                    if (this.SelectedProgressItem.Control == null)
+                    {
+                        this.SelectedProgressItem.Control = new StatisticsView();
+                        this.Is_BusyModel.ChangeMessage("Loading statistics details.. Please wait...");
+                        await this.LoadStatisticsData();
+                    }
+                    break;
+            }
+        }
     }
 
 }
