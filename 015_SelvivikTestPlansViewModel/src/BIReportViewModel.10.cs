@@ -1,6 +1,5 @@
 using Selvivik.Entities;
 using System;
-using Selvivik.TestPlans.Data;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using System.Windows;

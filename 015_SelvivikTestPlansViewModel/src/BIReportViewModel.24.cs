@@ -7,7 +7,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.Data;
 using System;
 using System.Collections.Generic;
 using System.Threading;

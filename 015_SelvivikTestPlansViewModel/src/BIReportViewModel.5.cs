@@ -5,7 +5,6 @@ using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

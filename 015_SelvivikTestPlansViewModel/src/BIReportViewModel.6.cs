@@ -2,7 +2,6 @@ using Selvivik.Common;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Lib;
-using Selvivik.TestPlans.Data;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
