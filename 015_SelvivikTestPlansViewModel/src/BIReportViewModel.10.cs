@@ -1,6 +1,5 @@
 using Selvivik.Entities;
 using System;
-using Selvivik.TestPlans.Data;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using System.Windows;
@@ -203,12 +202,5 @@ namespace Selvivik.TestPlans.ViewModel
             });
         }
 
-        private ReportModelCollection LoadReportCollection()
-        {
-            // Reports are read for the current test plan and BI model, so both must be set before
-            // this is called.
-            ReportModelCollection reports = DBHelper.LoadReports(TestPlan, BIModel);
-            return reports;
-        }
     }
 }

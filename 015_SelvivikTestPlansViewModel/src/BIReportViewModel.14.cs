@@ -14,7 +14,6 @@ using Telerik.Windows;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.GridView;
 
-using Selvivik.CommonControls.Helpers;
 using Selvivik.CommonControls.Model.Report;
 using Selvivik.Entities;
 

@@ -7,7 +7,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Framework;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Views;
 using DiffPlex.DiffBuilder;
@@ -23,11 +22,9 @@ using System.Windows.Controls;
 using System.IO;
 using System.Text;
 using System.Xml;
-using BOEWS = Selvivik.TestPlans.SAP.WS.SapBOPlatform.BOEWS;
 using System.Data.SqlClient;
 using DHA = DiffPlex.DiffBuilder.Model;
 using Selvivik.TestPlans.BIDataCompare;
-using Result_Difference = Selvivik.CommonControls.Model.Catalog.Result_Difference;
 using Telerik.Windows.Controls.GridView;
 using Microsoft.Win32;
 
@@ -543,29 +540,6 @@ namespace Selvivik.TestPlans.ViewModel
                 return Task_Canceller_Views.IsCancellationRequested;
             }
             return isCancalationRequested;
-        }
-        /// <summary>
-        /// Never throws. Any failure is recorded on the model as Fail with the exception's message,
-        /// and the same instance is returned. The busy indicator is turned on here but not turned
-        /// off in this method.
-        /// </summary>
-        private EnvRunModel CatalogRun(EnvRunModel runModel)
-        {
-            try
-            {
-                // The indicator is set before the culture settings and the benchmark run, so it is
-                // visible for the whole run.
-                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
-                ConfigurationHelper.SetCultureSettings();
-                RunBenchmark(runModel);
-            }
-            catch (Exception e)
-            {
-                runModel.Catalogxml_run_status = EStatus.Fail;
-                runModel.Message = e.Message;
-                Logger4Net.WriteException(e);
-            }
-            return runModel;
         }
         #endregion
     }

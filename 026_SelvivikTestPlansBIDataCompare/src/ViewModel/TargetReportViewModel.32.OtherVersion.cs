@@ -52,11 +52,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             ReportId = model.Parent.Parent.Report_Id,
                             BIModel = DataCompare_Model.BICONN_ID_ONE,
                             EmbedUrl = model.Parent.Parent.EmbedUrl,
-                            ModelType = BIModelType.Power_BI
+                            ModelType = BIModelType.PowerBI
                         };
 
                         //for obtaining the DataSetId ,created the new PBIReport as we don't have any children of the report so we needed to pass the collection of BiModel.
-                        var pbireporttype = DataCompare_Model.BICONN_ID_TWO.Children.FindItem(x => x.Children).Where(x => x.Parent.Parent.Report_Id.ToLower() == pbireport.ReportId.ToLower() && x.Parent.Parent.Group_Id.ToLower() == pbireport.GroupId.ToLower() && x.ModelType == BIModelType.Power_BI).FirstOrDefault();
+                        var pbireporttype = DataCompare_Model.BICONN_ID_TWO.Children.FindItem(x => x.Children).Where(x => x.Parent.Parent.Report_Id.ToLower() == pbireport.ReportId.ToLower() && x.Parent.Parent.Group_Id.ToLower() == pbireport.GroupId.ToLower() && x.ModelType == BIModelType.PowerBI).FirstOrDefault();
                         // Pages come from two places: first all children of the selected report
                         // node, then the PBI_Page children of the matching node under the second
                         // connection. Both sets are stamped with the selected report's ReportId
@@ -318,7 +318,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     // A Power BI source accepts either a Power_BI target or a
                                     // Power_BI_Report target. Any other target kind is refused.
-                                    if (DataCompare_Model.Model_type.Equals(BIModelType.Power_BI) && (!DataCompare_Model.Target_ModelType.Equals(BIModelType.Power_BI) && !DataCompare_Model.Target_ModelType.Equals(BIModelType.Report)))
+                                    if (DataCompare_Model.Model_type.Equals(BIModelType.PowerBI) && (!DataCompare_Model.Target_ModelType.Equals(BIModelType.PowerBI) && !DataCompare_Model.Target_ModelType.Equals(BIModelType.Report)))
                                     {
 
                                         RadWindow.Alert(new DialogParameters
