@@ -243,11 +243,6 @@ namespace Selvivik.TestPlans.ViewModel
                 Logger4Net.WriteException(exp);
             }
         }
-
-        public async void ExecuteRunLogicalQuery(string obj)
-        {
-            await RunLogicalQueryAction(obj);
-        }
     }
 
 
