@@ -28,7 +28,7 @@ namespace Selvivik.TestPlans.View
         {
           try
             {
-                ((Selvivik.TestPlans.ViewModel.StartViewModel)this.DataContext).AddConnectionCommand.Execute(((RadMenuItem)sender).CommandParameter.ToString());
+                ((Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)this.DataContext).AddConnectionCommand.Execute(((RadMenuItem)sender).CommandParameter.ToString());
             }
             catch(Exception ex)
             {
@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.View
        
         public void InitializeViewSource()
         {
-            Selvivik.TestPlans.ViewModel.StartViewModel newInstance = new Selvivik.TestPlans.ViewModel.StartViewModel();
+            Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel newInstance = new Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel();
             DataSource = newInstance;
         }
 
@@ -63,7 +63,7 @@ namespace Selvivik.TestPlans.View
         {
             if (DataSource != null && DataSource is IViewModel)
             {
-                Selvivik.TestPlans.ViewModel.StartViewModel vm = (Selvivik.TestPlans.ViewModel.StartViewModel)DataSource;
+                Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel vm = (Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)DataSource;
                 vm.CurrentStep = currentStep;
             }
         }
@@ -75,7 +75,7 @@ namespace Selvivik.TestPlans.View
         {
             if (DataSource != null && DataSource is IViewModel)
             {
-                Selvivik.TestPlans.ViewModel.StartViewModel vm = (Selvivik.TestPlans.ViewModel.StartViewModel)DataSource;
+                Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel vm = (Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)DataSource;
                 bool bStatus;
                
                 // Save runs on a worker thread so the UI stays responsive; code inside it must not
@@ -100,9 +100,9 @@ namespace Selvivik.TestPlans.View
         private void NextButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
              // Type check guards the cast, so the later vm null-check can never fail.
-             if (this.DataContext != null && this.DataContext is Selvivik.TestPlans.ViewModel.StartViewModel)
+             if (this.DataContext != null && this.DataContext is Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)
             {
-                Selvivik.TestPlans.ViewModel.StartViewModel vm = (Selvivik.TestPlans.ViewModel.StartViewModel)(this.DataContext);
+                Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel vm = (Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)(this.DataContext);
                 try
                 {
                     if (vm != null)
@@ -122,9 +122,9 @@ namespace Selvivik.TestPlans.View
 
         private void BackButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-             if (this.DataContext != null && this.DataContext is Selvivik.TestPlans.ViewModel.StartViewModel)
+             if (this.DataContext != null && this.DataContext is Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)
             {
-                Selvivik.TestPlans.ViewModel.StartViewModel vm = (Selvivik.TestPlans.ViewModel.StartViewModel)(this.DataContext);
+                Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel vm = (Selvivik.TestPlans.ViewModel.BISubjectAreaViewModel)(this.DataContext);
                 try
                 {
                     if (vm != null)

@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.ViewModel
 	/// UniqeKey parameter matches this instance's key, so several open plans do not react to one
 	/// another's navigation.
 	/// </summary>
-	public class BISubjectAreaViewModel : SchedulerViewModelBase, IViewModel
+	public partial class BISubjectAreaViewModel : SchedulerViewModelBase, IViewModel
 	{
 		private TestPlan _testPlan = new TestPlan();
 

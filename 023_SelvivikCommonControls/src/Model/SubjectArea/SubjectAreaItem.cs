@@ -14,7 +14,7 @@ namespace Selvivik.CommonControls.Model.SubjectArea
     /// run timing; MEF exports it by its own type.
     /// </summary>
     [Export(typeof(SubjectAreaItem))]
-    public class SubjectAreaItem : SelvivikViewModelBase
+    public partial class SubjectAreaItem : SelvivikViewModelBase
     {
         private int _tc_Id;
         private string _description;
@@ -389,7 +389,7 @@ namespace Selvivik.CommonControls.Model.SubjectArea
     /// Observable list of tree nodes, so that bound tree views refresh when items are added or
     /// removed.
     /// </summary>
-    public class SubjectAreaItemCollection : System.Collections.ObjectModel.ObservableCollection<SubjectAreaItem>
+    public partial class SubjectAreaItemCollection : System.Collections.ObjectModel.ObservableCollection<SubjectAreaItem>
     {
         public SubjectAreaItemCollection() : base()
         {
