@@ -38,7 +38,7 @@ public partial class DBHelper
                     Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
                     ir++;
                     ir = ir;
-                    Catalog.DataLoadStatus = CommonControls.Model.Catalog.EStatus.RUNNING;
+                    Catalog.DataLoadStatus = Selvivik.Entities.EStatus.RUNNING;
                     using (DbCommand resultProc = (DbCommand)Selvivik.Common.Data.DB.CreateProcedure(database, "GET_BYTEA_DATA"))
                     {
                         resultProc.SetParameter("V_TESTPLAN_TYPE", "catalog");
@@ -113,7 +113,7 @@ public partial class DBHelper
                     }
                     // COMPLETED is set only when the body finishes. An exception before this line
                     // leaves the catalog at RUNNING.
-                    Catalog.DataLoadStatus = CommonControls.Model.Catalog.EStatus.COMPLETED;
+                    Catalog.DataLoadStatus = Selvivik.Entities.EStatus.COMPLETED;
 
                 });
 
@@ -122,12 +122,12 @@ public partial class DBHelper
                 int rcount = 0;
                 // ToList takes a snapshot, so the count does not enumerate the live collection
                 // while statuses change.
-                rcount = collection.ToList().Where(r => (r.DataLoadStatus == CommonControls.Model.Catalog.EStatus.RUNNING || r.DataLoadStatus == CommonControls.Model.Catalog.EStatus.NOTSTARTED)).Count();
+                rcount = collection.ToList().Where(r => (r.DataLoadStatus == Selvivik.Entities.EStatus.RUNNING || r.DataLoadStatus == Selvivik.Entities.EStatus.NOTSTARTED)).Count();
 
                 while (rcount > 0)
                 {
                     Thread.Sleep(5000);
-                    rcount = collection.ToList().Where(r => (r.DataLoadStatus == CommonControls.Model.Catalog.EStatus.RUNNING || r.DataLoadStatus == CommonControls.Model.Catalog.EStatus.NOTSTARTED)).Count();
+                    rcount = collection.ToList().Where(r => (r.DataLoadStatus == Selvivik.Entities.EStatus.RUNNING || r.DataLoadStatus == Selvivik.Entities.EStatus.NOTSTARTED)).Count();
                 }
 
             }
@@ -235,7 +235,7 @@ public partial class DBHelper
                                 catalogView.RunViewName = row["RUN_VIEW_NAME"].ToString();
                                 // A view is RUNNING while its columns load and becomes SUCCESS
                                 // only just before it is added to the list.
-                                catalogView.Load_Status = CommonControls.Model.Catalog.EStatus.RUNNING;
+                                catalogView.Load_Status = Selvivik.Entities.EStatus.RUNNING;
                                 using (DbCommand resultProcCols = (DbCommand)Selvivik.Common.Data.DB.CreateProcedure(database, "GET_CATALOG_VIEW_COLUMNS"))
                                 {
                                     resultProcCols.SetParameter("V_VIEW_ID", catalogView.ViewId);
@@ -312,7 +312,7 @@ public partial class DBHelper
 
                                     Selvivik.Common.Data.DB.Close(resultProcCols1);
                                 }
-                                catalogView.Load_Status = CommonControls.Model.Catalog.EStatus.SUCCESS;
+                                catalogView.Load_Status = Selvivik.Entities.EStatus.SUCCESS;
 
                                 myCollection.Add(catalogView);
                             }
@@ -331,12 +331,12 @@ public partial class DBHelper
 
                         // This waits until no view is still RUNNING, polling every half second.
                         int rcount = 0;
-                        rcount = myCollection.Where(p => p.Load_Status.Equals(CommonControls.Model.Catalog.EStatus.RUNNING)).Count();
+                        rcount = myCollection.Where(p => p.Load_Status.Equals(Selvivik.Entities.EStatus.RUNNING)).Count();
 
                         while (rcount > 0)
                         {
                             Thread.Sleep(500);
-                            rcount = myCollection.Where(p => p.Load_Status.Equals(CommonControls.Model.Catalog.EStatus.RUNNING)).Count();
+                            rcount = myCollection.Where(p => p.Load_Status.Equals(Selvivik.Entities.EStatus.RUNNING)).Count();
                         }
 
                     }
@@ -488,7 +488,7 @@ public partial class DBHelper
                                 // RUN_STATUS must match an EStatus member name exactly, in letter
                                 // case too. Anything else throws, and the run is not added to
                                 // either list.
-                                catalogRule_Run.Run_Status = (CommonControls.Model.Catalog.EStatus)Enum.Parse(typeof(CommonControls.Model.Catalog.EStatus), row["RUN_STATUS"].ToString());
+                                catalogRule_Run.Run_Status = (Selvivik.Entities.EStatus)Enum.Parse(typeof(Selvivik.Entities.EStatus), row["RUN_STATUS"].ToString());
                                 myCollection.Add(catalogRule_Run);
                                 // The run goes into the caller's history here. myCollection is
                                 // local and is not returned.

@@ -177,11 +177,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private async void RunAllrules()
-        {
-            await RunAction();
-        }
-
         /// <summary>
         /// Same per-item removal that the parallel loop above performs: UI collection first, then
         /// the database drop and a debug log.
