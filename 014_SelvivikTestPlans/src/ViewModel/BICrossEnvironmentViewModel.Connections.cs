@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Selvivik.Common.Events;
 using Selvivik.Data;
 using Selvivik.Entities;
 
@@ -62,6 +63,38 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _bIConnectionTwoR = value;
                 OnPropertyChanged(() => BIConnectionTwoR);
+            }
+        }
+
+        /// <summary>
+        /// Adds a BI connection, or a database connection when the start screen's menu names "DB".
+        /// </summary>
+        public Telerik.Windows.Controls.DelegateCommand AddConnectionCommand
+        {
+            get
+            {
+                if (_addConnectionCommand == null)
+                {
+                    _addConnectionCommand = new Telerik.Windows.Controls.DelegateCommand(AddConnectionAction);
+                }
+                return _addConnectionCommand;
+            }
+        }
+
+        private void AddConnectionAction(object obj)
+        {
+            if (obj != null && obj.ToString().ToUpper() == "DB")
+            {
+                DBModel model = new DBModel() { Name = "DB Connections", Repository = TreeModelData.Instance.SelectedRepository };
+                EventsHandler.RaiseOnDBAdd(model, new CommonEventArgs { Data = true, Tag = "AddDBConnection" });
+            }
+            else
+            {
+                BIModel model = TreeModelData.Instance.Collection.FirstOrDefault();
+                if (model != null)
+                {
+                    EventsHandler.RaiseOnAdd(model, new CommonEventArgs { Data = true, Tag = "AddBIConnection" });
+                }
             }
         }
     }
