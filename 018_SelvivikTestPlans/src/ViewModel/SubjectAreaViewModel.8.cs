@@ -275,38 +275,5 @@ namespace Selvivik.TestPlans.ViewModel
 				Logger4Net.WriteException(ex);
 			}
 		}
-
-		public async void OnSubjectAreaGridLoaded()
-		{
-			try
-			{
-				// The culture settings are applied before any loading starts.
-				ConfigurationHelper.SetCultureSettings();
-				this.Is_BusyModel.SetBusyIndicator(true, "Loading ...");
-
-				Selvivik.Entities.TestPlan _testPlan = this.Test_Plan;
-				CommonEventArgs eBusyArgs = new CommonEventArgs();
-				eBusyArgs.Data = this.Test_Plan; eBusyArgs.IsBusy = true;
-				EventsHandler.RaiseOnBusyCursorChanged(_testPlan, eBusyArgs);
-
-				DataTable dt = GenerateSubjectAreaTables(this.Settings.Benchmark_SelectedItems);
-				// The benchmark is saved before the tree is loaded, and the two steps run one
-				// after the other. A failure while saving skips the load.
-				await Task.Run(() => SaveBenchmark(dt));
-                
-				await Task.Run(() => LoadSubjectAreaTablesAsync());
-			}
-			catch (Exception ex)
-			{
-				Logger4Net.WriteException(ex);
-			}
-			finally
-			{
-				// The busy indicator and the busy cursor are always reset here, even when saving
-				// or loading throws.
-				this.Is_BusyModel.SetBusyIndicator(false);
-				EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
-			}
-		}
     }
 }
