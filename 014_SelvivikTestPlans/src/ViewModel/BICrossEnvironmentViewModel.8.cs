@@ -48,7 +48,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 foreach (Catalog_View view in Catalog_Views)
                 {
-                    List<int> ids = view.CatalogRules.Where(p => p.IsSelected).Select(p => p.Id).ToList();
+                    List<int> ids = view.CatalogRules.Where(p => p.IsSelected).Select(p => p.RuleId).ToList();
                     ids.ForEach(ruleids.Add);
                 }
 

@@ -66,7 +66,7 @@ public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
             // assignments only survive if the mapping lookup returns that same object. With no
             // path match it becomes null and the later field assignments on bIModel throw, which
             // the catch turns into a logged, partial result.
-            runModel.bIModel = runModel.UserCollection.Where(mapModel => mapModel.Path == model.Paths).FirstOrDefault();
+            runModel.bIModel = runModel.UserCollection.Where(mapModel => mapModel.Paths == model.Paths).FirstOrDefault();
             if (model.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (model.ModelType == BIModelType.Dashboard || model.ModelType == BIModelType.Report)
