@@ -22,7 +22,6 @@ using DiffPlex.DiffBuilder;
 using System.Data.SqlClient;
 using Microsoft.Win32;
 using System.Data.Odbc;
-using TimePeriod = Selvivik.CommonControls.Model.TimePeriod;
 using Selvivik.Common;
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.TestPlans.BIDataCompare;

@@ -13,7 +13,6 @@ using Selvivik.Data.DBUtil;
 using System.Security.Policy;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using Selvivik.CommonControls.Model.Generate;
 using Selvivik.Common;
 using Selvivik.TestPlans.Data;
 using System.Data.Common;

@@ -1,8 +1,6 @@
 #region 
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Catalog;
-using Selvivik.CommonControls.Model.Grouping;
-using Selvivik.CommonControls.Model.Run;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Controls;
