@@ -12,7 +12,7 @@ namespace Selvivik.CommonControls.Model.SubjectArea
     /// Result of one subject-area test run: the queries issued, their statuses, timing, the result
     /// table and the benchmark data.
     /// </summary>
-    public class SubjectAreaRunItem : SelvivikViewModelBase
+    public partial class SubjectAreaRunItem : SelvivikViewModelBase
     {
         private int _tcRunId;
         private string _disposition;
