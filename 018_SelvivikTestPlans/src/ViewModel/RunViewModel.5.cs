@@ -210,7 +210,7 @@ namespace Selvivik.TestPlans.ViewModel
             // Settings must be loaded before LoadData reads the selected test types; a missing
             // Settings parameter throws here.
             Settings.LoadSettings(CurrentStep.Parameters.GetParameterValue(ConstantNames.Settings).ToString());
-             await Task.Run(LoadDataAsync);
+             await Task.Run(LoadData);
         }
 
         public void ExecuteDispositionChanged(CommonEventArgs args)
