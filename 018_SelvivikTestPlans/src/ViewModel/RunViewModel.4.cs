@@ -346,7 +346,112 @@ namespace Selvivik.TestPlans.ViewModel
             return result;
         }
 
+        /// <summary>
+        /// Saves run-level results: BI model tags, the run record, the step's log rows, the plan
+        /// status and, when configured, the ALM status. Every failure is logged and swallowed.
+        /// </summary>
+        private async Task SaveRunData(int currentRunId, BIModel bi_model)
+        {
+            await Task.Run(() =>
+            {
+                try
+                {
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Started Saving Result at RUN Level");
 
+                    if (Test_Plan != null)
+                    {
+                        // When no predefined tags exist for the model, the release and environment
+                        // keep their previous values.
+                        BIModelPredefinedTags bitags = DBHelper.FetchBIModelPredefinedTagsByBIModelId(Test_Plan.BIModel.ID);
+                        if (bitags != null)
+                        {
+                            Test_Plan.BIModel.OBIEEProductName = bitags.Release;
+                            Test_Plan.BIModel.Environment = bitags.Environment_Name;
+                        }
+
+                        DBHelper.SaveRun(Test_Plan, CurrentStep);
+                    }
+
+                    // Log_Rows is shared, so it is cleared to keep rows from an earlier save from
+                    // being written again.
+                    Log_Rows.Clear();
+
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Started adding Log Rows for CurrentStep");
+
+                    if (CurrentStep != null)
+                    {
+                        if (CurrentStep.LogList.Count > 0)
+                        {
+                            ProgressBarItem step = CurrentStep;
+                            if (step != null)
+                            {
+                                if (Test_Plan != null)
+                                {
+                                    foreach (var item in CurrentStep.LogList)
+                                    {
+                                        Log_Row row = new Log_Row();
+                                        row.RunID = Test_Plan.RUNID;
+                                        // Step_ID must convert to an int. A failure here stops the
+                                        // remaining saves in this method through the outer catch.
+                                        row.StepID = Convert.ToInt32(step.Step_ID);
+                                        row.StepRun = step.StepRun;
+                                        row.LogMessage = item.Message;
+                                        row.LogLevel = item.Level.ToString();
+                                        row.LogTime = item.Timestamp;
+                                        row.CreatedBy = Test_Plan.BIModel.UserName;
+                                        row.CreatedTime = DateTime.Now;
+                                        Log_Rows.Add(row);
+                                    }
+                                }
+                            }
+
+                        }
+                    }
+
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Ended adding Log Rows for CurrentStep");
+
+                    if (Log_Rows != null && Log_Rows.Count > 0)
+                    {
+                        DBHelper.SaveLogRow(Test_Plan, Log_Rows);
+                    }
+
+                    if (Test_Plan != null)
+                    {
+                        // Three statuses are mapped to explicit strings. Every other status is
+                        // stored under its enum name.
+                        switch (CurrentStep.Status)
+                        {
+                            case Status.Not_Started: Test_Plan.Status = "Not_Started"; break;
+                            case Status.Running: Test_Plan.Status = "Running"; break;
+                            case Status.Submitted: Test_Plan.Status = "Submitted"; break;
+                            default: Test_Plan.Status = CurrentStep.Status.ToString(); break;
+                        }
+                        DBHelper.UpdateTestPlanRunData(Test_Plan);
+                    }
+
+                    if (Test_Plan != null)
+                    {
+                        // ALM updating requires an ALM server, an "INITIAL" execution flow with
+                        // the scheduler flag, test lab enabled, the ALM flag, and a test set name.
+                        // First throws when no INITIAL flow exists, and that is caught by the
+                        // outer handler.
+                        if (!string.IsNullOrEmpty(Test_Plan.BIModel.Alm_Server) && Test_Plan.ExecutionFlowList.First(r => r.Type == "INITIAL").Actions.Alm_Actions.IsAlmScheduler)
+                        {
+                            if (BIModelTestPlanHelper.IsTestLabEnabled() && Test_Plan.ExecutionFlowList.First(r => r.Type == "INITIAL").Actions.Alm_Actions.IsAlmFlag && !string.IsNullOrEmpty(Test_Plan.ExecutionFlowList.First(r => r.Type == "INITIAL").Actions.Alm_Actions.AlmTestSet))
+                            {
+                                ALM_Pass_Fail_Status_Updation(Test_Plan.ExecutionFlowList.First(r => r.Type == "INITIAL").Actions.Alm_Actions.AlmTestSet, Test_Plan.BIModel.Alm_Server, Test_Plan.BIModel.Alm_User, Test_Plan.BIModel.Alm_Password, Test_Plan.BIModel.Alm_Domain, Test_Plan.BIModel.Alm_Project);
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Selvivik.Common.Logging.Logger4Net.WriteError(ex);
+                }
+
+                Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Info, "Saved Result at TestPlan Closing Event");
+            });
+        }
         private async Task SaveTestPlanData()
         {
             await Task.Run(() =>

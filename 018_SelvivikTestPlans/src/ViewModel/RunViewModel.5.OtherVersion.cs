@@ -87,9 +87,5 @@ namespace Selvivik.TestPlans.ViewModel
 
         }
 
-        public async void ExecuteRunLogicalQuery(string obj)
-        {
-            await RunLogicalQueryAction(obj);
-        }
     }
 }

@@ -17,7 +17,7 @@ using Selvivik.TestPlans.Data;
 
 namespace Selvivik.TestPlans.ViewModel
 {
-    public partial class SubjectAreaViewModel : SchedulerViewModelBase, IViewModel
+    public partial class SubjectAreaViewModel
     {
         /// <summary>
         /// async void, so callers cannot await or observe failures; the outer catch logs everything
@@ -128,5 +128,6 @@ namespace Selvivik.TestPlans.ViewModel
                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, parentArgs);
             }
         }
+
     }
 }

@@ -19,7 +19,6 @@ namespace Selvivik.TestPlans.ViewModel
 {
     public partial class SubjectAreaViewModel : SchedulerViewModelBase, IViewModel
     {
-
         /// <summary>
         /// Loads the saved benchmark data and the BI connections.
         /// </summary>

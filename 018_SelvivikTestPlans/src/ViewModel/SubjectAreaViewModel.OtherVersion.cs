@@ -31,10 +31,9 @@ using Selvivik.Common.Context;
 
 namespace Selvivik.TestPlans.ViewModel
 {
-    #region "SubjectAreaViewModel"
-
-    public partial class SubjectAreaViewModel : SchedulerViewModelBase, IViewModel
+    public partial class SubjectAreaViewModel
     {
+        private DelegateCommand<object> _ReloadTables;
         public DelegateCommand<object> ReloadTables
         {
             get
@@ -103,6 +102,7 @@ namespace Selvivik.TestPlans.ViewModel
             });
         }
 
+        private Selvivik.Common.Command.DelegateCommand _saveCommand;
         public Selvivik.Common.Command.DelegateCommand SaveCommand
         {
             get
@@ -235,6 +235,74 @@ namespace Selvivik.TestPlans.ViewModel
             // Reassigning Settings to itself on the dispatcher saves it into the step parameters
             // again and raises the change notice on the UI thread.
             DispatcherHelper.Invoke(() => Settings = Settings);
+        }
+
+        /// <summary>
+        /// Fetches benchmark data for each selected table of a bound plan. It also rebuilds that
+        /// table's benchmark column list from the returned column names.
+        /// </summary>
+        public async System.Threading.Tasks.Task LoadSavedBenchmarkData()
+        {
+            bool doNotCatchExceptions = true;
+            Is_BusyModel.ChangeMessage("Loading benchmark data ...");
+            try
+            {
+                if (Test_Plan.SubjectArea_DataSourceId > 0 && Test_Plan.SubjectArea_SchemaId > 0)
+                {
+                    BIModel model = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);
+                    foreach (SubjectAreaItem table in Test_Plan.SubjectArea_Collection)
+                    {
+                        // A table is fetched only when its export status is empty or starts with
+                        // "failed", compared case-insensitively. Tables already exported are
+                        // skipped.
+                        if (table != null && table.Is_Selected && (table.Export_BenchmarkDataStatus.Length == 0 || table.Export_BenchmarkDataStatus.ToLower().StartsWith("failed")))
+                        {
+                            DataTable dt = await DBHelper.GetBiBenchmark(model, Test_Plan, table.Id);
+                            if (dt != null && dt.Rows.Count > 0)
+                            {
+                                table.Benchmark_Collection = new SubjectAreaItemCollection();
+                                foreach (DataColumn col in dt.Columns)
+                                {
+                                    // Each benchmark column becomes a child carrying the parent
+                                    // table's Id. Its caption has '_' and '$' turned into spaces
+                                    // and is trimmed. For example, "Net_Sales$" becomes "Net
+                                    // Sales".
+                                    table.Benchmark_Collection.Add(new SubjectAreaItem { Id = table.Id, Parent_Id = table.Id, Name = col.ColumnName, Caption_Name = col.ColumnName.Replace("_", " ").Replace("$", " ").Trim(), CaptionType = col.DataType.ToString(), Is_UseAsBenchmark = true });
+                                }
+
+                                ShowData(dt, Test_Plan.Name + " - " + table.Name + " - Benchmark Data");
+                            }
+                            else
+                            {
+                                // No rows for a table produces one alert per table, logged at Info
+                                // level here but at Warn level in ViewBenchmarkData.
+                                ApplicationDispatcher.Instance.Dispatch(() =>
+                                {
+                                    RadWindow.Alert(new DialogParameters
+                                    {
+                                        Header = "Alert",
+                                        Owner = Application.Current.MainWindow,
+                                        Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString() }
+                                    });
+                                    Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265").ToString());
+                                });
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger4Net.WriteException(exception);
+            }
+            finally
+            {
+                if (doNotCatchExceptions)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = false });
+                }
+            }
         }
     }
 }

@@ -20,14 +20,11 @@ using System.Threading.Tasks;
 using Selvivik.Common.Configuration;
 using Selvivik.Data.Service_10G;
 using Selvivik.Data.Service_12C;
-using Selvivik.TestPlans.Services;
 using System.Windows.Media;
 using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.CommonControls.Views;
 using System.Windows.Threading;
-using Selvivik.TestPlans.FlowSteps;
 using Selvivik.Data.Service_11G;
-using Selvivik.Common.Context;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -108,9 +105,6 @@ namespace Selvivik.TestPlans.ViewModel
                 return _RefreshCountCommand ?? (_RefreshCountCommand = new DelegateCommand<string>(RefreshCountAction));
             }
         }
-
-        private DelegateCommand<object> _ReloadTables;
-
 
         private CompareResults _csvCompareResults;
         public CompareResults CsvCompareResults
@@ -372,10 +366,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private Selvivik.Common.Command.DelegateCommand _saveCommand;
-
         private ProgressBarItem _currentStep;
-
 
         private SubjectAreaItemCollection _SubjectArea_Collection_Search;
 
