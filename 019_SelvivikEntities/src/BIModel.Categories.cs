@@ -1,14 +1,20 @@
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Serialization;
 
 namespace Selvivik.Entities
 {
     public partial class BIModel
     {
         /// <summary>The catalog entries last loaded for a report, each with the paths of its sub-items.</summary>
+        [JsonIgnore]
+        [XmlIgnore]
         public List<BICategory> Category_Collection { get; set; } = new List<BICategory>();
 
         /// <summary>The report's own entry among Category_Collection, set by GetRootCategory.</summary>
+        [JsonIgnore]
+        [XmlIgnore]
         public BICategory RootCategory { get; set; }
 
         /// <summary>
