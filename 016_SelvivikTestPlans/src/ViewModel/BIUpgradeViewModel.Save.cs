@@ -84,19 +84,14 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Loads the plan's saved report pairs from the repository of the first connection and
-        /// shows them; removing a pair afterwards drops it from the repository too.
+        /// shows them.
         /// </summary>
         public async Task LoadReportsCollection()
         {
             try
             {
                 UpgradeCompareModelCollection collection = await Task.Run(() => DBHelper.LoadSavedReports(TestPlan, BIConnectionOne));
-                if (ReportsCollection != null)
-                {
-                    ReportsCollection.CollectionChanged -= ReportsCollection_CollectionChanged;
-                }
                 ReportsCollection = collection;
-                ReportsCollection.CollectionChanged += ReportsCollection_CollectionChanged;
             }
             catch (Exception ex)
             {
