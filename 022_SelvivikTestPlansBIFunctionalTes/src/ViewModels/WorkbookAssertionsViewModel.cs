@@ -592,7 +592,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
                 _model.tableau_content_url = WorkbookTask.BiObject.Path;
                 var apiMethod = service.ConstructDashboardUrl(_model);
-                apimgr.AddApiParameters(new ApiParameters(apiMethod, "", 1000, dataToReturn: ResponseData.Get), addReplaceKeys: true);
+                apimgr.AddApiParameters(new ApiParameters(apiMethod, "", 1000, dataToReturn: ResponseData.Get), null);
                 // The dashboard URL is read from the first row, second column of the API manager's
                 // table after the call.
                 var apiResponse = apimgr.dataTable.Rows[0][1].ToString();
