@@ -4,7 +4,7 @@ using Selvivik.Common.Logging;
 namespace Selvivik.Common
 {
     /// <summary>The callbacks through which long jobs report back to the screens.</summary>
-    public static class DelegateFactory
+    public static partial class DelegateFactory
     {
         public delegate void PostMessageDelegate(CustomDelegateArgs args);
 

@@ -82,7 +82,7 @@ namespace Selvivik.TestPlans.ViewModel
 							{
 								report.Parameters = reportModel.Parameters;
 							}
-							report.SelectedFormat = reportModel.FormatCollection.Where (IsSelectedFormat).FirstOrDefault ();
+							report.SelectedFormat = reportModel.FormatCollection.Where (IsDefaultFormat).FirstOrDefault ();
 							childReports.Add (report);
 						}
 					}
@@ -115,7 +115,7 @@ namespace Selvivik.TestPlans.ViewModel
 							{
 								report.Parameters = reportModel.Parameters;
 							}
-							report.SelectedFormat = reportModel.FormatCollection.Where (IsCognosSelectedFormat).FirstOrDefault ();
+							report.SelectedFormat = reportModel.FormatCollection.Where (IsDefaultFormat).FirstOrDefault ();
 							childReports.Add (report);
 						}
 					}

@@ -779,21 +779,6 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// Save command
         /// </summary>
-        Telerik.Windows.Controls.DelegateCommand _saveDataCommand = null;
-        public Telerik.Windows.Controls.DelegateCommand SaveDataCommand
-        {
-            get
-            {
-                if (_saveDataCommand == null)
-                {
-                    _saveDataCommand = new Telerik.Windows.Controls.DelegateCommand(SaveScreenTwo);
-                }
-                return _saveDataCommand;
-            }
-        }
-        /// <summary>
-        /// Save command
-        /// </summary>
         Telerik.Windows.Controls.DelegateCommand _saveCommand = null;
         public Telerik.Windows.Controls.DelegateCommand SaveCommand
         {
@@ -829,36 +814,6 @@ namespace Selvivik.TestPlans.ViewModel
             Selvivik.Common.Events.EventsHandler.RaiseOnRemoveTestCase(TestPlan, new Selvivik.Common.Events.CommonEventArgs { Plan = TestPlan });
         }
 
-        /// <summary>
-        /// Create or View Benchmark Command
-        /// </summary>
-        Telerik.Windows.Controls.DelegateCommand _createOrViewBenchmarkCommand = null;
-        public Telerik.Windows.Controls.DelegateCommand CreateOrViewBenchmarkCommand
-        {
-            get
-            {
-                if (_createOrViewBenchmarkCommand == null)
-                {
-                    _createOrViewBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(CreateOrViewBenchmark);
-                }
-                return _createOrViewBenchmarkCommand;
-            }
-        }
-        /// <summary>
-        /// update Benchmark Data Command
-        /// </summary>
-        Telerik.Windows.Controls.DelegateCommand _updateBenchmarkCommand = null;
-        public Telerik.Windows.Controls.DelegateCommand UpdateBenchmarkCommand
-        {
-            get
-            {
-                if (_updateBenchmarkCommand == null)
-                {
-                    _updateBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(UpdateBenchmark);
-                }
-                return _updateBenchmarkCommand;
-            }
-        }
 
         /// <summary>
         /// Create Or View Benchmark For ReportXML Command

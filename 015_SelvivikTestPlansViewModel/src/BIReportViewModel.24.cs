@@ -44,7 +44,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         this.Is_BusyModel.ChangeMessage("Started Logical Query Benchmark for :" + _model.Name);
                         Logger4Net.Write(LogLevel.Info, string.Format("Started Logical Query benchmark for : {0}..", _model.Name));
-                        await this.CreateLogQueryBenchmark(_model);
+                        await this.PreBenchmarkRun(_model);
 
                     }
                     else

@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     var reportModel = ReportModelCollection.Where(o => o.UniqueId.Equals(args.Message.ToString())).FirstOrDefault();
                                     if (reportModel != null && reportModel.BrowserControl != null)
                                     {
-                                        reportModel.BrowserControl.Dispose();
+                                        ((IDisposable)reportModel.BrowserControl).Dispose();
                                         // Clearing the reference keeps the model from holding a
                                         // browser that has already been disposed.
                                         reportModel.BrowserControl = null;
@@ -108,7 +108,7 @@ namespace Selvivik.TestPlans.ViewModel
                                     var runModel = RunModelCollection.Where(o => o.UniqueId.Equals(args.Message.ToString())).FirstOrDefault();
                                     if (runModel != null && runModel.BrowserControl != null)
                                     {
-                                        runModel.BrowserControl.Dispose();
+                                        ((IDisposable)runModel.BrowserControl).Dispose();
                                         runModel.BrowserControl = null;
                                     }
                                 }

@@ -80,7 +80,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private bool _from_properties;
         /// <summary>
         /// True while the properties step raises the menu event.
         /// </summary>
@@ -108,13 +107,12 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private List<string> _browser_list = new List<string>();
         /// <summary>
         /// The ids of the browsers the run has opened.
         /// </summary>
         public List<string> Browser_List
         {
-            get { return _browser_list; }
+            get { return _browser_list ?? (_browser_list = new List<string>()); }
             set
             {
                 _browser_list = value;
