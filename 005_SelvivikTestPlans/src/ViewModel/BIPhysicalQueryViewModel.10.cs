@@ -135,7 +135,7 @@ namespace Selvivik.TestPlans.ViewModel
                 };
                 // The handler is attached before ShowDialog so the selection is copied into
                 // rP_Collection before the code after the modal dialog reads it.
-                selector.Closed += (sender, e) => OnReportSelectorClosed(e, modelCollection, rP_Collection);
+                selector.Closed += (sender, e) => OnReportSelectorClosed(e, selector, modelCollection, rP_Collection);
                 selector.ShowDialog();
 
                 ApplicationDispatcher.Instance.Dispatch(new Action(() => AddSelectedReports(rP_Collection)));

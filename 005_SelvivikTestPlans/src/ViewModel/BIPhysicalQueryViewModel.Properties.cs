@@ -25,7 +25,6 @@ namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIPhysicalQueryViewModel : SchedulerViewModelBase
     {
-        private PQMenuItem _root;
         /// <summary>
         /// The "Home" node of the plan's menu; its children are Run, Run History and Properties.
         /// </summary>
@@ -62,7 +61,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private bool _can_navigate = true;
         /// <summary>
         /// False while a check keeps the wizard on its step.
         /// </summary>
@@ -250,7 +248,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private bool _from_properties;
         /// <summary>
         /// True while the plan is saved from its Properties step, so the menu event reopens it there.
         /// </summary>
