@@ -52,7 +52,7 @@ namespace Selvivik.TestPlans.ViewModel
                     var model = new PhysicalQueryModel
                     {
                         ReportPath = reportPath,
-                        Name = Path.GetFileName(reportPath.TrimEnd('/')),
+                        Name = reportPath.TrimEnd('/').Split('/').Last(),
                         Dashboard = keyVal.Where(kv => kv.Key == "PortalPath").Select(kv => kv.Value).FirstOrDefault(),
                         Page = keyVal.Where(kv => kv.Key == "Page").Select(kv => kv.Value).FirstOrDefault(),
                         Parameters = keyVal.DashboardParameters,
@@ -117,7 +117,7 @@ namespace Selvivik.TestPlans.ViewModel
         private void EditLogQueryBenchmark(PhysicalQueryModel model)
         {
             string original = model.LogQuery_benchmarkData == null ? string.Empty : Encoding.UTF8.GetString(model.LogQuery_benchmarkData);
-            var text = new TextBox { Text = original, AcceptsReturn = true, TextWrapping = TextWrapping.Wrap, Height = 560, Width = 800, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+            var text = new TextBox { Text = original, AcceptsReturn = true, TextWrapping = TextWrapping.Wrap, Height = 480, Width = 640, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
             RadWindow.Confirm(new DialogParameters
             {
                 Content = text,
