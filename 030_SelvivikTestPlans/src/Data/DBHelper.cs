@@ -944,7 +944,7 @@ namespace Selvivik.TestPlans.Data
                     int totalCount = results.Count;
                     int warningCount = results.Where(r => r.RunStatus == EStatus.Warning || r.RunStatus == EStatus.Fail).Count();
                     int errorCount = results.Where(r => r.RunStatus == EStatus.Error).Count();
-                    int timedoutCount = results.Where(r => r.RunStatus == EStatus.TimeOut).Count();
+                    int timedoutCount = results.Where(r => r.RunStatus == EStatus.TimedOut).Count();
                     EStatus finalStatus = EStatus.NotRun;
                     if (totalCount == successCount)
                     {
@@ -960,7 +960,7 @@ namespace Selvivik.TestPlans.Data
                     }
                     else if (errorCount == 0 && warningCount == 0 && timedoutCount > 0)
                     {
-                        finalStatus = EStatus.TimeOut;
+                        finalStatus = EStatus.TimedOut;
                     }
                     cmd.SetParameter("V_TOTAL_TC", totalCount);
                     cmd.SetParameter("V_SUCCESS_TC", successCount);
