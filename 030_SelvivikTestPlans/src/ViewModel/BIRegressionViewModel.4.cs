@@ -444,14 +444,5 @@ namespace Selvivik.TestPlans.ViewModel
             return k.Value;
         }
 
-        /// <summary>
-        /// The busy indicator is set before loading. This method does not clear it, so clearing it
-        /// is left to the load or to the hide-busy command.
-        /// </summary>
-        private void OnDisplayRunHistoryCommandExecuted()
-        {
-            Is_BusyModel.SetBusyIndicator(true, "Loading run history ...");
-            LoadRunHistoryDashboard();
-        }
     }
 }

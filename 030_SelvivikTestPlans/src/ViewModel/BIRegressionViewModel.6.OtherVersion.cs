@@ -61,5 +61,23 @@ namespace Selvivik.TestPlans.ViewModel
         {
             this.SaveOrUpdateTcRuns();
         }
+
+        private void SelectLatestRunHistory()
+        {
+            // With more than one run, the one with the latest Time is chosen. With exactly one,
+            // that run is chosen. With none, SelectedRunHistory keeps its previous value, and the
+            // change handler is still called with it.
+            if (this.RunHistoryCollection.Count > 1)
+            {
+                this.SelectedRunHistory = this.RunHistoryCollection.OrderBy(o => o.Time).LastOrDefault();
+            }
+            else if (this.RunHistoryCollection.Count == 1)
+            {
+                this.SelectedRunHistory = this.RunHistoryCollection.OrderBy(o => o.Time).FirstOrDefault();
+            }
+            OnPropertyChanged(() => this.RunHistoryCollection);
+            OnPropertyChanged(() => this.ChartCollection);
+            this.OnRunHistorySelectionChanged(this.SelectedRunHistory);
+        }
     }
 }

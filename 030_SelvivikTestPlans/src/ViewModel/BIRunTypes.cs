@@ -1,0 +1,10 @@
+namespace Selvivik.TestPlans.ViewModel
+{
+    /// <summary>
+    /// The steps of a dashboard plan, by the Id of their progress item.
+    /// </summary>
+    public enum BIRunTypes
+    {
+        BasicSettings = 1
+    }
+}
