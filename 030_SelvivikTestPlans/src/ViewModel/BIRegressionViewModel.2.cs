@@ -83,17 +83,6 @@ namespace Selvivik.TestPlans.ViewModel
                 return _OpenHomeActionCommand;
             }
         }
-        public DelegateCommand PropertiesCommand
-        {
-            get
-            {
-                if (_PropertiesCommand == null)
-                {
-                    _PropertiesCommand = new DelegateCommand(PropertiesAction);
-                }
-                return _PropertiesCommand;
-            }
-        }
         public DSMenuItem Root
         {
             get
@@ -327,27 +316,6 @@ namespace Selvivik.TestPlans.ViewModel
             
         }
 
-        /// <summary>
-        /// Open Properties action
-        /// </summary>
-        private async void PropertiesAction()
-        {
-            try
-            {
-                await LoadPropertiesScreen();
-            }
-
-
-
-            catch (Exception exception)
-            {
-                Logger4Net.WriteException(exception);
-            }
-            finally
-            {
-
-            }
-        }
 
         /// <summary>
         /// While the busy model is set, navigation is refused. The alert appears only on a client
