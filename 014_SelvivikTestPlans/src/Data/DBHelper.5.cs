@@ -38,7 +38,7 @@ public partial class DBHelper
                     Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
                     ir++;
                     ir = ir;
-                    Catalog.DataLoadStatus = Selvivik.Entities.EStatus.RUNNING;
+                    Catalog.DataLoadStatus = Selvivik.Entities.EStatus.Running;
                     using (DbCommand resultProc = (DbCommand)Selvivik.Common.Data.DB.CreateProcedure(database, "GET_BYTEA_DATA"))
                     {
                         resultProc.SetParameter("V_TESTPLAN_TYPE", "catalog");
@@ -113,7 +113,7 @@ public partial class DBHelper
                     }
                     // COMPLETED is set only when the body finishes. An exception before this line
                     // leaves the catalog at RUNNING.
-                    Catalog.DataLoadStatus = Selvivik.Entities.EStatus.COMPLETED;
+                    Catalog.DataLoadStatus = Selvivik.Entities.EStatus.Completed;
 
                 });
 
@@ -122,12 +122,12 @@ public partial class DBHelper
                 int rcount = 0;
                 // ToList takes a snapshot, so the count does not enumerate the live collection
                 // while statuses change.
-                rcount = collection.ToList().Where(r => (r.DataLoadStatus == Selvivik.Entities.EStatus.RUNNING || r.DataLoadStatus == Selvivik.Entities.EStatus.NOTSTARTED)).Count();
+                rcount = collection.ToList().Where(r => (r.DataLoadStatus == Selvivik.Entities.EStatus.Running || r.DataLoadStatus == Selvivik.Entities.EStatus.NotStarted)).Count();
 
                 while (rcount > 0)
                 {
                     Thread.Sleep(5000);
-                    rcount = collection.ToList().Where(r => (r.DataLoadStatus == Selvivik.Entities.EStatus.RUNNING || r.DataLoadStatus == Selvivik.Entities.EStatus.NOTSTARTED)).Count();
+                    rcount = collection.ToList().Where(r => (r.DataLoadStatus == Selvivik.Entities.EStatus.Running || r.DataLoadStatus == Selvivik.Entities.EStatus.NotStarted)).Count();
                 }
 
             }
@@ -235,7 +235,7 @@ public partial class DBHelper
                                 catalogView.RunViewName = row["RUN_VIEW_NAME"].ToString();
                                 // A view is RUNNING while its columns load and becomes SUCCESS
                                 // only just before it is added to the list.
-                                catalogView.Load_Status = Selvivik.Entities.EStatus.RUNNING;
+                                catalogView.Load_Status = Selvivik.Entities.EStatus.Running;
                                 using (DbCommand resultProcCols = (DbCommand)Selvivik.Common.Data.DB.CreateProcedure(database, "GET_CATALOG_VIEW_COLUMNS"))
                                 {
                                     resultProcCols.SetParameter("V_VIEW_ID", catalogView.ViewId);
@@ -312,7 +312,7 @@ public partial class DBHelper
 
                                     Selvivik.Common.Data.DB.Close(resultProcCols1);
                                 }
-                                catalogView.Load_Status = Selvivik.Entities.EStatus.SUCCESS;
+                                catalogView.Load_Status = Selvivik.Entities.EStatus.Success;
 
                                 myCollection.Add(catalogView);
                             }
@@ -331,12 +331,12 @@ public partial class DBHelper
 
                         // This waits until no view is still RUNNING, polling every half second.
                         int rcount = 0;
-                        rcount = myCollection.Where(p => p.Load_Status.Equals(Selvivik.Entities.EStatus.RUNNING)).Count();
+                        rcount = myCollection.Where(p => p.Load_Status.Equals(Selvivik.Entities.EStatus.Running)).Count();
 
                         while (rcount > 0)
                         {
                             Thread.Sleep(500);
-                            rcount = myCollection.Where(p => p.Load_Status.Equals(Selvivik.Entities.EStatus.RUNNING)).Count();
+                            rcount = myCollection.Where(p => p.Load_Status.Equals(Selvivik.Entities.EStatus.Running)).Count();
                         }
 
                     }

@@ -376,5 +376,22 @@ namespace Selvivik.TestPlans.ViewModel
                 OnPropertyChanged(() => IsRunEnable);
             }
         }
+
+        /// <summary>
+        /// The run of each test case of the current run, by test case id (a test case listed
+        /// twice keeps its last run).
+        /// </summary>
+        public Dictionary<int, int> tc_run_mapping
+        {
+            get
+            {
+                Dictionary<int, int> mapping = new Dictionary<int, int>();
+                foreach (EnvRunModel run in RunCollection)
+                {
+                    mapping[run.Id] = run.tc_run_id;
+                }
+                return mapping;
+            }
+        }
     }
 }
