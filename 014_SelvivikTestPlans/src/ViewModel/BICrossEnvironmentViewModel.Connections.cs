@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
 using Selvivik.Common.Events;
 using Selvivik.Data;
 using Selvivik.Entities;
+using Selvivik.TestPlans.Views;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -11,8 +14,34 @@ namespace Selvivik.TestPlans.ViewModel
         private BIModel _bIConnectionOneR;
         private BIModel _bIConnectionTwoR;
 
+        /// <summary>
+        /// The plan's five steps, Ids 1 to 5: its properties, the views' run settings, the rules,
+        /// the run and the run history. Back is hidden on the first step and Next on the last.
+        /// </summary>
         public BICrossEnvironmentViewModel()
         {
+            AddStep(1, "Properties", new StartView());
+            AddStep(2, "Run Settings", new RunSettingView());
+            AddStep(3, "Rules", null);
+            AddStep(4, "Run", new RunView());
+            AddStep(5, "Run History", new RunHistoryView());
+        }
+
+        private void AddStep(int id, string tag, UserControl control)
+        {
+            TestPlanSteps.Add(new ProgressBarItem
+            {
+                Id = id,
+                Tab_id = id - 1,
+                IsEnabled = true,
+                IsSelected = id == 1,
+                Tag = tag,
+                Text = tag,
+                Control = control,
+                Back = id == 1 ? Visibility.Collapsed : Visibility.Visible,
+                Next = id == 5 ? Visibility.Collapsed : Visibility.Visible,
+                Progress = id * 20
+            });
         }
 
         /// <summary>

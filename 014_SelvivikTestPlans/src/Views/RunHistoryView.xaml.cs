@@ -334,7 +334,7 @@ namespace Selvivik.TestPlans.Views
                       xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
                       xmlns:telerik='http://schemas.telerik.com/2008/xaml/presentation'
                       xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""
-                       xmlns:commonControls=""clr-namespace:Selvivik.CommonControls.Converter;assembly=Selvivik.CommonControls"">
+                       xmlns:commonControls=""clr-namespace:Selvivik.CommonControls.Converter;assembly=Selvivik.TestPlans.BICrossEnvironment"">
                     <DataTemplate.Resources>
                         <commonControls:PowerBIControlsVisibilityConverter x:Key=""PowerBIControlsVisibilityConverter""/>
                     </DataTemplate.Resources>
