@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Catalog;
+using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
 
@@ -102,6 +103,37 @@ namespace Selvivik.TestPlans.ViewModel
         {
             Report_grid_Visibility = Visibility.Visible;
             CatalogViews_result_Visibility = Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// A saved plan loads its test cases, views and rules when a step after its properties is
+        /// first chosen, and its past runs each time the run history is chosen.
+        /// </summary>
+        private async void OnStepSelected(ProgressBarItem step)
+        {
+            if (step == null || TestPlan == null || TestPlan.Id <= 0)
+            {
+                return;
+            }
+            try
+            {
+                if (step.Tag == "Run History")
+                {
+                    await Task.Run(() => OnExecuteClearTriageLogsExecute());
+                }
+                else if (step.Id > 1 && PreRunCollection == null)
+                {
+                    await Task.Run(() => ExecuteCatalogRow());
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
         }
 
         private void BenchmarkAction()

@@ -37,6 +37,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _selectedProgressItem = value;
                 OnPropertyChanged(() => SelectedProgressItem);
+                OnStepSelected(value);
             }
         }
 
