@@ -22,7 +22,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             AddStep(1, "Properties", new StartView());
             AddStep(2, "Run Settings", new RunSettingView());
-            AddStep(3, "Rules", null);
+            AddStep(3, "Rules", new RulesView());
             AddStep(4, "Run", new RunView());
             AddStep(5, "Run History", new RunHistoryView());
         }
