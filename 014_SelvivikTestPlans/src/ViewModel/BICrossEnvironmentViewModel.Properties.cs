@@ -37,6 +37,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _selectedProgressItem = value;
                 OnPropertyChanged(() => SelectedProgressItem);
+                OnStepSelected(value);
             }
         }
 
@@ -374,6 +375,23 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _isRunEnable = value;
                 OnPropertyChanged(() => IsRunEnable);
+            }
+        }
+
+        /// <summary>
+        /// The run of each test case of the current run, by test case id (a test case listed
+        /// twice keeps its last run).
+        /// </summary>
+        public Dictionary<int, int> tc_run_mapping
+        {
+            get
+            {
+                Dictionary<int, int> mapping = new Dictionary<int, int>();
+                foreach (EnvRunModel run in RunCollection)
+                {
+                    mapping[run.Id] = run.tc_run_id;
+                }
+                return mapping;
             }
         }
     }
