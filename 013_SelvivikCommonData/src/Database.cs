@@ -20,7 +20,7 @@ namespace Selvivik.Common.Data
     /// This class is abstract class of all the datbases classes which have unique behaviours of databases like connection String.
     /// Each database follows their own construction of the connectionString  
     /// </summary>
-    public abstract class Database : System.IDisposable
+    public abstract partial class Database : System.IDisposable
     {
         string _name = string.Empty;
         /// <summary>

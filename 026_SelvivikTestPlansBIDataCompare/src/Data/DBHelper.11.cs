@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
             // calls running in parallel can lose counts.
             loadCount++;
 
-            dashboard.DataLoadStatus = CommonControls.Model.DataCompare.EStatus.InProgress;
+            dashboard.DataLoadStatus = Entities.EStatus.Running;
 
             using (var command = DB.CreateProcedure(database, "GET_BYTEA_DATA"))
             {
@@ -611,7 +611,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
 
             // Completed is set once the method finishes, even if no row was found. Check the
             // model's fields, not this status, to see whether data was loaded.
-            dashboard.DataLoadStatus = CommonControls.Model.DataCompare.EStatus.Completed;
+            dashboard.DataLoadStatus = Entities.EStatus.Completed;
         }
         #endregion
 

@@ -3,7 +3,6 @@ using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Models.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;
 using System;
@@ -12,7 +11,6 @@ using System.Data.Common;
 using System.Globalization;
 using System.Text;
 using static Selvivik.CommonControls.Model.DataCompare.DataCompareModel;
-using static Selvivik.CommonControls.Models.DataCompare.ColumnMapping;
 using SpreadsheetDocument = Telerik.Windows.Documents.Spreadsheet.Model.SpreadsheetDocument;
 
 namespace Selvivik.TestPlans.BIDataCompare.Data

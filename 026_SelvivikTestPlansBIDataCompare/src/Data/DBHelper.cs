@@ -1,4 +1,3 @@
-using Selvivik.CommonControls.Utils;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;

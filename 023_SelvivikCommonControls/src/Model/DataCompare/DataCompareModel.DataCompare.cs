@@ -17,6 +17,12 @@ namespace Selvivik.CommonControls.Model.DataCompare
         private string _DC_Source_PageNames;
         public string DC_Source_PageNames { get { if (_DC_Source_PageNames == null) { _DC_Source_PageNames = string.Empty; } return _DC_Source_PageNames; } set { _DC_Source_PageNames = value; OnPropertyChanged(() => DC_Source_PageNames); } }
 
+        private DataSetFetchStatus _DataFetchStatus;
+        public DataSetFetchStatus DataFetchStatus { get { return _DataFetchStatus; } set { _DataFetchStatus = value; OnPropertyChanged(() => DataFetchStatus); } }
+
+        private CottonRestClient.ResourceCollection _SourcePageResourceCollection;
+        public CottonRestClient.ResourceCollection SourcePageResourceCollection { get { return _SourcePageResourceCollection; } set { _SourcePageResourceCollection = value; OnPropertyChanged(() => SourcePageResourceCollection); } }
+
         private string _DataFetchError;
         public string DataFetchError { get { if (_DataFetchError == null) { _DataFetchError = string.Empty; } return _DataFetchError; } set { _DataFetchError = value; OnPropertyChanged(() => DataFetchError); } }
 
