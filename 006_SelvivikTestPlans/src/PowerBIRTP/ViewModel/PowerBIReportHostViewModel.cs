@@ -1,0 +1,149 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Selvivik.Common.Events;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Selvivik.TestPlans.Behaviours;
+
+namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
+{
+    /// <summary>
+    /// The Power BI report plan's host: its steps (Start, Add Reports, Run, Run History), the plan
+    /// and connection the steps read from their parameters, and the explorer menu of a saved plan.
+    /// A step asks for another step by publishing itself with NavigateToName set.
+    /// </summary>
+    public class PowerBIReportHostViewModel : SchedulerViewModelBase, IViewModel
+    {
+        private readonly ParametersCollection _parameters = new ParametersCollection();
+
+        public PowerBIReportHostViewModel()
+        {
+            _parameters.SetParameterValue(ConstantNames.UniqeKey, Guid.NewGuid().ToString().Replace("-", string.Empty));
+            PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "CurrentStep" && CurrentStep != null)
+                {
+                    CurrentStep.Parameters = _parameters;
+                }
+            };
+            EventAggManager.Subscribe<ProgressBarItem>(CurrentStepChangeRequest, ApplicationEventAggregator.Instance.EventAggregator);
+        }
+
+        private TestPlan _testPlan = new TestPlan();
+        public TestPlan TestPlan
+        {
+            get { return _testPlan; }
+            set
+            {
+                _testPlan = value;
+                Test_Plan = value;
+                _parameters.SetParameterValue(ConstantNames.TestPlan, value);
+                LoadExplorerItems();
+                CurrentStep = TestPlanSteps.FirstOrDefault();
+                OnPropertyChanged(() => TestPlan);
+            }
+        }
+
+        private ObservableCollection<ProgressBarItem> _testPlanSteps;
+        public ObservableCollection<ProgressBarItem> TestPlanSteps
+        {
+            get
+            {
+                if (_testPlanSteps == null)
+                {
+                    _testPlanSteps = new ObservableCollection<ProgressBarItem>
+                    {
+                        new ProgressBarItem { Id = 1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.PowerBIReport, Is_MainControl = true },
+                        new ProgressBarItem { Id = 2, Tab_id = 1, IsEnabled = true, Tag = "Home", Text = "Add Reports", Progress = 50, TPType = TPType.PowerBIReport, Is_MainControl = true },
+                        new ProgressBarItem { Id = 3, Tab_id = 2, IsEnabled = true, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.PowerBIReport, Is_MainControl = true },
+                        new ProgressBarItem { Id = 4, Tab_id = 3, IsEnabled = true, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.PowerBIReport, Is_MainControl = true }
+                    };
+                }
+                return _testPlanSteps;
+            }
+        }
+
+        private BIModel _selectedBiConnection;
+        public BIModel Selected_BIConnection
+        {
+            get { return _selectedBiConnection; }
+            set
+            {
+                _selectedBiConnection = value;
+                TestPlan.BIModel = value;
+                _parameters.SetParameterValue(ConstantNames.SelectedBIConnection, value);
+                OnPropertyChanged(() => Selected_BIConnection);
+            }
+        }
+
+        private MenuItem _root;
+        public MenuItem Root
+        {
+            get { return _root; }
+            set
+            {
+                _root = value;
+                OnPropertyChanged(() => Root);
+            }
+        }
+
+        private MenuItem _selectedDCITEM;
+        public MenuItem SelectedDCITEM
+        {
+            get { return _selectedDCITEM; }
+            set
+            {
+                _selectedDCITEM = value;
+                OnPropertyChanged(() => SelectedDCITEM);
+            }
+        }
+
+        /// <summary>
+        /// Home, with Properties, Run and Run History under it once the plan is saved.
+        /// </summary>
+        private void LoadExplorerItems()
+        {
+            MenuItem root = new MenuItem { Header = "Home", PreviewHeader = "Home" };
+            if (TestPlan != null && TestPlan.Id > 0)
+            {
+                foreach (string header in new[] { "Properties", "Run", "Run History" })
+                {
+                    root.Children.Add(new MenuItem { Header = header, PreviewHeader = header });
+                }
+            }
+            Root = root;
+        }
+
+        /// <summary>
+        /// Moves to the step a Power BI report step of this plan asks for; requests of other
+        /// plans (another unique key) are ignored.
+        /// </summary>
+        public void CurrentStepChangeRequest(ProgressBarItem item)
+        {
+            if (item == null || item.TPType != TPType.PowerBIReport || item.Parameters == null)
+                return;
+            string key = _parameters.GetParameterStringValue(ConstantNames.UniqeKey);
+            if (!key.Equals(item.Parameters.GetParameterStringValue(ConstantNames.UniqeKey), StringComparison.InvariantCultureIgnoreCase))
+                return;
+            ProgressBarItem step = TestPlanSteps.FirstOrDefault(s => s.Text.Equals(item.NavigateToName, StringComparison.InvariantCultureIgnoreCase));
+            if (step != null)
+            {
+                CurrentStep = step;
+            }
+        }
+
+        public void OnViewModelLoaded()
+        {
+        }
+
+        public void RefreshModelLoaded()
+        {
+            LoadExplorerItems();
+        }
+
+        public void DisposeViewModel()
+        {
+        }
+    }
+}
