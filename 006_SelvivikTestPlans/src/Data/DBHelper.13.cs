@@ -18,7 +18,6 @@ using RunInformation = Selvivik.CommonControls.Model.PowerBI.RunInformation;
 using RunInformationCollection = Selvivik.CommonControls.Model.PowerBI.RunInformationCollection;
 using WebResponseModelCollection = Selvivik.CommonControls.Model.PowerBI.WebResponseModelCollection;
 
-using ExtendedProperty = Selvivik.CommonControls.DesignerControls.AdvancedGridView.ExtendedProperty;
 
 namespace Selvivik.TestPlans.Data
 {

@@ -137,8 +137,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public string FiltererrorMessage { get; set; }
         public bool HasFiltersErrors { get; set; }
 
-        public DateTime BenchmarkStartTime { get; set; }
-        public DateTime BenchmarkEndTime { get; set; }
+        public DateTime? BenchmarkStartTime { get; set; }
+        public DateTime? BenchmarkEndTime { get; set; }
         public DateTime RunStartTime { get; set; }
         public DateTime RunEndTime { get; set; }
         public double LoadTime { get; set; }
