@@ -1,0 +1,123 @@
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
+using Selvivik.Data;
+using Selvivik.Entities;
+using Selvivik.Lib;
+using Telerik.Windows.Controls;
+
+namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
+{
+    /// <summary>
+    /// View model of the Power BI report plan's start step: the plan its step carries, the
+    /// wizard page shown, adding a Power BI connection and saving the plan.
+    /// </summary>
+    public class StartViewModel : SchedulerViewModelBase, IViewModel
+    {
+        public TestPlan TestPlan
+        {
+            get { return Test_Plan; }
+        }
+
+        private int _radWizard_SelectedPageIndex;
+        public int RadWizard_SelectedPageIndex
+        {
+            get { return _radWizard_SelectedPageIndex; }
+            set
+            {
+                _radWizard_SelectedPageIndex = value;
+                OnPropertyChanged(() => RadWizard_SelectedPageIndex);
+            }
+        }
+
+        private bool _isCheckbox_Selections_Changed;
+        public bool IsCheckbox_Selections_Changed
+        {
+            get { return _isCheckbox_Selections_Changed; }
+            set
+            {
+                _isCheckbox_Selections_Changed = value;
+                OnPropertyChanged(() => IsCheckbox_Selections_Changed);
+            }
+        }
+
+        private Telerik.Windows.Controls.DelegateCommand _addConnectionCommand;
+        public Telerik.Windows.Controls.DelegateCommand AddConnectionCommand
+        {
+            get
+            {
+                if (_addConnectionCommand == null)
+                {
+                    _addConnectionCommand = new Telerik.Windows.Controls.DelegateCommand(AddConnectionAction);
+                }
+                return _addConnectionCommand;
+            }
+        }
+
+        /// <summary>
+        /// Stamps the first root of the connection tree as Power BI and raises the add-connection
+        /// event; with no root, an alert says so.
+        /// </summary>
+        private void AddConnectionAction(object obj)
+        {
+            var con = TreeModelData.Instance.Collection.FirstOrDefault();
+            if (con != null)
+            {
+                con.BI_Type.softwareType = BISoftware.POWER_BI;
+                con.IsEnabled = true;
+                EventsHandler.RaiseOnAdd(con, new CommonEventArgs() { Data = true, Tag = "AddBIConnection" });
+            }
+            else
+            {
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString() },
+                    Header = "Alert",
+                    Owner = Application.Current.MainWindow
+                });
+                Logger4Net.Write(LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV039").ToString());
+            }
+        }
+
+        /// <summary>
+        /// Hands the plan to the application's save; a plan without a name is not saved.
+        /// </summary>
+        public Task<bool> SaveTestplan()
+        {
+            if (TestPlan == null || string.IsNullOrWhiteSpace(TestPlan.Name))
+                return Task.FromResult(false);
+            EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
+            if (CurrentStep != null)
+                CurrentStep.IsSaved = true;
+            IsCheckbox_Selections_Changed = false;
+            return Task.FromResult(true);
+        }
+
+        public void OnViewModelLoaded()
+        {
+            LoadTestPlan();
+        }
+
+        public void RefreshModelLoaded()
+        {
+            LoadTestPlan();
+        }
+
+        public void DisposeViewModel()
+        {
+        }
+
+        private void LoadTestPlan()
+        {
+            if (CurrentStep != null && CurrentStep.Parameters != null)
+            {
+                Test_Plan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
+                OnPropertyChanged(() => TestPlan);
+            }
+        }
+    }
+}
