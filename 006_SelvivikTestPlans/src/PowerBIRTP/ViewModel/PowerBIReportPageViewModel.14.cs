@@ -152,7 +152,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     // Published for "Back", "Next" and a null item alike. A null item or any other
                     // string leaves NavigateToName as it was.
-                    EventAggManager.Publish(CurrentStep);
+                    EventAggManager.Publish(CurrentStep, ApplicationEventAggregator.Instance.EventAggregator);
                 }
                 catch (Exception e)
                 {
