@@ -27,84 +27,22 @@ namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIStressTestingViewModel : SchedulerViewModelBase
     {
-        /// <summary>
-        /// async void event handler: exceptions are caught and logged here, because the caller
-        /// cannot observe them.
-        /// </summary>
-        private async void OnRunCreationEvent(CommonEventArgs e)
-        {
-            try
-            {
-                TestPlan tp = (TestPlan)e.Plan;
-                TabModel t = TreeModelData.Instance.TabsData.Where<TabModel>((Func<TabModel, bool>)(r => (TestPlan)r.Testplan == tp)).FirstOrDefault<TabModel>();
-                if (tp.Id == this.TestPlan.Id && t != null && t.TestPlan.Name == this.TestPlan.Name)
-                    await Task.Run((Action)(() => DBHelper.AddRunHistory(this.BIModel, this.TestPlan, new int?(e.Id), this.TestPlan.Request.TestPlanRequest.RunProfile.Name)));
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
 
-        private async void OnRunUpdateEvent(CommonEventArgs e)
-        {
-            try
-            {
-                TestPlan tp = (TestPlan)e.Plan;
-                TabModel t = TreeModelData.Instance.TabsData.Where<TabModel>((Func<TabModel, bool>)(r => (TestPlan)r.Testplan == tp)).FirstOrDefault<TabModel>();
-                if (tp.Id == this.TestPlan.Id && t != null && t.TestPlan.Name == this.TestPlan.Name)
-                    await Task.Run((Action)(() => DBHelper.UpdateRunHistory(this.BIModel, this.TestPlan, new int?(e.Id), this.TestPlan.Request.TestPlanRequest.RunProfile.Name)));
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
 
-        private async void OnSaveRunSettings()
-        {
-            // OnSolutionCreation runs on a worker thread and must finish before the settings are
-            // saved.
-            await Task.Run<bool>((Func<Task<bool>>)(async () =>
-           {
-               this.OnSolutionCreation();
-               return true;
-           }));
-            await this.SaveRunSettings();
-            // Plan groups are saved only on progress step 1 and never on a server instance.
-            if (this.SelectedProgressItem.Id != 1)
-                return;
-            if (GlobalSharedData.Instance.IsServer)
-                return;
-            await this.SaveTestPlanGroups();
-        }
 
-        private async void OnCloneConfClickEvent(object sender, EventArgs e)
-        {
-            await this.SaveDashboardData();
-        }
 
         private async void OnSaveClickEvent(object sender, EventArgs e)
         {
             await this.SaveRunSettings();
         }
 
-        /// <summary>
-        /// Runs only when the plan matches this view model by Id, by an open tab holding the same
-        /// plan instance, and by that tab's plan name, so one plan's events never touch another
-        /// tab's history.
-        /// </summary>
-        private async void OnRunNowBIClickCommand(object sender, EventArgs e)
-        {
-            await this.RunAction();
-        }
 
         private async void HandleDashboardUpdatedEvent(CommonEventArgs e)
         {
             try
             {
                 TestPlan tp = (TestPlan)e.Plan;
-                TabModel t = TreeModelData.Instance.TabsData.Where<TabModel>((Func<TabModel, bool>)(r => (TestPlan)r.Testplan == tp)).FirstOrDefault<TabModel>();
+                TabModel t = TreeModelData.Instance.TabsData.Where<TabModel>((Func<TabModel, bool>)(r => (TestPlan)r.TestPlan == tp)).FirstOrDefault<TabModel>();
                 if (tp.Id == this.TestPlan.Id && t != null && t.TestPlan.Name == this.TestPlan.Name)
                 {
                     int model_id = e.Id;
@@ -141,20 +79,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private async void HandleRunEvent(CommonEventArgs e)
-        {
-            try
-            {
-                TestPlan tp = (TestPlan)e.Plan;
-                TabModel t = TreeModelData.Instance.TabsData.Where<TabModel>((Func<TabModel, bool>)(r => (TestPlan)r.Testplan == tp)).FirstOrDefault<TabModel>();
-                if (tp.Id == this.TestPlan.Id && t != null && t.TestPlan.Name == this.TestPlan.Name)
-                    await Task.Run((Action)(() => this.RunHandlerTestPlan()));
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
 
         /// <summary>
         /// Fire-and-forget import: the file is read off the UI thread and every UI change is

@@ -10,12 +10,9 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.ViewModel;
 using Selvivik.Data;
-using Selvivik.Framework.Common;
 using System.Windows.Input;
 using Telerik.Windows.Data;
 using System.Web;
-using Windows.Data;
-using static Selvivik.Common.CommonDocService;
 namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIStressTestingViewModel : SchedulerViewModelBase
