@@ -62,7 +62,7 @@ public partial class BIStressTestingViewModel : SchedulerViewModelBase
 			// Verification finishes before any report executes; a cancellation from either step
 			// lands in the abort handler below.
 			await Verify(selectedReports.ToList(), false);
-			await Task.Run(() => ExecuteReports(selectedReports));
+			await Task.Run(() => RunStressTest(selectedReports));
 		}
 		catch (OperationCanceledException ex)
 		{
@@ -114,7 +114,7 @@ public partial class BIStressTestingViewModel : SchedulerViewModelBase
 	{
 		// The same operation runs off the UI thread so the window stays responsive while
 		// dashboards load.
-		Func<Task<StressModelCollection>> operation = () => AddDashboards(model);
+		Func<Task<StressModelCollection>> operation = () => UpdateCollection(model);
 		try
 		{
 			ConfigurationHelper.SetCultureSettings();
@@ -172,7 +172,7 @@ public partial class BIStressTestingViewModel : SchedulerViewModelBase
 		try
 		{
 			ConfigurationHelper.SetCultureSettings();
-			collection = await Task.Run(() => AddDashboards(model));
+			collection = await Task.Run(() => UpdateCollection(model));
 			TestPlan.Has_UnsavedData = true;
 			Logger4Net.Write(LogLevel.Debug, $"Added : {collection.Count} pages.");
 		}

@@ -51,5 +51,20 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
 
+
+        string DBReportType;
+        public void DidSelectPage()
+        {
+            base.DidSelectPage();
+            // Stress models keep their report type in ReportType, other models in DBReportType.
+            if (SelectedModel?.Type == "Stress")
+            {
+
+                DBReportType = SelectedModel.ReportType;
+            }
+            else
+                DBReportType = SelectedModel?.DBReportType;
+            
+        }
     }
 }

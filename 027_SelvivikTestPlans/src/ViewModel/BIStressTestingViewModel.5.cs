@@ -19,20 +19,5 @@ namespace Selvivik.TestPlans.ViewModel
     {
         public BIModel BIModel { get; set; }
 
-
-        string DBReportType;
-        public void DidSelectPage()
-        {
-            base.DidSelectPage();
-            // Stress models keep their report type in ReportType, other models in DBReportType.
-            if (SelectedModel?.Type == "Stress")
-            {
-
-                DBReportType = SelectedModel.ReportType;
-            }
-            else
-                DBReportType = SelectedModel?.DBReportType;
-            
-        }
     }
 }
