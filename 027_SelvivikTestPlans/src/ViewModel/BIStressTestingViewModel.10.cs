@@ -154,9 +154,9 @@ namespace Selvivik.TestPlans.ViewModel
 
         void RunHistoryCollectionView_Clicked()
         {
-            if (la != null)
+            if (OnDataChange != null)
             {
-                la(this,
+                OnDataChange(this,
                     new CommonEventArgs { Data = null, Name = "RunHistoryView", Tag = "false" });
             }
         }
@@ -226,55 +226,6 @@ namespace Selvivik.TestPlans.ViewModel
 
         #endregion
 
-        /// <summary>
-        /// This handler only reacts when the opened plan is this view model's plan and the tab
-        /// currently selected shows a plan with the same name. Errors are logged and never
-        /// rethrown, since an async void handler has no caller to catch them.
-        /// </summary>
-        async void TestPlansEventManagerOnTestPlanOpened(object s, CommonEventArgs e)
-        {
-            try
-            {
-                TestPlan testPlan = (TestPlan)(e.Plan);
-                TabModel selectedTab =
-                    TreeModelData.Instance.TabsData.Where(r => r.IsSelected)
-                        .FirstOrDefault();
 
-                if (testPlan.Id == TestPlan.Id && selectedTab != null &&
-                    selectedTab.TestPlan.Name == TestPlan.Name)
-                {
-                    // This call is made without await, so the async modifier on this handler has
-                    // no effect.
-                    BrowseAndAddDashboardPages(null);
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
-
-        async void ReloadOnTestPlanOpened(object s, CommonEventArgs e)
-        {
-            try
-            {
-                TestPlan testPlan = (TestPlan)(e.Plan);
-                TabModel selectedTab =
-                    TreeModelData.Instance.TabsData.Where(r => r.IsSelected)
-                        .FirstOrDefault();
-
-                if (testPlan.Id == TestPlan.Id && selectedTab != null &&
-                    selectedTab.TestPlan.Name == TestPlan.Name)
-                {
-                    // ReloadLogs runs off the UI thread. Anything it changes that is bound to the
-                    // view has to be marshalled back to the UI thread.
-                    await Task.Run(() => ReloadLogs());
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
-        }
     }
 }

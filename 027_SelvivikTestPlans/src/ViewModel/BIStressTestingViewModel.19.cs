@@ -195,7 +195,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 // The model passed in the initializer is replaced by the first selected entry in
                 // UserCollection, or null when none is selected.
-                urlImportModel.BIModel = urlImportModel.UserCollection.Where(BIModel => BIModel.ModelSelected).FirstOrDefault();
+                urlImportModel.BIModel = urlImportModel.UserCollection.Where(BIModel => BIModel.IsSelected).FirstOrDefault();
                 try
                 {
                   // The requested format is kept only if it appears exactly, with matching case,
@@ -388,7 +388,7 @@ namespace Selvivik.TestPlans.ViewModel
                   {
                     stressModel.View_id = strArray[strArray.Length - 1];
                   }
-                  stressModel.BIModel = stressModel.UserCollection.Where(C => C.ModelSelected).FirstOrDefault();
+                  stressModel.BIModel = stressModel.UserCollection.Where(C => C.IsSelected).FirstOrDefault();
                   stressModel.SelectedFormat = "Html";
                   collection2.Add(stressModel);
                 }
