@@ -35,6 +35,15 @@ namespace Telerik.Windows.Data
 
         public void SuspendNotifications() => suspended = true;
 
+        /// <summary>Switches change notices back on and tells listeners the whole list may have changed.</summary>
+        public void ResumeNotifications()
+        {
+            suspended = false;
+            base.OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+            base.OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+            base.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             if (!suspended)
