@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Selvivik.Common.Logging;
+using Selvivik.TestPlans.Data;
 using Selvivik.Common.Behaviors;
 using Selvivik.CommonControls.Model.Stress;
 
@@ -67,6 +70,39 @@ namespace Selvivik.TestPlans.ViewModel
                 LineChartCollection.ResumeNotifications();
             });
             return point;
+        }
+
+        /// <summary>
+        /// The run's final save, once every run has finished or the run was stopped: the end time
+        /// is set, the results gathered are aggregated and shown, the last load point is stored
+        /// and the run's rows are written to the run history.
+        /// </summary>
+        private void SaveRunData(List<StressModel> selectedModels)
+        {
+            try
+            {
+                StressModel.StressRun_Details.EndTime = DateTime.Now;
+                StressRunResultCollection dataFromMemory = null;
+                lock (this)
+                {
+                    dataFromMemory = AggregateResults(this.resultsCollection);
+                }
+                if (dataFromMemory == null)
+                {
+                    return;
+                }
+                LineChartModel lastStressModel = RefreshAggregateData(dataFromMemory);
+                if (lastStressModel != null)
+                {
+                    DBHelper.SaveTPRunUsers(lastStressModel, StressModel.StressRun_Details, BIModel);
+                }
+                UpdateRunToDatabase(dataFromMemory);
+                Logger4Net.Write(LogLevel.Info, string.Format("Results of {0} dashboards saved.", selectedModels.Count));
+            }
+            catch (Exception e)
+            {
+                Logger4Net.WriteException(e);
+            }
         }
     }
 }
