@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.ViewModel
 
             if (!GlobalSharedData.Instance.IsServer)
             {
-                var parentPlan = Selvivik.Data.TreeModelData.Instance.TestPlanCollection.Where(t => t.Id == TestPlan.ParentId).FirstOrDefault();
+                var parentPlan = Selvivik.Data.TreeModelData.Instance.TestPlanCollection.Where(t => t.TestPlanId == TestPlan.TestPlanId).FirstOrDefault();
                 // parentPlan is assumed to be found; a ParentId with no matching plan throws here.
                 var existingPlan = parentPlan.Children.Where(t => t.Id == TestPlan.Id).FirstOrDefault();
                 // A new plan may not reuse any sibling's name. An existing plan is checked only

@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // GroupNode is the tree node whose Id equals the plan's ParentId; if no such
                     // node exists, the next line throws and the catch returns false.
-                    var GroupNode = TreeModelData.Instance.TestPlanCollection.Where(k => k.Id == this.TestPlan.ParentId).FirstOrDefault();
+                    var GroupNode = TreeModelData.Instance.TestPlanCollection.Where(k => k.TestPlanId == this.TestPlan.TestPlanId).FirstOrDefault();
 
                     var tstplannode = GroupNode.Children.Where(o => o.Name == this.TestPlan.Name).FirstOrDefault();
 
