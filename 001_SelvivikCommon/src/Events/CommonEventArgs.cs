@@ -7,7 +7,7 @@ namespace Selvivik.Common.Events
   /// Routed event payload shared by screens; the handler reads only the fields relevant to the
   /// TypeId it receives, and unset fields keep their defaults.
   /// </summary>
-  public class CommonEventArgs: RoutedEventArgs
+  public partial class CommonEventArgs: RoutedEventArgs
   {
     public int Id { get; set; }
     public string Name { get; set; }

@@ -5,7 +5,7 @@ namespace Selvivik.Common.Events
     /// <summary>
     /// Class to handle the events.
     /// </summary>
-    public class EventsHandler
+    public partial class EventsHandler
     {
         #region Events
 

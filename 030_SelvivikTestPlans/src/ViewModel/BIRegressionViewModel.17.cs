@@ -73,7 +73,7 @@ namespace Selvivik.TestPlans.ViewModel
             // With a shared environment the model follows the entry whose Server matches
             // Settings.Server; FirstOrDefault leaves it null when none matches.
             if (!Settings.DifferentEnvironment)
-                Settings.BIModel = Settings.BICollection.Where(s => s.Server == Settings.Server).FirstOrDefault();
+                Settings.BIModel = Settings.BICollection.Where(s => s.Name == Settings.Connection_Name).FirstOrDefault();
             TestPlan.Settings = Settings.ToString();
             BICollectionOpt = Settings.BICollection;
             SelectedModelOpt = Settings.BIModel;
