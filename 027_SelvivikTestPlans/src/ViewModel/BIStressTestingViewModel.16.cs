@@ -294,7 +294,7 @@ namespace Selvivik.TestPlans.ViewModel
                         _SCollection.Add(cm);
                     }
 
-                    var TempStatModeCollection = _SCollection.OrderBy(v => v.Name);
+                    var TempStatModeCollection = _SCollection.OrderBy(v => v.runCode);
                     StatCollection = new ChartStatusCollection();
                     foreach (var cm in TempStatModeCollection)
                     {
@@ -302,7 +302,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     }
 
-                    IEnumerable<string> n = _StatCollection.Select(cm => cm.Name).Distinct();                    
+                    IEnumerable<string> n = _StatCollection.Select(cm => cm.runCode).Distinct();                    
                     // StatCollection is raised explicitly; the other properties are assumed to
                     // notify in their own setters.
                     OnPropertyChanged(() => StatCollection);

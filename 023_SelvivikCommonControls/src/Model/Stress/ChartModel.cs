@@ -10,7 +10,7 @@ namespace Selvivik.CommonControls.Model.Stress
     /// Bindable data point for one run at one moment. String properties never return null, so
     /// bindings and string comparisons need no null checks.
     /// </summary>
-    public class ChartModel : SelvivikViewModelBase
+    public partial class ChartModel : SelvivikViewModelBase
     {
         #region [Private Variables]
         private int _id;
@@ -157,7 +157,7 @@ namespace Selvivik.CommonControls.Model.Stress
     /// Status counterpart of ChartModel: OK, timeout and forbidden counts for one run at one
     /// moment, with a StatusCode string that is never null.
     /// </summary>
-    public class ChartStatusModel : SelvivikViewModelBase
+    public partial class ChartStatusModel : SelvivikViewModelBase
     {
         #region [Private Variables]
         private int _id;

@@ -286,7 +286,7 @@ namespace Selvivik.CommonControls.Model.Stress
         }
         #endregion
     }
-    public class RunInformation
+    public partial class RunInformation
     {
         public string Key { get; set; }
         public string Value { get; set; }
