@@ -106,5 +106,348 @@ namespace Selvivik.TestPlans.ViewModel
                 }
             }
         }
+
+        private void InitializeData()
+        {
+            EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
+            EventsHandler.OnChanged += EventsHandler_OnChanged;
+            EventsHandler.OnInitalize += EventsHandler_OnInitalize;
+            EventsHandler.OnParametersSave += EventsHandler_OnParametersSave;
+            EventsHandler.OnReplaceGridTextChanged += EventsHandler_OnReplaceGridTextChanged;
+            EventsHandler.OnRefreshParameters += EventsHandler_OnRefreshParameters;
+            EventsHandler.OnDescriptionSave += EventsHandler_OnDescriptionSave;
+            EventsHandler.OnAddTestCase += EventsHandler_OnAddTestCase;
+            EventsHandler.OnRemoveTestCase += EventsHandler_OnRemoveTestCase;
+            EventsHandler.OnSearchTestCase += EventsHandler_OnSearchTestCase;
+            EventsHandler.OnImportTestCase += EventsHandler_OnImportTestCase;
+            EventsHandler.OnExportTestCase += EventsHandler_OnExportTestCase;
+            EventsHandler.OnStopTestRun += EventsHandler_OnStopTestRun;
+            EventsHandler.OnSendEmail += EventsHandler_OnSendEmail;
+            SelectedProgressItem = TestPlanSteps.FirstOrDefault();
+            int timervalue = 0;
+            // A missing or non-numeric "RunDataSaveTimer" leaves timervalue at 0. The setting is
+            // in seconds, so 30 gives a 30000 ms interval for the run-data save timer.
+            // System.Timers.Timer only accepts an interval greater than zero.
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out timervalue);
+            timer = new System.Timers.Timer(timervalue * 1000);
+            int refreshtimervalue = 0;
+            // "StressDataRefreshTimer" is read the same way, in seconds. For example, 5 gives a
+            // 5000 ms refresh interval.
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["StressDataRefreshTimer"], out refreshtimervalue);
+            refreshtimer = new System.Timers.Timer(refreshtimervalue * 1000);
+            timer.Elapsed += OnTimer;
+            refreshtimer.Elapsed += OnRefreshTimer;
+            // Enum.GetValues returns the members in ascending order of their underlying values, so
+            // each member's position below is stable.
+            eRunArray = Enum.GetValues(typeof(eRun)).OfType<eRun>();
+            eRunStatusArray = Enum.GetValues(typeof(eRunStatus)).OfType<eRunStatus>();
+            // Run states take their brushes from coloritems by position: the first eRun member
+            // gets coloritems[0], the next gets coloritems[1], and so on. coloritems must hold at
+            // least as many entries as eRun has members.
+            int i = 0;
+            foreach (var item in eRunArray)
+            {
+                var brush = new SolidColorBrush(HexToColor.GetColorFromHexString(coloritems[i]));
+                colors.Add(item, brush);
+                i++;
+            }
+            // Status brushes also start again at coloritems[0], so the n-th eRunStatus member
+            // shares a colour with the n-th eRun member. coloritems must also cover every
+            // eRunStatus member.
+            int j = 0;
+            colorsStatus = new Dictionary<eRunStatus, SolidColorBrush>();
+            foreach (var item in eRunStatusArray)
+            {
+                var brush = new SolidColorBrush(HexToColor.GetColorFromHexString(coloritems[j]));
+                colorsStatus.Add(item, brush);
+                j++;
+            }
+            EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+                // The menu tree has one "Home" root with four children. Their order in the
+                // collection below is the order the menu shows.
+                Root = new STMenuItem();
+                Root.Header = "Home";
+                Root.Children = new ObservableCollection<STMenuItem>();
+
+                STMenuItem runitem = new STMenuItem();
+                runitem.Header = "Run";
+
+                STMenuItem runHistroryItem = new STMenuItem();
+                runHistroryItem.Header = "Run History";
+
+                STMenuItem editor = new STMenuItem();
+                editor.Header = "Properties";
+
+                STMenuItem statistics = new STMenuItem();
+                statistics.Header = "Statistics";
+                // Children is replaced just below, so this Clear only affects the collection
+                // created a few lines above.
+                Root.Children.Clear();
+                Root.Children = new ObservableCollection<STMenuItem>() { runitem , runHistroryItem, editor, statistics };
+        }
+
+        /// <summary>
+        /// Rebuilds the parameter list for the selected tab from the plan's BI section. It then
+        /// copies prompt data from the tab's BI items that share a parameter's name.
+        /// </summary>
+        private async void EventsHandler_OnRefreshParameters(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                TestPlan model = (TestPlan)e.Plan;
+                TabModel SelectTabModel = TreeModelData.Instance.TabsData.Where(r => r.IsSelected).FirstOrDefault();
+                if (model.Id == TestPlan.Id)
+                {
+                    if (SelectTabModel != null && SelectTabModel.TestPlan.Name == TestPlan.Name)
+                    {
+                    int row = SelectTabModel.SelectedRow;
+                    Collection<BIModel_TreeModel> itemcollection = SelectTabModel.BIItems;
+                    var CommonParameters = SelectTabModel.CommonParameters;
+                    // Refreshing parameters always marks the tab's model as having unsaved
+                    // changes, even when no item matches.
+                    SelectTabModel.BIModel.Has_UnsavedData = true;
+
+                    SelectTabModel.Parameters_Collection = TestPlan.GetParametersBISection(SelectTabModel.BIModel, Common_parameter);
+                        foreach (var r in SelectTabModel.Parameters_Collection)
+                        {
+                            SelectTabModel.BIModel.Has_UnsavedData = true;
+
+
+                            // Parameters are matched to BI items by exact, case-sensitive name. A
+                            // parameter with no matching item keeps the values
+                            // GetParametersBISection gave it.
+                            var item = itemcollection.FirstOrDefault(m =>  m.ItemName == r.Parameter_Name);
+                            if (item != null)
+                            {
+                                OnPropertyChanged("RefreshParameterlist");
+                                // '#' characters are stripped so a path such as "#webi#" selects
+                                // the "webi" case. The switch is case-sensitive, and any other
+                                // page type leaves the parameter as it was.
+                                var pagetype = item.PagePath != null ? item.PagePath.Replace("#", "") : item.PagePath;
+                            switch (pagetype)
+                            {
+                                case "webi":
+                                    r.Prompt_Data_List = item.Parameter_List;
+                                    r.Selected_Cognos_PromptValueType = item.PromptValueType;
+                                    r.Cognos_Parameter_Value = item.Cognos_Parameter_Value;
+                                    break;
+                                case "crystal":
+                                    r.Parameter_Width = item.Crystal_Parameter_Width;
+                                    break;
+                                case "bip":
+                                    r.Prompt_Data_List = item.Parameter_List;
+                                    break;
+                                // For "ms" the prompt list and value go into separate MS fields.
+                                // PageName is stored as the list key.
+                                case "ms":
+                                    r.Prompt_Data_List_MS = item.Parameter_List;
+                                    r.Prompt_Data_List_MS_Key = item.PageName;
+                                    r.Selected_MS_PromptValueType = item.PromptValueType;
+                                    r.MS_Parameter_Value = item.Cognos_Parameter_Value;
+                                    break;
+                                case "micro-strategy":
+                                    r.Prompt_Data_List = item.Parameter_List;
+                                    r.Selected_Cognos_PromptValueType = item.PromptValueType;
+                                    r.Cognos_Parameter_Value = item.Cognos_Parameter_Value;
+                                    break;
+                            }
+                        }
+                        }
+                        OnPropertyChanged("RefreshParameterlist");
+                        // The same parameter list feeds three places: the chart data collection, a
+                        // new grid view over it, and the plan model's own Parameter_Collection.
+                        // Each place gets its own new collection.
+                        LineChartModelDataCollection = new ObservableCollection<LineChartModel>(SelectTabModel.Parameters_Collection);
+                        Parameters_Collection = new QueryableCollectionView(LineChartModelDataCollection);
+                        ((SelectTabModel.TestPlan.BIModel)).Parameter_Collection = new ObservableCollection<PageParameters>(SelectTabModel.Parameters_Collection);
+                }
+            }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Reacts only to BIModel change events whose name matches this plan, ignoring case.
+        /// </summary>
+        private void EventsHandler_OnChanged(object sender, CommonEventArgs e)
+        {
+            try
+            {
+                if (e.TypeId == EventArgType.BIModel)
+                {
+                    if (string.IsNullOrEmpty(e.Name))
+                        return;
+                    if (!TestPlan.Name.Equals(e.Name, StringComparison.InvariantCultureIgnoreCase))
+                        return;
+                    if (e.Data != null && e.Data is BIModel)
+                    {
+                        // Dashboards are loaded only while step 2 is the selected progress step;
+                        // every other step ignores the change.
+                        if (SelectedProgressItem.Id != 1)
+                        {
+                            if (SelectedProgressItem.Id == 2)
+                            {
+                                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                                Task_Canceller = new System.Threading.CancellationTokenSource();
+                                var model = (BIModel)e.Data;
+                                // A model whose Mapping differs from the current one is not
+                                // loaded. The user is told through an alert raised on the UI
+                                // dispatcher, and the same message is logged.
+                                if (BIModel.Mapping != model.Mapping)
+                                {
+                                    ApplicationDispatcher.Instance.Dispatch(() =>
+                                    {
+                                        RadWindow.Alert(new DialogParameters
+                                        {
+                                            Content = new TextBlock { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026") + " " + BIModel.Mapping },
+                                            Header = "Alert",
+                                            Owner = Application.Current.MainWindow
+                                        });
+                                        Logger4Net.Write(Common.Logging.LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString() + " " + BIModel.Mapping);
+                                    });
+                                }
+                                else
+                                {
+                                Task_Canceller = new System.Threading.CancellationTokenSource();
+                                AddDashboardsToPage(model);
+
+                            }
+
+                            }
+                        }
+                    }
+
+                }
+                else
+                {
+                    // Events of any other type just clear the busy indicator.
+                    Is_BusyModel.SetBusyIndicator(false);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                // The finally block clears the busy indicator at once. The async
+                // AddDashboardsToPage clears it again when its own loading finishes.
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        /// <summary>
+        /// Loading dashboards marks the plan as unsaved before anything else is done.
+        /// </summary>
+        private async void AddDashboardsToPage(BIModel model)
+        {
+            TestPlan.Has_UnsavedData = true;
+            Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+            if(model.Mapping == "WebService")
+            {
+                OnPropertyChanged("ModelBI");
+            }
+            // The page collection must be awaited first. The parameters, run history and the
+            // property notifications below all describe the newly added pages.
+            StressDataCollection = await AddDashboardsToPage_search(model);
+            Parameters_Collection = TestPlan.GetParametersBISection(BIModel, Common_parameter);
+            BIRunResultCollection = new StressRunModelCollection();
+            // The WebService mapping raises extra notifications for its request and URL related
+            // properties. Both branches reload the run history the same way.
+            if (BIModel.Mapping == "WebService")
+            {
+                RunHistoryData = TestPlan.GetStressRunHistory();
+                OnPropertyChanged(() => ModelBI);
+                OnPropertyChanged("UrlAddress");
+                OnPropertyChanged("RunHistory");
+                OnPropertyChanged("Request");
+                OnPropertyChanged("GetAction");
+                OnPropertyChanged("Method");
+                OnPropertyChanged("URLType");
+                OnPropertyChanged("Header");
+                OnPropertyChanged("BIModelHeader");
+                OnPropertyChanged("StressHistoryData");
+                OnPropertyChanged("BIModeCollection");
+                OnPropertyChanged("CustomPageName");
+            }
+            else
+            {
+                RunHistoryData = TestPlan.GetStressRunHistory();
+            }
+        OnPropertyChanged(() => SelectedRunHistory);
+            OnPropertyChanged(() => RunHistoryData);
+            OnPropertyChanged(() => BIModel);
+            OnPropertyChanged(() => StressDataCollection);
+            OnPropertyChanged(()=>Parameters_Collection);
+            // When common parameter templates exist, a model parameter that is not among them is
+            // removed. A model parameter that is among them removes the matching template instead,
+            // so the same name is not listed twice.
+            var commonparameterlist = CommonParameterTemplates.Instance.Common_Parameters_Collection.Select(m => m.Name).ToList();
+            if (commonparameterlist.Count > 0)
+            {
+                // The names are copied to a list first, so removing items from
+                // Parameter_Collection does not disturb the loop.
+                var parameterarray = BIModel.Parameter_Collection.Select(m=>m.Parameter_Name).ToList();
+                foreach (var r in parameterarray)
+                {
+                    if (!commonparameterlist.Contains(r))
+                    {
+                        BIModel.Parameter_Collection.Remove(BIModel.Parameter_Collection.Where(m => m.Parameter_Name == r).FirstOrDefault());
+                    }
+                    else
+                    {
+                        CommonParameterTemplates.Instance.Common_Parameters_Collection.Remove(CommonParameterTemplates.Instance.Common_Parameters_Collection.Where(m => m.Name == r).FirstOrDefault());
+                    }
+                }
+               
+            }
+            Is_BusyModel.SetBusyIndicator(false);
+        }
+
+        private async Task<StressModelCollection> AddDashboardsToPage_search(BIModel model)
+        {
+            return await TestPlan.BIPropmt.AddPageAfterVerify(model);
+        }
+
+        /// <summary>
+        /// Only WEBI, BIP and CRYSTAL page paths are handled, compared in upper case. A model
+        /// without an Operation does nothing.
+        /// </summary>
+        private async Task CreateParameterCollection(StressModel model)
+        {
+            if (model.Operation != null)
+            {
+                BIModel modelData;
+                modelData = this.BIModel;
+                GridViewDataControl gridView = null;
+                List<PageParameters> Param_Collection = new List<PageParameters>();
+                List<Derived_Property> derivedCollection = new List<Derived_Property>();
+                // PagePath must not be null here, because ToUpper is called on it directly.
+                switch (model.PagePath.ToUpper())
+                {
+                    case "WEBI":
+                        if(model.Operation.Type== StressOperationType.Webi_Visualization)
+                        {
+                            derivedCollection = await GlobalSharedData.Instance.TreeModelBaseItem.BIP_GetReportVisualizations(modelData, model.Parameters.Trim());
+                        }
+                        else if (model.Operation.Type == StressOperationType.DataValidation)
+                        {
+                            gridView = await GlobalSharedData.Instance.TreeModelBaseItem.Search_GetWebiColumnData(modelData, model.Parameters.Trim(), model.Search_parameters);
+                        }
+                        break;
+                    case "BIP":
+                    case "CRYSTAL":
+                        if (model.Operation.Type == StressOperationType.DataValidation)
+                        {
+                            gridView = await GlobalSharedData.Instance.TreeModelBaseItem.Search_GetDataByFilter(modelData, model.Parameters.Trim(), model.Search_parameters);
+                        }
+                        break;
+                }
+            }
+
+        }
     }
 }

@@ -551,16 +551,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        /// <summary>
-        /// Adds the dashboards of the plan's connection.
-        /// </summary>
-        private void EventsHandler_OnAddTestCase(object sender, CommonEventArgs e)
-        {
-            if (IsThisPlanInSelectedTab(e))
-            {
-                ApplicationDispatcher.Instance.Dispatch(() => AddButtonFunction(BIModel));
-            }
-        }
 
         /// <summary>
         /// Removes the checked dashboards, off the UI thread: the removal dispatches its own UI work.
@@ -573,29 +563,8 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private void EventsHandler_OnSearchTestCase(object sender, CommonEventArgs e)
-        {
-            if (IsThisPlanInSelectedTab(e))
-            {
-                ApplicationDispatcher.Instance.Dispatch(Search_Tableau);
-            }
-        }
 
-        private void EventsHandler_OnImportTestCase(object sender, CommonEventArgs e)
-        {
-            if (IsThisPlanInSelectedTab(e))
-            {
-                ApplicationDispatcher.Instance.Dispatch(Import_URLsFromText);
-            }
-        }
 
-        private void EventsHandler_OnExportTestCase(object sender, CommonEventArgs e)
-        {
-            if (IsThisPlanInSelectedTab(e))
-            {
-                ApplicationDispatcher.Instance.Dispatch(() => ExportDashboard(null));
-            }
-        }
 
         /// <summary>
         /// A dashboard's description or a run result's disposition edited for this plan.
@@ -641,17 +610,11 @@ namespace Selvivik.TestPlans.ViewModel
         private void UnInitializeData()
         {
             EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
-            EventsHandler.OnChanged -= EventsHandler_OnChanged;
             EventsHandler.OnInitalize -= EventsHandler_OnInitalize;
             EventsHandler.OnParametersSave -= EventsHandler_OnParametersSave;
             EventsHandler.OnReplaceGridTextChanged -= EventsHandler_OnReplaceGridTextChanged;
-            EventsHandler.OnRefreshParameters -= EventsHandler_OnRefreshParameters;
             EventsHandler.OnDescriptionSave -= EventsHandler_OnDescriptionSave;
-            EventsHandler.OnAddTestCase -= EventsHandler_OnAddTestCase;
             EventsHandler.OnRemoveTestCase -= EventsHandler_OnRemoveTestCase;
-            EventsHandler.OnSearchTestCase -= EventsHandler_OnSearchTestCase;
-            EventsHandler.OnImportTestCase -= EventsHandler_OnImportTestCase;
-            EventsHandler.OnExportTestCase -= EventsHandler_OnExportTestCase;
             EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
             EventsHandler.OnSendEmail -= EventsHandler_OnSendEmail;
             EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
