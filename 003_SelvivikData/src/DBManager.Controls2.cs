@@ -65,6 +65,7 @@ namespace Selvivik.Data
                             plan.Compare_Type = row["COMPARE_TYPE"] == DBNull.Value ? default(DataCompareTypes) : (DataCompareTypes)Convert.ToInt32(row["COMPARE_TYPE"]);
                             plan.Site_Name_One = row["BI_SITE"].ToString();
                             plan.Site_Name_Two = row["BI_SITE_TWO"].ToString();
+                            plan.IsNew = false;
                             plans.Add(plan);
                         }
                         catch (Exception ex)

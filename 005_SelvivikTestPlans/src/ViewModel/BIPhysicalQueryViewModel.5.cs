@@ -542,11 +542,31 @@ namespace Selvivik.TestPlans.ViewModel
         }
         #endregion
         /// <summary>
-        /// TestPlanStepAction
+        /// TestPlanStepAction: opens the step chosen on the step bar or in the plan's menu. For a
+        /// saved plan, the test cases are read when a later step opens without them, and the run
+        /// history when its step opens.
         /// </summary>
         /// <param name="item"></param>
-        private void TestPlanStepAction(object item)
+        private async void TestPlanStepAction(object item)
         {
+            ProgressBarItem step = item as ProgressBarItem;
+            if (step == null)
+                return;
+            SelectedProgressItem = step;
+            // A new plan is held on its properties until it is saved.
+            if (SelectedProgressItem != step || TestPlan == null || TestPlan.Id <= 0)
+                return;
+            try
+            {
+                if (step.Id == 4)
+                    LoadRunHistoryWithBusyIndicator();
+                else if (step.Id > 1 && PhyQuery_ModelCollection.Count == 0)
+                    await LoadPhysicalQueryModelNewAsync();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
         }
 
         #region ALM Integration

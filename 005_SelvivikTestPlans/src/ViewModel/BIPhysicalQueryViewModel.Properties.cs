@@ -40,7 +40,8 @@ namespace Selvivik.TestPlans.ViewModel
 
         private PQMenuItem _selectedDCITEM;
         /// <summary>
-        /// The menu node chosen; the wizard moves to the step of the same tag (the root is Home).
+        /// The menu node chosen; the wizard opens the step of the same tag (the root is Home) as
+        /// the step bar does, unless that step is already open.
         /// </summary>
         public PQMenuItem SelectedDCITEM
         {
@@ -53,9 +54,9 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     string tag = _selectedDCITEM == Root ? "Home" : _selectedDCITEM.Header;
                     ProgressBarItem step = TestPlanSteps.Where(s => string.Equals(s.Tag, tag, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-                    if (step != null)
+                    if (step != null && step != SelectedProgressItem)
                     {
-                        SelectedProgressItem = step;
+                        TestPlanStepAction(step);
                     }
                 }
             }
@@ -109,6 +110,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {
                     TestPlanManager.SaveToDataBase(TestPlan);
+                    TestPlan.IsNew = false;
                 }
                 else
                 {

@@ -33,6 +33,20 @@ namespace Selvivik.TestPlans.Views
             }
         }
         /// <summary>
+        /// The connection picked becomes the plan's. A selection cleared while the step's screen
+        /// is taken out of the view (its items go with its data context) leaves the plan's
+        /// connection as it is.
+        /// </summary>
+        private void cbConnecctionOne_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            var viewModel = this.DataContext as BIPhysicalQueryViewModel;
+            var model = cbConnecctionOne.SelectedItem as Selvivik.Entities.BIModel;
+            if (viewModel != null && model != null && model != viewModel.BIModel)
+            {
+                viewModel.BIModel = model;
+            }
+        }
+        /// <summary>
         /// The Save buttons in both footer templates share this handler.
         /// </summary>
         private void RadButton_Click(object sender, RoutedEventArgs e)
