@@ -44,6 +44,7 @@ namespace Selvivik.Data {
                 case "ldap": return () => LoadLDAPConnections(repository, LoginCredentials);
                 case "mapping": return () => Mapping_collection = DBManager.GetAllMappingDataTypes(repository);
                 case "format": return () => Format_collection = DBManager.GetAllFormatTypes(repository);
+                case "smtp": return () => FillSMTPSettings(repository);
                 case "keyword": return () => Keywords_collection = DBManager.GetAllKeywords(repository);
                 case "email": return () => emailTemplates = DBManager.LoadEmailTemplates(repository);
                 case "label": return () => LoadLabelsTreeCollection(repository);

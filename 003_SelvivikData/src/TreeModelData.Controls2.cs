@@ -9,23 +9,28 @@ namespace Selvivik.Data
     public partial class TreeModelData
     {
         /// <summary>
-        /// Reads the repository's plans again and puts them under one node per plan type (the
-        /// type's name, task and image from the plan-type list), which replaces the repository's
-        /// earlier nodes; then the tree's plan list is rebuilt.
+        /// Reads the repository's plans again and puts them under one node per plan type (every
+        /// type of the plan-type list, with its name, text, task, image and description, and any
+        /// other type id a plan has), which replaces the repository's earlier nodes; then the tree's
+        /// plan list, the flat list of the plans (TestPlan_Collection_List) and the plan types the
+        /// home page offers (PlanData) are rebuilt.
         /// </summary>
         public void RefreshTestPlans(Repository repository)
         {
             TestPlan_Collection plans = DBManager.GetTestPlans(repository);
             List<TestPlan> roots = TestPlans.Where(t => !(t.Tag is Repository) || ((Repository)t.Tag).Name != repository.Name).ToList();
-            foreach (IGrouping<int, TestPlan> group in plans.GroupBy(p => p.TestPlanId))
+            foreach (int typeId in TestPlansData.Instance.Collection.Select(t => t.TestPlanId).Union(plans.Select(p => p.TestPlanId)).ToList())
             {
-                TestPlan type = TestPlansData.Instance.Collection.FirstOrDefault(t => t.TestPlanId == group.Key);
+                List<TestPlan> group = plans.Where(p => p.TestPlanId == typeId).ToList();
+                TestPlan type = TestPlansData.Instance.Collection.FirstOrDefault(t => t.TestPlanId == typeId);
                 TestPlan root = new TestPlan
                 {
-                    TestPlanId = group.Key,
-                    Name = type == null ? group.Key.ToString() : type.Name,
+                    TestPlanId = typeId,
+                    Name = type == null ? typeId.ToString() : type.Name,
+                    Text = type == null ? null : type.Text,
                     TaskName = type == null ? null : type.TaskName,
                     Image = type == null ? null : type.Image,
+                    Description = type == null ? null : type.Description,
                     Tag = repository,
                 };
                 foreach (TestPlan plan in group)
@@ -33,11 +38,13 @@ namespace Selvivik.Data
                     plan.Parent = root;
                     plan.TaskName = root.TaskName;
                 }
-                root.Children = new TestPlan_Collection(group.ToList());
+                root.Children = new TestPlan_Collection(group);
                 roots.Add(root);
             }
             TestPlans = new TestPlan_Collection(roots);
+            TestPlan_Collection_List = new TestPlan_Collection(plans);
             LoadTestPlansTree(repository);
+            PlanData = new ObservableCollection<TestPlan>(TestPlanCollection);
         }
 
         /// <summary>

@@ -25,6 +25,7 @@ using Newtonsoft.Json.Converters;
 namespace Selvivik.Entities
 {
     [Export(typeof(TestPlan))]
+    [XmlInclude(typeof(Repository))]
     public partial class TestPlan : SelvivikViewModelBase, IDisposable
     {
         public TestPlan()

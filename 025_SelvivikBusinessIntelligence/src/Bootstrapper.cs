@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
+using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Controls.Views;
 using Telerik.Windows.Controls;
@@ -47,6 +48,9 @@ namespace Selvivik.BusinessIntelligence
             Application.Current.MainWindow = shell;
             EventsHandler.OnChanged += EventsHandler_OnChanged;
             shell.Show();
+
+            // The login may show the main screen, as after a log out (MainControlViewModel.CloseApplication).
+            GlobalSharedData.Instance.CanNavigate = true;
 
             var login = new RadWindow
             {

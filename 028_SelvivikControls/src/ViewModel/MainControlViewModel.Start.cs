@@ -21,13 +21,16 @@ namespace Selvivik.Controls.ViewModel
         private DelegateCommand<object> _closeApplicationCommand;
         private DelegateCommand<object> _exitApplicationCommand;
         private DelegateCommand<object> _busyIndicatorCommand;
+        private DelegateCommand<object> _deleteTestPlansCommand;
+        private DelegateCommand<object> _duplicateTestPlanCommand;
+        private DelegateCommand<object> _newWizardCommand;
 
         public MainControlViewModel()
         {
             OrderbyFormat = "Ascending";
             OrderbyDateFormat = "Ascending";
             MenuItems = new ObservableCollection<Menu_Item_Model>();
-            foreach (string text in new[] { "Home", "BI Connections", "DB Connections", "Test Plans", "Work Area", "Scheduler", "Admin options", "Security" })
+            foreach (string text in new[] { "Home", "BI Connections", "DB Connections", "Test Plans", "Work Area", "Run History", "Scheduler", "Admin options", "Security" })
                 MenuItems.Add(new Menu_Item_Model { Title = text, Text = text });
 
             EventsHandler.OnChanged += EventsHandler_OnChanged;
@@ -37,6 +40,7 @@ namespace Selvivik.Controls.ViewModel
             EventsHandler.OnNavigateToRunHistory += EventsHandler_OnNavigateToRunHistory;
             EventsHandler.OnNewWizard += EventsHandler_OnNotifyNewWizard;
             EventsHandler.OnAdd += DoActionForBIModelTreeItem;
+            EventsHandler.OnDBAdd += EventsHandler_OnDBAdd;
             EventsHandler.OnNavigate += EventsHandler_OnNavigate;
             CurrentStep = new ProgressBarItem { Text = "Home" };
         }
@@ -100,6 +104,42 @@ namespace Selvivik.Controls.ViewModel
             get { return _busyIndicatorCommand ?? (_busyIndicatorCommand = new DelegateCommand<object>(DoActionForBusyIndicator)); }
         }
 
+        /// <summary>Deletes the plans ticked in the test plans page (TreeData.TestPlan_Collection_List).</summary>
+        public DelegateCommand<object> DeleteTestPlansCommand
+        {
+            get { return _deleteTestPlansCommand ?? (_deleteTestPlansCommand = new DelegateCommand<object>(item => DeleteTestplansHandler())); }
+        }
+
+        /// <summary>Duplicates the saved plan given (a plan under its plan type in the test plans page).</summary>
+        public DelegateCommand<object> DuplicateTestPlanCommand
+        {
+            get
+            {
+                return _duplicateTestPlanCommand ?? (_duplicateTestPlanCommand = new DelegateCommand<object>(item =>
+                {
+                    var plan = item as TestPlan;
+                    if (plan != null && plan.HasParent)
+                        DuplicateTestPlanHandler(plan);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// Opens the work-area tab of the name given (AddToControl: "RunHistory", "Query", "Data Models",
+        /// "Rule Views", "Rules", "Test Suites", "Config"), and shows the work area.
+        /// </summary>
+        public DelegateCommand<object> NewWizardCommand
+        {
+            get
+            {
+                return _newWizardCommand ?? (_newWizardCommand = new DelegateCommand<object>(item =>
+                {
+                    EventsHandler.RaiseOnNavigate(this, new CommonEventArgs { Name = "Work Area" });
+                    NewWizardAction(item);
+                }));
+            }
+        }
+
         /// <summary>
         /// A navigation to the menu entry e.Name: e.Data carries the entry's parameters, or the
         /// object the entry opens (a test plan for the work area).
@@ -115,6 +155,19 @@ namespace Selvivik.Controls.ViewModel
             else if (e.Data != null)
                 step.Parameters.SetParameterValue("Test Plan Object", e.Data);
             CurrentStep = step;
+        }
+
+        /// <summary>
+        /// A new DB connection (Home's "Add DB Connection", a plan's start page): the DB connection
+        /// form on the DB Connections page, for the model raised.
+        /// </summary>
+        private void EventsHandler_OnDBAdd(object sender, CommonEventArgs e)
+        {
+            DBModel model = sender as DBModel ?? new DBModel();
+            var step = new ProgressBarItem { Text = "DB Connections" };
+            step.Parameters.SetParameterValue("DB_NewConnection", model);
+            EventsHandler.RaiseOnNavigate(this, new CommonEventArgs { Name = "DB Connections", Data = step });
+            EventsHandler.RaiseOnNavigate_DBConnections(this, new CommonEventArgs { Name = "DB_NewConnection", Data = model });
         }
 
         /// <summary>

@@ -77,12 +77,25 @@ namespace Selvivik.Controls.ViewModel
             _dbConnections.DisposeViewModel();
         }
 
+        /// <summary>
+        /// A plan handed to the work area (its "Test Plan Object" parameter, see AddToControl) is
+        /// opened in a tab by the main screen (OpenTestPlan, through TestPlanTaskFactory).
+        /// </summary>
+        private void OpenPlanOfParameters()
+        {
+            TestPlan plan = Current_Parameters == null ? null : Current_Parameters.Parameters.GetParameterValue(NavigationConstants.TestPlan_Object) as TestPlan;
+            if (plan != null)
+                EventsHandler.RaiseOnNavigateToRunHistory(_view, new CommonEventArgs { Tag = plan });
+        }
+
         public void OnViewModelLoaded()
         {
+            OpenPlanOfParameters();
         }
 
         public void RefreshModelLoaded()
         {
+            OpenPlanOfParameters();
         }
 
         public void DisposeViewModel()

@@ -22,7 +22,10 @@ namespace Selvivik.Controls.Views
         private void OnMenuSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var item = menuList.SelectedItem as Menu_Item_Model;
-            if (item != null)
+            var viewModel = DataContext as MainControlViewModel;
+            // A navigation from elsewhere (a plan opened in the work area) selects its entry here too;
+            // only a choice of another entry asks for its screen.
+            if (item != null && (viewModel == null || viewModel.CurrentStep == null || viewModel.CurrentStep.Text != item.Text))
                 EventsHandler.RaiseOnNavigate(this, new CommonEventArgs { Name = item.Text });
         }
     }
