@@ -1274,6 +1274,10 @@ namespace Selvivik.TestPlans.Data
                             {
                             }
                             runModel.Model = dashboard;
+                            runModel.Is_dashboard = true;
+                            runModel.Requested_by = user;
+                            runModel.Connection_B = dashboard.PageName;
+                            runModel.Connection = dashboard.BIModel != null ? dashboard.BIModel.ActualUserName : user;
                             collection.Add(runModel);
                         }
                     }

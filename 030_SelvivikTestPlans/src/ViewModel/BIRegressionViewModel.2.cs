@@ -452,6 +452,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 return;
             }
+            OnLoadDashboardsCommandExecuted();
             StatisticsControlsHomeScreen controlV1 = new StatisticsControlsHomeScreen();
             controlV1.Datacontext = this;
             controlV1.TestPlan = TestPlan;
@@ -471,6 +472,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 return;
             }
+            await DashboardLoad();
             StatisticsControlsHomeScreen controlV1 = new StatisticsControlsHomeScreen();
             controlV1.Datacontext = this;
             controlV1.TestPlan = TestPlan;
@@ -489,6 +491,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 return;
             }
+            await LoadStatistics();
             StatisticsControlsHomeScreen controlV1 = new StatisticsControlsHomeScreen();
             controlV1.Datacontext = this;
             controlV1.TestPlan = TestPlan;
@@ -507,6 +510,7 @@ namespace Selvivik.TestPlans.ViewModel
             // Unlike the other screens, the home panel is selected without the credential check.
             await Load_From_Cloud_Action().ConfigureAwait(true);
             TreeModelData ins = TreeModelData.Instance;
+            OnLoadDashboardsCommandExecuted();
           
 
             CommonEventArgs c = new CommonEventArgs { Tag = BIEntityTag.HomePanel };

@@ -86,5 +86,65 @@ namespace Selvivik.TestPlans.ViewModel
 
 
         #endregion LoadData
+
+        [SuppressPropertyChangedWarnings]
+        public async void OnRunHistorySelectionChanged(object obj)
+        {
+            await OnRunHistorySelectionChangedAsync(obj);
+        }
+
+        [SuppressPropertyChangedWarnings]
+        public async Task OnRunHistorySelectionChangedAsync(object param)
+        {
+            try
+            {
+                if (param != null && param is DashboardRunHistory)
+                {
+
+                    Selvivik.Common.Logging.Logger4Net.Write(LogLevel.Error, "Loading run history chart details for selected run.");
+                    DashboardRunHistory Sel_runHistory = (DashboardRunHistory)param;
+
+                    // Only saved runs, with an Id above zero, have chart details to load.
+                    if (Sel_runHistory != null && Sel_runHistory.Id > 0)
+                    {
+                        // While data is still loading the chart is not reloaded, but the results
+                        // filter is still reset to All below.
+                        if (!Is_BusyModel.IsStillLoadingData)
+                            await LoadRunHistory(Sel_runHistory);
+                    }
+
+                    ResultsSelectionAction("All");
+                }
+            }
+            catch (Exception exception)
+            {
+                Selvivik.Common.Logging.Logger4Net.WriteException(exception);
+            }
+        }
+
+        private async Task LoadStatistics()
+        {
+            try
+            {
+                StatistcsRunModelCollection = DBHelper.LoadTestPlanHistoricalRunData(TestPlan, BIModel);
+                // Only dashboard rows count: Requested_by gives the users for statistics,
+                // Connection_B the dashboards and Connection the dashboard users, each without
+                // duplicates.
+                StatisticsUsers = StatistcsRunModelCollection.Where(tr => tr.Is_dashboard == true).Select(tr => tr.Requested_by).Distinct().ToList();
+                SelectedUser = StatisticsUsers.FirstOrDefault();
+                AvailableDashboards = StatistcsRunModelCollection.Where(tr => tr.Is_dashboard == true).Select(tr => tr.Connection_B).Distinct().ToList();
+                AvailableUsers = StatistcsRunModelCollection.Where(tr => tr.Is_dashboard == true).Select(tr => tr.Connection).Distinct().ToList();
+
+                // The earlier selection is kept when it is still in the new list, compared without
+                // regard to case; otherwise it becomes null. A null earlier selection throws here
+                // and is caught and logged below.
+                SelectedDashboard = AvailableDashboards.Where(d => d.ToLower() == SelectedDashboard.ToLower()).FirstOrDefault();
+                SelectedDashboardUser = AvailableUsers.Where(d => d.ToLower() == SelectedDashboardUser.ToLower()).FirstOrDefault();
+            }
+            catch (Exception exception)
+            {
+                Selvivik.Common.Logging.Logger4Net.WriteException(exception);
+            }
+        }
     }
 }

@@ -108,5 +108,80 @@ namespace Selvivik.TestPlans.ViewModel
 
 
 
+
+        public async Task DashboardLoad()
+        {
+            ConfigurationHelper.SetCultureSettings();
+            try
+            {
+                Logger4Net.Write(LogLevel.Debug, "Dashboard Load Run History.");
+                DashboardRunHistoryCollection collection = DBHelper.LoadRunHistory(TestPlan, BIModel);
+
+                var chart_Datacollection = DBHelper.LoadRunHistoryChartData(TestPlan, BIModel);
+                ChartModelCollection cCollection = new ChartModelCollection();
+
+                // Keeps only runs newer than every run already listed, so a reload appends fresh
+                // runs without duplicating old ones; when the list is empty, every loaded run is
+                // taken.
+                var newRuns = collection.Where(o => !RunHistoryCollection.Any(r => r.Time >= o.Time)).OrderByDescending(o => o.Time).ToList();
+                
+                ApplicationDispatcher.Instance.Dispatch(() =>
+                {
+                    foreach (DashboardRunHistory run in newRuns)
+                    {
+                        RunHistoryCollection.Add(run);
+                    }
+                    // Replaces the collection with a newest-first copy so bound views get the new
+                    // order along with the appended runs.
+                    RunHistoryCollection = new DashboardRunHistoryCollection(RunHistoryCollection.OrderByDescending(o => o.Time));
+                    OnPropertyChanged(() => RunHistoryCollection);
+                    var colors = new string[] { "#FF8EBC00", "#FF25A0DA", "#FFEB7A2A", "#FFD8E404", "#FF309B46", "#FF16ABA9", "#FFF3AB9D", "#FFC3AB9D", "#FF13FB9D", "#FF93FB9D", "#FF93FB9D", "#FF478926" };
+                    foreach (var hist in collection)
+                    {
+                        var result = chart_Datacollection.Where(r => r.Time == hist.Time).ToList();
+                        // The color index restarts for each run, so the nth status row of every
+                        // run gets the same color.
+                        int i = 0;
+                        foreach (var item in result)
+                        {
+                            // Chart points are keyed by run Id, time and status name; a repeated
+                            // key adds its count to the existing point instead of adding a second
+                            // point.
+                            int c = cCollection.Where(r => r.Id == item.Id && r.Time == item.Time && r.Name == item.DisplayName)?.Count()??0;
+                            if (c == 0)
+                            {
+                                cCollection.Add(new ChartModel { Id = item.Id, Time = item.Time, Value = item.Count, Name = item.DisplayName, Color = new SolidColorBrush(HexToColor.GetColorFromHexString(colors[i])) });
+                            }
+                            else
+                            {
+                                var model = cCollection.Where(r => r.Id == item.Id && r.Time == item.Time && r.Name == item.DisplayName).FirstOrDefault();
+                                model.Value += item.Count;
+                            }
+                            i++;
+                        }
+                    }
+                    var newCollection = new ChartModelCollection(cCollection.OrderByDescending(o => o.Time));
+                    if (ChartCollection !=null)
+                    {
+                        // Empties the old chart collection before swapping in the new one, so
+                        // anything still holding the old instance shows no stale points.
+                        ChartCollection.Clear();
+                    }
+                    ChartCollection = newCollection;
+                    // Selects the run with the latest time; this is null when no history exists.
+                    SelectedRunHistory = RunHistoryCollection.OrderBy(o => o.Time).LastOrDefault();
+                });
+                // Runs after the dispatched block so the selection handler sees the run chosen
+                // there.
+                await OnRunHistorySelectionChangedAsync(SelectedRunHistory);
+            }
+            catch (Exception ex)
+            {
+                ApplicationDispatcher.Instance.Dispatch(() =>
+                {
+                    Logger4Net.WriteException(ex);
+                });
+            }
+        }
     }
 }

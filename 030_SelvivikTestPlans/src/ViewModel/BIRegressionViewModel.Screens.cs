@@ -1,11 +1,73 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
+using Selvivik.Common;
+using Selvivik.Common.Events;
+using Selvivik.CommonControls.Model.Dashboard;
+using Selvivik.Entities;
 using Selvivik.TestPlans.Data;
+using Selvivik.TestPlans.Views;
 
 namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIRegressionViewModel
     {
+        /// <summary>
+        /// The plan's five steps by Id (1 properties, 2 reports, 3 run, 4 run history,
+        /// 5 statistics); only the properties step has a view of its own, the others are the home
+        /// panel and the screens the menu offers.
+        /// </summary>
+        public BIRegressionViewModel()
+        {
+            string[] tags = { "Properties", "Home", "Run", "Run History", "Statistics" };
+            string[] texts = { "0xBIV192", "0xBIV193", "0xBIV194", "0xBIV252", null };
+            for (int i = 0; i < tags.Length; i++)
+            {
+                string text = texts[i] == null ? tags[i] : GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage(texts[i]).ToString();
+                TestPlanSteps.Add(new ProgressBarItem
+                {
+                    Id = i + 1,
+                    Tab_id = i,
+                    IsEnabled = true,
+                    IsSelected = i == 0,
+                    Tag = tags[i],
+                    Text = text,
+                    Command = TestPlanCommand,
+                    Control = i == 0 ? new StartView() : null,
+                    Back = i == 0 ? Visibility.Collapsed : Visibility.Visible,
+                    Next = i == tags.Length - 1 ? Visibility.Collapsed : Visibility.Visible,
+                    Progress = (i + 1) * 20
+                });
+                TestPlanSteps_Tab.Add(new ProgressBarItem { Id = i + 1, Tab_id = i, IsEnabled = true, IsSelected = i == 0, Tag = tags[i], Text = text, Command = TestPlanCommand });
+            }
+            InitializeData();
+        }
+
+        /// <summary>
+        /// Subscribes the menu selection, opens the plan on its first step with empty lists, and
+        /// builds the menu: Home with Run, Run History, Properties and Statistics, whose headers
+        /// the menu selection and the step tabs are matched with.
+        /// </summary>
+        private void InitializeData()
+        {
+            EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+            SelectedProgressItem = TestPlanSteps.FirstOrDefault();
+            DashboardCollection = new DashboardModelCollection();
+            RunHistoryCollection = new DashboardRunHistoryCollection();
+            DashboardsRunResultCollection = new DashboardsRunModelCollection();
+            StatistcsRunModelCollection = new DashboardsRunModelCollection();
+            PieChartCollection = new ChartModelCollection();
+            Root = new DSMenuItem { Header = "Home" };
+            Root.Children = new ObservableCollection<DSMenuItem>
+            {
+                new DSMenuItem { Header = "Run" },
+                new DSMenuItem { Header = "Run History" },
+                new DSMenuItem { Header = "Properties" },
+                new DSMenuItem { Header = "Statistics" }
+            };
+        }
+
         /// <summary>
         /// Credentials of a plan kept on the cloud; null while none were loaded, and the
         /// screens open without a check then.

@@ -1,5 +1,7 @@
 using System.Windows;
+using System.Windows.Controls;
 using Selvivik.Common.Events;
+using Selvivik.Entities;
 using Selvivik.TestPlans.ViewModel;
 
 namespace Selvivik.TestPlans.Views
@@ -7,8 +9,9 @@ namespace Selvivik.TestPlans.Views
     public partial class BIRegressionView
     {
         // The plan's menu screens (run, run history, statistics) are offered by its view model
-        // through EventsHandler; this view shows the one its own view model offers in place of
-        // the home panel, and the home panel again when asked for it.
+        // through EventsHandler; this view shows the one its own view model offers, the home panel
+        // (the plan's dashboards) when asked for it, and the current step's view when the
+        // Properties tab is chosen.
         private void OnScreensHostLoaded(object sender, RoutedEventArgs e)
         {
             EventsHandler.OnExpandedBITabModelViewModels += OnPlanScreenOffered;
@@ -25,9 +28,11 @@ namespace Selvivik.TestPlans.Views
         {
             if (sender != DataContext)
                 return;
+            StatisticsControlsHomeScreen screens = e.Data as StatisticsControlsHomeScreen;
+            if (screens != null && e.Tag is BIEntityTag)
+                screens.Screen = (BIEntityTag)e.Tag;
             screenHost.Content = e.Data;
-            screenHost.Visibility = Visibility.Visible;
-            myRadDataForm.Visibility = Visibility.Collapsed;
+            Show(screenHost);
         }
 
         private void OnPlanScreenSelected(object sender, CommonEventArgs e)
@@ -35,8 +40,25 @@ namespace Selvivik.TestPlans.Views
             if (sender != DataContext || !(e.Tag is BIEntityTag) || (BIEntityTag)e.Tag != BIEntityTag.HomePanel)
                 return;
             screenHost.Content = null;
-            screenHost.Visibility = Visibility.Collapsed;
-            myRadDataForm.Visibility = Visibility.Visible;
+            Show(homePanel);
+        }
+
+        /// <summary>
+        /// A step tab is clicked before its command runs: the Properties tab brings back the
+        /// step's view, the other tabs are shown by the screen their command offers.
+        /// </summary>
+        private void OnStepTabClick(object sender, RoutedEventArgs e)
+        {
+            ProgressBarItem item = ((Button)sender).CommandParameter as ProgressBarItem;
+            if (item != null && item.Tag == "Properties")
+                Show(stepHost);
+        }
+
+        private void Show(FrameworkElement shown)
+        {
+            stepHost.Visibility = shown == stepHost ? Visibility.Visible : Visibility.Collapsed;
+            homePanel.Visibility = shown == homePanel ? Visibility.Visible : Visibility.Collapsed;
+            screenHost.Visibility = shown == screenHost ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }

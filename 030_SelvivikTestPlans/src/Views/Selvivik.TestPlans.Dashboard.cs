@@ -257,6 +257,18 @@ namespace Selvivik.TestPlans.Views
             this.InitializeComponent();
         }
 
+        /// <summary>
+        /// The run chosen in the history has its test cases read.
+        /// </summary>
+        private void grid_Details_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var viewmodel = this.DataContext as BIRegressionViewModel;
+            if (viewmodel != null)
+            {
+                viewmodel.OnRunHistorySelectionChanged(((RadGridView)sender).SelectedItem);
+            }
+        }
+
         private void grid_Details_DataLoading(object sender, GridViewDataLoadingEventArgs e)
         {
             // The hard cast throws if the DataContext is some other type; a null DataContext skips

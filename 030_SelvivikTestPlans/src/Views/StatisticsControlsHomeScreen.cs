@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using Selvivik.Entities;
+using Selvivik.TestPlans.ViewModel;
 using Selvivik.TestPlans.Views;
 
 namespace Selvivik.TestPlans
@@ -10,9 +11,10 @@ namespace Selvivik.TestPlans
     /// </summary>
     public class StatisticsControlsHomeScreen : UserControl
     {
+        private readonly TabControl tabs = new TabControl();
+
         public StatisticsControlsHomeScreen()
         {
-            TabControl tabs = new TabControl();
             tabs.Items.Add(new TabItem { Header = "Run", Content = new ResultsView() });
             tabs.Items.Add(new TabItem { Header = "Run History", Content = new RunHistoryView() });
             tabs.Items.Add(new TabItem { Header = "Statistics", Content = new StatisticsView() });
@@ -29,5 +31,13 @@ namespace Selvivik.TestPlans
         }
 
         public TestPlan TestPlan { get; set; }
+
+        /// <summary>
+        /// Brings the page of the screen asked for (run, run history or statistics) to the front.
+        /// </summary>
+        public BIEntityTag Screen
+        {
+            set { tabs.SelectedIndex = (int)value - (int)BIEntityTag.RunControl; }
+        }
     }
 }
