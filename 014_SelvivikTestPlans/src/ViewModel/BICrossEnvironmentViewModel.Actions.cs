@@ -49,8 +49,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Loads the test cases and rule runs of the chosen past run once, and opens its first
-        /// test case.
+        /// Loads the test cases and rule runs of the chosen past run once (a second request while
+        /// one loads is left out), and opens its first test case.
         /// </summary>
         private async Task OnRunHistorySelectionChanged(object param)
         {
@@ -63,11 +63,19 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 if (runHistory.Collection.Count == 0)
                 {
-                    await Task.Run(() =>
+                    Is_BusyModel.IsStillLoadingData = true;
+                    try
                     {
-                        DBHelper.LoadRunTestCases(TestPlan.BIModel, runHistory);
-                        DBHelper.LoadRuleRuns(TestPlan.BIModel, runHistory);
-                    });
+                        await Task.Run(() =>
+                        {
+                            DBHelper.LoadRunTestCases(TestPlan.BIModel, runHistory);
+                            DBHelper.LoadRuleRuns(TestPlan.BIModel, runHistory);
+                        });
+                    }
+                    finally
+                    {
+                        Is_BusyModel.IsStillLoadingData = false;
+                    }
                 }
                 Selected_Run_tc_RH = runHistory.Collection.FirstOrDefault();
             }

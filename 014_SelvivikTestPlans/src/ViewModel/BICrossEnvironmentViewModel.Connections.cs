@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Common.Events;
+using Selvivik.CommonControls.Model.Catalog;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.TestPlans.Views;
@@ -11,12 +13,12 @@ namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BICrossEnvironmentViewModel
     {
-        private BIModel _bIConnectionOneR;
         private BIModel _bIConnectionTwoR;
 
         /// <summary>
         /// The plan's five steps, Ids 1 to 5: its properties, the views' run settings, the rules,
         /// the run and the run history. Back is hidden on the first step and Next on the last.
+        /// The plan's menu is the "Home" node with Run, Run History and Properties under it.
         /// </summary>
         public BICrossEnvironmentViewModel()
         {
@@ -25,6 +27,14 @@ namespace Selvivik.TestPlans.ViewModel
             AddStep(3, "Rules", new RulesView());
             AddStep(4, "Run", new RunView());
             AddStep(5, "Run History", new RunHistoryView());
+
+            Root = new CTMenuItem() { Header = "Home" };
+            Root.Children = new ObservableCollection<CTMenuItem>
+            {
+                new CTMenuItem() { Header = "Run" },
+                new CTMenuItem() { Header = "Run History" },
+                new CTMenuItem() { Header = "Properties" }
+            };
         }
 
         private void AddStep(int id, string tag, UserControl control)
@@ -70,14 +80,14 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// The connection chosen for the first environment.
+        /// The connection chosen for the first environment: the same value as BIConnectionOne.
         /// </summary>
         public BIModel BIConnectionOneR
         {
-            get { return _bIConnectionOneR; }
+            get { return BIConnectionOne; }
             set
             {
-                _bIConnectionOneR = value;
+                BIConnectionOne = value;
                 OnPropertyChanged(() => BIConnectionOneR);
             }
         }

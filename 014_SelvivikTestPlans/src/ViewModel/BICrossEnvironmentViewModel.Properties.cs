@@ -15,7 +15,7 @@ namespace Selvivik.TestPlans.ViewModel
     public partial class BICrossEnvironmentViewModel : SchedulerViewModelBase
     {
         /// <summary>
-        /// The plan edited on this screen.
+        /// The plan edited on this screen; setting it selects the groups it is shared with.
         /// </summary>
         public TestPlan TestPlan
         {
@@ -24,6 +24,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _testPlan = value;
                 OnPropertyChanged(() => TestPlan);
+                SetGroupsSelection();
             }
         }
 
@@ -52,6 +53,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _bIConnectionOne = value;
                 OnPropertyChanged(() => BIConnectionOne);
+                OnPropertyChanged(() => BIConnectionOneR);
             }
         }
 
@@ -169,7 +171,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         private EnvRunHistory _selectedRunHistory;
         /// <summary>
-        /// The past run chosen in the run history.
+        /// The past run chosen in the run history; choosing one loads its test cases and rule runs.
         /// </summary>
         public EnvRunHistory SelectedRunHistory
         {
@@ -178,6 +180,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 _selectedRunHistory = value;
                 OnPropertyChanged(() => SelectedRunHistory);
+                SelectedRunHistoryChangeCommand.Execute(value);
             }
         }
 

@@ -8,6 +8,7 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Common.Behaviors;
 using Selvivik.Lib;
+using Selvivik.Entities;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -46,6 +47,8 @@ namespace Selvivik.TestPlans.ViewModel
             }
             try
             {
+                TestPlan.BIModel = BIConnectionOne;
+                TestPlan.BIModelTwo = BIConnectionTwoR;
                 TestPlan.Settings = Settings.ToString();
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {
@@ -63,6 +66,29 @@ namespace Selvivik.TestPlans.ViewModel
                 Logger4Net.WriteException(ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Selects the groups the plan is shared with (all of them for a plan with none stored).
+        /// </summary>
+        private void SetGroupsSelection()
+        {
+            if (GlobalSharedData.Instance.IsServer)
+                return;
+
+            GroupsCollection = new AccessGroupsModelCollection(TreeModelData.Instance.LoginCredentials.AccessGroups.ToList());
+            AccessGroupsModelCollection grouplist = new AccessGroupsModelCollection();
+            if (TestPlan != null && TestPlan.Id != 0)
+            {
+                if (TestPlan.BIModel == null) TestPlan.BIModel = new BIModel();
+                TestPlan.BIModel.Repository = TreeModelData.Instance.SelectedRepository;
+                grouplist = DBManager.GetTestPlanGroups(TestPlan);
+            }
+            foreach (AccessGroupsModel model in GroupsCollection)
+            {
+                model.IsSelected = grouplist.Count == 0 || grouplist.Any(g => g.GroupId == model.GroupId);
+            }
+            OnPropertyChanged(() => GroupsCollection);
         }
 
         private void SavecommandNormal()

@@ -35,7 +35,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             if (SelectedProgressItem.Tag == "Run History")
             {
-                await Task.Run(() => mv());
+                await Task.Run(() => LoadRunHistory());
                 await OnRunHistorySelectionChanged(obj);
             }
         }
