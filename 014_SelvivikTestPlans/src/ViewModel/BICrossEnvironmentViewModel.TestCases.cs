@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Saves the plan's test cases (new ones inserted, changed ones updated).
+        /// Saves the plan's test cases (new ones inserted, changed ones updated), once there are any.
         /// </summary>
         public Selvivik.Common.Command.DelegateCommand SaveDataCommand
         {
@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (_saveDataCommand == null)
                 {
-                    _saveDataCommand = new Selvivik.Common.Command.DelegateCommand(() => SaveAllPreRuns());
+                    _saveDataCommand = new Selvivik.Common.Command.DelegateCommand(() => SaveAllPreRuns(), () => PreRunCollection != null);
                 }
                 return _saveDataCommand;
             }
