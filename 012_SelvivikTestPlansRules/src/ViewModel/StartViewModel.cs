@@ -372,12 +372,17 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 Rule_Item = CurrentStep.Parameters.GetParameterValue(ConstantNames.RuleItem) as RuleItem;
                 if (Rule_Item != null)
                 {
+                    // A saved rule is read again from the repository by its id.
+                    if (Rule_Item.Id > 0)
+                    {
+                        Rule_Item = DBHelper.LoadRules(Rule_Item, TreeModelData.Instance.SelectedRepository).FirstOrDefault() ?? Rule_Item;
+                    }
                     // The selected model is matched by Id against the freshly loaded list, so the
-                    // rule holds an instance from that list; no match leaves it null.
+                    // rule holds an instance from that list; no match (or no model yet) leaves it null.
                     var rd = Rule_Item.Rule_DataModel;
                     Rule_Item.Rule_Data_Models = DBManager.GetAllDataModel(TreeModelData.Instance.SelectedRepository);
                     Rule_Item.Rule_DataModel =
-                        Rule_Item.Rule_Data_Models.Where(r => r.Id == rd.Id).FirstOrDefault();
+                        Rule_Item.Rule_Data_Models.Where(r => rd != null && r.Id == rd.Id).FirstOrDefault();
                     // Write the refreshed rule and its settings back so later steps read the same
                     // instances.
                     CurrentStep.Parameters.SetParameterValue(ConstantNames.RuleItem, Rule_Item);

@@ -1771,7 +1771,7 @@ CREATE OR REPLACE FUNCTION insert_metadata_rules(INOUT v_rule_id integer, v_rule
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_metadata_rule (rule_id, rule_guid, rule_name, description, is_active, is_custom, non_complaint_ex, complaint_ex, estimated_fix_time, created_date, updated_date, rule_type, rule_severity, rule_tag, rule_query, rule_model, rule_bi_tool, rule_bi_obj_type, created_by, updated_by, rule_failure_type) VALUES (COALESCE(NULLIF(v_rule_id,0),nextval(pg_get_serial_sequence('t_metadata_rule','rule_id'))), v_rule_guid::integer, v_rule_name, v_description, v_is_active, v_is_custom, v_non_complaint_ex, v_complaint_ex, v_estimated_fix_time, v_created_date, v_updated_date, v_rule_type, v_rule_severity, v_rule_tag, v_rule_query, v_rule_model, v_rule_bi_tool, v_rule_bi_obj_type, v_created_by, v_updated_by, v_rule_failure_type) RETURNING rule_id INTO v_rule_id;
+  INSERT INTO t_metadata_rule (rule_id, rule_guid, rule_name, description, is_active, is_custom, non_complaint_ex, complaint_ex, estimated_fix_time, created_date, updated_date, rule_type, rule_severity, rule_tag, rule_query, rule_model, rule_bi_tool, rule_bi_obj_type, created_by, updated_by, rule_failure_type) VALUES (COALESCE(NULLIF(v_rule_id,0),nextval(pg_get_serial_sequence('t_metadata_rule','rule_id'))), NULLIF(v_rule_guid,'')::integer, v_rule_name, v_description, v_is_active, v_is_custom, v_non_complaint_ex, v_complaint_ex, v_estimated_fix_time, v_created_date, v_updated_date, v_rule_type, v_rule_severity, v_rule_tag, v_rule_query, v_rule_model, v_rule_bi_tool, v_rule_bi_obj_type, v_created_by, v_updated_by, v_rule_failure_type) RETURNING rule_id INTO v_rule_id;
 END;
 $$;
 -- DDL for Function INSERT_METADATA_VIEWS
@@ -2351,7 +2351,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_metadata_rule SET rule_guid = v_rule_guid::integer, rule_name = v_rule_name, description = v_description, is_active = v_is_active, is_custom = v_is_custom, non_complaint_ex = v_non_complaint_ex, complaint_ex = v_complaint_ex, estimated_fix_time = v_estimated_fix_time, created_date = v_created_date, updated_date = v_updated_date, rule_type = v_rule_type, rule_severity = v_rule_severity, rule_tag = v_rule_tag, rule_query = v_rule_query, rule_model = v_rule_model, rule_bi_tool = v_rule_bi_tool, rule_bi_obj_type = v_rule_bi_obj_type, created_by = v_created_by, updated_by = v_updated_by, rule_failure_type = v_rule_failure_type WHERE rule_id = v_rule_id;
+  UPDATE t_metadata_rule SET rule_guid = NULLIF(v_rule_guid,'')::integer, rule_name = v_rule_name, description = v_description, is_active = v_is_active, is_custom = v_is_custom, non_complaint_ex = v_non_complaint_ex, complaint_ex = v_complaint_ex, estimated_fix_time = v_estimated_fix_time, created_date = v_created_date, updated_date = v_updated_date, rule_type = v_rule_type, rule_severity = v_rule_severity, rule_tag = v_rule_tag, rule_query = v_rule_query, rule_model = v_rule_model, rule_bi_tool = v_rule_bi_tool, rule_bi_obj_type = v_rule_bi_obj_type, created_by = v_created_by, updated_by = v_updated_by, rule_failure_type = v_rule_failure_type WHERE rule_id = v_rule_id;
 END;
 $$;
 -- DDL for Function UPDATE_METADATA_VIEWS

@@ -54,6 +54,16 @@ namespace Selvivik.Controls.Views
             }
         }
 
+        private void grid_TPS_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            // A saved rule opens in its own tab, as a new one does.
+            var viewmodel = (MainControlViewModel)this.DataContext;
+            if (viewmodel != null && grid_TPS.SelectedItem is RuleItem)
+            {
+                viewmodel.AddToControl(grid_TPS.SelectedItem, false, null);
+            }
+        }
+
         private async void RadButton_DataRule_Click(object sender, RoutedEventArgs e)
         {
             try
