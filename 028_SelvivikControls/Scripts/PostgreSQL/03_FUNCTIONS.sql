@@ -1142,7 +1142,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.access AS access, t.account_cuid AS account_cuid, t.account_id AS account_id, t.account_name AS account_name, t.account_type AS account_type, t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.end_time AS end_time, t.start_time AS start_time, t.tc_id AS tc_id FROM t_security_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.access AS access, t.account_cuid AS account_cuid, t.account_id AS account_id, t.account_name AS account_name, t.account_type AS account_type, t.conn_id AS bi_conn_id, t.user_name AS bi_user_name, t.end_time AS end_time, t.start_time AS start_time, t.tc_id AS tc_id FROM t_security_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1166,7 +1166,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.access AS access, t.account_cuid AS account_cuid, t.account_id AS account_id, t.account_name AS account_name, t.account_type AS account_type, t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.differences AS differences, t.end_time AS end_time, t.message AS message, t.run_bi_conn_id AS run_bi_conn_id, t.run_bi_user AS run_bi_user, t.run_status AS run_status, t.start_time AS start_time, t.status AS status, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_security_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT c.access AS access, c.account_cuid AS account_cuid, c.account_id AS account_id, c.account_name AS account_name, c.account_type AS account_type, t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user_name, t.differences AS differences, t.end_time AS end_time, t.message AS message, t.run_bi_conn_id AS run_bi_conn_id, t.run_bi_user AS run_bi_user, t.run_status AS run_status, t.start_time AS start_time, t.status AS status, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_security_tc_run t LEFT JOIN t_security_testcase c ON c.tc_id = t.tc_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;

@@ -289,15 +289,15 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 ConfigurationHelper.SetCultureSettings();
                 // A model with connection id 0 has no BI user of its own. The details are logged,
                 // and the connection passed in by the caller is used instead.
-                if (model.BIModel.Id == 0)
+                if ((model.BIModel?.Id ?? 0) == 0)
                 {
                     //BI User missing 
-                    Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel?.Name + " " + model.BIModel?.ActualUserName);
                 }
                 // The account's own connection is used when it has one; otherwise the caller's
                 // connection is used. The repository and connection id both come from whichever
                 // connection is chosen.
-                BIModel bIModel_Tmp = model.BIModel.Id == 0 ? bIModel : model.BIModel;
+                BIModel bIModel_Tmp = (model.BIModel?.Id ?? 0) == 0 ? bIModel : model.BIModel;
                 
                 if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
                 {
@@ -371,12 +371,12 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 ConfigurationHelper.SetCultureSettings();
                 // This uses the same connection fallback as SaveAccounts, so an account is updated
                 // against the repository it was saved to.
-                if (model.BIModel.Id == 0)
+                if ((model.BIModel?.Id ?? 0) == 0)
                 {
                     //BI User missing 
-                    Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel.Name + " " + model.BIModel.ActualUserName);
+                    Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel?.Name + " " + model.BIModel?.ActualUserName);
                 }
-                BIModel bIModel_Tmp = model.BIModel.Id == 0 ? bIModel : model.BIModel;
+                BIModel bIModel_Tmp = (model.BIModel?.Id ?? 0) == 0 ? bIModel : model.BIModel;
                 if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");

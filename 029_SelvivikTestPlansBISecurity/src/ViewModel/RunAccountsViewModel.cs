@@ -387,7 +387,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         public void RefreshModelLoaded()
         {
             Test_Plan = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan);
-            String isbench = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.IsBenchmarkSchedule)).ToString();
+            String isbench = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.IsBenchmarkSchedule))?.ToString();
             Test_Plan.Settings = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.Settings)).ToString();
             BIModel = (this.CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser)) as BIModel;
             bool isB = false;

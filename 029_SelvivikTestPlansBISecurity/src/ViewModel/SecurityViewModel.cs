@@ -529,10 +529,11 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         }
 
         /// <summary>
-        /// Next and Back move the wizard between page 0 and page 1. The busy indicator is turned
+        /// Next and Back move the wizard between page 0 and page 1; Save (the start step's) saves
+        /// the plan, and Next saves it and goes on to the accounts. The busy indicator is turned
         /// off afterwards unless data is still loading.
         /// </summary>
-        private void EventsHandler_OnStartMenuSelectionChanged(object sender, CommonEventArgs e)
+        private async void EventsHandler_OnStartMenuSelectionChanged(object sender, CommonEventArgs e)
         {
             try
             {
@@ -551,6 +552,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                             {
                                 case "Next":
                                     ApplicationDispatcher.Instance.Dispatch(() => { RadWizard_SelectedPageIndex = 1; });
+                                    if (await SaveAction())
+                                        SelectedDCITEM = Root;
+                                    break;
+
+                                case "Save":
+                                    await SaveAction();
                                     break;
 
                                 case "Back":

@@ -173,13 +173,122 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             }
         }
 
+        /// <summary>
+        /// The container step shares this view model with the accounts step, which has set it up:
+        /// there only the server's accounts are read.
+        /// </summary>
         public void OnViewModelLoaded()
         {
+            if (IsContainerStep)
+            {
+                RefreshModelLoaded();
+                return;
+            }
             InitilizeViewModel();
         }
 
-        public void RefreshModelLoaded()
+        /// <summary>
+        /// On the container step the server's accounts are read for adding; back on the accounts
+        /// step the plan's saved accounts are read again.
+        /// </summary>
+        public async void RefreshModelLoaded()
         {
+            try
+            {
+                if (IsContainerStep)
+                {
+                    Is_BusyModel.SetBusyIndicator(true, "Loading accounts ...");
+                    await Task.Run(() => LoadServerAccounts());
+                }
+                else if (Test_Plan != null && Test_Plan.Id > 0)
+                {
+                    Is_BusyModel.SetBusyIndicator(true, "Loading test cases ...");
+                    await Task.Run(() => LoadSavedTestCases());
+                    CurrentStep.Parameters.SetParameterValue(ConstantNames.Accounts_Collection, Accounts_Model_Collection);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
+        private bool IsContainerStep
+        {
+            get { return CurrentStep != null && string.Equals(CurrentStep.Text, "Container", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        /// <summary>
+        /// The account types the container offers (those of a security model).
+        /// </summary>
+        public OBIEEAccountsCollection Account_Types
+        {
+            get { return _account_Types ?? (_account_Types = new SecurityModel().AccountTypeCollection); }
+        }
+        private OBIEEAccountsCollection _account_Types;
+
+        private Selvivik.Common.Command.DelegateCommand<string> _navigationCommand;
+        /// <summary>
+        /// Back to the start step, or Next to the run with the selected accounts.
+        /// </summary>
+        public Selvivik.Common.Command.DelegateCommand<string> NavigationCommand
+        {
+            get { return _navigationCommand ?? (_navigationCommand = new Selvivik.Common.Command.DelegateCommand<string>(ExecuteActionOnStep)); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _saveCommand;
+        public Selvivik.Common.Command.DelegateCommand<object> SaveCommand
+        {
+            get { return _saveCommand ?? (_saveCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => ForExecute())); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _addAccountsCommand;
+        /// <summary>
+        /// Opens the container step to add accounts from the server.
+        /// </summary>
+        public Selvivik.Common.Command.DelegateCommand<object> AddAccountsCommand
+        {
+            get { return _addAccountsCommand ?? (_addAccountsCommand = new Selvivik.Common.Command.DelegateCommand<object>(BrowseAndAddAccounts)); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _removeAccountsCommand;
+        public Selvivik.Common.Command.DelegateCommand<object> RemoveAccountsCommand
+        {
+            get { return _removeAccountsCommand ?? (_removeAccountsCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => DoSave())); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _benchmarkCommand;
+        public Selvivik.Common.Command.DelegateCommand<object> BenchmarkCommand
+        {
+            get { return _benchmarkCommand ?? (_benchmarkCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => GenerateSaveExecute())); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _addSelectedCommand;
+        /// <summary>
+        /// Container: moves the checked server accounts to the accounts to be added.
+        /// </summary>
+        public Selvivik.Common.Command.DelegateCommand<object> AddSelectedCommand
+        {
+            get { return _addSelectedCommand ?? (_addSelectedCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => AddSelectedAccounts())); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _addToPlanCommand;
+        /// <summary>
+        /// Container: adds the checked accounts to the plan, saves them and returns.
+        /// </summary>
+        public Selvivik.Common.Command.DelegateCommand<object> AddToPlanCommand
+        {
+            get { return _addToPlanCommand ?? (_addToPlanCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => LoadActiveUsers())); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _closeCommand;
+        public Selvivik.Common.Command.DelegateCommand<object> CloseCommand
+        {
+            get { return _closeCommand ?? (_closeCommand = new Selvivik.Common.Command.DelegateCommand<object>(CloseView)); }
         }
 
         public void DisposeViewModel()
@@ -372,13 +481,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         {
             try
             {
-                OBIEEAccountsCollection accounts = null;
-                if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
-                    accounts = BIServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, model.Account_Name);
-                else if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
-                    accounts = SAPBOServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, model.Account_Name);
-                else if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
-                    accounts = CognosServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, model.Account_Name);
+                OBIEEAccountsCollection accounts = ServerAccounts(accountType, model.Account_Name);
                 if (accounts != null)
                 {
                     found.Add(accounts);
@@ -402,6 +505,43 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 model.Message = ex.Message;
                 Logger4Net.WriteException(ex);
             }
+        }
+
+        /// <summary>
+        /// The server's accounts of a type whose names match the search (all for an empty one),
+        /// read through the connection's service; null for a software that has none.
+        /// </summary>
+        private OBIEEAccountsCollection ServerAccounts(OBIEEAccountType accountType, string search)
+        {
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
+                return BIServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, search);
+            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                return SAPBOServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, search);
+            if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
+                return CognosServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, search);
+            return null;
+        }
+
+        /// <summary>
+        /// Reads every account type's accounts from the server into Accounts_Collection, the list
+        /// the container offers; a server that cannot be reached gives an empty list.
+        /// </summary>
+        private void LoadServerAccounts()
+        {
+            OBIEEAccountsCollection accounts = new OBIEEAccountsCollection();
+            foreach (OBIEEAccounts accountType in Account_Types)
+            {
+                OBIEEAccountsCollection found = ServerAccounts(accountType.Account_Type, string.Empty);
+                if (found != null)
+                {
+                    accounts.Add(found);
+                }
+            }
+            ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                Selected_Acc_Type = Selected_Acc_Type ?? Account_Types.FirstOrDefault();
+                Accounts_Collection = accounts;
+            });
         }
 
         /// <summary>
