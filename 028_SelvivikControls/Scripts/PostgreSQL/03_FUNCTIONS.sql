@@ -1142,7 +1142,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.access AS access, t.account_cuid AS account_cuid, t.account_id AS account_id, t.account_name AS account_name, t.account_type AS account_type, t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.end_time AS end_time, t.start_time AS start_time, t.tc_id AS tc_id FROM t_security_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.access AS access, t.account_cuid AS account_cuid, t.account_id AS account_id, t.account_name AS account_name, t.account_type AS account_type, t.conn_id AS bi_conn_id, t.user_name AS bi_user_name, t.end_time AS end_time, t.start_time AS start_time, t.tc_id AS tc_id FROM t_security_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1166,7 +1166,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.access AS access, t.account_cuid AS account_cuid, t.account_id AS account_id, t.account_name AS account_name, t.account_type AS account_type, t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.differences AS differences, t.end_time AS end_time, t.message AS message, t.run_bi_conn_id AS run_bi_conn_id, t.run_bi_user AS run_bi_user, t.run_status AS run_status, t.start_time AS start_time, t.status AS status, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_security_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT c.access AS access, c.account_cuid AS account_cuid, c.account_id AS account_id, c.account_name AS account_name, c.account_type AS account_type, t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user_name, t.differences AS differences, t.end_time AS end_time, t.message AS message, t.run_bi_conn_id AS run_bi_conn_id, t.run_bi_user AS run_bi_user, t.run_status AS run_status, t.start_time AS start_time, t.status AS status, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_security_tc_run t LEFT JOIN t_security_testcase c ON c.tc_id = t.tc_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1771,7 +1771,7 @@ CREATE OR REPLACE FUNCTION insert_metadata_rules(INOUT v_rule_id integer, v_rule
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_metadata_rule (rule_id, rule_guid, rule_name, description, is_active, is_custom, non_complaint_ex, complaint_ex, estimated_fix_time, created_date, updated_date, rule_type, rule_severity, rule_tag, rule_query, rule_model, rule_bi_tool, rule_bi_obj_type, created_by, updated_by, rule_failure_type) VALUES (COALESCE(NULLIF(v_rule_id,0),nextval(pg_get_serial_sequence('t_metadata_rule','rule_id'))), v_rule_guid::integer, v_rule_name, v_description, v_is_active, v_is_custom, v_non_complaint_ex, v_complaint_ex, v_estimated_fix_time, v_created_date, v_updated_date, v_rule_type, v_rule_severity, v_rule_tag, v_rule_query, v_rule_model, v_rule_bi_tool, v_rule_bi_obj_type, v_created_by, v_updated_by, v_rule_failure_type) RETURNING rule_id INTO v_rule_id;
+  INSERT INTO t_metadata_rule (rule_id, rule_guid, rule_name, description, is_active, is_custom, non_complaint_ex, complaint_ex, estimated_fix_time, created_date, updated_date, rule_type, rule_severity, rule_tag, rule_query, rule_model, rule_bi_tool, rule_bi_obj_type, created_by, updated_by, rule_failure_type) VALUES (COALESCE(NULLIF(v_rule_id,0),nextval(pg_get_serial_sequence('t_metadata_rule','rule_id'))), NULLIF(v_rule_guid,'')::integer, v_rule_name, v_description, v_is_active, v_is_custom, v_non_complaint_ex, v_complaint_ex, v_estimated_fix_time, v_created_date, v_updated_date, v_rule_type, v_rule_severity, v_rule_tag, v_rule_query, v_rule_model, v_rule_bi_tool, v_rule_bi_obj_type, v_created_by, v_updated_by, v_rule_failure_type) RETURNING rule_id INTO v_rule_id;
 END;
 $$;
 -- DDL for Function INSERT_METADATA_VIEWS
@@ -2354,7 +2354,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_metadata_rule SET rule_guid = v_rule_guid::integer, rule_name = v_rule_name, description = v_description, is_active = v_is_active, is_custom = v_is_custom, non_complaint_ex = v_non_complaint_ex, complaint_ex = v_complaint_ex, estimated_fix_time = v_estimated_fix_time, created_date = v_created_date, updated_date = v_updated_date, rule_type = v_rule_type, rule_severity = v_rule_severity, rule_tag = v_rule_tag, rule_query = v_rule_query, rule_model = v_rule_model, rule_bi_tool = v_rule_bi_tool, rule_bi_obj_type = v_rule_bi_obj_type, created_by = v_created_by, updated_by = v_updated_by, rule_failure_type = v_rule_failure_type WHERE rule_id = v_rule_id;
+  UPDATE t_metadata_rule SET rule_guid = NULLIF(v_rule_guid,'')::integer, rule_name = v_rule_name, description = v_description, is_active = v_is_active, is_custom = v_is_custom, non_complaint_ex = v_non_complaint_ex, complaint_ex = v_complaint_ex, estimated_fix_time = v_estimated_fix_time, created_date = v_created_date, updated_date = v_updated_date, rule_type = v_rule_type, rule_severity = v_rule_severity, rule_tag = v_rule_tag, rule_query = v_rule_query, rule_model = v_rule_model, rule_bi_tool = v_rule_bi_tool, rule_bi_obj_type = v_rule_bi_obj_type, created_by = v_created_by, updated_by = v_updated_by, rule_failure_type = v_rule_failure_type WHERE rule_id = v_rule_id;
 END;
 $$;
 -- DDL for Function UPDATE_METADATA_VIEWS
