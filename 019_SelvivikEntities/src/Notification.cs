@@ -18,10 +18,11 @@ namespace Selvivik.Entities
             FailuresOnly,
             SubscriptionType,
             NotificationType,
+            // The same values as SubscriptionType and NotificationType, under the names some plan types set.
             [Description("Subscribed")]
-            Subscribed,
+            Subscribed = SubscriptionType,
             [Description("Unsubscribed")]
-            Unsubscribed
+            Unsubscribed = NotificationType
         };
 
         /// <summary>

@@ -180,20 +180,24 @@ namespace Selvivik.Tests
                     Assert.IsType<byte[]>(row["PARAMETER"]);
                     Assert.Equal("Sales", row["PAGE_PATH"]);
                 }
-                // The Power BI report run history gives the test case id as text, the others as a number.
-                using (var conn = new NpgsqlConnection(db.ConnectionString))
-                using (var insert = new NpgsqlCommand("INSERT INTO t_bytea_data (testplan_type, type, tp_id, tc_id, tp_run_id) VALUES (@plan, @type, 7, 5, 9)", conn))
+                // A Power BI report case run's result and benchmark bytes as the run saves them,
+                // read back through GET_BYTEA_DATA as the run history asks for them: its test case
+                // id as text (the other histories give a number).
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_POWERBI_TC_RUN"))
                 {
-                    conn.Open();
-                    insert.Parameters.AddWithValue("plan", "powerbireporttp");
-                    insert.Parameters.AddWithValue("type", "runhistory");
-                    insert.ExecuteNonQuery();
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TC_ID", 5, "V_TP_RUN_ID", 9, "V_RESULT_DATA", new byte[] { 0, 1, 2 }, "V_BENCHMARK_DATA", new byte[] { 3 },
+                        "V_ONLY_IN_SRC_QUERY", System.Text.Encoding.UTF8.GetBytes("select 1"));
+                    cmd.ExecuteNonQuery();
                 }
                 foreach (var caseId in new object[] { "5", 5 })
                     using (var cmd = Procedure(db.ConnectionString, "GET_BYTEA_DATA"))
                     {
                         Set(cmd, "V_TESTPLAN_TYPE", "powerbireporttp", "V_TYPE", "runhistory", "V_TP_ID", 7, "V_TC_ID", caseId, "V_TP_RUN_ID", 9);
-                        Assert.Equal(7, Fill(cmd).Rows.Cast<DataRow>().Single()["TP_ID"]);
+                        var row = Fill(cmd).Rows.Cast<DataRow>().Single();
+                        Assert.Equal(new byte[] { 0, 1, 2 }, (byte[])row["RESULT_DATA"]);
+                        Assert.Equal(new byte[] { 3 }, (byte[])row["BENCHMARK_DATA"]);
+                        Assert.Equal("select 1", System.Text.Encoding.UTF8.GetString((byte[])row["ONLY_IN_SRC_QUERY"]));
                     }
                 // A report case run's result bytes (UTF-16 text, so with zero bytes) as the report
                 // run saves them, read back as bytes by the report run history.

@@ -1156,7 +1156,7 @@ CREATE TABLE IF NOT EXISTS t_powerbi_tc_run (
   bi_conn_id integer,
   bi_user text,
   run_status integer,
-  result_data text,
+  result_data bytea,
   start_time timestamp,
   end_time timestamp,
   message text,
@@ -1210,6 +1210,8 @@ CREATE TABLE IF NOT EXISTS t_powerbi_tc_run (
   mapping_report text,
   mapping_connectionid integer
 );
+-- The run's result bytes; a repository made with a text column gets a bytea one.
+ALTER TABLE t_powerbi_tc_run ALTER COLUMN result_data TYPE bytea USING result_data::text::bytea;
 -- DDL for Table T_POWERBIVISUAL_RULES_RUN
 CREATE TABLE IF NOT EXISTS t_powerbivisual_rules_run (
   tp_run_id integer,
@@ -1470,7 +1472,7 @@ CREATE TABLE IF NOT EXISTS t_security_tc_run (
   bi_user text,
   run_status integer,
   status integer,
-  result_data text,
+  result_data bytea,
   benchmark_data bytea,
   start_time timestamp,
   end_time timestamp,
@@ -1489,6 +1491,8 @@ CREATE TABLE IF NOT EXISTS t_security_tc_run (
   run_bi_conn_id integer,
   run_bi_user text
 );
+-- The run's result bytes; a repository made with a text column gets a bytea one.
+ALTER TABLE t_security_tc_run ALTER COLUMN result_data TYPE bytea USING result_data::text::bytea;
 -- DDL for Table T_STRESS_TC_RUN
 CREATE TABLE IF NOT EXISTS t_stress_tc_run (
   testplanid integer,
@@ -1751,9 +1755,9 @@ CREATE TABLE IF NOT EXISTS t_dc_tc_run (
   matched_data_query text,
   only_in_src_query text,
   only_in_target_query text,
-  source_data text,
+  source_data bytea,
   source_parameters text,
-  target_data text,
+  target_data bytea,
   target_parameters text,
   target_query text,
   source_markups_data bytea,
@@ -1763,6 +1767,8 @@ CREATE TABLE IF NOT EXISTS t_dc_tc_run (
   source_params_data bytea,
   target_params_data bytea
 );
+-- The run's source and target data bytes; a repository made with text columns gets bytea ones.
+ALTER TABLE t_dc_tc_run ALTER COLUMN source_data TYPE bytea USING source_data::text::bytea, ALTER COLUMN target_data TYPE bytea USING target_data::text::bytea;
 -- DDL for Table T_TESTCASE_RUN
 CREATE TABLE IF NOT EXISTS t_testcase_run (
   tp_run_id integer,
