@@ -174,6 +174,7 @@ namespace Selvivik.Lib
             {
                 Is_BusyModel.SetBusyIndicator(true, "Scheduling " + Schedule_Model.JobName + " ...");
                 JobScheduler.Instance.ScheduleJob(plan, Schedule_Model);
+                LoadAppointments();
             }
             catch (Exception ex)
             {
@@ -200,6 +201,44 @@ namespace Selvivik.Lib
             {
                 TreeData.AppointmentSource.Remove(Appointment);
             }
+        }
+
+        /// <summary>
+        /// Shows the jobs the job store holds in the scheduler view (TreeData.AppointmentSource).
+        /// </summary>
+        public void LoadAppointments()
+        {
+            TreeData.AppointmentSource = JobScheduler.Instance.GetAppointments();
+        }
+
+        /// <summary>
+        /// Puts the schedule of Appointment's job (its expression and next run) into Schedule_Model
+        /// for a change.
+        /// </summary>
+        public void LoadSchedule()
+        {
+            Schedule_Model = new ScheduleModel();
+            if (Appointment != null)
+            {
+                Schedule_Model.JobName = Appointment.JobName;
+                Schedule_Model.Expression = JobScheduler.Instance.GetExpression(Appointment);
+                Schedule_Model.StartDate = Appointment.Start.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Changes the job of Appointment to Schedule_Model's expression (a one-time expression on
+        /// its start date) and shows the store's jobs again. Throws when there is no appointment or
+        /// the store refuses the change, so the caller can tell the user.
+        /// </summary>
+        public void UpdateJob()
+        {
+            if (Appointment == null)
+            {
+                throw new InvalidOperationException("No scheduled job is selected.");
+            }
+            JobScheduler.Instance.UpdateJob(Appointment, Schedule_Model);
+            LoadAppointments();
         }
 
         public virtual Task LoadScheduler()

@@ -1,28 +1,57 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
-using Selvivik.Data;
+using Selvivik.Common.Logging;
 using Selvivik.Lib;
+using Telerik.Windows.Controls;
 
 namespace Selvivik.CommonControls.Views
 {
     /// <summary>
-    /// The Scheduler screen: the scheduled test-plan jobs (TreeModelData.AppointmentSource, kept by
-    /// the job scheduler); Delete Schedule removes the selected one's job.
+    /// The Scheduler screen: the scheduled test-plan jobs the job store holds
+    /// (TreeModelData.AppointmentSource, loaded when the screen opens); the selected one's schedule
+    /// is changed with Change Schedule, and its job removed with Delete Schedule.
     /// </summary>
     public partial class SchedulerView : UserControl
     {
+        private readonly SchedulerViewModelBase viewModel = new SchedulerViewModelBase();
+
         public SchedulerView()
         {
             InitializeComponent();
-            schedulesGrid.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("AppointmentSource") { Source = TreeModelData.Instance });
+            DataContext = viewModel;
+            Loaded += (s, e) => Try(viewModel.LoadAppointments);
+        }
+
+        private void Schedules_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Try(viewModel.LoadSchedule);
+        }
+
+        private void Update_Click(object sender, RoutedEventArgs e)
+        {
+            Try(viewModel.UpdateJob);
         }
 
         private void Delete_Click(object sender, RoutedEventArgs e)
         {
-            CustomAppointment appointment = schedulesGrid.SelectedItem as CustomAppointment;
-            if (appointment != null)
-                new SchedulerViewModelBase(appointment).DeleteJob();
+            Try(viewModel.DeleteJob);
+        }
+
+        /// <summary>
+        /// A failure of the job store (no job selected, an expression it refuses) is logged and told.
+        /// </summary>
+        private static void Try(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                RadWindow.Alert(new DialogParameters { Content = ex.Message, Header = "Alert", Owner = Application.Current.MainWindow });
+            }
         }
     }
 }

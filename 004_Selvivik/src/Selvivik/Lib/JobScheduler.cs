@@ -5,6 +5,7 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Quartz;
 using Quartz.Impl;
+using Quartz.Impl.Matchers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -487,7 +488,8 @@ namespace Selvivik.Lib
             }
             else
             {
-                end_time = (DateTimeOffset)DateTime.SpecifyKind(DateTime.MaxValue, DateTimeKind.Local);
+                // Clamped through UTC as in AddJob: a local DateTime.MaxValue cast throws in zones behind UTC.
+                end_time = (DateTimeOffset)DateTime.SpecifyKind(DateTime.MaxValue.ToUniversalTime().Add(TimeZoneInfo.Local.BaseUtcOffset), DateTimeKind.Local);
             }
 
 
@@ -693,6 +695,58 @@ namespace Selvivik.Lib
                 val = string.Empty;
             }
             return val;
+        }
+
+        /// <summary>
+        /// The jobs the store holds, one appointment each for the scheduler view: the plan's name
+        /// (TestPlanName of the job data) as subject, the job's key, its trigger's next run as start
+        /// and the trigger's end (the next run when it has none). No scheduler gives an empty list.
+        /// </summary>
+        public ObservableCollection<CustomAppointment> GetAppointments()
+        {
+            var appointments = new ObservableCollection<CustomAppointment>();
+            var sched = GetScheduler();
+            if (sched == null)
+            {
+                return appointments;
+            }
+            foreach (JobKey jobKey in sched.GetJobKeys(GroupMatcher<JobKey>.AnyGroup()).GetAwaiter().GetResult().OrderBy(k => k.Group).ThenBy(k => k.Name))
+            {
+                IJobDetail job = sched.GetJobDetail(jobKey).GetAwaiter().GetResult();
+                ITrigger trigger = sched.GetTriggersOfJob(jobKey).GetAwaiter().GetResult().FirstOrDefault();
+                DateTimeOffset? next = trigger == null ? null : trigger.GetNextFireTimeUtc();
+                DateTime start = next.HasValue ? next.Value.LocalDateTime : DateTime.MinValue;
+                appointments.Add(new CustomAppointment
+                {
+                    Subject = job.JobDataMap.GetString("TestPlanName"),
+                    JobName = jobKey.Name,
+                    JobGroup = jobKey.Group,
+                    Start = start,
+                    End = trigger != null && trigger.EndTimeUtc.HasValue ? trigger.EndTimeUtc.Value.LocalDateTime : start
+                });
+            }
+            return appointments;
+        }
+
+        /// <summary>
+        /// The expression the job of the appointment runs by, in the form AddJob and UpdateJob
+        /// read: its cron trigger's expression, or "s m h ? * ? *" of a one-time trigger's time.
+        /// Empty when the job has no trigger or no scheduler can be built.
+        /// </summary>
+        public string GetExpression(CustomAppointment app)
+        {
+            var sched = GetScheduler();
+            ITrigger trigger = sched == null ? null : sched.GetTriggersOfJob(new JobKey(app.JobName, app.JobGroup)).GetAwaiter().GetResult().FirstOrDefault();
+            if (trigger is ICronTrigger)
+            {
+                return ((ICronTrigger)trigger).CronExpressionString;
+            }
+            if (trigger == null)
+            {
+                return string.Empty;
+            }
+            DateTime at = trigger.StartTimeUtc.LocalDateTime;
+            return string.Format("{0} {1} {2} ? * ? *", at.Second, at.Minute, at.Hour);
         }
 
         /// <summary>
