@@ -22,6 +22,8 @@ namespace Selvivik.TestPlans.ViewModel
             set
             {
                 _testPlan = value;
+                // The plan the schedule panel schedules (SchedulerViewModelBase.StartScheduleJob).
+                TestPlan_Details = value;
                 OnPropertyChanged(() => TestPlan);
             }
         }
