@@ -69,7 +69,8 @@ namespace Selvivik.Data
 
         /// <summary>
         /// Reads the BI connections with the given ids (none given: every one the user's groups
-        /// reach) into connection nodes, one per Mapping, holding the connection's users with their
+        /// reach) into connection nodes, one per Mapping (a copy of its first stored row, with that
+        /// row's id), holding the connection's users with their
         /// menus and default folders. With refresh the read connections replace the loaded ones;
         /// without, only connections not loaded yet are added. The tree around them is built by
         /// LoadTreeData or LoadBIConnectionsTreeData.
@@ -82,7 +83,7 @@ namespace Selvivik.Data
 
             List<BIModel> loaded = new List<BIModel>();
             if (!refresh && Collection != null && Collection.Count > 0)
-                loaded = (Collection[0].ModelType == BIModelType.Root ? Collection[0].Children : Collection).ToList();
+                loaded = (Collection[0] == BIConnections ? Collection[0].Children : Collection).ToList();
 
             List<BIModel> connections = new List<BIModel>(loaded);
             List<BIModel> allUsers = refresh || BI_Connections_List == null ? new List<BIModel>() : BI_Connections_List.ToList();
@@ -90,16 +91,12 @@ namespace Selvivik.Data
             {
                 if (loaded.Any(c => c.Mapping == group.Key))
                     continue;
-                BIModel first = group.First();
-                BIModel connection = new BIModel
-                {
-                    Name = first.Name,
-                    Url = first.Url,
-                    Mapping = first.Mapping,
-                    BI_Type = first.BI_Type,
-                    Repository = repository,
-                    ModelType = BIModelType.Connection,
-                };
+                // The connection node is its first stored row (its repository id and settings),
+                // so the actions on a connection (edit, clone, delete) and the lookups by a plan's
+                // connection id find it.
+                BIModel connection = (BIModel)group.First().Clone();
+                connection.Repository = repository;
+                connection.ModelType = BIModelType.Connection;
                 foreach (BIModel user in group)
                 {
                     user.Parent = connection;

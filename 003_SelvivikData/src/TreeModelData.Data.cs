@@ -19,13 +19,15 @@ namespace Selvivik.Data
         /// <summary>
         /// Rebuilds the root "BI Connections" node around the current connection nodes (the root
         /// of an earlier call is unwrapped, not nested) and makes Collection hold just that root.
+        /// The root is a Connection node: the connection actions act on nodes below one.
         /// </summary>
         private void LoadConnectionTree(Repository repository)
         {
+            BIModel previous = BIConnections;
             BIConnections = new BIModel()
             {
                 Name = " BI Connections",
-                ModelType = BIModelType.Root,
+                ModelType = BIModelType.Connection,
                 Repository = repository,
                 Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png",
             };
@@ -33,7 +35,7 @@ namespace Selvivik.Data
             if (Collection != null && Collection.Count > 0)
             {
                 BIModelCollection current = Collection;
-                BIConnections.Children = new BIModelCollection((current[0].ModelType == BIModelType.Root ? current[0].Children : current).ToList());
+                BIConnections.Children = new BIModelCollection((current[0] == previous ? current[0].Children : current).ToList());
             }
 
             BIConnections.ContextMenuCollection = GetMenuItems(BIConnections);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text;
+using Newtonsoft.Json;
 
 namespace Selvivik.Entities
 {
@@ -37,21 +39,28 @@ namespace Selvivik.Entities
 
         public byte[] Users_List { get; set; }
 
+        /// <summary>The users, read from Users_List the first time when the model was stored.</summary>
         public ObservableCollection<UserandRoles> UsersList
         {
-            get { return _usersList ?? (_usersList = new ObservableCollection<UserandRoles>()); }
+            get { return _usersList ?? (_usersList = Read<UserandRoles>(Users_List)); }
             set { _usersList = value; }
         }
 
+        /// <summary>The roles, read from Roles_List the first time when the model was stored.</summary>
         public ObservableCollection<Roles> Roles
         {
-            get { return _roles ?? (_roles = new ObservableCollection<Roles>()); }
+            get { return _roles ?? (_roles = Read<Roles>(Roles_List)); }
             set { _roles = value; }
         }
 
         /// <summary>
         /// The users' names, comma separated; empty when no user is given.
         /// </summary>
+        private static ObservableCollection<T> Read<T>(byte[] json)
+        {
+            return (json == null || json.Length == 0 ? null : JsonConvert.DeserializeObject<ObservableCollection<T>>(Encoding.UTF8.GetString(json))) ?? new ObservableCollection<T>();
+        }
+
         public string UserListString
         {
             get { return string.Join(",", UsersList.Where(u => u != null && !string.IsNullOrEmpty(u.UserName)).Select(u => u.UserName)); }

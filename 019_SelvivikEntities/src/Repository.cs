@@ -26,8 +26,8 @@ namespace Selvivik.Entities
         private int _port;
         private string _database;
         private string _databaseName;
-        private string _sid;
-        private string _serviceName;
+        private string _sid = string.Empty;
+        private string _serviceName = string.Empty;
         private bool _sidIsSelected = true;
         private bool _serviceIsSelected;
         private OracleDriverType _oracleDriverType = OracleDriverType.Direct;

@@ -86,6 +86,23 @@ namespace Telerik.Windows.Controls
             SelectedItems.Clear();
             SelectedIndex = -1;
         }
+
+        /// <summary>With multiple selection, the chosen items' texts (DisplayMemberPath) joined by ", ", as the box shows them.</summary>
+        public new object SelectionBoxItem
+        {
+            get
+            {
+                if (!AllowMultipleSelection)
+                    return base.SelectionBoxItem;
+                var texts = new System.Collections.Generic.List<string>();
+                foreach (object item in SelectedItems)
+                {
+                    var property = item == null || string.IsNullOrEmpty(DisplayMemberPath) ? null : item.GetType().GetProperty(DisplayMemberPath);
+                    texts.Add(Convert.ToString(property != null ? property.GetValue(item) : item));
+                }
+                return string.Join(", ", texts);
+            }
+        }
     }
 
     public class RadComboBoxItem : ComboBoxItem

@@ -10,11 +10,21 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 
 namespace Selvivik.Controls.ViewModel
 {
     public partial class BIConnectionViewModel_New
     {
+        /// <summary>
+        /// Saves the connection (SaveConnection): tested first when not yet valid, then stored as
+        /// new or updated.
+        /// </summary>
+        public DelegateCommand SaveConnectionCommand
+        {
+            get { return _saveConnectionCommand ?? (_saveConnectionCommand = new DelegateCommand(SaveConnection)); }
+        }
+
         /// <summary>
         /// A credentials or sign-on page was shown: its bindings read the connection afresh.
         /// </summary>
@@ -108,12 +118,17 @@ namespace Selvivik.Controls.ViewModel
                         break;
                     case BISoftware.BI_PUBLISHER: sessionId = BIPublisherServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.MICROSTRATEGY: sessionId = MicroStrategyServiceContext.Instance.CreateSessionId(BIConnection); break;
+                    case BISoftware.POWER_BI:
+                        message = PowerBIServiceContext.Instance.Get_Token(BIConnection).Result;
+                        if (string.IsNullOrEmpty(message))
+                            sessionId = BIConnection.AccessToken;
+                        break;
                     default: message = "This connection type cannot be tested here."; break;
                 }
             }
             catch (Exception ex)
             {
-                message = ex.Message;
+                message = ex.GetBaseException().Message;
                 Logger4Net.WriteException(ex);
             }
             IsConnectionValid = !string.IsNullOrEmpty(sessionId);
@@ -126,9 +141,14 @@ namespace Selvivik.Controls.ViewModel
                 ApiErrorMessage = new MessageModel { Content = string.IsNullOrEmpty(message) ? "Connection failed." : message, Type = MESSAGETYPE.ERROR };
         }
 
-        /// <summary>Stores the new connection (it gets its Id) and its mappings to the selected groups.</summary>
+        /// <summary>
+        /// Stores the new connection (it gets its Id) and its mappings to the selected groups; a
+        /// new connection is its own mapping, a new user keeps its connection's.
+        /// </summary>
         private void SaveNewModel()
         {
+            if (string.IsNullOrEmpty(BIConnection.Mapping))
+                BIConnection.Mapping = BIConnection.Name;
             DBManager.SaveConnetionMappings(BIConnection, GroupsCollection.Where(g => g.IsSelected).ToList());
             DBManager.CreateBIConnection(BIConnection);
         }
@@ -139,21 +159,13 @@ namespace Selvivik.Controls.ViewModel
         }
 
         /// <summary>
-        /// The saved connection is shown in the connections tree with its menu; a new one is added
-        /// below the BI Connections folder and to the connections the BI services work with.
+        /// The connections tree is read again from the repository, so it shows the saved
+        /// connection (new or changed) as stored.
         /// </summary>
         private void RefreshBIConnectionModels()
         {
-            ApplicationDispatcher.Instance.Dispatch(() =>
-            {
-                BIConnection.ContextMenuCollection = TreeModelData.Instance.GetMenuItems(BIConnection);
-                BIModel root = TreeModelData.Instance.BIConnections;
-                if (root != null && !root.Children.Any(c => c.Id == BIConnection.Id))
-                {
-                    TreeModelData.Instance.AddToBICollection(BIConnection);
-                    root.Children.Add(BIConnection);
-                }
-            });
+            TreeModelData.Instance.LoadBiConnections(TreeModelData.Instance.SelectedRepository, true);
+            TreeModelData.Instance.LoadBIConnectionsTreeData(TreeModelData.Instance.SelectedRepository);
         }
         /// <summary>
         /// Opens a connection to the usage-tracking database; a failure is alerted by the test

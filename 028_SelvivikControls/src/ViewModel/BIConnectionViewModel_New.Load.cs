@@ -1,3 +1,5 @@
+using System.Linq;
+using Selvivik.Data;
 using Selvivik.Entities;
 
 namespace Selvivik.Controls.ViewModel
@@ -49,9 +51,24 @@ namespace Selvivik.Controls.ViewModel
         {
             // The wizard edits its own copy; the connection it was opened with keeps its values
             // (and gives a new connection its repository).
+            if (model.Repository == null)
+                model.Repository = TreeModelData.Instance.SelectedRepository;
             ParentBIConnection = model;
             BIConnection = (BIModel)model.Clone();
+            IsConnectionValid = false;
+            ApiErrorMessage = new MessageModel();
+            // A new user of a connection is a new stored row under the connection's name and
+            // mapping, with its own credentials.
+            if (Current_Parameters != null && Current_Parameters.Text == "BI_New_User_Connection")
+            {
+                BIConnection.Id = 0;
+                BIConnection.UserName = string.Empty;
+                BIConnection.Password = string.Empty;
+                ModelType = BIModelType.User;
+            }
             Repository = model.Repository;
+            // The groups the connection is shared with, chosen among the login's groups.
+            GroupsCollection = new AccessGroupsModelCollection((TreeModelData.Instance.LoginCredentials.AccessGroups ?? new AccessGroupsModelCollection()).ToList());
             LoadWizardSteps();
         }
     }

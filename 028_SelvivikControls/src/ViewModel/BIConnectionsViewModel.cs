@@ -296,9 +296,8 @@ namespace Selvivik.Controls.ViewModel
                     Conn.Name = String.Format(Conn.Name + "_{0}", random);
                 }
 
-                // These labels use spaces ("BUSINESS OBJECTS", "POWER BI"), while
-                // FillSupportedBiTools matches underscored names. A name that matches no case
-                // keeps the software type copied from the cloned root.
+                // The labels are the tool names FillSupportedBiTools gives the buttons. A name
+                // that matches no case keeps the software type copied from the cloned root.
                 switch (obj.ToString().ToUpper())
                 {
                     case "OBIEE":
@@ -307,7 +306,7 @@ namespace Selvivik.Controls.ViewModel
                     case "TABLEAU":
                         Conn.BI_Type.softwareType = BISoftware.TABLEAU;
                         break;
-                    case "BUSINESS OBJECTS":
+                    case "BUSINESS_OBJECTS":
                         Conn.BI_Type.softwareType = BISoftware.BUSINESS_OBJECTS;
                         break;
                     case "COGNOS":
@@ -316,10 +315,10 @@ namespace Selvivik.Controls.ViewModel
                     case "MICROSTRATEGY":
                         Conn.BI_Type.softwareType = BISoftware.MICROSTRATEGY;
                         break;
-                    case "BI PUBLISHER":
+                    case "BI_PUBLISHER":
                         Conn.BI_Type.softwareType = BISoftware.BI_PUBLISHER;
                         break;
-                    case "POWER BI":
+                    case "POWER_BI":
                         Conn.BI_Type.softwareType = BISoftware.POWER_BI;
                         break;
                 }

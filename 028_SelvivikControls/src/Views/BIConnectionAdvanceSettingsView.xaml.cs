@@ -26,16 +26,19 @@ namespace Selvivik.Controls.Views
 
         private void Test_Click(object sender, RoutedEventArgs e)
         {
-           
+            ((BIConnectionViewModel_New)DataContext).TestApiCommand.Execute("");
         }
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            
+            ((BIConnectionViewModel_New)DataContext).SaveConnectionCommand.Execute("");
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)
         {
-            
+            // The settings are shown in the connection page's expander, which Close folds.
+            Expander expander = this.Parent as Expander;
+            if (expander != null)
+                expander.IsExpanded = false;
         }
     }
 }

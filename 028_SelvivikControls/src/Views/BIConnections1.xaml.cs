@@ -26,12 +26,18 @@ namespace Selvivik.Controls.Views
             DataSource = new BIConnectionsViewModel();
         }
 
-        /// <summary>The step's parameters are the view model's selected item.</summary>
+        /// <summary>
+        /// The step's parameters are the view model's selected item; the grid reads the tree's
+        /// connections again, as a save elsewhere may have read the tree anew.
+        /// </summary>
         public void SetCurrentStep(ProgressBarItem step)
         {
             var viewModel = DataSource as BIConnectionsViewModel;
             if (viewModel != null)
+            {
                 viewModel.SelectedItem = step;
+                viewModel.BICollection = viewModel.BICollection;
+            }
         }
     }
 }

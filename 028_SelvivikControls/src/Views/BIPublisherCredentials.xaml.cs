@@ -16,5 +16,10 @@ namespace Selvivik.Controls.Views
         {
             this.InitializeComponent();
         }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((BIConnectionViewModel_New)DataContext).BIConnection.Password = ((PasswordBox)sender).Password;
+        }
     }
 }

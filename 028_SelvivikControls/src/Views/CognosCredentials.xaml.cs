@@ -29,5 +29,10 @@ namespace Selvivik.Controls.Views
                 BIConnectionViewModel_New _viewModel = (BIConnectionViewModel_New)this.DataContext;
             }
         }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((BIConnectionViewModel_New)DataContext).BIConnection.Password = ((PasswordBox)sender).Password;
+        }
     }
 }

@@ -67,6 +67,11 @@ namespace Selvivik.Controls.Views
             ViewModel.DBConnection.Service_IsSelected = false;
         }
 
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((DB_New_ConnViewModel)DataContext).DBConnection.Password = ((PasswordBox)sender).Password;
+        }
+
         private void databaselist_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             DB_New_ConnViewModel ViewModel = (DB_New_ConnViewModel)this.DataContext;

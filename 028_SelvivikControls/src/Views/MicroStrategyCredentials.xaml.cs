@@ -34,5 +34,10 @@ namespace Selvivik.Controls.Views
                 
             }
         }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((BIConnectionViewModel_New)DataContext).BIConnection.Password = ((PasswordBox)sender).Password;
+        }
     }
 }
