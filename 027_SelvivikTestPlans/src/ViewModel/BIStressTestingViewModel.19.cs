@@ -543,7 +543,7 @@ namespace Selvivik.TestPlans.ViewModel
           OnPropertyChanged(() => StressDataCollection);
           // The report settings are saved only after a successful import with at least one entry.
           // An empty result shows the failure message instead.
-          await System.Threading.Tasks.Task.Run(() => ExportAllReportConfigurations());
+          await System.Threading.Tasks.Task.Run(() => SaveDashboards());
         }
         else
         {

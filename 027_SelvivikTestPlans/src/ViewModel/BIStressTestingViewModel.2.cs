@@ -34,6 +34,84 @@ namespace Selvivik.TestPlans.ViewModel
 {
     public partial class BIStressTestingViewModel : SchedulerViewModelBase
     {
+        private void InitializeData()
+        {
+            EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
+            EventsHandler.OnChanged += EventsHandler_OnChanged;
+            EventsHandler.OnInitalize += EventsHandler_OnInitalize;
+            EventsHandler.OnParametersSave += EventsHandler_OnParametersSave;
+            EventsHandler.OnReplaceGridTextChanged += EventsHandler_OnReplaceGridTextChanged;
+            EventsHandler.OnRefreshParameters += EventsHandler_OnRefreshParameters;
+            EventsHandler.OnDescriptionSave += EventsHandler_OnDescriptionSave;
+            EventsHandler.OnAddTestCase += EventsHandler_OnAddTestCase;
+            EventsHandler.OnRemoveTestCase += EventsHandler_OnRemoveTestCase;
+            EventsHandler.OnSearchTestCase += EventsHandler_OnSearchTestCase;
+            EventsHandler.OnImportTestCase += EventsHandler_OnImportTestCase;
+            EventsHandler.OnExportTestCase += EventsHandler_OnExportTestCase;
+            EventsHandler.OnStopTestRun += EventsHandler_OnStopTestRun;
+            EventsHandler.OnSendEmail += EventsHandler_OnSendEmail;
+            SelectedProgressItem = TestPlanSteps.FirstOrDefault();
+            int timervalue = 0;
+            // A missing or non-numeric "RunDataSaveTimer" leaves timervalue at 0. The setting is
+            // in seconds, so 30 gives a 30000 ms interval for the run-data save timer.
+            // System.Timers.Timer only accepts an interval greater than zero.
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out timervalue);
+            timer = new System.Timers.Timer(timervalue * 1000);
+            int refreshtimervalue = 0;
+            // "StressDataRefreshTimer" is read the same way, in seconds. For example, 5 gives a
+            // 5000 ms refresh interval.
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["StressDataRefreshTimer"], out refreshtimervalue);
+            refreshtimer = new System.Timers.Timer(refreshtimervalue * 1000);
+            timer.Elapsed += OnTimer;
+            refreshtimer.Elapsed += OnRefreshTimer;
+            // Enum.GetValues returns the members in ascending order of their underlying values, so
+            // each member's position below is stable.
+            eRunArray = Enum.GetValues(typeof(eRun)).OfType<eRun>();
+            eRunStatusArray = Enum.GetValues(typeof(eRunStatus)).OfType<eRunStatus>();
+            // Run states take their brushes from coloritems by position: the first eRun member
+            // gets coloritems[0], the next gets coloritems[1], and so on. coloritems must hold at
+            // least as many entries as eRun has members.
+            int i = 0;
+            foreach (var item in eRunArray)
+            {
+                var brush = new SolidColorBrush(HexToColor.GetColorFromHexString(coloritems[i]));
+                colors.Add(item, brush);
+                i++;
+            }
+            // Status brushes also start again at coloritems[0], so the n-th eRunStatus member
+            // shares a colour with the n-th eRun member. coloritems must also cover every
+            // eRunStatus member.
+            int j = 0;
+            colorsStatus = new Dictionary<eRunStatus, SolidColorBrush>();
+            foreach (var item in eRunStatusArray)
+            {
+                var brush = new SolidColorBrush(HexToColor.GetColorFromHexString(coloritems[j]));
+                colorsStatus.Add(item, brush);
+                j++;
+            }
+            EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+                // The menu tree has one "Home" root with four children. Their order in the
+                // collection below is the order the menu shows.
+                Root = new STMenuItem();
+                Root.Header = "Home";
+                Root.Children = new ObservableCollection<STMenuItem>();
+
+                STMenuItem runitem = new STMenuItem();
+                runitem.Header = "Run";
+
+                STMenuItem runHistroryItem = new STMenuItem();
+                runHistroryItem.Header = "Run History";
+
+                STMenuItem editor = new STMenuItem();
+                editor.Header = "Properties";
+
+                STMenuItem statistics = new STMenuItem();
+                statistics.Header = "Statistics";
+                // Children is replaced just below, so this Clear only affects the collection
+                // created a few lines above.
+                Root.Children.Clear();
+                Root.Children = new ObservableCollection<STMenuItem>() { runitem , runHistroryItem, editor, statistics };
+        }
 
         public Telerik.Windows.Controls.DelegateCommand SendEmailCommand
         {
@@ -403,30 +481,76 @@ namespace Selvivik.TestPlans.ViewModel
             return;
         }
 
-
-
-        #endregion
-
-
-
         /// <summary>
-        /// Parameters_Collection must wrap an ObservableCollection&lt;PageParameters&gt; for this
-        /// cast to succeed.
+        /// Reacts only to BIModel change events whose name matches this plan, ignoring case.
         /// </summary>
-        private void AddAdditionalParameterAction(object obj)
+        private async void EventsHandler_OnChanged(object sender, CommonEventArgs e)
         {
-            var Parameters_Collection_list = Parameters_Collection;
-            var Param_Collection = (ObservableCollection<PageParameters>)Parameters_Collection_list.SourceCollection;
-            foreach (var item in Param_Collection)
+            try
             {
-                // Each parameter name is upper-cased before the comparison but obj is not, so obj
-                // must already be in upper case to match.
-                if (item.Parameter_Name.ToUpper() == obj.ToString())
+                if (e.TypeId == EventArgType.BIModel)
                 {
-                    item.Selected_Cognos_PromptValueType.Id = 1;
+                    if (string.IsNullOrEmpty(e.Name))
+                        return;
+                    if (!TestPlan.Name.Equals(e.Name, StringComparison.InvariantCultureIgnoreCase))
+                        return;
+                    if (e.Data != null && e.Data is BIModel)
+                    {
+                        // Dashboards are loaded only while step 2 is the selected progress step;
+                        // every other step ignores the change.
+                        if (SelectedProgressItem.Id != 1)
+                        {
+                            if (SelectedProgressItem.Id == 2)
+                            {
+                                Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                                Task_Canceller = new System.Threading.CancellationTokenSource();
+                                var model = (BIModel)e.Data;
+                                // A model whose Mapping differs from the current one is not
+                                // loaded. The user is told through an alert raised on the UI
+                                // dispatcher, and the same message is logged.
+                                if (BIModel.Mapping != model.Mapping)
+                                {
+                                    ApplicationDispatcher.Instance.Dispatch(() =>
+                                    {
+                                        RadWindow.Alert(new DialogParameters
+                                        {
+                                            Content = new TextBlock { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026") + " " + BIModel.Mapping },
+                                            Header = "Alert",
+                                            Owner = Application.Current.MainWindow
+                                        });
+                                        Logger4Net.Write(Common.Logging.LogLevel.Info, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV026").ToString() + " " + BIModel.Mapping);
+                                    });
+                                }
+                                else
+                                {
+                                Task_Canceller = new System.Threading.CancellationTokenSource();
+                                StressDataCollection = await LoadDashboards(model);
+
+                            }
+
+                            }
+                        }
+                    }
+
+                }
+                else
+                {
+                    // Events of any other type just clear the busy indicator.
+                    Is_BusyModel.SetBusyIndicator(false);
                 }
             }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                // The busy indicator is cleared once the dashboards are loaded, or at once when
+                // the change is not loaded.
+                Is_BusyModel.SetBusyIndicator(false);
+            }
         }
+        #endregion
         public ObservableCollection<Parameter_Collection_Values> Param_Collection
         {
             // The collection is created on first read, so reads never return null.

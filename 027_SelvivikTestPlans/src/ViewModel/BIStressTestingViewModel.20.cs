@@ -12,6 +12,7 @@ using Selvivik.TestPlans.Views;
 using Selvivik.CommonControls;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
+using Selvivik.Common.Behaviors;
 using System.Runtime.CompilerServices;
 
 
@@ -78,6 +79,38 @@ namespace Selvivik.TestPlans.ViewModel
         }
         #region ExportReport
 
+        private async void ExportDashboard(object param)
+        {
+            // blnChecked is a string, so selection is matched against "True" ignoring case; any
+            // other value counts as not selected.
+            var selectedModels = StressDataCollection.Where(model => string.Equals(model.blnChecked, bool.TrueString, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (selectedModels.Count == 0)
+                return;
+
+            DialogHandler.ShowDeleteConfirmation(Application.Current.MainWindow, "Export Confirmation!", $"You are about to export {selectedModels.Count} item(s)?", async (result) =>
+            {
+                if (result)
+                {
+                    // Each item is cloned for export, but BIModel is set back to the original
+                    // instance, so the clones share it with the live models.
+                    var temp_collection = new StressModelCollection();
+                    foreach (var item in selectedModels)
+                    {
+                        var temp_item = ModelSerializer.Clone(item);
+                        temp_item.BIModel = item.BIModel;
+                        temp_collection.Add(temp_item);
+                    }
+                    Is_BusyModel.SetBusyIndicator(true,"Exporting");
+                    // The save is queued to the dispatcher from a worker thread and awaited, so
+                    // the busy indicator is cleared only after SaveDashboardCollection returns.
+                    await Task.Run(() =>
+                    {
+                        ApplicationDispatcher.Instance.InvokeAsync(new Action(() => SaveDashboardCollection(temp_collection.ToList()))).Wait();
+                    });
+                    Is_BusyModel.SetBusyIndicator(false);
+                }
+            });
+        }
         #endregion ExportReport
     }
 }

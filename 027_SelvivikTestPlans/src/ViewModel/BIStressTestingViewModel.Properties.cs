@@ -6,6 +6,7 @@ using System.Linq;
 using System.Diagnostics;
 using System.Threading;
 using System.Timers;
+using System.Threading.Tasks;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
@@ -28,7 +29,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// The chart palette; run states and statuses take their brushes from it by position.
         /// </summary>
-        private readonly string[] coloritems = { "#FF8EBC00", "#FF25A0DA", "#FFEB7A2A", "#FFD8E404", "#FF309B46", "#FF16ABA9", "#FFF3AB9D", "#FFC3AB9D", "#FF13FB9D", "#FF93FB9D", "#FF93FB9D", "#FF478926" };
+        private readonly string[] coloritems = { "#FF8EBC00", "#FF25A0DA", "#FFEB7A2A", "#FFD8E404", "#FF309B46", "#FF16ABA9", "#FFF3AB9D", "#FFC3AB9D", "#FF13FB9D", "#FF93FB9D", "#FF93FB9D", "#FF478926", "#FFE02D2D", "#FF8B5FBF", "#FFB0B0B0" };
         private Dictionary<eRun, SolidColorBrush> colors = new Dictionary<eRun, SolidColorBrush>();
         private Dictionary<eRunStatus, SolidColorBrush> colorsStatus;
 
@@ -551,6 +552,16 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        /// <summary>
+        /// Adds the dashboards of the plan's connection.
+        /// </summary>
+        private void EventsHandler_OnAddTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(() => AddButtonFunction(BIModel));
+            }
+        }
 
         /// <summary>
         /// Removes the checked dashboards, off the UI thread: the removal dispatches its own UI work.
@@ -563,8 +574,29 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        private void EventsHandler_OnSearchTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(Search_Tableau);
+            }
+        }
 
+        private void EventsHandler_OnImportTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(Import_URLsFromText);
+            }
+        }
 
+        private void EventsHandler_OnExportTestCase(object sender, CommonEventArgs e)
+        {
+            if (IsThisPlanInSelectedTab(e))
+            {
+                ApplicationDispatcher.Instance.Dispatch(() => ExportDashboard(null));
+            }
+        }
 
         /// <summary>
         /// A dashboard's description or a run result's disposition edited for this plan.
@@ -604,17 +636,76 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// A parameter dialog's refresh for one of this plan's dashboards: the dialog's values are
+        /// stored on the dashboard as they are on save.
+        /// </summary>
+        private void EventsHandler_OnRefreshParameters(object sender, CommonEventArgs e) => EventsHandler_OnParametersSave(sender, e);
+
+        /// <summary>
+        /// The plan's steps in order (properties, dashboards, run, run history, statistics), then the
+        /// plan's event handling, timers and chart colours.
+        /// </summary>
+        public BIStressTestingViewModel()
+        {
+            AddStep(1, "Properties", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV192").ToString(), new Views.StartView());
+            AddStep(2, "Home", "Home", new Views.RunConfigView());
+            AddStep(3, "Run", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV194").ToString(), new Views.RunView());
+            AddStep(4, "Run History", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV252").ToString(), new Views.RunHistoryView());
+            AddStep(5, "Statistics", "Statistics", new Views.StressRunReportView());
+            InitializeData();
+        }
+
+        /// <summary>
+        /// The check before dashboards are saved or run: the plan's connection signs in (the
+        /// dashboard browser's own models are marked changed); a failed sign-in or a stopped task
+        /// ends the caller's step with an exception.
+        /// </summary>
+        private async Task Verify(List<StressModel> models, bool frombrowser)
+        {
+            Task_Canceller?.Token.ThrowIfCancellationRequested();
+            Is_BusyModel.SetBusyIndicator(true, "Verifying ...");
+            if (!await CheckBIUserSession())
+            {
+                throw new InvalidOperationException("The connection could not sign in to " + BIModel.Name + ".");
+            }
+            models.ForEach(m => m.IsDirty = m.IsDirty || frombrowser);
+        }
+
+        private void AddStep(int id, string tag, string text, UserControl control)
+        {
+            TestPlanSteps.Add(new ProgressBarItem
+            {
+                Id = id,
+                Tab_id = id - 1,
+                IsEnabled = true,
+                IsSelected = id == 1,
+                Tag = tag,
+                Text = text,
+                Control = control,
+                Back = id == 1 ? Visibility.Collapsed : Visibility.Visible,
+                Next = id == 5 ? Visibility.Collapsed : Visibility.Visible,
+                Progress = id * 20
+            });
+        }
+
+        /// <summary>
         /// Undoes InitializeData when the plan closes: the plan's events are no longer handled and
         /// the timers are stopped.
         /// </summary>
         private void UnInitializeData()
         {
             EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            EventsHandler.OnChanged -= EventsHandler_OnChanged;
             EventsHandler.OnInitalize -= EventsHandler_OnInitalize;
             EventsHandler.OnParametersSave -= EventsHandler_OnParametersSave;
             EventsHandler.OnReplaceGridTextChanged -= EventsHandler_OnReplaceGridTextChanged;
+            EventsHandler.OnRefreshParameters -= EventsHandler_OnRefreshParameters;
             EventsHandler.OnDescriptionSave -= EventsHandler_OnDescriptionSave;
+            EventsHandler.OnAddTestCase -= EventsHandler_OnAddTestCase;
             EventsHandler.OnRemoveTestCase -= EventsHandler_OnRemoveTestCase;
+            EventsHandler.OnSearchTestCase -= EventsHandler_OnSearchTestCase;
+            EventsHandler.OnImportTestCase -= EventsHandler_OnImportTestCase;
+            EventsHandler.OnExportTestCase -= EventsHandler_OnExportTestCase;
             EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
             EventsHandler.OnSendEmail -= EventsHandler_OnSendEmail;
             EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
@@ -631,8 +722,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Moves the menu to the node named by the event's tag ("Home" is the root) when the event
-        /// is for this plan.
+        /// Moves the menu to the node named by the event's tag ("Home" is the root), and the plan to
+        /// the step of that name, when the event is for this plan.
         /// </summary>
         private void EventsHandler_OnMenuSelectionChanged(object sender, CommonEventArgs e)
         {
@@ -647,6 +738,7 @@ namespace Selvivik.TestPlans.ViewModel
                 SelectedDCITEM = string.Equals(tag, Root.Header, StringComparison.OrdinalIgnoreCase)
                     ? Root
                     : Root.Children.Where(r => string.Equals(r.Header, tag, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                SelectedProgressItem = TestPlanSteps.Where(s => string.Equals(s.Tag, tag, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? SelectedProgressItem;
             });
         }
 
