@@ -30,7 +30,8 @@ namespace Selvivik.TestPlans
 
         /// <summary>
         /// The argument must be a TestSuite, or the cast throws. Its saved connection is matched by
-        /// id among the listed ones; when it is no longer listed the first one is used.
+        /// id among the listed ones; when it is no longer listed the first one is used. The suite's
+        /// rules, tests and content objects are read from the repository.
         /// </summary>
         public object GetTestPlan(object testPlan)
         {
@@ -41,6 +42,7 @@ namespace Selvivik.TestPlans
             viewModel.Test_Suite = suite;
             if (saved != null)
                 viewModel.BIModel = viewModel.BICollection.Where(m => m.Id == saved.Id).FirstOrDefault() ?? viewModel.BICollection.FirstOrDefault();
+            viewModel.LoadTestSuite();
             view.DataContext = viewModel;
             return view;
         }

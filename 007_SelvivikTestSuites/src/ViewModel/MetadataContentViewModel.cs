@@ -1,5 +1,7 @@
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Selvivik.TestSuites.Data;
+using System.Linq;
 
 namespace Selvivik.TestSuites.ViewModel
 {
@@ -27,12 +29,36 @@ namespace Selvivik.TestSuites.ViewModel
             set { _currentStep = value; OnPropertyChanged(() => CurrentStep); }
         }
 
+        /// <summary>
+        /// Loads a saved suite's metadata content from the repository: the latest snapshot of each
+        /// suite object, checked when the object is active in the suite.
+        /// </summary>
+        public static void LoadMetadataContent(TestSuite suite)
+        {
+            if (suite.Id == 0 || suite.BIModel == null)
+                return;
+            TestSuiteMetadataCollection loaded = DBHelper.LoadTestSuiteMetadata(suite, suite.BIModel);
+            suite.Ts_Metadata_Collection = new TestSuiteMetadataCollection(loaded.GroupBy(m => m.ts_obj_Id).Select(g => g.OrderBy(m => m.ts_run_id).Last()));
+            foreach (TestSuiteMetadata item in suite.Ts_Metadata_Collection)
+            {
+                TestSuiteObjects obj = suite.Ts_Obj_collection.FirstOrDefault(o => o.ts_obj_Id == item.ts_obj_Id);
+                item.Active_flag = obj != null && obj.Active_flag;
+            }
+        }
+
+        /// <summary>
+        /// Shows the suite's metadata content, read when the suite was opened.
+        /// </summary>
         public void OnViewModelLoaded()
         {
+            TestSuite suite = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestSuite;
+            if (suite != null)
+                MetadataColumns = suite.Ts_Metadata_Collection;
         }
 
         public void RefreshModelLoaded()
         {
+            OnViewModelLoaded();
         }
 
         public void DisposeViewModel()

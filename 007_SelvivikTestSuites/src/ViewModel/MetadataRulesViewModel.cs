@@ -1,5 +1,7 @@
+using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using System.Linq;
 
 namespace Selvivik.TestSuites.ViewModel
 {
@@ -41,12 +43,23 @@ namespace Selvivik.TestSuites.ViewModel
             set { _currentStep = value; OnPropertyChanged(() => CurrentStep); }
         }
 
+        /// <summary>
+        /// Shows the suite's rules and, to add, the repository's rules that the suite does not hold
+        /// (compared by name, as the drag and drop does).
+        /// </summary>
         public void OnViewModelLoaded()
         {
+            TestSuite suite = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestSuite;
+            if (suite == null)
+                return;
+            Test_Suite = suite;
+            RuleItemCollection rules = DBManager.LoadAllRules(TreeModelData.Instance.SelectedRepository);
+            Rules_Collection = new RuleItemCollection(rules.Where(r => !suite.Ts_Rules_Collection.Any(s => s.Name.Trim().ToUpper() == r.Name.Trim().ToUpper())));
         }
 
         public void RefreshModelLoaded()
         {
+            OnViewModelLoaded();
         }
 
         public void DisposeViewModel()

@@ -1,13 +1,18 @@
 #region Using Directives
 
+using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Selvivik.TestSuites.Data;
+using Selvivik.TestSuites.Views;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows.Controls;
 #endregion
 
 namespace Selvivik.TestSuites.ViewModel
@@ -99,6 +104,10 @@ namespace Selvivik.TestSuites.ViewModel
                     );
                     _TSSteps.Add(new ProgressBarItem() { Id = 5, Text = "Results", Progress = 100, TPType = TPType.TestSuite }
                     );
+                    _TSSteps.Add(new ProgressBarItem() { Id = 6, Text = "Dashboard", Progress = 100, TPType = TPType.TestSuite });
+                    UserControl[] views = { new ModifyTestSuite(), new MetadataContent(), new MetadataRules(), new MetadataTests(), new TestSuiteResults(), new TestSuiteDashboard() };
+                    for (int i = 0; i < views.Length; i++)
+                        _TSSteps[i].Control = views[i];
                 }
 
 
@@ -155,6 +164,7 @@ namespace Selvivik.TestSuites.ViewModel
             if (CurrentStep != null)
             {
                 CurrentStep.Parameters = TSPrameters;
+                LoadStepView(CurrentStep);
             }
         }
 
@@ -207,5 +217,146 @@ namespace Selvivik.TestSuites.ViewModel
         {
            
         }
+
+        #region Suite content
+
+        private readonly HashSet<ProgressBarItem> _loadedSteps = new HashSet<ProgressBarItem>();
+
+        /// <summary>
+        /// Shows a step's view with the suite in the shared parameters: the first time the view gets
+        /// its own view model and loads it, later visits refresh it.
+        /// </summary>
+        private void LoadStepView(ProgressBarItem step)
+        {
+            IView view = step.Control as IView;
+            if (view == null)
+                return;
+            TSPrameters.SetParameterValue(ConstantNames.TestPlan, Test_Suite);
+            bool first = _loadedSteps.Add(step);
+            if (first)
+                view.InitializeViewSource();
+            view.SetCurrentStep(step);
+            if (first)
+                view.DataSource.OnViewModelLoaded();
+            else
+                view.DataSource.RefreshModelLoaded();
+        }
+
+        private TestSuiteCollection _testSuite_Collection;
+
+        /// <summary>
+        /// The saved suites of the repository, to open one in its own tab.
+        /// </summary>
+        public TestSuiteCollection TestSuite_Collection
+        {
+            get { if (_testSuite_Collection == null) _testSuite_Collection = DBManager.LoadAllTestSuites(TreeModelData.Instance.SelectedRepository); return _testSuite_Collection; }
+            set { _testSuite_Collection = value; OnPropertyChanged(() => TestSuite_Collection); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand<object> _openTestSuiteCommand;
+
+        /// <summary>
+        /// Opens the chosen saved suite in a tab of its own, as the work area opens a suite.
+        /// </summary>
+        public Selvivik.Common.Command.DelegateCommand<object> OpenTestSuiteCommand
+        {
+            get { return _openTestSuiteCommand ?? (_openTestSuiteCommand = new Selvivik.Common.Command.DelegateCommand<object>(suite => { if (suite is TestSuite) EventsHandler.RaiseOnNotifyNewWizard(this, new CommonEventArgs { Plan = suite }); })); }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand _saveCommand;
+
+        public Selvivik.Common.Command.DelegateCommand SaveCommand
+        {
+            get { return _saveCommand ?? (_saveCommand = new Selvivik.Common.Command.DelegateCommand(SaveTestSuite)); }
+        }
+
+        /// <summary>
+        /// Reads a saved suite's objects: its rules (matched by id among the repository's rules), its
+        /// tests (test plans) and its metadata content objects.
+        /// </summary>
+        public void LoadTestSuite()
+        {
+            if (Test_Suite.Id == 0 || BIModel == null)
+                return;
+            TestSuiteObjectsCollection objects = DBHelper.LoadTestSuiteObjects(Test_Suite, BIModel);
+            RuleItemCollection rules = DBManager.LoadAllRules(TreeModelData.Instance.SelectedRepository);
+            RuleItemCollection suiteRules = new RuleItemCollection();
+            foreach (TestSuiteObjects obj in objects.Where(o => o.Object_Type == BIModelType.Rules))
+            {
+                RuleItem rule = rules.FirstOrDefault(r => r.Id.ToString() == obj.Obj_ref);
+                if (rule == null)
+                    continue;
+                rule.Rule_Is_Active = obj.Active_flag;
+                suiteRules.Add(rule);
+            }
+            Test_Suite.Ts_Rules_Collection = suiteRules;
+            Test_Suite.Ts_Tests_collection = new TestSuiteObjectsCollection(objects.Where(o => o.Object_Type == BIModelType.TestPlan));
+            Test_Suite.Ts_Obj_collection = objects;
+            MetadataContentViewModel.LoadMetadataContent(Test_Suite);
+        }
+
+        /// <summary>
+        /// Saves the suite (a new one gets its id) and its objects: the rules, the tests and the
+        /// metadata content with the flags chosen; objects taken out of the suite are deleted.
+        /// </summary>
+        public void SaveTestSuite()
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(Test_Suite.Name) || BIModel == null)
+                {
+                    Telerik.Windows.Controls.RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters { Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV446").ToString(), Header = "Alert", Owner = System.Windows.Application.Current.MainWindow });
+                    return;
+                }
+                string user = TreeModelData.Instance.LoginCredentials.UserId.ToString();
+                Test_Suite.TS_ModifiedDate = DateTime.Now;
+                Test_Suite.Owner_updated = user;
+                if (Test_Suite.Id == 0)
+                {
+                    Test_Suite.Owner_Created = user;
+                    DBManager.SaveTestSuite(Test_Suite, TreeModelData.Instance.SelectedRepository);
+                }
+                else
+                    DBManager.UpdateTestSuite(Test_Suite, TreeModelData.Instance.SelectedRepository);
+
+                foreach (TestSuiteMetadata content in Test_Suite.Ts_Metadata_Collection)
+                    foreach (TestSuiteObjects obj in Test_Suite.Ts_Obj_collection.Where(o => o.ts_obj_Id == content.ts_obj_Id))
+                        obj.Active_flag = content.Active_flag;
+                List<TestSuiteObjects> objects = Test_Suite.Ts_Obj_collection.Where(o => o.Object_Type != BIModelType.Rules && o.Object_Type != BIModelType.TestPlan).ToList();
+                foreach (RuleItem rule in Test_Suite.Ts_Rules_Collection)
+                    objects.Add(Test_Suite.Ts_Obj_collection.FirstOrDefault(o => o.Object_Type == BIModelType.Rules && o.Obj_ref == rule.Id.ToString())
+                        ?? new TestSuiteObjects { Obj_ref = rule.Id.ToString(), Name = rule.Name, Object_Type = BIModelType.Rules });
+                foreach (RuleItem rule in Test_Suite.Ts_Rules_Collection)
+                    objects.First(o => o.Object_Type == BIModelType.Rules && o.Obj_ref == rule.Id.ToString()).Active_flag = rule.Rule_Is_Active;
+                objects.AddRange(Test_Suite.Ts_Tests_collection);
+
+                foreach (TestSuiteObjects obj in Test_Suite.Ts_Obj_collection.Where(o => o.ts_obj_Id != 0 && !objects.Contains(o)))
+                    DBHelper.DropTestSuiteObjects(obj.ts_obj_Id, BIModel);
+                foreach (TestSuiteObjects obj in objects)
+                {
+                    obj.ts_Id = Test_Suite.Id;
+                    obj.ModifiedDate = DateTime.Now;
+                    obj.Owner_updated = user;
+                    if (obj.ts_obj_Id == 0)
+                    {
+                        obj.CreatedDate = obj.ModifiedDate;
+                        obj.Owner_Created = user;
+                        DBHelper.SaveTestSuiteObjects(Test_Suite, BIModel, obj);
+                    }
+                    else
+                        DBHelper.UpdateTestSuiteObjects(Test_Suite, BIModel, obj);
+                }
+                Test_Suite.Ts_Obj_collection = new TestSuiteObjectsCollection(objects);
+                TestSuite_Collection = null;
+                OnPropertyChanged(() => TestSuite_Collection);
+                Logger4Net.Write(LogLevel.Info, Test_Suite.Name + " saved.");
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
+        #endregion
     }
 }

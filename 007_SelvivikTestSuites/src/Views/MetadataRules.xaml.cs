@@ -363,19 +363,19 @@ namespace Selvivik.TestSuites.Views
             if (viewmodel != null)
             {
                 RadGridView grid = this.Selected_Rules_gridview;
-                IEnumerable<TestSuiteMetadata> pra = grid.Items.Cast<TestSuiteMetadata>();
+                IEnumerable<RuleItem> pra = grid.Items.Cast<RuleItem>();
                 if (((CheckBox)sender).IsChecked.Value)
                 {
-                    foreach (TestSuiteMetadata ruleItemCollection in pra)
+                    foreach (RuleItem ruleItemCollection in pra)
                     {
-                        ruleItemCollection.Active_flag = true;
+                        ruleItemCollection.Rule_Is_Active = true;
                     }
                 }
                 else
                 {
-                    foreach (TestSuiteMetadata ruleItemCollection in pra)
+                    foreach (RuleItem ruleItemCollection in pra)
                     {
-                        ruleItemCollection.Active_flag = false;
+                        ruleItemCollection.Rule_Is_Active = false;
                     }
                 }
             }

@@ -32,17 +32,17 @@ namespace Selvivik.TestSuites.Views
             if (viewmodel != null)
             {
                 RadGridView grid = this.Gridctrl;
-                IEnumerable<TestSuiteMetadata> pra = grid.Items.Cast<TestSuiteMetadata>();
+                IEnumerable<TestSuiteObjects> pra = grid.Items.Cast<TestSuiteObjects>();
                 if (((CheckBox)sender).IsChecked.Value)
                 {
-                    foreach (TestSuiteMetadata ruleItemCollection in pra)
+                    foreach (TestSuiteObjects ruleItemCollection in pra)
                     {
                         ruleItemCollection.Active_flag = true;
                     }
                 }
                 else
                 {
-                    foreach (TestSuiteMetadata ruleItemCollection in pra)
+                    foreach (TestSuiteObjects ruleItemCollection in pra)
                     {
                         ruleItemCollection.Active_flag = false;
                     }

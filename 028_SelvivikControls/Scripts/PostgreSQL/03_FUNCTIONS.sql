@@ -1274,7 +1274,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.created_by AS created_by, t.created_date AS created_date, t.datasources AS datasources, t.new_columns AS new_columns, t.new_views AS new_views, t.ts_id AS ts_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date, t.workbooks AS workbooks FROM t_testsuite_run t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id);
+  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.created_by AS created_by, t.created_date AS created_date, t.datasources AS datasources, t.new_columns AS new_columns, t.new_views AS new_views, t.ts_id AS ts_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date, t.workbooks AS workbooks FROM t_testsuite_run t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id) ORDER BY t.ts_run_id;
   RETURN cur;
 END;
 $$;
@@ -1298,7 +1298,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.active_flag AS active_flag, t.created_by AS created_by, t.created_date AS created_date, t.obj_name AS obj_name, t.obj_ref AS obj_ref, t.obj_type AS obj_type, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_testsuite_object t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id);
+  OPEN cur FOR SELECT t.active_flag AS active_flag, t.created_by AS created_by, t.created_date AS created_date, t.name AS obj_name, t.obj_ref AS obj_ref, t.obj_type AS obj_type, t.ts_id AS ts_id, t.obj_id AS ts_obj_id, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_testsuite_object t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id);
   RETURN cur;
 END;
 $$;
@@ -1346,7 +1346,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.created_by AS created_by, t.created_date AS created_date, t.failure_id AS failure_id, t.failure_message AS failure_message, t.failure_xml AS failure_xml, t.rule_id AS rule_id, t.status AS status, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_rule_failure t WHERE (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id);
+  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.created_by AS created_by, t.created_date AS created_date, t.failure_id AS failure_id, t.message AS failure_message, t.failure_xml AS failure_xml, t.rule_id AS rule_id, t.status AS status, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_rule_failure t WHERE (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id);
   RETURN cur;
 END;
 $$;
@@ -1358,7 +1358,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.column_count AS column_count, t.created_by AS created_by, t.created_date AS created_date, t.datasource_count AS datasource_count, t.metadata_obj_id AS metadata_obj_id, t.obj_name AS obj_name, t.obj_path AS obj_path, t.obj_ref AS obj_ref, t.obj_type AS obj_type, t.revision AS revision, t.rule_bi_tool AS rule_bi_tool, t.rule_type AS rule_type, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date, t.view_count AS view_count FROM t_testsuite_run t WHERE (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id);
+  OPEN cur FOR SELECT t.column_count AS column_count, t.created_by AS created_by, t.created_date AS created_date, t.datasource_count AS datasource_count, t.metadata_obj_id AS metadata_obj_id, t.obj_name AS obj_name, t.obj_path AS obj_path, t.obj_ref AS obj_ref, t.obj_type AS obj_type, t.revision AS revision, t.rule_bi_tool AS rule_bi_tool, t.rule_type AS rule_type, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date, t.view_count AS view_count FROM t_ts_metadata_object t WHERE (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id);
   RETURN cur;
 END;
 $$;
@@ -1370,7 +1370,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.column_count AS column_count, t.created_by AS created_by, t.created_date AS created_date, t.datasource_count AS datasource_count, t.metadata_obj_id AS metadata_obj_id, t.obj_name AS obj_name, t.obj_path AS obj_path, t.obj_ref AS obj_ref, t.obj_type AS obj_type, t.revision AS revision, t.rule_bi_tool AS rule_bi_tool, t.rule_type AS rule_type, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date, t.view_count AS view_count FROM t_testsuite_run t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id);
+  OPEN cur FOR SELECT t.column_count AS column_count, t.created_by AS created_by, t.created_date AS created_date, t.datasource_count AS datasource_count, t.metadata_obj_id AS metadata_obj_id, t.obj_name AS obj_name, t.obj_path AS obj_path, t.obj_ref AS obj_ref, t.obj_type AS obj_type, t.revision AS revision, t.rule_bi_tool AS rule_bi_tool, t.rule_type AS rule_type, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.updated_by AS updated_by, t.updated_date AS updated_date, t.view_count AS view_count FROM t_ts_metadata_object t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id);
   RETURN cur;
 END;
 $$;
@@ -1394,7 +1394,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.status AS status, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.ts_run_message AS ts_run_message FROM t_ts_tests_run t WHERE (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id);
+  OPEN cur FOR SELECT t.status AS status, t.ts_id AS ts_id, t.ts_obj_id AS ts_obj_id, t.ts_run_id AS ts_run_id, t.message AS ts_run_message FROM t_ts_tests_run t WHERE (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id);
   RETURN cur;
 END;
 $$;
@@ -1403,7 +1403,8 @@ CREATE OR REPLACE FUNCTION get_ts_tests_runid(v_ts_id integer, v_ts_run_id integ
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  SELECT t.tp_run_id INTO v_tp_run_id FROM t_ts_tests_run t WHERE (v_ts_id IS NULL OR t.ts_id = v_ts_id) AND (v_ts_run_id IS NULL OR t.ts_run_id = v_ts_run_id) AND (v_ts_obj_id IS NULL OR t.ts_obj_id = v_ts_obj_id) LIMIT 1;
+  -- The last run of the test plan that the suite's test refers to.
+  SELECT MAX(r.tp_run_id) INTO v_tp_run_id FROM t_testplan_run r JOIN t_testsuite_object o ON o.obj_ref = r.tp_id::text WHERE o.obj_id = v_ts_obj_id AND (v_ts_id IS NULL OR o.ts_id = v_ts_id);
 END;
 $$;
 -- DDL for Function GET_T_DC_RUN
@@ -1900,11 +1901,16 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_RULE_FAILURES
-CREATE OR REPLACE FUNCTION insert_rule_failures(INOUT v_failure_id text, v_ts_id integer, v_ts_run_id integer, v_bi_conn_id integer, v_ts_obj_id integer, v_rule_id integer, v_failure_xml bytea, v_message text, v_status integer, v_created_date timestamp, v_updated_date timestamp, v_created_by text, v_updated_by text)
+-- The code passes the failure id as a number (0 for a new one, which gets the next id) and the rule id as text.
+DROP FUNCTION IF EXISTS insert_rule_failures(text, integer, integer, integer, integer, integer, bytea, text, integer, timestamp, timestamp, text, text);
+CREATE OR REPLACE FUNCTION insert_rule_failures(INOUT v_failure_id integer, v_ts_id integer, v_ts_run_id integer, v_bi_conn_id integer, v_ts_obj_id integer, v_rule_id text, v_failure_xml bytea, v_message text, v_status integer, v_created_date timestamp, v_updated_date timestamp, v_created_by text, v_updated_by text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_rule_failure (failure_id, ts_id, ts_run_id, bi_conn_id, ts_obj_id, rule_id, failure_xml, message, status, created_date, updated_date, created_by, updated_by) VALUES (v_failure_id, v_ts_id, v_ts_run_id, v_bi_conn_id, v_ts_obj_id, v_rule_id, v_failure_xml, v_message, v_status, v_created_date, v_updated_date, v_created_by, v_updated_by);
+  IF COALESCE(v_failure_id, 0) = 0 THEN
+    SELECT COALESCE(MAX(failure_id::integer), 0) + 1 INTO v_failure_id FROM t_rule_failure;
+  END IF;
+  INSERT INTO t_rule_failure (failure_id, ts_id, ts_run_id, bi_conn_id, ts_obj_id, rule_id, failure_xml, message, status, created_date, updated_date, created_by, updated_by) VALUES (v_failure_id::text, v_ts_id, v_ts_run_id, v_bi_conn_id, v_ts_obj_id, v_rule_id::integer, v_failure_xml, v_message, v_status, v_created_date, v_updated_date, v_created_by, v_updated_by);
 END;
 $$;
 -- DDL for Function INSERT_SECURITY_POWERBI
@@ -2640,7 +2646,10 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_ts_tests_run SET ts_run_id = v_ts_run_id, ts_obj_id = v_ts_obj_id, tp_run_id = v_tp_run_id, status = v_status, message = v_message WHERE ts_id = v_ts_id;
+  UPDATE t_ts_tests_run SET tp_run_id = v_tp_run_id, status = v_status, message = v_message WHERE ts_id = v_ts_id AND ts_run_id = v_ts_run_id AND ts_obj_id = v_ts_obj_id;
+  IF NOT FOUND THEN
+    INSERT INTO t_ts_tests_run (ts_id, ts_run_id, ts_obj_id, tp_run_id, status, message) VALUES (v_ts_id, v_ts_run_id, v_ts_obj_id, v_tp_run_id, v_status, v_message);
+  END IF;
 END;
 $$;
 -- DDL for Function UPDATE_UPGRADE_TC

@@ -242,6 +242,10 @@ namespace Selvivik.Controls.Views
                                 var tab = (this.ViewModel as WorkAreaViewModel).TreeData.TabsData.Where(r => r.IsSelected).FirstOrDefault();
                                 if (tab.TestPlan.TaskName == "TESTSUITE")
                                 {
+                                    // A test plan dropped on a test suite's tab becomes one of the suite's tests.
+                                    TestSuite suite = tab.TestPlan as TestSuite;
+                                    if (suite != null && !(testPlan is RuleItem) && !suite.Ts_Tests_collection.Any(t => t.Obj_ref == testPlan.Id.ToString()))
+                                        suite.Ts_Tests_collection.Add(new TestSuiteObjects { Obj_ref = testPlan.Id.ToString(), Name = testPlan.Name, Object_Type = BIModelType.TestPlan, Active_flag = true });
                                 }
                             }
                             else if (item is BIModel)
