@@ -236,10 +236,17 @@ namespace Selvivik.TestSuites.ViewModel
             if (first)
                 view.InitializeViewSource();
             view.SetCurrentStep(step);
-            if (first)
-                view.DataSource.OnViewModelLoaded();
-            else
-                view.DataSource.RefreshModelLoaded();
+            try
+            {
+                if (first)
+                    view.DataSource.OnViewModelLoaded();
+                else
+                    view.DataSource.RefreshModelLoaded();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
         }
 
         private TestSuiteCollection _testSuite_Collection;
@@ -318,6 +325,8 @@ namespace Selvivik.TestSuites.ViewModel
                 }
                 else
                     DBManager.UpdateTestSuite(Test_Suite, TreeModelData.Instance.SelectedRepository);
+                if (Test_Suite.Id == 0)
+                    return;
 
                 foreach (TestSuiteMetadata content in Test_Suite.Ts_Metadata_Collection)
                     foreach (TestSuiteObjects obj in Test_Suite.Ts_Obj_collection.Where(o => o.ts_obj_Id == content.ts_obj_Id))
@@ -348,7 +357,6 @@ namespace Selvivik.TestSuites.ViewModel
                 }
                 Test_Suite.Ts_Obj_collection = new TestSuiteObjectsCollection(objects);
                 TestSuite_Collection = null;
-                OnPropertyChanged(() => TestSuite_Collection);
                 Logger4Net.Write(LogLevel.Info, Test_Suite.Name + " saved.");
             }
             catch (Exception ex)

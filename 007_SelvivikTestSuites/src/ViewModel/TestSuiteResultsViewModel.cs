@@ -189,12 +189,12 @@ namespace Selvivik.TestSuites.ViewModel
                 run.ModifiedDate = DateTime.Now;
                 DBHelper.UpdateTestSuiteRun(suite, model, run);
                 Logger4Net.Write(LogLevel.Info, suite.Name + " run " + run.ts_run_id + " completed.");
+                OnViewModelLoaded();
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
             }
-            OnViewModelLoaded();
         }
 
         public void DisposeViewModel()
