@@ -21,6 +21,7 @@ using System.Text;
 using System.Windows;
 
 using Selvivik.TestPlans.BIPerformance.Behaviors;
+using Selvivik.TestPlans.BIPerformance.Views;
 
 using Selvivik.Lib;
 
@@ -315,10 +316,10 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 if (_testPlanSteps == null)
                 {
                     _testPlanSteps = new ObservableCollection<ProgressBarItem>();
-                    _testPlanSteps.Add(new ProgressBarItem { Id = 1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.Performance });
-                    _testPlanSteps.Add(new ProgressBarItem { Id = 2, Tab_id = 1, IsEnabled = true, Tag = "Home", Text = "Add Pages", Progress = 50, TPType = TPType.Performance });
-                    _testPlanSteps.Add(new ProgressBarItem { Id = 3, Tab_id = 2, IsEnabled = true, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.Performance });
-                    _testPlanSteps.Add(new ProgressBarItem { Id = 4, Tab_id = 3, IsEnabled = true, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.Performance });
+                    _testPlanSteps.Add(new ProgressBarItem { Id = 1, Tab_id = 0, IsEnabled = true, IsSelected = true, Tag = "Properties", Text = "Start", Progress = 25, TPType = TPType.Performance, Control = new StartView() });
+                    _testPlanSteps.Add(new ProgressBarItem { Id = 2, Tab_id = 1, IsEnabled = true, Tag = "Home", Text = "Add Pages", Progress = 50, TPType = TPType.Performance, Control = new SelectPages() });
+                    _testPlanSteps.Add(new ProgressBarItem { Id = 3, Tab_id = 2, IsEnabled = true, Tag = "Run", Text = "Run", Progress = 75, TPType = TPType.Performance, Control = new RunView() });
+                    _testPlanSteps.Add(new ProgressBarItem { Id = 4, Tab_id = 3, IsEnabled = true, Tag = "Run History", Text = "Run History", Progress = 100, TPType = TPType.Performance, Control = new RunHistory() });
                     ColumnCount = _testPlanSteps.Count;
 
                     // The tab strip is filled as a side effect of the first read of TestPlanSteps
@@ -895,6 +896,32 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 CurrentStep.Parameters = this.PerformanceTestingPrameters;
             }
+            ShowStep();
+        }
+
+        private bool _isViewLoaded;
+        private ProgressBarItem _shownStep;
+
+        /// <summary>
+        /// Readies the screen of the current step once the plan's view is loaded: a screen shown
+        /// for the first time gets its view model and loads it, a screen shown again refreshes.
+        /// </summary>
+        private void ShowStep()
+        {
+            if (!_isViewLoaded || CurrentStep == null || CurrentStep == _shownStep)
+                return;
+            _shownStep = CurrentStep;
+            IView view = CurrentStep.Control as IView;
+            if (view == null)
+                return;
+            bool isNew = view.DataSource == null;
+            if (isNew)
+                view.InitializeViewSource();
+            view.SetCurrentStep(CurrentStep);
+            if (isNew)
+                view.DataSource.OnViewModelLoaded();
+            else
+                view.DataSource.RefreshModelLoaded();
         }
 
         /// <summary>
@@ -941,6 +968,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             // Binds the current step to the shared parameters again each time the view loads.
             // CurrentStep must not be null.
             this.CurrentStep.Parameters = this.PerformanceTestingPrameters;
+            _isViewLoaded = true;
+            ShowStep();
         }
         /// <summary>
         /// Called when view model loaded from refresh command.

@@ -18,7 +18,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
     {
         private BIModel _bIModel;
         private BIModel _selectedBIModel;
-        private PerformanceSettings _settings;
+        private PerformanceSettings _settings = new PerformanceSettings();
         private PerformanceModelCollection _performanceModel_Collection;
         private CancellationTokenSource _task_Canceller;
         private ObservableCollection<Parameter_Collection_Values> _param_Collection;

@@ -1085,9 +1085,13 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             Logger4Net.Write(LogLevel.Info, "Saving test plan Data.");
             Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
 
-            // The actual save is done by the OnSave subscribers. The group mapping is written
-            // afterwards, so it uses the plan as those subscribers left it.
+            // A plan not stored yet (no Id) is added, a stored one updated; the group mapping is
+            // written afterwards, against the plan's Id.
             EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
+            if (TestPlan.Id <= 0)
+                TestPlanManager.SaveToDataBase(TestPlan);
+            else
+                TestPlanManager.UpdateToDatabase(TestPlan);
 
             //Save the groups to database
             SaveTestPlanGroups();

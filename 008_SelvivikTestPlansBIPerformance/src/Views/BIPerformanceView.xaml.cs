@@ -50,6 +50,15 @@ namespace Selvivik.TestPlans.BIPerformance.Views
             }
         }
 
+        /// <summary>
+        /// Once the plan's view is shown, its current step's screen is readied.
+        /// </summary>
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (this.DataSource != null)
+                this.DataSource.OnViewModelLoaded();
+        }
+
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
             Clipboard.SetText(txtLogUi.Text);
