@@ -200,9 +200,9 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         // replaces the default format chosen earlier.
                         info.FormatCollection = new ObservableCollection<string>((
                                                                                      from eflst in TreeModelData.Instance.Export_Format_collection
-                                                                                     where (eflst.software == BISoftware.TABLEAU)
-                                                                                     orderby eflst.id
-                                                                                     select eflst.DisplayName).Distinct().ToArray());
+                                                                                     where (eflst.Soft_type == BISoftware.TABLEAU)
+                                                                                     orderby eflst.ID
+                                                                                     select eflst.Format).Distinct().ToArray());
 
                         info.SelectedFormat = info.FormatCollection.Where(r => r.Equals("PDF", StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                         #endregion
@@ -213,7 +213,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                     infoCollection.Add(info);
                     int drilldown = 0;
-                    PerformanceModelCollection drillDownPages = await Task.Run(() => GetDrillDownPagesAsync(model, info, drilldown));
+                    PerformanceModelCollection drillDownPages = await Task.Run(() => GetDrillDownReports(model, info, drilldown));
                     PerformanceModelCollection newPages = new PerformanceModelCollection();
                     // Drill-down pages whose path is already in the list are dropped. Duplicates
                     // within drillDownPages itself are not checked against each other.

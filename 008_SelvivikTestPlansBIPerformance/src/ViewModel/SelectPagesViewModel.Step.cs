@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
+using Selvivik.ArchitectedInterfaces;
 using Selvivik.Data;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Events;
@@ -55,7 +56,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         }
 
         /// <summary>
-        /// The formats a page of the plan's BI kind can be measured in, by their ids.
+        /// The formats of the plan connection's BI kind, by their ids.
         /// </summary>
         public ObservableCollection<string> FormatCollection
         {
@@ -63,7 +64,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 if (BIModel == null)
                     return new ObservableCollection<string>();
-                return new ObservableCollection<string>(TreeModelData.Instance.Export_Format_collection.Where(IsAllowedPerformanceFormat).OrderBy(GetFormatId).Select(GetFormatName).Distinct());
+                return new ObservableCollection<string>(TreeModelData.Instance.Export_Format_collection.Where(Export_IsSame_Connection_As_PerformanceConn).OrderBy(ValReturn).Select(ExportVal).Distinct());
             }
         }
 
@@ -88,7 +89,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
             try
             {
-                PerformanceModelCollection pages = await Task.Run(() => AddDashboardsOrReports(model));
+                PerformanceModelCollection pages = await FillGridAsync(model);
                 if (pages.Count == 0)
                 {
                     RadWindow.Alert(new DialogParameters()
@@ -112,45 +113,56 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             finally
             {
                 Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs() { Data = TestPlan_Details, IsBusy = false });
             }
         }
 
         /// <summary>
-        /// One page for an item without children, opened as the plan's user in the default format
-        /// (else the kind's first) within the plan's SLA; a folder gives the pages of its loaded
-        /// children.
+        /// A page for a report of a Business Objects publication: the publication page's path,
+        /// user, format, SLA and parameters, the report's name and id.
         /// </summary>
-        private PerformanceModelCollection AddDashboardsOrReports(BIModel model)
+        private void DashboarPageToPerf(BIModel publication, PerformanceModel publicationPage, BIModel report, ref PerformanceModelCollection pages)
         {
-            PerformanceModelCollection pages = new PerformanceModelCollection();
-            if (model.Children != null && model.Children.Count > 0)
+            pages.Add(new PerformanceModel()
             {
-                foreach (BIModel child in model.Children)
-                    pages.Add(AddDashboardsOrReports(child));
-                return pages;
-            }
-            ObservableCollection<string> formats = FormatCollection;
+                PageName = report.Name,
+                PagePath = publicationPage.PagePath,
+                SAP_REPORT_CUID = string.IsNullOrEmpty(report.sap_item_CUID) ? publication.sap_item_CUID : report.sap_item_CUID,
+                Model_type = report.ModelType,
+                BIModel = publicationPage.BIModel,
+                SelectedFormat = publicationPage.SelectedFormat,
+                Parameters = publicationPage.Parameters,
+                SLA_Time = publicationPage.SLA_Time
+            });
+        }
+
+        /// <summary>
+        /// A page for a view of a Tableau workbook, as a Tableau view is added on its own: its
+        /// content address and ids, the first user of the connection, the default format.
+        /// </summary>
+        private void TableauInfoDisplay(BIModel workbook, BIModel view, ResultDataType resultSet, ref PerformanceModelCollection pages)
+        {
             PerformanceModel page = new PerformanceModel()
             {
-                PageName = model.Name,
-                PagePath = string.IsNullOrEmpty(model.tableau_content_url) ? (model.Paths ?? model.Name) : model.tableau_content_url,
-                Model_type = model.ModelType,
-                BIModel = BIModel ?? model,
-                SAP_REPORT_CUID = model.sap_item_CUID,
-                Workbook_id = model.Workbook_id,
-                Project_Id = model.Project_Id,
-                View_id = model.View_id,
-                SiteId = model.SiteId,
-                Tab_User_id = model.Tab_UserId,
-                tableau_content_url = model.tableau_content_url,
-                Data_ResultSet = Settings.Data_ResultSet,
-                SLA_Time = Settings.SLA_TIME,
-                Is_New = true,
-                FormatCollection = formats,
-                SelectedFormat = formats.Where(f => f.Equals(Settings.DefaultFormat, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault() ?? formats.FirstOrDefault() ?? string.Empty
+                PageName = view.Name,
+                PagePath = view.tableau_content_url,
+                tableau_content_url = view.tableau_content_url,
+                Model_type = view.ModelType,
+                BIModel = view,
+                Workbook_id = string.IsNullOrEmpty(view.Workbook_id) ? workbook.Workbook_id : view.Workbook_id,
+                Project_Id = string.IsNullOrEmpty(view.Project_Id) ? workbook.Project_Id : view.Project_Id,
+                View_id = view.View_id,
+                SiteId = view.SiteId,
+                Tab_User_id = view.Tab_UserId,
+                Worksheet_Id = view.Worksheet_Id,
+                BITab_runtype = BITableauRunType.View,
+                Data_ResultSet = resultSet,
+                SLA_Time = Settings.SLA_TIME
             };
+            page.BIModel = page.UserCollection.Where(m => m.BI_Type.softwareType == view.BI_Type.softwareType).FirstOrDefault() ?? view;
+            page.SelectedFormat = FormatCollection.Where(r => r.Equals(Settings.DefaultFormat, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+            page.setParameters();
             pages.Add(page);
-            return pages;
         }
 
         /// <summary>

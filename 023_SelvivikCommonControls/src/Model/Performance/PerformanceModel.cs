@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Web;
 using Selvivik.ArchitectedInterfaces;
+using Selvivik.Data;
 using Selvivik.Entities;
 
 namespace Selvivik.CommonControls.Model.Performance
@@ -19,6 +21,8 @@ namespace Selvivik.CommonControls.Model.Performance
         private bool _isSelected;
         private string _selectedFormat;
         private EStatus _dataLoadStatus;
+        private BIModelCollection _userCollection;
+        private ObservableCollection<string> _formatCollection;
 
         public int TestCaseId { get; set; }
         public string Name { get; set; }
@@ -27,7 +31,12 @@ namespace Selvivik.CommonControls.Model.Performance
         public string PagePath { get; set; }
         public BIModelType Model_type { get; set; }
         public BIModel BIModel { get; set; }
-        public BIModelCollection UserCollection { get; set; }
+        /// <summary>The users of the page's connection, unless set.</summary>
+        public BIModelCollection UserCollection
+        {
+            get { return _userCollection == null && BIModel != null ? TreeModelData.Instance.GetUserCollection(BIModel.Mapping) : _userCollection; }
+            set { _userCollection = value; }
+        }
         public string Parameters { get; set; }
         public List<TableauParameter> ParametersCollection { get; set; }
         /// <summary>Seconds the page must load within to pass.</summary>
@@ -62,7 +71,17 @@ namespace Selvivik.CommonControls.Model.Performance
         public bool IsPageChecked { get; set; }
         public bool IsPortalChecked { get; set; }
 
-        public ObservableCollection<string> FormatCollection { get; set; }
+        /// <summary>The formats of the page's BI kind by their ids, unless set.</summary>
+        public ObservableCollection<string> FormatCollection
+        {
+            get
+            {
+                if (_formatCollection == null && BIModel != null)
+                    return new ObservableCollection<string>(TreeModelData.Instance.Export_Format_collection.Where(f => f.Soft_type == BIModel.BI_Type.softwareType).OrderBy(f => f.ID).Select(f => f.Format).Distinct());
+                return _formatCollection;
+            }
+            set { _formatCollection = value; }
+        }
 
         public string SelectedFormat
         {
@@ -80,6 +99,22 @@ namespace Selvivik.CommonControls.Model.Performance
         {
             get { return _dataLoadStatus; }
             set { _dataLoadStatus = value; OnPropertyChanged(() => DataLoadStatus); }
+        }
+
+        /// <summary>
+        /// Records the sheets of the Tableau view (its children, else the page itself) in
+        /// Properties.WorksheetsList, matched without case, so repeated calls add no duplicates.
+        /// </summary>
+        public void LoadWorksheetsList(BIModel view)
+        {
+            if (Properties == null)
+                Properties = new TestCaseProperties();
+            IEnumerable<string> names = view != null && view.Children != null && view.Children.Count > 0 ? view.Children.Select(c => c.Name) : new[] { PageName };
+            foreach (string name in names)
+            {
+                if (!Properties.WorksheetsList.Any(w => string.Equals(w.Name, name, System.StringComparison.InvariantCultureIgnoreCase)))
+                    Properties.WorksheetsList.Add(new VizObject { Name = name });
+            }
         }
 
         /// <summary>
