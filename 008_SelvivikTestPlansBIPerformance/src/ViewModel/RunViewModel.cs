@@ -260,16 +260,18 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         }
 
         /// <summary>
-        /// The user's session through the client of its BI kind; kinds without one count as
-        /// signed in.
+        /// The user's session through the client of its BI kind, as the page capture checks it
+        /// (an OBIEE user's cookie made afterwards); kinds without one count as signed in.
         /// </summary>
-        private static async Task<bool> CheckBISession(BIModel user)
+        private async Task<bool> CheckBISession(BIModel user)
         {
             List<BIModel> users = new List<BIModel>() { user };
             switch (user.BI_Type.softwareType)
             {
                 case BISoftware.OBIEE:
-                    return await BIServiceContext.Instance.CheckBISession(users);
+                    bool signedIn = await BIServiceContext.Instance.CheckBISession(users);
+                    await Cookie_Container.CreateUsersCookie(users, Settings.TimeOut, false);
+                    return signedIn;
                 case BISoftware.BUSINESS_OBJECTS:
                     return await SAPBOServiceContext.Instance.CheckBISession(users);
                 case BISoftware.COGNOS:
