@@ -12,6 +12,7 @@ using Telerik.Windows.Controls;
 using Selvivik.Common.Data;
 using Selvivik.Common.Helper;
 using Selvivik.Data;
+using Selvivik.TestPlans.Data;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -202,5 +203,12 @@ namespace Selvivik.TestPlans.ViewModel
             });
         }
 
+        private ReportModelCollection LoadReportCollection()
+        {
+            // Reports are read for the current test plan and BI model, so both must be set before
+            // this is called.
+            ReportModelCollection reports = DBHelper.LoadReports(TestPlan, BIModel);
+            return reports;
+        }
     }
 }

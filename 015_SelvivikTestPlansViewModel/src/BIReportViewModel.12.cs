@@ -18,7 +18,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.ComponentModel;
 using Newtonsoft.Json;
-using static Selvivik.TestPlans.Data.Constants;
 using Microsoft.Win32;
 using System.Windows.Controls;
 using Selvivik.ArchitectedInterfaces;

@@ -29,7 +29,7 @@ namespace Selvivik.TestPlans.ViewModel
         #region Save
         protected override async void InitializeSaveCommand()
         {
-            SaveCommand = new DelegateCommand<object>((t) => OnSave(t), (t) => CanSave(t));
+            _saveCommand = new DelegateCommand((t) => OnSave(t), (t) => CanSave(t));
         }
         async void OnSave(object parameter)
         {
@@ -157,7 +157,7 @@ namespace Selvivik.TestPlans.ViewModel
         #region Run
         protected override async void InitializeRunCommand()
         {
-            RunCommand = new DelegateCommand<object>((t) => OnRun(t), (t) => CanRun(t));
+            RunCommand = new DelegateCommand((t) => OnRun(t), (t) => CanRun(t));
         }
         async void OnRun(object t)
         {
@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.ViewModel
         #region commands
         protected override async void InitializePropertiesCommand()
         {
-            PropertiesCommand = new DelegateCommand<object>((t) => OnProperties(t), (t) => CanProperties(t));
+            PropertiesCommand = new Selvivik.Common.Command.DelegateCommand((t) => OnProperties(t), (t) => CanProperties(t));
         }
         async void OnProperties(object t)
         {

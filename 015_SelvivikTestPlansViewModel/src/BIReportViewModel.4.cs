@@ -262,7 +262,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         private void TestPlanStepAction(object item)
         {
-
+            var selecting = SelectStep(item as string);
         }
 
         #region Check Parameter Changes

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls;
+using Selvivik.TestPlans.Data;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -121,5 +122,30 @@ namespace Selvivik.TestPlans.ViewModel
 
 
         private static object GetPortalPathValue(KeyVal k) => k.Value;
+        /// <summary>
+        /// Handles the confirm dialog for deleting a run: a null DialogResult (window closed
+        /// without a choice) counts as cancel, and nothing happens when no run is selected.
+        /// </summary>
+        private void OnRemoveRunHistoryDialogClosed(object s, WindowClosedEventArgs args)
+        {
+            if (args.DialogResult.GetValueOrDefault() && SelectedRunHistory != null)
+            {
+                Logger4Net.Write(LogLevel.Info, $"{SelectedRunHistory.TP_Name} {SelectedRunHistory.Time} removed.");
+                // The record is deleted from the database before the in-memory charts and list
+                // entry, so a throw here leaves the screen still showing the run.
+                DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, BIModel);
+
+                // ToList copies the matches first, because removing from ChartCollection while
+                // enumerating the Where query would throw.
+                var itemsToBeRemoved = ChartCollection.Where(c => c.Id == SelectedRunHistory.Id).ToList();
+                foreach (var item in itemsToBeRemoved)
+                {
+                    ChartCollection.Remove(item);
+                }
+                // SelectedRunHistory is removed last, since the chart filter above still reads its
+                // Id.
+                ReportsRunHistoryCollection.Remove(SelectedRunHistory);
+            }
+        }
     }
 }

@@ -216,7 +216,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Checks the plan's properties and saves the plan (a new one is added, else updated).
+        /// Checks the plan's properties and saves the plan (a new one is added, else updated),
+        /// then its new and changed reports.
         /// False, with the reasons shown, when a check fails or the save throws.
         /// </summary>
         public bool Savecommand(object parameter)
@@ -260,6 +261,12 @@ namespace Selvivik.TestPlans.ViewModel
                 else
                 {
                     TestPlanManager.UpdateToDatabase(TestPlan);
+                }
+                // The reports are written off the UI thread: their save hands log lines back to it.
+                List<ReportModel> reports = ReportModelCollection.Where(r => r.TestCaseId == 0 || r.IsDirty).ToList();
+                if (reports.Count > 0)
+                {
+                    Task.Run(() => SaveReportsCollection(reports));
                 }
                 Can_navigate = true;
                 return true;

@@ -244,6 +244,32 @@ namespace Selvivik.Lib
             return Task.FromResult(0);
         }
 
+        /// <summary>
+        /// The plan's save, run and properties commands and its test cases' save and load; a plan
+        /// that has them overrides these, here they do nothing.
+        /// </summary>
+        protected virtual void InitializeSaveCommand()
+        {
+        }
+
+        protected virtual void InitializeRunCommand()
+        {
+        }
+
+        protected virtual void InitializePropertiesCommand()
+        {
+        }
+
+        protected virtual Task SaveRecords(System.Collections.Generic.List<Selvivik.CommonControls.Model.Report.ReportModel> collection)
+        {
+            return Task.FromResult(0);
+        }
+
+        protected virtual Task LoadSavedRecords()
+        {
+            return Task.FromResult(0);
+        }
+
         protected void NotifyPropertyChanged(string propertyName)
         {
             OnPropertyChanged(propertyName);

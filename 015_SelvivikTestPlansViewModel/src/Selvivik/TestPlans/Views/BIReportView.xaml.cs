@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace Selvivik.TestPlans.Views
 {
     /// <summary>
-    /// The report test plan's screen: the wizard's steps, and under them the view of the selected step.
+    /// The report test plan's screen: a bar of its steps, and under it the screen of the chosen step.
     /// </summary>
     public partial class BIReportView : UserControl
     {
