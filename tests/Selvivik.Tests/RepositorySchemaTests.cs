@@ -251,6 +251,86 @@ namespace Selvivik.Tests
         }
 
         [PostgresFact]
+        public void ReportPlanProcedures_AnswerTheDataHelpersCalls()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                // A report as the report plan saves it (the id made by the call), changed as its
+                // update writes it, and read back under the names its load reads.
+                int reportId;
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTCASES"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_PAGE_PATH", "/shared/Sales", "V_PAGE_NAME", "Sales",
+                        "V_ACCESS", 1, "V_START_TIME", DateTime.Now, "V_END_TIME", DateTime.Now, "V_MODEL_TYPE", 2, "V_FORMAT", "PDF", "V_FINAL_STATUS", 3, "V_TC_ID", 0);
+                    cmd.ExecuteNonQuery();
+                    reportId = Convert.ToInt32(cmd.Parameters["V_TC_ID"].Value);
+                    Assert.True(reportId > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_TESTCASES"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_CONN_ID", 1, "V_PAGE_PATH", "/shared/Sales", "V_PAGE_NAME", "Sales 2", "V_FORMAT", "DATA", "V_FINAL_STATUS", 4, "V_TC_ID", reportId);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_TESTCASES"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var row = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal(reportId, Convert.ToInt32(row["TC_ID"]));
+                    Assert.Equal("Sales 2", row["PAGE_NAME"]);
+                    Assert.Equal("/shared/Sales", row["PAGE_PATH"]);
+                    Assert.Equal("DATA", row["FORMAT"]);
+                    Assert.Equal(4, Convert.ToInt32(row["FINAL_STATUS"]));
+                    foreach (var column in new[] { "TESTPLAN_MESSAGE", "SAP_REPORT_CUID", "TAB_USER_ID", "SITE_ID", "PROJECT_ID", "WORKBOOK_ID", "VIEW_ID", "TAB_CONTENT_URL", "PAGE_ACCESS", "PAGE_MODEL_TYPE", "START_TIME", "END_TIME", "BI_USER_NAME" })
+                        Assert.True(row.Table.Columns.Contains(column), column);
+                }
+                // A plan run as the report run records it, its end written over it, its chart data
+                // read, then the run deleted as the run history removes it.
+                int runId;
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 0,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 0, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", 'N', "V_TP_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                    runId = Convert.ToInt32(cmd.Parameters["V_TP_RUN_ID"].Value);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_RUNID", runId, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 1,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 1, "V_TIMEOUT_TC", 0, "V_STATUS", 5, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", "N",
+                        "V_ALM_STATUS", "", "V_ALM_MESSAGE", "", "V_ALM_RUN_ID", "0");
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var run = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal(1, Convert.ToInt32(run["ERROR_TC"]));
+                    Assert.Equal(5, Convert.ToInt32(run["STATUS"]));
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_REPORTS_CHARTS_DATA"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var chart = Fill(cmd);
+                    foreach (var column in new[] { "TP_RUN_ID", "RUN_STATUS", "REPORTXML_RUNSTATUS", "LOGQUERY_RUNSTATUS", "TP_RUNTIME", "STATUS_COUNT", "FORMAT" })
+                        Assert.True(chart.Columns.Contains(column), column);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "DELETE_REPORT_TESTPLAN_RUNS"))
+                {
+                    Set(cmd, "V_ID", runId, "V_CONDITIONSTRING", "Selected");
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    Assert.Empty(Fill(cmd).Rows);
+                }
+            }
+        }
+
+        [PostgresFact]
         public void DBManager_SavesAGroupAndFindsItByName()
         {
             using (var db = new ScratchDatabase())
