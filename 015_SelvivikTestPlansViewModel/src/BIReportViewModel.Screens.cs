@@ -63,6 +63,20 @@ namespace Selvivik.TestPlans.ViewModel
             ResultsSelectionCommand = new Selvivik.Common.Command.DelegateCommand<string>(async t => await ResultsSelectionAction(t));
             RemoveTestPlanRunsCommand = new DelegateCommand(RemoveTestPlanRunsAction);
             EventsHandler.OnSendEmail += EventsHandler_OnSendEmail;
+            EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+        }
+
+        /// <summary>
+        /// A screen this plan asks for (its run, its properties) is shown as its step.
+        /// </summary>
+        private void EventsHandler_OnMenuSelectionChanged(object sender, CommonEventArgs e)
+        {
+            if (sender != this || e.Tag == null)
+                return;
+            string tag = e.Tag.ToString();
+            if (SelectedProgressItem != null && SelectedProgressItem.Tag == tag)
+                return;
+            var selecting = SelectStep(tag);
         }
 
         /// <summary>
