@@ -17,7 +17,7 @@ namespace Selvivik.Controls.Views
     /// <summary>
     /// Interaction logic for QueryControl.xaml
     /// </summary>
-    public partial class QueryControl : System.Windows.Controls.UserControl
+    public partial class QueryControl : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         /// <summary>
         /// Change Event
