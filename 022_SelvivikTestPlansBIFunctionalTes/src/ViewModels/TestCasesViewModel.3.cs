@@ -48,7 +48,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 }
 
 
-                if (model.ModelType == BIModelType.Dashboard)
+                if (model.ModelType == BIModelType.TableauWorkbook)
                 {
                     Logger4Net.Write(LogLevel.Info, " Added dashboard page - " + model.Name);
 
@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         data.Add(tcs);
                     }
                 }
-                else if (model.ModelType == BIModelType.DashboardComponent)
+                else if (model.ModelType == BIModelType.TableauView)
                 {
                     FunctionalTestCaseModel tcs = new FunctionalTestCaseModel()
                     {

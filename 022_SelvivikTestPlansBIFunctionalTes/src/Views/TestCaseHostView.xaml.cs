@@ -2,6 +2,7 @@ using Selvivik.ArchitectedInterfaces;
 using Selvivik.CommonControls.Model.Functional;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels;
+using System.Linq;
 using System.Windows.Controls;
 
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.Views
@@ -21,7 +22,10 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Views
         {
             InitializeComponent();
             viewModel = new TestCaseHostViewModel(parameters.GetParameterValue(ConstantNames.TestCase) as ITestCaseModel);
-            viewModel.CurrentStep = new ProgressBarItem { Parameters = parameters };
+            // The first task is shown beside the list, as its own step (its type, its Id).
+            var task = (parameters.GetParameterValue(ConstantNames.TestCase) as FunctionalTestCaseModel)?.SelectedTasksCollection.FirstOrDefault();
+            parameters.SetParameterValue("TaskId", task != null ? task.Id : string.Empty);
+            viewModel.CurrentStep = new ProgressBarItem { Parameters = parameters, Text = task != null ? task.Type.ToString().ToUpper() : string.Empty };
             DataContext = viewModel;
             viewModel.OnViewModelLoaded();
         }

@@ -1606,7 +1606,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.* FROM t_worksheet_job_col_data t WHERE (v_task_id IS NULL OR t.task_id = v_task_id) AND (v_tc_id IS NULL OR t.tc_id = v_tc_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.* FROM t_worksheet_job_col_data t WHERE (v_task_id IS NULL OR t.task_id = v_task_id) AND (v_tc_id IS NULL OR t.tc_id = v_tc_id) AND (v_tp_id IS NULL OR t.testplan_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -2139,12 +2139,13 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_WORKSHEET_JOB_COL_DATA
-CREATE OR REPLACE FUNCTION insert_worksheet_job_col_data(v_job_id integer, v_task_id integer, v_tc_id integer, v_testplan_id integer, v_columns_main text, v_columns_old text, v_columns text, v_columnmapping_col text, v_rule_collection text)
+DROP FUNCTION IF EXISTS insert_worksheet_job_col_data(integer, integer, integer, integer, text, text, text, text, text);
+CREATE OR REPLACE FUNCTION insert_worksheet_job_col_data(v_job_id text, v_task_id text, v_tc_id integer, v_testplan_id integer, v_columns_main text, v_columns_old text, v_columns text, v_columnmapping_col text, v_rule_collection text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_worksheet_job_col_data (job_id, task_id, tc_id, testplan_id, columns_main, columns_old, columns, columnmapping_col, rule_collection) VALUES (v_job_id, v_task_id::text, v_tc_id, v_testplan_id, v_columns_main, v_columns_old, v_columns, v_columnmapping_col, v_rule_collection);
+  INSERT INTO t_worksheet_job_col_data (job_id, task_id, tc_id, testplan_id, columns_main, columns_old, columns, columnmapping_col, rule_collection) VALUES (v_job_id, v_task_id, v_tc_id, v_testplan_id, v_columns_main, v_columns_old, v_columns, v_columnmapping_col, v_rule_collection);
 END;
 $$;
 -- DDL for Function SAVENEW_VIEWRULE

@@ -62,5 +62,10 @@ namespace Selvivik.CommonControls.Model.Functional
         }
 
         #endregion Constructor
+
+        /// <summary>
+        /// Set by the screens whose check boxes tick the test cases that a run or a save takes.
+        /// </summary>
+        public bool PreserveCheckedItemsEnabled { get; set; }
     }
 }
