@@ -588,7 +588,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 BIModelCollection collection = new BIModelCollection();
                 if (TreeModelData.Instance.Collection.Count > 0)
                 {
-                    List<BIModel> i = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.COGNOS)).ToList();
+                    List<BIModel> i = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(c => c.BI_Type.softwareType.Equals(BISoftware.TABLEAU)).ToList();
 
                     if (i != null)
                     {

@@ -1,5 +1,6 @@
 using Selvivik.ArchitectedInterfaces;
 using Selvivik.Common;
+using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
@@ -33,6 +34,11 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
         /// updated).
         /// </summary>
         private async void SaveAction(string obj)
+        {
+            await SaveAll();
+        }
+
+        private async Task SaveAll()
         {
             try
             {
@@ -181,7 +187,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 {
                     await AddTestCases(model);
                 }
-                SaveAction(null);
+                await SaveAll();
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBack, false);
                 CurrentStep.NavigateToName = "Add Views";
                 EventAggManager.Publish(CurrentStep, ApplicationEventAggregator.Instance.EventAggregator);
@@ -202,7 +208,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBack, false);
                 CurrentStep.NavigateToName = CreateTestsStep;
-                EventAggManager.Publish(CurrentStep, ApplicationEventAggregator.Instance.EventAggregator);
+                // Queued, so the step being shown now is shown in full before the next one.
+                await ApplicationDispatcher.Instance.DispatchAsync(() => EventAggManager.Publish(CurrentStep, ApplicationEventAggregator.Instance.EventAggregator));
                 return;
             }
             BusyModel.SetBusyIndicator(true, "Loading...");
