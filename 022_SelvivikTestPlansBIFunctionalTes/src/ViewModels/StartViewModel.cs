@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             BIModel connection = SelectedConnection;
             if (connection == null)
             {
-                ShowAlert("0xBIV039");
+                ShowAlert("0xBIV003");
                 return;
             }
             IsEnabledForConn = true;
@@ -257,9 +257,14 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
         /// </summary>
         public async Task<bool> SaveTestplan()
         {
-            if (TestPlan == null || string.IsNullOrWhiteSpace(TestPlan.Name) || SelectedConnection == null)
+            if (TestPlan == null || string.IsNullOrWhiteSpace(TestPlan.Name))
             {
-                ShowAlert("0xBIV039");
+                ShowAlert("0xBIV197");
+                return false;
+            }
+            if (SelectedConnection == null)
+            {
+                ShowAlert("0xBIV003");
                 return false;
             }
             try
