@@ -118,7 +118,7 @@ namespace Selvivik.Controls.ViewModel
 
                     case "TestSuite":
                         #region testsuite
-                        TestPlan plan_suite = new TestSuite();
+                        TestSuite plan_suite = new TestSuite();
                         TestSuite plans = (TestSuite)item;
                         plan_suite = plans.Clone();
                         // TaskName is forced to "TESTSUITE" so the factory always builds the suite
