@@ -71,6 +71,12 @@ namespace Selvivik.Common
 
         public bool IsBenchmark { get; set; }
 
+        /// <summary>True when an executive agent is set up to run test cases; a run without one asks first.</summary>
+        public bool IsConfiguredToRun { get; set; }
+
+        /// <summary>The program's themes; the selected one names the folder its images are read from.</summary>
+        public ThemeCollection ThemeCollection { get; } = new ThemeCollection();
+
         /// <summary>The user a scheduled run is made for, and the id of that server run (0: none).</summary>
         public string ScheduleUser { get; set; }
 

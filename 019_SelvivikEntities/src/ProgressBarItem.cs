@@ -11,7 +11,7 @@ namespace Selvivik.Entities
     /// <summary>
     /// State of one tab or wizard step, with a change notification for each property set.
     /// </summary>
-    public class ProgressBarItem : SelvivikViewModelBase
+    public partial class ProgressBarItem : SelvivikViewModelBase
     {
         private int _id;
         private int _tab_id;

@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 
 namespace Selvivik.TestPlans.Data
 {
-    public class DBHelper
+    public partial class DBHelper
     {
         public static int CreateTestPlanRun(BIModel model, TestPlan testPlan, List<SubjectAreaRunItem> results)
         {

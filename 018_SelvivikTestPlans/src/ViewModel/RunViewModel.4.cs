@@ -362,7 +362,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         // When no predefined tags exist for the model, the release and environment
                         // keep their previous values.
-                        BIModelPredefinedTags bitags = DBHelper.FetchBIModelPredefinedTagsByBIModelId(Test_Plan.BIModel.ID);
+                        BIModelPredefinedTags bitags = DBHelper.FetchBIModelPredefinedTagsByBIModelId(Test_Plan.BIModel.Id);
                         if (bitags != null)
                         {
                             Test_Plan.BIModel.OBIEEProductName = bitags.Release;

@@ -59,6 +59,23 @@ CREATE TABLE IF NOT EXISTS t_testplan_run (
   tp_status_code text,
   tp_status_count integer
 );
+-- DDL for Table T_TESTPLAN_RUN_LOG
+CREATE TABLE IF NOT EXISTS t_testplan_run_log (
+  run_id integer,
+  step_id integer,
+  step_run integer,
+  log_message text,
+  log_level text,
+  log_time timestamp,
+  created_by text,
+  created_time timestamp
+);
+-- DDL for Table T_BIMODEL_PREDEFINED_TAGS
+CREATE TABLE IF NOT EXISTS t_bimodel_predefined_tags (
+  bi_conn_id integer PRIMARY KEY,
+  release text,
+  environment_name text
+);
 -- DDL for Table T_CATALOG_VIEW_COLUMN
 CREATE TABLE IF NOT EXISTS t_catalog_view_column (
   testplan_id integer,

@@ -294,6 +294,15 @@ BEGIN
   END IF;
 END;
 $$;
+-- DDL for Function DELETE_SUBJECTAREA_TESTCASE
+CREATE OR REPLACE FUNCTION delete_subjectarea_testcase(v_tc_id integer)
+RETURNS void
+LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+BEGIN
+  DELETE FROM t_subjectarea_testcase WHERE tc_id = v_tc_id;
+END;
+$$;
 -- DDL for Function DELETE_TESTCASE
 CREATE OR REPLACE FUNCTION delete_testcase(v_tc_id integer)
 RETURNS void
@@ -515,6 +524,18 @@ DECLARE
   cur refcursor;
 BEGIN
   OPEN cur FOR SELECT t.bi_catalog_prj1 AS bi_catalog_prj1, t.bi_catalog_prj2 AS bi_catalog_prj2, t.bi_catalog_subprj AS bi_catalog_subprj, t.bi_catalog_view1 AS bi_catalog_view1, t.bi_catalog_view2 AS bi_catalog_view2, t.bi_catalog_view3 AS bi_catalog_view3, t.bi_catalog_wrk1 AS bi_catalog_wrk1, t.bi_catalog_wrk2 AS bi_catalog_wrk2, t.bi_catalog_wrk3 AS bi_catalog_wrk3, t.bi_conn_id AS bi_conn_id, t.bi_conn_user AS bi_conn_user, t.catalog_id AS catalog_id FROM t_bi_catalog t WHERE true;
+  RETURN cur;
+END;
+$$;
+-- DDL for Function GET_BIMODEL_PREDEFINED_TAGS
+CREATE OR REPLACE FUNCTION get_bimodel_predefined_tags(v_bi_conn_id integer)
+RETURNS refcursor
+LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE
+  cur refcursor;
+BEGIN
+  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.release AS release, t.environment_name AS environment_name FROM t_bimodel_predefined_tags t WHERE t.bi_conn_id = v_bi_conn_id;
   RETURN cur;
 END;
 $$;
@@ -2045,6 +2066,15 @@ BEGIN
   INSERT INTO t_testplan_group_mapping (testplan_name, testplan_id, group_id, group_name) VALUES (v_testplan_name, v_testplan_id, v_group_id, v_group_name);
 END;
 $$;
+-- DDL for Function INSERT_TESTPLAN_RUN_LOG
+CREATE OR REPLACE FUNCTION insert_testplan_run_log(v_run_id integer, v_step_id integer, v_step_run integer, v_log_message text, v_log_level text, v_log_time timestamp, v_created_by text, v_created_time timestamp)
+RETURNS void
+LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+BEGIN
+  INSERT INTO t_testplan_run_log (run_id, step_id, step_run, log_message, log_level, log_time, created_by, created_time) VALUES (v_run_id, v_step_id, v_step_run, v_log_message, v_log_level, v_log_time, v_created_by, v_created_time);
+END;
+$$;
 -- DDL for Function INSERT_TESTPLAN_RUN
 CREATE OR REPLACE FUNCTION insert_testplan_run(v_tp_id integer, v_tp_name text, v_bi_conn_id integer, v_bi_user text, v_tp_type integer, v_settings text, v_total_tc integer, v_success_tc integer, v_failed_tc integer, v_error_tc integer, v_timeout_tc integer, v_status integer, v_run_user text, v_is_server_run text, INOUT v_tp_run_id integer)
 LANGUAGE plpgsql AS $$
@@ -2608,6 +2638,15 @@ LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
   UPDATE t_testplan SET tp_name = v_tp_name, bi_conn_id = v_bi_conn_id, bi_conn_name = v_bi_conn_name, bi_user_name = v_bi_user_name, tp_type_id = v_tp_type_id, repository_name = v_repository_name, settings = v_settings, owner_id = v_owner_id, bi_conn_two_id = v_bi_conn_two_id, bi_conn_two_name = v_bi_conn_two_name, selected_folders = v_selected_folders, alm_conn_id = v_alm_conn_id, alm_testplan_path = v_alm_testplan_path, alm_run_info = v_alm_run_info, db_conn_id = v_db_conn_id, compare_type = v_compare_type, adv_settings = v_adv_settings, bi_site = v_bi_site, bi_site_two = v_bi_site_two WHERE tp_id = v_tp_id;
+END;
+$$;
+-- DDL for Function UPDATE_TESTPLAN_RUN_STATUS
+CREATE OR REPLACE FUNCTION update_testplan_run_status(v_runid integer, v_status_code text, v_status_count integer)
+RETURNS void
+LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+BEGIN
+  UPDATE t_testplan_run SET tp_status_code = v_status_code, tp_status_count = COALESCE(v_status_count, tp_status_count) WHERE tp_run_id = v_runid;
 END;
 $$;
 -- DDL for Function UPDATE_TESTPLAN_RUN
