@@ -71,6 +71,8 @@ namespace Selvivik.TestPlans
             // plan skips this.
             if (viewModel.TestPlan.Id > 0)
             {
+                // A saved plan is opened for editing: its stored subject areas are read back.
+                plan.Is_EditItemSelected = true;
                 // Header match ignores case, and a null Header here would throw.
                 viewModel.SelectedDCITEM = viewModel.Root.Children.Where(r => r.Header.ToUpper() == "Properties".ToUpper()).FirstOrDefault();
                 var step = viewModel.TestPlanSteps.Where(s => s.Id == 1).FirstOrDefault();
