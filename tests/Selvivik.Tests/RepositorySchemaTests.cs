@@ -255,6 +255,127 @@ namespace Selvivik.Tests
         }
 
         [PostgresFact]
+        public void SubjectAreaPlanProcedures_StoreSelectionsAndRunsAsItsDataLayerCalls()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                // Two subject areas stored for plan 7 as DBHelper.SaveTestCase does, one updated,
+                // read back; the one the selection no longer holds deleted as DataServices does.
+                var stored = new List<int>();
+                foreach (var area in new[] { "Sales", "HR" })
+                    using (var cmd = Procedure(db.ConnectionString, "INSERT_SUBJECTAREA_TESTCASES"))
+                    {
+                        Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_CONN_USER", "bi", "V_SUBJECT_AREA", area, "V_START_TIME", DateTime.Now,
+                            "V_END_TIME", DateTime.Now, "V_SELECTED_SA_ITEMS", System.Text.Encoding.UTF8.GetBytes("<a/>"), "V_TC_ID", 0, "V_DESCRIPTION", DBNull.Value);
+                        cmd.ExecuteNonQuery();
+                        stored.Add(Convert.ToInt32(cmd.Parameters["V_TC_ID"].Value));
+                    }
+                Assert.True(stored.All(id => id > 0) && stored[0] != stored[1]);
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_SUBJECTAREA_TESTCASES"))
+                {
+                    Set(cmd, "V_TC_ID", stored[0], "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_CONN_USER", "bi", "V_SUBJECT_AREA", "Sales", "V_START_TIME", DateTime.Now,
+                        "V_END_TIME", DateTime.Now, "V_SELECTED_SA_ITEMS", System.Text.Encoding.UTF8.GetBytes("<b/>"), "V_DESCRIPTION", DBNull.Value);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "DELETE_SUBJECTAREA_TESTCASE"))
+                {
+                    Set(cmd, "V_TC_ID", stored[1]);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_SUBJECTAREA_TESTCASES"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var row = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("Sales", row["SUBJECT_AREA"]);
+                    Assert.Equal("<b/>", System.Text.Encoding.UTF8.GetString((byte[])row["SELECTED_SA_ITEMS"]));
+                }
+                // A run as the run of the logical queries records it: the run, an item that failed
+                // as an unreachable server does, the run's counts, status and log rows.
+                int runId;
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 1,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 0, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", 'N', "V_TP_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                    runId = Convert.ToInt32(cmd.Parameters["V_TP_RUN_ID"].Value);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_SUBJECTAREA_TC_RUN"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_TP_RUN_ID", runId, "V_SUBJECT_AREA", "Sales", "V_BI_CONN_ID", 1, "V_BI_CONN_USER", "bi",
+                        "V_START_TIME", DateTime.Now, "V_END_TIME", DateTime.Now, "V_SA_TEST_TYPE", "Duplicates", "V_LOGICAL_QUERY", new byte[] { 1 },
+                        "V_PHYSICAL_QUERY_STATUS", 2, "V_RESULT_DATA_STATUS", 2, "V_MESSAGE", System.Text.Encoding.UTF8.GetBytes("Unable to connect to the remote server"), "V_TC_RUN_ID", 0);
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TC_RUN_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_RUNID", runId, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 1,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 1, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 2, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", 'N',
+                        "V_ALM_STATUS", "", "V_ALM_MESSAGE", "", "V_ALM_RUN_ID", "");
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_TESTPLAN_RUN_STATUS"))
+                {
+                    Set(cmd, "V_RUNID", runId, "V_STATUS_CODE", "Completed", "V_STATUS_COUNT", 1);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN_LOG"))
+                {
+                    Set(cmd, "V_RUN_ID", runId, "V_STEP_ID", 3, "V_STEP_RUN", 1, "V_LOG_MESSAGE", "Run", "V_LOG_LEVEL", "Info", "V_LOG_TIME", DateTime.Now,
+                        "V_CREATED_BY", "bi", "V_CREATED_TIME", DateTime.Now);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var run = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal(1, Convert.ToInt32(run["FAILED_TC"]));
+                }
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT tp_status_code FROM t_testplan_run WHERE tp_run_id = " + runId, conn))
+                {
+                    conn.Open();
+                    Assert.Equal("Completed", cmd.ExecuteScalar());
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_SUBJECTAREA_TC_RUNS"))
+                {
+                    Set(cmd, "V_TP_RUN_ID", runId, "V_TP_ID", 7);
+                    var item = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("Sales", item["SUBJECT_AREA"]);
+                    Assert.Equal(2, Convert.ToInt32(item["RESULT_DATA_STATUS"]));
+                }
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT count(*) FROM t_testplan_run_log WHERE run_id = " + runId, conn))
+                {
+                    conn.Open();
+                    Assert.Equal(1L, cmd.ExecuteScalar());
+                }
+                // A connection's predefined release and environment; none for another.
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("INSERT INTO t_bimodel_predefined_tags VALUES (1, '12.2', 'QA')", conn))
+                {
+                    conn.Open();
+                    cmd.ExecuteNonQuery();
+                }
+                foreach (var connection in new[] { 1, 2 })
+                    using (var cmd = Procedure(db.ConnectionString, "GET_BIMODEL_PREDEFINED_TAGS"))
+                    {
+                        Set(cmd, "V_BI_CONN_ID", connection);
+                        var rows = Fill(cmd).Rows.Cast<DataRow>().ToList();
+                        Assert.Equal(connection == 1 ? new[] { "QA" } : new string[0], rows.Select(r => r["ENVIRONMENT_NAME"].ToString()).ToArray());
+                    }
+                // The user's save of the plan, audited.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_AUDIT"))
+                {
+                    Set(cmd, "V_EVENT_TYPE", "CMD_SAVE", "V_USER_ID", 1, "V_TP_ID", 7, "V_RUN_STATUS", "Started");
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        [PostgresFact]
         public void DBManager_SavesAGroupAndFindsItByName()
         {
             using (var db = new ScratchDatabase())
