@@ -19,7 +19,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     loopstate.Break();
                 }
-                await this.SubjectAreaRun(bi_model, run_item);
+                await this.RunSubjectAreaItemAsync(bi_model, run_item);
             });
         }
         #endregion
