@@ -292,7 +292,7 @@ namespace Selvivik.Tests
                 }
                 // A run as the run of the logical queries records it: the run, an item that failed
                 // as an unreachable server does, the run's counts, status and log rows.
-                int runId;
+                int runId, tcRunId;
                 using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
                 {
                     Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 1,
@@ -307,7 +307,16 @@ namespace Selvivik.Tests
                         "V_START_TIME", DateTime.Now, "V_END_TIME", DateTime.Now, "V_SA_TEST_TYPE", "Duplicates", "V_LOGICAL_QUERY", new byte[] { 1 },
                         "V_PHYSICAL_QUERY_STATUS", 2, "V_RESULT_DATA_STATUS", 2, "V_MESSAGE", System.Text.Encoding.UTF8.GetBytes("Unable to connect to the remote server"), "V_TC_RUN_ID", 0);
                     cmd.ExecuteNonQuery();
-                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TC_RUN_ID"].Value) > 0);
+                    tcRunId = Convert.ToInt32(cmd.Parameters["V_TC_RUN_ID"].Value);
+                    Assert.True(tcRunId > 0);
+                }
+                // Saved again, as a later save of the run's items updates the stored one.
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_SUBJECTAREA_TC_RUN"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TC_RUN_ID", tcRunId, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_TP_RUN_ID", runId, "V_SUBJECT_AREA", "Sales", "V_BI_CONN_ID", 1,
+                        "V_BI_CONN_USER", "bi", "V_SA_TEST_TYPE", "Duplicates", "V_PHYSICAL_QUERY_STATUS", 2, "V_RESULT_DATA_STATUS", 2);
+                    cmd.ExecuteNonQuery();
                 }
                 using (var cmd = Procedure(db.ConnectionString, "UPDATE_TESTPLAN_RUN"))
                 {
