@@ -1,7 +1,10 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
+using Selvivik.Common.Logging;
 using Selvivik.Entities;
 
 namespace Selvivik.Data
@@ -27,11 +30,23 @@ namespace Selvivik.Data
             });
         }
 
-        /// <summary>Stores the plan's notification list through the main screen's notification save.</summary>
+        /// <summary>
+        /// Stores the plan's notification list through the main screen's notification save, on the
+        /// UI thread (it may alert); a failure is logged.
+        /// </summary>
         public Task SaveNotifyList(TestPlan plan, ICollectionView notify)
         {
-            EventsHandler.RaiseOnNotifySave(this, new CommonEventArgs { Tag = notify, Plan = plan });
-            return Task.FromResult(true);
+            return ApplicationDispatcher.Instance.DispatchAsync(() =>
+            {
+                try
+                {
+                    EventsHandler.RaiseOnNotifySave(this, new CommonEventArgs { Tag = notify, Plan = plan });
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+            });
         }
     }
 }
