@@ -4,7 +4,7 @@ using System.Linq;
 namespace Selvivik.Common
 {
     /// <summary>A theme of the program: the path of its resource file, which lies in its "themes/" folder.</summary>
-    public class Theme
+    public class ProgramTheme
     {
         public string FileName { get; set; }
 
@@ -12,10 +12,10 @@ namespace Selvivik.Common
     }
 
     /// <summary>The themes the program offers.</summary>
-    public class ThemeCollection : ObservableCollection<Theme>
+    public class ThemeCollection : ObservableCollection<ProgramTheme>
     {
         /// <summary>The selected theme, or the first when none is marked; null while there are none.</summary>
-        public Theme GetSelectedTheme()
+        public ProgramTheme GetSelectedTheme()
         {
             return this.FirstOrDefault(t => t.IsSelected) ?? this.FirstOrDefault();
         }
