@@ -19,7 +19,6 @@ using Selvivik.Entities;
 using Selvivik.Lib;
 using Telerik.Windows.Controls;
 using System.Security;
-using Selvivik.Common.Data.Entities;
 using Selvivik.TestPlans.ViewModel;
 using Newtonsoft.Json.Linq;
 

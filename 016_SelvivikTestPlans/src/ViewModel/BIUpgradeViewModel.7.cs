@@ -29,8 +29,8 @@ namespace Selvivik.TestPlans.ViewModel
     {
 
         /// <summary>
-        /// When reports are removed, their run history rows and charts are dropped too, matched on
-        /// both the old and new ids.
+        /// When reports are removed, their report runs in the run history and their chart points
+        /// are dropped too, matched on the pair's test case id.
         /// </summary>
         private void ReportsCollection_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
@@ -41,9 +41,9 @@ namespace Selvivik.TestPlans.ViewModel
                     foreach (UpgradeCompareModel uc in e.OldItems)
                     {
                         if (RunHistoryCollection != null && RunHistoryCollection.Count > 0)
-                            RunHistoryCollection.RemoveWhere(rh => rh.OldId == uc.Id || rh.NewId == uc.Id);
+                            RunHistoryCollection.Where(rh => rh.Collection != null).ToList().ForEach(rh => rh.Collection.Where(r => r.Model != null && r.Model.TestCaseId == uc.TestCaseId).ToList().ForEach(r => rh.Collection.Remove(r)));
 
-                        ChartCollection.Where(c => c.Id == uc.Id).ToList().ForEach(sli => ChartCollection.Remove(sli));
+                        ChartCollection.Where(c => c.Id == uc.TestCaseId).ToList().ForEach(sli => ChartCollection.Remove(sli));
                     }
 
                     // This save is not awaited, so it runs after the handler returns and any

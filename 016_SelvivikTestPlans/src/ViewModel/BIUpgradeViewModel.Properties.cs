@@ -58,14 +58,19 @@ namespace Selvivik.TestPlans.ViewModel
         public BIModel DataModel { get; set; }
 
         /// <summary>
-        /// The plan's report pairs, each compared between the two connections.
+        /// The plan's report pairs, each compared between the two connections; a pair removed from
+        /// it is handled by ReportsCollection_CollectionChanged.
         /// </summary>
         public UpgradeCompareModelCollection ReportsCollection
         {
             get { return _reportsCollection; }
             set
             {
+                if (_reportsCollection != null)
+                    _reportsCollection.CollectionChanged -= ReportsCollection_CollectionChanged;
                 _reportsCollection = value;
+                if (_reportsCollection != null)
+                    _reportsCollection.CollectionChanged += ReportsCollection_CollectionChanged;
                 OnPropertyChanged(() => ReportsCollection);
             }
         }

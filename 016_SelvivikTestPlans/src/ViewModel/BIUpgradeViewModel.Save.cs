@@ -15,6 +15,11 @@ namespace Selvivik.TestPlans.ViewModel
     public partial class BIUpgradeViewModel : SchedulerViewModelBase
     {
         /// <summary>
+        /// The reasons the last save was refused, shown by ShowAlertMessage.
+        /// </summary>
+        private string _message;
+
+        /// <summary>
         /// Saves the given report pairs with the plan: a pair not yet saved (TestCaseId 0) is
         /// inserted, a saved one updated. A pair that fails is logged and the rest still saved.
         /// </summary>
@@ -100,8 +105,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Checks the plan's name and its two connections and saves the plan (added when new,
-        /// else updated). False, with the reasons shown, when a check fails or the save throws.
+        /// Checks the plan's name and its two connections and saves the plan with both as its
+        /// connections (added when new, else updated). False, with the reasons shown, when a check fails or the save throws.
         /// </summary>
         public bool Savecommand()
         {
@@ -116,22 +121,19 @@ namespace Selvivik.TestPlans.ViewModel
             }
             if (builder.Length > 0)
             {
-                string message = builder.ToString();
-                Logger4Net.Write(LogLevel.Error, message);
+                _message = builder.ToString();
+                Logger4Net.Write(LogLevel.Error, _message);
                 if (!GlobalSharedData.Instance.IsServer)
                 {
-                    Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() => Telerik.Windows.Controls.RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters
-                    {
-                        Content = message,
-                        Header = "Alert",
-                        Owner = System.Windows.Application.Current.MainWindow
-                    }));
+                    Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(ShowAlertMessage);
                 }
                 Can_navigate = false;
                 return false;
             }
             try
             {
+                TestPlan.BIModel = BIConnectionOne;
+                TestPlan.BIModelTwo = BIConnectionTwo;
                 TestPlan.Settings = Settings.ToString();
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {

@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.ViewModel
         private Selvivik.Common.Command.DelegateCommand<object> _EditParameters;
         private ObservableCollection<Parameter_Collection_Values> _Param_Collection;
         private ICollectionView _Parameters_Collection;
-        public LogDelegate LogCallBack;
+        public PostMessageDelegate LogCallBack;
         private DelegateCommand _refreshBenchmarkCommand;
         private ICollectionView notify;
         private DelegateCommand _saveNotifyCommand;
