@@ -18,6 +18,9 @@ namespace Selvivik.Common
 
         public static GlobalSharedData Instance { get { return instance.Value; } }
 
+        /// <summary>The signed-in user's use of the program.</summary>
+        public UserManager UserManager { get; } = new UserManager();
+
         private GlobalSharedData()
         {
             var sections = LoadSections(typeof(GlobalSharedData).Assembly.GetManifestResourceStream(MessagesResource));

@@ -65,7 +65,7 @@ namespace Selvivik.TestPlans.ViewModel {
         timer.Start();
         Logger4Net.Write(LogLevel.Debug, "[upgrade] Timer started");
         // Only ticked reports take part; with none, the run stops before any session check.
-        var checkedReports = ReportsCollection.Where(x => x.IsChecked).ToList();
+        var checkedReports = ReportsCollection.Where(x => x.IsSelected).ToList();
         if (checkedReports.Count == 0) {
           ApplicationDispatcher.Instance.Dispatch(() => {
             RadWindow.Alert("Report List Is Empty");
