@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.ViewModel
                 bool checkConnection = await CheckConnections();
                 if (checkConnection)
                 {
-                    if (param != null || param is UpgradeCompareModel || param is UpgradeRunModel)
+                    if (param == null || param is UpgradeCompareModel || param is UpgradeRunModel)
                     {
                         UpgradeCompareModel model;
 
@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // A Tableau model passed in is handled here without opening the browser.
                         // Marks and filters are captured unless the format is PDF, and the method
                         // returns either way.
-                        if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                        if (model != null && model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             if (model.SelectedFormat == "PDF")
                             {
@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             else
                             {
-                                CaptureTableau_Marks_Filters(model, model.ConnectionOneModel, model.MarksData, model.FiltersData);
+                                GetMarksFilterAsync(model, model.ConnectionOneModel, model.MarksData, model.FiltersData);
                             }
                             return;
                         }
@@ -144,15 +144,15 @@ namespace Selvivik.TestPlans.ViewModel
                             var data = itemSelectorGridView;
                             // The Closed handler runs before ShowDialog returns. That means
                             // rP_Collection is already filled when the loop below reads it.
-                            // Records with no SourceModel are skipped, and an empty grid adds
-                            // nothing.
+                            // Records not ticked or with no SourceModel are skipped, and an empty
+                            // grid adds nothing.
                             data.Closed += (sender, e) =>
                             {
-                                if (data.SelectorGridView.GridData == null || data.SelectorGridView.GridData.Count <= 0)
+                                if (data.ViewModel.DataRecordCollection == null || data.ViewModel.DataRecordCollection.Count <= 0)
                                     return;
-                                foreach (var record in data.SelectorGridView.GridData)
+                                foreach (var record in data.ViewModel.DataRecordCollection)
                                 {
-                                    if (record == null || record.SourceModel == null)
+                                    if (record == null || !record.Selected || record.SourceModel == null)
                                         continue;
 
                                     rP_Collection.Add((UpgradeCompareModel)record.SourceModel);
@@ -162,13 +162,13 @@ namespace Selvivik.TestPlans.ViewModel
 
                             foreach (var reportModel_r in rP_Collection)
                             {
-                                // Selectors are extracted from the solution only when the
+                                // Selectors are extracted from the report only when the
                                 // SelectorCombinations setting is on. When it is off, any
                                 // SelectorModel_Collection the report already has is used as it
                                 // is.
                                 if (this.Settings.SelectorCombinations)
                                 {
-                                    await System.Threading.Tasks.Task.Run(() => reportModel_r.ExtractReportSelectorsList(reportModel_r.SolutionPath));
+                                    await System.Threading.Tasks.Task.Run(() => reportModel_r.ExtractSelectors());
                                 }
 
                                 if (reportModel_r.SelectorModel_Collection != null && reportModel_r.SelectorModel_Collection.Count > 0)
@@ -191,19 +191,19 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             if (sz_model.ViewSelector_Collection != null && sz_model.ViewSelector_Collection.Count > 0)
                                             {
-                                                SelectorModel ss = filteredReports.Where(p => p.Comp_part_Id == sz_model.ComponentId).FirstOrDefault();
+                                                SelectorModel ss = filteredReports.Where(p => p.Id == sz_model.Id).FirstOrDefault();
                                                 ViewSelectorCollection childItems = new ViewSelectorCollection(ss.ViewSelector_Collection);
                                                 foreach (var item in childItems)
                                                 {
                                                     
                                                         var r = reportModel_r.Clone();
                                                         r.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(jsonString);
-                                                        SelectorModel s = r.SelectorModel_Collection.Where(p => p.Comp_part_Id == sz_model.ComponentId).FirstOrDefault();
+                                                        SelectorModel s = r.SelectorModel_Collection.Where(p => p.Id == sz_model.Id).FirstOrDefault();
                                                         // Values are matched after Trim on both sides, so
                                                         // leading or trailing spaces do not stop a match.
                                                         // First every flag is cleared, and then exactly one
                                                         // value is set.
-                                                        s.ViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false);  s.ViewSelector_Collection.Where(x => x.Value.Trim() == item.Value.Trim()).FirstOrDefault().Is_Selected = true;
+                                                        s.ViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false);  s.ViewSelector_Collection.Where(x => x.Name.Trim() == item.Name.Trim()).FirstOrDefault().Is_Selected = true;
                                                         r.ExtractAndProcessSelectors();
                                                         r.Parameters = reportModel_r.Parameters;
                                                         modelCollection.Add(r);
@@ -214,14 +214,14 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             if (sz_model.ColumnViewSelector_Collection != null || sz_model.ColumnViewSelector_Collection.Count > 0)
                                             {
-                                                SelectorModel ss = filteredReports.Where(p => p.Comp_part_Id == sz_model.ComponentId).FirstOrDefault();
+                                                SelectorModel ss = filteredReports.Where(p => p.Id == sz_model.Id).FirstOrDefault();
                                                 ColumnViewSelectorCollection childItems = new ColumnViewSelectorCollection(ss.ColumnViewSelector_Collection);
                                                 foreach (var itemd in childItems)
                                                 {
                                                     
                                                         var r = reportModel_r.Clone();
                                                         r.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(jsonString);
-                                                        SelectorModel s = r.SelectorModel_Collection.Where(p => p.Comp_part_Id == sz_model.ComponentId).FirstOrDefault();
+                                                        SelectorModel s = r.SelectorModel_Collection.Where(p => p.Id == sz_model.Id).FirstOrDefault();
                                                         ColumnViewSelector mainTable = s.ColumnViewSelector_Collection.Where(p => p.Column_name.Equals(itemd.Column_name, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                                                         foreach (var itemd_child in mainTable.Child_Collection)
                                                         {
@@ -233,7 +233,7 @@ namespace Selvivik.TestPlans.ViewModel
                                                                 // the snapshot, so selections made in earlier
                                                                 // iterations do not carry over.
                                                                 r_child.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(jsonString);
-                                                                SelectorModel s_child = r_child.SelectorModel_Collection.Where(p => p.Comp_part_Id == sz_model.ComponentId).FirstOrDefault();
+                                                                SelectorModel s_child = r_child.SelectorModel_Collection.Where(p => p.Id == sz_model.Id).FirstOrDefault();
                                                                 s_child.ColumnViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false); s_child.ColumnViewSelector_Collection.Where(x => x.Column_name == itemd.Column_name).FirstOrDefault().Is_Selected = true;
                                                                 itemd.Child_Collection.ToList().ForEach(p => p.Is_Selected = false); itemd.Child_Collection.Where(x => x.Column_name == itemd_child.Column_name).FirstOrDefault().Is_Selected = true;
                                                                 itemd_child.Child_Collection.ToList().ForEach(p => p.Is_Selected = false); itemd_child.Child_Collection.Where(x => x.Column_name == itemd_child_child.Column_name).FirstOrDefault().Is_Selected = true;
@@ -264,12 +264,12 @@ namespace Selvivik.TestPlans.ViewModel
 
                                                     var r = reportModel_r.Clone();
                                                     r.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(jsonString);
-                                                    SelectorModel s = r.SelectorModel_Collection.Where(p => p.Comp_part_Id == sz_model.ComponentId).FirstOrDefault();
+                                                    SelectorModel s = r.SelectorModel_Collection.Where(p => p.Id == sz_model.Id).FirstOrDefault();
                                                     // This view match ignores case as well as
                                                     // surrounding spaces, unlike the view-only branch
                                                     // above, which compares values with plain equality
                                                     // after Trim.
-                                                    s.ViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false);s.ViewSelector_Collection.Where(p => p.Value.Trim().Equals(item.item.Value.Trim(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().Is_Selected = true;
+                                                    s.ViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false);s.ViewSelector_Collection.Where(p => p.Name.Trim().Equals(item.item.Name.Trim(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault().Is_Selected = true;
                                                     s.ColumnViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false);s.ColumnViewSelector_Collection.Where(x => x.Column_name == item.itemP.Column_name).FirstOrDefault().Is_Selected = true;
                                                     r.ExtractAndProcessSelectors();
                                                     r.Parameters = reportModel_r.Parameters;
