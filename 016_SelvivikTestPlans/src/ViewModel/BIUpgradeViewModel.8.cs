@@ -140,6 +140,11 @@ public partial class BIUpgradeViewModel : SchedulerViewModelBase
         }
     }
 
+    private async void Savecommand()
+    {
+        await SaveTestPlanSettings();
+    }
+
     private async void saveaction(CommonEventArgs e)
     {
         await Task.Run(() => this.getsave_details());

@@ -114,11 +114,22 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Captures the selectors' benchmark of each pair.
+        /// The benchmark of the pairs added (Benchmark), which a new stop token guards when no run
+        /// is in progress.
         /// </summary>
         private Task BenchmarkModels(List<UpgradeCompareModel> models)
         {
-            return Task.Run(() => models.ForEach(m => m.CreateSelectorsBenchmark()));
+            if (!IsStopEnable)
+                Task_Canceller = new System.Threading.CancellationTokenSource();
+            return Benchmark(models);
+        }
+
+        /// <summary>
+        /// True once the stop of the current work is asked for.
+        /// </summary>
+        private bool VerifyCancellationToken()
+        {
+            return Task_Canceller != null && Task_Canceller.IsCancellationRequested;
         }
 
         /// <summary>
