@@ -122,6 +122,10 @@ namespace Selvivik.TestPlans.ViewModel
 					Logger4Net.WriteException(ex);
 				});
 			}
+			finally
+			{
+				this.Is_BusyModel.SetBusyIndicator(false);
+			}
 		}
 
 		private async System.Threading.Tasks.Task OnRunHistorySelectionChanged(object param)

@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Checks the plan's name and its two connections and saves the plan with both as its
-        /// connections (added when new, else updated). False, with the reasons shown, when a check fails or the save throws.
+        /// connections (added when new, so a later save updates it; else updated). False, with the reasons shown, when a check fails or the save throws.
         /// </summary>
         public bool Savecommand()
         {
@@ -138,6 +138,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {
                     TestPlanManager.SaveToDataBase(TestPlan);
+                    TestPlan.IsNew = false;
                 }
                 else
                 {
