@@ -55,6 +55,38 @@ namespace Selvivik.TestPlans.ViewModel
             get { return _EditParameters ?? (_EditParameters = new Selvivik.Common.Command.DelegateCommand<object>(p => { if (p is UpgradeCompareModel) Edit_Report_Parameters(p); })); }
         }
 
+        /// <summary>Checks the ticked report pairs on both connections.</summary>
+        public Selvivik.Common.Command.DelegateCommand VerifyReportsCommand
+        {
+            get { return _verifyReportsCommand ?? (_verifyReportsCommand = new Selvivik.Common.Command.DelegateCommand(VerifyReportsAction)); }
+        }
+
+        /// <summary>Benchmarks the ticked report pairs again.</summary>
+        public Selvivik.Common.Command.DelegateCommand RefreshBenchmarkCommand
+        {
+            get { return _refreshBenchmarkCommand ?? (_refreshBenchmarkCommand = new Selvivik.Common.Command.DelegateCommand(() => BenchmarkModels(ReportsCollection.Where(IsReportSelected).ToList()))); }
+        }
+
+        private async void VerifyReportsAction()
+        {
+            List<UpgradeCompareModel> ticked = ReportsCollection.Where(IsReportSelected).ToList();
+            if (ticked.Count == 0)
+            {
+                NoReportSelected();
+                return;
+            }
+            Is_BusyModel.SetBusyIndicator(true, "Verifying ...");
+            try
+            {
+                await Verify(ticked, true);
+                ShowVerifySummary(ticked.Count(r => r.Status == EStatus.Error));
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
+
         private void AddReportsAction(string how)
         {
             if (BIConnectionOne == null || BIConnectionTwo == null)
