@@ -221,6 +221,8 @@ namespace Selvivik.TestPlans.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     StopTimer();
+                    IsStopEnable = false;
+                    IsRunEnable = true;
                     dataSaving = false;
                     Is_BusyModel.SetBusyIndicator(false);
                     this.DownloadVisibility = Visibility.Visible;

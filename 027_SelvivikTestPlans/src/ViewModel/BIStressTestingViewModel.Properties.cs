@@ -98,16 +98,16 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private BIModel _bIModelR;
         /// <summary>
-        /// The BI connection chosen for the plan.
+        /// The BI connection chosen for the plan: the plan's BIModel, which its save, dashboards
+        /// and run use.
         /// </summary>
         public BIModel BIModelR
         {
-            get { return _bIModelR; }
+            get { return BIModel; }
             set
             {
-                _bIModelR = value;
+                BIModel = value;
                 OnPropertyChanged(() => BIModelR);
             }
         }
@@ -642,8 +642,9 @@ namespace Selvivik.TestPlans.ViewModel
         private void EventsHandler_OnRefreshParameters(object sender, CommonEventArgs e) => EventsHandler_OnParametersSave(sender, e);
 
         /// <summary>
-        /// The plan's steps in order (properties, dashboards, run, run history, statistics), then the
-        /// plan's event handling, timers and chart colours.
+        /// The plan's steps in order (properties, dashboards, run, run history, statistics), the
+        /// run and run-history collections the run and its history fill, then the plan's event
+        /// handling, timers and chart colours.
         /// </summary>
         public BIStressTestingViewModel()
         {
@@ -652,6 +653,10 @@ namespace Selvivik.TestPlans.ViewModel
             AddStep(3, "Run", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV194").ToString(), new Views.RunView());
             AddStep(4, "Run History", GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV252").ToString(), new Views.RunHistoryView());
             AddStep(5, "Statistics", "Statistics", new Views.StressRunReportView());
+            StressRunsCollection = new StressRunResultCollection();
+            RunHistoryCollection = new StressTestRunHistoryCollection();
+            ChartCollection = new ChartModelCollection();
+            ChartModeCollection = new ChartModelCollection();
             InitializeData();
         }
 

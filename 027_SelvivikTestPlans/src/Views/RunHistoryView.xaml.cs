@@ -17,9 +17,47 @@ namespace Selvivik.TestPlans.Views
 {
     public partial class RunHistoryView : UserControl
     {
+        private Selvivik.TestPlans.ViewModel.BIStressTestingViewModel _viewModel;
+
         public RunHistoryView()
         {
             InitializeComponent();
+            Loaded += RunHistoryView_Loaded;
+            Unloaded += RunHistoryView_Unloaded;
+        }
+
+        /// <summary>
+        /// Each time the screen shows, the plan's runs are read again (the latest one chosen), and
+        /// the screen follows the chosen run and its results while it shows.
+        /// </summary>
+        private void RunHistoryView_Loaded(object sender, RoutedEventArgs e)
+        {
+            _viewModel = DataContext as Selvivik.TestPlans.ViewModel.BIStressTestingViewModel;
+            if (_viewModel == null)
+                return;
+            _viewModel.PropertyChanged += ViewModel_PropertyChanged;
+            _viewModel.RefreshRunHistoryCommand.Execute(null);
+        }
+
+        private void RunHistoryView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (_viewModel != null)
+                _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+        }
+
+        /// <summary>
+        /// A run chosen loads its charts and results; results loaded fill the results grid.
+        /// </summary>
+        private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "SelectedRunHistory")
+            {
+                _viewModel.SelectedRunHistoryChangeCommand.Execute(_viewModel.SelectedRunHistory);
+            }
+            else if (e.PropertyName == "RunHistoryData" && _viewModel.RunHistoryData != null && _viewModel.RunHistoryData.Count > 0)
+            {
+                BIStressTestingViewModel_OnDataChange(_viewModel, new CommonEventArgs { Data = _viewModel.RunHistoryData, Name = "RunHistoryView" });
+            }
         }
 
         /// <summary>

@@ -29,6 +29,7 @@ namespace Selvivik.TestPlans.Views
         {
             // DataContext is read on Loaded because it is not yet set when the constructor runs.
             _viewModel = (BIStressTestingViewModel)this.DataContext;
+            _viewModel?.LoadRunDashboards();
             
         }
         private void BIStressTestingViewModel_OnDataChange(object sender, CommonEventArgs e)

@@ -88,5 +88,15 @@ namespace Selvivik.CommonControls.Model.Stress
                 return;
             DownloadFileBytes(_loginBaseUrl + "?Logoff", container, null, false, 0, BIModelType.Login);
         }
+
+        /// <summary>
+        /// Ends this model's login session on the connection's server.
+        /// </summary>
+        public void LogOff(BIModel bIModel)
+        {
+            if (bIModel == null || string.IsNullOrEmpty(bIModel.Url) || _loginCookies == null)
+                return;
+            DownloadFileBytes(bIModel.Url.Split('?').FirstOrDefault() + "?Logoff", _loginCookies, bIModel, false, 0, BIModelType.Login);
+        }
     }
 }
