@@ -35,6 +35,7 @@ namespace Selvivik.TestPlans.Views
             _viewModel = DataContext as Selvivik.TestPlans.ViewModel.BIStressTestingViewModel;
             if (_viewModel == null)
                 return;
+            _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
             _viewModel.PropertyChanged += ViewModel_PropertyChanged;
             _viewModel.RefreshRunHistoryCommand.Execute(null);
         }
