@@ -55,7 +55,7 @@ namespace Selvivik.Data
     {
         Int32 BUffer_Minutes_Access_Token = 10;
         private string AccessToken = "";
-        private AuthenticationContext authContext;
+        private AuthenticationContext authContext = new AuthenticationContext(AuthorityURL, new TokenCache());
         public List<BILookup> BiLookup
         {
             get
@@ -440,12 +440,13 @@ namespace Selvivik.Data
                 // recorded. Waiting on the task blocks the caller, and an AdalException raised
                 // inside arrives wrapped in an AggregateException, so the catch below may not see
                 // it.
+                str = model.AccessToken;
                 if (!IsTokenAlive(model) || (model.PreviousAccessToken != model.AccessToken))
                 {
                     Task<string> task = Selvivik.PI.PowerBIAccessTokenCache.PowerBIToken.Instance.GetTokenAsync(model);
                     task.Wait();
+                    str = task.Result;
                 }
-                str = "";
             }
             catch (AdalException exception)
             {
@@ -456,7 +457,7 @@ namespace Selvivik.Data
                     model.ExpiresOn = System.DateTime.Now;
                     Logger4Net.Write(LogLevel.Error, "get_Token Error for >> " + model.Name + "(" + model.Type + ") : >> " + exception.ErrorCode + "\n" + exception.Message);
                 }));
-                // Returns an empty string on success and the error code plus message on an ADAL
+                // Returns the access token on success and the error code plus message on an ADAL
                 // failure. Callers compare this text.
                 str = exception.ErrorCode + "\n" + exception.Message;
             }

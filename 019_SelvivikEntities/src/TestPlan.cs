@@ -1373,6 +1373,12 @@ namespace Selvivik.Entities
         }
         private string _testcase_json;
 
+        /// <summary>Hands the plan to the application's save.</summary>
+        public void Save()
+        {
+            Selvivik.Common.Events.EventsHandler.RaiseOnSave(this, new Selvivik.Common.Events.CommonEventArgs());
+        }
+
         public bool IsStressRun
         {
             get

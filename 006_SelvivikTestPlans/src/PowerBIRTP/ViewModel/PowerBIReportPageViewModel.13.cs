@@ -262,8 +262,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
                 if (_model.BrowserControl != null)
                 {
-                    var browserView = _model.BrowserControl as CefBrowserView;
-                    browserView.Close();
+                    var browserView = _model.BrowserControl;
+                    browserView.Dispose();
                 }
                 (_model as PBIReport).OnBrowserChanged -= this.report_Capture_OnBrowserChanged;
                 _window.Close();

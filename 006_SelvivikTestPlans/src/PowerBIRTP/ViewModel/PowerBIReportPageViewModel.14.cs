@@ -1,5 +1,4 @@
 using System;
-using System.Activities;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;

@@ -135,10 +135,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 #region close Browser and detach  eventhandler and close Benchmark window           
                 if (Report?.BrowserControl != null)
                 {
-                    if (Report.BrowserControl as CefBrowserView != null)
+                    if (Report.BrowserControl != null)
                     {
-                        CefBrowserView browserView = (CefBrowserView)Report.BrowserControl;
-                        browserView.Close();
+                        var browserView = Report.BrowserControl;
+                        browserView.Dispose();
                     }
                 }
                 // The handler is detached even when the connection check fails and the method

@@ -32,8 +32,6 @@ using Selvivik.CommonControls.ViewModel;
 using Selvivik.CommonControls;
 using Selvivik.TestPlans.PowerBIRTP.Views;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using ToastNotifications.Messages;
-using Selvivik.TestPlans.PowerBIRTP.helpers;
 using System.CodeDom;
 using System.Security.Policy;
 using PBI = Selvivik.CommonControls.Model.PowerBI;

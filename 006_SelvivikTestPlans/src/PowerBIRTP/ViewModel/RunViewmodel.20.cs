@@ -83,7 +83,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             }
 
         }
-        protected override async void LoadData()
+        protected async void LoadData()
         {
             try
             {

@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using Selvivik.TestPlans.Data;
 using Telerik.Windows.Controls;
 using Selvivik.Common;
-using Selvivik.TestPlans.PowerBIRTP.Report;
 using System.Collections.Concurrent;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.PowerBI;

@@ -10,7 +10,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.PowerBIRTP.Helpers;
 using Selvivik.TestPlans.PowerBIRTP.Views;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Win32;

@@ -13,5 +13,17 @@ namespace Selvivik.CommonControls.Model.PowerBI
         {
             return isVisual ? Capture_Report(captureWindow) : Execute_Visual(captureWindow);
         }
+
+        /// <summary>Captures the report's bookmark (Bookmark_status, BookmarkData).</summary>
+        public void CaptureBookmark()
+        {
+            Generate_Bookmarks().GetAwaiter().GetResult();
+        }
+
+        /// <summary>Benchmarks the report again in the browser handed in (or its own).</summary>
+        public Task Benchmark_New(Selvivik.Controls.EdgeBrowser.Views.EdgeBrowserControl browserControl)
+        {
+            return Benchmark(false, false, false, browserControl);
+        }
     }
 }

@@ -150,6 +150,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public string IdName { get; set; }
         public int Id { get; set; }
         public string Test_VersionId { get; set; }
+        public string Test_Cycle { get; set; }
         public string VisualId { get; set; }
         public string VisualType { get; set; }
         /// <summary>The kind of node a filter or load is for (e.g. "PageLevelFilter"), as the scripts name it.</summary>
