@@ -181,6 +181,23 @@ namespace Selvivik.Data
         }
 
         /// <summary>
+        /// Saves a plan's notifications (a new one inserted, a saved one updated) and deletes the
+        /// plan's others. The licensed name is not stored.
+        /// </summary>
+        public void UpdateNotificationSchedule(int testPlanId, List<Notification> notifications, string licensedName)
+        {
+            TestPlan plan = new TestPlan { Id = testPlanId };
+            List<string> ids = new List<string>();
+            foreach (Notification notification in notifications.Where(n => !string.IsNullOrEmpty(n.Name) && !string.IsNullOrEmpty(n.EmailAddress)))
+            {
+                NotifyModel model = new NotifyModel { ID = notification.ID, NAME = notification.Name, EMAIL_ADDRESS = notification.EmailAddress, NOTIFY_LEVEL = "High" };
+                notification.ID = InsertUpdateNotification(SelectedRepository, notification.ID == 0 ? "Insert" : "Update", model, plan);
+                ids.Add(notification.ID.ToString());
+            }
+            InsertUpdateNotification(SelectedRepository, "Delete", new NotifyModel { EMAIL_ADDRESS = string.Join(",", ids) }, plan);
+        }
+
+        /// <summary>
         /// The notifications saved for a plan, from the plan's repository.
         /// </summary>
         public ObservableCollection<NotifyModel> GetNotificaitons(TestPlan plan)

@@ -45,6 +45,7 @@ namespace Selvivik.TestPlans
         {
             PowerBIReportHostPageNew uc = new PowerBIReportHostPageNew();
             TestPlan t = (TestPlan) testPlan;
+            t.IsStressRun = t.TaskName == TPType.PowerBIStress.ToString();
             PowerBIReportHostViewModel vm = new PowerBIReportHostViewModel {TestPlan = t};
 
             vm.CurrentStep = vm.TestPlanSteps.FirstOrDefault();

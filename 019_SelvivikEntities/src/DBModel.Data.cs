@@ -12,5 +12,13 @@ namespace Selvivik.Entities
         [XmlIgnore]
         [JsonIgnore]
         public object ContextMenuCollection { get; set; }
+
+        /// <summary>
+        /// Whether the node shows in the connection tree (a Visibility); held as an object for the
+        /// same reason.
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        public object ShowInTree { get; set; }
     }
 }

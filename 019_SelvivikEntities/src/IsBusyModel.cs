@@ -80,6 +80,12 @@ namespace Selvivik.Entities
             // Clears the message and resets progress to 0 with the flag.
             this.SetBusyIndicator(isBusy, string.Empty, 0);
         }
+
+        /// <summary>Sets the busy state at once, on the calling thread.</summary>
+        public void SetBusyIndicator_isNotAsync(bool isBusy)
+        {
+            IsBusy = isBusy;
+        }
         public void ChangeMessage(string content)
         {
             this.Content = content;

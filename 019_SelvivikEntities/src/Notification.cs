@@ -122,6 +122,12 @@ namespace Selvivik.Entities
          
         }
 
+        /// <summary>The notification itself, as the grid's binding hands it on.</summary>
+        public object WrappedObjectFromBinding
+        {
+            get { return this; }
+        }
+
         /// <summary>
         /// Writes each value to both the backup snapshot and the live property, so CancelEdit right
         /// after construction is a no-op.

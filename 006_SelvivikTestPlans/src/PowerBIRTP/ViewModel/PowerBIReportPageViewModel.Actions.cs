@@ -32,6 +32,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
     {
         private RadWindow _window = new RadWindow();
 
+        public PowerBIReportPageViewModel()
+        {
+            bm_timer = new System.Timers.Timer(1000);
+            Task_Canceller = new System.Threading.CancellationTokenSource();
+            WorkspaceCollection = new PBITestCaseBaseCollection();
+            WorkspaceCollection.Add(new PBIWorkspace { Name = "All Reports", ModelType = BIModelType.WorkSpace });
+        }
+
         private TestPlan _testPlan;
         public new TestPlan TestPlan
         {
@@ -313,7 +321,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
             });
             int before = workspace.Children.Count;
-            await Task.Run(() => workspace.AddReports(model.ModelType == BIModelType.WorkSpace ? model : Wrap(model), isSearch, Settings.UserandRoles));
+            // The reports are added to the bound tree, so on the UI thread.
+            ApplicationDispatcher.Instance.Dispatch(() => workspace.AddReports(model.ModelType == BIModelType.WorkSpace ? model : Wrap(model), isSearch, Settings.UserandRoles));
             List<PBITestCaseBase> added = workspace.Children.Skip(before).ToList();
             added.ForEach(p => { p.Settings = Settings; p.IsSelected = true; });
             if (TreeModelData.Instance.AutoBenchmarkOrVerify && added.Count > 0)
@@ -364,8 +373,6 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// <summary>Benchmarks each test case in turn; a stop request ends it.</summary>
         private async Task BenchmarkSelectedModels(List<PBITestCaseBase> models, bool isCreate, bool isSearch)
         {
-            if (bm_timer == null)
-                bm_timer = new System.Timers.Timer(1000);
             foreach (PBITestCaseBase model in models)
             {
                 Task_Canceller.Token.ThrowIfCancellationRequested();

@@ -360,7 +360,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             BusyModel.SetBusyIndicator(true, "Saving...");
             try
             {
-                Selvivik.CommonControls.Serialization.PBISettings psettings = Settings.GetSettings();
+                PBISettings psettings = Settings.GetSettings();
                 // File names include the machine, domain and user names so each user on each
                 // machine gets separate files.
                 var parityDataBaseFile = FilePathResolver.Instance.GetPath(FolderType.Rundata.ToString(), "PowerBIComparisonResult_" + Environment.MachineName + Environment.UserDomainName + Environment.UserName + ".result");

@@ -79,6 +79,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                     return new StartViewNew();
                 case "ADD REPORTS":
                     return new PowerBIReportPage();
+                case "RUN":
+                    return new RunView();
                 case "RUN HISTORY":
                     return new RunHistoryView();
             }

@@ -534,6 +534,17 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// fields. Any parse error is logged and stops loading at that field, while fields already
         /// assigned keep their new values.
         /// </summary>
+        /// <summary>A copy of these settings.</summary>
+        public PBISettings GetSettings()
+        {
+            PBISettings copy = new PBISettings();
+            copy.LoadSettings(ToString());
+            return copy;
+        }
+
+        /// <summary>The licensed user name the settings are saved under.</summary>
+        public string name_with_license { get; set; }
+
         public void LoadSettings(string settings)
         {
             try

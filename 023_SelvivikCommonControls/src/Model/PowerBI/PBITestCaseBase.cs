@@ -93,6 +93,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public UserandRoles UsersRoleList { get; set; }
 
         public bool IsSaved { get; set; }
+        /// <summary>Set when the test case's last run did not pass.</summary>
+        public bool IsRunFail { get; set; }
         public bool IsMissing { get; set; }
         public bool IsSelected
         {

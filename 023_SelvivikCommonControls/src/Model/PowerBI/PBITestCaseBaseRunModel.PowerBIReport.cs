@@ -14,6 +14,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
         /// <summary>The Power BI plan's current run: one at a time, set when the run starts.</summary>
         public static PBIRunDetails PBIRun_Details { get; set; }
+        /// <summary>The workspaces of the stress run under way.</summary>
+        public static PBITestCaseRunModelCollection WSModelCollection { get; set; } = new PBITestCaseRunModelCollection();
 
         /// <summary>The stored test case (TC_ID) this run row belongs to.</summary>
         public int TestCaseId { get; set; }
