@@ -113,14 +113,17 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
 
         #region Commands
+        /// <summary>Searches the connection and adds the reports and workspaces chosen.</summary>
         private void Search(object o)
         {
-            GetReportsEvent(o ?? PBI_selected, new CommonEventArgs());
+            btnOpenWorkspace_Click(this, new CommonEventArgs());
         }
 
+        /// <summary>Searches the connection again for the test case handed in.</summary>
         private void Search_Capture(object[] o)
         {
-            btnOpenWorkspace_Click(this, new CommonEventArgs());
+            if (o != null && o.Length > 0 && o[0] is PBITestCaseBase)
+                GetReportsEvent(o[0], new CommonEventArgs());
         }
 
         private void CaptureConnection()
