@@ -93,6 +93,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public UserandRoles UsersRoleList { get; set; }
 
         public bool IsSaved { get; set; }
+        /// <summary>Set when the test case's last run did not pass.</summary>
+        public bool IsRunFail { get; set; }
         public bool IsMissing { get; set; }
         public bool IsSelected
         {
@@ -150,6 +152,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         public string IdName { get; set; }
         public int Id { get; set; }
         public string Test_VersionId { get; set; }
+        public string Test_Cycle { get; set; }
         public string VisualId { get; set; }
         public string VisualType { get; set; }
         /// <summary>The kind of node a filter or load is for (e.g. "PageLevelFilter"), as the scripts name it.</summary>
