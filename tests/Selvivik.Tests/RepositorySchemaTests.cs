@@ -287,6 +287,7 @@ namespace Selvivik.Tests
                     Assert.Equal("/shared/Sales", row["PAGE_PATH"]);
                     Assert.Equal("DATA", row["FORMAT"]);
                     Assert.Equal(4, Convert.ToInt32(row["FINAL_STATUS"]));
+                    Assert.Equal(1, Convert.ToInt32(row["BI_CONN_ID"]));
                     foreach (var column in new[] { "TESTPLAN_MESSAGE", "SAP_REPORT_CUID", "TAB_USER_ID", "SITE_ID", "PROJECT_ID", "WORKBOOK_ID", "VIEW_ID", "TAB_CONTENT_URL", "PAGE_ACCESS", "PAGE_MODEL_TYPE", "START_TIME", "END_TIME", "BI_USER_NAME" })
                         Assert.True(row.Table.Columns.Contains(column), column);
                 }
