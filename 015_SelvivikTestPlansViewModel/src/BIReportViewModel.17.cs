@@ -184,6 +184,7 @@ namespace Selvivik.TestPlans.ViewModel
                     return;
                 }
                 EventsHandler.RaiseOnMenuSelectionChanged(this, new CommonEventArgs() { Tag = "Run", Data = TestPlan });
+                await RunTask();
             }
             catch (Exception ex)
             {
