@@ -112,7 +112,17 @@ namespace Selvivik.TestPlans.ViewModel
             // Settings are written into the plan before the save event so the saved plan carries
             // the current values.
             TestPlan.Settings = Settings.ToString();
+            TestPlan.BIModel = BIModel;
             EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
+            // The plan is stored: a new one is added (and gets its id), a stored one updated.
+            try
+            {
+                if (TestPlan.Id <= 0) TestPlanManager.SaveToDataBase(TestPlan); else TestPlanManager.UpdateToDatabase(TestPlan);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
             if (SelectedProgressItem.Id == 1 && !GlobalSharedData.Instance.IsServer)
             {
                 // The group save is started without waiting for it; exceptions it throws do not

@@ -220,9 +220,10 @@ namespace Selvivik.TestPlans.ViewModel
                 Adv_Settings = string.Join(":", this.Settings.BIUserAccountCollection);
             }
             this.TestPlan.Adv_Settings = Adv_Settings;
-            // Storage is handled by the RaiseOnSave subscribers; IsSettingsChecked is then reset
-            // so the settings are checked again before the next run.
+            // The plan is stored with its settings (added when new); IsSettingsChecked is then
+            // reset so the settings are checked again before the next run.
             EventsHandler.RaiseOnSave(this.TestPlan, new CommonEventArgs());
+            if (this.TestPlan.Id <= 0) TestPlanManager.SaveToDataBase(this.TestPlan); else TestPlanManager.UpdateToDatabase(this.TestPlan);
             IsSettingsChecked = false;
             Logger4Net.Write(LogLevel.Debug, "Run settings saved.");
         }

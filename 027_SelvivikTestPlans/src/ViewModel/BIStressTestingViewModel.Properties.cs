@@ -108,6 +108,12 @@ namespace Selvivik.TestPlans.ViewModel
             set
             {
                 BIModel = value;
+                // A plan with no users yet takes the chosen connection's users (the admin user is
+                // the first), as a plan opening with a connection does.
+                if (value != null && Settings.UserCollection.Count <= 0)
+                {
+                    Settings.UserCollection = value.Children;
+                }
                 OnPropertyChanged(() => BIModelR);
             }
         }

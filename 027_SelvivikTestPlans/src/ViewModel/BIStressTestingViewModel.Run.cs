@@ -47,6 +47,46 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Add, Search and Import of dashboards: each is sent as an event for this plan, which the
+        /// plan's handlers act on (EventsHandler_OnAddTestCase, _OnSearchTestCase, _OnImportTestCase).
+        /// </summary>
+        public Selvivik.Common.Command.DelegateCommand<object> AddDashboardPagesCommand
+        {
+            get
+            {
+                if (_addDashboardPagesCommand == null)
+                {
+                    _addDashboardPagesCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => EventsHandler.RaiseOnAddTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }));
+                }
+                return _addDashboardPagesCommand;
+            }
+        }
+
+        public Selvivik.Common.Command.DelegateCommand<object> TableauSearchCommand
+        {
+            get
+            {
+                if (_TableauSearchCommand == null)
+                {
+                    _TableauSearchCommand = new Selvivik.Common.Command.DelegateCommand<object>(o => EventsHandler.RaiseOnSearchTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }));
+                }
+                return _TableauSearchCommand;
+            }
+        }
+
+        public DelegateCommand ImportDashboardUrlsCommand
+        {
+            get
+            {
+                if (_importDashboardUrlsCommand == null)
+                {
+                    _importDashboardUrlsCommand = new DelegateCommand(() => EventsHandler.RaiseOnImportTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }));
+                }
+                return _importDashboardUrlsCommand;
+            }
+        }
+
+        /// <summary>
         /// Reads the plan's runs and their status chart again (LoadRunHistoryAction).
         /// </summary>
         public DelegateCommand RefreshRunHistoryCommand
