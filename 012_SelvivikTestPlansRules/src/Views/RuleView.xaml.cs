@@ -81,6 +81,15 @@ namespace Selvivik.TestPlans.Rules.Views
         }
         #endregion
 
+        /// <summary>
+        /// A query typed in the editor is the rule's query, as one dropped or built is.
+        /// </summary>
+        private void QueryText_TextChanged(object sender, EventArgs e)
+        {
+            if (DataSource is RuleViewModel viewModel && viewModel.Rule_Item != null)
+                viewModel.Rule_Item.Rule_Query = QueryText.ScriptText;
+        }
+
         #region Drag and Drop Implementation
 
         private bool _hasDropped;
