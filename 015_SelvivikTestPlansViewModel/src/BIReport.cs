@@ -48,6 +48,7 @@ namespace Selvivik.TestPlans
                 var item = model.BICollection.Where(c => c.Mapping == plan.BIModel.Mapping && c.Name == plan.BIModel.Name).FirstOrDefault();
                 model.BIModel = item ?? model.BICollection.FirstOrDefault();
             }
+            model.Settings.LoadSettings(plan.Settings);
             if (plan.Id > 0)
             {
                 var firstStep = model.TestPlanSteps.Where(s => s.Id == 1).FirstOrDefault();

@@ -86,7 +86,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // Filters are re-checked only for Tableau reports in "Data" format.
                             // Both comparisons share one filter list by ref. A FAILED from either
                             // one forces Fail, and neither can turn a failed status back to pass.
-                            if (r.Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && r.Model.SelectedFormat == "Data")
+                            if (r.Model.BIModel != null && r.Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && r.Model.SelectedFormat == "Data")
                             {
                                 ObservableCollection<TableauFilter> tableauFilters = new ObservableCollection<TableauFilter>();
                                 if (Settings.CompareFilters)

@@ -25,7 +25,7 @@ namespace Selvivik.TestPlans.ViewModel
         private String _columnsToHide;
         private String _Report_Benchmark_Message;
         private String _Report_Run_Message;
-        private ObservableCollection<String> _formatCollection;
+        private ObservableCollection<String> _formatCollection = new ObservableCollection<String>();
         private Visibility _TabTextBox_Visibility;
         private Visibility _SITEVisibilty = Visibility.Collapsed;
 
@@ -257,6 +257,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {
                     TestPlanManager.SaveToDataBase(TestPlan);
+                    TestPlan.IsNew = false;
                 }
                 else
                 {
