@@ -28,6 +28,18 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
             };
             EventAggManager.Subscribe<ProgressBarItem>(CurrentStepChangeRequest, ApplicationEventAggregator.Instance.EventAggregator);
+            EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+        }
+
+        /// <summary>
+        /// A step of this plan names the step to show by its tag (the start step's save names
+        /// "Home", Add Reports); menu changes of other plans are ignored.
+        /// </summary>
+        private void EventsHandler_OnMenuSelectionChanged(object sender, CommonEventArgs e)
+        {
+            ProgressBarItem step = e.Data == TestPlan ? TestPlanSteps.FirstOrDefault(s => s.Tag.Equals(e.Tag)) : null;
+            if (step != null && step != CurrentStep)
+                CurrentStep = step;
         }
 
         private TestPlan _testPlan = new TestPlan();
@@ -144,6 +156,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         public void DisposeViewModel()
         {
+            EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
         }
     }
 }

@@ -35,6 +35,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         public PowerBIReportPageViewModel()
         {
             bm_timer = new System.Timers.Timer(1000);
+            BusyModel = new IsBusyModel();
+            Settings = new PBISettings();
             Task_Canceller = new System.Threading.CancellationTokenSource();
             WorkspaceCollection = new PBITestCaseBaseCollection();
             WorkspaceCollection.Add(new PBIWorkspace { Name = "All Reports", ModelType = BIModelType.WorkSpace });

@@ -84,17 +84,27 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
 
         /// <summary>
-        /// Hands the plan to the application's save; a plan without a name is not saved.
+        /// Stores the plan (inserted when new, updated otherwise); a plan without a name is not
+        /// saved, and a failed store is logged and leaves the step unsaved.
         /// </summary>
-        public Task<bool> SaveTestplan()
+        public async Task<bool> SaveTestplan()
         {
             if (TestPlan == null || string.IsNullOrWhiteSpace(TestPlan.Name))
-                return Task.FromResult(false);
-            EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
+                return false;
+            TestPlan plan = TestPlan;
+            try
+            {
+                await Task.Run(() => { if (plan.Id == 0) TestPlanManager.SaveToDataBase(plan); else TestPlanManager.UpdateToDatabase(plan); });
+            }
+            catch (System.Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return false;
+            }
             if (CurrentStep != null)
                 CurrentStep.IsSaved = true;
             IsCheckbox_Selections_Changed = false;
-            return Task.FromResult(true);
+            return true;
         }
 
         public void OnViewModelLoaded()

@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.Views
                 else
                     Selected_List.AddRange(workspace.Children.Where(r => r.IsChecked));
             }
-            Window window = Window.GetWindow(this);
+            RadWindow window = this.ParentOfType<RadWindow>();
             if (window != null)
                 window.Close();
         }
