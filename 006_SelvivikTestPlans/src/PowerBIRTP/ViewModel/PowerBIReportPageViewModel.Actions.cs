@@ -40,6 +40,17 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             Task_Canceller = new System.Threading.CancellationTokenSource();
             WorkspaceCollection = new PBITestCaseBaseCollection();
             WorkspaceCollection.Add(new PBIWorkspace { Name = "All Reports", ModelType = BIModelType.WorkSpace });
+            EventsHandler.OnChanged += EventsHandler_OnChanged;
+        }
+
+        /// <summary>
+        /// A connection item dropped on the page (raised by the view under the plan's name) is
+        /// added as a double-clicked one is.
+        /// </summary>
+        private void EventsHandler_OnChanged(object sender, CommonEventArgs e)
+        {
+            if (e.TypeId == EventArgType.Behaviour && e.Data is BIModel)
+                OnDoubleClickedEvent(sender, new CommonEventArgs { TypeId = EventArgType.DoubleClick, Name = e.Name, Data = e.Data });
         }
 
         private TestPlan _testPlan;
@@ -91,6 +102,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             EventsHandler.OnPBIFiltersSave -= EventsHandler_onFiltersSave;
             EventsHandler.OnVisualRulesSave -= EventsHandler_OnVisualRulesSave;
+            EventsHandler.OnChanged -= EventsHandler_OnChanged;
         }
 
         private PBITestCaseBaseCollection Load_Data()
