@@ -36,6 +36,7 @@ namespace Selvivik.Controls.ViewModel
             EventsHandler.OnChanged += EventsHandler_OnChanged;
             EventsHandler.OnRefreshSession += EventsHandler_OnSessionRefreshed;
             EventsHandler.OnNotifySave += EventsHandler_OnNotifySave;
+            EventsHandler.OnSave += EventsHandler_OnSave;
             EventsHandler.OnInitalize += EventsHandler_OnInitalize;
             EventsHandler.OnNavigateToRunHistory += EventsHandler_OnNavigateToRunHistory;
             EventsHandler.OnNewWizard += EventsHandler_OnNotifyNewWizard;

@@ -182,6 +182,36 @@ namespace Selvivik.Controls.ViewModel
 
         }
         /// <summary>
+        /// A plan was saved. A screen that hands its action (TestPlanActionDetails) writes the plan
+        /// itself; a plan raised without one is written here, inserted while it has no Id and
+        /// updated after. The plan then stands, added or in place of its older entry, in its type's
+        /// folder of the tree and in the test plans page's list.
+        /// </summary>
+        private void EventsHandler_OnSave(object sender, CommonEventArgs e)
+        {
+            TestPlanActionDetails details = e.Data as TestPlanActionDetails;
+            TestPlan plan = details != null ? details.TestPlan : sender as TestPlan;
+            if (plan == null)
+                return;
+            if (details == null && plan.Id == 0)
+                TestPlanManager.SaveToDataBase(plan);
+            else if (details == null)
+                TestPlanManager.UpdateToDatabase(plan);
+            TestPlan folder = TreeData.TestPlanCollection.FirstOrDefault(p => p.TestPlanId == plan.TestPlanId);
+            Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() =>
+            {
+                foreach (TestPlan_Collection plans in new[] { folder == null ? null : folder.Children, TreeData.TestPlan_Collection_List }.Where(c => c != null))
+                {
+                    TestPlan entry = plans.FirstOrDefault(p => p == plan || (plan.Id != 0 && p.Id == plan.Id));
+                    if (entry == null)
+                        plans.Insert(0, plan);
+                    else
+                        plans[plans.IndexOf(entry)] = plan;
+                }
+            });
+        }
+
+        /// <summary>
         /// Saves the notification rows of the grid passed in e.Tag as one batch. Each row is
         /// inserted when its ID is 0 and updated otherwise, and its ID is added to a
         /// comma-separated list. That list is then sent with "Delete", so the repository can act on

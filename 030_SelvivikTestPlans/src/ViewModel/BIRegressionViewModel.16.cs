@@ -185,7 +185,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Logger4Net.Write(LogLevel.Debug, "Creating run id...");
                 // The run id is taken before any case starts. Every DashboardsRunModel carries it
                 // as TestplanRunId, and SaveRunData uses it.
-                run_test_plan_id = await Task.Run(() => DBManager.GetNextRunId());
+                run_test_plan_id = await Task.Run(() => CreateRun());
                 Logger4Net.Write(LogLevel.Debug, $"Created RunId: {run_test_plan_id}");
                 SaveTestPlanSettings();
                 Is_BusyModel.SetBusyIndicator(isBusy: true, "Running ...");
@@ -240,7 +240,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // This is how many items remain after position i, capped by the parallel
                         // limit. With 5 runs and a limit of 2, the first pass gives min(2,
                         // 5-1-(-1)) = 2.
-                        int num = Math.Min(Settings.ParallelExecutions, list2.Count - 1 - i);
+                        int num = Math.Min(Math.Max(Settings.ParallelReports, 1), list2.Count - 1 - i);
                         // The pre-increment moves i to the first item of this slice. With the
                         // numbers above, the first slice is GetRange(0, 2).
                         List<DashboardsRunModel> batchList = list2.GetRange(++i, num);
@@ -292,7 +292,7 @@ namespace Selvivik.TestPlans.ViewModel
                                             // cancellation becomes CANCELLED, and anything else
                                             // becomes FAIL "Terminated". None of them propagates
                                             // out of the task.
-                                            SchedulerBase.run_one_dashboard_test_case((DashboardsRunModel)d, BIModel, Settings.TimeOut, TestPlan.ALM_Con_Id, TestPlan.Test_Plan_Folder_Name);
+                                            SchedulerBase.run_one_dashboard_test_case((DashboardsRunModel)d, BIModel, Settings.TimeOut, TestPlan.ALM_Con_Id, TestPlan.ALM_Test_Plan_Path);
                                         }
                                         catch (TimeoutException ex3)
                                         {

@@ -98,53 +98,5 @@ namespace Selvivik.TestPlans.ViewModel
                 }));
             }
         }
-
-        private async void OnSave(CommonEventArgs arg)
-        {
-            bool savePasswords = false;
-            try
-            {
-                // A save requested while the model is busy is dropped, not queued; only a client
-                // shows the busy message, and a server returns silently.
-                if (Is_BusyModel.IsBusy)
-                {
-                    if (!GlobalSharedData.Instance.IsServer)
-                        ApplicationDispatcher.Instance.Dispatch(() => ShowBusyMessage());
-                    return;
-                }
-
-                // On a server nothing is saved, so the test plan is only written from a client
-                // session.
-                if (GlobalSharedData.Instance.IsServer)
-                    return;
-
-                // SaveTestPlan runs on a worker thread; only a true result leads on to saving
-                // settings and groups and to raising the menu change, so a false result ends the
-                // save with nothing further written.
-                savePasswords = await Task.Run(() => SaveTestPlan());
-
-                if (savePasswords)
-                {
-                    await SaveTestPlanSettings();
-                    if (SelectedProgressItem.Id == 1 && !GlobalSharedData.Instance.IsServer)
-                    {
-                        await SaveTestPlanGroups();
-                    }
-                    From_properties = true;
-                    EventsHandler.RaiseOnMenuSelectionChanged(this, new CommonEventArgs { Tag = "Properties", Data = TestPlan });
-                }
-            }
-            catch (Exception exception)
-            {
-                Logger4Net.WriteException(exception);
-            }
-            finally
-            {
-                // From_properties is true only while the Properties menu change is raised, and the
-                // finally resets it even when a save step throws, so later menu changes are never
-                // treated as coming from a save.
-                From_properties = false;
-            }
-        }
     }
 }

@@ -26,12 +26,20 @@ namespace Selvivik.TestPlans.ViewModel
         private bool _can_navigate;
         private string _message;
 
+        /// <summary>
+        /// The plan shown; its groups (GroupsCollection) are the login user's, those the plan is
+        /// mapped to selected, or all of them while it is mapped to none.
+        /// </summary>
         public TestPlan TestPlan
         {
             get { return _testPlan; }
             set
             {
                 _testPlan = value;
+                GroupsCollection = new AccessGroupsModelCollection(TreeModelData.Instance.LoginCredentials.AccessGroups.ToList());
+                AccessGroupsModelCollection mapped = value != null && value.Id != 0 && value.BIModel?.Repository != null ? DBManager.GetTestPlanGroups(value) : new AccessGroupsModelCollection();
+                foreach (AccessGroupsModel group in GroupsCollection)
+                    group.IsSelected = mapped.Count == 0 || mapped.Any(g => g.GroupId == group.GroupId);
                 OnPropertyChanged(() => TestPlan);
             }
         }
@@ -50,12 +58,17 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        /// <summary>
+        /// The plan's connection; its users (UserCollection) are the ones whose sessions are checked
+        /// before dashboards are added.
+        /// </summary>
         public BIModel BIModel
         {
             get { return _bIModel; }
             set
             {
                 _bIModel = value;
+                UserCollection = value == null ? null : TreeModelData.Instance.GetUserCollection(value.Mapping) ?? new BIModelCollection();
                 OnPropertyChanged(() => BIModel);
             }
         }

@@ -45,13 +45,18 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Subscribes the menu selection, opens the plan on its first step with empty lists, and
-        /// builds the menu: Home with Run, Run History, Properties and Statistics, whose headers
+        /// Subscribes the menu selection, opens the plan on its first step with empty lists,
+        /// makes the timer that writes a running plan's case statuses (RunDataSaveTimer seconds),
+        /// and builds the menu: Home with Run, Run History, Properties and Statistics, whose headers
         /// the menu selection and the step tabs are matched with.
         /// </summary>
         private void InitializeData()
         {
             EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+            int seconds;
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out seconds);
+            timer = new System.Timers.Timer(System.Math.Max(seconds, 1) * 1000);
+            timer.Elapsed += (s, e) => UpdateStatus();
             SelectedProgressItem = TestPlanSteps.FirstOrDefault();
             DashboardCollection = new DashboardModelCollection();
             RunHistoryCollection = new DashboardRunHistoryCollection();

@@ -160,6 +160,7 @@ namespace Selvivik.TestPlans.Views
                 {
                     return;
                 }
+                biRegressionViewModel.SaveCommand.Execute(null);
                 try
                 {
                     // The "Home" tag selects the home screen, and the saved test plan travels with

@@ -1,0 +1,114 @@
+namespace Selvivik.TestPlans.ViewModel
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.ComponentModel;
+    using System.Linq;
+
+    using Selvivik.Common.Command;
+    using Selvivik.Common.Logging;
+    using Selvivik.CommonControls.Model.Dashboard;
+    using Selvivik.Data;
+    using Selvivik.Entities;
+    using Selvivik.TestPlans.Data;
+    using Telerik.Windows.Data;
+
+    public partial class BIRegressionViewModel
+    {
+        /// <summary>
+        /// Saves the plan from its properties (OnSave).
+        /// </summary>
+        public DelegateCommand SaveCommand
+        {
+            get { return _saveCommand ?? (_saveCommand = new DelegateCommand(() => OnSave(null))); }
+        }
+
+        /// <summary>
+        /// Runs the dashboards ticked on the Run screen.
+        /// </summary>
+        public DelegateCommand RunCommand
+        {
+            get { return _runCommand ?? (_runCommand = new DelegateCommand(RunCommandMethod)); }
+        }
+
+        /// <summary>
+        /// Opens the dashboard browser on the plan's connection and adds and saves the pages chosen.
+        /// </summary>
+        public DelegateCommand<object> AddDashboardPagesCommand
+        {
+            get { return _addDashboardPagesCommand ?? (_addDashboardPagesCommand = new DelegateCommand<object>(CreateNewDashboard)); }
+        }
+
+        /// <summary>
+        /// The plan's notification contacts, read from the repository on first use.
+        /// </summary>
+        public ICollectionView Notify
+        {
+            get
+            {
+                if (notify == null)
+                {
+                    ObservableCollection<Notification> contacts = new ObservableCollection<Notification>();
+                    foreach (var user in TreeModelData.Instance.GetNotificaitons(TestPlan))
+                    {
+                        contacts.Add(new Notification(user.NAME, user.EMAIL_ADDRESS, user.EMAIL_SUBSCRIPTION == "Y"
+                            ? Notification.NotificationType.SubscriptionType
+                            : Notification.NotificationType.NotificationType, user.ID, TestPlan));
+                    }
+                    notify = new QueryableCollectionView(contacts);
+                }
+                return notify;
+            }
+            set { notify = value; }
+        }
+
+        /// <summary>
+        /// The plan is checked (its fields, and a name no other plan of its type has) and, when it
+        /// passes, stored with its connection and settings: inserted while new, updated after.
+        /// </summary>
+        private bool SaveTestPlan()
+        {
+            if (!SaveAction())
+                return false;
+            TestPlan.BIModel = BIModel;
+            TestPlan.Settings = Settings.ToString();
+            TreeModelData.Instance.SaveModifiedTestPlan(TestPlan).Wait();
+            return true;
+        }
+
+        /// <summary>
+        /// Writes the slice's test cases to the run: a case not written yet is inserted, one
+        /// written before is updated with its status now. A stopped run goes no further. No case of
+        /// this version is left open between slices, so the slice always runs.
+        /// </summary>
+        private void RunNext(List<DashboardsRunModel> batch, out bool havingOpeningCase)
+        {
+            Task_Canceller.Token.ThrowIfCancellationRequested();
+            foreach (DashboardsRunModel run in batch)
+            {
+                if (run.Id == 0)
+                    DBHelper.SaveResultToRunHistory(run, BIModel, TestPlan, Settings);
+                else
+                    DBHelper.UpdateTestCaseRun(run, BIModel, TestPlan);
+            }
+            havingOpeningCase = false;
+        }
+
+        /// <summary>
+        /// Mails the run's results to the plan's contacts.
+        /// </summary>
+        private void CreateAndSendNotificationData(DashboardsRunModelCollection runs)
+        {
+            try
+            {
+                TreeModelData.Instance.SendNotificationEmail(Format_Run_Data(runs), TestPlan, Notify, runs.First().TestplanRunId);
+                Logger4Net.Write(LogLevel.Info, string.Format("[dashboard] {0} Email Notifications sent.", TestPlan.Name));
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+    }
+}
