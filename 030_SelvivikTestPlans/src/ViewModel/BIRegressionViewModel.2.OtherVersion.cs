@@ -60,39 +60,5 @@ namespace Selvivik.TestPlans.ViewModel
 
             }
         }
-
-        public DelegateCommand PropertiesCommand
-        {
-            get
-            {
-                if (_PropertiesCommand == null)
-                {
-                    _PropertiesCommand = new DelegateCommand(PropertiesAction);
-                }
-                return _PropertiesCommand;
-            }
-        }
-
-        /// <summary>
-        /// Open Properties action
-        /// </summary>
-        private async void PropertiesAction()
-        {
-            try
-            {
-                await LoadPropertiesScreen();
-            }
-
-
-
-            catch (Exception exception)
-            {
-                Logger4Net.WriteException(exception);
-            }
-            finally
-            {
-
-            }
-        }
     }
 }

@@ -34,6 +34,38 @@ namespace Selvivik.TestPlans.ViewModel
     {
         #region Constructors
         #region Command's
+        public DelegateCommand PropertiesCommand
+        {
+            get
+            {
+                if (_PropertiesCommand == null)
+                {
+                    _PropertiesCommand = new DelegateCommand(PropertiesAction);
+                }
+                return _PropertiesCommand;
+            }
+        }
+        /// <summary>
+        /// Open Properties action
+        /// </summary>
+        private async void PropertiesAction()
+        {
+            try
+            {
+                await LoadPropertiesScreen();
+            }
+
+
+
+            catch (Exception exception)
+            {
+                Logger4Net.WriteException(exception);
+            }
+            finally
+            {
+
+            }
+        }
 
         /// <summary>
         /// Commands are created on first access and then reused, so bindings always see the same

@@ -45,7 +45,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Subscribes the menu selection, opens the plan on its first step with empty lists,
+        /// Subscribes the menu selection and the plan's handlers (a connection dropped on the plan,
+        /// the tree's initialisation, the dashboard step's Next, page selectors saved), opens the plan on its first step with empty lists,
         /// makes the timer that writes a running plan's case statuses (RunDataSaveTimer seconds),
         /// and builds the menu: Home with Run, Run History, Properties and Statistics, whose headers
         /// the menu selection and the step tabs are matched with.
@@ -53,6 +54,10 @@ namespace Selvivik.TestPlans.ViewModel
         private void InitializeData()
         {
             EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+            EventsHandler.OnChanged += EventsHandler_OnChanged;
+            EventsHandler.OnInitalize += EventsHandler_OnInitalize;
+            EventsHandler.OnDashboardNext += EventsHandler_OnDashboardNext;
+            EventsHandler.OnPageSelectorsSave += EventsHandler_OnPageSelectorsSave;
             int seconds;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out seconds);
             timer = new System.Timers.Timer(System.Math.Max(seconds, 1) * 1000);
@@ -90,6 +95,15 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         private Task Load_From_Cloud_Action()
         {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The plan's properties (its first step) are shown, as the Properties menu entry does.
+        /// </summary>
+        private Task LoadPropertiesScreen()
+        {
+            SelectedProgressItem = TestPlanSteps.First(s => s.Id == 1);
             return Task.CompletedTask;
         }
 

@@ -33,6 +33,45 @@ namespace Selvivik.TestPlans.ViewModel
         #region protected methods
 
         #region async method
+        /// <summary>
+        /// Asynchronously navigates to the next step.
+        /// </summary>
+        protected async Task NextBenchmark()
+        {
+            try
+            {
+                if (SaveAction())
+                {
+                    Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
+
+                    await SaveTestPlanSettings();
+
+                    // Statistics load after the settings save so they reflect the saved plan.
+                    await LoadStatistics();
+
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        DashboardModelCollection collection = this.DashboardCollection;
+
+                        SelectedProgressItem.Isinitialized = true;
+
+                        DashboardCollection = collection;
+
+                        OnPropertyChanged(() => this.DashboardCollection);
+
+                        DashboardCollection = collection;
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
+        }
 
 
 

@@ -5,6 +5,7 @@ namespace Selvivik.TestPlans.ViewModel
     /// </summary>
     public enum BIRunTypes
     {
-        BasicSettings = 1
+        BasicSettings = 1,
+        DashboardSetting = 2
     }
 }
