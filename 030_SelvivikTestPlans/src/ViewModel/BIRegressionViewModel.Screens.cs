@@ -46,10 +46,11 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Subscribes the menu selection and the plan's handlers (a connection dropped on the plan,
-        /// the tree's initialisation, the dashboard step's Next, page selectors saved), opens the plan on its first step with empty lists,
-        /// makes the timer that writes a running plan's case statuses (RunDataSaveTimer seconds),
-        /// and builds the menu: Home with Run, Run History, Properties and Statistics, whose headers
-        /// the menu selection and the step tabs are matched with.
+        /// the tree's initialisation, the dashboard step's Next, page selectors saved), opens the
+        /// plan on its first step with empty lists, makes the timer that writes a running plan's
+        /// case statuses (RunDataSaveTimer seconds), and builds the menu: Home with Run, Run History,
+        /// Properties and Statistics, whose headers the menu selection and the step tabs are
+        /// matched with.
         /// </summary>
         private void InitializeData()
         {
