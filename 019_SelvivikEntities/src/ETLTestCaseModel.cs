@@ -100,6 +100,10 @@ namespace Selvivik.Entities
         /// <summary>
         /// Setter raises no change notification.
         /// </summary>
+        public int RepositoryId { get; set; }
+
+        public ETLMappingModel MappingModel { get; } = new ETLMappingModel();
+
         public int WorkschemaConnectionId
         {
             get { return _workschemaConnectionId; }

@@ -19,9 +19,9 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
         /// UpdateTestPlanRun later overwrites the counts and status for the same run id. The
         /// results argument is not read here.
         /// </summary>
-        public static int CreateTestPlanRun(BIModel model, TestPlan testPlan, List<DataCompareRunModel> results)
+        public static int CreateTestPlanRun(BIModel model, TestPlan testPlan, List<DataCompareRunModel> results, int newRunId = 0)
         {
-            var runId = 0;
+            var runId = newRunId;
             var runUser = string.Empty;
             // On the server the scheduled user is recorded as the run user. Otherwise the
             // logged-in user is recorded. The same rule is applied in UpdateTestPlanRun so both

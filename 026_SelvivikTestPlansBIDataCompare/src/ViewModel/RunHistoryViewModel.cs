@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     /// Builds one row per test case with fixed column captions. Every model must have
     /// BICONN_ID_ONE, BICONN_ID_TWO and DBCONN_ID_TWO set, or filling the row throws.
     /// </summary>
-    private static DataTable Format_Run_Data(
+    internal static DataTable Format_Run_Data(
       DataCompareRunModelCollection run_Notify_Collection)
     {
       DataTable dataTable = new DataTable();

@@ -16,7 +16,6 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
-using Selvivik.Common.Exceptions;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;

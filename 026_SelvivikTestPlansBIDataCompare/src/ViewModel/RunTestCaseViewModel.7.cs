@@ -12,7 +12,6 @@ using System.Linq;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.CommonControls.Model;
 using Selvivik.Data.Helper;
-using Selvivik.Common.Protector.Service.DTO;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Logging;
 using System.Diagnostics.Eventing.Reader;

@@ -3,7 +3,6 @@ using Selvivik.CommonControls.Views;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.TestPlans.BIDataCompare.Models;
 using Selvivik.TestPlans.BIDataCompare.Views;
 using Microsoft.Win32;
 using Selvivik.Common.Behaviors;

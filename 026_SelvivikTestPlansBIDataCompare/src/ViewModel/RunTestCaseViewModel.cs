@@ -6,7 +6,6 @@ using DelegateCommand = Selvivik.Common.Command.DelegateCommand;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.Common.StaticClasses;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;

@@ -117,7 +117,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             commonForBusyEventArgs.IsBusy = true;
 
             EventsHandler.RaiseOnBusyCursorChanged(testplan, commonForBusyEventArgs);
-            await Run(run_item);
+            await RunTestCase(run_item);
         }
     }
 }

@@ -3,6 +3,7 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Controls;
 using Selvivik.Common.Data;
+using Selvivik.Common.Data.Schema;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
@@ -10,7 +11,6 @@ using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Entities.EtlEntities;
-using Selvivik.Entities.SourcesSoftware.HOPSAndDAC;
 using Selvivik.Lib;
 using Selvivik.TestPlans.BIDataCompare.Data;
 using System;
@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						{
 							if (GlobalSharedData.Instance.IsServer)
 							{
-								LoadETLConnectionDataR(list);
+								await LoadETLConnectionData(list);
 							}
 							else
 							{
@@ -133,10 +133,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									foreach (DataCompareModel item2 in list)
 									{
 										int num = default(int);
-										if (int.TryParse(item2.Id, out num))
+										if (int.TryParse(item2.Id.ToString(), out num))
 										{
 											List<ETLTestCaseModel> etlTestCaseDataFromCacheById = TreeModelData.Instance.GetEtlTestCaseDataFromCacheById(num);
-											item2.EtlWorkschemaCollection = TreeModelData.Instance.GetWorkschemaDataListById(etlTestCaseDataFromCacheById.Select((ETLTestCaseModel x) => x.SourceWorkSchemaId.ToString()).ToList());
+											item2.EtlWorkschemaCollection = TreeModelData.Instance.GetWorkschemaDataListById(etlTestCaseDataFromCacheById.Select((ETLTestCaseModel x) => x.WorkschemaConnectionId.ToString()).ToList());
 											item2.EtlTestCaseCollection = TreeModelData.Instance.GetEtlTestCasesByTestPlanId(num);
 										}
 									}
@@ -176,7 +176,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 							}
 							list.ForEach(delegate(DataCompareModel model)
 							{
-								((Collection<ETLTestCaseModel>)(object)model.EtlTestCaseCollection).ForEach(delegate(ETLTestCaseModel etl_model)
+								model.EtlTestCaseCollection.ToList().ForEach(delegate(ETLTestCaseModel etl_model)
 								{
 									// When MaxCaching is 0, source columns come from the tree
 									// model for each repository. Otherwise they come from the
@@ -262,7 +262,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								string text = string.Empty;
 								// forceUpdate re-registers the connection, so the lookup by
 								// Display_name below uses the current settings.
-								DBManager.AddDatabase(item, forceUpdate: true);
+								DBManager.AddDatabase(item, true);
 								Database database = DBManager.Databases[item.Display_name];
 								DbProviderFactory factory = DB.GetFactory(database.ConnectionStringBuilder);
 								DbConnection dbConnection = factory.CreateConnection();

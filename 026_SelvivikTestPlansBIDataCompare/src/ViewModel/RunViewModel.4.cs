@@ -1,10 +1,8 @@
 using Selvivik.CommonControls;
-using Selvivik.CommonControls.Dashboard.Run;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Configuration.Base;
 using Selvivik.Common.Converters;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
@@ -56,7 +54,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     runModel.RunStatus = EStatus.Started;
                     // Start time and STARTED status are set before awaiting, so a failure inside
                     // Run keeps the start time while the status becomes ERROR.
-                    await Run(runModel, Settings);
+                    await RunTestCase(runModel);
                 }
             }
             catch (Exception ex)

@@ -340,7 +340,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// Confluence, and then opens it with the default viewer. It always returns an empty list,
         /// whether the export succeeds or fails.
         /// </summary>
-        protected override async Task<List<object>> ExecuteDownload(DataCompareModel report, string report_type)
+        protected async Task<List<object>> ExecuteDownload(DataCompareModel report, string report_type)
         {
             try
             {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.Controls;
 using Selvivik.CommonControls.Model;
 using Selvivik.Data;
 using Selvivik.Entities;
@@ -114,6 +113,24 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
 
             }
+        }
+
+        public void OnViewModelLoaded()
+        {
+            Member_Initialize();
+        }
+
+        public void RefreshModelLoaded()
+        {
+            Task.Run(() => Member_LoadTestcase());
+        }
+
+        public void DisposeViewModel()
+        {
+            EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            EventsHandler.OnDescriptionSave -= EventsHandler_OnDescriptionSave;
+            EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
+            timer?.Stop();
         }
 
         public async void Member_Run(string obj)
@@ -266,7 +283,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // The event is shared by all open plans, so only events whose plan Id matches this
                 // plan are handled.
-                if (e.Plan.Id == Test_Plan.Id)
+                if (((TestPlan)e.Plan).Id == Test_Plan.Id)
                 {
                     int model_id = e.Id;
                     // Only disposition edits are handled here; description edits, marked by

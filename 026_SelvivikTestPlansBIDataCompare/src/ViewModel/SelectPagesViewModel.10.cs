@@ -19,7 +19,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// editable row. For MicroStrategy the rows come from a string rebuilt from the prompts,
         /// and model.Target_Parameters is left as it was.
         /// </summary>
-        private async Task ProcessTargetParameterAsync(BIDataCompareTestCaseModel model)
+        private async Task ProcessTargetParameterAsync(Selvivik.CommonControls.Model.DataCompare.DataCompareModel model)
         {
             // Cleared before the try block. If loading fails partway, the collection holds only
             // the rows added before the failure, never rows from an earlier run.

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.Constants;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;

@@ -1,11 +1,8 @@
-using Selvivik.AuditServiceApp.Common.Configurations;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
 using Selvivik.Common.Configuration;
-using Selvivik.Common.CustomControls;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;

@@ -19,7 +19,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// exception is logged and swallowed, and the collection keeps whatever entries were added
         /// before the failure.
         /// </summary>
-        public async Task LoadParametersAsync(OtherModel_ViewModel model)
+        public async Task LoadParametersAsync(Selvivik.CommonControls.Model.DataCompare.DataCompareModel model)
         {
             // Cleared before the null check, so a null model leaves an empty collection rather
             // than the entries of the previous report.

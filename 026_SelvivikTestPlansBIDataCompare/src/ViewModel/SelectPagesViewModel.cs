@@ -1,5 +1,4 @@
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.PipeLineRuns;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
@@ -7,7 +6,6 @@ using Selvivik.Controls;
 using Selvivik.Controls.EdgeBrowser;
 using Selvivik.Data;
 using Selvivik.Entities;
-using Selvivik.Framework;
 using Selvivik.TestPlans;
 using Selvivik.TestPlans.ViewModel;
 using System;

@@ -14,6 +14,12 @@ namespace Selvivik.CommonControls.Model.DataCompare
     /// </summary>
     public partial class DataCompareModel
     {
+        private System.Collections.Generic.List<DBModel> _EtlWorkschemaCollection;
+        public System.Collections.Generic.List<DBModel> EtlWorkschemaCollection { get { return _EtlWorkschemaCollection; } set { _EtlWorkschemaCollection = value; OnPropertyChanged(() => EtlWorkschemaCollection); } }
+
+        private System.Collections.ObjectModel.ObservableCollection<ETLTestCaseModel> _EtlTestCaseCollection;
+        public System.Collections.ObjectModel.ObservableCollection<ETLTestCaseModel> EtlTestCaseCollection { get { if (_EtlTestCaseCollection == null) { _EtlTestCaseCollection = new System.Collections.ObjectModel.ObservableCollection<ETLTestCaseModel>(); } return _EtlTestCaseCollection; } set { _EtlTestCaseCollection = value; OnPropertyChanged(() => EtlTestCaseCollection); } }
+
         private string _DC_Source_PageNames;
         public string DC_Source_PageNames { get { if (_DC_Source_PageNames == null) { _DC_Source_PageNames = string.Empty; } return _DC_Source_PageNames; } set { _DC_Source_PageNames = value; OnPropertyChanged(() => DC_Source_PageNames); } }
 

@@ -35,6 +35,11 @@ namespace Selvivik.CommonControls.Model.DataCompare
         #endregion
 
         #region Properties
+        /// <summary>
+        /// 0: source columns are read from the repository; else from the cached metadata tables.
+        /// </summary>
+        public int MaxCaching { get; set; }
+
         public int ParallelReports
         {
             // A value below 1 is read from configuration on each get. A setting that does not

@@ -1205,7 +1205,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             return string.Empty;
         }
 
-        internal string GenerateCSV(DataTable data)
+        public string GenerateCSV(DataTable data)
         {
             StringBuilder sb = new StringBuilder("");
             try
