@@ -335,6 +335,64 @@ namespace Selvivik.Tests
         }
 
         [PostgresFact]
+        public void DataCompareRun_IsRecordedUnderItsRunIdAndShowsInTheHistory()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                // A test case of the plan as the steps save it, read back as the Run step loads it.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_DC_TESTCASES"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TC_ID", 0, "V_TESTPLAN_ID", 7, "V_SOURCE_NAME", "Sales", "V_TC_TYPE", "DataCompare");
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TC_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_DC_TESTCASES"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    Assert.Equal("Sales", Fill(cmd).Rows.Cast<DataRow>().Single()["SOURCE_NAME"]);
+                }
+                // A server run keeps the run id it is given; its summary is written before its test
+                // cases run.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 0,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 1, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", 'Y', "V_TP_RUN_ID", 500);
+                    cmd.ExecuteNonQuery();
+                    Assert.Equal(500, Convert.ToInt32(cmd.Parameters["V_TP_RUN_ID"].Value));
+                }
+                using (var cmd = Procedure(db.ConnectionString, "UPDATE_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_RUNID", 500, "V_TP_ID", 7, "V_TP_NAME", "Plan", "V_BI_CONN_ID", 1, "V_BI_USER", "bi", "V_TP_TYPE", 2, "V_SETTINGS", "<s/>", "V_TOTAL_TC", 1,
+                        "V_SUCCESS_TC", 0, "V_FAILED_TC", 0, "V_ERROR_TC", 0, "V_TIMEOUT_TC", 0, "V_STATUS", 3, "V_RUN_USER", "admin", "V_IS_SERVER_RUN", "Y",
+                        "V_ALM_STATUS", "", "V_ALM_MESSAGE", "", "V_ALM_RUN_ID", "0");
+                    cmd.ExecuteNonQuery();
+                }
+                // The test case's result under that run, read back as the run history shows it.
+                using (var cmd = Procedure(db.ConnectionString, "INSERT_DC_TC_RUN"))
+                {
+                    Unset(cmd);
+                    Set(cmd, "V_TP_ID", 7, "V_TC_ID", 1, "V_TP_NAME", "Plan", "V_TP_RUN_ID", 500, "V_RUN_STATUS", 5, "V_ONLY_IN_SRC_CNT", 2);
+                    cmd.ExecuteNonQuery();
+                    Assert.True(Convert.ToInt32(cmd.Parameters["V_TC_RUN_ID"].Value) > 0);
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_TESTPLAN_RUN"))
+                {
+                    Set(cmd, "V_TP_ID", 7);
+                    var run = Fill(cmd).Rows.Cast<DataRow>().Single();
+                    Assert.Equal(500, Convert.ToInt32(run["TP_RUN_ID"]));
+                    Assert.Equal(1, Convert.ToInt32(run["TOTAL_TC"]));
+                }
+                using (var cmd = Procedure(db.ConnectionString, "GET_T_DC_RUN"))
+                {
+                    Set(cmd, "V_TP_RUN_ID", 500, "V_TP_ID", 7);
+                    Assert.Equal(2, Convert.ToInt32(Fill(cmd).Rows.Cast<DataRow>().Single()["ONLY_IN_SRC_CNT"]));
+                }
+            }
+        }
+
+        [PostgresFact]
         public void DBManager_SavesAGroupAndFindsItByName()
         {
             using (var db = new ScratchDatabase())
