@@ -1900,7 +1900,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             var db_model_source = new DBModel();
                             db_model_source.CreateDBModel(workschema);
-                            db_model_source.DBType_Connection = workschema.DBType;
+                            db_model_source.DBType_Connection = workschema.DBType_Connection;
 
                             ModelEditorForm meform = null;
                             meform = new ModelEditorForm();
