@@ -4,7 +4,6 @@ using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using Selvivik.Entities;
-using Selvivik.TestPlans.BIDataCompare.Common;
 using Selvivik.TestPlans.BIDataCompare.Data;
 using Telerik.Windows.Controls;
 using System;

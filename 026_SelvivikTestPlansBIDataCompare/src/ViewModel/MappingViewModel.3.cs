@@ -11,7 +11,6 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Utils;
 using Selvivik.Entities;
 using System.Threading.Tasks;
 #endregion

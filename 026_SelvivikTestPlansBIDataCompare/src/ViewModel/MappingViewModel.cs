@@ -5,7 +5,6 @@ using Selvivik.Common.Command;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
-using Selvivik.ProductFlavor;
 using System;
 using System.Threading;
 
@@ -357,6 +356,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         public MappingViewModel()
         {
+        }
+
+        public void OnViewModelLoaded()
+        {
+            AfterLoad(null);
+        }
+
+        public void RefreshModelLoaded()
+        {
+            LoadAction(null);
         }
 
         /// <summary>
