@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
+using Selvivik.Common.Helper;
 
 namespace Selvivik.CommonControls.Helpers
 {
@@ -9,17 +11,7 @@ namespace Selvivik.CommonControls.Helpers
         /// <summary>Every element under the given one, depth first; empty for null.</summary>
         public static List<DependencyObject> GetDependencyObjects(DependencyObject parent)
         {
-            List<DependencyObject> found = new List<DependencyObject>();
-            if (parent == null)
-                return found;
-            int count = System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent);
-            for (int i = 0; i < count; i++)
-            {
-                DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
-                found.Add(child);
-                found.AddRange(GetDependencyObjects(child));
-            }
-            return found;
+            return VisualHelper.FindVisualChildren<DependencyObject>(parent).ToList();
         }
     }
 }
