@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.ViewModel
                 bool checkConnection = await CheckConnections();
                 if (checkConnection)
                 {
-                    if (param == null || param is UpgradeCompareModel || param is UpgradeRunModel)
+                    if (param != null || param is UpgradeCompareModel || param is UpgradeRunModel)
                     {
                         UpgradeCompareModel model;
 
@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // A Tableau model passed in is handled here without opening the browser.
                         // Marks and filters are captured unless the format is PDF, and the method
                         // returns either way.
-                        if (model != null && model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                        if (model.ConnectionOneModel.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             if (model.SelectedFormat == "PDF")
                             {
