@@ -53,6 +53,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {
                     TestPlanManager.SaveToDataBase(TestPlan);
+                    TestPlan.IsNew = false;
                 }
                 else
                 {

@@ -183,9 +183,10 @@ namespace Selvivik.Controls.ViewModel
         }
         /// <summary>
         /// A plan was saved. A screen that hands its action (TestPlanActionDetails) writes the plan
-        /// itself; a plan raised without one is written here, inserted while it has no Id and
-        /// updated after. The plan then stands, added or in place of its older entry, in its type's
-        /// folder of the tree and in the test plans page's list.
+        /// itself; a plan raised without one is written here, inserted while it has no Id (and no
+        /// longer new, so a screen's own save updates it) and updated after. The plan then stands,
+        /// added or in place of its older entry, in its type's folder of the tree and in the test
+        /// plans page's list.
         /// </summary>
         private void EventsHandler_OnSave(object sender, CommonEventArgs e)
         {
@@ -194,7 +195,10 @@ namespace Selvivik.Controls.ViewModel
             if (plan == null)
                 return;
             if (details == null && plan.Id == 0)
+            {
                 TestPlanManager.SaveToDataBase(plan);
+                plan.IsNew = false;
+            }
             else if (details == null)
                 TestPlanManager.UpdateToDatabase(plan);
             TestPlan folder = TreeData.TestPlanCollection.FirstOrDefault(p => p.TestPlanId == plan.TestPlanId);
