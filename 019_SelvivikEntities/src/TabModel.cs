@@ -85,6 +85,39 @@ namespace Selvivik.Entities
 
         public TabModel(object viewModel)
         {
+            ViewModel = viewModel;
+            RemoveAction = Close;
+        }
+
+        /// <summary>
+        /// Closes a work-area tab: it is selected (the plans' close handlers act for the selected
+        /// tab), a tab holding a plan raises OnTPClosed with the plan so its screens clean up, and
+        /// unless a handler refuses, the tab leaves the work area and its neighbour is selected.
+        /// </summary>
+        private static void Close(TabModel tab)
+        {
+            var tabs = Selvivik.Data.TreeModelData.Instance.TabsData;
+            int index = tabs.IndexOf(tab);
+            if (index < 0)
+                return;
+            foreach (TabModel t in tabs)
+                t.IsSelected = t == tab;
+            var args = new Selvivik.Common.Events.CommonEventArgs { Data = tab.TestPlan, Close = true };
+            try
+            {
+                if (tab.TestPlan != null && !string.IsNullOrEmpty(tab.TestPlan.TaskName))
+                    Selvivik.Common.Events.EventsHandler.RaiseOnTestPlanClosed(tab, args);
+            }
+            catch (Exception ex)
+            {
+                // A handler that fails to clean up does not keep the tab open.
+                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+            }
+            if (!args.Close)
+                return;
+            tabs.Remove(tab);
+            if (tabs.Count > 0)
+                tabs[Math.Min(index, tabs.Count - 1)].IsSelected = true;
         }
 
         public TabModel()

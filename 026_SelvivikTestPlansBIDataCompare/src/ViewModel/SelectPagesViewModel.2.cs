@@ -433,7 +433,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             if (e.Data != null && e.Data is TestPlan)
             {
                 var TP = (TestPlan)e.Data;
-                if (TP.Id == TestPlan_Details.Id)
+                if (TestPlan_Details != null && TP.Id == TestPlan_Details.Id)
                 {
                     // Close defaults to true, and the branches below can turn it off.
                     e.Close = true;
@@ -478,7 +478,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // view model.
                     if (e.Close)
                     {
-                        Task_Canceller.Cancel();
+                        Task_Canceller?.Cancel();
                         UnInitializeData();
                         this.Dispose();
                     }

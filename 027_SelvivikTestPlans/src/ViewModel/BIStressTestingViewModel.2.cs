@@ -368,7 +368,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (e.Close)
                         {
                             //reset & dispose objects
-                            this.Task_Canceller.Cancel();
+                            this.Task_Canceller?.Cancel();
                             UnInitializeData();
                             this.Dispose();
                         }
