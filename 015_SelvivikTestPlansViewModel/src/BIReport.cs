@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans
             if (plan.BIModel != null)
             {
                 var item = model.BICollection.Where(c => c.Mapping == plan.BIModel.Mapping && c.Name == plan.BIModel.Name).FirstOrDefault();
-                model.BIModel = item ?? model.BICollection.FirstOrDefault();
+                model.BIModelR = item ?? model.BICollection.FirstOrDefault();
             }
             model.Settings.LoadSettings(plan.Settings);
             if (plan.Id > 0)
