@@ -33,9 +33,9 @@ namespace Selvivik.TestPlans.ViewModel
         }
         async void OnSave(object parameter)
         {
-            // Savecommand runs first, and its completion is not awaited, before the test plan
-            // settings and, on a client at progress item 1, the groups are saved.
-            Savecommand(null);
+            // Savecommand runs first; only when it passes are the test plan settings and, on a
+            // client at progress item 1, the groups saved.
+            if (!Savecommand(null)) return;
             await SaveTestPlanSettings();
             if (this.SelectedProgressItem.Id == 1 && !GlobalSharedData.Instance.IsServer)
             {
