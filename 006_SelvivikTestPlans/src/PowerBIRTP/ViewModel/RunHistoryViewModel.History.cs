@@ -48,6 +48,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             PBITestCaseRunHistory newest = ReportsRunHistoryCollection.FirstOrDefault();
             if (newest == null)
                 return;
+            // Chosen before its load is awaited, so the selection below does not load it again.
+            _selectedRunHistory = newest;
             await LoadData(newest);
             SelectedRunHistory = newest;
         }

@@ -59,6 +59,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
             set
             {
+                // Another run chosen (in the runs grid) has its results loaded.
+                if (value != null && value != _selectedRunHistory) { var loading = LoadData(value); }
                 _selectedRunHistory = value;
                 // A null run clears the status text to an empty string instead of leaving the
                 // previous run's status showing.
