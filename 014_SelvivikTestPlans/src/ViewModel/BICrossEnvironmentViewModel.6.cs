@@ -106,9 +106,9 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         PreRunCollection.Remove(page);
                     });
-                    // The first child connection is the one used for every drop; FirstOrDefault
-                    // passes null when there are no children.
-                    DBHelper.DropDashboard(page.Id, BIConnectionOne.Children.FirstOrDefault());
+                    // The drop needs only the repository, read from the plan's first connection
+                    // as the test cases' save does.
+                    DBHelper.DropDashboard(page.Id, BIConnectionOne);
                     Logger4Net.Write(LogLevel.Debug, page.PageName + " removed ");
                 });
                 // The property notification is raised once after all removals have finished, and
@@ -171,7 +171,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 PreRunCollection.Remove(page);
             });
-            DBHelper.DropDashboard(page.Id, BIConnectionOne.Children.FirstOrDefault());
+            DBHelper.DropDashboard(page.Id, BIConnectionOne);
             Logger4Net.Write(LogLevel.Debug, page.PageName + " removed ");
         }
 

@@ -17,7 +17,8 @@ namespace Selvivik.TestPlans.ViewModel
         private string _message;
 
         /// <summary>
-        /// Checks the plan's properties and saves the plan (a new one is added, else updated).
+        /// Checks the plan's properties and saves the plan (a new one is added, else updated) and
+        /// its sharing groups.
         /// False, with the reasons shown, when a check fails or the save throws.
         /// </summary>
         public bool Savecommand()
@@ -59,6 +60,8 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     TestPlanManager.UpdateToDatabase(TestPlan);
                 }
+                // The plan's sharing groups are stored with it (it has no awaits, so it is done here).
+                SaveTestPlanGroups().Wait();
                 Can_navigate = true;
                 return true;
             }
