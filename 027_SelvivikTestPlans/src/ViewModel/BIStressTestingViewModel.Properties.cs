@@ -60,6 +60,12 @@ namespace Selvivik.TestPlans.ViewModel
             set
             {
                 _testPlan = value;
+                // The plan's groups are the login user's, those the plan is mapped to selected, or
+                // all of them while it is mapped to none.
+                GroupsCollection = new AccessGroupsModelCollection(Selvivik.Data.TreeModelData.Instance.LoginCredentials.AccessGroups.ToList());
+                AccessGroupsModelCollection mapped = value != null && value.Id != 0 && value.BIModel?.Repository != null ? Selvivik.Data.DBManager.GetTestPlanGroups(value) : new AccessGroupsModelCollection();
+                foreach (AccessGroupsModel group in GroupsCollection)
+                    group.IsSelected = mapped.Count == 0 || mapped.Any(g => g.GroupId == group.GroupId);
                 OnPropertyChanged(() => TestPlan);
             }
         }
@@ -155,6 +161,9 @@ namespace Selvivik.TestPlans.ViewModel
             set
             {
                 _selectedProgressItem = value;
+                // The Statistics step shows the chosen run's response times.
+                if (value != null && value.Id == 5)
+                    _ = LoadRunHistoryResultsAsync();
                 OnPropertyChanged(() => SelectedProgressItem);
             }
         }
