@@ -1,8 +1,6 @@
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.View;
 using Selvivik.Common;
 using Selvivik.Common.Behaviors;
-using Selvivik.Common.Constants;
 using static Selvivik.Common.DelegateFactory;
 using Selvivik.Common.Events;
 using Selvivik.Common.Helper;

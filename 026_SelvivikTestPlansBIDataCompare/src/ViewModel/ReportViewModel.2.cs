@@ -11,7 +11,6 @@ using Selvivik.Common.Behaviors;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Controls;
-using Selvivik.Common.Context;
 using Selvivik.Common.Command;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
@@ -19,7 +18,6 @@ using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using System.Windows;
-using EventAggregator = Selvivik.Common.Util.EventAggregator;
 using Selvivik.CommonControls;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -17,7 +17,6 @@ using Selvivik.Common;
 using System.Windows.Controls;
 using System.Linq;
 using Microsoft.Win32;
-using Selvivik.Components.DataCompare.ViewModel;
 using System.Web;
 using System.Web.Script.Serialization;
 

@@ -7,7 +7,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Microsoft.Win32;
 using Selvivik.Common.Logging;
-using Selvivik.Common.Protection;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading.Tasks;

@@ -16,7 +16,6 @@ using Selvivik.Common.Configuration;
 using Selvivik.Common.Data;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
-using Selvivik.CommonControls.BIEngine.BusinessObject;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;

@@ -4,10 +4,8 @@ using Selvivik.Common.Data;
 
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.BO;
 using Telerik.Windows.Controls;
 
-using Selvivik.Lib.BO.Entities;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Windows;
@@ -16,7 +14,6 @@ using Telerik.Windows.Data;
 using System.Resources;
 using Microsoft.PowerBI.Api.Models;
 using System.IO.MemoryMappedFiles;
-using static Selvivik.Lib.BO.Entities.DBSourceConnection;
 using System.Dynamic;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

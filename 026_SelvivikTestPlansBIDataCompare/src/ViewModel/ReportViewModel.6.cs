@@ -3,13 +3,10 @@ using Selvivik.Common;
 using Selvivik.Common.Helper;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Lib.BiReports;
 using Telerik.Windows.Controls;
 using System;
 using System.Data.SqlTypes;
 using System.Windows;
-using Selvivik.TestPlans.Properties;
-using static Selvivik.Lib.BiReports.BOXIScheduleDeliveryInfo;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

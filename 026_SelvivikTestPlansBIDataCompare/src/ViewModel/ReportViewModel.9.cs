@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Selvivik.Common.Helper;
-using static Selvivik.Common.Helper.MSDExtentions;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
