@@ -245,6 +245,17 @@ namespace Selvivik.Entities
                 }
             }
         }
+        /// <summary>
+        /// A message a view hands to its view model; view models that take one override these.
+        /// </summary>
+        public virtual void RecieveMessageFromView(object param, string viewParamsDescription, params string[] parameters)
+        {
+        }
+
+        public virtual void RecieveMessageFromView(object param, string viewParamsDescription, object[] parameters)
+        {
+        }
+
         public IRegion GetRegionByName(string regionName)
         {
             return RegionManager.Regions.ContainsRegionWithName(regionName) ? RegionManager.Regions[regionName] : null;
