@@ -1009,35 +1009,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.Target_Data_String = JsonConvert.SerializeObject(DataCompare_Model.Target_Data);
                         }
 
-                        // Each test case is stored as a fresh TestCase wrapping only this one
-                        // model, serialized with type names so the concrete classes can be
-                        // restored on load.
-                        Selvivik.Entities.TestCase TestCase_Details = new Selvivik.Entities.TestCase();
-                        if (TestCase_Details.DataCompareModel_Collection == null)
-                        {
-                            TestCase_Details.DataCompareModel_Collection = new DataCompareModelCollection();
-                        }
-
-                        TestCase_Details.DataCompareModel_Collection.Add(DataCompare_Model);
-
-                        string JSonData = string.Empty;
-
-                        // TypeNameHandling.Objects writes a "$type" entry with the short assembly
-                        // name for every object. Readers of this JSON need the same setting to
-                        // rebuild derived types.
-                        JSonData = JsonConvert.SerializeObject(TestCase_Details, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
-                        {
-                            TypeNameHandling = TypeNameHandling.Objects,
-                            TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
-                        });
-
-                        var RequestData = new Selvivik.DataValidation.Datacompare.ModelRequest() { Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page.ToString(), Name = DataCompare_Model.Source_Name, Status = "active", TestCaseXML = JSonData };
-
                         if (DataCompare_Model.Id == 0)
                         {
-                            // Id 0 means the row is not yet in the store, so it is added under the
-                            // plan's path and gets its id from the result.
-                            var TestCaseResult = H2DBServices.AddTestCase(RequestData, TestPlan_Details.TestPlanPath);
+                            // Id 0 means the row is not yet in the repository, so it is inserted and
+                            // gets the test-case id the repository gives it.
+                            var TestCaseResult = AddTestCase(DataCompare_Model);
 
                             if (TestCaseResult != null)
                             {
@@ -1046,25 +1022,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // it becomes "7"; after that "7" plus id 9 gives "7,9".
                                 TestPlan_Details.Run_Order = TestPlan_Details.Run_Order != string.Empty && TestPlan_Details.Run_Order != null ? TestPlan_Details.Run_Order + "," + TestCaseResult.Id : TestCaseResult.Id.ToString();
 
-                                if (TestCase_Details.TestCase_ChildTestCases != null)
-                                {
-                                    // With child test cases, Report_Count grows by their count.
-                                    // With none, it grows by one. For example 3 children on a
-                                    // count of 0 give 3.
-                                    var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
-
-                                    for (int i = 1; i <= child_report_count; i++)
-                                    {
-                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                    }
-                                }
-                                else
-                                {
-                                    DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                }
+                                DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
 
                                 // Reading the count and writing it back leaves the value as it is.
-                                decimal count = DataCompare_Model.Report_Count;
+                                int count = DataCompare_Model.Report_Count;
                                 DataCompare_Model.Report_Count = count;
                                 // Total_Count goes up by one per saved test case, whether it was
                                 // added or edited.
@@ -1107,23 +1068,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         {
                             // Rows with an id are updated in place. The plan's Run_Order is not
                             // touched for them.
-                            if (H2DBServices.EditTestCase(RequestData))
+                            if (EditTestCase(DataCompare_Model))
                             {
-                                if (TestCase_Details.TestCase_ChildTestCases != null)
-                                {
-                                    var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+                                DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
 
-                                    for (int i = 1; i <= child_report_count; i++)
-                                    {
-                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                    }
-                                }
-                                else
-                                {
-                                    DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                }
-
-                                decimal count = DataCompare_Model.Report_Count;
+                                int count = DataCompare_Model.Report_Count;
                                 DataCompare_Model.Report_Count = count;
                                 TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
 
@@ -1181,48 +1130,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 DataCompare_Model.Target_Data_String = JsonConvert.SerializeObject(DataCompare_Model.Target_Data);
                             }
 
-                            Selvivik.Entities.TestCase TestCase_Details = new Selvivik.Entities.TestCase();
-                            if (TestCase_Details.DataCompareModel_Collection == null)
-                            {
-                                TestCase_Details.DataCompareModel_Collection = new DataCompareModelCollection();
-                            }
-
-                            TestCase_Details.DataCompareModel_Collection.Add(DataCompare_Model);
-
-                            string JSonData = string.Empty;
-
-                            JSonData = JsonConvert.SerializeObject(TestCase_Details, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
-                            {
-                                TypeNameHandling = TypeNameHandling.Objects,
-                                TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
-                            });
-
-                            var RequestData = new Selvivik.DataValidation.Datacompare.ModelRequest() { Source_Model = Selvivik.CommonControls.Model.DataCompare.DataCompareModel.DatasourceEnum.Page.ToString(), Name = DataCompare_Model.Source_Name, Status = "active", TestCaseXML = JSonData };
-
                             if (DataCompare_Model.Id == 0)
                             {
-                                var TestCaseResult = H2DBServices.AddTestCase(RequestData, TestPlan_Details.TestPlanPath);
+                                var TestCaseResult = AddTestCase(DataCompare_Model);
 
                                 if (TestCaseResult != null)
                                 {
                                     DataCompare_Model.Id = TestCaseResult.Id;
                                     TestPlan_Details.Run_Order = TestPlan_Details.Run_Order != string.Empty && TestPlan_Details.Run_Order != null ? TestPlan_Details.Run_Order + "," + TestCaseResult.Id : TestCaseResult.Id.ToString();
 
-                                    if (TestCase_Details.TestCase_ChildTestCases != null)
-                                    {
-                                        var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+                                    DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
 
-                                        for (int i = 1; i <= child_report_count; i++)
-                                        {
-                                            DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                    }
-
-                                    decimal count = DataCompare_Model.Report_Count;
+                                    int count = DataCompare_Model.Report_Count;
                                     DataCompare_Model.Report_Count = count;
                                     TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
 
@@ -1252,23 +1171,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                             else
                             {
-                                if (H2DBServices.EditTestCase(RequestData))
+                                if (EditTestCase(DataCompare_Model))
                                 {
-                                    if (TestCase_Details.TestCase_ChildTestCases != null)
-                                    {
-                                        var child_report_count = TestCase_Details.TestCase_ChildTestCases.Count;
+                                    DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
 
-                                        for (int i = 1; i <= child_report_count; i++)
-                                        {
-                                            DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        DataCompare_Model.Report_Count = DataCompare_Model.Report_Count + 1;
-                                    }
-
-                                    decimal count = DataCompare_Model.Report_Count;
+                                    int count = DataCompare_Model.Report_Count;
                                     DataCompare_Model.Report_Count = count;
                                     TestPlan_Details.Total_Count = TestPlan_Details.Total_Count + 1;
 
@@ -1337,16 +1244,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 TestPlan_Details.Description = string.Empty;
                             }
 
-                            // The run order and test case count are sent beside the JSON so the
-                            // store can keep them in their own fields.
-                            var RequestData = new Selvivik.DataValidation.Datacompare.ModelRequest() { Name = this.TestPlan_Details.Name, Status = "active", TestPlanXML = JSonData, TestCaseCount = this.TestPlan_Details.Total_Count, TestCaseRunOrder = this.TestPlan_Details.Run_Order };
-                            if (H2DBServices.SaveDataCompareTestPlanChanges(RequestData))
-                            {
-                                Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020"));
-                                // The "TestPlanSaved" event uses the plan name as its tag, the
-                                // same key other handlers here compare to filter by plan.
-                                EventsHandler.RaiseOnChange(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, Name = "TestPlanSaved", Tag = RequestData.Name });
-                            }
+                            // The plan is stored in the repository; a failed update throws into
+                            // the catch below.
+                            Selvivik.Data.TestPlanManager.UpdateToDatabase(TestPlan_Details);
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Info, GlobalSharedData.Instance.InfoMessageCodeCollection.GetMessage("0xBIV020"));
+                            // The "TestPlanSaved" event uses the plan name as its tag, the
+                            // same key other handlers here compare to filter by plan.
+                            EventsHandler.RaiseOnChange(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, Name = "TestPlanSaved", Tag = TestPlan_Details.Name });
                         }
                     }
                 }

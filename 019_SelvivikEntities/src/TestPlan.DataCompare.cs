@@ -1,0 +1,11 @@
+namespace Selvivik.Entities
+{
+    public partial class TestPlan
+    {
+        /// <summary>The data-compare test case ids in the order they were added, comma separated.</summary>
+        public string Run_Order { get; set; }
+
+        /// <summary>The number of data-compare test cases saved for the plan.</summary>
+        public int Total_Count { get; set; }
+    }
+}
