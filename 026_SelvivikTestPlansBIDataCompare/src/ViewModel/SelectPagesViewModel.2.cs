@@ -260,8 +260,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
         }
 
-        private async void SaveAction()
+        /// <summary>
+        /// Saves the plan's new and changed pages as test cases, then the plan itself.
+        /// </summary>
+        private async void SaveAction(string type = "")
         {
+            await SaveTestCases();
+            await SaveTestPlanData();
         }
 
         /// <summary>

@@ -425,7 +425,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     
         private void RunRemovePages()
         {
-            RemovePages();
+            DeleteCommand_Action(null);
         }
     
         private void RunImportPageUrls()
