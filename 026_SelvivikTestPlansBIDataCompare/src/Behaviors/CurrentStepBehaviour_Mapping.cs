@@ -114,19 +114,19 @@ namespace Selvivik.TestPlans.BIDataCompare.Behaviors
                 switch (step.Text.ToUpper())
                 {
                     case "REPORT":
-                        TC_View = new SourceReport();
+                        // TC_View = new SourceReport(); (Report A: once SourceReport is in the build)
                         break;
                     case "REPORT A":
-                        TC_View = new SourceReport();
+                        // TC_View = new SourceReport();
                         break;
                     case "REPORT B":
-                        TC_View = new TargetReport();
+                        // TC_View = new TargetReport(); (Report B, dataset and query: once TargetReport is in the build)
                         break;
                     case "DATASET":
-                        TC_View = new TargetReport();
+                        // TC_View = new TargetReport();
                         break;
                     case "QUERY":
-                        TC_View = new TargetReport();
+                        // TC_View = new TargetReport();
                         break;
                     case "TRANSFORM":
                         TC_View = new QueryView();

@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             DataCompare_Model = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.DataCompareModel) as DataCompareModel;
             Is_BusyModel.SetBusyIndicator(false);
             EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
-            GenerateColumns(false);
+            GenerateColumns1();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             bool isBack = TypeHelper.ToBoolean(CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.IsBack)); 
             if (isBack == false)
             {
-                GenerateColumns(false);
+                GenerateColumns1();
 
             }
         }
