@@ -91,7 +91,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			};
 			parameters.WorksheetName = SeleniumDriverPool.Modify_names(text);
 			List<DataRow> vizLaunch_Steps = TableauTemplateService.GetVizLaunch_Steps(parameters);
-			tableauJSApiManager.AddApiParameters(new ApiParameters(text3, "", 1000, false), vizLaunch_Steps.ToArray(), isTableau: true);
+			tableauJSApiManager.AddApiParameters(new ApiParameters(text3, "", 1000, false), vizLaunch_Steps.ToArray(), true);
 			foreach (DataRow row in tableauJSApiManager.dataTable.Select().ToList())
 			{
 				dataTable.Rows.Add(row.ItemArray);

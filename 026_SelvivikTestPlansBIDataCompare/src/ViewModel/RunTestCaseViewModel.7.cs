@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 // A null list means the report produced nothing at all. That is
                                 // always an Error, whatever EmptyDataAsWarning says.
-                                var lstSrc = await RunReport(run_model.Model, "SOURCE_REPORT");
+                                var lstSrc = await RunReportData(run_model.Model, "SOURCE_REPORT");
                                 if (lstSrc != null)
                                 {
                                     src_data_Table = (DataTable)lstSrc.FirstOrDefault();
@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 run_model.Source_extract_EndTime = DateTime.Now;
                                 run_model.Target_Extract_startTime = DateTime.Now;
 
-                                var lstTrg = await RunReport(run_model.Model, "TARGET_REPORT");
+                                var lstTrg = await RunReportData(run_model.Model, "TARGET_REPORT");
                                 if (lstTrg != null)
                                 {
                                     trg_data_Table = (DataTable)lstTrg.FirstOrDefault();
@@ -197,7 +197,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 // In query mode the source is still extracted through RunReport.
                                 // Only the target side comes from a query.
-                                var lstSrc = await RunReport(run_model.Model, "SOURCE_REPORT");
+                                var lstSrc = await RunReportData(run_model.Model, "SOURCE_REPORT");
                                 src_data_Table = (DataTable)lstSrc.FirstOrDefault();
                                 if (src_data_Table == null || src_data_Table != null && src_data_Table.Columns.Count <= 0)
                                 {
@@ -490,7 +490,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         run_model.Source_Extract_startTime = DateTime.Now;
 
-                        var lstSrc = await RunReport(run_model.Model, "SOURCE_REPORT");
+                        var lstSrc = await RunReportData(run_model.Model, "SOURCE_REPORT");
                         object byteArray = null;
                         // The first item returned by RunReport is taken as the exported file
                         // bytes.
@@ -518,7 +518,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         run_model.Source_extract_EndTime = DateTime.Now;
                         run_model.Target_Extract_startTime = DateTime.Now;
 
-                        var lstTrg = await RunReport(run_model.Model, "TARGET_REPORT");
+                        var lstTrg = await RunReportData(run_model.Model, "TARGET_REPORT");
                         byteArray = lstTrg.FirstOrDefault();
                         run_model.Model.Target_Data = (byte[])byteArray;
                         if (run_model.Model.Target_Data == null || run_model.Model.Target_Data != null && run_model.Model.Target_Data.Length <= 0)

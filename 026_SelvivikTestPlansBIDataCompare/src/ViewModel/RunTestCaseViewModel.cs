@@ -621,7 +621,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
 
                 await SaveTestCaseData();
-                Selvivik.Common.Events.EventsHandler.RaiseOnSave(this, EventArgs.Empty);
+                Selvivik.Common.Events.EventsHandler.RaiseOnSave(this, new CommonEventArgs());
 
                 EventsHandler.RaiseOnDCTCSave(Test_Plan, new CommonEventArgs() { Data = DataCompare_Model });
                 EventsHandler.RaiseOnSave(Test_Plan, new CommonEventArgs() { Data = Test_Plan, Tag = "save" });

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 namespace Selvivik.CommonControls.Model.DataCompare
 {
-    public class DataCompareSettings : SelvivikViewModelBase
+    public partial class DataCompareSettings : SelvivikViewModelBase
     {
         #region Private Members
         private int _parallelReports;
