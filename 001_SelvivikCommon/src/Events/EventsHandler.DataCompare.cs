@@ -21,5 +21,14 @@ namespace Selvivik.Common.Events
             if (OnShowRelevantPageinPager != null)
                 OnShowRelevantPageinPager(sender, eventArgs);
         }
+
+        /// <summary>A data-compare test case moved to another of its steps (Id: the test case, Tag: the step).</summary>
+        public static event EventHandler<CommonEventArgs> OnDCStepChanged;
+
+        public static void RaiseOnDCStepChanged(object sender, CommonEventArgs eventArgs)
+        {
+            if (OnDCStepChanged != null)
+                OnDCStepChanged(sender, eventArgs);
+        }
     }
 }
