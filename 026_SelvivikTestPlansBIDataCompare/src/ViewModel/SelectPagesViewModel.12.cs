@@ -32,7 +32,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             var dlg = new Microsoft.Win32.OpenFileDialog()
             {
                 DefaultExt = ".txt",
-                Filter = Constants.ListFilter
+                Filter = "Text files (*.txt)|*.txt"
             };
             bool? result = dlg.ShowDialog();
             if (result == true)
@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // The tasks fill this collection, but it is not added to
                 // DataCompareModel_Collection or read anywhere else in this method.
                 var collection = new DataCompareModelCollection();
-                if (TestPlan_Details.Test_Plan_Type == TestPlanType.BIDataCompare)
+                if (TestPlan_Details.TestType == TPType.DataCompare)
                 {
                     if (BIModel_One.ModelType == BIModelType.Cognos_Report)
                     {

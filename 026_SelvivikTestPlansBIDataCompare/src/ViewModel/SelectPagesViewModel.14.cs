@@ -78,7 +78,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								return;
 							}
 						}
-						else if (DataCompareModel_Collection.Where((DataCompareModel r) => DataCompareConstants.COMPLETED.Equals(r.RunStatus)).Count() == 0)
+						else if (DataCompareModel_Collection.Where((DataCompareModel r) => r.DataLoadStatus == EStatus.Completed).Count() == 0)
 						{
 							if (!GlobalSharedData.Instance.IsServer)
 							{
@@ -204,7 +204,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						TestPlanSteps_Mapping = ValidationsSteps_Mapping;
 						dc_model = new DataCompareModel();
 						CurrentStep.Parameters.SetParameterValue(ConstantNames.DataCompareModel, dc_model);
-						ProgressBarItem validationStep = ValidationsSteps_Mapping.OrderBy((ProgressBarItem s) => s.Index).FirstOrDefault();
+						ProgressBarItem validationStep = ValidationsSteps_Mapping.OrderBy((ProgressBarItem s) => s.Id).FirstOrDefault();
 						validationStep.Parameters = CurrentStep.Parameters;
 						validationStep.IsNew = true;
 						CurrentStep_Mapping = validationStep;

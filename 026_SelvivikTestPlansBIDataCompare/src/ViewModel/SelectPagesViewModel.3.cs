@@ -428,11 +428,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             DeleteCommand_Action(null);
         }
     
-        private void RunImportPageUrls()
-        {
-            ImportPageUrls();
-        }
-    
         private void RunExportPageUrls()
         {
             ExportPageUrls();

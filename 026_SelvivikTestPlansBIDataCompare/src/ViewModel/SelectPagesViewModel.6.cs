@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         // A column with no mapping entry, or a null mapping list, keeps its own
                         // name.
-                        column.ColumnName = dc_model.ColumnMapping_Columns?.FirstOrDefault(r => r.Column_Name == column.ColumnName)?.Column_Name_Mod ?? column.ColumnName;
+                        column.ColumnName = (report_type == DataCompareModelType.SourceReport ? dc_model.Source_ColumnMapping_Col : dc_model.Target_ColumnMapping_Col)?.FirstOrDefault(r => r.Column_Name == column.ColumnName)?.Column_Name_Mod ?? column.ColumnName;
                     }
                     // The name encodes test plan and test case; for plan 7 and case 12 the source
                     // table is T_7_12_SRC_M and any other type gives T_7_12_TRG_M.

@@ -42,15 +42,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         #region Event Handling
 
         /// <summary>
-        /// async void is needed to fit the command delegate. Exceptions after the await are not
-        /// caught here, so the service call must handle its own failures.
-        /// </summary>
-        private async void EditParametersTargetAction(object item)
-        {
-            await Ioc.Default.GetOrResolve<IParameterExecutionService>().EditParametersAsync(item as SourceTargetControl, TestPlan_Details);
-        }
-
-        /// <summary>
         /// Builds the saved parameter string for one test case, for the source or the target side,
         /// and stores it on the matching row. The event carries the plan, the test-case id in Id,
         /// the prompt view in Tag and the side in Is_target.
@@ -105,18 +96,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                                 {
                                     var value_ParameterName = HttpUtility.UrlEncode(page.Parameter_Name.Trim());
-                                    if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAP_Crystalreport || e.ModelType == BIModelType.SAPBW)
+                                    if ((BIModelType)e.ModelType == BIModelType.SAPBI || (BIModelType)e.ModelType == BIModelType.SAP_Crystalreport || (BIModelType)e.ModelType == BIModelType.SAPBW)
                                     {
                                         if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                         {
-                                            if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAPBW)
+                                            if ((BIModelType)e.ModelType == BIModelType.SAPBI || (BIModelType)e.ModelType == BIModelType.SAPBW)
                                             {
                                                 // The parameter type item is placed before the
                                                 // encoded name with no separator, as the REST
                                                 // consumer expects.
                                                 Parameters += page.Parameter_Type.Item.ToString() + value_ParameterName + "=" + HttpUtility.UrlEncode(page.Parameter_Value) + "&";
                                             }
-                                            else if (e.ModelType == BIModelType.SAP_Crystalreport)
+                                            else if ((BIModelType)e.ModelType == BIModelType.SAP_Crystalreport)
                                             {
                                                 // Crystal prompts use " #_# " and " #-# " as field
                                                 // separators. These tokens must stay exactly as
@@ -128,7 +119,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
 
-                                    if (e.ModelType == BIModelType.SAPBI || e.ModelType == BIModelType.SAPBW)
+                                    if ((BIModelType)e.ModelType == BIModelType.SAPBI || (BIModelType)e.ModelType == BIModelType.SAPBW)
                                     {
                                         if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                         {
@@ -150,7 +141,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             continue;
                                         }
                                     }
-                                    if (e.ModelType == BIModelType.SAP_Crystalreport)
+                                    if ((BIModelType)e.ModelType == BIModelType.SAP_Crystalreport)
                                     {
                                         if (((TestPlan)e.Plan).BIModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                                         {
@@ -457,15 +448,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             EventsHandler.OnDCTestCaseEnableStop += new EventHandler<CommonEventArgs>(EventsHandler_OnDCTestCaseEnableStop);
         }
         /// <summary>
-        /// This saves without checking the plan id, so every subscribed instance saves the plan it
-        /// is given.
+        /// A test-case step saves its test case: the step raises it with its plan as sender and the
+        /// test case in Data; only the view model of that plan stores it (inserted or updated).
         /// </summary>
         public async void EventsHandler_OnDCTCSave(object sender, CommonEventArgs e)
         {
-            var dto = new TestPlanSaveDTO();
-            dto.TestPlan = (TestPlan)e.Data;
-
-            await Ioc.Default.GetOrResolve<ITestPlanSaveManager>().SaveDataCompareTestCaseAsync(dto);
+            if (sender is TestPlan plan && plan.Id == TestPlan_Details.Id && e.Data is DataCompareModel model)
+            {
+                await Save(model);
+            }
         }
 
         /// <summary>
@@ -507,9 +498,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             return result;
         }
 
-        private async void EventsHandler_OnRefreshParameters(object sender, CommonEventArgs e)
+        /// <summary>
+        /// Refreshed prompts are stored as a parameter save is.
+        /// </summary>
+        private void EventsHandler_OnRefreshParameters(object sender, CommonEventArgs e)
         {
-            await Ioc.Default.GetOrResolve<IParameterExecutionService>().RefreshParametersAsync(e, TestPlan_Details);
+            EventsHandler_OnParametersSave(sender, e);
         }
 
         /// <summary>
@@ -535,35 +529,35 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             var str = e.Tag.ToString();
                             if (str.ToUpper() == "BACK")
                             {
-                                NavigateTestCaseAction("Back");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseNavigate, "Back");
                             }
                             else if (str.ToUpper() == "BUILDQUERY")
                             {
-                                BuildModelQueryAction("target");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCQueryBuilderClick, "target");
                             }
                             else if (str.ToUpper() == "REMAP")
                             {
-                                ReMapColumnsAction("0");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseMapColumnsClick, "0");
                             }
                             else if (str.ToUpper() == "RUN")
                             {
-                                RunAction("RUN");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseRunClick, "RUN");
                             }
                             else if (str.ToUpper() == "STOP")
                             {
-                                StopAction("STOP");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseStopClick, "STOP");
                             }
                             else if (str.ToUpper() == "SAVE")
                             {
-                                SaveTestCaseAction("SAVE");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseSave, "SAVE");
                             }
                             else if (str.ToUpper() == "CLOSE")
                             {
-                                CloseTestCaseAction("CLOSE");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseClose, "CLOSE");
                             }
                             else if (str.ToUpper() == "NEXT")
                             {
-                                NavigateTestCaseAction("Next");
+                                RaiseTestCaseStepEvent(EventsHandler.RaiseOnDCTestCaseNavigate, "Next");
                             }
                         }
 
@@ -585,6 +579,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Logger4Net.WriteException(ex);
             }
         }
+        /// <summary>
+        /// A toolbar command reaches the open test case's step through the step's own event: the
+        /// step acts when the id is its own, the plan (Data) and test case (Plan) are its own.
+        /// </summary>
+        private void RaiseTestCaseStepEvent(Action<object, CommonEventArgs> raise, string tag)
+        {
+            raise(TestPlan_Details, new CommonEventArgs { Id = CurrentStep_Mapping != null ? CurrentStep_Mapping.Id : 0, Data = TestPlan_Details, Plan = dc_model, Tag = tag, ModelType = dc_model != null ? dc_model.DefaultFormat : string.Empty });
+        }
+
         private void EventsHandler_OnDCTestCaseEnableStop(object sender, CommonEventArgs e)
         {
             try
