@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Selvivik.Common;
 using Selvivik.Common.Logging;
+using RelayCommand = Selvivik.Common.JSONConverter.RelayCommand<object>;
 using Selvivik.Entities;
 using DataCompareModel = Selvivik.CommonControls.Model.DataCompare.DataCompareModel;
 using DataCompareSettings = Selvivik.CommonControls.Model.DataCompare.DataCompareSettings;

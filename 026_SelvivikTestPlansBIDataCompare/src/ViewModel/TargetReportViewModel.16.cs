@@ -16,7 +16,6 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Entities;
-using Selvivik.Utilities;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.TreeView;
 using Application = System.Windows.Application;

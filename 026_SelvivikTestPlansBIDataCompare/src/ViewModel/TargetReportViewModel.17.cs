@@ -15,7 +15,6 @@ using Telerik.Windows.Controls;
 using System.Threading;
 using Selvivik.Lib;
 using System.Runtime.Remoting.Channels;
-using static Selvivik.CommonControls.View.DataResultHistogram.DataResultHistogram;
 using System.Data.SqlClient;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data;

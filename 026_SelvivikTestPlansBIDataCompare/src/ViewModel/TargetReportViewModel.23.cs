@@ -19,7 +19,6 @@ using Selvivik.Entities;
 using Telerik.Windows.Controls;
 using Microsoft.SqlServer.Server;
 using System.Diagnostics.Eventing;
-using Selvivik.TestPlans.BIDataCompare.Models;
 using Selvivik.CommonControls.Converter;
 using Selvivik.CommonControls.Model.PowerBI;
 using System.Windows.Markup;

@@ -1,11 +1,9 @@
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model.DataCompare;
-using Selvivik.CommonControls.Model.DataCompare.RepValidate;
 using Selvivik.CommonControls.Views;
 using Selvivik.Common;
 using Selvivik.Common.Command;
 using Selvivik.Common.Events;
-using Selvivik.Common.Exceptions;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
@@ -28,7 +26,6 @@ using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq.Expressions;
-using Selvivik.TestPlans.BIDataCompare.Models;
 using System.IO;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -15,7 +15,6 @@ using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Behaviors;
-using Selvivik.ArchitectedInterfaces.DataCompareTestPlan;
 using Selvivik.Common;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel

@@ -13,7 +13,6 @@ using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.TestPlans.BIDataCompare.Data;
-using Selvivik.Utilities;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -2,18 +2,17 @@ using Selvivik.Common;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
-using Selvivik.Tasks.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
 using Telerik.Windows.Controls;
-using Selvivik.Data.SAP;
 using Selvivik.Common.Logging;
 using Selvivik.Common.Configuration;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Behaviors;
+using TaskPlanComparison = Selvivik.TestPlans.BIDataCompare.ViewModel.TargetReportViewModel;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {

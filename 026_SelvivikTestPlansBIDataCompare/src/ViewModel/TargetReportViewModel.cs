@@ -20,7 +20,6 @@ using System.Web;
 using Telerik.Windows.Controls.ChartView;
 using System.Windows.Controls;
 using WebRequestClass = System.Net.WebRequest;
-using Selvivik.Common.Exceptions;
 using System.CodeDom;
 using System.Net.Security;
 using Selvivik.CommonControls;

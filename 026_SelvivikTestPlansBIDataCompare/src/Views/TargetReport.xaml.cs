@@ -593,7 +593,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         // ignored so the add below still runs.
                         try
                         {
-                            Selvivik.CommonControls.Converter.MvvmTextEditor editor = this.DBQuery_Two;
+                            Selvivik.CommonControls.ViewModel.MvvmTextEditor editor = this.DBQuery_Two;
                             editor.Text = string.Empty;
                         }
                         catch
@@ -647,7 +647,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         {
             try
             {
-                Selvivik.CommonControls.Converter.MvvmTextEditor editor = this.DBQuery_Two;
+                Selvivik.CommonControls.ViewModel.MvvmTextEditor editor = this.DBQuery_Two;
                 editor.Text = string.Empty;
             }
             catch
