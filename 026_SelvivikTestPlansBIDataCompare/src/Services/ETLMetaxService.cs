@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
+using System.Linq;
 using Selvivik.Common.Data;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
@@ -56,6 +59,33 @@ namespace Selvivik.TestPlans.BIDataCompare
                 Logger4Net.WriteException(ex);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Whether every test case of the repository's test-suite tree runs on a work schema of
+        /// the plan: false when one names a work-schema connection the plan's list lacks.
+        /// </summary>
+        public bool MapETLTestSuiteToWorkSchema(ObservableCollection<IETLTestCaseModel> testSuites, List<DBModel> workschemas)
+        {
+            var ids = new HashSet<int>(workschemas.Where(w => w != null).Select(w => w.Id));
+            var pending = new Stack<IETLTestCaseModel>(testSuites);
+            while (pending.Count > 0)
+            {
+                var item = pending.Pop() as ETLTestCaseModel;
+                if (item == null)
+                {
+                    continue;
+                }
+                if (item.WorkschemaConnectionId > 0 && !ids.Contains(item.WorkschemaConnectionId))
+                {
+                    return false;
+                }
+                foreach (var child in item.Children)
+                {
+                    pending.Push(child);
+                }
+            }
+            return true;
         }
     }
 }

@@ -24,6 +24,7 @@ using Telerik.Windows.Controls;
 using System.Data;
 using System.Threading.Tasks;
 using System.Web;
+using TreeModel = Selvivik.Entities.DBModel;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
