@@ -20,7 +20,7 @@ namespace Selvivik.Entities
     /// notify and schedule panel toggles. The command and UI members carry JsonIgnore or XmlIgnore
     /// so that serialising a view model leaves them out.
     /// </summary>
-    public class SelvivikViewModelBase : ViewModelBase
+    public partial class SelvivikViewModelBase : ViewModelBase
     {
         private bool _canDrag = true;
 

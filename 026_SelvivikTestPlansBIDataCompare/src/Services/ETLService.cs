@@ -6,6 +6,7 @@ using System.Data;
 using System.Linq;
 using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Data;
 using Selvivik.Entities;
 

@@ -794,7 +794,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // Any earlier shared list is emptied before it is replaced, so
                                     // code that kept a reference to it sees no old connections.
                                     // The shared entry then holds the raw XML string, not a list.
-                                    var temp = ApplicationWindow.Instance.SharedContextData.TryGetData(ContextConstantNames.Source_etl_connections);
+                                    var temp = CurrentStep_Mapping.Parameters.GetParameterValue(ContextConstantNames.Source_etl_connections);
                                     if (temp != null)
                                     {
                                         var source_etl_connections = temp as List<MappingModel>;
@@ -804,7 +804,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
 
-                                    ApplicationWindow.Instance.SharedContextData[ContextConstantNames.Source_etl_connections] = t.Item2;
+                                    CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Source_etl_connections, t.Item2);
                                 }
 
 
@@ -905,7 +905,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         t = ETLService.Instance.GetConnectionDBButch(dc_model.Target_DBCONN_ID);
                                     }
 
-                                    var temp = ApplicationWindow.Instance.SharedContextData.TryGetData(ContextConstantNames.Target_etl_connections);
+                                    var temp = CurrentStep_Mapping.Parameters.GetParameterValue(ContextConstantNames.Target_etl_connections);
                                     if (temp != null)
                                     {
                                         var target_etl_connections = temp as List<MappingModel>;
@@ -914,7 +914,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             target_etl_connections.Clear();
                                         }
                                     }
-                                    ApplicationWindow.Instance.SharedContextData[ContextConstantNames.Target_etl_connections] = t.Item2;
+                                    CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Target_etl_connections, t.Item2);
                                 }
 
                                 // This throws when Target_DB_Mapping was null, because only the
@@ -1081,7 +1081,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // new empty one, so this lookup misses and sets the mapping to
                                 // null.
                                 dc_model.Target_DB_Mappings.TryGetValue(dc_model.Target_DBCONN_Id, out dc_model.Target_DB_Mapping);
-                                ApplicationWindow.Instance.SharedContextData[ContextConstantNames.Target_etl_connections] = dc_model.Target_DB_Mapping;
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Target_etl_connections, dc_model.Target_DB_Mapping);
                             }
                         }
                         catch (Exception ex)

@@ -1,4 +1,4 @@
-namespace Selvivik.TestPlans.BIDataCompare
+namespace Selvivik.CommonControls.Model.DataCompare
 {
     /// <summary>
     /// One entry of an ETL connection or work-schema list: the id in the ETL Validator
