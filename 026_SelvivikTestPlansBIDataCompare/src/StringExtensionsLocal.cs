@@ -1,4 +1,5 @@
 using System;
+using Selvivik.Entities;
 
 namespace Selvivik.TestPlans.BIDataCompare
 {
@@ -18,6 +19,14 @@ namespace Selvivik.TestPlans.BIDataCompare
                 return text;
             }
             return text.Substring(0, text.Length - trailing.Length);
+        }
+
+        /// <summary>
+        /// The whole number the text holds, or 0 when it holds none.
+        /// </summary>
+        public static int ToInt(this string text)
+        {
+            return TypeHelper.ToInt(text);
         }
     }
 }
