@@ -1,6 +1,5 @@
 using System;
 using Selvivik.Entities;
-using Selvivik.Common.Window;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Data;
 using System.Collections.Generic;
@@ -16,18 +15,16 @@ using Selvivik.Common.Logging;
 using Selvivik.Common;
 using Selvivik.Common.Helper;
 using System.IO;
-using DataCompareModelType = Selvivik.Entities.DataCompareModelType;
+using DataCompareModelType = Selvivik.TestPlans.BIDataCompare.DataCompareModelType;
 using System.Collections.Concurrent;
-using Selvivik.Entities.ETL;
 using Selvivik.CommonControls;
 using Selvivik.CommonControls.Model;
 using System.Windows.Controls;
-using Selvivik.CommonControls.Controls;
-using Selvivik.CommonControls.Models;
 using Telerik.Windows.Controls;
 using System.Data;
 using System.Threading.Tasks;
 using System.Web;
+using TreeModel = Selvivik.Entities.DBModel;
 
 namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 {
@@ -797,7 +794,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // Any earlier shared list is emptied before it is replaced, so
                                     // code that kept a reference to it sees no old connections.
                                     // The shared entry then holds the raw XML string, not a list.
-                                    var temp = ApplicationWindow.Instance.SharedContextData.TryGetData(ContextConstantNames.Source_etl_connections);
+                                    var temp = CurrentStep_Mapping.Parameters.GetParameterValue(ContextConstantNames.Source_etl_connections);
                                     if (temp != null)
                                     {
                                         var source_etl_connections = temp as List<MappingModel>;
@@ -807,7 +804,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
                                     }
 
-                                    ApplicationWindow.Instance.SharedContextData[ContextConstantNames.Source_etl_connections] = t.Item2;
+                                    CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Source_etl_connections, t.Item2);
                                 }
 
 
@@ -908,7 +905,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         t = ETLService.Instance.GetConnectionDBButch(dc_model.Target_DBCONN_ID);
                                     }
 
-                                    var temp = ApplicationWindow.Instance.SharedContextData.TryGetData(ContextConstantNames.Target_etl_connections);
+                                    var temp = CurrentStep_Mapping.Parameters.GetParameterValue(ContextConstantNames.Target_etl_connections);
                                     if (temp != null)
                                     {
                                         var target_etl_connections = temp as List<MappingModel>;
@@ -917,7 +914,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             target_etl_connections.Clear();
                                         }
                                     }
-                                    ApplicationWindow.Instance.SharedContextData[ContextConstantNames.Target_etl_connections] = t.Item2;
+                                    CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Target_etl_connections, t.Item2);
                                 }
 
                                 // This throws when Target_DB_Mapping was null, because only the
@@ -1084,7 +1081,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // new empty one, so this lookup misses and sets the mapping to
                                 // null.
                                 dc_model.Target_DB_Mappings.TryGetValue(dc_model.Target_DBCONN_Id, out dc_model.Target_DB_Mapping);
-                                ApplicationWindow.Instance.SharedContextData[ContextConstantNames.Target_etl_connections] = dc_model.Target_DB_Mapping;
+                                CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Target_etl_connections, dc_model.Target_DB_Mapping);
                             }
                         }
                         catch (Exception ex)
