@@ -109,8 +109,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
             // The edit-parameters and browser commands are also made here, because their fields
             // have no lazy getters.
-            _EditParameters = new DelegateCommand<object>(EditParameters);
-            _showBrowserCommand = new DelegateCommand<object>(showBrowser);
+            _EditParameters = new DelegateCommand<object>(EditParametersAction);
+            _showBrowserCommand = new DelegateCommand<object>(ShowBrowserAction);
         }
 		
 		private EdgeBrowserControl _browserControl;
