@@ -745,7 +745,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
             Change_Connections_Tree();
             // ETL connections are loaded synchronously after the tree update.
-            ETLConnectionCollection = Task.Run(() => LoadETLConnectionData()).Result;
+            Task.Run(() => LoadETLConnectionData()).Wait();
         }
 
         #endregion

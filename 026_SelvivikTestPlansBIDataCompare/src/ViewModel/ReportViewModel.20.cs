@@ -225,7 +225,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         // page. The Navigation handler then reads that element's
                                         // text, URL-decodes it, parses it as JSON and takes
                                         // windowName from the query of its "url" entry.
-                                        if (!string.IsNullOrEmpty(this.BIModel_One.wSession))
+                                        if (this.BIModel_One.wSession != null)
                                         {
                                             _htmlLoader.IsWebSessionCleared = false;
                                             _htmlLoader.Navigate("javascript:void((function() {var el = document.createElement('script');el.setAttribute('type','text/javascript');el.setAttribute('charset','UTF-8');el.setAttribute('id','microstratergy_windowname');el.setAttribute('src', 'http://demo.microstrategy.com/MicroStrategy/servlet/taskProc?taskId=getWindowName&taskEnv=" + Uri.EscapeUriString("xhr") + "&wSession=" + this.BIModel_One.wSession + "&documentID=" + docId + "');document.body.appendChild(el); },100)());");

@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }));
             if (DataCompare_Model.Source_ModelType == BIModelType.ETL)
             {
-                await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
+                await ApplicationDispatcher.Instance.DispatchAsync(() => BenchmarkQuery());
             }
             else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
             {
@@ -98,7 +98,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }));
             if (DataCompare_Model.Target_ModelType == BIModelType.ETL)
             {
-                await ApplicationDispatcher.Instance.DispatchAsync(BenchmarkQuery);
+                await ApplicationDispatcher.Instance.DispatchAsync(() => BenchmarkQuery());
             }
             else if (model.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS && model.sap_bi_sdk_type.softwareType == SAPSdkType.SDK_Java)
             {
@@ -116,7 +116,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void ExecuteTargetQueryAction(object obj)
         {
-            if (DataCompare_Model.Compare_Type == DataCompareTypes.ReportToETL && DataCompare_Model.DBCONN_ID_TWO != null)
+            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL && DataCompare_Model.DBCONN_ID_TWO != null)
             {
                 ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                 {

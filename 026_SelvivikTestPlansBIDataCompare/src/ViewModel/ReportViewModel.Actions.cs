@@ -22,6 +22,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     {
         public TreeModelData TreeData => TreeModelData.Instance;
 
+        /// <summary>The test case shown shares the step's busy indicator.</summary>
+        private void InitializeData()
+        {
+            if (DataCompare_Model != null)
+                DataCompare_Model._Is_busyModel = Is_busyModel;
+        }
+
         public DelegateCommand<object> CaptureConnectionCommand => _CaptureConnection;
 
         public async void RefreshBIConnections()
@@ -143,6 +150,21 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private bool CanExecuteTargetReport(object obj) => DataCompare_Model != null && BIModel_Two != null;
 
         private void ExecuteTargetQuery(object obj) => ExecuteTargetQueryAction(obj);
+
+        // The report read from an imported link is fetched as the source report.
+        private void QueryExecutioner() => ExecuteSourceReportAction(DataCompare_Model);
+
+        /// <summary>
+        /// Once the loaded page has settled, the report link built from its address and the request
+        /// parts becomes the source report, which is then fetched.
+        /// </summary>
+        private async void CreateWithDelay(string url, params object[] parts)
+        {
+            await Task.Delay(1000);
+            DataCompare_Model.Source_Path = new Uri(url).GetLeftPart(UriPartial.Path) + string.Concat(parts);
+            DataCompare_Model.BICONN_ID_ONE = BIModel_One;
+            await Task.Run(QueryExecutioner);
+        }
 
         private void refreshETLData(object obj) => RefreshEtlDataAction(obj);
 

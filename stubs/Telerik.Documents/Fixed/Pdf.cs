@@ -167,6 +167,9 @@ namespace Telerik.Windows.Documents.Fixed
 
         public RadFixedDocument Document { get; private set; }
 
+        /// <summary>Whether the pages of the read document can be counted (a document was read).</summary>
+        public bool SupportsPageCount => Document != null;
+
         public void Dispose() { Document = null; }
     }
 
