@@ -237,7 +237,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             if (e.Data is TestPlan)
             {
                 TestPlan testplan = (TestPlan)e.Data;
-                if (testplan.Id.Equals(Test_Plan.Id))
+                if (testplan.Id.Equals(Test_Plan.Id) && testplan.Name == Test_Plan.Name)
                 {
                     e.Close = true;
                     if (this.Test_Plan.Has_UnsavedData)

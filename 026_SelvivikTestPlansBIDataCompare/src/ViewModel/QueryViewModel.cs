@@ -1383,7 +1383,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             if (e.Data != null && e.Data is TestPlan)
             {
                 TestPlan tp = (TestPlan)e.Data;
-                if (tp.Id == Test_Plan.Id)
+                if (tp.Id == Test_Plan.Id && tp.Name == Test_Plan.Name)
                 {
                     e.Close = true;
                     if (Test_Plan.Has_UnsavedData)

@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				return;
 			}
 			TestPlan testPlan = (TestPlan)e.Data;
-			if (testPlan.Id != Test_Plan.Id)
+			if (testPlan.Id != Test_Plan.Id || testPlan.Name != Test_Plan.Name)
 			{
 				return;
 			}

@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
         {
-            if (e.Data is TestPlan plan && plan.Id == Test_Plan.Id)
+            if (e.Data is TestPlan plan && plan.Id == Test_Plan.Id && plan.Name == Test_Plan.Name)
             {
                 Task_Canceller?.Cancel();
                 DisposeViewModel();

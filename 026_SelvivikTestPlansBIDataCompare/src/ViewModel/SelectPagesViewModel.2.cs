@@ -438,7 +438,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             if (e.Data != null && e.Data is TestPlan)
             {
                 var TP = (TestPlan)e.Data;
-                if (TestPlan_Details != null && TP.Id == TestPlan_Details.Id)
+                if (TestPlan_Details != null && TP.Id == TestPlan_Details.Id && TP.Name == TestPlan_Details.Name)
                 {
                     // Close defaults to true, and the branches below can turn it off.
                     e.Close = true;

@@ -1056,7 +1056,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             if (e.Data != null && e.Data is TestPlan)
             {
                 TestPlan tp = (TestPlan)e.Data;
-                if (tp.Id == Test_Plan.Id)
+                if (tp.Id == Test_Plan.Id && tp.Name == Test_Plan.Name)
                 {
                     Task_Canceller.Cancel();
                     Dispose();

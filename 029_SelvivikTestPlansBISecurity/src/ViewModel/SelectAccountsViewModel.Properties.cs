@@ -375,7 +375,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
         private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
         {
-            if (IsThisPlan(e) && e.Close)
+            if (IsThisPlan(e) && e.Close && ((TestPlan)(e.Plan ?? e.Data)).Name == Test_Plan.Name)
             {
                 Task_Canceller.Cancel();
                 bm_timer?.Stop();
