@@ -114,10 +114,10 @@ namespace Selvivik.TestPlans.BIDataCompare.Behaviors
                 switch (step.Text.ToUpper())
                 {
                     case "REPORT":
-                        // TC_View = new SourceReport(); (Report A: once SourceReport is in the build)
+                        TC_View = new SourceReport();
                         break;
                     case "REPORT A":
-                        // TC_View = new SourceReport();
+                        TC_View = new SourceReport();
                         break;
                     case "REPORT B":
                         // TC_View = new TargetReport(); (Report B, dataset and query: once TargetReport is in the build)
