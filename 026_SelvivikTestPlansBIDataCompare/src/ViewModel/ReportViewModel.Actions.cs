@@ -44,6 +44,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// <summary>Shows only the connections the plan uses in the connection trees.</summary>
         public void Change_Connections_Tree()
         {
+            // The trees are empty when no connection could be read.
+            if (TreeData.Collection == null || TreeData.Collection.Count == 0 || TreeData.DB_Collection.Count == 0)
+                return;
             TreeData.Collection[0].Children.ToList().Select(c => { c.ShowInTree = Visibility.Collapsed; return c; }).ToList();
             TreeData.DB_Collection[0].Children.ToList().Select(c => { c.ShowInTree = Visibility.Collapsed; return c; }).ToList();
             if (Test_Plan == null)

@@ -179,7 +179,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> TestPlanSteps_Mapping
         {
-            get { return _testPlanSteps_Mapping; }
+            get { return _testPlanSteps_Mapping ?? (_testPlanSteps_Mapping = TestCaseSteps("Report A", "Report B", "Dataset", "Query", "Transform", "Mapping", "Test Run")); }
             set
             {
                 _testPlanSteps_Mapping = value;
@@ -192,7 +192,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> TestPlanSteps_Mapping_PDF
         {
-            get { return _testPlanSteps_Mapping_PDF; }
+            get { return _testPlanSteps_Mapping_PDF ?? (_testPlanSteps_Mapping_PDF = TestCaseSteps("Report A", "Report B", "Test Run")); }
             set
             {
                 _testPlanSteps_Mapping_PDF = value;
@@ -205,12 +205,21 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> ValidationsSteps_Mapping
         {
-            get { return _validationsSteps_Mapping; }
+            get { return _validationsSteps_Mapping ?? (_validationsSteps_Mapping = TestCaseSteps("Report", "Transform", "Test Run")); }
             set
             {
                 _validationsSteps_Mapping = value;
                 OnPropertyChanged(() => ValidationsSteps_Mapping);
             }
+        }
+
+        /// <summary>A test case's steps (read again after being cleared), which CurrentStepBehaviour_Mapping shows by their text.</summary>
+        private static ObservableCollection<ProgressBarItem> TestCaseSteps(params string[] texts)
+        {
+            ObservableCollection<ProgressBarItem> steps = new ObservableCollection<ProgressBarItem>();
+            for (int i = 0; i < texts.Length; i++)
+                steps.Add(new ProgressBarItem() { Id = i + 1, Tab_id = i, IsEnabled = true, Tag = texts[i], Text = texts[i], Tc_Type = "TC", TPType = TPType.DataCompare, Is_MainControl = false });
+            return steps;
         }
 
         public CancellationTokenSource Task_Canceller
