@@ -405,7 +405,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // TestPlan with this plan's Id, and e.Plan is a DataCompareModel with this TestCaseId.
             // Other open mapping views receive the same static event and must ignore it. The casts
             // throw if Data or Plan carry another type or null.
-            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((TestPlan)e.Data).Name == this.Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
             {
                 CloseAction();
             }
@@ -413,7 +413,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void EventsHandler_OnDCTestCaseMapColumnsClick(object sender, CommonEventArgs e)
         {
-            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((TestPlan)e.Data).Name == this.Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
             {
                 // e.Tag must be non-null here, because ToString is called on it directly.
                 ReMapAction(e.Tag.ToString());
@@ -422,7 +422,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void EventsHandler_OnDCTestCaseSave(object sender, CommonEventArgs e)
         {
-            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((TestPlan)e.Data).Name == this.Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
             {
                 SaveAction();
             }
@@ -430,7 +430,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void EventsHandler_OnDCTestCaseNavigate(object sender, CommonEventArgs e)
         {
-            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+            if (e.Id == (int)ProductFlavorEnum.BIDataCompare && ((TestPlan)e.Data).Id == this.Test_Plan.Id && ((TestPlan)e.Data).Name == this.Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
             {
                 // The Tag is passed through as it is. NavigationCommand sends its string parameter
                 // to the same NavigationAction.

@@ -1288,7 +1288,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // and the test case id match, so other open test cases ignore the event.
             if (e.Id == 2)
             {
-                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
                 {
                     BuildModelQueryAction(e.Tag.ToString());
                 }
@@ -1303,7 +1303,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             if (e.Id == 2)
             {
-                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
                 {
                     CloseAction();
                 }
@@ -1313,7 +1313,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             if (e.Id == 2)
             {
-                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
                 {
                     SaveAction();
                 }
@@ -1323,7 +1323,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             if (e.Id == 2)
             {
-                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+                if (((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
                 {
                     NavigationAction(e.Tag);
                 }

@@ -88,12 +88,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			// otherwise. The casts throw if Data or Plan hold other types.
 			if (e.ModelType.ToString().ToUpper() != "PDF")
 			{
-				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 				{
 					CloseAction();
 				}
 			}
-			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 			{
 				CloseAction();
 			}
@@ -103,13 +103,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		{
 			if (e.ModelType.ToString().ToUpper() != "PDF")
 			{
-				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 				{
 					StopAction();
 					return;
 				}
 			}
-			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 			{
 				StopAction();
 			}
@@ -123,13 +123,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 			{
 				if (e.ModelType.ToString().ToUpper() != "PDF")
 				{
-					if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+					if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 					{
 						RunAction(e.Tag.ToString());
 						return;
 					}
 				}
-				else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+				else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 				{
 					RunAction(e.Tag.ToString());
 				}
@@ -140,13 +140,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		{
 			if (e.ModelType.ToString().ToUpper() != "PDF")
 			{
-				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 				{
 					SaveAction();
 					return;
 				}
 			}
-			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 			{
 				SaveAction();
 			}
@@ -156,13 +156,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 		{
 			if (e.ModelType.ToString().ToUpper() != "PDF")
 			{
-				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+				if (e.Id == 4 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 				{
 					NavigationAction(e.Tag);
 					return;
 				}
 			}
-			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
+			else if (e.Id == 2 && ((TestPlan)e.Data).Id == Test_Plan.Id && ((TestPlan)e.Data).Name == Test_Plan.Name && ((DataCompareModel)e.Plan).TestCaseId == DataCompare_Model.TestCaseId)
 			{
 				NavigationAction(e.Tag);
 			}

@@ -18,7 +18,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private bool IsToolbarEventForThisPlan(CommonEventArgs e)
         {
-            return e.Plan is TestPlan plan && TestPlan_Details != null && plan.Id == TestPlan_Details.Id;
+            return e.Plan is TestPlan plan && TestPlan_Details != null && plan.Id == TestPlan_Details.Id && plan.Name == TestPlan_Details.Name;
         }
 
         /// <summary>Add: a new data test case opens on its first step.</summary>

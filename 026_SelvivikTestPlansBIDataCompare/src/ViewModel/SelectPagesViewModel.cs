@@ -453,7 +453,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public async void EventsHandler_OnDCTCSave(object sender, CommonEventArgs e)
         {
-            if (sender is TestPlan plan && plan.Id == TestPlan_Details.Id && e.Data is DataCompareModel model)
+            if (sender is TestPlan plan && plan.Id == TestPlan_Details.Id && plan.Name == TestPlan_Details.Name && e.Data is DataCompareModel model)
             {
                 await Save(model);
             }
@@ -593,7 +593,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             try
             {
                 var testPlan = (TestPlan)e.Data;
-                if (testPlan.Id == TestPlan_Details.Id)
+                if (testPlan.Id == TestPlan_Details.Id && testPlan.Name == TestPlan_Details.Name)
                 {
                     var isStopEnable = false;
                     // A Tag that does not parse leaves the value false, so the button is turned
@@ -613,7 +613,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             try
             {
                 var testPlan = (TestPlan)e.Data;
-                if (testPlan.Id == TestPlan_Details.Id)
+                if (testPlan.Id == TestPlan_Details.Id && testPlan.Name == TestPlan_Details.Name)
                 {
                     var isRunEnable = false;
                     // A Tag that does not parse turns Run off, as it does for Stop.

@@ -99,6 +99,15 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         }
 
         /// <summary>
+        /// A saved test case's row, double-clicked, opens the test case on its first step.
+        /// </summary>
+        private void grid_TPS_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (DataContext is SelectPagesViewModel vm && grid_TPS.SelectedItem is DataCompareModel model && model.TestCaseId > 0)
+                vm.OpenMapping(model.TestCaseId);
+        }
+
+        /// <summary>
         /// Runs on every data load, so the bookmark column follows the current test plan's BI type;
         /// it is shown only for Power BI.
         /// </summary>
