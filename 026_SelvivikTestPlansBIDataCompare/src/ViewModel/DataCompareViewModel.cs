@@ -503,6 +503,32 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
         }
 
+        private DelegateCommand _addTestCaseCommand, _removeTestCaseCommand, _importTestCaseCommand, _exportTestCaseCommand;
+
+        /// <summary>
+        /// The toolbar's test-case commands: Add Reports answers them for this plan (add a test
+        /// case, remove the selected ones, import report URLs from a text file, export them).
+        /// </summary>
+        public DelegateCommand AddTestCaseCommand
+        {
+            get { return _addTestCaseCommand ?? (_addTestCaseCommand = new DelegateCommand(() => EventsHandler.RaiseOnAddTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }))); }
+        }
+
+        public DelegateCommand RemoveTestCaseCommand
+        {
+            get { return _removeTestCaseCommand ?? (_removeTestCaseCommand = new DelegateCommand(() => EventsHandler.RaiseOnRemoveTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }))); }
+        }
+
+        public DelegateCommand ImportTestCaseCommand
+        {
+            get { return _importTestCaseCommand ?? (_importTestCaseCommand = new DelegateCommand(() => EventsHandler.RaiseOnImportTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }))); }
+        }
+
+        public DelegateCommand ExportTestCaseCommand
+        {
+            get { return _exportTestCaseCommand ?? (_exportTestCaseCommand = new DelegateCommand(() => EventsHandler.RaiseOnExportTestCase(TestPlan, new CommonEventArgs { Plan = TestPlan }))); }
+        }
+
         private async void SaveActionNormal()
         {
             await Task.Run(SaveAction);
