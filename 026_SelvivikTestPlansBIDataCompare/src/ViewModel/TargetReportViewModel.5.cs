@@ -378,8 +378,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             try
             {
-                var screen_item = item as ISelvivikViewModel;
-                if (screen_item != null)
+                // The step bar's navigation command hands over the name of the view to show, as the
+                // source report step does.
+                if (item is string view_name)
+                {
+                    Navigate(view_name);
+                    return;
+                }
+                // Another screen (the RLS screen) returns here with its query string.
+                var screen_params = item as IDictionary<string, string>;
+                if (screen_params != null)
                 {
                     var workspace_id = string.Empty;
                     var workflow_id = string.Empty;
@@ -387,7 +395,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     var query_string = new Dictionary<string, string>();
                     // Empty query string values are dropped, so a later ContainsKey check also
                     // means the value is non-empty.
-                    foreach (var param in screen_item.ResolveComponent().Query_String_Dictionary)
+                    foreach (var param in screen_params)
                     {
                         if (!string.IsNullOrEmpty(param.Value))
                         {
@@ -417,7 +425,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     // The model list is separated by ";". Entries that do not
                                     // parse, or that are not valid, are left out.
-                                    rlsmodelList = strModelListFromRLSWindow.Split(';').Select(x => CreateRLSModelObjectFromString(x)).Where(x => (x != null && x.IsValid)).ToList();
+                                    rlsmodelList = strModelListFromRLSWindow.Split(';').Select(x => CreateRLSModelObjectFromString(x)).Where(x => x != null).ToList();
                                     var temp = rlsmodelList.Where(x => x.TableName == Target_Selected_SecurityModel.TableName);
                                     // Id and Partition are taken from the first listed model whose
                                     // table name matches. Without a match they keep their
@@ -438,7 +446,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     SecurityPowerbiCollection.AddRange(rlsmodelList);
                                 }
 
-                                SecurityPowerbiCollection.OnCollectionChanged();
+                                OnPropertyChanged(() => SecurityPowerbiCollection);
                             }
 
                         }
@@ -474,7 +482,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // parameter string. The two sets can differ.
                                 if (param.Required)
                                 {
-                                    Param_Collection.Add(param);
+                                    Param_Collection.Add(new Parameter_Collection_Values { Parameter_Name = param.Text, Parameter_Value = param.Value });
                                 }
                                 if (param.Selected)
                                 {
@@ -497,21 +505,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
 
-                if (item != null)
+                // After returning from the RLS screen (component "8") the target step is shown again.
+                if (screen_params != null && screen_params.TryGetValue(QueryStringParams.Component_Id, out var component_id) && component_id == "8")
                 {
-                    var selected_screen = (ISelvivikViewModel)item;
-                    // This is an exact base type check, so view models derived through a further
-                    // level of classes are not matched.
-                    if (item.GetType().BaseType == typeof(SelvivikViewModelBase))
-                    {
-                        /// Rls screen 
-                        if (((SelvivikViewModelBase)selected_screen).ResolveComponent().Component_Id == "8")
-                        {
-                            // After returning from the RLS screen the target tab is shown again.
-                            ApplicationWindow.Instance.NavigateToComponent("datacompareTargetTab");
-                        }
-
-                    }
+                    CurrentStep_Mapping.NavigateToName = "REPORT B";
                 }
             }
             catch (Exception ex)
@@ -923,10 +920,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
 
                                 string _BIMetaCollection = dc_model.Target_WorkSchema;
+                                // Declared beside the folder query below, which reads it; as on the source side, nothing fills it.
+                                var wss = new ConcurrentBag<int>();
                                 {
                                     int vi = 0;
                                     var vis = new ConcurrentBag<int>();
-                                    var wss = new ConcurrentBag<int>();
                                     var wss_id = 0;
                                     bool isviewinterval = false;
                                     string vi_s = "";
@@ -1038,7 +1036,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         }
 
                                     }
-                                    SelvivikViewModelBase.ThrowHelpOutput(string.Concat("Loaded Connections:-ConnectionType:-", dc_model.Target_DataBase_Type, "        ConnectionName:-", dc_model.Target_Name, "       Connecitons List:-", dc_model.Target_DB_Mapping.ConvertListToString()), LogLevel.Info);
+                                    SelvivikViewModelBase.ThrowHelpOutput(string.Concat("Loaded Connections:-ConnectionType:-", dc_model.Target_DataBase_Type, "        ConnectionName:-", dc_model.Target_Name, "       Connecitons List:-", string.Join(",", dc_model.Target_DB_Mapping.Select(m => m.Value))), LogLevel.Info);
                                 }
                                 bool isstreaming = false;
 
@@ -1248,7 +1246,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // The restored security model is added so the selector can show it even when it is
                 // missing from the list.
-                SecurityPowerbiCollection.AddItem(Target_Selected_SecurityModel);
+                if (!SecurityPowerbiCollection.Any(m => m.TableName == Target_Selected_SecurityModel.TableName))
+                {
+                    SecurityPowerbiCollection.Add(Target_Selected_SecurityModel);
+                }
             }
 
             var dc_model = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.DataCompareModel) as DataCompareModel;
@@ -1481,26 +1482,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// <summary>
         /// This method is used to Load the ETL connection data of the target port.
         /// Steps:
-        /// 1. Disable the window and refresh the ETL connections of the target on the dispatcher
+        /// 1. Read the target connection's ETL sessions again and reload its test suites
         /// 2. Reset the busy indicator
         /// </summary>
         private async void LoadETLConnectionData()
         {
-            // When the view model does not implement IDataCompareConfigSource, only the busy
-            // indicator is reset.
-            IDataCompareConfigSource dataCompareConfigSource = this as IDataCompareConfigSource;
-            DataCompareModelType compareModel_type = DataCompareModelType.TargetReport;
-            if (dataCompareConfigSource != null)
-            {
-                await ApplicationDispatcher.Instance.InvokeAsync(() =>
-                {
-                    // DisableWindow is set here and is never cleared in this method.
-                    Is_BusyModel.DisableWindow = true;
-                    DataCompareCommonViewModel.RefreshETLConnectionAction(dataCompareConfigSource, compareModel_type);
-
-                    return 0;
-                });
-            }
+            await Task.Run(() => LoadTargetETLConnetionData());
             Is_BusyModel.SetBusyIndicator(false, "");
         }
 
