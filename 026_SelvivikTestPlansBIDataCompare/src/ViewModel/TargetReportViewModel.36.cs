@@ -281,7 +281,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					report_names = parameters.Split(arrAMPValue, StringSplitOptions.RemoveEmptyEntries);
 					// Only the BIP lookup runs off the UI thread; the SAP, Cognos and
 					// MicroStrategy calls block the caller.
-					prompt_data = await Task.Run(() => { return (string)BIPServiceContext.Instance.GetParameters(model, reportpath, Copy_Report_CUID, fpo.Settings.TimeOut); });
+					prompt_data = await Task.Run(() => { return BIPublisherServiceContext.Instance.GetReportPrompts(model, reportpath, fpo.Settings.TimeOut); });
 					if (!string.IsNullOrEmpty(prompt_data))
 					{
 						BIP_PromptModelCollection prompt_collection = XmlHelper.Deserialize<BIP_PromptModelCollection>(prompt_data);
@@ -500,7 +500,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 												string selected_values = string.Empty;
 
 												string[] separator = { "#_#" };
-												SAPRESTPromptItemCollection item_collection1 = new SAPRESTPromptItemCollection();
+												sappromptitemCollection item_collection1 = new sappromptitemCollection();
 												if (!string.IsNullOrEmpty(new_name_value_pair.Parameter_Value))
 												{
 													string temp_string = string.Empty;

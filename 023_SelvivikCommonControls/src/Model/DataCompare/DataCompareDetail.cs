@@ -70,4 +70,12 @@ namespace Selvivik.CommonControls.Model.DataCompare
             return IsValid;
         }
     }
+
+    /// <summary>An attribute (column) of a side's report, which the step can select or hide.</summary>
+    public class DataCompareAttribute
+    {
+        public string Name { get; set; }
+        public bool IsSelected { get; set; }
+        public bool IsHidden { get; set; }
+    }
 }

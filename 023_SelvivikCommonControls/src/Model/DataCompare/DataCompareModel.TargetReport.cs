@@ -60,6 +60,9 @@ namespace Selvivik.CommonControls.Model.DataCompare
         /// <summary>What a report run does with this test case's report (compare, copy to local, upload).</summary>
         public ExecutionSteps ExecutionSteps { get; set; } = ExecutionSteps.GetData_Compare;
 
+        /// <summary>The target report's attributes, which the step selects or hides all at once.</summary>
+        public List<DataCompareAttribute> Target_Attributes { get; set; }
+
         /// <summary>The ETL details of the test case, one per ETL workflow compared.</summary>
         public List<DataCompareDetail> Details { get; set; } = new List<DataCompareDetail>();
 
