@@ -120,13 +120,13 @@ namespace Selvivik.TestPlans.BIDataCompare.Behaviors
                         TC_View = new SourceReport();
                         break;
                     case "REPORT B":
-                        // TC_View = new TargetReport(); (Report B, dataset and query: once TargetReport is in the build)
+                        TC_View = new TargetReport();
                         break;
                     case "DATASET":
-                        // TC_View = new TargetReport();
+                        TC_View = new TargetReport();
                         break;
                     case "QUERY":
-                        // TC_View = new TargetReport();
+                        TC_View = new TargetReport();
                         break;
                     case "TRANSFORM":
                         TC_View = new QueryView();

@@ -315,50 +315,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
         }
         /// <summary>
-        /// Opens the column picker for the Power BI side of the comparison. BICONN_ID_ONE is used
-        /// when its "bitype" attribute is "powerbi", otherwise BICONN_ID_TWO. A missing "bitype"
-        /// key throws and is only logged.
+        /// Opens the report's page in the step's embedded browser, as the source step does: the
+        /// viewer starts visible, closable and pausable, with its side panel collapsed. (The Power BI
+        /// column picker over another edition's PDF table reader does not run here.)
         /// </summary>
-        private async void Open_PDF_Columns_Page_Action(object obj)
+        private void Open_PDF_Columns_Page_Action(object obj)
         {
-            PDFTableData report = new PDFTableData();
             try
             {
-                Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-                var MS_CHROME_PATH = ConfigurationHelper.GetSelenium("HEADLESS_CHROME", "");
-                // The suffix is a random double formatted as "#.##", for example 0.4567 becomes
-                // ".46". It has few distinct values, so names can repeat between runs.
-                string PBIModel_FileName = "PBI_File" + "_" + new Random().NextDouble().ToString("#.##");
-                BIModel BICONN = (DataCompare_Model.BICONN_ID_ONE.CustomAttributes["bitype"].ToString() == "powerbi") ? DataCompare_Model.BICONN_ID_ONE : DataCompare_Model.BICONN_ID_TWO;
-                BIModel biconn = BICONN;
-                string URL = string.Empty;
-                string workspace_name = string.Empty;
-                string Site_Name = string.Empty;
-                string SAP_REPORT_PATH = string.Empty;
-                // Report and dataset differ only in passing the source view name. Any other model
-                // type is treated as SAP: only the CUID is taken and URL stays empty.
-                if (DataCompare_Model.Source_ModelType.ToLower() == "report")
-                {
-
-                    URL = GetPowerBIUrl(BICONN, PBIModel_FileName, DataCompare_Model.Source_Report_Name, out workspace_name, out Site_Name, Page_Name: DataCompare_Model.Source_Page_Name, Bookmark_State: DataCompare_Model.Source_Apply_Bookmarks);
-                }
-                else if (DataCompare_Model.Source_ModelType.ToLower() == "dataset")
-                {
-
-                    URL = GetPowerBIUrl(BICONN, PBIModel_FileName, DataCompare_Model.Source_Report_Name, out workspace_name, out Site_Name, DataCompare_Model.Source_View_Name, Page_Name: DataCompare_Model.Source_Page_Name, Bookmark_State: DataCompare_Model.Source_Apply_Bookmarks);
-                }
-                else
-                {
-                    SAP_REPORT_PATH = DataCompare_Model.Source_SAP_REPORT_CUID;
-                }
-                // These viewer flags are set before the page opens, so the viewer starts visible,
-                // closable and pausable, with its side panel collapsed.
                 DataCompare_Model.Target_Viewer_isCloseCommand = true;
                 DataCompare_Model.Target_Viewer_isPauseCommand = true;
                 DataCompare_Model.Target_Viewer_isVisible = true;
                 DataCompare_Model.Target_Viewer_isPanelVisible = Visibility.Collapsed;
-                // Power BI targets are opened by report name, others by the viewer path.
-                var R = report.Open_PDF_Columns_Page(biconn, URL, (DataCompare_Model.Target_isPower) ? DataCompare_Model.Target_Report_Name : DataCompare_Model.Target_Viewer_Path, workspace_name, Site_Name, DataCompare_Model.DefaultFormat, DataCompare_Model.Target_Wait_Duration, true);
+                ShowBrowserAction(obj);
             }
             catch (Exception ex)
             {
@@ -483,142 +452,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 return _CaptureConnectionCommand;
             }
 
-        }
-        /// <summary>
-        /// Captures the target output. Tableau connections are fetched through a Tableau URL. Other
-        /// connections go either through an embedded web view or a direct screenshot.
-        /// </summary>
-        private async Task Capture_Tableau(BIModel bimodel, string category)
-        {
-            try
-            {
-                string biurl = "";
-                DataCompareModel report = null;
-
-                Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-
-                string extension = "PDF";
-                report = DataCompare_Model;
-
-                if (bimodel.Type == "Tableau")
-                {
-
-                    biurl = DataCompareLib.Instance.GetTableauUrl(bimodel, report, "TARGET_REPORT", report.DefaultFormat);
-                    if (extension.ToUpper() == "PDF")
-                    {
-                        try
-                        {
-                            DownloadTableauPDF(report);
-                        }
-                        catch
-                        {
-                        }
-                    }
-                    else
-                    {
-                        using (WebClient client = new WebClient { UseDefaultCredentials = true })
-                        {
-                            ConfigurationHelper.SetCultureSettings();
-                            byte[] data = client.DownloadData(biurl);
-
-                            if (DataCompare_Model.ActivePage.ToUpper() == "SOURCE_REPORT")
-                            {
-                                DataCompare_Model.Target_Data = data;
-                            }
-                        }
-                    }
-
-                }
-                else
-                {
-                    Logger4Net.WriteDebug($"Trying to Target Capture from powerbi {biurl}...");
-                    var ss = report.Target_Viewer_Type;
-                    var SAP_URL = report.Target_ModelType;
-                    // Viewer types containing "dezip", or model types containing
-                    // "biprwebservices", need an embedded browser. Every other case takes the
-                    // screenshot directly with "PDF_550".
-                    if (ss.ToLower().Contains("dezip") || SAP_URL.ToLower().Contains("biprwebservices"))
-                    {
-                        try
-                        {
-                            var csd = Application.Current.MainWindow;
-                            Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-                            report.Target_Source_Webview = new Selvivik.Controls.Browser.BrowserHandler(GetMsEdgePath(), new System.Windows.Controls.Grid(), "TARGET_WEBVIEW", JavaScriptLibFile.InitBookmarksFile, null, new AuthenticationHandler(AuthenticationHandler.GetEntryPage(true)).DefaultLoginHandler);
-                            // The URL and dock panel are built on the browser's own dispatcher.
-                            // The screenshot runs only when the panel raises
-                            // OnBiDocsBrowserLoadedTarget.
-                            report.Target_Source_Webview.m_browser.Dispatcher.Invoke(async () =>
-                            {
-                                string url_webview = await GetPowerBIUrl(report.BICONN_ID_TWO, report.Target_Report_Name, report.WorkSpaceID, report.Target_Report_ID);
-                                Browser_Dock_Panel bd = new Browser_Dock_Panel(url_webview, report, report.Target_Source_Webview);
-                                bd.owner = csd;
-                                bd.OnBiDocsBrowserLoadedTarget += CaptureScreenShotAsync;
-                            });
-                        }
-                        catch( Exception ex)
-                        {
-                            Logger4Net.WriteException(ex);
-                        }
-
-                    }
-                    else
-                    {
-
-
-                        CaptureScreenShotAsync("PDF_550");
-                    }
-                }
-
-
-
-            }
-            catch (HttpRequestException hre)
-            {
-                // An HTTP failure is logged only when its inner message contains "403". Every
-                // other HTTP failure is dropped without an alert.
-                if (hre.InnerException != null && hre.InnerException.Message.Contains("403"))
-                {
-                    Logger4Net.WriteException(hre);
-                }
-            }
-            catch (Exception e)
-            {
-                // Any other failure shows 0xBIC5188 in the current culture's language and is
-                // logged.
-                CultureObject currentcultureobject = ConfigurationHelper.GetCultureSettings();
-                Application.Current.Dispatcher.Invoke(() =>
-                {
-                    RadWindow.Alert(new DialogParameters
-                    {
-                        Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessageWithCode("0xBIC5188", currentcultureobject.CultureName).ToString() },
-                        Header = "Alert",
-                        Owner = Application.Current.MainWindow
-                    });
-                });
-                Logger4Net.WriteException(e);
-            }
-        }
-        /// <summary>
-        /// Always uses the first connection and the SOURCE_REPORT category, so the captured bytes
-        /// are written to Source_Data.
-        /// </summary>
-        private void DownloadTableauPDF(DataCompareModel report)
-        {
-            Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
-
-            BIModel bimodel = report.BICONN_ID_ONE;
-            string target_cat = "SOURCE_REPORT";
-            string biurl = DataCompareLib.Instance.GetTableauUrl(bimodel, report, target_cat, report.DefaultFormat);
-            var data = CreateBenchmark_Tableau_PDF(report, target_cat, bimodel, biurl);
-
-            if (target_cat.ToUpper() == "SOURCE_REPORT")
-            {
-                report.Source_Data = data;
-            }
-            else if (target_cat.ToUpper() == "TARGET_REPORT")
-            {
-                report.Target_Data = data;
-            }
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 Text = ex.Message.ToString()
                             },
                             Header = "Alert",
-                            Owner = App.Current.MainWindow
+                            Owner = System.Windows.Application.Current.MainWindow
                         });
                     }
                 );

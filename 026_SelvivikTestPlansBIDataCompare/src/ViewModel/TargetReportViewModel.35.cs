@@ -1,3 +1,4 @@
+using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Common.Behaviors;
@@ -229,7 +230,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void GetParameters(DataCompareModel report, BIModel model, string reportpath, string report_type)
         {
-            this.l.Info("Get parameters started");
+            Logger4Net.Write(LogLevel.Info, "Get parameters started");
 
             string parameters = await Task.Run(() => {
                 return Selvivik.Data.BIPublisherServiceContext.Instance.GetReportPrompts(model, reportpath, this.Settings.TimeOut);

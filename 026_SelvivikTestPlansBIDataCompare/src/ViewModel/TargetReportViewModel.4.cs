@@ -83,7 +83,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             initializationParameters.RefreshData = refreshData;
 
             var data = TableauTemplateService.GetVizLaunch_Steps(initializationParameters);
-            js_Manager.AddApiParameters(new ApiParameters(url: WorkbookURL), data.ToArray(), true);
+            js_Manager.AddApiParameters(new ApiParameters { DashboardPath = WorkbookURL }, data.ToArray(), true);
             // The viz launch steps come first in the returned table, so the viz is loaded before
             // any parameter, filter or mark step runs.
             foreach (var row in js_Manager.dataTable.Select())

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Windows;
+using Telerik.Windows.Controls;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.DataCompare;
@@ -65,6 +67,24 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             ExecuteTargetReportAction(new List<DataCompareModel> { model });
         }
 
+        /// <summary>Shows the step's embedded browser in a window of its own (as the source step does).</summary>
+        private void ShowBrowserAction(object obj)
+        {
+            if (obj == null || BrowserControl == null)
+                return;
+            RadWindow browserWindow = new RadWindow
+            {
+                Content = BrowserControl,
+                Height = SystemParameters.PrimaryScreenHeight * 0.75,
+                Width = SystemParameters.PrimaryScreenWidth * 0.75,
+                ResizeMode = ResizeMode.CanResizeWithGrip,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen,
+                Header = "Report - Browser",
+                Owner = Application.Current.MainWindow
+            };
+            browserWindow.Show();
+        }
+
         /// <summary>Closes the test case: the plan is told, as the other steps' close does.</summary>
         private void CloseAction()
         {
@@ -82,5 +102,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         private void GetBookmarksAction(object obj) => CaptureNotRun("Bookmarks capture", obj);
 
         private void CaptureConnectionAction(object obj) => CaptureNotRun("Connection capture", obj);
+    }
+
+    /// <summary>Brings the Tableau filters captured on the two sides of a test case together.</summary>
+    internal class TableauHelper
+    {
+        public static TableauHelper Instance { get; } = new TableauHelper();
+
+        /// <summary>
+        /// The filters of one filter group as captured on the source and the target side, keyed
+        /// "Source" and "Target"; the test case's capture keeps them side by side.
+        /// </summary>
+        public Dictionary<string, object> UpdateFiltersToCaptureModel(DataCompareModel captureModel, object sourceFilters, object targetFilters)
+        {
+            return new Dictionary<string, object> { { "Source", sourceFilters }, { "Target", targetFilters } };
+        }
     }
 }
