@@ -1216,6 +1216,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         public async void OnViewModelLoaded()
         {
+            // A first visit reads the plan, connections and test case from the step parameters as a later one does.
+            if (CurrentStep_Mapping == null || CurrentStep_Mapping.Parameters == null) return;
+            try { RefreshModelLoaded(); } catch (Exception ex) { Logger4Net.WriteException(ex); return; }
             Is_BusyModel.SetBusyIndicator(true, "Loading...");
             Is_BusyModel.SetBusyIndicator(true, "Loading...");
             if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL)
