@@ -67,7 +67,7 @@ namespace Selvivik.Data
         {
             System.Data.DataTable CloudResult = null;
             DBManager.AddDatabase(etlRepositoryModel, true);
-            Database etlDatabase = DBManager.Databases[etlRepositoryModel.UserName];
+            Database etlDatabase = DBManager.Databases[etlRepositoryModel.Display_name];
             string encryptPassword = Encrypt(etlRepositoryModel.ClientPassword);
             Logger4Net.Write(LogLevel.Info, MaskConnectionPassword(etlDatabase.ConnectionString));
             using (DbCommand cmd = DB.CreateProcedure(etlDatabase, "proc_userlogin"))
@@ -110,7 +110,7 @@ namespace Selvivik.Data
         public static System.Data.DataTable GetContainers(ETLDBModel etlModel, int UserID)
         {
             DBManager.AddDatabase(etlModel,true);
-            Database DBETL = DBManager.Databases[etlModel.UserName];
+            Database DBETL = DBManager.Databases[etlModel.Display_name];
             DataSet containers= DB.CreateDataSet(DBETL,"Select Distinct c.NAME,u.USER_NAME,u.USER_ID,c.CONTAINER_ID from T_USERS u,T_USER_GROUP ug,T_CONTAINER_GROUP cg,T_GROUPS g,T_CONTAINERS c where u.USER_ID=ug.USER_ID and ug.GROUP_ID=g.GROUP_ID and cg.GROUP_ID=g.GROUP_ID and cg.CONTAINER_ID=c.CONTAINER_ID and u.USER_ID=" + UserID + " and (u.IS_DELETED=0 or u.IS_DELETED is null) order by CONTAINER_ID","UserPref");
             DataTable result = containers.Tables[0];
             return result;
@@ -125,7 +125,7 @@ namespace Selvivik.Data
             try
             {
                 DBManager.AddDatabase(etlConnection, true);
-                Database DBETL = DBManager.Databases[etlConnection.UserName];
+                Database DBETL = DBManager.Databases[etlConnection.Display_name];
 
                 using (DbCommand cmd = DB.CreateProcedure(DBETL, "PROC_SELECT_SINGLEINPUT"))
                 {
@@ -180,7 +180,7 @@ namespace Selvivik.Data
                 }                
                 
                 DBManager.AddDatabase(etlConnection, true);
-                Database DBETL = DBManager.Databases[etlConnection.UserName];
+                Database DBETL = DBManager.Databases[etlConnection.Display_name];
 
                 result = (DataTable)DB.CreateDataSet(DBETL, cmdStr, "TestCases").Tables[0];
             }
@@ -212,7 +212,7 @@ namespace Selvivik.Data
                         cmdStr = "Select NAME,SA_ID,TC.Description,tc.TC_ID,tc.VERIFY_STATUS,tc.TC_TYPE,tc.ws_id,db.conn_name as Workschema,tc.CREATED_BY,TO_CHAR(tc.CREATION_DT,'YYYY/MM/DD HH24:MI:SS') as CREATION_DT,U.USER_NAME,NOTES,TC.EXPORT_GUID,TC.COMPARISION_TYPE,U1.USER_NAME as Updatedby,TO_CHAR(tc.Update_DT,'YYYY/MM/DD HH24:MI:SS') as Update_DT,TC.CREATED_BY,TC.ALM_CONN_ID,TC.ALM_Test_case_Path,TC.ALM_Run_Info,priority,is_readonly,designxmldata,tc.purge_date,tc.use_copy_cmd,TP.VALUE as Priority,TP.PRIORITY_ID  from T_TEST_CASE TC,T_USERS U,T_USERS U1,t_db_conn db,T_PRIORITY TP where CONTAINER_ID=" + etlConnection.ContainerId + " and TC.TC_ID in (" + ToSafeIdList(tcIds) + ") AND TC.CREATED_BY=U.USER_ID AND TC.Updated_by=U1.USER_ID and ( TC.IS_DELETED != 1 or TC.IS_DELETED is Null) and db.conn_id=TC.WS_ID and xml_file_map_id is null and TP.PRIORITY_ID=TC.PRIORITY and TC.TC_TYPE=1 order by Update_DT desc ";
                 }
                 DBManager.AddDatabase(etlConnection, true);
-                Database DBETL = DBManager.Databases[etlConnection.UserName];
+                Database DBETL = DBManager.Databases[etlConnection.Display_name];
 
                 result = (DataTable)DB.CreateDataSet(DBETL, cmdStr, "TestCases").Tables[0];
             }
@@ -246,7 +246,7 @@ namespace Selvivik.Data
         private static DataTable GetTestCaseRunHistoryData(ETLDBModel etlConnection, int testCaseId)
         {
             DBManager.AddDatabase(etlConnection, true);
-            Database DBETL = DBManager.Databases[etlConnection.UserName];
+            Database DBETL = DBManager.Databases[etlConnection.Display_name];
 
             System.Data.DataTable result = new System.Data.DataTable();
 
@@ -295,7 +295,7 @@ namespace Selvivik.Data
                 }
                
                 DBManager.AddDatabase(etlConnection, true);
-                Database DBETL = DBManager.Databases[etlConnection.UserName];
+                Database DBETL = DBManager.Databases[etlConnection.Display_name];
 
                 result = (DataTable)DB.CreateDataSet(DBETL, cmdStr, "TestCases").Tables[0];
             }
