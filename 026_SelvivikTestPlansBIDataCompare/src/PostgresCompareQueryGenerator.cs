@@ -26,6 +26,16 @@ namespace Selvivik.TestPlans.BIDataCompare
         /// <param name="targetMappingCollection">Target mapping collection.</param>
         public Queries GenerateQueries(DataCompareModel dataCompareModel, MappingColumnCollection sourceMappingCollection, MappingColumnCollection targetMappingCollection, bool duplicateExist)
         {
+            return GenerateQueries(dataCompareModel.Source_Table_Name, dataCompareModel.Target_Table_Name, sourceMappingCollection, targetMappingCollection, duplicateExist);
+        }
+
+        /// <summary>
+        /// The same queries over the two work tables by name: the model gives the queries nothing
+        /// but its source and target table names.
+        /// </summary>
+        public Queries GenerateQueries(string sourceTableName, string targetTableName, MappingColumnCollection sourceMappingCollection, MappingColumnCollection targetMappingCollection, bool duplicateExist)
+        {
+            var dataCompareModel = new { Source_Table_Name = sourceTableName, Target_Table_Name = targetTableName };
             // Builds every query from one pass over the mapping columns. Entry i of the source
             // collection is paired with entry i of the target collection, so both must be in the
             // same order and the target must have at least as many entries as the source.
@@ -421,6 +431,15 @@ namespace Selvivik.TestPlans.BIDataCompare
         /// <param name="targetMappingCollection">Target mapping collection.</param>
         public Queries GenerateDuplicateQueries(DataCompareModel dataCompareModel, MappingColumnCollection sourceMappingCollection, MappingColumnCollection targetMappingCollection)
         {
+            return GenerateDuplicateQueries(dataCompareModel.Source_Table_Name, dataCompareModel.Target_Table_Name, sourceMappingCollection, targetMappingCollection);
+        }
+
+        /// <summary>
+        /// The same duplicate queries over the two work tables by name.
+        /// </summary>
+        public Queries GenerateDuplicateQueries(string sourceTableName, string targetTableName, MappingColumnCollection sourceMappingCollection, MappingColumnCollection targetMappingCollection)
+        {
+            var dataCompareModel = new { Source_Table_Name = sourceTableName, Target_Table_Name = targetTableName };
             // Builds only the duplicate-key queries, using the same trimming rules as
             // GenerateQueries but without type casts or hashing. Source and target entries are
             // again paired by index.

@@ -633,7 +633,7 @@ namespace Selvivik.Tests
         }
 
         /// <summary>An empty database of its own, dropped at the end.</summary>
-        private sealed class ScratchDatabase : IDisposable
+        internal sealed class ScratchDatabase : IDisposable
         {
             private readonly string name = "selvivik_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
             public string ConnectionString { get; }
