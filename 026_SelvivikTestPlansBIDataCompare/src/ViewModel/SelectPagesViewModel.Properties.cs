@@ -179,7 +179,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> TestPlanSteps_Mapping
         {
-            get { return _testPlanSteps_Mapping ?? (_testPlanSteps_Mapping = TestCaseSteps("Report A", "Report B", "Dataset", "Query", "Transform", "Mapping", "Test Run")); }
+            get { return _testPlanSteps_Mapping ?? (_testPlanSteps_Mapping = TestCaseSteps(new[] { 1, 1, 1, 1, 2, 3, 4 }, "Report A", "Report B", "Dataset", "Query", "Transform", "Mapping", "Test Run")); }
             set
             {
                 _testPlanSteps_Mapping = value;
@@ -192,7 +192,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> TestPlanSteps_Mapping_PDF
         {
-            get { return _testPlanSteps_Mapping_PDF ?? (_testPlanSteps_Mapping_PDF = TestCaseSteps("Report A", "Report B", "Test Run")); }
+            get { return _testPlanSteps_Mapping_PDF ?? (_testPlanSteps_Mapping_PDF = TestCaseSteps(new[] { 1, 1, 2 }, "Report A", "Report B", "Test Run")); }
             set
             {
                 _testPlanSteps_Mapping_PDF = value;
@@ -205,7 +205,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public ObservableCollection<ProgressBarItem> ValidationsSteps_Mapping
         {
-            get { return _validationsSteps_Mapping ?? (_validationsSteps_Mapping = TestCaseSteps("Report", "Transform", "Test Run")); }
+            get { return _validationsSteps_Mapping ?? (_validationsSteps_Mapping = TestCaseSteps(new[] { 1, 2, 4 }, "Report", "Transform", "Test Run")); }
             set
             {
                 _validationsSteps_Mapping = value;
@@ -213,12 +213,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
         }
 
-        /// <summary>A test case's steps (read again after being cleared), which CurrentStepBehaviour_Mapping shows by their text.</summary>
-        private static ObservableCollection<ProgressBarItem> TestCaseSteps(params string[] texts)
+        /// <summary>
+        /// A test case's steps (read again after being cleared), which CurrentStepBehaviour_Mapping shows by their text.
+        /// A step's Id is the one its screen's events answer to: Transform 2, Mapping 3, Test Run 4 (2 in a PDF test case).
+        /// </summary>
+        private static ObservableCollection<ProgressBarItem> TestCaseSteps(int[] ids, params string[] texts)
         {
             ObservableCollection<ProgressBarItem> steps = new ObservableCollection<ProgressBarItem>();
             for (int i = 0; i < texts.Length; i++)
-                steps.Add(new ProgressBarItem() { Id = i + 1, Tab_id = i, IsEnabled = true, Tag = texts[i], Text = texts[i], Tc_Type = "TC", TPType = TPType.DataCompare, Is_MainControl = false });
+                steps.Add(new ProgressBarItem() { Id = ids[i], Tab_id = i, IsEnabled = true, Tag = texts[i], Text = texts[i], Tc_Type = "TC", TPType = TPType.DataCompare, Is_MainControl = false });
             return steps;
         }
 

@@ -108,6 +108,20 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         }
 
         /// <summary>
+        /// A step of the open test case, clicked in its step bar, is shown as the steps' own
+        /// navigation shows it: by its name, through the step-change request.
+        /// </summary>
+        private void Step_Click(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is SelectPagesViewModel vm && vm.CurrentStep_Mapping != null && ((FrameworkElement)sender).DataContext is ProgressBarItem step)
+            {
+                vm.CurrentStep_Mapping.Is_ReopenTc = false;
+                vm.CurrentStep_Mapping.NavigateToName = step.Text;
+                Selvivik.Common.Events.EventAggManager.Publish(vm.CurrentStep_Mapping, Selvivik.Common.Events.ApplicationEventAggregator.Instance.EventAggregator);
+            }
+        }
+
+        /// <summary>
         /// Runs on every data load, so the bookmark column follows the current test plan's BI type;
         /// it is shown only for Power BI.
         /// </summary>
