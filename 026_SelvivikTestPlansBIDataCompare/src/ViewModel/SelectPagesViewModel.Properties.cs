@@ -45,14 +45,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         /// <summary>
-        /// The step of the mapping wizard a test case is opened in.
+        /// The step of the mapping wizard a test case is opened in; it is the selected one, whose
+        /// connection trees load on demand.
         /// </summary>
         public ProgressBarItem CurrentStep_Mapping
         {
             get { return _currentStep_Mapping; }
             set
             {
+                if (_currentStep_Mapping != null && _currentStep_Mapping != value)
+                    _currentStep_Mapping.IsSelected = false;
                 _currentStep_Mapping = value;
+                if (value != null)
+                    value.IsSelected = true;
                 OnPropertyChanged(() => CurrentStep_Mapping);
             }
         }
