@@ -431,6 +431,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
         {
           try
           {
+            // The test case's saved step data (columns, mapping, queries, fetched data) first.
+            DBHelper.LoadDataFromResultsDB(dataModel, loopState, database, testPlan.Id, ref count);
             DataValidationProcessor validationProcessor = new DataValidationProcessor();
             // For the connection pairings that pass this test, the source pages query is run.
             // Every other pairing skips the query and is marked Success with all pages.

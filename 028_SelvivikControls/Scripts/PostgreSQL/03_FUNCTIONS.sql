@@ -596,6 +596,9 @@ BEGIN
     OPEN cur FOR SELECT t.* FROM t_testcase_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'datacompare' THEN
     OPEN cur FOR SELECT t.* FROM t_dc_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+  -- A data-compare test case's saved step data (v_type 'benchmark') is read from its test case row; its fetched data is kept as text and given as bytes.
+  ELSIF v_type = 'benchmark' AND v_testplan_type = 'datacompare' THEN
+    OPEN cur FOR SELECT t.source_columns, t.source_columns_main, t.source_ddl, t.source_parameters, t.source_query_builder, t.source_markups_data, t.source_filters_data, t.source_params_data, t.source_cordinates, t.source_datamodelxml, t.target_columns, t.target_columns_main, t.target_ddl, t.target_parameters, t.target_query, t.target_datatypes, t.target_query_builder, t.target_markups_data, t.target_filters_data, t.target_params_data, t.target_cordinates, t.mapping, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.message, t.description, convert_to(t.source_data, 'UTF8') AS source_data, convert_to(t.target_data, 'UTF8') AS target_data FROM t_dc_testcase t WHERE t.testplan_id = v_tp_id AND t.tc_id = tc;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'security' THEN
     OPEN cur FOR SELECT t.* FROM t_security_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'physicalquery' THEN
