@@ -417,6 +417,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 if (value != null)
                 {
                     Logger4Net.Write(LogLevel.Trace, value.Name + " selected.");
+                    CurrentStep.Parameters.SetParameterValue(ConstantNames.SelectedDBConnection, _selected_dbConnection);
                 }
             }
         }
