@@ -187,6 +187,8 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
                 // Only successful navigations overwrite the address bar. After a failure, the text
                 // the user typed stays in place.
                 EditableWebAddress = WebBrowser.Source.ToString();
+                // The pickers of the plan this browser was opened for read the new address.
+                Selvivik.Common.Events.EventsHandler.RaiseOnNavigate_URLChanged(Test_Plan_Id, new Selvivik.Common.Events.CommonEventArgs { Tag = EditableWebAddress });
             }
          }
 

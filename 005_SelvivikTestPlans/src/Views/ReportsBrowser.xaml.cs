@@ -24,7 +24,7 @@ namespace Selvivik.TestPlans.Views
         }
 
         /// <summary>
-        /// Navigates straight away, unlike the overload below, which never calls Navigate.
+        /// Navigates straight away; setting BIModel has already navigated once.
         /// </summary>
         public void BindViewModel(BIModel model)
         {
@@ -38,7 +38,8 @@ namespace Selvivik.TestPlans.Views
         /// <summary>
         /// A null param takes a root token from the model; a PhysicalQueryModel or
         /// PhysicalQueryRunModel instead fills the grid with that query and hides the URL and
-        /// capture controls. Any other param type changes nothing.
+        /// capture controls. Any other param type changes nothing. Setting BIModel navigates the
+        /// browser, after the plan id, token and query it reads are set.
         /// </summary>
         public void BindViewModel(BIModel model,object param,int tp)
         {
