@@ -49,18 +49,6 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
         }
 
-        public DelegateCommand RemovePagesCommand
-        {
-            get
-            {
-                if (_removePagesCommand is null)
-                {
-                    _removePagesCommand = new DelegateCommand(t => RemovePages());
-                }
-                return _removePagesCommand;
-            }
-        }
-
         public DelegateCommand ImportPageUrlsCommand
         {
             get

@@ -173,6 +173,22 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         #endregion ShowBrowser
         private DelegateCommand _removePagesCommand;
 
+        /// <summary>
+        /// Removes the checked pages from the plan, off the UI thread (their stored test cases are
+        /// dropped as they go).
+        /// </summary>
+        public DelegateCommand RemovePagesCommand
+        {
+            get
+            {
+                if (_removePagesCommand is null)
+                {
+                    _removePagesCommand = new DelegateCommand(t => Task.Run(() => RemoveSelectedPages()));
+                }
+                return _removePagesCommand;
+            }
+        }
+
         #region ImportExportPageUrls
 
         private DelegateCommand _importPageUrlsCommand;
