@@ -1,4 +1,5 @@
-// Stand-in for Telerik UI for WPF: charts (a cartesian chart drawing its line series, with a trackball), pie chart and legend.
+// Stand-in for Telerik UI for WPF: charts (a cartesian chart drawing its line series, with a trackball), pie chart drawing its
+// pie series, and legend.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,11 +70,12 @@ namespace Telerik.Windows.Controls.ChartView
     {
     }
 
-    /// <summary>A line through the values that ValueBinding names, one point per item in order (CategoryBinding names the category).</summary>
-    public class LineSeries : FrameworkElement
+    /// <summary>The items of a series and the property (ValueBinding) that gives each its value.</summary>
+    public abstract class ChartSeries : FrameworkElement
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
-            "ItemsSource", typeof(IEnumerable), typeof(LineSeries), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange));
+            "ItemsSource", typeof(IEnumerable), typeof(ChartSeries), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange,
+                (d, e) => (((FrameworkElement)d).Parent as UIElement)?.InvalidateVisual()));
 
         public IEnumerable ItemsSource
         {
@@ -81,7 +83,6 @@ namespace Telerik.Windows.Controls.ChartView
             set => SetValue(ItemsSourceProperty, value);
         }
 
-        public string CategoryBinding { get; set; }
         public string ValueBinding { get; set; }
 
         internal List<DataPoint> Points()
@@ -105,6 +106,17 @@ namespace Telerik.Windows.Controls.ChartView
             }
             return points;
         }
+    }
+
+    /// <summary>A line through the values that ValueBinding names, one point per item in order (CategoryBinding names the category).</summary>
+    public class LineSeries : ChartSeries
+    {
+        public string CategoryBinding { get; set; }
+    }
+
+    /// <summary>One slice per item, sized by the value that ValueBinding names.</summary>
+    public class PieSeries : ChartSeries
+    {
     }
 
     [ContentProperty("Series")]
@@ -166,9 +178,57 @@ namespace Telerik.Windows.Controls.ChartView
         }
     }
 
-    /// <summary>An empty pie chart area (the program gives it no series).</summary>
+    /// <summary>A pie of its series' slices, each slice's angle its share of the values, coloured in turn.</summary>
+    [ContentProperty("Series")]
     public class RadPieChart : Control
     {
+        private static readonly Brush[] Palette = { Brushes.SteelBlue, Brushes.DarkOrange, Brushes.SeaGreen, Brushes.IndianRed, Brushes.Goldenrod, Brushes.SlateGray };
+
+        public RadPieChart()
+        {
+            Series.CollectionChanged += (s, e) =>
+            {
+                if (e.NewItems != null)
+                    foreach (FrameworkElement series in e.NewItems)
+                        AddLogicalChild(series);
+                InvalidateVisual();
+            };
+            Background = Brushes.Transparent;
+        }
+
+        public ObservableCollection<PieSeries> Series { get; } = new ObservableCollection<PieSeries>();
+
+        protected override IEnumerator LogicalChildren => Series.GetEnumerator();
+
+        protected override void OnRender(DrawingContext drawing)
+        {
+            base.OnRender(drawing);
+            drawing.DrawRectangle(Background, null, new Rect(RenderSize));
+            var values = Series.SelectMany(s => s.Points()).Select(p => p.Value).Where(v => v > 0).ToList();
+            double total = values.Sum(), radius = Math.Min(ActualWidth, ActualHeight) / 2, angle = 0;
+            if (total <= 0 || radius <= 0)
+                return;
+            var center = new Point(ActualWidth / 2, ActualHeight / 2);
+            Point At(double a) => new Point(center.X + radius * Math.Sin(a), center.Y - radius * Math.Cos(a));
+            for (int i = 0; i < values.Count; i++)
+            {
+                double sweep = values[i] / total * 2 * Math.PI;
+                if (values.Count == 1)
+                {
+                    drawing.DrawEllipse(Palette[0], null, center, radius, radius);
+                    break;
+                }
+                var slice = new StreamGeometry();
+                using (var context = slice.Open())
+                {
+                    context.BeginFigure(center, true, true);
+                    context.LineTo(At(angle), false, false);
+                    context.ArcTo(At(angle + sweep), new Size(radius, radius), 0, sweep > Math.PI, SweepDirection.Clockwise, false, false);
+                }
+                drawing.DrawGeometry(Palette[i % Palette.Length], null, slice);
+                angle += sweep;
+            }
+        }
     }
 }
 

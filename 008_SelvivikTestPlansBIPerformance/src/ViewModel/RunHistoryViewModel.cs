@@ -81,6 +81,7 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
   private DateTime _startRunHistory = DateTime.Now;
   private DateTime _endRunHistory = DateTime.Now;
   private Selvivik.Common.Command.DelegateCommand<object> _viewRunMetaDataCommand;
+  private PerformanceHistoryModel _selectedRun;
 
   public Selvivik.Common.Command.DelegateCommand<string> NavigationCommand
   {
@@ -1153,6 +1154,27 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
       this._startRunHistory = value;
       this.OnPropertyChanged<DateTime>((Expression<Func<DateTime>>) (() => this.StartRunHistory));
       this.OnRunHistorySelectionChanged(value, this.EndRunHistory);
+    }
+  }
+
+  /// <summary>
+  /// The run chosen in the runs list: the range becomes that run's time alone, so its results and
+  /// charts are shown, read once.
+  /// </summary>
+  public PerformanceHistoryModel SelectedRun
+  {
+    get => this._selectedRun;
+    set
+    {
+      this._selectedRun = value;
+      this.OnPropertyChanged<PerformanceHistoryModel>((Expression<Func<PerformanceHistoryModel>>) (() => this.SelectedRun));
+      if (value == null)
+        return;
+      this._startRunHistory = value.Time;
+      this._endRunHistory = value.Time;
+      this.OnPropertyChanged<DateTime>((Expression<Func<DateTime>>) (() => this.StartRunHistory));
+      this.OnPropertyChanged<DateTime>((Expression<Func<DateTime>>) (() => this.EndRunHistory));
+      this.OnRunHistorySelectionChanged(value.Time, value.Time);
     }
   }
 
