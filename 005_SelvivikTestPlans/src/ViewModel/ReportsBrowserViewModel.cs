@@ -610,7 +610,7 @@ namespace Selvivik.TestPlans.ViewModel
 				object Results;
 				if (BIModel.ModelVersion == BIModelVersion.OBIEE)
 				{
-					Results = ContentControl.ExecuteJavaScript("SetHint();").ToString();
+					Results = ContentControl.ExecuteJavaScript("SetHint();");
 					isCaptured = true;
 				}
 				else
