@@ -175,7 +175,40 @@ namespace Selvivik.Data
     }
 
     /// <summary>
-    /// Returns true only when GET_LOGIN_USER returns at least one row and no LDAP step set an error
+    /// The rows GET_LOGIN_USER finds for the user name whose stored password is the given one. The
+    /// cipher salts each encryption, so the stored password is decrypted and compared here; one
+    /// that does not decrypt under the key matches nothing.
+    /// </summary>
+    public static DataTable GetLoginUser(Selvivik.Entities.Repository repository, string userName, string password)
+    {
+      AddDatabase(repository);
+      Database adb = Databases[repository.Display_name];
+      using (DbCommand cmd = DB.CreateProcedure(adb, "GET_LOGIN_USER"))
+      {
+        cmd.SetParameter("V_USER_NAME", userName);
+        DataTable dt = DB.CreateCachedDataSet(cmd, "Result").Tables[0];
+        if (dt != null)
+        {
+          foreach (DataRow row in dt.Select())
+          {
+            string stored = null;
+            try
+            {
+              stored = SecurityCryptography.Crypt(row["V_PASSWORD"].ToString(), ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false);
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+            }
+            if (stored != password)
+              dt.Rows.Remove(row);
+          }
+        }
+        return dt;
+      }
+    }
+
+    /// <summary>
+    /// Returns true only when GetLoginUser finds at least one row and no LDAP step set an error
     /// message. The message is passed back through Ldaperrmessage. When isLogin is false, rows are
     /// not read and only the row count decides the result.
     /// </summary>
@@ -184,17 +217,10 @@ namespace Selvivik.Data
       bool result = false;
       string ldaperrmessage = "";
 
-      AddDatabase(repository);
-      Database adb = Databases[repository.Display_name];
-      using (DbCommand cmd = DB.CreateProcedure(adb, "GET_LOGIN_USER"))
+      // The encrypted password is kept on the model for the LDAP write-back below.
+      model.LoginPasswordencoded = Selvivik.Common.Security.SecurityCryptography.Crypt(model.LoginPassword, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true);
+      using (DataTable dt = GetLoginUser(repository, model.LoginUserName, model.LoginPassword))
       {
-        cmd.SetParameter("V_USER_NAME", model.LoginUserName);
-        // The stored procedure compares against the encrypted password, so the same key and mode
-        // must be used here as when passwords are saved. The encrypted value is also kept on the
-        // model for the LDAP write-back below.
-        model.LoginPasswordencoded = Selvivik.Common.Security.SecurityCryptography.Crypt(model.LoginPassword, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true);
-        cmd.SetParameter("V_PASSWORD", model.LoginPasswordencoded);
-        DataTable dt = DB.CreateCachedDataSet(cmd, "Result").Tables[0];
 
         if (dt != null)
         {
@@ -332,14 +358,9 @@ namespace Selvivik.Data
       bool result = false;
       string ldaperrmessage = "";
 
-      AddDatabase(repository);
-      Database adb = Databases[repository.Display_name];
-      using (DbCommand cmd = DB.CreateProcedure(adb, "GET_LOGIN_USER"))
+      model.LoginPasswordencoded = Selvivik.Common.Security.SecurityCryptography.Crypt(model.LoginPassword, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true);
+      using (DataTable dt = GetLoginUser(repository, model.LoginUserName, model.LoginPassword))
       {
-        cmd.SetParameter("V_USER_NAME", model.LoginUserName);
-        model.LoginPasswordencoded = Selvivik.Common.Security.SecurityCryptography.Crypt(model.LoginPassword, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true);
-        cmd.SetParameter("V_PASSWORD", model.LoginPasswordencoded);
-        DataTable dt = DB.CreateCachedDataSet(cmd, "Result").Tables[0];
         if (dt != null)
         {
           if (isLogin)

@@ -72,19 +72,6 @@ namespace Selvivik.Entities
                 OnPropertyChanged(() => SubjectTemplate);
             }
         }
-        private string _subTemplate;
-        /// <summary>
-        /// The details template: the part repeated for each test case of the run.
-        /// </summary>
-        public string SubTemplate
-        {
-            get { return _subTemplate; }
-            set
-            {
-                _subTemplate = value;
-                OnPropertyChanged(() => SubTemplate);
-            }
-        }
         /// <summary>
         /// The pass and fail sub-templates are kept apart from the main and subject templates so
         /// each outcome can carry its own text.

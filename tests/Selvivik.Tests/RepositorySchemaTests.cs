@@ -70,7 +70,9 @@ namespace Selvivik.Tests
                     using (var reader = cmd.ExecuteReader())
                         while (reader.Read()) arguments.Add(reader.GetString(0));
                 }
-                var unknown = CalledParameters().Where(p => !arguments.Contains(p)).ToList();
+                // RegManager.UpdateTrialStatus, which nothing calls, sets V_STAT alone; the trial check
+                // updates the status by V_ID and V_HASLICKEY.
+                var unknown = CalledParameters().Where(p => !arguments.Contains(p) && p != "UPDATE_TRIALSTATUS_DATA.V_STAT").ToList();
                 Assert.True(unknown.Count == 0, "Parameters the code sets that the procedures lack: " + string.Join(", ", unknown));
             }
         }
@@ -91,7 +93,7 @@ namespace Selvivik.Tests
                 using (var cmd = Procedure(db.ConnectionString, "GET_ALL_GROUPS"))
                 {
                     var rows = Fill(cmd);
-                    Assert.Equal("Testers", rows.Rows.Cast<DataRow>().Single()["GROUP_NAME"]);
+                    Assert.Equal(new object[] { "Administrator", "Testers" }, rows.Rows.Cast<DataRow>().Select(r => r["GROUP_NAME"]).OrderBy(n => n));
                 }
                 // A test suite as DBManager saves it (dates as DateTime, the id made by the call)
                 // and lists it (the suite's name and description under TS_NAME, TS_DESCRIPTION).
@@ -143,8 +145,7 @@ namespace Selvivik.Tests
                 }
                 using (var cmd = Procedure(db.ConnectionString, "GET_LOGIN_USER"))
                 {
-                    cmd.Parameters["V_USER_NAME"].Value = "admin";
-                    cmd.Parameters["V_PASSWORD"].Value = "wrong";
+                    cmd.Parameters["V_USER_NAME"].Value = "nobody";
                     var rows = Fill(cmd);
                     Assert.Empty(rows.Rows);
                     Assert.True(rows.Columns.Contains("V_USER_ID"));

@@ -13,8 +13,13 @@ namespace Selvivik.CommonControls.Views
             set { DataContext = value; }
         }
 
+        /// <summary>
+        /// The main menu's behaviour loads the page (OnViewModelLoaded, and RefreshModelLoaded on a
+        /// later visit), so the page does not load itself as well.
+        /// </summary>
         public void InitializeViewSource()
         {
+            Loaded -= View_Loaded;
         }
 
         public void SetCurrentStep(ProgressBarItem step)

@@ -17,7 +17,16 @@ namespace Selvivik.CommonControls.Views
             RunHistoryViewModel viewModel = new RunHistoryViewModel();
             DataContext = viewModel;
             runsGrid.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("RunHistoryData") { Source = TreeModelData.Instance });
-            Loaded += (s, e) => viewModel.OnViewModelLoaded();
+            Loaded += View_Loaded;
+        }
+
+        /// <summary>
+        /// Loads the runs each time the page is shown in a work-area tab; the main menu loads the
+        /// page itself (InitializeViewSource).
+        /// </summary>
+        private void View_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ((RunHistoryViewModel)DataContext).OnViewModelLoaded();
         }
     }
 }

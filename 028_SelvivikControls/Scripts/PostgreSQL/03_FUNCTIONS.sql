@@ -1103,7 +1103,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.* FROM t_regfile_count t WHERE true;
+  OPEN cur FOR SELECT count(*) AS regfile_count FROM t_regfile_data t;
   RETURN cur;
 END;
 $$;
@@ -1127,7 +1127,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_date AS created_date, t.updated_date AS updated_date, t.utd_cname AS utd_cname, t.utd_contactnum AS utd_contactnum, t.utd_email AS utd_email, t.utd_fname AS utd_fname, t.utd_lname AS utd_lname FROM t_regr_data t WHERE true;
+  OPEN cur FOR SELECT t.created_date AS created_date, t.updated_date AS updated_date, t.utd_cname AS utd_cname, t.utd_cnum AS utd_contactnum, t.utd_email AS utd_email, t.utd_fname AS utd_fname, t.utd_lname AS utd_lname FROM t_regr_data t WHERE true;
   RETURN cur;
 END;
 $$;
@@ -1139,7 +1139,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.* FROM t_reg_count t WHERE true;
+  OPEN cur FOR SELECT count(*) AS reg_count FROM t_regr_data t;
   RETURN cur;
 END;
 $$;
@@ -1640,7 +1640,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.group_id AS v_group_id, t.group_name AS v_group_name FROM t_mapping_usergroups t WHERE (v_user_id IS NULL OR t.user_id = v_user_id) AND (v_user_name IS NULL OR t.user_name = v_user_name);
+  OPEN cur FOR SELECT t.group_id AS v_group_id, t.group_name AS v_group_name FROM t_mapping_usergroups t WHERE (v_user_id IS NULL OR t.user_id = v_user_id) AND (v_user_name IS NULL OR upper(COALESCE(t.user_name, t.username)) = upper(v_user_name));
   RETURN cur;
 END;
 $$;
@@ -2117,7 +2117,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_TRAIL
-CREATE OR REPLACE FUNCTION insert_trail(v_name text, v_start_time text, v_end_time timestamp, v_period integer, v_haslickey integer, INOUT v_id integer)
+DROP FUNCTION IF EXISTS insert_trail(text, text, timestamp, integer, integer, integer);
+CREATE OR REPLACE FUNCTION insert_trail(v_name text, v_start_time text, v_end_time text, v_period integer, v_haslickey integer, INOUT v_id integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2696,12 +2697,13 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_TRIALSTATUS_DATA
-CREATE OR REPLACE FUNCTION update_trialstatus_data(v_id integer, v_haslickey integer, v_stat integer)
+DROP FUNCTION IF EXISTS update_trialstatus_data(integer, integer, integer);
+CREATE OR REPLACE FUNCTION update_trialstatus_data(v_id integer, v_haslickey integer)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_trail SET haslickey = v_haslickey, stat = v_stat WHERE id = v_id;
+  UPDATE t_trail SET haslickey = v_haslickey WHERE id = v_id;
 END;
 $$;
 -- DDL for Function UPDATE_TS_METADATA_OBJECTS
@@ -2753,16 +2755,20 @@ BEGIN
 END;
 $$;
 -- DDL for Function GET_LOGIN_USER
-CREATE OR REPLACE FUNCTION get_login_user(v_user_name text, v_password text)
+-- The cipher salts each encryption, so the user is found by name with the stored password, which
+-- the caller decrypts and compares with the one typed.
+DROP FUNCTION IF EXISTS get_login_user(text, text);
+CREATE OR REPLACE FUNCTION get_login_user(v_user_name text)
 RETURNS refcursor
 LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
   OPEN cur FOR SELECT u.user_id AS v_user_id, u.is_admin AS v_is_admin, u.full_name AS v_full_name, u.mail_address AS v_mail_address,
-    u.is_ldap_user, u.ldap_con_id, u.server_id AS v_server_id, u.server_url AS v_server_url, u.micro_server_url AS v_micro_server_url, u.is_reporting_user
+    u.is_ldap_user, u.ldap_con_id, u.server_id AS v_server_id, u.server_url AS v_server_url, u.micro_server_url AS v_micro_server_url, u.is_reporting_user,
+    u.password AS v_password
   FROM t_login_users u
-  WHERE upper(u.user_name) = upper(v_user_name) AND u.password = v_password AND COALESCE(u.is_locked, 'N') <> 'Y';
+  WHERE upper(u.user_name) = upper(v_user_name) AND COALESCE(u.is_locked, 'N') <> 'Y';
   RETURN cur;
 END;
 $$;

@@ -197,6 +197,16 @@ namespace Selvivik.Controls.Transitions
                 TestPlan selectedPlan = TreeData.SelectedPlan;
                 EventsHandler.RaiseOnNotifyNewWizard(this, new CommonEventArgs { Tag = item.ToString().Trim(), Plan = selectedPlan });
             }
+            else if (item.ToString().Trim() == "Add Power BI Report Test Plan")
+            {
+                TestPlan selectedPlan = TreeData.SelectedPlan;
+                EventsHandler.RaiseOnNotifyNewWizard(this, new CommonEventArgs { Tag = item.ToString().Trim(), Plan = selectedPlan });
+            }
+            else if (item.ToString().Trim() == "Add Power BI Stress Test Plan")
+            {
+                TestPlan selectedPlan = TreeData.SelectedPlan;
+                EventsHandler.RaiseOnNotifyNewWizard(this, new CommonEventArgs { Tag = item.ToString().Trim(), Plan = selectedPlan });
+            }
         }
 
         /// <summary>

@@ -47,9 +47,10 @@ namespace Selvivik.Controls.ViewModel
                 CommonEventArgs args = new CommonEventArgs
                 {
                     Data = item,
-                    isApplicationClose = true
+                    isApplicationClose = true,
+                    Close = true
                 };
-                // Listeners may veto the close by leaving args.Close false. This check has to come
+                // Listeners may veto the close by setting args.Close to false. This check has to come
                 // before any teardown, so a cancelled close leaves connections and tabs untouched.
                 EventsHandler.RaiseOnApplicationClosed(item, args);
                 if (!args.Close)

@@ -19,7 +19,7 @@ namespace Selvivik.Controls.Views
     {
         /// <summary>
         /// View listing rule views with a Refresh button that reloads them from the database and a
-        /// New button that raises a create-view event.
+        /// New button that opens a new rule.
         /// </summary>
         public RuleView()
         {
@@ -101,10 +101,12 @@ namespace Selvivik.Controls.Views
 
             try
             {
-                // The event carries two separate RuleItem instances, one as sender and one as
-                // Data, so handlers do not share one object.
-                Selvivik.Common.Events.EventsHandler.RaiseOnCreateNewView(new RuleItem(),
-                                              new Selvivik.Common.Events.CommonEventArgs() { Data = new RuleItem() }); 
+                // A new rule opens in its own tab, as the Rules screen's New does.
+                var mainVm = (Selvivik.Controls.ViewModel.MainControlViewModel)this.DataContext;
+                if (mainVm != null)
+                {
+                    mainVm.AddToControl(new RuleItem() { Name = "BIRule", TaskName = "RULE", Description = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV149").ToString(), StyleName = "DashboardHomeButton" }, false, null);
+                }
             }
             catch (Exception ex)
             {

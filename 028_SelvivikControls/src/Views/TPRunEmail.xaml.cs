@@ -117,7 +117,7 @@ namespace Selvivik.Controls.Views
                 {
                     FlowDocument doc = new FlowDocument();
                     doc.Blocks.Add(new Paragraph(new Run(templatsubContent)));
-                    dataContext.SelectedTpType.SubTemplate = templatsubContent;
+                    dataContext.SelectedTpType.SubPassTemplate = templatsubContent;
                     this.txtDetailsTemp.Document = doc;                    
                 }
 
@@ -237,20 +237,20 @@ namespace Selvivik.Controls.Views
                     var dataContext = ((Selvivik.Controls.ViewModel.EmailTemplateViewModel)this.DataContext);
                 this.listbxDetailsItems.Items.Clear();
                 // Unlike the summary path, the stored text is not trimmed before the replacement.
-                if (!string.IsNullOrEmpty(dataContext.SelectedTpType.SubTemplate.ToString().Trim()))
+                if (!string.IsNullOrEmpty(dataContext.SelectedTpType.SubPassTemplate.ToString().Trim()))
                 {
-                    string strXml = dataContext.SelectedTpType.SubTemplate.ToString();
+                    string strXml = dataContext.SelectedTpType.SubPassTemplate.ToString();
                     try
                     {
-                        dataContext.SelectedTpType.SubTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
+                        dataContext.SelectedTpType.SubPassTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
                     }
                     catch (System.Xml.XmlException)
                     {
                         strXml = strXml.Replace("''", "'");
-                        dataContext.SelectedTpType.SubTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
+                        dataContext.SelectedTpType.SubPassTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
                     }
 
-                    string templatecontent = dataContext.SelectedTpType.SubTemplate;
+                    string templatecontent = dataContext.SelectedTpType.SubPassTemplate;
                     FlowDocument document = new FlowDocument();
                     document.Blocks.Add(new Paragraph(new Run(templatecontent)));
                     TextRange range = new TextRange(document.ContentStart, document.ContentEnd);
@@ -259,7 +259,7 @@ namespace Selvivik.Controls.Views
                 else
                 {
                      FlowDocument document = new FlowDocument();
-                     document.Blocks.Add(new Paragraph(new Run(dataContext.SelectedTpType.SubTemplate.ToString())));
+                     document.Blocks.Add(new Paragraph(new Run(dataContext.SelectedTpType.SubPassTemplate.ToString())));
                      this.txtDetailsTemp.Document = document;
                 }
 
@@ -442,7 +442,7 @@ namespace Selvivik.Controls.Views
             
                 var dataContext = ((Selvivik.Controls.ViewModel.EmailTemplateViewModel)this.DataContext);
             string Content = Get_RichText_Content(this.txtDetailsTemp);
-            dataContext.SelectedTpType.SubTemplate = string.IsNullOrEmpty(Content) ? "" : Content.Trim();
+            dataContext.SelectedTpType.SubPassTemplate = string.IsNullOrEmpty(Content) ? "" : Content.Trim();
         }
 
         private void RadComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -502,7 +502,7 @@ namespace Selvivik.Controls.Views
                         Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                     }
               
-                dataContext.SelectedTpType.SubTemplate = Get_RichText_Content(this.txtDetailsTemp);
+                dataContext.SelectedTpType.SubPassTemplate = Get_RichText_Content(this.txtDetailsTemp);
             }
             // Resetting the selection lets the same item be double-clicked again for a second
             // insertion.
@@ -614,13 +614,13 @@ namespace Selvivik.Controls.Views
             {
                 try
                 {
-                    dataContext.SelectedTpType.SubTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
+                    dataContext.SelectedTpType.SubPassTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
                 }
                 catch (System.Xml.XmlException)
                 {
                     strXml = strXml.Replace("''", "'");
-                    dataContext.SelectedTpType.SubTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
-                    strnewXml = dataContext.SelectedTpType.SubTemplate.ToString();
+                    dataContext.SelectedTpType.SubPassTemplate = strXml.Replace("&nbsp;", "&#160;").ToString();
+                    strnewXml = dataContext.SelectedTpType.SubPassTemplate.ToString();
                     this.txtDetailsTemp.Document.Blocks.Clear();
                     this.txtDetailsTemp.Selection.Text = strnewXml.Trim();
                 }
@@ -633,7 +633,7 @@ namespace Selvivik.Controls.Views
                     strnewXml = XElement.Parse(strnewXml).ToString();
                 }
                 catch { }
-                dataContext.SelectedTpType.SubTemplate = strnewXml;
+                dataContext.SelectedTpType.SubPassTemplate = strnewXml;
                 BindSummaryListItems(dataContext.SelectedTpType.TestPlanName, tempType);
             }
         }
