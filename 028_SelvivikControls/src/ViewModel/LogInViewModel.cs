@@ -1354,7 +1354,7 @@ namespace Selvivik.Controls.ViewModel
                     RepositoryCollection cloneRc = Clone(rc);
                     // A non-blank TabCmdPath is written to every repository in the file, not only
                     // the selected one. A blank path leaves each stored value as it is.
-                    if (!string.IsNullOrEmpty(TabCmdPath.Trim()))
+                    if (!string.IsNullOrWhiteSpace(TabCmdPath))
                     {
                         foreach (var cloneRepo in cloneRc)
                         {
