@@ -299,7 +299,11 @@ namespace Selvivik.Controls.ViewModel
                             openedTabModel.IsSelected = true;
                             return;
                         }
-                        TreeData.TabsData.Add(new TabModel(this) { Header = "Test Suites", IsSelected = true, TestPlan = new TestPlan { Description = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV407").ToString(), Content = new CommonControls.TestSuites.TestSuites() } });
+                        // The tab's plan is a new suite that the suite screen edits, so test plans
+                        // dropped on the tab become its tests.
+                        TestSuite newSuite = new TestSuite { TaskName = "TESTSUITE" };
+                        newSuite.Content = new CommonControls.TestSuites.TestSuites(newSuite);
+                        TreeData.TabsData.Add(new TabModel(this) { Header = "Test Suites", IsSelected = true, TestPlan = newSuite });
                         #endregion
                         break;
                     case "Rules":

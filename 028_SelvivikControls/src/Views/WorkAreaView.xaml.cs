@@ -40,6 +40,10 @@ namespace Selvivik.Controls.Views
         {
             InitializeComponent();
             this.Loaded += WorkAreaView_Loaded;
+            // Test plans dragged from the plan tree are dropped on the open tab.
+            DragDropManager.AddDragOverHandler(RTabControl, OnDragOver, true);
+            DragDropManager.AddDropHandler(RTabControl, OnDrop, true);
+            DragDropManager.AddDragOverHandler(testPlansTree, OnDragOverTree, true);
 
         }
         public IViewModel ViewModel
@@ -242,9 +246,9 @@ namespace Selvivik.Controls.Views
                                 var tab = (this.ViewModel as WorkAreaViewModel).TreeData.TabsData.Where(r => r.IsSelected).FirstOrDefault();
                                 if (tab.TestPlan.TaskName == "TESTSUITE")
                                 {
-                                    // A test plan dropped on a test suite's tab becomes one of the suite's tests.
+                                    // A saved test plan dropped on a test suite's tab becomes one of the suite's tests.
                                     TestSuite suite = tab.TestPlan as TestSuite;
-                                    if (suite != null && !(testPlan is RuleItem) && !suite.Ts_Tests_collection.Any(t => t.Obj_ref == testPlan.Id.ToString()))
+                                    if (suite != null && testPlan.HasParent && !(testPlan is RuleItem) && !suite.Ts_Tests_collection.Any(t => t.Obj_ref == testPlan.Id.ToString()))
                                         suite.Ts_Tests_collection.Add(new TestSuiteObjects { Obj_ref = testPlan.Id.ToString(), Name = testPlan.Name, Object_Type = BIModelType.TestPlan, Active_flag = true });
                                 }
                             }
