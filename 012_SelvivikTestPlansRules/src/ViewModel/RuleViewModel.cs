@@ -91,6 +91,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 var db_model_source = new DBModel();
                 db_model_source.CreateDBModel(Repository);
                 db_model_source.DBType_Connection = Repository.DBType_Connection;
+                db_model_source.ModelType = BIModelType.Database_Connection;
                 var ModelId = _ModelEditorForm.ModelId;
                 db_model_source.DataModelId = ModelId;
                 // MSSQL, Oracle and PostgreSQL take their connection from the registered database.
@@ -152,12 +153,11 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 await _ModelEditorForm.ModelEditorFormConstructorMethod(false, db_model_source, new List<string>(), db_model_source.DataModelId == 0, owners, false, "DBCOMP", 0, db_model_source.Id, ModelId);
                 _ModelEditorForm.ShowDialog();
 
-                // The model list is reloaded only when the editor reports changes. The reselection
-                // uses the id captured before the dialog opened, so a model created in the editor
-                // with id 0 will not be found and Rule_DataModel becomes null.
+                // The model list is reloaded only when the editor reports changes, and the model
+                // the editor stored (a new one with the id it was given) is chosen again.
                 if (_ModelEditorForm.IsDirty) {
                     Rule_Item.Rule_Data_Models = DBManager.GetAllDataModel(TreeModelData.Instance.SelectedRepository);
-                    Rule_Item.Rule_DataModel = Rule_Item.Rule_Data_Models.Where(r => r.Id == ModelId).FirstOrDefault();
+                    Rule_Item.Rule_DataModel = Rule_Item.Rule_Data_Models.Where(r => r.Id == _ModelEditorForm.ModelId).FirstOrDefault();
                     OnPropertyChanged(() => Rule_Item);
                 }
             }catch(Exception ex) {
@@ -423,6 +423,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 var db_model_source = new DBModel();
                 db_model_source.CreateDBModel(Repository);
                 db_model_source.DBType_Connection = Repository.DBType_Connection;
+                db_model_source.ModelType = BIModelType.Database_Connection;
                 var ModelId = _ModelEditorForm.ModelId;
                 db_model_source.DataModelId = ModelId;
                 if (Repository.DBType == SupportedDBType.SqlServer || Repository.DBType == SupportedDBType.Oracle || Repository.DBType == SupportedDBType.PostgreSql) {

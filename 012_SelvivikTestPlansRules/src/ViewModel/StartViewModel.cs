@@ -164,6 +164,8 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 var db_model_source = new DBModel();
                 db_model_source.CreateDBModel(repository);
                 db_model_source.DBType_Connection = repository.DBType_Connection;
+                // The repository's node, whose views and their columns are read below.
+                db_model_source.ModelType = BIModelType.Database_Connection;
 
                 // The editor's model id drives both the SQLite file name below and whether the
                 // editor opens in new-model mode (id 0 means new).
@@ -254,9 +256,13 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 }
                 ///Dbcomp Callback For ModelEditorForm
                 await viewmodelDataModelBuilderView.ModelEditorFormConstructorMethod(false, db_model_source, dbCollection, (modelid != 0 ? false : true),owner_names, false, "DBCOMP",0,0, modelid);
+                viewmodelDataModelBuilderView.Owner = Application.Current.MainWindow;
+                viewmodelDataModelBuilderView.ShowDialog();
                 // Reload the model list after the editor closes so a newly built model shows up in
-                // the rule.
+                // the rule, chosen for it when the editor stored it (else the rule keeps its model).
+                var chosen = viewmodelDataModelBuilderView.ModelId != 0 ? viewmodelDataModelBuilderView.ModelId : (Rule_Item.Rule_DataModel != null ? Rule_Item.Rule_DataModel.Id : 0);
                 Rule_Item.Rule_Data_Models = DBManager.GetAllDataModel(TreeModelData.Instance.SelectedRepository);
+                Rule_Item.Rule_DataModel = Rule_Item.Rule_Data_Models.FirstOrDefault(r => r.Id == chosen);
                 OnPropertyChanged(() => Rule_Item);
             }
             catch (Exception ex)

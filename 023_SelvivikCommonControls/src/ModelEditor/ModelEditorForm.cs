@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
+using Selvivik.Common.Logging;
+using Selvivik.Data;
 using Selvivik.Entities;
 
 namespace Korzh.EasyQuery.ModelEditor
@@ -14,12 +16,16 @@ namespace Korzh.EasyQuery.ModelEditor
     /// <summary>
     /// The data-model editor: builds a query model (one entity per table, one attribute per column)
     /// from the tables and schemas it is given, writes it into the DBModel's DataModelXml and shows
-    /// it in a window.
+    /// it in a window, where OK stores it in the source's repository under the name given (a new
+    /// model gets its id there).
     /// </summary>
     public class ModelEditorForm : Window
     {
         private readonly TreeView tree = new TreeView();
+        private readonly TextBox modelName = new TextBox { Margin = new Thickness(4) };
         private int schemaTimeout;
+        private Repository repository;
+        private RuleDataModel stored;
 
         public ModelEditorForm()
         {
@@ -27,10 +33,12 @@ namespace Korzh.EasyQuery.ModelEditor
             this.Width = 600;
             this.Height = 500;
             Button close = new Button { Content = "OK", Width = 80, Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Right };
-            close.Click += (s, e) => this.Close();
+            close.Click += (s, e) => this.StoreModel();
             DockPanel panel = new DockPanel();
             DockPanel.SetDock(close, Dock.Bottom);
+            DockPanel.SetDock(this.modelName, Dock.Top);
             panel.Children.Add(close);
+            panel.Children.Add(this.modelName);
             panel.Children.Add(this.tree);
             this.Content = panel;
         }
@@ -59,6 +67,12 @@ namespace Korzh.EasyQuery.ModelEditor
             if (modelId != 0)
             {
                 this.ModelId = modelId;
+            }
+            this.repository = source.Repository;
+            if (this.ModelId != 0 && this.repository != null)
+            {
+                this.stored = DBManager.GetDataModel(this.repository, this.ModelId);
+                this.modelName.Text = this.stored.Model_Name;
             }
             DataModel model = new DataModel();
             IEnumerable<DBModel> children = source.Children != null ? source.Children.Cast<DBModel>() : Enumerable.Empty<DBModel>();
@@ -133,6 +147,43 @@ namespace Korzh.EasyQuery.ModelEditor
                     xml.WriteEndElement();
                 }
                 return text.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Stores the model shown (its name, tables and XML) through DBManager: a new one is saved
+        /// and takes the id the repository gives it, a saved one is updated; then the window closes.
+        /// </summary>
+        private void StoreModel()
+        {
+            try
+            {
+                if (this.repository != null && this.Model != null)
+                {
+                    RuleDataModel dataModel = this.stored ?? new RuleDataModel();
+                    dataModel.Id = this.ModelId;
+                    dataModel.Model_Name = this.modelName.Text;
+                    dataModel.Model_Tables = string.Join(",", this.Model.EntityRoot.SubEntities.Select(e => e.Name));
+                    dataModel.Model_XML = this.Get_Model_Data_String();
+                    dataModel.ModifiedDate = DateTime.Now;
+                    if (this.ModelId == 0)
+                    {
+                        DBManager.SaveDataModel(this.repository, dataModel);
+                        this.ModelId = dataModel.Id;
+                    }
+                    else
+                    {
+                        DBManager.UpdateDataModel(this.repository, dataModel);
+                    }
+                    this.stored = dataModel;
+                    this.IsDirty = true;
+                }
+                this.Close();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                MessageBox.Show(this, ex.Message, "Alert");
             }
         }
 

@@ -74,9 +74,9 @@ namespace Selvivik.Controls.ViewModel
                         #region quickvalidation
                         RuleItem planr = (RuleItem)item;
                         RuleItem plan_ruleitem = planr.Clone();
-                        // An open tab is reused only for a saved rule (non-zero Id). An Id of 0
+                        // An open rule tab is reused only for a saved rule (non-zero Id). An Id of 0
                         // always opens a new tab, even when another unsaved tab also has Id 0.
-                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan.Id == plan_ruleitem.Id).FirstOrDefault();
+                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan is RuleItem && t.TestPlan.Id == plan_ruleitem.Id).FirstOrDefault();
                         if (openedTabModel != null)
                         {
                             if (plan_ruleitem.Id != 0)
@@ -126,7 +126,7 @@ namespace Selvivik.Controls.ViewModel
                         plan_suite.TaskName = "TESTSUITE";
                         // Same reuse rule as for rules: only a suite with a non-zero Id focuses an
                         // existing tab.
-                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan.Id == plan_suite.Id).FirstOrDefault();
+                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan is TestSuite && t.TestPlan.Id == plan_suite.Id).FirstOrDefault();
                         if (openedTabModel != null)
                         {
                             if (plan_suite.Id != 0)
