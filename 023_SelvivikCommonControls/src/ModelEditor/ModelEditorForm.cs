@@ -36,9 +36,12 @@ namespace Korzh.EasyQuery.ModelEditor
             close.Click += (s, e) => this.StoreModel();
             DockPanel panel = new DockPanel();
             DockPanel.SetDock(close, Dock.Bottom);
-            DockPanel.SetDock(this.modelName, Dock.Top);
+            DockPanel name = new DockPanel();
+            DockPanel.SetDock(name, Dock.Top);
+            name.Children.Add(new TextBlock { Text = "Name", Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center });
+            name.Children.Add(this.modelName);
             panel.Children.Add(close);
-            panel.Children.Add(this.modelName);
+            panel.Children.Add(name);
             panel.Children.Add(this.tree);
             this.Content = panel;
         }
