@@ -35,14 +35,19 @@ namespace Selvivik.Controls.Views
     {
         public bool hasDropped { get; set; }
 
+        private bool planTreeDrag;
+
 
         public WorkAreaView()
         {
             InitializeComponent();
             this.Loaded += WorkAreaView_Loaded;
-            // Test plans dragged from the plan tree are dropped on the open tab.
-            DragDropManager.AddDragOverHandler(RTabControl, OnDragOver, true);
-            DragDropManager.AddDropHandler(RTabControl, OnDrop, true);
+            // Test plans dragged from the plan tree are dropped on the open tab; drags inside a
+            // plan's own screens are left to them.
+            DragDropManager.AddDragInitializeHandler(testPlansTree, (s, e) => planTreeDrag = e.Data != null, true);
+            DragDropManager.AddDragDropCompletedHandler(testPlansTree, (s, e) => planTreeDrag = false, true);
+            DragDropManager.AddDragOverHandler(RTabControl, (s, e) => { if (planTreeDrag) OnDragOver(s, e); }, true);
+            DragDropManager.AddDropHandler(RTabControl, (s, e) => { if (planTreeDrag) OnDrop(s, e); }, true);
             DragDropManager.AddDragOverHandler(testPlansTree, OnDragOverTree, true);
 
         }
