@@ -74,9 +74,9 @@ namespace Selvivik.Controls.ViewModel
                         #region quickvalidation
                         RuleItem planr = (RuleItem)item;
                         RuleItem plan_ruleitem = planr.Clone();
-                        // An open tab is reused only for a saved rule (non-zero Id). An Id of 0
+                        // An open rule tab is reused only for a saved rule (non-zero Id). An Id of 0
                         // always opens a new tab, even when another unsaved tab also has Id 0.
-                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan.Id == plan_ruleitem.Id).FirstOrDefault();
+                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan is RuleItem && t.TestPlan.Id == plan_ruleitem.Id).FirstOrDefault();
                         if (openedTabModel != null)
                         {
                             if (plan_ruleitem.Id != 0)
@@ -126,7 +126,7 @@ namespace Selvivik.Controls.ViewModel
                         plan_suite.TaskName = "TESTSUITE";
                         // Same reuse rule as for rules: only a suite with a non-zero Id focuses an
                         // existing tab.
-                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan.Id == plan_suite.Id).FirstOrDefault();
+                        openedTabModel = TreeData.TabsData.Where(t => t.TestPlan is TestSuite && t.TestPlan.Id == plan_suite.Id).FirstOrDefault();
                         if (openedTabModel != null)
                         {
                             if (plan_suite.Id != 0)
@@ -299,7 +299,11 @@ namespace Selvivik.Controls.ViewModel
                             openedTabModel.IsSelected = true;
                             return;
                         }
-                        TreeData.TabsData.Add(new TabModel(this) { Header = "Test Suites", IsSelected = true, TestPlan = new TestPlan { Description = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV407").ToString(), Content = new CommonControls.TestSuites.TestSuites() } });
+                        // The tab's plan is a new suite that the suite screen edits, so test plans
+                        // dropped on the tab become its tests.
+                        TestSuite newSuite = new TestSuite { TaskName = "TESTSUITE" };
+                        newSuite.Content = new CommonControls.TestSuites.TestSuites(newSuite);
+                        TreeData.TabsData.Add(new TabModel(this) { Header = "Test Suites", IsSelected = true, TestPlan = newSuite });
                         #endregion
                         break;
                     case "Rules":
