@@ -1,18 +1,31 @@
-// Stand-in for Microsoft.PowerBI.Api: the client and the operations the program calls. The Power
-// BI service cannot be had here, so every call fails as an unreachable service does, with the
-// HttpOperationException the callers catch.
+// Stand-in for Microsoft.PowerBI.Api (the Power BI REST client): the operations the program calls,
+// each a REST call under <base URI>/v1.0/myorg/ (the base URI is the program's PowerBI_APIUrl
+// setting), signed by the credentials given (a bearer token), its JSON answer read into the models.
+// An answer that is not a success throws HttpOperationException with the response and its body, as
+// the callers read it.
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Http;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.Rest;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 
 namespace Microsoft.PowerBI.Api
 {
     public class PowerBIClient : IDisposable
     {
+        private static readonly JsonSerializerSettings Json = new JsonSerializerSettings
+        {
+            ContractResolver = new CamelCasePropertyNamesContractResolver(),
+            NullValueHandling = NullValueHandling.Ignore,
+            Converters = { new StringEnumConverter() },
+        };
+
         public PowerBIClient(Uri baseUri, ServiceClientCredentials credentials)
         {
             BaseUri = baseUri; Credentials = credentials;
@@ -29,69 +42,87 @@ namespace Microsoft.PowerBI.Api
         public DashboardsOperations Dashboards { get; }
         public void Dispose() => HttpClient.Dispose();
 
-        internal HttpOperationException Unreachable()
+        /// <summary>Sends the request (path under v1.0/myorg/, body as JSON) and reads the answer's body as T (a Stream: the body itself).</summary>
+        internal async Task<HttpOperationResponse<T>> SendAsync<T>(HttpMethod method, string path, object body = null)
         {
-            const string text = "Unable to connect to the remote server";
-            return new HttpOperationException(text + " " + BaseUri, new HttpRequestException(text, new WebException(text, WebExceptionStatus.ConnectFailure)))
+            var request = new HttpRequestMessage(method, new Uri(BaseUri.AbsoluteUri.TrimEnd('/') + "/v1.0/myorg/" + path));
+            if (body != null)
+                request.Content = new StringContent(JsonConvert.SerializeObject(body, Json), Encoding.UTF8, "application/json");
+            if (Credentials != null)
+                await Credentials.ProcessHttpRequestAsync(request, CancellationToken.None).ConfigureAwait(false);
+            HttpResponseMessage response = await HttpClient.SendAsync(request).ConfigureAwait(false);
+            if (!response.IsSuccessStatusCode)
             {
-                Request = new HttpRequestMessageWrapper(new HttpRequestMessage(HttpMethod.Get, BaseUri), null),
-                Response = new HttpResponseMessageWrapper(new HttpResponseMessage(HttpStatusCode.ServiceUnavailable) { ReasonPhrase = text }, text)
-            };
+                string content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                throw new HttpOperationException(string.Format("Operation returned an invalid status code '{0}'", response.StatusCode))
+                {
+                    Request = new HttpRequestMessageWrapper(request, null),
+                    Response = new HttpResponseMessageWrapper(response, content),
+                };
+            }
+            var result = new HttpOperationResponse<T> { Request = request, Response = response };
+            if (typeof(T) == typeof(Stream))
+                result.Body = (T)(object)await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
+            else
+                result.Body = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync().ConfigureAwait(false), Json);
+            return result;
         }
+
+        internal async Task<T> BodyAsync<T>(HttpMethod method, string path, object body = null) =>
+            (await SendAsync<T>(method, path, body).ConfigureAwait(false)).Body;
+
+        internal T Body<T>(HttpMethod method, string path, object body = null) =>
+            Task.Run(() => BodyAsync<T>(method, path, body)).GetAwaiter().GetResult();
     }
 
     public abstract class Operations
     {
         protected Operations(PowerBIClient client) { Client = client; }
         public PowerBIClient Client { get; }
-        protected T Fail<T>() => throw Client.Unreachable();
-        protected Task<T> FailAsync<T>() => Task.FromException<T>(Client.Unreachable());
     }
 
     public class ReportsOperations : Operations
     {
         internal ReportsOperations(PowerBIClient client) : base(client) { }
-        public ODataResponseListReport GetReports() => Fail<ODataResponseListReport>();
-        public ODataResponseListReport GetReportsInGroup(Guid groupId) => Fail<ODataResponseListReport>();
-        public Task<Report> GetReportInGroupAsync(Guid groupId, Guid reportId) => FailAsync<Report>();
-        public ODataResponseListPage GetPagesInGroup(Guid groupId, Guid reportId) => Fail<ODataResponseListPage>();
-        public EmbedToken GenerateToken(Guid groupId, Guid reportId, GenerateTokenRequest request) => Fail<EmbedToken>();
-        public EmbedToken GenerateTokenInGroup(Guid groupId, Guid reportId, GenerateTokenRequest request) => Fail<EmbedToken>();
-        public Stream ExportReportInGroup(Guid groupId, Guid reportId) => Fail<Stream>();
-        public Task<Export> ExportToInGroupAsync(Guid groupId, Guid reportId, ExportReportRequest request) => FailAsync<Export>();
-        public Task<Export> ExportToFileInGroupAsync(Guid groupId, Guid reportId, ExportReportRequest request) => FailAsync<Export>();
-        public Export GetExportToStatusInGroup(Guid groupId, Guid reportId, string exportId) => Fail<Export>();
-        public Task<HttpOperationResponse<Export>> GetExportToFileStatusInGroupWithHttpMessagesAsync(Guid groupId, Guid reportId, string exportId) => FailAsync<HttpOperationResponse<Export>>();
-        public Task<Stream> GetFileOfExportToFileAsync(Guid groupId, Guid reportId, string exportId) => FailAsync<Stream>();
-        public void CancelExportToInGroup(Guid groupId, Guid reportId, string exportId) => Fail<object>();
+        private static string Report(Guid groupId, Guid reportId) => "groups/" + groupId + "/reports/" + reportId;
+        public ODataResponseListReport GetReports() => Client.Body<ODataResponseListReport>(HttpMethod.Get, "reports");
+        public ODataResponseListReport GetReportsInGroup(Guid groupId) => Client.Body<ODataResponseListReport>(HttpMethod.Get, "groups/" + groupId + "/reports");
+        public Task<Report> GetReportInGroupAsync(Guid groupId, Guid reportId) => Client.BodyAsync<Report>(HttpMethod.Get, Report(groupId, reportId));
+        public ODataResponseListPage GetPagesInGroup(Guid groupId, Guid reportId) => Client.Body<ODataResponseListPage>(HttpMethod.Get, Report(groupId, reportId) + "/pages");
+        public EmbedToken GenerateToken(Guid groupId, Guid reportId, GenerateTokenRequest request) => GenerateTokenInGroup(groupId, reportId, request);
+        public EmbedToken GenerateTokenInGroup(Guid groupId, Guid reportId, GenerateTokenRequest request) => Client.Body<EmbedToken>(HttpMethod.Post, Report(groupId, reportId) + "/GenerateToken", request);
+        public Stream ExportReportInGroup(Guid groupId, Guid reportId) => Client.Body<Stream>(HttpMethod.Get, Report(groupId, reportId) + "/Export");
+        public Task<Export> ExportToFileInGroupAsync(Guid groupId, Guid reportId, ExportReportRequest request) => Client.BodyAsync<Export>(HttpMethod.Post, Report(groupId, reportId) + "/ExportTo", request);
+        public Task<HttpOperationResponse<Export>> GetExportToFileStatusInGroupWithHttpMessagesAsync(Guid groupId, Guid reportId, string exportId) => Client.SendAsync<Export>(HttpMethod.Get, Report(groupId, reportId) + "/exports/" + exportId);
+        public Task<Stream> GetFileOfExportToFileAsync(Guid groupId, Guid reportId, string exportId) => Client.BodyAsync<Stream>(HttpMethod.Get, Report(groupId, reportId) + "/exports/" + exportId + "/file");
     }
 
     public class DatasetsOperations : Operations
     {
         internal DatasetsOperations(PowerBIClient client) : base(client) { }
-        public ODataResponseListDataset GetDatasetsInGroup(Guid groupId) => Fail<ODataResponseListDataset>();
-        public Task<ODataResponseListDataset> GetDatasetsInGroupAsync(Guid groupId) => FailAsync<ODataResponseListDataset>();
-        public Dataset GetDatasetInGroup(Guid groupId, string datasetId) => Fail<Dataset>();
-        public Task<Dataset> GetDatasetInGroupAsync(Guid groupId, string datasetId) => FailAsync<Dataset>();
+        public ODataResponseListDataset GetDatasetsInGroup(Guid groupId) => Client.Body<ODataResponseListDataset>(HttpMethod.Get, "groups/" + groupId + "/datasets");
+        public Task<ODataResponseListDataset> GetDatasetsInGroupAsync(Guid groupId) => Client.BodyAsync<ODataResponseListDataset>(HttpMethod.Get, "groups/" + groupId + "/datasets");
+        public Dataset GetDatasetInGroup(Guid groupId, string datasetId) => Client.Body<Dataset>(HttpMethod.Get, "groups/" + groupId + "/datasets/" + Uri.EscapeDataString(datasetId));
+        public Task<Dataset> GetDatasetInGroupAsync(Guid groupId, string datasetId) => Client.BodyAsync<Dataset>(HttpMethod.Get, "groups/" + groupId + "/datasets/" + Uri.EscapeDataString(datasetId));
     }
 
     public class GroupsOperations : Operations
     {
         internal GroupsOperations(PowerBIClient client) : base(client) { }
-        public ODataResponseListGroup GetGroups() => Fail<ODataResponseListGroup>();
-        public Task<ODataResponseListGroup> GetGroupsAsync() => FailAsync<ODataResponseListGroup>();
+        public ODataResponseListGroup GetGroups() => Client.Body<ODataResponseListGroup>(HttpMethod.Get, "groups");
+        public Task<ODataResponseListGroup> GetGroupsAsync() => Client.BodyAsync<ODataResponseListGroup>(HttpMethod.Get, "groups");
     }
 
     public class CapacitiesOperations : Operations
     {
         internal CapacitiesOperations(PowerBIClient client) : base(client) { }
-        public ODataResponseListCapacity GetCapacities() => Fail<ODataResponseListCapacity>();
-        public Task<ODataResponseListCapacity> GetCapacitiesAsync() => FailAsync<ODataResponseListCapacity>();
+        public ODataResponseListCapacity GetCapacities() => Client.Body<ODataResponseListCapacity>(HttpMethod.Get, "capacities");
+        public Task<ODataResponseListCapacity> GetCapacitiesAsync() => Client.BodyAsync<ODataResponseListCapacity>(HttpMethod.Get, "capacities");
     }
 
     public class DashboardsOperations : Operations
     {
         internal DashboardsOperations(PowerBIClient client) : base(client) { }
-        public ODataResponseListDashboard GetDashboardsInGroup(Guid groupId) => Fail<ODataResponseListDashboard>();
+        public ODataResponseListDashboard GetDashboardsInGroup(Guid groupId) => Client.Body<ODataResponseListDashboard>(HttpMethod.Get, "groups/" + groupId + "/dashboards");
     }
 }
