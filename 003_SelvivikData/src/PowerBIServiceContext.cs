@@ -204,9 +204,9 @@ namespace Selvivik.Data
         public bool IsTokenAlive(BIModel model)
         {
             // Reads expiry from the matching tree entry, not from the passed model, so a copy
-            // whose ExpiresOn is newer still counts as stale. If no entry has this Id, mm is null
-            // and the check throws.
-            BIModel mm = TreeModelData.Instance.BIConnections.Children.Where(c => c.Id == model.Id).FirstOrDefault();
+            // whose ExpiresOn is newer still counts as stale. A connection not in the tree (an
+            // unsaved one being tested) is judged by its own expiry.
+            BIModel mm = TreeModelData.Instance.BIConnections.Children.Where(c => c.Id == model.Id).FirstOrDefault() ?? model;
 
             // A token counts as alive only if it expires more than BUffer_Minutes_Access_Token
             // minutes from now. With the buffer at 10 and expiry at 12:09, a check at 12:00
@@ -347,7 +347,7 @@ namespace Selvivik.Data
                     {
                         _wpfControl = new WPFControl();
                         _wpfControl.NewWindow += _wpfControl_NewWindow;
-                        _wpfControl.LoadPowerBILogin(BILoginType.PowerBI, false, model.Name, model.Password, model.ResourceUrl, model.ClientId, "");
+                        _wpfControl.LoadPowerBILogin(BILoginType.PowerBI, false, model.ActualUserName, model.Password, model.ResourceUrl, model.ClientId, "");
                     }
                     catch (Exception ex)
                     {
@@ -406,12 +406,17 @@ namespace Selvivik.Data
 
                     // The returned code replaces tokendata, so on success the caller receives the
                     // authorization code, not the localStorage dump.
-                    var res = this.pools[guid.ToString()].GetAuthorizationCode(model.Name, model.Password, model.Authority, model.ResourceUrl, model.ClientId);
+                    var res = this.pools[guid.ToString()].GetAuthorizationCode(model.ActualUserName, model.Password, model.Authority, model.ResourceUrl, model.ClientId);
 
                     tokendata = res.code;
                     model.RefreshToken = res.refresh_token;
                     this.pools[guid.ToString()].Dispose();
                     this.pools[guid.ToString()] = null;
+
+                    // The signed-in user's token is taken through the token cache and put on the
+                    // connection in the tree, whose expiry IsTokenAlive reads.
+                    await Get_Token(model);
+                    UpDateExistingModel(model);
                 }
 
                 ApplicationDispatcher.Instance.Dispatch((Action)(() =>

@@ -89,7 +89,9 @@ namespace Selvivik.Controls.HeadlessBrowser
 
         public void Dispose()
         {
-            this.automation.Dispose();
+            // A sign-in browser (BrowserProcess.SignIn.cs) drives no automation.
+            if (this.automation != null)
+                this.automation.Dispose();
         }
     }
 }
