@@ -119,9 +119,14 @@ namespace Selvivik.Controls.ViewModel
                     case BISoftware.BI_PUBLISHER: sessionId = BIPublisherServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.MICROSTRATEGY: sessionId = MicroStrategyServiceContext.Instance.CreateSessionId(BIConnection); break;
                     case BISoftware.POWER_BI:
-                        message = PowerBIServiceContext.Instance.Get_Token(BIConnection).Result;
-                        if (string.IsNullOrEmpty(message))
-                            sessionId = BIConnection.AccessToken;
+                        // Get_Token gives the token it got (the error text when the sign-in fails); a
+                        // test signs in afresh, so the token the connection holds is dropped first.
+                        BIConnection.AccessToken = string.Empty;
+                        string token = PowerBIServiceContext.Instance.Get_Token(BIConnection).Result;
+                        if (!string.IsNullOrEmpty(token) && token == BIConnection.AccessToken)
+                            sessionId = token;
+                        else
+                            message = token;
                         break;
                     default: message = "This connection type cannot be tested here."; break;
                 }
