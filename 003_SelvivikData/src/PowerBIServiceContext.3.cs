@@ -52,7 +52,8 @@ public List<BIModel> GetBIModelChildren(BIModel model, string DatasetId = null, 
                 // tests the node's own token, so a node whose token stays dead yields no children.
                 if (!IsTokenAlive(conn))
                     Get_Token(conn);
-                if (model.ModelType == BIModelType.PowerBI)
+                // A connection's user lists its workspaces, as the Power BI node does.
+                if (model.ModelType == BIModelType.PowerBI || model.ModelType == BIModelType.User)
                 {
                     if (IsTokenAlive(model))
                     {

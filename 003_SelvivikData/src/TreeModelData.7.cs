@@ -61,26 +61,8 @@ namespace Selvivik.Data
                 }
                 else if (biModel.BI_Type.softwareType == BISoftware.POWER_BI)
                 {
-                    // On Power BI Report Server the personal folder is addressed by an XPath-style
-                    // expression, while the public folder below uses a plain path.
-                    BIModel myModel = new BIModel() { Name = "My Folders", Image = myImage, Paths = "~/folder[@name='My Folders']", ModelType = BIModelType.Folder };
-                    myModel.Inherit(biModel);
-                    ApplicationDispatcher.Instance.Dispatch(new Action(() =>
-                    {
-                        myModel.ContextMenuCollection = GetMenuItems(myModel);
-                        myModel.ContextMenuCollection_Group = GetMenuItemsGroup(myModel);
-                    }));
-                    // This public folder uses ModelType Folder rather than SharedFolder, unlike
-                    // the shared nodes on the other platforms.
-                    BIModel sharedModel = new BIModel() { Name = "Public Folders", Image = myImage, Paths = "/content", ModelType = BIModelType.Folder };
-                    sharedModel.Inherit(biModel);
-                    ApplicationDispatcher.Instance.Dispatch(new Action(() =>
-                    {
-                        sharedModel.ContextMenuCollection = GetMenuItems(sharedModel);
-                        sharedModel.ContextMenuCollection_Group = GetMenuItemsGroup(sharedModel);
-                    }));
-                    biModel.Children.Add(myModel);
-                    biModel.Children.Add(sharedModel);
+                    // A Power BI service user gets no default folders: its own node lists its
+                    // workspaces (PowerBIServiceContext.GetBIModelChildren).
                     return;
                 }
                 else if (biModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
