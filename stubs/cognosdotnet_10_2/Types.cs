@@ -1,5 +1,6 @@
 // Stand-in for the Cognos 10.2 SDK (cognosdotnet_10_2): the plain data types the program uses.
 using System;
+using System.Xml.Serialization;
 
 namespace cognosdotnet_10_2
 {
@@ -64,6 +65,7 @@ namespace cognosdotnet_10_2
     public class runOptionOutputEncapsulation : option { public runOptionEnum name { get; set; } public outputEncapsulationEnum value { get; set; } }
 
     public class parameterValue { public string name { get; set; } public parmValueItem[] value { get; set; } }
+    [XmlInclude(typeof(simpleParmValueItem))]
     public class parmValueItem { public bool inclusive { get; set; } }
     public class simpleParmValueItem : parmValueItem { public string display { get; set; } public string use { get; set; } }
 
@@ -94,7 +96,7 @@ namespace cognosdotnet_10_2
     public enum asynchReplyStatusEnum { working, complete, conversationComplete, promptsPending }
     public enum asynchDetailReportStatusEnum { complete, prompting, promptsPending, promptsRequired, promptRequired }
 
-    public class asynchRequest { }
+    public class asynchRequest { internal string conversation; }
     public class reportPrimaryRequest : asynchRequest { }
     public class asynchSecondaryRequest : asynchRequest { public string name { get; set; } }
 
