@@ -26,6 +26,8 @@ namespace BIServer
             listener.Prefixes.Add(BaseUrl);
             listener.Prefixes.Add("http://localhost:" + port + "/");
             // One line a tool: the handlers are asked in this order.
+            handlers.Add(new BusinessObjects(this));
+            handlers.Add(new Cognos(this));
         }
 
         public Content Content { get; }
