@@ -140,7 +140,7 @@ namespace Selvivik.Data
 
                         }
                     }
-                    else if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
+                    else if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                     {
                         // This cookie check runs on every REST call, before the refresh test and
                         // regardless of whether a token exists. The check below runs it again when
@@ -436,7 +436,7 @@ namespace Selvivik.Data
                         {
                         }
                     }
-                    else if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
+                    else if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                     {
                         string url = string.Empty;
                         // The part of SAP_Rest_Url before "biprws" is kept, and the long-logon

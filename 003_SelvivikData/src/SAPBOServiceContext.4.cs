@@ -149,7 +149,7 @@ namespace Selvivik.Data
                             // For this model type, each path is a document id, and its reports are
                             // listed from the raylight endpoint in a single request without
                             // paging.
-                            if (model.ModelType == BIModelType.TableauServerDashboards)
+                            if (model.ModelType == BIModelType.Report)
                             {
                                 string url = $"{domainUrl}biprws/raylight/v1/documents/{path}/reports/";
                                 Logger4Net.Write(LogLevel.Info, $"Requesting Url : {url}");
@@ -221,6 +221,7 @@ namespace Selvivik.Data
                                         // and the report id. For example, document "123" and
                                         // report id 4 give "123_4".
                                         childModel.Paths = path + "_" + childModel.Id.ToString();
+                                        childModel.sap_item_CUID = model.sap_item_CUID;
                                         childModel.Inherit(model);
                                         ApplicationDispatcher.Instance.Dispatch(() =>
                                         {

@@ -65,10 +65,10 @@ namespace Selvivik.Data
                 //Set the time limit (in milliseconds) for URL WebRequest
                 ServicePointManager.MaxServicePointIdleTime = maxSPIdleTime * 1000;
                 
-                // The branch marked SAP_BO_REST goes through the web-services BIPlatform query.
+                // The DOTNET (web-services SDK) branch goes through the BIPlatform query.
                 // Every other SDK type, and a null sap_bi_sdk_type, goes to the biprws infostore
                 // URL instead.
-                if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+                if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                 {
                     CreateSAPSession(model);
                     if(model.wSession != null)
@@ -297,7 +297,7 @@ namespace Selvivik.Data
                 //Set the time limit (in milliseconds) for URL WebRequest
                 ServicePointManager.MaxServicePointIdleTime = maxSPIdleTime * 1000;
 				
-				if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
+				if( model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.DOTNET)
                 {
                     CreateSAPSession(model);
                     if(model.wSession != null)

@@ -69,7 +69,7 @@ namespace Selvivik.Data
             _biLookup.Add(new BILookup { Signature = "favoritesfolder", Type = "Folder", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/Folder.png", ModelType = BIModelType.Tenant });
             // Only "webi", "dashboards" and the folder entries have HasChild set to true. These
             // are the item types that can hold nested items.
-            _biLookup.Add(new BILookup { Signature = "webi", Type = "Document", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.LandScape });
+            _biLookup.Add(new BILookup { Signature = "webi", Type = "Document", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.Report });
             _biLookup.Add(new BILookup { Signature = "webi-report", Type = "Report", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/Report.gif", ModelType = BIModelType.OBIEEReport });
             _biLookup.Add(new BILookup { Signature = "dashboards", Type = "Dashboard", HasChild = true, Image = "/Selvivik.Controls;component/Resources/Icons/Dashboard.png", ModelType = BIModelType.Dashboard });
             _biLookup.Add(new BILookup { Signature = "xl.xcelsiusenterprise", Type = "Dashboard Page", HasChild = false, Image = "/Selvivik.Controls;component/Resources/Icons/DashboardPage.gif", ModelType = BIModelType.DashboardPage });
@@ -189,7 +189,7 @@ namespace Selvivik.Data
 
                         }
                     }
-                    else if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBIPlatformSdk)
+                    else if (model.sap_bi_sdk_type != null && model.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                     {
 
                         string restURI = string.Empty;

@@ -59,9 +59,9 @@ namespace Selvivik.Data
                     biModel.Children.Add(sharedModel);
                     return;
                 }
-                else if (biModel.BI_Type.softwareType == BISoftware.POWER_BI)
+                else if (biModel.BI_Type.softwareType == BISoftware.COGNOS)
                 {
-                    // On Power BI Report Server the personal folder is addressed by an XPath-style
+                    // Cognos search paths: the personal folder is addressed by an XPath-style
                     // expression, while the public folder below uses a plain path.
                     BIModel myModel = new BIModel() { Name = "My Folders", Image = myImage, Paths = "~/folder[@name='My Folders']", ModelType = BIModelType.Folder };
                     myModel.Inherit(biModel);
@@ -89,8 +89,8 @@ namespace Selvivik.Data
                     // null SDK type falls through to the single Root Folder branch.
                     if (biModel.sap_bi_sdk_type != null && biModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                     { //REST
-                        // Both REST folders have an empty Paths, so only their ModelType tells
-                        // them apart.
+                        // The personal folder has an empty Paths; the public folders are the
+                        // infostore's root folder.
                         BIModel myModel = new BIModel() { Name = "Personal Folders", Image = myImage, Paths = string.Empty, ModelType = BIModelType.Folder };
                         myModel.Inherit(biModel);
                         ApplicationDispatcher.Instance.Dispatch(new Action(() =>
@@ -99,7 +99,7 @@ namespace Selvivik.Data
                             myModel.ContextMenuCollection_Group = GetMenuItemsGroup(myModel);
                         }));
 
-                        BIModel sharedModel = new BIModel() { Name = "Public Folders", Image = myImage, Paths = string.Empty, ModelType = BIModelType.SharedFolder };
+                        BIModel sharedModel = new BIModel() { Name = "Public Folders", Image = myImage, Paths = "Root Folder", ModelType = BIModelType.SharedFolder };
                         sharedModel.Inherit(biModel);
                         ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                         {
