@@ -78,6 +78,7 @@ namespace cognosdotnet_10_2
         };
     }
 
+    [System.Web.Services.WebServiceBinding(Name = "ContentManagerService", Namespace = "http://developer.cognos.com/schemas/bibus/3/")]
     public class contentManagerService1 : CognosService
     {
         /// <summary>Signs in with the credential XML; the passport and the session's cookies are put in biBusHeaderValue.</summary>
@@ -98,6 +99,7 @@ namespace cognosdotnet_10_2
         public void logoff() => Call("logoff");
     }
 
+    [System.Web.Services.WebServiceBinding(Name = "ReportService", Namespace = "http://developer.cognos.com/schemas/bibus/3/")]
     public class reportService1 : CognosService
     {
         public asynchReply run(searchPathSingleObject objectPath, parameterValue[] parameterValues, option[] options) =>
