@@ -91,7 +91,9 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (!string.IsNullOrEmpty(Model.ReportPath))
                 {
-                    string reportId = SAPBOServiceContext.Instance.GetReportID(Model.BIModel, Model.sap_Report_CUID);
+                    // A report typed in the plan's grid has no CUID: its path starts with its document id.
+                    string reportId = string.IsNullOrEmpty(Model.sap_Report_CUID) ? Model.ReportPath.Split('_', '-')[0].Trim()
+                        : SAPBOServiceContext.Instance.GetReportID(Model.BIModel, Model.sap_Report_CUID);
                     // Takes the part before the first "--" and appends its second "_" segment to
                     // the report id. For example, "ENV_2--rest" gives "ENV" and "2", so the id
                     // becomes reportId + "_2". Without an underscore, the id is left unchanged.
@@ -101,9 +103,9 @@ namespace Selvivik.CommonControls.Model.Report
                     if (strlist.Count() > 1)
                         reportId = reportId + "_"+ strlist[1] ;
 
-                    // A model type other than SAPBW, WebI or CrystalReport leaves TargetData as it
-                    // was.
-                    if ( Model.ModelType== BIModelType.SAPBW || Model.ModelType==BIModelType.WebI)
+                    // A model type other than SAPBW, WebI, Report (a document of the connection
+                    // tree), none (Root: typed in the grid) or CrystalReport leaves TargetData as it was.
+                    if ( Model.ModelType== BIModelType.SAPBW || Model.ModelType==BIModelType.WebI || Model.ModelType == BIModelType.Report || Model.ModelType == BIModelType.Root)
                         TargetData = SAPBOServiceContext.Instance.GetReportDocumentData(
                                       Model.BIModel, reportId, Model.SelectedFormat.ToString(),
                                       Model.Parameters, Model.Settings.CompareRowsCount,Model.ModelType, Model.Is_New, Settings.TimeOut);
