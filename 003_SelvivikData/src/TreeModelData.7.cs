@@ -65,14 +65,38 @@ namespace Selvivik.Data
                     // workspaces (PowerBIServiceContext.GetBIModelChildren).
                     return;
                 }
+                else if (biModel.BI_Type.softwareType == BISoftware.COGNOS)
+                {
+                    // Cognos search paths: the personal folder is addressed by an XPath-style
+                    // expression, while the public folder below uses a plain path.
+                    BIModel myModel = new BIModel() { Name = "My Folders", Image = myImage, Paths = "~/folder[@name='My Folders']", ModelType = BIModelType.Folder };
+                    myModel.Inherit(biModel);
+                    ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+                    {
+                        myModel.ContextMenuCollection = GetMenuItems(myModel);
+                        myModel.ContextMenuCollection_Group = GetMenuItemsGroup(myModel);
+                    }));
+                    // This public folder uses ModelType Folder rather than SharedFolder, unlike
+                    // the shared nodes on the other platforms.
+                    BIModel sharedModel = new BIModel() { Name = "Public Folders", Image = myImage, Paths = "/content", ModelType = BIModelType.Folder };
+                    sharedModel.Inherit(biModel);
+                    ApplicationDispatcher.Instance.Dispatch(new Action(() =>
+                    {
+                        sharedModel.ContextMenuCollection = GetMenuItems(sharedModel);
+                        sharedModel.ContextMenuCollection_Group = GetMenuItemsGroup(sharedModel);
+                    }));
+                    biModel.Children.Add(myModel);
+                    biModel.Children.Add(sharedModel);
+                    return;
+                }
                 else if (biModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
                 {
                     // The REST SDK is chosen only when sap_bi_sdk_type is set and reports REST. A
                     // null SDK type falls through to the single Root Folder branch.
                     if (biModel.sap_bi_sdk_type != null && biModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                     { //REST
-                        // Both REST folders have an empty Paths, so only their ModelType tells
-                        // them apart.
+                        // The personal folder has an empty Paths; the public folders are the
+                        // infostore's root folder.
                         BIModel myModel = new BIModel() { Name = "Personal Folders", Image = myImage, Paths = string.Empty, ModelType = BIModelType.Folder };
                         myModel.Inherit(biModel);
                         ApplicationDispatcher.Instance.Dispatch(new Action(() =>
@@ -81,7 +105,7 @@ namespace Selvivik.Data
                             myModel.ContextMenuCollection_Group = GetMenuItemsGroup(myModel);
                         }));
 
-                        BIModel sharedModel = new BIModel() { Name = "Public Folders", Image = myImage, Paths = string.Empty, ModelType = BIModelType.SharedFolder };
+                        BIModel sharedModel = new BIModel() { Name = "Public Folders", Image = myImage, Paths = "Root Folder", ModelType = BIModelType.SharedFolder };
                         sharedModel.Inherit(biModel);
                         ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                         {

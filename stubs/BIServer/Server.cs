@@ -27,6 +27,8 @@ namespace BIServer
             listener.Prefixes.Add("http://localhost:" + port + "/");
             // One line a tool: the handlers are asked in this order.
             handlers.Add(new SignIn()); handlers.Add(new PowerBI());
+            handlers.Add(new BusinessObjects(this));
+            handlers.Add(new Cognos(this));
         }
 
         public Content Content { get; }
