@@ -78,15 +78,10 @@ CREATE TABLE IF NOT EXISTS t_bimodel_predefined_tags (
 );
 -- DDL for Table T_CATALOG_VIEW_COLUMN
 CREATE TABLE IF NOT EXISTS t_catalog_view_column (
-  testplan_id integer,
-  t_catalog_view_id integer,
   view_id integer,
-  col_id integer,
-  is_selected text,
-  is_join text,
-  only_in_benchmark text,
-  only_in_run text,
-  data_differences text
+  column_id integer,
+  column_name text,
+  is_join text
 );
 -- DDL for Table T_MAPPING_CONNECTION_GROUPS
 CREATE TABLE IF NOT EXISTS t_mapping_connection_groups (
@@ -165,13 +160,11 @@ CREATE TABLE IF NOT EXISTS t_dc_testcase (
   refresh_source_reportdata integer,
   refresh_target_reportdata integer,
   sourcebookmarkdata text,
-  sourcebookmark_displayname text,
   source_dataset_id text,
   source_pagenames text,
   source_rls_model_id integer,
   source_rls_user_roles text,
   targetbookmarkdata text,
-  targetbookmark_displayname text,
   target_dataset_id text,
   target_pagenames text,
   target_rls_model_id integer,
@@ -208,12 +201,7 @@ CREATE TABLE IF NOT EXISTS t_functional_testcase (
   conn_user text,
   diagramxml text,
   description text,
-  tcjson text,
-  user_name text,
-  bi_conn_id integer,
-  bi_user_name text,
-  diagram_xml text,
-  testcase_json text
+  tcjson text
 );
 -- DDL for Table T_GROUPS
 CREATE TABLE IF NOT EXISTS t_groups (
@@ -246,11 +234,7 @@ CREATE TABLE IF NOT EXISTS t_metadata_model (
   created_date timestamp,
   updated_date timestamp,
   created_by text,
-  updated_by text,
-  model text,
-  model_id integer,
-  model_name text,
-  model_tables text
+  updated_by text
 );
 -- DDL for Table T_METADATA_RULE
 CREATE TABLE IF NOT EXISTS t_metadata_rule (
@@ -318,9 +302,7 @@ CREATE TABLE IF NOT EXISTS t_phyquery_testcase (
   end_time timestamp,
   parameters text,
   message text,
-  description bytea,
-  bi_conn_id integer,
-  bi_user_name text
+  description bytea
 );
 -- DDL for Table T_POWERBIVISUAL_RULE
 CREATE TABLE IF NOT EXISTS t_powerbivisual_rule (
@@ -510,12 +492,7 @@ CREATE TABLE IF NOT EXISTS t_testcase (
   filters_data bytea,
   params_data bytea,
   properties text,
-  meta_data text,
-  bi_conn_id integer,
-  bi_user_name text,
-  page_access text,
-  page_model_type text,
-  testplan_message text
+  meta_data text
 );
 -- DDL for Table T_TESTPLAN
 CREATE TABLE IF NOT EXISTS t_testplan (
@@ -590,7 +567,7 @@ CREATE TABLE IF NOT EXISTS t_upgrade_testcase (
   page_name text,
   status integer,
   parameters bytea,
-  message integer,
+  message text,
   dashboard text,
   format text,
   run_settings bytea,
@@ -608,14 +585,12 @@ CREATE TABLE IF NOT EXISTS t_upgrade_testcase (
   markups_data bytea,
   filters_data bytea,
   params_data bytea,
-  parent_id text,
+  parent_id integer,
   data_resultset text,
-  refresh_reportdata integer,
-  testplan_id integer,
-  testplan_name text,
-  report_status integer,
-  report_parameter bytea
+  refresh_reportdata integer
 );
+-- The pair's error text and its parent pair's id; a repository made with other types gets these.
+ALTER TABLE t_upgrade_testcase ALTER COLUMN message TYPE text, ALTER COLUMN parent_id TYPE integer USING NULLIF(parent_id::text, '')::integer;
 -- DDL for Table T_MAPPING_USERGROUPS
 CREATE TABLE IF NOT EXISTS t_mapping_usergroups (
   user_id integer,
@@ -687,104 +662,6 @@ CREATE TABLE IF NOT EXISTS t_bi_favourite (
   bi_conn_id integer,
   favourites bytea
 );
--- DDL for Table T_BYTEA_DATA
-CREATE TABLE IF NOT EXISTS t_bytea_data (
-  testplan_type text,
-  type text,
-  tp_id integer,
-  tc_id integer,
-  tp_run_id integer,
-  alm_run_info text,
-  audit_data text,
-  audit_differences text,
-  audit_diff_data text,
-  audit_runstatus text,
-  benchmarkfilters_data text,
-  benchmark_data text,
-  benchmark_page_list_data text,
-  benchmark_visual_list_data text,
-  clientstate_xml text,
-  data_diff_query text,
-  description text,
-  differences text,
-  differences_data text,
-  disposition text,
-  duplicate_source_query text,
-  duplicate_target_query text,
-  filters_data text,
-  logical_query text,
-  logqry_benchmark_data text,
-  logquery_bm_data text,
-  logquery_rs_data text,
-  mapping text,
-  markups_data text,
-  matched_data_query text,
-  message text,
-  meta_data text,
-  metrics_data text,
-  only_in_src_query text,
-  only_in_target_query text,
-  page_list_data text,
-  page_list_json text,
-  page_parameter text,
-  parameter text,
-  params_data text,
-  permissions_data text,
-  perm_differences text,
-  perm_diff_data text,
-  perm_runstatus text,
-  phyqry_benchmark_data text,
-  phyquery_bm_data text,
-  phyquery_rs_data text,
-  physical_query text,
-  post_audit_data text,
-  post_params_data text,
-  post_perm_data text,
-  post_result_data text,
-  pre_audit_data text,
-  pre_params_data text,
-  pre_perm_data text,
-  pre_result_data text,
-  prompt_bm_data text,
-  prompt_rs_data text,
-  properties text,
-  reportxml_bm_data text,
-  reportxml_rs_data text,
-  report_parameter text,
-  repxml_benchmark_data text,
-  resultdata text,
-  result_data text,
-  runstatus text,
-  run_settings text,
-  sa_test_details text,
-  selected_folders text,
-  selectors_data text,
-  source_columns text,
-  source_columns_main text,
-  source_cordinates text,
-  source_data text,
-  source_datamodelxml text,
-  source_ddl text,
-  source_filters_data text,
-  source_markups_data text,
-  source_parameters text,
-  source_params_data text,
-  source_query_builder text,
-  target_columns text,
-  target_columns_main text,
-  target_cordinates text,
-  target_data text,
-  target_datatypes text,
-  target_ddl text,
-  target_filters_data text,
-  target_markups_data text,
-  target_parameters text,
-  target_params_data text,
-  target_query text,
-  target_query_builder text,
-  visual_list_data text,
-  visual_list_json text
-);
 -- DDL for Table T_CATALOG_RULES
 CREATE TABLE IF NOT EXISTS t_catalog_rules (
   view_id integer,
@@ -793,35 +670,16 @@ CREATE TABLE IF NOT EXISTS t_catalog_rules (
   description text,
   total_query text,
   column_id integer,
-  rule_id integer,
-  column_name text,
-  is_user_created integer,
-  rule_query text,
-  view_displayname text,
-  view_name text,
-  view_runname text,
-  testplan_id integer,
-  report_id text
-);
--- DDL for Table T_CATALOG_RULE_RUN
-CREATE TABLE IF NOT EXISTS t_catalog_rule_run (
-  tp_run_id integer,
-  bad_records_count integer,
-  column_name text,
-  good_records_count integer,
-  query text,
-  results_data text,
-  rule_desc text,
-  rule_id integer,
-  rule_name text,
-  run_status text,
-  total_records_count integer,
-  view_id text
+  rule_id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY,
+  is_user_created integer
 );
 -- DDL for Table T_CATALOG_SELECTED_COLUMN
 CREATE TABLE IF NOT EXISTS t_catalog_selected_column (
   testplan_id integer,
   t_catalog_view_id integer,
+  col_id integer,
+  is_selected text,
+  is_join text,
   data_differences text,
   only_in_benchmark text,
   only_in_run text
@@ -842,11 +700,11 @@ CREATE TABLE IF NOT EXISTS t_catalog_tc_run (
   pre_status integer,
   pre_start_time timestamp,
   pre_end_time timestamp,
-  pre_error integer,
+  pre_error text,
   post_status integer,
   post_start_time timestamp,
   post_end_time timestamp,
-  post_error integer,
+  post_error text,
   page text,
   differences_data text,
   pre_data bytea,
@@ -875,6 +733,8 @@ CREATE TABLE IF NOT EXISTS t_catalog_tc_run (
   description bytea,
   workbook_defn text
 );
+-- The sides' error texts; a repository made with integer columns gets text ones.
+ALTER TABLE t_catalog_tc_run ALTER COLUMN pre_error TYPE text, ALTER COLUMN post_error TYPE text;
 -- DDL for Table T_CATALOG_VIEW
 CREATE TABLE IF NOT EXISTS t_catalog_view (
   bi_platform text,
@@ -895,7 +755,7 @@ CREATE TABLE IF NOT EXISTS t_catalog_view (
   result_data text,
   result_query text,
   run_view_name text,
-  view_id text,
+  view_id integer,
   view_name text
 );
 -- DDL for Table T_CATALOG_VIEW_REPORT_RESULT
@@ -919,31 +779,6 @@ CREATE TABLE IF NOT EXISTS t_catalog_view_report_result (
   data_diff_cnt integer,
   benchmark_count integer,
   result_count integer
-);
--- DDL for Table T_DASHBOARDS_TP_ALL_RUN
-CREATE TABLE IF NOT EXISTS t_dashboards_tp_all_run (
-  tp_id integer,
-  benchmark_endtime timestamp,
-  benchmark_starttime timestamp,
-  bi_conn_id integer,
-  bi_user text,
-  description text,
-  disposition text,
-  end_time timestamp,
-  page_name text,
-  start_time timestamp,
-  tc_id integer,
-  tc_run_id integer,
-  tp_run_id integer
-);
--- DDL for Table T_DASHBOARD_CHARTS_DATA
-CREATE TABLE IF NOT EXISTS t_dashboard_charts_data (
-  tp_id integer,
-  prompt_run_status text,
-  run_status text,
-  status_count integer,
-  tp_runtime text,
-  tp_run_id integer
 );
 -- DDL for Table T_DB_CONNECTION
 CREATE TABLE IF NOT EXISTS t_db_connection (
@@ -979,7 +814,6 @@ CREATE TABLE IF NOT EXISTS t_db_connection (
   usepassword_vault integer,
   password_vaultid integer,
   vault_password text,
-  is_usagetracking integer,
   username text
 );
 -- DDL for Table T_EMAIL_TEMPLATE
@@ -1057,9 +891,7 @@ CREATE TABLE IF NOT EXISTS t_ft_testcase_run (
   message text,
   tc_id integer,
   tc_run_id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY,
-  tcjson text,
-  status text,
-  testcase_json text
+  tcjson text
 );
 -- DDL for Table T_LOGIN_USERS
 CREATE TABLE IF NOT EXISTS t_login_users (
@@ -1088,10 +920,8 @@ CREATE TABLE IF NOT EXISTS t_mapping_datatypes (
   postgres_mapped_type text,
   sqlserver_mapped_type text
 );
--- DDL for Table T_PBIPAGE_TESTCASEID
-CREATE TABLE IF NOT EXISTS t_pbipage_testcaseid (
-  pbi_tcid integer
-);
+-- DDL for Sequence T_PBIPAGE_TESTCASEID_SEQ
+CREATE SEQUENCE IF NOT EXISTS t_pbipage_testcaseid_seq;
 -- DDL for Table T_PBI_BOOKMARK
 CREATE TABLE IF NOT EXISTS t_pbi_bookmark (
   testcase_id integer,
@@ -1161,10 +991,7 @@ CREATE TABLE IF NOT EXISTS t_phyquery_tc_run (
   message text,
   parameters text,
   tc_run_id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY,
-  disposition bytea,
-  logquery_diff_data text,
-  phyquery_diff_data text,
-  reportxml_diff_data text
+  disposition bytea
 );
 -- DDL for Table T_POWERBI_TC_RUN
 CREATE TABLE IF NOT EXISTS t_powerbi_tc_run (
@@ -1291,15 +1118,12 @@ CREATE TABLE IF NOT EXISTS t_powerbi_testcase (
   tcjson text,
   name text,
   parent_id text,
-  group_id integer,
+  group_id text,
   description text,
-  tc_id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY,
-  user_name text,
-  bi_conn_id integer,
-  bi_user_name text,
-  model_type text,
-  testcase_json text
+  tc_id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY
 );
+-- A workspace's id is its GUID; a repository made with an integer column gets a text one.
+ALTER TABLE t_powerbi_testcase ALTER COLUMN group_id TYPE text;
 -- DDL for Table T_POWERBI_TESTCASE_RUN
 CREATE TABLE IF NOT EXISTS t_powerbi_testcase_run (
   tp_run_id integer,
@@ -1316,43 +1140,7 @@ CREATE TABLE IF NOT EXISTS t_powerbi_testcase_run (
   parent_run_id text,
   modeltype text,
   tcjson text,
-  final_run_status integer,
-  model_type text,
-  testcase_run_json text,
-  benchmark_data text,
-  benchmark_endtime timestamp,
-  benchmark_starttime timestamp,
-  data_diff_cnt integer,
-  data_diff_data text,
-  data_diff_query text,
-  data_diff_status text,
-  differences text,
-  duplicate_source_cnt integer,
-  duplicate_source_data text,
-  duplicate_source_query text,
-  duplicate_source_status text,
-  duplicate_target_cnt integer,
-  duplicate_target_data text,
-  duplicate_target_query text,
-  duplicate_target_status text,
-  filters_data text,
-  ignore_data_diff text,
-  matched_data text,
-  matched_data_cnt integer,
-  matched_data_query text,
-  matched_data_status text,
-  message text,
-  only_in_src_cnt integer,
-  only_in_src_data text,
-  only_in_src_query text,
-  only_in_src_status text,
-  only_in_target_query text,
-  only_in_tgt_cnt integer,
-  only_in_tgt_data text,
-  only_in_tgt_status text,
-  result_data text,
-  source_table_name text,
-  target_table_name text
+  final_run_status integer
 );
 -- DDL for Table T_REGFILE_COUNT
 CREATE TABLE IF NOT EXISTS t_regfile_count (
@@ -1378,21 +1166,6 @@ CREATE TABLE IF NOT EXISTS t_regr_data (
 -- DDL for Table T_REG_COUNT
 CREATE TABLE IF NOT EXISTS t_reg_count (
   id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY
-);
--- DDL for Table T_REPORTS_CHARTS_DATA
-CREATE TABLE IF NOT EXISTS t_reports_charts_data (
-  tp_id integer,
-  bi_conn_id integer,
-  bi_user text,
-  format text,
-  ignore_data_diff text,
-  logquery_runstatus text,
-  model_type text,
-  reportxml_runstatus text,
-  run_status text,
-  status_count integer,
-  tp_runtime text,
-  tp_run_id integer
 );
 -- DDL for Table T_REPORT_TC_RUN
 CREATE TABLE IF NOT EXISTS t_report_tc_run (
@@ -1752,33 +1525,13 @@ CREATE TABLE IF NOT EXISTS t_dc_tc_run (
   tgt_load_start_time timestamp,
   compare_end_time timestamp,
   compare_start_time timestamp,
-  data_resultset text,
   etl_testcase_run_details text,
-  model_type text,
   run_end_time timestamp,
   run_start_time timestamp,
-  source_name text,
-  source_path text,
-  source_table_name text,
-  target_name text,
-  target_path text,
-  target_table_name text,
-  tc_compare_type text,
-  tc_type text,
   tgt_load_end_time timestamp,
-  data_diff_query text,
-  description text,
   disposition bytea,
-  duplicate_source_query text,
-  duplicate_target_query text,
-  matched_data_query text,
-  only_in_src_query text,
-  only_in_target_query text,
   source_data bytea,
-  source_parameters text,
   target_data bytea,
-  target_parameters text,
-  target_query text,
   source_markups_data bytea,
   target_markups_data bytea,
   source_filters_data bytea,
@@ -1815,18 +1568,7 @@ CREATE TABLE IF NOT EXISTS t_testcase_run (
   format text,
   sla_time text,
   disposition bytea,
-  meta_data text,
-  benchmark_endtime timestamp,
-  benchmark_starttime timestamp,
-  bm_bi_conn_id integer,
-  bm_bi_user text,
-  page_access text,
-  page_model_type text,
-  page_name text,
-  page_parameter text,
-  page_path text,
-  prompt_bm_status text,
-  sap_report_cuid text
+  meta_data text
 );
 -- The run's result bytes; a repository made with a text column gets a bytea one.
 ALTER TABLE t_testcase_run ALTER COLUMN resultdata TYPE bytea USING resultdata::text::bytea;
@@ -1844,7 +1586,6 @@ CREATE TABLE IF NOT EXISTS t_trail (
 CREATE TABLE IF NOT EXISTS t_upgrade_tc_run (
   tc_run_id integer GENERATED BY DEFAULT AS IDENTITY PRIMARY KEY,
   tp_id integer,
-  run_id integer,
   tc_id integer,
   tp_name text,
   tp_run_id integer,
@@ -1856,11 +1597,11 @@ CREATE TABLE IF NOT EXISTS t_upgrade_tc_run (
   pre_status integer,
   pre_start_time timestamp,
   pre_end_time timestamp,
-  pre_error integer,
+  pre_error text,
   post_status integer,
   post_start_time timestamp,
   post_end_time timestamp,
-  post_error integer,
+  post_error text,
   parameters bytea,
   compare_rows_count integer,
   dashboard text,
@@ -1899,30 +1640,18 @@ CREATE TABLE IF NOT EXISTS t_upgrade_tc_run (
   source_table_name text,
   target_table_name text,
   disposition bytea,
-  model_type text,
-  parameter text,
   post_filters_data bytea,
   post_markups_data bytea,
   post_params_data bytea,
-  post_result_data text,
   pre_filters_data bytea,
   pre_markups_data bytea,
   pre_params_data bytea,
-  pre_result_data text,
-  data_resultset text,
   message text,
   parent_runid integer,
-  refresh_reportdata text,
   filters_diff_data bytea
 );
--- DDL for Table T_UPGRADE_CHARTS_DATA
-CREATE TABLE IF NOT EXISTS t_upgrade_charts_data (
-  tp_id integer,
-  run_status text,
-  status_count integer,
-  tp_runtime text,
-  tp_run_id integer
-);
+-- The sides' error texts; a repository made with integer columns gets text ones.
+ALTER TABLE t_upgrade_tc_run ALTER COLUMN pre_error TYPE text, ALTER COLUMN post_error TYPE text;
 -- DDL for Table T_BI_CONNECTIONS
 CREATE TABLE IF NOT EXISTS t_bi_connections (
   name text,

@@ -38,7 +38,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  DELETE FROM t_catalog_view_column WHERE testplan_id = v_testplan_id AND t_catalog_view_id = v_t_catalog_view_id;
+  DELETE FROM t_catalog_selected_column WHERE testplan_id = v_testplan_id AND t_catalog_view_id = v_t_catalog_view_id;
 END;
 $$;
 -- DDL for Function DELETE_CONN_GROUP_MAPPING
@@ -451,7 +451,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.model AS model, t.model_id AS model_id, t.model_name AS model_name, t.model_tables AS model_tables, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_metadata_model t WHERE true;
+  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.xml AS model, t.id AS model_id, t.name AS model_name, t.tables AS model_tables, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_metadata_model t WHERE true;
   RETURN cur;
 END;
 $$;
@@ -587,29 +587,44 @@ DECLARE
   cur refcursor;
   tc integer := (v_tc_id #>> '{}')::integer;
 BEGIN
-  -- A run's data (v_type 'runhistory') comes from the plan type's test case run table, under the names the run histories read.
-  IF v_type = 'runhistory' AND v_testplan_type = 'catalog' THEN
+  -- A test case's saved data (v_type 'benchmark') comes from the plan type's test case table, a
+  -- run's data ('runhistory') from its test case run table (with the test case's description and
+  -- what else the run keeps there), the plans' extra data ('addinfo') from the plans; all under
+  -- the names the loaders read.
+  IF v_type = 'addinfo' THEN
+    OPEN cur FOR SELECT t.tp_id, t.selected_folders, t.alm_run_info FROM t_testplan t ORDER BY t.tp_id;
+  ELSIF v_type = 'benchmark' AND v_testplan_type IN ('catalog', 'performance', 'stress', 'dashboard') THEN
+    OPEN cur FOR SELECT t.parameters AS page_parameter, t.benchmark_data, t.description, t.permissions_data, t.audit_data, t.clientstate_xml, t.selectors_data, t.prompt_bm_data, t.markups_data, t.filters_data, t.params_data, t.properties FROM t_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
+  ELSIF v_type = 'benchmark' AND v_testplan_type = 'physicalquery' THEN
+    OPEN cur FOR SELECT t.repxml_benchmark_data, t.phyqry_benchmark_data, t.logqry_benchmark_data, t.description FROM t_phyquery_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
+  ELSIF v_type = 'benchmark' AND v_testplan_type = 'powerbireporttp' THEN
+    OPEN cur FOR SELECT t.benchmark_data, t.run_settings, t.filters_data, t.page_list_json, t.visual_list_json, t.description FROM t_powerbi_test_case t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
+  ELSIF v_type = 'benchmark' AND v_testplan_type = 'upgrade' THEN
+    OPEN cur FOR SELECT t.run_settings, t.parameters AS report_parameter, t.clientstate_xml, t.selectors_data, t.description, t.params_data FROM t_upgrade_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
+  ELSIF v_type = 'benchmark' AND v_testplan_type = 'security' THEN
+    OPEN cur FOR SELECT t.benchmark_data, t.description FROM t_security_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
+  -- A data-compare test case's fetched data is kept as text and given as bytes.
+  ELSIF v_type = 'benchmark' AND v_testplan_type = 'datacompare' THEN
+    OPEN cur FOR SELECT t.source_columns, t.source_columns_main, t.source_ddl, t.source_parameters, t.source_query_builder, t.source_markups_data, t.source_filters_data, t.source_params_data, t.source_cordinates, t.source_datamodelxml, t.target_columns, t.target_columns_main, t.target_ddl, t.target_parameters, t.target_query, t.target_datatypes, t.target_query_builder, t.target_markups_data, t.target_filters_data, t.target_params_data, t.target_cordinates, t.mapping, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.message, t.description, convert_to(t.source_data, 'UTF8') AS source_data, convert_to(t.target_data, 'UTF8') AS target_data FROM t_dc_testcase t WHERE t.testplan_id = v_tp_id AND t.tc_id = tc;
+  ELSIF v_type = 'runhistory' AND v_testplan_type = 'catalog' THEN
     OPEN cur FOR SELECT t.*, t.pre_data AS pre_result_data, t.parameters AS parameter, t.post_data AS post_result_data FROM t_catalog_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'powerbireporttp' THEN
     OPEN cur FOR SELECT t.* FROM t_powerbi_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type IN ('performance', 'dashboard') THEN
-    OPEN cur FOR SELECT t.* FROM t_testcase_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+    OPEN cur FOR SELECT t.resultdata, t.prompt_rs_data, t.metrics_data, t.meta_data, t.benchmark_data, t.prompt_bm_data, t.disposition, c.parameters AS page_parameter, c.description FROM t_testcase_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'datacompare' THEN
-    OPEN cur FOR SELECT t.* FROM t_dc_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
-  -- A data-compare test case's saved step data (v_type 'benchmark') is read from its test case row; its fetched data is kept as text and given as bytes.
-  ELSIF v_type = 'benchmark' AND v_testplan_type = 'datacompare' THEN
-    OPEN cur FOR SELECT t.source_columns, t.source_columns_main, t.source_ddl, t.source_parameters, t.source_query_builder, t.source_markups_data, t.source_filters_data, t.source_params_data, t.source_cordinates, t.source_datamodelxml, t.target_columns, t.target_columns_main, t.target_ddl, t.target_parameters, t.target_query, t.target_datatypes, t.target_query_builder, t.target_markups_data, t.target_filters_data, t.target_params_data, t.target_cordinates, t.mapping, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.message, t.description, convert_to(t.source_data, 'UTF8') AS source_data, convert_to(t.target_data, 'UTF8') AS target_data FROM t_dc_testcase t WHERE t.testplan_id = v_tp_id AND t.tc_id = tc;
+    OPEN cur FOR SELECT t.message, t.source_data, t.target_data, t.disposition, c.source_parameters, c.target_parameters, c.target_query, c.source_cordinates, c.target_cordinates, c.only_in_src_query, c.only_in_target_query, c.data_diff_query, c.matched_data_query, c.duplicate_source_query, c.duplicate_target_query, c.description FROM t_dc_tc_run t LEFT JOIN t_dc_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'security' THEN
-    OPEN cur FOR SELECT t.* FROM t_security_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+    OPEN cur FOR SELECT t.*, c.description FROM t_security_tc_run t LEFT JOIN t_security_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'physicalquery' THEN
-    OPEN cur FOR SELECT t.*, t.reportxml_bm AS reportxml_bm_data, t.phyquery_bm AS phyquery_bm_data, t.logquery_bm AS logquery_bm_data, t.reportxml_rs AS reportxml_rs_data, t.phyquery_rs AS phyquery_rs_data, t.logquery_rs AS logquery_rs_data FROM t_phyquery_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+    OPEN cur FOR SELECT t.reportxml_bm AS reportxml_bm_data, t.phyquery_bm AS phyquery_bm_data, t.logquery_bm AS logquery_bm_data, t.reportxml_rs AS reportxml_rs_data, t.phyquery_rs AS phyquery_rs_data, t.logquery_rs AS logquery_rs_data, t.disposition, c.description FROM t_phyquery_tc_run t LEFT JOIN t_phyquery_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'subjectarea' THEN
     -- The subject area run history gives the case run's own id.
     OPEN cur FOR SELECT t.* FROM t_subjectarea_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_run_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'upgrade' THEN
-    OPEN cur FOR SELECT t.run_settings, t.parameters AS parameter, t.pre_data AS pre_result_data, t.post_data AS post_result_data, t.differences_data, t.runstatus, t.differences, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.disposition, t.pre_params_data FROM t_upgrade_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+    OPEN cur FOR SELECT t.run_settings, t.parameters AS parameter, t.pre_data AS pre_result_data, t.post_data AS post_result_data, t.differences_data, t.runstatus, t.differences, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.disposition, t.pre_params_data, c.description FROM t_upgrade_tc_run t LEFT JOIN t_upgrade_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSE
-    OPEN cur FOR SELECT t.alm_run_info AS alm_run_info, t.audit_data AS audit_data, t.audit_differences AS audit_differences, t.audit_diff_data AS audit_diff_data, t.audit_runstatus AS audit_runstatus, t.benchmarkfilters_data AS benchmarkfilters_data, t.benchmark_data AS benchmark_data, t.benchmark_page_list_data AS benchmark_page_list_data, t.benchmark_visual_list_data AS benchmark_visual_list_data, t.clientstate_xml AS clientstate_xml, t.data_diff_query AS data_diff_query, t.description AS description, t.differences AS differences, t.differences_data AS differences_data, t.disposition AS disposition, t.duplicate_source_query AS duplicate_source_query, t.duplicate_target_query AS duplicate_target_query, t.filters_data AS filters_data, t.logical_query AS logical_query, t.logqry_benchmark_data AS logqry_benchmark_data, t.logquery_bm_data AS logquery_bm_data, t.logquery_rs_data AS logquery_rs_data, t.mapping AS mapping, t.markups_data AS markups_data, t.matched_data_query AS matched_data_query, t.message AS message, t.meta_data AS meta_data, t.metrics_data AS metrics_data, t.only_in_src_query AS only_in_src_query, t.only_in_target_query AS only_in_target_query, t.page_list_data AS page_list_data, t.page_list_json AS page_list_json, t.page_parameter AS page_parameter, t.parameter AS parameter, t.params_data AS params_data, t.permissions_data AS permissions_data, t.perm_differences AS perm_differences, t.perm_diff_data AS perm_diff_data, t.perm_runstatus AS perm_runstatus, t.phyqry_benchmark_data AS phyqry_benchmark_data, t.phyquery_bm_data AS phyquery_bm_data, t.phyquery_rs_data AS phyquery_rs_data, t.physical_query AS physical_query, t.post_audit_data AS post_audit_data, t.post_params_data AS post_params_data, t.post_perm_data AS post_perm_data, t.post_result_data AS post_result_data, t.pre_audit_data AS pre_audit_data, t.pre_params_data AS pre_params_data, t.pre_perm_data AS pre_perm_data, t.pre_result_data AS pre_result_data, t.prompt_bm_data AS prompt_bm_data, t.prompt_rs_data AS prompt_rs_data, t.properties AS properties, t.reportxml_bm_data AS reportxml_bm_data, t.reportxml_rs_data AS reportxml_rs_data, t.report_parameter AS report_parameter, t.repxml_benchmark_data AS repxml_benchmark_data, t.resultdata AS resultdata, t.result_data AS result_data, t.runstatus AS runstatus, t.run_settings AS run_settings, t.sa_test_details AS sa_test_details, t.selected_folders AS selected_folders, t.selectors_data AS selectors_data, t.source_columns AS source_columns, t.source_columns_main AS source_columns_main, t.source_cordinates AS source_cordinates, t.source_data AS source_data, t.source_datamodelxml AS source_datamodelxml, t.source_ddl AS source_ddl, t.source_filters_data AS source_filters_data, t.source_markups_data AS source_markups_data, t.source_parameters AS source_parameters, t.source_params_data AS source_params_data, t.source_query_builder AS source_query_builder, t.target_columns AS target_columns, t.target_columns_main AS target_columns_main, t.target_cordinates AS target_cordinates, t.target_data AS target_data, t.target_datatypes AS target_datatypes, t.target_ddl AS target_ddl, t.target_filters_data AS target_filters_data, t.target_markups_data AS target_markups_data, t.target_parameters AS target_parameters, t.target_params_data AS target_params_data, t.target_query AS target_query, t.target_query_builder AS target_query_builder, t.tp_id AS tp_id, t.visual_list_data AS visual_list_data, t.visual_list_json AS visual_list_json FROM t_bytea_data t WHERE (v_testplan_type IS NULL OR t.testplan_type = v_testplan_type) AND (v_type IS NULL OR t.type = v_type) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id) AND (v_tc_id IS NULL OR t.tc_id = (v_tc_id #>> '{}')::integer) AND (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
+    OPEN cur FOR SELECT NULL::bytea AS data WHERE false;
   END IF;
   RETURN cur;
 END;
@@ -622,7 +637,9 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.column_name AS column_name, t.description AS description, t.is_user_created AS is_user_created, t.rule_id AS rule_id, t.rule_name AS rule_name, t.rule_query AS rule_query, t.total_query AS total_query, t.view_displayname AS view_displayname, t.view_name AS view_name, t.view_runname AS view_runname FROM t_catalog_rules t WHERE (v_view_id IS NULL OR t.view_id = v_view_id);
+  -- A view's rules with the names of their column and view.
+  OPEN cur FOR SELECT c.column_name AS column_name, t.description AS description, CASE WHEN t.is_user_created = 1 THEN 'True' ELSE 'False' END AS is_user_created, t.rule_id AS rule_id, t.rule_name AS rule_name, t.rule_query_text AS rule_query, t.total_query AS total_query, v.display_name AS view_displayname, v.view_name AS view_name, v.run_view_name AS view_runname
+    FROM t_catalog_rules t LEFT JOIN t_catalog_view_column c ON c.view_id = t.view_id AND c.column_id = t.column_id LEFT JOIN t_catalog_view v ON v.view_id = t.view_id WHERE (v_view_id IS NULL OR t.view_id = v_view_id) ORDER BY t.rule_id;
   RETURN cur;
 END;
 $$;
@@ -634,7 +651,9 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bad_records_count AS bad_records_count, t.column_name AS column_name, t.good_records_count AS good_records_count, t.query AS query, t.results_data AS results_data, t.rule_desc AS rule_desc, t.rule_id AS rule_id, t.rule_name AS rule_name, t.run_status AS run_status, t.total_records_count AS total_records_count, t.view_id AS view_id FROM t_catalog_rule_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
+  -- The catalog run saves its rule results through INSERT_POWERBIVISUAL_RULES_RUN; a rule's
+  -- column and result rows are not saved with them.
+  OPEN cur FOR SELECT t.bad_records_count AS bad_records_count, NULL::text AS column_name, t.good_records_count AS good_records_count, t.query AS query, NULL::text AS results_data, t.description AS rule_desc, t.rule_id AS rule_id, t.rule_name AS rule_name, t.run_status AS run_status, t.total_records_count AS total_records_count, t.view_id AS view_id FROM t_powerbivisual_rules_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
   RETURN cur;
 END;
 $$;
@@ -646,7 +665,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.data_differences AS data_differences, t.only_in_benchmark AS only_in_benchmark, t.only_in_run AS only_in_run FROM t_catalog_selected_column t WHERE (v_testplan_id IS NULL OR t.testplan_id = v_testplan_id) AND (v_t_catalog_view_id IS NULL OR t.t_catalog_view_id = v_t_catalog_view_id);
+  OPEN cur FOR SELECT t.col_id AS col_id, t.is_selected AS is_selected, t.data_differences AS data_differences, t.only_in_benchmark AS only_in_benchmark, t.only_in_run AS only_in_run FROM t_catalog_selected_column t WHERE (v_testplan_id IS NULL OR t.testplan_id = v_testplan_id) AND (v_t_catalog_view_id IS NULL OR t.t_catalog_view_id = v_t_catalog_view_id);
   RETURN cur;
 END;
 $$;
@@ -682,7 +701,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.* FROM t_catalog_view_column t WHERE (v_view_id IS NULL OR t.view_id = v_view_id);
+  OPEN cur FOR SELECT t.column_id AS column_id, t.column_name AS column_name, t.is_join AS is_join FROM t_catalog_view_column t WHERE (v_view_id IS NULL OR t.view_id = v_view_id);
   RETURN cur;
 END;
 $$;
@@ -718,7 +737,9 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, t.description AS description, t.disposition AS disposition, t.end_time AS end_time, t.page_name AS page_name, t.start_time AS start_time, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_dashboards_tp_all_run t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- Every dashboard run of the plan, with the dashboard's name and description.
+  OPEN cur FOR SELECT t.tc_run_id AS tc_run_id, t.tc_id AS tc_id, t.tp_run_id AS tp_run_id, t.start_time AS start_time, t.end_time AS end_time, t.bm_start_time AS benchmark_starttime, t.bm_end_time AS benchmark_endtime, t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, c.page_name AS page_name, c.description AS description, t.disposition AS disposition
+    FROM t_testcase_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id ORDER BY t.tp_run_id, t.tc_run_id;
   RETURN cur;
 END;
 $$;
@@ -730,7 +751,11 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.prompt_run_status AS prompt_run_status, t.run_status AS run_status, t.status_count AS status_count, t.tp_runtime AS tp_runtime, t.tp_run_id AS tp_run_id FROM t_dashboard_charts_data t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- One point per run of the plan and status of its dashboards (with their prompts' status): how
+  -- many dashboards ended so.
+  OPEN cur FOR SELECT r.tp_run_id AS tp_run_id, r.tp_runtime AS tp_runtime, c.runstatus AS run_status, COALESCE(c.prompt_rs_status, 0) AS prompt_run_status, count(*) AS status_count
+    FROM t_testplan_run r JOIN t_testcase_run c ON c.tp_run_id = r.tp_run_id WHERE r.tp_id = v_tp_id
+    GROUP BY r.tp_run_id, r.tp_runtime, c.runstatus, COALESCE(c.prompt_rs_status, 0) ORDER BY r.tp_run_id;
   RETURN cur;
 END;
 $$;
@@ -754,7 +779,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.additional_parameters AS additional_parameters, t.biconn_id AS biconn_id, t.database AS database, t.db_type AS db_type, t.driver AS driver, t.driver_path AS driver_path, t.driver_type AS driver_type, t.dsn AS dsn, t.etl_containerid AS etl_containerid, t.etl_jdbcurl AS etl_jdbcurl, t.etl_password AS etl_password, t.etl_serverurl AS etl_serverurl, t.etl_userid AS etl_userid, t.etl_username AS etl_username, t.host AS host, t.id AS id, t.is_etl AS is_etl, t.is_usagetracking AS is_usagetracking, t.is_workschema AS is_workschema, t.name AS name, t.owner_name AS owner_name, t.password AS password, t.password_vaultid AS password_vaultid, t.path AS path, t.port AS port, t.service_name AS service_name, t.sid AS sid, t.sqlserver_auth_type AS sqlserver_auth_type, t.ssl_mode AS ssl_mode, t.usepassword_vault AS usepassword_vault, t.username AS username, t.vault_password AS vault_password FROM t_db_connection t WHERE true;
+  OPEN cur FOR SELECT t.additional_parameters AS additional_parameters, t.biconn_id AS biconn_id, t.database AS database, t.db_type AS db_type, t.driver AS driver, t.driver_path AS driver_path, t.driver_type AS driver_type, t.dsn AS dsn, t.etl_containerid AS etl_containerid, t.etl_jdbcurl AS etl_jdbcurl, t.etl_password AS etl_password, t.etl_serverurl AS etl_serverurl, t.etl_userid AS etl_userid, t.etl_username AS etl_username, t.host AS host, t.id AS id, t.is_etl AS is_etl, t.isusagetracking AS is_usagetracking, t.is_workschema AS is_workschema, t.name AS name, t.owner_name AS owner_name, t.password AS password, t.password_vaultid AS password_vaultid, t.path AS path, t.port AS port, t.service_name AS service_name, t.sid AS sid, t.sqlserver_auth_type AS sqlserver_auth_type, t.ssl_mode AS ssl_mode, t.usepassword_vault AS usepassword_vault, t.user_name AS username, t.vault_password AS vault_password FROM t_db_connection t WHERE true;
   RETURN cur;
 END;
 $$;
@@ -766,7 +791,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.biconn_id_one AS biconn_id_one, t.biconn_id_one_user AS biconn_id_one_user, t.biconn_id_two AS biconn_id_two, t.biconn_id_two_user AS biconn_id_two_user, t.created_date AS created_date, t.data_resultset AS data_resultset, t.dbconn_id_one AS dbconn_id_one, t.dbconn_id_two AS dbconn_id_two, t.format AS format, t.model_type AS model_type, t.modified_date AS modified_date, t.owner_created AS owner_created, t.owner_updated AS owner_updated, t.refresh_source_reportdata AS refresh_source_reportdata, t.refresh_target_reportdata AS refresh_target_reportdata, t.sourcebookmarkdata AS sourcebookmarkdata, t.sourcebookmark_displayname AS sourcebookmark_displayname, t.source_dataset_id AS source_dataset_id, t.source_end_time AS source_end_time, t.source_name AS source_name, t.source_pagenames AS source_pagenames, t.source_path AS source_path, t.source_project_id AS source_project_id, t.source_rls_model_id AS source_rls_model_id, t.source_rls_user_roles AS source_rls_user_roles, t.source_sap_report_cuid AS source_sap_report_cuid, t.source_site_id AS source_site_id, t.source_start_time AS source_start_time, t.source_table_name AS source_table_name, t.source_tab_user_id AS source_tab_user_id, t.source_tb_content_url AS source_tb_content_url, t.source_view_id AS source_view_id, t.source_workbook_id AS source_workbook_id, t.targetbookmarkdata AS targetbookmarkdata, t.targetbookmark_displayname AS targetbookmark_displayname, t.target_dataset_id AS target_dataset_id, t.target_end_time AS target_end_time, t.target_name AS target_name, t.target_pagenames AS target_pagenames, t.target_path AS target_path, t.target_project_id AS target_project_id, t.target_rls_model_id AS target_rls_model_id, t.target_rls_user_roles AS target_rls_user_roles, t.target_sap_report_cuid AS target_sap_report_cuid, t.target_site_id AS target_site_id, t.target_start_time AS target_start_time, t.target_table_name AS target_table_name, t.target_tab_user_id AS target_tab_user_id, t.target_tb_content_url AS target_tb_content_url, t.target_view_id AS target_view_id, t.target_workbook_id AS target_workbook_id, t.tc_compare_type AS tc_compare_type, t.tc_id AS tc_id, t.tc_type AS tc_type, t.testplan_id AS testplan_id FROM t_dc_testcase t WHERE (v_tp_id IS NULL OR t.testplan_id = v_tp_id);
+  OPEN cur FOR SELECT t.biconn_id_one AS biconn_id_one, t.biconn_id_one_user AS biconn_id_one_user, t.biconn_id_two AS biconn_id_two, t.biconn_id_two_user AS biconn_id_two_user, t.created_date AS created_date, t.data_resultset AS data_resultset, t.dbconn_id_one AS dbconn_id_one, t.dbconn_id_two AS dbconn_id_two, t.format AS format, t.model_type AS model_type, t.modified_date AS modified_date, t.owner_created AS owner_created, t.owner_updated AS owner_updated, t.refresh_source_reportdata AS refresh_source_reportdata, t.refresh_target_reportdata AS refresh_target_reportdata, t.sourcebookmarkdata AS sourcebookmarkdata, t.sourcebookmarkdisplayname AS sourcebookmark_displayname, t.source_dataset_id AS source_dataset_id, t.source_end_time AS source_end_time, t.source_name AS source_name, t.source_pagenames AS source_pagenames, t.source_path AS source_path, t.source_project_id AS source_project_id, t.source_rls_model_id AS source_rls_model_id, t.source_rls_user_roles AS source_rls_user_roles, t.source_sap_report_cuid AS source_sap_report_cuid, t.source_site_id AS source_site_id, t.source_start_time AS source_start_time, t.source_table_name AS source_table_name, t.source_tab_user_id AS source_tab_user_id, t.source_tb_content_url AS source_tb_content_url, t.source_view_id AS source_view_id, t.source_workbook_id AS source_workbook_id, t.targetbookmarkdata AS targetbookmarkdata, t.targetbookmarkdisplayname AS targetbookmark_displayname, t.target_dataset_id AS target_dataset_id, t.target_end_time AS target_end_time, t.target_name AS target_name, t.target_pagenames AS target_pagenames, t.target_path AS target_path, t.target_project_id AS target_project_id, t.target_rls_model_id AS target_rls_model_id, t.target_rls_user_roles AS target_rls_user_roles, t.target_sap_report_cuid AS target_sap_report_cuid, t.target_site_id AS target_site_id, t.target_start_time AS target_start_time, t.target_table_name AS target_table_name, t.target_tab_user_id AS target_tab_user_id, t.target_tb_content_url AS target_tb_content_url, t.target_view_id AS target_view_id, t.target_workbook_id AS target_workbook_id, t.tc_compare_type AS tc_compare_type, t.tc_id AS tc_id, t.tc_type AS tc_type, t.testplan_id AS testplan_id FROM t_dc_testcase t WHERE (v_tp_id IS NULL OR t.testplan_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -827,7 +852,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.end_time AS end_time, t.message AS message, t.start_time AS start_time, t.status AS status, t.tc_run_id AS tc_run_id, t.testcase_json AS testcase_json, t.tp_run_id AS tp_run_id FROM t_ft_testcase_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.end_time AS end_time, t.message AS message, t.start_time AS start_time, t.runstatus AS status, t.tc_run_id AS tc_run_id, t.tcjson AS testcase_json, t.tp_run_id AS tp_run_id FROM t_ft_testcase_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -839,7 +864,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.description AS description, t.diagram_xml AS diagram_xml, t.tc_id AS tc_id, t.testcase_json AS testcase_json FROM t_functional_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.conn_id AS bi_conn_id, t.conn_user AS bi_user_name, t.description AS description, t.diagramxml AS diagram_xml, t.tc_id AS tc_id, t.tcjson AS testcase_json FROM t_functional_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id) ORDER BY t.tc_id;
   RETURN cur;
 END;
 $$;
@@ -887,7 +912,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.model AS model, t.model_id AS model_id, t.model_name AS model_name, t.model_tables AS model_tables, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_metadata_model t WHERE (v_id IS NULL OR t.id = v_id);
+  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.xml AS model, t.id AS model_id, t.name AS model_name, t.tables AS model_tables, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_metadata_model t WHERE (v_id IS NULL OR t.id = v_id);
   RETURN cur;
 END;
 $$;
@@ -923,7 +948,8 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.pbi_tcid AS pbi_tcid FROM t_pbipage_testcaseid t WHERE true;
+  -- The next id for a report's page or visual.
+  OPEN cur FOR SELECT nextval('t_pbipage_testcaseid_seq')::integer AS pbi_tcid;
   RETURN cur;
 END;
 $$;
@@ -971,7 +997,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bm_end_time AS bm_end_time, t.bm_start_time AS bm_start_time, t.dashboard AS dashboard, t.end_time AS end_time, t.logquery_cmp_status AS logquery_cmp_status, t.logquery_diff_data AS logquery_diff_data, t.message AS message, t.parameters AS parameters, t.phyquery_cmp_status AS phyquery_cmp_status, t.phyquery_diff_data AS phyquery_diff_data, t.reportxml_cmp_status AS reportxml_cmp_status, t.reportxml_diff_data AS reportxml_diff_data, t.report_name AS report_name, t.report_path AS report_path, t.start_time AS start_time, t.subject_area AS subject_area, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id FROM t_phyquery_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bm_end_time AS bm_end_time, t.bm_start_time AS bm_start_time, t.dashboard AS dashboard, t.end_time AS end_time, t.logquery_cmp_status AS logquery_cmp_status, t.logquery_diff AS logquery_diff_data, t.message AS message, t.parameters AS parameters, t.phyquery_cmp_status AS phyquery_cmp_status, t.phyquery_diff AS phyquery_diff_data, t.reportxml_cmp_status AS reportxml_cmp_status, t.reportxml_diff AS reportxml_diff_data, t.report_name AS report_name, t.report_path AS report_path, t.start_time AS start_time, t.subject_area AS subject_area, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id FROM t_phyquery_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -983,7 +1009,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.dashboard AS dashboard, t.end_time AS end_time, t.logqry_benchmark_status AS logqry_benchmark_status, t.message AS message, t.parameters AS parameters, t.phyqry_benchmark_status AS phyqry_benchmark_status, t.report_name AS report_name, t.report_path AS report_path, t.repxml_benchmark_status AS repxml_benchmark_status, t.start_time AS start_time, t.subject_area AS subject_area, t.tc_id AS tc_id FROM t_phyquery_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.conn_id AS bi_conn_id, t.user_name AS bi_user_name, t.dashboard AS dashboard, t.end_time AS end_time, t.logqry_benchmark_status AS logqry_benchmark_status, t.message AS message, t.parameters AS parameters, t.phyqry_benchmark_status AS phyqry_benchmark_status, t.report_name AS report_name, t.report_path AS report_path, t.repxml_benchmark_status AS repxml_benchmark_status, t.start_time AS start_time, t.subject_area AS subject_area, t.tc_id AS tc_id FROM t_phyquery_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1024,14 +1050,17 @@ BEGIN
 END;
 $$;
 -- DDL for Function GET_POWERBI_DATA_ITEMS
-CREATE OR REPLACE FUNCTION get_powerbi_data_items(v_tc_id integer, v_parent_id integer, v_id text)
+DROP FUNCTION IF EXISTS get_powerbi_data_items(integer, integer, text);
+CREATE OR REPLACE FUNCTION get_powerbi_data_items(v_tc_id integer, v_parent_id text, v_id text)
 RETURNS refcursor
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.data AS data, t.filters AS filters, t.filters_table_list AS filters_table_list FROM t_powerbi_data t WHERE (v_tc_id IS NULL OR t.tc_id = v_tc_id) AND (v_parent_id IS NULL OR t.parent_id = v_parent_id::text) AND (v_id IS NULL OR t.id = v_id);
+  -- A report's data row and those of its pages and visuals are all stored under its id; the load
+  -- picks each node's row by its ID.
+  OPEN cur FOR SELECT t.id AS id, t.data AS data, t.filters AS filters, t.filters_table_list AS filters_table_list FROM t_powerbi_data t WHERE t.tc_id = v_tc_id;
   RETURN cur;
 END;
 $$;
@@ -1067,7 +1096,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bi_user_name AS bi_user_name, t.description AS description, t.group_id AS group_id, t.model_type AS model_type, t.name AS name, t.tc_id AS tc_id, t.testcase_json AS testcase_json FROM t_powerbi_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.conn_id AS bi_conn_id, t.conn_user AS bi_user_name, t.description AS description, t.group_id AS group_id, t.modeltype AS model_type, t.name AS name, t.tc_id AS tc_id, t.parent_id AS parent_id, t.tcjson AS testcase_json FROM t_powerbi_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id) ORDER BY t.tc_id;
   RETURN cur;
 END;
 $$;
@@ -1079,7 +1108,13 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.end_time AS end_time, t.final_run_status AS final_run_status, t.model_type AS model_type, t.name AS name, t.parent_run_id AS parent_run_id, t.run_status AS run_status, t.start_time AS start_time, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.testcase_run_json AS testcase_run_json, t.tp_run_id AS tp_run_id FROM t_powerbi_testcase_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- A run's report results are in t_powerbi_tc_run, its test case runs (as JSON) in
+  -- t_powerbi_testcase_run; the reports come first, as the test case runs hang under them.
+  OPEN cur FOR SELECT * FROM (
+    SELECT t.end_time, t.final_run_status, t.model_type, t.name, t.parent_runid::text AS parent_run_id, t.run_status, t.start_time, t.tc_id, t.tc_run_id, NULL::text AS testcase_run_json, t.tp_run_id FROM t_powerbi_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id)
+    UNION ALL
+    SELECT t.end_time, t.final_run_status, t.modeltype, t.name, t.parent_run_id, t.run_status, t.start_time, t.tc_id, t.tc_run_id, t.tcjson, t.tp_run_id FROM t_powerbi_testcase_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id)
+  ) r ORDER BY r.testcase_run_json IS NOT NULL, r.tc_run_id;
   RETURN cur;
 END;
 $$;
@@ -1151,7 +1186,15 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, t.format AS format, t.ignore_data_diff AS ignore_data_diff, t.logquery_runstatus AS logquery_runstatus, t.model_type AS model_type, t.reportxml_runstatus AS reportxml_runstatus, t.run_status AS run_status, t.status_count AS status_count, t.tp_runtime AS tp_runtime, t.tp_run_id AS tp_run_id FROM t_reports_charts_data t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- One point per run of the plan and status of its reports: how many reports ended so. A report
+  -- plan's results are in t_report_tc_run, a Power BI plan's in t_powerbi_tc_run.
+  OPEN cur FOR SELECT r.tp_run_id AS tp_run_id, r.tp_runtime AS tp_runtime, r.bi_conn_id AS bi_conn_id, r.bi_user AS bi_user, c.run_status AS run_status, c.reportxml_runstatus AS reportxml_runstatus, c.logquery_runstatus AS logquery_runstatus, c.format AS format, c.ignore_data_diff AS ignore_data_diff, c.model_type AS model_type, count(*) AS status_count
+    FROM t_testplan_run r JOIN (
+      SELECT t.tp_run_id, t.run_status, COALESCE(t.reportxml_run_status, 0) AS reportxml_runstatus, COALESCE(t.logquery_run_status, 0) AS logquery_runstatus, t.format, t.ignore_data_diff, NULL::text AS model_type FROM t_report_tc_run t
+      UNION ALL
+      SELECT t.tp_run_id, t.run_status, 0, 0, NULL::text, t.ignore_data_diff, t.model_type FROM t_powerbi_tc_run t
+    ) c ON c.tp_run_id = r.tp_run_id WHERE r.tp_id = v_tp_id
+    GROUP BY r.tp_run_id, r.tp_runtime, r.bi_conn_id, r.bi_user, c.run_status, c.reportxml_runstatus, c.logquery_runstatus, c.format, c.ignore_data_diff, c.model_type ORDER BY r.tp_run_id;
   RETURN cur;
 END;
 $$;
@@ -1295,7 +1338,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.audit_status AS audit_status, t.benchmark_type AS benchmark_type, t.conn_id AS bi_conn_id, t.user_name AS bi_user_name, t.end_time AS end_time, t.final_status AS final_status, t.format AS format, t.access AS page_access, t.model_type AS page_model_type, t.page_name AS page_name, t.page_path AS page_path, t.permissions_status AS permissions_status, t.project_id AS project_id, t.prompt_bm_status AS prompt_bm_status, t.report_defn AS report_defn, t.run_type AS run_type, t.sap_report_cuid AS sap_report_cuid, t.site_id AS site_id, t.sla_time AS sla_time, t.start_time AS start_time, t.tab_content_url AS tab_content_url, t.tab_user_id AS tab_user_id, t.tc_id AS tc_id, t.tp_mes AS testplan_message, t.view_id AS view_id, t.workbook_defn AS workbook_defn, t.workbook_id AS workbook_id FROM t_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.audit_status AS audit_status, t.benchmark_type AS benchmark_type, t.conn_id AS bi_conn_id, t.user_name AS bi_user_name, t.description AS description, t.end_time AS end_time, t.final_status AS final_status, t.format AS format, t.access AS page_access, t.model_type AS page_model_type, t.page_name AS page_name, t.page_path AS page_path, t.permissions_status AS permissions_status, t.project_id AS project_id, t.prompt_bm_status AS prompt_bm_status, t.report_defn AS report_defn, t.run_type AS run_type, t.sap_report_cuid AS sap_report_cuid, t.site_id AS site_id, t.sla_time AS sla_time, t.start_time AS start_time, t.tab_content_url AS tab_content_url, t.tab_user_id AS tab_user_id, t.tc_id AS tc_id, t.tp_mes AS testplan_message, t.view_id AS view_id, t.workbook_defn AS workbook_defn, t.workbook_id AS workbook_id FROM t_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1460,7 +1503,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.biconn_id_one AS biconn_id_one, t.biconn_id_one_user AS biconn_id_one_user, t.biconn_id_two AS biconn_id_two, t.biconn_id_two_user AS biconn_id_two_user, t.compare_end_time AS compare_end_time, t.compare_start_time AS compare_start_time, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_status AS data_diff_status, t.data_resultset AS data_resultset, t.dbconn_id_one AS dbconn_id_one, t.dbconn_id_two AS dbconn_id_two, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_status AS duplicate_target_status, t.etl_testcase_run_details AS etl_testcase_run_details, t.format AS format, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_status AS matched_data_status, t.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_status AS only_in_src_status, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.run_end_time AS run_end_time, t.run_start_time AS run_start_time, t.run_status AS run_status, t.source_name AS source_name, t.source_path AS source_path, t.source_table_name AS source_table_name, t.src_ext_end_time AS src_ext_end_time, t.src_ext_start_time AS src_ext_start_time, t.src_load_end_time AS src_load_end_time, t.src_load_start_time AS src_load_start_time, t.target_name AS target_name, t.target_path AS target_path, t.target_table_name AS target_table_name, t.tc_compare_type AS tc_compare_type, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tc_type AS tc_type, t.tgt_ext_end_time AS tgt_ext_end_time, t.tgt_ext_start_time AS tgt_ext_start_time, t.tgt_load_end_time AS tgt_load_end_time, t.tgt_load_start_time AS tgt_load_start_time, t.tp_run_id AS tp_run_id FROM t_dc_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.biconn_id_one AS biconn_id_one, t.biconn_id_one_user AS biconn_id_one_user, t.biconn_id_two AS biconn_id_two, t.biconn_id_two_user AS biconn_id_two_user, t.compare_end_time AS compare_end_time, t.compare_start_time AS compare_start_time, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_status AS data_diff_status, c.data_resultset AS data_resultset, t.dbconn_id_one AS dbconn_id_one, t.dbconn_id_two AS dbconn_id_two, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_status AS duplicate_target_status, t.etl_testcase_run_details AS etl_testcase_run_details, t.format AS format, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_status AS matched_data_status, c.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_status AS only_in_src_status, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.run_end_time AS run_end_time, t.run_start_time AS run_start_time, t.run_status AS run_status, c.source_name AS source_name, c.source_path AS source_path, c.source_table_name AS source_table_name, t.src_ext_end_time AS src_ext_end_time, t.src_ext_start_time AS src_ext_start_time, t.src_load_end_time AS src_load_end_time, t.src_load_start_time AS src_load_start_time, c.target_name AS target_name, c.target_path AS target_path, c.target_table_name AS target_table_name, c.tc_compare_type AS tc_compare_type, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, c.tc_type AS tc_type, t.tgt_ext_end_time AS tgt_ext_end_time, t.tgt_ext_start_time AS tgt_ext_start_time, t.tgt_load_end_time AS tgt_load_end_time, t.tgt_load_start_time AS tgt_load_start_time, t.tp_run_id AS tp_run_id FROM t_dc_tc_run t LEFT JOIN t_dc_testcase c ON c.tc_id = t.tc_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1472,7 +1515,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.biconn_id_one AS biconn_id_one, t.biconn_id_one_user AS biconn_id_one_user, t.biconn_id_two AS biconn_id_two, t.biconn_id_two_user AS biconn_id_two_user, t.compare_end_time AS compare_end_time, t.compare_start_time AS compare_start_time, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_query AS data_diff_query, t.data_diff_status AS data_diff_status, t.dbconn_id_one AS dbconn_id_one, t.dbconn_id_two AS dbconn_id_two, t.description AS description, t.disposition AS disposition, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_query AS duplicate_source_query, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_query AS duplicate_target_query, t.duplicate_target_status AS duplicate_target_status, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_query AS matched_data_query, t.matched_data_status AS matched_data_status, t.message AS message, t.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_query AS only_in_src_query, t.only_in_src_status AS only_in_src_status, t.only_in_target_query AS only_in_target_query, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.run_end_time AS run_end_time, t.run_start_time AS run_start_time, t.run_status AS run_status, t.source_data AS source_data, t.source_name AS source_name, t.source_parameters AS source_parameters, t.source_path AS source_path, t.source_table_name AS source_table_name, t.src_ext_end_time AS src_ext_end_time, t.src_ext_start_time AS src_ext_start_time, t.src_load_end_time AS src_load_end_time, t.src_load_start_time AS src_load_start_time, t.target_data AS target_data, t.target_name AS target_name, t.target_parameters AS target_parameters, t.target_path AS target_path, t.target_query AS target_query, t.target_table_name AS target_table_name, t.tc_compare_type AS tc_compare_type, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tc_type AS tc_type, t.tgt_ext_end_time AS tgt_ext_end_time, t.tgt_ext_start_time AS tgt_ext_start_time, t.tgt_load_end_time AS tgt_load_end_time, t.tgt_load_start_time AS tgt_load_start_time, t.tp_run_id AS tp_run_id FROM t_dc_tc_run t WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.biconn_id_one AS biconn_id_one, t.biconn_id_one_user AS biconn_id_one_user, t.biconn_id_two AS biconn_id_two, t.biconn_id_two_user AS biconn_id_two_user, t.compare_end_time AS compare_end_time, t.compare_start_time AS compare_start_time, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, c.data_diff_query AS data_diff_query, t.data_diff_status AS data_diff_status, t.dbconn_id_one AS dbconn_id_one, t.dbconn_id_two AS dbconn_id_two, c.description AS description, t.disposition AS disposition, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, c.duplicate_source_query AS duplicate_source_query, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, c.duplicate_target_query AS duplicate_target_query, t.duplicate_target_status AS duplicate_target_status, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, c.matched_data_query AS matched_data_query, t.matched_data_status AS matched_data_status, t.message AS message, c.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, c.only_in_src_query AS only_in_src_query, t.only_in_src_status AS only_in_src_status, c.only_in_target_query AS only_in_target_query, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.run_end_time AS run_end_time, t.run_start_time AS run_start_time, t.run_status AS run_status, t.source_data AS source_data, c.source_name AS source_name, c.source_parameters AS source_parameters, c.source_path AS source_path, c.source_table_name AS source_table_name, t.src_ext_end_time AS src_ext_end_time, t.src_ext_start_time AS src_ext_start_time, t.src_load_end_time AS src_load_end_time, t.src_load_start_time AS src_load_start_time, t.target_data AS target_data, c.target_name AS target_name, c.target_parameters AS target_parameters, c.target_path AS target_path, c.target_query AS target_query, c.target_table_name AS target_table_name, c.tc_compare_type AS tc_compare_type, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, c.tc_type AS tc_type, t.tgt_ext_end_time AS tgt_ext_end_time, t.tgt_ext_start_time AS tgt_ext_start_time, t.tgt_load_end_time AS tgt_load_end_time, t.tgt_load_start_time AS tgt_load_start_time, t.tp_run_id AS tp_run_id FROM t_dc_tc_run t LEFT JOIN t_dc_testcase c ON c.tc_id = t.tc_id WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1484,7 +1527,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.benchmark_data AS benchmark_data, t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_query AS data_diff_query, t.data_diff_status AS data_diff_status, t.differences AS differences, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_query AS duplicate_source_query, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_query AS duplicate_target_query, t.duplicate_target_status AS duplicate_target_status, t.end_time AS end_time, t.filters_data AS filters_data, t.ignore_data_diff AS ignore_data_diff, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_query AS matched_data_query, t.matched_data_status AS matched_data_status, t.message AS message, t.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_query AS only_in_src_query, t.only_in_src_status AS only_in_src_status, t.only_in_target_query AS only_in_target_query, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.result_data AS result_data, t.run_status AS run_status, t.source_table_name AS source_table_name, t.start_time AS start_time, t.target_table_name AS target_table_name, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_powerbi_testcase_run t WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.benchmark_data AS benchmark_data, NULL::timestamp AS benchmark_endtime, NULL::timestamp AS benchmark_starttime, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_query AS data_diff_query, t.data_diff_status AS data_diff_status, t.differences AS differences, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_query AS duplicate_source_query, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_query AS duplicate_target_query, t.duplicate_target_status AS duplicate_target_status, t.end_time AS end_time, t.filters_data AS filters_data, t.ignore_data_diff AS ignore_data_diff, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_query AS matched_data_query, t.matched_data_status AS matched_data_status, t.message AS message, t.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_query AS only_in_src_query, t.only_in_src_status AS only_in_src_status, t.only_in_target_query AS only_in_target_query, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.result_data AS result_data, t.run_status AS run_status, t.source_table_name AS source_table_name, t.start_time AS start_time, t.target_table_name AS target_table_name, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_powerbi_tc_run t WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1520,7 +1563,10 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.benchmark_endtime AS benchmark_endtime, t.benchmark_starttime AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, t.bm_bi_conn_id AS bm_bi_conn_id, t.bm_bi_user AS bm_bi_user, t.end_time AS end_time, t.format AS format, t.message AS message, t.page_access AS page_access, t.page_model_type AS page_model_type, t.page_name AS page_name, t.page_parameter AS page_parameter, t.page_path AS page_path, t.pdf_files AS pdf_files, t.prompt_bm_status AS prompt_bm_status, t.prompt_differences AS prompt_differences, t.prompt_rs_status AS prompt_rs_status, t.runstatus AS runstatus, t.run_type AS run_type, t.sap_report_cuid AS sap_report_cuid, t.sla_time AS sla_time, t.start_time AS start_time, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_testcase_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- A run's page results; the page's name, path, type, access, parameters and benchmark
+  -- connection are its test case's.
+  OPEN cur FOR SELECT t.bm_end_time AS benchmark_endtime, t.bm_start_time AS benchmark_starttime, t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, COALESCE(c.conn_id, t.bi_conn_id) AS bm_bi_conn_id, COALESCE(c.user_name, t.bi_user) AS bm_bi_user, t.end_time AS end_time, t.format AS format, t.message AS message, COALESCE(c.access, 0) AS page_access, c.model_type AS page_model_type, c.page_name AS page_name, c.parameters AS page_parameter, c.page_path AS page_path, t.pdf_files AS pdf_files, c.prompt_bm_status AS prompt_bm_status, t.prompt_differences AS prompt_differences, t.prompt_rs_status AS prompt_rs_status, t.runstatus AS runstatus, t.run_type AS run_type, c.sap_report_cuid AS sap_report_cuid, t.sla_time AS sla_time, t.start_time AS start_time, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id
+    FROM t_testcase_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id) ORDER BY t.tc_run_id;
   RETURN cur;
 END;
 $$;
@@ -1532,7 +1578,10 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, t.disposition AS disposition, t.end_time AS end_time, t.format AS format, t.message AS message, t.page_model_type AS page_model_type, t.page_name AS page_name, t.page_path AS page_path, t.resultdata AS resultdata, t.runstatus AS runstatus, t.sap_report_cuid AS sap_report_cuid, t.sla_time AS sla_time, t.start_time AS start_time, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id FROM t_testcase_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- Separate log-in rows: the runs write none (a page's log-in time is kept in its own row, read
+  -- by GET_T_TESTCASE_RUN), so this answers with the columns and no rows.
+  OPEN cur FOR SELECT t.bi_conn_id AS bi_conn_id, t.bi_user AS bi_user, t.disposition AS disposition, t.end_time AS end_time, t.format AS format, t.message AS message, c.model_type AS page_model_type, c.page_name AS page_name, c.page_path AS page_path, t.resultdata AS resultdata, t.runstatus AS runstatus, c.sap_report_cuid AS sap_report_cuid, t.sla_time AS sla_time, t.start_time AS start_time, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id, t.tp_run_id AS tp_run_id
+    FROM t_testcase_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE false;
   RETURN cur;
 END;
 $$;
@@ -1580,7 +1629,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.compare_rows_count AS compare_rows_count, t.conn_one_id AS conn_one_id, t.conn_two_id AS conn_two_id, t.dashboard AS dashboard, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_query AS data_diff_query, t.data_diff_status AS data_diff_status, t.differences AS differences, t.differences_data AS differences_data, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_query AS duplicate_source_query, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_query AS duplicate_target_query, t.duplicate_target_status AS duplicate_target_status, t.format AS format, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_query AS matched_data_query, t.matched_data_status AS matched_data_status, t.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_query AS only_in_src_query, t.only_in_src_status AS only_in_src_status, t.only_in_target_query AS only_in_target_query, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.page AS page, t.parameter AS parameter, t.post_end_time AS post_end_time, t.post_error AS post_error, t.post_filters_data AS post_filters_data, t.post_markups_data AS post_markups_data, t.post_params_data AS post_params_data, t.post_result_data AS post_result_data, t.post_start_time AS post_start_time, t.post_status AS post_status, t.pre_end_time AS pre_end_time, t.pre_error AS pre_error, t.pre_filters_data AS pre_filters_data, t.pre_markups_data AS pre_markups_data, t.pre_params_data AS pre_params_data, t.pre_result_data AS pre_result_data, t.pre_start_time AS pre_start_time, t.pre_status AS pre_status, t.report_path AS report_path, t.runstatus AS runstatus, t.run_settings AS run_settings, t.source_table_name AS source_table_name, t.target_table_name AS target_table_name, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id FROM t_upgrade_tc_run t WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.compare_rows_count AS compare_rows_count, t.conn_one_id AS conn_one_id, t.conn_two_id AS conn_two_id, t.dashboard AS dashboard, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_query AS data_diff_query, t.data_diff_status AS data_diff_status, t.differences AS differences, t.differences_data AS differences_data, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_query AS duplicate_source_query, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_query AS duplicate_target_query, t.duplicate_target_status AS duplicate_target_status, t.format AS format, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_query AS matched_data_query, t.matched_data_status AS matched_data_status, c.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_query AS only_in_src_query, t.only_in_src_status AS only_in_src_status, t.only_in_target_query AS only_in_target_query, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.page AS page, t.parameters AS parameter, t.post_end_time AS post_end_time, t.post_error AS post_error, t.post_filters_data AS post_filters_data, t.post_markups_data AS post_markups_data, t.post_params_data AS post_params_data, t.post_data AS post_result_data, t.post_start_time AS post_start_time, t.post_status AS post_status, t.pre_end_time AS pre_end_time, t.pre_error AS pre_error, t.pre_filters_data AS pre_filters_data, t.pre_markups_data AS pre_markups_data, t.pre_params_data AS pre_params_data, t.pre_data AS pre_result_data, t.pre_start_time AS pre_start_time, t.pre_status AS pre_status, t.report_path AS report_path, t.runstatus AS runstatus, t.run_settings AS run_settings, t.source_table_name AS source_table_name, t.target_table_name AS target_table_name, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id FROM t_upgrade_tc_run t LEFT JOIN t_upgrade_testcase c ON c.tc_id = t.tc_id WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1604,7 +1653,10 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.run_status AS run_status, t.status_count AS status_count, t.tp_runtime AS tp_runtime, t.tp_run_id AS tp_run_id FROM t_upgrade_charts_data t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- One point per run of the plan and status of its report pairs: how many pairs ended so.
+  OPEN cur FOR SELECT r.tp_run_id AS tp_run_id, r.tp_runtime AS tp_runtime, c.runstatus AS run_status, count(*) AS status_count
+    FROM t_testplan_run r JOIN t_upgrade_tc_run c ON c.tp_run_id = r.tp_run_id WHERE r.tp_id = v_tp_id
+    GROUP BY r.tp_run_id, r.tp_runtime, c.runstatus ORDER BY r.tp_run_id;
   RETURN cur;
 END;
 $$;
@@ -1616,7 +1668,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.compare_rows_count AS compare_rows_count, t.conn_one_id AS conn_one_id, t.conn_two_id AS conn_two_id, t.dashboard AS dashboard, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_status AS data_diff_status, t.data_resultset AS data_resultset, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_status AS duplicate_target_status, t.format AS format, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_status AS matched_data_status, t.message AS message, t.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_status AS only_in_src_status, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.page AS page, t.parent_runid AS parent_runid, t.post_end_time AS post_end_time, t.post_error AS post_error, t.post_start_time AS post_start_time, t.post_status AS post_status, t.pre_end_time AS pre_end_time, t.pre_error AS pre_error, t.pre_start_time AS pre_start_time, t.pre_status AS pre_status, t.refresh_reportdata AS refresh_reportdata, t.report_path AS report_path, t.source_table_name AS source_table_name, t.target_table_name AS target_table_name, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id FROM t_upgrade_tc_run t WHERE (v_run_id IS NULL OR t.run_id = v_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.compare_rows_count AS compare_rows_count, t.conn_one_id AS conn_one_id, t.conn_two_id AS conn_two_id, t.dashboard AS dashboard, t.data_diff_cnt AS data_diff_cnt, t.data_diff_data AS data_diff_data, t.data_diff_status AS data_diff_status, c.data_resultset AS data_resultset, t.duplicate_source_cnt AS duplicate_source_cnt, t.duplicate_source_data AS duplicate_source_data, t.duplicate_source_status AS duplicate_source_status, t.duplicate_target_cnt AS duplicate_target_cnt, t.duplicate_target_data AS duplicate_target_data, t.duplicate_target_status AS duplicate_target_status, t.format AS format, t.matched_data AS matched_data, t.matched_data_cnt AS matched_data_cnt, t.matched_data_status AS matched_data_status, t.message AS message, c.model_type AS model_type, t.only_in_src_cnt AS only_in_src_cnt, t.only_in_src_data AS only_in_src_data, t.only_in_src_status AS only_in_src_status, t.only_in_tgt_cnt AS only_in_tgt_cnt, t.only_in_tgt_data AS only_in_tgt_data, t.only_in_tgt_status AS only_in_tgt_status, t.page AS page, t.parent_runid AS parent_runid, t.post_end_time AS post_end_time, t.post_error AS post_error, t.post_start_time AS post_start_time, t.post_status AS post_status, t.pre_end_time AS pre_end_time, t.pre_error AS pre_error, t.pre_start_time AS pre_start_time, t.pre_status AS pre_status, c.refresh_reportdata AS refresh_reportdata, t.report_path AS report_path, t.source_table_name AS source_table_name, t.target_table_name AS target_table_name, t.tc_id AS tc_id, t.tc_run_id AS tc_run_id FROM t_upgrade_tc_run t LEFT JOIN t_upgrade_testcase c ON c.tc_id = t.tc_id WHERE (v_run_id IS NULL OR t.tp_run_id = v_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1628,7 +1680,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.conn_one_id AS conn_one_id, t.conn_one_user AS conn_one_user, t.conn_two_id AS conn_two_id, t.conn_two_user AS conn_two_user, t.dashboard AS dashboard, t.data_resultset AS data_resultset, t.format AS format, t.message AS message, t.model_type AS model_type, t.page_name AS page_name, t.parent_id AS parent_id, t.project_id AS project_id, t.refresh_reportdata AS refresh_reportdata, t.report_path AS report_path, t.report_status AS report_status, t.sap_report_cuid AS sap_report_cuid, t.site_id AS site_id, t.tab_content_url AS tab_content_url, t.tab_user_id AS tab_user_id, t.tc_id AS tc_id, t.view_id AS view_id, t.workbook_id AS workbook_id FROM t_upgrade_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  OPEN cur FOR SELECT t.conn_one_id AS conn_one_id, t.conn_one_user AS conn_one_user, t.conn_two_id AS conn_two_id, t.conn_two_user AS conn_two_user, t.dashboard AS dashboard, t.data_resultset AS data_resultset, t.format AS format, t.message AS message, t.model_type AS model_type, t.page_name AS page_name, t.parent_id AS parent_id, t.project_id AS project_id, t.refresh_reportdata AS refresh_reportdata, t.report_path AS report_path, t.status AS report_status, t.sap_report_cuid AS sap_report_cuid, t.site_id AS site_id, t.tab_content_url AS tab_content_url, t.tab_user_id AS tab_user_id, t.tc_id AS tc_id, t.view_id AS view_id, t.workbook_id AS workbook_id FROM t_upgrade_testcase t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1896,7 +1948,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_POWERBI_TESTCASE
-CREATE OR REPLACE FUNCTION insert_powerbi_testcase(v_tp_id integer, v_tp_name text, v_conn_id integer, v_conn_user text, v_modeltype text, v_tcjson text, v_name text, v_parent_id text, v_group_id integer, v_description text, OUT v_tc_id integer)
+DROP FUNCTION IF EXISTS insert_powerbi_testcase(integer, text, integer, text, text, text, text, text, integer, text);
+CREATE OR REPLACE FUNCTION insert_powerbi_testcase(v_tp_id integer, v_tp_name text, v_conn_id integer, v_conn_user text, v_modeltype text, v_tcjson text, v_name text, v_parent_id text, v_group_id text, v_description text, OUT v_tc_id integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2164,7 +2217,9 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_catalog_view_column (testplan_id, t_catalog_view_id, col_id, is_selected, is_join, only_in_benchmark, only_in_run, data_differences) VALUES (v_testplan_id, v_t_catalog_view_id, v_col_id, v_is_selected, v_is_join, v_only_in_benchmark, v_only_in_run, v_data_differences);
+  -- The plan's choice for one column of a catalog view (a column saved again is replaced).
+  DELETE FROM t_catalog_selected_column WHERE testplan_id = v_testplan_id AND t_catalog_view_id = v_t_catalog_view_id AND col_id = v_col_id;
+  INSERT INTO t_catalog_selected_column (testplan_id, t_catalog_view_id, col_id, is_selected, is_join, only_in_benchmark, only_in_run, data_differences) VALUES (v_testplan_id, v_t_catalog_view_id, v_col_id, v_is_selected, v_is_join, v_only_in_benchmark, v_only_in_run, v_data_differences);
 END;
 $$;
 -- DDL for Function INSERT_UPDATE_TBLU_CATALOG_XML
@@ -2177,7 +2232,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_UPGRADE_TC_RUN
-CREATE OR REPLACE FUNCTION insert_upgrade_tc_run(v_tc_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_report_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_parameters bytea, v_compare_rows_count integer, v_dashboard text, v_page text, v_differences_data bytea, v_pre_data bytea, v_post_data bytea, v_format text, INOUT v_tc_run_id integer, v_runstatus integer, v_differences integer, v_run_settings bytea, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_only_in_src_query bytea, v_only_in_target_query bytea, v_data_diff_query bytea, v_matched_data_query bytea, v_duplicate_source_query bytea, v_duplicate_target_query bytea, v_source_table_name text, v_target_table_name text, v_disposition bytea, v_pre_markups_data bytea, v_pre_filters_data bytea, v_pre_params_data bytea, v_post_markups_data bytea, v_post_filters_data bytea, v_post_params_data bytea, v_parent_runid integer, v_message text, v_filters_diff_data bytea)
+DROP FUNCTION IF EXISTS insert_upgrade_tc_run(integer, integer, text, integer, text, integer, text, integer, text, integer, timestamp, timestamp, integer, integer, timestamp, timestamp, integer, bytea, integer, text, text, bytea, bytea, bytea, text, integer, integer, integer, bytea, integer, integer, text, integer, integer, text, integer, integer, text, integer, integer, text, integer, integer, text, integer, integer, text, bytea, bytea, bytea, bytea, bytea, bytea, text, text, bytea, bytea, bytea, bytea, bytea, bytea, bytea, integer, text, bytea);
+CREATE OR REPLACE FUNCTION insert_upgrade_tc_run(v_tc_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_report_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error text, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error text, v_parameters bytea, v_compare_rows_count integer, v_dashboard text, v_page text, v_differences_data bytea, v_pre_data bytea, v_post_data bytea, v_format text, INOUT v_tc_run_id integer, v_runstatus integer, v_differences integer, v_run_settings bytea, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_only_in_src_query bytea, v_only_in_target_query bytea, v_data_diff_query bytea, v_matched_data_query bytea, v_duplicate_source_query bytea, v_duplicate_target_query bytea, v_source_table_name text, v_target_table_name text, v_disposition bytea, v_pre_markups_data bytea, v_pre_filters_data bytea, v_pre_params_data bytea, v_post_markups_data bytea, v_post_filters_data bytea, v_post_params_data bytea, v_parent_runid integer, v_message text, v_filters_diff_data bytea)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2185,7 +2241,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function INSERT_UPGRADE_TESTCASES
-CREATE OR REPLACE FUNCTION insert_upgrade_testcases(v_tp_id integer, v_tp_name text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_report_path text, v_page_name text, v_status integer, v_parameters bytea, v_message integer, v_dashboard text, v_format text, INOUT v_tc_id integer, v_run_settings bytea, v_model_type text, v_sap_report_cuid text, v_tab_user_id text, v_site_id text, v_project_id text, v_workbook_id text, v_view_id text, v_tab_content_url text, v_clientstate_xml bytea, v_selectors_data bytea, v_description bytea, v_markups_data bytea, v_filters_data bytea, v_params_data bytea, v_parent_id text, v_data_resultset text, v_refresh_reportdata integer)
+DROP FUNCTION IF EXISTS insert_upgrade_testcases(integer, text, integer, text, integer, text, text, text, integer, bytea, integer, text, text, integer, bytea, text, text, text, text, text, text, text, text, bytea, bytea, bytea, bytea, bytea, bytea, text, text, integer);
+CREATE OR REPLACE FUNCTION insert_upgrade_testcases(v_tp_id integer, v_tp_name text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_report_path text, v_page_name text, v_status integer, v_parameters bytea, v_message text, v_dashboard text, v_format text, INOUT v_tc_id integer, v_run_settings bytea, v_model_type text, v_sap_report_cuid text, v_tab_user_id text, v_site_id text, v_project_id text, v_workbook_id text, v_view_id text, v_tab_content_url text, v_clientstate_xml bytea, v_selectors_data bytea, v_description bytea, v_markups_data bytea, v_filters_data bytea, v_params_data bytea, v_parent_id integer, v_data_resultset text, v_refresh_reportdata integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
@@ -2235,7 +2292,8 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_catalog_rules (rule_name, rule_query_text, description, total_query, column_id) VALUES (v_rule_name, v_rule_query_text, v_description, v_total_query, v_column_id);
+  -- A rule the user writes on a column of a catalog view, kept under that view.
+  INSERT INTO t_catalog_rules (view_id, rule_name, rule_query_text, description, total_query, column_id, is_user_created) VALUES ((SELECT min(c.view_id) FROM t_catalog_view_column c WHERE c.column_id = v_column_id), v_rule_name, v_rule_query_text, v_description, v_total_query, v_column_id, 1);
 END;
 $$;
 -- DDL for Function SAVE_POWERBI_DATA
@@ -2244,6 +2302,8 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
+  -- A node saved again replaces its row.
+  DELETE FROM t_powerbi_data WHERE tc_id = v_tc_id AND id = v_id;
   INSERT INTO t_powerbi_data (tc_id, id, data, filters, filters_table_list, model_type, parent_id, updatedby) VALUES (v_tc_id, v_id, v_data, v_filters, v_filters_table_list, v_model_type, v_parent_id, v_updatedby);
 END;
 $$;
@@ -2302,7 +2362,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_CATALOG_TC_RUN
-CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
+DROP FUNCTION IF EXISTS update_catalog_tc_run(integer, integer, integer, text, integer, text, integer, text, integer, text, integer, timestamp, timestamp, integer, integer, timestamp, timestamp, integer, text, text, bytea, bytea, integer, text, text, integer, integer, integer, bytea, bytea, text, integer, integer, integer, integer, integer, bytea, bytea, text, integer, integer, bytea, bytea, bytea, text);
+CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error text, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error text, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2383,7 +2444,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_functional_testcase SET tp_id = v_tp_id, tp_name = v_tp_name, conn_id = v_conn_id, user_name = v_user_name, diagramxml = v_diagramxml, description = v_description, tcjson = v_tcjson WHERE tc_id = v_tc_id;
+  UPDATE t_functional_testcase SET tp_id = v_tp_id, tp_name = v_tp_name, conn_id = v_conn_id, conn_user = v_user_name, diagramxml = v_diagramxml, description = v_description, tcjson = v_tcjson WHERE tc_id = v_tc_id;
 END;
 $$;
 -- DDL for Function UPDATE_GROUPS
@@ -2510,7 +2571,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_powerbi_testcase SET tp_id = v_tp_id, conn_id = v_conn_id, user_name = v_user_name, tcjson = v_tcjson WHERE tc_id = v_tc_id;
+  UPDATE t_powerbi_testcase SET tp_id = v_tp_id, conn_id = v_conn_id, conn_user = v_user_name, tcjson = v_tcjson WHERE tc_id = v_tc_id;
 END;
 $$;
 -- DDL for Function UPDATE_POWERBI_TESTCASE_RUN
@@ -2542,12 +2603,13 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_RULE_FAILURES
-CREATE OR REPLACE FUNCTION update_rule_failures(v_failure_id text, v_ts_id integer, v_ts_run_id integer, v_bi_conn_id integer, v_rule_id integer, v_ts_obj_id integer, v_failure_xml bytea, v_message text, v_status integer, v_created_date timestamp, v_updated_date timestamp, v_created_by text, v_updated_by text)
+DROP FUNCTION IF EXISTS update_rule_failures(text, integer, integer, integer, integer, integer, bytea, text, integer, timestamp, timestamp, text, text);
+CREATE OR REPLACE FUNCTION update_rule_failures(v_failure_id integer, v_ts_id integer, v_ts_run_id integer, v_bi_conn_id integer, v_rule_id text, v_ts_obj_id integer, v_failure_xml bytea, v_message text, v_status integer, v_created_date timestamp, v_updated_date timestamp, v_created_by text, v_updated_by text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_rule_failure SET ts_id = v_ts_id, ts_run_id = v_ts_run_id, bi_conn_id = v_bi_conn_id, rule_id = v_rule_id, ts_obj_id = v_ts_obj_id, failure_xml = v_failure_xml, message = v_message, status = v_status, created_date = v_created_date, updated_date = v_updated_date, created_by = v_created_by, updated_by = v_updated_by WHERE failure_id = v_failure_id;
+  UPDATE t_rule_failure SET ts_id = v_ts_id, ts_run_id = v_ts_run_id, bi_conn_id = v_bi_conn_id, rule_id = v_rule_id::integer, ts_obj_id = v_ts_obj_id, failure_xml = v_failure_xml, message = v_message, status = v_status, created_date = v_created_date, updated_date = v_updated_date, created_by = v_created_by, updated_by = v_updated_by WHERE failure_id = v_failure_id::text;
 END;
 $$;
 -- DDL for Function UPDATE_SECURITY_POWERBI
@@ -2726,16 +2788,18 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_UPGRADE_TC
-CREATE OR REPLACE FUNCTION update_upgrade_tc(v_tc_id integer, v_testplan_id integer, v_testplan_name text, v_conn_one_id integer, v_conn_one_user text, v_report_path text, v_page_name text, v_report_status integer, v_conn_two_id integer, v_conn_two_user text, v_message text, v_dashboard text, v_report_parameter bytea, v_format text, v_run_settings bytea, v_model_type text, v_sap_report_cuid text, v_tab_user_id text, v_site_id text, v_project_id text, v_workbook_id text, v_view_id text, v_tab_content_url text, v_clientstate_xml bytea, v_selectors_data bytea, v_description bytea, v_markups_data bytea, v_filters_data bytea, v_params_data bytea, v_parent_id text, v_data_resultset text, v_refresh_reportdata integer)
+DROP FUNCTION IF EXISTS update_upgrade_tc(integer, integer, text, integer, text, text, text, integer, integer, text, text, text, bytea, text, bytea, text, text, text, text, text, text, text, text, bytea, bytea, bytea, bytea, bytea, bytea, text, text, integer);
+CREATE OR REPLACE FUNCTION update_upgrade_tc(v_tc_id integer, v_testplan_id integer, v_testplan_name text, v_conn_one_id integer, v_conn_one_user text, v_report_path text, v_page_name text, v_report_status integer, v_conn_two_id integer, v_conn_two_user text, v_message text, v_dashboard text, v_report_parameter bytea, v_format text, v_run_settings bytea, v_model_type text, v_sap_report_cuid text, v_tab_user_id text, v_site_id text, v_project_id text, v_workbook_id text, v_view_id text, v_tab_content_url text, v_clientstate_xml bytea, v_selectors_data bytea, v_description bytea, v_markups_data bytea, v_filters_data bytea, v_params_data bytea, v_parent_id integer, v_data_resultset text, v_refresh_reportdata integer)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_upgrade_testcase SET testplan_id = v_testplan_id, testplan_name = v_testplan_name, conn_one_id = v_conn_one_id, conn_one_user = v_conn_one_user, report_path = v_report_path, page_name = v_page_name, report_status = v_report_status, conn_two_id = v_conn_two_id, conn_two_user = v_conn_two_user, message = v_message::integer, dashboard = v_dashboard, report_parameter = v_report_parameter, format = v_format, run_settings = v_run_settings, model_type = v_model_type, sap_report_cuid = v_sap_report_cuid, tab_user_id = v_tab_user_id, site_id = v_site_id, project_id = v_project_id, workbook_id = v_workbook_id, view_id = v_view_id, tab_content_url = v_tab_content_url, clientstate_xml = v_clientstate_xml, selectors_data = v_selectors_data, description = v_description, markups_data = v_markups_data, filters_data = v_filters_data, params_data = v_params_data, parent_id = v_parent_id, data_resultset = v_data_resultset, refresh_reportdata = v_refresh_reportdata WHERE tc_id = v_tc_id;
+  UPDATE t_upgrade_testcase SET tp_id = v_testplan_id, tp_name = v_testplan_name, conn_one_id = v_conn_one_id, conn_one_user = v_conn_one_user, report_path = v_report_path, page_name = v_page_name, status = v_report_status, conn_two_id = v_conn_two_id, conn_two_user = v_conn_two_user, message = v_message, dashboard = v_dashboard, parameters = v_report_parameter, format = v_format, run_settings = v_run_settings, model_type = v_model_type, sap_report_cuid = v_sap_report_cuid, tab_user_id = v_tab_user_id, site_id = v_site_id, project_id = v_project_id, workbook_id = v_workbook_id, view_id = v_view_id, tab_content_url = v_tab_content_url, clientstate_xml = v_clientstate_xml, selectors_data = v_selectors_data, description = v_description, markups_data = v_markups_data, filters_data = v_filters_data, params_data = v_params_data, parent_id = v_parent_id, data_resultset = v_data_resultset, refresh_reportdata = v_refresh_reportdata WHERE tc_id = v_tc_id;
 END;
 $$;
 -- DDL for Function UPDATE_UPGRADE_TC_RUN
-CREATE OR REPLACE FUNCTION update_upgrade_tc_run(v_tc_run_id integer, v_tc_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_report_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error integer, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error integer, v_parameters bytea, v_compare_rows_count integer, v_dashboard text, v_page text, v_differences_data bytea, v_pre_data bytea, v_post_data bytea, v_format text, v_runstatus integer, v_differences integer, v_run_settings bytea, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_only_in_src_query bytea, v_only_in_target_query bytea, v_data_diff_query bytea, v_matched_data_query bytea, v_duplicate_source_query bytea, v_duplicate_target_query bytea, v_source_table_name text, v_target_table_name text, v_disposition bytea, v_pre_markups_data bytea, v_pre_filters_data bytea, v_pre_params_data bytea, v_post_markups_data bytea, v_post_filters_data bytea, v_post_params_data bytea, v_parent_runid integer, v_filters_diff_data bytea, v_message text)
+DROP FUNCTION IF EXISTS update_upgrade_tc_run(integer, integer, integer, text, integer, text, integer, text, integer, text, integer, timestamp, timestamp, integer, integer, timestamp, timestamp, integer, bytea, integer, text, text, bytea, bytea, bytea, text, integer, integer, bytea, integer, integer, text, integer, integer, text, integer, integer, text, integer, integer, text, integer, integer, text, integer, integer, text, bytea, bytea, bytea, bytea, bytea, bytea, text, text, bytea, bytea, bytea, bytea, bytea, bytea, bytea, integer, bytea, text);
+CREATE OR REPLACE FUNCTION update_upgrade_tc_run(v_tc_run_id integer, v_tc_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_report_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error text, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error text, v_parameters bytea, v_compare_rows_count integer, v_dashboard text, v_page text, v_differences_data bytea, v_pre_data bytea, v_post_data bytea, v_format text, v_runstatus integer, v_differences integer, v_run_settings bytea, v_only_in_src_status integer, v_only_in_src_cnt integer, v_only_in_src_data text, v_only_in_tgt_status integer, v_only_in_tgt_cnt integer, v_only_in_tgt_data text, v_data_diff_status integer, v_data_diff_cnt integer, v_data_diff_data text, v_matched_data_status integer, v_matched_data_cnt integer, v_matched_data text, v_duplicate_source_status integer, v_duplicate_source_cnt integer, v_duplicate_source_data text, v_duplicate_target_status integer, v_duplicate_target_cnt integer, v_duplicate_target_data text, v_only_in_src_query bytea, v_only_in_target_query bytea, v_data_diff_query bytea, v_matched_data_query bytea, v_duplicate_source_query bytea, v_duplicate_target_query bytea, v_source_table_name text, v_target_table_name text, v_disposition bytea, v_pre_markups_data bytea, v_pre_filters_data bytea, v_pre_params_data bytea, v_post_markups_data bytea, v_post_filters_data bytea, v_post_params_data bytea, v_parent_runid integer, v_filters_diff_data bytea, v_message text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
