@@ -160,6 +160,8 @@ namespace Selvivik.TestPlans.Data
                         report.Workbook_id = row["WORKBOOK_ID"].ToString();
                         report.View_id = row["VIEW_ID"].ToString();
                         report.tableau_content_url = row["TAB_CONTENT_URL"].ToString();
+                        if (row["DESCRIPTION"] != DBNull.Value)
+                            report.Description = Encoding.Unicode.GetString((byte[])row["DESCRIPTION"]);
                         if (row["PAGE_ACCESS"] != DBNull.Value)
                             report.Access = (EStatus)Convert.ToInt32(row["PAGE_ACCESS"]);
                         if (row["PAGE_MODEL_TYPE"] != DBNull.Value)

@@ -215,6 +215,8 @@ namespace Selvivik.CommonControls.ViewModel
 
 
                     cmd.SetParameter("V_PARENT_RUNID", runModel.Parent_RunId);
+                    cmd.SetParameter("V_MESSAGE", runModel.Message);
+                    cmd.SetParameter("V_FILTERS_DIFF_DATA", runModel.FiltersDifferences);
                     cmd.ExecuteNonQuery();
 
                     // The procedure writes the new run id back into V_TC_RUN_ID, and runModel.Id

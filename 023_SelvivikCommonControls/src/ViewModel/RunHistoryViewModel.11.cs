@@ -272,6 +272,8 @@ namespace Selvivik.CommonControls.ViewModel
                     // Links this row to its parent run. The children loop below passes each child
                     // model through this same method, so each child fills in its own value here.
                     command.SetParameter("V_PARENT_RUNID", runModel.Parent_RunId);
+                    command.SetParameter("V_MESSAGE", runModel.Message);
+                    command.SetParameter("V_FILTERS_DIFF_DATA", runModel.FiltersDifferences);
                     // Everything above only binds values. This single call is where the row is
                     // actually written.
                     command.ExecuteNonQuery();

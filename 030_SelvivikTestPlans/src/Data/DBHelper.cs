@@ -149,6 +149,8 @@ namespace Selvivik.TestPlans.Data
                         cmd.SetParameter("V_DESCRIPTION", null);
                     }
                     cmd.SetParameter("V_RUN_TYPE", 0);
+                    // A dashboard has none of the definitions, marks, filters, parameters, properties and metadata a report case stores.
+                    foreach (string none in new[] { "V_REPORT_DEFN", "V_WORKBOOK_DEFN", "V_MARKUPS_DATA", "V_FILTERS_DATA", "V_PARAMS_DATA", "V_PROPERTIES", "V_META_DATA" }) cmd.SetParameter(none, null);
                     cmd.ExecuteNonQuery();
                     model.Id = int.Parse(cmd.GetParameterValue("V_TC_ID").ToString());
                     DB.Close(cmd);
@@ -283,6 +285,8 @@ namespace Selvivik.TestPlans.Data
                         cmd.SetParameter("V_DESCRIPTION", null);
                     }
                     cmd.SetParameter("V_RUN_TYPE", 0);
+                    // A dashboard has none of the definitions, marks, filters, parameters, properties and metadata a report case stores.
+                    foreach (string none in new[] { "V_REPORT_DEFN", "V_WORKBOOK_DEFN", "V_MARKUPS_DATA", "V_FILTERS_DATA", "V_PARAMS_DATA", "V_PROPERTIES", "V_META_DATA" }) cmd.SetParameter(none, null);
                     cmd.ExecuteNonQuery();
                     DB.Close(cmd);
                 }
@@ -749,6 +753,7 @@ namespace Selvivik.TestPlans.Data
 
                     cmd.SetParameter("V_DISPOSITION", string.IsNullOrEmpty(runResult.Disposition) ? null : Encoding.Unicode.GetBytes(runResult.Disposition));
                     cmd.SetParameter("V_METRICS_DATA", string.Empty);
+                    cmd.SetParameter("V_META_DATA", null);
 
                     cmd.ExecuteNonQuery();
                     runResult.Id = int.Parse(cmd.GetParameterValue("V_TC_RUN_ID").ToString());
@@ -847,6 +852,7 @@ namespace Selvivik.TestPlans.Data
                     cmd.SetParameter("V_SLA_TIME", "0.0");
                     cmd.SetParameter("V_DISPOSITION", string.IsNullOrEmpty(runResult.Disposition) ? null : Encoding.Unicode.GetBytes(runResult.Disposition));
                     cmd.SetParameter("V_METRICS_DATA", string.Empty);
+                    cmd.SetParameter("V_META_DATA", null);
 
                     cmd.ExecuteNonQuery();
                     DB.Close(cmd);

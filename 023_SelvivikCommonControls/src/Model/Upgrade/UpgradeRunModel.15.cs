@@ -389,6 +389,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
 					}
 					command.SetParameter("V_PARENT_RUNID", runModel.Parent_RunId);
 					command.SetParameter("V_MESSAGE", runModel.Message);
+					command.SetParameter("V_FILTERS_DIFF_DATA", runModel.FiltersDifferences);
 					command.ExecuteNonQuery();
 					// The procedure hands back the new run id through V_TC_RUN_ID; it is read
 					// after execution and stored on the model so the child loop below can link to
