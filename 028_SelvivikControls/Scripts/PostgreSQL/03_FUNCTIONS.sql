@@ -621,7 +621,7 @@ BEGIN
     -- The subject area run history gives the case run's own id.
     OPEN cur FOR SELECT t.* FROM t_subjectarea_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_run_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'upgrade' THEN
-    OPEN cur FOR SELECT t.run_settings, t.parameters AS parameter, t.pre_data AS pre_result_data, t.post_data AS post_result_data, t.differences_data, t.runstatus, t.differences, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.disposition, t.pre_params_data, c.description FROM t_upgrade_tc_run t LEFT JOIN t_upgrade_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+    OPEN cur FOR SELECT t.run_settings, t.parameters AS parameter, t.pre_data AS pre_result_data, t.post_data AS post_result_data, t.differences_data, t.runstatus, t.differences, t.only_in_src_query, t.only_in_target_query, t.data_diff_query, t.matched_data_query, t.duplicate_source_query, t.duplicate_target_query, t.disposition, t.pre_markups_data, t.post_markups_data, t.pre_filters_data, t.post_filters_data, t.filters_diff_data, t.pre_params_data, t.post_params_data, c.description FROM t_upgrade_tc_run t LEFT JOIN t_upgrade_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSE
     OPEN cur FOR SELECT NULL::bytea AS data WHERE false;
   END IF;
