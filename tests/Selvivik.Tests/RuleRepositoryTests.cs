@@ -23,7 +23,7 @@ namespace Selvivik.Tests
         /// the stored models through GET_ALL_/GET_METADATA_MODEL, which read their id, name, tables
         /// and XML.
         /// </summary>
-        [PostgresFact(Skip = "GET_METADATA_MODEL and GET_ALL_METADATA_MODELS read the columns model_id, model, model_name and model_tables, which INSERT_ and UPDATE_METADATA_MODEL leave empty (they write id, xml, name, tables).")]
+        [PostgresFact]
         public void DataModel_IsStoredUpdatedAndReadBack()
         {
             using (var scratch = new RepositorySchemaTests.ScratchDatabase())
