@@ -195,6 +195,14 @@ namespace Selvivik.Data
             {
                 foreach (Selvivik.Entities.BIModel model in biModels)
                 {
+                    if (!IsSessionAlive(model))
+                    {
+                        model.SessionId = string.Empty;
+                        model.Cookie = null;
+                        model.Additional_cookie = null;
+                        model.wSession = null;
+                        model.SessionId = await Task.Run(() => CreateSessionId(model));
+                    }
                     if (!string.IsNullOrEmpty(model.SessionId))
                     {
                         if (IsSessionAlive(model))

@@ -34,7 +34,7 @@ namespace Selvivik.Data
                 {
                     return;
                 }
-                else if (biModel.BI_Type.softwareType == BISoftware.CLASSIC)
+                else if (biModel.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     BIModel myModel = new BIModel() { Name = "My Folder", Image = myImage, Paths = "/users", ModelType = BIModelType.Folder };
                     // Inherit copies connection-level settings from the parent onto the new folder

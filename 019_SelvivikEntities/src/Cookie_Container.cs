@@ -295,6 +295,8 @@ namespace Selvivik.Entities
                 {
                     case BIModelType.Report:
                     case BIModelType.InteractiveReport:
+                    case BIModelType.Dashboard:
+                    case BIModelType.InteractiveDashboard:
                         if (bimodel.Use_UI)
                         {
                             fileData = File.ReadAllBytes(bimodel.DownloadedFilePath);
@@ -313,8 +315,6 @@ namespace Selvivik.Entities
                         }
                         break;
 
-                    case BIModelType.Dashboard:
-                    case BIModelType.InteractiveDashboard:
                     case BIModelType.ScreenCapture:
                         fileData = File.ReadAllBytes(bimodel.DownloadedFilePath);
                         break;

@@ -26,6 +26,7 @@ namespace BIServer
             listener.Prefixes.Add(BaseUrl);
             listener.Prefixes.Add("http://localhost:" + port + "/");
             // One line a tool: the handlers are asked in this order.
+            handlers.Add(new Obiee(this));
         }
 
         public Content Content { get; }

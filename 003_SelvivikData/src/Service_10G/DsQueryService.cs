@@ -94,6 +94,11 @@ namespace Selvivik.Data.Service_10G {
     public class DsQueryServiceClient_10G : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>
+        public DsQueryServiceClient_10G(string url) {
+            this.Url = url + "?SoapImpl=dsQueryService";
+        }
+        
+        /// <remarks/>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("#getSubItems", RequestNamespace="com.siebel.analytics.web/soap/v5", ResponseNamespace="com.siebel.analytics.web/soap/v5", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public ItemVecColPair getSubItems(string sessionID, string path, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] GetSubItemsParams options) {
             object[] results = this.Invoke("getSubItems", new object[] {

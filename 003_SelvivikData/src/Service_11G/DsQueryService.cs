@@ -94,6 +94,11 @@ namespace Selvivik.Data.Service_11G {
     public class DsQueryServiceClient_11G : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>
+        public DsQueryServiceClient_11G(string url) {
+            this.Url = url + "?SoapImpl=dsQueryService";
+        }
+        
+        /// <remarks/>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("#getSubItems", RequestNamespace="urn://oracle.bi.webservices/v6", ResponseNamespace="urn://oracle.bi.webservices/v6", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public ItemVecColPair getSubItems(string sessionID, string path, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] GetSubItemsParams options) {
             object[] results = this.Invoke("getSubItems", new object[] {

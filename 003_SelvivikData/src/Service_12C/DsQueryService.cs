@@ -94,6 +94,11 @@ namespace Selvivik.Data.Service_12C {
     public class DsQueryServiceClient_12C : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>
+        public DsQueryServiceClient_12C(string url) {
+            this.Url = url + "?SoapImpl=dsQueryService";
+        }
+        
+        /// <remarks/>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("#getSubItems", RequestNamespace="urn://oracle.bi.webservices/v12", ResponseNamespace="urn://oracle.bi.webservices/v12", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public ItemVecColPair getSubItems(string sessionID, string path, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] GetSubItemsParams options) {
             object[] results = this.Invoke("getSubItems", new object[] {

@@ -163,7 +163,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     page.Parameter_Value = "(#" + page.Selected_Cognos_PromptValueType.Id + "#)" + HttpUtility.UrlEncode(page.Parameter_Value);
                                     Parameters += HttpUtility.UrlEncode(page.Parameter_Name) + "=" + page.Parameter_Value + "&";
                                 }
-                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+                                else if (((TestPlan)e.Plan).BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                                 {
                                     var name = HttpUtility.UrlEncode(page.Parameter_Name.Trim());
                                     // The BOXI format is "name=Type#_#value", with no spaces

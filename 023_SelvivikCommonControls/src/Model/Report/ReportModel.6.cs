@@ -129,7 +129,7 @@ namespace Selvivik.CommonControls.Model.Report
             string UrlString = string.Empty;
             // Chooses the view URL builder by BI software; any other software type returns an
             // empty string.
-            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (!ModelType.Equals(BIModelType.HPCCReports))
                 {
@@ -156,10 +156,10 @@ namespace Selvivik.CommonControls.Model.Report
         }
         public string GetReportModelUrl_download()
         {
-            // Only BO connections produce a download URL; every other software type returns an
+            // Only OBIEE connections produce a download URL; every other software type returns an
             // empty string.
             string UrlString = string.Empty;
-            if (BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+            if (BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (!ModelType.Equals(BIModelType.HPCCReports))
                 {

@@ -30,7 +30,7 @@ namespace Selvivik.CommonControls.Model.Report
         public void ReportRun()
         {
             string url = string.Empty;
-            if (Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+            if (Model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if(Model.ModelType!= BIModelType.Publisher)
                     url = Model.GetUrl(Model.BIModel);
@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Report
                 Int32.TryParse(ConfigSharedData.Instance
                     .ConfigSettings["MaxRowsCount"].ToString(), out maxRows);
             }
-            if(Model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
+            if(Model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {

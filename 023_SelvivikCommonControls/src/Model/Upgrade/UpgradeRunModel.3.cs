@@ -58,7 +58,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             PostRunModel.EndTime = DateTime.Now;
 
             PostRunModel.Status = EStatus.Running;
-            if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
+            if (this.Model.ConnectionTwoModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 if (this.Model.SelectedFormat.ToUpper().Equals("DATA"))
                 {

@@ -48,7 +48,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             PreRunModel.EndTime = DateTime.Now;
             PreRunModel.Status = EStatus.Running;
 
-            if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
+            if (this.Model.ConnectionOneModel.BI_Type.softwareType == BISoftware.OBIEE)
             {
                 // A case-insensitive "DATA" check chooses tabular download. Every other format is
                 // fetched as raw document bytes.
