@@ -8,6 +8,7 @@
 //   <url>?Dashboard&PortalPath=<dashboard>&Page=<page>&Action=Extract&format=…   a dashboard page's rows.
 // The catalog read as OBIEE's: /shared is the catalog folder; a report (CSV) is an analysis; a folder named
 // "_portal" holds dashboards, each a folder whose reports are its pages (a page shows its CSV's rows);
+// listed with the mask "**", a folder's "_portal" stands as its dashboards and their pages;
 // /users holds one (empty) folder per user of the users file. A subject area is a folder holding reports:
 // its tables are those reports and their columns the CSV header (see ObieeSql.cs).
 using System;
@@ -219,12 +220,12 @@ namespace BIServer
         }
 
         private static string Page(Session session, string title, string body) =>
-            "<html><head><title>" + WebUtility.HtmlEncode(title) + " - Oracle BI Interactive Dashboards</title></head><body>"
+            "<!DOCTYPE html>\n<html><head><title>" + WebUtility.HtmlEncode(title) + " - Oracle BI Interactive Dashboards</title></head><body>"
             + "<div>Signed In As " + WebUtility.HtmlEncode(session.User.Name) + " | <a href=\"?Logoff\">Sign Out</a></div>"
             + body + "</body></html>";
 
         private static string SignInPage(Exchange exchange, string refusal) =>
-            "<html><head><title>Oracle Business Intelligence Sign In</title></head><body>"
+            "<!DOCTYPE html>\n<html><head><title>Oracle Business Intelligence Sign In</title></head><body>"
             + (refusal == null ? "" : "<div class=\"error\">" + WebUtility.HtmlEncode(refusal) + "</div>")
             + "<form method=\"post\" action=\"" + WebUtility.HtmlEncode(Base(exchange)) + "?Dashboard\">"
             + "<input name=\"NQUser\" type=\"text\"/><input name=\"NQPassword\" type=\"password\"/>"

@@ -75,10 +75,10 @@ namespace BIServer
                     return E("return", E("userName", environment.User.Name));
                 case "webcatalogservice.getsubitems":
                     Session();
-                    return SubItems(request.Arg("path")).Select(i => ItemInfo("itemInfo", i.Item1, i.Item2));
+                    return SubItems(request.Arg("path"), request.Arg("mask")).Select(i => ItemInfo("itemInfo", i.Item1, i.Item2));
                 case "dsqueryservice.getsubitems":
                     Session();
-                    var items = SubItems(request.Arg("path")).ToList();
+                    var items = SubItems(request.Arg("path"), null).ToList();
                     return E("getSubItemsResult",
                         E("first", E("items", items.Select(i => ItemInfo("item", i.Item1, i.Item2)))),
                         E("second", E("items", items.Select(i => ItemInfo("itemInfo", i.Item1, i.Item2)))));
@@ -177,8 +177,11 @@ namespace BIServer
 
         #region The catalog
 
-        /// <summary>The items below an OBIEE path, each with its OBIEE path: "/" holds /shared and /users.</summary>
-        private IEnumerable<Tuple<string, CatalogItem>> SubItems(string path)
+        /// <summary>
+        /// The items below an OBIEE path, each with its OBIEE path: "/" holds /shared and /users. With the
+        /// mask "**" a "_portal" folder stands as its dashboards and their pages.
+        /// </summary>
+        private IEnumerable<Tuple<string, CatalogItem>> SubItems(string path, string mask)
         {
             path = (path ?? "").Replace('\\', '/').TrimEnd('/');
             if (path.Length == 0)
@@ -190,7 +193,8 @@ namespace BIServer
             var item = Obiee.Resolve(Content, path);
             if (item == null)
                 throw new Fault("Path not found (" + path + ")");
-            return item.Children.Select(c => Tuple.Create(Obiee.PathOf(c), c));
+            var items = mask == "**" ? item.Children.SelectMany(c => Same(c.Name, Obiee.PortalFolder) ? c.Descendants() : new[] { c }) : item.Children;
+            return items.Select(c => Tuple.Create(Obiee.PathOf(c), c));
         }
 
         /// <summary>An item's description; an item of /users (no catalog item) is a folder.</summary>

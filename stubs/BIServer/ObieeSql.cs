@@ -1,7 +1,7 @@
 // Stand-in BI server (not a real OBIEE server): OBIEE's subject areas and logical SQL over the catalog.
 // A subject area is a catalog folder holding reports (dashboards and "_portal" folders aside); its tables are
 // those reports and their columns the CSV header; a column whose every value is a number and that no prompt
-// filters on is a measure. A logical SQL
+// filters on is a measure. A logical SQL (after any "SET VARIABLE …;" prefix)
 //   SELECT "Table"."Column" [s_n], … | "Subject area"."Table"."Column" … | a number
 //   FROM "Subject area" [WHERE "T"."C" = 'v' | IN ('v', …) [AND …]] [ORDER BY n|"T"."C" [DESC], …]
 //   [FETCH FIRST n ROWS ONLY]
@@ -90,7 +90,8 @@ namespace BIServer
         /// <summary>Runs a logical SQL; the rowset (schema, rows or both as the output format asks) as XML text.</summary>
         public static string Execute(Content content, string sql, string outputFormat, int maxRows)
         {
-            var statement = Regex.Match(sql ?? "", "^\\s*SELECT\\s+(?:DISTINCT\\s+)?(?<list>.+?)\\s+FROM\\s+(?<from>.+)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            sql = Regex.Replace(sql ?? "", "^\\s*SET\\s+VARIABLE\\s[^;]*;", "", RegexOptions.IgnoreCase);
+            var statement = Regex.Match(sql, "^\\s*SELECT\\s+(?:DISTINCT\\s+)?(?<list>.+?)\\s+FROM\\s+(?<from>.+)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (!statement.Success)
                 throw Error("Syntax error: a SELECT … FROM \"subject area\" statement is expected.");
             string rest;

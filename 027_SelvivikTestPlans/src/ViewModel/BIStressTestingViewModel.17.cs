@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 }
 
-                if (model.ModelType == BIModelType.ObieeAnalysisReport
+                if (model.ModelType == BIModelType.BIPAGE
                    && model.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     string dashboard_text = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
@@ -251,7 +251,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 foreach (var item in model.Children)
                 {
-                    if (item.ModelType == BIModelType.ObieeAnalysisReport && model.BI_Type.softwareType == BISoftware.OBIEE)
+                    if (item.ModelType == BIModelType.BIPAGE && model.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         var i = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
                         var dreportModel = new StressModel();
