@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
                         PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("/" + dashboard_text + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"),
 
                         BIModel = model,
-                        Model_type = BIModelType.Orcl_BI_Dashboard
+                        Model_type = BIModelType.Dashboard
                     };
 
                     stressModel.BIModel.SessionId = model.SessionId;
@@ -271,7 +271,7 @@ namespace Selvivik.TestPlans.ViewModel
 
 
                         dreportModel.BIModel = item;
-                        dreportModel.Model_type = BIModelType.Orcl_BI_Dashboard;
+                        dreportModel.Model_type = BIModelType.Dashboard;
                         dreportModel.SelectedFormat = "Html";
                         collection.Add(dreportModel);
                         continue;
