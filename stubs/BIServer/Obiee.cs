@@ -4,7 +4,8 @@
 //   <url>/wsdl/v6              the web services' description (the connection's version check);
 //   <url>?Dashboard, ?BIEEHome  the web sign-in (NQUser/NQPassword in the form or the address; the session
 //                               cookie ORA_BIPS_NQID) and the dashboards page, whose signed-in form holds "Sign Out";
-//   <url>?Go&Path=<analysis>&Action=Extract&format=csv|pdf|excel2003|excel2007   an analysis' rows;
+//   <url>?Go&Path=<analysis>&Action=Extract&format=csv|pdf|excel2003|excel2007   an analysis' rows
+//                               (without Action=Extract, and at ?Answers&Path=…, its HTML page);
 //   <url>?Dashboard&PortalPath=<dashboard>&Page=<page>&Action=Extract&format=…   a dashboard page's rows.
 // The catalog read as OBIEE's: /shared is the catalog folder; a report (CSV) is an analysis; a folder named
 // "_portal" holds dashboards, each a folder whose reports are its pages (a page shows its CSV's rows);
@@ -136,7 +137,7 @@ namespace BIServer
                 exchange.Text(200, "text/html", SignInPage(exchange, null));
                 return;
             }
-            if (string.Equals(verb, "Go", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(verb, "Go", StringComparison.OrdinalIgnoreCase) || string.Equals(verb, "Answers", StringComparison.OrdinalIgnoreCase))
             {
                 var report = Resolve(server.Content, exchange.Query["Path"]);
                 if (report == null || !report.IsReport)
