@@ -30,16 +30,17 @@ namespace Selvivik.Tests
             Assert.False(string.IsNullOrEmpty(session));
             Assert.NotNull(sessions.getSessionEnvironment(session));
 
-            // Listed with "**", the folder's _portal stands as its dashboards and their pages.
-            var items = new Service12C.WebCatalogService(url).getSubItems("/shared/Sales", "**", true, null, session);
-            var report = items.Single(i => i.caption == "Revenue by Region");
+            var catalog = new Service12C.WebCatalogService(url);
+            var report = catalog.getSubItems("/shared/Sales", "**", true, null, session).Single(i => i.caption == "Revenue by Region");
             Assert.Equal(Service12C.ItemInfoType.Object, report.type);
             Assert.Equal("queryitem1", report.signature);
-            Assert.Equal("dashboarditem1", items.Single(i => i.caption == "Overview").signature);
-            Assert.Equal("/shared/Sales/_portal/Overview/Regions", items.Single(i => i.signature == "dashboardpageitem1").path);
 
-            var pair = new Service12C.DsQueryServiceClient_12C(url).getSubItems(session, "/shared/Sales", null);
-            Assert.Equal("", pair.second.items.itemInfo.Single(i => i.caption == "_portal").signature);
+            // Listed with "**", a folder's _portal stands as its dashboards and their pages.
+            var items = catalog.getSubItems("/shared/Sales Dashboards", "**", true, null, session);
+            Assert.Equal("dashboarditem1", items.Single(i => i.caption == "Overview").signature);
+            Assert.Equal("/shared/Sales Dashboards/_portal/Overview/Regions", items.Single(i => i.signature == "dashboardpageitem1").path);
+            var pair = new Service12C.DsQueryServiceClient_12C(url).getSubItems(session, "/shared/Sales Dashboards", null);
+            Assert.Equal("", pair.second.items.itemInfo.Single().signature);
 
             var refusal = Assert.Throws<SoapException>(() => sessions.logon("admin", "wrong"));
             Assert.Contains("invalid user name or password", refusal.Message);
