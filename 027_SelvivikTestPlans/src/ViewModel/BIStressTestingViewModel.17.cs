@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 }
 
-                if (model.ModelType == BIModelType.ObieeAnalysisReport
+                if (model.ModelType == BIModelType.BIPAGE
                    && model.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     string dashboard_text = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.ViewModel
                         PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("/" + dashboard_text + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"),
 
                         BIModel = model,
-                        Model_type = BIModelType.Orcl_BI_Dashboard
+                        Model_type = BIModelType.Dashboard
                     };
 
                     stressModel.BIModel.SessionId = model.SessionId;
@@ -251,7 +251,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 foreach (var item in model.Children)
                 {
-                    if (item.ModelType == BIModelType.ObieeAnalysisReport && model.BI_Type.softwareType == BISoftware.OBIEE)
+                    if (item.ModelType == BIModelType.BIPAGE && model.BI_Type.softwareType == BISoftware.OBIEE)
                     {
                         var i = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
                         var dreportModel = new StressModel();
@@ -271,7 +271,7 @@ namespace Selvivik.TestPlans.ViewModel
 
 
                         dreportModel.BIModel = item;
-                        dreportModel.Model_type = BIModelType.Orcl_BI_Dashboard;
+                        dreportModel.Model_type = BIModelType.Dashboard;
                         dreportModel.SelectedFormat = "Html";
                         collection.Add(dreportModel);
                         continue;
