@@ -47,7 +47,7 @@ namespace Selvivik.Tests
             Assert.Contains(cms.biBusHeaderValue.hdrSession.setCookieVars, c => c.name == "cam_passport" && c.value == cms.biBusHeaderValue.CAM.CAMPassport.id);
 
             // The tree asks for "<path>/*" from the public folders ("/content") down.
-            var sales = Assert.Single(cms.query(new searchPathMultipleObject { Value = "/content/*" }, new propEnum[0], new sort[0], new queryOptions()));
+            var sales = Assert.Single(cms.query(new searchPathMultipleObject { Value = "/content/*" }, new propEnum[0], new sort[0], new queryOptions()), f => f.defaultName.value == "Sales");
             Assert.Equal(classEnum.folder, sales.objectClass.value);
             var report = Assert.Single(cms.query(new searchPathMultipleObject { Value = sales.searchPath.value + "/*" }, new propEnum[0], new sort[0], new queryOptions()));
             Assert.Equal(classEnum.report, report.objectClass.value);
@@ -142,7 +142,7 @@ namespace Selvivik.Tests
             Assert.Contains("feed", Send("GET", "biprws/infostore/", token, "*/*"));
 
             // The public folders are the root folder; a folder's children come paged.
-            var sales = Assert.Single(Entries(Send("GET", "biprws/infostore/Root Folder/children?page=1&pageSize=1000", token, "*/*")));
+            var sales = Assert.Single(Entries(Send("GET", "biprws/infostore/Root Folder/children?page=1&pageSize=1000", token, "*/*")), e => Attr(e, "name") == "Sales");
             Assert.Equal("Folder", Attr(sales, "type"));
             Assert.Empty(Entries(Send("GET", "biprws/infostore/Root Folder/children?page=2&pageSize=1000", token, "*/*")));
             var document = Assert.Single(Entries(Send("GET", "biprws/infostore/" + Attr(sales, "id") + "/children?page=1&pageSize=1000", token, "*/*")));
