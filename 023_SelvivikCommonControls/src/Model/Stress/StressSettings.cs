@@ -714,9 +714,8 @@ namespace Selvivik.CommonControls.Model.Stress
                     MinPagesPerVisit = Convert.ToInt32(Values[2]);
                     MaxThinkTime = Convert.ToInt32(Values[3]);
                     TimeOut = Convert.ToInt32(Values[4]);
-                    // SLA is read as a whole number, so the saved text must parse as an int, e.g.
-                    // "40".
-                    SLA = Convert.ToInt32(Values[5]);
+                    // SLA is read as the number ToString writes, e.g. "40" or "40.5".
+                    SLA = Convert.ToDouble(Values[5]);
                     // The clear is needed even when TotalRuns did not change, since then the
                     // setter did not rebuild and the saved counts would be appended to the
                     // existing runs.
