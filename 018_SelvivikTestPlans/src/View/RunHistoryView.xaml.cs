@@ -48,12 +48,21 @@ namespace Selvivik.TestPlans.View
             }
         }
 
+        // The run whose results were last asked for.
+        private object shownRun;
+
         /// <summary>
-        /// Handler is wired but does nothing; selection is handled elsewhere.
+        /// A run chosen in the runs list has its results loaded (SelectedRunHistoryChangeCommand);
+        /// the list shown again with the same run chosen loads nothing.
         /// </summary>
         private void runs_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-           
+            Selvivik.TestPlans.ViewModel.RunHistoryViewModel vm = DataSource as Selvivik.TestPlans.ViewModel.RunHistoryViewModel;
+            if (vm != null && e.AddedItems.Count > 0 && e.AddedItems[0] != shownRun)
+            {
+                shownRun = e.AddedItems[0];
+                vm.SelectedRunHistoryChangeCommand.Execute(shownRun);
+            }
         }
     }
 }

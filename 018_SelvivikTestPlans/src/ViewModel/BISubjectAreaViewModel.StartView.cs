@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using Selvivik.Common.Events;
+using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Entities;
 
 namespace Selvivik.TestPlans.ViewModel
@@ -8,6 +10,31 @@ namespace Selvivik.TestPlans.ViewModel
     {
         private int _radwizard_selectedpageindex;
         private Telerik.Windows.Controls.DelegateCommand _addConnectionCommand;
+        private SubjectAreaTestTypeCollection _subjectAreaTestType_Collection;
+
+        /// <summary>
+        /// The test types of the start screen's settings: the names of the ticked ones, joined by
+        /// ",", are the settings' SubjectAreaTestType_Selected, from which the Run step builds its
+        /// queries (none stored: every type).
+        /// </summary>
+        public SubjectAreaTestTypeCollection SubjectAreaTestType_Collection
+        {
+            get
+            {
+                if (_subjectAreaTestType_Collection == null)
+                {
+                    string[] selected = Settings.SubjectAreaTestType_Selected.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                    _subjectAreaTestType_Collection = new SubjectAreaTestTypeCollection();
+                    foreach (SubjectAreaTestType type in _subjectAreaTestType_Collection)
+                    {
+                        type.Is_Selected = selected.Length == 0 || selected.Contains(type.SubjectArea_type.ToString());
+                        type.PropertyChanged += (sender, e) => Settings.SubjectAreaTestType_Selected = string.Join(",",
+                            _subjectAreaTestType_Collection.Where(r => r.Is_Selected).Select(r => r.SubjectArea_type.ToString()));
+                    }
+                }
+                return _subjectAreaTestType_Collection;
+            }
+        }
 
         /// <summary>
         /// The page index of the start screen's wizard.

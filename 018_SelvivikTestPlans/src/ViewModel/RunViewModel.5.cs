@@ -32,9 +32,9 @@ namespace Selvivik.TestPlans.ViewModel
             string[] SubjectAreaType_Selected_array = Settings.SubjectAreaTestType_Selected.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
             SubjectAreaTestType_Collection = new SubjectAreaTestTypeCollection();
-            // The collection read from the step parameters replaces the one just created; if the
-            // parameter is missing the cast yields null and the loops below throw.
-            SubjectAreaTestType_Collection = CurrentStep.Parameters.GetParameterValue(ConstantNames.SubjectArea_type_Collection) as SubjectAreaTestTypeCollection;
+            // The collection the Subject Areas step put in the step parameters replaces the one
+            // just created; a Run opened before that step keeps the new one (every type).
+            SubjectAreaTestType_Collection = CurrentStep.Parameters.GetParameterValue(ConstantNames.SubjectArea_type_Collection) as SubjectAreaTestTypeCollection ?? SubjectAreaTestType_Collection;
 
             // An empty selection string leaves the collection's existing flags untouched; any
             // selection first clears every flag so only the listed types end up selected.

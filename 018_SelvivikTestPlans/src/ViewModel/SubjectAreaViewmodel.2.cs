@@ -606,14 +606,20 @@ namespace Selvivik.TestPlans.ViewModel
                     table_with_ff += 1;
                 }
             }
-            // Each of these six types must exist in SubjectAreaTestType_Collection. A missing one
-            // makes FirstOrDefault return null and the assignment throws.
-            SubjectAreaTestType_Collection.FirstOrDefault(r => r.SubjectArea_type == SubjectAreaType.DataValidationCountsDimMeasure).Count = no_columns_in_ff_dm;
-            SubjectAreaTestType_Collection.FirstOrDefault(r => r.SubjectArea_type == SubjectAreaType.DataValidationCountsFactFolder).Count = no_columns_incl_ff;
-            SubjectAreaTestType_Collection.FirstOrDefault(r => r.SubjectArea_type == SubjectAreaType.DataValidationCountsColumnLevel).Count = no_cols_in_ff;
-            SubjectAreaTestType_Collection.FirstOrDefault(r => r.SubjectArea_type == SubjectAreaType.Duplicates).Count = table_with_ff;
-            SubjectAreaTestType_Collection.FirstOrDefault(r => r.SubjectArea_type == SubjectAreaType.BenchMarkCountDimMeasure).Count = fncount_with_dm_columns;
-            SubjectAreaTestType_Collection.FirstOrDefault(r => r.SubjectArea_type == SubjectAreaType.BenchMarkCountFactFolder).Count = fncount_with_bm_columns;
+            // A count is kept by the type of that name when the collection holds it (the run's
+            // test types, SubjectAreaTestTypeCollection.CreateList, hold none of these six).
+            foreach (SubjectAreaTestType type in SubjectAreaTestType_Collection)
+            {
+                switch (type.SubjectArea_type)
+                {
+                    case SubjectAreaType.DataValidationCountsDimMeasure: type.Count = no_columns_in_ff_dm; break;
+                    case SubjectAreaType.DataValidationCountsFactFolder: type.Count = no_columns_incl_ff; break;
+                    case SubjectAreaType.DataValidationCountsColumnLevel: type.Count = no_cols_in_ff; break;
+                    case SubjectAreaType.Duplicates: type.Count = table_with_ff; break;
+                    case SubjectAreaType.BenchMarkCountDimMeasure: type.Count = fncount_with_dm_columns; break;
+                    case SubjectAreaType.BenchMarkCountFactFolder: type.Count = fncount_with_bm_columns; break;
+                }
+            }
 
             CurrentStep.Parameters.SetParameterValue(ConstantNames.SubjectArea_Collection, SubjectArea_Collection);
             CurrentStep.Parameters.SetParameterValue(ConstantNames.SubjectArea_type_Collection, SubjectAreaTestType_Collection);
