@@ -41,6 +41,78 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
+        /// Benchmarks the dashboards ticked on the home panel and saves them.
+        /// </summary>
+        public DelegateCommand BenchmarkDashboardsCommand
+        {
+            get { return _benchmarkDashboardsCommand ?? (_benchmarkDashboardsCommand = new DelegateCommand(BenchmarkSelectedDashboards)); }
+        }
+
+        /// <summary>
+        /// Removes the dashboards ticked on the home panel, from the plan and the repository.
+        /// </summary>
+        public DelegateCommand RemoveDashboardPagesCommand
+        {
+            get { return _removeDashboardPagesCommand ?? (_removeDashboardPagesCommand = new DelegateCommand(RemoveDashboardPages)); }
+        }
+
+        /// <summary>
+        /// Stops the run or the benchmark going on.
+        /// </summary>
+        public DelegateCommand StopCommand
+        {
+            get { return _stopCommand ?? (_stopCommand = new DelegateCommand(StopAction)); }
+        }
+
+        /// <summary>
+        /// Reads the plan's runs again into the run history.
+        /// </summary>
+        public DelegateCommand RefreshRunHistoryCommand
+        {
+            get { return _refreshRunHistoryCommand ?? (_refreshRunHistoryCommand = new DelegateCommand(RefreshRunHistory)); }
+        }
+
+        /// <summary>
+        /// Removes the run chosen in the run history, or all the plan's runs ("All").
+        /// </summary>
+        public DelegateCommand<object> RemoveTestPlanRunsCommand
+        {
+            get { return _removeTestPlanRunsCommand ?? (_removeTestPlanRunsCommand = new DelegateCommand<object>(RemoveTestPlanRuns)); }
+        }
+
+        /// <summary>
+        /// Shows the chosen run's results of the status named (All, Pass, Fail ...).
+        /// </summary>
+        public DelegateCommand<string> ResultsSelectionCommand
+        {
+            get { return _resultsSelectionCommand ?? (_resultsSelectionCommand = new DelegateCommand<string>(ResultsSelectionAction)); }
+        }
+
+        /// <summary>
+        /// Opens the file a run result read from the server.
+        /// </summary>
+        public DelegateCommand<object> ViewResultCommand
+        {
+            get { return _viewResultCommand ?? (_viewResultCommand = new DelegateCommand<object>(ViewResultAction)); }
+        }
+
+        /// <summary>
+        /// Opens the benchmark of a dashboard (or of a run result's dashboard).
+        /// </summary>
+        public DelegateCommand<object> ViewBenchmarkDataCommand
+        {
+            get { return _viewBenchmarkDataCommand ?? (_viewBenchmarkDataCommand = new DelegateCommand<object>(ViewBenchmarkData)); }
+        }
+
+        /// <summary>
+        /// Saves the plan and stores its notification contacts.
+        /// </summary>
+        public DelegateCommand SaveNotifyCommand
+        {
+            get { return _saveNotifyCommand ?? (_saveNotifyCommand = new DelegateCommand(SaveNotify)); }
+        }
+
+        /// <summary>
         /// The plan's notification contacts, read from the repository on first use.
         /// </summary>
         public ICollectionView Notify

@@ -47,10 +47,11 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// Subscribes the menu selection and the plan's handlers (a connection dropped on the plan,
         /// the tree's initialisation, the dashboard step's Next, page selectors saved), opens the
-        /// plan on its first step with empty lists, makes the timer that writes a running plan's
-        /// case statuses (RunDataSaveTimer seconds), and builds the menu: Home with Run, Run History,
-        /// Properties and Statistics, whose headers the menu selection and the step tabs are
-        /// matched with.
+        /// plan on its first step with empty lists, makes the timers that write a running plan's
+        /// case statuses (RunDataSaveTimer seconds) and the dashboards benchmarked so far while a
+        /// benchmark goes on (BenchmarkDataSaveTimer seconds), and builds the menu: Home with Run,
+        /// Run History, Properties and Statistics, whose headers the menu selection and the step
+        /// tabs are matched with.
         /// </summary>
         private void InitializeData()
         {
@@ -63,6 +64,9 @@ namespace Selvivik.TestPlans.ViewModel
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out seconds);
             timer = new System.Timers.Timer(System.Math.Max(seconds, 1) * 1000);
             timer.Elapsed += (s, e) => UpdateStatus();
+            int.TryParse(ConfigSharedData.Instance.ConfigSettings["BenchmarkDataSaveTimer"], out seconds);
+            bm_timer = new System.Timers.Timer(System.Math.Max(seconds, 1) * 1000);
+            bm_timer.Elapsed += (s, e) => SaveDashboardCollection(DashboardCollection.ToList().Where(d => d.IsSelected && d.IsDirty).ToList());
             SelectedProgressItem = TestPlanSteps.FirstOrDefault();
             DashboardCollection = new DashboardModelCollection();
             RunHistoryCollection = new DashboardRunHistoryCollection();

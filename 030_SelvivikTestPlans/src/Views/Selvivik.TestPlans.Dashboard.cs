@@ -238,8 +238,18 @@ namespace Selvivik.TestPlans.Views
             e.DataField.Visibility = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// Details shows, under the run result chosen, its message and the buttons that open its
+        /// result and its benchmark; unchecked, they are hidden again.
+        /// </summary>
         private void radToggleButton_Checked(object sender, RoutedEventArgs e)
         {
+            this.grid_Details.RowDetailsVisibilityMode = DataGridRowDetailsVisibilityMode.VisibleWhenSelected;
+        }
+
+        private void radToggleButton_Unchecked(object sender, RoutedEventArgs e)
+        {
+            this.grid_Details.RowDetailsVisibilityMode = DataGridRowDetailsVisibilityMode.Collapsed;
         }
 
         private void grid_Details_DataLoading(object sender, GridViewDataLoadingEventArgs e)

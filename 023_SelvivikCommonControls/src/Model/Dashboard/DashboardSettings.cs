@@ -306,7 +306,8 @@ namespace Selvivik.CommonControls.Model.Dashboard
 
 		/// <summary>
 		/// The field order here must match the indices read in LoadSettings. Requires CompareType
-		/// and BIModel to be non-null. Example:
+		/// to be non-null; without a connection for another environment its id and name are empty.
+		/// Example:
 		/// "4|4|360|Text|100|True|False|12|Sales|False|True|False|False|10".
 		/// </summary>
 		public override string ToString()
@@ -320,8 +321,8 @@ namespace Selvivik.CommonControls.Model.Dashboard
 			strb.Append("|" + PercentageVariation);
 			strb.Append("|" + NotifyEmail);
 			strb.Append("|" + DifferentEnvironment);
-			strb.Append("|" + BIModel.Id);
-			strb.Append("|" + BIModel.Name);
+			strb.Append("|" + BIModel?.Id);
+			strb.Append("|" + BIModel?.Name);
             strb.Append("|" + Generate_Prompt_Data);
             strb.Append("|" + Only_Dashboard);
             strb.Append("|" + Only_Prompts);
