@@ -819,9 +819,10 @@ namespace Selvivik.Data
 
 
 
-                if (!string.IsNullOrEmpty(model.Absolute_paths))
+                // A connection's user node has no path of its own: it stands for the catalog root.
+                if (!string.IsNullOrEmpty(model.Absolute_paths) || model.ModelType == BIModelType.User)
                 {
-                    var paths = model.Absolute_paths;
+                    var paths = string.IsNullOrEmpty(model.Absolute_paths) ? "/" : model.Absolute_paths;
                     foreach (var path in paths.Split('|'))
                     {
                         var path_i = path;
@@ -1592,8 +1593,8 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// Ends the session on the server when one exists and chooses the 10g or 12c session
-        /// service from the model's version. Whatever happens, the model is left with no session
+        /// Ends the session on the server (the security service's logout) when one exists.
+        /// Whatever happens, the model is left with no session
         /// ID, empty cookie containers and a new creation time.
         /// </summary>
         public void Logoff(BIModel model)
@@ -1615,18 +1616,9 @@ namespace Selvivik.Data
 
 
 
-                    if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
-                    {
-                        Selvivik.Data.Service_10G.SAWSessionService service = new Selvivik.Data.Service_10G.SAWSessionService(desktopUrl);
-                        service.AllowAutoRedirect = true;
-                        service.logoff(model.SessionId);
-                    }
-                    else
-                    {
-                        Selvivik.Data.Service_12C.SAWSessionService service = new Selvivik.Data.Service_12C.SAWSessionService(desktopUrl);
-                        service.AllowAutoRedirect = true;
-                        service.logoff(model.SessionId);
-                    }
+                    BIP_Service.SecurityService service = new BIP_Service.SecurityService(desktopUrl);
+                    service.AllowAutoRedirect = true;
+                    service.logout(model.SessionId);
                 }
             }
             catch (Exception exe)

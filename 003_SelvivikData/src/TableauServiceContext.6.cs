@@ -276,7 +276,8 @@ namespace Selvivik.Data
                                 Logger4Net.WriteException(exp);
                             }
 
-                            if (model.ModelType == BIModelType.TableauSite)
+                            // The connection tree's Shared Folder of a user is the user's site.
+                            if (model.ModelType == BIModelType.TableauSite || model.ModelType == BIModelType.SharedFolder)
                             {
                                 BIModelCollection myfolders = new BIModelCollection();
                                 if (catalog != null)

@@ -26,6 +26,9 @@ namespace BIServer
             listener.Prefixes.Add(BaseUrl);
             listener.Prefixes.Add("http://localhost:" + port + "/");
             // One line a tool: the handlers are asked in this order.
+            handlers.Add(new BIPublisher(this));
+            handlers.Add(new Tableau(this));
+            handlers.Add(new MicroStrategy(this));
         }
 
         public Content Content { get; }

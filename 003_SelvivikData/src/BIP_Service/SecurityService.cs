@@ -35,5 +35,13 @@ namespace Selvivik.Data.BIP_Service {
                         username});
             return ((string)(results[0]));
         }
+
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("", RequestNamespace="http://xmlns.oracle.com/oxp/service/v2", ResponseNamespace="http://xmlns.oracle.com/oxp/service/v2", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [return: System.Xml.Serialization.XmlElementAttribute("logoutReturn")]
+        public bool logout(string bipSessionToken) {
+            object[] results = this.Invoke("logout", new object[] {
+                        bipSessionToken});
+            return ((bool)(results[0]));
+        }
     }
 }
