@@ -95,7 +95,11 @@ namespace Selvivik.Data
                     Logger4Net.WriteException(ex);
                 }
 
-                if (!String.IsNullOrEmpty(model.Paths))
+                // A connection (its node or a user of it), and the connection tree's Shared Folder of a
+                // user, stand for the user's site (its projects), as a site node does.
+                bool isSite = model.ModelType == BIModelType.TableauSite || model.ModelType == BIModelType.SharedFolder
+                    || model.ModelType == BIModelType.User || model.ModelType == BIModelType.Connection;
+                if (!String.IsNullOrEmpty(model.Paths) || isSite)
                 {
                     // The same branch runs once per '|'-separated path segment. The loop variable
                     // is not used inside, so list is rebuilt or extended once per segment.
@@ -162,7 +166,7 @@ namespace Selvivik.Data
                                         break;
 
                                     actualPath2 = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                                    if (model.ModelType == BIModelType.TableauSite)
+                                    if (isSite)
                                     {
                                         // Only a site node gets the users endpoint. For any other
                                         // type, the request goes to the bare base URL.
@@ -276,8 +280,7 @@ namespace Selvivik.Data
                                 Logger4Net.WriteException(exp);
                             }
 
-                            // The connection tree's Shared Folder of a user is the user's site.
-                            if (model.ModelType == BIModelType.TableauSite || model.ModelType == BIModelType.SharedFolder)
+                            if (isSite)
                             {
                                 BIModelCollection myfolders = new BIModelCollection();
                                 if (catalog != null)

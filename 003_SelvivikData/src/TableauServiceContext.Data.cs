@@ -43,9 +43,9 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// True when every model's session still works; a model whose session the server no
-        /// longer accepts signs in again (CreateSessionIdwithSite) and counts as working when that
-        /// gives a session. A model without a session fails the check. A null or empty list is true.
+        /// True when every model's session works; a model without a session, or whose session the
+        /// server no longer accepts, signs in (CreateSessionIdwithSite) and counts as working when
+        /// that gives a session, as the other tools' checks make theirs. A null or empty list is true.
         /// </summary>
         public async Task<bool> CheckBISession(List<BIModel> biModels, bool isstressrun = false)
         {
@@ -55,16 +55,14 @@ namespace Selvivik.Data
             {
                 foreach (BIModel biModel in biModels)
                 {
-                    if (string.IsNullOrEmpty(biModel.SessionId))
-                    {
-                        Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
-                        return false;
-                    }
                     if (!IsSessionAlive(biModel))
                     {
                         biModel.SessionId = CreateSessionIdwithSite(biModel, isstressrun);
                         if (string.IsNullOrEmpty(biModel.SessionId))
+                        {
+                            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV365").ToString());
                             return false;
+                        }
                     }
                 }
                 return true;

@@ -18,6 +18,10 @@ namespace Selvivik.Data
         {
             string[] names = (path ?? string.Empty).Split(new[] { '/', '|' }, StringSplitOptions.RemoveEmptyEntries);
             List<BIModel> level = GetBIModelChildren(model);
+            // A path taken in the connection tree starts at the user's Shared Folder, which stands
+            // for the site whose projects the top level lists.
+            if (names.Length > 1 && !level.Any(m => string.Equals(m.Name, names[0], StringComparison.OrdinalIgnoreCase)))
+                names = names.Skip(1).ToArray();
             for (int i = 0; i < names.Length && level.Count > 0; i++)
             {
                 List<BIModel> matches = level.Where(m => string.Equals(m.Name, names[i], StringComparison.OrdinalIgnoreCase)).ToList();

@@ -76,6 +76,19 @@ namespace BIServer
                 One(x, Workbooks(content).FirstOrDefault(w => w.Guid == p[3]), w => Workbook(content, w));
             else if (what == "workbooks" && p.Length == 5 && p[4] == "views")
                 List(x, "views", Views(content).Where(v => v.Parent.Guid == p[3]).Select(v => View(content, v)));
+            else if (what == "workbooks" && p.Length == 5 && p[4] == "content")
+            {
+                var workbook = Workbooks(content).FirstOrDefault(w => w.Guid == p[3]);
+                if (workbook == null) { NotFound(x, path); return; }
+                x.SetHeader("Content-Disposition", "attachment; filename=\"" + WorkbookUrl(content, workbook) + ".twb\"");
+                x.Xml(200, WorkbookFile(workbook));
+            }
+            else if (what == "workbooks" && p.Length == 5 && p[4] == "revisions")
+                One(x, Workbooks(content).FirstOrDefault(w => w.Guid == p[3]), w => new XElement(Ts + "revisions", new XElement(Ts + "revision",
+                    new XAttribute("revisionNumber", 1), new XAttribute("publishedAt", w.Modified.ToString("yyyy-MM-ddTHH:mm:ssZ")), new XAttribute("deleted", false),
+                    new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Users.FirstOrDefault()?.Name ?? "")))));
+            else if ((what == "workbooks" || what == "projects") && p.Length == 5 && p[4] == "permissions")
+                One(x, (what == "workbooks" ? Workbooks(content) : Projects(content)).FirstOrDefault(w => w.Guid == p[3]), w => Permissions(content, what.TrimEnd('s'), w));
             else if (what == "views" && p.Length == 3) List(x, "views", Views(content).Select(v => View(content, v)));
             else if (what == "views" && p.Length == 4) One(x, Views(content).FirstOrDefault(v => v.Guid == p[3]), v => View(content, v));
             else if (what == "views" && p.Length == 5 && Regex.IsMatch(p[4], "^(data|pdf|\\.csv|\\.pdf)$"))
@@ -185,6 +198,24 @@ namespace BIServer
                 new XElement(Ts + "workbook", new XAttribute("id", view.Parent.Guid)), new XElement(Ts + "owner", new XAttribute("id", Owner(content))),
                 new XElement(Ts + "project", new XAttribute("id", view.Parent.Parent.Guid)), new XElement(Ts + "usage", new XAttribute("totalViewCount", count)));
         }
+
+        /// <summary>The workbook's file (.twb): a worksheet for each view, a data source with each view's columns.</summary>
+        private static string WorkbookFile(CatalogItem workbook)
+        {
+            var views = workbook.Children.Where(v => v.IsReport).ToList();
+            return "<?xml version='1.0' encoding='utf-8' ?>" + Environment.NewLine + new XElement("workbook", new XAttribute("source-build", "stand-in"),
+                new XElement("datasources", views.Select(v => new XElement("datasource", new XAttribute("name", v.Name),
+                    v.Data.Columns.Select(c => new XElement("column", new XAttribute("name", "[" + c + "]")))))),
+                new XElement("worksheets", views.Select(v => new XElement("worksheet", new XAttribute("name", v.Name),
+                    new XElement("table", new XElement("view", new XElement("datasource", new XAttribute("name", v.Name)))))))).ToString();
+        }
+
+        /// <summary>Every group of the users file may read; a group of administrators may also write and export data.</summary>
+        private static XElement Permissions(Content content, string kind, CatalogItem item) =>
+            new XElement(Ts + "permissions", new XElement(Ts + kind, new XAttribute("id", item.Guid), new XAttribute("name", item.Name)),
+                content.Groups.Select(g => new XElement(Ts + "granteeCapabilities", new XElement(Ts + "group", new XAttribute("id", Id("group", g))),
+                    new XElement(Ts + "capabilities", (g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0 ? new[] { "Read", "Write", "ExportData" } : new[] { "Read" })
+                        .Select(c => new XElement(Ts + "capability", new XAttribute("name", c), new XAttribute("mode", "Allow")))))));
 
         private static XElement UserElement(User user) =>
             new XElement(Ts + "user", new XAttribute("id", Id("user", user.Name)), new XAttribute("name", user.Name), new XAttribute("fullName", user.Name),

@@ -123,6 +123,8 @@ namespace Selvivik.CommonControls.Model.Catalog
                         // FindItem gets a clone, so whatever it does to the model leaves bIModel
                         // as it was. An empty result makes FirstOrDefault pass null to the Tableau
                         // readers.
+                        // A connection without a working session signs in first, as a plan's run checks it.
+                        TableauServiceContext.Instance.CheckBISession(new List<BIModel> { bIModel }).GetAwaiter().GetResult();
                         List<BIModel> objItem = TableauServiceContext.Instance.FindItem(bIModel.Clone() as BIModel, Path, EnvObject.ObjectType);
                         if (Settings.IsCatalogXML)
                         {

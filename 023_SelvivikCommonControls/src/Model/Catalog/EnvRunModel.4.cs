@@ -188,6 +188,8 @@ namespace Selvivik.CommonControls.Model.Catalog
                         // Tableau and Power BI work on a clone of the environment's model, which
                         // is given this model's session, cookie and model type, so the capture
                         // reuses the session that is already open.
+                        // A connection without a working session signs in first, as a plan's run checks it.
+                        TableauServiceContext.Instance.CheckBISession(new System.Collections.Generic.List<BIModel> { bIModel }).GetAwaiter().GetResult();
                         BIModel tableauModel = (BIModel)this.EnvObject.BiModel.Clone();
                         tableauModel.SessionId = bIModel.SessionId;
                         tableauModel.Additional_cookie = bIModel.Additional_cookie;

@@ -57,10 +57,14 @@ namespace Selvivik.TestPlans.Views
             {
                 radBusyIndicator.IsBusy = true;
                 radBusyIndicator.BusyContent = "Loading workbooks...";
-                List<BIModel> projects = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Project) && p.Children.Count() == 0).ToList();
-                foreach (BIModel project in projects)
+                // The tree's containers of a Tableau user: its Shared Folder (the site) holds the projects.
+                foreach (BIModelType container in new[] { BIModelType.SharedFolder, BIModelType.Project, BIModelType.Tableau_Folder })
                 {
-                    await Task.Run(() => { OpenProject(project); });
+                    List<BIModel> projects = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(container) && p.Children.Count() == 0).ToList();
+                    foreach (BIModel project in projects)
+                    {
+                        await Task.Run(() => { OpenProject(project); });
+                    }
                 }
                 List<BIModel> workbooks = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).OrderBy(p => p.Name).ToList();
                 BI_Search.Children.AddCollection(workbooks.Select(p => (BIModel)p.TreeClone()).ToList());

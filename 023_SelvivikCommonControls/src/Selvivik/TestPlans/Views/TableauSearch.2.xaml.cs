@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.Views
 				List<BIModel> radDocEdit = LinqExtensions.FindItem<BIModel>((IEnumerable<BIModel>)BI_Search.Children, delegate (BIModel p)
 				{
 					return p.Children;
-				}).Where((BIModel p) => p.ModelType.Equals((object)BIModelType.PBI_Reports) && p.IsChecked).ToList();
+				}).Where((BIModel p) => p.ModelType.Equals((object)BIModelType.TableauWorkbook) && p.IsChecked).ToList();
 				if (radDocEdit.Count > 0)
 				{
 					foreach (BIModel View in radDocEdit)
@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.Views
 								}
 								// An asset whose sheets were never fetched is loaded here before
 								// its checked sheets are collected.
-								if (DataForm.ModelType == BIModelType.PBI_DataAsset && (DataForm.Children == null || DataForm.Children.Count() <= 0))
+								if (DataForm.ModelType == BIModelType.TableauView && (DataForm.Children == null || DataForm.Children.Count() <= 0))
 								{
 									this.radBusyIndicator.IsBusy = true;
 									this.radBusyIndicator.BusyContent = "Loading...";
@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.Views
 					List<BIModel> list = LinqExtensions.FindItem<BIModel>((IEnumerable<BIModel>)BI_Search.Children, delegate (BIModel p)
 					{
 						return p.Children;
-					}).Where((BIModel p) => p.ModelType.Equals((object)BIModelType.PBI_DataAsset) && p.IsChecked).ToList();
+					}).Where((BIModel p) => p.ModelType.Equals((object)BIModelType.TableauView) && p.IsChecked).ToList();
 					if (list.Count > 0)
 					{
 						foreach (BIModel item in list)
