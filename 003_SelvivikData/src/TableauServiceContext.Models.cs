@@ -17,6 +17,9 @@ namespace Selvivik.Data
         public List<BIModel> FindItem(BIModel model, string path, string objectType)
         {
             string[] names = (path ?? string.Empty).Split(new[] { '/', '|' }, StringSplitOptions.RemoveEmptyEntries);
+            // A test case's copy of its item (the connection given the item's path and type) is the item.
+            if (names.Length > 0 && string.Equals(model.Paths, path, StringComparison.OrdinalIgnoreCase))
+                return new List<BIModel> { model };
             List<BIModel> level = GetBIModelChildren(model);
             // A path taken in the connection tree starts at the user's Shared Folder, which stands
             // for the site whose projects the top level lists.
