@@ -30,6 +30,9 @@ namespace BIServer
             handlers.Add(new SignIn()); handlers.Add(new PowerBI());
             handlers.Add(new BusinessObjects(this));
             handlers.Add(new Cognos(this));
+            handlers.Add(new BIPublisher(this));
+            handlers.Add(new Tableau(this));
+            handlers.Add(new MicroStrategy(this));
         }
 
         public Content Content { get; }
