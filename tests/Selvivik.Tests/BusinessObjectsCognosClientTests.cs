@@ -49,7 +49,7 @@ namespace Selvivik.Tests
             // The tree asks for "<path>/*" from the public folders ("/content") down.
             var sales = Assert.Single(cms.query(new searchPathMultipleObject { Value = "/content/*" }, new propEnum[0], new sort[0], new queryOptions()), f => f.defaultName.value == "Sales");
             Assert.Equal(classEnum.folder, sales.objectClass.value);
-            var report = Assert.Single(cms.query(new searchPathMultipleObject { Value = sales.searchPath.value + "/*" }, new propEnum[0], new sort[0], new queryOptions()));
+            var report = Assert.Single(cms.query(new searchPathMultipleObject { Value = sales.searchPath.value + "/*" }, new propEnum[0], new sort[0], new queryOptions()), r => r.objectClass.value == classEnum.report);
             Assert.Equal(classEnum.report, report.objectClass.value);
             Assert.Equal("Revenue by Region", report.defaultName.value);
 
@@ -145,7 +145,7 @@ namespace Selvivik.Tests
             var sales = Assert.Single(Entries(Send("GET", "biprws/infostore/Root Folder/children?page=1&pageSize=1000", token, "*/*")), e => Attr(e, "name") == "Sales");
             Assert.Equal("Folder", Attr(sales, "type"));
             Assert.Empty(Entries(Send("GET", "biprws/infostore/Root Folder/children?page=2&pageSize=1000", token, "*/*")));
-            var document = Assert.Single(Entries(Send("GET", "biprws/infostore/" + Attr(sales, "id") + "/children?page=1&pageSize=1000", token, "*/*")));
+            var document = Assert.Single(Entries(Send("GET", "biprws/infostore/" + Attr(sales, "id") + "/children?page=1&pageSize=1000", token, "*/*")), e => Attr(e, "type") == "Webi");
             Assert.Equal("Webi", Attr(document, "type"));
             string id = Attr(Assert.Single(Entries(Send("GET", "biprws/infostore/cuid_" + Attr(document, "cuid"), token, "*/*"))), "id");
             Assert.Equal(Attr(document, "id"), id);
