@@ -141,6 +141,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
               }
               int biconnId3 = int.Parse(dataRow["DBCONN_ID_ONE"].ToString());
               int biconnId4 = int.Parse(dataRow["DBCONN_ID_TWO"].ToString());
+              dataCompareModel.DBCONN_ID_ONE = TreeModelData.Instance.GetDBConnection(biconnId3);
               DBModel dbModel = (DBModel) null;
               if (testPlan.DBModel != null)
               {

@@ -82,10 +82,10 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // models, so an unset connection is stored as 0.
                     cmd.SetParameter("V_BICONN_ID_ONE", runResult.Model.BICONN_ID_ONE.Id);
                     cmd.SetParameter("V_BICONN_ID_ONE_USER", runResult.Model.BICONN_ID_ONE.ActualUserName);
-                    cmd.SetParameter("V_BICONN_ID_TWO", runResult.Model.BICONN_ID_TWO.Id);
-                    cmd.SetParameter("V_BICONN_ID_TWO_USER", runResult.Model.BICONN_ID_TWO.ActualUserName);
-                    cmd.SetParameter("V_DBCONN_ID_ONE", runResult.Model.DBCONN_ID_ONE.Id);
-                    cmd.SetParameter("V_DBCONN_ID_TWO", runResult.Model.DBCONN_ID_TWO.Id);
+                    cmd.SetParameter("V_BICONN_ID_TWO", runResult.Model.BICONN_ID_TWO?.Id ?? 0);
+                    cmd.SetParameter("V_BICONN_ID_TWO_USER", runResult.Model.BICONN_ID_TWO?.ActualUserName);
+                    cmd.SetParameter("V_DBCONN_ID_ONE", runResult.Model.DBCONN_ID_ONE?.Id ?? 0);
+                    cmd.SetParameter("V_DBCONN_ID_TWO", runResult.Model.DBCONN_ID_TWO?.Id ?? 0);
 
                     cmd.SetParameter("V_FORMAT", runResult.Model.DefaultFormat);
 

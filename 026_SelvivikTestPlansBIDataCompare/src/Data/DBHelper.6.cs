@@ -88,10 +88,10 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     command.SetParameter("V_BICONN_ID_ONE_USER", runResult.Model.BICONN_ID_ONE.ActualUserName);
                     // The ids of both connection slots are always sent, whatever the compare type.
                     // An unused slot goes out with its own Id as it stands.
-                    command.SetParameter("V_BICONN_ID_TWO", runResult.Model.BICONN_ID_TWO.Id);
-                    command.SetParameter("V_BICONN_ID_TWO_USER", runResult.Model.BICONN_ID_TWO.ActualUserName);
-                    command.SetParameter("V_DBCONN_ID_ONE", runResult.Model.DBCONN_ID_ONE.Id);
-                    command.SetParameter("V_DBCONN_ID_TWO", runResult.Model.DBCONN_ID_TWO.Id);
+                    command.SetParameter("V_BICONN_ID_TWO", runResult.Model.BICONN_ID_TWO?.Id ?? 0);
+                    command.SetParameter("V_BICONN_ID_TWO_USER", runResult.Model.BICONN_ID_TWO?.ActualUserName);
+                    command.SetParameter("V_DBCONN_ID_ONE", runResult.Model.DBCONN_ID_ONE?.Id ?? 0);
+                    command.SetParameter("V_DBCONN_ID_TWO", runResult.Model.DBCONN_ID_TWO?.Id ?? 0);
                     command.SetParameter("V_RUN_STATUS", (int)runResult.RunStatus);
                     command.SetParameter("V_FORMAT", runResult.Model.DefaultFormat);
                     if (!string.IsNullOrEmpty(runResult.Message))

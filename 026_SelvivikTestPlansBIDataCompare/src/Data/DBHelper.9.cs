@@ -366,9 +366,9 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                             }
 
                             // This parse still throws on a null or non-numeric value, so a bad
-                            // DBCONN_ID_ONE aborts the row even though the parsed id is not
-                            // assigned to anything here.
+                            // DBCONN_ID_ONE aborts the row.
                             int dbconn_id_src = int.Parse(r["DBCONN_ID_ONE"].ToString());
+                            model_data.DBCONN_ID_ONE = TreeModelData.Instance.GetDBConnection(dbconn_id_src);
                             
 
                             model_data.Source_Name = r["SOURCE_NAME"].ToString();

@@ -97,10 +97,10 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // is stored with 0.
                     cmd.SetParameter("V_BICONN_ID_ONE", model.BICONN_ID_ONE.Id);
                     cmd.SetParameter("V_BICONN_ID_ONE_USER", model.BICONN_ID_ONE.ActualUserName);
-                    cmd.SetParameter("V_BICONN_ID_TWO", model.BICONN_ID_TWO.Id);
-                    cmd.SetParameter("V_BICONN_ID_TWO_USER", model.BICONN_ID_TWO.ActualUserName);
-                    cmd.SetParameter("V_DBCONN_ID_ONE", ((Repository)model.DBCONN_ID_ONE).Id);
-                    cmd.SetParameter("V_DBCONN_ID_TWO", ((Repository)model.DBCONN_ID_TWO).Id);
+                    cmd.SetParameter("V_BICONN_ID_TWO", model.BICONN_ID_TWO?.Id ?? 0);
+                    cmd.SetParameter("V_BICONN_ID_TWO_USER", model.BICONN_ID_TWO?.ActualUserName);
+                    cmd.SetParameter("V_DBCONN_ID_ONE", ((Repository)model.DBCONN_ID_ONE)?.Id ?? 0);
+                    cmd.SetParameter("V_DBCONN_ID_TWO", ((Repository)model.DBCONN_ID_TWO)?.Id ?? 0);
                     cmd.SetParameter("V_TC_TYPE", model.TC_Type.ToString());
                     cmd.SetParameter("V_TC_COMPARE_TYPE", model.Compare_Type.ToString());
                     cmd.SetParameter("V_SOURCE_NAME", model.Source_Name);

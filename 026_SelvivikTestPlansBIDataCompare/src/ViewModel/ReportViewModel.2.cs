@@ -468,6 +468,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             // model carried, so the model follows the current selections.
             DataCompare_Model.BICONN_ID_ONE = BIModel_One;
             DataCompare_Model.BICONN_ID_TWO = BIModel_Two;
+            DataCompare_Model.DBCONN_ID_ONE = DBModel;
             DataCompare_Model.DBCONN_ID_TWO = DBModel;
 
             // Change notification is raised before the dependent data loads, so bindings pick up

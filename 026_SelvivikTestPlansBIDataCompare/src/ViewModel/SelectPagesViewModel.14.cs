@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					else if (param != null && param.ToString().ToUpper() == "DATA")
 					{
-						dc_model = new DataCompareModel();
+						dc_model = WithPlanConnections(new DataCompareModel());
 						dc_model.DefaultFormat = param.ToString().ToUpper();
 						// New pages take their result-set setting from the current plan settings.
 						dc_model.Data_ResultSet = Settings.Data_ResultSet;
@@ -185,7 +185,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					}
 					else if (param != null && param.ToString().ToUpper() == "PDF")
 					{
-						dc_model = new DataCompareModel();
+						dc_model = WithPlanConnections(new DataCompareModel());
 						dc_model.DefaultFormat = param.ToString().ToUpper();
 						dc_model.Data_ResultSet = Settings.Data_ResultSet;
 						CurrentStep.Parameters.SetParameterValue(ConstantNames.DataCompareModel, dc_model);

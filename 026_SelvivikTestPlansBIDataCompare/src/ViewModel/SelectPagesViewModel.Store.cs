@@ -29,5 +29,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             SavePagesForModel(model);
             return model.TestCaseId > 0;
         }
+
+        /// <summary>
+        /// A new test case takes the plan's connections, and its Report B is a report for a
+        /// report-to-report plan, else a query on the plan's database connection.
+        /// </summary>
+        private DataCompareModel WithPlanConnections(DataCompareModel model)
+        {
+            model.BICONN_ID_ONE = model.BICONN_ID_ONE ?? BIModel_One;
+            model.BICONN_ID_TWO = BIModel_Two;
+            model.DBCONN_ID_ONE = DBModel;
+            model.DBCONN_ID_TWO = DBModel;
+            model.TC_Type = TestPlan_Details.Compare_Type == DataCompareTypes.ReportToReport ? DataCompareTypes.Report : DataCompareTypes.Query;
+            return model;
+        }
     }
 }

@@ -195,10 +195,10 @@ namespace Selvivik.CommonControls.Model.DataCompare
         private BIModelCollection _UserCollection_Two = new BIModelCollection();
         public BIModelCollection UserCollection_Two { get { return _UserCollection_Two; } set { _UserCollection_Two = value; OnPropertyChanged(() => UserCollection_Two); } }
 
-        private UserandRoles _Source_UserandRoles;
+        private UserandRoles _Source_UserandRoles = new UserandRoles();
         public UserandRoles Source_UserandRoles { get { return _Source_UserandRoles; } set { _Source_UserandRoles = value; OnPropertyChanged(() => Source_UserandRoles); } }
 
-        private UserandRoles _Target_UserandRoles;
+        private UserandRoles _Target_UserandRoles = new UserandRoles();
         public UserandRoles Target_UserandRoles { get { return _Target_UserandRoles; } set { _Target_UserandRoles = value; OnPropertyChanged(() => Target_UserandRoles); } }
 
         private int? _Source_Selected_SecurityModel_Id;
