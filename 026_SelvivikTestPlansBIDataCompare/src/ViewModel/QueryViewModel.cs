@@ -1098,9 +1098,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // text.
                 createSCriptBuilder.Append(Query.Replace("FROM", " INTO " + tableName + " FROM "));
             }
-            else if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+            else if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
             {
-                // Oracle and Snowflake wrap the query in CREATE TABLE ... AS. Any other connection
+                // Oracle, Snowflake and PostgreSQL wrap the query in CREATE TABLE ... AS. Any other connection
                 // type leaves the script empty.
                 createSCriptBuilder.Append("CREATE TABLE " + tableName + " AS (" + Query + ")");
             }
@@ -1202,7 +1202,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 src_create_table = DataCompare_Model.Source_Query_Builder.Replace("FROM", " INTO " + src_tab_name + " FROM ");
                 trg_create_table = DataCompare_Model.Target_Query_Builder.Replace("FROM", " INTO " + trg_tab_name + " FROM ");
             }
-            else if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+            else if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
             {
                 src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + DataCompare_Model.Source_Query_Builder + ")";
                 trg_create_table = "CREATE TABLE " + trg_tab_name + " AS (" + DataCompare_Model.Target_Query_Builder + ")";
@@ -1722,7 +1722,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         src_create_table = DataCompare_Model.Source_Query_Builder.Replace("FROM", " INTO " + src_tab_name + " FROM ");
                                     }
-                                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                                     {
                                         src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + DataCompare_Model.Source_Query_Builder + ")";
                                     }
@@ -1862,7 +1862,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 src_create_table = DataCompare_Model.Source_Query_Builder.Replace("FROM", " INTO " + src_tab_name + " FROM ");
                             }
-                            if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                            if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                             {
                                 src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + DataCompare_Model.Source_Query_Builder + ")";
                             }

@@ -196,28 +196,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 // Any work table left from an earlier run is dropped before it is
                                 // recreated from the query.
-                                DataCompareLib.Instance.DropTable(srcTableName, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
-                                string sql = string.Empty;
-
-                                // The create statement depends on the workschema database type.
-                                // Teradata gets an INTO clause inserted before FROM, while Oracle
-                                // and Snowflake wrap the query in CREATE TABLE ... AS. For any
-                                // other type, sql stays empty.
-                                if (workschemaData.DBType_Connection == SupportedDBType_Connection.TERADATA)
-                                {
-                                    // Replace acts on every occurrence of "FROM" in the query,
-                                    // matched by case, including any inside subqueries.
-                                    sql = run_model.Model.Source_Query_Builder.Replace("FROM", " INTO " + srcTableName + " FROM ");
-                                }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.Oracle)
-                                {
-                                    sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
-                                }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.SnowFlake)
-                                {
-                                    sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
-                                }
-                                DataCompareLib.Instance.CreateTable(sql, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
+                                WorkTableCompare.MakeWorkTable(workschemaData, srcTableName, run_model.Model.Source_Query_Builder, run_model.Model.TestCaseId, Test_Plan.Id);
                                 run_model.Source_Load_EndTime = DateTime.Now;
 
                                 string source_table_name = run_model.Model.Source_Table_Name;
@@ -365,7 +344,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                 DataTable src_data_Table = new DataTable();
                                 DataTable trg_data_Table = new DataTable();
-                                if (run_model.Model.TC_Type == DataCompareTypes.DataCompare)
+                                if (run_model.Model.TC_Type == DataCompareTypes.DataCompare || run_model.Model.TC_Type == DataCompareTypes.Report)
                                 {
                                     run_model.Source_Extract_startTime = DateTime.Now;
                                     var src_main = await RunReport(run_model.Model, "SOURCE_REPORT");
@@ -441,7 +420,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     run_model.Model.Target_Data = Encoding.UTF8.GetBytes(DataCompareLib.Instance.GenerateCSV(trg_data_Table));
                                     run_model.Model.Target_DataTable = trg_data_Table;
                                 }
-                                else if ((run_model.Model.TC_Type == DataCompareTypes.SameDBCompare) || (run_model.Model.TC_Type == DataCompareTypes.ReportToReport))
+                                else if ((run_model.Model.TC_Type == DataCompareTypes.SameDBCompare) || (run_model.Model.TC_Type == DataCompareTypes.ReportToReport) || (run_model.Model.TC_Type == DataCompareTypes.Query))
                                 {
                                     run_model.Source_Extract_startTime = DateTime.Now;
                                     if (run_model.Model.TC_Type == DataCompareTypes.SameDBCompare)
@@ -534,35 +513,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // The target main table type follows the target source:
                                 // TargetReport when the target is a report (DataCompare),
                                 // TargetQuery otherwise.
-                                DataCompareModelType type = run_model.Model.TC_Type == DataCompareTypes.DataCompare ? DataCompareModelType.TargetReport : DataCompareModelType.TargetQuery;
+                                DataCompareModelType type = run_model.Model.TC_Type == DataCompareTypes.DataCompare || run_model.Model.TC_Type == DataCompareTypes.Report ? DataCompareModelType.TargetReport : DataCompareModelType.TargetQuery;
                                 DataCompareLib.Instance.CreateMainTable(run_model.Model, ColumnCollection_target, run_model.Model.Target_Table_Name, type, run_model.Model.TestCaseId, Test_Plan.Id);
 
-                                DataCompareLib.Instance.DropTable(srcTableName, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
-                                DataCompareLib.Instance.DropTable(trgTableName, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
-                                string sql = string.Empty;
-                                string sqll = string.Empty;
-                                if (workschemaData.DBType_Connection == SupportedDBType_Connection.TERADATA)
-                                {
-                                    sql = run_model.Model.Source_Query_Builder.Replace("FROM", " INTO " + srcTableName + " FROM ");
-                                    sqll = run_model.Model.Target_Query_Builder.Replace("FROM", " INTO " + trgTableName + " FROM ");
-                                }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.Oracle)
-                                {
-                                    sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
-                                    sqll = "CREATE TABLE " + trgTableName + " AS (" + run_model.Model.Target_Query_Builder + ")";
-                                }
-                                else if (workschemaData.DBType_Connection == SupportedDBType_Connection.SnowFlake)
-                                {
-                                    sql = "CREATE TABLE " + srcTableName + " AS (" + run_model.Model.Source_Query_Builder + ")";
-                                    sqll = "CREATE TABLE " + trgTableName + " AS (" + run_model.Model.Target_Query_Builder + ")";
-                                }
                                 // The source is loaded before the target, and each load is timed
                                 // separately in the run model.
-                                DataCompareLib.Instance.CreateTable(sql, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
+                                WorkTableCompare.MakeWorkTable(workschemaData, srcTableName, run_model.Model.Source_Query_Builder, run_model.Model.TestCaseId, Test_Plan.Id);
                                 run_model.Source_Load_EndTime = DateTime.Now;
 
                                 run_model.Target_Load_startTime = DateTime.Now;
-                                DataCompareLib.Instance.CreateTable(sqll, TreeModelData.Instance.CurrentWorkschema, run_model.Model.TestCaseId, Test_Plan.Id);
+                                WorkTableCompare.MakeWorkTable(workschemaData, trgTableName, run_model.Model.Target_Query_Builder, run_model.Model.TestCaseId, Test_Plan.Id);
                                 run_model.Target_Load_EndTime = DateTime.Now;
 
                                 MappingColumnCollection srcCols = new MappingColumnCollection(srcMappedColumns);
@@ -674,7 +634,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 #endregion
                             }
                         }
-                        else if (run_model.Model.TC_Type == DataCompareTypes.DataCompare)
+                        else if (run_model.Model.TC_Type == DataCompareTypes.DataCompare || run_model.Model.TC_Type == DataCompareTypes.Report)
                         {
                             #region Report validation
                             run_model.Source_Extract_startTime = DateTime.Now;
@@ -886,7 +846,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         Type = CustomEventArgType.OwnerContext,
                         Id = run_model.Model.TestCaseId
                     });
-                    if (run_model.Model.TC_Type == DataCompareTypes.DataCompare)
+                    if (run_model.Model.TC_Type == DataCompareTypes.DataCompare || run_model.Model.TC_Type == DataCompareTypes.Report)
                     {
                         BrowserPoolCallbackMessage(new CustomDelegateArgs()
                         {
@@ -904,6 +864,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Trimming removes leading and trailing whitespace, such as the newline added
                 // before the PDF error message.
                 run_model.Message = run_model.Message.Trim();
+                // The result is stored on every way out, a side that returned no data included:
+                // inserted the first time, updated with the final status after.
+                if (run_model.Id == 0)
+                {
+                    DBHelper.SaveResultToRunHistory(run_model, Test_Plan);
+                }
+                else
+                {
+                    DBHelper.UpdateTestCaseRun(run_model, Test_Plan);
+                }
             }
         }
 

@@ -241,12 +241,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private int CountRows(DataCompareRunModel run_model, string sql)
         {
-            if (string.IsNullOrWhiteSpace(sql))
-            {
-                return 0;
-            }
-            DataSet ds = DBHelper.ExecuteQuery(Test_Plan, run_model, sql);
-            return ds.Tables.Count > 0 ? ds.Tables[0].Rows.Count : 0;
+            return WorkTableCompare.Rows(TreeModelData.Instance.CurrentWorkschema, sql).Rows.Count;
         }
 
         /// <summary>
@@ -255,10 +250,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private void ExecuteRunQueries(DataCompareRunModel run_model, int max_rows_report, WorkschemaModel workschemaData)
         {
-            DataTable onlySrc = QueryTable(run_model, run_model.Model.Only_In_Src_Query);
-            DataTable onlyTgt = QueryTable(run_model, run_model.Model.Only_In_Target_Query);
-            DataTable diff = QueryTable(run_model, run_model.Model.Data_Diff_Query);
-            DataTable matched = QueryTable(run_model, run_model.Model.Matched_Data_Query);
+            DataTable onlySrc = WorkTableCompare.Rows(workschemaData, run_model.Model.Only_In_Src_Query);
+            DataTable onlyTgt = WorkTableCompare.Rows(workschemaData, run_model.Model.Only_In_Target_Query);
+            DataTable diff = WorkTableCompare.Rows(workschemaData, run_model.Model.Data_Diff_Query);
+            DataTable matched = WorkTableCompare.Rows(workschemaData, run_model.Model.Matched_Data_Query);
             run_model.ONLY_IN_SRC_Count = onlySrc.Rows.Count;
             run_model.ONLY_IN_SRC_STATUS = onlySrc.Rows.Count > 0 ? EStatus.Fail : EStatus.Pass;
             run_model.ONLY_IN_SRC_Data = ToXml(onlySrc, max_rows_report);
@@ -271,16 +266,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             run_model.MATCHED_VAL_Count = matched.Rows.Count;
             run_model.MATCHED_VAL_STATUS = EStatus.Pass;
             run_model.MATCHED_VAL_Data = ToXml(matched, max_rows_report);
-        }
-
-        private DataTable QueryTable(DataCompareRunModel run_model, string sql)
-        {
-            if (string.IsNullOrWhiteSpace(sql))
-            {
-                return new DataTable();
-            }
-            DataSet ds = DBHelper.ExecuteQuery(Test_Plan, run_model, sql);
-            return ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
         }
 
         private static string ToXml(DataTable table, int max_rows)

@@ -100,7 +100,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         src_create_table = this.DataCompare_Model.Source_Query_Builder.Replace(" from "," INTO " + src_tab_name + " FROM ");
                     }
                     // For any other database type the create statement stays empty.
-                    if (workschema2.DBType_Connection == SupportedDBType_Connection.Oracle || workschema2.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                    if (workschema2.DBType_Connection == SupportedDBType_Connection.Oracle || workschema2.DBType_Connection == SupportedDBType_Connection.SnowFlake || workschema2.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         src_create_table = "CREATE TABLE " + src_tab_name + " AS (" + this.DataCompare_Model.Source_Query_Builder + ")";
                     }
@@ -180,7 +180,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         trg_create_table = this.DataCompare_Model.Target_Query_Builder.Replace(" from "," INTO " + trg_tab_name + " FROM ");
                     }
-                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake)
+                    if (workschema.DBType_Connection == SupportedDBType_Connection.Oracle || workschema.DBType_Connection == SupportedDBType_Connection.SnowFlake || workschema.DBType_Connection == SupportedDBType_Connection.PostgreSql)
                     {
                         trg_create_table = "CREATE TABLE " + trg_tab_name + " AS (" + this.DataCompare_Model.Target_Query_Builder + ")";
                     }
