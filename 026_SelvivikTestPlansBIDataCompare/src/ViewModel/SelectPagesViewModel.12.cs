@@ -80,22 +80,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Logger4Net.Write(LogLevel.Error, string.Format(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV031").ToString(), lineCount).ToString());
                     return;
                 }
-                // The busy indicator is cleared only in the OnCompleted callback of the task that
-                // matches the model type. If the plan type is not BIDataCompare, or the model type
-                // has no branch here, the indicator stays on.
                 Is_BusyModel.SetBusyIndicator(true, "Fetching paths from the file...");
-                // The tasks fill this collection, but it is not added to
-                // DataCompareModel_Collection or read anywhere else in this method.
+                // The task of the model type fills this collection; its pages then join the plan's
+                // test cases, stored with the plan's next save.
                 var collection = new DataCompareModelCollection();
+                Task parse = null;
                 if (TestPlan_Details.TestType == TPType.DataCompare)
                 {
                     if (BIModel_One.ModelType == BIModelType.Cognos_Report)
                     {
 
-                        // The task is not awaited. The method returns right away, and the callback
-                        // only turns the busy indicator off. Any exception outside the per-line
-                        // try block is lost with the task.
-                        Task.Run(() =>
+                        // The task is awaited below; an exception outside the per-line try
+                        // block is logged there.
+                        parse = Task.Run(() =>
                         {
                             string[] lines = File.ReadAllLines(dlg.FileName);
                             foreach (string line in lines)
@@ -126,17 +123,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                             sr.Close();
-                        }).GetAwaiter().OnCompleted(() =>
-                        {
-                            Is_BusyModel.SetBusyIndicator(false);
-
                         });
                     }
 
 
                     else if (BIModel_One.ModelType == BIModelType.SSAS_REPORT)
                     {
-                        Task.Run(() =>
+                        parse = Task.Run(() =>
                         {
                             string[] lines = File.ReadAllLines(dlg.FileName);
                             foreach (string line in lines)
@@ -214,16 +207,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                             sr.Close();
-                        }).GetAwaiter().OnCompleted(() =>
-                        {
-                            Is_BusyModel.SetBusyIndicator(false);
                         });
                     }
 
                     else if (BIModel_One.ModelType == BIModelType.Tableau_Dashboard || BIModel_One.ModelType == BIModelType.TableauPage)
                     {
 
-                        Task.Run(() =>
+                        parse = Task.Run(() =>
                         {
                             string[] lines = File.ReadAllLines(dlg.FileName);
                             foreach (string line in lines)
@@ -264,14 +254,32 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             }
                             sr.Close();
-                        }).GetAwaiter().OnCompleted(() =>
-                        {
-                            Is_BusyModel.SetBusyIndicator(false);
                         });
                     }
 
                 }
-
+                try
+                {
+                    if (parse != null)
+                    {
+                        await parse;
+                    }
+                    if (collection.Count > 0)
+                    {
+                        DataCompareModel_Collection.Add(new DataCompareModelCollection(collection.Select(WithPlanConnections)));
+                        OnPropertyChanged(() => DataCompareModel_Collection);
+                        TestPlan_Details.Has_UnsavedData = true;
+                        CurrentStep.Parameters.SetParameterValue(ConstantNames.DataCompareModel_Collection, DataCompareModel_Collection);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+                finally
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                }
             }
         }
 
