@@ -419,6 +419,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }));
                     }
                 }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+                }
             }
         }
 
@@ -611,6 +616,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
             }
+            else
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+            }
         }
 
         /// <summary>
@@ -771,6 +781,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                         }
                     }
+                }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                 }
             }
             else

@@ -199,7 +199,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
 				DataCompareModelRun_Collection = _current_comparemodel_run_data;
 				ReInitialize_BrowserCollection();
-				var createreportstask = Task.Run(() =>
+				var createreportstask = Task.Run(async () =>
 				{
 					foreach (DataCompareRunModel runmodel in DataCompareModelRun_Collection.Where(c => !c.run_completed).ToList())
 					{
@@ -212,7 +212,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						runmodel.Model.Settings = Settings;
 						runmodel.StartTime = DateTime.Now;
 						runmodel.RunStatus = EStatus.Running;
-						Run(runmodel, Settings);
+						await Run(runmodel, Settings);
 					}
 				});
 				await createreportstask;

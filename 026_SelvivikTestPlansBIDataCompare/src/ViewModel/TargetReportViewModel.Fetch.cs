@@ -61,13 +61,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         /// <summary>
-        /// Runs the target database query only for BI-to-ETL compares with a target connection set.
-        /// Otherwise it just logs, and the busy indicator is never turned on.
+        /// Runs the target database query on the step's database connection, and Report B of the
+        /// test case is then that query. With no connection it just logs, and the busy indicator
+        /// is never turned on.
         /// </summary>
         private async void ExecuteTargetQueryAction(object obj)
         {
-            if (Test_Plan.Compare_Type == DataCompareTypes.ReportToETL && DataCompare_Model.DBCONN_ID_TWO != null)
+            if (DataCompare_Model.DBCONN_ID_TWO != null)
             {
+                DataCompare_Model.TC_Type = DataCompareTypes.Query;
                 ApplicationDispatcher.Instance.Dispatch(new Action(() =>
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Running Query ...");
@@ -369,6 +371,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }));
                     }
                 }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+                }
             }
         }
 
@@ -561,6 +568,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
             }
+            else
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+            }
         }
 
         /// <summary>
@@ -721,6 +733,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             }
                         }
                     }
+                }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                 }
             }
             else

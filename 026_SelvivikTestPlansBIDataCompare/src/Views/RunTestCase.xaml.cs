@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -81,9 +82,16 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
         #region EventHandlers
 
+        /// <summary>
+        /// The browser chosen in the run's browser list (by its id) opens in a window of its own.
+        /// </summary>
         private void lstbxBrowsers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            ValueSelectionPair<object> browser = Selvivik.Data.TreeModelData.Instance.BrowserCollection.FirstOrDefault(b => b.Id == lstbxBrowsers.SelectedItem as string);
+            if (browser != null)
+            {
+                Selvivik.Data.TreeModelData.Instance.ShowBrowserAction(browser.Content, browser.Name);
+            }
         }
 
         #endregion

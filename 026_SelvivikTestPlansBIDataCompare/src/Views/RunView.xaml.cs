@@ -84,13 +84,34 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
             }
         }
 
+        /// <summary>
+        /// A test case's Report A link opens its BI server in the system's browser.
+        /// </summary>
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                Uri uri = ((System.Windows.Documents.Hyperlink)sender).NavigateUri;
+                if (uri != null)
+                {
+                    System.Diagnostics.Process.Start(uri.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
         }
 
+        /// <summary>
+        /// The browser chosen in the run's browser list opens in a window of its own.
+        /// </summary>
         private void lstbxBrowsers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-           
+            if (lstbxBrowsers.SelectedItem is ValueSelectionPair<object> browser)
+            {
+                Selvivik.Data.TreeModelData.Instance.ShowBrowserAction(browser.Content, browser.Name);
+            }
         } 
     }
 }
