@@ -1,4 +1,3 @@
-using System.Linq;
 using Npgsql;
 using Selvivik.CommonControls.Model;
 using Selvivik.Entities;
@@ -8,38 +7,55 @@ using Xunit;
 namespace Selvivik.Tests
 {
     /// <summary>
-    /// The data-compare run's comparison: the queries the PostgreSQL generator builds over the
-    /// two work tables, run on a PostgreSQL server as the test run step runs them.
+    /// The data-compare plan run's comparison on a PostgreSQL work schema, as the run does it: the
+    /// work tables made from the test case's built queries over the two sides' main tables, the
+    /// queries the PostgreSQL generator builds over them (the data-compare model cannot load on
+    /// Mono, so the generator takes the work tables by name) and the rows they find there.
     /// </summary>
     public class DataCompareQueryTests
     {
         [PostgresFact]
-        public void PostgresQueries_SortRowsIntoOnlyInSource_OnlyInTarget_Differing_AndMatched()
+        public void PlanRun_ComparesOnPostgresWorkTables_OnlyInSource_OnlyInTarget_Differing_Matched_AndAnEmptySide()
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
             {
-                Execute(db, "CREATE TABLE t_src (\"ID\" text, \"NAME\" text); INSERT INTO t_src VALUES ('1','a'), ('2','b'), ('3','c');"
-                    + "CREATE TABLE t_trg (\"KEY\" text, \"LABEL\" text); INSERT INTO t_trg VALUES ('1','a '), ('2','x'), ('4','d')");
+                SettingsFileTests.LoadSettings();
+                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+                var workschema = new WorkschemaModel { Name = "Workschema_" + server.Database, DBType_Connection = SupportedDBType_Connection.PostgreSql,
+                    Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                // The main tables as the run loads the two sides' data (Report A, and Report B's query).
+                Execute(db, "CREATE TABLE T_1_2_SRC_M (\"ID\" text, \"NAME\" text); INSERT INTO T_1_2_SRC_M VALUES ('1','a'), ('2','b'), ('3','c');"
+                    + "CREATE TABLE T_1_2_TRG_M (\"KEY\" text, \"LABEL\" text); INSERT INTO T_1_2_TRG_M VALUES ('1','a '), ('2','x'), ('4','d');"
+                    + "CREATE TABLE T_1_2_TRG (stale text)");
+                WorkTableCompare.MakeWorkTable(workschema, "T_1_2_SRC", "SELECT \"ID\", \"NAME\" FROM T_1_2_SRC_M", 2, 1);
+                WorkTableCompare.MakeWorkTable(workschema, "T_1_2_TRG", "SELECT \"KEY\", \"LABEL\" FROM T_1_2_TRG_M", 2, 1);
                 var source = Columns("ID", "NAME");
                 var target = Columns("KEY", "LABEL");
-                var generator = (PostgresCompareQueryGenerator)new DataCompareQueryFactory().GetCompareQueryGenerator(SupportedDBType_Connection.PostgreSql);
+                var generator = (PostgresCompareQueryGenerator)new DataCompareQueryFactory().GetCompareQueryGenerator(workschema.DBType_Connection);
 
-                Queries duplicates = generator.GenerateDuplicateQueries("t_src", "t_trg", source, target);
-                Assert.Equal(0, Count(db, duplicates.DuplicateQuerySource) + Count(db, duplicates.DuplicateQueryTarget));
+                Queries duplicates = generator.GenerateDuplicateQueries("T_1_2_SRC", "T_1_2_TRG", source, target);
+                Assert.Equal(0, Count(workschema, duplicates.DuplicateQuerySource) + Count(workschema, duplicates.DuplicateQueryTarget));
 
                 // Paired by the key column: 3 only in the source, 4 only in the target, 2 differs,
                 // and 1 matches once the trailing space is trimmed.
-                Queries queries = generator.GenerateQueries("t_src", "t_trg", source, target, false);
-                Assert.Equal(1, Count(db, queries.OnlyAQuery));
-                Assert.Equal(1, Count(db, queries.OnlyBQuery));
-                Assert.Equal(1, Count(db, queries.DifferenceQuery));
-                Assert.Equal(1, Count(db, queries.MatchedQuery));
+                Queries queries = generator.GenerateQueries("T_1_2_SRC", "T_1_2_TRG", source, target, false);
+                Assert.Equal(1, Count(workschema, queries.OnlyAQuery));
+                Assert.Equal(1, Count(workschema, queries.OnlyBQuery));
+                Assert.Equal(1, Count(workschema, queries.DifferenceQuery));
+                Assert.Equal(1, Count(workschema, queries.MatchedQuery));
 
                 // A repeated key in the target is found as a duplicate.
-                Execute(db, "INSERT INTO t_trg VALUES ('4','d')");
-                duplicates = generator.GenerateDuplicateQueries("t_src", "t_trg", source, target);
-                Assert.Equal(0, Count(db, duplicates.DuplicateQuerySource));
-                Assert.Equal(1, Count(db, duplicates.DuplicateQueryTarget));
+                Execute(db, "INSERT INTO T_1_2_TRG VALUES ('4','d')");
+                duplicates = generator.GenerateDuplicateQueries("T_1_2_SRC", "T_1_2_TRG", source, target);
+                Assert.Equal(0, Count(workschema, duplicates.DuplicateQuerySource));
+                Assert.Equal(1, Count(workschema, duplicates.DuplicateQueryTarget));
+
+                // The next run's Report B returns no rows: its work table is made again, empty, and
+                // every source row is only in the source.
+                Execute(db, "DELETE FROM T_1_2_TRG_M");
+                WorkTableCompare.MakeWorkTable(workschema, "T_1_2_TRG", "SELECT \"KEY\", \"LABEL\" FROM T_1_2_TRG_M", 2, 1);
+                Assert.Equal(3, Count(workschema, queries.OnlyAQuery));
+                Assert.Equal(0, Count(workschema, queries.OnlyBQuery) + Count(workschema, queries.MatchedQuery));
             }
         }
 
@@ -61,14 +77,9 @@ namespace Selvivik.Tests
             }
         }
 
-        private static int Count(RepositorySchemaTests.ScratchDatabase db, string query)
+        private static int Count(WorkschemaModel workschema, string query)
         {
-            using (var conn = new NpgsqlConnection(db.ConnectionString))
-            using (var cmd = new NpgsqlCommand("SELECT count(*) FROM (" + query + ") q", conn))
-            {
-                conn.Open();
-                return System.Convert.ToInt32(cmd.ExecuteScalar());
-            }
+            return WorkTableCompare.Rows(workschema, query).Rows.Count;
         }
     }
 }
