@@ -115,7 +115,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 BIModel bIModel = isSource ? report.BICONN_ID_ONE : report.BICONN_ID_TWO;
                 string path = isSource ? report.Source_Path : report.Target_Path;
                 string parameters = isSource ? report.Source_Parameters : report.Target_Parameters;
-                string url = DataCompareLib.Instance.GetUrl(bIModel, path, isData ? "CSV" : report.DefaultFormat);
+                string url = DataCompareLib.Instance.GetUrl(bIModel, path, report.DefaultFormat);
                 if (!string.IsNullOrEmpty(parameters))
                 {
                     url = url + "&" + parameters;

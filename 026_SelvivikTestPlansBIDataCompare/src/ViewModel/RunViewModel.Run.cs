@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             bool isData = report.DefaultFormat.ToUpper().Equals("DATA");
             try
             {
-                string url = DataCompareLib.Instance.GetUrl(bIModel, path, isData ? "CSV" : report.DefaultFormat);
+                string url = DataCompareLib.Instance.GetUrl(bIModel, path, report.DefaultFormat);
                 if (!string.IsNullOrEmpty(parameters))
                 {
                     url = url + "&" + parameters;
