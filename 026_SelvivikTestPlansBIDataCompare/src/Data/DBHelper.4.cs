@@ -105,10 +105,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     command.SetParameter("V_SETTINGS", testPlan.Settings);
 
                     // WARNING results count as passed, so a plan whose comparisons all end in PASS
-                    // or WARNING is recorded as PASS overall.
-                    var testsPassed = results.Where((r) => r.RunStatus == EStatus.Pass || r.RunStatus == EStatus.Warning).Count();
+                    // or WARNING is recorded as PASS overall; the compare's validation statuses
+                    // count as their pass, warning and fail.
+                    var testsPassed = results.Where((r) => r.RunStatus == EStatus.Pass || r.RunStatus == EStatus.Warning || r.RunStatus == EStatus.ValidationSuccess || r.RunStatus == EStatus.ValidationWarning).Count();
                     var testsCount = results.Count;
-                    var testsFailed = results.Where((r) => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.FAILWARNING).Count();
+                    var testsFailed = results.Where((r) => r.RunStatus == EStatus.Fail || r.RunStatus == EStatus.FAILWARNING || r.RunStatus == EStatus.ValidationFailure).Count();
                     var testsError = results.Where((r) => r.RunStatus == EStatus.Error).Count();
                     var testsTimeout = results.Where((r) => r.RunStatus == EStatus.Aborted).Count();
 
