@@ -44,10 +44,9 @@ namespace Selvivik.Data
 
                 if (model.ModelType == BIModelType.Database_Connection)
                 {
-                    // Owner_Name is uppercased and trimmed for the first attempt. A null
-                    // Owner_Name throws here and is caught by the outer handler, which yields no
-                    // children.
-                    string owner = ((Repository)model).Owner_Name.ToUpper().Trim();
+                    // Owner_Name is uppercased and trimmed for the first attempt. A repository
+                    // node has no owner (none is entered for it), which restricts nothing.
+                    string owner = (((Repository)model).Owner_Name ?? string.Empty).ToUpper().Trim();
                     string tableFilter = null;
 
                     // Starts as an empty table rather than null, so the row loop below still runs
@@ -259,7 +258,7 @@ namespace Selvivik.Data
                 // uppercased for the first attempt.
                 if (model.ModelType == BIModelType.Table_Connection)
                 {
-                    string owner = ((Repository)model).Owner_Name.ToUpper().Trim();
+                    string owner = (((Repository)model).Owner_Name ?? string.Empty).ToUpper().Trim();
                     // A null Name throws here; the outer catch then returns an empty list.
                     string tableFilter = ((Repository)model).Name.ToUpper().Trim();
 
