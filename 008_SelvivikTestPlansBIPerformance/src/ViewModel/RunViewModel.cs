@@ -249,13 +249,17 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         }
 
         /// <summary>
-        /// The page's own address when its path is one, else the connection's with the path.
+        /// The page's own address when its path is one, an OBIEE page's dashboard address (its path
+        /// is its dashboard's), else the connection's with the path.
         /// </summary>
         private static string PageUrl(PerformanceModel page, BIModel user)
         {
             Uri uri;
             if (Uri.TryCreate(page.PagePath, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
                 return page.PagePath;
+            if (user.BI_Type.softwareType == BISoftware.OBIEE)
+                return user.Url.Split('?').FirstOrDefault() + "?Dashboard&PortalPath=" + Uri.EscapeDataString((page.PagePath ?? string.Empty).TrimEnd('/'))
+                    + "&Page=" + Uri.EscapeDataString(page.PageName ?? string.Empty) + (string.IsNullOrEmpty(page.Parameters) ? string.Empty : "&" + page.Parameters);
             return user.Url.TrimEnd('/') + "/" + (page.PagePath ?? string.Empty).TrimStart('/');
         }
 

@@ -43,9 +43,9 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     return infoCollection;
                 }
 
-                // An OBIEE dashboard selected directly becomes a single portal page. It is not
+                // An OBIEE dashboard page selected directly becomes a single portal page. It is not
                 // expanded further by this branch.
-                if (model.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.OBIEE)
+                if (model.ModelType == BIModelType.BIPAGE && model.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     Logger4Net.Write(LogLevel.Info, " Added dashboard page - " + model.Name);
                     string cognosdash_url = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
@@ -297,7 +297,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     }
                     foreach (BIModel item in model.Children)
                     {
-                        if (item.ModelType == BIModelType.Dashboard && model.BI_Type.softwareType == BISoftware.OBIEE)
+                        if (item.ModelType == BIModelType.BIPAGE && model.BI_Type.softwareType == BISoftware.OBIEE)
                         {
                             string cognosdash_url = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
                             // This uses the same placeholder masking as the single OBIEE dashboard
