@@ -474,10 +474,13 @@ namespace Selvivik.Data
             {
                 if (biModels.FirstOrDefault().Parent != null)
                 {
+                    int timeout = 0;
+                    int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                     foreach (BIModel biModel in biModels)
                     {
-                        biModel.SessionId = CreateSessionId(biModel.Parent, 0);
+                        biModel.SessionId = CreateSessionId(biModel.Parent, timeout);
                     }
+                    isAllAlive = biModels.All(m => !string.IsNullOrEmpty(m.SessionId));
                 }
             }
             return isAllAlive;
