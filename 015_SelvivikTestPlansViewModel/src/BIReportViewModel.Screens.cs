@@ -62,6 +62,7 @@ namespace Selvivik.TestPlans.ViewModel
             OpenRunHistoryCommand = new Selvivik.Common.Command.DelegateCommand<object>(async t => await OnLoadHistoryAction(t));
             ResultsSelectionCommand = new Selvivik.Common.Command.DelegateCommand<string>(async t => await ResultsSelectionAction(t));
             RemoveTestPlanRunsCommand = new DelegateCommand(RemoveTestPlanRunsAction);
+            ViewRunSettingsCommand = new DelegateCommand(ViewRunSettingsAction);
             EventsHandler.OnSendEmail += EventsHandler_OnSendEmail;
             EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
         }
@@ -188,6 +189,31 @@ namespace Selvivik.TestPlans.ViewModel
             string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + extension);
             File.WriteAllBytes(fileName, data);
             return fileName;
+        }
+
+        /// <summary>
+        /// The run settings (compared and key columns, variances) of the report given, or of the
+        /// one chosen in the grid, which its next run compares with; a report that has none yet
+        /// takes them from its benchmark data.
+        /// </summary>
+        private void ViewRunSettingsAction(object param)
+        {
+            if (param is ReportModel)
+                ReportModel_Selected = (ReportModel)param;
+            if (ReportModel_Selected == null)
+                return;
+            if (ReportModel_Selected.Run_Settings.Count == 0)
+                ReportModel_Selected.CreateRunSettings();
+            RadWindow window = new RadWindow
+            {
+                Header = "Run Settings",
+                Width = 600,
+                Height = 450,
+                Owner = Application.Current.MainWindow,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                Content = new RunSettingView { DataContext = this }
+            };
+            window.ShowDialog();
         }
 
         private void ViewBenchmarkData(ReportModel model)

@@ -778,6 +778,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 _name = value;
                 OnPropertyChanged(() => Name);
+                IsDirty = true;
             }
         }
 

@@ -140,6 +140,7 @@ namespace Selvivik.CommonControls.Model.Report
 			{
 				_description = value;
 				OnPropertyChanged((Expression<Func<string>>)(() => Description));
+				IsDirty = true;
 			}
 		}
 
@@ -190,6 +191,7 @@ namespace Selvivik.CommonControls.Model.Report
 			{
 				_reportPath = value;
 				OnPropertyChanged((Expression<Func<string>>)(() => ReportPath));
+				IsDirty = true;
 			}
 		}
 
