@@ -31,8 +31,9 @@ namespace Selvivik.TestPlans
         }
 
         /// <summary>
-        /// The argument must be a TestPlan, or the cast throws. The plan's two connections and its
-        /// saved upgrade settings are restored; a saved plan opens on step 1.
+        /// The argument must be a TestPlan, or the cast throws. The plan's two connections (those
+        /// the connection tree holds; a plan without one has an empty model, which stays unchosen)
+        /// and its saved upgrade settings are restored; a saved plan opens on step 1.
         /// </summary>
         public object GetTestPlan(object testPlan)
         {
@@ -46,9 +47,9 @@ namespace Selvivik.TestPlans
             viewModel.Settings = settings;
 
             viewModel.SelectedProgressItem = viewModel.TestPlanSteps.FirstOrDefault();
-            if (plan.BIModel != null)
+            if (plan.BIModel != null && plan.BIModel.Id > 0)
                 viewModel.BIConnectionOne = plan.BIModel;
-            if (plan.BIModelTwo != null)
+            if (plan.BIModelTwo != null && plan.BIModelTwo.Id > 0)
                 viewModel.BIConnectionTwo = plan.BIModelTwo;
 
             if (plan.Id > 0)

@@ -224,13 +224,7 @@ namespace Selvivik.TestPlans.ViewModel
                         window.Height = 600;
                         window.Content = parameters;
                     }
-                    // The Cognos editor is built and sized but not shown here, so that path relies
-                    // on the Cognos page to display itself; every other platform gets a modal
-                    // dialog.
-                    if (model.ConnectionOneModel.BI_Type.softwareType != BISoftware.COGNOS)
-                    {
-                        window.ShowDialog();
-                    }
+                    window.ShowDialog();
                 }
             }
             catch (Exception ex)

@@ -25,7 +25,8 @@ namespace Selvivik.TestPlans.ViewModel
     /// </summary>
     public partial class BIUpgradeViewModel : SchedulerViewModelBase
     {
-        /// <summary>Adds report pairs: "Browse" through the reports browser, "Search" through the search.</summary>
+        /// <summary>Adds report pairs: "Browse" through the reports browser, "Search" through the search of a
+        /// Tableau connection's workbooks (the browser for a connection of another kind).</summary>
         public Selvivik.Common.Command.DelegateCommand<string> AddReportsCommand
         {
             get { return _addReportsCommand ?? (_addReportsCommand = new Selvivik.Common.Command.DelegateCommand<string>(AddReportsAction)); }
@@ -94,14 +95,15 @@ namespace Selvivik.TestPlans.ViewModel
                 RadWindow.Alert(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV003"));
                 return;
             }
-            if (how == "Search")
+            if (how == "Search" && BIConnectionOne.BI_Type.softwareType == BISoftware.TABLEAU)
                 SearchReportsAction();
             else
                 LoadReports((object)null);
         }
 
         /// <summary>
-        /// The search of the first connection's catalog; each item chosen becomes a report pair.
+        /// The search of the first (Tableau) connection's workbooks; each item chosen becomes a
+        /// report pair.
         /// </summary>
         private void SearchReportsAction()
         {
@@ -226,11 +228,17 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Adds the default values of the report's prompts to its parameters.
+        /// Adds the default values of the report's prompts to its parameters and lists these for
+        /// the parameter editor.
         /// </summary>
-        private Task CreateParameterCollection(UpgradeCompareModel model)
+        private async Task CreateParameterCollection(UpgradeCompareModel model)
         {
-            return Task.Run(() => model.CreateParameterCollection(Settings.TimeOut));
+            CognosPromptModelCollection prompts = await Task.Run(() =>
+            {
+                model.CreateParameterCollection(Settings.TimeOut);
+                return GetCognosPrompts(model);
+            });
+            FillParameterCollection(model, prompts);
         }
 
         private static bool IsFormatKey(KeyVal k)

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.Entities;
@@ -360,11 +361,17 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// The view of Param_Collection shown in the parameter grid.
+        /// The view of Param_Collection shown in the parameter editor, one entry a parameter; built
+        /// on first read, and again after it is set to null.
         /// </summary>
         public ICollectionView Parameters_Collection
         {
-            get { return _Parameters_Collection; }
+            get
+            {
+                if (_Parameters_Collection == null)
+                    _Parameters_Collection = new Telerik.Windows.Data.QueryableCollectionView(new ObservableCollection<PageParameters>(Param_Collection.Select(item => new PageParameters(item.Parameter_Name, item.Parameter_Value, item.Parameter_Type, item.Prompt_Data_List, item.Cognos_Parameter_Value, item.Selected_Cognos_PromptValueType, item.Parameter_Crystal_Type, item.Parameter_Attribute_Type, item.BIP_Parameter_Type, item.Prompt_Data_List_MS, item.MS_Parameter_Value, item.Selected_MS_PromptValueType, item.Prompt_Data_List_MS_Key, item.Is_Required))));
+                return _Parameters_Collection;
+            }
             set
             {
                 _Parameters_Collection = value;

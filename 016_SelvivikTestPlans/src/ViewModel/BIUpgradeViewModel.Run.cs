@@ -67,6 +67,18 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        /// <summary>Saves the plan, then stores its notification contacts.</summary>
+        public DelegateCommand SaveNotifyCommand
+        {
+            get { return _saveNotifyCommand ?? (_saveNotifyCommand = new DelegateCommand(SaveNotify)); }
+        }
+
+        private void SaveNotify()
+        {
+            if (!GlobalSharedData.Instance.IsServer && Savecommand())
+                Selvivik.Common.Events.EventsHandler.RaiseOnNotifySave(this, new Selvivik.Common.Events.CommonEventArgs { Tag = Notify, Plan = TestPlan });
+        }
+
         /// <summary>
         /// The users of the first connection the pairs run as, once each (by id); a pair with no
         /// user of its own runs as the connection's first user.

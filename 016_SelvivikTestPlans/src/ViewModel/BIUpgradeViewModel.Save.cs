@@ -7,6 +7,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Upgrade;
 using Selvivik.Data;
+using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
 
@@ -106,7 +107,8 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Checks the plan's name and its two connections and saves the plan with both as its
-        /// connections (added when new, so a later save updates it; else updated). False, with the reasons shown, when a check fails or the save throws.
+        /// connections (added when new, so a later save updates it; else updated); the test-plan
+        /// tree hears of it. False, with the reasons shown, when a check fails or the save throws.
         /// </summary>
         public bool Savecommand()
         {
@@ -135,7 +137,8 @@ namespace Selvivik.TestPlans.ViewModel
                 TestPlan.BIModel = BIConnectionOne;
                 TestPlan.BIModelTwo = BIConnectionTwo;
                 TestPlan.Settings = Settings.ToString();
-                if (TestPlan.IsNew || TestPlan.Id <= 0)
+                TestPlanAction action = TestPlan.IsNew || TestPlan.Id <= 0 ? TestPlanAction.Add : TestPlanAction.Update;
+                if (action == TestPlanAction.Add)
                 {
                     TestPlanManager.SaveToDataBase(TestPlan);
                     TestPlan.IsNew = false;
@@ -144,6 +147,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     TestPlanManager.UpdateToDatabase(TestPlan);
                 }
+                EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs { Data = new TestPlanActionDetails { TPAction = action, TestPlan = TestPlan } });
                 Can_navigate = true;
                 return true;
             }

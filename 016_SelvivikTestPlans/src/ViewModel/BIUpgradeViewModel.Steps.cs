@@ -14,7 +14,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// The plan's three steps, Ids 1 to 3: its properties (the start view), the report pairs
         /// and their run (the run view) and the run history. Back is hidden on the first step and
-        /// Next on the last.
+        /// Next on the last. The parameter editor's OK is heard here.
         /// </summary>
         public BIUpgradeViewModel()
         {
@@ -24,6 +24,7 @@ namespace Selvivik.TestPlans.ViewModel
             SelectedProgressItem = TestPlanSteps.FirstOrDefault();
             ReportsCollection = new UpgradeCompareModelCollection();
             timer = new Timer(1000);
+            Selvivik.Common.Events.EventsHandler.OnParametersSave += EventsHandler_OnParametersSave;
         }
 
         private void AddStep(int id, string tag, UserControl control)
