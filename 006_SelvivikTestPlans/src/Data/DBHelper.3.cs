@@ -36,6 +36,10 @@ namespace Selvivik.TestPlans.Data
                     var result = DB.CreateCachedDataSet(cmd, "Result").Tables[0];
                     if (result != null)
                     {
+                        // Rows in TC_ID order, so the collection's row (inserted first) is read
+                        // before its workspaces and a workspace before its reports.
+                        result.DefaultView.Sort = "TC_ID";
+                        result = result.DefaultView.ToTable();
                         var connection = new Entities.BIModel();
                         foreach (DataRow dr in result.Rows)
                         {
@@ -74,6 +78,7 @@ namespace Selvivik.TestPlans.Data
                             if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.WorkSpace.ToString()))
                             {
                                 p.Test_CaseId = dr["TC_ID"].ToString();
+                                p.TestCaseId = int.Parse(p.Test_CaseId);
                                 p.Name = dr["NAME"].ToString();
                                 p.ModelType = Entities.BIModelType.WorkSpace;
                                 p.GroupId = dr["GROUP_ID"].ToString();
@@ -81,8 +86,14 @@ namespace Selvivik.TestPlans.Data
                                 p.IsSaved = true;
                                 p.BIModel = connection;
                                 p.TestPlan = testPlan;
+                                // The first is the plan's collection; the others are its workspaces.
                                 if (collection.Count == 0)
                                     collection.Add(p);
+                                else
+                                {
+                                    p.Parent = collection[0];
+                                    collection[0].Children.Add(p);
+                                }
                             }
                             if (dr["MODEL_TYPE"].ToString().Equals(Entities.BIModelType.DataSet.ToString()))
                             {
@@ -126,10 +137,11 @@ namespace Selvivik.TestPlans.Data
                                 ws.ModelType = Entities.BIModelType.Report;
                                 ws.Description = dr["DESCRIPTION"].ToString();
                                 rep.Test_CaseId = dr["TC_ID"].ToString();
+                                rep.TestCaseId = int.Parse(rep.Test_CaseId);
                                 rep.IsSaved = true;
                                 rep.Name = dr["NAME"].ToString();
                                 var dsCollection = collection[0].Children;
-                                var parent = (PBIWorkspace)dsCollection.Where(tc => tc.Test_CaseId.Equals(rep.Parent_Testcase_Id)).FirstOrDefault();
+                                var parent = (PBIWorkspace)dsCollection.Where(tc => tc.Test_CaseId.Equals(dr["PARENT_ID"].ToString())).FirstOrDefault();
                                 rep.Parent = parent;
                                 parent.Children.Add(rep);
                                 Load_Data(rep, model, int.Parse(rep.Test_CaseId), testPlan);

@@ -19,8 +19,8 @@ namespace Selvivik.TestPlans.Data
     public partial class DBHelper
     {
         /// <summary>
-        /// Saves a top-level collection and its workspaces in one pass: the collection row is
-        /// always inserted, each workspace is inserted only while its id is "0", and every
+        /// Saves a top-level collection and its workspaces in one pass: the collection row and
+        /// each workspace are inserted while they have no stored id (TestCaseId), and every
         /// workspace's reports are then handed to Save_Reports. Any exception is logged and
         /// swallowed, so callers get no failure signal and the flags set before the failure stay as
         /// they are.
@@ -34,6 +34,7 @@ namespace Selvivik.TestPlans.Data
 
                 DBManager.AddDatabase(bIModel.Repository);
                 Database database = DBManager.Databases[bIModel.Repository.Display_name];
+                if (Collection.TestCaseId == 0)
                 using (DbCommand cmd = database.CreateProcedure("INSERT_POWERBI_TESTCASE"))
                 {
                     cmd.SetParameter("V_TP_ID", testPlan.Id);
@@ -49,10 +50,11 @@ namespace Selvivik.TestPlans.Data
                     cmd.ExecuteNonQuery();
                     Collection.IsSaved = true;
                     Collection.Is_Settings_Changed = false;
-                    // The procedure returns the new id in the output parameter V_TC_ID; the string
-                    // form is kept so later calls can tell saved rows (id > 0) from unsaved ones
-                    // (id 0).
+                    // The procedure returns the new id in the output parameter V_TC_ID; it is kept
+                    // as the node's key and as its stored id, which tells saved rows (id > 0) from
+                    // unsaved ones (id 0).
                     Collection.Test_CaseId = cmd.GetParameterValue("V_TC_ID").ToString();
+                    Collection.TestCaseId = int.Parse(Collection.Test_CaseId);
                     Collection.IsNew = false;
                     DB.Close(cmd);
                 }
@@ -60,39 +62,49 @@ namespace Selvivik.TestPlans.Data
                 // to a saved row; reports follow their workspace for the same reason.
                 foreach (PBITestCaseBase Workspace in Collection.Children)
                 {
-                    // A Test_CaseId that is not an integer makes int.Parse throw, which ends the
-                    // whole loop through the outer catch, so no later workspace is saved.
-                    if (int.Parse(Workspace.Test_CaseId) == 0)
-                    {
-                        using (DbCommand cmd = database.CreateProcedure("INSERT_POWERBI_TESTCASE"))
-                        {
-
-                            cmd.SetParameter("V_TP_ID", testPlan.Id);
-                            cmd.SetParameter("V_TP_NAME", testPlan.Name);
-                            cmd.SetParameter("V_CONN_ID", bIModel.Id);
-                            cmd.SetParameter("V_CONN_USER", bIModel.ActualUserName);
-                            cmd.SetParameter("V_MODELTYPE", Workspace.ModelType.ToString());
-                            cmd.SetParameter("V_TCJSON", string.Empty);
-                            cmd.SetParameter("V_NAME", Workspace.Name);
-                            cmd.SetParameter("V_PARENT_ID", Workspace.Parent_Testcase_Id);
-                            cmd.SetParameter("V_GROUP_ID", Workspace.GroupId);
-                            cmd.SetParameter("V_DESCRIPTION", Workspace.Description);
-                            cmd.ExecuteNonQuery();
-                            Workspace.Test_CaseId = cmd.GetParameterValue("V_TC_ID").ToString();
-                            DB.Close(cmd);
-                            Workspace.IsSaved = true;
-                            Workspace.IsNew = false;
-                        }
-                    }
-                    // Runs for inserted and already stored workspaces alike, so reports of an
-                    // existing workspace are still inserted or updated.
-                    Save_Reports(Workspace, bIModel, testPlan);
+                    Save_Workspace(Workspace, bIModel, testPlan);
                 }
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
             }
+        }
+
+        /// <summary>
+        /// Inserts a workspace of the plan's collection while it has no stored id (its parent is
+        /// the collection's row), then inserts or updates its reports. Any failure goes to the
+        /// caller.
+        /// </summary>
+        private static void Save_Workspace(PBITestCaseBase Workspace, BIModel bIModel, TestPlan testPlan)
+        {
+            Database database = DBManager.Databases[bIModel.Repository.Display_name];
+            if (Workspace.TestCaseId == 0)
+            {
+                using (DbCommand cmd = database.CreateProcedure("INSERT_POWERBI_TESTCASE"))
+                {
+
+                    cmd.SetParameter("V_TP_ID", testPlan.Id);
+                    cmd.SetParameter("V_TP_NAME", testPlan.Name);
+                    cmd.SetParameter("V_CONN_ID", bIModel.Id);
+                    cmd.SetParameter("V_CONN_USER", bIModel.ActualUserName);
+                    cmd.SetParameter("V_MODELTYPE", Workspace.ModelType.ToString());
+                    cmd.SetParameter("V_TCJSON", string.Empty);
+                    cmd.SetParameter("V_NAME", Workspace.Name);
+                    cmd.SetParameter("V_PARENT_ID", Workspace.Parent_Testcase_Id);
+                    cmd.SetParameter("V_GROUP_ID", Workspace.GroupId);
+                    cmd.SetParameter("V_DESCRIPTION", Workspace.Description);
+                    cmd.ExecuteNonQuery();
+                    Workspace.Test_CaseId = cmd.GetParameterValue("V_TC_ID").ToString();
+                    Workspace.TestCaseId = int.Parse(Workspace.Test_CaseId);
+                    DB.Close(cmd);
+                    Workspace.IsSaved = true;
+                    Workspace.IsNew = false;
+                }
+            }
+            // Runs for inserted and already stored workspaces alike, so reports of an
+            // existing workspace are still inserted or updated.
+            Save_Reports(Workspace, bIModel, testPlan);
         }
 
         /// <summary>
@@ -110,7 +122,7 @@ namespace Selvivik.TestPlans.Data
                 {
                     try
                     {
-                        if (int.Parse(report.Test_CaseId) == 0)
+                        if (report.TestCaseId == 0)
                         {
                             using (DbCommand cmd = database.CreateProcedure("INSERT_POWERBI_TESTCASE"))
                             {
@@ -137,6 +149,7 @@ namespace Selvivik.TestPlans.Data
                                 cmd.ExecuteNonQuery();
                                 report.IsSaved = true;
                                 report.Test_CaseId = cmd.GetParameterValue("V_TC_ID").ToString();
+                                report.TestCaseId = int.Parse(report.Test_CaseId);
                                 report.IsNew = false;
                                 DB.Close(cmd);
                             }
@@ -178,11 +191,11 @@ namespace Selvivik.TestPlans.Data
                 {
                     if (!testCase.IsSaved)
                     {
-                        if (int.Parse(testCase.Test_CaseId) > 0)
+                        if (testCase.TestCaseId > 0)
                         {
                             using (DbCommand cmd = database.CreateProcedure("UPDATE_POWERBI_TESTCASE"))
                             {
-                                cmd.SetParameter("V_TC_ID", int.Parse(testCase.Test_CaseId));
+                                cmd.SetParameter("V_TC_ID", testCase.TestCaseId);
 
                                 cmd.SetParameter("V_TP_ID", testPlan.Id);
                                 cmd.SetParameter("V_CONN_ID", bIModel.Id);
@@ -200,21 +213,19 @@ namespace Selvivik.TestPlans.Data
                         }
                         else
                         {
-                            // The workspace itself is passed as the collection here, so
-                            // SaveTestCase inserts it and then saves its children as workspaces
-                            // and their children as reports, one level deeper than for a
-                            // collection.
-                            SaveTestCase(testPlan, bIModel, testCase);
+                            // A workspace added to a stored collection is inserted under it,
+                            // with its reports.
+                            Save_Workspace(testCase, bIModel, testPlan);
                         }
                     }
                     else
                     {
-                        // A workspace marked saved but also new with no id is treated as not yet
-                        // stored; continue skips Update_Reports because SaveTestCase already saved
-                        // its reports.
-                        if (testCase.IsNew && int.Parse(testCase.Test_CaseId) <= 0)
+                        // A workspace marked saved but with no stored id is treated as not yet
+                        // stored; continue skips Update_Reports because Save_Workspace already
+                        // saved its reports.
+                        if (testCase.TestCaseId <= 0)
                         {
-                            SaveTestCase(testPlan, bIModel, testCase);
+                            Save_Workspace(testCase, bIModel, testPlan);
                             continue;
                         }
                         Update_Reports(testCase, bIModel, testPlan);
@@ -241,11 +252,11 @@ namespace Selvivik.TestPlans.Data
                 // call picks them up once the run is over.
                 if ((!report.IsSaved) && !report.final_status.Equals(RunStatus.Running))
                 {
-                    if (int.Parse(report.Test_CaseId) > 0)
+                    if (report.TestCaseId > 0)
                     {
                         using (DbCommand cmd = database.CreateProcedure("UPDATE_POWERBI_TESTCASE"))
                         {
-                            cmd.SetParameter("V_TC_ID", int.Parse(report.Test_CaseId));
+                            cmd.SetParameter("V_TC_ID", report.TestCaseId);
                             cmd.SetParameter("V_TP_ID", testPlan.Id);
                             cmd.SetParameter("V_CONN_ID", bIModel.Id);
                             cmd.SetParameter("V_USER_NAME", bIModel.ActualUserName);
@@ -274,7 +285,7 @@ namespace Selvivik.TestPlans.Data
                             SaveDataStoreItem(report, report.Test_CaseId);
                         }
                     }
-                    else if (report.IsNew)
+                    else
                     {
                         Save_Report(report, bIModel, testPlan);
                     }
@@ -283,8 +294,8 @@ namespace Selvivik.TestPlans.Data
         }
 
         /// <summary>
-        /// Updates a single report only when it is unsaved. It inserts instead when it has no id
-        /// and is new, and does nothing when it is already saved.
+        /// Updates a single report only when it is unsaved. It inserts instead when it has no stored
+        /// id, and does nothing when it is already saved.
         /// </summary>
         private static void Update_Report(PBITestCaseBase tcModel, BIModel bIModel, TestPlan testPlan)
         {
@@ -296,11 +307,11 @@ namespace Selvivik.TestPlans.Data
             {
                 if (!tcModel.IsSaved)
                 {
-                    if (int.Parse(tcModel.Test_CaseId) > 0)
+                    if (tcModel.TestCaseId > 0)
                     {
                         using (DbCommand cmd = database.CreateProcedure("UPDATE_POWERBI_TESTCASE"))
                         {
-                            cmd.SetParameter("V_TC_ID", int.Parse(tcModel.Test_CaseId));
+                            cmd.SetParameter("V_TC_ID", tcModel.TestCaseId);
                             cmd.SetParameter("V_TP_ID", testPlan.Id);
                             cmd.SetParameter("V_CONN_ID", bIModel.Id);
                             cmd.SetParameter("V_USER_NAME", bIModel.ActualUserName);
@@ -317,7 +328,7 @@ namespace Selvivik.TestPlans.Data
                             DB.Close(cmd);
                         }
                     }
-                    else if (tcModel.IsNew)
+                    else
                     {
                         Save_Report(tcModel, bIModel, testPlan);
                     }
@@ -360,6 +371,7 @@ namespace Selvivik.TestPlans.Data
                 cmd.ExecuteNonQuery();
                 tcModel.IsSaved = true;
                 tcModel.Test_CaseId = cmd.GetParameterValue("V_TC_ID").ToString();
+                tcModel.TestCaseId = int.Parse(tcModel.Test_CaseId);
                 tcModel.IsNew = false;
                 DB.Close(cmd);
             }

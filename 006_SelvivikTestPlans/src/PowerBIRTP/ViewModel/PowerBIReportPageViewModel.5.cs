@@ -201,9 +201,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     foreach (BIModel thread in searchWindow.Selected_List)
                     {
-                        // These calls are not awaited, so items are added concurrently and the
-                        // busy state can clear before they finish.
-                        AddReportsToPage(thread, true);
+                        // Each item is added and saved before the next, so two saves never
+                        // insert the same new rows.
+                        await AddReportsToPage(thread, true);
                     }
                 }
                 else

@@ -106,7 +106,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     foreach (var modal in powerBI.Selected_List)
                     {
-                        this.AddReportsToPage(modal,true);
+                        await this.AddReportsToPage(modal,true);
                     }
                 }
                 else

@@ -45,9 +45,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         private bool SaveTestCase(PBITestCaseBase model)
 		{
 			bool save_status = false, update_status = false;
-			// A model that has no version yet is treated as new. It gets version 1 and case id 0,
-			// so it is inserted below rather than updated.
-			if (string.IsNullOrEmpty(model.Test_VersionId))
+			// A model without a stored id is new. It gets version 1 and case id 0, so it is
+			// inserted below rather than updated.
+			if (model.TestCaseId == 0)
 			{
 				model.Test_VersionId = "1";
 				model.Test_CaseId = "0";
@@ -55,16 +55,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 			}
 			try
 			{
-				// A case id of 0 inserts a new case and a positive id updates the existing one. A
-				// negative id does neither and returns false. A case id that is not a number
-				// throws, is logged, and also returns false.
-				if (int.Parse(model.Test_CaseId) == 0)
+				// No stored id inserts a new case and a stored id updates the existing one.
+				if (model.TestCaseId == 0)
 				{
 					DBHelper.SaveTestCase(TestPlan, BIModel, model);
 					model.IsSaved = true;
 					save_status = true;
 				}
-				else if(int.Parse(model.Test_CaseId) > 0)
+				else if(model.TestCaseId > 0)
 				{
 					DBHelper.UpdateTestCase(TestPlan, BIModel, model);
 					update_status = true;

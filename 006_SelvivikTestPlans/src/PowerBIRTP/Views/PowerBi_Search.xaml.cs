@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Selvivik.Common.Helper;
 using Selvivik.Common.Logging;
 using Selvivik.Data;
 using Selvivik.Entities;
@@ -93,11 +94,15 @@ namespace Selvivik.TestPlans.Views
             try
             {
                 radBusyIndicator.IsBusy = true;
+                // A workspace's reports are in its Reports folder.
                 foreach (BIModel workspace in _connection.Children.ToList())
+                {
                     await LoadChildren(workspace, _userRoles);
-                resultList.ItemsSource = new ObservableCollection<BIModel>(_connection.Children
-                    .SelectMany(w => w.Children)
-                    .Where(r => r.ModelType == BIModelType.Report && (r.Name ?? string.Empty).IndexOf(text, StringComparison.InvariantCultureIgnoreCase) >= 0));
+                    foreach (BIModel folder in workspace.Children.Where(f => f.ModelType == BIModelType.ProjectReport).ToList())
+                        await LoadChildren(folder, _userRoles);
+                }
+                resultList.ItemsSource = new ObservableCollection<BIModel>(Reports(_connection)
+                    .Where(r => (r.Name ?? string.Empty).IndexOf(text, StringComparison.InvariantCultureIgnoreCase) >= 0));
             }
             catch (Exception ex)
             {
@@ -109,6 +114,12 @@ namespace Selvivik.TestPlans.Views
             }
         }
 
+        /// <summary>The reports read so far under a connection or workspace, in its folders.</summary>
+        private static IEnumerable<BIModel> Reports(BIModel model)
+        {
+            return model.Children.FindItem(c => c.Children).Where(r => r.ModelType == BIModelType.Report);
+        }
+
         /// <summary>A ticked workspace is taken whole; otherwise its ticked reports are.</summary>
         private void OK_Click(object sender, RoutedEventArgs e)
         {
@@ -118,7 +129,7 @@ namespace Selvivik.TestPlans.Views
                 if (workspace.IsChecked)
                     Selected_List.Add(workspace);
                 else
-                    Selected_List.AddRange(workspace.Children.Where(r => r.IsChecked));
+                    Selected_List.AddRange(Reports(workspace).Where(r => r.IsChecked));
             }
             RadWindow window = this.ParentOfType<RadWindow>();
             if (window != null)

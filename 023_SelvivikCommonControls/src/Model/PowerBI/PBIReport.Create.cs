@@ -17,7 +17,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 Test_CaseId = Guid.NewGuid().ToString();
                 ModelType = model.ModelType;
                 Name = model.Name;
-                GroupId = model.Project_Id;
+                GroupId = model.Group_Id;
                 ReportId = model.Report_Id;
                 DatasetId = model.DataSetId;
                 EmbedUrl = model.EmbedUrl;

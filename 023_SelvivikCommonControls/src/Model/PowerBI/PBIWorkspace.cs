@@ -281,7 +281,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                     CopySettings(Report, Parent);
                                 }
                             }
-                            foreach (var Page in report.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage)))
+                            // The connection tree names a report's pages Page; they are the report pages of the plan.
+                            foreach (var Page in report.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage) || p.ModelType.Equals(BIModelType.Page)))
                             {
                                 PBIPage pbPage;
                                 if (Report.Children.Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.PageId.Equals(Page.Page_Id)).Count() > 0)
@@ -291,7 +292,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 }
                                 else
                                 {
-                                    pbPage = new PBIPage(Page) { TestPlan = TestPlan, Parent = Report, GroupId = report.Group_Id, ReportId = report.Report_Id, BIModel = BIModel, Get_Page_Filters = Parent.Get_Page_Filters, Data_ResultSet = Report.Data_ResultSet};
+                                    pbPage = new PBIPage(Page) { ModelType = BIModelType.ReportPage, TestPlan = TestPlan, Parent = Report, GroupId = report.Group_Id, ReportId = report.Report_Id, BIModel = BIModel, Get_Page_Filters = Parent.Get_Page_Filters, Data_ResultSet = Report.Data_ResultSet};
                                     // The search flag is only set on the page when the report does
                                     // not already carry it, so the flag is not repeated down the
                                     // tree.
