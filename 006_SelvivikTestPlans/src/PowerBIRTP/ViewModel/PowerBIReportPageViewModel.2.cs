@@ -87,7 +87,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Pdf_Tab_Visibility = Visibility.Collapsed;
                     }
                 }
-                else if (PBI_selected.ModelType.Equals(BIModelType.Page))
+                else if (PBI_selected.ModelType.Equals(BIModelType.ReportPage))
                 {
                     if (PBI_selected.BenchmarkData != null && PBI_selected.BenchmarkData.Length > 0)
                     {
@@ -107,7 +107,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 switch (PBI_selected.ModelType)
                 {
                     case BIModelType.Summary: { Header_Name = PBI_selected.Name; break; }
-                    case BIModelType.Report: case BIModelType.WorkSpace: case BIModelType.Page: { Header_Name = PBI_selected.Name; break; }
+                    case BIModelType.Report: case BIModelType.WorkSpace: case BIModelType.ReportPage: { Header_Name = PBI_selected.Name; break; }
                     // A visual with no title falls back to its VisualId, so the header is never
                     // left as an empty title.
                     case BIModelType.Visual: { if (!string.IsNullOrEmpty((PBI_selected as PBIVisual).Title)) { Header_Name = (PBI_selected as PBIVisual).Title; } else { Header_Name = (PBI_selected as PBIVisual).VisualId; } break; }
@@ -139,7 +139,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // report list and status text below are still set.
                         try
                         {
-                            PageCollection = new PBITestCaseBaseCollection(a.Children.FindItem(i => i.Children).Where(p => p.ModelType.Equals(BIModelType.Page)));
+                            PageCollection = new PBITestCaseBaseCollection(a.Children.FindItem(i => i.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage)));
                             // Visuals whose final status is SinglePassed are the ones counted as
                             // having no data; every other status counts as having data. Both lists
                             // together cover every visual under the workspace.
@@ -184,10 +184,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         break;
                     #endregion
                     #region Page
-                    case BIModelType.Page:
+                    case BIModelType.ReportPage:
                         // A page is matched on name, report, group and test case id together; if
                         // no node matches, y is null and the outer catch leaves the grids hidden.
-                        var y = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Page) && p.Name.Equals(PBI_selected.Name) && p.ReportId.Equals(PBI_selected.ReportId) && p.GroupId.Equals(PBI_selected.GroupId) && p.TestCaseId.Equals(PBI_selected.TestCaseId)).FirstOrDefault();
+                        var y = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.ReportPage) && p.Name.Equals(PBI_selected.Name) && p.ReportId.Equals(PBI_selected.ReportId) && p.GroupId.Equals(PBI_selected.GroupId) && p.TestCaseId.Equals(PBI_selected.TestCaseId)).FirstOrDefault();
                         VisualGridVisibility = Visibility.Visible;
                         // Here the counts cover only the direct children of this page. For
                         // example, a page with 5 visuals of which 2 are SinglePassed shows "2

@@ -1081,24 +1081,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
         {
             PowerBIReportPageViewModel viewModel = (PowerBIReportPageViewModel)this.DataSource;
             PBITestCaseBase pbiTestCase = (PBITestCaseBase)((RadTreeViewItem)e.OriginalSource).Item;
-            switch (pbiTestCase.ModelType)
-            {
-                case BIModelType.WorkSpace:
-                    viewModel.TabSelectedIndex = 0;
-                    break;
-                case BIModelType.Model:
-                    viewModel.TabSelectedIndex = 1;
-                    break;
-                case BIModelType.Page:
-                    if(!(viewModel.TestPlan.IsStressRun))
-                    {
-                      viewModel.TabSelectedIndex = 2;
-                    }
-                    
-                    break;
-                case BIModelType.Visual:
-                    break;
-            }
+            SelectTab(viewModel, pbiTestCase);
             // Sets PBI_selected only when it is empty. Later changes come through
             // Change_Grid_Selection.
             if (viewModel.PBI_selected == null)
@@ -1108,6 +1091,31 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             viewModel.Change_Grid_Selection(pbiTestCase);
 
 
+        }
+
+        /// <summary>The grid of a node's kind, for a node chosen in the tree or opened from a grid.</summary>
+        private static void SelectTab(PowerBIReportPageViewModel viewModel, PBITestCaseBase pbiTestCase)
+        {
+            switch (pbiTestCase.ModelType)
+            {
+                case BIModelType.WorkSpace:
+                    viewModel.TabSelectedIndex = 0;
+                    break;
+                case BIModelType.Model:
+                case BIModelType.Report:
+                    viewModel.TabSelectedIndex = 1;
+                    break;
+                case BIModelType.Page:
+                case BIModelType.ReportPage:
+                    if(!(viewModel.TestPlan.IsStressRun))
+                    {
+                      viewModel.TabSelectedIndex = 2;
+                    }
+                    
+                    break;
+                case BIModelType.Visual:
+                    break;
+            }
         }
 
         private void RadMenuItem_Click(object sender, RadRoutedEventArgs e)
@@ -1291,7 +1299,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             {
                 var testcase = (PBITestCaseBase)((Hyperlink)(sender as Hyperlink)).CommandParameter;
                 var viewModel = (PowerBIReportPageViewModel)this.DataContext;
-
+                SelectTab(viewModel, testcase);
                 viewModel.OpenCommand.Execute(testcase);
                 Build_BreadCrumb(testcase);
             }
@@ -1393,6 +1401,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                     // missing Parent throws, and the header keeps only the items added before the
                     // failure.
                     case BIModelType.Page:
+                    case BIModelType.ReportPage:
 
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
