@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using Selvivik.Common.Events;
+using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Behaviours;
+using Telerik.Windows.Data;
 
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {
@@ -29,6 +33,54 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             };
             EventAggManager.Subscribe<ProgressBarItem>(CurrentStepChangeRequest, ApplicationEventAggregator.Instance.EventAggregator);
             EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+            EventsHandler.LoggingEvent += EventsHandler_LoggingEvent;
+        }
+
+        /// <summary>A line a step of this plan logs (its Name) is added to the Log panel.</summary>
+        private void EventsHandler_LoggingEvent(object sender, CommonEventArgs e)
+        {
+            if (e.Plan == TestPlan)
+                LogUi += string.Format("{0:T} {1}{2}", DateTime.Now, e.Name, Environment.NewLine);
+        }
+
+        private string _logUi = string.Empty;
+        /// <summary>The Log panel's text.</summary>
+        public string LogUi
+        {
+            get { return _logUi; }
+            set { _logUi = value; OnPropertyChanged(() => LogUi); }
+        }
+
+        private ICollectionView _notifications;
+        /// <summary>
+        /// The plan's e-mail contacts the Notifications panel lists and edits, read from the
+        /// repository when first shown; a run e-mails its results to them.
+        /// </summary>
+        public ICollectionView Notifications
+        {
+            get
+            {
+                if (_notifications == null)
+                {
+                    ObservableCollection<Notification> contacts = new ObservableCollection<Notification>();
+                    foreach (NotifyModel contact in TreeModelData.Instance.GetNotificaitons(TestPlan))
+                        contacts.Add(new Notification(contact.NAME, contact.EMAIL_ADDRESS, contact.EMAIL_SUBSCRIPTION == "Y" ? Notification.NotificationType.SubscriptionType : Notification.NotificationType.NotificationType, contact.ID, TestPlan));
+                    _notifications = new QueryableCollectionView(contacts);
+                }
+                return _notifications;
+            }
+        }
+
+        private Selvivik.Common.Command.DelegateCommand _saveNotifyCommand;
+        /// <summary>Stores the Notifications panel's contacts for the plan.</summary>
+        public Selvivik.Common.Command.DelegateCommand SaveNotifyCommand
+        {
+            get
+            {
+                if (_saveNotifyCommand == null)
+                    _saveNotifyCommand = new Selvivik.Common.Command.DelegateCommand(() => EventsHandler.RaiseOnNotifySave(this, new CommonEventArgs { Tag = Notifications, Plan = TestPlan }));
+                return _saveNotifyCommand;
+            }
         }
 
         /// <summary>
@@ -86,6 +138,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 TestPlan.BIModel = value;
                 _parameters.SetParameterValue(ConstantNames.SelectedBIConnection, value);
                 OnPropertyChanged(() => Selected_BIConnection);
+            }
+        }
+
+        /// <summary>The Power BI connections of the connection tree, which the start step offers.</summary>
+        public BIModelCollection BICollection
+        {
+            get
+            {
+                BIModel pool = TreeModelData.Instance.Collection.FirstOrDefault();
+                return new BIModelCollection(pool == null ? new List<BIModel>() : pool.Children.Where(c => c.BI_Type.softwareType == BISoftware.POWER_BI).ToList());
             }
         }
 
@@ -157,6 +219,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         public void DisposeViewModel()
         {
             EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
+            EventsHandler.LoggingEvent -= EventsHandler_LoggingEvent;
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Selvivik.Common;
 using Selvivik.Common.Events;
 using Selvivik.Common.Logging;
+using Selvivik.CommonControls.Model.PowerBI;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
@@ -13,14 +14,25 @@ using Telerik.Windows.Controls;
 namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {
     /// <summary>
-    /// View model of the Power BI report plan's start step: the plan its step carries, the
-    /// wizard page shown, adding a Power BI connection and saving the plan.
+    /// View model of the Power BI report plan's start step: the plan its step carries (its name
+    /// and settings; its connection is the host's), the wizard page shown, adding a Power BI
+    /// connection and saving the plan.
     /// </summary>
     public class StartViewModel : SchedulerViewModelBase, IViewModel
     {
         public TestPlan TestPlan
         {
             get { return Test_Plan; }
+        }
+
+        private readonly PBISettings _settings = new PBISettings();
+        /// <summary>
+        /// The plan's settings (TestPlan.Settings) as the Settings page edits them, among them the
+        /// stress plan's number of users; the save writes them back to the plan.
+        /// </summary>
+        public PBISettings Settings
+        {
+            get { return _settings; }
         }
 
         private int _radWizard_SelectedPageIndex;
@@ -92,6 +104,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             if (TestPlan == null || string.IsNullOrWhiteSpace(TestPlan.Name))
                 return false;
             TestPlan plan = TestPlan;
+            plan.Settings = Settings.ToString();
             try
             {
                 await Task.Run(() => { if (plan.Id == 0) TestPlanManager.SaveToDataBase(plan); else TestPlanManager.UpdateToDatabase(plan); });
@@ -126,6 +139,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             if (CurrentStep != null && CurrentStep.Parameters != null)
             {
                 Test_Plan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
+                if (TestPlan != null)
+                    Settings.LoadSettings(TestPlan.Settings);
                 OnPropertyChanged(() => TestPlan);
             }
         }
