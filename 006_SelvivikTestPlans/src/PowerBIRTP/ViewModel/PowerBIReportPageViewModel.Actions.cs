@@ -323,8 +323,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             if (model == null || WorkspaceCollection.Count == 0)
                 return;
             HideWaterMarkText = Visibility.Collapsed;
+            // The connection tree names a workspace PowerBIProject; its reports and their pages
+            // are read from the connection when they are not yet in the tree.
+            await Task.Run(() => LoadReportsAndPages(model));
             BIModel workspaceModel = model;
-            while (workspaceModel != null && workspaceModel.ModelType != BIModelType.WorkSpace && workspaceModel.Parent != null)
+            while (workspaceModel != null && workspaceModel.ModelType != BIModelType.WorkSpace && workspaceModel.ModelType != BIModelType.PowerBIProject && workspaceModel.Parent != null)
                 workspaceModel = workspaceModel.Parent;
             PBITestCaseBase root = WorkspaceCollection[0];
             PBIWorkspace workspace = null;
@@ -339,7 +342,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             });
             int before = workspace.Children.Count;
             // The reports are added to the bound tree, so on the UI thread.
-            ApplicationDispatcher.Instance.Dispatch(() => workspace.AddReports(model.ModelType == BIModelType.WorkSpace ? model : Wrap(model), isSearch, Settings.UserandRoles));
+            ApplicationDispatcher.Instance.Dispatch(() => workspace.AddReports(model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.PowerBIProject ? model : Wrap(model), isSearch, Settings.UserandRoles));
             List<PBITestCaseBase> added = workspace.Children.Skip(before).ToList();
             added.ForEach(p => { p.Settings = Settings; p.IsSelected = true; });
             if (TreeModelData.Instance.AutoBenchmarkOrVerify && added.Count > 0)
@@ -348,6 +351,34 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             }
             await Task.Run(() => SaveReportsCollection());
             ApplicationDispatcher.Instance.Dispatch(() => Change_Grid_Selection(workspace));
+        }
+
+        /// <summary>
+        /// Reads what the connection tree has not read yet: a workspace's folders and the reports
+        /// of its Reports folder, and each report's pages.
+        /// </summary>
+        private static void LoadReportsAndPages(BIModel model)
+        {
+            if (model.ModelType == BIModelType.PowerBIProject)
+            {
+                LoadChildren(model);
+                foreach (BIModel folder in model.Children.Where(c => c.ModelType == BIModelType.ProjectReport).ToList())
+                {
+                    LoadChildren(folder);
+                    folder.Children.Where(r => r.ModelType == BIModelType.Report).ToList().ForEach(LoadChildren);
+                }
+            }
+            else if (model.ModelType == BIModelType.Report)
+                LoadChildren(model);
+        }
+
+        private static void LoadChildren(BIModel model)
+        {
+            if (model.Children.Count > 0)
+                return;
+            List<BIModel> children = PowerBIServiceContext.Instance.GetBIModelChildren(model);
+            if (children != null)
+                ApplicationDispatcher.Instance.Dispatch(() => children.ForEach(c => { c.Parent = model; model.Children.Add(c); }));
         }
 
         /// <summary>A report or page handed alone is added through a workspace holding it.</summary>
@@ -370,9 +401,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             return TestPlan != null && TestPlan.IsStressRun;
         }
 
+        /// <summary>Writes the line to the log and to the plan's Log panel.</summary>
         private void PublishLog(LogLevel level, string message)
         {
             Logger4Net.Write(level, message);
+            EventsHandler.RaiseLoggingEvent(this, new CommonEventArgs { Plan = TestPlan, Name = message });
         }
 
         private void PrepareForBenchmark(PBITestCaseBase model)

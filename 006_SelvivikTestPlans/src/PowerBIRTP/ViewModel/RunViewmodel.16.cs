@@ -358,6 +358,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // For example, 3 of 4 workspaces processed gives "Completed 3 of 4".
                             Report_Run_Message = "Completed " + processedCount + " of " + RunModelCollection[0].Children.Count();
                             OnPropertyChanged(() => Report_Run_Message);
+                            PublishLog(Report_Run_Message);
                             // Waits until the executed case count matches the processed
                             // workspaces, so the pools are not disposed while cases are still
                             // running.

@@ -294,6 +294,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             Report_Run_Message = string.Format("Run {0} started.", runId);
             OnPropertyChanged(() => Report_Run_Message);
+            PublishLog(Report_Run_Message);
+        }
+
+        /// <summary>A line of the run for the plan's Log panel.</summary>
+        private void PublishLog(string message)
+        {
+            EventsHandler.RaiseLoggingEvent(this, new CommonEventArgs { Plan = TestPlan, Name = message });
         }
 
         private void MarkWorkspaceRunning(PBITestCaseBaseRunModel workspace)
