@@ -334,9 +334,10 @@ namespace Selvivik.TestPlans.Data
                     cmd.SetParameter("V_BI_USER", model.UserName);
                     cmd.SetParameter("V_TP_TYPE", (int)testPlan.BIModel.ModelType);
                     cmd.SetParameter("V_SETTINGS", testPlan.Settings);
-                    // Warning counts as a pass. The fail count includes PartiallySucceeded, while
-                    // the failed count covers only Failed.
-                    int pass = results.Where(r => r.RunStatus == RunStatus.Success || r.RunStatus == RunStatus.Warning).Count();
+                    // Passed (a report run whose pages match their benchmark) and Warning count as
+                    // a pass. The fail count includes PartiallySucceeded, while the failed count
+                    // covers only Failed.
+                    int pass = results.Where(r => r.RunStatus == RunStatus.Success || r.RunStatus == RunStatus.Passed || r.RunStatus == RunStatus.Warning).Count();
                     int total = results.Count;
                     int fail = results.Where(r => r.RunStatus == RunStatus.Failed || r.RunStatus == RunStatus.PartiallySucceeded).Count();
                     int failed = results.Where(r => r.RunStatus == RunStatus.Failed).Count();

@@ -47,6 +47,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 // The tab indexes used below are 0 for reports, 1 for pages and 2 for visuals.
                 switch (Item.ModelType)
                 {
+                    case BIModelType.Test_Plan_Root:
+                    case BIModelType.WorkSpace:
+                        // The run's or a workspace's reports.
+                        ReportRunCollection = new PBITestCaseRunModelCollection(Item.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Report)));
+                        TabSelectedIndex = 0;
+                        break;
                     case BIModelType.BIDataset:
                     case BIModelType.XlsxAnalyzerCasedPBIReport:
                         // Gathers every report and Xlsx analyzer sheet anywhere in the tree, not

@@ -92,7 +92,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 Logger4Net.WriteException(ex);
                 // tpRunId can still be 0 here when cancellation comes before the run record is
                 // created.
-                Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), tpRunId, "", "", "0");
+                Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), tpRunId, "", "", "0");
                 BusyModel.SetBusyIndicator(false);
             }
 
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         else
                         {
                             tpRunId = GlobalSharedData.Instance.Server_runid;
-                            Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), tpRunId, "", "", "0");
+                            Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), tpRunId, "", "", "0");
                         }
 
                         // Stress runs start on a background thread and this method returns without
@@ -416,7 +416,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Logger4Net.WriteException(ex);
                         // On a general failure the run record is updated with the current state
                         // but the run is not marked stopped.
-                        Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), tpRunId, "", "", "0");
+                        Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), tpRunId, "", "", "0");
                     }
                 }
                 catch (OperationCanceledException ex)

@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 // Settings are serialised onto the plan before the database update so that the
                 // saved run carries the settings in force for it.
                 TestPlan.Settings = Settings.ToString();
-                DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), currentRunId, "", "", "0");
+                DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), currentRunId, "", "", "0");
                 // Test-case run rows are written by a different routine on a server instance than
                 // on a desktop one.
                 if (!GlobalSharedData.Instance.IsServer)
@@ -135,7 +135,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 Test_Plan = TestPlan,
                                 RunStatus = ArchitectedInterfaces.RunStatus.None,
                                 TestplanRunId = currentRunId,
-                                ModelType = BIModelType.Custom_SQL_Test_Case,
+                                ModelType = testcase.ModelType,
                                 Description = testcase.Description,
                             };
                             TestRunTc.Model = testcase;
@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                     Test_Plan = TestPlan,
                                                     RunStatus = ArchitectedInterfaces.RunStatus.None,
                                                     TestplanRunId = currentRunId,
-                                                    ModelType = BIModelType.Visual_Test_Case,
+                                                    ModelType = visual.ModelType,
                                                     Description = visual.Description
                                                 };
                                                 TestRunVisual.Model = visual;
@@ -228,7 +228,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                             Test_Plan = TestPlan,
                                                             RunStatus = ArchitectedInterfaces.RunStatus.None,
                                                             TestplanRunId = currentRunId,
-                                                            ModelType = BIModelType.Visual_Interactions_Test_Case
+                                                            ModelType = interaction.ModelType
                                                         };
                                                         TestRunInteraction.Model = interaction;
                                                         // The cast assumes every interaction under a visual

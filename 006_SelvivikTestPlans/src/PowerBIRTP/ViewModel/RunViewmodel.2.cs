@@ -82,7 +82,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         /// <summary>
         /// Stops the timers and stopwatch before saving so the last refresh and final duration
-        /// match the saved data; the save passes an empty model list.
+        /// match the saved data; the run's totals are those of its report runs.
         /// </summary>
         private async Task SaveRunData(int currentRunId)
         {
@@ -99,7 +99,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 _stopWatch.Stop();
 
 
-               DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, new List<PBITestCaseBaseRunModel>(), currentRunId, "", "", "0");
+               DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), currentRunId, "", "", "0");
 
                 Logger4Net.Write(LogLevel.Info, "Stress Final save");
             }

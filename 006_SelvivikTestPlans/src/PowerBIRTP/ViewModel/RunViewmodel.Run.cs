@@ -189,8 +189,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// <summary>Each test case run is inserted when it has no row yet, else updated.</summary>
         private void SaveOrUpdateTcRuns()
         {
-            foreach (PBITestCaseBaseRunModel run in RunModelCollection[0].Children.FindItem(c => c.Children).Where(IsTestCaseRunModel))
+            foreach (PBITestCaseBaseRunModel run in ReportRuns())
                 SaveTestCaseRun(run);
+        }
+
+        /// <summary>The report runs of the run, whose statuses make its totals.</summary>
+        private List<PBITestCaseBaseRunModel> ReportRuns()
+        {
+            if (RunModelCollection == null || RunModelCollection.Count == 0)
+                return new List<PBITestCaseBaseRunModel>();
+            return RunModelCollection[0].Children.FindItem(c => c.Children).Where(IsTestCaseRunModel).ToList();
         }
 
         private void SaveOrUpdateTcRunsR()
@@ -338,6 +346,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             run.TestplanRunId = runId;
             run.RunStatus = ArchitectedInterfaces.RunStatus.Running;
             run.TaskStatus = ArchitectedInterfaces.RunStatus.Running;
+            run.StartTime = DateTime.Now;
             try
             {
                 report.Settings = Settings;
@@ -368,6 +377,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 run.RunStatus = ArchitectedInterfaces.RunStatus.Error;
                 run.Message = ex.GetBaseException().Message;
             }
+            run.EndTime = DateTime.Now;
+            run.TotalTime = run.RunDuration;
             run.final_runStatus = run.RunStatus;
             run.TaskStatus = run.RunStatus == ArchitectedInterfaces.RunStatus.Error ? ArchitectedInterfaces.RunStatus.Error : run.RunStatus == ArchitectedInterfaces.RunStatus.Passed ? ArchitectedInterfaces.RunStatus.Passed : ArchitectedInterfaces.RunStatus.Failed;
             report.IsRunFail = run.RunStatus != ArchitectedInterfaces.RunStatus.Passed;

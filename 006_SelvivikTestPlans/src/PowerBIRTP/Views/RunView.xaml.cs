@@ -743,8 +743,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             }
         }
         /// <summary>
-        /// Maps the selected test case node to the detail tab: workspace to 0, report to 1, page to
-        /// 2. Other types keep the current tab. The grids are then switched for that node. The tree
+        /// Maps the selected test case node to the detail tab: the run or a workspace to 0, report
+        /// to 1, page to 2, visual to 3. Other types keep the current tab. The grids are then switched for that node. The tree
         /// items must be PBITestCaseBaseRunModel.
         /// </summary>
         private void xTreeView_Selected(object sender, RadRoutedEventArgs e)
@@ -756,6 +756,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             {
                 case BIModelType.RepositoryMapping:
                     break;
+                case BIModelType.Test_Plan_Root:
                 case BIModelType.WorkSpace:
                     runViewmodel.TabSelectedIndex = 0;
                     break;
@@ -763,9 +764,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                     runViewmodel.TabSelectedIndex = 1;
                     break;
                 case BIModelType.Page:
+                case BIModelType.ReportPage:
                     runViewmodel.TabSelectedIndex = 2;
                     break;
                 case BIModelType.Visual:
+                    runViewmodel.TabSelectedIndex = 3;
                     break;
                 case BIModelType.AllReports:
                     break;
@@ -1254,6 +1257,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                         Breadcrumb.Children.Add(Outline_Textblock_Report);
                         break;
                     case BIModelType.Page:
+                    case BIModelType.ReportPage:
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
                         Breadcrumb.Children.Add(Separator0);
