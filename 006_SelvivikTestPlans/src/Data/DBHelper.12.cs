@@ -201,10 +201,11 @@ namespace Selvivik.TestPlans.Data
                             if (runModel != null)
                             {
                                 runModel.RunUser = runHistory.RunUser;
-                                if (runModel.ModelType == BIModelType.Reports)
+                                if (runModel.ModelType == BIModelType.Reports || runModel.Parent_RunId == 0)
                                 {
-                                    // REPORTS rows start a new branch directly under the root.
-                                    // Each one is wrapped in its own collection.
+                                    // REPORTS rows, and rows without a parent run (a report run),
+                                    // start a new branch directly under the root. Each one is
+                                    // wrapped in its own collection.
                                     testPlanRuns[0].Children.Add(new PBITestCaseRunModelCollection(runModel));
                                 }
                                 else
@@ -219,7 +220,7 @@ namespace Selvivik.TestPlans.Data
                                     var parentRunModel = childRunModels.FirstOrDefault();
                                     if (parentRunModel != null)
                                     {
-                                        // Only POWERBI_REPORT, QUERY and VISUAL rows get a
+                                        // Only POWERBI_REPORT, QUERY, page and VISUAL rows get a
                                         // back-reference to their parent. Rows of other types are
                                         // still added to the parent's Children, but Parent and
                                         // Parent_Name stay unset.
@@ -227,6 +228,7 @@ namespace Selvivik.TestPlans.Data
                                         {
                                             case BIModelType.Report:
                                             case BIModelType.QUERY:
+                                            case BIModelType.ReportPage:
                                             case BIModelType.Visual:
                                                 runModel.Parent_Name = parentRunModel.Name;
                                                 runModel.Parent = parentRunModel;

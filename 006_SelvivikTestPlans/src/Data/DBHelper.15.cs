@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.Data
                 DBManager.AddDatabase(model.Repository);
                 Database DB = DBManager.Databases[model.Repository.Display_name];
 
-                int iTestcaseID = runResult.DashboardModel.Id;
+                int iTestcaseID = runResult.DashboardModel.TestCaseId;
 
                 // Only the number of enum values is used, to fix how many per-round parameter sets
                 // are written.

@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.Data
                 // The database is looked up by the repository's display name, so AddDatabase must
                 // run first to register it under that key.
                 Common.Data.Database database = DBManager.Databases[model.Repository.Display_name];
-                int testCaseId = runResult.DashboardModel.Id;
+                int testCaseId = runResult.DashboardModel.TestCaseId;
                 var values = Enum.GetValues(typeof(eRun)).OfType<eRun>();
                 Logger4Net.Write(LogLevel.Debug, "Started Updating Run Related Data........................");
 

@@ -49,16 +49,14 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 				runHistory = ReportsRunHistoryCollection.Where(r => r.Id == Sel_runHistory.Id).FirstOrDefault();
 				if (runHistory != null)
 				{
-					// Stress runs are loaded off the UI thread while other runs load synchronously
-					// on the calling thread.
+					// A stress run's figures per report are loaded off the UI thread; every run's
+					// report, page and visual results are the rows its report runs saved.
 					if (Test_Plan.IsStressRun)
 					{
 						await Task.Run(() => { DBHelper.LoadRunTestCases_Stress(BIModel, runHistory); });
+						OnPropertyChanged(() => SelectedRunHistory);
 					}
-					else
-					{
-						DBHelper.LoadRunTestCases_jSON(BIModel, runHistory);
-					}
+					DBHelper.LoadRunTestCases(BIModel, runHistory);
 					// This repeats the null check of the enclosing block; selecting All and
 					// clearing the other filters makes the new collection show unfiltered.
 					if (runHistory != null)
@@ -71,6 +69,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 						this.Is_Running_Checked = false;
 
 						History_collection = new PBITestCaseRunModelCollection(runHistory.Collection);
+						// The run's reports are shown first.
+						Change_Grid_Selection(History_collection.FirstOrDefault());
+						TabSelectedIndex = 0;
 					}
 				}
 				if (Test_Plan.IsStressRun)

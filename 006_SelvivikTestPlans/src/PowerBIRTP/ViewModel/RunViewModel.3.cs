@@ -136,12 +136,15 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
 
 
+        /// <summary>The save timer of a stress run stores the figures gathered so far.</summary>
         private async void OnTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             var continueAutoRefresh = true;
 
             try
             {
+                if (TestPlan.IsStressRun && PBITestCaseBaseRunModel.PBIRun_Details != null)
+                    SaveStressResults(PBITestCaseBaseRunModel.PBIRun_Details.TestPlanRunId);
             }
             catch (Exception ex)
             {
@@ -173,6 +176,29 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             {
                 _avarageLoginTime = value;
                 OnPropertyChanged(() => AvarageLoginTime);
+            }
+        }
+
+        /// <summary>
+        /// Stores each report's figures of the stress run so far as the run history's stress rows:
+        /// a report's row is inserted the first time and updated after.
+        /// </summary>
+        private void SaveStressResults(int runId)
+        {
+            PBITestRunResultCollection results;
+            lock (this)
+            {
+                results = AggregateResults(resultsCollection);
+            }
+            if (results == null)
+                return;
+            foreach (PBITestRunResult result in results.Where(r => r.DashboardModel != null))
+            {
+                int tcRunId = Selvivik.TestPlans.Data.DBHelper.GetTestCaseRunId(BIModel, result.DashboardModel.TestCaseId, TestPlan.Id, runId);
+                if (tcRunId != 0)
+                    Selvivik.TestPlans.Data.DBHelper.UpdateResultToRunHistory(result, BIModel, TestPlan, runId, tcRunId);
+                else
+                    Selvivik.TestPlans.Data.DBHelper.SaveResultToRunHistory(result, BIModel, TestPlan, runId);
             }
         }
 

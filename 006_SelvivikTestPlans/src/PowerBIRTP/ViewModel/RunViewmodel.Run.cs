@@ -432,7 +432,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 int users = Settings.NoOfUsers <= 0 ? 1 : Settings.NoOfUsers;
                 ParallelOptions options = new ParallelOptions { MaxDegreeOfParallelism = users, CancellationToken = Task_Canceller.Token };
                 usersRunning = users;
-                Parallel.ForEach(selectedModels, options, run => RunTestCase(run, runId));
+                Parallel.ForEach(selectedModels, options, run =>
+                {
+                    RunTestCase(run, runId);
+                    // The report's run is one user's run of the stress run's first round, whose
+                    // figures the timers show and store.
+                    lock (this)
+                    {
+                        resultsCollection.Add(new PBITestRunResult { TcId = run.Test_CaseId, RunId = 1, RunIndex = Selvivik.CommonControls.Model.Stress.eRun.Run1, DashboardModel = run });
+                    }
+                });
             }
             catch (OperationCanceledException ex)
             {
@@ -445,6 +454,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             finally
             {
                 SaveRunData(runId).Wait();
+                SaveStressResults(runId);
                 UpdateRunDataToDB(runId).Wait();
                 TestPlansData.Instance.IsStressRunning = false;
                 IsRunEnable = true;

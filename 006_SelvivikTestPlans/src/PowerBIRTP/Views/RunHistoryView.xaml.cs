@@ -91,10 +91,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
             // The cast assumes every tree item is a PBITestCaseBaseRunModel. Any other item throws
             // here, and this handler has no catch.
             var selected = (PBITestCaseBaseRunModel)((RadTreeViewItem)e.OriginalSource).Item;
-            // Tab indices are 0 for a workspace, 1 for a report and 2 for a page. Visual and
-            // all-workspace selections leave the current tab unchanged.
+            // Tab indices are 0 for the run or a workspace, 1 for a report, 2 for a page and 3 for
+            // a visual. All-workspace selections leave the current tab unchanged.
             switch (selected.ModelType)
             {
+                case BIModelType.Root:
                 case BIModelType.WorkSpace:
                     viewModel.TabSelectedIndex = 0;
                     break;
@@ -102,9 +103,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                     viewModel.TabSelectedIndex = 1;
                     break;
                 case BIModelType.Page:
+                case BIModelType.ReportPage:
                     viewModel.TabSelectedIndex = 2;
                     break;
                 case BIModelType.Visual:
+                    viewModel.TabSelectedIndex = 3;
                     break;
                 case BIModelType.PowerBIAllWorkspace:
                     break;
@@ -258,6 +261,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 
 
                     case BIModelType.Page:
+                    case BIModelType.ReportPage:
 
                         Breadcrumb.Children.Clear();
                         Breadcrumb.Children.Add(Outline_Textblock_All_Workspace);
