@@ -57,11 +57,11 @@ namespace Selvivik.TestPlans.Data
                                     if (users != null)
                                         rep.BIConnection = users.Where(u => u.ActualUserName == biuser).FirstOrDefault();
                                     if (rep.BIConnection == null)
-                                        connection = users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault();
+                                        connection = users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault() ?? biModel;
                                 }
                                 catch
                                 {
-                                    connection = users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault();
+                                    connection = biModel;
                                 }
                             }
                             else
@@ -70,8 +70,8 @@ namespace Selvivik.TestPlans.Data
                                 if (biModel == null)
                                     biModel = testPlan.BIModel;
                                 var users = TreeModelData.Instance.GetUserCollection(biModel.Mapping);
-                                if (users != null)
-                                    connection = users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault();
+                                // The connection itself when none of its users is the one saved.
+                                connection = (users == null ? null : users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault()) ?? biModel;
                             }
 
 

@@ -344,7 +344,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // The reports are added to the bound tree, so on the UI thread.
             ApplicationDispatcher.Instance.Dispatch(() => workspace.AddReports(model.ModelType == BIModelType.WorkSpace || model.ModelType == BIModelType.PowerBIProject ? model : Wrap(model), isSearch, Settings.UserandRoles));
             List<PBITestCaseBase> added = workspace.Children.Skip(before).ToList();
-            added.ForEach(p => { p.Settings = Settings; p.IsSelected = true; });
+            // An added report is chosen to run with its pages and visuals.
+            added.ForEach(p => { p.Settings = Settings; p.IsSelected = true; p.Children.FindItem(c => c.Children).ToList().ForEach(c => c.IsSelected = true); });
             if (TreeModelData.Instance.AutoBenchmarkOrVerify && added.Count > 0)
             {
                 await BenchmarkSelectedModels(added, true, isSearch);

@@ -204,7 +204,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                                 TestRunVisual.BenchmarkData = visual.BenchmarkData;
                                                 TestRunVisual.TargetData = null;
                                                 TestRunVisual.Message = string.Empty;
-                                                TestRunReport.Settings = report.Settings;
+                                                TestRunVisual.Settings = report.Settings;
                                                 TestRunVisual.final_runStatus = ArchitectedInterfaces.RunStatus.None;
 
                                                 // Interactions are read only when the visual has a
