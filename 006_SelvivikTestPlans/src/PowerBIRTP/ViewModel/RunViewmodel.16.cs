@@ -92,7 +92,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 Logger4Net.WriteException(ex);
                 // tpRunId can still be 0 here when cancellation comes before the run record is
                 // created.
-                Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), tpRunId, "", "", "0");
+                Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), tpRunId, "", "", "0");
                 BusyModel.SetBusyIndicator(false);
             }
 
@@ -277,7 +277,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         else
                         {
                             tpRunId = GlobalSharedData.Instance.Server_runid;
-                            Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), tpRunId, "", "", "0");
+                            Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), tpRunId, "", "", "0");
                         }
 
                         // Stress runs start on a background thread and this method returns without
@@ -358,6 +358,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // For example, 3 of 4 workspaces processed gives "Completed 3 of 4".
                             Report_Run_Message = "Completed " + processedCount + " of " + RunModelCollection[0].Children.Count();
                             OnPropertyChanged(() => Report_Run_Message);
+                            PublishLog(Report_Run_Message);
                             // Waits until the executed case count matches the processed
                             // workspaces, so the pools are not disposed while cases are still
                             // running.
@@ -415,7 +416,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         Logger4Net.WriteException(ex);
                         // On a general failure the run record is updated with the current state
                         // but the run is not marked stopped.
-                        Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection.ToList(), tpRunId, "", "", "0");
+                        Selvivik.TestPlans.Data.DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, ReportRuns(), tpRunId, "", "", "0");
                     }
                 }
                 catch (OperationCanceledException ex)

@@ -189,8 +189,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// <summary>Each test case run is inserted when it has no row yet, else updated.</summary>
         private void SaveOrUpdateTcRuns()
         {
-            foreach (PBITestCaseBaseRunModel run in RunModelCollection[0].Children.FindItem(c => c.Children).Where(IsTestCaseRunModel))
+            foreach (PBITestCaseBaseRunModel run in ReportRuns())
                 SaveTestCaseRun(run);
+        }
+
+        /// <summary>The report runs of the run, whose statuses make its totals.</summary>
+        private List<PBITestCaseBaseRunModel> ReportRuns()
+        {
+            if (RunModelCollection == null || RunModelCollection.Count == 0)
+                return new List<PBITestCaseBaseRunModel>();
+            return RunModelCollection[0].Children.FindItem(c => c.Children).Where(IsTestCaseRunModel).ToList();
         }
 
         private void SaveOrUpdateTcRunsR()
@@ -294,6 +302,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             Report_Run_Message = string.Format("Run {0} started.", runId);
             OnPropertyChanged(() => Report_Run_Message);
+            PublishLog(Report_Run_Message);
+        }
+
+        /// <summary>A line of the run for the plan's Log panel.</summary>
+        private void PublishLog(string message)
+        {
+            EventsHandler.RaiseLoggingEvent(this, new CommonEventArgs { Plan = TestPlan, Name = message });
         }
 
         private void MarkWorkspaceRunning(PBITestCaseBaseRunModel workspace)
@@ -331,6 +346,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             run.TestplanRunId = runId;
             run.RunStatus = ArchitectedInterfaces.RunStatus.Running;
             run.TaskStatus = ArchitectedInterfaces.RunStatus.Running;
+            run.StartTime = DateTime.Now;
             try
             {
                 report.Settings = Settings;
@@ -361,6 +377,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 run.RunStatus = ArchitectedInterfaces.RunStatus.Error;
                 run.Message = ex.GetBaseException().Message;
             }
+            run.EndTime = DateTime.Now;
+            run.TotalTime = run.RunDuration;
             run.final_runStatus = run.RunStatus;
             run.TaskStatus = run.RunStatus == ArchitectedInterfaces.RunStatus.Error ? ArchitectedInterfaces.RunStatus.Error : run.RunStatus == ArchitectedInterfaces.RunStatus.Passed ? ArchitectedInterfaces.RunStatus.Passed : ArchitectedInterfaces.RunStatus.Failed;
             report.IsRunFail = run.RunStatus != ArchitectedInterfaces.RunStatus.Passed;
@@ -414,7 +432,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 int users = Settings.NoOfUsers <= 0 ? 1 : Settings.NoOfUsers;
                 ParallelOptions options = new ParallelOptions { MaxDegreeOfParallelism = users, CancellationToken = Task_Canceller.Token };
                 usersRunning = users;
-                Parallel.ForEach(selectedModels, options, run => RunTestCase(run, runId));
+                Parallel.ForEach(selectedModels, options, run =>
+                {
+                    RunTestCase(run, runId);
+                    // The report's run is one user's run of the stress run's first round, whose
+                    // figures the timers show and store.
+                    lock (this)
+                    {
+                        resultsCollection.Add(new PBITestRunResult { TcId = run.Test_CaseId, RunId = 1, RunIndex = Selvivik.CommonControls.Model.Stress.eRun.Run1, DashboardModel = run });
+                    }
+                });
             }
             catch (OperationCanceledException ex)
             {
@@ -427,6 +454,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             finally
             {
                 SaveRunData(runId).Wait();
+                SaveStressResults(runId);
                 UpdateRunDataToDB(runId).Wait();
                 TestPlansData.Instance.IsStressRunning = false;
                 IsRunEnable = true;
