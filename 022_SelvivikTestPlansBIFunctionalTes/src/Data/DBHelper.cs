@@ -102,7 +102,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
             {
                 switch (task.Type)
                 {
-                    case FunctionalTaskType.Worksheet:
+                    case FunctionalTaskType.Get:
 
                         GetTaskModel gokTask = (GetTaskModel)task;
 
@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
 
                 switch (task.Type)
                 {
-                    case FunctionalTaskType.Open:
+                    case FunctionalTaskType.LoadVizWorksheets:
                         OpenTaskModel openTask = (OpenTaskModel)task;
 
                         foreach (JobBase job in openTask.SubTaskCollection.Where(j => j.IsSelected).ToList())
@@ -173,7 +173,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                         }
 
                         break;
-                    case FunctionalTaskType.Worksheet:
+                    case FunctionalTaskType.Get:
                         GetTaskModel gokTask = (GetTaskModel)task;
 
                         foreach (JobBase job in gokTask.SubTaskCollection.Where(j => j.IsSelected).ToList())
@@ -417,7 +417,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                                     {
                                         case Selvivik.ArchitectedInterfaces.FunctionalTaskType.Unknown:
                                             break;
-                                        case Selvivik.ArchitectedInterfaces.FunctionalTaskType.Open:
+                                        case Selvivik.ArchitectedInterfaces.FunctionalTaskType.LoadVizWorksheets:
                                             OpenTaskModel openTask = (OpenTaskModel)task;
                                             openTask.IsNewTask = false;
 
@@ -433,7 +433,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                                                 setJob.ParentTask = openTask;
                                             }
                                             break;
-                                        case Selvivik.ArchitectedInterfaces.FunctionalTaskType.Worksheet:
+                                        case Selvivik.ArchitectedInterfaces.FunctionalTaskType.Get:
                                             GetTaskModel gokTask = (GetTaskModel)task;
                                             gokTask.IsNewTask = false;
                                             foreach (JobBase job in gokTask.SubTaskCollection)
@@ -1150,7 +1150,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                                         }
                                     }
                                     break;
-                                case FunctionalTaskType.Worksheet:
+                                case FunctionalTaskType.Get:
                                     GetTaskModel worksheetTask = (GetTaskModel)iTask;
                                     JobBase worksheetJob = worksheetTask.SubTaskCollection.Where(p => p.Id.Equals(JobId)).FirstOrDefault();
                                     if (worksheetJob != null)
@@ -1180,7 +1180,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                 Logger4Net.WriteException(ex);
             }
 
-            if (Task.Type.Equals(FunctionalTaskType.Worksheet))
+            if (Task.Type.Equals(FunctionalTaskType.Get))
             {
                 try
                 {
@@ -1282,7 +1282,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                             runHistory.RunType = int.Parse(row["TP_TYPE"].ToString());
                             runHistory.Total = int.Parse(row["TOTAL_TC"].ToString());
                             runHistory.Success = int.Parse(row["SUCCESS_TC"].ToString());
-                            runHistory.Warning = int.Parse(row["FAILED_TC"].ToString());
+                            runHistory.Failed = int.Parse(row["FAILED_TC"].ToString());
                             runHistory.TimedOut = int.Parse(row["TIMEOUT_TC"].ToString());
                             runHistory.Error = int.Parse(row["ERROR_TC"].ToString());
                             runHistory.Status = (RunStatus)(int.Parse(row["STATUS"].ToString()));

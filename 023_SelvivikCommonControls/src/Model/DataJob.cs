@@ -48,7 +48,7 @@ namespace Selvivik.CommonControls.Model
 
         public MappingColumnCollection ColumnMapping_Col { get; set; }
 
-        public string Source_Model_Xml { get; set; }
+        public string Source_Model_Xml { get; set; } = string.Empty;
 
         public string Source_Query_Builder { get; set; }
 

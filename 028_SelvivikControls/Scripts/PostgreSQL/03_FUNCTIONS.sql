@@ -766,7 +766,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.data AS data, t.id AS id FROM t_data_store_item t WHERE (v_parent_id IS NULL OR t.parent_id = v_parent_id);
+  OPEN cur FOR SELECT t.data AS data, t.data_id AS id FROM t_data_store_item t WHERE (v_parent_id IS NULL OR t.parent_id = v_parent_id);
   RETURN cur;
 END;
 $$;
@@ -2282,12 +2282,14 @@ BEGIN
 END;
 $$;
 -- DDL for Function SAVE_DATA_STORE_ITEM
-CREATE OR REPLACE FUNCTION save_data_store_item(v_data_id text, v_data bytea, v_type text, v_parent_id integer, v_description text, v_updatedby integer)
+DROP FUNCTION IF EXISTS save_data_store_item(text, bytea, text, integer, text, integer);
+CREATE OR REPLACE FUNCTION save_data_store_item(v_data_id text, v_data bytea, v_type text, v_parent_id text, v_description text, v_updatedby integer)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_data_store_item (id, data_id, data, type, parent_id, description, updatedby) VALUES (nextval(pg_get_serial_sequence('t_data_store_item','id')), v_data_id, v_data, v_type, v_parent_id::text, v_description, v_updatedby);
+  DELETE FROM t_data_store_item WHERE parent_id = v_parent_id AND data_id = v_data_id;
+  INSERT INTO t_data_store_item (data_id, data, type, parent_id, description, updatedby) VALUES (v_data_id, v_data, v_type, v_parent_id, v_description, v_updatedby);
 END;
 $$;
 -- DDL for Function SAVE_NEW_CATALOG_RULE
