@@ -48,7 +48,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             options.MaxDegreeOfParallelism = Settings.ParallelRunCount == 0 ? 1 : Settings.ParallelRunCount;
             options.CancellationToken = Task_Canceller.Token;
 
-            await  Task.Run(() => Parallel.ForEach(testCases, options, async (bmModel, loopstate) =>
+            await  Task.Run(() => Parallel.ForEach(testCases, options, (bmModel, loopstate) =>
             {
                 if (this.VerifyCancellationToken())
                 {
@@ -58,7 +58,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 {
                     ConfigurationHelper.SetCultureSettings();
 
-                    await bmModel.GetPreviewImage();
+                    bmModel.GetPreviewImage().Wait();
 
                     if (bmModel.IsWorkbookTestCase && bmModel.BiObject != null)
                     {
@@ -71,8 +71,9 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         IsBusy = true
                     });
 
-                    MetaDataJob job = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Metadata };
-                    bmModel.ViewsList = (List<BIModel>)await job.GetData(bmModel as ITestCaseModel);
+                    // The workbook's views: the list a views job reads.
+                    MetaDataJob job = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Views };
+                    bmModel.ViewsList = (List<BIModel>)job.GetData(bmModel as ITestCaseModel).Result;
 
                     var activeTask = bmModel.SelectedTasksCollection.FirstOrDefault();
                     if (bmModel.IsWorkbookTestCase&&activeTask!=null)

@@ -147,10 +147,10 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
         /// <summary>
         /// On the Create Tests step: lists the workbook's views when none are listed, otherwise
-        /// makes test cases of the ticked views (and of their workbook, once), stores them and goes
-        /// on to Add Views. On the Add Views step: goes to Create Tests for more views.
+        /// makes, benchmarks and stores test cases of the ticked views (and of their workbook,
+        /// once) and goes on to Add Views. On the Add Views step: goes to Create Tests for more views.
         /// </summary>
-        private async void AddViewsAction(object obj)
+        private void AddViewsAction(object obj)
         {
             if (CurrentStep.Text != CreateTestsStep)
             {
@@ -164,33 +164,30 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 CreateTestCasesAction(obj);
                 return;
             }
+            GetViewModels_PreviewMouseDown(obj, null);
+        }
+
+        /// <summary>
+        /// On the Add Views step: makes test cases, each with its GET task, of the views chosen
+        /// on a test case's screen of this plan, then benchmarks and stores them.
+        /// </summary>
+        private async void EventsHandler_OnAddFunctionalTestCase(object sender, CommonEventArgs e)
+        {
+            if (e == null || e.Plan == null || CurrentStep == null || CurrentStep.Text == CreateTestsStep || e.Plan.ToString() != TestPlan.Id.ToString() || !(e.Data is IEnumerable<object> views))
+            {
+                return;
+            }
             try
             {
-                List<BIModel> views = TableauViewsCollection.Where(v => v.IsSelected).ToList();
-                if (views.Count == 0)
+                List<FunctionalTestCaseModel> existing = TestCaseCollection.ToList();
+                foreach (BIModel view in views.OfType<BIModel>().ToList())
                 {
-                    RadWindow.Alert(new DialogParameters
-                    {
-                        Content = new TextBlock { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV364").ToString() },
-                        Header = "Alert",
-                        Owner = Application.Current.MainWindow
-                    });
-                    return;
+                    await AddTestCases(view);
                 }
-                List<BIModel> models = new List<BIModel>();
-                if (!TestCaseCollection.Any(t => t.IsWorkbookTestCase) && views[0].Parent != null)
-                {
-                    models.Add(views[0].Parent);
-                }
-                models.AddRange(views);
-                foreach (BIModel model in models)
-                {
-                    await AddTestCases(model);
-                }
+                List<FunctionalTestCaseModel> added = TestCaseCollection.Except(existing).ToList();
+                added.Where(t => t.SelectedTasksCollection.Count == 0).ToList().ForEach(t => AddSubTasks(t, Guid.NewGuid().ToString()));
+                await PerformBenchmark(added);
                 await SaveAll();
-                CurrentStep.Parameters.SetParameterValue(ConstantNames.IsBack, false);
-                CurrentStep.NavigateToName = "Add Views";
-                EventAggManager.Publish(CurrentStep, ApplicationEventAggregator.Instance.EventAggregator);
             }
             catch (Exception ex)
             {
