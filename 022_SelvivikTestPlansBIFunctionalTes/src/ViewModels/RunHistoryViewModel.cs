@@ -38,12 +38,19 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             }
         }
 
+        /// <summary>
+        /// The run chosen; choosing one opens it: its test cases' runs are read into its Collection.
+        /// </summary>
         public FunctionalHistoryModel SelectedRun
         {
             get { return _selectedRun; }
             set
             {
                 _selectedRun = value;
+                if (value != null && TestPlan != null)
+                {
+                    DBHelper.LoadRunTestCases(TestPlan.BIModel, value);
+                }
                 OnPropertyChanged(() => SelectedRun);
             }
         }

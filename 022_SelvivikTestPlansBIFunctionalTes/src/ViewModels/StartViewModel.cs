@@ -277,18 +277,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 }
                 TestPlan.BIModel = SelectedConnection;
                 TestPlan.Settings = JsonConvert.SerializeObject(Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
-                TestPlan plan = TestPlan;
-                await Task.Run(() =>
-                {
-                    if (plan.Id == 0)
-                    {
-                        TestPlanManager.SaveToDataBase(plan);
-                    }
-                    else
-                    {
-                        TestPlanManager.UpdateToDatabase(plan);
-                    }
-                });
+                // Stored through the tree, which lists a new plan under its plan type.
+                await TreeModelData.Instance.SaveModifiedTestPlan(TestPlan);
                 TestPlan.Has_UnsavedData = false;
                 if (CurrentStep != null)
                 {

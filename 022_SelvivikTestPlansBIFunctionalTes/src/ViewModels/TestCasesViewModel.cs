@@ -62,6 +62,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
         {
             EventsHandler.OnFTTestCaseSave += EventsHandler_OnFunctionalTestCaseSave;
             EventsHandler.ExplorerItemChanged += EventsHandler_ExplorerItemChanged; ;
+            EventsHandler.OnAddFunctionalTestCase += EventsHandler_OnAddFunctionalTestCase;
         }
 
         private void EventsHandler_OnFunctionalTestCaseSave(object sender, CommonEventArgs e)

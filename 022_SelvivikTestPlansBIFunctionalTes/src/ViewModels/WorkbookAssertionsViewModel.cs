@@ -509,8 +509,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     record.SourceModel = item;
                     dataRecords.Add(record);
                 }
-                // With no views found, the user is alerted and the method returns. The busy
-                // indicator raised above is not cleared on this path.
+                // With no views found, the user is alerted, the busy indicator raised above is
+                // cleared and the method returns.
                 if (dataRecords != null && dataRecords.Count == 0)
                 {
                     ApplicationDispatcher.Instance.Dispatch(() =>
@@ -529,6 +529,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
                         Logger4Net.Write(LogLevel.Warn, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV027").ToString());
                     });
+                    BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
                     return;
                 }
 
@@ -537,9 +539,9 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     Owner = System.Windows.Application.Current.MainWindow
                 };
 
-                // On confirmation, the selected views are raised as new functional test cases and
-                // the busy state is left to that handler. On cancel, the busy state is cleared
-                // here.
+                // On confirmation, the selected views are raised as new functional test cases of
+                // this plan, which the plan's Add Views step makes (showing its own busy state).
+                // Either way, this screen's busy state is cleared here.
                 itemSelectorGridView.Closed += (s, e) =>
                 {
                     try
@@ -548,17 +550,14 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                         if (itemSelectorView.DialogResult.HasValue && itemSelectorView.DialogResult.Value)
                         {
                             var selectedBIModels = itemSelectorView.ViewModel.DataRecordCollection.Where(r => r.Selected).Select(m => m.SourceModel).ToList();
-                            EventsHandler.RaiseOnFunctionalTestCaseAdd("Functional", new CommonEventArgs() { Data = selectedBIModels });
+                            EventsHandler.RaiseOnFunctionalTestCaseAdd("Functional", new CommonEventArgs() { Data = selectedBIModels, Plan = TestPlan.Id });
                         }
-                        else
+                        BusyModel.SetBusyIndicator(false);
+                        EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
                         {
-                            BusyModel.SetBusyIndicator(false);
-                            EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
-                            {
-                                Data = TestPlan,
-                                IsBusy = false
-                            });
-                        }
+                            Data = TestPlan,
+                            IsBusy = false
+                        });
                     }
                     catch (Exception ex)
                     {
