@@ -164,6 +164,20 @@ namespace Selvivik.Tests
                 r.Write(f, "UPDATE_FT_TESTCASE_RUN", "V_TC_RUN_ID", tcRun, "V_RUNSTATUS", 4, "V_TCJSON", "{\"Name\":\"Run\"}");
                 var result = r.Single("GET_FUNCTIONAL_TC_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
                 Assert.Equal(new object[] { 4, "{\"Name\":\"Run\"}" }, new[] { "STATUS", "TESTCASE_JSON" }.Select(c => result[c]));
+                // A GET task's job data and worksheet columns, stored by the test case's save and
+                // stored again by its update, come back once each, by task and job id, as last saved.
+                string task = Guid.NewGuid().ToString(), job = Guid.NewGuid().ToString();
+                foreach (byte[] data in new[] { B("views"), Bm })
+                {
+                    r.Write("003_SelvivikData/src/DBManager.11.cs", "SAVE_DATA_STORE_ITEM", "V_DATA_ID", job, "V_DATA", data, "V_TYPE", "Metadata", "V_PARENT_ID", task, "V_DESCRIPTION", "type", "V_UPDATEDBY", 1);
+                    r.Write(f, "DELETE_WORKSHEET_JOB_COL_DATA", "V_TASK_ID", task, "V_TC_ID", tc, "V_TESTPLAN_ID", Tp);
+                    r.Write(f, "INSERT_WORKSHEET_JOB_COL_DATA", "V_JOB_ID", job, "V_TASK_ID", task, "V_TC_ID", tc, "V_TESTPLAN_ID", Tp, "V_COLUMNS", "Region,Sales");
+                }
+                var item = r.Single("GET_DATA_STORE_ITEMS", "V_PARENT_ID", task);
+                Assert.Equal(job, item["ID"]);
+                AssertBytes(item, "DATA", Bm);
+                var columns = r.Single("GET_WORKSHEET_JOB_COL_DATA", "V_TASK_ID", task, "V_TC_ID", tc, "V_TP_ID", Tp);
+                Assert.Equal(new object[] { job, "Region,Sales" }, new[] { "JOB_ID", "COLUMNS" }.Select(c => columns[c]));
             },
             ["PowerBIReport"] = r =>
             {
