@@ -396,6 +396,27 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region CreateOrViewBenchmarkCommand
 
+        private DelegateCommand _createOrViewBenchmarkCommand;
+
+        /// <summary>
+        /// Benchmarks the report given and saves it; one typed in the grid runs as the plan's
+        /// user, as its run does.
+        /// </summary>
+        public DelegateCommand CreateOrViewBenchmarkCommand
+        {
+            get
+            {
+                return _createOrViewBenchmarkCommand ?? (_createOrViewBenchmarkCommand = new DelegateCommand(m =>
+                {
+                    ReportModel report = m as ReportModel;
+                    if (report == null)
+                        return;
+                    report.BIModel = report.BIModel ?? BIModel;
+                    report.TestPlan = report.TestPlan ?? TestPlan;
+                    LoadModel(report);
+                }));
+            }
+        }
 
         #endregion
 

@@ -182,6 +182,25 @@ namespace Selvivik.TestPlans.Data
                     }
                     DB.Close(cmd);
                 }
+                // The benchmark each report was saved with (its run and run settings compare with it).
+                foreach (ReportModel report in collection)
+                {
+                    using (DbCommand cmd = DB.CreateProcedure(database, "GET_BYTEA_DATA"))
+                    {
+                        cmd.SetParameter("V_TESTPLAN_TYPE", "catalog");
+                        cmd.SetParameter("V_TYPE", "benchmark");
+                        cmd.SetParameter("V_TP_ID", testPlan.Id);
+                        cmd.SetParameter("V_TC_ID", report.TestCaseId);
+                        cmd.SetParameter("V_TP_RUN_ID", report.TestCaseId);
+                        DataTable data = DB.CreateCachedDataSet(cmd, "Result").Tables[0];
+                        if (data.Rows.Count > 0 && data.Rows[0]["BENCHMARK_DATA"] != DBNull.Value)
+                        {
+                            report.BenchmarkData = (byte[])data.Rows[0]["BENCHMARK_DATA"];
+                            report.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
+                        }
+                        DB.Close(cmd);
+                    }
+                }
             }
             catch (Exception e)
             {

@@ -138,7 +138,7 @@ namespace Selvivik.CommonControls.Model.Report
                             this.ExtractAndProcessSelectors();
                         }
                         this.CreateParameterCollection();
-                        await this.ReportBenchmark();
+                        await this.DoBenchMarkSeleniumBased();
                     }
                     catch (Exception)
                     {
