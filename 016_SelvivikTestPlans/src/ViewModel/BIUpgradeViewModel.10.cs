@@ -188,9 +188,10 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     else if (software == BISoftware.BUSINESS_OBJECTS)
                     {
-                        // Both Webi model types share one editor per SDK; the SDK setting picks
-                        // between the SDK and REST pages.
-                        bool isWebi = model.ModelType == BIModelType.SAP_Webi || model.ModelType == BIModelType.SAPWebIReport;
+                        // Both Webi model types (an imported document, a document of the
+                        // connection tree) share one editor per SDK, as the run reads both as
+                        // Webi documents; the SDK setting picks between the SDK and REST pages.
+                        bool isWebi = model.ModelType == BIModelType.WebI || model.ModelType == BIModelType.Report;
                         if (isWebi && model.ConnectionOneModel.sap_bi_sdk_type.softwareType == SAPSdkType.SAPBOSdk)
                         {
                             SAPPageParameters parameters = new SAPPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
@@ -201,7 +202,7 @@ namespace Selvivik.TestPlans.ViewModel
                             SAPRestPageParameters parameters = new SAPRestPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;
                         }
-                        else if (model.ModelType == BIModelType.SAP_Crystalreport)
+                        else if (model.ModelType == BIModelType.CrystalReport)
                         {
                             SAPCrystalPageParameters parameters = new SAPCrystalPageParameters { DataContext = this, Id = model.TestCaseId, Plan = TestPlan, Model_Type = model.ModelType };
                             window.Content = parameters;
