@@ -75,6 +75,7 @@ namespace Selvivik.Tests
                 int tc = r.Save("015_SelvivikTestPlansViewModel/src/Data/DBHelper.cs", "INSERT_TESTCASES", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_PAGE_PATH", "/shared/Sales", "V_PAGE_NAME", "Sales", "V_ACCESS", 1,
                     "V_MODEL_TYPE", 2, "V_FORMAT", "DATA", "V_BENCHMARK_DATA", Bm, "V_DESCRIPTION", B("Sales report"), "V_TC_ID", 0);
                 AssertBytes(r.Single("GET_TESTCASES", "V_TP_ID", Tp), "DESCRIPTION", B("Sales report"));
+                AssertBytes(r.Bytea("catalog", "benchmark", tc, tc), "BENCHMARK_DATA", Bm);
                 int run = r.Run("003_SelvivikData/src/DBManager.ReportRuns.cs");
                 int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Report/ReportRunModel.13.cs", "INSERT_REPORT_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_BI_CONN_ID", 1, "V_BI_USER", "bi",
                     "V_RUN_STATUS", 4, "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA", "V_TC_RUN_ID", 0, "V_PARENT_RUNID", 0);
