@@ -30,7 +30,7 @@ namespace Selvivik.Tests
     /// </summary>
     public class RepositoryReadBackTests
     {
-        private const int Tp = 7;
+        internal const int Tp = 7;
         private static readonly DateTime Now = new DateTime(2024, 5, 6, 7, 8, 9);
         private static readonly byte[] Bm = B("benchmark"), Result = B("result");
 
@@ -248,7 +248,7 @@ namespace Selvivik.Tests
         }
 
         /// <summary>A repository made by the program's scripts, called through the data layer.</summary>
-        private sealed class Repo
+        internal sealed class Repo
         {
             private readonly PostgresDatabase database;
 

@@ -99,6 +99,9 @@ namespace Selvivik.TestPlans.Data
                     command.SetParameter("V_WORKBOOK_DEFN", runResult.PostRunModel.CatalogJSON);
 
                     command.ExecuteNonQuery();
+                    // The procedure gives a new test case run its id, by which its catalog views' rows
+                    // and results are found.
+                    runResult.tc_run_id = int.Parse(command.GetParameterValue("V_TC_RUN_ID").ToString());
                     // Close runs only on success. If ExecuteNonQuery throws, the using block still
                     // disposes the command.
                     DB.Close(command);

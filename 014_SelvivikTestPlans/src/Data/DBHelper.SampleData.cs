@@ -29,8 +29,8 @@ namespace Selvivik.TestPlans.Data
 
             try
             {
-                // Power BI views key test cases by tc_id; other BI types use testcase_id.
-                if (testPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
+                // Power BI and Tableau views key test cases by tc_id; other BI types use testcase_id.
+                if (testPlan.BIModel.BI_Type.softwareType == BISoftware.POWER_BI || testPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     if (!string.IsNullOrEmpty(tc_ids))
                     {

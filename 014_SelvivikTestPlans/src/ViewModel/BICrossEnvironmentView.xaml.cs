@@ -358,7 +358,6 @@ namespace Selvivik.TestPlans.ViewModel
 
             try
             {
-                runModel.Message = string.Empty;
                 Logger4Net.Write(LogLevel.Info, "Report Id:" + runModel.Id + "=>" + runModel.Path);
                 var options = new ParallelOptions()
                 {
@@ -480,13 +479,10 @@ namespace Selvivik.TestPlans.ViewModel
 
                     if (BIConnectionOne.BI_Type.softwareType != BISoftware.QLIK)
                     {
+                        // A failed rule fails the test case; with none, its comparison decides.
                         if (ve.Catalog_Views_Runs.Where(p => p.Run_Status == EStatus.Fail).Count() > 0)
                         {
                             runModel.final_Run_Status = EStatus.Fail;
-                        }
-                        else
-                        {
-                            runModel.final_Run_Status = EStatus.Success;
                         }
                     }
                     else

@@ -66,11 +66,10 @@ namespace Selvivik.TestPlans.ViewModel
                     Is_BusyModel.IsStillLoadingData = true;
                     try
                     {
-                        await Task.Run(() =>
-                        {
-                            DBHelper.LoadRunTestCases(TestPlan.BIModel, runHistory);
-                            DBHelper.LoadRuleRuns(TestPlan.BIModel, runHistory);
-                        });
+                        // The run's test cases with their views' results, then its rule runs (filled off
+                        // the UI thread, so the rules grid gets them as a list made on it).
+                        await Task.Run(() => DBHelper.LoadRunTestCases(TestPlan.BIModel, runHistory));
+                        runHistory.Catalog_Views_Runs = new VisualRule_RunCollection(runHistory.Catalog_Views_Runs);
                     }
                     finally
                     {
@@ -115,7 +114,8 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// A saved plan loads its test cases, views and rules when a step after its properties is
-        /// first chosen, and its past runs each time the run history is chosen.
+        /// first chosen (its views and rules also when it has none yet, as a plan saved on this screen),
+        /// and its past runs each time the run history is chosen.
         /// </summary>
         private async void OnStepSelected(ProgressBarItem step)
         {
@@ -132,6 +132,10 @@ namespace Selvivik.TestPlans.ViewModel
                 else if (step.Id > 1 && PreRunCollection == null)
                 {
                     await Task.Run(() => ExecuteCatalogRow());
+                }
+                else if (step.Id > 1 && Catalog_Views.Count == 0)
+                {
+                    await Task.Run(() => LoadRulesScreen(false));
                 }
             }
             catch (Exception ex)

@@ -81,6 +81,7 @@ namespace Selvivik.TestPlans.ViewModel
                 runs.Add(model);
             }
             RunCollection = runs;
+            Catalog_Views_Runs = new VisualRule_RunCollection();
             TestPlan.Settings = Settings.ToString();
             int runId = await Task.Run(() => RunRules());
 
@@ -118,12 +119,17 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// The benchmark stored from the first connection is the one side; the other is read through
-        /// the second connection. The final status follows from the parts' statuses.
+        /// the second connection. The final status follows from the parts' statuses. Once the test
+        /// case's run is stored (with its id and catalog), the plan's catalog views compare their rows
+        /// of the benchmark and of the run and its chosen rules run on them; a failed rule fails the
+        /// test case, and the views' results and rule runs are stored with the run.
         /// </summary>
         private void RunTestCase(EnvRunModel model, int runId)
         {
             model.testplan_RunId = runId;
+            model.tc_run_id = 0;
             model.Settings = Settings;
+            model.Message = string.Empty;
             try
             {
                 model.GetCatalogData(model.bIModel, "Pre", model.CatalogXML_data, model.Permissions_data, model.Audit_Data);
@@ -138,6 +144,24 @@ namespace Selvivik.TestPlans.ViewModel
                 Logger4Net.WriteException(ex);
             }
             DBHelper.UpdateTestCaseRun_powerbi(model, BIConnectionOne, TestPlan, Settings);
+            if (model.tc_run_id > 0 && Catalog_Views.Count > 0)
+            {
+                model.View_List = new Catalog_View_Collection(Catalog_Views.Select(v => (Catalog_View)v.Clone()));
+                model.Catalog_Selected_View = model.View_List.FirstOrDefault();
+                try
+                {
+                    foreach (Catalog_View view in model.View_List)
+                    {
+                        RunCatalogView_ListNormal(model, view);
+                    }
+                    Report_Views_Execution(runId, model).GetAwaiter().GetResult();
+                }
+                catch (OperationCanceledException)
+                {
+                    model.final_Run_Status = EStatus.Stopped;
+                }
+                DBHelper.UpdateTestCaseRun_powerbi(model, BIConnectionOne, TestPlan, Settings);
+            }
         }
     }
 }

@@ -17,8 +17,8 @@ namespace Selvivik.TestPlans.ViewModel
         private string _message;
 
         /// <summary>
-        /// Checks the plan's properties and saves the plan (a new one is added, else updated) and
-        /// its sharing groups.
+        /// Checks the plan's properties and saves the plan (a new one is added, else updated, and
+        /// either stands in the test-plan tree) and its sharing groups.
         /// False, with the reasons shown, when a check fails or the save throws.
         /// </summary>
         public bool Savecommand()
@@ -51,15 +51,21 @@ namespace Selvivik.TestPlans.ViewModel
                 TestPlan.BIModel = BIConnectionOne;
                 TestPlan.BIModelTwo = BIConnectionTwoR;
                 TestPlan.Settings = Settings.ToString();
+                TestPlanActionDetails details = new TestPlanActionDetails { TestPlan = TestPlan };
                 if (TestPlan.IsNew || TestPlan.Id <= 0)
                 {
                     TestPlanManager.SaveToDataBase(TestPlan);
                     TestPlan.IsNew = false;
+                    details.TPAction = TestPlanAction.Add;
                 }
                 else
                 {
                     TestPlanManager.UpdateToDatabase(TestPlan);
+                    details.TPAction = TestPlanAction.Update;
                 }
+                // The main screen puts the saved plan in the test-plan tree (it writes no plan that
+                // comes with its action).
+                EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs { Data = details });
                 // The plan's sharing groups are stored with it (it has no awaits, so it is done here).
                 SaveTestPlanGroups().Wait();
                 Can_navigate = true;

@@ -267,16 +267,21 @@ namespace Selvivik.TestPlans.Views
                 if (Tabcontrol.SelectedIndex == 3)
                 {
                     // Tableau views name the test case column tc_id; other platforms use
-                    // testcase_id. Both queries keep the @testcase_id and @testcase_run_id
-                    // parameters.
+                    // testcase_id. The rule's query and its count of the view's rows (the total the
+                    // run compares the rule's rows with) keep the @testcase_id and
+                    // @testcase_run_id parameters.
                     if (viewModel.TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                     {
                         viewModel.New_Rule.RuleQuery = "Select * from " + viewModel.Catalog_Selected_View.ViewName + " where tc_id=@testcase_id and testcase_run_id=@testcase_run_id";
+                        viewModel.New_Rule.TotalQuery = "Select count(*) from " + viewModel.Catalog_Selected_View.ViewName + " where tc_id=@testcase_id and testcase_run_id=@testcase_run_id";
                     }
                     else
                     {
                         viewModel.New_Rule.RuleQuery = "Select * from " + viewModel.Catalog_Selected_View.ViewName + " where testcase_id=@testcase_id and testcase_run_id=@testcase_run_id";
+                        viewModel.New_Rule.TotalQuery = "Select count(*) from " + viewModel.Catalog_Selected_View.ViewName + " where testcase_id=@testcase_id and testcase_run_id=@testcase_run_id";
                     }
+                    // A rule stands on a column of its view (the first unless another is chosen).
+                    viewModel.New_Rule.ColumnId = viewModel.Catalog_Selected_View.View_Column_Settings.Select(c => c.Id).FirstOrDefault();
                 }
             }
             catch (Exception ex)

@@ -738,6 +738,8 @@ CREATE TABLE IF NOT EXISTS t_catalog_tc_run (
 );
 -- The sides' error texts; a repository made with integer columns gets text ones.
 ALTER TABLE t_catalog_tc_run ALTER COLUMN pre_error TYPE text, ALTER COLUMN post_error TYPE text;
+-- The test case runs' ids, given by UPDATE_CATALOG_TC_RUN.
+CREATE SEQUENCE IF NOT EXISTS t_catalog_tc_run_tc_run_id_seq;
 -- DDL for Table T_CATALOG_VIEW
 CREATE TABLE IF NOT EXISTS t_catalog_view (
   bi_platform text,
@@ -1735,6 +1737,31 @@ CREATE TABLE IF NOT EXISTS t_tblu_catalog_xml (
   testcase_run_id integer,
   catalog_xml text
 );
+-- The Tableau catalog views (T_CATALOG_VIEW): the rows of each test case's workbook (testcase_run_id 0,
+-- its benchmark) and of each of its runs (testcase_run_id, the run's tc_run_id). A catalog that is no
+-- XML document has no rows.
+-- DDL for View TBLU_ACTION_DETAILS
+CREATE OR REPLACE VIEW tblu_action_details AS
+SELECT x.tc_id, x.testcase_run_id, (xpath('/*/@name', a))[1]::text AS action_name, (xpath('/*/@caption', a))[1]::text AS action_caption,
+  (xpath('/*/activation/@type', a))[1]::text AS activation_type, (xpath('/*/source/@dashboard', a))[1]::text AS source_dashboard,
+  (xpath('/*/source/@worksheet', a))[1]::text AS source_worksheet, (xpath('/*/command/@command', a))[1]::text AS command,
+  (SELECT xmlagg(e) FROM unnest(xpath('/*/source/exclude-sheet', a)) e) AS source_exclude_sheetname
+FROM t_tblu_catalog_xml x,
+  unnest(xpath('/workbook/actions/action', CASE WHEN xml_is_well_formed_document(x.catalog_xml) THEN x.catalog_xml::xml END)) a;
+-- DDL for View TBLU_DASHBOARD_DETAILS
+CREATE OR REPLACE VIEW tblu_dashboard_details AS
+SELECT x.tc_id, x.testcase_run_id, (xpath('/*/@name', d))[1]::text AS dashboard_name,
+  array_to_string(xpath('/*//zone/@name', d)::text[], ',') AS worksheet_names,
+  (SELECT xmlagg(c) FROM unnest(xpath('/*/datasource-dependencies/column', d)) c) AS column_name
+FROM t_tblu_catalog_xml x,
+  unnest(xpath('/workbook/dashboards/dashboard', CASE WHEN xml_is_well_formed_document(x.catalog_xml) THEN x.catalog_xml::xml END)) d;
+-- DDL for View TBLU_WORKSHEET_FILTERS
+CREATE OR REPLACE VIEW tblu_worksheet_filters AS
+SELECT x.tc_id, x.testcase_run_id, (xpath('/*/@name', w))[1]::text AS worksheet_name, (xpath('/*/@column', f))[1]::text AS filter_column,
+  (xpath('/*/@class', f))[1]::text AS filter_class, (SELECT xmlagg(g) FROM unnest(xpath('/*/groupfilter', f)) g) AS groupfilters
+FROM t_tblu_catalog_xml x,
+  unnest(xpath('/workbook/worksheets/worksheet', CASE WHEN xml_is_well_formed_document(x.catalog_xml) THEN x.catalog_xml::xml END)) w,
+  unnest(xpath('/*/table/view/filter', w)) f;
 -- DDL for Table T_VIEWRULE
 CREATE TABLE IF NOT EXISTS t_viewrule (
   testplan_id integer,

@@ -2232,6 +2232,8 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
+  -- A test case's benchmark (run 0) or run holds one catalog: a new one replaces the old.
+  DELETE FROM t_tblu_catalog_xml WHERE tc_id = v_tc_id AND testcase_run_id = v_testcase_run_id;
   INSERT INTO t_tblu_catalog_xml (tc_id, testcase_run_id, catalog_xml) VALUES (v_tc_id, v_testcase_run_id, v_catalog_xml);
 END;
 $$;
@@ -2363,19 +2365,32 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_catalog_rules SET rule_name = v_rule_name, rule_query_text = v_rule_query_text, description = v_description, total_query = v_total_query, column_id = v_column_id WHERE rule_id = v_rule_id;
+  -- A rule edited without a column (the rules screen reads none back) keeps its column.
+  UPDATE t_catalog_rules SET rule_name = v_rule_name, rule_query_text = v_rule_query_text, description = v_description, total_query = v_total_query, column_id = COALESCE(NULLIF(v_column_id, 0), column_id) WHERE rule_id = v_rule_id;
 END;
 $$;
 -- DDL for Function UPDATE_CATALOG_TC_RUN
 DROP FUNCTION IF EXISTS update_catalog_tc_run(integer, integer, integer, text, integer, text, integer, text, integer, text, integer, timestamp, timestamp, integer, integer, timestamp, timestamp, integer, text, text, bytea, bytea, integer, text, text, integer, integer, integer, bytea, bytea, text, integer, integer, integer, integer, integer, bytea, bytea, text, integer, integer, bytea, bytea, bytea, text);
-CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error text, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error text, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
-RETURNS void
+-- Returns the run's id (V_TC_RUN_ID), so the views' rows of the run are found by it.
+DROP FUNCTION IF EXISTS update_catalog_tc_run(integer, integer, integer, text, integer, text, integer, text, integer, text, integer, timestamp, timestamp, text, integer, timestamp, timestamp, text, text, text, bytea, bytea, integer, text, text, integer, integer, integer, bytea, bytea, text, integer, integer, integer, integer, integer, bytea, bytea, text, integer, integer, bytea, bytea, bytea, text);
+CREATE OR REPLACE FUNCTION update_catalog_tc_run(v_tc_id integer, INOUT v_tc_run_id integer, v_tp_id integer, v_tp_name text, v_tp_run_id integer, v_catalog_path text, v_conn_one_id integer, v_conn_one_user text, v_conn_two_id integer, v_conn_two_user text, v_pre_status integer, v_pre_start_time timestamp, v_pre_end_time timestamp, v_pre_error text, v_post_status integer, v_post_start_time timestamp, v_post_end_time timestamp, v_post_error text, v_page text, v_differences_data text, v_pre_data bytea, v_post_data bytea, v_runstatus integer, v_message text, v_object_type text, v_differences integer, v_pre_perm_status integer, v_post_perm_status integer, v_pre_perm_data bytea, v_post_perm_data bytea, v_perm_diff_data text, v_perm_differences integer, v_perm_runstatus integer, v_final_runstatus integer, v_pre_audit_status integer, v_post_audit_status integer, v_pre_audit_data bytea, v_post_audit_data bytea, v_audit_diff_data text, v_audit_differences integer, v_audit_runstatus integer, v_parameters bytea, v_disposition bytea, v_description bytea, v_workbook_defn text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
+  -- A test case's run keeps its id on later saves of the run; a new one takes the next.
+  IF COALESCE(v_tc_run_id, 0) = 0 THEN
+    SELECT t.tc_run_id INTO v_tc_run_id FROM t_catalog_tc_run t WHERE t.tc_id = v_tc_id AND t.run_id = v_tp_run_id;
+    IF COALESCE(v_tc_run_id, 0) = 0 THEN
+      v_tc_run_id := nextval('t_catalog_tc_run_tc_run_id_seq');
+    END IF;
+  END IF;
   UPDATE t_catalog_tc_run SET tc_run_id = v_tc_run_id, tp_id = v_tp_id, tp_name = v_tp_name, tp_run_id = v_tp_run_id, catalog_path = v_catalog_path, conn_one_id = v_conn_one_id, conn_one_user = v_conn_one_user, conn_two_id = v_conn_two_id, conn_two_user = v_conn_two_user, pre_status = v_pre_status, pre_start_time = v_pre_start_time, pre_end_time = v_pre_end_time, pre_error = v_pre_error, post_status = v_post_status, post_start_time = v_post_start_time, post_end_time = v_post_end_time, post_error = v_post_error, page = v_page, differences_data = v_differences_data, pre_data = v_pre_data, post_data = v_post_data, runstatus = v_runstatus, message = v_message, object_type = v_object_type, differences = v_differences, pre_perm_status = v_pre_perm_status, post_perm_status = v_post_perm_status, pre_perm_data = v_pre_perm_data, post_perm_data = v_post_perm_data, perm_diff_data = v_perm_diff_data, perm_differences = v_perm_differences, perm_runstatus = v_perm_runstatus, final_runstatus = v_final_runstatus, pre_audit_status = v_pre_audit_status, post_audit_status = v_post_audit_status, pre_audit_data = v_pre_audit_data, post_audit_data = v_post_audit_data, audit_diff_data = v_audit_diff_data, audit_differences = v_audit_differences, audit_runstatus = v_audit_runstatus, parameters = v_parameters, disposition = v_disposition, description = v_description, workbook_defn = v_workbook_defn WHERE tc_id = v_tc_id AND run_id = v_tp_run_id;
   IF NOT FOUND THEN
     INSERT INTO t_catalog_tc_run (run_id, tc_id, tc_run_id, tp_id, tp_name, tp_run_id, catalog_path, conn_one_id, conn_one_user, conn_two_id, conn_two_user, pre_status, pre_start_time, pre_end_time, pre_error, post_status, post_start_time, post_end_time, post_error, page, differences_data, pre_data, post_data, runstatus, message, object_type, differences, pre_perm_status, post_perm_status, pre_perm_data, post_perm_data, perm_diff_data, perm_differences, perm_runstatus, final_runstatus, pre_audit_status, post_audit_status, pre_audit_data, post_audit_data, audit_diff_data, audit_differences, audit_runstatus, parameters, disposition, description, workbook_defn) VALUES (v_tp_run_id, v_tc_id, v_tc_run_id, v_tp_id, v_tp_name, v_tp_run_id, v_catalog_path, v_conn_one_id, v_conn_one_user, v_conn_two_id, v_conn_two_user, v_pre_status, v_pre_start_time, v_pre_end_time, v_pre_error, v_post_status, v_post_start_time, v_post_end_time, v_post_error, v_page, v_differences_data, v_pre_data, v_post_data, v_runstatus, v_message, v_object_type, v_differences, v_pre_perm_status, v_post_perm_status, v_pre_perm_data, v_post_perm_data, v_perm_diff_data, v_perm_differences, v_perm_runstatus, v_final_runstatus, v_pre_audit_status, v_post_audit_status, v_pre_audit_data, v_post_audit_data, v_audit_diff_data, v_audit_differences, v_audit_runstatus, v_parameters, v_disposition, v_description, v_workbook_defn);
+  END IF;
+  -- The run's workbook, read as the catalog views read the test case's benchmark.
+  IF v_workbook_defn IS NOT NULL THEN
+    PERFORM insert_update_tblu_catalog_xml(v_tc_id, v_tc_run_id, v_workbook_defn);
   END IF;
 END;
 $$;

@@ -34,3 +34,29 @@ insert into T_EMAIL_TEMPLATE (TP_TYPE) values (10);
 insert into T_EMAIL_TEMPLATE (TP_TYPE) values (12);
 insert into T_EMAIL_TEMPLATE (TP_TYPE) values (13);
 -- END DATA FOR TABLE T_EMAIL_TEMPLATE
+-- The catalog views the cross-environment plan's run settings and rules show for a Tableau plan
+-- (the views over T_TBLU_CATALOG_XML), and their columns; a rule is written on a column, so column
+-- ids are unique over the views.
+-- DATA FOR TABLE T_CATALOG_VIEW
+REM INSERTING into T_CATALOG_VIEW
+insert into T_CATALOG_VIEW (BI_PLATFORM,VIEW_ID,VIEW_NAME,DISPLAY_NAME,RUN_VIEW_NAME) values ('TABLEAU',1,'tblu_action_details','Actions','tblu_action_details');
+insert into T_CATALOG_VIEW (BI_PLATFORM,VIEW_ID,VIEW_NAME,DISPLAY_NAME,RUN_VIEW_NAME) values ('TABLEAU',2,'tblu_dashboard_details','Dashboards','tblu_dashboard_details');
+insert into T_CATALOG_VIEW (BI_PLATFORM,VIEW_ID,VIEW_NAME,DISPLAY_NAME,RUN_VIEW_NAME) values ('TABLEAU',3,'tblu_worksheet_filters','Worksheet Filters','tblu_worksheet_filters');
+-- END DATA FOR TABLE T_CATALOG_VIEW
+-- DATA FOR TABLE T_CATALOG_VIEW_COLUMN
+REM INSERTING into T_CATALOG_VIEW_COLUMN
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,1,'action_name','Y');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,2,'action_caption','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,3,'activation_type','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,4,'source_dashboard','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,5,'source_worksheet','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,6,'command','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (1,7,'source_exclude_sheetname','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (2,8,'dashboard_name','Y');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (2,9,'worksheet_names','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (2,10,'column_name','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (3,11,'worksheet_name','Y');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (3,12,'filter_column','Y');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (3,13,'filter_class','N');
+insert into T_CATALOG_VIEW_COLUMN (VIEW_ID,COLUMN_ID,COLUMN_NAME,IS_JOIN) values (3,14,'groupfilters','N');
+-- END DATA FOR TABLE T_CATALOG_VIEW_COLUMN

@@ -15,7 +15,8 @@ namespace Selvivik.TestPlans.Views
 {
     /// <summary>
     /// Interaction logic for TableauSearch.xaml: picks workbooks, views or worksheets of a Tableau
-    /// connection; the caller reads Selected_List once the window has closed.
+    /// connection, or catalog items of an OBIEE one; the caller reads Selected_List once the window
+    /// has closed.
     /// </summary>
     public partial class TableauSearch : UserControl
     {
@@ -57,6 +58,13 @@ namespace Selvivik.TestPlans.Views
             {
                 radBusyIndicator.IsBusy = true;
                 radBusyIndicator.BusyContent = "Loading workbooks...";
+                if (BIConnection.BI_Type.softwareType == BISoftware.OBIEE)
+                {
+                    // An OBIEE connection lists the catalog items of its Shared Folder.
+                    List<BIModel> shared = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType == BIModelType.SharedFolder).ToList();
+                    BI_Search.Children.AddCollection(await Task.Run(() => CatalogItems(shared)));
+                    return;
+                }
                 // The tree's containers of a Tableau user: its Shared Folder (the site) holds the projects.
                 foreach (BIModelType container in new[] { BIModelType.SharedFolder, BIModelType.Project, BIModelType.Tableau_Folder })
                 {
@@ -78,6 +86,20 @@ namespace Selvivik.TestPlans.Views
                 radBusyIndicator.IsBusy = false;
                 radBusyIndicator.BusyContent = string.Empty;
             }
+        }
+
+        /// <summary>The OBIEE catalog items below the folders given (their subfolders walked), read from the server.</summary>
+        private static List<BIModel> CatalogItems(List<BIModel> folders)
+        {
+            List<BIModel> items = new List<BIModel>();
+            foreach (BIModel child in folders.SelectMany(f => BIServiceContext.Instance.GetBIModelChildren(f)))
+            {
+                if (child.HasChildren)
+                    items.AddRange(CatalogItems(new List<BIModel> { child }));
+                else if (child.ModelType != BIModelType.Folder)
+                    items.Add(child);
+            }
+            return items;
         }
 
         /// <summary>Loads a project's items (workbooks, or views for "Most Viewed") from the server into it.</summary>

@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.Views
 				List<BIModel> radDocEdit = LinqExtensions.FindItem<BIModel>((IEnumerable<BIModel>)BI_Search.Children, delegate (BIModel p)
 				{
 					return p.Children;
-				}).Where((BIModel p) => p.ModelType.Equals((object)BIModelType.TableauWorkbook) && p.IsChecked).ToList();
+				}).Where((BIModel p) => (p.ModelType.Equals((object)BIModelType.TableauWorkbook) || BIConnection.BI_Type.softwareType == BISoftware.OBIEE) && p.IsChecked).ToList();
 				if (radDocEdit.Count > 0)
 				{
 					foreach (BIModel View in radDocEdit)
