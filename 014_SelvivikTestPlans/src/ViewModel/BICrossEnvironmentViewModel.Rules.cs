@@ -49,7 +49,8 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Loads the plan's test cases when none are loaded, its catalog views when asked to
-        /// reload or none are loaded, and every view's rules, all selected.
+        /// reload or none are loaded, and every view's rules, all selected; the view chosen stays
+        /// chosen while it is listed.
         /// </summary>
         public void LoadRulesScreen(bool isReload)
         {
@@ -72,7 +73,10 @@ namespace Selvivik.TestPlans.ViewModel
                     view.CatalogRules.ForEach(r => r.C_View = view);
                     view.CatalogRules.ForEach(r => r.IsSelected = true);
                 }
-                Catalog_Selected_View = Catalog_Views.FirstOrDefault();
+                if (Catalog_Selected_View == null || !Catalog_Views.Contains(Catalog_Selected_View))
+                {
+                    Catalog_Selected_View = Catalog_Views.FirstOrDefault();
+                }
             }
             catch (Exception ex)
             {
