@@ -114,8 +114,8 @@ namespace Selvivik.TestPlans.Data
                 }
 
                 // Power BI and Tableau models get a catalog XML row here (a Tableau one is read by
-                // the catalog views), and the check reads the bIModel argument's type. A failure in this step is logged and the page and bookmark
-                // saves still run.
+                // the catalog views), and the check reads the bIModel argument's type. A failure in
+                // this step is logged and the page and bookmark saves still run.
                 if (bIModel.BI_Type.softwareType == BISoftware.POWER_BI || bIModel.BI_Type.softwareType == BISoftware.TABLEAU)
                 {
                     try
