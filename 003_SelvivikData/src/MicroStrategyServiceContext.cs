@@ -365,6 +365,35 @@ namespace Selvivik.Data
         }
 
         /// <summary>
+        /// The id of the object at path ("/Folder/…/Name", as the connection tree's Paths give it),
+        /// read folder by folder from the connection's top level; empty when it is not found.
+        /// </summary>
+        public string GetObjectId(BIModel model, string path)
+        {
+            string id = string.Empty;
+            try
+            {
+                EnsureSession(model);
+                foreach (string name in (path ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    JToken item = JArray.Parse(Send(model, "GET", id.Length == 0 ? "folders" : "folders/" + id, null))
+                        .FirstOrDefault(i => string.Equals((string)i["name"], name.Trim(), StringComparison.OrdinalIgnoreCase));
+                    if (item == null)
+                    {
+                        return string.Empty;
+                    }
+                    id = (string)item["id"];
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.Write(LogLevel.Error, ErrorText(ex));
+                return string.Empty;
+            }
+            return id;
+        }
+
+        /// <summary>
         /// Loads the children into model.Children in place.
         /// </summary>
         public void GetChildren(BIModel model)

@@ -47,6 +47,9 @@ namespace Selvivik.CommonControls.Model.Report
             }
             else if (Model.BIModel.BI_Type.softwareType == Entities.BISoftware.MICROSTRATEGY)
             {
+                // A report typed in the plan's grid has no object id: it is found by its path.
+                if (string.IsNullOrEmpty(Model.sap_Report_CUID))
+                    Model.sap_Report_CUID = MicroStrategyServiceContext.Instance.GetObjectId(Model.BIModel, Model.ReportPath);
                 url = Model.GetMicroStrategyUrl(Model.BIModel);
             }
             int maxRows = Settings.CompareRowsCount;
