@@ -242,7 +242,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 {
                     views.Add(child);
                 }
-                else if (ContainerTypes.Contains(child.ModelType))
+                // The site's "Most Viewed" folder lists views of the workbooks again, under no workbook.
+                else if (ContainerTypes.Contains(child.ModelType) && !string.Equals(child.Name, "Most Viewed", StringComparison.OrdinalIgnoreCase))
                 {
                     views.AddRange(ReadViews(child));
                 }
