@@ -3,10 +3,14 @@
 // The catalog read as Tableau: one site (Default, content URL ""); a project is a folder at the top of
 // the catalog, a workbook a folder directly below a project, a view a report inside a workbook. Users
 // and groups come from the users file (a user in a group named "...Administrator..." is a site
-// administrator). A view's count of views is how often its data was fetched since the start.
+// administrator). A view's count of views is how often its data was fetched since the start; its preview
+// image (and its workbook's, that of the workbook's first view) is a PNG of bars drawn from its rows.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -89,6 +93,13 @@ namespace BIServer
                     new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Users.FirstOrDefault()?.Name ?? "")))));
             else if ((what == "workbooks" || what == "projects") && p.Length == 5 && p[4] == "permissions")
                 One(x, (what == "workbooks" ? Workbooks(content) : Projects(content)).FirstOrDefault(w => w.Guid == p[3]), w => Permissions(content, what.TrimEnd('s'), w));
+            else if (what == "workbooks" && p[p.Length - 1] == "previewImage" && (p.Length == 5 || p.Length == 7 && p[4] == "views"))
+            {
+                // A workbook's preview is that of its first view.
+                var view = Views(content).FirstOrDefault(v => v.Parent.Guid == p[3] && (p.Length == 5 || v.Guid == p[5]));
+                if (view == null) NotFound(x, path);
+                else x.Bytes(200, "image/png", Preview(view.Data));
+            }
             else if (what == "views" && p.Length == 3) List(x, "views", Views(content).Select(v => View(content, v)));
             else if (what == "views" && p.Length == 4) One(x, Views(content).FirstOrDefault(v => v.Guid == p[3]), v => View(content, v));
             else if (what == "views" && p.Length == 5 && Regex.IsMatch(p[4], "^(data|pdf|\\.csv|\\.pdf)$"))
@@ -146,6 +157,54 @@ namespace BIServer
             if (format.ToLowerInvariant() == "pdf") x.Bytes(200, "application/pdf", Formats.Pdf(table, view.Name));
             else x.Text(200, "text/csv", Formats.Csv(table));
         }
+
+        /// <summary>A small grey PNG of the view's rows: a bar a row, as high as the row's last number.</summary>
+        private static byte[] Preview(Table table)
+        {
+            var values = table.Rows.Select(r => Enumerable.Reverse(r).Select(v => double.TryParse(v, NumberStyles.Any, CultureInfo.InvariantCulture, out double d) ? d : (double?)null)
+                .FirstOrDefault(d => d != null) ?? 0).ToList();
+            double max = Math.Max(values.DefaultIfEmpty(0).Max(), 1e-9);
+            int width = Math.Max(values.Count, 1) * 12 + 4, height = 64;
+            var pixels = new byte[height * (width + 1)];
+            for (int y = 0; y < height; y++)
+                for (int column = 0; column < width; column++)
+                {
+                    int bar = (column - 4) / 12;
+                    bool filled = column >= 4 && bar < values.Count && (column - 4) % 12 < 8 && height - y <= values[bar] / max * (height - 4);
+                    pixels[y * (width + 1) + 1 + column] = (byte)(filled ? 70 : 255);
+                }
+            using (var png = new MemoryStream())
+            using (var zlib = new MemoryStream())
+            {
+                png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+                Chunk(png, "IHDR", BigEndian(width).Concat(BigEndian(height)).Concat(new byte[] { 8, 0, 0, 0, 0 }).ToArray());
+                zlib.WriteByte(0x78); zlib.WriteByte(0x01);
+                using (var deflate = new DeflateStream(zlib, CompressionMode.Compress, true)) deflate.Write(pixels, 0, pixels.Length);
+                uint a = 1, b = 0;
+                foreach (byte pixel in pixels) { a = (a + pixel) % 65521; b = (b + a) % 65521; }
+                zlib.Write(BigEndian((int)(b << 16 | a)), 0, 4);
+                Chunk(png, "IDAT", zlib.ToArray());
+                Chunk(png, "IEND", new byte[0]);
+                return png.ToArray();
+            }
+        }
+
+        /// <summary>A PNG chunk: its length, type, data and CRC.</summary>
+        private static void Chunk(Stream png, string type, byte[] data)
+        {
+            byte[] typed = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            png.Write(BigEndian(data.Length), 0, 4);
+            png.Write(typed, 0, typed.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte t in typed)
+            {
+                crc ^= t;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            png.Write(BigEndian((int)~crc), 0, 4);
+        }
+
+        private static byte[] BigEndian(int value) => new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
 
         /// <summary>A list answer, filtered (filter=name:eq:x or name:in:[a,b]), sorted (sort=name:asc|desc) and paged (pageSize, pageNumber).</summary>
         private static void List(Exchange x, string listName, IEnumerable<XElement> items)
