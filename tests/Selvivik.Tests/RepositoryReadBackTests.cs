@@ -53,8 +53,10 @@ namespace Selvivik.Tests
                 const string f = "027_SelvivikTestPlans/src/Data/DBHelper.cs";
                 int tc = TestCase(r, f, "stress");
                 int run = r.Run(f);
-                r.Write(f, "INSERT_STRESS_TC_RUN", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_PAGE", "Sales", "V_NOOFRUNS", 1, "V_AVG_TIME_RUN1", "1.5", "V_ID", 0);
+                int tcRun = r.Save(f, "INSERT_STRESS_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_PAGE", "Sales", "V_NOOFRUNS", 1, "V_AVG_TIME_RUN1", "1.5", "V_ID", 0);
                 Assert.Equal("1.5", r.Single("GET_T_STRESS_TC_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp)["AVG_TIME_RUN1"]);
+                // A page saved again in the same run (or given a disposition) updates the run row this finds.
+                Assert.Equal(tcRun, r.Rows("GET_STRESS_TESTCASE_RUNID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run).Rows[0][0]);
                 r.Write("023_SelvivikCommonControls/src/Model/Stress/StressModel.WebResponses.cs", "INSERT_T_WEB_RESPONSE_DETAILS", "V_TESTPLANID", Tp, "V_TESTPLANRUNID", run, "V_RUNID", 1, "V_PAGENAME", "Sales", "V_TOTALTIME", 2.5, "V_USERCOUNT", 3, "V_RUNTIME", 4.0);
                 var response = r.Single("GET_STRESS_RUN_DETAILS", "V_TESTPLANID", Tp, "V_TESTPLANRUNID", run);
                 Assert.Equal(new object[] { 1, 4.0, 2.5, 3, "Sales" }, new[] { "RUNID", "RUN_TIME", "RESPONSETIME", "USERCOUNT", "PAGENAME" }.Select(c => response[c]));
@@ -65,6 +67,12 @@ namespace Selvivik.Tests
                     "V_PARAMETERS", B("p"), "V_BENCHMARK_DATA", Bm, "V_PERMISSIONS_DATA", B("perm"), "V_DESCRIPTION", B("d"), "V_TC_ID", 0);
                 Assert.Equal(tc, r.Single("GET_TESTCASES", "V_TP_ID", Tp)["TC_ID"]);
                 AssertBytes(r.Bytea("catalog", "benchmark", tc, tc), "BENCHMARK_DATA", Bm, "PERMISSIONS_DATA", B("perm"), "PAGE_PARAMETER", B("p"), "DESCRIPTION", B("d"));
+                // A Power BI catalog's visuals and bookmarks get their ids back (a visual's update and a child bookmark use them).
+                const string v = "014_SelvivikTestPlans/src/Data/DBHelper.4.cs";
+                int visual = r.Save(v, "INSERT_PBI_VISUALS", "V_VISUAL_ID", "V_TESTCASE_ID", tc, "V_PAGE_ID", 1, "V_CONFIG_JSON", "{}");
+                r.Write(v, "UPDATE_PBI_VISUALS", "V_VISUAL_ID", visual, "V_TESTCASE_ID", tc, "V_CONFIG_JSON", "{\"a\":1}");
+                Assert.Equal("{\"a\":1}", r.Single("GET_PBI_VISUALS", "V_TESTCASE_ID", tc, "V_TESTCASE_RUN_ID", null, "V_PAGE_ID", 1)["CONFIG_JSON"]);
+                r.Save("014_SelvivikTestPlans/src/Data/DbHelper.2.cs", "INSERT_PBI_BOOKMARKS", "V_BOOKMARK_ID", "V_TESTCASE_ID", tc, "V_NAME", "Bookmark1");
                 int run = r.Run("014_SelvivikTestPlans/src/Data/DBHelper.cs");
                 r.Write("014_SelvivikTestPlans/src/Data/DBHelper.6.cs", "UPDATE_CATALOG_TC_RUN", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_PRE_ERROR", "Unable to connect", "V_PRE_DATA", Bm, "V_POST_DATA", Result, "V_RUNSTATUS", 4);
                 Assert.Equal("Unable to connect", r.Single("GET_CATALOG_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp)["PRE_ERROR"]);
@@ -77,21 +85,23 @@ namespace Selvivik.Tests
                 AssertBytes(r.Single("GET_TESTCASES", "V_TP_ID", Tp), "DESCRIPTION", B("Sales report"));
                 int run = r.Run("003_SelvivikData/src/DBManager.ReportRuns.cs");
                 int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Report/ReportRunModel.13.cs", "INSERT_REPORT_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_BI_CONN_ID", 1, "V_BI_USER", "bi",
-                    "V_RUN_STATUS", 4, "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA", "V_TC_RUN_ID", 0, "V_PARENT_RUNID", 0);
+                    "V_RUN_STATUS", 4, "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA", "V_TC_RUN_ID", 0, "V_PARENT_RUNID", 0, "V_SOURCE_TABLE_NAME", "SRC_1");
+                r.Write("023_SelvivikCommonControls/src/ViewModel/RunHistoryViewModel.7.cs", 0, "UPDATE_REPORT_TC_RUN", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4,
+                    "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA");
                 Assert.Equal("/shared/Sales", r.Single("GET_REPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp)["REPORT_PATH"]);
                 var result = r.Single("GET_T_REPORT_RUN_TESTCASE", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp);
                 AssertBytes(result, "RESULT_DATA", Result, "BENCHMARK_DATA", Bm);
-                Assert.Equal("2", result["MODEL_TYPE"].ToString());
+                Assert.Equal(new object[] { "2", "SRC_1" }, new[] { "MODEL_TYPE", "SOURCE_TABLE_NAME" }.Select(c => result[c].ToString()));
                 Assert.Equal(1L, r.Single("GET_REPORTS_CHARTS_DATA", "V_TP_ID", Tp)["STATUS_COUNT"]);
             },
             ["BIUpgrade"] = r =>
             {
                 const string f = "016_SelvivikTestPlans/src/Data/DBHelper.cs";
                 int tc = r.Save(f, "INSERT_UPGRADE_TESTCASES", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ONE_ID", 1, "V_CONN_TWO_ID", 2, "V_REPORT_PATH", "/Sales", "V_STATUS", 3, "V_MESSAGE", "Timed out",
-                    "V_PARAMETERS", B("p"), "V_RUN_SETTINGS", B("<s/>"), "V_MODEL_TYPE", "Report", "V_PARENT_ID", 0, "V_REFRESH_REPORTDATA", 1, "V_TC_ID", 0);
+                    "V_PARAMETERS", B("p"), "V_RUN_SETTINGS", B("<s/>"), "V_MODEL_TYPE", "Report", "V_PARENT_ID", 0, "V_REFRESH_REPORTDATA", 1, "V_MARKUPS_DATA", B("m"), "V_FILTERS_DATA", B("f"), "V_TC_ID", 0);
                 var pair = r.Single("GET_UPGRADE_TESTCASES", "V_TP_ID", Tp);
                 Assert.Equal(new object[] { 3, "Timed out", 0 }, new[] { "REPORT_STATUS", "MESSAGE", "PARENT_ID" }.Select(c => pair[c]));
-                AssertBytes(r.Bytea("upgrade", "benchmark", tc, tc), "REPORT_PARAMETER", B("p"), "RUN_SETTINGS", B("<s/>"));
+                AssertBytes(r.Bytea("upgrade", "benchmark", tc, tc), "REPORT_PARAMETER", B("p"), "RUN_SETTINGS", B("<s/>"), "MARKUPS_DATA", B("m"), "FILTERS_DATA", B("f"));
                 int run = r.Run(f);
                 int tcRun = r.Save(f, "INSERT_UPGRADE_TC_RUN", "V_TC_RUN_ID", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_PRE_ERROR", "Unable to connect", "V_PRE_DATA", Bm, "V_POST_DATA", Result, "V_RUNSTATUS", 4, "V_TC_RUN_ID", 0);
                 var result = r.Single("GET_UPGRADE_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp);
@@ -164,6 +174,14 @@ namespace Selvivik.Tests
                 r.Write(f, "UPDATE_FT_TESTCASE_RUN", "V_TC_RUN_ID", tcRun, "V_RUNSTATUS", 4, "V_TCJSON", "{\"Name\":\"Run\"}");
                 var result = r.Single("GET_FUNCTIONAL_TC_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
                 Assert.Equal(new object[] { 4, "{\"Name\":\"Run\"}" }, new[] { "STATUS", "TESTCASE_JSON" }.Select(c => result[c]));
+                // A job's data is kept under its task by the job's id, once: saved again, it is replaced.
+                foreach (byte[] data in new[] { B("old"), Bm })
+                    r.Write("003_SelvivikData/src/DBManager.11.cs", "SAVE_DATA_STORE_ITEM", "V_DATA_ID", "job-1", "V_DATA", data, "V_TYPE", "Data", "V_PARENT_ID", "task-1", "V_UPDATEDBY", 1);
+                var job = r.Single("GET_DATA_STORE_ITEMS", "V_PARENT_ID", "task-1");
+                Assert.Equal("job-1", job["ID"]);
+                AssertBytes(job, "DATA", Bm);
+                r.Write(f, "INSERT_FT_DATA_RULERUN_DETAILS", "V_RULE_ID", 3, "V_JOB_RUN_ID", 9, "V_TC_RUN_ID", tcRun, "V_TESTPLAN_ID", Tp, "V_TP_RUN_ID", run, "V_TOTAL_COUNT", 2, "V_FAILED_COUNT", 1, "V_PERCENTAGE_FAILED", "50");
+                Assert.Equal(9, r.Single("GET_FT_RULERUN_DATA", "V_TASK_RUN_ID", null, "V_TC_RUN_ID", tcRun, "V_TP_RUN_ID", run, "V_TESTPLAN_ID", Tp)["JOB_RUN_ID"]);
             },
             ["PowerBIReport"] = r =>
             {
@@ -173,6 +191,7 @@ namespace Selvivik.Tests
                     "V_NAME", "Sales", "V_PARENT_RUNID", 0);
                 var result = r.Single("GET_POWERBI_TESTCASES_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
                 Assert.Equal(new object[] { "Report", report, "Sales" }, new[] { "MODEL_TYPE", "TC_ID", "NAME" }.Select(c => result[c]));
+                Assert.Contains("BENCHMARK_STARTTIME", r.Single("GET_POWERBIREPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToUpperInvariant()));
                 AssertBytes(r.Bytea("powerbireporttp", "runhistory", report.ToString(), run), "RESULT_DATA", Result);
                 Assert.Equal(1L, r.Single("GET_REPORTS_CHARTS_DATA", "V_TP_ID", Tp)["STATUS_COUNT"]);
             },
@@ -228,6 +247,9 @@ namespace Selvivik.Tests
                 "V_GROUP_ID", group, "V_TCJSON", "{\"Name\":\"Sales\"}");
             r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", B("old"), "V_PARENT_ID", workspace.ToString());
             r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", Bm, "V_PARENT_ID", workspace.ToString());
+            // A report's row as a later save of Add Reports inserts it: its workspace's GUID, page id text, parent's id, load time.
+            r.Save("006_SelvivikTestPlans/src/Data/DBHelper.6.cs", "INSERT_POWERBI_TEST_CASES", "V_TC_ID", "V_TP_ID", Tp, "V_GROUP_ID", group, "V_PAGE_ID", "ReportSection1", "V_PARENT_ID", workspace,
+                "V_LOAD_TIME", 1.5, "V_USERROLES_DATA", B("{}"), "V_MODEL_TYPE", "Report", "V_TC_ID", 0);
             var rows = r.Rows("GET_POWERBI_TESTCASES", "V_TP_ID", Tp).Rows.Cast<DataRow>().ToList();
             Assert.Equal(new[] { "All Reports", "Finance", "Sales" }, rows.Select(w => w["NAME"]));
             Assert.Equal(new object[] { report, "Report", workspace.ToString(), group, 1, "bi", "{\"Name\":\"Sales\"}" },
@@ -312,7 +334,7 @@ namespace Selvivik.Tests
         /// <summary>
         /// The parameter names the nth CreateProcedure("procedure") call of a source file sets, up
         /// to the next procedure or method (a name built as "V_X" + n stands for V_X1 … V_X5), with
-        /// those of the helper methods it hands the command to.
+        /// those of the file's helper methods it hands the command to.
         /// </summary>
         private static List<string> CallerParameters(string file, string procedure, int nth)
         {
@@ -320,6 +342,7 @@ namespace Selvivik.Tests
             while (!File.Exists(Path.Combine(root.FullName, "Selvivik.sln"))) root = root.Parent;
             string code = File.ReadAllText(Path.Combine(root.FullName, file));
             var names = new SortedSet<string>();
+            var helpers = new HashSet<int>();
             void Take(int start)
             {
                 int end = new[] { new Regex(@"CreateProcedure\(").Match(code, start + 10), new Regex(@"\n[ \t]*(public|private|internal|protected)\s[^\n;=]*\(").Match(code, start + 10) }
@@ -328,13 +351,13 @@ namespace Selvivik.Tests
                 foreach (Match m in Regex.Matches(block, @"""(V_\w+)""(\s*\+)?"))
                     foreach (string suffix in m.Groups[2].Success ? new[] { "1", "2", "3", "4", "5" } : new[] { "" })
                         names.Add(m.Groups[1].Value.ToUpperInvariant() + suffix);
-                foreach (Match call in Regex.Matches(block, @"(\w+)\(\s*(cmd|command)\s*,"))
+                foreach (Match call in Regex.Matches(block, @"(\w+)\([^;()]*\b(cmd|command)\s*[,)]"))
                 {
-                    Match helper = Regex.Match(code, @"void\s+" + call.Groups[1].Value + @"\(\s*DbCommand");
-                    if (helper.Success) Take(helper.Index);
+                    Match helper = Regex.Match(code, @"void\s+" + call.Groups[1].Value + @"\([^)]*DbCommand");
+                    if (helper.Success && helpers.Add(helper.Index)) Take(helper.Index);
                 }
             }
-            Take(Regex.Matches(code, @"CreateProcedure\([^;]*?""" + procedure + @"""\s*\)")[nth].Index);
+            Take(Regex.Matches(code, @"CreateProcedure\([^;]*?(""" + procedure + @"""|EnvLoad_SP\." + procedure + @"\.ToString\(\))\s*\)")[nth].Index);
             return names.ToList();
         }
     }

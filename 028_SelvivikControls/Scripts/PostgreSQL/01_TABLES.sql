@@ -347,9 +347,9 @@ CREATE TABLE IF NOT EXISTS t_powerbi_test_case (
   message text,
   final_status integer,
   model_type text,
-  group_id integer,
+  group_id text,
   report_id text,
-  page_id integer,
+  page_id text,
   visual_id text,
   dataset_id text,
   is_missing text,
@@ -375,12 +375,12 @@ CREATE TABLE IF NOT EXISTS t_powerbi_test_case (
   title text,
   visualtype text,
   name text,
-  parent_id text,
+  parent_id integer,
   embed_url text,
   web_url text,
-  load_time timestamp,
+  load_time double precision,
   noofusers integer,
-  userroles_data text,
+  userroles_data bytea,
   bookmarkdata text,
   apply_bookmark text,
   filterstablelist bytea,
@@ -403,6 +403,10 @@ CREATE TABLE IF NOT EXISTS t_powerbi_test_case (
   "RUN_SETTINGS" bytea,
   "MODEL_TYPE" text
 );
+-- A report's workspace and page ids are GUID text, its parent the parent's id, its load time in
+-- seconds and its users and roles the JSON bytes the plan sends; a repository made with the
+-- other types gets these.
+ALTER TABLE t_powerbi_test_case ALTER COLUMN group_id TYPE text, ALTER COLUMN page_id TYPE text, ALTER COLUMN parent_id TYPE integer USING NULLIF(parent_id::text, '')::integer, ALTER COLUMN load_time TYPE double precision USING load_time::text::double precision, ALTER COLUMN userroles_data TYPE bytea USING userroles_data::text::bytea;
 -- The page, visual and slicer lists are kept as the bytes the report's save sends.
 ALTER TABLE t_powerbi_test_case ALTER COLUMN page_list_json TYPE bytea USING page_list_json::text::bytea, ALTER COLUMN visual_list_json TYPE bytea USING visual_list_json::text::bytea, ALTER COLUMN slicers_data TYPE bytea USING slicers_data::text::bytea;
 -- DDL for Table T_SECURITY_POWERBI

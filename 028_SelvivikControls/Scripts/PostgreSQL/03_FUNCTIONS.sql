@@ -127,12 +127,13 @@ BEGIN
 END;
 $$;
 -- DDL for Function DELETE_METADATA_VIEWS
-CREATE OR REPLACE FUNCTION delete_metadata_views(v_guid integer)
+DROP FUNCTION IF EXISTS delete_metadata_views(integer);
+CREATE OR REPLACE FUNCTION delete_metadata_views(v_guid text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  DELETE FROM t_metadata_view WHERE view_guid = v_guid;
+  DELETE FROM t_metadata_view WHERE view_guid::text = v_guid;
 END;
 $$;
 -- DDL for Function DELETE_PBI_CATALOG
@@ -600,7 +601,7 @@ BEGIN
   ELSIF v_type = 'benchmark' AND v_testplan_type = 'powerbireporttp' THEN
     OPEN cur FOR SELECT t.benchmark_data, t.run_settings, t.filters_data, t.page_list_json, t.visual_list_json, t.description FROM t_powerbi_test_case t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
   ELSIF v_type = 'benchmark' AND v_testplan_type = 'upgrade' THEN
-    OPEN cur FOR SELECT t.run_settings, t.parameters AS report_parameter, t.clientstate_xml, t.selectors_data, t.description, t.params_data FROM t_upgrade_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
+    OPEN cur FOR SELECT t.run_settings, t.parameters AS report_parameter, t.clientstate_xml, t.selectors_data, t.description, t.markups_data, t.filters_data, t.params_data FROM t_upgrade_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
   ELSIF v_type = 'benchmark' AND v_testplan_type = 'security' THEN
     OPEN cur FOR SELECT t.benchmark_data, t.description FROM t_security_testcase t WHERE t.tp_id = v_tp_id AND t.tc_id = tc;
   ELSIF v_type = 'benchmark' AND v_testplan_type = 'datacompare' THEN
@@ -766,7 +767,8 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.data AS data, t.id AS id FROM t_data_store_item t WHERE (v_parent_id IS NULL OR t.parent_id = v_parent_id);
+  -- Each item under its own id (a job's id), which the loader matches its jobs by.
+  OPEN cur FOR SELECT t.data AS data, t.data_id AS id FROM t_data_store_item t WHERE (v_parent_id IS NULL OR t.parent_id = v_parent_id);
   RETURN cur;
 END;
 $$;
@@ -826,7 +828,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.column_name AS column_name, t.end_time AS end_time, t.failed_count AS failed_count, t.failed_count_query AS failed_count_query, t.message AS message, t.percentage_failed AS percentage_failed, t.rule_data AS rule_data, t.rule_desc AS rule_desc, t.rule_id AS rule_id, t.rule_name AS rule_name, t.rule_run_id AS rule_run_id, t.start_time AS start_time, t.status AS status, t.total_count AS total_count, t.total_count_query AS total_count_query, t.total_query AS total_query FROM t_ft_data_rulerun_detail t WHERE (v_task_run_id IS NULL OR t.task_run_id = v_task_run_id) AND (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_testplan_id IS NULL OR t.testplan_id = v_testplan_id);
+  OPEN cur FOR SELECT t.job_run_id AS job_run_id, t.column_name AS column_name, t.end_time AS end_time, t.failed_count AS failed_count, t.failed_count_query AS failed_count_query, t.message AS message, t.percentage_failed AS percentage_failed, t.rule_data AS rule_data, t.rule_desc AS rule_desc, t.rule_id AS rule_id, t.rule_name AS rule_name, t.rule_run_id AS rule_run_id, t.start_time AS start_time, t.status AS status, t.total_count AS total_count, t.total_count_query AS total_count_query, t.total_query AS total_query FROM t_ft_data_rulerun_detail t WHERE (v_task_run_id IS NULL OR t.task_run_id = v_task_run_id) AND (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id) AND (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_testplan_id IS NULL OR t.testplan_id = v_testplan_id);
   RETURN cur;
 END;
 $$;
@@ -1020,7 +1022,9 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.* FROM t_powerbi_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- A report's benchmark times are kept in its test case's settings, not with its runs: they come
+  -- back empty, under the names the run loaders read.
+  OPEN cur FOR SELECT t.*, NULL::timestamp AS benchmark_starttime, NULL::timestamp AS benchmark_endtime, NULL::double precision AS benchmarkloadtime FROM t_powerbi_tc_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id);
   RETURN cur;
 END;
 $$;
@@ -1071,7 +1075,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.benchmark_data AS benchmark_data, t.benchmark_filters AS benchmark_filters, t.benchmark_page_list AS benchmark_page_list, t.benchmark_visual_list AS benchmark_visual_list, t.diff_data AS diff_data, t.dup_src_data AS dup_src_data, t.dup_tgt_data AS dup_tgt_data, t.matched_data AS matched_data, t.only_src_data AS only_src_data, t.only_tgt_data AS only_tgt_data, t.run_data AS run_data, t.run_filters AS run_filters, t.run_page_list AS run_page_list, t.run_visual_list AS run_visual_list FROM t_powerbi_data_run t WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id);
+  OPEN cur FOR SELECT t.id AS id, t.run_id AS run_id, t.benchmark_data AS benchmark_data, t.benchmark_filters AS benchmark_filters, t.benchmark_page_list AS benchmark_page_list, t.benchmark_visual_list AS benchmark_visual_list, t.diff_data AS diff_data, t.dup_src_data AS dup_src_data, t.dup_tgt_data AS dup_tgt_data, t.matched_data AS matched_data, t.only_src_data AS only_src_data, t.only_tgt_data AS only_tgt_data, t.run_data AS run_data, t.run_filters AS run_filters, t.run_page_list AS run_page_list, t.run_visual_list AS run_visual_list FROM t_powerbi_data_run t WHERE (v_tc_run_id IS NULL OR t.tc_run_id = v_tc_run_id);
   RETURN cur;
 END;
 $$;
@@ -1291,7 +1295,8 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.* FROM t_stress_tc_run t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id) AND (v_tc_id IS NULL OR t.tc_id = v_tc_id) AND (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
+  -- The callers take the first column of the first row as the page's run id.
+  OPEN cur FOR SELECT t.tc_run_id FROM t_stress_tc_run t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id) AND (v_tc_id IS NULL OR t.tc_id = v_tc_id) AND (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
   RETURN cur;
 END;
 $$;
@@ -1889,7 +1894,7 @@ CREATE OR REPLACE FUNCTION insert_pbi_bookmarks(v_testcase_id integer, v_testcas
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_pbi_bookmark (testcase_id, testcase_run_id, parent_bookmark_id, name, display_name, options_json, bookmark_filters_json, active_section, sections_filters_json, visualcontainers_json) VALUES (v_testcase_id, v_testcase_run_id::integer, v_parent_bookmark_id, v_name, v_display_name, v_options_json, v_bookmark_filters_json, v_active_section, v_sections_filters_json, v_visualcontainers_json);
+  INSERT INTO t_pbi_bookmark (testcase_id, testcase_run_id, parent_bookmark_id, name, display_name, options_json, bookmark_filters_json, active_section, sections_filters_json, visualcontainers_json) VALUES (v_testcase_id, v_testcase_run_id::integer, v_parent_bookmark_id, v_name, v_display_name, v_options_json, v_bookmark_filters_json, v_active_section, v_sections_filters_json, v_visualcontainers_json) RETURNING bookmark_id INTO v_bookmark_id;
 END;
 $$;
 -- DDL for Function INSERT_PBI_PAGES
@@ -1905,7 +1910,7 @@ CREATE OR REPLACE FUNCTION insert_pbi_visuals(v_testcase_id integer, v_testcase_
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_pbi_visual (testcase_id, testcase_run_id, page_obj_id, filters_json, config_json, query_json, page_id, datatransform_json) VALUES (v_testcase_id, v_testcase_run_id::integer, v_page_obj_id, v_filters_json, v_config_json, v_query_json, v_page_id, v_datatransform_json);
+  INSERT INTO t_pbi_visual (testcase_id, testcase_run_id, page_obj_id, filters_json, config_json, query_json, page_id, datatransform_json) VALUES (v_testcase_id, v_testcase_run_id::integer, v_page_obj_id, v_filters_json, v_config_json, v_query_json, v_page_id, v_datatransform_json) RETURNING visual_id INTO v_visual_id;
 END;
 $$;
 -- DDL for Function INSERT_PHYQUERY_TC_RUN
@@ -1968,12 +1973,12 @@ END;
 $$;
 -- DDL for Function INSERT_POWERBI_TEST_CASES
 DROP FUNCTION IF EXISTS insert_powerbi_test_cases(integer, text, text, integer, text, integer, bytea, bytea, timestamp, timestamp, text, integer, text, integer, integer, text, integer, text, text, text, text, text, text, text, text, text, text, text, bytea, text, text, text, text, text, text, text, bytea, text, integer, text, text, text, text, text, text, timestamp, integer, text, text, text, bytea);
-CREATE OR REPLACE FUNCTION insert_powerbi_test_cases(v_tp_id integer, v_tp_name text, v_report_path text, v_conn_id integer, v_user_name text, v_access integer, v_benchmark_data bytea, v_run_settings bytea, v_start_time timestamp, v_end_time timestamp, v_message text, v_final_status integer, v_model_type text, v_tc_id integer, v_group_id integer, v_report_id text, v_page_id integer, v_visual_id text, v_dataset_id text, v_is_missing text, v_get_report_pdf text, v_get_page_pdf text, v_get_report_filters text, v_compare_report_filters text, v_get_page_filters text, v_compare_page_filters text, v_get_visual_filters text, v_compare_visual_filters text, v_filters_data bytea, v_filters_edited text, v_get_visual_data text, v_comp_visual_list text, v_comp_page_list text, v_page_list_json bytea, v_visual_list_json bytea, v_slicers_data bytea, v_description bytea, v_data_resultset text, v_refresh_reportdata integer, v_title text, v_visualtype text, v_name text, v_parent_id text, v_embed_url text, v_web_url text, v_load_time timestamp, v_noofusers integer, v_userroles_data text, v_bookmarkdata text, v_apply_bookmark text, v_filterstablelist bytea)
-RETURNS void
+DROP FUNCTION IF EXISTS insert_powerbi_test_cases(integer, text, text, integer, text, integer, bytea, bytea, timestamp, timestamp, text, integer, text, integer, integer, text, integer, text, text, text, text, text, text, text, text, text, text, text, bytea, text, text, text, text, bytea, bytea, bytea, bytea, text, integer, text, text, text, text, text, text, timestamp, integer, text, text, text, bytea);
+CREATE OR REPLACE FUNCTION insert_powerbi_test_cases(v_tp_id integer, v_tp_name text, v_report_path text, v_conn_id integer, v_user_name text, v_access integer, v_benchmark_data bytea, v_run_settings bytea, v_start_time timestamp, v_end_time timestamp, v_message text, v_final_status integer, v_model_type text, INOUT v_tc_id integer, v_group_id text, v_report_id text, v_page_id text, v_visual_id text, v_dataset_id text, v_is_missing text, v_get_report_pdf text, v_get_page_pdf text, v_get_report_filters text, v_compare_report_filters text, v_get_page_filters text, v_compare_page_filters text, v_get_visual_filters text, v_compare_visual_filters text, v_filters_data bytea, v_filters_edited text, v_get_visual_data text, v_comp_visual_list text, v_comp_page_list text, v_page_list_json bytea, v_visual_list_json bytea, v_slicers_data bytea, v_description bytea, v_data_resultset text, v_refresh_reportdata integer, v_title text, v_visualtype text, v_name text, v_parent_id integer, v_embed_url text, v_web_url text, v_load_time double precision, v_noofusers integer, v_userroles_data bytea, v_bookmarkdata text, v_apply_bookmark text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_powerbi_test_case (tp_id, tp_name, report_path, conn_id, user_name, access, benchmark_data, run_settings, start_time, end_time, message, final_status, model_type, tc_id, group_id, report_id, page_id, visual_id, dataset_id, is_missing, get_report_pdf, get_page_pdf, get_report_filters, compare_report_filters, get_page_filters, compare_page_filters, get_visual_filters, compare_visual_filters, filters_data, filters_edited, get_visual_data, comp_visual_list, comp_page_list, page_list_json, visual_list_json, slicers_data, description, data_resultset, refresh_reportdata, title, visualtype, name, parent_id, embed_url, web_url, load_time, noofusers, userroles_data, bookmarkdata, apply_bookmark, filterstablelist) VALUES (v_tp_id, v_tp_name, v_report_path, v_conn_id, v_user_name, v_access, v_benchmark_data, v_run_settings, v_start_time, v_end_time, v_message, v_final_status, v_model_type, v_tc_id, v_group_id, v_report_id, v_page_id, v_visual_id, v_dataset_id, v_is_missing, v_get_report_pdf, v_get_page_pdf, v_get_report_filters, v_compare_report_filters, v_get_page_filters, v_compare_page_filters, v_get_visual_filters, v_compare_visual_filters, v_filters_data, v_filters_edited, v_get_visual_data, v_comp_visual_list, v_comp_page_list, v_page_list_json, v_visual_list_json, v_slicers_data, v_description, v_data_resultset, v_refresh_reportdata, v_title, v_visualtype, v_name, v_parent_id, v_embed_url, v_web_url, v_load_time, v_noofusers, v_userroles_data, v_bookmarkdata, v_apply_bookmark, v_filterstablelist);
+  INSERT INTO t_powerbi_test_case (tp_id, tp_name, report_path, conn_id, user_name, access, benchmark_data, run_settings, start_time, end_time, message, final_status, model_type, tc_id, group_id, report_id, page_id, visual_id, dataset_id, is_missing, get_report_pdf, get_page_pdf, get_report_filters, compare_report_filters, get_page_filters, compare_page_filters, get_visual_filters, compare_visual_filters, filters_data, filters_edited, get_visual_data, comp_visual_list, comp_page_list, page_list_json, visual_list_json, slicers_data, description, data_resultset, refresh_reportdata, title, visualtype, name, parent_id, embed_url, web_url, load_time, noofusers, userroles_data, bookmarkdata, apply_bookmark) VALUES (v_tp_id, v_tp_name, v_report_path, v_conn_id, v_user_name, v_access, v_benchmark_data, v_run_settings, v_start_time, v_end_time, v_message, v_final_status, v_model_type, COALESCE(NULLIF(v_tc_id, 0), (SELECT COALESCE(MAX(tc_id), 0) + 1 FROM t_powerbi_test_case)), v_group_id, v_report_id, v_page_id, v_visual_id, v_dataset_id, v_is_missing, v_get_report_pdf, v_get_page_pdf, v_get_report_filters, v_compare_report_filters, v_get_page_filters, v_compare_page_filters, v_get_visual_filters, v_compare_visual_filters, v_filters_data, v_filters_edited, v_get_visual_data, v_comp_visual_list, v_comp_page_list, v_page_list_json, v_visual_list_json, v_slicers_data, v_description, v_data_resultset, v_refresh_reportdata, v_title, v_visualtype, v_name, v_parent_id, v_embed_url, v_web_url, v_load_time, v_noofusers, v_userroles_data, v_bookmarkdata, v_apply_bookmark) RETURNING tc_id INTO v_tc_id;
 END;
 $$;
 -- DDL for Function INSERT_REGFILE_DATA
@@ -2282,12 +2287,17 @@ BEGIN
 END;
 $$;
 -- DDL for Function SAVE_DATA_STORE_ITEM
-CREATE OR REPLACE FUNCTION save_data_store_item(v_data_id text, v_data bytea, v_type text, v_parent_id integer, v_description text, v_updatedby integer)
+DROP FUNCTION IF EXISTS save_data_store_item(text, bytea, text, integer, text, integer);
+CREATE OR REPLACE FUNCTION save_data_store_item(v_data_id text, v_data bytea, v_type text, v_parent_id text, v_description text, v_updatedby integer)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  INSERT INTO t_data_store_item (id, data_id, data, type, parent_id, description, updatedby) VALUES (nextval(pg_get_serial_sequence('t_data_store_item','id')), v_data_id, v_data, v_type, v_parent_id::text, v_description, v_updatedby);
+  -- An item is kept once under its parent (a task's id): saving it again replaces its data.
+  UPDATE t_data_store_item SET data = v_data, type = v_type, description = v_description, updatedby = v_updatedby WHERE parent_id = v_parent_id AND data_id = v_data_id;
+  IF NOT FOUND THEN
+    INSERT INTO t_data_store_item (id, data_id, data, type, parent_id, description, updatedby) VALUES (nextval(pg_get_serial_sequence('t_data_store_item','id')), v_data_id, v_data, v_type, v_parent_id, v_description, v_updatedby);
+  END IF;
 END;
 $$;
 -- DDL for Function SAVE_NEW_CATALOG_RULE
@@ -2508,7 +2518,8 @@ BEGIN
 END;
 $$;
 -- DDL for Function UPDATE_PBI_VISUALS
-CREATE OR REPLACE FUNCTION update_pbi_visuals(v_visual_id text, v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_datatransform_json text)
+DROP FUNCTION IF EXISTS update_pbi_visuals(text, integer, integer, text, text, text, text, text);
+CREATE OR REPLACE FUNCTION update_pbi_visuals(v_visual_id integer, v_testcase_id integer, v_testcase_run_id integer, v_page_obj_id text, v_filters_json text, v_config_json text, v_query_json text, v_datatransform_json text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -2591,12 +2602,13 @@ END;
 $$;
 -- DDL for Function UPDATE_POWERBI_TEST_CASES
 DROP FUNCTION IF EXISTS update_powerbi_test_cases(integer, integer, text, text, integer, text, integer, bytea, bytea, timestamp, timestamp, text, integer, text, integer, text, integer, text, text, text, text, text, text, text, text, text, text, text, text, bytea, text, text, bytea, text, integer, text, text, text);
-CREATE OR REPLACE FUNCTION update_powerbi_test_cases(v_tc_id integer, v_tp_id integer, v_tp_name text, v_report_path text, v_conn_id integer, v_user_name text, v_access integer, v_benchmark_data bytea, v_run_settings bytea, v_start_time timestamp, v_end_time timestamp, v_message text, v_final_status integer, v_model_type text, v_group_id integer, v_report_id text, v_page_id integer, v_visual_id text, v_is_missing text, v_get_report_pdf text, v_get_report_filters text, v_compare_report_filters text, v_get_page_filters text, v_compare_page_filters text, v_get_visual_filters text, v_compare_visual_filters text, v_title text, v_visualtype text, v_name text, v_filters_data bytea, v_filters_edited text, v_slicers_data bytea, v_description bytea, v_data_resultset text, v_refresh_reportdata integer, v_parent_id text, v_embed_url text, v_web_url text)
+DROP FUNCTION IF EXISTS update_powerbi_test_cases(integer, integer, text, text, integer, text, integer, bytea, bytea, timestamp, timestamp, text, integer, text, integer, text, integer, text, text, text, text, text, text, text, text, text, text, text, text, bytea, text, bytea, bytea, text, integer, text, text, text);
+CREATE OR REPLACE FUNCTION update_powerbi_test_cases(v_tc_id integer, v_tp_id integer, v_tp_name text, v_report_path text, v_conn_id integer, v_user_name text, v_access integer, v_benchmark_data bytea, v_run_settings bytea, v_start_time timestamp, v_end_time timestamp, v_message text, v_final_status integer, v_model_type text, v_group_id text, v_report_id text, v_page_id text, v_visual_id text, v_dataset_id text, v_is_missing text, v_get_report_pdf text, v_get_page_pdf text, v_get_report_filters text, v_compare_report_filters text, v_get_page_filters text, v_compare_page_filters text, v_get_visual_filters text, v_get_visual_data text, v_comp_visual_list text, v_comp_page_list text, v_compare_visual_filters text, v_page_list_json bytea, v_visual_list_json bytea, v_title text, v_visualtype text, v_name text, v_filters_data bytea, v_userroles_data bytea, v_filters_edited text, v_slicers_data bytea, v_description bytea, v_data_resultset text, v_refresh_reportdata integer, v_parent_id integer, v_embed_url text, v_web_url text, v_load_time double precision, v_noofusers integer, v_filterstablelist bytea, v_bookmarkdata text, v_apply_bookmark text)
 RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_powerbi_test_case SET tp_id = v_tp_id, tp_name = v_tp_name, report_path = v_report_path, conn_id = v_conn_id, user_name = v_user_name, access = v_access, benchmark_data = v_benchmark_data, run_settings = v_run_settings, start_time = v_start_time, end_time = v_end_time, message = v_message, final_status = v_final_status, model_type = v_model_type, group_id = v_group_id, report_id = v_report_id, page_id = v_page_id, visual_id = v_visual_id, is_missing = v_is_missing, get_report_pdf = v_get_report_pdf, get_report_filters = v_get_report_filters, compare_report_filters = v_compare_report_filters, get_page_filters = v_get_page_filters, compare_page_filters = v_compare_page_filters, get_visual_filters = v_get_visual_filters, compare_visual_filters = v_compare_visual_filters, title = v_title, visualtype = v_visualtype, name = v_name, filters_data = v_filters_data, filters_edited = v_filters_edited, slicers_data = v_slicers_data, description = v_description, data_resultset = v_data_resultset, refresh_reportdata = v_refresh_reportdata, parent_id = v_parent_id, embed_url = v_embed_url, web_url = v_web_url WHERE tc_id = v_tc_id;
+  UPDATE t_powerbi_test_case SET tp_id = v_tp_id, tp_name = v_tp_name, report_path = v_report_path, conn_id = v_conn_id, user_name = v_user_name, access = v_access, benchmark_data = v_benchmark_data, run_settings = v_run_settings, start_time = v_start_time, end_time = v_end_time, message = v_message, final_status = v_final_status, model_type = v_model_type, group_id = v_group_id, report_id = v_report_id, page_id = v_page_id, visual_id = v_visual_id, dataset_id = v_dataset_id, is_missing = v_is_missing, get_report_pdf = v_get_report_pdf, get_page_pdf = v_get_page_pdf, get_report_filters = v_get_report_filters, compare_report_filters = v_compare_report_filters, get_page_filters = v_get_page_filters, compare_page_filters = v_compare_page_filters, get_visual_filters = v_get_visual_filters, get_visual_data = v_get_visual_data, comp_visual_list = v_comp_visual_list, comp_page_list = v_comp_page_list, compare_visual_filters = v_compare_visual_filters, page_list_json = v_page_list_json, visual_list_json = v_visual_list_json, title = v_title, visualtype = v_visualtype, name = v_name, filters_data = v_filters_data, userroles_data = v_userroles_data, filters_edited = v_filters_edited, slicers_data = v_slicers_data, description = v_description, data_resultset = v_data_resultset, refresh_reportdata = v_refresh_reportdata, parent_id = v_parent_id, embed_url = v_embed_url, web_url = v_web_url, load_time = v_load_time, noofusers = v_noofusers, filterstablelist = v_filterstablelist, bookmarkdata = v_bookmarkdata, apply_bookmark = v_apply_bookmark WHERE tc_id = v_tc_id;
 END;
 $$;
 -- DDL for Function UPDATE_REPORT_TC_RUN
@@ -2607,7 +2619,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_report_tc_run SET tp_id = v_tp_id, tp_name = v_tp_name, tc_id = v_tc_id, tp_run_id = v_tp_run_id, bi_conn_id = v_bi_conn_id, bi_user = v_bi_user, run_status = v_run_status, result_data = v_result_data, start_time = v_start_time, end_time = v_end_time, message = v_message, differences = v_differences, format = v_format, run_settings = v_run_settings, reportxml_run_status = v_reportxml_run_status, reportxml_rs_data = v_reportxml_rs_data, reportxml_differences = v_reportxml_differences, logquery_run_status = v_logquery_run_status, logquery_rs_data = v_logquery_rs_data, logquery_differences = v_logquery_differences, benchmark_data = v_benchmark_data, catalog_benchmark_data = v_catalog_benchmark_data, logical_benchmark_data = v_logical_benchmark_data, ignore_data_diff = v_ignore_data_diff, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, only_in_src_query = v_only_in_src_query, only_in_target_query = v_only_in_target_query, data_diff_query = v_data_diff_query, matched_data_query = v_matched_data_query, duplicate_source_query = v_duplicate_source_query, duplicate_target_query = v_duplicate_target_query, source_table_name = v_source_table_name, target_table_name = v_target_table_name, disposition = v_disposition, markups_data = v_markups_data, filters_data = v_filters_data, params_data = v_params_data, filters_bm_data = v_filters_bm_data WHERE tc_run_id = v_tc_run_id;
+  UPDATE t_report_tc_run SET tp_id = v_tp_id, tp_name = v_tp_name, tc_id = v_tc_id, tp_run_id = v_tp_run_id, bi_conn_id = v_bi_conn_id, bi_user = v_bi_user, run_status = v_run_status, result_data = v_result_data, start_time = v_start_time, end_time = v_end_time, message = v_message, differences = v_differences, format = v_format, run_settings = v_run_settings, reportxml_run_status = v_reportxml_run_status, reportxml_rs_data = v_reportxml_rs_data, reportxml_differences = v_reportxml_differences, logquery_run_status = v_logquery_run_status, logquery_rs_data = v_logquery_rs_data, logquery_differences = v_logquery_differences, benchmark_data = v_benchmark_data, catalog_benchmark_data = v_catalog_benchmark_data, logical_benchmark_data = v_logical_benchmark_data, ignore_data_diff = v_ignore_data_diff, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, only_in_src_query = v_only_in_src_query, only_in_target_query = v_only_in_target_query, data_diff_query = v_data_diff_query, matched_data_query = v_matched_data_query, duplicate_source_query = v_duplicate_source_query, duplicate_target_query = v_duplicate_target_query, source_table_name = COALESCE(v_source_table_name, source_table_name), target_table_name = COALESCE(v_target_table_name, target_table_name), disposition = v_disposition, markups_data = v_markups_data, filters_data = v_filters_data, params_data = v_params_data, filters_bm_data = v_filters_bm_data WHERE tc_run_id = v_tc_run_id;
 END;
 $$;
 -- DDL for Function UPDATE_RULE_FAILURES
@@ -2813,7 +2825,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_upgrade_tc_run SET tc_id = v_tc_id, tp_id = v_tp_id, tp_name = v_tp_name, tp_run_id = v_tp_run_id, report_path = v_report_path, conn_one_id = v_conn_one_id, conn_one_user = v_conn_one_user, conn_two_id = v_conn_two_id, conn_two_user = v_conn_two_user, pre_status = v_pre_status, pre_start_time = v_pre_start_time, pre_end_time = v_pre_end_time, pre_error = v_pre_error, post_status = v_post_status, post_start_time = v_post_start_time, post_end_time = v_post_end_time, post_error = v_post_error, parameters = v_parameters, compare_rows_count = v_compare_rows_count, dashboard = v_dashboard, page = v_page, differences_data = v_differences_data, pre_data = v_pre_data, post_data = v_post_data, format = v_format, runstatus = v_runstatus, differences = v_differences, run_settings = v_run_settings, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, only_in_src_query = v_only_in_src_query, only_in_target_query = v_only_in_target_query, data_diff_query = v_data_diff_query, matched_data_query = v_matched_data_query, duplicate_source_query = v_duplicate_source_query, duplicate_target_query = v_duplicate_target_query, source_table_name = v_source_table_name, target_table_name = v_target_table_name, disposition = v_disposition, pre_markups_data = v_pre_markups_data, pre_filters_data = v_pre_filters_data, pre_params_data = v_pre_params_data, post_markups_data = v_post_markups_data, post_filters_data = v_post_filters_data, post_params_data = v_post_params_data, parent_runid = v_parent_runid, filters_diff_data = v_filters_diff_data, message = v_message WHERE tc_run_id = v_tc_run_id;
+  UPDATE t_upgrade_tc_run SET tc_id = v_tc_id, tp_id = v_tp_id, tp_name = v_tp_name, tp_run_id = v_tp_run_id, report_path = v_report_path, conn_one_id = v_conn_one_id, conn_one_user = v_conn_one_user, conn_two_id = v_conn_two_id, conn_two_user = v_conn_two_user, pre_status = v_pre_status, pre_start_time = v_pre_start_time, pre_end_time = v_pre_end_time, pre_error = v_pre_error, post_status = v_post_status, post_start_time = v_post_start_time, post_end_time = v_post_end_time, post_error = v_post_error, parameters = v_parameters, compare_rows_count = v_compare_rows_count, dashboard = v_dashboard, page = v_page, differences_data = v_differences_data, pre_data = v_pre_data, post_data = v_post_data, format = v_format, runstatus = v_runstatus, differences = v_differences, run_settings = v_run_settings, only_in_src_status = v_only_in_src_status, only_in_src_cnt = v_only_in_src_cnt, only_in_src_data = v_only_in_src_data, only_in_tgt_status = v_only_in_tgt_status, only_in_tgt_cnt = v_only_in_tgt_cnt, only_in_tgt_data = v_only_in_tgt_data, data_diff_status = v_data_diff_status, data_diff_cnt = v_data_diff_cnt, data_diff_data = v_data_diff_data, matched_data_status = v_matched_data_status, matched_data_cnt = v_matched_data_cnt, matched_data = v_matched_data, duplicate_source_status = v_duplicate_source_status, duplicate_source_cnt = v_duplicate_source_cnt, duplicate_source_data = v_duplicate_source_data, duplicate_target_status = v_duplicate_target_status, duplicate_target_cnt = v_duplicate_target_cnt, duplicate_target_data = v_duplicate_target_data, only_in_src_query = v_only_in_src_query, only_in_target_query = v_only_in_target_query, data_diff_query = v_data_diff_query, matched_data_query = v_matched_data_query, duplicate_source_query = v_duplicate_source_query, duplicate_target_query = v_duplicate_target_query, source_table_name = COALESCE(v_source_table_name, source_table_name), target_table_name = COALESCE(v_target_table_name, target_table_name), disposition = v_disposition, pre_markups_data = v_pre_markups_data, pre_filters_data = v_pre_filters_data, pre_params_data = v_pre_params_data, post_markups_data = v_post_markups_data, post_filters_data = v_post_filters_data, post_params_data = v_post_params_data, parent_runid = v_parent_runid, filters_diff_data = v_filters_diff_data, message = v_message WHERE tc_run_id = v_tc_run_id;
 END;
 $$;
 -- DDL for Function UPDATE_USER_CREDENTIALS
