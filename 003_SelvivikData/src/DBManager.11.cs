@@ -227,7 +227,7 @@ namespace Selvivik.Data
                 Database database = Databases[TreeModelData.Instance.SelectedRepository.Display_name];
                 using (DbCommand command = DB.CreateProcedure(database, "GET_DATA_STORE_ITEMS"))
                 {
-                    command.SetParameter("V_PARENT_ID", parentId);
+                    command.SetParameter("V_PARENT_ID", parentId.ToString());
                     DataSet result = DB.CreateCachedDataSet(command, "Result");
                     DataTable table = result.Tables[0];
                 }

@@ -129,7 +129,7 @@ namespace Selvivik.Data
                 }
                 else
                 {
-                    c.SetParameter("V_SERVICE_NAME", db_model.SnowFlakeRoleType);
+                    c.SetParameter("V_SERVICE_NAME", db_model.SnowFlakeRoleType.ToString());
                 }
 
                 c.SetParameter("V_DATABASE", db_model.Database);
@@ -206,7 +206,7 @@ namespace Selvivik.Data
                 }
                 else
                 {
-                    c.SetParameter("V_SERVICE_NAME", db_model.SnowFlakeRoleType);
+                    c.SetParameter("V_SERVICE_NAME", db_model.SnowFlakeRoleType.ToString());
                 }
 
                 c.SetParameter("V_DATABASE", db_model.Database);

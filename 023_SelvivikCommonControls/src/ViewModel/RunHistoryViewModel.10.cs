@@ -157,16 +157,17 @@ namespace Selvivik.CommonControls.ViewModel
                     // also carries the id back out after the call.
                     cmd.SetParameter("V_TC_RUN_ID", 0);
 
-                    // When a table name is null or empty, this parameter is not set at all, unlike
-                    // the byte fields, which are set to null explicitly.
+                    // When a table name is null or empty, null is sent, as for the byte fields.
                     if (!string.IsNullOrEmpty(runModel.Source_Table_Name))
                     {
                         cmd.SetParameter("V_SOURCE_TABLE_NAME", runModel.Source_Table_Name);
                     }
+                    else cmd.SetParameter("V_SOURCE_TABLE_NAME", null);
                     if (!string.IsNullOrEmpty(runModel.Target_Table_Name))
                     {
                         cmd.SetParameter("V_TARGET_TABLE_NAME", runModel.Target_Table_Name);
                     }
+                    else cmd.SetParameter("V_TARGET_TABLE_NAME", null);
                     if (!string.IsNullOrEmpty(runModel.Disposition))
                         cmd.SetParameter("V_DISPOSITION", Encoding.Unicode.GetBytes(runModel.Disposition));
                     else

@@ -209,17 +209,17 @@ namespace Selvivik.CommonControls.ViewModel
                     {
                         command.SetParameter("V_DUPLICATE_TARGET_QUERY", null);
                     }
-                    // For the two table names, no parameter is added at all when the name is
-                    // empty. The procedure then receives no value for them, rather than an
-                    // explicit null.
+                    // An empty table name is sent as null, which keeps the name stored earlier.
                     if (!string.IsNullOrEmpty(runModel.Source_Table_Name))
                     {
                         command.SetParameter("V_SOURCE_TABLE_NAME", runModel.Source_Table_Name);
                     }
+                    else command.SetParameter("V_SOURCE_TABLE_NAME", null);
                     if (!string.IsNullOrEmpty(runModel.Target_Table_Name))
                     {
                         command.SetParameter("V_TARGET_TABLE_NAME", runModel.Target_Table_Name);
                     }
+                    else command.SetParameter("V_TARGET_TABLE_NAME", null);
                     if (!string.IsNullOrEmpty(runModel.Disposition))
                     {
                         command.SetParameter("V_DISPOSITION", Encoding.Unicode.GetBytes(runModel.Disposition));

@@ -47,7 +47,7 @@ namespace Selvivik.CommonControls.ViewModel
                     DbCommandExtensions.SetParameter(cmd, "V_TP_RUN_ID", runResult.TestplanRunId);
                     DbCommandExtensions.SetParameter(cmd, "V_BI_CONN_ID", runResult.Model.BIModel.Id);
                     DbCommandExtensions.SetParameter(cmd, "V_BI_USER", runResult.Model.BIModel.ActualUserName);
-                    DbCommandExtensions.SetParameter(cmd, "V_RUN_STATUS", runResult.RunStatus);
+                    DbCommandExtensions.SetParameter(cmd, "V_RUN_STATUS", (int)runResult.RunStatus);
                     DbCommandExtensions.SetParameter(cmd, "V_RESULT_DATA", runResult.TargetData);
 
                     // Missing start or end times are set to now on runResult itself, so the
@@ -64,7 +64,7 @@ namespace Selvivik.CommonControls.ViewModel
                     DbCommandExtensions.SetParameter(cmd, "V_START_TIME", runResult.StartTime);
                     DbCommandExtensions.SetParameter(cmd, "V_END_TIME", runResult.EndTime);
                     DbCommandExtensions.SetParameter(cmd, "V_MESSAGE", runResult.Message);
-                    DbCommandExtensions.SetParameter(cmd, "V_DIFFERENCES", runResult.Differences);
+                    DbCommandExtensions.SetParameter(cmd, "V_DIFFERENCES", (int)runResult.Differences);
                     DbCommandExtensions.SetParameter(cmd, "V_FORMAT", runResult.Model.SelectedFormat);
 
                     // Run settings, disposition and serialized parameters are stored as UTF-16
@@ -80,13 +80,13 @@ namespace Selvivik.CommonControls.ViewModel
                         DbCommandExtensions.SetParameter(cmd, "V_RUN_SETTINGS", null);
                     }
 
-                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_RUN_STATUS", runResult.ReportXML_RunStatus);
+                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_RUN_STATUS", (int)runResult.ReportXML_RunStatus);
                     DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_RS_DATA", runResult.ReportXML_TargetData);
-                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_DIFFERENCES", runResult.ReportXML_Differences);
+                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_DIFFERENCES", (int)runResult.ReportXML_Differences);
 
-                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_RUN_STATUS", runResult.LogQuery_RunStatus);
+                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_RUN_STATUS", (int)runResult.LogQuery_RunStatus);
                     DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_RS_DATA", runResult.LogQuery_TargetData);
-                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_DIFFERENCES", runResult.LogQuery_Differences);
+                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_DIFFERENCES", (int)runResult.LogQuery_Differences);
 
                     DbCommandExtensions.SetParameter(cmd, "V_BENCHMARK_DATA", runResult.Model.BenchmarkData);
                     DbCommandExtensions.SetParameter(cmd, "V_CATALOG_BENCHMARK_DATA", runResult.Model.ReportXML_benchmarkData);
@@ -175,14 +175,9 @@ namespace Selvivik.CommonControls.ViewModel
                     else
                         DbCommandExtensions.SetParameter(cmd, "V_DUPLICATE_TARGET_QUERY", null);
 
-                    // Unlike the other values, the table names are left off entirely when empty
-                    // rather than set to null, so the procedure falls back to whatever it does for
-                    // a parameter that was never supplied.
-                    if (!string.IsNullOrEmpty(runResult.Source_Table_Name))
-                        DbCommandExtensions.SetParameter(cmd, "V_SOURCE_TABLE_NAME", runResult.Source_Table_Name);
-                    
-                    if (!string.IsNullOrEmpty(runResult.Target_Table_Name))
-                        DbCommandExtensions.SetParameter(cmd, "V_TARGET_TABLE_NAME", runResult.Target_Table_Name);
+                    // An empty table name is sent as null.
+                    DbCommandExtensions.SetParameter(cmd, "V_SOURCE_TABLE_NAME", string.IsNullOrEmpty(runResult.Source_Table_Name) ? null : runResult.Source_Table_Name);
+                    DbCommandExtensions.SetParameter(cmd, "V_TARGET_TABLE_NAME", string.IsNullOrEmpty(runResult.Target_Table_Name) ? null : runResult.Target_Table_Name);
 
                     // This zero is only a placeholder for the id the procedure hands back; the
                     // value is read from this same parameter once the command has run.
@@ -214,6 +209,9 @@ namespace Selvivik.CommonControls.ViewModel
                         DbCommandExtensions.SetParameter(cmd, "V_PARAMS_DATA", Encoding.Unicode.GetBytes(parameterString));
                     else
                         DbCommandExtensions.SetParameter(cmd, "V_PARAMS_DATA", null);
+                    DbCommandExtensions.SetParameter(cmd, "V_PARENT_RUNID", runResult.Parent_RunId);
+                    DbCommandExtensions.SetParameter(cmd, "V_PROPERTIES", Newtonsoft.Json.JsonConvert.SerializeObject(runResult.Properties));
+                    DbCommandExtensions.SetParameter(cmd, "V_META_DATA", Newtonsoft.Json.JsonConvert.SerializeObject(runResult.RunMetaData));
 
                     cmd.ExecuteNonQuery();
                     // V_TC_RUN_ID is read back after execution as the id of the new row; it is
@@ -254,7 +252,7 @@ namespace Selvivik.CommonControls.ViewModel
                     DbCommandExtensions.SetParameter(cmd, "V_TP_RUN_ID", runResult.TestplanRunId);
                     DbCommandExtensions.SetParameter(cmd, "V_BI_CONN_ID", runResult.Model.BIModel.Id);
                     DbCommandExtensions.SetParameter(cmd, "V_BI_USER", runResult.Model.BIModel.ActualUserName);
-                    DbCommandExtensions.SetParameter(cmd, "V_RUN_STATUS", runResult.RunStatus);
+                    DbCommandExtensions.SetParameter(cmd, "V_RUN_STATUS", (int)runResult.RunStatus);
                     DbCommandExtensions.SetParameter(cmd, "V_RESULT_DATA", runResult.TargetData);
 
                     if (runResult.StartTime == null)
@@ -269,7 +267,7 @@ namespace Selvivik.CommonControls.ViewModel
                     DbCommandExtensions.SetParameter(cmd, "V_START_TIME", runResult.StartTime);
                     DbCommandExtensions.SetParameter(cmd, "V_END_TIME", runResult.EndTime);
                     DbCommandExtensions.SetParameter(cmd, "V_MESSAGE", runResult.Message);
-                    DbCommandExtensions.SetParameter(cmd, "V_DIFFERENCES", runResult.Differences);
+                    DbCommandExtensions.SetParameter(cmd, "V_DIFFERENCES", (int)runResult.Differences);
                     DbCommandExtensions.SetParameter(cmd, "V_FORMAT", runResult.Model.SelectedFormat);
 
                     // The parameter handling below mirrors the insert step for step; a parameter
@@ -283,13 +281,13 @@ namespace Selvivik.CommonControls.ViewModel
                         DbCommandExtensions.SetParameter(cmd, "V_RUN_SETTINGS", null);
                     }
 
-                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_RUN_STATUS", runResult.ReportXML_RunStatus);
+                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_RUN_STATUS", (int)runResult.ReportXML_RunStatus);
                     DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_RS_DATA", runResult.ReportXML_TargetData);
-                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_DIFFERENCES", runResult.ReportXML_Differences);
+                    DbCommandExtensions.SetParameter(cmd, "V_REPORTXML_DIFFERENCES", (int)runResult.ReportXML_Differences);
 
-                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_RUN_STATUS", runResult.LogQuery_RunStatus);
+                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_RUN_STATUS", (int)runResult.LogQuery_RunStatus);
                     DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_RS_DATA", runResult.LogQuery_TargetData);
-                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_DIFFERENCES", runResult.LogQuery_Differences);
+                    DbCommandExtensions.SetParameter(cmd, "V_LOGQUERY_DIFFERENCES", (int)runResult.LogQuery_Differences);
 
 
 
@@ -374,13 +372,10 @@ namespace Selvivik.CommonControls.ViewModel
                     else
                         DbCommandExtensions.SetParameter(cmd, "V_DUPLICATE_TARGET_QUERY", null);
 
-                    // Empty table names are not sent at all, so an update cannot clear a table
-                    // name that was stored earlier.
-                    if (!string.IsNullOrEmpty(runResult.Source_Table_Name))
-                        DbCommandExtensions.SetParameter(cmd, "V_SOURCE_TABLE_NAME", runResult.Source_Table_Name);
-                    
-                    if (!string.IsNullOrEmpty(runResult.Target_Table_Name))
-                        DbCommandExtensions.SetParameter(cmd, "V_TARGET_TABLE_NAME", runResult.Target_Table_Name);
+                    // Empty table names are sent as null, so an update cannot clear a table name
+                    // that was stored earlier.
+                    DbCommandExtensions.SetParameter(cmd, "V_SOURCE_TABLE_NAME", string.IsNullOrEmpty(runResult.Source_Table_Name) ? null : runResult.Source_Table_Name);
+                    DbCommandExtensions.SetParameter(cmd, "V_TARGET_TABLE_NAME", string.IsNullOrEmpty(runResult.Target_Table_Name) ? null : runResult.Target_Table_Name);
 
                     if (!string.IsNullOrEmpty(runResult.Disposition))
                         DbCommandExtensions.SetParameter(cmd, "V_DISPOSITION", Encoding.Unicode.GetBytes(runResult.Disposition));

@@ -311,7 +311,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     dbCommand.SetParameter("V_TP_ID", testPlan.Id);
                     dbCommand.SetParameter("V_TP_NAME", testPlan.Name);
                     dbCommand.SetParameter("V_CONN_ID", bIModel_Tmp.Id);
-                    dbCommand.SetParameter("V_USER_NAME", bIModel_Tmp.Name);
+                    dbCommand.SetParameter("V_USER_NAME", bIModel_Tmp.ActualUserName);
                     dbCommand.SetParameter("V_ACCOUNT_NAME", model.Account_Name);
                     dbCommand.SetParameter("V_ACCOUNT_TYPE", model.Account_type.Account_Type.ToString());
                     dbCommand.SetParameter("V_ACCOUNT_ID", model.Account_ID);
@@ -392,7 +392,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     dbCommand.SetParameter("V_TP_ID", testPlan.Id);
                     dbCommand.SetParameter("V_TP_NAME", testPlan.Name);
                     dbCommand.SetParameter("V_CONN_ID", bIModel_Tmp.Id);
-                    dbCommand.SetParameter("V_USER_NAME", bIModel_Tmp.Name);
+                    dbCommand.SetParameter("V_USER_NAME", bIModel_Tmp.ActualUserName);
                     dbCommand.SetParameter("V_ACCOUNT_NAME", model.Account_Name);
                     dbCommand.SetParameter("V_ACCOUNT_TYPE", model.Account_type.Account_Type.ToString());
                     dbCommand.SetParameter("V_ACCOUNT_ID", model.Account_ID);

@@ -218,17 +218,19 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         command.SetParameter("V_DUPLICATE_TARGET_QUERY", null);
                     }
 
-                    // When a table name is empty, the parameter is not bound at all here.
-                    // UpdateTestCaseRun sends string.Empty in that case instead.
+                    // When a table name is empty, null is sent here. UpdateTestCaseRun sends
+                    // string.Empty in that case instead.
                     if (!string.IsNullOrEmpty(runResult.Source_Table_Name))
                     {
                         command.SetParameter("V_SOURCE_TABLE_NAME", runResult.Source_Table_Name);
                     }
+                    else command.SetParameter("V_SOURCE_TABLE_NAME", null);
 
                     if (!string.IsNullOrEmpty(runResult.Target_Table_Name))
                     {
                         command.SetParameter("V_TARGET_TABLE_NAME", runResult.Target_Table_Name);
                     }
+                    else command.SetParameter("V_TARGET_TABLE_NAME", null);
 
                     // V_TC_RUN_ID is sent as 0 and read back after execution as the id of the new
                     // row.

@@ -489,7 +489,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     command.SetParameter("V_NAME", tcModel.Name);
                     command.SetParameter("V_START_TIME", tcModel.StartTime);
                     command.SetParameter("V_END_TIME", tcModel.EndTime);
-                    command.SetParameter("V_PARENT_RUN_ID", tcModel.Parent_RunId);
+                    command.SetParameter("V_PARENT_RUN_ID", tcModel.Parent_RunId.ToString());
                     command.SetParameter("V_MODELTYPE", tcModel.ModelType.ToString());
 
                     // TypeNameHandling.Auto writes a type name wherever the runtime type differs

@@ -333,17 +333,18 @@ namespace Selvivik.CommonControls.Model.Upgrade
 					command.SetParameter("V_TC_RUN_ID", 0);
 
 
-					// The table names are only bound when present, so when empty the parameter is
-					// left off the call entirely instead of being passed as null.
+					// An empty table name is passed as null.
 					if (!string.IsNullOrEmpty(runModel.Source_Table_Name))
 					{
 						command.SetParameter("V_SOURCE_TABLE_NAME", runModel.Source_Table_Name);
 					}
+					else command.SetParameter("V_SOURCE_TABLE_NAME", null);
 
 					if (!string.IsNullOrEmpty(runModel.Target_Table_Name))
 					{
 						command.SetParameter("V_TARGET_TABLE_NAME", runModel.Target_Table_Name);
 					}
+					else command.SetParameter("V_TARGET_TABLE_NAME", null);
 					if (!string.IsNullOrEmpty(runModel.Disposition))
 					{
 						command.SetParameter("V_DISPOSITION", System.Text.Encoding.Unicode.GetBytes(runModel.Disposition));
