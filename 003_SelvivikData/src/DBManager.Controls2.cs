@@ -51,7 +51,7 @@ namespace Selvivik.Data
                             plan.BIModelTwo = FindBIUser(row["BI_CONN_TWO_ID"], null);
                             int dbId = row["DB_CONN_ID"] == DBNull.Value ? 0 : Convert.ToInt32(row["DB_CONN_ID"]);
                             plan.dbconn_id = dbId;
-                            plan.DBModel = TreeModelData.Instance.DB_Collection == null ? null : TreeModelData.Instance.DB_Collection.FirstOrDefault(d => d.Id == dbId && dbId != 0);
+                            plan.DBModel = dbId == 0 ? null : TreeModelData.Instance.GetDBConnection(dbId);
                             // Folders, ALM run information and advanced settings are stored as
                             // UTF-16 bytes, as CreateTestPlan writes them.
                             if (row["SELECTED_FOLDERS"] != DBNull.Value)
