@@ -266,6 +266,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// set, it picks the output format only and stores an empty data array. Otherwise
         /// reportData is either raw report text, converted to PDF, or Base64 text containing
         /// "&lt;?xml". The busy indicator is cleared on the UI dispatcher at the end of each path.
+        /// When the automation server gives nothing, the report is read through the connection's
+        /// own client (SideData.ReadReport).
         /// </summary>
         public async void AddDataToControlReportOne(BIModel model)
         {
@@ -421,6 +423,23 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
                 else
                 {
+                    // The automation server gave nothing: the report (one dropped from the tree, else
+                    // the test case's Report A) is read through the connection's own client.
+                    try
+                    {
+                        if (model != DataCompare_Model.BICONN_ID_ONE && !string.IsNullOrEmpty(model.Paths))
+                        {
+                            DataCompare_Model.Source_Path = model.Paths;
+                            DataCompare_Model.Source_Name = model.Name;
+                        }
+                        SideData.ReadReport(DataCompare_Model, true, Settings.TimeOut);
+                        DataCompare_Model.IsDirty = true;
+                        Logger4Net.Write(LogLevel.Info, "Successfully get data from: " + DataCompare_Model.Source_Path);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger4Net.WriteException(ex);
+                    }
                     Is_BusyModel.SetBusyIndicator(false);
                     EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                 }

@@ -274,6 +274,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             targetcolumns_model.Add(run_model.Model.Target_ColumnMapping_Col);
                             var src_col_names = src_data_Table.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToList();
                             var trg_col_names = trg_data_Table.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToList();
+                            // The rows' columns take the names the sides' column lists give them, the names the main
+                            // tables are made with.
+                            SideData.NameAsMapped(src_data_Table, sourcecolumns_model);
+                            SideData.NameAsMapped(trg_data_Table, targetcolumns_model);
 
                             // The target table is assigned on the dispatcher for UI bindings and
                             // also directly. The direct assignment makes the value visible to the

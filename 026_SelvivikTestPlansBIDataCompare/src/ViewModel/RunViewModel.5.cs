@@ -488,6 +488,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 ColumnCollection_target.Add(run_model.Model.Target_ColumnMapping_Col);
                                 var src_col_names = src_data_Table.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToList();
                                 var trg_col_names = trg_data_Table.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToList();
+                                // The rows' columns take the names the sides' column lists give them, the names the main
+                                // tables are made with.
+                                SideData.NameAsMapped(src_data_Table, ColumnCollection_source);
+                                SideData.NameAsMapped(trg_data_Table, ColumnCollection_target);
                                 // The pivot is dispatched to the application dispatcher and its
                                 // result is not used here. It reads Target_DataTable as set before
                                 // this point, which is only assigned on the DataCompare path.

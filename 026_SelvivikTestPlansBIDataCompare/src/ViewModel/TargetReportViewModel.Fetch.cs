@@ -11,6 +11,7 @@ using Selvivik.Entities;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -570,6 +571,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             else
             {
+                // The automation server gave nothing: Report B is read through its connection's own
+                // client, and the main tables are made from the two sides' data.
+                try
+                {
+                    SideData.ReadReport(DataCompare_Model, false, Settings.TimeOut);
+                    DataCompare_Model.IsDirty = true;
+                    ApplicationDispatcher.Instance.Dispatch(() => CreateMainTables());
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
                 Is_BusyModel.SetBusyIndicator(false);
                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
             }
@@ -736,13 +749,77 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
                 else
                 {
+                    // The automation server gave nothing: the step reads the query's rows from the
+                    // test case's database connection itself (Get_DataFromServer).
                     Is_BusyModel.SetBusyIndicator(false);
                     EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+                    ApplicationDispatcher.Instance.Dispatch(Get_DataFromServer);
                 }
             }
             else
             {
                 Logger4Net.Write(LogLevel.Error, "Failed to connect Target DB. Failed to execute query.");
+            }
+        }
+
+        /// <summary>
+        /// The target query's rows on the test case's database connection, at most row_count of
+        /// them; a failed query gives no table and its message as the set's "Error".
+        /// </summary>
+        private DataSet Get_Target_DATA(int row_count)
+        {
+            try
+            {
+                string query = Dbhelper_new.Parse_Query(DataCompare_Model.DBCONN_ID_TWO.DBType_Connection, DataCompare_Model.Target_Query, row_count);
+                return Dbhelper_new.ExecuteTargetQuery(DataCompare_Model.DBCONN_ID_TWO, query, DataCompare_Model.Target_Name);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                DataSet failed = new DataSet();
+                failed.ExtendedProperties["Error"] = ex.Message;
+                return failed;
+            }
+        }
+
+        /// <summary>
+        /// Makes the test case's main tables on the work schema from the two sides' fetched data
+        /// (Report A's, and Report B's or its query's), which the query builder and the mapping read
+        /// their columns from. The plan and the test case are stored first, so that the tables and
+        /// the queries built over them carry the ids the runs name them by; the column lists the
+        /// tables were made with are kept as the sides' main columns.
+        /// </summary>
+        private async Task CreateMainTables()
+        {
+            try
+            {
+                if (!DataCompare_Model.DefaultFormat.ToUpper().Equals("DATA"))
+                    return;
+                Is_BusyModel.SetBusyIndicator(true, "Creating main tables ...");
+                if (Test_Plan.Id == 0)
+                    await SaveTestPlanData();
+                if (DataCompare_Model.TestCaseId == 0)
+                    await SaveTestCases();
+                if (DataCompare_Model.Source_Data != null && DataCompare_Model.Source_Data.Length > 0 && DataCompare_Model.Source_ColumnMapping_Col.Count > 0)
+                {
+                    await CreateMainTable(DataCompare_Model, DataCompareModelType.SourceReport);
+                    DataCompare_Model.Source_Columns_Main = Selvivik.Common.Helper.XmlHelper.Serialize(DataCompare_Model.Source_ColumnMapping_Col);
+                }
+                if (DataCompare_Model.Target_Data != null && DataCompare_Model.Target_Data.Length > 0 && DataCompare_Model.Target_ColumnMapping_Col.Count > 0)
+                {
+                    await CreateMainTable(DataCompare_Model, DataCompare_Model.TC_Type == DataCompareTypes.Report ? DataCompareModelType.TargetReport : DataCompareModelType.TargetQuery);
+                    DataCompare_Model.Target_Columns_Main = Selvivik.Common.Helper.XmlHelper.Serialize(DataCompare_Model.Target_ColumnMapping_Col);
+                }
+                await SaveTestCases();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
             }
         }
 

@@ -66,7 +66,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 return;
             }
 
-            var res = await System.Threading.Tasks.Task.Run(() => Connect2Target());
+            var res = await System.Threading.Tasks.Task.Run(() => CheckDBConnection());
             Boolean Isconnected = res;
             if (Isconnected.Equals(false))
             {
@@ -252,6 +252,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             Header = "ERROR",
                             Owner = Application.Current.MainWindow
                         });
+                        this.Is_BusyModel.SetBusyIndicator(false);
                         return;
                     }
 
@@ -260,6 +261,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     Test_Plan.Has_UnsavedData = true;
                     this.CurrentStep_Mapping.Parameters.SetParameterValue(Selvivik.Entities.ConstantNames.TestPlan, Test_Plan);
                     this.CurrentStep_Mapping.Parameters.SetParameterValue(Selvivik.Entities.ConstantNames.DataCompareModel, DataCompare_Model);
+                    // The rows read make the test case's main tables, which the query builder and
+                    // the mapping read their columns from.
+                    CreateMainTables();
                 });
             }, 256 * 1024);
             th.IsBackground = true;
