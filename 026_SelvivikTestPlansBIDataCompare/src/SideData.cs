@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading.Tasks;
 using Selvivik.Common;
 using Selvivik.CommonControls.Model;
 using Selvivik.CommonControls.Model.DataCompare;
+using Selvivik.Data;
 using Selvivik.Data.Helper;
 using Selvivik.Entities;
 
@@ -17,11 +20,16 @@ namespace Selvivik.TestPlans.BIDataCompare
     {
         /// <summary>
         /// Exports the side's report from its connection in the test case's format into the side's
-        /// data; for the DATA format the side's columns become those of the rows read.
+        /// data, once the connection's session is open (signing in where needed); for the DATA
+        /// format the side's columns become those of the rows read. False when no session opens.
         /// </summary>
-        public static void ReadReport(DataCompareModel report, bool source, int timeOut)
+        public static async Task<bool> ReadReport(DataCompareModel report, bool source, int timeOut)
         {
             BIModel connection = source ? report.BICONN_ID_ONE : report.BICONN_ID_TWO;
+            if (!await BIOperationsManager.Instance.CheckConnectionSession(connection.BI_Type.softwareType, new List<BIModel> { connection }, timeOut))
+            {
+                return false;
+            }
             string parameters = source ? report.Source_Parameters : report.Target_Parameters;
             string url = DataCompareLib.Instance.GetUrl(connection, source ? report.Source_Path : report.Target_Path, report.DefaultFormat);
             if (!string.IsNullOrEmpty(parameters))
@@ -43,6 +51,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                 else
                     report.Target_ColumnMapping_Col = columns;
             }
+            return true;
         }
 
         /// <summary>

@@ -432,9 +432,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             DataCompare_Model.Source_Path = model.Paths;
                             DataCompare_Model.Source_Name = model.Name;
                         }
-                        SideData.ReadReport(DataCompare_Model, true, Settings.TimeOut);
-                        DataCompare_Model.IsDirty = true;
-                        Logger4Net.Write(LogLevel.Info, "Successfully get data from: " + DataCompare_Model.Source_Path);
+                        if (await SideData.ReadReport(DataCompare_Model, true, Settings.TimeOut))
+                        {
+                            DataCompare_Model.IsDirty = true;
+                            Logger4Net.Write(LogLevel.Info, "Successfully get data from: " + DataCompare_Model.Source_Path);
+                        }
                     }
                     catch (Exception ex)
                     {

@@ -120,6 +120,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     url = url + "&" + parameters;
                 }
+                // The export needs the connection's session, also when the run's start found the
+                // side's data stored and checked no session.
+                await CheckConnectionSession(bIModel.BI_Type.softwareType, new List<BIModel> { bIModel });
                 byte[] data = await Task.Run(() => Cookie_Container.Download11GFileBytes(url, bIModel.Cookie, Settings.TimeOut, bIModel, bIModel.ModelType));
                 int rows = Settings.ReportRowsCount;
                 if (rows <= 0)

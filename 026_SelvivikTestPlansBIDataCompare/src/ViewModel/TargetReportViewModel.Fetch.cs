@@ -575,9 +575,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // client, and the main tables are made from the two sides' data.
                 try
                 {
-                    SideData.ReadReport(DataCompare_Model, false, Settings.TimeOut);
-                    DataCompare_Model.IsDirty = true;
-                    ApplicationDispatcher.Instance.Dispatch(() => CreateMainTables());
+                    if (await SideData.ReadReport(DataCompare_Model, false, Settings.TimeOut))
+                    {
+                        DataCompare_Model.IsDirty = true;
+                        ApplicationDispatcher.Instance.Dispatch(() => CreateMainTables());
+                    }
                 }
                 catch (Exception ex)
                 {
