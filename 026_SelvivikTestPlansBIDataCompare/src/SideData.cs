@@ -21,17 +21,19 @@ namespace Selvivik.TestPlans.BIDataCompare
         /// <summary>
         /// Exports the side's report from its connection in the test case's format into the side's
         /// data, once the connection's session is open (signing in where needed); for the DATA
-        /// format the side's columns become those of the rows read. False when no session opens.
+        /// format the side's columns become those of the rows read. False (nothing read) for a side
+        /// with no report path or whose session does not open.
         /// </summary>
         public static async Task<bool> ReadReport(DataCompareModel report, bool source, int timeOut)
         {
             BIModel connection = source ? report.BICONN_ID_ONE : report.BICONN_ID_TWO;
-            if (!await BIOperationsManager.Instance.CheckConnectionSession(connection.BI_Type.softwareType, new List<BIModel> { connection }, timeOut))
+            string path = source ? report.Source_Path : report.Target_Path;
+            if (string.IsNullOrEmpty(path) || !await BIOperationsManager.Instance.CheckConnectionSession(connection.BI_Type.softwareType, new List<BIModel> { connection }, timeOut))
             {
                 return false;
             }
             string parameters = source ? report.Source_Parameters : report.Target_Parameters;
-            string url = DataCompareLib.Instance.GetUrl(connection, source ? report.Source_Path : report.Target_Path, report.DefaultFormat);
+            string url = DataCompareLib.Instance.GetUrl(connection, path, report.DefaultFormat);
             if (!string.IsNullOrEmpty(parameters))
             {
                 url = url + "&" + parameters;
