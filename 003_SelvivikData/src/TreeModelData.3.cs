@@ -393,9 +393,9 @@ namespace Selvivik.Data
                 // workspace schema.
                 if (dbConnectionsCollection != null && dbConnectionsCollection.Count > 0)
                 {
-                    // When the first item is a Connection node, the real entries are its children,
-                    // so the search runs one level down.
-                    if (dbConnectionsCollection[0].ModelType == BIModelType.Connection)
+                    // When the first item is a Connection node or the tree's root folder, the real
+                    // entries are its children, so the search runs one level down.
+                    if (dbConnectionsCollection[0].ModelType == BIModelType.Connection || dbConnectionsCollection[0].ModelType == BIModelType.DBMainFolder)
                     {
                         children = dbConnectionsCollection[0].Children;
                     }
