@@ -220,7 +220,8 @@ namespace BIServer
 
         /// <summary>
         /// An item's catalog XML: an analysis its criteria (subject area, columns) and SQL; a dashboard page
-        /// a reference to itself as its one analysis; a dashboard its pages; a folder its items.
+        /// a reference to itself as its one analysis; a dashboard its pages; a folder its items. As the
+        /// catalog gives it: an XML declaration line, then the object over lines.
         /// </summary>
         public static string CatalogXml(CatalogItem item)
         {
@@ -241,7 +242,7 @@ namespace BIServer
                         new XElement(saw + "columns", item.Data.Columns.Select((c, i) => new XElement(saw + "column", new XAttribute("columnID", "c" + i),
                             new XElement(saw + "columnFormula", new XElement(saw + "expr", "\"" + item.Name + "\".\"" + c + "\"")))))),
                     new XElement(saw + "sql", ObieeSql.ReportSql(item)));
-            return root.ToString(SaveOptions.DisableFormatting);
+            return "<?xml version=\"1.0\"?>\n" + root.ToString();
         }
 
         #endregion

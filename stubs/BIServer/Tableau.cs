@@ -199,15 +199,22 @@ namespace BIServer
                 new XElement(Ts + "project", new XAttribute("id", view.Parent.Parent.Guid)), new XElement(Ts + "usage", new XAttribute("totalViewCount", count)));
         }
 
-        /// <summary>The workbook's file (.twb): a worksheet for each view, a data source with each view's columns.</summary>
+        /// <summary>
+        /// The workbook's file (.twb): a worksheet for each view, a data source with each view's columns;
+        /// a view's prompts are its worksheet's filters, each keeping the prompt's values.
+        /// </summary>
         private static string WorkbookFile(CatalogItem workbook)
         {
             var views = workbook.Children.Where(v => v.IsReport).ToList();
+            Func<CatalogItem, Prompt, XElement> filter = (v, p) => new XElement("filter", new XAttribute("class", "categorical"),
+                new XAttribute("column", "[" + v.Name + "].[" + p.Column + "]"), new XElement("groupfilter", new XAttribute("function", "union"),
+                    p.Values.Select(m => new XElement("groupfilter", new XAttribute("function", "member"), new XAttribute("member", m)))));
             return "<?xml version='1.0' encoding='utf-8' ?>" + Environment.NewLine + new XElement("workbook", new XAttribute("source-build", "stand-in"),
                 new XElement("datasources", views.Select(v => new XElement("datasource", new XAttribute("name", v.Name),
                     v.Data.Columns.Select(c => new XElement("column", new XAttribute("name", "[" + c + "]")))))),
                 new XElement("worksheets", views.Select(v => new XElement("worksheet", new XAttribute("name", v.Name),
-                    new XElement("table", new XElement("view", new XElement("datasource", new XAttribute("name", v.Name)))))))).ToString();
+                    new XElement("table", new XElement("view", new XElement("datasource", new XAttribute("name", v.Name)),
+                        v.Prompts.Where(p => p.Column.Length > 0).Select(p => filter(v, p)))))))).ToString();
         }
 
         /// <summary>Every group of the users file may read; a group of administrators may also write and export data.</summary>
