@@ -57,7 +57,8 @@ namespace Selvivik.Tests
                 Assert.Equal(tcRun, Convert.ToInt32(r.Write(Data + "DBHelper.6.cs", "UPDATE_CATALOG_TC_RUN", save.Concat(new object[] { "V_TC_RUN_ID", tcRun }).ToArray()).GetParameterValue("V_TC_RUN_ID")));
                 Assert.Equal(tcRun, r.Single("GET_CATALOG_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp)["TC_RUN_ID"]);
 
-                DataTable filters = Query(db, "select testcase_run_id, worksheet_name, filter_column, groupfilters::text from tblu_worksheet_filters where tc_id = " + Tc + " order by testcase_run_id");
+                // The run compares a view's columns as trimmed text (other than the XML ones it names).
+                DataTable filters = Query(db, "select testcase_run_id, worksheet_name, filter_column, TRIM(groupfilters) as groupfilters from tblu_worksheet_filters where tc_id = " + Tc + " order by testcase_run_id");
                 Assert.Equal(new object[] { 0, tcRun }, filters.Rows.Cast<DataRow>().Select(f => f["testcase_run_id"]));
                 Assert.Equal(new object[] { "Revenue", "[Sales].[none:Region:nk]" }, new[] { "worksheet_name", "filter_column" }.Select(c => filters.Rows[1][c]));
                 Assert.Contains("East", filters.Rows[0]["groupfilters"].ToString());

@@ -1755,10 +1755,11 @@ SELECT x.tc_id, x.testcase_run_id, (xpath('/*/@name', d))[1]::text AS dashboard_
   (SELECT xmlagg(c) FROM unnest(xpath('/*/datasource-dependencies/column', d)) c) AS column_name
 FROM t_tblu_catalog_xml x,
   unnest(xpath('/workbook/dashboards/dashboard', CASE WHEN xml_is_well_formed_document(x.catalog_xml) THEN x.catalog_xml::xml END)) d;
--- DDL for View TBLU_WORKSHEET_FILTERS
+-- DDL for View TBLU_WORKSHEET_FILTERS (its group filters are text: the run compares the column as text)
+DROP VIEW IF EXISTS tblu_worksheet_filters;
 CREATE OR REPLACE VIEW tblu_worksheet_filters AS
 SELECT x.tc_id, x.testcase_run_id, (xpath('/*/@name', w))[1]::text AS worksheet_name, (xpath('/*/@column', f))[1]::text AS filter_column,
-  (xpath('/*/@class', f))[1]::text AS filter_class, (SELECT xmlagg(g) FROM unnest(xpath('/*/groupfilter', f)) g) AS groupfilters
+  (xpath('/*/@class', f))[1]::text AS filter_class, (SELECT xmlagg(g) FROM unnest(xpath('/*/groupfilter', f)) g)::text AS groupfilters
 FROM t_tblu_catalog_xml x,
   unnest(xpath('/workbook/worksheets/worksheet', CASE WHEN xml_is_well_formed_document(x.catalog_xml) THEN x.catalog_xml::xml END)) w,
   unnest(xpath('/*/table/view/filter', w)) f;
