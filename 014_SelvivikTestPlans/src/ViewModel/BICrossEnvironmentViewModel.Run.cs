@@ -69,6 +69,12 @@ namespace Selvivik.TestPlans.ViewModel
                 });
                 return;
             }
+            // A plan saved on the run screen has its views and rules read when a later step is
+            // chosen; run before that, it reads them here.
+            if (Catalog_Views.Count == 0)
+            {
+                await Task.Run(() => LoadRulesScreen(false));
+            }
             IsRunEnable = false;
             IsStopEnable = true;
             Task_Canceller = new CancellationTokenSource();
