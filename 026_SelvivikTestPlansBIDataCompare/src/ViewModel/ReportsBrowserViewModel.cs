@@ -121,7 +121,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         /// <summary>
-        /// The page shown becomes a report: its portal path, page and dashboard parameters.
+        /// The page shown becomes a report: its path, page and dashboard parameters.
         /// </summary>
         private void Capture()
         {
@@ -136,15 +136,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
         }
 
+        /// <summary>
+        /// The report shown: an analysis by its path, a dashboard page by its catalog path (the
+        /// dashboard's portal path and the page, KeyValCollection.Path).
+        /// </summary>
         public void AddToReportsCollection(KeyValCollection kvCollection)
         {
-            string portalPath = kvCollection.Where(k => k.Key.ToString().Trim().ToLower() == "portalpath").Select(s => s.Value).FirstOrDefault() ?? Url;
+            string portalPath = kvCollection.Where(k => k.Key.ToString().Trim().ToLower() == "portalpath").Select(s => s.Value).FirstOrDefault();
             string page = kvCollection.Where(k => k.Key.ToString().Trim().ToLower() == "page").Select(s => s.Value).FirstOrDefault();
+            string path = portalPath != null ? kvCollection.Path : kvCollection.Where(k => k.Key.ToString().Trim().ToLower() == "path").Select(s => s.Value).FirstOrDefault() ?? Url;
             DataCompareModel item = new DataCompareModel
             {
                 BICONN_ID_ONE = BIModel,
-                Source_Path = portalPath,
-                Source_Name = string.IsNullOrEmpty(page) ? portalPath : page,
+                Source_Path = path,
+                Source_Name = string.IsNullOrEmpty(page) ? path : page,
                 Source_Page_Name = page,
                 Source_Parameters = kvCollection.DashboardParameters,
                 TestplanId = Test_Plan_Id,

@@ -21,7 +21,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             if (model == null || DataCompare_Model == null)
                 return;
             ReportsBrowser browser = new ReportsBrowser();
-            browser.BindViewModel(model, DataCompare_Model, Test_Plan != null ? Test_Plan.Id : 0);
+            // No report given: the browser opens the connection's portal, where a report is captured.
+            browser.BindViewModel(model, null, Test_Plan != null ? Test_Plan.Id : 0);
             bool? result = browser.ShowDialog();
             if (result != true || browser.ViewModel == null || browser.ViewModel.Collection.Count == 0)
                 return;
