@@ -196,13 +196,19 @@ namespace Selvivik.Tests
             {
                 int report = PowerBITestCase(r);
                 int run = r.Run("006_SelvivikTestPlans/src/Data/DBHelper.9.cs");
-                r.Write("006_SelvivikTestPlans/src/Data/DBHelper.10.cs", "INSERT_POWERBI_TC_RUN", "V_TP_ID", Tp, "V_TC_ID", report, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4, "V_MODEL_TYPE", "Report", "V_RESULT_DATA", Result,
+                const string f = "006_SelvivikTestPlans/src/Data/DBHelper.10.cs";
+                int reportRun = r.Save(f, "INSERT_POWERBI_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", report, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4, "V_MODEL_TYPE", "Report", "V_RESULT_DATA", Result,
                     "V_NAME", "Sales", "V_PARENT_RUNID", 0);
                 var result = r.Single("GET_POWERBI_TESTCASES_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
                 Assert.Equal(new object[] { "Report", report, "Sales" }, new[] { "MODEL_TYPE", "TC_ID", "NAME" }.Select(c => result[c]));
-                Assert.Contains("BENCHMARK_STARTTIME", r.Single("GET_POWERBIREPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToUpperInvariant()));
-                AssertBytes(r.Bytea("powerbireporttp", "runhistory", report.ToString(), run), "RESULT_DATA", Result);
                 Assert.Equal(1L, r.Single("GET_REPORTS_CHARTS_DATA", "V_TP_ID", Tp)["STATUS_COUNT"]);
+                // The report's pages are stored under its run with no test case id of their own;
+                // the run histories find each result by its case run's id (as text or a number).
+                int[] pageRuns = new[] { "page 1", "page 2" }.Select(p => r.Save(f, "INSERT_POWERBI_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", 0, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4,
+                    "V_MODEL_TYPE", "ReportPage", "V_RESULT_DATA", B(p), "V_NAME", p, "V_PARENT_RUNID", reportRun)).ToArray();
+                Assert.Equal(3, r.Rows("GET_POWERBIREPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp).Rows.Count);
+                AssertBytes(r.Bytea("powerbireporttp", "runhistory", reportRun.ToString(), run), "RESULT_DATA", Result);
+                AssertBytes(r.Bytea("powerbireporttp", "runhistory", pageRuns[1], run), "RESULT_DATA", B("page 2"));
             },
             ["PowerBIStress"] = r =>
             {

@@ -182,16 +182,18 @@ namespace Selvivik.Tests
                     Assert.Equal("Sales", row["PAGE_PATH"]);
                 }
                 // A Power BI report case run's result and benchmark bytes as the run saves them,
-                // read back through GET_BYTEA_DATA as the run history asks for them: its test case
-                // id as text (the other histories give a number).
+                // read back through GET_BYTEA_DATA as the run histories ask for them: by the case
+                // run's id as text (the menu's history) and as a number (the plan's).
+                int powerBIRunId;
                 using (var cmd = Procedure(db.ConnectionString, "INSERT_POWERBI_TC_RUN"))
                 {
                     Unset(cmd);
                     Set(cmd, "V_TP_ID", 7, "V_TC_ID", 5, "V_TP_RUN_ID", 9, "V_RESULT_DATA", new byte[] { 0, 1, 2 }, "V_BENCHMARK_DATA", new byte[] { 3 },
                         "V_ONLY_IN_SRC_QUERY", System.Text.Encoding.UTF8.GetBytes("select 1"));
                     cmd.ExecuteNonQuery();
+                    powerBIRunId = Convert.ToInt32(cmd.Parameters["V_TC_RUN_ID"].Value);
                 }
-                foreach (var caseId in new object[] { "5", 5 })
+                foreach (var caseId in new object[] { powerBIRunId.ToString(), powerBIRunId })
                     using (var cmd = Procedure(db.ConnectionString, "GET_BYTEA_DATA"))
                     {
                         Set(cmd, "V_TESTPLAN_TYPE", "powerbireporttp", "V_TYPE", "runhistory", "V_TP_ID", 7, "V_TC_ID", caseId, "V_TP_RUN_ID", 9);

@@ -310,7 +310,7 @@ namespace Selvivik.TestPlans.Data
                         command.SetParameter("V_TESTPLAN_TYPE", Selvivik.Common.eTestPlan.powerbireporttp.ToString());
                         command.SetParameter("V_TYPE", "runhistory");
                         command.SetParameter("V_TP_ID", runHistory.TP_Id);
-                        command.SetParameter("V_TC_ID", runModel.TestCaseId);
+                        command.SetParameter("V_TC_ID", runModel.TcRunId);
                         command.SetParameter("V_TP_RUN_ID", runHistory.Id);
 
                         DataSet ds = DB.CreateCachedDataSet(command, "Result");

@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.RunHistory
                         dbCommand.SetParameter("V_TESTPLAN_TYPE", "powerbireporttp");
                         dbCommand.SetParameter("V_TYPE", "runhistory");
                         dbCommand.SetParameter("V_TP_ID", runHistory.TP_Id);
-                        dbCommand.SetParameter("V_TC_ID", runModel.Test_CaseId);
+                        dbCommand.SetParameter("V_TC_ID", runModel.Tc_RunId);
                         dbCommand.SetParameter("V_TP_RUN_ID", runHistory.Id);
                         // Only the first row of the first table is used. A case with no row keeps
                         // its previous blobs and flags but is still marked Pass at the end.

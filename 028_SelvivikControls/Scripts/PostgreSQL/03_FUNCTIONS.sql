@@ -578,7 +578,7 @@ END;
 $$;
 -- DDL for Function GET_BYTEA_DATA
 DROP FUNCTION IF EXISTS get_bytea_data(text, text, integer, integer, integer);
--- v_tc_id is json so that the test case id is taken both as a number and as text (the Power BI
+-- v_tc_id is json so that the id is taken both as a number and as text (the Power BI
 -- report run history sends it as text): Npgsql writes neither of them to the other's type.
 CREATE OR REPLACE FUNCTION get_bytea_data(v_testplan_type text, v_type text, v_tp_id integer, v_tc_id json, v_tp_run_id integer)
 RETURNS refcursor
@@ -609,7 +609,9 @@ BEGIN
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'catalog' THEN
     OPEN cur FOR SELECT t.*, t.pre_data AS pre_result_data, t.parameters AS parameter, t.post_data AS post_result_data FROM t_catalog_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'powerbireporttp' THEN
-    OPEN cur FOR SELECT t.* FROM t_powerbi_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
+    -- The Power BI run histories give the case run's own id: a report's pages and visuals are
+    -- stored with no test case id of their own.
+    OPEN cur FOR SELECT t.* FROM t_powerbi_tc_run t WHERE t.tp_id = v_tp_id AND t.tc_run_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type IN ('performance', 'dashboard') THEN
     OPEN cur FOR SELECT t.resultdata, t.prompt_rs_data, t.metrics_data, t.meta_data, t.benchmark_data, t.prompt_bm_data, t.disposition, c.parameters AS page_parameter, c.description FROM t_testcase_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE t.tp_id = v_tp_id AND t.tc_id = tc AND t.tp_run_id = v_tp_run_id;
   ELSIF v_type = 'runhistory' AND v_testplan_type = 'datacompare' THEN
