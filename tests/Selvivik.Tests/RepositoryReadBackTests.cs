@@ -258,13 +258,17 @@ namespace Selvivik.Tests
             string group = Guid.NewGuid().ToString();
             int root = r.Save(f, "INSERT_POWERBI_TESTCASE", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_CONN_USER", "bi", "V_MODELTYPE", "WorkSpace", "V_NAME", "All Reports", "V_PARENT_ID", "", "V_GROUP_ID", null);
             int workspace = r.Save(f, 1, "INSERT_POWERBI_TESTCASE", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_CONN_USER", "bi", "V_MODELTYPE", "WorkSpace", "V_NAME", "Finance", "V_PARENT_ID", root.ToString(), "V_GROUP_ID", group);
-            int report = r.Save(f, 2, "INSERT_POWERBI_TESTCASE", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_CONN_USER", "bi", "V_MODELTYPE", "Report", "V_NAME", "Sales", "V_PARENT_ID", workspace.ToString(),
-                "V_GROUP_ID", group, "V_TCJSON", "{\"Name\":\"Sales\"}");
+            int report = r.Save(f, 2, "INSERT_POWERBI_TESTCASE", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_CONN_USER", "bi", "V_MODELTYPE", "Report", "V_NAME", "Revenue", "V_PARENT_ID", workspace.ToString(),
+                "V_GROUP_ID", group, "V_TCJSON", "{\"Name\":\"Revenue\"}");
             r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", B("old"), "V_PARENT_ID", workspace.ToString());
             r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", Bm, "V_PARENT_ID", workspace.ToString());
             // A report's row as a later save of Add Reports inserts it: its workspace's GUID, page id text, parent's id, load time.
             r.Save("006_SelvivikTestPlans/src/Data/DBHelper.6.cs", "INSERT_POWERBI_TEST_CASES", "V_TC_ID", "V_TP_ID", Tp, "V_GROUP_ID", group, "V_PAGE_ID", "ReportSection1", "V_PARENT_ID", workspace,
                 "V_LOAD_TIME", 1.5, "V_USERROLES_DATA", B("{}"), "V_MODEL_TYPE", "Report", "V_TC_ID", 0);
+            // A report renamed in Add Reports is saved again with the tree (a workspace with no JSON):
+            // the reload takes the names from their column.
+            r.Write(f, "UPDATE_POWERBI_TESTCASE", "V_TC_ID", workspace, "V_TP_ID", Tp, "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_TCJSON", "");
+            r.Write(f, 1, "UPDATE_POWERBI_TESTCASE", "V_TC_ID", report, "V_TP_ID", Tp, "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_TCJSON", "{\"Name\":\"Sales\"}");
             var rows = r.Rows("GET_POWERBI_TESTCASES", "V_TP_ID", Tp).Rows.Cast<DataRow>().ToList();
             Assert.Equal(new[] { "All Reports", "Finance", "Sales" }, rows.Select(w => w["NAME"]));
             Assert.Equal(new object[] { report, "Report", workspace.ToString(), group, 1, "bi", "{\"Name\":\"Sales\"}" },

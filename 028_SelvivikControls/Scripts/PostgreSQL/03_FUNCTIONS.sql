@@ -2605,7 +2605,9 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  UPDATE t_powerbi_testcase SET tp_id = v_tp_id, conn_id = v_conn_id, conn_user = v_user_name, tcjson = v_tcjson WHERE tc_id = v_tc_id;
+  -- A report's name and description, which the plan's reload reads from their columns, are kept
+  -- as its saved JSON carries them (a workspace's update sends no JSON and keeps its own).
+  UPDATE t_powerbi_testcase SET tp_id = v_tp_id, conn_id = v_conn_id, conn_user = v_user_name, tcjson = v_tcjson, name = COALESCE(NULLIF(v_tcjson, '')::json ->> 'Name', name), description = COALESCE(NULLIF(v_tcjson, '')::json ->> 'Description', description) WHERE tc_id = v_tc_id;
 END;
 $$;
 -- DDL for Function UPDATE_POWERBI_TESTCASE_RUN

@@ -309,7 +309,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             if (report == null)
                 return;
             report.Name = name;
-            DBHelper.UpdateReports(TestPlan, BIModel, report);
+            report.IsSaved = false;
+            SaveReportsCollection();
         }
         #endregion
 
