@@ -246,8 +246,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         /// <summary>
         /// Does nothing on the server or without a plan. Copies the plan settings into the step
-        /// parameters, stores the plan (inserted when new, updated otherwise) and marks the step
-        /// saved; the busy messages only report progress.
+        /// parameters, raises the save event (the main screen stores the plan, inserted when new,
+        /// updated otherwise, and keeps it in the test-plan tree) and marks the step saved; the
+        /// busy messages only report progress.
         /// </summary>
         protected async Task SaveTestPlanData()
         {
@@ -259,8 +260,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.Settings, TestPlan.Settings);
                 Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                 BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
-                TestPlan plan = TestPlan;
-                await Task.Run(() => { if (plan.Id == 0) TestPlanManager.SaveToDataBase(plan); else TestPlanManager.UpdateToDatabase(plan); });
+                EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
                 CurrentStep.IsSaved = true;
                 BusyModel.ChangeMessage("Saved test plan data..");
             }

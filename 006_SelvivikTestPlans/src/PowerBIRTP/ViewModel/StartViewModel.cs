@@ -96,8 +96,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
 
         /// <summary>
-        /// Stores the plan (inserted when new, updated otherwise); a plan without a name is not
-        /// saved, and a failed store is logged and leaves the step unsaved.
+        /// Stores the plan through the save event (the main screen inserts it when new, updates it
+        /// otherwise, and keeps it in the test-plan tree); a plan without a name is not saved, and
+        /// a failed store is logged and leaves the step unsaved.
         /// </summary>
         public async Task<bool> SaveTestplan()
         {
@@ -107,7 +108,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             plan.Settings = Settings.ToString();
             try
             {
-                await Task.Run(() => { if (plan.Id == 0) TestPlanManager.SaveToDataBase(plan); else TestPlanManager.UpdateToDatabase(plan); });
+                await Task.Run(() => EventsHandler.RaiseOnSave(plan, new CommonEventArgs()));
             }
             catch (System.Exception ex)
             {
