@@ -6,6 +6,7 @@
 //                               cookie ORA_BIPS_NQID) and the dashboards page, whose signed-in form holds "Sign Out";
 //   <url>?Go&Path=<analysis>&Action=Extract&format=csv|pdf|excel2003|excel2007   an analysis' rows
 //                               (without Action=Extract, and at ?Answers&Path=…, its HTML page);
+//   <url>?Answers              the Answers start page: a link to every analysis and dashboard page;
 //   <url>?Dashboard&PortalPath=<dashboard>&Page=<page>&Action=Extract&format=…   a dashboard page's rows.
 // The catalog read as OBIEE's: /shared is the catalog folder; a report (CSV) is an analysis; a folder named
 // "_portal" holds dashboards, each a folder whose reports are its pages (a page shows its CSV's rows);
@@ -137,6 +138,11 @@ namespace BIServer
                 exchange.Text(200, "text/html", SignInPage(exchange, null));
                 return;
             }
+            if (string.Equals(verb, "Answers", StringComparison.OrdinalIgnoreCase) && exchange.Query["Path"] == null)
+            {
+                exchange.Text(200, "text/html", Page(session, "Answers", CatalogList(exchange)));
+                return;
+            }
             if (string.Equals(verb, "Go", StringComparison.OrdinalIgnoreCase) || string.Equals(verb, "Answers", StringComparison.OrdinalIgnoreCase))
             {
                 var report = Resolve(server.Content, exchange.Query["Path"]);
@@ -210,13 +216,21 @@ namespace BIServer
             return html.Append("</ul>").ToString();
         }
 
+        /// <summary>The Answers start page: every analysis and dashboard page of the catalog, each a link to itself.</summary>
+        private string CatalogList(Exchange exchange) =>
+            "<ul>" + string.Concat(server.Content.Catalog.Descendants().Where(c => c.IsReport).Select(r => "<li><a href=\"" + WebUtility.HtmlEncode(ReportUrl(exchange, r))
+                + "\">" + WebUtility.HtmlEncode(IsPage(r) ? PathOf(r.Parent) + " / " + r.Name : PathOf(r)) + "</a></li>")) + "</ul>";
+
+        private static string ReportUrl(Exchange exchange, CatalogItem report) =>
+            IsPage(report) ? PageUrl(exchange, report) : Base(exchange) + "?Go&Path=" + Uri.EscapeDataString(PathOf(report));
+
         private static string PageUrl(Exchange exchange, CatalogItem page) =>
             Base(exchange) + "?Dashboard&PortalPath=" + Uri.EscapeDataString(PathOf(page.Parent)) + "&Page=" + Uri.EscapeDataString(page.Name);
 
         /// <summary>The page's presentation address, as the page browser's capture asks it (GetPURL).</summary>
         private static string PurlScript(Exchange exchange, CatalogItem report)
         {
-            string url = IsPage(report) ? PageUrl(exchange, report) : Base(exchange) + "?Go&Path=" + Uri.EscapeDataString(PathOf(report));
+            string url = ReportUrl(exchange, report);
             return "<script>function GetPURL(){return \"" + url.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\";}</script>";
         }
 

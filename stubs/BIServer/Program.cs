@@ -1,5 +1,5 @@
 // Stand-in BI server (not a real BI server): starts the HTTP listener on a loopback port and answers
-// the program's BI clients from the content folder given at the start, until Enter or Ctrl+C.
+// the program's BI clients from the content folder given at the start, until Enter (at a terminal) or Ctrl+C.
 //   BIServer.exe --port 9704 --content <folder>
 using System;
 using System.Threading;
@@ -23,7 +23,9 @@ namespace BIServer
                 Console.WriteLine("Stand-in BI server on " + server.BaseUrl + " from " + content);
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                new Thread(() => { if (Console.In.ReadLine() != null) stop.Set(); }) { IsBackground = true }.Start();
+                // Enter at a terminal stops it, read a character at a time; a redirected input is not read.
+                if (!Console.IsInputRedirected)
+                    new Thread(() => { int c; while ((c = Console.In.Read()) >= 0) if (c == '\n' || c == '\r') { stop.Set(); return; } }) { IsBackground = true }.Start();
                 stop.WaitOne();
             }
             return 0;
