@@ -1,16 +1,10 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Selvivik.Common;
 using Selvivik.Common.Logging;
 using Selvivik.CommonControls.Model.Upgrade;
-using Selvivik.Data.Helper;
 using Selvivik.Lib;
 using Selvivik.TestPlans.Data;
-using Selvivik.TestPlans.Views;
-using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.ViewModel
 {
@@ -34,55 +28,16 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        /// <summary>Shows the first connection's (pre-upgrade) result of the report run given.</summary>
+        /// <summary>Shows the first connection's (pre-upgrade) result of the report run given, as the run history screen does.</summary>
         public Selvivik.Common.Command.DelegateCommand<object> ViewResultsFileCommandPre
         {
-            get { return _viewResultsFileCommandPre ?? (_viewResultsFileCommandPre = new Selvivik.Common.Command.DelegateCommand<object>(p => ViewResults(p as UpgradeRunModel, true))); }
+            get { return _viewResultsFileCommandPre ?? (_viewResultsFileCommandPre = new Selvivik.CommonControls.ViewModel.RunHistoryViewModel().ViewResultsFileCommandPre); }
         }
 
-        /// <summary>Shows the second connection's (post-upgrade) result of the report run given.</summary>
+        /// <summary>Shows the second connection's (post-upgrade) result of the report run given, as the run history screen does.</summary>
         public Selvivik.Common.Command.DelegateCommand<object> ViewResultsFileCommandPro
         {
-            get { return _viewResultsFileCommandPro ?? (_viewResultsFileCommandPro = new Selvivik.Common.Command.DelegateCommand<object>(p => ViewResults(p as UpgradeRunModel, false))); }
-        }
-
-        /// <summary>
-        /// Shows one side's result of a past report run: the rows of a DATA result in the results
-        /// window, the file of another format (written when the run was read) in its program; an
-        /// alert when that side has none.
-        /// </summary>
-        private void ViewResults(UpgradeRunModel run, bool pre)
-        {
-            if (run == null)
-                return;
-            try
-            {
-                RunModel result = pre ? run.PreRunModel : run.PostRunModel;
-                if (result != null && result.Data != null && result.Data.Length > 0)
-                {
-                    if (string.Equals(run.Model.SelectedFormat, "DATA", StringComparison.OrdinalIgnoreCase))
-                    {
-                        int rows;
-                        int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out rows);
-                        ViewResultsPopUp popup = new ViewResultsPopUp { Title = pre ? "Pre-Upgrade Data" : "Post-Upgrade Data" };
-                        popup.dgDifferences.ItemsSource = ByteDataHelper.ReadToDataTable(result.Data, rows, true, false, ".csv").DefaultView;
-                        popup.ShowDialog();
-                        return;
-                    }
-                    if (string.IsNullOrEmpty(result.FileName))
-                        run.SetFileNames();
-                    if (File.Exists(result.FileName))
-                    {
-                        Process.Start(result.FileName);
-                        return;
-                    }
-                }
-                RadWindow.Alert(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV265"));
-            }
-            catch (Exception ex)
-            {
-                Logger4Net.WriteException(ex);
-            }
+            get { return _viewResultsFileCommandPro ?? (_viewResultsFileCommandPro = new Selvivik.CommonControls.ViewModel.RunHistoryViewModel().ViewResultsFileCommandPro); }
         }
 
         /// <summary>
