@@ -88,21 +88,6 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
         /// <summary>
-        /// Create or View Benchmark Command
-        /// </summary>
-        Telerik.Windows.Controls.DelegateCommand _createOrViewBenchmarkCommand = null;
-        public Telerik.Windows.Controls.DelegateCommand CreateOrViewBenchmarkCommand
-        {
-            get
-            {
-                if (_createOrViewBenchmarkCommand == null)
-                {
-                    _createOrViewBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(CreateOrViewBenchmark);
-                }
-                return _createOrViewBenchmarkCommand;
-            }
-        }
-        /// <summary>
         /// update Benchmark Data Command
         /// </summary>
         Telerik.Windows.Controls.DelegateCommand _updateBenchmarkCommand = null;

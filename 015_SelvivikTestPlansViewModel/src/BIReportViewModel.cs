@@ -396,26 +396,34 @@ namespace Selvivik.TestPlans.ViewModel
 
         #region CreateOrViewBenchmarkCommand
 
-        private DelegateCommand _createOrViewBenchmarkCommand;
+        /// <summary>
+        /// Create or View Benchmark Command
+        /// </summary>
+        Telerik.Windows.Controls.DelegateCommand _createOrViewBenchmarkCommand = null;
+        public Telerik.Windows.Controls.DelegateCommand CreateOrViewBenchmarkCommand
+        {
+            get
+            {
+                if (_createOrViewBenchmarkCommand == null)
+                {
+                    _createOrViewBenchmarkCommand = new Telerik.Windows.Controls.DelegateCommand(CreateOrViewBenchmark);
+                }
+                return _createOrViewBenchmarkCommand;
+            }
+        }
 
         /// <summary>
         /// Benchmarks the report given and saves it; one typed in the grid runs as the plan's
         /// user, as its run does.
         /// </summary>
-        public DelegateCommand CreateOrViewBenchmarkCommand
+        private void CreateOrViewBenchmark(object m)
         {
-            get
-            {
-                return _createOrViewBenchmarkCommand ?? (_createOrViewBenchmarkCommand = new DelegateCommand(m =>
-                {
-                    ReportModel report = m as ReportModel;
-                    if (report == null)
-                        return;
-                    report.BIModel = report.BIModel ?? BIModel;
-                    report.TestPlan = report.TestPlan ?? TestPlan;
-                    LoadModel(report);
-                }));
-            }
+            ReportModel report = m as ReportModel;
+            if (report == null)
+                return;
+            report.BIModel = report.BIModel ?? BIModel;
+            report.TestPlan = report.TestPlan ?? TestPlan;
+            LoadModel(report);
         }
 
         #endregion
