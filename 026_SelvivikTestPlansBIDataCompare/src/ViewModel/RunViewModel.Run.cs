@@ -109,6 +109,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             DataCompareModel_Collection = DBHelper.LoadPages(Test_Plan, BIModel_One);
         }
 
+        /// <summary>The program's tree data, whose browsers the run's browser list shows.</summary>
+        public TreeModelData TreeData => TreeModelData.Instance;
+
         private void ReInitialize_BrowserCollection()
         {
             TreeModelData.Instance.ReInitialize_BrowserCollection();
