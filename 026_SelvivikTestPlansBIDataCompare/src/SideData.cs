@@ -32,13 +32,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             {
                 return false;
             }
-            string parameters = source ? report.Source_Parameters : report.Target_Parameters;
-            string url = DataCompareLib.Instance.GetUrl(connection, path, report.DefaultFormat);
-            if (!string.IsNullOrEmpty(parameters))
-            {
-                url = url + "&" + parameters;
-            }
-            byte[] data = Cookie_Container.Download11GFileBytes(url, connection.Cookie, timeOut, connection, connection.ModelType);
+            byte[] data = Export(report, source, timeOut);
             if (source)
                 report.Source_Data = data;
             else
@@ -54,6 +48,22 @@ namespace Selvivik.TestPlans.BIDataCompare
                     report.Target_ColumnMapping_Col = columns;
             }
             return true;
+        }
+
+        /// <summary>
+        /// The side's report exported from its connection in the test case's format, its parameters
+        /// added to the address; the connection's session is the caller's to open.
+        /// </summary>
+        public static byte[] Export(DataCompareModel report, bool source, int timeOut)
+        {
+            BIModel connection = source ? report.BICONN_ID_ONE : report.BICONN_ID_TWO;
+            string parameters = source ? report.Source_Parameters : report.Target_Parameters;
+            string url = DataCompareLib.Instance.GetUrl(connection, source ? report.Source_Path : report.Target_Path, report.DefaultFormat);
+            if (!string.IsNullOrEmpty(parameters))
+            {
+                url = url + "&" + parameters;
+            }
+            return Cookie_Container.Download11GFileBytes(url, connection.Cookie, timeOut, connection, connection.ModelType);
         }
 
         /// <summary>

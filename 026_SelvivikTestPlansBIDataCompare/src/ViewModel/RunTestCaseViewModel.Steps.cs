@@ -113,17 +113,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     return result;
                 }
                 BIModel bIModel = isSource ? report.BICONN_ID_ONE : report.BICONN_ID_TWO;
-                string path = isSource ? report.Source_Path : report.Target_Path;
-                string parameters = isSource ? report.Source_Parameters : report.Target_Parameters;
-                string url = DataCompareLib.Instance.GetUrl(bIModel, path, report.DefaultFormat);
-                if (!string.IsNullOrEmpty(parameters))
-                {
-                    url = url + "&" + parameters;
-                }
                 // The export needs the connection's session, also when the run's start found the
                 // side's data stored and checked no session.
                 await CheckConnectionSession(bIModel.BI_Type.softwareType, new List<BIModel> { bIModel });
-                byte[] data = await Task.Run(() => Cookie_Container.Download11GFileBytes(url, bIModel.Cookie, Settings.TimeOut, bIModel, bIModel.ModelType));
+                byte[] data = await Task.Run(() => SideData.Export(report, isSource, Settings.TimeOut));
                 int rows = Settings.ReportRowsCount;
                 if (rows <= 0)
                 {

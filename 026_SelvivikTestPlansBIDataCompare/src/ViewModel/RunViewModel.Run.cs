@@ -174,18 +174,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             List<object> result = new List<object>();
             bool isSource = report_type.ToUpper() == "SOURCE_REPORT";
-            BIModel bIModel = isSource ? report.BICONN_ID_ONE : report.BICONN_ID_TWO;
-            string path = isSource ? report.Source_Path : report.Target_Path;
-            string parameters = isSource ? report.Source_Parameters : report.Target_Parameters;
             bool isData = report.DefaultFormat.ToUpper().Equals("DATA");
             try
             {
-                string url = DataCompareLib.Instance.GetUrl(bIModel, path, report.DefaultFormat);
-                if (!string.IsNullOrEmpty(parameters))
-                {
-                    url = url + "&" + parameters;
-                }
-                byte[] data = await Task.Run(() => Cookie_Container.Download11GFileBytes(url, bIModel.Cookie, Settings.TimeOut, bIModel, bIModel.ModelType));
+                byte[] data = await Task.Run(() => SideData.Export(report, isSource, Settings.TimeOut));
                 int rows = Settings.ReportRowsCount;
                 if (rows <= 0)
                 {
