@@ -168,8 +168,9 @@ namespace Selvivik.Data
                                     actualPath2 = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                                     if (isSite)
                                     {
-                                        // Only a site node gets the users endpoint. For any other
-                                        // type, the request goes to the bare base URL.
+                                        // Only a site node (or one standing for the site) gets the
+                                        // users endpoint. For any other type, the request goes to
+                                        // the bare base URL.
                                         actualPath2 = actualPath2 + "sites/" + model.SiteId + "/users?sort=name:desc&pageSize=" + pageSize + "&pageNumber=" + (j + 1);
                                     }
 
