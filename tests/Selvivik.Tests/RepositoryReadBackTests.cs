@@ -57,9 +57,14 @@ namespace Selvivik.Tests
                 Assert.Equal("1.5", r.Single("GET_T_STRESS_TC_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp)["AVG_TIME_RUN1"]);
                 // A page saved again in the same run (or given a disposition) updates the run row this finds.
                 Assert.Equal(tcRun, r.Rows("GET_STRESS_TESTCASE_RUNID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run).Rows[0][0]);
-                r.Write("023_SelvivikCommonControls/src/Model/Stress/StressModel.WebResponses.cs", "INSERT_T_WEB_RESPONSE_DETAILS", "V_TESTPLANID", Tp, "V_TESTPLANRUNID", run, "V_RUNID", 1, "V_PAGENAME", "Sales", "V_TOTALTIME", 2.5, "V_USERCOUNT", 3, "V_RUNTIME", 4.0);
+                r.Write("023_SelvivikCommonControls/src/Model/Stress/StressModel.WebResponses.cs", "INSERT_T_WEB_RESPONSE_DETAILS", "V_TESTPLANID", Tp, "V_TESTPLANRUNID", run, "V_RUNID", 1, "V_PAGENAME", "Sales", "V_STATUSCODE", "OK", "V_TOTALTIME", 2.5, "V_USERCOUNT", 3, "V_RUNTIME", 4.0);
                 var response = r.Single("GET_STRESS_RUN_DETAILS", "V_TESTPLANID", Tp, "V_TESTPLANRUNID", run);
                 Assert.Equal(new object[] { 1, 4.0, 2.5, 3, "Sales" }, new[] { "RUNID", "RUN_TIME", "RESPONSETIME", "USERCOUNT", "PAGENAME" }.Select(c => response[c]));
+                // Run History's chart: the run's web responses counted by run (1 gives Run1) and status code.
+                r.Write("023_SelvivikCommonControls/src/Model/Stress/StressModel.WebResponses.cs", "INSERT_T_WEB_RESPONSE_DETAILS", "V_TESTPLANID", Tp, "V_TESTPLANRUNID", run, "V_RUNID", 1, "V_STATUSCODE", "OK");
+                var status = r.Single("GET_T_TESTPLAN_STATUS_RUN", "V_TP_ID", Tp);
+                Assert.Equal(new[] { "1", "OK", "2" }, new[] { "TP_RUN_ID", "TP_STATUS_CODE", "TP_STATUS_COUNT" }.Select(c => status[c].ToString()));
+                Assert.Equal(r.Single("GET_T_TESTPLAN_RUN", "V_TP_ID", Tp)["TP_RUNTIME"], status["TP_RUNTIME"]);
             },
             ["BICrossEnvironment"] = r =>
             {

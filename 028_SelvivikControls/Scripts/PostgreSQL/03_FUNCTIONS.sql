@@ -1613,7 +1613,10 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.tp_runtime AS tp_runtime, t.tp_run_id AS tp_run_id, t.tp_status_code AS tp_status_code, t.tp_status_count AS tp_status_count FROM t_testplan_run t WHERE (v_tp_id IS NULL OR t.tp_id = v_tp_id);
+  -- Each plan run's web responses counted by run (1, 2 …) and status code, at the plan run's time.
+  OPEN cur FOR SELECT r.tp_runtime AS tp_runtime, w.runid AS tp_run_id, w.statuscode AS tp_status_code, count(*) AS tp_status_count
+    FROM t_web_response_detail w JOIN t_testplan_run r ON r.tp_run_id = w.testplanrunid WHERE (v_tp_id IS NULL OR w.testplanid = v_tp_id)
+    GROUP BY w.testplanrunid, r.tp_runtime, w.runid, w.statuscode;
   RETURN cur;
 END;
 $$;
