@@ -871,8 +871,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                             item.RunType = int.Parse(row["TP_TYPE"].ToString());
                             item.Total = int.Parse(row["TOTAL_TC"].ToString());
                             item.Success = int.Parse(row["SUCCESS_TC"].ToString());
-                            // The stored failed count is shown as Warning in the history.
-                            item.Warning = int.Parse(row["FAILED_TC"].ToString());
+                            item.Failed = int.Parse(row["FAILED_TC"].ToString());
                             item.TimedOut = int.Parse(row["TIMEOUT_TC"].ToString());
                             item.Error = int.Parse(row["ERROR_TC"].ToString());
                             item.Status = (EStatus)int.Parse(row["STATUS"].ToString());

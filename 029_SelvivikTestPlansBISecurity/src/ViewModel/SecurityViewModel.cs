@@ -256,7 +256,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         private BIModel _selected_bIConnection = new BIModel();
 
         /// <summary>
-        /// Selecting a connection also sets it on the plan, stores it in the step parameters and
+        /// Selecting a connection also sets it on the plan and its run settings, stores it in the step parameters and
         /// refreshes UserCollection, which is built from its Mapping.
         /// </summary>
         public BIModel Selected_bIConnection
@@ -267,6 +267,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 _selected_bIConnection = value;
                 OnPropertyChanged(() => Selected_bIConnection);
                 TestPlan.BIModel = value;
+                Settings.BIModel = value;
 
                 if (value != null)
                     Logger4Net.Write(LogLevel.Debug, string.Concat(value.Name, " selected."));
