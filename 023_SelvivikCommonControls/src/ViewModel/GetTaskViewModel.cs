@@ -154,6 +154,7 @@ namespace Selvivik.CommonControls.ViewModel {
                     }
                 }
                 TaskProperties = value.Properties;
+                OnPropertyChanged(() => GetTask);
             }
         }
 
