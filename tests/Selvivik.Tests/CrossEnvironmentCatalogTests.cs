@@ -73,8 +73,9 @@ namespace Selvivik.Tests
         }
 
         /// <summary>
-        /// A rule written on a view's column is read back with the view's rules (an edit that gives
-        /// no column keeps it), and the run of the rule is read back with its plan run.
+        /// A rule written on a view's column is read back with the view's rules, with its column and
+        /// its query as the write stored it (quotes doubled, which the rules screen undoes, so an
+        /// edit stores it the same again), and the run of the rule is read back with its plan run.
         /// </summary>
         [PostgresFact]
         public void Rule_IsSavedAndReadBack_AndItsRunComesBackWithThePlanRun()
@@ -84,15 +85,15 @@ namespace Selvivik.Tests
                 var r = new RepositoryReadBackTests.Repo(db.ConnectionString);
                 DataRow view = r.Rows("GET_CATALOG_VIEWS", "V_BI_PLATFORM", "TABLEAU").Rows.Cast<DataRow>().Single(v => v["VIEW_NAME"].ToString() == "tblu_worksheet_filters");
                 DataRow column = r.Rows("GET_CATALOG_VIEW_COLUMNS", "V_VIEW_ID", view["VIEW_ID"]).Rows.Cast<DataRow>().Single(c => c["COLUMN_NAME"].ToString() == "groupfilters");
-                const string query = "Select * from [VIEWNAME] where tc_id=@testcase_id and testcase_run_id=@testcase_run_id and groupfilters is not null";
+                const string query = "Select * from [VIEWNAME] where tc_id=@testcase_id and testcase_run_id=@testcase_run_id and filter_class = 'categorical'";
                 r.Write(Data + "DBHelper.8.cs", "SAVE_NEW_CATALOG_RULE", "V_RULE_NAME", "Filtered worksheets", "V_RULE_QUERY_TEXT", query, "V_DESCRIPTION", "A worksheet is filtered",
                     "V_TOTAL_QUERY", "Select count(*) from [VIEWNAME]", "V_COLUMN_ID", column["COLUMN_ID"]);
                 DataRow rule = r.Single("GET_CATALOG_RULES", "V_VIEW_ID", view["VIEW_ID"]);
-                r.Write(Data + "DBHelper.8.cs", "UPDATE_CATALOG_RULE", "V_RULE_ID", rule["RULE_ID"], "V_RULE_NAME", "Filtered worksheet", "V_RULE_QUERY_TEXT", query,
-                    "V_DESCRIPTION", "A worksheet is filtered", "V_TOTAL_QUERY", "Select count(*) from [VIEWNAME]", "V_COLUMN_ID", 0);
+                r.Write(Data + "DBHelper.8.cs", "UPDATE_CATALOG_RULE", "V_RULE_ID", rule["RULE_ID"], "V_RULE_NAME", "Filtered worksheet", "V_RULE_QUERY_TEXT", rule["RULE_QUERY"].ToString().Replace("''", "'"),
+                    "V_DESCRIPTION", "A worksheet is filtered", "V_TOTAL_QUERY", "Select count(*) from [VIEWNAME]", "V_COLUMN_ID", rule["COLUMN_ID"]);
                 rule = r.Single("GET_CATALOG_RULES", "V_VIEW_ID", view["VIEW_ID"]);
-                Assert.Equal(new object[] { "Filtered worksheet", "A worksheet is filtered", query, "groupfilters", "tblu_worksheet_filters", "True" },
-                    new[] { "RULE_NAME", "DESCRIPTION", "RULE_QUERY", "COLUMN_NAME", "VIEW_RUNNAME", "IS_USER_CREATED" }.Select(c => rule[c]));
+                Assert.Equal(new object[] { "Filtered worksheet", "A worksheet is filtered", query.Replace("'", "''"), column["COLUMN_ID"], "groupfilters", "tblu_worksheet_filters", "True" },
+                    new[] { "RULE_NAME", "DESCRIPTION", "RULE_QUERY", "COLUMN_ID", "COLUMN_NAME", "VIEW_RUNNAME", "IS_USER_CREATED" }.Select(c => rule[c]));
 
                 int run = r.Run(Data + "DBHelper.cs");
                 int ruleRun = Convert.ToInt32(r.Write(Data + "DBHelper.5.cs", "INSERT_POWERBIVISUAL_RULES_RUN", "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_VIEW_ID", view["VIEW_ID"], "V_RULE_ID", rule["RULE_ID"],

@@ -379,10 +379,11 @@ public partial class DBHelper
                             {
                                 CommonControls.Model.Catalog.Catalog_Rule catalogRule = new CommonControls.Model.Catalog.Catalog_Rule();
                                 catalogRule.RuleId = int.Parse(row["RULE_ID"].ToString());
-                                catalogRule.RuleName = row["RULE_NAME"].ToString();
-                                catalogRule.RuleDesc = row["DESCRIPTION"].ToString();
-                                catalogRule.RuleQuery = row["RULE_QUERY"].ToString();
-                                catalogRule.TotalQuery = row["TOTAL_QUERY"].ToString();
+                                catalogRule.RuleName = row["RULE_NAME"].ToString().Replace("''", "'");
+                                catalogRule.RuleDesc = row["DESCRIPTION"].ToString().Replace("''", "'");
+                                catalogRule.RuleQuery = row["RULE_QUERY"].ToString().Replace("''", "'");
+                                catalogRule.TotalQuery = row["TOTAL_QUERY"].ToString().Replace("''", "'");
+                                catalogRule.ColumnId = int.Parse(row["COLUMN_ID"].ToString());
                                 // Every loaded rule starts with bad_dataflag set to true, whatever
                                 // the stored row holds.
                                 catalogRule.bad_dataflag = true;

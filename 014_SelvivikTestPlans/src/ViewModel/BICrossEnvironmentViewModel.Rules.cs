@@ -32,6 +32,21 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        /// <summary>
+        /// Shows the rule editor for a new rule on the chosen view, in place of its rules.
+        /// </summary>
+        public Telerik.Windows.Controls.DelegateCommand AddNewRuleCommand
+        {
+            get
+            {
+                if (_AddNewRuleCommand == null)
+                {
+                    _AddNewRuleCommand = new Telerik.Windows.Controls.DelegateCommand(AddNewRuleAction);
+                }
+                return _AddNewRuleCommand;
+            }
+        }
+
         private void SaveRuleAction(object obj)
         {
             if (New_Rule.RuleId > 0)

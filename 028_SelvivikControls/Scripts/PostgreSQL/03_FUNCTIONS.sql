@@ -639,8 +639,8 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  -- A view's rules with the names of their column and view.
-  OPEN cur FOR SELECT c.column_name AS column_name, t.description AS description, CASE WHEN t.is_user_created = 1 THEN 'True' ELSE 'False' END AS is_user_created, t.rule_id AS rule_id, t.rule_name AS rule_name, t.rule_query_text AS rule_query, t.total_query AS total_query, v.display_name AS view_displayname, v.view_name AS view_name, v.run_view_name AS view_runname
+  -- A view's rules with their column (its id and name) and the names of their view.
+  OPEN cur FOR SELECT t.column_id AS column_id, c.column_name AS column_name, t.description AS description, CASE WHEN t.is_user_created = 1 THEN 'True' ELSE 'False' END AS is_user_created, t.rule_id AS rule_id, t.rule_name AS rule_name, t.rule_query_text AS rule_query, t.total_query AS total_query, v.display_name AS view_displayname, v.view_name AS view_name, v.run_view_name AS view_runname
     FROM t_catalog_rules t LEFT JOIN t_catalog_view_column c ON c.view_id = t.view_id AND c.column_id = t.column_id LEFT JOIN t_catalog_view v ON v.view_id = t.view_id WHERE (v_view_id IS NULL OR t.view_id = v_view_id) ORDER BY t.rule_id;
   RETURN cur;
 END;
@@ -2377,7 +2377,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  -- A rule edited without a column (the rules screen reads none back) keeps its column.
+  -- A rule edited without a column keeps its column.
   UPDATE t_catalog_rules SET rule_name = v_rule_name, rule_query_text = v_rule_query_text, description = v_description, total_query = v_total_query, column_id = COALESCE(NULLIF(v_column_id, 0), column_id) WHERE rule_id = v_rule_id;
 END;
 $$;
