@@ -3,6 +3,7 @@ using Selvivik.CommonControls.Model.SubjectArea;
 using Selvivik.Data;
 using Selvivik.Entities;
 using Selvivik.Lib;
+using Selvivik.TestPlans.Data;
 using System;
 using System.ComponentModel.Composition;
 using System.Data;
@@ -103,12 +104,17 @@ namespace Selvivik.TestPlans.ViewModel
             // Both branches assume a BI user is set on the step. The cast gives null for any other
             // type.
             var _BIModel = CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser) as BIModel;
+            // The server's list describes only its first subject area; each other one the plan has
+            // saved is described by its name, so its saved tables are in the tree.
+            var saved_Names = DBHelper.LoadTestCases(_BIModel, Test_Plan).Select(s => s.SubjectArea_Name).ToList();
             if (_BIModel.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version6)
             {
                 var SubjectAreas = BIServiceContext.Instance.GetSubjectAreas_10G(_BIModel);
                 int sub_area_Id = 0;
                 foreach (var d in SubjectAreas)
                 {
+                    if (d.tables == null && saved_Names.Contains(d.name))
+                        d.tables = BIServiceContext.Instance.GetSubjectAreas_10G(_BIModel, new[] { d.name })?.tables;
                     SubjectAreaItem subitem = new SubjectAreaItem();
                     // Ids are positional and restart at 0 for each parent level, so they are
                     // unique only among siblings.
@@ -230,6 +236,8 @@ namespace Selvivik.TestPlans.ViewModel
                 int sub_area_Id = 0;
                 foreach (var d in SubjectAreas)
                 {
+                    if (d.tables == null && saved_Names.Contains(d.name))
+                        d.tables = BIServiceContext.Instance.GetSubjectAreas_11G(_BIModel, new[] { d.name })?.tables;
                     SubjectAreaItem subitem = new SubjectAreaItem();
                     subitem.SubjectArea_Id = sub_area_Id++;
                     subitem.SubjectArea_Name = d.name;

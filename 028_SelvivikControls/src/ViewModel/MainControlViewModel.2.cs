@@ -425,10 +425,12 @@ namespace Selvivik.Controls.ViewModel
                 TestPlan tp1 = plan.Clone();
 
                 // Rebinds both model references to the instances under the first collection entry,
-                // matched by Id, so the tab shares the tree's objects. If no Id matches, the
-                // reference becomes null.
+                // matched by Id, so the tab shares the tree's objects. A second model that is none of
+                // those (a user other than its connection's first) is found among its connection's
+                // stored users. If no Id matches, the reference becomes null.
                 BIModel bi1 = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(b => b.Id == plan.BIModel.Id).FirstOrDefault();
-                BIModel bi2 = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(b => b.Id == plan.BIModelTwo.Id).FirstOrDefault();
+                BIModel bi2 = TreeModelData.Instance.Collection.FirstOrDefault().Children.Where(b => b.Id == plan.BIModelTwo.Id).FirstOrDefault()
+                    ?? TreeModelData.Instance.GetUserCollection(plan.BIModelTwo.Mapping)?.Where(b => b.Id == plan.BIModelTwo.Id).FirstOrDefault();
                 tp1.BIModel = bi1;
                 tp1.BIModelTwo = bi2;
                 // For a top-level plan, the new tab keeps a clone of the template as its parent.
