@@ -10,7 +10,7 @@ namespace Selvivik.Entities
         private int _groupId;
         private string _groupName;
         private bool _isSelected;
-        private bool _canErase;
+        private bool _canErase = true;
         private bool _isDirty;
 
         public int GroupId { get { return _groupId; } set { _groupId = value; OnPropertyChanged(() => GroupId); } }

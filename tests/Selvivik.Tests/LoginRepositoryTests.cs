@@ -123,6 +123,37 @@ namespace Selvivik.Tests
             }
         }
 
+        /// <summary>Manage Users' Delete, as AccountSettingsViewModel.DeleteUser makes it.</summary>
+        [PostgresFact]
+        public void DeletedUser_IsNoLongerListed_AndIsRefusedAtLogin()
+        {
+            const string f = "003_SelvivikData/src/DBManager.8.cs";
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new RepositoryReadBackTests.Repo(db.ConnectionString);
+                int user = r.Save(f, "INSERT_LOGIN_USERS", "V_USER_ID", "V_USER_NAME", "tester", "V_PASSWORD", "x", "V_USER_ID", 0);
+                r.Write(f, "DELETE_USER_GROUP_MAPPING", "V_USER_ID", user);
+                r.Write(f, "DELETE_USER_MAPPING", "V_USER_ID", user);
+                Assert.Equal("admin", r.Single("GET_LOGIN_USERS")["USER_NAME"]);
+                Assert.Empty(r.Rows("GET_LOGIN_USER", "V_USER_NAME", "tester").Rows);
+            }
+        }
+
+        /// <summary>Manage Groups offers Delete (AccountSettingsViewModel.DeleteGroup) for every group but Administrator.</summary>
+        [PostgresFact]
+        public void ListedGroups_AllButAdministratorCanBeDeleted()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                Repository repository = NewRepository(db);
+                DBManager.SaveGroups(repository, new AccessGroupsModel { GroupName = "Testers" });
+                var groups = DBManager.GetAllGroups(repository);
+                Assert.Equal(new[] { "Administrator False", "Testers True" }, groups.Select(g => g.GroupName + " " + g.CanErase).OrderBy(g => g));
+                DBManager.DeleteGroup(repository, groups.Single(g => g.CanErase));
+                Assert.Equal("Administrator", DBManager.GetAllGroups(repository).Single().GroupName);
+            }
+        }
+
         /// <summary>
         /// The repository scripts applied as the first start applies them to an empty database.
         /// </summary>

@@ -408,7 +408,7 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
-  DELETE FROM t_mapping_usergroups WHERE user_id = v_user_id;
+  DELETE FROM t_login_users WHERE user_id = v_user_id;
 END;
 $$;
 -- DDL for Function DELETE_WORKSHEET_JOB_COL_DATA
