@@ -500,7 +500,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.domain AS domain, t.host AS host, t.id AS id, t.name AS name, t.password AS password, t.portnumber AS portnumber, t.project AS project, t.protocol AS protocol, t.updated_by AS updated_by, t.updated_date AS updated_date, t.username AS username FROM t_alm_connection t WHERE (v_user_id IS NULL OR t.user_id = v_user_id);
+  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.domain AS domain, t.host AS host, t.id AS id, t.name AS name, t.password AS password, t.portnumber AS portnumber, t.project AS project, t.protocol AS protocol, t.updated_by AS updated_by, t.updated_date AS updated_date, t.username AS username FROM t_alm_connection t WHERE (v_user_id IS NULL OR t.created_by = v_user_id);
   RETURN cur;
 END;
 $$;
@@ -548,7 +548,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.bi_catalog_prj1 AS bi_catalog_prj1, t.bi_catalog_prj2 AS bi_catalog_prj2, t.bi_catalog_subprj AS bi_catalog_subprj, t.bi_catalog_view1 AS bi_catalog_view1, t.bi_catalog_view2 AS bi_catalog_view2, t.bi_catalog_view3 AS bi_catalog_view3, t.bi_catalog_wrk1 AS bi_catalog_wrk1, t.bi_catalog_wrk2 AS bi_catalog_wrk2, t.bi_catalog_wrk3 AS bi_catalog_wrk3, t.bi_conn_id AS bi_conn_id, t.bi_conn_user AS bi_conn_user, t.catalog_id AS catalog_id FROM t_bi_catalog t WHERE (v_bi_conn_id IS NULL OR t.bi_conn_id = v_bi_conn_id) AND (v_bi_user IS NULL OR t.bi_user = v_bi_user);
+  OPEN cur FOR SELECT t.bi_catalog_prj1 AS bi_catalog_prj1, t.bi_catalog_prj2 AS bi_catalog_prj2, t.bi_catalog_subprj AS bi_catalog_subprj, t.bi_catalog_view1 AS bi_catalog_view1, t.bi_catalog_view2 AS bi_catalog_view2, t.bi_catalog_view3 AS bi_catalog_view3, t.bi_catalog_wrk1 AS bi_catalog_wrk1, t.bi_catalog_wrk2 AS bi_catalog_wrk2, t.bi_catalog_wrk3 AS bi_catalog_wrk3, t.bi_conn_id AS bi_conn_id, t.bi_conn_user AS bi_conn_user, t.catalog_id AS catalog_id FROM t_bi_catalog t WHERE (v_bi_conn_id IS NULL OR t.bi_conn_id = v_bi_conn_id) AND (v_bi_user IS NULL OR t.bi_conn_user = v_bi_user);
   RETURN cur;
 END;
 $$;
@@ -879,7 +879,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.authtype AS authtype, t.basedn AS basedn, t.created_by AS created_by, t.created_date AS created_date, t.host AS host, t.id AS id, t.name AS name, t.password AS password, t.portnumber AS portnumber, t.updated_by AS updated_by, t.updated_date AS updated_date, t.userdn AS userdn, t.username AS username FROM t_ldap_connection t WHERE (v_user_id IS NULL OR t.user_id = v_user_id);
+  OPEN cur FOR SELECT t.authtype AS authtype, t.basedn AS basedn, t.created_by AS created_by, t.created_date AS created_date, t.host AS host, t.id AS id, t.name AS name, t.password AS password, t.portnumber AS portnumber, t.updated_by AS updated_by, t.updated_date AS updated_date, t.userdn AS userdn, t.username AS username FROM t_ldap_connection t WHERE (v_user_id IS NULL OR t.created_by = v_user_id OR t.id = (SELECT u.ldap_con_id FROM t_login_users u WHERE u.user_id = v_user_id));
   RETURN cur;
 END;
 $$;
@@ -1089,7 +1089,7 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.id AS id, t.modelname AS name, t.roles AS roles_list, t.userlist AS security_model_json, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_security_powerbi t WHERE (v_user_id IS NULL OR t.user_id = v_user_id);
+  OPEN cur FOR SELECT t.created_by AS created_by, t.created_date AS created_date, t.id AS id, t.modelname AS name, t.roles AS roles_list, t.userlist AS security_model_json, t.updated_by AS updated_by, t.updated_date AS updated_date FROM t_security_powerbi t WHERE (v_user_id IS NULL OR t.created_by = v_user_id);
   RETURN cur;
 END;
 $$;

@@ -291,7 +291,7 @@ namespace Selvivik.Controls.ViewModel
             try
             {
                 Repository repository = TreeModelData.Instance.SelectedRepository;
-                alm.Updated_By = TreeModelData.Instance.LoginCredentials.LoginUserName;
+                alm.Updated_By = TreeModelData.Instance.LoginCredentials.UserId.ToString();
                 if (alm.Id == 0)
                 {
                     alm.Created_By = alm.Updated_By;
