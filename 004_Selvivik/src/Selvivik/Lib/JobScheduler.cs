@@ -535,29 +535,30 @@ namespace Selvivik.Lib
         {
 
             // The group is part of every job key, so changing a returned name makes existing jobs
-            // unreachable under their old key. Recognised task names map to themselves; any other
-            // value, null included, falls back to Dashboard.
+            // unreachable under their old key. Recognised task names map to their TPType group
+            // (BIUpgrade to Upgrade, as GetTaskName maps back); any other value, null included,
+            // falls back to Dashboard.
             if (testPlan.TaskName == TPType.Dashboard.ToString())
             {
                 return TPType.Dashboard.ToString();
             }
-            if (testPlan.TaskName == TPType.Upgrade.ToString())
+            if (testPlan.TaskName == "BIUpgrade")
             {
                 return TPType.Upgrade.ToString();
             }
-            if (testPlan.TaskName == TPType.Stress.ToString())
+            if (testPlan.TaskName == "BIStressTesting")
             {
                 return TPType.Stress.ToString();
             }
-            if (testPlan.TaskName == TPType.Report.ToString())
+            if (testPlan.TaskName == "BIReport")
             {
                 return TPType.Report.ToString();
             }
-            if (testPlan.TaskName == TPType.Catalog.ToString())
+            if (testPlan.TaskName == "BICrossEnvironment")
             {
                 return TPType.Catalog.ToString();
             }
-            if (testPlan.TaskName == TPType.PhysicalQuery.ToString())
+            if (testPlan.TaskName == "BIPhysicalQuery")
             {
                 return TPType.PhysicalQuery.ToString();
             }
