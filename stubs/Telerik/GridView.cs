@@ -385,7 +385,6 @@ namespace Telerik.Windows.Controls.GridView
             header.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
             header.SetValue(MarginProperty, new Thickness(4, 2, 4, 2));
             GroupStyle.Add(new GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } });
-            CanUserAddRows = false;
         }
 
         public new GridViewColumnCollection Columns { get; }

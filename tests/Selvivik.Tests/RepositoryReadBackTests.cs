@@ -8,6 +8,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Selvivik.Common.Data;
 using Selvivik.Controls.DBUpgrade;
+using Npgsql;
+using Selvivik.Data;
+using Selvivik.Entities;
 using Xunit;
 
 namespace Selvivik.Tests
@@ -42,6 +45,26 @@ namespace Selvivik.Tests
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
                 Plans[planType](new Repo(db.ConnectionString));
+        }
+
+        /// <summary>
+        /// A plan's first notification recipient, saved as the Notify Save saves a new row (Insert,
+        /// then Delete of the plan's rows not kept) and read back as the Notify list reads it.
+        /// </summary>
+        [PostgresFact]
+        public void FirstNotificationRecipient_IsSavedAndReadBack()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new Repo(db.ConnectionString);
+                SettingsFileTests.LoadSettings();
+                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+                var repository = new Repository { Name = server.Database, DBType = SupportedDBType.PostgreSql, Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                int id = DBManager.InsertUpdateNotification(repository, "Insert", new NotifyModel { ID = 0, TestPlan_ID = Tp, NAME = "Ann", EMAIL_ADDRESS = "ann@example.com", NOTIFY_LEVEL = "High", EMAIL_SUBSCRIPTION = "Y" });
+                DBManager.InsertUpdateNotification(repository, "Delete", new NotifyModel { TestPlan_ID = Tp, EMAIL_ADDRESS = id.ToString() });
+                var saved = r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp);
+                Assert.Equal(new object[] { id, Tp, "Ann", "ann@example.com", "High", "Y" }, new[] { "ID", "TESTPLAN_ID", "NAME", "EMAIL_ADDRESS", "NOTIFY_LEVEL", "EMAIL_SUBSCRIPTION" }.Select(c => saved[c]));
+            }
         }
 
         private static readonly Dictionary<string, Action<Repo>> Plans = new Dictionary<string, Action<Repo>>
