@@ -19,11 +19,11 @@ namespace Selvivik.Data {
         }
 
         /// <summary>
-        /// A date read from the repository, brought to the same text precision as a stored date.
+        /// A date read from the repository, brought to the precision a stored date has (milliseconds).
         /// </summary>
         public DateTime ParseRequestDate(DateTime date)
         {
-            return ParseRequestDate(date.ToString(CultureInfo.CurrentCulture));
+            return new DateTime(date.Ticks - date.Ticks % TimeSpan.TicksPerMillisecond, date.Kind);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Selvivik.Tests
     public class RepositoryReadBackTests
     {
         internal const int Tp = 7;
-        private static readonly DateTime Now = new DateTime(2024, 5, 6, 7, 8, 9);
+        private static readonly DateTime Now = new DateTime(2024, 5, 6, 7, 8, 9, 997);
         private static readonly byte[] Bm = B("benchmark"), Result = B("result");
 
         public static IEnumerable<object[]> PlanTypes => Plans.Keys.Select(k => new object[] { k });
