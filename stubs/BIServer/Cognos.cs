@@ -4,8 +4,10 @@
 // with <fault code="…">message</fault>); the prompt pages are plain GET/POST under <url>/rds/.
 // The catalog in Cognos terms: the catalog root is "/content", a folder is
 // /content/folder[@name='…'], a report (a CSV file) is …/report[@name='…'] with the catalog id as
-// its storeID; "~" is the signed-in account, whose "My Folders" is empty; the users file's users are
-// accounts CAMID("<namespace>:u:<name>") and its groups CAMID("<namespace>:g:<name>").
+// its storeID; "~" is the signed-in account, whose "My Folders" holds the items of the top folder named
+// as the user (as Power BI's own workspace); the users file's users are accounts
+// CAMID("<namespace>:u:<name>") and its groups CAMID("<namespace>:g:<name>"). A report with prompts run
+// with none of them answered stays prompting (no output), naming the prompts it waits for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -105,6 +107,7 @@ namespace BIServer
             var groups = content.Groups.Select(g => Group(ns, g, content));
             if (searchPath == "~") return new[] { Account(ns, session.User) };
             if (searchPath == "~/*") return new[] { new XElement("object", new XAttribute("class", "folder"), new XAttribute("name", "My Folders"), new XAttribute("searchPath", MyFolders), new XAttribute("storeID", ""), new XAttribute("created", DateTime.UtcNow)) };
+            if (searchPath == MyFolders + "/*") return content.Catalog.Children.Where(c => c.IsFolder && c.Name.Equals(session.User.Name, StringComparison.OrdinalIgnoreCase)).SelectMany(c => c.Children).Select(Object);
             if (searchPath.StartsWith("~")) return Enumerable.Empty<XElement>();
             if (searchPath == "//*") return content.Catalog.Descendants().Select(Object).Concat(accounts).Concat(groups);
             if (searchPath.StartsWith("CAMID(", StringComparison.Ordinal))
@@ -145,13 +148,19 @@ namespace BIServer
             new XElement("parameter", new XAttribute("name", prompt.Name), new XAttribute("column", prompt.Column ?? ""), new XAttribute("optional", true),
                 prompt.Values.Take(1).Select(v => new XElement("default", new XAttribute("use", v), new XAttribute("display", v))));
 
-        /// <summary>Runs the report with the answers given and keeps its output under a new conversation of the session.</summary>
+        /// <summary>
+        /// Runs the report with the answers given and keeps its output under a new conversation of the session;
+        /// a report with prompts and no answer to any stays prompting, with the prompts as its parameter values.
+        /// </summary>
         private static bool Run(Exchange exchange, Session session, XElement request)
         {
             return Report(exchange, request, report =>
             {
                 var answers = request.Elements("parameter").ToDictionary(p => (string)p.Attribute("name"),
                     p => (string)p.Elements("value").Select(v => v.Attribute("use")).FirstOrDefault(), StringComparer.OrdinalIgnoreCase);
+                if (report.Prompts.Count > 0 && !report.Prompts.Any(p => answers.TryGetValue(p.Name, out var given) && !string.IsNullOrEmpty(given)))
+                    return new XElement("reply", new XAttribute("status", "complete"), new XAttribute("report", "prompting"),
+                        report.Prompts.Select(p => new XElement("parameterValue", new XAttribute("name", p.Name))));
                 var table = report.Data.Filter(report.Prompts, answers);
                 string conversation = Guid.NewGuid().ToString("N");
                 session.Data["cognos:" + conversation] = Output(table, report.Name, (string)request.Element("format"));

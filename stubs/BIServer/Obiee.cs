@@ -11,7 +11,8 @@
 // The catalog read as OBIEE's: /shared is the catalog folder; a report (CSV) is an analysis; a folder named
 // "_portal" holds dashboards, each a folder whose reports are its pages (a page shows its CSV's rows);
 // listed with the mask "**", a folder's "_portal" stands as its dashboards and their pages;
-// /users holds one (empty) folder per user of the users file. A subject area is a folder holding reports:
+// /users holds a folder per user of the users file: /users/<name> holds the items of the top folder named
+// as the user (as Power BI's own workspace), empty when there is none. A subject area is a folder holding reports:
 // its tables are those reports and their columns the CSV header (see ObieeSql.cs).
 using System;
 using System.Collections.Generic;
@@ -57,10 +58,12 @@ namespace BIServer
 
         #region The catalog in OBIEE's terms
 
-        /// <summary>The catalog item at an OBIEE path ("/shared/…", "Dashboards" read as "_portal"), or null.</summary>
+        /// <summary>The catalog item at an OBIEE path ("/shared/…", "Dashboards" read as "_portal"; "/users/<name>/…" in the top folder named as the user), or null.</summary>
         public static CatalogItem Resolve(Content content, string path)
         {
             path = (path ?? "").Replace('\\', '/').Trim().TrimEnd('/');
+            if (path.StartsWith("/users/", StringComparison.OrdinalIgnoreCase) && content.FindUser(path.Substring(7).Split('/')[0]) != null)
+                path = "/shared/" + path.Substring(7);
             if (!path.StartsWith("/shared", StringComparison.OrdinalIgnoreCase) || (path.Length > 7 && path[7] != '/'))
                 return null;
             var parts = path.Substring(7).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)

@@ -178,7 +178,8 @@ namespace BIServer
         #region The catalog
 
         /// <summary>
-        /// The items below an OBIEE path, each with its OBIEE path: "/" holds /shared and /users. With the
+        /// The items below an OBIEE path, each with its OBIEE path: "/" holds /shared and /users, a user's folder
+        /// the items of the top folder named as the user. With the
         /// mask "**" a "_portal" folder stands as its dashboards and their pages.
         /// </summary>
         private IEnumerable<Tuple<string, CatalogItem>> SubItems(string path, string mask)
@@ -188,13 +189,14 @@ namespace BIServer
                 return new[] { Tuple.Create("/shared", Content.Catalog), Tuple.Create("/users", (CatalogItem)null) };
             if (Same(path, "/users"))
                 return Content.Users.Select(u => Tuple.Create("/users/" + u.Name, (CatalogItem)null));
-            if (path.StartsWith("/users/", StringComparison.OrdinalIgnoreCase) && Content.FindUser(path.Substring(7)) != null)
-                return Enumerable.Empty<Tuple<string, CatalogItem>>();
             var item = Obiee.Resolve(Content, path);
+            bool own = path.StartsWith("/users/", StringComparison.OrdinalIgnoreCase);
+            if (item == null && own && Content.FindUser(path.Substring(7)) != null)
+                return Enumerable.Empty<Tuple<string, CatalogItem>>();
             if (item == null)
                 throw new Fault("Path not found (" + path + ")");
             var items = mask == "**" ? item.Children.SelectMany(c => Same(c.Name, Obiee.PortalFolder) ? c.Descendants() : new[] { c }) : item.Children;
-            return items.Select(c => Tuple.Create(Obiee.PathOf(c), c));
+            return items.Select(c => Tuple.Create(own ? path + c.Path.Substring(item.Path.Length) : Obiee.PathOf(c), c));
         }
 
         /// <summary>An item's description; an item of /users (no catalog item) is a folder.</summary>

@@ -138,6 +138,8 @@ namespace cognosdotnet_10_2
             };
             if (answer.Element("output") != null)
                 details.Add(new asynchDetailReportOutput { outputPages = answer.Elements("output").Select(o => o.Value).ToArray() });
+            if (answer.Element("parameterValue") != null)
+                details.Add(new asynchDetailParameterValues { parameters = answer.Elements("parameterValue").Select(p => new parameterValue { name = (string)p.Attribute("name") }).ToArray() });
             if (answer.Element("parameter") != null)
                 details.Add(new asynchDetailParameters { parameters = answer.Elements("parameter").Select(ToParameter).ToArray() });
             if (answer.Element("queryInfo") != null)
