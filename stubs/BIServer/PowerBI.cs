@@ -7,10 +7,15 @@
 //   visuals the CSV files in the page; the report's dataset holds the visuals' data;
 //   a dashboard is a CSV file directly in a workspace.
 // Every call needs the bearer token of a sign-in (SignIn.cs); without one it gets 403. An export to
-// PDF holds, page by page, each visual's rows (through Formats.Pdf); other formats are refused.
+// PDF holds, page by page, each visual's rows (through Formats.Pdf); other formats are refused. A report's
+// file (reports/{id}/Export) is a zip whose Report/Layout (JSON, UTF-16 without byte order mark) lists the
+// report's pages ("sections": name, displayName, objectId) and each page's visuals ("visualContainers":
+// config with the visual's name and title, query with its columns).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -86,6 +91,8 @@ namespace BIServer
                     token = exchange.Sessions.Open(session.User, "PowerBIEmbed").Token, tokenId = Guid.NewGuid(),
                     expiration = DateTime.UtcNow.AddMinutes(JObject.Parse(Body(exchange)).Value<int?>("lifetimeInMinutes") ?? 60).ToString("o"),
                 });
+            else if (get == "GET groups/{}/reports/{}/export")
+                exchange.Bytes(200, "application/zip", ReportFile(report));
             else if (get == "POST groups/{}/reports/{}/exportto")
                 ExportTo(exchange, report);
             else if ((get == "GET groups/{}/reports/{}/exports/{}" || get == "GET groups/{}/reports/{}/exports/{}/file")
@@ -126,6 +133,35 @@ namespace BIServer
             };
             exports[export.Id] = export;
             exchange.Json(202, Status(export));
+        }
+
+        /// <summary>The report's file: a zip holding Report/Layout, the report's pages and their visuals.</summary>
+        private static byte[] ReportFile(CatalogItem report)
+        {
+            var layout = new JObject
+            {
+                ["config"] = new JObject { ["bookmarks"] = new JArray() }.ToString(Newtonsoft.Json.Formatting.None),
+                ["sections"] = new JArray(Pages(report).Select(p => new JObject
+                {
+                    ["name"] = p.Id, ["displayName"] = p.Name, ["objectId"] = p.Guid, ["filters"] = "[]",
+                    ["visualContainers"] = new JArray(Visuals(p).Select(v => new JObject
+                    {
+                        ["config"] = new JObject { ["name"] = v.Id, ["title"] = v.Name }.ToString(Newtonsoft.Json.Formatting.None),
+                        ["query"] = new JObject { ["Select"] = new JArray(v.Data.Columns) }.ToString(Newtonsoft.Json.Formatting.None),
+                        ["filters"] = "[]",
+                    })),
+                })),
+            };
+            using (var zip = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+                using (var entry = archive.CreateEntry("Report/Layout").Open())
+                {
+                    byte[] text = Encoding.Unicode.GetBytes(layout.ToString(Newtonsoft.Json.Formatting.None));
+                    entry.Write(text, 0, text.Length);
+                }
+                return zip.ToArray();
+            }
         }
 
         private static object Status(Export export) => new
