@@ -1,10 +1,12 @@
 // Stand-in for a Tableau Server (not a real Tableau Server): its REST API under /api/<version>/ (XML,
 // session token in X-Tableau-Auth) and the view downloads /views/<workbook>/<view>.csv|.pdf.
 // The catalog read as Tableau: one site (Default, content URL ""); a project is a folder at the top of
-// the catalog, a workbook a folder directly below a project, a view a report inside a workbook. Users
-// and groups come from the users file (a user in a group named "...Administrator..." is a site
-// administrator). A view's count of views is how often its data was fetched since the start; its preview
-// image (and its workbook's, that of the workbook's first view) is a PNG of bars drawn from its rows.
+// the catalog, a workbook a folder directly below a project, a view a report inside a workbook, a data
+// source a report directly in a project; a project's default permissions for its workbooks and data
+// sources are its own. Users and groups come from the users file (a user in a group named
+// "...Administrator..." is a site administrator). A view's count of views is how often its data was
+// fetched since the start; its preview image (and its workbook's, that of the workbook's first view) is a
+// PNG of bars drawn from its rows.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -71,7 +73,7 @@ namespace BIServer
             if (path == "sites") { List(x, "sites", new[] { Site(content) }); return; }
             if (p[0] != "sites" || p.Length < 2) { NotFound(x, path); return; }
             if (p[1] != siteId) { Error(x, 404, "404000", "Resource Not Found", "Site '" + p[1] + "' could not be found."); return; }
-            string what = p.Length > 2 ? p[2] : "";
+            string what = p.Length > 2 ? p[2].ToLowerInvariant() : "";
             if (p.Length == 2) Answer(x, 200, Site(content));
             else if (what == "projects" && p.Length == 3) List(x, "projects", Projects(content).Select(r => Project(content, r)));
             else if (what == "workbooks" && p.Length == 3 || what == "users" && p.Length == 5 && p[4] == "workbooks")
@@ -91,8 +93,12 @@ namespace BIServer
                 One(x, Workbooks(content).FirstOrDefault(w => w.Guid == p[3]), w => new XElement(Ts + "revisions", new XElement(Ts + "revision",
                     new XAttribute("revisionNumber", 1), new XAttribute("publishedAt", w.Modified.ToString("yyyy-MM-ddTHH:mm:ssZ")), new XAttribute("deleted", false),
                     new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Users.FirstOrDefault()?.Name ?? "")))));
-            else if ((what == "workbooks" || what == "projects") && p.Length == 5 && p[4] == "permissions")
-                One(x, (what == "workbooks" ? Workbooks(content) : Projects(content)).FirstOrDefault(w => w.Guid == p[3]), w => Permissions(content, what.TrimEnd('s'), w));
+            else if (what == "datasources" && p.Length == 3)
+                List(x, "datasources", DataSources(content).Select(d => new XElement(Ts + "datasource", new XAttribute("id", d.Guid), new XAttribute("name", d.Name),
+                    new XAttribute("contentUrl", UrlName(d.Name)), Dates(d), new XElement(Ts + "project", new XAttribute("id", d.Parent.Guid), new XAttribute("name", d.Parent.Name)))));
+            else if ((what == "workbooks" || what == "projects" || what == "datasources") && p.Length == 5 && p[4] == "permissions"
+                || what == "projects" && p.Length == 6 && p[4] == "default-permissions" && (p[5] == "workbooks" || p[5] == "datasources"))
+                One(x, (what == "workbooks" ? Workbooks(content) : what == "projects" ? Projects(content) : DataSources(content)).FirstOrDefault(w => w.Guid == p[3]), w => Permissions(content, what.TrimEnd('s'), w));
             else if (what == "workbooks" && p[p.Length - 1] == "previewImage" && (p.Length == 5 || p.Length == 7 && p[4] == "views"))
             {
                 // A workbook's preview is that of its first view.
@@ -235,6 +241,8 @@ namespace BIServer
         private static IEnumerable<CatalogItem> Workbooks(Content content) => Projects(content).SelectMany(p => p.Children.Where(c => c.IsFolder));
 
         private static IEnumerable<CatalogItem> Views(Content content) => Workbooks(content).SelectMany(w => w.Children.Where(c => c.IsReport));
+
+        private static IEnumerable<CatalogItem> DataSources(Content content) => Projects(content).SelectMany(p => p.Children.Where(c => c.IsReport));
 
         private static XElement Site(Content content) =>
             new XElement(Ts + "site", new XAttribute("id", content.Catalog.Guid), new XAttribute("name", "Default"), new XAttribute("contentUrl", ""), new XAttribute("state", "Active"));
