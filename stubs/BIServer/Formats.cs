@@ -56,7 +56,10 @@ namespace BIServer
             return builder.Build();
         }
 
-        /// <summary>One sheet: the column names in the first row, then the rows, every cell as text.</summary>
+        /// <summary>A column's letters in a cell reference: A … Z, AA …</summary>
+        private static string ColumnName(int index) => (index < 26 ? "" : ColumnName(index / 26 - 1)) + (char)('A' + index % 26);
+
+        /// <summary>One sheet: the column names in the first row, then the rows, every cell as text (each with its reference).</summary>
         public static byte[] Xlsx(Table table, string sheetName)
         {
             using (var stream = new MemoryStream())
@@ -67,8 +70,12 @@ namespace BIServer
                     workbook.Workbook = new Workbook();
                     var sheetPart = workbook.AddNewPart<WorksheetPart>();
                     var data = new SheetData();
+                    uint row = 0;
                     foreach (var record in new[] { table.Columns }.Concat(table.Rows))
-                        data.Append(new Row(record.Select(v => new Cell { DataType = CellValues.InlineString, InlineString = new InlineString(new Text(v)) })));
+                    {
+                        row++;
+                        data.Append(new Row(record.Select((v, c) => new Cell { CellReference = ColumnName(c) + row, DataType = CellValues.InlineString, InlineString = new InlineString(new Text(v)) })) { RowIndex = row });
+                    }
                     sheetPart.Worksheet = new Worksheet(data);
                     workbook.Workbook.AppendChild(new Sheets(new Sheet { Id = workbook.GetIdOfPart(sheetPart), SheetId = 1, Name = sheetName.Length > 31 ? sheetName.Substring(0, 31) : sheetName }));
                     workbook.Workbook.Save();

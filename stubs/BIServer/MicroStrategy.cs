@@ -145,7 +145,7 @@ namespace BIServer
             else Error(x, 404, "ERR004", "No resource " + string.Join("/", p) + ".");
         }
 
-        /// <summary>The export page: the report's rows as CSV (executionMode 4), PDF (2, or 3 with rwExportMode) or xlsx (3).</summary>
+        /// <summary>The export page: the report's rows as CSV (executionMode 4), PDF (2, or 3 with rwExportMode) or xlsx (3, or 4 with an Excel defaultRunMode).</summary>
         private void WebExport(Exchange x)
         {
             var session = x.Sessions.Find(x.Query["sessionState"] ?? x.Cookie(SessionCookie));
@@ -159,7 +159,7 @@ namespace BIServer
                 instance.Answers[(string)prompt.Attribute("id") ?? ""] = prompt.Elements("answer").Select(a => (string)a.Attribute("id") ?? a.Value).ToList();
             string mode = x.Query.GetValues("executionMode")?.Last() ?? "4";
             var table = Rows(instance);
-            if (mode == "4") x.Text(200, "text/csv", Formats.Csv(table));
+            if (mode == "4" && !(x.Query["defaultRunMode"] ?? "").StartsWith("excel", StringComparison.OrdinalIgnoreCase)) x.Text(200, "text/csv", Formats.Csv(table));
             else if (mode == "2" || x.Query["rwExportMode"] != null) x.Bytes(200, "application/pdf", Formats.Pdf(table, report.Name));
             else x.Bytes(200, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", Formats.Xlsx(table, report.Name));
         }

@@ -129,5 +129,33 @@ namespace Selvivik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void MicroStrategy_TheWebExportAsExcelIsAWorkbookOfTheReportsRows()
+        {
+            using (var changed = BIServerFixture.On(FinanceProject))
+            {
+                // CreateSessionId's sign-in: the token in the answer's header, the session cookie kept for the export.
+                var cookies = new CookieContainer();
+                var answered = new WebHeaderCollection();
+                string api = changed.Url + "MicroStrategyLibrary/api/";
+                Send(api + "auth/login", "POST", "{\"username\":\"frank\",\"password\":\"frank-secret\",\"loginMode\":1}", cookies, answered);
+                string token = answered["X-MSTR-AuthToken"];
+                string folder = (string)JArray.Parse(Encoding.UTF8.GetString(Send(api + "folders", "GET", null, cookies, null, "X-MSTR-AuthToken", token))).Single(f => (string)f["name"] == "Finance")["id"];
+                string report = (string)JArray.Parse(Encoding.UTF8.GetString(Send(api + "folders/" + folder, "GET", null, cookies, null, "X-MSTR-AuthToken", token))).Single(r => (int)r["type"] == 3)["id"];
+
+                // The export address ReportModel.GetMicroStrategyUrl builds for EXCEL2007 through the API.
+                string url = changed.Url + "MicroStrategy/servlet/mstrWeb?server=127.0.0.1&project=Finance&port=0&reportID=" + report
+                    + "&evt=4001&src=mstrWeb.4001&evt=3067&src=mstrWeb.3067&executionMode=4&defaultRunMode=excelFormattingGridsIServer&group=export&fastExport=true&showOptionsPage=false"
+                    + "&evt=3012&src=mstrWeb.3012&evtOrder=4001,3067,3012&4001=1&3012=1&3067=1&usrSmgr=" + token + "&reportViewMode=1&";
+                string file = Path.GetTempFileName();
+                File.WriteAllBytes(file, Send(url, "GET", null, cookies, null));
+                bool error = false;
+                var rows = new ExcelCompare().ExtractExcelFile(file, ref error).Rows.Cast<System.Data.DataRow>().Select(r => string.Join(",", r.ItemArray)).ToList();
+                File.Delete(file);
+                Assert.False(error);
+                Assert.Equal(new[] { "Account,Amount", "Rent,100", "Power,40" }, rows);
+            }
+        }
     }
 }
