@@ -197,6 +197,13 @@ namespace Selvivik.Data
 
         public string CreateSessionId(BIModel model)
         {
+            string message = string.Empty;
+            return CreateSessionId_Error(model, ref message);
+        }
+
+        /// <summary>Signs in as CreateSessionId does; a refusal's text (the server's message) is put in exception_message.</summary>
+        public string CreateSessionId_Error(BIModel model, ref string exception_message)
+        {
             Logger4Net.Write(LogLevel.Trace, "CreateSessionId Method Entry:");
             string sessionId = string.Empty;
             try
@@ -215,7 +222,8 @@ namespace Selvivik.Data
             }
             catch (Exception ex)
             {
-                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName + " " + ErrorText(ex));
+                exception_message = ErrorText(ex);
+                Logger4Net.Write(LogLevel.Error, "Error while creating Session ID for : " + model.ActualUserName + " " + exception_message);
                 Logger4Net.WriteException(ex);
                 sessionId = string.Empty;
             }

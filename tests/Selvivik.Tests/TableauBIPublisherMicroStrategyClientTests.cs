@@ -157,5 +157,20 @@ namespace Selvivik.Tests
                 Assert.Equal(new[] { "Account,Amount", "Rent,100", "Power,40" }, rows);
             }
         }
+
+        [Fact]
+        public void Tableau_AndMicroStrategy_RefuseAWrongPasswordWithTheServersMessage()
+        {
+            using (var changed = BIServerFixture.On(FinanceProject))
+            {
+                // A user of the sample is no user of this content.
+                var tableau = Assert.Throws<WebException>(() => Send(changed.Url + "api/3.20/auth/signin", "POST", TableauSignIn("analyst", "analyst-secret"), null, null));
+                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)tableau.Response).StatusCode);
+
+                // MicroStrategyServiceContext.CreateSessionId_Error gives the answer's message with the exception's.
+                var mstr = Assert.Throws<WebException>(() => Send(changed.Url + "MicroStrategyLibrary/api/auth/login", "POST", "{\"username\":\"analyst\",\"password\":\"analyst-secret\",\"loginMode\":1}", null, null));
+                Assert.Contains("Login failure", (string)JObject.Parse(new StreamReader(mstr.Response.GetResponseStream()).ReadToEnd())["message"]);
+            }
+        }
     }
 }

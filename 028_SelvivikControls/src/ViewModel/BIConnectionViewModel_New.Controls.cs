@@ -110,14 +110,14 @@ namespace Selvivik.Controls.ViewModel
                 switch (BIConnection.BI_Type.softwareType)
                 {
                     case BISoftware.OBIEE: sessionId = BIServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
-                    case BISoftware.BUSINESS_OBJECTS: sessionId = SAPBOServiceContext.Instance.CreateSessionId(BIConnection); break;
+                    case BISoftware.BUSINESS_OBJECTS: sessionId = SAPBOServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.COGNOS: sessionId = CognosServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.TABLEAU:
                         SetRestUrl();
-                        sessionId = TableauServiceContext.Instance.CreateSessionIdwithSite(BIConnection);
+                        sessionId = TableauServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message);
                         break;
                     case BISoftware.BI_PUBLISHER: sessionId = BIPublisherServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
-                    case BISoftware.MICROSTRATEGY: sessionId = MicroStrategyServiceContext.Instance.CreateSessionId(BIConnection); break;
+                    case BISoftware.MICROSTRATEGY: sessionId = MicroStrategyServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.POWER_BI:
                         // Get_Token gives the token it got (the error text when the sign-in fails); a
                         // test signs in afresh, so the token the connection holds is dropped first.
