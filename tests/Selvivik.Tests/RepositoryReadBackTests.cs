@@ -44,6 +44,21 @@ namespace Selvivik.Tests
                 Plans[planType](new Repo(db.ConnectionString));
         }
 
+        [PostgresFact]
+        public void Notification_AContactLeftAtAllNotificationsReadsBackSubscribed()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new Repo(db.ConnectionString);
+                const string f = "003_SelvivikData/src/DBManager.Controls2.cs";
+                // The main screen's save leaves the flag empty for "All Notifications" and sets "N" for Unsubscribed.
+                int id = r.Save(f, "PROC_INS_UPD_NOTIFICATION", "V_ID", "V_MODE", "Insert", "V_ID", 0, "V_TESTPLAN_ID", Tp, "V_NAME", "Ann", "V_EMAIL_ADDRESS", "ann@example.com", "V_EMAIL_SUBSCRIPTION", "");
+                Assert.Equal("Y", r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp)["EMAIL_SUBSCRIPTION"]);
+                r.Write(f, "PROC_INS_UPD_NOTIFICATION", "V_MODE", "Update", "V_ID", id, "V_TESTPLAN_ID", Tp, "V_NAME", "Ann", "V_EMAIL_ADDRESS", "ann@example.com", "V_EMAIL_SUBSCRIPTION", "N");
+                Assert.Equal("N", r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp)["EMAIL_SUBSCRIPTION"]);
+            }
+        }
+
         private static readonly Dictionary<string, Action<Repo>> Plans = new Dictionary<string, Action<Repo>>
         {
             ["Dashboard"] = r => PageCases(r, "030_SelvivikTestPlans/src/Data/DBHelper.cs", "dashboard"),
@@ -234,6 +249,12 @@ namespace Selvivik.Tests
             {
                 Assert.Equal(new object[] { 4, 1L }, new[] { "RUN_STATUS", "STATUS_COUNT" }.Select(c => r.Single("GET_DASHBOARD_CHARTS_DATA", "V_TP_ID", Tp)[c]));
                 Assert.Equal("Sales", r.Single("GET_DASHBOARDS_TP_ALL_RUNS", "V_TP_ID", Tp)["PAGE_NAME"]);
+                // Remove (the run) and Clear All (the plan's runs) take the runs' dashboard results with them.
+                r.Write(f, "DELETE_TESTPLAN_RUNS", "V_ID", run, "V_CONDITIONSTRING", "Selected");
+                Assert.Empty(r.Rows("GET_DASHBOARDS_TP_ALL_RUNS", "V_TP_ID", Tp).Rows);
+                r.Write(f, "INSERT_TESTCASE_RUN", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", r.Run(f), "V_RUNSTATUS", 4, "V_TC_RUN_ID", 0);
+                r.Write(f, 1, "DELETE_TESTPLAN_RUNS", "V_ID", Tp, "V_CONDITIONSTRING", "ALL");
+                Assert.Empty(r.Rows("GET_DASHBOARDS_TP_ALL_RUNS", "V_TP_ID", Tp).Rows);
             }
         }
 

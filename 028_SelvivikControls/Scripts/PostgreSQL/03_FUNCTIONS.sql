@@ -337,9 +337,12 @@ RETURNS void
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
+  -- The runs go with their test case runs.
   IF upper(v_conditionstring) = 'ALL' THEN
+    DELETE FROM t_testcase_run WHERE tp_id = v_id;
     DELETE FROM t_testplan_run WHERE tp_id = v_id;
   ELSE
+    DELETE FROM t_testcase_run WHERE tp_run_id = v_id;
     DELETE FROM t_testplan_run WHERE tp_run_id = v_id;
   END IF;
 END;
@@ -3109,10 +3112,10 @@ LANGUAGE plpgsql AS $$
 BEGIN
   IF upper(v_mode) = 'INSERT' THEN
     INSERT INTO t_notification (testplan_id, name, email_address, notify_level, inactive_flag, comments, email_subscription)
-    VALUES (v_testplan_id, v_name, v_email_address, v_notify_level, v_inactive_flag, v_comments, v_email_subscription) RETURNING id INTO v_id;
+    VALUES (v_testplan_id, v_name, v_email_address, v_notify_level, v_inactive_flag, v_comments, coalesce(nullif(v_email_subscription, ''), 'Y')) RETURNING id INTO v_id;
   ELSIF upper(v_mode) = 'UPDATE' THEN
     UPDATE t_notification SET name = v_name, email_address = v_email_address, notify_level = v_notify_level, inactive_flag = v_inactive_flag,
-      comments = v_comments, email_subscription = v_email_subscription WHERE id = v_id;
+      comments = v_comments, email_subscription = coalesce(nullif(v_email_subscription, ''), 'Y') WHERE id = v_id;
   ELSIF upper(v_mode) = 'DELETE' THEN
     DELETE FROM t_notification WHERE testplan_id = v_testplan_id
       AND NOT (id::text = ANY (string_to_array(replace(coalesce(v_email_address, ''), ' ', ''), ',')));
