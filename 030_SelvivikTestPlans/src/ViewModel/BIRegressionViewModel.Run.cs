@@ -137,15 +137,19 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// The plan is checked (its fields, and a name no other plan of its type has) and, when it
-        /// passes, stored with its connection and settings: inserted while new, updated after.
+        /// passes, stored with its connection and settings: inserted while new, updated after. The
+        /// dashboards stored before a new plan's first save (under no plan) are stored under it.
         /// </summary>
         private bool SaveTestPlan()
         {
             if (!SaveAction())
                 return false;
+            bool isNew = TestPlan.Id <= 0;
             TestPlan.BIModel = BIModel;
             TestPlan.Settings = Settings.ToString();
             TreeModelData.Instance.SaveModifiedTestPlan(TestPlan).Wait();
+            if (isNew && TestPlan.Id > 0)
+                DashboardCollection.Where(d => d.Id > 0).ToList().ForEach(d => DBHelper.UpdateDashboard(TestPlan, BIModel, d));
             return true;
         }
 
