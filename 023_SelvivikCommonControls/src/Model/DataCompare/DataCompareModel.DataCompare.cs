@@ -146,7 +146,7 @@ namespace Selvivik.CommonControls.Model.DataCompare
         private bool _Target_isPower;
         public bool Target_isPower { get { return _Target_isPower; } set { _Target_isPower = value; OnPropertyChanged(() => Target_isPower); } }
 
-        private bool _IsEnabled;
+        private bool _IsEnabled = true;
         public bool IsEnabled { get { return _IsEnabled; } set { _IsEnabled = value; OnPropertyChanged(() => IsEnabled); } }
 
         private bool _RunningIndicator;
