@@ -49,7 +49,8 @@ namespace Selvivik.Tests
 
         /// <summary>
         /// A plan's first notification recipient, saved as the Notify Save saves a new row (Insert,
-        /// then Delete of the plan's rows not kept) and read back as the Notify list reads it.
+        /// then Delete of the plan's rows not kept) and read back as the Notify list reads it; left at
+        /// "All Notifications" (an empty flag) it reads back subscribed, Unsubscribed ("N") reads back N.
         /// </summary>
         [PostgresFact]
         public void FirstNotificationRecipient_IsSavedAndReadBack()
@@ -60,10 +61,12 @@ namespace Selvivik.Tests
                 SettingsFileTests.LoadSettings();
                 var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
                 var repository = new Repository { Name = server.Database, DBType = SupportedDBType.PostgreSql, Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
-                int id = DBManager.InsertUpdateNotification(repository, "Insert", new NotifyModel { ID = 0, TestPlan_ID = Tp, NAME = "Ann", EMAIL_ADDRESS = "ann@example.com", NOTIFY_LEVEL = "High", EMAIL_SUBSCRIPTION = "Y" });
+                int id = DBManager.InsertUpdateNotification(repository, "Insert", new NotifyModel { ID = 0, TestPlan_ID = Tp, NAME = "Ann", EMAIL_ADDRESS = "ann@example.com", NOTIFY_LEVEL = "High", EMAIL_SUBSCRIPTION = "" });
                 DBManager.InsertUpdateNotification(repository, "Delete", new NotifyModel { TestPlan_ID = Tp, EMAIL_ADDRESS = id.ToString() });
                 var saved = r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp);
                 Assert.Equal(new object[] { id, Tp, "Ann", "ann@example.com", "High", "Y" }, new[] { "ID", "TESTPLAN_ID", "NAME", "EMAIL_ADDRESS", "NOTIFY_LEVEL", "EMAIL_SUBSCRIPTION" }.Select(c => saved[c]));
+                r.Write("003_SelvivikData/src/DBManager.Controls2.cs", "PROC_INS_UPD_NOTIFICATION", "V_MODE", "Update", "V_ID", id, "V_TESTPLAN_ID", Tp, "V_NAME", "Ann", "V_EMAIL_ADDRESS", "ann@example.com", "V_EMAIL_SUBSCRIPTION", "N");
+                Assert.Equal("N", r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp)["EMAIL_SUBSCRIPTION"]);
             }
         }
 
@@ -262,6 +265,12 @@ namespace Selvivik.Tests
             {
                 Assert.Equal(new object[] { 4, 1L }, new[] { "RUN_STATUS", "STATUS_COUNT" }.Select(c => r.Single("GET_DASHBOARD_CHARTS_DATA", "V_TP_ID", Tp)[c]));
                 Assert.Equal("Sales", r.Single("GET_DASHBOARDS_TP_ALL_RUNS", "V_TP_ID", Tp)["PAGE_NAME"]);
+                // Remove (the run) and Clear All (the plan's runs) take the runs' dashboard results with them.
+                r.Write(f, "DELETE_TESTPLAN_RUNS", "V_ID", run, "V_CONDITIONSTRING", "Selected");
+                Assert.Empty(r.Rows("GET_DASHBOARDS_TP_ALL_RUNS", "V_TP_ID", Tp).Rows);
+                r.Write(f, "INSERT_TESTCASE_RUN", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", r.Run(f), "V_RUNSTATUS", 4, "V_TC_RUN_ID", 0);
+                r.Write(f, 1, "DELETE_TESTPLAN_RUNS", "V_ID", Tp, "V_CONDITIONSTRING", "ALL");
+                Assert.Empty(r.Rows("GET_DASHBOARDS_TP_ALL_RUNS", "V_TP_ID", Tp).Rows);
             }
         }
 
