@@ -15,8 +15,8 @@ namespace Selvivik.TestPlans.Data
     {
         /// <summary>
         /// Runs, one after another, each report run of the collection that has not ended yet under
-        /// the plan run runId; each saves its result. A run that stops before it records its
-        /// outcome (its server cannot be reached, say) is recorded with its final status. A
+        /// the plan run runId; each run's row is written with its outcome once it has compared
+        /// (one that stops before, its server cannot be reached say, with its final status). A
         /// cancel request stops the runs between two reports.
         /// </summary>
         public static void RunReports(ReportRunModelCollection runs, BIModel model, TestPlan testPlan, int runId, CancellationToken token)
@@ -33,13 +33,11 @@ namespace Selvivik.TestPlans.Data
                 run.run_state = ReportRunStatus.Running;
                 run.Run(run.Settings);
                 if (run.RunStatus == EStatus.Running)
-                {
                     run.RunStatus = run.final_runStatus;
-                    if (run.report_run_id == 0)
-                        DBManager.CreateTestPlanRunData(ref run, runId);
-                    else
-                        DBHelper.UpdateTestCaseRun(run, model, testPlan);
-                }
+                if (run.report_run_id == 0)
+                    DBManager.CreateTestPlanRunData(ref run, runId);
+                else
+                    DBHelper.UpdateTestCaseRun(run, model, testPlan);
                 run.run_state = ReportRunStatus.Ended;
             }
         }

@@ -126,7 +126,8 @@ namespace Selvivik.TestPlans.Data
 
         /// <summary>
         /// The plan's saved reports, in the order they were saved; each keeps the plan's
-        /// connection user whose name it was saved with, else the plan's own.
+        /// connection user whose name it was saved with, else the plan's own, and a DATA report
+        /// the run settings of its benchmark.
         /// </summary>
         public static ReportModelCollection LoadReports(TestPlan testPlan, BIModel model)
         {
@@ -151,7 +152,6 @@ namespace Selvivik.TestPlans.Data
                         report.TestCaseId = Convert.ToInt32(row["TC_ID"]);
                         report.ReportPath = row["PAGE_PATH"].ToString();
                         report.Name = row["PAGE_NAME"].ToString();
-                        report.SelectedFormat = row["FORMAT"].ToString();
                         report.Message = row["TESTPLAN_MESSAGE"].ToString();
                         report.sap_Report_CUID = row["SAP_REPORT_CUID"].ToString();
                         report.Tab_User_id = row["TAB_USER_ID"].ToString();
@@ -175,6 +175,8 @@ namespace Selvivik.TestPlans.Data
                         string user = row["BI_USER_NAME"].ToString();
                         BIModelCollection users = TreeModelData.Instance.GetUserCollection(model.Mapping);
                         report.BIModel = (users == null ? null : users.Where(u => u.ActualUserName == user).FirstOrDefault()) ?? model;
+                        // Its format is one of its connection's, so it is set once the connection is.
+                        report.SelectedFormat = row["FORMAT"].ToString();
                         report.TestPlan = testPlan;
                         report.IsSaved = true;
                         report.IsDirty = false;
@@ -197,6 +199,8 @@ namespace Selvivik.TestPlans.Data
                         {
                             report.BenchmarkData = (byte[])data.Rows[0]["BENCHMARK_DATA"];
                             report.BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").ToString();
+                            if ("DATA".Equals(report.SelectedFormat, StringComparison.OrdinalIgnoreCase))
+                                report.CreateRunSettings();
                         }
                         DB.Close(cmd);
                     }

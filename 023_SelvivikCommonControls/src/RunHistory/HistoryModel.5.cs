@@ -27,6 +27,7 @@ namespace Selvivik.CommonControls.RunHistory
                 runModel.Model.TestCaseId = int.Parse(row["TC_ID"].ToString());
                 runModel.TestplanRunId = int.Parse(row["TP_RUN_ID"].ToString());
                 runModel.RunStatus = (EStatus)int.Parse(row["RUN_STATUS"].ToString());
+                runModel.final_runStatus = runModel.RunStatus;
                 if (row.Table.Columns.Contains("PARENT_RUN_ID") && row["PARENT_RUN_ID"] != DBNull.Value)
                     runModel.Parent_RunId = int.Parse(row["PARENT_RUN_ID"].ToString());
                 if (row["START_TIME"] != DBNull.Value)

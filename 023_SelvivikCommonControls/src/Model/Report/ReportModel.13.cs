@@ -118,7 +118,10 @@ namespace Selvivik.CommonControls.Model.Report
                     // The report id may take a suffix from the path. The text before "--" is split
                     // on "_", and the second token is appended. For example, Sales_2--x gives
                     // id_2.
-                    string report_id = Selvivik.Data.SAPBOServiceContext.Instance.GetReportID(this.BIModel, this.sap_Report_CUID);
+                    // A report typed in the plan's grid has no CUID: its path starts with its
+                    // document id, which its run takes too.
+                    string report_id = string.IsNullOrEmpty(this.sap_Report_CUID) ? this.ReportPath.Split('_', '-')[0].Trim()
+                        : Selvivik.Data.SAPBOServiceContext.Instance.GetReportID(this.BIModel, this.sap_Report_CUID);
                     string Trimepath = this.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
                     string[] temppath = Trimepath.Split(new string[] { "_" }, StringSplitOptions.RemoveEmptyEntries);
                     if (temppath.Count() > 1)

@@ -107,8 +107,8 @@ namespace Selvivik.CommonControls.Model.Report
                         reportId = reportId + "_"+ strlist[1] ;
 
                     // A model type other than SAPBW, WebI, Report (a document of the connection
-                    // tree), none (Root: typed in the grid) or CrystalReport leaves TargetData as it was.
-                    if ( Model.ModelType== BIModelType.SAPBW || Model.ModelType==BIModelType.WebI || Model.ModelType == BIModelType.Report || Model.ModelType == BIModelType.Root)
+                    // tree or one typed in the plan's grid) or CrystalReport leaves TargetData as it was.
+                    if ( Model.ModelType== BIModelType.SAPBW || Model.ModelType==BIModelType.WebI || Model.ModelType == BIModelType.Report)
                         TargetData = SAPBOServiceContext.Instance.GetReportDocumentData(
                                       Model.BIModel, reportId, Model.SelectedFormat.ToString(),
                                       Model.Parameters, Model.Settings.CompareRowsCount,Model.ModelType, Model.Is_New, Settings.TimeOut);

@@ -128,6 +128,7 @@ namespace Selvivik.CommonControls.Model.Report
                             }
                         }
 
+                        CompareReportData();
                         Compare();
                     }
                 }
@@ -164,9 +165,9 @@ namespace Selvivik.CommonControls.Model.Report
                     }
 
                     // Set the final test case run status
+                    final_runStatus = RunStatus;
                     if (SheetsModelRunCollection.Count > 0) 
                     { 
-                        final_runStatus = RunStatus;
                         EStatus tempFinalRunStatus = EStatus.Pass;
                         if (SheetsModelRunCollection.Count > 0)
                         {

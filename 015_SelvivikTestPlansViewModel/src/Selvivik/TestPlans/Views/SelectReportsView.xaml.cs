@@ -1,4 +1,7 @@
 using System.Windows.Controls;
+using Selvivik.CommonControls.Model.Report;
+using Selvivik.Entities;
+using Selvivik.TestPlans.ViewModel;
 
 namespace Selvivik.TestPlans.Views
 {
@@ -10,6 +13,19 @@ namespace Selvivik.TestPlans.Views
         public SelectReportsView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A row added to the grid is a report of the plan's connection and user, so its formats
+        /// are those of the connection's reports.
+        /// </summary>
+        private void OnNewReport(object sender, InitializingNewItemEventArgs e)
+        {
+            BIReportViewModel plan = (BIReportViewModel)DataContext;
+            ReportModel report = (ReportModel)e.NewItem;
+            report.TestPlan = plan.TestPlan;
+            report.ModelType = BIModelType.Report;
+            report.BIModel = plan.BIModel;
         }
     }
 }
