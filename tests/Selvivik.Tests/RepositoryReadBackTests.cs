@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using Selvivik.Common.Data;
 using Selvivik.Controls.DBUpgrade;
 using Xunit;
+using UpgradeStatus = Selvivik.CommonControls.Model.Upgrade.EStatus;
 
 namespace Selvivik.Tests
 {
@@ -42,6 +43,29 @@ namespace Selvivik.Tests
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
                 Plans[planType](new Repo(db.ConnectionString));
+        }
+
+        /// <summary>
+        /// An upgrade pair keeps its name; a DATA pair's run, stored by its data compare while it
+        /// still runs, is updated by the run's save: one row, with its final status.
+        /// </summary>
+        [PostgresFact]
+        public void UpgradePair_KeepsItsName_ItsDataRunIsStoredOnceWithItsFinalStatus()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new Repo(db.ConnectionString);
+                const string f = "016_SelvivikTestPlans/src/Data/DBHelper.cs";
+                int tc = r.Save(f, "INSERT_UPGRADE_TESTCASES", "V_TC_ID", "V_TP_ID", Tp, "V_NAME", "Revenue", "V_TC_ID", 0);
+                r.Write(f, "UPDATE_UPGRADE_TC", "V_TC_ID", tc, "V_TESTPLAN_ID", Tp, "V_NAME", "Revenue by region");
+                Assert.Equal("Revenue by region", r.Single("GET_UPGRADE_TESTCASES", "V_TP_ID", Tp)["NAME"]);
+                int run = r.Run(f);
+                int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Upgrade/UpgradeRunModel.15.cs", "INSERT_UPGRADE_TC_RUN", "V_TC_RUN_ID", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run,
+                    "V_FORMAT", "DATA", "V_RUNSTATUS", (int)UpgradeStatus.Running, "V_TC_RUN_ID", 0);
+                r.Write(f, "UPDATE_UPGRADE_TC_RUN", "V_TC_RUN_ID", tcRun, "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_FORMAT", "DATA", "V_RUNSTATUS", (int)UpgradeStatus.Pass);
+                Assert.Equal(tcRun, r.Single("GET_UPGRADE_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp)["TC_RUN_ID"]);
+                Assert.Equal((int)UpgradeStatus.Pass, r.Bytea("upgrade", "runhistory", tc, run)["RUNSTATUS"]);
+            }
         }
 
         private static readonly Dictionary<string, Action<Repo>> Plans = new Dictionary<string, Action<Repo>>

@@ -46,6 +46,7 @@ namespace Selvivik.TestPlans.Data
                     command.SetParameter("V_CONN_TWO_USER", model.ConnectionTwoModel.ActualUserName);
                     command.SetParameter("V_REPORT_PATH", model.ReportPath.Replace("''", "'"));
                     command.SetParameter("V_PAGE_NAME", model.Page);
+                    command.SetParameter("V_NAME", model.Name);
                     command.SetParameter("V_STATUS", (int)model.Status);
 
                     if (!string.IsNullOrEmpty(model.Parameters))
@@ -175,6 +176,7 @@ namespace Selvivik.TestPlans.Data
                     command.SetParameter("V_CONN_ONE_USER", model.ConnectionOneModel.ActualUserName);
                     command.SetParameter("V_REPORT_PATH", model.ReportPath.Replace("''", "'"));
                     command.SetParameter("V_PAGE_NAME", model.Page);
+                    command.SetParameter("V_NAME", model.Name);
                     command.SetParameter("V_REPORT_STATUS", (int)model.Status);
                     command.SetParameter("V_CONN_TWO_ID", model.ConnectionTwoModel.Id);
                     command.SetParameter("V_CONN_TWO_USER", model.ConnectionTwoModel.ActualUserName);
@@ -323,6 +325,7 @@ namespace Selvivik.TestPlans.Data
                                 Error = row["MESSAGE"].ToString(),
                                 IsSaved = true,
                                 Page = row["PAGE_NAME"].ToString(),
+                                Name = row["NAME"].ToString(),
                                 Dashboard = row["DASHBOARD"].ToString(),
                                 Is_New = false
                             };

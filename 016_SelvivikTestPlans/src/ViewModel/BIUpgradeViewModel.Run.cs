@@ -161,8 +161,9 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Saves each report run and the run's totals and tracker outcome under the given run id;
-        /// nothing without a recorded run.
+        /// Saves each report run (one its data compare already stored is updated with its final
+        /// status) and the run's totals and tracker outcome under the given run id; nothing
+        /// without a recorded run.
         /// </summary>
         private Task SaveRunData(int run_id)
         {
@@ -173,7 +174,10 @@ namespace Selvivik.TestPlans.ViewModel
                 List<UpgradeRunModel> runs = RunModelCollection.ToList();
                 foreach (UpgradeRunModel run in runs)
                 {
-                    DBHelper.SaveTestCaseRuns(TestPlan, BIConnectionOne, run);
+                    if (run.Id > 0)
+                        DBHelper.UpdateTestCaseRuns(TestPlan, BIConnectionOne, run);
+                    else
+                        DBHelper.SaveTestCaseRuns(TestPlan, BIConnectionOne, run);
                 }
                 DBHelper.UpdateTestPlanRun(BIConnectionOne, TestPlan, runs, run_id, alm_status ?? string.Empty, alm_message ?? string.Empty, string.IsNullOrEmpty(alm_run_Id) ? "0" : alm_run_Id);
                 Logger4Net.Write(LogLevel.Info, string.Format("[upgrade] {0} run {1} saved.", TestPlan.Name, run_id));

@@ -593,10 +593,11 @@ CREATE TABLE IF NOT EXISTS t_upgrade_testcase (
   params_data bytea,
   parent_id integer,
   data_resultset text,
-  refresh_reportdata integer
+  refresh_reportdata integer,
+  name text
 );
--- The pair's error text and its parent pair's id; a repository made with other types gets these.
-ALTER TABLE t_upgrade_testcase ALTER COLUMN message TYPE text, ALTER COLUMN parent_id TYPE integer USING NULLIF(parent_id::text, '')::integer;
+-- The pair's error text, its parent pair's id and its name; a repository made with other types or no name gets these.
+ALTER TABLE t_upgrade_testcase ALTER COLUMN message TYPE text, ALTER COLUMN parent_id TYPE integer USING NULLIF(parent_id::text, '')::integer, ADD COLUMN IF NOT EXISTS name text;
 -- DDL for Table T_MAPPING_USERGROUPS
 CREATE TABLE IF NOT EXISTS t_mapping_usergroups (
   user_id integer,
