@@ -336,8 +336,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         /// <summary>
         /// Runs one report against the connection and compares each page's data with its
-        /// benchmark; a report that cannot be read ends as Error with its message. The result is
-        /// recorded under the run.
+        /// benchmark; a report that cannot be read ends as Error with its message. The result (its
+        /// export) is recorded under the run.
         /// </summary>
         private void RunTestCase(PBITestCaseBaseRunModel run, int runId)
         {
@@ -352,6 +352,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 report.Settings = Settings;
                 report.TestPlan = TestPlan;
                 report.Run(Guid.NewGuid().ToString()).Wait();
+                run.TargetData = report.RunData;
                 run.Message = report.Run_Message;
                 if (!string.IsNullOrEmpty(report.Run_Message))
                 {
