@@ -53,8 +53,8 @@ namespace Selvivik.Controls.ViewModel
         }
 
         /// <summary>
-        /// Loads the repository's users, groups and ALM connections for the Manage Users, Manage Groups
-        /// and Manage ALM Connections pages.
+        /// Loads the repository's users, groups, ALM and LDAP connections for the Manage Users, Manage Groups,
+        /// Manage ALM Connections and Manage Active Directory Connections pages.
         /// </summary>
         public void OnViewModelLoaded()
         {
@@ -64,6 +64,7 @@ namespace Selvivik.Controls.ViewModel
                 Users = DBManager.GetLoginUsers(repository);
                 Groups = DBManager.GetAllGroups(repository);
                 AlmConnections = DBManager.GetAlmConnections(repository, TreeModelData.Instance.LoginCredentials);
+                LdapConnections = DBManager.GetLdapConnections(repository, TreeModelData.Instance.LoginCredentials);
             }
             catch (Exception ex)
             {
@@ -76,11 +77,12 @@ namespace Selvivik.Controls.ViewModel
             OnViewModelLoaded();
         }
 
-        #region Users, groups and ALM connections
+        #region Users, groups, ALM and LDAP connections
 
         LoginUsersModelCollection _users = new LoginUsersModelCollection();
         AccessGroupsModelCollection _groups = new AccessGroupsModelCollection();
         AlmConnectionModelCollection _almConnections = new AlmConnectionModelCollection();
+        LdapConnectionModelCollection _ldapConnections = new LdapConnectionModelCollection();
         LoginUserModel _newUser = new LoginUserModel();
         AccessGroupsModel _newGroup = new AccessGroupsModel();
         ALMConnectionModel _newAlm = new ALMConnectionModel();
@@ -94,6 +96,8 @@ namespace Selvivik.Controls.ViewModel
 
         public AlmConnectionModelCollection AlmConnections { get { return _almConnections; } set { _almConnections = value; OnPropertyChanged(() => AlmConnections); } }
 
+        public LdapConnectionModelCollection LdapConnections { get { return _ldapConnections; } set { _ldapConnections = value; OnPropertyChanged(() => LdapConnections); } }
+
         /// <summary>The user being added or edited; its AccessGroups are the groups ticked for it.</summary>
         public LoginUserModel NewUser { get { return _newUser; } set { _newUser = value; OnPropertyChanged(() => NewUser); } }
 
@@ -101,7 +105,10 @@ namespace Selvivik.Controls.ViewModel
 
         public ALMConnectionModel NewAlm { get { return _newAlm; } set { _newAlm = value; OnPropertyChanged(() => NewAlm); } }
 
-        public LdapConnectionModel NewLdap { get { return _newLdap; } set { _newLdap = value; OnPropertyChanged(() => NewLdap); } }
+        public LdapConnectionModel NewLdap { get { return _newLdap; } set { _newLdap = value; OnPropertyChanged(() => NewLdap); OnPropertyChanged(() => LdapAuthType); } }
+
+        /// <summary>NewLdap's AuthType as the System.DirectoryServices value the LDAP page lists (the same number is stored).</summary>
+        public System.DirectoryServices.AuthenticationTypes LdapAuthType { get { return (System.DirectoryServices.AuthenticationTypes)NewLdap.AuthType; } set { NewLdap.AuthType = (AuthenticationTypes)value; } }
 
         public string UserMessage { get { return _userMessage; } set { _userMessage = value; OnPropertyChanged(() => UserMessage); } }
 
@@ -148,6 +155,12 @@ namespace Selvivik.Controls.ViewModel
         public ICommand SaveAlmCommand { get { return new DelegateCommand(SaveAlm); } }
 
         public ICommand DeleteAlmCommand { get { return new DelegateCommand(o => DeleteAlm(o as ALMConnectionModel)); } }
+
+        public ICommand EditLdapCommand { get { return new DelegateCommand(o => { if (o is LdapConnectionModel l) NewLdap = l; }); } }
+
+        public ICommand SaveLdapCommand { get { return new DelegateCommand(SaveLdap); } }
+
+        public ICommand DeleteLdapCommand { get { return new DelegateCommand(o => DeleteLdap(o as LdapConnectionModel)); } }
 
         private void EditUser(LoginUserModel user)
         {
@@ -324,6 +337,54 @@ namespace Selvivik.Controls.ViewModel
             {
                 Logger4Net.WriteException(ex);
                 alm.Message = ex.Message;
+            }
+        }
+
+        /// <summary>DBManager parses Created_By and Updated_By as user ids.</summary>
+        private void SaveLdap()
+        {
+            LdapConnectionModel ldap = NewLdap;
+            if (string.IsNullOrWhiteSpace(ldap.Name) || string.IsNullOrWhiteSpace(ldap.Host))
+            {
+                ldap.Message = "Enter the connection name and host.";
+                return;
+            }
+            try
+            {
+                Repository repository = TreeModelData.Instance.SelectedRepository;
+                ldap.Updated_By = TreeModelData.Instance.LoginCredentials.UserId.ToString();
+                if (ldap.Id == 0)
+                {
+                    ldap.Created_By = ldap.Updated_By;
+                    DBManager.SaveLDAPConnection(repository, ldap);
+                }
+                else
+                {
+                    DBManager.UpdateLDAPConnection(repository, ldap);
+                }
+                LdapConnections = DBManager.GetLdapConnections(repository, TreeModelData.Instance.LoginCredentials);
+                ResetNewLDAPModel();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                ldap.Message = ex.Message;
+            }
+        }
+
+        private void DeleteLdap(LdapConnectionModel ldap)
+        {
+            if (ldap == null)
+                return;
+            try
+            {
+                DBManager.DeleteLdapConnection(TreeModelData.Instance.SelectedRepository, ldap);
+                LdapConnections.Remove(ldap);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                ldap.Message = ex.Message;
             }
         }
 

@@ -25,6 +25,11 @@ namespace Selvivik.Controls.Views
             this.qc_sv_trcb2.Items.Add(AuthenticationTypes.Secure);
             this.qc_sv_trcb2.Items.Add(AuthenticationTypes.Encryption);
         }
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((AccountSettingsViewModel)DataContext).NewLdap.Password = ((PasswordBox)sender).Password;
+        }
+
         private void ShowInputForm_Click(object sender, RoutedEventArgs e)
         {
            
