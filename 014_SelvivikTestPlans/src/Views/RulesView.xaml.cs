@@ -240,6 +240,22 @@ namespace Selvivik.TestPlans.Views
             }
         }
 
+        private void btn_New_Rule_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var viewModel = (BICrossEnvironmentViewModel)DataContext;
+                viewModel.AddNewRuleCommand.Execute(null);
+                // The editor is on the rule tab; selecting it seeds the new rule (its query, its
+                // count and its column) through the tab handler.
+                Tabcontrol.SelectedIndex = 3;
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
+
         private void btn_Rule_Save_Click(object sender, RoutedEventArgs e)
         {
             try
