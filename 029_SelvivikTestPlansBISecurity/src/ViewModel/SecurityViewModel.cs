@@ -1204,6 +1204,8 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // Assigning TestPlan also runs the setter, which rebuilds the group selection.
                     TestPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
                     Settings.LoadSettings(TestPlan.Settings.ToString());
+                    // The plan's stored settings name the connection chosen before; the run takes the one chosen now.
+                    Settings.BIModel = Selected_bIConnection;
                     Logger4Net.Write(LogLevel.Debug, "Saving test plan Data.");
                     Is_BusyModel.ChangeMessage("Saving test plan data.. Please wait...");
                     TestPlanActionDetails modeldetails = new TestPlanActionDetails() 
