@@ -365,6 +365,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 _workbookTask = value;
                 _workbookTask.Testcase = CurrentTestCase;
+                OnPropertyChanged(() => WorkbookTask);
             }
         }
         private UserControl _cefsharpBrowserControl;
