@@ -385,6 +385,8 @@ namespace Telerik.Windows.Controls.GridView
             header.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
             header.SetValue(MarginProperty, new Thickness(4, 2, 4, 2));
             GroupStyle.Add(new GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } });
+            // The grid it stands for shows no insert row by default and never counts one among its Items: one shows only where CanUserInsertRows is set.
+            CanUserAddRows = false;
         }
 
         public new GridViewColumnCollection Columns { get; }

@@ -27,14 +27,14 @@ namespace Selvivik.CommonControls.Model.Performance
         public DateTime? EndTime { get { return _endTime; } set { _endTime = value; OnPropertyChanged(() => EndTime); OnPropertyChanged(() => RunDuration); } }
 
         /// <summary>
-        /// Seconds from start to end of the run, kept at its last value while either end is unset.
+        /// Seconds from start to end of the run (to the millisecond a stored time keeps), kept at its last value while either end is unset.
         /// </summary>
         public double RunDuration
         {
             get
             {
                 if (_startTime.HasValue && _endTime.HasValue)
-                    _runDuration = Math.Round((_endTime.Value - _startTime.Value).TotalSeconds, 2);
+                    _runDuration = Math.Round((_endTime.Value - _startTime.Value).TotalSeconds, 3);
                 return _runDuration;
             }
             set { _runDuration = value; OnPropertyChanged(() => RunDuration); }
