@@ -105,6 +105,9 @@ namespace Selvivik.Controls.ViewModel
         {
             string message = string.Empty;
             string sessionId = null;
+            // A test signs in afresh: a kept session (which Tableau's and BusinessObjects' sign-ins
+            // would reuse whatever the password now is) is dropped first.
+            BIConnection.SessionId = string.Empty;
             try
             {
                 switch (BIConnection.BI_Type.softwareType)
@@ -119,8 +122,8 @@ namespace Selvivik.Controls.ViewModel
                     case BISoftware.BI_PUBLISHER: sessionId = BIPublisherServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.MICROSTRATEGY: sessionId = MicroStrategyServiceContext.Instance.CreateSessionId_Error(BIConnection, ref message); break;
                     case BISoftware.POWER_BI:
-                        // Get_Token gives the token it got (the error text when the sign-in fails); a
-                        // test signs in afresh, so the token the connection holds is dropped first.
+                        // Get_Token gives the token it got (the error text when the sign-in fails); as
+                        // with the session above, the token the connection holds is dropped first.
                         BIConnection.AccessToken = string.Empty;
                         string token = PowerBIServiceContext.Instance.Get_Token(BIConnection).Result;
                         if (!string.IsNullOrEmpty(token) && token == BIConnection.AccessToken)
