@@ -144,7 +144,8 @@ namespace Selvivik.Tests
                     "V_RUN_STATUS", 4, "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA", "V_TC_RUN_ID", 0, "V_PARENT_RUNID", 0, "V_SOURCE_TABLE_NAME", "SRC_1");
                 r.Write("023_SelvivikCommonControls/src/ViewModel/RunHistoryViewModel.7.cs", 0, "UPDATE_REPORT_TC_RUN", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4,
                     "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA");
-                Assert.Equal("/shared/Sales", r.Single("GET_REPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp)["REPORT_PATH"]);
+                var listed = r.Single("GET_REPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
+                Assert.Equal(new[] { "/shared/Sales", "Sales", "2" }, new[] { "REPORT_PATH", "REPORT_NAME", "MODEL_TYPE" }.Select(c => listed[c].ToString()));
                 var result = r.Single("GET_T_REPORT_RUN_TESTCASE", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp);
                 AssertBytes(result, "RESULT_DATA", Result, "BENCHMARK_DATA", Bm);
                 Assert.Equal(new object[] { "2", "SRC_1" }, new[] { "MODEL_TYPE", "SOURCE_TABLE_NAME" }.Select(c => result[c].ToString()));

@@ -35,8 +35,10 @@ namespace Selvivik.CommonControls.RunHistory
                 if (row["END_TIME"] != DBNull.Value)
                     runModel.EndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(row["END_TIME"]));
                 runModel.Message = row["MESSAGE"].ToString();
-                runModel.Model.SelectedFormat = row["FORMAT"].ToString();
                 runModel.Model.ReportPath = row["REPORT_PATH"].ToString();
+                runModel.Model.Name = row["REPORT_NAME"].ToString();
+                if (row["MODEL_TYPE"] != DBNull.Value)
+                    runModel.Model.ModelType = (BIModelType)int.Parse(row["MODEL_TYPE"].ToString());
                 var conn = TreeModelData.Instance.GetBIConnection(int.Parse(row["BI_CONN_ID"].ToString()));
                 if (conn != null)
                 {
@@ -44,6 +46,8 @@ namespace Selvivik.CommonControls.RunHistory
                     runModel.Model.UserCollection = TreeModelData.Instance.GetUserCollection(conn.Mapping);
                     runModel.Model.BIModel = runModel.Model.UserCollection.Where(u => u.ActualUserName == user && u.UserName == conn.UserName).FirstOrDefault();
                 }
+                // Its format is one of its connection's reports' (of its model type), so it is set once the connection is.
+                runModel.Model.SelectedFormat = row["FORMAT"].ToString();
                 return runModel;
             }
             catch (Exception e)

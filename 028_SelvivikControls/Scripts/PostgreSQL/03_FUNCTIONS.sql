@@ -1214,8 +1214,8 @@ LANGUAGE plpgsql AS $$
 DECLARE
   cur refcursor;
 BEGIN
-  -- A run's report results (a sheet's under its report's run), with the report's path.
-  OPEN cur FOR SELECT t.*, t.parent_runid AS parent_run_id, c.page_path AS report_path FROM t_report_tc_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id) ORDER BY t.tc_run_id;
+  -- A run's report results (a sheet's under its report's run), with the report's path, name and model type.
+  OPEN cur FOR SELECT t.*, t.parent_runid AS parent_run_id, c.page_path AS report_path, c.page_name AS report_name, c.model_type AS model_type FROM t_report_tc_run t LEFT JOIN t_testcase c ON c.tc_id = t.tc_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id) AND (v_tp_id IS NULL OR t.tp_id = v_tp_id) ORDER BY t.tc_run_id;
   RETURN cur;
 END;
 $$;

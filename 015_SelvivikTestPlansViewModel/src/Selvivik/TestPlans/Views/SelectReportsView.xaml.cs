@@ -17,7 +17,7 @@ namespace Selvivik.TestPlans.Views
 
         /// <summary>
         /// A row added to the grid is a report of the plan's connection and user, so its formats
-        /// are those of the connection's reports.
+        /// are those of the connection's reports; it starts in the plan's default format.
         /// </summary>
         private void OnNewReport(object sender, InitializingNewItemEventArgs e)
         {
@@ -26,6 +26,7 @@ namespace Selvivik.TestPlans.Views
             report.TestPlan = plan.TestPlan;
             report.ModelType = BIModelType.Report;
             report.BIModel = plan.BIModel;
+            report.SelectedFormat = plan.Settings.DefaultFormat;
         }
     }
 }
