@@ -225,9 +225,10 @@ namespace Selvivik.Controls.ViewModel
             }
         }
 
+        /// <summary>The first user, admin (CanErase false), is never deleted.</summary>
         private void DeleteUser(LoginUserModel user)
         {
-            if (user == null)
+            if (user == null || !user.CanErase)
                 return;
             try
             {
