@@ -228,9 +228,15 @@ namespace Selvivik.Data
             }
         }
 
-        public async Task LoadSecurityPowerbi()
+        /// <summary>
+        /// Reads the user's Power BI security models into SecurityPowerbiCollection before it
+        /// returns, as the callers that do not await it (the Security page's Refresh, its editor's
+        /// save and close) read the collection right after the call.
+        /// </summary>
+        public Task LoadSecurityPowerbi()
         {
-            SecurityPowerbiCollection = await Task.Run(() => DBManager.Get_RLS_PowerBI_SecurityModels(SelectedRepository, LoginCredentials));
+            SecurityPowerbiCollection = DBManager.Get_RLS_PowerBI_SecurityModels(SelectedRepository, LoginCredentials);
+            return Task.FromResult(0);
         }
 
         public async void AddWebBIUserAsync(BIModel model)

@@ -56,12 +56,19 @@ namespace Selvivik.Data {
         }
 
         /// <summary>
-        /// Reads the stored catalogs of one BI connection and its user into BICatalog_Collection.
+        /// Reads the stored catalogs of one BI connection and its user into BICatalog_Collection,
+        /// each with the models of its stored sections in BI_Collection (JSON, as the start-up load
+        /// reads them), which the callers browse.
         /// </summary>
         public void LoadBICatalogsByConnection(BIModel model)
         {
             foreach (BICatalog catalog in DBManager.GetBICatalogsByConnection(SelectedRepository, model))
+            {
+                foreach (string section in new[] { catalog.Bi_catalog_prj1, catalog.Bi_catalog_prj2, catalog.Bi_catalog_wrk1, catalog.Bi_catalog_wrk2, catalog.Bi_catalog_wrk3, catalog.Bi_catalog_view1, catalog.Bi_catalog_view2, catalog.Bi_catalog_view3 })
+                    if (!string.IsNullOrEmpty(section))
+                        catalog.BI_Collection.AddRange(Newtonsoft.Json.JsonConvert.DeserializeObject<BIModelCollection>(section));
                 BICatalog_Collection.Add(catalog);
+            }
         }
 
         /// <summary>
