@@ -437,7 +437,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// The plan keeps the chosen connection and the settings; the tree saves the plan.
+        /// The plan keeps the chosen connection and the settings; the tree saves the plan. The
+        /// dashboards stored before a new plan's first save (a run's, under no plan) are stored under it.
         /// </summary>
         private async Task SaveTestPlanSettings()
         {
@@ -445,9 +446,12 @@ namespace Selvivik.TestPlans.ViewModel
 
             try
             {
+                bool isNew = TestPlan.Id <= 0;
                 TestPlan.BIModel = BIModel;
                 TestPlan.Settings = Settings.ToString();
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
+                if (isNew && TestPlan.Id > 0)
+                    DashboardCollection.Where(d => d.Id > 0).ToList().ForEach(d => DBHelper.UpdateDashboard(TestPlan, BIModel, d));
             }
             catch (System.Exception ex)
             {
