@@ -1,3 +1,5 @@
+using System.Data;
+using System.IO;
 using Selvivik.CommonControls.Model.DataCompare;
 using Selvivik.Entities;
 
@@ -24,5 +26,26 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// The plan the run belongs to.
         /// </summary>
         public TestPlan TestPlan { get; private set; }
+
+        /// <summary>
+        /// The rows the run kept (as it stored them) that differ, match, or stand only in the source
+        /// or only in the target; null when it kept none.
+        /// </summary>
+        public DataView Differences => Rows(SelectedRun_Model.KEY_DATA_DIFF_Data);
+
+        public DataView Matched => Rows(SelectedRun_Model.MATCHED_VAL_Data);
+
+        public DataView OnlyInSource => Rows(SelectedRun_Model.ONLY_IN_SRC_Data);
+
+        public DataView OnlyInTarget => Rows(SelectedRun_Model.ONLY_IN_TGT_Data);
+
+        private static DataView Rows(string xml)
+        {
+            if (string.IsNullOrEmpty(xml))
+                return null;
+            DataSet rows = new DataSet();
+            rows.ReadXml(new StringReader(xml));
+            return rows.Tables.Count > 0 ? rows.Tables[0].DefaultView : null;
+        }
     }
 }
