@@ -414,7 +414,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Benchmarks the report given and saves it; one typed in the grid runs as the plan's
-        /// user, as its run does.
+        /// user, as its run does, and its path is the content URL a Tableau view is fetched by.
         /// </summary>
         private void CreateOrViewBenchmark(object m)
         {
@@ -423,6 +423,7 @@ namespace Selvivik.TestPlans.ViewModel
                 return;
             report.BIModel = report.BIModel ?? BIModel;
             report.TestPlan = report.TestPlan ?? TestPlan;
+            report.tableau_content_url = report.ReportPath;
             LoadModel(report);
         }
 

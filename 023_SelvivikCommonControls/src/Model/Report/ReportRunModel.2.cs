@@ -252,7 +252,7 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     else if ((Model.SelectedFormat.ToUpper().Trim() == "PDF" && Model.ModelType == BIModelType.TableauPDF)
                         ||(Model.ModelType == BIModelType.TableauWebDataConnector)
-                        || (Model.SelectedFormat.ToUpper().Trim() != "DATA" && Model.ModelType == BIModelType.TableauHTML))
+                        || (Model.SelectedFormat.ToUpper().Trim() != "DATA" && Model.ModelType == BIModelType.Report))
                     {
                         if (Model.FiltersData != null && Model.FiltersData.Length > 0)
                         {
@@ -303,7 +303,7 @@ namespace Selvivik.CommonControls.Model.Report
                     BrowserProperties browserProperties =
                         new BrowserProperties(Guid.NewGuid().ToString(), Model.BIModel.SelectedBrowser, browserTimeout,
                         Model.BIModel.Mapping);
-                    if (Model.ModelType == BIModelType.TableauHTML)
+                    if (Model.ModelType == BIModelType.Report)
                     {
                         try
                         {

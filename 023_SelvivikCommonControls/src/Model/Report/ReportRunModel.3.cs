@@ -30,7 +30,7 @@ namespace Selvivik.CommonControls.Model.Report
         {
             // Tableau reports are left as they are, and so are null or empty data. In each of
             // these cases TargetData is not changed.
-            if (Model.ModelType == BIModelType.TableauReports || TargetData == null || TargetData.Length <= 0)
+            if (Model.ModelType == BIModelType.Report || TargetData == null || TargetData.Length <= 0)
             {
                 return;
             }
