@@ -287,8 +287,9 @@ namespace Selvivik.Data
                                 if (catalog != null)
                                 {
                                     // Root folders are catalog folders with no parent. When they
-                                    // exist, the REST load below is skipped and list is returned
-                                    // unchanged.
+                                    // exist, they are this node's children (with its connection,
+                                    // user and site, each keeping its own project id and content
+                                    // URL) and the REST load below is skipped.
                                     myfolders = new BIModelCollection(collection.ToList().Where(r => r.ModelType == BIModelType.Tableau_Folder && string.IsNullOrEmpty(r.Parent_Id)));
                                     myfolders.ToList().ForEach(r => r.Paths = r.Name);
                                     myfolders.ToList().ForEach(f => f.sap_item_CUID = f.sap_item_CUID == null ? null : f.sap_item_CUID);
@@ -296,6 +297,8 @@ namespace Selvivik.Data
                                     // This assignment and the sap_item_CUID one above write the
                                     // same value back, so neither changes any item.
                                     myfolders.ToList().ForEach(f => f.Name = f.Name == null ? null : f.Name);
+                                    myfolders.ToList().ForEach(f => { string url = f.tableau_content_url; f.Inherit(model); f.Project_Id = f.sap_item_CUID; f.Tab_UserId = userId; f.tableau_content_url = url; });
+                                    list.AddRange(myfolders);
                                 }
 
                                 if (myfolders.Count <= 0)

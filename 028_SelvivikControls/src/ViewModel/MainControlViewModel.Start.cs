@@ -37,6 +37,7 @@ namespace Selvivik.Controls.ViewModel
             EventsHandler.OnRefreshSession += EventsHandler_OnSessionRefreshed;
             EventsHandler.OnNotifySave += EventsHandler_OnNotifySave;
             EventsHandler.OnSave += EventsHandler_OnSave;
+            EventsHandler.OnBICatalogSave += EventsHandler_OnBICatalogSave;
             EventsHandler.OnInitalize += EventsHandler_OnInitalize;
             EventsHandler.OnNavigateToRunHistory += EventsHandler_OnNavigateToRunHistory;
             EventsHandler.OnNewWizard += EventsHandler_OnNotifyNewWizard;

@@ -216,6 +216,40 @@ namespace Selvivik.Controls.ViewModel
         }
 
         /// <summary>
+        /// A Tableau node's items were loaded from the server (e.Tag the node, which carries its
+        /// connection's Id, repository and user; e.Data the items). They join the catalog stored for
+        /// that connection and user: the projects in the first project section, the workbooks in the
+        /// first workbook section, each a JSON BIModelCollection as the catalog readers parse it, an
+        /// item already stored (same id) not again; the sections nothing fills hold an empty one, as
+        /// the start-up load parses all eight. Inserted while none is stored, updated after.
+        /// </summary>
+        private void EventsHandler_OnBICatalogSave(object sender, CommonEventArgs e)
+        {
+            BIModel model = e.Tag as BIModel;
+            var items = e.Data as System.Collections.Generic.List<BIModel>;
+            if (model == null || items == null)
+                return;
+            BICatalog stored = DBManager.GetBICatalogsByConnection(model.Repository, model).FirstOrDefault() ?? new BICatalog();
+            model.catalog_id = stored.Bi_catalog_Id;
+            model.Bi_catalog_prj1 = CatalogSection(stored.Bi_catalog_prj1, items.Where(i => i.ModelType != BIModelType.TableauWorkbook));
+            model.Bi_catalog_wrk1 = CatalogSection(stored.Bi_catalog_wrk1, items.Where(i => i.ModelType == BIModelType.TableauWorkbook));
+            model.Bi_catalog_prj2 = model.Bi_catalog_wrk2 = model.Bi_catalog_wrk3 = model.Bi_catalog_view1 = model.Bi_catalog_view2 = model.Bi_catalog_view3 = CatalogSection(null, new BIModel[0]);
+            if (model.catalog_id == 0)
+                DBManager.SaveCatalog(model);
+            else
+                DBManager.UpdateCatalog(model);
+        }
+
+        /// <summary>A stored catalog section (JSON, or none) with the items it lacks by id added, as JSON.</summary>
+        private static string CatalogSection(string stored, System.Collections.Generic.IEnumerable<BIModel> items)
+        {
+            BIModelCollection section = string.IsNullOrEmpty(stored) ? new BIModelCollection() : Newtonsoft.Json.JsonConvert.DeserializeObject<BIModelCollection>(stored);
+            foreach (BIModel item in items.Where(i => !section.Any(s => s.sap_item_CUID == i.sap_item_CUID)))
+                section.Add(item);
+            return Newtonsoft.Json.JsonConvert.SerializeObject(section);
+        }
+
+        /// <summary>
         /// Saves the notification rows of the grid passed in e.Tag as one batch. Each row is
         /// inserted when its ID is 0 and updated otherwise, and its ID is added to a
         /// comma-separated list. That list is then sent with "Delete", so the repository can act on
