@@ -16,8 +16,5 @@ namespace Selvivik.Entities
         AlertAndAgents,
         DefaultGroup,
         Reports,
-        ServerGroups,
-        ApplnRolePrivileges,
-        ServerGroupProjects,
     }
 }

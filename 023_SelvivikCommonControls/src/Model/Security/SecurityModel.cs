@@ -58,8 +58,8 @@ namespace Selvivik.CommonControls.Model.Security
             AccountTypeCollection.Add(new OBIEEAccounts("Users", "Users", OBIEEAccountType.Users.ToString(), string.Empty, string.Empty));
             AccountTypeCollection.Add(new OBIEEAccounts("Roles", "Roles", OBIEEAccountType.Roles.ToString(), string.Empty, string.Empty));
             AccountTypeCollection.Add(new OBIEEAccounts("Groups", "Groups", OBIEEAccountType.CatalogGroups.ToString(), string.Empty, string.Empty));
-            AccountTypeCollection.Add(new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.ApplnRolePrivileges.ToString(), string.Empty, string.Empty));
-            AccountTypeCollection.Add(new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.ServerGroupProjects.ToString(), string.Empty, string.Empty));
+            AccountTypeCollection.Add(new OBIEEAccounts("Privileges", "Privileges", OBIEEAccountType.Privileges.ToString(), string.Empty, string.Empty));
+            AccountTypeCollection.Add(new OBIEEAccounts("Projects", "Projects", OBIEEAccountType.Projects.ToString(), string.Empty, string.Empty));
             AccountTypeCollection.Add(new OBIEEAccounts("DataSources", "DataSources", OBIEEAccountType.DataSources.ToString(), string.Empty, string.Empty));
             Account_type = AccountTypeCollection.FirstOrDefault();
             
