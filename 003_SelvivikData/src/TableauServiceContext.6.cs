@@ -258,9 +258,9 @@ namespace Selvivik.Data
                                 userId = models.sap_item_CUID;
                             }
                             BICatalog catalog = new BICatalog();
-                            // Prefers a catalog already held for this connection. If there is
+                            // Prefers a catalog already held for this connection and user. If there is
                             // none, the catalogs are loaded once and the lookup is retried.
-                            catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.BI_Conn_Id == model.Id).FirstOrDefault();
+                            catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.BI_Conn_Id == model.Id && r.BI_USERNAME == model.ActualUserName).FirstOrDefault();
                             BIModelCollection collection = new BIModelCollection();
                             try
                             {
@@ -271,7 +271,7 @@ namespace Selvivik.Data
                                 else
                                 {
                                     TreeModelData.Instance.LoadBICatalogsByConnection(model);
-                                    catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.BI_Conn_Id == model.Id).FirstOrDefault();
+                                    catalog = TreeModelData.Instance.BICatalog_Collection.Where(r => r.BI_Conn_Id == model.Id && r.BI_USERNAME == model.ActualUserName).FirstOrDefault();
                                     if (catalog != null)
                                         collection = catalog.BI_Collection;
                                 }
