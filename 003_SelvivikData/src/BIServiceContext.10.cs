@@ -173,7 +173,7 @@ namespace Selvivik.Data
                             result.Add(new OBIEEAccounts(member.name, member.name, type, string.Empty, string.Empty));
                         }
                     }
-                    else if (account_model.Account_Type == OBIEEAccountType.AlertAndAgents)
+                    else if (account_model.Account_Type == OBIEEAccountType.Privileges)
                     {
                         Service_10G.ACL acl = ss.getGlobalPrivilegeACL(account_model.Account_Name, model.SessionId);
                         if (acl != null)
@@ -298,7 +298,7 @@ namespace Selvivik.Data
                             result.Add(new OBIEEAccounts(member.name, member.name, type, string.Empty, string.Empty));
                         }
                     }
-                    else if (account_model.Account_Type == OBIEEAccountType.AlertAndAgents)
+                    else if (account_model.Account_Type == OBIEEAccountType.Privileges)
                     {
                         Service_12C.ACL acl = ss.getGlobalPrivilegeACL(account_model.Account_Name, model.SessionId);
                         if (acl != null)

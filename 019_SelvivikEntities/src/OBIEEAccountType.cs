@@ -13,7 +13,6 @@ namespace Selvivik.Entities
         DataSources,
         Workbook,
         Account,
-        AlertAndAgents,
         DefaultGroup,
         Reports,
     }

@@ -509,7 +509,8 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
         /// <summary>
         /// The server's accounts of a type whose names match the search (all for an empty one),
-        /// read through the connection's service; null for a software that has none.
+        /// read through the connection's service (a Tableau user is signed in first when its
+        /// session is gone); null for a software that has none or a Tableau sign-in that fails.
         /// </summary>
         private OBIEEAccountsCollection ServerAccounts(OBIEEAccountType accountType, string search)
         {
@@ -519,6 +520,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 return SAPBOServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, search);
             if (BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                 return CognosServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, search);
+            if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                return TableauServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel }, false).Result
+                    ? TableauServiceContext.Instance.LoadAccountsData(BIModel, Settings.TimeOut, accountType, search) : null;
             return null;
         }
 
