@@ -17,8 +17,6 @@ namespace BIServer
         private static readonly XNamespace V2 = "http://xmlns.oracle.com/oxp/service/v2";
         private const string Tool = "BIPublisher";
 
-        public BIPublisher(Server server) { }
-
         public bool TryHandle(Exchange x)
         {
             int services = x.Path.IndexOf("/services/v2/", StringComparison.OrdinalIgnoreCase);

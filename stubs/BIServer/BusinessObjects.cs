@@ -23,8 +23,6 @@ namespace BIServer
         private static readonly XNamespace Atom = "http://www.w3.org/2005/Atom";
         private static readonly XNamespace Bip = "http://www.sap.com/rws/bip";
 
-        public BusinessObjects(Server server) { }
-
         public bool TryHandle(Exchange exchange)
         {
             if (!exchange.Path.StartsWith(Root, StringComparison.OrdinalIgnoreCase)) return false;

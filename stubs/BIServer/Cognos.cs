@@ -25,8 +25,6 @@ namespace BIServer
         private static readonly XNamespace Rds = "http://developer.cognos.com/schemas/rds/types/2";
         private static readonly XNamespace XmlData = "http://developer.cognos.com/schemas/xmldata/1/";
 
-        public Cognos(Server server) { }
-
         public bool TryHandle(Exchange exchange)
         {
             if (!exchange.Path.StartsWith(Dispatch, StringComparison.OrdinalIgnoreCase)) return false;

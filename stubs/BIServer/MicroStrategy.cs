@@ -24,8 +24,6 @@ namespace BIServer
         private const string Api = "/MicroStrategyLibrary/api/";
         private const string SessionCookie = "mstrSessionState";
 
-        public MicroStrategy(Server server) { }
-
         /// <summary>A report or document instance: its report, prompt answers and selector choices (element ids).</summary>
         private sealed class Instance
         {

@@ -21,22 +21,21 @@ namespace BIServer
         public Server(int port, Content content)
         {
             Content = content;
-            Port = port;
             BaseUrl = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(BaseUrl);
             listener.Prefixes.Add("http://localhost:" + port + "/");
             // One line a tool: the handlers are asked in this order.
             handlers.Add(new Obiee(this));
-            handlers.Add(new SignIn()); handlers.Add(new PowerBI());
-            handlers.Add(new BusinessObjects(this));
-            handlers.Add(new Cognos(this));
-            handlers.Add(new BIPublisher(this));
-            handlers.Add(new Tableau(this));
-            handlers.Add(new MicroStrategy(this));
+            handlers.Add(new SignIn());
+            handlers.Add(new PowerBI());
+            handlers.Add(new BusinessObjects());
+            handlers.Add(new Cognos());
+            handlers.Add(new BIPublisher());
+            handlers.Add(new Tableau());
+            handlers.Add(new MicroStrategy());
         }
 
         public Content Content { get; }
-        public int Port { get; }
         public string BaseUrl { get; }
         public Sessions Sessions { get; } = new Sessions();
 

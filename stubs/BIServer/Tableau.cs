@@ -29,8 +29,6 @@ namespace BIServer
         private const string Tool = "Tableau";
         private readonly ConcurrentDictionary<string, int> viewCounts = new ConcurrentDictionary<string, int>();
 
-        public Tableau(Server server) { }
-
         public bool TryHandle(Exchange x)
         {
             var rest = Regex.Match(x.Path, "^/api/[0-9.]+/(.*?)/?$");
