@@ -54,7 +54,7 @@ namespace BIServer
                     x.Sessions.Close(admin.Token);
                     var user = x.Content.FindUser(request.Arg("username"));
                     if (user == null) throw new BipFault("Server", "User " + request.Arg("username") + " does not exist.");
-                    if (!admin.User.Groups.Any(g => g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0))
+                    if (!admin.User.IsAdministrator)
                         throw new BipFault("Server", admin.User.Name + " may not impersonate another user.");
                     Return(x, request, x.Sessions.Open(user, Tool).Token);
                     break;
@@ -153,7 +153,7 @@ namespace BIServer
                 int column = table.ColumnIndex(prompt.Column ?? "");
                 var values = answers.FirstOrDefault(a => string.Equals(a.Key, prompt.Name, StringComparison.OrdinalIgnoreCase)).Value?.Where(v => v.Length > 0).ToList();
                 if (column >= 0 && values != null && values.Count > 0)
-                    table = new Table { Columns = table.Columns, Rows = table.Rows.Where(r => values.Any(v => string.Equals(v, r[column], StringComparison.OrdinalIgnoreCase))).ToList() };
+                    table = table.Keep(column, values);
             }
             return table;
         }

@@ -10,8 +10,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Xml.Linq;
 
 namespace BIServer
@@ -200,14 +198,10 @@ namespace BIServer
                 new XElement(Atom + "content", new XAttribute("type", "application/xml"), new XElement(Bip + "attrs",
                     Attr("title", group), Attr("id", Id("group:" + group)), Attr("cuid", Cuid("group:" + group)), Attr("description", "User group " + group))));
 
-        private static string Cuid(string key)
-        {
-            using (var md5 = MD5.Create())
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(key.ToLowerInvariant())).Select(b => b.ToString("x2")));
-        }
+        private static string Cuid(string key) => Content.Hash(key.ToLowerInvariant());
 
         /// <summary>A positive number made from the account's name, so an account keeps its id between starts.</summary>
-        private static int Id(string key) => (int)(Convert.ToUInt32(Cuid(key).Substring(0, 8), 16) % 900000000) + 1000;
+        private static int Id(string key) => Content.Number(Cuid(key));
 
         private static bool Xml(Exchange exchange, XElement answer)
         {

@@ -18,6 +18,8 @@ namespace BIServer
         public string Name { get; set; }
         public string Password { get; set; }
         public string[] Groups { get; set; }
+        /// <summary>A member of a group whose name holds "Administrator".</summary>
+        public bool IsAdministrator => Groups.Any(g => g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0);
     }
 
     public sealed class Prompt
@@ -77,6 +79,16 @@ namespace BIServer
 
         /// <summary>A catalog item by any form of its id (hex, GUID or number), or null.</summary>
         public CatalogItem FindById(string id) => id == null ? null : Catalog.Descendants().FirstOrDefault(c => c.Matches(id));
+
+        /// <summary>32 hex digits made from the text (its MD5), for ids that keep between starts.</summary>
+        public static string Hash(string text)
+        {
+            using (var md5 = MD5.Create())
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+        }
+
+        /// <summary>A positive number made from a hash, for tools whose ids are numbers.</summary>
+        public static int Number(string hash) => (int)(Convert.ToUInt32(hash.Substring(0, 8), 16) % 900000000) + 1000;
     }
 
     public sealed class CatalogItem
@@ -90,8 +102,7 @@ namespace BIServer
             this.file = file;
             IsFolder = isFolder;
             Path = parent == null ? "/" : (parent.Path == "/" ? "" : parent.Path) + "/" + name;
-            using (var md5 = MD5.Create())
-                Id = string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(Path.ToLowerInvariant())).Select(b => b.ToString("x2")));
+            Id = Content.Hash(Path.ToLowerInvariant());
         }
 
         public CatalogItem Parent { get; }
@@ -104,7 +115,7 @@ namespace BIServer
         public string Id { get; }
         public string Guid => new Guid(Id).ToString();
         /// <summary>A positive number made from the id, for tools whose ids are numbers.</summary>
-        public int NumericId => (int)(Convert.ToUInt32(Id.Substring(0, 8), 16) % 900000000) + 1000;
+        public int NumericId => Content.Number(Id);
         public DateTime Modified => IsFolder ? Directory.GetLastWriteTimeUtc(file) : File.GetLastWriteTimeUtc(file);
 
         public bool Matches(string id) =>
@@ -153,15 +164,19 @@ namespace BIServer
         /// <summary>The rows whose prompt columns hold the answers given (prompt name → value); unanswered prompts filter nothing.</summary>
         public Table Filter(IEnumerable<Prompt> prompts, IDictionary<string, string> answers)
         {
-            var rows = Rows.AsEnumerable();
+            var table = this;
             foreach (var prompt in prompts)
             {
                 int column = ColumnIndex(prompt.Column ?? "");
                 if (column >= 0 && answers != null && answers.TryGetValue(prompt.Name, out var value) && !string.IsNullOrEmpty(value))
-                    rows = rows.Where(r => string.Equals(r[column], value, StringComparison.OrdinalIgnoreCase));
+                    table = table.Keep(column, new[] { value });
             }
-            return new Table { Columns = Columns, Rows = rows.ToList() };
+            return table;
         }
+
+        /// <summary>The rows whose column holds one of the values (case aside).</summary>
+        public Table Keep(int column, IEnumerable<string> values) =>
+            new Table { Columns = Columns, Rows = Rows.Where(r => values.Any(v => string.Equals(v, r[column], StringComparison.OrdinalIgnoreCase))).ToList() };
 
         /// <summary>Reads CSV: comma-separated, fields in double quotes may hold commas, quotes ("") and line breaks.</summary>
         public static Table ReadCsv(string text)

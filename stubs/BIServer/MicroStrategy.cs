@@ -191,17 +191,13 @@ namespace BIServer
                 int column = table.ColumnIndex(choice.Key ?? "");
                 var values = choice.Value.Where(v => !string.IsNullOrEmpty(v)).ToList();
                 if (column >= 0 && values.Count > 0)
-                    table = new Table { Columns = table.Columns, Rows = table.Rows.Where(r => values.Any(v => Eq(v, r[column]))).ToList() };
+                    table = table.Keep(column, values);
             }
             return table;
         }
 
         /// <summary>A stable id (32 hex digits) for a user name.</summary>
-        private static string Id(string userName)
-        {
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-                return string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes("user:" + userName.ToLowerInvariant())).Select(b => b.ToString("X2")));
-        }
+        private static string Id(string userName) => Content.Hash("user:" + userName.ToLowerInvariant()).ToUpperInvariant();
 
         private static bool Eq(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 

@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using UglyToad.PdfPig.Writer;
@@ -185,11 +184,7 @@ namespace BIServer
         private static string Capacity(Exchange exchange) => System.IO.Path.GetFileName(exchange.Content.Folder);
 
         /// <summary>A report's dataset id: a GUID made from the report's id, so it keeps between starts.</summary>
-        private static string DatasetId(CatalogItem report)
-        {
-            using (var md5 = MD5.Create())
-                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(report.Id + "/dataset"))).ToString();
-        }
+        private static string DatasetId(CatalogItem report) => new Guid(Content.Hash(report.Id + "/dataset")).ToString();
 
         private static object Group(Exchange exchange, CatalogItem workspace) => new
         {

@@ -14,7 +14,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -137,7 +136,7 @@ namespace BIServer
             if (!string.IsNullOrEmpty(asUser))
             {
                 var other = x.Content.Users.FirstOrDefault(u => Id("user", u.Name) == asUser);
-                if (other == null || !IsAdministrator(user)) { Error(x, 403, "403011", "Forbidden", "The user may not sign in as another user."); return; }
+                if (other == null || !user.IsAdministrator) { Error(x, 403, "403011", "Forbidden", "The user may not sign in as another user."); return; }
                 user = other;
             }
             var session = x.Sessions.Open(user, Tool);
@@ -155,8 +154,7 @@ namespace BIServer
             {
                 int column = table.ColumnIndex(filter.Key);
                 if (column < 0 || string.IsNullOrEmpty(filter.Value)) continue;
-                var values = filter.Value.Split(',');
-                table = new Table { Columns = table.Columns, Rows = table.Rows.Where(r => values.Any(v => Eq(v, r[column]))).ToList() };
+                table = table.Keep(column, filter.Value.Split(','));
             }
             if (format.ToLowerInvariant() == "pdf") x.Bytes(200, "application/pdf", Formats.Pdf(table, view.Name));
             else x.Text(200, "text/csv", Formats.Csv(table));
@@ -291,7 +289,7 @@ namespace BIServer
 
         private static XElement UserElement(User user) =>
             new XElement(Ts + "user", new XAttribute("id", Id("user", user.Name)), new XAttribute("name", user.Name), new XAttribute("fullName", user.Name),
-                new XAttribute("siteRole", IsAdministrator(user) ? "SiteAdministratorCreator" : "Viewer"));
+                new XAttribute("siteRole", user.IsAdministrator ? "SiteAdministratorCreator" : "Viewer"));
 
         private static XAttribute[] Dates(CatalogItem item)
         {
@@ -301,8 +299,6 @@ namespace BIServer
 
         /// <summary>The content's owner: the first user of the users file.</summary>
         private static string Owner(Content content) => content.Users.Count == 0 ? "" : Id("user", content.Users[0].Name);
-
-        private static bool IsAdministrator(User user) => user.Groups.Any(g => g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0);
 
         /// <summary>A workbook's content URL: its name without spaces and signs, made unique with "_n" as Tableau does.</summary>
         private static string WorkbookUrl(Content content, CatalogItem workbook)
@@ -317,11 +313,7 @@ namespace BIServer
         private static string UrlName(string name) => Regex.Replace(name, "[^A-Za-z0-9_-]", "");
 
         /// <summary>A stable GUID for a user or group name.</summary>
-        private static string Id(string kind, string name)
-        {
-            using (var md5 = MD5.Create())
-                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(kind + ":" + name.ToLowerInvariant()))).ToString();
-        }
+        private static string Id(string kind, string name) => new Guid(Content.Hash(kind + ":" + name.ToLowerInvariant())).ToString();
 
         private static bool Eq(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
