@@ -119,10 +119,10 @@ namespace Telerik.Windows.Controls.ChartView
     {
     }
 
-    [ContentProperty("Series")]
-    public class RadCartesianChart : Control
+    /// <summary>A chart drawing its series (its logical children), drawn again as they change.</summary>
+    public abstract class SeriesChart<TSeries> : Control where TSeries : ChartSeries
     {
-        public RadCartesianChart()
+        protected SeriesChart()
         {
             Series.CollectionChanged += (s, e) =>
             {
@@ -134,12 +134,17 @@ namespace Telerik.Windows.Controls.ChartView
             Background = Brushes.Transparent;
         }
 
-        public Axis HorizontalAxis { get; set; }
-        public Axis VerticalAxis { get; set; }
-        public ObservableCollection<LineSeries> Series { get; } = new ObservableCollection<LineSeries>();
-        public ObservableCollection<ChartBehavior> Behaviors { get; } = new ObservableCollection<ChartBehavior>();
+        public ObservableCollection<TSeries> Series { get; } = new ObservableCollection<TSeries>();
 
         protected override IEnumerator LogicalChildren => Series.GetEnumerator();
+    }
+
+    [ContentProperty("Series")]
+    public class RadCartesianChart : SeriesChart<LineSeries>
+    {
+        public Axis HorizontalAxis { get; set; }
+        public Axis VerticalAxis { get; set; }
+        public ObservableCollection<ChartBehavior> Behaviors { get; } = new ObservableCollection<ChartBehavior>();
 
         protected override void OnRender(DrawingContext drawing)
         {
@@ -180,25 +185,9 @@ namespace Telerik.Windows.Controls.ChartView
 
     /// <summary>A pie of its series' slices, each slice's angle its share of the values, coloured in turn.</summary>
     [ContentProperty("Series")]
-    public class RadPieChart : Control
+    public class RadPieChart : SeriesChart<PieSeries>
     {
         private static readonly Brush[] Palette = { Brushes.SteelBlue, Brushes.DarkOrange, Brushes.SeaGreen, Brushes.IndianRed, Brushes.Goldenrod, Brushes.SlateGray };
-
-        public RadPieChart()
-        {
-            Series.CollectionChanged += (s, e) =>
-            {
-                if (e.NewItems != null)
-                    foreach (FrameworkElement series in e.NewItems)
-                        AddLogicalChild(series);
-                InvalidateVisual();
-            };
-            Background = Brushes.Transparent;
-        }
-
-        public ObservableCollection<PieSeries> Series { get; } = new ObservableCollection<PieSeries>();
-
-        protected override IEnumerator LogicalChildren => Series.GetEnumerator();
 
         protected override void OnRender(DrawingContext drawing)
         {
