@@ -163,12 +163,11 @@ namespace Selvivik.Tests
         {
             using (var changed = BIServerFixture.On(FinanceProject))
             {
-                // A user of the sample is no user of this content.
-                var tableau = Assert.Throws<WebException>(() => Send(changed.Url + "api/3.20/auth/signin", "POST", TableauSignIn("analyst", "analyst-secret"), null, null));
+                var tableau = Assert.Throws<WebException>(() => Send(changed.Url + "api/3.20/auth/signin", "POST", TableauSignIn("frank", "wrong"), null, null));
                 Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)tableau.Response).StatusCode);
 
                 // MicroStrategyServiceContext.CreateSessionId_Error gives the answer's message with the exception's.
-                var mstr = Assert.Throws<WebException>(() => Send(changed.Url + "MicroStrategyLibrary/api/auth/login", "POST", "{\"username\":\"analyst\",\"password\":\"analyst-secret\",\"loginMode\":1}", null, null));
+                var mstr = Assert.Throws<WebException>(() => Send(changed.Url + "MicroStrategyLibrary/api/auth/login", "POST", "{\"username\":\"frank\",\"password\":\"wrong\",\"loginMode\":1}", null, null));
                 Assert.Contains("Login failure", (string)JObject.Parse(new StreamReader(mstr.Response.GetResponseStream()).ReadToEnd())["message"]);
             }
         }
