@@ -130,7 +130,7 @@ namespace BIServer
             }
             else
                 session = server.Sessions.Find(exchange.Cookie(SessionCookie));
-            if (session == null)
+            if (session == null || session.Tool != "OBIEE")
             {
                 exchange.Text(200, "text/html", SignInPage(exchange, refusal));
                 return;

@@ -168,7 +168,7 @@ namespace BIServer
         private Session Session()
         {
             var session = exchange.Sessions.Find(request.Arg("sessionID"));
-            if (session == null)
+            if (session == null || session.Tool != "OBIEE")
                 throw new Fault("Invalid session ID or session expired.");
             return session;
         }
