@@ -1,9 +1,11 @@
+using Selvivik.Controls.ViewModel;
 using Selvivik.Entities;
 
 namespace Selvivik.Controls.Registration
 {
     /// <summary>
-    /// The admin options page: the page keeps the data context its constructor or XAML gives it.
+    /// The admin options page: it binds the login view model's licence and tool members, as the login's
+    /// dialog showing it does, so the admin page is given one.
     /// </summary>
     public partial class BIToolSelection : IView
     {
@@ -15,6 +17,9 @@ namespace Selvivik.Controls.Registration
 
         public void InitializeViewSource()
         {
+            LogInViewModel viewModel = new LogInViewModel();
+            viewModel.CheckSoftwareSelectionAvalability();
+            DataContext = viewModel;
         }
 
         public void SetCurrentStep(ProgressBarItem step)
