@@ -35,19 +35,22 @@ namespace Selvivik.Controls.Views
     {
         public bool hasDropped { get; set; }
 
-        private bool planTreeDrag;
+        private bool treeDrag;
 
 
         public WorkAreaView()
         {
             InitializeComponent();
             this.Loaded += WorkAreaView_Loaded;
-            // Test plans dragged from the plan tree are dropped on the open tab; drags inside a
-            // plan's own screens are left to them.
-            DragDropManager.AddDragInitializeHandler(testPlansTree, (s, e) => planTreeDrag = e.Data != null, true);
-            DragDropManager.AddDragDropCompletedHandler(testPlansTree, (s, e) => planTreeDrag = false, true);
-            DragDropManager.AddDragOverHandler(RTabControl, (s, e) => { if (planTreeDrag) OnDragOver(s, e); }, true);
-            DragDropManager.AddDropHandler(RTabControl, (s, e) => { if (planTreeDrag) OnDrop(s, e); }, true);
+            // Test plans dragged from the plan tree, and connection items from the connection tree,
+            // are dropped on the open tab; drags inside a plan's own screens are left to them.
+            foreach (RadTreeView tree in new[] { testPlansTree, biConnectionsTree })
+            {
+                DragDropManager.AddDragInitializeHandler(tree, (s, e) => treeDrag = e.Data != null, true);
+                DragDropManager.AddDragDropCompletedHandler(tree, (s, e) => treeDrag = false, true);
+            }
+            DragDropManager.AddDragOverHandler(RTabControl, (s, e) => { if (treeDrag) OnDragOver(s, e); }, true);
+            DragDropManager.AddDropHandler(RTabControl, (s, e) => { if (treeDrag) OnDrop(s, e); }, true);
             DragDropManager.AddDragOverHandler(testPlansTree, OnDragOverTree, true);
 
         }
