@@ -325,8 +325,11 @@ namespace Selvivik.Tests
             r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", B("old"), "V_PARENT_ID", workspace.ToString());
             r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", Bm, "V_PARENT_ID", workspace.ToString());
             // A report's row as a later save of Add Reports inserts it: its workspace's GUID, page id text, parent's id, load time.
-            r.Save("006_SelvivikTestPlans/src/Data/DBHelper.6.cs", "INSERT_POWERBI_TEST_CASES", "V_TC_ID", "V_TP_ID", Tp, "V_GROUP_ID", group, "V_PAGE_ID", "ReportSection1", "V_PARENT_ID", workspace,
+            int reportRow = r.Save("006_SelvivikTestPlans/src/Data/DBHelper.6.cs", "INSERT_POWERBI_TEST_CASES", "V_TC_ID", "V_TP_ID", Tp, "V_GROUP_ID", group, "V_PAGE_ID", "ReportSection1", "V_PARENT_ID", workspace,
                 "V_LOAD_TIME", 1.5, "V_USERROLES_DATA", B("{}"), "V_MODEL_TYPE", "Report", "V_TC_ID", 0);
+            // Its mapping to another report, whose workspace id is a GUID too.
+            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.18.cs", "UPDATE_POWERBI_TC_MAPPING", "V_TC_ID", reportRow, "V_MAPPING_GROUPID", group, "V_MAPPING_CONNECTIONID", 2);
+            Assert.Equal(group, r.Single("GET_POWERBI_TEST_CASES", "V_TP_ID", Tp)["MAPPING_GROUPID"]);
             // A report renamed in Add Reports is saved again with the tree (a workspace with no JSON):
             // the reload takes the names from their column.
             r.Write(f, "UPDATE_POWERBI_TESTCASE", "V_TC_ID", workspace, "V_TP_ID", Tp, "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_TCJSON", "");
