@@ -102,7 +102,7 @@ namespace Selvivik.Tests
                 Assert.True(ruleRun > 0);
                 DataRow stored = r.Single("GET_CATALOG_RULE_RUNS", "V_TP_RUN_ID", run);
                 Assert.Equal(EStatus.Fail, (EStatus)Enum.Parse(typeof(EStatus), stored["RUN_STATUS"].ToString()));
-                Assert.Equal(new object[] { rule["RULE_ID"], view["VIEW_ID"], 1, 2, 3 }, new[] { "RULE_ID", "VIEW_ID", "BAD_RECORDS_COUNT", "GOOD_RECORDS_COUNT", "TOTAL_RECORDS_COUNT" }.Select(c => stored[c]));
+                Assert.Equal(new object[] { rule["RULE_ID"], view["VIEW_ID"], 1, 2, 3, "groupfilters" }, new[] { "RULE_ID", "VIEW_ID", "BAD_RECORDS_COUNT", "GOOD_RECORDS_COUNT", "TOTAL_RECORDS_COUNT", "COLUMN_NAME" }.Select(c => stored[c]));
             }
         }
 

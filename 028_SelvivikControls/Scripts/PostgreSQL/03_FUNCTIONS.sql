@@ -657,8 +657,9 @@ DECLARE
   cur refcursor;
 BEGIN
   -- The catalog run saves its rule results through INSERT_POWERBIVISUAL_RULES_RUN; a rule's
-  -- column and result rows are not saved with them.
-  OPEN cur FOR SELECT t.bad_records_count AS bad_records_count, NULL::text AS column_name, t.good_records_count AS good_records_count, t.query AS query, NULL::text AS results_data, t.description AS rule_desc, t.rule_id AS rule_id, t.rule_name AS rule_name, t.run_status AS run_status, t.total_records_count AS total_records_count, t.view_id AS view_id FROM t_powerbivisual_rules_run t WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
+  -- column is the one its rule is written on, its result rows are not saved with them.
+  OPEN cur FOR SELECT t.bad_records_count AS bad_records_count, c.column_name AS column_name, t.good_records_count AS good_records_count, t.query AS query, NULL::text AS results_data, t.description AS rule_desc, t.rule_id AS rule_id, t.rule_name AS rule_name, t.run_status AS run_status, t.total_records_count AS total_records_count, t.view_id AS view_id
+    FROM t_powerbivisual_rules_run t LEFT JOIN t_catalog_rules r ON r.rule_id = t.rule_id LEFT JOIN t_catalog_view_column c ON c.view_id = r.view_id AND c.column_id = r.column_id WHERE (v_tp_run_id IS NULL OR t.tp_run_id = v_tp_run_id);
   RETURN cur;
 END;
 $$;
