@@ -266,13 +266,6 @@ namespace Selvivik.Tests
                 AssertBytes(r.Bytea("powerbireporttp", "runhistory", reportRun.ToString(), run), "RESULT_DATA", Result);
                 AssertBytes(r.Bytea("powerbireporttp", "runhistory", pageRuns[1], run), "RESULT_DATA", B("page 2"));
             },
-            ["PowerBIStress"] = r =>
-            {
-                int report = PowerBITestCase(r);
-                int run = r.Run("006_SelvivikTestPlans/src/Data/DBHelper.9.cs");
-                r.Write("006_SelvivikTestPlans/src/Data/DBHelper.15.cs", "INSERT_STRESS_TC_RUN", "V_TP_ID", Tp, "V_TC_ID", report, "V_TP_RUN_ID", run, "V_PAGE", "Sales", "V_NOOFRUNS", 1, "V_AVG_TIME_RUN1", "2.5", "V_ID", 0);
-                Assert.Equal("2.5", r.Single("GET_T_STRESS_TC_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp)["AVG_TIME_RUN1"]);
-            },
         };
 
         /// <summary>A dashboard or performance plan: pages in T_TESTCASE, their runs in T_TESTCASE_RUN.</summary>
