@@ -18,6 +18,7 @@ namespace Selvivik.Controls.Registration
         public void InitializeViewSource()
         {
             LogInViewModel viewModel = new LogInViewModel();
+            viewModel.TabCmdPath = viewModel.SelectedRepository?.TabCmdPath;
             viewModel.CheckSoftwareSelectionAvalability();
             DataContext = viewModel;
         }

@@ -782,9 +782,8 @@ namespace Selvivik.Controls.ViewModel
                     });
                     Logger4Net.Write(LogLevel.Warn, Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV021").ToString());
                     Is_BusyModel.SetBusyIndicator(false);
-                    // Assumes the licence dialog opened by LicenseTrialExpired is the one showing.
-                    // _ExpiredWindow is null if neither dialog has been opened.
-                    _ExpiredWindow.Close();
+                    // Closes the licence dialog opened by LicenseTrialExpired; the admin options page has none.
+                    _ExpiredWindow?.Close();
                 }
                 else
                 {
@@ -1875,7 +1874,7 @@ namespace Selvivik.Controls.ViewModel
                 SelectedRepository.SoftwareTypes = sof_types;
                 SelectedRepository.TabCmdPath = TabCmdPath;
                 UpdateRepositories();
-                _ExpiredWindow.Close();
+                _ExpiredWindow?.Close();
             }
             catch (Exception ex)
             {

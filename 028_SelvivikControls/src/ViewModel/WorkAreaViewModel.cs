@@ -52,14 +52,16 @@ namespace Selvivik.Controls.ViewModel
         }
 
         /// <summary>
-        /// Hands a dropped connection to the open plan's wizard: a Drop change event named after the plan.
+        /// Hands a dropped connection to the open plan's wizard: a change event named after the plan, under
+        /// each type the plans take a dropped connection by (Drop, DragDrop, BIModel).
         /// </summary>
         public void AddDataToControl(object item)
         {
             TestPlan plan = CurrentWizard;
             if (plan == null)
                 return;
-            EventsHandler.RaiseOnChange(_view, new CommonEventArgs() { Data = item, TypeId = EventArgType.Drop, Name = plan.Name });
+            foreach (EventArgType type in new[] { EventArgType.Drop, EventArgType.DragDrop, EventArgType.BIModel })
+                EventsHandler.RaiseOnChange(_view, new CommonEventArgs() { Data = item, TypeId = type, Name = plan.Name });
         }
 
         public void RefreshDBConnections()
