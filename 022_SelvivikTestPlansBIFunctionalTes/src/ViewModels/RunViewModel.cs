@@ -292,7 +292,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 TestPlan = (TestPlan)CurrentStep.Parameters.GetParameterValue("TestPlan");
                 try
                 {
-                    Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
+                    Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All }) ?? new FunctionalTestPlanSettings();
                 }
                 catch
                 {
@@ -397,7 +397,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             TestPlan = (TestPlan)CurrentStep.Parameters.GetParameterValue("TestPlan");
             try
             {
-                Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
+                Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All }) ?? new FunctionalTestPlanSettings();
             }
             catch
             {

@@ -624,7 +624,7 @@ namespace Selvivik.CommonControls.ViewModel
                 this.TestPlan.Site_Name_Two = this.TargetConnection.Bi_namespace;
                 try
                 {
-                    var settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                    var settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto }) ?? new FunctionalTestPlanSettings();
                     settings.RunViewsMapping = viewsMappingModels;
                     settings.TargetWorkbook = this._targetWorkbookObject;
                     this.TestPlan.Settings = JsonConvert.SerializeObject(settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
