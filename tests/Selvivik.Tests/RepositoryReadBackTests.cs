@@ -175,6 +175,8 @@ namespace Selvivik.Tests
                 var report = r.Single("GET_PHYQUERY_TESTCASES", "V_TP_ID", Tp);
                 Assert.Equal(new object[] { 1, "bi", "Sales" }, new[] { "BI_CONN_ID", "BI_USER_NAME", "REPORT_NAME" }.Select(c => report[c]));
                 AssertBytes(r.Bytea("physicalquery", "benchmark", tc, tc), "PHYQRY_BENCHMARK_DATA", Bm, "DESCRIPTION", B("d"));
+                // The load gives a row with stored benchmark data the caption of code 0xBIV218; its handler opens the benchmark when that reads "View".
+                Assert.Equal("View", Selvivik.Common.GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218").Trim());
                 int run = r.Run(f);
                 r.Write(f, "INSERT_PHYQUERY_TC_RUN", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_BI_CONN_ID", 1, "V_PHYQUERY_BM", Bm, "V_PHYQUERY_RS", Result, "V_REPORTXML_CMP_STATUS", 3, "V_PHYQUERY_CMP_STATUS", 4,
                     "V_LOGQUERY_CMP_STATUS", 3, "V_REPORTXML_DIFF", 0, "V_PHYQUERY_DIFF", 1, "V_LOGQUERY_DIFF", 0, "V_TC_RUN_ID", 0);
