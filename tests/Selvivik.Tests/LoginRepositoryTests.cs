@@ -155,6 +155,34 @@ namespace Selvivik.Tests
         }
 
         /// <summary>
+        /// A group deleted on Manage Groups no longer gives its former member the group (GET_USER_GROUPS,
+        /// as DBManager.GetUserGroups reads it) nor the BI connections shared with it (GET_BI_CONNECTION_IDS,
+        /// as DBManager.GetBIConnectionsIds reads it), even for the group's id still held by a session.
+        /// </summary>
+        [PostgresFact]
+        public void DeletedGroup_NoLongerGivesItsMemberTheGroupOrItsConnections()
+        {
+            const string f = "003_SelvivikData/src/DBManager.8.cs";
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new RepositoryReadBackTests.Repo(db.ConnectionString);
+                Repository repository = NewRepository(db);
+                var group = new AccessGroupsModel { GroupName = "Testers" };
+                DBManager.SaveGroups(repository, group);
+                int user = r.Save(f, "INSERT_LOGIN_USERS", "V_USER_ID", "V_USER_NAME", "tester", "V_PASSWORD", "x", "V_USER_ID", 0);
+                r.Write(f, "INSERT_USER_GROUP_MAPPING", "V_USERNAME", "tester", "V_USER_ID", user, "V_GROUP_ID", group.GroupId, "V_GROUP_NAME", "Testers");
+                int connection = r.Save("003_SelvivikData/src/DBManager.3.cs", "INSERT_BICONNECTIONS", "V_ID", "V_NAME", "Sales", "V_MAPPING", "Sales", "V_ID", 0);
+                r.Write("003_SelvivikData/src/DBManager.9.cs", "INSERT_CONN_GROUP_MAPPING", "V_CONNECTION_NAME", "Sales", "V_CONNECTION_MAPPING", "Sales", "V_GROUP_ID", group.GroupId, "V_GROUP_NAME", "Testers");
+                Assert.Equal(group.GroupId, r.Single("GET_USER_GROUPS", "V_USER_ID", user, "V_USER_NAME", "tester")["V_GROUP_ID"]);
+                Assert.Equal(connection, r.Single("GET_BI_CONNECTION_IDS", "V_GROUP_IDS", group.GroupId + ",0")["ID"]);
+
+                DBManager.DeleteGroup(repository, group);
+                Assert.Empty(r.Rows("GET_USER_GROUPS", "V_USER_ID", user, "V_USER_NAME", "tester").Rows);
+                Assert.Empty(r.Rows("GET_BI_CONNECTION_IDS", "V_GROUP_IDS", group.GroupId + ",0").Rows);
+            }
+        }
+
+        /// <summary>
         /// The repository scripts applied as the first start applies them to an empty database.
         /// </summary>
         private static Repository NewRepository(RepositorySchemaTests.ScratchDatabase db)

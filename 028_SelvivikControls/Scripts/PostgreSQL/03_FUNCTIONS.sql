@@ -97,6 +97,11 @@ LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
   DELETE FROM t_groups WHERE group_id = v_group_id AND group_name = v_group_name;
+  IF FOUND THEN
+    DELETE FROM t_mapping_usergroups WHERE group_id = v_group_id;
+    DELETE FROM t_mapping_connection_groups WHERE group_id = v_group_id;
+    DELETE FROM t_testplan_group_mapping WHERE group_id = v_group_id;
+  END IF;
 END;
 $$;
 -- DDL for Function DELETE_LDAP_CONNECTIONS
