@@ -100,7 +100,6 @@ BEGIN
   IF FOUND THEN
     DELETE FROM t_mapping_usergroups WHERE group_id = v_group_id;
     DELETE FROM t_mapping_connection_groups WHERE group_id = v_group_id;
-    DELETE FROM t_testplan_group_mapping WHERE group_id = v_group_id;
   END IF;
 END;
 $$;
