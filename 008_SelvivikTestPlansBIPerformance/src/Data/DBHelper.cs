@@ -648,13 +648,13 @@ namespace Selvivik.TestPlans.BIPerformance.Data
                     cmd.SetParameter("V_BI_USER", model.UserName);
                     cmd.SetParameter("V_TP_TYPE", (int)testPlan.BIModel.ModelType);
                     cmd.SetParameter("V_SETTINGS", testPlan.Settings);
-                    // Success counts both Success and SuccessWithDifferences, and the warning
+                    // Success counts Pass, Success and SuccessWithDifferences, and the warning
                     // count also includes WarningWithDifferences. The overall status is Success
                     // only when every case succeeded. Otherwise Error wins over Warning, and
                     // Warning wins over TimeOut. If none of these apply, the status stays None.
                     // For example, with 10 cases where 8 succeeded, 1 warned and 1 timed out, the
                     // status is Warning.
-                    int successCount = results.Where(r => r.RunStatus == EStatus.Success || r.RunStatus == EStatus.SuccessWithDifferences).Count();
+                    int successCount = results.Where(r => r.RunStatus == EStatus.Pass || r.RunStatus == EStatus.Success || r.RunStatus == EStatus.SuccessWithDifferences).Count();
                     int totalTC = results.Count;
                     int warningTC = results.Where(r => r.RunStatus == EStatus.Warning || r.RunStatus == EStatus.WarningWithDifferences).Count();
                     int errorTC = results.Where(r => r.RunStatus == EStatus.Error).Count();

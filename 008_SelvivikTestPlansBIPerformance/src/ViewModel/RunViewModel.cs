@@ -206,7 +206,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// <summary>
         /// Signs the page's user in through the client of its BI kind (the log-in time), then
         /// loads the page with that session (the run time). A page that loads within its SLA
-        /// succeeds, a slower one warns; a sign-in or load that fails is an error with its cause.
+        /// passes, a slower one warns; a sign-in or load that fails is an error with its cause.
         /// </summary>
         private async Task Measure(PerformanceRunModel run)
         {
@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             if (run.ResultData == null)
                 run.RunStatus = EStatus.Error;
             else
-                run.RunStatus = run.RunDuration <= page.SLA_Time ? EStatus.Success : EStatus.Warning;
+                run.RunStatus = run.RunDuration <= page.SLA_Time ? EStatus.Pass : EStatus.Warning;
             Logger4Net.Write(LogLevel.Info, string.Format("{0}: {1} in {2} s. {3}", page.PageName, run.RunStatus, run.RunDuration, run.Message));
         }
 
