@@ -413,8 +413,9 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Benchmarks the report given and saves it; one typed in the grid runs as the plan's
-        /// user, as its run does, and its path is the content URL a Tableau view is fetched by.
+        /// Opens the stored benchmark of a report whose benchmark reads View; else benchmarks the
+        /// report given and saves it; one typed in the grid runs as the plan's user, as its run
+        /// does, and its path is the content URL a Tableau view is fetched by.
         /// </summary>
         private void CreateOrViewBenchmark(object m)
         {
@@ -424,7 +425,10 @@ namespace Selvivik.TestPlans.ViewModel
             report.BIModel = report.BIModel ?? BIModel;
             report.TestPlan = report.TestPlan ?? TestPlan;
             report.tableau_content_url = report.ReportPath;
-            LoadModel(report);
+            if ((report.BenchmarkResult ?? string.Empty).Trim().Equals("View"))
+                ExecuteStatus(report);
+            else
+                LoadModel(report);
         }
 
         #endregion
