@@ -277,7 +277,10 @@ namespace Selvivik.Controls.ViewModel
             }
         }
 
-        /// <summary>The Administrator group (CanErase false) is never deleted.</summary>
+        /// <summary>
+        /// The Administrator group (CanErase false) is never deleted. The login's groups, which the BI connection
+        /// and plan pages offer for sharing, are read again, and a form holding the deleted group is cleared.
+        /// </summary>
         private void DeleteGroup(AccessGroupsModel group)
         {
             if (group == null || !group.CanErase)
@@ -286,6 +289,9 @@ namespace Selvivik.Controls.ViewModel
             {
                 DBManager.DeleteGroup(TreeModelData.Instance.SelectedRepository, group);
                 Groups.Remove(group);
+                if (NewGroup.GroupId == group.GroupId)
+                    ResetNewGroupModel();
+                TreeModelData.Instance.RefreshUserGroups();
             }
             catch (Exception ex)
             {
