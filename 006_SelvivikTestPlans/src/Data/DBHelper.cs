@@ -176,7 +176,7 @@ namespace Selvivik.TestPlans.Data
 
         /// <summary>
         /// Walks the workspaces of a collection. Unsaved workspaces with a stored id are updated,
-        /// and those without an id are saved as a new tree through SaveTestCase. Saved workspaces
+        /// and those without an id are inserted under it through Save_Workspace. Saved workspaces
         /// are still visited so that changed reports under them get updated.
         /// </summary>
         public static void UpdateTestCase(TestPlan testPlan, BIModel bIModel, PBITestCaseBase Collection)
