@@ -127,6 +127,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                 var obj = (PBITestCaseBaseRunModel)(sender as Hyperlink).CommandParameter;
                 RunHistoryViewModel viewModel = ((RunHistoryViewModel)DataSource);
                 viewModel.OpenCommand.Execute(obj);
+                // A visual opened from a grid shows its assertions, as one picked in the tree does.
+                if (obj.ModelType == BIModelType.Visual)
+                    viewModel.TabSelectedIndex = 3;
                 // The trail is built from the clicked row itself rather than from PBI_selected,
                 // after OpenCommand has handled it.
                 Build_BreadCrumb(obj);

@@ -1141,6 +1141,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                 var data =   ((PBITestCaseBaseRunModel)((Hyperlink)sender).CommandParameter);
                 RunViewmodel runViewmodel = (RunViewmodel)DataSource;
                 runViewmodel.OpenCommand.Execute(data);
+                // A visual opened from a grid shows its assertions, as one picked in the tree does.
+                if (data.ModelType == BIModelType.Visual)
+                    runViewmodel.TabSelectedIndex = 3;
                 Build_BreadCrumb(data);
 
                 
