@@ -1282,7 +1282,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                             runHistory.RunType = int.Parse(row["TP_TYPE"].ToString());
                             runHistory.Total = int.Parse(row["TOTAL_TC"].ToString());
                             runHistory.Success = int.Parse(row["SUCCESS_TC"].ToString());
-                            runHistory.Failed = int.Parse(row["FAILED_TC"].ToString());
+                            runHistory.Warning = int.Parse(row["FAILED_TC"].ToString());
                             runHistory.TimedOut = int.Parse(row["TIMEOUT_TC"].ToString());
                             runHistory.Error = int.Parse(row["ERROR_TC"].ToString());
                             runHistory.Status = (RunStatus)(int.Parse(row["STATUS"].ToString()));
