@@ -94,6 +94,25 @@ namespace Selvivik.Tests
             }
         }
 
+        /// <summary>
+        /// A deleted test plan is no longer listed among the tests of a suite it was put in (as the
+        /// suite screen reads them); the suite's rules stay.
+        /// </summary>
+        [PostgresFact]
+        public void DeletedTestPlan_IsNoLongerATestOfItsSuite()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new Repo(db.ConnectionString);
+                const string f = "007_SelvivikTestSuites/src/Data/DBHelper.cs";
+                int plan = r.Save("003_SelvivikData/src/DBManager.4.cs", "INSERT_TESTPLAN", "V_TP_ID", "V_TP_NAME", "Plan", "V_TP_ID", 0);
+                foreach (BIModelType type in new[] { BIModelType.TestPlan, BIModelType.Rules })
+                    r.Save(f, "INSERT_TESTSUITE_OBJECTS", "V_OBJ_ID", "V_TS_ID", 1, "V_OBJ_REF", plan.ToString(), "V_NAME", type.ToString(), "V_ACTIVE_FLAG", true, "V_OBJ_TYPE", type.ToString(), "V_OBJ_ID", 0);
+                r.Write("003_SelvivikData/src/DBManager.5.cs", "DELETE_TESTPLAN", "V_TP_ID", plan);
+                Assert.Equal("Rules", r.Single("GET_TESTSUITE_OBJECTS", "V_TS_ID", 1)["OBJ_NAME"]);
+            }
+        }
+
         private static readonly Dictionary<string, Action<Repo>> Plans = new Dictionary<string, Action<Repo>>
         {
             ["Dashboard"] = r => PageCases(r, "030_SelvivikTestPlans/src/Data/DBHelper.cs", "dashboard"),

@@ -324,6 +324,8 @@ LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 BEGIN
   DELETE FROM t_testplan WHERE tp_id = v_tp_id;
+  -- The plan is no longer a test of the suites it was put in.
+  DELETE FROM t_testsuite_object WHERE obj_type = 'TestPlan' AND obj_ref = v_tp_id::text;
 END;
 $$;
 -- DDL for Function DELETE_TESTPLAN_GROUP_MAPPING
