@@ -43,7 +43,8 @@ namespace Selvivik.Controls.Views
             InitializeComponent();
             this.Loaded += WorkAreaView_Loaded;
             // Test plans dragged from the plan tree, and connection items from the connection tree,
-            // are dropped on the open tab; drags inside a plan's own screens are left to them.
+            // are dropped on the open tab; drags inside a plan's own screens are left to them, and so
+            // is a connection item a plan's screen already took on its own drop area.
             foreach (RadTreeView tree in new[] { testPlansTree, biConnectionsTree })
             {
                 DragDropManager.AddDragInitializeHandler(tree, (s, e) => treeDrag = e.Data != null, true);
@@ -260,7 +261,7 @@ namespace Selvivik.Controls.Views
                                         suite.Ts_Tests_collection.Add(new TestSuiteObjects { Obj_ref = testPlan.Id.ToString(), Name = testPlan.Name, Object_Type = BIModelType.TestPlan, Active_flag = true });
                                 }
                             }
-                            else if (item is BIModel)
+                            else if (item is BIModel && !e.Handled)
                             {
                                 var modelItem = (BIModel)item;
                                 // Dropped models are deep-cloned so that editing them in the work
@@ -268,7 +269,7 @@ namespace Selvivik.Controls.Views
                                 BIModel biModel = (BIModel)modelItem.Clone(true);
                                 (this.ViewModel as WorkAreaViewModel).AddDataToControl(biModel);
                             }
-                            else if (item is DBModel)
+                            else if (item is DBModel && !e.Handled)
                             {
                                 var modelItem = (DBModel)item;
                                 var dbModel = modelItem.Clone();
