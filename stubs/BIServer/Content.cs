@@ -18,8 +18,8 @@ namespace BIServer
         public string Name { get; set; }
         public string Password { get; set; }
         public string[] Groups { get; set; }
-        /// <summary>A member of a group whose name holds "Administrator".</summary>
-        public bool IsAdministrator => Groups.Any(g => g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0);
+        /// <summary>A member of a group of administrators.</summary>
+        public bool IsAdministrator => Groups.Any(Content.IsAdministrators);
     }
 
     public sealed class Prompt
@@ -61,6 +61,9 @@ namespace BIServer
             var user = FindUser(name);
             return user != null && user.Password == (password ?? "") ? user : null;
         }
+
+        /// <summary>A group of administrators: its name holds "Administrator".</summary>
+        public static bool IsAdministrators(string group) => group.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0;
 
         /// <summary>The groups named in the users file, in order of first mention.</summary>
         public IEnumerable<string> Groups => Users.SelectMany(u => u.Groups).Distinct(StringComparer.OrdinalIgnoreCase);

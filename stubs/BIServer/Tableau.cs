@@ -284,7 +284,7 @@ namespace BIServer
         private static XElement Permissions(Content content, string kind, CatalogItem item) =>
             new XElement(Ts + "permissions", new XElement(Ts + kind, new XAttribute("id", item.Guid), new XAttribute("name", item.Name)),
                 content.Groups.Select(g => new XElement(Ts + "granteeCapabilities", new XElement(Ts + "group", new XAttribute("id", Id("group", g))),
-                    new XElement(Ts + "capabilities", (g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0 ? new[] { "Read", "Write", "ExportData" } : new[] { "Read" })
+                    new XElement(Ts + "capabilities", (Content.IsAdministrators(g) ? new[] { "Read", "Write", "ExportData" } : new[] { "Read" })
                         .Select(c => new XElement(Ts + "capability", new XAttribute("name", c), new XAttribute("mode", "Allow")))))));
 
         private static XElement UserElement(User user) =>
