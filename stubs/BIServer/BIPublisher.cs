@@ -145,18 +145,9 @@ namespace BIServer
         }
 
         /// <summary>The report's rows whose prompt columns hold one of the values given for the prompt (by name).</summary>
-        private static Table Filter(CatalogItem report, Dictionary<string, List<string>> answers)
-        {
-            var table = report.Data;
-            foreach (var prompt in report.Prompts)
-            {
-                int column = table.ColumnIndex(prompt.Column ?? "");
-                var values = answers.FirstOrDefault(a => string.Equals(a.Key, prompt.Name, StringComparison.OrdinalIgnoreCase)).Value?.Where(v => v.Length > 0).ToList();
-                if (column >= 0 && values != null && values.Count > 0)
-                    table = table.Keep(column, values);
-            }
-            return table;
-        }
+        private static Table Filter(CatalogItem report, Dictionary<string, List<string>> answers) =>
+            report.Data.Keep(report.Prompts.Select(p => new KeyValuePair<string, List<string>>(p.Column,
+                answers.FirstOrDefault(a => string.Equals(a.Key, p.Name, StringComparison.OrdinalIgnoreCase)).Value)));
 
         private static byte[] Render(CatalogItem report, Table table, string format)
         {

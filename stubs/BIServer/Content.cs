@@ -165,14 +165,19 @@ namespace BIServer
             Array.FindIndex(Columns, c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>The rows whose prompt columns hold the answers given (prompt name → value); unanswered prompts filter nothing.</summary>
-        public Table Filter(IEnumerable<Prompt> prompts, IDictionary<string, string> answers)
+        public Table Filter(IEnumerable<Prompt> prompts, IDictionary<string, string> answers) =>
+            Keep(prompts.Where(p => answers != null && answers.ContainsKey(p.Name)).Select(p => new KeyValuePair<string, List<string>>(p.Column, new List<string> { answers[p.Name] })));
+
+        /// <summary>The rows whose named columns each hold one of the values given for them; a column the table lacks, or no value, filters nothing.</summary>
+        public Table Keep(IEnumerable<KeyValuePair<string, List<string>>> choices)
         {
             var table = this;
-            foreach (var prompt in prompts)
+            foreach (var choice in choices)
             {
-                int column = ColumnIndex(prompt.Column ?? "");
-                if (column >= 0 && answers != null && answers.TryGetValue(prompt.Name, out var value) && !string.IsNullOrEmpty(value))
-                    table = table.Keep(column, new[] { value });
+                int column = ColumnIndex(choice.Key ?? "");
+                var values = choice.Value?.Where(v => !string.IsNullOrEmpty(v)).ToList();
+                if (column >= 0 && values != null && values.Count > 0)
+                    table = table.Keep(column, values);
             }
             return table;
         }

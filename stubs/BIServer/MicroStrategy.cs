@@ -181,20 +181,9 @@ namespace BIServer
             Enumerable.Range(0, table.Columns.Length).Where(c => table.Rows.Any(r => !double.TryParse(r[c], NumberStyles.Any, CultureInfo.InvariantCulture, out _)));
 
         /// <summary>The instance's rows: those whose prompt and selector columns hold one of the values chosen.</summary>
-        private static Table Rows(Instance instance)
-        {
-            var table = instance.Report.Data;
-            var choices = instance.Report.Prompts.Where(q => instance.Answers.ContainsKey(q.Name)).Select(q => new KeyValuePair<string, List<string>>(q.Column, instance.Answers[q.Name]))
-                .Concat(instance.Selections);
-            foreach (var choice in choices)
-            {
-                int column = table.ColumnIndex(choice.Key ?? "");
-                var values = choice.Value.Where(v => !string.IsNullOrEmpty(v)).ToList();
-                if (column >= 0 && values.Count > 0)
-                    table = table.Keep(column, values);
-            }
-            return table;
-        }
+        private static Table Rows(Instance instance) =>
+            instance.Report.Data.Keep(instance.Report.Prompts.Where(q => instance.Answers.ContainsKey(q.Name))
+                .Select(q => new KeyValuePair<string, List<string>>(q.Column, instance.Answers[q.Name])).Concat(instance.Selections));
 
         /// <summary>A stable id (32 hex digits) for a user name.</summary>
         private static string Id(string userName) => Content.Hash("user:" + userName.ToLowerInvariant()).ToUpperInvariant();

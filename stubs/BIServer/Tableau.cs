@@ -149,13 +149,7 @@ namespace BIServer
         private void ViewData(Exchange x, CatalogItem view, string format, Dictionary<string, string> filters)
         {
             viewCounts.AddOrUpdate(view.Id, 1, (k, n) => n + 1);
-            var table = view.Data;
-            foreach (var filter in filters)
-            {
-                int column = table.ColumnIndex(filter.Key);
-                if (column < 0 || string.IsNullOrEmpty(filter.Value)) continue;
-                table = table.Keep(column, filter.Value.Split(','));
-            }
+            var table = view.Data.Keep(filters.Select(f => new KeyValuePair<string, List<string>>(f.Key, f.Value?.Split(',').ToList())));
             if (format.ToLowerInvariant() == "pdf") x.Bytes(200, "application/pdf", Formats.Pdf(table, view.Name));
             else x.Text(200, "text/csv", Formats.Csv(table));
         }
