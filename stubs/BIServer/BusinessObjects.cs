@@ -176,11 +176,11 @@ namespace BIServer
             if (parts[0] == "users")
             {
                 if (parts.Length == 1) return Feed(exchange, "Users", content.Users.Select(UserEntry));
-                var user = content.Users.FirstOrDefault(u => Id("user:" + u.Name).ToString() == parts[1] || string.Equals(u.Name, parts[1], StringComparison.OrdinalIgnoreCase));
+                var user = content.Users.FirstOrDefault(u => Id("user", u.Name).ToString() == parts[1] || string.Equals(u.Name, parts[1], StringComparison.OrdinalIgnoreCase));
                 return user == null ? Error(exchange, 404, "RWS 00007", "The user " + parts[1] + " is not found.") : Feed(exchange, user.Name, new[] { UserEntry(user) });
             }
             if (parts.Length == 1) return Feed(exchange, "User Groups", content.Groups.Select(g => GroupEntry(g)));
-            var group = content.Groups.FirstOrDefault(g => Id("group:" + g).ToString() == parts[1] || string.Equals(g, parts[1], StringComparison.OrdinalIgnoreCase));
+            var group = content.Groups.FirstOrDefault(g => Id("group", g).ToString() == parts[1] || string.Equals(g, parts[1], StringComparison.OrdinalIgnoreCase));
             if (group == null) return Error(exchange, 404, "RWS 00007", "The user group " + parts[1] + " is not found.");
             if (parts.Length >= 3 && parts[2] == "users")
                 return Feed(exchange, group, content.Users.Where(u => u.Groups.Contains(group, StringComparer.OrdinalIgnoreCase)).Select(UserEntry));
@@ -190,18 +190,16 @@ namespace BIServer
         private static XElement UserEntry(User user) =>
             new XElement(Atom + "entry", new XElement(Atom + "title", user.Name),
                 new XElement(Atom + "content", new XAttribute("type", "application/xml"), new XElement(Bip + "attrs",
-                    Attr("title", user.Name), Attr("id", Id("user:" + user.Name)), Attr("cuid", Cuid("user:" + user.Name)),
+                    Attr("title", user.Name), Attr("id", Id("user", user.Name)), Attr("cuid", Content.AccountId("user", user.Name)),
                     Attr("description", "User " + user.Name), Attr("userGroups", "[" + string.Join(",", user.Groups) + "]"))));
 
         private static XElement GroupEntry(string group) =>
             new XElement(Atom + "entry", new XElement(Atom + "title", group),
                 new XElement(Atom + "content", new XAttribute("type", "application/xml"), new XElement(Bip + "attrs",
-                    Attr("title", group), Attr("id", Id("group:" + group)), Attr("cuid", Cuid("group:" + group)), Attr("description", "User group " + group))));
-
-        private static string Cuid(string key) => Content.Hash(key.ToLowerInvariant());
+                    Attr("title", group), Attr("id", Id("group", group)), Attr("cuid", Content.AccountId("group", group)), Attr("description", "User group " + group))));
 
         /// <summary>A positive number made from the account's name, so an account keeps its id between starts.</summary>
-        private static int Id(string key) => Content.Number(Cuid(key));
+        private static int Id(string kind, string name) => Content.Number(Content.AccountId(kind, name));
 
         private static bool Xml(Exchange exchange, XElement answer)
         {

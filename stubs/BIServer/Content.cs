@@ -90,6 +90,9 @@ namespace BIServer
                 return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
         }
 
+        /// <summary>32 hex digits made from an account's kind ("user" or "group") and name, so the account keeps its id between starts.</summary>
+        public static string AccountId(string kind, string name) => Hash(kind + ":" + name.ToLowerInvariant());
+
         /// <summary>A positive number made from a hash, for tools whose ids are numbers.</summary>
         public static int Number(string hash) => (int)(Convert.ToUInt32(hash.Substring(0, 8), 16) % 900000000) + 1000;
     }

@@ -186,7 +186,7 @@ namespace BIServer
                 .Select(q => new KeyValuePair<string, List<string>>(q.Column, instance.Answers[q.Name])).Concat(instance.Selections));
 
         /// <summary>A stable id (32 hex digits) for a user name.</summary>
-        private static string Id(string userName) => Content.Hash("user:" + userName.ToLowerInvariant()).ToUpperInvariant();
+        private static string Id(string userName) => Content.AccountId("user", userName).ToUpperInvariant();
 
         private static bool Eq(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 

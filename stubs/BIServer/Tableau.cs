@@ -307,7 +307,7 @@ namespace BIServer
         private static string UrlName(string name) => Regex.Replace(name, "[^A-Za-z0-9_-]", "");
 
         /// <summary>A stable GUID for a user or group name.</summary>
-        private static string Id(string kind, string name) => new Guid(Content.Hash(kind + ":" + name.ToLowerInvariant())).ToString();
+        private static string Id(string kind, string name) => new Guid(Content.AccountId(kind, name)).ToString();
 
         private static bool Eq(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
