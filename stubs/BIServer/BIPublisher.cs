@@ -128,8 +128,8 @@ namespace BIServer
 
         private static string AbsolutePath(CatalogItem item) => item.IsFolder ? item.Path : item.Path + ".xdo";
 
-        /// <summary>The content's owner: the first user of the users file.</summary>
-        private static string Owner(Content content) => content.Users.Count == 0 ? "" : content.Users[0].Name;
+        /// <summary>The content owner's name.</summary>
+        private static string Owner(Content content) => content.Owner?.Name ?? "";
 
         private static CatalogItem Find(Content content, string path)
         {

@@ -52,6 +52,9 @@ namespace BIServer
             return new Content { Folder = folder, Users = users, Catalog = catalog };
         }
 
+        /// <summary>The content's owner: the first user of the users file, or null when it has none.</summary>
+        public User Owner => Users.FirstOrDefault();
+
         public User FindUser(string name) =>
             Users.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase));
 

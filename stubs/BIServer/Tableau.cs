@@ -89,7 +89,7 @@ namespace BIServer
             else if (what == "workbooks" && p.Length == 5 && p[4] == "revisions")
                 One(x, Workbooks(content).FirstOrDefault(w => w.Guid == p[3]), w => new XElement(Ts + "revisions", new XElement(Ts + "revision",
                     new XAttribute("revisionNumber", 1), new XAttribute("publishedAt", w.Modified.ToString("yyyy-MM-ddTHH:mm:ssZ")), new XAttribute("deleted", false),
-                    new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Users.FirstOrDefault()?.Name ?? "")))));
+                    new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Owner?.Name ?? "")))));
             else if (what == "datasources" && p.Length == 3)
                 List(x, "datasources", DataSources(content).Select(d => new XElement(Ts + "datasource", new XAttribute("id", d.Guid), new XAttribute("name", d.Name),
                     new XAttribute("contentUrl", UrlName(d.Name)), Dates(d), new XElement(Ts + "project", new XAttribute("id", d.Parent.Guid), new XAttribute("name", d.Parent.Name)))));
@@ -291,8 +291,8 @@ namespace BIServer
             return new[] { new XAttribute("createdAt", date), new XAttribute("updatedAt", date) };
         }
 
-        /// <summary>The content's owner: the first user of the users file.</summary>
-        private static string Owner(Content content) => content.Users.Count == 0 ? "" : Id("user", content.Users[0].Name);
+        /// <summary>The content owner's id.</summary>
+        private static string Owner(Content content) => content.Owner == null ? "" : Id("user", content.Owner.Name);
 
         /// <summary>A workbook's content URL: its name without spaces and signs, made unique with "_n" as Tableau does.</summary>
         private static string WorkbookUrl(Content content, CatalogItem workbook)
