@@ -105,7 +105,7 @@ namespace BIServer
             var groups = content.Groups.Select(g => Group(ns, g, content));
             if (searchPath == "~") return new[] { Account(ns, session.User) };
             if (searchPath == "~/*") return new[] { new XElement("object", new XAttribute("class", "folder"), new XAttribute("name", "My Folders"), new XAttribute("searchPath", MyFolders), new XAttribute("storeID", ""), new XAttribute("created", DateTime.UtcNow)) };
-            if (searchPath == MyFolders + "/*") return content.Catalog.Children.Where(c => c.IsFolder && c.Name.Equals(session.User.Name, StringComparison.OrdinalIgnoreCase)).SelectMany(c => c.Children).Select(Object);
+            if (searchPath == MyFolders + "/*") return (content.OwnFolder(session.User)?.Children ?? Enumerable.Empty<CatalogItem>()).Select(Object);
             if (searchPath.StartsWith("~")) return Enumerable.Empty<XElement>();
             if (searchPath == "//*") return content.Catalog.Descendants().Select(Object).Concat(accounts).Concat(groups);
             if (searchPath.StartsWith("CAMID(", StringComparison.Ordinal))

@@ -58,6 +58,10 @@ namespace BIServer
         public User FindUser(string name) =>
             Users.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase));
 
+        /// <summary>The user's own folder: the top folder of the catalog named as the user, or null.</summary>
+        public CatalogItem OwnFolder(User user) =>
+            Catalog.Children.FirstOrDefault(c => c.IsFolder && string.Equals(c.Name, user.Name, StringComparison.OrdinalIgnoreCase));
+
         /// <summary>The user when the name and password match one of the users file, else null.</summary>
         public User Authenticate(string name, string password)
         {

@@ -55,7 +55,7 @@ namespace BIServer
                 exchange.Json(200, List(Workspaces(exchange).Select(w => Group(exchange, w))));
             else if (get == "GET reports")
             {
-                CatalogItem own = Workspaces(exchange).FirstOrDefault(w => string.Equals(w.Name, session.User.Name, StringComparison.OrdinalIgnoreCase));
+                CatalogItem own = exchange.Content.OwnFolder(session.User);
                 exchange.Json(200, List(own == null ? Enumerable.Empty<object>() : Reports(own).Select(r => Report(exchange, own, r))));
             }
             else if (parts.Length > 1 && parts[0] == "groups" && workspace == null)
