@@ -18,8 +18,8 @@ namespace BIServer
         public string Name { get; set; }
         public string Password { get; set; }
         public string[] Groups { get; set; }
-        /// <summary>A member of a group whose name holds "Administrator".</summary>
-        public bool IsAdministrator => Groups.Any(g => g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0);
+        /// <summary>A member of a group of administrators.</summary>
+        public bool IsAdministrator => Groups.Any(Content.IsAdministrators);
     }
 
     public sealed class Prompt
@@ -52,8 +52,15 @@ namespace BIServer
             return new Content { Folder = folder, Users = users, Catalog = catalog };
         }
 
+        /// <summary>The content's owner: the first user of the users file, or null when it has none.</summary>
+        public User Owner => Users.FirstOrDefault();
+
         public User FindUser(string name) =>
             Users.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>The user's own folder: the top folder of the catalog named as the user, or null.</summary>
+        public CatalogItem OwnFolder(User user) =>
+            Catalog.Children.FirstOrDefault(c => c.IsFolder && string.Equals(c.Name, user.Name, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>The user when the name and password match one of the users file, else null.</summary>
         public User Authenticate(string name, string password)
@@ -61,6 +68,9 @@ namespace BIServer
             var user = FindUser(name);
             return user != null && user.Password == (password ?? "") ? user : null;
         }
+
+        /// <summary>A group of administrators: its name holds "Administrator".</summary>
+        public static bool IsAdministrators(string group) => group.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0;
 
         /// <summary>The groups named in the users file, in order of first mention.</summary>
         public IEnumerable<string> Groups => Users.SelectMany(u => u.Groups).Distinct(StringComparer.OrdinalIgnoreCase);
@@ -86,6 +96,9 @@ namespace BIServer
             using (var md5 = MD5.Create())
                 return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
         }
+
+        /// <summary>32 hex digits made from an account's kind ("user" or "group") and name, so the account keeps its id between starts.</summary>
+        public static string AccountId(string kind, string name) => Hash(kind + ":" + name.ToLowerInvariant());
 
         /// <summary>A positive number made from a hash, for tools whose ids are numbers.</summary>
         public static int Number(string hash) => (int)(Convert.ToUInt32(hash.Substring(0, 8), 16) % 900000000) + 1000;
@@ -162,14 +175,19 @@ namespace BIServer
             Array.FindIndex(Columns, c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>The rows whose prompt columns hold the answers given (prompt name → value); unanswered prompts filter nothing.</summary>
-        public Table Filter(IEnumerable<Prompt> prompts, IDictionary<string, string> answers)
+        public Table Filter(IEnumerable<Prompt> prompts, IDictionary<string, string> answers) =>
+            Keep(prompts.Where(p => answers != null && answers.ContainsKey(p.Name)).Select(p => new KeyValuePair<string, List<string>>(p.Column, new List<string> { answers[p.Name] })));
+
+        /// <summary>The rows whose named columns each hold one of the values given for them; a column the table lacks, or no value, filters nothing.</summary>
+        public Table Keep(IEnumerable<KeyValuePair<string, List<string>>> choices)
         {
             var table = this;
-            foreach (var prompt in prompts)
+            foreach (var choice in choices)
             {
-                int column = ColumnIndex(prompt.Column ?? "");
-                if (column >= 0 && answers != null && answers.TryGetValue(prompt.Name, out var value) && !string.IsNullOrEmpty(value))
-                    table = table.Keep(column, new[] { value });
+                int column = ColumnIndex(choice.Key ?? "");
+                var values = choice.Value?.Where(v => !string.IsNullOrEmpty(v)).ToList();
+                if (column >= 0 && values != null && values.Count > 0)
+                    table = table.Keep(column, values);
             }
             return table;
         }

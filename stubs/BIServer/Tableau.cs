@@ -89,7 +89,7 @@ namespace BIServer
             else if (what == "workbooks" && p.Length == 5 && p[4] == "revisions")
                 One(x, Workbooks(content).FirstOrDefault(w => w.Guid == p[3]), w => new XElement(Ts + "revisions", new XElement(Ts + "revision",
                     new XAttribute("revisionNumber", 1), new XAttribute("publishedAt", w.Modified.ToString("yyyy-MM-ddTHH:mm:ssZ")), new XAttribute("deleted", false),
-                    new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Users.FirstOrDefault()?.Name ?? "")))));
+                    new XAttribute("current", true), new XElement(Ts + "publisher", new XAttribute("id", Owner(content)), new XAttribute("name", content.Owner?.Name ?? "")))));
             else if (what == "datasources" && p.Length == 3)
                 List(x, "datasources", DataSources(content).Select(d => new XElement(Ts + "datasource", new XAttribute("id", d.Guid), new XAttribute("name", d.Name),
                     new XAttribute("contentUrl", UrlName(d.Name)), Dates(d), new XElement(Ts + "project", new XAttribute("id", d.Parent.Guid), new XAttribute("name", d.Parent.Name)))));
@@ -149,13 +149,7 @@ namespace BIServer
         private void ViewData(Exchange x, CatalogItem view, string format, Dictionary<string, string> filters)
         {
             viewCounts.AddOrUpdate(view.Id, 1, (k, n) => n + 1);
-            var table = view.Data;
-            foreach (var filter in filters)
-            {
-                int column = table.ColumnIndex(filter.Key);
-                if (column < 0 || string.IsNullOrEmpty(filter.Value)) continue;
-                table = table.Keep(column, filter.Value.Split(','));
-            }
+            var table = view.Data.Keep(filters.Select(f => new KeyValuePair<string, List<string>>(f.Key, f.Value?.Split(',').ToList())));
             if (format.ToLowerInvariant() == "pdf") x.Bytes(200, "application/pdf", Formats.Pdf(table, view.Name));
             else x.Text(200, "text/csv", Formats.Csv(table));
         }
@@ -284,7 +278,7 @@ namespace BIServer
         private static XElement Permissions(Content content, string kind, CatalogItem item) =>
             new XElement(Ts + "permissions", new XElement(Ts + kind, new XAttribute("id", item.Guid), new XAttribute("name", item.Name)),
                 content.Groups.Select(g => new XElement(Ts + "granteeCapabilities", new XElement(Ts + "group", new XAttribute("id", Id("group", g))),
-                    new XElement(Ts + "capabilities", (g.IndexOf("Administrator", StringComparison.OrdinalIgnoreCase) >= 0 ? new[] { "Read", "Write", "ExportData" } : new[] { "Read" })
+                    new XElement(Ts + "capabilities", (Content.IsAdministrators(g) ? new[] { "Read", "Write", "ExportData" } : new[] { "Read" })
                         .Select(c => new XElement(Ts + "capability", new XAttribute("name", c), new XAttribute("mode", "Allow")))))));
 
         private static XElement UserElement(User user) =>
@@ -297,8 +291,8 @@ namespace BIServer
             return new[] { new XAttribute("createdAt", date), new XAttribute("updatedAt", date) };
         }
 
-        /// <summary>The content's owner: the first user of the users file.</summary>
-        private static string Owner(Content content) => content.Users.Count == 0 ? "" : Id("user", content.Users[0].Name);
+        /// <summary>The content owner's id.</summary>
+        private static string Owner(Content content) => content.Owner == null ? "" : Id("user", content.Owner.Name);
 
         /// <summary>A workbook's content URL: its name without spaces and signs, made unique with "_n" as Tableau does.</summary>
         private static string WorkbookUrl(Content content, CatalogItem workbook)
@@ -313,7 +307,7 @@ namespace BIServer
         private static string UrlName(string name) => Regex.Replace(name, "[^A-Za-z0-9_-]", "");
 
         /// <summary>A stable GUID for a user or group name.</summary>
-        private static string Id(string kind, string name) => new Guid(Content.Hash(kind + ":" + name.ToLowerInvariant())).ToString();
+        private static string Id(string kind, string name) => new Guid(Content.AccountId(kind, name)).ToString();
 
         private static bool Eq(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
