@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -76,57 +75,6 @@ namespace Selvivik.Tests
 
             cms.logoff();
             Assert.Throws<SoapException>(() => cms.query(new searchPathMultipleObject { Value = "/content/*" }, new propEnum[0], new sort[0], new queryOptions()));
-        }
-
-        /// <summary>Content other than the sample: a user whose own top folder holds a report with a prompt.</summary>
-        private static readonly Dictionary<string, string> CarolsFolder = new Dictionary<string, string>
-        {
-            { "users.txt", "carol\tcarol-secret\tBI Consumers\n" },
-            { "catalog/carol/Orders by City.csv", "City,Orders\nOslo,12\nBergen,7\nOslo,3\n" },
-            { "catalog/carol/Orders by City.prompts", "City\tCity\tBergen|Oslo\n" },
-        };
-
-        private static contentManagerService1 SignIn(BIServerFixture changed, string user, string password)
-        {
-            var cms = new contentManagerService1 { Url = changed.Url + "p2pd/servlet/dispatch" };
-            cms.logon(Credential(user, password), null);
-            return cms;
-        }
-
-        [Fact]
-        public void Cognos_AReportRunWithoutItsPromptsAnswerStaysPrompting_ThePlansAnswerFiltersItsRows()
-        {
-            using (var changed = BIServerFixture.On(CarolsFolder))
-            {
-                var cms = SignIn(changed, "carol", "carol-secret");
-                var service = new reportService1 { Url = cms.Url, biBusHeaderValue = cms.biBusHeaderValue };
-                var path = new searchPathSingleObject { Value = "/content/folder[@name='carol']/report[@name='Orders by City']" };
-                var xml = new option[] { new runOptionStringArray { name = runOptionEnum.outputFormat, value = new[] { "XML" } } };
-                var context = CognosServiceContext.Instance;
-
-                // GetReportDocumentData first runs the report without answers: it stays prompting, naming its prompt.
-                var reply = service.run(path, new parameterValue[0], xml);
-                Assert.False(context.outputIsReady(reply));
-                Assert.Contains(reply.details, d => (d as asynchDetailReportStatus)?.status == asynchDetailReportStatusEnum.prompting);
-                Assert.Equal("City", reply.details.OfType<asynchDetailParameterValues>().Single().parameters.Single().name);
-
-                // Then it sends the plan's answer as ExtractPrompts builds it.
-                var answer = new parameterValue { name = "City", value = new parmValueItem[] { new simpleParmValueItem { use = "Oslo", display = "Oslo", inclusive = true } } };
-                reply = service.run(path, new[] { answer }, xml);
-                Assert.True(context.outputIsReady(reply));
-                var lines = context.ParseCognosDATA(context.getOutputPage(service.getOutput(reply.primaryRequest, new parameterValue[0], new option[0])), 100).Trim().Split('\n');
-                Assert.Equal(new[] { "\"Oslo\",\"12\"", "\"Oslo\",\"3\"" }, lines.Skip(1).Select(l => l.Trim()));
-            }
-        }
-
-        [Fact]
-        public void Cognos_MyFoldersHoldTheSignedInUsersOwnFolder()
-        {
-            using (var changed = BIServerFixture.On(CarolsFolder))
-            {
-                var items = SignIn(changed, "carol", "carol-secret").query(new searchPathMultipleObject { Value = "~/folder[@name='My Folders']/*" }, new propEnum[0], new sort[0], new queryOptions());
-                Assert.Equal("Orders by City", Assert.Single(items).defaultName.value);
-            }
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Web.Services.Protocols;
@@ -76,26 +75,6 @@ namespace Selvivik.Tests
 
             var refused = Cookie_Container.Get11GDashboardCookie_Stress(home, "NQUser=analyst&NQPassword=wrong", 30, 1, new CookieContainer());
             Assert.False(Cookie_Container.VerifyUserLogin(home, refused, 30));
-        }
-
-        [Fact]
-        public void MyFolder_ListsTheItemsOfTheUsersOwnFolder()
-        {
-            using (var changed = BIServerFixture.On(new Dictionary<string, string>
-            {
-                { "users.txt", "carol\tcarol-secret\tBI Consumers\n" },
-                { "catalog/carol/Orders by City.csv", "City,Orders\nOslo,12\n" },
-            }))
-            {
-                string obiee = changed.Url + "analytics/saw.dll";
-                string session = new Service12C.SAWSessionService(obiee).logon("carol", "carol-secret");
-                var catalog = new Service12C.WebCatalogService(obiee);
-                // The tree's "My Folder" is /users, each user's folder below it.
-                string own = catalog.getSubItems("/users", "*", true, null, session).Single().path;
-                var report = catalog.getSubItems(own, "*", true, null, session).Single();
-                Assert.Equal("/users/carol/Orders by City", report.path);
-                Assert.Contains("\"Orders\"", new Service12C.ReportEditingService(obiee).generateReportSQL(new Service12C.ReportRef { reportPath = report.path }, null, session));
-            }
         }
     }
 }

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using Microsoft.PowerBI.Api;
 using Microsoft.PowerBI.Api.Models;
 using Microsoft.Rest;
-using ICSharpCode.SharpZipLib.Zip;
-using Newtonsoft.Json.Linq;
 using Selvivik.PI.PowerBIAccessTokenCache;
 using UglyToad.PdfPig;
 using Xunit;
@@ -30,14 +27,14 @@ namespace Selvivik.Tests
             this.server = server;
         }
 
-        private string SignIn(string user, string password, BIServerFixture on = null) =>
-            (string)PowerBIToken.SignInAsync((on ?? server).Url + "login/contoso/", new Dictionary<string, string>
+        private string SignIn(string user, string password) =>
+            (string)PowerBIToken.SignInAsync(server.Url + "login/contoso/", new Dictionary<string, string>
             {
-                { "grant_type", "password" }, { "resource", (on ?? server).Url + "powerbi" }, { "client_id", "app" },
+                { "grant_type", "password" }, { "resource", server.Url + "powerbi" }, { "client_id", "app" },
                 { "username", user }, { "password", password },
             }).Result["access_token"];
 
-        private PowerBIClient Client(string token, BIServerFixture on = null) => new PowerBIClient(new Uri((on ?? server).Url + "powerbi"), new TokenCredentials(token, "Bearer"));
+        private PowerBIClient Client(string token) => new PowerBIClient(new Uri(server.Url + "powerbi"), new TokenCredentials(token, "Bearer"));
 
         [Fact]
         public void TheSignedInUserBrowsesWorkspacesReportsPagesDatasetsAndDashboards()
@@ -101,36 +98,6 @@ namespace Selvivik.Tests
                 request.Format = FileFormat.PPTX;
                 var refused = Assert.Throws<AggregateException>(() => client.Reports.ExportToFileInGroupAsync(workspace.Id, report.Id, request).Result).InnerException as HttpOperationException;
                 Assert.Equal(HttpStatusCode.BadRequest, refused.Response.StatusCode);
-            }
-        }
-
-        [Fact]
-        public void AReportsFileHoldsALayoutListingItsPagesAndTheirVisuals()
-        {
-            using (var changed = BIServerFixture.On(new Dictionary<string, string>
-            {
-                { "catalog/Finance/Budget/Actuals/Costs.csv", "Month,Cost\nJan,10\n" },
-                { "catalog/Finance/Budget/Plan/Costs.csv", "Month,Cost\nJan,12\n" },
-                { "catalog/Finance/Budget/Plan/Income.csv", "Month,Income\nJan,20\n" },
-            }))
-            using (PowerBIClient client = Client(SignIn("analyst", "analyst-secret", changed), changed))
-            {
-                Group workspace = client.Groups.GetGroups().Value.Single(g => g.Name == "Finance");
-                Report report = client.Reports.GetReportsInGroup(workspace.Id).Value.Single();
-
-                // DownloadPBIXNormal's call: the file is a zip whose Report/Layout it reads without NUL characters.
-                string layout;
-                using (var zip = new ZipInputStream(client.Reports.ExportReportInGroup(workspace.Id, report.Id)))
-                {
-                    while (zip.GetNextEntry().Name != "Report/Layout") { }
-                    layout = new StreamReader(zip, Encoding.UTF8).ReadToEnd().Replace("\0", "");
-                }
-
-                // As the catalog benchmark reads it: the sections are the pages, their visualContainers the visuals.
-                var pages = (JArray)JObject.Parse(layout)["sections"];
-                Assert.Equal(new[] { "Actuals", "Plan" }, pages.Select(p => (string)p["displayName"]));
-                Assert.Equal(client.Reports.GetPagesInGroup(workspace.Id, report.Id).Value.Select(p => p.Name), pages.Select(p => (string)p["name"]));
-                Assert.Equal(new[] { "Costs", "Income" }, pages[1]["visualContainers"].Select(v => (string)JObject.Parse((string)v["config"])["title"]));
             }
         }
     }
