@@ -738,7 +738,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 bool isConnected = await BIOperationsManager.Instance.CheckConnectionSession(model.BI_Type.softwareType, new List<BIModel>() { model });
                 if (isConnected)
                 {
-                    MetaDataJob viewsJob = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Metadata };
+                    MetaDataJob viewsJob = new MetaDataJob(Guid.NewGuid()) { Type = DataOption.Views };
                     dynamic data = await viewsJob.GetData(tcModel);
                     if (data != null)
                     {

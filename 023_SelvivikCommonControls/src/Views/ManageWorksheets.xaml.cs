@@ -33,7 +33,7 @@ namespace Selvivik.CommonControls.Views
                 JobBase job = getTask.WorksheetTaskcollection.FirstOrDefault(j => j.Name.Equals(worksheet.Name, StringComparison.InvariantCultureIgnoreCase));
                 if (job == null && worksheet.Selected)
                 {
-                    job = DataJobFactory.CreateJob(DataOption.Worksheets);
+                    job = DataJobFactory.CreateJob(DataOption.Data);
                     job.Name = worksheet.Name;
                     job.ParentTask = getTask;
                     getTask.WorksheetTaskcollection.Add(job);
