@@ -42,6 +42,9 @@ namespace Selvivik.CommonControls.Model
                 case DataOption.Marks:
                     job = new MarksJob(Guid.NewGuid());
                     break;
+                // A worksheet's job is a data job: the GET task's run reads its worksheets' jobs as DataJob.
+                case DataOption.Worksheet:
+                case DataOption.Worksheets:
                 case DataOption.Data:
                     job = new DataJob(Guid.NewGuid());
                     break;
