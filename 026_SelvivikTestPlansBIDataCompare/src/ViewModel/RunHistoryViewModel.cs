@@ -193,8 +193,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     }
 
     /// <summary>
-    /// Builds one row per test case with fixed column captions. Every model must have
-    /// BICONN_ID_ONE, BICONN_ID_TWO and DBCONN_ID_TWO set, or filling the row throws.
+    /// Builds one row per test case with fixed column captions. The target side a case does not
+    /// use (a report-to-report case's DB connection, a report-to-query case's second BI
+    /// connection) is left empty.
     /// </summary>
     internal static DataTable Format_Run_Data(
       DataCompareRunModelCollection run_Notify_Collection)
@@ -226,9 +227,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         row["Source Connection"] = (object) dataCompareRunModel.Model.BICONN_ID_ONE.DisplayName;
         row["Source User"] = (object) dataCompareRunModel.Model.BICONN_ID_ONE.ActualUserName;
         row["Target Report"] = (object) dataCompareRunModel.Model.Target_Name;
-        row["Target Connection"] = (object) dataCompareRunModel.Model.BICONN_ID_TWO.DisplayName;
-        row["Target User"] = (object) dataCompareRunModel.Model.BICONN_ID_TWO.ActualUserName;
-        row["Target DB Connection"] = (object) dataCompareRunModel.Model.DBCONN_ID_TWO.Name;
+        row["Target Connection"] = (object) dataCompareRunModel.Model.BICONN_ID_TWO?.DisplayName;
+        row["Target User"] = (object) dataCompareRunModel.Model.BICONN_ID_TWO?.ActualUserName;
+        row["Target DB Connection"] = (object) dataCompareRunModel.Model.DBCONN_ID_TWO?.Name;
         row["Target DB Query"] = (object) dataCompareRunModel.Model.Target_Query;
         row["Run Status"] = (object) dataCompareRunModel.RunStatus;
         row["Run Duration (Sec)"] = (object) dataCompareRunModel.RunDuration;
