@@ -28,6 +28,10 @@ namespace Selvivik.Common.Controls
         public static readonly DependencyProperty ColumnsCollectionProperty =
             DependencyProperty.RegisterAttached("ColumnsCollection", typeof(ObservableCollection<ColumnDefinition>), typeof(RadGridViewColumnsBinding), new PropertyMetadata(OnColumnsCollectionChanged));
 
+        // Holds the CollectionChanged handler attached to the grid's current collection.
+        private static readonly DependencyProperty ColumnsCollectionHandlerProperty =
+            DependencyProperty.RegisterAttached("ColumnsCollectionHandler", typeof(NotifyCollectionChangedEventHandler), typeof(RadGridViewColumnsBinding), new PropertyMetadata(null));
+
         #endregion
 
         #region Event Handlers
@@ -43,6 +47,13 @@ namespace Selvivik.Common.Controls
             {
                 return;
             }
+            ObservableCollection<ColumnDefinition> oldCollection = e.OldValue as ObservableCollection<ColumnDefinition>;
+            NotifyCollectionChangedEventHandler oldHandler = gridView.GetValue(ColumnsCollectionHandlerProperty) as NotifyCollectionChangedEventHandler;
+            if (oldCollection != null && oldHandler != null)
+            {
+                oldCollection.CollectionChanged -= oldHandler;
+            }
+            gridView.ClearValue(ColumnsCollectionHandlerProperty);
             gridView.Columns.Clear();
             gridView.ColumnGroups.Clear();
             if(e.NewValue == null)
@@ -68,7 +79,7 @@ namespace Selvivik.Common.Controls
 
             // Only Add and Remove change the grid; groups are built once above, so later
             // definitions get no new group.
-            collection.CollectionChanged += delegate (object sender, NotifyCollectionChangedEventArgs arguments)
+            NotifyCollectionChangedEventHandler handler = delegate (object sender, NotifyCollectionChangedEventArgs arguments)
             {
                 switch (arguments.Action)
                 {
@@ -105,6 +116,8 @@ namespace Selvivik.Common.Controls
                 }
 
             };
+            collection.CollectionChanged += handler;
+            gridView.SetValue(ColumnsCollectionHandlerProperty, handler);
 
             foreach (ColumnDefinition col in collection)
             {
