@@ -165,12 +165,7 @@ namespace Selvivik.Common.GenericClasses
     /// </summary>
     public void ReleaseResource(T obj)
     {
-      if (_available.Count != 0)
-      {
-        T _instance;
-        _available.TryDequeue(out _instance);
-        _inUse.Remove(obj);
-      }
+      _inUse.Remove(obj);
       CleanUp(obj);
     }
 
