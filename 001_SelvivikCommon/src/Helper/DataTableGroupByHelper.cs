@@ -39,7 +39,10 @@ namespace Selvivik.Common.Helper
 
                         if (dt_grouped.Columns[_groupByColumnNames[j]].DataType == typeof(int))
                         {
-                            strExpression = strExpression + "[" + _groupByColumnNames[j] + "] = " + dt_grouped.Rows[i][_groupByColumnNames[j]].ToString();
+                            if (dt_grouped.Rows[i].IsNull(_groupByColumnNames[j]))
+                                strExpression = strExpression + "[" + _groupByColumnNames[j] + "] IS NULL";
+                            else
+                                strExpression = strExpression + "[" + _groupByColumnNames[j] + "] = " + dt_grouped.Rows[i][_groupByColumnNames[j]].ToString();
                         }
                         else
                         {
