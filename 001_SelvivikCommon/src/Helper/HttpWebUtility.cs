@@ -103,7 +103,7 @@ namespace Selvivik.Common.Helper
             ServicePointManager.Expect100Continue = false;
             ServicePointManager.DefaultConnectionLimit = 48;
             ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             int maxServicePointIdleTime = 100;
             Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
@@ -156,8 +156,9 @@ namespace Selvivik.Common.Helper
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeKeepAlive"].ToString(), out keepAlive);
                 webrequest.KeepAlive = keepAlive;
 
-                var webresponse = (HttpWebResponse)webrequest.GetResponse();
-                Stream stream = webresponse.GetResponseStream();
+                using (var webresponse = (HttpWebResponse)webrequest.GetResponse())
+                using (Stream stream = webresponse.GetResponseStream())
+                {
                 Decoder decoder = Encoding.UTF8.GetDecoder();
                 char[] chars = new char[Encoding.UTF8.GetMaxCharCount(data.Length)];
                 
@@ -174,6 +175,7 @@ namespace Selvivik.Common.Helper
                         sb.Append(strContent);
                     }
                 } while (count > 0);
+                }
             }
             catch (Exception ex)
             {
@@ -188,7 +190,7 @@ namespace Selvivik.Common.Helper
             ServicePointManager.Expect100Continue = false;
             ServicePointManager.DefaultConnectionLimit = 48;
             ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             int maxServicePointIdleTime = 100;
             Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
@@ -250,6 +252,7 @@ namespace Selvivik.Common.Helper
                 webrequest.KeepAlive = keepAlive;
 
                 webrequest.Method = requestMethod;
+                webrequest.Headers = headers;
                 if (!string.IsNullOrEmpty(contenttype))
                 {
                     webrequest.ContentType = contenttype;
@@ -257,7 +260,6 @@ namespace Selvivik.Common.Helper
                 webrequest.Accept = acceptHeader;
                 webrequest.Timeout = requestTimeOut * 1000;
                 webrequest.UserAgent = userAgentHeader;
-                webrequest.Headers = headers;
                 if (!string.IsNullOrEmpty(contenttype))
                 {
                     webrequest.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip,deflate");
