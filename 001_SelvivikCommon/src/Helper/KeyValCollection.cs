@@ -136,12 +136,11 @@ namespace Selvivik.Common.Helper
 
         string GetKeyValueString()
         {
-            // This filtered list is discarded; the loop below walks the whole collection and
-            // applies its own exclusions.
-            this.Where(t => !new List<string> { "Url", "PortalPath", "Page", "Action", "format", "RunFormat" }.Contains(t.Key)).ToList();
+            // The loop below walks this filtered list and also applies its own exclusions.
+            var filteredItems = this.Where(t => !new List<string> { "Url", "PortalPath", "Page", "Action", "format", "RunFormat" }.Contains(t.Key)).ToList();
 
             var sb = new StringBuilder("");
-            foreach (var item in this)
+            foreach (var item in filteredItems)
             {
                 if (item.Key != "Url" && item.Key != "PortalPath" && item.Key != "Page" && item.Key != "Action")
                 {
