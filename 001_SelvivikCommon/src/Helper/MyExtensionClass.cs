@@ -43,12 +43,16 @@ namespace Selvivik.Common.Helper
                                     pc.SetValue(value, dr[pc.Name].ToString(), null);
                                     break;
                                 default:
-                                    pc.SetValue(value, dr[pc.Name], null);
+                                    if (dr[pc.Name] != DBNull.Value)
+                                        pc.SetValue(value, dr[pc.Name], null);
                                     break;
                             }
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        throw new InvalidOperationException(string.Format("Cannot assign column '{0}' to property of type {1}.", pc.Name, pc.PropertyType), ex);
+                    }
                 }
                 collection.Add(value);
             }
