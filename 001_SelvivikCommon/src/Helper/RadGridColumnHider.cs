@@ -69,7 +69,7 @@ namespace Selvivik.Common.Helper
                             // case, and only the first matching column is taken.
                             if (column.Header != null && (column.Header.ToString().ToUpper().Trim() == part.ToString().ToUpper().Trim()))
                             {
-                                displayIndex = column.DisplayIndex;
+                                displayIndex = radGridView.Columns.IndexOf(column);
                                 break;
                             }
                         }
