@@ -75,6 +75,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             this.url = url;
             this.instanceId = instanceId;
             this.cookies = cookies;
+            this.browserCookies = cookies;
             ApplyCookiesInHeaders = applyCookiesInHeaders;
 
         }
@@ -83,6 +84,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             this.url = url;
             this.instanceId = instanceId;
             this.cookies = cookies;
+            this.browserCookies = cookies;
             Addressbar_Visibility =address_visi;
             Test_Plan_Id = tp;
             ApplyCookiesInHeaders = applyCookiesInHeaders;
