@@ -199,7 +199,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
                     // Cookies are written before Navigate so the first request already carries
                     // them. Each one is given a new expiry five hours from now, and its HttpOnly
                     // and Secure flags are copied.
-                    foreach (System.Net.Cookie cookie in browserCookies)
+                    foreach (System.Net.Cookie cookie in BrowserCookies)
                     {
                        Microsoft.Web.WebView2.Core.CoreWebView2Cookie workingCookie = WebBrowser.CoreWebView2.CookieManager.CreateCookie(cookie.Name, cookie.Value, cookie.Domain, cookie.Path);
                         workingCookie.IsHttpOnly = cookie.HttpOnly;
@@ -244,9 +244,8 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
         private void CoreWebView2_WebResourceRequested(object sender, CoreWebView2WebResourceRequestedEventArgs e)
         {
             Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, "I am applying cokies in web resource");
-            // The field is read directly here, so it must be non-null. Only the BrowserCookies
-            // property creates the list.
-            foreach (System.Net.Cookie cookie in browserCookies)
+            // Read through the BrowserCookies property, which creates the list when it is missing.
+            foreach (System.Net.Cookie cookie in BrowserCookies)
             {
                 cookie.Expires = DateTime.Now.AddHours(5);
                 Microsoft.Web.WebView2.Core.CoreWebView2Cookie workingCookie = this._webBrowser.CoreWebView2.CookieManager.CreateCookieWithSystemNetCookie(cookie);
