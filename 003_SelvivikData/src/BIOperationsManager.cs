@@ -100,7 +100,7 @@ namespace Selvivik.Data
                 RequestUrl = myUri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + Path.TrimStart('/') + "?_xpf=&_xpt=1&_xdo=" + Uri.EscapeDataString(Path);
             }
             //Format
-            RequestUrl = RequestUrl + "&id=" + bIModel.UserName.Trim() + "&passwd=" + bIModel.Password.Trim();
+            RequestUrl = RequestUrl + "&id=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(bIModel.Password.Trim());
             if (SelectedFormat.ToUpper() == "PDF")
             {
                 RequestUrl = RequestUrl + "&_xf=pdf";
@@ -171,15 +171,15 @@ namespace Selvivik.Data
             {
                 if (bIModel.IsImpersonate)
                 {
-                    RequestUrl = RequestUrl + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim() + "&Impersonate=" + bIModel.ImpersonateUserName.Trim();
+                    RequestUrl = RequestUrl + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim()) + "&Impersonate=" + Uri.EscapeDataString(bIModel.ImpersonateUserName.Trim());
                 }
                 else if (bIModel.IsActAs)
                 {
-                    RequestUrl = RequestUrl + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim() + "&RUNAS=" + bIModel.ActAsUserName.Trim() ;
+                    RequestUrl = RequestUrl + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim()) + "&RUNAS=" + Uri.EscapeDataString(bIModel.ActAsUserName.Trim()) ;
                 }
                 else
                 {
-                    RequestUrl = RequestUrl + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim();
+                    RequestUrl = RequestUrl + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim());
                 }
             }
             if (!string.IsNullOrEmpty(parameters))
