@@ -1347,6 +1347,7 @@ namespace Selvivik.Data
                             }
 
                             resultBytes = File.ReadAllBytes(temp_file);
+                            File.Delete(temp_file);
                             DataTable t = ByteDataHelper.ReadToDataTable(resultBytes, row_count, true, false, ".csv");
 
                             StringBuilder sb = new StringBuilder("");
