@@ -95,7 +95,6 @@ namespace Selvivik.Data
 
                 ServicePointManager.ServerCertificateValidationCallback = sslCallBack;
                 ServicePointManager.SecurityProtocol =
-                    System.Net.SecurityProtocolType.Ssl3 |
                     System.Net.SecurityProtocolType.Tls |
                     System.Net.SecurityProtocolType.Tls11 |
                     System.Net.SecurityProtocolType.Tls12;
