@@ -37,7 +37,7 @@ namespace Selvivik.Data
             {
                 return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
             };
-            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             int maxServicePointIdleTime = 100;
             int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
             System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -148,7 +148,7 @@ namespace Selvivik.Data
                     {
                         return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                     };
-                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     int maxServicePointIdleTime = 100;
                     int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                     System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -193,7 +193,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -259,7 +259,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -320,7 +320,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -390,7 +390,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -450,7 +450,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
@@ -510,7 +510,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdleTime * 1000;
