@@ -414,7 +414,7 @@ namespace Selvivik.Data
                                                                                         return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                                                                                     };
 
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls |
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls |
                                                                 System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 
                 int maxidletime = 100;
@@ -544,7 +544,7 @@ namespace Selvivik.Data
                                                                                         return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                                                                                     };
 
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls |
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls |
                                                                 System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 
                 int maxidletime = 100;
