@@ -185,12 +185,16 @@ namespace Selvivik.Data
                 if (_Prompt_Data != null && _Prompt_Data.Count() > 0)
                 {
                     // The first display value is marked selected and the rest unselected.
-                    // Dictionary.Add throws ArgumentException on a duplicate display value, and
-                    // the foreach cast throws InvalidCastException for any item that is not a
-                    // simpleParmValueItem.
+                    // Items that are not a simpleParmValueItem, and repeated display values,
+                    // are skipped.
                     var tempDict = new Dictionary<string, bool>();
-                    foreach (simpleParmValueItem tempItem in _Prompt_Data)
+                    foreach (var item in _Prompt_Data)
                     {
+                        var tempItem = item as simpleParmValueItem;
+                        if (tempItem == null || tempDict.ContainsKey(tempItem.display))
+                        {
+                            continue;
+                        }
                         if (tempDict.Count() == 0)
                         {
                             tempDict.Add(tempItem.display, true);
@@ -445,7 +449,7 @@ namespace Selvivik.Data
 
                             // For example, use "1" with display "One" gives <selectOption
                             // useValue="1" displayValue="One"/>.
-                            value_string = value_string + "<selectOption useValue=\"" + ((simpleParmValueItem)mycol).use.ToString() + "\" displayValue=\"" + ((simpleParmValueItem)mycol).display.ToString() + "\"/>";
+                            value_string = value_string + "<selectOption useValue=\"" + System.Web.HttpUtility.UrlEncode(System.Security.SecurityElement.Escape(((simpleParmValueItem)mycol).use.ToString())) + "\" displayValue=\"" + System.Web.HttpUtility.UrlEncode(System.Security.SecurityElement.Escape(((simpleParmValueItem)mycol).display.ToString())) + "\"/>";
 
                         }
                     }
