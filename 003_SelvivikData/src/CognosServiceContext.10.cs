@@ -41,7 +41,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                     | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
@@ -122,7 +122,8 @@ namespace Selvivik.Data
                 webRequest.KeepAlive = IncludeKeepAlive;
 
                 webRequest.Timeout = timeout * 1000;
-                webRequest.UseDefaultCredentials = true;
+                if (webRequest.Credentials == null)
+                    webRequest.UseDefaultCredentials = true;
                 webRequest.Accept = "*/*";
                 webRequest.Method = "POST";
                 if (webRequest.Proxy != null)
@@ -130,7 +131,7 @@ namespace Selvivik.Data
 
                 byte[] postBytes;
                 
-                 string post_szstr = @"&CAM_ID=" + model.SessionId + "&CAMUsername=" + model.UserName + "&CAMPassword=" + model.Password;
+                 string post_szstr = @"&CAM_ID=" + model.SessionId + "&CAMUsername=" + System.Web.HttpUtility.UrlEncode(model.UserName) + "&CAMPassword=" + System.Web.HttpUtility.UrlEncode(model.Password);
                 postBytes = System.Text.Encoding.UTF8.GetBytes(post_szstr);
 
                 webRequest.ContentLength = postBytes.Length;
@@ -152,7 +153,7 @@ namespace Selvivik.Data
                 byte[] data = null;
                 string test = string.Empty;
 
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                     | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 
                 using (System.Net.WebResponse webresponse = webRequest.GetResponse())
@@ -251,7 +252,8 @@ namespace Selvivik.Data
                 webRequest2.KeepAlive = IncludeKeepAlive;
 
                 webRequest2.Timeout = timeout * 1000;
-                webRequest2.UseDefaultCredentials = true;
+                if (webRequest2.Credentials == null)
+                    webRequest2.UseDefaultCredentials = true;
                 webRequest2.Accept = "*/*";
                 if (webRequest2.Proxy != null)
                     webRequest2.Proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
@@ -260,7 +262,7 @@ namespace Selvivik.Data
                 byte[] data2 = null;
                 string test2 = string.Empty;
 
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                     | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 
                 using (System.Net.WebResponse webresponse2 = webRequest2.GetResponse())
@@ -346,7 +348,8 @@ namespace Selvivik.Data
                                 Prompt.Prompt_Data_List = new Dictionary<string, bool>();
                                 foreach (cognosdotnet_10_2.simpleParmValueItem obj in list)
                                 {
-                                    Prompt.Prompt_Data_List.Add(obj.display, true);
+                                    if (obj.display != null)
+                                        Prompt.Prompt_Data_List[obj.display] = true;
                                 }
                                 models.Add(Prompt);
                             }
@@ -424,7 +427,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                     | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
