@@ -251,9 +251,9 @@ namespace Selvivik.Data
 
                     asynchReply asynchReply2 = rS.getParameters(searchPath, new parameterValue[] { }, new option[] { });
                     pr = asynchReply2.primaryRequest;
-                    if (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending))
+                    if (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending) && !asynchReply2.status.Equals(asynchReplyStatusEnum.complete))
                     {
-                        while (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending))
+                        while (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending) && !asynchReply2.status.Equals(asynchReplyStatusEnum.complete))
 
                         {
                             asynchReply2 = rS.wait(asynchReply2.primaryRequest, new parameterValue[] { }, new option[] { });
@@ -416,7 +416,8 @@ namespace Selvivik.Data
                 req.KeepAlive = isTrue;
 
                 req.Timeout = timeout * 1000;
-                req.UseDefaultCredentials = true;
+                if (req.Credentials == null)
+                    req.UseDefaultCredentials = true;
                 req.Accept = "*/*";
                 if (req.Proxy != null)
                     req.Proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
