@@ -79,6 +79,8 @@ namespace Selvivik.Data
                 // session's passport and state.
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     cognosMetadataHelper.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    cognosMetadataHelper.biBusHeaderValue = bbh;
 
                 if (model.Additional_cookie != null)
                 {
@@ -96,7 +98,7 @@ namespace Selvivik.Data
                         cv2[iVal2].value = cookies.Value;
                         iVal2 = iVal2 + 1;
                     }
-                    // The extra login cookies are attached to the stored header and replace any
+                    // The extra login cookies are attached to the header in use and replace any
                     // setCookieVars it already carried.
                     cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = cv2;
                 }
@@ -231,9 +233,11 @@ namespace Selvivik.Data
                 hdr.cookieVars = cv;
                 bbh.hdrSession = hdr;
                 // The header stored under the model id carries the session. The additional cookies
-                // below are written into that stored header.
+                // below are written into the header in use.
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     cognosMetadataHelper.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    cognosMetadataHelper.biBusHeaderValue = bbh;
 
                 if (model.Additional_cookie != null)
                 {
@@ -341,6 +345,8 @@ namespace Selvivik.Data
                 bbh.hdrSession = hdr;
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     cognosMetadataHelper.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    cognosMetadataHelper.biBusHeaderValue = bbh;
 
                 if (model.Additional_cookie != null)
                 {
