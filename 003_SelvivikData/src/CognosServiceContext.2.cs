@@ -75,8 +75,8 @@ namespace Selvivik.Data
                     var nameSpace = model.Bi_namespace;
                     string SessionID = null;
 
-                    // Values are inserted into the credential XML as they are, with no escaping. A
-                    // user name or password containing '<' or '&' changes the XML that is sent.
+                    // The user name and password are XML-escaped before they are inserted into the
+                    // credential XML.
                     var credentialBuilder = new StringBuilder("<credential>");
                     var useCognosNamespace = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["UseCognosNamespace"].ToString(), out useCognosNamespace);
@@ -92,8 +92,8 @@ namespace Selvivik.Data
                     {
                         credentialBuilder.AppendFormat("<namespaceid>{0}</namespaceid>", nameSpace);
                     }
-                    credentialBuilder.AppendFormat("<username>{0}</username>", logonName);
-                    credentialBuilder.AppendFormat("<password>{0}</password>", logonPass);
+                    credentialBuilder.AppendFormat("<username>{0}</username>", System.Security.SecurityElement.Escape(logonName));
+                    credentialBuilder.AppendFormat("<password>{0}</password>", System.Security.SecurityElement.Escape(logonPass));
                     credentialBuilder.Append("</credential>");
 
                     var credentialValue = credentialBuilder.ToString();
@@ -119,8 +119,11 @@ namespace Selvivik.Data
                             setvar[j].value = item.Value;
                             j++;
                         }
-                        // This assumes hdrSession is not null on the header.
-                        // Create_WebApiSessionId creates hdrSession here when it is null.
+                        // hdrSession is created here when it is null, as in Create_WebApiSessionId.
+                        if (cms.biBusHeaderValue.hdrSession == null)
+                        {
+                            cms.biBusHeaderValue.hdrSession = new hdrSession();
+                        }
                         cms.biBusHeaderValue.hdrSession.setCookieVars = setvar;
                     }
                     cms.Timeout = commonTimeOut * 1000;
@@ -246,8 +249,8 @@ namespace Selvivik.Data
                     {
                         credentialBuilder.AppendFormat("<namespaceid>{0}</namespaceid>", nameSpace);
                     }
-                    credentialBuilder.AppendFormat("<username>{0}</username>", logonName);
-                    credentialBuilder.AppendFormat("<password>{0}</password>", logonPass);
+                    credentialBuilder.AppendFormat("<username>{0}</username>", System.Security.SecurityElement.Escape(logonName));
+                    credentialBuilder.AppendFormat("<password>{0}</password>", System.Security.SecurityElement.Escape(logonPass));
                     credentialBuilder.Append("</credential>");
 
                     var credentialValue = credentialBuilder.ToString();
