@@ -414,11 +414,11 @@ namespace Selvivik.Data
                             {
                                 foreach (var item in items)
                                 {
-                                    // The compare uses the whole r_path, not r_path1, so with
-                                    // several '|'-separated paths only an exact match on the full
-                                    // string sets the name; the last matching item wins, and no
-                                    // match leaves the result empty.
-                                    if (r_path.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
+                                    // The compare uses the current r_path1, so each
+                                    // '|'-separated path is matched on its own; the last
+                                    // matching item wins, and no match leaves the result
+                                    // empty.
+                                    if (r_path1.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
                                     {
                                         reportName = item.defaultName.value.ToString();
                                     }
@@ -571,10 +571,10 @@ namespace Selvivik.Data
                             {
                                 foreach (var item in items)
                                 {
-                                    // Same whole-path match as in GetReportName; the last matching
+                                    // Same per-path match as in GetReportName; the last matching
                                     // item's store id is returned, and no match leaves the result
                                     // empty.
-                                    if (r_path.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
+                                    if (r_path1.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
                                     {
                                         reportName = item.storeID.value.Value.ToString();
                                     }
