@@ -39,7 +39,7 @@ namespace Selvivik.Data
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback =
                 (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 var MaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
@@ -422,6 +422,14 @@ namespace Selvivik.Data
                                 catch (Exception ex)
                                 {
                                     Logger4Net.WriteException(ex);
+                                }
+                                finally
+                                {
+                                    try
+                                    {
+                                        File.Delete(name);
+                                    }
+                                    catch { }
                                 }
                             }
                         }
