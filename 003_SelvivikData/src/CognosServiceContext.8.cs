@@ -72,9 +72,8 @@ namespace Selvivik.Data
                             }
                         }
                     }
+                    str += "</selectChoices>&";
                 }
-
-                str += "</selectChoices>";
             }
             return str;
         }
