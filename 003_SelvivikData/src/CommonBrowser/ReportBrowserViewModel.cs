@@ -146,8 +146,7 @@ namespace Selvivik.Data.CommonBrowser
                    return sslPolicyErrors == SslPolicyErrors.None;
                });              
 
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 |
-                                                SecurityProtocolType.Tls |
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls |
                                                 SecurityProtocolType.Tls11 |
                                                 SecurityProtocolType.Tls12;
 
