@@ -88,7 +88,7 @@ namespace Selvivik.Data
                             {
                                 // Single quotes in the format are doubled so it stays a valid SQL
                                 // string literal.
-                                ColumnsString2 += ",TO_DATE(?" + (index + 1) + ",'" + (ColumnsList[index].Format ?? "").Replace("'", "''") + "')";
+                                ColumnsString2 += ",TO_DATE(SUBSTR(?1," + ColumnsList[index].StartAt + "," + ColumnsList[index].Column_Length + "),'" + (ColumnsList[index].Format ?? "").Replace("'", "''") + "')";
                             }
 
                         }
@@ -244,12 +244,13 @@ namespace Selvivik.Data
             CompareResults cResults = new CompareResults();
             try
             {
-                FileStream FS1 = new FileStream(PreFileName, FileMode.Open, FileAccess.Read);
-                StreamReader SR1 = new StreamReader(FS1);
-                FileStream FS2 = new FileStream(PostFileName, FileMode.Open, FileAccess.Read);
-                StreamReader SR2 = new StreamReader(FS2);
-
-                cResults = CompareCsvData(SR1, SR2, IsdataCaseSensitive, isUpgrade);
+                using (FileStream FS1 = new FileStream(PreFileName, FileMode.Open, FileAccess.Read))
+                using (StreamReader SR1 = new StreamReader(FS1))
+                using (FileStream FS2 = new FileStream(PostFileName, FileMode.Open, FileAccess.Read))
+                using (StreamReader SR2 = new StreamReader(FS2))
+                {
+                    cResults = CompareCsvData(SR1, SR2, IsdataCaseSensitive, isUpgrade);
+                }
             }
             catch (Exception ex)
             {
