@@ -55,12 +55,12 @@ namespace Selvivik.Data
                 serializeByType[typeof(System.DateTime)] = o =>
                 {
                     if (o == null) writer.WriteNull();
-                    else writer.Write((System.DateTime)o, NpgsqlTypes.NpgsqlDbType.Date);
+                    else writer.Write((System.DateTime)o, NpgsqlTypes.NpgsqlDbType.Timestamp);
                 };
-                serializeByType[typeof(byte)] = o =>
+                serializeByType[typeof(byte[])] = o =>
                 {
                     if (o == null) writer.WriteNull();
-                    else writer.Write((byte)o, NpgsqlTypes.NpgsqlDbType.Bytea);
+                    else writer.Write((byte[])o, NpgsqlTypes.NpgsqlDbType.Bytea);
                 };
                 serializeByType[typeof(int)] = o =>
                 {
@@ -119,7 +119,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(bool)];
-                            var val = Convert.ToBoolean(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToBoolean(row[column]);
                             serialize(val);
                         });
                     }
@@ -139,7 +139,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(System.DateTime)];
-                            var val = Convert.ToDateTime(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToDateTime(row[column]);
                             serialize(val);
                         });
                     }
@@ -147,8 +147,8 @@ namespace Selvivik.Data
                     {
                         actions.Add(row =>
                         {
-                            var serialize = serializeByType[typeof(byte)];
-                            var val = Convert.ToByte(row[column]);
+                            var serialize = serializeByType[typeof(byte[])];
+                            var val = row.IsNull(column) ? null : (byte[])row[column];
                             serialize(val);
                         });
                     }
@@ -157,7 +157,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(int)];
-                            var val = Convert.ToInt32(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToInt32(row[column]);
                             serialize(val);
                         });
                     }
@@ -166,7 +166,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(long)];
-                            var val = Convert.ToInt64(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToInt64(row[column]);
                             serialize(val);
                         });
                     }
@@ -175,7 +175,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(double)];
-                            var val = Convert.ToDouble(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToDouble(row[column]);
                             serialize(val);
                         });
                     }
@@ -184,7 +184,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(float)];
-                            var val = Convert.ToSingle(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToSingle(row[column]);
                             serialize(val);
                         });
                     }
@@ -193,7 +193,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(decimal)];
-                            var val = Convert.ToDecimal(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToDecimal(row[column]);
                             serialize(val);
                         });
                     }
@@ -202,7 +202,7 @@ namespace Selvivik.Data
                         actions.Add(row =>
                         {
                             var serialize = serializeByType[typeof(Int16)];
-                            var val = Convert.ToInt16(row[column]);
+                            var val = row.IsNull(column) ? (object)null : Convert.ToInt16(row[column]);
                             serialize(val);
                         });
                     }
@@ -210,8 +210,8 @@ namespace Selvivik.Data
                     {
                         actions.Add(row =>
                         {
-                            var serialize = serializeByType[typeof(string)];
-                            var val = Convert.ToString(row[column]);
+                            var serialize = serializeByType[typeof(TimeSpan)];
+                            var val = row.IsNull(column) ? (object)null : (TimeSpan)row[column];
                             serialize(val);
                         });
                     }
@@ -284,10 +284,13 @@ namespace Selvivik.Data
                                 // and sends the whole DataTable again. A failed retry is logged
                                 // and the loop goes on.
                                 PgsqlBulkCopyRetry(workschema, tableName, data, columnsDatatypesList);
+                                break;
                             }
                             catch(Exception exRetry)
                             {
                                   Logger4Net.WriteException(exRetry);
+                                  if (i == retryCount - 1)
+                                      throw new Exception("Bulk copy into " + tableName + " failed after retries.", exRetry);
                             }
 
                          }
@@ -308,6 +311,7 @@ namespace Selvivik.Data
                     catch(Exception exp)
                     {
                         Logger4Net.WriteException(exp);
+                        throw;
                       
                     }
                     
