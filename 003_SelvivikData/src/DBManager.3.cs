@@ -127,6 +127,7 @@ namespace Selvivik.Data
                             {
                                 Logger4Net.WriteException(ee);
                                 Logger4Net.Write(LogLevel.Error, insertQuery);
+                                throw;
                             }
                         }
                     }
