@@ -608,7 +608,7 @@ namespace Selvivik.Data
         {
             bool exists = false;
             AddDatabase(repository);
-            var database = Databases[repository.Name];
+            var database = Databases[repository.Display_name];
             using (DbCommand command = DB.CreateProcedure(database, "VERIFY_GROUP_NAME"))
             {
                 command.SetParameter("GROUP_NAME", groupName);
