@@ -51,9 +51,9 @@ namespace Selvivik.Data {
 
             var db = Databases[BIModel.Repository.Display_name];
                 using (var command = DB.CreateProcedure(db, "DELETE_CONN_GROUP_MAPPING")) {
-                    // V_CONNECTION_NAME is bound to BIModel.Mapping, not BIModel.Name, so both
-                    // parameters carry the same value here, unlike the insert and read procedures.
-                    command.SetParameter("V_CONNECTION_NAME", BIModel.Mapping);
+                    // V_CONNECTION_NAME is bound to BIModel.Name, as in the insert and read
+                    // procedures.
+                    command.SetParameter("V_CONNECTION_NAME", BIModel.Name);
                     command.SetParameter("V_CONNECTION_MAPPING", BIModel.Mapping);
 
                     command.ExecuteNonQuery();
@@ -232,9 +232,9 @@ namespace Selvivik.Data {
                 command.SetParameter("V_CREATED_DATE", model.CreatedDate);
                 command.SetParameter("V_UPDATED_DATE", model.ModifiedDate);
                 command.SetParameter("V_CREATED_BY", model.Owner_Created);
-                // Both owner parameters take Owner_Created, so Owner_updated on the model never
-                // reaches the database through this update.
-                command.SetParameter("V_UPDATED_BY", model.Owner_Created);
+                // V_UPDATED_BY takes Owner_updated, so the model's last updater reaches the
+                // database through this update.
+                command.SetParameter("V_UPDATED_BY", model.Owner_updated);
 
                 command.ExecuteNonQuery();
                 DB.Close(command);
