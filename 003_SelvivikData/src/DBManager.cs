@@ -445,7 +445,7 @@ namespace Selvivik.Data
                     {
                         try
                         {
-                            // After a failed copy, two retry passes follow. Each pass waits 4000
+                            // After a failed copy, up to two retry passes follow. Each pass waits 4000
                             // ms and then copies the whole table again on a fresh connection.
                             int retryLimit = 2;
                             for (int attempts = 0; attempts < retryLimit; attempts++)
@@ -456,12 +456,15 @@ namespace Selvivik.Data
                                     // Each retry opens its own connection rather than reusing this
                                     // one, which may be broken by the failed copy.
                                     PgsqlBulkCopyRetry(repository, tableName, data, columnsDatatypesList);
+                                    break;
                                 }
                                 catch (Exception ex)
                                 {
-                                    // A failed retry is logged and the loop goes on, so errors
-                                    // inside the loop never leave this method.
+                                    // A failed retry is logged and the loop goes on; the error of
+                                    // the last retry is passed on to the handlers below.
                                     Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                                    if (attempts == retryLimit - 1)
+                                        throw;
                                 }
                             }
                         }
@@ -473,8 +476,9 @@ namespace Selvivik.Data
                         }
                         catch (Exception e4)
                         {
-                            // Any other error in the retry block is logged and swallowed.
+                            // Any other error in the retry block is logged and rethrown.
                             Selvivik.Common.Logging.Logger4Net.WriteException(e4);
+                            throw;
                         }
                         
                     }
