@@ -30,6 +30,9 @@ namespace Selvivik.Data
         public DaxManager(string AppId, string AppSecret, string UserName, string Password, string TenantId, string dataSetName, string WorkSpace, string Conntype)
         {
             dataset = dataSetName;
+            appId = AppId;
+            appSecret = AppSecret;
+            tenantId = TenantId;
             userId = UserName;
             password = Password;
             Workspace = WorkSpace;
