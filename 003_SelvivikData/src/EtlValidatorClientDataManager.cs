@@ -466,12 +466,24 @@ namespace Selvivik.Data
                 _runRefreshTimer.Interval = _runRefreshTimer.Interval + 2000;
             }
 
-            DataTable dt = EtlDBManager.GetTestCaseRun(this.EtlConnectionModel, tcRunModel.Id);
-
-            if (dt != null && dt.Rows.Count > 0)
+            try
             {
-                tcRunModel.IsRunCompleted = (dt.Rows[0]["IS_COMPLETED"].ToString() == "Y");
-                tcRunModel.StatusMessage = dt.Rows[0]["MESSAGE"].ToString();
+                DataTable dt = EtlDBManager.GetTestCaseRun(this.EtlConnectionModel, tcRunModel.Id);
+
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    tcRunModel.IsRunCompleted = (dt.Rows[0]["IS_COMPLETED"].ToString() == "Y");
+                    tcRunModel.StatusMessage = dt.Rows[0]["MESSAGE"].ToString();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                StopTimer();
+
+                if (this.waitHandle != null)
+                    this.waitHandle.Set();
+                return;
             }
 
             if (tcRunModel.IsRunCompleted)
