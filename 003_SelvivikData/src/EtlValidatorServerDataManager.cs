@@ -56,7 +56,7 @@ namespace Selvivik.Data
                     {
                         if (double.Parse(info.Split('|')[0]) >= 1.7)
                         {
-                            result.SetParameterValue("IsValid", message);
+                            result.SetParameterValue("IsValid", message.StartsWith("SUCCESS"));
                             result.SetParameterValue("Accessable", true);
                         }
                         else
@@ -133,17 +133,20 @@ namespace Selvivik.Data
                 request.Timeout = tieOut * 1000;
                 request.UserAgent = Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 
-                HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
-
-                StreamReader sr = new StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8);
-                string strResult = sr.ReadToEnd().ToString();
+                string strResult;
+                using (HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse())
+                using (StreamReader sr = new StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8))
+                {
+                    strResult = sr.ReadToEnd().ToString();
+                }
 
                 if (!string.IsNullOrEmpty(strResult))
                 {
                     Logger4Net.Write(Common.Logging.LogLevel.Info, "ETl TC Run Response : " + strResult);
                     if (strResult.StartsWith("[{") || strResult.StartsWith("{"))
                     {
-                        JObject joResponse = JObject.Parse(strResult);
+                        JToken parsedResponse = JToken.Parse(strResult);
+                        JObject joResponse = (JObject)(parsedResponse is JArray ? parsedResponse.First : parsedResponse);
 
                         if (IsValidUrl(joResponse.GetValue("reportLink").ToString()))
                             processedResult = new KeyValuePair<bool, string>(true, joResponse.GetValue("reportLink").ToString());
