@@ -20,7 +20,7 @@ namespace Selvivik.Data.Events
         /// </summary>
         public static void RaiseOnHide(object sender, LogVisibilityEventArgs args)
         {
-            if (args != null)
+            if (args != null && hideLogPane != null)
             {
                 hideLogPane(sender, args);
             }
@@ -57,14 +57,14 @@ namespace Selvivik.Data.Events
         /// </summary>
         public static void RaiseOnTreeRefresh(object sender, RefreshTreeEventArgs args)
         {
-            if (args != null)
+            if (args != null && RefreshTree != null)
             {
                 RefreshTree(sender, args);
             }
         }
         public static void RaiseOnTestCaseTitleUpdate(object sender,RefreshTreeEventArgs args)
         {
-            if (args != null)
+            if (args != null && UpdateTestCaseTitle != null)
             {
                 UpdateTestCaseTitle(sender, args);
             }
