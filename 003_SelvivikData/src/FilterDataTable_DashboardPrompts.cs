@@ -536,12 +536,12 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// Merge throws if dt2's schema has columns dt1 lacks. Changes are then read from dt2.
+        /// Merge throws if dt2's schema has columns dt1 lacks. Changes are then read from dt1.
         /// </summary>
         public static DataTable CompareTwoDataTable(DataTable dt1, DataTable dt2)
         {
             dt1.Merge(dt2, false, MissingSchemaAction.Error);
-            DataTable dt = dt2.GetChanges();
+            DataTable dt = dt1.GetChanges();
 
             return dt;
         }
@@ -620,7 +620,7 @@ namespace Selvivik.Data
                     bool var_isPrimaryKey = false;
                     // The column lookup ignores case and surrounding spaces. The parsed flag is
                     // not read later in this method.
-                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == colName.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out var_isPrimaryKey);
+                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == colName.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out var_isPrimaryKey);
 
                     // This column holds the computed True/False flag and is never compared itself.
                     if (colName.ColumnName != "Prompt_Data_Differences")
@@ -631,7 +631,7 @@ namespace Selvivik.Data
                             // int. A whole value such as "-5" becomes 5. A fractional value such
                             // as "12.5" fails int.TryParse and gives 0, so that column is compared
                             // exactly as text.
-                            int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == colName.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString())).ToString(), out var_percentage);
+                            int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == colName.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString())).ToString(), out var_percentage);
                             if (Convert.ToInt32(var_percentage) == 0)
                             {
                                 // A benchmark column that is absent from the parent row writes
@@ -910,7 +910,7 @@ namespace Selvivik.Data
 
         /// <summary>
         /// Escapes a value for a single-quoted DataTable expression literal. A quote is doubled and
-        /// brackets are wrapped as [[] and []]. The result is trimmed to line up with the TRIM
+        /// brackets are kept as they are. The result is trimmed to line up with the TRIM
         /// applied to the column side.
         /// </summary>
         private string EscapeLikeValue(string value)
@@ -923,7 +923,7 @@ namespace Selvivik.Data
                 {
                     case ']':
                     case '[':
-                        sb.Append("[").Append(c).Append("]");
+                        sb.Append(c);
                         break;
                     case '\'':
                         sb.Append("''");
