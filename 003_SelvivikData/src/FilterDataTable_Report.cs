@@ -587,16 +587,15 @@ namespace Selvivik.Data
                     DataColumn dc = ds.Tables[0].Columns[ColI];
                     int var_Percentage = 0;//for every column
                     bool Is_Primary = false;
-                    // The Is_Primary value read here does not change the outcome below. It still
-                    // requires a setting for every benchmark column, because FirstOrDefault() is
-                    // dereferenced directly.
-                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out Is_Primary);
+                    // The Is_Primary value read here does not change the outcome below. A column
+                    // with no matching setting reads as not primary.
+                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out Is_Primary);
                     if (runSettings.Count > 0)
                     {
                         // Negative tolerances are made positive. For example, -5 becomes 5. A
                         // fractional value such as 2.5 fails int.TryParse and becomes 0, which
                         // means an exact text compare.
-                        int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString())).ToString(), out var_Percentage);
+                        int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString())).ToString(), out var_Percentage);
 
                         if (Convert.ToInt32(var_Percentage) == 0)
                         {
