@@ -479,10 +479,10 @@ namespace Selvivik.Data
                     DataColumn dc = ds.Tables[0].Columns[k];
                     int Variance_Percentage = 0;
                     bool is_Primary = false;
-                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out is_Primary);
+                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out is_Primary);
                     if (runSettings.Count > 0)
                     {
-                        int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString())).ToString(), out Variance_Percentage);
+                        int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString())).ToString(), out Variance_Percentage);
                         if (Convert.ToInt32(Variance_Percentage) == 0)
                         {
                             if (parentrow.Table.Columns.Contains(dc.ColumnName))
