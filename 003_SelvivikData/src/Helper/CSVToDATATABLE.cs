@@ -103,13 +103,14 @@ namespace Selvivik.Data.Helper
             // Replace is case-sensitive, so only lowercase matches in the header line are removed.
             string[] exclude = excludechars.Split(seperatorchar, StringSplitOptions.RemoveEmptyEntries);
 
-            if (notEmptyRows.Length > 0)
+            int headerIndex = Math.Max(0, rowToSkip);
+            if (notEmptyRows.Length > headerIndex)
             {
-                // Only the first remaining line is cleaned, and this happens before the leading
-                // rows are skipped.
+                // Only the header line, the first line left after the leading rows are skipped,
+                // is cleaned.
                 foreach (string replacetext in exclude)
                 {
-                    notEmptyRows[0] = notEmptyRows[0].Replace(replacetext,"");
+                    notEmptyRows[headerIndex] = notEmptyRows[headerIndex].Replace(replacetext,"");
                 }
             }
 
