@@ -42,9 +42,10 @@ namespace Selvivik.Data.Helper
         public string ConvertXLStoPDF(string filepath)
         {
             string value = filepath;
+            Excel.Application app = null;
             try
             {
-                Excel.Application app = Activator.CreateInstance(
+                app = Activator.CreateInstance(
                 Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Excel.Application;
                 app.Visible = false;
                 // With DisplayAlerts off, Excel shows no prompts that would block a hidden
@@ -54,11 +55,25 @@ namespace Selvivik.Data.Helper
                 workbook.ExportAsFixedFormat(Excel.XlFixedFormatType.xlTypePDF, value, Excel.XlFixedFormatQuality.xlQualityStandard, true,
                         true, Type.Missing, Type.Missing, false, Type.Missing);
                 workbook.Close(Missing.Value, Missing.Value, Missing.Value);
-                app.Quit();
             }
             catch (Exception e)
             {
                 Logger4Net.WriteException(e);
+            }
+            finally
+            {
+                if (app != null)
+                {
+                    try
+                    {
+                        app.Quit();
+                        Marshal.ReleaseComObject(app);
+                    }
+                    catch (Exception e)
+                    {
+                        Logger4Net.WriteException(e);
+                    }
+                }
             }
             return value;
         }
@@ -111,9 +126,10 @@ namespace Selvivik.Data.Helper
         public string ConvertXLStoXLSX(string filepath)
         {
             string value = filepath;
+            Excel.Application app = null;
             try
             {
-                Excel.Application app = Activator.CreateInstance(
+                app = Activator.CreateInstance(
                Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Excel.Application;
                 app.Visible = false;
                 app.DisplayAlerts = false;
@@ -128,12 +144,26 @@ namespace Selvivik.Data.Helper
                     Missing.Value);
                 value = filepathnew;
                 workbook.Close(Missing.Value, Missing.Value, Missing.Value);
-                app.Quit();
 
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                if (app != null)
+                {
+                    try
+                    {
+                        app.Quit();
+                        Marshal.ReleaseComObject(app);
+                    }
+                    catch (Exception e)
+                    {
+                        Logger4Net.WriteException(e);
+                    }
+                }
             }
             return value;
         }
@@ -564,7 +594,7 @@ namespace Selvivik.Data.Helper
                         for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
                         {
 
-                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1000 }, j =>
+                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
                             {
                                 var benchmarkValue = r1.Cells[i, j].GetValue().Value.RawValue;
                                 var resultValue = Resulttemp_Wrksheet.Cells[i, j].GetValue().Value.RawValue;
@@ -699,7 +729,7 @@ namespace Selvivik.Data.Helper
                 foreach (var r1 in Result_sheets)
                 {
                     var worksheet_Name = r1.Name;
-                    var r2 = temp_workbook.Worksheets.Where(r => (r.Name) == (worksheet_Name));
+                    var r2 = Benchmark_sheets.Where(r => (r.Name) == (worksheet_Name)).FirstOrDefault();
                     var resultshape = r1.Shapes;
                     var resultshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>(resultshape.AsEnumerable());
                     if (r2 == null)
