@@ -38,7 +38,7 @@ namespace Selvivik.Data
                                         "^(([0-2][0-9]):[0-5][0-9]:[0-5][0-9](\\s)* [paPA][Mm])$",
                                         "^(([0-9]):[0-5][0-9]:[0-5][0-9](\\s)* [paPA][Mm])$",
                                         "^(([0-9]):[0-5][0-9]:[0-5][0-9])$",
-                                        "^((([0-2][0-9]):[0-5][0-9]:[0-5][0-9])$",
+                                        "^(([0-2][0-9]):[0-5][0-9]:[0-5][0-9])$",
                                         "^(([01]?[0-9]|2[0-3]):[0-5][0-9]:[0-5][0-9](\\s)* [paPA][Mm])$",
                                         "^(([01]?[0-9]|2[0-3]):[0-5][0-9]:[0-5][0-9])$"
                                        };
@@ -61,26 +61,26 @@ namespace Selvivik.Data
                         bool isMatch = false;
                         for (int DateagainstRegEx = 0; DateagainstRegEx < DateRegexpArray.Length; ++DateagainstRegEx)
                         {
-                            if (System.Text.RegularExpressions.Regex.IsMatch(text[0].Trim(),
+                            if (text.Length > 0 && System.Text.RegularExpressions.Regex.IsMatch(text[0].Trim(),
                                         DateRegexpArray[DateagainstRegEx]))
                             {
                                 isMatch = true;
                             }
                         }
-                        if (!isMatch)
+                        if (!isMatch && text.Length > 0)
                         {
                             newtext += text[0].Trim();
                         }
                         isMatch = false;
                         for (int TimeagainstRegEx = 0; TimeagainstRegEx < TimeRegexpArray.Length; ++TimeagainstRegEx)
                         {
-                            if (System.Text.RegularExpressions.Regex.IsMatch(text[1].Trim(),
+                            if (text.Length > 1 && System.Text.RegularExpressions.Regex.IsMatch(text[1].Trim(),
                                       TimeRegexpArray[TimeagainstRegEx]))
                             {
                                 isMatch = true;
                             }
                         }
-                        if (!isMatch)
+                        if (!isMatch && text.Length > 1)
                         {
                             newtext += text[1].Trim();
                         }
@@ -393,6 +393,7 @@ namespace Selvivik.Data
                         // Page numbers in PdfReader start at 1.
                         for (int i = 1; i <= reader.NumberOfPages; i++)
                         {
+                            its = new LocationTextExtractionStrategy();
                             sb.Append(PdfTextExtractor.GetTextFromPage(reader, i, its));
                         }
                         text = sb.ToString();
