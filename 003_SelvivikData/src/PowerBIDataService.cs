@@ -349,12 +349,11 @@ namespace Selvivik.Data
 
                                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["PBIStressTakeSnapshot"].ToString(), out value);
 
-                                    if (value)
+                                    if (value && browserProcess != null)
                                     {
                                         DateTime takeScreenShotStart = DateTime.Now;
                                         // A failure inside the constructor leaves browserProcess
-                                        // null, and this call then throws out of the catch to the
-                                        // outer handler.
+                                        // null, and no snapshot is taken then.
                                         apiResponse.Add("Snapshot", browserProcess.GetSnapshot());
                                         DateTime takeScreenShotEnd = DateTime.Now;
                                         apiResponse.Add("IgnoreTime", (takeScreenShotEnd - takeScreenShotStart).TotalSeconds);
@@ -417,9 +416,9 @@ namespace Selvivik.Data
                         browserProcess.Execute_Script(scriptsTable, ConnectionType);
                         waitHandle.WaitOne();
 
-                        // This copies the response into result here, and the AddRange below copies
-                        // again from the same dictionary. AddRange throws if a key already exists,
-                        // so the second call is wrapped and its failure ignored.
+                        // This copies the response into result here, and the copy below sets each
+                        // key again from the same dictionary, so keys added after this point are
+                        // also returned.
                         result.AddRange((Dictionary<string, object>)browserProcess.ResponseData);
                         apiResponse = browserProcess.ResponseData;
                         //check for Error and LoadTime
@@ -463,7 +462,8 @@ namespace Selvivik.Data
                         }
                         try
                         {
-                            result.AddRange(apiResponse);
+                            foreach (KeyValuePair<string, object> entry in apiResponse)
+                                result[entry.Key] = entry.Value;
                         }
                         catch { }
                         browserProcess.ResponseData.Clear();
@@ -497,9 +497,9 @@ namespace Selvivik.Data
 
 
         /// <summary>
-        /// This follows the same flow as ExecuteUsing_Cefsharp_HeadlessBrowser, except that each
-        /// process is wrapped in using. Dispose therefore runs at the end of the block, before the
-        /// process is added to pools or released in finally.
+        /// This follows the same flow as ExecuteUsing_Cefsharp_HeadlessBrowser, with each
+        /// process's run written as its own block. The process is not disposed here; it is added
+        /// to pools or released in finally.
         /// </summary>
         public object ExecuteUsing_Cefsharp_HeadlessBrowser_Embed_Change_New(BIModel connModel, DataTable scriptsTable, string poolId, string ConnectionType = "Other", bool ispowerbistressrun = false, string Name = "")
         {
@@ -527,9 +527,9 @@ namespace Selvivik.Data
                         {
                             try
                             {
-                                // The using block disposes the new process once its run is over,
-                                // whether the run ends normally or throws.
-                                using (browserProcess = new BrowserProcess(vizualisationUrl, poolId, waitHandle, true))
+                                // The new process is kept alive once its run is over, so it can
+                                // be added to pools below.
+                                browserProcess = new BrowserProcess(vizualisationUrl, poolId, waitHandle, true);
                                 {
                                     try
                                     {
@@ -649,9 +649,8 @@ namespace Selvivik.Data
 
                     if (browserProcess != null)
                     {
-                        // The pooled process is also disposed when this block ends, and the
-                        // finally block below still calls ReleasePoolingObject on it.
-                        using (browserProcess)
+                        // The pooled process stays alive when this block ends, and the
+                        // finally block below calls ReleasePoolingObject on it.
                         {
 
                             //Save the Script Run
@@ -775,7 +774,7 @@ namespace Selvivik.Data
                         {
                             try
                             {
-                                using (browserProcess = new BrowserProcess(vizualisationUrl, poolId, waitHandle, true))
+                                browserProcess = new BrowserProcess(vizualisationUrl, poolId, waitHandle, true);
                                 {
                                     try
                                     {
@@ -895,7 +894,6 @@ namespace Selvivik.Data
 
                     if (browserProcess != null)
                     {
-                        using (browserProcess)
                         {
 
                             //Save the Script Run
