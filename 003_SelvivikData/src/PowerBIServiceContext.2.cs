@@ -244,10 +244,9 @@ namespace Selvivik.Data
                         if (Identities!= null && Identities.Count() > 0)
                         {
                             generateTokenRequestParameters = new GenerateTokenRequest("View", null, null, Identities, null);
-                            // Reads the first identity's first role. An identity with a null or
-                            // empty role list throws here, and that exception is caught below and
-                            // returned as the message.
-                            Logger4Net.Write(LogLevel.Info, Identities[0].Username + Identities[0].Roles[0]);
+                            // Reads the first identity's first role, if it has one. An identity
+                            // with a null or empty role list logs the username alone.
+                            Logger4Net.Write(LogLevel.Info, Identities[0].Username + Identities[0].Roles?.FirstOrDefault());
                         }
                         // Unlike the first attempt, this call goes through the group-scoped
                         // operation. It runs only after the first call demanded an effective
