@@ -39,7 +39,7 @@ namespace Selvivik.Data
                 // state throws, and every other outcome returns null to the caller.
                 if (exportReportstatus?.Status != ExportState.Succeeded)
                 {
-                    if (exportReportstatus.Status == ExportState.Failed)
+                    if (exportReportstatus?.Status == ExportState.Failed)
                     {
                         throw new Exception("Exporting reports failed");
                     }
