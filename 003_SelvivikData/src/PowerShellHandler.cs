@@ -14,6 +14,7 @@ namespace  Selvivik.Data
         public static string Command(string script)
         {
             string errorMsg = string.Empty;
+            _ps.Commands.Clear();
             _ps.AddScript(script);
             // Out-String renders the pipeline output as text.
             _ps.AddCommand("Out-String");
