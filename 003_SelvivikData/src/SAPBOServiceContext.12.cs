@@ -55,12 +55,12 @@ namespace Selvivik.Data
             readerSettings.DtdProcessing = DtdProcessing.Parse;
             readerSettings.MaxCharactersFromEntities = 1024;
             BIModel bImodel = new BIModel();
-            // Every ampersand is escaped before parsing, so a bare "&" in server text cannot break
-            // the reader. Values read back later are un-escaped by hand. For example, raw "A & B"
-            // becomes "A &#38; B" and is read as "A & B". An already-escaped "A &amp; B" becomes
-            // "A &#38;amp; B" and is read as "A &amp; B", which the later Replace("&amp;", "&")
-            // turns into "A & B".
-            data = data.Replace("&", "&#38;");
+            // Every ampersand that does not already start an entity or character reference is
+            // escaped before parsing, so a bare "&" in server text cannot break the reader. Values
+            // read back later are un-escaped by hand. For example, raw "A & B" becomes
+            // "A &#38; B" and is read as "A & B". An already-escaped "A &amp; B" is left as it is
+            // and is also read as "A & B".
+            data = Regex.Replace(data, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
             Logger4Net.Write(
                 global::Selvivik.Common.Logging.LogLevel.Debug,
                 @"XML while parsing sap objects : " + Environment.NewLine);
@@ -121,7 +121,7 @@ namespace Selvivik.Data
                                 if (reader1.NodeType == XmlNodeType.Element && reader1.Name.ToUpper() == "NAME")
                                 {
                                     strXmlNAME = string.Empty;
-                                    bImodel.Name = reader1.ReadInnerXml().Replace("&#38", "&").Replace("&amp;", "&");
+                                    bImodel.Name = reader1.ReadInnerXml().Replace("&#38", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&");
                                 }
                                 reader1.Read();
                             }
@@ -381,7 +381,7 @@ namespace Selvivik.Data
                         {
                             // A missing or non-boolean attribute is ignored, leaving Is_Required
                             // at its initial value.
-                            bImodel.Is_Required = Convert.ToBoolean(reader.GetAttribute("optional"));
+                            bImodel.Is_Required = !bool.Parse(reader.GetAttribute("optional"));
                         }
                         catch
                         { }
