@@ -35,7 +35,7 @@ namespace Selvivik.Data
                         return sslPolicyErrors == SslPolicyErrors.None;
                     }
                         );
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTimeSeconds = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeSeconds);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTimeSeconds * 1000;
@@ -72,10 +72,11 @@ namespace Selvivik.Data
                     cCRrdClientDoc = new ReportClientDocument();
                     cCRrdClientDoc.EnterpriseSession = cEsInfoStore.Interface;
                 }
-                catch (Exception ex) { }
+                catch (Exception ex) { Logger4Net.WriteException(ex); }
             }
             catch (Exception ex)
             {
+                Logger4Net.WriteException(ex);
             }
         }
 
@@ -92,7 +93,7 @@ namespace Selvivik.Data
                     return sslPolicyErrors == SslPolicyErrors.None;
                 }
                     );
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             int MaxServicePointIdleTimeSeconds = 100;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeSeconds);
             ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTimeSeconds * 1000;
