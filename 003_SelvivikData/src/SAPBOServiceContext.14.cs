@@ -202,6 +202,7 @@ namespace Selvivik.Data
                             {
                                 startChar = "";
                             }
+                            string endChar = startChar.EndsWith("'") ? "'" : string.Empty;
                             string param_detail_value_n_type = string.Empty;
                             if (!(attributeType_now.ToString() == SAPCrystalAttributeType.Boolean.ToString()))
                             {
@@ -221,9 +222,9 @@ namespace Selvivik.Data
                                         {
                                             if (!string.IsNullOrEmpty(param_details1[j].Trim()))
                                             {
-                                                // Each item is trimmed and wrapped in startChar, and
+                                                // Each item is trimmed and wrapped in startChar and endChar, and
                                                 // a trailing comma is trimmed off after the loop.
-                                                tmp_val1 = tmp_val1 + startChar + param_details1[j].Trim() + startChar + ",";
+                                                tmp_val1 = tmp_val1 + startChar + param_details1[j].Trim() + endChar + ",";
                                             }
                                             else
                                             {
@@ -256,7 +257,7 @@ namespace Selvivik.Data
                                     {
                                         if (!string.IsNullOrEmpty(param_details1[j].Trim()))
                                         {
-                                            tmp_val1 = tmp_val1 + startChar + param_details1[j].Trim() + startChar + ",";
+                                            tmp_val1 = tmp_val1 + startChar + param_details1[j].Trim() + endChar + ",";
                                         }
                                         else
                                         {
@@ -283,7 +284,7 @@ namespace Selvivik.Data
                                 param_detail_value_n_type = "null";
                             }
 
-                            url_Paramters = url_Paramters + param_key + "=" + param_detail_value_n_type + "&";
+                            url_Paramters = url_Paramters + param_key + "=" + Uri.EscapeDataString(param_detail_value_n_type) + "&";
                         }
 
                         // Drops the trailing "&" left by the loop.
@@ -295,10 +296,10 @@ namespace Selvivik.Data
                     }
 
                     // The URL starts with the server address, never with "&", so the first branch
-                    // is the one taken. An empty parameter set leaves a trailing "&".
+                    // is the one taken. An empty parameter set leaves a trailing "&" or "?".
                     if (!fullUrl.Trim().StartsWith("&"))
                     {
-                        fullUrl = fullUrl + @"&" + url_Paramters;
+                        fullUrl = fullUrl + (fullUrl.Contains("?") ? @"&" : @"?") + url_Paramters;
                     }
                     else
                     {
