@@ -196,7 +196,7 @@ namespace Selvivik.Data
                                 string id = String.Empty;
 
                                 name = item.Name.ToString();
-                                description = item.Description.ToString();
+                                description = item.Description != null ? item.Description.ToString() : String.Empty;
                                 cuid = item.CUID.ToString();
                                 kind = item.Kind.ToString();
                                 id = item.ID.ToString();
