@@ -162,7 +162,7 @@ namespace Selvivik.Data
                         // User-supplied values are XML-escaped so that characters such as & or <
                         // in a password do not break the request document.
                         doc.LoadXml("<attrs xmlns='http://www.sap.com/rws/bip/'><attr name='cms' type='string'>" + System.Security.SecurityElement.Escape(model.Bi_namespace) + "</attr><attr name='userName' type='string'>" + System.Security.SecurityElement.Escape(model.UserName) + "</attr><attr name='password' type='string'>" + System.Security.SecurityElement.Escape(model.Password) + "</attr><attr name='auth' type='string' possibilities='secEnterprise,secLDAP,secWinAD'>" + model.Selected_AuthType.authType.ToString() + "</attr></attrs>");
-                        byte[] PostData = Encoding.Default.GetBytes(doc.OuterXml);
+                        byte[] PostData = Encoding.UTF8.GetBytes(doc.OuterXml);
                         int interval = 0;
                         Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out interval);
                         if (!string.IsNullOrEmpty(model.SessionId))
@@ -447,7 +447,7 @@ namespace Selvivik.Data
                         // Namespace, user name and password are escaped before being placed into
                         // the logon XML. The auth type comes from an enum name.
                         doc.LoadXml("<attrs xmlns='http://www.sap.com/rws/bip/'><attr name='cms' type='string'>" + System.Security.SecurityElement.Escape(model.Bi_namespace) + "</attr><attr name='userName' type='string'>" + System.Security.SecurityElement.Escape(model.UserName) + "</attr><attr name='password' type='string'>" + System.Security.SecurityElement.Escape(model.Password) + "</attr><attr name='auth' type='string' possibilities='secEnterprise,secLDAP,secWinAD'>" + model.Selected_AuthType.authType.ToString() + "</attr></attrs>");
-                        byte[] PostData = Encoding.Default.GetBytes(doc.OuterXml);
+                        byte[] PostData = Encoding.UTF8.GetBytes(doc.OuterXml);
                         int interval = 0;
                         Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out interval);
                         if (!string.IsNullOrEmpty(model.SessionId))
