@@ -215,9 +215,12 @@ namespace Selvivik.Data
 					request.CookieContainer = model.Additional_cookie;
 					// GetResponse throws on non-success status codes, so an unknown CUID ends in
 					// the general catch with an empty result.
-					HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-					var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-					var data = streamReader.ReadToEnd();
+					string data;
+					using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+					using (var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+					{
+						data = streamReader.ReadToEnd();
+					}
 					List<BIModel> lstObjects = ParseSAPObjects(data);                    
 					BIModel sapObject = lstObjects.FirstOrDefault();
 					// FirstOrDefault returns null when ParseSAPObjects finds nothing. The
@@ -417,9 +420,12 @@ namespace Selvivik.Data
 							request.KeepAlive = IncludeKeepAlive;
 							request.Headers.Set("X-SAP-LogonToken", model.SessionId);
 							request.CookieContainer = model.Additional_cookie;
-							HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-							var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-							var data = streamReader.ReadToEnd();
+							string data;
+							using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+							using (var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+							{
+								data = streamReader.ReadToEnd();
+							}
 							List<BIModel> lstObjects = ParseSAPObjects(data);
 							BIModel sapObject = lstObjects.FirstOrDefault();
 							// A null first object throws here and ends the loop. Earlier passes'
@@ -477,9 +483,12 @@ namespace Selvivik.Data
 						request.KeepAlive = IncludeKeepAlive;
 						request.Headers.Set("X-SAP-LogonToken", model.SessionId);
 						request.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-						var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						var data = streamReader.ReadToEnd();
+						string data;
+						using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+						using (var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							data = streamReader.ReadToEnd();
+						}
 						List<BIModel> lstObjects = ParseSAPObjects(data);
 						BIModel sapObject = lstObjects.FirstOrDefault();
 						REPORTNAME = sapObject.Name;
