@@ -201,9 +201,12 @@ namespace Selvivik.Data
                     objRequest.Headers.Set("X-SAP-LogonToken", model.SessionId);
                     objRequest.CookieContainer = model.Additional_cookie;
 
-                    HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse();
-                    var sr = new System.IO.StreamReader(objResponse.GetResponseStream(), Encoding.UTF8);
-                    var temp = sr.ReadToEnd();
+                    string temp;
+                    using (HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse())
+                    using (var sr = new System.IO.StreamReader(objResponse.GetResponseStream(), Encoding.UTF8))
+                    {
+                        temp = sr.ReadToEnd();
+                    }
                     List<BIModel> pagecollection = ParseSAPObjects(temp);
                     BIModel model13 = pagecollection.FirstOrDefault();
                     // If no object is parsed, model13 is null and the exception is caught below,
@@ -435,9 +438,12 @@ namespace Selvivik.Data
                             objRequest.Headers.Set("X-SAP-LogonToken", model.SessionId);
                             objRequest.CookieContainer = model.Additional_cookie;
                                 
-                            HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse();
-                            var sr = new System.IO.StreamReader(objResponse.GetResponseStream(), Encoding.UTF8);
-                            var temp = sr.ReadToEnd();
+                            string temp;
+                            using (HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse())
+                            using (var sr = new System.IO.StreamReader(objResponse.GetResponseStream(), Encoding.UTF8))
+                            {
+                                temp = sr.ReadToEnd();
+                            }
                             List<BIModel> pagecollection = ParseSAPObjects(temp);
                             BIModel model13 = pagecollection.FirstOrDefault();
                             // A null first object throws here and is caught below, which makes the
