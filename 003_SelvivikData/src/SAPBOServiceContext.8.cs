@@ -413,9 +413,12 @@ namespace Selvivik.Data
                                 request.Headers.Set("X-SAP-LogonToken", model.SessionId);
                                 request.CookieContainer = model.Additional_cookie;
 
-                                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                                StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                                string responseString = reader.ReadToEnd();
+                                string responseString;
+                                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                                {
+                                    responseString = reader.ReadToEnd();
+                                }
                                 List<BIModel> get_BIModels = ParseSAPObjects(responseString);
                                 // An empty page means the listing is exhausted, so paging stops
                                 // before the page limit is reached.
