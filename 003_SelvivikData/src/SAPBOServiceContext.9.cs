@@ -33,7 +33,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 //Time in minutes for which the DSWS connection is alive
                 int ServicePointIdleTimeInMinutes = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out ServicePointIdleTimeInMinutes);
@@ -81,7 +81,7 @@ namespace Selvivik.Data
                             {
                                 SAPPromptModel model1 = new SAPPromptModel();
                                 model1.Id = info.ID;
-                                model1.Is_Required = info.Optional;
+                                model1.Is_Required = !info.Optional;
                                 model1.Prompt_Label = info.Name;
                                 model1.Prompt_Label = System.Web.HttpUtility.UrlEncode(model1.Prompt_Label);//Special Characters gets converted
                                 model1.Prompt_DefaultValues = info.DefaultValues;
@@ -183,7 +183,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 //Time in minutes for which the DSWS connection is alive
                 int ServicePointIdleTimeInMinutes = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out ServicePointIdleTimeInMinutes);
@@ -313,7 +313,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 //Time in minutes for which the DSWS connection is alive
                 int ServicePointIdleTimeInMinutes = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out ServicePointIdleTimeInMinutes);
@@ -443,7 +443,7 @@ namespace Selvivik.Data
                                         if (reader2.NodeType == XmlNodeType.Element && reader2.Name == "id")
                                         {
                                             string val = reader2.ReadInnerXml().Replace("&#38", "&").Replace("&amp;", "&").ToString();
-                                            current_model.Prompt_Label = val;
+                                            current_model.Id = val;
                                         }
                                         reader2.Read();
                                     }
