@@ -200,7 +200,7 @@ namespace Selvivik.Data
                         // User-supplied values are escaped so that characters like < or & cannot
                         // break the XML before LoadXml parses it.
                         doc.LoadXml("<attrs xmlns='http://www.sap.com/rws/bip/'><attr name='cms' type='string'>" + System.Security.SecurityElement.Escape(model.Bi_namespace) + "</attr><attr name='userName' type='string'>" + System.Security.SecurityElement.Escape(model.UserName) + "</attr><attr name='password' type='string'>" + System.Security.SecurityElement.Escape(model.Password) + "</attr><attr name='auth' type='string' possibilities='secEnterprise,secLDAP,secWinAD'>" + model.Selected_AuthType.authType.ToString() + "</attr></attrs>");
-                        byte[] Parameter = Encoding.Default.GetBytes(doc.OuterXml);
+                        byte[] Parameter = Encoding.UTF8.GetBytes(doc.OuterXml);
 
                         int customSessionExpiryTime = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out customSessionExpiryTime);
@@ -284,18 +284,23 @@ namespace Selvivik.Data
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeKeepAlive"].ToString(), out isKeepAliveIncluded);
                             request.KeepAlive = isKeepAliveIncluded;
                             // ContentLength must equal the exact number of bytes written below.
-                            // The body is sized in the same default encoding it is sent in.
+                            // The body is sized in the same encoding it is sent in.
                             request.ContentLength = Parameter.Length;
                             // Sends the extra cookies held on the model with the logon request.
                             // These are the ones the Selenium check may have filled.
                             request.CookieContainer = model.Additional_cookie;
 
-                            Stream writer = request.GetRequestStream();
-                            writer.Write(Parameter, 0, Parameter.Length);
+                            using (Stream writer = request.GetRequestStream())
+                            {
+                                writer.Write(Parameter, 0, Parameter.Length);
+                            }
 
-                            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                            StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                            string resultXML = reader.ReadToEnd().ToString();
+                            string resultXML;
+                            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                            {
+                                resultXML = reader.ReadToEnd().ToString();
+                            }
                             using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(new System.IO.StringReader(resultXML)))
                             {
                                 xmlReader.ReadToFollowing("attr");
