@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Security.Principal;
 using System.Security;
 using System.Management.Automation;
+using System.Text.RegularExpressions;
 
 
 namespace Selvivik.Data
@@ -83,7 +84,7 @@ namespace Selvivik.Data
             DataSet obj_Ds = new DataSet();
             try
             {
-                string Qry = "select TABLE_NAME from INFORMATION_SCHEMA.TABLES where TABLE_TYPE = 'VIEW' and TABLE_SCHEMA = @database";
+                string Qry = "select TABLE_NAME from INFORMATION_SCHEMA.TABLES where TABLE_TYPE = 'VIEW' and TABLE_CATALOG = @database";
                 sqlConn = new SqlConnection(ConnStr);
                 SqlDataAdapter da = new SqlDataAdapter(Qry, sqlConn);
                 da.SelectCommand.Parameters.AddWithValue("@database", Database ?? "");
@@ -103,7 +104,7 @@ namespace Selvivik.Data
             try
             {
 
-                string Qry = "select TABLE_NAME from INFORMATION_SCHEMA.TABLES where TABLE_TYPE = 'SYNONYM' and TABLE_SCHEMA = @database";
+                string Qry = "select TABLE_NAME from INFORMATION_SCHEMA.TABLES where TABLE_TYPE = 'SYNONYM' and TABLE_CATALOG = @database";
                 sqlConn = new SqlConnection(ConnStr);
                 SqlDataAdapter da = new SqlDataAdapter(Qry, sqlConn);
                 da.SelectCommand.Parameters.AddWithValue("@database", Database ?? "");
@@ -257,7 +258,7 @@ namespace Selvivik.Data
                                 "ISNULL(SUBSTRING(QUERY_BLOB, 20001, 4000), '') AS QUERY_TEXT6, " +
                                 "COUNT(*) AS RUN_COUNT, " +
                                 "CAST(AVG(TOTAL_TIME_SEC) as int) AS TOTAL_TIME_SEC " +
-                                "FROM " + Table_Name +
+                                "FROM " + QuoteTableName(Table_Name) +
                                 " WHERE (QUERY_TEXT NOT LIKE '{call NQSGetLevelDrillability%')" +
                                 " AND (START_TS > CONVERT(varchar,@StartDt, 120))" +
                                 " AND (START_TS < CONVERT(varchar,@EndDt, 120))" +
@@ -279,7 +280,7 @@ namespace Selvivik.Data
                                  "ISNULL(SUBSTRING(QUERY_BLOB, 20001,4000), '') AS QUERY_TEXT6, " +
                                  "COUNT(*) AS RUN_COUNT, " +
                                  "CAST(AVG(TOTAL_TIME_SEC) as int) AS TOTAL_TIME_SEC " +
-                                 "FROM " + Table_Name +
+                                 "FROM " + QuoteTableName(Table_Name) +
                                  " WHERE (QUERY_TEXT NOT LIKE '{call NQSGetLevelDrillability%')" +
                                  " AND (START_TS > CONVERT(varchar,@StartDt, 120))" +
                                  " AND (START_TS < CONVERT(varchar,@EndDt, 120))" +
@@ -293,11 +294,11 @@ namespace Selvivik.Data
                 {
                     if (RowCount == 0)
                     {
-                        Qry = "select USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS,CAST(AVG(TOTAL_TIME_SEC) as INT) as TOTAL_TIME_SEC,count(*) as RUN_COUNT from " + Table_Name + " WHERE QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120) GROUP BY USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS ORDER BY COUNT(*) DESC";
+                        Qry = "select USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS,CAST(AVG(TOTAL_TIME_SEC) as INT) as TOTAL_TIME_SEC,count(*) as RUN_COUNT from " + QuoteTableName(Table_Name) + " WHERE QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120) GROUP BY USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS ORDER BY COUNT(*) DESC";
                     }
                     else
                     {
-                        Qry = "select top(" + RowCount + ") USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS,CAST(AVG(TOTAL_TIME_SEC) as INT) as TOTAL_TIME_SEC,count(*) as RUN_COUNT from " + Table_Name + " where QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120) GROUP BY USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS ORDER BY COUNT(*) DESC";
+                        Qry = "select top(" + RowCount + ") USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS,CAST(AVG(TOTAL_TIME_SEC) as INT) as TOTAL_TIME_SEC,count(*) as RUN_COUNT from " + QuoteTableName(Table_Name) + " where QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120) GROUP BY USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS ORDER BY COUNT(*) DESC";
                     }
                 }
                
@@ -340,11 +341,11 @@ namespace Selvivik.Data
                 string Qry = "";
                 if (Version == 1)
                 {
-                    Qry = "select USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_BLOB,START_TS-CONVERT(varchar,@StartDt,120) as START_TS from " + Table_Name + " where QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120)";
+                    Qry = "select USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_BLOB,START_TS-CONVERT(varchar,@StartDt,120) as START_TS from " + QuoteTableName(Table_Name) + " where QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120)";
                 }
                 else
                 {
-                    Qry = "select USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS-CONVERT(varchar,@StartDt,120) as START_TS from " + Table_Name + " where QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120)";
+                    Qry = "select USER_NAME,SAW_DASHBOARD,SAW_SRC_PATH,QUERY_TEXT,START_TS-CONVERT(varchar,@StartDt,120) as START_TS from " + QuoteTableName(Table_Name) + " where QUERY_TEXT not like '{call NQSGetLevelDrillability%' and START_TS >CONVERT(varchar,@StartDt,120) and START_TS<CONVERT(varchar,@EndDt,120)";
                 }
                 sqlConn = new SqlConnection(ConnStr);
                 SqlDataAdapter da = new SqlDataAdapter(Qry, sqlConn);
@@ -395,7 +396,7 @@ namespace Selvivik.Data
                 Query = Query.Trim();
                 DataSet ds = new DataSet();
                 SqlDataAdapter da = new SqlDataAdapter(Query, ConnStr);
-                if (!Query.ToLower().Contains("count(*)") && !Query.Contains("TOP(100)"))
+                if (!Query.ToLower().Contains("count(*)") && !Query.Contains("TOP(100)") && Regex.IsMatch(Query, @"^select\s", RegexOptions.IgnoreCase) && !Regex.IsMatch(Query, @"^select\s+(distinct|all|top)\b", RegexOptions.IgnoreCase))
                 {
                     Query = "Select TOP(100) " + Query.Substring(6);
                 }
@@ -426,7 +427,7 @@ namespace Selvivik.Data
                 Query = Query.Replace("\n", " ");
                 Query = Query.Trim();
                 DataSet ds = new DataSet();
-                if (!Query.ToLower().Contains("count(*)") && !Query.Contains("TOP(100)"))
+                if (!Query.ToLower().Contains("count(*)") && !Query.Contains("TOP(100)") && Regex.IsMatch(Query, @"^select\s", RegexOptions.IgnoreCase) && !Regex.IsMatch(Query, @"^select\s+(distinct|all|top)\b", RegexOptions.IgnoreCase))
                 {
                     Query = "Select TOP(100) " + Query.Substring(6);
                 }
