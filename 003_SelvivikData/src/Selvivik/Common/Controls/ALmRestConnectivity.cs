@@ -145,7 +145,7 @@ namespace Selvivik.Common.Controls
             req.Headers.Add("Authorization", "Basic " + auth);
             try
             {
-                HttpWebResponse HttpWResp = (HttpWebResponse)req.GetResponse();
+                using (HttpWebResponse HttpWResp = (HttpWebResponse)req.GetResponse())
                 if (HttpWResp.StatusCode.ToString() == "OK")
                 {
                     IsAuthenticated = true;
@@ -293,7 +293,7 @@ namespace Selvivik.Common.Controls
             req.Accept = "application/xml";
             try
             {
-                HttpWebResponse HttpWResp = (HttpWebResponse)req.GetResponse();
+                using (HttpWebResponse HttpWResp = (HttpWebResponse)req.GetResponse())
                 if (HttpWResp.StatusCode.ToString() == "Created")
                 {
                     Isconnected = true;
