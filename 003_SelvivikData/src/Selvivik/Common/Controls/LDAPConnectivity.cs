@@ -88,7 +88,7 @@ namespace Selvivik.Common.Controls
                     sessionOptions.ProtocolVersion = 3;
                     sessionOptions.SecureSocketLayer = true;
                     ldapconnection.AuthType = AuthType.Basic;
-                    var networkCredential = new NetworkCredential(Ldapconndetails.UserName, Ldapconndetails.Password);
+                    var networkCredential = new NetworkCredential(User, password);
                     try
                     {
                         ldapconnection.Bind(networkCredential);
