@@ -127,15 +127,15 @@ namespace Selvivik.Data
             // report.
             for (int i = 0; i < x.Table.Columns.Count; i++)
             {
-                int var_value_one = 0;
+                double var_value_one = 0;
                 if (var_value.Length>0) {
                     // Limits are read by column position, so var_value must hold at least as many
                     // entries as x has columns whenever it is non-empty. A non-numeric entry
                     // counts as 0.
                     double var_one= Math.Abs(GetDoubleValue(var_value[i]));
-                    // Parsing the double's text as an int only succeeds for whole numbers; a limit
-                    // such as 2.5 leaves the limit at 0, so any non-zero variance fails.
-                    int.TryParse(var_one.ToString(), out var_value_one);
+                    // The absolute value of the entry is used as the limit, fractional part
+                    // included.
+                    var_value_one = var_one;
                 }
                 DataColumn column = x.Table.Columns[i];
                 double base_value = 0;
