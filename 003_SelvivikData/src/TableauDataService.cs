@@ -179,11 +179,13 @@ namespace Selvivik.Data
 
         public object SSO_Login(BIModel biModel, BrowserProperties browserProperties, bool usePooling, AutomationManager manager)
         {
+            if (manager == null)
+                return SSO_Login(biModel, browserProperties, usePooling);
             object transferResult = null;
             Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry:{0} .", MethodBase.GetCurrentMethod().Name));
             try
             {
-                while (manager == null)
+                for (bool attempted = false; !attempted; attempted = true)
                 {
                     try
                     {
@@ -291,7 +293,11 @@ namespace Selvivik.Data
                     }
                     catch (Exception ex)
                     {
-                        Logger4Net.WriteException(ex);
+                        if (ex.GetType() != typeof(InvalidOperationException) || ex.Message != "Pool exhausted")
+                        {
+                            Logger4Net.WriteException(ex);
+                            break;
+                        }
                     }
                 }
                 transferResult = (Dictionary<string, object>)manager.ResponseData;
@@ -590,13 +596,19 @@ namespace Selvivik.Data
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        if (ex.GetType() != typeof(InvalidOperationException) || ex.Message != "Pool exhausted")
+                        {
+                            Logger4Net.WriteException(ex);
+                            break;
+                        }
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger4Net.WriteException(ex);
             }
             return viewName;
         }
@@ -647,6 +659,7 @@ namespace Selvivik.Data
                                 DataRow[] vizAutomationRows = vizAutomationSteps != null ? vizAutomationSteps.Select() : null;
                                 TableauJSApiManager jsAPIManager = new TableauJSApiManager();
                                 string jsalert = jsAPIManager.AddApiParameters(apiParameters, vizAutomationRows, true);
+                                Save_RunScript(jsalert);
                                 
                                 if (!usePooling)
                                 {
@@ -668,7 +681,6 @@ namespace Selvivik.Data
                                     }
                                 }
                                 waitHandle.Reset();
-                                Save_RunScript(jsalert);
 
                                 if (CallBackDelegate != null)
                                     CallBackDelegate(new CustomDelegateArgs { Type = CustomEventArgType.Events, Message = "Loading Vizualisation " + sheetParameters });
@@ -691,6 +703,7 @@ namespace Selvivik.Data
                             transferResult = new Dictionary<string, object> {
                                 { "Error", ex.Message }
                                 };
+                            break;
                         }
                     };
                 }
@@ -749,6 +762,7 @@ namespace Selvivik.Data
                                 DataRow[] vizAutomationRows = vizAutomationSteps != null ? vizAutomationSteps.Select() : null;
                                 TableauJSApiManager jsAPIManager = new TableauJSApiManager();
                                 string jsalert = jsAPIManager.AddApiParameters(apiParameters, vizAutomationRows, true);
+                                Save_RunScript(jsalert);
 
                                 if (!usePooling)
                                 {
@@ -770,7 +784,6 @@ namespace Selvivik.Data
                                     }
                                 }
                                 waitHandle.Reset();
-                                Save_RunScript(jsalert);
 
                                 if (CallBackDelegate != null)
                                     CallBackDelegate(new CustomDelegateArgs { Type = CustomEventArgType.Events, Message = "Loading Vizualisation " + sheetParameters });
@@ -793,6 +806,7 @@ namespace Selvivik.Data
                             transferResult = new Dictionary<string, object> {
                                 { "Error", ex.Message }
                                 };
+                            break;
                         }
                     };
                 }
@@ -1253,7 +1267,8 @@ namespace Selvivik.Data
                     if (keyValue.Length > 1 && !string.IsNullOrEmpty(keyValue[1].Trim()))
                     {
                         bool allowcapture = false;
-                        initParams.AllowCapture = bool.TryParse(keyValue[1], out allowcapture);
+                        bool.TryParse(keyValue[1], out allowcapture);
+                        initParams.AllowCapture = allowcapture;
                     }
                 }
                 else if (keyValue[0].Equals(":refresh", StringComparison.InvariantCultureIgnoreCase))
@@ -1362,7 +1377,7 @@ namespace Selvivik.Data
             }
             seleniumCommands.Rows.Add("StopTimer", "", "VizLoadEndTimer");
             seleniumCommands.Rows.Add("StartTimer", "", "DefaultFiltersLoadStartTimer");
-            var captureDefaults = GetVizFilters_StepsTemplate(false, sheetName, sheetName, $"{sheetName}_Filters");
+            var captureDefaults = GetVizFilters_StepsTemplate(false, sheetName, storyPointIndex, $"{sheetName}_Filters");
             foreach (var row in captureDefaults)
             {
                 seleniumCommands.ImportRow(row);
@@ -1849,11 +1864,13 @@ namespace Selvivik.Data
 
         public object ExecuteSeleniumSteps(BIModel connectionModel, BrowserProperties browserProperties, AutomationManager manager, DataTable executionSteps = null, DelegateFactory.PostMessageDelegate CallBackDelegate = null)
         {
+            if (manager == null)
+                return ExecuteSeleniumSteps(connectionModel, browserProperties, executionSteps, CallBackDelegate);
             object transferResult = null;
             Logger4Net.Write(LogLevel.Debug, string.Format("Method Entry:{0} .", MethodBase.GetCurrentMethod().Name));
             try
             {
-                while (manager == null)
+                for (bool attempted = false; !attempted; attempted = true)
                 {
                     try
                     {
@@ -2126,8 +2143,15 @@ namespace Selvivik.Data
                             {
                                 while (!_wpfBrowser.CanUseBrowser)
                                 {
+                                    if (count > 100)
+                                    {
+                                        break;
+                                    }
                                     Logger4Net.Write(LogLevel.Debug, " waiting for cef to initialize.");
+                                    count++;
+                                    Thread.Sleep(2000);
                                 }
+                                count = 0;
 
                                 while (!_wpfBrowser.IsV8ContextAvailable())
                                 {
@@ -2259,14 +2283,28 @@ namespace Selvivik.Data
                                     CallBackDelegate(new CustomDelegateArgs { Type = CustomEventArgType.Browser, Name = "Browser", Data = browerView });
                                     return;
                                 });
+                                int count = 0;
                                 while (!_wpfBrowser.CanUseBrowser)
                                 {
+                                    if (count > 100)
+                                    {
+                                        break;
+                                    }
                                     Logger4Net.Write(LogLevel.Debug, "waiting for cef to initialize.");
+                                    count++;
+                                    Thread.Sleep(2000);
                                 }
+                                count = 0;
 
                                 while (!_wpfBrowser.IsV8ContextAvailable())
                                 {
+                                    if (count > 100)
+                                    {
+                                        break;
+                                    }
                                     Logger4Net.Write(LogLevel.Debug, " waiting for V8Context.");
+                                    count++;
+                                    Thread.Sleep(2000);
                                 }
                             }
                             try
