@@ -174,10 +174,11 @@ namespace Selvivik.Data
         public void Dispose()
         {
             // Runs through the application dispatcher; dataTable is null if neither build method
-            // has run, and Dispose would then throw there.
+            // has run, and there is then nothing to dispose.
             ApplicationDispatcher.Instance.Dispatch(() =>
             {
-                dataTable.Dispose();
+                if (dataTable != null)
+                    dataTable.Dispose();
                 GC.Collect();
                 GC.SuppressFinalize(this);
              });
