@@ -351,6 +351,10 @@ namespace Selvivik.Data
                         }
                     }
                     #endregion
+                    // A bootstrap that was asked for but not obtained is tried again on the next
+                    // attempt.
+                    if (!is_bootstrap || !string.IsNullOrEmpty(tab_boostrapsession))
+                        break;
                 }
                 catch (WebException webex)
                 {
