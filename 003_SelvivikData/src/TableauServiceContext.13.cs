@@ -62,7 +62,7 @@ namespace Selvivik.Data
         public string GetTableauServerInfo(BIModel model, string siteid, string projectid)
         {
             StringBuilder sb = new StringBuilder(model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault());
-            sb.Append(string.Format("/api/api-version/serverinfo", siteid, projectid));
+            sb.Append("serverinfo");
             string content = string.Empty;
 
             int nCommonTimeOut = 0;
@@ -124,8 +124,9 @@ namespace Selvivik.Data
 
             WebHeaderCollection headerCollection = new WebHeaderCollection();
             headerCollection.Add("X-Tableau-auth", sessionId);
-            HttpWebUtility.RaiseHttpRequest(apiUri, "GET", "*/*", commonTimeout, userAgent,
+            var queryResponse = HttpWebUtility.RaiseHttpRequest(apiUri, "GET", "*/*", commonTimeout, userAgent,
                 headerCollection, cookies, string.Empty);
+            (queryResponse as HttpWebResponse)?.Close();
         }
         
         /// <summary>
@@ -364,8 +365,8 @@ namespace Selvivik.Data
                     url = tableauBiModel.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                     url = url + "sites/" + tableauSiteId + "/views/" + tableauViewid;
 
-                    //Add the file extension at the end. Note that we do not need ? here.
-                    url = url + "/" + fileExt;
+                    //Add the format name at the end. Note that we do not need ? here.
+                    url = url + "/" + (fileExt == ".csv" ? "data" : fileExt.TrimStart('.'));
 
                     //Add the additional URL parameters at the end of the url.
                     url = url + "?" + urlParameters;
