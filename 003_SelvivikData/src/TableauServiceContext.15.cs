@@ -76,7 +76,7 @@ namespace Selvivik.Data
                         }
                         else
                         {
-                            tableau_service.ConnectToServer(account_model.HostName, account_model.SiteName, account_model.UserName, account_model.Password);
+                            tableau_service.ConnectToServer(account_model.HostName, account_model.SiteName, account_model.UserName, string.IsNullOrEmpty(account_model.Password) ? account_model.Password : tableau_service.Password);
                         }
                     });
 
