@@ -104,10 +104,9 @@ namespace Selvivik.Data
                     {
                         xmlDoc.LoadXml("<tsRequest><credentials name=\"" + model.UserName + "\" password=\"" + WebUtility.HtmlEncode(model.Password) + "\"><site contentUrl=\"" + ns + "\" /></credentials></tsRequest>");
                     }
-                    // Encoding.Default is the machine's ANSI code page, so non-ASCII characters in
-                    // credentials are sent in that code page and not in UTF-8. ContentLength is
+                    // The body is encoded as UTF-8, which is how the server reads it. ContentLength is
                     // taken from this array, so it stays consistent with the bytes written.
-                    byte[] bytes = System.Text.Encoding.Default.GetBytes(xmlDoc.OuterXml);
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(xmlDoc.OuterXml);
 
                     // The first sign-in is skipped when a token is still held, whether the refresh
                     // check kept it or it was never cleared. Impersonation below can still run and
@@ -246,7 +245,7 @@ namespace Selvivik.Data
                         {
                             xmlDoc2.LoadXml("<tsRequest><credentials name=\"" + model.UserName + "\" password=\"" + WebUtility.HtmlEncode(model.Password) + "\"><site contentUrl=\"" + ns + "\" /> <user id=\"" + impersonateduserid + "\" /></credentials></tsRequest>");
                         }
-                        byte[] bytes2 = System.Text.Encoding.Default.GetBytes(xmlDoc2.OuterXml);
+                        byte[] bytes2 = System.Text.Encoding.UTF8.GetBytes(xmlDoc2.OuterXml);
 
                         Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                         HttpWebRequest request2 = (HttpWebRequest)WebRequest.Create(url);
