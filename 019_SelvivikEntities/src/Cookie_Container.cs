@@ -36,7 +36,7 @@ namespace Selvivik.Entities
                     {
                         return true; // **** Always accept
                     };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
@@ -132,7 +132,7 @@ namespace Selvivik.Entities
                     {
                         return true; // **** Always accept
                     };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
                 Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
                 HttpWebRequest httpWebRequest_get = (HttpWebRequest)WebRequest.Create(url);

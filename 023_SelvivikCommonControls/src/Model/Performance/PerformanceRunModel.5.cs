@@ -27,7 +27,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 {
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int serial = 100;
                 int.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out serial);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = serial * 1000;
@@ -301,7 +301,7 @@ namespace Selvivik.CommonControls.Model.Performance
                         request.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                     }
 
-                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                     int serial1 = 0;
                     int.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["RequestResponseWaitTime"], out serial1);
@@ -440,7 +440,7 @@ namespace Selvivik.CommonControls.Model.Performance
                                             request1.UserAgent = "Mozilla/5.0 (Windows NT 6.1; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/41.0.2272.101 Safari/537.36";
                                             request1.Timeout = Model.Settings.TimeOut * 1000;
 
-                                            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                                             if (cookie != null)
                                             {

@@ -25,7 +25,7 @@ namespace Selvivik.CommonControls.Model.Report
             System.Net.ServicePointManager.Expect100Continue = false;
             System.Net.ServicePointManager.DefaultConnectionLimit = 48;
             System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 |
+            System.Net.ServicePointManager.SecurityProtocol =
                  System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 
             int maxservicepointidletime = 100;
@@ -332,7 +332,7 @@ namespace Selvivik.CommonControls.Model.Report
                 bool includekeepalive = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeKeepAlive"].ToString(), out includekeepalive);
                 webrequest.KeepAlive = includekeepalive;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 |
+                System.Net.ServicePointManager.SecurityProtocol =
                  System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 if (cookie != null)
                 {
@@ -481,7 +481,7 @@ namespace Selvivik.CommonControls.Model.Report
                                     webrequestwithcookie.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
                                     webrequestwithcookie.UserAgent = "Mozilla/5.0 (Windows NT 6.1; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/41.0.2272.101 Safari/537.36";
                                     webrequestwithcookie.Timeout = (Settings.TimeOut) * 1000;
-                                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 |
+                                    System.Net.ServicePointManager.SecurityProtocol =
                                             System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                                     if (cookie != null)
                                     {

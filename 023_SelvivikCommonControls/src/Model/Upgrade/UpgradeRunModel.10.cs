@@ -38,7 +38,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 {
                     return sslPolicyErrors == SslPolicyErrors.None;
                 });
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
 
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
@@ -320,7 +320,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     Boolean inculdeKeepAlive = false;
                     Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["IncludeKeepAlive"].ToString(), out inculdeKeepAlive);
                     httpWebRequest.KeepAlive = inculdeKeepAlive;
-                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     //End BI-7725
                     if (cookie != null)
                     {
@@ -461,7 +461,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                         httpWebRequestForSSO.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                         httpWebRequestForSSO.Timeout = Settings.TimeOut * 1000;
                                         //BI-7725     
-                                        System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                                        System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                                         if (cookie != null)
                                         {
                                             httpWebRequestForSSO.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
