@@ -478,15 +478,15 @@ namespace Selvivik.Data
             {
                 if (userdata.IsImpersonate)
                 {
-                    root_url += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim() + "&Impersonate=" + userdata.ImpersonateUserName.Trim();
+                    root_url += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim()) + "&Impersonate=" + Uri.EscapeDataString(userdata.ImpersonateUserName.Trim());
                 }
                 else if (userdata.IsActAs)
                 {
-                    root_url += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim() + "&RUNAS=" + userdata.ActAsUserName.Trim();
+                    root_url += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim()) + "&RUNAS=" + Uri.EscapeDataString(userdata.ActAsUserName.Trim());
                 }
                 else
                 {
-                    root_url += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim();
+                    root_url += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim());
                 }
             }
 

@@ -519,17 +519,17 @@ namespace Selvivik.Entities
                 {
                     if (userdata.IsImpersonate)
                     {
-                        RootHomeUrl += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim() +
-                         "&Impersonate=" + userdata.ImpersonateUserName.Trim();
+                        RootHomeUrl += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim()) +
+                         "&Impersonate=" + Uri.EscapeDataString(userdata.ImpersonateUserName.Trim());
                     }
                     else if (userdata.IsActAs)
                     {
-                        RootHomeUrl += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim() +
-                        "&RUNAS=" + userdata.ActAsUserName.Trim();
+                        RootHomeUrl += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim()) +
+                        "&RUNAS=" + Uri.EscapeDataString(userdata.ActAsUserName.Trim());
                     }
                     else
                     {
-                        RootHomeUrl += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim();
+                        RootHomeUrl += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim());
                     }
 
 

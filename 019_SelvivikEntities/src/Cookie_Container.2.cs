@@ -110,7 +110,7 @@ namespace Selvivik.Entities
 
                         request.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                         request.Timeout = timeout * 1000;
-                        string pagePublishedFormData = "id=" + bimodel.UserName + "&passwd=" + bimodel.Password;
+                        string pagePublishedFormData = "id=" + WebUtility.UrlEncode(bimodel.UserName) + "&passwd=" + WebUtility.UrlEncode(bimodel.Password);
 
                         Encoding encoding = Encoding.UTF8;
                         byte[] buffer_PublishedReport = encoding.GetBytes(pagePublishedFormData);
