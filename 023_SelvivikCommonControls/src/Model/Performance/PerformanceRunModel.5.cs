@@ -78,7 +78,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     request.Method = "POST";
                     request.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                     request.Timeout = Model.Settings.TimeOut * 1000;
-                    string postData = "id=" + bimodel.UserName + "&" + "passwd=" + bimodel.Password;
+                    string postData = "id=" + WebUtility.UrlEncode(bimodel.UserName) + "&" + "passwd=" + WebUtility.UrlEncode(bimodel.Password);
 
                     byte[] send = System.Text.Encoding.UTF8.GetBytes(postData);
                     request.ContentLength = send.Length;

@@ -1323,17 +1323,17 @@ namespace Selvivik.TestPlans.BIDataCompare
             {
                 if (bIModel.IsImpersonate)
                 {
-                    url = url + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim() +
-                        "&Impersonate=" + bIModel.ImpersonateUserName.Trim();
+                    url = url + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim()) +
+                        "&Impersonate=" + Uri.EscapeDataString(bIModel.ImpersonateUserName.Trim());
                 }
                 else if (bIModel.IsActAs)
                 {
-                    url = url + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim() +
-                        "&RUNAS=" + bIModel.ActAsUserName.Trim();
+                    url = url + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim()) +
+                        "&RUNAS=" + Uri.EscapeDataString(bIModel.ActAsUserName.Trim());
                 }
                 else
                 {
-                    url = url + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim();
+                    url = url + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim());
                 }
             }
             return url;
@@ -1436,7 +1436,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                 url = uri.GetLeftPart(System.UriPartial.Authority) +
                     "/xmlpserver/" + path.TrimStart(new char[] { '/' }) + "?_xpf=&_xpt=1&_xdo=" + Uri.EscapeDataString(path);
             }
-            url = url + "&id=" + bIModel.UserName.Trim() + "&passwd=" + bIModel.Password.Trim();
+            url = url + "&id=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(bIModel.Password.Trim());
             if (format.ToUpper() == "PDF")
             {
                 url += "&_xf=pdf";
