@@ -68,7 +68,7 @@ namespace Selvivik.Data
                         {
                             if (each.Contains(i.display.ToString().Trim()))
                             {
-                                str += "<selectOption useValue=\"" + i.use.ToString() + "\" displayValue=\"" + i.display.ToString() + "\"/>";
+                                str += "<selectOption useValue=\"" + HttpUtility.UrlEncode(System.Security.SecurityElement.Escape(i.use.ToString())) + "\" displayValue=\"" + HttpUtility.UrlEncode(System.Security.SecurityElement.Escape(i.display.ToString())) + "\"/>";
                             }
                         }
                     }
