@@ -325,7 +325,7 @@ namespace Selvivik.Data
             {
                 result = model.Url;
                 result = result + "/rds/reportPrompts/report/" + docUID + "?v=3";
-                result = result + "&CAM_ID=" + model.SessionId + "&CAMUsername=" + model.UserName + "&CAMPassword=" + model.Password;
+                result = result + "&CAM_ID=" + model.SessionId + "&CAMUsername=" + HttpUtility.UrlEncode(model.UserName) + "&CAMPassword=" + HttpUtility.UrlEncode(model.Password);
             }
             catch { }
             return result;
