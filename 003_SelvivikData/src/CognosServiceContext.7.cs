@@ -184,6 +184,14 @@ namespace Selvivik.Data
                             {
                                 Logger4Net.WriteException(ex);
                             }
+                            finally
+                            {
+                                try
+                                {
+                                    File.Delete(csvPath);
+                                }
+                                catch { }
+                            }
                         }
                     }
                 }
