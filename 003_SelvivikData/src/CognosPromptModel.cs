@@ -185,13 +185,13 @@ namespace Selvivik.Data
                 if (_Prompt_Data != null && _Prompt_Data.Count() > 0)
                 {
                     // The first display value is marked selected and the rest unselected.
-                    // Items that are not a simpleParmValueItem, and repeated display values,
+                    // Items that are not a simpleParmValueItem or have no display value, and repeated display values,
                     // are skipped.
                     var tempDict = new Dictionary<string, bool>();
                     foreach (var item in _Prompt_Data)
                     {
                         var tempItem = item as simpleParmValueItem;
-                        if (tempItem == null || tempDict.ContainsKey(tempItem.display))
+                        if (tempItem == null || tempItem.display == null || tempDict.ContainsKey(tempItem.display))
                         {
                             continue;
                         }
