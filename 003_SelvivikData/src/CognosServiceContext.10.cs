@@ -480,6 +480,11 @@ namespace Selvivik.Data
                     reportService1.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     contentManagerService1.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    reportService1.biBusHeaderValue = biBusHeader1;
+                    contentManagerService1.biBusHeaderValue = biBusHeader1;
+                }
 
 
                 if (model.Additional_cookie != null)

@@ -80,6 +80,11 @@ namespace Selvivik.Data
                     rS.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     cM.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    rS.biBusHeaderValue = BiHeader;
+                    cM.biBusHeaderValue = BiHeader;
+                }
                 if (model.Additional_cookie != null)
                 {
                     setCookieVar[] setCookieVars = new setCookieVar[model.Additional_cookie.GetCookies(new System.Uri(model.Additional_url)).Count];

@@ -321,6 +321,10 @@ namespace Selvivik.Data
                 {
                     cs_repserv.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    cs_repserv.biBusHeaderValue = biBusHeader1;
+                }
                 cs_repserv.Timeout = timeout * 1000;
 
                 if (model.Additional_cookie != null)
@@ -487,6 +491,10 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                     cs_repserv.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    cs_repserv.biBusHeaderValue = biBusHeader1;
                 }
 
                 if (model.Additional_cookie != null)

@@ -81,11 +81,15 @@ namespace Selvivik.Data
                     cookieVars = cv1
                 };
                 bb.hdrSession = hs;
-                // Headers are cached per model Id. If no entry exists, biBusHeaderValue stays
-                // unset here and the extra-cookie step below would fail.
+                // Headers are cached per model Id. If no entry exists, the header built above is
+                // used.
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                     objQueryService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    objQueryService.biBusHeaderValue = bb;
                 }
                 // The timeout is given in seconds; the web service client expects milliseconds.
                 objQueryService.Timeout = timeout * 1000;

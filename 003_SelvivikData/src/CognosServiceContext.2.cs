@@ -616,10 +616,14 @@ namespace Selvivik.Data
                 hdrSession.cookieVars = cookieVars;
                 bibusHeader.hdrSession = hdrSession;
                 // The query is sent with the header stored by the last logon for this Id. If none
-                // is stored, the service's default header is used.
+                // is stored, the header built here is used.
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                     cms.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    cms.biBusHeaderValue = bibusHeader;
                 }
 
                 if (model.Additional_cookie != null)
@@ -635,9 +639,7 @@ namespace Selvivik.Data
                         setvar[j].value = item.Value;
                         j++;
                     }
-                    // This assumes a stored header with a non-null hdrSession. Without one, a
-                    // NullReferenceException lands in the general catch and the list comes back
-                    // empty.
+                    // The extra login cookies replace any setCookieVars on the header in use.
                     cms.biBusHeaderValue.hdrSession.setCookieVars = setvar;
                 }
 

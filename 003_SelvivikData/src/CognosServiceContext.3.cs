@@ -58,8 +58,7 @@ namespace Selvivik.Data
                 cognosdotnet_10_2.searchPathSingleObject path = new cognosdotnet_10_2.searchPathSingleObject();
                 path.Value = "~";
 
-                // This header is built but never assigned to the service; only the cached header
-                // below is sent.
+                // This header is sent when no header is cached for this connection.
                 cognosdotnet_10_2.biBusHeader biBusHeader = new cognosdotnet_10_2.biBusHeader();
                 cognosdotnet_10_2.cookieVar[] cookieVars = new cognosdotnet_10_2.cookieVar[1];
                 cookieVars[0] = new cognosdotnet_10_2.cookieVar();
@@ -74,6 +73,10 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                    service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                   service.biBusHeaderValue = biBusHeader;
                 }
 
                 if (model.Additional_cookie != null)
@@ -94,10 +97,8 @@ namespace Selvivik.Data
                         cookie[j].value = cook.Value;
                         j++;
                     }
-                    // This assumes biBusHeaderValue was already set from the per-connection cache
-                    // above; if no entry exists for model.Id, the dereference throws and is caught
-                    // by the general handler, which logs it and returns what has been gathered so
-                    // far.
+                    // biBusHeaderValue was set above, from the per-connection cache or the
+                    // header built here.
                     service.biBusHeaderValue.hdrSession.setCookieVars = cookie;
                 }
 
@@ -349,6 +350,10 @@ namespace Selvivik.Data
                 {
                       service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                      service.biBusHeaderValue = biBusHeader;
+                }
 
 
                 if (model.Additional_cookie != null)
@@ -506,6 +511,10 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                       service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                      service.biBusHeaderValue = biBusHeader;
                 }
 
                 if (model.Additional_cookie != null)

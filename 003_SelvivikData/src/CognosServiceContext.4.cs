@@ -50,6 +50,8 @@ namespace Selvivik.Data
                 rptService.Url = model.Url;
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     rptService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    rptService.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
 
                 if (model.Additional_cookie != null)
                 {
@@ -145,6 +147,8 @@ namespace Selvivik.Data
                 rptService.Timeout = comm_timeout * 1000;
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     rptService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    rptService.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
 
                 if (model.Additional_cookie != null)
                 {

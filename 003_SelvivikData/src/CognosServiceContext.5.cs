@@ -99,6 +99,11 @@ namespace Selvivik.Data
                     cvs.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     cms1.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    cvs.biBusHeaderValue = h;
+                    cms1.biBusHeaderValue = h;
+                }
                 setCookieVar[] setCookieVars;
                 if (model.Additional_cookie != null)
                 {

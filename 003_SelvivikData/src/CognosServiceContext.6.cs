@@ -77,6 +77,11 @@ namespace Selvivik.Data
                     service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     contentService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    service.biBusHeaderValue = header;
+                    contentService.biBusHeaderValue = header;
+                }
                 if (model.Additional_cookie != null)
                 {
                     var data = new setCookieVar[model.Additional_cookie.GetCookies(new System.Uri(model.Additional_url)).Count];

@@ -85,6 +85,11 @@ namespace Selvivik.Data
                     reportService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
                     contentManagerService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    reportService.biBusHeaderValue = biBusHeaderValue;
+                    contentManagerService.biBusHeaderValue = biBusHeaderValue;
+                }
                 if (model.Additional_cookie != null)
                 {
                     setCookieVar[] cookieVar = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
@@ -270,6 +275,11 @@ namespace Selvivik.Data
                 {
                     reportService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
                     contentManagerService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    reportService.biBusHeaderValue = biBusHeaderValue;
+                    contentManagerService.biBusHeaderValue = biBusHeaderValue;
                 }
                 if (model.Additional_cookie != null)
                 {

@@ -418,6 +418,11 @@ namespace Selvivik.Data
                     svc.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     csvc.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                    svc.biBusHeaderValue = hdr;
+                    csvc.biBusHeaderValue = hdr;
+                }
                 if (model.Additional_cookie != null)
                 {
                     setCookieVar[] additionalcookies = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];

@@ -84,8 +84,8 @@ namespace Selvivik.Data
                     model.wSession = null;
                     model.SessionId = CreateSessionId(model);
                 }
-                // The header built here is never assigned to either proxy. The proxies only get a
-                // header when one is cached for this model id.
+                // The header built here is given to both proxies when none is cached for this
+                // model id.
                 vars[0].value = model.SessionId;
                 hdrSession sess = new hdrSession();
                 sess.cookieVars = vars;
@@ -98,6 +98,11 @@ namespace Selvivik.Data
                 {
                     cognos1.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     cognosCmServ1.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    cognos1.biBusHeaderValue = header;
+                    cognosCmServ1.biBusHeaderValue = header;
                 }
                 if (model.Additional_cookie != null)
                 {
