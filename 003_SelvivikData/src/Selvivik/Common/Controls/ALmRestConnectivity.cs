@@ -219,7 +219,7 @@ namespace Selvivik.Common.Controls
             req.Headers.Add("Authorization", "Basic " + auth);
             try
             {
-                HttpWebResponse HttpWResp = (HttpWebResponse)req.GetResponse();
+                using (HttpWebResponse HttpWResp = (HttpWebResponse)req.GetResponse())
                 if (HttpWResp.StatusCode.ToString() == "OK")
                 {
                     IsAuthenticated = true;
