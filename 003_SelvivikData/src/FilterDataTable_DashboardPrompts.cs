@@ -57,7 +57,7 @@ namespace Selvivik.Data
                     if (runSettings.Count(r => r.Is_Primary) > 0)
                     {
                         bool var_isPrimary = false;
-                        Boolean.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out var_isPrimary);
+                        Boolean.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out var_isPrimary);
 
                         if (var_isPrimary)
                         {
@@ -65,7 +65,7 @@ namespace Selvivik.Data
                             // key, so rows that differ within tolerance can still pair.
                             if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                             {
-                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_percentage);
+                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_percentage);
                                 if (Convert.ToInt32(var_percentage) == 0)
                                 {
                                     // A null or empty benchmark value matches result cells that
@@ -93,7 +93,7 @@ namespace Selvivik.Data
                     {
                         if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                         {
-                            int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_percentage);
+                            int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_percentage);
                             if (Convert.ToInt32(var_percentage) == 0)
                             {
                                 if (!string.IsNullOrEmpty(value.ToString()))
@@ -172,7 +172,7 @@ namespace Selvivik.Data
                     // other common columns must match exactly as trimmed text.
                     if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                     {
-                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_percentage);
+                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_percentage);
                         if (Convert.ToInt32(var_percentage) == 0)
                         {
                             if (!string.IsNullOrEmpty(value.ToString()))

@@ -46,8 +46,8 @@ namespace Selvivik.Data
         /// row. When any setting is marked Is_Primary, only primary columns take part. Otherwise
         /// every shared column takes part. A non-string column with a nonzero Var_Percentage adds
         /// no condition here, because its tolerance is checked later by CreateDynamicFilterQuery
-        /// and GetDifferenceRecords. It expects a run setting for every shared non-string column,
-        /// because FirstOrDefault() is dereferenced directly.
+        /// and GetDifferenceRecords. A column with no matching setting reads as not primary and
+        /// with a zero tolerance.
         /// </summary>
         private string CreateDynamicChildQuery(RunSettingsCollection runSettings, DataSet ds, DataRow parentrow)
         {
@@ -65,14 +65,14 @@ namespace Selvivik.Data
                     if (runSettings.Where(r => r.Is_Primary).Count() > 0)
                     {
                         bool Is_Primary = false;
-                        // This lookup runs for every shared column, string ones included, so each
-                        // such column needs a matching setting row once any primary is set.
-                        bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out Is_Primary);
+                        // This lookup runs for every shared column, string ones included. A column
+                        // with no matching setting row is not primary.
+                        bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out Is_Primary);
                         if (Is_Primary)
                         {
                             if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                             {
-                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_Percentage);
+                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_Percentage);
                                 if (Convert.ToInt32(var_Percentage) == 0)
                                 {
                                     // An empty benchmark value also matches a null or empty result
@@ -98,7 +98,7 @@ namespace Selvivik.Data
                     {
                         if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                         {
-                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_Percentage);
+                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_Percentage);
                             if (Convert.ToInt32(var_Percentage) == 0)
                             {
                                 if (!string.IsNullOrEmpty(val.ToString()))
@@ -175,7 +175,7 @@ namespace Selvivik.Data
                     {
                         // Var_Percentage is read as an int. A value such as "2.5" fails to parse,
                         // leaves 0, and so falls back to exact text matching.
-                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_Percentage);
+                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_Percentage);
                         if (Convert.ToInt32(var_Percentage) == 0)
                         {
                             if (!string.IsNullOrEmpty(val.ToString()))

@@ -66,12 +66,12 @@ namespace Selvivik.Data
                     if (runSettings.Where(r => r.Is_Primary).Count() > 0)
                     {
                         bool is_Primary = false;
-                        bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out is_Primary);
+                        bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out is_Primary);
                         if (is_Primary)
                         {
                             if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                             {
-                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out Variance_Percentage);
+                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out Variance_Percentage);
                                 if (Convert.ToInt32(Variance_Percentage) == 0)
                                 {
                                     if (!string.IsNullOrEmpty(value.ToString()))
@@ -93,7 +93,7 @@ namespace Selvivik.Data
                     {
                         if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                         {
-                            int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out Variance_Percentage);
+                            int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out Variance_Percentage);
                             if (Convert.ToInt32(Variance_Percentage) == 0)
                             {
                                 if (!string.IsNullOrEmpty(value.ToString()))
@@ -155,7 +155,7 @@ namespace Selvivik.Data
 
                     if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                     {
-                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out Variance_Percentage);
+                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out Variance_Percentage);
                         if (Convert.ToInt32(Variance_Percentage) == 0)
                         {
                             if (!string.IsNullOrEmpty(value.ToString()))
