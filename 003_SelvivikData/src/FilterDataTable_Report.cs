@@ -758,7 +758,7 @@ namespace Selvivik.Data
         }
         /// <summary>
         /// Prepares a value for a single-quoted literal in a DataTable filter. Quotes are doubled,
-        /// so O'Neil becomes O''Neil. Brackets are wrapped, so [ becomes [[]. Backslashes pass
+        /// so O'Neil becomes O''Neil. Brackets are kept as they are. Backslashes pass
         /// through unchanged. The result is trimmed to match the TRIM(...) applied to the column
         /// side.
         /// </summary>
@@ -772,7 +772,7 @@ namespace Selvivik.Data
                 {
                     case ']':
                     case '[':
-                        sb.Append("[").Append(c).Append("]");
+                        sb.Append(c);
                         break;
                     case '\'':
                         sb.Append("''");

@@ -627,7 +627,7 @@ namespace Selvivik.Data
                 {
                     case ']':
                     case '[':
-                        sb.Append("[").Append(c).Append("]");
+                        sb.Append(c);
                         break;
                     case '\'':
                         sb.Append("''");

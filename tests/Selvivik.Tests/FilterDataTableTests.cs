@@ -30,5 +30,11 @@ namespace Selvivik.Tests
 
             Assert.Empty(filter.CompareTables(Table("East", 10), Table("West", 1, "East", 10)).Rows);
         }
+
+        [Fact]
+        public void CompareTables_FindsARowWhoseKeyHoldsBrackets()
+        {
+            Assert.Empty(new FilterDataTable_Report().CompareTables(Table("[North]", 10), Table("[North]", 10)).Rows);
+        }
     }
 }
