@@ -614,7 +614,7 @@ namespace Selvivik.Data
 
                                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["PBIStressTakeSnapshot"].ToString(), out value);
 
-                                    if (value)
+                                    if (value && browserProcess != null)
                                     {
                                         DateTime takeScreenShotStart = DateTime.Now;
                                         apiResponse.Add("Snapshot", browserProcess.GetSnapshot());
@@ -716,7 +716,8 @@ namespace Selvivik.Data
                             }
                             try
                             {
-                                result.AddRange(apiResponse);
+                                foreach (KeyValuePair<string, object> entry in apiResponse)
+                                    result[entry.Key] = entry.Value;
                             }
                             catch { }
                             browserProcess.ResponseData.Clear();
@@ -859,7 +860,7 @@ namespace Selvivik.Data
 
                                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["PBIStressTakeSnapshot"].ToString(), out value);
 
-                                    if (value)
+                                    if (value && browserProcess != null)
                                     {
                                         DateTime takeScreenShotStart = DateTime.Now;
                                         apiResponse.Add("Snapshot", browserProcess.GetSnapshot());
@@ -959,7 +960,8 @@ namespace Selvivik.Data
                             }
                             try
                             {
-                                result.AddRange(apiResponse);
+                                foreach (KeyValuePair<string, object> entry in apiResponse)
+                                    result[entry.Key] = entry.Value;
                             }
                             catch { }
                             browserProcess.ResponseData.Clear();
@@ -1524,12 +1526,11 @@ namespace Selvivik.Data
 
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["PBIStressTakeSnapshot"].ToString(), out value);
 
-                            if (value)
+                            if (value && automationManager != null)
                             {
                                 DateTime takeScreenShotStart = DateTime.Now;
                                 // If the AutomationManager constructor threw, automationManager is
-                                // null here and this line throws out of the catch. The outer
-                                // handler then returns Result as null.
+                                // null and no snapshot is taken.
                                 apiResponse.Add("Snapshot", automationManager.GetSnapshot());
                                 DateTime takeScreenShotEnd = DateTime.Now;
                                 apiResponse.Add("IgnoreTime", (takeScreenShotEnd - takeScreenShotStart).TotalSeconds);
@@ -1659,7 +1660,7 @@ namespace Selvivik.Data
 
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["PBIStressTakeSnapshot"].ToString(), out value);
 
-                            if (value)
+                            if (value && automationManager != null)
                             {
                                 DateTime takeScreenShotStart = DateTime.Now;
                                 apiResponse.Add("Snapshot", automationManager.GetSnapshot());
