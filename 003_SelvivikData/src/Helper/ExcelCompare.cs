@@ -531,7 +531,7 @@ namespace Selvivik.Data.Helper
                         for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
                         {
 
-                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1000 }, j =>
+                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
                             {
                                 var benchmarkValue = r1.Cells[i, j].GetValue().Value.RawValue;
 
@@ -741,7 +741,7 @@ namespace Selvivik.Data.Helper
                         for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
                         {
 
-                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1000 }, j =>
+                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
                             {
                                 var resultValue = r1.Cells[i, j].GetValue().Value.RawValue;
                                 // Only non-empty result cells are copied.
