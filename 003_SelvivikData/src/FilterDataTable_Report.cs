@@ -497,14 +497,14 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// Merges dt2 into dt1 and then returns dt2's pending changes. GetChanges returns null when
-        /// dt2 has none. MissingSchemaAction.Error throws if dt2 has a column that dt1 lacks.
+        /// Merges dt2 into dt1 and then returns dt1's pending changes. GetChanges returns null when
+        /// dt1 has none. MissingSchemaAction.Error throws if dt2 has a column that dt1 lacks.
         /// </summary>
         public static DataTable CompareTwoDataTable(DataTable dt1, DataTable dt2)
         {
             dt1.Merge(dt2, false, MissingSchemaAction.Error);
 
-            System.Data.DataTable dt3 = dt2.GetChanges();
+            System.Data.DataTable dt3 = dt1.GetChanges();
             return dt3;
         }
 

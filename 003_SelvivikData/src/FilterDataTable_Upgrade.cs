@@ -423,7 +423,7 @@ namespace Selvivik.Data
         public static DataTable CompareTwoDataTable(System.Data.DataTable dt1, System.Data.DataTable dt2)
         {
             dt1.Merge(dt2, false, MissingSchemaAction.Error);
-            DataTable difference = dt2.GetChanges();
+            DataTable difference = dt1.GetChanges();
             return difference;
 
         }
