@@ -324,7 +324,7 @@ namespace Selvivik.Data
                     {
                         ServicePointManager.DefaultConnectionLimit = 48; //Maximum HTTP connections allowed in a ServicePoint object. Default = 2
                         ServicePointManager.Expect100Continue = false; 
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         int sessionRetainTimeInSeconds = 100;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out sessionRetainTimeInSeconds);
                         ServicePointManager.MaxServicePointIdleTime = sessionRetainTimeInSeconds * 1000;
@@ -338,7 +338,7 @@ namespace Selvivik.Data
                     {
                         ServicePointManager.DefaultConnectionLimit = 48; //Maximum HTTP connections allowed in a ServicePoint object. Default = 2
                         ServicePointManager.Expect100Continue = false;
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                         int sessionRetainTimeInSeconds = 100;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out sessionRetainTimeInSeconds);
@@ -504,7 +504,7 @@ namespace Selvivik.Data
                     {
                         ServicePointManager.Expect100Continue = false; //HTTP Expect header FASLE
                         ServicePointManager.DefaultConnectionLimit = 48; //Maximum HTTP connections allowed in a ServicePoint object. Default = 2
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         int sessionRetainTimeInSeconds = 100;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out sessionRetainTimeInSeconds);
                         ServicePointManager.MaxServicePointIdleTime = sessionRetainTimeInSeconds * 1000;
@@ -634,7 +634,7 @@ namespace Selvivik.Data
         {
             ServicePointManager.Expect100Continue = false;
             ServicePointManager.DefaultConnectionLimit = 48; //Maximum HTTP connections allowed in a ServicePoint object. Default = 2
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             int sessionRetainTimeInSeconds = 100;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out sessionRetainTimeInSeconds);
             ServicePointManager.MaxServicePointIdleTime = sessionRetainTimeInSeconds * 1000;

@@ -29,7 +29,7 @@ namespace Selvivik.Data
                 {
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int servicepointidletime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out servicepointidletime);
                 ServicePointManager.MaxServicePointIdleTime = servicepointidletime * 1000;
