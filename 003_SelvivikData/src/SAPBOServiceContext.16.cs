@@ -146,7 +146,7 @@ namespace Selvivik.Data
                                 string account_model_id1 = string.Empty;
 
                                 account_model_name = infoObject.Name.ToString();
-                                account_model_description = infoObject.Description.ToString();
+                                account_model_description = infoObject.Description != null ? infoObject.Description.ToString() : string.Empty;
                                 account_model_cuid1 = infoObject.CUID.ToString();
                                 account_model_kind = infoObject.Kind.ToString();
                                 account_model_id1 = infoObject.ID.ToString();
