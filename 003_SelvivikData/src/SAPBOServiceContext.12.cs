@@ -152,7 +152,7 @@ namespace Selvivik.Data
             readerSettings.DtdProcessing = DtdProcessing.Parse;
             readerSettings.MaxCharactersFromEntities = 1024;
             BIModel bImodel = new BIModel();
-            data = data.Replace("&", "&#38;");
+            data = Regex.Replace(data, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
             Logger4Net.Write(
                 global::Selvivik.Common.Logging.LogLevel.Debug,
                 @"XML while parsing sap objects : " + Environment.NewLine);
@@ -194,7 +194,7 @@ namespace Selvivik.Data
                                 if (reader1.NodeType == XmlNodeType.Element && reader1.Name.ToUpper() == "NAME")
                                 {
                                     strXmlAUTHOR = string.Empty;
-                                    bImodel.UserName = reader1.ReadInnerXml().Replace("&#38", "&").Replace("&amp;", "&");
+                                    bImodel.UserName = reader1.ReadInnerXml().Replace("&#38", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&");
                                 }                                
                                 reader1.Read();
                             }
@@ -244,7 +244,7 @@ namespace Selvivik.Data
                                 }
                                 if(attrName=="name")
                                 {
-                                    bImodel.Name = reader0.ReadInnerXml().Replace("&#38", "&").Replace("&amp;", "&");
+                                    bImodel.Name = reader0.ReadInnerXml().Replace("&#38", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&");
                                 }
                                 if(attrName=="type")
                                 {
@@ -643,7 +643,7 @@ namespace Selvivik.Data
             readerSettings.ProhibitDtd = false;
             readerSettings.DtdProcessing = DtdProcessing.Parse;
             readerSettings.MaxCharactersFromEntities = 1024;
-            data = data.Replace("&", "&#38;");
+            data = Regex.Replace(data, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
             Logger4Net.Write(
                global::Selvivik.Common.Logging.LogLevel.Debug,
                @"XML while parsing sap data: " + Environment.NewLine);
@@ -707,7 +707,7 @@ namespace Selvivik.Data
                                 strDSID = Convert.ToString(rReader.GetAttribute("DSID"));
                                 strIndex = Convert.ToString(rReader.GetAttribute("INDEX"));
                             }
-                            string strValue = rReader.ReadInnerXml().ToString().Replace("&#38", "&").Replace("&amp;", "&"); ;
+                            string strValue = rReader.ReadInnerXml().ToString().Replace("&#38", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&"); ;
                             // Columns are shared by header text. Two COLUMN elements with the same
                             // text, within a provider or across providers, write into one table
                             // column.
@@ -778,7 +778,7 @@ namespace Selvivik.Data
                                     }
                                     if (destinationTable.Rows.Count > rows_count)
                                     {
-                                        string strCELL = myRow.ReadInnerXml().Replace("&#38", "&").Replace("&amp;", "&");
+                                        string strCELL = myRow.ReadInnerXml().Replace("&#38", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&");
                                         // Cells are written by column name into the row at
                                         // rows_count. Columns with no cell in this row stay
                                         // DBNull, and those become an empty quoted field in the

@@ -115,10 +115,10 @@ namespace Selvivik.Data
 							// The InnerXml is wrapped in an InfoData element so the reader sees
 							// one root.
 							xmlString = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-							// Every '&' is escaped to a numeric reference before parsing,
-							// including ones already part of entities, so "&amp;" becomes
-							// "&#38;amp;". The replacements after ReadInnerXml undo this.
-							xmlString = xmlString.Replace("&", "&#38;");
+							// Every bare '&' is escaped to a numeric reference before parsing,
+							// while entities such as "&amp;" are kept. The replacements after
+							// ReadInnerXml turn "&amp;" back into "&".
+							xmlString = System.Text.RegularExpressions.Regex.Replace(xmlString, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
 
 
 							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report ID : "+System.Environment.NewLine);
@@ -332,7 +332,7 @@ namespace Selvivik.Data
 						{
 
 							xmlString = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-							xmlString = xmlString.Replace("&", "&#38;");
+							xmlString = System.Text.RegularExpressions.Regex.Replace(xmlString, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
 
 
 							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report Name : " + System.Environment.NewLine);
