@@ -175,5 +175,13 @@ namespace Selvivik.Tests
             var refused = Assert.Throws<WebException>(() => Logon("analyst", "wrong"));
             Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
         }
+
+        [Fact]
+        public void BusinessObjects_DataValueWithAnEscapedAmpersandIsReadAsItsText()
+        {
+            // A document's XML data as the server answers it, the value escaped as XML requires.
+            string csv = SAPBOServiceContext.Instance.ParseSAPDATA("<DATA><DATA_PROVIDER NAME=\"Query 1\"><COLUMN DSID=\"D1\" INDEX=\"0\">Unit</COLUMN><ROW><CELL INDEX=\"0\">R&amp;D</CELL></ROW></DATA_PROVIDER></DATA>", 10);
+            Assert.Equal("\"Query 1\",\"R&D\"", csv.Trim().Split('\n').Last().Trim());
+        }
     }
 }
