@@ -258,11 +258,16 @@ namespace Selvivik.Data
                             // Additional_cookie is sent with the logon. It is null after an expiry
                             // reset, in which case no cookie container is attached.
                             request.CookieContainer = model.Additional_cookie;
-                            var stream = request.GetRequestStream();
-                            stream.Write(PostData, 0, PostData.Length);
-                            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                            StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                            string resxml = responseStream.ReadToEnd().ToString();
+                            using (var stream = request.GetRequestStream())
+                            {
+                                stream.Write(PostData, 0, PostData.Length);
+                            }
+                            string resxml;
+                            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                            using (StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                            {
+                                resxml = responseStream.ReadToEnd().ToString();
+                            }
                             resxml.Replace("&#38", "&").Replace("&amp;", "&");
                             using (XmlReader reader = XmlReader.Create(new StringReader(resxml)))
                             {
@@ -535,11 +540,16 @@ namespace Selvivik.Data
                             // Cookies held in Additional_cookie go with the logon request. After
                             // an expiry reset this is null and no cookies are sent.
                             request.CookieContainer = model.Additional_cookie;
-                            var stream = request.GetRequestStream();
-                            stream.Write(PostData, 0, PostData.Length);
-                            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                            StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                            string resxml = responseStream.ReadToEnd().ToString();
+                            using (var stream = request.GetRequestStream())
+                            {
+                                stream.Write(PostData, 0, PostData.Length);
+                            }
+                            string resxml;
+                            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                            using (StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                            {
+                                resxml = responseStream.ReadToEnd().ToString();
+                            }
                             resxml.Replace("&#38", "&").Replace("&amp;", "&");
                             using (XmlReader reader = XmlReader.Create(new StringReader(resxml)))
                             {
