@@ -700,11 +700,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                 string split1 = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-                url1 += "b_action=cognosViewer&ui.action=run&ui.object=" + split1 + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + model.BIModel.UserName + "&CAMPassword=" + model.BIModel.Password;
+                url1 += "b_action=cognosViewer&ui.action=run&ui.object=" + split1 + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
             }
             else
             {
-                url1 += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + BIModel.UserName + "&CAMPassword=" + BIModel.Password;
+                url1 += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(BIModel.Password);
             }
             if (url1.EndsWith("&"))
             {

@@ -435,11 +435,11 @@ namespace Selvivik.TestPlans.ViewModel
                 string fileName = model.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
                 parameters += "b_action=cognosViewer&ui.action=run&ui.object=" + fileName + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&"
-                    + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + model.ConnectionOneModel.UserName + "&CAMPassword=" + model.ConnectionOneModel.Password;
+                    + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.ConnectionOneModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.ConnectionOneModel.Password);
             }
             else
             {
-                parameters += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + BIModel.UserName + "&CAMPassword=" + BIModel.Password;
+                parameters += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(BIModel.Password);
             }
 
             if (parameters.EndsWith("&"))

@@ -759,11 +759,11 @@ namespace Selvivik.CommonControls.ViewModel
                     BIModel.SessionId = CognosServiceContext.Instance.CreateSessionId(model.BIModel);
                 }
                 string reportName = model.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
-                url_parameters = url_parameters + "b_action=cognosViewer&ui.action=run&ui.object=" + reportName + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + model.BIModel.UserName + "&CAMPassword=" + model.BIModel.Password;
+                url_parameters = url_parameters + "b_action=cognosViewer&ui.action=run&ui.object=" + reportName + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
             }
             else
             {
-                url_parameters = url_parameters + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + BIModel.UserName + "&CAMPassword=" + BIModel.Password;
+                url_parameters = url_parameters + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(BIModel.Password);
             }
             if (url_parameters.EndsWith("&"))
             {
