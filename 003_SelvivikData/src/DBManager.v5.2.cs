@@ -329,7 +329,7 @@ END UPDATE_POWERBI_DATA_RUN;";
                                             DUPLICATE_TARGET_CNT=DuplicateTargetCount,
                                             DUP_SRC_DATA=DECODE(DuplicateSourceData,null,EMPTY_CLOB(),DBMS_XMLGEN.GETXML(DuplicateSourceData)),
                                             DUP_TGT_DATA=DECODE(DuplicateTargetData,null,EMPTY_CLOB(),DBMS_XMLGEN.GETXML(DuplicateTargetData))
-                                            where TC_RUN_ID=V_TC_RUN_ID and TC_ID=V_TC_ID;
+                                            where TC_RUN_ID=V_TC_RUN_ID and TC_ID=V_TC_ID and ID=V_ID and RUN_ID=V_RUN_ID;
                                             else
                                             UPDATE T_POWERBI_RUN_DATA_STORE SET 
                                             ONLY_IN_SRC_CNT=OnlySourceCount,
@@ -342,7 +342,7 @@ END UPDATE_POWERBI_DATA_RUN;";
                                             DUPLICATE_SOURCE_CNT=DuplicateSourceCount,
                                             DUP_SRC_DATA=DECODE(DuplicateSourceData,null,EMPTY_CLOB(),DBMS_XMLGEN.GETXML(DuplicateSourceData)),
                                             DUP_TGT_DATA=DECODE(DuplicateTargetData,null,EMPTY_CLOB(),DBMS_XMLGEN.GETXML(DuplicateTargetData))
-                                            where TC_RUN_ID=V_TC_RUN_ID and TC_ID=V_TC_ID;
+                                            where TC_RUN_ID=V_TC_RUN_ID and TC_ID=V_TC_ID and ID=V_ID and RUN_ID=V_RUN_ID;
                                             END IF;
                                             END;
                                             END PROC_EXECUTE_POWERBI_QUERIES_POWERBI;";
