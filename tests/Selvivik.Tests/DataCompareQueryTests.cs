@@ -59,6 +59,28 @@ namespace Selvivik.Tests
             }
         }
 
+        [PostgresFact]
+        public void MainTable_UploadsADateTimeWithItsTimeAndAnEmptyNumberAsNull()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                SettingsFileTests.LoadSettings();
+                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+                var workschema = new WorkschemaModel { Name = "Workschema_" + server.Database, DBType_Connection = SupportedDBType_Connection.PostgreSql,
+                    Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                Execute(db, "CREATE TABLE T_1_2_SRC_M (\"ID\" text, \"SOLD\" timestamp, \"QTY\" integer)");
+                var data = new System.Data.DataTable();
+                data.Columns.Add("ID", typeof(string));
+                data.Columns.Add("SOLD", typeof(System.DateTime));
+                data.Columns.Add("QTY", typeof(int));
+                data.Rows.Add("1", new System.DateTime(2024, 3, 5, 14, 30, 0), System.DBNull.Value);
+                Selvivik.Data.DBManager.BulkUploadData(workschema, data, "T_1_2_SRC_M", 2, 1, new System.Collections.Generic.Dictionary<string, string>());
+                var row = WorkTableCompare.Rows(workschema, "SELECT \"SOLD\", \"QTY\" FROM T_1_2_SRC_M").Rows[0];
+                Assert.Equal(new System.DateTime(2024, 3, 5, 14, 30, 0), row[0]);
+                Assert.Equal(System.DBNull.Value, row[1]);
+            }
+        }
+
         private static MappingColumnCollection Columns(string key, string value)
         {
             var columns = new MappingColumnCollection();
