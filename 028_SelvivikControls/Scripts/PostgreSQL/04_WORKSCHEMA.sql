@@ -95,7 +95,7 @@ matched_data_cnt=matchedcount,
 matched_data= (select query_to_xml (matchedquery,true,false,'')) ,duplicate_source_cnt=duplicatesourcecount,
 dup_src_data= (select query_to_xml (duplicatesourcequery,true,false,'')) ,duplicate_target_cnt=duplicatetargetcount,
 dup_tgt_data= (select query_to_xml (duplicatetargetquery,true,false,''))
-where tc_run_id=v_tc_run_id and tc_id=v_tc_id;
+where tc_run_id=v_tc_run_id and tc_id=v_tc_id and id=v_id and run_id=v_run_id;
 else
 update t_powerbi_run_data_store set only_in_src_cnt=onlysourcecount,
 only_src_data= (select query_to_xml (onlysourcequery,true,false,'')) ,only_in_tgt_cnt=onlytargetcount,
