@@ -2425,9 +2425,17 @@ namespace Selvivik.Data
                                 });
                             }
 
+                            // Short sleeps, so the wait adds little to the LoginDuration measured below.
+                            int count = 0;
                             while (!_edgeBrowser.CanUseBrowser)
                             {
+                                if (count > 2000)
+                                {
+                                    break;
+                                }
                                 Logger4Net.Write(LogLevel.Debug, "waiting for edge to initialize.");
+                                count++;
+                                Thread.Sleep(100);
                             }
 
                             stopWatch.Stop();
