@@ -113,7 +113,7 @@ namespace Selvivik.Data
                     }
                 }
 
-                byte[] byteArray = Encoding.Default.GetBytes(soapEnvelopeXml.OuterXml);
+                byte[] byteArray = Encoding.UTF8.GetBytes(soapEnvelopeXml.OuterXml);
 
 
                 if (string.IsNullOrEmpty(model.SessionId))
@@ -358,7 +358,7 @@ namespace Selvivik.Data
                     {
                         soapEnvelopeXml.LoadXml(@"<tsRequest><credentials name=" + '"' + model.UserName + '"' + " password=" + '"' + WebUtility.HtmlEncode(model.Password) + '"' + @"><site contentUrl=" + '"' + site_namespace + '"' + " /> </credentials></tsRequest>");
                     }
-                    byte[] byteArray = Encoding.Default.GetBytes(soapEnvelopeXml.OuterXml);
+                    byte[] byteArray = Encoding.UTF8.GetBytes(soapEnvelopeXml.OuterXml);
 
                     if (string.IsNullOrEmpty(model.SessionId))
                     {
@@ -474,7 +474,7 @@ namespace Selvivik.Data
                         {
                             soapEnvelopeXml1.LoadXml(@"<tsRequest><credentials name=" + '"' + model.UserName + '"' + " password=" + '"' + WebUtility.HtmlEncode(model.Password) + '"' + "><site contentUrl = " + '"' + site_namespace + '"' + " /> <user id=" + '"' + new_user_id_impersonate + '"' + " /></credentials></tsRequest>");
                         }
-                        byte[] byteArray1 = Encoding.Default.GetBytes(soapEnvelopeXml1.OuterXml);
+                        byte[] byteArray1 = Encoding.UTF8.GetBytes(soapEnvelopeXml1.OuterXml);
                         Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 

@@ -138,9 +138,9 @@ namespace Selvivik.Data
                             "\" /> </credentials></tsRequest>");
                     }
 
-                    // The body bytes use the machine's ANSI code page, and ContentLength is taken
-                    // from this same array, so the two always agree.
-                    byte[] postBytes = Encoding.Default.GetBytes(xmlPostdata.OuterXml);
+                    // The body bytes are UTF-8, which is how the server reads them, and ContentLength
+                    // is taken from this same array, so the two always agree.
+                    byte[] postBytes = Encoding.UTF8.GetBytes(xmlPostdata.OuterXml);
                     // Sign-in is only sent when there is no session, so a session that survived
                     // the refresh check is reused as is.
                     if (string.IsNullOrEmpty(model.SessionId))
@@ -296,9 +296,9 @@ namespace Selvivik.Data
                                 "\" /><user id=\"" + impersonateuserid + "\" /></credentials></tsRequest>");
                         }
 
-                        // The same code page and length rule as the first request applies to this
+                        // The same encoding and length rule as the first request applies to this
                         // body.
-                        byte[] postedBytes = Encoding.Default.GetBytes(xmlPostdata2.OuterXml);
+                        byte[] postedBytes = Encoding.UTF8.GetBytes(xmlPostdata2.OuterXml);
                         Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + service);
                         HttpWebRequest request2 = (HttpWebRequest)HttpWebRequest.Create(service);
                         try
