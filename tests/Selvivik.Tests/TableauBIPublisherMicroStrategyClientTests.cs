@@ -65,5 +65,12 @@ namespace Selvivik.Tests
         {
             Assert.Matches(@"^\d+\.\d+$", TableauServiceContext.GetSupportedRestApiVersion(fixture.Url + "#/signin"));
         }
+
+        [Fact]
+        public void Tableau_CaptureStepsReadTheDefaultFiltersOfTheGivenStoryPoint()
+        {
+            var steps = new TableauDataService().PrepareSeleniumStepsForCapture("Revenue", "2", null, null, true);
+            Assert.Contains(steps.Rows.Cast<System.Data.DataRow>(), r => r["Target"].ToString() == "window.Viz_GetFilters('Revenue','2');");
+        }
     }
 }
