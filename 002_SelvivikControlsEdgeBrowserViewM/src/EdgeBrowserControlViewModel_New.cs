@@ -118,6 +118,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             this.url = url;
             this.instanceId = instanceId;
             this.cookies = cookies;
+            this.browserCookies = cookies;
         }
 
         public EdgeBrowserControlViewModel_New(string url, string instanceId, List<Cookie> cookies, Visibility address_visi, int tp)
@@ -125,6 +126,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             this.url = url;
             this.instanceId = instanceId;
             this.cookies = cookies;
+            this.browserCookies = cookies;
             this.Addressbar_Visibility = address_visi;
             this.Test_Plan_Id = tp;
         }

@@ -50,6 +50,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             this.url = url;
             this.instanceId = instanceId;
             this.cookies = cookies;
+            this.browserCookies = cookies;
         }
         /// <summary>
         /// The address bar visibility raises a change notice. The test plan id does not.
@@ -59,6 +60,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             this.url = url;
             this.instanceId = instanceId;
             this.cookies = cookies;
+            this.browserCookies = cookies;
             this.Addressbar_Visibility = address_visi;
             this.Test_Plan_Id = tp;
         }
