@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Xml;
 using Selvivik.Common;
 using Selvivik.Common.Data;
+using Selvivik.Common.GenericClasses;
 using Selvivik.Common.Helper;
 using Xunit;
 
@@ -35,6 +39,47 @@ namespace Selvivik.Tests
             Assert.False(HasDuplicates(Table(new object[] { "North", 1 }, new object[] { "South", 2 }), "Region", "Id"));
             Assert.True(HasDuplicates(Table(new object[] { "O'Brien", 1 }, new object[] { "O'Brien", 1 }, new object[] { "South", 2 }), "Region", "Id"));
             Assert.True(HasDuplicates(Table(new object[] { "North", 1 }, new object[] { "North", 2 }), "Region"));
+        }
+
+        [Fact]
+        public void GroupBy_FindsDuplicates_WhenAnIntKeyIsNull()
+        {
+            Assert.True(HasDuplicates(Table(new object[] { "North", 1 }, new object[] { "North", 1 }, new object[] { "South", DBNull.Value }), "Region", "Id"));
+        }
+
+        [Fact]
+        public void ObjectPool_ReleasedResourceFreesItsPlace()
+        {
+            var pool = new ObjectPool<object>(1, () => new object(), o => { });
+            pool.ReleaseResource(pool.GetObject());
+            Assert.NotNull(pool.GetObject());
+        }
+
+        [Fact]
+        public void RaiseHttpRequest_SendsAcceptAndUserAgentWithTheGivenHeaders()
+        {
+            SettingsFileTests.LoadSettings();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(url);
+                listener.Start();
+                var headers = new WebHeaderCollection { { "X-Tableau-auth", "token" } };
+                var received = listener.GetContextAsync();
+                var call = Task.Run(() => ((HttpWebResponse)HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", 10, "Probe", headers, null, string.Empty)).Close());
+                Task.WaitAny(received, call);
+                Assert.True(received.IsCompleted, call.Exception?.ToString());
+                var context = received.Result;
+                var sent = context.Request.Headers;
+                context.Response.Close();
+                call.Wait();
+                Assert.Equal("token", sent["X-Tableau-auth"]);
+                Assert.Equal("*/*", sent["Accept"]);
+                Assert.Equal("Probe", sent["User-Agent"]);
+            }
         }
 
         private class Item
