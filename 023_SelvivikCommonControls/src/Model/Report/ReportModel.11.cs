@@ -88,7 +88,7 @@ namespace Selvivik.CommonControls.Model.Report
                     webrequest.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                     webrequest.Timeout = (Settings.TimeOut) * 1000;
 
-                    string postdata = "id=" + bimodel.UserName + "&passwd=" + bimodel.Password;
+                    string postdata = "id=" + System.Net.WebUtility.UrlEncode(bimodel.UserName) + "&passwd=" + System.Net.WebUtility.UrlEncode(bimodel.Password);
                     byte[] data = System.Text.Encoding.UTF8.GetBytes(postdata);
 
                     webrequest.ContentLength = data.Length;

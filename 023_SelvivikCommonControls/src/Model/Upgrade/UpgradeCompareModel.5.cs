@@ -344,15 +344,15 @@ namespace Selvivik.CommonControls.Model.Upgrade
             {
                 if (userData.IsImpersonate)
                 {
-                    return requestUrl + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ImpersonateUserName.Trim());
+                    return requestUrl + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ImpersonateUserName.Trim()));
                 }
                 else if (userData.IsActAs)
                 {
-                    return requestUrl + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ActAsUserName.Trim());
+                    return requestUrl + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ActAsUserName.Trim()));
                 }
                 else
                 {
-                    return requestUrl + string.Format("&NQUser={0}&NQPassword={1}", userData.UserName.Trim(), userData.Password.Trim());
+                    return requestUrl + string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()));
                 }
             }
             else

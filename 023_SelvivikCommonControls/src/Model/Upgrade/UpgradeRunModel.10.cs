@@ -95,7 +95,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     httpWebRequest.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                     httpWebRequest.Timeout = Settings.TimeOut * 1000;
 
-                    string loginData = "id=" + bimodel.UserName + "&passwd=" + bimodel.Password;
+                    string loginData = "id=" + WebUtility.UrlEncode(bimodel.UserName) + "&passwd=" + WebUtility.UrlEncode(bimodel.Password);
                     byte[] requestBytes = Encoding.UTF8.GetBytes(loginData);
                     httpWebRequest.ContentLength = requestBytes.Length;
                     try
