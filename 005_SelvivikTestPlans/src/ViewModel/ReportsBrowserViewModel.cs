@@ -223,7 +223,7 @@ namespace Selvivik.TestPlans.ViewModel
 				{
 					if (BIModel.IsImpersonate)
 					{
-						query = query + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+						query = query + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
 					}
 					else if (BIModel.IsActAs)
 					{
@@ -231,10 +231,10 @@ namespace Selvivik.TestPlans.ViewModel
 				}
 				else
 				{
-					query = query + "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+					query = query + "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
 					if (BIModel.IsImpersonate)
 					{
-						query = query + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+						query = query + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
 					}
 					else if (BIModel.IsActAs)
 					{

@@ -386,11 +386,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // portalpath and parameters
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
 
                         if (BIModel.IsImpersonate)
                         {
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                         else if (BIModel.IsActAs)
                         {
@@ -402,7 +402,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     {
                         if (BIModel.IsImpersonate)
                         {
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                         else if (BIModel.IsActAs)
                         {
@@ -414,7 +414,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 }
                 else
                 {
-                    url = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    url = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
                
             }
@@ -422,11 +422,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
 
                     if (BIModel.IsImpersonate)
                     {
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                     else if (BIModel.IsActAs)
                     {
@@ -438,7 +438,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 {
                     if (BIModel.IsImpersonate)
                     {
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                     else if (BIModel.IsActAs)
                     {

@@ -305,39 +305,39 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        parameters = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        parameters = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         if (BIModel.IsImpersonate)
-                            parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         else if (BIModel.IsActAs)
                         { }
                     }
                     else
                     {
                         if (BIModel.IsImpersonate)
-                            parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         else if (BIModel.IsActAs)
                         { }
                     }
                 }
                 else
                 {
-                    parameters = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    parameters = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
             }
             else
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    parameters = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    parameters = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                     if (BIModel.IsImpersonate)
-                        parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     else if (BIModel.IsActAs)
                     { }
                 }
                 else
                 {
                     if (BIModel.IsImpersonate)
-                        parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     else if (BIModel.IsActAs)
                     { }
                 }

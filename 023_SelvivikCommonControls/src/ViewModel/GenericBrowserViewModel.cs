@@ -634,40 +634,40 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        url_parameters = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        url_parameters = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         if (BIModel.IsImpersonate)
                         {
-                            url_parameters = url_parameters + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url_parameters = url_parameters + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                     }
                     else
                     {
                         if (BIModel.IsImpersonate)
                         {
-                            url_parameters = url_parameters + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url_parameters = url_parameters + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                     }
                 }
                 else
                 {
-                    url_parameters = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    url_parameters = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
             }
             else
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    url_parameters = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    url_parameters = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                     if (BIModel.IsImpersonate)
                     {
-                        url_parameters = url_parameters + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url_parameters = url_parameters + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                 }
                 else
                 {
                     if (BIModel.IsImpersonate)
                     {
-                        url_parameters = url_parameters + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url_parameters = url_parameters + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                 }
 

@@ -517,19 +517,19 @@ namespace Selvivik.TestPlans.ViewModel
             if (model != null)
             {
                 if (model.Model_type == BIModelType.XmlpReport)
-                    url = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    url = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 else
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         if (BIModel.IsImpersonate)
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                     else
                     {
                         if (BIModel.IsImpersonate)
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                 }
             }
@@ -537,14 +537,14 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                     if (BIModel.IsImpersonate)
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                 }
                 else
                 {
                     if (BIModel.IsImpersonate)
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                 }
             }
 

@@ -374,22 +374,22 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         if (BIModel.IsImpersonate)
                         {
-                            navigateFirstString = navigateFirstString + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            navigateFirstString = navigateFirstString + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                     }
                     else
                     {
                         if (!BIModel.IsImpersonate && !BIModel.IsActAs) //ActualAdmin (user = actual user manager user)
                         {
-                            navigateFirstString = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                            navigateFirstString = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         }
                         else if (BIModel.IsImpersonate) //Actual and Impersonate OBIEE and (user <> actual user manager user)
                         {
-                            navigateFirstString = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim() + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            navigateFirstString = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim()) + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                         else if (BIModel.IsActAs)   //Proxy -- takes proxy value and ActualUser is from manager
                         {
-                            navigateFirstString = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                            navigateFirstString = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         }
                     }
 
@@ -583,22 +583,22 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (BIModel.IsImpersonate)
                 {
-                    OBIEEParam = OBIEEParam + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                    OBIEEParam = OBIEEParam + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                 }
             }
             else
             {
                 if (!BIModel.IsImpersonate && !BIModel.IsActAs) //ActualAdmin (user = actual user manager user)
                 {
-                    OBIEEParam = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    OBIEEParam = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
                 else if (BIModel.IsImpersonate) //Actual and Impersonate OBIEE and (user <> actual user manager user)
                 {
-                    OBIEEParam = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim() + "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                    OBIEEParam = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim()) + "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                 }
                 else if (BIModel.IsActAs)   //Proxy -- takes proxy value and ActualUser is from manager
                 {
-                    OBIEEParam = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    OBIEEParam = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
             }
             if (model != null)

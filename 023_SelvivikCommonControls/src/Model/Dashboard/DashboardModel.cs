@@ -3160,13 +3160,13 @@ namespace Selvivik.CommonControls.Model.Dashboard
                 {
                     if (userData.IsImpersonate == true)
                     {
-                        return portalUrl + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ImpersonateUserName.Trim());
+                        return portalUrl + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ImpersonateUserName.Trim()));
                     }
                     else if (userData.IsActAs == true)
                     {
-                        return portalUrl + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ActAsUserName.Trim());
+                        return portalUrl + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ActAsUserName.Trim()));
                     }
-                    return portalUrl + string.Format("&NQUser={0}&NQPassword={1}", userData.UserName.Trim(), userData.Password.Trim());
+                    return portalUrl + string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()));
                 }
                 else
                 {
@@ -3325,13 +3325,13 @@ namespace Selvivik.CommonControls.Model.Dashboard
             {
                 if (userData.IsImpersonate == true)
                 {
-                    return url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ImpersonateUserName.Trim());
+                    return url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ImpersonateUserName.Trim()));
                 }
                 else if (userData.IsActAs == true)
                 {
-                    return url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ActAsUserName.Trim());
+                    return url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ActAsUserName.Trim()));
                 }
-                return url + string.Format("&NQUser={0}&NQPassword={1}", userData.UserName.Trim(), userData.Password.Trim());
+                return url + string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()));
             }
             var tempurl = url;
             bool replaceFlag = false;
@@ -3381,13 +3381,13 @@ namespace Selvivik.CommonControls.Model.Dashboard
 
                 if (userData.IsImpersonate == true)
                 {
-                    return url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ImpersonateUserName.Trim());
+                    return url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ImpersonateUserName.Trim()));
                 }
                 else if (userData.IsActAs == true)
                 {
-                    return url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ActAsUserName.Trim());
+                    return url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ActAsUserName.Trim()));
                 }
-                return url + string.Format("&NQUser={0}&NQPassword={1}", userData.UserName.Trim(), userData.Password.Trim());
+                return url + string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()));
             }
             var tempurl = url;
             bool replaceFlag = false;

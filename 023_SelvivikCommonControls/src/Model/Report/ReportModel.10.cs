@@ -241,15 +241,15 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (bIModel.IsImpersonate)
                 {
-                    url = url + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim() + "&Impersonate=" + bIModel.ImpersonateUserName.Trim();
+                    url = url + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim()) + "&Impersonate=" + Uri.EscapeDataString(bIModel.ImpersonateUserName.Trim());
                 }
                 else if (bIModel.IsActAs)
                 {
-                    url = url + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim() + "&RUNAS=" + bIModel.ActAsUserName.Trim();
+                    url = url + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim()) + "&RUNAS=" + Uri.EscapeDataString(bIModel.ActAsUserName.Trim());
                 }
                 else
                 {
-                    url = url + "&NQUser=" + bIModel.UserName.Trim() + "&NQPassword=" + bIModel.Password.Trim();
+                    url = url + "&NQUser=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(bIModel.Password.Trim());
                 }
             }
 

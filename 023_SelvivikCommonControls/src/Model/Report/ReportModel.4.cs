@@ -496,14 +496,14 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (userData.IsImpersonate)
                 {
-                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ImpersonateUserName.Trim()));
+                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ImpersonateUserName.Trim())));
                 }
                 if (userData.IsActAs)
                 {
-                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ActAsUserName.Trim()));
+                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ActAsUserName.Trim())));
 
                 }
-                return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}", userData.UserName.Trim(), userData.Password.Trim()));
+                return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim())));
             }
             return tmp_url;
 
@@ -546,14 +546,14 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 if (userData.IsImpersonate)
                 {
-                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ImpersonateUserName.Trim()));
+                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ImpersonateUserName.Trim())));
                 }
                 if (userData.IsActAs)
                 {
-                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", userData.UserName.Trim(), userData.Password.Trim(), userData.ActAsUserName.Trim()));
+                    return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim()), Uri.EscapeDataString(userData.ActAsUserName.Trim())));
 
                 }
-                return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}", userData.UserName.Trim(), userData.Password.Trim()));
+                return (tmp_url + string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(userData.UserName.Trim()), Uri.EscapeDataString(userData.Password.Trim())));
             }
             return tmp_url;
 

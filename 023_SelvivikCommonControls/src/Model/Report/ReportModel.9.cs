@@ -549,7 +549,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 URL = baseUri.GetLeftPart(UriPartial.Authority) + "/xmlpserver/" + reportFoder.TrimStart(new char[] { '/' }) + "?_xpf=&_xpt=1&_xdo=" + Uri.EscapeDataString(reportFoder) + "";
             }
-            URL = URL + "&id=" + bIModel.UserName.Trim() + "&passwd=" + bIModel.Password.Trim();
+            URL = URL + "&id=" + Uri.EscapeDataString(bIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(bIModel.Password.Trim());
             if (SelectedFormat.ToUpper() == "PDF")
             {
                 URL = URL + "&_xf=pdf";

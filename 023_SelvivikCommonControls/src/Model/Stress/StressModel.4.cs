@@ -24,15 +24,15 @@ namespace Selvivik.CommonControls.Model.Stress
                     case BIModelVersion.Twelve_C:
                         if (String.IsNullOrEmpty(settings.AdminUser.ImpersonateUserName.Trim()) && String.IsNullOrEmpty(settings.AdminUser.ActAsUserName.Trim()))
                         {
-                            url += string.Format("&NQUser={0}&NQPassword={1}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim());
+                            url += string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(settings.AdminUser.UserName.Trim()), Uri.EscapeDataString(settings.AdminUser.Password.Trim()));
                         }
                         else if (!String.IsNullOrEmpty(settings.AdminUser.ImpersonateUserName.Trim()))
                         {
-                            url += string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim(), settings.AdminUser.ImpersonateUserName.Trim());
+                            url += string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(settings.AdminUser.UserName.Trim()), Uri.EscapeDataString(settings.AdminUser.Password.Trim()), Uri.EscapeDataString(settings.AdminUser.ImpersonateUserName.Trim()));
                         }
                         else if (!String.IsNullOrEmpty(settings.AdminUser.ActAsUserName.Trim()))
                         {
-                            url += string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim(), settings.AdminUser.ActAsUserName.Trim());
+                            url += string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(settings.AdminUser.UserName.Trim()), Uri.EscapeDataString(settings.AdminUser.Password.Trim()), Uri.EscapeDataString(settings.AdminUser.ActAsUserName.Trim()));
                         }
                         DownloadFileBytes(url, null, settings.AdminUser, false, 0, BIModelType.Custom);
                         break;
@@ -74,15 +74,15 @@ namespace Selvivik.CommonControls.Model.Stress
 
                         if (String.IsNullOrEmpty(settings.AdminUser.ImpersonateUserName.Trim()) && String.IsNullOrEmpty(settings.AdminUser.ActAsUserName.Trim()))
                         {
-                            url += string.Format("&NQUser={0}&NQPassword={1}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim());
+                            url += string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(settings.AdminUser.UserName.Trim()), Uri.EscapeDataString(settings.AdminUser.Password.Trim()));
                         }
                         else if (!String.IsNullOrEmpty(settings.AdminUser.ImpersonateUserName.Trim()))
                         {
-                            url += string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim(), settings.AdminUser.ImpersonateUserName.Trim());
+                            url += string.Format("&NQUser={0}&NQPassword={1}&Impersonate={2}", Uri.EscapeDataString(settings.AdminUser.UserName.Trim()), Uri.EscapeDataString(settings.AdminUser.Password.Trim()), Uri.EscapeDataString(settings.AdminUser.ImpersonateUserName.Trim()));
                         }
                         else if (!String.IsNullOrEmpty(settings.AdminUser.ActAsUserName.Trim()))
                         {
-                            url += string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", settings.AdminUser.UserName.Trim(), settings.AdminUser.Password.Trim(), settings.AdminUser.ActAsUserName.Trim());
+                            url += string.Format("&NQUser={0}&NQPassword={1}&RUNAS={2}", Uri.EscapeDataString(settings.AdminUser.UserName.Trim()), Uri.EscapeDataString(settings.AdminUser.Password.Trim()), Uri.EscapeDataString(settings.AdminUser.ActAsUserName.Trim()));
                         }
                         DownloadFileBytes(url, null, settings.AdminUser, false, 0, BIModelType.Custom);
                         break;

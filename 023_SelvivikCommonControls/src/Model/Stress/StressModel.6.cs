@@ -99,11 +99,11 @@ namespace Selvivik.CommonControls.Model.Stress
 
         private static string GetSignInParameters(BIModel bIModel)
         {
-            string url = string.Format("&NQUser={0}&NQPassword={1}", bIModel.UserName.Trim(), bIModel.Password.Trim());
+            string url = string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(bIModel.UserName.Trim()), Uri.EscapeDataString(bIModel.Password.Trim()));
             if (bIModel.IsImpersonate)
-                url += "&Impersonate=" + bIModel.ImpersonateUserName.Trim();
+                url += "&Impersonate=" + Uri.EscapeDataString(bIModel.ImpersonateUserName.Trim());
             else if (bIModel.IsActAs)
-                url += "&RUNAS=" + bIModel.ActAsUserName.Trim();
+                url += "&RUNAS=" + Uri.EscapeDataString(bIModel.ActAsUserName.Trim());
             return url;
         }
     }

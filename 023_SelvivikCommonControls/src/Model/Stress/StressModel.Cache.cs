@@ -21,11 +21,11 @@ namespace Selvivik.CommonControls.Model.Stress
                 switch (user.ModelVersion)
                 {
                     case BIModelVersion.Twelve_C:
-                        url += string.Format("&NQUser={0}&NQPassword={1}", user.UserName.Trim(), user.Password.Trim());
+                        url += string.Format("&NQUser={0}&NQPassword={1}", Uri.EscapeDataString(user.UserName.Trim()), Uri.EscapeDataString(user.Password.Trim()));
                         if (!String.IsNullOrEmpty(user.ImpersonateUserName.Trim()))
-                            url += "&Impersonate=" + user.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(user.ImpersonateUserName.Trim());
                         else if (!String.IsNullOrEmpty(user.ActAsUserName.Trim()))
-                            url += "&RUNAS=" + user.ActAsUserName.Trim();
+                            url += "&RUNAS=" + Uri.EscapeDataString(user.ActAsUserName.Trim());
                         DownloadFileBytes(url, null, user, false, 0, BIModelType.Custom);
                         break;
                     case BIModelVersion.Eleven_G:
