@@ -543,6 +543,37 @@ namespace Selvivik.Tests
             }
         }
 
+        [PostgresFact]
+        public void PowerBIRunQueries_UpdateOnlyTheItemsOwnRowOfTheRun()
+        {
+            using (var db = new ScratchDatabase())
+            {
+                ApplyScripts(db.ConnectionString);
+                // Two visuals of one case run, each with its own compare queries.
+                foreach (var item in new[] { new { Id = "v1", OnlyA = "select 1 union all select 2" }, new { Id = "v2", OnlyA = "select 1" } })
+                    using (var cmd = Procedure(db.ConnectionString, "UPDATE_POWERBI_DATA_RUN"))
+                    {
+                        byte[] none = System.Text.Encoding.UTF8.GetBytes("select 1 where false");
+                        Set(cmd, "V_TC_ID", 3, "V_TC_RUN_ID", 9, "V_ID", item.Id, "V_RUN_ID", item.Id + "_run", "V_ONLY_A_QUERY", System.Text.Encoding.UTF8.GetBytes(item.OnlyA),
+                            "V_ONLY_B_QUERY", none, "V_MATCHED_QUERY", none, "V_DIFF_QUERY", none, "V_DUP_A_QUERY", none, "V_DUP_B_QUERY", none);
+                        cmd.ExecuteNonQuery();
+                    }
+                using (var cmd = Procedure(db.ConnectionString, "PROC_EXECUTE_POWERBI_QUERIES_POWERBI"))
+                {
+                    Set(cmd, "V_TC_ID", 3, "V_TC_RUN_ID", 9, "V_ID", "v1", "V_RUN_ID", "v1_run", "V_ROWSCOUNT", 100);
+                    cmd.ExecuteNonQuery();
+                }
+                using (var conn = new NpgsqlConnection(db.ConnectionString))
+                using (var cmd = new NpgsqlCommand("SELECT id, only_in_src_cnt FROM t_powerbi_run_data_store ORDER BY id", conn))
+                {
+                    var table = new DataTable();
+                    new NpgsqlDataAdapter(cmd).Fill(table);
+                    Assert.Equal(2, Convert.ToInt32(table.Rows[0]["only_in_src_cnt"]));
+                    Assert.Equal(DBNull.Value, table.Rows[1]["only_in_src_cnt"]);
+                }
+            }
+        }
+
         /// <summary>
         /// Opens a stored-procedure command with its parameters derived from the catalog, as
         /// DB.CreateProcedure does.
