@@ -344,9 +344,7 @@ namespace Selvivik.Entities
                 // For server types other than OBIEE the POST goes out with an empty body.
                 if (userdata != null && userdata.BI_Type.softwareType == BISoftware.OBIEE)
                 {
-                    // The value is not URL-encoded, so an act-as name containing '&', '=' or
-                    // spaces changes the form body.
-                    parameters = parameters + "RUNAS=" + userdata.ActAsUserName.Trim();
+                    parameters = parameters + "RUNAS=" + WebUtility.UrlEncode(userdata.ActAsUserName.Trim());
                 }
 
                 Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + rootUrl);
