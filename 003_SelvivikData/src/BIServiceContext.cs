@@ -325,7 +325,7 @@ namespace Selvivik.Data
                         System.Net.ServicePointManager.Expect100Continue = false;
                         ServicePointManager.DefaultConnectionLimit = 48;
                         ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                         int maxServicePointIdleTime = 100;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
@@ -478,15 +478,15 @@ namespace Selvivik.Data
             {
                 if (userdata.IsImpersonate)
                 {
-                    root_url += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim() + "&Impersonate=" + userdata.ImpersonateUserName.Trim();
+                    root_url += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim()) + "&Impersonate=" + Uri.EscapeDataString(userdata.ImpersonateUserName.Trim());
                 }
                 else if (userdata.IsActAs)
                 {
-                    root_url += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim() + "&RUNAS=" + userdata.ActAsUserName.Trim();
+                    root_url += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim()) + "&RUNAS=" + Uri.EscapeDataString(userdata.ActAsUserName.Trim());
                 }
                 else
                 {
-                    root_url += "&NQUser=" + userdata.UserName.Trim() + "&NQPassword=" + userdata.Password.Trim();
+                    root_url += "&NQUser=" + Uri.EscapeDataString(userdata.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(userdata.Password.Trim());
                 }
             }
 
@@ -583,7 +583,7 @@ namespace Selvivik.Data
                     System.Net.ServicePointManager.Expect100Continue = false;
                     ServicePointManager.DefaultConnectionLimit = 48;
                     ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                     int maxServicePointIdleTime = 100;
                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);

@@ -31,7 +31,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback =
                 new System.Net.Security.RemoteCertificateValidationCallback(delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; });
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int k = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out k);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = k * 1000;
@@ -79,6 +79,11 @@ namespace Selvivik.Data
                 {
                     rS.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     cM.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    rS.biBusHeaderValue = BiHeader;
+                    cM.biBusHeaderValue = BiHeader;
                 }
                 if (model.Additional_cookie != null)
                 {
@@ -251,9 +256,9 @@ namespace Selvivik.Data
 
                     asynchReply asynchReply2 = rS.getParameters(searchPath, new parameterValue[] { }, new option[] { });
                     pr = asynchReply2.primaryRequest;
-                    if (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending))
+                    if (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending) && !asynchReply2.status.Equals(asynchReplyStatusEnum.complete))
                     {
-                        while (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending))
+                        while (!asynchReply2.status.Equals(asynchReplyStatusEnum.promptsPending) && !asynchReply2.status.Equals(asynchReplyStatusEnum.complete))
 
                         {
                             asynchReply2 = rS.wait(asynchReply2.primaryRequest, new parameterValue[] { }, new option[] { });
@@ -325,7 +330,7 @@ namespace Selvivik.Data
             {
                 result = model.Url;
                 result = result + "/rds/reportPrompts/report/" + docUID + "?v=3";
-                result = result + "&CAM_ID=" + model.SessionId + "&CAMUsername=" + model.UserName + "&CAMPassword=" + model.Password;
+                result = result + "&CAM_ID=" + model.SessionId + "&CAMUsername=" + HttpUtility.UrlEncode(model.UserName) + "&CAMPassword=" + HttpUtility.UrlEncode(model.Password);
             }
             catch { }
             return result;
@@ -347,7 +352,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback =
                 new System.Net.Security.RemoteCertificateValidationCallback(delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; });
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int k = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out k);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = k * 1000;
@@ -416,7 +421,8 @@ namespace Selvivik.Data
                 req.KeepAlive = isTrue;
 
                 req.Timeout = timeout * 1000;
-                req.UseDefaultCredentials = true;
+                if (req.Credentials == null)
+                    req.UseDefaultCredentials = true;
                 req.Accept = "*/*";
                 if (req.Proxy != null)
                     req.Proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
@@ -426,7 +432,7 @@ namespace Selvivik.Data
                 System.Threading.Thread.Sleep(denominator * 1000);
                 byte[] data = null;
                 string _html = string.Empty;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 using (var response = req.GetResponse())
                 using (var stream = response.GetResponseStream())
                     data = Cookie_Container.ReadFully(stream);

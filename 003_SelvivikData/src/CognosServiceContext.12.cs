@@ -176,7 +176,7 @@ namespace Selvivik.Data
             string strvalue = null;
             System.Net.ServicePointManager.Expect100Continue = false;
             System.Net.ServicePointManager.DefaultConnectionLimit = 48;
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
             int maxServicePointIdletimeout = 100;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdletimeout);
             System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdletimeout * 1000;
@@ -290,7 +290,7 @@ namespace Selvivik.Data
             {
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int maxServicePointIdletimeout = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdletimeout);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdletimeout * 1000;
@@ -320,6 +320,10 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                     cs_repserv.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    cs_repserv.biBusHeaderValue = biBusHeader1;
                 }
                 cs_repserv.Timeout = timeout * 1000;
 
@@ -452,7 +456,7 @@ namespace Selvivik.Data
             {
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int maxServicePointIdletimeout = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdletimeout);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxServicePointIdletimeout * 1000;
@@ -487,6 +491,10 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                     cs_repserv.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    cs_repserv.biBusHeaderValue = biBusHeader1;
                 }
 
                 if (model.Additional_cookie != null)

@@ -58,8 +58,7 @@ namespace Selvivik.Data
                 cognosdotnet_10_2.searchPathSingleObject path = new cognosdotnet_10_2.searchPathSingleObject();
                 path.Value = "~";
 
-                // This header is built but never assigned to the service; only the cached header
-                // below is sent.
+                // This header is sent when no header is cached for this connection.
                 cognosdotnet_10_2.biBusHeader biBusHeader = new cognosdotnet_10_2.biBusHeader();
                 cognosdotnet_10_2.cookieVar[] cookieVars = new cognosdotnet_10_2.cookieVar[1];
                 cookieVars[0] = new cognosdotnet_10_2.cookieVar();
@@ -74,6 +73,10 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                    service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                   service.biBusHeaderValue = biBusHeader;
                 }
 
                 if (model.Additional_cookie != null)
@@ -94,10 +97,8 @@ namespace Selvivik.Data
                         cookie[j].value = cook.Value;
                         j++;
                     }
-                    // This assumes biBusHeaderValue was already set from the per-connection cache
-                    // above; if no entry exists for model.Id, the dereference throws and is caught
-                    // by the general handler, which logs it and returns what has been gathered so
-                    // far.
+                    // biBusHeaderValue was set above, from the per-connection cache or the
+                    // header built here.
                     service.biBusHeaderValue.hdrSession.setCookieVars = cookie;
                 }
 
@@ -349,6 +350,10 @@ namespace Selvivik.Data
                 {
                       service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                      service.biBusHeaderValue = biBusHeader;
+                }
 
 
                 if (model.Additional_cookie != null)
@@ -414,11 +419,11 @@ namespace Selvivik.Data
                             {
                                 foreach (var item in items)
                                 {
-                                    // The compare uses the whole r_path, not r_path1, so with
-                                    // several '|'-separated paths only an exact match on the full
-                                    // string sets the name; the last matching item wins, and no
-                                    // match leaves the result empty.
-                                    if (r_path.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
+                                    // The compare uses the current r_path1, so each
+                                    // '|'-separated path is matched on its own; the last
+                                    // matching item wins, and no match leaves the result
+                                    // empty.
+                                    if (r_path1.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
                                     {
                                         reportName = item.defaultName.value.ToString();
                                     }
@@ -507,6 +512,10 @@ namespace Selvivik.Data
                 {
                       service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 }
+                else
+                {
+                      service.biBusHeaderValue = biBusHeader;
+                }
 
                 if (model.Additional_cookie != null)
                 {
@@ -571,10 +580,10 @@ namespace Selvivik.Data
                             {
                                 foreach (var item in items)
                                 {
-                                    // Same whole-path match as in GetReportName; the last matching
+                                    // Same per-path match as in GetReportName; the last matching
                                     // item's store id is returned, and no match leaves the result
                                     // empty.
-                                    if (r_path.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
+                                    if (r_path1.ToString().Trim().ToUpper() == item.searchPath.value.ToString().Trim().ToUpper())
                                     {
                                         reportName = item.storeID.value.Value.ToString();
                                     }

@@ -32,7 +32,7 @@ namespace Selvivik.Data
                 ServicePointManager.Expect100Continue = false;
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int rptSerMaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out rptSerMaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = rptSerMaxServicePointIdleTime * 1000;
@@ -50,6 +50,8 @@ namespace Selvivik.Data
                 rptService.Url = model.Url;
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     rptService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    rptService.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
 
                 if (model.Additional_cookie != null)
                 {
@@ -125,7 +127,7 @@ namespace Selvivik.Data
                 ServicePointManager.Expect100Continue = false;
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int rptSerMaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out rptSerMaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = rptSerMaxServicePointIdleTime * 1000;
@@ -145,6 +147,8 @@ namespace Selvivik.Data
                 rptService.Timeout = comm_timeout * 1000;
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     rptService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                else
+                    rptService.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
 
                 if (model.Additional_cookie != null)
                 {

@@ -39,7 +39,7 @@ namespace Selvivik.Data
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback =
                 (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 var MaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
@@ -76,6 +76,11 @@ namespace Selvivik.Data
                 {
                     service.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     contentService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    service.biBusHeaderValue = header;
+                    contentService.biBusHeaderValue = header;
                 }
                 if (model.Additional_cookie != null)
                 {
@@ -422,6 +427,14 @@ namespace Selvivik.Data
                                 catch (Exception ex)
                                 {
                                     Logger4Net.WriteException(ex);
+                                }
+                                finally
+                                {
+                                    try
+                                    {
+                                        File.Delete(name);
+                                    }
+                                    catch { }
                                 }
                             }
                         }

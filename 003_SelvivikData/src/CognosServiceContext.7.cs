@@ -42,7 +42,7 @@ namespace Selvivik.Data
                 #region setting service point  
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int maxIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxIdleTime * 1000;
@@ -84,6 +84,11 @@ namespace Selvivik.Data
                 {
                     reportService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
                     contentManagerService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    reportService.biBusHeaderValue = biBusHeaderValue;
+                    contentManagerService.biBusHeaderValue = biBusHeaderValue;
                 }
                 if (model.Additional_cookie != null)
                 {
@@ -184,6 +189,14 @@ namespace Selvivik.Data
                             {
                                 Logger4Net.WriteException(ex);
                             }
+                            finally
+                            {
+                                try
+                                {
+                                    File.Delete(csvPath);
+                                }
+                                catch { }
+                            }
                         }
                     }
                 }
@@ -220,7 +233,7 @@ namespace Selvivik.Data
                 #region setting service point  
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int maxIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxIdleTime * 1000;
@@ -262,6 +275,11 @@ namespace Selvivik.Data
                 {
                     reportService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
                     contentManagerService.biBusHeaderValue = this.biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    reportService.biBusHeaderValue = biBusHeaderValue;
+                    contentManagerService.biBusHeaderValue = biBusHeaderValue;
                 }
                 if (model.Additional_cookie != null)
                 {
@@ -460,6 +478,9 @@ namespace Selvivik.Data
                 cmd.StartInfo.RedirectStandardOutput = true;
                 cmd.StartInfo.RedirectStandardInput = true;
                 cmd.Start();
+                cmd.StandardInput.Close();
+                cmd.StandardOutput.ReadToEnd();
+                cmd.WaitForExit();
                 cmd.Close();
 
                 Thread.Sleep(int.Parse(ConfigSharedData.Instance.ConfigSettings["ReportSavingDelayTime"].ToString()));
@@ -503,7 +524,7 @@ namespace Selvivik.Data
                 #region setting service point  
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int maxIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maxIdleTime * 1000;

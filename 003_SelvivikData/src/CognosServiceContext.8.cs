@@ -32,7 +32,7 @@ namespace Selvivik.Data
             ServicePointManager.DefaultConnectionLimit = 48;
             ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
             (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None);
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             int MaxServicePointIdleTimeValue = 100;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeValue);
@@ -68,13 +68,12 @@ namespace Selvivik.Data
                         {
                             if (each.Contains(i.display.ToString().Trim()))
                             {
-                                str += "<selectOption useValue=\"" + i.use.ToString() + "\" displayValue=\"" + i.display.ToString() + "\"/>";
+                                str += "<selectOption useValue=\"" + HttpUtility.UrlEncode(System.Security.SecurityElement.Escape(i.use.ToString())) + "\" displayValue=\"" + HttpUtility.UrlEncode(System.Security.SecurityElement.Escape(i.display.ToString())) + "\"/>";
                             }
                         }
                     }
+                    str += "</selectChoices>&";
                 }
-
-                str += "</selectChoices>";
             }
             return str;
         }
@@ -90,7 +89,7 @@ namespace Selvivik.Data
             ServicePointManager.DefaultConnectionLimit = 48;
             ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
             (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None);
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             int MaxServicePointIdleTimeValue = 100;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeValue);
@@ -305,7 +304,7 @@ namespace Selvivik.Data
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
                 (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None);
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTimeValue = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeValue);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTimeValue * 1000;
@@ -379,7 +378,7 @@ namespace Selvivik.Data
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(
                 (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None);
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTimeValue = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTimeValue);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTimeValue * 1000;
@@ -418,6 +417,11 @@ namespace Selvivik.Data
                 {
                     svc.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                     csvc.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                }
+                else
+                {
+                    svc.biBusHeaderValue = hdr;
+                    csvc.biBusHeaderValue = hdr;
                 }
                 if (model.Additional_cookie != null)
                 {

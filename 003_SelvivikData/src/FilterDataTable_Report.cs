@@ -46,8 +46,8 @@ namespace Selvivik.Data
         /// row. When any setting is marked Is_Primary, only primary columns take part. Otherwise
         /// every shared column takes part. A non-string column with a nonzero Var_Percentage adds
         /// no condition here, because its tolerance is checked later by CreateDynamicFilterQuery
-        /// and GetDifferenceRecords. It expects a run setting for every shared non-string column,
-        /// because FirstOrDefault() is dereferenced directly.
+        /// and GetDifferenceRecords. A column with no matching setting reads as not primary and
+        /// with a zero tolerance.
         /// </summary>
         private string CreateDynamicChildQuery(RunSettingsCollection runSettings, DataSet ds, DataRow parentrow)
         {
@@ -65,14 +65,14 @@ namespace Selvivik.Data
                     if (runSettings.Where(r => r.Is_Primary).Count() > 0)
                     {
                         bool Is_Primary = false;
-                        // This lookup runs for every shared column, string ones included, so each
-                        // such column needs a matching setting row once any primary is set.
-                        bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out Is_Primary);
+                        // This lookup runs for every shared column, string ones included. A column
+                        // with no matching setting row is not primary.
+                        bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out Is_Primary);
                         if (Is_Primary)
                         {
                             if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                             {
-                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_Percentage);
+                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_Percentage);
                                 if (Convert.ToInt32(var_Percentage) == 0)
                                 {
                                     // An empty benchmark value also matches a null or empty result
@@ -98,7 +98,7 @@ namespace Selvivik.Data
                     {
                         if (runSettings.Count > 0 && dc.DataType.FullName != "System.String")
                         {
-                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_Percentage);
+                                int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_Percentage);
                             if (Convert.ToInt32(var_Percentage) == 0)
                             {
                                 if (!string.IsNullOrEmpty(val.ToString()))
@@ -175,7 +175,7 @@ namespace Selvivik.Data
                     {
                         // Var_Percentage is read as an int. A value such as "2.5" fails to parse,
                         // leaves 0, and so falls back to exact text matching.
-                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString(), out var_Percentage);
+                        int.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString(), out var_Percentage);
                         if (Convert.ToInt32(var_Percentage) == 0)
                         {
                             if (!string.IsNullOrEmpty(val.ToString()))
@@ -497,14 +497,14 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// Merges dt2 into dt1 and then returns dt2's pending changes. GetChanges returns null when
-        /// dt2 has none. MissingSchemaAction.Error throws if dt2 has a column that dt1 lacks.
+        /// Merges dt2 into dt1 and then returns dt1's pending changes. GetChanges returns null when
+        /// dt1 has none. MissingSchemaAction.Error throws if dt2 has a column that dt1 lacks.
         /// </summary>
         public static DataTable CompareTwoDataTable(DataTable dt1, DataTable dt2)
         {
             dt1.Merge(dt2, false, MissingSchemaAction.Error);
 
-            System.Data.DataTable dt3 = dt2.GetChanges();
+            System.Data.DataTable dt3 = dt1.GetChanges();
             return dt3;
         }
 
@@ -587,16 +587,15 @@ namespace Selvivik.Data
                     DataColumn dc = ds.Tables[0].Columns[ColI];
                     int var_Percentage = 0;//for every column
                     bool Is_Primary = false;
-                    // The Is_Primary value read here does not change the outcome below. It still
-                    // requires a setting for every benchmark column, because FirstOrDefault() is
-                    // dereferenced directly.
-                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Is_Primary.ToString(), out Is_Primary);
+                    // The Is_Primary value read here does not change the outcome below. A column
+                    // with no matching setting reads as not primary.
+                    bool.TryParse(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Is_Primary.ToString(), out Is_Primary);
                     if (runSettings.Count > 0)
                     {
                         // Negative tolerances are made positive. For example, -5 becomes 5. A
                         // fractional value such as 2.5 fails int.TryParse and becomes 0, which
                         // means an exact text compare.
-                        int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault().Var_Percentage.ToString())).ToString(), out var_Percentage);
+                        int.TryParse(Math.Abs(GetDoubleValue(runSettings.Where(r => r.Column_Name.ToLower().Trim() == dc.ColumnName.ToLower().Trim()).FirstOrDefault()?.Var_Percentage.ToString())).ToString(), out var_Percentage);
 
                         if (Convert.ToInt32(var_Percentage) == 0)
                         {
@@ -759,7 +758,7 @@ namespace Selvivik.Data
         }
         /// <summary>
         /// Prepares a value for a single-quoted literal in a DataTable filter. Quotes are doubled,
-        /// so O'Neil becomes O''Neil. Brackets are wrapped, so [ becomes [[]. Backslashes pass
+        /// so O'Neil becomes O''Neil. Brackets are kept as they are. Backslashes pass
         /// through unchanged. The result is trimmed to match the TRIM(...) applied to the column
         /// side.
         /// </summary>
@@ -773,7 +772,7 @@ namespace Selvivik.Data
                 {
                     case ']':
                     case '[':
-                        sb.Append("[").Append(c).Append("]");
+                        sb.Append(c);
                         break;
                     case '\'':
                         sb.Append("''");

@@ -55,7 +55,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int maximumServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maximumServicePointIdleTime);
                 System.Net.ServicePointManager.MaxServicePointIdleTime = maximumServicePointIdleTime * 1000;
@@ -146,7 +146,7 @@ namespace Selvivik.Data
                                 string account_model_id1 = string.Empty;
 
                                 account_model_name = infoObject.Name.ToString();
-                                account_model_description = infoObject.Description.ToString();
+                                account_model_description = infoObject.Description != null ? infoObject.Description.ToString() : string.Empty;
                                 account_model_cuid1 = infoObject.CUID.ToString();
                                 account_model_kind = infoObject.Kind.ToString();
                                 account_model_id1 = infoObject.ID.ToString();

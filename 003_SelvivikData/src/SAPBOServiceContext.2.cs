@@ -162,7 +162,7 @@ namespace Selvivik.Data
                         // User-supplied values are XML-escaped so that characters such as & or <
                         // in a password do not break the request document.
                         doc.LoadXml("<attrs xmlns='http://www.sap.com/rws/bip/'><attr name='cms' type='string'>" + System.Security.SecurityElement.Escape(model.Bi_namespace) + "</attr><attr name='userName' type='string'>" + System.Security.SecurityElement.Escape(model.UserName) + "</attr><attr name='password' type='string'>" + System.Security.SecurityElement.Escape(model.Password) + "</attr><attr name='auth' type='string' possibilities='secEnterprise,secLDAP,secWinAD'>" + model.Selected_AuthType.authType.ToString() + "</attr></attrs>");
-                        byte[] PostData = Encoding.Default.GetBytes(doc.OuterXml);
+                        byte[] PostData = Encoding.UTF8.GetBytes(doc.OuterXml);
                         int interval = 0;
                         Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out interval);
                         if (!string.IsNullOrEmpty(model.SessionId))
@@ -258,11 +258,16 @@ namespace Selvivik.Data
                             // Additional_cookie is sent with the logon. It is null after an expiry
                             // reset, in which case no cookie container is attached.
                             request.CookieContainer = model.Additional_cookie;
-                            var stream = request.GetRequestStream();
-                            stream.Write(PostData, 0, PostData.Length);
-                            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                            StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                            string resxml = responseStream.ReadToEnd().ToString();
+                            using (var stream = request.GetRequestStream())
+                            {
+                                stream.Write(PostData, 0, PostData.Length);
+                            }
+                            string resxml;
+                            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                            using (StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                            {
+                                resxml = responseStream.ReadToEnd().ToString();
+                            }
                             resxml.Replace("&#38", "&").Replace("&amp;", "&");
                             using (XmlReader reader = XmlReader.Create(new StringReader(resxml)))
                             {
@@ -447,7 +452,7 @@ namespace Selvivik.Data
                         // Namespace, user name and password are escaped before being placed into
                         // the logon XML. The auth type comes from an enum name.
                         doc.LoadXml("<attrs xmlns='http://www.sap.com/rws/bip/'><attr name='cms' type='string'>" + System.Security.SecurityElement.Escape(model.Bi_namespace) + "</attr><attr name='userName' type='string'>" + System.Security.SecurityElement.Escape(model.UserName) + "</attr><attr name='password' type='string'>" + System.Security.SecurityElement.Escape(model.Password) + "</attr><attr name='auth' type='string' possibilities='secEnterprise,secLDAP,secWinAD'>" + model.Selected_AuthType.authType.ToString() + "</attr></attrs>");
-                        byte[] PostData = Encoding.Default.GetBytes(doc.OuterXml);
+                        byte[] PostData = Encoding.UTF8.GetBytes(doc.OuterXml);
                         int interval = 0;
                         Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out interval);
                         if (!string.IsNullOrEmpty(model.SessionId))
@@ -535,11 +540,16 @@ namespace Selvivik.Data
                             // Cookies held in Additional_cookie go with the logon request. After
                             // an expiry reset this is null and no cookies are sent.
                             request.CookieContainer = model.Additional_cookie;
-                            var stream = request.GetRequestStream();
-                            stream.Write(PostData, 0, PostData.Length);
-                            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                            StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                            string resxml = responseStream.ReadToEnd().ToString();
+                            using (var stream = request.GetRequestStream())
+                            {
+                                stream.Write(PostData, 0, PostData.Length);
+                            }
+                            string resxml;
+                            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                            using (StreamReader responseStream = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                            {
+                                resxml = responseStream.ReadToEnd().ToString();
+                            }
                             resxml.Replace("&#38", "&").Replace("&amp;", "&");
                             using (XmlReader reader = XmlReader.Create(new StringReader(resxml)))
                             {

@@ -115,10 +115,10 @@ namespace Selvivik.Data
 							// The InnerXml is wrapped in an InfoData element so the reader sees
 							// one root.
 							xmlString = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-							// Every '&' is escaped to a numeric reference before parsing,
-							// including ones already part of entities, so "&amp;" becomes
-							// "&#38;amp;". The replacements after ReadInnerXml undo this.
-							xmlString = xmlString.Replace("&", "&#38;");
+							// Every bare '&' is escaped to a numeric reference before parsing,
+							// while entities such as "&amp;" are kept. The replacements after
+							// ReadInnerXml turn "&amp;" back into "&".
+							xmlString = System.Text.RegularExpressions.Regex.Replace(xmlString, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
 
 
 							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report ID : "+System.Environment.NewLine);
@@ -215,9 +215,12 @@ namespace Selvivik.Data
 					request.CookieContainer = model.Additional_cookie;
 					// GetResponse throws on non-success status codes, so an unknown CUID ends in
 					// the general catch with an empty result.
-					HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-					var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-					var data = streamReader.ReadToEnd();
+					string data;
+					using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+					using (var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+					{
+						data = streamReader.ReadToEnd();
+					}
 					List<BIModel> lstObjects = ParseSAPObjects(data);                    
 					BIModel sapObject = lstObjects.FirstOrDefault();
 					// FirstOrDefault returns null when ParseSAPObjects finds nothing. The
@@ -329,7 +332,7 @@ namespace Selvivik.Data
 						{
 
 							xmlString = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-							xmlString = xmlString.Replace("&", "&#38;");
+							xmlString = System.Text.RegularExpressions.Regex.Replace(xmlString, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
 
 
 							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report Name : " + System.Environment.NewLine);
@@ -417,9 +420,12 @@ namespace Selvivik.Data
 							request.KeepAlive = IncludeKeepAlive;
 							request.Headers.Set("X-SAP-LogonToken", model.SessionId);
 							request.CookieContainer = model.Additional_cookie;
-							HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-							var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-							var data = streamReader.ReadToEnd();
+							string data;
+							using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+							using (var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+							{
+								data = streamReader.ReadToEnd();
+							}
 							List<BIModel> lstObjects = ParseSAPObjects(data);
 							BIModel sapObject = lstObjects.FirstOrDefault();
 							// A null first object throws here and ends the loop. Earlier passes'
@@ -477,9 +483,12 @@ namespace Selvivik.Data
 						request.KeepAlive = IncludeKeepAlive;
 						request.Headers.Set("X-SAP-LogonToken", model.SessionId);
 						request.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-						var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						var data = streamReader.ReadToEnd();
+						string data;
+						using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+						using (var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							data = streamReader.ReadToEnd();
+						}
 						List<BIModel> lstObjects = ParseSAPObjects(data);
 						BIModel sapObject = lstObjects.FirstOrDefault();
 						REPORTNAME = sapObject.Name;

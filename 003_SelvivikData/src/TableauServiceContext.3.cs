@@ -113,7 +113,7 @@ namespace Selvivik.Data
                     }
                 }
 
-                byte[] byteArray = Encoding.Default.GetBytes(soapEnvelopeXml.OuterXml);
+                byte[] byteArray = Encoding.UTF8.GetBytes(soapEnvelopeXml.OuterXml);
 
 
                 if (string.IsNullOrEmpty(model.SessionId))
@@ -301,7 +301,7 @@ namespace Selvivik.Data
                 System.Net.ServicePointManager.Expect100Continue = false;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11;
                 int MaxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
@@ -358,7 +358,7 @@ namespace Selvivik.Data
                     {
                         soapEnvelopeXml.LoadXml(@"<tsRequest><credentials name=" + '"' + model.UserName + '"' + " password=" + '"' + WebUtility.HtmlEncode(model.Password) + '"' + @"><site contentUrl=" + '"' + site_namespace + '"' + " /> </credentials></tsRequest>");
                     }
-                    byte[] byteArray = Encoding.Default.GetBytes(soapEnvelopeXml.OuterXml);
+                    byte[] byteArray = Encoding.UTF8.GetBytes(soapEnvelopeXml.OuterXml);
 
                     if (string.IsNullOrEmpty(model.SessionId))
                     {
@@ -474,7 +474,7 @@ namespace Selvivik.Data
                         {
                             soapEnvelopeXml1.LoadXml(@"<tsRequest><credentials name=" + '"' + model.UserName + '"' + " password=" + '"' + WebUtility.HtmlEncode(model.Password) + '"' + "><site contentUrl = " + '"' + site_namespace + '"' + " /> <user id=" + '"' + new_user_id_impersonate + '"' + " /></credentials></tsRequest>");
                         }
-                        byte[] byteArray1 = Encoding.Default.GetBytes(soapEnvelopeXml1.OuterXml);
+                        byte[] byteArray1 = Encoding.UTF8.GetBytes(soapEnvelopeXml1.OuterXml);
                         Logger4Net.Write(LogLevel.Info, "Requesting Url : " + url);
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 

@@ -34,7 +34,7 @@ namespace Selvivik.Entities
                     {
                         return errors == SslPolicyErrors.None;
                     };
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 int iMaxSPIT = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out iMaxSPIT);
@@ -110,7 +110,7 @@ namespace Selvivik.Entities
 
                         request.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                         request.Timeout = timeout * 1000;
-                        string pagePublishedFormData = "id=" + bimodel.UserName + "&passwd=" + bimodel.Password;
+                        string pagePublishedFormData = "id=" + WebUtility.UrlEncode(bimodel.UserName) + "&passwd=" + WebUtility.UrlEncode(bimodel.Password);
 
                         Encoding encoding = Encoding.UTF8;
                         byte[] buffer_PublishedReport = encoding.GetBytes(pagePublishedFormData);

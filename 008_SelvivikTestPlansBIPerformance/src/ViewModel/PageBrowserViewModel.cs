@@ -304,7 +304,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
 
 
-                ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls
+                ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                     | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 int maxServicePointIdleTime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdleTime);
@@ -386,11 +386,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     // portalpath and parameters
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
 
                         if (BIModel.IsImpersonate)
                         {
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                         else if (BIModel.IsActAs)
                         {
@@ -402,7 +402,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     {
                         if (BIModel.IsImpersonate)
                         {
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         }
                         else if (BIModel.IsActAs)
                         {
@@ -414,7 +414,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 }
                 else
                 {
-                    url = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    url = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
                
             }
@@ -422,11 +422,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
 
                     if (BIModel.IsImpersonate)
                     {
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                     else if (BIModel.IsActAs)
                     {
@@ -438,7 +438,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 {
                     if (BIModel.IsImpersonate)
                     {
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                     else if (BIModel.IsActAs)
                     {
@@ -700,11 +700,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                 string split1 = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-                url1 += "b_action=cognosViewer&ui.action=run&ui.object=" + split1 + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + model.BIModel.UserName + "&CAMPassword=" + model.BIModel.Password;
+                url1 += "b_action=cognosViewer&ui.action=run&ui.object=" + split1 + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
             }
             else
             {
-                url1 += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + BIModel.UserName + "&CAMPassword=" + BIModel.Password;
+                url1 += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(BIModel.Password);
             }
             if (url1.EndsWith("&"))
             {

@@ -244,7 +244,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ServicePointManager.ServerCertificateValidationCallback = delegate (object sender, X509Certificate certificate, X509Chain chain,
                                SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; };
 
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int msp = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out msp);
                 ServicePointManager.MaxServicePointIdleTime = msp * 1000;
@@ -305,39 +305,39 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        parameters = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        parameters = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         if (BIModel.IsImpersonate)
-                            parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         else if (BIModel.IsActAs)
                         { }
                     }
                     else
                     {
                         if (BIModel.IsImpersonate)
-                            parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                         else if (BIModel.IsActAs)
                         { }
                     }
                 }
                 else
                 {
-                    parameters = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    parameters = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 }
             }
             else
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    parameters = "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    parameters = "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                     if (BIModel.IsImpersonate)
-                        parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     else if (BIModel.IsActAs)
                     { }
                 }
                 else
                 {
                     if (BIModel.IsImpersonate)
-                        parameters += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        parameters += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     else if (BIModel.IsActAs)
                     { }
                 }
@@ -435,11 +435,11 @@ namespace Selvivik.TestPlans.ViewModel
                 string fileName = model.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
                 parameters += "b_action=cognosViewer&ui.action=run&ui.object=" + fileName + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&"
-                    + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + model.ConnectionOneModel.UserName + "&CAMPassword=" + model.ConnectionOneModel.Password;
+                    + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.ConnectionOneModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.ConnectionOneModel.Password);
             }
             else
             {
-                parameters += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + BIModel.UserName + "&CAMPassword=" + BIModel.Password;
+                parameters += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(BIModel.Password);
             }
 
             if (parameters.EndsWith("&"))

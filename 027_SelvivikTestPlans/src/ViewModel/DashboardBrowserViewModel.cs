@@ -288,7 +288,7 @@ namespace Selvivik.TestPlans.ViewModel
                 ServicePointManager.Expect100Continue = false;
                 ServicePointManager.DefaultConnectionLimit = 48;
 
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 int maxservicepointidletime = 100;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxservicepointidletime);
@@ -457,11 +457,11 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 string cognos_instance_id = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-                url += "b_action=cognosViewer&ui.action=run&ui.object=" + cognos_instance_id + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + model.BIModel.UserName + "&CAMPassword=" + model.BIModel.Password;
+                url += "b_action=cognosViewer&ui.action=run&ui.object=" + cognos_instance_id + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
             }
             else
             {
-                url += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + BIModel.UserName + "&CAMPassword=" + BIModel.Password;
+                url += "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(BIModel.Password);
             }
 
             if (url.EndsWith("&"))
@@ -517,19 +517,19 @@ namespace Selvivik.TestPlans.ViewModel
             if (model != null)
             {
                 if (model.Model_type == BIModelType.XmlpReport)
-                    url = "id=" + BIModel.UserName.Trim() + "&passwd=" + BIModel.Password.Trim();
+                    url = "id=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&passwd=" + Uri.EscapeDataString(BIModel.Password.Trim());
                 else
                 {
                     if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                     {
-                        url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                        url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                         if (BIModel.IsImpersonate)
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                     else
                     {
                         if (BIModel.IsImpersonate)
-                            url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                            url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                     }
                 }
             }
@@ -537,14 +537,14 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (!BIModel.IsSeleniumConnection || !BIModel.UseCustomCredentials)
                 {
-                    url += "&NQUser=" + BIModel.UserName.Trim() + "&NQPassword=" + BIModel.Password.Trim();
+                    url += "&NQUser=" + Uri.EscapeDataString(BIModel.UserName.Trim()) + "&NQPassword=" + Uri.EscapeDataString(BIModel.Password.Trim());
                     if (BIModel.IsImpersonate)
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                 }
                 else
                 {
                     if (BIModel.IsImpersonate)
-                        url += "&Impersonate=" + BIModel.ImpersonateUserName.Trim();
+                        url += "&Impersonate=" + Uri.EscapeDataString(BIModel.ImpersonateUserName.Trim());
                 }
             }
 
