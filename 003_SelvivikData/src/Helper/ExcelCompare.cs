@@ -62,18 +62,7 @@ namespace Selvivik.Data.Helper
             }
             finally
             {
-                if (app != null)
-                {
-                    try
-                    {
-                        app.Quit();
-                        Marshal.ReleaseComObject(app);
-                    }
-                    catch (Exception e)
-                    {
-                        Logger4Net.WriteException(e);
-                    }
-                }
+                QuitExcel(app);
             }
             return value;
         }
@@ -152,20 +141,28 @@ namespace Selvivik.Data.Helper
             }
             finally
             {
-                if (app != null)
-                {
-                    try
-                    {
-                        app.Quit();
-                        Marshal.ReleaseComObject(app);
-                    }
-                    catch (Exception e)
-                    {
-                        Logger4Net.WriteException(e);
-                    }
-                }
+                QuitExcel(app);
             }
             return value;
+        }
+
+        /// <summary>
+        /// Quits the hidden Excel instance and releases it; a failure is logged.
+        /// </summary>
+        private static void QuitExcel(Excel.Application app)
+        {
+            if (app != null)
+            {
+                try
+                {
+                    app.Quit();
+                    Marshal.ReleaseComObject(app);
+                }
+                catch (Exception e)
+                {
+                    Logger4Net.WriteException(e);
+                }
+            }
         }
 
         /// <summary>
