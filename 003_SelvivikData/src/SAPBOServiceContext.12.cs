@@ -39,6 +39,15 @@ namespace Selvivik.Data
         }
 
         /// <summary>
+        /// Escapes every ampersand that does not already start an entity or character reference,
+        /// so a bare "&" in server text cannot break the reader while escaped text is kept.
+        /// </summary>
+        private static string EscapeBareAmpersands(string xml)
+        {
+            return Regex.Replace(xml, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+        }
+
+        /// <summary>
         /// Builds one BIModel for each REPORT element, taking the number in its ID child and the
         /// text in its NAME child. Element names are matched in any case. Every result is tagged
         /// "webi-report" whatever the XML holds.
@@ -60,7 +69,7 @@ namespace Selvivik.Data
             // read back later are un-escaped by hand. For example, raw "A & B" becomes
             // "A &#38; B" and is read as "A & B". An already-escaped "A &amp; B" is left as it is
             // and is also read as "A & B".
-            data = Regex.Replace(data, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+            data = EscapeBareAmpersands(data);
             Logger4Net.Write(
                 global::Selvivik.Common.Logging.LogLevel.Debug,
                 @"XML while parsing sap objects : " + Environment.NewLine);
@@ -152,7 +161,7 @@ namespace Selvivik.Data
             readerSettings.DtdProcessing = DtdProcessing.Parse;
             readerSettings.MaxCharactersFromEntities = 1024;
             BIModel bImodel = new BIModel();
-            data = Regex.Replace(data, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+            data = EscapeBareAmpersands(data);
             Logger4Net.Write(
                 global::Selvivik.Common.Logging.LogLevel.Debug,
                 @"XML while parsing sap objects : " + Environment.NewLine);
@@ -643,7 +652,7 @@ namespace Selvivik.Data
             readerSettings.ProhibitDtd = false;
             readerSettings.DtdProcessing = DtdProcessing.Parse;
             readerSettings.MaxCharactersFromEntities = 1024;
-            data = Regex.Replace(data, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+            data = EscapeBareAmpersands(data);
             Logger4Net.Write(
                global::Selvivik.Common.Logging.LogLevel.Debug,
                @"XML while parsing sap data: " + Environment.NewLine);

@@ -118,7 +118,7 @@ namespace Selvivik.Data
 							// Every bare '&' is escaped to a numeric reference before parsing,
 							// while entities such as "&amp;" are kept. The replacements after
 							// ReadInnerXml turn "&amp;" back into "&".
-							xmlString = System.Text.RegularExpressions.Regex.Replace(xmlString, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+							xmlString = EscapeBareAmpersands(xmlString);
 
 
 							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report ID : "+System.Environment.NewLine);
@@ -332,7 +332,7 @@ namespace Selvivik.Data
 						{
 
 							xmlString = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-							xmlString = System.Text.RegularExpressions.Regex.Replace(xmlString, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+							xmlString = EscapeBareAmpersands(xmlString);
 
 
 							Logger4Net.Write(LogLevel.Debug, "xml While Parsing SAP Report Name : " + System.Environment.NewLine);

@@ -97,7 +97,7 @@ namespace Selvivik.Data
                             // example, "A & B" becomes "A &#38; B", while "A &amp; B" is kept; the
                             // reader yields "A & B" for both, and the Replace after ReadInnerXml
                             // turns the "&amp;" it writes back into "&".
-                            strxml = System.Text.RegularExpressions.Regex.Replace(strxml, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+                            strxml = EscapeBareAmpersands(strxml);
                             Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "xml While Parsing SAP Report Path : " + Environment.NewLine);
                             Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, strxml);
 
@@ -352,7 +352,7 @@ namespace Selvivik.Data
                         if (infoObjects != null && infoObjects.Any != null && infoObjects.Any.Count() > 0)
                         {
                             strxml = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-                            strxml = System.Text.RegularExpressions.Regex.Replace(strxml, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+                            strxml = EscapeBareAmpersands(strxml);
                             Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "xml While Parsing SAP Report CUID : " + Environment.NewLine);
                             Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, strxml);
 
@@ -529,7 +529,7 @@ namespace Selvivik.Data
                 if (infoObjects != null && infoObjects.Any != null && infoObjects.Any.Count() > 0)
                 {
                     strxml = ReAlignxml("<InfoData>" + infoObjects.Any[0].InnerXml + "</InfoData>");
-                    strxml = System.Text.RegularExpressions.Regex.Replace(strxml, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+                    strxml = EscapeBareAmpersands(strxml);
                     Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, "xml While Parsing SAP Report CUID : " + Environment.NewLine);
                     Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, strxml);
 

@@ -402,7 +402,7 @@ namespace Selvivik.Data
                     settings.ProhibitDtd = false;
                     settings.DtdProcessing = DtdProcessing.Parse;
                     settings.MaxCharactersFromEntities = 1024;
-                    response = System.Text.RegularExpressions.Regex.Replace(response, @"&(?!#[0-9]+;|#x[0-9a-fA-F]+;|(amp|lt|gt|quot|apos);)", "&#38;");
+                    response = EscapeBareAmpersands(response);
                     Logger4Net.Write(LogLevel.Verbose, "XML while getting crystal Report prompts : " + Environment.NewLine);
                     Logger4Net.Write(LogLevel.Verbose, response);
                     XmlReader reader = XmlReader.Create(new StringReader(response), settings);
