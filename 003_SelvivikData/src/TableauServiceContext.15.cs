@@ -68,8 +68,8 @@ namespace Selvivik.Data
                             }
                         }
                         // A resource URL that differs from the model's host selects token sign-in;
-                        // when they are equal, the stored host, site, user and password are passed
-                        // directly.
+                        // when they are equal, the stored host, site and user are passed with the
+                        // decrypted password.
                         if (model.ZKEResourceURL != model.HostName)
                         {
                             tableau_service.ConnectToServerWithToken(model, account_model);
