@@ -400,8 +400,8 @@ namespace Selvivik.Data
                     cms.Timeout = commonTimeOut * 1000;
                     var searchPaths = new searchPathSingleObject { Value = "~" };
                     var bibusHeader = new biBusHeader();
-                    // bibusHeader and the cam_passport cookie are built but never assigned to cms.
-                    // Only the stored header from biBusHeaderValue is sent.
+                    // The header built here from the cam_passport cookie is sent when no header is
+                    // stored for this connection.
                     var cookieVars = new[] { new cookieVar { name = "cam_passport", value = camPassport } };
                     var hdrSession = new hdrSession();
                     hdrSession.cookieVars = cookieVars;
@@ -409,6 +409,10 @@ namespace Selvivik.Data
                     if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     {
                         cms.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
+                    }
+                    else
+                    {
+                        cms.biBusHeaderValue = bibusHeader;
                     }
 
                     // An empty result still counts as alive. Only an exception marks the session

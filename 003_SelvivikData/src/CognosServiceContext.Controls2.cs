@@ -35,6 +35,10 @@ namespace Selvivik.Data
             {
                 csvc.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
             }
+            else
+            {
+                csvc.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
+            }
             searchPathMultipleObject spath = new searchPathMultipleObject();
             spath.Value = docid.Replace("''", "'").Split(new string[] { "/reportVersion" }, System.StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
             propEnum[] props = { propEnum.searchPath, propEnum.defaultName, propEnum.specification };
