@@ -469,19 +469,8 @@ namespace Selvivik.Data
                     toolPath = "htmltools.exe";
                 }
 
-                Process cmd = new Process();
-                cmd.StartInfo.FileName = toolPath;
-                cmd.StartInfo.Arguments = args;
-                cmd.StartInfo.CreateNoWindow = true;
-                cmd.StartInfo.WorkingDirectory = directory;
-                cmd.StartInfo.UseShellExecute = false;
-                cmd.StartInfo.RedirectStandardOutput = true;
-                cmd.StartInfo.RedirectStandardInput = true;
-                cmd.Start();
-                cmd.StandardInput.Close();
-                cmd.StandardOutput.ReadToEnd();
-                cmd.WaitForExit();
-                cmd.Close();
+                // The converter is run to its end before the PDF is read.
+                RunCommands.GetCommandOutputSimple(new ProcessStartInfo(toolPath, args) { WorkingDirectory = directory }, true);
 
                 Thread.Sleep(int.Parse(ConfigSharedData.Instance.ConfigSettings["ReportSavingDelayTime"].ToString()));
 
