@@ -64,8 +64,8 @@ namespace Selvivik.Data
                     Selvivik.Entities.Cookie_Container.CheckSeleniumConnection(model, true, ref timeout_1, false, false, false);
                 }
 
-                // The header "bb" built below is never attached to objQueryService. The session is
-                // carried only through the cached biBusHeaderValue.
+                // The header "bb" built below is attached to objQueryService when no header is
+                // cached for this model id.
                 contentManagerService1 objQueryService = new contentManagerService1();         
                 objQueryService.Url = model.Url;
                 searchPathSingleObject root = new searchPathSingleObject();

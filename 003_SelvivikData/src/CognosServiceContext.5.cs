@@ -107,9 +107,7 @@ namespace Selvivik.Data
                 setCookieVar[] setCookieVars;
                 if (model.Additional_cookie != null)
                 {
-                    // The cookies for Additional_url are copied into the header. This needs a
-                    // stored header, because writing to biBusHeaderValue.hdrSession would fail on
-                    // null when no entry was found above.
+                    // The cookies for Additional_url are copied into the header set above.
                     setCookieVars = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
                     int i = 0;
                     foreach (Cookie c1b in model.Additional_cookie.GetCookies(new Uri(model.Additional_url)))

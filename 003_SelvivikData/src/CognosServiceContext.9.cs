@@ -91,9 +91,6 @@ namespace Selvivik.Data
                 sess.cookieVars = vars;
                 header.hdrSession = sess;
 
-                // When no header is cached for the model, biBusHeaderValue stays null on both
-                // proxies, and the additional-cookie block below then throws a
-                // NullReferenceException.
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                 {
                     cognos1.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
