@@ -51,7 +51,7 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     rptService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 else
-                    rptService.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
+                    rptService.biBusHeaderValue = SessionHeader(model);
 
                 if (model.Additional_cookie != null)
                 {
@@ -148,7 +148,7 @@ namespace Selvivik.Data
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))
                     rptService.biBusHeaderValue = biBusHeaderValue[model.Id.ToString()];
                 else
-                    rptService.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
+                    rptService.biBusHeaderValue = SessionHeader(model);
 
                 if (model.Additional_cookie != null)
                 {
@@ -228,6 +228,16 @@ namespace Selvivik.Data
         #endregion Public Methods
 
         #region Private Methods
+
+        /// <summary>
+        /// A header carrying the model's session id as its cam_passport cookie, sent when no
+        /// header is stored for the connection.
+        /// </summary>
+        private static biBusHeader SessionHeader(BIModel model)
+        {
+            return new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
+        }
+
         private void ProcessItem(BIModel model, string path, baseClass item)
         {
             BILookup lookup = null;

@@ -37,7 +37,7 @@ namespace Selvivik.Data
             }
             else
             {
-                csvc.biBusHeaderValue = new biBusHeader { hdrSession = new hdrSession { cookieVars = new[] { new cookieVar { name = "cam_passport", value = model.SessionId } } } };
+                csvc.biBusHeaderValue = SessionHeader(model);
             }
             searchPathMultipleObject spath = new searchPathMultipleObject();
             spath.Value = docid.Replace("''", "'").Split(new string[] { "/reportVersion" }, System.StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
