@@ -51,9 +51,10 @@ namespace Selvivik.Data {
 
             var db = Databases[BIModel.Repository.Display_name];
                 using (var command = DB.CreateProcedure(db, "DELETE_CONN_GROUP_MAPPING")) {
-                    // V_CONNECTION_NAME is bound to BIModel.Name, as in the insert and read
-                    // procedures.
-                    command.SetParameter("V_CONNECTION_NAME", BIModel.Name);
+                    // V_CONNECTION_NAME is bound to BIModel.Mapping: the mapping rows keep the name
+                    // the connection had when first saved, which is its Mapping, and a rename does
+                    // not change them.
+                    command.SetParameter("V_CONNECTION_NAME", BIModel.Mapping);
                     command.SetParameter("V_CONNECTION_MAPPING", BIModel.Mapping);
 
                     command.ExecuteNonQuery();
