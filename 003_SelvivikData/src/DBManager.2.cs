@@ -282,7 +282,7 @@ namespace Selvivik.Data
                             {
                                 // Each retry opens a fresh connection through PgsqlBulkCopyRetry
                                 // and sends the whole DataTable again. A failed retry is logged
-                                // and the loop goes on.
+                                // and the loop goes on; the last failed retry is passed on.
                                 PgsqlBulkCopyRetry(workschema, tableName, data, columnsDatatypesList);
                                 break;
                             }
