@@ -161,7 +161,8 @@ namespace Selvivik.Common.GenericClasses
       _cleanUp.Invoke(obj);
     }
     /// <summary>
-    /// Runs the cleanup delegate on the given object regardless of which branch is taken.
+    /// Removes the given object from the in-use list, freeing its place, and runs the cleanup
+    /// delegate on it.
     /// </summary>
     public void ReleaseResource(T obj)
     {
