@@ -19,10 +19,7 @@ namespace Selvivik.Tests
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
             {
-                SettingsFileTests.LoadSettings();
-                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
-                var workschema = new WorkschemaModel { Name = "Workschema_" + server.Database, DBType_Connection = SupportedDBType_Connection.PostgreSql,
-                    Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                var workschema = Workschema(db);
                 // The main tables as the run loads the two sides' data (Report A, and Report B's query).
                 Execute(db, "CREATE TABLE T_1_2_SRC_M (\"ID\" text, \"NAME\" text); INSERT INTO T_1_2_SRC_M VALUES ('1','a'), ('2','b'), ('3','c');"
                     + "CREATE TABLE T_1_2_TRG_M (\"KEY\" text, \"LABEL\" text); INSERT INTO T_1_2_TRG_M VALUES ('1','a '), ('2','x'), ('4','d');"
@@ -64,10 +61,7 @@ namespace Selvivik.Tests
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
             {
-                SettingsFileTests.LoadSettings();
-                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
-                var workschema = new WorkschemaModel { Name = "Workschema_" + server.Database, DBType_Connection = SupportedDBType_Connection.PostgreSql,
-                    Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                var workschema = Workschema(db);
                 Execute(db, "CREATE TABLE T_1_2_SRC_M (\"ID\" text, \"SOLD\" timestamp, \"QTY\" integer)");
                 var data = new System.Data.DataTable();
                 data.Columns.Add("ID", typeof(string));
@@ -87,6 +81,14 @@ namespace Selvivik.Tests
             columns.Add(new MappingColumn { Column_Name = key, DataType = "STRING", Is_Join = true, Is_Mapped = true });
             columns.Add(new MappingColumn { Column_Name = value, DataType = "STRING", Is_Mapped = true });
             return columns;
+        }
+
+        private static WorkschemaModel Workschema(RepositorySchemaTests.ScratchDatabase db)
+        {
+            SettingsFileTests.LoadSettings();
+            var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+            return new WorkschemaModel { Name = "Workschema_" + server.Database, DBType_Connection = SupportedDBType_Connection.PostgreSql,
+                Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
         }
 
         private static void Execute(RepositorySchemaTests.ScratchDatabase db, string sql)
