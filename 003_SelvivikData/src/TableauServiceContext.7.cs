@@ -213,7 +213,7 @@ namespace Selvivik.Data
                                 }
                                 users = users.OrderBy<BIModel, string>((Func<BIModel, string>)(r => r.Name)).ToList<BIModel>();
                                 BIModel user = users.Where<BIModel>((Func<BIModel, bool>)(r => r.Name.ToUpper() == ActualUserName.ToUpper())).FirstOrDefault<BIModel>();
-                                tabUserId = user.sap_item_CUID;
+                                tabUserId = user?.sap_item_CUID;
                             }
                             // Catalog data stored earlier for this connection is preferred over
                             // live requests. A server call is made only when the catalog yields
