@@ -241,9 +241,10 @@ namespace Selvivik.Data
                                 {
                                     if (total_page < itr * pagesize) break;
                                     actual_path = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                                    // A users URL is built only for DataSetContent models. For any
-                                    // other type, the request goes to the bare REST base.
-                                    if (model.ModelType == BIModelType.DataSetContent)
+                                    // A users URL is built for DataSetContent and DashBoardGroup
+                                    // models. For any other type, the request goes to the bare REST
+                                    // base.
+                                    if (model.ModelType == BIModelType.DataSetContent || model.ModelType == BIModelType.DashBoardGroup)
                                     {
                                         actual_path = actual_path + "sites/" + model.SiteId + "/users?sort=name:desc&pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                     }
@@ -308,11 +309,10 @@ namespace Selvivik.Data
                                 li = li.OrderBy(r => r.Name).ToList();
 
                                 // The name match ignores case through ToUpper. If no user matches,
-                                // user_model is null, the next line throws, and the outer catch
-                                // returns what has been collected so far.
+                                // the user id stays empty.
                                 user_model = li.Where(r => r.Name.ToUpper() == ActualUserName.ToUpper()).FirstOrDefault();
 
-                                userid = user_model.sap_item_CUID;
+                                userid = user_model?.sap_item_CUID;
                             }
 
                             if (model.ModelType == BIModelType.DashBoardGroup) //reading workbooks
@@ -343,9 +343,8 @@ namespace Selvivik.Data
                                         if (string.IsNullOrEmpty(filterexpression))
                                         {
                                             // With no filter, the user's workbooks are listed
-                                            // using model.Tab_UserId. The userid resolved above is
-                                            // applied only to the most-viewed entries.
-                                            actual_path = actual_path + "sites/" + model.SiteId + "/users/" + model.Tab_UserId + "/workbooks?pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
+                                            // using the userid resolved above.
+                                            actual_path = actual_path + "sites/" + model.SiteId + "/users/" + userid + "/workbooks?pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                         }
                                         else
                                         {
