@@ -115,9 +115,12 @@ namespace Selvivik.Data
                             // sent on every page request.
                             request.Headers.Add("X-Tableau-auth", model.SessionId);
                             request.CookieContainer = model.Additional_cookie;
-                            System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
-                            System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                            string str7 = reader.ReadToEnd();
+                            string str7;
+                            using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
+                            using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                            {
+                                str7 = reader.ReadToEnd();
+                            }
                             Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, str7);
                             num8 = ParseTableauPagination(str7);
                             List<BIModel> list2 = ParseTableauObjectsSites(str7, "");
