@@ -182,11 +182,17 @@ namespace Selvivik.Data
                 }
                 // This runs only when the version file is missing or unreadable. Writing the
                 // defaults back means later calls read the file instead of rebuilding the list. If
-                // the save throws, the exception leaves this method.
-                string xmlContent = XmlHelper.Serialize(versions);
-                var xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(xmlContent);
-                xmlDoc.Save(versionFile);
+                // the save throws, the defaults are still returned.
+                try
+                {
+                    string xmlContent = XmlHelper.Serialize(versions);
+                    var xmlDoc = new XmlDocument();
+                    xmlDoc.LoadXml(xmlContent);
+                    xmlDoc.Save(versionFile);
+                }
+                catch (Exception)
+                {
+                }
             }
             return versions;
         }
