@@ -618,6 +618,9 @@ namespace Selvivik.Data
             StressSummaryTemp = SummaryTemp;
             StressDetailsPassTemp = DetailsPassTemp;
             StressDetailsFailTemp = DetailsFailTemp;
+            PBIStressSummaryTemp = SummaryTemp;
+            PBIStressDetailsPassTemp = DetailsPassTemp;
+            PBIStressDetailsFailTemp = DetailsFailTemp;
             #endregion
 
             #region BI_CatalogDefaultTemplate
@@ -796,8 +799,8 @@ namespace Selvivik.Data
             #endregion
 
             #region PBI_ReportDefaultTemplate
-            // No default template is set here for the PowerBI_Stress feature. Its fields keep
-            // whatever was assigned to them before, which is null unless code elsewhere sets them.
+            // The PowerBI_Stress feature takes its default template from the stress region
+            // above.
             SummaryTemp = @"<html><head><style>table{font-family:verdana}table.roundedCorners {border: 2px solid gray; border-radius: 13px; border-spacing: 0;}table.noCorners { border: 0px;}table.roundedCorners td,table.roundedCorners th { border-bottom: 2px solid gray;padding: 10px; }table.roundedCorners tr:last-child > td {border-bottom: none;}</style></head><body>
        <div style='margin: auto; width: 95%;'> <table><tr  height'100' style='background-color:#EAF5EF'><td colspan=''2'' align='center'> <table>
 <tr><td  style='padding: 15px 10px;font-size:18px'><b>Test Plan Name</b></td></tr><tr><td  style='padding: 15px 5px;'>
