@@ -500,7 +500,7 @@ namespace Selvivik.Data
                     WorkschemaModel workschema = WorkschemaModel.GetInstance(SelectedRepository, true);
                     workschema.Id = 0;
                     DBManager.SaveDBDetails(SelectedRepository, workschema);
-                    if (workschema.Id > 0)
+                    if (workschema.Id > 0 && children != null)
                     {
                         children.Add(workschema);
                     }
