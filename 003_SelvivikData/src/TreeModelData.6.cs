@@ -204,6 +204,10 @@ namespace Selvivik.Data
                                 // "public" schema.
                                 SSG_Schema = SSG_Schema.AsEnumerable().Where(r => r.Field<string>("table_schema") == "public").CopyToDataTable();
                             }
+                            else if (((Repository)model).DBType_Connection == SupportedDBType_Connection.Advanced_Server)
+                            {
+                                SSG_Schema = con.GetSchema("Views");
+                            }
                         }
 
                     }
@@ -560,6 +564,7 @@ namespace Selvivik.Data
         public List<DBModel> GetDBModelChildren(DBModel model, Int32 tp_id, Int32 tc_id)
         {
             List<DBModel> cModelChildren = new List<DBModel>();
+            SQLiteConnection conn = null;
             try
             {
                 // The file name is built from both ids, for example tp_id 3 and tc_id 12 give
@@ -574,9 +579,8 @@ namespace Selvivik.Data
                 ((Repository)model).ConnectionString = ConnectionString;
 
                 ((Repository)model).ConnectionString = ConnectionString;
-                // This connection is never closed or disposed in this method. It stays open until
-                // the garbage collector finalizes it, which can keep the file locked.
-                SQLiteConnection conn = new SQLiteConnection(ConnectionString);
+                // This connection is disposed in the finally block below on every path.
+                conn = new SQLiteConnection(ConnectionString);
                 conn.Open();
 
                 if (model.ModelType == BIModelType.Database_Connection)
@@ -968,6 +972,13 @@ namespace Selvivik.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Dispose();
+                }
             }
             return cModelChildren;
         }
