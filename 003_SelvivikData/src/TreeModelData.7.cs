@@ -403,6 +403,7 @@ namespace Selvivik.Data
                         Height = 15,
                         Width = 15
                     };
+                    itemsCollection.Add(item1);
                     break;
                 case BIModelType.BIConnection:
                     RadMenuItem menu1 = new RadMenuItem();
@@ -466,6 +467,7 @@ namespace Selvivik.Data
                             Height = 15,
                             Width = 15
                         };
+                        itemsCollection.Add(menu);
                         if (model.BI_Type.softwareType == BISoftware.LumiraD)
                         {
                             RadMenuItem siteMenu = new RadMenuItem();
@@ -479,6 +481,7 @@ namespace Selvivik.Data
                                 Height = 15,
                                 Width = 15
                             };
+                            itemsCollection.Add(siteMenu);
                         }
                     }
                     if (model.BI_Type.softwareType == BISoftware.CLASSIC)
@@ -494,6 +497,7 @@ namespace Selvivik.Data
                             Height = 15,
                             Width = 15
                         };
+                        itemsCollection.Add(purgeMenu);
                     }
                     if (model.IsBrowserConnection || model.IsSeleniumConnection)
                     {
@@ -508,6 +512,7 @@ namespace Selvivik.Data
                             Height = 15,
                             Width = 15
                         };
+                        itemsCollection.Add(menu2);
                     }
                     break;
                 case BIModelType.Folder:
