@@ -18,6 +18,7 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.IO.Compression;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace Selvivik.Data
 {
@@ -34,11 +35,11 @@ namespace Selvivik.Data
             try
             {
                 string tempPath = System.IO.Path.Combine(ConfigurationHelper.AppDirectory, "Temp");
-                // The path is later passed unquoted as the only argument to Process.Start, so a
-                // space would split it. For example, "Run 1.zip" becomes "Run_1.zip". This also
-                // changes spaces in directory names.
-                archiveName = archiveName.Replace(" ", "_");
-                using (FileStream archiveStream = new FileStream(archiveName, FileMode.OpenOrCreate))
+                // The path is later passed quoted as the only argument to Process.Start. Spaces
+                // in the file name are replaced, for example "Run 1.zip" becomes "Run_1.zip".
+                // Directory names are kept as they are.
+                archiveName = Path.Combine(Path.GetDirectoryName(archiveName), Path.GetFileName(archiveName).Replace(" ", "_"));
+                using (FileStream archiveStream = new FileStream(archiveName, FileMode.Create))
                 using (ZipArchive archive = new ZipArchive(archiveStream, ZipArchiveMode.Create))
                 {
                     string comparePdfDirectory = Path.Combine(ConfigurationHelper.ExecutingDirectory, "comparepdfcmd");
@@ -48,7 +49,7 @@ namespace Selvivik.Data
                     bool useVC = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["UseDiffPDF"].ToString(), out useVC);
                     string opacity = ConfigSharedData.Instance.ConfigSettings["DiffPdfOpacity"].ToString();
-                    double dOpacity = Convert.ToDouble(opacity);
+                    double dOpacity = Convert.ToDouble(opacity, CultureInfo.InvariantCulture);
                     string dpi = ConfigSharedData.Instance.ConfigSettings["DiffPdfDPI"].ToString();
                     double intDpi = Convert.ToDouble(dpi);
                     string color = ConfigSharedData.Instance.ConfigSettings["DiffPdfColor"].ToString();
@@ -70,7 +71,7 @@ namespace Selvivik.Data
                             // 0.5 -viewport <viewport> -dpi 150 -color <color> -w "<Temp>\<guid>"
                             // "<bm pdf>" "<run pdf>". Only the folder and the two PDF paths are
                             // quoted, so compareType, viewport and color must not contain spaces.
-                            string arguments = string.Format("{0} \"{1}\" \"{2}\"", "-c " + compareType + "  -opacity  " + dOpacity + " -viewport " + viewport + " -dpi " + intDpi + " -color " + color + " -w \"" + guid + "\" ", bm_pdf, run_pdf);
+                            string arguments = string.Format("{0} \"{1}\" \"{2}\"", "-c " + compareType + "  -opacity  " + dOpacity.ToString(CultureInfo.InvariantCulture) + " -viewport " + viewport + " -dpi " + intDpi + " -color " + color + " -w \"" + guid + "\" ", bm_pdf, run_pdf);
                             string output = string.Empty;
                             // If the tool cannot start, output stays empty and the folder holds no
                             // PDF, so no entry is added for this test case.
@@ -115,7 +116,7 @@ namespace Selvivik.Data
                         browserDirectory = Path.Combine(ConfigurationHelper.ExecutingDirectory, "chromium");
                     }
                     string fileName = Path.Combine(browserDirectory, "chrome.exe");
-                    Process.Start(fileName, archiveName);
+                    Process.Start(fileName, "\"" + archiveName + "\"");
                 }
             }
             catch (Exception archiveException)
