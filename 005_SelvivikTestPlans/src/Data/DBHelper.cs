@@ -20,8 +20,8 @@ namespace Selvivik.TestPlans.Data
     /// <summary>
     /// Static data access for physical-query test plans. Every method registers the connection's
     /// repository with DBManager, looks it up by display name and calls one stored procedure in it.
-    /// Most methods catch and log all exceptions and return normally. The two Remove methods are
-    /// the exception: their errors reach the caller.
+    /// Most methods catch and log all exceptions and return normally. SaveReports, UpdateReports
+    /// and the two Remove methods are the exception: their errors reach the caller.
     /// </summary>
     public class DBHelper
     {
@@ -43,7 +43,7 @@ namespace Selvivik.TestPlans.Data
                 // model's connection has Id 0.
                 BIModel Con = model.BIModel.Id == 0 ? bIModel : model.BIModel;
 
-                if (Con == null && Con.Id == 0)
+                if (Con == null || Con.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
@@ -117,6 +117,7 @@ namespace Selvivik.TestPlans.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -136,7 +137,7 @@ namespace Selvivik.TestPlans.Data
                 }
                 BIModel Con = model.BIModel.Id == 0 ? bIModel : model.BIModel;
 
-                if (Con == null && Con.Id == 0)
+                if (Con == null || Con.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
@@ -196,6 +197,7 @@ namespace Selvivik.TestPlans.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -321,16 +323,16 @@ namespace Selvivik.TestPlans.Data
 
                                     if (tmpModel.BIModel == null)
                                     {
-                                        tmpModel.BIModel = tmpModel.UserCollection.Where(u => u.ActualUserName == Con.ActualUserName && u.UserName == Con.UserName).FirstOrDefault();
+                                        tmpModel.BIModel = tmpModel.UserCollection == null ? null : tmpModel.UserCollection.Where(u => u.ActualUserName == Con.ActualUserName && u.UserName == Con.UserName).FirstOrDefault();
                                         notfound = true;
                                     }
                                 }
                                 catch
                                 {
-                                    // This is reached when the lookup above throws, for example
-                                    // when UserCollection is null. It repeats the fallback, and
-                                    // notfound marks the case as resolved by fallback.
-                                    tmpModel.BIModel = tmpModel.UserCollection.Where(u => u.ActualUserName == Con.ActualUserName && u.UserName == Con.UserName).FirstOrDefault();
+                                    // This is reached when the lookup above throws. It repeats
+                                    // the fallback, and notfound marks the case as resolved by
+                                    // fallback.
+                                    tmpModel.BIModel = tmpModel.UserCollection == null ? null : tmpModel.UserCollection.Where(u => u.ActualUserName == Con.ActualUserName && u.UserName == Con.UserName).FirstOrDefault();
 
                                     notfound = true;
                                 }
