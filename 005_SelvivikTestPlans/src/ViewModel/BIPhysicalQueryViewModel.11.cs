@@ -180,7 +180,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 if (count > 0)
                 {
-                    var Result = RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
+                    var Result = GlobalSharedData.Instance.IsServer || RadWindowConfirmation.Confirm(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
                     Logger4Net.Write(LogLevel.Debug, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV025").ToString());
                     if (!Result)
                     {
