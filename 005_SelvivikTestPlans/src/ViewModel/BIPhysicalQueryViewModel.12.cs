@@ -24,8 +24,8 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// Saves new test cases (TestCaseId 0) and updates existing ones (TestCaseId &gt; 0) in
         /// parallel; a model with a negative TestCaseId is skipped. A failure on one model is
-        /// logged and the rest still run, so TestPlan.Has_UnsavedData is cleared even when some
-        /// saves failed.
+        /// logged and the rest still run; TestPlan.Has_UnsavedData is cleared only when every
+        /// save or update succeeded.
         /// </summary>
         public async Task SaveReportsCollection(List<PhysicalQueryModel> collection)
         {
@@ -33,6 +33,7 @@ namespace Selvivik.TestPlans.ViewModel
             //Save mode flag
             bool save_status = false;
             bool update_status = false;
+            bool failed_status = false;
 
             // Number of parallel runs allowed is specified in the config file. If it is
             // not specified, it will default to 1
@@ -68,6 +69,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    failed_status = true;
                     Logger4Net.WriteException(ex);
                 }
             });
@@ -84,7 +86,8 @@ namespace Selvivik.TestPlans.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() => MessageBox.Show("Reports updated in plan", "test plan validation", MessageBoxButton.OK, MessageBoxImage.Information));
                 }
             }
-            TestPlan.Has_UnsavedData = false;
+            if (!failed_status)
+                TestPlan.Has_UnsavedData = false;
             OnPropertyChanged(() => PhyQuery_ModelCollection);
         }
 
