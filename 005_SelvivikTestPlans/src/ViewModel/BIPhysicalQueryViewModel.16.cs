@@ -26,8 +26,8 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
-                // Result starts false, so a software type not listed below does nothing beyond the
-                // busy indicator.
+                // Result starts false, so a software type not listed below only clears the busy
+                // indicator.
                 bool result = false;
                 var _model = (Selvivik.CommonControls.Model.PhysicalQuery.PhysicalQueryModel)model;
                 if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
@@ -98,6 +98,10 @@ namespace Selvivik.TestPlans.ViewModel
                     }));
                     thread.IsBackground = true;
                     thread.Start();
+                }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
                 }
             }
             catch (Exception ex)
@@ -214,7 +218,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // The model must carry this view model's settings before ResultXML_Benchmark
                     // runs.
                     _model.Settings = this.Settings;
-                    ApplicationDispatcher.Instance.Dispatch(null);
+                    ApplicationDispatcher.Instance.Dispatch(() => { });
                     _model.ResultXML_Benchmark();
                     // Runs on the worker thread, after the benchmark, and before the collection
                     // change is raised.
