@@ -28,7 +28,7 @@ namespace Selvivik.TestPlans.ViewModel
             var _model = (PhysicalQueryModel)model;
 
             // Only these six software types get a session check. Any other type leaves ret false,
-            // so nothing further happens.
+            // so only the busy indicator is cleared.
             if (_model.BIModel.BI_Type.softwareType == BISoftware.OBIEE)
             { ret = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { _model.BIModel }); }
             else if (_model.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
@@ -69,10 +69,18 @@ namespace Selvivik.TestPlans.ViewModel
                         // that leaves this thread.
                         ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.WriteException(ex));
                     }
+                    finally
+                    {
+                        ApplicationDispatcher.Instance.Dispatch(() => Is_BusyModel.SetBusyIndicator(false));
+                    }
                 });
                 // As a background thread it does not keep the process alive on exit.
                 t1.IsBackground = true;
                 t1.Start();
+            }
+            else
+            {
+                ApplicationDispatcher.Instance.Dispatch(() => Is_BusyModel.SetBusyIndicator(false));
             }
         }
 
