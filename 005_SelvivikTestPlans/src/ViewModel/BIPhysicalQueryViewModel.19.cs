@@ -66,8 +66,7 @@ namespace Selvivik.TestPlans.ViewModel
                 checkConnectionStatus = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel>() { _model.BIModel });
             }
 
-            // When the session check fails, no run is started and the busy indicator is left as
-            // set above.
+            // When the session check fails, no run is started and the busy indicator is cleared.
             if (checkConnectionStatus)
             {
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
@@ -78,6 +77,10 @@ namespace Selvivik.TestPlans.ViewModel
                 Thread thrd = new Thread(RunPBIQuery);
                 thrd.IsBackground = true;
                 thrd.Start();
+            }
+            else
+            {
+                Is_BusyModel.SetBusyIndicator(false, string.Empty);
             }
         }
         #endregion "Run Command"
