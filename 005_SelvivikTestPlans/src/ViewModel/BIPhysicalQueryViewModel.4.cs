@@ -273,6 +273,7 @@ namespace Selvivik.TestPlans.ViewModel
             Selvivik.Common.Events.EventsHandler.OnExportTestCase -= this.EventsHandler_OnExportTestCase;
             Selvivik.Common.Events.EventsHandler.OnStopTestRun -= this.EventsHandler_OnStopTestRun;
             Selvivik.Common.Events.EventsHandler.OnSendEmail -= this.EventsHandler_OnSendEmail;
+            EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
         }
         /// <summary>
         /// Subscribes this instance to the global events. Every open plan gets each event, so each
@@ -298,16 +299,24 @@ namespace Selvivik.TestPlans.ViewModel
             int DataSaveTimer = 0;
             // The config value is in seconds and converted to milliseconds. For example, "30"
             // gives an interval of 30000 ms. If the value is missing or not a number, TryParse
-            // leaves 0.
+            // leaves 0 and the run data is saved only when the run ends.
             Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out DataSaveTimer);
-            timer = new System.Timers.Timer(DataSaveTimer * 1000);
-            timer.Elapsed += OnTimer_Elapsed;
+            timer = new System.Timers.Timer();
+            if (DataSaveTimer > 0)
+            {
+                timer.Interval = DataSaveTimer * 1000;
+                timer.Elapsed += OnTimer_Elapsed;
+            }
 
             int bmDataSaveTimer = 0;
             // Same seconds-to-milliseconds conversion as above, for the benchmark timer.
             Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["BenchmarkDataSaveTimer"], out bmDataSaveTimer);
-            bm_timer = new System.Timers.Timer(bmDataSaveTimer * 1000);
-            bm_timer.Elapsed += OnBMTimer_Elapsed;
+            bm_timer = new System.Timers.Timer();
+            if (bmDataSaveTimer > 0)
+            {
+                bm_timer.Interval = bmDataSaveTimer * 1000;
+                bm_timer.Elapsed += OnBMTimer_Elapsed;
+            }
 
             EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
 
