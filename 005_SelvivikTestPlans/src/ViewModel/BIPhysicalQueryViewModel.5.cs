@@ -134,9 +134,9 @@ namespace Selvivik.TestPlans.ViewModel
                             foreach (var item in filtered)
                             {
                                 if (isChecked)
-                                    item.ReportPath = item.ReportPath.Replacesensitive(FindWhat, ReplaceWith);
+                                    item.Page = item.Page.Replacesensitive(FindWhat, ReplaceWith);
                                 else
-                                    item.ReportPath = item.ReportPath.ReplaceInsensitive(FindWhat, ReplaceWith);
+                                    item.Page = item.Page.ReplaceInsensitive(FindWhat, ReplaceWith);
 
                                 item.IsDirty = true;
                             }
@@ -303,6 +303,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// <param name="item"></param>
         private void EditParametersAction(object item)
         {
+            var busySet = false;
             try
             {
                 // A second operation is refused while one is running. The alert and the log entry
@@ -328,6 +329,7 @@ namespace Selvivik.TestPlans.ViewModel
                     return;
                 }
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                busySet = true;
                 // The command parameter is expected to be a PhysicalQueryModel grid row.
                 var model = item as PhysicalQueryModel;
                 // An unsaved row is inserted first, which gives it a TestCaseId. An already saved
@@ -388,6 +390,8 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
+                    if (busySet)
+                        Is_BusyModel.SetBusyIndicator(false);
                 });
             }
         }
