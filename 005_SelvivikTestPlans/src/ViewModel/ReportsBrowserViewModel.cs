@@ -260,6 +260,10 @@ namespace Selvivik.TestPlans.ViewModel
 					query = query.Trim(new char[] { '&' });
 				}
 				catch { }
+				if (!string.IsNullOrEmpty(query))
+				{
+					Url = Url + "&" + query;
+				}
 				Cookie_Container.ClearWebBrowserCookies();
 				string skipCookies = ConfigSharedData.Instance.ConfigSettings["SkipDuplicateCookie"].ToString().ToUpper().Trim();
 				byte[] bytes = new UTF8Encoding().GetBytes(query);
