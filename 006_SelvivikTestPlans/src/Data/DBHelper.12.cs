@@ -123,7 +123,7 @@ namespace Selvivik.TestPlans.Data
                 // The "One" condition deletes the single run identified by the history entry's Id.
                 // Any database error is only logged, so the caller is not told that the delete
                 // failed.
-                using (DbCommand command = DB.CreateProcedure(reportsDatabase, "DELETE_REPORT_TESTPLAN_RUNS"))
+                using (DbCommand command = DB.CreateProcedure(reportsDatabase, "DELETE_POWERBI_TESTPLAN_RUNS"))
                 {
                     command.SetParameter("V_ID", selectedRun.Id);
                     command.SetParameter("V_CONDITIONSTRING", "One");
