@@ -54,10 +54,9 @@ namespace Selvivik.TestPlans.Data
                                 var users = TreeModelData.Instance.GetUserCollection(biModel.Mapping);
                                 try
                                 {
-                                    if (users != null)
-                                        rep.BIConnection = users.Where(u => u.ActualUserName == biuser).FirstOrDefault();
-                                    if (rep.BIConnection == null)
-                                        connection = users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault() ?? biModel;
+                                    connection = users == null ? null : users.Where(u => u.ActualUserName == biuser).FirstOrDefault();
+                                    if (connection == null)
+                                        connection = (users == null ? null : users.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault()) ?? biModel;
                                 }
                                 catch
                                 {
@@ -102,7 +101,7 @@ namespace Selvivik.TestPlans.Data
                                 ws.GroupId = dr["GROUP_ID"].ToString();
                                 ws.Description = dr["DESCRIPTION"].ToString();
                                 ws.BIModel = connection;
-                                ws.Parent = p;
+                                ws.Parent = collection[0];
                                 ws.TestPlan = testPlan;
                                 ws.ModelType = Entities.BIModelType.DataSet;
                                 ws.IsSaved = true;
@@ -224,9 +223,9 @@ namespace Selvivik.TestPlans.Data
                             catch (Exception)
                             {
                             }
-                            var tcfiltersList = _tc_rows[0]["FILTERS_TABLE_LIST"];
                             try
                             {
+                                var tcfiltersList = _tc_rows[0]["FILTERS_TABLE_LIST"];
                                 if (tcfiltersList != DBNull.Value)
                                     _tcModel.Children[i].FilterTableList = JsonConvert.DeserializeObject<System.Collections.ObjectModel.ObservableCollection<DataSetTables>>(System.Text.Encoding.UTF8.GetString((byte[])tcfiltersList));
                             }
