@@ -512,8 +512,10 @@ namespace Selvivik.TestPlans.Data
                 dt.Rows.Add(dr);
                 DBManager.BulkUploadData(connModel.Repository, dt, "T_POWERBI_TEST_CASE", 0, 0, new Dictionary<string, string>());
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
