@@ -178,7 +178,7 @@ namespace Selvivik.TestPlans.Data
                     Logger4Net.Write(LogLevel.Debug, model.BIModel.Name + " " + model.BIModel.ActualUserName);
                 }
                 var conn = model.BIModel.Id == 0 ? bIModel : model.BIModel;
-                if (conn == null && conn.Id == 0)
+                if (conn == null || conn.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
