@@ -134,17 +134,19 @@ namespace Selvivik.TestPlans.Data
                                     {
                                         report.BIModel = report.UserCollection.Where(u => u.ActualUserName == biuser).FirstOrDefault();
                                     }
-                                    if (report.BIModel == null)
+                                    if (report.BIModel == null && report.UserCollection != null)
                                     {
                                         report.BIModel = report.UserCollection.Where(u => u.ActualUserName == model1.ActualUserName && u.UserName == model1.UserName).FirstOrDefault();
                                     }
                                 }
                                 catch
                                 {
-                                    // When UserCollection is null, this fallback throws the same
-                                    // way the first lookup did, and the outer catch aborts the
-                                    // load.
-                                    report.BIModel = report.UserCollection.Where(u => u.ActualUserName == model1.ActualUserName && u.UserName == model1.UserName).FirstOrDefault();
+                                    // The fallback is tried again only when there is a user
+                                    // collection.
+                                    if (report.UserCollection != null)
+                                    {
+                                        report.BIModel = report.UserCollection.Where(u => u.ActualUserName == model1.ActualUserName && u.UserName == model1.UserName).FirstOrDefault();
+                                    }
                                 }
                             }
                             else
