@@ -51,10 +51,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
                 else
                 {
-                    // A repeated name gets "1" appended. For example, siblings a, a, b become a,
-                    // a1, b.
-                    name += "1";
-                    var renamed = ChangeNode(childs[i], null, name);
+                    // A repeated name gets "1" appended until it is unique. For example, siblings
+                    // a, a, b become a, a1, b.
+                    while (names.Contains(name))
+                    {
+                        name += "1";
+                    }
+                    var renamed = ChangeNode(childs[i], childs[i].NamespaceURI, name);
                     if (renamed != null)
                     {
                         Node.ReplaceChild(renamed, childs[i]);
