@@ -74,8 +74,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 // A plan that is not new counts as saved. It is saved again here before its values
                 // are written back into the step parameters.
-                CurrentStep.IsSaved = !TestPlan.IsNew;
-                await SaveTestPlanData();
+                if (TestPlan != null)
+                {
+                    CurrentStep.IsSaved = !TestPlan.IsNew;
+                    await SaveTestPlanData();
+                }
 
                 if (TestPlan != null)
                 {
