@@ -22,6 +22,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         private async void OnExecuteForceRefreshSaveNow1(object obj)
         {
+            bool ownsBusyIndicator = false;
             try
             {
                 if (this.PBI_selected != null)
@@ -29,6 +30,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     if (!this.BusyModel.IsBusy)
                     {
                         this.BusyModel.SetBusyIndicator(true, "Loading ...");
+                        ownsBusyIndicator = true;
 
                         var testplanid = this.TestPlan;
                         CommonEventArgs eventArgs_testcase_starts = new CommonEventArgs();
@@ -54,19 +56,31 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             }
             finally
             {
-                BusyModel.SetBusyIndicator(false);
+                if (ownsBusyIndicator)
+                {
+                    BusyModel.SetBusyIndicator(false);
+                }
             }
         }
 
         private async void OnExecuteBenchmark(object obj)
         {
-            if (GlobalSharedData.Instance.IsServer)
+            List<PBITestCaseBase> selectedModels;
+            try
             {
-                await this.LoadSavedTestCases();
+                if (GlobalSharedData.Instance.IsServer)
+                {
+                    await this.LoadSavedTestCases();
+                }
+                // The selection is built before the main try block; an exception here is logged
+                // and the run stops.
+                selectedModels = this.WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(IsSelectedForBenchmark).ToList();
             }
-            // The selection is built before the try block, so an exception here is not logged by
-            // the handlers below.
-            List<PBITestCaseBase> selectedModels = this.WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(IsSelectedForBenchmark).ToList();
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return;
+            }
             try
             {
                 bool connected = false;
@@ -136,7 +150,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // A value that does not parse as an integer leaves waitTime at 0, so that
                         // pass does not wait.
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["StressAfterRunWaitTime"], out waitTime);
-                        Thread.Sleep(waitTime * 1000);
+                        await System.Threading.Tasks.Task.Delay(waitTime * 1000);
                     }
                 }
                 this.bm_timer.Stop();
