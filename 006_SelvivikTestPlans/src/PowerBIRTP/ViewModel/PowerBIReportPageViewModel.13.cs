@@ -35,6 +35,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
 
             var _model = (PBITestCaseBase)model;
+            var busyModel = BusyModel;
             try
             {
                 if (_model.BIModel != null)
@@ -116,6 +117,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 ApplicationDispatcher.Instance.Dispatch(new Action(delegate
                 {
                 }));
+                BusyModel = busyModel;
+                BusyModel.SetBusyIndicator(false);
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
             }
         }
@@ -130,6 +133,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // Starts as a new PBIReport so _model is not null in finally, even when the cast
             // fails.
             PBITestCaseBase _model = new PBIReport();
+            var busyModel = BusyModel;
             BusyModel.SetBusyIndicator(true, "Loading ...");
             EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
 
@@ -257,6 +261,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             {
                 // Clearing the indicator and detaching handlers here keeps them from carrying over
                 // to the next capture.
+                BusyModel = busyModel;
                 BusyModel.SetBusyIndicator(false);
                 ((PBIReport)model).OnBrowserChanged -= this.reportTestCase_OnBrowserChanged;
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
