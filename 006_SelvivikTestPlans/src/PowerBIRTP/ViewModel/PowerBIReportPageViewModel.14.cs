@@ -47,13 +47,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     int model_id = e.Id;
                     // Only description updates carrying a value are handled; the case is found by
-                    // TestCaseId anywhere in the tree under the first workspace.
+                    // TestCaseId in the tree under the first workspace, then under all workspaces.
                     if (e.Tag != null && e.Is_description)
                     {
                         pbivisual = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(r => r.TestCaseId == model_id).FirstOrDefault();
                         if (pbivisual == null)
                         {
-                            pbivisual = WorkspaceCollection[0].Children.FindItem(p => p.Children).Where(r => r.TestCaseId == model_id).FirstOrDefault();
+                            pbivisual = WorkspaceCollection.SelectMany(w => w.Children.FindItem(p => p.Children)).Where(r => r.TestCaseId == model_id).FirstOrDefault();
                         }
                         // The new description is trimmed and the case marked unsaved before the
                         // reports are updated and a save is queued on the UI dispatcher.
@@ -111,6 +111,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             // Saves before the selection checks, so edits are persisted even when
                             // navigation to the run step is refused. On the client the save runs
                             // on a worker task; on the server SaveAction runs inline.
+                            TestPlan.Settings = Settings.ToString();
                             if (!GlobalSharedData.Instance.IsServer)
                                 await Task.Run(() => { SaveTestPlanData(); });
                             else
@@ -139,12 +140,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
                                 return;
                             }
-                            // The run step receives the workspace collection and the plan, with
-                            // the current settings serialized into TestPlan.Settings first so the
-                            // run sees the latest values.
+                            // The run step receives the workspace collection and the plan, whose
+                            // settings were serialized into TestPlan.Settings before the save, so
+                            // the run sees the latest values.
                             CurrentStep.NavigateToName = "Run";
                             CurrentStep.Parameters.SetParameterValue(ConstantNames.PBITestCaseBaseModel_Collection, WorkspaceCollection);
-                            TestPlan.Settings = Settings.ToString();
                             CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
                         }
                     }
