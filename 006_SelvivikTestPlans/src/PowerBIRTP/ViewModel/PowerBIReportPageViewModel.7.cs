@@ -434,13 +434,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 PBITestCaseBaseCollection VisualNodes = new PBITestCaseBaseCollection();
                                 if (!this.TestPlan.IsStressRun)
                                 {
-                                    // The user picks the visuals here. Picking none ends the case,
-                                    // and the placeholder workspace is still returned and selected
-                                    // below.
+                                    // The user picks the visuals here. Picking none adds nothing
+                                    // and returns an empty collection.
                                     VisualNodes = await Select_Visuals(model);
                                     if (VisualNodes.Count == 0)
                                     {
-                                        break;
+                                        return Node;
                                     }
                                 }
                                 // The busy indicator is turned back on here because the visual
@@ -744,9 +743,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Node = new PBITestCaseBaseCollection();
+                ApplicationDispatcher.Instance.Dispatch(() =>
+                {
+                    MessageBox.Show("Unable to load the selected item: " + ex.Message, "Information", MessageBoxButton.OK, MessageBoxImage.Error);
+                });
             }
             finally
             {
