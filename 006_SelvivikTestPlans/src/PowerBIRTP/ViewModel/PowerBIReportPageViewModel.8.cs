@@ -280,13 +280,17 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
       }
       finally
       {
-        // Runs on every path so the busy cursor is always cleared and the workspace counters are
-        // reset to zero.
+        // Runs on every path so the busy cursor is always cleared and the workspace counters, when
+        // a workspace is present, are reset to zero.
         ApplicationDispatcher.Instance.Dispatch(() => Refresh());
         Selvivik.Common.Events.EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan, new Selvivik.Common.Events.CommonEventArgs() { Data = this.TestPlan, IsBusy = false });
-        (this.WorkspaceCollection[0] as PBIWorkspace).PageCount = 0;
-        (this.WorkspaceCollection[0] as PBIWorkspace).VisualCount = 0;
-        (this.WorkspaceCollection[0] as PBIWorkspace).ReportCount = 0;
+        var firstWorkspace = this.WorkspaceCollection.FirstOrDefault() as PBIWorkspace;
+        if (firstWorkspace != null)
+        {
+          firstWorkspace.PageCount = 0;
+          firstWorkspace.VisualCount = 0;
+          firstWorkspace.ReportCount = 0;
+        }
       }
     }
   }
