@@ -333,11 +333,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 										using (var process = new Process { StartInfo = info })
 										{
 											process.Start();
+											process.WaitForExit();
 										}
 									});
-									// The compare process is started but never waited on, so this
-									// listing may run before it has written any PDFs; when none
-									// are found, no viewer opens.
+									// The compare process is waited on before this listing; when
+									// no PDFs are found, no viewer opens.
 									var Loadsummaryinfo = new DirectoryInfo(loadreportPath).GetFiles("*.pdf");
 									if (Loadsummaryinfo.Count() > 0)
 									{
