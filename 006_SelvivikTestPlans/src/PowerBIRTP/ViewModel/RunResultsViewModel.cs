@@ -68,9 +68,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
         private PBITestCaseBaseRunModel _selectedRun;
         /// <summary>
-        /// Selecting a run reloads every figure. Statuses other than PASS, RUNNING, QUEUED, NOT
-        /// VERIFIED and INITIALIZING are shown in red, including any not listed here. PASS matches
-        /// no branch, so the message and colour stay as they were.
+        /// Selecting a run reloads every figure. Statuses other than SUCCESS, PASS, RUNNING, QUEUED,
+        /// NOT VERIFIED and INITIALIZING are shown in red, including any not listed here. SUCCESS
+        /// and PASS are shown in green.
         /// </summary>
         public PBITestCaseBaseRunModel SelectedRun_Model
         {
@@ -83,7 +83,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     FillRunView();
 
-                    if (value.RunStatus.ToString().ToUpper() != "PASS" && value.RunStatus.ToString().ToUpper() != "RUNNING" && value.RunStatus.ToString().ToUpper() != "QUEUED" && value.RunStatus.ToString().ToUpper() != "NOT VERIFIED" && value.RunStatus.ToString().ToUpper() != "INITIALIZING")
+                    if (value.RunStatus.ToString().ToUpper() != "PASS" && value.RunStatus.ToString().ToUpper() != "SUCCESS" && value.RunStatus.ToString().ToUpper() != "RUNNING" && value.RunStatus.ToString().ToUpper() != "QUEUED" && value.RunStatus.ToString().ToUpper() != "NOT VERIFIED" && value.RunStatus.ToString().ToUpper() != "INITIALIZING")
                     {
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Red";
@@ -93,7 +93,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Orange";
                     }
-                    else if (value.RunStatus.ToString().ToUpper() == "SUCCESS")
+                    else if (value.RunStatus.ToString().ToUpper() == "SUCCESS" || value.RunStatus.ToString().ToUpper() == "PASS")
                     {
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Green";
@@ -691,6 +691,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     {
                         ValidationRunResults = resultsTable;
 
+                    });
+                }
+                else
+                {
+                    Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        ValidationRunResults = new DataTable();
                     });
                 }
             }
