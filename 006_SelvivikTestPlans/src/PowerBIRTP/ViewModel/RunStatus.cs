@@ -380,8 +380,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             set
             {
                 _testCasestatus = value;
-                // Unlike the step statuses, this call has no empty check in front of it.
-                TestCaseImage = GetImage(value);
+                // As with the step statuses, an empty value keeps the current icon.
+                if (!string.IsNullOrEmpty(value))
+                {
+                    TestCaseImage = GetImage(value);
+                }
                 OnPropertyChanged(() => TestCaseStatus);
             }
         }
