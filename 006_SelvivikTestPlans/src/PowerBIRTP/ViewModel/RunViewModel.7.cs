@@ -31,8 +31,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     PBIReport ChangedReport_SegundaVuelta;
                     PBIReport SwipeReport_Right = new PBIReport();
                     // This check looks at every report in the collection, not only Power BI ones.
-                    // An empty mapping anywhere selects a plain two-way swap instead of the full
-                    // rotation.
+                    // An empty mapping anywhere selects the swap that also moves the edit icon.
                     if (ReportsCollection.Where(p => string.IsNullOrEmpty((p as PBIReport).Mapping_Name)).Count() > 0)
                     {
                         // Takes the first match in collection order that has a larger Test_CaseId,
@@ -50,28 +49,26 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
                     else
                     {
-                        // Rotation: the lowest Test_CaseId receives the mapping of the highest,
-                        // and every other mapping shifts down by one. For ids 1, 2, 3 holding A,
-                        // B, C, the result is 1=C, 2=A, 3=B.
-                        ToReport = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.BIRPT_POWERBI)).OrderBy(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
-                        ChangedReport_SegundaVuelta = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.BIRPT_POWERBI)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
-                        // SwipeReport keeps the lowest report's old mapping and id before it is
-                        // overwritten. The id acts as the cursor for the walk.
+                        // Swap: the clicked report receives the mapping of the next report of its
+                        // type, and the single pass below hands the clicked report's old mapping
+                        // to that next report.
+                        ToReport = orginal_Report;
+                        ChangedReport_SegundaVuelta = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) > int.Parse(orginal_Report.Test_CaseId) && p.ModelType.Equals(BIModelType.BIRPT_POWERBI)).FirstOrDefault() as PBIReport;
+                        // SwipeReport keeps the clicked report's old mapping and id before it is
+                        // overwritten. The id acts as the cursor for the pass.
                         SwipeReport.CopyMapping(ToReport);
                         SwipeReport.Test_CaseId = ToReport.Test_CaseId;
                         ToReport.CopyMapping(ChangedReport_SegundaVuelta);
-                        // Runs Count-1 times over the whole collection, not just this type, so
-                        // there may be more iterations than successors.
-                        for (int i = 0; i < ReportsCollection.Count() - 1; i++)
+                        // Runs once, moving the carried mapping to the next report.
+                        for (int i = 0; i < 1; i++)
                         {
                             ChangedReport_SegundaVuelta = ReportsCollection.
                                 Where(p => int.Parse(p.Test_CaseId).Equals(int.Parse(ToReport.Test_CaseId)) &&
                                 p.ModelType.Equals(BIModelType.BIRPT_POWERBI)).OrderBy(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
                             try
                             {
-                                // Each pass hands the carried mapping to the next higher report
-                                // and then carries that report's old mapping forward, advancing
-                                // the cursor to its id.
+                                // The next higher report receives the carried mapping, and its
+                                // old mapping is kept in SwipeReport.
                                 ToReport = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) > int.Parse(SwipeReport.Test_CaseId) && p.ModelType.Equals(BIModelType.BIRPT_POWERBI)).FirstOrDefault() as PBIReport;
                                 SwipeReport_Right = new PBIReport();
                                 SwipeReport_Right.CopyMapping(ToReport);
@@ -82,9 +79,6 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             }
                             catch (Exception)
                             {
-                                // Once the cursor passes the last report, ToReport is null and
-                                // CopyMapping throws. The remaining iterations are skipped this
-                                // way.
                                 continue;
                             }
                         }
@@ -111,13 +105,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
                     else
                     {
-                        // Rotation with wrap-around, as described above for Power BI.
-                        ToReport = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.BIRPT_WEBSRC)).OrderBy(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
-                        ChangedReport_SegundaVuelta = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.BIRPT_WEBSRC)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
+                        // Swap with the next report, as described above for Power BI.
+                        ToReport = orginal_Report;
+                        ChangedReport_SegundaVuelta = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) > int.Parse(orginal_Report.Test_CaseId) && p.ModelType.Equals(BIModelType.BIRPT_WEBSRC)).FirstOrDefault() as PBIReport;
                         SwipeReport.CopyMapping(ToReport);
                         SwipeReport.Test_CaseId = ToReport.Test_CaseId;
                         ToReport.CopyMapping(ChangedReport_SegundaVuelta);
-                        for (int i = 0; i < ReportsCollection.Count() - 1; i++)
+                        for (int i = 0; i < 1; i++)
                         {
                             ChangedReport_SegundaVuelta = ReportsCollection.
                                 Where(p => int.Parse(p.Test_CaseId).Equals(int.Parse(ToReport.Test_CaseId)) &&
