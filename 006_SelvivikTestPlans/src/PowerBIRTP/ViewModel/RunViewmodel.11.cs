@@ -80,7 +80,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         model1.ExpiresOn = DateTime.Now.AddMinutes(-30);
 
                     }
-                    if (Settings.UsersWithPassword)
+                    if (Settings.UsersWithPassword && model1 != null)
                     {
                         model1.IsImpersonate = false;
                         model1.IsActAs = false;
@@ -158,7 +158,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     // The login result is added to the results whether it passed or failed, so
                     // failed logins still appear in the averages.
-                    resultsCollection.Add(login_summary);
+                    lock (this)
+                    {
+                        resultsCollection.Add(login_summary);
+                    }
 
                     try
                     {
