@@ -49,10 +49,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             .Where(r => r.final_runStatus != ArchitectedInterfaces.RunStatus.Running && r.final_runStatus != ArchitectedInterfaces.RunStatus.NotExecuted)
                             .Count();
 
-                    // The message counts top-level children, so "Completed" shows those still
-                    // Running or NotRun; with 10 children and 3 finished it reads "Completed 7 of
+                    // The message counts top-level children, so "Completed" shows those no longer
+                    // Running or NotRun; with 10 children and 3 finished it reads "Completed 3 of
                     // 10".
-                    Report_Run_Message = "Completed " + (RunModelCollection[0].Children.Count() - rp_count) + " of " + RunModelCollection[0].Children.Count();
+                    Report_Run_Message = "Completed " + rp_count + " of " + RunModelCollection[0].Children.Count();
                     OnPropertyChanged(() => Report_Run_Message);
                 }
             });
@@ -75,10 +75,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 CancellationToken = Task_Canceller.Token
             };
 
-            // Parallel.ForEach does not await an async lambda, so this returns once each body
-            // reaches its first await or ends; an exception thrown inside the body is not rethrown
-            // here.
-            Parallel.ForEach(datasources, po, async (runModel, loopstate) =>
+            // Parallel.ForEach returns once every body has ended; an exception thrown inside the
+            // body is rethrown here.
+            Parallel.ForEach(datasources, po, (runModel, loopstate) =>
              {
                  // Cancellation is checked per data source; bodies already started run to the end.
                  if (Task_Canceller.Token.IsCancellationRequested)
