@@ -38,16 +38,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         {
             var p = new ParallelOptions();
             p.MaxDegreeOfParallelism = _maxExecutionCount;
-            // The lambda is async, so ForEach counts an iteration as finished at its first await.
-            // MaxDegreeOfParallelism therefore limits only the part before that await, and this
-            // method returns before the reports finish.
-            Parallel.ForEach(RunModelCollection, p, async (runModel, loopstate) =>
+            // The body runs synchronously on worker threads, so MaxDegreeOfParallelism limits whole
+            // reports, and this method resumes only after every report has finished.
+            await Task.Run(() => Parallel.ForEach(RunModelCollection, p, (runModel, loopstate) =>
             {
-                // Break stops later iterations from starting, but the rest of this body still runs
-                // for the current report.
+                // Break stops later iterations from starting, and the current report returns
+                // without running.
                 if (VerifyCancellationToken())
                 {
                         loopstate.Break();
+                        return;
                 }
 
                 // The report is marked Running and the grid refreshed before any remote call, so
@@ -66,7 +66,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // When the report exists, it is flagged unsaved and written back through
                     // DBHelper before it is re-run, so the stored entry matches the refreshed
                     // report.
-                    var status = await pINReport.Check_Report_Exists(true);
+                    var status = pINReport.Check_Report_Exists(true).GetAwaiter().GetResult();
                     if (status)
                     {
                         pINReport.IsSaved = false;
@@ -74,8 +74,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
                     // The report is re-run and the run data saved before any comparison, so
                     // visuals and pages compare against freshly produced results.
-                    await pINReport.Run_New(pINReport.Name);
-                    await SaveRunData(TP_Run_Id);
+                    pINReport.Run_New(pINReport.Name).GetAwaiter().GetResult();
+                    SaveRunData(TP_Run_Id).GetAwaiter().GetResult();
                     Is_BusyModel.SetBusyIndicator(true, "Running ...");
                     ApplicationDispatcher.Instance.Dispatch(() => BusyModel.Message = "Performing Testcases ..");
                     // Order matters: each page's visuals are compared first, then the page, and
@@ -86,6 +86,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         if (VerifyCancellationToken())
                         {
                                 loopstate.Break();
+                                return;
                         }
 
                         page_run.final_runStatus = Selvivik.ArchitectedInterfaces.RunStatus.Running;
@@ -99,6 +100,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             if (VerifyCancellationToken())
                             {
                                     loopstate.Break();
+                                    return;
                             }
 
                             Is_BusyModel.SetBusyIndicator(true, "Running ...");
@@ -135,9 +137,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 catch (OperationCanceledException ex)
                 {
                     
-                    // Cancellation is rethrown rather than recorded, so a cancelled report is not
-                    // marked Failed.
-                    throw ex;
+                    // Cancellation stops later reports rather than being recorded, so a cancelled
+                    // report is not marked Failed.
+                    loopstate.Break();
                 }
                 catch (Exception ex)
                 {
@@ -159,7 +161,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         SaveRunData(TP_Run_Id);
                     }
                 }
-            });
+            }));
         }
 
         private async void BackgroundRunByWorkspace()
