@@ -57,16 +57,17 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             Task_Canceller = new CancellationTokenSource();
             int tpRunId = 0;
             bool stopped = false;
+            bool stressStarted = false;
 
             // Shared by both catch levels so a cancel raised before or after the run record exists
             // is handled the same way. For a stress run the per-case status is left as is, since
             // stress cases are not walked here.
             void HandleCancellation(OperationCanceledException ex)
             {
-                if (!TestPlan.IsStressRun)
+                if (!TestPlan.IsStressRun && RunModelCollection.Count > 0)
                 {
-                    // Assumes RunModelCollection has at least one root; a cancel thrown before
-                    // BuildRunModelCollection fills it would index an empty collection here.
+                    // Skipped when RunModelCollection has no root yet, as when a cancel is thrown
+                    // before BuildRunModelCollection fills it.
                     foreach (PBITestCaseBaseRunModel workspace in RunModelCollection[0].Children)
                     {
                         foreach (PBITestCaseBaseRunModel runModel in workspace.Children.FindItem(c => c.Children).Where(IsTestCaseRunModel))
@@ -294,6 +295,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 // stress load to finish.
                                 Thread stressThread = new Thread(() => RunRandomStressLoad(selectedModels, tpRunId)) { IsBackground = true };
                                 stressThread.Start();
+                                stressStarted = true;
                             }
                             else
                             {
@@ -304,6 +306,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                                 Logger4Net.Write(LogLevel.Info, string.Format("Stress run started for test plan : {0}", TestPlan.Name));
                                 Thread stressThread = new Thread(() => RunStressLoad(selectedModels, tpRunId)) { IsBackground = true };
                                 stressThread.Start();
+                                stressStarted = true;
                             }
                         }
                         else
@@ -430,9 +433,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             }
             finally
             {
-                // Cleanup is skipped for stress runs because their background thread is still
-                // working when this method returns.
-                if (!TestPlan.IsStressRun)
+                // Cleanup is skipped for stress runs whose background thread was started, because
+                // it is still working when this method returns.
+                if (!TestPlan.IsStressRun || !stressStarted)
                 {
                     timer.Stop();
                     Logger4Net.Write(LogLevel.Info, "[report] Timer stopped");
@@ -447,8 +450,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         CanExecute = true
                     };
                     EventsHandler.RaiseOnManageExplorerItems(this, explorerArgs);
-                    // Cleared unconditionally here even though only non-stress runs reach this
-                    // line.
+                    // Cleared here for non-stress runs and for stress runs whose thread never
+                    // started.
                     Selvivik.Data.TestPlansData.Instance.IsStressRunning = false;
                     IsStopEnable = false;
                     BusyModel.SetBusyIndicator(false);
