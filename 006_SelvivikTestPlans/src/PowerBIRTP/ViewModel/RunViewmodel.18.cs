@@ -86,14 +86,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 BusyModel.SetBusyIndicator(true, "Running...");
                 var workspaceCollection = new PBITestCaseBaseCollection();
-                // The workspace tree is read from the step parameters. The check below indexes [0]
-                // without a null test, so an empty or null collection here throws before the count
-                // guard runs.
+                // The workspace tree is read from the step parameters. The check below treats a
+                // null or empty collection as nothing cached.
                 workspaceCollection = this.CurrentStep.Parameters.GetParameterValue(ConstantNames.PBITestCaseBaseModel_Collection) as PBITestCaseBaseCollection;
 
                 // When nothing is cached in the step, the saved test cases are loaded and stored
                 // back into the step. Later runs then reuse that tree.
-                if (workspaceCollection[0] == null || workspaceCollection[0].Children.Count <= 0)
+                if (workspaceCollection == null || workspaceCollection.Count == 0 || workspaceCollection[0] == null || workspaceCollection[0].Children.Count <= 0)
                 {
                     BusyModel.SetBusyIndicator(true, "Running...");
                     await this.LoadSavedTestCases();
@@ -323,21 +322,6 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan, new CommonEventArgs { Data = this.TestPlan, IsBusy = false });
 
-                    // Every queued pool key is drained so the browser drivers opened for this run
-                    // are released. One failing release does not stop the others.
-                    while (_availableKeys.TryDequeue(out var key))
-                    {
-                        try
-                        {
-                            if (!string.IsNullOrEmpty(key))
-                            {
-                                //quitting connection
-                                SeleniumDriverPoolManager.Instance.ClearPool(key);
-                            }
-                        }
-                        catch (Exception ex) { Logger4Net.WriteException(ex); }
-                    }
-
                     // calc status
                     await SaveRunData(runId);
                     // Notifications are sent only after the final SaveRunData, so the stored
@@ -361,6 +345,24 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // An error inside the run still updates the run record. This keeps the record
                     // from staying in a running state.
                     DBHelper.UpdateTestPlanRun(TestPlan.BIModel, this.TestPlan, this.RunModelCollection.ToList(), runId, "", "", "0");
+                }
+                finally
+                {
+                    // Every queued pool key is drained so the browser drivers opened for this run
+                    // are released, also when the run fails. One failing release does not stop
+                    // the others.
+                    while (_availableKeys.TryDequeue(out var key))
+                    {
+                        try
+                        {
+                            if (!string.IsNullOrEmpty(key))
+                            {
+                                //quitting connection
+                                SeleniumDriverPoolManager.Instance.ClearPool(key);
+                            }
+                        }
+                        catch (Exception ex) { Logger4Net.WriteException(ex); }
+                    }
                 }
             }
             catch (OperationCanceledException ex)
