@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     if (WorkspaceCollection[0].Children.Count() > 0)
                     {
-                        WorkspaceCollection.Clear();
+                        WorkspaceCollection[0].Children.Clear();
                         WorkspaceCollection[0].Children = new PBITestCaseBaseCollection();
                         WorkspaceCollection[0].Children = new PBITestCaseBaseCollection(pbiTestCaseBases[0].Children);
                         OnPropertyChanged(() => WorkspaceCollection);
@@ -200,6 +200,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             {
                                 runResult = RunModelCollection[0].Children.FindItem(r => r.Children).Where(r => r.TcRunId == model_id).FirstOrDefault();
                             }
+                            runResult.Description = e.Tag.ToString().Trim();
                             DBHelper.UpdateTestCaseRun(runResult, BIModel, TestPlan);
                             // Refreshes bindings on the run tree after the run row is written.
                             OnPropertyChanged(() => RunModelCollection);
