@@ -134,13 +134,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 					Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() =>
 					{
 						// Matching is by Test_CaseId across the whole subtree, and the first match
-						// wins. If there is no match, _item is null and CopyMapping throws inside
-						// the dispatched action, outside this try.
+						// wins. If there is no match, the report is skipped.
 						var _item = (PBIReport)WorkspaceCollection[0].Children.FindItem(p =>
 						    p.Children).Where(p =>
 						    p.Test_CaseId.Equals(((PBITestCaseBase)report).Test_CaseId))
 						    .FirstOrDefault();
-						_item.CopyMapping(report);
+						_item?.CopyMapping(report);
 					});
 				}
 				ConnectionMappingVisibility = Visibility.Collapsed;
@@ -183,7 +182,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 						    p.Children).Where(p =>
 						    p.Test_CaseId.Equals(((PBITestCaseBase)report).Test_CaseId))
 						    .FirstOrDefault();
-						_item.CopyMapping(report);
+						_item?.CopyMapping(report);
 					});
 				}
 				ConnectionMappingVisibility = Visibility.Collapsed;
