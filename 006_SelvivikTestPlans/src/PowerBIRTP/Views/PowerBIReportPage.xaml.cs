@@ -231,6 +231,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                 }
                                 else if (item is BIModel)
                                 {
+                                    if (!IsDragPossible(item))
+                                    {
+                                        continue;
+                                    }
                                     BIModel refCloned = (BIModel)((BIModel)item).Clone(true);
                                     AddDataToControl(refCloned);
                                 }
