@@ -42,6 +42,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                 // Reset to black first so a cell keeps no red from an earlier value when it is
                 // loaded again.
                 cell.Foreground = Brushes.Black;
+                cell.ClearValue(FrameworkElement.StyleProperty);
                 // Case-insensitive match on cells whose text starts with "benchmark" and contains
                 // "result". These are red unless they say "data matched with variance".
                 if (cell.Value != null && cell.Value.ToString().ToLower().StartsWith("benchmark") && cell.Value.ToString().ToLower().Contains("result"))
