@@ -263,10 +263,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                 PowerBIReportPageViewModel objModelData = this.DataContext as PowerBIReportPageViewModel;
                 if (objModelData != null)
                 {
-                    PBITestCaseBase objPBITCModel = objModelData.PBITCModel;
                     if ((sender as CheckBox).IsChecked.Value)
                     {
-                        foreach (var run_setting in objPBITCModel.Run_Settings)
+                        foreach (var run_setting in objModelData.PBITCModel_Run_Settings)
                         {
                             run_setting.Is_Primary = true;
                         }
@@ -274,7 +273,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                     }
                     else
                     {
-                        foreach (var run_setting in objPBITCModel.Run_Settings)
+                        foreach (var run_setting in objModelData.PBITCModel_Run_Settings)
                         {
                             run_setting.Is_Primary = false;
                         }
@@ -290,7 +289,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
 
         /// <summary>
         /// Both Checked and Unchecked of the Data Matching header box call this. IsChecked decides
-        /// whether every entry of PBITCModel.Run_Settings is mapped or unmapped.
+        /// whether every entry of PBITCModel_Run_Settings is mapped or unmapped.
         /// </summary>
         private void chkSelectAllr_Checked(object sender, RoutedEventArgs e)
         {
@@ -299,10 +298,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                 PowerBIReportPageViewModel objModelData = this.DataContext as PowerBIReportPageViewModel;
                 if (objModelData != null)
                 {
-                    PBITestCaseBase objPBITCModel = objModelData.PBITCModel;
                     if ((sender as CheckBox).IsChecked.Value)
                     {
-                        foreach (var run_setting in objPBITCModel.Run_Settings)
+                        foreach (var run_setting in objModelData.PBITCModel_Run_Settings)
                         {
                             run_setting.Is_Mapped = true;
                         }
@@ -310,7 +308,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                     }
                     else
                     {
-                        foreach (var run_setting in objPBITCModel.Run_Settings)
+                        foreach (var run_setting in objModelData.PBITCModel_Run_Settings)
                         {
                             run_setting.Is_Mapped = false;
                         }
