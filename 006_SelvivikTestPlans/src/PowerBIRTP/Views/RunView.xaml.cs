@@ -245,7 +245,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                             {
                                 TestPlan testplan = (TestPlan)item;
                             }
-                            else if (item is BIModel)
+                            else if (item is BIModel && IsDragPossible(item))
                             {
 
                                 // A deep clone is sent, so the plan's copy is detached from the
@@ -630,10 +630,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.Views
                                     Action<BIModel> action = (r) => {
                                         var r_model = r;
                                         var fav_model = favo.Where(rd => rd.Name == r_model.Name && rd.Paths == r_model.Paths).FirstOrDefault();
-                                        // The match is tested by Name and Paths, but the selected
-                                        // instance is what gets passed to Remove.
+                                        // The stored entry that matches by Name and Paths is
+                                        // removed.
                                         if (fav_model != null)
-                                            favo.Remove(r_model);
+                                            favo.Remove(fav_model);
                                         };
                                     fav.ForEach(action);
                                 }
