@@ -292,8 +292,8 @@ namespace Selvivik.TestSuites.Data
             try
             {
                 System.IO.MemoryStream str = new System.IO.MemoryStream();
-                // Passing true writes the schema inline with the data. ConvertXMLToDatatable
-                // relies on that schema to rebuild column types.
+                // Only the data is written, without a schema, so ConvertXMLToDatatable reads
+                // every column back as text.
                 dt.WriteXml(str, true);
                 // The stream position is at the end after writing, so it is rewound before
                 // reading.
