@@ -51,7 +51,7 @@ namespace Selvivik.TestPlans.BIPerformance.Data
                 BIModel bi = model.BIModel.Id == 0 ? bIModel : model.BIModel;
 
 
-                if (bi == null && bi.Id == 0)
+                if (bi == null || bi.Id == 0)
                 {
                     throw new Exception("Save Pages - BI connection model can not be null.");
                 }
@@ -189,7 +189,7 @@ namespace Selvivik.TestPlans.BIPerformance.Data
 
 
                 // This check is the same as the one in SavePages.
-                if (bi == null && bi.Id == 0)
+                if (bi == null || bi.Id == 0)
                 {
                     throw new Exception("Save Pages - BI connection model can not be null.");
                 }
@@ -381,7 +381,7 @@ namespace Selvivik.TestPlans.BIPerformance.Data
                                 }
                                 if (md.BIModel == null)
                                 {
-                                    md.BIModel = collection.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault();
+                                    md.BIModel = collection != null ? collection.Where(u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName).FirstOrDefault() : null;
                                     isChanged = true;
                                 }
                             }
