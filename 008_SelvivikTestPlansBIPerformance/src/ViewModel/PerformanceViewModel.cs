@@ -1192,10 +1192,13 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
-                // Validation and the duplicate-name check run inside SaveAction. The returned
-                // status is ignored here, so navigation to Run goes ahead even when the save was
-                // refused.
+                // Validation and the duplicate-name check run inside SaveAction. Navigation to Run
+                // goes ahead only when the save succeeded.
                 bool status = await System.Threading.Tasks.Task.Run(() => SaveAction());
+                if (!status)
+                {
+                    return;
+                }
                 CurrentStep.NavigateToName = "Run";
                 TestPlan.Settings = Settings.ToString();
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
@@ -1412,10 +1415,10 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 return;
             }
             Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
-            // The plan object is replaced with the copy stored in the step parameters. The
-            // TestPlan setter then runs again, which rewrites the shared parameter and resets the
-            // group selections from the database.
-            TestPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
+            // The plan object is replaced with the copy stored in the step parameters. The field
+            // is assigned directly, so the user's group selections are kept.
+            _testPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
+            base.TestPlan_Details = _testPlan;
             try
             {
                 // When no settings are stored yet, the current Settings object is stored under
