@@ -1914,6 +1914,30 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
   {
     try
     {
+      Action refreshRuns = (Action) (() =>
+      {
+        this.OnPropertyChanged<PerformanceHistoryModelCollection>((Expression<Func<PerformanceHistoryModelCollection>>) (() => this.PerformanceModelHistory_Collection));
+        if (this.PerformanceModelHistory_Collection.Count <= 0)
+        {
+          this.StartRunHistory = DateTime.Now;
+          this.EndRunHistory = DateTime.Now;
+          try
+          {
+            this.SelectedHistory_RunCollection = new PerformanceRunModelCollection(this.SelectedHistory_Collection.Select<PerformanceHistoryModel, PerformanceRunModelCollection>((Func<PerformanceHistoryModel, PerformanceRunModelCollection>) (r => r.Collection)));
+          }
+          catch
+          {
+          }
+          this.PieChartCollection.Clear();
+          this.ChartCollection.Clear();
+        }
+        else
+        {
+          this.EndRunHistory = this.PerformanceModelHistory_Collection.OrderByDescending<PerformanceHistoryModel, DateTime>((Func<PerformanceHistoryModel, DateTime>) (r => r.Time)).FirstOrDefault<PerformanceHistoryModel>().Time;
+          this.StartRunHistory = DateTime.Parse(this.PerformanceModelHistory_Collection.OrderByDescending<PerformanceHistoryModel, DateTime>((Func<PerformanceHistoryModel, DateTime>) (r => r.Time)).FirstOrDefault<PerformanceHistoryModel>().Time.ToShortDateString());
+        }
+        this.ResultsSelectionAction((object) "All");
+      });
       if (param.ToString() == "All" && this.PerformanceModelHistory_Collection.Count > 0)
       {
         DialogParameters dialogParameters = new DialogParameters();
@@ -1930,6 +1954,7 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
           this.PerformanceModelHistory_Collection.Clear();
           Logger4Net.Write(LogLevel.Info, "Cleared all runs.");
           this.ChartCollection.Clear();
+          ApplicationDispatcher.Instance.Dispatch(refreshRuns);
         });
         RadWindow.Confirm(dialogParameters);
       }
@@ -1969,36 +1994,14 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
               // changed inside the loop.
               this.PerformanceModelHistory_Collection.Remove(historyModel);
             }
+            refreshRuns();
           }));
         });
         RadWindow.Confirm(dialogParameters);
       }
       // This refresh is queued whether or not the dialog is confirmed. It is also queued when the
       // parameter matches neither "All" nor "Selected".
-      ApplicationDispatcher.Instance.Dispatch((Action) (() =>
-      {
-        this.OnPropertyChanged<PerformanceHistoryModelCollection>((Expression<Func<PerformanceHistoryModelCollection>>) (() => this.PerformanceModelHistory_Collection));
-        if (this.PerformanceModelHistory_Collection.Count <= 0)
-        {
-          this.StartRunHistory = DateTime.Now;
-          this.EndRunHistory = DateTime.Now;
-          try
-          {
-            this.SelectedHistory_RunCollection = new PerformanceRunModelCollection(this.SelectedHistory_Collection.Select<PerformanceHistoryModel, PerformanceRunModelCollection>((Func<PerformanceHistoryModel, PerformanceRunModelCollection>) (r => r.Collection)));
-          }
-          catch
-          {
-          }
-          this.PieChartCollection.Clear();
-          this.ChartCollection.Clear();
-        }
-        else
-        {
-          this.EndRunHistory = this.PerformanceModelHistory_Collection.OrderByDescending<PerformanceHistoryModel, DateTime>((Func<PerformanceHistoryModel, DateTime>) (r => r.Time)).FirstOrDefault<PerformanceHistoryModel>().Time;
-          this.StartRunHistory = DateTime.Parse(this.PerformanceModelHistory_Collection.OrderByDescending<PerformanceHistoryModel, DateTime>((Func<PerformanceHistoryModel, DateTime>) (r => r.Time)).FirstOrDefault<PerformanceHistoryModel>().Time.ToShortDateString());
-        }
-        this.ResultsSelectionAction((object) "All");
-      }));
+      ApplicationDispatcher.Instance.Dispatch(refreshRuns);
     }
     catch (Exception ex)
     {
