@@ -221,7 +221,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             // "SERVERDEFAULT" in the FORMAT column is replaced by
                                             // the configured default format before it is used.
                                             if (items[i].ToUpper() == "SERVERDEFAULT")
-                                                items[i] = ConfigSharedData.Instance.Settings.DefaultFormat;
+                                                items[i] = ConfigSharedData.Instance.Settings.DefaultFormat ?? Selected_format;
                                             Selected_format = items[i].Trim();
                                         }
 
@@ -258,10 +258,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 
                             if (SelectedBIModel.BIModelType == BIModelType.CrystalReport || SelectedBIModel.BIModelType == BIModelType.WebI)
                             {                                
-                                // One entry is built for every field of the row, not just the id
-                                // column. A row with three fields, for example, yields three
-                                // entries.
-                                foreach (var docId in items)
+                                // One entry is built for the row's id or path value.
+                                foreach (var docId in new[] { item })
                                 {                                    
                                     var performanceModel = new PerformanceModel();
                                     if (sid_type.Trim().ToUpper() == "CUID")
@@ -278,9 +276,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                     // in the id is appended to PagePath, and the text after "--"
                                     // is appended after a "--" separator. For example, with r_path
                                     // "A_7--Sales/Q1", PagePath P becomes "P_7--Sales/Q1". An
-                                    // empty R_PATH splits into no entries, so indexing [0] throws
-                                    // and the outer catch ends the load.
-                                    string id = r_path.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                    // empty R_PATH adds no id suffix.
+                                    string id = r_path.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? "";
                                     string[] temp_ = id.Split(new string[] { "_" }, StringSplitOptions.RemoveEmptyEntries);
                                     if (temp_.Count() > 1)
                                     {
@@ -351,7 +348,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 // seventh field.
                                 if (items.Length == 7)
                                 {
-                                    var drillDownLevel = (string.IsNullOrEmpty(items[6]) ? 0 : Convert.ToInt32(items[6]));
+                                    var drillDownLevel = (string.IsNullOrEmpty(items[6].Split(';')[0]) ? 0 : Convert.ToInt32(items[6].Split(';')[0]));
                                     if (drillDownLevel == 0)
                                     {
                                         reportModel.DrilldownConfig = "";
@@ -363,7 +360,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                         // after it is the drill-down config.
                                         var y = items[6].Split(new char[] { ';' });
                                         {
-                                            drillDownLevel = (string.IsNullOrEmpty(items[6]) ? 0 : Convert.ToInt32(items[6]));
+                                            drillDownLevel = (string.IsNullOrEmpty(y[0]) ? 0 : Convert.ToInt32(y[0]));
                                             reportModel.DrilldownConfig = "";
                                             if (y.Length > 1)
                                             {
@@ -549,7 +546,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             if (!String.IsNullOrEmpty(item))
                                             {
                                                 if (columnsNames[i] == "DASHBOARD_ID")
+                                                {
                                                     pageName = item;
+                                                    if (!columnsNames.Contains("WORKBOOK_ID"))
+                                                        documentID = item;
+                                                }
                                                 break;
                                             }
                                         }
@@ -593,7 +594,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                             if (!String.IsNullOrEmpty(items[i]))
                                             {
                                                 if (items[i].ToUpper() == "SERVERDEFAULT")
-                                                    items[i] = ConfigSharedData.Instance.Settings.DefaultFormat;
+                                                    items[i] = ConfigSharedData.Instance.Settings.DefaultFormat ?? "PDF";
                                                 Selected_format = items[i].Trim();
                                             }
 
