@@ -652,6 +652,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                               
                             });
                             EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan_Details, new CommonEventArgs() { Data = this.TestPlan_Details, IsBusy = false });
+                            Logger4Net.WriteException(ex);
+                            return;
                         }
 
                         // When nothing was collected, the session model is cleared on the
