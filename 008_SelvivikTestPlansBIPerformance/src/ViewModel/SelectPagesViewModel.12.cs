@@ -19,6 +19,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
 {
     public partial class SelectPagesViewModel : SchedulerViewModelBase, IViewModel
     {
+        private int _updateParametersCallCount;
+
         /// <summary>
         /// Rebuilds Param_Collection from model.Parameters, one editable entry per name=value pair.
         /// For a new SAPBO, Cognos or BIPlatform test, it first appends server defaults for prompts
@@ -33,6 +35,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             // Cleared before the try and before any await, so entries from the previous page never
             // survive a failed or slow fetch, and a null model leaves the list empty.
             this.Param_Collection.Clear();
+            int callNumber = ++this._updateParametersCallCount;
 
             try
             {
@@ -668,7 +671,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             // prompt whose raw, upper-cased label is contained in the decoded name
                             // is used. With labels "DATE" and "START DATE", whichever comes first
                             // in the collection wins for a "Start Date" entry.
-                            CognosPromptModelCollection promptModels = XmlHelper.Deserialize<CognosPromptModelCollection>(new_parameters);
+                            CognosPromptModelCollection promptModels = string.IsNullOrEmpty(new_parameters) ? new CognosPromptModelCollection() : XmlHelper.Deserialize<CognosPromptModelCollection>(new_parameters);
                             CognosPromptModel promptModel = promptModels.Where(a => System.Web.HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(a.Prompt_Label.ToUpper().Trim())).FirstOrDefault();
                             if (promptModel != null)
                             {
@@ -949,8 +952,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                 }
                             }
                         }
-                        // One entry per stored pair, in stored order.
-                        this.Param_Collection.Add(newNameValuePair);
+                        // One entry per stored pair, in stored order, added only by the latest call.
+                        if (callNumber == this._updateParametersCallCount)
+                        {
+                            this.Param_Collection.Add(newNameValuePair);
+                        }
                     }
                 }
             }
