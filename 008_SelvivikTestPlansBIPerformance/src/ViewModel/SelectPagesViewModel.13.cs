@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // loop throw OperationCanceledException, which the callers catch and log as an
                 // aborted execution.
                 parallelOptions.CancellationToken = Task_Canceller.Token;
-                Parallel.ForEach(selectedModels, parallelOptions, async (run_item, loopstate) =>
+                Parallel.ForEach(selectedModels, parallelOptions, (run_item, loopstate) =>
                 {
                     try
                     {
@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             // Verify.
                             run_item.Benchmark_TableauModel();
                         }
-                        await run_item.Verify();
+                        run_item.Verify().GetAwaiter().GetResult();
                         if (run_item.Status != Selvivik.CommonControls.Model.Performance.EStatus.Complete || run_item.Status != Selvivik.CommonControls.Model.Performance.EStatus.Aborted || run_item.Status != Selvivik.CommonControls.Model.Performance.EStatus.Error || run_item.Status != Selvivik.CommonControls.Model.Performance.EStatus.Inprogress)
                         {
                             // This sends a Remove action to the browser pool, keyed by the item's
@@ -292,10 +292,10 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     if (download_details.DownloadFile.FileExtension == FileExtension.CSV)
                     {
                         // A CSV produced with a "Has More Rows" column carries its count in the
-                        // first cell. Without that column, the Rows collection itself is converted
+                        // first cell. Without that column, the number of rows is converted
                         // to text. Rows[0] requires at least one row to be present.
                         var has_more = download_details.DownloadFile.OriginalData.Rows[0].Table.Columns.Contains("Has More Rows");
-                        var data_row = has_more ? download_details.DownloadFile.OriginalData.Rows[0][0] : download_details.DownloadFile.OriginalData.Rows;
+                        var data_row = has_more ? download_details.DownloadFile.OriginalData.Rows[0][0] : download_details.DownloadFile.OriginalData.Rows.Count;
 
                         item.Benchmark_Value = data_row.ToString();
                         
