@@ -127,7 +127,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // An empty list is stored as zero bytes rather than as the text "[]".
                 if(filterData.Trim() == "[]")
                     filterData = string.Empty;
-                testCase.FiltersData = System.Text.Encoding.UTF8.GetBytes(filterData);
+                if (captureFilters)
+                    testCase.FiltersData = System.Text.Encoding.UTF8.GetBytes(filterData);
             });
         }
     }
