@@ -37,8 +37,8 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// <summary>
         /// Event subscriptions made here live as long as the static EventsHandler holds them.
         /// OnStartMenuSelectionChanged is subscribed twice, so each raise runs the handler twice.
-        /// OnPropertiesOpen and OnMenuSelectionChanged are subscribed again in OnViewModelLoaded,
-        /// and UnInitializeData removes only one subscription of each.
+        /// OnViewModelLoaded removes OnPropertiesOpen and OnMenuSelectionChanged before subscribing
+        /// them again, so UnInitializeData leaves none of them behind.
         /// </summary>
         public StartViewModel()
         {
@@ -1316,8 +1316,12 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 // An existing plan starts as saved. A null TestPlan throws here, and the exception
                 // is caught and logged.
                 CurrentStep.IsSaved = !TestPlan.IsNew;
-                // Each load adds these subscriptions again. Multiple loads multiply the calls, and
-                // UnInitializeData removes only one of each.
+                // Each load removes these subscriptions before adding them, so only one of each
+                // stays for UnInitializeData to remove.
+                EventsHandler.OnPropertiesOpen -= EventsHandler_OnPropertiesOpen;
+                EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
+                EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+                EventsHandler.OnInitalize -= EventsHandler_OnInitalize;
                 EventsHandler.OnPropertiesOpen += EventsHandler_OnPropertiesOpen;
                 EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
                 EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
@@ -1340,6 +1344,9 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
             EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
             EventsHandler.OnInitalize -= EventsHandler_OnInitalize;
+            EventsHandler.OnStartMenuSelectionChanged -= EventsHandler_OnStartMenuSelectionChanged;
+            EventsHandler.OnStartMenuSelectionChanged -= EventsHandler_OnStartMenuSelectionChanged;
+            EventsHandler.OnPerformanceTPSave -= EventsHandler_PerformanceTPSave;
         }
 
         /// <summary>
@@ -1671,9 +1678,9 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 validate = false;
             }
 
-            // At least one access group must be checked. GroupsCollection must already be loaded,
-            // or this throws.
-            if (GroupsCollection.ToList().Where(g => g.IsSelected == true).Count() == 0)
+            // On a client at least one access group must be checked, and GroupsCollection must
+            // already be loaded, or this throws. The server does not load groups.
+            if (!GlobalSharedData.Instance.IsServer && GroupsCollection.ToList().Where(g => g.IsSelected == true).Count() == 0)
             {
                 sb.AppendLine(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV137").ToString());
                 validate = false;
