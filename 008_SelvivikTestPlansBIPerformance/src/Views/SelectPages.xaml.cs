@@ -194,7 +194,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                             {
                                 TestPlan testPlan = (TestPlan)draggedItem;
                             }
-                            else if (draggedItem is BIModel)
+                            else if (draggedItem is BIModel && IsDragPossible(draggedItem))
                             {
                                 // Dropped BI and DB items are cloned, so the plan holds its own
                                 // copies and later changes in the tree do not reach items already
@@ -1135,13 +1135,11 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                                 selectedModels.ForEach(r =>
                                 {
                                     var r_model = r;
-                                    // Removal is tested by Name plus Paths, but Remove is given
-                                    // the selected instance. Whether an equal entry is actually
-                                    // removed depends on BIModelCollection equality.
+                                    // The stored entry with the same Name and Paths is removed.
                                     var chk = favo.Where(rd => rd.Name == r_model.Name && rd.Paths == r_model.Paths).FirstOrDefault();
                                     if (chk != null)
                                     {
-                                        favo.Remove(r_model);
+                                        favo.Remove(chk);
                                     }
                                 });
                             }
