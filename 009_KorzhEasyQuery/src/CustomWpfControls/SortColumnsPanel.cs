@@ -19,6 +19,7 @@ namespace Korzh.EasyQuery.CustomWpfControls {
         private ListBox listBox;
         private TextBlock newRowTextBlock;
         private Hyperlink newRowHyperlink;
+        private Grid dragDropGrid;
         public static readonly DependencyProperty QueryProperty;
 
         static SortColumnsPanel() {
@@ -40,13 +41,14 @@ namespace Korzh.EasyQuery.CustomWpfControls {
         }
 
         private void HandleDragDrop() {
-            if (grid == null) {
+            if (grid == null || grid == dragDropGrid) {
                 return;
             }
+            dragDropGrid = grid;
 
             // Without CheckedEntity data the drop effect is set to None.
             grid.DragEnter += (DragEventHandler) ((o, e) => {
-                if (!(e.Data is CheckedEntity)) {
+                if (!(e.Data.GetData("myFormat") is CheckedEntity)) {
                     e.Effects = DragDropEffects.None;
                 }
             });
@@ -112,7 +114,7 @@ namespace Korzh.EasyQuery.CustomWpfControls {
         /// handlers to the new query.
         /// </summary>
         private static void QueryChanged(DependencyObject o, DependencyPropertyChangedEventArgs e) {
-            if (!(o is SortColumnsPanel sortColumnsPanel)) {
+            if (!(o is SortColumnsPanel sortColumnsPanel) || sortColumnsPanel.Query == null) {
                 return;
             }
             sortColumnsPanel.RefreshMenuItems();
@@ -233,8 +235,8 @@ namespace Korzh.EasyQuery.CustomWpfControls {
         }
 
         private void RefreshMenuItems() {
-            // Unlike UpdateModelInfo, this expects Query.Model to be non-null.
-            if (newRowTextBlock != null) {
+            // Like UpdateModelInfo, this skips the rebuild while Query.Model is null.
+            if (newRowTextBlock != null && Query.Model != null) {
                 newRowTextBlock.ContextMenu.Items.Clear();
                 AddExpressionContextMenuItems(newRowTextBlock.ContextMenu.Items, Query.Model.EntityRoot);
             }
