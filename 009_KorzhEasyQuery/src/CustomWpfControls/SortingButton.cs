@@ -68,7 +68,8 @@ namespace Korzh.EasyQuery.CustomWpfControls {
                 // Reordering is by position in SortedColumns, moving the column one place toward
                 // the start.
                 int indexOf = column.ParentQuery.Result.SortedColumns.IndexOf(column);
-                column.ParentQuery.Result.SortedColumns.Move(indexOf, indexOf - 1);
+                if (indexOf > 0)
+                    column.ParentQuery.Result.SortedColumns.Move(indexOf, indexOf - 1);
                 RaiseEvent(new RoutedEventArgs(ValueChangedEvent, this));
             };
             button.ContextMenu.Items.Add(upMenu);
@@ -76,7 +77,8 @@ namespace Korzh.EasyQuery.CustomWpfControls {
 
             downMenu.Click += (o, e) => {
                 int indexOf = column.ParentQuery.Result.SortedColumns.IndexOf(column);
-                column.ParentQuery.Result.SortedColumns.Move(indexOf, indexOf + 1);
+                if (indexOf >= 0 && indexOf < column.ParentQuery.Result.SortedColumns.Count - 1)
+                    column.ParentQuery.Result.SortedColumns.Move(indexOf, indexOf + 1);
                 RaiseEvent(new RoutedEventArgs(ValueChangedEvent, this));
             };
             button.ContextMenu.Items.Add(downMenu);
