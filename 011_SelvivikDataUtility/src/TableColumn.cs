@@ -149,7 +149,7 @@ namespace Selvivik.Data.Utility
             }
             else
             {
-                alterScript = string.Format("ALTER TABLE {0} ALTER {1};", tableSchema.TableName, ColumnName);
+                alterScript = string.Format("ALTER TABLE {0} ALTER {1} TYPE {2};", tableSchema.TableName, ColumnName, DataType);
             }
             return alterScript;
         }
