@@ -42,7 +42,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel
                 Is_BusyModel.SetBusyIndicator(true, "Loading rule data...");
                 if (CurrentStep == null || CurrentStep.Parameters == null)
                     return;
-                Rule_Item = CurrentStep.Parameters.GetParameterValue(ConstantNames.RuleItem) as RuleItem;
+                Rule_Item = CurrentStep.Parameters.GetParameterValue(ConstantNames.RuleItem) as RuleItem ?? new RuleItem();
                 if (Rule_Item != null)
                 {
                     // The rule's settings are copied into the step's Settings parameter so both
