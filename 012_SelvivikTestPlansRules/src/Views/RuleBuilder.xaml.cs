@@ -347,12 +347,14 @@ namespace Selvivik.TestPlans.Rules.Views
                                         // plus the local name. For parent "/Orders/Order" and
                                         // attribute "Id", the name is "Order_Id".
                                         string col_name = _localpath + "_" + content.LocalName;
-                                        // On a clash, the name gets the count of columns that have
-                                        // exactly this name as a suffix. If one "Order_Id" already
+                                        // On a clash, the name gets a numeric suffix that starts at
+                                        // the count of columns with exactly this name and skips
+                                        // suffixes already in use. If one "Order_Id" already
                                         // exists, the new column becomes "Order_Id_1".
                                         if (response.Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).FirstOrDefault() != null)
                                         {
                                             int n = response.Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).Count();
+                                            while (response.Rule_Item.Rule_Columns.Any(r => r.Rule_Column_Name == col_name + "_" + n.ToString())) n++;
                                             col_name = col_name + "_" + n.ToString();
                                         }
                                         // Attribute columns store their select expression with a
@@ -398,6 +400,7 @@ namespace Selvivik.TestPlans.Rules.Views
                                         if (response.Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).FirstOrDefault() != null)
                                         {
                                             int n = response.Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).Count();
+                                            while (response.Rule_Item.Rule_Columns.Any(r => r.Rule_Column_Name == col_name + "_" + n.ToString())) n++;
                                             col_name = col_name + "_" + n.ToString();
                                         }
                                         RuleColumn _newcol = new RuleColumn(content.LocalName, col_name, "", content.LocalName, content.Parent_Path, _relativepath);
@@ -443,9 +446,9 @@ namespace Selvivik.TestPlans.Rules.Views
             foreach (RuleColumn c in viewModel.Rule_Item.Rule_Columns)
             {
                 _relpath = string.Empty;
-                // A parent path the same length as the base path counts as the base itself and
-                // gets "/". Only the lengths are compared here, not the segment text.
-                if (c.Parent_Path.Length == viewModel.Rule_Item.Rule_XMLBasePath.Length)
+                // A parent path equal to the base path counts as the base itself and
+                // gets "/".
+                if (c.Parent_Path == viewModel.Rule_Item.Rule_XMLBasePath)
                 {
                     _relpath = "/";
                 }
@@ -475,6 +478,7 @@ namespace Selvivik.TestPlans.Rules.Views
                             {
                                 itemFound = false;
                                 indx = i;
+                                break;
                             }
                         }
                         if (itemFound)
@@ -516,6 +520,7 @@ namespace Selvivik.TestPlans.Rules.Views
                             {
                                 itemFound = false;
                                 indx = i;
+                                break;
                             }
                         }
                         if (itemFound)
@@ -527,7 +532,7 @@ namespace Selvivik.TestPlans.Rules.Views
                         }
                         else
                         {
-                            for (int i = _continueIdx + 1; i < _pathItems.Length; i++)
+                            for (int i = _continueIdx + 1; i < _basepathItems.Length; i++)
                             {
                                 _relpath += "../";
                             }
@@ -587,6 +592,8 @@ namespace Selvivik.TestPlans.Rules.Views
         {
             // Path.GetDirectoryName returns Windows separators, for example "/a/b/c" gives "\a\b".
             // Converting back to "/" lets the result be compared with the XML parent paths.
+            if (basexml == null)
+                return false;
             basexml = basexml.Replace('\\', '/');
             // A node is allowed if its parent path equals basexml or lies under it. It is also
             // allowed if one of its first four ancestors has basexml as its parent path.
