@@ -73,8 +73,8 @@ namespace Selvivik.Common.Data
 					// every line keeps FieldCount - 1 tabs.
 					if (!reader.IsDBNull(i))
 					{
-						// Dispatches on the short type name, so any type other than these four
-						// writes an empty field and only logs to the console.
+						// Dispatches on the short type name; any type other than these four
+						// is written using its default text form.
 						switch (reader.GetFieldType(i).Name)
 						{
 							case "DateTime":
@@ -94,7 +94,7 @@ namespace Selvivik.Common.Data
 								writer.Write(reader.GetString(i).Replace("\t", " "));
 								break;
 							default:
-								Console.WriteLine("Unsupported type in DataReaderExtensions.WriteCSv:  " + reader.GetFieldType(i).Name);
+								writer.Write(reader.GetValue(i));
 								break;
 						}
 					}

@@ -36,7 +36,7 @@ namespace Selvivik.Tests
                 Assert.Equal(2, reader.WriteCsv(file));
             string[] lines = File.ReadAllLines(file);
             File.Delete(file);
-            Assert.Equal(new[] { "first plan\t\t" + 1.5, "\t\t" }, lines);
+            Assert.Equal(new[] { "first plan\t3\t" + 1.5, "\t\t" }, lines);
         }
 
         [Fact]
