@@ -57,8 +57,7 @@ namespace Selvivik.Common.Data
         {
             if (reader.NodeType != XmlNodeType.Element || !reader.Name.Equals("Result"))
                 throw new Exception($"Result Element was expected but {reader.Name} {reader.NodeType} was found.");
-            // ReadXml stops after Exception and never consumes the Object element that WriteXml
-            // emits.
+            // ReadXml skips the Object element that WriteXml emits without restoring its payload.
             reader.ReadStartElement("Result");
             Success = XmlHelper.GetBoolean(reader, "Success");
             Number = XmlHelper.GetInt(reader, "Number");
@@ -66,6 +65,9 @@ namespace Selvivik.Common.Data
             // The exception is rebuilt from its formatted text only, so the original type and
             // stack trace are not restored.
             Exception = new Exception(XmlHelper.GetString(reader, "Exception"));
+            if (reader.IsStartElement("Object"))
+                reader.Skip();
+            reader.ReadEndElement();
         }
 
         public void WriteXml(XmlWriter writer)
