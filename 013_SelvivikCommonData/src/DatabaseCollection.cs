@@ -134,6 +134,9 @@ namespace Selvivik.Common.Data
                 case DatabaseType.Firebird:
                     Add(name, new FirebirdDatabase(name, connectionString, connectionTimeout, commandTimeout, isSysDba, fetchRowCount));
                     break;
+                case DatabaseType.FirebirdLocal:
+                    Add(name, new FirebirdDatabase(name, connectionString, connectionTimeout, commandTimeout, isSysDba, fetchRowCount));
+                    break;
                 case DatabaseType.ODBC:
                     Add(name, new OdbcDatabase(name, connectionString, connectionTimeout, commandTimeout, fetchRowCount));
                     break;
