@@ -1,3 +1,4 @@
+using System;
 using Npgsql;
 using Selvivik.Controls.DBUpgrade;
 using Selvivik.Entities;
@@ -34,6 +35,13 @@ namespace Selvivik.Tests
             connection.Database = "no_such_database";
             Assert.False(RepositoryUpgrade.Test_DBConnectionWindow(connection, ref message));
             Assert.Contains("no_such_database", message);
+        }
+
+        [PostgresFact]
+        public void PostgreSqlDialect_ReadsTheServerTime()
+        {
+            var database = new Selvivik.Common.Data.PostgresDatabase("now", RepositorySchemaTests.ServerSetting, 60, 600, 1000);
+            Assert.InRange(database.GetCurrentDate(), DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));
         }
     }
 }
