@@ -58,7 +58,7 @@ namespace Selvivik.Common.Data
     {
       DateTime datetime = new DateTime();
       // If no row is read the result stays DateTime.MinValue.
-      using (DbDataReader reader = DB.CreateReader(this, "select current_timestamp as CurrentDate from rdb$database;"))  
+      using (DbDataReader reader = DB.CreateReader(this, "select current_timestamp as \"CurrentDate\";"))  
       {
         if (reader.Read())
           datetime = reader.GetDateTime("CurrentDate");
