@@ -124,10 +124,11 @@ namespace Selvivik.TestPlans.Data
                         DBHelper.SavePBIBookmark(testPlan, bIModel, item);
                     }
                     // A PageId of zero marks a page never stored, which is inserted and gets its
-                    // key back; any other value updates the existing row.
+                    // key back; on a rebenchmark every page is inserted again, and otherwise any
+                    // other value updates the existing row.
                     foreach (var page in model.PreRunModel.Page_List)
                     {
-                        if (page.PageId == 0)
+                        if (rebenchmark || page.PageId == 0)
                         {
                             SavePBIPAGE(testPlan, bIModel, page);
                         }
