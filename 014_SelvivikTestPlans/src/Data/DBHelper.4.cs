@@ -54,16 +54,13 @@ namespace Selvivik.TestPlans.Data
 
                     DB.Close(command);
                 }
+
+                // This runs only after the insert and key parse succeeded.
+                model.Save_toRun_Status = EStatus.Success;
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
-            }
-            finally
-            {
-                // This runs on both success and failure, so the status is set whether or not the
-                // insert happened.
-                model.Save_toRun_Status = EStatus.Success;
             }
         }
 
@@ -349,13 +346,16 @@ namespace Selvivik.TestPlans.Data
                             // The tree node is matched on both path and page name. With no match,
                             // a detached node is built from the stored site, project, workbook and
                             // view ids.
-                            var treeModel1 = catalog.bIModel.Children.Where(p => p.Paths == catalog.Path && p.Type == catalog.PageName).FirstOrDefault();
+                            var treeModel1 = catalog.bIModel?.Children.Where(p => p.Paths == catalog.Path && p.Type == catalog.PageName).FirstOrDefault();
                             if (treeModel1 == null)
                             {
                                 treeModel1 = new BIModel();
                                 // Inherit copies the connection settings first, and the row's ids
                                 // are then set on top of them.
-                                treeModel1.Inherit(catalog.bIModel);
+                                if (catalog.bIModel != null)
+                                {
+                                    treeModel1.Inherit(catalog.bIModel);
+                                }
                                 treeModel1.SiteId = dr["SITE_ID"].ToString();
                                 treeModel1.Project_Id = dr["PROJECT_ID"].ToString();
                                 treeModel1.Workbook_id = dr["WORKBOOK_ID"].ToString();
