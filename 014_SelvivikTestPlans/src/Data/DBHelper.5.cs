@@ -218,6 +218,7 @@ public partial class DBHelper
                     if (sortedTable != null)
                     {
                         int srcount = 0;
+                        int failed = 0;
                         // A missing or non-numeric setting leaves srcount at 0, which becomes a
                         // degree of 1.
                         int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["SaveRecordsInParallel"], out srcount);
@@ -318,16 +319,17 @@ public partial class DBHelper
                             }
                             catch (Exception ex)
                             {
+                                failed++;
                                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
                             }
                         }
 
-                        // This waits until the list holds one view per sorted row. It checks the
-                        // count only, not which rows were added.
+                        // This waits until the list holds one view per sorted row that did not
+                        // fail. It checks the count only, not which rows were added.
                         do
                         {
                             Thread.Sleep(500);
-                        } while (myCollection.Count() < sortedTable.Rows.Count);
+                        } while (myCollection.Count() < sortedTable.Rows.Count - failed);
 
                         // This waits until no view is still RUNNING, polling every half second.
                         int rcount = 0;
