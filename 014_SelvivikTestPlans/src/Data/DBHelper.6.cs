@@ -15,8 +15,8 @@ namespace Selvivik.TestPlans.Data
 
         /// <summary>
         /// Writes one test-case run, with both environments' catalog, permission and audit results
-        /// and their differences, in a single procedure call. Any failure is logged and swallowed,
-        /// so the caller is never told whether the row was saved.
+        /// and their differences, in a single procedure call. Any failure is logged and marks the
+        /// run result Error with its reason, so the run shows that the row was not saved.
         /// </summary>
         public static void UpdateTestCaseRun_powerbi(EnvRunModel runResult, BIModel model, TestPlan testPlan, CatalogSettings s)
         {
@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.Data
                     command.SetParameter("V_TP_RUN_ID", runResult.testplan_RunId);
                     command.SetParameter("V_CATALOG_PATH", runResult.Path);
                     // The pre-run and post-run models and their connections must be non-null. A
-                    // null throws here and only ends up in the log.
+                    // null throws here; it is logged and the run result is marked Error.
                     command.SetParameter("V_CONN_ONE_ID", runResult.PreRunModel.BIConnection.Id);
                     command.SetParameter("V_CONN_ONE_USER", runResult.PreRunModel.BIConnection.ActualUserName);
                     command.SetParameter("V_CONN_TWO_ID", runResult.PostRunModel.BIConnection.Id);
@@ -110,6 +110,8 @@ namespace Selvivik.TestPlans.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                runResult.final_Run_Status = EStatus.Error;
+                runResult.Message = (runResult.Message + " " + ex.Message).Trim();
             }
 
         }
