@@ -192,10 +192,17 @@ namespace Selvivik.TestPlans.Data
                              {
                                  runModel.Catalogxml_Differences = EStatus.NA;
                              }
-                             // Whatever lines 159-166 set, this line overwrites
-                             // Catalogxml_Differences with the stored DIFFERENCES value, and a
-                             // null or non-numeric value throws out of the loop body.
-                             runModel.Catalogxml_Differences = (EStatus)int.Parse(resultTable.Rows[0]["DIFFERENCES"].ToString());
+                             // The stored DIFFERENCES value, when it parses, replaces
+                             // Catalogxml_Differences set above; a failed parse is logged and the
+                             // earlier value stays.
+                             try
+                             {
+                                 runModel.Catalogxml_Differences = (EStatus)int.Parse(resultTable.Rows[0]["DIFFERENCES"].ToString());
+                             }
+                             catch (Exception ex)
+                             {
+                                 Logger4Net.WriteException(ex);
+                             }
                              // Permission differences follow the same rules as catalog
                              // differences, but a missing column or bad value is swallowed.
                              try
