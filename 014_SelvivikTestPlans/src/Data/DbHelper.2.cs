@@ -158,12 +158,12 @@ namespace Selvivik.TestPlans.Data
                     // Pages are all saved before bookmarks, one at a time.
                     foreach (var row in model.PreRunModel.Page_List)
                     {
-                        SavePBIPAGE(testPlan, bIModel, row);
+                        SavePBIPAGE(testPlan, biconnModel, row);
                     }
 
                     foreach (var row in model.PreRunModel.Report_details.Bookmarks)
                     {
-                        SavePBIBookmark(testPlan, bIModel, row);
+                        SavePBIBookmark(testPlan, biconnModel, row);
                     }
                 }
             }
