@@ -361,8 +361,8 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
         /// <summary>
-        /// Uses the catalog XML setting as a gate and records start, end and duration on the row,
-        /// but the work it runs is the permissions benchmark.
+        /// Uses the catalog XML setting as a gate, runs the catalog XML benchmark and records
+        /// start, end and duration on the row.
         /// </summary>
         private async void RunCommand_CatalogXml(object item)
         {
@@ -385,12 +385,12 @@ namespace Selvivik.TestPlans.ViewModel
                                 model.IsDirty = true;
                                 model.final_Status = EStatus.Running;
                                 model.BenchmarkStartTime = DateTime.Now;
-                                model.Permissions_benchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")?.ToString();
-                                model.Permissions_BenchmarkUpdate = string.Empty;
+                                model.CatalogXML_BenchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV218")?.ToString();
+                                model.CatalogXML_BenchmarkUpdate = string.Empty;
                                 ApplicationDispatcher.Instance.Dispatch(() => OnPropertyChanged(() => PreRunCollection));
-                                model.Permissions_Benchmark(null);
+                                model.CatalogXML_Benchmark(null);
                                 ApplicationDispatcher.Instance.Dispatch(() => OnPropertyChanged(() => PreRunCollection));
-                                model.Permissions_BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217")?.ToString();
+                                model.CatalogXML_BenchmarkUpdate = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV217")?.ToString();
                                 model.IsDirty = true;
                                 model.final_Status = EStatus.Completed;
                                 model.BenchmarkEndTime = DateTime.Now;
@@ -404,7 +404,7 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             catch (Exception ex)
                             {
-                                model.Permissions_Status = EStatus.Fail;
+                                model.Access = EStatus.Fail;
                                 model.Message = ex.Message;
                                 Logger4Net.WriteException(ex);
                             }
