@@ -188,7 +188,8 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     // Step 6 has no branch, so only steps 1 to 5 run. Each step has its own try
                     // block, so a failed query is logged, its count keeps its earlier value, and
-                    // the next step still runs.
+                    // the next step still runs; a failed comparison query fails the view.
+                    bool queryFailed = false;
                     for (int i = 1; i <= 6; i++)
                     {
                         if (i == 1)
@@ -207,6 +208,7 @@ namespace Selvivik.TestPlans.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                                queryFailed = true;
                             }
                         }
                         if (i == 2)
@@ -222,6 +224,7 @@ namespace Selvivik.TestPlans.ViewModel
                             catch (Exception ex2)
                             {
                                 Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex2.Message);
+                                queryFailed = true;
                             }
                         }
                         if (i == 3)
@@ -237,6 +240,7 @@ namespace Selvivik.TestPlans.ViewModel
                             catch (Exception ex3)
                             {
                                 Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex3.Message);
+                                queryFailed = true;
                             }
                         }
                         if (i == 4)
@@ -270,7 +274,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // A view fails if any row is only on one side or differs between sides. For
                     // example, 2 differing rows, 0 only in target and 1 only in source gives
                     // Failed and Result_Data_Count 3.
-                    if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
+                    if (queryFailed || ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                     {
                         ve.Regression_Status = RunStatus.Failed;
                     }
@@ -304,6 +308,8 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 Logger4Net.WriteException(ex6);
                 string item = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV035");
+                ve.Regression_Status = RunStatus.Failed;
+                ve.Status = RunStatus.Failed;
             }
         }
     }
