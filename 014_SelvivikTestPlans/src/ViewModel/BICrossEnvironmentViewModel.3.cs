@@ -80,9 +80,8 @@ namespace Selvivik.TestPlans.ViewModel
 
                     joinCol = sourceMappingCollection.ElementAt(i).Column_Name ?? "";
 
-                    // Separators are added only when i is not 0, so if the first entry is skipped
-                    // the clauses start with a stray comma.
-                    if (i != 0)
+                    // Separators are added only once an earlier column has been processed.
+                    if (aQuerySelect.Length != 0)
                     {
 
                         aQuerySelect.Append(",");
@@ -104,7 +103,7 @@ namespace Selvivik.TestPlans.ViewModel
                         matchSelClause.Append(", ");
 
                         //Apppending for Var%
-                        if (sourceMappingCollection.ElementAt(i).Var_Percentage == 0)
+                        if (sourceMappingCollection.ElementAt(i).Var_Percentage == 0 && !matchWhereClause.ToString().EndsWith("("))
                         {
                             matchWhereClause.Append("||");
                             matchWhereClauseRev.Append("||");
@@ -114,9 +113,8 @@ namespace Selvivik.TestPlans.ViewModel
 
                     else
                     {
-                        // The hash expression is opened on index 0 whether or not that column is
-                        // mapped, and it is closed after the loop. This keeps the parentheses
-                        // balanced.
+                        // The hash expression is opened on the first processed column, and it is
+                        // closed after the loop. This keeps the parentheses balanced.
                         matchWhereClause.Append("ORA_HASH(");
                         matchWhereClauseRev.Append("ORA_HASH(");
                     }
