@@ -121,8 +121,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Unlike the other navigation methods, this one never clears the busy indicator, not even
-        /// when an exception is logged.
+        /// Like the other navigation methods, this one clears the busy indicator, also when an
+        /// exception is logged.
         /// </summary>
         private async Task SaveAndShowCatalogViewsAsync()
         {
@@ -151,6 +151,10 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
             }
         }
 
@@ -236,6 +240,8 @@ namespace Selvivik.TestPlans.ViewModel
                 IsReload = text == Selvivik.Entities.Resources.OPEN;
             }
 
+            try
+            {
             await Task.Run(delegate
             {
                 // An unsaved plan (Id zero or below) loads nothing.
@@ -319,6 +325,11 @@ namespace Selvivik.TestPlans.ViewModel
                     };
                 });
             });
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
         }
     }
 }
