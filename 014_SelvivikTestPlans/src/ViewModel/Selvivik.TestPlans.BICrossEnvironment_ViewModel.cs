@@ -137,7 +137,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (Exception ex)
             {
-
+                Logger4Net.WriteException(ex);
             } 
             finally
             {
