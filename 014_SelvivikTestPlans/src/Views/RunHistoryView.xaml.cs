@@ -142,6 +142,12 @@ namespace Selvivik.TestPlans.Views
                     e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 1].Foreground = Brushes.Red;
                     e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 2].Foreground = Brushes.Red;
                 }
+                else if (cell.Column.DisplayIndex % 3 == 2)
+                {
+                    cell.ClearValue(Control.ForegroundProperty);
+                    e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 1].ClearValue(Control.ForegroundProperty);
+                    e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 2].ClearValue(Control.ForegroundProperty);
+                }
 
             }
             catch (Exception ex)
