@@ -231,6 +231,9 @@ namespace Selvivik.TestPlans.Views
                     return;
                 }
 
+                cell.ClearValue(FrameworkElement.StyleProperty);
+                cell.ClearValue(Control.ForegroundProperty);
+
                 // Matching is case-insensitive: text that starts with "benchmark" or contains
                 // "result" is marked red.
                 if (cell.Value != null && ((cell.Value).ToString().ToLower().StartsWith("benchmark") || (cell.Value).ToString().ToLower().Contains("result")))
