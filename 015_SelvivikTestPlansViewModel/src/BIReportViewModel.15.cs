@@ -31,8 +31,8 @@ namespace Selvivik.TestPlans.ViewModel
         #region Next_EXECUTE
         /// <summary>
         /// Runs the work for the current wizard step (1 to 4), then moves on. Every early return
-        /// sets Can_navigate to false so the wizard stays on the current step. Exceptions are only
-        /// logged, so IsNext is not reset on failure.
+        /// sets Can_navigate to false so the wizard stays on the current step. Exceptions are
+        /// logged, and the busy indicator and IsNext are reset on failure.
         /// </summary>
         private async Task Execute_NavigateNext(object param)
         {
@@ -245,6 +245,8 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                Is_BusyModel.SetBusyIndicator(false);
+                IsNext = false;
             }
         }
         /// <summary>
