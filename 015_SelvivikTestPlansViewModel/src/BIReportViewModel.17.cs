@@ -51,6 +51,8 @@ namespace Selvivik.TestPlans.ViewModel
             // These flags are only ever set to true from parallel items, so the unsynchronised
             // writes all agree. They record whether at least one insert or update succeeded.
             bool save_status = false, update_status = false;
+            // Set when any item's insert or update throws.
+            bool has_failure = false;
             int noofExecutionInParallel = 0;
             // A missing or non-numeric setting parses to 0 and is treated as 1, so the saves run
             // one at a time. Any other value is passed to ParallelOptions unchanged.
@@ -86,6 +88,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    has_failure = true;
                     Logger4Net.WriteException(ex);
                 }
             });
@@ -103,9 +106,9 @@ namespace Selvivik.TestPlans.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() => Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV268").ToString()));
                 }
             }
-            // This is cleared even when some items failed, because per-item exceptions are
-            // swallowed above.
-            TestPlan.Has_UnsavedData = false;
+            // This is cleared only when no item failed, so failed changes stay marked as unsaved.
+            if (!has_failure)
+                TestPlan.Has_UnsavedData = false;
             ApplicationDispatcher.Instance.Dispatch(() => SaveChangesToStringly("REPORT_OVERVIEW"));
         }
 
