@@ -346,6 +346,11 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 foreach (var sz_model in reportModel.SelectorModel_Collection)
                                 {
+                                    if (!sz_model.Is_Selected)
+                                    {
+                                        continue;
+                                    }
+
                                     // The selector tree is round-tripped through XML so that every
                                     // combination gets its own deep copy. Setting Is_Selected on a
                                     // copy must never change the template or any other
@@ -367,10 +372,9 @@ namespace Selvivik.TestPlans.ViewModel
 
                                             foreach (var item in sel_view)
                                             {
-                                                // The outer loop runs once for each selector model,
-                                                // but every pass expands the same selected model.
-                                                // With 2 selector models in the list, every
-                                                // combination is produced twice.
+                                                // The outer loop skips every selector model except
+                                                // the selected one, so each combination is
+                                                // produced once.
                                                 ReportModel reportModelCombination = reportModel.Clone();
 
                                                 reportModelCombination.SelectorModel_Collection = Selvivik.Common.Helper.XmlHelper.Deserialize<SelectorModelCollection>(serialized);
@@ -426,22 +430,19 @@ namespace Selvivik.TestPlans.ViewModel
 
                                                         reportModelCombination.SelectorModel_Collection = Selvivik.Common.Helper.XmlHelper.Deserialize<SelectorModelCollection>(serialized);
 
-                                                        var combinationModel = reportModelCombination.SelectorModel_Collection.Where(a => a.Is_Selected).FirstOrDefault();
+                                                        columnModel.ColumnViewSelector_Collection.ToList().ForEach(a => a.Is_Selected = false);
 
-                                                        combinationModel.ColumnViewSelector_Collection.ToList().ForEach(a => a.Is_Selected = false);
+                                                        columnModel.ColumnViewSelector_Collection.Where(a => a.item == itemd.item && a.View_Id == itemd.View_Id).FirstOrDefault().Is_Selected = true;
 
-                                                        combinationModel.ColumnViewSelector_Collection.Where(a => a.item == itemd.item && a.View_Id == itemd.View_Id).FirstOrDefault().Is_Selected = true;
-
-                                                        // The child and grandchild flags are set on itemd
-                                                        // and itemd_child, which come from the working copy
-                                                        // sel_view and its children. They are not set on the
-                                                        // combination's own copy. The selection then reaches
-                                                        // the combination through reportModelColumn's tree,
+                                                        // The column, child and grandchild flags are set on
+                                                        // columnModel, selectedColumn and itemd_child, which
+                                                        // belong to reportModelColumn's tree. The selection
+                                                        // then reaches the combination through that tree,
                                                         // which is serialized and becomes the combination's
                                                         // selectors.
-                                                        itemd.Child_Collection.ToList().ForEach(a => a.Is_Selected = false);
+                                                        selectedColumn.Child_Collection.ToList().ForEach(a => a.Is_Selected = false);
 
-                                                        itemd.Child_Collection.Where(a => a.Child_item == itemd_child.Child_item && a.Child_View_Id == itemd_child.Child_View_Id).FirstOrDefault().Is_Selected = true;
+                                                        selectedColumn.Child_Collection.Where(a => a.Child_item == itemd_child.Child_item && a.Child_View_Id == itemd_child.Child_View_Id).FirstOrDefault().Is_Selected = true;
 
                                                         itemd_child.Child_Collection.ToList().ForEach(a => a.Is_Selected = false);
 
