@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // skipped on a rerun.
                 runCollection = runCollection.Where(r => r.final_runStatus == EStatus.None || r.final_runStatus == EStatus.Queued).ToList();
 
-				ParallelLoopResult result = Parallel.ForEach(runCollection, async (run_item, loopstate) =>
+				ParallelLoopResult result = await System.Threading.Tasks.Task.Run(() => Parallel.ForEach(runCollection, (run_item, loopstate) =>
 				{
 					if (VerifyCancellationToken())
 					{
@@ -89,9 +89,9 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         run_item.BrowserPoolDelegate = BrowserPoolCallbackMessage;
                     }
-                    await ReportRun(run_item);
+                    ReportRun(run_item).GetAwaiter().GetResult();
                     rp_count = RunModelCollection.Where<ReportRunModel>(r => r.final_runStatus == EStatus.Completed || r.final_runStatus == EStatus.Cancelled).Count();
-				});
+				}));
             }
             catch (Exception ex)
             {
