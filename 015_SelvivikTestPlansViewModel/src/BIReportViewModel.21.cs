@@ -157,7 +157,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // before execution, and a cancel request throws here between items.
                             if (GlobalSharedData.Instance.IsServer)
                             {
-                                foreach (ReportRunModel item in runCollection)
+                                foreach (ReportRunModel item in collection)
                                 {
                                     ReportRunModel _runModel = item;
                                     if (Task_Canceller.IsCancellationRequested)
@@ -177,9 +177,8 @@ namespace Selvivik.TestPlans.ViewModel
                                     _runModel.run_state = ReportRunStatus.Running;
                                 }
                             }
-                            // Receives the whole runCollection on every pass, not only the current
-                            // page of 100.
-                            BIReportHelper.RunReports(runCollection, BIModel, TestPlan, currentRunId, this.Task_Canceller.Token);
+                            // Receives only the current page of 100.
+                            BIReportHelper.RunReports(new ReportRunModelCollection(collection), BIModel, TestPlan, currentRunId, this.Task_Canceller.Token);
                         });
                         int run_count = 0;
                         run_count = RunModelCollection.Where(r => r.run_state == ReportRunStatus.Ended).Count();
