@@ -64,7 +64,10 @@ namespace Selvivik.TestPlans.ViewModel
                 isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<Selvivik.Entities.BIModel> { BIModel });
 
             if (!isConnected)
+            {
+                Is_BusyModel.SetBusyIndicator(false);
                 return;
+            }
 
             // OBIEE needs the user cookies before any report URL is parsed or fetched, and this
             // runs after the session check has passed.
@@ -223,18 +226,18 @@ namespace Selvivik.TestPlans.ViewModel
                                                             cols.ForEach(child => { child.Is_Selected_Old = child.Is_Selected; });
                                                             ColumnViewSelector column = childModel.ColumnViewSelector_Collection.Where(child => child.Name == itemd.Name).FirstOrDefault();
                                                             column.Is_Selected = true;
-                                                            List<ColumnViewSelector> children = itemd.Child_Collection.ToList();
+                                                            List<ColumnViewSelector> children = column.Child_Collection.ToList();
                                                             children.ForEach(child => { child.Is_Selected_Old = child.Is_Selected; });
-                                                            ColumnViewSelector childColumn = itemd.Child_Collection.Where(child => child.Name == itemd_child.Name).FirstOrDefault();
+                                                            ColumnViewSelector childColumn = column.Child_Collection.Where(child => child.Name == itemd_child.Name).FirstOrDefault();
                                                             childColumn.Is_Selected = true;
-                                                            List<ColumnViewSelector> grandChildren = itemd_child.Child_Collection.ToList();
+                                                            List<ColumnViewSelector> grandChildren = childColumn.Child_Collection.ToList();
                                                             grandChildren.ForEach(child => { child.Is_Selected_Old = child.Is_Selected; });
-                                                            ColumnViewSelector grandChildColumn = itemd_child.Child_Collection.Where(child => child.Name == itemd_child_child.Name).FirstOrDefault();
+                                                            ColumnViewSelector grandChildColumn = childColumn.Child_Collection.Where(child => child.Name == itemd_child_child.Name).FirstOrDefault();
                                                             grandChildColumn.Is_Selected = true;
                                                             // The selectors the child entry keeps are a fresh
-                                                            // copy taken from tempReport's collection at this
+                                                            // copy taken from childReport's collection at this
                                                             // point.
-                                                            string childSerialized = XmlHelper.Serialize(tempReport.SelectorModel_Collection);
+                                                            string childSerialized = XmlHelper.Serialize(childReport.SelectorModel_Collection);
                                                             childReport.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(childSerialized);
                                                             childReport.ExtractAndProcessSelectors();
                                                             this.ReportModelCollection.Add(childReport);
@@ -388,15 +391,15 @@ namespace Selvivik.TestPlans.ViewModel
                                                                 cols.ForEach(child => { child.Is_Selected_Old = child.Is_Selected; });
                                                                 ColumnViewSelector column = childModel.ColumnViewSelector_Collection.Where(child => child.Name == itemd.Name).FirstOrDefault();
                                                                 column.Is_Selected = true;
-                                                                List<ColumnViewSelector> children = itemd.Child_Collection.ToList();
+                                                                List<ColumnViewSelector> children = column.Child_Collection.ToList();
                                                                 children.ForEach(child => { child.Is_Selected_Old = child.Is_Selected; });
-                                                                ColumnViewSelector childColumn = itemd.Child_Collection.Where(child => child.Name == itemd_child.Name).FirstOrDefault();
+                                                                ColumnViewSelector childColumn = column.Child_Collection.Where(child => child.Name == itemd_child.Name).FirstOrDefault();
                                                                 childColumn.Is_Selected = true;
-                                                                List<ColumnViewSelector> grandChildren = itemd_child.Child_Collection.ToList();
+                                                                List<ColumnViewSelector> grandChildren = childColumn.Child_Collection.ToList();
                                                                 grandChildren.ForEach(child => { child.Is_Selected_Old = child.Is_Selected; });
-                                                                ColumnViewSelector grandChildColumn = itemd_child.Child_Collection.Where(child => child.Name == itemd_child_child.Name).FirstOrDefault();
+                                                                ColumnViewSelector grandChildColumn = childColumn.Child_Collection.Where(child => child.Name == itemd_child_child.Name).FirstOrDefault();
                                                                 grandChildColumn.Is_Selected = true;
-                                                                string childSerialized = XmlHelper.Serialize(tempReport.SelectorModel_Collection);
+                                                                string childSerialized = XmlHelper.Serialize(childReport.SelectorModel_Collection);
                                                                 childReport.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(childSerialized);
                                                                 childReport.ExtractAndProcessSelectors();
                                                                 this.ReportModelCollection.Add(childReport);
@@ -579,7 +582,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 // The part of the content URL before its first '/' is replaced by
                                 // the BI namespace. For example, "site/Wb/sheets/S" becomes
                                 // namespace + "/Wb/sheets/S".
-                                if (!string.IsNullOrEmpty(contentUrl) && !string.IsNullOrEmpty(BIModel.Bi_namespace))
+                                if (!string.IsNullOrEmpty(contentUrl) && contentUrl.Contains("/") && !string.IsNullOrEmpty(BIModel.Bi_namespace))
                                     contentUrl = String.Concat(BIModel.Bi_namespace, contentUrl.Substring(contentUrl.IndexOf("/")));
 
                                 if (string.IsNullOrEmpty(reportPath))
