@@ -168,10 +168,10 @@ namespace Selvivik.TestPlans.ViewModel
                             if (Settings.SelectorCombinations)
                             {
                                 // PerformSelectorCombinations runs on a worker thread to keep the
-                                // UI responsive. It is called before the null check below, so a
-                                // null SelectorModel_Collection throws here when combinations are
-                                // enabled.
-                                await Task.Run(() => reportModel.SelectorModel_Collection.PerformSelectorCombinations());
+                                // UI responsive. It is skipped when SelectorModel_Collection is
+                                // null.
+                                if (reportModel.SelectorModel_Collection != null)
+                                    await Task.Run(() => reportModel.SelectorModel_Collection.PerformSelectorCombinations());
                             }
 
                             // Reports without selectors are added unchanged in the else branch.
@@ -257,22 +257,20 @@ namespace Selvivik.TestPlans.ViewModel
                                                         var model2 = sel2.ColumnViewSelector_Collection.Where(r => r.Name.Equals(itemd.Name)).FirstOrDefault();
                                                         model2.Is_Selected = true;
 
-                                                        // These Is_Selected changes apply to the source
-                                                        // items, not to the clone's copy. The result is
-                                                        // serialised from Model, not from Model_copy.
-                                                        itemd.Child_Collection.ToList().ForEach(r => r.Is_Selected = false);
-                                                        var model3 = itemd.Child_Collection.Where(r => r.Name.Equals(itemd_child.Name)).FirstOrDefault();
+                                                        // These Is_Selected changes apply to the clone's
+                                                        // own copy of the selectors.
+                                                        model2.Child_Collection.ToList().ForEach(r => r.Is_Selected = false);
+                                                        var model3 = model2.Child_Collection.Where(r => r.Name.Equals(itemd_child.Name)).FirstOrDefault();
                                                         model3.Is_Selected = true;
 
-                                                        itemd_child.Child_Collection.ToList().ForEach(r => r.Is_Selected = false);
-                                                        var model4 = itemd_child.Child_Collection.Where(r => r.Name.Equals(itemd_child_child.Name)).FirstOrDefault();
+                                                        model3.Child_Collection.ToList().ForEach(r => r.Is_Selected = false);
+                                                        var model4 = model3.Child_Collection.Where(r => r.Name.Equals(itemd_child_child.Name)).FirstOrDefault();
                                                         model4.Is_Selected = true;
 
-                                                        // This replaces Model_copy's fresh selectors with
-                                                        // the state of Model built in the outer loop. That
-                                                        // state is what ExtractAndProcessSelectors then
+                                                        // Model_copy's selectors, with the selections made
+                                                        // above, are what ExtractAndProcessSelectors then
                                                         // reads.
-                                                        string xml2 = Selvivik.Common.Helper.XmlHelper.Serialize(Model.SelectorModel_Collection);
+                                                        string xml2 = Selvivik.Common.Helper.XmlHelper.Serialize(Model_copy.SelectorModel_Collection);
                                                         Model_copy.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(xml2);
                                                         Model_copy.ExtractAndProcessSelectors();
                                                         Model_copy.Parameters = reportModel.Parameters;
