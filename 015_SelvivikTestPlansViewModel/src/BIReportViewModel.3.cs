@@ -80,7 +80,7 @@ namespace Selvivik.TestPlans.ViewModel
                 empv.Id = SelectedRunHistory.Id;
                 empv.Plan = TestPlan;
               sv.Content = empv;
-                rw.Content = empv;
+                rw.Content = sv;
                 rw.ShowDialog();
 
             }
