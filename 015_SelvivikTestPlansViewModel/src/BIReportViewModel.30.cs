@@ -104,6 +104,11 @@ namespace Selvivik.TestPlans.ViewModel
                     // Picks the mapped user whose ActualUserName matches the fetched model; this
                     // is null when no user matches.
                     report.BIModel = report.UserCollection.Where((BIModel u) => u.ActualUserName == datamodel.ActualUserName).FirstOrDefault<BIModel>();
+                    if (report.BIModel == null)
+                    {
+                        Logger4Net.Write(LogLevel.Error, "No mapped user matches " + datamodel.ActualUserName + " for " + datamodel.Name);
+                        continue;
+                    }
                     // Failures while copying the session onto the matched user are ignored, and
                     // building the entry continues.
                     try
