@@ -139,10 +139,11 @@ namespace Selvivik.TestPlans.ViewModel
                         try
                         {
                             Is_BusyModel.SetBusyIndicator(true, "Saving ...");
-                            // Only an id of exactly zero is inserted; a negative id skips both
-                            // branches, stays unsaved, and so the editor below never opens for it.
-                            if (model.TestCaseId == 0)
+                            // Any id at or below zero is inserted as a new test case (id 0), so
+                            // the editor below can open once the save assigns a real id.
+                            if (model.TestCaseId <= 0)
                             {
+                                model.TestCaseId = 0;
                                 DBHelper.SaveReports(TestPlan, model);
                                 model.IsSaved = true;
                                 Logger4Net.Write(LogLevel.Info, model.ReportPath + " saved.");
