@@ -185,7 +185,6 @@ namespace Selvivik.TestPlans.ViewModel
                     if (item != null)
                     {
                         item.SelectedValue = true;
-                        continue;
                     }
                     else
                     {
@@ -239,7 +238,6 @@ namespace Selvivik.TestPlans.ViewModel
                     if (item != null)
                     {
                         item.SelectedValue = true;
-                        continue;
                     }
                     else
                     {
