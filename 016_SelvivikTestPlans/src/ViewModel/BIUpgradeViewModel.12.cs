@@ -556,8 +556,10 @@ namespace Selvivik.TestPlans.ViewModel
 													newNameValuePair.Cognos_Parameter_Value.Selection = prompt_value;
 												}
 											}
-											else
+											else if (prompt == prompts1.Last()
+												&& !prompts1.Any(p => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
 											{
+												// Runs once, at the last prompt, when no prompt label matched.
 												string[] params_xml_s = new string[2];
 												params_xml_s[0] = "(#0#)";
 												params_xml_s[1] = "(#1#)";
@@ -640,10 +642,9 @@ namespace Selvivik.TestPlans.ViewModel
 																	.Parameter_CrystalValueType_Collection
 																	.AsEnumerable()
 																	.Where(r => r.Item == att_type.ToString()).FirstOrDefault();
-									// This index assumes a value part after "#-#". When there is
-									// none, the index throws, and the whole load ends in the
-									// catch.
-									newNameValuePair.Parameter_Value = parms_values_value[1].ToString();
+									// The value part after "#-#" becomes the value. When there is
+									// none, the value is left empty.
+									newNameValuePair.Parameter_Value = parms_values_value.Length >= 2 ? parms_values_value[1].ToString() : string.Empty;
 								}
 							}
 						}
@@ -844,10 +845,9 @@ namespace Selvivik.TestPlans.ViewModel
 									if (parts_s.Count() > 0)
 									{
 										val_check = parts_s[0];
-										// This compares the character code of the first character
-										// with the type id, so "3#_#A" looks for id 51, the code
-										// of '3'.
-										newNameValuePair.Selected_MS_PromptValueType = newNameValuePair.MS_Prompt_Value_Type.Where(r => (int)r.Id == (int)val_check[0]).FirstOrDefault();
+										// This compares the type number before "#_#" with the
+										// type id, so "3#_#A" looks for id 3.
+										newNameValuePair.Selected_MS_PromptValueType = newNameValuePair.MS_Prompt_Value_Type.Where(r => ((int)r.Id).ToString() == val_check.Trim()).FirstOrDefault();
 									}
 
 									if (parts_s.Count() > 1)
@@ -907,7 +907,7 @@ namespace Selvivik.TestPlans.ViewModel
 									if (parts_s.Count() > 0)
 									{
 										string val_check = parts_s[0];
-										newNameValuePair.Selected_MS_PromptValueType = newNameValuePair.MS_Prompt_Value_Type.Where(r => (int)r.Id == (int)val_check[0]).FirstOrDefault();
+										newNameValuePair.Selected_MS_PromptValueType = newNameValuePair.MS_Prompt_Value_Type.Where(r => ((int)r.Id).ToString() == val_check.Trim()).FirstOrDefault();
 									}
 
 									if (parts_s.Count() > 1)
@@ -923,10 +923,10 @@ namespace Selvivik.TestPlans.ViewModel
 								}
 
 								// The first item carries the shared selection. If the server
-								// listed no values this is null, and the next line throws into the
-								// catch.
+								// listed no values this is null, and no selection is set.
 								newNameValuePair.MS_Parameter_Value = newNameValuePair.Prompt_Data_List_MS.FirstOrDefault();
-								newNameValuePair.MS_Parameter_Value.Selection = prompt_value;
+								if (newNameValuePair.MS_Parameter_Value != null)
+									newNameValuePair.MS_Parameter_Value.Selection = prompt_value;
 							}
 							else
 							{
@@ -938,7 +938,7 @@ namespace Selvivik.TestPlans.ViewModel
 								if (parts_s.Count() > 0)
 								{
 									string val_check = parts_s[0];
-									newNameValuePair.Selected_MS_PromptValueType = newNameValuePair.MS_Prompt_Value_Type.Where(r => (int)r.Id == (int)val_check[0]).FirstOrDefault();
+									newNameValuePair.Selected_MS_PromptValueType = newNameValuePair.MS_Prompt_Value_Type.Where(r => ((int)r.Id).ToString() == val_check.Trim()).FirstOrDefault();
 								}
 
 
