@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // model, compared by Id, keeps its connection.
                     foreach (var item in ReportsCollection.Where(x => x.IsSelected))
                     {
-                        if (item.ConnectionOneModel.Id != TestPlan.BIModel.Id)
+                        if (item.ConnectionOneModel?.Id != TestPlan.BIModel.Id)
                         {
                             var biModel = TestPlan.BIModel;
                             // The candidate list is rebuilt from the first model's mapping before
@@ -69,7 +69,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         // Same resolution for the second environment, using the plan's second
                         // model.
-                        if (item.ConnectionTwoModel.Id != TestPlan.BIModelTwo.Id)
+                        if (item.ConnectionTwoModel?.Id != TestPlan.BIModelTwo.Id)
                         {
                             var biModelTwo = TestPlan.BIModelTwo;
                             item.UserCollectionTwo = TreeModelData.Instance.GetUserCollection(biModelTwo.Mapping);
