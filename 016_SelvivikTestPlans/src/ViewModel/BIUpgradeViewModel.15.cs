@@ -44,23 +44,24 @@ namespace Selvivik.TestPlans.ViewModel
                 // exist, it sets the help text and returns before any step work or saving happens.
                 if (!GlobalSharedData.Instance.IsServer)
                 {
-                    // FirstOrDefault returns null when no plan has this name, and the next line
-                    // then reads Children from it.
+                    // FirstOrDefault returns null when no plan has this name, and then no
+                    // comparison plan is found below.
                     TestPlan testPlan1 = TreeModelData.Instance.TestPlanCollection.
                     Where(t => t.Name == nameof(UpgradePluginStrings.TestPlan)).FirstOrDefault();
 
-                    TestPlan_Collection testPlan2 = testPlan1.Children;
-                    TestPlan testPlan = testPlan2.Where(tc => tc.Name == nameof(UpgradePluginStrings.ComparisonOfDWH)).FirstOrDefault();
+                    TestPlan_Collection testPlan2 = testPlan1?.Children;
+                    TestPlan testPlan = testPlan2?.Where(tc => tc.Name == nameof(UpgradePluginStrings.ComparisonOfDWH)).FirstOrDefault();
 
                     if (testPlan == null)
                     {
-                        TestPlan testPlanuden = testPlan2.Where(tr => tr.Name == UpgradePluginStrings.UpdenComparison).FirstOrDefault();
+                        TestPlan testPlanuden = testPlan2?.Where(tr => tr.Name == UpgradePluginStrings.UpdenComparison).FirstOrDefault();
                         if (testPlanuden != null)
                         {
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
                                 _Helptext = UpgradePluginStrings.get_upden;
                             });
+                            IsNext = false;
                             return;
                         }
                     }
@@ -74,6 +75,7 @@ namespace Selvivik.TestPlans.ViewModel
                             {
                                 _Helptext = UpgradePluginStrings.SchemaComparision;
                             });
+                            IsNext = false;
                             return;
                         }
                     }
@@ -189,8 +191,9 @@ namespace Selvivik.TestPlans.ViewModel
             }
             catch (Exception ex)
             {
-                // Any exception in a step only clears IsNext. The error is not logged or shown
+                // Any exception in a step is logged and clears IsNext. The error is not shown
                 // here.
+                Logger4Net.WriteException(ex);
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     this.IsNext = false;
@@ -248,9 +251,9 @@ namespace Selvivik.TestPlans.ViewModel
                     // Get the list of children reports
                     try
                     {
-                        // SingleOrDefault throws when more than one child has this user name. The
-                        // catch below then fetches the children again and appends them.
-                        if (model.Children.Where(c => c.ActualUserName == model.ActualUserName).SingleOrDefault() == null)
+                        // Children are fetched only when no child has this user name. If the check
+                        // throws, the catch below fetches the children and appends them.
+                        if (model.Children.Where(c => c.ActualUserName == model.ActualUserName).FirstOrDefault() == null)
                         {
                             // The fetch runs on a thread-pool thread so the server call doesn't
                             // block the UI thread.
@@ -348,12 +351,12 @@ namespace Selvivik.TestPlans.ViewModel
                                     // DisplayName is still taken from ReportPath, which is the
                                     // parent model's path and is not changed per child.
                                     compareModel.DisplayName = System.IO.Path.GetFileName(compareModel.ReportPath);
-
-                                    ApplicationDispatcher.Instance.Dispatch(() =>
-                                    {
-                                        AddConnectionReportstoCollection(collection);
-                                    });
                                 }
+
+                                ApplicationDispatcher.Instance.Dispatch(() =>
+                                {
+                                    AddConnectionReportstoCollection(collection);
+                                });
                             }
                         }
                     }
@@ -396,10 +399,13 @@ namespace Selvivik.TestPlans.ViewModel
                     }
 
                     // Here the entry is added through the dispatcher, while the PowerBI branch
-                    // above adds it directly, so a PowerBI model ends up with the entry twice.
+                    // above adds it directly, so it is added here only when not yet present.
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
-                        collection.Add(compareModel);
+                        if (!collection.Contains(compareModel))
+                        {
+                            collection.Add(compareModel);
+                        }
                     });
 
                     return collection;
@@ -438,27 +444,33 @@ namespace Selvivik.TestPlans.ViewModel
                     // list.
                     list.Remove(list.Find(r => r.ReportPath == model.ReportPath));
                     // A drill-down whose ParentId equals the root catalog node's Id is attached to
-                    // every page of every datasource. The loop below may attach it again.
+                    // the first page found. The loop below skips it.
+                    var attachedToPage = new List<BIModel>();
                     foreach (BIModel datasource in model.CatalogNode.Children)
                     {
                         foreach (BIModel page in datasource.Children)
                         {
                             foreach (BIModel sLicerSheeet in list)
                             {
-                                if (sLicerSheeet.ParentId == model.CatalogNode.Id)
+                                if (sLicerSheeet.ParentId == model.CatalogNode.Id && !attachedToPage.Contains(sLicerSheeet))
                                 {
                                     page.Children.Add(sLicerSheeet);
+                                    attachedToPage.Add(sLicerSheeet);
                                 }
                             }
                         }
                     }
 
-                    // Each drill-down is attached once more under the catalog node in this order:
+                    // Each drill-down not yet attached to a page is attached under the catalog node in this order:
                     // a child with the same Name, then a child named by ParentName, then a page
                     // with a matching Id under the first datasource, then such a page anywhere in
                     // the tree, and last a new page under the first datasource.
                     foreach (BIModel sLicerSheeet in list)
                     {
+                        if (attachedToPage.Contains(sLicerSheeet))
+                        {
+                            continue;
+                        }
                         // A name match attaches the sheet to a child with its own name. A
                         // drill-down of a drill-down is instead found in the next step by
                         // ParentName.
@@ -635,7 +647,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
 
                         // PowerBI and PBIC entries are added here when they have children and
-                        // added again at the end of the loop.
+                        // are not added again at the end of the loop.
                         if (sLicerSheeet.DataSource == "PowerBI" || sLicerSheeet.DataSource == "PBIC")
                         {
                             if (sLicerSheeet.Children != null)
@@ -730,22 +742,12 @@ namespace Selvivik.TestPlans.ViewModel
                                             catch (Exception ex)
                                             { }
                                         }
-                                        // This runs for every outer row whether or not a match was
-                                        // found. Afterwards, ReportPath holds the last row's path
-                                        // with its owner, for example "/Last(a)".
-                                        try
-                                        {
-                                            compareModel.ReportPath = path + "(" + owner1 + ")";
-                                        }
-                                        catch (Exception ex)
-                                        { }
                                     }
                                 }
                                 else
                                 {
                                     // This is the mirror of the branch above when connection two
-                                    // has as many or more rows. Here the suffix after the loop
-                                    // uses connection two's owner.
+                                    // has as many or more rows.
                                     for (int reportcount = 0; reportcount < dt2.Rows.Count; reportcount++)
                                     {
                                         string path = model.ConnectionTwoModel.ReportsTable.Rows[reportcount][0].ToString();
@@ -776,20 +778,16 @@ namespace Selvivik.TestPlans.ViewModel
                                                 continue;
                                             }
                                         }
-                                        try
-                                        {
-                                            compareModel.ReportPath = path + "(" + owner2 + ")";
-                                        }
-                                        catch (Exception ex)
-                                        { }
                                     }
                                 }
 
                             }
                         }
-                        // Every drill-down gets an entry here, including ones already added above,
-                        // so the same instance can appear more than once.
-                        collection.Add(compareModel);
+                        // Every drill-down gets an entry here unless it was already added above.
+                        if (!collection.Contains(compareModel))
+                        {
+                            collection.Add(compareModel);
+                        }
                     }
                 }
                 return collection;
@@ -914,8 +912,7 @@ namespace Selvivik.TestPlans.ViewModel
                     else
                     {
                         // This is the same path and owner matching as in GetDrillDownReports.
-                        // After the outer loop, ReportPath ends as the last row's path with its
-                        // owner.
+                        // When no row matches, ReportPath keeps the sheet's own path.
                         DataTable dt1 = model.ConnectionOneModel.ReportsTable;
                         DataTable dt2 = model.ConnectionTwoModel.ReportsTable;
 
@@ -963,12 +960,6 @@ namespace Selvivik.TestPlans.ViewModel
                                         catch (Exception ex)
                                         { }
                                     }
-                                    try
-                                    {
-                                        compareModel.ReportPath = path + "(" + owner1 + ")";
-                                    }
-                                    catch (Exception ex)
-                                    { }
                                 }
                             }
                             else
@@ -1003,20 +994,17 @@ namespace Selvivik.TestPlans.ViewModel
                                             continue;
                                         }
                                     }
-                                    try
-                                    {
-                                        compareModel.ReportPath = path + "(" + owner2 + ")";
-                                    }
-                                    catch (Exception ex)
-                                    { }
                                 }
                             }
 
                         }
                     }
-                    // The entry is always added here, so entries added earlier for PowerBI or
-                    // selectors appear twice.
-                    collection.Add(compareModel);
+                    // The entry is added here unless it was already added earlier for PowerBI or
+                    // selectors.
+                    if (!collection.Contains(compareModel))
+                    {
+                        collection.Add(compareModel);
+                    }
                 }
             }
             return collection;
