@@ -234,13 +234,15 @@ namespace Selvivik.TestPlans.ViewModel
                                                                 // iterations do not carry over.
                                                                 r_child.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(jsonString);
                                                                 SelectorModel s_child = r_child.SelectorModel_Collection.Where(p => p.Id == sz_model.Id).FirstOrDefault();
-                                                                s_child.ColumnViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false); s_child.ColumnViewSelector_Collection.Where(x => x.Column_name == itemd.Column_name).FirstOrDefault().Is_Selected = true;
-                                                                itemd.Child_Collection.ToList().ForEach(p => p.Is_Selected = false); itemd.Child_Collection.Where(x => x.Column_name == itemd_child.Column_name).FirstOrDefault().Is_Selected = true;
-                                                                itemd_child.Child_Collection.ToList().ForEach(p => p.Is_Selected = false); itemd_child.Child_Collection.Where(x => x.Column_name == itemd_child_child.Column_name).FirstOrDefault().Is_Selected = true;
-                                                                string selectorsXml = XmlHelper.Serialize(r.SelectorModel_Collection);
-                                                                // After this line, r_child holds a copy of r's
+                                                                // The column, its child and its grandchild are selected in r_child's own
+                                                                // selectors, so the copy below keeps all three choices.
+                                                                s_child.ColumnViewSelector_Collection.ToList().ForEach(p => p.Is_Selected = false); ColumnViewSelector c_child = s_child.ColumnViewSelector_Collection.Where(x => x.Column_name == itemd.Column_name).FirstOrDefault(); c_child.Is_Selected = true;
+                                                                c_child.Child_Collection.ToList().ForEach(p => p.Is_Selected = false); ColumnViewSelector cc_child = c_child.Child_Collection.Where(x => x.Column_name == itemd_child.Column_name).FirstOrDefault(); cc_child.Is_Selected = true;
+                                                                cc_child.Child_Collection.ToList().ForEach(p => p.Is_Selected = false); cc_child.Child_Collection.Where(x => x.Column_name == itemd_child_child.Column_name).FirstOrDefault().Is_Selected = true;
+                                                                string selectorsXml = XmlHelper.Serialize(r_child.SelectorModel_Collection);
+                                                                // After this line, r_child holds a copy of its own
                                                                 // selector collection, built from the serialized XML
-                                                                // of r.
+                                                                // of r_child.
                                                                 r_child.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(selectorsXml);
                                                                 r_child.ExtractAndProcessSelectors();
                                                                 r_child.Parameters = reportModel_r.Parameters;
