@@ -81,7 +81,7 @@ namespace Selvivik.TestPlans.ViewModel
 									Time = item.Time,
 									Value = (double)item.Count,
 									Name = item.DisplayName,
-									Color = new SolidColorBrush(HexToColor.GetColorFromHexString(array[count]))
+									Color = new SolidColorBrush(HexToColor.GetColorFromHexString(array[count % array.Length]))
 								});
 								// The counter advances only when a new entry is added, and it
 								// restarts for each run, so the n-th distinct series in every run
