@@ -101,6 +101,9 @@ namespace Selvivik.TestPlans.ViewModel {
                 {
                     // A result that is not a dictionary gives null here.
                     var dict = reportData as Dictionary<string, object>;
+                    if (dict == null) {
+                        return;
+                    }
                     if (dict.ContainsKey("Marks")) {
                         dynamic markReportData = dict["Marks"];
                         if (markReportData != null) {
