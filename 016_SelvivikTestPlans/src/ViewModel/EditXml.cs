@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.ViewModel
                 else
                 {
                     strName = strName + "1";
-                    Node.ReplaceChild(ChangeNode(NodeChildList[i], null, strName), NodeChildList[i]);
+                    Node.ReplaceChild(ChangeNode(NodeChildList[i], NodeChildList[i].NamespaceURI, strName), NodeChildList[i]);
                     NodeList.Add(strName);
                     continue;
                 }
