@@ -50,6 +50,10 @@ namespace Selvivik.TestPlans.Views
                     return;
                 }
                 cell.Foreground = Brushes.Black;
+                if (cell.Style == (Style)Resources["RedColorCellStyle"])
+                {
+                    cell.ClearValue(FrameworkElement.StyleProperty);
+                }
                 // A text cell that starts with "pre-" and also contains "post-" is a comparison
                 // message. It goes red unless it reports a match with variance, and it skips the
                 // column rule below.
