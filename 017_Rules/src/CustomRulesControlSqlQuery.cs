@@ -476,7 +476,7 @@ namespace Rules
                     strtableName = ColumnsList.Where(a => a.TableColumnName == ColumnName).FirstOrDefault().TableName;
             }
             DbConnection.DataModelId = ModelID;
-            window = new CustomRulesControl(SelectedDBConnection, false, strtableName, ColumnName, 0, "", ModelId);
+            window = new CustomRulesControl(DbConnection, false, strtableName, ColumnName, 0, "", ModelID);
             window.isCustomSQL = true;
             window.ModelString = ModelString;
             window.RuleName = "temp";
