@@ -189,8 +189,8 @@ namespace Selvivik.TestPlans.Data
             {
                 Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
                 MemoryStream str = new MemoryStream();
-                // The schema is written along with the data so that ConvertXMLToDatatable can
-                // restore the column types.
+                // Only the data is written, without a schema, so ConvertXMLToDatatable reads
+                // every column back as text.
                 dt.WriteXml(str, true);
                 str.Seek(0, SeekOrigin.Begin);
                 StreamReader sr = new StreamReader(str);
