@@ -669,6 +669,7 @@ namespace Selvivik.TestPlans.ViewModel
 			catch (Exception exception2)
 			{
 				Logger4Net.WriteException(exception2);
+				throw;
 			}
 		}
 
@@ -725,13 +726,14 @@ namespace Selvivik.TestPlans.ViewModel
 			catch (Exception exception)
 			{
 				Logger4Net.WriteException(exception);
+				throw;
 			}
 		}
 
 		/// <summary>
 		/// Returns true only when validation passes, the name is unique under the parent plan, and
-		/// both save stages have run. Errors inside those stages are logged there and do not turn
-		/// the result false.
+		/// both save stages have run. Errors inside those stages are logged there and turn the
+		/// result false.
 		/// </summary>
 		public async Task<bool> SaveAction()
 		{
@@ -836,6 +838,7 @@ namespace Selvivik.TestPlans.ViewModel
 			catch (Exception exception)
 			{
 				Logger4Net.WriteException(exception);
+				isSaved = false;
 				return isSaved;
 			}
 			finally
@@ -968,6 +971,7 @@ namespace Selvivik.TestPlans.ViewModel
 
 		private async void OpenRunAction(object obj)
 		{
+			bool startedBusy = false;
 			try
 			{
 				if (CurrentStep != null && CurrentStep.Parameters != null)
@@ -993,6 +997,7 @@ namespace Selvivik.TestPlans.ViewModel
 						}
 						return;
 					}
+					startedBusy = true;
 					base.Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
 					EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
 					{
@@ -1013,12 +1018,15 @@ namespace Selvivik.TestPlans.ViewModel
 			}
 			finally
 			{
-				base.Is_BusyModel.SetBusyIndicator(false);
-				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
+				if (startedBusy)
 				{
-					Data = TestPlan,
-					IsBusy = false
-				});
+					base.Is_BusyModel.SetBusyIndicator(false);
+					EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
+					{
+						Data = TestPlan,
+						IsBusy = false
+					});
+				}
 			}
 		}
 
@@ -1081,10 +1089,12 @@ namespace Selvivik.TestPlans.ViewModel
 
 		private void StartNavigationAction(string item)
 		{
+			bool busyRefused = false;
 			try
 			{
 				if (base.Is_BusyModel.IsBusy)
 				{
+					busyRefused = true;
 					if (!GlobalSharedData.Instance.IsServer)
 					{
 						ApplicationDispatcher.Instance.Dispatch(delegate
@@ -1139,9 +1149,9 @@ namespace Selvivik.TestPlans.ViewModel
 			}
 			finally
 			{
-				// The busy indicator is kept while data is still loading, so a navigation click
-				// does not hide a load in progress.
-				if (!base.Is_BusyModel.IsStillLoadingData)
+				// The busy indicator is kept while data is still loading or when the click was
+				// refused, so a navigation click does not hide an operation in progress.
+				if (!busyRefused && !base.Is_BusyModel.IsStillLoadingData)
 				{
 					base.Is_BusyModel.SetBusyIndicator(false);
 				}
@@ -1150,6 +1160,7 @@ namespace Selvivik.TestPlans.ViewModel
 
 		private void OpenRunHistoryAction(object obj)
 		{
+			bool startedBusy = false;
 			try
 			{
 				if (CurrentStep != null && CurrentStep.Parameters != null)
@@ -1175,6 +1186,7 @@ namespace Selvivik.TestPlans.ViewModel
 						}
 						return;
 					}
+					startedBusy = true;
 					base.Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
 					CurrentStep.NavigateToName = "Run History";
 					CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
@@ -1187,17 +1199,21 @@ namespace Selvivik.TestPlans.ViewModel
 			}
 			finally
 			{
-				base.Is_BusyModel.SetBusyIndicator(false);
-				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
+				if (startedBusy)
 				{
-					Data = TestPlan,
-					IsBusy = false
-				});
+					base.Is_BusyModel.SetBusyIndicator(false);
+					EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
+					{
+						Data = TestPlan,
+						IsBusy = false
+					});
+				}
 			}
 		}
 
 		private async void PropertiesAction()
 		{
+			bool startedBusy = false;
 			try
 			{
 				if (GlobalSharedData.Instance.IsServer)
@@ -1225,6 +1241,7 @@ namespace Selvivik.TestPlans.ViewModel
 					}
 					return;
 				}
+				startedBusy = true;
 				base.Is_BusyModel.SetBusyIndicator(true);
 				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
 				{
@@ -1251,12 +1268,15 @@ namespace Selvivik.TestPlans.ViewModel
 			}
 			finally
 			{
-				base.Is_BusyModel.SetBusyIndicator(false);
-				EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
+				if (startedBusy)
 				{
-					Data = TestPlan,
-					IsBusy = false
-				});
+					base.Is_BusyModel.SetBusyIndicator(false);
+					EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs
+					{
+						Data = TestPlan,
+						IsBusy = false
+					});
+				}
 			}
 		}
 
@@ -1635,6 +1655,9 @@ namespace Selvivik.TestPlans.ViewModel
 
 		public void DisposeViewModel()
 		{
+			EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
+			EventsHandler.OnBusyCursorChanged -= EventsHandler_OnBusyCursorChanged;
+			EventsHandler.OnStartMenuSelectionChanged -= EventsHandler_OnStartMenuSelectionChanged;
 			Dispose();
 		}
 
