@@ -234,6 +234,7 @@ namespace Selvivik.TestPlans.ViewModel
                 DataTable DT_Diff = new DataTable();
                 DT_Diff.TableName = "Differences";
                 int median = 0;
+                bool queryFailed = false;
                 for (int i = 1; i <= 6; i++)
                 {
                     
@@ -251,6 +252,7 @@ namespace Selvivik.TestPlans.ViewModel
                         catch (Exception ex)
                         {
                             Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                            queryFailed = true;
                         }
                     }
                     if (i == 2)
@@ -267,6 +269,7 @@ namespace Selvivik.TestPlans.ViewModel
                         catch (Exception ex)
                         {
                             Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
+                            queryFailed = true;
                         }
                     }
                     if (i == 3)
@@ -283,6 +286,7 @@ namespace Selvivik.TestPlans.ViewModel
                         catch (Exception ex)
                         {
                             Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
+                            queryFailed = true;
                         }
                     }
                     
@@ -318,7 +322,7 @@ namespace Selvivik.TestPlans.ViewModel
                     median++;
                 }
                 #endregion
-                if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
+                if (queryFailed || ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                 {
                     ve.Regression_Status = RunStatus.Failed;
                 }
@@ -347,6 +351,8 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception e)
             {
                 Logger4Net.WriteException(e);
+                ve.Regression_Status = RunStatus.Failed;
+                ve.Status = RunStatus.Failed;
             }
         }
 
@@ -538,6 +544,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                             DataTable DT = new DataTable();
                             DT.TableName = "Differences";
+                            bool queryFailed = false;
                             #region Execution 
                             try
                             {
@@ -551,6 +558,7 @@ namespace Selvivik.TestPlans.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.Write(LogLevel.Error, "only in Source Query execution Failed. " + ve.Only_In_Src_Query + "=>" + ex.Message);
+                                queryFailed = true;
                             }
                             try
                             {
@@ -564,6 +572,7 @@ namespace Selvivik.TestPlans.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.Write(LogLevel.Error, "only in Target Query execution Failed. " + ve.Only_In_Target_Query + "=>" + ex.Message);
+                                queryFailed = true;
                             }
 
                             try
@@ -578,8 +587,9 @@ namespace Selvivik.TestPlans.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.Write(LogLevel.Error, "Diff Query execution Failed. " + ve.Data_Diff_Query + "=>" + ex.Message);
+                                queryFailed = true;
                             }
-                            if (ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
+                            if (queryFailed || ve.Data_Diff_Cnt > 0 || ve.Only_In_Target_Cnt > 0 || ve.Only_In_Src_Cnt > 0)
                             {
                                 ve.Regression_Status = RunStatus.Failed;
                             }
@@ -627,6 +637,8 @@ namespace Selvivik.TestPlans.ViewModel
                         catch (Exception e)
                         {
                             Logger4Net.WriteException(e);
+                            ve.Regression_Status = RunStatus.Failed;
+                            ve.Status = RunStatus.Failed;
                         }
                     }
                 });
