@@ -134,10 +134,11 @@ namespace Selvivik.TestPlans.ViewModel
                         target_col1 = "B." + targetMappingCollection.ElementAt(i).Column_Name;
                         json_datat_type = new StringBuilder(sourceMappingCollection.ElementAt(i).Column_Name);
                     }
-                    // Index 0 opens both md5( expressions and takes no leading separator. From
-                    // then on, a comma or || is added only when the builder already holds text,
-                    // which keeps skipped columns from leaving doubled separators.
-                    if (i != 0)
+                    // The first processed column opens both md5( expressions and takes no
+                    // leading separator. From then on, a comma or || is added only when the
+                    // builder already holds text, which keeps skipped columns from leaving
+                    // doubled separators.
+                    if (Source_Md5.Length != 0)
                     {
                         // Columns whose expression contains testcase_id, testcase_run_id or
                         // tp_run_id are run bookkeeping. They are kept out of the projected
