@@ -190,10 +190,17 @@ namespace Selvivik.CommonControls.RunHistory
                             {
                                 runModel.Catalogxml_Differences = EStatus.No_Differences;
                             }
-                            // DIFFERENCES must parse as an integer, because int.Parse throws on
-                            // DBNull or text. The value is cast directly to EStatus, so stored
-                            // numbers must match the enum's values.
-                            runModel.Catalogxml_Differences = (EStatus)int.Parse(row["DIFFERENCES"].ToString());
+                            // A stored DIFFERENCES number replaces the value set above; a null or
+                            // non-numeric one is logged and that value stays. The number is cast
+                            // directly to EStatus, so stored numbers must match the enum's values.
+                            try
+                            {
+                                runModel.Catalogxml_Differences = (EStatus)int.Parse(row["DIFFERENCES"].ToString());
+                            }
+                            catch (Exception e)
+                            {
+                                Logger4Net.WriteException(e);
+                            }
                             // The permissions block follows the same rules as the catalog block:
                             // byte[] means Fail, empty text means Pass, and a missing value
                             // depends on both pre and post statuses. Any exception is swallowed so
