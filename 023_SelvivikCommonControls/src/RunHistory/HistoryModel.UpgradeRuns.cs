@@ -342,13 +342,13 @@ namespace Selvivik.CommonControls.RunHistory
                             var diff_data = row["DIFFERENCES_DATA"];
                             if (diff_data != DBNull.Value)
                             {
-                                // The blob type decides the status. Byte data is decoded as UTF-8,
-                                // matching how the save methods write the query columns, and the
+                                // The blob type decides the status. Byte data is decoded as UTF-16,
+                                // matching how the save methods write this column, and the
                                 // run is marked Failed. Any other non-null value is only used when
                                 // its text is empty.
                                 if (diff_data is byte[])
                                 {
-                                    string difference = Encoding.UTF8.GetString((byte[])diff_data);
+                                    string difference = Encoding.Unicode.GetString((byte[])diff_data);
                                     runModel.DifferencesData = difference;
                                     runModel.Status = EStatus.Fail;
                                 }

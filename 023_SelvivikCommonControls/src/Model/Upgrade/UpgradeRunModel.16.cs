@@ -182,7 +182,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 // status starts as Warning.
                                 if (differences is byte[])
                                 {
-                                    string differencesData = System.Text.Encoding.UTF8.GetString((byte[])differences);
+                                    string differencesData = System.Text.Encoding.Unicode.GetString((byte[])differences);
                                     reRunData.DifferencesData = differencesData;
                                     reRunData.Status = EStatus.Warning;
                                 }
