@@ -45,6 +45,9 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 GridViewCell cell = e.Cell as GridViewCell;
                 if (cell == null)
                     return;
+                // A reused cell keeps no red style or colour from the value it held before.
+                cell.ClearValue(FrameworkElement.StyleProperty);
+                cell.ClearValue(Control.ForegroundProperty);
                 if (cell.Value != null)
                 {
                     // The match ignores case; "src" must start the text but "tgt" may appear
