@@ -123,6 +123,8 @@ namespace Selvivik.TestPlans.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         Dictionary<string, object> data = reportData as Dictionary<string, object>;
+                        if (data == null)
+                            return;
                         if (data.ContainsKey("Marks"))
                         {
                             dynamic datas = data["Marks"];

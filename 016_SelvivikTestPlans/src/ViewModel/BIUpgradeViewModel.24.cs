@@ -64,9 +64,10 @@ namespace Selvivik.TestPlans.ViewModel
                         ApplicationDispatcher.Instance.Dispatch(() =>
                         {
                             // If the service returns something that is not this dictionary, the
-                            // cast yields null and ContainsKey throws. That exception is raised
-                            // inside the dispatched callback, outside this try block.
+                            // cast yields null and nothing is copied onto the case.
                             Dictionary<string, object> newReportData = reportData as Dictionary<string, object>;
+                            if (newReportData == null)
+                                return;
                             if (newReportData.ContainsKey("Error"))
                             {
                                 reportTestCase.Error = newReportData["Error"].ToString();
@@ -157,6 +158,8 @@ namespace Selvivik.TestPlans.ViewModel
                         ApplicationDispatcher.Instance.Dispatch(() =>
                         {
                             Dictionary<string, object> newReportData = reportData as Dictionary<string, object>;
+                            if (newReportData == null)
+                                return;
                             if (newReportData.ContainsKey("Marks"))
                             {
                                 dynamic marksData = newReportData["Marks"];
