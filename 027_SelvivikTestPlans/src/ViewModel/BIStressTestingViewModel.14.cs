@@ -547,8 +547,10 @@ namespace Selvivik.TestPlans.ViewModel
                                             newNameValuePair.Cognos_Parameter_Value.Selection = selectedValues;
                                         }
                                     }
-                                    else
+                                    else if (prompt == sapPrompts.Last()
+                                        && !sapPrompts.Any(p => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
                                     {
+                                        // Runs once, at the last prompt, when no prompt label matched.
                                         string[] valueTypeSeparators = new string[] { "(#0#)", "(#1#)" };
                                         if (newNameValuePair.Parameter_Value.Trim().StartsWith("(#0#)"))
                                         {
