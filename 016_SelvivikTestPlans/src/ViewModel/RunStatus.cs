@@ -408,9 +408,12 @@ namespace Selvivik.TestPlans.ViewModel
             set
             {
                 _testCasestatus = value;
-                // Unlike SourceStatus, TargetStatus and MappingStatus, this calls GetImage without
-                // a null check; setting null here throws from ToLower inside GetImage.
-                TestCaseImage = GetImage(value);
+                // As with SourceStatus, TargetStatus and MappingStatus, an empty value keeps the
+                // current icon.
+                if (!string.IsNullOrEmpty(value))
+                {
+                    TestCaseImage = GetImage(value);
+                }
                 OnPropertyChanged(() => TestCaseStatus);
             }
         }

@@ -294,11 +294,14 @@ namespace Selvivik.CommonControls.ViewModel
         public string TestCaseStatus
         {
             get { return _testCasestatus; }
-            // Setting the status also replaces TestCaseImage with the icon returned by GetImage.
+            // A non-empty status also replaces TestCaseImage with the icon returned by GetImage.
             set
             {
                 _testCasestatus = value;
-                this.TestCaseImage = GetImage(value);
+                if (!string.IsNullOrEmpty(value))
+                {
+                    this.TestCaseImage = GetImage(value);
+                }
                 OnPropertyChanged(() => TestCaseStatus);
             }
         }
