@@ -178,6 +178,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // outside this list falls into the red branch, so a new status name needs
                         // adding here to get another colour.
                         if (value.RunStatus.ToString().ToUpper() != "PASS" &&
+                            value.RunStatus.ToString().ToUpper() != "SUCCESS" &&
                             value.RunStatus.ToString().ToUpper() != "RUNNING" &&
                             value.RunStatus.ToString().ToUpper() != "QUEUED" &&
                             value.RunStatus.ToString().ToUpper() != "NOT VERIFIED" &&
@@ -191,7 +192,7 @@ namespace Selvivik.CommonControls.ViewModel
                             ErrorMessageOnSelectedRun = value.Message;
                             ErrorMessageOnSelectedRunColor = "Orange";
                         }
-                        else if (value.RunStatus.ToString().ToUpper() == "SUCCESS")
+                        else if (value.RunStatus.ToString().ToUpper() == "SUCCESS" || value.RunStatus.ToString().ToUpper() == "PASS")
                         {
                             ErrorMessageOnSelectedRun = value.Message;
                             ErrorMessageOnSelectedRunColor = "Green";
@@ -1035,6 +1036,13 @@ namespace Selvivik.CommonControls.ViewModel
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                         ValidationRunResults = resultsTable;
+                    });
+                }
+                else
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        ValidationRunResults = new DataTable();
                     });
                 }
             }

@@ -107,9 +107,9 @@ namespace Selvivik.TestPlans.ViewModel
                     // refresh.
                     FillRunView();
 
-                    // Only the five statuses listed here avoid the red branch. Every other status
+                    // Only the six statuses listed here avoid the red branch. Every other status
                     // string, compared upper-cased, shows its message in red.
-                    if (value.RunStatus.ToString().ToUpper() != "PASS" && value.RunStatus.ToString().ToUpper() != "RUNNING" && value.RunStatus.ToString().ToUpper() != "QUEUED" && value.RunStatus.ToString().ToUpper() != "NOT VERIFIED" && value.RunStatus.ToString().ToUpper() != "INITIALIZING")
+                    if (value.RunStatus.ToString().ToUpper() != "PASS" && value.RunStatus.ToString().ToUpper() != "SUCCESS" && value.RunStatus.ToString().ToUpper() != "RUNNING" && value.RunStatus.ToString().ToUpper() != "QUEUED" && value.RunStatus.ToString().ToUpper() != "NOT VERIFIED" && value.RunStatus.ToString().ToUpper() != "INITIALIZING")
                     {
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Red";
@@ -120,7 +120,7 @@ namespace Selvivik.TestPlans.ViewModel
                         ErrorMessageOnSelectedRunColor = "Orange";
 
                     }
-                    else if (value.RunStatus.ToString().ToUpper() == "SUCCESS")
+                    else if (value.RunStatus.ToString().ToUpper() == "SUCCESS" || value.RunStatus.ToString().ToUpper() == "PASS")
                     {
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Green";
@@ -921,6 +921,13 @@ namespace Selvivik.TestPlans.ViewModel
 
 
 
+                }
+                else
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        ValidationRunResults = new DataTable();
+                    });
                 }
             }
             catch (Exception ex)

@@ -108,12 +108,11 @@ namespace Selvivik.TestPlans.ViewModel
                     // FillRunView is async void but contains no await, so it runs to the end
                     // before the status colouring below starts.
                     FillRunView();
-                    // Anything whose status is not PASS, RUNNING, QUEUED, NOT VERIFIED or
+                    // Anything whose status is not PASS, SUCCESS, RUNNING, QUEUED, NOT VERIFIED or
                     // INITIALIZING is shown in red with the run message. This test runs first, so
-                    // every later branch only ever sees one of those five names. Matching is
-                    // case-insensitive through ToUpper. A PASS run changes neither the message nor
-                    // its colour, so whatever an earlier run set stays on screen.
-                    if (value.Status.ToString().ToUpper() != "PASS" && value.Status.ToString().ToUpper() != "RUNNING" && value.Status.ToString().ToUpper() != "QUEUED" &&
+                    // every later branch only ever sees one of those six names. Matching is
+                    // case-insensitive through ToUpper. PASS and SUCCESS show the message in green.
+                    if (value.Status.ToString().ToUpper() != "PASS" && value.Status.ToString().ToUpper() != "SUCCESS" && value.Status.ToString().ToUpper() != "RUNNING" && value.Status.ToString().ToUpper() != "QUEUED" &&
                         value.Status.ToString().ToUpper() != "NOT VERIFIED" && value.Status.ToString().ToUpper() != "INITIALIZING")
                     {
                         ErrorMessageOnSelectedRun = value.Message;
@@ -124,7 +123,7 @@ namespace Selvivik.TestPlans.ViewModel
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Orange";
                     }
-                    else if (value.Status.ToString().ToUpper() == "SUCCESS")
+                    else if (value.Status.ToString().ToUpper() == "SUCCESS" || value.Status.ToString().ToUpper() == "PASS")
                     {
                         ErrorMessageOnSelectedRun = value.Message;
                         ErrorMessageOnSelectedRunColor = "Green";
@@ -791,7 +790,7 @@ namespace Selvivik.TestPlans.ViewModel
                 resultsTable = new DataTable();
                 resultsTable.TableName = "Differences";
                 // results is never empty of tables unless every slot from 2 to 5 was empty. In
-                // that case ValidationRunResults is not assigned and keeps its earlier table.
+                // that case ValidationRunResults is set to an empty table.
                 if (results != null && results.Tables != null && results.Tables.Count > 0)
                 {
                     onlyAdata = results.Tables["OnlyA"];
@@ -861,6 +860,13 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         ValidationRunResults = resultsTable;
                         return;
+                    });
+                }
+                else
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() =>
+                    {
+                        ValidationRunResults = new DataTable();
                     });
                 }
                 #endregion
