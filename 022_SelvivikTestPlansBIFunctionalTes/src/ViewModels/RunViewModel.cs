@@ -1283,7 +1283,9 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
                     await Task.Factory.StartNew(() =>
                     {
-                        Parallel.ForEach(models, po, async (runModel, loopstate) =>
+                        try
+                        {
+                        Parallel.ForEach(models, po, (runModel, loopstate) =>
                         {
                             if (VerifyCancellationToken())
                             {
@@ -1363,7 +1365,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                     id = id + FTPDelay;
                                     Logger4Net.Write(LogLevel.Debug, "Main Waited for : " + id * 1000 + "");
 
-                                    await TestCaseTask.Execute(ExecutionMode.Run);
+                                    TestCaseTask.Execute(ExecutionMode.Run).GetAwaiter().GetResult();
 
                                     var pdfWaitTime = 0;
                                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["FunctionalPDFRunWaitTime"].ToString(), out pdfWaitTime);
@@ -1450,12 +1452,19 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                 _inUseKeys.Remove(functionalTC.UniqueKey);
                             }
                         });
+                        }
+                        catch (OperationCanceledException oce)
+                        {
+                            // Stop ends the loop once the running test cases are done. Those not
+                            // started stay Waiting; the browsers are still released and the run saved.
+                            Logger4Net.WriteException(oce);
+                        }
                     });
                     var run_count = 0;
                     run_count = RunModelCollection.Where(r => r.Status == RunStatus.Running || r.Status == RunStatus.NotExecuted || r.Status == RunStatus.Waiting).Count();
                     await Task.Run(() =>
                     {
-                        while (run_count > 0)
+                        while (run_count > 0 && !VerifyCancellationToken())
                         {
                             BusyModel.SetBusyIndicator(true, "Loading ...");
                             EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });

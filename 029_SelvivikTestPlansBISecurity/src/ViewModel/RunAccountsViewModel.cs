@@ -873,7 +873,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // ParallelAccounts = 4 and ten selected accounts, no more than four run
                     // together. The loop reads the same token as Stop, so a cancel made before an
                     // item starts can end the loop with OperationCanceledException.
-                    Parallel.ForEach(models, options, async (run_item, loopstate) =>
+                    Parallel.ForEach(models, options, (run_item, loopstate) =>
                     {
                         // This check runs at the start of every item. Once Stop or plan close has
                         // cancelled the token, Break keeps later items from starting. Items
@@ -887,10 +887,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                                         && r.Account_Name == run_item.SecurityModel_Item.Account_Name).FirstOrDefault();
                         if (obieConn != null)
                         {
-                            await run_item.Run(Settings, obieConn.Account_id);
+                            run_item.Run(Settings, obieConn.Account_id).GetAwaiter().GetResult();
                         }
                         else
-                            await run_item.Run(Settings, run_item.SecurityModel_Item.Account_ID);//Added for users not having access
+                            run_item.Run(Settings, run_item.SecurityModel_Item.Account_ID).GetAwaiter().GetResult();//Added for users not having access
+                        // A finished account keeps its own status if the run is stopped later.
+                        run_item.run_completed = true;
                     });
                 });
                 // The result is posted to the test-management system only when the plan has a
