@@ -558,14 +558,14 @@ namespace Selvivik.TestPlans.BISecurity.Data
                                     }
                                     if (model_Item.BIModel == null)
                                     {
-                                        model_Item.BIModel = model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
+                                        model_Item.BIModel = model_Item.UserCollection == null ? null : model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
                                         isbibiModelNull = true;
                                     }
 
                                 }
                                 catch
                                 {
-                                    model_Item.BIModel = model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
+                                    model_Item.BIModel = model_Item.UserCollection == null ? null : model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
                                     isbibiModelNull = true;
                                 }
                             }
