@@ -353,8 +353,9 @@ namespace Selvivik.TestPlans.BISecurity.Data
             }
             catch (Exception ex)
             {
-                // Errors are logged and not rethrown. In that case Tc_Id keeps its previous value.
+                // Errors are logged and passed on to the caller. Tc_Id keeps its previous value.
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -427,6 +428,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 

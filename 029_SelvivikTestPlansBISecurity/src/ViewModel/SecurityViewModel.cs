@@ -1143,13 +1143,15 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
           
             // The account rows are saved concurrently. Each row writes through DBHelper and only
             // changes its own flags, but they all share TestPlan and Selected_bIUser.
-            Parallel.ForEach(Accounts_Model_Collection, options, SaveTestCases);
+            bool failed = false;
+            Parallel.ForEach(Accounts_Model_Collection, options, model => { if (!SaveTestCases(model)) failed = true; });
 
          
 
-            // The plan is marked as having no unsaved data even if some rows failed. Row errors
-            // are logged inside the per-row save and are not passed back up.
-            TestPlan.Has_UnsavedData = false;
+            // The plan is marked as having no unsaved data only when every row was saved. Row
+            // errors are logged inside the per-row save.
+            if (!failed)
+                TestPlan.Has_UnsavedData = false;
             OnPropertyChanged(() => Accounts_Model_Collection);
 
         }
@@ -1158,8 +1160,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         /// <summary>
         /// Saves one account row. Tc_Id 0 means a new row to insert, and a positive Tc_Id means an
         /// existing row to update. A negative Tc_Id matches neither branch and is skipped.
+        /// Returns false when the save failed.
         /// </summary>
-        void SaveTestCases(SecurityModel model)
+        bool SaveTestCases(SecurityModel model)
         {
             try
             {
@@ -1183,7 +1186,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 // An exception is logged and swallowed so that one failing row does not stop the
                 // rest of the parallel loop.
                 Logger4Net.WriteException(ex);
+                return false;
             }
+            return true;
         }
 
         /// <summary>

@@ -424,6 +424,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             int maxDegree = 0;
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["SaveRecordsInParallel"], out maxDegree);
             ParallelOptions options = new ParallelOptions { MaxDegreeOfParallelism = maxDegree == 0 ? 1 : maxDegree };
+            bool failed = false;
             Parallel.ForEach(models, options, model =>
             {
                 try
@@ -441,10 +442,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    failed = true;
                     Logger4Net.WriteException(ex);
                 }
             });
-            Test_Plan.Has_UnsavedData = false;
+            if (!failed)
+                Test_Plan.Has_UnsavedData = false;
             OnPropertyChanged(() => Accounts_Model_Collection);
         }
 
