@@ -127,6 +127,7 @@ namespace Selvivik.TestPlans.ViewModel
 
             bool save_status = false;
             bool update_status = false;
+            bool failed_status = false;
             int parallelThreadCount = 0;
             // A missing or non-numeric "SaveRecordsInParallel" setting parses to 0, which gives
             // one worker below; a negative value passes through unchanged.
@@ -162,6 +163,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    failed_status = true;
                     // Each failing dashboard shows its own alert on the UI thread, and the loop
                     // carries on with the remaining items.
                     ApplicationDispatcher.Instance.Dispatch(() =>
@@ -201,8 +203,9 @@ namespace Selvivik.TestPlans.ViewModel
                     });
                 }
             }
-            // The unsaved flag is cleared even when some items failed to save.
-            this.TestPlan.Has_UnsavedData = false;
+            // The unsaved flag is cleared only when every item was saved.
+            if (!failed_status)
+                this.TestPlan.Has_UnsavedData = false;
         }
 
         /// <summary>
