@@ -230,6 +230,10 @@ namespace Selvivik.TestPlans.ViewModel
                         ApplicationDispatcher.Instance.Dispatch(() => this.Is_BusyModel.SetBusyIndicator());
                     }
                 }
+                else
+                {
+                    this.Is_BusyModel.SetBusyIndicator(false);
+                }
             }
         }
 
