@@ -58,7 +58,10 @@ namespace Selvivik.TestPlans.ViewModel
                 isConnected = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { BIConnectionOne });
 
             if (!isConnected)
+            {
+                Is_BusyModel.SetBusyIndicator(false);
                 return;
+            }
 
             // OBIEE needs user cookies before its links are read.
             if (BIConnectionOne != null && BIConnectionOne.BI_Type.softwareType == BISoftware.OBIEE)
