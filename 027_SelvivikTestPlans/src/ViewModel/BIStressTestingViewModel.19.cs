@@ -80,7 +80,8 @@ namespace Selvivik.TestPlans.ViewModel
       if (!isConnected)
       {
         // This return comes before the try block, so its finally does not run and the "Checking
-        // Connection" indicator stays raised.
+        // Connection" indicator is cleared here.
+        Is_BusyModel.SetBusyIndicator(false);
         return;
       }
 
