@@ -197,7 +197,7 @@ namespace Selvivik.TestPlans.Views
                             {
                                 var plan = (TestPlan) draggedItem;
                             }
-                            else if (draggedItem is BIModel)
+                            else if (draggedItem is BIModel && IsDragPossible(draggedItem))
                             {
                                 // Dropped BI and DB items are cloned before being raised. The test
                                 // plan then holds copies, and later tree updates do not change it.
