@@ -117,6 +117,7 @@ namespace Selvivik.TestPlans.Views
                 // Each CellLoaded call can set a red style through up to three independent checks.
                 // A header match returns early, which skips the "D" check for that cell.
                 if (!(e.Cell is GridViewCell cell)) return;
+                cell.ClearValue(FrameworkElement.StyleProperty);
                 if (cell.Value != null)
                 {
                     if (cell.Value.ToString().ToLower().StartsWith("benchmark") || cell.Value.ToString().ToLower().Contains("result"))
