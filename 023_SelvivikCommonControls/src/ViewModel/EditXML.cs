@@ -61,7 +61,8 @@ namespace Selvivik.CommonControls.ViewModel
                 }
                 else//rename the node if it is already added in list
                 {
-                    nodeName = nodeName + "1";
+                    while (nodesconsidered.Contains(nodeName))
+                        nodeName = nodeName + "1";
                     Node.ReplaceChild(ChangeNode(nodeList[i], nodeList[i].NamespaceURI, nodeName), nodeList[i]);// changing the element name 
                     nodesconsidered.Add(nodeName); //add the renamed node to list
                 }
