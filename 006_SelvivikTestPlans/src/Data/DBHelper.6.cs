@@ -230,9 +230,9 @@ namespace Selvivik.TestPlans.Data
         // A model without a saved connection id falls back to the connection passed by the caller.
         BIModel ExecutedBIModel = (model.BIModel.Id == 0) ? bIModel : model.BIModel;
 
-        // With &&, a null ExecutedBIModel throws a NullReferenceException when Id is read, not
-        // this message; either way the outer catch discards it.
-        if (ExecutedBIModel == null && ExecutedBIModel.Id == 0)
+        // A missing connection, or one without an Id, stops the save with this message; the
+        // outer catch discards it.
+        if (ExecutedBIModel == null || ExecutedBIModel.Id == 0)
         {
           throw new Exception("Save Reports - BI connection model can not be null.");
         }
@@ -409,7 +409,7 @@ namespace Selvivik.TestPlans.Data
 
         BIModel ExecutedBIModel = (model.BIModel.Id == 0) ? bIModel : model.BIModel;
 
-        if (ExecutedBIModel == null && ExecutedBIModel.Id == 0)
+        if (ExecutedBIModel == null || ExecutedBIModel.Id == 0)
         {
           throw new Exception("Save Reports - BI connection model can not be null.");
         }

@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // The repository of this connection decides which database the save runs against,
                 // so a case without its own connection saves to the plan's BI repository.
                 BIModel modelOne = model.BICONN_ID_ONE.Id == 0 ? testPlan.BIModel : model.BICONN_ID_ONE;
-                if (modelOne == null && modelOne.Id == 0)
+                if (modelOne == null || modelOne.Id == 0)
                 {
                     throw new Exception("Save Pages - BI connection One model can not be null.");
                 }
@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // Same fallback as connection one: an Id of 0 takes the plan's second BI
                     // connection.
                     modelTwo = model.BICONN_ID_TWO.Id == 0 ? testPlan.BIModelTwo : model.BICONN_ID_TWO;
-                    if (modelTwo == null && modelTwo.Id == 0)
+                    if (modelTwo == null || modelTwo.Id == 0)
                     {
                         throw new Exception("Save Pages - BI connection model can not be null.");
                     }
@@ -76,7 +76,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // For BI to SQL the target falls back to the plan's database connection when
                     // none is set on the case.
                     modelDBTwo = model.DBCONN_ID_TWO.Id == 0 ? testPlan.DBModel : model.DBCONN_ID_TWO;
-                    if (modelDBTwo == null && modelDBTwo.Id == 0)
+                    if (modelDBTwo == null || modelDBTwo.Id == 0)
                     {
                         throw new Exception("Save Pages - DB connection model can not be null.");
                     }

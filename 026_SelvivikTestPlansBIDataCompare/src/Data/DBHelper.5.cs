@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // BI model is used instead.
                 BIModel oneModel = runResult.Model.BICONN_ID_ONE.Id == 0 ? testPlan.BIModel : runResult.Model.BICONN_ID_ONE;
                 
-                if (oneModel == null && oneModel.Id == 0)
+                if (oneModel == null || oneModel.Id == 0)
                     throw new System.Exception("Save Pages - BI connection One model can not be null.");
 
                 BIModel twoModel;
@@ -53,7 +53,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // Same fallback rule: an Id of 0 takes the test plan's second BI model.
                     twoModel = runResult.Model.BICONN_ID_TWO.Id == 0 ? testPlan.BIModelTwo : runResult.Model.BICONN_ID_TWO;
 
-                    if (twoModel == null && twoModel.Id == 0)
+                    if (twoModel == null || twoModel.Id == 0)
                         throw new System.Exception("Save Pages - BI connection model can not be null.");
                 }
                 else if(runResult.Model.TC_Type == DataCompareTypes.DB)
@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // For DB comparisons, an Id of 0 falls back to the test plan's DB model.
                     dbModel = runResult.Model.DBCONN_ID_TWO.Id == 0 ? testPlan.DBModel : runResult.Model.DBCONN_ID_TWO;
 
-                    if (dbModel == null && dbModel.Id == 0)
+                    if (dbModel == null || dbModel.Id == 0)
                         throw new System.Exception("Save Pages - DB connection model can not be null.");
                 }
                 // The run history is always written to the repository of connection one, whatever

@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // The fallback model only chooses the repository below. The V_BICONN_ID_ONE
                 // parameter still sends the run model's own Id, even when that Id is 0.
                 BIModel sourceModel = runResult.Model.BICONN_ID_ONE.Id == 0 ? testPlan.BIModel : runResult.Model.BICONN_ID_ONE;
-                if (sourceModel == null && sourceModel.Id == 0)
+                if (sourceModel == null || sourceModel.Id == 0)
                 {
                     throw (new Exception("Save Pages - BI connection One model can not be null."));
                 }
@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                         Logger4Net.Write(LogLevel.Error, runResult.Model.Target_Path + " " + runResult.Model.BICONN_ID_TWO.Name + " " + runResult.Model.BICONN_ID_TWO.ActualUserName);
                     }
                     targetModel = runResult.Model.BICONN_ID_TWO.Id == 0 ? testPlan.BIModelTwo : runResult.Model.BICONN_ID_TWO;
-                    if (targetModel == null && targetModel.Id == 0)
+                    if (targetModel == null || targetModel.Id == 0)
                     {
                         throw (new Exception("Save Pages - BI connection model can not be null."));
                     }
@@ -67,7 +67,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                         Logger4Net.Write(LogLevel.Error, runResult.Model.Target_Path + " " + runResult.Model.DBCONN_ID_TWO.Name + " " + runResult.Model.DBCONN_ID_TWO.Name);
                     }
                     dbTargetModel = runResult.Model.DBCONN_ID_TWO.Id == 0 ? testPlan.DBModel : runResult.Model.DBCONN_ID_TWO;
-                    if (dbTargetModel == null && dbTargetModel.Id == 0)
+                    if (dbTargetModel == null || dbTargetModel.Id == 0)
                     {
                         throw (new Exception("Save Pages - DB connection model can not be null."));
                     }

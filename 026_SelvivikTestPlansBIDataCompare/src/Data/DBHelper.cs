@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 // insert. V_BICONN_ID_ONE below still stores the model's own Id, which can be 0.
                 var biConnectionOne = model.BICONN_ID_ONE.Id == 0 ? testPlan.BIModel : model.BICONN_ID_ONE;
 
-                if (biConnectionOne == null && biConnectionOne.Id == 0)
+                if (biConnectionOne == null || biConnectionOne.Id == 0)
                 {
                     throw new Exception("Save Pages - BI connection One model can not be null.");
                 }
@@ -57,7 +57,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
 
                     biConnectionTwo = model.BICONN_ID_TWO.Id == 0 ? testPlan.BIModelTwo : model.BICONN_ID_TWO;
 
-                    if (biConnectionTwo == null && biConnectionTwo.Id == 0)
+                    if (biConnectionTwo == null || biConnectionTwo.Id == 0)
                     {
                         throw new Exception("Save Pages - BI connection model can not be null.");
                     }
@@ -75,7 +75,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     // do.
                     dbConnectionTwo = ((Repository)model.DBCONN_ID_TWO).Id == 0 ? testPlan.DBModel : model.DBCONN_ID_TWO;
 
-                    if (dbConnectionTwo == null && ((Repository)dbConnectionTwo).Id == 0)
+                    if (dbConnectionTwo == null || ((Repository)dbConnectionTwo).Id == 0)
                     {
                         throw new Exception("Save Pages - DB connection model can not be null.");
                     }

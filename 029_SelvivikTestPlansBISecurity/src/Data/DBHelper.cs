@@ -299,7 +299,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 // connection is chosen.
                 BIModel bIModel_Tmp = (model.BIModel?.Id ?? 0) == 0 ? bIModel : model.BIModel;
                 
-                if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
+                if (bIModel_Tmp == null || bIModel_Tmp.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
@@ -378,7 +378,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel?.Name + " " + model.BIModel?.ActualUserName);
                 }
                 BIModel bIModel_Tmp = (model.BIModel?.Id ?? 0) == 0 ? bIModel : model.BIModel;
-                if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
+                if (bIModel_Tmp == null || bIModel_Tmp.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
