@@ -1532,10 +1532,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                             if (extmodel != null)
                                             {
-                                                // Remove is passed the selected instance, not the
-                                                // matched entry. It only takes effect when that
-                                                // instance is the one held in the list.
-                                                favo.Remove(r_model);
+                                                // The matched entry is removed.
+                                                favo.Remove(extmodel);
                                             }
                                         });
 
@@ -1874,7 +1872,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                             if (extmodel != null)
                                             {
-                                                favo.Remove(r_model);
+                                                favo.Remove(extmodel);
                                             }
                                         });
 
@@ -2211,7 +2209,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                                             if (extmodel != null)
                                             {
-                                                favo.Remove(r_model);
+                                                favo.Remove(extmodel);
                                             }
                                         });
 

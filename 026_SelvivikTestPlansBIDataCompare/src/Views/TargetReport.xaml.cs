@@ -1619,13 +1619,11 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                         ObjectParentList.ForEach(r =>
                                         {
                                             BIModel r_model = r;
-                                            // An item found by Name and Paths is then removed
-                                            // through the collection's own Remove with the
-                                            // selected object itself.
+                                            // The entry found by Name and Paths is removed.
                                             BIModel Fav_record = favo.Where(rd => rd.Name == r_model.Name && rd.Paths == r_model.Paths).FirstOrDefault();
                                             if (Fav_record != null)
                                             {
-                                                favo.Remove(r_model);
+                                                favo.Remove(Fav_record);
 
                                             }
                                         });
@@ -1987,7 +1985,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                             BIModel Fav_record = favo.Where(rd => rd.Name == r_model.Name && rd.Paths == r_model.Paths).FirstOrDefault();
                                             if (Fav_record != null)
                                             {
-                                                favo.Remove(r_model);
+                                                favo.Remove(Fav_record);
 
                                             }
                                         });
@@ -2348,7 +2346,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                             BIModel Fav_record = favo.Where(rd => rd.Name == r_model.Name && rd.Paths == r_model.Paths).FirstOrDefault();
                                             if (Fav_record != null)
                                             {
-                                                favo.Remove(r_model);
+                                                favo.Remove(Fav_record);
 
                                             }
                                         });
