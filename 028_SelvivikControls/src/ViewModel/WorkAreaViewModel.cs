@@ -53,15 +53,18 @@ namespace Selvivik.Controls.ViewModel
 
         /// <summary>
         /// Hands a dropped connection to the open plan's wizard: a change event named after the plan, under
-        /// each type the plans take a dropped connection by (Drop, DragDrop, BIModel).
+        /// each type the plans take a dropped connection by (Drop, DragDrop, BIModel). A connection whose
+        /// mapping the plan's saved connection refuses is not handed on as a Drop, which its plans add
+        /// unchecked; the plans that take DragDrop or BIModel check it against their current connection.
         /// </summary>
-        public void AddDataToControl(object item)
+        public void AddDataToControl(object item, bool mappingAccepted = true)
         {
             TestPlan plan = CurrentWizard;
             if (plan == null)
                 return;
             foreach (EventArgType type in new[] { EventArgType.Drop, EventArgType.DragDrop, EventArgType.BIModel })
-                EventsHandler.RaiseOnChange(_view, new CommonEventArgs() { Data = item, TypeId = type, Name = plan.Name });
+                if (mappingAccepted || type != EventArgType.Drop)
+                    EventsHandler.RaiseOnChange(_view, new CommonEventArgs() { Data = item, TypeId = type, Name = plan.Name });
         }
 
         public void RefreshDBConnections()

@@ -267,7 +267,7 @@ namespace Selvivik.Controls.Views
                                 // Dropped models are deep-cloned so that editing them in the work
                                 // area does not change the nodes in the connection tree.
                                 BIModel biModel = (BIModel)modelItem.Clone(true);
-                                (this.ViewModel as WorkAreaViewModel).AddDataToControl(biModel);
+                                (this.ViewModel as WorkAreaViewModel).AddDataToControl(biModel, IsDragPossible(item));
                             }
                             else if (item is DBModel && !e.Handled)
                             {
