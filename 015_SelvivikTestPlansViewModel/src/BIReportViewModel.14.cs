@@ -71,7 +71,7 @@ namespace Selvivik.TestPlans.ViewModel
                 Logger4Net.Write(LogLevel.Info, "Completed benchmark for all Reports");
       
                 // The configured pause is applied twice, once per pass, and only when at least one
-                // selected model has Is_Runtest_Requested set. A setting of 5 therefore blocks for
+                // selected model has Is_Runtest_Requested set. A setting of 5 therefore waits for
                 // 10 seconds in total; a missing or non-numeric setting leaves waitTime at 0 and
                 // skips the pause.
                 for (int i = 0; i < 2; i++)
@@ -81,10 +81,8 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         int waitTime = 0;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["StressAfterRunWaitTime"], out waitTime);
-                        // Thread.Sleep blocks the calling thread, which after the await above is
-                        // normally the UI thread, so the window does not repaint during the wait
-                        // and the "Saving ..." text stays as shown.
-                        Thread.Sleep(waitTime * 1000);
+                        // The wait is awaited, so the window keeps repainting meanwhile.
+                        await Task.Delay(waitTime * 1000);
                     }
                 }
                 // The timer is stopped here and again in finally so it also stops when the
