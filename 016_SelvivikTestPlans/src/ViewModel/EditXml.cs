@@ -35,9 +35,8 @@ namespace Selvivik.TestPlans.ViewModel
             return sw.ToString();
         }
         /// <summary>
-        /// Walks Node's children in order and tracks names already seen. A repeat of "Row" becomes
-        /// "Row1"; a third "Row" also becomes "Row1", because only the first name, not the renamed
-        /// one, is checked.
+        /// Walks Node's children in order and tracks names already seen. A repeat of "Row" gets "1"
+        /// appended until it is unique: a second "Row" becomes "Row1", a third "Row11".
         /// </summary>
         private void RenameNode(XmlNode Node, XmlDocument xmlDoc)
         {
@@ -53,7 +52,8 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else
                 {
-                    strName = strName + "1";
+                    while (NodeList.Contains(strName))
+                        strName = strName + "1";
                     Node.ReplaceChild(ChangeNode(NodeChildList[i], NodeChildList[i].NamespaceURI, strName), NodeChildList[i]);
                     NodeList.Add(strName);
                     continue;
