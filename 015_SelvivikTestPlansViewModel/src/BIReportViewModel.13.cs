@@ -641,7 +641,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                         else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
                         {
-                            CognosPromptModelCollection outFileList = XmlHelper.Deserialize<CognosPromptModelCollection>(sapPrompts);
+                            CognosPromptModelCollection outFileList = string.IsNullOrEmpty(sapPrompts) ? new CognosPromptModelCollection() : XmlHelper.Deserialize<CognosPromptModelCollection>(sapPrompts);
                             // The row is matched to its Cognos prompt by the same "contains" rule
                             // used when the defaults were added.
                             var currentDatasource = outFileList.FirstOrDefault(r => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim()));

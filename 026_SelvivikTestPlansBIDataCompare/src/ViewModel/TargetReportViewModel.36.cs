@@ -671,9 +671,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						else if (model.BI_Type.softwareType == BISoftware.COGNOS)
 						{
 							// In edit mode prompt_data always comes from the Cognos fetch above.
-							// If that fetch returned nothing, the deserialize result decides
-							// whether matching can proceed.
-							cog_result_collection = XmlHelper.Deserialize<CognosPromptModelCollection>(prompt_data);
+							// If that fetch returned nothing, no prompt matches.
+							cog_result_collection = string.IsNullOrEmpty(prompt_data) ? new CognosPromptModelCollection() : XmlHelper.Deserialize<CognosPromptModelCollection>(prompt_data);
 							CognosPromptModel cog_item_new = cog_result_collection.Where(r => HttpUtility.UrlDecode(name_value_pair_array[0]).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim())).FirstOrDefault();
 							if (cog_item_new != null)
 							{

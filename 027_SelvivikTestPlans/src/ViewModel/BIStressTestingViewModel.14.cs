@@ -630,7 +630,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // Cognos entries are matched to prompts by exact label equality,
                             // unlike the substring test used when defaults were added. A renamed
                             // label therefore falls through to the free-text branch below.
-                            CognosPromptModelCollection cognosPrompts = XmlHelper.Deserialize<CognosPromptModelCollection>(promptXml);
+                            CognosPromptModelCollection cognosPrompts = string.IsNullOrEmpty(promptXml) ? new CognosPromptModelCollection() : XmlHelper.Deserialize<CognosPromptModelCollection>(promptXml);
                             CognosPromptModel cognosPrompt = cognosPrompts.Where(r => r.Prompt_Label == newNameValuePair.Parameter_Name).FirstOrDefault();
                             if (cognosPrompt != null)
                             {
