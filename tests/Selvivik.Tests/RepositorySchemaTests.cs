@@ -690,5 +690,19 @@ namespace Selvivik.Tests
                 }
             }
         }
+
+        [Fact]
+        public void SchemaCompare_ChangesANumericColumnsTypeWithATypeClause()
+        {
+            var source = new Selvivik.Data.Utility.TableSchema { TableName = "T" };
+            source.ColumnCollection.Add(new Selvivik.Data.Utility.TableColumn { ColumnName = "N", DataType = "BIGINT", ColumnLength = 8 });
+            var target = new Selvivik.Data.Utility.TableSchema { TableName = "T" };
+            target.ColumnCollection.Add(new Selvivik.Data.Utility.TableColumn { ColumnName = "N", DataType = "INTEGER", ColumnLength = 4 });
+            var compare = new Selvivik.Data.Utility.SourceTargetTablesCompare();
+            compare.CheckTableDifferences(new Selvivik.Data.Utility.TableSchemaCollection { source }, new Selvivik.Data.Utility.TableSchemaCollection { target });
+            compare.GenerateDiffScript();
+
+            Assert.Equal("ALTER TABLE T ALTER N TYPE BIGINT;", compare.TableDiffCollection.Single().TableScript.Trim());
+        }
     }
 }
