@@ -382,7 +382,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                                 {
                                     if (userCollection != null)
                                         functionalTCModel.BIConnection = userCollection.Where(u => u.ActualUserName == biuser).FirstOrDefault();
-                                    if (functionalTCModel.BIConnection == null)
+                                    if (functionalTCModel.BIConnection == null && userCollection != null)
                                         functionalTCModel.BIConnection = userCollection.Where(u => u.ActualUserName == testPlan.BIModel.ActualUserName && u.UserName == testPlan.BIModel.UserName).FirstOrDefault();
                                 }
                                 catch
