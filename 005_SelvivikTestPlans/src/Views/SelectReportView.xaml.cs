@@ -988,9 +988,8 @@ namespace Selvivik.TestPlans.Views
                                 }
 
                                 var orgFavs = new BIModelCollection(model.Favourites);
-                                // Removal passes the selected instance r rather than the matched
-                                // bIModel. The list only changes if the collection's Remove treats
-                                // r as equal to the matched item.
+                                // The stored favourite matched by name and path is removed, as the
+                                // selected item is another instance.
                                 if (model.Parent != null && model.Parent.ModelType == BIModelType.Folder)
                                 {
                                     a.ToList().ForEach(r =>
@@ -999,7 +998,7 @@ namespace Selvivik.TestPlans.Views
                                             .FirstOrDefault();
                                         if (bIModel != null)
                                         {
-                                            orgFavs.Remove(r);
+                                            orgFavs.Remove(bIModel);
                                         }
                                     });
                                 }
