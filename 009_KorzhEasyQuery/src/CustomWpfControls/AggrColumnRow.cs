@@ -366,10 +366,11 @@ namespace Korzh.EasyQuery.CustomWpfControls
                             EditMode == QueryColumnsPanel.EditModeKind.FixedColumns || 
                             EditMode == QueryColumnsPanel.EditModeKind.OrderOnly)
                         {
-                            // Moves by one position using the column's current index; the bounds
-                            // at the first and last positions are left to Move.
+                            // Moves by one position using the column's current index; the first
+                            // column stays where it is.
                             int i = column.Parent.IndexOf(column);
-                            column.Parent.Move(i, i - 1);
+                            if (i > 0)
+                                column.Parent.Move(i, i - 1);
                         }
                     };
           button.ContextMenu.Items.Add(moveUpMenuItem);
@@ -383,7 +384,8 @@ namespace Korzh.EasyQuery.CustomWpfControls
                    EditMode == QueryColumnsPanel.EditModeKind.OrderOnly)
                {
                    int i = column.Parent.IndexOf(column);
-                   column.Parent.Move(i, i + 1);
+                   if (i >= 0 && i < column.Parent.Count - 1)
+                       column.Parent.Move(i, i + 1);
                }
            };
             button.ContextMenu.Items.Add(moveDownMenuItem);
