@@ -390,12 +390,15 @@ namespace Selvivik.CommonControls.Views
                                         // local name, with hyphens turned into underscores. For
                                         // example, parent /root/order-line with attribute id gives
                                         // order_line_id. If that name is already present, a count
-                                        // suffix is added, as in order_line_id_1.
+                                        // suffix is added, as in order_line_id_1, skipping suffixes
+                                        // already in use.
                                         col_name = (parentclickednodename + "_" + _selectedNode.LocalName);
                                         col_name = col_name.Replace("-", "_");
                                         if (Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).FirstOrDefault() != null)
                                         {
-                                            col_name = col_name + "_" + Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).Count();
+                                            int n = Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).Count();
+                                            while (Rule_Item.Rule_Columns.Any(r => r.Rule_Column_Name == col_name + "_" + n)) n++;
+                                            col_name = col_name + "_" + n;
                                         }
                                         // Attributes get an "@"-prefixed xpath. The Relative_Path
                                         // passed here is empty and is filled in by the refresh
@@ -436,7 +439,9 @@ namespace Selvivik.CommonControls.Views
                                         col_name = col_name.Replace("-", "_");
                                         if (Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).FirstOrDefault() != null)
                                         {
-                                            col_name = col_name + "_" + Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).Count();
+                                            int n = Rule_Item.Rule_Columns.Where(r => r.Rule_Column_Name == col_name).Count();
+                                            while (Rule_Item.Rule_Columns.Any(r => r.Rule_Column_Name == col_name + "_" + n)) n++;
+                                            col_name = col_name + "_" + n;
                                         }
                                         rcol = new RuleColumn(_selectedNode.LocalName, col_name, "", _selectedNode.LocalName, _selectedNode.Parent_Path, Relative_Path);
                                         Rule_Item.Rule_Columns.Add(rcol);
@@ -473,7 +478,7 @@ namespace Selvivik.CommonControls.Views
         /// <summary>
         /// Recomputes every column's Relative_Path against the current base path. This must run
         /// after RefreshRulebaseXMLPath, because moving the base changes every result. A column at
-        /// the same depth as the base gets "/". While building, matching leading segments leave "\"
+        /// the base path itself gets "/". While building, matching leading segments leave "\"
         /// markers, which are stripped at the end.
         /// </summary>
         private void RefreshRuleColumnsRelativePath()
@@ -483,7 +488,7 @@ namespace Selvivik.CommonControls.Views
             foreach (RuleColumn rcol in Rule_Item.Rule_Columns)
             {
                 RuleColumnPath = string.Empty;
-                if (rcol.Parent_Path.Length == Rule_Item.Rule_XMLBasePath.Length)
+                if (rcol.Parent_Path == Rule_Item.Rule_XMLBasePath)
                 {
                     RuleColumnPath = "/";
                 }
@@ -513,6 +518,7 @@ namespace Selvivik.CommonControls.Views
                             {
                                 isBackwardNavigation = false;
                                 seperationAt = i;
+                                break;
                             }
                         }
                         if (isBackwardNavigation)
@@ -553,6 +559,7 @@ namespace Selvivik.CommonControls.Views
                             {
                                 isBackwardNavigation = false;
                                 seperationAt = i;
+                                break;
                             }
                         }
                         if (isBackwardNavigation)
@@ -564,7 +571,7 @@ namespace Selvivik.CommonControls.Views
                         }
                         else
                         {
-                            for (int i = lastuptoequalparent + 1; i < ColumnInnerNodeItems.Length; i++)
+                            for (int i = lastuptoequalparent + 1; i < ParentXMLBasePath.Length; i++)
                             {
                                 RuleColumnPath += "../";
                             }
@@ -635,6 +642,8 @@ namespace Selvivik.CommonControls.Views
         /// </summary>
         private static bool AllowDragObject(ViewerNode _selectedNode, string basexml)
         {
+            if (basexml == null)
+                return false;
             basexml = basexml.Replace('\\', '/');
             if (!_selectedNode.Parent_Path.StartsWith(basexml + "/") && _selectedNode.Parent_Path != basexml)
             {
