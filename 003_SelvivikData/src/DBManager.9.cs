@@ -573,6 +573,7 @@ namespace Selvivik.Data {
                     if (dataTable != null) {
                         foreach (DataRow dataRow in dataTable.Rows) {
                             var rule = new RuleItem();
+                            try {
                             rule.Id = int.Parse(dataRow["RULE_ID"].ToString());
                             rule.Rule_GUID = dataRow["RULE_GUID"].ToString();
                             rule.Name = dataRow["RULE_NAME"].ToString();
@@ -604,8 +605,8 @@ namespace Selvivik.Data {
                             rule.Rule_type = dataRow["RULE_TYPE"].ToString();
 
                             // Enum.Parse throws on a value that is not a RuleFailureType name or
-                            // number, which ends the whole load; rules read before it stay in the
-                            // result.
+                            // number, which skips only that rule; the error is logged and the
+                            // other rules still load.
                             rule.Rule_FailureType = (RuleFailureType)Enum.Parse(typeof(RuleFailureType), dataRow["RULE_FAILURE_TYPE"].ToString());
                             rule.Rule_severity = dataRow["RULE_SEVERITY"].ToString();
                             rule.Tag = dataRow["RULE_TAG"].ToString();
@@ -623,6 +624,9 @@ namespace Selvivik.Data {
                             rule.Owner_Created = dataRow["CREATED_BY"].ToString();
                             rule.Owner_updated = dataRow["UPDATED_BY"].ToString();
                             instance.Add(rule);
+                            } catch (Exception exception) {
+                                Logger4Net.WriteException(exception);
+                            }
                         }
                     }
                     DB.Close(command);
