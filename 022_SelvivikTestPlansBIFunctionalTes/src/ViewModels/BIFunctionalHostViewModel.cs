@@ -434,10 +434,12 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
         private void StartNavigationAction(string item)
         {
+            bool busyRefused = false;
             try
             {
                 if (this.Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -501,7 +503,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             }
             finally
             {
-                if (!this.Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !this.Is_BusyModel.IsStillLoadingData)
                 {
                     this.Is_BusyModel.SetBusyIndicator(false);
                 }

@@ -1399,10 +1399,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void StartNavigationAction(string item)
         {
+            bool busyRefused = false;
             try
             {
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -1439,7 +1441,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             finally
             {
-                if (!Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !Is_BusyModel.IsStillLoadingData)
                 {
                     Is_BusyModel.SetBusyIndicator(false);
                 }
@@ -1487,6 +1489,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private void OpenRunAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null)
@@ -1504,6 +1507,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     return;
                 }
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = this.TestPlan, IsBusy = true });
                 CurrentStep.NavigateToName = "Run";
@@ -1516,8 +1520,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = this.TestPlan ,IsBusy=false});
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = this.TestPlan ,IsBusy=false});
+                }
             }
         }
 
@@ -1547,6 +1554,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void OpenRunHistoryAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null)
@@ -1564,6 +1572,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                     return;
                 }
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = this.TestPlan, IsBusy = true });
                 CurrentStep.NavigateToName = "Run History";
@@ -1576,8 +1585,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = this.TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = this.TestPlan, IsBusy = false });
+                }
             }
         }
 

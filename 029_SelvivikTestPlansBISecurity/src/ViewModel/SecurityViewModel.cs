@@ -1008,12 +1008,14 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         private void StartNavigationAction(string item)
         {
 
+            bool busyRefused = false;
             try
             {
 
                 // While a save or navigation is running, the action is refused with an alert.
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -1060,7 +1062,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             finally
             {
                
-                if (!Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !Is_BusyModel.IsStillLoadingData)
                     Is_BusyModel.SetBusyIndicator(false);
             }
         }
@@ -1442,13 +1444,14 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         /// <param name="obj">none</param>
         private void OpenRunHistoryAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null)
                     return;
                 
-                // The busy check comes before this method sets busy itself, because the finally
-                // block clears busy even when it returns early.
+                // The busy check comes before this method sets busy itself; the finally block
+                // clears busy only when this method set it.
                 if (Is_BusyModel.IsBusy)
                 {
                     if (!GlobalSharedData.Instance.IsServer)
@@ -1468,6 +1471,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 }
                 
 
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
 
@@ -1481,19 +1485,21 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             }
             finally
             {
-               
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
+                }
             }
         }
 
         /// <summary>
-        /// SetBusy is never changed, so the busy indicator is always cleared in finally, even after
-        /// the early returns.
+        /// SetBusy turns true only once this action sets the busy indicator, so the early returns
+        /// leave another operation's busy indicator on.
         /// </summary>
         private async void OpenRunAction(object obj)
         {
-            bool SetBusy = true;
+            bool SetBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null)
@@ -1517,6 +1523,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     return;
                 }
 
+                SetBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
 
