@@ -1018,12 +1018,14 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         ///----Navigation from Properties to AddPages and vice versa
         private void StartNavigationAction(string item)
         {
+            bool busyRefused = false;
             try
             {
                 // Navigation is refused while a save or load is running, and an alert is shown
                 // only on the client.
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -1066,7 +1068,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                if (!Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !Is_BusyModel.IsStillLoadingData)
                 {
                     Is_BusyModel.SetBusyIndicator(false);
                 }
@@ -1167,6 +1169,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         }
         private async void OpenRunAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 // Navigation needs a step with parameters. Without one it returns before the busy
@@ -1190,6 +1193,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     return;
                 }
 
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
                 // Validation and the duplicate-name check run inside SaveAction. Navigation to Run
@@ -1210,8 +1214,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                }
             }
 
         }
@@ -1222,6 +1229,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// <param name="obj"></param>
         private void OpenRunHistoryAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null) return;
@@ -1243,6 +1251,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     return;
                 }
 
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
                 // Unlike Run, opening Run History publishes the step without saving first.
@@ -1256,8 +1265,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                }
             }
         }
 

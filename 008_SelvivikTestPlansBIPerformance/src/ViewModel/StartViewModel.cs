@@ -108,10 +108,12 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// </summary>
         private void StartNavigationAction(string item)
         {
+            bool busyRefused = false;
             try
             {
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch((() => RadWindow.Alert(new DialogParameters()
@@ -126,8 +128,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             Owner = Application.Current.MainWindow
                         })));
                     }
-                    // The finally block still runs after this return, so the busy indicator is
-                    // cleared here too unless data is still loading.
+                    // The busy indicator stays with the operation that set it.
                     return;
                 }
                 if (item != null)
@@ -162,7 +163,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                if (!Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !Is_BusyModel.IsStillLoadingData)
                     Is_BusyModel.SetBusyIndicator(false);
             }
         }
