@@ -170,13 +170,18 @@ namespace Selvivik.Data
                     request.ContentLength = byteArray.Length;
                     request.CookieContainer = model.Additional_cookie;
 
-                    var requestStream = request.GetRequestStream();
-                    requestStream.Write(byteArray, 0, byteArray.Length);
+                    using (var requestStream = request.GetRequestStream())
+                    {
+                        requestStream.Write(byteArray, 0, byteArray.Length);
+                    }
 
 
-                    HttpWebResponse wr = (HttpWebResponse)request.GetResponse();
-                    var reader = new System.IO.StreamReader(wr.GetResponseStream(), Encoding.UTF8);
-                    string responseString = reader.ReadToEnd().ToString();
+                    string responseString;
+                    using (HttpWebResponse wr = (HttpWebResponse)request.GetResponse())
+                    using (var reader = new System.IO.StreamReader(wr.GetResponseStream(), Encoding.UTF8))
+                    {
+                        responseString = reader.ReadToEnd().ToString();
+                    }
                     
                    
                     var settings = new System.Xml.XmlReaderSettings();
@@ -184,8 +189,7 @@ namespace Selvivik.Data
                     settings.ProhibitDtd = false;
                     settings.DtdProcessing = System.Xml.DtdProcessing.Parse;
                     settings.MaxCharactersFromEntities = 1024; 
-                    var sxr = System.Xml.XmlReader.Create(new System.IO.StringReader(responseString), settings);
-                   
+                    using (var sxr = System.Xml.XmlReader.Create(new System.IO.StringReader(responseString), settings))
                     while (!sxr.EOF)
                     {
                         sxr.MoveToContent();
@@ -414,20 +418,25 @@ namespace Selvivik.Data
                         request.ContentLength = byteArray.Length;
                         request.CookieContainer = model.Additional_cookie;
 
-                        var requestStream = request.GetRequestStream();
-                        requestStream.Write(byteArray, 0, byteArray.Length);
+                        using (var requestStream = request.GetRequestStream())
+                        {
+                            requestStream.Write(byteArray, 0, byteArray.Length);
+                        }
 
 
-                        HttpWebResponse wr = (HttpWebResponse)request.GetResponse();
-                        var reader = new System.IO.StreamReader(wr.GetResponseStream(), Encoding.UTF8);
-                        string responseString = reader.ReadToEnd().ToString();
+                        string responseString;
+                        using (HttpWebResponse wr = (HttpWebResponse)request.GetResponse())
+                        using (var reader = new System.IO.StreamReader(wr.GetResponseStream(), Encoding.UTF8))
+                        {
+                            responseString = reader.ReadToEnd().ToString();
+                        }
                         
                         var settings = new System.Xml.XmlReaderSettings();
                         settings.XmlResolver = null;
                         settings.ProhibitDtd = false;
                         settings.DtdProcessing = System.Xml.DtdProcessing.Parse;
                         settings.MaxCharactersFromEntities = 1024;
-                        var sxr = System.Xml.XmlReader.Create(new System.IO.StringReader(responseString), settings);
+                        using (var sxr = System.Xml.XmlReader.Create(new System.IO.StringReader(responseString), settings))
                         while (!sxr.EOF)
                         {
                             sxr.MoveToContent();
@@ -521,22 +530,25 @@ namespace Selvivik.Data
                         request.ContentLength = byteArray1.Length;
                         request.CookieContainer = model.Additional_cookie;
 
-                        var requestStream = request.GetRequestStream();
-                        requestStream.Write(byteArray1, 0, byteArray1.Length);
+                        using (var requestStream = request.GetRequestStream())
+                        {
+                            requestStream.Write(byteArray1, 0, byteArray1.Length);
+                        }
 
 
-                        HttpWebResponse wr = (HttpWebResponse)request.GetResponse();
-                        var reader = new System.IO.StreamReader(wr.GetResponseStream(), Encoding.UTF8);
-                        string responseString = reader.ReadToEnd().ToString();
+                        string responseString;
+                        using (HttpWebResponse wr = (HttpWebResponse)request.GetResponse())
+                        using (var reader = new System.IO.StreamReader(wr.GetResponseStream(), Encoding.UTF8))
+                        {
+                            responseString = reader.ReadToEnd().ToString();
+                        }
                         
                         var settings = new System.Xml.XmlReaderSettings();
                         settings.XmlResolver = null;
                         settings.ProhibitDtd = false;
                         settings.DtdProcessing = System.Xml.DtdProcessing.Parse;
                         settings.MaxCharactersFromEntities = 1024;
-                        var sxr = System.Xml.XmlReader.Create(new System.IO.StringReader(responseString), settings);
-
-                       
+                        using (var sxr = System.Xml.XmlReader.Create(new System.IO.StringReader(responseString), settings))
                         while (!sxr.EOF)
                         {
                             sxr.MoveToContent();
