@@ -31,7 +31,6 @@ namespace Selvivik.Data
             string result = string.Empty;
             try
             {
-                string SiteId = string.Empty;
                 Logger4Net.Write(LogLevel.Debug, "Creating Session ID for : " + model.ActualUserName);
                 bool checkobiee = false;
                 Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["CheckOBIEESession"].ToString(), out checkobiee);
@@ -226,21 +225,26 @@ namespace Selvivik.Data
                         // The sign-in shares the model's cookie container, so cookies set by the
                         // server are kept for later requests on this connection.
                         request.CookieContainer = model.Additional_cookie;
-                        Stream requestStream = request.GetRequestStream();
-                        requestStream.Write(postBytes, 0, postBytes.Length);
-                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                        StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                        string output = reader.ReadToEnd().ToString();
+                        using (Stream requestStream = request.GetRequestStream())
+                        {
+                            requestStream.Write(postBytes, 0, postBytes.Length);
+                        }
+                        string output;
+                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                        using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                        {
+                            output = reader.ReadToEnd().ToString();
+                        }
                         var XReaderSettings = new XmlReaderSettings();
                         XReaderSettings.XmlResolver = null;
                         XReaderSettings.ProhibitDtd = false;
                         XReaderSettings.DtdProcessing = DtdProcessing.Parse;
                         XReaderSettings.MaxCharactersFromEntities = 1024;
-                        XmlReader reader3 = XmlReader.Create(new StringReader(output), XReaderSettings);
                         // The token is read from the credentials element, the site id from the
                         // site element and the user id from the user element. The loop stops at
                         // the first user element, so anything after it in the response is not
                         // read.
+                        using (XmlReader reader3 = XmlReader.Create(new StringReader(output), XReaderSettings))
                         while (!reader3.EOF)
                         {
                             reader3.MoveToContent();
@@ -285,14 +289,14 @@ namespace Selvivik.Data
                             xmlPostdata2.LoadXml(
                                 "<tsRequest><credentials personalAccessTokenName=\"" + model.UserName +
                                 "\" personalAccessTokenSecret=\"" +
-                                System.Net.WebUtility.HtmlEncode(model.AccessToken) + "\"><site contentUrl=\"" + SiteId +
+                                System.Net.WebUtility.HtmlEncode(model.AccessToken) + "\"><site contentUrl=\"" + TestConnSiteId +
                                 "\" /><user id=\"" + impersonateuserid + "\" /></credentials></tsRequest>");
                         }
                         else
                         {
                             xmlPostdata2.LoadXml(
                                 "<tsRequest><credentials name=\"" + model.UserName + "\" password=\"" +
-                                System.Net.WebUtility.HtmlEncode(model.Password) + "\"><site contentUrl=\"" + SiteId +
+                                System.Net.WebUtility.HtmlEncode(model.Password) + "\"><site contentUrl=\"" + TestConnSiteId +
                                 "\" /><user id=\"" + impersonateuserid + "\" /></credentials></tsRequest>");
                         }
 
@@ -358,17 +362,22 @@ namespace Selvivik.Data
                         request2.KeepAlive = keepAlive;
                         request2.ContentLength = postedBytes.Length;
                         request2.CookieContainer = model.Additional_cookie;
-                        Stream requestStream2 = request2.GetRequestStream();
-                        requestStream2.Write(postedBytes, 0, postedBytes.Length);
-                        HttpWebResponse response2 = (HttpWebResponse)request2.GetResponse();
-                        StreamReader reader22 = new StreamReader(response2.GetResponseStream(), Encoding.UTF8);
-                        string output2 = reader22.ReadToEnd().ToString();
+                        using (Stream requestStream2 = request2.GetRequestStream())
+                        {
+                            requestStream2.Write(postedBytes, 0, postedBytes.Length);
+                        }
+                        string output2;
+                        using (HttpWebResponse response2 = (HttpWebResponse)request2.GetResponse())
+                        using (StreamReader reader22 = new StreamReader(response2.GetResponseStream(), Encoding.UTF8))
+                        {
+                            output2 = reader22.ReadToEnd().ToString();
+                        }
                         var XReaderSettings = new XmlReaderSettings();
                         XReaderSettings.XmlResolver = null;
                         XReaderSettings.ProhibitDtd = false;
                         XReaderSettings.DtdProcessing = DtdProcessing.Parse;
                         XReaderSettings.MaxCharactersFromEntities = 1024;
-                        XmlReader reader23 = XmlReader.Create(new StringReader(output2), XReaderSettings);
+                        using (XmlReader reader23 = XmlReader.Create(new StringReader(output2), XReaderSettings))
                         while (!reader23.EOF)
                         {
                             reader23.MoveToContent();
