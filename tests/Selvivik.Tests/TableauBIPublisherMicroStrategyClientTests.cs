@@ -4,6 +4,7 @@ using System.Web.Services.Protocols;
 using Selvivik.Data;
 using Selvivik.Data.BIP_ReportService;
 using Selvivik.Data.BIP_Service;
+using Selvivik.Entities;
 using Xunit;
 
 namespace Selvivik.Tests
@@ -71,6 +72,16 @@ namespace Selvivik.Tests
         {
             var steps = new TableauDataService().PrepareSeleniumStepsForCapture("Revenue", "2", null, null, true);
             Assert.Contains(steps.Rows.Cast<System.Data.DataRow>(), r => r["Target"].ToString() == "window.Viz_GetFilters('Revenue','2');");
+        }
+
+        [Fact]
+        public void Tableau_VizStepsKeepAnApostropheInALaunchFilterAndTheViewUrl()
+        {
+            var filters = TableauTemplateService.GetLaunch_StepsTemplate(new System.Collections.Generic.List<TableauFilter> { new TableauFilter { Name = "Children's Books" } });
+            Assert.Contains(filters, r => r["Target"].ToString().StartsWith("window.InitializeViz('") && r["Target"].ToString().Contains(@"Children\'s Books"));
+
+            var launch = TableauTemplateService.GetVizLaunch_Steps(new TableauInitializationParameters("views/Children's/Sheet"));
+            Assert.Contains(launch, r => r["Target"].ToString().StartsWith("window.Initialize_Vizualization('") && r["Target"].ToString().Contains(@"Children\'s"));
         }
     }
 }
