@@ -181,16 +181,17 @@ namespace Selvivik.Data
                         request.ContentLength = bytes.Length;
                         request.CookieContainer = model.Additional_cookie;
 
-                        // The request and response streams are never closed here, so the
-                        // connection is only released when they are collected.
-                        Stream requestStream = request.GetRequestStream();
-                        requestStream.Write(bytes, 0, bytes.Length);
+                        using (Stream requestStream = request.GetRequestStream())
+                        {
+                            requestStream.Write(bytes, 0, bytes.Length);
+                        }
 
-                        var response = (HttpWebResponse)request.GetResponse();
-
-                        var stream1 = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-
-                        var retData = stream1.ReadToEnd().ToString();
+                        string retData;
+                        using (var response = (HttpWebResponse)request.GetResponse())
+                        using (var stream1 = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                        {
+                            retData = stream1.ReadToEnd().ToString();
+                        }
 
                         // DTDs are parsed but no external resolver is set. Entity expansion is
                         // capped at 1024 characters, so a response carrying a DTD is still read
@@ -297,14 +298,17 @@ namespace Selvivik.Data
                         request2.ContentLength = bytes2.Length;
                         request2.CookieContainer = model.Additional_cookie;
 
-                        Stream requestStream2 = request2.GetRequestStream();
-                        requestStream2.Write(bytes2, 0, bytes2.Length);
+                        using (Stream requestStream2 = request2.GetRequestStream())
+                        {
+                            requestStream2.Write(bytes2, 0, bytes2.Length);
+                        }
 
-                        var response2 = (HttpWebResponse)request2.GetResponse();
-
-                        var stream2 = new StreamReader(response2.GetResponseStream(), Encoding.UTF8);
-
-                        var retData2 = stream2.ReadToEnd().ToString();
+                        string retData2;
+                        using (var response2 = (HttpWebResponse)request2.GetResponse())
+                        using (var stream2 = new StreamReader(response2.GetResponseStream(), Encoding.UTF8))
+                        {
+                            retData2 = stream2.ReadToEnd().ToString();
+                        }
 
                         XmlReaderSettings settings2 = new XmlReaderSettings();
                         settings2.XmlResolver = null;
