@@ -252,10 +252,9 @@ namespace Selvivik.Data
                                 }
                                 result1 = result1.OrderBy(r => r.Name).ToList();
                                 // The name comparison ignores case by upper-casing both sides. If
-                                // no user matches, models is null and the next line throws
-                                // NullReferenceException, which is caught by the outer handler.
+                                // no user matches, the user id stays empty.
                                 var models = result1.Where(r => r.Name.ToUpper() == ActualUserName.ToUpper()).FirstOrDefault();
-                                userId = models.sap_item_CUID;
+                                userId = models?.sap_item_CUID;
                             }
                             BICatalog catalog = new BICatalog();
                             // Prefers a catalog already held for this connection and user. If there is
