@@ -31,7 +31,7 @@ namespace Selvivik.CommonControls.Model.Performance
             DataTable table = model.Selenium_Scripts.Clone();
             table.Rows.Add("assertTitle", "Selvivik Embed", string.Empty);
             table.Rows.Add("runScriptAndWait", "return window.IsDOMReady;", "true");
-            table.Rows.Add("runScript", "window.Initialize_Vizualization('" + JsonConvert.SerializeObject(initParams) + "');", string.Empty);
+            table.Rows.Add("runScript", "window.Initialize_Vizualization('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(initParams)) + "');", string.Empty);
             table.Rows.Add("runScriptAndWait", "return window.vizLoadComplete;", "true");
             table.Rows.Add("VerifyValue", "return window.isVizInteractive;", "true");
             table.Rows.Add("runScriptAndWait", "return window.dataLoaded;", "true");

@@ -53,7 +53,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 seleniumSteps.Rows.Add("assertTitle", "Selvivik Embed", string.Empty);
                 seleniumSteps.Rows.Add("runScriptAndWait", "return window.IsDOMReady;", "true");
-                string tableauJsInitParams = "window.Initialize_Vizualization('" + JsonConvert.SerializeObject(initParams) + "');";
+                string tableauJsInitParams = "window.Initialize_Vizualization('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(initParams)) + "');";
                 seleniumSteps.Rows.Add("runScript", tableauJsInitParams, string.Empty);
                 seleniumSteps.Rows.Add("runScriptAndWait", "return window.vizLoadComplete;", "true");
                 seleniumSteps.Rows.Add("VerifyValue", "return window.isVizInteractive;", "true");

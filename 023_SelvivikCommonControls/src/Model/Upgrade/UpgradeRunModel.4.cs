@@ -137,7 +137,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             table.Rows.Add("runScriptAndWait", "return window.IsDOMReady;", "true");
             // The serialized parameters are placed inside a single-quoted script string, so the
             // page receives them as JSON text.
-            table.Rows.Add("runScript", "window.Initialize_Vizualization('" + JsonConvert.SerializeObject(initParams) + "');", string.Empty);
+            table.Rows.Add("runScript", "window.Initialize_Vizualization('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(initParams)) + "');", string.Empty);
             table.Rows.Add("runScriptAndWait", "return window.vizLoadComplete;", "true");
             table.Rows.Add("VerifyValue", "return window.isVizInteractive;", "true");
             // A refresh waits for the data to finish loading before anything else is captured.
