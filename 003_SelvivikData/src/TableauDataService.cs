@@ -74,11 +74,11 @@ namespace Selvivik.Data
             workSheetName = SeleniumDriverPool.Modify_names(workSheetName);
             if (options != null)
             {
-                seleniumCommands.Rows.Add("runScript", $"window.Viz_GetWorkSheetData('{workSheetName}',{ToScriptString(storyPointIndex)},{ToScriptString(dataMode)},{ToScriptString(JsonConvert.SerializeObject(options))});", "Downloading data for Worksheet.");
+                seleniumCommands.Rows.Add("runScript", $"window.Viz_GetWorkSheetData({ToScriptString(workSheetName)},{ToScriptString(storyPointIndex)},{ToScriptString(dataMode)},{ToScriptString(JsonConvert.SerializeObject(options))});", "Downloading data for Worksheet.");
             }
             else
             {
-                seleniumCommands.Rows.Add("runScript", $"window.Viz_GetWorkSheetData('{workSheetName}',{ToScriptString(storyPointIndex)},{ToScriptString(dataMode)},'');", "Downloading data for Worksheet.");
+                seleniumCommands.Rows.Add("runScript", $"window.Viz_GetWorkSheetData({ToScriptString(workSheetName)},{ToScriptString(storyPointIndex)},{ToScriptString(dataMode)},'');", "Downloading data for Worksheet.");
             }
 
             seleniumCommands.Rows.Add("runScriptAndWait", "return window.dataLoaded;", "true");

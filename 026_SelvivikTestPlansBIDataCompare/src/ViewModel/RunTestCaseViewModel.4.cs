@@ -139,7 +139,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					{
 						item3.StatusMessage = string.Empty;
 						dataTable.Rows.Add("runScript", "window.FiltersApplied = false;", string.Empty);
-						dataTable.Rows.Add("runScript", "window.Viz_ApplyFilters('" + text + "','" + target_SAP_REPORT_CUID + "','" + JsonConvert.SerializeObject(item3) + "','" + newValue + "');", "Applying Filter : " + item3.Name);
+						dataTable.Rows.Add("runScript", "window.Viz_ApplyFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(text) + "','" + target_SAP_REPORT_CUID + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(item3)) + "','" + newValue + "');", "Applying Filter : " + item3.Name);
 						dataTable.Rows.Add("runScriptAndWait", "return window.FiltersApplied;", string.Empty);
 					}
 				}
@@ -158,7 +158,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					foreach (TableauMark item4 in list4.OrderBy((TableauMark p) => p.Order_Number))
 					{
 						dataTable.Rows.Add("runScript", "window.MarksApplied = false;", string.Empty);
-						dataTable.Rows.Add("runScript", "window.Viz_ApplyMarks('" + text + "','" + target_SAP_REPORT_CUID + "','" + JsonConvert.SerializeObject(item4) + "','" + newValue2 + "');", "Selecting mark : " + item4.Name);
+						dataTable.Rows.Add("runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(text) + "','" + target_SAP_REPORT_CUID + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(item4)) + "','" + newValue2 + "');", "Selecting mark : " + item4.Name);
 						dataTable.Rows.Add("runScriptAndWait", "return window.MarksApplied;", string.Empty);
 						// The first selected mark replaces any existing selection; every later
 						// mark is sent with "ADD" so it extends the selection instead of clearing
@@ -187,7 +187,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				maxRows = result4,
 				includeAllColumns = false
 			};
-			dataTable.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + text + "','" + target_SAP_REPORT_CUID + "','" + text4 + "','" + JsonConvert.SerializeObject(tableauDataOptions) + "');", "Downloading data for Worksheet.");
+			dataTable.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(text) + "','" + target_SAP_REPORT_CUID + "','" + text4 + "','" + JsonConvert.SerializeObject(tableauDataOptions) + "');", "Downloading data for Worksheet.");
 			// The run waits until the page reports dataLoaded as "true"; the later steps then read
 			// the log and the response data from the page.
 			dataTable.Rows.Add("runScriptAndWait", "return window.dataLoaded;", "true");

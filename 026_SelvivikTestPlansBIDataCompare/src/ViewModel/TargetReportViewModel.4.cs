@@ -112,7 +112,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 if (includeFilters)
                 {
-                    dt.Rows.Add("runScript", $" window.Viz_GetFilters('{workSheetName}','{workbookCUID}');", "Downloading Filters for Worksheet.");
+                    dt.Rows.Add("runScript", $" window.Viz_GetFilters('{System.Web.HttpUtility.JavaScriptStringEncode(workSheetName)}','{workbookCUID}');", "Downloading Filters for Worksheet.");
                     dt.Rows.Add("runScriptAndWait", $"return window.FiltersCaptured;", "true");
                 }
             }
@@ -165,7 +165,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // The flag is reset per filter so the wait step that follows blocks until
                         // this filter, not a previous one, has been applied.
                         dt.Rows.Add("runScript", $"window.FiltersApplied = false;", string.Empty);
-                        dt.Rows.Add("runScript", $"window.Viz_ApplyFilters('{workSheetName}','{workbookCUID}','{JsonConvert.SerializeObject(f)}','{_operation}');", "Applying Filter : " + f.Name);
+                        dt.Rows.Add("runScript", $"window.Viz_ApplyFilters('{System.Web.HttpUtility.JavaScriptStringEncode(workSheetName)}','{workbookCUID}','{System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(f))}','{_operation}');", "Applying Filter : " + f.Name);
                         dt.Rows.Add("runScriptAndWait", $"return window.FiltersApplied;", "true");
                     }
                 }
@@ -189,7 +189,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     foreach (var p in marks.OrderBy(p => p.Order_Number))
                     {
                         dt.Rows.Add("runScript", $"window.MarksApplied = false;", string.Empty);
-                        dt.Rows.Add("runScript", $"window.Viz_ApplyMarks('{workSheetName}','{workbookCUID}','{JsonConvert.SerializeObject(p)}','{operation}');", "Selecting mark : " + p.Name);
+                        dt.Rows.Add("runScript", $"window.Viz_ApplyMarks('{System.Web.HttpUtility.JavaScriptStringEncode(workSheetName)}','{workbookCUID}','{System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(p))}','{operation}');", "Selecting mark : " + p.Name);
                         dt.Rows.Add("runScriptAndWait", $"return window.MarksApplied;", "true");
                         // Only the first mark replaces the current selection; every later mark is
                         // added to it, so all selected marks end up selected together. Reordering
@@ -217,7 +217,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             tableauDataOptions.includeAllColumns = false;
             // Worksheet data is requested after all filters and marks are applied, so the download
             // reflects that state. includeAllColumns is off, and maxRows caps the rows returned.
-            dt.Rows.Add("runScript", $"window.Viz_GetWorkSheetData('{workSheetName}','{workbookCUID}','{resultDataType}','{JsonConvert.SerializeObject(tableauDataOptions)}');", "Downloading data for Worksheet.");
+            dt.Rows.Add("runScript", $"window.Viz_GetWorkSheetData('{System.Web.HttpUtility.JavaScriptStringEncode(workSheetName)}','{workbookCUID}','{resultDataType}','{JsonConvert.SerializeObject(tableauDataOptions)}');", "Downloading data for Worksheet.");
 
             dt.Rows.Add("runScriptAndWait", $"return window.dataLoaded;", "true");
             // These rows return the script log and the downloaded data as the last steps; the

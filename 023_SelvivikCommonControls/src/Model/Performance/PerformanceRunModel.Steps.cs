@@ -46,7 +46,7 @@ namespace Selvivik.CommonControls.Model.Performance
             }
             TableauDataOptions dataOptions = new TableauDataOptions() { maxRows = rowsCount };
             dataOptions.includeAllColumns = false;
-            table.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + worksheetName + "','','" + this.Model.Data_ResultSet.ToString().ToLower() + "','" + JsonConvert.SerializeObject(dataOptions) + "');", "Downloading data for Worksheet.");
+            table.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) + "','','" + this.Model.Data_ResultSet.ToString().ToLower() + "','" + JsonConvert.SerializeObject(dataOptions) + "');", "Downloading data for Worksheet.");
             table.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
             table.Rows.Add("runScript", "return window.GetCompleteLog();", string.Empty);
             table.Rows.Add("runScriptAndPost", "return window.responseData;", "responseData1");

@@ -145,11 +145,11 @@ namespace Selvivik.CommonControls.Model.Report
                     // The options object is never null here, so the serialized options branch is
                     // the one taken. Its maxRows is the raw setting, without the MaxRowsCount
                     // fallback.
-                    start_data_steps.Rows.Add(new object[] { "runScript", "window.Viz_GetWorkSheetData('" + worksheetNames_Joined + "','" + 0 + "','" + mode.ToString().ToLower() + "','" + JsonConvert.SerializeObject(options) + "');", "Downloading data for Worksheet." });
+                    start_data_steps.Rows.Add(new object[] { "runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetNames_Joined) + "','" + 0 + "','" + mode.ToString().ToLower() + "','" + JsonConvert.SerializeObject(options) + "');", "Downloading data for Worksheet." });
                 }
                 else
                 {
-                    start_data_steps.Rows.Add(new object[] { "runScript", "window.Viz_GetWorkSheetData('" + worksheetNames_Joined + "','" + 0 + "','" + mode.ToString().ToLower() + "','');", "Downloading data for Worksheet." });
+                    start_data_steps.Rows.Add(new object[] { "runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetNames_Joined) + "','" + 0 + "','" + mode.ToString().ToLower() + "','');", "Downloading data for Worksheet." });
                 }
             }
             string joined_worksheetNames = string.Join(",", this.Model.Properties.WorksheetsList.Where(w => w.Selected).Select(r => r.Name).ToList());
@@ -172,7 +172,7 @@ namespace Selvivik.CommonControls.Model.Report
                     foreach (TableauFilter item in _filters.OrderBy(p => p.Order_Number))
                     {
                         item.StatusMessage = string.Empty;
-                        filters_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyFilters_ALL('" + joined_worksheetNames + "','" + this.Model.Dashboard + "','" + Newtonsoft.Json.JsonConvert.SerializeObject(item) + "','" + operation + "');", $"Applying Filter : {item.Name}" });
+                        filters_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyFilters_ALL('" + System.Web.HttpUtility.JavaScriptStringEncode(joined_worksheetNames) + "','" + this.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(Newtonsoft.Json.JsonConvert.SerializeObject(item)) + "','" + operation + "');", $"Applying Filter : {item.Name}" });
                         filters_steps.Rows.Add(new object[] { "runScriptAndWait", "return window.FiltersApplied;", string.Empty });
                         // Reading the error message after each filter logs it under the joined
                         // worksheet names, so a failing filter can be traced.
@@ -199,7 +199,7 @@ namespace Selvivik.CommonControls.Model.Report
                             var operation = "REPLACE";
                             foreach (TableauMark mark in marksFilters.OrderBy(p => p.Order_Number))
                             {
-                                marks_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyMarks('" + worksheet.Model.Name + "','" + worksheet.Model.Dashboard + "','" + JsonConvert.SerializeObject(mark) + "','" + operation + "');", $"Selecting mark : {mark.Name}" });
+                                marks_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheet.Model.Name) + "','" + worksheet.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(mark)) + "','" + operation + "');", $"Selecting mark : {mark.Name}" });
                                 marks_steps.Rows.Add(new object[] { "runScriptAndWait", "return window.MarksApplied;", string.Empty });
                                 // The first mark replaces any existing selection and every later
                                 // one adds to it, so a run of marks builds one combined selection.
@@ -216,7 +216,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (_Worksheets.Count > 0)
                 {
                     var joined = string.Join(",", this.Properties.WorksheetsList.Where(s => s.Selected).Select(s => s.Name));
-                    open_filters.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters('" + joined + "','" + this.Model.Dashboard + "');", string.Empty });
+                    open_filters.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(joined) + "','" + this.Model.Dashboard + "');", string.Empty });
                     open_filters.Rows.Add(new object[] { "runScriptAndWait", "return window.FiltersCaptured;", "true" });
                 }
             }
