@@ -4485,6 +4485,7 @@ namespace Selvivik.Entities
                             Height = 15,
                             Width = 15
                         };
+                        contextCollection.Add(mnuAddBIConnection);
 
                         break;
                     case BIModelType.Connection:
@@ -4554,6 +4555,7 @@ namespace Selvivik.Entities
                             Height = 15,
                             Width = 15
                         };
+                        contextCollection.Add(mnuEditUser);
                         if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                         {
                             RadMenuItem mnuEditSite = new RadMenuItem
@@ -4571,6 +4573,7 @@ namespace Selvivik.Entities
                                 Height = 15,
                                 Width = 15
                             };
+                            contextCollection.Add(mnuEditSite);
                         }
                         if (model.BI_Type.softwareType == BISoftware.OBIEE)
                         {
@@ -4588,6 +4591,7 @@ namespace Selvivik.Entities
                                 Height = 15,
                                 Width = 15
                             };
+                            contextCollection.Add(mnuPurgeCache);
                         }
                         if (model.IsBrowserConnection || model.IsSeleniumConnection)
                         {
@@ -4605,6 +4609,7 @@ namespace Selvivik.Entities
                                 Height = 15,
                                 Width = 15
                             };
+                            contextCollection.Add(mnuReconnect);
                         }
 
                         break;
