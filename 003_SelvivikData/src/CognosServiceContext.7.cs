@@ -417,7 +417,7 @@ namespace Selvivik.Data
                 }
                 string fileName = Path.Combine(path, model.Name.ToString().Replace(" ", "_") + ".mht");
 
-                var fs = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                var fs = File.Open(fileName, FileMode.Create, FileAccess.ReadWrite);
                 StreamWriter writer = new StreamWriter(fs);
 
                 writer.Write(data);
