@@ -152,9 +152,12 @@ namespace Selvivik.Data
 						httpWebRequest.CookieContainer = model.Additional_cookie;
 						// GetResponse throws for non-success status codes, such as an expired
 						// token or a missing item. That ends all paging through the outer catch.
-						HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-						StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						string content = streamReader.ReadToEnd();
+						string content;
+						using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+						using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							content = streamReader.ReadToEnd();
+						}
 						// The total from this page decides whether the next page is requested.
 						totalItems = this.ParseTableauPagination(content);
 						List<OBIEEAccounts> aclAccounts = this.ParseTableauUserOrGroup(model, timeout, content, OBIEEAccountType.Users, "");
@@ -239,9 +242,12 @@ namespace Selvivik.Data
 						httpWebRequest.KeepAlive = includekeepalive;
 						httpWebRequest.Headers.Add("X-Tableau-auth", model.SessionId);
 						httpWebRequest.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-						StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						string content = streamReader.ReadToEnd();
+						string content;
+						using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+						using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							content = streamReader.ReadToEnd();
+						}
 						totalItems = this.ParseTableauPagination(content);
 						// Group members are parsed with the Users account type, the same as in the
 						// user branch.
@@ -323,9 +329,12 @@ namespace Selvivik.Data
 						httpWebRequest.KeepAlive = includekeepalive;
 						httpWebRequest.Headers.Add("X-Tableau-auth", model.SessionId);
 						httpWebRequest.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-						StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						string content = streamReader.ReadToEnd();
+						string content;
+						using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+						using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							content = streamReader.ReadToEnd();
+						}
 						totalItems = this.ParseTableauPagination(content);
 						// The label passed here marks which listing an entry came from. The other
 						// project and data source calls pass their own labels.
@@ -403,9 +412,12 @@ namespace Selvivik.Data
 						httpWebRequest.KeepAlive = includekeepalive;
 						httpWebRequest.Headers.Add("X-Tableau-auth", model.SessionId);
 						httpWebRequest.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-						StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						string content = streamReader.ReadToEnd();
+						string content;
+						using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+						using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							content = streamReader.ReadToEnd();
+						}
 						totalItems1 = this.ParseTableauPagination(content);
 						List<OBIEEAccounts> aclAccounts = this.ParseTableauUserOrGroup(model, timeout, content, OBIEEAccountType.Users, "Datasource Default Permissions : ");
 						if (aclAccounts.Count <= 0)
@@ -479,9 +491,12 @@ namespace Selvivik.Data
 						httpWebRequest.KeepAlive = includekeepalive;
 						httpWebRequest.Headers.Add("X-Tableau-auth", model.SessionId);
 						httpWebRequest.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-						StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						string content = streamReader.ReadToEnd();
+						string content;
+						using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+						using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							content = streamReader.ReadToEnd();
+						}
 						totalItems2 = this.ParseTableauPagination(content);
 						List<OBIEEAccounts> aclAccounts = this.ParseTableauUserOrGroup(model, timeout, content, OBIEEAccountType.Users, "workbooks Default Permissions : ");
 						if (aclAccounts.Count <= 0)
@@ -562,9 +577,12 @@ namespace Selvivik.Data
 						httpWebRequest.KeepAlive = includekeepalive;
 						httpWebRequest.Headers.Add("X-Tableau-auth", model.SessionId);
 						httpWebRequest.CookieContainer = model.Additional_cookie;
-						HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-						StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-						string content = streamReader.ReadToEnd();
+						string content;
+						using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+						using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+						{
+							content = streamReader.ReadToEnd();
+						}
 						totalItems = this.ParseTableauPagination(content);
 						List<OBIEEAccounts> aclAccounts = this.ParseTableauUserOrGroup(model, timeout, content, OBIEEAccountType.Users, "DataSource Permissions : ");
 						if (aclAccounts.Count <= 0)

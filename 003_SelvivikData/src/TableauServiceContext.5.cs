@@ -135,9 +135,12 @@ namespace Selvivik.Data
                         request.KeepAlive = enableKeepAlive;
                         request.Headers.Add("X-Tableau-auth", model.SessionId);
                         request.CookieContainer = model.Additional_cookie;                        
-                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                        StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);   //.NET Framework 4.5 or higher standard
-						string result = reader.ReadToEnd();
+                        string result;
+                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                        using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))   //.NET Framework 4.5 or higher standard
+                        {
+                            result = reader.ReadToEnd();
+                        }
                         Logger4Net.Write(LogLevel.Debug, result);
 
                         // The total comes from each page, so the stop check above always uses the

@@ -236,11 +236,13 @@ namespace Selvivik.Data
                                     // stays on the same server session.
                                     loginRequest.CookieContainer = model.Additional_cookie;
                                     // A non-success status throws WebException and aborts the
-                                    // whole call through the outer catch. The response and reader
-                                    // are never disposed.
-                                    HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse();
-                                    StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8);
-                                    String loginResult = loginReader.ReadToEnd();
+                                    // whole call through the outer catch.
+                                    String loginResult;
+                                    using (HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse())
+                                    using (StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8))
+                                    {
+                                        loginResult = loginReader.ReadToEnd();
+                                    }
                                     Logger4Net.Write(LogLevel.Verbose, loginResult);
                                     itemCount = ParseTableauPagination(loginResult);
                                     List<BIModel> result2 = ParseTableauObjectsSites(loginResult, "");
@@ -653,9 +655,12 @@ namespace Selvivik.Data
                                         loginRequest.KeepAlive = IncludeKeepAlive;
                                         loginRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                         loginRequest.CookieContainer = model.Additional_cookie;
-                                        HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse();
-                                        StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8);
-                                        String loginResult = loginReader.ReadToEnd();
+                                        String loginResult;
+                                        using (HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse())
+                                        using (StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8))
+                                        {
+                                            loginResult = loginReader.ReadToEnd();
+                                        }
                                         Logger4Net.Write(LogLevel.Verbose, loginResult);
                                         itemCount = ParseTableauPagination(loginResult);
                                         List<BIModel> Site_OBJECTS_view = ParseTableauObjectsSites(loginResult, model.Workbook_id);

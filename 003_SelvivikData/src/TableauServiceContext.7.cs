@@ -200,9 +200,12 @@ namespace Selvivik.Data
                                     // header; the extra cookies are reused from the same session.
                                     tableauApiRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                     tableauApiRequest.CookieContainer = model.Additional_cookie;
-                                    HttpWebResponse response = (HttpWebResponse)tableauApiRequest.GetResponse();
-                                    Stream responseStream = response.GetResponseStream();
-                                    string responseText = new StreamReader(responseStream, Encoding.UTF8).ReadToEnd();
+                                    string responseText;
+                                    using (HttpWebResponse response = (HttpWebResponse)tableauApiRequest.GetResponse())
+                                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                                    {
+                                        responseText = reader.ReadToEnd();
+                                    }
                                     Logger4Net.Write(LogLevel.Debug, responseText);
                                     totalAvailable = ParseTableauPagination(responseText);
                                     List<BIModel> collection = ParseTableauObjectsSites(responseText, "");
@@ -538,9 +541,12 @@ namespace Selvivik.Data
                                             tableauApiRequest.KeepAlive = keepAlive;
                                             tableauApiRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                             tableauApiRequest.CookieContainer = model.Additional_cookie;
-                                            HttpWebResponse response = (HttpWebResponse)tableauApiRequest.GetResponse();
-                                            Stream responseStream = response.GetResponseStream();
-                                            string responseText = new StreamReader(responseStream, Encoding.UTF8).ReadToEnd();
+                                            string responseText;
+                                            using (HttpWebResponse response = (HttpWebResponse)tableauApiRequest.GetResponse())
+                                            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                                            {
+                                                responseText = reader.ReadToEnd();
+                                            }
                                             Logger4Net.Write(LogLevel.Debug, responseText);
                                             totalAvailable = ParseTableauPagination(responseText);
                                             List<BIModel> collection = ParseTableauObjectsSites(responseText, model.Workbook_id);

@@ -171,9 +171,12 @@ namespace Selvivik.Data
                                 // call, and the session's cookies are attached with it.
                                 webRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                 webRequest.CookieContainer = model.Additional_cookie;
-                                HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-                                StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-                                string faxForm = reader.ReadToEnd();
+                                string faxForm;
+                                using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+                                using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                                {
+                                    faxForm = reader.ReadToEnd();
+                                }
                                 Logger4Net.Write(LogLevel.Debug, faxForm);
                                 total_page = ParseTableauPagination(faxForm);
                                 List<BIModel> arrcur_SITE_OBJECTS = ParseTableauObjectsSites(faxForm);
@@ -293,9 +296,12 @@ namespace Selvivik.Data
                                     webRequest.KeepAlive = keepalive;
                                     webRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                     webRequest.CookieContainer = model.Additional_cookie;
-                                    HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-                                    StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-                                    string faxForm = reader.ReadToEnd();
+                                    string faxForm;
+                                    using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+                                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                                    {
+                                        faxForm = reader.ReadToEnd();
+                                    }
                                     Logger4Net.Write(LogLevel.Debug, faxForm);
                                     total_page = ParseTableauPagination(faxForm);
                                     List<BIModel> arrcur_USER_OBJECTS = ParseTableauObjectsSites(faxForm);
@@ -399,9 +405,12 @@ namespace Selvivik.Data
                                         webRequest.KeepAlive = keepalive;
                                         webRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                         webRequest.CookieContainer = model.Additional_cookie;
-                                        HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-                                        StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-                                        string faxForm = reader.ReadToEnd();
+                                        string faxForm;
+                                        using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+                                        using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                                        {
+                                            faxForm = reader.ReadToEnd();
+                                        }
                                         Logger4Net.Write(LogLevel.Debug, faxForm);
                                         total_page = ParseTableauPagination(faxForm);
                                         // The parsed count is handed back to the caller through
