@@ -204,7 +204,7 @@ namespace Selvivik.Data
       string webUserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
       WebHeaderCollection objWebHeader = new WebHeaderCollection();
       objWebHeader.Add("X-Tableau-auth", model.SessionId);
-      var httpResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(urlToGetDownload.ToString(), "GET", "*/*", timeOut, webUserAgent, objWebHeader, model.Additional_cookie, "application/octet-stream");
+      using var httpResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(urlToGetDownload.ToString(), "GET", "*/*", timeOut, webUserAgent, objWebHeader, model.Additional_cookie, "application/octet-stream");
       Stream responseStream = httpResponse.GetResponseStream();
 
       // The body is decompressed by hand according to Content-Encoding before it is written to
@@ -294,7 +294,7 @@ namespace Selvivik.Data
       string webUserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
       WebHeaderCollection objWebHeader = new WebHeaderCollection();
       objWebHeader.Add("X-Tableau-auth", model.SessionId);
-      var httpResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(urlToGetDownload.ToString(), "GET", "*/*", timeOut, webUserAgent, objWebHeader, model.Additional_cookie, "application/octet-stream");
+      using var httpResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(urlToGetDownload.ToString(), "GET", "*/*", timeOut, webUserAgent, objWebHeader, model.Additional_cookie, "application/octet-stream");
       Stream responseStream = httpResponse.GetResponseStream();
 
       if (httpResponse.ContentEncoding.ToLower().Contains("gzip"))
@@ -353,9 +353,11 @@ namespace Selvivik.Data
       objWebHeader.Add("X-Tableau-auth", model.SessionId);
       HttpWebUtility.Set_ServicePointManagerParams();
       dynamic httpResponse = HttpWebUtility.RaiseHttpRequest(urlToGetPermissions.ToString(), "GET", "*/*", timeOut, webUserAgent, objWebHeader, model.Additional_cookie, "");
-      // The reader and the response are not disposed here.
-      var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8);
-      string responseFromServer = result.ReadToEnd();
+      string responseFromServer;
+      using (var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
+      {
+        responseFromServer = result.ReadToEnd();
+      }
       if (responseFromServer.ToUpper().Contains("<ERROR"))
       {
         responseFromServer = string.Empty;
@@ -381,8 +383,11 @@ namespace Selvivik.Data
       objWebHeader.Add("X-Tableau-auth", model.SessionId);
       HttpWebUtility.Set_ServicePointManagerParams();
       dynamic httpResponse = HttpWebUtility.RaiseHttpRequest(urlToGetRevisions.ToString(), "GET", "*/*", timeOut, webUserAgent, objWebHeader, model.Additional_cookie, "");
-      var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8);
-      string responseFromServer = result.ReadToEnd();
+      string responseFromServer;
+      using (var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
+      {
+        responseFromServer = result.ReadToEnd();
+      }
       if (responseFromServer.ToUpper().Contains("<ERROR"))
       {
         responseFromServer = string.Empty;

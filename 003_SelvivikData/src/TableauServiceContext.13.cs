@@ -43,7 +43,7 @@ namespace Selvivik.Data
             HttpWebUtility.Set_ServicePointManagerParams();
             var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", nCommonTimeOut,
                     userAgent, headerCollection, model.Additional_cookie, string.Empty);
-            StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
+            using StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             content = reader.ReadToEnd();
             // A response whose upper-cased text contains "<ERROR" becomes an empty string, so
             // callers see failure as empty content rather than as the error XML.
@@ -76,7 +76,7 @@ namespace Selvivik.Data
             HttpWebUtility.Set_ServicePointManagerParams();
             var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", nCommonTimeOut,
                     userAgent, headerCollection, model.Additional_cookie, string.Empty);
-            StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
+            using StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             content = reader.ReadToEnd();
             if (content.ToUpper().Contains("<ERROR"))
                 content = string.Empty;
@@ -103,7 +103,7 @@ namespace Selvivik.Data
             headerCollection.Add("X-Tableau-auth", model.SessionId);
             var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(sb.ToString(), "GET", "*/*", commonTimeout, userAgent,
                 headerCollection, model.Additional_cookie, string.Empty);
-            StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
+            using StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             content = reader.ReadToEnd();
             if (content.ToUpper().Contains("<ERROR"))
                 content = string.Empty;
@@ -175,7 +175,7 @@ namespace Selvivik.Data
             headerCollection.Add("X-Tableau-auth", model.SessionId);
             var queryResponse = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", commonTimeout, userAgent,
                 headerCollection, model.Additional_cookie, string.Empty);
-            StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
+            using StreamReader reader = new (queryResponse.GetResponseStream(), Encoding.UTF8);
             var content = reader.ReadToEnd();
             if (content.ToUpper().Contains("<ERROR"))
                 content = string.Empty;
@@ -207,7 +207,7 @@ namespace Selvivik.Data
 
             WebHeaderCollection headerCollection = new WebHeaderCollection();
             var result = (HttpWebResponse)HttpWebUtility.RaiseHttpRequest(url, "GET", "*/*", commonTimeOut, userAgent, headerCollection, null, string.Empty);
-            StreamReader reader = new (result.GetResponseStream(), Encoding.UTF8);
+            using StreamReader reader = new (result.GetResponseStream(), Encoding.UTF8);
             var content = reader.ReadToEnd();
 
             TableauVersionInfo tableauVersionInfo = null;
