@@ -236,11 +236,13 @@ namespace Selvivik.Data
                                     // stays on the same server session.
                                     loginRequest.CookieContainer = model.Additional_cookie;
                                     // A non-success status throws WebException and aborts the
-                                    // whole call through the outer catch. The response and reader
-                                    // are never disposed.
-                                    HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse();
-                                    StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8);
-                                    String loginResult = loginReader.ReadToEnd();
+                                    // whole call through the outer catch.
+                                    String loginResult;
+                                    using (HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse())
+                                    using (StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8))
+                                    {
+                                        loginResult = loginReader.ReadToEnd();
+                                    }
                                     Logger4Net.Write(LogLevel.Verbose, loginResult);
                                     itemCount = ParseTableauPagination(loginResult);
                                     List<BIModel> result2 = ParseTableauObjectsSites(loginResult, "");
@@ -252,10 +254,9 @@ namespace Selvivik.Data
                                 }
                                 result1 = result1.OrderBy(r => r.Name).ToList();
                                 // The name comparison ignores case by upper-casing both sides. If
-                                // no user matches, models is null and the next line throws
-                                // NullReferenceException, which is caught by the outer handler.
+                                // no user matches, the user id stays empty.
                                 var models = result1.Where(r => r.Name.ToUpper() == ActualUserName.ToUpper()).FirstOrDefault();
-                                userId = models.sap_item_CUID;
+                                userId = models?.sap_item_CUID;
                             }
                             BICatalog catalog = new BICatalog();
                             // Prefers a catalog already held for this connection and user. If there is
@@ -654,9 +655,12 @@ namespace Selvivik.Data
                                         loginRequest.KeepAlive = IncludeKeepAlive;
                                         loginRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                         loginRequest.CookieContainer = model.Additional_cookie;
-                                        HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse();
-                                        StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8);
-                                        String loginResult = loginReader.ReadToEnd();
+                                        String loginResult;
+                                        using (HttpWebResponse loginResponse = (HttpWebResponse)loginRequest.GetResponse())
+                                        using (StreamReader loginReader = new StreamReader(loginResponse.GetResponseStream(), System.Text.Encoding.UTF8))
+                                        {
+                                            loginResult = loginReader.ReadToEnd();
+                                        }
                                         Logger4Net.Write(LogLevel.Verbose, loginResult);
                                         itemCount = ParseTableauPagination(loginResult);
                                         List<BIModel> Site_OBJECTS_view = ParseTableauObjectsSites(loginResult, model.Workbook_id);

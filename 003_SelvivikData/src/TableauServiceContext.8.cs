@@ -171,9 +171,12 @@ namespace Selvivik.Data
                                 // call, and the session's cookies are attached with it.
                                 webRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                 webRequest.CookieContainer = model.Additional_cookie;
-                                HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-                                StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-                                string faxForm = reader.ReadToEnd();
+                                string faxForm;
+                                using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+                                using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                                {
+                                    faxForm = reader.ReadToEnd();
+                                }
                                 Logger4Net.Write(LogLevel.Debug, faxForm);
                                 total_page = ParseTableauPagination(faxForm);
                                 List<BIModel> arrcur_SITE_OBJECTS = ParseTableauObjectsSites(faxForm);
@@ -241,9 +244,10 @@ namespace Selvivik.Data
                                 {
                                     if (total_page < itr * pagesize) break;
                                     actual_path = model.SAP_Rest_Url.Split(new string[] { "auth" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                                    // A users URL is built only for DataSetContent models. For any
-                                    // other type, the request goes to the bare REST base.
-                                    if (model.ModelType == BIModelType.DataSetContent)
+                                    // A users URL is built for DataSetContent and DashBoardGroup
+                                    // models. For any other type, the request goes to the bare REST
+                                    // base.
+                                    if (model.ModelType == BIModelType.DataSetContent || model.ModelType == BIModelType.DashBoardGroup)
                                     {
                                         actual_path = actual_path + "sites/" + model.SiteId + "/users?sort=name:desc&pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                     }
@@ -292,9 +296,12 @@ namespace Selvivik.Data
                                     webRequest.KeepAlive = keepalive;
                                     webRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                     webRequest.CookieContainer = model.Additional_cookie;
-                                    HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-                                    StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-                                    string faxForm = reader.ReadToEnd();
+                                    string faxForm;
+                                    using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+                                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                                    {
+                                        faxForm = reader.ReadToEnd();
+                                    }
                                     Logger4Net.Write(LogLevel.Debug, faxForm);
                                     total_page = ParseTableauPagination(faxForm);
                                     List<BIModel> arrcur_USER_OBJECTS = ParseTableauObjectsSites(faxForm);
@@ -308,11 +315,10 @@ namespace Selvivik.Data
                                 li = li.OrderBy(r => r.Name).ToList();
 
                                 // The name match ignores case through ToUpper. If no user matches,
-                                // user_model is null, the next line throws, and the outer catch
-                                // returns what has been collected so far.
+                                // the user id stays empty.
                                 user_model = li.Where(r => r.Name.ToUpper() == ActualUserName.ToUpper()).FirstOrDefault();
 
-                                userid = user_model.sap_item_CUID;
+                                userid = user_model?.sap_item_CUID;
                             }
 
                             if (model.ModelType == BIModelType.DashBoardGroup) //reading workbooks
@@ -343,9 +349,8 @@ namespace Selvivik.Data
                                         if (string.IsNullOrEmpty(filterexpression))
                                         {
                                             // With no filter, the user's workbooks are listed
-                                            // using model.Tab_UserId. The userid resolved above is
-                                            // applied only to the most-viewed entries.
-                                            actual_path = actual_path + "sites/" + model.SiteId + "/users/" + model.Tab_UserId + "/workbooks?pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
+                                            // using the userid resolved above.
+                                            actual_path = actual_path + "sites/" + model.SiteId + "/users/" + userid + "/workbooks?pageSize=" + pagesize + "&pageNumber=" + (itr + 1);
                                         }
                                         else
                                         {
@@ -400,9 +405,12 @@ namespace Selvivik.Data
                                         webRequest.KeepAlive = keepalive;
                                         webRequest.Headers.Add("X-Tableau-auth", model.SessionId);
                                         webRequest.CookieContainer = model.Additional_cookie;
-                                        HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-                                        StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-                                        string faxForm = reader.ReadToEnd();
+                                        string faxForm;
+                                        using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+                                        using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                                        {
+                                            faxForm = reader.ReadToEnd();
+                                        }
                                         Logger4Net.Write(LogLevel.Debug, faxForm);
                                         total_page = ParseTableauPagination(faxForm);
                                         // The parsed count is handed back to the caller through

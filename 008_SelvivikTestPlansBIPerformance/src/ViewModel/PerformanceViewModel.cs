@@ -1018,12 +1018,14 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         ///----Navigation from Properties to AddPages and vice versa
         private void StartNavigationAction(string item)
         {
+            bool busyRefused = false;
             try
             {
                 // Navigation is refused while a save or load is running, and an alert is shown
                 // only on the client.
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -1066,7 +1068,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                if (!Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !Is_BusyModel.IsStillLoadingData)
                 {
                     Is_BusyModel.SetBusyIndicator(false);
                 }
@@ -1167,6 +1169,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         }
         private async void OpenRunAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 // Navigation needs a step with parameters. Without one it returns before the busy
@@ -1190,12 +1193,16 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     return;
                 }
 
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
-                // Validation and the duplicate-name check run inside SaveAction. The returned
-                // status is ignored here, so navigation to Run goes ahead even when the save was
-                // refused.
+                // Validation and the duplicate-name check run inside SaveAction. Navigation to Run
+                // goes ahead only when the save succeeded.
                 bool status = await System.Threading.Tasks.Task.Run(() => SaveAction());
+                if (!status)
+                {
+                    return;
+                }
                 CurrentStep.NavigateToName = "Run";
                 TestPlan.Settings = Settings.ToString();
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
@@ -1207,8 +1214,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                }
             }
 
         }
@@ -1219,6 +1229,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// <param name="obj"></param>
         private void OpenRunHistoryAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null) return;
@@ -1240,6 +1251,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     return;
                 }
 
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
                 // Unlike Run, opening Run History publishes the step without saving first.
@@ -1253,8 +1265,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = false });
+                }
             }
         }
 
@@ -1412,10 +1427,10 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                 return;
             }
             Is_BusyModel.ChangeMessage("Validating test plan data.. Please wait...");
-            // The plan object is replaced with the copy stored in the step parameters. The
-            // TestPlan setter then runs again, which rewrites the shared parameter and resets the
-            // group selections from the database.
-            TestPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
+            // The plan object is replaced with the copy stored in the step parameters. The field
+            // is assigned directly, so the user's group selections are kept.
+            _testPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
+            base.TestPlan_Details = _testPlan;
             try
             {
                 // When no settings are stored yet, the current Settings object is stored under

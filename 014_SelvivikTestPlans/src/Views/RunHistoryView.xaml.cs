@@ -117,6 +117,7 @@ namespace Selvivik.TestPlans.Views
                 // Each CellLoaded call can set a red style through up to three independent checks.
                 // A header match returns early, which skips the "D" check for that cell.
                 if (!(e.Cell is GridViewCell cell)) return;
+                cell.ClearValue(FrameworkElement.StyleProperty);
                 if (cell.Value != null)
                 {
                     if (cell.Value.ToString().ToLower().StartsWith("benchmark") || cell.Value.ToString().ToLower().Contains("result"))
@@ -141,6 +142,12 @@ namespace Selvivik.TestPlans.Views
                     cell.Foreground = Brushes.Red;
                     e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 1].Foreground = Brushes.Red;
                     e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 2].Foreground = Brushes.Red;
+                }
+                else if (cell.Column.DisplayIndex % 3 == 2)
+                {
+                    cell.ClearValue(Control.ForegroundProperty);
+                    e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 1].ClearValue(Control.ForegroundProperty);
+                    e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 2].ClearValue(Control.ForegroundProperty);
                 }
 
             }

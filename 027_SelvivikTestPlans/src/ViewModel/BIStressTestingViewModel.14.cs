@@ -547,8 +547,10 @@ namespace Selvivik.TestPlans.ViewModel
                                             newNameValuePair.Cognos_Parameter_Value.Selection = selectedValues;
                                         }
                                     }
-                                    else
+                                    else if (prompt == sapPrompts.Last()
+                                        && !sapPrompts.Any(p => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
                                     {
+                                        // Runs once, at the last prompt, when no prompt label matched.
                                         string[] valueTypeSeparators = new string[] { "(#0#)", "(#1#)" };
                                         if (newNameValuePair.Parameter_Value.Trim().StartsWith("(#0#)"))
                                         {
@@ -628,7 +630,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // Cognos entries are matched to prompts by exact label equality,
                             // unlike the substring test used when defaults were added. A renamed
                             // label therefore falls through to the free-text branch below.
-                            CognosPromptModelCollection cognosPrompts = XmlHelper.Deserialize<CognosPromptModelCollection>(promptXml);
+                            CognosPromptModelCollection cognosPrompts = string.IsNullOrEmpty(promptXml) ? new CognosPromptModelCollection() : XmlHelper.Deserialize<CognosPromptModelCollection>(promptXml);
                             CognosPromptModel cognosPrompt = cognosPrompts.Where(r => r.Prompt_Label == newNameValuePair.Parameter_Name).FirstOrDefault();
                             if (cognosPrompt != null)
                             {

@@ -299,7 +299,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                 // connection is chosen.
                 BIModel bIModel_Tmp = (model.BIModel?.Id ?? 0) == 0 ? bIModel : model.BIModel;
                 
-                if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
+                if (bIModel_Tmp == null || bIModel_Tmp.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
@@ -353,8 +353,9 @@ namespace Selvivik.TestPlans.BISecurity.Data
             }
             catch (Exception ex)
             {
-                // Errors are logged and not rethrown. In that case Tc_Id keeps its previous value.
+                // Errors are logged and passed on to the caller. Tc_Id keeps its previous value.
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -377,7 +378,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
                     Logger4Net.Write(LogLevel.Debug, model.Account_Name + " " + model.BIModel?.Name + " " + model.BIModel?.ActualUserName);
                 }
                 BIModel bIModel_Tmp = (model.BIModel?.Id ?? 0) == 0 ? bIModel : model.BIModel;
-                if (bIModel_Tmp == null && bIModel_Tmp.Id == 0)
+                if (bIModel_Tmp == null || bIModel_Tmp.Id == 0)
                 {
                     throw new Exception("Save Reports - BI connection model can not be null.");
                 }
@@ -427,6 +428,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -558,14 +560,14 @@ namespace Selvivik.TestPlans.BISecurity.Data
                                     }
                                     if (model_Item.BIModel == null)
                                     {
-                                        model_Item.BIModel = model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
+                                        model_Item.BIModel = model_Item.UserCollection == null ? null : model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
                                         isbibiModelNull = true;
                                     }
 
                                 }
                                 catch
                                 {
-                                    model_Item.BIModel = model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
+                                    model_Item.BIModel = model_Item.UserCollection == null ? null : model_Item.UserCollection.Where(u => (u.ActualUserName == bIModel.ActualUserName && u.UserName == bIModel.UserName)).FirstOrDefault();
                                     isbibiModelNull = true;
                                 }
                             }

@@ -1008,12 +1008,14 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         private void StartNavigationAction(string item)
         {
 
+            bool busyRefused = false;
             try
             {
 
                 // While a save or navigation is running, the action is refused with an alert.
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
@@ -1060,7 +1062,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             finally
             {
                
-                if (!Is_BusyModel.IsStillLoadingData)
+                if (!busyRefused && !Is_BusyModel.IsStillLoadingData)
                     Is_BusyModel.SetBusyIndicator(false);
             }
         }
@@ -1143,13 +1145,15 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
           
             // The account rows are saved concurrently. Each row writes through DBHelper and only
             // changes its own flags, but they all share TestPlan and Selected_bIUser.
-            Parallel.ForEach(Accounts_Model_Collection, options, SaveTestCases);
+            bool failed = false;
+            Parallel.ForEach(Accounts_Model_Collection, options, model => { if (!SaveTestCases(model)) failed = true; });
 
          
 
-            // The plan is marked as having no unsaved data even if some rows failed. Row errors
-            // are logged inside the per-row save and are not passed back up.
-            TestPlan.Has_UnsavedData = false;
+            // The plan is marked as having no unsaved data only when every row was saved. Row
+            // errors are logged inside the per-row save.
+            if (!failed)
+                TestPlan.Has_UnsavedData = false;
             OnPropertyChanged(() => Accounts_Model_Collection);
 
         }
@@ -1158,8 +1162,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         /// <summary>
         /// Saves one account row. Tc_Id 0 means a new row to insert, and a positive Tc_Id means an
         /// existing row to update. A negative Tc_Id matches neither branch and is skipped.
+        /// Returns false when the save failed.
         /// </summary>
-        void SaveTestCases(SecurityModel model)
+        bool SaveTestCases(SecurityModel model)
         {
             try
             {
@@ -1183,7 +1188,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 // An exception is logged and swallowed so that one failing row does not stop the
                 // rest of the parallel loop.
                 Logger4Net.WriteException(ex);
+                return false;
             }
+            return true;
         }
 
         /// <summary>
@@ -1437,13 +1444,14 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         /// <param name="obj">none</param>
         private void OpenRunHistoryAction(object obj)
         {
+            bool startedBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null)
                     return;
                 
-                // The busy check comes before this method sets busy itself, because the finally
-                // block clears busy even when it returns early.
+                // The busy check comes before this method sets busy itself; the finally block
+                // clears busy only when this method set it.
                 if (Is_BusyModel.IsBusy)
                 {
                     if (!GlobalSharedData.Instance.IsServer)
@@ -1463,6 +1471,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 }
                 
 
+                startedBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
 
@@ -1476,19 +1485,21 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             }
             finally
             {
-               
-                Is_BusyModel.SetBusyIndicator(false);
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
+                if (startedBusy)
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = false });
+                }
             }
         }
 
         /// <summary>
-        /// SetBusy is never changed, so the busy indicator is always cleared in finally, even after
-        /// the early returns.
+        /// SetBusy turns true only once this action sets the busy indicator, so the early returns
+        /// leave another operation's busy indicator on.
         /// </summary>
         private async void OpenRunAction(object obj)
         {
-            bool SetBusy = true;
+            bool SetBusy = false;
             try
             {
                 if (CurrentStep == null || CurrentStep.Parameters == null)
@@ -1512,6 +1523,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     return;
                 }
 
+                SetBusy = true;
                 Is_BusyModel.SetBusyIndicator(true, "Navigating ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs() { Data = TestPlan, IsBusy = true });
 

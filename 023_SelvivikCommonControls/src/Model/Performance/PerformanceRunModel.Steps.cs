@@ -31,7 +31,7 @@ namespace Selvivik.CommonControls.Model.Performance
             DataTable table = model.Selenium_Scripts.Clone();
             table.Rows.Add("assertTitle", "Selvivik Embed", string.Empty);
             table.Rows.Add("runScriptAndWait", "return window.IsDOMReady;", "true");
-            table.Rows.Add("runScript", "window.Initialize_Vizualization('" + JsonConvert.SerializeObject(initParams) + "');", string.Empty);
+            table.Rows.Add("runScript", "window.Initialize_Vizualization('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(initParams)) + "');", string.Empty);
             table.Rows.Add("runScriptAndWait", "return window.vizLoadComplete;", "true");
             table.Rows.Add("VerifyValue", "return window.isVizInteractive;", "true");
             table.Rows.Add("runScriptAndWait", "return window.dataLoaded;", "true");
@@ -46,7 +46,7 @@ namespace Selvivik.CommonControls.Model.Performance
             }
             TableauDataOptions dataOptions = new TableauDataOptions() { maxRows = rowsCount };
             dataOptions.includeAllColumns = false;
-            table.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + worksheetName + "','','" + this.Model.Data_ResultSet.ToString().ToLower() + "','" + JsonConvert.SerializeObject(dataOptions) + "');", "Downloading data for Worksheet.");
+            table.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) + "','','" + this.Model.Data_ResultSet.ToString().ToLower() + "','" + JsonConvert.SerializeObject(dataOptions) + "');", "Downloading data for Worksheet.");
             table.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
             table.Rows.Add("runScript", "return window.GetCompleteLog();", string.Empty);
             table.Rows.Add("runScriptAndPost", "return window.responseData;", "responseData1");
