@@ -198,61 +198,61 @@ namespace Selvivik.TestPlans.Rules.Data
                             var item = new RuleItem();
                             try
                             {
-                                // A non-numeric RULE_ID or an unknown failure-type name throws here,
-                                // which skips only that row; the error is logged and the other rows
-                                // still load.
-                                item.Id = int.Parse(row["RULE_ID"].ToString());
-                                item.Rule_GUID = row["RULE_GUID"].ToString();
-                                item.Name = row["RULE_NAME"].ToString();
-                                item.Description = row["DESCRIPTION"].ToString();
-                                item.Rule_Is_Active = (row["IS_ACTIVE"].ToString() == "Y") ? true : false;
-                                item.Rule_Is_Custom = (row["IS_CUSTOM"].ToString() == "Y") ? true : false;
-                                var nonCompliant = row["NON_COMPLAINT_EX"];
-                                if(nonCompliant != DBNull.Value)
-                                {
-                                    // Decoded as UTF-16 to mirror how the save methods encode these
-                                    // columns.
-                                    item.Rule_NonCompliant = Encoding.Unicode.GetString((byte[])nonCompliant);
-                                }
-                                var complaint = row["COMPLAINT_EX"];
-                                if (complaint != DBNull.Value)
-                                {
-                                    item.Rule_Compliant = Encoding.Unicode.GetString((byte[])complaint);
-                                }
-                                var createdDate = row["CREATED_DATE"];
-                                if (createdDate != DBNull.Value)
-                                {
-                                    item.Rule_CreatedDate = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(createdDate));
-                                }
-                                var updatedDate = row["UPDATED_DATE"];
-                                if (updatedDate != DBNull.Value)
-                                {
-                                    item.Rule_ModifiedDate = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(updatedDate));
-                                }
-                                item.Rule_type = row["RULE_TYPE"].ToString();
-                                item.Rule_FailureType = (RuleFailureType)Enum.Parse(typeof(RuleFailureType), row["RULE_FAILURE_TYPE"].ToString());
-                                item.Rule_severity = row["RULE_SEVERITY"].ToString();
-                                item.Tag = row["RULE_TAG"].ToString();
-                                var rulesql = row["RULE_QUERY"];
-                                if (rulesql != DBNull.Value)
-                                {
-                                    item.Rule_Query = Encoding.Unicode.GetString((byte[])rulesql);
-                                }
-                                try
-                                {
-                                    // Compared as strings; no match leaves Rule_DataModel null, and
-                                    // any error here is ignored so that one row still loads.
-                                    item.Rule_DataModel = dataModelCollection.Where(r => r.Id.ToString() == row["RULE_MODEL"].ToString()).FirstOrDefault();
-                                }
-                                catch(Exception)
-                                {
+                            // A non-numeric RULE_ID or an unknown failure-type name throws here,
+                            // which skips only that row; the error is logged and the other rows
+                            // still load.
+                            item.Id = int.Parse(row["RULE_ID"].ToString());
+                            item.Rule_GUID = row["RULE_GUID"].ToString();
+                            item.Name = row["RULE_NAME"].ToString();
+                            item.Description = row["DESCRIPTION"].ToString();
+                            item.Rule_Is_Active = (row["IS_ACTIVE"].ToString() == "Y") ? true : false;
+                            item.Rule_Is_Custom = (row["IS_CUSTOM"].ToString() == "Y") ? true : false;
+                            var nonCompliant = row["NON_COMPLAINT_EX"];
+                            if(nonCompliant != DBNull.Value)
+                            {
+                                // Decoded as UTF-16 to mirror how the save methods encode these
+                                // columns.
+                                item.Rule_NonCompliant = Encoding.Unicode.GetString((byte[])nonCompliant);
+                            }
+                            var complaint = row["COMPLAINT_EX"];
+                            if (complaint != DBNull.Value)
+                            {
+                                item.Rule_Compliant = Encoding.Unicode.GetString((byte[])complaint);
+                            }
+                            var createdDate = row["CREATED_DATE"];
+                            if (createdDate != DBNull.Value)
+                            {
+                                item.Rule_CreatedDate = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(createdDate));
+                            }
+                            var updatedDate = row["UPDATED_DATE"];
+                            if (updatedDate != DBNull.Value)
+                            {
+                                item.Rule_ModifiedDate = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(updatedDate));
+                            }
+                            item.Rule_type = row["RULE_TYPE"].ToString();
+                            item.Rule_FailureType = (RuleFailureType)Enum.Parse(typeof(RuleFailureType), row["RULE_FAILURE_TYPE"].ToString());
+                            item.Rule_severity = row["RULE_SEVERITY"].ToString();
+                            item.Tag = row["RULE_TAG"].ToString();
+                            var rulesql = row["RULE_QUERY"];
+                            if (rulesql != DBNull.Value)
+                            {
+                                item.Rule_Query = Encoding.Unicode.GetString((byte[])rulesql);
+                            }
+                            try
+                            {
+                                // Compared as strings; no match leaves Rule_DataModel null, and
+                                // any error here is ignored so that one row still loads.
+                                item.Rule_DataModel = dataModelCollection.Where(r => r.Id.ToString() == row["RULE_MODEL"].ToString()).FirstOrDefault();
+                            }
+                            catch(Exception)
+                            {
 
-                                }
-                                item.Rule_bitool = row["RULE_BI_TOOL"].ToString();
-                                item.Rule_OBJ_TYPE = row["RULE_BI_OBJ_TYPE"].ToString();
-                                item.Owner_Created = row["CREATED_BY"].ToString();
-                                item.Owner_updated = row["UPDATED_BY"].ToString();
-                                rules.Add(item);
+                            }
+                            item.Rule_bitool = row["RULE_BI_TOOL"].ToString();
+                            item.Rule_OBJ_TYPE = row["RULE_BI_OBJ_TYPE"].ToString();
+                            item.Owner_Created = row["CREATED_BY"].ToString();
+                            item.Owner_updated = row["UPDATED_BY"].ToString();
+                            rules.Add(item);
                             }
                             catch (Exception ex)
                             {
