@@ -634,8 +634,8 @@ namespace Selvivik.TestPlans.ViewModel
 							TestPlan = TestPlan
 						};
 						// This assumes the parent plan exists in TestPlanCollection. If it is
-						// missing, testPlan is null and the exception is only logged. The plan
-						// counts as new when no child has the same Id.
+						// missing, testPlan is null and the exception is logged and passed on to
+						// the caller. The plan counts as new when no child has the same Id.
 						TestPlan testPlan = TreeModelData.Instance.TestPlanCollection.Where((TestPlan p) => p.TestPlanId == TestPlan.TestPlanId).FirstOrDefault();
 						if (testPlan.Children.Where((TestPlan s) => s.Id == TestPlan.Id).FirstOrDefault() == null)
 						{
