@@ -34,9 +34,10 @@ namespace Selvivik.TestPlans.ViewModel
 
         public RunHistoryViewModel()
         {
-            // The handler is attached to a static event and is never detached here, so the event
-            // keeps this instance alive.
+            // The handlers are attached to static events and are detached in DisposeViewModel, which
+            // runs when the plan's tab closes.
             EventsHandler.OnSendEmail += EventsHandler_OnSendEmail;
+            EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
         }
 
         public Selvivik.Entities.TestPlan Test_Plan
@@ -1021,8 +1022,10 @@ namespace Selvivik.TestPlans.ViewModel
                             if (args.DialogResult == true)
                             {
                                 DBHelper.RemoveAllTestPlanRuns(Test_Plan, bi_model);
-                                SubjectArea_History_Collection.Clear();
+                                SubjectArea_History_Collection = new SubjectAreaHistoryItemCollection();
                                 Logger4Net.Write(LogLevel.Info, "Cleared all runs.");
+                                SelectedRunHistory = SubjectArea_History_Collection.FirstOrDefault();
+                                var cleared = ResultsSelectionAction("All");
                             }
                         };
                         RadWindow.Confirm(dp);
@@ -1034,16 +1037,19 @@ namespace Selvivik.TestPlans.ViewModel
                         dp.Owner = Application.Current.MainWindow;
                         dp.DialogStartupLocation = WindowStartupLocation.CenterOwner;
                         dp.Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV206").ToString();
+                        var selectedRun = SelectedRunHistory;
                         dp.Closed += (s, args) =>
                         {
                             if (args.DialogResult == true)
                             {
-                                // SelectedRunHistory is read when the dialog closes, not when it
-                                // opened, so a selection changed in between is the run that gets
+                                // The run selected when the dialog opened is the run that gets
                                 // removed.
-                                DBHelper.RemoveSelectedTestPlanRun(SelectedRunHistory, bi_model);
-                                Logger4Net.Write(LogLevel.Info, SelectedRunHistory.TP_Name + " " + SelectedRunHistory.Time + " removed.");
-                                SubjectArea_History_Collection.Remove(SelectedRunHistory);
+                                DBHelper.RemoveSelectedTestPlanRun(selectedRun, bi_model);
+                                Logger4Net.Write(LogLevel.Info, selectedRun.TP_Name + " " + selectedRun.Time + " removed.");
+                                SubjectArea_History_Collection = new SubjectAreaHistoryItemCollection(SubjectArea_History_Collection.Where(r => r.Id != selectedRun.Id).OrderByDescending(o => o.Time));
+                                SelectedRunHistory = SubjectArea_History_Collection.FirstOrDefault();
+                                OnRunHistorySelectionChanged(SelectedRunHistory);
+                                var refreshed = ResultsSelectionAction("All");
                             }
                         };
                         RadWindow.Confirm(dp);
@@ -1312,8 +1318,20 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
+        /// <summary>
+        /// Closing this plan's tab disposes the view model, which leaves the application events.
+        /// </summary>
+        private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+        {
+            var plan = e.Data as Selvivik.Entities.TestPlan;
+            if (plan != null && Test_Plan != null && plan.Id == Test_Plan.Id && plan.Name == Test_Plan.Name)
+                DisposeViewModel();
+        }
+
         public void DisposeViewModel()
         {
+            EventsHandler.OnSendEmail -= EventsHandler_OnSendEmail;
+            EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
             base.Dispose();
         }
     }
