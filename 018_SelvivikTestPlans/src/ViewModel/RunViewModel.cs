@@ -169,10 +169,9 @@ namespace Selvivik.TestPlans.ViewModel
                     // id, save the run, then email.
                     await Task.Factory.StartNew(() =>
                                                 {
-                                                    // SaveNotify is async void, so it returns at its
-                                                    // first await and the run starts without waiting for
-                                                    // the subscriber list to be stored.
-                                                    SaveNotify();
+                                                    // The subscriber list is stored before the run
+                                                    // starts.
+                                                    SaveNotifyListAsync().GetAwaiter().GetResult();
                                                     // The run id from DoTestPlanAction ties both the
                                                     // saved run and the notification emails to this
                                                     // execution.
@@ -218,7 +217,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // model is marked stopped before the busy indicator is cleared.
                     await Task.Factory.StartNew(() =>
                                                     {
-                                                        SaveNotify();
+                                                        SaveNotifyListAsync().GetAwaiter().GetResult();
                                                         int temptestPlanRunId = DoTestPlanAction();
                                                         SaveRunSaperately(temptestPlanRunId);
 
@@ -269,6 +268,12 @@ namespace Selvivik.TestPlans.ViewModel
             catch (Exception exception)
             {
                 Logger4Net.WriteException(exception);
+                IsStopEnable = false;
+                IsRunEnable = true;
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(this, new CommonEventArgs() { IsBusy = false, Data = this });
+                EventsHandler.RaiseOnRefreshCommandVisibility(this, new CommonEventArgs() { IsBusy = false, Data = this });
+                MarkTestRunModelForStop();
             }
 
         }
@@ -672,23 +677,42 @@ namespace Selvivik.TestPlans.ViewModel
         #region Save Action
         private async void SaveAction()
         {
-            await Task.Run(() => Data.DBHelper.LogUserFunctionActivity(Selvivik.Entities.ConstantNames.CMD_SAVE, true, Test_Plan));
-            //Update Test Plan
-            Test_Plan.TestPlanRunDetails = SubjectAreaRun_Collection;
-            //Save Async
-            await TreeModelData.Instance.SaveModifiedTestPlan(Test_Plan);
-            //Below function will update the existing saved content in the database with the current saved content minus the current changes that we have made
-            await TestPlanData.Instance.UpdateSavedTestPlan(Test_Plan);
-            // Modified flags are cleared only after both database writes have completed.
-            MarkTestRunModelUnModified();
-            //Mark the Exit
-            await Data.DBHelper.LogUserFunctionActivity(Selvivik.Entities.ConstantNames.CMD_SAVE, false, Test_Plan);
+            try
+            {
+                await Task.Run(() => Data.DBHelper.LogUserFunctionActivity(Selvivik.Entities.ConstantNames.CMD_SAVE, true, Test_Plan));
+                //Update Test Plan
+                Test_Plan.TestPlanRunDetails = SubjectAreaRun_Collection;
+                //Save Async
+                await TreeModelData.Instance.SaveModifiedTestPlan(Test_Plan);
+                //Below function will update the existing saved content in the database with the current saved content minus the current changes that we have made
+                await TestPlanData.Instance.UpdateSavedTestPlan(Test_Plan);
+                // Modified flags are cleared only after both database writes have completed.
+                MarkTestRunModelUnModified();
+                //Mark the Exit
+                await Data.DBHelper.LogUserFunctionActivity(Selvivik.Entities.ConstantNames.CMD_SAVE, false, Test_Plan);
+            }
+            catch (Exception exception)
+            {
+                Logger4Net.WriteException(exception);
+            }
         }
         #endregion
         #endregion
         #region Notify Event and Save Notify Commannd
 
         public async void SaveNotify()
+        {
+            try
+            {
+                await SaveNotifyListAsync();
+            }
+            catch (Exception exception)
+            {
+                Logger4Net.WriteException(exception);
+            }
+        }
+
+        private async Task SaveNotifyListAsync()
         {
             // Audit entries bracket the save, so a missing second entry points to a failed or
             // unfinished save.
