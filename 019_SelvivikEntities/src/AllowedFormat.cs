@@ -218,12 +218,10 @@ namespace Selvivik.Entities
             this.Add(new AllowedFormat(2, "Data", BIModelType.Report, BISoftware.COGNOS));
             this.Add(new AllowedFormat(0, "Html", BIModelType.Report, BISoftware.COGNOS));
 
-            // POWER_BI reports have no Html row. The ReportPage row labelled "Data" carries ID 1,
-            // the code every other row uses for PDF, so a match by ID and one by Format give
-            // different answers for this row.
+            // POWER_BI reports have no Html row. The ReportPage row offers Data only.
             this.Add(new AllowedFormat(1, "PDF", BIModelType.Report, BISoftware.POWER_BI));
             this.Add(new AllowedFormat(2, "Data", BIModelType.Report, BISoftware.POWER_BI));
-            this.Add(new AllowedFormat(1, "Data", BIModelType.ReportPage, BISoftware.POWER_BI));
+            this.Add(new AllowedFormat(2, "Data", BIModelType.ReportPage, BISoftware.POWER_BI));
 
         }
 
