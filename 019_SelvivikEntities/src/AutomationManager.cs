@@ -101,7 +101,8 @@ namespace Selvivik.Entities
                 }
 
 
-                throw new ArgumentNullException("Object Inactive");
+                if (poolingObject == null || poolingObject.Resource == null || !poolingObject.isDriverAlive())
+                    throw new ArgumentNullException("Object Inactive");
             }
 
             this.pooling = usePooling;
@@ -157,7 +158,8 @@ namespace Selvivik.Entities
                 }
 
 
-                throw new ArgumentNullException("Object Inactive");
+                if (poolingObject == null || poolingObject.Resource == null || !poolingObject.isDriverAlive())
+                    throw new ArgumentNullException("Object Inactive");
             }
 
             this.pooling = usePooling;
@@ -206,7 +208,8 @@ namespace Selvivik.Entities
                 }
 
 
-                throw new ArgumentNullException("Object Inactive");
+                if (poolingObject == null || poolingObject.Resource == null || !poolingObject.isDriverAlive())
+                    throw new ArgumentNullException("Object Inactive");
             }
 
             this.pooling = true;
@@ -343,7 +346,7 @@ namespace Selvivik.Entities
 
             Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Exit:{0} .", System.Reflection.MethodInfo.GetCurrentMethod().Name));
         }
-        private async void GoToUrl(string url)
+        private void GoToUrl(string url)
         {
             Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Trace, string.Format("Method Entry:{0} . url={1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, url));
             try
@@ -589,7 +592,7 @@ namespace Selvivik.Entities
                             { "marginRight", 0},
                             { "pageRanges", "2" }
                             };
-                            var result = chromeDriver.ExecuteScript("Page.printToPDF", Parameters) as Dictionary<string, object>;
+                            var result = chromeDriver.ExecuteChromeCommandWithResult("Page.printToPDF", Parameters) as Dictionary<string, object>;
                             var pdfByte = Convert.FromBase64String(result["data"] as string);
                             // Add throws on a repeated key, and the empty catch swallows it, so
                             // the first PDF stored under a name is kept. A driver that is not
@@ -1083,7 +1086,7 @@ namespace Selvivik.Entities
                                     Owner = Application.Current.MainWindow
                                 });
                             });
-                        throw new NoSuchWindowException();
+                        break;
                     }
                     catch (Exception exception)
                     {
@@ -1101,7 +1104,7 @@ namespace Selvivik.Entities
                     // the remaining steps are abandoned.
                     if (ex.GetType() == typeof(WebDriverException) || ex.Message.Contains("chrome not reachable"))
                     {
-                        if (usePooling)
+                        if (this.pooling)
                         {
                             SeleniumDriverPoolManager.Instance.RemoveFromPool(poolingObject);
                         }
@@ -1776,8 +1779,9 @@ namespace Selvivik.Entities
                     //Get the visible part of the page
                     var search_text = _eventDriver.FindElement(By.XPath("//*[contains(.,.)]"));
                     // Polls every 500 ms while the page is blank or still shows "Signing". This
-                    // loop has no time limit of its own.
-                    while (string.IsNullOrEmpty(search_text.Text) || search_text.Text.Contains("Signing"))
+                    // loop stops once the configured timeout has passed.
+                    Stopwatch signingTimer = Stopwatch.StartNew();
+                    while ((string.IsNullOrEmpty(search_text.Text) || search_text.Text.Contains("Signing")) && signingTimer.Elapsed < wait.Timeout)
                     {
                         Thread.Sleep(500);
                     }
@@ -1802,6 +1806,7 @@ namespace Selvivik.Entities
             catch (Exception error)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(error);
+                value = false;
                 this.LoginSucessFull = false;
             }
             Logger4Net.Write(Common.Logging.LogLevel.Trace, "Method Exit: " + System.Reflection.MethodInfo.GetCurrentMethod().Name);
