@@ -3086,7 +3086,7 @@ namespace Selvivik.Entities
                 try
                 {
                     DateTime timevariable = DateTime.Now.AddMinutes(15);
-                    Token_Duration = (value - timevariable).Minutes;
+                    Token_Duration = (int)(value - timevariable).TotalMinutes;
                 }
                 catch (Exception)
                 {
