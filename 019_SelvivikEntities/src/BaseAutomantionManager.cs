@@ -345,6 +345,7 @@ namespace Selvivik.Entities
                         } // end catch
                         retFlag = wait.Until(d =>
                         {
+                            exceptionRaised = null;
                             try
                             {
                                 Object scriptValue = d.Scripts().ExecuteScript(script);
@@ -564,7 +565,7 @@ namespace Selvivik.Entities
 
             sTargetElement = HttpUtility.HtmlDecode(sTargetElement);
 
-            var tValues = targetValue.Split(new string[] { "Label" }, StringSplitOptions.RemoveEmptyEntries);
+            var tValues = targetValue.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
             if (tValues.Length > 0)
             {
                 for (int i = 1; i < tValues.Length; i++)
