@@ -332,15 +332,15 @@ namespace Selvivik.Entities
             httpwebrequest.Method = "POST";
             // For impersonation, the cookies named in OBIEEImpersonateCookies are left out,
             // compared without regard to case. The container passed in is replaced by one built
-            // only from Additional_cookie for Additional_url. Additional_url must therefore be a
-            // valid URI here.
+            // only from Additional_cookie for Additional_url, or for Url when Additional_url is
+            // empty.
             if (userdata.IsImpersonate && userdata.Additional_cookie != null)
             {
                 CookieContainer tempcontainer = new CookieContainer();
                 string cookienames = ConfigSharedData.Instance.ConfigSettings["OBIEEImpersonateCookies"].ToString();
                 string[] namesArr = cookienames.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 var names = namesArr.Select(r => r = r.ToUpper());
-                foreach (Cookie cook in userdata.Additional_cookie.GetCookies(new Uri(userdata.Additional_url)))
+                foreach (Cookie cook in userdata.Additional_cookie.GetCookies(new Uri(string.IsNullOrEmpty(userdata.Additional_url) ? userdata.Url : userdata.Additional_url)))
                 {
                     if (!names.Contains(cook.Name.ToUpper()))
                     {
