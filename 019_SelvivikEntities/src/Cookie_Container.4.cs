@@ -26,8 +26,7 @@ namespace Selvivik.Entities
         private static String CheckUserCookieLoggedInOrNot(BIModel userdata, int timeout, ref CookieContainer cookieContainer, string parameters)
         {
             // tempContainer is reassigned only on the impersonation path. Act-as requests (IsActAs
-            // without IsImpersonate) send this container as it was created here, holding no
-            // cookies.
+            // without IsImpersonate) do not use it and send the caller's container instead.
             CookieContainer tempContainer = new CookieContainer();
 
             string rootUrl = GetRootUrl(userdata, true);
@@ -243,10 +242,10 @@ namespace Selvivik.Entities
                 if (userdata.IsImpersonate || userdata.IsActAs)
                 {
                     request.Method = "POST";
-                    // The follow-up request reuses tempContainer, so cookies set by the first
-                    // response's Set-Cookie headers carry over along with the filtered
-                    // impersonation cookies.
-                    request.CookieContainer = tempContainer;
+                    // The follow-up request reuses the first request's container, so cookies set
+                    // by the first response's Set-Cookie headers carry over along with the
+                    // filtered impersonation cookies.
+                    request.CookieContainer = cookieContainer;
                 }
                 else
                 {
