@@ -258,9 +258,8 @@ namespace Selvivik.Entities
                 }
                 else
                 {
-                    // In the non-published branch the request is sent twice: once asynchronously
-                    // and once synchronously. The second read overwrites responseData, so the
-                    // bytes returned come from the synchronous call.
+                    // In the non-published branch the response is read asynchronously. The
+                    // synchronous read runs only when the asynchronous one produced no data.
                     Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     try
@@ -320,6 +319,7 @@ namespace Selvivik.Entities
                         }
                     }
 
+                    if (responseData == null)
                     using (WebResponse response = request.GetResponse())
                     {
                         Logger4Net.Write(LogLevel.Debug, "Request timeout : " + request.Timeout.ToString());
@@ -343,9 +343,9 @@ namespace Selvivik.Entities
         }
 
         /// <summary>
-        /// Holds state shared by all users in one refresh run. timeout and Selnium_Btime live on
-        /// this single instance, and the per-user tasks run in parallel, so they all read and write
-        /// the same fields.
+        /// Holds state shared by all users in one refresh run. timeout lives on this single
+        /// instance, and the per-user tasks run in parallel, so they all read and write the same
+        /// field.
         /// </summary>
         private sealed class UserSessionRefresher
         {
@@ -366,6 +366,7 @@ namespace Selvivik.Entities
                 return Task.Run(new Action(() =>
                 {
                     int refreshInterval = 0;
+                    double browserTime = 0.0;
                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out refreshInterval);
                     bool signedIn;
                     bool loginVerified;
@@ -379,7 +380,7 @@ namespace Selvivik.Entities
                     DateTime createdTime = user.CookieSession_CreatedTime;
                     if (createdTime.AddSeconds((double)refreshInterval) <= DateTime.Now)
                     {
-                        // Browser time is reset and then gathered from the Selnium_Btime
+                        // Browser time is reset and then gathered from a per-task
                         // accumulator after each cookie call. The accumulator is zeroed right
                         // after each use, so values are not counted twice.
                         user.Selenium_BrowserTime = 0.0;
@@ -395,9 +396,9 @@ namespace Selvivik.Entities
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                             }
 
-                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref Selnium_Btime);
-                            user.Selenium_BrowserTime += Selnium_Btime;
-                            Selnium_Btime = 0.0;
+                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref browserTime);
+                            user.Selenium_BrowserTime += browserTime;
+                            browserTime = 0.0;
                         }
 
                         if (user.Cookie != null)
@@ -462,9 +463,9 @@ namespace Selvivik.Entities
                             {
                                 if (user.BI_Conn_Type == BIConnectionType.Selenium || user.BI_Conn_Type == BIConnectionType.ActiveDirectory)
                                 {
-                                    Cookie_Container.CheckSeleniumConnection(user, ref Selnium_Btime, signedIn, false, false);
-                                    user.Selenium_BrowserTime += Selnium_Btime;
-                                    Selnium_Btime = 0.0;
+                                    Cookie_Container.CheckSeleniumConnection(user, ref browserTime, signedIn, false, false);
+                                    user.Selenium_BrowserTime += browserTime;
+                                    browserTime = 0.0;
                                 }
                             }
                         }
@@ -495,9 +496,9 @@ namespace Selvivik.Entities
                                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                                     }
 
-                                    user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref Selnium_Btime);
-                                    user.Selenium_BrowserTime += Selnium_Btime;
-                                    Selnium_Btime = 0.0;
+                                    user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref browserTime);
+                                    user.Selenium_BrowserTime += browserTime;
+                                    browserTime = 0.0;
                                 }
 
                                 if (user.Cookie != null)
@@ -527,9 +528,9 @@ namespace Selvivik.Entities
                                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                                             }
 
-                                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref Selnium_Btime);
-                                            user.Selenium_BrowserTime += Selnium_Btime;
-                                            Selnium_Btime = 0.0;
+                                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref browserTime);
+                                            user.Selenium_BrowserTime += browserTime;
+                                            browserTime = 0.0;
                                             cookieRegenerated = true;
                                         }
                                         else
