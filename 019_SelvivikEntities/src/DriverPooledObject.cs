@@ -59,6 +59,8 @@ namespace Selvivik.Entities
 			bool flag = timeSpan.TotalSeconds > (double)num;
 			if (flag)
 			{
+				this.maintenanceTimer.Stop();
+				this.maintenanceTimer.Dispose();
 				try
 				{
 					base.Dispose();
