@@ -72,9 +72,10 @@ namespace Selvivik.Entities
         }
 
         /// <summary>
-        /// Unlike ETLTestCaseModel, Parent is not marked JsonIgnore here, so serializing a
-        /// component also serializes its parent.
+        /// Like ETLTestCaseModel, Parent is marked JsonIgnore here, so serializing a
+        /// component does not serialize its parent.
         /// </summary>
+        [JsonIgnore]
         public IETLTestCaseModel Parent
         {
             get { return _parent; }
