@@ -71,6 +71,10 @@ namespace Selvivik.Entities
 			{
 				ac_n_t = OBIEEAccountType.DataSources;
 			}
+			else if (acc_type.ToUpper() == OBIEEAccountType.Workbook.ToString().ToUpper())
+			{
+				ac_n_t = OBIEEAccountType.Workbook;
+			}
 
 			this.Account_Name = acc_name;
 			this.Account_Desc = acc_desc;
