@@ -865,8 +865,8 @@ namespace Selvivik.Entities
                     }
                     else
                     {
-                        // Quotes or backslashes inside a value are not escaped.
-                        _valuesString = _valuesString + "\"" + value + "\",";
+                        // Quotes and backslashes inside a value are escaped.
+                        _valuesString = _valuesString + "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                     }
                 }
 
