@@ -192,6 +192,14 @@ namespace Selvivik.Entities
                     }
                 }
             }
+
+            if (schema.ColumnsList != null && element.ChildNodes.Count > schema.ColumnsList.Count)
+            {
+                for (int i = element.ChildNodes.Count - 1; i >= schema.ColumnsList.Count; i--)
+                {
+                    element.RemoveChild(element.ChildNodes[i]);
+                }
+            }
         }
 
         /// <summary>
@@ -392,6 +400,7 @@ namespace Selvivik.Entities
                     var sel = element.ChildNodes[i].Attributes["ErrorWarning"].Value.ToString();
                     colDesc.SelErrorWarning = new KeyValuePair<string, string>(sel, sel);
                     colDesc.IsKeyColumn = element.ChildNodes[i].Attributes["IsKeyColumn"].Value.ToString();
+                    ReadRegExp(element.ChildNodes[i], colDesc);
 
                     fileSchema.ColumnsList.Add(colDesc);
                 }
@@ -421,6 +430,7 @@ namespace Selvivik.Entities
                     colDesc.ColumnSelected = element.ChildNodes[i].Attributes["ColumnSelected"].Value.ToString();
                     colDesc.SelErrorWarning = new KeyValuePair<string, string>(element.ChildNodes[i].Attributes["ErrorWarning"].Value.ToString(), element.ChildNodes[i].Attributes["ErrorWarning"].Value.ToString());
                     colDesc.IsKeyColumn = element.ChildNodes[i].Attributes["IsKeyColumn"].Value.ToString();
+                    ReadRegExp(element.ChildNodes[i], colDesc);
                     // Unlike the delimited branch, fixed-width columns require StartAt and
                     // Column_Length.
                     colDesc.StartAt = int.Parse(element.ChildNodes[i].Attributes["StartAt"].Value.ToString());
@@ -434,6 +444,16 @@ namespace Selvivik.Entities
             }
 
             return fileSchema;
+        }
+
+        private void ReadRegExp(XmlNode node, ColDesc colDesc)
+        {
+            if (node.Attributes["RegExp"] != null)
+            {
+                var parts = node.Attributes["RegExp"].Value.Split(new[] { "||||" }, StringSplitOptions.None);
+                colDesc.RegExpMatching = parts[0];
+                colDesc.RegExpNotMatching = parts.Length > 1 ? parts[1] : "";
+            }
         }
 
         /// <summary>
@@ -642,6 +662,10 @@ namespace Selvivik.Entities
             doc.Load(FileName);
             var root = doc.DocumentElement;
             var rule = root.ChildNodes[0];
+            if (rule == null)
+            {
+                return rulesListForObjects;
+            }
             var nl = rule.ChildNodes;
             for (int i = 0; i < nl.Count; i++)
             {
