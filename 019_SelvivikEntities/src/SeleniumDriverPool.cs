@@ -23,6 +23,7 @@ namespace Selvivik.Entities
             maintenanceTimer = new Timer(300000);//5 mins
            
             maintenanceTimer.Elapsed += maintenanceTimer_Elapsed;
+            maintenanceTimer.Start();
         }
 
         public SeleniumDriverPool(Func<DriverPooledObject> createInstance, Action<DriverPooledObject> cleanUp) : base(createInstance, cleanUp)
@@ -30,6 +31,7 @@ namespace Selvivik.Entities
             // With no interval given, Timer uses its default of 100 ms.
             maintenanceTimer = new Timer();
             maintenanceTimer.Elapsed += maintenanceTimer_Elapsed;
+            maintenanceTimer.Start();
         }
 
         private void maintenanceTimer_Elapsed(object sender, ElapsedEventArgs e)
