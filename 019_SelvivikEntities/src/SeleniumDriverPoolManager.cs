@@ -163,7 +163,7 @@ namespace Selvivik.Entities
         internal DriverPooledObject GetSingleInstanceDriverPoolObject(BrowserProperties properties)
         {
             DriverPooledObject result = null;
-            lock (resourceLock)
+            lock (pools)
             {
                 // The factory is built before the lookup, so config reads and resolution parsing
                 // happen even when the pool already exists.
@@ -226,18 +226,15 @@ namespace Selvivik.Entities
         public virtual DriverPooledObject GetPoolObject(string key, Browser browser,string con_name)
         {
             var createInstance = CreateDriverInstance(browser, con_name);
-            // Double-checked lookup: the first read is unlocked, and the second read under the
-            // lock stops two threads from adding the same key, which would make Dictionary.Add
-            // throw.
-            if (!pools.TryGetValue(key, out SeleniumDriverPool myPool))
+            // The read and the add run under one lock, so no thread reads while another adds,
+            // and two threads cannot add the same key, which would make Dictionary.Add throw.
+            SeleniumDriverPool myPool;
+            lock (pools)
             {
-                lock (pools)
+                if (!pools.TryGetValue(key, out myPool))
                 {
-                    if (!pools.TryGetValue(key, out myPool))
-                    {
-                        myPool = new SeleniumDriverPool(MaximumPoolSize, createInstance, (d) => Dispose(d));
-                        pools.Add(key, myPool);
-                    }
+                    myPool = new SeleniumDriverPool(MaximumPoolSize, createInstance, (d) => Dispose(d));
+                    pools.Add(key, myPool);
                 }
             }
 
@@ -283,17 +280,14 @@ namespace Selvivik.Entities
             {
                 // Does nothing when the key has no pool; a null Key throws ArgumentNullException
                 // from the dictionary.
-                if (pools.TryGetValue(poolObject.Key, out SeleniumDriverPool myPool))
+                lock (pools)
                 {
-                    lock (pools)
+                    if (pools.TryGetValue(poolObject.Key, out SeleniumDriverPool myPool))
                     {
-                        if (pools.TryGetValue(poolObject.Key, out myPool))
+                        if (myPool != null)
                         {
-                            if (myPool != null)
-                            {
-                                myPool.ReleaseToPool(poolObject);
-                                poolObject.Dispose();
-                            }
+                            myPool.ReleaseToPool(poolObject);
+                            poolObject.Dispose();
                         }
                     }
                 }
@@ -311,16 +305,13 @@ namespace Selvivik.Entities
         {
             try
             {
-                if (pools.TryGetValue(poolObject.Key, out SeleniumDriverPool myPool))
+                lock (pools)
                 {
-                    lock (pools)
+                    if (pools.TryGetValue(poolObject.Key, out SeleniumDriverPool myPool))
                     {
-                        if (pools.TryGetValue(poolObject.Key, out myPool))
+                        if (myPool != null)
                         {
-                            if (myPool != null)
-                            {
-                                myPool.ReleaseResource(poolObject);
-                            }
+                            myPool.ReleaseResource(poolObject);
                         }
                     }
                 }
@@ -787,6 +778,7 @@ namespace Selvivik.Entities
             }
             catch
             {
+                throw;
             }
 
             return new DriverPooledObject(_browser);
@@ -1046,7 +1038,7 @@ namespace Selvivik.Entities
             }
         }
         /// <summary>
-        /// Checks out a driver (creating the pool and a browser if needed) and does not release it;
+        /// Checks out a driver (creating the pool and a browser if needed) and returns it after the check;
         /// GetPoolObject throws rather than returning null when the driver is stale.
         /// </summary>
         public bool IsDriverPoolAlive(string poolKey,Browser browserType,string con_name)
@@ -1058,6 +1050,10 @@ namespace Selvivik.Entities
                 if (pool != null)
                 {
                     alive = pool.isDriverAlive();
+                    if (pools.TryGetValue(poolKey, out SeleniumDriverPool myPool))
+                    {
+                        myPool.ReleaseToPool(pool);
+                    }
                 }
                 else
                 {
@@ -1089,20 +1085,19 @@ namespace Selvivik.Entities
             string handleID = string.Empty;
             lock (pools)
             {
-                // The pool is disposed before GetObject is called on it.
+                // The driver is checked out to read its window handle and then returned to the pool.
                 if (pools.TryGetValue(browserHandle, out SeleniumDriverPool myPool))
                 {
-                    myPool.Dispose();
                     var drivePoolObject = myPool.GetObject();
                     if (drivePoolObject != null)
                     {
-                        // DriverPooledObject does not implement IWebDriver, so this check is false
-                        // and the returned handle stays empty.
-                        if (drivePoolObject is IWebDriver)
+                        // The check is made on the wrapped driver, not on the pooled object itself.
+                        if (drivePoolObject.Resource is IWebDriver)
                         {
                             var drpooledobj = drivePoolObject.Resource;
                             handleID = drpooledobj.CurrentWindowHandle;
                         }
+                        myPool.ReleaseToPool(drivePoolObject);
                     }
                 }
             }
@@ -1118,11 +1113,14 @@ namespace Selvivik.Entities
         {
             try
             {
-                foreach (var poolKey in pools.Keys.ToList())
+                lock (pools)
                 {
-                    ClearPool(poolKey);
+                    foreach (var poolKey in pools.Keys.ToList())
+                    {
+                        ClearPool(poolKey);
+                    }
+                    pools.Clear();
                 }
-                pools.Clear();
             }catch(Exception ex)
             {
                 Logger4Net.Write(LogLevel.Error, ex.Message);
