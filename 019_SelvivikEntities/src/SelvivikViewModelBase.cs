@@ -358,14 +358,19 @@ namespace Selvivik.Entities
                     {
                         RadGridView grid = (RadGridView)item;
                         GridViewColumn colRemove = null;
+                        GridViewColumn checkBoxColumn = null;
+                        int checkBoxIndex = -1;
+                        int varianceIndex = -1;
+                        bool checkBoxVisible = false;
                         // Only the first column whose header text contains a CheckBox, and the
-                        // first variance column, are removed from the grid itself. They stay gone
-                        // after the export because they are never added back.
+                        // first variance column, are removed from the grid itself. They are put
+                        // back at their places once the export text is built.
                         foreach (GridViewColumn column in grid.Columns)
                         {
                             if (column.Header.ToString().ToLower().Contains("system.windows.controls.checkbox"))
                             {
                                 colRemove = column;
+                                checkBoxVisible = column.IsVisible;
                                 column.IsVisible = false;
 
                                 break;
@@ -373,7 +378,11 @@ namespace Selvivik.Entities
 
                         }
                         if (colRemove != null)
+                        {
+                            checkBoxIndex = grid.Columns.IndexOf(colRemove);
                             grid.Columns.Remove(colRemove);
+                        }
+                        checkBoxColumn = colRemove;
                         colRemove = null;
                         foreach (GridViewColumn column in grid.Columns)
                         {
@@ -385,7 +394,10 @@ namespace Selvivik.Entities
 
                         }
                         if (colRemove != null)
+                        {
+                            varianceIndex = grid.Columns.IndexOf(colRemove);
                             grid.Columns.Remove(colRemove);
+                        }
                         // Hidden columns are shown for the export, then hidden again by matching
                         // on the header. Columns that share a header are all hidden together.
                         System.Collections.Generic.List<string> hiddenColumns = new System.Collections.Generic.List<string>();
@@ -407,6 +419,13 @@ namespace Selvivik.Entities
                         {
                             if (hiddenColumns.Cast<object>().Contains(column.Header))
                                 column.IsVisible = false;
+                        }
+                        if (colRemove != null)
+                            grid.Columns.Insert(varianceIndex, colRemove);
+                        if (checkBoxColumn != null)
+                        {
+                            grid.Columns.Insert(checkBoxIndex, checkBoxColumn);
+                            checkBoxColumn.IsVisible = checkBoxVisible;
                         }
                         if (File.Exists(dialog.FileName))
                         {
