@@ -78,8 +78,9 @@ namespace Selvivik.Entities
                 request.CookieContainer = cjar;
                 bool AutoRedirect = false;
                 // TryParse leaves false when the setting is unreadable. In that case
-                // AllowAutoRedirect is not touched and keeps its HttpWebRequest default of true.
+                // AllowAutoRedirect is set to false as well.
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+                request.AllowAutoRedirect = AutoRedirect;
                 if (AutoRedirect)
                 {
                     request.AllowAutoRedirect = AutoRedirect;
@@ -179,6 +180,7 @@ namespace Selvivik.Entities
                 request_new.Method = "POST";
                 request_new.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                 request_new.CookieContainer = cjar;
+                request_new.AllowAutoRedirect = AutoRedirect;
                 // The redirect flag from the first request is reused here, while the redirect
                 // count is read from configuration again.
                 if (AutoRedirect)
@@ -251,6 +253,7 @@ namespace Selvivik.Entities
                 request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                 bool AutoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+                request.AllowAutoRedirect = AutoRedirect;
                 if (AutoRedirect)
                 {
                     request.AllowAutoRedirect = AutoRedirect;
@@ -338,6 +341,7 @@ namespace Selvivik.Entities
                 // This is a GET to the login URL that carries the cookies gathered by the POST.
                 request_new.Method = "GET";
                 request_new.CookieContainer = cjar;
+                request_new.AllowAutoRedirect = AutoRedirect;
                 if (AutoRedirect)
                 {
                     request_new.AllowAutoRedirect = AutoRedirect;
@@ -405,6 +409,7 @@ namespace Selvivik.Entities
                 
                 bool AutoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+                request.AllowAutoRedirect = AutoRedirect;
                 if (AutoRedirect)
                 {
                     request.AllowAutoRedirect = AutoRedirect;
@@ -516,6 +521,7 @@ namespace Selvivik.Entities
             request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool AutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+            request.AllowAutoRedirect = AutoRedirect;
             if (AutoRedirect)
             {
                 request.AllowAutoRedirect = AutoRedirect;
@@ -607,7 +613,7 @@ namespace Selvivik.Entities
             bool testCookies = ConfigSharedData.Instance.ConfigSettings["ShowSession"] == "true";
         }
         /// <summary>
-        /// Pulls one attribute out of a Set-Cookie header. All spaces are removed first, so
+        /// Pulls one attribute out of a Set-Cookie header. Spaces are removed first, except from the expires value, so
         /// "SMSESSION=abc; domain=.d.example" yields "abc" for sessionData and ".d.example" for
         /// domainData. Any other key returns an empty string.
         /// </summary>
@@ -616,6 +622,7 @@ namespace Selvivik.Entities
             string lithiumSession = validSessionHeader;
             string noSpaces = lithiumSession.Replace(" ", "");
             string[] theSplit = noSpaces.Split(';');
+            string[] theSplitSpaced = lithiumSession.Split(';');
             string theSession = string.Empty;
             string domain = string.Empty;
             string expire = string.Empty;
@@ -633,7 +640,7 @@ namespace Selvivik.Entities
 
                 //expires=Tue, 09-Jun-2015 14:00:47 GMT
                 if (theSplit[i].Contains("expires"))
-                    expire = theSplit[i].Replace("expires=", "");
+                    expire = theSplitSpaced[i].Trim().Replace("expires=", "");
             }
             // Several cookies in one header arrive comma-joined, so splitting on commas isolates
             // the SMSESSION=value piece from the other cookies.
