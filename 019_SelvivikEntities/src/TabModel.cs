@@ -152,9 +152,9 @@ namespace Selvivik.Entities
 
         ~TabModel()
         {
-            // The finalizer runs the same cleanup, so TestPlan is disposed whether or not Dispose
-            // was called.
-            Dispose(true);
+            // The finalizer releases only what the base class handles; TestPlan is disposed
+            // when Dispose is called.
+            Dispose(false);
         }
 
         private bool IsDisposed = false;
@@ -166,7 +166,7 @@ namespace Selvivik.Entities
         protected void Dispose(bool Diposing)
         {
             // The flag keeps a second call from touching TestPlan after it has been set to null.
-            if (!IsDisposed)
+            if (!IsDisposed && Diposing)
             {
                 TestPlan.Dispose();
                 TestPlan.Content = null;
