@@ -1403,6 +1403,7 @@ namespace Selvivik.Entities
         public TestPlan Clone()
         {
             TestPlan clone = null;
+            DBModel originalDbModel = this.DBModel;
             try
             {
                 // Reads DBModel first so the lazy getter creates one if it is null;
@@ -1417,13 +1418,15 @@ namespace Selvivik.Entities
                 var serializedData = XmlHelper.Serialize(this);
                 clone = XmlHelper.Deserialize<TestPlan>(serializedData);
                 clone.DBModel = dbModel;
-                // Restores the original model on this instance. If serialization throws, control
-                // jumps to the catch and this line is never reached, so DBModel is left null here
-                // and the lazy getter hands back a fresh empty DBModel on the next read.
-                this.DBModel = dbModel;
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                // Restores the original model on this instance, whether or not serialization
+                // succeeded.
+                this.DBModel = originalDbModel;
             }
             // Returns null when any step fails, because the catch swallows the exception; callers
             // must check for null.
