@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using System.Text;
+using System.Security;
 using Selvivik.Common;
 
 namespace Selvivik.Entities
@@ -346,11 +347,11 @@ namespace Selvivik.Entities
             xmlData.AppendLine("scope=crmapi&newFormat=1&authtoken=" + authToken + "&xmlData=");
             xmlData.AppendLine("<Leads>");
             xmlData.AppendLine("<row no=\"1\">");
-            xmlData.AppendLine("<FL val=\"First Name\">" + FIRSTNAME + "</FL>");
-            xmlData.AppendLine("<FL val=\"Last Name\">" + LASTNAME + "</FL>");
-            xmlData.AppendLine("<FL val=\"Company\">" + COMPANYNAME + "</FL>");
-            xmlData.AppendLine("<FL val=\"Email\">" + EMAIL + "</FL>");
-            xmlData.AppendLine("<FL val=\"Phone\">" + CONTACTNUMBER + "</FL>");
+            xmlData.AppendLine("<FL val=\"First Name\">" + EscapeLeadValue(FIRSTNAME) + "</FL>");
+            xmlData.AppendLine("<FL val=\"Last Name\">" + EscapeLeadValue(LASTNAME) + "</FL>");
+            xmlData.AppendLine("<FL val=\"Company\">" + EscapeLeadValue(COMPANYNAME) + "</FL>");
+            xmlData.AppendLine("<FL val=\"Email\">" + EscapeLeadValue(EMAIL) + "</FL>");
+            xmlData.AppendLine("<FL val=\"Phone\">" + EscapeLeadValue(CONTACTNUMBER) + "</FL>");
             // Title and Lead Source are fixed, so every lead built here carries the same values.
             xmlData.AppendLine("<FL val=\"Title\">BI Validator</FL>");
             xmlData.AppendLine("<FL val=\"Email Opt Out\">false</FL>");
@@ -358,6 +359,11 @@ namespace Selvivik.Entities
             xmlData.AppendLine("</row>");
             xmlData.AppendLine("</Leads>");
             ZOHODATA = xmlData.ToString();
+        }
+
+        private static string EscapeLeadValue(string value)
+        {
+            return Uri.EscapeDataString(SecurityElement.Escape(value ?? string.Empty));
         }
 
 
