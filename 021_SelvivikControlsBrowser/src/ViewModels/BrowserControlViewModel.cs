@@ -173,6 +173,12 @@ namespace Selvivik.Controls.Browser.ViewModels
                 //Don't display an error for downloaded files where the user aborted the download.
             }
 
+            // A failed subframe leaves the main page as it is.
+            if (args.Frame != null && !args.Frame.IsMain)
+            {
+                return;
+            }
+
             // The failed address and error text are HTML-encoded because they go into markup. The
             // error code appears as its enum name.
             var errorHtml = "<html><body><h2>" +
