@@ -192,8 +192,8 @@ namespace Selvivik.Controls.Browser.ViewModels
 
         private void OnWebBrowserLoadError(object sender, LoadErrorEventArgs args)
         {
-            //Don't display an error for downloaded files.
-            if (args.ErrorCode == CefErrorCode.Aborted)
+            //Don't display an error for downloaded files or a failed sub-frame.
+            if (args.ErrorCode == CefErrorCode.Aborted || !args.Frame.IsMain)
             {
                 return;
             }
