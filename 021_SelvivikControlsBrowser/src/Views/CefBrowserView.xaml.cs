@@ -807,7 +807,7 @@ namespace Selvivik.Controls.Browser.Views
                         // returns null for scripts that do not start with "return".
                         browser.WebBrowser.ExecuteScriptAsync(modifiedScript);
                     }
-                    Thread.Sleep(TimeSpan.FromMilliseconds(500));
+                    await Task.Delay(TimeSpan.FromMilliseconds(500));
                 } while (!iscondition(result, script));
 
                 Logger4Net.Write(LogLevel.Trace, String.Format("Cef Script Execute : {0} duration : {1}", script, wsTimer.Elapsed.TotalSeconds));
