@@ -64,7 +64,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Behaviors
 
         private void ApplyCurrentStep(ProgressBarItem step)
         {
-            if (step == null)
+            if (step == null || this._views == null)
             {
                 return;
             }
