@@ -488,7 +488,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
                             // The shape's Tag holds the Id of the task it follows. A shape without
                             // a Tag starts from the test case's own object.
-                            if (((RadDiagramShape)shape).Tag != null)
+                            if (shape != null && ((RadDiagramShape)shape).Tag != null)
                                 openTask.Previous_Task_Id = ((RadDiagramShape)shape).Tag.ToString();
 
                             openTask.Testcase = CurrentTestCase;
@@ -511,10 +511,10 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                             getTask.LoadDefaultSetCollection();
 
                             // A GET task loads worksheets only when it has no previous task.
-                            if (((RadDiagramShape)shape).Tag == null)
+                            if (shape == null || ((RadDiagramShape)shape).Tag == null)
                                 getTask.WorksheetsCollection = new ObservableCollection<VizObject>(RetrieveWorkSheets(CurrentTestCase.BIConnection));
 
-                            if (((RadDiagramShape)shape).Tag != null)
+                            if (shape != null && ((RadDiagramShape)shape).Tag != null)
                                 getTask.Previous_Task_Id = ((RadDiagramShape)shape).Tag.ToString();
 
                             AssignDataFromPreviousTask((IFunctionalTask)getTask);
@@ -534,7 +534,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                             switchTask.LoadDefaultJobCollection();
                             switchTask.WorksheetsCollection = new ObservableCollection<VizObject>(RetrieveWorkSheets(CurrentTestCase.BIConnection));
 
-                            if (((RadDiagramShape)shape).Tag != null)
+                            if (shape != null && ((RadDiagramShape)shape).Tag != null)
                                 switchTask.Previous_Task_Id = ((RadDiagramShape)shape).Tag.ToString();
 
                             switchTask.BiObject = this.CurrentTestCase.BiObject;
