@@ -227,7 +227,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                 // chart] the chart becomes index 0. If every case is a selector,
                                 // IndexOf receives null and returns -1.
                                 int startIndex = modelCollection.IndexOf(modelCollection.Where(x => x.IsChartSelector == false).FirstOrDefault());
-                                modelCollection.Move(startIndex, 0);
+                                if (startIndex >= 0)
+                                    modelCollection.Move(startIndex, 0);
                             }
 
                         }
