@@ -29,7 +29,7 @@ namespace Selvivik.CommonControls.Helper
             {
                 // Create the Nullable<> column as the type of the class property
                 // For generic or the nullable type add them as the underlying type
-                table.Columns.Add(new DataColumn(info.Name, Nullable.GetUnderlyingType(info.PropertyType) ?? info.PropertyType));
+                table.Columns.Add(new DataColumn(info.Name, info.PropertyType == typeof(TestCaseMetaData) || info.PropertyType == typeof(Dual) ? typeof(string) : Nullable.GetUnderlyingType(info.PropertyType) ?? info.PropertyType));
             }
 
             // Set the rows and column values. 
