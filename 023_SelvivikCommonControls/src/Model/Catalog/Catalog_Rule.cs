@@ -42,6 +42,7 @@ namespace Selvivik.CommonControls.Model.Catalog
         {
             return  new Catalog_Rule { _RuleDesc = this.RuleDesc, RuleId = this.RuleId, tp_runid = this.tp_runid
             , IsSelected = this.IsSelected, ViewId = this.ViewId, ColumnId = this.ColumnId, Column_Name = this.Column_Name
+            , View_Name = this.View_Name, Is_User_Created = this.Is_User_Created
             , View_DisplayName = this.View_DisplayName, RunViewName = this.RunViewName, RuleName = this.RuleName
             , RuleDesc = this.RuleDesc, RuleQuery = this.RuleQuery, TotalQuery = this.TotalQuery, bad_dataflag = this.bad_dataflag };
         }
