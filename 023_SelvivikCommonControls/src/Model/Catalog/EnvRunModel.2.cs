@@ -146,8 +146,8 @@ namespace Selvivik.CommonControls.Model.Catalog
                         }
                         else
                         {
-                            runModel.CatalogXML_data = CatalogXML_data;
-                            if (CatalogXML_data != null)
+                            runModel.CatalogXML_data = CatalogXML_Data;
+                            if (CatalogXML_Data != null)
                             {
                                 runModel.CatalogXML_dataString = System.Text.Encoding.Default.GetString(runModel.CatalogXML_data);
                             }
@@ -392,8 +392,8 @@ namespace Selvivik.CommonControls.Model.Catalog
                         }
                         else
                         {
-                            runModel.CatalogXML_data = CatalogXML_data;
-                            if (CatalogXML_data != null)
+                            runModel.CatalogXML_data = CatalogXML_Data;
+                            if (CatalogXML_Data != null)
                             {
                                 runModel.CatalogXML_dataString = System.Text.Encoding.Default.GetString(runModel.CatalogXML_data);
                             }
