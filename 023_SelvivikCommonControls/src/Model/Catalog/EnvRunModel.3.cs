@@ -67,9 +67,10 @@ namespace Selvivik.CommonControls.Model.Catalog
                 }
                 else
                 {
-                    // A null catalog object sets NotFound here, but the steps below still run and
-                    // overwrite the status.
+                    // A null catalog object sets NotFound here and ends the run, leaving the
+                    // catalog data fields as they were.
                     runModel.CatalogXML_status = Entities.EStatus.NotFound;
+                    return;
                 }
                 string sPretty = s;
                 try
