@@ -57,11 +57,13 @@ namespace Selvivik.CommonControls.Model.Catalog
                         // A result that starts with "ERROR:" is an error text, not JSON. The error
                         // goes to PreRunModel and the method returns before parsing, so no end
                         // time, duration or dirty flag is set and no completion log line is
-                        // written. The final_Status reset at the end still runs.
+                        // written. The final_Status reset is done here before returning.
                         if (jsonResult.StartsWith("ERROR:"))
                         {
                             PreRunModel.CatalogXML_status = EStatus.Error;
                             PreRunModel.Error = jsonResult;
+                            final_Status = EStatus.None;
+                            this.OnPropertyChanged(() => final_Status);
                             return;
                         }
                         PreRunModel.Page_List = new List<Catalog_PBIPage>();
@@ -368,7 +370,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                 Logger4Net.WriteException(ex);
             }
             // Any exception thrown above is caught and logged, so this reset always runs, whether
-            // the run passed, failed or returned early.
+            // the run passed or failed. The early return does the same reset itself.
             final_Status = EStatus.None; //If we do not reset this. we won't be able to re-do the benchamrk ever.
             this.OnPropertyChanged(() => final_Status);
         }
