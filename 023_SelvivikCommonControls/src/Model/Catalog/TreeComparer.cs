@@ -21,10 +21,10 @@ namespace Selvivik.CommonControls.Model.Catalog
             }
             else 
             {
-               // Assumes every item's Tag is a ViewerNode with a non-null XPath. The hash uses
-               // XPath while Equals uses Uid and header, so equal items must also share an XPath.
-               string compareStr = ((Selvivik.Common.Helper.ViewerNode)(((RadTreeViewItem)co).Tag)).XPath;
-               return compareStr.GetHashCode();
+               // The hash uses the Uid, which Equals also compares, so equal items
+               // always share a hash code.
+               string compareStr = co.Uid;
+               return compareStr == null ? 0 : compareStr.GetHashCode();
             }
         }
 
