@@ -56,8 +56,8 @@ namespace Selvivik.CommonControls.Model
             bool ispresent = false;
 
             // The cast throws if the bound value is not this collection type, and a null value
-            // throws when Count is read.
-            if (((ColumnViewSelectorCollection)value).Count > 0)
+            // counts as an empty list.
+            if (value != null && ((ColumnViewSelectorCollection)value).Count > 0)
             {
                 ispresent = true;
             }
