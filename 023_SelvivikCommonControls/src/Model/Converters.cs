@@ -15,9 +15,8 @@ namespace Selvivik.CommonControls.Model
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The null check inside this branch never fails, since "is" is false for null; a null
-            // value falls through and yields Collapsed.
-            if (value is String)
+            // A null value (unset text) enters this branch and counts as empty, giving Visible.
+            if (value is String || value == null)
             {
                 if (value != null)
                 {
@@ -41,7 +40,7 @@ namespace Selvivik.CommonControls.Model
                 return Visibility.Collapsed;
             }
 
-            // Any other type, and null, gives Collapsed.
+            // Any other type gives Collapsed.
             return Visibility.Collapsed;
         }
 
