@@ -2775,7 +2775,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                             if (xReader.HasAttributes)
                             {
                                 string[] delminter = new string[] { "saw:" };
-                                promptModel.Prompt_SubjectArea = System.Convert.ToString(xReader.GetAttribute("subjectArea")).Replace("&#38", "&").Replace("&amp;", "&");
+                                promptModel.Prompt_SubjectArea = System.Convert.ToString(xReader.GetAttribute("subjectArea") ?? string.Empty).Replace("&#38", "&").Replace("&amp;", "&");
                                 if (string.IsNullOrEmpty(promptModel.Prompt_SubjectArea.Trim()))
                                 {
                                     promptModel.Prompt_SubjectArea = subject;
@@ -2783,7 +2783,7 @@ namespace Selvivik.CommonControls.Model.Dashboard
                                 promptModel.Prompt_Scope = scope;
                                 string type = System.Convert.ToString(xReader.GetAttribute("xsi:type")).Replace("&#38", "&").Replace("&amp;", "&");
                                 promptModel.Prompt_Type = (PromptType)Enum.Parse(typeof(PromptType), type.Split(delminter, StringSplitOptions.RemoveEmptyEntries)[0].ToLower());
-                                var req = System.Convert.ToString(xReader.GetAttribute("required")).Replace("&#38", "&").Replace("&amp;", "&");
+                                var req = System.Convert.ToString(xReader.GetAttribute("required") ?? string.Empty).Replace("&#38", "&").Replace("&amp;", "&");
                                 var reqq = false;
                                 bool.TryParse(req, out reqq);
                                 promptModel.Prompt_Required = reqq;
