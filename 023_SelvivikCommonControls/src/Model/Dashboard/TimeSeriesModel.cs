@@ -31,19 +31,19 @@ namespace Selvivik.CommonControls.Model.Dashboard
         public EStatus RunStatus
         {
             get { return _runStatus; }
-            set { _runStatus = value; OnPropertyChanged(() => RunStatus); }
+            set { _runStatus = value; _final_runStatus = EStatus.None; OnPropertyChanged(() => RunStatus); OnPropertyChanged(() => final_runStatus); }
         }
         public EStatus Prompt_RunStatus
         {
             get { return _Prompt_RunStatus; }
-            set { _Prompt_RunStatus = value; OnPropertyChanged(() => Prompt_RunStatus); }
+            set { _Prompt_RunStatus = value; _final_runStatus = EStatus.None; OnPropertyChanged(() => Prompt_RunStatus); OnPropertyChanged(() => final_runStatus); }
         }
         public EStatus final_runStatus
         {
             get
             {
-                // Combined only while the stored value is None; once it is computed or set, later
-                // changes to RunStatus or Prompt_RunStatus do not alter it.
+                // Combined only while the stored value is None; it is cleared whenever RunStatus or
+                // Prompt_RunStatus changes, so it is worked out again on the next read.
                 if (_final_runStatus == EStatus.None)
                 {
                     string s = string.Empty;
