@@ -240,7 +240,7 @@ namespace Selvivik.CommonControls.Model.DataCompare
             configstring.Append("|" + this.ReportRowsCount);
             configstring.Append("|" + this.Default_dateformat);
             configstring.Append("|" + this.Default_numberformat);
-            configstring.Append("|" + this.MicroExportPDF_Type.Type);
+            configstring.Append("|" + (this.MicroExportPDF_Type != null ? this.MicroExportPDF_Type.Type : string.Empty));
             configstring.Append("|" + this.GetFilters);
             configstring.Append("|" + this.DisplayRowsCount);
             // When CompareType is null, field 9 is not written and every later field moves down
