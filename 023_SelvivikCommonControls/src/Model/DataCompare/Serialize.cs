@@ -898,12 +898,10 @@ namespace Selvivik.CommonControls.Model.DataCompare
         }
         public void Add(DataCompareRunModelCollection collection)
         {
-            // This overload replaces the current contents rather than appending to them. The list
-            // is cleared first, then filled with the items of the given collection. Unlike
-            // DataCompareModelCollection.Add, callers who expect to merge two run collections end
-            // up with only the second one.
-            this.Clear();
-            foreach (var runmodel in collection)
+            // This overload appends the items of the given collection to the current contents.
+            // The items are copied into a list first, so passing this same collection repeats its
+            // items instead of emptying it.
+            foreach (var runmodel in collection.ToList())
             {
                 this.Add(runmodel);
             }
