@@ -143,6 +143,7 @@ namespace Selvivik.CommonControls.Model
                         }
 
                         // Refresh filter based on typed string
+                        currentFilter = Text;
                         RefreshFilter();
 
                         IsDropDownOpen = true;
@@ -197,20 +198,20 @@ namespace Selvivik.CommonControls.Model
             }
 
         /// <summary>
-        /// Matches items whose Name contains the current Text, ignoring case. Empty text shows
-        /// every item, and null items are always hidden.
+        /// Matches items whose Name contains the current filter text, ignoring case. An empty
+        /// filter shows every item, and null items are always hidden.
         /// </summary>
         private bool FilterPredicate(object value)
         {
             if (value == null)
                 return false;
 
-            if (Text.Length == 0)
+            if (currentFilter.Length == 0)
             {
                 return true;
             }
 
-            return ((value as LabelModel).Name.ToString().ToLower().Contains(Text.ToLower()));
+            return ((value as LabelModel).Name.ToString().ToLower().Contains(currentFilter.ToLower()));
         }
             #endregion
         }
