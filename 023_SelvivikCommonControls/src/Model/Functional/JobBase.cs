@@ -470,14 +470,13 @@ namespace Selvivik.CommonControls.Model.Functional
             get
             {
                 // Whenever both times are set, reading recomputes the duration and stores it
-                // through the setter; for example a start of 10:00:00 and an end of 10:00:05 gives
+                // in the backing field; for example a start of 10:00:00 and an end of 10:00:05 gives
                 // 5.
                 if (EndTime != null && StartTime != null)
                 {
-                    // The setter this calls assigns EndTime again and raises change notifications,
-                    // so each read of RunDuration with both times set raises notifications for
-                    // EndTime and RunDuration.
-                    RunDuration = (EndTime.Value - StartTime.Value).TotalSeconds;
+                    // Stored directly in the field, so reading RunDuration leaves EndTime as it is
+                    // and raises no change notifications.
+                    _runDuration = (EndTime.Value - StartTime.Value).TotalSeconds;
                 }
                 // When either time is null, the last stored duration is returned unchanged.
                 return _runDuration;
