@@ -27,11 +27,15 @@ namespace Selvivik.CommonControls.Model.Functional
         {
             get
             {
-                // A new 32-character hex GUID is returned on each read and the stored value is
-                // ignored, so two reads never give the same Id.
-                return Guid.NewGuid().ToString().Replace("-", string.Empty);
+                // A new 32-character hex GUID is created on first read when no Id is set,
+                // and kept so later reads give the same Id.
+                if (string.IsNullOrEmpty(_id))
+                {
+                    _id = Guid.NewGuid().ToString().Replace("-", string.Empty);
+                }
+                return _id;
             }
-            // The assigned value is stored and announced but never read back by the getter.
+            // The assigned value is stored, announced and returned by the getter.
             set { _id = value; OnPropertyChanged(() => Id); }
         }
 
