@@ -254,7 +254,8 @@ namespace Selvivik.CommonControls.Model
                         case "Duplicate":
                             // Duplicate passes the clicked row's data item, so it needs a row
                             // click; a header-only click leaves clickedElement null here.
-                            EventsHandler.DuplicateTestCaseEvent(grid, new CommonEventArgs() { Tag = TP_Name.Name , Name = mode, Data = clickedElement.DataContext });
+                            if (clickedElement != null)
+                                EventsHandler.DuplicateTestCaseEvent(grid, new CommonEventArgs() { Tag = TP_Name.Name , Name = mode, Data = clickedElement.DataContext });
                             break;
                     }
                 }
