@@ -245,7 +245,7 @@ namespace Selvivik.CommonControls.Model
                             string json = JsonConvert.SerializeObject(worksheets);
                             // An empty list is stored as zero bytes instead of "[]". Benchmark
                             // data of zero length therefore means "nothing captured", and later
-                            // comparisons cannot read it as a list.
+                            // comparisons read it as an empty list.
                             if (json.Trim() == "[]")
                             {
                                 json = string.Empty;
@@ -322,10 +322,8 @@ namespace Selvivik.CommonControls.Model
                         break;
                 }
 
-                // RunRules reads both the stored benchmark (Data) and the fresh RunData. If the
-                // benchmark was stored as zero bytes, deserializing "" yields null, the rule
-                // method throws inside its own try, and only the exception is logged. Status then
-                // stays as the download set it.
+                // RunRules reads both the stored benchmark (Data) and the fresh RunData. A
+                // benchmark stored as zero bytes is read as an empty list.
                 RunRules();
             }
 
@@ -544,7 +542,7 @@ namespace Selvivik.CommonControls.Model
             {
                 List<VizObject> dataA = new List<VizObject>();
                 string sr = Encoding.UTF8.GetString(Data);
-                dataA = JsonConvert.DeserializeObject<List<VizObject>>(sr);
+                dataA = JsonConvert.DeserializeObject<List<VizObject>>(sr) ?? new List<VizObject>();
 
                 string s = System.Text.Encoding.UTF8.GetString(RunData);
                 List<VizObject> runData = JsonConvert.DeserializeObject<List<VizObject>>(s);
@@ -610,10 +608,10 @@ namespace Selvivik.CommonControls.Model
 
                     Status = RunStatus.Failed;
                     RunLog += "Difference in Worksheets list.";
-                    if (MetaDataRules.Where(p => !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() > 0)
+                    if (MetaDataRules.Where(p => !(p as ListRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as ListRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() > 0)
                     {
 
-                        Assertion_Message = MetaDataRules.Where(p => !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() + " out of " + MetaDataRules.Count() + "  Assertion(s) Failed";
+                        Assertion_Message = MetaDataRules.Where(p => !(p as ListRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as ListRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() + " out of " + MetaDataRules.Count() + "  Assertion(s) Failed";
                     }
                 }
                 else
@@ -635,7 +633,7 @@ namespace Selvivik.CommonControls.Model
                 List<BIModel> viewsA = JsonConvert.DeserializeObject<List<BIModel>>(s);
                 List<BIModel> viewsB = new List<BIModel>();
                 string sr = Encoding.UTF8.GetString(Data);
-                viewsB = JsonConvert.DeserializeObject<List<BIModel>>(sr);
+                viewsB = JsonConvert.DeserializeObject<List<BIModel>>(sr) ?? new List<BIModel>();
 
                 var runData = viewsA.Select(v => v.Name).ToList();
                 var data = viewsB.Select(v => v.Name).ToList();
@@ -686,9 +684,9 @@ namespace Selvivik.CommonControls.Model
                 {
                     if (MetaDataRules.Count > 0)
                     {
-                        if (MetaDataRules.Where(p => !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() > 0)
+                        if (MetaDataRules.Where(p => !(p as ListRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as ListRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() > 0)
                         {
-                            Assertion_Message = MetaDataRules.Where(p => !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as PdfRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() + " out of " + MetaDataRules.Count() + "  Assertion(s) Failed";
+                            Assertion_Message = MetaDataRules.Where(p => !(p as ListRuleModel).RunStatus.Equals(RunStatus.Passed) || !(p as ListRuleModel).RunStatus.Equals(RunStatus.Warning)).Count() + " out of " + MetaDataRules.Count() + "  Assertion(s) Failed";
                         }
                     }
                     Status = RunStatus.Failed;
