@@ -168,7 +168,7 @@ namespace Selvivik.CommonControls.Model
                         }
                         catch (Exception exception)
                         {
-                            Data = new byte[0];
+                            RunData = new byte[0];
                             RunLog = exception.Message;
                             Status = RunStatus.Error;
                             Logger4Net.WriteException(exception);
@@ -200,7 +200,8 @@ namespace Selvivik.CommonControls.Model
                                 EndTime = DateTime.Now;
                             }
                             // Starts a message loop so dispatcher work queued to this thread can
-                            // still run after the rules finish.
+                            // still run after the rules finish, then shuts it down.
+                            Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
                             Dispatcher.Run();
                         });
 
@@ -214,7 +215,7 @@ namespace Selvivik.CommonControls.Model
             }
             catch (Exception exception)
             {
-                Data = new byte[0];
+                RunData = new byte[0];
                 RunLog = exception.Message;
                 Status = RunStatus.Error;
                 Logger4Net.WriteException(exception);
@@ -598,7 +599,7 @@ namespace Selvivik.CommonControls.Model
                 double dpi = Convert.ToDouble(tempdpi);
                 string gstrAppearance = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["DiffPDFApperanceString"].ToString();
                 string gstrText = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["DiffPDFTextString"].ToString();
-                string gstrType = compareType == "Appearance" ? gstrAppearance : gstrText;
+                string gstrType = compareType == appearanceString ? gstrAppearance : gstrText;
                 string color = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["DiffPdfColor"].ToString();
                 string viewport = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["ComparePdfCMDviewport"].ToString();
                 string argument = string.Format(@"{0} ""{1}"" ""{2}""", @"-c " + gstrType + @"  -opacity  " + opacity + @" -viewport " + viewport + @" -dpi " + dpi + @" -color " + color, sourceFile1, sourceFile2);
@@ -610,6 +611,7 @@ namespace Selvivik.CommonControls.Model
                 catch (Exception exp)
                 {
                     Selvivik.Common.Logging.Logger4Net.WriteException(exp);
+                    throw;
                 }
             }
             else if (compareType == appearanceString && useComparePdf != false)
@@ -625,6 +627,7 @@ namespace Selvivik.CommonControls.Model
                 catch (Exception exp)
                 {
                     Selvivik.Common.Logging.Logger4Net.WriteException(exp);
+                    throw;
                 }
                 finally
                 {
@@ -656,6 +659,7 @@ namespace Selvivik.CommonControls.Model
                 catch (Exception exp)
                 {
                     Selvivik.Common.Logging.Logger4Net.WriteException(exp);
+                    throw;
                 }
                 finally
                 {
@@ -671,7 +675,7 @@ namespace Selvivik.CommonControls.Model
             try
             {
                 // The executable path is quoted so folders with spaces still start the process.
-                // Any failure returns an empty string, which callers treat as a match.
+                // Any failure is logged and rethrown to the caller.
                 System.Diagnostics.ProcessStartInfo process = new System.Diagnostics.ProcessStartInfo(@"""" + comamnd + @"""", argument);
                 result = RunCommands.GetCommandOutputSimple(process, true);
             }
@@ -679,6 +683,7 @@ namespace Selvivik.CommonControls.Model
             {
                 result = string.Empty;
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                throw;
             }
             return result;
         }
