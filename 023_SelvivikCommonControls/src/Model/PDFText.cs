@@ -40,7 +40,17 @@ namespace Selvivik.CommonControls.Model
                 }
 
                 // Text is read back from the saved file rather than from the bytes in memory.
-                text = PDFDateParser.ReadTextFromPdf(fullFileName);
+                try
+                {
+                    text = PDFDateParser.ReadTextFromPdf(fullFileName);
+                }
+                finally
+                {
+                    if (File.Exists(fullFileName))
+                    {
+                        File.Delete(fullFileName);
+                    }
+                }
 
             }
             catch (Exception e)
