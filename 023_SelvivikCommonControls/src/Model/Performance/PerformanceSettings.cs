@@ -186,8 +186,7 @@ namespace Selvivik.CommonControls.Model.Performance
             sb.Append("|" + this.DrillDownCount);
             sb.Append("|" + this.DefaultFormat);
             sb.Append("|" + this.DrillDownParameters);
-            // Throws if MicroExportPDF_Type is null, for example after a load that found no
-            // matching Type.
+            // Throws if MicroExportPDF_Type is null.
             sb.Append("|" + this.MicroExportPDF_Type.Type);
             sb.Append("|" + this.Data_ResultSet.ToString());
             sb.Append("|" + this.GetFilters.ToString());
@@ -234,8 +233,8 @@ namespace Selvivik.CommonControls.Model.Performance
 
                     if (values.Length >= 9)
                     {
-                        // An unknown type name gives null, which ToString will then fail on.
-                        this.MicroExportPDF_Type = MicroExportPDFType_Collection.Where(t => t.Type == values[8]).FirstOrDefault();
+                        // An unknown type name keeps the current type.
+                        this.MicroExportPDF_Type = MicroExportPDFType_Collection.Where(t => t.Type == values[8]).FirstOrDefault() ?? this.MicroExportPDF_Type;
                     }
 
                     if (values.Length >= 10)
