@@ -459,7 +459,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
 
         /// <summary>
         /// Fetches the three target artifacts without comparing them. The parts end up Found on
-        /// success and Error when an exception escapes, and final_runStatus then reads Running,
+        /// success and Error when their fetch fails, and final_runStatus then reads Running,
         /// meaning the comparison is still pending.
         /// </summary>
         public void Run()
@@ -486,11 +486,10 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
                 LogQuery_Target();
                 PhyQuery_Target();
                 // Each target method catches its own failures and records Pass or Error. These
-                // lines replace those per-part results with Found whenever none of the three calls
-                // throws.
-                this.ReportXML_CompareRunStatus = EStatus.Found;
-                this.LogQuery_CompareRunStatus = EStatus.Found;
-                this.PhyQuery_CompareRunStatus = EStatus.Found;
+                // lines replace Pass with Found, and an Error part keeps Error and drops its data.
+                if (this.ReportXML_CompareRunStatus != EStatus.Error) this.ReportXML_CompareRunStatus = EStatus.Found; else this.ReportXML_TargetData = null;
+                if (this.LogQuery_CompareRunStatus != EStatus.Error) this.LogQuery_CompareRunStatus = EStatus.Found; else this.LogQuery_TargetData = null;
+                if (this.PhyQuery_CompareRunStatus != EStatus.Error) this.PhyQuery_CompareRunStatus = EStatus.Found; else this.PhyQuery_TargetData = null;
             }
             catch (Exception ex)
             {
@@ -1009,6 +1008,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
                 // A new N-format GUID is 32 hex characters. The first 30 are used as the request
                 // identifier and kept in Guid_Val.
                 Guid_Val = Guid.NewGuid().ToString("N").Substring(0, 30);
+                this.PhyQuery_TargetData = null;
                 res = BIServiceContext.Instance.GetPhysicalQuery(PreRunModel.BIModel, System.Text.Encoding.UTF8.GetString(this.LogQuery_TargetData), Guid_Val, Settings.TimeOut, ref reportquery);
                 // An empty reply is treated as failure. A null reply is not equal to string.Empty,
                 // so it takes the success path and GetBytes on it throws into the catch.
@@ -1043,6 +1043,7 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
             try
             {
                 string res = string.Empty;
+                this.LogQuery_TargetData = null;
                 res = BIServiceContext.Instance.GetLogicalQuery(PreRunModel.BIModel, PreRunModel.ReportPath);
                 // Only an empty string counts as failure. A null result is handled by the catch
                 // when GetBytes throws.
