@@ -192,7 +192,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                 // The roles of the report's stored user become an effective identity for the
                 // dataset. With no roles, the identity list stays empty.
-                if (UsersList != null && UsersList.Count() > 0)
+                if (report.UsersList != null && report.UsersList.Count() > 0)
                 {
                     UsersRoleList = JsonConvert.DeserializeObject<UserandRoles>(System.Text.Encoding.UTF8.GetString(report.UsersList));
                     List<string> rolelist = new List<string>();
@@ -377,6 +377,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
                         final_status = RunStatus.Success;
                         Access = RunStatus.Success;
+                    }
+                    else
+                    {
+                        final_status = RunStatus.Failed;
+                        Access = RunStatus.Failed;
                     }
 
                 }
@@ -1567,7 +1572,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 BusyModel.SetBusyIndicator(true, $"Preparing Visual List for \"{Name}\" Page...");
                 dynamic dynamic_pagedata = null;
 
-                dynamic_pagedata = responseData[string.Format("{0}_{1}", Name, "Data")];
+                dynamic_pagedata = responseData[string.Format("{0}_{1}", HttpUtility.UrlDecode(Name), "Data")];
                 JObject j_xyz = null;
                 if (report.BIModel.SelectedBrowser == Browser.EdgeBrowser)
                 {
@@ -1814,6 +1819,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
             string excludevisualfulltypes = ConfigSharedData.Instance.ConfigSettings["PowerBIExclude_Full_VisualTypes"].ToString();
             string[] visual_files_tofull_exclude = excludevisualfulltypes.Split(new char[] { ',' });
+            int scriptable_count = Children.Where(p => !p.IsMissing).Cast<PBIVisual>().Count(v => !visual_files_to_exclude.Any(s => s.ToLower().Trim().Equals(v.VisualType.ToLower().Trim())) && !(Data_ResultSet.Equals(PBIResultDataType.Hide) && visual_files_tofull_exclude.Any(s => s.ToLower().Trim().Equals(v.VisualType.ToLower().Trim()))));
             // Visuals already flagged as missing are never scripted. Types on the
             // PowerBIExcludeVisualTypes list are always skipped. Types on the full-exclude list
             // are skipped only when the page hides result data.
@@ -1841,10 +1847,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
                     count++;
                 }
-                // count only grows for visuals that are not excluded, so once any visual is
-                // skipped it can never reach Children.Count. In that case no visual gets the
+                // count only grows for visuals that are not excluded, so it is compared with
+                // the number of scriptable visuals. The last scriptable visual gets the
                 // completion flag.
-                if (count == Children.Count)
+                if (count == scriptable_count)
                 {
                     iscompleted = true;
                 }
