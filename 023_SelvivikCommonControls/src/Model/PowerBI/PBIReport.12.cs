@@ -59,9 +59,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             if (((IDictionary<string, object>)Report_Result)["Report_Bookmarks"] != null)
                             {
                                 var bookmarkcollection = ((IDictionary<string, object>)Report_Result)["Report_Bookmarks"];
-                                // The collection is filled but not assigned to any member, so the
-                                // parsed bookmarks remain local to this call.
+                                // The parsed bookmarks become the model's bookmark list.
                                 PBIBookmarkCollection Bookmarks = new PBIBookmarkCollection();
+                                BIModel.BookmarksList = Bookmarks;
                                 // Each bookmark entry must carry both "name" and "displayName"; a
                                 // missing key throws here, which the outer catch only logs,
                                 // leaving Bookmark_status unchanged.
