@@ -113,6 +113,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
         /// <param name="browserID"></param>
         public async void GetBookmarkData(string browserID)
         {
+            bool busyShown = false;
             try
             {
                 PowerBiDataService dataService = new PowerBiDataService(this.BIModel);
@@ -128,6 +129,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 string filters = string.Empty;
                 Initial_Check(out filters, false, false);
                 BusyModel.SetBusyIndicator(true, "Preparing Scripts for \"" + this.Name + "\" Report to export Visual(s) Data...");
+                busyShown = true;
                 DataTable scripts = dataService.Load_Report_to_Capture(this.BIModel, this.Name, this.ReportId, this.EmbedUrl, filters, null, null);
                 object result = null;
                 result = dataService.ExecuteUsing_Cefsharp_WPFBrowser(browserModel, browserID, scripts, reportUrl, null);
@@ -154,6 +156,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+            }
+            finally
+            {
+                if (busyShown)
+                {
+                    BusyModel.SetBusyIndicator(false, string.Empty);
+                }
             }
         }
 
