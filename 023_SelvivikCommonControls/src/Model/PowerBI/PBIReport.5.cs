@@ -226,14 +226,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                     var Exclude_visuals = false;
                                     // Both exclusion settings are read and split per page; a
                                     // missing key would throw inside the per-page try and that
-                                    // page's steps are silently dropped.
+                                    // page's steps are dropped, with the page marked Failed.
                                     var Exclude_Visual_Types = ConfigSharedData.Instance.ConfigSettings["PowerBIExcludeVisualTypes"].ToString();
                                     var exclude_Visuals_list = Exclude_Visual_Types.Split(',');
                                     var Exclude_Visual_Full_Types = ConfigSharedData.Instance.ConfigSettings["PowerBIExclude_Full_VisualTypes"].ToString();
                                     var Exclude_ali_Visual_list = Exclude_Visual_Full_Types.Split(',');
+                                    var scriptable_count = child.Children.Where(v => v.IsSelected).Cast<PBIVisual>().Count(v => Array.FindAll(exclude_Visuals_list, s => s.Contains(v.VisualType)).Count() <= 0 && !(this.Data_ResultSet.Equals(PBIResultDataType.Values) && Array.FindAll(Exclude_ali_Visual_list, s => s.Contains(v.VisualType)).Count() > 0));
                                     foreach (PBIVisual visual in child.Children.Where(v => v.IsSelected).ToList())
                                     {
-                                        _visual_count = _visual_count + 1;
                                         // Matching is by substring: an exclusion entry containing
                                         // the visual's type anywhere counts as a match, e.g. entry
                                         // "tableEx" matches type "table".
@@ -250,12 +250,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                                     continue;
                                                 }
                                             }
-                                            // Exclude_visuals becomes true only when the counter
-                                            // reaches the number of selected visuals, i.e. on the
-                                            // last one. Visuals skipped by either exclusion list
-                                            // still advance the counter, so if the last selected
-                                            // visual is excluded the flag is never set.
-                                            if (_visual_count == child.Children.Where(v => v.IsSelected).Count())
+                                            // The counter grows only for visuals that are not
+                                            // excluded, so Exclude_visuals becomes true on the last
+                                            // scripted visual.
+                                            _visual_count = _visual_count + 1;
+                                            if (_visual_count == scriptable_count)
                                             {
                                                 Exclude_visuals = true;
                                             }
@@ -294,7 +293,13 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             globalInputDatatable.Rows.Add(page_visual_row.ItemArray);
                         }
                     }
-                    catch (Exception e) { }
+                    catch (Exception e)
+                    {
+                        child.Run_status = Selvivik.ArchitectedInterfaces.RunStatus.Failed;
+                        child.Run_Message = "No Data Retrieved.";
+                        child.Children.ToList().ForEach(x => x.Run_status = Selvivik.ArchitectedInterfaces.RunStatus.Failed);
+                        Selvivik.Common.Logging.Logger4Net.WriteException(e);
+                    }
 
                 }
                 this.BusyModel.SetBusyIndicator(true, "Executing Scripts for \"" + this.Name + "\" Report to get Visual(s) Data...");
