@@ -154,8 +154,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     return false;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                Message = "Failed to Establish Connection.";
+                return false;
             }
             return true;
         }
@@ -170,10 +173,12 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 }
                 return true;
             }
-            catch
+            catch (Exception ex)
             {
+                Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                Message = "Failed to Establish Connection.";
+                return false;
             }
-            return true;
         }
     }
 }
