@@ -177,7 +177,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
 
 
-                    bool error = false;
+                    bool error = outputDictionary.ContainsKey("Error");
                     // Timing and errors sit under the key "<decoded Name>_Details", with inner
                     // keys "<decoded Name>_Load_StartTime" and "_Load_EndTime" in Unix time.
                     if (outputDictionary.ContainsKey(String.Format("{0}_{1}", System.Web.HttpUtility.UrlDecode(this.Name), "Details")))
