@@ -441,7 +441,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                 }
                                 else
                                 {
-                                    dynamic ob = result[Name + "_" + "Details"];
+                                    dynamic ob = result[HttpUtility.UrlDecode(Name) + "_" + "Details"];
                                     if (((IDictionary<String, Object>)ob)["BookMarkData"] != null)
                                     {
                                         BookmarkData = ((IDictionary<String, Object>)ob)["BookMarkData"].ToString();
