@@ -105,7 +105,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         RunLoadTime = Math.Round(duration.TotalSeconds - IgnoreTime, 2);
                     }
                 }
-                else
+                else if (!error)
                     LoadTime = Math.Round(duration.TotalSeconds - IgnoreTime, 2);
             }
             catch (Exception ex)
