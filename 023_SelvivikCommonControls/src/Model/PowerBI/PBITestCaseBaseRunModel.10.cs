@@ -505,7 +505,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         source_Col_Insert_List += mapping.Column_Name;
                         source_Col_Insert_List += ",";
-                        string s = mapping.Column_Name.Trim();
+                        string s = mapping.Column_Name;
                         try
                         {
                             s = src_col_strings.Where((r) => r.Key == s).FirstOrDefault().Value;
@@ -543,7 +543,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         target_Col_Insert_List += mapping.Column_Name;
                         target_Col_Insert_List += ",";
 
-                        string s = mapping.Column_Name.Trim();
+                        string s = mapping.Column_Name;
                         try
                         {
                             s = trg_col_strings.Where((r) => r.Key == s).FirstOrDefault().Value;
@@ -660,7 +660,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     MappingColumnCollection colTarget = new MappingColumnCollection(cols_Two);
                     foreach (MappingColumn ms in colSource)
                     {
-                        var col_name = ms.Column_Name.Trim();
+                        var col_name = ms.Column_Name;
                         try
                         {
                             col_name = src_col_strings.Where((r) => r.Key == col_name).FirstOrDefault().Value;
@@ -671,7 +671,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
                     foreach (MappingColumn mt in colTarget)
                     {
-                        var col_name = mt.Column_Name.Trim();
+                        var col_name = mt.Column_Name;
                         try
                         {
                             col_name = trg_col_strings.Where((r) => r.Key == col_name).FirstOrDefault().Value;
