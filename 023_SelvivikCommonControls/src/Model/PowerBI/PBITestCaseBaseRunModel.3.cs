@@ -39,7 +39,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             RunStatus validationStatus = RunStatus.Undefined;
             try
             {
-                if (Model.Run_Page_List_Json != null)
+                if (Model.Run_Page_List_Json != null && Model.Run_Page_List_Json.Length > 0)
                 {
                     string targetListJsonStr = Encoding.UTF8.GetString(Model.Run_Page_List_Json);
                     targetPageList = JsonConvert.DeserializeObject<ObservableCollection<PageValidation>>(targetListJsonStr);
