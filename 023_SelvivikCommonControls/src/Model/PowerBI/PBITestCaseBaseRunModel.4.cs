@@ -173,7 +173,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					temp1 = "RTRIM(LTRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"))";
 					temp2 = "RTRIM(LTRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\"))";
 					temp3 = "RTRIM(LTRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"))";
-					if (i != 0)
+					if (columnList1.Length != 0)
 					{
 						columnList1.Append(",");
 						columnList2.Append(",");
@@ -195,9 +195,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					}
 					else
 					{
-						// The outer CHECKSUM( is opened at index 0 whatever that column's variance
-						// is. If index 0 is not mapped, no inner term or " + " is written for it,
-						// but the parenthesis still opens.
+						// The outer CHECKSUM( is opened at the first column taken, whatever that
+						// column's variance is. If that column has a variance, no inner term is
+						// written for it, but the parenthesis still opens.
 						Temp1.Append("CHECKSUM(");
 						Temp2.Append("CHECKSUM(");
 					}
@@ -227,18 +227,16 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					{
 						// Variance is measured relative to the source value. For example, source
 						// 200 and target 190 give |200-190|/200*100 = 5.00, which matches when the
-						// allowed variance is 5. When either value is zero or null, the cell
-						// becomes 'NA', which keeps the division away from zero.
+						// allowed variance is 5; beyond it the cell is 'NA'. When either value is zero
+						// or null, no branch applies and the cell is NULL, which keeps the division away from zero.
 						TempMatchedStringBuilder = " CASE WHEN (abs(" + temp + ")!=0  and abs(" + temp + ") is not null  and abs(" + temp1 + ")!=0 and abs(" + temp1 + ") is not null)   " +
-							"then CASE WHEN abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2)) <=" + pcol.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + temp + ") = CONVERT(VARCHAR(MAX)," + temp1 + ") THEN " + temp + " ELSE 'Benchmark: '  + " + temp + " + CHAR(13) + CHAR(10) + 'Result: '  + " + temp1 + "+  CHAR(13) + CHAR(10)  +'Variance:'+abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2))+ CHAR(13) + CHAR(10)  +'Allowed Variance:'" + pcol.Var_Percentage + 
-							" ELSE 'Benchmark: '  + " + temp + " + CHAR(13) + CHAR(10) + 'Result: '  + " + temp1 + "+ CHAR(13) + CHAR(10) + 'Data matched with variance'  " +
+							"then CASE WHEN abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2)) <=" + pcol.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + temp + ") = CONVERT(VARCHAR(MAX)," + temp1 + ") THEN " + temp + " ELSE 'Benchmark: '  + " + temp + " + CHAR(13) + CHAR(10) + 'Result: '  + " + temp1 + "+  CHAR(13) + CHAR(10)  +'Variance:'+CONVERT(VARCHAR(MAX),abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2)))+ CHAR(13) + CHAR(10)  +'Allowed Variance:' + '" + pcol.Var_Percentage + "' END" + 
 							"  else 'NA'  END END  as " + targetMappingCollection.ElementAt(i).Column_Name;
 						// This is the same expression with the comparison flipped to '>', so a
 						// variance column shows the details only when the drift exceeds the
-						// allowance. Otherwise it falls through to the inner ELSE or to 'NA'.
+						// allowance. Otherwise it is 'NA'.
 						TempDifferenceStringBuilder = " CASE WHEN (abs(" + temp + ")!=0  and abs(" + temp + ") is not null  and abs(" + temp1 + ")!=0 and abs(" + temp1 + ") is not null)   " +
-							"then CASE WHEN abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2)) > " + pcol.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + temp + ") = CONVERT(VARCHAR(MAX)," + temp1 + ") THEN " + temp + " ELSE 'Benchmark: '  + " + temp + " + CHAR(13) + CHAR(10) + 'Result: '  + " + temp1 + "+  CHAR(13) + CHAR(10)  +'Variance:'+abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2))+  CHAR(13) + CHAR(10)  +'Allowed Variance:'" + pcol.Var_Percentage + 
-							" ELSE 'Benchmark: '  + " + temp + " + CHAR(13) + CHAR(10) + 'Result: '  + " + temp1 + "+ CHAR(13) + CHAR(10) + 'Data matched with variance'  " +
+							"then CASE WHEN abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2)) > " + pcol.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + temp + ") = CONVERT(VARCHAR(MAX)," + temp1 + ") THEN " + temp + " ELSE 'Benchmark: '  + " + temp + " + CHAR(13) + CHAR(10) + 'Result: '  + " + temp1 + "+  CHAR(13) + CHAR(10)  +'Variance:'+CONVERT(VARCHAR(MAX),abs(Round(((abs(" + temp + ")-abs(" + temp1 + "))/abs(" + temp + "))*100,2)))+  CHAR(13) + CHAR(10)  +'Allowed Variance:' + '" + pcol.Var_Percentage + "' END" + 
 							"  else 'NA'  END END  as " + targetMappingCollection.ElementAt(i).Column_Name;
 					}
 
@@ -301,7 +299,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				}
 			}
 
-			// This closes the outer CHECKSUM( opened at index 0. Both checksum expressions must be
+			// This closes the outer CHECKSUM( opened at the first column taken. Both checksum expressions must be
 			// closed before the = and != predicates are built from them.
 			Temp1.Append(")");
 			Temp2.Append(")");
@@ -316,9 +314,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					+ " A where not exists (Select 1 from " + dataCompareModel.Target_Table_Name + " B where " + columnList5.ToString() + ")";
 				dataCompareQueries.OnlyBQuery = "Select " + columnList2 + " from " + dataCompareModel.Target_Table_Name + " B where not exists (Select 1 from "
 					+ dataCompareModel.Source_Table_Name + " A where " + columnList5.ToString() + ")";
-				// When variance columns exist, both the difference and matched queries filter on
-				// the checksum being equal. This works because variance columns are left out of
-				// the checksum. The outer SELECT then picks rows by the 'NA' markers instead.
+				// When variance columns exist, the matched query and the first part of the
+				// difference query filter on the checksum being equal. This works because variance
+				// columns are left out of the checksum. The outer SELECT then picks rows by the
+				// 'NA' markers instead, and rows whose checksum differs are added to the difference.
 				if (!string.IsNullOrEmpty(columnList6.ToString()))
 				{
 					dataCompareQueries.DifferenceQuery = "Select " + DifferenceStringBuilder + " from " + dataCompareModel.Source_Table_Name + " A," + dataCompareModel.Target_Table_Name + " B where " + columnList5 + 
@@ -327,8 +326,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
 					// The query is wrapped in a derived table so that the filter can refer to the
 					// CASE result aliases, which a WHERE clause cannot see at the same level.
-					dataCompareQueries.DifferenceQuery = " Select * from (" + dataCompareQueries.DifferenceQuery + " ) where " + DifferenceStringBuilder2;
-					dataCompareQueries.MatchedQuery = " Select * from (" + dataCompareQueries.MatchedQuery + " )  where " + columnList6;
+					dataCompareQueries.DifferenceQuery = " Select * from (" + dataCompareQueries.DifferenceQuery + " ) D where " + DifferenceStringBuilder2
+						+ " union all Select " + DifferenceStringBuilder + " from " + dataCompareModel.Source_Table_Name + " A," + dataCompareModel.Target_Table_Name + " B where " + columnList5 + " and " + TempDifferenceStringBuilder1;
+					dataCompareQueries.MatchedQuery = " Select * from (" + dataCompareQueries.MatchedQuery + " ) M where " + columnList6;
 				}
 				else
 				{
@@ -425,7 +425,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					temp1 = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
 					temp2 = "TRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\")";
 					temp3 = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
-					if (i != 0)
+					if (columnList1.Length != 0)
 					{
 						columnList1.Append(",");
 						columnList2.Append(",");
@@ -436,15 +436,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
 						DifferenceStringBuilder.Append(", ");
 						MatchedStringBuilder.Append(", ");
 
-						if (pcol.Var_Percentage == 0)
-						{
-							// The hash terms are joined with '||' inside an outer ORA_HASH(.
-							// Unlike the SQL Server method, every mapped column's hash is appended
-							// below, including variance columns, yet the separator is added only
-							// when the variance is zero.
-							Temp1.Append("||");
-							Temp2.Append("||");
-						}
+						// The hash terms are joined with '||' inside an outer ORA_HASH(.
+						// Unlike the SQL Server method, every mapped column's hash is appended
+						// below, including variance columns, so the separator is added for each.
+						Temp1.Append("||");
+						Temp2.Append("||");
 					}
 					else
 					{
