@@ -56,9 +56,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     groupBy_colRef = "TRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\")";
                     groupBy_colRef1 = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
 
-                    // Separators go before every column except index 0, so each list reads
-                    // col1,col2,...
-                    if (i != 0)
+                    // Separators go before every column except the first mapped one, so each list
+                    // reads col1,col2,...
+                    if (selectQuery.Length != 0)
                     {
 
                         selectQuery.Append(",");
@@ -73,7 +73,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         // Columns with an allowed variance get no || and no ORA_HASH, so the row
                         // hash covers only the exact-match columns. Variance columns are judged by
                         // the tolerance CASE expressions instead.
-                        if (mapColumn.Var_Percentage == 0)
+                        if (mapColumn.Var_Percentage == 0 && exp.Length > "ORA_HASH(".Length)
                         {
                             exp.Append("||");
                             exp1.Append("||");
@@ -266,7 +266,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 
         /// <summary>
         /// Builds the SQLite query set with the same shape as the Oracle version. Here the row
-        /// comparison concatenates the trimmed exact-match values with || instead of hashing them,
+        /// comparison concatenates the quoted, trimmed exact-match values with || instead of hashing them,
         /// and source and target entries are again paired by index.
         /// </summary>
         public static Entities.Queries GenerateSQLiteQueries(PBITestCaseBaseRunModel dataCompareModel, MappingColumnCollection sourceMappingCollection, MappingColumnCollection targetMappingCollection, bool duplicateExist)
@@ -313,7 +313,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     groupBy_colRef = "TRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\")";
                     groupBy_colRef1 = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
 
-                    if (i != 0)
+                    if (selectQuery.Length != 0)
                     {
 
                         selectQuery.Append(",");
@@ -326,7 +326,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         selectQueryMatched.Append(", ");
                         // Exact-match columns are joined with || into one comparison string;
                         // variance columns are left out, as in the Oracle version.
-                        if (mapColumn.Var_Percentage == 0)
+                        if (mapColumn.Var_Percentage == 0 && exp.Length != 0)
                         {
                             exp.Append("||");
                             exp1.Append("||");
@@ -364,8 +364,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     selectQueryMatched.Append(selectQueryMatched_tmp); 
                     if (mapColumn.Var_Percentage == 0)
                     {
-                        exp.Append(colRef);
-                        exp1.Append(colRef1);
+                        exp.Append("quote(" + colRef + ")");
+                        exp1.Append("quote(" + colRef1 + ")");
                     }
                     if (mapColumn.Is_Join && !duplicateExist)
                     {
