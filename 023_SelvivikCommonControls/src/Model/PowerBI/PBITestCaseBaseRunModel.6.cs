@@ -128,7 +128,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     }
 
                     // Column 0 opens the fingerprint with "md5(". Every later mapped column adds
-                    // list separators, and it adds "||" only when it has no allowed variance.
+                    // list separators, and it adds "||" here only when it has no allowed variance;
+                    // a variance column adds it together with its md5 part below.
                     if (colIn != 0)
                     {
                         sourceQuery.Append(",");
@@ -289,10 +290,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     matchBuilder.Append(matchSelectQuery);
 
                     sourceJoinSelectQuery.Append(
-                        "md5(" + tempSourceTrimQuery + ")"
+                        (colIn != 0 && mc.Var_Percentage != 0 ? "||" : "") + "COALESCE(md5(" + tempSourceTrimQuery + "), '-')"
                     );
                     targetJoinSelectQuery.Append(
-                        "md5(" + tempTargetTrimQuery + ")"
+                        (colIn != 0 && mc.Var_Percentage != 0 ? "||" : "") + "COALESCE(md5(" + tempTargetTrimQuery + "), '-')"
                     );
 
                     // Join columns are collected only when duplicates are not expected. The
@@ -391,9 +392,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
             sourceJoinSelectQuery.Append(")");
             targetJoinSelectQuery.Append(")");
 
-            // In PostgreSQL, md5 of NULL is NULL and || with NULL is NULL. A row holding a NULL in
-            // a fingerprinted column therefore satisfies neither = nor !=, and it appears in
-            // neither query.
+            // In PostgreSQL, md5 of NULL is NULL, so each part stands in '-' for a NULL value and
+            // a row holding a NULL still gets a fingerprint.
             diffQuery = sourceJoinSelectQuery.ToString() + " != " + targetJoinSelectQuery.ToString();
             matchQuery = sourceJoinSelectQuery.ToString() + "= " + targetJoinSelectQuery.ToString();
 
@@ -526,10 +526,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
                             "B.\"" + targetMappingCollection.ElementAt(colIn).Column_Name + "\"";
                     }
 
-                    // Same separator rule as above: "||" is added only for exact columns. Here the
+                    // "||" is added only for an exact column that follows an earlier exact one. Here the
                     // md5 part is also added only for exact columns, so variance columns stay out
                     // of the fingerprint.
-                    if (colIn != 0)
+                    if (sourceQuery.Length != 0)
                     {
                         sourceQueryOnly.Append(",");
                         targetQueryOnly.Append(",");
@@ -539,7 +539,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         targetDupGroupQuery.Append(",");
                         sourceQueryCombine.Append(", ");
                         sourceQueryCombineMatch.Append(", ");
-                        if (outerMap.Var_Percentage == 0)
+                        if (outerMap.Var_Percentage == 0 && sourceJoinSelectQuery.ToString() != "md5(")
                         {
                             sourceJoinSelectQuery.Append("||");
                             targetJoinSelectQuery.Append("||");
@@ -677,10 +677,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     if (outerMap.Var_Percentage == 0)
                     {
                         sourceJoinSelectQuery.Append(
-                            "md5(" + tempSourceTrimQuery + ")"
+                            "COALESCE(md5(" + tempSourceTrimQuery + "), '-')"
                         );
                         targetJoinSelectQuery.Append(
-                            "md5(" + tempTargetTrimQuery + ")"
+                            "COALESCE(md5(" + tempTargetTrimQuery + "), '-')"
                         );
                     }
                     // Key conditions and the duplicate key lists are built only in keyed mode.
@@ -765,6 +765,11 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         );
                     }
                 }
+            }
+            if (sourceJoinSelectQuery.ToString() == "md5(")
+            {
+                sourceJoinSelectQuery.Append("''");
+                targetJoinSelectQuery.Append("''");
             }
             sourceJoinSelectQuery.Append(")");
             targetJoinSelectQuery.Append(")");
