@@ -285,13 +285,14 @@ namespace Selvivik.CommonControls.Model.PowerBI
             try
             {
                 ConfigurationHelper.SetCultureSettings();
-                DBManager.AddDatabase(runModel.Model.BIModel.Repository);
-                Database database = DBManager.Databases[runModel.Model.BIModel.Repository.Display_name];
+                // With no workschema the queries run in the repository of the run's connection.
+                Repository repository = (Repository)workschema ?? runModel.Model.BIModel.Repository;
+                DBManager.AddDatabase(repository);
+                Database database = DBManager.Databases[repository.Display_name];
                 using (var command = DB.CreateProcedure(database, "PROC_EXECUTE_POWERBI_QUERIES_POWERBI"))
                 {
                     // The test case id is taken from Model.Parent.Parent, while the run id is
-                    // taken from the run model's own Parent.Parent. Both chains, and
-                    // Model.BIModel.Repository, must be populated.
+                    // taken from the run model's own Parent.Parent. Both chains must be populated.
                     command.SetParameter("V_TC_ID", int.Parse(runModel.Model.Parent.Parent.Test_CaseId));
                     command.SetParameter("V_TC_RUN_ID", int.Parse(runModel.Parent.Parent.Tc_RunId));
 
