@@ -31,6 +31,18 @@ namespace Selvivik.CommonControls.Model.PowerBI
 			int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out value);
 			var src_data_Table = ByteDataHelper.ReadToDataTable(BenchmarkData, value, true, false, ".csv");
 			var trg_data_Table = ByteDataHelper.ReadToDataTable(TargetData, value, true, false, ".csv");
+			if (src_data_Table == null)
+			{
+				Message += "No Data Returned for Benchmark";
+				RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Error;
+				return;
+			}
+			if (trg_data_Table == null)
+			{
+				Message += "No Data Returned for Target";
+				RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Error;
+				return;
+			}
 
 			// Commas in header names are replaced with underscores, since the names are later
 			// joined into comma-separated lists and split again. If "a,b" becomes "a_b" and that
@@ -139,20 +151,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					src_data_Table.Columns.Remove(itm);
 				}
 			}
-			// These checks come after the column work above, which already dereferences both
-			// tables.
-			if (src_data_Table == null)
-			{
-				Message += "No Data Returned for Benchmark";
-				RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Error;
-				return;
-			}
-			if (trg_data_Table == null)
-			{
-				Message += "No Data Returned for Target";
-				RunStatus = Selvivik.ArchitectedInterfaces.RunStatus.Error;
-				return;
-			}
+			// The empty checks come after the column work above.
 			if (src_data_Table.Rows.Count == 0)
 			{
 				Message += "Empty Data Returned for Benchmark";
@@ -399,7 +398,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					// If the name has no entry, FirstOrDefault returns a default pair whose Value
 					// is null. The trimmed original name is then lost and the Replace below
 					// throws.
-					trg_col = trg_col_strings.Where(r => r.Key == src_col.Column_Name.Trim()).FirstOrDefault().Value;
+					trg_col = trg_col_strings.Where(r => r.Key.Trim() == src_col.Column_Name.Trim()).FirstOrDefault().Value;
 
 				}
 
@@ -434,7 +433,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				var src_col1 = src_col.Column_Name.Trim();
 				try
 				{
-					src_col1 = src_col_strings.Where(r => r.Key == src_col.Column_Name.Trim()).FirstOrDefault().Value;
+					src_col1 = src_col_strings.Where(r => r.Key.Trim() == src_col.Column_Name.Trim()).FirstOrDefault().Value;
 
 				}
 
@@ -555,7 +554,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 			else
 			{
 				Target_Table_Name = Table_Name;
-				DropTable("Drop Table " + Target_Table_Name, selected_repo, this.Model.Test_CaseId, Test_Plan.Id);
+				DropTable("Drop Table " + Target_Table_Name, ws, this.Model.Test_CaseId, Test_Plan.Id);
 				CreateTable(trg_create, ws, this.Model.TestCaseId, Test_Plan.Id);
 				if (trg_data_Table.Rows.Count > 0)
 				{
@@ -573,7 +572,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				var col = srCol.Column_Name.Trim();
 				try
 				{
-					col = src_col_strings.Where(r => r.Key == srCol.Column_Name.Trim()).FirstOrDefault().Value;
+					col = src_col_strings.Where(r => r.Key.Trim() == srCol.Column_Name.Trim()).FirstOrDefault().Value;
 				}
 				catch
 				{
@@ -585,7 +584,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
 				var col = srCol.Column_Name.Trim();
 				try
 				{
-					col = trg_col_strings.Where(r => r.Key == srCol.Column_Name.Trim()).FirstOrDefault().Value;
+					col = trg_col_strings.Where(r => r.Key.Trim() == srCol.Column_Name.Trim()).FirstOrDefault().Value;
 				}
 				catch
 				{
