@@ -277,9 +277,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 try
                 {
                     // If no key matches, FirstOrDefault returns a default KeyValuePair whose Value
-                    // is null. That null is assigned without an exception, so the catch does not
-                    // restore the trimmed name.
-                    t = src_col_strings.Where(r => r.Key.Trim() == dc.ColumnName.Trim()).FirstOrDefault().Value;
+                    // is null. In that case the trimmed name is kept.
+                    t = src_col_strings.Where(r => r.Key.Trim() == dc.ColumnName.Trim()).FirstOrDefault().Value ?? t;
                 }
                 catch { }
                 
@@ -295,7 +294,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 {
                     // The same lookup is done for the target table. Keys are matched after
                     // trimming, so dictionary keys with padding still match.
-                    t = trg_col_strings.Where(r => r.Key.Trim() == dc.ColumnName.Trim()).FirstOrDefault().Value;
+                    t = trg_col_strings.Where(r => r.Key.Trim() == dc.ColumnName.Trim()).FirstOrDefault().Value ?? t;
                 }
                 catch { }
                 
