@@ -247,6 +247,10 @@ namespace Selvivik.CommonControls.Model.PowerBI
 					{
 					if(page.Parent.BIModel.SelectedBrowser==Common.Browser.Powerbiembeded)
 					{
+						if(isRun)
+						RunData = null;
+                        else
+						BenchmarkData = null;
 						// Parent is the same page used for the keys above, so this is the same
 						// "_Data" key.
 						if (jsonResponse.ContainsKey(System.Web.HttpUtility.UrlDecode(Parent.Name) + "_" + this.VisualId + "_Data"))
@@ -428,7 +432,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         try
                         {
                             // An empty catch keeps the original trimmed name if the lookup throws.
-                            columnName = UpdatedCoulumnNames.Where(r => (r.Key == mappingColumn.Column_Name.Trim())).FirstOrDefault().Value;
+                            columnName = UpdatedCoulumnNames.Where(r => (r.Key == mappingColumn.Column_Name)).FirstOrDefault().Value;
                         }
                         catch { }
                         // Names are wrapped in double quotes, and embedded quotes are doubled. For
