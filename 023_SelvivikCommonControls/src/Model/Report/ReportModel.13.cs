@@ -608,6 +608,8 @@ namespace Selvivik.CommonControls.Model.Report
                                                 // A result is matched to a filter by exact name. The
                                                 // first match is updated.
                                                 TableauFilter filter = filterResults.Where(f => f.Name == item.Name).FirstOrDefault();
+                                                if (filter == null)
+                                                    continue;
                                                 Selvivik.ArchitectedInterfaces.RunStatus filtersTask;
                                                 Enum.TryParse(item.Result, true, out filtersTask);
                                                 filter.Status = filtersTask;
@@ -616,6 +618,8 @@ namespace Selvivik.CommonControls.Model.Report
                                             else if (item.Type == "Mark")
                                             {
                                                 TableauMark mark = markResults.Where(f => f.Name == item.Name).FirstOrDefault();
+                                                if (mark == null)
+                                                    continue;
                                                 Selvivik.Entities.RunStatus marksTask;
                                                 Enum.TryParse(item.Result, true, out marksTask);
                                                 mark.Status = marksTask;
@@ -624,6 +628,8 @@ namespace Selvivik.CommonControls.Model.Report
                                             else if (item.Type == "Parameter")
                                             {
                                                 TableauParameter para = this.ParametersCollection.Where(f => f.Name == item.Name).FirstOrDefault();
+                                                if (para == null)
+                                                    continue;
                                                 Selvivik.Entities.RunStatus paraTask;
                                                 Enum.TryParse(item.Result, true, out paraTask);
                                                 para.Status = paraTask;
@@ -733,7 +739,7 @@ namespace Selvivik.CommonControls.Model.Report
                                 }
                             }
                         }
-                        else
+                        else if (res.ContainsKey("responseData"))
                         {
                             ICollection<KeyValuePair<string, dynamic>> keyValues = res["responseData"] as ICollection<KeyValuePair<string, dynamic>>;
                             resDic = keyValues.ToDictionary(e => e.Key, e => e.Value);
