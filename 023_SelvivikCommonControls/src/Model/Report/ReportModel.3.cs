@@ -464,10 +464,11 @@ namespace Selvivik.CommonControls.Model.Report
                                         {
 
                                             // ReadOuterXml consumes the whole subtree and leaves
-                                            // the outer reader on the node after it. The later
-                                            // WriteShallowNode call therefore copies that
-                                            // following node, not this container.
-                                            var childReader = XmlReader.Create(new StringReader(ReAlignxml(r1.ReadOuterXml())), o_settings);
+                                            // the outer reader on the node after it. The container
+                                            // is therefore written here from its own copy, and the
+                                            // loop goes on with that following node.
+                                            var containerXml = r1.ReadOuterXml();
+                                            var childReader = XmlReader.Create(new StringReader(ReAlignxml(containerXml)), o_settings);
                                             while (!childReader.EOF)
                                             {
                                                 childReader.MoveToContent();
@@ -485,6 +486,9 @@ namespace Selvivik.CommonControls.Model.Report
                                                 }
                                                 childReader.Read();
                                             }
+                                            if (isPreview)
+                                                xmlWriter.WriteNode(XmlReader.Create(new StringReader(containerXml), o_settings), true);
+                                            continue;
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(report_name))
@@ -507,7 +511,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                 {
                                                     if (item.ViewSelector_Collection.Where(r => r.Is_Selected).Count() <= 0)
                                                     {
-                                                        var viewName = item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label;
+                                                        var viewName = System.Security.SecurityElement.Escape(item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label);
 
                                                         var childConditionValueData = string.Empty;
                                                         var col = item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault();
@@ -523,7 +527,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                             // This throws if a selected child has no selected
                                                             // entry of its own. The exception is caught below,
                                                             // and the unchanged input is returned.
-                                                            var id = childCol1.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id;
+                                                            var id = System.Security.SecurityElement.Escape(childCol1.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id);
                                                             var position = childCol1.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().position;
                                                             var choice = position.ToString();
                                                             childConditionValueData = childConditionValueData + "<sawst:columnSelectorStateChoiceElement columnID=\"" + id + "\" choice=\"" + choice + "\"/>";
@@ -531,12 +535,9 @@ namespace Selvivik.CommonControls.Model.Report
 
                                                         if (!string.IsNullOrEmpty(childConditionValueData))
                                                         {
-                                                            // WriteString escapes this markup as text, and it
-                                                            // becomes elements only through the replace after
-                                                            // writing. Ids and labels are concatenated without
-                                                            // escaping, so a quote or ampersand in them reaches
-                                                            // the output as is.
-                                                            xmlWriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + viewName + "\" xsi:type=\"sawst:view\"> " + childConditionValueData + " </sawst:container></sawst:container>");
+                                                            // WriteRaw writes this markup as elements, so the
+                                                            // ids and labels in it are escaped first.
+                                                            xmlWriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + viewName + "\" xsi:type=\"sawst:view\"> " + childConditionValueData + " </sawst:container></sawst:container>");
                                                         }
                                                     }
                                                 }
@@ -545,8 +546,8 @@ namespace Selvivik.CommonControls.Model.Report
                                                 {
                                                     if (item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).Count() <= 0)
                                                     {
-                                                        var viewName = item.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                        xmlWriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
+                                                        var viewName = System.Security.SecurityElement.Escape(item.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                        xmlWriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
                                                     }
                                                 }
 
@@ -554,7 +555,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                 {
                                                     if (item.ViewSelector_Collection.Where(r => r.Is_Selected).Count() > 0)
                                                     {
-                                                        var viewName = item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label;
+                                                        var viewName = System.Security.SecurityElement.Escape(item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label);
 
                                                         var childConditionValueData = string.Empty;
                                                         var col = item.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault();
@@ -565,7 +566,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                         }
                                                         foreach (ColumnViewSelector childCol1 in childCol)
                                                         {
-                                                            var id = childCol1.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id;
+                                                            var id = System.Security.SecurityElement.Escape(childCol1.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id);
                                                             var position = childCol1.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().position;
                                                             var choice = position.ToString();
                                                             childConditionValueData = childConditionValueData + "<sawst:columnSelectorStateChoiceElement columnID=\"" + id + "\" choice=\"" + choice + "\"/>";
@@ -577,13 +578,13 @@ namespace Selvivik.CommonControls.Model.Report
                                                             // state and the selectedView go inside one
                                                             // compoundView container, with the column state
                                                             // first.
-                                                            var findBackViewName = item.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                            xmlWriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + viewName + "\" xsi:type=\"sawst:view\">" + childConditionValueData + "</sawst:container><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + findBackViewName + "\" /></sawst:container>");
+                                                            var findBackViewName = System.Security.SecurityElement.Escape(item.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                            xmlWriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + viewName + "\" xsi:type=\"sawst:view\">" + childConditionValueData + "</sawst:container><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + findBackViewName + "\" /></sawst:container>");
                                                         }
                                                         else
                                                         {
-                                                            var selectedViewName = item.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                            xmlWriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + selectedViewName + "\" /></sawst:container>");
+                                                            var selectedViewName = System.Security.SecurityElement.Escape(item.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                            xmlWriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + selectedViewName + "\" /></sawst:container>");
                                                         }
                                                     }
                                                 }
@@ -619,11 +620,9 @@ namespace Selvivik.CommonControls.Model.Report
                         }
                     }
 
-                   // The selector markup was written with WriteString, so the writer escaped its
-                   // angle brackets; turning "&lt;" and "&gt;" back here makes it real markup
-                   // again. Any genuine "&lt;" or "&gt;" in text or attribute values of the source
-                   // XML is unescaped as well.
-                   ClientState = ReAlignxml(sb.ToString().Replace("&lt;", "<").Replace("&gt;", ">"));
+                   // The selector markup was written with WriteRaw, so it is already real markup;
+                   // escapes in text or attribute values of the source XML are kept as they are.
+                   ClientState = ReAlignxml(sb.ToString());
                 }
             }
             catch (Exception ex)
