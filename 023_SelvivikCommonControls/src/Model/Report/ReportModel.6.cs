@@ -199,9 +199,10 @@ namespace Selvivik.CommonControls.Model.Report
                     {
                         uripart = ReportPath.Trim().TrimStart('/');
                         // Drops the first path segment (through its slash) before the rest is
-                        // used, so a path with no slash after trimming makes IndexOf return -1 and
-                        // Substring throw.
-                        uripart = uripart.Substring(ReportPath.Trim().TrimStart('/').IndexOf('/'));
+                        // used; a path with no slash after trimming is kept whole.
+                        int slashIndex = uripart.IndexOf('/');
+                        if (slashIndex >= 0)
+                            uripart = uripart.Substring(slashIndex);
                         uripart = uripart.TrimEnd('/');
                     }
                     // Both forms put the cleaned path in the URL path and again, escaped, as the
