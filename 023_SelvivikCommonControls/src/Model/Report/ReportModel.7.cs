@@ -229,7 +229,7 @@ namespace Selvivik.CommonControls.Model.Report
                    {
                        if (param.CurrentValue != null && !string.IsNullOrEmpty(param.CurrentValue.value.ToString()))
                        {
-                           sbparamurl.Append(string.Format("&{0}={1}", param.Name, param.CurrentValue.value.ToString()));
+                           sbparamurl.Append(string.Format("&{0}={1}", param.Name, Uri.EscapeDataString(param.CurrentValue.value.ToString())));
                        }
                    }
                    url = sbparamurl.ToString();
