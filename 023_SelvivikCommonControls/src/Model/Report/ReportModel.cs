@@ -38,7 +38,7 @@ namespace Selvivik.CommonControls.Model.Report
 
 		private const string tableauDataParameters_two = "&includeallcolumns=false";
 
-		private const string tableauDataParameters_three = "&resultset = summary";
+		private const string tableauDataParameters_three = "&resultset=summary";
 
 		private const string tableauDataParameters_four = "&includeallcolumns=true";
 
@@ -280,12 +280,12 @@ namespace Selvivik.CommonControls.Model.Report
 						UserCollection = TreeModelData.Instance.GetUserCollection(value.Mapping);
 						if (UserCollection != null)
 						{
-							// Matching on actual user name alone runs first, so the second,
-							// narrower query only runs when this one finds nothing.
-							_bIModel = UserCollection.Where((BIModel u) => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+							// Matching on actual user name and user name runs first, so the second,
+							// looser query only runs when this one finds nothing.
+							_bIModel = UserCollection.Where((BIModel u) => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
 							if (_bIModel == null)
 							{
-								_bIModel = UserCollection.Where((BIModel u) => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+								_bIModel = UserCollection.Where((BIModel u) => u.ActualUserName == value.ActualUserName).FirstOrDefault();
 							}
 							// Reloading the user list counts as a change to be saved even if no
 							// user matched.
