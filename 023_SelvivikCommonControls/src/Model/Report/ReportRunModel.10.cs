@@ -68,7 +68,7 @@ namespace Selvivik.CommonControls.Model.Report
                     concatCondss = "RTRIM(LTRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\"))";
                     concatCond2 = "RTRIM(LTRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"))";
 
-                    if (i != 0)
+                    if (aOnlyColumn.Length != 0)
                     {
                         aOnlyColumn.Append(",");
                         bOnlyColumn.Append(",");
@@ -79,16 +79,11 @@ namespace Selvivik.CommonControls.Model.Report
 
                         differenceColumn.Append(", ");
                         matchedColumn.Append(", ");
-                        if (mc.Var_Percentage == 0)
-                        {
-                            sourceChecksumComparison.Append(" + ");
-                            targetChecksumComparison.Append(" + ");
-                        }
                     }
                     else
                     {
-                        sourceChecksumComparison.Append("CHECKSUM(");
-                        targetChecksumComparison.Append("CHECKSUM(");
+                        sourceChecksumComparison.Append("CHECKSUM(0");
+                        targetChecksumComparison.Append("CHECKSUM(0");
                     }
 
 
@@ -114,17 +109,17 @@ namespace Selvivik.CommonControls.Model.Report
                             + "   then CASE WHEN abs(Round(((abs(" + concatCond + ")-abs(" + concatCond1 + "))/abs(" + concatCond + "))*100,2)) > " + mc.Var_Percentage
                             + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + concatCond + ") = CONVERT(VARCHAR(MAX)," + concatCond1 + ") THEN " + concatCond
                             + " ELSE 'Benchmark: '  + " + concatCond + " + CHAR(13) + CHAR(10) + 'Result: '  + " + concatCond1
-                            + "+  CHAR(13) + CHAR(10)  +'Variance:'+abs(Round(((abs(" + concatCond + ")-abs(" + concatCond1 + "))/abs(" + concatCond + "))*100,2))+  CHAR(13) + CHAR(10)  +'Allowed Variance:'" + mc.Var_Percentage
+                            + "+  CHAR(13) + CHAR(10)  +'Variance:'+CONVERT(VARCHAR(MAX),abs(Round(((abs(" + concatCond + ")-abs(" + concatCond1 + "))/abs(" + concatCond + "))*100,2)))+  CHAR(13) + CHAR(10)  +'Allowed Variance:" + mc.Var_Percentage + "' END"
                             + " ELSE 'Benchmark: '  + " + concatCond + " + CHAR(13) + CHAR(10) + 'Result: '  + " + concatCond1 + "+ CHAR(13) + CHAR(10) + 'Data matched with variance'"
-                            + "    else 'NA'  END END  as " + targetMappingCollection.ElementAt(i).Column_Name;
+                            + "    END else 'NA'  END  as " + targetMappingCollection.ElementAt(i).Column_Name;
 
                         sourceColData = " CASE WHEN (abs(" + concatCond + ")!=0  and abs(" + concatCond + ") is not null  and abs(" + concatCond1 + ")!=0 and abs(" + concatCond1 + ") is not null)"
                             + "   then CASE WHEN abs(Round(((abs(" + concatCond + ")-abs(" + concatCond1 + "))/abs(" + concatCond + "))*100,2)) <=" + mc.Var_Percentage
                             + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + concatCond + ") = CONVERT(VARCHAR(MAX)," + concatCond1 + ") THEN " + concatCond
                             + " ELSE 'Benchmark: '  + " + concatCond + " + CHAR(13) + CHAR(10) + 'Result: '  + " + concatCond1
-                            + "+  CHAR(13) + CHAR(10)  +'Variance:'+abs(Round(((abs(" + concatCond + ")-abs(" + concatCond1 + "))/abs(" + concatCond + "))*100,2))+ CHAR(13) + CHAR(10)  +'Allowed Variance:'" + mc.Var_Percentage
+                            + "+  CHAR(13) + CHAR(10)  +'Variance:'+CONVERT(VARCHAR(MAX),abs(Round(((abs(" + concatCond + ")-abs(" + concatCond1 + "))/abs(" + concatCond + "))*100,2)))+ CHAR(13) + CHAR(10)  +'Allowed Variance:" + mc.Var_Percentage + "' END"
                             + " ELSE 'Benchmark: '  + " + concatCond + " + CHAR(13) + CHAR(10) + 'Result: '  + " + concatCond1 + "+ CHAR(13) + CHAR(10) + 'Data matched with variance'"
-                            + "    else 'NA'  END END  as " + targetMappingCollection.ElementAt(i).Column_Name;
+                            + "    END else 'NA'  END  as " + targetMappingCollection.ElementAt(i).Column_Name;
                     }
 
                     differenceColumn.Append(colData);
@@ -132,8 +127,8 @@ namespace Selvivik.CommonControls.Model.Report
 
                     if (mc.Var_Percentage == 0)
                     {
-                        sourceChecksumComparison.Append("CAST(CHECKSUM(" + concatCond + ") as BIGINT)");
-                        targetChecksumComparison.Append("CAST(CHECKSUM(" + concatCond1 + ") as BIGINT)");
+                        sourceChecksumComparison.Append(" + CAST(CHECKSUM(" + concatCond + ") as BIGINT)");
+                        targetChecksumComparison.Append(" + CAST(CHECKSUM(" + concatCond1 + ") as BIGINT)");
                     }
 
                     if (mc.Is_Join && !duplicateExist)
@@ -273,7 +268,7 @@ namespace Selvivik.CommonControls.Model.Report
                     concatCondss = "TRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\")";
                     concatCond2 = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
 
-                    if (i != 0)
+                    if (aOnlyColumn.Length != 0)
                     {
                         aOnlyColumn.Append(",");
                         bOnlyColumn.Append(",");
@@ -284,17 +279,11 @@ namespace Selvivik.CommonControls.Model.Report
 
                         differenceColumn.Append(", ");
                         matchedColumn.Append(", ");
-
-                        if (mc.Var_Percentage == 0)
-                        {
-                            sourceChecksumComparison.Append("||");
-                            targetChecksumComparison.Append("||");
-                        }
                     }
                     else
                     {
-                        sourceChecksumComparison.Append("ORA_HASH(");
-                        targetChecksumComparison.Append("ORA_HASH(");
+                        sourceChecksumComparison.Append("ORA_HASH('0'");
+                        targetChecksumComparison.Append("ORA_HASH('0'");
                     }
 
 
@@ -343,8 +332,8 @@ namespace Selvivik.CommonControls.Model.Report
 
                     if (mc.Var_Percentage == 0)
                     {
-                        sourceChecksumComparison.Append("ORA_HASH(" + concatCond + ")");
-                        targetChecksumComparison.Append("ORA_HASH(" + concatCond1 + ")");
+                        sourceChecksumComparison.Append("||ORA_HASH(" + concatCond + ")");
+                        targetChecksumComparison.Append("||ORA_HASH(" + concatCond1 + ")");
                     }
 
                     if (mc.Is_Join && !duplicateExist)
