@@ -51,7 +51,7 @@ namespace Selvivik.CommonControls.Model.Report
                         selBMapStr = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
                     }
 
-                    if (i != 0)
+                    if (allColumnsA.Length != 0)
                     {
                         allColumnsA.Append(",");
                         allColumnsB.Append(",");
@@ -61,7 +61,7 @@ namespace Selvivik.CommonControls.Model.Report
                         joinTarCols.Append(",");
                         allDifColumns.Append(", ");
                         allMatColumns.Append(", ");
-                        if (map.Var_Percentage == 0)
+                        if (map.Var_Percentage == 0 && varQMapN2M.Length != 0)
                         {
                             varQMapN2M.Append("||");
                             varQMapM2N.Append("||");
@@ -144,7 +144,8 @@ namespace Selvivik.CommonControls.Model.Report
                             {
                                 conDifStr.Append(" or ");
                             }
-                            conDifStr.Append(" " + targetMappingCollection.ElementAt(i).Column_Name + " !=  'NA' ");
+                            conDifStr.Append("(abs(" + AMapStr + ")!=0  and abs(" + AMapStr + ") is not null  and abs(" + BMapStr + ")!=0 and abs(" + BMapStr + ") is not null"
+                                + " and abs(Round(((abs(" + AMapStr + ")-abs(" + BMapStr + "))/abs(" + AMapStr + "))*100,2)) >" + map.Var_Percentage + ")");
 
                         }
                     }
@@ -165,12 +166,12 @@ namespace Selvivik.CommonControls.Model.Report
                 if (!string.IsNullOrEmpty(conConStr.ToString()))
                 {
                     queries.DifferenceQuery = "Select " + allDifColumns + " from " + dataCompareModel.Source_Table_Name + " A,"
-                            + dataCompareModel.Target_Table_Name + " B where " + conSrcStr.ToString() + " and " + varQMapDifferent;
+                            + dataCompareModel.Target_Table_Name + " B where " + conSrcStr.ToString() + " and (" + varQMapDifferent + " or " + conDifStr + ")";
 
                     queries.MatchedQuery = "Select " + allMatColumns + " from " + dataCompareModel.Source_Table_Name + " A,"
                                 + dataCompareModel.Target_Table_Name + " B where " + conSrcStr.ToString() + " and " + varQMapEqual;
 
-                    queries.DifferenceQuery = " Select * from (" + queries.DifferenceQuery + " )  as CD where " + conDifStr;
+                    queries.DifferenceQuery = " Select * from (" + queries.DifferenceQuery + " )  as CD";
 
                     queries.MatchedQuery = " Select * from (" + queries.MatchedQuery + " )  as CD where " + conConStr;
                 }
@@ -277,7 +278,7 @@ namespace Selvivik.CommonControls.Model.Report
                         selBMapStr = "B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"";
                         BMapStr = "B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"";
                     }
-                    if (i != 0)
+                    if (allColumnsA.Length != 0)
                     {
                         allColumnsA.Append(",");
                         allColumnsB.Append(",");
@@ -287,7 +288,7 @@ namespace Selvivik.CommonControls.Model.Report
                         joinTarCols.Append(",");
                         allDifColumns.Append(", ");
                         allMatColumns.Append(", ");
-                        if (map.Var_Percentage == 0)
+                        if (map.Var_Percentage == 0 && !varQMapN2M.ToString().EndsWith("md5("))
                         {
                             varQMapN2M.Append("||");
                             varQMapM2N.Append("||");
@@ -345,7 +346,7 @@ namespace Selvivik.CommonControls.Model.Report
                         {
                             conSrcStr.Append(" and ");
                         }
-                        conSrcStr.Append(" COALESCE(" + AMapStr + ",' ') =  COALESCE(" + BMapStr + ",' ')");
+                        conSrcStr.Append(" COALESCE(CAST(" + AMapStr + " AS TEXT),' ') =  COALESCE(CAST(" + BMapStr + " AS TEXT),' ')");
                         if (string.IsNullOrEmpty(joinMap.ToString()))
                         {
                             joinMap.Append(AMapStr + " as \"" + sourceMappingCollection.ElementAt(i).Column_Name + "\"");
