@@ -40,7 +40,7 @@ namespace Selvivik.CommonControls.Model.Report
 
         /// <summary>
         /// Saves one run and then, recursively, its sheet runs. Every exception is logged and
-        /// swallowed, so callers get no failure signal. If a child save fails, the rows already
+        /// rethrown to the caller. If a child save fails, the rows already
         /// written are kept.
         /// </summary>
         public static void SaveTestCaseRun(ReportRunModel runResult, BIModel model, TestPlan testPlan)
@@ -311,9 +311,9 @@ namespace Selvivik.CommonControls.Model.Report
 
                 // Sheet runs are saved only after the parent insert has run, so each child gets
                 // the parent id. The call recurses, so a sheet run's own sheets are saved the same
-                // way. If SheetsModelRunCollection is null, the loop throws and the outer catch
-                // logs it, after the parent row has already been written.
+                // way. If SheetsModelRunCollection is null, no sheet runs are saved.
                 var runsCollection = runResult.SheetsModelRunCollection;
+                if (runsCollection != null)
                 foreach (var run in runsCollection)
                 {
                     // This overwrites any Parent_RunId the sheet run already held. If the parent
@@ -326,6 +326,7 @@ namespace Selvivik.CommonControls.Model.Report
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
     }
