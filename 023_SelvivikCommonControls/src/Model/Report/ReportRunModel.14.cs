@@ -54,7 +54,6 @@ namespace Selvivik.CommonControls.Model.Report
               // These fields have no fallback. A NULL or non-numeric value throws here and aborts
               // the whole load through the outer catch.
               runModel.TcRunId = int.Parse(reader["TC_RUN_ID"].ToString());
-              runModel.Model.TestCaseId = int.Parse(reader["TC_ID"].ToString());
               runModel.TestplanRunId = int.Parse(reader["TP_RUN_ID"].ToString());
               runModel.RunStatus = (EStatus)(int.Parse(reader["RUN_STATUS"].ToString()));
               var target_data = reader["RESULT_DATA"];
@@ -100,6 +99,7 @@ namespace Selvivik.CommonControls.Model.Report
               runModel.Message = message == null ? string.Empty : message.ToString();
 
               var reportModel = new ReportModel();
+              reportModel.TestCaseId = int.Parse(reader["TC_ID"].ToString());
 
               var connid = int.Parse(reader["BI_CONN_ID"].ToString());
 
@@ -147,6 +147,18 @@ namespace Selvivik.CommonControls.Model.Report
                 }
               }
 
+              try
+              {
+                // Enum.Parse accepts either the member name or its numeric text, for example
+                // "PowerBI" or "0". It is case-sensitive.
+                reportModel.ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), reader["MODEL_TYPE"].ToString());
+              }
+              catch
+              {
+                // default power bi format
+                reportModel.ModelType = BIModelType.PowerBI;
+              }
+
               var catBenchmarkData = reader["CATALOG_BENCHMARK_DATA"];
               if (catBenchmarkData != DBNull.Value)
               {
@@ -157,8 +169,8 @@ namespace Selvivik.CommonControls.Model.Report
 
               else 
               {
-                // ModelType is compared here before MODEL_TYPE is read further down, so this check
-                // sees the value ReportModel starts with.
+                // ModelType has already been read from MODEL_TYPE above, so this check sees the
+                // stored value.
                 if(reportModel.ModelType != BIModelType.SQL_QUERY)
                 {
                   reportModel.ReportXML_benchmarkResult = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV257").ToString();
@@ -222,18 +234,6 @@ namespace Selvivik.CommonControls.Model.Report
               catch
               {
                 runModel.LogQuery_Differences = EStatus.NotFound;
-              }
-
-              try
-              {
-                // Enum.Parse accepts either the member name or its numeric text, for example
-                // "PowerBI" or "0". It is case-sensitive.
-                reportModel.ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), reader["MODEL_TYPE"].ToString());
-              }
-              catch
-              {
-                // default power bi format
-                reportModel.ModelType = BIModelType.PowerBI;
               }
 
               runModel.CsvCompareResults = null;
