@@ -334,7 +334,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                         bool isPrimaryKey = false;
                         bool isIntegerColumn = false;
-                        bool isMapped = false;
+                        bool isMapped = true;
 
                         if (settings != null)
                         {
@@ -394,9 +394,8 @@ namespace Selvivik.CommonControls.Model.Report
                         var settings = this.Model.Run_Settings.Where(r => r.Column_Name.Trim().ToUpper().Equals(dc.ColumnName.Trim().ToUpper())).FirstOrDefault();
                         bool isPrimaryKey = false;
                         bool isIntegerColumn = false;
-                        // Target columns with no run setting default to mapped. Source columns
-                        // default to unmapped, so an unconfigured source column is left out of the
-                        // source selection unless it is a key.
+                        // Target columns with no run setting default to mapped, as source columns
+                        // do, so an unconfigured column is part of both selections.
                         bool isMapped = true;
                         if (settings != null)
                         {
