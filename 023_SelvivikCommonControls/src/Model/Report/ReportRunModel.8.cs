@@ -52,17 +52,16 @@ namespace Selvivik.CommonControls.Model.Report
                 // its own properties to the output.
                 foreach (var property in srcValue.GetType().GetProperties())
                 {
-                    property.GetValue(srcValue, null);
-                    property.GetValue(targetValue, null);
-                    // This compares the whole filter objects, not the property values read above.
-                    // Either every property gets a line or none does, and the line shows each
-                    // object's ToString rather than the property's own value.
-                    if (!Object.Equals(source, target))
+                    object srcProp = property.GetValue(srcValue, null);
+                    object targetProp = (targetValue != null && property.DeclaringType.IsInstanceOfType(targetValue)) ? property.GetValue(targetValue, null) : null;
+                    // This compares the property values read above, and the line shows each
+                    // property value's ToString.
+                    if (!Object.Equals(srcProp, targetProp))
                     {
-                        dynamic x = srcValue == null ? "null" : srcValue.ToString();
+                        dynamic x = srcProp == null ? "null" : srcProp.ToString();
 
                         // A target that is null or not of the source's class prints as "null".
-                        dynamic y = targetValue == null ? "null" : targetValue.ToString();
+                        dynamic y = targetProp == null ? "null" : targetProp.ToString();
                         sb.AppendLine("value " + property.Name + " was: " + x + "; is: " + y);
                     }
 
