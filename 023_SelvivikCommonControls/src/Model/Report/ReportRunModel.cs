@@ -200,7 +200,7 @@ namespace Selvivik.CommonControls.Model.Report
 
                     ObservableCollection<TableauFilter> Filters = new ObservableCollection<TableauFilter>();
                     //? Data Level Filter Validation
-                    if (Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && Model.SelectedFormat == "Data")
+                    if (Model.BIModel.BI_Type.softwareType == BISoftware.TABLEAU && Model.SelectedFormat.Equals("DATA", StringComparison.InvariantCultureIgnoreCase))
                     {
                         if (Settings.CompareFilters)
                         {                            
@@ -219,8 +219,11 @@ namespace Selvivik.CommonControls.Model.Report
                     }
                     OnPropertyChanged(()=>final_runStatus);
 
-                    TimeSpan DurationValue = EndTime.Value - StartTime.Value;
-                    RunDuration = DurationValue.TotalSeconds;
+                    if (Model.BIModel.BI_Type.softwareType != BISoftware.TABLEAU)
+                    {
+                        TimeSpan DurationValue = EndTime.Value - StartTime.Value;
+                        RunDuration = DurationValue.TotalSeconds;
+                    }
                 }
             }
             catch (Exception ex)
