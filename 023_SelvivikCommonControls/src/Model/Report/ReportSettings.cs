@@ -552,6 +552,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                                             ? MicroExportPDFType_Collection.Where(t => t.Type == _settingsModel.MicroExportPDF_Type.Type.ToString()).FirstOrDefault()
                                                                             : MicroExportPDFType_Collection.FirstOrDefault();
                         GetAppliedfiltersOnly = _settingsModel.GetAppliedfiltersOnly;
+                        GetAllfiltersOnly = _settingsModel.GetAllfiltersOnly;
                     }
                 }
             }
