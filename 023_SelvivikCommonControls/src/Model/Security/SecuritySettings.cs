@@ -112,7 +112,7 @@ namespace Selvivik.CommonControls.Model.Security
         }
 
         [JsonIgnore]
-        public BIModel PreSelectedModel { get { return _PreSelectedModel = null; } set { _PreSelectedModel = value; } }
+        public BIModel PreSelectedModel { get { return _PreSelectedModel; } set { _PreSelectedModel = value; } }
 
         public string Connection_Name {
             get {
