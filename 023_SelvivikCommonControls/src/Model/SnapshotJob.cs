@@ -265,6 +265,11 @@ namespace Selvivik.CommonControls.Model
                     // dispatched at the end recomputes the job status once the rules are done.
                     Thread thread = new Thread(delegate ()
                     {
+                        if (RunData == null)
+                        {
+                            ApplicationDispatcher.Instance.Dispatch(() => { this.Status = RunStatus.Error; });
+                            return;
+                        }
                         System.Windows.Controls.Image ImageBitmap = new System.Windows.Controls.Image();
                         MemoryStream ms = new MemoryStream(RunData);
                         BitmapImage image = new BitmapImage();
@@ -317,8 +322,15 @@ namespace Selvivik.CommonControls.Model
                             this.EndTime = DateTime.Now;
                             // Same aggregation as in the finally block of Run, applied after the
                             // server thread has updated every rule.
+                            this.Assertion_Message = string.Empty;
                             if (MetaDataRules.Count() > 0)
                             {
+                                if (MetaDataRules.Where(p => !((ImageRuleModel)p).RunStatus.Equals(RunStatus.Passed)).Count() > 0)
+                                {
+                                    this.Assertion_Message = MetaDataRules.Where(p => !((ImageRuleModel)p).RunStatus.Equals(RunStatus.Passed)).Count()
+                                        + " out of " + MetaDataRules.Count()
+                                        + "  Assertion(s) Failed";
+                                }
                                 int passedRules = MetaDataRules.Where(p => ((ImageRuleModel)p).RunStatus.Equals(RunStatus.Passed)).Count()
                                                     + MetaDataRules.Where(p => ((ImageRuleModel)p).RunStatus.Equals(RunStatus.Completed)).Count();
                                 int failedRules = MetaDataRules.Where(p => ((ImageRuleModel)p).RunStatus.Equals(RunStatus.Failed)).Count();
@@ -345,9 +357,11 @@ namespace Selvivik.CommonControls.Model
                             }
                             return;
                         });
-                        // Starts a message loop on this thread so work dispatched to it can run.
+                        // Starts a message loop on this thread so work dispatched to it can run,
+                        // then shuts it down once that work is done.
                         // The thread is a background thread, so it does not keep the process
                         // alive.
+                        Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
                         Dispatcher.Run();
                     });
                     thread.SetApartmentState(ApartmentState.STA);
@@ -400,7 +414,7 @@ namespace Selvivik.CommonControls.Model
                         this.Status = RunStatus.Error;
                     }
                 }
-                else
+                else if (this.Status != RunStatus.Skipped)
                 {
                     this.Status = RunStatus.Passed;
                 }
