@@ -192,13 +192,13 @@ namespace Selvivik.CommonControls.Model.Stress
         {
             // Lazily fills the list on first read with the distinct formats allowed for this
             // software type and model type, in export-table ID order, leaving out JAVASCRIPT. The
-            // fill runs through the application dispatcher and reads BIModel.BI_Type, so BIModel
-            // must be set before the first read while the list is empty.
+            // fill runs through the application dispatcher and reads BIModel.BI_Type, so the list
+            // stays empty until BIModel is set.
             get
             {
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
-                    if (_formatCollection.Count <= 0)
+                    if (_formatCollection.Count <= 0 && BIModel != null)
                         _formatCollection = new ObservableCollection<string>(TreeModelData.Instance.Export_Format_collection
                            .Where(r => r.Soft_type == BIModel.BI_Type.softwareType && r.Model_Type == this.Model_type && r.Format.ToUpper() != "JAVASCRIPT")
                            .OrderBy(r => r.ID).Select(r => r.Format).Distinct().ToArray());
@@ -226,7 +226,12 @@ namespace Selvivik.CommonControls.Model.Stress
             }
             set
             {
-                if (value != null)
+                // Without a BI user there is no format list yet, so the given format is kept.
+                if (value != null && BIModel == null)
+                {
+                    _selectedFormat = value;
+                }
+                else if (value != null)
                 {
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
@@ -312,17 +317,17 @@ namespace Selvivik.CommonControls.Model.Stress
                     }
 
                     // When no exact match exists, the user collection is reloaded from the value's
-                    // mapping and matched by actual user name only, then by actual user name plus
-                    // user name. If nothing matches, BIModel ends up null even though a value was
+                    // mapping and matched by actual user name plus user name, then by actual user
+                    // name only. If nothing matches, BIModel ends up null even though a value was
                     // given.
                     if (_bIModel == null && value != null && value.Mapping != null)
                     {
                         this.UserCollection = TreeModelData.Instance.GetUserCollection(value.Mapping);
                         if (this.UserCollection != null)
                         {
-                            _bIModel = this.UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                            _bIModel = this.UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
                             if (_bIModel == null)
-                                _bIModel = this.UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                                _bIModel = this.UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                             this.IsDirty = true;
                         }
                     }
@@ -563,7 +568,7 @@ namespace Selvivik.CommonControls.Model.Stress
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
                     FormatCollection = new ObservableCollection<string>(TreeModelData.Instance.Export_Format_collection
-                       .Where(r => r.Soft_type == BIModel.BI_Type.softwareType && r.Model_Type == _model_type).OrderBy(r => r.ID).Select(r => r.Format).Distinct().ToArray());
+                       .Where(r => r.Soft_type == BIModel.BI_Type.softwareType && r.Model_Type == _model_type && r.Format.ToUpper() != "JAVASCRIPT").OrderBy(r => r.ID).Select(r => r.Format).Distinct().ToArray());
                     });
                 }
                 this.OnPropertyChanged(() => this.FormatCollection);
