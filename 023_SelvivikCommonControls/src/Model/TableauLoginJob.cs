@@ -183,9 +183,10 @@ namespace Selvivik.CommonControls.Model
 				int seleniumBrowserTimeOut = 0;
 				int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out seleniumBrowserTimeOut);
 				AutomationManager manager = null;
-				// The loop keeps retrying until a manager has been constructed; a failure after
-				// construction still leaves manager non-null, so the loop then ends with the
-				// result found so far.
+				bool retried = false;
+				// The loop retries once, after the pool is cleared, if no manager can be
+				// constructed; a failure after construction still leaves manager non-null, so the
+				// loop then ends with the result found so far.
 				while (manager == null)
 				{
 					try
@@ -204,6 +205,11 @@ namespace Selvivik.CommonControls.Model
 						// A failed attempt clears the pooled driver for this handle so the next
 						// pass starts a fresh one.
 						SeleniumDriverPoolManager.Instance.ClearPool(seleniumBrowserProperties.BrowserHandleId);
+						if (retried)
+						{
+							break;
+						}
+						retried = true;
 					}
 				}
 			}
