@@ -179,8 +179,8 @@ namespace Selvivik.CommonControls.Model
         }
 
         /// <summary>
-        /// WorksheetId, Icon, Id and Tag are not copied, so the clone keeps their defaults: null
-        /// for WorksheetId and Icon, empty strings for Id and Tag.
+        /// Icon, Id and Tag are not copied, so the clone keeps their defaults: null
+        /// for Icon, empty strings for Id and Tag.
         /// </summary>
         public IBIObject Clone()
         {
@@ -194,7 +194,8 @@ namespace Selvivik.CommonControls.Model
                 SiteId = this.SiteId,
                 WorkBookId = this.WorkBookId,
                 UserId = this.UserId,
-                ProjectId = this.ProjectId
+                ProjectId = this.ProjectId,
+                WorksheetId = this.WorksheetId
             };
         }
     }
