@@ -186,7 +186,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             set
             {
                 _connectionOneModel = value;
-                if (UserCollectionOne != null)
+                if (UserCollectionOne != null && value != null)
                 {
                     // When a user list is already loaded, the stored model is replaced by the
                     // matching entry from that list, matched on actual user name, user name and
@@ -239,7 +239,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             set
             {
                 _connectionTwoModel = value;
-                if (UserCollectionTwo != null)
+                if (UserCollectionTwo != null && value != null)
                 {
 
                     // Same rules as ConnectionOneModel: the stored model is the matching entry in
