@@ -468,12 +468,14 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                         // A compound view or view-selector container is scanned
                                         // through a copy of its whole markup. If any nested
                                         // container id mentions a view selector, the container is
-                                        // not copied when no selector data replaces it.
-                                        // ReadOuterXml moves the main reader past the element it
-                                        // reads.
+                                        // left out, since the selector markup written for its report
+                                        // replaces it.
+                                        // ReadOuterXml moves the main reader past the container,
+                                        // so a kept container is written here whole from its copy.
                                         if (id.ToLower().Contains("compoundview") || id.ToLower().Contains("viewselector"))
                                         {
-                                            using (var subReader = XmlReader.Create(new StringReader(ReAlignxml(xmlreader.ReadOuterXml())), xmlsettings))
+                                            string outerXml = xmlreader.ReadOuterXml();
+                                            using (var subReader = XmlReader.Create(new StringReader(ReAlignxml(outerXml)), xmlsettings))
                                             {
                                                 while (!subReader.EOF)
                                                 {
@@ -492,6 +494,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                     subReader.Read();
                                                 }
                                             }
+                                            if (IsValid)
+                                                xmlwriter.WriteNode(XmlReader.Create(new StringReader(outerXml), xmlsettings), true);
+                                            continue;
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(report_name))
@@ -522,7 +527,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                         // contributes the id and position of its own first
                                                         // selected child. This assumes every selected child
                                                         // has one.
-                                                        String IdName = xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label;
+                                                        String IdName = System.Security.SecurityElement.Escape(xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label);
                                                         String containerString = string.Empty;
                                                         var parentColumnViewSelector = xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault();
                                                         ColumnViewSelectorCollection columnViewSelectorCollection = new ColumnViewSelectorCollection();
@@ -532,7 +537,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                         }
                                                         foreach (var item in columnViewSelectorCollection)
                                                         {
-                                                            String key = item.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id;
+                                                            String key = System.Security.SecurityElement.Escape(item.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id);
                                                             int pos = item.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().position;
                                                             String values = pos.ToString();
                                                             // For example, key "c1" at position 2 gives
@@ -542,11 +547,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                         }
                                                         if(!string.IsNullOrEmpty(containerString))
                                                         {
-                                                            // WriteString escapes the angle brackets, so this
-                                                            // markup is written as text and only becomes
-                                                            // elements after the replace at the end. Nothing is
-                                                            // written when no child is selected.
-                                                            xmlwriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + IdName + "\" xsi:type=\"sawst:view\"> " + containerString + " </sawst:container></sawst:container>");
+                                                            // WriteRaw writes this markup as elements, so
+                                                            // the names in it are escaped first. Nothing
+                                                            // is written when no child is selected.
+                                                            xmlwriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + IdName + "\" xsi:type=\"sawst:view\"> " + containerString + " </sawst:container></sawst:container>");
 
                                                         }   
                                                     }
@@ -558,8 +562,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                 {
                                                     if (xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).Count()<=0)
                                                     {
-                                                            String viewName = xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                        xmlwriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
+                                                            String viewName = System.Security.SecurityElement.Escape(xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                        xmlwriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
 
                                                     }
                                                 }
@@ -571,7 +575,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                 {
                                                     if (xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).Count() > 0)
                                                     {
-                                                        String IdName = xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label;
+                                                        String IdName = System.Security.SecurityElement.Escape(xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label);
                                                         String containerString = string.Empty;
                                                         var parentColumnViewSelector = xmldata.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault();
                                                         ColumnViewSelectorCollection columnViewSelectorCollection = new ColumnViewSelectorCollection();
@@ -581,20 +585,20 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                                         }
                                                         foreach (var item in columnViewSelectorCollection)
                                                         {
-                                                            String key = item.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id;
+                                                            String key = System.Security.SecurityElement.Escape(item.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id);
                                                             int pos = item.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().position;
                                                             String values = pos.ToString();
                                                             containerString = containerString + "<sawst:columnSelectorStateChoiceElement columnID=\"" + key + "\" choice=\"" + values + "\"/>";
                                                         }
                                                         if (!string.IsNullOrEmpty(containerString))
                                                         {
-                                                            String viewName = xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                            xmlwriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + IdName + "\" xsi:type=\"sawst:view\">" + containerString + "</sawst:container><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
+                                                            String viewName = System.Security.SecurityElement.Escape(xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                            xmlwriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + IdName + "\" xsi:type=\"sawst:view\">" + containerString + "</sawst:container><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
                                                         }
                                                         else
                                                         {
-                                                            String viewName = xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                            xmlwriter.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
+                                                            String viewName = System.Security.SecurityElement.Escape(xmldata.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                            xmlwriter.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + viewName + "\" /></sawst:container>");
                                                         }
                                                     }
                                                 }
@@ -649,9 +653,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         }
 
                     }
-                    // This turns the escaped generated markup back into real elements. Any &lt; or
-                    // &gt; anywhere else in the state is unescaped as well.
-                    new_resulat_xml = builder.ToString().Replace("&lt;", "<").Replace("&gt;", ">");
+                    // The generated markup is already written as elements, so escaped text in the
+                    // state is kept as it is.
+                    new_resulat_xml = builder.ToString();
                     // The result is reformatted so the inserted markup is indented like the rest.
                     new_resulat_xml = ReAlignxml(new_resulat_xml);
                 }
