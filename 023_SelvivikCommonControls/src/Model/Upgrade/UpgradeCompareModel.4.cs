@@ -479,12 +479,13 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 if (xsi_type == "sawst:view")
                                 {
                                     // ReadOuterXml consumes this whole subtree and moves the main
-                                    // reader past it. The copy is scanned so that a container
-                                    // holding a viewSelector is not written through the shallow
-                                    // copy below.
+                                    // reader past it. The copy is scanned, and the subtree is
+                                    // written whole unless it holds a viewSelector container, in
+                                    // which case it is left out.
                                     if (cid.ToLower().Contains("compoundview") || cid.ToLower().Contains("viewselector"))
                                     {
-                                        XmlReader schild_reader = XmlReader.Create(new StringReader(this.ReAlignxml(reader.ReadOuterXml())), rdsettings);
+                                        string outer_xml = reader.ReadOuterXml();
+                                        XmlReader schild_reader = XmlReader.Create(new StringReader(this.ReAlignxml(outer_xml)), rdsettings);
                                         while (!schild_reader.EOF)
                                         {
                                             schild_reader.MoveToContent();
@@ -498,7 +499,11 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                             }
                                             schild_reader.Read();
                                         }
-
+                                        if (write_node)
+                                        {
+                                            writer.WriteNode(XmlReader.Create(new StringReader(outer_xml), rdsettings), true);
+                                        }
+                                        continue;
                                     }
                                 }
                                 if (!string.IsNullOrEmpty(report_name))
