@@ -377,7 +377,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
             return result;
         }
         /// <summary>
-        /// Any failure to start or read the tool is logged and reported as an empty string.
+        /// Any failure to start or read the tool is logged and reported as the exception message
+        /// followed by the 0xBIV227 message, so the comparison counts as failed.
         /// </summary>
         private string ComparePdfCommand(string command, string argument)
         {
@@ -390,7 +391,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             }
             catch (Exception e)
             {
-                output = string.Empty;
+                output = e.Message + " " + GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                 Logger4Net.WriteException(e);
             }
             return output;
