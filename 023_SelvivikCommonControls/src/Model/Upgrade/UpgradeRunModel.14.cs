@@ -63,9 +63,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     tgt_columnname = "\"" + targetMappingCollection.ElementAt(mapCollectionCounter).Column_Name + "\"";
                     src_column_trim = "TRIM(A." + src_columnname + ")";
                     tgt_column_trim = "TRIM(B." + tgt_columnname + ")";
-                    // Separators depend on the index, not on whether anything was appended before.
-                    // Fragments therefore start clean only when entry 0 itself qualifies.
-                    if (mapCollectionCounter != 0)
+                    // Separators depend on whether anything was appended before, so fragments
+                    // start clean at the first qualifying entry.
+                    if (onlyAQuery.Length != 0)
                     {
                         onlyAQuery.Append(",");
                         onlyBQuery.Append(",");
@@ -78,7 +78,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // Only exact-match columns, those with Var_Percentage 0, join the row
                         // hash. Tolerance columns are judged separately by the variance
                         // predicates.
-                        if (sourceMappingCollection.ElementAt(mapCollectionCounter).Var_Percentage == 0)
+                        if (sourceMappingCollection.ElementAt(mapCollectionCounter).Var_Percentage == 0 && sumDiffQuerySource.ToString() != "ORA_HASH(")
                         {
                             sumDiffQuerySource.Append("||");
                             sumDiffQueryTarget.Append("||");
@@ -211,7 +211,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
                 }
             }
-            // These close the ORA_HASH( opened at entry 0. Without them the hash expressions would
+            // These close the ORA_HASH( opened at the first qualifying entry. Without them the hash expressions would
             // not parse.
             sumDiffQuerySource.Append(")");
             sumDiffQueryTarget.Append(")");
@@ -352,7 +352,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     tgt_columnname = "\"" + targetMappingCollection.ElementAt(mapCollectionCounter).Column_Name + "\"";
                     src_column_trim = "TRIM(A." + src_columnname + ")";
                     tgt_column_trim = "TRIM(B." + tgt_columnname + ")";
-                    if (mapCollectionCounter != 0)
+                    if (onlyAQuery.Length != 0)
                     {
                         onlyAQuery.Append(",");
                         onlyBQuery.Append(",");
@@ -362,7 +362,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         duplicateQueryTargetOnColumns.Append(",");
                         differenceQuery.Append(", ");
                         matchedQueryTarget.Append(", ");
-                        if (sourceMappingCollection.ElementAt(mapCollectionCounter).Var_Percentage == 0)
+                        if (sourceMappingCollection.ElementAt(mapCollectionCounter).Var_Percentage == 0 && sumDiffQuerySource.Length != 0)
                         {
                             // Exact columns are concatenated raw. Different splits can therefore
                             // concatenate to the same text, for example "ab"||"c" and "a"||"bc".
@@ -419,8 +419,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                     if (sourceMappingCollection.ElementAt(mapCollectionCounter).Var_Percentage == 0)
                     {
-                        sumDiffQuerySource.Append(src_column_trim);
-                        sumDiffQueryTarget.Append(tgt_column_trim);
+                        sumDiffQuerySource.Append("IFNULL(" + src_column_trim + ",'')");
+                        sumDiffQueryTarget.Append("IFNULL(" + tgt_column_trim + ",'')");
                     }
 
                     if (sourceMappingCollection.ElementAt(mapCollectionCounter).Is_Join && !duplicateExist)
@@ -493,16 +493,17 @@ namespace Selvivik.CommonControls.Model.Upgrade
                    "where not exists (Select 1 from " + dataCompareModel.Source_Table_Name +
                    " A where " + groupByQuerySource.ToString() + ")";
 
-                // The inner queries first filter on the exact-column concatenation. The outer
-                // wrapper then keeps rows where any tolerance column is not 'NA' for differences,
-                // or where every tolerance column is not 'NA' for matches. A tolerance column that
-                // is NULL because of a 0 or null value passes neither test, since NULL != 'NA' is
-                // not true.
+                // The inner queries first keep rows whose exact-column concatenation is equal. The
+                // outer wrapper then keeps rows where any tolerance column is not 'NA' for
+                // differences, or where every tolerance column is not 'NA' for matches. Rows whose
+                // exact columns differ are added to the differences directly. Among the others, a
+                // tolerance column that is NULL because of a 0 or null value passes neither test,
+                // since NULL != 'NA' is not true.
                 if (!string.IsNullOrEmpty(sum_difference.ToString()))
                 {
                     queries.DifferenceQuery = "Select " + differenceQuery + " from " + dataCompareModel.Source_Table_Name +
                             " A," + dataCompareModel.Target_Table_Name +
-                            " B where " + groupByQuerySource.ToString() + " and " + sumDiffQuerySourceString + "";
+                            " B where " + groupByQuerySource.ToString() + " and " + sumDiffQueryTargetString + "";
 
                     queries.MatchedQuery = "Select " + matchedQueryTarget + " from " + dataCompareModel.Source_Table_Name +
                            " A," + dataCompareModel.Target_Table_Name +
@@ -510,7 +511,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                     // The wrapper must come after the inner query is built, because it reads the
                     // inner query back.
-                    queries.DifferenceQuery = " Select * from (" + queries.DifferenceQuery + " ) as CD where " + sum_difference_reverse + "";
+                    queries.DifferenceQuery = " Select * from (" + queries.DifferenceQuery + " ) as CD where " + sum_difference_reverse + "" +
+                            " union all Select " + differenceQuery + " from " + dataCompareModel.Source_Table_Name +
+                            " A," + dataCompareModel.Target_Table_Name +
+                            " B where " + groupByQuerySource.ToString() + " and " + sumDiffQuerySourceString + "";
                     queries.MatchedQuery = " Select * from (" + queries.MatchedQuery + " ) as CD where " + sum_difference + "";
                 }
                 else
