@@ -208,7 +208,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 {
                     Csv ioHelper = new Csv();
 
-                    int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out maxRows);
+                    if (maxRows <= 0)
+                        int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out maxRows);
                     var src_data_Table = ByteDataHelper.ReadToDataTable(PreRunModel.Data, maxRows, true, false, ".csv");
                     var trg_data_Table = ByteDataHelper.ReadToDataTable(PostRunModel.Data, maxRows, true, false, ".csv");
                     foreach (DataColumn col in src_data_Table.Columns)
@@ -541,7 +542,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         string name = mappingColumn.Column_Name.Trim();
                         try
                         {
-                            name = src_col_strings.Where(kvp => kvp.Key.ToString().Equals(name)).FirstOrDefault().Value;
+                            name = src_col_strings.Where(kvp => kvp.Key.ToString().Equals(mappingColumn.Column_Name)).FirstOrDefault().Value;
                         }
                         catch
                         {
@@ -575,7 +576,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         string name = mappingColumn.Column_Name.Trim();
                         try
                         {
-                            name = trg_col_strings.Where(kvp => kvp.Key.ToString().Equals(name)).FirstOrDefault().Value;
+                            name = trg_col_strings.Where(kvp => kvp.Key.ToString().Equals(mappingColumn.Column_Name)).FirstOrDefault().Value;
                         }
                         catch
                         {
@@ -682,7 +683,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         string name = mappingColumn.Column_Name.Trim();
                         try
                         {
-                            name = src_col_strings.Where(kvp => kvp.Key.ToString().Equals(name)).FirstOrDefault().Value;
+                            name = src_col_strings.Where(kvp => kvp.Key.ToString().Equals(mappingColumn.Column_Name)).FirstOrDefault().Value;
                         }
                         catch
                         {
@@ -695,7 +696,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         string name = mappingColumn.Column_Name.Trim();
                         try
                         {
-                            name = trg_col_strings.Where(kvp => kvp.Key.ToString().Equals(name)).FirstOrDefault().Value;
+                            name = trg_col_strings.Where(kvp => kvp.Key.ToString().Equals(mappingColumn.Column_Name)).FirstOrDefault().Value;
                         }
                         catch
                         {
