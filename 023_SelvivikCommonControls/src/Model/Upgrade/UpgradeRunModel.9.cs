@@ -83,7 +83,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
         /// <summary>
         /// Compares benchmark and target exports of the same report. An empty return means the two
         /// match. Anything else is a message from the error code collection, or the raw text of an
-        /// early failure. Every exception is logged and leaves the current message in place.
+        /// early failure. Every exception is logged. One in text extraction, or one reaching the outer
+        /// handler, gives the 0xBIV227 message.
         /// </summary>
         private string CompareExcelData(byte[] benchmarkData, byte[] target)
         {
@@ -367,6 +368,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     catch (Exception ex1)
                     {
                         Selvivik.Common.Logging.Logger4Net.WriteException(ex1);
+                        message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                     }
                     finally
                     {
@@ -411,6 +413,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                message = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
             }
             return message;
         }
