@@ -292,9 +292,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // appended to Log.log in the executing directory.
                         Selvivik.Data.TableauServiceContext.Instance.ExecuteCommand("cmd", "/C " + strCmdText_secure + " >> \"" + TableauLoc + "\" & " + strCmdText1_secure + " >> \"" + TableauLoc + "\" &  exit ", Selvivik.Data.TreeModelData.Instance.SelectedRepository.TabCmdPath, true);
                         Logger4Net.Write(LogLevel.Debug, ("TabCMD Log :"));
-                        // ReadAllBytes throws if tabcmd did not produce the file, and this call is
-                        // not inside a try block.
-                        PreRunModel.Data = File.ReadAllBytes(TempFile);
+                        // The file is read only if tabcmd produced it. Otherwise Data is left null
+                        // and the run is reported as an error below.
+                        PreRunModel.Data = File.Exists(TempFile) ? File.ReadAllBytes(TempFile) : null;
                     }
                     else if (this.Model.SelectedFormat.ToUpper().Trim() != "DATA" && this.Model.ModelType == BIModelType.Tableau || this.Model.SelectedFormat.ToUpper().Trim() != "DATA" && this.Model.ModelType == BIModelType.Report || this.Model.ModelType == BIModelType.TableauCloud)
                     {
@@ -902,7 +902,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             // The item is marked Found before the bytes are inspected, and the checks below lower
             // it on HTML, PDF errors or missing data.
             Status = EStatus.Found;
-            if (PreRunModel.Data != null)
+            if (PreRunModel.Data != null && (PreRunModel.Data.Length > 0 || !this.Model.SelectedFormat.ToUpper().Equals("DATA")))
             {
 
                 if (!this.Model.SelectedFormat.ToUpper().Equals("DATA"))
@@ -987,10 +987,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 // For non-workbook DATA runs with no bytes: if the error text already holds the
                 // 0xBIV229 fetch failure, the result is an Error. Otherwise the report returned no
                 // rows, and EmptyDataAsWarning decides between Warning and Error, defaulting to
-                // Error. Contains throws if Error is null.
+                // Error. A null Error is read as empty text.
                 if (this.Model.ModelType != BIModelType.Tableau)
                 {
-                    if (!PreRunModel.Error.Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV229").ToString()))
+                    if (!(PreRunModel.Error ?? string.Empty).Contains(GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV229").ToString()))
                     {
                         bool emptyAsWarning = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["EmptyDataAsWarning"].ToString(), out emptyAsWarning);
