@@ -73,7 +73,6 @@ namespace Selvivik.CommonControls.Model
         {
             get
             {
-                _Is_Enabled = true;
                 return _Is_Enabled;
             }
             set
