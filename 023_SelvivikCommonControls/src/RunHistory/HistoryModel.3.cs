@@ -320,12 +320,19 @@ namespace Selvivik.CommonControls.RunHistory
                                     {
                                         // Other run types hold UTF-16 XML of a
                                         // WebResponseModelCollection, which is re-encoded as
-                                        // UTF-16 JSON. A failure here is not caught inside the
-                                        // loop body.
-                                        var retDataTableString = System.Text.Encoding.Unicode.GetString(runModel.MetricsData);
-                                        var retModel = XmlHelper.Deserialize<WebResponseModelCollection>(retDataTableString);
-                                        var serModel = JsonConvert.SerializeObject(retModel);
-                                        runModel.MetricsData = System.Text.Encoding.Unicode.GetBytes(serModel);                                        
+                                        // UTF-16 JSON. If conversion fails, the raw bytes are
+                                        // kept.
+                                        try
+                                        {
+                                            var retDataTableString = System.Text.Encoding.Unicode.GetString(runModel.MetricsData);
+                                            var retModel = XmlHelper.Deserialize<WebResponseModelCollection>(retDataTableString);
+                                            var serModel = JsonConvert.SerializeObject(retModel);
+                                            runModel.MetricsData = System.Text.Encoding.Unicode.GetBytes(serModel);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            Logger4Net.WriteException(ex);
+                                        }
                                     }
                                 }                                
                             }
