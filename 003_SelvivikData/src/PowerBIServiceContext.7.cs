@@ -57,9 +57,7 @@ namespace Selvivik.Data
                     {
                         DateTime endDate = model.ExpiresOn;
                         TimeSpan dateDiff = endDate.Subtract(DateTime.Now);
-                        int Balance_Minutes = dateDiff.Minutes;
-                        // Token_Duration comes from the same minutes-only component, so both sides
-                        // of this comparison are in 0-59 and wrap at each hour.
+                        int Balance_Minutes = (int)dateDiff.TotalMinutes;
                         int minToCheck = model.Token_Duration - BUffer_Minutes_Access_Token;
                         // A token is kept only while its remaining minutes still exceed the
                         // lifetime less the buffer; otherwise the stored connection signs in
