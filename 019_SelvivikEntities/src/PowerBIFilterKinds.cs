@@ -1,14 +1,11 @@
 namespace Selvivik.Entities
 {
     /// <summary>
-    /// A Power BI basic filter: the target's values, in or not in a list. valuesString is the
-    /// list as the filter's JSON holds it, brackets included (for example ["Bikes",5]).
+    /// A Power BI basic filter: the target's values, in or not in a list.
     /// </summary>
     public class BasicFilter : PowerBIFilter
     {
         public BasicFilterOperators Operator { get; set; }
-
-        public string valuesString { get; set; }
     }
 
     /// <summary>
