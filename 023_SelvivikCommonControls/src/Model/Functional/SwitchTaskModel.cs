@@ -239,10 +239,9 @@ namespace Selvivik.CommonControls.Model.Functional
             {
                 if (EndTime != null && StartTime != null)
                 {
-                    // Assigning through the setter rather than the field makes EndTime be
-                    // rewritten from StartTime plus the same span, which raises change
-                    // notifications on every read while both times are set.
-                    RunDuration = (EndTime.Value - StartTime.Value).TotalSeconds;
+                    // Stored directly in the field, so reading RunDuration leaves EndTime as it is
+                    // and raises no change notifications.
+                    _runDuration = (EndTime.Value - StartTime.Value).TotalSeconds;
                 }
 
                 return _runDuration;
