@@ -238,8 +238,8 @@ namespace Selvivik.CommonControls.Model.Report
 
                         try
                         {
-                            // An exception here is logged and results stays empty, and the final
-                            // mapping then reports a match.
+                            // A failure of the tool gives the 0xBIV227 message, which the final
+                            // mapping reports as a difference.
                             results = ComparePdfCommand(executingDirectoryTwo, comparePDFCMDArgs);
                         }
                         catch (Exception ex)

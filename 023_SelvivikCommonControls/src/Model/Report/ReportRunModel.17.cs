@@ -154,8 +154,8 @@ namespace Selvivik.CommonControls.Model.Report
             try
             {
                 // The command path is wrapped in quotes so a path containing spaces is passed as a
-                // single executable name. Any failure yields an empty string instead of an
-                // exception.
+                // single executable name. Any failure yields the 0xBIV227 message instead of an
+                // exception, so the comparison counts as failed.
                 ProcessStartInfo startInfo = new ProcessStartInfo("\"" + comamnd + "\"",
                     argument);
 
@@ -163,7 +163,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             catch(Exception ex)
             {
-                result = String.Empty;
+                result = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                 Logger4Net.WriteException(ex);
             }
 

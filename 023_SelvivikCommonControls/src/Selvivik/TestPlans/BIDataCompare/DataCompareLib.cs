@@ -1156,7 +1156,7 @@ namespace Selvivik.TestPlans.BIDataCompare
             }
             catch (Exception ex)
             {
-                CommandOutput = string.Empty;
+                CommandOutput = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV227").ToString();
                 Logger4Net.WriteException(ex);
             }
             return CommandOutput;
