@@ -34,7 +34,7 @@ namespace Selvivik.Entities
                         SslPolicyErrors sslPolicyErrors
                         )
                     {
-                        return true; // **** Always accept
+                        return sslPolicyErrors == SslPolicyErrors.None;
                     };
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;
@@ -130,7 +130,7 @@ namespace Selvivik.Entities
                         SslPolicyErrors sslPolicyErrors
                         )
                     {
-                        return true; // **** Always accept
+                        return sslPolicyErrors == SslPolicyErrors.None;
                     };
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
@@ -281,7 +281,7 @@ namespace Selvivik.Entities
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.CertificatePolicy = new AcceptAllCertificatePolicy();
                 ServicePointManager.ServerCertificateValidationCallback =
-                    (sender, cert, chain, errors) => true;
+                    (sender, cert, chain, errors) => errors == SslPolicyErrors.None;
                 ServicePointManager.SecurityProtocol =
                     SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;
