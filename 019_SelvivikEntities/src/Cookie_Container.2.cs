@@ -584,6 +584,7 @@ namespace Selvivik.Entities
                     {
                         var trailCount = 0;
                         bool rt = false;
+                        bool userSiggnedin = false;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["AutoTrialCount"], out trailCount);
                         for (int i = 0; i < trailCount; i++)
                         {
@@ -602,13 +603,13 @@ namespace Selvivik.Entities
                                 {
                                     if (user.ModelVersion != BIModelVersion.Eleven_G)
                                     {
-                                        isUserSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
+                                        userSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
                                     }
                                     else
                                     {
-                                        isUserSiggnedin = true;
+                                        userSiggnedin = true;
                                     }
-                                    if (!isUserSiggnedin)
+                                    if (!userSiggnedin)
                                     {
                                         Logger4Net.Write(LogLevel.Warn, $"Failed to Sign In for - Connection: {user.Name} - User: {user.ActualUserName}");
                                         Logger4Net.Write(LogLevel.Debug, $"Re-generating obiee cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
@@ -624,21 +625,25 @@ namespace Selvivik.Entities
                                 }
                             }
                         }
-                        if (!isUserSiggnedin)
+                        if (!userSiggnedin)
                         {
                             if (rt)
                             {
                                 if (user.ModelVersion != BIModelVersion.Eleven_G)
                                 {
-                                    isUserSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
+                                    userSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
                                 }
                                 else
                                 {
-                                    isUserSiggnedin = true;
+                                    userSiggnedin = true;
                                 }
                             }
                         }
-                        if (isUserSiggnedin && user.IsActAs)
+                        if (userSiggnedin)
+                        {
+                            isUserSiggnedin = true;
+                        }
+                        if (userSiggnedin && user.IsActAs)
                         {
                             //if ActAS server requires to be configured, navigate again / to trigger the ActAs behavior and grab the new cookies
                             if (normalRun)
