@@ -76,5 +76,13 @@ namespace Selvivik.Tests
             var refused = Cookie_Container.Get11GDashboardCookie_Stress(home, "NQUser=analyst&NQPassword=wrong", 30, 1, new CookieContainer());
             Assert.False(Cookie_Container.VerifyUserLogin(home, refused, 30));
         }
+
+        [Fact]
+        public void SiteMinderSetCookie_GivesItsSessionAndItsExpiryDateWithTheSpaces()
+        {
+            string header = "SMSESSION=abc; path=/; expires=Tue, 09-Jun-2015 14:00:47 GMT";
+            Assert.Equal("abc", SiteMinder_Cookie.ripOutSession(header, "sessionData"));
+            Assert.Equal("Tue, 09-Jun-2015 14:00:47 GMT", SiteMinder_Cookie.ripOutSession(header, "expireData"));
+        }
     }
 }
