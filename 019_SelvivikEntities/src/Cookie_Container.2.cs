@@ -515,12 +515,12 @@ namespace Selvivik.Entities
         public static bool CreateUsersCookie(IEnumerable<BIModel> users, int timeout, string parameters, bool normalRun, bool isstressrun = false)
         {
             bool isUserSiggnedin = false;
-            double Selnium_Btime = 0;
             if (users != null && users.Count() > 0)
             {
                 var tasks = users.Select((user) => Task.Run(() =>
                 {
                     user.Selenium_BrowserTime = 0;
+                    double Selnium_Btime = 0;
 
                     bool userSignedIn = false;
 
