@@ -437,6 +437,7 @@ namespace Selvivik.Data
                 int browserTimeout = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out browserTimeout);
                 AutomationManager manager = null;
+                bool retried = false;
                 while (manager == null)
                 {
                     try
@@ -458,8 +459,13 @@ namespace Selvivik.Data
                     }
                     catch (Exception)
                     {
-                        // if there is any exception clear pool and try again.
+                        // if there is any exception clear pool and try again once.
                         SeleniumDriverPoolManager.Instance.ClearPool(seleniumBrowserProperties.BrowserHandleId);
+                        if (retried)
+                        {
+                            break;
+                        }
+                        retried = true;
                     }
                 }
             }
