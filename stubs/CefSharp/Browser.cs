@@ -149,6 +149,7 @@ namespace CefSharp
 
     public interface IFrame : IDisposable
     {
+        bool IsMain { get; }
         string Url { get; }
         Task<JavascriptResponse> EvaluateScriptAsync(string script, string scriptUrl = "about:blank", int startLine = 1, TimeSpan? timeout = null, bool useImmediatelyInvokedFuncExpression = false);
         void ExecuteJavaScriptAsync(string code, string scriptUrl = "about:blank", int startLine = 1);
