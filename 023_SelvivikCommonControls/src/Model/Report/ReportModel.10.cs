@@ -496,7 +496,7 @@ namespace Selvivik.CommonControls.Model.Report
             }
             else
             {
-                retVal = CheckForLogin(url);
+                retVal = true;
             }
 
             return retVal;
