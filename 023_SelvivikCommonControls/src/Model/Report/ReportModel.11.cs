@@ -39,6 +39,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out CompareRowsCount);
             }
+            int configuredRowsCount = CompareRowsCount;
             if (bimodel_type == BIModelType.WebAPI)
             {
                 try
@@ -433,13 +434,13 @@ namespace Selvivik.CommonControls.Model.Report
 
                                             if (bimodel.Url.ToLower().Contains("mstrweb"))
                                             {
-                                                url += "mstrWeb";
-                                                url = url + "?" + link;
+                                                int pageindex = link.IndexOf("mstrWeb?");
+                                                url += pageindex >= 0 ? link.Substring(pageindex) : "mstrWeb?" + link;
                                             }
                                             else
                                             {
-                                                url += "Main.aspx";
-                                                url = url + "?" + link;
+                                                int pageindex = link.IndexOf("Main.aspx?");
+                                                url += pageindex >= 0 ? link.Substring(pageindex) : "Main.aspx?" + link;
                                             }
                                             toInclude = true;
                                             break;
@@ -513,7 +514,7 @@ namespace Selvivik.CommonControls.Model.Report
                                         int rowcount = 0;
                                         foreach (var line in lines)
                                         {
-                                            if (rowcount <= rowcountdt && isReportAccess == false)
+                                            if (rowcount <= configuredRowsCount && isReportAccess == false)
                                             {
                                                 if (rowcount == 0)
                                                 {
