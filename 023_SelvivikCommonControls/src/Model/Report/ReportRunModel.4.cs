@@ -92,7 +92,7 @@ namespace Selvivik.CommonControls.Model.Report
                         // waits for ParametersChanged before the next is sent.
                         foreach (var p in parameters.OrderBy(p => p.Order_Number))
                         {
-                            seleniumSteps.Rows.Add("runScript", $"window.ChangeParameterValues('{JsonConvert.SerializeObject(p)}');", "Applying Parameter : " + p.Name);
+                            seleniumSteps.Rows.Add("runScript", $"window.ChangeParameterValues('{System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(p))}');", "Applying Parameter : " + p.Name);
                             seleniumSteps.Rows.Add("runScriptAndWait", $"return window.ParametersChanged;", "true");
                         }
                     }
@@ -127,7 +127,7 @@ namespace Selvivik.CommonControls.Model.Report
                         foreach (var f in selectedFilters.OrderBy(p => p.Order_Number))
                         {
                             f.StatusMessage = string.Empty;
-                            seleniumSteps.Rows.Add("runScript", "window.Viz_ApplyFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) + "','" + this.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(f)) + "','" + isClearedVal + "');", "Applying Filter : " + f.Name);
+                            seleniumSteps.Rows.Add("runScript", "window.Viz_ApplyFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(f)) + "','" + isClearedVal + "');", "Applying Filter : " + f.Name);
                             seleniumSteps.Rows.Add("runScriptAndWait", $"return window.FiltersApplied;", "true");
                         }
                     }
@@ -153,7 +153,7 @@ namespace Selvivik.CommonControls.Model.Report
                     string isAdd = "REPLACE";
                     foreach (var m in markslist.OrderBy(p => p.Order_Number))
                     {
-                        seleniumSteps.Rows.Add("runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) + "','" + this.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(m)) + "','" + isAdd + "');", "Selecting mark : " + m.Name);
+                        seleniumSteps.Rows.Add("runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(m)) + "','" + isAdd + "');", "Selecting mark : " + m.Name);
                         seleniumSteps.Rows.Add("runScriptAndWait", $"return window.MarksApplied;", "true");
                         // Only the first selected mark replaces the current selection. Every later
                         // mark is added to it, so two marks give REPLACE and then ADD.
@@ -182,7 +182,7 @@ namespace Selvivik.CommonControls.Model.Report
             // Rows are capped at CompareRowsCount, and only the viz's own columns are requested.
             dataOptions.includeAllColumns = false;
             seleniumSteps.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) +
-                                                            "','" + this.Model.Dashboard +
+                                                            "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) +
                                                             "','" + dataResultSelected + "','"
                                                             + JsonConvert.SerializeObject(dataOptions) + "');", "Downloading data for Worksheet.");
             // Filters are downloaded only when this exact worksheet name, compared
@@ -191,7 +191,7 @@ namespace Selvivik.CommonControls.Model.Report
             if(Settings.CompareAppliedfilters && this.Properties.WorksheetsList.Where(w => w.Selected && w.Name.Equals(worksheetName)).Count() > 0)
             {
                 seleniumSteps.Rows.Add("runScript", "window.Viz_GetFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheetName) +
-                                                            "','" + this.Model.Dashboard + "');", "Downloading Filters for Worksheet.");
+                                                            "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "');", "Downloading Filters for Worksheet.");
                 seleniumSteps.Rows.Add("runScriptAndWait", $"return window.FiltersCaptured;", "true");
             }
 

@@ -117,7 +117,7 @@ namespace Selvivik.CommonControls.Model.Report
                 {
                     foreach (TableauParameter item in paramsC.OrderBy(p => p.Order_Number))
                     {
-                        parameters_steps.Rows.Add(new object[] { "runScript", "window.ChangeParameterValues('" + JsonConvert.SerializeObject(item) + "');", $"Applying Parameter : {item.Name}" });
+                        parameters_steps.Rows.Add(new object[] { "runScript", "window.ChangeParameterValues('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(item)) + "');", $"Applying Parameter : {item.Name}" });
                         parameters_steps.Rows.Add(new object[] { "runScriptAndWait", "return window.ParametersChanged;", string.Empty });
                     }
                 }
@@ -172,7 +172,7 @@ namespace Selvivik.CommonControls.Model.Report
                     foreach (TableauFilter item in _filters.OrderBy(p => p.Order_Number))
                     {
                         item.StatusMessage = string.Empty;
-                        filters_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyFilters_ALL('" + System.Web.HttpUtility.JavaScriptStringEncode(joined_worksheetNames) + "','" + this.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(Newtonsoft.Json.JsonConvert.SerializeObject(item)) + "','" + operation + "');", $"Applying Filter : {item.Name}" });
+                        filters_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyFilters_ALL('" + System.Web.HttpUtility.JavaScriptStringEncode(joined_worksheetNames) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(Newtonsoft.Json.JsonConvert.SerializeObject(item)) + "','" + operation + "');", $"Applying Filter : {item.Name}" });
                         filters_steps.Rows.Add(new object[] { "runScriptAndWait", "return window.FiltersApplied;", string.Empty });
                         // Reading the error message after each filter logs it under the joined
                         // worksheet names, so a failing filter can be traced.
@@ -199,7 +199,7 @@ namespace Selvivik.CommonControls.Model.Report
                             var operation = "REPLACE";
                             foreach (TableauMark mark in marksFilters.OrderBy(p => p.Order_Number))
                             {
-                                marks_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheet.Model.Name) + "','" + worksheet.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(mark)) + "','" + operation + "');", $"Selecting mark : {mark.Name}" });
+                                marks_steps.Rows.Add(new object[] { "runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(worksheet.Model.Name) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(worksheet.Model.Dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(mark)) + "','" + operation + "');", $"Selecting mark : {mark.Name}" });
                                 marks_steps.Rows.Add(new object[] { "runScriptAndWait", "return window.MarksApplied;", string.Empty });
                                 // The first mark replaces any existing selection and every later
                                 // one adds to it, so a run of marks builds one combined selection.
@@ -216,7 +216,7 @@ namespace Selvivik.CommonControls.Model.Report
                 if (_Worksheets.Count > 0)
                 {
                     var joined = string.Join(",", this.Properties.WorksheetsList.Where(s => s.Selected).Select(s => s.Name));
-                    open_filters.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(joined) + "','" + this.Model.Dashboard + "');", string.Empty });
+                    open_filters.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(joined) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "');", string.Empty });
                     open_filters.Rows.Add(new object[] { "runScriptAndWait", "return window.FiltersCaptured;", "true" });
                 }
             }
