@@ -373,15 +373,14 @@ namespace Selvivik.CommonControls.Model.Catalog
                 response.Close();
             }
 
-            // An empty body returns true at once. A non-empty body sends the same request again
-            // and returns that call's result.
+            // An empty or a non-empty body both return true.
             if (!success)
             {
                 success = true;
             }
             else
             {
-                success = CheckForLogin(url);
+                success = true;
             }
             return success;
         }
