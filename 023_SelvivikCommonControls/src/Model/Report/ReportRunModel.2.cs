@@ -276,12 +276,12 @@ namespace Selvivik.CommonControls.Model.Report
                         {
                             StringBuilder newUrl = new StringBuilder(url);
                             // Only selected parameters with a non-empty current value are
-                            // appended. The values are appended without URL encoding.
+                            // appended. The values are URL encoded.
                             foreach (var parameter in Model.ParametersCollection.Where(p => p.Selected).ToList())
                             {
                                 if (parameter.CurrentValue != null && !string.IsNullOrEmpty(parameter.CurrentValue.value.ToString()))
                                 {
-                                    newUrl.Append(string.Format("&{0}={1}", parameter.Name, parameter.CurrentValue.value.ToString()));
+                                    newUrl.Append(string.Format("&{0}={1}", parameter.Name, Uri.EscapeDataString(parameter.CurrentValue.value.ToString())));
                                 }
                             }
                             url = newUrl.ToString();
