@@ -267,9 +267,9 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             /// This reseting to set the called back
                             table1.Rows.Add(new object[] { "runScript", "window.ParametersChanged=false;", string.Empty });
-                            // The parameter is serialized into a single-quoted JS string. A quote
-                            // inside its JSON would end that string early.
-                            table1.Rows.Add(new object[] { "runScript", "window.ChangeParameterValues('" + JsonConvert.SerializeObject(parameter) + "');", "Applying Parameter : " + parameter.Name });
+                            // The parameter is serialized into a single-quoted JS string and escaped,
+                            // so a quote inside its JSON does not end that string early.
+                            table1.Rows.Add(new object[] { "runScript", "window.ChangeParameterValues('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(parameter)) + "');", "Applying Parameter : " + parameter.Name });
                             // Waits until the page's callback sets ParametersChanged, which was
                             // reset just above.
                             table1.Rows.Add(new object[] { "runScriptAndWait", "return window.ParametersChanged;", string.Empty });

@@ -112,7 +112,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 						// sees only this parameter's completion and not a leftover true from the
 						// previous one.
 						dataTable.Rows.Add("runScript", "window.ParametersChanged=false;", string.Empty);
-						dataTable.Rows.Add("runScript", "window.ChangeParameterValues('" + JsonConvert.SerializeObject(item) + "');", "Applying Parameter : " + item.Name);
+						dataTable.Rows.Add("runScript", "window.ChangeParameterValues('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(item)) + "');", "Applying Parameter : " + item.Name);
 						dataTable.Rows.Add("runScriptAndWait", "return window.ParametersChanged;", string.Empty);
 					}
 				}

@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // The flag is reset before each change so the wait step that follows sees
                         // only this parameter's completion, not an earlier one.
                         dt.Rows.Add("runScript", $"window.ParametersChanged=false;", string.Empty);
-                        dt.Rows.Add("runScript", $"window.ChangeParameterValues('{JsonConvert.SerializeObject(p)}');", "Applying Parameter : " + p.Name);
+                        dt.Rows.Add("runScript", $"window.ChangeParameterValues('{System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(p))}');", "Applying Parameter : " + p.Name);
                         dt.Rows.Add("runScriptAndWait", $"return window.ParametersChanged;", string.Empty);
                     }
                 }

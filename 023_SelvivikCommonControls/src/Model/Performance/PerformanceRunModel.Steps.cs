@@ -40,7 +40,7 @@ namespace Selvivik.CommonControls.Model.Performance
                 foreach (TableauParameter parameter in this.Model.ParametersCollection.Where(p => p.Selected && !p.IsSystemParam).OrderBy(p => p.Order_Number))
                 {
                     table.Rows.Add("runScript", "window.ParametersChanged=false;", string.Empty);
-                    table.Rows.Add("runScript", "window.ChangeParameterValues('" + JsonConvert.SerializeObject(parameter) + "');", "Applying Parameter : " + parameter.Name);
+                    table.Rows.Add("runScript", "window.ChangeParameterValues('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(parameter)) + "');", "Applying Parameter : " + parameter.Name);
                     table.Rows.Add("runScriptAndWait", "return window.ParametersChanged;", string.Empty);
                 }
             }
