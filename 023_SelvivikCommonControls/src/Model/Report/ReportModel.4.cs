@@ -69,7 +69,8 @@ namespace Selvivik.CommonControls.Model.Report
                                     {
                                         if (cid.ToLower().Contains("compoundview") || cid.ToLower().Contains("viewselector"))
                                         {
-                                            XmlReader reader1 = XmlReader.Create(new System.IO.StringReader(ReAlignxml(reader.ReadOuterXml())), rsettings);
+                                            string outerXml = reader.ReadOuterXml();
+                                            XmlReader reader1 = XmlReader.Create(new System.IO.StringReader(ReAlignxml(outerXml)), rsettings);
                                             while (!reader1.EOF)
                                             {
                                                 reader1.MoveToContent();
@@ -84,6 +85,9 @@ namespace Selvivik.CommonControls.Model.Report
                                                 }
                                                 reader1.Read();
                                             }
+                                            if (AllowNodeToBextracted)
+                                                writer.WriteNode(XmlReader.Create(new System.IO.StringReader(outerXml), rsettings), true);
+                                            continue;
                                         }
                                     }
                                     if (!string.IsNullOrEmpty(report_name))
@@ -102,7 +106,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                 {
                                                     if (smodel.ViewSelector_Collection.Where(r => r.Is_Selected).Count() <= 0)
                                                     {
-                                                        string mainViewname = smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label;
+                                                        string mainViewname = System.Security.SecurityElement.Escape(smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label);
                                                         string selectorConnectedText = string.Empty;
                                                         ColumnViewSelector colummModel = smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault();
 
@@ -112,13 +116,13 @@ namespace Selvivik.CommonControls.Model.Report
 
                                                         foreach (ColumnViewSelector child_colummModel in columnmChildCollection)
                                                         {
-                                                            string columnID = child_colummModel.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id;
+                                                            string columnID = System.Security.SecurityElement.Escape(child_colummModel.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id);
                                                             string choice = (child_colummModel.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().position).ToString();
                                                             selectorConnectedText += "<sawst:columnSelectorStateChoiceElement columnID=\"" + columnID + "\" choice=\"" + choice + "\"/>";
                                                         }
                                                         if (!string.IsNullOrEmpty(selectorConnectedText))
                                                         {
-                                                            writer.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + mainViewname + "\" xsi:type=\"sawst:view\"> " + selectorConnectedText + " </sawst:container></sawst:container>");
+                                                            writer.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + mainViewname + "\" xsi:type=\"sawst:view\"> " + selectorConnectedText + " </sawst:container></sawst:container>");
                                                         }
                                                     }
                                                 }
@@ -127,8 +131,8 @@ namespace Selvivik.CommonControls.Model.Report
                                                 {
                                                     if (smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).Count() <= 0)
                                                     {
-                                                        string mainViewname = smodel.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                        writer.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + mainViewname + "\" /></sawst:container>");
+                                                        string mainViewname = System.Security.SecurityElement.Escape(smodel.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                        writer.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + mainViewname + "\" /></sawst:container>");
                                                     }
                                                 }
 
@@ -138,7 +142,7 @@ namespace Selvivik.CommonControls.Model.Report
                                                 {
                                                     if (smodel.ViewSelector_Collection.Where(r => r.Is_Selected).Count() > 0)
                                                     {
-                                                        string mainViewname = smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label;
+                                                        string mainViewname = System.Security.SecurityElement.Escape(smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().Label);
                                                         string selectorConnectedText = string.Empty;
                                                         ColumnViewSelector colummModel = smodel.ColumnViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault();
 
@@ -148,19 +152,19 @@ namespace Selvivik.CommonControls.Model.Report
 
                                                         foreach (ColumnViewSelector child_colummModel in columnmChildCollection)
                                                         {
-                                                            string columnID = child_colummModel.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id;
+                                                            string columnID = System.Security.SecurityElement.Escape(child_colummModel.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().Id);
                                                             string choice = (child_colummModel.Child_Collection.Where(r => r.Is_Selected).FirstOrDefault().position).ToString();
                                                             selectorConnectedText += "<sawst:columnSelectorStateChoiceElement columnID=\"" + columnID + "\" choice=\"" + choice + "\"/>";
                                                         }
                                                         if (!string.IsNullOrEmpty(selectorConnectedText))
                                                         {
-                                                            string ViewselectorviewName = smodel.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                            writer.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + mainViewname + "\" xsi:type=\"sawst:view\">" + selectorConnectedText + "</sawst:container><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + ViewselectorviewName + "\" /></sawst:container>");
+                                                            string ViewselectorviewName = System.Security.SecurityElement.Escape(smodel.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                            writer.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:" + mainViewname + "\" xsi:type=\"sawst:view\">" + selectorConnectedText + "</sawst:container><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + ViewselectorviewName + "\" /></sawst:container>");
                                                         }
                                                         else
                                                         {
-                                                            string ViewselectorviewName = smodel.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName;
-                                                            writer.WriteString("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + ViewselectorviewName + "\" /></sawst:container>");
+                                                            string ViewselectorviewName = System.Security.SecurityElement.Escape(smodel.ViewSelector_Collection.Where(r => r.Is_Selected).FirstOrDefault().ViewName);
+                                                            writer.WriteRaw("<sawst:container cid=\"v:compoundView!1\" xsi:type=\"sawst:view\"><sawst:container cid=\"v:viewSelector!1\" xsi:type=\"sawst:view\" selectedView=\"" + ViewselectorviewName + "\" /></sawst:container>");
                                                         }
                                                     }
                                                 }
@@ -198,7 +202,7 @@ namespace Selvivik.CommonControls.Model.Report
                             }
                         }
                     }
-                    str = ReAlignxml(XMLRusult.ToString().Replace("&lt;", "<").Replace("&gt;", ">"));
+                    str = ReAlignxml(XMLRusult.ToString());
                 }
             }
             catch (Exception ex)
