@@ -60,12 +60,21 @@ namespace Selvivik.Data
 
         /// <summary>
         /// Writes the report run's row under the plan run runId; the new row's id is kept on the
-        /// run (report_run_id).
+        /// run (report_run_id). A row that cannot be written marks that run Error, with the
+        /// reason, and the plan run goes on.
         /// </summary>
         public static void CreateTestPlanRunData(ref ReportRunModel runModel, int runId)
         {
             runModel.TestplanRunId = runId;
-            ReportRunModel.SaveTestCaseRun(runModel, runModel.Test_Plan.BIModel, runModel.Test_Plan);
+            try
+            {
+                ReportRunModel.SaveTestCaseRun(runModel, runModel.Test_Plan.BIModel, runModel.Test_Plan);
+            }
+            catch (Exception ex)
+            {
+                runModel.final_runStatus = EStatus.Error;
+                runModel.Message += ex.Message;
+            }
         }
     }
 }
