@@ -682,7 +682,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // Only selected parameters with a non-empty current value are
                                     // appended.
                                     if (parameter.CurrentValue != null && !string.IsNullOrEmpty(parameter.CurrentValue.value.ToString()))
-                                        sb.Append(string.Format("&{0}={1}", parameter.Name, parameter.CurrentValue.value.ToString()));
+                                        sb.Append(string.Format("&{0}={1}", parameter.Name, Uri.EscapeDataString(parameter.CurrentValue.value.ToString())));
                                 }
                                 url = sb.ToString();
                             }

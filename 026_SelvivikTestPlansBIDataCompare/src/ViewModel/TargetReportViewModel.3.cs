@@ -97,7 +97,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					// left out of the link.
 					if (selectedParameter.CurrentValue != null && !String.IsNullOrEmpty(selectedParameter.CurrentValue.value.ToString()))
 					{
-						sb.Append(string.Format("&{0}={1}", selectedParameter.Name, selectedParameter.CurrentValue.value.ToString()));
+						sb.Append(string.Format("&{0}={1}", selectedParameter.Name, Uri.EscapeDataString(selectedParameter.CurrentValue.value.ToString())));
 					}
 				}
 				url = sb.ToString();

@@ -313,7 +313,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 foreach (TableauParameter parameter in this.Model.ParametersCollection.Where(p => p.Selected).ToList())
                                 {
                                     if (parameter.CurrentValue != null && !string.IsNullOrEmpty(parameter.CurrentValue.value.ToString()))
-                                        parameterargument.Append(string.Format("&{0}={1}", parameter.Name, parameter.CurrentValue.value.ToString()));
+                                        parameterargument.Append(string.Format("&{0}={1}", parameter.Name, Uri.EscapeDataString(parameter.CurrentValue.value.ToString())));
                                 }
                                 url = parameterargument.ToString();
                             }
