@@ -145,6 +145,7 @@ namespace Selvivik.Common.Helper
                 webrequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                 bool autoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                webrequest.AllowAutoRedirect = autoRedirect;
                 if (autoRedirect)
                 {
                     webrequest.AllowAutoRedirect = autoRedirect;
@@ -240,6 +241,7 @@ namespace Selvivik.Common.Helper
 
                 bool autoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                webrequest.AllowAutoRedirect = autoRedirect;
                 if (autoRedirect)
                 {
                     webrequest.AllowAutoRedirect = autoRedirect;
