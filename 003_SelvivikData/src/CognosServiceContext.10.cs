@@ -109,6 +109,7 @@ namespace Selvivik.Data
 
                 bool AllowAutoRedirect = false;
                 Boolean.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                webRequest.AllowAutoRedirect = AllowAutoRedirect;
                 if (AllowAutoRedirect)
                 {
                     webRequest.AllowAutoRedirect = AllowAutoRedirect;
@@ -241,6 +242,7 @@ namespace Selvivik.Data
 
                 bool AllowAutoRedirect2 = false;
                 Boolean.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect2);
+                webRequest2.AllowAutoRedirect = AllowAutoRedirect2;
                 if (AllowAutoRedirect)
                 {
                     webRequest2.AllowAutoRedirect = AllowAutoRedirect;

@@ -409,6 +409,7 @@ namespace Selvivik.Data
                 bool isTrue = false;
 
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out isTrue);
+                req.AllowAutoRedirect = isTrue;
 
                 if (isTrue)
                 {

@@ -462,6 +462,7 @@ namespace Selvivik.Data
 
                         bool AllowAutoRedirect = false;
                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                        request.AllowAutoRedirect = AllowAutoRedirect;
                         if (AllowAutoRedirect)
                         {
                             request.AllowAutoRedirect = AllowAutoRedirect;
@@ -608,6 +609,7 @@ namespace Selvivik.Data
 
                         bool AllowAutoRedirect = false;
                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                        request.AllowAutoRedirect = AllowAutoRedirect;
                         if (AllowAutoRedirect)
                         {
                             request.AllowAutoRedirect = AllowAutoRedirect;
@@ -717,6 +719,7 @@ namespace Selvivik.Data
 
                 bool AllowAutoRedirect_1 = false;
                 Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect_1);
+                objrequest.AllowAutoRedirect = AllowAutoRedirect_1;
                 if (AllowAutoRedirect_1)
                 {
                     objrequest.AllowAutoRedirect = AllowAutoRedirect_1;

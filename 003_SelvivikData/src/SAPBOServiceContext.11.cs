@@ -486,6 +486,7 @@ namespace Selvivik.Data
 
                             bool allowauto = false;
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowauto);
+                            httpRequest.AllowAutoRedirect = allowauto;
                             if (allowauto)
                             {
                                 httpRequest.AllowAutoRedirect = allowauto;
@@ -638,6 +639,7 @@ namespace Selvivik.Data
 
                             bool allowauto = false;
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowauto);
+                            httpRequest.AllowAutoRedirect = allowauto;
                             if (allowauto)
                             {
                                 httpRequest.AllowAutoRedirect = allowauto;
@@ -758,6 +760,7 @@ namespace Selvivik.Data
 
                     bool allowauto1 = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowauto1);
+                    httpRequest2.AllowAutoRedirect = allowauto1;
                     if (allowauto1)
                     {
                         httpRequest2.AllowAutoRedirect = allowauto1;

@@ -325,6 +325,7 @@ namespace Selvivik.Data
                     // ---- webservice auto redirect - 17-Jul-2016
                     bool webRequest_autoredirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webRequest_autoredirect);
+                    webRequest.AllowAutoRedirect = webRequest_autoredirect;
                     if (webRequest_autoredirect)
                     {
                         webRequest.AllowAutoRedirect = webRequest_autoredirect;

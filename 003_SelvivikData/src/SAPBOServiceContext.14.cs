@@ -343,6 +343,7 @@ namespace Selvivik.Data
                     httpWebRequest_sap.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool autoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                    httpWebRequest_sap.AllowAutoRedirect = autoRedirect;
                     if (autoRedirect)
                     {
                         httpWebRequest_sap.AllowAutoRedirect = autoRedirect;

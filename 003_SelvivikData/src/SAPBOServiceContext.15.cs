@@ -265,9 +265,10 @@ namespace Selvivik.Data
                         UserRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         
                         bool AllowRedirect = false;
-                        // Redirect settings change only when the config says true, so false or an
-                        // unparsable value leaves HttpWebRequest's own default in place.
+                        // False or an unparsable value turns off following redirects; the redirect
+                        // limit is set only when the config says true.
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowRedirect);
+                        UserRequest.AllowAutoRedirect = AllowRedirect;
                         
                         if (AllowRedirect)
                         {
@@ -333,6 +334,7 @@ namespace Selvivik.Data
                         
                         bool AllowRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowRedirect);
+                        GroupRequest.AllowAutoRedirect = AllowRedirect;
                         
                         if (AllowRedirect)
                         {

@@ -208,6 +208,7 @@ namespace Selvivik.Data
                         webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         var IncludeAutoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out IncludeAutoRedirect);
+                        webRequest.AllowAutoRedirect = IncludeAutoRedirect;
                         if (IncludeAutoRedirect)
                         {
                             //Get or Set the value that indicatesif want to follow redirection responses from internet resource
@@ -272,6 +273,7 @@ namespace Selvivik.Data
                         webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         var IncludeAutoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out IncludeAutoRedirect);
+                        webRequest.AllowAutoRedirect = IncludeAutoRedirect;
                         if (IncludeAutoRedirect)
                         {
                             //Get or Set the value that indicatesif want to follow redirection responses from internet resource

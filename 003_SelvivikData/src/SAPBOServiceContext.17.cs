@@ -225,8 +225,9 @@ namespace Selvivik.Data
                         webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool webRequestAutoRedirect = false;
                         // Redirects are followed only when this setting parses to true. Otherwise
-                        // AllowAutoRedirect keeps its default.
+                        // AllowAutoRedirect is set to false.
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webRequestAutoRedirect);
+                        webRequest.AllowAutoRedirect = webRequestAutoRedirect;
                         if (webRequestAutoRedirect)
                         {
                             webRequest.AllowAutoRedirect = webRequestAutoRedirect;
@@ -347,6 +348,7 @@ namespace Selvivik.Data
                         webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool webRequestAutoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webRequestAutoRedirect);
+                        webRequest.AllowAutoRedirect = webRequestAutoRedirect;
                         if (webRequestAutoRedirect)
                         {
                             webRequest.AllowAutoRedirect = webRequestAutoRedirect;

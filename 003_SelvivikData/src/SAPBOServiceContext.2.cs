@@ -237,8 +237,9 @@ namespace Selvivik.Data
                             request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                             bool allowAutoRedirect = false;
                             Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
-                            // Redirects are configured only when the setting parses as true.
-                            // Otherwise the HttpWebRequest default is left in place.
+                            request.AllowAutoRedirect = allowAutoRedirect;
+                            // The redirect limit is set only when the setting parses as true.
+                            // Otherwise AllowAutoRedirect is false and redirects are not followed.
                             if (allowAutoRedirect)
                             {
                                 request.AllowAutoRedirect = allowAutoRedirect;
@@ -524,6 +525,7 @@ namespace Selvivik.Data
                             request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                             bool allowAutoRedirect = false;
                             Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+                            request.AllowAutoRedirect = allowAutoRedirect;
                             if (allowAutoRedirect)
                             {
                                 request.AllowAutoRedirect = allowAutoRedirect;

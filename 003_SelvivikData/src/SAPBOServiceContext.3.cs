@@ -386,6 +386,7 @@ namespace Selvivik.Data
                         infoStoreWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool AllowAutoRedirect = false;
                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                        infoStoreWebRequest.AllowAutoRedirect = AllowAutoRedirect;
                         if (AllowAutoRedirect)
                         {
                             infoStoreWebRequest.AllowAutoRedirect = AllowAutoRedirect;
@@ -548,6 +549,7 @@ namespace Selvivik.Data
                        
                         bool AllowAutoRedirect = false;
                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                        webRequestToLogoff.AllowAutoRedirect = AllowAutoRedirect;
                         if (AllowAutoRedirect)
                         {
                             webRequestToLogoff.AllowAutoRedirect = AllowAutoRedirect;

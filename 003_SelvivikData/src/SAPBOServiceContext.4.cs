@@ -190,9 +190,10 @@ namespace Selvivik.Data
                                 request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                 bool webRequestAutoRedirect = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webRequestAutoRedirect);
-                                // AllowAutoRedirect and the redirect limit are set only when the
-                                // setting parses as true. Otherwise the request keeps the
-                                // HttpWebRequest defaults.
+                                request.AllowAutoRedirect = webRequestAutoRedirect;
+                                // The redirect limit is set only when the setting parses as true.
+                                // Otherwise AllowAutoRedirect is false and redirects are not
+                                // followed.
                                 if (webRequestAutoRedirect)
                                 {
                                     request.AllowAutoRedirect = webRequestAutoRedirect;
@@ -289,6 +290,7 @@ namespace Selvivik.Data
                                     request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                     bool webRequestAutoRedirect = false;
                                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webRequestAutoRedirect);
+                                    request.AllowAutoRedirect = webRequestAutoRedirect;
                                     if (webRequestAutoRedirect)
                                     {
                                         request.AllowAutoRedirect = webRequestAutoRedirect;
@@ -438,6 +440,7 @@ namespace Selvivik.Data
                     request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool webRequestAutoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webRequestAutoRedirect);
+                    request.AllowAutoRedirect = webRequestAutoRedirect;
                     if (webRequestAutoRedirect)
                     {
                         request.AllowAutoRedirect = webRequestAutoRedirect;

@@ -194,9 +194,10 @@ namespace Selvivik.Data
 					request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 					bool IncludeAutoRedirect = false;
 					bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out IncludeAutoRedirect);
+					request.AllowAutoRedirect = IncludeAutoRedirect;
 					int MaximumAutomaticRedirections;
-					// Redirect settings are touched only when WebRequestAutoRedirect parses as
-					// true. Otherwise the request keeps its HttpWebRequest defaults. An unparsable
+					// The redirect limit is set only when WebRequestAutoRedirect parses as
+					// true; otherwise redirects are not followed. An unparsable
 					// maximum becomes 0, which the property rejects by throwing, and that reaches
 					// the general catch.
 					if (IncludeAutoRedirect)
@@ -407,6 +408,7 @@ namespace Selvivik.Data
 							request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 							bool IncludeAutoRedirect = false;
 							bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out IncludeAutoRedirect);
+							request.AllowAutoRedirect = IncludeAutoRedirect;
 							int MaximumAutomaticRedirections;
 							if (IncludeAutoRedirect)
 							{
@@ -470,6 +472,7 @@ namespace Selvivik.Data
 						request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool IncludeAutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out IncludeAutoRedirect);
+						request.AllowAutoRedirect = IncludeAutoRedirect;
 						int MaximumAutomaticRedirections;
 						if (IncludeAutoRedirect)
 						{

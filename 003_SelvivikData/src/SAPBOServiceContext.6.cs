@@ -184,6 +184,7 @@ namespace Selvivik.Data
                     objRequest.UserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool bAutoRedirect = false;
                     bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out bAutoRedirect);
+                    objRequest.AllowAutoRedirect = bAutoRedirect;
                     if (bAutoRedirect)
                     {
                         objRequest.AllowAutoRedirect = bAutoRedirect;
@@ -424,6 +425,7 @@ namespace Selvivik.Data
                             objRequest.UserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                             bool bAutoRedirect = false;
                             bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out bAutoRedirect);
+                            objRequest.AllowAutoRedirect = bAutoRedirect;
                             if (bAutoRedirect)
                             {
                                 objRequest.AllowAutoRedirect = bAutoRedirect;

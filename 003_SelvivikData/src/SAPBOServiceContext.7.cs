@@ -124,6 +124,7 @@ namespace Selvivik.Data
                         propertieswebrequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool autoredirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoredirect);
+                        propertieswebrequest.AllowAutoRedirect = autoredirect;
                         if (autoredirect)
                         {
                             propertieswebrequest.AllowAutoRedirect = autoredirect;
@@ -177,6 +178,7 @@ namespace Selvivik.Data
                             propertieswebrequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                             bool autoredirect = false;
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoredirect);
+                            propertieswebrequest.AllowAutoRedirect = autoredirect;
                             if (autoredirect)
                             {
                                 propertieswebrequest.AllowAutoRedirect = autoredirect;
@@ -227,6 +229,7 @@ namespace Selvivik.Data
                                 propertieswebrequest1.Accept = "*/*";
                                 propertieswebrequest1.Timeout = timeout * 1000;
                                 propertieswebrequest1.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
+                                propertieswebrequest1.AllowAutoRedirect = autoredirect;
                                 if (autoredirect)
                                 {
                                     propertieswebrequest1.AllowAutoRedirect = autoredirect;
@@ -279,6 +282,7 @@ namespace Selvivik.Data
                                 propertieswebrequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                 bool autoredirect = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoredirect);
+                                propertieswebrequest.AllowAutoRedirect = autoredirect;
                                 if (autoredirect)
                                 {
                                     propertieswebrequest.AllowAutoRedirect = autoredirect;
@@ -330,6 +334,7 @@ namespace Selvivik.Data
                                 propertieswebrequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                 bool autoredirect = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoredirect);
+                                propertieswebrequest.AllowAutoRedirect = autoredirect;
                                 if (autoredirect)
                                 {
                                     propertieswebrequest.AllowAutoRedirect = autoredirect;

@@ -190,7 +190,8 @@ namespace Selvivik.Data
                     request.UserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool allowAutoRedirect = false;
                     _ = bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
-                    // AllowAutoRedirect is left at the framework default unless the setting parses
+                    request.AllowAutoRedirect = allowAutoRedirect;
+                    // AllowAutoRedirect is false unless the setting parses
                     // as true. Then the redirect limit comes from config. A value of 0 is not
                     // accepted by HttpWebRequest and throws.
                     if (allowAutoRedirect)
@@ -400,6 +401,7 @@ namespace Selvivik.Data
                                 request.UserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                 bool allowAutoRedirect = false;
                                 _ = bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+                                request.AllowAutoRedirect = allowAutoRedirect;
                                 if (allowAutoRedirect)
                                 {
                                     request.AllowAutoRedirect = allowAutoRedirect;

@@ -134,6 +134,7 @@ namespace Selvivik.Data
                         webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool AutoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+                        webRequest.AllowAutoRedirect = AutoRedirect;
                         if (AutoRedirect)
                         {
                             webRequest.AllowAutoRedirect = AutoRedirect;
@@ -268,6 +269,7 @@ namespace Selvivik.Data
                 webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                 bool AutoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+                webRequest.AllowAutoRedirect = AutoRedirect;
                 if (AutoRedirect)
                 {
                     webRequest.AllowAutoRedirect = AutoRedirect;
@@ -376,6 +378,7 @@ namespace Selvivik.Data
                     webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool AutoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+                    webRequest.AllowAutoRedirect = AutoRedirect;
                     if (AutoRedirect)
                     {
                         webRequest.AllowAutoRedirect = AutoRedirect;

@@ -269,9 +269,10 @@ namespace Selvivik.Data
                             request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                             bool allowAutoRedirect = false;
                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+                            request.AllowAutoRedirect = allowAutoRedirect;
                             if (allowAutoRedirect)
                             {
-                                // Redirect settings are applied only when enabled.
+                                // The redirect limit is applied only when enabled.
                                 // WebRequestMaxNoOfRedirects must be a number above zero here,
                                 // because the setter rejects 0 or less with an exception.
                                 request.AllowAutoRedirect = allowAutoRedirect;

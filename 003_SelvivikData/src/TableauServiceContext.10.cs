@@ -116,8 +116,9 @@ namespace Selvivik.Data
 
                     bool allowAutoRedirect = false;
                     bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
-                    // When the setting is false or does not parse, the request keeps
-                    // HttpWebRequest's default redirect behaviour.
+                    req.AllowAutoRedirect = allowAutoRedirect;
+                    // When the setting is false or does not parse, the request does not
+                    // follow redirects.
                     if (allowAutoRedirect)
                     {
                         req.AllowAutoRedirect = allowAutoRedirect;
@@ -292,6 +293,7 @@ namespace Selvivik.Data
                             reqvizql.Headers.Add("X-Tableau-Auth", model.SessionId);
                             // Reuses the redirect and keep-alive choices read for the page
                             // request.
+                            reqvizql.AllowAutoRedirect = allowAutoRedirect;
                             if (allowAutoRedirect)
                             {
                                 reqvizql.AllowAutoRedirect = allowAutoRedirect;

@@ -133,7 +133,8 @@ namespace Selvivik.Data
 						httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool AutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
-						// Redirect settings are applied only when auto-redirect is switched on.
+						httpWebRequest.AllowAutoRedirect = AutoRedirect;
+						// The redirect limit is applied only when auto-redirect is switched on.
 						// HttpWebRequest rejects a maximum of zero or less, and that exception
 						// reaches the outer catch and ends the whole method.
 						if (AutoRedirect)
@@ -230,6 +231,7 @@ namespace Selvivik.Data
 						httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool AutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+						httpWebRequest.AllowAutoRedirect = AutoRedirect;
 						if (AutoRedirect)
 						{
 							httpWebRequest.AllowAutoRedirect = AutoRedirect;
@@ -317,6 +319,7 @@ namespace Selvivik.Data
 						httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool AutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+						httpWebRequest.AllowAutoRedirect = AutoRedirect;
 						if (AutoRedirect)
 						{
 							httpWebRequest.AllowAutoRedirect = AutoRedirect;
@@ -400,6 +403,7 @@ namespace Selvivik.Data
 						httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool AutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+						httpWebRequest.AllowAutoRedirect = AutoRedirect;
 						if (AutoRedirect)
 						{
 							httpWebRequest.AllowAutoRedirect = AutoRedirect;
@@ -479,6 +483,7 @@ namespace Selvivik.Data
 						httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool AutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+						httpWebRequest.AllowAutoRedirect = AutoRedirect;
 						if (AutoRedirect)
 						{
 							httpWebRequest.AllowAutoRedirect = AutoRedirect;
@@ -565,6 +570,7 @@ namespace Selvivik.Data
 						httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
 						bool AutoRedirect = false;
 						bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AutoRedirect);
+						httpWebRequest.AllowAutoRedirect = AutoRedirect;
 						if (AutoRedirect)
 						{
 							httpWebRequest.AllowAutoRedirect = AutoRedirect;

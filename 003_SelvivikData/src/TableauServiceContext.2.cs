@@ -162,8 +162,9 @@ namespace Selvivik.Data
 
                         bool allowredirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowredirect);
-                        // AllowAutoRedirect is only assigned when the setting is true, so
-                        // otherwise the HttpWebRequest default applies. A missing or zero
+                        request.AllowAutoRedirect = allowredirect;
+                        // AllowAutoRedirect follows the setting, so false or an unparsable value
+                        // turns off following redirects. A missing or zero
                         // WebRequestMaxNoOfRedirects makes the MaximumAutomaticRedirections setter
                         // throw ArgumentException, which fails the whole sign-in.
                         if (allowredirect)
@@ -283,6 +284,7 @@ namespace Selvivik.Data
 
                         bool allowredirect2 = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowredirect2);
+                        request2.AllowAutoRedirect = allowredirect2;
                         if (allowredirect2)
                         {
                             request2.AllowAutoRedirect = allowredirect2;

@@ -157,6 +157,7 @@ namespace Selvivik.Data
                     request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool autoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                    request.AllowAutoRedirect = autoRedirect;
                     if (autoRedirect)
                     {
                         request.AllowAutoRedirect = autoRedirect;
@@ -405,6 +406,7 @@ namespace Selvivik.Data
                         request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool autoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                        request.AllowAutoRedirect = autoRedirect;
                         if (autoRedirect)
                         {
                             request.AllowAutoRedirect = autoRedirect;
@@ -517,6 +519,7 @@ namespace Selvivik.Data
                         request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool autoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                        request.AllowAutoRedirect = autoRedirect;
                         if (autoRedirect)
                         {
                             request.AllowAutoRedirect = autoRedirect;

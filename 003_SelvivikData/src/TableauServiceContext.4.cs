@@ -203,9 +203,10 @@ namespace Selvivik.Data
                         bool.TryParse(
                             ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(),
                             out webRequestAutoRedirectEnabled);
+                        request.AllowAutoRedirect = webRequestAutoRedirectEnabled;
                         if (webRequestAutoRedirectEnabled)
                         {
-                            // Automatic redirects are only configured when the setting is true.
+                            // The redirect limit is only configured when the setting is true.
                             // MaximumAutomaticRedirections rejects values of zero or less, so an
                             // unparsable maximum throws, and the outer catch then returns an empty
                             // result.
@@ -346,6 +347,7 @@ namespace Selvivik.Data
                         bool webRequestAutoRedirectEnabled = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(),
                             out webRequestAutoRedirectEnabled);
+                        request2.AllowAutoRedirect = webRequestAutoRedirectEnabled;
                         if (webRequestAutoRedirectEnabled)
                         {
                             request2.AllowAutoRedirect = webRequestAutoRedirectEnabled;

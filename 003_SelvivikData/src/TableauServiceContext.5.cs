@@ -119,6 +119,7 @@ namespace Selvivik.Data
                         request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                         bool autoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                        request.AllowAutoRedirect = autoRedirect;
                         if (autoRedirect)
                         {
                             request.AllowAutoRedirect = autoRedirect;

@@ -214,8 +214,9 @@ namespace Selvivik.Data
                                     //Default value is true, but we are making it false on purpose
                                     bool WebRequestAutoRedirect = false;
                                     // If the value does not parse, it stays false, so redirects
-                                    // keep the HttpWebRequest default.
+                                    // are not followed.
                                     Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out WebRequestAutoRedirect);
+                                    loginRequest.AllowAutoRedirect = WebRequestAutoRedirect;
                                     if (WebRequestAutoRedirect)
                                     {
                                         loginRequest.AllowAutoRedirect = WebRequestAutoRedirect;
@@ -640,6 +641,7 @@ namespace Selvivik.Data
                                         //Default value is true, but we are making it false on purpose
                                         bool WebRequestAutoRedirect = false;
                                         Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out WebRequestAutoRedirect);
+                                        loginRequest.AllowAutoRedirect = WebRequestAutoRedirect;
                                         if (WebRequestAutoRedirect)
                                         {
                                             loginRequest.AllowAutoRedirect = WebRequestAutoRedirect;

@@ -184,8 +184,9 @@ namespace Selvivik.Data
                                     tableauApiRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                     bool autoRedirect = false;
                                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
-                                    // Redirect settings are applied only when redirects are
-                                    // enabled; otherwise HttpWebRequest's defaults stay in place.
+                                    tableauApiRequest.AllowAutoRedirect = autoRedirect;
+                                    // The redirect limit is applied only when redirects are
+                                    // enabled; otherwise redirects are not followed.
                                     if (autoRedirect)
                                     {
                                         tableauApiRequest.AllowAutoRedirect = autoRedirect;
@@ -529,6 +530,7 @@ namespace Selvivik.Data
                                             tableauApiRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                             bool autoRedirect = false;
                                             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                                            tableauApiRequest.AllowAutoRedirect = autoRedirect;
                                             if (autoRedirect)
                                             {
                                                 tableauApiRequest.AllowAutoRedirect = autoRedirect;

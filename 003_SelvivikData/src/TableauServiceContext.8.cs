@@ -154,9 +154,10 @@ namespace Selvivik.Data
                                 webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                 bool allowAutoRedirect = false;
                                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+                                webRequest.AllowAutoRedirect = allowAutoRedirect;
 
-                                // Redirect settings are applied only when the flag parses as true.
-                                // Otherwise the HttpWebRequest defaults stay in place.
+                                // The redirect limit is applied only when the flag parses as true.
+                                // Otherwise redirects are not followed.
                                 if (allowAutoRedirect)
                                 {
                                     webRequest.AllowAutoRedirect = allowAutoRedirect;
@@ -283,6 +284,7 @@ namespace Selvivik.Data
                                     webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                     bool allowAutoRedirect = false;
                                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+                                    webRequest.AllowAutoRedirect = allowAutoRedirect;
 
                                     if (allowAutoRedirect)
                                     {
@@ -392,6 +394,7 @@ namespace Selvivik.Data
                                         webRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                                         bool allowAutoRedirect = false;
                                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+                                        webRequest.AllowAutoRedirect = allowAutoRedirect;
 
                                         if (allowAutoRedirect)
                                         {

@@ -99,6 +99,7 @@ namespace Selvivik.Data
                             request.UserAgent = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                             bool result = false;
                             bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out result);
+                            request.AllowAutoRedirect = result;
                             if (result)
                             {
                                 request.AllowAutoRedirect = result;

@@ -129,6 +129,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
@@ -203,6 +204,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
@@ -276,6 +278,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
@@ -394,6 +397,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
@@ -465,6 +469,7 @@ namespace Selvivik.Common.Controls
                     req1.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool allowAutoRedirect1 = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect1);
+                    req1.AllowAutoRedirect = allowAutoRedirect1;
                     if (allowAutoRedirect1)
                     {
                         req1.AllowAutoRedirect = allowAutoRedirect1;
@@ -558,6 +563,7 @@ namespace Selvivik.Common.Controls
                     req2.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool allowAutoRedirect2 = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect2);
+                    req2.AllowAutoRedirect = allowAutoRedirect2;
                     if (allowAutoRedirect2)
                     {
                         req2.AllowAutoRedirect = allowAutoRedirect2;
@@ -644,6 +650,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
@@ -721,6 +728,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
@@ -823,6 +831,7 @@ namespace Selvivik.Common.Controls
             req.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool allowAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowAutoRedirect);
+            req.AllowAutoRedirect = allowAutoRedirect;
             if (allowAutoRedirect)
             {
                 req.AllowAutoRedirect = allowAutoRedirect;
