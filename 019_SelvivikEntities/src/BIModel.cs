@@ -2410,6 +2410,7 @@ namespace Selvivik.Entities
 
                     bool includeWebRedirects = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out includeWebRedirects);
+                    WebReq.AllowAutoRedirect = includeWebRedirects;
                     if (includeWebRedirects)
                     {
                         WebReq.AllowAutoRedirect = includeWebRedirects;
@@ -4681,6 +4682,7 @@ namespace Selvivik.Entities
 
             bool includeWebRedirects = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out includeWebRedirects);
+            WebReq.AllowAutoRedirect = includeWebRedirects;
             if (includeWebRedirects)
             {
                 WebReq.AllowAutoRedirect = includeWebRedirects;

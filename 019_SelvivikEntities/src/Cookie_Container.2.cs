@@ -82,6 +82,7 @@ namespace Selvivik.Entities
                         bool b_WebRequestAutoRedirect = false;
 
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out b_WebRequestAutoRedirect);
+                        request.AllowAutoRedirect = b_WebRequestAutoRedirect;
 
                         if (b_WebRequestAutoRedirect)
                         {
@@ -200,6 +201,7 @@ namespace Selvivik.Entities
                     }
 
                     #endregion
+                    request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
                     if (b_WebRequestAutoRedirect)
                     {
                         request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
@@ -297,6 +299,7 @@ namespace Selvivik.Entities
 
                         bool b_WebRequestAutoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out b_WebRequestAutoRedirect);
+                        request.AllowAutoRedirect = b_WebRequestAutoRedirect;
 
                         if (b_WebRequestAutoRedirect)
                         {
@@ -451,6 +454,7 @@ namespace Selvivik.Entities
 
                                             #region AllowAutoRedirect
 
+                                            request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
                                             if (b_WebRequestAutoRedirect)
                                             {
                                                 request1.AllowAutoRedirect = b_WebRequestAutoRedirect;

@@ -354,6 +354,7 @@ namespace Selvivik.Entities
             httpwebrequest.Timeout = timeout * 1000;
             bool autoredirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoredirect);
+            httpwebrequest.AllowAutoRedirect = autoredirect;
             if (autoredirect)
             {
                 httpwebrequest.AllowAutoRedirect = autoredirect;
@@ -461,6 +462,7 @@ namespace Selvivik.Entities
             // caller through ref.
             cookieContainer = DuplicateCookieChecker(cookieContainer, userdata);
             httpwebrequest.CookieContainer = cookieContainer;
+            httpwebrequest.AllowAutoRedirect = autoredirect;
             if (autoredirect)
             {
                 httpwebrequest.AllowAutoRedirect = autoredirect;

@@ -111,9 +111,10 @@ namespace Selvivik.Entities
             bool isautoredirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(),
                 out isautoredirect);
+            req.AllowAutoRedirect = isautoredirect;
 
-            // When the setting is missing or false, AllowAutoRedirect keeps the HttpWebRequest
-            // default.
+            // When the setting is missing or false, AllowAutoRedirect is false and
+            // redirects are not followed.
             if (isautoredirect)
             {
                 req.AllowAutoRedirect = isautoredirect;
@@ -254,6 +255,7 @@ namespace Selvivik.Entities
                     request.Method = "GET";
                     request.CookieContainer = cookieContainer;
                 }
+                request.AllowAutoRedirect = isautoredirect;
                 if (isautoredirect)
                 {
                     request.AllowAutoRedirect = isautoredirect;
@@ -383,6 +385,7 @@ namespace Selvivik.Entities
 
                 bool isautoredirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out isautoredirect);
+                request.AllowAutoRedirect = isautoredirect;
 
                 if (isautoredirect)
                 {
@@ -479,6 +482,7 @@ namespace Selvivik.Entities
                 reqs.Method = "GET";
                 reqs.CookieContainer = cookieContainer;
 
+                reqs.AllowAutoRedirect = isautoredirect;
                 if (isautoredirect)
                 {
                     reqs.AllowAutoRedirect = isautoredirect;

@@ -263,7 +263,8 @@ namespace Selvivik.Entities
 				httpWebRequest.Timeout = result4 * 1000;
 				bool result5 = false;
 				bool.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out result5);
-				// Redirects are set only when enabled; otherwise the HttpWebRequest defaults stay.
+				httpWebRequest.AllowAutoRedirect = result5;
+				// The redirect limit is set only when enabled; otherwise redirects are not followed.
 				if (result5)
 				{
 					httpWebRequest.AllowAutoRedirect = result5;

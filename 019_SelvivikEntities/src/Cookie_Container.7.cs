@@ -78,8 +78,9 @@ namespace Selvivik.Entities
                     loginRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool autoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
-                    // Redirect settings are applied only when the flag parses as true. Otherwise
-                    // the request keeps the HttpWebRequest defaults.
+                    loginRequest.AllowAutoRedirect = autoRedirect;
+                    // The redirect limit is applied only when the flag parses as true. Otherwise
+                    // the request does not follow redirects.
                     if (autoRedirect)
                     {
                         loginRequest.AllowAutoRedirect = autoRedirect;
@@ -216,6 +217,7 @@ namespace Selvivik.Entities
                     reportRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     // The second request reuses autoRedirect and keepAlive parsed for the first
                     // request, but it parses the redirect count again.
+                    reportRequest.AllowAutoRedirect = autoRedirect;
                     if (autoRedirect)
                     {
                         reportRequest.AllowAutoRedirect = autoRedirect;
@@ -292,6 +294,7 @@ namespace Selvivik.Entities
                     request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool autoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                    request.AllowAutoRedirect = autoRedirect;
                     if (autoRedirect)
                     {
                         request.AllowAutoRedirect = autoRedirect;

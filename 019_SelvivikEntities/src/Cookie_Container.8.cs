@@ -173,8 +173,9 @@ namespace Selvivik.Entities
 
                 bool KeepAlive = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out KeepAlive);
-                // Redirects are only configured when WebRequestAutoRedirect parses as true;
-                // otherwise the HttpWebRequest default applies. A missing
+                request.AllowAutoRedirect = KeepAlive;
+                // Redirects are only followed when WebRequestAutoRedirect parses as true;
+                // otherwise AllowAutoRedirect is false. A missing
                 // WebRequestMaxNoOfRedirects gives 0, and HttpWebRequest rejects values of 0 or
                 // less, so the error lands in the outer catch.
                 if (KeepAlive)

@@ -70,6 +70,7 @@ namespace Selvivik.Entities
                 httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                 bool AllowAutoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                httpWebRequest.AllowAutoRedirect = AllowAutoRedirect;
                 if (AllowAutoRedirect)
                 {
                     httpWebRequest.AllowAutoRedirect = AllowAutoRedirect;
@@ -161,6 +162,7 @@ namespace Selvivik.Entities
                     Logger4Net.WriteException(e);
                 }
                 httpWebRequest_get.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
+                httpWebRequest_get.AllowAutoRedirect = AllowAutoRedirect;
                 if (AllowAutoRedirect)
                 {
                     httpWebRequest_get.AllowAutoRedirect = AllowAutoRedirect;
