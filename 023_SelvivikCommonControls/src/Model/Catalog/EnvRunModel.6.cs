@@ -334,9 +334,10 @@ namespace Selvivik.CommonControls.Model.Catalog
             request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool IncludeRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out IncludeRedirect);
+            request.AllowAutoRedirect = IncludeRedirect;
             int MaxNoOfRedirects = 0;
-            // The redirect settings are applied only when redirects are enabled. Otherwise the
-            // request keeps its default redirect behaviour.
+            // The redirect limit is applied only when redirects are enabled. Otherwise the
+            // request does not follow redirects.
             if (IncludeRedirect)
             {
                 request.AllowAutoRedirect = IncludeRedirect;

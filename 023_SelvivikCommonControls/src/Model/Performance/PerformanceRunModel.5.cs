@@ -65,6 +65,7 @@ namespace Selvivik.CommonControls.Model.Performance
                     request.ContentType = "application/x-www-form-urlencoded";
                     var webrequestautoredirect = false;
                     bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webrequestautoredirect);
+                    request.AllowAutoRedirect = webrequestautoredirect;
                     if (webrequestautoredirect)
                     {
                         request.AllowAutoRedirect = webrequestautoredirect;
@@ -156,6 +157,7 @@ namespace Selvivik.CommonControls.Model.Performance
 
                     request.UserAgent = Common.ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     request.ContentType = "application/x-www-form-urlencoded";
+                    request.AllowAutoRedirect = webrequestautoredirect;
                     if (webrequestautoredirect)
                     {
                         request.AllowAutoRedirect = webrequestautoredirect;
@@ -284,6 +286,7 @@ namespace Selvivik.CommonControls.Model.Performance
 
                     var webrequestautoredirect = false;
                     bool.TryParse(Common.ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out webrequestautoredirect);
+                    request.AllowAutoRedirect = webrequestautoredirect;
                     if (webrequestautoredirect)
                     {
                         request.AllowAutoRedirect = webrequestautoredirect;
@@ -447,6 +450,7 @@ namespace Selvivik.CommonControls.Model.Performance
                                                 request1.CookieContainer = Cookie_Container.DuplicateCookieChecker(cookie, bimodel);
                                             }
 
+                                            request1.AllowAutoRedirect = webrequestautoredirect;
                                             if (webrequestautoredirect)
                                             {
                                                 request1.AllowAutoRedirect = webrequestautoredirect;

@@ -456,6 +456,7 @@ namespace Selvivik.CommonControls.Model.Report
             request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
             bool enableAutoRedirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out enableAutoRedirect);
+            request.AllowAutoRedirect = enableAutoRedirect;
             if (enableAutoRedirect)
             {
                 request.AllowAutoRedirect = enableAutoRedirect;

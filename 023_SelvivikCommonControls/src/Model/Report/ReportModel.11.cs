@@ -75,6 +75,7 @@ namespace Selvivik.CommonControls.Model.Report
                     webrequest.ContentType = "application/x-www-form-urlencoded";
                     bool allowwebrequestautoredirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowwebrequestautoredirect);
+                    webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
                     if (allowwebrequestautoredirect)
                     {
                         webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -174,6 +175,7 @@ namespace Selvivik.CommonControls.Model.Report
                     webrequestwithcookie.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     webrequestwithcookie.ContentType = "application/x-www-form-urlencoded";
 
+                    webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
                     if (allowwebrequestautoredirect)
                     {
                         webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -323,6 +325,7 @@ namespace Selvivik.CommonControls.Model.Report
                 webrequest.Timeout = (Settings.TimeOut) * 1000;
                 bool allowwebrequestautoredirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowwebrequestautoredirect);
+                webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
                 if (allowwebrequestautoredirect)
                 {
                     webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -488,6 +491,7 @@ namespace Selvivik.CommonControls.Model.Report
                                     {
                                         webrequestwithcookie.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                                     }
+                                    webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
                                     if (allowwebrequestautoredirect)
                                     {
                                         webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;

@@ -79,6 +79,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                     Boolean auRedirect = false;
                     Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out auRedirect);
+                    httpWebRequest.AllowAutoRedirect = auRedirect;
                     if (auRedirect)
                     {
                         httpWebRequest.AllowAutoRedirect = auRedirect;
@@ -176,6 +177,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                     httpWebRequest1.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     httpWebRequest1.ContentType = "application/x-www-form-urlencoded";
+                    httpWebRequest1.AllowAutoRedirect = auRedirect;
                     if (auRedirect)
                     {
                         httpWebRequest1.AllowAutoRedirect = auRedirect;
@@ -310,6 +312,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     httpWebRequest.Timeout = Settings.TimeOut * 1000;
                     Boolean auRedirect = false;
                     Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out auRedirect);
+                    httpWebRequest.AllowAutoRedirect = auRedirect;
                     if (auRedirect)
                     {
                         httpWebRequest.AllowAutoRedirect = auRedirect;
@@ -466,6 +469,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                         {
                                             httpWebRequestForSSO.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                                         }
+                                        httpWebRequestForSSO.AllowAutoRedirect = auRedirect;
                                         if (auRedirect)
                                         {
                                             httpWebRequestForSSO.AllowAutoRedirect = auRedirect;
