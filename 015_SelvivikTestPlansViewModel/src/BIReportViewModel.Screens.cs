@@ -65,6 +65,21 @@ namespace Selvivik.TestPlans.ViewModel
             ViewRunSettingsCommand = new DelegateCommand(ViewRunSettingsAction);
             EventsHandler.OnSendEmail += EventsHandler_OnSendEmail;
             EventsHandler.OnMenuSelectionChanged += EventsHandler_OnMenuSelectionChanged;
+            EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
+        }
+
+        /// <summary>
+        /// Closing this plan's tab leaves the application events.
+        /// </summary>
+        private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+        {
+            TestPlan plan = e.Data as TestPlan;
+            if (plan != null && TestPlan != null && plan.Id == TestPlan.Id && plan.Name == TestPlan.Name)
+            {
+                EventsHandler.OnSendEmail -= EventsHandler_OnSendEmail;
+                EventsHandler.OnMenuSelectionChanged -= EventsHandler_OnMenuSelectionChanged;
+                EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            }
         }
 
         /// <summary>

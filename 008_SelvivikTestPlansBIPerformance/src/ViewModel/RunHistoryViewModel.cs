@@ -173,8 +173,16 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
 
   public RunHistoryViewModel()
   {
-    // This subscription to a shared event is never removed by any code shown here.
+    // These subscriptions to shared events are removed in DisposeViewModel when the plan's tab closes.
     EventsHandler.OnSendEmail += new EventHandler<CommonEventArgs>(this.EventsHandler_OnSendEmail);
+    EventsHandler.OnTPClosed += new EventHandler<CommonEventArgs>(this.EventsHandler_OnTPClosed);
+  }
+
+  private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+  {
+    TestPlan plan = e.Data as TestPlan;
+    if (plan != null && this.Test_Plan != null && plan.Id == this.Test_Plan.Id && plan.Name == this.Test_Plan.Name)
+      this.DisposeViewModel();
   }
 
   public Telerik.Windows.Controls.DelegateCommand SendEmailCommand
@@ -1433,7 +1441,12 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
     }
   }
 
-  public void DisposeViewModel() => this.Dispose();
+  public void DisposeViewModel()
+  {
+    EventsHandler.OnSendEmail -= new EventHandler<CommonEventArgs>(this.EventsHandler_OnSendEmail);
+    EventsHandler.OnTPClosed -= new EventHandler<CommonEventArgs>(this.EventsHandler_OnTPClosed);
+    this.Dispose();
+  }
 
   public void RefreshModelLoaded() => this.RefreshSelectedRun();
 

@@ -153,10 +153,21 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     }
 
     /// <summary>
-    /// Subscribes to the shared static event and never unsubscribes in the shown code, so every
-    /// instance handles every send request and filters in the handler.
+    /// Subscribes to the shared static events and leaves them in DisposeViewModel, which runs when
+    /// the plan's tab closes; every open instance handles every send request and filters in the handler.
     /// </summary>
-    public RunHistoryViewModel() => EventsHandler.OnSendEmail += new System.EventHandler<CommonEventArgs>(this.EventsHandler_OnSendEmail);
+    public RunHistoryViewModel()
+    {
+      EventsHandler.OnSendEmail += new System.EventHandler<CommonEventArgs>(this.EventsHandler_OnSendEmail);
+      EventsHandler.OnTPClosed += new System.EventHandler<CommonEventArgs>(this.EventsHandler_OnTPClosed);
+    }
+
+    private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+    {
+      Selvivik.Entities.TestPlan plan = e.Data as Selvivik.Entities.TestPlan;
+      if (plan != null && this.Test_Plan != null && plan.Id == this.Test_Plan.Id && plan.Name == this.Test_Plan.Name)
+        this.DisposeViewModel();
+    }
 
     public Telerik.Windows.Controls.DelegateCommand SendEmailCommand
     {
@@ -935,7 +946,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
       }
     }
 
-    public void DisposeViewModel() => this.Dispose();
+    public void DisposeViewModel()
+    {
+      EventsHandler.OnSendEmail -= new System.EventHandler<CommonEventArgs>(this.EventsHandler_OnSendEmail);
+      EventsHandler.OnTPClosed -= new System.EventHandler<CommonEventArgs>(this.EventsHandler_OnTPClosed);
+      this.Dispose();
+    }
 
     public void RefreshModelLoaded()
     {

@@ -62,9 +62,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
 
         public RunHistoryViewModel()
         {
-            // The event is static, so this subscription lives as long as the handler list holds
-            // this instance.
+            // The events are static; DisposeViewModel detaches both when the plan's tab closes.
             EventsHandler.OnSendEmail += new EventHandler<CommonEventArgs>(EventsHandler_OnSendEmail);
+            EventsHandler.OnTPClosed += new EventHandler<CommonEventArgs>(EventsHandler_OnTPClosed);
         }
         
         Telerik.Windows.Controls.DelegateCommand _SendEmailCommand;
@@ -830,11 +830,20 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
             }
         }
 
+        private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+        {
+            var plan = e.Data as TestPlan;
+            if (plan != null && Test_Plan != null && plan.Id == Test_Plan.Id && plan.Name == Test_Plan.Name)
+                DisposeViewModel();
+        }
+
         /// <summary>
-        /// Dispose comes from the base class.
+        /// Leaves the application events; Dispose comes from the base class.
         /// </summary>
         public void DisposeViewModel()
         {
+            EventsHandler.OnSendEmail -= EventsHandler_OnSendEmail;
+            EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
             Dispose();
         }
 
