@@ -87,9 +87,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     columnValueB = @"B." + '"' + targetMappingCollection.ElementAt(columnIndex).Column_Name + '"';
                 }
 
-                // Commas are added before every column except index 0, which keeps each select
+                // Commas are added before every column except the first one written, which keeps each select
                 // list a valid comma-separated list.
-                if (columnIndex != 0)
+                if (stringBuilderForColumnsInMatchQuery.Length != 0)
                 {
                     stringBuilderForColumnsInMatchQuery.Append(",");
                     stringBuilderForTColumnsInMatchQuery.Append(",");
@@ -102,7 +102,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // Only exact-compare columns (Var_Percentage 0) go into the md5 fingerprint.
                     // Columns with a tolerance are judged by the percentage test, so a small drift
                     // does not flip the hash.
-                    if (sColumn.Var_Percentage == 0)
+                    if (sColumn.Var_Percentage == 0 && !newEqMd5HashOfAllColumnsOfA.ToString().EndsWith("md5("))
                     {
                         newEqMd5HashOfAllColumnsOfA.Append("||");
                         newEqMd5HashOfAllColumnsOfB.Append("||");
@@ -226,7 +226,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
             }
             
-            // This closes the outer md5( that was opened at column index 0.
+            // This closes the outer md5( that was opened with the first column written.
             newEqMd5HashOfAllColumnsOfA.Append(")");
             newEqMd5HashOfAllColumnsOfB.Append(")");
             // sourceAColQuery finds rows whose exact-compare columns differ, and targetBColQuery
@@ -344,7 +344,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     columnValueB = @"B." + '"' + targetMappingCollection.ElementAt(columnIndex).Column_Name + '"';
                 }
 
-                if (columnIndex != 0)
+                if (stringBuilderForColumnsInMatchQuery.Length != 0)
                 {
                     stringBuilderForColumnsInMatchQuery.Append(",");
                     stringBuilderForTColumnsInMatchQuery.Append(",");
@@ -437,7 +437,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     columnValueATarget = @"TRIM(A." + '"' + sourceMappingCollection.ElementAt(columnIndex).Column_Name + '"' + ")";
                     columnValueBTarget = @"TRIM(B." + '"' + targetMappingCollection.ElementAt(columnIndex).Column_Name + '"' + ")";
 
-                if (columnIndex != 0)
+                if (stringBuilderForColumnsInMatchQuery.Length != 0)
                 {
                     stringBuilderForColumnsInMatchQuery.Append(",");
                     stringBuilderForTColumnsInMatchQuery.Append(",");

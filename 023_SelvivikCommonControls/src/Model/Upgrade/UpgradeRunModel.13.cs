@@ -58,9 +58,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                     difftargetColumnName = "RTRIM(LTRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"))";
 
-                    // The comma goes before each item except the one at index 0, so the lists come
+                    // The comma goes before each item except the first one written, so the lists come
                     // out as "a,b,c".
-                    if (i != 0)
+                    if (outputColumnQuerySource.Length != 0)
                     {
                         outputColumnQuerySource.Append(",");
                
@@ -175,7 +175,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                     difftargetColumnName = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
 
-                    if (i != 0)
+                    if (outputColumnQuerySource.Length != 0)
                     {
                         outputColumnQuerySource.Append(",");
                        
@@ -300,7 +300,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     diffsourceColumnName = "RTRIM(LTRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\"))";
 
                     difftargetColumnName = "RTRIM(LTRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\"))";
-                    if (i != 0)
+                    if (outputColumnQuerySource.Length != 0)
                     {
                         outputColumnQuerySource.Append(",");
                         previewOutputColumnQuerySource.Append(",");
@@ -310,21 +310,13 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         diffOutputColumnQueryTarget.Append(",");
                         notJoinQuery.Append(", ");
                         allNotJoinQuery.Append(", ");
-                        // Only columns compared exactly (Var_Percentage 0) go into the checksum.
-                        // Columns with an allowed variance are checked by the percentage test
-                        // instead, so small numeric drifts don't change the checksum.
-                        if (mappingSourceColumn.Var_Percentage==0)
-                        {
-                            stringBuilderChkSumSource.Append(" + ");
-                            stringBuilderChkSumTarget.Append(" + ");  
-                        }
                     }
                     else
                     {
-                        // The checksum expression is opened at index 0 and closed once the loop
-                        // has finished.
-                        stringBuilderChkSumSource.Append("CHECKSUM(");
-                        stringBuilderChkSumTarget.Append("CHECKSUM(");
+                        // The checksum expression is opened with the first column written and
+                        // closed once the loop has finished.
+                        stringBuilderChkSumSource.Append("CHECKSUM(0");
+                        stringBuilderChkSumTarget.Append("CHECKSUM(0");
                     }
                     // Output columns on both sides are aliased with the target column names. This
                     // lines up the column names in the except and intersect queries and in the
@@ -354,12 +346,12 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // is within an allowed 10. This version feeds the matched query and prints
                         // the cell when the variance is within the limit. If either side is zero
                         // or null, the outer CASE has no ELSE, so the cell is NULL.
-                        notjoinallquerysource = " CASE WHEN (abs(" + sourceColumnName + ")!=0  and abs(" + sourceColumnName + ") is not null  and abs(" + targetColumnName + ")!=0 and abs(" + targetColumnName + ") is not null)   then CASE WHEN abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2)) <=" + mappingSourceColumn.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + sourceColumnName + ") = CONVERT(VARCHAR(MAX)," + targetColumnName + ") THEN " + sourceColumnName + " ELSE 'Pre-Connection: '  + " + sourceColumnName + " + CHAR(13) + CHAR(10) + 'Post-Connection: '  + " + targetColumnName + "+ CHAR(13) + CHAR(10)  +'Variance:'+abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2))+ CHAR(13) + CHAR(10) + 'Allowed Variance: '  + " + mappingSourceColumn.Var_Percentage + " else 'NA' END END as " + targetMappingCollection.ElementAt(i).Column_Name ;
+                        notjoinallquerysource = " CASE WHEN (abs(" + sourceColumnName + ")!=0  and abs(" + sourceColumnName + ") is not null  and abs(" + targetColumnName + ")!=0 and abs(" + targetColumnName + ") is not null)   then CASE WHEN abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2)) <=" + mappingSourceColumn.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + sourceColumnName + ") = CONVERT(VARCHAR(MAX)," + targetColumnName + ") THEN " + sourceColumnName + " ELSE 'Pre-Connection: '  + " + sourceColumnName + " + CHAR(13) + CHAR(10) + 'Post-Connection: '  + " + targetColumnName + "+ CHAR(13) + CHAR(10)  +'Variance:'+CONVERT(VARCHAR(MAX),abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2)))+ CHAR(13) + CHAR(10) + 'Allowed Variance: " + mappingSourceColumn.Var_Percentage + "' END else 'NA' END END as " + targetMappingCollection.ElementAt(i).Column_Name ;
                         // Same formula as the matched version, with the test reversed (>). The
                         // differences query then shows the pre and post values, the variance and
                         // the allowed variance when the limit is exceeded. Example: 200 against
                         // 170 gives 15.00, which exceeds 10.
-                        notjoinoutputquerysource = " CASE WHEN (abs(" + sourceColumnName + ")!=0  and abs(" + sourceColumnName + ") is not null  and abs(" + targetColumnName + ")!=0 and abs(" + targetColumnName + ") is not null)   then CASE WHEN abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2)) > " + mappingSourceColumn.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + sourceColumnName + ") = CONVERT(VARCHAR(MAX)," + targetColumnName + ") THEN " + sourceColumnName + " ELSE 'Pre-Connection: '  + " + sourceColumnName + " + CHAR(13) + CHAR(10) + 'Post-Connection: '  + " + targetColumnName + "+ CHAR(13) + CHAR(10)  +'Variance:'+abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2))+ CHAR(13) + CHAR(10) + 'Allowed Variance: '  + " + mappingSourceColumn.Var_Percentage + "  else 'NA' END END  as " + targetMappingCollection.ElementAt(i).Column_Name ;
+                        notjoinoutputquerysource = " CASE WHEN (abs(" + sourceColumnName + ")!=0  and abs(" + sourceColumnName + ") is not null  and abs(" + targetColumnName + ")!=0 and abs(" + targetColumnName + ") is not null)   then CASE WHEN abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2)) > " + mappingSourceColumn.Var_Percentage + " THEN CASE WHEN CONVERT(VARCHAR(MAX)," + sourceColumnName + ") = CONVERT(VARCHAR(MAX)," + targetColumnName + ") THEN " + sourceColumnName + " ELSE 'Pre-Connection: '  + " + sourceColumnName + " + CHAR(13) + CHAR(10) + 'Post-Connection: '  + " + targetColumnName + "+ CHAR(13) + CHAR(10)  +'Variance:'+CONVERT(VARCHAR(MAX),abs(Round(((abs(" + sourceColumnName + ")-abs(" + targetColumnName + "))/abs(" + sourceColumnName + "))*100,2)))+ CHAR(13) + CHAR(10) + 'Allowed Variance: " + mappingSourceColumn.Var_Percentage + "' END else 'NA' END END  as " + targetMappingCollection.ElementAt(i).Column_Name ;
 
 
                     }
@@ -370,11 +362,14 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
                     if (mappingSourceColumn.Var_Percentage == 0)
                     {
+                        // Only columns compared exactly (Var_Percentage 0) go into the checksum.
+                        // Columns with an allowed variance are checked by the percentage test
+                        // instead, so small numeric drifts don't change the checksum.
                         // Each per-column CHECKSUM is cast to BIGINT before the values are added
                         // together. This keeps the sum of several int checksums from overflowing
                         // int.
-                        stringBuilderChkSumSource.Append("CAST(CHECKSUM(" + sourceColumnName + ") as BIGINT)");
-                        stringBuilderChkSumTarget.Append("CAST(CHECKSUM(" + targetColumnName + ") as BIGINT)");
+                        stringBuilderChkSumSource.Append(" + CAST(CHECKSUM(" + sourceColumnName + ") as BIGINT)");
+                        stringBuilderChkSumTarget.Append(" + CAST(CHECKSUM(" + targetColumnName + ") as BIGINT)");
                     }
                     // Key columns are only used for the join when no duplicates exist, because
                     // duplicate keys would pair one row with several rows.
