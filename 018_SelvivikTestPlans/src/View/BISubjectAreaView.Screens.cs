@@ -37,7 +37,13 @@ namespace Selvivik.TestPlans.View
                 return;
             // Run History is made anew each time, so that it reads the runs made since.
             if (step.Control == null || step.Tag == "Run History")
+            {
+                // The Run History screen it replaces leaves the application events.
+                RunHistoryView oldHistory = step.Control as RunHistoryView;
+                if (oldHistory != null)
+                    oldHistory.DataSource.DisposeViewModel();
                 step.Control = CreateScreen(plan, step);
+            }
             stepHost.Content = step.Control;
         }
 
