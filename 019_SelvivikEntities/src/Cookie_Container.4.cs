@@ -87,9 +87,9 @@ namespace Selvivik.Entities
                 string keysString = ConfigSharedData.Instance.ConfigSettings["OBIEEImpersonateCookies"].ToString();
                 string[] keys = keysString.Split(new string[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
                 keys = keys.Select(r => r.ToUpper()).ToArray();
-                // Additional_url must parse as an absolute URI or the Uri constructor throws. Only
-                // cookies that match that URI are copied.
-                var cookie_list = userdata.Additional_cookie.GetCookies(new Uri(userdata.Additional_url));
+                // Only cookies that match Additional_url, or Url when Additional_url is empty, are
+                // copied.
+                var cookie_list = userdata.Additional_cookie.GetCookies(new Uri(string.IsNullOrEmpty(userdata.Additional_url) ? userdata.Url : userdata.Additional_url));
                 foreach (Cookie c in cookie_list)
                 {
                     // Cookies named in OBIEEImpersonateCookies are left out, compared
