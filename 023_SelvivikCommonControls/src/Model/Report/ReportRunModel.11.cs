@@ -100,8 +100,8 @@ namespace Selvivik.CommonControls.Model.Report
                         allMatColumns.Append(vForMtStr);
                         if (map.Var_Percentage == 0)
                         {
-                            varQMapN2M.Append(AMapStr);
-                            varQMapM2N.Append(BMapStr);
+                            varQMapN2M.Append("IFNULL(" + AMapStr + ",'')");
+                            varQMapM2N.Append("IFNULL(" + BMapStr + ",'')");
                         }
 
                         if (map.Is_Join && !duplicateExist)
