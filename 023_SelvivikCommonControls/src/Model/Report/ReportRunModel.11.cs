@@ -336,8 +336,8 @@ namespace Selvivik.CommonControls.Model.Report
                     allMatColumns.Append(vForMtStr);
                     if (map.Var_Percentage == 0)
                     {
-                        varQMapN2M.Append("md5(" + AMapStr + ")");
-                        varQMapM2N.Append("md5(" + BMapStr + ")");
+                        varQMapN2M.Append("COALESCE(md5(" + AMapStr + "), '-')");
+                        varQMapM2N.Append("COALESCE(md5(" + BMapStr + "), '-')");
                     }
 
                     if (map.Is_Join && !duplicateExist)

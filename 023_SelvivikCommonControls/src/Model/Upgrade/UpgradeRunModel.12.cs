@@ -113,6 +113,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // The fingerprint has the form md5(md5(c1)||md5(c2)...), with the outer md5
                     // closed after the loop. Hashing each column first keeps the values 'ab','c'
                     // and 'a','bc' from giving the same concatenated string.
+                    // A null column counts as '-', so it does not make the whole fingerprint null.
                     newEqMd5HashOfAllColumnsOfA.Append("md5(");
                     newEqMd5HashOfAllColumnsOfB.Append("md5(");
                 }
@@ -154,8 +155,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 
                 if (sColumn.Var_Percentage == 0)
                 {
-                    newEqMd5HashOfAllColumnsOfA.Append("md5(" + columnValueA + ")");
-                    newEqMd5HashOfAllColumnsOfB.Append("md5(" + columnValueB + ")");
+                    newEqMd5HashOfAllColumnsOfA.Append("COALESCE(md5(" + columnValueA + "), '-')");
+                    newEqMd5HashOfAllColumnsOfB.Append("COALESCE(md5(" + columnValueB + "), '-')");
                 }
 
                 // Join keys build the join condition and the duplicate-key lists only when
