@@ -2410,6 +2410,7 @@ namespace Selvivik.Entities
 
                     bool includeWebRedirects = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out includeWebRedirects);
+                    WebReq.AllowAutoRedirect = includeWebRedirects;
                     if (includeWebRedirects)
                     {
                         WebReq.AllowAutoRedirect = includeWebRedirects;
@@ -3086,7 +3087,7 @@ namespace Selvivik.Entities
                 try
                 {
                     DateTime timevariable = DateTime.Now.AddMinutes(15);
-                    Token_Duration = (value - timevariable).Minutes;
+                    Token_Duration = (int)(value - timevariable).TotalMinutes;
                 }
                 catch (Exception)
                 {
@@ -4681,6 +4682,7 @@ namespace Selvivik.Entities
 
             bool includeWebRedirects = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out includeWebRedirects);
+            WebReq.AllowAutoRedirect = includeWebRedirects;
             if (includeWebRedirects)
             {
                 WebReq.AllowAutoRedirect = includeWebRedirects;

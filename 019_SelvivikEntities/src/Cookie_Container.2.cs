@@ -82,6 +82,7 @@ namespace Selvivik.Entities
                         bool b_WebRequestAutoRedirect = false;
 
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out b_WebRequestAutoRedirect);
+                        request.AllowAutoRedirect = b_WebRequestAutoRedirect;
 
                         if (b_WebRequestAutoRedirect)
                         {
@@ -200,6 +201,7 @@ namespace Selvivik.Entities
                     }
 
                     #endregion
+                    request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
                     if (b_WebRequestAutoRedirect)
                     {
                         request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
@@ -297,6 +299,7 @@ namespace Selvivik.Entities
 
                         bool b_WebRequestAutoRedirect = false;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out b_WebRequestAutoRedirect);
+                        request.AllowAutoRedirect = b_WebRequestAutoRedirect;
 
                         if (b_WebRequestAutoRedirect)
                         {
@@ -451,6 +454,7 @@ namespace Selvivik.Entities
 
                                             #region AllowAutoRedirect
 
+                                            request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
                                             if (b_WebRequestAutoRedirect)
                                             {
                                                 request1.AllowAutoRedirect = b_WebRequestAutoRedirect;
@@ -515,12 +519,12 @@ namespace Selvivik.Entities
         public static bool CreateUsersCookie(IEnumerable<BIModel> users, int timeout, string parameters, bool normalRun, bool isstressrun = false)
         {
             bool isUserSiggnedin = false;
-            double Selnium_Btime = 0;
             if (users != null && users.Count() > 0)
             {
                 var tasks = users.Select((user) => Task.Run(() =>
                 {
                     user.Selenium_BrowserTime = 0;
+                    double Selnium_Btime = 0;
 
                     bool userSignedIn = false;
 
@@ -584,6 +588,7 @@ namespace Selvivik.Entities
                     {
                         var trailCount = 0;
                         bool rt = false;
+                        bool userSiggnedin = false;
                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["AutoTrialCount"], out trailCount);
                         for (int i = 0; i < trailCount; i++)
                         {
@@ -602,13 +607,13 @@ namespace Selvivik.Entities
                                 {
                                     if (user.ModelVersion != BIModelVersion.Eleven_G)
                                     {
-                                        isUserSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
+                                        userSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
                                     }
                                     else
                                     {
-                                        isUserSiggnedin = true;
+                                        userSiggnedin = true;
                                     }
-                                    if (!isUserSiggnedin)
+                                    if (!userSiggnedin)
                                     {
                                         Logger4Net.Write(LogLevel.Warn, $"Failed to Sign In for - Connection: {user.Name} - User: {user.ActualUserName}");
                                         Logger4Net.Write(LogLevel.Debug, $"Re-generating obiee cookie for - Connection: {user.Name} - User: {user.ActualUserName}");
@@ -624,21 +629,25 @@ namespace Selvivik.Entities
                                 }
                             }
                         }
-                        if (!isUserSiggnedin)
+                        if (!userSiggnedin)
                         {
                             if (rt)
                             {
                                 if (user.ModelVersion != BIModelVersion.Eleven_G)
                                 {
-                                    isUserSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
+                                    userSiggnedin = VerifyUserLoginWithTrailCount(user, timeout);
                                 }
                                 else
                                 {
-                                    isUserSiggnedin = true;
+                                    userSiggnedin = true;
                                 }
                             }
                         }
-                        if (isUserSiggnedin && user.IsActAs)
+                        if (userSiggnedin)
+                        {
+                            isUserSiggnedin = true;
+                        }
+                        if (userSiggnedin && user.IsActAs)
                         {
                             //if ActAS server requires to be configured, navigate again / to trigger the ActAs behavior and grab the new cookies
                             if (normalRun)

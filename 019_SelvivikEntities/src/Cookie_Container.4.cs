@@ -26,8 +26,7 @@ namespace Selvivik.Entities
         private static String CheckUserCookieLoggedInOrNot(BIModel userdata, int timeout, ref CookieContainer cookieContainer, string parameters)
         {
             // tempContainer is reassigned only on the impersonation path. Act-as requests (IsActAs
-            // without IsImpersonate) send this container as it was created here, holding no
-            // cookies.
+            // without IsImpersonate) do not use it and send the caller's container instead.
             CookieContainer tempContainer = new CookieContainer();
 
             string rootUrl = GetRootUrl(userdata, true);
@@ -88,9 +87,9 @@ namespace Selvivik.Entities
                 string keysString = ConfigSharedData.Instance.ConfigSettings["OBIEEImpersonateCookies"].ToString();
                 string[] keys = keysString.Split(new string[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
                 keys = keys.Select(r => r.ToUpper()).ToArray();
-                // Additional_url must parse as an absolute URI or the Uri constructor throws. Only
-                // cookies that match that URI are copied.
-                var cookie_list = userdata.Additional_cookie.GetCookies(new Uri(userdata.Additional_url));
+                // Only cookies that match Additional_url, or Url when Additional_url is empty, are
+                // copied.
+                var cookie_list = userdata.Additional_cookie.GetCookies(new Uri(string.IsNullOrEmpty(userdata.Additional_url) ? userdata.Url : userdata.Additional_url));
                 foreach (Cookie c in cookie_list)
                 {
                     // Cookies named in OBIEEImpersonateCookies are left out, compared
@@ -112,9 +111,10 @@ namespace Selvivik.Entities
             bool isautoredirect = false;
             bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(),
                 out isautoredirect);
+            req.AllowAutoRedirect = isautoredirect;
 
-            // When the setting is missing or false, AllowAutoRedirect keeps the HttpWebRequest
-            // default.
+            // When the setting is missing or false, AllowAutoRedirect is false and
+            // redirects are not followed.
             if (isautoredirect)
             {
                 req.AllowAutoRedirect = isautoredirect;
@@ -243,10 +243,10 @@ namespace Selvivik.Entities
                 if (userdata.IsImpersonate || userdata.IsActAs)
                 {
                     request.Method = "POST";
-                    // The follow-up request reuses tempContainer, so cookies set by the first
-                    // response's Set-Cookie headers carry over along with the filtered
-                    // impersonation cookies.
-                    request.CookieContainer = tempContainer;
+                    // The follow-up request reuses the first request's container, so cookies set
+                    // by the first response's Set-Cookie headers carry over along with the
+                    // filtered impersonation cookies.
+                    request.CookieContainer = cookieContainer;
                 }
                 else
                 {
@@ -255,6 +255,7 @@ namespace Selvivik.Entities
                     request.Method = "GET";
                     request.CookieContainer = cookieContainer;
                 }
+                request.AllowAutoRedirect = isautoredirect;
                 if (isautoredirect)
                 {
                     request.AllowAutoRedirect = isautoredirect;
@@ -384,6 +385,7 @@ namespace Selvivik.Entities
 
                 bool isautoredirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out isautoredirect);
+                request.AllowAutoRedirect = isautoredirect;
 
                 if (isautoredirect)
                 {
@@ -480,6 +482,7 @@ namespace Selvivik.Entities
                 reqs.Method = "GET";
                 reqs.CookieContainer = cookieContainer;
 
+                reqs.AllowAutoRedirect = isautoredirect;
                 if (isautoredirect)
                 {
                     reqs.AllowAutoRedirect = isautoredirect;

@@ -78,8 +78,9 @@ namespace Selvivik.Entities
                     loginRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool autoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
-                    // Redirect settings are applied only when the flag parses as true. Otherwise
-                    // the request keeps the HttpWebRequest defaults.
+                    loginRequest.AllowAutoRedirect = autoRedirect;
+                    // The redirect limit is applied only when the flag parses as true. Otherwise
+                    // the request does not follow redirects.
                     if (autoRedirect)
                     {
                         loginRequest.AllowAutoRedirect = autoRedirect;
@@ -216,6 +217,7 @@ namespace Selvivik.Entities
                     reportRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     // The second request reuses autoRedirect and keepAlive parsed for the first
                     // request, but it parses the redirect count again.
+                    reportRequest.AllowAutoRedirect = autoRedirect;
                     if (autoRedirect)
                     {
                         reportRequest.AllowAutoRedirect = autoRedirect;
@@ -258,9 +260,8 @@ namespace Selvivik.Entities
                 }
                 else
                 {
-                    // In the non-published branch the request is sent twice: once asynchronously
-                    // and once synchronously. The second read overwrites responseData, so the
-                    // bytes returned come from the synchronous call.
+                    // In the non-published branch the response is read asynchronously. The
+                    // synchronous read runs only when the asynchronous one produced no data.
                     Logger4Net.Write(LogLevel.Debug, "Requesting Url : " + url);
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                     try
@@ -293,6 +294,7 @@ namespace Selvivik.Entities
                     request.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     bool autoRedirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out autoRedirect);
+                    request.AllowAutoRedirect = autoRedirect;
                     if (autoRedirect)
                     {
                         request.AllowAutoRedirect = autoRedirect;
@@ -320,6 +322,7 @@ namespace Selvivik.Entities
                         }
                     }
 
+                    if (responseData == null)
                     using (WebResponse response = request.GetResponse())
                     {
                         Logger4Net.Write(LogLevel.Debug, "Request timeout : " + request.Timeout.ToString());
@@ -343,9 +346,9 @@ namespace Selvivik.Entities
         }
 
         /// <summary>
-        /// Holds state shared by all users in one refresh run. timeout and Selnium_Btime live on
-        /// this single instance, and the per-user tasks run in parallel, so they all read and write
-        /// the same fields.
+        /// Holds state shared by all users in one refresh run. timeout lives on this single
+        /// instance, and the per-user tasks run in parallel, so they all read and write the same
+        /// field.
         /// </summary>
         private sealed class UserSessionRefresher
         {
@@ -366,6 +369,7 @@ namespace Selvivik.Entities
                 return Task.Run(new Action(() =>
                 {
                     int refreshInterval = 0;
+                    double browserTime = 0.0;
                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["CookieSessionRefreshInterval"], out refreshInterval);
                     bool signedIn;
                     bool loginVerified;
@@ -379,7 +383,7 @@ namespace Selvivik.Entities
                     DateTime createdTime = user.CookieSession_CreatedTime;
                     if (createdTime.AddSeconds((double)refreshInterval) <= DateTime.Now)
                     {
-                        // Browser time is reset and then gathered from the Selnium_Btime
+                        // Browser time is reset and then gathered from a per-task
                         // accumulator after each cookie call. The accumulator is zeroed right
                         // after each use, so values are not counted twice.
                         user.Selenium_BrowserTime = 0.0;
@@ -395,9 +399,9 @@ namespace Selvivik.Entities
                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                             }
 
-                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref Selnium_Btime);
-                            user.Selenium_BrowserTime += Selnium_Btime;
-                            Selnium_Btime = 0.0;
+                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref browserTime);
+                            user.Selenium_BrowserTime += browserTime;
+                            browserTime = 0.0;
                         }
 
                         if (user.Cookie != null)
@@ -462,9 +466,9 @@ namespace Selvivik.Entities
                             {
                                 if (user.BI_Conn_Type == BIConnectionType.Selenium || user.BI_Conn_Type == BIConnectionType.ActiveDirectory)
                                 {
-                                    Cookie_Container.CheckSeleniumConnection(user, ref Selnium_Btime, signedIn, false, false);
-                                    user.Selenium_BrowserTime += Selnium_Btime;
-                                    Selnium_Btime = 0.0;
+                                    Cookie_Container.CheckSeleniumConnection(user, ref browserTime, signedIn, false, false);
+                                    user.Selenium_BrowserTime += browserTime;
+                                    browserTime = 0.0;
                                 }
                             }
                         }
@@ -495,9 +499,9 @@ namespace Selvivik.Entities
                                         int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                                     }
 
-                                    user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref Selnium_Btime);
-                                    user.Selenium_BrowserTime += Selnium_Btime;
-                                    Selnium_Btime = 0.0;
+                                    user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref browserTime);
+                                    user.Selenium_BrowserTime += browserTime;
+                                    browserTime = 0.0;
                                 }
 
                                 if (user.Cookie != null)
@@ -527,9 +531,9 @@ namespace Selvivik.Entities
                                                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["CommonTimeOut"].ToString(), out timeout);
                                             }
 
-                                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref Selnium_Btime);
-                                            user.Selenium_BrowserTime += Selnium_Btime;
-                                            Selnium_Btime = 0.0;
+                                            user.Cookie = Cookie_Container.GetUserCookie(user, timeout, ref browserTime);
+                                            user.Selenium_BrowserTime += browserTime;
+                                            browserTime = 0.0;
                                             cookieRegenerated = true;
                                         }
                                         else

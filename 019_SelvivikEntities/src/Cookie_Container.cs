@@ -34,7 +34,7 @@ namespace Selvivik.Entities
                         SslPolicyErrors sslPolicyErrors
                         )
                     {
-                        return true; // **** Always accept
+                        return sslPolicyErrors == SslPolicyErrors.None;
                     };
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;
@@ -70,6 +70,7 @@ namespace Selvivik.Entities
                 httpWebRequest.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                 bool AllowAutoRedirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out AllowAutoRedirect);
+                httpWebRequest.AllowAutoRedirect = AllowAutoRedirect;
                 if (AllowAutoRedirect)
                 {
                     httpWebRequest.AllowAutoRedirect = AllowAutoRedirect;
@@ -130,7 +131,7 @@ namespace Selvivik.Entities
                         SslPolicyErrors sslPolicyErrors
                         )
                     {
-                        return true; // **** Always accept
+                        return sslPolicyErrors == SslPolicyErrors.None;
                     };
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
@@ -161,6 +162,7 @@ namespace Selvivik.Entities
                     Logger4Net.WriteException(e);
                 }
                 httpWebRequest_get.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
+                httpWebRequest_get.AllowAutoRedirect = AllowAutoRedirect;
                 if (AllowAutoRedirect)
                 {
                     httpWebRequest_get.AllowAutoRedirect = AllowAutoRedirect;
@@ -281,7 +283,7 @@ namespace Selvivik.Entities
                 ServicePointManager.DefaultConnectionLimit = 48;
                 ServicePointManager.CertificatePolicy = new AcceptAllCertificatePolicy();
                 ServicePointManager.ServerCertificateValidationCallback =
-                    (sender, cert, chain, errors) => true;
+                    (sender, cert, chain, errors) => errors == SslPolicyErrors.None;
                 ServicePointManager.SecurityProtocol =
                     SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 int MaxServicePointIdleTime = 100;

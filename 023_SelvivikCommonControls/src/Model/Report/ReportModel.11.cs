@@ -39,6 +39,7 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxRowsCount"].ToString(), out CompareRowsCount);
             }
+            int configuredRowsCount = CompareRowsCount;
             if (bimodel_type == BIModelType.WebAPI)
             {
                 try
@@ -74,6 +75,7 @@ namespace Selvivik.CommonControls.Model.Report
                     webrequest.ContentType = "application/x-www-form-urlencoded";
                     bool allowwebrequestautoredirect = false;
                     bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowwebrequestautoredirect);
+                    webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
                     if (allowwebrequestautoredirect)
                     {
                         webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -173,6 +175,7 @@ namespace Selvivik.CommonControls.Model.Report
                     webrequestwithcookie.UserAgent = ConfigSharedData.Instance.ConfigSettings["WebRequestUserAgent"].ToString();
                     webrequestwithcookie.ContentType = "application/x-www-form-urlencoded";
 
+                    webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
                     if (allowwebrequestautoredirect)
                     {
                         webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -322,6 +325,7 @@ namespace Selvivik.CommonControls.Model.Report
                 webrequest.Timeout = (Settings.TimeOut) * 1000;
                 bool allowwebrequestautoredirect = false;
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["WebRequestAutoRedirect"].ToString(), out allowwebrequestautoredirect);
+                webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
                 if (allowwebrequestautoredirect)
                 {
                     webrequest.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -433,13 +437,13 @@ namespace Selvivik.CommonControls.Model.Report
 
                                             if (bimodel.Url.ToLower().Contains("mstrweb"))
                                             {
-                                                url += "mstrWeb";
-                                                url = url + "?" + link;
+                                                int pageindex = link.IndexOf("mstrWeb?");
+                                                url += pageindex >= 0 ? link.Substring(pageindex) : "mstrWeb?" + link;
                                             }
                                             else
                                             {
-                                                url += "Main.aspx";
-                                                url = url + "?" + link;
+                                                int pageindex = link.IndexOf("Main.aspx?");
+                                                url += pageindex >= 0 ? link.Substring(pageindex) : "Main.aspx?" + link;
                                             }
                                             toInclude = true;
                                             break;
@@ -487,6 +491,7 @@ namespace Selvivik.CommonControls.Model.Report
                                     {
                                         webrequestwithcookie.CookieContainer = DuplicateCookieChecker(cookie, bimodel);
                                     }
+                                    webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
                                     if (allowwebrequestautoredirect)
                                     {
                                         webrequestwithcookie.AllowAutoRedirect = allowwebrequestautoredirect;
@@ -513,7 +518,7 @@ namespace Selvivik.CommonControls.Model.Report
                                         int rowcount = 0;
                                         foreach (var line in lines)
                                         {
-                                            if (rowcount <= rowcountdt && isReportAccess == false)
+                                            if (rowcount <= configuredRowsCount && isReportAccess == false)
                                             {
                                                 if (rowcount == 0)
                                                 {

@@ -87,9 +87,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     columnValueB = @"B." + '"' + targetMappingCollection.ElementAt(columnIndex).Column_Name + '"';
                 }
 
-                // Commas are added before every column except index 0, which keeps each select
+                // Commas are added before every column except the first one written, which keeps each select
                 // list a valid comma-separated list.
-                if (columnIndex != 0)
+                if (stringBuilderForColumnsInMatchQuery.Length != 0)
                 {
                     stringBuilderForColumnsInMatchQuery.Append(",");
                     stringBuilderForTColumnsInMatchQuery.Append(",");
@@ -102,7 +102,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // Only exact-compare columns (Var_Percentage 0) go into the md5 fingerprint.
                     // Columns with a tolerance are judged by the percentage test, so a small drift
                     // does not flip the hash.
-                    if (sColumn.Var_Percentage == 0)
+                    if (sColumn.Var_Percentage == 0 && !newEqMd5HashOfAllColumnsOfA.ToString().EndsWith("md5("))
                     {
                         newEqMd5HashOfAllColumnsOfA.Append("||");
                         newEqMd5HashOfAllColumnsOfB.Append("||");
@@ -113,6 +113,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // The fingerprint has the form md5(md5(c1)||md5(c2)...), with the outer md5
                     // closed after the loop. Hashing each column first keeps the values 'ab','c'
                     // and 'a','bc' from giving the same concatenated string.
+                    // A null column counts as '-', so it does not make the whole fingerprint null.
                     newEqMd5HashOfAllColumnsOfA.Append("md5(");
                     newEqMd5HashOfAllColumnsOfB.Append("md5(");
                 }
@@ -154,8 +155,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 
                 if (sColumn.Var_Percentage == 0)
                 {
-                    newEqMd5HashOfAllColumnsOfA.Append("md5(" + columnValueA + ")");
-                    newEqMd5HashOfAllColumnsOfB.Append("md5(" + columnValueB + ")");
+                    newEqMd5HashOfAllColumnsOfA.Append("COALESCE(md5(" + columnValueA + "), '-')");
+                    newEqMd5HashOfAllColumnsOfB.Append("COALESCE(md5(" + columnValueB + "), '-')");
                 }
 
                 // Join keys build the join condition and the duplicate-key lists only when
@@ -226,7 +227,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
             }
             
-            // This closes the outer md5( that was opened at column index 0.
+            // This closes the outer md5( that was opened with the first column written.
             newEqMd5HashOfAllColumnsOfA.Append(")");
             newEqMd5HashOfAllColumnsOfB.Append(")");
             // sourceAColQuery finds rows whose exact-compare columns differ, and targetBColQuery
@@ -344,7 +345,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     columnValueB = @"B." + '"' + targetMappingCollection.ElementAt(columnIndex).Column_Name + '"';
                 }
 
-                if (columnIndex != 0)
+                if (stringBuilderForColumnsInMatchQuery.Length != 0)
                 {
                     stringBuilderForColumnsInMatchQuery.Append(",");
                     stringBuilderForTColumnsInMatchQuery.Append(",");
@@ -437,7 +438,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     columnValueATarget = @"TRIM(A." + '"' + sourceMappingCollection.ElementAt(columnIndex).Column_Name + '"' + ")";
                     columnValueBTarget = @"TRIM(B." + '"' + targetMappingCollection.ElementAt(columnIndex).Column_Name + '"' + ")";
 
-                if (columnIndex != 0)
+                if (stringBuilderForColumnsInMatchQuery.Length != 0)
                 {
                     stringBuilderForColumnsInMatchQuery.Append(",");
                     stringBuilderForTColumnsInMatchQuery.Append(",");
