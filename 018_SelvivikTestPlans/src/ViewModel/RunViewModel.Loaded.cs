@@ -11,6 +11,9 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public void OnViewModelLoaded()
         {
+            // The Stop button is heard through the application event, once per view model.
+            Selvivik.Common.Events.EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
+            Selvivik.Common.Events.EventsHandler.OnStopTestRun += EventsHandler_OnStopTestRun;
             ExecuteLoaded(null);
         }
     }
