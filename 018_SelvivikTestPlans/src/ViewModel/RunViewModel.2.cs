@@ -393,6 +393,8 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 if (disposing)
                 {
+                    Common.Events.EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
+                    Common.Events.EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
                     CurrentStep.Dispose();
                 }
             }

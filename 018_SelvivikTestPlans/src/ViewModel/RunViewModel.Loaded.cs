@@ -11,9 +11,12 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         public void OnViewModelLoaded()
         {
-            // The Stop button is heard through the application event, once per view model.
+            // The Stop button and the plan's tab closing are heard through the application events,
+            // once per view model.
             Selvivik.Common.Events.EventsHandler.OnStopTestRun -= EventsHandler_OnStopTestRun;
             Selvivik.Common.Events.EventsHandler.OnStopTestRun += EventsHandler_OnStopTestRun;
+            Selvivik.Common.Events.EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            Selvivik.Common.Events.EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
             ExecuteLoaded(null);
         }
     }
