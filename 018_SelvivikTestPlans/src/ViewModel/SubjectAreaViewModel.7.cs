@@ -95,10 +95,6 @@ namespace Selvivik.TestPlans.ViewModel
                             string selected_Children_Xml = selectedItems.Selected_Children_Xml;
                             main_items.Tc_Id = selectedItems.Tc_Id;
                             DataTable selected_children = Selvivik.TestPlans.Data.DBHelper.ConvertXMLToDatatable(selected_Children_Xml);
-                            if (main_items.Children == null)
-                            {
-                                continue;
-                            }
                             // A folder is marked selected only when its saved XML yields at least
                             // one row whose Name and Schema_Name match a child's Name and Path; an
                             // empty table leaves any_item_selected false.
