@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.ViewModel
                         });
                         int run_count = 0;
                         run_count = RunModelCollection.Where(r => r.run_state == ReportRunStatus.Ended).Count();
-                        Report_Run_Message = "Completed " + rp_count + " of " + runCollection.Count();
+                        Report_Run_Message = "Completed " + run_count + " of " + runCollection.Count();
                         OnPropertyChanged(() => Report_Run_Message);
                         await Task.Run(() =>
                         {
