@@ -326,7 +326,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             foreach (TableauParameter param in this.Model.ParametersCollection.Where(p => p.Selected).ToList())
                             {
                                 if (param.CurrentValue != null && !string.IsNullOrEmpty(param.CurrentValue.value.ToString()))
-                                    parambuilder.Append(string.Format("&{0}={1}", param.Name, param.CurrentValue.value.ToString()));
+                                    parambuilder.Append(string.Format("&{0}={1}", param.Name, Uri.EscapeDataString(param.CurrentValue.value.ToString())));
                             }
                             url_connection = parambuilder.ToString();
                         }
