@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using Selvivik.Common.Logging;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System;
 using Selvivik.Common.Configuration;
 using Selvivik.ArchitectedInterfaces;
@@ -244,7 +245,7 @@ namespace Selvivik.CommonControls.RunHistory
                                 runModel.RunLog = row["MESSAGE"].ToString();
                                 var jsonString = row["TESTCASE_JSON"].ToString();
                                 jsonString = jsonString.Replace("''", "'");
-                                runModel.BenchmarkTestCase = Newtonsoft.Json.JsonConvert.DeserializeObject<FunctionalTestCaseModel>(jsonString, new JsonSerializerSettings() { ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor, TypeNameHandling = TypeNameHandling.Auto });
+                                runModel.BenchmarkTestCase = Newtonsoft.Json.JsonConvert.DeserializeObject<FunctionalTestCaseModel>(jsonString, new JsonSerializerSettings() { ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor, TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new TestCaseTypeBinder() });
                                 object objValue = row["START_TIME"];
                                 if (objValue != DBNull.Value)
                                 {
@@ -454,6 +455,34 @@ namespace Selvivik.CommonControls.RunHistory
             }
 
             #endregion
+        }
+
+        private sealed class TestCaseTypeBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = base.BindToType(assemblyName, typeName);
+                if (!IsKnownType(type))
+                {
+                    throw new JsonSerializationException("Type not permitted: " + typeName);
+                }
+                return type;
+            }
+
+            private static bool IsKnownType(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsKnownType(type.GetElementType());
+                }
+                if (type.IsGenericType && !type.IsGenericTypeDefinition)
+                {
+                    return IsKnownType(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsKnownType);
+                }
+                string ns = type.Namespace ?? string.Empty;
+                return ns.StartsWith("Selvivik") || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(decimal)
+                    || ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel";
+            }
         }
         #endregion
     }
