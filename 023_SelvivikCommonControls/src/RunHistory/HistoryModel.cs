@@ -231,7 +231,7 @@ namespace Selvivik.CommonControls.RunHistory
                                     {
                                         if (runModel.PostRunModel.Permissions_Status == EStatus.Success || runModel.PostRunModel.Permissions_Status == EStatus.Pass)
                                         {
-                                            runModel.Permissions_DifferencesData = catalogData.ToString();
+                                            runModel.Permissions_DifferencesData = permissionsData.ToString();
                                             runModel.Permissions_RunStatus = EStatus.Pass;
                                         }
                                         else
@@ -285,7 +285,7 @@ namespace Selvivik.CommonControls.RunHistory
                                     {
                                         if (runModel.PostRunModel.AuditData_Status == EStatus.Success || runModel.PostRunModel.AuditData_Status == EStatus.Pass)
                                         {
-                                            runModel.AuditData_differencesData = catalogData.ToString();
+                                            runModel.AuditData_differencesData = auditData.ToString();
                                             runModel.AuditData_RunStatus = EStatus.Pass;
                                         }
                                         else
