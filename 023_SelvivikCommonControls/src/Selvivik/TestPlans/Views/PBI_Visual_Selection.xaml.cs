@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.Views
 				}
 				else
 				{
-					var ModelUsers = BIConnection.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.BI_Users) && p.Page_Id.Equals(Report_Page.Page_Id)).FirstOrDefault();
+					var ModelUsers = UserCollection.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.BI_Users) && p.Page_Id.Equals(Report_Page.Page_Id)).FirstOrDefault();
 
 					if (ModelUsers != null)
 					{
