@@ -36,8 +36,8 @@ return;
 var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
 foreach(var rd in vlistt)
 {
-// The lookup runs over the same list that holds rd, so it always finds rd itself.
-BIModel breadcurmb = vlistt.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+// The lookup runs over the search tree, so a workbook is added only once.
+BIModel breadcurmb = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
 if(breadcurmb == null)
 {
 BI_Search.Children.Add(rd);
@@ -52,10 +52,10 @@ return;
 if (ModelUsers.Children.Count <= 0)
 {
 List<BIModel> list = new List<BIModel>();
-// Wait is synchronous and blocks the calling thread; an exception before Release leaves the
-// semaphore held.
+// Wait is synchronous and blocks the calling thread.
 semaphore_prj.Wait();
-
+try
+{
 if (!string.IsNullOrEmpty(Project.sap_item_CUID))
 {
 // With a CUID, items are matched by CUID and narrowed by the search box text; without one, by
@@ -68,8 +68,11 @@ list = vlist.Where(p => !string.IsNullOrEmpty(p.Name) && p.Name.ToUpper().Equals
 }
 
 list = list.OrderBy(r => r.Name).ToList();
-
+}
+finally
+{
 semaphore_prj.Release();
+}
 if (list != null && list.Count > 0)
 {
 if (ModelUsers.Children == null)
@@ -99,7 +102,7 @@ else
             var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
             foreach (var rd in vlistt)
             {
-                BIModel breadcurmb = vlistt.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                BIModel breadcurmb = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                 if (breadcurmb == null)
                 {
                     BI_Search.Children.Add(rd);
@@ -125,7 +128,7 @@ else
 var toString = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
 foreach (var rd in toString)
 {
-BIModel breadcurmb = toString.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+BIModel breadcurmb = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
 if (breadcurmb == null)
 {
 BI_Search.Children.Add(rd);
