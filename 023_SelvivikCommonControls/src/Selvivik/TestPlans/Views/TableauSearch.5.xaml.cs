@@ -133,7 +133,7 @@ namespace Selvivik.TestPlans.Views
                 // server.
                 if ((TableauView != null) && (TableauView.Children != null) && (TableauView.Children.Count() > 0))
                 {
-                    TableauView.Children.ToList().ForEach(f => TableauView.GetSubCharts());
+                    TableauView.Children.ToList().ForEach(f => f.GetSubCharts());
                     this.Sheets_Data.ItemsSource = TableauView.Children.ToList();
                     Sheet_Count.Text = "Total Worksheets Count: " + TableauView.Children.Count();
                 }
@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.Views
                                             list.ForEach(f => TableauView.Children.Add((BIModel)f.TreeClone()));
                                         });
                                     });
-                                    TableauView.Children.ToList().ForEach(f => TableauView.GetSubCharts());
+                                    TableauView.Children.ToList().ForEach(f => f.GetSubCharts());
                                     this.Sheets_Data.ItemsSource = TableauView.Children.ToList();
                                     Sheet_Count.Text = "Total Worksheets Count: " + TableauView.Children.Count();
                                 }
@@ -207,7 +207,7 @@ namespace Selvivik.TestPlans.Views
                                     TableauView.Children.Add((BIModel)f.TreeClone());
                                 });
                             });
-                            TableauView.Children.ToList().ForEach(f => TableauView.GetSubCharts());
+                            TableauView.Children.ToList().ForEach(f => f.GetSubCharts());
                             this.Sheets_Data.ItemsSource = TableauView.Children.ToList();
                             Sheet_Count.Text = "Total Worksheets Count: " + TableauView.Children.Count();
                         }
@@ -228,7 +228,7 @@ namespace Selvivik.TestPlans.Views
                             {
                                 list.ForEach(f => TableauView.Children.Add(f));
                             });
-                            TableauView.Children.ToList().ForEach(f => TableauView.GetSubCharts());
+                            TableauView.Children.ToList().ForEach(f => f.GetSubCharts());
                             this.Sheets_Data.ItemsSource = TableauView.Children.ToList();
                             Sheet_Count.Text = "Total Worksheets Count: " + TableauView.Children.Count();
                         }
