@@ -166,8 +166,9 @@ namespace Selvivik.TestPlans.Views
                 {
                     // The snapshot is taken before the loop because the loop adds to
                     // Tableau.Children. Enumerating the live collection while adding to it would
-                    // throw. Each pass appends clones, so with 3 children the view ends with 6.
+                    // throw. The collection is cleared and refilled with clones, so the count stays the same.
                     List<BIModel> items = Tableau.Children.ToList<BIModel>();
+                    ((System.Collections.ObjectModel.Collection<BIModel>)Tableau.Children).Clear();
                     items.ForEach(f =>
                     {
                         ((System.Collections.ObjectModel.Collection<BIModel>)Tableau.Children).Add((BIModel)f.TreeClone());
@@ -183,9 +184,9 @@ namespace Selvivik.TestPlans.Views
                     if (ModelUsers != null)
                     {
                         // ModelUsers is non-null inside this block, so this test depends only on
-                        // the child count. Zero or fewer children means the assets are fetched by
+                        // its children. No collection or zero children means the assets are fetched by
                         // URL and site.
-                        if (ModelUsers == null || ModelUsers.Children.Count() <= 0)
+                        if (ModelUsers == null || ModelUsers.Children == null || ModelUsers.Children.Count() <= 0)
                         {
                             // The search runs on a thread-pool thread to keep the UI responsive.
                             // Only assets whose Description equals the view name are kept.
@@ -210,7 +211,7 @@ namespace Selvivik.TestPlans.Views
                             }
                             // HasChildren is set from the child count after the fetch, so an empty
                             // result marks the node as having no children.
-                            if (((System.Collections.ObjectModel.Collection<BIModel>)ModelUsers.Children).Count > 0)
+                            if (ModelUsers.Children != null && ((System.Collections.ObjectModel.Collection<BIModel>)ModelUsers.Children).Count > 0)
                             {
                                 ModelUsers.HasChildren = true;
                             }
@@ -222,6 +223,10 @@ namespace Selvivik.TestPlans.Views
                             {
                                 if (list != null && list.Count() > 0)
                                 {
+                                    if (Tableau.Children == null)
+                                    {
+                                        Tableau.Children = new BIModelCollection();
+                                    }
                                     ((System.Collections.ObjectModel.Collection<BIModel>)Tableau.Children).Clear();
                                     // Task.Run wraps the dispatch, and the await returns once
                                     // Dispatch returns. The snapshot below is taken from the
@@ -252,11 +257,19 @@ namespace Selvivik.TestPlans.Views
                         }
                         else
                         {
+                            if (Tableau.Children == null)
+                            {
+                                Tableau.Children = new BIModelCollection();
+                            }
                             ((System.Collections.ObjectModel.Collection<BIModel>)Tableau.Children).Clear();
-                            // This branch clears the view's children, and the search result here
-                            // is discarded. The rows shown are whatever Tableau.Children holds
+                            // This branch clears the view's children and refills them with clones
+                            // of the search result. The rows shown are whatever Tableau.Children holds
                             // after the call.
-                            await System.Threading.Tasks.Task.Run(() => { SearchHelper.SearchTableauAssets(ModelUsers.Url, credentialWrapper.UserName, credentialWrapper.Password, BIConnection.Site_Name, BIConnection.Project_Name_Path, false, false).Where(t => t.Description == Tableau.Name).ToList(); });
+                            List<BIModel> found = await System.Threading.Tasks.Task.Run(() => SearchHelper.SearchTableauAssets(ModelUsers.Url, credentialWrapper.UserName, credentialWrapper.Password, BIConnection.Site_Name, BIConnection.Project_Name_Path, false, false).Where(t => t.Description == Tableau.Name).ToList());
+                            found.ForEach(f =>
+                            {
+                                ((System.Collections.ObjectModel.Collection<BIModel>)Tableau.Children).Add((BIModel)f.TreeClone());
+                            });
                             List<BIModel> children = Tableau.Children.ToList<BIModel>();
                             children.ForEach(tab =>
                             {
