@@ -470,15 +470,14 @@ namespace Selvivik.TestPlans.Views
             WorkBooks_Data.SelectedItems.Clear();
             // Where never returns null, so this test always passes. The loop below runs zero times
             // when nothing is ticked.
-            if (WorkBooks_Data.Items.Where((f) => ((BIModel)((dynamic)f).BIModel).IsChecked == true) != null)
+            if (WorkBooks_Data.Items.Where((f) => ((BIModel)f).IsChecked == true) != null)
             {
-                // Each grid item is reached dynamically through its BIModel member, so an item
-                // without that member throws at runtime here. The loop re-selects the rows whose
+                // Each grid item is a BIModel, so it is cast directly here. The loop re-selects the rows whose
                 // models are already ticked, keeping the grid selection in line with the check
                 // state after ItemsSource is replaced.
-                foreach (dynamic item in WorkBooks_Data.Items.Where((f) => ((BIModel)((dynamic)f).BIModel).IsChecked == true))
+                foreach (dynamic item in WorkBooks_Data.Items.Where((f) => ((BIModel)f).IsChecked == true))
                 {
-                    BIModel bi = (BIModel)item.BIModel;
+                    BIModel bi = (BIModel)item;
 
                     WorkBooks_Data.SelectedItems.Add(item);
 
