@@ -168,12 +168,11 @@ namespace Selvivik.TestPlans.Views
                     MaxDegreeOfParallelism = 200,
                     CancellationToken = Task_Canceller.Token
                 };
-                // An async lambda becomes async void here, so Parallel.ForEach returns once each
-                // call reaches its first await and neither waits for the refresh nor sees its
-                // exceptions.
-                Parallel.ForEach(mc_col.Where((BIModel r) => r.ModelType.Equals(BIModelType.RefreshSchedule)), parallelOptions, async delegate (BIModel BIData)
+                // Each iteration waits for its refresh, so Parallel.ForEach returns only after all
+                // refreshes finish and their exceptions reach this method's task.
+                Parallel.ForEach(mc_col.Where((BIModel r) => r.ModelType.Equals(BIModelType.RefreshSchedule)), parallelOptions, delegate (BIModel BIData)
                 {
-                    await Search_Refresh_Details(BIData.Paths, TenentId, Clientid, Clientsecret, Tenant_Data, Subcloudtype, Guid.Parse(BIData.SchedueleId));
+                    Task.Run(() => Search_Refresh_Details(BIData.Paths, TenentId, Clientid, Clientsecret, Tenant_Data, Subcloudtype, Guid.Parse(BIData.SchedueleId))).GetAwaiter().GetResult();
                 });
                 // The offset moves by 200 per pass, matching Take(200); the loop ends once a page
                 // comes back empty.
