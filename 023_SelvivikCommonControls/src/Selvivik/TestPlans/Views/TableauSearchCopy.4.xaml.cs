@@ -123,13 +123,13 @@ namespace Selvivik.TestPlans.Views
                         BIConn_Search.tableau_content_url = string.Empty;
                         BIConn_Search.ModelType = BIModelType.Favorites;
                         BIConn_Search.Paths = "Default";
-                        // The load runs as an async void lambda on a pool thread and is not
-                        // awaited, so the finally block clears the busy indicator before loading
-                        // ends, and exceptions from the load are never caught by this handler.
-                        Task.Run(new Action(async () =>
+                        // The load runs on a pool thread and is awaited, so the busy indicator
+                        // stays set until loading ends, and exceptions from the load reach the
+                        // catch block of this handler.
+                        await Task.Run(async () =>
                         {
                               await Load_Projects_WorkBooks_Views(true);
-                        }));
+                        });
 
                     }
                 }
