@@ -65,7 +65,7 @@ namespace Selvivik.TestPlans.Views
                         var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                         foreach (var rd in myViews)
                         {
-                            var exists = myViews.Where(r => r.sap_item_CUID == rd.sap_item_CUID).FirstOrDefault();
+                            var exists = BI_Search.Children.Where(r => r.sap_item_CUID == rd.sap_item_CUID).FirstOrDefault();
                             if (exists == null)
                             {
                                 BI_Search.Children.Add(rd);
@@ -110,6 +110,7 @@ namespace Selvivik.TestPlans.Views
                             // so the node never shares instances with the list passed in.
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
+                                Project.Children.Clear();
                                 list.ToList().ForEach(delegate (BIModel f)
                                 {
                                     Project.Children.Add(f.TreeClone());
@@ -138,7 +139,7 @@ namespace Selvivik.TestPlans.Views
                                     var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                                     foreach (var rd in myViews)
                                     {
-                                        var exists = myViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                        var exists = this.BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                         if (exists == null)
                                         {
                                             this.BI_Search.Children.Add(rd);
@@ -196,7 +197,7 @@ namespace Selvivik.TestPlans.Views
                             var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                             foreach (var rd in myViews)
                             {
-                                var exists = myViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                var exists = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                 if (exists == null)
                                 {
                                     BI_Search.Children.Add(rd);
