@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.Views
 
                 // The count comparison decides whether the cached children are current: equal
                 // counts reuse Project.Children, and any difference forces a reload below.
-                if (Project.Children != null && Project.Children.Count() > 0 && ModelUsers.Children.Count == Project.Children.Count)
+                if (Project.Children != null && Project.Children.Count() > 0 && ModelUsers.Children != null && ModelUsers.Children.Count == Project.Children.Count)
                 {
                     // The "Most Viewed" entry is matched on both Paths and Name; it holds views
                     // rather than workbooks, so it goes to the Views grid and returns early
@@ -112,11 +112,11 @@ namespace Selvivik.TestPlans.Views
                         radBusyIndicator.BusyContent = "";
                     });
                 }
-                else if (ModelUsers.Children.Count > 0)
+                else if (ModelUsers.Children != null && ModelUsers.Children.Count > 0)
                 {
                     // Children are cleared before the reload so that GetProjectLists fills an
                     // empty collection instead of appending to stale items.
-                    Project.Children.Clear();
+                    if (Project.Children == null) Project.Children = new BIModelCollection(); else Project.Children.Clear();
                     // The load runs off the UI thread and only the wait dialog is touched inside
                     // it; grid updates happen after the await, back on the calling context.
                     await Task.Run(() =>
@@ -192,8 +192,7 @@ namespace Selvivik.TestPlans.Views
 
                     if (list != null && list.Count > 0)
                     {
-                        // The site node is created lazily here, although the test at line 76
-                        // already read its Children count.
+                        // The site node's children are created here when it has none yet.
                         if (ModelUsers.Children == null)
                         {
                             ModelUsers.Children = new BIModelCollection();
@@ -212,7 +211,7 @@ namespace Selvivik.TestPlans.Views
 
                     // HasChildren follows the actual count; an empty list from the server sets it
                     // to false.
-                    if (ModelUsers.Children.Count > 0)
+                    if (ModelUsers.Children != null && ModelUsers.Children.Count > 0)
                     {
                         ModelUsers.HasChildren = true;
                     }
@@ -232,7 +231,7 @@ namespace Selvivik.TestPlans.Views
 
                     // Rebuilt from the list with the same Workbook_id deduplication; for example,
                     // a list of 5 with one repeated id leaves 4 children.
-                    Project.Children.Clear();
+                    if (Project.Children == null) Project.Children = new BIModelCollection(); else Project.Children.Clear();
                     foreach (var mr in list)
                     {
                         if (Project.Children.Where(p => p.Workbook_id.Equals(mr.Workbook_id)).FirstOrDefault() == null)
