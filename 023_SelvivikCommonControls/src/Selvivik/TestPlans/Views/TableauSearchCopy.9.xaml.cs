@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.Views
                         // are written inside, never controls.
                         await Task.Run(() =>
                         {
-                            BIModel SelectedView = (sender as Hyperlink).CommandParameter as BIModel;
+                            BIModel SelectedView = BIModel;
                             // A view that already has an Id is left unchanged.
                             if (string.IsNullOrEmpty(SelectedView.Id))
                             {
