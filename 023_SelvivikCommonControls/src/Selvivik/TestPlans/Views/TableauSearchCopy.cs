@@ -199,7 +199,12 @@ namespace Selvivik.TestPlans.Views
 
                             // One call per site, marked "Individual", and all calls share the same
                             // reference counter.
-                            Workbooklist.AddRange(Selvivik.Data.TableauServiceContext.Instance.GetAllWorkbooks(new BIModelCollection() { r }, ref totalwork_count_1, "Individual"));
+                            List<BIModel> site_workbooks = Selvivik.Data.TableauServiceContext.Instance.GetAllWorkbooks(new BIModelCollection() { r }, ref totalwork_count_1, "Individual");
+
+                            lock (Workbooklist)
+                            {
+                                Workbooklist.AddRange(site_workbooks);
+                            }
                         });
 
                         r.IsBusy = false;
