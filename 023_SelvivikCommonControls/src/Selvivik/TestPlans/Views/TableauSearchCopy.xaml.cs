@@ -125,6 +125,7 @@ namespace Selvivik.TestPlans.Views
                         // A deep clone gives the grid a new object graph, so the binding refreshes
                         // instead of keeping the old reference.
                         BI_Search = (BIModel)BI_Search.Clone(true);
+                        this.BI_Search = BI_Search;
 
                         // "Favorites" stays visible in the grid here, while only "Most Viewed" is
                         // hidden.
@@ -192,9 +193,18 @@ namespace Selvivik.TestPlans.Views
 
                         var mybooks = mtest.Where(p => p.ParentLUID.Equals(ss.sap_item_CUID.ToString()));
 
-                        // The unconditional break means only the first project in mc_col is
-                        // processed.
-                        break;
+                        // Workbooks are attached to each project in mc_col by ParentLUID.
+                        foreach (BIModel wb in mybooks)
+                        {
+                            if (ss.Children.FirstOrDefault(x => x.sap_item_CUID == wb.sap_item_CUID) == null)
+                            {
+                                ss.Children.Add(wb);
+                            }
+                        }
+                        if (mybooks.Any())
+                        {
+                            ss.HasChildren = true;
+                        }
                     }
 
                     // This method runs inside Task.Run, so UI controls are reached through the
@@ -243,8 +253,7 @@ namespace Selvivik.TestPlans.Views
                                }
                            }
                        }
-                       // Children can still be null here when mc was null or empty and the list
-                       // was never created.
+                       if (ModelUsers.Children == null) { ModelUsers.Children = new BIModelCollection(); }
                        if (ModelUsers.Children.Count > 0)
                        {
                            ModelUsers.HasChildren = true;
@@ -433,8 +442,7 @@ namespace Selvivik.TestPlans.Views
                             // unconnected.
                             if (!BI.Name.Equals("Felix Connection"))
                             {
-                                // A failed connection is added to both lists.
-                                UnConnectedModels.connectedModels.Add(BI);
+                                // A failed connection is added to the unconnected list.
                                 UnConnectedModels.unConnectedModels.Add(BI);
                             }
                         }
@@ -454,7 +462,6 @@ namespace Selvivik.TestPlans.Views
                         // ones.
                         if (TableauServiceContext.Instance.CheckPremiseBIInstanceConnection(BI) == false)
                         {
-                            UnConnectedModels.connectedModels.Add(BI);
                             UnConnectedModels.unConnectedModels.Add(BI);
                         }
                     });
@@ -483,6 +490,10 @@ namespace Selvivik.TestPlans.Views
             {
                 Logger4Net.WriteException(ex);
               
+            }
+            finally
+            {
+                radBusyIndicator.IsBusy = false;
             }
 
         }
@@ -540,6 +551,11 @@ namespace Selvivik.TestPlans.Views
                     foreach (BIModel def in BI_list)
                     {
                         var BIClone = def;
+                        if (BIClone.Children == null)
+                        {
+                            if (!this.TP_TYPE.Equals(TPType.Regression)) Selected_List.Add(BIClone);
+                            continue;
+                        }
                         if (BIClone.Children != null)
                         {
                             // A workbook with no children, or with all children checked, is added
