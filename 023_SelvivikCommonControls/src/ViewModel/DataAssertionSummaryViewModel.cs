@@ -445,8 +445,8 @@ namespace Selvivik.CommonControls.ViewModel
                     }
 
                     // The mandatory steps and the benchmarks run on a thread-pool thread, so
-                    // busy-indicator updates and alerts raised inside are made from off the UI
-                    // thread.
+                    // busy-indicator updates inside are made from off the UI thread; alerts are
+                    // shown through the UI dispatcher.
                     await Task.Run(async () =>
                     {
                         var validationResult = await getTask.Execute_Mandatory(false, true);
@@ -473,12 +473,12 @@ namespace Selvivik.CommonControls.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.WriteException(ex);
-                                RadWindow.Alert(new DialogParameters()
+                                System.Windows.Application.Current.Dispatcher.Invoke(() => RadWindow.Alert(new DialogParameters()
                                 {
                                     Content = new TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = ex.Message },
                                     Header = "Alert",
                                     Owner = System.Windows.Application.Current.MainWindow
-                                });
+                                }));
                             }
                         }
                     });
@@ -653,8 +653,8 @@ namespace Selvivik.CommonControls.ViewModel
 
         /// <summary>
         /// Opens the worksheet manager modally. Once it closes, the screen picks up the task's
-        /// worksheet collection, which may have changed, refreshes the list, and saves. The busy
-        /// indicator is never turned off here, and errors are swallowed silently.
+        /// worksheet collection, which may have changed, refreshes the list, and saves. An error
+        /// is logged and shown, and turns the busy indicator off.
         /// </summary>
         private async void AddWorksheetsAction(object obj)
         {
@@ -696,6 +696,14 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch (Exception ex)
             {
+                Logger4Net.WriteException(ex);
+                this.BusyModel.SetBusyIndicator(false);
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = new TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = ex.Message },
+                    Header = "Alert",
+                    Owner = System.Windows.Application.Current.MainWindow
+                });
             }
         }
 
@@ -744,12 +752,12 @@ namespace Selvivik.CommonControls.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.WriteException(ex);
-                                RadWindow.Alert(new DialogParameters()
+                                System.Windows.Application.Current.Dispatcher.Invoke(() => RadWindow.Alert(new DialogParameters()
                                 {
                                     Content = new TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = ex.Message },
                                     Header = "Alert",
                                     Owner = System.Windows.Application.Current.MainWindow
-                                });
+                                }));
                             }
                         }
                     });
