@@ -222,6 +222,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // Each rule row is built on its own inside a try. A row whose numbers do
                         // not parse, or whose ERR_RESULTS XML yields no table, is left out of the
                         // history and the remaining rows still load.
+                        if (ds1.Tables.Count > 0)
                         foreach (DataRow dr in ds1.Tables[0].Rows)
                         {
                             try
