@@ -202,16 +202,16 @@ namespace Selvivik.CommonControls.ViewModel
         #endregion
         #region Differences
 
-        async public void PopulateDifferences()
+        public void PopulateDifferences()
         {
             Workbook temp_workbook = new Workbook();
             temp_workbook.Worksheets.Add();
             Worksheet temp_worksheet = temp_workbook.Worksheets[0];
-            // The row bound is the last used row index plus one, so the last used row is included;
+            // The row bound is the larger last used row index of the two sheets plus one, so the last used row is included;
             // columns run over the sheet's full column count, not just the used range.
-            for (int i = 0; i < Benchmark.ActiveWorksheet.UsedCellRange.ToIndex.RowIndex + 1; i++)
+            for (int i = 0; i < Math.Max(Benchmark.ActiveWorksheet.UsedCellRange.ToIndex.RowIndex, Result.ActiveWorksheet.UsedCellRange.ToIndex.RowIndex) + 1; i++)
             {
-                Parallel.For(0, Benchmark.ActiveWorksheet.Columns.Count, new ParallelOptions { MaxDegreeOfParallelism = 100 }, j =>
+                Parallel.For(0, Benchmark.ActiveWorksheet.Columns.Count, new ParallelOptions { MaxDegreeOfParallelism = 1 }, j =>
                 {
                     string benchmarkVal = Benchmark.ActiveWorksheet.Cells[i, j].GetValue().Value.RawValue;
                     string resultVal = Result.ActiveWorksheet.Cells[i, j].GetValue().Value.RawValue;
@@ -264,9 +264,10 @@ namespace Selvivik.CommonControls.ViewModel
 
             foreach (var shape in originalImagesBenchmark)
             {
-                // Every shape on the sheet must be a FloatingImage; any other shape type fails
-                // this cast.
-                FloatingImage floatingImage = (FloatingImage)shape;
+                // Shapes that are not a FloatingImage are skipped.
+                FloatingImage floatingImage = shape as FloatingImage;
+                if (floatingImage == null)
+                    continue;
                 var imageSource = floatingImage.ImageSource;
                 image = new FloatingImage(temp_worksheet, shape.CellIndex, shape.OffsetX, shape.OffsetY);
                 var temp = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
@@ -293,7 +294,9 @@ namespace Selvivik.CommonControls.ViewModel
             // benchmark counterpart at the same cell and offset.
             foreach (var shape in originalImagesResult)
             {
-                FloatingImage floatingImage = (FloatingImage)shape;
+                FloatingImage floatingImage = shape as FloatingImage;
+                if (floatingImage == null)
+                    continue;
                 var imageSource = floatingImage.ImageSource;
                 image = new FloatingImage(temp_worksheet, shape.CellIndex, shape.OffsetX, shape.OffsetY);
                 var temp = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
