@@ -26,6 +26,7 @@ namespace Selvivik.CommonControls.ViewModel
         private async void GetWorksheets(object obj)
         {
             BusyModel.SetBusyIndicator(true, "Loading Worksheets...");
+            var ownBusyModel = BusyModel;
             // The command field is cleared for the whole fetch and rebuilt in the finally block,
             // so the finally block always restores it, even after an early return.
             _getWorksheetsCommand=null;
@@ -76,8 +77,8 @@ namespace Selvivik.CommonControls.ViewModel
                                     var bipTask = task as GetTaskModel;
 
                                     // From here on the busy indicator belongs to the task's model.
-                                    // The finally block therefore turns off the task's indicator,
-                                    // not the one set at the start.
+                                    // The finally block turns off the task's indicator, then
+                                    // restores and turns off the one set at the start.
                                     BusyModel = bipTask.BusyModel;
                                     await bipTask.Execute_Mandatory(true, true);
 
@@ -121,6 +122,8 @@ namespace Selvivik.CommonControls.ViewModel
                     SeleniumDriverPoolManager.Instance.ClearPool(functionalTC.UniqueKey);
                 }
 
+                BusyModel.SetBusyIndicator(false);
+                BusyModel = ownBusyModel;
                 BusyModel.SetBusyIndicator(false);
                 _getWorksheetsCommand = new DelegateCommand<object>(GetWorksheetsAction);
             }
