@@ -119,9 +119,8 @@ namespace Selvivik.CommonControls.ViewModel
 
                 TableauDataService tableauService = new TableauDataService();
 
-                // First() throws when no worksheet is selected, so the outer catch logs it and
-                // nothing is captured.
-                string sheetName = nio.WorksheetsCollection.Where(w => w.Selected).Select(s => s.Name).First();
+                // The sheet name is empty when no worksheet is selected, matching the URL above.
+                string sheetName = nio.WorksheetsCollection.Where(w => w.Selected).Select(s => s.Name).FirstOrDefault() ?? string.Empty;
                 System.Data.DataTable dt = tableauService.PrepareStepsForCapture(sheetName, sheetName, parameters, selectedMarks, selectedFilters, true, false, true);
                 nio.BusyModel.SetBusyIndicator(true, "Capturing ...");
 
