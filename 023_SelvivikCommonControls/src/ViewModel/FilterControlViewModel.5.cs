@@ -41,12 +41,13 @@ namespace Selvivik.CommonControls.ViewModel
                 else
                 {
                     await GetFilters_AllTestPlans();
+                    BusyModel.SetBusyIndicator(false);
                 }
             }
             catch (Exception ex)
             {
                 // This method is async void, so failures must be logged here because no caller can
-                // observe them; the busy notice is cleared only on this path.
+                // observe them; the busy notice is also cleared on this path.
                 Logger4Net.WriteException(ex);
                 BusyModel.SetBusyIndicator(false);
             }
