@@ -748,9 +748,9 @@ namespace Selvivik.CommonControls.ViewModel {
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw;
+                Logging.Logger4Net.WriteException(ex);
             }
             finally
             {
@@ -975,7 +975,7 @@ namespace Selvivik.CommonControls.ViewModel {
                 else if (index == 2)
                 {
                     FunctionalTestCaseModel tc = this.testcase as FunctionalTestCaseModel;
-                    GetTaskModel getTask = tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Id).FirstOrDefault() as GetTaskModel;
+                    GetTaskModel getTask = (tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Id).FirstOrDefault() as GetTaskModel) ?? GetTask;
 
 
                     if (!tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Id).Any())
@@ -1629,7 +1629,6 @@ namespace Selvivik.CommonControls.ViewModel {
                 CurrentStep.Parameters.SetParameterValue(Selvivik.Entities.ConstantNames.TestPlan, TestPlan);
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
                 await Task.Run(() => SaveTestCases());
-                TestPlan.Has_UnsavedData = false;
             }
             catch (Exception ex)
             {
@@ -1674,6 +1673,7 @@ namespace Selvivik.CommonControls.ViewModel {
             catch (Exception ex)
             {
                 Logging.Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -1763,6 +1763,7 @@ namespace Selvivik.CommonControls.ViewModel {
             catch (Exception ex)
             {
                 Logging.Logger4Net.WriteException(ex);
+                throw;
             }
 
         }
