@@ -141,9 +141,9 @@ namespace Selvivik.CommonControls.ViewModel
                         rec.Selected = false;
                     }
                     // Matches records on the property named "ID", compared case-insensitively by
-                    // name. If any record has no such property, FirstOrDefault returns null and
-                    // the lookup throws.
-                    var rec1 = DataRecordCollection.Where(r => r.Properties.Select(d => d).Where(j => j.Name.ToUpper() == "ID").FirstOrDefault().Value == sel_item_record.Properties.Select(d => d).Where(j => j.Name.ToUpper() == "ID").FirstOrDefault().Value).FirstOrDefault();
+                    // name. A clicked record with no such property is selected itself.
+                    var selId = sel_item_record.Properties.Where(j => j.Name.ToUpper() == "ID").Select(j => j.Value).FirstOrDefault();
+                    var rec1 = selId == null ? sel_item_record : DataRecordCollection.Where(r => r.Properties.Where(j => j.Name.ToUpper() == "ID").Select(j => j.Value).FirstOrDefault() == selId).FirstOrDefault();
                     if (rec1 != null)
                     {
                         rec1.Selected = true;
