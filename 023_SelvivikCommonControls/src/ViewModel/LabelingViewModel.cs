@@ -165,7 +165,7 @@ namespace Selvivik.CommonControls.ViewModel
             model.TP_ID = TP_ID;
             // If the plan still has Id 0 after saving, the label is not persisted, but it is still
             // added to the local lists below.
-            if(TP_ID != 0)
+            if(TP_ID != 0 && LabelsforTcsTps.Where(p => p.Name.Trim().ToLower() == label.Trim().ToLower()).Count() == 0)
             {
                 EventsHandler.RaiseOnLabelSave(model, new CommonEventArgs() { Data = test_plan });
             }
@@ -190,7 +190,7 @@ namespace Selvivik.CommonControls.ViewModel
             // The name match here is exact, unlike the trimmed, case-insensitive match used when
             // adding. If no label matches, item is null.
             var item = LabelsforTcsTps.Where(k => k.Name == Label).FirstOrDefault();
-            if(item.LabelID != 0)
+            if(item != null && item.LabelID != 0)
             {
                 EventsHandler.RaiseOnLabelRemove(item, new CommonEventArgs() { Data = test_plan });
 
