@@ -53,6 +53,7 @@ namespace Selvivik.CommonControls.ViewModel
         }
         protected override void OnTextChanged(EventArgs e)
         {
+            SetCurrentValue(TextProperty, base.Text);
             RaisePropertyChanged("Text");
             base.OnTextChanged(e);
         }
