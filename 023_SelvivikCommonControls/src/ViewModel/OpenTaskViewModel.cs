@@ -710,6 +710,8 @@ namespace Selvivik.CommonControls.ViewModel
         /// </summary>
         private async void RefreshViewsAction()
         {
+            try
+            {
             var tc = (FunctionalTestCaseModel)testcase;
             var tObj = (TableauObject)tc.BiObject;
 
@@ -735,6 +737,11 @@ namespace Selvivik.CommonControls.ViewModel
                     // null and the task's BI object is left unchanged.
                     SelectedView = ViewsCollection.Where(r => r.Name == OpenTask.BiObject.Name).FirstOrDefault();
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
             }
         }
 
@@ -802,6 +809,11 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     BusyModel.SetBusyIndicator(false, "Benchmark Completed");
                 }
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                BusyModel.SetBusyIndicator(false);
             }
             finally
             {
