@@ -125,10 +125,10 @@ namespace Selvivik.CommonControls.ViewModel {
                     }
                     break;
             }
-            // Max needs at least one existing parameter and throws InvalidOperationException on an
-            // empty collection. The new row takes the next order after the highest, not after the
+            // An empty collection gives a highest order of 0, so the first row gets order 1. The new
+            // row takes the next order after the highest, not after the
             // count, so gaps are kept: orders 1, 2 and 5 give the new row 6.
-            int maxOrder = ParametersCollection.Max(r => r.Order_Number);
+            int maxOrder = ParametersCollection.Any() ? ParametersCollection.Max(r => r.Order_Number) : 0;
             ParametersCollection.Add(new TableauParameter {
                 Order_Number = maxOrder + 1,
                 Name = ParameterName,
