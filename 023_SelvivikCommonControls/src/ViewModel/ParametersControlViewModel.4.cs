@@ -57,13 +57,13 @@ namespace Selvivik.CommonControls.ViewModel
 
                                 // Min and max are only compared when both sides have a value, so a
                                 // bound present on one side only is not reported.
-                                if (runitem.MinValue != null && (runitem.MinValue.value != null) && (bmparam.MinValue.value != null) && (runitem.MinValue.value.ToString() != bmparam.MinValue.value.ToString()))
+                                if (runitem.MinValue != null && bmparam.MinValue != null && (runitem.MinValue.value != null) && (bmparam.MinValue.value != null) && (runitem.MinValue.value.ToString() != bmparam.MinValue.value.ToString()))
                                 {
                                     _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     _range.AppendLine("- Minimum Value is " + runitem.MinValue.value.ToString() + " for Result.");
                                 }
 
-                                if (runitem.MaxValue != null && (runitem.MaxValue.value != null) && (bmparam.MaxValue.value != null) && (runitem.MaxValue.value.ToString() != bmparam.MaxValue.value.ToString()))
+                                if (runitem.MaxValue != null && bmparam.MaxValue != null && (runitem.MaxValue.value != null) && (bmparam.MaxValue.value != null) && (runitem.MaxValue.value.ToString() != bmparam.MaxValue.value.ToString()))
                                 {
                                     _parameterCompariosisonMetric = Entities.RunStatus.Error;
                                     _range.AppendLine("- Maximum Value Value is " + runitem.MaxValue.value.ToString() + " for Result.");
@@ -87,10 +87,9 @@ namespace Selvivik.CommonControls.ViewModel
 
                                 foreach(DataValue bmvalue in  bmparam.AllowableValues)
                                 {
-                                    // This match compares value objects with ==, which is
-                                    // reference equality for boxed values. The reverse check below
-                                    // compares ToString text instead.
-                                    DataValue bmvaluematch = runitem.AllowableValues.Where(x => x.value == bmvalue.value).FirstOrDefault();
+                                    // This match compares the values as text, as the reverse
+                                    // check below does.
+                                    DataValue bmvaluematch = runitem.AllowableValues.Where(x => Convert.ToString(x.value) == Convert.ToString(bmvalue.value)).FirstOrDefault();
 
                                     if (bmvaluematch == null)
                                     {
