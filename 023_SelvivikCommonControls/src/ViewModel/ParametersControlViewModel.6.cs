@@ -57,6 +57,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // here.
                         if (!IsListParametersSuccess)
                         {
+                            BusyModel.SetBusyIndicator(false);
                             return;
                         }
                         GetBrowserInstance?.Invoke();
@@ -162,6 +163,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                 if (!IsListParametersSuccess)
                 {
+                    BusyModel.SetBusyIndicator(false);
                     return;
                 }
                 GetBrowserInstance?.Invoke();
@@ -169,7 +171,7 @@ namespace Selvivik.CommonControls.ViewModel
 
             string return_Mesage = string.Empty;
 
-            if ((CurrentJob.ParentTask != null) && (!String.IsNullOrEmpty(CurrentJob.ParentTask.Id)))
+            if ((CurrentJob?.ParentTask != null) && (!String.IsNullOrEmpty(CurrentJob.ParentTask.Id)))
             {
                 // The parent is looked up again in the test case's own task list by Id, so its Get
                 // or Switch model and busy indicator are used.
@@ -190,10 +192,11 @@ namespace Selvivik.CommonControls.ViewModel
             }
 
 
-            if (CurrentJob.ParentTask == null) 
+            if (CurrentJob?.ParentTask == null) 
             {
                 // Without a parent task there is no workbook to read, so the user is alerted on
                 // the UI thread.
+                BusyModel.SetBusyIndicator(false);
                 ApplicationDispatcher.Instance.Dispatch(() => RadWindow.Alert(new DialogParameters
                 {
                     Content = new TextBlock
