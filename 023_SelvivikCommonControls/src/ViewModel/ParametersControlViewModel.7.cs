@@ -30,6 +30,8 @@ namespace Selvivik.CommonControls.ViewModel
     {
         private async Task PopulatePaameterCollection()
         {
+            try
+            {
             var updatedBIModel = (BIModel)BIConnection.Clone(true);
             // The content URL is the report URL with its last path segment removed. Its own last
             // segment is then taken as the sheet name, so "a/b/c" gives a content URL of "a/b" and
@@ -190,9 +192,13 @@ namespace Selvivik.CommonControls.ViewModel
                 }
             }
 
-            // The busy indicator is cleared only here at the end. An exception thrown earlier
-            // skips this line.
+            }
+            finally
+            {
+            // The busy indicator is cleared here at the end, also when an exception is thrown
+            // earlier.
             BusyModel.SetBusyIndicator(false);
+            }
         }
     }
 }
