@@ -391,6 +391,7 @@ namespace Selvivik.CommonControls.ViewModel
                         List<PdfRuleModel> newRules = new List<PdfRuleModel>();
                         newRules.Add(rule);
                         rule.Id = Guid.NewGuid().ToString().Replace("-", string.Empty);
+                        this.NewRule.Id = rule.Id;
 
                         // Compare rules store the selected comparison kind as their value rather
                         // than the typed value.
@@ -732,11 +733,12 @@ namespace Selvivik.CommonControls.ViewModel
         }
 
         /// <summary>
-        /// OnDCSave is subscribed in InitializeData but is not removed here.
+        /// Removes the global event subscriptions made in InitializeData.
         /// </summary>
         private void UnInitializeData()
         {
             Selvivik.Common.Events.EventsHandler.OnChanged -= this.EventsHandler_OnChanged;
+            Selvivik.Common.Events.EventsHandler.OnDCSave -= this.EventsHandler_OnDCSave;
             Selvivik.Common.Events.EventsHandler.OnTPClosed -= this.EventsHandler_OnTPClosed;
             Selvivik.Common.Events.EventsHandler.OnParametersSave -= EventsHandler_OnParametersSave;
         }
@@ -1017,7 +1019,7 @@ namespace Selvivik.CommonControls.ViewModel
             try
             {
                 // PageNumber is one-based and the page indexer is zero-based; a page of 0 or below
-                // throws and is only logged.
+                // throws, is logged and clears the selection, so no earlier text is read.
                 var startPosition = new TextPosition(this.PDFDocument.Document.Pages[pdfRule.PageNumber - 1], pdfRule.StartIndex);
                 var endPosition = new TextPosition(this.PDFDocument.Document.Pages[pdfRule.PageNumber - 1], pdfRule.EndIndex);
 
@@ -1032,6 +1034,10 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                if (this.PDFDocument != null && this.PDFDocument.Document != null)
+                {
+                    this.PDFDocument.Document.Selection.Clear();
+                }
             }
         }
 
@@ -1424,15 +1430,12 @@ namespace Selvivik.CommonControls.ViewModel
                             string destinationPath = reoportWithKeyDir;
                             DirectoryInfo destinationfileInfo = new DirectoryInfo(destinationPath);
                             var files = destinationfileInfo.GetFiles("*.pdf");
-                            if (files.Count() > 0)
+                            // The output PDFs are matched by the benchmark and target file names;
+                            // the window opens only when both are found.
+                            var reportFile = files.Where(r => r.Name.Contains(Path.GetFileName(benchmarkfile))).Select(r => r.FullName).FirstOrDefault();
+                            var targetFile = files.Where(r => r.Name.Contains(Path.GetFileName(targetfile))).Select(r => r.FullName).FirstOrDefault();
+                            if (reportFile != null && targetFile != null)
                             {
-                                // FirstOrDefault is dereferenced directly, so if no output PDF
-                                // contains the benchmark file name this throws; nothing here
-                                // catches it.
-                                var reportFile = files.Where(r => r.Name.Contains(Path.GetFileName(benchmarkfile))).FirstOrDefault().FullName;
-                                // The run-side output file is matched by the target file's name
-                                // the same way and throws in the same way when absent.
-                                var targetFile = files.Where(r => r.Name.Contains(Path.GetFileName(targetfile))).FirstOrDefault().FullName;                                
 
                                 var diffPDFViwer = new DiffPDFViwer_zoom(reportFile, targetFile, this.Settings.CompareType.Type);
                                 diffPDFViwer.Src_Path = benchmarkfile;

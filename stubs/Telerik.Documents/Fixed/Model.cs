@@ -162,6 +162,8 @@ namespace Telerik.Windows.Documents.Fixed.Text
             SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        public void Clear() => SetSelection(null, null);
+
         /// <summary>The text from the start position up to the end position, across pages.</summary>
         public string GetSelectedText()
         {
