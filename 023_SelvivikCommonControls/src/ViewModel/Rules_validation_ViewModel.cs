@@ -877,11 +877,16 @@ namespace Selvivik.CommonControls.ViewModel
                         return;
                     }
 
-                    // The existing work table is renamed to the typed name. After the DDL call,
-                    // the job is pointed at the new name whether or not CreateTable reports
-                    // success.
+                    // The existing work table is renamed to the typed name. The job is pointed at
+                    // the new name only after the DDL runs without error.
                     string ddl = "Alter Table " + this.WorksheetDatajob.Source_Table_Name + " RENAME TO  " + this.Source_tab_Name + "";
-                    CreateTable(ddl, repository);
+                    // DB.ExecuteNonQuery swallows errors, so the DDL runs on the open connection.
+                    using (var command = conn.CreateCommand())
+                    {
+                        command.CommandText = ddl;
+                        command.CommandTimeout = db.CommandTimeout;
+                        command.ExecuteNonQuery();
+                    }
                     this.WorksheetDatajob.Source_Table_Name = this.Source_tab_Name;
                     // Renaming starts from an empty rule set. The view model and the job then
                     // share the same collection instance.
@@ -898,7 +903,7 @@ namespace Selvivik.CommonControls.ViewModel
                         {
                             // If deriving the name fails, the catch falls back to the raw column
                             // name, so the loop continues through the remaining columns.
-                            string colName = col.GetUpdatedColumn(dc.ColumnName, this.WorksheetDatajob.Columns.Cast<DataColumn>().ToList().Select(r => r.ColumnName).ToList());
+                            string colName = col.GetUpdatedColumn(dc.ColumnName, this.WorksheetDatajob.Source_DataTable.Columns.Cast<DataColumn>().ToList().Select(r => r.ColumnName).ToList());
                             if (ColumnCollection.Where(r => r.Column_Name_Mod.ToUpper() == colName.ToUpper()).FirstOrDefault() == null)
                             {
                                 col.Column_Name_Mod = colName;
@@ -1029,6 +1034,8 @@ namespace Selvivik.CommonControls.ViewModel
         {
             EventsHandler.OnChanged -= EventsHandler_OnChanged;
             EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            EventsHandler.OnDCSave -= EventsHandler_OnDCSave;
+            AddRules.Rules_Changed -= Rules_Changed;
         }
 
         /// <summary>
