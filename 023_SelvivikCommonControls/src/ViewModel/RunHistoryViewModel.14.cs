@@ -39,24 +39,38 @@ namespace Selvivik.CommonControls.ViewModel
                 foreach (var item_child in item.Items)
                 {
 
-                    // Header is compared as object, so the match depends on how the header objects
-                    // compare for equality.
-                    var col = tree_list.Where(r => r.Header == (item_child as RadTreeViewItem).Header);
+                    // Headers are compared with Equals, so equal header text matches even when
+                    // held in separate string objects.
+                    var col = tree_list.Where(r => object.Equals(r.Header, (item_child as RadTreeViewItem).Header));
 
                     if (col.Count() > 0)
                     {
 
                         var x = col.FirstOrDefault();
 
-                        parentNode = new RadTreeViewItem();
-                        parentNode.Header = (item_child as RadTreeViewItem).Header.ToString();
-                        parentNode.Foreground = new SolidColorBrush(Colors.Brown);
-                        parentNode.ToolTip = (item_child as RadTreeViewItem).ToolTip;
-                        compareRecursive(item_child as RadTreeViewItem, x, ref rd3, parentNode);
+                        var childNode = new RadTreeViewItem();
+                        childNode.Header = (item_child as RadTreeViewItem).Header.ToString();
+                        childNode.Foreground = new SolidColorBrush(Colors.Brown);
+                        childNode.ToolTip = (item_child as RadTreeViewItem).ToolTip;
+                        parentNode.Items.Add(childNode);
+                        compareRecursive(item_child as RadTreeViewItem, x, ref rd3, childNode);
                     }
                 }
             }
             return parentNode;
+        }
+
+        private RadTreeViewItem CloneItem(RadTreeViewItem source)
+        {
+            RadTreeViewItem copy = new RadTreeViewItem();
+            copy.Header = source.Header;
+            copy.ToolTip = source.ToolTip;
+            copy.Foreground = source.Foreground;
+            copy.Tag = source.Tag;
+            copy.Uid = source.Uid;
+            foreach (RadTreeViewItem child in source.Items)
+                copy.Items.Add(CloneItem(child));
+            return copy;
         }
 
         public void CompareTwoTrees(RadTreeView rd1, RadTreeView rd2)
@@ -174,11 +188,11 @@ namespace Selvivik.CommonControls.ViewModel
                         }
                         else if (tempNode == null)
                         {
-                            rd3.Items.Add(item);
+                            rd3.Items.Add(CloneItem(item as RadTreeViewItem));
                         }
                         else
                         {
-                            tempNode.Items.Add(item);
+                            tempNode.Items.Add(CloneItem(item as RadTreeViewItem));
                         }
                     }
                 }
@@ -203,11 +217,11 @@ namespace Selvivik.CommonControls.ViewModel
                         }
                         else if (tempNode == null)
                         {
-                            rd3.Items.Add(item);
+                            rd3.Items.Add(CloneItem(item as RadTreeViewItem));
                         }
                         else
                         {
-                            tempNode.Items.Add(item);
+                            tempNode.Items.Add(CloneItem(item as RadTreeViewItem));
                         }
                     }
                 }
