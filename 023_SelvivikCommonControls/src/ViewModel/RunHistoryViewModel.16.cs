@@ -95,8 +95,10 @@ namespace Selvivik.CommonControls.ViewModel
                             // split later.
                             custom_app.LecturePart = tp_child.Name + "," + TPType.TestPlan.ToString();
                             // The brush is created on the calling thread, possibly a worker
-                            // thread, and is only used once the appointment reaches the UI thread.
+                            // thread, and is frozen so the UI thread can use it once the
+                            // appointment reaches it.
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             // PathData is always empty here, so no icon path is set for run
                             // history entries.
                             custom_app.PathData = "";
