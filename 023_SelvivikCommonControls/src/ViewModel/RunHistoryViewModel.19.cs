@@ -114,7 +114,7 @@ namespace Selvivik.CommonControls.ViewModel
                             {
                                 Directory.CreateDirectory(savedIn);
                             }
-                            string compareType = settings.PdfCompare == EPDFCompare.Text ? diffPDFApperanceString : diffPDFTextString;
+                            string compareType = settings.PdfCompare == EPDFCompare.Text ? diffPDFTextString : diffPDFApperanceString;
 
                             bool useDiffPDF = false;
                             // A missing or unparsable UseDiffPDF value leaves useDiffPDF false,
