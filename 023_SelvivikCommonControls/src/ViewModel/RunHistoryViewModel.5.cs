@@ -45,10 +45,10 @@ namespace Selvivik.CommonControls.ViewModel
                 return columns;
             }
 
-            // The highest RunIndex is read from the first row's runs only. It sets the minimum
-            // width of the run columns below.
-            var maxRunResult = collection.Select(c => c.RunCollection).FirstOrDefault();
-            int maxrunid = maxRunResult.Max(r => (int)r.RunIndex);
+            // The highest RunIndex is read from the runs of the first row that has any. It sets the
+            // minimum width of the run columns below.
+            var maxRunResult = collection.Select(c => c.RunCollection).FirstOrDefault(rc => rc.Count > 0);
+            int maxrunid = maxRunResult == null ? 0 : maxRunResult.Max(r => (int)r.RunIndex);
             int countOfRun = collection.Max(x => x.RunCollection.Count);
             // Column headers come from the row with the most runs, so every key that any row
             // carries gets a column. When several rows tie, the first one wins.
