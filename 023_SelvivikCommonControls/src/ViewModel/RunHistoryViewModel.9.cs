@@ -101,9 +101,9 @@ namespace Selvivik.CommonControls.ViewModel
                     // and no alert is raised.
                     if (File.Exists(winMergePath))
                     {
-                        // The paths are not quoted. Any space left in AppDirectory splits them
-                        // into separate arguments.
-                        var args = string.Format("/maximize {0} {1}", benchmarkFilePath, targetFilePath);
+                        // The paths are quoted so a space in AppDirectory keeps each one a
+                        // single argument.
+                        var args = string.Format("/maximize \"{0}\" \"{1}\"", benchmarkFilePath, targetFilePath);
                         ProcessStartInfo psi = new ProcessStartInfo(winMergePath, args)
                         {
                             UseShellExecute = true
@@ -215,7 +215,7 @@ namespace Selvivik.CommonControls.ViewModel
                     var winMergePath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "WinMerge", "WinMergeU.exe");
                     if (File.Exists(winMergePath))
                     {
-                        var args = string.Format("/maximize {0} {1}", benchmarkReportXMLPath, targetViewPropertiesXMLPath);
+                        var args = string.Format("/maximize \"{0}\" \"{1}\"", benchmarkReportXMLPath, targetViewPropertiesXMLPath);
                         ProcessStartInfo psi = new ProcessStartInfo(winMergePath, args)
                         {
                             UseShellExecute = true
