@@ -94,6 +94,10 @@ namespace Selvivik.CommonControls.ViewModel
                                 };
                                 TargetBIModelList.Add(TargetBIModel);
                             }
+                            else
+                            {
+                                TargetBIModelList.Add(new BIModel() { ActualUserName = TestPlan.User_Two });
+                            }
                         }
                         this.TargetViewsCollection = new BIModelCollection(TargetBIModelList);
                     }
@@ -596,7 +600,7 @@ namespace Selvivik.CommonControls.ViewModel
                 string usermodel = string.Empty;
                 for (int i = 0; i < this.SourceViewsCollection.Count; i++)
                 {
-                    if (this.TargetViewsCollection.Count > i)
+                    if (this.TargetViewsCollection.Count > i && !string.IsNullOrEmpty(this.TargetViewsCollection[i].Name))
                     {
                         var srcModel = (FunctionalTestCaseModel)(this.SourceViewsCollection[i]);
                         var srcobject = (TableauObject)srcModel.BiObject;
