@@ -440,13 +440,13 @@ namespace Selvivik.CommonControls.ViewModel
             EventsHandler.OnDCSave += EventsHandler_OnDCSave;
         }
         /// <summary>
-        /// OnDCSave is not removed here, so that subscription stays on the static EventsHandler
-        /// after the plan closes.
+        /// Removes every subscription made in InitializeData from the static EventsHandler.
         /// </summary>
         private void UnInitializeData()
         {
             EventsHandler.OnChanged -= EventsHandler_OnChanged;
             EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
+            EventsHandler.OnDCSave -= EventsHandler_OnDCSave;
         }
         /// <summary>
         /// Returns false only when no source exists; with the lazy getter, this is the cancellation
@@ -807,7 +807,7 @@ namespace Selvivik.CommonControls.ViewModel
 
         public async void OnViewModelLoaded()
         {
-            // The busy indicator turned on here is not turned off in this method.
+            // The busy indicator turned on here is turned off in the finally block below.
             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
             Test_Plan = this.CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
             Testcase = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.TestCase) as ITestCaseModel;
@@ -830,6 +830,10 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
             }
         }
 
