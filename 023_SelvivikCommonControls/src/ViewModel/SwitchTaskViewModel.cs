@@ -119,14 +119,14 @@ namespace Selvivik.CommonControls.ViewModel
                                 job.IsSelected = true;
                             }
                         }
-                        TaskProperties = value.Properties;
-                        if (value.IsNewTask)
-                            LoadPreviousTaskData();
-                        if (!string.IsNullOrEmpty(value.Previous_Task_Id))
-                        {
-                            SetProperties(value);
-                        }
                     }
+                    if (value.IsNewTask)
+                        LoadPreviousTaskData();
+                    if (!string.IsNullOrEmpty(value.Previous_Task_Id))
+                    {
+                        SetProperties(value);
+                    }
+                    TaskProperties = value.Properties;
                 }
             }
         }
@@ -996,7 +996,6 @@ namespace Selvivik.CommonControls.ViewModel
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
                 await Task.Run(() => SaveTestCases());
-                TestPlan.Has_UnsavedData = false;
             }
             catch (Exception ex)
             {
@@ -1046,6 +1045,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -1139,6 +1139,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
     }
