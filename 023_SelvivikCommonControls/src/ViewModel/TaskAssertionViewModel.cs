@@ -25,6 +25,7 @@ namespace Selvivik.CommonControls.ViewModel
         private ProgressBarItem _currentStep_Open = null;
         private ObservableCollection<DataOption> _selectedMetaDataOptions;
         private ContentControl _metaDataViewControl;
+        private TestPlan _testPlan;
 
         public TaskAssertionViewModel(List<JobBase> selectedMetaDataOptions, ProgressBarItem step)
         {
@@ -45,8 +46,10 @@ namespace Selvivik.CommonControls.ViewModel
             {
                 EventsHandler.OnNavigationViewChanged += EventsHandler_OnNavigationViewChanged;
             }
+            // Closing the plan's tab leaves the shared events through DisposeViewModel.
+            EventsHandler.OnTPClosed += EventsHandler_OnTPClosed;
             var testCase = CurrentStep_Open.Parameters.GetParameterValue(ConstantNames.TestCase) as ITestCaseModel;
-            var testPlan = CurrentStep_Open.Parameters.GetParameterValue(ConstantNames.TestPlan);
+            _testPlan = CurrentStep_Open.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
 
             //implementation for plan or test case level and in task
             var functionalTestCase = (FunctionalTestCaseModel)testCase;
@@ -129,10 +132,11 @@ namespace Selvivik.CommonControls.ViewModel
         // This update the menu collection for run and task navigation platform
         public void Update_Menu_Collection(List<JobBase> selectedMetaDataOptions)
         {
-            // Each call with a snapshot job attaches the handler again, so after repeated updates
-            // one event runs it that many times.
+            // The handler is removed before it is attached, so repeated updates keep one
+            // subscription that DisposeViewModel can remove.
             if (selectedMetaDataOptions != null && selectedMetaDataOptions.Where(j => j.Type == DataOption.Snapshot).Count() > 0)
             {
+                EventsHandler.OnNavigationViewChanged -= EventsHandler_OnNavigationViewChanged;
                 EventsHandler.OnNavigationViewChanged += EventsHandler_OnNavigationViewChanged;
             }
 
@@ -162,8 +166,8 @@ namespace Selvivik.CommonControls.ViewModel
         private void Load_Navigation_Menu(List<JobBase> selectedMetaDataOptions)
         {
             ObservableCollection<NavigationItemModel> temp = new ObservableCollection<NavigationItemModel>();
-            // Items is assigned inside the loop, so when no job is selected Items keeps its
-            // previous contents instead of becoming empty. A null list throws here.
+            // Items is assigned after the loop, so when no job is selected Items becomes
+            // empty. A null list throws here.
             foreach (JobBase def in selectedMetaDataOptions.Where(p => p.IsSelected))
             {
                 object designMode = _currentStep_Open.Parameters.GetParameterValue("DesignMode");
@@ -214,8 +218,8 @@ namespace Selvivik.CommonControls.ViewModel
                         temp.Add(CreateItem(def.Name, "&#xe90b;", "", def));
                         break;
                 }
-                Items = temp;
             }
+            Items = temp;
         }
 
         /// <summary>
@@ -377,8 +381,17 @@ namespace Selvivik.CommonControls.ViewModel
             }
             CurrentStep_Open = step;
         }
+        private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
+        {
+            var plan = e.Data as TestPlan;
+            if (plan != null && _testPlan != null && plan.Id == _testPlan.Id && plan.Name == _testPlan.Name)
+                DisposeViewModel();
+        }
+
         public void DisposeViewModel()
         {
+            EventsHandler.OnNavigationViewChanged -= EventsHandler_OnNavigationViewChanged;
+            EventsHandler.OnTPClosed -= EventsHandler_OnTPClosed;
         }
         //This can be called from the client 
         public void RefreshModelLoaded()
