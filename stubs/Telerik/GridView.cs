@@ -137,7 +137,6 @@ namespace Telerik.Windows.Controls
         Place,
         Remove,
         Grouped,
-        Add,
     }
 
     public class GridViewGroupingEventArgs : CancelEventArgs

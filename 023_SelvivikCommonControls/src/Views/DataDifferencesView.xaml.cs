@@ -114,7 +114,7 @@ namespace Selvivik.CommonControls.Views
         /// </summary>
         private void diffGrid_UnMatchedData_Grouping(object sender, GridViewGroupingEventArgs e)
         {
-            if (e.Action == GroupingEventAction.Add)
+            if (e.Action == GroupingEventAction.Place)
             {
 
                 ColumnGroupDescriptor columnDescriptor = e.GroupDescriptor as ColumnGroupDescriptor;
