@@ -283,7 +283,12 @@ namespace Selvivik.CommonControls.Views
             if (!string.IsNullOrEmpty(value))
             {
                 // "150%" gives 1.5. Empty text keeps the default of 1, which is 100%.
-                text = double.Parse(value.Replace("%", "")) / 100;
+                double parsed;
+                if (!double.TryParse(value.Replace("%", ""), out parsed))
+                {
+                    return;
+                }
+                text = parsed / 100;
             }
             if (this.pdfViewer1 != null)
             { 
@@ -360,6 +365,11 @@ namespace Selvivik.CommonControls.Views
                     pdfViewer1.Document = null;
                 }
                 pdfViewer1.DocumentSource = new Telerik.Windows.Documents.Fixed.PdfDocumentSource(new Uri(Path.GetFullPath(path1), UriKind.RelativeOrAbsolute));
+                if (pdfViewer2 != null && pdfViewer2.Document != null)
+                {
+                    pdfViewer2.Document = null;
+                }
+                pdfViewer2.DocumentSource = new Telerik.Windows.Documents.Fixed.PdfDocumentSource(new Uri(Path.GetFullPath(path2), UriKind.RelativeOrAbsolute));
 
             }
         }
