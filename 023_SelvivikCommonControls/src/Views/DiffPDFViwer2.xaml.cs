@@ -246,7 +246,12 @@ namespace Selvivik.CommonControls.Views
             double _val = 1;
             if (!string.IsNullOrEmpty(_txt))
             {
-                _val = double.Parse(_txt.Replace("%", "")) / 100;
+                double _parsed;
+                if (!double.TryParse(_txt.Replace("%", ""), out _parsed))
+                {
+                    return;
+                }
+                _val = _parsed / 100;
             }
             if (this.pdfViewer1 != null)
             {
