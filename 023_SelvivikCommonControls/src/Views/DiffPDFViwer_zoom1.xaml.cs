@@ -518,7 +518,7 @@ namespace Selvivik.CommonControls.Views
                 RadComboBox radComboBox = (RadComboBox)sender;
                 string text = radComboBox.Text;
 
-                text = text;
+                text = e.AddedItems.Count > 0 ? ((e.AddedItems[0] as RadComboBoxItem)?.Content ?? e.AddedItems[0]).ToString() : text;
                 double num = 1.0;
                 if (!string.IsNullOrEmpty(text))
                 {
