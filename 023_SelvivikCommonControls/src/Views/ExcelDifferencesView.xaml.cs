@@ -162,11 +162,11 @@ namespace Selvivik.CommonControls.Views
                 // FileMode.Open throws if the file does not exist. The empty catch below then
                 // leaves both workbooks as they were, so a missing benchmark also skips the result
                 // import.
-                using (Stream input = new FileStream(benchmark_file, FileMode.Open))
+                using (Stream input = new FileStream(benchmark_file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     benchmark_workbook = provider.Import(input);
                 }
-                using (Stream input = new FileStream(result_file, FileMode.Open))
+                using (Stream input = new FileStream(result_file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     result_workbook = provider.Import(input);
                 }
@@ -394,7 +394,7 @@ namespace Selvivik.CommonControls.Views
 
                 if (splits.Length > 0)
                 {
-                    if (COMBINED_SHEET_NAME.ToUpper().Trim() == splits[0].ToUpper().Trim() && radSpreadsheet2.ActiveWorksheet.Name.ToUpper().Trim() != COMBINED_SHEET_NAME.ToUpper().Trim())
+                    if (COMBINED_SHEET_NAME.ToUpper().Trim() == splits[0].ToUpper().Trim() && StripComparisonPrefix(radSpreadsheet2.ActiveWorksheet.Name).ToUpper().Trim() != COMBINED_SHEET_NAME.ToUpper().Trim())
                     {
 
                         radSpreadsheet2.ActiveWorksheet = radSpreadsheet2.Workbook.Worksheets[i];
@@ -554,6 +554,12 @@ namespace Selvivik.CommonControls.Views
             this.radSpreadsheet1.ActiveSheetChanged += this.radSpreadsheet_ActiveSheetResult;
         }
 
+        private static string StripComparisonPrefix(string name)
+        {
+            string[] parts = name.Split(new string[]{ "DIFF_", "BM_", "RS_" }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Length > 0 ? parts[0] : name;
+        }
+
         /// <summary>
         /// Mirrors the benchmark sheet-change logic, with the result view as the source.
         /// </summary>
@@ -584,7 +590,7 @@ namespace Selvivik.CommonControls.Views
 
                 if (splits.Length > 0)
                 {
-                    if (COMBINED_SHEET_NAME.ToUpper().Trim() == splits[0].ToUpper().Trim() && radSpreadsheet2.ActiveWorksheet.Name.ToUpper().Trim() != COMBINED_SHEET_NAME.ToUpper().Trim())
+                    if (COMBINED_SHEET_NAME.ToUpper().Trim() == splits[0].ToUpper().Trim() && StripComparisonPrefix(radSpreadsheet2.ActiveWorksheet.Name).ToUpper().Trim() != COMBINED_SHEET_NAME.ToUpper().Trim())
                     {
 
                         radSpreadsheet2.ActiveWorksheet = radSpreadsheet2.Workbook.Worksheets[i];
