@@ -26,6 +26,7 @@ namespace Selvivik.CommonControls.Views
         private System.Windows.Shapes.Rectangle rect;
         private Int32Rect Finalrect;
         private System.Drawing.Bitmap OriginalImage;
+        private byte[] OriginalImageBytes;
         private byte[] Selectedimage;
         public ImageAssertionView()
         {
@@ -151,13 +152,14 @@ namespace Selvivik.CommonControls.Views
                     {
                         // The stored crop is laid over the reference image at its saved position.
                         // Image_Width and Image_Height are bound to picOriginal1's size, so it is
-                        // drawn at the crop's rectangle size.
+                        // drawn at the crop's rectangle size, scaled to the displayed image.
                         picOriginal1.Source = convertbytetoSource(rule.SelectedImage);
-                        vm.Image_Height = rule.SelectedRectangle.Height;
-                        vm.Image_Width = rule.SelectedRectangle.Width;
+                        Rect shown = ToRenderRect(rule.SelectedRectangle);
+                        vm.Image_Height = shown.Height;
+                        vm.Image_Width = shown.Width;
                       
-                        Canvas.SetLeft(picOriginal1, rule.SelectedRectangle.X);
-                        Canvas.SetTop(picOriginal1, rule.SelectedRectangle.Y);
+                        Canvas.SetLeft(picOriginal1, shown.X);
+                        Canvas.SetTop(picOriginal1, shown.Y);
                         rect = new System.Windows.Shapes.Rectangle();
 
                         // Success is drawn in green, Fail and Error in red, and any other status
@@ -180,10 +182,10 @@ namespace Selvivik.CommonControls.Views
                         }
                         rect.StrokeThickness = 2;
 
-                        rect.Width = rule.SelectedRectangle.Width;
-                        rect.Height = rule.SelectedRectangle.Height;
-                        Canvas.SetLeft(rect, rule.SelectedRectangle.X);
-                        Canvas.SetTop(rect, rule.SelectedRectangle.Y);
+                        rect.Width = shown.Width;
+                        rect.Height = shown.Height;
+                        Canvas.SetLeft(rect, shown.X);
+                        Canvas.SetTop(rect, shown.Y);
                         canvas.Children.Add(rect);
                     }
                 }
@@ -196,8 +198,19 @@ namespace Selvivik.CommonControls.Views
         }
 
 
+        private Rect ToRenderRect(Int32Rect pixelRect)
+        {
+            BitmapSource bitmapSource = picOriginal.Source as BitmapSource;
+            if (bitmapSource == null)
+                return new Rect(pixelRect.X, pixelRect.Y, pixelRect.Width, pixelRect.Height);
+            double scaleX = picOriginal.ActualWidth / bitmapSource.PixelWidth;
+            double scaleY = picOriginal.ActualHeight / bitmapSource.PixelHeight;
+            return new Rect(pixelRect.X * scaleX, pixelRect.Y * scaleY, pixelRect.Width * scaleX, pixelRect.Height * scaleY);
+        }
+
         private void SubscribeToCanvasEvents()
         {
+            UnSubscribeToCanvasEvents();
             canvas.MouseDown += Canvas_MouseDown;
             canvas.MouseUp += Canvas_MouseUp;
             canvas.MouseMove += Canvas_MouseMove;
@@ -340,11 +353,12 @@ namespace Selvivik.CommonControls.Views
                     var selectedBounds = new System.Drawing.Rectangle(graphRect.X, graphRect.Y, graphRect.Width, graphRect.Height);
                     var destinationBounds = new System.Drawing.Rectangle(0, 0, graphRect.Width, graphRect.Height);
 
-                    // The source bitmap is decoded from vm.ImageSource1 once and then reused for
-                    // every later cut on this view.
-                    if (OriginalImage == null)
+                    // The source bitmap is decoded from vm.ImageSource1 and reused for later
+                    // cuts until vm.ImageSource1 changes.
+                    if (OriginalImage == null || !ReferenceEquals(OriginalImageBytes, vm.ImageSource1))
                     {
                         OriginalImage = byteArrayToImage(vm.ImageSource1);
+                        OriginalImageBytes = vm.ImageSource1;
                     }
                     // This copies the source pixels inside selectedBounds into a new bitmap of the
                     // same size, so the saved image is exactly the selected region at full
@@ -397,10 +411,11 @@ namespace Selvivik.CommonControls.Views
                 if ((rule.ResultImage != null) && (rule.ResultImage.Count() > 0))
                 {
                     picOriginal1.Source = convertbytetoSource(rule.ResultImage);
-                    vm.Image_Height = rule.SelectedRectangle.Height;
-                    vm.Image_Width = rule.SelectedRectangle.Width;
-                    Canvas.SetLeft(picOriginal1, rule.SelectedRectangle.X);
-                    Canvas.SetTop(picOriginal1, rule.SelectedRectangle.Y);
+                    Rect shown = ToRenderRect(rule.SelectedRectangle);
+                    vm.Image_Height = shown.Height;
+                    vm.Image_Width = shown.Width;
+                    Canvas.SetLeft(picOriginal1, shown.X);
+                    Canvas.SetTop(picOriginal1, shown.Y);
                     rect = new System.Windows.Shapes.Rectangle();
                     // This uses the same colours as the selection view: green for Passed, red for
                     // Failed or Error, and blue otherwise.
@@ -422,10 +437,10 @@ namespace Selvivik.CommonControls.Views
                     }
                     rect.StrokeThickness = 2;
 
-                    rect.Width = rule.SelectedRectangle.Width;
-                    rect.Height = rule.SelectedRectangle.Height;
-                    Canvas.SetLeft(rect, rule.SelectedRectangle.X);
-                    Canvas.SetTop(rect, rule.SelectedRectangle.Y);
+                    rect.Width = shown.Width;
+                    rect.Height = shown.Height;
+                    Canvas.SetLeft(rect, shown.X);
+                    Canvas.SetTop(rect, shown.Y);
                     canvas.Children.Add(rect);
                 }
             }
