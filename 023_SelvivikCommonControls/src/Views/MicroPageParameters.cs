@@ -158,7 +158,7 @@ namespace Selvivik.CommonControls.Views
                     p1 = Model_parameters;
                 }
 
-                EventsHandler.RaiseOnPageParamtersSave(textTree, new CommonEventArgs { Tag = Model_parameters, Id = this.Id, Plan = this.Plan, ModelType = Model_Type, Is_target = Is_target });
+                EventsHandler.RaiseOnPageParamtersSave(textTree, new CommonEventArgs { Tag = p1, Id = this.Id, Plan = this.Plan, ModelType = Model_Type, Is_target = Is_target });
             }
             catch (Exception ex)
             {
