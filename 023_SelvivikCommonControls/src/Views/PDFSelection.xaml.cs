@@ -5,6 +5,7 @@ using Selvivik.Common.Events;
 using Selvivik.Common.Behaviors;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -140,19 +141,19 @@ namespace Selvivik.CommonControls.Views
                         var segment = s.Trim(new char[] { '(' });
                         var main_points = segment.Trim(new char[] { ')' }).Split(point_comma, StringSplitOptions.RemoveEmptyEntries);
 
-                        // Double.Parse uses the current culture; a segment with fewer than four
+                        // Double.Parse uses the invariant culture; a segment with fewer than four
                         // numbers throws, and the catch below drops every rectangle still left to
                         // draw.
                         Point p1 = new Point
                         {
-                            X = Double.Parse(main_points[0]),
-                            Y = Double.Parse(main_points[1])
+                            X = Double.Parse(main_points[0], CultureInfo.InvariantCulture),
+                            Y = Double.Parse(main_points[1], CultureInfo.InvariantCulture)
                         };
 
                         Point p2 = new Point
                         {
-                            X = Double.Parse(main_points[2]),
-                            Y = Double.Parse(main_points[3])
+                            X = Double.Parse(main_points[2], CultureInfo.InvariantCulture),
+                            Y = Double.Parse(main_points[3], CultureInfo.InvariantCulture)
                         };
 
                         uILayersBuilder.u_layer.DrawRectangeonPage(p1, p2);
@@ -240,7 +241,7 @@ namespace Selvivik.CommonControls.Views
                             // Each rectangle is written as "(TopLeft,BottomRight),";
                             // Point.ToString gives "x,y" in an invariant-style form, so one
                             // rectangle (10,20)-(30,40) becomes "(10,20,30,40),".
-                            covertedCoordinates = covertedCoordinates + "(" + rct.TopLeft.ToString() + "," + rct.BottomRight.ToString() + "),";
+                            covertedCoordinates = covertedCoordinates + "(" + rct.TopLeft.ToString(CultureInfo.InvariantCulture) + "," + rct.BottomRight.ToString(CultureInfo.InvariantCulture) + "),";
 
                         }
                         // Removing only the trailing comma gives the same "),"-separated form that
