@@ -160,7 +160,7 @@ namespace Selvivik.CommonControls.Views
                 });
                 return;
             }
-            else
+            this.pdfViewer.Document.Selection.SelectionChanged -= Selection_SelectionChanged;
             this.pdfViewer.Document.Selection.SelectionChanged += Selection_SelectionChanged;
             PdfRulesViewModel vsVM = (PdfRulesViewModel)DataSource;
             PdfRuleModel p = new PdfRuleModel();
@@ -178,6 +178,7 @@ namespace Selvivik.CommonControls.Views
             if (this.rulesList.SelectedItem != null)
             {
                 PdfRuleModel r = this.rulesList.SelectedItem as PdfRuleModel;
+                if (this.pdfViewer.Document == null) return;
                 // A rule whose page is beyond the loaded document is marked invalid and not
                 // highlighted, so HighlightSelection never gets a page that does not exist.
                 if (r.PageNumber > this.pdfViewer.Document.Pages.Count){
@@ -226,7 +227,7 @@ namespace Selvivik.CommonControls.Views
                 });
                 return;
             }
-            else
+            this.pdfViewer.Document.Selection.SelectionChanged -= Selection_SelectionChanged;
             this.pdfViewer.Document.Selection.SelectionChanged += Selection_SelectionChanged;
             // The menu item's CommandParameter carries the rule to edit; the sender must be a
             // RadMenuItem or the cast throws.
