@@ -218,12 +218,11 @@ namespace Selvivik.CommonControls.Views
                 User.ItemsSource = (Security.SelectedItem as RLS_PowerBI_Model).UsersList;
                 if (UserandRoles != null && !(String.IsNullOrEmpty(UserandRoles.UserName)))
                 {
-                    // The user is looked up in the model whose id was passed in, not in the newly
-                    // picked one. If no model matches, the exception is caught and logged, and
-                    // User keeps no selection.
-                    var SelectedSecurityModel = SecurityPowerbiCollection.ToList().Where(p => p.Id.Equals(Security_Model_Id)).FirstOrDefault().UsersList.ToList();
-                    var SelectedUser = SecurityPowerbiCollection.ToList().Where(p => p.Id.Equals(Security_Model_Id)).FirstOrDefault().UsersList.ToList().Where(p => p.UserName.Equals(UserandRoles.UserName)).FirstOrDefault();
-                    User.SelectedItem = SecurityPowerbiCollection.ToList().Where(p => p.Id.Equals(Security_Model_Id)).FirstOrDefault().UsersList.Where(p => p.UserName.Equals(UserandRoles.UserName)).FirstOrDefault();
+                    // The user is looked up in the newly picked model. If that model has no user
+                    // with the saved name, its first user is selected.
+                    var SelectedSecurityModel = (Security.SelectedItem as RLS_PowerBI_Model).UsersList.ToList();
+                    var SelectedUser = SelectedSecurityModel.Where(p => p.UserName.Equals(UserandRoles.UserName)).FirstOrDefault();
+                    User.SelectedItem = SelectedUser ?? SelectedSecurityModel.FirstOrDefault();
                 }
                 else
                 {
