@@ -146,7 +146,7 @@ namespace Selvivik.CommonControls.Views
                         // When the first child is the users collection, it is kept and only page
                         // entries after it are removed. i-- offsets the shift caused by RemoveAt.
                         // Otherwise all children are discarded.
-                        if (Report.Children[0].ModelType == BIModelType.PBI_COLLECTION_USERS)
+                        if (Report.Children.Count > 0 && Report.Children[0].ModelType == BIModelType.PBI_COLLECTION_USERS)
                         {
                             for (int i = 1; i < Report.Children.Count; i++)
                             {
