@@ -204,7 +204,7 @@ namespace BiValidatorCustomInstaller
             var methodName = MethodBase.GetCurrentMethod().Name;
             CustomLogLevel l = CustomService.CustomLogLevel.Info;
             CustomService.ErrorLogReporting.WriteToLog(l, methodName + " Entry:");
-            var processes = System.Diagnostics.Process.GetProcessesByName(processName);
+            var processes = System.Diagnostics.Process.GetProcessesByName(Path.GetFileNameWithoutExtension(processName));
             CustomService.ErrorLogReporting.WriteToLog(l, string.Format("{0} {1}'s of {2}", methodName, processes.Length, processName));
             foreach (var process in processes)
             {
@@ -227,7 +227,13 @@ namespace BiValidatorCustomInstaller
                 int.TryParse(ConfigurationSettings.AppSettings["STATUSCHECKITERATION"], out retryCount);
                 while (retryCount != 0)
                 {
-                    service.Start();
+                    service.Refresh();
+                    if (service.Status == ServiceControllerStatus.Stopped)
+                    {
+                        service.Start();
+                    }
+                    System.Threading.Thread.Sleep(1000);
+                    service.Refresh();
                     if (service.Status == ServiceControllerStatus.Running)
                     {
                         break;
@@ -284,6 +290,7 @@ namespace BiValidatorCustomInstaller
                             // started again to load the new pgbouncer.ini.
                             pgbouncerService.Stop();
                             KillAllRunningProcesss("pgbouncer.exe");
+                            pgbouncerService.WaitForStatus(ServiceControllerStatus.Stopped);
                             StartWinService(pgbouncerService);
                             CustomService.ErrorLogReporting.WriteToLog(l, " SelvivikETLValidatorpgbouncer_1.8.1 service status :" + pgbouncerService.Status.ToString());
                         }
@@ -593,9 +600,11 @@ namespace BiValidatorCustomInstaller
                     Process process = new Process();
                     process.StartInfo = startInfo;
                     process.OutputDataReceived += new DataReceivedEventHandler(process_OutputDataReceived);
+                    process.ErrorDataReceived += new DataReceivedEventHandler(process_OutputDataReceived);
                     newValue = string.Empty;
                     process.Start();
                     process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     process.WaitForExit();
 
                 }
