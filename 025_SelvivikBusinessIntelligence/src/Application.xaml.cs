@@ -67,7 +67,7 @@ namespace Selvivik.BusinessIntelligence
                 {
                     PersistSessionCookies = true,
                     LogSeverity = LogSeverity.Verbose,
-                    RemoteDebuggingPort = 8088,
+                    RemoteDebuggingPort = 0,
                     MultiThreadedMessageLoop = true,
                     ExternalMessagePump = false,
                     WindowlessRenderingEnabled = true,
@@ -182,6 +182,10 @@ namespace Selvivik.BusinessIntelligence
                     LogPath = Path.Combine(ConfigurationHelper.AppData, strLogFileFolderPath.Trim('/').Trim('\\'));
                     var executionpath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                     strLogFileFolderPath = Path.Combine(executionpath, strLogFileFolderPath.Trim('/').Trim('\\'));
+                }
+                else
+                {
+                    LogPath = strLogFileFolderPath;
                 }
 
                 var folder = new DirectoryInfo(strLogFileFolderPath);
@@ -498,9 +502,8 @@ namespace Selvivik.BusinessIntelligence
                 bool canRes = Boolean.TryParse(ConfigSharedData.Instance.ConfigSettings["RewriteFolders"].ToString(), out reloadDBEngine);
 
 
-                // The Firebird package follows OS bitness, unlike Resolver, which uses process
-                // bitness.
-                bool _Is64BitsOperatingSystem = Environment.Is64BitOperatingSystem;
+                // The Firebird package follows process bitness, like Resolver.
+                bool _Is64BitsOperatingSystem = Environment.Is64BitProcess;
                 string firebirdZipPath = string.Empty;
                 if(_Is64BitsOperatingSystem)
                 {
@@ -901,28 +904,24 @@ namespace Selvivik.BusinessIntelligence
 
 
 
+                    System.Threading.Thread killDriversThread = null;
                     #region KillChromeDrivers
                     try
                     {
-                        // This runs on a background thread so it does not hold the process open.
+                        // This runs on a background thread while the browser shuts down; the exit
+                        // waits for it below before the process ends.
                         // The method has no await, so the driver cleanup runs synchronously on
                         // that thread.
-                        new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+                        killDriversThread = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
                         {
                             KillChromeDrivers();
 
                         }))
-                        { IsBackground = true }.Start();
+                        { IsBackground = true };
+                        killDriversThread.Start();
                     }
                     catch { }
                     #endregion
-
-                    var _currentProcess = Process.GetCurrentProcess();
-                    if (_currentProcess != null)
-                    {
-                        _currentProcess.Kill();
-                        _currentProcess.WaitForExit();
-                    }
 
                     #region Shutdowns browser
                     try
@@ -936,6 +935,18 @@ namespace Selvivik.BusinessIntelligence
                     #endregion
 
                     base.OnExit(e);
+
+                    if (killDriversThread != null)
+                    {
+                        killDriversThread.Join();
+                    }
+
+                    var _currentProcess = Process.GetCurrentProcess();
+                    if (_currentProcess != null)
+                    {
+                        _currentProcess.Kill();
+                        _currentProcess.WaitForExit();
+                    }
                 }
             }
             catch (Exception exc)
