@@ -184,7 +184,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Behaviors
                     {
                         // The item is moved to the container index of the target row.
                         int destinationIndex = this.AssociatedObject.ItemContainerGenerator.IndexFromContainer(destinationRow);
-                        if (destinationIndex > 0)
+                        if (destinationIndex >= 0)
                         {
                             ((IList)this.AssociatedObject.ItemsSource).Remove(payload);
                             ((IList)this.AssociatedObject.ItemsSource).Insert(destinationIndex, payload);
