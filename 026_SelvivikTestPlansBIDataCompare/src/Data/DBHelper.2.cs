@@ -24,8 +24,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
         /// <param name="model"></param>
         public static void UpdatePages(TestPlan testPlan, DataCompareModel model)
         {
-            // Every failure inside, including the explicit connection checks below, is caught and
-            // only logged, so callers are never told a save did not happen.
+            // Every failure inside, including the explicit connection checks below, is logged and
+            // then passed on, so callers learn that the save did not happen.
             try
             {
                 ConfigurationHelper.SetCultureSettings();
@@ -458,6 +458,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
             catch (Exception exc)
             {
                 Logger4Net.WriteException(exc);
+                throw;
             }
         }
 
@@ -468,7 +469,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
         /// <param name="model"></param>
         public static void DropPages(int id, BIModel model)
         {
-            // Like the save, a failed delete is only logged, so callers are never told the case
+            // Unlike the save, a failed delete is only logged, so callers are never told the case
             // may still exist.
             try
             {

@@ -185,12 +185,19 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         /// <summary>
-        /// async void so it can be bound to a command; exceptions from SaveTestCases are not caught
-        /// here.
+        /// async void so it can be bound to a command; a failed save is logged here and leaves the
+        /// plan marked unsaved.
         /// </summary>
         private async void SaveAction()
         {
-            await SaveTestCases();
+            try
+            {
+                await SaveTestCases();
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
         }
 
         private async System.Threading.Tasks.Task SaveTestCases()
