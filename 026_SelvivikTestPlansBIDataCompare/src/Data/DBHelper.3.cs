@@ -68,7 +68,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                     DataCompareModel dataCompareModel1 = dataCompareModel;
                     BIModelCollection biModelCollection = userCollection;
                     Func<BIModel, bool> func = (Func<BIModel, bool>) (u => u.ActualUserName == biModel.ActualUserName && u.UserName == biModel.UserName);
-                    dataCompareModel1.BICONN_ID_ONE = biModelCollection.Where<BIModel>(func).FirstOrDefault<BIModel>();
+                    dataCompareModel1.BICONN_ID_ONE = biModelCollection != null ? biModelCollection.Where<BIModel>(func).FirstOrDefault<BIModel>() : (BIModel) null;
                   }
                 }
                 catch
@@ -114,7 +114,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                       DataCompareModel dataCompareModel3 = dataCompareModel;
                       BIModelCollection biModelCollection = userCollection;
                       Func<BIModel, bool> func = (Func<BIModel, bool>) (u => u.ActualUserName == biModel_Two.ActualUserName && u.UserName == biModel_Two.UserName);
-                      dataCompareModel3.BICONN_ID_TWO = biModelCollection.Where<BIModel>(func).FirstOrDefault<BIModel>();
+                      dataCompareModel3.BICONN_ID_TWO = biModelCollection != null ? biModelCollection.Where<BIModel>(func).FirstOrDefault<BIModel>() : (BIModel) null;
                     }
                   }
                   catch
@@ -452,13 +452,9 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                 dataModel.DataFetchStatus = DataSetFetchStatus.Success;
                 try
                 {
-                  // The first table of the returned object is read by reflection through its
-                  // "Tables" indexer with index 0. It is disposed once the page names are taken
-                  // from it.
-                  using (DataTable result = (DataTable) TaskBIData.ExecuteQuery4Datacompare(dataModel, sql1, "Source", false).GetType().InvokeMember("Tables", System.Reflection.BindingFlags.GetProperty, (System.Reflection.Binder) null, (object) null, new object[1]
-                  {
-                    (object) 0
-                  }))
+                  // The first table of the returned data set is read. It is disposed once the
+                  // page names are taken from it.
+                  using (DataTable result = TaskBIData.ExecuteQuery4Datacompare(dataModel, sql1, "Source", false).Tables[0])
                   {
                     bool flag = false;
                     // Only a single-row result is inspected cell by cell. A string[] cell becomes
@@ -504,7 +500,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Data
                             })));
                             dataModel.SourcePageResourceCollection = resourceCollection;
                             List<string> list = ((IEnumerable<string[]>) source).Select<string[], string>((Func<string[], string>) (w => w[1])).ToList<string>();
-                            dataModel.DC_Source_PageNames = "CustomPageFilter<|>" + list;
+                            dataModel.DC_Source_PageNames = "CustomPageFilter<|>" + string.Join(",", list);
                           }
                           catch
                           {
