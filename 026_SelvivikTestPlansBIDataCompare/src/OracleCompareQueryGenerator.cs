@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                     source_flatten = "TRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\")";
                     target_flatten = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
             
-                    if (i != 0)
+                    if (select.Length != 0)
                     {
                        select.Append(",");
                        select1.Append(",");
@@ -212,8 +212,8 @@ namespace Selvivik.TestPlans.BIDataCompare
             }
             else if (sourceMappingCollection.Where(k => k.Is_Join).Count() > 0 && duplicateExist == true)
             {
-      string sourceflatten = "with src as (select * from (Select " + select + ",ROW_NUMBER() OVER(PARTITION BY " + partBy4DiffQueryGroup + " ORDER BY " + partBy4DiffQuery + ") as row_num from " + dataCompareModel.Source_Table_Name + " A) s),";
-                string targetflatten = "tgt as (select * from (Select " + select1 + ",ROW_NUMBER() OVER(PARTITION BY " + partBy4DiffQueryGroupTgt + " ORDER BY " + partBy4DiffQueryTgt + ") as row_num from " + dataCompareModel.Target_Table_Name + " B) t)";
+      string sourceflatten = "with src as (select * from (Select " + select + ",ROW_NUMBER() OVER(PARTITION BY " + partBy4DiffQueryGroup + " ORDER BY " + (partBy4DiffQuery != "" ? partBy4DiffQuery : partBy4DiffQueryGroup) + ") as row_num from " + dataCompareModel.Source_Table_Name + " A) s),";
+                string targetflatten = "tgt as (select * from (Select " + select1 + ",ROW_NUMBER() OVER(PARTITION BY " + partBy4DiffQueryGroupTgt + " ORDER BY " + (partBy4DiffQueryTgt != "" ? partBy4DiffQueryTgt : partBy4DiffQueryGroupTgt) + ") as row_num from " + dataCompareModel.Target_Table_Name + " B) t)";
                    
       Queries.DifferenceQuery = sourceflatten + targetflatten+" " + finalQuerySourceInd +" from SRC A,TGT B where A.row_num=B.row_num and " + where_clause+" and "+diffCompare;
       Queries.MatchedQuery =sourceflatten + targetflatten+" " + finalQuerySourceInd +" from SRC A,TGT B where A.row_num=B.row_num and " + where_clause+" and " +matchedCompare;
