@@ -132,12 +132,12 @@ namespace Selvivik.TestPlans.BIDataCompare
                     // when they differ. Only the branch for duplicate keys uses it.
                     if (selectquery != " select ")
                     {
-                        selectquery = selectquery + @",(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),''" + "'') then " +
+                        selectquery = selectquery + @",(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),'') then " +
                            " CAST(" + sourceColName + " as character varying) else concat('Src: '," + sourceColName + ",chr(10),'Tgt:' ," + comparecolumnTarget + ") end) as " + targetMappingCollection.ElementAt(i).Column_Name;
                     }
                     else
                     {
-                        selectquery = selectquery + @"(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),''" + "'') then " +
+                        selectquery = selectquery + @"(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),'') then " +
                            " CAST(" + sourceColName + " as character varying) else concat('Src: '," + sourceColName + ",chr(10),'Tgt:' ," + comparecolumnTarget + ") end) as " + targetMappingCollection.ElementAt(i).Column_Name;
                     }
 
@@ -336,6 +336,16 @@ namespace Selvivik.TestPlans.BIDataCompare
 
             hashQueryForDiffAndMatchSource.Append(")");
             hashQueryForDiffAndMatchTarget.Append(")");
+
+            // With no non-key columns, the key columns serve as the ORDER BY for row numbering.
+            if (onlyInSourceJoinCols == "")
+            {
+                onlyInSourceJoinCols = duplicateSourceJoinCols;
+            }
+            if (onlyInTargetJoinCols == "")
+            {
+                onlyInTargetJoinCols = duplicateTargetJoinCols;
+            }
 
             // Rows count as different when the keys join but the row hashes differ, and as matched
             // when the hashes are equal. Any change to a hashed column moves a row from matched to
