@@ -71,8 +71,8 @@ namespace Selvivik.TestPlans.BIDataCompare
                         groupByTmpT.Append(",");
                         diffSelectedColumnsTargetAliases.Append(", ");
                         matchedSelectedColumns.Append(", ");
-                        unMatchClsCol.Append("||");
-                        matchClsCol.Append("||");
+                        unMatchClsCol.Append(" OR ");
+                        matchClsCol.Append(" AND ");
                     }
 
                     // The source column is aliased with the target name, so OnlyA and OnlyB return
@@ -87,16 +87,15 @@ namespace Selvivik.TestPlans.BIDataCompare
 
                     string expr = string.Empty;
                     // A differing cell shows both values on two lines, joined by char(10). The
-                    // alias here is unquoted, unlike the other select lists, so a mapped target
-                    // name with spaces or reserved words breaks this query.
+                    // alias here is quoted, like the other select lists.
                     expr = "CASE WHEN " + sourceColumnExpr + "=" + targetColumnExpr + " THEN " + sourceColumnExpr + " ELSE 'Source Report: ' ||" + sourceColumnExpr
-                            + "|| char(10) ||'Target Report/Query: ' ||" + targetColumnExpr + " END as " + targetMappingCollection.ElementAt(i).Column_Name;
+                            + "|| char(10) ||'Target Report/Query: ' ||" + targetColumnExpr + " END as \"" + targetMappingCollection.ElementAt(i).Column_Name + "\"";
                     string matchedExpr = string.Empty;
                     matchedExpr = sourceColumnExpr + " as \"" + targetMappingCollection.ElementAt(i).Column_Name + "\"";
                     diffSelectedColumnsTargetAliases.Append(expr);
                     matchedSelectedColumns.Append(matchedExpr);
-                    unMatchClsCol.Append(sourceColumnExprNoAlias);
-                    matchClsCol.Append(targetColumnExprNoAlias);
+                    unMatchClsCol.Append(sourceColumnExprNoAlias + " IS NOT " + targetColumnExprNoAlias);
+                    matchClsCol.Append(sourceColumnExprNoAlias + " IS " + targetColumnExprNoAlias);
 
                     // Key columns feed only the join condition and the key-only duplicate check.
                     // When duplicates exist they are skipped, which leaves those builders empty.
@@ -140,12 +139,10 @@ namespace Selvivik.TestPlans.BIDataCompare
                 }
             }
 
-            // The difference and match tests compare all mapped columns concatenated with ||. For
-            // example, 'ab'||'c' and 'a'||'bc' both give 'abc', so such rows count as matched. A
-            // NULL in any column makes the whole concatenation NULL, so that pair appears in
-            // neither query.
-            unMatchCls = unMatchClsCol.ToString() + "!= " + matchClsCol.ToString();
-            matchCls = unMatchClsCol.ToString() + "= " + matchClsCol.ToString();
+            // The difference and match tests compare each mapped column pair on its own with the
+            // NULL-safe IS / IS NOT operators, so two NULLs count as equal.
+            unMatchCls = "(" + unMatchClsCol.ToString() + ")";
+            matchCls = "(" + matchClsCol.ToString() + ")";
 
             // The key-based path needs at least one key column and no duplicates. With duplicate
             // keys a join would multiply rows, so the else branch compares whole rows with set
@@ -161,7 +158,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                     " A where " + joinSquery.ToString() + ")";
 
                 // The comma join plus the key condition pairs rows by key, and unMatchCls keeps
-                // only the pairs whose concatenated values differ.
+                // only the pairs where any mapped column differs.
                 queries.DifferenceQuery = "Select " + diffSelectedColumnsTargetAliases + " from " + dataCompareModel.Source_Table_Name + " A," + dataCompareModel.Target_Table_Name +
                     " B where " + joinSquery + " and " + unMatchCls;
 
