@@ -36,14 +36,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         try { 
 
             var textEditor = (BindableTextEditor)obj;
+            if (textEditor.Text == (string)args.NewValue) return;
 
             ApplicationDispatcher.Instance.Dispatch(() => {
                 try
                 {
 
 
-                    // Every new value is copied, empty included, with no comparison against the
-                    // current text.
+                    // Every new value that differs from the current text is copied, empty included.
                     textEditor.Text = (string)args.NewValue;
 
                 }
@@ -60,6 +60,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     })));
         protected override void OnTextChanged(EventArgs e)
         {
+            SetCurrentValue(TextProperty, base.Text);
             RaisePropertyChanged("Text");
             base.OnTextChanged(e);
         }
