@@ -1317,7 +1317,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             Is_BusyModel.ChangeMessage("Loading..");
             // New Tableau or Qlik plans get fresh settings limited to one parallel report,
             // matching the default in the Settings getter.
-            if (TestPlan.IsNew)
+            if (TestPlan.IsNew && (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.QLIK))
                 Settings = new DataCompareSettings();
             if (TestPlan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || TestPlan.BIModel.BI_Type.softwareType == BISoftware.QLIK)
             {
