@@ -263,7 +263,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 });
                 foreach (var cr in ColumnMapping_Two)
                 {
-                    if (oldColumnsList3.Where(r => r.Is_Mapped && r.Column_Name == cr.Column_Name && r.Column_DataTypes.DATATYPE.ToString() == cr.Column_DataTypes.DATATYPE.ToString()).FirstOrDefault() == null)
+                    if (oldColumnsList3.Where(r => r.Is_Mapped && r.Column_Name == cr.Column_Name && r.Column_DataTypes.DATATYPE.ToString() == cr.Column_DataTypes.DATATYPE.ToString()).FirstOrDefault() != null)
                     {
                         ApplicationDispatcher.Instance.Dispatch(() =>
                         {
