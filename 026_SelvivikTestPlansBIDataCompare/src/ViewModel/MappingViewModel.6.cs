@@ -24,10 +24,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             InitializeData();
             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
             EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = true });
-            // This early return leaves the busy indicator and the busy cursor switched on, because
-            // they were set just above.
+            // The busy indicator and the busy cursor, set just above, are switched off before this
+            // early return.
             if (CurrentStep_Mapping == null || CurrentStep_Mapping.Parameters == null)
             {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                 return;
             }
             Test_Plan = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
