@@ -74,6 +74,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Every edit is announced as "Text" before the base handler runs; exceptions are
                 // swallowed.
                 RaisePropertyChanged("Text");
+                SetCurrentValue(TextProperty, Text);
                 base.OnTextChanged(e);
             }
 
