@@ -73,9 +73,8 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
     }
 
     /// <summary>
-    /// Unlike the params overload, this one never clears the busy indicator or raises the non-busy
-    /// cursor event, and its empty catch drops every failure without logging, so the indicator
-    /// stays set after any error.
+    /// Like the params overload, this one clears the busy indicator and raises the non-busy
+    /// cursor event in its finally, but its empty catch drops every failure without logging.
     /// </summary>
     public override async void RecieveMessageFromView(
       object param,
@@ -98,6 +97,15 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
         }
       }
       catch { }
+      finally
+      {
+        this.Is_BusyModel.SetBusyIndicator(false);
+        EventsHandler.RaiseOnBusyCursorChanged((object) this.Test_Plan, new CommonEventArgs()
+        {
+          Data = (object) this.Test_Plan,
+          IsBusy = false
+        });
+      }
     }
 
     private async Task Capture_PowerBi(BIModel bimodel)
@@ -288,6 +296,11 @@ public partial class ReportViewModel : SelvivikViewModelBase, IViewModel
       finally
       {
         reportViewModel.Is_BusyModel.SetBusyIndicator(false);
+        EventsHandler.RaiseOnBusyCursorChanged((object) reportViewModel.Test_Plan, new CommonEventArgs()
+        {
+          Data = (object) reportViewModel.Test_Plan,
+          IsBusy = false
+        });
       }
     }
 }
