@@ -172,9 +172,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     bool captureSuccess = response.Item1;
                     if (captureSuccess)
                     {
-                        // The response is read with "source" and the first connection's browser,
-                        // even when the category is "Target".
-                        Read_CaptureResponse("source", DataCompare_Model, DataCompare_Model.BICONN_ID_ONE.SelectedBrowser, response.Item2, true, true, true, false);
+                        // The response is read with the captured side and that side's connection browser.
+                        if (category.ToString() == "Target")
+                            Read_CaptureResponse("target", DataCompare_Model, DataCompare_Model.BICONN_ID_TWO.SelectedBrowser, response.Item2, true, true, true, false);
+                        else
+                            Read_CaptureResponse("source", DataCompare_Model, DataCompare_Model.BICONN_ID_ONE.SelectedBrowser, response.Item2, true, true, true, false);
                     }
                 }
             }
