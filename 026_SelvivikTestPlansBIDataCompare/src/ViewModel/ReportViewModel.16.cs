@@ -63,14 +63,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // The collection is copied to a local so the background lambda adds to the same
                 // instance the view is bound to.
                 ObservableCollection<VizObject> WorksheetsList_n = this.WorksheetsList_n;
-                await Task.Run(() =>
+                bool userFound = await Task.Run(() =>
                 {
-                    // FirstOrDefault can return null when no user in UserCollection_One has a
-                    // matching ActualUserName. The Children access on the next line depends on a
-                    // match being found.
+                    // FirstOrDefault gives null when no user in UserCollection_One has a
+                    // matching ActualUserName; the method then shows the connection message and
+                    // stops.
                     BIModel user = captureModel.UserCollection_One.Where(u =>
                         u.ActualUserName == captureModel.BICONN_ID_ONE.ActualUserName)
                             .FirstOrDefault();
+                    if (user == null)
+                        return false;
                     // This walks the tree from user to project, then to the report whose
                     // Workbook_id is Source_Workbook_id. Each FindItem step flattens the Children
                     // of the level before it.
@@ -112,7 +114,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         w.Selected = true;
                     });
+                    return true;
                 });
+                if (!userFound)
+                {
+                    MessageBox.Show("Please select a valid connection", "Info");
+                    return;
+                }
                 // Connects and loads the capture filters into captureModel.CaptureFilters, which
                 // the next line copies. It must run before that copy.
                 await Tableau.constablecon(captureModel, CaptureType_n ?? "", Modeller_n, resultreport_n, AuthTicket_n);
