@@ -248,7 +248,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 EmbedUrl = DataCompare_Model.Target_SiteId,
                                 ModelType = BIModelType.PowerBI_PBIX,
                                 Get_Report_Filters = true,
-                                DatasetId = DataCompare_Model.Target_Tab_User_id,
+                                DatasetId = DataCompare_Model.Target_DatasetId,
                                 WorkspaceName = DataCompare_Model.Target_tableau_content_url,
                                 FilterTableList = powerbiTableList
                             };
