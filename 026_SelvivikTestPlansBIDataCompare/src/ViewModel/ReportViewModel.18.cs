@@ -54,18 +54,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     srcName = srcName.Replace("/", "\\/");
                 }
-                // This writes the escaped name back onto the caller's model, so a second call on
-                // the same model escapes it again.
-                reportModel.Source_Name = srcName;
+                // The escaped name stays local, so the caller's model keeps its original name.
                 // Joins the dashboard and name with exactly one separator: "Sales/" and "Q1" give
                 // "Sales/Q1", and "Sales" and "Q1" also give "Sales/Q1".
                 if (reportModel.Source_Dashboard.EndsWith("/"))
                 {
-                    srcPath = reportModel.Source_Dashboard + reportModel.Source_Name;
+                    srcPath = reportModel.Source_Dashboard + srcName;
                 }
                 else
                 {
-                    srcPath = reportModel.Source_Dashboard + "/" + reportModel.Source_Name;
+                    srcPath = reportModel.Source_Dashboard + "/" + srcName;
                 }
                 model.Paths = srcPath;
 
