@@ -59,7 +59,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 							PBIReport.Children.Add(page);
 						}
 						}
-						if (pages.Children.Count() > 0) {
+						if (pages != null && pages.Children.Count() > 0) {
 							foreach (var item in pages.Children) {
 								if (item.ModelType.Equals(BIModelType.Visual)) {
 							 PBIPage page = new PBIPage(item) {
@@ -94,14 +94,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 				Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
 				// No selection means nothing to compare, so the busy state is cleared and the
 				// method returns before any model field is touched.
-				if (reportModels.Count == 0) {
+				if (reportModels != null && reportModels.Count == 0) {
 					Is_BusyModel.SetBusyIndicator(false);
 					Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
 					return;
 				}
 				// With more than one result the user is asked again, this time on the current
 				// thread, to narrow the pick.
-				if (reportModels.Count > 1) {
+				if (reportModels != null && reportModels.Count > 1) {
 					reportModels = PromptReportsSelection(reportModels);
 				}
 				if (reportModels != null && reportModels.Count > 0) {
@@ -287,7 +287,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 					}
 					Logger4Net.Write(LogLevel.Debug, string.Format("Added : {0} pages.", reportModels.Count));
 				} else {
-					// Reached only when the second picker call returned null.
+					// Reached only when a picker call returned null.
 					Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters {
 						Content = new TextBlock {
 							MaxWidth = 350,
