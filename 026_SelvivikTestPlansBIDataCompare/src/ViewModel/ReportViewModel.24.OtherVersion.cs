@@ -692,11 +692,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 var resultData = browserResult as Dictionary<string, object>;
                                 var responseData = new Dictionary<string, object>();
-                                // The Edge check always reads BICONN_ID_ONE, whichever side is
-                                // being fetched. Edge returns responseData as JSON text, and other
+                                // The Edge check reads the connection of the side being
+                                // fetched. Edge returns responseData as JSON text, and other
                                 // browsers return it as a key/value collection. The Edge path
                                 // tries both, and if both fail, responseData is left empty.
-                                if (DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.Edge)
+                                if (modal.SelectedBrowser == Common.Browser.Edge)
                                 {
                                     if (resultData.ContainsKey("responseData"))
                                     {
@@ -760,7 +760,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         // Edge returns parameters and marks as JSON strings. They
                                         // are parsed and printed again before use.
-                                        if (DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.Edge)
+                                        if (modal.SelectedBrowser == Common.Browser.Edge)
                                         {
                                             JToken parametersToken = JToken.Parse(workbookParameters);
                                             workbookParameters = parametersToken.ToString();
@@ -774,7 +774,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     dynamic marks = responseData["Marks"];
                                     if (marks != null && !string.IsNullOrEmpty(marks.ToString()))
                                     {
-                                        if (DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.Edge)
+                                        if (modal.SelectedBrowser == Common.Browser.Edge)
                                         {
                                             JToken marksToken = JToken.Parse(marks);
                                             marks = marksToken.ToString();
@@ -884,16 +884,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             {
                                                 if (item.Type == "Filter")
                                                 {
-                                                    // A result whose name has no matching filter or
-                                                    // parameter makes FirstOrDefault return null, and
-                                                    // the assignment below throws into the outer catch.
+                                                    // A result whose name has no matching filter is
+                                                    // skipped. One with no matching parameter makes
+                                                    // FirstOrDefault return null, and the assignment
+                                                    // below throws into the outer catch.
                                                     // A result text that does not parse leaves the
                                                     // status at the enum default.
                                                     var matchedFilter = filterCollection.Where(f => f.FieldName == item.Name).FirstOrDefault();
                                                     RunStatus filterStatus;
                                                     Enum.TryParse(item.Result, true, out filterStatus);
-                                                    matchedFilter.Status = filterStatus;
-                                                    matchedFilter.StatusMessage = item.Message;
+                                                    if (matchedFilter != null)
+                                                    {
+                                                        matchedFilter.Status = filterStatus;
+                                                        matchedFilter.StatusMessage = item.Message;
+                                                    }
                                                 }
                                                 else if (item.Type == "Mark")
                                                 {
