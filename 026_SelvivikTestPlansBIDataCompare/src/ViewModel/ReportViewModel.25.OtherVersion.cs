@@ -601,10 +601,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                 }
 
                                             }
-                                            else
+                                            else if (!promptModelZ.Any(r => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim())))
                                             {
-                                                // This branch runs for each server prompt whose
-                                                // label the parameter name does not contain. It then
+                                                // This branch runs once when the parameter name
+                                                // contains no server prompt label. It then
                                                 // shows the stored value as one selected item.
                                                 string[] dd = { "(#0#)", "(#1#)" };
                                                 if (newNameValuePair.Parameter_Value.Trim().StartsWith("(#0#)"))
@@ -630,6 +630,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                         newNameValuePair.Cognos_Parameter_Value.Selection = sp[0];
                                                     }
                                                 }
+                                                break;
                                             }
                                         }
                                     }
@@ -668,11 +669,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // gets a type.
                                 newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.NA.ToString()).FirstOrDefault();
 
-                                if (paramValue.Length >= 1)
+                                if (paramValue.Length >= 2)
                                 {
                                     // Enum.Parse ignores case, but it throws for text that is not
                                     // a SAPCrystalAttributeType name. This branch also reads the
-                                    // second piece of the value. A value that fails either step is
+                                    // second piece of the value. A type that fails to parse is
                                     // caught by the outer catch, and the rest of the list is not
                                     // built.
                                     SAPCrystalAttributeType att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), paramValue[0].ToString(), true);
@@ -838,7 +839,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         {
                             // The prompt is found by containment of its label in the decoded,
                             // upper-cased parameter name.
-                            var PMData = microPrompt.Where(r => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).Trim())).FirstOrDefault();
+                            var PMData = microPrompt.Where(r => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim())).FirstOrDefault();
                             if (PMData != null)
                             {
                                 newNameValuePair.Prompt_Data_List_MS = new MSPromptTypeItemCollection();
