@@ -1509,6 +1509,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 DBHelper.RemoveAllTestPlanRuns(this.Test_Plan, bi_model);
                 this.DataCompareHistory_Collection.Clear();
                 Logger4Net.Write(LogLevel.Debug, "Cleared all runs.");
+                this.OnPropertyChanged<DataCompareHistoryModelCollection>((Expression<Func<DataCompareHistoryModelCollection>>) (() => this.DataCompareHistory_Collection));
+                this.SelectedRunHistory = this.DataCompareHistory_Collection.FirstOrDefault<DataCompareHistoryModel>();
+                this.OnRunHistorySelectionChanged((object) this.SelectedRunHistory);
+                this.ResultsSelectionAction((object) "All");
               })
             });
           }
@@ -1535,6 +1539,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Remove compares by reference, so it only drops the run if the captured instance
                 // is still in the collection.
                 this.DataCompareHistory_Collection.Remove(selectedRun);
+                this.OnPropertyChanged<DataCompareHistoryModelCollection>((Expression<Func<DataCompareHistoryModelCollection>>) (() => this.DataCompareHistory_Collection));
+                this.SelectedRunHistory = this.DataCompareHistory_Collection.FirstOrDefault<DataCompareHistoryModel>();
+                this.OnRunHistorySelectionChanged((object) this.SelectedRunHistory);
+                this.ResultsSelectionAction((object) "All");
               })
             });
           }
