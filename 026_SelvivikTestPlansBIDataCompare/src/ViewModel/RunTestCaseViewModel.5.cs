@@ -156,10 +156,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void Run(DataCompareRunModel run_item, ParallelLoopState loopstate = null)
         {
-            // loopstate defaults to null. Cancellation with no loop state throws here instead of
-            // breaking, and execution continues after Break because there is no return.
+            // loopstate defaults to null. On cancellation the loop is broken when a loop state is
+            // given, and the item is not run.
             if (VerifyCancellationToken())
-                loopstate.Break();
+            {
+                loopstate?.Break();
+                return;
+            }
 
             Is_BusyModel.SetBusyIndicator(true, "Running ...");
             var tpl = Test_Plan;
