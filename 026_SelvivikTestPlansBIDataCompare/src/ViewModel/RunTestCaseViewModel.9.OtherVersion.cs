@@ -318,7 +318,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         catch (Exception ex)
                         {
                             reportData = null;
-                            report.Message = ex.InnerException.Message;
+                            report.Message = (ex.InnerException ?? ex).Message;
                         }
                     }
                     else
