@@ -669,7 +669,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 // A target step with a blank description inherits the description of the step
                 // being left, so the text carries across steps.
-                if (datacomparemodel != null && String.IsNullOrWhiteSpace(datacomparemodel.Description))
+                if (datacomparemodel != null && olddatacompareModel != null && String.IsNullOrWhiteSpace(datacomparemodel.Description))
                 {
                     datacomparemodel.Description = olddatacompareModel.Description;
                 }
@@ -690,13 +690,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                 // Leaving Mapping with a model that differs from the target step's model clears
                 // the target's description and sets Target_Data_Collected to false on the step
-                // being left. This path needs datacomparemodel to be non-null whenever the old
-                // model is non-null.
+                // being left. The description is cleared only when the target step holds a model.
                 if (CurrentStep_Mapping.Name == "Mapping")
                 {
                     if (olddatacompareModel != null && !olddatacompareModel.IsEqualTo(datacomparemodel))
                     {
-                        datacomparemodel.Description = string.Empty;
+                        if (datacomparemodel != null)
+                        {
+                            datacomparemodel.Description = string.Empty;
+                        }
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.Target_Data_Collected, false);
                     }
                 }
