@@ -60,10 +60,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 int autoSaveTimer = 0;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out autoSaveTimer);
                 // A missing or non-numeric "RunDataSaveTimer" leaves autoSaveTimer at 0, and
-                // System.Timers.Timer rejects an interval of 0 by throwing. The outer catch then
-                // logs it, and the test plan and connections below are never loaded.
-                timer = new System.Timers.Timer(autoSaveTimer * 1000);
-                timer.Elapsed += OnTimer_Elapsed;
+                // System.Timers.Timer rejects an interval of 0, so the interval and the save are
+                // set only for a positive value.
+                timer = new System.Timers.Timer();
+                if (autoSaveTimer > 0)
+                {
+                    timer.Interval = autoSaveTimer * 1000;
+                    timer.Elapsed += OnTimer_Elapsed;
+                }
                 if (CurrentStep != null && CurrentStep.Parameters != null)
                 {
                     Test_Plan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
