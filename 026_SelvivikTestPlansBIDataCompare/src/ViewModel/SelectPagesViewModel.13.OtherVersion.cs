@@ -252,21 +252,27 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         BIService.QueryInput = new ExpandoObject();
                                         BIService.QueryInput.pageName = pageName;
                                         BIService.QueryInput.pagePath = pagePath;
-                                        // Unlike SAP and Cognos, there is no null check here, so a
-                                        // missing model is added to collection as null.
-                                        collection.Add(((BaseReportInfo)BIService.DM_Model).DataCompareModel);
+                                        // As with SAP and Cognos, a missing report info or model
+                                        // skips the line silently, with no abort.
+                                        BaseReportInfo reportInfo = (BaseReportInfo)BIService.DM_Model;
+                                        if (reportInfo != null && reportInfo.DataCompareModel != null)
+                                        {
+                                            collection.Add(reportInfo.DataCompareModel);
+                                        }
                                     });
                                     continue;
                                 }
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception exp)
                     {
+                        Logger4Net.WriteException(exp);
                         EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs { Data = TestPlan_Details, IsBusy = false });
+                        return;
                     }
-                    // An empty collection covers three cases: every line was blank or "--", no
-                    // line produced an entry, or parsing stopped early. In each case both display
+                    // An empty collection covers two cases: every line was blank or "--", or no
+                    // line produced an entry. In each case both display
                     // lists are cleared and nothing is added to the plan.
                     if (collection.Count <= 0)
                     {
