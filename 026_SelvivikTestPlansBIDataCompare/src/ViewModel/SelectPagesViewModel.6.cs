@@ -118,7 +118,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// <summary>
         /// Turns the stored bytes for one side of a case into a DataTable, renames columns by the
         /// case's column mapping, and stores the table and its name on the model. Any exception is
-        /// swallowed, leaving the model unchanged.
+        /// passed on to the caller.
         /// </summary>
         private async Task CreateMainSourceAndTarget(DataCompareModel dc_model, DataCompareModelType report_type)
         {
@@ -177,7 +177,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
             catch (Exception)
             {
-
+                throw;
             }
         }
     }
