@@ -578,13 +578,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     tmpParam_Values.Parameter_Name = temCry[1].ToString();
                                 }
                             }
-                            // The value type defaults to Type. When a value is present, the "#-#"
+                            // The value type defaults to Type. When a value has a "#-#" part, the
                             // prefix is parsed as SAPCrystalAttributeType, ignoring case. An
-                            // unknown name, or a value with no "#-#" part, throws and ends the
-                            // whole load.
+                            // unknown name throws and ends the whole load. A value with no "#-#"
+                            // part keeps the default type and its text.
                             var temArr = tmpParam_Values.Parameter_Value.Split(sep_crystal_2, StringSplitOptions.RemoveEmptyEntries);
                             tmpParam_Values.Parameter_Attribute_Type = tmpParam_Values.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Type.ToString()).FirstOrDefault();
-                            if (temArr.Length >= 1)
+                            if (temArr.Length >= 2)
                             {
                                 var att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), temArr[0].ToString(), true);
 
