@@ -26,6 +26,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public async void Edit_Page_Parameters(object item)
         {
+            bool busySet = false;
             try
             {
                 // Second request while the plan is busy is refused with a message, not queued.
@@ -43,6 +44,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // The indicator and the busy cursor stay on through the save, the parameter load
                 // and the whole time the modal dialog is open, and the finally block turns both
                 // off.
+                busySet = true;
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
 
                 var testPlan = TestPlan_Details;
@@ -162,12 +164,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // Cleared through the dispatcher so the UI-bound busy model is changed on the UI
                 // thread after the await above.
+                if (busySet)
+                {
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     this.Is_BusyModel.SetBusyIndicator(false);
 
                 });
                 EventsHandler.RaiseOnBusyCursorChanged(this.TestPlan_Details, new CommonEventArgs { Data = this.TestPlan_Details, IsBusy = false });
+                }
             }
 
         }
