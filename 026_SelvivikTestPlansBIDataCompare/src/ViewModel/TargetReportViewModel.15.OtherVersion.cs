@@ -58,11 +58,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     if (targetModelCollection.Any((DataCompareModel tc) => tc.Target_Dependents.Count > 1))
                     {
                         Collection<DataCompareModel> obj = new Collection<DataCompareModel>();
-                        // A model with exactly one dependent takes neither branch, so it is left
-                        // out of the regrouped list.
+                        // A model with at most one dependent is added as it is, unless it is
+                        // already in the regrouped list.
                         foreach (DataCompareModel tc3 in targetModelCollection)
                         {
-                            if (tc3.Target_Dependents.Count > 0)
+                            if (tc3.Target_Dependents.Count > 1)
                             {
                                 if (tc3.Target_Dependents.Count > 1)
                                 {
@@ -125,7 +125,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     });
                     return;
                 }
-                foreach (DataCompareModel tc in dataCompareModelCollection)
+                // With more than one page the user chooses which to keep; a null or empty
+                // choice captures nothing.
+                if (dataCompareModelCollection.Count > 1)
+                {
+                    dataCompareModelCollection = PromptReportsSelection(dataCompareModelCollection);
+                }
+                foreach (DataCompareModel tc in dataCompareModelCollection ?? Enumerable.Empty<DataCompareModel>())
                 {
                     tc.DefaultFormat = DataCompare_Model.DefaultFormat;
                     tc.Source_ModelType = tc.Model_type;
@@ -222,12 +228,6 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 }
                             });
                             Is_BusyModel.SetBusyIndicator(isBusy: true, "Evaluating data ...");
-                        }
-                        // With more than one page the user chooses which to keep; a null or empty
-                        // choice falls through to the alert below.
-                        if (dataCompareModelCollection.Count > 1)
-                        {
-                            dataCompareModelCollection = PromptReportsSelection(dataCompareModelCollection);
                         }
                         if (dataCompareModelCollection != null && dataCompareModelCollection.Count > 0)
                         {
