@@ -76,7 +76,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
                     EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = true });
-                    bool isConnected = await CheckConnectionSession(BIModel_Two.BI_Type.softwareType,new List<BIModel> { BIModel_One });
+                    bool isConnected = await CheckConnectionSession(BIModel_Two.BI_Type.softwareType,new List<BIModel> { BIModel_Two });
 
                     if (isConnected)
                     {
@@ -178,7 +178,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
 
                 Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
-                bool isConnected = await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel> { BIModel_One });
+                bool isConnected = await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel> { report.BIModel });
                 if (isConnected)
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Capturing Bookmark...");
