@@ -164,7 +164,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// datasets are fetched only when none are cached yet.
 									if (captureModel.BIO_Datasets == null)
 									{
-										await GetDatasets(((TargetBIReportModel)captureModel).BIO_INFOs);
+										try
+										{
+											await GetDatasets(((TargetBIReportModel)captureModel).BIO_INFOs);
+										}
+										catch (Exception ex)
+										{
+											((TargetBIReportModel)captureModel).Status = "Error";
+											((TargetBIReportModel)captureModel).ExecutionInfo = ex.Message;
+											((TargetBIReportModel)captureModel).ErrorMessage = ex.Message;
+											window_object.Cursor = original_cursor;
+											return;
+										}
 									}
 									dlgTargetPBIFiltersWindow = new PBIFilterWindow_All(target_filters_collection, filters, target_role, useReportVisualFilters, useReportFilters, useReportPageFilters, useVisualFilters, useOptionFilters, useOptionSlider, useOptionLovSelect, useOptionFilterPane, useOptionList, useOptionOthers, override_state, category, report_pages, useOptionTabs, "target");
 									wnd_Dlg = dlgTargetPBIFiltersWindow;
