@@ -261,12 +261,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     KeyValCollection kvCollection = new KeyValCollection();
 
                                     string id = string.Empty;
+                                    reportIds.Clear();
                                     foreach (var match in matchedValues)
                                     {
                                         // Only the last match on the line is left in id, but every
-                                        // match is appended to reportIds. reportIds is never
-                                        // cleared, so links from earlier lines are processed again
-                                        // on each later line.
+                                        // match is appended to reportIds, which holds only the
+                                        // links of the current line.
                                         id = match.ToString();
                                         reportIds.Add(id);
                                     }
@@ -293,11 +293,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     b = string.Equals(sid.Trim(), Selvivik.Data.SAPBOServiceContext.Instance.GetSIDType(BIModel_Two), StringComparison.InvariantCultureIgnoreCase);
 
                                     string values = string.Empty;
-                                    // Parameters are read only when the first collected link
+                                    // Parameters are read only when the current id
                                     // contains "SID=" with text after it. They are then taken from
                                     // the part of the current id after the first "--". If there is
                                     // no "--", this throws and the line is rejected.
-                                    var para = reportIds[0].Split(new string[] { "SID=" }, StringSplitOptions.RemoveEmptyEntries);
+                                    var para = id.Split(new string[] { "SID=" }, StringSplitOptions.RemoveEmptyEntries);
                                     if (para.Length > 1)
                                         values = id.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[1];
                                     kvCollection.SAPParameters = values;
@@ -311,13 +311,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             foreach (var reportId in reportIds)
                                             {
-                                                sid = reportId.Split(new string[] { "_", "'" }, StringSplitOptions.RemoveEmptyEntries)[1];
-                                                sid = sid.Split(new string[] { "SID=" }, StringSplitOptions.RemoveEmptyEntries)[0];
-                                                string docId = reportId.Split(new string[] { "_", "'" }, StringSplitOptions.RemoveEmptyEntries)[2];
-                                                var r_path = reportId.Split(new string[] { "_", "'" }, StringSplitOptions.RemoveEmptyEntries)[3];
-
                                                 try
                                                 {
+                                                    sid = reportId.Split(new string[] { "_", "'" }, StringSplitOptions.RemoveEmptyEntries)[1];
+                                                    sid = sid.Split(new string[] { "SID=" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                                    string docId = reportId.Split(new string[] { "_", "'" }, StringSplitOptions.RemoveEmptyEntries)[2];
+                                                    var r_path = reportId.Split(new string[] { "_", "'" }, StringSplitOptions.RemoveEmptyEntries)[3];
+
                                                     // A CUID-type SID means docId is a CUID, and the
                                                     // report id is looked up from it. Otherwise docId is
                                                     // the report id, and the CUID is looked up from it.
@@ -383,13 +383,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                     catch { }
                                                     // A non-empty report path is appended after "--".
                                                     // The SAPReport type is set only when the path is
-                                                    // empty, and only when FileType is exactly "SCRIPT"
-                                                    // ignoring case.
+                                                    // empty, and only when FileType has the ".script"
+                                                    // extension ignoring case.
                                                     if (!string.IsNullOrEmpty(report_path))
                                                     {
                                                         DataCompare_Model.Source_Path += "--" + report_path;
                                                     }
-                                                    else if (kvCollection.FileType.ToString().ToUpper() == "SCRIPT")
+                                                    else if (Path.GetExtension(kvCollection.FileType.ToString()).ToUpper() == ".SCRIPT")
                                                     {
                                                         DataCompare_Model.Model_type = BIModelType.SAPReport;
                                                     }
@@ -598,6 +598,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Is_BusyModel.SetBusyIndicator(false);
                 
                 
+            }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
             }
         }
     }
