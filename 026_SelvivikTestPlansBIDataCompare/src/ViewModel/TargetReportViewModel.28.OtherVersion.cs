@@ -86,8 +86,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                     isConnectionavailable_actual = await MicroStrategyServiceContext.Instance.CheckBISession(searchUserCollection);
                 }
-                // When the check fails, nothing clears the busy state here; the busy event raised
-                // above stays in effect.
+                // When the check fails, the busy state is cleared and nothing is loaded.
                 if (isConnectionavailable_actual)
                 {
                     //Create cookies
@@ -421,6 +420,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                     }
                     finally { }
+                }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false, string.Empty);
+                    EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                 }
             }            
         }
