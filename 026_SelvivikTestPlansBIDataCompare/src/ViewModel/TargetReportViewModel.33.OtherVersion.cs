@@ -39,6 +39,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     if (VerifyCancellationToken())
                     {
                         loopstate.Break();
+                        return;
                     }
                     // Culture settings are per thread, and pool threads do not take the culture
                     // set above, so each worker applies them again.
