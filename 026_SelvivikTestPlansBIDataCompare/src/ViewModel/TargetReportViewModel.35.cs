@@ -224,17 +224,25 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it, and an exception thrown by the prompt
-        /// call is not returned to them. The prompts are fetched off the UI thread and stored as
-        /// returned.
+        /// This is async void, so callers cannot await it; a failed prompt call is logged and
+        /// nothing is stored. The prompts are fetched off the UI thread and stored as returned.
         /// </summary>
         private async void GetParameters(DataCompareModel report, BIModel model, string reportpath, string report_type)
         {
             Logger4Net.Write(LogLevel.Info, "Get parameters started");
 
-            string parameters = await Task.Run(() => {
-                return Selvivik.Data.BIPublisherServiceContext.Instance.GetReportPrompts(model, reportpath, this.Settings.TimeOut);
-            });
+            string parameters;
+            try
+            {
+                parameters = await Task.Run(() => {
+                    return Selvivik.Data.BIPublisherServiceContext.Instance.GetReportPrompts(model, reportpath, this.Settings.TimeOut);
+                });
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+                return;
+            }
 
 
             // The match ignores case. Any report_type other than the two known names discards the
