@@ -424,10 +424,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
 
-                // Outside edit mode nothing more is built; the collection was cleared at the top
-                // and stays empty.
+                // Outside edit mode the merged string is stored back on the report; the collection
+                // was cleared at the top and stays empty.
                 if (!is_edit)
-					ApplicationDispatcher.Instance.Dispatch(new Action(() => { }));
+					ApplicationDispatcher.Instance.Dispatch(new Action(() => { if (report_type.ToUpper() == "SOURCE_REPORT") report.Source_Parameters = parameters; else if (report_type.ToUpper() == "TARGET_REPORT") report.Target_Parameters = parameters; }));
 				else
 				{
 					string[] params_name = null;
