@@ -110,7 +110,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                 {
                                                     dr_data = Dbhelper_new.ExecuteTargetQuery(DataCompare_Model.DBCONN_ID_TWO, query3, DataCompare_Model.Target_Name);
                                                 }
-                                                catch { }
+                                                catch (Exception ex3)
+                                                {
+                                                    Logger4Net.WriteException(ex3);
+                                                    dr_data.ExtendedProperties["Error"] = ex3.Message;
+                                                }
                                             }
                                         }
                                     }
@@ -123,8 +127,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             dr_data = Dbhelper_new.ExecuteTargetQuery(DataCompare_Model.DBCONN_ID_TWO, query, DataCompare_Model.Target_Name);
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
+                                            Logger4Net.WriteException(ex);
+                                            dr_data.ExtendedProperties["Error"] = ex.Message;
                                         }
                                     }
                                 }
