@@ -55,13 +55,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             Selvivik.Common.Events.EventsHandler.RaiseOnBusyCursorChanged(data, args);
 
             // With no target query there is nothing to run. The table is cleared and the busy
-            // cursor is reset here, but the busy indicator set above is not turned off.
+            // cursor and busy indicator are reset here.
             if (string.IsNullOrEmpty(DataCompare_Model.Target_Query))
             {
                 ApplicationDispatcher.Instance.Dispatch(async () =>
                 {
                     DataCompare_Model.Target_DataTable = new System.Data.DataTable();
                 });
+                this.Is_BusyModel.SetBusyIndicator(false);
                 Selvivik.Common.Events.EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Selvivik.Common.Events.CommonEventArgs() { Data = Test_Plan, IsBusy = false });
                 return;
             }
@@ -104,7 +105,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                         // Each header is wrapped in quotes, and any embedded quote is doubled, in
                         // CSV style: a"b becomes "a""b".
-                        var header = dr_data.Tables[0].Columns.Cast<DataColumn>().Select(column => "\"" + column.ColumnName.ToString().Replace("\"", "\"\"") + "\"");
+                        var header = dr_data.Tables[0].Columns.Cast<DataColumn>().Select(column => "\"" + column.ColumnName.ToString().Trim().Replace("\"", "\"\"") + "\"");
                         var commaSepparator = true;
                         bool.TryParse(ConfigSharedData.Instance.ConfigSettings["Replacecommaincsv"].ToString(), out commaSepparator);
                         if (commaSepparator)
@@ -244,7 +245,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         DataCompare_Model.Target_DataTable = source;
                         DataCompare_Model.Target_Table_Name = tableName;
                     }
-                    else if (dr_data.ExtendedProperties != null && dr_data.ExtendedProperties.Count > 0)
+                    else if (dr_data != null && dr_data.ExtendedProperties != null && dr_data.ExtendedProperties.Count > 0)
                     {
                         RadWindow.Alert(new DialogParameters()
                         {
