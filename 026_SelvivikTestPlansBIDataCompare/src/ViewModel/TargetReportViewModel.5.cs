@@ -409,17 +409,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         // of this method.
                         if (query_string["component_id"] == "8")
                         {
-                            // This lookup throws KeyNotFoundException when the key was dropped as
-                            // empty. The outer catch then logs it and the rest of this method is
-                            // skipped.
-                            if (query_string[QueryStringParams.RLS_SelectedModel] != null)
+                            // The selected model is read only when its key was kept as
+                            // non-empty.
+                            if (query_string.ContainsKey(QueryStringParams.RLS_SelectedModel))
                             {
                                 // The selected model is created without running any constructor
                                 // and gets its values only from the query string. The same
                                 // instance is also written into Settings.
                                 Settings.Target_Selected_SecurityModel = Target_Selected_SecurityModel = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(RLS_PowerBI_Model)) as RLS_PowerBI_Model;
                                 Target_Selected_SecurityModel.TableName = query_string[QueryStringParams.RLS_SelectedModel];
-                                string strModelListFromRLSWindow = query_string[QueryStringParams.RLS_ModelList];
+                                string strModelListFromRLSWindow = query_string.ContainsKey(QueryStringParams.RLS_ModelList) ? query_string[QueryStringParams.RLS_ModelList] : null;
                                 List<RLS_PowerBI_Model> rlsmodelList = null;
                                 if (strModelListFromRLSWindow != null)
                                 {
@@ -657,6 +656,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
 
                             int vi = 0;
+                            int detailIndex = 0;
                             var vis = new ConcurrentBag<int>();
                             var wss = new ConcurrentBag<int>();
                             var wss_id = 0;
@@ -677,15 +677,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     // Each detail with interval data adds a numbered placeholder
                                     // such as ":testsuite_id0 or " to every filter. The trailing "
                                     // or " is cut off later by Substring(length - 4).
-                                    int currentInt = vi;
+                                    int currentInt = detailIndex;
                                     vi_s += "testsuite_id = :testsuite_id" + currentInt + " or ";
                                     wf_s += "testcase_id = :testcase_id" + currentInt + " or ";
                                     wft_s += "workflow_id = :workflow_id" + currentInt + " or ";
                                     v_s += "view_id = :view_id" + currentInt + " or ";
                                     // vis records placeholder numbers, which are also used as
-                                    // indexes into Details. vi is never increased inside this
-                                    // loop, so every entry here is 0.
-                                    vis.Add(vi);
+                                    // indexes into Details. Each entry is the position of its
+                                    // detail in Details.
+                                    vis.Add(currentInt);
                                 }
                                 if (item.Access_Source_Details != null)
                                 {
@@ -695,6 +695,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         wss_id = workflow_detail.TestDataFolderId;
                                     }
                                 }
+                                detailIndex++;
                             }
 
                             // This runs only after the loop above, so isviewinterval and the
@@ -914,8 +915,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     CurrentStep_Mapping.Parameters.SetParameterValue(ContextConstantNames.Target_etl_connections, t.Item2);
                                 }
 
-                                // This throws when Target_DB_Mapping was null, because only the
-                                // code above checks for null. The catch then logs the exception.
+                                // A missing target mapping list is created here before it is
+                                // cleared, as on the source side.
+                                if (dc_model.Target_DB_Mapping == null)
+                                {
+                                    dc_model.Target_DB_Mapping = new List<MappingModel>();
+                                }
                                 dc_model.Target_DB_Mapping.Clear();
 
 
@@ -1232,7 +1237,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     var workschemaValue = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.ETLWorkschemaCollection);
                     if (workschemaValue != null)
                     {
-                        var workschemaCollection = (List<TreeModel>)workschemaValue;
+                        var workschemaCollection = workschemaValue as List<TreeModel>;
                         if (TestSuiteCollection != null && workschemaCollection != null)
                         {
                             var result = ETLMetaxService.Instance.MapETLTestSuiteToWorkSchema(TestSuiteCollection, workschemaCollection);
