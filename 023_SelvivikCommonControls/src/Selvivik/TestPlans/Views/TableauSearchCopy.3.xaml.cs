@@ -51,9 +51,7 @@ namespace Selvivik.TestPlans.Views
                             List<BIModel> items = Project.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                             foreach (BIModel rd in items)
                             {
-                                // items is searched against itself, so each rd matches at least
-                                // itself and bIModel is never null here.
-                                BIModel bIModel = items.Where((BIModel r) => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                BIModel bIModel = BI_Search.Children.Where((BIModel r) => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                 if (bIModel == null)
                                 {
                                     BI_Search.Children.Add(rd);

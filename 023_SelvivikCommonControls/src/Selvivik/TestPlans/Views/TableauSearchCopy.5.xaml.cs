@@ -155,7 +155,7 @@ namespace Selvivik.TestPlans.Views
                                 var loadedViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                                 foreach (var rd in loadedViews)
                                 {
-                                    var exists = loadedViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                    var exists = this.BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                     if (exists == null)
                                     {
                                         this.BI_Search.Children.Add(rd);
