@@ -212,6 +212,7 @@ namespace Selvivik.TestPlans.Views
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         BI_Search = (BIModel)BI_Search.Clone(true);
+                        this.BI_Search = BI_Search;
                         Projects_Data.ItemsSource = BI_Search.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.Project)).Where(p => p.Name != "Most Viewed").ToList();
 
                         // The count shown is every project in mc_col, including the synthetic
