@@ -52,6 +52,9 @@ namespace Selvivik.CommonControls.ViewModel
             //check for duplicates of every child node
             for (var i = 0; i < nodeList.Count; i++)
             {
+                //only elements can be renamed
+                if (nodeList[i].NodeType != XmlNodeType.Element)
+                    continue;
                 //get the node name
                 var nodeName = nodeList[i].Name;
                 //add node to list if not added yet
