@@ -44,6 +44,8 @@ namespace Selvivik.TestPlans.ViewModel
             XmlNodeList NodeChildList = Node.ChildNodes;
             for (int i = 0; i < NodeChildList.Count; i++)
             {
+                if (NodeChildList[i].NodeType != XmlNodeType.Element)
+                    continue;
                 string strName = NodeChildList[i].Name;
                 if (!NodeList.Contains(strName))
                 {
