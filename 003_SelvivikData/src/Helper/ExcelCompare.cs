@@ -588,7 +588,7 @@ namespace Selvivik.Data.Helper
                         var resultshape = Resulttemp_Wrksheet.Shapes;
                         resultshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>(resultshape.AsEnumerable());
 
-                        for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
+                        for (int i = 0; i < Math.Max(r1.UsedCellRange.ToIndex.RowIndex, Resulttemp_Wrksheet.UsedCellRange.ToIndex.RowIndex) + 1; i++)
                         {
 
                             Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
