@@ -658,7 +658,9 @@ namespace Selvivik.Data.Helper
                     // transparent.
                     foreach (var benchmarkshapeitem in benchmarkshapes)
                     {
-                        var nn = (Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage)benchmarkshapeitem;
+                        var nn = benchmarkshapeitem as Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage;
+                        if (nn == null)
+                            continue;
                         var imageSource = nn.ImageSource;
                         shape = new Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage(temp_worksheet, benchmarkshapeitem.CellIndex, benchmarkshapeitem.OffsetX, benchmarkshapeitem.OffsetY);
                         var imagesource = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
@@ -680,7 +682,9 @@ namespace Selvivik.Data.Helper
                     }
                     foreach (var resultshapeitem in resultshapes)
                     {
-                        var nn = (Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage)resultshapeitem;
+                        var nn = resultshapeitem as Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage;
+                        if (nn == null)
+                            continue;
                         var imageSource = nn.ImageSource;
                         shape = new Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage(temp_worksheet, resultshapeitem.CellIndex, resultshapeitem.OffsetX, resultshapeitem.OffsetY);
                         var imagesource = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
@@ -783,7 +787,9 @@ namespace Selvivik.Data.Helper
                         }
                         foreach (var resultshapeitem in resultshapes)
                         {
-                            var nnw = (Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage)resultshapeitem;
+                            var nnw = resultshapeitem as Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage;
+                            if (nnw == null)
+                                continue;
                             var imageSource = nnw.ImageSource;
                             shape = new Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage(temp_worksheet, resultshapeitem.CellIndex, resultshapeitem.OffsetX, resultshapeitem.OffsetY);
                             var imagesource = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
