@@ -33,7 +33,8 @@ namespace Selvivik.CommonControls.ViewModel
                 return columns;
             }
 
-            int maxrunid = collection.Select(c => c.RunCollection).FirstOrDefault().Max(r => (int)r.RunIndex);
+            var maxRunResult = collection.Select(c => c.RunCollection).FirstOrDefault(rc => rc.Count > 0);
+            int maxrunid = maxRunResult == null ? 0 : maxRunResult.Max(r => (int)r.RunIndex);
             int countOfRun = collection.Max(x => x.RunCollection.Count);
             RunInformationCollection firstRunResult = collection.Where(c => c.RunCollection.Count == countOfRun).Select(s => s.RunCollection).FirstOrDefault();
 
