@@ -166,6 +166,7 @@ namespace Selvivik.CommonControls.ViewModel
                             // The PBI branches parse a hex colour string on each run, so they
                             // differ in colour from the other kinds, which use the ARGB brush.
                             custom_app.BackgroundBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#ff9900");
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -216,6 +217,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Report.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Report.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -264,6 +266,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Upgrade.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Upgrade.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = ""; 
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -313,6 +316,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Stress.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Stress.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -363,6 +367,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Catalog.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Catalog.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = ""; 
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -411,6 +416,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.PhysicalQuery.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.PhysicalQuery.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -459,6 +465,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.SubjectArea.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.SubjectArea.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -506,6 +513,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Performance.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Performance.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = ""; 
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -553,6 +561,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Security.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Security.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -602,6 +611,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.DataCompare.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.DataCompare.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -654,6 +664,7 @@ namespace Selvivik.CommonControls.ViewModel
                             // Same parsed brush as the powerbi branch, so both PBI kinds share one
                             // colour.
                             custom_app.BackgroundBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#ff9900");
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;
@@ -704,6 +715,7 @@ namespace Selvivik.CommonControls.ViewModel
                             custom_app.PlanGroup = TPType.Functional.ToString();
                             custom_app.LecturePart = tp_child.Name + "," + TPType.Functional.ToString();
                             custom_app.BackgroundBrush = new SolidColorBrush(Color.FromArgb(255, 22, 171, 169));
+                            custom_app.BackgroundBrush.Freeze();
                             custom_app.PathData = "";
                             custom_app.TP_Plan = tp_child;
                             custom_app.RunHistory_Id = rh.Id;

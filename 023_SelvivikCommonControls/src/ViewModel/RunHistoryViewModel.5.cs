@@ -257,6 +257,7 @@ namespace Selvivik.CommonControls.ViewModel
                                             RunHistory_Id = item.Id,
                                             RunHistory_TP_Id = item.TP_Id
                                         };
+                                        Custom_app.BackgroundBrush.Freeze();
                                         // The resource of type "TestPlan" named after the plan
                                         // group is what ToggleGroupBy groups on when it receives
                                         // that resource type.
