@@ -278,7 +278,7 @@ namespace Selvivik.CommonControls.Views
         private void RadComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var comboBox = (RadComboBox)sender;
-            var value = comboBox.Text;
+            var value = e.AddedItems.Count > 0 ? ((e.AddedItems[0] as RadComboBoxItem)?.Content ?? e.AddedItems[0]).ToString() : comboBox.Text;
             double text = 1;
             if (!string.IsNullOrEmpty(value))
             {

@@ -241,7 +241,7 @@ namespace Selvivik.CommonControls.Views
         private void RadComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             RadComboBox _scale_box = (RadComboBox)sender;
-            string _txt = _scale_box.Text;
+            string _txt = e.AddedItems.Count > 0 ? ((e.AddedItems[0] as RadComboBoxItem)?.Content ?? e.AddedItems[0]).ToString() : _scale_box.Text;
 
             double _val = 1;
             if (!string.IsNullOrEmpty(_txt))
