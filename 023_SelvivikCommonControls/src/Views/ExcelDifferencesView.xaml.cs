@@ -229,7 +229,7 @@ namespace Selvivik.CommonControls.Views
 
                 // Differences is assigned through its property setter, so PropertyChanged fires
                 // with the imported workbook.
-                using (Stream input = new FileStream(diff_file, FileMode.Open))
+                using (Stream input = new FileStream(diff_file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     Differences = provider.Import(input);
                 }
