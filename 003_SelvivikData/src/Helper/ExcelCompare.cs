@@ -296,11 +296,11 @@ namespace Selvivik.Data.Helper
                 var benchmark = new Telerik.Windows.Documents.Spreadsheet.Model.Workbook();
                 var result = new Telerik.Windows.Documents.Spreadsheet.Model.Workbook();
                 var provider = new Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.XlsxFormatProvider();
-                using (var stream = new FileStream(benchmarkfile, FileMode.Open))
+                using (var stream = new FileStream(benchmarkfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     benchmark = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
                 }
-                using (var stream = new FileStream(targetfile, FileMode.Open))
+                using (var stream = new FileStream(targetfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     result = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
                 }

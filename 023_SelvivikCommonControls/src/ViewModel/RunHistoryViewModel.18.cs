@@ -263,12 +263,12 @@ namespace Selvivik.CommonControls.ViewModel
                             targetfile = excelcompare.ConvertXLStoXLSX(targetfile);
 
                             XlsxFormatProvider provider = new XlsxFormatProvider();
-                            using (System.IO.FileStream input = new System.IO.FileStream(benchmarkfile, System.IO.FileMode.Open))
+                            using (System.IO.FileStream input = new System.IO.FileStream(benchmarkfile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                             {                                        
                                 Benchmark = provider.Import(input);
                             }
 
-                            using (System.IO.FileStream input = new System.IO.FileStream(targetfile, System.IO.FileMode.Open))
+                            using (System.IO.FileStream input = new System.IO.FileStream(targetfile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                             {                                       
                                 Result = provider.Import(input);
                             }

@@ -223,11 +223,11 @@ namespace Selvivik.CommonControls.ViewModel
                         comparefileA = excelCompare.ConvertXLStoXLSX(comparefileA);
                         comparefileB = excelCompare.ConvertXLStoXLSX(comparefileB);
                         XlsxFormatProvider formatProvider = new XlsxFormatProvider();
-                        using (System.IO.FileStream sourceStream = new System.IO.FileStream(comparefileA, System.IO.FileMode.Open))
+                        using (System.IO.FileStream sourceStream = new System.IO.FileStream(comparefileA, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                         {
                             srcWorkbook = formatProvider.Import(sourceStream);
                         }
-                        using (System.IO.FileStream targetStream = new System.IO.FileStream(comparefileB, System.IO.FileMode.Open))
+                        using (System.IO.FileStream targetStream = new System.IO.FileStream(comparefileB, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                         {
                             trgWorkbook = formatProvider.Import(targetStream);
                         }

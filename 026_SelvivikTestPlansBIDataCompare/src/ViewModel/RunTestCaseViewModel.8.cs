@@ -263,12 +263,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                            
                             XlsxFormatProvider xlsxFormatProvider = new XlsxFormatProvider();
-                            using (FileStream stream = new FileStream(benchmarkfile, FileMode.Open))
+                            using (FileStream stream = new FileStream(benchmarkfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 Benchmark = (Workbook)xlsxFormatProvider.Import(stream);
                             }
 
-                            using (FileStream stream = new FileStream(targetfile, FileMode.Open))
+                            using (FileStream stream = new FileStream(targetfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 Result = (Workbook)xlsxFormatProvider.Import(stream);
                             }

@@ -269,12 +269,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                             XlsxFormatProvider provider = new XlsxFormatProvider();
                             using (FileStream
-                                src = new FileStream(benchmarkfile, FileMode.Open))
+                                src = new FileStream(benchmarkfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 Benchmark = provider.Import(src);
                             }
                             using (FileStream
-                                trg = new FileStream(targetfile, FileMode.Open))
+                                trg = new FileStream(targetfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 Result = provider.Import(trg);
                             }

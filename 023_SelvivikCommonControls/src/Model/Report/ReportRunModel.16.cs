@@ -108,10 +108,10 @@ namespace Selvivik.CommonControls.Model.Report
                         return results;
                     }
 
-                    using (FileStream sourceStream = new FileStream(excelFileOne, FileMode.Open))
+                    using (FileStream sourceStream = new FileStream(excelFileOne, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         workbook1 = xlsxFormatProvider.Import(sourceStream);
 
-                    using (FileStream sourceStream = new FileStream(excelFileTwo, FileMode.Open))
+                    using (FileStream sourceStream = new FileStream(excelFileTwo, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         workbook2 = xlsxFormatProvider.Import(sourceStream);
 
 

@@ -166,11 +166,11 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
                 XlsxFormatProvider formatProvider = new XlsxFormatProvider();
 
-                using (FileStream source = new FileStream(strBenchMarkFilePath, FileMode.Open))
+                using (FileStream source = new FileStream(strBenchMarkFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     wb1 = formatProvider.Import(source);
                 }
-                using (FileStream source = new FileStream(strTargetFilePath, FileMode.Open))
+                using (FileStream source = new FileStream(strTargetFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     wb2 = formatProvider.Import(source);
                 }
