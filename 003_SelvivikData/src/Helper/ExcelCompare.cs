@@ -177,7 +177,7 @@ namespace Selvivik.Data.Helper
             {
                 var provider = new Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.XlsxFormatProvider();
                 Telerik.Windows.Documents.Spreadsheet.Model.Workbook workbook;
-                using (var stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
+                using (var stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     workbook = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
                 }
