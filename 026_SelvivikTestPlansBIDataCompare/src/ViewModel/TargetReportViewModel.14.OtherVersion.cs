@@ -156,7 +156,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 }
             }
             catch { }
-
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+            }
         }
 
         /// <summary>

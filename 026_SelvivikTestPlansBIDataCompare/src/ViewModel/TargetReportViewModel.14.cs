@@ -80,9 +80,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             finally
             {
-                // Only the busy indicator is reset here; the busy cursor raised above is left for
-                // the caller to clear.
                 Is_BusyModel.SetBusyIndicator(false);
+                Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
             }
         }
 
