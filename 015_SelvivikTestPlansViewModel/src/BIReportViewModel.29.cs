@@ -41,16 +41,14 @@ namespace Selvivik.TestPlans.ViewModel
                     pageString = pageString.Replace(@"/", @"\/");
                 }
 
-                // This writes the escaped page back onto the caller's model, so the caller sees
-                // the changed Page after this call returns.
-                reportModel.Page = pageString;
+                // The escaped page stays local, so the caller's model keeps its original Page.
 
                 // The dashboard and page are joined with exactly one slash, whether or not the
                 // dashboard already ends with one.
                 if (reportModel.Dashboard.EndsWith("/"))
-                    paths = reportModel.Dashboard + reportModel.Page;
+                    paths = reportModel.Dashboard + pageString;
                 else
-                    paths = reportModel.Dashboard + "/" + reportModel.Page;
+                    paths = reportModel.Dashboard + "/" + pageString;
 
                 tempModel.Paths = paths;
 
@@ -71,7 +69,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Name = model.Name,
                             Dashboard = paths,
 
-                            Page = reportModel.Page,
+                            Page = pageString,
 
                             UserCollection = TreeModelData.Instance.GetUserCollection(reportModel.BIModel.Mapping),
                             Parameters = reportModel.Parameters,

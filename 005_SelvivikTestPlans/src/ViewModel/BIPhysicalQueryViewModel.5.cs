@@ -748,15 +748,13 @@ namespace Selvivik.TestPlans.ViewModel
                     pageName = pageName.Replace("\\", "\\\\");
                 if (pageName.Contains("/")) // CASE 2: Path contains "/" 
                     pageName = pageName.Replace("/", "\\/");
-                // The row's Page is overwritten with the escaped name, so running this again on
-                // the same row escapes it a second time.
-                reportModel.Page = pageName;
+                // The escaped name stays local, so the row keeps its original Page.
                 // Avoids a double separator. For example, "/shared/dash" plus page "p" gives
                 // "/shared/dash/p", and "/shared/dash/" gives the same result.
                 if (reportModel.Dashboard.EndsWith("/"))
-                    path = reportModel.Dashboard + reportModel.Page;
+                    path = reportModel.Dashboard + pageName;
                 else
-                    path = reportModel.Dashboard + "/" + reportModel.Page;
+                    path = reportModel.Dashboard + "/" + pageName;
                 CMSModel.Paths = path;
                 // Children were cleared above, so this branch always runs.
                 if (CMSModel.Children.Count <= 0)
@@ -775,7 +773,7 @@ namespace Selvivik.TestPlans.ViewModel
                             ReportPath = model.Paths,
                             Name = model.Name,
                             Dashboard = reportModel.Dashboard,
-                            Page = reportModel.Page,
+                            Page = pageName,
                             UserCollection = TreeModelData.Instance.GetUserCollection(reportModel.BIModel.Mapping),
                             Parameters = reportModel.Parameters
                         };

@@ -52,18 +52,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         sourceName = sourceName.Replace(@"/", @"\/");
                     }
-                    // The escaped name is written back into reportModel, so a second call on the
-                    // same model escapes it again.
-                    reportModel.Source_Name = sourceName;
+                    // The escaped name stays local, so the caller's model keeps its original name.
                     // Avoids a doubled separator: "/shared/" and "/shared" both give
                     // "/shared/Name".
                     if (reportModel.Source_Dashboard.EndsWith(@"/"))
                     {
-                        str = reportModel.Source_Dashboard + reportModel.Source_Name;
+                        str = reportModel.Source_Dashboard + sourceName;
                     }
                     else
                     {
-                        str = reportModel.Source_Dashboard + @"/" + reportModel.Source_Name;
+                        str = reportModel.Source_Dashboard + @"/" + sourceName;
                     }
 
                     handler.Paths = str;
