@@ -689,12 +689,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     Dictionary<string, object> responseData = new Dictionary<string, object>();
                                     if (vizData.ContainsKey("responseData"))
                                     {
-                                        // The branch is chosen from BICONN_ID_ONE's browser even
-                                        // when a target report is loading, so source and target
-                                        // are assumed to use the same browser type. Edge returns
-                                        // responseData as JSON text; other browsers return a
-                                        // key/value collection.
-                                        if (DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.EdgeBrowser)
+                                        // The branch is chosen from the browser of the side being
+                                        // loaded. Edge returns responseData as JSON text; other
+                                        // browsers return a key/value collection.
+                                        if (bIModelClone.SelectedBrowser == Common.Browser.EdgeBrowser)
                                         {
                                             try
                                             {
@@ -757,7 +755,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         dynamic dat = responseData["Workbook_Parameters"];
                                         if (dat != null && !string.IsNullOrEmpty(dat.ToString()))
                                         {
-                                            if (DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.EdgeBrowser)
+                                            if (bIModelClone.SelectedBrowser == Common.Browser.EdgeBrowser)
                                             {
                                                 // Edge payloads are parsed to a JToken and turned
                                                 // back into a string so that deserialization below
@@ -776,7 +774,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         dynamic dat = responseData["Marks"];
                                         if (dat != null && !string.IsNullOrEmpty(dat.ToString()))
                                         {
-                                            if (DataCompare_Model.BICONN_ID_ONE.SelectedBrowser == Common.Browser.EdgeBrowser)
+                                            if (bIModelClone.SelectedBrowser == Common.Browser.EdgeBrowser)
                                             {
                                                 dat = JToken.Parse(dat.ToString());
                                                 dat = dat.ToString();
