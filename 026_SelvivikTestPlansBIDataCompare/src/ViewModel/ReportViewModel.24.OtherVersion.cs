@@ -364,15 +364,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         }
                         catch (Exception ex)
                         {
-                            // If this catch is reached, the side's stored data is cleared. If the
-                            // exception has no InnerException, reading its Message throws into the
-                            // outer catch.
+                            // If this catch is reached, the side's stored data is cleared.
                             if (report_type.ToUpper() == "SOURCE_REPORT")
                                 report.Source_Data = null;
                             else
                                 report.Target_Data = null;
 
-                            report.Message = ex.InnerException.Message;
+                            report.Message = (ex.InnerException ?? ex).Message;
                             ApplicationDispatcher.Instance.Dispatch(delegate ()
                             {
                                 this.Is_BusyModel.SetBusyIndicator(false, "");

@@ -411,9 +411,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             reportData = null;
                         }
                         // This is reached for failures outside the inner try, for example a Guid
-                        // that cannot be parsed from the workbook or project id. As above, it
-                        // needs an inner exception.
-                        report.Message = ex.InnerException.Message;
+                        // that cannot be parsed from the workbook or project id, which has no
+                        // inner exception.
+                        report.Message = (ex.InnerException ?? ex).Message;
                     }
                 }
                 else

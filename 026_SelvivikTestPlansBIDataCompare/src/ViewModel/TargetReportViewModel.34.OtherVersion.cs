@@ -373,7 +373,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             else
                                 report.Target_Data = null;
 
-                            report.Message = ex.InnerException.Message;
+                            report.Message = (ex.InnerException ?? ex).Message;
                             Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() =>
                             {
                                 UIMessageHelper.Instance.ShowMessage($"Error loading report -{report.Message}");
