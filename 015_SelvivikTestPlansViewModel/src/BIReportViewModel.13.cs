@@ -565,10 +565,12 @@ namespace Selvivik.TestPlans.ViewModel
                                             newNameValuePair.Cognos_Parameter_Value.Selection = parameterValue_;
                                         }
                                     }
-                                    else
+                                    else if (item_ == outFileList.Last()
+                                        && !outFileList.Any(p => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
                                     {
-                                        // When no server prompt matches the row, the stored value,
-                                        // without its marker, becomes the only selected item.
+                                        // Runs once, at the last prompt, when no server prompt
+                                        // matches the row: the stored value, without its marker,
+                                        // becomes the only selected item.
                                         String[] pvts = new[] { "(#0#)", "(#1#)" };
                                         if (newNameValuePair.Parameter_Value.Trim().StartsWith("(#0#)"))
                                         {

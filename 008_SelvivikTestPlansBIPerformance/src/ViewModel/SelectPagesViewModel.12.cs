@@ -586,11 +586,12 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                                                     newNameValuePair.Cognos_Parameter_Value.Selection = temp_selected_values;
                                                 }
                                             }
-                                            else
+                                            else if (promptModel == promptModels.Last()
+                                                && !promptModels.Any(p => System.Web.HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(System.Web.HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
                                             {
-                                                // For a prompt whose label is not in the name, the
-                                                // stored value minus its marker is added as one
-                                                // selected item.
+                                                // Runs once, at the last prompt, when no prompt label
+                                                // is in the name: the stored value minus its marker
+                                                // is added as one selected item.
                                                 string[] _value_type_splitter = { "(#0#)", "(#1#)" };
                                                 if (newNameValuePair.Parameter_Value.Trim().StartsWith("(#0#)"))
                                                 {
