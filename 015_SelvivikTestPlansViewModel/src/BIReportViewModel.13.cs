@@ -634,7 +634,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // This default attribute type stays in place when the value has no
                             // "#-#" piece.
                             newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Value.ToString()).FirstOrDefault();
-                            if (promptValueArray2.Length >= 1)
+                            if (promptValueArray2.Length >= 2)
                             {
                                 SAPCrystalAttributeType att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), promptValueArray2[0].ToString(), true);
                                 newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == att_type.ToString()).FirstOrDefault();
