@@ -644,11 +644,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             newNameValuePair.Cognos_Parameter_Value.Selection = strchkValData;
                                         }
                                     }
-                                    else
+                                    else if (promptM == sapPromptModelCollection.Last()
+                                        && !sapPromptModelCollection.Any(p => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
                                     {
-                                        // This runs once for every prompt whose label is not
-                                        // contained in the row name. A row can therefore collect
-                                        // one such entry per non-matching prompt.
+                                        // Runs once, at the last prompt, when no prompt label is
+                                        // contained in the row name.
                                         string[] strKeyn = new string[2];
                                         strKeyn[0] = "(#0#)";
                                         strKeyn[1] = "(#1#)";
