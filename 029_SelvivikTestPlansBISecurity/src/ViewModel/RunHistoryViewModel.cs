@@ -1387,6 +1387,10 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                 DBHelper.RemoveAllTestPlanRuns(Test_Plan, bi_model);
                                 Security_History_Collection.Clear();
                                 Logger4Net.Write(LogLevel.Debug, "Cleared all runs.");
+                                OnPropertyChanged(() => Security_History_Collection);
+                                SelectedRunHistory = Security_History_Collection.FirstOrDefault();
+                                OnRunHistorySelectionChanged(SelectedRunHistory);
+                                ResultsSelectionAction("All");
                             }
                         };
                         RadWindow.Confirm(dp);
@@ -1408,6 +1412,10 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                                 DBHelper.RemoveSelectedTestPlanRun(selectedRun, bi_model);
                                 Logger4Net.Write(LogLevel.Debug, $"{selectedRun.TP_Name} {selectedRun.Time} removed.");
                                 Security_History_Collection.Remove(selectedRun);
+                                OnPropertyChanged(() => Security_History_Collection);
+                                SelectedRunHistory = Security_History_Collection.FirstOrDefault();
+                                OnRunHistorySelectionChanged(SelectedRunHistory);
+                                ResultsSelectionAction("All");
                             }
                         };
                         RadWindow.Confirm(dp);
