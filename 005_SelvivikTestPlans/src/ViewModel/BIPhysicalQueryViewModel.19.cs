@@ -171,9 +171,10 @@ namespace Selvivik.TestPlans.ViewModel
         {
             if (VerifyCancellationToken())
             {
-                // Break stops the parallel loop from starting later iterations, but this item's
-                // query still runs on the next line.
+                // Break stops the parallel loop from starting later iterations; this item's query
+                // is not run either.
                 loopstate.Break();
+                return;
             }
             await PhysicalQueryRun(run_item);
         }

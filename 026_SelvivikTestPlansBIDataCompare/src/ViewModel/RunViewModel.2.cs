@@ -106,10 +106,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         public async void ExcuteRunModel(DataCompareRunModel run_item, ParallelLoopState loopstate)
         {
-            // Break only stops later iterations from starting. This iteration still goes on to run
-            // the item.
+            // Break only stops later iterations from starting, so this iteration returns without
+            // running the item.
             if (VerifyCancellationToken())
+            {
                 loopstate.Break();
+                return;
+            }
             Is_BusyModel.SetBusyIndicator(true, "Running ...");
             var testplan = Test_Plan;
             CommonEventArgs commonForBusyEventArgs = new CommonEventArgs();
