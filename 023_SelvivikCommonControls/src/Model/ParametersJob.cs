@@ -156,7 +156,7 @@ namespace Selvivik.CommonControls.Model
                         foreach (var p in selectedParameters.OrderBy(p => p.Order_Number))
                         {
                             resultsTable.Rows.Add("runScript", "window.ParametersChanged=false;", string.Empty);
-                            resultsTable.Rows.Add("runScript", "window.ChangeParameterValues(\'" + JsonConvert.SerializeObject(p) + "');", "Applying Parameter : " + p.Name);
+                            resultsTable.Rows.Add("runScript", "window.ChangeParameterValues(\'" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(p)) + "');", "Applying Parameter : " + p.Name);
                             resultsTable.Rows.Add("runScriptAndWait", "return window.ParametersChanged;", string.Empty);
                         }
                         var functionalTC = Testcase as FunctionalTestCaseModel;

@@ -171,7 +171,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         // The flag is cleared before each change so the wait below sees this
                         // parameter's completion, not the previous one's.
                         table.Rows.Add("runScript", "window.ParametersChanged=false;", string.Empty);
-                        table.Rows.Add("runScript", "window.ChangeParameterValues('" + JsonConvert.SerializeObject(parameter) + "');", "Applying Parameter : " + parameter.Name);
+                        table.Rows.Add("runScript", "window.ChangeParameterValues('" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(parameter)) + "');", "Applying Parameter : " + parameter.Name);
                         table.Rows.Add("runScriptAndWait", "return window.ParametersChanged;", string.Empty);
                     }
                 }
