@@ -301,8 +301,12 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 int interval = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out interval);
 
-                timer = new System.Timers.Timer(interval * 1000);
-                timer.Elapsed += OnTimer_Elapsed;
+                timer = new System.Timers.Timer();
+                if (interval > 0)
+                {
+                    timer.Interval = interval * 1000;
+                    timer.Elapsed += OnTimer_Elapsed;
+                }
 
                 var testcaseCollection = DBHelper.LoadTestCases(SelectedBIConnection, TestPlan);
 

@@ -54,15 +54,20 @@ namespace Selvivik.TestPlans.ViewModel
             int timervalue = 0;
             // A missing or non-numeric "RunDataSaveTimer" leaves timervalue at 0. The setting is
             // in seconds, so 30 gives a 30000 ms interval for the run-data save timer.
-            // System.Timers.Timer only accepts an interval greater than zero.
+            // System.Timers.Timer only accepts an interval greater than zero, so the interval and
+            // the save are set only for a positive value.
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out timervalue);
-            timer = new System.Timers.Timer(timervalue * 1000);
+            timer = new System.Timers.Timer();
+            if (timervalue > 0)
+            {
+                timer.Interval = timervalue * 1000;
+                timer.Elapsed += OnTimer;
+            }
             int refreshtimervalue = 0;
             // "StressDataRefreshTimer" is read the same way, in seconds. For example, 5 gives a
             // 5000 ms refresh interval.
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["StressDataRefreshTimer"], out refreshtimervalue);
             refreshtimer = new System.Timers.Timer(refreshtimervalue * 1000);
-            timer.Elapsed += OnTimer;
             refreshtimer.Elapsed += OnRefreshTimer;
             // Enum.GetValues returns the members in ascending order of their underlying values, so
             // each member's position below is stable.

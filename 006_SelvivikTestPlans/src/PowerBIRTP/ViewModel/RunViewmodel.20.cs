@@ -97,13 +97,16 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 int run_timer = 0;
                 // A missing or non-numeric setting leaves the value at 0. The setting is in
                 // seconds, so "30" gives a 30000 ms interval. System.Timers.Timer rejects an
-                // interval of 0, and that exception goes to the outer catch, which skips the rest
-                // of loading.
+                // interval of 0, so the interval and the save are set only for a positive value.
                 Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out run_timer);
-                timer = new System.Timers.Timer(run_timer * 1000);
-                // Elapsed fires on a thread-pool thread. The timer is only created here, not
-                // started.
-                timer.Elapsed += new ElapsedEventHandler(OnTimer_Elapsed);
+                timer = new System.Timers.Timer();
+                if (run_timer > 0)
+                {
+                    timer.Interval = run_timer * 1000;
+                    // Elapsed fires on a thread-pool thread. The timer is only created here, not
+                    // started.
+                    timer.Elapsed += new ElapsedEventHandler(OnTimer_Elapsed);
+                }
 
                 int data_refreshTime = 0;
                 Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["StressDataRefreshTimer"], out data_refreshTime);
