@@ -279,7 +279,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     // capture leaves the stored data unchanged.
                     if (findings.Item1)
                     {
-                        this.Read_Capture_Response("target", this.DataCompare_Model, this.DataCompare_Model.BICONN_ID_ONE.SelectedBrowser, findings.Item2, true, true, true, false);
+                        this.Read_Capture_Response("target", this.DataCompare_Model, this.DataCompare_Model.BICONN_ID_TWO.SelectedBrowser, findings.Item2, true, true, true, false);
                     }
                 }
             }
