@@ -197,11 +197,15 @@ namespace Selvivik.TestPlans.ViewModel
             SelectedProgressItem = _testPlanSteps.FirstOrDefault();
             int timerVal = 0;
             // RunDataSaveTimer is read in seconds. If it is missing or not an integer, the value
-            // stays 0, and a Timer with interval 0 throws. The timer is created here but not
-            // started.
+            // stays 0, and a Timer rejects an interval of 0, so the interval and the save are set
+            // only for a positive value. The timer is created here but not started.
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["RunDataSaveTimer"], out timerVal);
-             timer = new System.Timers.Timer(timerVal * 1000);
-            timer.Elapsed += OnTimer_Elapsed;
+             timer = new System.Timers.Timer();
+            if (timerVal > 0)
+            {
+                timer.Interval = timerVal * 1000;
+                timer.Elapsed += OnTimer_Elapsed;
+            }
       }
 
         #endregion
