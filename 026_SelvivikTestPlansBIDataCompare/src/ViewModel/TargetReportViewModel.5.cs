@@ -929,6 +929,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 var wss = new ConcurrentBag<int>();
                                 {
                                     int vi = 0;
+                                    int detailIndex = 0;
                                     var vis = new ConcurrentBag<int>();
                                     var wss_id = 0;
                                     bool isviewinterval = false;
@@ -946,12 +947,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             isviewinterval = true;
 
-                                            int currentInt = vi;
+                                            int currentInt = detailIndex;
                                             vi_s += "testsuite_id = :testsuite_id" + currentInt + " or ";
                                             wf_s += "testcase_id = :testcase_id" + currentInt + " or ";
                                             wft_s += "workflow_id = :workflow_id" + currentInt + " or ";
                                             v_s += "view_id = :view_id" + currentInt + " or ";
-                                            vis.Add(vi);
+                                            vis.Add(currentInt);
                                         }
 
                                         if (item.Target_Details != null)
@@ -963,6 +964,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                 wss_id = workflow_detail.TestDataFolderId;
                                             }
                                         }
+                                        detailIndex++;
                                     }
 
                                     var task_vi_t = Task.Factory.StartNew(() =>
