@@ -179,9 +179,9 @@ namespace Selvivik.TestPlans.ViewModel
                     System.Threading.Tasks.ParallelOptions parallelOptions = new System.Threading.Tasks.ParallelOptions { MaxDegreeOfParallelism = (Settings.ParallelReports == 0) ? 1 : Settings.ParallelReports, CancellationToken = Task_Canceller.Token };
                     System.Threading.Tasks.Parallel.ForEach(phyQuery_Models, parallelOptions, (PhysicalQueryModel report, System.Threading.Tasks.ParallelLoopState loopstate) =>
                     {
-                        // Break only stops later iterations from starting. Reports already running
-                        // still go on to CreateBenchmark.
-                        if (VerifyCancellationToken()) { loopstate.Break(); }
+                        // Break only stops later iterations from starting; a report that sees the
+                        // cancel returns before CreateBenchmark.
+                        if (VerifyCancellationToken()) { loopstate.Break(); return; }
                         // Culture settings are applied again on each worker, because thread-pool
                         // threads do not carry the caller's culture.
                         ConfigurationHelper.SetCultureSettings();

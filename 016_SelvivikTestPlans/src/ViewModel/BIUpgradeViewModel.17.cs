@@ -60,6 +60,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if(VerifyCancellationToken())
                         {
                             loopstate.Break();
+                            return;
                         }
                         // Iterations may run on different pool threads, so culture settings are
                         // applied inside the loop body rather than once before it.

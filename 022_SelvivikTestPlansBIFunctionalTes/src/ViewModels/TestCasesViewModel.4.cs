@@ -53,6 +53,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 if (this.VerifyCancellationToken())
                 {
                     loopstate.Break();
+                    return;
                 }
                 try
                 {

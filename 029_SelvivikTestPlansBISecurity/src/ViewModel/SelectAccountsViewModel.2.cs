@@ -79,6 +79,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     if (VerifyCancellationToken())
                     {
                         loopstate.Break();
+                        return;
                     }
 
                     // Culture is per thread, so each worker thread sets it before formatting any

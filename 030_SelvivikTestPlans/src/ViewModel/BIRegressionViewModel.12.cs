@@ -228,13 +228,14 @@ namespace Selvivik.TestPlans.ViewModel
 				parallelOptions.MaxDegreeOfParallelism = ((Settings.ParallelReports == 0) ? 1 : Settings.ParallelReports);
 				Parallel.ForEach(Models, parallelOptions, delegate(DashboardModel model, ParallelLoopState loopstate)
 				{
-					// Break stops later iterations from starting, but this iteration carries on
-					// and still benchmarks its model; the token in parallelOptions can also end
+					// Break stops later iterations from starting, and this iteration returns
+					// without benchmarking its model; the token in parallelOptions can also end
 					// the loop with OperationCanceledException, which the caller reports as an
 					// abort.
 					if (VerifyCancellationToken())
 					{
 						loopstate.Break();
+						return;
 					}
 					// Culture is set again on each worker thread because parallel iterations run
 					// on pool threads that do not carry the caller's culture settings.

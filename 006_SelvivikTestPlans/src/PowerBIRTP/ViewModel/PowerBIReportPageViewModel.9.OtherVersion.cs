@@ -120,6 +120,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 						if (VerifyCancellationToken())
 						{
 							loopstate.Break();
+							return;
 						}
 						report.final_status = ArchitectedInterfaces.RunStatus.Running;
 						// Any page not Running or NotStarted counts as completed. For example,
