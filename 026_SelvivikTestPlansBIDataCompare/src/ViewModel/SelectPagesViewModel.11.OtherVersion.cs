@@ -161,12 +161,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void Edit_DC_Click(object item)
         {
+            bool busyRefused = false;
             try
             {
                 // Rejects a second click while any busy operation is running, and the message box
                 // is shown through the dispatcher.
                 if (Is_BusyModel.IsBusy)
                 {
+                    busyRefused = true;
                     ApplicationDispatcher.Instance.Dispatch(() => { MessageBox.Show("Operation is already in progress. Try after \nsometime"); }); return;
                 }
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
@@ -338,9 +340,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             finally
             {
                 // The busy reset goes through the dispatcher because the method may resume off the
-                // UI thread.
-                ApplicationDispatcher.Instance.Dispatch(() => { Is_BusyModel.SetBusyIndicator(false); });
-                EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs() { Data = TestPlan_Details, IsBusy = false });
+                // UI thread. A refused click leaves the running operation's busy state alone.
+                if (!busyRefused)
+                {
+                    ApplicationDispatcher.Instance.Dispatch(() => { Is_BusyModel.SetBusyIndicator(false); });
+                    EventsHandler.RaiseOnBusyCursorChanged(TestPlan_Details, new CommonEventArgs() { Data = TestPlan_Details, IsBusy = false });
+                }
             }
 
         }

@@ -31,10 +31,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// </summary>
         private async void ImportCommand_Action(object commandParameter)
         {
+            bool busyRefused = false;
             try
             {
                 if (Is_BusyModel.IsBusy == true)
                 {
+                    busyRefused = true;
                     return;
                 }
                 Is_BusyModel.SetBusyIndicator(true, "Loading...");
@@ -133,7 +135,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             }
             finally
             {
-                Is_BusyModel.SetBusyIndicator(false);
+                if (!busyRefused)
+                    Is_BusyModel.SetBusyIndicator(false);
             }
         }
     }
