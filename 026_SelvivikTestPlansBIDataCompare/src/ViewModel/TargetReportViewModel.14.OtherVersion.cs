@@ -76,9 +76,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     report.BIModel = BIModel_Two;
                 }
                 Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
-                // The session is checked against BIModel_One only, whichever of the two models
-                // matched.
-                await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel>() { BIModel_One }.ToList());
+                // The session is checked against the report's own model.
+                await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel>() { report.BIModel }.ToList());
                 Is_BusyModel.SetBusyIndicator(true, "Capturing Bookmark...");
                 Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
                 // Message is cleared first so that any text present after the save can be treated
