@@ -34,8 +34,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 bool result = true;
                 // The busy indicator is set before the session check. Every early return below
-                // clears the busy cursor, but the session-failure return on the next check does
-                // not.
+                // clears the busy cursor.
                 this.Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
                 var sender = this.Test_Plan;
                 Common.Events.CommonEventArgs e = new Common.Events.CommonEventArgs()
@@ -58,9 +57,14 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     result = await Data.BIPublisherServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
                 else if (this.BIModel_One.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                     result = await Data.MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { this.BIModel_One });
-                // When the session check fails, the import stops before the file is read.
+                // When the session check fails, the busy state is cleared and the import stops
+                // before the file is read.
                 if (!result)
+                {
+                    this.Is_BusyModel.SetBusyIndicator(false);
+                    Common.Events.EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new Common.Events.CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                     return;
+                }
                 
                 if (this.BIModel_One != null)
                 {
