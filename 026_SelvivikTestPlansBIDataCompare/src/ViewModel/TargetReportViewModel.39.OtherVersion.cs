@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                         StringBuilder Data_Csv = new StringBuilder("");
                                         // First write the headers.
-                                        var headers = dr_data.Tables[0].Columns.Cast<DataColumn>().Select(column => "\"" + column.ColumnName.ToString().Replace("\"", "\"\"") + "\"");
+                                        var headers = dr_data.Tables[0].Columns.Cast<DataColumn>().Select(column => "\"" + column.ColumnName.ToString().Trim().Replace("\"", "\"\"") + "\"");
 
                                         try
                                         {
@@ -185,10 +185,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             foreach (DataColumn column in dr_data.Tables[0].Columns)
                                             {
-                                                // Column names are trimmed only after the CSV is
-                                                // built, so CSV headers keep any surrounding spaces
-                                                // while the mapping and renamed table use trimmed
-                                                // names.
+                                                // Column names are trimmed as the CSV headers
+                                                // were, so the mapping and renamed table use the
+                                                // same names.
                                                 column.ColumnName = column.ColumnName.Trim();
                                             }
                                         }
