@@ -175,8 +175,9 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         if (VerifyCancellationToken())
                         {
                             // Break lets items that were already scheduled finish but starts no
-                            // later ones. Execution still continues through this current item.
+                            // later ones. This current item returns without being verified.
                             loopstate.Break();
+                            return;
                         }
                         run_item.CreateParameterCollection();
                         run_item.TestPlan_Details = TestPlan_Details;
