@@ -1048,7 +1048,7 @@ namespace Selvivik.CommonControls.ViewModel {
                     }
                     
 
-                    GetTaskModel getTask = tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Id).FirstOrDefault() as GetTaskModel;
+                    GetTaskModel getTask = (tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Id).FirstOrDefault() as GetTaskModel) ?? GetTask;
 
                     if (!tc.SelectedTasksCollection.Where(t => t.Id == GetTask.Id).Any())
                     {
