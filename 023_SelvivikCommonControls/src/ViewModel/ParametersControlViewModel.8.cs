@@ -127,7 +127,8 @@ namespace Selvivik.CommonControls.ViewModel
 
                     var functionalTC = TestCase as FunctionalTestCaseModel;
 
-                    if (!GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Browser.WPFBrowser)
+                    bool sessionChecked = !GlobalSharedData.Instance.IsServer && functionalTC.BIConnection.SelectedBrowser == Browser.WPFBrowser;
+                    if (sessionChecked)
                     {
                         var users = TreeModelData.Instance.GetUserCollection(functionalTC.BIConnection.Mapping);
 
@@ -182,10 +183,10 @@ namespace Selvivik.CommonControls.ViewModel
 
                     bool loginDone = false;
 
-                    if (functionalTC.BIConnection.SelectedBrowser == Browser.WPFBrowser)
+                    if (sessionChecked && functionalTC.BIConnection.SelectedBrowser == Browser.WPFBrowser)
                     {
-                        // The embedded browser is treated as already signed in, because the
-                        // session check above returned early on failure.
+                        // The embedded browser is treated as already signed in only when the
+                        // session check above ran, as it returned early on failure.
                         loginDone = true;
                     }
                     else
