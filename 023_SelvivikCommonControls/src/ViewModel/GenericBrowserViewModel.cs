@@ -759,7 +759,7 @@ namespace Selvivik.CommonControls.ViewModel
                     BIModel.SessionId = CognosServiceContext.Instance.CreateSessionId(model.BIModel);
                 }
                 string reportName = model.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
-                url_parameters = url_parameters + "b_action=cognosViewer&ui.action=run&ui.object=" + reportName + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
+                url_parameters = url_parameters + "b_action=cognosViewer&ui.action=run&ui.object=" + System.Net.WebUtility.UrlEncode(reportName) + "&ui.name=" + System.Net.WebUtility.UrlEncode(model.Name) + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
             }
             else
             {
