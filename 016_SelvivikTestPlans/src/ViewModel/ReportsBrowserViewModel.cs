@@ -434,7 +434,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                 string fileName = model.ReportPath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-                parameters += "b_action=cognosViewer&ui.action=run&ui.object=" + fileName + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&"
+                parameters += "b_action=cognosViewer&ui.action=run&ui.object=" + System.Net.WebUtility.UrlEncode(fileName) + "&ui.name=" + System.Net.WebUtility.UrlEncode(model.Name) + "&run.outputFormat=&ui.toolbar=false&ui.header=false&"
                     + "CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.ConnectionOneModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.ConnectionOneModel.Password);
             }
             else

@@ -324,10 +324,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 url = model.BICONN_ID_ONE.Url;
 
                 // A Cognos path may carry "--" with a suffix, and only the first part goes into
-                // the URL. Name and path are not URL-encoded here.
+                // the URL. Name and path are URL-encoded here.
                 var reportpath = model.Source_Path.Split(new[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-                url = url + "?b_action=cognosViewer&ui.action=run&ui.object=" + reportpath + "&ui.name=" + model.Source_Name +
+                url = url + "?b_action=cognosViewer&ui.action=run&ui.object=" + System.Net.WebUtility.UrlEncode(reportpath) + "&ui.name=" + System.Net.WebUtility.UrlEncode(model.Source_Name) +
                                 "&run.outputFormat=&ui.toolbar=false&ui.header=false";
 
                 if (!string.IsNullOrEmpty(model.Source_Parameters))

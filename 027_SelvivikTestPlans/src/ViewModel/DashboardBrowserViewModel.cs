@@ -457,7 +457,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 string cognos_instance_id = model.PagePath.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-                url += "b_action=cognosViewer&ui.action=run&ui.object=" + cognos_instance_id + "&ui.name=" + model.Name + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
+                url += "b_action=cognosViewer&ui.action=run&ui.object=" + System.Net.WebUtility.UrlEncode(cognos_instance_id) + "&ui.name=" + System.Net.WebUtility.UrlEncode(model.Name) + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + BIModel.SessionId + "&CAMUsername=" + System.Net.WebUtility.UrlEncode(model.BIModel.UserName) + "&CAMPassword=" + System.Net.WebUtility.UrlEncode(model.BIModel.Password);
             }
             else
             {

@@ -57,7 +57,7 @@ namespace Selvivik.CommonControls.Model.Stress
         {
             var baseUrl = bIModel.Url.Split('?').FirstOrDefault();
             string instanceId = (this.PagePath ?? string.Empty).Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-            return baseUrl + "?b_action=cognosViewer&ui.action=run&ui.object=" + instanceId + "&ui.name=" + this.Name
+            return baseUrl + "?b_action=cognosViewer&ui.action=run&ui.object=" + System.Net.WebUtility.UrlEncode(instanceId) + "&ui.name=" + System.Net.WebUtility.UrlEncode(this.Name)
                 + "&run.outputFormat=&ui.toolbar=false&ui.header=false&CAM_ID=" + bIModel.SessionId;
         }
 
