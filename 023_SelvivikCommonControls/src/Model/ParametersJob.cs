@@ -531,12 +531,12 @@ namespace Selvivik.CommonControls.Model
                                 status = RunStatus.Error;
                                 StringBuilderValue.AppendLine("- Selected Value is " + runitem.CurrentValue.value + " for Result.");
                             }
-                            if (runitem.MinValue != null && runitem.MinValue.value != null && mark.MinValue.value != null && runitem.MinValue.value.ToString() != mark.MinValue.value.ToString())
+                            if (runitem.MinValue != null && mark.MinValue != null && runitem.MinValue.value != null && mark.MinValue.value != null && runitem.MinValue.value.ToString() != mark.MinValue.value.ToString())
                             {
                                 status = RunStatus.Error;
                                 StringBuilderValue.AppendLine("- Minimum Value is " + runitem.MinValue.value + " for Result.");
                             }
-                            if (runitem.MaxValue != null && runitem.MaxValue.value != null && mark.MaxValue.value != null && runitem.MaxValue.value.ToString() != mark.MaxValue.value.ToString())
+                            if (runitem.MaxValue != null && mark.MaxValue != null && runitem.MaxValue.value != null && mark.MaxValue.value != null && runitem.MaxValue.value.ToString() != mark.MaxValue.value.ToString())
                             {
                                 status = RunStatus.Error;
                                 StringBuilderValue.AppendLine("- Maximum Value Value is " + runitem.MaxValue.value + " for Result.");
@@ -560,7 +560,7 @@ namespace Selvivik.CommonControls.Model
                             }
                             foreach (var cvalue in mark.AllowableValues)
                             {
-                                var rValue = runitem.AllowableValues.Where(x => x.formattedValue == cvalue.formattedValue).FirstOrDefault();
+                                var rValue = runitem.AllowableValues.Where(x => Convert.ToString(x.formattedValue) == Convert.ToString(cvalue.formattedValue)).FirstOrDefault();
                                 if (rValue == null)
                                 {
                                     status = RunStatus.Error;
