@@ -21,6 +21,7 @@ using Selvivik.ArchitectedInterfaces;
 using RunStatus = Selvivik.ArchitectedInterfaces.RunStatus;
 using System.IO;
 using Selvivik.Common;
+using Selvivik.CommonControls.RunHistory;
 
 
 namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
@@ -370,7 +371,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                             functionalTCModel = JsonConvert.DeserializeObject<FunctionalTestCaseModel>(json, new JsonSerializerSettings
                             {
                                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                                TypeNameHandling = TypeNameHandling.Auto
+                                TypeNameHandling = TypeNameHandling.Auto,
+                                SerializationBinder = new HistoryModel.TestCaseTypeBinder()
                             });
                             functionalTCModel.Id = int.Parse(row["TC_ID"].ToString());
                             var id= int.Parse(row["BI_CONN_ID"].ToString());
@@ -1031,6 +1033,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                                 {
                                     ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
                                     TypeNameHandling = TypeNameHandling.Auto,
+                                    SerializationBinder = new HistoryModel.TestCaseTypeBinder()
 
                                 });
 

@@ -457,7 +457,7 @@ namespace Selvivik.CommonControls.RunHistory
             #endregion
         }
 
-        private sealed class TestCaseTypeBinder : DefaultSerializationBinder
+        public sealed class TestCaseTypeBinder : DefaultSerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
