@@ -25,5 +25,16 @@ namespace Selvivik.Tests
                 .SelectMany(File.ReadAllLines).Single(l => l.Contains(message));
             Assert.Matches(new Regex(@"^\d\d-\d\d-\d{4} \d\d:\d\d:\d\d \t" + message + "$"), line);
         }
+
+        [Fact]
+        public void ExecuteCommand_ReturnsWhenTheScriptWritesMuchToItsErrorStream()
+        {
+            // An install script writing more to its error stream than a pipe holds.
+            var service = Assembly.Load("BiValidatorCustomInstaller").GetType("BiValidatorCustomInstaller.CustomService");
+            var execute = service.GetMethod("ExecuteCommand", BindingFlags.NonPublic | BindingFlags.Static);
+            var run = System.Threading.Tasks.Task.Run(() => execute.Invoke(null, new object[] { "sh", "-c \"printf '%01000d\\n' $(seq 100) >&2\"", null, true }));
+
+            Assert.True(run.Wait(TimeSpan.FromSeconds(30)));
+        }
     }
 }
