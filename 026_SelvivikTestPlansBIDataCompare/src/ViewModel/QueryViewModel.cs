@@ -2174,7 +2174,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
             EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = true });
-            if (CurrentStep_Mapping == null || CurrentStep_Mapping.Parameters == null) return;
+            if (CurrentStep_Mapping == null || CurrentStep_Mapping.Parameters == null)
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = false });
+                return;
+            }
             Test_Plan = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
             try
             {
