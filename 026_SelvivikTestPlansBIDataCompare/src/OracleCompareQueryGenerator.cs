@@ -274,7 +274,7 @@ namespace Selvivik.TestPlans.BIDataCompare
 
                     source_flatten = "TRIM(A.\"" + sourceMappingCollection.ElementAt(i).Column_Name + "\")";
                     target_flatten = "TRIM(B.\"" + targetMappingCollection.ElementAt(i).Column_Name + "\")";
-                    if (i != 0)
+                    if (select.Length != 0)
                     {
                         select.Append(",");
                         select1.Append(",");

@@ -167,10 +167,9 @@ namespace Selvivik.TestPlans.BIDataCompare
 
 
 
-                    // The separator depends on the loop index, not on how many columns have
-                    // already been added. Column 0 opens the outer md5( and each later column is
-                    // joined with ||.
-                    if (i != 0)
+                    // The first column taken opens the outer md5( and each later column is joined
+                    // with ||.
+                    if (queryForDiffAndMatch.Length != 0)
                     {
                         queryForDiffAndMatch.Append(",");
                         queryForDiffAndMatchTarget.Append(",");
@@ -496,9 +495,8 @@ namespace Selvivik.TestPlans.BIDataCompare
                         colnameTarget = "B." + '"' + targetMappingCollection.ElementAt(i).Column_Name + '"';
                     }
 
-                    // The comma is added for every index above 0, so the lists rely on column 0
-                    // being mapped or a key column.
-                    if (i != 0)
+                    // The comma goes before every column but the first one taken.
+                    if (queryForDiffAndMatch.Length != 0)
                     {
                         queryForDiffAndMatch.Append(",");
                         queryForDiffAndMatchTarget.Append(",");
