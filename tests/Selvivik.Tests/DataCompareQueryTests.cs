@@ -57,6 +57,45 @@ namespace Selvivik.Tests
         }
 
         [PostgresFact]
+        public void PlanRun_WithDuplicateKeysAndOnlyKeyColumns_PairsTheRepeatedRows()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var workschema = Workschema(db);
+                Execute(db, "CREATE TABLE T_1_3_SRC (\"ID\" text); INSERT INTO T_1_3_SRC VALUES ('1'), ('1'), ('2');"
+                    + "CREATE TABLE T_1_3_TRG (\"KEY\" text); INSERT INTO T_1_3_TRG VALUES ('1'), ('1'), ('3');");
+                var source = new MappingColumnCollection { new MappingColumn { Column_Name = "ID", DataType = "STRING", Is_Join = true, Is_Mapped = true } };
+                var target = new MappingColumnCollection { new MappingColumn { Column_Name = "KEY", DataType = "STRING", Is_Join = true, Is_Mapped = true } };
+                Queries queries = new PostgresCompareQueryGenerator().GenerateQueries("T_1_3_SRC", "T_1_3_TRG", source, target, true);
+                Assert.Equal(2, Count(workschema, queries.MatchedQuery));
+                Assert.Equal(0, Count(workschema, queries.DifferenceQuery));
+                Assert.Equal(1, Count(workschema, queries.OnlyAQuery));
+                Assert.Equal(1, Count(workschema, queries.OnlyBQuery));
+            }
+        }
+
+        [PostgresFact]
+        public void PlanRun_SkipsAnUnmappedFirstColumn()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var workschema = Workschema(db);
+                Execute(db, "CREATE TABLE T_1_4_SRC (\"ID\" text, \"NAME\" text); INSERT INTO T_1_4_SRC VALUES ('1','a'), ('2','b');"
+                    + "CREATE TABLE T_1_4_TRG (\"KEY\" text, \"LABEL\" text); INSERT INTO T_1_4_TRG VALUES ('1','a'), ('2','x');");
+                var source = Columns("ID", "NAME");
+                var target = Columns("KEY", "LABEL");
+                source.Insert(0, new MappingColumn { Column_Name = "NOTE", DataType = "STRING" });
+                target.Insert(0, new MappingColumn { Column_Name = "REMARK", DataType = "STRING" });
+                var generator = new PostgresCompareQueryGenerator();
+                Queries duplicates = generator.GenerateDuplicateQueries("T_1_4_SRC", "T_1_4_TRG", source, target);
+                Assert.Equal(0, Count(workschema, duplicates.DuplicateQuerySource) + Count(workschema, duplicates.DuplicateQueryTarget));
+                Queries queries = generator.GenerateQueries("T_1_4_SRC", "T_1_4_TRG", source, target, false);
+                Assert.Equal(1, Count(workschema, queries.DifferenceQuery));
+                Assert.Equal(1, Count(workschema, queries.MatchedQuery));
+            }
+        }
+
+        [PostgresFact]
         public void MainTable_UploadsADateTimeWithItsTimeAndAnEmptyNumberAsNull()
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
