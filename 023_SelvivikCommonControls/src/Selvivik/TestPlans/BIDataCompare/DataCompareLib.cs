@@ -127,7 +127,7 @@ namespace Selvivik.TestPlans.BIDataCompare
                     DBManager.AddDatabase(repository);
                     Database db = DBManager.Databases[repository.Display_name];
                     int i = DB.ExecuteNonQuery(db, createTable_ddl);
-                    if (i == 1)
+                    if (i == -1)
                     {
                         IsSuccess = true;
                     }
