@@ -1580,9 +1580,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     else if (item.ToString().Equals("Next"))
                     {
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        // New plans start with fresh settings. New Tableau and CSV plans are
-                        // limited to one parallel report.
-                        if (Test_Plan.IsNew) Settings = new DataCompareSettings();
+                        // New Tableau and CSV plans start with fresh settings limited to one
+                        // parallel report.
+                        if (Test_Plan.IsNew && (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)) Settings = new DataCompareSettings();
                         if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)
                         {
                             if (Test_Plan.IsNew) Settings.ParallelReports = 1;
@@ -1672,7 +1672,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     else if (item.ToString().Equals("Next_Validation"))
                     {
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        if (Test_Plan.IsNew) Settings = new DataCompareSettings();
+                        if (Test_Plan.IsNew && (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)) Settings = new DataCompareSettings();
                         if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)
                         {
                             if (Test_Plan.IsNew) Settings.ParallelReports = 1;

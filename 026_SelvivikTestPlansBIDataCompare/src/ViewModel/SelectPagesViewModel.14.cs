@@ -343,7 +343,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				Is_BusyModel.ChangeMessage("Loading..");
 				// New Power BI on-premises and Webi plans start with fresh settings limited to one
 				// parallel report.
-				if (TestPlan_Details.IsNew)
+				if (TestPlan_Details.IsNew && (TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.POWER_BI || TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS))
 				{
 					Settings = new DataCompareSettings();
 					if (TestPlan_Details.BIModel.BI_Type.softwareType == BISoftware.POWER_BI)
