@@ -380,7 +380,7 @@ namespace Selvivik.TestPlans.Data
                                     }
                                     if (dashboard.BIModel == null)
                                     {
-                                        dashboard.BIModel = userCollection.Where(u => u.ActualUserName == planModel.ActualUserName && u.UserName == planModel.UserName).FirstOrDefault();
+                                        dashboard.BIModel = userCollection != null ? userCollection.Where(u => u.ActualUserName == planModel.ActualUserName && u.UserName == planModel.UserName).FirstOrDefault() : null;
                                         isConnTransient = true;
                                     }
                                 }
