@@ -208,7 +208,20 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         private void importGoUrlsTwo(object obj) => addReportsTwo(obj);
 
-        private async void SaveAction(string saveType) => await SaveTestCases(saveType);
+        /// <summary>
+        /// async void, so a failed save is logged here; the test case stays unsaved.
+        /// </summary>
+        private async void SaveAction(string saveType)
+        {
+            try
+            {
+                await SaveTestCases(saveType);
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
+        }
 
         private void saveComponent(object obj) => SaveAction("");
 

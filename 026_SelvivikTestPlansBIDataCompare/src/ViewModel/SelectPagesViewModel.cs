@@ -455,7 +455,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             if (sender is TestPlan plan && plan.Id == TestPlan_Details.Id && plan.Name == TestPlan_Details.Name && e.Data is DataCompareModel model)
             {
-                await Save(model);
+                // async void, so a failed save is logged here; the plan stays marked unsaved.
+                try
+                {
+                    await Save(model);
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
             }
         }
 
