@@ -1598,7 +1598,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         Test_Plan.Settings = Settings.ToString();
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, this.Test_Plan);
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        await Task.Run(() => SaveTestCases());
+                        // A failed update is logged and leaves the plan marked unsaved; the step
+                        // goes on, as after the save below.
+                        try
+                        {
+                            await Task.Run(() => SaveTestCases());
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Logger4Net.WriteException(ex);
+                        }
                         // When the query was changed in the designer, only the sides marked dirty
                         // are rebuilt. If a rebuild fails, navigation stops and the dirty flag
                         // stays set, so the next attempt rebuilds that side again. When the query

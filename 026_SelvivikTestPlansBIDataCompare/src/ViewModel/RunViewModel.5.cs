@@ -577,9 +577,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 run_model.DataCompare_EndTime = DateTime.Now;
 
                                 // Marking the model dirty before UpdatePages lets the generated
-                                // queries be saved with the test plan pages.
+                                // queries be saved with the test plan pages. A failed save is
+                                // logged by UpdatePages and the compare runs on the queries held
+                                // here.
                                 run_model.Model.IsDirty = true;
-                                DBHelper.UpdatePages(Test_Plan, run_model.Model);
+                                try
+                                {
+                                    DBHelper.UpdatePages(Test_Plan, run_model.Model);
+                                }
+                                catch { }
                                 #endregion
 
                                 Is_BusyModel.SetBusyIndicator(true, "Generating Differences..");

@@ -59,8 +59,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 					{
 						// Pages are saved before the completion check so that
 						// DataCompareModel_Collection reflects the persisted state before Run is
-						// offered.
-						await Task.Run(() => SaveAllPages(null));
+						// offered. A failed update is logged and leaves the plan marked unsaved;
+						// the Run step is still offered.
+						try
+						{
+							await Task.Run(() => SaveAllPages(null));
+						}
+						catch (Exception ex)
+						{
+							Logger4Net.WriteException(ex);
+						}
 						if (DataCompareModel_Collection.Count == 0)
 						{
 							if (!GlobalSharedData.Instance.IsServer)

@@ -22,11 +22,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
         /// <summary>
         /// Updates a saved page's test case in the repository; false for a page that has no
-        /// test-case id there.
+        /// test-case id there or whose update failed (the failure is logged by the update).
         /// </summary>
         private bool EditTestCase(DataCompareModel model)
         {
-            SavePagesForModel(model);
+            try
+            {
+                SavePagesForModel(model);
+            }
+            catch
+            {
+                return false;
+            }
             return model.TestCaseId > 0;
         }
 
