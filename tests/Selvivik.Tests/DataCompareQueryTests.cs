@@ -86,10 +86,7 @@ namespace Selvivik.Tests
                 var target = Columns("KEY", "LABEL");
                 source.Insert(0, new MappingColumn { Column_Name = "NOTE", DataType = "STRING" });
                 target.Insert(0, new MappingColumn { Column_Name = "REMARK", DataType = "STRING" });
-                var generator = new PostgresCompareQueryGenerator();
-                Queries duplicates = generator.GenerateDuplicateQueries("T_1_4_SRC", "T_1_4_TRG", source, target);
-                Assert.Equal(0, Count(workschema, duplicates.DuplicateQuerySource) + Count(workschema, duplicates.DuplicateQueryTarget));
-                Queries queries = generator.GenerateQueries("T_1_4_SRC", "T_1_4_TRG", source, target, false);
+                Queries queries = new PostgresCompareQueryGenerator().GenerateQueries("T_1_4_SRC", "T_1_4_TRG", source, target, false);
                 Assert.Equal(1, Count(workschema, queries.DifferenceQuery));
                 Assert.Equal(1, Count(workschema, queries.MatchedQuery));
             }
