@@ -45,9 +45,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				BIModel target_roleBIModel = new BIModel();
 				if (captureModel.Source_BI_Server_root.ReportType.Equals(ReportType.Tableau))
 				{
-					// FirstOrDefault yields null when no user matches BICONN_ID_ONE, and the
-					// Children access on the next line then throws.
+					// FirstOrDefault yields null when no user matches BICONN_ID_ONE; the capture
+					// then stops with a message.
 					target_roleBIModel = captureModel.UserCollection_One.Where((BIModel u) => u.ActualUserName == captureModel.BICONN_ID_ONE.ActualUserName).FirstOrDefault();
+					if (target_roleBIModel == null)
+					{
+						window_object.Cursor = original_cursor;
+						MessageBox.Show("Please select a valid connection", "Info");
+						return;
+					}
 					List<BIModel> list = target_roleBIModel.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.Project_Root)).Where((BIModel p) => p.Project_Id.Equals(captureModel.Source_Project_Id)).ToList()
 						.FindItem((BIModel p) => p.Children)
 						.Where((BIModel p) => p.ModelType.Equals(BIModelType.V_Workbook) && p.Workbook_id.Equals(captureModel.Source_Workbook_id))
