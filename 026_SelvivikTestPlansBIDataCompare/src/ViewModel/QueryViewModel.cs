@@ -2128,7 +2128,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // Pages are saved only when the main column lists are not empty. A TestCaseId of 0
                 // inserts the pages, a positive id updates them, and any other id writes nothing.
-                // Has_UnsavedData is cleared in every case.
+                // Has_UnsavedData is cleared in every case but a failed update, which throws.
                 if (DataCompare_Model.Source_Columns_Main.Trim() != string.Empty && DataCompare_Model.Target_Columns_Main.Trim() != string.Empty)
                 {
                     if (DataCompare_Model.TestCaseId == 0)
