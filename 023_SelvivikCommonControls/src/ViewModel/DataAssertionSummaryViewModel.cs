@@ -803,9 +803,8 @@ namespace Selvivik.CommonControls.ViewModel
 
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestCase, TestCase);
-                // Reached only when neither static save threw out, but both of those catch and log
-                // their own errors, so the flag is cleared even when the database write failed
-                // inside them.
+                // Reached only when neither static save threw out; both log their own errors and
+                // rethrow them, so a failed database write leaves the flag set.
                 TestPlan.Has_UnsavedData = false;
             }
             catch (Exception ex)
@@ -860,8 +859,8 @@ namespace Selvivik.CommonControls.ViewModel
                     cmd.ExecuteNonQuery();
                     // The new key is written back onto the model, so the next save sees a non-zero
                     // Id and goes down the update path instead of inserting a second row. If the
-                    // output is null, ToString throws and the catch below swallows it, leaving Id
-                    // at zero.
+                    // output is null, ToString throws and the catch below logs and rethrows it,
+                    // leaving Id at zero.
                     tcModel.Id = int.Parse(cmd.GetParameterValue("V_TC_ID").ToString());
                     Selvivik.Common.Data.DB.Close(cmd);
                 }
@@ -873,6 +872,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -937,7 +937,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// <summary>
         /// Unlike SaveTestCase, this expects tcModel.Id to already be set and sends the user under
         /// V_USER_NAME instead of V_CONN_USER. The procedure returns no key. Failures are logged
-        /// and swallowed, so the caller cannot tell whether the update succeeded.
+        /// and rethrown to the caller.
         /// </summary>
         public static void UpdateTestCase(TestPlan testPlan, BIModel bIModel, FunctionalTestCaseModel tcModel)
         {
@@ -972,6 +972,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                throw;
             }
         }
         #endregion
