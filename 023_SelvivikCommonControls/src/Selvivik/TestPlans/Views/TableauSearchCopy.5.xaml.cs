@@ -83,22 +83,28 @@ namespace Selvivik.TestPlans.Views
                         // semaphore_prj. Wait blocks the calling thread until the semaphore is
                         // free.
                         semaphore_prj.Wait();
-                        if (!string.IsNullOrEmpty(Project.sap_item_CUID))
+                        try
                         {
-                            // A node with an item CUID matches views by item CUID. Otherwise it
-                            // matches by sap_CUID. Both branches also require the view's path to
-                            // start with the node's path.
-                            list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_item_CUID == Project.sap_item_CUID).ToList();
+                            if (!string.IsNullOrEmpty(Project.sap_item_CUID))
+                            {
+                                // A node with an item CUID matches views by item CUID. Otherwise it
+                                // matches by sap_CUID. Both branches also require the view's path to
+                                // start with the node's path.
+                                list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_item_CUID == Project.sap_item_CUID).ToList();
+                            }
+                            else
+                            {
+                                list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_CUID == Project.sap_CUID).ToList();
+                            }
+                            // The matches are ordered by name so children appear alphabetically.
+                            list = (from r in list
+                                    orderby r.Name
+                                    select r).ToList();
                         }
-                        else
+                        finally
                         {
-                            list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_CUID == Project.sap_CUID).ToList();
+                            semaphore_prj.Release();
                         }
-                        // The matches are ordered by name so children appear alphabetically.
-                        list = (from r in list
-                                orderby r.Name
-                                select r).ToList();
-                        semaphore_prj.Release();
                         if (list != null && list.Count > 0)
                         {
                             if (ModelUsers.Children == null)
