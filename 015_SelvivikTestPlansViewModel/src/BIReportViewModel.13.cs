@@ -565,10 +565,12 @@ namespace Selvivik.TestPlans.ViewModel
                                             newNameValuePair.Cognos_Parameter_Value.Selection = parameterValue_;
                                         }
                                     }
-                                    else
+                                    else if (item_ == outFileList.Last()
+                                        && !outFileList.Any(p => HttpUtility.UrlDecode(newNameValuePair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(p.Prompt_Label).ToUpper().Trim())))
                                     {
-                                        // When no server prompt matches the row, the stored value,
-                                        // without its marker, becomes the only selected item.
+                                        // Runs once, at the last prompt, when no server prompt
+                                        // matches the row: the stored value, without its marker,
+                                        // becomes the only selected item.
                                         String[] pvts = new[] { "(#0#)", "(#1#)" };
                                         if (newNameValuePair.Parameter_Value.Trim().StartsWith("(#0#)"))
                                         {
@@ -632,7 +634,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // This default attribute type stays in place when the value has no
                             // "#-#" piece.
                             newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Value.ToString()).FirstOrDefault();
-                            if (promptValueArray2.Length >= 1)
+                            if (promptValueArray2.Length >= 2)
                             {
                                 SAPCrystalAttributeType att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), promptValueArray2[0].ToString(), true);
                                 newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == att_type.ToString()).FirstOrDefault();

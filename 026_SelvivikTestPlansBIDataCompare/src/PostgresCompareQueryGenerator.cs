@@ -132,12 +132,12 @@ namespace Selvivik.TestPlans.BIDataCompare
                     // when they differ. Only the branch for duplicate keys uses it.
                     if (selectquery != " select ")
                     {
-                        selectquery = selectquery + @",(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),''" + "'') then " +
+                        selectquery = selectquery + @",(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),'') then " +
                            " CAST(" + sourceColName + " as character varying) else concat('Src: '," + sourceColName + ",chr(10),'Tgt:' ," + comparecolumnTarget + ") end) as " + targetMappingCollection.ElementAt(i).Column_Name;
                     }
                     else
                     {
-                        selectquery = selectquery + @"(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),''" + "'') then " +
+                        selectquery = selectquery + @"(case when coalesce(cast(" + sourceColName + " as character varying),'')=coalesce(cast(" + comparecolumnTarget + " as character varying),'') then " +
                            " CAST(" + sourceColName + " as character varying) else concat('Src: '," + sourceColName + ",chr(10),'Tgt:' ," + comparecolumnTarget + ") end) as " + targetMappingCollection.ElementAt(i).Column_Name;
                     }
 
@@ -167,10 +167,9 @@ namespace Selvivik.TestPlans.BIDataCompare
 
 
 
-                    // The separator depends on the loop index, not on how many columns have
-                    // already been added. Column 0 opens the outer md5( and each later column is
-                    // joined with ||.
-                    if (i != 0)
+                    // The first column taken opens the outer md5( and each later column is joined
+                    // with ||.
+                    if (queryForDiffAndMatch.Length != 0)
                     {
                         queryForDiffAndMatch.Append(",");
                         queryForDiffAndMatchTarget.Append(",");
@@ -337,6 +336,16 @@ namespace Selvivik.TestPlans.BIDataCompare
             hashQueryForDiffAndMatchSource.Append(")");
             hashQueryForDiffAndMatchTarget.Append(")");
 
+            // With no non-key columns, the key columns serve as the ORDER BY for row numbering.
+            if (onlyInSourceJoinCols == "")
+            {
+                onlyInSourceJoinCols = duplicateSourceJoinCols;
+            }
+            if (onlyInTargetJoinCols == "")
+            {
+                onlyInTargetJoinCols = duplicateTargetJoinCols;
+            }
+
             // Rows count as different when the keys join but the row hashes differ, and as matched
             // when the hashes are equal. Any change to a hashed column moves a row from matched to
             // different.
@@ -486,9 +495,8 @@ namespace Selvivik.TestPlans.BIDataCompare
                         colnameTarget = "B." + '"' + targetMappingCollection.ElementAt(i).Column_Name + '"';
                     }
 
-                    // The comma is added for every index above 0, so the lists rely on column 0
-                    // being mapped or a key column.
-                    if (i != 0)
+                    // The comma goes before every column but the first one taken.
+                    if (queryForDiffAndMatch.Length != 0)
                     {
                         queryForDiffAndMatch.Append(",");
                         queryForDiffAndMatchTarget.Append(",");

@@ -177,7 +177,7 @@ namespace Selvivik.Data.Helper
             {
                 var provider = new Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.XlsxFormatProvider();
                 Telerik.Windows.Documents.Spreadsheet.Model.Workbook workbook;
-                using (var stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
+                using (var stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     workbook = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
                 }
@@ -296,11 +296,11 @@ namespace Selvivik.Data.Helper
                 var benchmark = new Telerik.Windows.Documents.Spreadsheet.Model.Workbook();
                 var result = new Telerik.Windows.Documents.Spreadsheet.Model.Workbook();
                 var provider = new Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.XlsxFormatProvider();
-                using (var stream = new FileStream(benchmarkfile, FileMode.Open))
+                using (var stream = new FileStream(benchmarkfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     benchmark = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
                 }
-                using (var stream = new FileStream(targetfile, FileMode.Open))
+                using (var stream = new FileStream(targetfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     result = provider.Import(stream) as Telerik.Windows.Documents.Spreadsheet.Model.Workbook;
                 }
@@ -588,7 +588,7 @@ namespace Selvivik.Data.Helper
                         var resultshape = Resulttemp_Wrksheet.Shapes;
                         resultshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>(resultshape.AsEnumerable());
 
-                        for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
+                        for (int i = 0; i < Math.Max(r1.UsedCellRange.ToIndex.RowIndex, Resulttemp_Wrksheet.UsedCellRange.ToIndex.RowIndex) + 1; i++)
                         {
 
                             Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
@@ -658,7 +658,9 @@ namespace Selvivik.Data.Helper
                     // transparent.
                     foreach (var benchmarkshapeitem in benchmarkshapes)
                     {
-                        var nn = (Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage)benchmarkshapeitem;
+                        var nn = benchmarkshapeitem as Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage;
+                        if (nn == null)
+                            continue;
                         var imageSource = nn.ImageSource;
                         shape = new Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage(temp_worksheet, benchmarkshapeitem.CellIndex, benchmarkshapeitem.OffsetX, benchmarkshapeitem.OffsetY);
                         var imagesource = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
@@ -680,7 +682,9 @@ namespace Selvivik.Data.Helper
                     }
                     foreach (var resultshapeitem in resultshapes)
                     {
-                        var nn = (Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage)resultshapeitem;
+                        var nn = resultshapeitem as Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage;
+                        if (nn == null)
+                            continue;
                         var imageSource = nn.ImageSource;
                         shape = new Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage(temp_worksheet, resultshapeitem.CellIndex, resultshapeitem.OffsetX, resultshapeitem.OffsetY);
                         var imagesource = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);
@@ -783,7 +787,9 @@ namespace Selvivik.Data.Helper
                         }
                         foreach (var resultshapeitem in resultshapes)
                         {
-                            var nnw = (Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage)resultshapeitem;
+                            var nnw = resultshapeitem as Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage;
+                            if (nnw == null)
+                                continue;
                             var imageSource = nnw.ImageSource;
                             shape = new Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingImage(temp_worksheet, resultshapeitem.CellIndex, resultshapeitem.OffsetX, resultshapeitem.OffsetY);
                             var imagesource = new Telerik.Windows.Documents.Media.ImageSource(imageSource.Data, imageSource.Extension);

@@ -445,8 +445,8 @@ namespace Selvivik.CommonControls.ViewModel
                     }
 
                     // The mandatory steps and the benchmarks run on a thread-pool thread, so
-                    // busy-indicator updates and alerts raised inside are made from off the UI
-                    // thread.
+                    // busy-indicator updates inside are made from off the UI thread; alerts are
+                    // shown through the UI dispatcher.
                     await Task.Run(async () =>
                     {
                         var validationResult = await getTask.Execute_Mandatory(false, true);
@@ -473,12 +473,12 @@ namespace Selvivik.CommonControls.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.WriteException(ex);
-                                RadWindow.Alert(new DialogParameters()
+                                System.Windows.Application.Current.Dispatcher.Invoke(() => RadWindow.Alert(new DialogParameters()
                                 {
                                     Content = new TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = ex.Message },
                                     Header = "Alert",
                                     Owner = System.Windows.Application.Current.MainWindow
-                                });
+                                }));
                             }
                         }
                     });
@@ -653,8 +653,8 @@ namespace Selvivik.CommonControls.ViewModel
 
         /// <summary>
         /// Opens the worksheet manager modally. Once it closes, the screen picks up the task's
-        /// worksheet collection, which may have changed, refreshes the list, and saves. The busy
-        /// indicator is never turned off here, and errors are swallowed silently.
+        /// worksheet collection, which may have changed, refreshes the list, and saves. An error
+        /// is logged and shown, and turns the busy indicator off.
         /// </summary>
         private async void AddWorksheetsAction(object obj)
         {
@@ -696,6 +696,14 @@ namespace Selvivik.CommonControls.ViewModel
             }
             catch (Exception ex)
             {
+                Logger4Net.WriteException(ex);
+                this.BusyModel.SetBusyIndicator(false);
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = new TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = ex.Message },
+                    Header = "Alert",
+                    Owner = System.Windows.Application.Current.MainWindow
+                });
             }
         }
 
@@ -744,12 +752,12 @@ namespace Selvivik.CommonControls.ViewModel
                             catch (Exception ex)
                             {
                                 Logger4Net.WriteException(ex);
-                                RadWindow.Alert(new DialogParameters()
+                                System.Windows.Application.Current.Dispatcher.Invoke(() => RadWindow.Alert(new DialogParameters()
                                 {
                                     Content = new TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, Text = ex.Message },
                                     Header = "Alert",
                                     Owner = System.Windows.Application.Current.MainWindow
-                                });
+                                }));
                             }
                         }
                     });
@@ -795,9 +803,8 @@ namespace Selvivik.CommonControls.ViewModel
 
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestCase, TestCase);
-                // Reached only when neither static save threw out, but both of those catch and log
-                // their own errors, so the flag is cleared even when the database write failed
-                // inside them.
+                // Reached only when neither static save threw out; both log their own errors and
+                // rethrow them, so a failed database write leaves the flag set.
                 TestPlan.Has_UnsavedData = false;
             }
             catch (Exception ex)
@@ -852,8 +859,8 @@ namespace Selvivik.CommonControls.ViewModel
                     cmd.ExecuteNonQuery();
                     // The new key is written back onto the model, so the next save sees a non-zero
                     // Id and goes down the update path instead of inserting a second row. If the
-                    // output is null, ToString throws and the catch below swallows it, leaving Id
-                    // at zero.
+                    // output is null, ToString throws and the catch below logs and rethrows it,
+                    // leaving Id at zero.
                     tcModel.Id = int.Parse(cmd.GetParameterValue("V_TC_ID").ToString());
                     Selvivik.Common.Data.DB.Close(cmd);
                 }
@@ -865,6 +872,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                throw;
             }
         }
 
@@ -929,7 +937,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// <summary>
         /// Unlike SaveTestCase, this expects tcModel.Id to already be set and sends the user under
         /// V_USER_NAME instead of V_CONN_USER. The procedure returns no key. Failures are logged
-        /// and swallowed, so the caller cannot tell whether the update succeeded.
+        /// and rethrown to the caller.
         /// </summary>
         public static void UpdateTestCase(TestPlan testPlan, BIModel bIModel, FunctionalTestCaseModel tcModel)
         {
@@ -964,6 +972,7 @@ namespace Selvivik.CommonControls.ViewModel
             catch (Exception ex)
             {
                 Selvivik.Common.Logging.Logger4Net.WriteException(ex);
+                throw;
             }
         }
         #endregion

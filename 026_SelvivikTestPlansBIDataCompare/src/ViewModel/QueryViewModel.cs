@@ -1580,9 +1580,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     else if (item.ToString().Equals("Next"))
                     {
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        // New plans start with fresh settings. New Tableau and CSV plans are
-                        // limited to one parallel report.
-                        if (Test_Plan.IsNew) Settings = new DataCompareSettings();
+                        // New Tableau and CSV plans start with fresh settings limited to one
+                        // parallel report.
+                        if (Test_Plan.IsNew && (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)) Settings = new DataCompareSettings();
                         if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)
                         {
                             if (Test_Plan.IsNew) Settings.ParallelReports = 1;
@@ -1598,7 +1598,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         Test_Plan.Settings = Settings.ToString();
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.TestPlan, this.Test_Plan);
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        await Task.Run(() => SaveTestCases());
+                        // A failed update is logged and leaves the plan marked unsaved; the step
+                        // goes on, as after the save below.
+                        try
+                        {
+                            await Task.Run(() => SaveTestCases());
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Logger4Net.WriteException(ex);
+                        }
                         // When the query was changed in the designer, only the sides marked dirty
                         // are rebuilt. If a rebuild fails, navigation stops and the dirty flag
                         // stays set, so the next attempt rebuilds that side again. When the query
@@ -1672,7 +1681,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     else if (item.ToString().Equals("Next_Validation"))
                     {
                         CurrentStep_Mapping.Parameters.SetParameterValue(ConstantNames.DataCompareModel, DataCompare_Model);
-                        if (Test_Plan.IsNew) Settings = new DataCompareSettings();
+                        if (Test_Plan.IsNew && (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)) Settings = new DataCompareSettings();
                         if (Test_Plan.BIModel.BI_Type.softwareType == BISoftware.TABLEAU || Test_Plan.BIModel.BI_Type.softwareType == BISoftware.CSV)
                         {
                             if (Test_Plan.IsNew) Settings.ParallelReports = 1;
@@ -2119,7 +2128,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
                 // Pages are saved only when the main column lists are not empty. A TestCaseId of 0
                 // inserts the pages, a positive id updates them, and any other id writes nothing.
-                // Has_UnsavedData is cleared in every case.
+                // Has_UnsavedData is cleared in every case but a failed update, which throws.
                 if (DataCompare_Model.Source_Columns_Main.Trim() != string.Empty && DataCompare_Model.Target_Columns_Main.Trim() != string.Empty)
                 {
                     if (DataCompare_Model.TestCaseId == 0)
@@ -2174,7 +2183,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         {
             Is_BusyModel.SetBusyIndicator(true, "Loading ...");
             EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = true });
-            if (CurrentStep_Mapping == null || CurrentStep_Mapping.Parameters == null) return;
+            if (CurrentStep_Mapping == null || CurrentStep_Mapping.Parameters == null)
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs { Data = Test_Plan, IsBusy = false });
+                return;
+            }
             Test_Plan = CurrentStep_Mapping.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
             try
             {

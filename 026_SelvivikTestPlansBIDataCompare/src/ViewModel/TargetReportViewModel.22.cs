@@ -45,9 +45,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 				BIModel target_roleBIModel = new BIModel();
 				if (captureModel.Source_BI_Server_root.ReportType.Equals(ReportType.Tableau))
 				{
-					// FirstOrDefault yields null when no user matches BICONN_ID_ONE, and the
-					// Children access on the next line then throws.
+					// FirstOrDefault yields null when no user matches BICONN_ID_ONE; the capture
+					// then stops with a message.
 					target_roleBIModel = captureModel.UserCollection_One.Where((BIModel u) => u.ActualUserName == captureModel.BICONN_ID_ONE.ActualUserName).FirstOrDefault();
+					if (target_roleBIModel == null)
+					{
+						window_object.Cursor = original_cursor;
+						MessageBox.Show("Please select a valid connection", "Info");
+						return;
+					}
 					List<BIModel> list = target_roleBIModel.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.Project_Root)).Where((BIModel p) => p.Project_Id.Equals(captureModel.Source_Project_Id)).ToList()
 						.FindItem((BIModel p) => p.Children)
 						.Where((BIModel p) => p.ModelType.Equals(BIModelType.V_Workbook) && p.Workbook_id.Equals(captureModel.Source_Workbook_id))
@@ -164,7 +170,18 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 									// datasets are fetched only when none are cached yet.
 									if (captureModel.BIO_Datasets == null)
 									{
-										await GetDatasets(((TargetBIReportModel)captureModel).BIO_INFOs);
+										try
+										{
+											await GetDatasets(((TargetBIReportModel)captureModel).BIO_INFOs);
+										}
+										catch (Exception ex)
+										{
+											((TargetBIReportModel)captureModel).Status = "Error";
+											((TargetBIReportModel)captureModel).ExecutionInfo = ex.Message;
+											((TargetBIReportModel)captureModel).ErrorMessage = ex.Message;
+											window_object.Cursor = original_cursor;
+											return;
+										}
 									}
 									dlgTargetPBIFiltersWindow = new PBIFilterWindow_All(target_filters_collection, filters, target_role, useReportVisualFilters, useReportFilters, useReportPageFilters, useVisualFilters, useOptionFilters, useOptionSlider, useOptionLovSelect, useOptionFilterPane, useOptionList, useOptionOthers, override_state, category, report_pages, useOptionTabs, "target");
 									wnd_Dlg = dlgTargetPBIFiltersWindow;

@@ -110,7 +110,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                 {
                                                     dr_data = Dbhelper_new.ExecuteTargetQuery(DataCompare_Model.DBCONN_ID_TWO, query3, DataCompare_Model.Target_Name);
                                                 }
-                                                catch { }
+                                                catch (Exception ex3)
+                                                {
+                                                    Logger4Net.WriteException(ex3);
+                                                    dr_data.ExtendedProperties["Error"] = ex3.Message;
+                                                }
                                             }
                                         }
                                     }
@@ -123,8 +127,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             dr_data = Dbhelper_new.ExecuteTargetQuery(DataCompare_Model.DBCONN_ID_TWO, query, DataCompare_Model.Target_Name);
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
+                                            Logger4Net.WriteException(ex);
+                                            dr_data.ExtendedProperties["Error"] = ex.Message;
                                         }
                                     }
                                 }
@@ -138,7 +144,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                                         StringBuilder Data_Csv = new StringBuilder("");
                                         // First write the headers.
-                                        var headers = dr_data.Tables[0].Columns.Cast<DataColumn>().Select(column => "\"" + column.ColumnName.ToString().Replace("\"", "\"\"") + "\"");
+                                        var headers = dr_data.Tables[0].Columns.Cast<DataColumn>().Select(column => "\"" + column.ColumnName.ToString().Trim().Replace("\"", "\"\"") + "\"");
 
                                         try
                                         {
@@ -179,10 +185,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             foreach (DataColumn column in dr_data.Tables[0].Columns)
                                             {
-                                                // Column names are trimmed only after the CSV is
-                                                // built, so CSV headers keep any surrounding spaces
-                                                // while the mapping and renamed table use trimmed
-                                                // names.
+                                                // Column names are trimmed as the CSV headers
+                                                // were, so the mapping and renamed table use the
+                                                // same names.
                                                 column.ColumnName = column.ColumnName.Trim();
                                             }
                                         }
@@ -297,7 +302,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     }
                                     else
                                     {
-                                        if (dr_data.ExtendedProperties != null && dr_data.ExtendedProperties.Count > 0)
+                                        if (dr_data != null && dr_data.ExtendedProperties != null && dr_data.ExtendedProperties.Count > 0)
                                         {
                                             RadWindow.Alert(new DialogParameters() { Content = new TextBlock { Text = dr_data.ExtendedProperties["Error"].ToString().ToString(), MaxWidth = 350, TextWrapping = TextWrapping.Wrap }, Header = "ERROR", Owner= Application.Current.MainWindow });
                                             // Returning here skips marking the plan as unsaved and

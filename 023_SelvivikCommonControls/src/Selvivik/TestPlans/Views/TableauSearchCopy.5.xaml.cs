@@ -65,7 +65,7 @@ namespace Selvivik.TestPlans.Views
                         var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                         foreach (var rd in myViews)
                         {
-                            var exists = myViews.Where(r => r.sap_item_CUID == rd.sap_item_CUID).FirstOrDefault();
+                            var exists = BI_Search.Children.Where(r => r.sap_item_CUID == rd.sap_item_CUID).FirstOrDefault();
                             if (exists == null)
                             {
                                 BI_Search.Children.Add(rd);
@@ -83,22 +83,28 @@ namespace Selvivik.TestPlans.Views
                         // semaphore_prj. Wait blocks the calling thread until the semaphore is
                         // free.
                         semaphore_prj.Wait();
-                        if (!string.IsNullOrEmpty(Project.sap_item_CUID))
+                        try
                         {
-                            // A node with an item CUID matches views by item CUID. Otherwise it
-                            // matches by sap_CUID. Both branches also require the view's path to
-                            // start with the node's path.
-                            list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_item_CUID == Project.sap_item_CUID).ToList();
+                            if (!string.IsNullOrEmpty(Project.sap_item_CUID))
+                            {
+                                // A node with an item CUID matches views by item CUID. Otherwise it
+                                // matches by sap_CUID. Both branches also require the view's path to
+                                // start with the node's path.
+                                list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_item_CUID == Project.sap_item_CUID).ToList();
+                            }
+                            else
+                            {
+                                list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_CUID == Project.sap_CUID).ToList();
+                            }
+                            // The matches are ordered by name so children appear alphabetically.
+                            list = (from r in list
+                                    orderby r.Name
+                                    select r).ToList();
                         }
-                        else
+                        finally
                         {
-                            list = vlist.Where((BIModel r) => r.Paths.StartsWith(Project.Paths) && r.sap_CUID == Project.sap_CUID).ToList();
+                            semaphore_prj.Release();
                         }
-                        // The matches are ordered by name so children appear alphabetically.
-                        list = (from r in list
-                                orderby r.Name
-                                select r).ToList();
-                        semaphore_prj.Release();
                         if (list != null && list.Count > 0)
                         {
                             if (ModelUsers.Children == null)
@@ -110,6 +116,7 @@ namespace Selvivik.TestPlans.Views
                             // so the node never shares instances with the list passed in.
                             ApplicationDispatcher.Instance.Dispatch(() =>
                             {
+                                Project.Children.Clear();
                                 list.ToList().ForEach(delegate (BIModel f)
                                 {
                                     Project.Children.Add(f.TreeClone());
@@ -138,7 +145,7 @@ namespace Selvivik.TestPlans.Views
                                     var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                                     foreach (var rd in myViews)
                                     {
-                                        var exists = myViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                        var exists = this.BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                         if (exists == null)
                                         {
                                             this.BI_Search.Children.Add(rd);
@@ -154,7 +161,7 @@ namespace Selvivik.TestPlans.Views
                                 var loadedViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                                 foreach (var rd in loadedViews)
                                 {
-                                    var exists = loadedViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                    var exists = this.BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                     if (exists == null)
                                     {
                                         this.BI_Search.Children.Add(rd);
@@ -196,7 +203,7 @@ namespace Selvivik.TestPlans.Views
                             var myViews = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauView)).ToList();
                             foreach (var rd in myViews)
                             {
-                                var exists = myViews.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
+                                var exists = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                                 if (exists == null)
                                 {
                                     BI_Search.Children.Add(rd);
