@@ -630,7 +630,7 @@ namespace Selvivik.TestPlans.ViewModel
                             // The value is split on "#-#": the first piece is parsed, ignoring
                             // case, as a SAPCrystalAttributeType name, and the second becomes the
                             // displayed value.
-                            string[] promptValueArray2 = newNameValuePair.Parameter_Value.Split(promptTypeArray2, StringSplitOptions.RemoveEmptyEntries);
+                            string[] promptValueArray2 = newNameValuePair.Parameter_Value.Split(promptTypeArray2, StringSplitOptions.None);
                             // This default attribute type stays in place when the value has no
                             // "#-#" piece.
                             newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Value.ToString()).FirstOrDefault();
