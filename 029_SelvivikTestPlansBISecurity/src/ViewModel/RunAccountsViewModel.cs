@@ -876,9 +876,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     Parallel.ForEach(models, options, (run_item, loopstate) =>
                     {
                         // This check runs at the start of every item. Once Stop or plan close has
-                        // cancelled the token, Break keeps later items from starting. Items
-                        // already running finish or observe the token themselves.
-                        if (VerifyCancellationToken()) { loopstate.Break(); }
+                        // cancelled the token, Break keeps later items from starting and this one
+                        // returns. Items already running finish or observe the token themselves.
+                        if (VerifyCancellationToken()) { loopstate.Break(); return; }
                         // The live account list is matched to the run item by both account type
                         // and account name. Types are compared as strings because the live list
                         // and the stored model may use different type objects. When a live match

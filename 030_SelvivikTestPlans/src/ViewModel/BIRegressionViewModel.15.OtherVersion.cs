@@ -99,10 +99,13 @@ namespace Selvivik.TestPlans.ViewModel
         /// <param name="loopstate">Loop state handler</param>
         private async void LoopRun(DashboardsRunModel dashboard, ParallelLoopState loopstate)
         {
-            // Break stops new iterations from starting, but this one carries on. The dashboard
-            // still runs after the break.
+            // Break stops new iterations from starting, and this one returns without running
+            // the dashboard.
             if (VerifyCancellationToken())
+            {
                 loopstate.Break();
+                return;
+            }
 
             // As async void, this returns to Parallel.ForEach at the first await. The loop does
             // not wait for the run to finish, and exceptions raised after that point do not reach
