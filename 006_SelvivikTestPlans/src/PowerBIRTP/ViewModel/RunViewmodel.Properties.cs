@@ -214,7 +214,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             return _Task_Canceller != null && _Task_Canceller.IsCancellationRequested;
         }
 
-        /// <summary>Starts the save and refresh timers that LoadDetails created.</summary>
+        /// <summary>Starts the save and refresh timers that LoadData created.</summary>
         private void StartTimer()
         {
             timer.Start();
