@@ -208,7 +208,16 @@ namespace BiValidatorCustomInstaller
             CustomService.ErrorLogReporting.WriteToLog(l, string.Format("{0} {1}'s of {2}", methodName, processes.Length, processName));
             foreach (var process in processes)
             {
-                process.Kill();
+                try
+                {
+                    // A process that is exiting meanwhile, as a stopping service does, cannot be
+                    // killed; the failure is logged and the caller still starts its service.
+                    process.Kill();
+                }
+                catch (Exception ex)
+                {
+                    CustomService.ErrorLogReporting.WriteToLog(CustomLogLevel.Error, ex.Message);
+                }
             }
             CustomService.ErrorLogReporting.WriteToLog(l, methodName + " Exit:");
         }
