@@ -69,6 +69,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
         private static void Delete_Worksheet_Rules(FunctionalTestCaseModel tcModel, int testPlan_Id, BIModel bIModel, string TASKID)
@@ -294,6 +295,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                throw;
             }
         }
 

@@ -31,7 +31,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
 
         /// <summary>
         /// Stores the plan's settings and every test case (a new one is inserted, a stored one
-        /// updated).
+        /// updated). A test case that fails to store leaves the plan marked unsaved.
         /// </summary>
         private async void SaveAction(string obj)
         {
@@ -47,15 +47,29 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 TestPlan.Settings = JsonConvert.SerializeObject(Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
                 List<FunctionalTestCaseModel> testCases = TestCaseCollection.ToList();
+                bool saved = true;
                 await Task.Run(() =>
                 {
                     if (TestPlan.Id > 0)
                     {
                         TestPlanManager.UpdateToDatabase(TestPlan);
                     }
-                    testCases.ForEach(SaveTestCase);
+                    foreach (FunctionalTestCaseModel testCase in testCases)
+                    {
+                        try
+                        {
+                            SaveTestCase(testCase);
+                        }
+                        catch (Exception)
+                        {
+                            saved = false;
+                        }
+                    }
                 });
-                TestPlan.Has_UnsavedData = false;
+                if (saved)
+                {
+                    TestPlan.Has_UnsavedData = false;
+                }
             }
             catch (Exception ex)
             {

@@ -748,7 +748,6 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 CurrentStep.Parameters.SetParameterValue(ConstantNames.TestPlan, TestPlan);
                 EventsHandler.RaiseOnSave(TestPlan, new CommonEventArgs());
                 await Task.Run(() => SaveTestCases());
-                TestPlan.Has_UnsavedData = false;
             }
             catch (Exception ex)
             {
