@@ -171,8 +171,8 @@ namespace Selvivik.CommonControls.ViewModel
                     BusyModel.SetBusyIndicator(true, "SSO Login...");
 
                     // This overwrites the connection's browser with the configured one. Every
-                    // later WPFBrowser check therefore depends on the configuration, not on the
-                    // browser chosen earlier.
+                    // later WPFBrowser check therefore depends on the configuration; the sign-in
+                    // shortcut below also needs the browser chosen earlier.
                     functionalTC.BIConnection.SelectedBrowser = BrowserType;
 
                     var browserProp = new BrowserProperties(functionalTC.UniqueKey, BrowserType, waitTimeoutInSeconds, functionalTC.BIConnection.Mapping)
