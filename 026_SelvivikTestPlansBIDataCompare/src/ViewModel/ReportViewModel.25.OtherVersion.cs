@@ -664,7 +664,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         newNameValuePair.Parameter_Name = paramName[1].ToString();
                                     }
                                 }
-                                var paramValue = newNameValuePair.Parameter_Value.Split(delimiterPramValue, StringSplitOptions.RemoveEmptyEntries);
+                                var paramValue = newNameValuePair.Parameter_Value.Split(delimiterPramValue, StringSplitOptions.None);
                                 // The attribute type starts as NA, so a value without "#-#" still
                                 // gets a type.
                                 newNameValuePair.Parameter_Attribute_Type = newNameValuePair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.NA.ToString()).FirstOrDefault();

@@ -582,7 +582,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             // prefix is parsed as SAPCrystalAttributeType, ignoring case. An
                             // unknown name throws and ends the whole load. A value with no "#-#"
                             // part keeps the default type and its text.
-                            var temArr = tmpParam_Values.Parameter_Value.Split(sep_crystal_2, StringSplitOptions.RemoveEmptyEntries);
+                            var temArr = tmpParam_Values.Parameter_Value.Split(sep_crystal_2, StringSplitOptions.None);
                             tmpParam_Values.Parameter_Attribute_Type = tmpParam_Values.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.Type.ToString()).FirstOrDefault();
                             if (temArr.Length >= 2)
                             {
