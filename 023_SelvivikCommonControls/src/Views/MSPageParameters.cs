@@ -168,8 +168,8 @@ namespace Selvivik.CommonControls.Views
                 {
                     objMSPrompt.Selection = value;
                 }
-                // FirstOrDefault yields null for an empty prompt list, and the next line then
-                // throws.
+                // FirstOrDefault yields null for an empty prompt list; the getter then gives an
+                // empty item, which takes the selection and gives an empty value.
                 parameter.MS_Parameter_Value = parameter.Prompt_Data_List_MS.FirstOrDefault();
                 parameter.MS_Parameter_Value.Selection = value;
                 // Parameter_Value takes the first item's Value, not the joined string; the joined

@@ -144,7 +144,7 @@ namespace Selvivik.CommonControls.Views
                 {
                     objMSPrompt.Selection = value;
                 }
-                // An empty Prompt_Data_List_MS makes this null, so the next line throws.
+                // An empty prompt list makes this null, and the getter then gives an empty item.
                 parameter.MS_Parameter_Value = parameter.Prompt_Data_List_MS.FirstOrDefault();
                 parameter.MS_Parameter_Value.Selection = value;
                 // Parameter_Value is the first item's Value. The full comma-joined choice is only

@@ -849,8 +849,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     item_S.Selection = tmpSel;
                                 }
 
-                                // Throws a NullReferenceException when the prompt has no values,
-                                // because FirstOrDefault returns null.
+                                // When the prompt has no values, FirstOrDefault returns null and
+                                // the getter gives an empty item that takes the selection.
                                 tmpParam_Values.MS_Parameter_Value = tmpParam_Values.Prompt_Data_List_MS.FirstOrDefault();
                                 tmpParam_Values.MS_Parameter_Value.Selection = tmpSel;
                             }

@@ -913,7 +913,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								}
 
 								// When the prompt has no options, FirstOrDefault is null, and
-								// setting Selection on it throws.
+								// the getter gives an empty item that takes the selection.
 								new_name_value_pair.MS_Parameter_Value = new_name_value_pair.Prompt_Data_List_MS.FirstOrDefault();
 								new_name_value_pair.MS_Parameter_Value.Selection = selected_values;
 							}
