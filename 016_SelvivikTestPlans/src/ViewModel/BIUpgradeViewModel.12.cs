@@ -923,10 +923,10 @@ namespace Selvivik.TestPlans.ViewModel
 								}
 
 								// The first item carries the shared selection. If the server
-								// listed no values this is null, and no selection is set.
+								// listed no values this is null, and the getter then gives an
+								// empty item that takes the selection.
 								newNameValuePair.MS_Parameter_Value = newNameValuePair.Prompt_Data_List_MS.FirstOrDefault();
-								if (newNameValuePair.MS_Parameter_Value != null)
-									newNameValuePair.MS_Parameter_Value.Selection = prompt_value;
+								newNameValuePair.MS_Parameter_Value.Selection = prompt_value;
 							}
 							else
 							{
