@@ -153,7 +153,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
 
             if (Settings.CompareFilters)
             {
-                table.Rows.Add("runScript", " window.Viz_GetFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(dashboard) + "','" + this.Model.Dashboard + "');", "Downloading Filters for Worksheet.");
+                table.Rows.Add("runScript", " window.Viz_GetFilters('" + System.Web.HttpUtility.JavaScriptStringEncode(dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "');", "Downloading Filters for Worksheet.");
                 table.Rows.Add("runScriptAndWait", "return window.FiltersCaptured;", string.Empty);
             }
 
@@ -203,7 +203,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     foreach (var filter in selectedFilters.OrderBy(p => p.Order_Number))
                     {
                         filter.StatusMessage = string.Empty;
-                        table.Rows.Add("runScript", "window.Viz_ApplyFilters('"+System.Web.HttpUtility.JavaScriptStringEncode(dashboard)+"','"+this.Model.Dashboard+"','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(filter)) + "','" + state + "');", "Applying Filter : " + filter.Name);
+                        table.Rows.Add("runScript", "window.Viz_ApplyFilters('"+System.Web.HttpUtility.JavaScriptStringEncode(dashboard)+"','"+System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard)+"','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(filter)) + "','" + state + "');", "Applying Filter : " + filter.Name);
                         table.Rows.Add("runScriptAndWait", "return window.FiltersApplied;", string.Empty);
                     }
                 }
@@ -228,7 +228,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     string state = "REPLACE";
                     foreach (var mark in marksCollection.OrderBy(p => p.Order_Number))
                     {
-                        table.Rows.Add("runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(dashboard) + "','" + this.Model.Dashboard + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(mark)) + "','" + state + "');", "Selecting mark : " + mark.Name);
+                        table.Rows.Add("runScript", "window.Viz_ApplyMarks('" + System.Web.HttpUtility.JavaScriptStringEncode(dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(mark)) + "','" + state + "');", "Selecting mark : " + mark.Name);
                         table.Rows.Add("runScriptAndWait", "return window.MarksApplied;", string.Empty);
                         // The first mark replaces any selection and later marks are added to it,
                         // so all selected marks end up selected together.
@@ -257,7 +257,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
             // config fallback used when writing the CSV.
             var data_options = new TableauDataOptions() { maxRows = Settings.CompareRowsCount };
             data_options.includeAllColumns = false;
-            table.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(dashboard) + "','" + this.Model.Dashboard + "','" + data_ReturnType + "','" + JsonConvert.SerializeObject(data_options) + "');", "Downloading data for Worksheet.");
+            table.Rows.Add("runScript", "window.Viz_GetWorkSheetData('" + System.Web.HttpUtility.JavaScriptStringEncode(dashboard) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(this.Model.Dashboard) + "','" + data_ReturnType + "','" + JsonConvert.SerializeObject(data_options) + "');", "Downloading data for Worksheet.");
             table.Rows.Add("runScriptAndWait", "return window.dataLoaded;", string.Empty);
             
             table.Rows.Add("runScript", "return window.GetCompleteLog();", string.Empty);
