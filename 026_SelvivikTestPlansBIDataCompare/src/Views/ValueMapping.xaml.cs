@@ -942,7 +942,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         var firstItem = data.FirstOrDefault();
                         if (firstItem != null)
                         {
-                            if (firstItem is MappingColumn)
+                            if (firstItem is MappingColumn && ((MappingViewModel)DataSource).canDrag)
                             {
                                var item = (firstItem as MappingColumn).Clone();
 
@@ -999,6 +999,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                             if (!((MappingViewModel)this.DataSource).canDrag)
                             {
                                 Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                                e.Effects = DragDropEffects.None;
 
                               return;
                             }
