@@ -332,11 +332,13 @@ namespace Selvivik.TestPlans.Data
                                     // The fallback match needs both ActualUserName and UserName to
                                     // equal those of the plan connection. If there is no match,
                                     // BIModel stays null.
-                                    dash_model.BIModel = data.Where(u => u.ActualUserName == lconnModel.ActualUserName && u.UserName == lconnModel.UserName).FirstOrDefault();
+                                    if (data != null)
+                                        dash_model.BIModel = data.Where(u => u.ActualUserName == lconnModel.ActualUserName && u.UserName == lconnModel.UserName).FirstOrDefault();
                                 }
                             }
                             catch {
-                                dash_model.BIModel = data.Where(u => u.ActualUserName == lconnModel.ActualUserName && u.UserName == lconnModel.UserName).FirstOrDefault();
+                                if (data != null)
+                                    dash_model.BIModel = data.Where(u => u.ActualUserName == lconnModel.ActualUserName && u.UserName == lconnModel.UserName).FirstOrDefault();
                                 model_ok = true;
                             }
                         }
