@@ -298,8 +298,8 @@ namespace Selvivik.TestPlans.ViewModel
 
         /// <summary>
         /// Parses test-plan text in which each "TEST_REPORTS=" block holds "PATH=", "SRCTYPE=",
-        /// "RSPATH=" and "REPORT_TYPE=" sections in that order; each field is the first piece left
-        /// after splitting on its own key and the next one.
+        /// "RSPATH=" and "REPORT_TYPE=" sections in that order; each field is the text between its
+        /// own key and the next one, and REPORT_TYPE runs to the end of the block.
         /// </summary>
         private void _addMSReport(string module, StressModelCollection collection, Selvivik.Common.Helper.KeyValCollection kvCollection, string Selected_format)
         {
@@ -328,9 +328,9 @@ namespace Selvivik.TestPlans.ViewModel
                 // skips; a block with no usable text throws at the indexer instead.
                 if (docId == null)
                     continue;
-                var sid_type = Reportlines.Split(new[] { "SRCTYPE=", "RSPATH=" }, StringSplitOptions.RemoveEmptyEntries)[0];
-                var r_path = Reportlines.Split(new[] { "RSPATH=", "REPORT_TYPE=" }, StringSplitOptions.RemoveEmptyEntries)[0];
-                var report_type = Reportlines.Split(new[] { "REPORT_TYPE=" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                var sid_type = Reportlines.Split(new[] { "SRCTYPE=", "RSPATH=" }, StringSplitOptions.RemoveEmptyEntries)[1];
+                var r_path = Reportlines.Split(new[] { "RSPATH=", "REPORT_TYPE=" }, StringSplitOptions.RemoveEmptyEntries)[1];
+                var report_type = Reportlines.Split(new[] { "REPORT_TYPE=" }, StringSplitOptions.RemoveEmptyEntries).Last();
                 var reportModel = new StressModel();
                 // A SRCTYPE of "CUID" means the document id is a CUID and the report id is looked
                 // up from it; any other value treats the id as a report id and looks up the CUID.
