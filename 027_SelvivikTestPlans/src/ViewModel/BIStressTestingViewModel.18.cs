@@ -70,30 +70,33 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     addNewReports = IsNedToAddNewReports();
                 }
-                // In replace mode earlier reports are removed before the file is read, so the new
-                // rows are added on top of the cleaned list.
-                if (!addNewReports)
-                {
-                    await RemoveExistingReportsBeforeCurrentRun(rawData_prev_runs, addNewReports
-                        , rawData_jasper, rawData_pbi, rawData_bex, rawData_cognos
-                        , rawData_qlikview, rawData_qliksense, rawData_other, rawData_SAPHana);
-                }
                 List<BIModel> models = new List<BIModel>();
+                try
+                {
                 List<string> lines = File.ReadAllLines(dialog.FileName).ToList();
                 // The first line is the header; columns are looked up by name, so their order in
-                // the file may vary. Splitting on plain commas means quoted values that contain
-                // commas shift every later column.
+                // the file may vary. The header is split on plain commas; rows keep commas that
+                // stand inside quoted values.
                 List<string> header = lines[0].Split(',').ToList();
+                // A file that lacks a required column is refused whole, before anything is removed.
+                if (new[] { "Page_path", "tableau_content_url", "projectid", "workbookid", "tabUserId", "viewId", "siteId", "sap_item_cuid" }.Any(c => !header.Contains(c)))
+                {
+                    throw new InvalidDataException("A required column is missing.");
+                }
                 ResultValidationsModel rampUpModel = new ResultValidationsModel();
                 // Every row shares the BIModel of this one ramp-up model.
                 UpdateRampUpModel(rampUpModel, BITestPlanViewModel.PropStringType.RampUpTime.ToString());
                 lines.RemoveAt(0);
                 foreach (string line in lines)
                 {
-                    List<string> words = line.Split(',').ToList();
+                    // A failure in one row is logged and that row is skipped, so the other rows
+                    // still import.
+                    try
+                    {
+                    List<string> words = SplitCsvLine(line);
                     BIStressTestingViewModel.ParameterObj kv = new BIStressTestingViewModel.ParameterObj();
-                    // These columns are required: a missing header gives IndexOf -1, and words[-1]
-                    // throws outside the per-row try, which ends the whole import.
+                    // These columns are required (checked at the header); a short row throws here,
+                    // so the row is logged and skipped.
                     string pagePath = words[header.IndexOf("Page_path")].Trim();
                     string pageName = string.Empty;
                     // Optional column. The index must be above 0 and inside the row, so a short
@@ -131,10 +134,6 @@ namespace Selvivik.TestPlans.ViewModel
                         // to " restores the JSON text.
                         parameter_json_str = parameter_json_str.Replace("\"\"", "\"");
                     }
-                    // A failure in one row is logged and that row is skipped, so the other rows
-                    // still import.
-                    try
-                    {
                         SortAndGetJson(kv, parameter_json_str);
                         switch (report_type)
                         {
@@ -249,6 +248,20 @@ namespace Selvivik.TestPlans.ViewModel
                         Log.Error("ERROR IN HandleUpdateReportFromExcel " + e.ToString());
                     }
                 }
+                }
+                catch (Exception ex)
+                {
+                    Log.Error("ERROR IN HandleUpdateReportFromExcel " + ex.ToString());
+                    return;
+                }
+                // In replace mode earlier reports are removed after the file is read, so the new
+                // rows are added on top of the cleaned list.
+                if (!addNewReports)
+                {
+                    await RemoveExistingReportsBeforeCurrentRun(rawData_prev_runs, addNewReports
+                        , rawData_jasper, rawData_pbi, rawData_bex, rawData_cognos
+                        , rawData_qlikview, rawData_qliksense, rawData_other, rawData_SAPHana);
+                }
                 if (addNewReports)
                 {
                     Log.Message("");
@@ -300,6 +313,27 @@ namespace Selvivik.TestPlans.ViewModel
                     return;
                 }
             }
+        }
+
+        private static List<string> SplitCsvLine(string line)
+        {
+            List<string> fields = new List<string>();
+            bool inQuotes = false;
+            int start = 0;
+            for (int i = 0; i < line.Length; i++)
+            {
+                if (line[i] == '"')
+                {
+                    inQuotes = !inQuotes;
+                }
+                else if (line[i] == ',' && !inQuotes)
+                {
+                    fields.Add(line.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            fields.Add(line.Substring(start));
+            return fields;
         }
     }
 
