@@ -55,7 +55,7 @@ namespace Selvivik.TestPlans.Views
             {
                 _viewModel.SelectedRunHistoryChangeCommand.Execute(_viewModel.SelectedRunHistory);
             }
-            else if (e.PropertyName == "RunHistoryData" && _viewModel.RunHistoryData != null && _viewModel.RunHistoryData.Count > 0)
+            else if (e.PropertyName == "RunHistoryData" && _viewModel.RunHistoryData != null)
             {
                 BIStressTestingViewModel_OnDataChange(_viewModel, new CommonEventArgs { Data = _viewModel.RunHistoryData, Name = "RunHistoryView" });
             }
@@ -70,6 +70,11 @@ namespace Selvivik.TestPlans.Views
             if (e.Data is StressRunResultCollection && e.Name == "RunHistoryView")
             {
                 StressRunResultCollection stressRunResults = (StressRunResultCollection)e.Data;
+                if (!stressRunResults.Any())
+                {
+                    gridViewRunHistory.ItemsSource = null;
+                    return;
+                }
 
                 // Assuming that RunCollection has same number of run information for all stressRunResults
                 int maxCount = stressRunResults.Max(x => x.RunCollection.Count);
