@@ -56,7 +56,8 @@ namespace Selvivik.Controls.Behaviors
             {
                 ProgressBarItem item = (ProgressBarItem)e.NewValue;
                 AdminOptionsBehaviour behaviour = (AdminOptionsBehaviour)sender;
-                behaviour.ApplyCurrentStep(item);
+                if (behaviour.AssociatedObject != null)
+                    behaviour.ApplyCurrentStep(item);
             }
         }
 
