@@ -78,7 +78,7 @@ namespace Selvivik.Controls.Behaviors
         /// <param name="step">The currently selected progress bar item.</param>
         private void ApplyCurrentStep(ProgressBarItem step)
         {
-            if (step == null)
+            if (step == null || this.AssociatedObject == null)
             {
                 return;
             }
