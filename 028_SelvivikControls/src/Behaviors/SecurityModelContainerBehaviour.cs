@@ -79,7 +79,7 @@ namespace Selvivik.Controls.Behaviors
         /// <param name="step">The currently selected progress bar item.</param>
         private void ApplyCurrentStep(ProgressBarItem step)
         {
-            if (step == null)
+            if (step == null || _views == null)
             {
                 return;
             }
