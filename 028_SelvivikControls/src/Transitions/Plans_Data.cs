@@ -136,7 +136,10 @@ namespace Selvivik.Controls.Transitions
             }
             else if (item.ToString().Trim() == "Learn more..")
             {
-                TreeData.SelectedPlan = TreeData.PlanData[1];
+                if (TreeData.PlanData != null && TreeData.PlanData.Count() > 1)
+                {
+                    TreeData.SelectedPlan = TreeData.PlanData[1];
+                }
             }
             else if (item.ToString().Trim() == "Add Dashboard Test Plan")
             {            
