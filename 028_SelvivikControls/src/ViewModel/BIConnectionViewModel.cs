@@ -170,7 +170,7 @@ namespace Selvivik.Controls.ViewModel
                     Id = 1,
                     Text = "Credentials",
                     Command = TestPlanCommand,
-                    Control = new BICredentialsView(),
+                    Control = GetCredentialsControl(),
                     Back = Visibility.Collapsed,
                     Next = Visibility.Visible,
                     Progress = 50
