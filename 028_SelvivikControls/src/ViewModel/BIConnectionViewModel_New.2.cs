@@ -217,11 +217,13 @@ namespace Selvivik.Controls.ViewModel {
 			var tempList = new Dictionary<string, string>();
 
 			foreach ( var file in files2 ) {
-				// Keys are file names without extension, searched across all subfolders. Two
-				// templates with the same name in different folders, or named "None", make Add
-				// throw.
-				tempList.Add( Path.GetFileNameWithoutExtension( file ),
-				              Path.GetFullPath( file ) );
+				// Keys are file names without extension, searched across all subfolders. When two
+				// templates share a name in different folders, the first one found is kept.
+				if ( Path.GetFileNameWithoutExtension( file ) != "None" &&
+				     !tempList.ContainsKey( Path.GetFileNameWithoutExtension( file ) ) ) {
+					tempList.Add( Path.GetFileNameWithoutExtension( file ),
+					              Path.GetFullPath( file ) );
+				}
 			}
 
 			// "None" is added last with an empty path. It is chosen only when no template file
@@ -494,9 +496,7 @@ namespace Selvivik.Controls.ViewModel {
 				ReloadSQLServerDatabases();
 
 				if ( BIConnection != null && BIConnection.AdvancedDetails_DBConnection != null ) {
-					// Selects the first database found. Because sqldatabases is appended to rather
-					// than replaced, that is the first name from the earliest retrieval, not
-					// necessarily from this one.
+					// Selects the first database found by the latest retrieval.
 					BIConnection.AdvancedDetails_DBConnection.Database = sqldatabases.FirstOrDefault();
 				}
 			} catch ( Exception ex ) {
@@ -557,12 +557,15 @@ namespace Selvivik.Controls.ViewModel {
 
 					DataSet dbList = RepositoryUpgrade.GetDatabaseList( strConnection );
 
-					// Names are appended to the existing list without clearing it or raising a
-					// change notification. Repeated retrievals therefore add duplicates, and bound
-					// views may not refresh.
+					// Names replace the existing list, and the setter raises a change
+					// notification so bound views refresh.
+					var dbNames = new List<string>();
+
 					for ( int i = 0; i < dbList.Tables[ 0 ].Rows.Count; i++ ) {
-						sqldatabases.Add( dbList.Tables[ 0 ].Rows[ i ][ "NAME" ].ToString().Trim() );
+						dbNames.Add( dbList.Tables[ 0 ].Rows[ i ][ "NAME" ].ToString().Trim() );
 					}
+
+					sqldatabases = dbNames;
 				}
 			} catch ( Exception ex ) {
 				// Failures are reported once here through the dispatcher. The caller's catch only
