@@ -15,7 +15,7 @@ namespace Selvivik.Controls.ViewModel
         /// <summary>
         /// async void: exceptions thrown before the first await, or inside the background task, are
         /// caught and logged here; callers cannot await or observe completion. The busy indicator
-        /// is never cleared in this method.
+        /// is cleared in this method only when an exception is caught.
         /// </summary>
         private async void HandleWebStepCommand(object obj)
         {
@@ -42,6 +42,7 @@ namespace Selvivik.Controls.ViewModel
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                if (this.Is_BusyModel != null) this.Is_BusyModel.SetBusyIndicator(false);
             }
         }
 
