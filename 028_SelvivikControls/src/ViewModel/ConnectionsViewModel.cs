@@ -81,8 +81,8 @@ namespace Selvivik.Controls.ViewModel
         public ConnectionsViewModel()
         {            
                 buildSettingOptions();
-                // The handler stays subscribed to this static event, so every instance created
-                // keeps receiving navigation.
+                // The handler stays subscribed to this static event until DisposeViewModel
+                // is called.
                 EventsHandler.OnNavigate_Connections += EventsHandler_OnNavigate;
            
         }
@@ -124,6 +124,7 @@ namespace Selvivik.Controls.ViewModel
         }
         public void DisposeViewModel()
         {
+            EventsHandler.OnNavigate_Connections -= EventsHandler_OnNavigate;
         }
 
         public void OnViewModelLoaded()
