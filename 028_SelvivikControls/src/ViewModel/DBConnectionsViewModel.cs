@@ -176,16 +176,17 @@ namespace Selvivik.Controls.ViewModel
                 // The upper bound is exclusive, so the suffix falls in 999..999998; two new
                 // connections can draw the same suffix.
                 int randomNumber = rand.Next(999, 999999);
+                string newName = null;
                 if (FirstDB != null)
                 {
-                    // The generated name is written onto the shared first entry itself, before
-                    // cloning, so the template in the tree keeps the new name too. Example: kind
-                    // "ETL" with draw 4821 gives "ETL_4821".
-                    FirstDB.Name = string.Format(strDBType.ToString() + "_{0}", randomNumber);
+                    // The generated name is given to the clone only, so the template in the tree
+                    // keeps its own name. Example: kind "ETL" with draw 4821 gives "ETL_4821".
+                    newName = string.Format(strDBType.ToString() + "_{0}", randomNumber);
                 }
                 if (FirstDB != null)
                 {
                     model = FirstDB.Clone() as DBModel;
+                    model.Name = newName;
 
                     if (obj != null)
                     {
