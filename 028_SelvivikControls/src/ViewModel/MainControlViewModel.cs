@@ -272,6 +272,16 @@ namespace Selvivik.Controls.ViewModel
                 // e.Tag must be an ICollectionView whose source is an ObservableCollection of
                 // Notification; any other type fails the cast.
                 ObservableCollection<Selvivik.Entities.Notification> nots = (ObservableCollection<Selvivik.Entities.Notification>)tag.SourceCollection;
+                if (nots.Any(r => string.IsNullOrEmpty(r.Name) || string.IsNullOrEmpty(r.EmailAddress)))
+                {
+                    RadWindow.Alert(new DialogParameters
+                    {
+                        Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381"),
+                        Header = "Alert",
+                        Owner = Application.Current.MainWindow
+                    });
+                    return;
+                }
                 foreach (Selvivik.Entities.Notification notitem in nots)
                 {
                     NotifyModel n = new NotifyModel();
@@ -294,8 +304,8 @@ namespace Selvivik.Controls.ViewModel
                     // left at the NotifyModel default.
                     n.TestPlan_ID = plan.Id;
 
-                    // A row without a name or e-mail stops the whole save after an alert. Rows
-                    // before it are already stored, and the "Delete" call below is never reached.
+                    // A row without a name or e-mail stops the whole save after an alert. All rows
+                    // are checked before the loop, so no row is stored in that case.
                     if (string.IsNullOrEmpty(notitem.Name) || string.IsNullOrEmpty(notitem.EmailAddress))
                     {
                         RadWindow.Alert(new DialogParameters
