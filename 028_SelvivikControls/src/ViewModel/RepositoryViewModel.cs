@@ -10,7 +10,6 @@ namespace Selvivik.Controls.ViewModel
     using System.IO;
     using System.Linq;
     using System.Linq.Expressions;
-    using System.Web;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media;
@@ -721,9 +720,9 @@ namespace Selvivik.Controls.ViewModel
 
         /// <summary>
         /// Parses AdditionalParameters into rows. Pairs are split on ';' and then on '=', dropping
-        /// empty pieces, and each piece is URL-decoded and trimmed. For example, "a=1;;b=x%3Dy"
-        /// gives a/1 and b/"x=y". In "c=1=2" only c/1 is kept, because pieces after the second are
-        /// ignored. A pair with no value gets a name only.
+        /// empty pieces, and each piece is trimmed and kept as stored, as the connection string
+        /// takes it. For example, "a=1;;b=x%3Dy" gives a/1 and b/"x%3Dy". In "c=1=2" only c/1 is
+        /// kept, because pieces after the second are ignored. A pair with no value gets a name only.
         /// </summary>
         private void CreateParameterCollection(Selvivik.Entities.Repository _dbModel)
         {
@@ -749,11 +748,11 @@ namespace Selvivik.Controls.ViewModel
                         param.model_id = _dbModel.Id;
                         if (keyvalues.Length >= 1)
                         {
-                            param.Parameter_Name = HttpUtility.UrlDecode(keyvalues[0]).Trim();
+                            param.Parameter_Name = keyvalues[0].Trim();
                         }
                         if (keyvalues.Length >= 2)
                         {
-                            param.Parameter_Value = HttpUtility.UrlDecode(keyvalues[1]).Trim();
+                            param.Parameter_Value = keyvalues[1].Trim();
                         }
                         this.AdditionalParametersCollection.Add(param);
                     }
@@ -779,6 +778,7 @@ namespace Selvivik.Controls.ViewModel
             try
             {
                 Is_BusyModel.SetBusyIndicator(true, "Loading ...");
+                string editedName = this.Repository.Name;
                 // The stored name is restored on the shared entry before cloning, as in
                 // TestRepositoryAction, so the clone reflects the persisted state.
                 if (!this.IsNew)
@@ -789,6 +789,7 @@ namespace Selvivik.Controls.ViewModel
 
                 RepositoryCollection cloneRepColl = null;
                 cloneRepColl = Clone(TreeModelData.Instance.Repositories);
+                this.Repository.Name = editedName;
                 bool valid = this.Repository.Validate();
 
                 if (valid == false)
