@@ -471,10 +471,9 @@ namespace Selvivik.Controls.ViewModel
                 {
                     if (IsUserEdit)
                     {
-                        // A new user is rejected if any existing name contains the typed name as a
-                        // substring. This test is case-sensitive, unlike the lookup in the edit
-                        // branch.
-                        if (SecurityModel.UsersList.Where(p => p.UserName.Contains(UserandRoles.UserName)).Count() > 0)
+                        // A new user is rejected if any existing name equals the typed name. This
+                        // test is case-insensitive, like the lookup in the edit branch.
+                        if (SecurityModel.UsersList.Where(p => p.UserName.Equals(UserandRoles.UserName, StringComparison.InvariantCultureIgnoreCase)).Count() > 0)
                         {
                             RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters
                             {                    
@@ -495,7 +494,7 @@ namespace Selvivik.Controls.ViewModel
                     {
                         // When editing, the edited user is already in the list and matches itself.
                         // So only a count above one is treated as a duplicate.
-                        if(SecurityModel.UsersList.Where(p => p.UserName.Contains(UserandRoles.UserName)).Count()>1)
+                        if(SecurityModel.UsersList.Where(p => p.UserName.Equals(UserandRoles.UserName, StringComparison.InvariantCultureIgnoreCase)).Count()>1)
                         {
                             RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters
                             {
