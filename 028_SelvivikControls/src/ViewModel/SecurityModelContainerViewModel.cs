@@ -52,6 +52,7 @@ namespace Selvivik.Controls.ViewModel
 
         public void DisposeViewModel()
         {
+            Common.Events.EventsHandler.OnNavigate_SecurityModel -= new EventHandler<CommonEventArgs>(EventsHandler_OnNavigate);
         }
 
         public void OnViewModelLoaded()
