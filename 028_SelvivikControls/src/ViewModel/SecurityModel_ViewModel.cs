@@ -146,15 +146,15 @@ namespace Selvivik.Controls.ViewModel
         {
             try
             {
-                // The busy indicator, the load and the collection swap are all queued together on
-                // the dispatcher, so the collection binding is updated on the UI thread.
+                // The busy indicator is queued on the dispatcher; the load is awaited before the
+                // collection swap, which resumes on the command's UI context.
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     Is_BusyModel.SetBusyIndicator(true, "Refreshing Security");
-
-                    TreeData.LoadSecurityPowerbi();
-                    SecurityPowerbiCollection = TreeModelData.Instance.SecurityPowerbiCollection;
                 });
+
+                await TreeData.LoadSecurityPowerbi();
+                SecurityPowerbiCollection = TreeModelData.Instance.SecurityPowerbiCollection;
             }
             catch (Exception ex)
             {
