@@ -91,8 +91,8 @@ namespace Selvivik.Controls.Views
         {
             try
             {
-                // Throws when no user or type is selected; the catch logs it and the grid keeps
-                // its previous rows. The start date can be null after Reset.
+                // Throws when no user or type is selected; the catch logs it, clears the grid
+                // and tells the user. The start date can be null after Reset.
                 DataTable applogdetails = DBManager.Get_Audit_Results(repository, (qc_Users.SelectedItem as LoginUserModel).UserId, startDatetime.SelectedValue, ToDate.SelectedValue, qc_sv_trcb2.SelectedValue.ToString());
 
                 ResultsGrid.ItemsSource = applogdetails;
@@ -100,8 +100,10 @@ namespace Selvivik.Controls.Views
             }
             catch (Exception exp)
             {
-                // Only the message is logged, and the user gets no feedback.
+                // The message is logged, the grid is cleared and the user is told.
                 Logger4Net.Write(LogLevel.Error, exp.Message);
+                ResultsGrid.ItemsSource = null;
+                MessageBox.Show("Could not get the audit data. Check that a user and a type are selected.\n" + exp.Message, "Audit Information", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
