@@ -15,6 +15,7 @@ namespace Selvivik.Controls.Views
 
         public BIConnectionControl()
         {
+            this.InitializeComponent();
             this.DataContextChanged += new DependencyPropertyChangedEventHandler(this.ConnectionView_DataContextChanged);
         }
         private void ConnectionView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
