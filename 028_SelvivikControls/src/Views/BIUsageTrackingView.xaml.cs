@@ -114,14 +114,14 @@ namespace Selvivik.Controls.Views
         /// </summary>
         private void databaselist_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var viewmodel = (BIConnectionViewModel_New)this.DataContext;
+            var viewmodel = this.DataContext as BIConnectionViewModel_New;
             var comboBox = (Telerik.Windows.Controls.RadComboBox)sender;
-            if (comboBox != null)
+            if (comboBox != null && viewmodel != null)
             {
                 // The type is read at selection time, so switching the database type afterwards
                 // leaves any schema already stored in place.
                 SupportedDBType dbType = viewmodel.BIConnection.AdvancedDetails_DBConnection.DBType;
-                if (dbType == SupportedDBType.Oracle)
+                if (dbType == SupportedDBType.Oracle && comboBox.SelectedValue != null)
                     viewmodel.BIConnection.AdvancedDetails_DBConnection.SchemaName = comboBox.SelectedValue.ToString();
             }
         }
