@@ -71,7 +71,7 @@ namespace Selvivik.Controls.Views
         /// </summary>
         private void grid_TPS_Grouping(object sender, Telerik.Windows.Controls.GridViewGroupingEventArgs e)
         {
-            if (e.Action == Telerik.Windows.Controls.GroupingEventAction.Grouped)
+            if (e.Action == Telerik.Windows.Controls.GroupingEventAction.Place)
             {
                 if ((((e.GroupDescriptor as Telerik.Windows.Controls.GridView.ColumnGroupDescriptor).Column as Telerik.Windows.Controls.GridViewDataColumn).DataMemberBinding.Path.Path.ToString()) == "[Rule_bitool]")
                 {
