@@ -188,6 +188,7 @@ namespace Selvivik.Controls.Views
             catch (Exception e)
             {
                 Logger4Net.WriteException(e);
+                throw;
             }
 
             return dataset;
