@@ -120,6 +120,7 @@ namespace Selvivik.Controls.Views
                     throw ex;
                 }
                 catch { }
+                throw;
             }
             return ds;
         }
@@ -177,6 +178,7 @@ namespace Selvivik.Controls.Views
                     throw ex;
                 }
                 catch { }
+                throw;
             }
             return ds;
         }
@@ -190,6 +192,7 @@ namespace Selvivik.Controls.Views
                 // stays empty.
                 txtHelp.Text = string.Empty;
                 Target_Query = querycontrol.ScriptText;
+                Target_Query = Target_Query.Trim();
                 if (string.IsNullOrEmpty(Target_Query.Trim()))
                 {
                     RadWindow.Alert(new DialogParameters()
@@ -211,7 +214,7 @@ namespace Selvivik.Controls.Views
                 {
                     DataSet ds = new DataSet();
                     // Trims and drops one trailing semicolon: "select * from T;  " becomes "select
-                    // * from T". Without a semicolon the text is passed on untrimmed.
+                    // * from T". Without a semicolon the text is passed on as trimmed above.
                     if (Target_Query.Trim().EndsWith(";"))
                         Target_Query = Target_Query.Trim().Substring(0, Target_Query.Trim().ToString().Length - 1);
                     // A query of only ";" is empty after stripping, so nothing runs and the grid
