@@ -108,12 +108,12 @@ namespace Selvivik.Controls.Views
                 try
                 {
                    Logger4Net.WriteException(ex);
-                    throw ex;
                 }
                 catch { }
+                throw;
             }
-            // On any failure the exception is logged and the empty DataSet created above is
-            // returned, so callers see no tables rather than an error.
+            // On any failure the exception is logged and rethrown, so callers see the error
+            // rather than an empty DataSet.
             return ds;
         }
         #endregion
@@ -135,7 +135,7 @@ namespace Selvivik.Controls.Views
                         Target_Query = Target_Query.Trim().Substring(0, Target_Query.Trim().ToString().Length - 1);
                     if (!String.IsNullOrEmpty(Target_Query.Trim()))
                         results = ExecuteTargetQuery(TreeModelData.Instance.SelectedRepository, Target_Query, "TABLE");
-                    // A blank query or a failed run leaves no tables, so Target_DataTable keeps
+                    // A blank query leaves no tables, so Target_DataTable keeps
                     // whatever it showed before.
                     if (results != null && results.Tables.Count > 0)
                         Target_DataTable = results.Tables[0];
@@ -168,7 +168,7 @@ namespace Selvivik.Controls.Views
             }
             catch (Exception ex)
             {
-                // Only statement-path errors get here, since ExecuteTargetQuery handles its own.
+                // Errors from both the query path and the statement path get here.
                 // The exception message is shown to the user as an alert.
                 Logger4Net.WriteException(ex);
                 ApplicationDispatcher.Instance.Dispatch(() =>
