@@ -203,6 +203,7 @@ namespace Selvivik.Controls.Views
             if (!isconnected)
             {
                     this.Close();
+                    return;
             }
 
             RepositoryCollection repositoryCollectionData = null;
