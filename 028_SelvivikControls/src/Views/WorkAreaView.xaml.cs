@@ -727,6 +727,7 @@ namespace Selvivik.Controls.Views
                 if (item != null && item.Item is DBModel)
                 {
                     var model = (DBModel)item.Item;
+                    bool loadFailed = false;
                     try
                     {
                         List<DBModel> Children = new List<DBModel>();
@@ -759,13 +760,17 @@ namespace Selvivik.Controls.Views
                         // On a load failure the node still claims children, so the user can expand
                         // it again and retry.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
                     // An empty result disables load on demand for good, so the node is not fetched
                     // again on later expands.
                     if (model.Children == null || model.Children.Count == 0)
                     {
                         item.IsLoadingOnDemand = false;
-                        item.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            item.IsLoadOnDemandEnabled = false;
+                        }
                     }
                 }
             }
@@ -784,7 +789,7 @@ namespace Selvivik.Controls.Views
         /// <summary>
         /// This copies a parent's session into every descendant whose session is strictly older. It
         /// recurses depth first, so one newer session flows down all levels. Null children are
-        /// skipped, but a null Children collection on a child will throw.
+        /// skipped; Children is never null, as its getter creates it.
         /// </summary>
         internal static void ChildRecursive(BIModel parent)
         {
