@@ -98,7 +98,8 @@ namespace Selvivik.TestPlans.BISecurity.Behaviours
             {
                 // The container works on the accounts view's data. It is looked up by the exact
                 // key "Accounts" and reassigned on every visit.
-                IView accountsView = StepsCollection["Accounts"];
+                IView accountsView;
+                StepsCollection.TryGetValue("Accounts", out accountsView);
                 if (accountsView != null)
                 {
                     view.DataSource = accountsView.DataSource;
