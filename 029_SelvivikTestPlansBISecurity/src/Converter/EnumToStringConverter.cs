@@ -20,7 +20,7 @@ namespace Selvivik.TestPlans.BISecurity.Converter
             if (value is BIModelVersion[])
             {
                 BIModelVersion[] obj = (BIModelVersion[])value;
-                string[] valVersion = new string[obj.Length];
+                string[] valVersion = new string[Math.Max(obj.Length, 2)];
                 foreach (BIModelVersion e in obj)
                 {
                     if (e == BIModelVersion.Ten_G)
@@ -46,11 +46,11 @@ namespace Selvivik.TestPlans.BISecurity.Converter
             }
 
             // Only the exact strings "10G" and "11G" map back. Anything else gives null.
-            if (value.Equals("10G"))
+            if ("10G".Equals(value))
             {
                 return BIModelVersion.Ten_G;
             }
-            else if (value.Equals("11G"))
+            else if ("11G".Equals(value))
             {
                 return BIModelVersion.Eleven_G;
             }
