@@ -94,7 +94,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     string accountId = string.Empty;
                     // Matches on both type and name. When the server list has no such account, the
                     // model's own stored ID is used instead.
-                    var accessAccount = AllITEMcollection.Where(r => r.Account_Type.ToString() == model.Account_type.Account_Type.ToString() && r.Account_Name == model.Account_Name).FirstOrDefault();
+                    var accessAccount = AllITEMcollection.Where(r => model.Account_type != null && r.Account_Type.ToString() == model.Account_type.Account_Type.ToString() && r.Account_Name == model.Account_Name).FirstOrDefault();
                     if (accessAccount != null)
                         accountId = accessAccount.Account_id;
                     else
