@@ -159,13 +159,13 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 // The benchmark timer runs only while benchmarking and is stopped before saving
                 // begins; it is stopped again in both finally blocks, so an exception cannot leave
                 // it running.
-                bm_timer.Start();
+                bm_timer?.Start();
 
                 try
                 {
                     await BenchmarkSelectedModels(selectedModels.ToList(), false);
 
-                    bm_timer.Stop();
+                    bm_timer?.Stop();
                     Is_BusyModel.SetBusyIndicator(true, "Saving ...");
                     EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
 
@@ -184,7 +184,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 finally
                 {
                     IsStopEnable = false;
-                    bm_timer.Stop();
+                    bm_timer?.Stop();
                     Is_BusyModel.SetBusyIndicator(false);
                 }
             }
@@ -201,7 +201,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 Is_BusyModel.SetBusyIndicator(false);
                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
 
-                bm_timer.Stop();
+                bm_timer?.Stop();
 
             }
         }
@@ -265,8 +265,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // An invalid or missing config value leaves BMDataSaveTimer at 0; for example,
                     // a value of "30" gives an interval of 30 * 1000 = 30000 ms.
                     int.TryParse(ConfigSharedData.Instance.ConfigSettings["BenchmarkDataSaveTimer"], out BMDataSaveTimer);
-                    bm_timer = new System.Timers.Timer(BMDataSaveTimer * 1000);
-                    bm_timer.Elapsed += OnBMTimer_Elapsed;
+                    bm_timer = new System.Timers.Timer();
+                    if (BMDataSaveTimer > 0)
+                    {
+                        bm_timer.Interval = BMDataSaveTimer * 1000;
+                        bm_timer.Elapsed += OnBMTimer_Elapsed;
+                    }
                  }
                 
             }
