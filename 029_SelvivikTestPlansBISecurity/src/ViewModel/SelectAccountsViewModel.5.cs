@@ -61,15 +61,23 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                 var AllITEMcollection = new OBIEEAccountsCollection();
                 foreach (OBIEEAccountType a_type in account_type)
                 {
-                    var ITEMcollection = new OBIEEAccountsCollection();
                     // Searches run one after another on the thread pool, so the UI stays
                     // responsive between them.
-                    await Task.Run(() => Search_User((SecurityModel)item, a_type, ITEMcollection));
+                    await Task.Run(() => Search_User((SecurityModel)item, a_type, AllITEMcollection));
                 }
                 // Saving runs on a background thread, so it does not keep the process alive when
                 // the application exits.
                 var global_thread = new Thread(() => save_data(AllITEMcollection)) { IsBackground = true };
                 global_thread.Start();
+            }
+            else
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                Selvivik.Common.Events.EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Selvivik.Common.Events.CommonEventArgs()
+                {
+                    Data = Test_Plan,
+                    IsBusy = false
+                });
             }
         }
 
@@ -129,9 +137,9 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                         var parallel_saveCount = 0;
                         int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["SaveRecordsInParallel"], out parallel_saveCount);
 
-                        // This task is started without being awaited. The finally block below can
-                        // therefore clear the busy state while deletes are still running.
-                        Task.Factory.StartNew(() =>
+                        // This task is awaited, so a failed delete reaches the catch block and the
+                        // finally block clears the busy state only after the deletes end.
+                        await Task.Factory.StartNew(() =>
                             {
                                 var options = new ParallelOptions();
                                 // A missing or unparsable SaveRecordsInParallel setting leaves the
@@ -150,7 +158,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                             });
 
                         // This raises the change notice for the collection property once the
-                        // delete task has been queued.
+                        // delete task has finished.
                         OnPropertyChanged(() => this.Accounts_Model_Collection);
                     }
 
