@@ -235,7 +235,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Walks the selected runs in slices of at most Settings.ParallelExecutions. i
                     // points at the last item already taken, so it starts at -1.
                     int i = -1;
-                    while (i < list2.Count)
+                    while (i < list2.Count - 1)
                     {
                         // This is how many items remain after position i, capped by the parallel
                         // limit. With 5 runs and a limit of 2, the first pass gives min(2,
@@ -321,7 +321,13 @@ namespace Selvivik.TestPlans.ViewModel
                                             // failed, timed out or was cancelled. The first task
                                             // in the slice to finish cancels tokenSource2, which
                                             // ends the waits below for the rest of the slice.
-                                            tokenSource2.Cancel();
+                                            try
+                                            {
+                                                tokenSource2.Cancel();
+                                            }
+                                            catch (ObjectDisposedException)
+                                            {
+                                            }
                                         }
                                     }, dr));
                                 }
