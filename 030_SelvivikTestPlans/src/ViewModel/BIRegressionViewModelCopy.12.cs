@@ -254,7 +254,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// Failures in OnRun are logged here rather than passed on to Run.
         /// </summary>
-        private async void RunDashboards()
+        private async Task RunDashboards()
         {
             try
             {
@@ -266,7 +266,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        private async void SaveRun(int id)
+        private async Task SaveRun(int id)
         {
             try
             {
