@@ -149,10 +149,9 @@ namespace Selvivik.TestPlans.ViewModel
                                                 }
                                                 else
                                                 {
-                                                    // When the table already exists the loop also ends
-                                                    // here, so the collection holds the models added up
-                                                    // to this point.
-                                                    break;
+                                                    // When the table already exists the loop goes on
+                                                    // to the next dashboard.
+                                                    continue;
                                                 }
                                             }
                                         }
@@ -250,7 +249,7 @@ namespace Selvivik.TestPlans.ViewModel
                                                 }
                                                 else
                                                 {
-                                                    break;
+                                                    continue;
                                                 }
                                             }
                                         }
@@ -385,11 +384,9 @@ namespace Selvivik.TestPlans.ViewModel
                                         {
                                             if (this.DashboardUserCollection[TestPlan.Id].ContainsKey(report))
                                             {
-                                                // Dictionary.Add throws if this user already has a
-                                                // list for this report, so loading the same user and
-                                                // report twice ends in the catch and the data is not
-                                                // persisted.
-                                                this.DashboardUserCollection[TestPlan.Id][report].Add(user, userList);
+                                                // If this user already has a list for this report,
+                                                // it is replaced by the new one.
+                                                this.DashboardUserCollection[TestPlan.Id][report][user] = userList;
                                             }
                                             else
                                             {
@@ -492,8 +489,8 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Returns an empty collection when model is null. The busy indicator is turned off only
-        /// when the add finishes without throwing.
+        /// Returns an empty collection when model is null or the add throws. The busy indicator is
+        /// turned off when the add finishes, whether or not it throws.
         /// </summary>
         private async Task<DashboardModelCollection> AddDashboards(BIModel model)
         {
@@ -502,8 +499,18 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 Is_BusyModel.ChangeMessage($"adding report to workflow '{TestPlan.Name}' .. Please wait..");
                 Is_BusyModel.SetBusyIndicator(true);
-                dashboardCollection = await Selvivik.TestPlans.Dashboard.Utility.BIDashboardUtils.AddDashboards(TestPlan, model);
-                Is_BusyModel.SetBusyIndicator(false);
+                try
+                {
+                    dashboardCollection = await Selvivik.TestPlans.Dashboard.Utility.BIDashboardUtils.AddDashboards(TestPlan, model);
+                }
+                catch (Exception ex)
+                {
+                    Logger4Net.WriteException(ex);
+                }
+                finally
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                }
             }
             return dashboardCollection;
         }
@@ -592,11 +599,16 @@ namespace Selvivik.TestPlans.ViewModel
                     await Task.Factory.StartNew(() =>
                      {
                          Is_BusyModel.SetBusyIndicator(true);
-                         var SessionId = TestPlanWindow.Instance.WebIntelligenceAPIInstance.Login(BIModel);
-
-                         // If Login throws, this line is skipped and the busy indicator stays on.
-                         // The error is only written to the debug log.
-                         Is_BusyModel.SetBusyIndicator(false);
+                         try
+                         {
+                             var SessionId = TestPlanWindow.Instance.WebIntelligenceAPIInstance.Login(BIModel);
+                         }
+                         finally
+                         {
+                             // The busy indicator is turned off even if Login throws. The error is
+                             // only written to the debug log.
+                             Is_BusyModel.SetBusyIndicator(false);
+                         }
                      });
                 }
                 else
@@ -932,8 +944,7 @@ namespace Selvivik.TestPlans.ViewModel
                 IsStopEnable = true;
                 SelectedRunHistory = new DashboardRunHistory(this.TestPlan.Id);
                 RunHistoryCollection.Add(SelectedRunHistory);
-                // This collection is never filled, so the benchmark check below never finds a
-                // dashboard.
+                // This collection holds the selected dashboards for the benchmark check below.
                 DashboardModelCollection dashboardCollection = new DashboardModelCollection(TestPlan.Id);
                 foreach (DashboardModel model in DashboardCollection)
                 {
@@ -944,6 +955,7 @@ namespace Selvivik.TestPlans.ViewModel
                         runResult.Parent = SelectedRunHistory;
                         SelectedRunHistory.Collection.Add(runResult);
                         runResult.RunStatus = EStatus.Ready;
+                        dashboardCollection.Add(model);
                     }
                 }
                 if ((Settings.IsBenchmark == true))
