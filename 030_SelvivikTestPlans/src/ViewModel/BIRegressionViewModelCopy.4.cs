@@ -46,8 +46,8 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo(comamnd, argument);
                 // A window is hidden only when output is read. Redirecting requires
-                // UseShellExecute to be false, and only standard output is read, even though
-                // standard error is redirected too.
+                // UseShellExecute to be false, and only standard output is returned; standard
+                // error is redirected too and drained in the background.
                 startInfo.CreateNoWindow = readOutput;
                 if (readOutput)
                 {
@@ -56,6 +56,7 @@ namespace Selvivik.TestPlans.ViewModel
                     startInfo.RedirectStandardError = true;
                     using (var process = Process.Start(startInfo))
                     {
+                        process.BeginErrorReadLine();
                         using (StreamReader reader = process.StandardOutput)
                         {
                             output = reader.ReadToEnd(); 
@@ -91,8 +92,7 @@ namespace Selvivik.TestPlans.ViewModel
                     datawin.Owner = Application.Current.MainWindow;
                     datawin.DialogStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     datawin.Content = $"{GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV205").ToString()}";
-                    // The deletion runs in the dialog's Closed callback, after this method has
-                    // already returned and the busy indicator has been cleared.
+                    // The deletion runs in the dialog's Closed callback, once the user answers.
                     datawin.Closed = (s, args) =>
                     {
                         if (args.DialogResult == true)
@@ -101,6 +101,9 @@ namespace Selvivik.TestPlans.ViewModel
                             RunHistoryCollection.Clear();
                             Logger4Net.Write(LogLevel.Debug, $"Cleared all runs.");
                             ChartCollection.Clear();
+                            PieChartCollection.Clear();
+                            OnPropertyChanged(() => RunHistoryCollection);
+                            SelectedRunHistory = RunHistoryCollection.FirstOrDefault();
                         }
                     };
                     RadWindow.Confirm(datawin);
@@ -129,16 +132,21 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             
                             RunHistoryCollection.Remove(SelectedRunHistory);
+                            PieChartCollection.Clear();
+                            OnPropertyChanged(() => RunHistoryCollection);
+                            SelectedRunHistory = RunHistoryCollection.FirstOrDefault();
                         }
                     };
                     RadWindow.Confirm(datawin);
                 }
-                // This reset runs right after the dialog opens, before the user answers, so the
-                // pie charts are cleared and the first run is reselected even if the deletion is
-                // declined.
-                PieChartCollection.Clear();
-                OnPropertyChanged(() => RunHistoryCollection);
-                SelectedRunHistory = RunHistoryCollection.FirstOrDefault();
+                // When no dialog is shown, the pie charts are cleared and the first run is
+                // reselected here; otherwise this happens once the deletion is confirmed.
+                else
+                {
+                    PieChartCollection.Clear();
+                    OnPropertyChanged(() => RunHistoryCollection);
+                    SelectedRunHistory = RunHistoryCollection.FirstOrDefault();
+                }
             }
             catch (Exception ex)
             {
@@ -331,9 +339,10 @@ namespace Selvivik.TestPlans.ViewModel
                     TimerSchedule.Stop();
                     Logger4Net.Write(string.Format("Task started Id: ({0})", Task.CurrentId));
                     // The dashboards saved are those of the view model behind the active window's
-                    // top child, which may be a different instance from this one.
+                    // top child, which may be a different instance from this one; when that child
+                    // is not a dashboard view, this instance's dashboards are saved.
                     var BIDashboardView = Application.Current.GetActiveWindow().GetTopChildren() as BiDashboardView;
-                    var biVm = BIDashboardView.DataContext as BIRegressionViewModelCopy;
+                    var biVm = BIDashboardView?.DataContext as BIRegressionViewModelCopy ?? this;
                     var DashboardCollection = new DashboardModelCollection(biVm.DashboardCollection);
                     // The save runs to completion before the update starts, and only after both
                     // are done are the dashboards marked saved and clean.
@@ -604,14 +613,12 @@ namespace Selvivik.TestPlans.ViewModel
                     }
 
                     // The name has second resolution and a 12-hour clock ("hh") with no AM/PM
-                    // marker, so two summaries written within the same second, or twelve hours
-                    // apart at the same clock time, get the same file name and the later write
-                    // overwrites the earlier file.
-                    filePath = Path.Combine(dirpath, string.Format("RunSummary_{0}.html", DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss")));
+                    // marker, so a unique suffix keeps summaries written at the same clock time
+                    // from sharing a file name.
+                    filePath = Path.Combine(dirpath, string.Format("RunSummary_{0}_{1}.html", DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss"), Guid.NewGuid().ToString("N")));
                     bool reSave = true;
-                    // The loop exits only when a write succeeds, so a write that keeps failing (a
-                    // missing folder, no permission, a locked file) keeps this method spinning on
-                    // whatever thread it is running on.
+                    // The loop exits once a write succeeds; a failed write is logged and not
+                    // retried.
                     while (reSave)
                     {
                         try
@@ -623,9 +630,10 @@ namespace Selvivik.TestPlans.ViewModel
                             }
                             reSave = false;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            reSave = true;
+                            Logger4Net.WriteException(ex);
+                            reSave = false;
                         }
                     }
                 }
@@ -673,9 +681,10 @@ namespace Selvivik.TestPlans.ViewModel
                                 }
                                 reSave = false;
                             }
-                            catch
+                            catch (Exception ex)
                             {
-                                reSave = true;
+                                Logger4Net.WriteException(ex);
+                                reSave = false;
                             }
                         }
                     }
