@@ -195,9 +195,9 @@ namespace Selvivik.TestPlans.ViewModel
             var _dashboardsCollection = DashboardsRunResultCollection;
             // Settings.ParallelReports of 0 is mapped to 1, since MaxDegreeOfParallelism rejects
             // 0. Any negative value passes through as is, and -1 means no limit.
-            Parallel.ForEach(_dashboardsCollection, new ParallelOptions { MaxDegreeOfParallelism = Settings.ParallelReports == 0 ? 1 : Settings.ParallelReports }, async run_item =>
+            Parallel.ForEach(_dashboardsCollection, new ParallelOptions { MaxDegreeOfParallelism = Settings.ParallelReports == 0 ? 1 : Settings.ParallelReports }, run_item =>
             {
-                var _dashboardRunResult = await RunDashboard(run_item, Is_BusyModel);
+                var _dashboardRunResult = Task.Run(() => RunDashboard(run_item, Is_BusyModel)).GetAwaiter().GetResult();
                 // An Id of 0 marks a result that has no run-history row yet, so it is inserted.
                 // Any other Id is updated in place.
                 if (_dashboardRunResult.Id == 0)
@@ -220,9 +220,11 @@ namespace Selvivik.TestPlans.ViewModel
                 var isAllChecked = (from DashboardModel d in TestPlan.Dashboards where d.IsSelected == false select d).Any();
                 if (isAllChecked)
                 {
-                    // d1 can be null at this point, because the null check above covers only the
-                    // two assignments inside it.
-                    d1.DetailsRefreshBarIsBusy = false;
+                    // d1 can be null at this point, so it is checked again.
+                    if (d1 != null)
+                    {
+                        d1.DetailsRefreshBarIsBusy = false;
+                    }
                 }
                 else
                 {
