@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.ViewModel
                 // Whether to create or update depends on finding a child with the same name under
                 // the plan's parent. A renamed plan therefore counts as new.
                 TestPlan testPlanInPlace = TreeData.TestPlanCollection.Where(a => a.Id == TestPlan.ParentId).FirstOrDefault();
-                TestPlan existingTestPlan = testPlanInPlace.Children.Where(a => a.Name == TestPlan.Name).FirstOrDefault();
+                TestPlan existingTestPlan = testPlanInPlace == null ? null : testPlanInPlace.Children.Where(a => a.Name == TestPlan.Name).FirstOrDefault();
                 if (existingTestPlan == null)
                 {
                     t.TPAction = TestPlanAction.Add;
