@@ -87,14 +87,14 @@ namespace Selvivik.TestPlans.ViewModel
                     Logger4Net.Write(LogLevel.Info, " Added dashboard page - " + model.Name);
                     var sSite = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
 
-                    // The path is cut to its directory with a trailing slash, the configured site
-                    // segment is swapped for "/_portal/", and backslashes become slashes. Escaped
+                    // The path is cut to its directory with a trailing slash, backslashes become
+                    // slashes, and the configured site segment is swapped for "/_portal/". Escaped
                     // "\/" and "\\" pairs are first masked as %5C%2F and %2F%2F so those two steps
                     // leave them alone, then restored.
                     result.Add(new DashboardModel()
                     {
                         PageName = model.Name,
-                        PagePath = (Path.GetDirectoryName(model.Paths.Replace("\\/", "%5C%2F").Replace("\\\\", "%2F%2F")).Replace("/" + sSite + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", "\\/").Replace("%2F%2F", "\\\\"),
+                        PagePath = (Path.GetDirectoryName(model.Paths.Replace("\\/", "%5C%2F").Replace("\\\\", "%2F%2F")).Replace("\\", "/").Replace("/" + sSite + "/", "/_portal/") + "/").Replace("%5C%2F", "\\/").Replace("%2F%2F", "\\\\"),
                         BIModel = model
                     });
                 }
