@@ -947,8 +947,8 @@ namespace Selvivik.Controls.ViewModel {
 
         /// <summary>
         /// Builds a server-level connection string from Host and Port, for example Host "db1" and
-        /// Port 1433 give "Server=db1,1433;" followed by SSPI or the user and password. Names are
-        /// appended to sqldatabases without clearing it, so each reload adds the list again.
+        /// Port 1433 give "Server=db1,1433;" followed by SSPI or the user and password. Names
+        /// replace sqldatabases, and its setter notifies bound views.
         /// </summary>
         private void ReloadSQLServerDatabases() {
             try {
@@ -959,11 +959,13 @@ namespace Selvivik.Controls.ViewModel {
                     connectionString = "Server=" + DBConnection.Host + "," + DBConnection.Port + ";UID=" + DBConnection.UserName + ";PWD=" + DBConnection.Password + ";";
                 }
                 DataSet dataset = RepositoryUpgrade.GetDatabaseList(connectionString);
+                List<string> dbNames = new List<string>();
                 for(int i = 0; i < dataset.Tables[0].Rows.Count; i++) {
                     // Reads the "NAME" column of the first table; the query result must provide
                     // that column.
-                    sqldatabases.Add(dataset.Tables[0].Rows[i]["NAME"].ToString().Trim());
+                    dbNames.Add(dataset.Tables[0].Rows[i]["NAME"].ToString().Trim());
                 }
+                sqldatabases = dbNames;
             } catch(Exception ex) {
                 ApplicationDispatcher.Instance.Dispatch(() => {
                     Logger4Net.WriteException(ex);
