@@ -140,9 +140,9 @@ namespace Selvivik.Controls.Views
             }
             catch (Exception e)
             {
-                // Errors are logged and not rethrown. The caller gets an empty DataSet and shows
-                // "No Records Found" instead of an alert.
+                // Errors are logged and rethrown, so the caller shows them in an alert.
                 Logger4Net.WriteException(e);
+                throw;
             }
 
             return dataset;
