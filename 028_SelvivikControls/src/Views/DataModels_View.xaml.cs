@@ -81,7 +81,7 @@ namespace Selvivik.Controls.Views
         /// </summary>
         private void grid_TPS_Grouping(object sender, Telerik.Windows.Controls.GridViewGroupingEventArgs e)
         {
-            if(e.Action == Telerik.Windows.Controls.GroupingEventAction.Grouped)
+            if(e.Action == Telerik.Windows.Controls.GroupingEventAction.Place)
             {
                 // The descriptor and column are cast with "as", so grouping by a descriptor that
                 // is not a column group descriptor ends in a null reference here.
