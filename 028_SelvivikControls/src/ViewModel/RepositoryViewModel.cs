@@ -836,11 +836,11 @@ namespace Selvivik.Controls.ViewModel
                 logwindow window = new logwindow();
                 var formupdatestatus = await RepositoryUpgrade.CheckRepositoryVersion(this.Repository, window);
 
-                // A false version-check result only sets CloseTrigger. The save still continues
-                // below.
+                // A false version-check result closes the screen and nothing is saved.
                 if (!formupdatestatus)
                 {
                     this.CloseTrigger = true;
+                    return;
                 }
 
                 RepositoryCollection newcollection = null;
