@@ -633,8 +633,8 @@ namespace Selvivik.TestPlans.Views
 
         /// <summary>
         /// The database-tree version of load on demand. Workspace and Database nodes get no fetch.
-        /// When the node ends with no children, load on demand is turned off for that item, so it
-        /// will not try to load again.
+        /// When the node ends with no children and its load did not fail, load on demand is turned
+        /// off for that item, so it will not try to load again.
         /// </summary>
         private async void RadTreeView_DB_LoadOnDemand(object sender, RadRoutedEventArgs e)
         {
@@ -644,6 +644,7 @@ namespace Selvivik.TestPlans.Views
                 if (treeitem != null && treeitem.Item is DBModel)
                 {
                     var model = (DBModel) (treeitem.Item);
+                    bool loadFailed = false;
                     try
                     {
                         if (model.ModelType != BIModelType.None && model.ModelType != BIModelType.Database)
@@ -673,11 +674,15 @@ namespace Selvivik.TestPlans.Views
                         // After a failed fetch HasChildren is set to true, which keeps the node
                         // showing as expandable.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
                     if (model.Children == null || model.Children.Count == 0)
                     {
                         treeitem.IsLoadingOnDemand = false;
-                        treeitem.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            treeitem.IsLoadOnDemandEnabled = false;
+                        }
                     }
                 }
             }
