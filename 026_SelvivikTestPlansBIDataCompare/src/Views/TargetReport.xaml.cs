@@ -1236,6 +1236,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 if (radTreeViewItem != null && radTreeViewItem.Item is DBModel)
                 {
                     DBModel model = (DBModel)radTreeViewItem.Item;
+                    bool loadFailed = false;
                     try
                     {
                         // ETLConnection nodes are never expanded. The repeated None test has the
@@ -1278,13 +1279,17 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         // After a failure the node stays marked as having children, so the user
                         // can expand it again.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
-                    // A node that has no children stops loading and turns off load-on-demand, so
-                    // it is never queried again.
+                    // A node that has no children stops loading; unless its load failed it also
+                    // turns off load-on-demand, so it is never queried again.
                     if (model.Children == null || model.Children.Count == 0)
                     {
                         radTreeViewItem.IsLoadingOnDemand = false;
-                        radTreeViewItem.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            radTreeViewItem.IsLoadOnDemandEnabled = false;
+                        }
 
                     }
 
