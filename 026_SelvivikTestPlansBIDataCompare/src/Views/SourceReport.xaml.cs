@@ -1188,6 +1188,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 if (item != null && item.Item is DBModel)
                 {
                     var model = (DBModel)item.Item;
+                    bool loadFailed = false;
                     try
                     {
                         if (model.ModelType != BIModelType.ConnectionGroup && model.ModelType != BIModelType.DATABASE_MODEL && model.ModelType != BIModelType.Attribute)
@@ -1220,13 +1221,18 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         // After a failed load the node still shows an expander, so the user can
                         // try again.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
 
-                    // Empty nodes switch off load-on-demand so they are not queried again.
+                    // Empty nodes whose load did not fail switch off load-on-demand so they are
+                    // not queried again.
                     if (model.Children == null || model.Children.Count == 0)
                     {
                         item.IsLoadingOnDemand = false;
-                        item.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            item.IsLoadOnDemandEnabled = false;
+                        }
                     }
                 }
             }
