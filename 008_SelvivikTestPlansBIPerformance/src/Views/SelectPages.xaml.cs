@@ -766,6 +766,7 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                 if (element != null && element.Item is DBModel)
                 {
                     var model = (DBModel)element.Item;
+                    bool loadFailed = false;
 
                     try
                     {
@@ -805,9 +806,10 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                     {
                         Logger4Net.WriteException(ex);
                         // After a failed load HasChildren is set to true so the expander stays
-                        // visible. Load-on-demand is still switched off below when there are no
-                        // children.
+                        // visible, and load-on-demand is left on below so the node is asked
+                        // again.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
 
                     if (model.Children == null || model.Children.Count == 0)
@@ -815,7 +817,10 @@ namespace Selvivik.TestPlans.BIPerformance.Views
                         element.IsLoadingOnDemand = false;
                         // Turning load-on-demand off keeps an empty DB node from asking for its
                         // children again on every expand.
-                        element.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            element.IsLoadOnDemandEnabled = false;
+                        }
                     }
                 }
             }
