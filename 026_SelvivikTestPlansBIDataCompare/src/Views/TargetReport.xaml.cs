@@ -565,8 +565,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         {
         }
         /// <summary>
-        /// Drop handler for the database query area. It runs no repository check at drop time; it
-        /// depends on the drag-over check having blocked mismatches.
+        /// Drop handler for the database query area. It checks the first dragged DBModel against
+        /// the plan's repository again at drop time.
         /// </summary>
         private void OnDropDB_Two(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
         {
@@ -588,6 +588,12 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                     try
                     {
+                        object draggedItem = options.DraggedItems.FirstOrDefault();
+                        if (draggedItem is DBModel && !IsDragPossible_QueryTwo(draggedItem))
+                        {
+                            e.Handled = true;
+                            return;
+                        }
                         // The editor is cleared first so the query produced for the dropped table
                         // replaces the old text instead of being appended. Failures here are
                         // ignored so the add below still runs.
