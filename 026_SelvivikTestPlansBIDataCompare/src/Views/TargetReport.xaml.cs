@@ -1192,8 +1192,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         /// </summary>
         private void ChildRecursive(BIModel parent)
         {
-            // Each visited node's Children must be non-null. A node with a null collection throws
-            // when the recursion reaches it.
+            // Children is never null: its getter creates an empty collection when none is set.
             foreach (BIModel model in parent.Children)
             {
                 if (model != null)
