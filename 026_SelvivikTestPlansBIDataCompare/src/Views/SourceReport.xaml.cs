@@ -608,8 +608,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         }
 
         /// <summary>
-        /// Drops every DBModel in the selection as clones. Unlike the report drops, there is no
-        /// check here beyond the one done on drag-over.
+        /// Drops every DBModel in the selection as clones, after checking the first one against the
+        /// plan's repository again, as the drag-over does.
         /// </summary>
         private void OnDropDB_Two(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
         {
@@ -629,6 +629,12 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 {
                     try
                     {
+                        var dragitem = options.DraggedItems.FirstOrDefault();
+                        if (dragitem is DBModel && !IsDragPossible_QueryTwo(dragitem))
+                        {
+                            e.Handled = true;
+                            return;
+                        }
                         foreach (object item in options.DraggedItems.AsEnumerable())
                         {
                             if (item is DBModel)
