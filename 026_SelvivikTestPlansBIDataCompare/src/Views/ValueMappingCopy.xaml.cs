@@ -930,7 +930,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     try
                     {
                         object radTreeViewItem = eventData.FirstOrDefault();
-                        if (radTreeViewItem != null && radTreeViewItem is MappingColumn)
+                        if (radTreeViewItem != null && radTreeViewItem is MappingColumn && ((MappingViewModel)this.DataSource).canDrag)
                         {
                             // A clone is added rather than the dragged instance, so the mapping
                             // entry does not share an object with its source list.
@@ -960,12 +960,13 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                     object radTreeViewItem = eventData.FirstOrDefault();
                     if (radTreeViewItem != null && radTreeViewItem is MappingColumn)
                     {
-                        // When the view model disallows dragging, a message is logged and Handled
-                        // is left false.
+                        // When the view model disallows dragging, a message is logged, the effects
+                        // are set to none and Handled is left false.
                         bool canDrag = ((MappingViewModel)this.DataSource).canDrag;
                         if (!canDrag)
                         {
                             Logger4Net.Write(LogLevel.Info, message: GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV048").ToString());
+                            e.Effects = DragDropEffects.None;
                             return;
                         }
                     }
