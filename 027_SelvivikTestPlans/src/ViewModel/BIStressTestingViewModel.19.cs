@@ -19,7 +19,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Selvivik.Common.Data;
 
 #endregion
@@ -100,14 +99,14 @@ namespace Selvivik.TestPlans.ViewModel
       });
 
       Logger4Net.Write(LogLevel.Info, "Importing dashboard urls from the file.");
-      // The file is read twice: this array only supplies the total line count for the progress
-      // log, while the StreamReader below does the parsing. The read is outside the try, so an
-      // unreadable file escapes the catch that shows the import-failed message.
-      var importText = File.ReadAllLines(fileDialog.FileName);
       int lineCount = 0;
       StressModelCollection collection = new StressModelCollection();
       try
       {
+        // The file is read twice: this array only supplies the total line count for the progress
+        // log, while the StreamReader below does the parsing. The read is inside the try, so an
+        // unreadable file reaches the catch that shows the import-failed message.
+        var importText = File.ReadAllLines(fileDialog.FileName);
 
         using (StreamReader sr = new StreamReader(fileDialog.FileName))
         {
@@ -527,12 +526,10 @@ namespace Selvivik.TestPlans.ViewModel
             Is_BusyModel.SetBusyIndicator(true, "Verifying...");
             if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
             {
-              ParallelOptions options = new ParallelOptions();
-              options.MaxDegreeOfParallelism = 1;
-              // Tableau entries are verified one at a time, with one entry per call. Verify's
-              // returned task is not awaited inside the lambda, so the calls can overlap and can
-              // finish after this method has moved on.
-              Parallel.ForEach(collection.ToList(), options, m => Verify(new List<StressModel>() { m }, false));
+              // Tableau entries are verified one at a time, with one entry per call. Each call is
+              // awaited before the next starts.
+              foreach (StressModel m in collection.ToList())
+                await Verify(new List<StressModel>() { m }, false);
             }
             else
             {
