@@ -83,16 +83,16 @@ namespace Selvivik.TestPlans.ViewModel
                     DashboardModelCollection collection = new DashboardModelCollection();
 
 
-                    // The file is read a second time below. This read only supplies the total line
-                    // count for the progress log, so blank and "--" lines are included in that
-                    // total.
-                    string[] readAllDashboardUrlLines = File.ReadAllLines(fileDialog.FileName);
-
                     int lineCount = 0;
                     try
                     {
                         try
                         {
+                            // The file is read a second time below. This read only supplies the total line
+                            // count for the progress log, so blank and "--" lines are included in that
+                            // total.
+                            string[] readAllDashboardUrlLines = File.ReadAllLines(fileDialog.FileName);
+
                             using (StreamReader sr = new StreamReader(fileDialog.FileName))
                             {
                                 string line = string.Empty;
