@@ -70,7 +70,6 @@ namespace Selvivik.TestPlans.ViewModel
             // PrepareImport is dispatched to the UI thread before any line is read.
             ApplicationDispatcher.Instance.Dispatch(() => PrepareImport());
             UpgradeCompareModelCollection collection = new UpgradeCompareModelCollection();
-            File.ReadAllLines(dialog.FileName);
             // This counts every physical line, including blank and "--" lines, so the line number
             // in a message points at the line in the file. Each message is dispatched just before
             // a return, so the captured count is the value it held at that moment.
@@ -79,6 +78,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 try
                 {
+                    File.ReadAllLines(dialog.FileName);
                     using (StreamReader reader = new StreamReader(dialog.FileName))
                     {
                         string line = string.Empty;

@@ -107,16 +107,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     var testPlan1 = this.Test_Plan;
                     EventsHandler.RaiseOnBusyCursorChanged(testPlan1, new Common.Events.CommonEventArgs() { Data = this.Test_Plan, IsBusy = true });
                     DataCompareModelCollection collection = new DataCompareModelCollection();
-                    // The file is read into lines here and then read again through the
-                    // StreamReader below; only the reader's pass drives the import.
-                    var lines = File.ReadAllLines(dialog.FileName);
-
                     // lineCount counts every physical line, including skipped blank and "--"
                     // lines, so the number in the error messages is the 1-based line number in the
                     // file.
                     int lineCount = 0;
                     try
                     {
+                        // The file is read into lines here and then read again through the
+                        // StreamReader below; only the reader's pass drives the import.
+                        var lines = File.ReadAllLines(dialog.FileName);
                         using (StreamReader file = new StreamReader(dialog.FileName))
                         {
                             string line = string.Empty;
