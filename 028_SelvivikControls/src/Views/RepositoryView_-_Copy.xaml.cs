@@ -139,6 +139,7 @@ namespace Selvivik.Controls.Views
         /// <param name="e">the Routed event arguments</param>
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
+            string editedName = this.Repository.Name;
             // Puts the original name back on the shared tree entry before the clone below, so the
             // test compares against the stored names and not against a rename made in this dialog.
             if (!this.IsNew)
@@ -150,6 +151,7 @@ namespace Selvivik.Controls.Views
             // Snapshot of the shared list taken after the name is restored. TestRepository
             // compares the edited repository against it.
             var repositoryData = this.Clone(TreeModelData.Instance.Repositories);
+            this.Repository.Name = editedName;
 
             // Field validation comes first. The connection test and the version check only run for
             // input that passes it.
