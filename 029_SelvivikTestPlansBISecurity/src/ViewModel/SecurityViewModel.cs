@@ -841,8 +841,8 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                             parameters.DialogStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                             parameters.Content = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV383").ToString();
                             // The user's choice is written onto the same event args object in the
-                            // callback. The check of e.Close below runs without waiting for the
-                            // dialog to close.
+                            // callback. Confirm waits for the answer, so the check of e.Close
+                            // below runs after the dialog has closed.
                             parameters.Closed = (object s, WindowClosedEventArgs args) =>
                             {
                                 // Only an explicit yes confirms closing and discards the changes.
@@ -1151,10 +1151,12 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
          
 
             // The plan is marked as having no unsaved data only when every row was saved. Row
-            // errors are logged inside the per-row save.
+            // errors are logged inside the per-row save and reported here as one failure.
             if (!failed)
                 TestPlan.Has_UnsavedData = false;
             OnPropertyChanged(() => Accounts_Model_Collection);
+            if (failed)
+                throw new InvalidOperationException("One or more account rows could not be saved.");
 
         }
 
