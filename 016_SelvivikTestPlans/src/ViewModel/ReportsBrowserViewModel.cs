@@ -180,7 +180,14 @@ namespace Selvivik.TestPlans.ViewModel
 
         private void GoAction(string obj)
         {
-            ContentControl.Navigate(new Uri(Url));
+            try
+            {
+                ContentControl.Navigate(new Uri(Url));
+            }
+            catch (Exception ex)
+            {
+                Logger4Net.WriteException(ex);
+            }
         }
 
         public UpgradeCompareModelCollection Collection
