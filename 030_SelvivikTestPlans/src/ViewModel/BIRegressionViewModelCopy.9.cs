@@ -115,7 +115,7 @@ namespace Selvivik.TestPlans.ViewModel
                             result.Add(new DashboardModel()
                             {
                                 PageName = item.Name,
-                                PagePath = (Path.GetDirectoryName(item.Paths.Replace("\\/", "%5C%2F").Replace("\\\\", "%2F%2F")).Replace("/" + sSite + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", "\\/").Replace("%2F%2F", "\\\\"),
+                                PagePath = (Path.GetDirectoryName(item.Paths.Replace("\\/", "%5C%2F").Replace("\\\\", "%2F%2F")).Replace("\\", "/").Replace("/" + sSite + "/", "/_portal/") + "/").Replace("%5C%2F", "\\/").Replace("%2F%2F", "\\\\"),
                                 BIModel = item
                             });
                             continue;
