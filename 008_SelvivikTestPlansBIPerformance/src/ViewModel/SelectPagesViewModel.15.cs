@@ -51,11 +51,11 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     string cognosdash_url = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
                     // The "\/" and "\\" sequences are swapped for placeholder tokens before
                     // Path.GetDirectoryName, so escaped slashes inside a name are not read as
-                    // separators. They are restored after the parent folder is cut off. The
-                    // configured dashboard segment is rewritten to "/_portal/", backslashes become
-                    // forward slashes, and a trailing "/" is added, so the page path names the
-                    // dashboard's folder.
-                    PerformanceModel dashboardPage = new PerformanceModel() { PageName = model.Name, PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("/" + cognosdash_url + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"), BIModel = model, Model_type = BIModelType.Infoview_Content, SLA_Time = (double)Settings.SLA_TIME };
+                    // separators. They are restored after the parent folder is cut off.
+                    // Backslashes become forward slashes, the configured dashboard segment is
+                    // rewritten to "/_portal/", and a trailing "/" is added, so the page path names
+                    // the dashboard's folder.
+                    PerformanceModel dashboardPage = new PerformanceModel() { PageName = model.Name, PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("\\", "/").Replace("/" + cognosdash_url + "/", "/_portal/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"), BIModel = model, Model_type = BIModelType.Infoview_Content, SLA_Time = (double)Settings.SLA_TIME };
                     dashboardPage.SelectedFormat = FormatCollection.Where(r => r.Equals(Settings.DefaultFormat, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     infoCollection.Add(dashboardPage);
                 }
@@ -303,7 +303,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             // This uses the same placeholder masking as the single OBIEE dashboard
                             // above. Here the format is the page's own first format, not the
                             // configured default.
-                            PerformanceModel dashboardPage = new PerformanceModel() { PageName = item.Name, PagePath = (Path.GetDirectoryName(item.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("/" + cognosdash_url + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"), BIModel = item, Model_type = BIModelType.Infoview_Content, SLA_Time = (double)Settings.SLA_TIME };
+                            PerformanceModel dashboardPage = new PerformanceModel() { PageName = item.Name, PagePath = (Path.GetDirectoryName(item.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("\\", "/").Replace("/" + cognosdash_url + "/", "/_portal/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"), BIModel = item, Model_type = BIModelType.Infoview_Content, SLA_Time = (double)Settings.SLA_TIME };
                             dashboardPage.SelectedFormat = dashboardPage.FormatCollection.FirstOrDefault();
                             infoCollection.Add(dashboardPage);
                             // OBIEE dashboards are added directly and not recursed into.
