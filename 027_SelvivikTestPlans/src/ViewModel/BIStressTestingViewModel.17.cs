@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.ViewModel
                     var stressModel = new StressModel
                     {
                         PageName = model.Name,
-                        PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("/" + dashboard_text + "/", "/_portal/").Replace("\\", "/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"),
+                        PagePath = (Path.GetDirectoryName(model.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F")).Replace("\\", "/").Replace("/" + dashboard_text + "/", "/_portal/") + "/").Replace("%5C%2F", @"\/").Replace("%2F%2F", @"\\"),
 
                         BIModel = model,
                         Model_type = BIModelType.Dashboard
@@ -263,7 +263,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // separators and would split inside an escaped name; they are restored
                         // once the folder part is taken.
                         dreportModel.PagePath = Path.GetDirectoryName(item.Paths.Replace(@"\/", "%5C%2F").Replace(@"\\", "%2F%2F"))
-                            .Replace("/" + i + "/", "/_portal/").Replace("\\", "/") + "/";
+                            .Replace("\\", "/").Replace("/" + i + "/", "/_portal/") + "/";
 
                         // Restoring the escapes must come after the backslash-to-slash replace
                         // above, or the restored "\/" and "\\" would be rewritten too.
