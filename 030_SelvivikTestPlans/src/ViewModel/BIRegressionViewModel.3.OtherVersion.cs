@@ -295,7 +295,7 @@ namespace Selvivik.TestPlans.ViewModel
                     {
                         var bipath = ConfigSharedData.Instance.ConfigSettings["OBIEEDashboardText"].ToString();
                         bimodel.PagePath = Path.GetDirectoryName(model.Paths.Replace("\\/", "%5C%2F").Replace("\\\\", "%2F%2F"));
-                        bimodel.PagePath = bimodel.PagePath.Replace("/" + bipath + "/", "/_portal/").Replace("\\", "/");
+                        bimodel.PagePath = bimodel.PagePath.Replace("\\", "/").Replace("/" + bipath + "/", "/_portal/");
                         bimodel.PagePath = bimodel.PagePath + "/";
                         bimodel.PagePath = bimodel.PagePath.Replace("%5C%2F", "\\/").Replace("%2F%2F", "\\\\");
 
