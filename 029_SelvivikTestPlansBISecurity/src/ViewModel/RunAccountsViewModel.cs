@@ -447,10 +447,14 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
                     // BenchmarkDataSaveTimer is read in seconds and converted to milliseconds. For
                     // example, 30 becomes 30000 ms. If the setting is missing or not a number,
                     // TryParse leaves the interval at 0.
-                    run_timer = new System.Timers.Timer(SaveTimerInterval * 1000);
-                    // Each tick calls SaveOrUpdateTcRuns on a pool thread, so results are written
-                    // while the run is still in progress.
-                    run_timer.Elapsed += OnRunTimer_Elapsed;
+                    run_timer = new System.Timers.Timer();
+                    if (SaveTimerInterval > 0)
+                    {
+                        run_timer.Interval = SaveTimerInterval * 1000;
+                        // Each tick calls SaveOrUpdateTcRuns on a pool thread, so results are written
+                        // while the run is still in progress.
+                        run_timer.Elapsed += OnRunTimer_Elapsed;
+                    }
                     if (!GlobalSharedData.Instance.IsServer)
                     {
                         EventsHandler.RaiseOnMenuSelectionChanged(this, new CommonEventArgs() { Tag = "Run", Data = Test_Plan });
