@@ -85,9 +85,8 @@ namespace Selvivik.TestPlans.Converter
             {
                 BIModelVersion[] source = (BIModelVersion[])value;
                 // Slots are fixed by version, not by input order: 10G always goes to index 0 and
-                // 11G to index 1. An array holding only 11G therefore has length 1 and throws
-                // IndexOutOfRangeException.
-                string[] target = new string[source.Length];
+                // 11G to index 1, so the result has at least two slots.
+                string[] target = new string[Math.Max(source.Length, 2)];
                 foreach (BIModelVersion item in source)
                 {
                     if (item == BIModelVersion.Ten_G)
@@ -111,12 +110,12 @@ namespace Selvivik.TestPlans.Converter
             {
                 param = parameter.ToString();
             }
-            // Throws NullReferenceException on a null value; unknown strings give null.
-            if (value.Equals("10G"))
+            // A null value and unknown strings give null.
+            if ("10G".Equals(value))
             {
                 return BIModelVersion.Ten_G;
             }
-            else if (value.Equals("11G"))
+            else if ("11G".Equals(value))
             {
                 return BIModelVersion.Eleven_G;
             }
