@@ -17,8 +17,9 @@ namespace Selvivik.TestPlans.BIPerformance.Converter
             if (value is BIModelVersion[] ||  value is BIModelVersion[])
             {
                 BIModelVersion[] enumValue = (BIModelVersion[])value;
-                // The result has one slot per input value, and any slot left unfilled stays null.
-                string[] enumValuestring = new string[enumValue.Length];
+                // The result has one slot per input value, and at least two, so that "11G" has
+                // its slot; any slot left unfilled stays null.
+                string[] enumValuestring = new string[Math.Max(enumValue.Length, 2)];
                 foreach (BIModelVersion currentValue in enumValue)
                 {
                     if (currentValue == BIModelVersion.Ten_G)
@@ -45,12 +46,12 @@ namespace Selvivik.TestPlans.BIPerformance.Converter
             if (parameter != null)
                 str = parameter.ToString();
 
-            // value must not be null here. Any label other than "10G" or "11G" yields null.
-            if (value.Equals("10G"))
+            // A null value, or any label other than "10G" or "11G", yields null.
+            if ("10G".Equals(value))
             {
                 return BIModelVersion.Ten_G;
             }
-             else if (value.Equals("11G"))
+             else if ("11G".Equals(value))
             {
                 return BIModelVersion.Eleven_G;
             }
