@@ -5,8 +5,8 @@ using System.Windows.Data;
 namespace Selvivik.TestPlans.Converter
 {
     /// <summary>
-    /// Turns an array of model versions into an array of labels of the same length, and turns a
-    /// label back into its version.
+    /// Turns an array of model versions into an array of labels of the same length (two at the
+    /// least), and turns a label back into its version.
     /// </summary>
     public class EnumToStringConverter : IValueConverter
     {
@@ -18,9 +18,9 @@ namespace Selvivik.TestPlans.Converter
             if (value is BIModelVersion[])
             {
                 BIModelVersion[] status = (BIModelVersion[])value;
-                String[] result = new string[status.Length];
+                String[] result = new string[Math.Max(status.Length, 2)];
                 // Each label goes to a fixed slot by version, 10G at index 0 and 11G at index 1.
-                // An array shorter than two that holds 11G throws, and unmatched slots stay null.
+                // Unmatched slots stay null.
                 foreach (BIModelVersion action in status)
                 {
                     if (action == BIModelVersion.Ten_G)
@@ -44,13 +44,13 @@ namespace Selvivik.TestPlans.Converter
             string param = string.Empty;
             if (parameter != null)
                 param = parameter.ToString();
-            // Only the exact strings "10G" and "11G" match. A null value throws, and any other
-            // value returns null.
-            if (value.Equals("10G"))
+            // Only the exact strings "10G" and "11G" match. A null value, like any other
+            // value, returns null.
+            if ("10G".Equals(value))
             {
                 return BIModelVersion.Ten_G;
             }
-            else if (value.Equals("11G"))
+            else if ("11G".Equals(value))
             {
                 return BIModelVersion.Eleven_G;
             }
