@@ -1137,8 +1137,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         /// <summary>
         /// Recursively copies the parent's session onto each child whose CookieSession_CreatedTime
         /// is strictly older. Equal times are left alone, and the walk continues into every
-        /// non-null child either way. Children must be non-null at every level, because null child
-        /// collections are not checked.
+        /// non-null child either way. Children is never null: its getter creates an empty collection
+        /// when none is set.
         /// </summary>
         private void ChildRecursive(BIModel parent)
         {
