@@ -608,8 +608,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         }
 
         /// <summary>
-        /// Drops every DBModel in the selection as clones. Unlike the report drops, there is no
-        /// check here beyond the one done on drag-over.
+        /// Drops every DBModel in the selection as clones, after checking the first one against the
+        /// plan's repository again, as the drag-over does.
         /// </summary>
         private void OnDropDB_Two(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
         {
@@ -629,6 +629,12 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 {
                     try
                     {
+                        var dragitem = options.DraggedItems.FirstOrDefault();
+                        if (dragitem is DBModel && !IsDragPossible_QueryTwo(dragitem))
+                        {
+                            e.Handled = true;
+                            return;
+                        }
                         foreach (object item in options.DraggedItems.AsEnumerable())
                         {
                             if (item is DBModel)
@@ -1131,8 +1137,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         /// <summary>
         /// Recursively copies the parent's session onto each child whose CookieSession_CreatedTime
         /// is strictly older. Equal times are left alone, and the walk continues into every
-        /// non-null child either way. Children must be non-null at every level, because null child
-        /// collections are not checked.
+        /// non-null child either way. Children is never null: its getter creates an empty collection
+        /// when none is set.
         /// </summary>
         private void ChildRecursive(BIModel parent)
         {
@@ -1188,6 +1194,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 if (item != null && item.Item is DBModel)
                 {
                     var model = (DBModel)item.Item;
+                    bool loadFailed = false;
                     try
                     {
                         if (model.ModelType != BIModelType.ConnectionGroup && model.ModelType != BIModelType.DATABASE_MODEL && model.ModelType != BIModelType.Attribute)
@@ -1220,13 +1227,18 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         // After a failed load the node still shows an expander, so the user can
                         // try again.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
 
-                    // Empty nodes switch off load-on-demand so they are not queried again.
+                    // Empty nodes whose load did not fail switch off load-on-demand so they are
+                    // not queried again.
                     if (model.Children == null || model.Children.Count == 0)
                     {
                         item.IsLoadingOnDemand = false;
-                        item.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            item.IsLoadOnDemandEnabled = false;
+                        }
                     }
                 }
             }

@@ -565,8 +565,8 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         {
         }
         /// <summary>
-        /// Drop handler for the database query area. It runs no repository check at drop time; it
-        /// depends on the drag-over check having blocked mismatches.
+        /// Drop handler for the database query area. It checks the first dragged DBModel against
+        /// the plan's repository again at drop time.
         /// </summary>
         private void OnDropDB_Two(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
         {
@@ -588,6 +588,12 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
 
                     try
                     {
+                        object draggedItem = options.DraggedItems.FirstOrDefault();
+                        if (draggedItem is DBModel && !IsDragPossible_QueryTwo(draggedItem))
+                        {
+                            e.Handled = true;
+                            return;
+                        }
                         // The editor is cleared first so the query produced for the dropped table
                         // replaces the old text instead of being appended. Failures here are
                         // ignored so the add below still runs.
@@ -1186,8 +1192,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
         /// </summary>
         private void ChildRecursive(BIModel parent)
         {
-            // Each visited node's Children must be non-null. A node with a null collection throws
-            // when the recursion reaches it.
+            // Children is never null: its getter creates an empty collection when none is set.
             foreach (BIModel model in parent.Children)
             {
                 if (model != null)
@@ -1236,6 +1241,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                 if (radTreeViewItem != null && radTreeViewItem.Item is DBModel)
                 {
                     DBModel model = (DBModel)radTreeViewItem.Item;
+                    bool loadFailed = false;
                     try
                     {
                         // ETLConnection nodes are never expanded. The repeated None test has the
@@ -1278,13 +1284,17 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                         // After a failure the node stays marked as having children, so the user
                         // can expand it again.
                         model.HasChildren = true;
+                        loadFailed = true;
                     }
-                    // A node that has no children stops loading and turns off load-on-demand, so
-                    // it is never queried again.
+                    // A node that has no children stops loading; unless its load failed it also
+                    // turns off load-on-demand, so it is never queried again.
                     if (model.Children == null || model.Children.Count == 0)
                     {
                         radTreeViewItem.IsLoadingOnDemand = false;
-                        radTreeViewItem.IsLoadOnDemandEnabled = false;
+                        if (!loadFailed)
+                        {
+                            radTreeViewItem.IsLoadOnDemandEnabled = false;
+                        }
 
                     }
 
