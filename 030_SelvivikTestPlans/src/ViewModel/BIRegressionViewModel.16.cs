@@ -232,7 +232,7 @@ namespace Selvivik.TestPlans.ViewModel
                 {
                     List<Task> list = new List<Task>(DashboardsRunResultCollection.Count);
                     List<DashboardsRunModel> list2 = DashboardsRunResultCollection.ToList();
-                    // Walks the selected runs in slices of at most Settings.ParallelExecutions. i
+                    // Walks the selected runs in slices of at most Settings.ParallelReports. i
                     // points at the last item already taken, so it starts at -1.
                     int i = -1;
                     while (i < list2.Count - 1)
