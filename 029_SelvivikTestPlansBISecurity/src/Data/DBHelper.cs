@@ -457,6 +457,7 @@ namespace Selvivik.TestPlans.BISecurity.Data
             catch (Exception exception)
             {
                 Logger4Net.WriteException(exception);
+                throw;
             }
         }
 
