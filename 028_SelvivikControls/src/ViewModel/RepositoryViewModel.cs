@@ -810,7 +810,8 @@ namespace Selvivik.Controls.ViewModel
                 {
                     if (!this.IsNew)
                     {
-                        valid = RepositoryUpgrade.TestRepository(this.Repository, cloneRepColl, false);
+                        // A rename is checked against the other stored names, as in TestRepositoryAction.
+                        valid = RepositoryUpgrade.TestRepository(this.Repository, cloneRepColl, this.Repository.Name != this._oldRepositoryName);
                     }
                     else
                     {
