@@ -480,7 +480,8 @@ namespace Selvivik.CommonControls.RunHistory
                     return IsKnownType(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsKnownType);
                 }
                 string ns = type.Namespace ?? string.Empty;
-                return ns.StartsWith("Selvivik") || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(decimal)
+                return ns.StartsWith("Selvivik") || type.IsPrimitive || type == typeof(string) || type == typeof(object) || type == typeof(DateTime) || type == typeof(decimal)
+                    || type == typeof(Guid) || type == typeof(TimeSpan) || type == typeof(Nullable<>)
                     || ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel";
             }
         }
