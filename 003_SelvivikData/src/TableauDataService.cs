@@ -57,7 +57,7 @@ namespace Selvivik.Data
             }
         }
 
-        private static string ToScriptString(string value)
+        internal static string ToScriptString(string value)
         {
             return JsonConvert.ToString(value ?? string.Empty, '\'');
         }

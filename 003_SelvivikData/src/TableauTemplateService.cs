@@ -51,7 +51,7 @@ namespace Selvivik.Data
                 // The serialized JSON is placed between single quotes inside the script
                 // text, with backslashes and apostrophes escaped for that literal.
                 var json = JsonConvert.SerializeObject(initParameters);
-                table.Rows.Add(new object[] { "runScript", "window.InitializeViz('" + EscapeScriptLiteral(json) + "');", string.Empty });
+                table.Rows.Add(new object[] { "runScript", "window.InitializeViz(" + TableauDataService.ToScriptString(json) + ");", string.Empty });
             }
             else
             {
@@ -83,13 +83,13 @@ namespace Selvivik.Data
             Browser browser = (Browser)Enum.Parse(typeof(Browser), browserType);
             if (launchFilters != null)
             {
-                var filterstring = EscapeScriptLiteral(JsonConvert.SerializeObject(launchFilters));
-                table.Rows.Add(new object[] { "runScript", "window.InitializeViz('" + filterstring + "');", string.Empty });
+                var filterstring = TableauDataService.ToScriptString(JsonConvert.SerializeObject(launchFilters));
+                table.Rows.Add(new object[] { "runScript", "window.InitializeViz(" + filterstring + ");", string.Empty });
                 // For SafariWebApp the same init script is added a second time. This gives two
                 // consecutive runScript rows.
                 if (browser == Browser.SafariWebApp)
                 {
-                    table.Rows.Add(new object[] { "runScript", "window.InitializeViz('" + filterstring + "');", string.Empty });
+                    table.Rows.Add(new object[] { "runScript", "window.InitializeViz(" + filterstring + ");", string.Empty });
                 }
             }
             else
@@ -129,7 +129,7 @@ namespace Selvivik.Data
             {
                 // Initialize_Vizualization is called only after the page reports IsDOMReady.
                 table.Rows.Add(new object[] { "runScriptAndWait", "return window.IsDOMReady;", "true" });
-                table.Rows.Add(new object[] { "runScript", "window.Initialize_Vizualization('" + EscapeScriptLiteral(JsonConvert.SerializeObject(initParameters)) + "');", string.Empty });
+                table.Rows.Add(new object[] { "runScript", "window.Initialize_Vizualization(" + TableauDataService.ToScriptString(JsonConvert.SerializeObject(initParameters)) + ");", string.Empty });
                 table.Rows.Add(new object[] { "runScriptAndWait", "return window.vizLoadComplete;", "true" });
                 table.Rows.Add(new object[] { "VerifyValue", "return window.isVizInteractive;", "true" });
                 table.Rows.Add(new object[] { "StopTimer", "", "VizLoadEndTimer" });
@@ -217,7 +217,7 @@ namespace Selvivik.Data
             // ErrorMessage is reset before the call, so the final ErrorLog read reflects only this
             // Viz_GetFilters call.
             table.Rows.Add(new object[] { "runScript", "window.ErrorMessage='';", "ErrorLog" });
-            table.Rows.Add(new object[] { "runScript", @"window.Viz_GetFilters('" + EscapeScriptLiteral(worksheetName) + "','" + storyPointIndex + "');", string.Empty });
+            table.Rows.Add(new object[] { "runScript", @"window.Viz_GetFilters(" + TableauDataService.ToScriptString(worksheetName) + ",'" + storyPointIndex + "');", string.Empty });
             table.Rows.Add(new object[] { "runScriptAndWait", "return window.FiltersCaptured;", string.Empty });
             table.Rows.Add(new object[] { "runScript", "return window.sessionStorage.Filters;", "Filters" });
 
@@ -245,7 +245,7 @@ namespace Selvivik.Data
             {
                 table.Rows.Add(new object[] { "assertTitle", "Selvivik Embed", string.Empty });
                 table.Rows.Add(new object[] { "runScriptAndWait", "return window.IsDOMReady;", "true" });
-                table.Rows.Add(new object[] { "runScript", "window.Initialize_Vizualization('" + EscapeScriptLiteral(JsonConvert.SerializeObject(initParams)) + "');", string.Empty });
+                table.Rows.Add(new object[] { "runScript", "window.Initialize_Vizualization(" + TableauDataService.ToScriptString(JsonConvert.SerializeObject(initParams)) + ");", string.Empty });
                 table.Rows.Add(new object[] { "runScriptAndWait", "return window.vizLoadComplete;", "true" });
                 table.Rows.Add(new object[] { "VerifyValue", "return window.isVizInteractive;", "true" });
                 if (initParams.RefreshData)
@@ -258,9 +258,9 @@ namespace Selvivik.Data
             // The decoding is applied inline here, with the same two replacements as in the
             // template methods.
             if (replaceCharacters == true)
-                table.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters('" + EscapeScriptLiteral(worksheetName.Replace("%2F", "/").Replace("%5C", "\\")) + "','" + storyPointIndex + "');", string.Empty });
+                table.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters(" + TableauDataService.ToScriptString(worksheetName.Replace("%2F", "/").Replace("%5C", "\\")) + ",'" + storyPointIndex + "');", string.Empty });
             else
-                table.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters('" + EscapeScriptLiteral(worksheetName) + "','" + storyPointIndex + "');", string.Empty });
+                table.Rows.Add(new object[] { "runScript", "window.Viz_GetFilters(" + TableauDataService.ToScriptString(worksheetName) + ",'" + storyPointIndex + "');", string.Empty });
             table.Rows.Add(new object[] { "runScriptAndWait", "return window.FiltersCaptured;", "true" });
             // The complete log is fetched with no target variable in Value.
             table.Rows.Add(new object[] { "runScript", "return window.GetCompleteLog();", string.Empty });
@@ -332,7 +332,7 @@ namespace Selvivik.Data
 
             // Unlike the filter templates, no ErrorMessage reset or ErrorLog read surrounds the
             // marks call.
-            table.Rows.Add(new object[] { "runScript", "window.Viz_GetMarks('" + EscapeScriptLiteral(worksheetName) + "','" + storyPointIndex + "');", string.Empty });
+            table.Rows.Add(new object[] { "runScript", "window.Viz_GetMarks(" + TableauDataService.ToScriptString(worksheetName) + ",'" + storyPointIndex + "');", string.Empty });
             // MarksSelected is waited on with no expected value in Value.
             table.Rows.Add(new object[] { "runScriptAndWait", "return window.MarksSelected;", string.Empty });
             table.Rows.Add(new object[] { "runScript", "return window.sessionStorage.Marks;", "Marks" });
@@ -451,14 +451,6 @@ namespace Selvivik.Data
             table.Rows.Add(new object[] { "runScript", "window.ShowMargins();", string.Empty });
             stepsList = table.AsEnumerable().ToList();
             return stepsList;
-        }
-
-        /// <summary>
-        /// Escapes backslashes and apostrophes so the value can sit inside a single-quoted script literal.
-        /// </summary>
-        private static string EscapeScriptLiteral(string value)
-        {
-            return value == null ? value : value.Replace("\\", "\\\\").Replace("'", "\\'");
         }
     }
 }
