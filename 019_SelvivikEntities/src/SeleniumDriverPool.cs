@@ -74,7 +74,7 @@ namespace Selvivik.Entities
                 {
                     // Drivers in use whose session is gone are handed back to the pool while
                     // _inUse is locked.
-                    foreach (var driver in _inUse)
+                    foreach (var driver in new List<DriverPooledObject>(_inUse))
                     {
                         DriverPooledObject driverObj = (DriverPooledObject)driver;
                         if (driverObj != null)
