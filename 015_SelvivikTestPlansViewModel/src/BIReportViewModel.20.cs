@@ -69,6 +69,7 @@ namespace Selvivik.TestPlans.ViewModel
 					if (VerifyCancellationToken())
 					{
 						loopstate.Break();
+						return;
 					}
 					rp_count = RunModelCollection.Where<ReportRunModel>(r => r.final_runStatus == EStatus.Completed || r.final_runStatus == EStatus.Cancelled).Count();
                     Report_Run_Message = "Completed " + rp_count + " of " + runCollection.Count();

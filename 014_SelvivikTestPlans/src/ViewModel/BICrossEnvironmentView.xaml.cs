@@ -378,6 +378,7 @@ namespace Selvivik.TestPlans.ViewModel
                     if (VerifyCancellationToken())
                     {
                         loopstate.Break();
+                        return;
                     }
                     Is_BusyModel.SetBusyIndicator(true, " Running ...");
                     VisualRule_RunCollection visrun = new VisualRule_RunCollection();

@@ -61,6 +61,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (VerifyCancellationTokenViews())
                         {
                             loopstater.Break();
+                            return;
                         }
 
                         await RunCatalogView_List(runModel, ve);

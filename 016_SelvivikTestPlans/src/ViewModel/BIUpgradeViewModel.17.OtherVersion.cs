@@ -66,6 +66,7 @@ namespace Selvivik.TestPlans.ViewModel
                         if (this.VerifyCancellationToken())
                         {
                             loopstate.Break();
+                            return;
                         }
                         Selvivik.Common.Configuration.ConfigurationHelper.SetCultureSettings();
                         this.Is_BusyModel.SetBusyIndicator(true, "Verifying Model ...");

@@ -18,6 +18,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (this.VerifyCancellationToken())
                 {
                     loopstate.Break();
+                    return;
                 }
                 await this.RunSubjectAreaItemAsync(bi_model, run_item);
             });

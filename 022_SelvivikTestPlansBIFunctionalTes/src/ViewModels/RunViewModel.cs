@@ -1294,6 +1294,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                             if (VerifyCancellationToken())
                             {
                                 loopstate.Break();
+                                return;
                             }
                             runModel.StartTime = DateTime.Now;
                             runModel.EndTime = DateTime.Now;
