@@ -232,7 +232,6 @@ namespace Selvivik.TestPlans.Views
                 }
 
                 cell.ClearValue(FrameworkElement.StyleProperty);
-                cell.ClearValue(Control.ForegroundProperty);
 
                 // Matching is case-insensitive: text that starts with "benchmark" or contains
                 // "result" is marked red.
@@ -253,6 +252,12 @@ namespace Selvivik.TestPlans.Views
                     // throws and is logged by the catch below.
                     e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 1].Foreground = Brushes.Red;
                     e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 2].Foreground = Brushes.Red;
+                }
+                else if (cell.Column.DisplayIndex % 3 == 2)
+                {
+                    cell.ClearValue(Control.ForegroundProperty);
+                    e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 1].ClearValue(Control.ForegroundProperty);
+                    e.Cell.ParentRow.Cells[cell.Column.DisplayIndex - 2].ClearValue(Control.ForegroundProperty);
                 }
             }
             catch (Exception ex)
