@@ -833,7 +833,7 @@ namespace Selvivik.TestPlans.BISecurity.ViewModel
         private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
         {
             var plan = e.Data as TestPlan;
-            if (plan != null && Test_Plan != null && plan.Id == Test_Plan.Id && plan.Name == Test_Plan.Name)
+            if (e.Close && plan != null && Test_Plan != null && plan.Id == Test_Plan.Id && plan.Name == Test_Plan.Name)
                 DisposeViewModel();
         }
 
