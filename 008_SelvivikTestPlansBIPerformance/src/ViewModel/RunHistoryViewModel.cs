@@ -181,7 +181,7 @@ public class RunHistoryViewModel : SchedulerViewModelBase, IViewModel
   private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
   {
     TestPlan plan = e.Data as TestPlan;
-    if (plan != null && this.Test_Plan != null && plan.Id == this.Test_Plan.Id && plan.Name == this.Test_Plan.Name)
+    if (e.Close && plan != null && this.Test_Plan != null && plan.Id == this.Test_Plan.Id && plan.Name == this.Test_Plan.Name)
       this.DisposeViewModel();
   }
 
