@@ -165,7 +165,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
     private void EventsHandler_OnTPClosed(object sender, CommonEventArgs e)
     {
       Selvivik.Entities.TestPlan plan = e.Data as Selvivik.Entities.TestPlan;
-      if (plan != null && this.Test_Plan != null && plan.Id == this.Test_Plan.Id && plan.Name == this.Test_Plan.Name)
+      if (e.Close && plan != null && this.Test_Plan != null && plan.Id == this.Test_Plan.Id && plan.Name == this.Test_Plan.Name)
         this.DisposeViewModel();
     }
 
