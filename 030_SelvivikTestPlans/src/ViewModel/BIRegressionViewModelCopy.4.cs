@@ -668,7 +668,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                         // filePath is reassigned here, so after this branch it refers to the
                         // log-folder copy rather than the file written under the run-summary path.
-                        filePath = Path.Combine(dirpath, string.Format("RunSummary_{0}.html", DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss")));
+                        filePath = Path.Combine(dirpath, string.Format("RunSummary_{0}_{1}.html", DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss"), Guid.NewGuid().ToString("N")));
                         bool reSave = true;
                         while (reSave)
                         {
