@@ -110,8 +110,12 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                 int data_refreshTime = 0;
                 Int32.TryParse(ConfigSharedData.Instance.ConfigSettings["StressDataRefreshTimer"], out data_refreshTime);
-                refreshtimer = new System.Timers.Timer(data_refreshTime * 1000);
-                refreshtimer.Elapsed += new ElapsedEventHandler(OnRefreshTimer);
+                refreshtimer = new System.Timers.Timer();
+                if (data_refreshTime > 0)
+                {
+                    refreshtimer.Interval = data_refreshTime * 1000;
+                    refreshtimer.Elapsed += new ElapsedEventHandler(OnRefreshTimer);
+                }
                 if (CurrentStep != null && CurrentStep.Parameters != null)
                 {
                     TestPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
