@@ -67,8 +67,12 @@ namespace Selvivik.TestPlans.ViewModel
             // "StressDataRefreshTimer" is read the same way, in seconds. For example, 5 gives a
             // 5000 ms refresh interval.
             int.TryParse(ConfigSharedData.Instance.ConfigSettings["StressDataRefreshTimer"], out refreshtimervalue);
-            refreshtimer = new System.Timers.Timer(refreshtimervalue * 1000);
-            refreshtimer.Elapsed += OnRefreshTimer;
+            refreshtimer = new System.Timers.Timer();
+            if (refreshtimervalue > 0)
+            {
+                refreshtimer.Interval = refreshtimervalue * 1000;
+                refreshtimer.Elapsed += OnRefreshTimer;
+            }
             // Enum.GetValues returns the members in ascending order of their underlying values, so
             // each member's position below is stable.
             eRunArray = Enum.GetValues(typeof(eRun)).OfType<eRun>();
