@@ -72,8 +72,9 @@ namespace Selvivik.Entities
                 //Clean inUse driver
                 if (_inUse.Count > 0)
                 {
-                    // Drivers in use whose session is gone are handed back to the pool while
-                    // _inUse is locked.
+                    // Drivers in use whose session is gone are handed back to the pool. ReleaseToPool
+                    // moves each one later on a worker thread, which removes it from _inUse without
+                    // this lock, so the walk runs over a copy of the list.
                     foreach (var driver in new List<DriverPooledObject>(_inUse))
                     {
                         DriverPooledObject driverObj = (DriverPooledObject)driver;
