@@ -320,21 +320,21 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                             // KeyNotFoundException, which the catch turns into a
                                             // FAILED page with "No Data Retrieved." and its
                                             // visuals marked, so one page cannot stop the others.
-                                            dynamic jj = dictResultData[$@"{page.Name}_Data"];
-                                            dynamic jjj = null;
+                                            dynamic pageData = dictResultData[$@"{page.Name}_Data"];
+                                            dynamic visualData = null;
                                             if (BIModel.SelectedBrowser == Browser.Headless)
                                             {
-                                                jjj = dictResultData[$@"{page.Name}_{"Visual_Data"}"];
+                                                visualData = dictResultData[$@"{page.Name}_{"Visual_Data"}"];
                                             }
                                             else
                                             {
-                                                jjj = dictResultData[$@"{page.Name}_{"Visual_Data"}"];
+                                                visualData = dictResultData[$@"{page.Name}_{"Visual_Data"}"];
                                             }
 
                                             // IsSaved is cleared so the freshly read data counts
                                             // as unsaved.
                                             page.IsSaved = false;
-                                            page.Read_Data(jj, jjj, false);
+                                            page.Read_Data(pageData, visualData, false);
                                         }
                                         catch (Exception exceptn)
                                         {
@@ -411,19 +411,19 @@ namespace Selvivik.CommonControls.Model.PowerBI
                                         try
                                         {
                                             page.Message = String.Empty;
-                                            dynamic jj = dictResultVisual[$@"{page.Name}_Data"];
-                                            dynamic jjj = null;
+                                            dynamic pageData = dictResultVisual[$@"{page.Name}_Data"];
+                                            dynamic visualData = null;
                                             if (BIModel.SelectedBrowser == Browser.Headless)
                                             {
-                                                jjj = dictResultVisual[$@"{page.Name}_{"Visual_Data"}"];
+                                                visualData = dictResultVisual[$@"{page.Name}_{"Visual_Data"}"];
                                             }
                                             else
                                             {
-                                                jjj = dictResultVisual[$@"{page.Name}_{"Visual_Data"}"];
+                                                visualData = dictResultVisual[$@"{page.Name}_{"Visual_Data"}"];
                                             }
 
                                             page.IsSaved = false;
-                                            page.Read_Data(jj, jjj, false);
+                                            page.Read_Data(pageData, visualData, false);
                                         }
                                         catch (Exception exceptn)
                                         {

@@ -266,25 +266,25 @@ namespace Selvivik.CommonControls.Model.Report
 
                 List<TableauFilter> _FiltersCollection = new List<TableauFilter>();
 
-                string ppp = Encoding.UTF8.GetString(value);
+                string filtersJson = Encoding.UTF8.GetString(value);
 
                 // Filter data comes in two JSON shapes, a container object holding default and
                 // applied filter lists or a bare filter list, and the shape is detected by
                 // searching for the property names in the text.
-                if (ppp.Contains("DefaultFiltersCollection") || ppp.Contains("AppliedFiltersCollection"))
+                if (filtersJson.Contains("DefaultFiltersCollection") || filtersJson.Contains("AppliedFiltersCollection"))
                 {
-                    TableauFiltersContainer TABLEAU_CRACKED_FILTERS_CONTAINER = JsonConvert.DeserializeObject<TableauFiltersContainer>(ppp, new FilterValueConverter());
+                    TableauFiltersContainer filtersContainer = JsonConvert.DeserializeObject<TableauFiltersContainer>(filtersJson, new FilterValueConverter());
                     // With the container shape only the applied filters are checked, and when the
                     // applied list is null the check runs over an empty list and clears the error
                     // flag.
-                    if (TABLEAU_CRACKED_FILTERS_CONTAINER.AppliedFiltersCollection != null)
+                    if (filtersContainer.AppliedFiltersCollection != null)
                     {
-                        _FiltersCollection = TABLEAU_CRACKED_FILTERS_CONTAINER.AppliedFiltersCollection.ToList();
+                        _FiltersCollection = filtersContainer.AppliedFiltersCollection.ToList();
                     }
                 }
                 else
                 {
-                    _FiltersCollection = JsonConvert.DeserializeObject<List<TableauFilter>>(ppp, new FilterValueConverter());
+                    _FiltersCollection = JsonConvert.DeserializeObject<List<TableauFilter>>(filtersJson, new FilterValueConverter());
                 }
 
                 var count = _FiltersCollection.Where(s => s.Status == Selvivik.ArchitectedInterfaces.RunStatus.Error).Count();

@@ -17,7 +17,7 @@ namespace Selvivik.CommonControls.Model.Report
 {
     public partial class ReportModel : SelvivikViewModelBase, ITableauEntity, IDisposable
     {
-        private ReportModel CreateTableauSheetObject(BIModel itemrrr)
+        private ReportModel CreateTableauSheetObject(BIModel sheetItem)
         {
 
             ReportModel _obj = new ReportModel();
@@ -25,19 +25,19 @@ namespace Selvivik.CommonControls.Model.Report
             {
                 _obj = new ReportModel()
                 {
-                    ReportPath = itemrrr.Paths,
-                    sap_Report_CUID = itemrrr.sap_item_CUID,
-                    ModelType = itemrrr.ModelType,
-                    Name = itemrrr.Name,
+                    ReportPath = sheetItem.Paths,
+                    sap_Report_CUID = sheetItem.sap_item_CUID,
+                    ModelType = sheetItem.ModelType,
+                    Name = sheetItem.Name,
                     BenchmarkResult = "Create",
                     BenchmarkUpdate = String.Empty,
-                    Dashboard = itemrrr.Parent.Paths,
-                    Page = itemrrr.Parent.Name,
-                    UserCollection = TreeModelData.Instance.GetUserCollection(itemrrr.Mapping),
+                    Dashboard = sheetItem.Parent.Paths,
+                    Page = sheetItem.Parent.Name,
+                    UserCollection = TreeModelData.Instance.GetUserCollection(sheetItem.Mapping),
                 };
                 // Prefers the user entry matching the item's account; if none, the first child of
                 // this model with the same account, and otherwise this model itself.
-                _obj.BIModel = _obj.UserCollection.Where(u => u.ActualUserName == itemrrr.ActualUserName).FirstOrDefault();
+                _obj.BIModel = _obj.UserCollection.Where(u => u.ActualUserName == sheetItem.ActualUserName).FirstOrDefault();
                 if (_obj.BIModel == null)
                 {
                     _obj.BIModel = BIModel.Children.Where(c => c.ActualUserName == BIModel.ActualUserName).FirstOrDefault();
@@ -53,32 +53,32 @@ namespace Selvivik.CommonControls.Model.Report
                 {
                     // SessionId and wSession are copied onto the shared connection object chosen
                     // above, so every sheet pointing at it sees the latest session.
-                    _obj.BIModel.SessionId = itemrrr.SessionId;
-                    _obj.BIModel.wSession = itemrrr.wSession;
+                    _obj.BIModel.SessionId = sheetItem.SessionId;
+                    _obj.BIModel.wSession = sheetItem.wSession;
                 }
                 catch
                 {
                 }
                 //Tableau specific
-                if (!string.IsNullOrEmpty(itemrrr.tableau_content_url))
+                if (!string.IsNullOrEmpty(sheetItem.tableau_content_url))
                 {
-                    _obj.ReportPath = itemrrr.tableau_content_url;
+                    _obj.ReportPath = sheetItem.tableau_content_url;
                 }
-                _obj.tableau_content_url = itemrrr.tableau_content_url;
-                _obj.Workbook_id = itemrrr.Workbook_id;
-                _obj.Project_Id = itemrrr.Project_Id;
-                _obj.View_id = itemrrr.sap_item_CUID;
-                _obj.SiteId = itemrrr.SiteId;
-                _obj.Tab_User_id = itemrrr.Tab_UserId;
-                _obj.BIModel.View_id = itemrrr.View_id;
+                _obj.tableau_content_url = sheetItem.tableau_content_url;
+                _obj.Workbook_id = sheetItem.Workbook_id;
+                _obj.Project_Id = sheetItem.Project_Id;
+                _obj.View_id = sheetItem.sap_item_CUID;
+                _obj.SiteId = sheetItem.SiteId;
+                _obj.Tab_User_id = sheetItem.Tab_UserId;
+                _obj.BIModel.View_id = sheetItem.View_id;
                 // View_id starts as the item's CUID and falls back to the item's View_id only when
                 // the CUID is null or empty.
                 if (string.IsNullOrEmpty(_obj.View_id))
-                    _obj.View_id = itemrrr.View_id;
-                _obj.Worksheet_Id = itemrrr.Worksheet_Id;
-                if (itemrrr.Tag != null)
+                    _obj.View_id = sheetItem.View_id;
+                _obj.Worksheet_Id = sheetItem.Worksheet_Id;
+                if (sheetItem.Tag != null)
                 {
-                    _obj.Dashboard = itemrrr.Tag.ToString();
+                    _obj.Dashboard = sheetItem.Tag.ToString();
                 }
             }
             catch

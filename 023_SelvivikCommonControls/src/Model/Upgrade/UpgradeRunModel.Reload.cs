@@ -60,7 +60,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             // row read.
                             reRunData.Id = int.Parse(row["TC_RUN_ID"].ToString());
 
-                            UpgradeCompareModel model2 = new UpgradeCompareModel()
+                            UpgradeCompareModel compareModel = new UpgradeCompareModel()
                             {
                                 TestCaseId = int.Parse(row["TC_ID"].ToString()),
                                 ReportPath = row["REPORT_PATH"].ToString(),
@@ -78,29 +78,29 @@ namespace Selvivik.CommonControls.Model.Upgrade
                                 // Run settings and parameters are stored as UTF-16 text, unlike
                                 // the difference data and queries further down, which are read as
                                 // UTF-8.
-                                model2.RunSettings_Xml = System.Text.Encoding.Unicode.GetString((byte[])V_Byte);
+                                compareModel.RunSettings_Xml = System.Text.Encoding.Unicode.GetString((byte[])V_Byte);
                             }
 
                             object V_Byte_para = row["PARAMETER"];
                             if (!string.IsNullOrEmpty(V_Byte_para.ToString()))
                             {
-                                model2.Parameters = System.Text.Encoding.Unicode.GetString((byte[])V_Byte_para);
+                                compareModel.Parameters = System.Text.Encoding.Unicode.GetString((byte[])V_Byte_para);
                             }
                             try
                             {
                                 // Enum.Parse accepts both names and numbers. An empty or unknown
                                 // value falls back to BIModelType.UnKnown and does not abort the
                                 // row.
-                                model2.ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), row["MODEL_TYPE"].ToString());
+                                compareModel.ModelType = (BIModelType)Enum.Parse(typeof(BIModelType), row["MODEL_TYPE"].ToString());
                             }
                             catch
                             {
-                                model2.ModelType = BIModelType.UnKnown;
+                                compareModel.ModelType = BIModelType.UnKnown;
                             }
 
-                            reRunData.Model = model2;
-                            // SelectedFormat is set on model2 here. The pre-run block below reads
-                            // it through model2 when deciding whether to build run settings.
+                            reRunData.Model = compareModel;
+                            // SelectedFormat is set on compareModel here. The pre-run block below reads
+                            // it through compareModel when deciding whether to build run settings.
                             reRunData.Model.SelectedFormat = row["FORMAT"].ToString();
 
                             CompareResults results = new CompareResults
@@ -112,67 +112,67 @@ namespace Selvivik.CommonControls.Model.Upgrade
                             // restored.
                             reRunData.ComparedResults.dtDifferences = null;
 
-                            RunModel model3 = new RunModel
+                            RunModel preRunModel = new RunModel
                             {
                                 Status = (EStatus)int.Parse(row["PRE_STATUS"].ToString()),
                                 Error = row["PRE_ERROR"].ToString()
                             };
-                            model3.ConnectionOneModel = model2.ConnectionOneModel;
-                            model3.ConnectionTwoModel = model2.ConnectionTwoModel;
+                            preRunModel.ConnectionOneModel = compareModel.ConnectionOneModel;
+                            preRunModel.ConnectionTwoModel = compareModel.ConnectionTwoModel;
                             object preStartTime = row["PRE_START_TIME"];
                             if (preStartTime != DBNull.Value)
                             {
                                 // Times are only set when present, so a run that never started
                                 // keeps the default start and end times.
-                                model3.StartTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(preStartTime));
+                                preRunModel.StartTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(preStartTime));
                             }
                             object preEndTime = row["PRE_END_TIME"];
                             if (preEndTime != DBNull.Value)
                             {
-                                model3.EndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(preEndTime));
+                                preRunModel.EndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(preEndTime));
                             }
                             object preResultData = row["PRE_RESULT_DATA"];
                             if (preResultData != DBNull.Value)
                             {
-                                model3.Data = (byte[])preResultData;
+                                preRunModel.Data = (byte[])preResultData;
                                 // Run settings are built only for the DATA format, and only when
                                 // pre-run result data exists.
-                                if (model2.SelectedFormat.ToUpper().Equals("DATA"))
+                                if (compareModel.SelectedFormat.ToUpper().Equals("DATA"))
                                 {
-                                    model2.CreateRunSettings();
+                                    compareModel.CreateRunSettings();
                                 }
                             }
 
-                            model3.ModelType = model2.ModelType;
+                            preRunModel.ModelType = compareModel.ModelType;
 
-                            reRunData.PreRunModel = model3;
+                            reRunData.PreRunModel = preRunModel;
 
-                            RunModel model4 = new RunModel()
+                            RunModel postRunModel = new RunModel()
                             {
                                 Status = (EStatus)int.Parse(row["POST_STATUS"].ToString()),
                                 Error = row["POST_ERROR"].ToString()
                             };
 
-                            model4.ConnectionOneModel = model2.ConnectionOneModel;
-                            model4.ConnectionTwoModel = model2.ConnectionTwoModel;
+                            postRunModel.ConnectionOneModel = compareModel.ConnectionOneModel;
+                            postRunModel.ConnectionTwoModel = compareModel.ConnectionTwoModel;
                             object postStartTime = row["POST_START_TIME"];
                             if (postStartTime != DBNull.Value)
                             {
-                                model4.StartTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(postStartTime));
+                                postRunModel.StartTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(postStartTime));
                             }
                             object postEndTime = row["POST_END_TIME"];
                             if (postEndTime != DBNull.Value)
                             {
-                                model4.EndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(postEndTime));
+                                postRunModel.EndTime = TreeModelData.Instance.ParseRequestDate(Convert.ToDateTime(postEndTime));
                             }
                             object postResultData = row["POST_RESULT_DATA"];
                             if (postResultData != DBNull.Value)
                             {
-                                model4.Data = (byte[])postResultData;
+                                postRunModel.Data = (byte[])postResultData;
                             }
 
-                            model4.ModelType = model2.ModelType;
-                            reRunData.PostRunModel = model4;
+                            postRunModel.ModelType = compareModel.ModelType;
+                            reRunData.PostRunModel = postRunModel;
                             // This sets a first status from the difference data. The RUNSTATUS
                             // column read further down replaces it whenever that column parses.
                             object differences = row["DIFFERENCES_DATA"];
