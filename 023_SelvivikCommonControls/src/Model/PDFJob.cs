@@ -518,8 +518,7 @@ namespace Selvivik.CommonControls.Model
 
         private bool ValidateInputs(PdfRuleModel rule)
         {
-            var isValid = true;
-            return isValid;
+            return true;
         }
         /// <summary>
         /// Returns an empty string when the files match. Otherwise it returns a message or tool

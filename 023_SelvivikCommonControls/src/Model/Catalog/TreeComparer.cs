@@ -39,7 +39,7 @@ namespace Selvivik.CommonControls.Model.Catalog
                 return false;
             }
             // Header is compared by its ToString text, so a null header throws.
-            return x1.Uid == x2.Uid && ((RadTreeViewItem)x1).Header.ToString() == ((RadTreeViewItem)x2).Header.ToString();
+            return x1.Uid == x2.Uid && x1.Header.ToString() == x2.Header.ToString();
         }
     }
 

@@ -914,8 +914,7 @@ namespace Selvivik.CommonControls.Model.DataCompare
             // with a fresh EtlRunModel and both flags false. Any reference member that is
             // serialized, such as Model or Test_Plan, becomes a separate instance in the clone.
             var xmlString = XmlHelper.Serialize(this);
-            var clonedObj = XmlHelper.Deserialize<DataCompareRunModelCollection>(xmlString);
-            return clonedObj;
+            return XmlHelper.Deserialize<DataCompareRunModelCollection>(xmlString);
         }
     }
 

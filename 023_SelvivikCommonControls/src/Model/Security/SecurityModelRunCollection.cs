@@ -39,8 +39,7 @@ namespace Selvivik.CommonControls.Model.Security
         public SecurityModelRunCollection Clone()
         {
             var serializedCopy = XmlHelper.Serialize(this);
-            var copiedData = XmlHelper.Deserialize<SecurityModelRunCollection>(serializedCopy);
-            return copiedData;
+            return XmlHelper.Deserialize<SecurityModelRunCollection>(serializedCopy);
         }
     }
 }

@@ -136,8 +136,7 @@ namespace Selvivik.CommonControls.Model.Stress
         public User Clone()
         {
             var s = XmlHelper.Serialize(this);
-            var b = XmlHelper.Deserialize<User>(s);
-            return b;
+            return XmlHelper.Deserialize<User>(s);
         }
 
         /// <summary>
