@@ -230,7 +230,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             get { return IsSelected || Children.Any(c => c.ExecuteTestCase); }
         }
 
-        // The visual's own versions of these steps (PBIVisual.Benchmark.cs, PBIVisual.5.cs) come from
+        // The visual's own versions of these steps (PBIVisual.Benchmark.cs, PBIVisual.OtherVersion.cs) come from
         // another version of the program and stay out of the build; a visual does nothing in them here.
         public virtual Task Benchmark(bool IsDragged, bool IsSearch, bool IsPBIStress, EdgeBrowserControl browserControl = null, string pageNames = null) { return Task.CompletedTask; }
         public virtual Task GetTablesandColumns() { return Task.CompletedTask; }
