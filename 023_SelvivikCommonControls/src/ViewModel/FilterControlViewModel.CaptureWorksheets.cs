@@ -39,7 +39,7 @@ namespace Selvivik.CommonControls.ViewModel
                 BIModel newModel = (BIModel)functionalTC.BIConnection.Clone();
 
                 _ = (TableauObject)functionalTC.BiObject;
-                newModel.tableau_content_url = nio.CurrentJob.ParentTask.BiObject.Path;
+                newModel.tableau_content_url = self.CurrentJob.ParentTask.BiObject.Path;
 
                 // IndexOf returns -1 when "/sheets/" is absent, giving index 7, so the "view name"
                 // then starts at the eighth character of the whole URL.
@@ -61,9 +61,9 @@ namespace Selvivik.CommonControls.ViewModel
 
                 // The sheet name is the first selected worksheet, or empty when none is selected.
                 // The leading '&' is trimmed before this is appended to the dashboard URL.
-                string dashBoardInitializeParams = "&:size=" + resolution + "&toolbar=no&sheetName=" + nio.WorksheetsCollection.Where(w => w.Selected).Select(s => s.Name).FirstOrDefault() + "&capture=yes:n:y";
+                string dashBoardInitializeParams = "&:size=" + resolution + "&toolbar=no&sheetName=" + self.WorksheetsCollection.Where(w => w.Selected).Select(s => s.Name).FirstOrDefault() + "&capture=yes:n:y";
 
-                string winName = Entities.SeleniumDriverPool.Modify_names(nio.WorksheetsCollection);
+                string winName = Entities.SeleniumDriverPool.Modify_names(self.WorksheetsCollection);
 
 
                 TableauDataService dataReader = new TableauDataService();
@@ -89,12 +89,12 @@ namespace Selvivik.CommonControls.ViewModel
                     parameters.ShowCaptureButton = true;
                 }
 
-                List<JobBase> JobsList = (List<JobBase>)nio.CurrentJob.ParentTask.GetSettableJobs();
+                List<JobBase> JobsList = (List<JobBase>)self.CurrentJob.ParentTask.GetSettableJobs();
 
                 List<TableauFilter> selectedFilters = new List<TableauFilter>();
                 List<TableauMark> selectedMarks = new List<TableauMark>();
 
-                selectedFilters = nio.FiltersCollection.Where(f => f.Selected).ToList();
+                selectedFilters = self.FiltersCollection.Where(f => f.Selected).ToList();
                 // Only the first Marks job is read. Its Data holds UTF-8 JSON of TableauMark
                 // items, and only the selected ones are kept.
                 if (JobsList.Where(s => s.Type == DataOption.Marks).Count() > 0)
@@ -120,9 +120,9 @@ namespace Selvivik.CommonControls.ViewModel
                 TableauDataService tableauService = new TableauDataService();
 
                 // The sheet name is empty when no worksheet is selected, matching the URL above.
-                string sheetName = nio.WorksheetsCollection.Where(w => w.Selected).Select(s => s.Name).FirstOrDefault() ?? string.Empty;
+                string sheetName = self.WorksheetsCollection.Where(w => w.Selected).Select(s => s.Name).FirstOrDefault() ?? string.Empty;
                 System.Data.DataTable dt = tableauService.PrepareStepsForCapture(sheetName, sheetName, parameters, selectedMarks, selectedFilters, true, false, true);
-                nio.BusyModel.SetBusyIndicator(true, "Capturing ...");
+                self.BusyModel.SetBusyIndicator(true, "Capturing ...");
 
                 var seleniumTimeout = 0;
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["SeleniumBrowserTimeOut"].ToString(), out seleniumTimeout);
@@ -149,9 +149,9 @@ namespace Selvivik.CommonControls.ViewModel
                 // logged.
                 if (responseData.ContainsKey("Error"))
                 {
-                    if (nio.CurrentJob != null)
+                    if (self.CurrentJob != null)
                     {
-                        nio.CurrentJob.RunLog = responseData["Error"].ToString();
+                        self.CurrentJob.RunLog = responseData["Error"].ToString();
                     }
                     throw new Exception(responseData["Error"].ToString());
                 }
@@ -231,7 +231,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     // With no worksheet selected, every key containing "_Filters" is read;
                     // otherwise only "<decoded sheet name>_Filters" keys are read.
-                    if (nio.WorksheetsCollection.Count == 0 || nio.WorksheetsCollection.Where(s => s.Selected).Count() == 0)
+                    if (self.WorksheetsCollection.Count == 0 || self.WorksheetsCollection.Where(s => s.Selected).Count() == 0)
                     {
                         List<TableauFilter> filters = new List<TableauFilter>();
 
@@ -249,8 +249,8 @@ namespace Selvivik.CommonControls.ViewModel
                                     val = token.ToString();
 
                                 }
-                                List<TableauFilter> asd = JsonConvert.DeserializeObject<List<TableauFilter>>(val, new FilterValueConverter());
-                                foreach (TableauFilter filter in asd)
+                                List<TableauFilter> sheetFilters = JsonConvert.DeserializeObject<List<TableauFilter>>(val, new FilterValueConverter());
+                                foreach (TableauFilter filter in sheetFilters)
                                 {
                                     // Deduplication is by Name only. The first sheet that supplies
                                     // a name wins, so later filters with the same name are dropped
@@ -270,7 +270,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                     else
                     {
-                        foreach (var item in nio.WorksheetsCollection.Where(s => s.Selected))
+                        foreach (var item in self.WorksheetsCollection.Where(s => s.Selected))
                         {
                             if (responseDictionary.ContainsKey(string.Format("{0}_Filters", System.Web.HttpUtility.UrlDecode(item.Name))))
                             {
@@ -288,8 +288,8 @@ namespace Selvivik.CommonControls.ViewModel
                                             val = token.ToString();
 
                                         }
-                                        List<TableauFilter> asd = JsonConvert.DeserializeObject<List<TableauFilter>>(val, new FilterValueConverter());
-                                        foreach (TableauFilter filter in asd)
+                                        List<TableauFilter> sheetFilters = JsonConvert.DeserializeObject<List<TableauFilter>>(val, new FilterValueConverter());
+                                        foreach (TableauFilter filter in sheetFilters)
                                         {
                                             if (allFilters.Where(f => f.Name == filter.Name).Count() == 0)
                                             {

@@ -59,7 +59,7 @@ namespace Selvivik.CommonControls.ViewModel
         }
 
         /// <summary>The capture works on this view model's job, worksheets and filters.</summary>
-        private FilterControlViewModel nio { get { return this; } }
+        private FilterControlViewModel self { get { return this; } }
 
         private FunctionalTestCaseModel functionalTC { get { return Testcase as FunctionalTestCaseModel; } }
 

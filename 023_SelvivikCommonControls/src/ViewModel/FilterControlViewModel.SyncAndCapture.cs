@@ -120,8 +120,8 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     // Stored filters are decoded as UTF-8 JSON and written back the same way, so
                     // CurrentJob.Data keeps one format for the parent task and GetData.
-                    var yourString = Encoding.UTF8.GetString(CurrentJob.Data);
-                    var filtersList = JsonConvert.DeserializeObject<List<TableauFilter>>(yourString.ToString(), new FilterValueConverter());
+                    var filtersJson = Encoding.UTF8.GetString(CurrentJob.Data);
+                    var filtersList = JsonConvert.DeserializeObject<List<TableauFilter>>(filtersJson.ToString(), new FilterValueConverter());
                     // Every stored filter is unselected before the parent task runs again, so a
                     // refresh starts with no filter selected.
                     filtersList.ForEach(f => f.Selected = false);

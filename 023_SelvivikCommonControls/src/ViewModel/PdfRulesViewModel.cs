@@ -1103,15 +1103,15 @@ namespace Selvivik.CommonControls.ViewModel
         private string GetParametersToSet()
         {
             var strBuilder = new StringBuilder("");
-            List<JobBase> porpList = (List<JobBase>)this.CurrentJob.ParentTask.GetSettableJobs();
+            List<JobBase> settableJobs = (List<JobBase>)this.CurrentJob.ParentTask.GetSettableJobs();
 
-            var parametrJob = porpList.Where(j => j.Type == DataOption.Parameter && j.IsSelected).FirstOrDefault();
+            var parametrJob = settableJobs.Where(j => j.Type == DataOption.Parameter && j.IsSelected).FirstOrDefault();
             if (parametrJob != null && parametrJob.Data != null && parametrJob.Data.Length > 0)
             {
                 var paraValues = Encoding.UTF8.GetString(parametrJob.Data);
                 var parameterValues = JsonConvert.DeserializeObject<List<TableauParameter>>(paraValues.ToString());
-                var poppList = parameterValues.Where(f => f.Selected).ToList();
-                foreach (var prop in poppList)
+                var selectedValues = parameterValues.Where(f => f.Selected).ToList();
+                foreach (var prop in selectedValues)
                 {
                     strBuilder.Append(string.Format("{0}={1}&&", prop.Name, prop.CurrentValue.formattedValue));
                 }
@@ -1124,8 +1124,8 @@ namespace Selvivik.CommonControls.ViewModel
         private string GetFiltersToSet()
         {
             var strBuilder = new StringBuilder("");
-            List<JobBase> porpList = (List<JobBase>)this.CurrentJob.ParentTask.GetSettableJobs();
-            var parametrJob = porpList.Where(j => j.Type == DataOption.Filter && j.IsSelected).FirstOrDefault();
+            List<JobBase> settableJobs = (List<JobBase>)this.CurrentJob.ParentTask.GetSettableJobs();
+            var parametrJob = settableJobs.Where(j => j.Type == DataOption.Filter && j.IsSelected).FirstOrDefault();
             if (parametrJob != null && parametrJob.Data != null && parametrJob.Data.Length > 0)
             {
                 var paraValues = Encoding.UTF8.GetString(parametrJob.Data);

@@ -351,8 +351,8 @@ namespace Selvivik.CommonControls.ViewModel
                         // The window is shown through the dispatcher. The local function only
                         // forwards to action, which is assigned just above and so is never null
                         // here.
-                        ApplicationDispatcher.Instance.Dispatch(Henceforth);
-                        void Henceforth() => action();
+                        ApplicationDispatcher.Instance.Dispatch(InvokeAction);
+                        void InvokeAction() => action();
                     }
                 }
             }

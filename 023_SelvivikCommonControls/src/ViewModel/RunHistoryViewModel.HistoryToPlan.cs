@@ -33,7 +33,7 @@ namespace Selvivik.CommonControls.ViewModel
 
     public partial class RunHistoryViewModel : SelvivikViewModelBase, IViewModel
     {
-        private int ip;
+        private int handledPlanCount;
 
         /// <summary>
         /// Called once per child plan, likely from a Parallel.ForEach since it takes a
@@ -45,7 +45,7 @@ namespace Selvivik.CommonControls.ViewModel
         {
             // Counts every plan handed to this method, including plans that end up adding no
             // appointments.
-            ip++;
+            handledPlanCount++;
 
             if ((tp_child.TaskName == TPHistType.Dashboard.ToString()) && (tp_child.BIModel != null))
             {

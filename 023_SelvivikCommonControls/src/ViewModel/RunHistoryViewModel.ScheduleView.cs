@@ -177,65 +177,65 @@ namespace Selvivik.CommonControls.ViewModel
                                 // logged and skipped without stopping the rest.
                                 try
                                 {
-                                    var temptestPlanModel = new TestPlan();
-                                    temptestPlanModel = testPlanModels.Where(r => r.Id == item.TP_Id).FirstOrDefault();
+                                    var matchingTestPlan = new TestPlan();
+                                    matchingTestPlan = testPlanModels.Where(r => r.Id == item.TP_Id).FirstOrDefault();
                                     // History rows whose plan is no longer among the loaded child
                                     // plans are dropped.
-                                    if (temptestPlanModel != null)
+                                    if (matchingTestPlan != null)
                                     {
                                         // Unmatched task names and plans without a BIModel fall
                                         // into the Dashboard group. A plan whose TaskName is
                                         // SSASValidation lands there as well.
                                         var planGroup = TPType.Dashboard.ToString();
-                                        if (temptestPlanModel.TaskName == TPHistType.SSASValidation.ToString() && temptestPlanModel.BIModel != null)
+                                        if (matchingTestPlan.TaskName == TPHistType.SSASValidation.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.Dashboard.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIStress.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIStress.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIStress.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIUsage.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIUsage.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIUsage.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIValidation.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIValidation.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIValidation.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBICompatibility.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBICompatibility.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBICompatibility.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIComparison.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIComparison.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIComparison.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIDependency.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIDependency.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIDependency.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIEntToUser.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIEntToUser.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIEntToUser.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIDevOps.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIDevOps.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIDevOps.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIReportConversion.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIReportConversion.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIReportConversion.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.JMeter.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.JMeter.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.JMeter.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIRegression.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIRegression.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIRegression.ToString();
                                         }
-                                        else if (temptestPlanModel.TaskName == TPHistType.PowerBIPerformance.ToString() && temptestPlanModel.BIModel != null)
+                                        else if (matchingTestPlan.TaskName == TPHistType.PowerBIPerformance.ToString() && matchingTestPlan.BIModel != null)
                                         {
                                             planGroup = TPType.PowerBIPerformance.ToString();
                                         }
@@ -247,13 +247,13 @@ namespace Selvivik.CommonControls.ViewModel
                                         {
                                             Start = item.Time,
                                             End = item.Time.AddMinutes(30),
-                                            Subject = temptestPlanModel.Name + "(" + item.Id + ")--" + item.Time.ToString(),
-                                            PlanName = temptestPlanModel.Name,
+                                            Subject = matchingTestPlan.Name + "(" + item.Id + ")--" + item.Time.ToString(),
+                                            PlanName = matchingTestPlan.Name,
                                             PlanGroup = planGroup.ToString(),
-                                            LecturePart = temptestPlanModel.Name + "," + planGroup.ToString(),
+                                            LecturePart = matchingTestPlan.Name + "," + planGroup.ToString(),
                                             BackgroundBrush = new SolidColorBrush(Color.FromArgb(0xFF, 0x16, 0xab, 0xa9)),
                                             PathData = "",
-                                            TP_Plan = temptestPlanModel,
+                                            TP_Plan = matchingTestPlan,
                                             RunHistory_Id = item.Id,
                                             RunHistory_TP_Id = item.TP_Id
                                         };

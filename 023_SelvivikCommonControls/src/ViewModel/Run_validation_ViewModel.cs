@@ -1002,7 +1002,7 @@ namespace Selvivik.CommonControls.ViewModel
             DataSet ds = new DataSet();
             try
             {
-                string tabem = test.ToString();
+                string runIdsText = test.ToString();
                 ConfigurationHelper.SetCultureSettings();
                 Is_BusyModel.SetBusyIndicator(true, "Loading Results...");
                 var rt = TreeModelData.Instance.SelectedRepository;
@@ -1010,7 +1010,7 @@ namespace Selvivik.CommonControls.ViewModel
                 // Drops the last character of the input before splitting, so the caller is
                 // expected to end the list with one trailing comma. Example: "5,7," becomes "5,7".
                 // Any piece not matching the pattern is left out of the IN list.
-                string runIds = string.Join(",", tabem.Substring(0, tabem.Length - 1).Split(',')
+                string runIds = string.Join(",", runIdsText.Substring(0, runIdsText.Length - 1).Split(',')
                     .Select(id => id.Trim())
                     .Where(id => Regex.IsMatch(id, @"^('[\w\-]+'|[\w\-]+)$")));
                 // If every piece is dropped, runIds is empty and the statement reads "in ()"; the

@@ -25,8 +25,8 @@ namespace Selvivik.CommonControls.Views
         /// matter if that assignment is skipped.
         /// </summary>
         DataDifferencesViewModel _viewModel;
-        private string p1 = string.Empty;
-        private string p2 = string.Empty;
+        private string onlyInFirstHeader = string.Empty;
+        private string onlyInSecondHeader = string.Empty;
        
         public DataDifferencesView()
         {
@@ -39,7 +39,7 @@ namespace Selvivik.CommonControls.Views
         /// The two string arguments are not used; this overload behaves the same as the
         /// parameterless one.
         /// </summary>
-        public DataDifferencesView(string p1, string p2)
+        public DataDifferencesView(string onlyInFirstHeader, string onlyInSecondHeader)
         {
             InitializeComponent();
             this._viewModel = new DataDifferencesViewModel();

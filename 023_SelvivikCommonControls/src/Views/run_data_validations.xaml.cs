@@ -103,9 +103,9 @@ namespace Selvivik.CommonControls.Views
         {
             Hyperlink h = sender as Hyperlink;
             
-            string teststring= Convert.ToString(h.Tag);
+            string tagText= Convert.ToString(h.Tag);
 
-            if (string.IsNullOrEmpty(teststring))
+            if (string.IsNullOrEmpty(tagText))
             {
                 MessageBox.Show("Query Not Generated");
             }
@@ -118,7 +118,7 @@ namespace Selvivik.CommonControls.Views
                     Header = "Query",
                     Content = new TextBlock()
                     {
-                        Text = teststring,
+                        Text = tagText,
                         MaxWidth = 350,
                         TextWrapping = TextWrapping.Wrap
                     },

@@ -77,7 +77,7 @@ namespace Selvivik.TestPlans.Views
 									// LoadSheets is marshalled back to the UI thread by UITask, so
 									// the Task.Run wrapper only keeps this handler awaiting. The
 									// actual loading is not done off the UI thread.
-									List<BIModel> temp3 = await Task.Run(delegate
+									List<BIModel> loadedSheets = await Task.Run(delegate
 									{
 										List<BIModel> result = null;
 										UITask(delegate
@@ -86,7 +86,7 @@ namespace Selvivik.TestPlans.Views
 										});
 										return result;
 									});
-									if (temp3 != null && temp3.Count > 0)
+									if (loadedSheets != null && loadedSheets.Count > 0)
 									{
 										// Children is rebuilt on the dispatcher, skipping any
 										// sheet whose sap_item_CUID is already present, and is
@@ -101,7 +101,7 @@ namespace Selvivik.TestPlans.Views
 											{
 												DataForm.Children.Clear();
 											}
-											foreach (BIModel item6 in temp3)
+											foreach (BIModel item6 in loadedSheets)
 											{
 												if (!DataForm.Children.Any((BIModel p) => p.sap_item_CUID == item6.sap_item_CUID))
 												{

@@ -33,8 +33,8 @@ if(Project.Paths.Equals("Most Viewed") && Project.Name.Equals("Most Viewed"))
 {
 return;
 }
-var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
-foreach(var rd in vlistt)
+var projectWorkbooks = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
+foreach(var rd in projectWorkbooks)
 {
 // The lookup runs over the search tree, so a workbook is added only once.
 BIModel breadcurmb = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
@@ -99,8 +99,8 @@ else
             {
                 return;
             }
-            var vlistt = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
-            foreach (var rd in vlistt)
+            var projectWorkbooks = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
+            foreach (var rd in projectWorkbooks)
             {
                 BIModel breadcurmb = BI_Search.Children.Where(r => r.Name.ToUpper() == rd.Name.ToUpper()).FirstOrDefault();
                 if (breadcurmb == null)

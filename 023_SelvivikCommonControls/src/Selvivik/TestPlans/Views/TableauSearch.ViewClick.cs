@@ -77,11 +77,11 @@ namespace Selvivik.TestPlans.Views
                             p.VerticalAlignment = VerticalAlignment.Center;
                             p.Cursor = Cursors.Hand;
                             Breadcrumb.Children.Add(p);
-                            var unth = new TextBlock();
-                            unth.FontSize = 10;
-                            unth.Text = " > ";
-                            unth.VerticalAlignment = VerticalAlignment.Center;
-                            Breadcrumb.Children.Add(unth);
+                            var separator = new TextBlock();
+                            separator.FontSize = 10;
+                            separator.Text = " > ";
+                            separator.VerticalAlignment = VerticalAlignment.Center;
+                            Breadcrumb.Children.Add(separator);
                             var hyper = new TextBlock();
                             hyper.TextDecorations = TextDecorations.Underline;
                             hyper.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#367e9c"));
