@@ -620,7 +620,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                 // The matched row count is refreshed from the run model here, because the figures
                 // below are parsed back from these strings.
-                Run_Status.MatchedRowCount = SelectedRun_Model.MATCHED_VAL_Count.ToString().ToString();
+                Run_Status.MatchedRowCount = SelectedRun_Model.MATCHED_VAL_Count.ToString();
                 Run_Status.DifferencesCount = SelectedRun_Model.KEY_DATA_DIFF_Count.ToString();
 
                 // An empty stored count is read as zero so that Convert.ToInt64 does not throw.

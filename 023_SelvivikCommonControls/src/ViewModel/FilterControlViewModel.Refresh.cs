@@ -44,8 +44,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// </summary>
         public async Task<bool> CheckConnectionSession(BISoftware softwareType, List <BIModel> connectionUsers)
         {
-            bool result = await BIOperationsManager.Instance.CheckConnectionSession(BISoftware.TABLEAU, connectionUsers);
-            return result;
+            return await BIOperationsManager.Instance.CheckConnectionSession(BISoftware.TABLEAU, connectionUsers);
         }
     }
 }

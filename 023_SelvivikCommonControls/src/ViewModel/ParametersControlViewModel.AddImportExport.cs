@@ -34,7 +34,7 @@ namespace Selvivik.CommonControls.ViewModel {
                         Content = new TextBlock {
                             MaxWidth = 350,
                             TextWrapping = TextWrapping.Wrap,
-                            Text = "Please enter valid inputs for following: \r\n" + validationMsgBuilder.ToString().ToString()
+                            Text = "Please enter valid inputs for following: \r\n" + validationMsgBuilder.ToString()
                         },
                         Header = "Alert",
                         Owner = Application.Current.MainWindow

@@ -477,7 +477,7 @@ namespace Selvivik.CommonControls.ViewModel
                 {
                     RadWindow.Alert(new DialogParameters()
                     {
-                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = builder.ToString().ToString() },
+                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = builder.ToString() },
                         Header = "Alert",
                         Owner = Application.Current.MainWindow
                     });

@@ -209,8 +209,7 @@ namespace Selvivik.CommonControls.ViewModel
         private List<PBIViz> ByteArrayToObject(byte[] arrBytes)
         {
             string json = Encoding.UTF8.GetString(arrBytes);
-            var obj = JsonConvert.DeserializeObject<List<PBIViz>>(json);
-            return obj;
+            return JsonConvert.DeserializeObject<List<PBIViz>>(json);
         }
         public Selvivik.ArchitectedInterfaces.ITestCaseModel TestCase { get; set; }
 
@@ -447,8 +446,7 @@ namespace Selvivik.CommonControls.ViewModel
                 // it waits.
                 var result = await Task.Run(() => {
                     TableauServiceContext serviceContext = TableauServiceContext.Instance;
-                    List<TabViz> tabViews = serviceContext.GetWorkbookViews(model, _biObject.SiteId, _biObject.WorkBookId);
-                    return tabViews;
+                    return serviceContext.GetWorkbookViews(model, _biObject.SiteId, _biObject.WorkBookId);
                 });
                 retvalue = result;
             }

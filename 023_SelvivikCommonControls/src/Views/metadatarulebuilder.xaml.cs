@@ -411,7 +411,6 @@ namespace Selvivik.CommonControls.Views
                                         RefreshRulebaseXMLPath();
                                         RefreshRuleColumnsRelativePath();
                                         var getoncol = Rule_Item.Rule_Columns_JSON;
-                                        var djdd = getoncol;
                                         continue;
                                     }
                                 }
@@ -449,7 +448,6 @@ namespace Selvivik.CommonControls.Views
                                         RefreshRulebaseXMLPath();
                                         RefreshRuleColumnsRelativePath();
                                         var getoncol = Rule_Item.Rule_Columns_JSON;
-                                        var djdd = getoncol;
                                         continue;
                                     }
                                 }

@@ -343,10 +343,8 @@ namespace Selvivik.CommonControls.ViewModel.Stress
                 try
                 {
                     string regex = "";
-                    string stemp;
-                    stemp = System.Text.RegularExpressions.Regex.Replace(xml, regex,
+                    xml = System.Text.RegularExpressions.Regex.Replace(xml, regex,
                                    "", System.Text.RegularExpressions.RegexOptions.Compiled);
-                    xml = stemp;
                 }
                 catch
                 {
@@ -440,8 +438,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
             UTF8Encoding encoding = new UTF8Encoding();
             Byte[] contentBytes = encoding.GetBytes(baseTemplate);
             MemoryStream stream = new MemoryStream(contentBytes);
-            DataTemplate template = (DataTemplate)System.Windows.Markup.XamlReader.Load(stream);
-            return template;
+            return (DataTemplate)System.Windows.Markup.XamlReader.Load(stream);
         }
         private DataTemplate CreateWebResponsePDFTemplate()
         {
@@ -459,8 +456,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
             UTF8Encoding encoding = new UTF8Encoding();
             Byte[] contentBytes = encoding.GetBytes(baseTemplate);
             MemoryStream stream = new MemoryStream(contentBytes);
-            DataTemplate template = (DataTemplate)System.Windows.Markup.XamlReader.Load(stream);
-            return template;
+            return (DataTemplate)System.Windows.Markup.XamlReader.Load(stream);
         }
         private DataTemplate CreateWebResponseHtmlTemplate()
         {
@@ -478,8 +474,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
             UTF8Encoding encoding = new UTF8Encoding();
             Byte[] contentBytes = encoding.GetBytes(baseTemplate);
             MemoryStream stream = new MemoryStream(contentBytes);
-            DataTemplate template = (DataTemplate)System.Windows.Markup.XamlReader.Load(stream);
-            return template;
+            return (DataTemplate)System.Windows.Markup.XamlReader.Load(stream);
         }
          
         private DataTemplate GetContentTemplate()
@@ -496,8 +491,7 @@ namespace Selvivik.CommonControls.ViewModel.Stress
             UTF8Encoding encoding = new UTF8Encoding();
             Byte[] contentBytes = encoding.GetBytes(baseTemplate);
             MemoryStream stream = new MemoryStream(contentBytes);
-            DataTemplate template = (DataTemplate)XamlReader.Load(stream);
-            return template;
+            return (DataTemplate)XamlReader.Load(stream);
         }
     }
 }

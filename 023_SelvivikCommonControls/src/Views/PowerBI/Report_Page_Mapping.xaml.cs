@@ -243,7 +243,7 @@ namespace Selvivik.CommonControls.Views.PowerBI
                         {
                             MaxWidth = 350,
                             TextWrapping = TextWrapping.Wrap,
-                            Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString().ToString(),
+                            Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString(),
                         },
                         Header = "Alert",
                         Owner = Windows.Application.Current.MainWindow

@@ -504,7 +504,7 @@ namespace Selvivik.TestPlans.ViewModel
                     Run_Status.TargetDuplicatesText = "(No Duplicates)";
                     Run_Status.TargetDuplicatesForeground = "Black";
                 }
-                Run_Status.MatchedRowCount = SelectedRun_Model.MATCHED_VAL_Count.ToString().ToString();
+                Run_Status.MatchedRowCount = SelectedRun_Model.MATCHED_VAL_Count.ToString();
                 Run_Status.DifferencesCount = SelectedRun_Model.KEY_DATA_DIFF_Count.ToString();
                 // The only-in-source count parsed here is the string stored on Run_Status in
                 // FillRunView, not a fresh read of the model.
