@@ -717,7 +717,7 @@ namespace Selvivik.CommonControls.ViewModel
         }
         #endregion
 
-        #region 3.Methods
+        #region Methods
 
         public void DisposeViewModel()
         {

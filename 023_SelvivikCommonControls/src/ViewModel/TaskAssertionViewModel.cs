@@ -87,7 +87,7 @@ namespace Selvivik.CommonControls.ViewModel
             {
                 if (jobsList != null)
                 {
-                    //step 1 updating menu based on selection
+                    //updating menu based on selection
                     Update_Menu_Collection(jobsList);  //Updating the collection
 
                     if (Items != null && Items.Count > 0)
