@@ -111,7 +111,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         sapprompts = XmlHelper.Deserialize<SAPPromptModelCollection>(parameter_collections);
 
-                        foreach (SAPPromptModel m1 in sapprompts)
+                        foreach (SAPPromptModel prompt in sapprompts)
                         {
                             var callbackPromptflag = false;
 
@@ -124,7 +124,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 // not equality, so a short label such as "YEAR" is also satisfied
                                 // by a key "FISCALYEAR".
                                 if (param_split.Length >= 1 && (HttpUtility.UrlDecode(param_split[0]).ToUpper().Trim()
-                                        .Contains(HttpUtility.UrlDecode(m1.Prompt_Label_URL).ToUpper().Trim())))
+                                        .Contains(HttpUtility.UrlDecode(prompt.Prompt_Label_URL).ToUpper().Trim())))
                                 {
                                     callbackPromptflag = true;
                                     break;
@@ -140,27 +140,27 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     if (connModel.sap_bi_sdk_type.softwareType == SAPSdkType.AWS)
                                     {
-                                        var new_param_values = m1.Prompt_DefaultValues_URL;
+                                        var new_param_values = prompt.Prompt_DefaultValues_URL;
                                         // The AWS SDK form puts the prompt type directly before
                                         // the label, with no separator: "<type><label> =
                                         // <defaults>&". The REST form below omits the type.
-                                        new_param_collection += m1.Prompt_Type + "" + m1.Prompt_Label_URL + " = " +
+                                        new_param_collection += prompt.Prompt_Type + "" + prompt.Prompt_Label_URL + " = " +
                                                                 new_param_values + "&";
                                     }
                                     else if (connModel.sap_bi_sdk_type.softwareType == SAPSdkType.REST)
                                     {
-                                        var new_param_values = m1.Prompt_DefaultValues_REST;
-                                        new_param_collection += m1.Prompt_Label_URL + " = " + new_param_values + "&";
+                                        var new_param_values = prompt.Prompt_DefaultValues_REST;
+                                        new_param_collection += prompt.Prompt_Label_URL + " = " + new_param_values + "&";
                                     }
                                 }
                                 else if (report_type_base == BIModelType.CrystalReport)
                                 {
-                                    var new_param_values = m1.CrystalPrompt_CurrentValues;
+                                    var new_param_values = prompt.CrystalPrompt_CurrentValues;
                                     // Crystal entries take the form "<promptType>#_#<label> =
                                     // <valueType> #-# <currentValues>&". Anything that parses
                                     // these strings depends on the "#_#" and "#-#" markers.
-                                    new_param_values = m1.CrystalPromptValue_Type + " #-# " + new_param_values;
-                                    new_param_collection += m1.CrystalPrompt_Type + "#_#" + m1.Prompt_Label + " = " +
+                                    new_param_values = prompt.CrystalPromptValue_Type + " #-# " + new_param_values;
+                                    new_param_collection += prompt.CrystalPrompt_Type + "#_#" + prompt.Prompt_Label + " = " +
                                                             new_param_values + "&";
                                 }
                             }
@@ -187,7 +187,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         var cognosPrompts =
                             XmlHelper.Deserialize<CognosPromptModelCollection>(parameter_collections);
-                        foreach (var m1 in cognosPrompts)
+                        foreach (var prompt in cognosPrompts)
                         {
                             var callbackPromptflag = false;
 
@@ -195,7 +195,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 var param_split = id.Split(splitCharacter1, StringSplitOptions.RemoveEmptyEntries);
                                 if (param_split.Length >= 1 && (HttpUtility.UrlDecode(param_split[0]).ToUpper().Trim()
-                                        .Contains(HttpUtility.UrlDecode(m1.Prompt_Label).ToUpper().Trim())))
+                                        .Contains(HttpUtility.UrlDecode(prompt.Prompt_Label).ToUpper().Trim())))
                                 {
                                     callbackPromptflag = true;
                                     break;
@@ -204,7 +204,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                             if (!callbackPromptflag && report.Is_New)
                             {
-                                var str = m1.GetPromptDisplayBoxString();
+                                var str = prompt.GetPromptDisplayBoxString();
 
                                 if (!string.IsNullOrEmpty(str))
                                     new_param_collection += str + "&";
@@ -229,7 +229,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     {
                         var bipPrompts =
                             XmlHelper.Deserialize<BIP_PromptModelCollection>(parameter_collections);
-                        foreach (var m1 in bipPrompts)
+                        foreach (var prompt in bipPrompts)
                         {
                             var callback_prompt_flag = false;
 
@@ -237,7 +237,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 var param_split = s1.Split(splitCharacter1, StringSplitOptions.RemoveEmptyEntries);
                                 if (param_split.Length >= 1 && (HttpUtility.UrlDecode(param_split[0]).ToUpper().Trim()
-                                        .Contains(HttpUtility.UrlDecode(m1.Prompt_Label).ToUpper().Trim())))
+                                        .Contains(HttpUtility.UrlDecode(prompt.Prompt_Label).ToUpper().Trim())))
                                 {
                                     callback_prompt_flag = true;
                                     break;
@@ -246,33 +246,33 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 
                             if (!callback_prompt_flag && report.Is_New)
                             {
-                                var new_param_values = m1.Prompt_DefaultValue;
-                                if (m1.Prompt_Type == BIP_UIType.MULTISELECT)
+                                var new_param_values = prompt.Prompt_DefaultValue;
+                                if (prompt.Prompt_Type == BIP_UIType.MULTISELECT)
                                 {
                                     // BI Publisher entries are "<label> = <type>#_#<value>&". Only
                                     // the value part differs by prompt type.
-                                    new_param_collection += m1.Prompt_Label + " = " + m1.Prompt_Type + "#_#" +
+                                    new_param_collection += prompt.Prompt_Label + " = " + prompt.Prompt_Type + "#_#" +
                                                             new_param_values + "&";
                                 }
-                                else if (m1.Prompt_Type == BIP_UIType.MULTISELECTLOV)
+                                else if (prompt.Prompt_Type == BIP_UIType.MULTISELECTLOV)
                                 {
                                     // A multi-select list-of-values prompt uses all of its values,
                                     // joined with commas, as its default, e.g. "a,b,c".
-                                    new_param_values = string.Join(",", m1.Prompt_Values);
-                                    new_param_collection += m1.Prompt_Label + " = " + m1.Prompt_Type + "#_#" +
+                                    new_param_values = string.Join(",", prompt.Prompt_Values);
+                                    new_param_collection += prompt.Prompt_Label + " = " + prompt.Prompt_Type + "#_#" +
                                                             new_param_values + "&";
                                 }
-                                else if (m1.Prompt_Type == BIP_UIType.Date)
+                                else if (prompt.Prompt_Type == BIP_UIType.Date)
                                 {
                                     // A date prompt stores its range as "start,end".
-                                    new_param_values = m1.Prompt_StartDate + "," + m1.Prompt_EndDate;
-                                    new_param_collection += m1.Prompt_Label + " = " + m1.Prompt_Type + "#_#" +
+                                    new_param_values = prompt.Prompt_StartDate + "," + prompt.Prompt_EndDate;
+                                    new_param_collection += prompt.Prompt_Label + " = " + prompt.Prompt_Type + "#_#" +
                                                             new_param_values + "&";
                                 }
                                 else
                                 {
-                                    new_param_collection = new_param_collection + m1.Prompt_Label + " = " +
-                                                           m1.Prompt_Type + "#_#" + new_param_values + "&";
+                                    new_param_collection = new_param_collection + prompt.Prompt_Label + " = " +
+                                                           prompt.Prompt_Type + "#_#" + new_param_values + "&";
                                 }
                             }
                         }

@@ -636,34 +636,34 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 								// Recovers the Crystal type and label from "<type>#_#<label>". The
 								// DISCRETERANGE check comes last, so it wins over the DISCRETE
 								// check, whose text it also contains.
-								var ppp1 = new_name_value_pair.Parameter_Name.Split(separator_value, StringSplitOptions.RemoveEmptyEntries);
+								var nameParts = new_name_value_pair.Parameter_Name.Split(separator_value, StringSplitOptions.RemoveEmptyEntries);
 
-								if (ppp1.Length >= 1)
+								if (nameParts.Length >= 1)
 								{
-									if (ppp1[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
+									if (nameParts[0].ToUpper().Contains("PARAMETERFIELDRANGEVALUE"))
 										new_name_value_pair.Parameter_Crystal_Type = new_name_value_pair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldRangeValue.ToString()).FirstOrDefault();
-									if (ppp1[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
+									if (nameParts[0].ToUpper().Contains("PARAMETERFIELDDISCRETEVALUE"))
 										new_name_value_pair.Parameter_Crystal_Type = new_name_value_pair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteValue.ToString()).FirstOrDefault();
-									if (ppp1[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
+									if (nameParts[0].ToUpper().Contains("PARAMETERFIELDDISCRETERANGEVALUE"))
 										new_name_value_pair.Parameter_Crystal_Type = new_name_value_pair.Parameter_CrystalType_Collection.Where(r => r.Item == SAPPromptType.ParameterFieldDiscreteRangeValue.ToString()).FirstOrDefault();
-									if (ppp1.Length >= 2)
-										new_name_value_pair.Parameter_Name = ppp1[1].ToString();
+									if (nameParts.Length >= 2)
+										new_name_value_pair.Parameter_Name = nameParts[1].ToString();
 								}
 
-								var ppp2 = new_name_value_pair.Parameter_Value.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+								var valueParts = new_name_value_pair.Parameter_Value.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
 								// The value type defaults to ParameterAttributeValue. An unknown
 								// value-type text makes Enum.Parse throw, which aborts the whole
 								// load.
 								new_name_value_pair.Parameter_Attribute_Type = new_name_value_pair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == SAPCrystalAttributeType.ParameterAttributeValue.ToString()).FirstOrDefault();
-								if (ppp2.Length >= 1)
+								if (valueParts.Length >= 1)
 								{
 									// The Crystal default format puts spaces around "#-#", so
-									// ppp2[0] may keep a trailing space before Enum.Parse.
-									var att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), ppp2[0].ToString(), true);
+									// valueParts[0] may keep a trailing space before Enum.Parse.
+									var att_type = (SAPCrystalAttributeType)Enum.Parse(typeof(SAPCrystalAttributeType), valueParts[0].ToString(), true);
 									new_name_value_pair.Parameter_Attribute_Type = new_name_value_pair.Parameter_CrystalValueType_Collection.AsEnumerable().Where(r => r.Item == att_type.ToString()).FirstOrDefault();
-									if (ppp2.Length >= 2)
-										new_name_value_pair.Parameter_Value = ppp2[1].ToString();
+									if (valueParts.Length >= 2)
+										new_name_value_pair.Parameter_Value = valueParts[1].ToString();
 								}
 
 							}
