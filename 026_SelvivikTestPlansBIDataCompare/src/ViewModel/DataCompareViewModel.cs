@@ -1221,7 +1221,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 RadWindow.Alert(new DialogParameters
                                 { Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, 
-                                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV375").ToString().ToString() }, 
+                                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV375").ToString() }, 
                                     Header = "Alert", Owner = Application.Current.MainWindow });
                             });
                             return isSaved;
@@ -1242,7 +1242,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 RadWindow.Alert(new DialogParameters
                                 { Content = new System.Windows.Controls.TextBlock() { MaxWidth = 350, TextWrapping = System.Windows.TextWrapping.Wrap, 
-                                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV375").ToString().ToString() }, 
+                                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV375").ToString() }, 
                                     Header = "Alert", Owner = Application.Current.MainWindow });
                             });
                             return isSaved;

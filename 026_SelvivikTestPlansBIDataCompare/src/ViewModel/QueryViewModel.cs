@@ -530,7 +530,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             MaxWidth = 350,
                                             TextWrapping = TextWrapping.Wrap,
-                                            Text = dr_data.ExtendedProperties["Error"].ToString().ToString()
+                                            Text = dr_data.ExtendedProperties["Error"].ToString()
                                         },
                                         Header = "ERROR",
                                         Owner = System.Windows.Application.Current.MainWindow
@@ -553,7 +553,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                         {
                                             MaxWidth = 350,
                                             TextWrapping = TextWrapping.Wrap,
-                                            Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString().ToString()
+                                            Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString()
                                         },
                                         Header = "ERROR",
                                         Owner = System.Windows.Application.Current.MainWindow
@@ -571,7 +571,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     MaxWidth = 350,
                                     TextWrapping = TextWrapping.Wrap,
-                                    Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString().ToString()
+                                    Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString()
                                 },
                                 Header = "ERROR",
                                 Owner = System.Windows.Application.Current.MainWindow
@@ -805,7 +805,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         MaxWidth = 350,
                                         TextWrapping = TextWrapping.Wrap,
-                                        Text = dr_data.ExtendedProperties["Error"].ToString().ToString()
+                                        Text = dr_data.ExtendedProperties["Error"].ToString()
                                     },
                                     Header = "ERROR",
                                     Owner = System.Windows.Application.Current.MainWindow
@@ -830,7 +830,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         MaxWidth = 350,
                                         TextWrapping = TextWrapping.Wrap,
-                                        Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString().ToString()
+                                        Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString()
                                     },
                                     Header = "ERROR",
                                     Owner = System.Windows.Application.Current.MainWindow
@@ -848,7 +848,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             {
                                 MaxWidth = 350,
                                 TextWrapping = TextWrapping.Wrap,
-                                Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString().ToString()
+                                Text = Convert.ToString(dr_data.ExtendedProperties["Error"]).ToString()
                             },
                             Header = "ERROR",
                             Owner = System.Windows.Application.Current.MainWindow

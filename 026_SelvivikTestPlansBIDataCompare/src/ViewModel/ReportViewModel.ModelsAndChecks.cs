@@ -106,13 +106,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     MaxWidth = 350,
                     TextWrapping = TextWrapping.Wrap,
-                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString()
+                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString()
                 },
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
             // The alert and the log carry the same message, so the log records what the user saw.
-            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString());
             // The busy indicator is cleared last so the user is released after an error. Without
             // this, the view stays busy.
             Is_BusyModel.SetBusyIndicator(false);
@@ -168,12 +168,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     MaxWidth = 350,
                     TextWrapping = TextWrapping.Wrap,
-                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString()
+                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString()
                 },
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString());
             // The busy state is cleared after the missing-connection alert so the view does not
             // stay locked.
             Is_BusyModel.SetBusyIndicator(false);
@@ -200,12 +200,12 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 {
                     MaxWidth = 350,
                     TextWrapping = TextWrapping.Wrap,
-                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString()
+                    Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString()
                 },
                 Header = "Alert",
                 Owner = Application.Current.MainWindow
             });
-            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString());
+            Logger4Net.Write(LogLevel.Error, GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString());
             // The busy state is cleared after the missing-connection alert so the view does not
             // stay locked.
             Is_BusyModel.SetBusyIndicator(false);

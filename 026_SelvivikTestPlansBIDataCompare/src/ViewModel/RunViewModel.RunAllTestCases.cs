@@ -77,7 +77,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 							{
 								MaxWidth = 350.0,
 								TextWrapping = TextWrapping.Wrap,
-								Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV035").ToString().ToString()
+								Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV035").ToString()
 							},
 							Header = "Alert",
 							Owner = Application.Current.MainWindow

@@ -881,7 +881,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     {
                                         MaxWidth = 350,
                                         TextWrapping = TextWrapping.Wrap,
-                                        Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString().ToString()
+                                        Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString()
                                     },
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow
@@ -900,7 +900,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                     {
                                         MaxWidth = 350,
                                         TextWrapping = TextWrapping.Wrap,
-                                        Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString().ToString()
+                                        Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString()
                                     },
                                     Header = "Alert",
                                     Owner = Application.Current.MainWindow

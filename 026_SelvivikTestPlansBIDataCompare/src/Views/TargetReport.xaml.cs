@@ -893,7 +893,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 {
                                     Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                     {
-                                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString().ToString() },
+                                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString() },
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
@@ -905,7 +905,7 @@ namespace Selvivik.TestPlans.BIDataCompare.Views
                                 {
                                     Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters()
                                     {
-                                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString().ToString() },
+                                        Content = new TextBlock() { MaxWidth = 350, TextWrapping = TextWrapping.Wrap, Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV065").ToString() },
                                         Header = "Alert",
                                         Owner = Application.Current.MainWindow
                                     });
