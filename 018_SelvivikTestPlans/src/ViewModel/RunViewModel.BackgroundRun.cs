@@ -24,7 +24,7 @@ namespace Selvivik.TestPlans.ViewModel
 	{
 		/// <summary>
 		/// Shows busy state for the whole save: the busy indicator and a busy-cursor event for
-		/// Test_Plan. The work itself runs off the UI thread in lv. Any failure is logged and, on a
+		/// Test_Plan. The work itself runs off the UI thread in SaveItemResults. Any failure is logged and, on a
 		/// desktop client only, also alerted. The finally block always clears both busy signals,
 		/// even after an exception.
 		/// </summary>
@@ -39,7 +39,7 @@ namespace Selvivik.TestPlans.ViewModel
 				busyArgs.Data = Test_Plan;
 				busyArgs.IsBusy = true;
 				EventsHandler.RaiseOnBusyCursorChanged(testPlan, busyArgs);
-				await Task.Run(new Action(lv));
+				await Task.Run(new Action(SaveItemResults));
 			}
 			catch (Exception ex)
 			{
@@ -97,10 +97,10 @@ namespace Selvivik.TestPlans.ViewModel
 				TPAction = TestPlanAction.Save,
 				TestPlan = Test_Plan
 			};
-			// Assumes lw always matches a plan; if none does, testPlan is null and reading
+			// Assumes IsSameTestPlanId always matches a plan; if none does, testPlan is null and reading
 			// Children throws.
-			TestPlan testPlan = TreeModelData.Instance.TestPlanCollection.Where(new Func<TestPlan, bool>(lw)).FirstOrDefault();
-			TestPlan testPlan2 = testPlan.Children.Where(new Func<TestPlan, bool>(lx)).FirstOrDefault();
+			TestPlan testPlan = TreeModelData.Instance.TestPlanCollection.Where(new Func<TestPlan, bool>(IsSameTestPlanId)).FirstOrDefault();
+			TestPlan testPlan2 = testPlan.Children.Where(new Func<TestPlan, bool>(IsSamePlan)).FirstOrDefault();
 			// Whether a matching child exists decides the action. With no child the plan is
 			// inserted (Add); with one it is updated (Update). The save event is
 			// raised before the database call in both branches.
@@ -254,7 +254,7 @@ namespace Selvivik.TestPlans.ViewModel
 		{
 			try
 			{
-				await Task.Run(new Action(ly));
+				await Task.Run(new Action(RunAndSaveSeparately));
 			}
 			catch (Exception ex)
 			{

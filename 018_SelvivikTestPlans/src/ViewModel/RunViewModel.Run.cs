@@ -111,24 +111,24 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         // The work of SaveResultsAsync: each selected item's result is stored.
-        private void lv()
+        private void SaveItemResults()
         {
             SaveOrUpdateTcRuns();
         }
 
         // The plan's project in the plan tree, and the plan among its children.
-        private bool lw(TestPlan plan)
+        private bool IsSameTestPlanId(TestPlan plan)
         {
             return plan.TestPlanId == Test_Plan.TestPlanId;
         }
 
-        private bool lx(TestPlan plan)
+        private bool IsSamePlan(TestPlan plan)
         {
             return plan.Id == Test_Plan.Id;
         }
 
         // The work of RunInBackground: the plan's run, stored apart from the plan.
-        private void ly()
+        private void RunAndSaveSeparately()
         {
             SaveRunSaperately(DoTestPlanAction());
         }
