@@ -488,7 +488,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // Built lazily from the stored subscribers and cached until the field is set
                     // back to null.
                     ObservableCollection<NotifyModel> dataNotification = TreeModelData.Instance.GetNotificaitons(Test_Plan);
-                    ObservableCollection<Notification> abc = new ObservableCollection<Notification>();
+                    ObservableCollection<Notification> notifications = new ObservableCollection<Notification>();
 
                     foreach (NotifyModel model in dataNotification)
                     {
@@ -497,16 +497,16 @@ namespace Selvivik.TestPlans.ViewModel
                         // including null, maps to NotificationType.
                         if (model.EMAIL_SUBSCRIPTION == "Y")
                         {
-                            abc.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, model.ID, Test_Plan));
+                            notifications.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.SubscriptionType, model.ID, Test_Plan));
                         }
                         else
                         {
-                            abc.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, model.ID, Test_Plan));
+                            notifications.Add(new Notification(model.NAME, model.EMAIL_ADDRESS, Notification.NotificationType.NotificationType, model.ID, Test_Plan));
                         }
                     }
                     // Wrapped in a QueryableCollectionView so the grid can sort and filter the
                     // list without copying it.
-                    notify = (new QueryableCollectionView(abc));
+                    notify = (new QueryableCollectionView(notifications));
 
                 }
                 return notify;
@@ -897,7 +897,7 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 // The selected BI user from the current step is passed to every save and update
                 // below.
-                var temp = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);
+                var biUser = (BIModel)CurrentStep.Parameters.GetParameterValue(ConstantNames.SelectedBIUser);
                 if (param is SubjectAreaItem)
                 {
                     var item = param as SubjectAreaItem;
@@ -905,12 +905,12 @@ namespace Selvivik.TestPlans.ViewModel
                     // only when Tc_Id is above zero afterwards.
                     if (item.Tc_Id <= 0)
                     {
-                        DBHelper.SaveTestCase(item, temp, Test_Plan);
+                        DBHelper.SaveTestCase(item, biUser, Test_Plan);
                         item.Is_Saved = true;
                     }
                     else
                     {
-                        DBHelper.UpdateTestCase(item, temp, Test_Plan);
+                        DBHelper.UpdateTestCase(item, biUser, Test_Plan);
                     }
                     if (item.Tc_Id > 0)
                     {
@@ -938,11 +938,11 @@ namespace Selvivik.TestPlans.ViewModel
                     // otherwise update, then edit only once an id exists.
                     if (item.TcRunId <= 0)
                     {
-                        DBHelper.SaveTestCaseRun(item, temp, Test_Plan);
+                        DBHelper.SaveTestCaseRun(item, biUser, Test_Plan);
                     }
                     else
                     {
-                        DBHelper.UpdateTestCaseRun(item, temp, Test_Plan);
+                        DBHelper.UpdateTestCaseRun(item, biUser, Test_Plan);
                     }
                     if (item.TcRunId > 0)
                     {
