@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// <summary>
         /// After a save the named screen's list shows the saved reports.
         /// </summary>
-        private void SaveChangesToStringly(string screen)
+        private void RefreshSavedReports(string screen)
         {
             OnPropertyChanged(() => ReportModelCollection);
         }

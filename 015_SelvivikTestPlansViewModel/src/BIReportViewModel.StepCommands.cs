@@ -109,7 +109,7 @@ namespace Selvivik.TestPlans.ViewModel
             // This is cleared only when no item failed, so failed changes stay marked as unsaved.
             if (!has_failure)
                 TestPlan.Has_UnsavedData = false;
-            ApplicationDispatcher.Instance.Dispatch(() => SaveChangesToStringly("REPORT_OVERVIEW"));
+            ApplicationDispatcher.Instance.Dispatch(() => RefreshSavedReports("REPORT_OVERVIEW"));
         }
 
         protected override async Task LoadSavedRecords()
