@@ -373,8 +373,7 @@ namespace Selvivik.TestPlans.ViewModel
             w.WriteString(str);
             w.Flush();
             // The string returned is the filled template itself.
-            string x = str.ToString();
-            return x;
+            return str;
 
         }
         #endregion

@@ -207,8 +207,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             // Reports are read for the current test plan and BI model, so both must be set before
             // this is called.
-            ReportModelCollection reports = DBHelper.LoadReports(TestPlan, BIModel);
-            return reports;
+            return DBHelper.LoadReports(TestPlan, BIModel);
         }
     }
 }
