@@ -283,20 +283,20 @@ namespace Selvivik.TestPlans.ViewModel
 
 
 
-                        string Url1 = "<table width='200'>";
+                        string linksTable = "<table width='200'>";
                         foreach (var item in urltexts)
                         {
                             if (item.ToLower().Contains("match"))
                             {
-                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Matched</a></td></tr>";
+                                linksTable += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Matched</a></td></tr>";
                             }
                             else if (item.ToLower().Contains("difference"))
                             {
-                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Differences</a></td></tr>";
+                                linksTable += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Differences</a></td></tr>";
                             }
                         }
-                        Url1 += "</table>";
-                        tempdataContent = tempdataContent.Replace("[" + subitem.ColumnName + "]", "<td nowrap=''nowrap''>" + Url1 + "</td>");
+                        linksTable += "</table>";
+                        tempdataContent = tempdataContent.Replace("[" + subitem.ColumnName + "]", "<td nowrap=''nowrap''>" + linksTable + "</td>");
                     }
                     else
                     {
@@ -334,20 +334,20 @@ namespace Selvivik.TestPlans.ViewModel
 
 
 
-                        string Url1 = "<table width='200'>";
+                        string linksTable = "<table width='200'>";
                         foreach (var item in urltexts)
                         {
                             if (item.ToLower().Contains("match"))
                             {
-                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Matched</a></td></tr>";
+                                linksTable += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Matched</a></td></tr>";
                             }
                             else if (item.ToLower().Contains("difference"))
                             {
-                                Url1 += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Differences</a></td></tr>";
+                                linksTable += "<tr><td><a href='" + item.ToString() + "' download='" + item.ToString() + "'  target='_blank'>View Differences</a></td></tr>";
                             }
                         }
-                        Url1 += "</table>";
-                        failtempdataContent = failtempdataContent.Replace("[" + subitem.ColumnName + "]", "<td nowrap=''nowrap''>" + Url1 + "</td>");
+                        linksTable += "</table>";
+                        failtempdataContent = failtempdataContent.Replace("[" + subitem.ColumnName + "]", "<td nowrap=''nowrap''>" + linksTable + "</td>");
 
                     }
 
