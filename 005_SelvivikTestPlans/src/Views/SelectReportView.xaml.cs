@@ -537,35 +537,35 @@ namespace Selvivik.TestPlans.Views
                     // A node that ends up with no children must have its loading flag reset here.
                     // Otherwise the tree keeps showing the loading indicator.
                     if (model.Children == null || model.Children.Count == 0) treeitem.IsLoadingOnDemand = false;
-                    var tempMdel = model;
+                    var ancestorModel = model;
                     var qModel = model;
                     // Walks up to the nearest BIRepository ancestor that has the same Mapping. If
                     // the loaded node's session is at least as new as the repository's, that
                     // session is copied up to the repository. The repository, or the node itself
                     // when none is found, then becomes the root that ChildRecursive pushes the
                     // session down from.
-                    while (tempMdel.Parent != null)
+                    while (ancestorModel.Parent != null)
                     {
-                        if (tempMdel.Parent.Mapping == model.Mapping)
+                        if (ancestorModel.Parent.Mapping == model.Mapping)
                         {
-                            if(tempMdel.Parent.ModelType == BIModelType.User)
+                            if(ancestorModel.Parent.ModelType == BIModelType.User)
                             {
                                 // This is the mirror of the downward rule at the top of the
                                 // method. Here an equal timestamp also lets the child overwrite
                                 // the parent.
-                                if (tempMdel.Parent.CookieSession_CreatedTime <= tempMdel.CookieSession_CreatedTime)
+                                if (ancestorModel.Parent.CookieSession_CreatedTime <= ancestorModel.CookieSession_CreatedTime)
                                 {
-                                    tempMdel.Parent.Additional_cookie = model.Additional_cookie;
-                                    tempMdel.Parent.Cookie = model.Cookie;
-                                    tempMdel.Parent.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
-                                    tempMdel.Parent.SessionId = model.SessionId;
-                                    tempMdel.Parent.wSession = model.wSession;
+                                    ancestorModel.Parent.Additional_cookie = model.Additional_cookie;
+                                    ancestorModel.Parent.Cookie = model.Cookie;
+                                    ancestorModel.Parent.CookieSession_CreatedTime = model.CookieSession_CreatedTime;
+                                    ancestorModel.Parent.SessionId = model.SessionId;
+                                    ancestorModel.Parent.wSession = model.wSession;
                                 }
-                                qModel = tempMdel.Parent;
+                                qModel = ancestorModel.Parent;
                                 break;
                             }
                         }
-                        tempMdel = tempMdel.Parent;
+                        ancestorModel = ancestorModel.Parent;
                     }
                     if (qModel.Children != null)
                     {
@@ -877,18 +877,18 @@ namespace Selvivik.TestPlans.Views
                             if (selectedBIModels.ToList().Count > 0)
                             {
                                 var a = new BIModelCollection(selectedBIModels);
-                                var tempMdel = model;
+                                var ancestorModel = model;
                                 // Copies the favourite id and list from the repository ancestor
                                 // that has the same Mapping. There is no break, so the highest
                                 // matching ancestor wins.
-                                while (tempMdel.Parent != null)
+                                while (ancestorModel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
+                                    if (ancestorModel.Parent.Mapping == model.Mapping && ancestorModel.Parent.ModelType == BIModelType.User)
                                     {
-                                        model.FavoruiteId = tempMdel.Parent.FavoruiteId;
-                                        model.Favourites = tempMdel.Parent.Favourites;
+                                        model.FavoruiteId = ancestorModel.Parent.FavoruiteId;
+                                        model.Favourites = ancestorModel.Parent.Favourites;
                                     }
-                                    tempMdel = tempMdel.Parent;
+                                    ancestorModel = ancestorModel.Parent;
                                 }
 
                                 var orgFavs = new BIModelCollection(model.Favourites);
@@ -931,14 +931,14 @@ namespace Selvivik.TestPlans.Views
 
                                 TreeModelData.Instance.ReLoadFavouritesConnections_FavId(TreeModelData.Instance.SelectedRepository, TreeModelData.Instance.LoginCredentials, model.FavoruiteId);
 
-                                tempMdel = model;
+                                ancestorModel = model;
                                 // After reloading, the repository ancestor and its "Favorites"
                                 // child are pointed at the reloaded collection. Each favourite is
                                 // re-parented, given the repository parent's session time, and has
                                 // its menus rebuilt on the UI dispatcher.
-                                while (tempMdel.Parent != null)
+                                while (ancestorModel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
+                                    if (ancestorModel.Parent.Mapping == model.Mapping && ancestorModel.Parent.ModelType == BIModelType.User)
                                     {
                                         var favColl = TreeModelData.Instance.FavouritesCollection.Where(r => r.Fav_Id == model.FavoruiteId).FirstOrDefault();
                                         if (favColl == null)
@@ -947,8 +947,8 @@ namespace Selvivik.TestPlans.Views
                                             favColl.Fav_Collection;
                                         modelColl.ToList().ForEach(r =>
                                         {
-                                            r.Parent = tempMdel;
-                                            r.CookieSession_CreatedTime = tempMdel.Parent.CookieSession_CreatedTime;
+                                            r.Parent = ancestorModel;
+                                            r.CookieSession_CreatedTime = ancestorModel.Parent.CookieSession_CreatedTime;
                                             ApplicationDispatcher.Instance.Dispatch(() => {
                                                 try
                                                 {
@@ -961,15 +961,15 @@ namespace Selvivik.TestPlans.Views
                                                 }
                                             });
                                         });
-                                        tempMdel.Parent.FavoruiteId = favColl.Fav_Id;
-                                        tempMdel.Parent.Favourites = favColl.Fav_Collection;
-                                        var favNode = tempMdel.Parent.Children.Where(r => r.Name == "Favorites").FirstOrDefault();
+                                        ancestorModel.Parent.FavoruiteId = favColl.Fav_Id;
+                                        ancestorModel.Parent.Favourites = favColl.Fav_Collection;
+                                        var favNode = ancestorModel.Parent.Children.Where(r => r.Name == "Favorites").FirstOrDefault();
                                         if (favNode != null)
                                             favNode.Children = favColl.Fav_Collection;
 
                                         break;
                                     }
-                                    tempMdel = tempMdel.Parent;
+                                    ancestorModel = ancestorModel.Parent;
                                 }
                             }
                         }
@@ -981,15 +981,15 @@ namespace Selvivik.TestPlans.Views
                             if (selectedBIModels.ToList().Count > 0)
                             {
                                 var a = new BIModelCollection(selectedBIModels);
-                                var tempMdel = model;
-                                while (tempMdel.Parent != null)
+                                var ancestorModel = model;
+                                while (ancestorModel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
+                                    if (ancestorModel.Parent.Mapping == model.Mapping && ancestorModel.Parent.ModelType == BIModelType.User)
                                     {
-                                        model.FavoruiteId = tempMdel.Parent.FavoruiteId;
-                                        model.Favourites = tempMdel.Parent.Favourites;
+                                        model.FavoruiteId = ancestorModel.Parent.FavoruiteId;
+                                        model.Favourites = ancestorModel.Parent.Favourites;
                                     }
-                                    tempMdel = tempMdel.Parent;
+                                    ancestorModel = ancestorModel.Parent;
                                 }
 
                                 var orgFavs = new BIModelCollection(model.Favourites);
@@ -1029,10 +1029,10 @@ namespace Selvivik.TestPlans.Views
 
                                 TreeModelData.Instance.ReLoadFavouritesConnections_FavId(TreeModelData.Instance.SelectedRepository, TreeModelData.Instance.LoginCredentials, model.FavoruiteId);
 
-                                tempMdel = model;
-                                while (tempMdel.Parent != null)
+                                ancestorModel = model;
+                                while (ancestorModel.Parent != null)
                                 {
-                                    if (tempMdel.Parent.Mapping == model.Mapping && tempMdel.Parent.ModelType == BIModelType.User)
+                                    if (ancestorModel.Parent.Mapping == model.Mapping && ancestorModel.Parent.ModelType == BIModelType.User)
                                     {
                                         var favColl = TreeModelData.Instance.FavouritesCollection.Where(r => r.Fav_Id == model.FavoruiteId).FirstOrDefault();
                                         if (favColl == null)
@@ -1041,8 +1041,8 @@ namespace Selvivik.TestPlans.Views
                                             favColl.Fav_Collection;
                                         modelColl.ToList().ForEach(r =>
                                         {
-                                            r.Parent = tempMdel;
-                                            r.CookieSession_CreatedTime = tempMdel.Parent.CookieSession_CreatedTime;
+                                            r.Parent = ancestorModel;
+                                            r.CookieSession_CreatedTime = ancestorModel.Parent.CookieSession_CreatedTime;
                                             ApplicationDispatcher.Instance.Dispatch(() => {
                                                 try
                                                 {
@@ -1055,15 +1055,15 @@ namespace Selvivik.TestPlans.Views
                                                 }
                                             });
                                         });
-                                        tempMdel.Parent.FavoruiteId = favColl.Fav_Id;
-                                        tempMdel.Parent.Favourites = favColl.Fav_Collection;
-                                        var favNode = tempMdel.Parent.Children.Where(r => r.Name == "Favorites").FirstOrDefault();
+                                        ancestorModel.Parent.FavoruiteId = favColl.Fav_Id;
+                                        ancestorModel.Parent.Favourites = favColl.Fav_Collection;
+                                        var favNode = ancestorModel.Parent.Children.Where(r => r.Name == "Favorites").FirstOrDefault();
                                         if (favNode != null)
                                             favNode.Children = favColl.Fav_Collection;
 
                                         break;
                                     }
-                                    tempMdel = tempMdel.Parent;
+                                    ancestorModel = ancestorModel.Parent;
                                 }
                             }
                         }
