@@ -585,7 +585,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             if (IsThisPlanInSelectedTab(e))
             {
-                System.Threading.Tasks.Task.Run(() => ApplySettings_Click());
+                System.Threading.Tasks.Task.Run(() => RemoveSelectedDashboards());
             }
         }
 
@@ -799,7 +799,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// </summary>
         private void OnTimer(object sender, ElapsedEventArgs e)
         {
-            RefreshData1();
+            SaveRefreshDataInBackground();
         }
 
         /// <summary>

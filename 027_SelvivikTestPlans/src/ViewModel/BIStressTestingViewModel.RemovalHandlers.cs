@@ -22,14 +22,14 @@ namespace Selvivik.TestPlans.ViewModel
     {
         #region Command Actions
 
-        #region Apply_Click
+        #region RemoveSelectedDashboards
 
         /// <summary>
         /// Removes the selected dashboards from the plan and drops the saved ones from storage.
         /// This runs only after the user confirms, and the busy indicator is cleared on every exit
         /// path.
         /// </summary>
-        void ApplySettings_Click()
+        void RemoveSelectedDashboards()
         {
             try
             {
@@ -144,7 +144,7 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        #endregion Apply_Click
+        #endregion RemoveSelectedDashboards
 
         #endregion
 

@@ -263,7 +263,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// Runs the save on a thread-pool thread. Any exception clears dataSaving, so RefreshData
         /// stops waiting on it.
         /// </summary>
-        private async void RefreshData1()
+        private async void SaveRefreshDataInBackground()
         {
             try
             {
