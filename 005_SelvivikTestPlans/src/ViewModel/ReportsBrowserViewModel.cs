@@ -368,8 +368,7 @@ namespace Selvivik.TestPlans.ViewModel
 		{
 			get
 			{
-				BIModelCollection bIModelCollection = Selvivik.Data.TreeModelData.Instance.GetUserCollection(BIModel.Mapping);
-				return bIModelCollection;
+				return Selvivik.Data.TreeModelData.Instance.GetUserCollection(BIModel.Mapping);
 			}
 		}
 		public string NavigateUrl

@@ -342,8 +342,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
         /// </summary>
         private PerformanceModelCollection LoadPagesFromDatabase()
         {
-            PerformanceModelCollection pages = DBHelper.LoadPages(base.TestPlan_Details, BIModel);
-            return pages;
+            return DBHelper.LoadPages(base.TestPlan_Details, BIModel);
         }
 
         private static void ShowAlertBIV366()

@@ -196,8 +196,7 @@ namespace Selvivik.TestPlans.ViewModel
                         // contributes one empty nested collection per view and no report entries.
                         childcollection.Add(await Task.Run(async () =>
                         {
-                            var itemCollection = new StressModelCollection();
-                            return itemCollection;
+                            return new StressModelCollection();
                         }));
                     }
 
@@ -282,8 +281,7 @@ namespace Selvivik.TestPlans.ViewModel
                     // folder depth.
                     collection.Add(await Task.Run(async () =>
                     {
-                        StressModelCollection itemCollection = await UpdateCollection(item);
-                        return itemCollection;
+                        return await UpdateCollection(item);
                     }));
                 }
             }

@@ -20,8 +20,7 @@ namespace Selvivik.TestPlans
 
         public object GetTestPlan()
         {
-            BIPerformanceView performance = new BIPerformanceView() { DataContext = new PerformanceViewModel() };
-            return performance;
+            return new BIPerformanceView() { DataContext = new PerformanceViewModel() };
         }
         public object GetTestPlan(object testPlan)
         {
