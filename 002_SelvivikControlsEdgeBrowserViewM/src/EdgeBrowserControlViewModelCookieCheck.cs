@@ -27,9 +27,9 @@ using System.IO;
 
 namespace Selvivik.Controls.EdgeBrowser.ViewModels
 {
-    public class EdgeBrowserControlViewModelr : ViewModelBase, IViewModel
+    public class EdgeBrowserControlViewModelCookieCheck : ViewModelBase, IViewModel
     {
-        public EdgeBrowserControlViewModelr()
+        public EdgeBrowserControlViewModelCookieCheck()
         {
          
         }
@@ -45,7 +45,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
             get { return canUseBrowser; }
             set { canUseBrowser = value; }
         }
-        public EdgeBrowserControlViewModelr(string url, string instanceId, System.Collections.Generic.List<System.Net.Cookie> cookies)
+        public EdgeBrowserControlViewModelCookieCheck(string url, string instanceId, System.Collections.Generic.List<System.Net.Cookie> cookies)
         {
             this.url = url;
             this.instanceId = instanceId;
@@ -55,7 +55,7 @@ namespace Selvivik.Controls.EdgeBrowser.ViewModels
         /// <summary>
         /// The address bar visibility raises a change notice. The test plan id does not.
         /// </summary>
-        public EdgeBrowserControlViewModelr(string url, string instanceId, System.Collections.Generic.List<System.Net.Cookie> cookies, System.Windows.Visibility address_visi, int tp)
+        public EdgeBrowserControlViewModelCookieCheck(string url, string instanceId, System.Collections.Generic.List<System.Net.Cookie> cookies, System.Windows.Visibility address_visi, int tp)
         {
             this.url = url;
             this.instanceId = instanceId;
