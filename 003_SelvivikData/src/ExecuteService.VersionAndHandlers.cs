@@ -6,41 +6,41 @@ using System.Xml.Serialization;
 
 public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClientProtocol {
     
-    private GetSOAPResponseXmlPathCompletedEventHandler blh;
+    private GetSOAPResponseXmlPathCompletedEventHandler getSOAPResponseXmlPathCompletedHandlers;
     
-    private updateApplicationPropertiesCompletedEventHandler bli;
+    private updateApplicationPropertiesCompletedEventHandler updateApplicationPropertiesCompletedHandlers;
     
-    private getServerFilesListCompletedEventHandler blj;
+    private getServerFilesListCompletedEventHandler getServerFilesListCompletedHandlers;
     
-    private GetFilesInDirectoryCompletedEventHandler blk;
+    private GetFilesInDirectoryCompletedEventHandler getFilesInDirectoryCompletedHandlers;
     
-    private ExecuteStelsXmlQueryCompletedEventHandler bll;
+    private ExecuteStelsXmlQueryCompletedEventHandler executeStelsXmlQueryCompletedHandlers;
     
-    private testHDFSConnectionCompletedEventHandler blm;
+    private testHDFSConnectionCompletedEventHandler testHDFSConnectionCompletedHandlers;
     
-    private TestCSVConnectionCompletedEventHandler bln;
+    private TestCSVConnectionCompletedEventHandler testCSVConnectionCompletedHandlers;
     
-    private getResponseforRequestCompletedEventHandler blo;
+    private getResponseforRequestCompletedEventHandler getResponseforRequestCompletedHandlers;
     
-    private getWSDLOperationsCompletedEventHandler blp;
+    private getWSDLOperationsCompletedEventHandler getWSDLOperationsCompletedHandlers;
     
-    private GetStelsXmlSampleDataCompletedEventHandler blq;
+    private GetStelsXmlSampleDataCompletedEventHandler getStelsXmlSampleDataCompletedHandlers;
     
-    private TestStelsConnectionCompletedEventHandler blr;
+    private TestStelsConnectionCompletedEventHandler testStelsConnectionCompletedHandlers;
     
-    private TestFolderAvailabilityAndAccessCompletedEventHandler bls;
+    private TestFolderAvailabilityAndAccessCompletedEventHandler testFolderAvailabilityAndAccessCompletedHandlers;
     
-    private GetStelsSoapSampleDataCompletedEventHandler blt;
+    private GetStelsSoapSampleDataCompletedEventHandler getStelsSoapSampleDataCompletedHandlers;
     
-    private SaveServerFilesListCompletedEventHandler blu;
+    private SaveServerFilesListCompletedEventHandler saveServerFilesListCompletedHandlers;
     
-    private AddImmediateTriggerCompletedEventHandler blv;
+    private AddImmediateTriggerCompletedEventHandler addImmediateTriggerCompletedHandlers;
     
-    private AddOneTimeTriggerCompletedEventHandler blw;
+    private AddOneTimeTriggerCompletedEventHandler addOneTimeTriggerCompletedHandlers;
     
-    private StopExecutionPlanCompletedEventHandler blx;
+    private StopExecutionPlanCompletedEventHandler stopExecutionPlanCompletedHandlers;
     
-    private GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler bly;
+    private GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler getTestCaseStatusRunByTestPlanRunIdCompletedHandlers;
     
     /// <remarks/>
     [System.Web.Services.Protocols.SoapDocumentMethodAttribute("", RequestNamespace="http://WebSErvice/", ResponseNamespace="http://WebSErvice/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

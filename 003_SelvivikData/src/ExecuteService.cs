@@ -14,24 +14,24 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     /// </summary>
     public event  GetSOAPResponseXmlPathCompletedEventHandler GetSOAPResponseXmlPathCompleted {
         add {
-            GetSOAPResponseXmlPathCompletedEventHandler a = blh;
+            GetSOAPResponseXmlPathCompletedEventHandler a = getSOAPResponseXmlPathCompletedHandlers;
             GetSOAPResponseXmlPathCompletedEventHandler b;
             do {
                 b = a;
                 GetSOAPResponseXmlPathCompletedEventHandler c = ((GetSOAPResponseXmlPathCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blh, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getSOAPResponseXmlPathCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         // The remove accessor uses the same retry loop. Removing a handler that was never added
         // leaves the list as it was, and the loop ends after one exchange. Removing the last
         // handler stores null.
         remove {
-            GetSOAPResponseXmlPathCompletedEventHandler a = blh;
+            GetSOAPResponseXmlPathCompletedEventHandler a = getSOAPResponseXmlPathCompletedHandlers;
             GetSOAPResponseXmlPathCompletedEventHandler b;
             do {
                 b = a;
                 GetSOAPResponseXmlPathCompletedEventHandler c = ((GetSOAPResponseXmlPathCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blh, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getSOAPResponseXmlPathCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
@@ -43,357 +43,357 @@ public partial class ExecuteService : System.Web.Services.Protocols.SoapHttpClie
     /// </summary>
     public event  updateApplicationPropertiesCompletedEventHandler updateApplicationPropertiesCompleted {
         add {
-            updateApplicationPropertiesCompletedEventHandler a = bli;
+            updateApplicationPropertiesCompletedEventHandler a = updateApplicationPropertiesCompletedHandlers;
             updateApplicationPropertiesCompletedEventHandler b;
             do {
                 b = a;
                 updateApplicationPropertiesCompletedEventHandler c = ((updateApplicationPropertiesCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bli, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref updateApplicationPropertiesCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            updateApplicationPropertiesCompletedEventHandler a = bli;
+            updateApplicationPropertiesCompletedEventHandler a = updateApplicationPropertiesCompletedHandlers;
             updateApplicationPropertiesCompletedEventHandler b;
             do {
                 b = a;
                 updateApplicationPropertiesCompletedEventHandler c = ((updateApplicationPropertiesCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bli, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref updateApplicationPropertiesCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  getServerFilesListCompletedEventHandler getServerFilesListCompleted {
         add {
-            getServerFilesListCompletedEventHandler a = blj;
+            getServerFilesListCompletedEventHandler a = getServerFilesListCompletedHandlers;
             getServerFilesListCompletedEventHandler b;
             do {
                 b = a;
                 getServerFilesListCompletedEventHandler c = ((getServerFilesListCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blj, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getServerFilesListCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            getServerFilesListCompletedEventHandler a = blj;
+            getServerFilesListCompletedEventHandler a = getServerFilesListCompletedHandlers;
             getServerFilesListCompletedEventHandler b;
             do {
                 b = a;
                 getServerFilesListCompletedEventHandler c = ((getServerFilesListCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blj, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getServerFilesListCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  GetFilesInDirectoryCompletedEventHandler GetFilesInDirectoryCompleted {
         add {
-            GetFilesInDirectoryCompletedEventHandler a = blk;
+            GetFilesInDirectoryCompletedEventHandler a = getFilesInDirectoryCompletedHandlers;
             GetFilesInDirectoryCompletedEventHandler b;
             do {
                 b = a;
                 GetFilesInDirectoryCompletedEventHandler c = ((GetFilesInDirectoryCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blk, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getFilesInDirectoryCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            GetFilesInDirectoryCompletedEventHandler a = blk;
+            GetFilesInDirectoryCompletedEventHandler a = getFilesInDirectoryCompletedHandlers;
             GetFilesInDirectoryCompletedEventHandler b;
             do {
                 b = a;
                 GetFilesInDirectoryCompletedEventHandler c = ((GetFilesInDirectoryCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blk, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getFilesInDirectoryCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  ExecuteStelsXmlQueryCompletedEventHandler ExecuteStelsXmlQueryCompleted {
         add {
-            ExecuteStelsXmlQueryCompletedEventHandler a = bll;
+            ExecuteStelsXmlQueryCompletedEventHandler a = executeStelsXmlQueryCompletedHandlers;
             ExecuteStelsXmlQueryCompletedEventHandler b;
             do {
                 b = a;
                 ExecuteStelsXmlQueryCompletedEventHandler c = ((ExecuteStelsXmlQueryCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bll, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref executeStelsXmlQueryCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            ExecuteStelsXmlQueryCompletedEventHandler a = bll;
+            ExecuteStelsXmlQueryCompletedEventHandler a = executeStelsXmlQueryCompletedHandlers;
             ExecuteStelsXmlQueryCompletedEventHandler b;
             do {
                 b = a;
                 ExecuteStelsXmlQueryCompletedEventHandler c = ((ExecuteStelsXmlQueryCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bll, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref executeStelsXmlQueryCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  testHDFSConnectionCompletedEventHandler testHDFSConnectionCompleted {
         add {
-            testHDFSConnectionCompletedEventHandler a = blm;
+            testHDFSConnectionCompletedEventHandler a = testHDFSConnectionCompletedHandlers;
             testHDFSConnectionCompletedEventHandler b;
             do {
                 b = a;
                 testHDFSConnectionCompletedEventHandler c = ((testHDFSConnectionCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blm, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testHDFSConnectionCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            testHDFSConnectionCompletedEventHandler a = blm;
+            testHDFSConnectionCompletedEventHandler a = testHDFSConnectionCompletedHandlers;
             testHDFSConnectionCompletedEventHandler b;
             do {
                 b = a;
                 testHDFSConnectionCompletedEventHandler c = ((testHDFSConnectionCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blm, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testHDFSConnectionCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  TestCSVConnectionCompletedEventHandler TestCSVConnectionCompleted {
         add {
-            TestCSVConnectionCompletedEventHandler a = bln;
+            TestCSVConnectionCompletedEventHandler a = testCSVConnectionCompletedHandlers;
             TestCSVConnectionCompletedEventHandler b;
             do {
                 b = a;
                 TestCSVConnectionCompletedEventHandler c = ((TestCSVConnectionCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bln, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testCSVConnectionCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            TestCSVConnectionCompletedEventHandler a = bln;
+            TestCSVConnectionCompletedEventHandler a = testCSVConnectionCompletedHandlers;
             TestCSVConnectionCompletedEventHandler b;
             do {
                 b = a;
                 TestCSVConnectionCompletedEventHandler c = ((TestCSVConnectionCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bln, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testCSVConnectionCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  getResponseforRequestCompletedEventHandler getResponseforRequestCompleted {
         add {
-            getResponseforRequestCompletedEventHandler a = blo;
+            getResponseforRequestCompletedEventHandler a = getResponseforRequestCompletedHandlers;
             getResponseforRequestCompletedEventHandler b;
             do {
                 b = a;
                 getResponseforRequestCompletedEventHandler c = ((getResponseforRequestCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blo, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getResponseforRequestCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            getResponseforRequestCompletedEventHandler a = blo;
+            getResponseforRequestCompletedEventHandler a = getResponseforRequestCompletedHandlers;
             getResponseforRequestCompletedEventHandler b;
             do {
                 b = a;
                 getResponseforRequestCompletedEventHandler c = ((getResponseforRequestCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blo, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getResponseforRequestCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  getWSDLOperationsCompletedEventHandler getWSDLOperationsCompleted {
         add {
-            getWSDLOperationsCompletedEventHandler a = blp;
+            getWSDLOperationsCompletedEventHandler a = getWSDLOperationsCompletedHandlers;
             getWSDLOperationsCompletedEventHandler b;
             do {
                 b = a;
                 getWSDLOperationsCompletedEventHandler c = ((getWSDLOperationsCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blp, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getWSDLOperationsCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            getWSDLOperationsCompletedEventHandler a = blp;
+            getWSDLOperationsCompletedEventHandler a = getWSDLOperationsCompletedHandlers;
             getWSDLOperationsCompletedEventHandler b;
             do {
                 b = a;
                 getWSDLOperationsCompletedEventHandler c = ((getWSDLOperationsCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blp, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getWSDLOperationsCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  GetStelsXmlSampleDataCompletedEventHandler GetStelsXmlSampleDataCompleted {
         add {
-            GetStelsXmlSampleDataCompletedEventHandler a = blq;
+            GetStelsXmlSampleDataCompletedEventHandler a = getStelsXmlSampleDataCompletedHandlers;
             GetStelsXmlSampleDataCompletedEventHandler b;
             do {
                 b = a;
                 GetStelsXmlSampleDataCompletedEventHandler c = ((GetStelsXmlSampleDataCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blq, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getStelsXmlSampleDataCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            GetStelsXmlSampleDataCompletedEventHandler a = blq;
+            GetStelsXmlSampleDataCompletedEventHandler a = getStelsXmlSampleDataCompletedHandlers;
             GetStelsXmlSampleDataCompletedEventHandler b;
             do {
                 b = a;
                 GetStelsXmlSampleDataCompletedEventHandler c = ((GetStelsXmlSampleDataCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blq, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getStelsXmlSampleDataCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  TestStelsConnectionCompletedEventHandler TestStelsConnectionCompleted {
         add {
-            TestStelsConnectionCompletedEventHandler a = blr;
+            TestStelsConnectionCompletedEventHandler a = testStelsConnectionCompletedHandlers;
             TestStelsConnectionCompletedEventHandler b;
             do {
                 b = a;
                 TestStelsConnectionCompletedEventHandler c = ((TestStelsConnectionCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blr, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testStelsConnectionCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            TestStelsConnectionCompletedEventHandler a = blr;
+            TestStelsConnectionCompletedEventHandler a = testStelsConnectionCompletedHandlers;
             TestStelsConnectionCompletedEventHandler b;
             do {
                 b = a;
                 TestStelsConnectionCompletedEventHandler c = ((TestStelsConnectionCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blr, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testStelsConnectionCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  TestFolderAvailabilityAndAccessCompletedEventHandler TestFolderAvailabilityAndAccessCompleted {
         add {
-            TestFolderAvailabilityAndAccessCompletedEventHandler a = bls;
+            TestFolderAvailabilityAndAccessCompletedEventHandler a = testFolderAvailabilityAndAccessCompletedHandlers;
             TestFolderAvailabilityAndAccessCompletedEventHandler b;
             do {
                 b = a;
                 TestFolderAvailabilityAndAccessCompletedEventHandler c = ((TestFolderAvailabilityAndAccessCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bls, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testFolderAvailabilityAndAccessCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            TestFolderAvailabilityAndAccessCompletedEventHandler a = bls;
+            TestFolderAvailabilityAndAccessCompletedEventHandler a = testFolderAvailabilityAndAccessCompletedHandlers;
             TestFolderAvailabilityAndAccessCompletedEventHandler b;
             do {
                 b = a;
                 TestFolderAvailabilityAndAccessCompletedEventHandler c = ((TestFolderAvailabilityAndAccessCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bls, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref testFolderAvailabilityAndAccessCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  GetStelsSoapSampleDataCompletedEventHandler GetStelsSoapSampleDataCompleted {
         add {
-            GetStelsSoapSampleDataCompletedEventHandler a = blt;
+            GetStelsSoapSampleDataCompletedEventHandler a = getStelsSoapSampleDataCompletedHandlers;
             GetStelsSoapSampleDataCompletedEventHandler b;
             do {
                 b = a;
                 GetStelsSoapSampleDataCompletedEventHandler c = ((GetStelsSoapSampleDataCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blt, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getStelsSoapSampleDataCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            GetStelsSoapSampleDataCompletedEventHandler a = blt;
+            GetStelsSoapSampleDataCompletedEventHandler a = getStelsSoapSampleDataCompletedHandlers;
             GetStelsSoapSampleDataCompletedEventHandler b;
             do {
                 b = a;
                 GetStelsSoapSampleDataCompletedEventHandler c = ((GetStelsSoapSampleDataCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blt, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getStelsSoapSampleDataCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  SaveServerFilesListCompletedEventHandler SaveServerFilesListCompleted {
         add {
-            SaveServerFilesListCompletedEventHandler a = blu;
+            SaveServerFilesListCompletedEventHandler a = saveServerFilesListCompletedHandlers;
             SaveServerFilesListCompletedEventHandler b;
             do {
                 b = a;
                 SaveServerFilesListCompletedEventHandler c = ((SaveServerFilesListCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blu, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref saveServerFilesListCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            SaveServerFilesListCompletedEventHandler a = blu;
+            SaveServerFilesListCompletedEventHandler a = saveServerFilesListCompletedHandlers;
             SaveServerFilesListCompletedEventHandler b;
             do {
                 b = a;
                 SaveServerFilesListCompletedEventHandler c = ((SaveServerFilesListCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blu, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref saveServerFilesListCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  AddImmediateTriggerCompletedEventHandler AddImmediateTriggerCompleted {
         add {
-            AddImmediateTriggerCompletedEventHandler a = blv;
+            AddImmediateTriggerCompletedEventHandler a = addImmediateTriggerCompletedHandlers;
             AddImmediateTriggerCompletedEventHandler b;
             do {
                 b = a;
                 AddImmediateTriggerCompletedEventHandler c = ((AddImmediateTriggerCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blv, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref addImmediateTriggerCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            AddImmediateTriggerCompletedEventHandler a = blv;
+            AddImmediateTriggerCompletedEventHandler a = addImmediateTriggerCompletedHandlers;
             AddImmediateTriggerCompletedEventHandler b;
             do {
                 b = a;
                 AddImmediateTriggerCompletedEventHandler c = ((AddImmediateTriggerCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blv, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref addImmediateTriggerCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  AddOneTimeTriggerCompletedEventHandler AddOneTimeTriggerCompleted {
         add {
-            AddOneTimeTriggerCompletedEventHandler a = blw;
+            AddOneTimeTriggerCompletedEventHandler a = addOneTimeTriggerCompletedHandlers;
             AddOneTimeTriggerCompletedEventHandler b;
             do {
                 b = a;
                 AddOneTimeTriggerCompletedEventHandler c = ((AddOneTimeTriggerCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blw, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref addOneTimeTriggerCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            AddOneTimeTriggerCompletedEventHandler a = blw;
+            AddOneTimeTriggerCompletedEventHandler a = addOneTimeTriggerCompletedHandlers;
             AddOneTimeTriggerCompletedEventHandler b;
             do {
                 b = a;
                 AddOneTimeTriggerCompletedEventHandler c = ((AddOneTimeTriggerCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blw, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref addOneTimeTriggerCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  StopExecutionPlanCompletedEventHandler StopExecutionPlanCompleted {
         add {
-            StopExecutionPlanCompletedEventHandler a = blx;
+            StopExecutionPlanCompletedEventHandler a = stopExecutionPlanCompletedHandlers;
             StopExecutionPlanCompletedEventHandler b;
             do {
                 b = a;
                 StopExecutionPlanCompletedEventHandler c = ((StopExecutionPlanCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blx, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref stopExecutionPlanCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            StopExecutionPlanCompletedEventHandler a = blx;
+            StopExecutionPlanCompletedEventHandler a = stopExecutionPlanCompletedHandlers;
             StopExecutionPlanCompletedEventHandler b;
             do {
                 b = a;
                 StopExecutionPlanCompletedEventHandler c = ((StopExecutionPlanCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref blx, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref stopExecutionPlanCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
     
     public event  GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler GetTestCaseStatusRunByTestPlanRunIdCompleted {
         add {
-            GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler a = bly;
+            GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler a = getTestCaseStatusRunByTestPlanRunIdCompletedHandlers;
             GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler b;
             do {
                 b = a;
                 GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler c = ((GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler)(System.Delegate.Combine(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bly, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getTestCaseStatusRunByTestPlanRunIdCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
         remove {
-            GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler a = bly;
+            GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler a = getTestCaseStatusRunByTestPlanRunIdCompletedHandlers;
             GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler b;
             do {
                 b = a;
                 GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler c = ((GetTestCaseStatusRunByTestPlanRunIdCompletedEventHandler)(System.Delegate.Remove(b, value)));
-                a = System.Threading.Interlocked.CompareExchange(ref bly, c, b);
+                a = System.Threading.Interlocked.CompareExchange(ref getTestCaseStatusRunByTestPlanRunIdCompletedHandlers, c, b);
             } while ((object)a != (object)b);
         }
     }
