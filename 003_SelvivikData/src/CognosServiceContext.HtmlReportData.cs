@@ -89,9 +89,9 @@ namespace Selvivik.Data
                     model.SessionId = CreateSessionId(model);
                 }
                 c1[0].value = model.SessionId;
-                hdrSession hhh = new hdrSession();
-                hhh.cookieVars = c1;
-                h.hdrSession = hhh;
+                hdrSession sessionPart = new hdrSession();
+                sessionPart.cookieVars = c1;
+                h.hdrSession = sessionPart;
                 // The stored header replaces the locally built header h. That local header is only
                 // used when no entry exists for this model.
                 if (biBusHeaderValue.ContainsKey(model.Id.ToString()))

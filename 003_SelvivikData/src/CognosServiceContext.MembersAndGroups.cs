@@ -87,20 +87,20 @@ namespace Selvivik.Data
                     // The array is sized from one GetCookies call and filled from a second. Both
                     // calls must return the same number of cookies for the same URL, or the loop
                     // would index past the end.
-                    setCookieVar[] cv2 = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
+                    setCookieVar[] setCookieVars = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
                     int iVal2 = 0;
                     foreach (Cookie cookies in model.Additional_cookie.GetCookies(new Uri(model.Additional_url)))
                     {
-                        cv2[iVal2] = new setCookieVar();
-                        cv2[iVal2].domain = cookies.Domain;
-                        cv2[iVal2].name = cookies.Name;
-                        cv2[iVal2].path = cookies.Path;
-                        cv2[iVal2].value = cookies.Value;
+                        setCookieVars[iVal2] = new setCookieVar();
+                        setCookieVars[iVal2].domain = cookies.Domain;
+                        setCookieVars[iVal2].name = cookies.Name;
+                        setCookieVars[iVal2].path = cookies.Path;
+                        setCookieVars[iVal2].value = cookies.Value;
                         iVal2 = iVal2 + 1;
                     }
                     // The extra login cookies are attached to the header in use and replace any
                     // setCookieVars it already carried.
-                    cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = cv2;
+                    cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = setCookieVars;
                 }
                 // Every object returned carries these properties. Code that reads the results
                 // depends on the properties requested here.
@@ -242,18 +242,18 @@ namespace Selvivik.Data
                 if (model.Additional_cookie != null)
                 {
                     // The count and the enumeration come from two GetCookies calls and must agree.
-                    setCookieVar[] cv2 = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
+                    setCookieVar[] setCookieVars = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
                     int iVal2 = 0;
                     foreach (Cookie cookies in model.Additional_cookie.GetCookies(new Uri(model.Additional_url)))
                     {
-                        cv2[iVal2] = new setCookieVar();
-                        cv2[iVal2].domain = cookies.Domain;
-                        cv2[iVal2].name = cookies.Name;
-                        cv2[iVal2].path = cookies.Path;
-                        cv2[iVal2].value = cookies.Value;
+                        setCookieVars[iVal2] = new setCookieVar();
+                        setCookieVars[iVal2].domain = cookies.Domain;
+                        setCookieVars[iVal2].name = cookies.Name;
+                        setCookieVars[iVal2].path = cookies.Path;
+                        setCookieVars[iVal2].value = cookies.Value;
                         iVal2 = iVal2 + 1;
                     }
-                    cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = cv2;
+                    cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = setCookieVars;
                 }
 
                 // The "//group" step matches groups at any depth under the namespace. For example,
@@ -352,18 +352,18 @@ namespace Selvivik.Data
                 {
                     // The array is sized from one GetCookies call and filled from a second, so
                     // both must return the same cookies.
-                    setCookieVar[] cv2 = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
+                    setCookieVar[] setCookieVars = new setCookieVar[model.Additional_cookie.GetCookies(new Uri(model.Additional_url)).Count];
                     int iVal2 = 0;
                     foreach (Cookie cookies in model.Additional_cookie.GetCookies(new Uri(model.Additional_url)))
                     {
-                        cv2[iVal2] = new setCookieVar();
-                        cv2[iVal2].domain = cookies.Domain;
-                        cv2[iVal2].name = cookies.Name;
-                        cv2[iVal2].path = cookies.Path;
-                        cv2[iVal2].value = cookies.Value;
+                        setCookieVars[iVal2] = new setCookieVar();
+                        setCookieVars[iVal2].domain = cookies.Domain;
+                        setCookieVars[iVal2].name = cookies.Name;
+                        setCookieVars[iVal2].path = cookies.Path;
+                        setCookieVars[iVal2].value = cookies.Value;
                         iVal2 = iVal2 + 1;
                     }
-                    cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = cv2;
+                    cognosMetadataHelper.biBusHeaderValue.hdrSession.setCookieVars = setCookieVars;
                 }
 
                 // The "//account" step matches accounts at any depth. For example, "LDAP" gives

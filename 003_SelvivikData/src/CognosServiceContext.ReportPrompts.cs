@@ -262,7 +262,7 @@ namespace Selvivik.Data
 
                 System.Threading.Thread.Sleep(lwrequestResponseWaitTime * 1000);
                 byte[] data2 = null;
-                string test2 = string.Empty;
+                string promptPageXml = string.Empty;
 
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                     | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
@@ -279,16 +279,16 @@ namespace Selvivik.Data
                 {
                     using (StreamReader readers = new StreamReader(new MemoryStream(data2), System.Text.Encoding.UTF8))
                     {
-                        test2 = readers.ReadToEnd();
+                        promptPageXml = readers.ReadToEnd();
                     }
                 }
 
-                test2=test2.Replace("rds:", "");
-                test2 = ReAlignxml(test2);
+                promptPageXml=promptPageXml.Replace("rds:", "");
+                promptPageXml = ReAlignxml(promptPageXml);
 
 
                 CognosPromptModelCollection models = new CognosPromptModelCollection();
-                var xreport = System.Xml.XmlReader.Create(new System.IO.StringReader(test2), settings1);
+                var xreport = System.Xml.XmlReader.Create(new System.IO.StringReader(promptPageXml), settings1);
                 xreport.MoveToContent();
                 while (!xreport.EOF)                
                 {

@@ -68,10 +68,10 @@ namespace Selvivik.Data
                             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uriString);
                             try
                             {
-                                string str5 = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["NetworkCredentialsType"].ToString();
+                                string credentialsTypeSetting = Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["NetworkCredentialsType"].ToString();
                                 // Enum.Parse throws on an unknown value; the catch logs it and the
                                 // request goes out with no credentials set.
-                                Selvivik.Common.NetWorkConnectionType connectionType = (Selvivik.Common.NetWorkConnectionType)Enum.Parse(typeof(Selvivik.Common.NetWorkConnectionType), str5);
+                                Selvivik.Common.NetWorkConnectionType connectionType = (Selvivik.Common.NetWorkConnectionType)Enum.Parse(typeof(Selvivik.Common.NetWorkConnectionType), credentialsTypeSetting);
                                 if (connectionType.ToString() == "DefaultCredentials")
                                 {
                                     request.Credentials = System.Net.CredentialCache.DefaultCredentials;
@@ -116,15 +116,15 @@ namespace Selvivik.Data
                             // sent on every page request.
                             request.Headers.Add("X-Tableau-auth", model.SessionId);
                             request.CookieContainer = model.Additional_cookie;
-                            string str7;
+                            string responseText;
                             using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
                             using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8))
                             {
-                                str7 = reader.ReadToEnd();
+                                responseText = reader.ReadToEnd();
                             }
-                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, str7);
-                            num8 = ParseTableauPagination(str7);
-                            List<BIModel> list2 = ParseTableauObjectsSites(str7, "");
+                            Selvivik.Common.Logging.Logger4Net.Write(Selvivik.Common.Logging.LogLevel.Debug, responseText);
+                            num8 = ParseTableauPagination(responseText);
+                            List<BIModel> list2 = ParseTableauObjectsSites(responseText, "");
                             // An empty page ends paging early, even when more pages were allowed
                             // by num4.
                             if (list2.Count <= 0)

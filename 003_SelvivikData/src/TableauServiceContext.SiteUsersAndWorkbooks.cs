@@ -62,21 +62,21 @@ namespace Selvivik.Data
     /// Arrays are equal when they are the same reference, or when they have the same length and
     /// equal elements in order. Null against non-null is unequal.
     /// </summary>
-    private bool ArraysEqual<T>(T[] a1, T[] a2)
+    private bool ArraysEqual<T>(T[] first, T[] second)
     {
-      if (ReferenceEquals(a1, a2))
+      if (ReferenceEquals(first, second))
         return true;
 
-      if (a1 == null || a2 == null)
+      if (first == null || second == null)
         return false;
 
-      if (a1.Length != a2.Length)
+      if (first.Length != second.Length)
         return false;
 
       EqualityComparer<T> comparer = EqualityComparer<T>.Default;
-      for (int i = 0; i < a1.Length; i++)
+      for (int i = 0; i < first.Length; i++)
       {
-        if (!comparer.Equals(a1[i], a2[i])) return false;
+        if (!comparer.Equals(first[i], second[i])) return false;
       }
       return true;
     }

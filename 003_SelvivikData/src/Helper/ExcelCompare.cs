@@ -508,12 +508,12 @@ namespace Selvivik.Data.Helper
                     }
                 }
                 catch { }
-                foreach (var r1 in Benchmark_sheets)
+                foreach (var benchmarkSheet in Benchmark_sheets)
                 {
-                    var benchmarkshape = r1.Shapes;
+                    var benchmarkshape = benchmarkSheet.Shapes;
                     var benchmarkshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>(benchmarkshape.AsEnumerable());
                     var resultshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>();
-                    var worksheet_Name = r1.Name;
+                    var worksheet_Name = benchmarkSheet.Name;
                     var resultWorksheet = (Result_sheets.Where(r => (r.Name) == (worksheet_Name))).FirstOrDefault();
                     // count is the index of the sheet just added, which keeps output sheets in the
                     // same order as the benchmark sheets.
@@ -525,12 +525,12 @@ namespace Selvivik.Data.Helper
 
                         // The same inclusive last used row bound applies here: index 9 means ten
                         // rows.
-                        for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
+                        for (int i = 0; i < benchmarkSheet.UsedCellRange.ToIndex.RowIndex + 1; i++)
                         {
 
-                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
+                            Parallel.For(0, benchmarkSheet.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
                             {
-                                var benchmarkValue = r1.Cells[i, j].GetValue().Value.RawValue;
+                                var benchmarkValue = benchmarkSheet.Cells[i, j].GetValue().Value.RawValue;
 
                                 // Only non-empty benchmark cells are copied into a benchmark-only
                                 // sheet.
@@ -563,7 +563,7 @@ namespace Selvivik.Data.Helper
                                 {
                                     temp_worksheet.Cells[i, j].SetForeColor(fill);
                                     temp_worksheet.ViewState.TabColor = fill;
-                                    r1.Cells[i, j].SetFill(background);
+                                    benchmarkSheet.Cells[i, j].SetFill(background);
                                 }
                                 catch { }
                                 try
@@ -572,7 +572,7 @@ namespace Selvivik.Data.Helper
                                     // The benchmark cell's number format is copied, so dates and
                                     // numbers show as they do in the benchmark even though the
                                     // value is written as text.
-                                    temp_worksheet.Cells[i, j].SetFormat(r1.Cells[i, j].GetFormat().Value);
+                                    temp_worksheet.Cells[i, j].SetFormat(benchmarkSheet.Cells[i, j].GetFormat().Value);
                                 }
                                 catch { }
                             });
@@ -588,12 +588,12 @@ namespace Selvivik.Data.Helper
                         var resultshape = Resulttemp_Wrksheet.Shapes;
                         resultshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>(resultshape.AsEnumerable());
 
-                        for (int i = 0; i < Math.Max(r1.UsedCellRange.ToIndex.RowIndex, Resulttemp_Wrksheet.UsedCellRange.ToIndex.RowIndex) + 1; i++)
+                        for (int i = 0; i < Math.Max(benchmarkSheet.UsedCellRange.ToIndex.RowIndex, Resulttemp_Wrksheet.UsedCellRange.ToIndex.RowIndex) + 1; i++)
                         {
 
-                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
+                            Parallel.For(0, benchmarkSheet.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
                             {
-                                var benchmarkValue = r1.Cells[i, j].GetValue().Value.RawValue;
+                                var benchmarkValue = benchmarkSheet.Cells[i, j].GetValue().Value.RawValue;
                                 var resultValue = Resulttemp_Wrksheet.Cells[i, j].GetValue().Value.RawValue;
                                 // A cell empty on both sides is skipped, so an all-empty row adds
                                 // nothing to the output.
@@ -638,7 +638,7 @@ namespace Selvivik.Data.Helper
                                     try
                                     {
                                         temp_worksheet.Cells[i, j].SetForeColor(fill);
-                                        r1.Cells[i, j].SetFill(background);
+                                        benchmarkSheet.Cells[i, j].SetFill(background);
                                         Resulttemp_Wrksheet.Cells[i, j].SetFill(background);
                                         temp_worksheet.ViewState.TabColor = fill;
                                     }
@@ -647,7 +647,7 @@ namespace Selvivik.Data.Helper
                                 try
                                 {
                                     temp_worksheet.Cells[i, j].SetValue(msg);
-                                    temp_worksheet.Cells[i, j].SetFormat(r1.Cells[i, j].GetFormat().Value);
+                                    temp_worksheet.Cells[i, j].SetFormat(benchmarkSheet.Cells[i, j].GetFormat().Value);
                                 }
                                 catch { }
                             });
@@ -727,11 +727,11 @@ namespace Selvivik.Data.Helper
                 }
                 // This second pass is meant for result sheets with no benchmark counterpart. Such
                 // sheets get the "RS_" prefix and are appended after the benchmark sheets.
-                foreach (var r1 in Result_sheets)
+                foreach (var resultSheet in Result_sheets)
                 {
-                    var worksheet_Name = r1.Name;
+                    var worksheet_Name = resultSheet.Name;
                     var r2 = Benchmark_sheets.Where(r => (r.Name) == (worksheet_Name)).FirstOrDefault();
-                    var resultshape = r1.Shapes;
+                    var resultshape = resultSheet.Shapes;
                     var resultshapes = new ObservableCollection<Telerik.Windows.Documents.Spreadsheet.Model.Shapes.FloatingShapeBase>(resultshape.AsEnumerable());
                     if (r2 == null)
                     {
@@ -739,12 +739,12 @@ namespace Selvivik.Data.Helper
                         var temp_worksheet = temp_workbook.Worksheets[count];
                         temp_worksheet.Name = "RS_" + worksheet_Name;
 
-                        for (int i = 0; i < r1.UsedCellRange.ToIndex.RowIndex + 1; i++)
+                        for (int i = 0; i < resultSheet.UsedCellRange.ToIndex.RowIndex + 1; i++)
                         {
 
-                            Parallel.For(0, r1.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
+                            Parallel.For(0, resultSheet.Columns.Count, new ParallelOptions() { MaxDegreeOfParallelism = 1 }, j =>
                             {
-                                var resultValue = r1.Cells[i, j].GetValue().Value.RawValue;
+                                var resultValue = resultSheet.Cells[i, j].GetValue().Value.RawValue;
                                 // Only non-empty result cells are copied.
                                 if (string.IsNullOrEmpty(resultValue))
                                 {
@@ -773,14 +773,14 @@ namespace Selvivik.Data.Helper
                                 try
                                 {
                                     temp_worksheet.Cells[i, j].SetForeColor(fill);
-                                    r1.Cells[i, j].SetFill(background);
+                                    resultSheet.Cells[i, j].SetFill(background);
                                     temp_worksheet.ViewState.TabColor = fill;
                                 }
                                 catch { }
                                 try
                                 {
                                     temp_worksheet.Cells[i, j].SetValue(msg);
-                                    temp_worksheet.Cells[i, j].SetFormat(r1.Cells[i, j].GetFormat().Value);
+                                    temp_worksheet.Cells[i, j].SetFormat(resultSheet.Cells[i, j].GetFormat().Value);
                                 }
                                 catch { }
                             });
