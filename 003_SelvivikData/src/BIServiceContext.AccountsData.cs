@@ -52,12 +52,11 @@ namespace Selvivik.Data
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
 
-                // BI-136 added TLS12
+                // TLS 1.2 is allowed as well
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                //BI-138
                 int maxServicePointIdelTime = 100;
                 int.TryParse(Selvivik.Common.ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out maxServicePointIdelTime);
-                ServicePointManager.MaxServicePointIdleTime = maxServicePointIdelTime * 1000;  // BI-138 pick from Config file
+                ServicePointManager.MaxServicePointIdleTime = maxServicePointIdelTime * 1000;  // the idle time is read from the config file
                 if (model.Obiee_webservice_version == SupportedOBIEEWebServiceVersion.Version5)
                 {
                     Service_10G.SecurityService securityService_OBIEE = new Service_10G.SecurityService(webServiceURL);

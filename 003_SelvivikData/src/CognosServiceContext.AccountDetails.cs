@@ -38,7 +38,6 @@ namespace Selvivik.Data
             OBIEEAccountsCollection list = new OBIEEAccountsCollection();
             try
             {
-                // SLA-2058
                 ServicePointManager.Expect100Continue = false;
                 ServicePointManager.DefaultConnectionLimit = 48;
                 // Certificates are accepted only when the platform reports no SSL policy errors.
@@ -53,7 +52,7 @@ namespace Selvivik.Data
                 // the default of 100. The result is then an idle time of 0 ms, not 100 s. A value
                 // of 100 gives 100 * 1000 = 100000 ms.
                 int.TryParse(ConfigSharedData.Instance.ConfigSettings["MaxServicePointIdleTime"].ToString(), out MaxServicePointIdleTime);
-                ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000; //SLA-1793
+                ServicePointManager.MaxServicePointIdleTime = MaxServicePointIdleTime * 1000;
                 CookieContainer cookies = new CookieContainer();
 
                 // For these connection types the session is checked or refreshed before
