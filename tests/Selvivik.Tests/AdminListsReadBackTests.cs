@@ -14,7 +14,7 @@ namespace Selvivik.Tests
     /// </summary>
     public class AdminListsReadBackTests
     {
-        private const string Connections = "003_SelvivikData/src/DBManager.10.cs";
+        private const string Connections = "003_SelvivikData/src/DBManager.ExternalConnections.cs";
 
         public static IEnumerable<object[]> Lists => Reads.Keys.Select(k => new object[] { k });
 
@@ -30,7 +30,7 @@ namespace Selvivik.Tests
         {
             ["PowerBISecurityModel"] = r =>
             {
-                int id = r.Save("003_SelvivikData/src/DBManager.11.cs", "INSERT_SECURITY_POWERBI", "V_ID", "V_MODELNAME", "Sales", "V_DESCRIPTION", "", "V_CREATED_BY", 5, "V_ROLES", B("[]"), "V_USERLIST", B("[]"));
+                int id = r.Save("003_SelvivikData/src/DBManager.SuitesAndTemplates.cs", "INSERT_SECURITY_POWERBI", "V_ID", "V_MODELNAME", "Sales", "V_DESCRIPTION", "", "V_CREATED_BY", 5, "V_ROLES", B("[]"), "V_USERLIST", B("[]"));
                 Assert.Equal(id, r.Single("GET_POWERBI_SECURITY_MODELS", "V_USER_ID", 5)["ID"]);
                 Assert.Empty(r.Rows("GET_POWERBI_SECURITY_MODELS", "V_USER_ID", 6).Rows);
             },
@@ -47,13 +47,13 @@ namespace Selvivik.Tests
                     "V_BASEDN", "dc=x", "V_USERDN", "cn=u", "V_NAME", "LDAP", "V_CREATED_BY", 1, "V_UPDATED_BY", 1);
                 Assert.Equal(id, r.Single("GET_LDAP_CONNECTIONS", "V_USER_ID", 1)["ID"]);
                 // An LDAP user's login (DBManager.ValidateLoginCredentials) finds the connection it was given.
-                int user = r.Save("003_SelvivikData/src/DBManager.8.cs", "INSERT_LOGIN_USERS", "V_USER_ID", "V_USER_NAME", "dir", "V_IS_LDAP", 'Y', "V_LDAP_ID", id, "V_USER_ID", 0);
+                int user = r.Save("003_SelvivikData/src/DBManager.UsersAndGroups.cs", "INSERT_LOGIN_USERS", "V_USER_ID", "V_USER_NAME", "dir", "V_IS_LDAP", 'Y', "V_LDAP_ID", id, "V_USER_ID", 0);
                 Assert.Equal(id, r.Single("GET_LDAP_CONNECTIONS", "V_USER_ID", user)["ID"]);
                 Assert.Empty(r.Rows("GET_LDAP_CONNECTIONS", "V_USER_ID", user + 1).Rows);
             },
             ["BICatalog"] = r =>
             {
-                int id = r.Save("003_SelvivikData/src/DBManager.5.cs", "insert_bi_catalog", "V_CATALOG_ID", "V_BI_CONN_ID", 3, "V_CATALOG_ID", 0, "V_BI_CATALOG_PRJ1", B("Sales"), "V_BI_CONN_USER", "bi");
+                int id = r.Save("003_SelvivikData/src/DBManager.CatalogsAndPlans.cs", "insert_bi_catalog", "V_CATALOG_ID", "V_BI_CONN_ID", 3, "V_CATALOG_ID", 0, "V_BI_CATALOG_PRJ1", B("Sales"), "V_BI_CONN_USER", "bi");
                 Assert.Equal(id, r.Single("GET_BI_CATALOG_ID", "V_BI_CONN_ID", 3, "V_BI_USER", "bi")["CATALOG_ID"]);
                 Assert.Empty(r.Rows("GET_BI_CATALOG_ID", "V_BI_CONN_ID", 3, "V_BI_USER", "other").Rows);
             },

@@ -127,7 +127,7 @@ namespace Selvivik.Tests
         [PostgresFact]
         public void DeletedUser_IsNoLongerListed_AndIsRefusedAtLogin()
         {
-            const string f = "003_SelvivikData/src/DBManager.8.cs";
+            const string f = "003_SelvivikData/src/DBManager.UsersAndGroups.cs";
             using (var db = new RepositorySchemaTests.ScratchDatabase())
             {
                 var r = new RepositoryReadBackTests.Repo(db.ConnectionString);
@@ -162,7 +162,7 @@ namespace Selvivik.Tests
         [PostgresFact]
         public void DeletedGroup_NoLongerGivesItsMemberTheGroupOrItsConnections()
         {
-            const string f = "003_SelvivikData/src/DBManager.8.cs";
+            const string f = "003_SelvivikData/src/DBManager.UsersAndGroups.cs";
             using (var db = new RepositorySchemaTests.ScratchDatabase())
             {
                 var r = new RepositoryReadBackTests.Repo(db.ConnectionString);
@@ -171,8 +171,8 @@ namespace Selvivik.Tests
                 DBManager.SaveGroups(repository, group);
                 int user = r.Save(f, "INSERT_LOGIN_USERS", "V_USER_ID", "V_USER_NAME", "tester", "V_PASSWORD", "x", "V_USER_ID", 0);
                 r.Write(f, "INSERT_USER_GROUP_MAPPING", "V_USERNAME", "tester", "V_USER_ID", user, "V_GROUP_ID", group.GroupId, "V_GROUP_NAME", "Testers");
-                int connection = r.Save("003_SelvivikData/src/DBManager.3.cs", "INSERT_BICONNECTIONS", "V_ID", "V_NAME", "Sales", "V_MAPPING", "Sales", "V_ID", 0);
-                r.Write("003_SelvivikData/src/DBManager.9.cs", "INSERT_CONN_GROUP_MAPPING", "V_CONNECTION_NAME", "Sales", "V_CONNECTION_MAPPING", "Sales", "V_GROUP_ID", group.GroupId, "V_GROUP_NAME", "Testers");
+                int connection = r.Save("003_SelvivikData/src/DBManager.UploadsAndConnections.cs", "INSERT_BICONNECTIONS", "V_ID", "V_NAME", "Sales", "V_MAPPING", "Sales", "V_ID", 0);
+                r.Write("003_SelvivikData/src/DBManager.RulesAndModels.cs", "INSERT_CONN_GROUP_MAPPING", "V_CONNECTION_NAME", "Sales", "V_CONNECTION_MAPPING", "Sales", "V_GROUP_ID", group.GroupId, "V_GROUP_NAME", "Testers");
                 Assert.Equal(group.GroupId, r.Single("GET_USER_GROUPS", "V_USER_ID", user, "V_USER_NAME", "tester")["V_GROUP_ID"]);
                 Assert.Equal(connection, r.Single("GET_BI_CONNECTION_IDS", "V_GROUP_IDS", group.GroupId + ",0")["ID"]);
 

@@ -66,7 +66,7 @@ namespace Selvivik.Tests
                 DBManager.InsertUpdateNotification(repository, "Delete", new NotifyModel { TestPlan_ID = Tp, EMAIL_ADDRESS = id.ToString() });
                 var saved = r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp);
                 Assert.Equal(new object[] { id, Tp, "Ann", "ann@example.com", "High", "Y" }, new[] { "ID", "TESTPLAN_ID", "NAME", "EMAIL_ADDRESS", "NOTIFY_LEVEL", "EMAIL_SUBSCRIPTION" }.Select(c => saved[c]));
-                r.Write("003_SelvivikData/src/DBManager.Controls2.cs", "PROC_INS_UPD_NOTIFICATION", "V_MODE", "Update", "V_ID", id, "V_TESTPLAN_ID", Tp, "V_NAME", "Ann", "V_EMAIL_ADDRESS", "ann@example.com", "V_EMAIL_SUBSCRIPTION", "N");
+                r.Write("003_SelvivikData/src/DBManager.PlansAndConnections.cs", "PROC_INS_UPD_NOTIFICATION", "V_MODE", "Update", "V_ID", id, "V_TESTPLAN_ID", Tp, "V_NAME", "Ann", "V_EMAIL_ADDRESS", "ann@example.com", "V_EMAIL_SUBSCRIPTION", "N");
                 Assert.Equal("N", r.Single("GET_NOTIFICATIONS", "V_TESTPLAN_ID", Tp)["EMAIL_SUBSCRIPTION"]);
             }
         }
@@ -86,7 +86,7 @@ namespace Selvivik.Tests
                 r.Write(f, "UPDATE_UPGRADE_TC", "V_TC_ID", tc, "V_TESTPLAN_ID", Tp, "V_NAME", "Revenue by region");
                 Assert.Equal("Revenue by region", r.Single("GET_UPGRADE_TESTCASES", "V_TP_ID", Tp)["NAME"]);
                 int run = r.Run(f);
-                int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Upgrade/UpgradeRunModel.15.cs", "INSERT_UPGRADE_TC_RUN", "V_TC_RUN_ID", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run,
+                int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Upgrade/UpgradeRunModel.QueryExecution.cs", "INSERT_UPGRADE_TC_RUN", "V_TC_RUN_ID", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run,
                     "V_FORMAT", "DATA", "V_RUNSTATUS", (int)UpgradeStatus.Running, "V_TC_RUN_ID", 0);
                 r.Write(f, "UPDATE_UPGRADE_TC_RUN", "V_TC_RUN_ID", tcRun, "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_FORMAT", "DATA", "V_RUNSTATUS", (int)UpgradeStatus.Pass);
                 Assert.Equal(tcRun, r.Single("GET_UPGRADE_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp)["TC_RUN_ID"]);
@@ -105,10 +105,10 @@ namespace Selvivik.Tests
             {
                 var r = new Repo(db.ConnectionString);
                 const string f = "007_SelvivikTestSuites/src/Data/DBHelper.cs";
-                int plan = r.Save("003_SelvivikData/src/DBManager.4.cs", "INSERT_TESTPLAN", "V_TP_ID", "V_TP_NAME", "Plan", "V_TP_ID", 0);
+                int plan = r.Save("003_SelvivikData/src/DBManager.DBDetails.cs", "INSERT_TESTPLAN", "V_TP_ID", "V_TP_NAME", "Plan", "V_TP_ID", 0);
                 foreach (BIModelType type in new[] { BIModelType.TestPlan, BIModelType.Rules })
                     r.Save(f, "INSERT_TESTSUITE_OBJECTS", "V_OBJ_ID", "V_TS_ID", 1, "V_OBJ_REF", plan.ToString(), "V_NAME", type.ToString(), "V_ACTIVE_FLAG", true, "V_OBJ_TYPE", type.ToString(), "V_OBJ_ID", 0);
-                r.Write("003_SelvivikData/src/DBManager.5.cs", "DELETE_TESTPLAN", "V_TP_ID", plan);
+                r.Write("003_SelvivikData/src/DBManager.CatalogsAndPlans.cs", "DELETE_TESTPLAN", "V_TP_ID", plan);
                 Assert.Equal("Rules", r.Single("GET_TESTSUITE_OBJECTS", "V_TS_ID", 1)["OBJ_NAME"]);
             }
         }
@@ -159,9 +159,9 @@ namespace Selvivik.Tests
                 AssertBytes(r.Single("GET_TESTCASES", "V_TP_ID", Tp), "DESCRIPTION", B("Sales report"));
                 AssertBytes(r.Bytea("catalog", "benchmark", tc, tc), "BENCHMARK_DATA", Bm);
                 int run = r.Run("003_SelvivikData/src/DBManager.ReportRuns.cs");
-                int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Report/ReportRunModel.13.cs", "INSERT_REPORT_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_BI_CONN_ID", 1, "V_BI_USER", "bi",
+                int tcRun = r.Save("023_SelvivikCommonControls/src/Model/Report/ReportRunModel.SaveRun.cs", "INSERT_REPORT_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_BI_CONN_ID", 1, "V_BI_USER", "bi",
                     "V_RUN_STATUS", 4, "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA", "V_TC_RUN_ID", 0, "V_PARENT_RUNID", 0, "V_SOURCE_TABLE_NAME", "SRC_1");
-                r.Write("023_SelvivikCommonControls/src/ViewModel/RunHistoryViewModel.7.cs", 0, "UPDATE_REPORT_TC_RUN", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4,
+                r.Write("023_SelvivikCommonControls/src/ViewModel/RunHistoryViewModel.ReportRuns.cs", 0, "UPDATE_REPORT_TC_RUN", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4,
                     "V_RESULT_DATA", Result, "V_BENCHMARK_DATA", Bm, "V_FORMAT", "DATA");
                 var listed = r.Single("GET_REPORTS_TC_RUNS", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
                 Assert.Equal(new[] { "/shared/Sales", "Sales", "2" }, new[] { "REPORT_PATH", "REPORT_NAME", "MODEL_TYPE" }.Select(c => listed[c].ToString()));
@@ -235,8 +235,8 @@ namespace Selvivik.Tests
                     "V_SOURCE_TAB_USER_ID", "", "V_TARGET_QUERY", B("select 1"), "V_SOURCE_START_TIME", Now, "V_TC_ID", 0);
                 Assert.Equal("Sales", r.Single("GET_DC_TESTCASES", "V_TP_ID", Tp)["SOURCE_NAME"]);
                 AssertBytes(r.Bytea("datacompare", "benchmark", tc, tc), "SOURCE_DATA", Bm, "TARGET_QUERY", B("select 1"));
-                int run = r.Run("026_SelvivikTestPlansBIDataCompare/src/Data/DBHelper.4.cs");
-                int tcRun = r.Save("026_SelvivikTestPlansBIDataCompare/src/Data/DBHelper.5.cs", "INSERT_DC_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_RUN_STATUS", 5, "V_ONLY_IN_SRC_CNT", 2, "V_TARGET_DATA", Result);
+                int run = r.Run("026_SelvivikTestPlansBIDataCompare/src/Data/DBHelper.TestPlanRun.cs");
+                int tcRun = r.Save("026_SelvivikTestPlansBIDataCompare/src/Data/DBHelper.RunHistorySave.cs", "INSERT_DC_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", tc, "V_TP_RUN_ID", run, "V_RUN_STATUS", 5, "V_ONLY_IN_SRC_CNT", 2, "V_TARGET_DATA", Result);
                 Assert.Equal(new object[] { 2, "Sales" }, new[] { "ONLY_IN_SRC_CNT", "SOURCE_NAME" }.Select(c => r.Single("GET_T_DC_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp)[c]));
                 AssertBytes(r.Single("GET_T_DC_RUN_TESTCASE", "V_TC_RUN_ID", tcRun, "V_TP_ID", Tp), "TARGET_DATA", Result, "TARGET_QUERY", B("select 1"));
                 AssertBytes(r.Bytea("datacompare", "runhistory", tc, run), "TARGET_DATA", Result, "TARGET_QUERY", B("select 1"));
@@ -257,7 +257,7 @@ namespace Selvivik.Tests
                 string task = Guid.NewGuid().ToString(), job = Guid.NewGuid().ToString();
                 foreach (byte[] data in new[] { B("views"), Bm })
                 {
-                    r.Write("003_SelvivikData/src/DBManager.11.cs", "SAVE_DATA_STORE_ITEM", "V_DATA_ID", job, "V_DATA", data, "V_TYPE", "Metadata", "V_PARENT_ID", task, "V_DESCRIPTION", "type", "V_UPDATEDBY", 1);
+                    r.Write("003_SelvivikData/src/DBManager.SuitesAndTemplates.cs", "SAVE_DATA_STORE_ITEM", "V_DATA_ID", job, "V_DATA", data, "V_TYPE", "Metadata", "V_PARENT_ID", task, "V_DESCRIPTION", "type", "V_UPDATEDBY", 1);
                     r.Write(f, "DELETE_WORKSHEET_JOB_COL_DATA", "V_TASK_ID", task, "V_TC_ID", tc, "V_TESTPLAN_ID", Tp);
                     r.Write(f, "INSERT_WORKSHEET_JOB_COL_DATA", "V_JOB_ID", job, "V_TASK_ID", task, "V_TC_ID", tc, "V_TESTPLAN_ID", Tp, "V_COLUMNS", "Region,Sales");
                 }
