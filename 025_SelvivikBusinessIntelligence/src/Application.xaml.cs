@@ -226,7 +226,7 @@ namespace Selvivik.BusinessIntelligence
             {
                 // This runs before the bootstrapper so the database engine, drivers and browser
                 // files are already unpacked when the shell and modules start.
-                ExtraceDBFiles();
+                ExtractDBFiles();
 
                 ProductDetails productDetails = new ProductDetails();
                 Logger4Net.Write(LogLevel.Info, string.Format("Product : {0} ,ProductVersion : {1} ", productDetails.Product, productDetails.Version));
@@ -492,7 +492,7 @@ namespace Selvivik.BusinessIntelligence
         /// <summary>
         /// Extract required embedded dll and exe file to execution path
         /// </summary>
-        static void ExtraceDBFiles()
+        static void ExtractDBFiles()
         {
             // A failure in any package stops the remaining ones, since all of them share this one
             // try.
