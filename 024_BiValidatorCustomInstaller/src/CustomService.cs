@@ -572,7 +572,7 @@ namespace BiValidatorCustomInstaller
 
         }
 
-        static string value = String.Empty;
+        static string processOutput = String.Empty;
         /// <summary>
         /// With readOutput true the call blocks until the process exits, and UseShellExecute is
         /// turned off so output can be redirected. With false the process is started and not
@@ -639,11 +639,11 @@ namespace BiValidatorCustomInstaller
             CustomLogLevel l = CustomService.CustomLogLevel.Info;
             CustomService.ErrorLogReporting.WriteToLog(l, methodName + " Entry:");
             // A null Data marks the end of the stream and is ignored. Non-empty lines are appended
-            // to the static value with no separator.
+            // to the static processOutput with no separator.
             if (!String.IsNullOrEmpty(e.Data))
             {
-                value += e.Data;
-                CustomService.ErrorLogReporting.WriteToLog(l, "Value:" + value);
+                processOutput += e.Data;
+                CustomService.ErrorLogReporting.WriteToLog(l, "Value:" + processOutput);
             }
             CustomService.ErrorLogReporting.WriteToLog(l, methodName + " Exit:");
         }
