@@ -584,7 +584,6 @@ namespace BiValidatorCustomInstaller
             CustomLogLevel l = CustomService.CustomLogLevel.Info;
             CustomService.ErrorLogReporting.WriteToLog(l, methodName + " Entry:");
             CustomService.ErrorLogReporting.WriteToLog(l, string.Format(" Inputs: command={0}, argument={1}, WorkingDirectory={2}, readOutput={3}", command, argument, WorkingDirectory, readOutput.ToString()));
-            StringBuilder rstr = new StringBuilder("");
             string newValue = string.Empty;
             try
             {
