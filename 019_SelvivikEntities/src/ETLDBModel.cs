@@ -172,7 +172,7 @@ namespace Selvivik.Entities
                         }
                     }
 
-                    // SQ-13569 - Transaction committing errors on DataValidation and Init-Load for Timescale DB running on non-default ports
+                    // Transaction committing errors on DataValidation and Init-Load for Timescale DB running on non-default ports
                     // Fix: add prepareThreshold=0 parameter to the connection URL for Timescale DB running on non-default ports
                     if (Port == 6070 || Port == 6075)
                     {
@@ -205,7 +205,7 @@ namespace Selvivik.Entities
             {
                 if (SSLMode == DBSSLMode.Require)
                 {
-                    // SQ-14698 - SSL & Kerberos Support for PostgreSql
+                    // SSL & Kerberos Support for PostgreSql
                     _jdbcUrl = string.Format(PostgresDbJdbcUrl, Host, Port, SID);
                     //To enable ssl in SDM - ssl=true with server certificate verification
                     _jdbcUrl += "?ssl=true&sslmode=verify-full";
