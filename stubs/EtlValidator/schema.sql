@@ -1,5 +1,5 @@
 -- Stand-in schema of the ETL Validator repository, an outside database that the data-compare plan
--- (026) reads through ETLService, ETLMetaxService and the core's EtlValidatorClientDataManager and
+-- module reads through ETLService, ETLMetaxService and the core's EtlValidatorClientDataManager and
 -- EtlDBManager. It holds only the tables and columns that this program's queries read, for
 -- PostgreSQL, the kind of database the program reaches through a PostgreSQL ETL connection; it is
 -- no copy of the real repository and holds no rows.

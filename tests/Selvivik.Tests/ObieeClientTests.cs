@@ -9,7 +9,7 @@ using Service12C = Selvivik.Data.Service_12C;
 namespace Selvivik.Tests
 {
     /// <summary>
-    /// The program's OBIEE clients (the web-service proxies of 003 and Cookie_Container's web sign-in)
+    /// The program's OBIEE clients (the web-service proxies of Selvivik.Data and Cookie_Container's web sign-in)
     /// against the stand-in BI server with its sample content.
     /// </summary>
     public class ObieeClientTests : IClassFixture<BIServerFixture>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Selvivik.Tests
 {
     /// <summary>
-    /// The settings file of the program (025 App.config, Selvivik.BusinessIntelligence.exe.config
+    /// The settings file of the program (Selvivik.BusinessIntelligence App.config, Selvivik.BusinessIntelligence.exe.config
     /// beside the exe), read as App.LoadConfiguration reads it into ConfigSharedData.
     /// </summary>
     public class SettingsFileTests
