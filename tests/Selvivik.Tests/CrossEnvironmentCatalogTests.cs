@@ -48,13 +48,13 @@ namespace Selvivik.Tests
                 Assert.Equal(new[] { "filter_class", "filter_column", "groupfilters", "worksheet_name" }, columns.Select(c => c["COLUMN_NAME"].ToString()).OrderBy(c => c));
                 Assert.Equal("Y", columns.Single(c => c["COLUMN_NAME"].ToString() == "worksheet_name")["IS_JOIN"]);
 
-                r.Write(Data + "DBHelper.3.cs", "INSERT_UPDATE_TBLU_CATALOG_XML", "V_TC_ID", Tc, "V_TESTCASE_RUN_ID", 0, "V_CATALOG_XML", Workbook);
-                r.Write(Data + "DBHelper.3.cs", "INSERT_UPDATE_TBLU_CATALOG_XML", "V_TC_ID", Tc, "V_TESTCASE_RUN_ID", 0, "V_CATALOG_XML", Workbook);
+                r.Write(Data + "DBHelper.DashboardUpdate.cs", "INSERT_UPDATE_TBLU_CATALOG_XML", "V_TC_ID", Tc, "V_TESTCASE_RUN_ID", 0, "V_CATALOG_XML", Workbook);
+                r.Write(Data + "DBHelper.DashboardUpdate.cs", "INSERT_UPDATE_TBLU_CATALOG_XML", "V_TC_ID", Tc, "V_TESTCASE_RUN_ID", 0, "V_CATALOG_XML", Workbook);
                 int run = r.Run(Data + "DBHelper.cs");
                 object[] save = { "V_TC_ID", Tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_FINAL_RUNSTATUS", (int)EStatus.Pass, "V_WORKBOOK_DEFN", Workbook.Replace("East", "West") };
-                int tcRun = Convert.ToInt32(r.Write(Data + "DBHelper.6.cs", "UPDATE_CATALOG_TC_RUN", save.Concat(new object[] { "V_TC_RUN_ID", 0 }).ToArray()).GetParameterValue("V_TC_RUN_ID"));
+                int tcRun = Convert.ToInt32(r.Write(Data + "DBHelper.RunHistory.cs", "UPDATE_CATALOG_TC_RUN", save.Concat(new object[] { "V_TC_RUN_ID", 0 }).ToArray()).GetParameterValue("V_TC_RUN_ID"));
                 Assert.True(tcRun > 0);
-                Assert.Equal(tcRun, Convert.ToInt32(r.Write(Data + "DBHelper.6.cs", "UPDATE_CATALOG_TC_RUN", save.Concat(new object[] { "V_TC_RUN_ID", tcRun }).ToArray()).GetParameterValue("V_TC_RUN_ID")));
+                Assert.Equal(tcRun, Convert.ToInt32(r.Write(Data + "DBHelper.RunHistory.cs", "UPDATE_CATALOG_TC_RUN", save.Concat(new object[] { "V_TC_RUN_ID", tcRun }).ToArray()).GetParameterValue("V_TC_RUN_ID")));
                 Assert.Equal(tcRun, r.Single("GET_CATALOG_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp)["TC_RUN_ID"]);
 
                 // The run compares a view's columns as trimmed text (other than the XML ones it names).
@@ -86,17 +86,17 @@ namespace Selvivik.Tests
                 DataRow view = r.Rows("GET_CATALOG_VIEWS", "V_BI_PLATFORM", "TABLEAU").Rows.Cast<DataRow>().Single(v => v["VIEW_NAME"].ToString() == "tblu_worksheet_filters");
                 DataRow column = r.Rows("GET_CATALOG_VIEW_COLUMNS", "V_VIEW_ID", view["VIEW_ID"]).Rows.Cast<DataRow>().Single(c => c["COLUMN_NAME"].ToString() == "groupfilters");
                 const string query = "Select * from [VIEWNAME] where tc_id=@testcase_id and testcase_run_id=@testcase_run_id and filter_class = 'categorical'";
-                r.Write(Data + "DBHelper.8.cs", "SAVE_NEW_CATALOG_RULE", "V_RULE_NAME", "Filtered worksheets", "V_RULE_QUERY_TEXT", query, "V_DESCRIPTION", "A worksheet is filtered",
+                r.Write(Data + "DBHelper.RunTestCasesData.cs", "SAVE_NEW_CATALOG_RULE", "V_RULE_NAME", "Filtered worksheets", "V_RULE_QUERY_TEXT", query, "V_DESCRIPTION", "A worksheet is filtered",
                     "V_TOTAL_QUERY", "Select count(*) from [VIEWNAME]", "V_COLUMN_ID", column["COLUMN_ID"]);
                 DataRow rule = r.Single("GET_CATALOG_RULES", "V_VIEW_ID", view["VIEW_ID"]);
-                r.Write(Data + "DBHelper.8.cs", "UPDATE_CATALOG_RULE", "V_RULE_ID", rule["RULE_ID"], "V_RULE_NAME", "Filtered worksheet", "V_RULE_QUERY_TEXT", rule["RULE_QUERY"].ToString().Replace("''", "'"),
+                r.Write(Data + "DBHelper.RunTestCasesData.cs", "UPDATE_CATALOG_RULE", "V_RULE_ID", rule["RULE_ID"], "V_RULE_NAME", "Filtered worksheet", "V_RULE_QUERY_TEXT", rule["RULE_QUERY"].ToString().Replace("''", "'"),
                     "V_DESCRIPTION", "A worksheet is filtered", "V_TOTAL_QUERY", "Select count(*) from [VIEWNAME]", "V_COLUMN_ID", rule["COLUMN_ID"]);
                 rule = r.Single("GET_CATALOG_RULES", "V_VIEW_ID", view["VIEW_ID"]);
                 Assert.Equal(new object[] { "Filtered worksheet", "A worksheet is filtered", query.Replace("'", "''"), column["COLUMN_ID"], "groupfilters", "tblu_worksheet_filters", "True" },
                     new[] { "RULE_NAME", "DESCRIPTION", "RULE_QUERY", "COLUMN_ID", "COLUMN_NAME", "VIEW_RUNNAME", "IS_USER_CREATED" }.Select(c => rule[c]));
 
                 int run = r.Run(Data + "DBHelper.cs");
-                int ruleRun = Convert.ToInt32(r.Write(Data + "DBHelper.5.cs", "INSERT_POWERBIVISUAL_RULES_RUN", "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_VIEW_ID", view["VIEW_ID"], "V_RULE_ID", rule["RULE_ID"],
+                int ruleRun = Convert.ToInt32(r.Write(Data + "DBHelper.CatalogLoad.cs", "INSERT_POWERBIVISUAL_RULES_RUN", "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_VIEW_ID", view["VIEW_ID"], "V_RULE_ID", rule["RULE_ID"],
                     "V_RULE_NAME", "Filtered worksheet", "V_RUN_STATUS", EStatus.Fail.ToString(), "V_QUERY", "select 1", "V_BAD_RECORDS_COUNT", 1, "V_GOOD_RECORDS_COUNT", 2,
                     "V_TOTAL_RECORDS_COUNT", 3, "V_DESCRIPTION", "A worksheet is filtered", "V_RULE_RUN_ID", 0).GetParameterValue("V_RULE_RUN_ID"));
                 Assert.True(ruleRun > 0);

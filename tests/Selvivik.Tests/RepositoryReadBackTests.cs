@@ -137,18 +137,18 @@ namespace Selvivik.Tests
             },
             ["BICrossEnvironment"] = r =>
             {
-                int tc = r.Save("014_SelvivikTestPlans/src/Data/DbHelper.2.cs", "INSERT_TESTCASES", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_PAGE_PATH", "/Sales", "V_PAGE_NAME", "Workbook", "V_ACCESS", 1, "V_MODEL_TYPE", 2,
+                int tc = r.Save("014_SelvivikTestPlans/src/Data/DBHelper.DashboardSave.cs", "INSERT_TESTCASES", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_USER_NAME", "bi", "V_PAGE_PATH", "/Sales", "V_PAGE_NAME", "Workbook", "V_ACCESS", 1, "V_MODEL_TYPE", 2,
                     "V_PARAMETERS", B("p"), "V_BENCHMARK_DATA", Bm, "V_PERMISSIONS_DATA", B("perm"), "V_DESCRIPTION", B("d"), "V_TC_ID", 0);
                 Assert.Equal(tc, r.Single("GET_TESTCASES", "V_TP_ID", Tp)["TC_ID"]);
                 AssertBytes(r.Bytea("catalog", "benchmark", tc, tc), "BENCHMARK_DATA", Bm, "PERMISSIONS_DATA", B("perm"), "PAGE_PARAMETER", B("p"), "DESCRIPTION", B("d"));
                 // A Power BI catalog's visuals and bookmarks get their ids back (a visual's update and a child bookmark use them).
-                const string v = "014_SelvivikTestPlans/src/Data/DBHelper.4.cs";
+                const string v = "014_SelvivikTestPlans/src/Data/DBHelper.PowerBICatalog.cs";
                 int visual = r.Save(v, "INSERT_PBI_VISUALS", "V_VISUAL_ID", "V_TESTCASE_ID", tc, "V_PAGE_ID", 1, "V_CONFIG_JSON", "{}");
                 r.Write(v, "UPDATE_PBI_VISUALS", "V_VISUAL_ID", visual, "V_TESTCASE_ID", tc, "V_CONFIG_JSON", "{\"a\":1}");
                 Assert.Equal("{\"a\":1}", r.Single("GET_PBI_VISUALS", "V_TESTCASE_ID", tc, "V_TESTCASE_RUN_ID", null, "V_PAGE_ID", 1)["CONFIG_JSON"]);
-                r.Save("014_SelvivikTestPlans/src/Data/DbHelper.2.cs", "INSERT_PBI_BOOKMARKS", "V_BOOKMARK_ID", "V_TESTCASE_ID", tc, "V_NAME", "Bookmark1");
+                r.Save("014_SelvivikTestPlans/src/Data/DBHelper.DashboardSave.cs", "INSERT_PBI_BOOKMARKS", "V_BOOKMARK_ID", "V_TESTCASE_ID", tc, "V_NAME", "Bookmark1");
                 int run = r.Run("014_SelvivikTestPlans/src/Data/DBHelper.cs");
-                r.Write("014_SelvivikTestPlans/src/Data/DBHelper.6.cs", "UPDATE_CATALOG_TC_RUN", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_PRE_ERROR", "Unable to connect", "V_PRE_DATA", Bm, "V_POST_DATA", Result, "V_RUNSTATUS", 4);
+                r.Write("014_SelvivikTestPlans/src/Data/DBHelper.RunHistory.cs", "UPDATE_CATALOG_TC_RUN", "V_TC_ID", tc, "V_TP_ID", Tp, "V_TP_RUN_ID", run, "V_PRE_ERROR", "Unable to connect", "V_PRE_DATA", Bm, "V_POST_DATA", Result, "V_RUNSTATUS", 4);
                 Assert.Equal("Unable to connect", r.Single("GET_CATALOG_TC_RUNS", "V_RUN_ID", run, "V_TP_ID", Tp)["PRE_ERROR"]);
                 AssertBytes(r.Bytea("catalog", "runhistory", tc, run), "PRE_RESULT_DATA", Bm, "POST_RESULT_DATA", Result);
             },
