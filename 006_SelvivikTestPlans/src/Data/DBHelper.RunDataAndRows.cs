@@ -489,7 +489,7 @@ namespace Selvivik.TestPlans.Data
 
 
         #region Report
-        public static void SaveReports1(TestPlan testPlan, Selvivik.Entities.BIModel bIModel, PBITestCaseBase Base)
+        public static void SaveReportByBulkUpload(TestPlan testPlan, Selvivik.Entities.BIModel bIModel, PBITestCaseBase Base)
         {
             try
             {

@@ -170,7 +170,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         private void refreshBenchmark()
         {
-            OnExecuteForceRefreshSaveNow1(null);
+            OnExecuteForceRefreshSaveNow(null);
         }
 
         private void refreshReport()

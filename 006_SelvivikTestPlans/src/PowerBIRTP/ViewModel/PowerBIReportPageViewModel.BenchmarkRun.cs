@@ -20,7 +20,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
     public partial class PowerBIReportPageViewModel : SchedulerViewModelBase, IViewModel
     {
 
-        private async void OnExecuteForceRefreshSaveNow1(object obj)
+        private async void OnExecuteForceRefreshSaveNow(object obj)
         {
             bool ownsBusyIndicator = false;
             try

@@ -21,7 +21,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// Handles a browser view being added or removed, keyed by the id in args.Message. Any
         /// action other than "add" is treated as a removal, and events with no Data are ignored.
         /// </summary>
-        private void OnBrowserResized(object sender, CustomDelegateArgs args)
+        private void OnBrowserViewsChanged(object sender, CustomDelegateArgs args)
         {
             if (args.Data != null)
             {

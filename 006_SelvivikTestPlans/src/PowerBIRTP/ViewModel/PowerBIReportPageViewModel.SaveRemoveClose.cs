@@ -46,7 +46,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// Shows the 0xBIV271 alert and logs the same message at INFO level. It touches
         /// Application.Current.MainWindow, so it must be called on the UI thread.
         /// </summary>
-        private static void ClsoeAction()
+        private static void CloseAction()
         {
             var dbx = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV271");
             RadWindow.Alert(new DialogParameters
