@@ -23,7 +23,7 @@ namespace Selvivik.TestPlans.BISecurity.Views
         /// every account in Accounts_Collection whose type matches the chosen account type, so
         /// accounts of other types keep their state.
         /// </summary>
-        private void CheckBoxr_Checked(object sender, RoutedEventArgs e)
+        private void AccountsSelectAll_Checked(object sender, RoutedEventArgs e)
         {
             // This direct cast throws if DataContext is any other type. The null check only covers
             // an unset DataContext.
@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BISecurity.Views
         /// <summary>
         /// Same as the left box, but applied to Sel_Accounts_Collection, the right-hand list.
         /// </summary>
-        private void CheckBoxre_Checked(object sender, RoutedEventArgs e)
+        private void SelectedAccountsSelectAll_Checked(object sender, RoutedEventArgs e)
         {
             SelectAccountsViewModel ViewModel =(SelectAccountsViewModel)DataContext;
             if (ViewModel != null)
