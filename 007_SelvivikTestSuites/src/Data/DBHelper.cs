@@ -1084,9 +1084,7 @@ namespace Selvivik.TestSuites.Data
                      .Where(r => r.Field<string>("window_hidden") != "true");
             // CopyToDataTable throws when the sequence is empty, so the schema-only Clone is
             // returned instead when every row is hidden or there are none.
-            var output = visibleRows.Any() ? visibleRows.CopyToDataTable() : dptViews.Clone();
-
-            return output;
+            return visibleRows.Any() ? visibleRows.CopyToDataTable() : dptViews.Clone();
         }
 
 
