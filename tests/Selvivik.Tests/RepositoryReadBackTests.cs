@@ -272,8 +272,8 @@ namespace Selvivik.Tests
             ["PowerBIReport"] = r =>
             {
                 int report = PowerBITestCase(r);
-                int run = r.Run("006_SelvivikTestPlans/src/Data/DBHelper.9.cs");
-                const string f = "006_SelvivikTestPlans/src/Data/DBHelper.10.cs";
+                int run = r.Run("006_SelvivikTestPlans/src/Data/DBHelper.ReportsAndPlanRuns.cs");
+                const string f = "006_SelvivikTestPlans/src/Data/DBHelper.StressAndCaseRuns.cs";
                 int reportRun = r.Save(f, "INSERT_POWERBI_TC_RUN", "V_TC_RUN_ID", "V_TP_ID", Tp, "V_TC_ID", report, "V_TP_RUN_ID", run, "V_RUN_STATUS", 4, "V_MODEL_TYPE", "Report", "V_RESULT_DATA", Result,
                     "V_NAME", "Sales", "V_PARENT_RUNID", 0);
                 var result = r.Single("GET_POWERBI_TESTCASES_RUN", "V_TP_RUN_ID", run, "V_TP_ID", Tp);
@@ -336,13 +336,13 @@ namespace Selvivik.Tests
             int workspace = r.Save(f, 1, "INSERT_POWERBI_TESTCASE", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_CONN_USER", "bi", "V_MODELTYPE", "WorkSpace", "V_NAME", "Finance", "V_PARENT_ID", root.ToString(), "V_GROUP_ID", group);
             int report = r.Save(f, 2, "INSERT_POWERBI_TESTCASE", "V_TC_ID", "V_TP_ID", Tp, "V_CONN_ID", 1, "V_CONN_USER", "bi", "V_MODELTYPE", "Report", "V_NAME", "Revenue", "V_PARENT_ID", workspace.ToString(),
                 "V_GROUP_ID", group, "V_TCJSON", "{\"Name\":\"Revenue\"}");
-            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", B("old"), "V_PARENT_ID", workspace.ToString());
-            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.2.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", Bm, "V_PARENT_ID", workspace.ToString());
+            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.DataStoreItems.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", B("old"), "V_PARENT_ID", workspace.ToString());
+            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.DataStoreItems.cs", 5, "SAVE_POWERBI_DATA", "V_TC_ID", report, "V_ID", report.ToString(), "V_DATA", Bm, "V_PARENT_ID", workspace.ToString());
             // A report's row as a later save of Add Reports inserts it: its workspace's GUID, page id text, parent's id, load time.
-            int reportRow = r.Save("006_SelvivikTestPlans/src/Data/DBHelper.6.cs", "INSERT_POWERBI_TEST_CASES", "V_TC_ID", "V_TP_ID", Tp, "V_GROUP_ID", group, "V_PAGE_ID", "ReportSection1", "V_PARENT_ID", workspace,
+            int reportRow = r.Save("006_SelvivikTestPlans/src/Data/DBHelper.ReportSaving.cs", "INSERT_POWERBI_TEST_CASES", "V_TC_ID", "V_TP_ID", Tp, "V_GROUP_ID", group, "V_PAGE_ID", "ReportSection1", "V_PARENT_ID", workspace,
                 "V_LOAD_TIME", 1.5, "V_USERROLES_DATA", B("{}"), "V_MODEL_TYPE", "Report", "V_TC_ID", 0);
             // Its mapping to another report, whose workspace id is a GUID too.
-            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.18.cs", "UPDATE_POWERBI_TC_MAPPING", "V_TC_ID", reportRow, "V_MAPPING_GROUPID", group, "V_MAPPING_CONNECTIONID", 2);
+            r.Write("006_SelvivikTestPlans/src/Data/DBHelper.MappingAndSettings.cs", "UPDATE_POWERBI_TC_MAPPING", "V_TC_ID", reportRow, "V_MAPPING_GROUPID", group, "V_MAPPING_CONNECTIONID", 2);
             Assert.Equal(group, r.Single("GET_POWERBI_TEST_CASES", "V_TP_ID", Tp)["MAPPING_GROUPID"]);
             // A report renamed in Add Reports is saved again with the tree (a workspace with no JSON):
             // the reload takes the names from their column.
