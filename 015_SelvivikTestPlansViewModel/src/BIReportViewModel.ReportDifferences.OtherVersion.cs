@@ -427,28 +427,28 @@ namespace Selvivik.TestPlans.ViewModel
                                 {
                                     if (only_in_source.Rows.Count > 0)
                                     {
-                                        ProcessData1(more_In_target_dt, only_in_source, "A");
+                                        ProcessData(more_In_target_dt, only_in_source, "A");
                                     }
                                 }
                                 if (more_In_target != null)
                                 {
                                     if (more_In_target.Rows.Count > 0)
                                     {
-                                        ProcessData1(more_In_target_dt, more_In_target, "B");
+                                        ProcessData(more_In_target_dt, more_In_target, "B");
                                     }
                                 }
                                 if (more_difference != null)
                                 {
                                     if (more_difference.Rows.Count > 0)
                                     {
-                                        ProcessData1(more_In_target_dt, more_difference, "differences");
+                                        ProcessData(more_In_target_dt, more_difference, "differences");
                                     }
                                 }
                                 if (matched_dt != null)
                                 {
                                     if (matched_dt.Rows.Count > 0)
                                     {
-                                        ProcessData1(matd, matched_dt, "Matching Rows");
+                                        ProcessData(matd, matched_dt, "Matching Rows");
                                         
                                     }
                                 }

@@ -481,7 +481,7 @@ namespace Selvivik.CommonControls.ViewModel
         {
             // The order of these steps matters. Run_Status is replaced first because the Get*Data
             // calls write SourceCount and TargetCount into it. The counts are then copied in
-            // before GetValidationData, because ProcessData1 writes OnlySourceCount,
+            // before GetValidationData, because ProcessData writes OnlySourceCount,
             // OnlyTargetCount, DifferencesCount and MatchedCount into each row label.
             // GetCurrent_RunDetails comes last because it divides by the row counts loaded above.
             bool useRowSet = true;
@@ -707,7 +707,7 @@ namespace Selvivik.CommonControls.ViewModel
 
                 // The six slots have a fixed meaning: 0 source duplicates, 1 target duplicates, 2
                 // only in source, 3 only in target, 4 differing rows, 5 matched rows.
-                // GetResultSet1 reads slots 2 to 5 by these positions, so the order must not
+                // GetResultSet reads slots 2 to 5 by these positions, so the order must not
                 // change. Empty text marks a slot with no data, which keeps the later Trim calls
                 // from meeting null.
                 String[] KeyValuesList = new string[6];
@@ -810,7 +810,7 @@ namespace Selvivik.CommonControls.ViewModel
                     TargetDuplicateData = new DataTable();
 
 
-                GetResultSet1(KeyValuesList);
+                GetResultSet(KeyValuesList);
             }
 
             catch (Exception exec)
@@ -823,10 +823,10 @@ namespace Selvivik.CommonControls.ViewModel
 
         /// <summary>
         /// This builds one DataSet whose tables are named OnlyA, OnlyB, Differences and Matching
-        /// Rows. CustomizeResultsData1 finds each table by those names, so renaming one here
+        /// Rows. CustomizeResultsData finds each table by those names, so renaming one here
         /// requires the same change there.
         /// </summary>
-        private void GetResultSet1(String[] Results)
+        private void GetResultSet(String[] Results)
         {
             try
             {
@@ -929,11 +929,11 @@ namespace Selvivik.CommonControls.ViewModel
                         }
                     }
 
-                    CustomizeResultsData1(results);
+                    CustomizeResultsData(results);
                 }
                 catch
                 {
-                    // If any slot fails to parse, no table reaches CustomizeResultsData1 and
+                    // If any slot fails to parse, no table reaches CustomizeResultsData and
                     // ValidationRunResults keeps its previous value.
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
@@ -955,7 +955,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// RESULT TYPE column is added to the template, every non-matching row is poured into it,
         /// and a second copy of the template gathers the matched rows.
         /// </summary>
-        private void CustomizeResultsData1(DataSet results)
+        private void CustomizeResultsData(DataSet results)
         {
             try
             {
@@ -1000,7 +1000,7 @@ namespace Selvivik.CommonControls.ViewModel
 
 
                     // The column is added after cloning so that every row, whatever its origin,
-                    // can say which group it came from. ProcessData1 writes into this exact name.
+                    // can say which group it came from. ProcessData writes into this exact name.
                     resultsTable.Columns.Add(
                     new DataColumn("RESULT TYPE", typeof(string)));
                     MatchedRowsData.Columns.Add(
@@ -1011,24 +1011,24 @@ namespace Selvivik.CommonControls.ViewModel
                     // rows, so the grid lists them in that order.
                     if (onlyFirst != null && onlyFirst.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, onlyFirst, "A");
+                        ProcessData(resultsTable, onlyFirst, "A");
                     }
                     if (onlySecond != null && onlySecond.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, onlySecond, "B");
+                        ProcessData(resultsTable, onlySecond, "B");
                     }
 
                     if (differences != null && differences.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, differences, "differences");
+                        ProcessData(resultsTable, differences, "differences");
                     }
 
                     if (MatchingRows != null && MatchingRows.Rows.Count > 0)
                     {
-                        ProcessData1(MatchedRowsData, MatchingRows, "Matching Rows");
+                        ProcessData(MatchedRowsData, MatchingRows, "Matching Rows");
                     }
 
-                    // Renaming happens after all rows are copied, because ProcessData1 matches
+                    // Renaming happens after all rows are copied, because ProcessData matches
                     // columns by their stored names.
                     resultsTable = change_Column_Text(resultsTable, dt_columns);
                     MatchedRowsData = change_Column_Text(MatchedRowsData, dt_columns);
@@ -1101,7 +1101,7 @@ namespace Selvivik.CommonControls.ViewModel
         /// positional name is missing from the template, the source column's own name is used when
         /// it exists there, and otherwise the value is dropped.
         /// </summary>
-        private void ProcessData1(DataTable resultsTable, DataTable data, string resultType)
+        private void ProcessData(DataTable resultsTable, DataTable data, string resultType)
         {
 
             string src_name = "";

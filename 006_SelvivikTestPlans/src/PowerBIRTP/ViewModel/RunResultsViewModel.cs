@@ -258,7 +258,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// <summary>
         /// Order matters. Run_Status is replaced first because GetSourceData and GetTargetData
         /// write row counts into it. The count strings are set before GetValidationData because
-        /// ProcessData1 copies them into each row's RESULT TYPE text. GetCurrent_RunDetails comes
+        /// ProcessData copies them into each row's RESULT TYPE text. GetCurrent_RunDetails comes
         /// last because it reads OnlySourceCount and OnlyTargetCount back from Run_Status.
         /// </summary>
         private async void FillRunView()
@@ -395,7 +395,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         /// <summary>
         /// Slots in Results are 0 source duplicates, 1 target duplicates, 2 only in source, 3 only
-        /// in target, 4 differences, and 5 matched. GetResultSet1 depends on this order. Null or
+        /// in target, 4 differences, and 5 matched. GetResultSet depends on this order. Null or
         /// empty fields become empty strings, so later Trim calls never see null.
         /// </summary>
         public void GetValidationData(PBITestCaseBaseRunModel runModel)
@@ -456,7 +456,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     string results6 = Results[5];
                     var data6 = new StringReader(results6);
                     // Whitespace-only XML leaves the previous MatchedRowsData in place.
-                    // CustomizeResultsData1 replaces it afterwards anyway.
+                    // CustomizeResultsData replaces it afterwards anyway.
                     if (!string.IsNullOrEmpty(results6.Trim()))
                     {
                         data6 = new StringReader(results6);
@@ -508,7 +508,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 {
                     TargetDuplicateData = new DataTable();
                 }
-                GetResultSet1(Results);
+                GetResultSet(Results);
             }
             catch (Exception ex)
             {
@@ -518,10 +518,10 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
         /// <summary>
         /// Parses slots 2 to 5 into tables named OnlyA, OnlyB, Differences and Matching Rows, the
-        /// names CustomizeResultsData1 looks up. A slot that is empty or holds no table simply adds
+        /// names CustomizeResultsData looks up. A slot that is empty or holds no table simply adds
         /// nothing.
         /// </summary>
-        private void GetResultSet1(string[] Results)
+        private void GetResultSet(string[] Results)
         {
             try
             {
@@ -596,7 +596,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         }
                     }
 
-                    CustomizeResultsData1(results);
+                    CustomizeResultsData(results);
                 }
                 catch
                 {
@@ -617,13 +617,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// differences table, then the matched table, then OnlyA, then OnlyB, whichever is first
         /// found with columns.
         /// </summary>
-        private void CustomizeResultsData1(DataSet results)
+        private void CustomizeResultsData(DataSet results)
         {
 
             try
             {
                 DataTable dt_columns = new DataTable();
-                // GetResultSet1 adds no "Columnset" table, so this is null unless one exists.
+                // GetResultSet adds no "Columnset" table, so this is null unless one exists.
                 // change_Column_Text then leaves the names unchanged.
                 dt_columns = results.Tables["Columnset"];
 
@@ -658,29 +658,29 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             }
                         }
                     }
-                    // The RESULT TYPE column must exist before ProcessData1 writes into it for
+                    // The RESULT TYPE column must exist before ProcessData writes into it for
                     // each added row.
                     resultsTable.Columns.Add(new DataColumn("RESULT TYPE", typeof(string)));
                     MatchedRowsData.Columns.Add(new DataColumn("RESULT TYPE", typeof(string)));
                     if (dt_onlyA != null && dt_onlyA.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, dt_onlyA, "A");
+                        ProcessData(resultsTable, dt_onlyA, "A");
                     }
 
                     if (dt_onlyB != null && dt_onlyB.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, dt_onlyB, "B");
+                        ProcessData(resultsTable, dt_onlyB, "B");
                     }
 
                     if (dt_differences != null && dt_differences.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, dt_differences, "differences");
+                        ProcessData(resultsTable, dt_differences, "differences");
                     }
                     if (dt_matched != null && dt_matched.Rows.Count > 0)
                     {
-                        ProcessData1(MatchedRowsData, dt_matched, "Matching Rows");
+                        ProcessData(MatchedRowsData, dt_matched, "Matching Rows");
                     }
-                    // Renaming happens after every row is copied, because ProcessData1 matches
+                    // Renaming happens after every row is copied, because ProcessData matches
                     // columns by their original names.
                     resultsTable = change_Column_Text(resultsTable, dt_columns);
                     MatchedRowsData = change_Column_Text(MatchedRowsData, dt_columns);
@@ -751,7 +751,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         /// which matches by name. If the positional name is not found, the source column name is
         /// tried. If neither exists, that value is dropped.
         /// </summary>
-        private void ProcessData1(DataTable resultsTable, DataTable data, string resultType)
+        private void ProcessData(DataTable resultsTable, DataTable data, string resultType)
         {
             string benchmarkDatasourceName = "";
             string resultDatasourceName = "";

@@ -332,7 +332,7 @@ namespace Selvivik.TestPlans.ViewModel
             ValidationResultSelected = true;
 
 
-            // Validation data is parsed before the run details. ProcessData1 builds its RESULT
+            // Validation data is parsed before the run details. ProcessData builds its RESULT
             // TYPE labels from the OnlySource, OnlyTarget, Differences and Matched counts set
             // above.
             GetValidationData(SelectedRun_Model);
@@ -579,7 +579,7 @@ namespace Selvivik.TestPlans.ViewModel
         {
             try
             {
-                // Slot order is fixed, and GetResultSet1 reads slots 2 to 5 by index. The slots
+                // Slot order is fixed, and GetResultSet reads slots 2 to 5 by index. The slots
                 // are 0 source duplicates, 1 target duplicates, 2 only in source, 3 only in
                 // target, 4 differences and 5 matched. Empty or null inputs become empty strings,
                 // so Trim never sees null.
@@ -636,7 +636,7 @@ namespace Selvivik.TestPlans.ViewModel
                         dataset.ReadXml(reader);
                         if (dataset.Tables != null && dataset.Tables.Count > 0)
                         {
-                            // CustomizeResultsData1 later replaces MatchedRowsData with a schema
+                            // CustomizeResultsData later replaces MatchedRowsData with a schema
                             // copy of the chosen table. The table set here is what shows only if
                             // that step fails before reaching it.
                             MatchedRowsData = dataset.Tables[0].Copy();
@@ -696,14 +696,14 @@ namespace Selvivik.TestPlans.ViewModel
 
                 // Slots 2 to 5 are parsed again here into named tables for the combined results
                 // grid.
-                GetResultSet1(resultDatas);
+                GetResultSet(resultDatas);
             }
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
             }
         }
-        private void GetResultSet1(string[] Results)
+        private void GetResultSet(string[] Results)
         {
 
             try
@@ -724,7 +724,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
 
                             // The table is renamed before it is copied, so the copy carries the
-                            // name OnlyA. CustomizeResultsData1 looks tables up by these exact
+                            // name OnlyA. CustomizeResultsData looks tables up by these exact
                             // names: OnlyA, OnlyB, Differences and Matching Rows.
                             dataset.Tables[0].TableName = "OnlyA";
 
@@ -817,7 +817,7 @@ namespace Selvivik.TestPlans.ViewModel
 
                     // If any payload fails to parse, this call is skipped and ValidationRunResults
                     // keeps the table from the previous run.
-                    CustomizeResultsData1(dsResult);
+                    CustomizeResultsData(dsResult);
                 }
                 catch
                 {
@@ -837,7 +837,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// columns. It looks at Differences first, then Matching Rows, then OnlyA, then OnlyB. If
         /// none of them are present the grid uses an empty table that holds only RESULT TYPE.
         /// </summary>
-        private void CustomizeResultsData1(DataSet results)
+        private void CustomizeResultsData(DataSet results)
         {
             try
             {
@@ -882,7 +882,7 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                     // RESULT TYPE is added after the schema is cloned, so it is always the last
-                    // column. ProcessData1 relies on this when it matches columns by position.
+                    // column. ProcessData relies on this when it matches columns by position.
                     sampleData.Columns.Add(new DataColumn("RESULT TYPE", typeof(String)));
                     MatchedRowsData.Columns.Add(new DataColumn("RESULT TYPE", typeof(String)));
 
@@ -891,22 +891,22 @@ namespace Selvivik.TestPlans.ViewModel
                     // differences. Matching rows go into their own table.
                     if (dataTableA != null && dataTableA.Rows.Count > 0)
                     {
-                        ProcessData1(sampleData, dataTableA, "A");
+                        ProcessData(sampleData, dataTableA, "A");
                     }
 
                     if (dataTableB != null && dataTableB.Rows.Count > 0)
                     {
-                        ProcessData1(sampleData, dataTableB, "B");
+                        ProcessData(sampleData, dataTableB, "B");
                     }
                     if (dataTableDiffeneces != null && dataTableDiffeneces.Rows.Count > 0)
                     {
-                        ProcessData1(sampleData, dataTableDiffeneces, "differences");
+                        ProcessData(sampleData, dataTableDiffeneces, "differences");
 
 
                     }
                     if (dataTableMatching != null && dataTableMatching.Rows.Count > 0)
                     {
-                        ProcessData1(MatchedRowsData, dataTableMatching, "Matching Rows");
+                        ProcessData(MatchedRowsData, dataTableMatching, "Matching Rows");
 
 
                     }
@@ -981,7 +981,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// pass "DIFF". A source table with more columns than the target falls back to its own
         /// column name.
         /// </summary>
-        private void ProcessData1(DataTable resultsTable, DataTable data, string resultType)
+        private void ProcessData(DataTable resultsTable, DataTable data, string resultType)
         {
             string Source_RECON_TABLE_Name = "";
             string Target_RECON_TABLE_Name = "";
@@ -1023,7 +1023,7 @@ namespace Selvivik.TestPlans.ViewModel
                         {
                             // A value that cannot be converted to the target column type throws
                             // here. The exception is not caught in this method, so it ends
-                            // CustomizeResultsData1 and the grid is not updated.
+                            // CustomizeResultsData and the grid is not updated.
                             newrow[columnname] = dr[column];
                         }
                         i++;

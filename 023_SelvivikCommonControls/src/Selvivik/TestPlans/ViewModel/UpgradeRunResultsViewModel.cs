@@ -546,7 +546,7 @@ namespace Selvivik.TestPlans.ViewModel
             try
             {
                 // Slot order: 0 source duplicates, 1 target duplicates, 2 only in source, 3 only
-                // in target, 4 differences, 5 matched. GetResultSet1 reads slots 2 to 5 by these
+                // in target, 4 differences, 5 matched. GetResultSet reads slots 2 to 5 by these
                 // positions.
                 string[] Results = new string[6];
                 if (!string.IsNullOrEmpty(runModel.DUPLICATE_SOURCE_DATA))
@@ -584,7 +584,7 @@ namespace Selvivik.TestPlans.ViewModel
                 }
                 else
                     Results[5] = string.Empty;
-                // This matched table is temporary: CustomizeResultsData1 later replaces
+                // This matched table is temporary: CustomizeResultsData later replaces
                 // MatchedRowsData with its own table built from the same XML.
                 if ((Results[5] != null) && (!string.IsNullOrEmpty(Results[5])))
                 {
@@ -641,7 +641,7 @@ namespace Selvivik.TestPlans.ViewModel
                     TargetDuplicateData = new DataTable();
                 #endregion Duplicate data
 
-                GetResultSet1(Results);               
+                GetResultSet(Results);               
             }
             catch (Exception ex)
             {
@@ -650,10 +650,10 @@ namespace Selvivik.TestPlans.ViewModel
         }
 
         /// <summary>
-        /// Loads slots 2 to 5 into one DataSet under fixed table names. CustomizeResultsData1 finds
+        /// Loads slots 2 to 5 into one DataSet under fixed table names. CustomizeResultsData finds
         /// the tables by these names, so the names must stay in step with it.
         /// </summary>
-        private void GetResultSet1(string[] Results)
+        private void GetResultSet(string[] Results)
         {
             try
             {
@@ -747,9 +747,9 @@ namespace Selvivik.TestPlans.ViewModel
                     }
                     #endregion Matching Rows
 
-                    // A missing slot table is simply absent from results; CustomizeResultsData1
+                    // A missing slot table is simply absent from results; CustomizeResultsData
                     // handles each absent table as null.
-                    CustomizeResultsData1(results);
+                    CustomizeResultsData(results);
 
                 }
                 catch
@@ -770,7 +770,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// differing rows, plus a separate matched grid. Both grids are built on one column layout
         /// with a RESULT TYPE column added at the end.
         /// </summary>
-        private void CustomizeResultsData1(DataSet results)
+        private void CustomizeResultsData(DataSet results)
         {
             try
             {
@@ -783,7 +783,7 @@ namespace Selvivik.TestPlans.ViewModel
                 #region 
 
                 headerTable = new DataTable();
-                // Columnset is never added by GetResultSet1, so headerTable can be null here.
+                // Columnset is never added by GetResultSet, so headerTable can be null here.
                 // change_Column_Text then leaves the column names unchanged.
                 headerTable = results.Tables["Columnset"];
 
@@ -830,27 +830,27 @@ namespace Selvivik.TestPlans.ViewModel
                         }
                     }
                     // RESULT TYPE is added after cloning, so it is always the last column.
-                    // ProcessData1 fills it by name after each row is copied.
+                    // ProcessData fills it by name after each row is copied.
                     resultsTable.Columns.Add(new DataColumn("RESULT TYPE", typeof(String)));
                     MatchedRowsData.Columns.Add(new DataColumn("RESULT TYPE", typeof(String)));
 
                     if (onlyAdata != null && onlyAdata.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, onlyAdata, "A");
+                        ProcessData(resultsTable, onlyAdata, "A");
                     }
                     if (onlyBdata != null && onlyBdata.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, onlyBdata, "B");
+                        ProcessData(resultsTable, onlyBdata, "B");
                     }
                     if (diffdata != null && diffdata.Rows.Count > 0)
                     {
-                        ProcessData1(resultsTable, diffdata, "differences");
+                        ProcessData(resultsTable, diffdata, "differences");
                     }
                     if (matchdata != null && matchdata.Rows.Count > 0)
                     {
                         // Matched rows go only into MatchedRowsData, never into the unmatched
                         // grid.
-                        ProcessData1(MatchedRowsData, matchdata, "Matching Rows");
+                        ProcessData(MatchedRowsData, matchdata, "Matching Rows");
                     }
                     resultsTable = change_Column_Text(resultsTable, headerTable);
                     MatchedRowsData = change_Column_Text(MatchedRowsData, headerTable);
@@ -919,7 +919,7 @@ namespace Selvivik.TestPlans.ViewModel
         /// includes the table names and the total count from Run_Status, so Run_Status must be
         /// filled beforehand.
         /// </summary>
-        private void ProcessData1(DataTable resultsTable, DataTable data, string resultType)
+        private void ProcessData(DataTable resultsTable, DataTable data, string resultType)
         {
             string sourceTableName = "";
             string targetTableName = "";
