@@ -3,7 +3,7 @@ using Telerik.Windows.Controls;
 
 namespace Selvivik.TestPlans.ViewModel
 {
-    public class SomeInfo
+    public class ValueLabelPair
     {
         public int Value { get; set; }
         public string Label { get; set; }

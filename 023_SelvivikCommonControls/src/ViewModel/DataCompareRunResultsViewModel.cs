@@ -43,7 +43,7 @@ namespace Selvivik.CommonControls.ViewModel
         {
         }
         private RunStatus _run_status;
-        private List<SomeInfo> _Data;
+        private List<ValueLabelPair> _Data;
         private ObservableCollection<DataValidationResults> _rulesRunHistory;
         string _ruleStatus = "";
         private Selvivik.CommonControls.Model.DataCompare.DataCompareRunModel _selectedRun;
@@ -103,7 +103,7 @@ namespace Selvivik.CommonControls.ViewModel
                 OnPropertyChanged(() => Run_Status);
             }
         }
-        public List<SomeInfo> Data
+        public List<ValueLabelPair> Data
         {
             get { return _Data; }
             set
@@ -686,10 +686,10 @@ namespace Selvivik.CommonControls.ViewModel
 
                 Run_Status.TestCaseStatus = SelectedRun_Model.RunStatus.ToString();
                 Run_Status.TestCaseDuration = Math.Round(SelectedRun_Model.RunDuration, 2).ToString();
-                Data = new List<SomeInfo>();
+                Data = new List<ValueLabelPair>();
                 // The chart gets two slices, unmatched then matched, built from the counts above.
-                Data.Add(new SomeInfo { Value = int.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
-                Data.Add(new SomeInfo { Value = int.Parse(Run_Status.MatchedCount), Label = "Matched" });
+                Data.Add(new ValueLabelPair { Value = int.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
+                Data.Add(new ValueLabelPair { Value = int.Parse(Run_Status.MatchedCount), Label = "Matched" });
                 OnPropertyChanged(() => Data);
             }
             catch (Exception exec)

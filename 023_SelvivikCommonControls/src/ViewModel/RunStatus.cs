@@ -4,7 +4,7 @@ using Telerik.Windows.Controls;
 
 namespace Selvivik.CommonControls.ViewModel
 {
-    public class SomeInfo
+    public class ValueLabelPair
     {
         public int Value { get; set; }
         public string Label { get; set; }

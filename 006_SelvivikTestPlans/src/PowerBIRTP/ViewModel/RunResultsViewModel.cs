@@ -38,7 +38,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         DataTable dt = new DataTable();
         string measure_Where_Cond = "";
         private RunStatus _run_status;
-        private List<SomeInfo> _Data;
+        private List<ValueLabelPair> _Data;
         /// <summary>
         /// Null assignments are ignored but still raise change notification.
         /// </summary>
@@ -54,7 +54,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 OnPropertyChanged(() => Run_Status);
             }
         }
-        public List<SomeInfo> Data
+        public List<ValueLabelPair> Data
         {
             get { return _Data; }
             set
@@ -371,9 +371,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     // int.Parse throws once a count exceeds the Int32 range, even though the
                     // counts above are held as Int64. The catch below logs that case, and the
                     // chart data is then not replaced.
-                    Data = new List<SomeInfo>();
-                    Data.Add(new SomeInfo { Value = int.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
-                    Data.Add(new SomeInfo { Value = int.Parse(Run_Status.MatchedCount), Label = "Matched" });
+                    Data = new List<ValueLabelPair>();
+                    Data.Add(new ValueLabelPair { Value = int.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
+                    Data.Add(new ValueLabelPair { Value = int.Parse(Run_Status.MatchedCount), Label = "Matched" });
                     OnPropertyChanged(() => Data);
                 }
             }

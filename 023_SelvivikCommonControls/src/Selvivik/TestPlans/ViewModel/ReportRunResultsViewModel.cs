@@ -15,7 +15,7 @@ using Telerik.Windows.Controls.GridView;
 using System.IO;
 using Selvivik.Common.Configuration;
 using DataTable = System.Data.DataTable;
-using SomeInfo = Selvivik.CommonControls.ViewModel.SomeInfo;
+using ValueLabelPair = Selvivik.CommonControls.ViewModel.ValueLabelPair;
 using RunStatus = Selvivik.CommonControls.ViewModel.RunStatus;
 
 namespace Selvivik.TestPlans.ViewModel
@@ -71,9 +71,9 @@ namespace Selvivik.TestPlans.ViewModel
             }
         }
 
-        List<SomeInfo> _Data = null;
+        List<ValueLabelPair> _Data = null;
 
-        public List<SomeInfo> Data
+        public List<ValueLabelPair> Data
         {
             get { return _Data; }
             set
@@ -560,9 +560,9 @@ namespace Selvivik.TestPlans.ViewModel
 
                 // Each count goes through Int32.Parse for the chart. A count above int.MaxValue
                 // throws, the catch below logs it, and Data keeps the chart values it had before.
-                Data = new List<SomeInfo>();
-                Data.Add(new SomeInfo { Value = Int32.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
-                Data.Add(new SomeInfo { Value = Int32.Parse(Run_Status.MatchedCount), Label = "Matched" });
+                Data = new List<ValueLabelPair>();
+                Data.Add(new ValueLabelPair { Value = Int32.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
+                Data.Add(new ValueLabelPair { Value = Int32.Parse(Run_Status.MatchedCount), Label = "Matched" });
                 // The Data setter already raises the change. This call raises it again after both
                 // slices have been added, because Add on the list itself does not notify.
                 OnPropertyChanged(() => Data);

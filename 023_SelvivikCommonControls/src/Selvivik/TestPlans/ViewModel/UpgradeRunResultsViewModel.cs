@@ -18,7 +18,7 @@ using System.Linq;
 using Selvivik.Common.Behaviors;
 using Selvivik.Data.Helper;
 using System.Windows.Threading;
-using SomeInfo = Selvivik.CommonControls.ViewModel.SomeInfo;
+using ValueLabelPair = Selvivik.CommonControls.ViewModel.ValueLabelPair;
 using RunStatus = Selvivik.CommonControls.ViewModel.RunStatus;
 #pragma warning disable CS8625
 #pragma warning disable CS8604
@@ -74,9 +74,9 @@ namespace Selvivik.TestPlans.ViewModel
                 OnPropertyChanged(() => Run_Status);
             }
         }     
-        private List<SomeInfo> _Data;
+        private List<ValueLabelPair> _Data;
 
-        public List<SomeInfo> Data
+        public List<ValueLabelPair> Data
         {
             get
             {
@@ -529,9 +529,9 @@ namespace Selvivik.TestPlans.ViewModel
                 // A new list is built so that the Data setter, which ignores null, replaces the
                 // chart source. Counts above Int32.MaxValue throw, and then the chart keeps its
                 // old data.
-                Data = new List<SomeInfo>();
-                Data.Add(new SomeInfo { Value = Int32.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
-                Data.Add(new SomeInfo { Value = Int32.Parse(Run_Status.MatchedCount), Label = "Matched" });
+                Data = new List<ValueLabelPair>();
+                Data.Add(new ValueLabelPair { Value = Int32.Parse(Run_Status.UnmatchedCount), Label = "UnMatched" });
+                Data.Add(new ValueLabelPair { Value = Int32.Parse(Run_Status.MatchedCount), Label = "Matched" });
                 OnPropertyChanged(() => Data);
             }
             catch (Exception ex)

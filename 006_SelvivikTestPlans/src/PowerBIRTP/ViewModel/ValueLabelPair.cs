@@ -3,7 +3,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
     /// <summary>
     /// Plain value and label pair with no change notification.
     /// </summary>
-    public class SomeInfo
+    public class ValueLabelPair
     {
 
         public int Value { get; set; }
