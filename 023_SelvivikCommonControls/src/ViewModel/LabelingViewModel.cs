@@ -163,8 +163,9 @@ namespace Selvivik.CommonControls.ViewModel
             EventsHandler.RaiseOnSave(test_plan, new CommonEventArgs());
             TP_ID = test_plan.Id;
             model.TP_ID = TP_ID;
-            // If the plan still has Id 0 after saving, the label is not persisted, but it is still
-            // added to the local lists below.
+            // If the plan still has Id 0 after saving, or the label is already attached to the
+            // plan, the label is not saved again, but it is still added to the local lists below
+            // when missing there.
             if(TP_ID != 0 && LabelsforTcsTps.Where(p => p.Name.Trim().ToLower() == label.Trim().ToLower()).Count() == 0)
             {
                 EventsHandler.RaiseOnLabelSave(model, new CommonEventArgs() { Data = test_plan });

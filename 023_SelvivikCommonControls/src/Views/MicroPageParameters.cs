@@ -148,17 +148,17 @@ namespace Selvivik.CommonControls.Views
             RadWindow w = this.ParentOfType<RadWindow>();
             try
             {
-                string p1 = string.Empty;
+                string parametersText = string.Empty;
                 if (Is_xml == System.Windows.Visibility.Visible)
                 {
-                    p1 = xmlDocument.OuterXml;
+                    parametersText = xmlDocument.OuterXml;
                 }
                 else
                 {
-                    p1 = Model_parameters;
+                    parametersText = Model_parameters;
                 }
 
-                EventsHandler.RaiseOnPageParamtersSave(textTree, new CommonEventArgs { Tag = p1, Id = this.Id, Plan = this.Plan, ModelType = Model_Type, Is_target = Is_target });
+                EventsHandler.RaiseOnPageParamtersSave(textTree, new CommonEventArgs { Tag = parametersText, Id = this.Id, Plan = this.Plan, ModelType = Model_Type, Is_target = Is_target });
             }
             catch (Exception ex)
             {

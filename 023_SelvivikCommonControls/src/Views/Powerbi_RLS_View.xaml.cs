@@ -220,9 +220,9 @@ namespace Selvivik.CommonControls.Views
                 {
                     // The user is looked up in the newly picked model. If that model has no user
                     // with the saved name, its first user is selected.
-                    var SelectedSecurityModel = (Security.SelectedItem as RLS_PowerBI_Model).UsersList.ToList();
-                    var SelectedUser = SelectedSecurityModel.Where(p => p.UserName.Equals(UserandRoles.UserName)).FirstOrDefault();
-                    User.SelectedItem = SelectedUser ?? SelectedSecurityModel.FirstOrDefault();
+                    var modelUsers = (Security.SelectedItem as RLS_PowerBI_Model).UsersList.ToList();
+                    var SelectedUser = modelUsers.Where(p => p.UserName.Equals(UserandRoles.UserName)).FirstOrDefault();
+                    User.SelectedItem = SelectedUser ?? modelUsers.FirstOrDefault();
                 }
                 else
                 {

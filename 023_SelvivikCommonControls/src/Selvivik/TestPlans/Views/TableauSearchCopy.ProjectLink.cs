@@ -273,7 +273,7 @@ namespace Selvivik.TestPlans.Views
                             prjectCount.Text = Items1.Count().ToString();
                         }
 
-                        // This replaces the ItemsSource set at line 240 with only Workbook nodes
+                        // This replaces the ItemsSource set above with only Workbook nodes
                         // from the flattened tree, while the count shows direct children.
                         WorkBooks_Data.ItemsSource = Project.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                         workbookCount.Text = Project.Children.Count().ToString();
