@@ -299,7 +299,16 @@ namespace BiValidatorCustomInstaller
                             // started again to load the new pgbouncer.ini.
                             pgbouncerService.Stop();
                             KillAllRunningProcesss("pgbouncer.exe");
-                            pgbouncerService.WaitForStatus(ServiceControllerStatus.Stopped);
+                            try
+                            {
+                                // Bounded, so a service that never reports stopped does not hold the install;
+                                // StartWinService then starts it once it reports stopped, within its retries.
+                                pgbouncerService.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(60));
+                            }
+                            catch (System.ServiceProcess.TimeoutException ex)
+                            {
+                                CustomService.ErrorLogReporting.WriteToLog(CustomLogLevel.Error, ex.Message);
+                            }
                             StartWinService(pgbouncerService);
                             CustomService.ErrorLogReporting.WriteToLog(l, " SelvivikETLValidatorpgbouncer_1.8.1 service status :" + pgbouncerService.Status.ToString());
                         }
