@@ -503,9 +503,9 @@ namespace Selvivik.BusinessIntelligence
 
 
                 // The Firebird package follows process bitness, like Resolver.
-                bool _Is64BitsOperatingSystem = Environment.Is64BitProcess;
+                bool is64BitProcess = Environment.Is64BitProcess;
                 string firebirdZipPath = string.Empty;
-                if(_Is64BitsOperatingSystem)
+                if(is64BitProcess)
                 {
                     firebirdZipPath = Path.Combine(ConfigurationHelper.ExecutingDirectory, "Firebird-2.5.2.26540-0_x64_embed.zip");
                 }

@@ -810,8 +810,9 @@ namespace Selvivik.Controls.ViewModel
                 {
                     if (!this.IsNew)
                     {
-                        // A rename is checked against the other stored names, as in TestRepositoryAction;
-                        // a change of case or surrounding spaces only is not a rename.
+                        // A rename is checked against the other stored names, as in TestRepositoryAction.
+                        // Here a change of case or surrounding spaces only is not a rename, while
+                        // TestRepositoryAction compares the names exactly.
                         valid = RepositoryUpgrade.TestRepository(this.Repository, cloneRepColl, !this.Repository.Name.Trim().Equals(this._oldRepositoryName.Trim(), StringComparison.OrdinalIgnoreCase));
                     }
                     else

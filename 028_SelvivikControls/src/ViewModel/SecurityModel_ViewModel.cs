@@ -163,7 +163,7 @@ namespace Selvivik.Controls.ViewModel
             finally
             {
                 // The indicator is switched off in a separate dispatch from the finally block, so
-                // it is cleared even when the dispatched work throws.
+                // it is cleared even when the load throws.
                 ApplicationDispatcher.Instance.Dispatch(() =>
                 {
                     Is_BusyModel.SetBusyIndicator(false, "Refreshing Connections");
