@@ -304,7 +304,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         if (dr_data != null && dr_data.ExtendedProperties != null && dr_data.ExtendedProperties.Count > 0)
                                         {
-                                            RadWindow.Alert(new DialogParameters() { Content = new TextBlock { Text = dr_data.ExtendedProperties["Error"].ToString().ToString(), MaxWidth = 350, TextWrapping = TextWrapping.Wrap }, Header = "ERROR", Owner= Application.Current.MainWindow });
+                                            RadWindow.Alert(new DialogParameters() { Content = new TextBlock { Text = dr_data.ExtendedProperties["Error"].ToString(), MaxWidth = 350, TextWrapping = TextWrapping.Wrap }, Header = "ERROR", Owner= Application.Current.MainWindow });
                                             // Returning here skips marking the plan as unsaved and
                                             // skips updating the step parameters. The finally
                                             // block still clears the busy indicator.

@@ -168,7 +168,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             {
                                                 MaxWidth = 350.0,
                                                 TextWrapping = TextWrapping.Wrap,
-                                                Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString()
+                                                Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString()
                                             },
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
@@ -187,7 +187,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             {
                                                 MaxWidth = 350.0,
                                                 TextWrapping = TextWrapping.Wrap,
-                                                Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString().ToString()
+                                                Text = GlobalSharedData.Instance.ErrorMessageCodeCollection.GetMessage("0xBIV381").ToString()
                                             },
                                             Header = "Alert",
                                             Owner = Application.Current.MainWindow
