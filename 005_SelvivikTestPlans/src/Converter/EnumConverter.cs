@@ -85,8 +85,9 @@ namespace Selvivik.TestPlans.Converter
             {
                 BIModelVersion[] source = (BIModelVersion[])value;
                 // Slots are fixed by version, not by input order: 10G always goes to index 0 and
-                // 11G to index 1, so the result has at least two slots.
-                string[] target = new string[Math.Max(source.Length, 2)];
+                // 11G to index 1, so a result holding 11G has at least two slots; otherwise there
+                // is one slot per input value.
+                string[] target = new string[Array.IndexOf(source, BIModelVersion.Eleven_G) >= 0 ? Math.Max(source.Length, 2) : source.Length];
                 foreach (BIModelVersion item in source)
                 {
                     if (item == BIModelVersion.Ten_G)

@@ -17,9 +17,9 @@ namespace Selvivik.TestPlans.BIPerformance.Converter
             if (value is BIModelVersion[] ||  value is BIModelVersion[])
             {
                 BIModelVersion[] enumValue = (BIModelVersion[])value;
-                // The result has one slot per input value, and at least two, so that "11G" has
-                // its slot; any slot left unfilled stays null.
-                string[] enumValuestring = new string[Math.Max(enumValue.Length, 2)];
+                // The result has one slot per input value, and at least two when "11G" is among
+                // them, so that "11G" has its slot; any slot left unfilled stays null.
+                string[] enumValuestring = new string[Array.IndexOf(enumValue, BIModelVersion.Eleven_G) >= 0 ? Math.Max(enumValue.Length, 2) : enumValue.Length];
                 foreach (BIModelVersion currentValue in enumValue)
                 {
                     if (currentValue == BIModelVersion.Ten_G)
