@@ -20,7 +20,7 @@ namespace Selvivik.TestPlans.BISecurity.Converter
             if (value is BIModelVersion[])
             {
                 BIModelVersion[] obj = (BIModelVersion[])value;
-                string[] valVersion = new string[Math.Max(obj.Length, 2)];
+                string[] valVersion = new string[Array.IndexOf(obj, BIModelVersion.Eleven_G) >= 0 ? Math.Max(obj.Length, 2) : obj.Length];
                 foreach (BIModelVersion e in obj)
                 {
                     if (e == BIModelVersion.Ten_G)

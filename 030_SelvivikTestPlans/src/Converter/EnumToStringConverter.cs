@@ -18,7 +18,7 @@ namespace Selvivik.TestPlans.Converter
             if (value is BIModelVersion[])
             {
                 BIModelVersion[] status = (BIModelVersion[])value;
-                String[] result = new string[Math.Max(status.Length, 2)];
+                String[] result = new string[Array.IndexOf(status, BIModelVersion.Eleven_G) >= 0 ? Math.Max(status.Length, 2) : status.Length];
                 // Each label goes to a fixed slot by version, 10G at index 0 and 11G at index 1.
                 // Unmatched slots stay null.
                 foreach (BIModelVersion action in status)
