@@ -76,7 +76,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             if (model != null)
             {
                 model.Description = e.Tag.ToString().Trim();
-                DBHelper.UpdatePages(TestPlan_Details, model);
+                try
+                {
+                    DBHelper.UpdatePages(TestPlan_Details, model);
+                }
+                catch (Exception ex)
+                {
+                    // A failed description save is logged, as in the other version of this handler,
+                    // so the other plans' handlers of this shared event still run.
+                    Logger4Net.WriteException(ex);
+                }
             }
         }
 
