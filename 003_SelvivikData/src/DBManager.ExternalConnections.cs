@@ -202,9 +202,8 @@ namespace Selvivik.Data
                 cmd.SetParameter("V_CONJUR_NAME", model.Name);
                 cmd.SetParameter("V_CONJUR_ACCOUNT", model.conjur_account);
                 cmd.SetParameter("V_CONJUR_AUTH_LOGIN", model.conjur_auth_login);
-                // The API key is passed exactly as held in the model, with no Crypt call, unlike
-                // the passwords of the LDAP and ALM connections.
-                cmd.SetParameter("V_CONJUR_AUTH_APIKEY", model.conjur_auth_apikey);
+                // The API key is encrypted like the passwords of the LDAP and ALM connections.
+                cmd.SetParameter("V_CONJUR_AUTH_APIKEY", SecurityCryptography.Crypt(model.conjur_auth_apikey, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));
                 cmd.SetParameter("V_CONJUR_APP_URL", model.conjur_app_url);
                 cmd.SetParameter("V_CONJUR_AUTH_URL", model.conjur_auth_url);
                 cmd.SetParameter("V_CONJUR_SERVICE_URL", model.conjur_service_url);
@@ -224,7 +223,7 @@ namespace Selvivik.Data
                 cmd.SetParameter("V_CONJUR_NAME", model.Name);
                 cmd.SetParameter("V_CONJUR_ACCOUNT", model.conjur_account);
                 cmd.SetParameter("V_CONJUR_AUTH_LOGIN", model.conjur_auth_login);
-                cmd.SetParameter("V_CONJUR_AUTH_APIKEY", model.conjur_auth_apikey);
+                cmd.SetParameter("V_CONJUR_AUTH_APIKEY", SecurityCryptography.Crypt(model.conjur_auth_apikey, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));
                 cmd.SetParameter("V_CONJUR_APP_URL", model.conjur_app_url);
                 cmd.SetParameter("V_CONJUR_AUTH_URL", model.conjur_auth_url);
                 cmd.SetParameter("V_CONJUR_SERVICE_URL", model.conjur_service_url);
@@ -255,9 +254,8 @@ namespace Selvivik.Data
                         model.Name = rw["CONJUR_NAME"].ToString();
                         model.conjur_account = rw["CONJUR_ACCOUNT"].ToString();
                         model.conjur_auth_login = rw["CONJUR_AUTH_LOGIN"].ToString();
-                        // The API key is read back as stored, with no decryption step, matching
-                        // how it is saved.
-                        model.conjur_auth_apikey = rw["CONJUR_AUTH_APIKEY"].ToString();
+                        // The API key is decrypted, as it is saved encrypted.
+                        model.conjur_auth_apikey = SecurityCryptography.Crypt(rw["CONJUR_AUTH_APIKEY"].ToString(), ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false);
                         model.conjur_app_url = rw["CONJUR_APP_URL"].ToString();
                         model.conjur_auth_url = rw["CONJUR_AUTH_URL"].ToString();
                         model.conjur_service_url = rw["CONJUR_SERVICE_URL"].ToString();

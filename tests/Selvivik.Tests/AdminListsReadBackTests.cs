@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Npgsql;
+using Selvivik.Data;
+using Selvivik.Entities;
 using Xunit;
 using Repo = Selvivik.Tests.RepositoryReadBackTests.Repo;
 
@@ -24,6 +27,22 @@ namespace Selvivik.Tests
         {
             using (var db = new RepositorySchemaTests.ScratchDatabase())
                 Reads[list](new Repo(db.ConnectionString));
+        }
+
+        /// <summary>A password-vault connection's API key is stored encrypted, as the passwords beside it, and comes back as saved.</summary>
+        [PostgresFact]
+        public void VaultConnection_ApiKeyIsStoredEncrypted_AndComesBack()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new Repo(db.ConnectionString);
+                SettingsFileTests.LoadSettings();
+                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+                var repository = new Repository { Name = server.Database, DBType = SupportedDBType.PostgreSql, Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                DBManager.SaveSSOConnection(repository, new Selvivik.Data.SSOConnectionModel { Name = "Conjur", conjur_auth_apikey = "k3y" });
+                Assert.NotEqual("k3y", r.Single("GET_SSO_CONNECTIONS")["CONJUR_AUTH_APIKEY"]);
+                Assert.Equal("k3y", DBManager.GetSSOConnections(repository).Single().conjur_auth_apikey);
+            }
         }
 
         private static readonly Dictionary<string, Action<Repo>> Reads = new Dictionary<string, Action<Repo>>
