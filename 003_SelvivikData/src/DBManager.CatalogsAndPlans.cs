@@ -266,8 +266,8 @@ namespace Selvivik.Data
         }
 
         /// <summary>
-        /// Writes every field of a BI connection through UPDATE_BICONNECTIONS. Secrets (basic, SSO
-        /// and main passwords, application id, secret and access token) are encrypted with the
+        /// Writes every field of a BI connection through UPDATE_BICONNECTIONS. Secrets (basic, SSO,
+        /// main and vault passwords, application id, secret and access token) are encrypted with the
         /// configured SecurityKey before they leave the process, so the same key must be present to
         /// read them back.
         /// </summary>
@@ -373,7 +373,7 @@ namespace Selvivik.Data
                 }
                 cmd.SetParameter("V_USEPASSWORD_VAULT", bIModel.UsePassword_Vault ? 1 : 0);
                 cmd.SetParameter("V_PASSWORD_VAULTID", bIModel.Password_Vault_Id);
-                cmd.SetParameter("V_VAULT_PASSWORD", bIModel.Vault_Password);
+                cmd.SetParameter("V_VAULT_PASSWORD", SecurityCryptography.Crypt(bIModel.Vault_Password, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));
                 cmd.SetParameter("V_USEACCESSTOKEN_TABLEAU", bIModel.UseAccessToken_Tableau ? 1 : 0);
                 cmd.SetParameter("V_USELOGINVALUES", bIModel.UseLoginValues ? 1 : 0);
 

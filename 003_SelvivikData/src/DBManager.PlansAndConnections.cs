@@ -231,7 +231,7 @@ namespace Selvivik.Data
             model.Password = Decrypt(row["PASSWORD"], key);
             model.UsePassword_Vault = ToInt(row["USEPASSWORD_VAULT"]) == 1;
             model.Password_Vault_Id = ToInt(row["PASSWORD_VAULTID"]);
-            model.Vault_Password = row["VAULT_PASSWORD"].ToString();
+            model.Vault_Password = Decrypt(row["VAULT_PASSWORD"], key);
             model.UseAccessToken_Tableau = ToInt(row["USEACCESSTOKEN_TABLEAU"]) == 1;
             model.UseLoginValues = ToInt(row["USELOGINVALUES"]) == 1;
             model.Site_List = row["BI_SITES"].ToString();

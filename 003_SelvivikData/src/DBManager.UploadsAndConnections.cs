@@ -291,7 +291,7 @@ namespace Selvivik.Data
                 }
                 command.SetParameter("V_USEPASSWORD_VAULT", bIModel.UsePassword_Vault ? 1 : 0);
                 command.SetParameter("V_PASSWORD_VAULTID", bIModel.Password_Vault_Id);
-                command.SetParameter("V_VAULT_PASSWORD", bIModel.Vault_Password);
+                command.SetParameter("V_VAULT_PASSWORD", SecurityCryptography.Crypt(bIModel.Vault_Password, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));
                 command.SetParameter("V_USEACCESSTOKEN_TABLEAU", bIModel.UseAccessToken_Tableau ? 1 : 0);
                 command.SetParameter("V_USELOGINVALUES", bIModel.UseLoginValues ? 1 : 0);
                 command.SetParameter("V_BI_SITES", bIModel.Site_List);
