@@ -265,7 +265,7 @@ namespace Selvivik.Data
                                 catch { }
                                 try
                                 {
-                                    d.Vault_Password = Convert.ToString(row["VAULT_PASSWORD"]);
+                                    d.Vault_Password = SecurityCryptography.Crypt(Convert.ToString(row["VAULT_PASSWORD"]), ConfigSharedData.Instance.ConfigSettings["SecurityKey"]);
                                 }
                                 catch { }
 

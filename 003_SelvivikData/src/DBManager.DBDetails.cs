@@ -72,7 +72,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_ADDITIONAL_PARAMETERS", bIModel.AdvancedDetails_DBConnection.AdditionalParameters);
                 c.SetParameter("V_USEPASSWORD_VAULT", bIModel.AdvancedDetails_DBConnection.UsePassword_Vault ? 1 : 0);
                 c.SetParameter("V_PASSWORD_VAULTID", bIModel.AdvancedDetails_DBConnection.Password_Vault_Id);
-                c.SetParameter("V_VAULT_PASSWORD", bIModel.AdvancedDetails_DBConnection.Vault_Password);
+                c.SetParameter("V_VAULT_PASSWORD", bIModel.AdvancedDetails_DBConnection.Vault_Password.Crypt(ConfigSharedData.Instance.ConfigSettings["SecurityKey"]));
                 c.ExecuteNonQuery();
                 // The procedure is expected to return the connection id through V_ID. A blank or
                 // whitespace value leaves the model unchanged and keeps has_AdvancedDBDetails at
@@ -171,7 +171,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_ADDITIONAL_PARAMETERS", db_model.AdditionalParameters);
                 c.SetParameter("V_USEPASSWORD_VAULT", db_model.UsePassword_Vault ? 1 : 0);
                 c.SetParameter("V_PASSWORD_VAULTID", db_model.Password_Vault_Id);
-                c.SetParameter("V_VAULT_PASSWORD", db_model.Vault_Password);
+                c.SetParameter("V_VAULT_PASSWORD", db_model.Vault_Password.Crypt(ConfigSharedData.Instance.ConfigSettings["SecurityKey"]));
                 c.ExecuteNonQuery();
                 if (!string.IsNullOrEmpty(c.GetParameterValue("V_ID").ToString().Trim()))
                 {
@@ -245,7 +245,7 @@ namespace Selvivik.Data
                 c.SetParameter("V_ADDITIONAL_PARAMETERS", db_model.AdditionalParameters);
                 c.SetParameter("V_USEPASSWORD_VAULT", db_model.UsePassword_Vault ? 1 : 0);
                 c.SetParameter("V_PASSWORD_VAULTID", db_model.Password_Vault_Id);
-                c.SetParameter("V_VAULT_PASSWORD", db_model.Vault_Password);
+                c.SetParameter("V_VAULT_PASSWORD", db_model.Vault_Password.Crypt(ConfigSharedData.Instance.ConfigSettings["SecurityKey"]));
                 c.ExecuteNonQuery();
                 if (!string.IsNullOrEmpty(c.GetParameterValue("V_ID").ToString().Trim()))
                 {

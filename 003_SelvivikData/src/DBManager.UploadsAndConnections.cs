@@ -348,7 +348,7 @@ namespace Selvivik.Data
                 command.SetParameter("V_ADDITIONAL_PARAMETERS", bIModel.AdvancedDetails_DBConnection.AdditionalParameters);
                 command.SetParameter("V_USEPASSWORD_VAULT", bIModel.UsePassword_Vault ? 1 : 0);
                 command.SetParameter("V_PASSWORD_VAULTID", bIModel.Password_Vault_Id);
-                command.SetParameter("V_VAULT_PASSWORD", bIModel.Vault_Password);
+                command.SetParameter("V_VAULT_PASSWORD", SecurityCryptography.Crypt(bIModel.Vault_Password, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], true));
                 command.ExecuteNonQuery();
                 if (!string.IsNullOrEmpty(command.GetParameterValue("V_ID").ToString().Trim()))
                 {

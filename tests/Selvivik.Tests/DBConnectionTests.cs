@@ -1,6 +1,9 @@
 using System;
 using Npgsql;
+using Selvivik.Common;
+using Selvivik.Common.Security;
 using Selvivik.Controls.DBUpgrade;
+using Selvivik.Data;
 using Selvivik.Entities;
 using Xunit;
 
@@ -35,6 +38,22 @@ namespace Selvivik.Tests
             connection.Database = "no_such_database";
             Assert.False(RepositoryUpgrade.Test_DBConnectionWindow(connection, ref message));
             Assert.Contains("no_such_database", message);
+        }
+
+        /// <summary>A DB connection's vault password is stored encrypted under the security key, as its password.</summary>
+        [PostgresFact]
+        public void SavedConnection_VaultPasswordIsStoredEncrypted()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                var r = new RepositoryReadBackTests.Repo(db.ConnectionString);
+                SettingsFileTests.LoadSettings();
+                var server = new NpgsqlConnectionStringBuilder(db.ConnectionString);
+                var repository = new Repository { Name = server.Database, DBType = SupportedDBType.PostgreSql, Host = server.Host, Port = server.Port, Database = server.Database, UserName = server.Username, Password = server.Password ?? "" };
+                DBManager.SaveDBDetails(repository, new DBModel { Name = "Sales", DBType_Connection = SupportedDBType_Connection.PostgreSql, Password = "p", UsePassword_Vault = true, Vault_Password = "v4ult" });
+                string stored = r.Single("GET_DB_CONNECTIONS", "V_GROUP_IDS", "0")["VAULT_PASSWORD"].ToString();
+                Assert.Equal("v4ult", SecurityCryptography.Crypt(stored, ConfigSharedData.Instance.ConfigSettings["SecurityKey"], false));
+            }
         }
 
         [PostgresFact]
