@@ -559,9 +559,9 @@ namespace Selvivik.Data
         // This ALL_TABLES query is the default for any DBType that the branches below do not
         // replace.
         string Query = "SELECT * FROM ALL_TABLES WHERE (TABLE_NAME='" + EscapeSqlLiteral(MainTableName) + "' OR TABLE_NAME='" + EscapeSqlLiteral(ChildTableName) + "') AND OWNER ='" + EscapeSqlLiteral(repository.Display_name.ToUpper()) + "'";
-        if (repository.DBType == SupportedDBType.Oracle)
+        if (repository.DBType == SupportedDBType.SqlServer)
           Query = "SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE (TABLE_NAME='" + EscapeSqlLiteral(MainTableName) + "' OR TABLE_NAME='" + EscapeSqlLiteral(ChildTableName) + "') AND UPPER(TABLE_CATALOG) ='" + EscapeSqlLiteral(repository.Display_name.ToUpper()) + "'";
-        else if (repository.DBType == SupportedDBType.OracleOdbc)
+        else if (repository.DBType == SupportedDBType.Oracle || repository.DBType == SupportedDBType.OracleOdbc)
         {
           // SchemaName, in upper case, is used when set. Otherwise the display name is used as the
           // owner.
