@@ -123,26 +123,26 @@ namespace Selvivik.Lib
             var select_repository = TreeModelData.Instance.SelectedRepository;
             try
             {
-                // Only the data-source name, delegate and useProperties differ per database. An
-                // unlisted type, or a failure reading the repository, leaves these three keys
-                // unset.
+                // Only the delegate and useProperties differ per database; every type names the
+                // myDS data source configured below. An unlisted type, or a failure reading the
+                // repository, leaves these three keys unset.
                 switch (TreeModelData.Instance.SelectedRepository.DBType)
                 {
                     case SupportedDBType.Firebird:
                         // With useProperties true, Quartz accepts only string values in a
                         // JobDataMap, which is why AddJob stores ids and flags as strings.
                         p["quartz.jobStore.useProperties"] = "true";
-                        p["quartz.jobStore.dataSource"] = "default";
+                        p["quartz.jobStore.dataSource"] = "myDS";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
                         break;
                     case SupportedDBType.FirebirdLocal:
                         p["quartz.jobStore.useProperties"] = "true";
-                        p["quartz.jobStore.dataSource"] = "default";
+                        p["quartz.jobStore.dataSource"] = "myDS";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
                         break;
                     case SupportedDBType.SqlServer:
                         p["quartz.jobStore.useProperties"] = "true";
-                        p["quartz.jobStore.dataSource"] = "default";
+                        p["quartz.jobStore.dataSource"] = "myDS";
                         p["quartz.jobStore.driverDelegateType"] = "Quartz.Impl.AdoJobStore.StdAdoDelegate";
                         break;
                     case SupportedDBType.PostgreSql:
