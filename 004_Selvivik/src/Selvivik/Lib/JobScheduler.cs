@@ -868,13 +868,13 @@ namespace Selvivik.Lib
                     type = "Oracle-Devart";
                      break;
                  case SupportedDBType.SqlServer:
-                    type = "SqlServer-20";
+                    type = "SqlServer";
                      break;
                  case SupportedDBType.Firebird:
-                    type = "Firebird-201";
+                    type = "Firebird";
                      break;
                  case SupportedDBType.FirebirdLocal:
-                    type = "Firebird-201";
+                    type = "Firebird";
                      break;
                  case SupportedDBType.PostgreSql:
                      type = "Npgsql";
