@@ -531,7 +531,6 @@ namespace Selvivik.Data
                 cmd.Connection = PostgresqlConn;
                 cmd.CommandText = Query;
                 cmd.CommandType = CommandType.Text;
-                cmd.ExecuteNonQuery();
                 NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
                 da.Fill(ds);
                 if (PostgresqlConn.State == ConnectionState.Open)

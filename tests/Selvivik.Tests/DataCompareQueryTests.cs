@@ -111,6 +111,17 @@ namespace Selvivik.Tests
             }
         }
 
+        [PostgresFact]
+        public void ExplainPlan_RunsADataChangingStatementOnce()
+        {
+            using (var db = new RepositorySchemaTests.ScratchDatabase())
+            {
+                Execute(db, "CREATE TABLE T_RUNS (\"N\" integer); INSERT INTO T_RUNS VALUES (0)");
+                new Selvivik.Data.Postgresql().ExecuteExplainPlan(db.ConnectionString, "UPDATE T_RUNS SET \"N\" = \"N\" + 1", 1);
+                Assert.Equal(1, WorkTableCompare.Rows(Workschema(db), "SELECT \"N\" FROM T_RUNS").Rows[0][0]);
+            }
+        }
+
         private static MappingColumnCollection Columns(string key, string value)
         {
             var columns = new MappingColumnCollection();
