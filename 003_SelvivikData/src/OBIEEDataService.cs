@@ -90,14 +90,15 @@ namespace Selvivik.Data
 					text2 = text2.Replace("{PASSWORD}", obieeDashboard.Password);
 				}
 				bool flag;
+				int attempts = 0;
 				do
 				{
 					try
 					{
 						// The loop repeats only while automationManager is still null, which
-						// happens only when the AutomationManager constructor throws. Once it is
-						// assigned, any later exception is logged and ends the loop, so the login
-						// is never retried.
+						// happens only when the AutomationManager constructor throws, and tries it
+						// twice at most. Once it is assigned, any later exception is logged and
+						// ends the loop, so the login is never retried.
 						using (AutomationManager automationManager2 = (automationManager = new AutomationManager(text, obieeDashboard.SelectedBrowser, result2, debug: true, waitHandle, obieeDashboard.Mapping, isOBIPSelenium: true)))
 						{
 							BrowseSigninUrl(obieeDashboard, automationManager, waitHandle);
@@ -127,7 +128,7 @@ namespace Selvivik.Data
 						Thread.Sleep(500);
 					}
 				}
-				while (automationManager == null);
+				while (automationManager == null && ++attempts < 2);
 			}
 			catch (Exception ex3)
 			{
@@ -192,6 +193,7 @@ namespace Selvivik.Data
 					text = text.Replace("{PASSWORD}", obieeDashboard.Password);
 				}
 				bool flag;
+				int attempts = 0;
 				do
 				{
 					try
@@ -226,7 +228,7 @@ namespace Selvivik.Data
 						Thread.Sleep(500);
 					}
 				}
-				while (automationManager == null);
+				while (automationManager == null && ++attempts < 2);
 			}
 			catch (Exception ex3)
 			{
