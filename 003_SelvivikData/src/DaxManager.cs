@@ -37,6 +37,9 @@ namespace Selvivik.Data
             password = Password;
             Workspace = WorkSpace;
             ConnType = Conntype;
+            // Conntype names the app type by its description, e.g. "Service Principal"; text that
+            // names none gives a master user.
+            BIModel = new BIModel { App_Type = EnumExtensions.GetEnumValueFromDescription<PowerBiAppType>(Conntype) };
         }
 
         /// <summary>
