@@ -90,15 +90,15 @@ namespace Selvivik.Data
 					text2 = text2.Replace("{PASSWORD}", obieeDashboard.Password);
 				}
 				bool flag;
-				int attempts = 0;
+				bool poolExhausted = false;
 				do
 				{
 					try
 					{
 						// The loop repeats only while automationManager is still null, which
-						// happens only when the AutomationManager constructor throws, and tries it
-						// twice at most. Once it is assigned, any later exception is logged and
-						// ends the loop, so the login is never retried.
+						// happens only when the AutomationManager constructor throws, and goes on
+						// only while the driver pool is exhausted. Once it is assigned, any later
+						// exception is logged and ends the loop, so the login is never retried.
 						using (AutomationManager automationManager2 = (automationManager = new AutomationManager(text, obieeDashboard.SelectedBrowser, result2, debug: true, waitHandle, obieeDashboard.Mapping, isOBIPSelenium: true)))
 						{
 							BrowseSigninUrl(obieeDashboard, automationManager, waitHandle);
@@ -125,10 +125,11 @@ namespace Selvivik.Data
 					catch (Exception ex2)
 					{
 						Logger4Net.WriteException(ex2);
+						poolExhausted = ex2.Message == "Pool exhausted";
 						Thread.Sleep(500);
 					}
 				}
-				while (automationManager == null && ++attempts < 2);
+				while (automationManager == null && poolExhausted);
 			}
 			catch (Exception ex3)
 			{
@@ -193,7 +194,7 @@ namespace Selvivik.Data
 					text = text.Replace("{PASSWORD}", obieeDashboard.Password);
 				}
 				bool flag;
-				int attempts = 0;
+				bool poolExhausted = false;
 				do
 				{
 					try
@@ -225,10 +226,11 @@ namespace Selvivik.Data
 					catch (Exception ex2)
 					{
 						Logger4Net.WriteException(ex2);
+						poolExhausted = ex2.Message == "Pool exhausted";
 						Thread.Sleep(500);
 					}
 				}
-				while (automationManager == null && ++attempts < 2);
+				while (automationManager == null && poolExhausted);
 			}
 			catch (Exception ex3)
 			{
