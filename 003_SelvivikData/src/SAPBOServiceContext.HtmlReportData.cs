@@ -20,6 +20,7 @@ using System.Linq;
 using System.Management.Automation;
 using System.Net;
 using System.Net.Http;
+using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -506,7 +507,7 @@ namespace Selvivik.Data
                             {
                                 if (Is_Tech_name)
                                 {
-                                    xml = xml + "<parameter>" + "<id>" + r.Id + "</id>" + "<technicalName>" + HttpUtility.UrlDecode(Par_values[0]) + "</technicalName>" + "<answer>" + "<values>";
+                                    xml = xml + "<parameter>" + "<id>" + r.Id + "</id>" + "<technicalName>" + SecurityElement.Escape(HttpUtility.UrlDecode(Par_values[0])) + "</technicalName>" + "<answer>" + "<values>";
                                 }
                                 else
                                 {
@@ -527,7 +528,7 @@ namespace Selvivik.Data
                                     var param_vals = HttpUtility.UrlDecode(values).Split(spilit, StringSplitOptions.RemoveEmptyEntries);
                                     foreach (string v in param_vals)
                                     {
-                                        ch = ch + "<value>" + (v).Trim() + "</value>";
+                                        ch = ch + "<value>" + SecurityElement.Escape((v).Trim()) + "</value>";
                                     }
                                 }
                                 xml = xml + ch + "</values>" + "</answer>" + " </parameter>";
@@ -536,7 +537,7 @@ namespace Selvivik.Data
                             {
                                 if (Is_Tech_name)
                                 {
-                                    xml = xml + "<parameter>" + "<id>" + i + "</id>" + "<technicalName>" + HttpUtility.UrlDecode(Par_values[0]) + "</technicalName>" + "<answer>" + "<values>";
+                                    xml = xml + "<parameter>" + "<id>" + i + "</id>" + "<technicalName>" + SecurityElement.Escape(HttpUtility.UrlDecode(Par_values[0])) + "</technicalName>" + "<answer>" + "<values>";
                                 }
                                 else
                                 {
@@ -557,7 +558,7 @@ namespace Selvivik.Data
                                     var param_vals = HttpUtility.UrlDecode(values).Split(spilit, StringSplitOptions.RemoveEmptyEntries);
                                     foreach (string v in param_vals)
                                     {
-                                        ch = ch + "<value>" + (v).Trim() + "</value>";
+                                        ch = ch + "<value>" + SecurityElement.Escape((v).Trim()) + "</value>";
                                     }
                                 }
                                 xml = xml + ch + "</values>" + "</answer>" + " </parameter>";
