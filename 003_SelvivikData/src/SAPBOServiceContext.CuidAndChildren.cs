@@ -103,13 +103,13 @@ namespace Selvivik.Data
                                 reader.MoveToContent();
                                 if (reader.NodeType == XmlNodeType.Element)
                                 {
-                                    // The name is matched in upper case, so "io:name" and
-                                    // "IO:Name" both match. Only the first match is used.
-                                    if (reader.Name.ToUpper() == "IO:NAME")
+                                    // The name is matched in upper case, so "io:cuid" and
+                                    // "IO:CUID" both match. Only the first match is used.
+                                    if (reader.Name.ToUpper() == "IO:CUID")
                                     {
                                         // The element's inner XML is taken as written, so "&#38"
                                         // and "&amp;" are turned back into a literal "&" before
-                                        // the name is returned.
+                                        // the CUID is returned.
                                         CUID = reader.ReadInnerXml().Replace("&#38", "&").Replace("&amp;", "&");
                                         break;
                                     }
@@ -119,7 +119,7 @@ namespace Selvivik.Data
 
                             // A second reader starts from the beginning of the same string,
                             // because the first loop has already moved past the point where the
-                            // name was found.
+                            // CUID was found.
                             reader = XmlReader.Create(new System.IO.StringReader(parentCUID), settings);
                             while (!reader.EOF)
                             {
