@@ -552,6 +552,10 @@ namespace Selvivik.Data
                     Logger4Net.Write(LogLevel.Debug, "Created Session ID for : " + model.ActualUserName);
                 }
 
+                if (!string.IsNullOrEmpty(model.SessionId))
+                {
+                    htmlValue = model.SessionId;
+                }
             }
             catch (SoapException soapException)
             {
