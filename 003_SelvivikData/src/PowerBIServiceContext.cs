@@ -651,11 +651,11 @@ namespace Selvivik.Data
             Task<string> task = null;
             try
             {
-                // The call runs on the thread pool so blocking on Wait does not deadlock the UI
+                // The call runs on the thread pool so blocking on it does not deadlock the UI
                 // context. An empty result means success, and the access token is then returned.
                 // Any other result is passed back as the error message.
                 task = Task.Run(async () => await GetAuthTokenUser(model));
-                task.Wait();
+                task.GetAwaiter().GetResult();
                 if (string.IsNullOrEmpty(task.Result))
                 {
                     result = model.AccessToken;
