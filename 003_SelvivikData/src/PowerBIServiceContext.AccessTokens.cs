@@ -135,8 +135,8 @@ namespace Selvivik.Data
             }
             catch (Exception e)
             {
-                Logger4Net.Write(LogLevel.Error, e.InnerException.Message);                
-                ErrMsg = e.InnerException.Message;
+                Logger4Net.Write(LogLevel.Error, (e.InnerException ?? e).Message);                
+                ErrMsg = (e.InnerException ?? e).Message;
             }
 
             return ErrMsg;
@@ -293,8 +293,8 @@ namespace Selvivik.Data
             }
             catch (Exception e)
             {
-                Logger4Net.Write(LogLevel.Error, e.InnerException.Message);
-                ErrMsg = e.InnerException.Message;
+                Logger4Net.Write(LogLevel.Error, (e.InnerException ?? e).Message);
+                ErrMsg = (e.InnerException ?? e).Message;
             }
             return ErrMsg;
         }
