@@ -437,12 +437,13 @@ namespace Selvivik.Data
                                 {
                                     // Child projects of this folder come from the catalog by
                                     // Parent_Id and are turned into folder nodes. The ForEach
-                                    // calls change the catalog's own items, not copies.
+                                    // calls change the catalog's own items, not copies; the
+                                    // folder type is set only on each node's own copy below, so
+                                    // the catalog items stay projects.
                                     BIModelCollection collection_folders = new BIModelCollection(collection.ToList<BIModel>().Where<BIModel>(r => r.ModelType == BIModelType.TableauProject && r.Parent_Id == model.Project_Id));
                                     collection_folders.ToList<BIModel>().ForEach(r => r.Paths = model.Paths + "|" + r.Name);
                                     collection_folders.ToList<BIModel>().ForEach(f => f.Tag = "project");
                                     collection_folders.ToList<BIModel>().ForEach(f => f.Name = f.Name == null ? null : f.Name);
-                                    collection_folders.ToList<BIModel>().ForEach(f => f.ModelType = BIModelType.Tableau_Folder);
 
                                     foreach (BIModel item in collection_folders)
                                     {
