@@ -133,6 +133,10 @@ namespace Selvivik.TestPlans.ViewModel
                 benchmarkThread.IsBackground = true;
                 benchmarkThread.Start();
             }
+            else
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
         }
 
     }
