@@ -22,6 +22,8 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {
 	public partial class RunViewmodel : SchedulerViewModelBase, IViewModel
 	{
+		private readonly SemaphoreSlim publishLock = new SemaphoreSlim(1, 1);
+
 		private async void ExcRunUsersLocked(object obj)
 		{
 			string userId = obj as string;
@@ -185,25 +187,20 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         bool flag4 = this.IsTestCaseRunAsync;
                         if (flag4)
                         {
-                            // With async runs enabled, publishing is not serialized. Otherwise the
-                            // publish call is wrapped in a lock on this view model.
+                            // With async runs enabled, publishing is not serialized. Otherwise each
+                            // publish call waits until the one before it has finished.
                             webResponseModel = await PowerBIServiceContext.Instance.PublishReport(powerBILoginMode, pbIReport, runModel.BIResponse.WorkspaceInfo.Workspaceid, tenantId, this.IsOverWriteReport);
                         }
                         else
                         {
-                            object lockObj;
-                            bool lockTaken = false;
-                            Monitor.Enter(lockObj = this, ref lockTaken);
+                            await publishLock.WaitAsync();
                             try
                             {
                                 webResponseModel = await PowerBIServiceContext.Instance.PublishReport(powerBILoginMode, pbIReport, runModel.BIResponse.WorkspaceInfo.Workspaceid, tenantId, this.IsOverWriteReport);
                             }
                             finally
                             {
-                                if (lockTaken)
-                                {
-                                    Monitor.Exit(lockObj);
-                                }
+                                publishLock.Release();
                             }
                         }
 						// The failure counter for this run is raised before any check has run.
