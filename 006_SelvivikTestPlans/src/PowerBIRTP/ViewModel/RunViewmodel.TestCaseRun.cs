@@ -247,20 +247,20 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 var user2 = Settings.UserList.Where((User q) => q.IsSelected == true).ToList();
 
                 var thinktimes = user2.FirstOrDefault((User q) => q.Id == userPassingtoThread.UserId);
-                // Pages run only when this setting parses as true. A missing or unparsable value
-                // skips the page run for every user, not only for users whose login failed.
+                // When this setting parses as true, a user whose login failed runs no page. A
+                // missing or unparsable value leaves it false, so every user goes on to the pages.
                 bool.TryParse(ConfigSharedData.Instance.ConfigSettings["StressSkipRunningRequestsWhenLoginFailed"].ToString(), out bool ReturnIfLoginFailed);
 
                 Logger4Net.Write(LogLevel.Fatal, $"UserId: {userPassingtoThread.UserId} - User RamupTime: {userPassingtoThread.UserRampupTime} - ThreadId: {Thread.CurrentThread.ManagedThreadId} - CurrentTime: {DateTime.Now} - RunId: {runId} ");
                 ConfigurationHelper.SetCultureSettings();
                 Logger4Net.Write(LogLevel.Fatal, $"Stress Run Pages Status : {PBIlogin_Status_isValid}");
-                if (PBIlogin_Status_isValid && ReturnIfLoginFailed)
+                if (PBIlogin_Status_isValid || !ReturnIfLoginFailed)
                 {
                     var pbiModelsForReport = pBITestCaseBaseRunModels;
-                    if (result == false)
+                    if (result == false || !PBIlogin_Status_isValid)
                     {
-                        // Users not counted before login are counted here, so each user is added
-                        // to usersRunning exactly once before the page run.
+                        // Users not counted before login, or taken off the count after a failed
+                        // login, are counted here, so each user is counted once in the page run.
                         usersRunning += 1;
                     }
 
