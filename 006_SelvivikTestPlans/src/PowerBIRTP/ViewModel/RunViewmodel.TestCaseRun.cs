@@ -41,7 +41,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 // If the setting is missing or not a valid bool, TryParse leaves result false.
                 // That decides whether this user is counted in usersRunning before the login or
                 // only just before the think time.
-                bool.TryParse(ConfigSharedData.Instance.ConfigSettings["AddUserToChartBeforeLogin"].ToString(), out bool result);
+                bool.TryParse(ConfigSharedData.Instance.ConfigSettings["AddUserToChartBeforeLogin"]?.ToString(), out bool result);
 
                 Logger4Net.Write(LogLevel.Fatal, $"Stress run started for test plan : {TestPlan.Name} and Run-Id :{requiredData.RunId} and User Number :{requiredData.UserNumber}");
                 var pBITestCaseBaseRunModels = requiredData.PBIModels;
@@ -249,7 +249,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 var thinktimes = user2.FirstOrDefault((User q) => q.Id == userPassingtoThread.UserId);
                 // When this setting parses as true, a user whose login failed runs no page. A
                 // missing or unparsable value leaves it false, so every user goes on to the pages.
-                bool.TryParse(ConfigSharedData.Instance.ConfigSettings["StressSkipRunningRequestsWhenLoginFailed"].ToString(), out bool ReturnIfLoginFailed);
+                bool.TryParse(ConfigSharedData.Instance.ConfigSettings["StressSkipRunningRequestsWhenLoginFailed"]?.ToString(), out bool ReturnIfLoginFailed);
 
                 Logger4Net.Write(LogLevel.Fatal, $"UserId: {userPassingtoThread.UserId} - User RamupTime: {userPassingtoThread.UserRampupTime} - ThreadId: {Thread.CurrentThread.ManagedThreadId} - CurrentTime: {DateTime.Now} - RunId: {runId} ");
                 ConfigurationHelper.SetCultureSettings();
