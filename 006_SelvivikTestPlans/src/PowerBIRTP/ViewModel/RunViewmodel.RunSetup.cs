@@ -56,7 +56,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                 List<User> users;
                 List<User> temp_users;
                 List<int> temp_tc_ids;
-                List<PBITestCaseBaseRunModel> selectedModels = new List<PBITestCaseBaseRunModel>();
+                List<PBITestCaseBaseRunModel> selectedModels = this.RunModelCollection[0].Children.FindItem(p => p.Children).Where(IsSelectedRunModel).ToList();
                 try
                 {
                     try
