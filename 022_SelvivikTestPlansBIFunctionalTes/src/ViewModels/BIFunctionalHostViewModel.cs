@@ -257,7 +257,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     {
                         this.Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(this.TestPlan.Settings, new JsonSerializerSettings
                         {
-                            TypeNameHandling = TypeNameHandling.Auto
+                            TypeNameHandling = TypeNameHandling.Auto,
+                            SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder()
                         });
 
                     }

@@ -257,7 +257,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                     EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
                                     try
                                     {
-                                        Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
+                                        Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() });
                                     }
                                     catch
                                     {
@@ -292,7 +292,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 TestPlan = (TestPlan)CurrentStep.Parameters.GetParameterValue("TestPlan");
                 try
                 {
-                    Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All }) ?? new FunctionalTestPlanSettings();
+                    Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() }) ?? new FunctionalTestPlanSettings();
                 }
                 catch
                 {
@@ -401,7 +401,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             TestPlan = (TestPlan)CurrentStep.Parameters.GetParameterValue("TestPlan");
             try
             {
-                Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All }) ?? new FunctionalTestPlanSettings();
+                Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() }) ?? new FunctionalTestPlanSettings();
             }
             catch
             {

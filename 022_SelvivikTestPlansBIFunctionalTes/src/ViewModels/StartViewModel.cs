@@ -326,7 +326,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 {
                     try
                     {
-                        Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(Test_Plan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                        Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(Test_Plan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() });
                     }
                     catch (Exception ex)
                     {

@@ -142,7 +142,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             var list = new List<BIModel>();
             if (biConn != null)
             {
-                var Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                var Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() });
                 var workBooks = await Task.Run(() => TableauServiceContext.Instance.FindItem(biConn, Settings.Workbook.Path, "TableauWorkbook"));
                 if (workBooks != null && workBooks.Count > 0)
                 {

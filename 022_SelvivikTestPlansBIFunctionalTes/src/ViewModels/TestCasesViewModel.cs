@@ -212,7 +212,8 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     this.TestCaseHostControl = null;
                     this.Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings
                     {
-                        TypeNameHandling = TypeNameHandling.Auto
+                        TypeNameHandling = TypeNameHandling.Auto,
+                        SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder()
                     });
                     if (TestCaseCollection.Count == 0)
                     {

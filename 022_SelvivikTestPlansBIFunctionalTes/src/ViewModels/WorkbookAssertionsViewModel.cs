@@ -481,6 +481,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                     var settings = TestPlan.Settings;
                     var serializerSettings = new JsonSerializerSettings();
                     serializerSettings.TypeNameHandling = TypeNameHandling.Auto;
+                    serializerSettings.SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder();
                     var functionaltaskSettings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(settings, serializerSettings);
                     List<BIModel> workBooks = TableauServiceContext.Instance.FindItem(selected, functionaltaskSettings.Workbook.Path, "TableauWorkbook");
                     if (workBooks != null && workBooks.Count > 0)

@@ -131,7 +131,7 @@ namespace Selvivik.CommonControls.ViewModel {
                     {
                         try
                         {
-                            Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(_testPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                            Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(_testPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() });
                         }
                         catch
                         {

@@ -43,7 +43,7 @@ namespace Selvivik.CommonControls.ViewModel
                 TestPlan = CurrentStep.Parameters.GetParameterValue(ConstantNames.TestPlan) as TestPlan;
                 try
                 {
-                    var settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                    var settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() });
                     this.BenchmarkWorkbook = settings.Workbook != null ? settings.Workbook.Name : string.Empty;
                     this.TargetWorkbook = settings.TargetWorkbook != null ? settings.TargetWorkbook.Name : string.Empty;
                     this._targetWorkbookObject = settings.TargetWorkbook;
@@ -628,7 +628,7 @@ namespace Selvivik.CommonControls.ViewModel
                 this.TestPlan.Site_Name_Two = this.TargetConnection.Bi_namespace;
                 try
                 {
-                    var settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto }) ?? new FunctionalTestPlanSettings();
+                    var settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(TestPlan.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() }) ?? new FunctionalTestPlanSettings();
                     settings.RunViewsMapping = viewsMappingModels;
                     settings.TargetWorkbook = this._targetWorkbookObject;
                     this.TestPlan.Settings = JsonConvert.SerializeObject(settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });

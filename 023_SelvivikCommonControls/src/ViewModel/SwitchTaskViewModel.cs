@@ -106,7 +106,7 @@ namespace Selvivik.CommonControls.ViewModel
                     {
                         try
                         {
-                            Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(tp.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                            Settings = JsonConvert.DeserializeObject<FunctionalTestPlanSettings>(tp.Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder() });
                         }
                         catch { }
                         foreach (DataOption item in Settings.BenchmarkJobs)
