@@ -166,7 +166,7 @@ namespace Selvivik.Common.Controls
         public bool Authenticate(string host, int port, string user, string pass)
         {
             cookie_container = new CookieContainer();
-            string url = "http://" + host + ":" + port + "/qcbin/authentication-point/authenticate";
+            string url = Almconndetails.Protocol + "://" + host + ":" + port + "/qcbin/authentication-point/authenticate";
 
             System.Net.ServicePointManager.DefaultConnectionLimit = 48;
             System.Net.ServicePointManager.Expect100Continue = false;
