@@ -467,14 +467,16 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.Data
                                                             (job as DataJob).ColumnMapping_Col = JsonConvert.DeserializeObject<MappingColumnCollection>(cmj, new JsonSerializerSettings
                                                             {
                                                                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                                                                TypeNameHandling = TypeNameHandling.Auto
+                                                                TypeNameHandling = TypeNameHandling.Auto,
+                                                                SerializationBinder = new HistoryModel.TestCaseTypeBinder()
                                                             });
                                                             string rlj = row_RL[0]["RULE_COLLECTION"].ToString();
                                                             rlj = rlj.Replace("''", "'");
                                                             (job as DataJob).Rule_Collection = JsonConvert.DeserializeObject<DataRulesModelCollection>(rlj, new JsonSerializerSettings
                                                             {
                                                                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                                                                TypeNameHandling = TypeNameHandling.Auto
+                                                                TypeNameHandling = TypeNameHandling.Auto,
+                                                                SerializationBinder = new HistoryModel.TestCaseTypeBinder()
                                                             });
 
                                                         }
