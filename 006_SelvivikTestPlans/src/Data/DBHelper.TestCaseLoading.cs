@@ -117,7 +117,8 @@ namespace Selvivik.TestPlans.Data
                                 rep = JsonConvert.DeserializeObject<PBIReport>(testCaseJson, new JsonSerializerSettings()
                                 {
                                     ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                                    TypeNameHandling = TypeNameHandling.Auto
+                                    TypeNameHandling = TypeNameHandling.Auto,
+                                    SerializationBinder = new Selvivik.CommonControls.RunHistory.HistoryModel.TestCaseTypeBinder()
                                 });
                                 foreach (var child in rep.Children)
                                 {
