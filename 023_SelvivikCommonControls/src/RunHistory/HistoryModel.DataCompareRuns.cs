@@ -474,7 +474,8 @@ namespace Selvivik.CommonControls.RunHistory
                                     ETLTestCaseRunModel etl = Newtonsoft.Json.JsonConvert.DeserializeObject<ETLTestCaseRunModel>(etl_details,
                                         new Newtonsoft.Json.JsonSerializerSettings()
                                         {
-                                            TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Objects
+                                            TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Objects,
+                                            SerializationBinder = new TestCaseTypeBinder()
                                         });
                                     Model.EtlRunModel = etl;
                                     if (etl != null)
