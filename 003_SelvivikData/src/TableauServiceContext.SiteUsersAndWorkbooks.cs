@@ -182,7 +182,7 @@ namespace Selvivik.Data
       using (var result = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
       {
         string xmlResponse = result.ReadToEnd();
-        SiteUsersCollection = ParseTableauUserOrGroup(model, timeOut, xmlResponse, OBIEEAccountType.Users, "");
+        SiteUsersCollection = ParseTableauUserOrGroup(model, timeOut, xmlResponse, OBIEEAccountType.CatalogGroups, "");
       }
     }
 
