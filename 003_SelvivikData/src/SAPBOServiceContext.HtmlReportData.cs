@@ -507,7 +507,7 @@ namespace Selvivik.Data
                             {
                                 if (Is_Tech_name)
                                 {
-                                    xml = xml + "<parameter>" + "<id>" + r.Id + "</id>" + "<technicalName>" + SecurityElement.Escape(HttpUtility.UrlDecode(Par_values[0])) + "</technicalName>" + "<answer>" + "<values>";
+                                    xml = xml + "<parameter>" + "<id>" + r.Id + "</id>" + "<technicalName>" + SecurityElement.Escape(WebUtility.HtmlDecode(HttpUtility.UrlDecode(Par_values[0]))) + "</technicalName>" + "<answer>" + "<values>";
                                 }
                                 else
                                 {
@@ -528,7 +528,7 @@ namespace Selvivik.Data
                                     var param_vals = HttpUtility.UrlDecode(values).Split(spilit, StringSplitOptions.RemoveEmptyEntries);
                                     foreach (string v in param_vals)
                                     {
-                                        ch = ch + "<value>" + SecurityElement.Escape((v).Trim()) + "</value>";
+                                        ch = ch + "<value>" + SecurityElement.Escape(WebUtility.HtmlDecode((v).Trim())) + "</value>";
                                     }
                                 }
                                 xml = xml + ch + "</values>" + "</answer>" + " </parameter>";
@@ -537,7 +537,7 @@ namespace Selvivik.Data
                             {
                                 if (Is_Tech_name)
                                 {
-                                    xml = xml + "<parameter>" + "<id>" + i + "</id>" + "<technicalName>" + SecurityElement.Escape(HttpUtility.UrlDecode(Par_values[0])) + "</technicalName>" + "<answer>" + "<values>";
+                                    xml = xml + "<parameter>" + "<id>" + i + "</id>" + "<technicalName>" + SecurityElement.Escape(WebUtility.HtmlDecode(HttpUtility.UrlDecode(Par_values[0]))) + "</technicalName>" + "<answer>" + "<values>";
                                 }
                                 else
                                 {
@@ -558,7 +558,7 @@ namespace Selvivik.Data
                                     var param_vals = HttpUtility.UrlDecode(values).Split(spilit, StringSplitOptions.RemoveEmptyEntries);
                                     foreach (string v in param_vals)
                                     {
-                                        ch = ch + "<value>" + SecurityElement.Escape((v).Trim()) + "</value>";
+                                        ch = ch + "<value>" + SecurityElement.Escape(WebUtility.HtmlDecode((v).Trim())) + "</value>";
                                     }
                                 }
                                 xml = xml + ch + "</values>" + "</answer>" + " </parameter>";

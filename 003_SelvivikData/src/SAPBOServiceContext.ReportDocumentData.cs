@@ -534,7 +534,7 @@ namespace Selvivik.Data
                                 if (temp_SModel != null)
                                 {
                                     if (useTech)
-                                        postdata += "<parameter><id>" + WebUtility.HtmlEncode(temp_SModel.Id) + "</id><technicalName>" + WebUtility.HtmlEncode(HttpUtility.UrlDecode(Par_values[0])) + "</technicalName><answer><values>";
+                                        postdata += "<parameter><id>" + WebUtility.HtmlEncode(temp_SModel.Id) + "</id><technicalName>" + WebUtility.HtmlEncode(WebUtility.HtmlDecode(HttpUtility.UrlDecode(Par_values[0]))) + "</technicalName><answer><values>";
                                     else
                                         postdata += "<parameter><id>" + WebUtility.HtmlEncode(temp_SModel.Id) + "</id><answer><values>";
 
@@ -554,7 +554,7 @@ namespace Selvivik.Data
 
                                         foreach (string s_split in splits_Pa_values)
                                         {
-                                            temp_values += "<value>" + WebUtility.HtmlEncode(s_split.Trim()) + "</value>";
+                                            temp_values += "<value>" + WebUtility.HtmlEncode(WebUtility.HtmlDecode(s_split.Trim())) + "</value>";
                                         }
                                     }
                                     postdata += temp_values + "</values></answer> </parameter>";
@@ -562,7 +562,7 @@ namespace Selvivik.Data
                                 else
                                 {
                                     if (useTech)
-                                        postdata += "<parameter><id>" + c + "</id><technicalName>" + WebUtility.HtmlEncode(HttpUtility.UrlDecode(Par_values[0])) + "</technicalName><answer><values>";
+                                        postdata += "<parameter><id>" + c + "</id><technicalName>" + WebUtility.HtmlEncode(WebUtility.HtmlDecode(HttpUtility.UrlDecode(Par_values[0]))) + "</technicalName><answer><values>";
                                     else
                                         postdata += "<parameter><id>" + c + "</id><answer><values>";
 
@@ -582,7 +582,7 @@ namespace Selvivik.Data
 
                                         foreach (string s_split in splits_Pa_values)
                                         {
-                                            temp_values += "<value>" + WebUtility.HtmlEncode(s_split.Trim()) + "</value>";
+                                            temp_values += "<value>" + WebUtility.HtmlEncode(WebUtility.HtmlDecode(s_split.Trim())) + "</value>";
                                         }
                                     }
                                     postdata += temp_values + "</values></answer> </parameter>";
