@@ -63,40 +63,38 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     }
 
 
-                    // The rotation ignores Value and shifts every mapping of this kind up one
-                    // place, with the first wrapping to the last. For ids 1, 2, 3 holding A, B, C
-                    // the result is B, C, A.
+                    // The clicked report and its predecessor of this kind, found by collection
+                    // order as in the swap above, swap mappings. For ids 1, 2, 3 holding A, B, C,
+                    // a click on 3 gives A, C, B.
                     PBIReport lm_firstValue = new PBIReport();
-                    lm_firstValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.Report)).FirstOrDefault() as PBIReport;
+                    lm_firstValue = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.Report)).LastOrDefault() as PBIReport;
                    
-                    // get last report
+                    // get clicked report
                     PBIReport lm_lastValue = new PBIReport();
-                    // The highest id is found by numeric order, while the first report comes from
-                    // collection order.
-                    lm_lastValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.Report)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
+                    lm_lastValue = Value as PBIReport;
 
 
 
                     (tempfrom_value as PBIReport).CopyMapping(lm_lastValue);
-                    // The last report's mapping is saved in tempfrom_value before it is
-                    // overwritten. That saved value is carried down one report on each pass.
+                    // The clicked report's mapping is saved in tempfrom_value before it is
+                    // overwritten. That saved value is carried down to the predecessor.
                     lm_lastValue.CopyMapping(lm_firstValue);
 
                     PBIReport tempto_value = new PBIReport();
                     // re order
-                    for (int i = 0; i < ReportsCollection.Count() - 1; i++)
+                    for (int i = 0; i < 1; i++)
                     {
                         
-                            // Each pass finds the report just written and then its predecessor,
-                            // walking down the ids.
+                            // The single pass finds the report just written and then its
+                            // predecessor.
                             lm_firstValue = ReportsCollection.Where(
                 p => p.ModelType.Equals(BIModelType.Report) && int.Parse(p.Test_CaseId).Equals(int.Parse((lm_lastValue as PBIReport).Test_CaseId))).FirstOrDefault() as PBIReport;
                         
                             lm_lastValue = ReportsCollection.Where(
                             p => p.ModelType.Equals(BIModelType.Report) && (int.Parse(p.Test_CaseId) < int.Parse((lm_firstValue as PBIReport).Test_CaseId))).LastOrDefault() as PBIReport;
                         
-                        // The predecessor's old mapping goes to tempto_value, and it then becomes
-                        // the carried value for the next pass.
+                        // The predecessor's old mapping goes to tempto_value before the carried
+                        // value is written over it.
                         tempto_value.CopyMapping(lm_lastValue);
                         lm_lastValue.CopyMapping(tempfrom_value);
                         (tempfrom_value as PBIReport).CopyMapping(tempto_value);
@@ -133,11 +131,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
 
                     PBIReport lm_firstValue = new PBIReport();
-                    lm_firstValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.LQSReport)).FirstOrDefault() as PBIReport;
+                    lm_firstValue = ReportsCollection.Where(p => int.Parse(p.Test_CaseId) < int.Parse((Value as PBIReport).Test_CaseId) && p.ModelType.Equals(BIModelType.LQSReport)).LastOrDefault() as PBIReport;
 
-                    // get last report
+                    // get clicked report
                     PBIReport lm_lastValue = new PBIReport();
-                    lm_lastValue = ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.LQSReport)).OrderByDescending(p => int.Parse(p.Test_CaseId)).FirstOrDefault() as PBIReport;
+                    lm_lastValue = Value as PBIReport;
 
 
 
@@ -146,7 +144,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 
                     PBIReport tempto_value = new PBIReport();
                     // re order
-                    for (int i = 0; i < ReportsCollection.Count() - 1; i++)
+                    for (int i = 0; i < 1; i++)
                     {
 
                         lm_firstValue = ReportsCollection.Where(
