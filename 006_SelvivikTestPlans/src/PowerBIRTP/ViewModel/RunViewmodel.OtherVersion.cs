@@ -29,9 +29,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
 {
     public partial class RunViewmodel:SchedulerViewModelBase,IViewModel
     {
-        private Action<object> GetUserRunAction()
+        private Func<object, Task> GetUserRunAction()
         {
-            Action<object> action = async (obj) =>
+            Func<object, Task> action = async (obj) =>
             {
                 bool isReneat = false;
 
@@ -160,9 +160,9 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
         }
 
 
-        private Action<object> GetUserRunActionDistributed()
+        private Func<object, Task> GetUserRunActionDistributed()
         {
-            Action<object> action = async (obj) =>
+            Func<object, Task> action = async (obj) =>
             {
                 int userindex = 0;
                 int index = 0;
@@ -327,11 +327,11 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
             // PBIRun_Details.
             RunInit();
 
-            Action<object> action = GetUserRunAction();
+            Func<object, Task> action = GetUserRunAction();
 
-            Action<object> action_distributed = GetUserRunActionDistributed();
+            Func<object, Task> action_distributed = GetUserRunActionDistributed();
             // StartNew runs Parallel.For off the UI thread; Parallel.For blocks that thread until
-            // every worker action returns.
+            // every worker action's task ends.
             await Task.Factory.StartNew(() =>
             {
                 Logger4Net.Write(LogLevel.Verbose, "[LoadTest] Run started ");
@@ -340,13 +340,13 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                  // Each iteration starts one worker; each worker keeps claiming users from the
                  // shared counter, so No_of_user is the level of parallelism, not a fixed count of
                  // users per worker.
-                 Parallel.For(0, Settings.No_of_user, i => action(this));
+                 Parallel.For(0, Settings.No_of_user, i => action(this).Wait());
                 }
                 else
                 {
                  // Every distributed worker loops over all users itself, so with N users each
                  // (user, model) pair is run N times.
-                 Parallel.For(0, Settings.userdetails.ToList().Count, i => action_distributed(this));
+                 Parallel.For(0, Settings.userdetails.ToList().Count, i => action_distributed(this).Wait());
                 }
             });
             // The notification collection is built before the save here, but RunAction_new saves

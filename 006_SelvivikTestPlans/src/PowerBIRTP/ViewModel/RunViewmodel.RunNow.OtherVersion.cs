@@ -182,7 +182,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         // gets recorded as in use.
                         __availableKeysTemp.TryDequeue(out UUIDT);
                         _inUseKeys.Add(UUIDT);                        
-                        Action<object> action = GetUserRunActionDistributed();
+                        Func<object, Task> action = GetUserRunActionDistributed();
                         Selvivik.CommonControls.Model.PowerBI.RequiredData currentUser_RequiredData = new Selvivik.CommonControls.Model.PowerBI.RequiredData
                         {
                             CurrentUser = userCopy,
@@ -196,7 +196,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                         };
                         currentUser.Required_Data = currentUser_RequiredData;
 
-                        Task task = Task.Factory.StartNew(action, currentUser_RequiredData, Task_Canceller.Token);
+                        Task task = Task.Factory.StartNew(action, currentUser_RequiredData, Task_Canceller.Token).Unwrap();
                         tasklist.Add(task);
                         // The refresh timer is started once, when the first user of the first run
                         // is launched.

@@ -200,7 +200,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                             };
 
                             currentUser.Required_Data = data;
-                            var t = Task.Factory.StartNew(action, data, Task_Canceller.Token);
+                            var t = Task.Factory.StartNew(action, data, Task_Canceller.Token).Unwrap();
                             tasks.Add(t);
 
                             // The refresh timer is started once, after the first user is launched
