@@ -857,6 +857,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                         {
                             Url = Url +"BOE/OpenDocument/opendoc/openDocument.jsp";
                         }
+                        Url = Url + "?" + obieeParameters;
 
                     }
                     else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
