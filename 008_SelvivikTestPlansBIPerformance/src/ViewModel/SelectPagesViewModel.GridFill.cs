@@ -277,15 +277,15 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                             {
                                 CognosServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.TABLEAU)
+                            else if (model.BI_Type.softwareType == BISoftware.TABLEAU)
                             {
                                 TableauServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
+                            else if (model.BI_Type.softwareType == BISoftware.BI_PUBLISHER)
                             {
                                 BIPublisherServiceContext.Instance.GetChildren(model);
                             }
-                            else if (BIModel.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
+                            else if (model.BI_Type.softwareType == BISoftware.MICROSTRATEGY)
                             {
                                 MicroStrategyServiceContext.Instance.GetChildren(model);
                             }
