@@ -159,7 +159,7 @@ namespace Selvivik.TestPlans.BIPerformance.ViewModel
                     _dict["RUNFORMAT"] = "HTML";
                     _dict["REPORTTYPE"] = "PROMPT";
                     _dict["SUPPORTED_FORMAT"] = Encoding.UTF8.GetBytes(json_format);
-                    _dict["CONNECTIONMODEL"] = BIModel;
+                    _dict["CONNECTIONMODEL"] = biModel;
 
                     ApplicationDispatcher.Instance.Dispatch(() =>
                     {
