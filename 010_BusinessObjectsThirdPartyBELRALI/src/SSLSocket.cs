@@ -35,12 +35,13 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 				bool done = false;
 				while (!done)
 				{
-					// Codes 2, 3 and 5 make the loop retry the handshake; code 1 frees the session
-					// and raises NO_PERMISSION; any other code ends the loop.
+					// Codes 2 and 3 make the loop retry the handshake; codes 1 and 5 free the session
+					// and raise NO_PERMISSION; any other code ends the loop.
 					int err = Module1.SSL_connect(ssl);
 					switch (Module1.SSL_get_error(ssl, err))
 					{
 						case 1: 
+						case 5: 
 							if (ssl != null)
 								Module1.SSL_free(ssl);
 							// After this throw the thread context still holds the decider, because
@@ -49,7 +50,6 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 						
 						case 2: 
 						case 3: 
-						case 5: 
 							break;
 						
 						default: 
@@ -87,13 +87,13 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 					switch (Module1.SSL_get_error(ssl, err))
 					{
 						case 1: 
+						case 5: 
 							if (ssl != null)
 								Module1.SSL_free(ssl);
 							throw new NO_PERMISSION();
 						
 						case 2: 
 						case 3: 
-						case 5: 
 							break;
 						
 						default: 
