@@ -199,9 +199,9 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
         private void RefreshViewsAction() {
             var views = DBManager.LoadRulesViews(TreeModelData.Instance.SelectedRepository);
             // Model_Tables is a comma-separated list matched case-insensitively against view
-            // names. Spaces around the commas are kept, so " ViewA" does not match "ViewA". A null
-            // data model or Model_Tables throws here.
-            var viewsinmodel = Rule_Item.Rule_DataModel.Model_Tables.Split(',');
+            // names. Spaces around the commas are kept, so " ViewA" does not match "ViewA". A rule
+            // with no data model gets no views.
+            var viewsinmodel = Rule_Item.Rule_DataModel != null ? Rule_Item.Rule_DataModel.Model_Tables.Split(',') : new string[0];
             Rule_Views = new RuleItemCollection(views.Where(r => viewsinmodel.Contains(r.Name, StringComparer.CurrentCultureIgnoreCase)));
 
 
@@ -307,7 +307,7 @@ namespace Selvivik.TestPlans.Rules.ViewModel {
                 if (Rule_Item != null) {
                     CurrentStep.Parameters.SetParameterValue(ConstantNames.Settings, Rule_Item.Settings);
                     var views = DBManager.LoadRulesViews(TreeModelData.Instance.SelectedRepository);
-                    var viewsinmodel = Rule_Item.Rule_DataModel.Model_Tables.Split(',');
+                    var viewsinmodel = Rule_Item.Rule_DataModel != null ? Rule_Item.Rule_DataModel.Model_Tables.Split(',') : new string[0];
                     Rule_Views = new RuleItemCollection(views.Where(r => viewsinmodel.Contains(r.Name, StringComparer.CurrentCultureIgnoreCase)));
                 }
                 // This runs even when Rule_Item is null after the cast, so it throws and is only
