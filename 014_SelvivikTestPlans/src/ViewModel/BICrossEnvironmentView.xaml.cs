@@ -464,7 +464,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 rulerun.Good_Records_Data = xmlString;
                                 if (rulerun.Bad_Records_Count > 0)
                                 {
-
+                                    ve.RuleStatus = RunStatus.Failed;
                                     rulerun.Run_Status = EStatus.Fail;
                                 }
                                 else
