@@ -105,10 +105,11 @@ namespace Selvivik.TestPlans.ViewModel
                     await BenchmarkSelectedModels(_collection.ToList(), true);
                     Is_BusyModel.SetBusyIndicator(true, "Saving ...");
                     Logger4Net.Write(LogLevel.Info, "Completed benchmark for all Reports");
-                    // Waits until no report is left in Normal or Failed status, polling every five
-                    // seconds. If any report stays in one of those states, this loop never ends
-                    // and the busy indicator is never cleared.
-                    int count = _collection.ToList().Where(r => r.final_status == EStatus.Normal || r.final_status == EStatus.Fail).Count();
+                    // Waits until no report is left in Normal status, polling every five seconds.
+                    // Failed is a final status, so a failed report does not hold the wait. If any
+                    // report stays Normal, this loop never ends and the busy indicator is never
+                    // cleared.
+                    int count = _collection.ToList().Where(r => r.final_status == EStatus.Normal).Count();
                     // The polling runs on a worker thread so the UI thread stays free while
                     // reports finish.
                     await Task.Run(() =>
@@ -116,7 +117,7 @@ namespace Selvivik.TestPlans.ViewModel
                         while (count > 0)
                         {
                             Thread.Sleep(5000);
-                            count = _collection.ToList().Where(r => r.final_status == EStatus.Normal || r.final_status == EStatus.Fail).Count();
+                            count = _collection.ToList().Where(r => r.final_status == EStatus.Normal).Count();
                         }
                     });
                     bm_timer.Stop();
