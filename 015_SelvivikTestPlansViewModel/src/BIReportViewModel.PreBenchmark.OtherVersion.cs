@@ -275,6 +275,10 @@ namespace Selvivik.TestPlans.ViewModel
             {
                 Logger4Net.WriteException(exx);
             }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+            }
         }
     }
 }
