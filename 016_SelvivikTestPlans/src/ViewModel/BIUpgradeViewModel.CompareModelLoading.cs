@@ -370,30 +370,26 @@ namespace Selvivik.TestPlans.ViewModel
                                                             s.Is_Selected = false;
                                                         });
                                                         // The column, child and grandchild are each chosen
-                                                        // by clearing their siblings and setting one flag.
-                                                        // The column is found in childSelector. The child
-                                                        // and grandchild are found in the snapshot tree
-                                                        // reached through itemd.
+                                                        // by clearing their siblings and setting one flag,
+                                                        // all in childCombination's own copy (childSelector).
                                                         ColumnViewSelector selectedColumn = Enumerable.FirstOrDefault(Enumerable.Where(childSelector.ColumnViewSelector_Collection, (ColumnViewSelector item) => item.Caption == itemd.Caption));
                                                         selectedColumn.Is_Selected = true;
-                                                        Enumerable.ToList(itemd.Child_Collection).ForEach(delegate (ColumnViewSelector s)
+                                                        Enumerable.ToList(selectedColumn.Child_Collection).ForEach(delegate (ColumnViewSelector s)
                                                         {
                                                             s.Is_Selected = false;
                                                         });
-                                                        ColumnViewSelector selectedChild = Enumerable.FirstOrDefault(Enumerable.Where(itemd.Child_Collection, (ColumnViewSelector item) => item.Caption == itemd_child.Caption));
+                                                        ColumnViewSelector selectedChild = Enumerable.FirstOrDefault(Enumerable.Where(selectedColumn.Child_Collection, (ColumnViewSelector item) => item.Caption == itemd_child.Caption));
                                                         selectedChild.Is_Selected = true;
-                                                        Enumerable.ToList(itemd_child.Child_Collection).ForEach(delegate (ColumnViewSelector s)
+                                                        Enumerable.ToList(selectedChild.Child_Collection).ForEach(delegate (ColumnViewSelector s)
                                                         {
                                                             s.Is_Selected = false;
                                                         });
-                                                        ColumnViewSelector selectedGrandChild = Enumerable.FirstOrDefault(Enumerable.Where(itemd_child.Child_Collection, (ColumnViewSelector item) => item.Caption == itemd_child_child.Caption));
+                                                        ColumnViewSelector selectedGrandChild = Enumerable.FirstOrDefault(Enumerable.Where(selectedChild.Child_Collection, (ColumnViewSelector item) => item.Caption == itemd_child_child.Caption));
                                                         selectedGrandChild.Is_Selected = true;
-                                                        // childCombination ends up holding a copy of
-                                                        // columnCombination's selectors, serialized at this
-                                                        // point. That replaces the copy made for it above.
-                                                        // The flags set above on childSelector are not
-                                                        // carried into this replacement.
-                                                        string childSelectorXml = XmlHelper.Serialize(columnCombination.SelectorModel_Collection);
+                                                        // childCombination ends up holding a fresh copy of
+                                                        // its own selectors, serialized at this point with
+                                                        // the flags set above.
+                                                        string childSelectorXml = XmlHelper.Serialize(childCombination.SelectorModel_Collection);
                                                         childCombination.SelectorModel_Collection = XmlHelper.Deserialize<SelectorModelCollection>(childSelectorXml);
                                                         childCombination.ExtractAndProcessSelectors();
                                                         collection.Add(childCombination);
