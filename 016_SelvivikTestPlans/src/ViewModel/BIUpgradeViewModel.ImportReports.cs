@@ -264,7 +264,7 @@ namespace Selvivik.TestPlans.ViewModel
                                 string modelType = GetValue(kvCollection, IsModelTypeKey);
                                 string page = GetValue(kvCollection, IsPageKey);
                                 string selectedFormat = GetValue(kvCollection, IsFormatKey);
-                                if (string.IsNullOrEmpty(contentUrl))
+                                if (!string.IsNullOrEmpty(contentUrl) && contentUrl.Contains("/"))
                                     contentUrl = BIConnectionOne.Bi_namespace + contentUrl.Substring(contentUrl.IndexOf("/"));
                                 if (string.IsNullOrEmpty(reportPath))
                                 {
