@@ -809,12 +809,12 @@ namespace Selvivik.TestPlans.ViewModel
 
                 foreach (var item in ReportsCollection.Where(r => r.IsSelected))
                 {
-                    item.OldPageName = "";
+                    item.OldPageName = item.OldPageName ?? "";
                     item.OldPage = null;
                     item.OldPageId = 0;
-                    // The model type is cleared before the searches that compare against it, so
-                    // both loops only match pages whose ContentItemType equals the empty string.
-                    item.OldPageModelType = "";
+                    // The name and model type are kept (an unset one becomes empty), so both
+                    // loops search for the page under the name and type it had.
+                    item.OldPageModelType = item.OldPageModelType ?? "";
 
                     Logger4Net.Write(LogLevel.Debug, $"Searching - Old Page Name: {item.OldPageName} ");
 
