@@ -9,18 +9,18 @@ namespace Selvivik.TestPlans.ViewModel
     {
         #region tasks  
         /// <summary>
-        /// Starts every subject-area run item of the model concurrently, in no fixed order.
+        /// Runs every subject-area run item of the model concurrently, in no fixed order, and ends when all have finished.
         /// </summary>
         public async Task SubjectAreaRun(BIModel bi_model, SubjectAreaRunItemCollection run_items)
         {
-            Parallel.ForEach(source: run_items, body: async (run_item, loopstate) => {
+            Parallel.ForEach(source: run_items, body: (run_item, loopstate) => {
                 // Cancellation is checked before each item starts.
                 if (this.VerifyCancellationToken())
                 {
                     loopstate.Break();
                     return;
                 }
-                await this.RunSubjectAreaItemAsync(bi_model, run_item);
+                this.RunSubjectAreaItemAsync(bi_model, run_item).GetAwaiter().GetResult();
             });
         }
         #endregion
