@@ -170,6 +170,7 @@ namespace Selvivik.TestPlans.ViewModel
 
         public async void OnViewModelLoaded()
         {
+            Selvivik.Entities.TestPlan busyPlan = Test_Plan;
             try
             {
                 Is_BusyModel.SetBusyIndicator(true, "Loading run history ...");
@@ -202,7 +203,7 @@ namespace Selvivik.TestPlans.ViewModel
                 if (!Is_BusyModel.IsStillLoadingData)
                 {
                     Is_BusyModel.SetBusyIndicator(false);
-                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+                    EventsHandler.RaiseOnBusyCursorChanged(busyPlan, new CommonEventArgs() { Data = busyPlan, IsBusy = false });
                 }
             }
         }

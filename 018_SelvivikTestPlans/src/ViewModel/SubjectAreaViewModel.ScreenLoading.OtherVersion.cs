@@ -26,10 +26,10 @@ namespace Selvivik.TestPlans.ViewModel
         private async void LoadScreenDataAsync()
         {
             string[] selected_type;
+            TestPlan tp = Test_Plan;
             try
             {
                 Is_BusyModel.SetBusyIndicator(true, "Loading subject areas...");
-                TestPlan tp = Test_Plan;
                 CommonEventArgs args = new CommonEventArgs();
                 args.Data = Test_Plan;
                 args.IsBusy = true;
@@ -122,10 +122,10 @@ namespace Selvivik.TestPlans.ViewModel
                 Is_BusyModel.SetBusyIndicator(false);
                 // Enable all the controls when Loading the basic details is completed.
                 CommonEventArgs parentArgs = new CommonEventArgs();
-                parentArgs.Data = Test_Plan;
+                parentArgs.Data = tp;
                 parentArgs.IsBusy = false;
 
-                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, parentArgs);
+                EventsHandler.RaiseOnBusyCursorChanged(tp, parentArgs);
             }
         }
 
