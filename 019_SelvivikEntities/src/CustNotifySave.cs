@@ -25,7 +25,7 @@ namespace Selvivik.Entities
         {
             if (name.Trim() == string.Empty)
             {
-                return new System.ComponentModel.DataAnnotations.ValidationResult("HireDate should be past from the present date.", new string[] { "HireDate" }); 
+                return new System.ComponentModel.DataAnnotations.ValidationResult("Name should not be empty.", new string[] { "Name" }); 
             }
 
             return System.ComponentModel.DataAnnotations.ValidationResult.Success;
