@@ -859,14 +859,14 @@ namespace Selvivik.Controls.Browser
                                                                 {
                                                                     try
                                                                     {
-                                                                        // This busy-waits with no delay and no limit until
-                                                                        // the file can be opened exclusively and is
-                                                                        // non-empty. If the file is never written, this
-                                                                        // thread never returns.
+                                                                        // After a print that reports success, this waits
+                                                                        // with no delay until the file can be opened
+                                                                        // exclusively and is non-empty. A failed print does
+                                                                        // not wait: the read below throws and is logged.
                                                                         do
                                                                         {
                                                                         }
-                                                                        while (!this.IsFileReady(PDFPath));
+                                                                        while (exit.Result && !this.IsFileReady(PDFPath));
                                                                         byte[] byteArrray2 = File.ReadAllBytes(PDFPath);
                                                                         PdfReader reader1 = new PdfReader(byteArrray2);
                                                                         using (MemoryStream memoryStream = new MemoryStream())
