@@ -19,10 +19,10 @@ namespace Selvivik.Controls.Browser.Views
         public BrowserHostView()
         {
             InitializeComponent();
+            BrowserTabs = new ObservableCollection<CefBrowserViewModel>();            
             // The control is its own DataContext, so XAML bindings resolve BrowserTabs on this
             // instance.
             this.DataContext = this;
-            BrowserTabs = new ObservableCollection<CefBrowserViewModel>();            
         }        
 
         /// <summary>
