@@ -699,6 +699,7 @@ namespace Selvivik.TestPlans.ViewModel
                             Url = Url + "OpenDocument/opendoc/openDocument.jsp";
                         else if (BIModel.Url.ToUpper().Contains("BOE"))
                             Url = Url + "BOE/OpenDocument/opendoc/openDocument.jsp";
+                        Url = Url + "?" + querystring_parameters;
 
                     }
                     else if (model.BIModel.BI_Type.softwareType == BISoftware.COGNOS)
