@@ -33,7 +33,7 @@ namespace Selvivik.TestPlans.PowerBIRTP.ViewModel
                     PBIReport FromValue_Prev = new PBIReport();
 
                     // When any report of this kind has no mapping, only the clicked report and its
-                    // predecessor swap, and the rotation below is skipped.
+                    // predecessor swap here with the edit icon, and the swap below is skipped.
                     if (ReportsCollection.Where(p => p.ModelType.Equals(BIModelType.Report) && string.IsNullOrEmpty((p as PBIReport).Mapping_Name)).Count() > 0)
                     {
                         try
