@@ -59,9 +59,9 @@ namespace Selvivik.TestPlans.ViewModel
                         });
                         SubjectAreaItemCollection collection = new SubjectAreaItemCollection();
                         SubjectAreaItemCollection collectionwithcolumns = new SubjectAreaItemCollection();
-                        // This builds one entry per subject area, holding its selected children. A
-                        // subject area with no selected child still adds an empty entry, so the
-                        // count equals the number of subject areas.
+                        // This gathers the selected children of every subject area into one list.
+                        // Add copies a collection's items one by one, so a subject area with no
+                        // selected child adds nothing, and the count is of selected children.
                         foreach (var subjectArea in this.SubjectArea_Collection)
                         {
                             var children = subjectArea.Children;
@@ -73,9 +73,9 @@ namespace Selvivik.TestPlans.ViewModel
 
                         }
 
-                        // This is true whenever at least one subject area exists, whatever is
-                        // selected. The alert branch is reached only when the subject area
-                        // collection is empty.
+                        // This is true when at least one child of a subject area is selected.
+                        // With nothing selected the alert branch is reached and the wizard stays
+                        // on this step.
                         if (collection.Count > 0 || (collectionwithcolumns.Count > 0))
                         {
                             // Selected test types are stored as comma-joined names; for example,
