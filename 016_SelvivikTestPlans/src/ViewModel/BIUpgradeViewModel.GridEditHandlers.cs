@@ -152,8 +152,8 @@ public partial class BIUpgradeViewModel : SchedulerViewModelBase
 
     private async void globalsave(CommonEventArgs e)
     {
-        // Savecommand is async void and is not awaited, so its save of the plan settings runs
-        // alongside the awaited call below, and the settings can be saved twice.
+        // Savecommand is async void and is not awaited, but SaveTestPlanSettings never awaits,
+        // so its save ends before the call below starts: the settings are saved twice in turn.
         Savecommand();
         await SaveTestPlanSettings();
 
