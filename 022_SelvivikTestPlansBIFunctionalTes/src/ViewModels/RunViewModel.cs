@@ -1539,7 +1539,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
             {
                 BusyModel.SetBusyIndicator(true, "Saving ...");
                 EventsHandler.RaiseOnBusyCursorChanged(TestPlan, new CommonEventArgs { Data = TestPlan, IsBusy = true });
-                TestPlan.Settings = Settings.ToString();
+                TestPlan.Settings = JsonConvert.SerializeObject(Settings, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
                 DBHelper.UpdateTestPlanRun(TestPlan.BIModel, TestPlan, RunModelCollection, currentrun_id);
                 Logger4Net.Write(LogLevel.Debug, $"{TestPlan.Name} updated. runId:{currentrun_id}");
             }
