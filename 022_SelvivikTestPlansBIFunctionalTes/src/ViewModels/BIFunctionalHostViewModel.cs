@@ -850,7 +850,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 }
                 else
                 {
-                    item = runs.Children.Where(c => c.Header == item.Header).FirstOrDefault();
+                    item = this.Root.Children.Where(c => c.Header == item.Header).FirstOrDefault();
                 }
 
 
@@ -872,7 +872,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 }
                 else
                 {
-                    item = runs.Children.Where(c => c.Header == item.Header).FirstOrDefault();
+                    item = this.Root.Children.Where(c => c.Header == item.Header).FirstOrDefault();
                 }
 
 
@@ -1020,7 +1020,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                         }
                                         else
                                         {
-                                            item = runItem.Children.Where(c => c.Header == tcItem.Name).FirstOrDefault();
+                                            item = this.Root.Children.Where(c => c.Header == tcItem.Name).FirstOrDefault();
                                         }
 
                                         previousMandatoryItem = tcItem.Name;
@@ -1071,7 +1071,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                                         }
                                         else
                                         {
-                                            item = runItem.Children.Where(c => c.Header == tcItem.Name).FirstOrDefault();
+                                            item = this.Root.Children.Where(c => c.Header == tcItem.Name).FirstOrDefault();
                                         }
 
                                         previousMandatoryItem = tcItem.Name;
