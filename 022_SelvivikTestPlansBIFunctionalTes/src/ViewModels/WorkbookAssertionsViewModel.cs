@@ -507,7 +507,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 foreach (BIModel item in list)
                 {
                     i = i + 1;
-                    var record = new DataRecord(new Property("Id", i), new Property("View", item.Name), new Property("View", item.Paths), new Property("Type", item.ModelType), new Property("Software Type", item.BI_Type.softwareType));
+                    var record = new DataRecord(new Property("Id", i), new Property("View", item.Name), new Property("Path", item.Paths), new Property("Type", item.ModelType), new Property("Software Type", item.BI_Type.softwareType));
                     record.SourceModel = item;
                     dataRecords.Add(record);
                 }
