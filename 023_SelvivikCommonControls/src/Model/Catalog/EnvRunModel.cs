@@ -143,10 +143,10 @@ namespace Selvivik.CommonControls.Model.Catalog
                         UserCollection = Selvivik.Data.TreeModelData.Instance.GetUserCollection(value.Mapping);
                         if (UserCollection != null)
                         {
-                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
                             if (_bIModel == null)
                             {
-                                _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                                _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                             }
 
                             IsDirty = true;

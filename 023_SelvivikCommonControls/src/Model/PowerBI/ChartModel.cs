@@ -236,19 +236,19 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 }
 
                 // With no match, the user collection is reloaded for the value's mapping and
-                // searched again, first by actual user name alone.
+                // searched again, first by actual user name and user name.
                 if (_bIModel == null && value != null && value.Mapping != null)
                 {
                     UserCollection = TreeModelData.Instance.GetUserCollection(value.Mapping);
                     if (UserCollection != null)
                     {
-                        _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                        _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
                         
-                        // This second search is looser than the first, so whenever it finds an
-                        // item the first search has already found one as well.
+                        // Only when no user has both names is the first user with the actual user
+                        // name taken.
                         if (_bIModel == null)
                         {
-                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                         }
 
                     }

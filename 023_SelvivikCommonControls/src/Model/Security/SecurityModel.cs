@@ -176,15 +176,15 @@ namespace Selvivik.CommonControls.Model.Security
                     if (_bIModel == null && value != null && value.Mapping != null)
                     {
                         // Reloads the user list for the model's mapping. The first lookup matches
-                        // on actual user name alone; user name is only added as a second attempt
-                        // when that finds nothing.
+                        // on actual user name and user name; actual user name alone is only a
+                        // second attempt when that finds nothing.
                         UserCollection = TreeModelData.Instance.GetUserCollection(value.Mapping);
                         if (UserCollection != null)
                         {
-                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
                             if (_bIModel == null)
                             {
-                                _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                                _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                             }
                             IsDirty = true;
                         }

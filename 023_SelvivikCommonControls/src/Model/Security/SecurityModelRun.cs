@@ -197,18 +197,18 @@ namespace Selvivik.CommonControls.Model.Security
                 }
                 
                 // Falls back to reloading the collection from the mapping, first matching on
-                // actual user name alone and then on actual user name plus user name. If nothing
+                // actual user name plus user name and then on actual user name alone. If nothing
                 // matches, BIModel ends up null even though a non-null value was assigned.
                 if (_bIModel == null && value != null && value.Mapping != null)
                 {
                     UserCollection = TreeModelData.Instance.GetUserCollection(value.Mapping);
                     if (UserCollection != null)
                     {
-                        _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                        _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
 
                         if (_bIModel == null)
                         {
-                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                            _bIModel = UserCollection.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                         }
                     }
                 }

@@ -196,8 +196,8 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
 
                 // Fallback: reload the user list from the incoming model's mapping and match more
-                // loosely. Entries are tried first by actual user name alone, then by actual user
-                // name plus user name. If no mapping is present, the field keeps the value from
+                // loosely. Entries are tried first by actual user name plus user name, then by
+                // actual user name alone. If no mapping is present, the field keeps the value from
                 // the list match above.
                 if (_connectionOneModel == null && value != null && value.Mapping != null)
                 {
@@ -206,10 +206,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     UserCollectionOne = TreeModelData.Instance.GetUserCollection(value.Mapping);
                     if (UserCollectionOne != null)
                     {
-                        _connectionOneModel = UserCollectionOne.Where(u => (u.ActualUserName == value.ActualUserName)).FirstOrDefault();
+                        _connectionOneModel = UserCollectionOne.Where(u => (u.ActualUserName == value.ActualUserName) && (u.UserName == value.UserName )).FirstOrDefault();
                         if (_connectionOneModel == null)
                         {
-                            _connectionOneModel = UserCollectionOne.Where(u => (u.ActualUserName == value.ActualUserName) && (u.UserName == value.UserName )).FirstOrDefault();
+                            _connectionOneModel = UserCollectionOne.Where(u => (u.ActualUserName == value.ActualUserName)).FirstOrDefault();
                         }
                     }
                 }
@@ -248,16 +248,16 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 }
 
                 // Falls back to reloading the second user list from the incoming mapping, then
-                // matches on actual user name alone, then on actual user name plus user name.
+                // matches on actual user name plus user name, then on actual user name alone.
                 if (_connectionTwoModel == null && value != null && value.Mapping != null)
                 {
                     UserCollectionTwo = TreeModelData.Instance.GetUserCollection(value.Mapping);
                     if (UserCollectionTwo != null)
                     {
-                        _connectionTwoModel = UserCollectionTwo.Where(u =>  (u.ActualUserName == value.ActualUserName)).FirstOrDefault();
+                        _connectionTwoModel = UserCollectionTwo.Where(u =>  (u.ActualUserName == value.ActualUserName) && ( u.UserName == value.UserName)).FirstOrDefault();
                         if (_connectionTwoModel == null)
                         {
-                            _connectionTwoModel = UserCollectionTwo.Where(u =>  (u.ActualUserName == value.ActualUserName) && ( u.UserName == value.UserName)).FirstOrDefault();
+                            _connectionTwoModel = UserCollectionTwo.Where(u =>  (u.ActualUserName == value.ActualUserName)).FirstOrDefault();
                         }
                     }
                 }

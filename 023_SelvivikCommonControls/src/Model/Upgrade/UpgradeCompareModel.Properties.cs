@@ -570,17 +570,17 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     }
 
                     // If no match is found, the collection is reloaded from the mapping and
-                    // matched more loosely, first on actual user name alone and then with the user
-                    // name as well. The field can still end up null.
+                    // matched more loosely, first on actual user name with the user name as well
+                    // and then on actual user name alone. The field can still end up null.
                     if (_connectionOneModel == null && value != null && value.Mapping != null)
                     {
                         UserCollectionOne = TreeModelData.Instance.GetUserCollection(value.Mapping);
                         if (UserCollectionOne != null)
                         {
-                            _connectionOneModel = UserCollectionOne.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                            _connectionOneModel = UserCollectionOne.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
                             if (_connectionOneModel == null)
                             {
-                                _connectionOneModel = UserCollectionOne.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                                _connectionOneModel = UserCollectionOne.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                             }
                             IsDirty = true;
                         }
@@ -627,10 +627,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
                         UserCollectionTwo = TreeModelData.Instance.GetUserCollection(value.Mapping);
                         if (UserCollectionTwo != null)
                         {
-                            _connectionTwoModel = UserCollectionTwo.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
+                            _connectionTwoModel = UserCollectionTwo.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
                             if (_connectionTwoModel == null)
                             {
-                                _connectionTwoModel = UserCollectionTwo.Where(u => u.ActualUserName == value.ActualUserName && u.UserName == value.UserName).FirstOrDefault();
+                                _connectionTwoModel = UserCollectionTwo.Where(u => u.ActualUserName == value.ActualUserName).FirstOrDefault();
                             }
                             this.IsDirty = true;
                         }
