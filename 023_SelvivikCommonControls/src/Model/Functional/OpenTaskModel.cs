@@ -666,11 +666,15 @@ namespace Selvivik.CommonControls.Model.Functional
                 // a job throws.
                 this.EndTime = DateTime.Now;
 
-                // The final status is decided only by the sub-tasks, and it overwrites any status
-                // set earlier in the run. It is Warning only when at least one sub-task ended in
-                // Warning; otherwise it is Error, even when every job finished with some other
-                // status.
-                if (this.SubTaskCollection.Where(j => j.Status == RunStatus.Warning).Count() == 0)
+                // The final status is decided by the sub-tasks, and it overwrites any status set
+                // earlier in the run. It is Passed when the task was verified, raised no error and
+                // every selected sub-task passed or was skipped; otherwise it is Warning when at
+                // least one sub-task ended in Warning, and Error when none did.
+                if (this.IsVerified && this.Status != RunStatus.Error && this.SubTaskCollection.Where(j => j.IsSelected && j.Status != RunStatus.Passed && j.Status != RunStatus.Skipped).Count() == 0)
+                {
+                    this.Status = RunStatus.Passed;
+                }
+                else if (this.SubTaskCollection.Where(j => j.Status == RunStatus.Warning).Count() == 0)
                 {
                     this.Status = RunStatus.Error;
                 }
