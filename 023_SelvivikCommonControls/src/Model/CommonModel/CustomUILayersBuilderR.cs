@@ -19,11 +19,11 @@ namespace Selvivik.CommonControls.Model.CommonModel
         {
             try
             {
-                // The draw layer is inserted only on the first build; later rebuilds skip it so it
-                // is not added twice.
+                // Every container gets the standard layers. The draw layer is inserted only on the
+                // first build; later rebuilds skip it so it is not added twice.
+                base.BuildUILayersOverride(uiLayerContainer);
                 if (this.isNew)
                 {
-                    base.BuildUILayersOverride(uiLayerContainer);
                     u_layer = new DrawUILayer();
                     // Placed after the content elements layer so the drawn shapes sit above the
                     // page content.
