@@ -431,9 +431,9 @@ namespace Selvivik.CommonControls.Model.Functional
                     }
                 }
 
-                // Both paths return an empty string even when a load reported an error, so callers
-                // always see success from this method and go on to run the jobs.
-                return string.Empty;
+                // A message from the navigate load or from a tab switch is handed back, so callers
+                // skip the jobs when the viz did not load.
+                return message;
             }
             catch (Exception)
             {
