@@ -189,7 +189,7 @@ namespace Selvivik.CommonControls.Model
                 }
                 StartTime = DateTime.Now;
                 Status = RunStatus.Running;
-                if (Data != null)
+                if (Data != null && Data.Length > 0)
                 {
                     string strJson = Encoding.UTF8.GetString(Data);
                     List<TableauMark> lst = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TableauMark>>(
@@ -199,7 +199,11 @@ namespace Selvivik.CommonControls.Model
                     if (lst != null && lst.Where(f => f.Selected).Count() > 0)
                     {
                         await ApplyMarksAction(lst);
-                        Status = RunStatus.Completed;
+                        // ApplyMarksAction sets Error when the marks cannot be applied.
+                        if (Status == RunStatus.Running)
+                        {
+                            Status = RunStatus.Completed;
+                        }
                     }
                     else
                     {
@@ -213,7 +217,7 @@ namespace Selvivik.CommonControls.Model
             }
             catch (Exception e)
             {
-                // Emptying Data here means the finally block reports NOTRUN after an exception.
+                // Data is emptied here after an exception.
                 Data = new byte[] { };
                 Logger4Net.WriteException(e);
                 RunLog = "Error Occured while setting marks.";
@@ -221,19 +225,8 @@ namespace Selvivik.CommonControls.Model
             }
             finally
             {
-                // The final status is decided here from Data alone: it is NOTRUN when Data is null
-                // or empty and COMPLETED otherwise. This replaces whatever status the try or catch
-                // blocks set.
+                // The status set by the try or catch blocks is kept.
                 EndTime = DateTime.Now;
-
-                if (Data == null || Data.Length == 0)
-                {
-                    Status = RunStatus.NotExecuted;
-                }
-                else
-                {
-                    Status = RunStatus.Completed;
-                }
             }
         }
         #endregion
