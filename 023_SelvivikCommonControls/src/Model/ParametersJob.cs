@@ -356,7 +356,7 @@ namespace Selvivik.CommonControls.Model
                 biConnectionModel.tableau_content_url = tableauObject.Path;
                 TableauDataService vds = new TableauDataService();
                 TableauJSApiManager tableauJSApiManager = new TableauJSApiManager();
-                string fullDashboardUrl = vds.ConstructDashboardUrl(functionalTC.BIConnection);
+                string fullDashboardUrl = vds.ConstructDashboardUrl(biConnectionModel);
 
                 TableauInitializationParameters tableauInitializationParameters = new TableauInitializationParameters(fullDashboardUrl); 
                 tableauInitializationParameters.WorksheetName = "";
