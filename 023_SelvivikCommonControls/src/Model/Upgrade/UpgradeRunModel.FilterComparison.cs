@@ -43,9 +43,10 @@ namespace Selvivik.CommonControls.Model.Upgrade
                     // The message is cleared first because the branches below append to it with
                     // +=.
                     postitem.StatusMessage = string.Empty;
-                    // Status is reset per filter, so the value returned is that of the last filter
-                    // unless the failed counts in finally override it.
-                    status = RunStatus.NotExecuted;
+                    // Status is reset to Success per filter, so a filter that matches is marked
+                    // Success and the value returned is Success unless the failed counts in finally
+                    // override it.
+                    status = RunStatus.Success;
                     // Filters are matched by Name only; with duplicate names the first pre filter
                     // wins.
                     TableauFilter fil = preitems.Where(x => x.Name == postitem.Name).FirstOrDefault();
@@ -163,7 +164,7 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 foreach (var preitem in preitems)
                 {
 
-                    status = RunStatus.NotExecuted;
+                    status = RunStatus.Success;
                     var fil = postitems.Where(x => x.Name == preitem.Name).FirstOrDefault();
                     if (fil == null)
                     {
