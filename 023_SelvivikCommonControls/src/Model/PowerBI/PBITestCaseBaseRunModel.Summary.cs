@@ -48,8 +48,8 @@ namespace Selvivik.CommonControls.Model.PowerBI
                 _PageCount = 0;
                 try
                 {
-                    // Counts pages at any depth across all workspaces. Unlike PageFailList and the
-                    // other page lists, it is not limited to direct children.
+                    // Counts pages at any depth across all workspaces, with no GroupId filter,
+                    // so this total can exceed the sum of the per-workspace page lists.
                     _PageCount = this.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIPageRun)).Count();
                 }
                 catch (Exception ex) { };
@@ -372,10 +372,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         foreach (var model in this.Children)
                         {
-                            // Page counts look only at direct children of the workspace. Pages
-                            // nested below reports are not found here, unlike the visual counts
-                            // that use FindItem.
-                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Failed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                            // Page counts walk the whole workspace subtree with FindItem, as the
+                            // visual counts do, so pages nested below reports are found.
+                            int count = model.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Failed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -406,7 +405,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         foreach (var model in this.Children)
                         {
-                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Passed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                            int count = model.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Passed) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
@@ -437,7 +436,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     {
                         foreach (var model in this.Children)
                         {
-                            int count = model.Children.Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Running) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
+                            int count = model.Children.FindItem(p => p.Children).Where(p => p.ModelType.Equals(BIModelType.PBIPageRun) && p.final_runStatus.Equals(RunStatus.Running) && p.Model.GroupId.Equals(model.Model.GroupId)).Count();
                             SummaryInfo summaryInfo = new SummaryInfo();
                             summaryInfo.WorkSpaceName = model.Model.Name;
                             summaryInfo.Value = count;
