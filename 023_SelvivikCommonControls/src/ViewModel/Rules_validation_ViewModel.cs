@@ -779,8 +779,8 @@ namespace Selvivik.CommonControls.ViewModel
 
         /// <summary>
         /// Runs a DDL statement against Oracle, SQL Server or PostgreSQL work schemas only. It
-        /// returns true only when the driver reports exactly one affected row, and false for other
-        /// counts, other database types and any exception.
+        /// returns true when the driver reports -1 rows, as a DDL statement does, and false for
+        /// other counts, other database types and any exception.
         /// </summary>
         private bool CreateTable(string srctable_ddl, WorkschemaModel repository)
         {
@@ -794,7 +794,7 @@ namespace Selvivik.CommonControls.ViewModel
                     var db = DBManager.Databases[repository.Display_name];
 
                     var v = DB.ExecuteNonQuery(db, srctable_ddl);
-                    if (v == 1)
+                    if (v == -1)
                     {
                         status = true;
                     }

@@ -867,7 +867,7 @@ namespace Selvivik.CommonControls.ViewModel
                     DBManager.AddDatabase(repository as Repository);
                     Database objDataBase = DBManager.Databases[repository.Display_name];
                     int no_of_record = Selvivik.Common.Data.DB.ExecuteNonQuery(objDataBase, srctable_ddl);
-                    if (no_of_record == 1)
+                    if (no_of_record == -1)
                     {
                         retval = true;
                     }

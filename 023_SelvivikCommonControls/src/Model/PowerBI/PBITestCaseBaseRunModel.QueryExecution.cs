@@ -241,10 +241,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                     DBManager.AddDatabase(repository);
                     Database database = DBManager.Databases[repository.Display_name];
                     int id = DB.ExecuteNonQuery(database, srctable_ddl);
-                    // On the server path, success is only reported when the statement reports
-                    // exactly one affected row. Any other return value leaves isCreated false even
-                    // though no exception was raised.
-                    if (id == 1)
+                    // On the server path a DDL statement reports -1 rows; a failure inside
+                    // ExecuteNonQuery is logged there and returns 0, which leaves isCreated false.
+                    if (id == -1)
                     {
                         isCreated = true;
                     }

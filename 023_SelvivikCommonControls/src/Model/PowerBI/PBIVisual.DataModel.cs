@@ -90,9 +90,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
                         Database target_database = DBManager.Databases[repository.Display_name];
                         int result = DB.ExecuteNonQuery(target_database, srctable_ddl);
 
-                        // Creation counts as successful only when the command reports exactly one
-                        // affected row; any other count leaves the result false.
-                        if (result == 1)
+                        // A DDL statement reports -1 rows; a failure inside ExecuteNonQuery is
+                        // logged and returns 0, which leaves the result false.
+                        if (result == -1)
                         {
                             table_created = true;
                         }

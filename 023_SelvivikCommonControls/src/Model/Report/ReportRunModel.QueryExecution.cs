@@ -186,8 +186,9 @@ namespace Selvivik.CommonControls.Model.Report
 					DBManager.AddDatabase(repository);
 					Database destdb = DBManager.Databases[repository.Display_name];
 					int ret = DB.ExecuteNonQuery(destdb, srctable_ddl);
-					// Success here requires the reported row count to be exactly 1.
-					if (ret == 1)
+					// A DDL statement reports -1 rows; a failure inside ExecuteNonQuery is logged
+					// and returns 0.
+					if (ret == -1)
 					{
 						result = true;
 					}
@@ -246,7 +247,7 @@ namespace Selvivik.CommonControls.Model.Report
 					DBManager.AddDatabase(workschema);
 					Database destdb = DBManager.Databases[workschema.Display_name];
 					int ret = DB.ExecuteNonQuery(destdb, srctable_ddl);
-					if (ret == 1)
+					if (ret == -1)
 					{
 						result = true;
 					}

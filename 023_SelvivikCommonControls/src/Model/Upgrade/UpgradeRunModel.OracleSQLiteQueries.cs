@@ -655,9 +655,9 @@ namespace Selvivik.CommonControls.Model.Upgrade
                 DBManager.AddDatabase(workschema);
                 Database datab = DBManager.Databases[workschema.Display_name];
                 int execute_success = DB.ExecuteNonQuery(datab, srctable_ddl);
-                // Success is reported only when ExecuteNonQuery returns exactly 1. Any other count
-                // returns false without logging.
-                if (execute_success == 1)
+                // A DDL statement reports -1 rows; a failure inside ExecuteNonQuery is logged
+                // there and returns 0, which returns false.
+                if (execute_success == -1)
                 {
                     returned = true;
                 }
