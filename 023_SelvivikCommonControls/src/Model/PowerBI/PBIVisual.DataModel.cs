@@ -127,6 +127,9 @@ namespace Selvivik.CommonControls.Model.PowerBI
             if (Source_Data != null)
             {
                 var modeleditorform = await GetDataModelFromModelEditor(Source_Data, table_name);
+                // A failed schema step gives no form, so the work schema is left as it is.
+                if (modeleditorform == null)
+                    return;
                 string modelContent = modeleditorform.Get_Model_Data_String();
                 // The database type decides which identifier is passed on: Oracle gets a service
                 // name and an empty database name, SQL Server gets a database name and an empty
