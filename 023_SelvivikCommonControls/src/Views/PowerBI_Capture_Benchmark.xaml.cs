@@ -56,9 +56,9 @@ namespace Selvivik.CommonControls.Views
                         if (model.Parent != null && model.Parent.ModelType != BIModelType.SoftwareType)
                         {
                             // The parent's login session is copied down only when it is at least
-                            // as new as this node's. Otherwise this node's session fields are
-                            // cleared, so it does not reuse a session older than its own
-                            // timestamp.
+                            // as new as this node's. Otherwise this node's session fields and their
+                            // timestamp are cleared, so the emptied session is never taken as the
+                            // newest one and the capture node's session is spread back to it.
                             if (model.Parent.CookieSession_CreatedTime >= model.CookieSession_CreatedTime)
                             {
                                 model.Additional_cookie = model.Parent.Additional_cookie;
@@ -73,6 +73,7 @@ namespace Selvivik.CommonControls.Views
                                 model.wSession = null;
                                 model.Additional_cookie = null;
                                 model.Cookie = null;
+                                model.CookieSession_CreatedTime = DateTime.MinValue;
                             }
                         }
                         if (model.ModelType != BIModelType.User)
@@ -280,7 +281,7 @@ namespace Selvivik.CommonControls.Views
                     {
                         if (BIModel_.Parent.Mapping == model.Mapping && BIModel_.Parent.ModelType == BIModelType.CaptureMode)
                         {
-                            if (BIModel_.Parent.CookieSession_CreatedTime <= BIModel_.CookieSession_CreatedTime)
+                            if (BIModel_.Parent.CookieSession_CreatedTime <= model.CookieSession_CreatedTime)
                             {
                                 BIModel_.Parent.Additional_cookie = model.Additional_cookie;
                                 BIModel_.Parent.Cookie = model.Cookie;
