@@ -53,12 +53,12 @@ namespace Selvivik.TestPlans.Views
                     BIModel WorkBook = (((Hyperlink)sender).CommandParameter as BIModel);
                     if (WorkBook.ModelType.Equals(BIModelType.TableauView))
                     {
-                        // A view entry re-enters this handler through the dispatcher rather than
-                        // opening anything here; the busy indicator is cleared by this call's
-                        // finally block while the re-dispatched call runs on its own.
+                        // A view entry is opened by the view link's handler through the
+                        // dispatcher, which lists its worksheets; the busy indicator is cleared by
+                        // this call's finally block while that handler runs on its own.
                         await Task.Run(() =>
                         {
-                            ApplicationDispatcher.Instance.Dispatch(() => View_Click(sender, e));
+                            ApplicationDispatcher.Instance.Dispatch(() => nav_to_databricks_sheets_Click(sender, e));
                         });
                     }
                     else
