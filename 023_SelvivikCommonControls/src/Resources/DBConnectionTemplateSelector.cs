@@ -15,7 +15,7 @@ namespace Selvivik.CommonControls.Resources
         public DataTemplate FireBirdLocalTemplate { get; set; }
 
         /// <summary>
-        /// Chooses the database connection screen from the item's value.
+        /// Chooses the database connection screen from the item's database kind.
         /// </summary>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
@@ -29,37 +29,41 @@ namespace Selvivik.CommonControls.Resources
 
             if (item != null)
             {
-                // Each check is an exact, case-sensitive match against a string.
-                if (item.Equals("String"))
+                // Each check is an exact, case-sensitive match against the name of the database kind.
+                if (item.ToString().Equals("Oracle"))
                 {
                     return OracleTemplate;
                 }
 
-                if (item.Equals("Boolean"))
+                if (item.ToString().Equals("ODBC"))
                 {
                     return OdbcTemplate;
                 }
 
-                if (item.Equals("Integer"))
+                if (item.ToString().Equals("OLEDB"))
+                {
+                    return OledbTemplate;
+                }
+
+                if (item.ToString().Equals("SqlServer"))
                 {
                     return MSSqlTemplate;
                 }
 
-                if (item.Equals("Float"))
+                if (item.ToString().Equals("PostgreSql"))
                 {
                     return PostgresTemplate;
                 }
-                if (item.Equals("Date"))
+                if (item.ToString().Equals("Firebird"))
                 {
                     return FireBirdTemplate;
                 }
-                if (item.Equals("DateTime"))
+                if (item.ToString().Equals("FirebirdLocal"))
                 {
                     return FireBirdLocalTemplate;
                 }
-                // Any unmatched value, including non-string items, falls back to the Oracle
-                // template.
-                return OracleTemplate;
+                // Any other database kind has no screen here and is left to the base selector.
+                return base.SelectTemplate(item, container);
             }
 
           
