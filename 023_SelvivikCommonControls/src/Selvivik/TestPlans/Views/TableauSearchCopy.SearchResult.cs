@@ -42,10 +42,11 @@ namespace Selvivik.TestPlans.Views
                     Project.IsBusy = true;
                     try
                     {
-                        // FirstOrDefault yields null when no workbook node carries this project's
-                        // name, and the later ModelUsers.Children accesses then throw into the
-                        // catch below.
-                        BIModel ModelUsers = BIConnection.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.TableauWorkbook) && p.Name.Equals(Project.Name)).FirstOrDefault();
+                        // The project node of the same name under the connection holds the
+                        // project's workbooks. FirstOrDefault yields null when the connection has
+                        // no such project node, and the later ModelUsers.Children accesses then
+                        // throw into the catch below.
+                        BIModel ModelUsers = BIConnection.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.TableauProject) && p.Name.Equals(Project.Name)).FirstOrDefault();
                         if (Project.Children != null && Project.Children.Count() > 0 && ModelUsers.Children.Count == Project.Children.Count)
                         {
                             List<BIModel> items = Project.Children.FindItem((BIModel p) => p.Children).Where((BIModel p) => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
