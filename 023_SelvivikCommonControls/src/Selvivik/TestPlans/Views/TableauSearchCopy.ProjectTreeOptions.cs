@@ -37,7 +37,7 @@ namespace Selvivik.TestPlans.Views
                         var list = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                         foreach (var rd in list)
                         {
-                            var result = list.Where(x => x.Name == rd.Name).FirstOrDefault();
+                            var result = BI_Search.Children.Where(x => x.Name == rd.Name).FirstOrDefault();
                             if (result == null)
                             {
                                 BI_Search.Children.Add(rd);
@@ -103,7 +103,7 @@ namespace Selvivik.TestPlans.Views
                                 var workbooks = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                                 foreach (var rd in workbooks)
                                 {
-                                    var result = workbooks.Where(x => x.Name == rd.Name).FirstOrDefault();
+                                    var result = BI_Search.Children.Where(x => x.Name == rd.Name).FirstOrDefault();
                                     if (result == null)
                                     {
                                         BI_Search.Children.Add(rd);
@@ -140,7 +140,7 @@ namespace Selvivik.TestPlans.Views
                         var list = Project.Children.FindItem(p => { return p.Children; }).Where(p => p.ModelType.Equals(BIModelType.TableauWorkbook)).ToList();
                         foreach (var rd in list)
                         {
-                            var result = list.Where(x => x.Name == rd.Name).FirstOrDefault();
+                            var result = BI_Search.Children.Where(x => x.Name == rd.Name).FirstOrDefault();
                             if (result == null)
                             {
                                 BI_Search.Children.Add(rd);
