@@ -505,9 +505,9 @@ namespace Selvivik.CommonControls.ViewModel
                         // repeat between rules.
                         rule_cols.Name = string.Format("ListRule_{0}", new System.Random().Next(1, 999));
                         rule_cols.Condition = ListRuleCondition.AreSame;
-                        if (extraCols != null)
+                        if (sameCols != null)
                         {
-                            rule_cols.RuleResult = new ObservableCollection<string>(extraCols.Select(c => string.Format("{0} ({1})", c.Name, c.TableName)));
+                            rule_cols.RuleResult = new ObservableCollection<string>(sameCols.Select(c => string.Format("{0} ({1})", c.Name, c.TableName)));
                         }
 
                         ListRuleModel rule_missing_cols = new ListRuleModel();
@@ -521,9 +521,9 @@ namespace Selvivik.CommonControls.ViewModel
                         ListRuleModel rule_new_cols = new ListRuleModel();
                         rule_new_cols.Name = string.Format("ListRule_{0}", new System.Random().Next(1, 999));
                         rule_new_cols.Condition = ListRuleCondition.NewInList;
-                        if (sameCols != null)
+                        if (extraCols != null)
                         {
-                            rule_new_cols.RuleResult = new ObservableCollection<string>(sameCols.Select(c => string.Format("{0} ({1})", c.Name, c.TableName)));
+                            rule_new_cols.RuleResult = new ObservableCollection<string>(extraCols.Select(c => string.Format("{0} ({1})", c.Name, c.TableName)));
                         }
 
                         RulesCollection1.Add(rule_cols);
@@ -539,7 +539,7 @@ namespace Selvivik.CommonControls.ViewModel
                         // and their order do not affect the result. For example, benchmark {A
                         // (T1), B (T1)} and run {A (T1), C (T2)} give extra C and missing B, so
                         // the step fails.
-                        if (rule_cols.RuleResult.Count==0 && rule_missing_cols.RuleResult.Count == 0)  // 结果进行判断，如果两个list里面没有值，则pass
+                        if (rule_new_cols.RuleResult.Count==0 && rule_missing_cols.RuleResult.Count == 0)  // 结果进行判断，如果两个list里面没有值，则pass
                         {
                             CurrentJob.Status = ArchitectedInterfaces.RunStatus.Passed;
                         }
