@@ -98,8 +98,8 @@ namespace Selvivik.CommonControls.ViewModel
 
                             bool launchBrowser = false;
                             // The embedded browser session was already checked before the task
-                            // started, so only automated browsers need a login here.
-                            if (functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
+                            // started (outside a server run), so only the other runs need a login here.
+                            if (GlobalSharedData.Instance.IsServer == false && functionalTC.BIConnection.SelectedBrowser == Browser.CefSharp)
                             {
                                 launchBrowser = true;
                             }
