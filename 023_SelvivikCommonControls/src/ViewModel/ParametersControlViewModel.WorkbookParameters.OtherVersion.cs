@@ -379,43 +379,44 @@ namespace Selvivik.CommonControls.ViewModel
                         functionTestcase.TestCaseCollaborationModel.Status = TestCaseCollaborationModel.ResponseStatus.Saved.ToString();
                         functionTestcase.TestCaseCollaborationModel.UpdateTime = DateTime.Now;
                         // The exclusive lock is released before the save call. The finally block
-                        // releases it again whatever path is taken.
-                        RepositoryObjectsModel.Instance.ReleaseExclusiveLock(functionalTC);
+                        // releases the current test case's lock again whatever path is taken.
+                        RepositoryObjectsModel.Instance.ReleaseExclusiveLock(functionTestcase);
 
                         // The parameter collection is set to null for the duration of the save so
                         // it is not written with the test case, and it is reattached afterwards.
-                        functionalTC.TableauParameters.ParametersCollection = null;
+                        var parametersCollection = functionTestcase.TableauParameters.ParametersCollection;
+                        functionTestcase.TableauParameters.ParametersCollection = null;
                         if (RepositoryObjectsModel.Instance.IsSemanticLayerEnabled() && RepositoryObjectsModel.Instance.Semantic_object_Exists())
                         {
-                            await RepositoryObjectsModel.Instance.CurrentProject.SaveOrUpdateFunctionalTCAsync(functionalTC, true);
+                            await RepositoryObjectsModel.Instance.CurrentProject.SaveOrUpdateFunctionalTCAsync(functionTestcase, true);
                         }
                         else
                         {
-                            await RepositoryObjectsModel.Instance.CurrentSubProject.SaveOrUpdateFunctionalTCAsync(functionalTC);
+                            await RepositoryObjectsModel.Instance.CurrentSubProject.SaveOrUpdateFunctionalTCAsync(functionTestcase);
                         }
-                        functionalTC.TableauParameters.ParametersCollection = ParametersCollection;
+                        functionTestcase.TableauParameters.ParametersCollection = parametersCollection;
                     }
                     else
                     {
                         // Index 0 of the result holds parameters that could not be set, and index
                         // 1 holds parameters whose values could not be fetched. Any non-empty
                         // result marks the test case as updated and saves it.
-                        List<List<TableauParameter>> result = functionalTC.TableauParameters.ValidateAndLoadTableauParameters();
+                        List<List<TableauParameter>> result = functionTestcase.TableauParameters.ValidateAndLoadTableauParameters();
                         if (result.Count > 0)
                         {
-                            functionalTC.TestCaseCollaborationModel.Author = AppUserModel.Instance.DisplayName;
-                            functionalTC.TestCaseCollaborationModel.UpdateTime = DateTime.Now;
-                            functionalTC.TestCaseCollaborationModel.Status = TestCaseCollaborationModel.ResponseStatus.Updated.ToString();
+                            functionTestcase.TestCaseCollaborationModel.Author = AppUserModel.Instance.DisplayName;
+                            functionTestcase.TestCaseCollaborationModel.UpdateTime = DateTime.Now;
+                            functionTestcase.TestCaseCollaborationModel.Status = TestCaseCollaborationModel.ResponseStatus.Updated.ToString();
                             // The lock is released before saving, in the same way as in the
                             // tabular branch.
-                            RepositoryObjectsModel.Instance.ReleaseExclusiveLock(functionalTC);
+                            RepositoryObjectsModel.Instance.ReleaseExclusiveLock(functionTestcase);
                             if (RepositoryObjectsModel.Instance.IsSemanticLayerEnabled() && RepositoryObjectsModel.Instance.Semantic_object_Exists())
                             {
-                                await RepositoryObjectsModel.Instance.CurrentProject.SaveOrUpdateFunctionalTCAsync(functionalTC);
+                                await RepositoryObjectsModel.Instance.CurrentProject.SaveOrUpdateFunctionalTCAsync(functionTestcase);
                             }
                             else
                             {
-                                await RepositoryObjectsModel.Instance.CurrentSubProject.SaveOrUpdateFunctionalTCAsync(functionalTC);
+                                await RepositoryObjectsModel.Instance.CurrentSubProject.SaveOrUpdateFunctionalTCAsync(functionTestcase);
                             }
                         }
 
@@ -423,11 +424,11 @@ namespace Selvivik.CommonControls.ViewModel
                         // are shown together after the loop.
                         if (result.Count > 0 && result.ElementAt(0).Count > 0)
                         {
-                            Messages.Add("Failed to set following Parameter(s) on " + functionalTC.MdbArtifacts.Name + " testcase:" + string.Join(", ", result.ElementAt(0)) + @"Possible reasons are: 1. Parameter is inavlid or does not exist on the Tableau workbook 2. Parameter value parameter is removed 3. Parameter value is invalid");
+                            Messages.Add("Failed to set following Parameter(s) on " + functionTestcase.MdbArtifacts.Name + " testcase:" + string.Join(", ", result.ElementAt(0)) + @"Possible reasons are: 1. Parameter is inavlid or does not exist on the Tableau workbook 2. Parameter value parameter is removed 3. Parameter value is invalid");
                         }
                         if (result.Count > 1 && result.ElementAt(1).Count > 0)
                         {
-                            Messages.Add("Failed to get values for Parameter(s) on " + functionalTC.MdbArtifacts.Name + " testcase:" + string.Join(", ", result.ElementAt(1)) + @"Possible reasons are: 1. Parameter is inavlid or does not exist on the Tableau workbook. 2. Problem getting the values from the server.");
+                            Messages.Add("Failed to get values for Parameter(s) on " + functionTestcase.MdbArtifacts.Name + " testcase:" + string.Join(", ", result.ElementAt(1)) + @"Possible reasons are: 1. Parameter is inavlid or does not exist on the Tableau workbook. 2. Problem getting the values from the server.");
                         }
                     }
 
