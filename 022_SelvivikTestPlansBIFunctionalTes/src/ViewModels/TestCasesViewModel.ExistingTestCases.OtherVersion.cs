@@ -60,7 +60,7 @@ namespace Selvivik.TestPlans.BIFunctionalTestPlan.ViewModels
                 {
                 new Property("Id",counter),
                 new Property("View",item.Name),
-                 new Property("View",item.Paths),
+                 new Property("Path",item.Paths),
                   new Property("Type",item.ModelType),
                     new Property("Software Type",item.BI_Type.softwareType),
                 }.ToArray();
