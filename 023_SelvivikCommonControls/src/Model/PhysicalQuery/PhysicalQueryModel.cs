@@ -215,22 +215,22 @@ namespace Selvivik.CommonControls.Model.PhysicalQuery
                                          select u).FirstOrDefault<BIModel>();
                     }
                     // When there was no match, the collection is reloaded from value.Mapping and
-                    // matched on ActualUserName alone. If Mapping is null, the field stays null
-                    // even though a non-null value was assigned.
+                    // matched on ActualUserName plus UserName. If Mapping is null, the field stays
+                    // null even though a non-null value was assigned.
                     if (this._bIModel == null && value != null && value.Mapping != null)
                     {
                         this.UserCollection = TreeModelData.Instance.GetUserCollection(value.Mapping);
                         if (this.UserCollection != null)
                         {
                             this._bIModel = (from u in this.UserCollection
-                                             where u.ActualUserName == value.ActualUserName
+                                             where u.ActualUserName == value.ActualUserName && u.UserName == value.UserName
                                              select u).FirstOrDefault<BIModel>();
-                            // This stricter ActualUserName plus UserName match is only tried when
-                            // the looser match found nothing.
+                            // This looser ActualUserName match is only tried when the stricter
+                            // match found nothing.
                             if (this._bIModel == null)
                             {
                                 this._bIModel = (from u in this.UserCollection
-                                                 where u.ActualUserName == value.ActualUserName && u.UserName == value.UserName
+                                                 where u.ActualUserName == value.ActualUserName
                                                  select u).FirstOrDefault<BIModel>();
                             }
                             // Loading a fresh collection counts as a change even when no model
