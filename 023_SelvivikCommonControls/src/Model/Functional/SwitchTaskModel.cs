@@ -567,8 +567,11 @@ namespace Selvivik.CommonControls.Model.Functional
                 }
                 else
                 {
-                    // The jobs are skipped when the viz could not be loaded. Status is then
-                    // decided by TaskStatus_Finalize from the jobs' previous states.
+                    // The jobs are skipped when the viz could not be loaded. They are marked
+                    // Skipped, so TaskStatus_Finalize gives Error instead of a status taken from
+                    // the jobs' earlier runs.
+                    SubTaskCollection.Where(x => x.IsSelected).ToList().ForEach(j => j.Status = RunStatus.Skipped);
+                    RunLog += message;
                     Logger4Net.Write(LogLevel.Warn, string.Format("{0}:{1}.", MethodBase.GetCurrentMethod().Name, "Selenium Login Failed."));
                 }
             }
