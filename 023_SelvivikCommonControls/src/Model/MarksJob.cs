@@ -235,7 +235,7 @@ namespace Selvivik.CommonControls.Model
         #region Tableau Marks
         /// <summary>
         /// The marks come from the parameter, which hides the MarksCollection property inside this
-        /// method. Exceptions are logged and not rethrown.
+        /// method. Exceptions are logged and set Error; they are not rethrown.
         /// </summary>
         public async Task ApplyMarksAction(List<TableauMark> MarksCollection)
         {
@@ -306,6 +306,8 @@ namespace Selvivik.CommonControls.Model
             catch (Exception ex)
             {
                 Logger4Net.WriteException(ex);
+                RunLog = "Error Occured while setting marks.";
+                Status = RunStatus.Error;
             }
         }
         #endregion
