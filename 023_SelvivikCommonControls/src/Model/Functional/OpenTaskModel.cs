@@ -668,9 +668,9 @@ namespace Selvivik.CommonControls.Model.Functional
 
                 // The final status is decided by the sub-tasks, and it overwrites any status set
                 // earlier in the run. It is Passed when the task was verified, raised no error and
-                // every selected sub-task passed or was skipped; otherwise it is Warning when at
-                // least one sub-task ended in Warning, and Error when none did.
-                if (this.IsVerified && this.Status != RunStatus.Error && this.SubTaskCollection.Where(j => j.IsSelected && j.Status != RunStatus.Passed && j.Status != RunStatus.Skipped).Count() == 0)
+                // every selected sub-task passed, succeeded or was skipped; otherwise it is Warning
+                // when at least one sub-task ended in Warning, and Error when none did.
+                if (this.IsVerified && this.Status != RunStatus.Error && this.SubTaskCollection.Where(j => j.IsSelected && j.Status != RunStatus.Passed && j.Status != RunStatus.Success && j.Status != RunStatus.Skipped).Count() == 0)
                 {
                     this.Status = RunStatus.Passed;
                 }
