@@ -127,7 +127,7 @@ namespace Selvivik.CommonControls.Model.PowerBI
             if (Source_Data != null)
             {
                 var modeleditorform = await GetDataModelFromModelEditor(Source_Data, table_name);
-                // A failed schema step gives no form, so the work schema is left as it is.
+                // A failed schema step gives no form, so the data model settings are left as they are.
                 if (modeleditorform == null)
                     return;
                 string modelContent = modeleditorform.Get_Model_Data_String();
