@@ -716,7 +716,7 @@ namespace Selvivik.CommonControls.Model.Functional
         }
 
         /// <summary>
-        /// Rolls the selected jobs into one status. All Passed or NotExecuted gives Passed.
+        /// Rolls the selected jobs into one status. All Passed, Success or NotExecuted gives Passed.
         /// Otherwise any Error gives Error, then any Failed gives Failed, then any Warning gives
         /// Warning. Logs of non-passing jobs are appended to RunLog.
         /// </summary>
@@ -732,7 +732,7 @@ namespace Selvivik.CommonControls.Model.Functional
 
             allTaskJobsList = SubTaskCollection.Where(t => t.IsSelected == true).ToList();
 
-            var totlaSuccess = allTaskJobsList.Where(t => t.Status == RunStatus.Passed || t.Status == RunStatus.NotExecuted).Count();
+            var totlaSuccess = allTaskJobsList.Where(t => t.Status == RunStatus.Passed || t.Status == RunStatus.Success || t.Status == RunStatus.NotExecuted).Count();
 
             if (allTaskJobsList.Count == totlaSuccess)
             {
@@ -743,7 +743,7 @@ namespace Selvivik.CommonControls.Model.Functional
                 var jobFailedCount = allTaskJobsList.Where(t => t.Status == RunStatus.Failed).Count();
                 var jobErrorCount = allTaskJobsList.Where(t => t.Status == RunStatus.Error).Count();
                 var jobwarningCount = allTaskJobsList.Where(t => t.Status == RunStatus.Warning).Count();
-                var jobMessages = allTaskJobsList.Where(t => t.Status != RunStatus.Passed && t.Status != RunStatus.NotExecuted).ToList();
+                var jobMessages = allTaskJobsList.Where(t => t.Status != RunStatus.Passed && t.Status != RunStatus.Success && t.Status != RunStatus.NotExecuted).ToList();
                 foreach (var job in jobMessages)
                 {
                     builder.AppendLine(job.RunLog);
