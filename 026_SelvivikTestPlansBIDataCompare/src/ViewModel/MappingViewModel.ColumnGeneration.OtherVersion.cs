@@ -150,7 +150,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // columns present in the snapshots.
                 FuzzyMapper matcher = new FuzzyMapper(tempCol_one.Select(o => o.Column_Name).ToList(), tempCol_two.Select(o => o.Column_Name).ToList());
 
-                if (resetMapping.ToString().Equals("0"))
+                // Without resetMapping the columns are paired by fuzzy name match; with it, by
+                // position.
+                if (!resetMapping)
                 {
                     foreach (MappingColumn mc in tempCol_one)
                     {
@@ -211,7 +213,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         ColumnMapping_One = new MappingColumnCollection();
                                         ColumnMapping_Two = new MappingColumnCollection();
-                                        if (resetMapping.ToString().Equals("0"))
+                                        if (!resetMapping)
                                         {
                                             if (tempCol_one.Where(r => r.Column_Name == tempCol_one[i].Column_Name).FirstOrDefault() != null && tempCol_two.Where(r => r.Column_Name == tempCol_two[i].Column_Name).FirstOrDefault() != null)
                                             {
@@ -241,7 +243,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                     {
                                         ColumnMapping_One = new MappingColumnCollection();
                                         ColumnMapping_Two = new MappingColumnCollection();
-                                        if (resetMapping.ToString().Equals("0"))
+                                        if (!resetMapping)
                                         {
                                             if (tempCol_one.Where(r => r.Column_Name == tempCol_one[i].Column_Name).FirstOrDefault() != null && tempCol_two.Where(r => r.Column_Name == tempCol_two[i].Column_Name).FirstOrDefault() != null)
                                             {
