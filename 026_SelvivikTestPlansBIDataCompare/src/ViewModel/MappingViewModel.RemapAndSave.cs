@@ -42,6 +42,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 // Snapshots, so adding to the live collections does not disturb the loop.
                 var tempCol_one = ColumnMapping_One.ToList();
                 var tempCol_two = ColumnMapping_Two.ToList();
+                // The pairs are rebuilt into new collections; col and col2 keep the old ones.
+                ColumnMapping_One = new MappingColumnCollection();
+                ColumnMapping_Two = new MappingColumnCollection();
                 // Indexes both lists by the count of the first, so list two must be at least as
                 // long.
                 for (int i = 0; i < tempCol_one.Count; i++)
@@ -52,8 +55,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         var obj2 = ColumnMapping_Two.Where(r => r.Column_Name.Equals(tempCol_two[i].Column_Name, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                         if (obj == null && obj2 == null)
                         {
-                            ColumnMapping_One.Add(tempCol_one[i]);
-                            ColumnMapping_Two.Add(tempCol_two[i]);
+                            Selvivik.Common.Behaviors.ApplicationDispatcher.Instance.Dispatch(() =>
+                            {
+                                ColumnMapping_One.Add(tempCol_one[i]);
+                                ColumnMapping_Two.Add(tempCol_two[i]);
+                            });
                         }
                     }
                 }
