@@ -30,8 +30,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             args.Data = Test_Plan;
             args.IsBusy = true;
             EventsHandler.RaiseOnBusyCursorChanged(testPlan, args);
-            // The pairing runs off the UI thread. The busy indicator is not cleared in this
-            // method.
+            // The pairing runs off the UI thread. The busy state is cleared once it ends.
             await Task.Run(() =>
             {
                 // Both key selections reset to the "NA" placeholder.
@@ -64,6 +63,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     }
                 }
             });
+            this.Is_BusyModel.SetBusyIndicator(false);
+            EventsHandler.RaiseOnBusyCursorChanged(testPlan, new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
         }
 
         public async Task SaveTestPlanAndSettings(object Item)
