@@ -92,9 +92,9 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         }
         private bool Target_SelectedRLS(RLS_PowerBI_Model p)
         {
-            // This compares against the source selection, the same as SelectedRLS, so both
-            // predicates match the same item.
-            return p.Id.Equals(Settings.Source_Selected_SecurityModel.Id);
+            // This compares against the target selection, so it matches the target's own
+            // security model rather than the source's.
+            return p.Id.Equals(Settings.Target_Selected_SecurityModel.Id);
         }
         private void Conneciton_Error1()
         {
