@@ -88,8 +88,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     var response = await MicroStrategyServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two});
                     checkstatus = response;
                 }
-                // When the session check fails, nothing below runs, so no message is shown and the
-                // busy state set above is never cleared here.
+                // When the session check fails, nothing below runs and the busy state set above is
+                // cleared in the else branch.
                 if (checkstatus)
                 {
 
@@ -479,6 +479,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         ApplicationDispatcher.Instance.Dispatch(() => MessageBox.Show($"Document ID Should be ID={((object)SAP_Document_ReportModelType.WebI).ToString()}&iObjectId=Object_ID&iDocId=Report_ID&mode={((object)SAP_ActionMode.Refresh).ToString()}or ID={((object)SAP_Document_ReportModelType.FullClient).ToString()}&iObjectId=Object_ID&iDocId=Report_ID&mode=Refresh or ID={((object)SAP_Document_ReportModelType.CrystalReports).ToString()}&iObjectId=Object_ID&RPath=C://reports.rpt&mode={((object)SAP_ActionMode.Refresh).ToString()} {lineCount}"));
                         EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Common.Events.CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                     }
+                }
+                else
+                {
+                    Is_BusyModel.SetBusyIndicator(false);
+                    EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Common.Events.CommonEventArgs() { Data = this.Test_Plan, IsBusy = false });
                 }
             }
         }

@@ -664,6 +664,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     });
                 }
             }
+            else
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new Selvivik.Common.Events.CommonEventArgs()
+                {
+                    Data = Test_Plan,
+                    IsBusy = false
+                });
+            }
         }
     }
 }
