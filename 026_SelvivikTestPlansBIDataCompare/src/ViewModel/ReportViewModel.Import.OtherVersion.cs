@@ -54,12 +54,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 var testPlan = this.Test_Plan;
                 EventsHandler.RaiseOnBusyCursorChanged(testPlan, new Common.Events.CommonEventArgs() { Data = this.Test_Plan, IsBusy = true });
                 bool checkstatus = true;
-                // The session check is chosen by the target platform, yet for BusinessIntelligence
-                // it checks BIModel_One while every other platform checks BIModel_Two. A platform
-                // with no branch here keeps checkstatus = true and goes on without a check.
+                // The session check is chosen by the target platform and checks BIModel_Two. A
+                // platform with no branch here keeps checkstatus = true and goes on without a check.
                 if (BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE)
                 {
-                    var response = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_One });
+                    var response = await BIServiceContext.Instance.CheckBISession(new List<BIModel> { BIModel_Two });
                     checkstatus = response;
                 }
                 else if (BIModel_Two.BI_Type.softwareType == BISoftware.BUSINESS_OBJECTS)
