@@ -163,7 +163,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel {
 							// fields are reset, and the method returns before the comparison
 							// starts.
 							if (DataCompare_Model.Model_type.Equals(BIModelType.Report)) {
-								if (!DataCompare_Model.Source_ModelType.Equals(BIModelType.Report)) {
+								if (!model.ModelType.Equals(BIModelType.Report)) {
 									Telerik.Windows.Controls.RadWindow.Alert(new DialogParameters {
 										Content = new TextBlock {
 											MaxWidth = 350,
