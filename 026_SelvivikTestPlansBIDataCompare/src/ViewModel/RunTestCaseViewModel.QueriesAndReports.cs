@@ -359,7 +359,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     DataTable distincttable = view.ToTable(true, column_name);
                     foreach (DataRow dr in distincttable.Rows)
                     {
-                        string str = rows[1].ToString();
+                        string str = dr[column_name].ToString();
                         Console.WriteLine(str + str);
                     }
                 }
