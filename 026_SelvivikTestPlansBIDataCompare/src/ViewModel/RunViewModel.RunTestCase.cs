@@ -287,6 +287,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             table.Rows[i]["COLUMN_ID"].ToString(), 0, DateTime.Now, 0, 0, "ERROR");
                                         // Unlike the success path, no comma follows this id.
                                         strbld.Append(id);
+                                        stc.Add(new DataValidationResults() { STATUS = "ERROR", MESSAGE = exception.Message });
                                     }
                                 }
 
@@ -300,10 +301,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     DBHelper.UpdateTestCaseRun(run_model, Test_Plan);
                                 }
-                                // The case fails when at least one rule reported failed rows.
-                                // Rules that ended in ERROR are not in this collection, so they do
-                                // not change the status here.
-                                if (stc.Where(p => p.STATUS.Equals("FAILURE")).Count() > 0)
+                                // A rule that ended in ERROR makes the case an Error. Otherwise
+                                // the case fails when at least one rule reported failed rows.
+                                if (stc.Where(p => p.STATUS.Equals("ERROR")).Count() > 0)
+                                {
+                                    run_model.RunStatus = EStatus.Error;
+                                }
+                                else if (stc.Where(p => p.STATUS.Equals("FAILURE")).Count() > 0)
                                 {
                                     run_model.RunStatus = EStatus.ValidationFailure;
                                 }
