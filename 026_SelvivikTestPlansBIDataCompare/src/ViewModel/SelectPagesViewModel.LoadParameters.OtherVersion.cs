@@ -420,8 +420,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 {
                                     // This loop runs over every prompt. Each prompt whose label is
                                     // contained in this parameter's name adds items to the same
-                                    // Prompt_Data_List. When the label does not match, the else
-                                    // branch appends the raw value as one selected item.
+                                    // Prompt_Data_List. When no prompt label matches, the else
+                                    // branch appends the raw value once as one selected item.
                                     if (HttpUtility.UrlDecode(tmpParam_Values.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(t_model.Prompt_Label).ToUpper().Trim()))
                                     {
                                         tmpParam_Values.Prompt_Data_List = new CognosPromptTypeItemCollection();
@@ -518,7 +518,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                             tmpParam_Values.Cognos_Parameter_Value.Selection = tmpSel;
                                         }
                                     }
-                                    else
+                                    else if (!items.Any(r => HttpUtility.UrlDecode(tmpParam_Values.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim())))
                                     {
                                         var arr = new[] { "(#0#)", "(#1#)" };
                                         var paramArr = tmpParam_Values.Parameter_Value.Trim().Split(arr, StringSplitOptions.RemoveEmptyEntries);
@@ -546,6 +546,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                                 tmpParam_Values.Cognos_Parameter_Value.Selection = paramArr[0];
                                             }
                                         }
+                                        break;
                                     }
                                 }
                             }
