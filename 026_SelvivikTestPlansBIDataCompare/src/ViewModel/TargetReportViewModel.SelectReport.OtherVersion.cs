@@ -154,7 +154,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                                 page.TestPlan = Test_Plan;
                                 page.GroupId = report.GroupId;
                                 page.ReportId = report.ReportId;
-                                page.BIModel = BIModel_One;
+                                page.BIModel = BIModel_Two;
                                 page.Parent = report;
                                 page.IsMissing = false;
                                 page.Get_Page_Filters = false;
