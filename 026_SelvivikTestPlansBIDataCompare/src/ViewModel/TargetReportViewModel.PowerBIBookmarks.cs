@@ -48,13 +48,16 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                     DatasetId = bimodel.DataSetId,
                     UsersRoleList = Target_UserandRoles,
                 };
-                // Unlike the add path, only BIModel_One is matched here.
                 if (bimodel.Id.Equals(BIModel_One.Id))
                 {
                     report.BIModel = BIModel_One;
                 }
+                else if (bimodel.Id.Equals(BIModel_Two.Id))
+                {
+                    report.BIModel = BIModel_Two;
+                }
                 Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
-                await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel>() { BIModel_One }.ToList());
+                await CheckConnectionSession(report.BIModel.BI_Type.softwareType, new List<BIModel>() { report.BIModel }.ToList());
                 Is_BusyModel.SetBusyIndicator(true, "Capturing Bookmark...");
                 Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
                 report.Message = string.Empty;
