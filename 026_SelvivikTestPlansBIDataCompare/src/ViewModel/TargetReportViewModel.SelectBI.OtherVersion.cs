@@ -321,6 +321,11 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         });
                     }
                     catch (Exception ex) { }
+                    finally
+                    {
+                        Is_BusyModel.SetBusyIndicator(false);
+                        Test_Plan.RaiseOnBusyCursorChanged(new CommonEventArgs() { Data = Test_Plan, IsBusy = false });
+                    }
                 });
             }
         }
