@@ -217,7 +217,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
         /// <summary>
         /// Fetches the source report and fills the source side of the model. When functionType is
         /// set, it picks the output format only and stores an empty data array. Otherwise
-        /// reportData is either raw report text, converted to PDF, or Base64 text containing
+        /// reportData is either raw report text, converted to PDF, or XML text containing
         /// "&lt;?xml". The busy indicator is cleared on the UI dispatcher at the end of each path.
         /// </summary>
         public async void AddDataToControlReportOne(BIModel model)
@@ -332,9 +332,8 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                             if (DataCompare_Model.DefaultFormat.ToUpper().Equals("PDF"))
                                 DataCompare_Model.Source_FileExtension = DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xls" : "xml";
 
-                            // Base64 is decoded as UTF-8 text and turned back into bytes before
-                            // choosing the viewer.
-                            DataCompare_Model.Source_Data = StringHelper.ToByteArray(StringHelper.UTF8ByteArrayToString(Convert.FromBase64String(reportData)));
+                            // The XML text is stored as UTF-8 bytes before choosing the viewer.
+                            DataCompare_Model.Source_Data = StringHelper.ToByteArray(reportData);
 
                             if (DataCompare_Model.Source_FileExtension == "xls")
                             {
@@ -529,7 +528,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                         if (DataCompare_Model.DefaultFormat.ToUpper().Equals("PDF"))
                             DataCompare_Model.Target_FileExtension = DataCompare_Model.DefaultFormat.ToUpper().Equals("XLS") ? "xls" : "xml";
 
-                        DataCompare_Model.Target_Data = StringHelper.ToByteArray(StringHelper.UTF8ByteArrayToString(Convert.FromBase64String(reportData)));
+                        DataCompare_Model.Target_Data = StringHelper.ToByteArray(reportData);
 
                         if (DataCompare_Model.Target_FileExtension == "xls")
                         {
