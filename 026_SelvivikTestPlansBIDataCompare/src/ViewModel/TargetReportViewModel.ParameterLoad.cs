@@ -591,10 +591,10 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 													new_name_value_pair.Cognos_Parameter_Value.Selection = selected_values;
 												}
 											}
-											else
+											else if (!collection.Any(r => HttpUtility.UrlDecode(new_name_value_pair.Parameter_Name).ToUpper().Trim().Contains(HttpUtility.UrlDecode(r.Prompt_Label).ToUpper().Trim())))
 											{
-												// For a prompt whose label is not contained in the
-												// name, a single selected item is added built from
+												// When no prompt's label is contained in the name,
+												// a single selected item is added once, built from
 												// the text after the marker. The "if" after the Add
 												// is therefore always true.
 												string[] separator_PC = { "(#0#)", "(#1#)" };
@@ -623,6 +623,7 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
 														new_name_value_pair.Cognos_Parameter_Value.Selection = pc_array[0];
 													}
 												}
+												break;
 											}
 										}
 									}
