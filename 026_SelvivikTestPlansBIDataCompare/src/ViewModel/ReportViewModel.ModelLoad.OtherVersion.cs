@@ -347,6 +347,15 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
             {
 
             }
+            finally
+            {
+                Is_BusyModel.SetBusyIndicator(false);
+                EventsHandler.RaiseOnBusyCursorChanged(this.Test_Plan, new CommonEventArgs()
+                {
+                    Data = this.Test_Plan,
+                    IsBusy = false
+                });
+            }
         }
     }
 }
