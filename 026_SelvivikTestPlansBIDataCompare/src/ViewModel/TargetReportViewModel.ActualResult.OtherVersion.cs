@@ -41,13 +41,13 @@ namespace Selvivik.TestPlans.BIDataCompare.ViewModel
                 Is_BusyModel.SetBusyIndicator(true, "Checking Connection ...");
                 EventsHandler.RaiseOnBusyCursorChanged(Test_Plan, new CommonEventArgs() { Data = Test_Plan, IsBusy = true });
 
-                // Only the OBIEE branch checks BIModel_One rather than BIModel_Two, although the
-                // branch is chosen by BIModel_Two's type. If the type matches none of these
-                // branches, the flag stays true and processing goes on without a session check.
+                // Each branch checks BIModel_Two, whose type chooses the branch. If the type matches
+                // none of these branches, the flag stays true and processing goes on without a
+                // session check.
                 if (this.BIModel_Two.BI_Type.softwareType == BISoftware.OBIEE)
                 {
                     List<BIModel> searchUserCollection = new List<BIModel>();
-                    searchUserCollection.Add(this.BIModel_One);
+                    searchUserCollection.Add(this.BIModel_Two);
 
                     isConnectionavailable_actual = await BIServiceContext.Instance.CheckBISession(searchUserCollection);
                 }
